@@ -245,6 +245,47 @@ namespace Tests.Backtest015
             }
         }
 
+        /// <summary>
+        /// An open trade in a test run is repriced on each replayed quote of its instrument: the strategy
+        /// buys at its tenth bar and, at each later bar, notes its position's current price, which follows
+        /// the replayed quotes instead of staying at the fill price.
+        /// </summary>
+        [Fact]
+        public void OpenTradeIsRepricedOnEachReplayedQuote()
+        {
+            string strategyFile = CompileStrategy("RepricedPosition", RepricedPositionSource);
+            Tests.Core018.PositionTests.Connect(server.Address);
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            // A paced replay (the back tester's speed below the fastest) updates its trades on every quote.
+            int delay = com.TalnoNor.Trading.util.Utils.BacktestingDelay;
+            com.TalnoNor.Trading.util.Utils.BacktestingDelay = 1;
+            try
+            {
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                BackTester tester = BuilderManager.Instance.Tester;
+                Assert.True(tester.ConnectTester(), tester.pendingMessage);
+                var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
+                Assert.True(module.Load(strategyFile));
+
+                BackTestSettings item = LastHour();
+                Assert.True(tester.RunTest(item, module), tester.pendingMessage);
+
+                Indicators.CustomColumnFactory strategy = item.TestedStrategy;
+                var prices = (System.Collections.Generic.List<double>)strategy.Script.GetType().GetField("Prices").GetValue(strategy.Script);
+                Assert.InRange(prices.Count, 10, 60);
+                Assert.True(prices.Distinct().Count() > prices.Count / 2, "the position's price: " + string.Join(" ", prices));
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.BacktestingDelay = delay;
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         // The item's default instrument over the last hour.
         private static BackTestSettings LastHour()
         {
@@ -303,6 +344,48 @@ public class BuyOnTenthBar : NETStrategy
             close.Account = cache.GetCurrentUser().Account;
             close.SetId(((Indicators.CustomColumnFactory)ScriptCache.Indicator).TradeMessages[0].PositionID);
             cache.SendClosePosition(close);
+        }
+        if (bars != 10)
+            return;
+        OrderRequestMessage order = new OrderRequestMessage();
+        order.Instrument = ScriptCache.Indicator.InstrumentDescription;
+        order.Account = cache.GetCurrentUser().Account;
+        order.DisplayQuantity = 10000;
+        order.Priority = 10031;
+        order.Price = 2;
+        order.StopPrice = 0;
+        order.LimitPrice = 0;
+        order.TimeInForce = 10008;
+        cache.ConnectionManager.PlaceOrder(order);
+    }
+}
+";
+
+        // Buys 2 at market at its tenth bar; at each later bar notes its open position's current price.
+        private const string RepricedPositionSource = @"
+using System.Collections.Generic;
+using App.Messages;
+using Runtime.Script;
+using ScriptRuntime.Script;
+using TradeHistory;
+
+public class RepricedPosition : NETStrategy
+{
+    public List<double> Prices = new List<double>();
+    private int bars;
+
+    public void Init()
+    {
+    }
+
+    public void Update(TickStatus status)
+    {
+        if (status != TickStatus.IsBar)
+            return;
+        DataCache2 cache = ScriptCache.DataCache;
+        if (++bars > 11 && cache.OpenOrdersCache.Positions.Count > 0)
+        {
+            Prices.Add(cache.OpenOrdersCache.Positions[0].AveragePrice);
         }
         if (bars != 10)
             return;

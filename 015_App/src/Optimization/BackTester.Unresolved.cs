@@ -118,18 +118,6 @@ namespace Optimization
                 lastTestedInstrument.Instrument.GetDataCache().PriceType;
         }
 
-        static partial void AddTesterSession(DataCache tester, int sessionId)
-        {
-            int sessionPeirodId = 0;
-            var session = new TradingSessionMessage();
-            session.Id = sessionId;
-            session.Name = "TESTER SESSION";
-            session.Periods = new List<SessionPeriod>()
-                { new SessionPeriod(sessionPeirodId, "TESTER SESSION PERIOD", DayPeriods.Day, TimeSpan.Zero, new TimeSpan(24, 0, 0)) };
-            session.MainPeriodId = sessionPeirodId;
-            tester.newMessage(null, session);
-        }
-
         partial void SetRequestOptions(ConnectMessage settings, TradingStrategy testUnitStrategy, bool isOptimize)
         {
             settings.SetOptimize(isOptimize);
@@ -160,42 +148,6 @@ namespace Optimization
             if (testUnitStrategy != null)
             {
                 testUnitStrategy.SetDelayedQuote(false);
-            }
-        }
-
-        static partial void RepriceTrading(TradingStrategy testUnitStrategy, TradeHistory.DataCache2 tester, bool writeToCache, Quote1Message nextQ1m)
-        {
-            // Open positions and orders are repriced only when they match this quote's
-            // tradable id and route. An exception here is logged and the run
-            // continues.
-            if ((testUnitStrategy == null || testUnitStrategy.UpdateImmediately) && writeToCache)
-            {
-                var tradingState = (TradingState)(object)tester.GetTradingState();
-                try
-                {
-                    foreach (OpenPosition curTrade in tradingState.GetPositions())
-                    {
-                        if ((((PositionRecord)curTrade).GetTradableId() == nextQ1m.TradableId) &&
-                            (((PositionRecord)curTrade).GetRouteId() == nextQ1m.QuoteRouteId))
-                        {
-                            curTrade.UpdatePrice();
-                            ((PositionRecord)curTrade).Recalculate();
-                        }
-                    }
-                    foreach (CachedOrder curBar in tradingState.GetOrders())
-                    {
-                        if ((((PositionRecord)curBar).GetTradableId() == nextQ1m.TradableId) &&
-                            (((PositionRecord)curBar).GetRouteId() == nextQ1m.QuoteRouteId))
-                        {
-                            curBar.UpdatePrice();
-                            ((PositionRecord)curBar).Recalculate();
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    Utils.LogException(ex);
-                }
             }
         }
 

@@ -64,6 +64,9 @@ using EmulationClock = App.IxmevoHistory.EmulationClock;
 using StopTestingRequest = App.IxmevoHistory.StopTestingRequest;
 using QuotePack = Charting.QuoteSnapshot;
 using AssetMessage = App.Alerts.AssetTypeMessage;
+using TradingSessionMessage = App.Alerts.SessionCalendarMessage;
+using Position2 = OrderTypes.Position2;
+using ProtectiveOrder = OrderTypes.ProtectiveOrder;
 using TesterWorkspace = RssManagement.AppContext;
 using LoadResult = ProjectModel.ConnectionMode;
 using DocumentVariantTwo = BuilderPanels.BuilderBackTesterPanel;
@@ -1030,7 +1033,14 @@ namespace Optimization
                 try
                 {
                     int sessionId = 0;
-                    AddTesterSession(tester, sessionId);
+                    int sessionPeirodId = 0;
+                    var session = new TradingSessionMessage();
+                    session.CalendarId = sessionId;
+                    session.CalendarName = "TESTER SESSION";
+                    session.Periods = new List<SessionPeriod>()
+                        { new SessionPeriod(sessionPeirodId, "TESTER SESSION PERIOD", DayPeriods.MAIN, TimeSpan.Zero, new TimeSpan(24, 0, 0)) };
+                    session.Priority = sessionPeirodId;
+                    tester.newMessage(null, session);
                     // A copy is sent, so the source message keeps its own routes and session.
                     InstrumentMessage instrMesCopy = new InstrumentMessage();
                     instrMes.CopyMessageTo(instrMesCopy);
@@ -1548,7 +1558,38 @@ namespace Optimization
                                 OfflineQuoteCache.ProcessQuote(ucbm);
                             }
                         }
-                        RepriceTrading(testUnitStrategy, tester, writeToCache, nextQ1m);
+                        // Open positions and orders are repriced only when they match this quote's
+                        // tradable id and route. An exception here is logged and the run
+                        // continues.
+                        if ((testUnitStrategy == null || testUnitStrategy.UpdateImmediately) && writeToCache)
+                        {
+                            var tradingState = tester.OpenOrdersCache;
+                            try
+                            {
+                                foreach (Position2 curTrade in tradingState.Positions)
+                                {
+                                    if ((curTrade.TradableId == nextQ1m.TradableId) &&
+                                        (curTrade.EffectiveRouteId == nextQ1m.QuoteRouteId))
+                                    {
+                                        curTrade.UpdateQuote();
+                                        curTrade.RaiseChanged();
+                                    }
+                                }
+                                foreach (ProtectiveOrder curBar in tradingState.Orders)
+                                {
+                                    if ((curBar.TradableId == nextQ1m.TradableId) &&
+                                        (curBar.EffectiveRouteId == nextQ1m.QuoteRouteId))
+                                    {
+                                        curBar.UpdateQuote();
+                                        curBar.RaiseChanged();
+                                    }
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                Utils.LogException(ex);
+                            }
+                        }
                         // LastResult runs after the cache writes and repricing, so progress and
                         // the quote notification reflect this pack.
                         emulatorParameters.LastResult?.Invoke(nextQ1m, writeToCache);
@@ -2888,12 +2929,10 @@ namespace Optimization
         partial void ResetDefaultAssetBalance(com.TalnoNor.Trading.cache.Account acc);
         partial void CopyAssetRates();
         partial void CopyPriceType(CashItem lastTestedInstrument);
-        static partial void AddTesterSession(DataCache tester, int sessionId);
         partial void SetRequestOptions(ConnectMessage settings, TradingStrategy testUnitStrategy, bool isOptimize);
         partial void SetScriptOptimization(TradingStrategy testUnitStrategy, bool isOptimize);
         static partial void BeginDelayedQuote(TradingStrategy testUnitStrategy);
         static partial void EndDelayedQuote(TradingStrategy testUnitStrategy);
-        static partial void RepriceTrading(TradingStrategy testUnitStrategy, TradeHistory.DataCache2 tester, bool writeToCache, Quote1Message nextQ1m);
         partial void RecordDuration(TradingStrategy testUnitStrategy, DateTime initTime);
         partial void ScriptToXml(object what, ref XmlDocument xml);
         partial void SetRealTimeTrading(ScriptProcess strategy, ExecutionMode runtimeMode);

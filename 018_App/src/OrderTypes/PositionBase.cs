@@ -854,7 +854,7 @@ namespace OrderTypes
 			this.UpdateQuote();
 		}
 
-		protected void UpdateQuote()
+		public void UpdateQuote()
 		{
 			if (this.instrument == null)
 			{
