@@ -99,11 +99,6 @@ namespace Optimization
             appContext.ApplyConnectionSettings(builderSettings.ConnectionSettings);
         }
 
-        partial void ResetDefaultAssetBalance(com.TalnoNor.Trading.cache.Account acc)
-        {
-            acc.assetBalanceDefault = null;
-        }
-
         partial void CopyAssetRates()
         {
             testerCache.AssetRates = sourceCache.AssetRates;

@@ -852,7 +852,7 @@ namespace Optimization
                     PrepareTesterInstruments(subscribeInstruments, sourceCache, testerCache, testerQuoteCache);
                     testerCache.ClearAssets();
                     acc.assetBalances.Clear();
-                    ResetDefaultAssetBalance(acc);
+                    acc.assetBalanceDefault = null;
                     // With MultiAsset every source asset is copied. Without it, the default asset
                     // name is registered first with id 0 and any source asset of that name is
                     // skipped, so it exists once.
@@ -2926,7 +2926,6 @@ namespace Optimization
         /// </summary>
         partial void SetTesterConnectionMode();
         partial void ApplyTesterConnectionSettings();
-        partial void ResetDefaultAssetBalance(com.TalnoNor.Trading.cache.Account acc);
         partial void CopyAssetRates();
         partial void CopyPriceType(CashItem lastTestedInstrument);
         partial void SetRequestOptions(ConnectMessage settings, TradingStrategy testUnitStrategy, bool isOptimize);

@@ -188,7 +188,8 @@ namespace com.TalnoNor.Trading.cache
 
         /// <summary>
         /// The balance in the account currency. Until the server names that asset it is an empty
-        /// balance, so every figure reads 0.
+        /// balance, so every figure reads 0 (also after it is set to null, as a back test does
+        /// before it gives its account the run's assets).
         /// </summary>
         public AssetBalance assetBalanceDefault
         {
@@ -197,6 +198,10 @@ namespace com.TalnoNor.Trading.cache
                 if (assetBalanceDefaultValue == null)
                     assetBalanceDefaultValue = new AssetBalance(this, true);
                 return assetBalanceDefaultValue;
+            }
+            set
+            {
+                assetBalanceDefaultValue = value;
             }
         }
 
