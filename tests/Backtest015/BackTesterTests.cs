@@ -286,6 +286,66 @@ namespace Tests.Backtest015
             }
         }
 
+        /// <summary>
+        /// The debugger's watch: a script stopped at a breakpoint set in its module's text hands the back
+        /// tester's debugger its variables, and the watch reads them there by name (as the watch panel
+        /// does for each row): a local, a field, an array element by index, and none for a name it
+        /// does not hold.
+        /// </summary>
+        [Fact]
+        public void WatchReadsTheVariablesOfAScriptStoppedAtABreakpoint()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            if (BuilderManager.Instance == null)
+                BuilderManager.Startup();
+            Optimization.RuntimeValueEvaluator debugger = BuilderManager.Instance.Tester.DebugControllerAccess;
+            var module = new App.Scripting.ScriptModule(BuilderManager.Instance.Solution, "WatchedScript", Runtime.Shared.ProgramLanguage.CSharp);
+            module.TextSource = new BreakpointDocument(12);
+            var process = new ScriptHosting.ScriptHost();
+            try
+            {
+                debugger.Reset();
+                // Line 10 has no breakpoint: the run goes on; line 11 (the editor's line 12) stops.
+                Assert.False(debugger.TryEnterBreakpoint(new ProjectModel.CodeLocation(10, 0, "this.Update"), process, module, f => null));
+                Assert.True(debugger.TryEnterBreakpoint(new ProjectModel.CodeLocation(11, 0, "this.Update"), process, module,
+                    f => new Hashtable { { "local.bars", 12 }, { "this.Total", 2.5 }, { "this.Closes", new[] { 1.5, 1.25 } } }));
+                Assert.True(debugger.IsActive);
+
+                bool readOnly;
+                object value;
+                Assert.Equal("12", debugger.GetRuntimeValue("bars", true, out readOnly, true, out value));
+                Assert.False(readOnly);
+                Assert.Equal("2.5", debugger.GetRuntimeValue("Total", true, out readOnly, true, out value));
+                Assert.Equal("1.25", debugger.GetRuntimeValue("Closes[1]", true, out readOnly, true, out value));
+                Assert.Null(debugger.GetRuntimeValue("missing", true, out readOnly, true, out value));
+                Assert.Equal("12", debugger.GetRuntimeValues()["local.bars"]);
+            }
+            finally
+            {
+                debugger.DebuggingStep = StepMode.Run;
+                debugger.Reset();
+                module.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        // A module's text as the editor holds it, with one breakpoint.
+        private class BreakpointDocument : App.Scripting.IEditorDocument
+        {
+            private readonly int breakpointLine;
+
+            public BreakpointDocument(int breakpointLine)
+            {
+                this.breakpointLine = breakpointLine;
+            }
+
+            public bool IsChanged { get { return false; } }
+            public string GetText() { return ""; }
+            public void SetChanged(bool changed) { }
+            public bool ContainsLine(int line) { return true; }
+            public bool IsBreakPointed(int line) { return line == breakpointLine; }
+        }
+
         // The item's default instrument over the last hour.
         private static BackTestSettings LastHour()
         {

@@ -11,14 +11,14 @@ namespace BuilderPanels
 	public partial class BuilderWatchPanel : App.Panels.ApplicationPanelBase, ILocalizable, AccountSelection.IKeyPanel
 	{
 		/// <summary>
-		/// Read on every use, so after the runner changes sessions it always reflects the current
-		/// one; may be null when no session exists.
+		/// The back tester's debugger, which holds the paused script's values: read on every use;
+		/// may be null when there is no back tester.
 		/// </summary>
-		private Optimization.DebugSession Session
+		private Optimization.RuntimeValueEvaluator Session
 		{
 			get
 			{
-				return Builder.BuilderManager.Instance.Runner.AppState;
+				return Builder.BuilderManager.Instance.Tester?.DebugControllerAccess;
 			}
 		}
 

@@ -7,7 +7,8 @@ namespace Optimization
     /// <summary>
     /// The debugging state of a script run: the step the debugger was asked to take, the one to take
     /// after the next pause, whether the run is paused at a breakpoint (active), and the snapshot of
-    /// the script's variables taken there, which the watch panel and the editor's hover read and edit.
+    /// the script's variables taken there, which the editor's hover reads (the watch panel reads the back
+    /// tester's debugger, RuntimeValueEvaluator).
     /// </summary>
     internal class DebugSession
     {
@@ -38,40 +39,6 @@ namespace Optimization
 
         /// <summary>The step to take when the run next pauses (asked for before a run started).</summary>
         internal DebuggingStep NextStep { get; set; }
-
-        /// <summary>The variables of the paused script by name, as text.</summary>
-        internal Dictionary<string, string> GetRuntimeValues()
-        {
-            lock (runtimeValues)
-                return new Dictionary<string, string>(runtimeValues);
-        }
-
-        /// <summary>
-        /// The value of a variable of the paused script as text, or null when it is not known; the
-        /// snapshot holds text only, so the real value is that text and nothing in it is read-only.
-        /// </summary>
-        internal string GetRuntimeValue(string shortName, bool extractProxy, out bool isReadOnly, bool allowEvaluate, out object realValue)
-        {
-            isReadOnly = false;
-            string value = allowEvaluate ? Evaluate(shortName) : null;
-            if (value == null && shortName != null)
-                lock (runtimeValues)
-                    runtimeValues.TryGetValue(shortName, out value);
-            realValue = value;
-            return value;
-        }
-
-        /// <summary>Changes a variable of the paused script; false when no such variable is known.</summary>
-        internal bool SetRuntimeValue(string name, string value)
-        {
-            lock (runtimeValues)
-            {
-                if (!IsActive || name == null || !runtimeValues.ContainsKey(name))
-                    return false;
-                runtimeValues[name] = value;
-                return true;
-            }
-        }
 
         /// <summary>The value of a variable of the paused script, or null.</summary>
         internal string Evaluate(string expression)

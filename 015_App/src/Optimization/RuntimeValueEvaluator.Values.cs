@@ -9,6 +9,8 @@ using System.Collections.Generic;
 using Runtime.Shared.Interfaces;
 using ScriptProcess = ProjectModel.ErrorReporter;
 using ScriptModule = App.Scripting.ScriptModule;
+using ValueUtils = Bytecode.ScriptUtilities;
+using ScriptHost = ScriptHosting.ScriptHost;
 
 namespace Optimization
 {
@@ -71,7 +73,7 @@ namespace Optimization
                         isReadOnly = false;
                 }
                 else
-                    realValue = ((ScriptContext)this.currentProcess).GetGlobalValue(shortName);
+                    realValue = ScriptEngine.ScriptContext.GlobalValues.Find(g => g.Name == shortName)?.Value;
             }
             // args hold ints produced by GetRuntimeValue; the cast throws for anything else.
             if (extractProxy)
@@ -107,7 +109,7 @@ namespace Optimization
             try
             {
                 //names of a language that is not case-sensitive are looked up in lower case
-                if (!((ScriptModule)this.currentModule).GetLanguageInfo().IsCaseSensitive)
+                if (!((App.Scripting.ScriptModule2)this.currentModule).LanguageInfo.CaseSensitive)
                     shortName = shortName.ToLower();
                 string originName = shortName;
                 // E.g. "arr[2,3]" splits to {"arr","2","3"}, giving args {2, 3} and shortName
@@ -145,14 +147,11 @@ namespace Optimization
                         string leftName = shortName.Replace("[]", "");
                         // Fallback when the snapshot has nothing: ask each module for a field of
                         // that name with the same indexes.
-                        foreach (ScriptModule fData in this.currentModule.GetModules())
+                        FindModuleField(leftName, args, ref rv);
+                        if (rv != null)
                         {
-                            rv = this.currentProcess.GetModuleField(fData.Name, leftName, args);
-                            if (rv != null)
-                            {
-                                realValue = rv;
-                                return GetValueInString(rv);
-                            }
+                            realValue = rv;
+                            return GetValueInString(rv);
                         }
                     }
                     else
@@ -233,8 +232,10 @@ namespace Optimization
         private string EvaluateExpression(string originName)
         {
             object rv = null;
+            bool evaluated = false;
             // A failed evaluation and a null result both give null, not the null placeholder text.
-            if (this.Tester.ScriptEngine.TryEvaluate(originName, this.snapshot, this.currentProcess, ref rv))
+            TryEvaluate(originName, ref rv, ref evaluated);
+            if (evaluated)
             {
                 if (rv == null)
                     return null;
@@ -296,7 +297,7 @@ namespace Optimization
                 {
                     ArrayList list = ownerValue as ArrayList;
                     if (list != null)
-                        rss = ((Runtime.Script.CSharpScript)((ScriptContext)this.currentProcess).IScript).GetArray(list);
+                        rss = ((Runtime.Script.CSharpScript)((ScriptHost)this.currentProcess).IScript).GetArray(list);
                 }
                 try
                 {
@@ -323,7 +324,7 @@ namespace Optimization
                         int[] indexes = new int[names.Length - 1];
                         for (int i = 0; i < indexes.Length; i++)
                             indexes[i] = int.Parse(names[i + 1]);
-                        Type contType = ValueUtils.GetTypeByName(rss.DataType.ToString());
+                        Type contType = ValueUtils.ParseTypeName(rss.DataType.ToString());
                         object convObj = Convert.ChangeType(viewObj, contType);
                         rss.SetValue(indexes, convObj, false);
                         return true;
@@ -337,13 +338,13 @@ namespace Optimization
                         int length = rss.Length;
                         if (values.Length != length)
                             return false;
-                        Type contType = ValueUtils.GetTypeByName(rss.DataType.ToString());
+                        Type contType = ValueUtils.ParseTypeName(rss.DataType.ToString());
                         for (int i = 0; i < length; i++)
                         {
                             object convObj = Convert.ChangeType(values[i], contType);
                             // Maps flat position i to one index per dimension using the dimension
                             // sizes.
-                            int[] indexes = ValueUtils.GetIndexes(i, count);
+                            int[] indexes = ValueUtils.ComputeIndices(i, count);
                             rss.SetValue(indexes, convObj, false);
                         }
                         return true;
@@ -359,11 +360,11 @@ namespace Optimization
                         // first element.
                         if (values.Length != length || length == 0)
                             return false;
-                        Type contType = array.GetValue(ValueUtils.GetIndexes(0, count)).GetType();
+                        Type contType = array.GetValue(ValueUtils.ComputeIndices(0, count)).GetType();
                         for (int i = 0; i < length; i++)
                         {
                             object convObj = Convert.ChangeType(values[i], contType);
-                            int[] indexes = ValueUtils.GetIndexes(i, count);
+                            int[] indexes = ValueUtils.ComputeIndices(i, count);
                             array.SetValue(convObj, indexes);
                         }
                         return true;
@@ -404,25 +405,29 @@ namespace Optimization
         /// <param name="runtimeValue">Variable/property runtime value</param>
         private string GetValueInString(object runtimeValue)
         {
-            string strValue = ValueUtils.ToDisplayString(runtimeValue);
+            string strValue = ValueUtils.FormatValue(runtimeValue);
             // Null or empty display text becomes the localized null placeholder, which ParseView
             // recognises on the way back.
             if (string.IsNullOrEmpty(strValue))
-                strValue = "<" + AppPaths.Messages.GetText("builder.watchform.null") + ">";
+                strValue = "<" + Charting.Localization2.Translate("builder.watchform.null") + ">";
             return strValue;
         }//GetValueInString(..)
         /// <summary>Converts string view into value</summary>
         private object ParseView(string view)
         {
-            if (view == "<" + AppPaths.Messages.GetText("builder.watchform.null") + ">")
+            if (view == "<" + Charting.Localization2.Translate("builder.watchform.null") + ">")
                 return null;
-            return ValueUtils.ParseValue(view);
+            return ValueUtils.UnquoteString(view);
         }//ParseView(..)
-        partial void TakeBreakRequest(ScriptProcess proc, ref bool breakRequested)
-        {
-            breakRequested = proc.BreakRequested;
-            if (proc.BreakRequested)
-                proc.BreakRequested = false;
-        }
+        /// <summary>
+        /// The fields of the project's modules of that name, at the indexes given
+        /// (RuntimeValueEvaluator.Evaluation.cs): a watch name the snapshot does not hold.
+        /// </summary>
+        partial void FindModuleField(string leftName, object[] args, ref object rv);
+        /// <summary>
+        /// An expression evaluated by the script engine against the snapshot
+        /// (RuntimeValueEvaluator.Evaluation.cs).
+        /// </summary>
+        partial void TryEvaluate(string originName, ref object rv, ref bool evaluated);
     }
 }

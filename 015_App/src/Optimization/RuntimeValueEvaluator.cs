@@ -214,11 +214,11 @@ namespace Optimization
             {
                 // In Run mode it stops only at a set breakpoint or on a break request. The request
                 // is consumed so it stops once.
-                bool breakRequested = false;
-                TakeBreakRequest(proc, ref breakRequested);
                 if (!document.IsBreakPointed(bpInfo.Line + 1) &&
-                    !breakRequested)
+                    !proc.BreakRequested)
                     return false;
+                if (proc.BreakRequested)
+                    proc.BreakRequested = false;
             }
             else if (this.stepMode == StepMode.StepOver)
             {
@@ -247,7 +247,6 @@ namespace Optimization
             return true;
         }//TryEnterBreakpoint(..)
         /// <summary>The process's break request (RuntimeValueEvaluator.Values.cs), which rests on parts not in this build.</summary>
-        partial void TakeBreakRequest(ScriptProcess proc, ref bool breakRequested);
         /// <summary>Adds lower-case duplicates of the keys</summary>
         /// <param name="runtimeData">Snap-shot of runtime data</param>
         /// <param name="key">Key of current breakpoint</param>

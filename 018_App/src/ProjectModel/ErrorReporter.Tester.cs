@@ -10,5 +10,8 @@ namespace ProjectModel
 
         /// <summary>The tester's optimization speed mode (2: the replay is not throttled).</summary>
         public int OptimizationSpeed { get; set; }
+
+        /// <summary>A break was asked for: the debugger stops at the next line it reaches, then clears it.</summary>
+        public bool BreakRequested { get; set; }
     }
 }

@@ -31,7 +31,7 @@ namespace App.Scripting
 		protected const string MetadataStartTag = "<metadata>";
 		protected const string MetadataEndTag = "</metadata>";
 		internal bool notificationsEnabled;
-		protected LanguageDefinition LanguageInfo;
+		public LanguageDefinition LanguageInfo;
 		private ProgramLanguage exanLanguage;
 		private Dictionary<string, DescriptorCollection> referencedFunctions;
 		private Dictionary<string, DescriptorCollection> referencedMembers;
