@@ -82,10 +82,9 @@ namespace Optimization
     using Localization = global::Localization.Localizer;
     /// <summary>
     /// Steps of a back test that rest on parts of the terminal not in this build: the connection's
-    /// tester mode and settings, the tester's trading session, asset rates and price type, the
-    /// script cache's optimization and delayed-quote flags, the repricing of open trades on each
-    /// quote, the run's duration, the script loading brackets and indicator settings store, the
-    /// streamed history of large ranges and the window's main chart.
+    /// tester mode and settings, asset rates and price type, the script cache's optimization and
+    /// delayed-quote flags, the run's duration, the script loading brackets and indicator settings
+    /// store, the streamed history of large ranges and the window's main chart.
     /// </summary>
     internal partial class BackTester
     {

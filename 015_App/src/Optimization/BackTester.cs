@@ -2918,11 +2918,10 @@ namespace Optimization
         partial void StartOptimization(object algorithm, CashItemWindow testData, StrategyItem item, bool isSaveResult, ref bool isOk);
         /// <summary>
         /// Steps of the run that rest on parts of the terminal not in this build
-        /// (BackTester.Unresolved.cs): the connection's tester mode and settings, the tester's
-        /// session, asset rates and price type, the script cache's optimization and delayed-quote
-        /// flags, the repricing of open trades on each quote, the run's duration, the script
-        /// loading brackets and settings store, the streamed history of large ranges and the
-        /// window's main chart. Without that part the run goes on without them.
+        /// (BackTester.Unresolved.cs): the connection's tester mode and settings, asset rates and
+        /// price type, the script cache's optimization and delayed-quote flags, the run's duration,
+        /// the script loading brackets and settings store, the streamed history of large ranges and
+        /// the window's main chart. Without that part the run goes on without them.
         /// </summary>
         partial void SetTesterConnectionMode();
         partial void ApplyTesterConnectionSettings();
