@@ -68,13 +68,15 @@ namespace Tests.Backtest015
                     Assert.True(history.GetBars().All(b => b.Values[0] > 0));
                 }
 
-                // The replay: the window's instrument copied onto the tester's route, and the
-                // history handed to the TESTER vendor, which counts the quotes it will replay.
+                // The replay: the window's instrument copied onto the tester's route with the tester's
+                // session, and the history handed to the TESTER vendor, which counts the quotes it will replay.
                 DataCache2 live = TradeApplication.Instance.TradeManager.DCache;
                 BackTester.PrepareTesterInstruments(window.Items.Select(i => i.InstrumentDescription).Distinct().ToList(),
                     live, testerCache, TradeApplication.TradePanel.TradeManager.GetQuoteCache("TESTER"));
                 Trading.Orders.IInstrument source = live.Instruments.FindInstrument(item.Instrument.InstrumentDescription);
                 Assert.NotNull(testerCache.Instruments.FindInstrument(source.TradableId, -200));
+                // The tester's all-day session, which the copied instrument trades in.
+                Assert.Equal("TESTER SESSION", testerCache.GetSession(0)?.Name);
                 int quotes = tester.SendTestDataRequest(window);
                 Assert.True(quotes > window.Items[0].Count, "quotes " + quotes);
             }
