@@ -68,13 +68,15 @@ namespace Tests.Backtest015
                     Assert.True(history.GetBars().All(b => b.Values[0] > 0));
                 }
 
-                // The replay: the window's instrument copied onto the tester's route, and the
-                // history handed to the TESTER vendor, which counts the quotes it will replay.
+                // The replay: the window's instrument copied onto the tester's route with the tester's
+                // session, and the history handed to the TESTER vendor, which counts the quotes it will replay.
                 DataCache2 live = TradeApplication.Instance.TradeManager.DCache;
                 BackTester.PrepareTesterInstruments(window.Items.Select(i => i.InstrumentDescription).Distinct().ToList(),
                     live, testerCache, TradeApplication.TradePanel.TradeManager.GetQuoteCache("TESTER"));
                 Trading.Orders.IInstrument source = live.Instruments.FindInstrument(item.Instrument.InstrumentDescription);
                 Assert.NotNull(testerCache.Instruments.FindInstrument(source.TradableId, -200));
+                // The tester's all-day session, which the copied instrument trades in.
+                Assert.Equal("TESTER SESSION", testerCache.GetSession(0)?.Name);
                 int quotes = tester.SendTestDataRequest(window);
                 Assert.True(quotes > window.Items[0].Count, "quotes " + quotes);
             }
@@ -245,6 +247,107 @@ namespace Tests.Backtest015
             }
         }
 
+        /// <summary>
+        /// An open trade in a test run is repriced on each replayed quote of its instrument: the strategy
+        /// buys at its tenth bar and, at each later bar, notes its position's current price, which follows
+        /// the replayed quotes instead of staying at the fill price.
+        /// </summary>
+        [Fact]
+        public void OpenTradeIsRepricedOnEachReplayedQuote()
+        {
+            string strategyFile = CompileStrategy("RepricedPosition", RepricedPositionSource);
+            Tests.Core018.PositionTests.Connect(server.Address);
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            // A paced replay (the back tester's speed below the fastest) updates its trades on every quote.
+            int delay = com.TalnoNor.Trading.util.Utils.BacktestingDelay;
+            com.TalnoNor.Trading.util.Utils.BacktestingDelay = 1;
+            try
+            {
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                BackTester tester = BuilderManager.Instance.Tester;
+                Assert.True(tester.ConnectTester(), tester.pendingMessage);
+                var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
+                Assert.True(module.Load(strategyFile));
+
+                BackTestSettings item = LastHour();
+                Assert.True(tester.RunTest(item, module), tester.pendingMessage);
+
+                Indicators.CustomColumnFactory strategy = item.TestedStrategy;
+                var prices = (System.Collections.Generic.List<double>)strategy.Script.GetType().GetField("Prices").GetValue(strategy.Script);
+                Assert.InRange(prices.Count, 10, 60);
+                Assert.True(prices.Distinct().Count() > prices.Count / 2, "the position's price: " + string.Join(" ", prices));
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.BacktestingDelay = delay;
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The debugger's watch: a script stopped at a breakpoint set in its module's text hands the back
+        /// tester's debugger its variables, and the watch reads them there by name (as the watch panel
+        /// does for each row): a local, a field, an array element by index, and none for a name it
+        /// does not hold.
+        /// </summary>
+        [Fact]
+        public void WatchReadsTheVariablesOfAScriptStoppedAtABreakpoint()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            if (BuilderManager.Instance == null)
+                BuilderManager.Startup();
+            Optimization.RuntimeValueEvaluator debugger = BuilderManager.Instance.Tester.DebugControllerAccess;
+            var module = new App.Scripting.ScriptModule(BuilderManager.Instance.Solution, "WatchedScript", Runtime.Shared.ProgramLanguage.CSharp);
+            module.TextSource = new BreakpointDocument(12);
+            var process = new ScriptHosting.ScriptHost();
+            try
+            {
+                debugger.Reset();
+                // Line 10 has no breakpoint: the run goes on; line 11 (the editor's line 12) stops.
+                Assert.False(debugger.TryEnterBreakpoint(new ProjectModel.CodeLocation(10, 0, "this.Update"), process, module, f => null));
+                Assert.True(debugger.TryEnterBreakpoint(new ProjectModel.CodeLocation(11, 0, "this.Update"), process, module,
+                    f => new Hashtable { { "local.bars", 12 }, { "this.Total", 2.5 }, { "this.Closes", new[] { 1.5, 1.25 } } }));
+                Assert.True(debugger.IsActive);
+
+                bool readOnly;
+                object value;
+                Assert.Equal("12", debugger.GetRuntimeValue("bars", true, out readOnly, true, out value));
+                Assert.False(readOnly);
+                Assert.Equal("2.5", debugger.GetRuntimeValue("Total", true, out readOnly, true, out value));
+                Assert.Equal("1.25", debugger.GetRuntimeValue("Closes[1]", true, out readOnly, true, out value));
+                Assert.Null(debugger.GetRuntimeValue("missing", true, out readOnly, true, out value));
+                Assert.Equal("12", debugger.GetRuntimeValues()["local.bars"]);
+            }
+            finally
+            {
+                debugger.DebuggingStep = StepMode.Run;
+                debugger.Reset();
+                module.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        // A module's text as the editor holds it, with one breakpoint.
+        private class BreakpointDocument : App.Scripting.IEditorDocument
+        {
+            private readonly int breakpointLine;
+
+            public BreakpointDocument(int breakpointLine)
+            {
+                this.breakpointLine = breakpointLine;
+            }
+
+            public bool IsChanged { get { return false; } }
+            public string GetText() { return ""; }
+            public void SetChanged(bool changed) { }
+            public bool ContainsLine(int line) { return true; }
+            public bool IsBreakPointed(int line) { return line == breakpointLine; }
+        }
+
         // The item's default instrument over the last hour.
         private static BackTestSettings LastHour()
         {
@@ -303,6 +406,48 @@ public class BuyOnTenthBar : NETStrategy
             close.Account = cache.GetCurrentUser().Account;
             close.SetId(((Indicators.CustomColumnFactory)ScriptCache.Indicator).TradeMessages[0].PositionID);
             cache.SendClosePosition(close);
+        }
+        if (bars != 10)
+            return;
+        OrderRequestMessage order = new OrderRequestMessage();
+        order.Instrument = ScriptCache.Indicator.InstrumentDescription;
+        order.Account = cache.GetCurrentUser().Account;
+        order.DisplayQuantity = 10000;
+        order.Priority = 10031;
+        order.Price = 2;
+        order.StopPrice = 0;
+        order.LimitPrice = 0;
+        order.TimeInForce = 10008;
+        cache.ConnectionManager.PlaceOrder(order);
+    }
+}
+";
+
+        // Buys 2 at market at its tenth bar; at each later bar notes its open position's current price.
+        private const string RepricedPositionSource = @"
+using System.Collections.Generic;
+using App.Messages;
+using Runtime.Script;
+using ScriptRuntime.Script;
+using TradeHistory;
+
+public class RepricedPosition : NETStrategy
+{
+    public List<double> Prices = new List<double>();
+    private int bars;
+
+    public void Init()
+    {
+    }
+
+    public void Update(TickStatus status)
+    {
+        if (status != TickStatus.IsBar)
+            return;
+        DataCache2 cache = ScriptCache.DataCache;
+        if (++bars > 11 && cache.OpenOrdersCache.Positions.Count > 0)
+        {
+            Prices.Add(cache.OpenOrdersCache.Positions[0].AveragePrice);
         }
         if (bars != 10)
             return;

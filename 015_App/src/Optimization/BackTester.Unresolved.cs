@@ -82,10 +82,9 @@ namespace Optimization
     using Localization = global::Localization.Localizer;
     /// <summary>
     /// Steps of a back test that rest on parts of the terminal not in this build: the connection's
-    /// tester mode and settings, the tester's trading session, asset rates and price type, the
-    /// script cache's optimization and delayed-quote flags, the repricing of open trades on each
-    /// quote, the run's duration, the script loading brackets and indicator settings store, the
-    /// streamed history of large ranges and the window's main chart.
+    /// tester mode and settings, asset rates and price type, the script cache's optimization and
+    /// delayed-quote flags, the run's duration, the script loading brackets and indicator settings
+    /// store, the streamed history of large ranges and the window's main chart.
     /// </summary>
     internal partial class BackTester
     {
@@ -97,11 +96,6 @@ namespace Optimization
         partial void ApplyTesterConnectionSettings()
         {
             appContext.ApplyConnectionSettings(builderSettings.ConnectionSettings);
-        }
-
-        partial void ResetDefaultAssetBalance(com.TalnoNor.Trading.cache.Account acc)
-        {
-            acc.assetBalanceDefault = null;
         }
 
         partial void CopyAssetRates()
@@ -116,18 +110,6 @@ namespace Optimization
                 lastTestedInstrument.Instrument.GetDataCache().PriceType;
             accTypeQc.PriceTypeId =
                 lastTestedInstrument.Instrument.GetDataCache().PriceType;
-        }
-
-        static partial void AddTesterSession(DataCache tester, int sessionId)
-        {
-            int sessionPeirodId = 0;
-            var session = new TradingSessionMessage();
-            session.Id = sessionId;
-            session.Name = "TESTER SESSION";
-            session.Periods = new List<SessionPeriod>()
-                { new SessionPeriod(sessionPeirodId, "TESTER SESSION PERIOD", DayPeriods.Day, TimeSpan.Zero, new TimeSpan(24, 0, 0)) };
-            session.MainPeriodId = sessionPeirodId;
-            tester.newMessage(null, session);
         }
 
         partial void SetRequestOptions(ConnectMessage settings, TradingStrategy testUnitStrategy, bool isOptimize)
@@ -160,42 +142,6 @@ namespace Optimization
             if (testUnitStrategy != null)
             {
                 testUnitStrategy.SetDelayedQuote(false);
-            }
-        }
-
-        static partial void RepriceTrading(TradingStrategy testUnitStrategy, TradeHistory.DataCache2 tester, bool writeToCache, Quote1Message nextQ1m)
-        {
-            // Open positions and orders are repriced only when they match this quote's
-            // tradable id and route. An exception here is logged and the run
-            // continues.
-            if ((testUnitStrategy == null || testUnitStrategy.UpdateImmediately) && writeToCache)
-            {
-                var tradingState = (TradingState)(object)tester.GetTradingState();
-                try
-                {
-                    foreach (OpenPosition curTrade in tradingState.GetPositions())
-                    {
-                        if ((((PositionRecord)curTrade).GetTradableId() == nextQ1m.TradableId) &&
-                            (((PositionRecord)curTrade).GetRouteId() == nextQ1m.QuoteRouteId))
-                        {
-                            curTrade.UpdatePrice();
-                            ((PositionRecord)curTrade).Recalculate();
-                        }
-                    }
-                    foreach (CachedOrder curBar in tradingState.GetOrders())
-                    {
-                        if ((((PositionRecord)curBar).GetTradableId() == nextQ1m.TradableId) &&
-                            (((PositionRecord)curBar).GetRouteId() == nextQ1m.QuoteRouteId))
-                        {
-                            curBar.UpdatePrice();
-                            ((PositionRecord)curBar).Recalculate();
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    Utils.LogException(ex);
-                }
             }
         }
 
