@@ -88,8 +88,13 @@ namespace Tests.Chart017
                 Assert.True(levels > 10, "the profile has " + levels + " price levels");
                 // It covers the whole period it asks for (the visible bars, longer than the stand-in's latest 5000 ticks), back to the period's first bar.
                 VolumeProfileRenderer profile = chart.VisibleVolumeProfile;
-                List<Charting3.BaseInterval> period = chart.CurrentSeries.CashItem.GetItems().FindAll(bar => bar.LeftTicks >= profile.StartDate.Ticks && bar.LeftTicks < profile.EndDate.Ticks);
-                Assert.True(period.Count > 10 && period.TrueForAll(bar => bar.Info != null), "the profile's period has bars without their trades");
+                // (Its answers come one after the other, the newest first.)
+                List<Charting3.BaseInterval> period = null;
+                Assert.True(Pumped(() =>
+                {
+                    period = chart.CurrentSeries.CashItem.GetItems().FindAll(bar => bar.LeftTicks >= profile.StartDate.Ticks && bar.LeftTicks < profile.EndDate.Ticks);
+                    return period.Count > 10 && period.TrueForAll(bar => bar.Info != null);
+                }), "the profile's period has bars without their trades");
                 Assert.True(added(ChartTests.Paint(chart)) > 1000);
 
                 // Hidden, its colours are gone (a live bar may still bring a few pixels of a new shade).
