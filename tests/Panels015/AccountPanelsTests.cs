@@ -114,14 +114,11 @@ namespace Tests.Panels015
 
         /// <summary>
         /// The account widget's withdrawal (ACCOUNT_WITHDRAWAL, through the program's action registry) opens its form for
-        /// the account, whose commission plan the server sends; the products panel (NAME_PRODUCTS_PANEL) is the user's
-        /// to open (the server grants the products right) and builds, though its constructor localizes it before its tabs
-        /// exist.
+        /// the account, whose commission plan the server sends.
         /// </summary>
         [Fact]
-        public void WithdrawalAndProductsOpen()
+        public void WithdrawalOpens()
         {
-            App.Panels.ApplicationPanelBase panel = null;
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
@@ -131,13 +128,45 @@ namespace Tests.Panels015
                 Screens.WithdrawalOperationForm form = Application.OpenForms.OfType<Screens.WithdrawalOperationForm>().SingleOrDefault();
                 Assert.NotNull(form);
                 form.Close();
-
-                Assert.Equal(App.PanelAccess.PanelMode.Allowed, App.PanelAccess.PanelDescriptor.ResolvePanelAccess("NAME_PRODUCTS_PANEL", cache.GetCurrentUser()));
-                panel = new App.Panels.ProductsPanel(Trading.Core.AppContext.TerminalContext(), false);
             }
             finally
             {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The products panel (NAME_PRODUCTS_PANEL, which the server grants), opened as the account widget's item opens
+        /// it, floats: its dock state stays Unknown, so it opens detached in a window of its own, one of the workspace's
+        /// floating panels; its saved settings, given to a new products panel as the workspace loads them at the next
+        /// start, detach it again.
+        /// </summary>
+        [Fact]
+        public void ProductsOpenInAWindowOfTheirOwnAndComeBack()
+        {
+            PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.GetWorkspaceFolder());
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            App.Panels.ApplicationPanelBase panel = null;
+            App.Panels.ApplicationPanelBase restored = null;
+            try
+            {
+                panel = new App.Panels.AccessControl(null).OpenPanel("NAME_PRODUCTS_PANEL");
+                Assert.NotNull(panel);
+                Assert.True(panel.IsDetached);
+                Assert.Contains(panel, workspace.ShownPanels);
+
+                restored = new App.Panels.AccessControl(null).CreatePanel("NAME_PRODUCTS_PANEL");
+                restored.SetXmlSettings(panel.GetXmlSettings(true, true, false));
+                Assert.True(restored.IsDetached && restored.IsFloating);
+            }
+            finally
+            {
+                workspaces.CloseWorkspace(workspace, true);
                 panel?.Dispose();
+                restored?.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }

@@ -447,7 +447,6 @@ namespace App.Panels
         // The header strip of a floating or linked panel is drawn with the theme's header brush (HH, LoadThemeResources).
         private Brush headerBrush { get { return HH; } }
         private Image greenLinkPressedImage;
-        private bool floatingFlag;
         private Bitmap filterWhiteImage;
         private Bitmap filterImage;
         private Control emptyMessageSplashControl;

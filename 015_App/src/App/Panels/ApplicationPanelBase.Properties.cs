@@ -10,7 +10,8 @@ namespace App.Panels
         /// oldest value back) with, at their current values, the items callBack reads back from saved settings:
         /// the toolbar item, which the chart panel places in its group, and the panel's place in its workspace's
         /// dock layout ("guid", PersistId), by which the layout finds the panel again on load, and its symbol link
-        /// colour ("SymbolLinkColor"), so that linked panels stay linked.
+        /// colour ("SymbolLinkColor"), so that linked panels stay linked, and whether it floats ("topMostApplicationLevel")
+        /// and is detached ("isDetached"), so that a panel in a window of its own comes back in one.
         /// </summary>
         private void ListCommonProperties()
         {
@@ -18,7 +19,9 @@ namespace App.Panels
             {
                 new PropertyItem("panel.caption.showHideToolbar", ShowToolBar, 4, "property.appearance"),
                 new PropertyItem("guid", PersistId, 0, "property.hidden"),
-                new PropertyItem("SymbolLinkColor", (int)linkColor, 0, "property.hidden")
+                new PropertyItem("SymbolLinkColor", (int)linkColor, 0, "property.hidden"),
+                new PropertyItem("topMostApplicationLevel", IsFloating, 4, "property.hidden"),
+                new PropertyItem("isDetached", IsDetached, 4, "property.hidden")
             };
         }
     }

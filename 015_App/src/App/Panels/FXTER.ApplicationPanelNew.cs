@@ -595,7 +595,7 @@ namespace App.Panels {
 			if (useCompactPadding) {
 				HasHeader = true;
 			}
-			IsFloating = floatingFlag;
+			IsFloating = isFloating;
 			bool e = Utils.UseAlternateShell ? RssManagement.AppContext.MainWindow.IsShown : MainForm.Instance.IsShown;
 			// The window stays hidden while the manager is hiding panels or while the main window
 			// is not shown.

@@ -617,6 +617,11 @@ namespace TalnoNor.Workspaces
                         FloatingPlacement = null;
                     }
                 }
+                else if (!panel.yvj && val == DockState.Unknown)
+                {
+                    // Unknown floats: the panel opens detached, in its own window.
+                    panel.IsDetached = true;
+                }
                 else if (!panel.yvj)
                 {
                     if (FallbackDockPanel != null)
