@@ -131,12 +131,12 @@ namespace Positions
 			
 			// Instrument cells are rebuilt so their text follows the new language. A failure part
 			// way leaves the rest of the rows unchanged.
-			if (orderGrid != null)
+			if (PositionStore != null)
 			{
-				orderGrid.BeginUpdate();
+				PositionStore.BeginUpdate();
 				try
 				{
-					foreach (TableRow item2 in orderGrid.Items)
+					foreach (TableRow item2 in PositionStore.Items)
 					{
 						OrderTableModel item = item2.Tag as OrderTableModel;
 						if (item != null)
@@ -199,7 +199,7 @@ namespace Positions
 			// never reaches the caller.
 			try
 			{
-				if (orderGrid == null || !ShowToolBar)
+				if (PositionStore == null || !ShowToolBar)
 					return;
 				// Under a trading restriction every toolbar button is disabled and the button
 				// strip hidden, and the method returns before any per-order rule runs.
@@ -227,12 +227,12 @@ namespace Positions
 				// Buttons 8 to 11 depend on the selection, but the cancel-by-instrument, selected
 				// and as-market checks are given every visible order, not only the selected rows.
 				// The order they read comes from the first selected row alone.
-				if (orderGrid.SelectedRows.Count > 0)
+				if (PositionStore.SelectedRows.Count > 0)
 				{
-					ArrayList path2_1 = orderGrid.SelectedRows;
+					ArrayList path2_1 = PositionStore.SelectedRows;
 					List<Order> pathr2_1 = GetVisibleOrders();
 					
-					if (orderGrid.SelectedRows[0] is OrderTableModel)
+					if (PositionStore.SelectedRows[0] is OrderTableModel)
 					{
 						Order path2_2 = ((OrderTableModel)path2_1[0]).CurrentOrder;
 						List<Account> account2 = new List<Account>();
@@ -259,7 +259,7 @@ namespace Positions
 				}
 				// The seven bulk cancel buttons are all disabled when the grid is empty or the
 				// session lacks the trading function, whatever the selection is.
-				if (orderGrid.Items.Count == 0 || !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING"))
+				if (PositionStore.Items.Count == 0 || !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING"))
 				{
 					// Buttons 8 to 11 are not reset here; they keep whatever the selection branch
 					// above set.

@@ -130,13 +130,13 @@ namespace Positions
                             {
                                 // Without a grid there is no selection to act on, so the case ends
                                 // without submitting.
-                                if (orderGrid == null)
+                                if (PositionStore == null)
                                 {
                                     break;
                                 }
                                 List<Order> selectedOrders =
                                     new List<Order>(
-                                        orderGrid.SelectedRows.Cast<Accounts.OrderTableModel>().Select(s => s.CurrentOrder));
+                                        PositionStore.SelectedRows.Cast<Accounts.OrderTableModel>().Select(s => s.CurrentOrder));
                                 // The selection is sorted with OrderComparer before the IDs are
                                 // taken, so IDs are submitted in that comparer's order and not in
                                 // the grid's selection order.
@@ -157,11 +157,11 @@ namespace Positions
                             break;
                         case "panels.orders.buttons.CancelByInstrumentButton":
                             {
-                                if (orderGrid == null)
+                                if (PositionStore == null)
                                 {
                                     break;
                                 }
-                                System.Collections.ArrayList list = orderGrid.SelectedRows;
+                                System.Collections.ArrayList list = PositionStore.SelectedRows;
                                 // Only the first selected row decides the instrument and account;
                                 // further selected rows are ignored, and nothing is sent when
                                 // nothing is selected.

@@ -41,7 +41,7 @@ namespace Positions
         /// </summary>
         private ValidationResult ValidateSlTpModify()
         {
-            ArrayList arrayList = orderGrid.SelectedRows;
+            ArrayList arrayList = PositionStore.SelectedRows;
             // flag records that some SL or TP leg uses a percent offset and flag2 that some leg
             // uses another offset mode. Neither is reset per row, so two orders with different
             // modes also trip the check.
@@ -263,7 +263,7 @@ namespace Positions
 		{
 			try
 			{
-				ArrayList arrayList = orderGrid.SelectedRows;
+				ArrayList arrayList = PositionStore.SelectedRows;
 				if (arrayList.Count == 0)
 				{
 					return;
@@ -327,7 +327,7 @@ namespace Positions
 		{
 			try
 			{
-				ArrayList arrayList = orderGrid.SelectedRows;
+				ArrayList arrayList = PositionStore.SelectedRows;
 				if (arrayList.Count == 0)
 				{
 					return;
@@ -447,7 +447,7 @@ namespace Positions
 		/// </summary>
 		public override Orderbook getInstrument()
 		{
-			ArrayList arrayList = orderGrid.SelectedRows;
+			ArrayList arrayList = PositionStore.SelectedRows;
 			if (arrayList.Count > 0)
 			{
 				return ((TradeOrder)((OrderTableModel)arrayList[0]).CurrentOrder).Instrument;
@@ -472,7 +472,7 @@ namespace Positions
             var token = _cancellationTokenSource.Token;
             Action<Order> addOrder = delegate (Order order)
             {
-                TableRow row = orderGrid.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
+                TableRow row = PositionStore.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
                 PopulateRow(row);
             };
 
@@ -484,10 +484,10 @@ namespace Positions
                 }
                 addOrder(order);
             }
-            orderGrid.RebuildGroups(null);
+            PositionStore.RebuildGroups(null);
             // Live updating stays on during the bulk add and is turned off before sorting.
-            orderGrid.IsLiveUpdating = false;
-            orderGrid.SortRowsAsync(null);
+            PositionStore.IsLiveUpdating = false;
+            PositionStore.SortRowsAsync(null);
         }
 
         /// <summary>
@@ -504,9 +504,9 @@ namespace Positions
 
             // Group expansion is saved before ResetRows so that RebuildGroups can restore it after
             // reloading.
-            orderGrid.SaveGroupExpansion();
-            orderGrid.IsLiveUpdating = true;
-            orderGrid.ResetRows();
+            PositionStore.SaveGroupExpansion();
+            PositionStore.IsLiveUpdating = true;
+            PositionStore.ResetRows();
         }
 
         protected virtual List<Order> GetOrdersList(bool activeOnly)
@@ -554,7 +554,7 @@ namespace Positions
             {
                 // When orders may not be shown, the grid is emptied instead of being left with
                 // stale rows.
-                orderGrid.ResetRows();
+                PositionStore.ResetRows();
                 return;
             }
             // skipAfterLinkage is true only while the base populate and reload run, and it is
@@ -562,7 +562,7 @@ namespace Positions
             skipAfterLinkage = true;
             base.populate();
             LoadOrderItems();
-            orderGrid.SortRowsAsync(null);
+            PositionStore.SortRowsAsync(null);
             UpdateButtonStates();
             skipAfterLinkage = false;
         }
@@ -573,7 +573,7 @@ namespace Positions
             // the filter instead of applying it.
             if (Core2.FeatureToggles.IsAccountLinkRestricted() && ActionGate.IsEnabled() && accounts.Count != 1)
             {
-                orderGrid.ApplyFilter(null, false, true);
+                PositionStore.ApplyFilter(null, false, true);
                 return;
             }
             base.AccountLinking_In(accounts, app);
@@ -581,7 +581,7 @@ namespace Positions
             // A null list clears the filter. An empty list leaves the current filter in place.
             if (list == null || list.Count > 0)
             {
-                orderGrid.ApplyFilter(list, false, true);
+                PositionStore.ApplyFilter(list, false, true);
             }
         }
 
@@ -602,7 +602,7 @@ namespace Positions
 				return;
 			}
 			placedFrom = PlacedFrom.ORDERS_PANEL_DB_CLICK;
-			ArrayList arrayList = orderGrid.SelectedRows;
+			ArrayList arrayList = PositionStore.SelectedRows;
 			if (arrayList.Count > 0)
 			{
 				Order order = ((OrderTableModel)arrayList[0]).CurrentOrder;
@@ -632,9 +632,9 @@ namespace Positions
 		{
 			get
 			{
-				if (orderGrid != null && orderGrid.SelectedTableRows != null && orderGrid.SelectedTableRows.Count > 0)
+				if (PositionStore != null && PositionStore.SelectedTableRows != null && PositionStore.SelectedTableRows.Count > 0)
 				{
-					return orderGrid.SelectedTableRows[0].Item.ItemId;
+					return PositionStore.SelectedTableRows[0].Item.ItemId;
 				}
 				return "";
 			}
@@ -642,7 +642,7 @@ namespace Positions
 
 		public void OnModifyClick(object event_sender, EventArgs e)
 		{
-			ArrayList arrayList = orderGrid.SelectedRows;
+			ArrayList arrayList = PositionStore.SelectedRows;
 			if (arrayList != null)
 			{
 				// Callers with no sender use EventArgs.Empty to mark a double click. Any other
@@ -690,7 +690,7 @@ namespace Positions
 		public void OnCancelOrderClick(object event_sender, EventArgs e)
 		{
 			List<string> ids = new List<string>();
-			foreach (object row in orderGrid.SelectedRows)
+			foreach (object row in PositionStore.SelectedRows)
 			{
 				if (row is OrderTableModel && ((OrderTableModel)row).CurrentOrder != null)
 				{
@@ -702,7 +702,7 @@ namespace Positions
 
 		public void OnSetSlClick(object event_sender, EventArgs e)
 		{
-			ArrayList arrayList = orderGrid.SelectedRows;
+			ArrayList arrayList = PositionStore.SelectedRows;
 			// Only the first row's type is checked up front. Later rows of another type are
 			// skipped.
 			if (arrayList.Count > 0 && arrayList[0] is OrderTableModel)
@@ -721,7 +721,7 @@ namespace Positions
 
 		public void OnSetTpClick(object event_sender, EventArgs e)
 		{
-			ArrayList arrayList = orderGrid.SelectedRows;
+			ArrayList arrayList = PositionStore.SelectedRows;
 			if (arrayList.Count > 0 && arrayList[0] is OrderTableModel)
 			{
 				List<Order> list = new List<Order>();

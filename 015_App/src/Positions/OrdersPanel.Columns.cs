@@ -8,10 +8,10 @@ namespace Positions
 	{
 		private void SnapToColumns()
 		{
-			if (orderGrid == null)
+			if (PositionStore == null)
 				return;
-			orderGrid.PerformLayout();
-			orderGrid.Invalidate();
+			PositionStore.PerformLayout();
+			PositionStore.Invalidate();
 		}
 	}
 }

@@ -57,9 +57,6 @@ namespace Positions
         private ToolStripMenuItem miView;
         private ToolStripMenuItem miViewToolbar;
         private ToolStripMenuItem miViewTotals;
-        // The panel's table is the base's (PositionStore), which the popup's preparation and the
-        // base's table commands read.
-        private QuickTable orderGrid { get { return PositionStore; } set { PositionStore = value; } }
         private ButtonPanel orderSource = new ButtonPanel();
         private ApplicationPanelBase.PanelViewMode panelMode;
         private PlacedFrom placedFrom;

@@ -72,14 +72,14 @@ namespace Positions
                 dropDownMenu = null;
             }
 
-            if (orderGrid != null)
+            if (PositionStore != null)
             {
                 // Grid event handlers are detached so the grid no longer holds references to this
                 // panel.
-                orderGrid.PopupMenu = null;
-                orderGrid.RowDoubleClicked -= OnOrderDoubleClick;
-                orderGrid.AfterButtonItem -= HandleColumnEdit;
-                orderGrid.MouseDown -= OnMouseMoveOrders;
+                PositionStore.PopupMenu = null;
+                PositionStore.RowDoubleClicked -= OnOrderDoubleClick;
+                PositionStore.AfterButtonItem -= HandleColumnEdit;
+                PositionStore.MouseDown -= OnMouseMoveOrders;
             }
 
             if (subDropDownMenu != null)
@@ -111,9 +111,9 @@ namespace Positions
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            if (orderGrid != null)
+            if (PositionStore != null)
             {
-                foreach (TableRow row in orderGrid.Rows)
+                foreach (TableRow row in PositionStore.Rows)
                 {
                     // Column 46 holds the remove icon, and its bitmaps are theme-specific, so
                     // every existing row is given the new images before the grid repaints; new
@@ -121,15 +121,15 @@ namespace Positions
                     row.Cells[46, true].Style.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
                     row.Cells[46, true].Style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                 }
-                orderGrid.ThemeChanged();
-                orderGrid.RequestRepaint();
+                PositionStore.ThemeChanged();
+                PositionStore.RequestRepaint();
             }
             toolBarPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
         }
 
         private void RefreshOrderItem(Order order)
         {
-            TableRow rw = orderGrid.FindRow(OrderTableModel.GetOrderId(order));
+            TableRow rw = PositionStore.FindRow(OrderTableModel.GetOrderId(order));
             if (rw != null)
             {
                 OrderTableModel item = rw.Item as OrderTableModel;
@@ -137,14 +137,14 @@ namespace Positions
                 {
                     rw.RefreshColumns(item);
                     // The new texts are shown at the table's next paint.
-                    orderGrid.RequestRepaint();
+                    PositionStore.RequestRepaint();
                 }
             }
         }
 
         protected void HandlePositionRemovedStopOrder(DataCache sender, IPosition position)
         {
-            if (orderGrid == null)
+            if (PositionStore == null)
                 return;
             // Position events carry the position, so only a present stop or take order is
             // forwarded, with a null sender, to the plain order handlers.
@@ -154,7 +154,7 @@ namespace Positions
 
         protected void HandlePositionRemovedTakeOrder(DataCache sender, IPosition position)
         {
-            if (orderGrid == null)
+            if (PositionStore == null)
                 return;
             if (position.GetTakeOrder() != null)
                 BaseDataCache_RemoveOrderEvent(null, position.GetTakeOrder());
@@ -162,7 +162,7 @@ namespace Positions
 
         protected void HandlePositionAddedStopOrder(DataCache sender, IPosition position)
         {
-            if (orderGrid == null)
+            if (PositionStore == null)
                 return;
             if (position.GetStopOrder() != null)
                 BaseDataCache_AddOrderEvent(null, position.GetStopOrder());
@@ -170,7 +170,7 @@ namespace Positions
 
         protected void HandleOrderUpdated(DataCache sender, Order order)
         {
-            if (orderGrid == null)
+            if (PositionStore == null)
                 return;
             // The row is refreshed first, then the add path runs, which also creates the row if an
             // update arrives for an order not yet in the grid.
@@ -180,7 +180,7 @@ namespace Positions
 
         protected void HandlePositionAddedTakeOrder(DataCache sender, IPosition position)
         {
-            if (orderGrid == null)
+            if (PositionStore == null)
                 return;
             if (position.GetTakeOrder() != null)
                 BaseDataCache_AddOrderEvent(null, position.GetTakeOrder());
@@ -188,25 +188,25 @@ namespace Positions
 
         protected void HandleOrderChanged(DataCache sender, Order order)
         {
-            if (orderGrid == null)
+            if (PositionStore == null)
                 return;
             RefreshOrderItem(order);
         }
 
         protected virtual void BaseDataCache_RemoveOrderEvent(DataCache sender, Order order)
         {
-            if (orderGrid == null)
+            if (PositionStore == null)
                 return;
             string orderId = OrderTableModel.GetOrderId(order);
             // A missing row is only logged; RemoveRow still runs with the same id.
-            if (orderGrid.FindRow(orderId) == null)
+            if (PositionStore.FindRow(orderId) == null)
                 Utils.LogError("Can't remove order " + orderId + " becouse item isn't exist");
-            orderGrid.RemoveRow(orderId);
+            PositionStore.RemoveRow(orderId);
         }
 
         protected virtual void BaseDataCache_AddOrderEvent(DataCache sender, Order order)
         {
-            if (orderGrid == null)
+            if (PositionStore == null)
                 return;
             Instruments2.ActionGate actionGate = FeatureToggles.FeatureFlags.GetActionGate();
 
@@ -215,12 +215,12 @@ namespace Positions
             if (actionGate != null && actionGate.IsHiddenByMode(((BaseOrderPosition)order).GetAccount(), false))
                 return;
 
-            TableRow rw = orderGrid.FindRow(OrderTableModel.GetOrderId(order));
+            TableRow rw = PositionStore.FindRow(OrderTableModel.GetOrderId(order));
             // A new row returns straight after PopulateRow, so only an existing row reaches the
             // PopulateRow call at the end; no row is populated twice.
             if (rw == null)
             {
-                rw = orderGrid.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
+                rw = PositionStore.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
                 PopulateRow(rw);
                 return;
             }
@@ -249,8 +249,8 @@ namespace Positions
                 return;
 
             // Rows are cleared before populate so orders from the previous session do not remain.
-            if (orderGrid != null)
-                orderGrid.ResetRows();
+            if (PositionStore != null)
+                PositionStore.ResetRows();
             populate();
         }
 
@@ -258,7 +258,7 @@ namespace Positions
         {
             try
             {
-                if (orderGrid == null || row == null)
+                if (PositionStore == null || row == null)
                     return;
                 OrderTableModel item = row.Item as OrderTableModel;
                 if (item == null)
@@ -267,7 +267,7 @@ namespace Positions
                 // The switch keys on the column index, so the cases must match the column order
                 // produced by BindTable in the constructor; reordering columns there changes which
                 // cells get these rules.
-                for (int i = 0; i < orderGrid.tableColumns.Count; i++)
+                for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                 {
                     CellStyle cp = null;
                     switch (i)
@@ -393,11 +393,11 @@ namespace Positions
             placedFrom = PlacedFrom.ORDERS_PANEL_HOT_BTN;
             isTradingPanel = true;
             panelMode = ApplicationPanelBase.PanelViewMode.Table;
-            orderGrid = new QuickTable();
+            PositionStore = new QuickTable();
             // The grid is bound using a model with no order, which only sets up the columns; rows
             // are created later per order.
-            orderGrid.BindTable(CreateOrderItem(panel.AccountData, null, FeatureToggles.CurrentSessionSettings), this);
-            orderGrid.tableColumns[4].CellRenderer = new ColumnRenderer();
+            PositionStore.BindTable(CreateOrderItem(panel.AccountData, null, FeatureToggles.CurrentSessionSettings), this);
+            PositionStore.tableColumns[4].CellRenderer = new ColumnRenderer();
             isGridReady = true;
             isLayoutReady = true;
             // The stored flag means hide when false, so it is inverted here and then ANDed in

@@ -66,7 +66,7 @@ namespace Positions
             // screen.
             PlacedFrom ModifyFromScreen = inModifyFromScreen == PlacedFrom.OTHER ? PlacedFrom.ORDERS_PANEL_HOT_BTN : inModifyFromScreen;
             ArrayList selectedRows = new ArrayList();
-            foreach (OrderTableModel r in orderGrid.SelectedRows)
+            foreach (OrderTableModel r in PositionStore.SelectedRows)
             {
                 // Quick SL/TP leaves out rows that are themselves SL or TP orders, so only parent
                 // orders get the offset applied.
@@ -206,7 +206,7 @@ namespace Positions
                 {
                     return;
                 }
-                if (orderGrid.SelectedRows != null)
+                if (PositionStore.SelectedRows != null)
                 {
                     Dictionary<int, Order> execs = new Dictionary<int, Order>();
                     // The menu item's Tag holds comma-separated order ids. Unparsable ids are
@@ -290,7 +290,7 @@ namespace Positions
         public void ExecuteAllOrders(object sender, EventArgs e)
         {
             List<Order> Sls = new List<Order>();
-            ArrayList SlsP = orderGrid.SelectedRows;
+            ArrayList SlsP = PositionStore.SelectedRows;
             if (SlsP != null)
             {
 
@@ -559,10 +559,10 @@ namespace Positions
         public override void showOrder(object sender, EventArgs e)
         {
             OrderTableModel selectedRow = null;
-            if (orderGrid != null && orderGrid.SelectedRows != null && orderGrid.SelectedRows.Count > 0)
+            if (PositionStore != null && PositionStore.SelectedRows != null && PositionStore.SelectedRows.Count > 0)
             {
                 // Only the first selected row is used to open and link the new tab.
-                selectedRow = (OrderTableModel)orderGrid.SelectedTableRows[0].Item;
+                selectedRow = (OrderTableModel)PositionStore.SelectedTableRows[0].Item;
             }
 
             if (selectedRow != null)
@@ -588,19 +588,19 @@ namespace Positions
 
         private void miOrdersViewTotals_Click(object sender, EventArgs e)
         {
-            orderGrid.ShowTotals = !orderGrid.ShowTotals;
+            PositionStore.ShowTotals = !PositionStore.ShowTotals;
         }
 
         private void OnShowAccountClick(object sender, EventArgs e)
         {
-            orderGrid.IsShowChildAccount = !orderGrid.IsShowChildAccount;
+            PositionStore.IsShowChildAccount = !PositionStore.IsShowChildAccount;
         }
 
         private void OnMouseMoveOrders(object sender, MouseEventArgs e)
         {
-            if (orderGrid != null && orderGrid.SelectedRows.Count > 0)
+            if (PositionStore != null && PositionStore.SelectedRows.Count > 0)
             {
-                HitTestInfo2 hitTestResult = orderGrid.HitTest(e.Location);
+                HitTestInfo2 hitTestResult = PositionStore.HitTest(e.Location);
                 // Syncing happens only over a cell. A null hit-test result is treated as a cell.
                 if (hitTestResult != null && hitTestResult.Area != HitArea.Cell)
                 {
@@ -612,20 +612,20 @@ namespace Positions
 
         private void SyncToInstrument()
         {
-            if (orderGrid.SelectedRows.Count == 0) return;
+            if (PositionStore.SelectedRows.Count == 0) return;
 
             // The first selected item decides the linked instrument. With no quote, null is passed
             // on.
-            OrderTableModel selectedRow = (OrderTableModel)orderGrid.SelectedRows[0];
+            OrderTableModel selectedRow = (OrderTableModel)PositionStore.SelectedRows[0];
             SymbolLinking_Out(selectedRow.CurrentOrder.GetInstrument()?.InstrumentDescription);
         }
 
         public override void UpdateSettings(bool showLots)
         {
-            if (orderGrid != null)
+            if (PositionStore != null)
             {
                 // The grid is marked unpopulated before the base update runs.
-                orderGrid.SetPopulated(false);
+                PositionStore.SetPopulated(false);
             }
 
             base.UpdateSettings(showLots);
@@ -638,7 +638,7 @@ namespace Positions
         private List<Order> GetFilterList()
         {
             List<Order> orders = new List<Order>();
-            foreach (TableRow row in orderGrid.Rows)
+            foreach (TableRow row in PositionStore.Rows)
             {
                 OrderTableModel model = row.Item as OrderTableModel;
                 if (row.IsVisible && model != null && model.CurrentOrder != null)
@@ -659,7 +659,7 @@ namespace Positions
         {
             List<Order> expandedOrders = new List<Order>();
             // Only top-level rows are scanned, so expanded rows nested deeper are not returned.
-            foreach (TableRow row in orderGrid.ChildRows)
+            foreach (TableRow row in PositionStore.ChildRows)
             {
                 var oBO = row.Item as OrderTableModel;
                 if (oBO != null && oBO.HasChildren && oBO.Row.IsExpanded)
@@ -678,7 +678,7 @@ namespace Positions
 
         private void OnRefreshConnectedOrders(Order order)
         {
-            TableRow row = orderGrid.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
+            TableRow row = PositionStore.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
             PopulateRow(row);
         }
 

@@ -209,17 +209,17 @@ namespace Positions
 
             // The table may not exist yet when Localize runs during setup. In that case only the
             // buttons are translated, and rows are filled later.
-            if (quickTable != null)
+            if (PositionStore != null)
             {
                 // Selection is cleared before the row text is rewritten.
-                quickTable.ClearSelectedItems();
+                PositionStore.ClearSelectedItems();
                 // Column 0 holds the label for the total row, which also comes from the resources.
-                quickTable.tableColumns[0].TotalText = Charting.Localization2.Translate("panels.positions.quickTable.totalText");
+                PositionStore.tableColumns[0].TotalText = Charting.Localization2.Translate("panels.positions.quickTable.totalText");
                 // A failure while walking the rows stops the refresh for the rows after it. The
                 // base Localize still runs afterward.
                 try
                 {
-                    foreach (TableRow liveTableItem in quickTable.Rows)
+                    foreach (TableRow liveTableItem in PositionStore.Rows)
                     {
                         // Rows whose item is not a PositionRow are skipped, so only position
                         // rows get their profit text rebuilt.

@@ -29,10 +29,10 @@ namespace Positions
             try
             {
                 // Nothing happens when there is no grid or no right-clicked rows.
-                if (visibleGrid == null || visibleGrid.SelectedRows == null)
+                if (PositionStore == null || PositionStore.SelectedRows == null)
                     return;
 
-                ArrayList selRows = visibleGrid.SelectedRows;
+                ArrayList selRows = PositionStore.SelectedRows;
                 // A drop-down menu sender decides whether confirmation may be shown and which
                 // PlacedFrom value is sent.
                 bool is2click = event_sender is ToolStripDropDownItem;
@@ -70,7 +70,7 @@ namespace Positions
                     string message;
                     // The plural wording depends on all context-clicked rows, not only the user's
                     // own positions.
-                    if (visibleGrid.SelectedRows.Count > 1)
+                    if (PositionStore.SelectedRows.Count > 1)
                         message = Charting.Localization2.Translate("panel.positions.confirmation.ReverseSelectedPositions");
                     else
                         message = Charting.Localization2.Translate("panel.positions.confirmation.ReversePosition");
@@ -106,7 +106,7 @@ namespace Positions
         {
             try
             {
-                ArrayList selRows = visibleGrid.SelectedRows;
+                ArrayList selRows = PositionStore.SelectedRows;
                 bool is2click = event_sender is ToolStripDropDownItem;
 
                 List<string[]> instruments = new List<string[]>();
@@ -232,7 +232,7 @@ namespace Positions
         private ListPos GetPositionsByAccount(ref int groupPartCount)
         {
             ListPos myPositions = new ListPos();
-            ArrayList selRows = visibleGrid.SelectedRows;
+            ArrayList selRows = PositionStore.SelectedRows;
             try
             {
                 List<string> accounts = new List<string>();
@@ -277,7 +277,7 @@ namespace Positions
                // Only rows that are visible and whose group row is expanded are taken, so
                // positions in collapsed groups are never reversed. Subgroup parts and blocked
                // positions are counted as unreversible instead.
-               foreach(TableRow row in visibleGrid.Rows)
+               foreach(TableRow row in PositionStore.Rows)
                 {   
                     if(row.Item is PositionRow)
                     {
@@ -349,7 +349,7 @@ namespace Positions
         private void AddPositionRow(IPosition position)
         {
             TableRow graphicRow =
-             visibleGrid.GetOrCreateRow(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings));
+             PositionStore.GetOrCreateRow(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings));
 
             ApplyPositionTags(graphicRow, position);
             BuildPositionRow(graphicRow);

@@ -17,9 +17,6 @@ namespace Positions
 	/// </summary>
 	public partial class PositionsPanel
 	{
-		// The panel's table is the base's PositionStore; the pieces also name it Table, visibleGrid and quickTable.
-		private QuickTable visibleGrid { get { return PositionStore; } }
-		private QuickTable quickTable { get { return PositionStore; } }
 		// The user's session (the application context) the panel reads its settings and rights from.
 		private global::Trading.Core.AppContext Session { get { return Core2.AppContext.AppSession(); } }
 		// The close-all dialogs kept per owner (one dialog an owner).
@@ -266,12 +263,6 @@ namespace Positions
 		private bool CanShowToolBar
 		{
 			get { return ToolbarAllowed; }
-		}
-
-		/// <summary>The panel's table.</summary>
-		private QuickTable Table
-		{
-			get { return PositionStore; }
 		}
 	}
 }

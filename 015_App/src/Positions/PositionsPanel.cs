@@ -113,7 +113,7 @@ namespace Positions
 			{
 				// True only when the current table item is a PositionRow in base currency; an
 				// empty table or another item type gives false.
-				PositionRow positionRow = this.Table?.CurrentItem as PositionRow;
+				PositionRow positionRow = this.PositionStore?.CurrentItem as PositionRow;
 				return positionRow != null && positionRow.InBaseCurrency;
 			}
 		}
@@ -237,16 +237,16 @@ namespace Positions
 		{
 			try
 			{
-				bool flag = this.Table == null;
+				bool flag = this.PositionStore == null;
 				if (!flag)
 				{
-					bool invokeRequired = this.Table.InvokeRequired;
+					bool invokeRequired = this.PositionStore.InvokeRequired;
 					if (invokeRequired)
 					{
 						// Events may arrive off the UI thread; this re-posts the same call to the
 						// table's thread and returns, so the queueing below always runs on the UI
 						// thread.
-						this.Table.BeginInvoke(new Action<DataCache, Order>(this.QueueOrderUpdate), new object[]
+						this.PositionStore.BeginInvoke(new Action<DataCache, Order>(this.QueueOrderUpdate), new object[]
 						{
 							sender,
 							order
@@ -264,7 +264,7 @@ namespace Positions
 						}
 						// Orders are queued only while column 44 is shown; otherwise they are
 						// dropped and their rows are not refreshed by RecalculateTotal.
-						bool visible = this.Table.tableColumns[44].Visible;
+						bool visible = this.PositionStore.tableColumns[44].Visible;
 						if (visible)
 						{
 							lock (this.pendingOrdersLock)
@@ -282,7 +282,7 @@ namespace Positions
 		}
 		private void RefreshRow(IPosition position)
 		{
-			TableRow row = this.Table.FindRow(((BaseOrderPosition)position).GetItemId());
+			TableRow row = this.PositionStore.FindRow(((BaseOrderPosition)position).GetItemId());
 			bool flag = row != null;
 			if (flag)
 			{
@@ -296,7 +296,7 @@ namespace Positions
 		}
 		private void OnPositionRowRefresh(DataCache sender, BaseOrderPosition baseOrderPosition)
 		{
-			bool flag = this.Table == null;
+			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
 				try
@@ -310,7 +310,7 @@ namespace Positions
 		}
 		private void OnPositionRowUpdate(DataCache sender, BaseOrderPosition baseOrderPosition)
 		{
-			bool flag = this.Table == null;
+			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
 				try
@@ -324,7 +324,7 @@ namespace Positions
 		}
 		private void OnPositionRowChanged(DataCache sender, BaseOrderPosition baseOrderPosition)
 		{
-			bool flag = this.Table == null;
+			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
 				try
@@ -338,7 +338,7 @@ namespace Positions
 		}
 		private void OnPositionRowSync(DataCache sender, BaseOrderPosition baseOrderPosition)
 		{
-			bool flag = this.Table == null;
+			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
 				try
@@ -352,7 +352,7 @@ namespace Positions
 		}
 		protected virtual void BaseDataCache_RemovePositionEvent(DataCache sender, IPosition position)
 		{
-			bool flag = this.Table == null;
+			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
 				try
@@ -372,7 +372,7 @@ namespace Positions
 					}
 					else
 					{
-						TableRow tableRow = this.Table.FindRow(((BaseOrderPosition)position).GetItemId());
+						TableRow tableRow = this.PositionStore.FindRow(((BaseOrderPosition)position).GetItemId());
 						bool flag3 = tableRow == null;
 						if (!flag3)
 						{
@@ -380,7 +380,7 @@ namespace Positions
 							bool flag5 = positionRow != null;
 							if (flag5)
 							{
-								this.Table.RemoveRow(positionRow.ItemId);
+								this.PositionStore.RemoveRow(positionRow.ItemId);
 							}
 							// With no active order selected, the next RecalculateTotal reapplies
 							// the account currency.
@@ -399,7 +399,7 @@ namespace Positions
 		}
 		protected virtual void BaseDataCache_AddPositionEvent(DataCache sender, IPosition position)
 		{
-			bool flag = this.Table == null;
+			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
 				ActionGate actionGate = this.Session.FeatureFlags.GetActionGate();
@@ -424,7 +424,7 @@ namespace Positions
 							{
 								// The row is added first, then tagged and built; both later steps
 								// need the row returned here.
-								TableRow row = this.Table.GetOrCreateRow(this.CreatePositionItem(position, this.Session.CurrentSessionSettings));
+								TableRow row = this.PositionStore.GetOrCreateRow(this.CreatePositionItem(position, this.Session.CurrentSessionSettings));
 								this.ApplyPositionTags(row, position);
 								this.BuildPositionRow(row);
 								bool flag5 = this.HasActiveOrder;
@@ -449,7 +449,7 @@ namespace Positions
 			bool orphan = position.IsOrphan();
 			if (orphan)
 			{
-				bool flag = this.Table != null && this.Table.FindRow(((BaseOrderPosition)position).GetItemId()) != null;
+				bool flag = this.PositionStore != null && this.PositionStore.FindRow(((BaseOrderPosition)position).GetItemId()) != null;
 				if (flag)
 				{
 					this.BaseDataCache_RemovePositionEvent(sender, position);
@@ -464,7 +464,7 @@ namespace Positions
 			bool flag = !Application2.Instance.Panels.Contains(this);
 			if (!flag)
 			{
-				this.Table?.Clear();
+				this.PositionStore?.Clear();
 				this.populate();
 			}
 		}
@@ -507,12 +507,12 @@ namespace Positions
 			set
 			{
 				this.showZeroPositions = value;
-				bool flag = this.Table != null;
+				bool flag = this.PositionStore != null;
 				if (flag)
 				{
 					// Showing zero positions also stops groups from collapsing, and the table is
 					// repopulated so the change appears at once.
-					this.Table.NotCollapseAllGrp = value;
+					this.PositionStore.NotCollapseAllGrp = value;
 				}
 				this.populate();
 			}

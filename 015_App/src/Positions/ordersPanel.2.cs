@@ -30,56 +30,56 @@ namespace Positions
    
         public override void jbInit()
         {
-			this.orderGrid.Dock = DockStyle.Fill;
-			this.orderGrid.AllowMultiSelect = true;
-			this.orderGrid.AllowSorting = true;
-			this.orderGrid.PopupMenu = this.PopupMenu;
-			this.orderGrid.AmountText = this.SetAmountText;
-			this.orderGrid.RowDoubleClicked += this.OnOrderDoubleClick;
+			this.PositionStore.Dock = DockStyle.Fill;
+			this.PositionStore.AllowMultiSelect = true;
+			this.PositionStore.AllowSorting = true;
+			this.PositionStore.PopupMenu = this.PopupMenu;
+			this.PositionStore.AmountText = this.SetAmountText;
+			this.PositionStore.RowDoubleClicked += this.OnOrderDoubleClick;
 			
-            orderGrid.AfterButtonItem += HandleColumnEdit;
-            this.orderGrid.MouseDown           += this.OnMouseMoveOrders;
+            PositionStore.AfterButtonItem += HandleColumnEdit;
+            this.PositionStore.MouseDown           += this.OnMouseMoveOrders;
 
-            this.orderGrid.SelectionChanged           += this.OnPanelLoaded;
+            this.PositionStore.SelectionChanged           += this.OnPanelLoaded;
            
             // The editable column indices here must stay in step with the index checks in
             // HandleColumnEdit. An index made editable here but not checked there does nothing
             // when edited.
-            this.orderGrid.tableColumns[ 6].IsEditable = true;
-            this.orderGrid.tableColumns[ 7].IsEditable = true;
+            this.PositionStore.tableColumns[ 6].IsEditable = true;
+            this.PositionStore.tableColumns[ 7].IsEditable = true;
             // Column 0 gets a filter handler and columns 41 and 43 get an editor. Other editable
             // columns use the grid's default handling.
-            this.orderGrid.tableColumns[ 0].CellHandler = new ColumnFilter(false);
+            this.PositionStore.tableColumns[ 0].CellHandler = new ColumnFilter(false);
             // Display order is fixed before sorting, so the sort sees the final layout.
             SetColumnDisplayOrder();
-			this.orderGrid.tableColumns[ 5].IsEditable = true;
+			this.PositionStore.tableColumns[ 5].IsEditable = true;
                        
           
-            this.orderGrid.tableColumns[21].IsEditable = true;
-            this.orderGrid.tableColumns[22].IsEditable = true;
-            this.orderGrid.tableColumns[41].IsEditable = true;
-            this.orderGrid.tableColumns[49].IsEditable = true;
-            this.orderGrid.tableColumns[42].IsEditable = true;
-            this.orderGrid.tableColumns[43].IsEditable = true;
-            this.orderGrid.tableColumns[50].IsEditable = true;
-            this.orderGrid.tableColumns[44].IsEditable = true;
+            this.PositionStore.tableColumns[21].IsEditable = true;
+            this.PositionStore.tableColumns[22].IsEditable = true;
+            this.PositionStore.tableColumns[41].IsEditable = true;
+            this.PositionStore.tableColumns[49].IsEditable = true;
+            this.PositionStore.tableColumns[42].IsEditable = true;
+            this.PositionStore.tableColumns[43].IsEditable = true;
+            this.PositionStore.tableColumns[50].IsEditable = true;
+            this.PositionStore.tableColumns[44].IsEditable = true;
 
-            this.orderGrid.tableColumns[41].CellHandler = new ColumnEditor();
-            this.orderGrid.tableColumns[43].CellHandler = new ColumnEditor();
+            this.PositionStore.tableColumns[41].CellHandler = new ColumnEditor();
+            this.PositionStore.tableColumns[43].CellHandler = new ColumnEditor();
 
             // Column 46 shows a button instead of a value. Its clicks arrive in HandleColumnEdit
             // as index 46.
-            this.orderGrid.tableColumns[46].ShowValue = false;
-            this.orderGrid.tableColumns[46].IsButtonColumn = true;
+            this.PositionStore.tableColumns[46].ShowValue = false;
+            this.PositionStore.tableColumns[46].IsButtonColumn = true;
 
-            orderGrid.SortColumns();
+            PositionStore.SortColumns();
 
             //set control position and size
             this.SetSizeLimited(794, 350);
             this.PositionOnOwner();
                        
 
-            this.Controls.Add(this.orderGrid);
+            this.Controls.Add(this.PositionStore);
 
             //menu
             ToolStripMenuItem miOCO;
@@ -272,26 +272,26 @@ namespace Positions
             int nOffset = 0;
             // These twelve columns take display positions 0 through 11 in the listed order.
             // Columns not listed keep their own positions.
-            this.orderGrid.tableColumns[ 0].DisplayIndex = nOffset++;
-            this.orderGrid.tableColumns[ 1].DisplayIndex = nOffset++;
-            this.orderGrid.tableColumns[ 4].DisplayIndex = nOffset++;
-            this.orderGrid.tableColumns[11].DisplayIndex = nOffset++;
-            this.orderGrid.tableColumns[ 6].DisplayIndex = nOffset++;
-            this.orderGrid.tableColumns[ 7].DisplayIndex = nOffset++;
-            this.orderGrid.tableColumns[ 9].DisplayIndex = nOffset++;
-            this.orderGrid.tableColumns[ 5].DisplayIndex = nOffset++;
-            this.orderGrid.tableColumns[10].DisplayIndex = nOffset++;
-            this.orderGrid.tableColumns[39].DisplayIndex = nOffset++;
-            this.orderGrid.tableColumns[16].DisplayIndex = nOffset++;
-            this.orderGrid.tableColumns[35].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[ 0].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[ 1].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[ 4].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[11].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[ 6].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[ 7].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[ 9].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[ 5].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[10].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[39].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[16].DisplayIndex = nOffset++;
+            this.PositionStore.tableColumns[35].DisplayIndex = nOffset++;
             
             // Column 35 is hidden when its own index name is marked hidden in the localizer.
-            this.orderGrid.tableColumns[35].Hidden = Localizer.IsHidden(this.orderGrid.tableColumns[35].Key);
+            this.PositionStore.tableColumns[35].Hidden = Localizer.IsHidden(this.PositionStore.tableColumns[35].Key);
         }
         protected void UpdateHiddenColumns()
         {
             // Column 45 is visible only to admin users. It is re-evaluated on every ReInitialize.
-            this.orderGrid.tableColumns[45].Hidden = !Utils.IsAdmin;
+            this.PositionStore.tableColumns[45].Hidden = !Utils.IsAdmin;
         }
         /// <summary>
         /// Despite its name, this handler is attached to SelectionChanged, so columns are snapped
@@ -353,7 +353,7 @@ namespace Positions
         {
             // Only selected rows with an order are used. An empty selection still builds the menu,
             // with an empty list.
-            ArrayList visibleOrders = this.orderGrid.SelectedRows;
+            ArrayList visibleOrders = this.PositionStore.SelectedRows;
             List<TradeOrder> visibleInTableOrders = new List<TradeOrder>();
             for (int i = 0; i < visibleOrders.Count; i++)
             {
@@ -388,11 +388,11 @@ namespace Positions
             catch { }
             // This runs even if the menu refresh above failed, because that block's exceptions are
             // ignored.
-            if (this.orderGrid != null)
+            if (this.PositionStore != null)
             {
                 UpdateHiddenColumns();
-                this.orderGrid.RebuildColumnMenu();
-                this.orderGrid.RequestRepaint();
+                this.PositionStore.RebuildColumnMenu();
+                this.PositionStore.RequestRepaint();
             }
         }
         public void OnToolStripOpening(object sender, System.ComponentModel.CancelEventArgs e)
@@ -468,12 +468,12 @@ namespace Positions
                     {
                         // The button in column 46 must act on the clicked row. If that row is not
                         // the only selected one, the selection is reset to it first.
-                        if (this.orderGrid.SelectedRows.Count == 1 && this.orderGrid.SelectedRows[0] == (object)item)
+                        if (this.PositionStore.SelectedRows.Count == 1 && this.PositionStore.SelectedRows[0] == (object)item)
                             HandleDoubleClickAction();
                         else
                         {
-                            this.orderGrid.ClearSelectedItems();                                
-                            this.orderGrid.SelectItem(portfItem.Row);
+                            this.PositionStore.ClearSelectedItems();                                
+                            this.PositionStore.SelectItem(portfItem.Row);
                             HandleDoubleClickAction();
                         }
 
@@ -489,7 +489,7 @@ namespace Positions
         {
             // Only rows of OrderTableModel are kept. A row whose order is null still adds a null
             // entry.
-            ArrayList orders = this.orderGrid.SelectedRows;
+            ArrayList orders = this.PositionStore.SelectedRows;
             List<Order> ordersList = new List<Order>();
             for (int i = 0; i < orders.Count; i++)
             {

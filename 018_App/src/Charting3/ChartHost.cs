@@ -304,7 +304,10 @@ namespace Charting3
 
         public BaseInterval GetInterval(int index)
         {
-            return bars[index];
+            // Read under the writers' lock, as the price readers: a reader that checked the count before a reload on
+            // another thread gets none rather than an index of the old count in the new bars.
+            lock (syncRoot)
+                return index >= 0 && index < barsCount ? bars[index] : null;
         }
 
         public List<BaseInterval> GetItems()
