@@ -19,8 +19,8 @@ namespace Tests.Core018
         {
             DataCache2 cache = new DataCache2(new QuoteCache());
             DateTime created = new DateTime(2026, 1, 5, 10, 0, 0, DateTimeKind.Utc);
-            cache.newMessage(this, new OrderDetailsMessage2 { Symbol = "1001", RouteId = 1, RemoteId = "77", OrderType = 10031, BuySell = 10000, Price = 1.1, Quantity = 2, IsActive = true, CreatedTime = created });
-            cache.newMessage(this, new OrderDetailsMessage2 { Symbol = "1001", RouteId = 1, RemoteId = "78", OrderType = 10073, BuySell = 10001, Price = 1.05, Quantity = 2, IsActive = false, Replaceable = true, CreatedTime = created });
+            cache.newMessage(this, new OrderDetailsMessage2 { Symbol = "1001", RouteId = 1, OrderNumber = "77", OrderType = 10031, BuySell = 10000, Price = 1.1, Quantity = 2, IsActive = true, CreatedTime = created });
+            cache.newMessage(this, new OrderDetailsMessage2 { Symbol = "1001", RouteId = 1, OrderNumber = "78", OrderType = 10073, BuySell = 10001, Price = 1.05, Quantity = 2, IsActive = false, Replaceable = true, CreatedTime = created });
 
             OrderHistory[] history = cache.ClosePositionCache.OrderHistories.Cast<OrderHistory>().ToArray();
             Assert.Equal(2, history.Length);

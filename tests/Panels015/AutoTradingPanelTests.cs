@@ -60,7 +60,8 @@ namespace Tests.Panels015
         /// <summary>
         /// The auto trader's job: a strategy written against TradeApi.Trading, compiled by the program's compiler, added
         /// on the demo account (the add dialog's steps) and started: its limit and market orders reach the stand-in and
-        /// come back as the strategy's own working order and position. Stopped, its amount changed (the properties
+        /// come back as the strategy's own working order and position, and the market order's fill is listed in the strategy's
+        /// order book (the order history the data cache makes of the fill). Stopped, its amount changed (the properties
         /// popup's apply) and started again, it trades the new amount.
         /// </summary>
         [Fact]
@@ -100,6 +101,8 @@ namespace Tests.Panels015
 
                 App.AutoTrading.AutoTradingPanel.RunStrategy(strategy);
                 Assert.True(Tests.Core018.PositionTests.WaitFor(() => { System.Windows.Forms.Application.DoEvents(); return OwnTrading(cache, strategy, 1); }), "no own order and position of 1: " + State(strategy));
+                // The market order's fill comes back as order history and is listed in the strategy's order book.
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => strategy.OrderBookMessages.Any(h => h.OrderType == 10031 && h.Event == LorbeVik.Cache.Orders.OrderExecutionType.FILLED && strategy.IsOwnOrder(h.OrderNumber))), "the fill is not in the order book");
 
                 App.AutoTrading.AutoTradingPanel.StartStrategy(strategy);
                 Assert.Equal(Indicators.CustomColumnFactory.ModeOff, strategy.Mode);

@@ -114,7 +114,7 @@ namespace com.TalnoNor.Trading.cache
                 OH.FBuySell = message.BuySell;
                 OH.FDate = message.ExpireTime;
                 OH.FEvent = message.ExecutionType;
-                OH.FOrderNumber = message.RemoteId;
+                OH.FOrderNumber = message.OrderNumber;
                 OH.FOrderType = message.OrderType;
 
                 // For inactive orders that are replaceable or bracket a multi-contract order, the
