@@ -173,6 +173,49 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The option trader panel's top bar, given XYZ's option root as its lookup takes a symbol, shows the underlying
+        /// XYZ's quote, and the trader prices the chain from XYZ (the root itself has no quotes).
+        /// </summary>
+        [Fact]
+        public void TopBarAndChainReadTheUnderlyingsQuotes()
+        {
+            ChartScriptTests.Connect(server);
+            CachedInstrument root = FindRoot();
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.GetWorkspaceFolder());
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            App.Panels.ApplicationPanelBase panel = null;
+            try
+            {
+                panel = new App.Panels.AccessControl(null).OpenPanel("OPTIONTRADERPANEL");
+                TopPanel top = (TopPanel)typeof(App.Panels.OptionTraderPanel).GetField("topPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                AdvancedSymbolLookup lookup = (AdvancedSymbolLookup)typeof(TopPanel).GetField("symbolLookup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(top);
+                lookup.SelectInstrumentInternalAsync(root).Wait();
+                OptionTrader trader = (OptionTrader)typeof(App.Panels.OptionTraderPanel).GetField("optionTrader", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                Assert.Same(root.ForwardBaseInstrument, trader.GetUnderlying());
+                DetailQuoteDesign quotes = (DetailQuoteDesign)typeof(TopPanel).GetField("mQuoteDesign", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(top);
+                Assert.True(ChartScriptTests.WaitFor(() =>
+                {
+                    quotes.RefreshQuotes();
+                    return quotes.Items.First(c => c.Quote.Key == "panel.detail.last").Quote.Value != "N/A";
+                }), "the top bar shows no last price");
+            }
+            finally
+            {
+                workspaces.CloseWorkspace(workspace, true);
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         private static IEnumerable<Control> Descendants(Control control)
         {
             foreach (Control child in control.Controls)

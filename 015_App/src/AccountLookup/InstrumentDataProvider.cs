@@ -179,7 +179,7 @@ namespace AccountLookup
             ResetSearch();
             if (lastInstrument != null)
             {
-                SelectedInstrument = lastInstrument;
+                SelectedInstrument = OptionRootOf(lastInstrument);
             }
             return Task.FromResult(0);
         }
@@ -248,7 +248,7 @@ namespace AccountLookup
             {
                 return new LookupResult(null);
             }
-            IInstrument instrument = await cache.FindInstrumentAsync(description);
+            IInstrument instrument = OptionRootOf(await cache.FindInstrumentAsync(description));
             if (instrument == null && !skipSearchByName)
             {
                 return new LookupResult(null);
@@ -264,7 +264,7 @@ namespace AccountLookup
             {
                 return Task.FromResult<IInstrument>(null);
             }
-            return Task.Run(() => cache.GetInstrumentByName(name.Trim(), useDisplayName) ?? cache.GetInstrumentByName(name.Trim(), !useDisplayName));
+            return Task.Run(() => OptionRootOf(cache.GetInstrumentByName(name.Trim(), useDisplayName) ?? cache.GetInstrumentByName(name.Trim(), !useDisplayName)));
         }
 
         /// <summary>The option series (expirations) of an underlier on an exchange.</summary>
@@ -305,6 +305,20 @@ namespace AccountLookup
         /// The instruments of the lookup's kinds; in option master mode the option roots (one a underlier, holding
         /// its expirations and strikes), which a search finds by their underlier's name.
         /// </summary>
+        /// <summary>
+        /// In option master mode the lookup chooses the option root itself: an underlier found by description or
+        /// name stands for the offered option root based on it. Otherwise (or with no such root) the instrument.
+        /// </summary>
+        private IInstrument OptionRootOf(IInstrument instrument)
+        {
+            InstrumentStore cache = DataStore;
+            if (!IsOptionMasterLookupMode || instrument == null || cache == null)
+            {
+                return instrument;
+            }
+            return Offered(cache).FirstOrDefault(x => ReferenceEquals(x.ForwardBaseInstrument, instrument)) ?? instrument;
+        }
+
         private List<IInstrument> Offered(InstrumentStore cache)
         {
             return IsOptionMasterLookupMode ? cache.GetAllOptionInstruments() : cache.GetInstrumentsByType(InstrumentTypeMask);

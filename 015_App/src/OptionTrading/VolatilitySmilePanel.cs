@@ -102,7 +102,7 @@ namespace OptionTrading
 			callPoints.Clear();
 			putPoints.Clear();
 			expiration = null;
-			CachedInstrument underlying = optionTrader?.GetUnderlying();
+			CachedInstrument underlying = optionTrader?.GetCurrentInstrument() as CachedInstrument;
 			if (underlying != null)
 			{
 				try

@@ -174,14 +174,15 @@ namespace PricingLibrary
 			accountHandlers -= handler;
 		}
 
+		/// <summary>The tradable underlying whose quotes price the chain: the option root's underlier.</summary>
 		public CachedInstrument GetUnderlying()
 		{
-			return underlying;
+			return Underlier as CachedInstrument;
 		}
 
 		public IInstrument GetUnderlier()
 		{
-			return underlying;
+			return Underlier;
 		}
 
 		/// <summary>The instrument the option panels compare their rows with: the underlying.</summary>
