@@ -88,11 +88,12 @@ namespace Tests.Chart017
                 Assert.True(levels > 10, "the profile has " + levels + " price levels");
                 // It covers the whole period it asks for (the visible bars, longer than the stand-in's latest 5000 ticks), back to the period's first bar.
                 VolumeProfileRenderer profile = chart.VisibleVolumeProfile;
-                // (Its answers come one after the other, the newest first.)
+                // (Its answers come one after the other, the newest first; a live bar opened since the load has no trades of it.)
                 List<Charting3.BaseInterval> period = null;
                 Assert.True(Pumped(() =>
                 {
-                    period = chart.CurrentSeries.CashItem.GetItems().FindAll(bar => bar.LeftTicks >= profile.StartDate.Ticks && bar.LeftTicks < profile.EndDate.Ticks);
+                    List<Charting3.BaseInterval> bars = chart.CurrentSeries.CashItem.GetItems();
+                    period = bars.GetRange(0, bars.Count - 1).FindAll(bar => bar.LeftTicks >= profile.StartDate.Ticks && bar.LeftTicks < profile.EndDate.Ticks);
                     return period.Count > 10 && period.TrueForAll(bar => bar.Info != null);
                 }), "the profile's period has bars without their trades");
                 Assert.True(added(ChartTests.Paint(chart)) > 1000);
