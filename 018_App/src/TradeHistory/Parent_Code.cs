@@ -467,5 +467,23 @@ namespace TradeHistory
             }
             ThreadPool.SetMinThreads(minWorkerThreads, minIoThreads);
         }
+
+        /// <summary>
+        /// The skin's set-up: the theme manager reads its images, cursors, icons, texts, cultures, help topics,
+        /// resource streams and the imported themes (their names and colour files) through these.
+        /// </summary>
+        protected static void InitializeSkin()
+        {
+            App.Runtime.ThemeManager.Colors = new App.Runtime.BitmapLoader(Charting.Localization2.GetBitmap);
+            App.Runtime.ThemeManager.CursorSource = new App.Runtime.CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            App.Runtime.ThemeManager.Buttons = new App.Runtime.IconLoader(Charting.Localization2.GetIcon);
+            App.Runtime.ThemeManager.Lookup = new App.Runtime.StringLoader(Charting.Localization2.Translate);
+            App.Runtime.ThemeManager.Grids = new App.Runtime.CultureProvider(Charting.Localization2.GetCulture);
+            App.Runtime.ThemeManager.Menus = new App.Runtime.ResourceExistsCheck(Localization.Localizer.IsHidden);
+            App.Runtime.ThemeManager.Toolbars = new App.Runtime.ResourceNameAction(topic => ControlLayout.UiHelper.OpenHelpTopic(System.Windows.Forms.Form.ActiveForm, topic));
+            App.Runtime.ThemeManager.StatusBars = new App.Runtime.StreamLoader(Charting.Localization2.GetResourceStream);
+            App.Runtime.ThemeManager.ThemeNameProvider = new App.Runtime.ThemeColorMapProvider(Charting.ThemeLoader.ListThemes);
+            App.Runtime.ThemeManager.Images = new App.Runtime.XmlThemeLoader(Charting.ThemeLoader.LoadThemeXml);
+        }
     }
 }

@@ -85,16 +85,7 @@ namespace RREB
                 // callbacks stay unset.
                 try
                 {
-                    App.Runtime.ThemeManager.Colors = new App.Runtime.BitmapLoader(Charting.Localization2.GetBitmap);
-                    App.Runtime.ThemeManager.CursorSource = new App.Runtime.CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
-                    App.Runtime.ThemeManager.Buttons = new App.Runtime.IconLoader(Charting.Localization2.GetIcon);
-                    App.Runtime.ThemeManager.Lookup = new App.Runtime.StringLoader(Charting.Localization2.Translate);
-                    App.Runtime.ThemeManager.Grids = new App.Runtime.CultureProvider(Charting.Localization2.GetCulture);
-                    App.Runtime.ThemeManager.Menus = new App.Runtime.ResourceExistsCheck(Localization.Localizer.IsHidden);
-                    App.Runtime.ThemeManager.Toolbars = new App.Runtime.ResourceNameAction(topic => ControlLayout.UiHelper.OpenHelpTopic(Form.ActiveForm, topic));
-                    App.Runtime.ThemeManager.StatusBars = new App.Runtime.StreamLoader(Charting.Localization2.GetResourceStream);
-                    App.Runtime.ThemeManager.ThemeNameProvider = new App.Runtime.ThemeColorMapProvider(Charting.ThemeLoader.ListThemes);
-                    App.Runtime.ThemeManager.Images = new App.Runtime.XmlThemeLoader(Charting.ThemeLoader.LoadThemeXml);
+                    InitializeSkin();
                     AdvancedForm.myDesignMode = false;
                 }
                 catch { }

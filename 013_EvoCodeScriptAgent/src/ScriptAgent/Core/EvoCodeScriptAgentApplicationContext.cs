@@ -418,6 +418,8 @@ namespace ScriptAgent.Core {
 
             // The builder: its runner and back tester run the agent's back tests.
             Builder.BuilderManager.Startup();
+            // The skin, as the terminal's start sets it up, before the saved properties choose its theme.
+            InitializeSkin();
 
             System.Xml.XmlNode n = Charting.SettingsXmlStore.GetNode("properties");
             System.Collections.ArrayList properties = Screens.MainFormBase.ParseProperties(n);
