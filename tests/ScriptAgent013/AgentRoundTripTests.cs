@@ -43,6 +43,19 @@ namespace Tests.ScriptAgent013
             };
             string id = null;
             int agent = -1;
+            // The user's colour scheme is an imported theme (its resource folder, listed by its path's hash, and its
+            // colours): the agent's start applies it with the other saved properties, and logs no error doing so.
+            string name = "agent-" + Guid.NewGuid().ToString("N");
+            string theme = Path.Combine(Charting.AppConfig.ExportedThemesFolder, "resources", "theme", name);
+            string colours = Path.Combine(Charting.AppConfig.ExportedThemesFolder, "xml", name + ".xml");
+            Directory.CreateDirectory(theme);
+            Directory.CreateDirectory(Path.GetDirectoryName(colours));
+            File.WriteAllText(colours, "<theme />");
+            var settings = new System.Xml.XmlDocument();
+            settings.Load(Charting.SettingsXmlStore.FilePath);
+            ((System.Xml.XmlElement)settings.SelectSingleNode("/settings/properties/property[@name='property.colorScheme']")).SetAttribute("value", theme.GetHashCode().ToString());
+            settings.Save(Charting.SettingsXmlStore.FilePath);
+            long logged = File.Exists(com.TalnoNor.Trading.util.Utils.TraceFilePath) ? new FileInfo(com.TalnoNor.Trading.util.Utils.TraceFilePath).Length : 0;
             try
             {
                 Assert.True(AgentClient.Instance.fwf(strategy, null, lastHour, result, out id, out agent, strategy), "first task");
@@ -50,6 +63,11 @@ namespace Tests.ScriptAgent013
                 Assert.True(ThreadRunner.PollUntil(20, 6000, () => (info = AgentClient.Instance.fwh(id, agent)) != null && info.Finished),
                     info == null ? "no answer" : info.ErrorMsg);
                 Assert.True(info.Success, info.ErrorMsg);
+                using (var log = new FileStream(com.TalnoNor.Trading.util.Utils.TraceFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    log.Position = logged;
+                    Assert.DoesNotContain("callBack(main)", new StreamReader(log).ReadToEnd());
+                }
                 // The result file: the strategy's round trip, its buy and its closing sell.
                 var file = new BuilderPanels.BacktestResult(result, true, 0);
                 Assert.Equal(2, file.TradeMessages.Count);
@@ -77,6 +95,8 @@ namespace Tests.ScriptAgent013
                 TradeApplication.TradePanel?.Connections.DisconnectAll();
                 TradeApplication.Instance.Connections.DisconnectAll();
                 File.Delete(result);
+                Directory.Delete(theme);
+                File.Delete(colours);
                 restoreSettings();
             }
         }
