@@ -24,7 +24,13 @@ namespace TradeServer
         public const int StatusFilled = 31;
         public const int StatusCancelled = 40;
         public const int StatusRejected = 41;
+        // Execution types as the terminal reads them (LorbeVik.Cache.Orders.OrderExecutionType): its order reports
+        // (the event log) and order history take 1 to 4 for pending states, which leave no report.
+        public const byte ExecutionNew = 10;
+        public const byte ExecutionReplaced = 20;
         public const byte ExecutionFilled = 31;
+        public const byte ExecutionCancelled = 40;
+        public const byte ExecutionRefused = 41;
 
         public readonly int AccountId;
         public readonly int UserId;
@@ -64,6 +70,7 @@ namespace TradeServer
                 List<FieldSet> result = new List<FieldSet> { AccountMessage() };
                 foreach (OpenPosition position in positions)
                     result.Add(PositionMessage(position));
+                // Working orders come as pending new (1): listed again at each logon, not reported again.
                 foreach (WorkingOrder order in orders)
                     result.Add(OrderMessage(order, StatusNew, 1, 0, 0, DateTime.UtcNow));
                 return result;
@@ -124,11 +131,11 @@ namespace TradeServer
                 order.Closes = order.BoundTo > 0 && positions.Exists(x => x.PositionId == order.BoundTo);
                 if (instrument == null || order.Amount <= 0 || (order.Type != Market && order.Type != Limit && order.Type != Stop && order.Type != StopLimit))
                 {
-                    Send(OrderMessage(order, StatusRejected, 4, 0, 0, DateTime.UtcNow));
+                    Send(OrderMessage(order, StatusRejected, ExecutionRefused, 0, 0, DateTime.UtcNow));
                     return;
                 }
                 orders.Add(order);
-                Send(OrderMessage(order, StatusNew, 1, 0, 0, DateTime.UtcNow));
+                Send(OrderMessage(order, StatusNew, ExecutionNew, 0, 0, DateTime.UtcNow));
                 TryFill(order, market.StepAt(DateTime.UtcNow));
             }
         }
@@ -148,7 +155,7 @@ namespace TradeServer
                 }
                 orders.Remove(order);
                 order.RequestId = requestId;
-                Send(OrderMessage(order, StatusCancelled, 3, 0, 0, DateTime.UtcNow));
+                Send(OrderMessage(order, StatusCancelled, ExecutionCancelled, 0, 0, DateTime.UtcNow));
             }
         }
 
@@ -180,7 +187,7 @@ namespace TradeServer
                     order.BoundTo = request.GetLong(f.BoundToOrderId);
                 order.KeepProtection(request);
                 order.RequestId = requestId;
-                Send(OrderMessage(order, StatusReplaced, 2, 0, 0, DateTime.UtcNow));
+                Send(OrderMessage(order, StatusReplaced, ExecutionReplaced, 0, 0, DateTime.UtcNow));
                 TryFill(order, market.StepAt(DateTime.UtcNow));
             }
         }
@@ -212,7 +219,7 @@ namespace TradeServer
                 if (order.Type == StopLimit)
                 {
                     order.Type = Limit;
-                    Send(OrderMessage(order, StatusReplaced, 2, 0, 0, DateTime.UtcNow));
+                    Send(OrderMessage(order, StatusReplaced, ExecutionReplaced, 0, 0, DateTime.UtcNow));
                 }
             }
             if (order.Type == Limit && !(buy ? ask <= order.Price : bid >= order.Price))
@@ -223,7 +230,7 @@ namespace TradeServer
             foreach (WorkingOrder linked in orders.FindAll(x => x.BoundTo == order.OrderId || x.OrderId == order.BoundTo))
             {
                 orders.Remove(linked);
-                Send(OrderMessage(linked, StatusCancelled, 3, 0, 0, DateTime.UtcNow));
+                Send(OrderMessage(linked, StatusCancelled, ExecutionCancelled, 0, 0, DateTime.UtcNow));
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using App.Runtime;
@@ -65,6 +66,38 @@ namespace Tests.Panels015
                 int closes = Reports(panel, start, null).Count(x => x == "Filled close property.Market order");
                 Assert.True(cache.SendClosePosition(Indicators.OrderExecutor.CreateClosePositionMessage(position, ActiveTradeManager.PlacedFrom.OTHER)).Success);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Reports(panel, start, null).Count(x => x == "Filled close property.Market order") > closes; }), "the close is not listed as such");
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A working order's placing and its cancel are listed too, each as its own report: the server's execution
+        /// types (new, cancelled) are the ones the reports are built from.
+        /// </summary>
+        [Fact]
+        public void EventLogListsThePlacingAndTheCancelOfAWorkingOrder()
+        {
+            App.Panels.ApplicationPanelBase panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                panel = new Positions.EventLogPanel(Trading.Core.AppContext.TerminalContext());
+                panel.SetPanelMode(null);
+                panel.populate();
+                DateTime start = DateTime.Now.AddSeconds(-1);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
+                ProtectiveOrder order = null;
+                Assert.True(PositionTests.WaitFor(() => (order = orders.Orders.FirstOrDefault(o => o.Price == 0.5)) != null), "the order is not working");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Reports(panel, start, order.PositionId).Any(x => x != null && x.EndsWith("order created")); }), "the placing is not listed");
+                cache.ConnectionManager.CancelOrderList(new List<string> { order.PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Reports(panel, start, order.PositionId).Any(x => x != null && x.Contains("anceled")); }), "the cancel is not listed: " + string.Join(" | ", Reports(panel, start, order.PositionId)));
             }
             finally
             {
