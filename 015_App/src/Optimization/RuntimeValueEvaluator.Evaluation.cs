@@ -1,11 +1,8 @@
-using ScriptModule = App.Scripting.ScriptModule;
-
 namespace Optimization
 {
     /// <summary>
-    /// The watch's values that rest on parts of the script engine not in this build: the fields of
-    /// the project's modules read by name (ProjectModule.GetModules, ErrorReporter.GetModuleField)
-    /// and the expression evaluator (BackTester.ScriptEngine.TryEvaluate).
+    /// The watch's value that rests on a part of the script engine not in this build: the fields
+    /// of the referenced modules read by name (ErrorReporter.GetModuleField).
     /// </summary>
     internal partial class RuntimeValueEvaluator
     {
@@ -13,7 +10,7 @@ namespace Optimization
         {
             // Fallback when the snapshot has nothing: ask each module for a field of
             // that name with the same indexes.
-            foreach (ScriptModule fData in this.currentModule.GetModules())
+            foreach (App.Scripting.ProjectModule fData in ((App.Scripting.ScriptModule2)this.currentModule).ReferencedModules)
             {
                 rv = this.currentProcess.GetModuleField(fData.Name, leftName, args);
                 if (rv != null)
@@ -21,11 +18,6 @@ namespace Optimization
                     return;
                 }
             }
-        }
-
-        partial void TryEvaluate(string originName, ref object rv, ref bool evaluated)
-        {
-            evaluated = this.Tester.ScriptEngine.TryEvaluate(originName, this.snapshot, this.currentProcess, ref rv);
         }
     }
 }

@@ -232,10 +232,8 @@ namespace Optimization
         private string EvaluateExpression(string originName)
         {
             object rv = null;
-            bool evaluated = false;
             // A failed evaluation and a null result both give null, not the null placeholder text.
-            TryEvaluate(originName, ref rv, ref evaluated);
-            if (evaluated)
+            if (this.Tester.ServerHost.Evaluate(originName, this.snapshot, this.currentProcess, out rv))
             {
                 if (rv == null)
                     return null;
@@ -424,10 +422,5 @@ namespace Optimization
         /// (RuntimeValueEvaluator.Evaluation.cs): a watch name the snapshot does not hold.
         /// </summary>
         partial void FindModuleField(string leftName, object[] args, ref object rv);
-        /// <summary>
-        /// An expression evaluated by the script engine against the snapshot
-        /// (RuntimeValueEvaluator.Evaluation.cs).
-        /// </summary>
-        partial void TryEvaluate(string originName, ref object rv, ref bool evaluated);
     }
 }

@@ -115,7 +115,9 @@ namespace App.Scripting
                     generatedText = generatedText.Replace("{1}", globalVariables).Replace("{2}", localVariables);
 
                     //Компилируем функцию
-                    if (!module.Compile().Result)
+                    // The compile runs off the caller's context: the watch asks from the UI thread,
+                    // where waiting on the compile's continuations would block them.
+                    if (!System.Threading.Tasks.Task.Run(() => module.Compile()).Result)
                     {
                         if (!string.IsNullOrEmpty(lastErrorMessage))
                         {
