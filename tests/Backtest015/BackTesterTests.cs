@@ -111,6 +111,7 @@ namespace Tests.Backtest015
                 Assert.True(module.Load(strategyFile));
 
                 BackTestSettings item = LastHour();
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => TradeApplication.Instance.TradeManager.DCache.CrossRates.GetCrossPrice("JPY", "USD") != 1d), "no rates");
                 Assert.True(tester.RunTest(item, module), tester.pendingMessage);
 
                 Indicators.CustomColumnFactory strategy = item.TestedStrategy;
@@ -127,6 +128,8 @@ namespace Tests.Backtest015
                 Assert.Equal(1, strategy.Report.NumberOfTrades.Total);
                 Assert.Equal(10000d, strategy.Report.InitialBalance);
                 Assert.Equal(close.PnL, strategy.Report.NetProfit.Total, 2);
+                // The tester's account has the terminal's asset rates, which the server sends to the live session only.
+                Assert.NotEqual(1d, TradeApplication.TradePanel.TradeManager.GetDataCache("TESTER").CrossRates.GetCrossPrice("JPY", "USD"));
             }
             finally
             {

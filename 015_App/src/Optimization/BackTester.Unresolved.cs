@@ -82,7 +82,7 @@ namespace Optimization
     using Localization = global::Localization.Localizer;
     /// <summary>
     /// Steps of a back test that rest on parts of the terminal not in this build: the connection's
-    /// tester mode and settings, asset rates and price type, the script cache's optimization and
+    /// tester mode and settings, the price type, the script cache's optimization and
     /// delayed-quote flags, the run's duration, the script loading brackets and indicator settings
     /// store, the streamed history of large ranges and the window's main chart.
     /// </summary>
@@ -96,11 +96,6 @@ namespace Optimization
         partial void ApplyTesterConnectionSettings()
         {
             appContext.ApplyConnectionSettings(builderSettings.ConnectionSettings);
-        }
-
-        partial void CopyAssetRates()
-        {
-            testerCache.AssetRates = sourceCache.AssetRates;
         }
 
         partial void CopyPriceType(CashItem lastTestedInstrument)

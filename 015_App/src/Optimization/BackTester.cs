@@ -882,7 +882,8 @@ namespace Optimization
                             testerCache.newMessage(this, assMessage);
                         }
                     }
-                    CopyAssetRates();
+                    // The tester's account converts its trades' currencies with the terminal's asset rates.
+                    testerCache.crossRatesCache = sourceCache.crossRatesCache;
                 }
                 Hashtable balances = (Hashtable)(object)DynProperty.GetValue(strat.CustomProperties, "Balances");
                 // The initial balance is the normalized "Balances" table with MultiAsset,
@@ -2918,14 +2919,12 @@ namespace Optimization
         partial void StartOptimization(object algorithm, CashItemWindow testData, StrategyItem item, bool isSaveResult, ref bool isOk);
         /// <summary>
         /// Steps of the run that rest on parts of the terminal not in this build
-        /// (BackTester.Unresolved.cs): the connection's tester mode and settings, asset rates and
-        /// price type, the script cache's optimization and delayed-quote flags, the run's duration,
+        /// (BackTester.Unresolved.cs): the connection's tester mode and settings, the price type, the script cache's optimization and delayed-quote flags, the run's duration,
         /// the script loading brackets and settings store, the streamed history of large ranges and
         /// the window's main chart. Without that part the run goes on without them.
         /// </summary>
         partial void SetTesterConnectionMode();
         partial void ApplyTesterConnectionSettings();
-        partial void CopyAssetRates();
         partial void CopyPriceType(CashItem lastTestedInstrument);
         partial void SetRequestOptions(ConnectMessage settings, TradingStrategy testUnitStrategy, bool isOptimize);
         partial void SetScriptOptimization(TradingStrategy testUnitStrategy, bool isOptimize);
