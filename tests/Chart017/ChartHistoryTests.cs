@@ -93,6 +93,38 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// The VWAP shown on the EUR/USD chart is calculated and drawn again after a switch to 15-minute bars
+        /// (the panel's reset-time-frame request, whose history load reloads the VWAP lines).
+        /// </summary>
+        [Fact]
+        public void VwapIsDrawnAgainAfterATimeFrameSwitch()
+        {
+            Connect();
+            Form form = null;
+            try
+            {
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
+                Assert.True(WaitFor(() => !chart.Vwap.HasPendingUpdate));
+                ChartHost minuteBars = chart.CurrentSeries.CashItem;
+
+                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(15, -1));
+                Assert.True(WaitFor(() => !chart.IsLoading && chart.CurrentSeries.CashItem != minuteBars && chart.CurrentSeries.Count > 10), "no 15-minute bars reached the chart");
+                Assert.True(WaitFor(() => !chart.Vwap.HasPendingUpdate), "the VWAP stays calculating");
+                Color line = AppHost.AppContext2.Current().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
+                Assert.True(ChartTests.Count(ChartTests.Paint(chart), line) > 100);
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A chart type chosen in the chart panel's time-frame selector (the panel's reset-time-frame
         /// request, each type with its default settings) makes the chart load its history again and
         /// build that type's bars from it, which it draws: Renko bricks of 10 points, Kagi lines

@@ -1533,7 +1533,12 @@ namespace Charting
                 if (applyResult == CashApplyResult.Normal)
                 {
                     this.LoadIndicatorsData(null, request.GetForceReload(), token, loadingCountdown);
-                    this.CrosshairRenderer.ReloadLines(request.GetForceReload());
+                    // The VWAP lines subscribe on the chart's thread, so that each marks itself loading
+                    // before its answer, which comes through the chart's message queue.
+                    if (this.InvokeRequired)
+                        this.BeginInvoke(new Action(() => this.CrosshairRenderer.ReloadLines(request.GetForceReload())));
+                    else
+                        this.CrosshairRenderer.ReloadLines(request.GetForceReload());
                 }
                 if (this.ToolCreator != null && this.ToolCreator.CurrentTool != null)
                 {
