@@ -133,6 +133,43 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A trend line drawn on a chart restored from its saved settings (as the workspace restores it at the next start,
+        /// the chart taking its saved id back) is drawn: the chart's drawing tools show the drawings of the chart's id.
+        /// </summary>
+        [Fact]
+        public void LineDrawnOnARestoredChartIsDrawn()
+        {
+            AdvancedChartControl saved = ChartTests.OpenChart(out Form savedForm);
+            long id = saved.ChartID;
+            // The chart's id as its saved settings carry it.
+            ChartStyles.PropertyItem savedId = ChartStyles.PropertyItem.Find(saved.Properties, "ID");
+            saved.DisposeChart();
+            savedForm.Close();
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.callBack(new ArrayList { savedId });
+                Assert.Equal(id, chart.ChartID);
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                chart.ViewSettings.Instrument = ChartTests.EurUsd();
+                ChartTests.Paint(chart);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 500, 350);
+                System.Drawing.Color[] before = ChartTests.Segment(chart, new System.Drawing.Point(100, 300), new System.Drawing.Point(400, 100));
+
+                Draw(chart, DataCacheToolToolType.Line, 100, 300, 400, 100);
+                System.Drawing.Color[] after = ChartTests.Segment(chart, new System.Drawing.Point(100, 300), new System.Drawing.Point(400, 100));
+                int changed = Enumerable.Range(0, after.Length).Count(i => after[i] != before[i]);
+                Assert.True(changed > after.Length * 3 / 4, "changed " + changed + " of " + after.Length);
+            }
+            finally
+            {
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.MainWindow2.Tools.Tools))
+                    ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// The chart dragged to the right with the mouse shows older bars: its last bar moves back by
         /// the bars the drag covers.
         /// </summary>

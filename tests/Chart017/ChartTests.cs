@@ -500,7 +500,7 @@ namespace Tests.Chart017
         }
 
         /// <summary>The painted pixels along the inner part of a segment (its ends left out).</summary>
-        private static Color[] Segment(AdvancedChartControl chart, Point from, Point to)
+        internal static Color[] Segment(AdvancedChartControl chart, Point from, Point to)
         {
             chart.RenderTimer.Invalidated = true;
             chart.RenderTimer.Flush();

@@ -346,7 +346,7 @@ namespace Charting
                 // Every ChartToolManager in every window of every container is re-keyed, so saved
                 // drawings stay linked to the current id.
                 foreach (ChartToolManager manager in this.Containers.SelectMany((ChartWindowManager w) => w.Windows2).SelectMany((ChartWindow w) => w.Renderers).OfType<ChartToolManager>())
-                    manager.ChartId = this.ChartIdValue;
+                    manager.chartId = this.ChartIdValue;
             }
         }
 

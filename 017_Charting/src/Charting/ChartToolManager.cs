@@ -1256,7 +1256,6 @@ namespace Charting
 
         #region Fields the code above uses
 
-        public long ChartId { get; set; }
         public ChartWindow Window { get; set; }
 
         #endregion
