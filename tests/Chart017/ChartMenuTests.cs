@@ -115,6 +115,55 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// The overlay button of the chart panel's tool strip opens the overlay dialog (the instrument to lay over the
+        /// chart), the button standing checked while the dialog shows.
+        /// </summary>
+        [Fact]
+        public void ToolStripsOverlayButtonOpensTheOverlayDialog()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            Timer timer = new Timer { Interval = 100 };
+            try
+            {
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                Application.DoEvents();
+                System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                var button = (com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton)typeof(AdvancedChartPanel2).GetField("overlayButton", flags).GetValue(panel);
+                bool checkedWhileShown = false;
+                ChartOverlays.OverlayScreen dialog = null;
+                // The dialog is modal: it is cancelled once it shows.
+                timer.Tick += (sender, e) =>
+                {
+                    dialog = Application.OpenForms.OfType<ChartOverlays.OverlayScreen>().FirstOrDefault();
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    checkedWhileShown = button.Checked;
+                    dialog.DialogResult = DialogResult.Cancel;
+                };
+                timer.Start();
+                typeof(Control).GetMethod("OnClick", flags).Invoke(button, new object[] { EventArgs.Empty });
+
+                Assert.NotNull(dialog);
+                Assert.True(checkedWhileShown);
+                Assert.False(button.Checked);
+            }
+            finally
+            {
+                timer.Dispose();
+                ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
+        /// <summary>
         /// The style combo of the chart panel's tool strip lists the chart's styles, draws each item of
         /// its list, and a style picked in it (Line) draws the chart's bars in that style.
         /// </summary>

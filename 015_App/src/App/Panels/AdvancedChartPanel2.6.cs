@@ -198,14 +198,14 @@ namespace App.Panels
 					}
 					break;
 				case ScreenAction.ShowNewOverlay:
-					btnTransfer.Checked = true;
-					((Control)btnTransfer).Invalidate();
+					overlayButton.Checked = true;
+					((Control)overlayButton).Invalidate();
 					if (chartControl != null)
 					{
 						OverlayScreen.ShowNewOverlayDialog(chartControl);
 					}
-					btnTransfer.Checked = false;
-					((Control)btnTransfer).Invalidate();
+					overlayButton.Checked = false;
+					((Control)overlayButton).Invalidate();
 					return null;
 				case ScreenAction.OpenPanels:
 					if (PanelManager.Instance != null)

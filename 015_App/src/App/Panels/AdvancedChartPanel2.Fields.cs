@@ -134,7 +134,6 @@ namespace App.Panels
         private AdvancedButton _templateBtn { get { return templateListButton; } }
         private AdvancedButton dateCBCP { get { return lastDateSelector; } }
         private AdvancedButton btnTimeSales;
-        private AdvancedButton btnTransfer;
         private AdvancedButton btnAllPrice;
         private AdvancedComboBox _rangeCombo { get { return styleTypeCombobox; } }
         private AdvancedComboBox _timeframeComboBox;
