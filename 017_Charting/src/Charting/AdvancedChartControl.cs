@@ -346,7 +346,7 @@ namespace Charting
                 // Every ChartToolManager in every window of every container is re-keyed, so saved
                 // drawings stay linked to the current id.
                 foreach (ChartToolManager manager in this.Containers.SelectMany((ChartWindowManager w) => w.Windows2).SelectMany((ChartWindow w) => w.Renderers).OfType<ChartToolManager>())
-                    manager.ChartId = this.ChartIdValue;
+                    manager.chartId = this.ChartIdValue;
             }
         }
 
@@ -1533,7 +1533,12 @@ namespace Charting
                 if (applyResult == CashApplyResult.Normal)
                 {
                     this.LoadIndicatorsData(null, request.GetForceReload(), token, loadingCountdown);
-                    this.CrosshairRenderer.ReloadLines(request.GetForceReload());
+                    // The VWAP lines subscribe on the chart's thread, so that each marks itself loading
+                    // before its answer, which comes through the chart's message queue.
+                    if (this.InvokeRequired)
+                        this.BeginInvoke(new Action(() => this.CrosshairRenderer.ReloadLines(request.GetForceReload())));
+                    else
+                        this.CrosshairRenderer.ReloadLines(request.GetForceReload());
                 }
                 if (this.ToolCreator != null && this.ToolCreator.CurrentTool != null)
                 {
