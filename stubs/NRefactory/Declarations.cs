@@ -147,12 +147,6 @@ namespace Visuals
 
         public TypeReference TypeReference { get; set; }
 
-        public TypeReference Type
-        {
-            get { return TypeReference; }
-            set { TypeReference = value; }
-        }
-
         public string ParameterName { get; set; }
 
         public VisualOptions ParamModifier { get; set; }

@@ -137,7 +137,7 @@ namespace Tests.Chart017
                 Assert.Equal(-6.5, chart.maxDrawdownRenderer.MaxDrawdown);
                 Assert.Equal(-0.5, chart.levelRenderer.Level);
                 Dictionary<int, int> colours = ChartTests.Paint(chart);
-                Assert.Equal(day.AddDays(9), chart.CurrentSeries.Bars.Single(bar => bar.Index == 9).eew.Date);
+                Assert.Equal(day.AddDays(9), chart.CurrentSeries.Bars.Single(bar => bar.SourceIndex == 9).eew.Date);
                 Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.DownBarPen.Color) > 100);
             }
             finally

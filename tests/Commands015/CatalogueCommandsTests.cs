@@ -405,7 +405,7 @@ namespace Tests.Commands015
             App.Trees.FunctionNode smoothing = Assert.Single(tree, n => n.Text == "SmoothMath");
             App.Trees.FunctionNode method = smoothing.Children.Single().Children.Single();
             Assert.StartsWith("CreateIndicator (HistoricalData, SmoothMode, int, int)", method.Text);
-            string html = DocumentationRendering.DocBlockBase.Render((System.Xml.XmlNode)method.Data, new Highlight.Configuration.DefaultConfiguration());
+            string html = DocumentationRendering.DocBlockBase.Render((System.Xml.XmlNode)method.Object, new Highlight.Configuration.DefaultConfiguration());
             Assert.Contains("A smoother of the given method over length bars.", html);
             Assert.StartsWith("Sends the order;", document.SelectSingleNode("//namespace[@name='TradeApi.Trading']/class[@name='StrategyBuilder']/method[@name='PlaceOrder']/summary").InnerText);
         }

@@ -33,7 +33,7 @@ namespace AccountLookup
             Register("MORE_BROKER_INFO", (object parameter) => com.TalnoNor.Trading.controls.screen.BrokerInfoScreenWPF.ShowScreen());
             Register("MORE_ABOUT", (object parameter) => ShowAbout());
             Register("EXTERNAL_TRADING_TOOLS", (object parameter) => AccountPerformance.ExternalTradingToolsForm.ShowForm(mainForm,
-                Charting.ActiveTradeManager.CurrentSession.GetExternalLinks().Where(link => link.Type == ExternalLinkType.TradingCentral || link.Type == ExternalLinkType.Autochartist).ToList()));
+                Charting.ActiveTradeManager.CurrentSession.GetExternalLinks().Where(link => link.LinkType == ExternalLinkType.TradingCentral || link.LinkType == ExternalLinkType.Autochartist).ToList()));
             Register("EXTERNAL_LINK", (object parameter) =>
             {
                 ExternalLinkBase link = parameter as ExternalLinkBase;

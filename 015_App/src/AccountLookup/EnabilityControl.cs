@@ -55,9 +55,6 @@ namespace AccountLookup
             }
         }
 
-        /// <summary>The hosted input under the order entry's name.</summary>
-        public Control Editor { get { return LinkedControl; } set { LinkedControl = value; } }
-
         /// <summary>Whether the linked control is enabled only while the button is checked.</summary>
         public bool AutoEnable
         {

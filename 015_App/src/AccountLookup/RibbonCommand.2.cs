@@ -47,8 +47,6 @@ namespace AccountLookup
 
         public string Id { get { return id; } }
         public string ToolTipKey { get { return toolTip; } }
-        public string Group { get { return group; } }
-        public int SortIndex { get { return sortIndex; } }
         public string Parameter { get { return parameter; } }
         public bool AlignRight { get { return rightAligned; } }
         public ToolStripItemDisplayStyle DisplayStyle { get { return displayStyle; } }
@@ -62,7 +60,6 @@ namespace AccountLookup
 
         // The text key under the other names its callers use.
         public string TitleKey { get { return text; } }
-        public string Name { get { return id; } }
 
         /// <summary>
         /// The menu group and the place in it, as the group comparers sort by them.

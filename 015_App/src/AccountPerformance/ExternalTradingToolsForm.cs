@@ -131,7 +131,7 @@ namespace AccountPerformance
         LinkButton createNewLinkControl(ExternalLinkBase link)
         {
             var control = new LinkButton() { Tag = link };
-            (var linkImageOriginal, var linkImageHover, var controlText) = determineControlAssets(link.Type);
+            (var linkImageOriginal, var linkImageHover, var controlText) = determineControlAssets(link.LinkType);
             control.Text = controlText;
             control.Font = ThemeManager.GetInstance().GetRegularFonts().GetHugePlus();
             control.SetImageTextAlign(TextImageRelation.ImageAboveText);

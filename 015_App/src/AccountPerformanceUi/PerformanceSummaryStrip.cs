@@ -28,11 +28,6 @@ namespace AccountPerformanceUi
             get { return cells; }
         }
 
-        public List<PerformanceColumnInfo> Columns
-        {
-            get { return cells; }
-        }
-
         public void ApplyTheme()
         {
             var colors = Core2.AppContext2.Current2().ThemeColors.Colors;

@@ -136,10 +136,6 @@ namespace AccountSelection
         }
         public string header { get { return HeaderKey; } }
         public string Name { get { return HeaderKey; } }
-        public string name { get { return HeaderKey; } }
-        public string Title { get { return HeaderKey; } }
-        public bool hidden { get { return Hidden; } }
-        public bool visible { get { return IsShown; } set { IsShown = value; } }
         public bool IsHideByDefault { get { return !IsShown; } set { IsShown = !value; } }
         public bool IsHiddenByDefault { get { return !IsShown; } set { IsShown = !value; } }
         public bool ReadOnly { get { return !Editable; } set { Editable = !value; } }

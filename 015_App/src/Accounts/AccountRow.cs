@@ -1494,7 +1494,7 @@ namespace Accounts
             for (int i = 0; i < headers.ColumnCount(); i++)
             {
                 var columnInfo = headers.GetColumnParams(i);
-                var colName = columnInfo.Title;
+                var colName = columnInfo.HeaderKey;
                 // Hidden columns and repeated titles are skipped, and the first column with a
                 // given title wins.
                 if (result.ContainsKey(colName) || columnInfo.Hidden)

@@ -803,16 +803,16 @@ namespace Accounts
                 case 26:
                 case 27:
                     // These columns, like 4 and 18 below, are always marked visible.
-                    qi.visible = true;
+                    qi.IsShown = true;
                     break;
                 case 16:
                     // Trailing-stop, route and SL/TP columns are shown only when the session's
                     // account data does not forbid the matching function. The check runs on each
                     // call, so it follows the current session.
-                    qi.visible = !Core2.AppContext.AppSession().AccountData.IsForbidden("FUNCTION_TRAILING_STOP", null);
+                    qi.IsShown = !Core2.AppContext.AppSession().AccountData.IsForbidden("FUNCTION_TRAILING_STOP", null);
                     break;
                 case 28:
-                    qi.visible = !Core2.AppContext.AppSession().AccountData.IsForbidden("FUNCTION_POSITIONSADMIN", null);
+                    qi.IsShown = !Core2.AppContext.AppSession().AccountData.IsForbidden("FUNCTION_POSITIONSADMIN", null);
                     break;
                 case 30:
                 case 31:
@@ -820,15 +820,15 @@ namespace Accounts
                 case 33:
                 case 38:
                 case 39:
-                    qi.visible = !Core2.AppContext.AppSession().AccountData.IsForbidden("FUNCTION_SLTP", null);
+                    qi.IsShown = !Core2.AppContext.AppSession().AccountData.IsForbidden("FUNCTION_SLTP", null);
                     break;
                 case 34:
-                    qi.visible = Utils.ShowProductType;
+                    qi.IsShown = Utils.ShowProductType;
                     break;
 
                 case 4:
                 case 18:
-                    qi.visible = true;
+                    qi.IsShown = true;
                     break;
             }
             return qi;

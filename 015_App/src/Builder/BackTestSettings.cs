@@ -748,7 +748,7 @@ namespace Builder
 				prop.PropertyOrder = 115;
 				prop.SetParentCategory("3_back_set");
 				prop.LinkedProperties = new List<string> { "RangeTime" };
-				prop.Editor = EditorKind.Standart;
+				prop.EditorKind = EditorKind.Standart;
 				prop.ArgAsObject = new object[]
 				{
 					new Utils.ComboItem(

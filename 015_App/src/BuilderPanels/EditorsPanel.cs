@@ -1089,7 +1089,7 @@ namespace BuilderPanels
             }
             if (sh != null)
             {
-                runToolStripMenuItem.Enabled = sh.Status.IsPaused || !sh.IsRunning;
+                runToolStripMenuItem.Enabled = sh.AppState.IsPaused || !sh.IsRunning;
             }
 
             addBreakpointToolStripMenuItem.Text = editor.GetBreakPointMenuText();

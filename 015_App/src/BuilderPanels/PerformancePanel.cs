@@ -132,10 +132,10 @@ namespace BuilderPanels
                 {
                     // With margin enabled, the last header column is replaced by Gross P/L,
                     // Projected balance and Open P/L, so the header gains two columns in total.
-                    header.Columns.Remove(header.Columns.Last());
-                    header.Columns.Add(new PerformanceColumnInfo("", @"Gross P/L", "", "panel.AccountPerformance.GrossP/L", "panel.AccountPerformance.GrossP/L.Tooltip"));
-                    header.Columns.Add(new PerformanceColumnInfo("", @"Projected balance", "", "panel.AccountPerformance.ProjectedBlanace", "panel.AccountPerformance.ProjectedBlanace.Tooltip"));
-                    header.Columns.Add(new PerformanceColumnInfo("", @"Open P/L", "", "panel.AccountPerformance.OpenP/L", "panel.AccountPerformance.OpenP/L.Tooltip"));
+                    header.Cells.Remove(header.Cells.Last());
+                    header.Cells.Add(new PerformanceColumnInfo("", @"Gross P/L", "", "panel.AccountPerformance.GrossP/L", "panel.AccountPerformance.GrossP/L.Tooltip"));
+                    header.Cells.Add(new PerformanceColumnInfo("", @"Projected balance", "", "panel.AccountPerformance.ProjectedBlanace", "panel.AccountPerformance.ProjectedBlanace.Tooltip"));
+                    header.Cells.Add(new PerformanceColumnInfo("", @"Open P/L", "", "panel.AccountPerformance.OpenP/L", "panel.AccountPerformance.OpenP/L.Tooltip"));
                 }
                 else
                     header.Visible = false;
@@ -143,8 +143,8 @@ namespace BuilderPanels
             public void ApplyAlgoToData(Boolean isAlgo)
             {
                 // The first two header columns hold data only in algo mode.
-                header.Columns[0].HasData = isAlgo;
-                header.Columns[1].HasData = isAlgo;
+                header.Cells[0].HasData = isAlgo;
+                header.Cells[1].HasData = isAlgo;
 
                 for (Int32 i = 0; i < table.Rows.Count; i++)
                 {

@@ -56,11 +56,6 @@ namespace Core2
             }
         }
 
-        public IntPtr Rectangle
-        {
-            get { return BitmapHandle; }
-        }
-
         private readonly object bufferLock = new object();
         private System.Drawing.Bitmap buffer;
         private IntPtr bufferHandle;

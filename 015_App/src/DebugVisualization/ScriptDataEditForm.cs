@@ -162,7 +162,7 @@ namespace DebugVisualization
 						InstrumentFilter = InstrumentTypeFlags.All
 					};
 					row.Cells[i, true].IsSelected = false;
-					row.Cells[i, true].Editor = editor;
+					row.Cells[i, true].Style = editor;
 					break;
 				case 1:
 					editor = new CellEditorFactory
@@ -172,11 +172,11 @@ namespace DebugVisualization
 						ImageHover = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
 					};
 					row.Cells[i, true].IsSelected = false;
-					row.Cells[i, true].Editor = editor;
+					row.Cells[i, true].Style = editor;
 					break;
 				default:
 					row.Cells[i, true].IsSelected = false;
-					row.Cells[i, true].Editor = null;
+					row.Cells[i, true].Style = null;
 					break;
 				}
 			}

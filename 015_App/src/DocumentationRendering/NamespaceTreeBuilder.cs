@@ -85,7 +85,7 @@ namespace DocumentationRendering
         {
             return new ConnectionNode(node.Attributes["name"].Value)
             {
-                Data = node,
+                Object = node,
                 Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap("j_evocode.intellisence.Icons.16x16.NameSpace.png", false)
             };
         }
@@ -94,7 +94,7 @@ namespace DocumentationRendering
         {
             return new ConnectionNode(node.Attributes["name"].Value)
             {
-                Data = node,
+                Object = node,
                 Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap(GetTypeIconKey(node.Name), false)
             };
         }
@@ -111,7 +111,7 @@ namespace DocumentationRendering
 
             return new ConnectionNode(name)
             {
-                Data = node,
+                Object = node,
                 Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap(GetMemberIconKey(node.Name), false),
             };
         }

@@ -14,10 +14,5 @@ namespace Forms2
 			: base(prop)
 		{
 		}
-
-		public ChartStyles.PropertyItem State
-		{
-			get { return PropertyItem; }
-		}
 	}
 }

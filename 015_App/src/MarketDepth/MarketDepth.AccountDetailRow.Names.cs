@@ -20,8 +20,6 @@ namespace MarketDepth
         {
         }
 
-        public string Id => anzm;
-
         public string Title
         {
             get { return anzo; }

@@ -115,11 +115,6 @@ namespace Optimization
             get { return session; }
         }
 
-        internal DebugSession Status
-        {
-            get { return session; }
-        }
-
         /// <summary>The walk-forward runner of the builder's back tester: it announces each step's optimized result and its re-test.</summary>
         internal WalkForwardTester WalkForward
         {

@@ -125,7 +125,7 @@ namespace OrderEntry
             base.Controls.Add(this.advancedConditionsControl);
             this.overnightExecutionControl = new OvernightExecutionControl();
             this.overnightExecutionControl.Name = "overnightExecutionControl";
-            this.overnightExecutionControl.Mode = Utils.DefaultExecutionMode;
+            this.overnightExecutionControl.Checked = Utils.DefaultExecutionMode;
             this.overnightExecutionControl.Visible = false;
             base.Controls.Add(this.overnightExecutionControl);
             this.ThemeChanged();

@@ -209,7 +209,7 @@ namespace OrderEntry
 						stopPrice = (double)param.GetStopPrice();
 						// Prices are written into the advanced parameters supplied with the order
 						// when there are any, otherwise into the panel's own list.
-						SetStopPrice((decimal)stopPrice, param.GetAdvancedParams()?.Items ?? advancedParamList);
+						SetStopPrice((decimal)stopPrice, param.GetAdvancedParams()?.AdvancedParams ?? advancedParamList);
 					}
 				}
 
@@ -217,7 +217,7 @@ namespace OrderEntry
 				if (param.GetPrice() != null)
 				{
 					price = (double)param.GetPrice();
-					SetPrice((decimal)price, param.GetAdvancedParams()?.Items ?? advancedParamList);
+					SetPrice((decimal)price, param.GetAdvancedParams()?.AdvancedParams ?? advancedParamList);
 				}
 
 				if (param.GetExpireType() != null)
@@ -517,7 +517,7 @@ namespace OrderEntry
 				if (advControlCrossBuying is EnabilityControl enabilityControl)
 					if (enabilityControl.IsEnabilityVisible && enabilityControl.CheckBox.Checked)
 					{
-						if (enabilityControl.Editor is NumericInput crossRateInput)
+						if (enabilityControl.LinkedControl is NumericInput crossRateInput)
 						{
 							if (!crossRateInput.IsValid())
 							{

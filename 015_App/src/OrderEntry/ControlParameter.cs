@@ -33,7 +33,6 @@ namespace OrderEntry
 
         /// <summary>The input is shown for the order type, so it can be used.</summary>
         public bool IsEnabled => visible;
-        public decimal Increment => maxIncrement;
         public int DecimalPlaces => precision;
     }
 }

@@ -910,7 +910,7 @@ namespace OrderEntry
 		{
 			get 
 			{ 
-				OrderValidationContext param = new OrderValidationContext{Instrument = orderPosition.GetInstrument(), Account = orderPosition.GetAccount(), Side = orderPosition.GetSide(), IsNewOrder = false, AdvancedParams = advancedParamList};
+				OrderValidationContext param = new OrderValidationContext{Instrument = orderPosition.GetInstrument(), Account = orderPosition.GetAccount(), Operation = orderPosition.GetSide(), IsNewOrder = false, AdvancedParams = advancedParamList};
 				param.SetQuantityLocked(IsQuantityLocked);
 				param.SetAdvancedQuantityVisible(IsAdvancedQuantityVisible);
 				param.SetAdvancedPriceVisible(IsAdvancedPriceVisible);

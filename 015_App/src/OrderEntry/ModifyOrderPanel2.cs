@@ -242,7 +242,7 @@ namespace OrderEntry
             }
 
             lotsInput.Instrument = Position?.GetInstrument();
-            lotsInput.Digits = digits;
+            lotsInput.DecimalPlaces = digits;
             lotsInput.Step = stepAmount;
             lotsInput.MaxAllowed = maxAmount;
             lotsInput.MinAllowed = minAmount;
@@ -295,7 +295,7 @@ namespace OrderEntry
 
             // The backing values are seeded from the inputs. ModifyOrder then sends the populated
             // quantities even if the user edits nothing.
-            StopLossValue = lotsInput.Value;
+            StopLossValue = lotsInput.Quantity;
             TakeProfitValue = disclosedCombobox.GetValue();
 
             lotsInput.Enabled = canModifyQuantity;
@@ -611,7 +611,7 @@ namespace OrderEntry
 
         private void LotsInput_ValueChanged(object sender, EventArgs e)
         {
-            StopLossValue = lotsInput.Value;
+            StopLossValue = lotsInput.Quantity;
             decimal quantityCondition = IsAccountTradable ? (decimal)_modifyOrder.GetFilledQuantity() : (decimal)_modifyOrder.GetFilledQuantity() * (decimal)_modifyOrder.GetInstrument().LotSize;
             // The disclosed quantity follows the entered quantity minus the filled quantity,
             // converted to units for non-tradable accounts. For example, 2 filled with a lot
@@ -637,7 +637,7 @@ namespace OrderEntry
             {
                 // For trailing stops, the market price is the bid computed by CalculateSLTP, not
                 // the label text.
-                Utils.CalculateSLTP(_modifyOrder.Symbol, out int _, out decimal bid, _modifyOrder.GetOrderType() == OrderTypeTrailingStop, _modifyOrder.GetTrailingDistance(), _modifyOrder.GetStopLoss(), _modifyOrder.GetTakeProfit(), _modifyOrder.GetStopLossOffset(), _modifyOrder.GetTakeProfitOffset(), _modifyOrder.Side, default);
+                Utils.CalculateSLTP(_modifyOrder.Symbol, out int _, out decimal bid, _modifyOrder.GetOrderType() == OrderTypeTrailingStop, _modifyOrder.GetTrailingDistance(), _modifyOrder.GetStopLoss(), _modifyOrder.GetTakeProfit(), _modifyOrder.GetStopLossOffset(), _modifyOrder.GetTakeProfitOffset(), _modifyOrder.Operation, default);
                 f = PropertyItem.Find(advancedParamList, "Tr. Stop Price");
                 f?.SetValue((double)bid);
             }

@@ -1786,24 +1786,24 @@ namespace OrderEntry
          switch (operation)
          {
             case VisualTradingAction.TEMPActiveSlPrice:
-               sltpCaculated = CalcSLTP_AddActiveSL(dataOrder, AdvancedChartTradingOperationValues.Value,
+               sltpCaculated = CalcSLTP_AddActiveSL(dataOrder, AdvancedChartTradingOperationValues.NewPrice,
                   AdvancedChartTradingOperationValues.IsTrailingStop);
                break;
             case VisualTradingAction.TEMPActiveSlPriceLocked:
-               sltpCaculated = CalcSLTP_AddActiveSLLocked(dataOrder, AdvancedChartTradingOperationValues.Value,
+               sltpCaculated = CalcSLTP_AddActiveSLLocked(dataOrder, AdvancedChartTradingOperationValues.NewPrice,
                   AdvancedChartTradingOperationValues.IsTrailingStop);
                break;
             case VisualTradingAction.TEMPActiveSlLimitPrice:
-               sltpCaculated = CalcSLTP_SetActiveSLLimit(dataOrder, AdvancedChartTradingOperationValues.Value);
+               sltpCaculated = CalcSLTP_SetActiveSLLimit(dataOrder, AdvancedChartTradingOperationValues.NewPrice);
                break;
             case VisualTradingAction.TEMPDeleteSlPrice:
                sltpCaculated = CalcSLTP_RemoveActiveSL(dataOrder);
                break;
             case VisualTradingAction.TEMPsetActiveTP1:
-               sltpCaculated = CalcSLTP_AddActiveTP(dataOrder, AdvancedChartTradingOperationValues.Value);
+               sltpCaculated = CalcSLTP_AddActiveTP(dataOrder, AdvancedChartTradingOperationValues.NewPrice);
                break;
             case VisualTradingAction.TEMPsetActiveTP:
-               sltpCaculated = CalcSLTP_EditActiveTP(dataOrder, AdvancedChartTradingOperationValues.Value);
+               sltpCaculated = CalcSLTP_EditActiveTP(dataOrder, AdvancedChartTradingOperationValues.NewPrice);
                break;
             case VisualTradingAction.TEMPDeleteTP:
                sltpCaculated = CalcSLTP_RemoveActiveTP(dataOrder);
@@ -1840,7 +1840,7 @@ namespace OrderEntry
       private async Task AdvancedChartChangeOrderPrice(Order order, VisualTradingArgs AdvancedChartTradingOperationValues)
       {
          OrderModifyRequest data = new OrderModifyRequest((ITradeItem)order, this.VisualPlacedFrom) { Callback = null };
-         data.SetPrice(AdvancedChartTradingOperationValues.Value);
+         data.SetPrice(AdvancedChartTradingOperationValues.NewPrice);
          // The current stop price is resent unchanged so that moving the price does not alter the
          // stop part.
          data.SetStopPrice(order.GetStopPrice());
@@ -1866,20 +1866,20 @@ namespace OrderEntry
          if (parentOrder.GetOrderType() == 10034)
          {
             data.SetPrice((double)Utils.CalculateTrailingDistance(parentItem.GetInstrument(), parentItem.GetRelatedPositions(),
-               parentItem.GetSide(), AdvancedChartTradingOperationValues.Value));
-            data.SetTrailingPrice(AdvancedChartTradingOperationValues.Value);
+               parentItem.GetSide(), AdvancedChartTradingOperationValues.NewPrice));
+            data.SetTrailingPrice(AdvancedChartTradingOperationValues.NewPrice);
          }
          else if (parentOrder.GetOrderType() == 10033)
          {
             // A stop-limit keeps the gap between its limit price and stop price when dragged. The
             // limit price moves by the same amount as the stop. For example, limit 101.5 with stop
             // 101.0 dragged to 102.0 gives a limit of 101.5 + 102.0 - 101.0 = 102.5.
-            data.SetPrice(parentItem.GetPrice() + AdvancedChartTradingOperationValues.Value - parentOrder.GetStopPrice());
-            data.SetStopPrice(AdvancedChartTradingOperationValues.Value);
+            data.SetPrice(parentItem.GetPrice() + AdvancedChartTradingOperationValues.NewPrice - parentOrder.GetStopPrice());
+            data.SetStopPrice(AdvancedChartTradingOperationValues.NewPrice);
          }
          else
          {
-            data.SetPrice(AdvancedChartTradingOperationValues.Value);
+            data.SetPrice(AdvancedChartTradingOperationValues.NewPrice);
          }
 
          // Only SL and TP levels held as absolute prices follow the dragged order. Levels held as
@@ -1891,11 +1891,11 @@ namespace OrderEntry
          {
             Instrument instrument = parentItem.GetInstrument();
             double oldPrice = parentItem.GetPrice();
-            double newPrice = AdvancedChartTradingOperationValues.Value;
+            double newPrice = AdvancedChartTradingOperationValues.NewPrice;
             // GetPointsDistance is taken between the old and new price and then signed by
             // direction. This lets each absolute level move by the same number of points the order
             // moved, up or down.
-            int factor = oldPrice < AdvancedChartTradingOperationValues.Value ? 1 : -1;
+            int factor = oldPrice < AdvancedChartTradingOperationValues.NewPrice ? 1 : -1;
             int points = PriceCalculator.CalculateTicks(oldPrice, newPrice, parentItem.GetInstrument());
 
             if (moveSl)

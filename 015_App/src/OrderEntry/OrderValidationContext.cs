@@ -35,12 +35,9 @@ namespace OrderEntry
         public new IInstrument Symbol { get { return Request; } set { Request = value; } }
 
         public Account Account { get { return TradingAccount; } set { TradingAccount = value; } }
-
-        public int Side { get { return base.Quantity; } set { base.Quantity = value; } }
         public int Operation { get { return base.Quantity; } set { base.Quantity = value; } }
 
         public ArrayList AdvancedParams { get { return Legs; } set { Legs = value; } }
-        public ArrayList Items { get { return Legs; } set { Legs = value; } }
 
         /// <summary>The order type the parameters belong to.</summary>
         public int OrderTypeId { get; set; }
@@ -53,7 +50,6 @@ namespace OrderEntry
 
         /// <summary>The route the order goes to (none: the order type's default).</summary>
         public string Destination { get; set; }
-        public ArrayList Properties { get { return Legs; } set { Legs = value; } }
 
         /// <summary>Whether the instrument's trading session is checked too (the order type's checkSession).</summary>
         public bool CheckSession { get { return IsVisible; } set { IsVisible = value; } }

@@ -89,7 +89,7 @@ namespace OrderEntry
             }
 
             IsAdvancedExpiryVisible = false;
-            lotsInput.Mode = QuantityMode.Lots;
+            lotsInput.QuantityMode = QuantityMode.Lots;
             lotsInput.ApplyMode();
 
             ThemeChanged();

@@ -415,10 +415,10 @@ namespace OrderEntry2
 
                     if (ai.Mode == (0) && cmb != null) {
                         row.Cells[i, true].IsEnabled = !disable;
-                        row.Cells[i, true].Editor = cmb;
+                        row.Cells[i, true].Style = cmb;
                     } else {
                         row.Cells[i, true].IsEnabled = true;
-                        row.Cells[i, true].Editor = null;
+                        row.Cells[i, true].Style = null;
                     }
                 }
             } catch (Exception e) {

@@ -18,10 +18,6 @@ namespace OrderEntry2
 		/// </summary>
 		public AdvancedComboBox ajss => periodComboBox;
 
-		// The panels' names: the period combo (their range types / period selector), the date picker,
-		// hosting in a panel's toolbar, the captions after a language change, and the saved settings.
-		public AdvancedComboBox PeriodSelector => periodComboBox;
-
 		// The captions of the host's show / hide criteria toggle, as the event log hands them (the selector has no
 		// toggle of its own: held for the host).
 		public string ShowCriteriaText { get; set; }

@@ -28,14 +28,6 @@ namespace OrderEntry2
 			set { Checked = value; }
 		}
 
-		// The order entry's names for the same state: the execution mode it starts in (on = overnight
-		// execution) and, as its "notify when tradable" switch, whether that is on.
-		public bool Mode
-		{
-			get { return Checked; }
-			set { Checked = value; }
-		}
-
 		public string ActiveInfoText
 		{
 			get { return activeInfoText; }

@@ -12,18 +12,14 @@ namespace OrderEntry2
 		{
 			return amountNumeric.GetNumericControl();
 		}
-
-		public decimal Value => Quantity;
 		public double Amount => (double)Quantity;
 		public void SetQuantity(decimal value) { Quantity = value; }
 		public void SetValue(decimal value) { Quantity = value; }
-		public int Digits { get { return DecimalPlaces; } set { DecimalPlaces = value; } }
 
 		public Instrument Symbol { get { return SelectedInstrument; } set { SelectedInstrument = value; } }
 		public Instrument Instrument { get { return SelectedInstrument; } set { SelectedInstrument = value; } }
 		public com.TalnoNor.Trading.cache.Account Account { get { return SelectedAccount; } set { SelectedAccount = value; } }
 		public com.TalnoNor.Trading.cache.ProductType ProductType { get { return ProductKind; } set { ProductKind = value; } }
-		public QuantityEnums.QuantityMode Mode { get { return QuantityMode; } set { QuantityMode = value; } }
 		public bool IsCashMode => QuantityMode == QuantityEnums.QuantityMode.CashQuantity;
 
 		/// <summary>The amount entered is a correct value for the input (its inner numeric's CorrectValue).</summary>

@@ -136,7 +136,7 @@ namespace Positions
 				PositionStore.BeginUpdate();
 				try
 				{
-					foreach (TableRow item2 in PositionStore.Items)
+					foreach (TableRow item2 in PositionStore.Rows)
 					{
 						OrderTableModel item = item2.Tag as OrderTableModel;
 						if (item != null)
@@ -244,7 +244,7 @@ namespace Positions
 						int num = this.CountSingleOrders(pathr2_1, out itemModifyMessage);
 						// When CountSingleOrders returns zero or less, the button takes the Value
 						// of a failure result and is never asked about conversion to market.
-						this.toolBarButton11.Enabled = num <= 0 ? ValidationResult.Create("Unable to modify order opened through MAM panel").Value : AccountFilterEvaluator.CheckOrdersExecuteAtMarket(pathr2_1.ToArray()).Value;
+						this.toolBarButton11.Enabled = num <= 0 ? ValidationResult.Create("Unable to modify order opened through MAM panel").TradingAllowed : AccountFilterEvaluator.CheckOrdersExecuteAtMarket(pathr2_1.ToArray()).Value;
 						string str1 = path2_2.GetInstrument()?.DisplayName ?? "";
 						// The button label gets the first selected order's instrument name; with
 						// no instrument it ends with a trailing space. The else branch puts back
@@ -259,7 +259,7 @@ namespace Positions
 				}
 				// The seven bulk cancel buttons are all disabled when the grid is empty or the
 				// session lacks the trading function, whatever the selection is.
-				if (PositionStore.Items.Count == 0 || !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING"))
+				if (PositionStore.Rows.Count == 0 || !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING"))
 				{
 					// Buttons 8 to 11 are not reset here; they keep whatever the selection branch
 					// above set.

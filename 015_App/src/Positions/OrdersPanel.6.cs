@@ -542,7 +542,7 @@ namespace Positions
         {
             // Population is skipped until the panel is in the StaticData state and account data
             // has finished initializing.
-            if (Status != PanelState.StaticData)
+            if (m_panelMode != PanelState.StaticData)
             {
                 return;
             }

@@ -206,7 +206,7 @@ namespace Positions
         /// </summary>
         public override async void populate()
         {
-            if (Status != FormActivation.PanelState.ACTIVATED)
+            if (m_panelMode != FormActivation.PanelState.ACTIVATED)
             {
                 return;
             }

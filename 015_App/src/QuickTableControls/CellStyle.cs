@@ -234,19 +234,6 @@ namespace QuickTableControls
             set { if (value) Kind = 51; }
         }
 
-        // The portfolio groups panel's names: the kind, and the remove button's image and hover image.
-        public int type
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
-        public int Type
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
         public int Decimals
         {
             get { return DecimalPlaces; }

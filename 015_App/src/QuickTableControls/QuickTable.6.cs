@@ -821,7 +821,7 @@ namespace QuickTableControls
 
             if (isCommon)
             {
-                root.SetAttribute("SortIndex", this.sortIndex.ToString());
+                root.SetAttribute("SortIndex", this.SortColumnIndex.ToString());
                 root.SetAttribute("GroupIndex", this.scrollDirection.ToString());
                 root.SetAttribute("SortOrder", this.SortAscending.ToString());
             }
@@ -966,7 +966,7 @@ namespace QuickTableControls
 
                 root.AppendChild(fontElement);
 
-                root.SetAttribute("SortIndex", this.sortIndex.ToString());
+                root.SetAttribute("SortIndex", this.SortColumnIndex.ToString());
                 root.SetAttribute("GroupIndex", this.scrollDirection.ToString());
                 root.SetAttribute("SortOrder", this.SortAscending.ToString());
 
@@ -1031,7 +1031,7 @@ namespace QuickTableControls
                     XmlAttribute attribute;
                     if ((attribute = (XmlAttribute)element.Attributes.GetNamedItem("SortIndex")) != null)
                     {
-                        this.sortIndex = int.Parse(attribute.Value);
+                        this.SortColumnIndex = int.Parse(attribute.Value);
                     }
 
                     if ((attribute = (XmlAttribute)element.Attributes.GetNamedItem("GroupIndex")) != null)
@@ -1051,9 +1051,9 @@ namespace QuickTableControls
 
                     // A sort index beyond the loaded columns is reset to -1, so a layout saved
                     // with more columns does not point past the list.
-                    if (this.sortIndex >= this.tableColumns.Count)
+                    if (this.SortColumnIndex >= this.tableColumns.Count)
                     {
-                        this.sortIndex = -1;
+                        this.SortColumnIndex = -1;
                     }
 
                     this.CollectUpdateColumns();

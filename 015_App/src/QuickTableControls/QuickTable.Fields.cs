@@ -103,7 +103,6 @@ namespace QuickTableControls
         private ContextMenuStrip columnsMenu { get { return columnMenu; } }
         private ColumnMonitor columnMonitor;
         private int clientHeight;
-        private int sortIndex { get { return SortColumnIndex; } set { SortColumnIndex = value; } }
         private StringFormat rightFormat;
         private List<IDisposable> pendingDisposables;
         private QuickTableMode mode;

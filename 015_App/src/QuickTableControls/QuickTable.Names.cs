@@ -329,12 +329,6 @@ namespace QuickTableControls
             }
         }
 
-        /// <summary>The rows in the table's order.</summary>
-        public List<TableRow> Items
-        {
-            get { return Rows; }
-        }
-
         /// <summary>The rows in the order they were added (by item id), as a list taken when read (the positions
         /// panel counts and indexes it).</summary>
         public List<TableRow> UnorderedRows

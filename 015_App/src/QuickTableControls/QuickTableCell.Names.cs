@@ -31,11 +31,6 @@ namespace QuickTableControls
             set { isEnabledGetter = value; }
         }
 
-        public System.Drawing.Rectangle Rectangle
-        {
-            get { return Bounds; }
-        }
-
         public CellButton CellButtons
         {
             get { return ExistingButton; }
@@ -73,14 +68,6 @@ namespace QuickTableControls
         {
             get { return Text; }
             set { Text = value; }
-        }
-
-        /// <summary>The cell's own editor settings (a CellStyle: kind, digits, step) under the name the account
-        /// operations grid gives them (= Style).</summary>
-        public CellStyle Editor
-        {
-            get { return Style; }
-            set { Style = value; }
         }
 
         /// <summary>A check box cell's state: its value (a check box cell holds a bool, which a click inverts).</summary>

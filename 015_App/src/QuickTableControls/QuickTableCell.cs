@@ -58,13 +58,6 @@ namespace QuickTableControls
         /// <summary>How the cell is edited and drawn (button, check box, combo ...); null for plain text.</summary>
         public CellStyle Style { get; set; }
 
-        // The lower-case names of the performance table's cell painter.
-        public string text
-        {
-            get { return Text; }
-            set { Text = value; }
-        }
-
         /// <summary>Why the cell's action may not be used (e.g. an order the user may not place).</summary>
         public object Restriction { get; set; }
 

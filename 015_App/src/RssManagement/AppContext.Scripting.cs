@@ -242,7 +242,7 @@ namespace RssManagement
 				return null;
 			foreach (DockPanel ws in MainWindow.Docking.Workspaces)
 			{
-				if (ws.Items.Contains(editor))
+				if (ws.PanelList.Contains(editor))
 					return MainWindow.Docking.FindTabItem(ws);
 			}
 			return null;

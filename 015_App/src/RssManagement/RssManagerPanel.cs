@@ -148,28 +148,28 @@ namespace RssManagement
             // clicks, which reach the handlers above.
             row.Cells[active_column, true].Style = new CellStyle
             {
-                Type = CellDisplayType.ClickableCheckBox    
+                Kind = CellDisplayType.ClickableCheckBox    
             };
             row.Cells[active_column, true].IsEnabled = false;
 
             const int name_column = 1;
             row.Cells[name_column, true].Style = new CellStyle
             {
-                Type = CellDisplayType.TextBox  
+                Kind = CellDisplayType.TextBox  
             };
             row.Cells[name_column, true].IsEnabled = false;
 
             const int url_type_column = 2;
             row.Cells[url_type_column, true].Style = new CellStyle
             {
-                Type = CellDisplayType.TextBox
+                Kind = CellDisplayType.TextBox
             };
             row.Cells[url_type_column, true].IsEnabled = false;
 
             const int clear_column = 3;
             row.Cells[clear_column, true].Style = new CellStyle
             {
-                Type = CellDisplayType.Image,
+                Kind = CellDisplayType.Image,
                 Image = _removeButtonDefault,
                 HoverImage = _removeButtonHover
             };

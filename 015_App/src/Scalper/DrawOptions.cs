@@ -9,11 +9,5 @@ namespace Scalper
 	internal class DrawOptions
 	{
 		public ToolDrawStyle DrawStyle { get; set; }
-
-		public ToolDrawStyle State
-		{
-			get { return DrawStyle; }
-			set { DrawStyle = value; }
-		}
 	}
 }

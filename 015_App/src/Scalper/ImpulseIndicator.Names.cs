@@ -11,9 +11,7 @@ namespace Scalper
     public partial class ImpulseIndicator
     {
         public bool Enabled { get { return isEnabled; } set { isEnabled = value; } }
-        public Instrument Symbol { get { return DataSource; } set { DataSource = value; } }
         public double MaxVolumeSize { get { return maxVolume; } set { maxVolume = value; } }
-        public ImpulseIndicatorType Mode { get { return indicatorType; } set { indicatorType = value; } }
         public ImpulseIndicatorType mode { get { return indicatorType; } set { indicatorType = value; } }
         public long timeInterval { get { return resetIntervalMs; } set { resetIntervalMs = value; } }
         public int BarHeight { get { return heightPercent; } set { heightPercent = value; } }

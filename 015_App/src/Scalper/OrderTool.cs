@@ -133,14 +133,14 @@ namespace Scalper
 				new Rectangle(iconRect.X + 1, iconRect.Y + (iconRect.Height - BaseTradingTool.orderImage.Height) / 2, BaseTradingTool.orderImage.Width,
 					BaseTradingTool.orderImage.Height));
 			Rectangle textRectangle = new Rectangle(iconRect.X + 15, iconRect.Y, iconRect.Width - 17, iconRect.Height);
-			gr.DrawString(OrderTypeString, TradingRenderer.Font, AskForeBrush, textRectangle, ForeStringFormat);
+			gr.DrawString(OrderTypeString, TradingRenderer.TextFont, AskForeBrush, textRectangle, ForeStringFormat);
 		}
 		public override void Draw(Graphics gr, Rectangle cellRect, DrawOptions advParam)
 		{
 			// A further 15 pixels are kept for the cancel button when the tool is in a non-default
 			// state. ProcessButtonXClick uses the same 15-pixel strip at the right edge.
 			int infoWidth = cellRect.Width - IconWidth - (State != default ? 15 : 0);
-			int infoTextWidth = (int)Math.Floor(gr.MeasureString(getInfoText(false), TradingRenderer.Font).Width);
+			int infoTextWidth = (int)Math.Floor(gr.MeasureString(getInfoText(false), TradingRenderer.TextFont).Width);
 			// The text is abbreviated when the full text is as wide as the space or wider. For
 			// example, a full text of 80 pixels in a 120-pixel cell with a 42-pixel icon leaves 78
 			// pixels, so it is abbreviated.
@@ -220,7 +220,7 @@ namespace Scalper
 			};
 			IsDragging = true;
 			visualTradingController.VisualTrading(Order, ChartStyles.VisualTradingAction.ModifyPrice,
-				new Resources.VisualTradingArgs {Price = newPrice, OnSuccess = acceptMoveHandler, OnCancel = declineMoveHandler});
+				new Resources.VisualTradingArgs {NewPrice = newPrice, OnSuccess = acceptMoveHandler, OnCancel = declineMoveHandler});
 		}
 		/// <summary>
 		/// Возвращает вложенные отложенные заявки на их исходные цены

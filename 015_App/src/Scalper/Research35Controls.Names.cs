@@ -10,7 +10,6 @@ namespace Scalper
     public partial class TickRenderer
     {
         public bool ShowQuotes { get { return enabled; } set { enabled = value; } }
-        public bool Checked { get { return enabled; } set { enabled = value; } }
         public int QuoteShift { get { return pointSpacing; } set { pointSpacing = value; } }
     }
 

@@ -351,7 +351,7 @@ namespace Scalper
                 // Convert.ToInt32 accepts int, string or bool values. Only 1 turns ticks mode on,
                 // and any other number turns it off. A null value converts to 0, which also turns
                 // it off.
-                this.quoteMode.Checked = (Convert.ToInt32(flag2.GetValue()) == 1);
+                this.quoteMode.ShowQuotes = (Convert.ToInt32(flag2.GetValue()) == 1);
             }
 
             flag2 = PropertyItem.FindProperty(properties, "property.TicksMode.QuoteShift");

@@ -403,7 +403,7 @@ namespace Scalper
 
                 list = "property.Market depth"; valuegroup = "#0#property.LvL 2 view";
 
-                var MDFont = new PropertyItem("panel.scalper.marketDepthChartRender.Font", marketDepthRenderer.Font.Size, 0, list);
+                var MDFont = new PropertyItem("panel.scalper.marketDepthChartRender.Font", marketDepthRenderer.TextFont.Size, 0, list);
                 MDFont.SetMinValue(6);
                 MDFont.SetMaxValue(32);
                 MDFont.SetStep(1);
@@ -725,7 +725,7 @@ namespace Scalper
                             _fltr__filterForeignValues = { "property.BarMaxVolume" + (i + 1).ToString(), "property.Symbol" + (i + 1).ToString() }
                         });
 
-                        var red = impulseIndicators[i].Symbol != null ? impulseIndicators[i].Symbol.InstrumentDescription : null;
+                        var red = impulseIndicators[i].DataSource != null ? impulseIndicators[i].DataSource.InstrumentDescription : null;
                         arrayList1.Add(new PropertyItem("property.Symbol" + (i + 1).ToString(), red, 55, list)
                         {
                             PropertyOrder = 1 + i * 10,
@@ -745,7 +745,7 @@ namespace Scalper
                     }
 
                     valuegroup = "#1#property.Appearence";
-                    var impType = new PropertyItem("property.Mode", (int)impulseIndicators[0].Mode, 185, list)
+                    var impType = new PropertyItem("property.Mode", (int)impulseIndicators[0].mode, 185, list)
                     {
                         PropertyOrder = 40,
                         ParentGroup = valuegroup,
@@ -810,7 +810,7 @@ namespace Scalper
                         overlayVisible.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlayVisible"));
                         arrayList1.Add(overlayVisible);
 
-                        var obj = overlays[i].Symbol != null ? overlays[i].Symbol.InstrumentDescription : null;
+                        var obj = overlays[i].Instrument != null ? overlays[i].Instrument.InstrumentDescription : null;
                         var overlaySymbol = new PropertyItem("property.OverlaySymbol" + (i + 1).ToString(), obj, 55, list)
                         {
                             PropertyOrder = 1 + i * 10,
@@ -835,7 +835,7 @@ namespace Scalper
                         overlayDataType.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlayDataType"));
                         arrayList1.Add(overlayDataType);
 
-                        var overlayStyle = new PropertyItem("property.OverlayStyle" + (i + 1).ToString(), new PenSettings(overlays[i].OverlayColor, overlays[i].LineStyle, overlays[i].LineWidth)
+                        var overlayStyle = new PropertyItem("property.OverlayStyle" + (i + 1).ToString(), new PenSettings(overlays[i].OverlayColor, overlays[i].LineDash, overlays[i].LineWidth)
                         {
                             IsEx = false,
                             Checked = true

@@ -11,8 +11,6 @@ namespace Scalper
     public partial class ScalperOverlayIndicator
     {
         public bool Visible { get { return drawEnabled; } set { drawEnabled = value; } }
-        public TradingInstrument Symbol { get { return Instrument; } set { Instrument = value; } }
-        public int LineStyle { get { return LineDash; } set { LineDash = value; } }
         public int Shift { get { return pointSpacing; } set { pointSpacing = value; } }
         public bool PriceMarkerVisible { get { return showChangeLabel; } set { showChangeLabel = value; } }
         public int RightMarginPercent { get { return rightMarginPercent; } set { rightMarginPercent = value; } }

@@ -43,7 +43,6 @@ namespace Scalper
         public int PositionLinePenWidth { get; set; }
         public int PositionLinePenStyle { get; set; }
         public Color TradingLineColor { get; set; }
-        public Font Font { get { return TextFont; } set { TextFont = value; } }
 
         /// <summary>Whether a level shows the change of its size since the last book (the menu's "size changes").</summary>
         public bool ShowVolumeDelta { get { return showVolumeDelta; } set { showVolumeDelta = value; } }

@@ -226,7 +226,7 @@ namespace Scalper
                 };
                 visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ModifyAttachedStopLoss, new VisualTradingArgs
                 {
-                    Price = newPrice,
+                    NewPrice = newPrice,
                     OnSuccess = handler,
                     OnComplete = @object
                 });
@@ -244,7 +244,7 @@ namespace Scalper
             };
             visualTradingController.VisualTrading(this.parentPosition, this.isStopLimit ? VisualTradingAction.ModifyStopLossLimit : VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
             {
-                Price = newPrice,
+                NewPrice = newPrice,
                 IsTrailingStop = this.IsTrailing,
                 OnSuccess = handler2,
                 OnComplete = @object
@@ -292,7 +292,7 @@ namespace Scalper
                 double price = (this.order == null) ? (this.parentPosition as Order)?.GetStopPrice() ?? double.NaN : this.order.GetPrice();
                 visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
                 {
-                    Price = price,
+                    NewPrice = price,
                     IsTrailingStop = slMode,
                     OnSuccess = @object,
                     OnComplete = object2
@@ -500,7 +500,7 @@ namespace Scalper
             this.isBusy = true;
             visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ModifyStopLimit, new VisualTradingArgs
             {
-                Price = newPrice,
+                NewPrice = newPrice,
                 OnSuccess = @object,
                 OnComplete = object2
             });

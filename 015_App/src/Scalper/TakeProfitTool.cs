@@ -132,7 +132,7 @@ namespace Scalper
                 };
                 visualTradingController.VisualTrading(position, ChartStyles.VisualTradingAction.MoveTakeProfit, new Resources.VisualTradingArgs
                 {
-                    Price = newPrice,
+                    NewPrice = newPrice,
                     OnSuccess = item,
                     OnCancel = lst
                 });
@@ -152,7 +152,7 @@ namespace Scalper
             isPending = true;
             visualTradingController.VisualTrading(position, ChartStyles.VisualTradingAction.PlaceTakeProfit, new Resources.VisualTradingArgs
             {
-                Price = newPrice,
+                NewPrice = newPrice,
                 OnSuccess = lst2,
                 OnCancel = lst
             });

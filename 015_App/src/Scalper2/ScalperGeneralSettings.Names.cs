@@ -16,8 +16,6 @@ namespace Scalper2
 
         public Font PriceFont => textFont;
 
-        public Font Font => textFont;
-
         public SolidBrush HighPriceCellBrush => highBrush;
 
         public SolidBrush HighPriceFontBrush => highFontBrush;

@@ -19,8 +19,6 @@ namespace ScalperRenderers
             set { font = value; }
         }
 
-        public Font Font => font;
-
         // The renderer of the opposite side (scalperRenderer): the control sets it as TotalVolumeRenderer, the tools
         // place and remove their twin tools on it as LinkedRenderer, PairedRenderer and CompanionRenderer.
         public MouseTradingRenderer TotalVolumeRenderer

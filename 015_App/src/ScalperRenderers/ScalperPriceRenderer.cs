@@ -214,20 +214,20 @@ namespace ScalperRenderers
 				{
 					gr.FillRectangle((Brush)Settings.AnimationBrush, rectangle);
 				}
-				gr.DrawString(text2, Settings.Font, brush, rectangle, priceFormat);
+				gr.DrawString(text2, Settings.PriceFont, brush, rectangle, priceFormat);
 				if (!string.IsNullOrEmpty(text))
 				{
 					// The label sits just left of the centred price text. Example: cell 100 wide,
 					// price 40 wide, label 12 wide gives (100-40)/2-12 = 18, which is above 3, so
 					// the label is drawn at x+18 in a box 14 wide.
-					int num2 = (int)gr.MeasureString(text2, Settings.Font).Width;
-					int num3 = (int)gr.MeasureString(text, Settings.Font).Width;
+					int num2 = (int)gr.MeasureString(text2, Settings.PriceFont).Width;
+					int num3 = (int)gr.MeasureString(text, Settings.PriceFont).Width;
 					// If the gap left of the price is 3 pixels or less the label is dropped rather
 					// than overlapping the price.
 					if ((rectangle.Width - num2) / 2 - num3 > 3)
 					{
 						Rectangle layoutRectangle = new Rectangle(rectangle.X + (rectangle.Width - num2) / 2 - num3, rectangle.Y, num3 + 2, rectangle.Height);
-						gr.DrawString(text, Settings.Font, brush, layoutRectangle, labelFormat);
+						gr.DrawString(text, Settings.PriceFont, brush, layoutRectangle, labelFormat);
 					}
 				}
 			}

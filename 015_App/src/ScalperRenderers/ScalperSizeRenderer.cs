@@ -152,7 +152,7 @@ namespace ScalperRenderers
 				}
 				// The text is laid out in the full row rectangle, not in the bar, so it is never
 				// clipped to the bar width.
-				gr.DrawString(text, Settings.Font, brush, layoutRectangle, format);
+				gr.DrawString(text, Settings.PriceFont, brush, layoutRectangle, format);
 			}
 		}
 

@@ -90,7 +90,7 @@ namespace ScalperRenderers
             }
             DrawOptions NoFillState = new DrawOptions
             {
-                State = ToolDrawStyle.DesignTool
+                DrawStyle = ToolDrawStyle.DesignTool
             };
             //нарисовать только себя
             if (draggedTool != null)

@@ -144,7 +144,7 @@ namespace Screens
             // so the check boxes on entries are not read back.
             foreach (FunctionNode item in tree.Nodes)
             {
-                var tag = item.Data as NodeTag;
+                var tag = item.Object as NodeTag;
                 if (tag?.Item != null)
                 {
                     InfoBarItem infoBarItem = tag.Item as InfoBarItem;
@@ -256,7 +256,7 @@ namespace Screens
                 if (ig.IsPossible())
                 {
                     FunctionNode tagNode = new FunctionNode(ig.Text);
-                    tagNode.Data = new NodeTag(0, ig);
+                    tagNode.Object = new NodeTag(0, ig);
                     tagNode.Checked = ig.GetIsVisible();
                     InitializeListViewItem(tagNode);
 
@@ -265,7 +265,7 @@ namespace Screens
                         if (!string.IsNullOrEmpty(ifTitle.GetTitle()))
                         {
                             FunctionNode entryNode = new FunctionNode(ifTitle.GetTitle());
-                            entryNode.Data = new NodeTag(k, ifTitle);
+                            entryNode.Object = new NodeTag(k, ifTitle);
                             InitializeListViewItem(entryNode);
 
                             // An unchecked option still gets a node, but the node is hidden.
@@ -304,7 +304,7 @@ namespace Screens
 
             for (int i = 0; i < nodes.Count; ++i)
             {
-                NodeTag tag = nodes[i].Data as NodeTag;
+                NodeTag tag = nodes[i].Object as NodeTag;
                 if (tag != null)
                 {
                     // SortIndex becomes the node's position among its siblings, for example 0, 1,
@@ -328,7 +328,7 @@ namespace Screens
             if (e.NewParent != null)
                 for (var i = 0; i < e.NewParent.Count; ++i)
                 {
-                    var tag = e.NewParent[i].Data as NodeTag;
+                    var tag = e.NewParent[i].Object as NodeTag;
                     if (tag != null)
                         tag.Item.SortIndex = i;
                 }
@@ -343,7 +343,7 @@ namespace Screens
         {
             // A drop is accepted only when the target has a tag and its group number equals the
             // source's. Everything else, including a drop on empty space, is cancelled.
-            if (e.TargetNode != null && e.TargetNode.Data != null && ((NodeTag)e.TargetNode.Data).GroupIndex == ((NodeTag)e.Source.Data).GroupIndex)
+            if (e.TargetNode != null && e.TargetNode.Object != null && ((NodeTag)e.TargetNode.Object).GroupIndex == ((NodeTag)e.DraggedNode.Object).GroupIndex)
             {
                 e.Cancel = false;
                 return;
@@ -453,7 +453,7 @@ namespace Screens
         {
             for (int i = 0; i < tree.SelectedNodes.Count; ++i)
             {
-                NodeTag tag = tree.SelectedNodes[i].Data as NodeTag;
+                NodeTag tag = tree.SelectedNodes[i].Object as NodeTag;
                 if (tag != null)
                 {
                     InfoBarItem infoBarItem = tag.Item as InfoBarItem;
@@ -610,7 +610,7 @@ namespace Screens
                             PropertyItem itemProperty = new PropertyItem(account.Key, accountsInfoBarView.Contains(account.Key), 4, "property.appearance")
                             {
                                 Group = group.Key,
-                                Index = account.Order
+                                PropertyOrder = account.Order
                             };
                             properties.Add(itemProperty);
                         }
@@ -626,7 +626,7 @@ namespace Screens
                     // the column numbers as their index.
                     PropertyItem symbolsProperty = new PropertyItem("Symbols", instruments, 155, "property.appearance")
                     {
-                        Index = -1,
+                        PropertyOrder = -1,
                         ShowInEndUserMode = true
                     };
                     properties.Add(symbolsProperty);
@@ -644,7 +644,7 @@ namespace Screens
                                 // it as the column id when the box is checked.
                                 PropertyItem columnProperty = new PropertyItem(watchlistItem.GetColumnParams(column).Name, symbolsInfoBar.GetColumns().Contains(column), 4, "property.appearance")
                                 {
-                                    Index = column
+                                    PropertyOrder = column
                                 };
                                 properties.Add(columnProperty);
                             }
@@ -671,7 +671,7 @@ namespace Screens
                         // Every type-4 property that is true counts as a selected column. Its
                         // Index is the column number set in GetProperties.
                         if (property.GetPropertyType() == 4 && (bool)property.GetValue())
-                            columns.Add(property.Index);
+                            columns.Add(property.PropertyOrder);
                     }
 
                     PropertyItem symbolsProperty = PropertyItem.Find(properties, "Symbols");

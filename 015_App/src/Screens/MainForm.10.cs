@@ -196,7 +196,7 @@ namespace Screens
         {
             foreach (TalnoNor.Workspaces.Workspace workspace in dockManager.Workspaces)
             {
-                if (workspace.Items.Contains(editor))
+                if (workspace.PanelList.Contains(editor))
                 {
                     dockManager.ActiveWorkspace = workspace;
                     break;

@@ -201,7 +201,7 @@ namespace SymbolLookup
                                         strikeInstrumet.ForwardBaseInstrument.Description,
                                         baseExchanges);
                                     parent.BaseName = baseName;
-                                    parent.Data = strikeInstrumet.SourceName;
+                                    parent.Tag = strikeInstrumet.SourceName;
                                     parent.FlagImage = flag;
                                     parent.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(basCountryId, InstrumentImageSize.Small);
                                 }
@@ -232,7 +232,7 @@ namespace SymbolLookup
 
                                 item = new InstrumentTreeNode(strikeInstrumet.DisplayName, strikeInstrumet.Description, strikeInstrumet.TradingExchange)
                                 {
-                                    Data = strikeInstrumet
+                                    Tag = strikeInstrumet
                                 };
                                 item.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(strikeInstrumet.CountryId, InstrumentImageSize.Small);
                                 expParent.Childs.Add(item);
@@ -250,7 +250,7 @@ namespace SymbolLookup
 
                                 // The root's Data holds the last strike node added, which lets
                                 // findParenNode reach a real option instrument through the root.
-                                parent.Data = item;
+                                parent.Tag = item;
                             }
                             else
                             {
@@ -260,13 +260,13 @@ namespace SymbolLookup
                                     item = new InstrumentTreeNode(displayName, description, exchanges);
                                     item.FlagImage = flag;
                                     item.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(basCountryId, InstrumentImageSize.Small);
-                                    item.Data = strikeInstrumet;
+                                    item.Tag = strikeInstrumet;
                                     parent.Childs.Add(item);
 
                                     // In option-master mode the root is relabelled with the source
                                     // name of the futures base instrument.
                                     parent.DisplayName = strikeInstrumet.ForwardBaseInstrument.SourceName;
-                                    parent.Data = item;
+                                    parent.Tag = item;
                                 }
                                 else
                                 {
@@ -276,7 +276,7 @@ namespace SymbolLookup
                                     parent.DisplayName = displayName;
                                     parent.Description = description;
                                     parent.Exchange = exchanges;
-                                    parent.Data = strikeInstrumet;
+                                    parent.Tag = strikeInstrumet;
                                 }
                             }
                         }
@@ -285,7 +285,7 @@ namespace SymbolLookup
                             item = new InstrumentTreeNode(displayName, description, exchanges);
                             item.FlagImage = flag;
                             item.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(populateList[i].CountryId, InstrumentImageSize.Small);
-                            item.Data = populateList[i];
+                            item.Tag = populateList[i];
                             instrumentTree.RootNodes.Add(item);
                         }
                     }
@@ -369,9 +369,9 @@ namespace SymbolLookup
             {
                 // Only roots whose Data is a strike node are compared, because option roots store
                 // their last strike node in Data.
-                if (n.Data is InstrumentTreeNode parent)
+                if (n.Tag is InstrumentTreeNode parent)
                 {
-                    GAIB parentData = parent.Data as GAIB;
+                    GAIB parentData = parent.Tag as GAIB;
                     if (parentData?.ForwardBaseInstrument != null &&
                         parentData.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS &&
                         parentData.ForwardBaseInstrument.TradableId == strikeInstrument.ForwardBaseInstrument.TradableId &&
@@ -393,11 +393,11 @@ namespace SymbolLookup
             {
                 if (n.DisplayName == baseInstrumentName)
                 {
-                    InstrumentTreeNode parent = n.Data as InstrumentTreeNode;
+                    InstrumentTreeNode parent = n.Tag as InstrumentTreeNode;
 
                     if (parent != null)
                     {
-                        GAIB parentData = parent.Data as GAIB;
+                        GAIB parentData = parent.Tag as GAIB;
                         if (parentData != null && parentData.TradingExchange == instrument.TradingExchange &&
                             parentData.InstrType == instrument.InstrType &&
                             parentData.getInstrumentGroupName() == instrument.getInstrumentGroupName())
@@ -414,10 +414,10 @@ namespace SymbolLookup
             {
                 if (n.HasChildren)
                 {
-                    InstrumentTreeNode parent = n.Data as InstrumentTreeNode;
+                    InstrumentTreeNode parent = n.Tag as InstrumentTreeNode;
                     if (parent != null)
                     {
-                        GAIB parentData = parent.Data as GAIB;
+                        GAIB parentData = parent.Tag as GAIB;
                         if (parentData != null && parentData.isFutureSymbol())
                         {
                             // Roots grouping options on a futures base are forced unchecked after

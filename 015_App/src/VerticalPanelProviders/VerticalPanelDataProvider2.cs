@@ -129,7 +129,7 @@ namespace VerticalPanelProviders
             for (int i = 0; i < this.VisibleItems.Count; i++)
             {
                 // Values are fetched again for each visible item without rebuilding the list.
-                this.VisibleItems[i].ItemValue = this.GetItemValue(this.VisibleItems[i].Id, this, this.Settings);
+                this.VisibleItems[i].ItemValue = this.GetItemValue(this.VisibleItems[i].ValueId, this, this.Settings);
             }
         }
 

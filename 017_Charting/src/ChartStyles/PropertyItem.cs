@@ -142,7 +142,6 @@ namespace ChartStyles
         public void SetLabel(string text) { Caption = text; }
         public void __n65c267927cd92d4decd92b62(string text) { Caption = text; }
         public string LabelText { get { return Caption; } set { Caption = value; } }
-        public string header { get { return Caption; } set { Caption = value; } }
 
         public void SetDescription(string text) { Description = text; }
         public void setDescription(string text) { Description = text; }
@@ -215,7 +214,6 @@ namespace ChartStyles
         /// <summary>The text the settings form shows for the value instead of the value itself (empty: nothing).</summary>
         public string DisplayValue { get; set; }
         public void SetDisplayValue(string text) { DisplayValue = text; }
-        public int Index { get { return SortIndex; } set { SortIndex = value; } }
         public string GroupKey { get; set; }
         public string FormattedCategory { get; set; }
 
@@ -234,8 +232,6 @@ namespace ChartStyles
             }
         }
         private PropertyEditorKind editorKind;
-        /// <summary>The back tester's name for EditorKind.</summary>
-        public PropertyEditorKind Editor { get { return EditorKind; } set { EditorKind = value; } }
 
         /// <summary>
         /// The back tester's name for the dependency callback (DynProperty.ApplyDependencies calls it

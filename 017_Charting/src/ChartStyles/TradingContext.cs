@@ -9,15 +9,11 @@ namespace ChartStyles
     public class TradingContext
     {
         public double NewPrice { get; set; }
-        public double Price { get => NewPrice; set => NewPrice = value; }
 
         public Charting.QuickOrderTicket QuickTradeConfig { get; set; }
 
         /// <summary>The order the panel's order entry places or fills in (a prepared bracket order, a quick trade).</summary>
         public Instruments2.OrderParameters Order { get; set; }
-
-        /// <summary>The order entry's name of the price (NewPrice).</summary>
-        public double Value { get => NewPrice; set => NewPrice = value; }
 
         /// <summary>The orders or positions a group request acts on (close these positions, cancel these orders).</summary>
         public System.Collections.IEnumerable Items { get; set; }

@@ -234,7 +234,7 @@ namespace Charting
                 var str = "";
                 // In percent or points mode the raw value is turned back into that unit so it
                 // lines up with the scale.
-                switch (window.IsMainWindow && window.Owner.Settings.Prefs != null ? window.Owner.Settings.Prefs.mode : DataMode.DEFAULT)
+                switch (window.IsMainWindow && window.Owner.Settings.Prefs != null ? window.Owner.Settings.Prefs.ScaleType : DataMode.DEFAULT)
                 {
                     case DataMode.PERCENTS:
                         val = window.Owner.Settings.Prefs.RelativeScale.ConvertBack(val);
@@ -248,7 +248,7 @@ namespace Charting
                 {
                     if (string.IsNullOrEmpty(str))
                     {
-                        str = FormatPlateText(val, p, s.Scale.mode, window.ScaleRenderer);
+                        str = FormatPlateText(val, p, s.Scale.ScaleType, window.ScaleRenderer);
                     }
                     p.Markers.Add(new ChartDrawItem(MarkerKind.LeftPlate, val, new SolidBrush(Color.FromArgb(color)), str, null, null, null, -1));
                 }

@@ -684,7 +684,7 @@ namespace Charting
                 }
                 // The series' last bar (the newest bar of its store; Index is the bar's source
                 // index) is among the drawn bars: its dot is then drawn as the live one.
-                else if (!isLastBarVisible && cashItemSeries.CashItem != null && priceData[i].Index == cashItemSeries.CashItem.Count - 1)
+                else if (!isLastBarVisible && cashItemSeries.CashItem != null && priceData[i].SourceIndex == cashItemSeries.CashItem.Count - 1)
                 {
                     isLastBarVisible = true;
                 }

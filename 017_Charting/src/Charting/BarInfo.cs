@@ -45,16 +45,8 @@ namespace Charting
         public bool IsDayHigh { get; set; }
         public bool IsDayLow { get; set; }
         public PeriodType Separator { get; set; }
-
-        #endregion
-
-        #region other names
-
-        /// <summary>
-        /// The names other parts read the same values under.
-        /// </summary>
-        public int Index => SourceIndex;
-        public int Id => SourceIndex;
+#endregion
+#region other names
         public DateTime eev => new DateTime(OpenTime);
         public DateTime eew => new DateTime(CloseTime);
         public bool AfterSession => !IsMainSession;

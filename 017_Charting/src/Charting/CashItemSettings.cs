@@ -105,8 +105,6 @@ namespace Charting
         public DataMode ScaleType { get; set; }
 
         public DataMode SeriesDataType { get; set; }
-        public DataMode Mode { get => ScaleType; set => ScaleType = value; }
-        public DataMode mode { get => ScaleType; set => ScaleType = value; }
         public RelativeCalcType RelativeCalculation { get; set; }
 
         /// <summary>
@@ -143,7 +141,6 @@ namespace Charting
         /// </summary>
         public CashItemSettings Prefs => this;
         public CashItemSettings Scaling => this;
-        public PercentConverter Ticks => RelativeScale;
 
         /// <summary>
         /// The chart's performance mode (fewer buttons and labels on the trading lines): off unless

@@ -106,7 +106,7 @@ namespace Charting
 
             // The series scale mode is used only when the window uses series scaling and the
             // series has scale info; otherwise prices map straight to the first value.
-            var chartType = ww.UseSeriesScale && cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.Mode : DataMode.strgBarPriceTypeFirstValue;
+            var chartType = ww.UseSeriesScale && cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
 
             // On the first pass only the base points are converted; additional points are
             // converted after the subclass recomputes them in UpdateAdditionalPoints.
@@ -156,7 +156,7 @@ namespace Charting
             // checking it first.
             if (pointNo < 0 || pointNo >= drawingTool.Points.Length) return;
 
-            var chartType = ww.UseSeriesScale && cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.Mode : DataMode.strgBarPriceTypeFirstValue;
+            var chartType = ww.UseSeriesScale && cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
 
             var x = ww.Axes.XToTime(newX);
             var y = ww.Axes.YToPrice(newY);
@@ -763,7 +763,7 @@ namespace Charting
                 {
                     // Unlike UpdateScreenPointsALL, this ignores ww.UseSeriesScale and uses the
                     // series scale whenever scale info is present.
-                    var scaleMode = cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.Mode : DataMode.strgBarPriceTypeFirstValue;
+                    var scaleMode = cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
                     var points = drawingTool.ClonePoints();
 
                     for (var i = 0; i < points.Length; i++)

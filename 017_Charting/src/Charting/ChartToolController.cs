@@ -144,7 +144,7 @@ namespace Charting
                 switch (scaleType)
                 {
                     case DataMode.Percentage:
-                        priceScreen = chart.SeriesSettings.Ticks.FromScale(priceScreen);
+                        priceScreen = chart.SeriesSettings.RelativeScale.FromScale(priceScreen);
                         break;
                     case DataMode.Logarithmic:
                         priceScreen = chart.SeriesSettings.LogScale.FromScale(priceScreen);

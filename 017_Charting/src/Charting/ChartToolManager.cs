@@ -1104,7 +1104,7 @@ namespace Charting
                 // The scaler returns a linear price, but stored points are in the data mode of the
                 // chart, so the price is converted back with the matching converter. With any
                 // other mode the value stays 0.
-                switch (settings.Mode)
+                switch (settings.ScaleType)
                 {
                     case DataMode.Linear:
                         value = price;

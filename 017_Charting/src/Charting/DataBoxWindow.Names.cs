@@ -91,9 +91,6 @@ namespace Charting
         {
             /// <summary>The font of the row (the box sets it on a theme change).</summary>
             public Font Font { get; set; }
-            /// <summary>The row's value text, and its caption.</summary>
-            public string Text { get { return Value; } set { Value = value; } }
-            public string value { get { return Value; } set { Value = value; } }
         }
 
         protected partial class MultiLineItem

@@ -34,12 +34,10 @@ namespace Charting
         public Font LabelFont => Font;
         public Dictionary<RenderKey, DrawMode> RenderOptions => Properties;
         public List<ChartDrawItem> Markers => Labels;
-        public List<ChartDrawItem> volumeData => Labels;
         public Point MousePoint => MouseLocation;
         /// <summary>The series renderer the drawing is for (the indicators renderer points a copy at each overlay's).</summary>
         public AdvancedChartRenderer Series { get { return SeriesRenderer; } set { SeriesRenderer = value; } }
         public AdvancedChartControl ChartInfo => Chart;
-        public AdvancedChartRenderer Source => SeriesRenderer;
         public CashItemSettings Settings => SeriesRenderer?.Settings;
 
         /// <summary>

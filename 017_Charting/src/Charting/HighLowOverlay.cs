@@ -188,7 +188,7 @@ namespace Charting {
         private void ConvertPrice(ChartSeries2 cashItemSeries, ref double price, out string priceStr) {
             // Converts a raw price into the chart's current axis mode. An unknown mode leaves the
             // price unchanged and yields an empty string.
-            switch (this.chart.Settings.Mode) {
+            switch (this.chart.Settings.ScaleType) {
                 case DataMode.Price: {
                     // 不进行转换
                     price = Math.Round(price, this.chart.CurrentInstrument.getPrecision());
@@ -458,7 +458,7 @@ namespace Charting {
             // In Basis mode the label shows the reverted real price. Reference types get no
             // caption here, since DrawReferenceLine adds its own.
             string text = this.chart.CurrentInstrument.formatPrice(price, true);
-            if (this.chart.Settings.Mode == DataMode.Basis) {
+            if (this.chart.Settings.ScaleType == DataMode.Basis) {
                 text = this.chart.CurrentInstrument.formatPrice(cashItemSeries.ScaleInfo.LogScale.Revert(price), true);
             }
             switch (type) {
@@ -684,7 +684,7 @@ namespace Charting {
         public override bool FindMinMax(out double min, out double max, ChartWindow window) {
             // Returns the renderer's price range in the current axis units. It always reports
             // success, even when the range is the -1 or NaN sentinel.
-            switch (this.chart.Settings.Mode) {
+            switch (this.chart.Settings.ScaleType) {
                 case DataMode.Price: {
                     min = this.chart.Renderer.MinPrice;
                     max = this.chart.Renderer.MaxPrice;

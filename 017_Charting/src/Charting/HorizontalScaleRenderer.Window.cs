@@ -4,7 +4,5 @@ namespace Charting
     {
         /// <summary>The window whose time axis the scale shows and zooms (drag and wheel); null: none is zoomed.</summary>
         public ChartWindow TargetWindow { get; set; }
-        /// <summary>The scale's colours and font (as VerticalScaleRenderer's).</summary>
-        protected ChartScaleSettings Style => Settings;
     }
 }

@@ -22,7 +22,7 @@ namespace Charting
             int L = Rectangle.X;
             // The width passed in is ignored; the gap comes from the wider of the two end labels,
             // times 3.5 in integer maths.
-            width = Math.Max(TextRenderer.MeasureText(FormatValue(minV, AxisKind.Price), Style.Font).Width, TextRenderer.MeasureText(FormatValue(maxV, AxisKind.Price), Style.Font).Width);
+            width = Math.Max(TextRenderer.MeasureText(FormatValue(minV, AxisKind.Price), Settings.Font).Width, TextRenderer.MeasureText(FormatValue(maxV, AxisKind.Price), Settings.Font).Width);
             double step = CalcStep(maxV, minV, R, L, (width * 7 / 2));
             double startLine = NormalizeValue(step, minV);
             List<double> values = new List<double>();
@@ -45,8 +45,8 @@ namespace Charting
             var clientRect = Rectangle;
             var windowClientRect = window.ClientRectangle;
 
-            gr.FillRectangle(Style.BackgroundBrush, clientRect);
-            gr.DrawLine(Style.AxisPen, windowClientRect.X - window.LeftScaleWidth, clientRect.Y, windowClientRect.Right, clientRect.Y);
+            gr.FillRectangle(Settings.BackgroundBrush, clientRect);
+            gr.DrawLine(Settings.AxisPen, windowClientRect.X - window.LeftScaleWidth, clientRect.Y, windowClientRect.Right, clientRect.Y);
 
             // A null series still goes on to draw the labels; only an empty one stops here.
             if (Series != null && Series.Count == 0)
@@ -77,7 +77,7 @@ namespace Charting
 
                         string str = FormatValue(mXValue, AxisKind.Time);
 
-                        float strWth = gr.MeasureString(str, Style.Font).Width;
+                        float strWth = gr.MeasureString(str, Settings.Font).Width;
 
                         double fx = mXPos - strWth / 2;
                         // A label is drawn only when it starts to the right of where the last one
@@ -86,7 +86,7 @@ namespace Charting
                         {
                             if ((fx >= windowClientRect.Left - window.LeftScaleWidth && fx + strWth <= windowClientRect.Right + strWth) || _drawAllLabels)
                             {
-                                gr.DrawString(str, Style.Font, Style.TextBrush, (float)fx, clientRect.Y + 4);
+                                gr.DrawString(str, Settings.Font, Settings.TextBrush, (float)fx, clientRect.Y + 4);
                                 mLastXPos = mXPos + strWth;
                                 fl = true;
                             }
@@ -96,11 +96,11 @@ namespace Charting
                         // was drawn; otherwise they are drawn at every step point.
                         if ((_firstVertical && fl) || !_firstVertical)
                         {
-                            if (Style.ShowGrid)
+                            if (Settings.ShowGrid)
                             {
-                                gr.DrawLine(Style.GridPen, (float)mXPos, windowClientRect.Y, (float)mXPos, windowClientRect.Y + windowClientRect.Height);
+                                gr.DrawLine(Settings.GridPen, (float)mXPos, windowClientRect.Y, (float)mXPos, windowClientRect.Y + windowClientRect.Height);
                             }
-                            gr.DrawLine(Style.AxisPen, (float)mXPos, clientRect.Y, (float)mXPos, clientRect.Y + 3);
+                            gr.DrawLine(Settings.AxisPen, (float)mXPos, clientRect.Y, (float)mXPos, clientRect.Y + 3);
                         }
 
                     }

@@ -691,7 +691,7 @@ namespace Charting
                     double nPriceLine = priceTp;
 
                     DataMode scaleMode = window.ToolManager.Chart.Settings != null
-                        ? (DataMode)window.ToolManager.Chart.Settings.Mode : DataMode.Linear;
+                        ? (DataMode)window.ToolManager.Chart.Settings.ScaleType : DataMode.Linear;
 
                     // Axis labels are placed in scaled coordinates, so each price goes through the
                     // chart's log or inverse-log transform. A -1 placeholder is left as is and not
@@ -887,7 +887,7 @@ namespace Charting
             isNewPosOutOfGraph = false;
             double newP = 0;
             DataMode dataType = cashItemSeries?.Scaling != null ?
-                  (DataMode)cashItemSeries.Scaling.Mode : DataMode.Linear;
+                  (DataMode)cashItemSeries.Scaling.ScaleType : DataMode.Linear;
             switch (dataType)
             {
                 case DataMode.Linear:

@@ -35,7 +35,7 @@ namespace Charting
 
             // With no series or transformation, prices are plotted as they are; otherwise they
             // pass through the chosen phantom-value calculator.
-            ScaleMode phantomFrontend = cashItemSeries?.Transformation != null ? cashItemSeries.Transformation.Mode : ScaleMode.WITHOUT_TRANSFORMATION;
+            ScaleMode phantomFrontend = cashItemSeries?.Transformation != null ? cashItemSeries.Transformation.ScaleType : ScaleMode.WITHOUT_TRANSFORMATION;
 
             List<PointF> currentPoints = new List<PointF>();
 

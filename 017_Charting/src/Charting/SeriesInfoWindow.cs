@@ -73,7 +73,7 @@ namespace Charting
                     var chartInfoSample = new InfoWindowItem
                     {
                         Label = item.Asset?.DisplayName ?? Localization2.Translate("general.N_A"),
-                        value = AssetReturnsRenderer.FormatPercent(item.Return),
+                        Value = AssetReturnsRenderer.FormatPercent(item.Return),
                         Font = AppContext2.GetInstance().GetAppearance().GetAppFont()
                     };
                     // The Instrument can be null here, but Dictionary.TryGetValue throws on a null
@@ -106,7 +106,7 @@ namespace Charting
             // the text follows each instrument's legend colour.
             using (SolidBrush blackShadowBrush = new SolidBrush(Utils.ToGrayscale(item.valueForeground.Color, true)))
             {
-                gr.DrawString(item.value, item.Font, blackShadowBrush, valueRect, valueStringFormat);
+                gr.DrawString(item.Value, item.Font, blackShadowBrush, valueRect, valueStringFormat);
             }
 
             curX += item.ValueWidth;

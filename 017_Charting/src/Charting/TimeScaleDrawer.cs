@@ -84,7 +84,7 @@ namespace Charting {
                 DateTime startTime = bars[j].eev;
                 DateTime endTime = bars[j].eew;
                 bool isBoundary = bar.Separator != PeriodType.Intraday;
-                int x = (int) Math.Floor(window.PointsConverter.BarIndexToPixel(bar.Index)) - this.ScaleRegion.X;
+                int x = (int) Math.Floor(window.PointsConverter.BarIndexToPixel(bar.SourceIndex)) - this.ScaleRegion.X;
                 // Too close to the previous label: normally skipped, but a higher boundary (e.g. a
                 // month after a day) replaces the label just placed at lastX, so coarser periods
                 // win crowding.

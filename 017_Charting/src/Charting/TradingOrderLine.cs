@@ -92,7 +92,7 @@ namespace Charting
                 {
                     // With no scale info the mode falls back to 0, taken as DataMode.Value. Log
                     // and Para prices must go through Forward before PriceToY.
-                    switch ((DataMode)(window.ToolManager.Chart.Settings != null ? (int)window.ToolManager.Chart.Settings.Mode : 0))
+                    switch ((DataMode)(window.ToolManager.Chart.Settings != null ? (int)window.ToolManager.Chart.Settings.ScaleType : 0))
                     {
                         case DataMode.Value:
                             _entryPriceY = (int)Math.Round(window.PriceArea.PriceToY(price), 0);
@@ -348,7 +348,7 @@ namespace Charting
                         ? m_LimitPriceAtMove
                         : PendingLimitPrice != -1 ? PendingLimitPrice : CurrentPrice;
                     var labelText = m_Order.Instrument.formatPrice(labelPrice, true);
-                    switch ((DataMode)(window.ToolManager.Chart.Settings != null ? (int)window.ToolManager.Chart.Settings.Mode : 0))
+                    switch ((DataMode)(window.ToolManager.Chart.Settings != null ? (int)window.ToolManager.Chart.Settings.ScaleType : 0))
                     {
                         case DataMode.Log:
                             labelPrice = window.ToolManager.Chart.Settings.LogScale.Forward(labelPrice);
@@ -418,7 +418,7 @@ namespace Charting
                 // Without scale info on the series the mode is Value; Log/Para price stays 0 when
                 // scale info is missing.
                 var y3 = (DataMode)(cashItemSeries?.ScaleInfo != null
-                    ? (int)cashItemSeries.ScaleInfo.Mode
+                    ? (int)cashItemSeries.ScaleInfo.ScaleType
                     : 0);
                 switch (y3)
                 {
@@ -488,7 +488,7 @@ namespace Charting
             m_LimitPriceAtMove = (double)m_Order.Instrument.RoundPriceToNearestPointSize(m_LimitPriceAtMove);
 
             switch ((DataMode)(window.ToolManager.Chart.Settings != null
-                ? (int)window.ToolManager.Chart.Settings.Mode
+                ? (int)window.ToolManager.Chart.Settings.ScaleType
                 : 0))
             {
                 case DataMode.Value:
@@ -547,7 +547,7 @@ namespace Charting
                         // handles it.
                         m_requestedLimitPrice = num;
                         ((IVisualTradingHost)context).VisualTrading(m_Order, VisualTradingAction.ModifyLimitPrice,
-                            new TradingContext { Price = num, OnCancel = cancelCallback, OnComplete = callback });
+                            new TradingContext { NewPrice = num, OnCancel = cancelCallback, OnComplete = callback });
                     }
                 }
                 else
@@ -641,7 +641,7 @@ namespace Charting
                             // price-only mode, else the parent price.
                             var context = new TradingContext
                             {
-                                Price = m_showOnlyPrice
+                                NewPrice = m_showOnlyPrice
                                     ? CurrentPrice
                                     : ParentOrder.GetPrice()
                             };

@@ -204,25 +204,25 @@ namespace Charting
                     for (int i = items.Count - 1; i >= 0; x -= itemWidth, i--)
                     {
                         // Get the current X shift: the left edge of the bar's slot.
-                        x = window.PointsConverter.BarIndexToPixel(items[i].Index) - itemWidth / 2.0;
+                        x = window.PointsConverter.BarIndexToPixel(items[i].SourceIndex) - itemWidth / 2.0;
                         int curX = (int)x + deltaPixels;
 
                         // Calculate heights
                         nextGraphVolume = items[i].Volume;
-                        ModifyDataBySettingsFilter(ref nextGraphVolume, items[i].Id, curAdvParams.esq, cashSeries);
+                        ModifyDataBySettingsFilter(ref nextGraphVolume, items[i].SourceIndex, curAdvParams.esq, cashSeries);
                         if (i > 0)
                             currentGraphVolume = items[i - 1].Volume;
                         else
-                            currentGraphVolume = items[0].Index > 0 ? cashSeries.GetVolumeValue(items[0].Index - 1) : 0;
+                            currentGraphVolume = items[0].SourceIndex > 0 ? cashSeries.GetVolumeValue(items[0].SourceIndex - 1) : 0;
 
                         int currentGraphVolumeHeight = (int)((wnd.Bottom - Math.Abs(nextGraphVolume) * heightScale));
                         // Filtered after the height has been computed, so only the colouring
                         // comparison uses the filtered predecessor volume.
-                        ModifyDataBySettingsFilter(ref currentGraphVolume, items[i].Id - 1, curAdvParams.esq, cashSeries);
+                        ModifyDataBySettingsFilter(ref currentGraphVolume, items[i].SourceIndex - 1, curAdvParams.esq, cashSeries);
 
                         double ma;
-                        if (drawMovingAverageMarker && items[i].Id != -1 && movingAverageCache.TryGetValue(items[i].Id, out ma) && !double.IsNaN(ma))
-                            movingAverageLine.Add(new Point((int)x + pixelsInLine / 2, (int)(wnd.Bottom - Math.Abs(movingAverageCache[items[i].Id]) * heightScale)));
+                        if (drawMovingAverageMarker && items[i].SourceIndex != -1 && movingAverageCache.TryGetValue(items[i].SourceIndex, out ma) && !double.IsNaN(ma))
+                            movingAverageLine.Add(new Point((int)x + pixelsInLine / 2, (int)(wnd.Bottom - Math.Abs(movingAverageCache[items[i].SourceIndex]) * heightScale)));
 
                         if (this.filterActive)
                         {
@@ -252,7 +252,7 @@ namespace Charting
                         }
                         else
                         {
-                            currentBrush = GetCurrentBrush(items[i].Open, items[i].Close, currentGraphVolume, nextGraphVolume, movingAverageCache.ContainsKey(items[i].Id) ? movingAverageCache[items[i].Id] : -1);
+                            currentBrush = GetCurrentBrush(items[i].Open, items[i].Close, currentGraphVolume, nextGraphVolume, movingAverageCache.ContainsKey(items[i].SourceIndex) ? movingAverageCache[items[i].SourceIndex] : -1);
                             Rectangle curRect = new Rectangle(curX - deltaPixels, currentGraphVolumeHeight, pixelsInLine, wnd.Bottom - currentGraphVolumeHeight);
                             gr.FillRectangle(currentBrush, curRect);
                             DrawVolumeText(gr, curRect, nextGraphVolume, curAdvParams);
@@ -282,7 +282,7 @@ namespace Charting
                                 cashSeries.GetValue(curIndex, 2),
                                 currentGraphVolume, currentVolume, movingAverageCache.ContainsKey(index) ? movingAverageCache[index] : -1);
 
-                            curAdvParams.volumeData.Add(new ChartDrawItem(
+                            curAdvParams.Markers.Add(new ChartDrawItem(
                                 MarkerKind.Volume, -1, currentBrush, volumeText, null, null, null, height));
                         }
                     }
@@ -292,11 +292,11 @@ namespace Charting
                         // Extends the moving-average line one slot beyond each window edge, using
                         // the neighbouring ids, so the clipped line reaches both borders instead
                         // of stopping at the outermost visible bar.
-                        int lastId = items[items.Count - 1].Id;
+                        int lastId = items[items.Count - 1].SourceIndex;
                         double lastMovingAverage;
                         if (lastId != -1 && movingAverageCache.TryGetValue(lastId + 1, out lastMovingAverage) && !double.IsNaN(lastMovingAverage))
                             movingAverageLine.Insert(0, new Point(wnd.Right + itemWidth + pixelsInLine / 2, (int)(wnd.Bottom - Math.Abs(lastMovingAverage) * heightScale)));
-                        int firstId = items[0].Id;
+                        int firstId = items[0].SourceIndex;
                         double firstMovingAverage;
                         if (firstId != -1 && movingAverageCache.TryGetValue(firstId - 1, out firstMovingAverage) && !double.IsNaN(firstMovingAverage))
                             movingAverageLine.Add(new Point(wnd.Left - itemWidth + pixelsInLine / 2, (int)(wnd.Bottom - Math.Abs(firstMovingAverage) * heightScale)));

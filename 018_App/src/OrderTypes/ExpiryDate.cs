@@ -19,9 +19,6 @@ namespace OrderTypes
 
         public string SeriesGroupName { get; }
 
-        /// <summary>The series' name as the expiry lists show it before the date (= SeriesGroupName, e.g. "Weekly").</summary>
-        public string Name => SeriesGroupName;
-
         public int CompareTo(ExpiryDate other)
         {
             if (other == null)

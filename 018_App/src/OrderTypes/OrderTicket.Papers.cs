@@ -11,9 +11,6 @@ namespace OrderTypes
 	public partial class OrderTicket
 	{
 
-		/// <summary>The stop loss and take profit sent with the order.</summary>
-		public OrderTriggerState Mode { get => BracketSettings; set => BracketSettings = value; }
-
 		/// <summary>
 		/// A paper's cash amount and its permission to trade the instrument outside the trading hours;
 		/// they stay with the staged order (the order message this ticket builds has no field for them).

@@ -32,8 +32,6 @@ namespace OrderTypes
 		/// <summary>The modify panel's names: the connection's data cache (= GetOwnerCache()) and the side (= Operation).</summary>
 		public TradeHistory.DataCache2 Session => GetOwnerCache();
 
-		public int Side => this.Operation;
-
 		/// <summary>The order is flagged for overnight execution; no message carries the flag (null: unknown).</summary>
 		public bool? IsOvernight() => null;
 

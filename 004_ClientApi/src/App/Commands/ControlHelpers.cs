@@ -703,7 +703,7 @@ namespace App.Commands
             {
                 // Cell i is matched to column i by position, and the same visibility and size
                 // rules as the column export are applied so rows and headers stay aligned.
-                if (row.Table.columns[i].IsVisible && row.Cells.GetCell(i, true).Rectangle.Width > 0 && row.Cells.GetCell(i, true).Rectangle.Height > 0)
+                if (row.Table.columns[i].IsVisible && row.Cells.GetCell(i, true).Bounds.Width > 0 && row.Cells.GetCell(i, true).Bounds.Height > 0)
                 {
                     rowData.CellsData.Add(row.Cells.GetCell(i, true).ToCellData());
                 }
@@ -723,7 +723,7 @@ namespace App.Commands
                 Value = GetCellValue(cell),
                 ReadOnly = ((cell.ReadOnlyCondition != null) ? cell.ReadOnlyCondition() : cell.ReadOnly),
                 ToolTip = cell.ToolTip,
-                DisplayRectangle = cell.Rectangle
+                DisplayRectangle = cell.Bounds
             };
         }
 

@@ -229,7 +229,7 @@ namespace App.Alerts
 
                             // Columns outside 2 to 4 get a null editor and a drawn background, so
                             // any earlier editor on them is cleared.
-                            row.Cells[j, true].Editor = img;
+                            row.Cells[j, true].Style = img;
                             row.Cells[j, true].DrawBackground = !withoutBackground;
                         }
                 }
@@ -244,7 +244,7 @@ namespace App.Alerts
                 switch (index)
                 {
                     case 2:
-                        var img = alert.Row.Cells[2, true].Editor;
+                        var img = alert.Row.Cells[2, true].Style;
                         // The icon is swapped at once to the opposite state, matching the command
                         // just sent, before the row is refreshed.
                         if (alert.Alert.State == AlertState.Waiting)

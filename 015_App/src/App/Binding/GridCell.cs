@@ -38,12 +38,6 @@ namespace App.Binding
         /// <summary>The choice's value (what the field's value lists when the choice is ticked).</summary>
         public object Value { get; set; }
 
-        /// <summary>The choice's value as the field's value lists it.</summary>
-        public object Id
-        {
-            get { return Value; }
-        }
-
         public bool Checked { get; set; }
 
         public override CheckState CheckedState

@@ -257,7 +257,7 @@ namespace App.Binding
                     // Each checked row adds its id and a comma. For checked ids 3 and 7 this gives
                     // "3,7," and then "3,7" after the trim. With no checked rows the field gets an
                     // empty string.
-                    checkedIds = string.Concat(checkedIds, cell.Id.ToString(), ",");
+                    checkedIds = string.Concat(checkedIds, cell.Value.ToString(), ",");
                 }
             }
 
@@ -915,7 +915,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.State.GetValue());
+            relation.Field.SetValue(control.PropertyItem.GetValue());
             RaiseRelation(relation);
         }
 

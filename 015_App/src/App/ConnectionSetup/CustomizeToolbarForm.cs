@@ -182,53 +182,53 @@ namespace App.ConnectionSetup
 
 					for (int j = 0; j < all.Count; j++)
 					{
-						if (all[j].Group == groups[i])
+						if (all[j].GroupID == groups[i])
 						{
 							// In standard mode, builder actions, the separator and a fixed set of
 							// workspace and environment commands are hidden. In builder mode only
 							// names containing BUILDER pass. The checks below apply in both modes.
 							if (builderMode == false)
 							{
-								if (all[j].Name == "SEPARATOR") // по умолчанию сепаратор не даем выбирать
+								if (all[j].Id == "SEPARATOR") // по умолчанию сепаратор не даем выбирать
 									continue;
 
 								// Matching ignores case and finds the text anywhere in the name,
 								// so any name with builder in it is hidden from the standard list.
-								if (all[j].Name.ToUpper().Contains("BUILDER"))
+								if (all[j].Id.ToUpper().Contains("BUILDER"))
 								{
 									continue;
 								}
 
-								if (all[j].Name == "WORKSPACE_LOCK")
+								if (all[j].Id == "WORKSPACE_LOCK")
 									continue;
-								if (all[j].Name == "WORKSPACE_RENAME")
+								if (all[j].Id == "WORKSPACE_RENAME")
 									continue;
-								if (all[j].Name == "WORKSPACE_CLOSE")
+								if (all[j].Id == "WORKSPACE_CLOSE")
 									continue;
-								if (all[j].Name == "WORKSPACE_CLOSEALL")
+								if (all[j].Id == "WORKSPACE_CLOSEALL")
 									continue;
-								if (all[j].Name == "WORKSPACE_CLONE")
+								if (all[j].Id == "WORKSPACE_CLONE")
 									continue;
-								if (all[j].Name == "ENVIROMENT_LOCKTRADING")
+								if (all[j].Id == "ENVIROMENT_LOCKTRADING")
 									continue;
-								if (all[j].Name == "ENVIROMENT_SHOW_WORKSPACE_BAR")
+								if (all[j].Id == "ENVIROMENT_SHOW_WORKSPACE_BAR")
 									continue;
-								if (all[j].Name == "ENVIROMENT_SHOW_STATUSBAR")
+								if (all[j].Id == "ENVIROMENT_SHOW_STATUSBAR")
 									continue;
-								if (all[j].Name == "ENVIROMENT_TRADING_PASSWORD")
+								if (all[j].Id == "ENVIROMENT_TRADING_PASSWORD")
 									continue;
-								if (all[j].Name == "ENVIROMENT_PASSWORD")
+								if (all[j].Id == "ENVIROMENT_PASSWORD")
 									continue;
-								if (all[j].Name == "MORE_HOME")
+								if (all[j].Id == "MORE_HOME")
 									continue;
-								if (all[j].Name == "PANELS_NAME_FULL_LOGS_PANEL")
+								if (all[j].Id == "PANELS_NAME_FULL_LOGS_PANEL")
 									continue;
 
 							}
 							else
 							{
 
-								if (all[j].Name.ToUpper().Contains("BUILDER") == false)
+								if (all[j].Id.ToUpper().Contains("BUILDER") == false)
 								{
 
 									continue;
@@ -236,54 +236,54 @@ namespace App.ConnectionSetup
 
 							}
 
-							if (all[j].Name == "BUILDER_RUN_DEBUG")
+							if (all[j].Id == "BUILDER_RUN_DEBUG")
 								continue;
-							if (all[j].Name == "BUILDER_RUN_RELEASE")
+							if (all[j].Id == "BUILDER_RUN_RELEASE")
 								continue;
-							if (all[j].Name == "BUILDER_RUN_QUICK_BACKTESTING")
+							if (all[j].Id == "BUILDER_RUN_QUICK_BACKTESTING")
 								continue;
-							if (all[j].Name == "BUILDER_RUN_VISUALIZE_BACKTESTING")
+							if (all[j].Id == "BUILDER_RUN_VISUALIZE_BACKTESTING")
 								continue;
-							if (all[j].Name == "BUILDER_RUN_OPTIMIZATION")
+							if (all[j].Id == "BUILDER_RUN_OPTIMIZATION")
 								continue;
-							if (all[j].Name == "BUILDER_RUN_WALKFORWARD")
+							if (all[j].Id == "BUILDER_RUN_WALKFORWARD")
 								continue;
-							if (all[j].Name == "BUILDER_EXIT")
+							if (all[j].Id == "BUILDER_EXIT")
 								continue;
-							if (all[j].Name == "BUILDER_PRINT")
+							if (all[j].Id == "BUILDER_PRINT")
 								continue;
-							if (all[j].Name == "BUILDER_UNDO")
+							if (all[j].Id == "BUILDER_UNDO")
 								continue;
-							if (all[j].Name == "BUILDER_REDO")
+							if (all[j].Id == "BUILDER_REDO")
 								continue;
-							if (all[j].Name == "BUILDER_COPY")
+							if (all[j].Id == "BUILDER_COPY")
 								continue;
-							if (all[j].Name == "BUILDER_CUT")
+							if (all[j].Id == "BUILDER_CUT")
 								continue;
-							if (all[j].Name == "BUILDER_PASTE")
+							if (all[j].Id == "BUILDER_PASTE")
 								continue;
-							if (all[j].Name == "BUILDER_DELETE")
+							if (all[j].Id == "BUILDER_DELETE")
 								continue;
-							if (all[j].Name == "BUILDER_REPLACE")
+							if (all[j].Id == "BUILDER_REPLACE")
 								continue;
-							if (all[j].Name == "BUILDER_SELECT_ALL")
+							if (all[j].Id == "BUILDER_SELECT_ALL")
 								continue;
-							if (all[j].Name == "BUILDER_CONSOLE")
+							if (all[j].Id == "BUILDER_CONSOLE")
 								continue;
-							if (all[j].Name == "BUILDER_COMMENT")
+							if (all[j].Id == "BUILDER_COMMENT")
 								continue;
-							if (all[j].Name == "BUILDER_UNCOMMENT")
+							if (all[j].Id == "BUILDER_UNCOMMENT")
 								continue;
-							if (all[j].Name == "BUILDER_SHOW_TOOLBAR")
+							if (all[j].Id == "BUILDER_SHOW_TOOLBAR")
 								continue;
 
-							if (all[j].Name == "ENVIROMENT_SETTINGS")
+							if (all[j].Id == "ENVIROMENT_SETTINGS")
 								continue;
-							if (all[j].Name == "ENVIROMENT_LOGIN")
+							if (all[j].Id == "ENVIROMENT_LOGIN")
 								continue;
-							if (all[j].Name == "ENVIROMENT_LOGOUT")
+							if (all[j].Id == "ENVIROMENT_LOGOUT")
 								continue;
-							if (all[j].Name == "ENVIROMENT_HELP")
+							if (all[j].Id == "ENVIROMENT_HELP")
 								continue;
 
 							bool skip = false;
@@ -292,7 +292,7 @@ namespace App.ConnectionSetup
 							// toolbar sizes but grows as groups × all × current.
 							for (int u = 0; u < current.Count; u++)
 							{
-								if (all[j].Name == current[u].Name)
+								if (all[j].Id == current[u].Id)
 								{
 									skip = true;
 									break;
@@ -326,9 +326,9 @@ namespace App.ConnectionSetup
 
 							if (additionalNames != null)
 							{
-								if (additionalNames.ContainsKey(it.Name))
+								if (additionalNames.ContainsKey(it.Id))
 								{
-									nodeA.Text += " (" + Charting.Localization2.Translate(additionalNames[it.Name]) + ")";
+									nodeA.Text += " (" + Charting.Localization2.Translate(additionalNames[it.Id]) + ")";
 								}
 							}
 
@@ -355,9 +355,9 @@ namespace App.ConnectionSetup
 
 					if (additionalNames != null)
 					{
-						if (additionalNames.ContainsKey(current[i].Name))
+						if (additionalNames.ContainsKey(current[i].Id))
 						{
-							nodeA.Text += " (" + Charting.Localization2.Translate(additionalNames[current[i].Name]) + ")";
+							nodeA.Text += " (" + Charting.Localization2.Translate(additionalNames[current[i].Id]) + ")";
 						}
 					}
 
@@ -488,7 +488,7 @@ namespace App.ConnectionSetup
 							// leaves the current tree and is not shown anywhere.
 							if (treeViewAvailable.Nodes[j].Tag is string)
 							{
-								if ((string)treeViewAvailable.Nodes[j].Tag == currentAction.Group)
+								if ((string)treeViewAvailable.Nodes[j].Tag == currentAction.GroupID)
 								{
 									groupNode = treeViewAvailable.Nodes[j];
 									break;

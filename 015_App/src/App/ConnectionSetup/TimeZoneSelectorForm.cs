@@ -105,8 +105,8 @@ namespace App.ConnectionSetup {
                     item.Row.Cells[0, true].Text = "";
                 }
 
-                item.Row.Cells[0, true].Editor = editor;
-                item.Row.Cells[0, true].Editor.Kind = 4;
+                item.Row.Cells[0, true].Style = editor;
+                item.Row.Cells[0, true].Style.Kind = 4;
             }
 
             timeZoneGrid.IsUpdating = false;

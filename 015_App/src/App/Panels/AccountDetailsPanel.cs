@@ -618,7 +618,7 @@ namespace App.Panels {
                 }
             }
 
-            VerticalPanelDataProvider.Items = info;
+            VerticalPanelDataProvider.Value = info;
         }
 
         /// <summary>
@@ -690,7 +690,7 @@ namespace App.Panels {
                     overalInfo.Add(assetBalanceItem);
                 }
             }
-            VerticalPanelDataProvider.Items = overalInfo;
+            VerticalPanelDataProvider.Value = overalInfo;
         }
 
         private void OnSelectedAccountChanged(object sender, System.EventArgs e)
@@ -729,9 +729,9 @@ namespace App.Panels {
                 // is refilled. It is reset in finally, which also repopulates the table.
                 isPopulateToolBar = true;
                 isShowComboBoxData = false;
-                if (mVerticalPanelDataProvider.Items is List<AccountRow>)
+                if (mVerticalPanelDataProvider.Value is List<AccountRow>)
                 {
-                    List<AccountRow> assetBalanceItems = (List<AccountRow>)mVerticalPanelDataProvider.Items;
+                    List<AccountRow> assetBalanceItems = (List<AccountRow>)mVerticalPanelDataProvider.Value;
                     // The asset combo appears only for a single account that holds more than one
                     // asset balance.
                     if (assetBalanceItems.Count == 1)
@@ -760,7 +760,7 @@ namespace App.Panels {
                 {
                     ShowToolBar = toolStripComboBoxAsset.Visible = true;
                     toolStripComboBoxAsset.Items.Clear();
-                    List<AssetBalance> assetBalance = new List<AssetBalance>(((List<AccountRow>)mVerticalPanelDataProvider.Items)[0].Account.GetAssetBalances());
+                    List<AssetBalance> assetBalance = new List<AssetBalance>(((List<AccountRow>)mVerticalPanelDataProvider.Value)[0].Account.GetAssetBalances());
                     assetBalance.Sort((a, b) => a.Asset.Name.CompareTo(b.Asset.Name));
                     foreach (AssetBalance asset in assetBalance)
                     {
@@ -815,7 +815,7 @@ namespace App.Panels {
             {
                 // The selected asset is taken from the first row. It is null when there are no
                 // rows.
-                List<AccountRow> assetBalanceItems = mVerticalPanelDataProvider.Items as List<AccountRow>;
+                List<AccountRow> assetBalanceItems = mVerticalPanelDataProvider.Value as List<AccountRow>;
                 if ((assetBalanceItems != null) && (assetBalanceItems.Count >0))
                 {
                     return assetBalanceItems[0].currentAssetBalance.Asset;
@@ -825,7 +825,7 @@ namespace App.Panels {
             set
             {
                 Asset asset = value;
-                List<AccountRow> assetBalanceItems = mVerticalPanelDataProvider.Items as List<AccountRow>;
+                List<AccountRow> assetBalanceItems = mVerticalPanelDataProvider.Value as List<AccountRow>;
                 if ((assetBalanceItems != null) && (assetBalanceItems.Count > 0))
                 {
                     // A null asset keeps the first row's current asset.
@@ -909,8 +909,8 @@ namespace App.Panels {
                 ColumnParams colParams = tempInfo.GetColumnParams(i);
                 string key = GetHeaderGroup(colParams.HeaderKey);
 
-                if ((VerticalPanelDataProvider.Items is List<com.TalnoNor.Trading.cache.Account>)
-                        && ((List<com.TalnoNor.Trading.cache.Account>)VerticalPanelDataProvider.Items).Count > 1
+                if ((VerticalPanelDataProvider.Value is List<com.TalnoNor.Trading.cache.Account>)
+                        && ((List<com.TalnoNor.Trading.cache.Account>)VerticalPanelDataProvider.Value).Count > 1
                         && key == "panel.accountDetails.Groups.4.RiskManagement")
                 {
                     continue;
@@ -923,8 +923,8 @@ namespace App.Panels {
 
                 items.Add(new VerticalPanelDataProviderItem {
                     id = i.ToString(),
-                        Hidden = colParams.hidden,
-                        visible = !colParams.hidden &&
+                        Hidden = colParams.Hidden,
+                        visible = !colParams.Hidden &&
                         (IsDefaultVisibleColumn(i.ToString()) ||
                             (item==null || item.visible)),
                         localizationKey = colParams.HeaderKey,
@@ -958,7 +958,7 @@ namespace App.Panels {
             var items = new List<VerticalPanelDataProviderItem>();
 
             // Anything other than an AccountRow list yields no dynamic rows.
-            var accInfo = VerticalPanelDataProvider.Items as List<AccountRow>;
+            var accInfo = VerticalPanelDataProvider.Value as List<AccountRow>;
             if (accInfo == null) {
                 return items;
             }
@@ -1132,7 +1132,7 @@ namespace App.Panels {
         {
             try
             {
-                var accInfo = VerticalPanelDataProvider.Items as List<AccountRow>;
+                var accInfo = VerticalPanelDataProvider.Value as List<AccountRow>;
 
                 bool isSimpleColumn = true;
                 // Numeric keys are fixed AccountValueId columns. Any other key is a composite row,
@@ -1502,7 +1502,7 @@ namespace App.Panels {
         /// <returns>список доступных столбцов в виде списка строк</returns>
         public static List<string> GetVisibleKeys(VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett)
         {
-            List<AccountRow> accInfo = VerticalPanelDataProvider.Items as List<AccountRow>;
+            List<AccountRow> accInfo = VerticalPanelDataProvider.Value as List<AccountRow>;
             List<string> columns = new List<string>();
             if (accInfo != null && accInfo.Count == 1)
             {
@@ -1594,7 +1594,7 @@ namespace App.Panels {
                 for (int i = 0; i < assetItem.ColumnCount(); i++)
                 {
                     ColumnParams colParams = assetItem.GetColumnParams(i);
-                    if (colParams.hidden == false)
+                    if (colParams.Hidden == false)
                     {
                         AccountValueId ind = (AccountValueId)i;
                         if (ind >= AccountValueId.MaxPositions && ind <= AccountValueId.OrderMaxCashQuantity
@@ -1795,7 +1795,7 @@ namespace App.Panels {
         }
 
         public static void DisposeAssetItems(VerticalPanelDataProvider2 VerticalPanelDataProvider) {
-            List<AccountRow> accInfo = VerticalPanelDataProvider.Items as List<AccountRow>;
+            List<AccountRow> accInfo = VerticalPanelDataProvider.Value as List<AccountRow>;
             if (accInfo != null) {
                 for (int i = 0; i < accInfo.Count; i++) {
                     accInfo[i].Dispose();
@@ -1818,7 +1818,7 @@ namespace App.Panels {
             {
                 return com.TalnoNor.Trading.cache.Account.GetFirstAccount(selectAccount.SelectedAccounts);
             }
-            List<AccountRow> accInfo = mVerticalPanelDataProvider.Items as List<AccountRow>;
+            List<AccountRow> accInfo = mVerticalPanelDataProvider.Value as List<AccountRow>;
             if (accInfo != null && accInfo.Count > 0)
             {
                 return accInfo[0].Account;
@@ -2227,7 +2227,7 @@ namespace App.Panels {
                     if (acc.assetBalanceDefault != null)
                     {
                         var accountDetailCur = new AccountRow(acc, FeatureToggles.CurrentSessionSettings, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
-                        mVerticalPanelDataProvider.Items = new List<AccountRow> { accountDetailCur };
+                        mVerticalPanelDataProvider.Value = new List<AccountRow> { accountDetailCur };
                     }
                     populateToolBar();
                 }

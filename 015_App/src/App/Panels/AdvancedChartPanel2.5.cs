@@ -222,7 +222,7 @@ namespace App.Panels
 						global::Charting.ChartWindow priceWindow = chartControl.MainWindow;
 						double min = priceWindow.Minimum;
 						double max = priceWindow.Maximum;
-						double scaleMaxValue = AdvancedChartTradingOperationValues.Price;
+						double scaleMaxValue = AdvancedChartTradingOperationValues.NewPrice;
 						// The requested price is pushed 30 pixels toward the visible range, so the
 						// target level does not sit right on the scale edge.
 						// (The mapper's PriceToValue is value -> y, its PriceToPixel y -> value.)

@@ -1074,7 +1074,7 @@ namespace App.Panels
         public virtual bool IsOnActiveWorkspace()
         {
             // Returns false when there is no dock manager or no workspace is selected.
-            return Application2.Instance?.ActiveWorkspace?.Items.Contains(this) ?? false;
+            return Application2.Instance?.ActiveWorkspace?.PanelList.Contains(this) ?? false;
         }
 
         private void ShowPendingPanel()

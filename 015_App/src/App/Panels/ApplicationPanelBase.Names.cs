@@ -93,11 +93,6 @@ namespace App.Panels
             set { isAccountLinkable = value; }
         }
 
-        protected FormActivation.PanelState Status
-        {
-            get { return statusKind; }
-        }
-
         /// <summary>The panel menu's "copy panel" command is offered (the flag that command's availability reads).</summary>
         public bool AllowCopy
         {

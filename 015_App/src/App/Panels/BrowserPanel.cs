@@ -497,7 +497,7 @@ namespace App.Panels
             UpdateHeader(externalLink);
             // A POST link whose object is not the token post type is ignored, leaving the header
             // updated but the page unchanged.
-            if (externalLink.Type == ExternalLinkType.POST)
+            if (externalLink.LinkType == ExternalLinkType.POST)
             {
                 LinkTokenLangPostExternalLink ln = externalLink as LinkTokenLangPostExternalLink;
                 if (ln == null) return;

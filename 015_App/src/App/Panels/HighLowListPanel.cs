@@ -486,7 +486,7 @@ namespace App.Panels
                 if (activeTable != null)
                 {
                     item = new PropertyItem("property.MaxRowsTable", activeTable.MaxRowCount, 0, "property.appearance");
-                    item.Editor = (ChartStyles.PropertyEditorKind)1;
+                    item.EditorKind = (ChartStyles.PropertyEditorKind)1;
                     hashtable.Add(item);
                 }
                 // The exchange selection is stored as a hidden serialized property. callBack

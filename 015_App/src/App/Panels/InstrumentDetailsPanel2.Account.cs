@@ -13,9 +13,6 @@ namespace App.Panels
         /// </summary>
         private Session.SessionSettings DefInstrument => anyk;
 
-        /// <summary>The strip over the table that holds the instrument lookup (shown as ShowToolBar says, as jbInit sets it).</summary>
-        private Controls2.HeaderPanel toolStrip => headerPanel;
-
         /// <summary>The lookup and the strip it sits in under the hashed names the watchlist's details panel hides them by
         /// (its instrument comes from the watchlist): = instrumentsLookup, headerPanel.</summary>
         protected AccountLookup.AdvancedSymbolLookup yan => instrumentsLookup;

@@ -49,7 +49,7 @@ namespace App.Panels
         {
             get { return base.ShowToolBar; }
             // Keeps the toolbar strip's visibility in step with the base flag in one assignment.
-            set { this.toolStrip.Visible = base.ShowToolBar = value; }
+            set { this.yao.Visible = base.ShowToolBar = value; }
         }
 
         protected virtual InstrumentSortType AvailableInstrumentTypes => 

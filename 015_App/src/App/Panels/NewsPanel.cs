@@ -486,7 +486,7 @@ namespace App.Panels
 		{
 			// Runs only while the panel is loading and the session is connected. Otherwise the
 			// table keeps its rows.
-			if (Status != FormActivation.PanelState.LOADING)
+			if (m_panelMode != FormActivation.PanelState.LOADING)
 			{
 				return;
 			}

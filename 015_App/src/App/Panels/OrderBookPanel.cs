@@ -354,7 +354,7 @@ namespace App.Panels
             // The bar is docked into searchHost, not into the panel's own toolbar.
             searchBar.AttachToHost(null);
 
-            searchBar.PeriodSelector.SelectedIndexChanged += OnSearchSelectionChanged;
+            searchBar.ajss.SelectedIndexChanged += OnSearchSelectionChanged;
 
             searchHost.Dock = DockStyle.Top;
             searchHost.Height = 26;

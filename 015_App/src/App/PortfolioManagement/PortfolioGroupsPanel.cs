@@ -358,19 +358,19 @@ namespace App.PortfolioManagement
                     case 0:
                         col = new CellStyle
                         {
-                            type = 4
+                            Kind = 4
                         };
                         break;
                     case 1:
                         col = new CellStyle
                         {
-                            type = 3
+                            Kind = 3
                         };
                         break;
                     case 2:
                         col = new CellStyle
                         {
-                            type = 27,
+                            Kind = 27,
                             ItemObjects = new List<object>()
                         };
                         // The first combo entry, "None", carries id -1, the same value the code
@@ -386,7 +386,7 @@ namespace App.PortfolioManagement
                     case 3:
                         col = new CellStyle
                         {
-                            type = 174,
+                            Kind = 174,
                             Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
                             HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
                         };
@@ -407,7 +407,7 @@ namespace App.PortfolioManagement
 
             var col = new CellStyle
             {
-                type = 4
+                Kind = 4
             };
 
             // Puts column 0 back to a plain toggle and clears the warning colour that
@@ -424,7 +424,7 @@ namespace App.PortfolioManagement
 
             var col = new CellStyle
             {
-                type = 174,
+                Kind = 174,
                 Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_attention_default.png", false),
                 HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_attention_hover.png", false)
             };

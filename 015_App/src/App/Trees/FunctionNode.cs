@@ -130,12 +130,6 @@ namespace App.Trees
         /// <summary>The object the node stands for (an account, a script, an info-bar item ...).</summary>
         public object Object { get; set; }
 
-        public object Data
-        {
-            get { return Object; }
-            set { Object = value; }
-        }
-
         public object Value
         {
             get { return Object; }

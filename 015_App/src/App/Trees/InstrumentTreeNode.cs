@@ -86,12 +86,6 @@ namespace App.Trees
         /// <summary>A second object the lookup keeps with the node.</summary>
         public object SubTag1 { get; set; }
 
-        public object Data
-        {
-            get { return Tag; }
-            set { Tag = value; }
-        }
-
         public List<InstrumentTreeNode> Childs { get; private set; }
 
         public int ftg

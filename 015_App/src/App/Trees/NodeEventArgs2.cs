@@ -20,12 +20,5 @@ namespace App.Trees
         public int NewIndex { get; set; }
 
         public bool Cancel { get; set; }
-
-        /// <summary>The dragged node, the node under it and the list it enters under the names the info-bar settings tree reads.</summary>
-        public FunctionNode Source
-        {
-            get { return DraggedNode; }
-            set { DraggedNode = value; }
-        }
     }
 }

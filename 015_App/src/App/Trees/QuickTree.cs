@@ -461,7 +461,7 @@ namespace App.Trees
             // copy so it sits on top of the cached image and needs no full redraw.
             IntPtr dc = gr.GetHdc();
             IntPtr drawingContext = JalleTor.CreateCompatibleDC(dc);
-            GdiNative.SelectObject(drawingContext, levelGraphics.Rectangle);
+            GdiNative.SelectObject(drawingContext, levelGraphics.BitmapHandle);
             JalleTor.BitBlt(dc, 0, 0, backBitmapWidth, backBitmapHeight, drawingContext, 0, 0, JalleTor.TernaryRasterOperations.SRCCOPY);
             JalleTor.DeleteDC(drawingContext);
             gr.ReleaseHdc(dc);

@@ -104,7 +104,7 @@ namespace Builder.Panels
 				{
 					return;
 				}
-				XmlNode xmlNode = node.Data as XmlNode;
+				XmlNode xmlNode = node.Object as XmlNode;
 				if (xmlNode == null)
 				{
 					return;

@@ -30,14 +30,6 @@ namespace TalnoNor.Workspaces
         }
 
         /// <summary>
-        /// The panels of the workspace (a panel asks whether it lies in the selected one).
-        /// </summary>
-        public ArrayList Items
-        {
-            get { return panels; }
-        }
-
-        /// <summary>
         /// The panel that takes the keys when no panel of the workspace is active.
         /// </summary>
         public TradePanel DefaultPanel

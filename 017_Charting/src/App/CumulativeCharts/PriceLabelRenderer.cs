@@ -68,7 +68,7 @@ namespace App.CumulativeCharts
                 {
                     // A custom format function takes precedence over the panel calculator. Without
                     // either one, the value is skipped.
-                    DataMode ps = p.Series.Settings.Mode;
+                    DataMode ps = p.Series.Settings.ScaleType;
                     CashItemSettings m = p.Series.Settings;
 
                     string formatString = string.Empty;

@@ -249,7 +249,7 @@ namespace App.Drawing
                     if (drawTool.LineGroups[i][drawTool.LineGroups[i].Length - 1].getNo() - drawTool.LineGroups[i][0].getNo() >= drawTool.MinLength)
                     {
                         ChartSeries2 series = (ChartSeries2)param.Series.Series;
-                        DataMode chartType = param.Series.settings.mode;
+                        DataMode chartType = param.Series.settings.ScaleType;
                         // The five points are drawn as two triangles: points 0 to 2 and points 2
                         // to 4, sharing the middle point.
                         SD.Point[] points1 = new SD.Point[3];

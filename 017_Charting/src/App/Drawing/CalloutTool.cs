@@ -158,7 +158,7 @@ namespace App.Drawing
 			// formatted.
 			double num = ww.Scale.YToPrice(ww.Scale.PriceToY(Tool.ValuePoints[0][1]));
 			// With no converters, the value is shown as plain price.
-			switch ((param.Settings.Converters == null) ? DataMode.Price : param.Settings.Converters.Mode)
+			switch ((param.Settings.Converters == null) ? DataMode.Price : param.Settings.Converters.ScaleType)
 			{
 			case DataMode.Yield:
 				num = param.Settings.Converters.LogScale.FromPrice(num);

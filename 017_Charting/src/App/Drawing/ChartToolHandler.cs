@@ -212,7 +212,7 @@ namespace App.Drawing
 			{
 				return absDataY;
 			}
-			switch (settings.Mode)
+			switch (settings.ScaleType)
 			{
 			case DataMode.Percent:
 				return settings.RelativeScale.Convert(absDataY);

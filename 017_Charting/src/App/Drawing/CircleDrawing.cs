@@ -121,11 +121,11 @@ namespace App.Drawing
                 double y = r2*Math.Cos(sin)*Math.Sin(p) + r1*Math.Cos(p)*Math.Sin(sin);
                 // In line modes the price is mapped back through the series scaler so the stored
                 // point matches its unscaled value.
-                if (cashItemSeries != null && cashItemSeries.settings.mode == DataMode.charLine)
+                if (cashItemSeries != null && cashItemSeries.settings.ScaleType == DataMode.charLine)
                 {
                     additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.LogScale.fromScale(ww.valueConvert.pixelToPrice(y + cy)) });
                 }
-                else if (cashItemSeries != null && cashItemSeries.settings.mode == DataMode.lineBar)
+                else if (cashItemSeries != null && cashItemSeries.settings.ScaleType == DataMode.lineBar)
                 {
                     additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.RelativeScale.fromScale(ww.valueConvert.pixelToPrice(y + cy)) }); 
                 }

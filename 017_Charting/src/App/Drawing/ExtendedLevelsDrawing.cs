@@ -45,7 +45,7 @@ namespace App.Drawing {
 
 			DataMode fmt =
 				ww.HasMainSeries && ww.Chart.Series.PriceScale != null
-					? (DataMode)ww.Chart.Series.PriceScale.Mode
+					? (DataMode)ww.Chart.Series.PriceScale.ScaleType
 					: DataMode.irfDefault;
 
 			for (int i = 0; i < genLines.Length; i++)

@@ -310,7 +310,7 @@ namespace App.Drawing
 				double offsetY = radiusY * Math.Cos(w) * Math.Sin(angle) + radiusX * Math.Cos(angle) * Math.Sin(w);
 				// Samples are stored as time and price, with the scale transform undone, so the
 				// spiral stays fixed to data when the chart is scaled.
-				if (cashItemSeries != null && cashItemSeries.Scale.Mode == DataMode.Logarithmic)
+				if (cashItemSeries != null && cashItemSeries.Scale.ScaleType == DataMode.Logarithmic)
 				{
 					list.Add(new double[2]
 					{
@@ -318,7 +318,7 @@ namespace App.Drawing
 						cashItemSeries.Scale.LogScale.InverseTransform(ww.Mapper.YToPrice(centerY + offsetY))
 					});
 				}
-				else if (cashItemSeries != null && cashItemSeries.Scale.Mode == DataMode.Percent)
+				else if (cashItemSeries != null && cashItemSeries.Scale.ScaleType == DataMode.Percent)
 				{
 					list.Add(new double[2]
 					{

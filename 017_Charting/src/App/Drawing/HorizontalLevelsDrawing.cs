@@ -50,7 +50,7 @@ namespace App.Drawing {
 			// exists; otherwise plain price mapping is used.
 			var fmt =
 				ww.HasMainSeries && ww.Chart.Series.PriceScale != null
-					? (DataMode)ww.Chart.Series.PriceScale.Mode
+					? (DataMode)ww.Chart.Series.PriceScale.ScaleType
 					: DataMode.irfDefault;
 
 			for (int i = 0; i < genLines.Length; i++)

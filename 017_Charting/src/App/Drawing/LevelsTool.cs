@@ -54,7 +54,7 @@ namespace App.Drawing
 				int right = Math.Min(width * 5 + left, clientRect.Right);
 				// Prices are run through the same log or percent transform as the main series.
 				// Otherwise levels would sit off the candles on non-linear scales.
-				DataMode mode = ((ww.HasMainSeries && ww.Chart?.MainSeries?.Scale != null) ? ww.Chart.MainSeries.Scale.Mode : DataMode.Normal);
+				DataMode mode = ((ww.HasMainSeries && ww.Chart?.MainSeries?.Scale != null) ? ww.Chart.MainSeries.Scale.ScaleType : DataMode.Normal);
 				for (int i = 0; i < levels.Length; i++)
 				{
 					double price = tool.CalculatePriceByLevel(levels[i].GetValue(), roundPrice: false);

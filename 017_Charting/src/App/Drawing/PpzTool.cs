@@ -134,7 +134,7 @@ namespace App.Drawing
 			
 			// NoZones stays true unless Draw fills at least one zone.
 			tool.NoZones = true;
-			DataMode dataMode = param.Settings.Converters.Mode;
+			DataMode dataMode = param.Settings.Converters.ScaleType;
 			for (int k = 0; k < tool.Zones.Count; k++)
 			{
 				FilterControlPoints(mainCashItemSeries, tool, num2, tool.ResponseTime, num, tool.IsFixedHeight, dataMode, tool.Zones[k], tool.PriceType);
@@ -424,7 +424,7 @@ namespace App.Drawing
 				int num5 = 0;
 				
 				ChartSeries2 mainSeries = (ChartSeries2)param.Series.Series;
-				DataMode chartPointType = param.Settings.Converters.Mode;
+				DataMode chartPointType = param.Settings.Converters.ScaleType;
 				
 				switch (chartPointType)
 				{

@@ -266,13 +266,13 @@ namespace App.Scripting
                     {
                         signature.Append("out");
                     }
-                    Type type = Type.GetType(p.Type.Type);
+                    Type type = Type.GetType(p.TypeReference.Type);
                     ScriptDataTypes res = type != null ? ScriptUtilities.GetScriptDataType(type) : ScriptDataTypes.Void;
                     if (res != ScriptDataTypes.Void)
                     {
                         signature.Append(res.ToString().ToLower() + ", ");
                     }
-                    else signature.Append(p.Type.Type + ", ");
+                    else signature.Append(p.TypeReference.Type + ", ");
                 }
 
                 // Covers "boolean" coming from the lowercased script data type name.

@@ -10,8 +10,6 @@ namespace CommonLib.ExternalLinks
     {
         public string Name => Title;
 
-        public ExternalLinkType Type => LinkType;
-
         public string Serialize()
         {
             return JsonConvert.SerializeObject(this);

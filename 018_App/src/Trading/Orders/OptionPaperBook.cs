@@ -635,7 +635,7 @@ namespace Trading.Orders
 						// The strike price is placed in the Slippage field.
 						orderEntryBase.Spread = paper.StrikePrice;
 						orderEntryBase.ProductType = paper.ProductType;
-						orderEntryBase.Mode = paper.SlTpSettings;
+						orderEntryBase.BracketSettings = paper.SlTpSettings;
 						orderEntryBase.Modifier = paper.ModifiedOrder;
 						if (paper.OrderType == 10070)
 						{

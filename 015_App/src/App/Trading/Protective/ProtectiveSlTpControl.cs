@@ -74,7 +74,7 @@ namespace App.Trading.Protective
             {
                 quantityInput.SetMinimum(value.MinValue);
                 quantityInput.SetMaximum(value.MaxValue);
-                quantityInput.SetIncrement(value.Increment);
+                quantityInput.SetIncrement(value.ChangeValue);
                 quantityInput.SetDecimalPlaces(value.DecimalPlaces);
             }
             // Risk calculation needs a stop loss, so in RiskCalculator mode SL is switched on even
