@@ -184,7 +184,7 @@ namespace Tests.Backtest015
                 panel = BuilderManager.Instance.CreatePanel("BUILDEROPTIMIZERPANEL", false, false);
                 var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
                 Assert.True(module.Load(strategy));
-                RssManagement.AppContext.Instance.Mode = RssManagement.BuildMode.Optimization;
+                RssManagement.AppContext.Instance.BuildMode = RssManagement.BuildMode.Optimization;
                 BuilderManager.Instance.Runner.WalkForward.OptimizationCompleted += onOptimized;
                 BuilderManager.Instance.Runner.WalkForward.BacktestingCompleted += onRetested;
                 var item = new BackTestSettings(null);
@@ -236,7 +236,7 @@ namespace Tests.Backtest015
                 BuilderManager.Instance.Runner.WalkForward.BacktestingCompleted -= onRetested;
                 com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
                 RssManagement.AppContext.Instance.SetActiveItem(null);
-                RssManagement.AppContext.Instance.Mode = RssManagement.BuildMode.Default;
+                RssManagement.AppContext.Instance.BuildMode = RssManagement.BuildMode.Default;
                 panel?.Dispose();
                 if (workspace != null)
                     workspaces.CloseWorkspace(workspace, false);

@@ -28,12 +28,6 @@ namespace AccountLookup
             get { return DataProvider != null && DataProvider.IsBusy; }
         }
 
-        /// <summary>The lookup's instrument (SelectedInstrument), as the ladder view hands it to its order entry.</summary>
-        public TradableInstrument Symbol
-        {
-            get { return SelectedInstrument; }
-        }
-
         /// <summary>
         /// SelectInstrumentInternalAsync under the chart and instrument details panels' name: shows the instrument and
         /// looks it up (skipSearchByName: without the search by its name), as the other panels call it with (instrument, false).

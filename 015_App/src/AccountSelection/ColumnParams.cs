@@ -134,8 +134,6 @@ namespace AccountSelection
         {
             get { return HeaderKey; }
         }
-        public string header { get { return HeaderKey; } }
-        public string Name { get { return HeaderKey; } }
         public bool IsHideByDefault { get { return !IsShown; } set { IsShown = !value; } }
         public bool IsHiddenByDefault { get { return !IsShown; } set { IsShown = !value; } }
         public bool ReadOnly { get { return !Editable; } set { Editable = !value; } }

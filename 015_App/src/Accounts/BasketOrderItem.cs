@@ -795,7 +795,7 @@ namespace Accounts
             // menuIndex and visible are set on the stored column object before it is returned. A
             // column index outside 0-41 throws.
             ColumnParams qi = _columns[i];
-            qi.MenuIndex = GetMenuIndex(qi.header);
+            qi.MenuIndex = GetMenuIndex(qi.HeaderKey);
             switch (i)
             {
                 case 14:

@@ -938,7 +938,7 @@ namespace Builder
 				// The optimizer settings are shown only when the parameter optimizer is available
 				// or the app runs in Pro mode. The same check guards the hidden optimizer data in
 				// BuildProperties.
-				if (Utils.IsParameterOptimizerAvailable || (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.Mode == BuildMode.Pro))
+				if (Utils.IsParameterOptimizerAvailable || (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.BuildMode == BuildMode.Pro))
 				{
 					PropertyItem prop = new PropertyItem("OptAlgoType", (int)optimizationAlgorithm, 185, "property.General");
 					prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Type"));
@@ -1141,7 +1141,7 @@ namespace Builder
 
 				if (projModule.ModuleType != ProjectType.Indicator)
 				{
-					if (Utils.IsParameterOptimizerAvailable || (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.Mode == BuildMode.Pro))
+					if (Utils.IsParameterOptimizerAvailable || (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.BuildMode == BuildMode.Pro))
 					{
 						if (inputVarSettings != null && inputVarSettings.Count > 0)
 						{

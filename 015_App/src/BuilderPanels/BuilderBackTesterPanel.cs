@@ -200,9 +200,9 @@ namespace BuilderPanels
         {
             if (RssManagement.AppContext.Current != null)
             {
-                if (RssManagement.AppContext.Current.Mode == RssManagement.BuildMode.Editing)
+                if (RssManagement.AppContext.Current.BuildMode == RssManagement.BuildMode.Editing)
                     base.HelpTopic = "testerPanel.Editing.helpIndex";
-                else if (RssManagement.AppContext.Current.Mode == RssManagement.BuildMode.Backtesting)
+                else if (RssManagement.AppContext.Current.BuildMode == RssManagement.BuildMode.Backtesting)
                     base.HelpTopic = "testerPanel.Backtesting.helpIndex";
 
             }

@@ -833,7 +833,7 @@ namespace BuilderPanels
                 optimizationRow.PerformItems.IsApplying = false;
                 scriptItem.ApplyParameterValues(optimizationRow.PerformItems);
                 scriptItem.OptimizedParameters = new List<OptimizedParameter>(scriptItem.Parameters);
-                context.Mode = BuildMode.Backtest;
+                context.BuildMode = BuildMode.Backtest;
                 BuilderBackTesterPanel backTesterPanel = context.BackTesterPanel;
                 BuilderBackTesterPanel backTesterPanel2 = context.BackTesterPanel;
                 scriptItem.SelectedResult = new SelectedResultInfo();

@@ -2470,7 +2470,7 @@ namespace Optimization
                     addonsInfo.IsAnimationEnabled();
                 }
                 bool updateImmediately = (addonsInfo != null) ? addonsInfo.IsUpdateImmediately() : false;
-                int optimizationSpeed = (addonsInfo != null) ? (int)addonsInfo.Mode : 1;
+                int optimizationSpeed = (addonsInfo != null) ? (int)addonsInfo.BuildMode : 1;
                 TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore.LoadFile(module.ExeFileName, true);
                 // The module file cache entry was loaded again just above, so the lookup by the
                 // module's file (an entry's original file) finds the new one.
@@ -2481,7 +2481,7 @@ namespace Optimization
                 if (testModule != null)
                 {
                     this.RaiseOptimizationStarting(item);
-                    bool isAutonomous = (addonsInfo != null) ? addonsInfo.Mode == RssManagement.BuildMode.Optimization : false;
+                    bool isAutonomous = (addonsInfo != null) ? addonsInfo.BuildMode == RssManagement.BuildMode.Optimization : false;
                     bool isSaveResult = (addonsInfo != null) ? item.UseWalkForward : false;
                     if (isAutonomous)
                     {

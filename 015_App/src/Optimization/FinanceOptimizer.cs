@@ -208,7 +208,7 @@ namespace Optimization {
 				ParameterRange parameterRange = parameters[m];
 				arrayList[parameterRange.Index] = parameterRange.ValueAt(xChr.GetValue(m));
 			}
-			if (runner.StoreResults && ((CStrategyProxy)strategy).Language != ExecutionMode.Script) {
+			if (runner.StoreResults && ((CStrategyProxy)strategy).RuntimeMode != ExecutionMode.Script) {
 				filePerformance.Parameters = arrayList;
 				// Slot 2 gets the fitness, slot 0 the running evaluation number and slot 33 the
 				// result index. evaluationCount grows only here, and UpdateProgress relies on it.

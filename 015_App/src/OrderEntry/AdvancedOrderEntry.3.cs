@@ -375,8 +375,8 @@ namespace OrderEntry
             RequestRecalculation();
             if (slTpControl != null)
             {
-                slTpControl.Price = ReceivedQuantity.GetValueOrDefault();
-                slTpControl.StopPrice = ReceivedPrice.GetValueOrDefault();
+                slTpControl.SlValue = ReceivedQuantity.GetValueOrDefault();
+                slTpControl.TpValue = ReceivedPrice.GetValueOrDefault();
             }
             if (vwapPanel != null)
                 vwapPanel.Settings.Price = ReceivedQuantity.GetValueOrDefault();

@@ -40,22 +40,5 @@ namespace OrderEntry2
 			get { return layoutChanged; }
 			set { layoutChanged = value; }
 		}
-
-		/// <summary>
-		/// The order's own price and its stop (trigger) price, which the legs are measured from: the
-		/// control holds them as SlValue and TpValue (the base price is SlValue, or TpValue for a stop
-		/// order); the order entry hands them over as Price and StopPrice.
-		/// </summary>
-		public decimal Price
-		{
-			get { return SlValue; }
-			set { SlValue = value; }
-		}
-
-		public decimal StopPrice
-		{
-			get { return TpValue; }
-			set { TpValue = value; }
-		}
 	}
 }

@@ -92,12 +92,6 @@ namespace QuickTableControls
             get { return _cells; }
         }
 
-        /// <summary>The row's cells under the positions buttons panel's name.</summary>
-        public CellCollection Cell
-        {
-            get { return _cells; }
-        }
-
         public QuickTable Table
         {
             get { return _table; }

@@ -32,12 +32,6 @@ namespace RssManagement
 			set { buildMode = value; }
 		}
 
-		public BuildMode Mode
-		{
-			get { return BuildMode; }
-			set { BuildMode = value; }
-		}
-
 		/// <summary>
 		/// Opening a file switches the IDE back to the default mode unless this is off (a multi-file open
 		/// turns it off while it runs).

@@ -198,14 +198,14 @@ namespace Scalper2
             if (property?.Value is ColorPair highPair)
             {
                 HighFontColor = highPair.FirstColor;
-                HighColor = highPair.BackColor;
+                HighColor = highPair.SecondColor;
             }
 
             property = PropertyItem.Find(properties, "Scalper.ScalperGeneralSettings.LowColor");
             if (property?.Value is ColorPair lowPair)
             {
                 LowFontColor = lowPair.FirstColor;
-                LowColor = lowPair.BackColor;
+                LowColor = lowPair.SecondColor;
             }
 
             property = PropertyItem.Find(properties, "property.scalper.setup.comboCancelPopType");

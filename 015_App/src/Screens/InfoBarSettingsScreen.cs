@@ -642,7 +642,7 @@ namespace Screens
                             {
                                 // Index holds the column number, and ChangeInfoBarFieldData saves
                                 // it as the column id when the box is checked.
-                                PropertyItem columnProperty = new PropertyItem(watchlistItem.GetColumnParams(column).Name, symbolsInfoBar.GetColumns().Contains(column), 4, "property.appearance")
+                                PropertyItem columnProperty = new PropertyItem(watchlistItem.GetColumnParams(column).HeaderKey, symbolsInfoBar.GetColumns().Contains(column), 4, "property.appearance")
                                 {
                                     PropertyOrder = column
                                 };

@@ -15,7 +15,6 @@ namespace VerticalPanelProviders
     /// </summary>
     public partial class VerticalPanelDataProvider2
     {
-        public object Symbol { get => this.Value; set => this.Value = value; }
 
         /// <summary>The settings the values are formatted with.</summary>
         public ThemeSettings Settings { get; set; }

@@ -83,7 +83,6 @@ namespace ChartStyles
             Checked = other.Checked;
         }
 #region The same colour, dash style and width under the names the callers use
-        protected internal int style { get { return Style; } set { Style = value; } }
         protected internal float size { get { return Width; } set { Width = (int)value; } }
         public float StyleWidth { get { return Width; } set { Width = (int)value; } }
         public bool ShowOuterLines { get; set; }

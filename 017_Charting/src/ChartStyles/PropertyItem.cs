@@ -187,14 +187,11 @@ namespace ChartStyles
 
         /// <summary>The parameter may be used: shown and editable.</summary>
         public bool CanUse => !IsHidden && !IsReadOnly;
-        public bool Visible { get { return IsVisible; } set { IsVisible = value; } }
-        public bool visible { get { return IsVisible; } set { IsVisible = value; } }
 
         /// <summary>
         /// The editor lets the setting be changed.
         /// </summary>
         public bool Enabled { get { return enabledValue; } set { enabledValue = value; IsEnabledFlag = value; } }
-        public bool enabled { get { return Enabled; } set { Enabled = value; } }
 
         /// <summary>
         /// What the order entries and panels keep with a setting: whether the user may configure it
@@ -313,7 +310,6 @@ namespace ChartStyles
         /// <summary>The chart panel's names: the ids of the settings tied to this one (= DependentNames); the
         /// position in its group (= SortIndex: the order-entry options are numbered 0, 1, 2 ... in list order).</summary>
         public List<string> RelatedIds => DependentNames ?? (DependentNames = new List<string>());
-        public int Type { get { return SortIndex; } set { SortIndex = value; } }
         /// <summary>Appends a display text to Variants (the chart panel gives each button option its button's caption).</summary>
         public void AddValue(string text)
         {
@@ -323,8 +319,6 @@ namespace ChartStyles
             grown[old.Length] = text;
             Variants = grown;
         }
-        /// <summary>The sort position of the property (the tools' name for Order).</summary>
-        public int id { get { return SortIndex; } set { SortIndex = value; } }
         /// <summary>Display values shown in place of the stored values (a combo's texts).</summary>
         public object[] attConvertValues { get; set; }
         /// <summary>The index of a colour editor whose back colour does not follow the property (-1: none).</summary>

@@ -204,7 +204,7 @@ namespace ChartTools2
                         prop = PropertyItem.Find(props, String.Format("Y{0}", i.ToString()));
                         if (prop != null)
                         {
-                            prop.Visible = prop.EditorDesigner = false;
+                            prop.IsVisible = prop.EditorDesigner = false;
                         }
                     }
                 }

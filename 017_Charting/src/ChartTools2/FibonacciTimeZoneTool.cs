@@ -50,7 +50,7 @@ namespace ChartTools2 {
                         showVar0 = PropertyItem.Find(props, "Y" + i);
                         if (showVar0 != null) {
                             // Both flags are set to false by this one assignment.
-                            showVar0.Visible = showVar0.Enabled = false;
+                            showVar0.IsVisible = showVar0.Enabled = false;
                         }
                     }
                 }

@@ -170,7 +170,7 @@ namespace ChartTools2
                         prop = PropertyItem.Find(res, $"Y{i}");
                         if (prop != null)
                         {
-                            prop.ConditionalPropObject = prop.Visible = false;
+                            prop.ConditionalPropObject = prop.IsVisible = false;
                         }
                     }
                 }

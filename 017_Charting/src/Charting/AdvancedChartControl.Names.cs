@@ -90,7 +90,6 @@ namespace Charting
         #region tools
 
         internal ChartToolController ToolManager => this.ToolCreator;
-        public bool SnapToCandle { get => this.SnapModeEnabled; set => this.SnapModeEnabled = value; }
         public DrawingBehavior ToolBehavior => this.SyncDrawingsMode;
         public ZoomSelectionTool RectZoom => this.ZoomSelection;
         public App.CumulativeCharts.RectangleSelectTool Selection => this.ClickOverlay;

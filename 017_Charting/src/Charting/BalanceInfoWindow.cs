@@ -49,14 +49,14 @@ namespace Charting
 			{
 				index = (int)series.TimeToIndex(chartWindow.Scaler.XToTime(cursorLocation.X), null);
 			}
-			items[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
+			cry[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
 				.ToShortDateString() : "---");
 			AssetBalance assetBalanceDefault = Account?.assetBalanceDefault;
 			// NaN marks "no bar" and shows as "---".
 			double balance = ((index >= 0 && index < count) ? series.GetValue(index, 3) : double.NaN);
 			// Uses the default asset's price formatting when an account is known, else two
 			// decimals.
-			items[InfoWindowItemType.PortfolioBalance].Value = ((!double.IsNaN(balance)) ? ((assetBalanceDefault != null) ? assetBalanceDefault.formatTruncatePrice(balance) : balance.ToString("N2")) : "---");
+			cry[InfoWindowItemType.PortfolioBalance].Value = ((!double.IsNaN(balance)) ? ((assetBalanceDefault != null) ? assetBalanceDefault.formatTruncatePrice(balance) : balance.ToString("N2")) : "---");
 		}
 
 		protected override ArrayList GetVisibilityProperties(string group, string separatorGroup = null)

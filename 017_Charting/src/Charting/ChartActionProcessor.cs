@@ -160,7 +160,7 @@ eraser.Enabled = enabled;
 break;
 case ChartProperty.SnapToCandle:
 if (chart != null)
-chart.SnapToCandle = !chart.SnapToCandle;
+chart.SnapModeEnabled = !chart.SnapModeEnabled;
 break;
 case ChartProperty.StayDrawingMode:
 if (chart != null)
@@ -1180,7 +1180,7 @@ advancedChartActionState.Caption = "h_chart.tools.16x16_icon_snap_to_candle_defa
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_snap_to_candle_checked.png";
 advancedChartActionState.Payload = "snap_to_candle";
 if (chart != null)
-advancedChartActionState.IsChecked = chart.SnapToCandle;
+advancedChartActionState.IsChecked = chart.SnapModeEnabled;
 else
 advancedChartActionState.IsChecked = false;
 break;

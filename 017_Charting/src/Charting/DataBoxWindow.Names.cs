@@ -72,9 +72,6 @@ namespace Charting
         /// <summary>The box's rows by kind, and the group of rows shown now.</summary>
         protected Dictionary<InfoWindowItemType, InfoWindowItem> drawItems;
         protected internal ItemGroup lastDataType;
-
-        // The names the derived boxes use for the same members.
-        protected Dictionary<InfoWindowItemType, InfoWindowItem> items => drawItems;
         protected ItemGroup group { get { return lastDataType; } set { lastDataType = value; } }
         // The same members under the hashed names the broker box uses: its rows, the group shown,
         // its dock side, where it is drawn, and the window it belongs to.

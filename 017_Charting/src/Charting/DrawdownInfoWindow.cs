@@ -53,10 +53,10 @@ namespace Charting
 			{
 				index = (int)series.TimeToIndex(chartWindow.Scaler.XToTime(cursorLocation.X), null);
 			}
-			items[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
+			cry[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
 				.ToShortDateString() : "---");
 			// Drawdown is read from value field 3 of the series and printed as a percent.
-			items[InfoWindowItemType.Drawdown].Value = ((index >= 0 && index < count) ? (series.GetValue(index, 3).ToString("N2") + "%") : "---");
+			cry[InfoWindowItemType.Drawdown].Value = ((index >= 0 && index < count) ? (series.GetValue(index, 3).ToString("N2") + "%") : "---");
 		}
 
 		protected override ArrayList GetVisibilityProperties(string group, string separatorGroup = null)

@@ -268,12 +268,12 @@ namespace Charting
                 ArrayList properties = base.Properties;
                 ChartStyles.PropertyItem visibleProperty = new ChartStyles.PropertyItem("VWAPRenderer.Visible", Visible, 4, "property.VWAP")
                 {
-                    id = 10
+                    PropertyOrder = 10
                 };
                 properties.Add(visibleProperty);
                 ChartStyles.PropertyItem historicalProperty = new ChartStyles.PropertyItem("VWAPRenderer.IsHistoricalMode", isHistoricalMode, 4, "property.VWAP")
                 {
-                    id = 30,
+                    PropertyOrder = 30,
                     tooltip = Localization2.Translate("VWAPRenderer.IsHistoricalMode.Tooltip")
                 };
                 properties.Add(historicalProperty);
@@ -928,14 +928,14 @@ namespace Charting
                     string plotName = $"#{number}#{Localization2.Translate("VWAPLineRenderer.Line")} #{number}";
                     ChartStyles.PropertyItem visible = new ChartStyles.PropertyItem($"{prefix}Visible", isVisible, 4, "property.VWAP")
                     {
-                        id = 10
+                        PropertyOrder = 10
                     };
                     visible.setDescription(Localization2.Translate("VWAPLineRenderer.Visible"));
                     visible.hasNotDefaultValue = plotName;
                     plot.Add(visible);
                     ChartStyles.PropertyItem cycle = new ChartStyles.PropertyItem($"{prefix}CalculationCycle", (int)calculationCycle, 185, "property.VWAP")
                     {
-                        id = 20
+                        PropertyOrder = 20
                     };
                     cycle.setDescription(Localization2.Translate("VWAPLineRenderer.CalculationCycle"));
                     cycle.tooltip = Localization2.Translate("VWAPLineRenderer.CalculationCycle.Tooltip");
@@ -953,7 +953,7 @@ namespace Charting
                     plot.Add(cycle);
                     ChartStyles.PropertyItem customCycle = new ChartStyles.PropertyItem($"{prefix}CustomCycle", CustomCycleLength, 0, "property.VWAP")
                     {
-                        id = 25
+                        PropertyOrder = 25
                     };
                     customCycle.setDescription(Localization2.Translate("VWAPLineRenderer.CustomCycle"));
                     // Custom cycles are limited to 1 to 30 days, and intraday cycles to 1 to 1440
@@ -967,14 +967,14 @@ namespace Charting
                     plot.Add(customCycle);
                     ChartStyles.PropertyItem timeIntervalProperty = new ChartStyles.PropertyItem($"{prefix}TimeInterval", timeInterval, 212, "property.VWAP")
                     {
-                        id = 30
+                        PropertyOrder = 30
                     };
                     timeIntervalProperty.setDescription(Localization2.Translate("VWAPLineRenderer.TimeInterval"));
                     timeIntervalProperty.hasNotDefaultValue = plotName;
                     plot.Add(timeIntervalProperty);
                     ChartStyles.PropertyItem intradayCycleThreshold = new ChartStyles.PropertyItem($"{prefix}IntradayCycle", intradayCycle, 0, "property.VWAP")
                     {
-                        id = 40
+                        PropertyOrder = 40
                     };
                     intradayCycleThreshold.setMinimum(1);
                     intradayCycleThreshold.setMaximum(1440);
@@ -986,7 +986,7 @@ namespace Charting
                     plot.Add(intradayCycleThreshold);
                     ChartStyles.PropertyItem penStyle = new ChartStyles.PropertyItem($"{prefix}LineSettings", Appearance.Clone(), 187, "property.VWAP")
                     {
-                        id = 50
+                        PropertyOrder = 50
                     };
                     penStyle.setDescription(Localization2.Translate("VWAPLineRenderer.LineSettings"));
                     penStyle.hasNotDefaultValue = plotName;

@@ -1279,14 +1279,14 @@ namespace Charting
                     ChartStyles.LineStyle styleHolder = new ChartStyles.LineStyle(_positionBuyStylePen.Color, PositionBuyStyleWidth, (int)_positionBuyStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("PositionBuyStyleWidth", styleHolder, 187, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
-                    prProp.Visible = _showPositions;
+                    prProp.IsVisible = _showPositions;
                     prProp.PropertyOrder = 1;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_positionSellStylePen.Color, PositionSellStyleWidth, (int)_positionSellStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.PositionSellStyleWidth", styleHolder, 187, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
-                    prProp.Visible = _showPositions;
+                    prProp.IsVisible = _showPositions;
                     prProp.PropertyOrder = 2;
                     arrayList.Add(prProp);
 
@@ -1303,14 +1303,14 @@ namespace Charting
                     styleHolder = new ChartStyles.LineStyle(_orderBuyStylePen.Color, OrderBuyStyleWidth, (int)_orderBuyStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.OrderBuyStyleWidth", styleHolder, 187, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
-                    prProp.Visible = _showOrders;
+                    prProp.IsVisible = _showOrders;
                     prProp.PropertyOrder = 4;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_orderSellStylePen.Color, OrderSellStyleWidth, (int)_orderSellStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.OrderSellStyleWidth", styleHolder, 187, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
-                    prProp.Visible = _showOrders;
+                    prProp.IsVisible = _showOrders;
                     prProp.PropertyOrder = 5;
                     arrayList.Add(prProp);
 

@@ -597,7 +597,7 @@ namespace Charting
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Active", filterActive, 4, "property.Volume");
-                prop.enabled = Visible;
+                prop.Enabled = Visible;
                 prop.PropertyOrder = 2;
                 prop.actList = new List<String>() {
                         "property.VolumeBars.Filter.Operator",
@@ -617,19 +617,19 @@ namespace Charting
                         new Utils.ComboItem("<", (int)ComparingSymbols.Less),
                         new Utils.ComboItem("<=", (int)ComparingSymbols.LessOrEqual),
                     };
-                prop.visible = filterActive;
+                prop.IsVisible = filterActive;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Value", filterValue, 0, "property.Volume");
                 prop.PropertyOrder = 4;
-                prop.visible = filterActive;
+                prop.IsVisible = filterActive;
                 prop.SetMin(0);
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeHeightPercent", volumeHeightPercent, 0, "property.Volume");
                 prop.PropertyOrder = 5;
                 prop.SetMax(100);
-                prop.enabled = Visible;
+                prop.Enabled = Visible;
                 prop.SetMin(0);
                 prop.SetPrecision(0);
                 properties.Add(prop);
@@ -645,23 +645,23 @@ namespace Charting
                 prop.PropertyOrder = 8;
                 // Colouring mode is disabled in VolumeDelta, where GetCurrentBrush always returns
                 // the fixed brush.
-                prop.enabled = Visible && cashSettings != null && cashSettings.RawVolumeColoringMode != VolumeMode.Delta;
+                prop.Enabled = Visible && cashSettings != null && cashSettings.RawVolumeColoringMode != VolumeMode.Delta;
                 prop.showForSeries = new int[] { 0, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeFixedColor", fixedColorBrush.Color.ToArgb(), 2, "property.Volume");
                 prop.PropertyOrder = 9;
-                prop.enabled = Visible;
+                prop.Enabled = Visible;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeUpColor", upBrush.Color.ToArgb(), 2, "property.Volume");
                 prop.PropertyOrder = 10;
-                prop.enabled = Visible;
+                prop.Enabled = Visible;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeDownColor", downBrush.Color.ToArgb(), 2, "property.Volume");
                 prop.PropertyOrder = 11;
-                prop.enabled = Visible;
+                prop.Enabled = Visible;
                 properties.Add(prop);
 
                 // The font colour and the latest-volume marker are offered only while tick data
@@ -669,13 +669,13 @@ namespace Charting
                 if (actionProcessor != null && actionProcessor.GetAdvancedChartActionState(ContextMenuFactory.CreateActionInfo(MenuAction.ToggleHistogramTickDataMode, null, true)).IsChecked)
                 {
                     prop = new ChartStyles.PropertyItem("property.Volume.FontColor", textColor.ToArgb(), 2, "property.Volume");
-                    prop.enabled = Visible;
+                    prop.Enabled = Visible;
                     prop.PropertyOrder = 13;
                     properties.Add(prop);
 
                     prop = new ChartStyles.PropertyItem("property.showVolumeMarker", showVolumeMarker, 4, "property.Volume");
                     prop.PropertyOrder = 20;
-                    prop.enabled = Visible;
+                    prop.Enabled = Visible;
                     properties.Add(prop);
                 }
 
@@ -688,7 +688,7 @@ namespace Charting
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Line", movingAverageLineStyle.Clone(), 187, "property.Volume");
-                prop.visible = drawMovingAverageMarker;
+                prop.IsVisible = drawMovingAverageMarker;
                 prop.PropertyOrder = 16;
                 properties.Add(prop);
 

@@ -930,7 +930,7 @@ namespace Charting
         {
             ArrayList results = new ArrayList();
             PropertyItem pp = new PropertyItem(prefix + "VolumeProfile.CalculatingPeriod", (int)calcPeriod, 185, group);
-            pp.Visible = visible;
+            pp.IsVisible = visible;
             pp.IsVisible = Visible;
             pp.PropertyOrder = 7;
             pp.ParentGroup = separatorGroup;
@@ -943,7 +943,7 @@ namespace Charting
             results.Add(pp);
 
             pp = new PropertyItem(prefix + "VolumeProfile.StepValue", stepVal, 0, group);
-            pp.Visible = visible;
+            pp.IsVisible = visible;
             pp.IsVisible = Visible;
             pp.PropertyOrder = 8;
             pp.ParentGroup = separatorGroup;

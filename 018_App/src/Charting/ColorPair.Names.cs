@@ -17,7 +17,6 @@ namespace Charting
         // The scalper's pairs are (background, foreground).
         public Color GetBackground() { return FirstColor; }
         public Color GetForeground() { return SecondColor; }
-        public Color BackColor => SecondColor;
         public string GetFirstText() { return Title; }
         public string GetSecondText() { return Subtitle; }
 

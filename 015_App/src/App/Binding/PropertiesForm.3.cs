@@ -833,7 +833,7 @@ namespace App.Binding
 							if (cell.Value != null && cell.Value.ToString() == selected[s])
 							{
 								cell.Checked = true;
-								quickTable.Rows[r].UpdateCell(quickTable.Rows[r].Cell);
+								quickTable.Rows[r].UpdateCell(quickTable.Rows[r].Cells);
 								break;
 							}
 						}

@@ -511,7 +511,7 @@ namespace App.Panels
 
         public void UpdateHeader(ExternalLinkBase externalLink)
         {
-            string resName = "ExternalLinkResources.ToolName." + externalLink.Name;
+            string resName = "ExternalLinkResources.ToolName." + externalLink.Title;
             string localized = Charting.Localization2.Translate(resName);
             // When the resource is missing the localizer returns the key itself, which is detected
             // here so the default header is used instead.

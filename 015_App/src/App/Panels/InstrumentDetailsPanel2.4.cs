@@ -35,7 +35,7 @@ namespace App.Panels
 
             List<VerticalPanelDataProviderItem> res = new List<VerticalPanelDataProviderItem>();
 
-            Instrument instrument = VerticalPanelDataProvider.Symbol as Instrument;
+            Instrument instrument = VerticalPanelDataProvider.Value as Instrument;
             com.TalnoNor.Trading.cache.Account account = VerticalPanelDataProvider.Account;
             if (instrument == null)
             {
@@ -467,7 +467,7 @@ namespace App.Panels
                 return GetDetailValue(key, VerticalPanelDataProvider, sett, ProductType.Short);
             }
 
-            List<ProductType> availableProductTypes = RiskPlan.GetAvailableProductTypes(VerticalPanelDataProvider.Account, (Instrument)VerticalPanelDataProvider.Symbol);
+            List<ProductType> availableProductTypes = RiskPlan.GetAvailableProductTypes(VerticalPanelDataProvider.Account, (Instrument)VerticalPanelDataProvider.Value);
             if (availableProductTypes.Count == 1 || key == KeyExchangeSession)
                 return GetDetailValue(key, VerticalPanelDataProvider, sett, availableProductTypes[0]);
             return GetDetailValue(key, VerticalPanelDataProvider, sett, ProductType.None);

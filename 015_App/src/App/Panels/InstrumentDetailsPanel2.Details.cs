@@ -26,7 +26,7 @@ namespace App.Panels
                 Account = account,
                 AssetBalance = account?.assetBalanceDefault
             };
-            provider.Symbol = instrument;
+            provider.Value = instrument;
             List<string> keys = GetInstrumentItems(provider, sett);
             if (keys == null)
             {

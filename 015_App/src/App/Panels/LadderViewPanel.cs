@@ -149,7 +149,7 @@ namespace App.Panels
         {
             if (advancedOrderEntryPanel != null)
             {
-                advancedOrderEntryPanel.SetSymbol(symbolSelector.Symbol);
+                advancedOrderEntryPanel.SetSymbol(symbolSelector.SelectedInstrument);
             }
         }
 

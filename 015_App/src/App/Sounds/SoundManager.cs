@@ -49,7 +49,7 @@ public class SoundManager
 			List<AppPaths.ConnectionField> list = new List<AppPaths.ConnectionField>();
 			AppPaths.ConnectionField item = new AppPaths.ConnectionField("property.Enable Sounds", SoundsEnabled, 4, "property.Options")
 			{
-				Visible = true,
+				IsVisible = true,
 				PropertyOrder = 55
 			};
 			item.ActiveDependencies.AddRange(SoundKeys);
@@ -62,7 +62,7 @@ public class SoundManager
             {
                 item = new AppPaths.ConnectionField("property.DisableStartEndSounds", DisableStartEndSounds, 4, "property.Options")
                 {
-                    Visible = true,
+                    IsVisible = true,
                     PropertyOrder = 56
                 };
                 list.Add(item);

@@ -8,7 +8,6 @@ namespace CommonLib.ExternalLinks
     /// </summary>
     public partial class ExternalLinkBase
     {
-        public string Name => Title;
 
         public string Serialize()
         {
