@@ -165,7 +165,7 @@ namespace Builder
 		{
 			get
 			{
-				return AppTitles.GetTitle();
+				return ActiveTradeManager.GetProductName();
 			}
 		}
 
@@ -221,7 +221,7 @@ namespace Builder
 		{
 			get
 			{
-				return AppTitles.GetTitle();
+				return ActiveTradeManager.GetProductName();
 			}
 		}		
 
@@ -920,7 +920,7 @@ namespace Builder
 								// The file is first handed to an already running builder process.
 								// Only if that send fails is a new instance started, with the path
 								// quoted after "/f:". That step rewrites the entry in filesArray.
-								Process runningBuilder = ProcessMessenger.FindProcess(AppTitles.GetTitle());
+								Process runningBuilder = ProcessMessenger.FindProcess(ActiveTradeManager.GetProductName());
 								bool isSent = false;
 								if (runningBuilder != null)
 								{
@@ -1643,7 +1643,7 @@ namespace Builder
 					if (this.searchRestarted)
 					{
 						this.searchRestarted = false;
-						AdvancedMessageBox.ShowErrorDialog("Can not find \"" + what + "\" in open documents!", AppTitles.GetTitle());
+						AdvancedMessageBox.ShowErrorDialog("Can not find \"" + what + "\" in open documents!", ActiveTradeManager.GetProductName());
 						return;
 					}
 					this.searchRestarted = true;

@@ -150,7 +150,7 @@ namespace BuilderPanels
 			{
 				if (!isPopulating)
 				{
-					AdvancedMessageBox.ShowWithFocus(ex.Message, AppTitles.GetTitle(), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(ex.Message, global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 				}
 			}
 		}
@@ -685,7 +685,7 @@ namespace BuilderPanels
 					if (sourceFile != null && sourceFile.DirectoryName != text)
 					{
 						string newFileName = text + "\\" + sourceFile.Name;
-						if (File.Exists(newFileName) && MessageBox.Show(Charting.Localization2.Translate("builder.scriptNavigator.overwrite"), AppTitles.GetTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.No)
+						if (File.Exists(newFileName) && MessageBox.Show(Charting.Localization2.Translate("builder.scriptNavigator.overwrite"), global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.No)
 						{
 							return;
 						}
@@ -698,7 +698,7 @@ namespace BuilderPanels
 					}
 					else if (sourceFile != null)
 					{
-						MessageBox.Show(Charting.Localization2.Translate("builder.scriptNavigator.cantCopyFileInYourself"), AppTitles.GetTitle(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+						MessageBox.Show(Charting.Localization2.Translate("builder.scriptNavigator.cantCopyFileInYourself"), global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					}
 					else if (item is DirectoryInfo sourceDirectory)
 					{
@@ -715,7 +715,7 @@ namespace BuilderPanels
 						bool overwrite = true;
 						if (Directory.Exists(targetDirectory))
 						{
-							if (MessageBox.Show(Charting.Localization2.Translate("builder.scriptNavigator.direxist"), AppTitles.GetTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.Yes)
+							if (MessageBox.Show(Charting.Localization2.Translate("builder.scriptNavigator.direxist"), global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.Yes)
 							{
 								overwrite = true;
 							}
@@ -763,7 +763,7 @@ namespace BuilderPanels
 				catch (Exception exception)
 				{
 					Utils.LogError(exception, "Error during connection");
-					MessageBox.Show(exception.Message, AppTitles.GetTitle(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					MessageBox.Show(exception.Message, global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 			}
 			catch
@@ -782,7 +782,7 @@ namespace BuilderPanels
 			{
 				if (selectedNode.Tag is FileInfo fileInfo)
 				{
-					if (AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("builder.scriptNavigator.delfilequestion"), fileInfo.FullName), AppTitles.GetTitle(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
+					if (AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("builder.scriptNavigator.delfilequestion"), fileInfo.FullName), global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
 					{
 						fileInfo.Delete();
 						treeView.RemoveNode(selectedNode);
@@ -791,7 +791,7 @@ namespace BuilderPanels
 				else
 				{
 					DirectoryInfo directoryInfo = selectedNode.Tag as DirectoryInfo;
-					if (directoryInfo != null && AdvancedMessageBox.ShowWithFocus(Localizer.GetString("builder.scriptNavigator.deldirquestion", new string[1] { directoryInfo.FullName }, null), AppTitles.GetTitle(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
+					if (directoryInfo != null && AdvancedMessageBox.ShowWithFocus(Localizer.GetString("builder.scriptNavigator.deldirquestion", new string[1] { directoryInfo.FullName }, null), global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
 					{
 						directoryInfo.Delete(recursive: true);
 						treeView.RemoveNode(selectedNode);
@@ -801,7 +801,7 @@ namespace BuilderPanels
 			catch (Exception exception)
 			{
 				Utils.LogError(exception, "Error during connection");
-				MessageBox.Show(exception.Message, AppTitles.GetTitle(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(exception.Message, global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}
 
@@ -845,7 +845,7 @@ namespace BuilderPanels
 			}
 			catch (Exception ex)
 			{
-				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("builder.scriptNavigator.cantopen"), AppTitles.GetTitle(), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("builder.scriptNavigator.cantopen"), global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 				Utils.LogError(ex);
 			}
 		}

@@ -351,7 +351,7 @@ namespace ProjectWizard
                         {
                             // The symbol list takes priority over the leading-digit message when
                             // both apply.
-                            AdvancedMessageBox.ShowErrorDialog(!string.IsNullOrEmpty(str1) ? Localizer.GetString("builder.createprojectform.ClassNameSymbols", new string[] { str1 }, null) : Charting.Localization2.Translate("builder.createprojectform.ClassName"), AppTitles.GetTitle());
+                            AdvancedMessageBox.ShowErrorDialog(!string.IsNullOrEmpty(str1) ? Localizer.GetString("builder.createprojectform.ClassNameSymbols", new string[] { str1 }, null) : Charting.Localization2.Translate("builder.createprojectform.ClassName"), global::Charting.ActiveTradeManager.GetProductName());
                             flag = true;
                             // The return leaves the method without reaching the DialogResult
                             // assignment, so the dialog stays open.
@@ -379,7 +379,7 @@ namespace ProjectWizard
                         {
                             // This message is a fixed English string and does not go through
                             // Localizer, unlike the other errors.
-                            AdvancedMessageBox.ShowErrorDialog("Name contains incorrect symbols: " + str2, AppTitles.GetTitle());
+                            AdvancedMessageBox.ShowErrorDialog("Name contains incorrect symbols: " + str2, global::Charting.ActiveTradeManager.GetProductName());
                             flag = true;
                         }
                     }

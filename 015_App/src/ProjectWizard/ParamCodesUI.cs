@@ -799,14 +799,14 @@ namespace ProjectWizard
 				// name.
 				if ( File.Exists( text ) )
 				{
-					OrderEntry2.AdvancedMessageBox.ShowErrorDialog( "File with the same name already exists.", Resources.AppTitles.GetTitle() );
+					OrderEntry2.AdvancedMessageBox.ShowErrorDialog( "File with the same name already exists.", global::Charting.ActiveTradeManager.GetProductName() );
 					return false;
 				}
 				return true;
 			}
 			else
 			{
-				OrderEntry2.AdvancedMessageBox.ShowErrorDialog( "This name is reserved by the system.", Resources.AppTitles.GetTitle() );
+				OrderEntry2.AdvancedMessageBox.ShowErrorDialog( "This name is reserved by the system.", global::Charting.ActiveTradeManager.GetProductName() );
 				return false;
 			}
 		}

@@ -72,7 +72,7 @@ namespace Scalper
                     list.Sort(renderer.GetPositionComparer());
                     visualTradingController?.VisualTrading((BaseOrderPosition)null, ChartStyles.VisualTradingAction.ChangeQuantity, new Resources.VisualTradingArgs
                     {
-                        Orders = list
+                        Items = list
                     });
                 }
                 return true;

@@ -100,10 +100,10 @@ namespace Screens
 				orderStream.SendMessageToVendor(request);
 				// SendMessageToVendor is expected to fill the result on the same request object,
 				// so it is read straight after the send.
-				ChangeResult result = request.GetResult();
+				ChangeResult result = request.GetErr();
 				if (result == ChangeResult.Success)
 				{
-					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(request.GetMessageKey()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(request.GetResult()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					DialogResult = DialogResult.OK;
 					return;
 				}
@@ -114,14 +114,14 @@ namespace Screens
 					if (ConfirmationPrompt.Confirm(request))
 					{
 						orderStream.SendMessageToVendor(request);
-						result = request.GetResult();
+						result = request.GetErr();
 						if (result == ChangeResult.Success)
 						{
-							AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(request.GetMessageKey()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+							AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(request.GetResult()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 							DialogResult = DialogResult.OK;
 							return;
 						}
-						string resultMsg = Charting.Localization2.Translate(request.GetMessageKey());
+						string resultMsg = Charting.Localization2.Translate(request.GetResult());
 						// A value of -1 means the argument is absent; the first argument takes
 						// precedence and at most one is formatted into the message.
 						if (request.GetErrorParameter() != -1)
@@ -164,13 +164,13 @@ namespace Screens
 					// unformatted localized key text.
 					if (request.GetErrorParameter() != -1)
 					{
-						request.SetResult(string.Format(Charting.Localization2.Translate(request.GetMessageKey()), request.GetErrorParameter()));
+						request.SetResult(string.Format(Charting.Localization2.Translate(request.GetResult()), request.GetErrorParameter()));
 					}
 					else if (request.GetAdditionalParameter() != -1)
 					{
-						request.SetResult(string.Format(Charting.Localization2.Translate(request.GetMessageKey()), request.GetAdditionalParameter()));
+						request.SetResult(string.Format(Charting.Localization2.Translate(request.GetResult()), request.GetAdditionalParameter()));
 					}
-					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(request.GetMessageKey()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(request.GetResult()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					return;
 				}
 			}

@@ -17,7 +17,6 @@ namespace ChartStyles
 
         /// <summary>The orders or positions a group request acts on (close these positions, cancel these orders).</summary>
         public System.Collections.IEnumerable Items { get; set; }
-        public System.Collections.IEnumerable Orders { get => Items; set => Items = value; }
 
         /// <summary>The stop loss being set is a trailing stop.</summary>
         public bool IsTrailingStop { get; set; }

@@ -11,10 +11,6 @@ namespace Resources
 
         public const string Secondary = "secondary";
 
-        /// <summary>The program's title (its product name), as message boxes and windows show it.</summary>
-        public static string GetTitle() { return global::Charting.ActiveTradeManager.GetProductName(); }
-        public static string GetProductName() { return GetTitle(); }
-
         /// <summary>
         /// The printed pages' texts: the branding's company description (footer) and company name
         /// (header); empty when the branding has no such rule.

@@ -79,7 +79,7 @@ namespace App.MutualClosing
 				
 				comboPowerOfAttorney.Visible = powerOfAttorneyLabel.Visible = hasPowerOfAttorney;
 
-				if (ReceivedByFeature.IsEnabled())
+				if (global::Trading.Orders.ReceivedByOptions.IsDealerAdmin())
 				{
 					OrderEntry.AdvancedOrderEntry.PopulateComboItems(receivedByList);
 					

@@ -518,7 +518,7 @@ namespace App.Panels
                 }
 
                 if (Utils.IsBasketConfirmationRequired() &&
-                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panel.BasketOrder.submitall"), AppTitles.GetTitle(),
+                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panel.BasketOrder.submitall"), global::Charting.ActiveTradeManager.GetProductName(),
                                                      MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "",
                                                      OrderEntry2.MessageBoxOptions.None) != DialogResult.Yes)
                 {
@@ -526,7 +526,7 @@ namespace App.Panels
                 }
 
                 if (_submitThread != null &&
-                    AdvancedMessageBox.ShowWithFocus("Previous request did not finished yet. Cancel it?", AppTitles.GetTitle(),
+                    AdvancedMessageBox.ShowWithFocus("Previous request did not finished yet. Cancel it?", global::Charting.ActiveTradeManager.GetProductName(),
                                                      MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "",
                                                      OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
                 {
@@ -606,7 +606,7 @@ namespace App.Panels
                 }
                 else
                 {
-                    AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.BasketOrder.NoSelected"), AppTitles.GetTitle());
+                    AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.BasketOrder.NoSelected"), global::Charting.ActiveTradeManager.GetProductName());
                 }
             }
             catch (Exception exc)

@@ -507,7 +507,7 @@ namespace App.Panels
         /// </summary>
         private static string FormatSwapPrice(double price, SwapType swapType)
         {
-            string main = Core2.NumberFormatter.DoubleToFormattedString(price, Utils.GetSignificantDigits((decimal)price));
+            string main = global::Charting.NumberFormatter.GetAdaptiveStringNumber(price, Utils.GetSignificantDigits((decimal)price));
             switch (swapType)
             {
                 case SwapType.SWAP_IN_CURRENCY:

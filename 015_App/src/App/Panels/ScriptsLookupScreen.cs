@@ -424,12 +424,12 @@ namespace App.Panels
                 {
                     if (((RunningScript)AppContext.AppSession().AccountData.GetRunningScripts()[i]).GetName() == curScript.GetName())
                     {
-                        AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.lookup.scripts.CannotDeleteSelectedScript") + " " + curScriptName, AppTitles.GetProductName());
+                        AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.lookup.scripts.CannotDeleteSelectedScript") + " " + curScriptName, global::Charting.ActiveTradeManager.GetProductName());
                         return;
                     }
                 }
 
-                if (AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.lookup.scripts.deleteScriptQuestion", new string[] { curScriptName }, null), AppTitles.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
+                if (AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.lookup.scripts.deleteScriptQuestion", new string[] { curScriptName }, null), global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
                 {
                     try
                     {
@@ -444,7 +444,7 @@ namespace App.Panels
                     }
                     catch (Exception ex)
                     {
-                        AdvancedMessageBox.ShowWithFocus(ex.Message, AppTitles.GetProductName(), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                        AdvancedMessageBox.ShowWithFocus(ex.Message, global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     }
                 }
             }

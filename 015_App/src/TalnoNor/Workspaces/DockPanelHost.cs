@@ -56,14 +56,6 @@ namespace TalnoNor.Workspaces
         }
 
         /// <summary>
-        /// Writes the layout (the DockPanel element of the workspace file).
-        /// </summary>
-        public void dip(Stream stream, Encoding encoding, bool useIso)
-        {
-            SaveAsXml(stream, encoding, useIso);
-        }
-
-        /// <summary>
         /// Restores the layout; each saved content is resolved through the workspace, and the ids of
         /// those placed are handed to attached afterwards.
         /// </summary>

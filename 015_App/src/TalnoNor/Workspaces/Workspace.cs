@@ -1488,7 +1488,7 @@ namespace TalnoNor.Workspaces
 				{
 					// The dock layout is written by the dock panel into a stream, then reparsed
 					// and imported as a sibling of <panels> under <settings>.
-					val.dip(stream, Encoding.UTF8, useIso: true);
+					val.SaveAsXml(stream, Encoding.UTF8, true);
                     stream.Position = 0L;
 					StreamReader streamReader = new StreamReader(stream);
 					XmlDocument xmlDocument2 = new XmlDocument();

@@ -18,11 +18,11 @@ namespace com.TalnoNor.Trading.controls.element
 			string unlockText = Charting.Localization2.Translate("NewStatusBar.TradingLockPanelForStatusBar.UnlockTooltip");
 			if (Utils.IsEnabled)
 			{
-				MessageBox.Show(unlockText, global::Resources.AppTitles.GetTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+				MessageBox.Show(unlockText, global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
 				return false;
 			}
 			bool locked = Utils.IsOverrideActive;
-			DialogResult answer = MessageBox.Show(locked ? unlockText : lockText, global::Resources.AppTitles.GetTitle(), MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
+			DialogResult answer = MessageBox.Show(locked ? unlockText : lockText, global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
 			if (answer != DialogResult.OK)
 			{
 				return false;
