@@ -13,26 +13,5 @@ namespace TableAlerts
 
         /// <summary>Localization key of the alert's name, for built-in alerts.</summary>
         public string NameKey { get; set; }
-
-        /// <summary>The filter is on (the alert's Enabled2).</summary>
-        public bool IsActive
-        {
-            get { return Enabled2; }
-            set { Enabled2 = value; }
-        }
-
-        /// <summary>The filter is on: the table's rows narrow to it.</summary>
-        public bool IsSet
-        {
-            get { return Enabled2; }
-        }
-
-        /// <summary>
-        /// The rule under the full-log panel's names: its condition groups, whether it is used (the
-        /// filter is on, as IsActive) and its name.
-        /// </summary>
-        public System.Collections.Generic.List<OrderTypes.ConditionGroup> FilterLists { get { return ConditionGroups; } set { ConditionGroups = value; } }
-        public bool UseFilter { get { return Enabled2; } set { Enabled2 = value; } }
-        public string Description { get { return Name; } set { Name = value; } }
     }
 }

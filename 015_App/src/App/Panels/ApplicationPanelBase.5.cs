@@ -236,7 +236,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             // Deactivating the filter and clearing its groups also removes whatever showSel or
             // showNonSel built. rowsA and rowsB are not cleared here.
             var filter = accountLinkFilter.RowFilter;
-            filter.IsActive = false;
+            filter.Enabled = false;
             filter.ConditionGroups.Clear();
             accountLinkFilter.RefreshAlerts();
         }
@@ -293,7 +293,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
 
             // The filter is activated only after all groups are in place, then the table
             // re-evaluates its rows.
-            td.IsActive = true;
+            td.Enabled = true;
             accountLinkFilter.RefreshAlerts();
         }
 
@@ -347,7 +347,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             td.ConditionGroups.Add(elem);
             rowsB.Add(elem);
 
-            td.IsActive = true;
+            td.Enabled = true;
             accountLinkFilter.RefreshAlerts();
         }
 

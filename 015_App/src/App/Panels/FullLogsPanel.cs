@@ -433,12 +433,12 @@ namespace App.Panels
 			// The default filter set is rebuilt from scratch each time, so every checked filter
 			// goes into a single condition group. With no box checked the group is empty, and
 			// UseFilter is still switched on.
-			currentFilterSet.FilterLists.Clear();
+			currentFilterSet.ConditionGroups.Clear();
 			var filterCollection = new ConditionGroup();
 			for (int i = 0; i < contarr.Count; i++)
 				filterCollection.Conditions.Add((ColumnCondition)contarr[i]);
-			currentFilterSet.FilterLists.Add(filterCollection);
-			currentFilterSet.UseFilter = true;
+			currentFilterSet.ConditionGroups.Add(filterCollection);
+			currentFilterSet.Enabled = true;
 			this.logGrid.RefreshAlerts();
 		}
 
@@ -447,16 +447,16 @@ namespace App.Panels
 			try
 			{
 				var fo = new TableAlert();
-				fo.Description = "Color by direction";
-				fo.FilterLists.Add(new ConditionGroup());
+				fo.Name = "Color by direction";
+				fo.ConditionGroups.Add(new ConditionGroup());
 				// Rows whose column 5 equals the Outcome direction get a yellow background on
 				// column 2, which makes outgoing messages stand out from incoming ones.
-				fo.FilterLists[0].Conditions.Add(new ColumnCondition(5, ConditionOperator.Equal, FulLogMessageDirection.Output.ToString()));
+				fo.ConditionGroups[0].Conditions.Add(new ColumnCondition(5, ConditionOperator.Equal, FulLogMessageDirection.Output.ToString()));
 				var comp = new ColoringAlert(fo);
 				comp.BackColor = Color.FromArgb(255, 255, 170);
 				comp.ColumnIndexes.Add(2);
 				fo.AddAction(comp);
-				fo.UseFilter = true;
+				fo.Enabled = true;
 				this.logGrid.AlertSettings.Alerts.Add(fo);
 				this.logGrid.CollectUpdateColumns();
 
