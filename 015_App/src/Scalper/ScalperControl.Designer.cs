@@ -55,7 +55,7 @@ namespace Scalper
                 arrayList1.Add(strongGridStep);
 
                 arrayList1.Add(new PropertyItem("property.Autocenter", AutoCenter, 4, list)
-                { PropertyOrder = 4, ToolTip = Charting.Localization2.Translate("property.Autocenter.Tooltip"), _fltr__filterForeignValues = { "property.AutocenterType" } });
+                { PropertyOrder = 4, InfoText = Charting.Localization2.Translate("property.Autocenter.Tooltip"), _fltr__filterForeignValues = { "property.AutocenterType" } });
 
                 var comboVis = new List<ComboItem>();
                 comboVis.Add(new ComboItem(Charting.Localization2.Translate("panel.scalper.autocenterType.center"), (int)ScalperAutocenterType.Center));
@@ -74,7 +74,7 @@ namespace Scalper
                     ArgAsObject = new object[] {
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.LIFO"), 0),
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.FIFO"), 1)},
-                    ToolTip = Charting.Localization2.Translate("property.scalper.setup.comboCancelPopType.tooltip")
+                    InfoText = Charting.Localization2.Translate("property.scalper.setup.comboCancelPopType.tooltip")
                 });
                 arrayList1.Add(new PropertyItem("property.scalper.setup.comboReplacePopType", (int)SecondarySwitcher, 185, list)
                 {
@@ -83,7 +83,7 @@ namespace Scalper
                     ArgAsObject = new object[] {
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.LIFO"), 0),
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.FIFO"), 1)},
-                    ToolTip = Charting.Localization2.Translate("property.scalper.setup.comboReplacePopType.tooltip")
+                    InfoText = Charting.Localization2.Translate("property.scalper.setup.comboReplacePopType.tooltip")
                 });
 
 

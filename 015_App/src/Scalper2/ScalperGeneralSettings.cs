@@ -113,7 +113,7 @@ namespace Scalper2
                 {
                     ValueType = 0,
                     ArgAsObject = CreatePopTypeItems(),
-                    ToolTip = Charting.Localization2.Translate("property.scalper.setup.comboCancelPopType.tooltip"),
+                    InfoText = Charting.Localization2.Translate("property.scalper.setup.comboCancelPopType.tooltip"),
                     PropertyOrder = 55,
                     Group = baseGroup
                 });
@@ -122,7 +122,7 @@ namespace Scalper2
                 {
                     ValueType = 0,
                     ArgAsObject = CreatePopTypeItems(),
-                    ToolTip = Charting.Localization2.Translate("property.scalper.setup.comboReplacePopType.tooltip"),
+                    InfoText = Charting.Localization2.Translate("property.scalper.setup.comboReplacePopType.tooltip"),
                     PropertyOrder = 60,
                     Group = baseGroup
                 });

@@ -601,7 +601,7 @@ namespace Scalper2
                 {
                     new PropertyItem("property.Autocenter", (object) this.autocenter, 4, "property.appearance")
                     {
-                        __neced13011273044fe187d281 = Charting.Localization2.Translate("property.Autocenter.Tooltip"),
+                        InfoText = Charting.Localization2.Translate("property.Autocenter.Tooltip"),
                         PropertyOrder = 30,
                         LinkedProperties = { "property.AutocenterType" },
                         ParentGroup = group

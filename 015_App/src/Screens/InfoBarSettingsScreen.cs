@@ -568,7 +568,7 @@ namespace Screens
                         IsReadOnly = true,
                         ControlIsBrowsable = true,
                         ShowInEndUserMode = true,
-                        ToolTip = Charting.Localization2.Translate("usersLookup.Tooltip.Text")
+                        InfoText = Charting.Localization2.Translate("usersLookup.Tooltip.Text")
                     };
                     accountInfoBarProperty.SetDisplayName(Charting.Localization2.Translate("property.routing.account"));
                     properties.Add(accountInfoBarProperty);

@@ -151,9 +151,6 @@ namespace ChartStyles
         public bool AllowMultiple { get; set; }
 
         public void SetTooltip(string text) { Tooltip = text; }
-        public string ToolTip { get { return Tooltip; } set { Tooltip = value; } }
-        public string tooltip { get { return Tooltip; } set { Tooltip = value; } }
-        public string __neced13011273044fe187d281 { get { return Tooltip; } set { Tooltip = value; } }
         /// <summary>The item's XML (an element; null for an item that is not serialized).</summary>
         public XmlElement ToXmlElement() { return ToXmlNode() as XmlElement; }
         /// <summary>The heatmap settings' name of the item's key.</summary>

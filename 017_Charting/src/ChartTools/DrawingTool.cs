@@ -639,7 +639,7 @@ namespace ChartTools
                 property = new ToolProperty("IsLockLocation", state == DrawingState.LockedLocation, (int)ToolProperty.ControlTypes.CheckBox,
                     "property.appearance");
                 property.PropertyOrder = 2;
-                property.ToolTip = Charting.Localization2.Translate("chart.tools.new_toolbar.buttons.remove.tooltip");
+                property.InfoText = Charting.Localization2.Translate("chart.tools.new_toolbar.buttons.remove.tooltip");
                 property.SetDescription(Charting.Localization2.Translate("property.chart.isLockLocation"));
                 properties.Add(property);
 

@@ -1274,7 +1274,7 @@ namespace Charting
                     },
 
                 PropertyOrder = 1,
-                __neced13011273044fe187d281 = Localization2.Translate("property.infoWindow_fore_back_color.tooltip"),
+                InfoText = Localization2.Translate("property.infoWindow_fore_back_color.tooltip"),
                 ParentGroup = separatorGroup,
                 IsVisible = displayVariants != DisplayVariant.Hidden
             };

@@ -274,7 +274,7 @@ namespace Charting
                 ChartStyles.PropertyItem historicalProperty = new ChartStyles.PropertyItem("VWAPRenderer.IsHistoricalMode", isHistoricalMode, 4, "property.VWAP")
                 {
                     PropertyOrder = 30,
-                    tooltip = Localization2.Translate("VWAPRenderer.IsHistoricalMode.Tooltip")
+                    InfoText = Localization2.Translate("VWAPRenderer.IsHistoricalMode.Tooltip")
                 };
                 properties.Add(historicalProperty);
                 ChartStyles.PropertyItem hiddenLinesProperty = new ChartStyles.PropertyItem("WAPRenderer.IsVisibleLines", ShowLines, 4, "property.hidden");
@@ -938,7 +938,7 @@ namespace Charting
                         PropertyOrder = 20
                     };
                     cycle.setDescription(Localization2.Translate("VWAPLineRenderer.CalculationCycle"));
-                    cycle.tooltip = Localization2.Translate("VWAPLineRenderer.CalculationCycle.Tooltip");
+                    cycle.InfoText = Localization2.Translate("VWAPLineRenderer.CalculationCycle.Tooltip");
                     cycle.PropertyOrder = 0;
                     cycle.hasNotDefaultValue = plotName;
                     List<object> lineCycles = new List<object>();
@@ -962,7 +962,7 @@ namespace Charting
                     customCycle.setMaximum(30);
                     customCycle.condition = calculationCycle == VWAPCalculationCycle.Custom;
                     customCycle.conditionedPropertyTabIndex = 0;
-                    customCycle.tooltip = Localization2.Translate("VWAPLineRenderer.CustomCycle.Tooltip");
+                    customCycle.InfoText = Localization2.Translate("VWAPLineRenderer.CustomCycle.Tooltip");
                     customCycle.hasNotDefaultValue = plotName;
                     plot.Add(customCycle);
                     ChartStyles.PropertyItem timeIntervalProperty = new ChartStyles.PropertyItem($"{prefix}TimeInterval", timeInterval, 212, "property.VWAP")
@@ -981,7 +981,7 @@ namespace Charting
                     intradayCycleThreshold.condition = calculationCycle == VWAPCalculationCycle.Intraday;
                     intradayCycleThreshold.conditionedPropertyTabIndex = 1;
                     intradayCycleThreshold.setDescription(Localization2.Translate("VWAPLineRenderer.IntradayCycle"));
-                    intradayCycleThreshold.tooltip = Localization2.Translate("VWAPLineRenderer.IntradayCycle.Tooltip");
+                    intradayCycleThreshold.InfoText = Localization2.Translate("VWAPLineRenderer.IntradayCycle.Tooltip");
                     intradayCycleThreshold.hasNotDefaultValue = plotName;
                     plot.Add(intradayCycleThreshold);
                     ChartStyles.PropertyItem penStyle = new ChartStyles.PropertyItem($"{prefix}LineSettings", Appearance.Clone(), 187, "property.VWAP")

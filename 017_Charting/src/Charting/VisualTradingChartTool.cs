@@ -1271,28 +1271,28 @@ namespace Charting
                     string tooltip;
                     tooltip = $"#0#{Localization2.Translate("property.SeparatorGroup.OpenPositions")}";
                     prProp = new ChartStyles.PropertyItem("property.showPositions", _showPositions, 4, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.LinkedProperties.AddRange(new string[] { "PositionBuyStyleWidth", "property.PositionSellStyleWidth" });
                     prProp.PropertyOrder = 0;
                     arrayList.Add(prProp);
 
                     ChartStyles.LineStyle styleHolder = new ChartStyles.LineStyle(_positionBuyStylePen.Color, PositionBuyStyleWidth, (int)_positionBuyStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("PositionBuyStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.IsVisible = _showPositions;
                     prProp.PropertyOrder = 1;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_positionSellStylePen.Color, PositionSellStyleWidth, (int)_positionSellStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.PositionSellStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.IsVisible = _showPositions;
                     prProp.PropertyOrder = 2;
                     arrayList.Add(prProp);
 
                     tooltip = $"#1#{Localization2.Translate("property.SeparatorGroup.ActiveOrders")}";
                     prProp = new ChartStyles.PropertyItem("property.showOrders", _showOrders, 4, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.LinkedProperties.AddRange(new string[] {
                         "property.OrderBuyStyleWidth",
                         "property.OrderSellStyleWidth",
@@ -1302,34 +1302,34 @@ namespace Charting
 
                     styleHolder = new ChartStyles.LineStyle(_orderBuyStylePen.Color, OrderBuyStyleWidth, (int)_orderBuyStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.OrderBuyStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.IsVisible = _showOrders;
                     prProp.PropertyOrder = 4;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_orderSellStylePen.Color, OrderSellStyleWidth, (int)_orderSellStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.OrderSellStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.IsVisible = _showOrders;
                     prProp.PropertyOrder = 5;
                     arrayList.Add(prProp);
 
                     tooltip = $"#2#{Localization2.Translate("property.SeparatorGroup.ExecutedOrders")}";
                     prProp = new ChartStyles.PropertyItem("property.showEvents", ShowEvents, 4, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.PropertyOrder = 10;
                     arrayList.Add(prProp);
 
                     tooltip = $"#3#{Localization2.Translate("property.SeparatorGroup.additional")}";
                     prProp = new ChartStyles.PropertyItem("ShowVisualTradingOnLeftSide", _showOnLeftSide, 4, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.PropertyOrder = 20;
                     arrayList.Add(prProp);
 
                     //Show or hide VT OEP
                     prProp = new ChartStyles.PropertyItem("property.ShowVisualTradingOePanel", _isTradePanelEnabled, 4, "property.Visual Trading");
                     prProp.Description = Localization2.Translate("property.ShowVisualTradingOePanel.Tooltip");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.PropertyOrder = 21;
                     prProp.Enabled = !_isReadOnly && !AdvancedChartControl.TradingLimitingEnabled;
                     arrayList.Add(prProp);

@@ -122,7 +122,7 @@ namespace App.Binding
 				numericHost.NumericBox.DecimalPlaces = prop.GetDecimalPlaces();
 				numericHost.NumericBox.Increment = (decimal)prop.GetIncrement();
 				numericHost.NumericBox.AllowMinus = prop.AllowMinus;
-				ToolTipService.GetInstance().SetToolTip(numericHost.NumericBox, prop.ToolTip, false, false);
+				ToolTipService.GetInstance().SetToolTip(numericHost.NumericBox, prop.InfoText, false, false);
 				// Only a Func<decimal> in the first option is used, as the host's value provider;
 				// other option types are ignored.
 				if (prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
@@ -613,7 +613,7 @@ namespace App.Binding
 			case 183:
 				control = new AtgoEditor();
 				((AtgoEditor)control).Value = (AtgoValue)prop.GetValue();
-				((AtgoEditor)control).ToolTipText = prop.ToolTip;
+				((AtgoEditor)control).ToolTipText = prop.InfoText;
 				((AtgoEditor)control).ColorsChanged += new EventHandler(HandleAtgoChanged);
 				break;
 			case 186:
@@ -712,7 +712,7 @@ namespace App.Binding
 				ValueControl valueControl = new ValueControl();
 				valueControl.AllowAll = prop.AllowAll;
 				valueControl.AllowNone = prop.AllowNone;
-				valueControl.ToolTipText = prop.ToolTip;
+				valueControl.ToolTipText = prop.InfoText;
 				Account account = null;
 				AccountValue accountValue = prop.GetValue() as AccountValue;
 				if (!string.IsNullOrEmpty(accountValue.AccountId))
@@ -1078,7 +1078,7 @@ namespace App.Binding
 			control.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.LinkedProperties);
 			control.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
 			control.ForeColor = ThemeManager.GetInstance().ThemeBrushes.Colors.LabelForeColor;
-			ToolTipService.GetInstance().SetToolTip(control, prop.ToolTip, false, false);
+			ToolTipService.GetInstance().SetToolTip(control, prop.InfoText, false, false);
 			// This runs again after the IsNullOrEmpty check above, so the name always ends up as
 			// prop.GetName(). That overrides a Name set inside a case, for example number.Name on
 			// an inner numeric when the outer control is a wrapper.
