@@ -184,24 +184,24 @@ namespace OrderEntry
 
             // Y coordinates come from the base layout. A row with no entry keeps its current
             // location.
-            if (controlsYCoords.ContainsKey(OrderPanelRow.SL))
+            if (rowTops.ContainsKey(OrderPanelRow.SL))
             {
-                this.slLabel.Location = new Point(9, controlsYCoords[OrderPanelRow.SL]);
-                this.sl.Location = new Point(valueXCoord, controlsYCoords[OrderPanelRow.SL]);
+                this.slLabel.Location = new Point(9, rowTops[OrderPanelRow.SL]);
+                this.sl.Location = new Point(valueXCoord, rowTops[OrderPanelRow.SL]);
                 this.slLabel.Height = 22;
             }
 
-            if (controlsYCoords.ContainsKey(OrderPanelRow.Price))
+            if (rowTops.ContainsKey(OrderPanelRow.Price))
             {
-                this.openPriceLabel.Location = new Point(9, controlsYCoords[OrderPanelRow.Price]);
-                this.openPrice.Location = new Point(valueXCoord, controlsYCoords[OrderPanelRow.Price]);
+                this.openPriceLabel.Location = new Point(9, rowTops[OrderPanelRow.Price]);
+                this.openPrice.Location = new Point(valueXCoord, rowTops[OrderPanelRow.Price]);
                 this.openPriceLabel.Height = 22;
             }
 
-            if (controlsYCoords.ContainsKey(OrderPanelRow.Created))
+            if (rowTops.ContainsKey(OrderPanelRow.Created))
             {
-                this.createdLabel.Location = new Point(9, controlsYCoords[OrderPanelRow.Created]);
-                this.created.Location = new Point(valueXCoord, controlsYCoords[OrderPanelRow.Created]);
+                this.createdLabel.Location = new Point(9, rowTops[OrderPanelRow.Created]);
+                this.created.Location = new Point(valueXCoord, rowTops[OrderPanelRow.Created]);
                 this.createdLabel.Height = 22;
             }
         }
@@ -214,7 +214,7 @@ namespace OrderEntry
             // the panel's own width.
             this.Width = width;
             // Panel with editable values
-            this.modifyProductTypeControl.Width = this.scrollableMainPanel.Width = this.panelEditable.Width = this.Width;
+            this.modifyProductTypeControl.Width = this.powerOfAttorneyPanel.Width = this.mainGroupBox.Width = this.Width;
         }
 
         public override void Populate()
@@ -263,7 +263,7 @@ namespace OrderEntry
             base.Localize();
             openPriceLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.price");
             // For a group modify, the number label shows the group ID caption instead.
-            noLabel.Text = Charting.Localization2.Translate(IsByGroup ? "screen.modifyOrder.MAM Group ID" : "screen.modifyOrder.number");
+            orderNumberLabel.Text = Charting.Localization2.Translate(IsByGroup ? "screen.modifyOrder.MAM Group ID" : "screen.modifyOrder.number");
             createdLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.created");
         }
 
@@ -272,7 +272,7 @@ namespace OrderEntry
         {
             base.ThemeChanged();
             var color = AppContext2.Current2().ThemeColors.Colors;
-            this.panelEditable.BackColor = color.Window_BackgroundColor;
+            this.mainGroupBox.BackColor = color.Window_BackgroundColor;
             this.openPrice.CustomForeColor = color.ContentColor;
             this.created.CustomForeColor = color.ContentColor;
 
@@ -302,7 +302,7 @@ namespace OrderEntry
         protected override void jbInit()
         {
             base.jbInit();
-            this.panelEditable.Paint += panelEditable_Paint;
+            this.mainGroupBox.Paint += panelEditable_Paint;
             openPrice = new AdvancedLabel();
             this.openPriceLabel = new AdvancedLabel();
             this.openPriceLabel.CustomBackColor = Color.Empty;
@@ -339,34 +339,34 @@ namespace OrderEntry
         protected override void AddStaticControls()
         {
             base.AddStaticControls();
-            this.panelEditable.Controls.Add(this.slLabel);
-            this.panelEditable.Controls.Add(this.sl);
+            this.mainGroupBox.Controls.Add(this.slLabel);
+            this.mainGroupBox.Controls.Add(this.sl);
             // The y values of 0 are placeholders, replaced by the base layout before
             // UpdateControls reads them. Add throws if a key already exists, so this method must
             // run only once per panel.
-            this.controlsYCoords.Add(OrderPanelRow.SL, 0);
+            this.rowTops.Add(OrderPanelRow.SL, 0);
 
-            this.panelEditable.Controls.Add(this.openPriceLabel);
-            this.panelEditable.Controls.Add(this.openPrice);
-            this.controlsYCoords.Add(OrderPanelRow.Price, 0);
+            this.mainGroupBox.Controls.Add(this.openPriceLabel);
+            this.mainGroupBox.Controls.Add(this.openPrice);
+            this.rowTops.Add(OrderPanelRow.Price, 0);
 
-            this.panelEditable.Controls.Add(this.createdLabel);
-            this.panelEditable.Controls.Add(this.created);
-            this.controlsYCoords.Add(OrderPanelRow.Created, 0);
+            this.mainGroupBox.Controls.Add(this.createdLabel);
+            this.mainGroupBox.Controls.Add(this.created);
+            this.rowTops.Add(OrderPanelRow.Created, 0);
 
-            this.panelEditable.Controls.Add(this.valuePanel);
+            this.mainGroupBox.Controls.Add(this.valuePanel);
 
             // The power-of-attorney selector is shown only when that feature is enabled (the same
             // PowerOfAttorneyService check the base layout uses for this panel). When it is off,
             // ModifyOrder sends "-1".
             if (global::OrderTypes.PowerOfAttorneyService.IsPowerOfAttorneyEnabled())
             {
-                this.scrollableMainPanel.Controls.Add(this.valueLabel);
-                this.scrollableMainPanel.Controls.Add(this.powerOfAttorneyComboBox);
-                this.valueLabel.Visible = this.powerOfAttorneyComboBox.Visible = true;
+                this.powerOfAttorneyPanel.Controls.Add(this.powerOfAttorneyLbl);
+                this.powerOfAttorneyPanel.Controls.Add(this.powerOfAttorneyComboBox);
+                this.powerOfAttorneyLbl.Visible = this.powerOfAttorneyComboBox.Visible = true;
             }
 
-            this.panelEditable.Controls.Add(this.advancedControlsPanel);
+            this.mainGroupBox.Controls.Add(this.advancedControlsPanel);
         }
 
         protected override QuoteData UnsubscribeTarget => SelectedSymbol;
