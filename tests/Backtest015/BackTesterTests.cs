@@ -175,7 +175,7 @@ namespace Tests.Backtest015
                 BuilderManager.Instance.RunModuleAsync(module).GetAwaiter().GetResult();
 
                 Assert.True(BuilderManager.Instance.Runner.IsCompleted, BuilderManager.Instance.Tester.pendingMessage);
-                Assert.Same(item, panel.ScriptItem);
+                Assert.Same(item, panel.testItem);
                 Assert.Equal(item.Instrument.ToString(), panel.Chart.ViewSettings.Instrument?.ToString());
                 var result = Assert.IsAssignableFrom<Indicators.CustomColumnFactory>(panel.CurrentPerformItems);
                 Assert.Same(item.TestedStrategy, result);

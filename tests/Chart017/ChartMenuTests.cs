@@ -51,7 +51,7 @@ namespace Tests.Chart017
 
                 Open();
                 Child(Item(ChartActionType.Drawing), com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line).PerformClick();
-                Assert.Equal(com.TalnoNor.Trading.cache.Tools.DataCacheToolToolType.Line, chart.ToolManager.CurrentTool.ToolType);
+                Assert.Equal(com.TalnoNor.Trading.cache.Tools.DataCacheToolToolType.Line, chart.ToolCreator.CurrentTool.ToolType);
                 Open();
                 Child(Item(ChartActionType.ChartStyle), new ChartStyleOption(ChartStyleKind.Line)).PerformClick();
                 Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, chart.MainPriceRenderer.DrawingType);

@@ -119,7 +119,7 @@ namespace Tests.Commands015
                 Assert.IsType<BuilderPanels.OutputPanel>(factory.CreatePanel("BUILDEROUTPUTPANEL"));
                 Assert.IsType<BuilderPanels.BuilderWatchPanel>(factory.CreatePanel("BUILDERWATCHPANEL"));
                 var tester = Assert.IsType<BuilderPanels.BuilderBackTesterPanel>(factory.CreatePanel("BUILDERBACKTESTERPANEL"));
-                Assert.Null(tester.ScriptItem);
+                Assert.Null(tester.testItem);
                 tester.ReInitialize();
             });
         }

@@ -42,10 +42,10 @@ namespace Tests.OrderEntry015
             OrderTypeBase type = OrderTypeBase.CreateOrderType(10030).CreateAdvanced();
             type.Attach(order);
 
-            ChartStyles.PropertyItem modified = type.CloneAdvancedParam(OrderTypeBase.PricePropertyName, new OrderValidationContext { Instrument = eurUsd, IsNewOrder = false });
+            ChartStyles.PropertyItem modified = type.CloneAdvancedParam(OrderTypeBase.PricePropertyName, new OrderValidationContext { Request = eurUsd, IsActive = false });
             Assert.Equal(1.2345, (double)modified.Value);
 
-            ChartStyles.PropertyItem entered = type.CloneAdvancedParam(OrderTypeBase.PricePropertyName, new OrderValidationContext { Instrument = eurUsd });
+            ChartStyles.PropertyItem entered = type.CloneAdvancedParam(OrderTypeBase.PricePropertyName, new OrderValidationContext { Request = eurUsd });
             Assert.Equal((double)eurUsd.MinDelta, (double)entered.Value);
         }
     }

@@ -78,20 +78,20 @@ namespace Tests.OrderEntry015
                 box.MinAllowed = 0.1m;
                 box.MaxAllowed = 50m;
 
-                Assert.True(box.ValidateQuantity(10).TradingAllowed);
-                Assert.True(box.ValidateQuantity(0.1).TradingAllowed);
+                Assert.True(box.ValidateQuantity(10).IsAllowed);
+                Assert.True(box.ValidateQuantity(0.1).IsAllowed);
 
                 var low = box.ValidateQuantity(0.05);
-                Assert.False(low.TradingAllowed);
+                Assert.False(low.IsAllowed);
                 Assert.EndsWith("(0.1)", low.GetErrorText());
 
                 var high = box.ValidateQuantity(51);
-                Assert.False(high.TradingAllowed);
+                Assert.False(high.IsAllowed);
                 Assert.EndsWith("(50)", high.GetErrorText());
                 Assert.NotEqual(low.GetErrorText(), high.GetErrorText());
 
                 var infinite = box.ValidateQuantity(double.PositiveInfinity);
-                Assert.False(infinite.TradingAllowed);
+                Assert.False(infinite.IsAllowed);
                 Assert.DoesNotContain("(", infinite.GetErrorText());
             }
             finally

@@ -275,7 +275,7 @@ namespace Tests.Panels015
             {
                 App.Requests.DividendsResult result = Core2.AppContext.AppSession().AccountData.DCache.GetCalendarCache()
                     .GetDividends(new System.DateTime(2026, 6, 14), new System.DateTime(2026, 6, 20), null);
-                App.Calendar.DividendCalendarEntry dividend = Assert.Single(result.Dividends);
+                App.Calendar.DividendCalendarEntry dividend = Assert.Single(result.Records);
                 Assert.Equal("XYZ", dividend.Symbol);
                 Assert.Equal(0.25, dividend.Amount);
                 Assert.Equal(15, dividend.ExDate.ToUniversalTime().Day);

@@ -219,7 +219,7 @@ namespace Tests.Startup019
                 new CommandLine.CommandLineOptions().ParseArgs(new[] { "collectmessages" });
                 App.Content2.MessageRecord record = new App.Content2.MessageRecord();
                 App.Content2.ContentRegistry.ContentCreated?.Invoke(record);
-                Assert.Contains(record, App.Content2.CollectionSwitch.CachedEvents);
+                Assert.Contains(record, App.Content2.CollectionSwitch.collectedItems);
             }
             finally
             {

@@ -236,7 +236,7 @@ namespace TradeApi.History
             {
                 return true;
             }
-            return scriptCache.Indicator.WatchKind == ProjectModel.WatchKind.Testing;
+            return scriptCache.Indicator.CurrentMode == ProjectModel.WatchKind.Testing;
         }
 
         private void LoadHistory(HistoriConsumeItem ci, ReloadHistoryParams rhp)

@@ -79,7 +79,7 @@ namespace TradeApi.Indicators
         {
             get
             {
-                var LineDisplayTimeFrameList = indicator.ScriptCache.Indicator.LineDisplayTimeFrame;
+                var LineDisplayTimeFrameList = indicator.ScriptCache.Indicator.FirstBar;
                 // Lines without an entry read as 0, and writes to them are dropped silently.
                 if (lineIndex >= LineDisplayTimeFrameList.Count)
                     return 0;
@@ -87,7 +87,7 @@ namespace TradeApi.Indicators
             }
             set
             {
-                var LineDisplayTimeFrameList = indicator.ScriptCache.Indicator.LineDisplayTimeFrame;
+                var LineDisplayTimeFrameList = indicator.ScriptCache.Indicator.FirstBar;
                 if (lineIndex >= LineDisplayTimeFrameList.Count)
                     return;
                 LineDisplayTimeFrameList[lineIndex] = value;
@@ -101,7 +101,7 @@ namespace TradeApi.Indicators
         {
             get
             {
-                var LineShiftValueList = indicator.ScriptCache.Indicator.LineShiftValue;
+                var LineShiftValueList = indicator.ScriptCache.Indicator.LastBar;
                 // Lines without an entry read as 0, and writes to them are dropped silently.
                 if (lineIndex >= LineShiftValueList.Count)
                     return 0;
@@ -109,7 +109,7 @@ namespace TradeApi.Indicators
             }
             set
             {
-                var LineShiftValueList = indicator.ScriptCache.Indicator.LineShiftValue;
+                var LineShiftValueList = indicator.ScriptCache.Indicator.LastBar;
                 if (lineIndex >= LineShiftValueList.Count)
                     return;
                 LineShiftValueList[lineIndex] = value;

@@ -253,7 +253,7 @@ namespace AccountDetails
         private void PopulateAlgorithms()
         {
             InstrumentFilterTable.ClearItems();
-            AlgorithmCache cache = Core?.LogicManager?.DCache?.AlgorithmCache;
+            AlgorithmCache cache = Core?.LogicManager?.DCache?.marketDepthCache;
             if (cache == null)
             {
                 return;
@@ -299,17 +299,17 @@ namespace AccountDetails
 
         private void SubscribeToAlgorithm()
         {
-            if (selectedInstrument != null && Core?.LogicManager?.DCache?.AlgorithmCache != null)
+            if (selectedInstrument != null && Core?.LogicManager?.DCache?.marketDepthCache != null)
             {
-                Core.LogicManager.DCache.AlgorithmCache.Subscribe(this, selectedInstrument.Key);
+                Core.LogicManager.DCache.marketDepthCache.Subscribe(this, selectedInstrument.Key);
             }
         }
 
         private void UnsubscribeFromAlgorithm()
         {
-            if (selectedInstrument != null && Core?.LogicManager?.DCache?.AlgorithmCache != null)
+            if (selectedInstrument != null && Core?.LogicManager?.DCache?.marketDepthCache != null)
             {
-                Core.LogicManager.DCache.AlgorithmCache.Unsubscribe(this, selectedInstrument.Key);
+                Core.LogicManager.DCache.marketDepthCache.Unsubscribe(this, selectedInstrument.Key);
             }
         }
 

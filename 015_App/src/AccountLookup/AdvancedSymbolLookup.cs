@@ -707,7 +707,7 @@ namespace AccountLookup
                 lookupInstrumentType &= ~InstrumentSortType.Portfolio;
             }
 
-            if (Utils.GAEnabled)
+            if (Utils.IsAnalyticsEnabled)
             {
                 lookupInstrumentType &= ~InstrumentSortType.SpotFx;
             }
@@ -1022,7 +1022,7 @@ namespace AccountLookup
 
             bool flag = isDropDownHovered;
             // The icon acts as a hover target for details unless analytics is running.
-            isDropDownHovered = IconArea.Contains(mevent.Location) && !Utils.GAEnabled;
+            isDropDownHovered = IconArea.Contains(mevent.Location) && !Utils.IsAnalyticsEnabled;
 
             if (isDropDownHovered != flag)
             {

@@ -410,7 +410,7 @@ namespace AccountLookup
                 {
                     // Reaching a node whose ftg is 1 ends the walk. It keeps its button only while
                     // some instrument-type child still has one.
-                    if (node.ftg == 1)
+                    if (node.realLevel == 1)
                     {
                         if (HasInstrumentTypeChildWithButton(node))
                             break;
@@ -420,7 +420,7 @@ namespace AccountLookup
                             break;
                         }
                     }
-                    else if (node.ftg < nodeToDelete.ftg && node.Childs.Count == 1 && node.Childs[0] == nodeToDelete && !IsInstrumentTypeNode(node))
+                    else if (node.realLevel < nodeToDelete.realLevel && node.Childs.Count == 1 && node.Childs[0] == nodeToDelete && !IsInstrumentTypeNode(node))
                     {
                         nodeToDelete = node;
                         continue;

@@ -72,9 +72,9 @@ namespace AccountLookup
         {
             if (subButtonCallBack != null)
             {
-                dropDownButton.Style = AdvancedButtonStyle.ToolBar;
-                dropDownButton.SubButtonClick += subButtonCallBack;
-                dropDownButton.AutoExpandOnClick = false;
+                mainButton.Style = AdvancedButtonStyle.ToolBar;
+                mainButton.SubButtonClick += subButtonCallBack;
+                mainButton.AutoExpandOnClick = false;
             }
             refreshCallback = buttonCallback;
             popupButtonText = buttonText;
@@ -105,10 +105,10 @@ namespace AccountLookup
         {
             if (refreshCallback != null)
             {
-                CheckBoxListPopupForm.Show(Values, dropDownButton, OnValuesSelected, AllowMultiSelect, ShowSearchBox, ShowSelectAll, true, refreshCallback, popupButtonText);
+                CheckBoxListPopupForm.Show(Values, mainButton, OnValuesSelected, AllowMultiSelect, ShowSearchBox, ShowSelectAll, true, refreshCallback, popupButtonText);
                 return;
             }
-            CheckBoxListPopupForm.Show(Values, dropDownButton, OnValuesSelected, AllowMultiSelect, ShowSearchBox, ShowSelectAll, false, null, null);
+            CheckBoxListPopupForm.Show(Values, mainButton, OnValuesSelected, AllowMultiSelect, ShowSearchBox, ShowSelectAll, false, null, null);
         }
 
         public void SetAllChecked(bool isChecked)

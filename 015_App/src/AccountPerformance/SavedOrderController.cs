@@ -373,7 +373,7 @@ namespace AccountPerformance
                 {
                     parameters.SetLeg(new OrderLeg
                     {
-                        Instrument = basketOrder.GetInstrument(),
+                        Request = basketOrder.GetInstrument(),
                         Account = basketOrder.GetAccountInfo(),
                         Legs = basketOrder.Legs,
                         PriceType = basketOrder.GetPriceType()

@@ -636,7 +636,7 @@ namespace AccountPerformanceUi
             {
                 // The text is inset 8 px on the left and right. The height is unchanged.
                 Rectangle rectangle = Rectangle.Inflate(ev.Cell.Bounds, -8, 0);
-                gr.DrawString(ev.Cell.AdditionalData, ev.Font, brush, rectangle, ev.Format);
+                gr.DrawString(ev.Cell.Text, ev.Font, brush, rectangle, ev.Format);
                 // Setting handled stops the table from drawing the text a second time.
                 ev.Handled = true;
             }

@@ -30,27 +30,6 @@ namespace AccountSelection
 		/// <summary>The editor keeps the size it opens with (held: the editor opened at a place is not resized).</summary>
 		public bool LockSize { get; set; }
 
-		/// <summary>The editor window's size.</summary>
-		public System.Drawing.Size? WindowSize
-		{
-			get { return PreferredSize; }
-			set { PreferredSize = value; }
-		}
-
-		/// <summary>How the editor lays out its names and values.</summary>
-		public LabelLayoutSettings PanelSettings
-		{
-			get { return LabelSettings; }
-			set { LabelSettings = value; }
-		}
-
-		/// <summary>The categories open expanded.</summary>
-		public bool ExpandCategories
-		{
-			get { return IsExpanded; }
-			set { IsExpanded = value; }
-		}
-
 		/// <summary>The editor offers a symbol search (held: the editor's own symbol properties carry their lookups).</summary>
 		public bool ShowSymbolSearch { get; set; }
 

@@ -657,9 +657,9 @@ namespace Accounts
                 case AccountValueId.CurrentOrdersCountPerDay:
                     return account.CurrentOrdersCountPerDay;
                 case AccountValueId.CurrentPositions:
-                    return account.CurrentPositions;
+                    return account.OpenPosNumber;
                 case AccountValueId.CurrentPendingOrders:
-                    return account.CurrentPendingOrders;
+                    return account.OpenOrdNumber;
                 case AccountValueId.CurrentDailyProfit:
                     return account.CurrentDailyProfit;
                 case AccountValueId.FixedIncomeValue:

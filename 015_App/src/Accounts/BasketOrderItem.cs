@@ -548,7 +548,7 @@ namespace Accounts
                         return string.Empty;
                     var func_param = new OrderValidationContext()
                     {
-                        Instrument = _basketOrder.GetInstrument(),
+                        Request = _basketOrder.GetInstrument(),
                         Account = _basketOrder.GetAccount(),
                         AdvancedParams = _basketOrder.AdvancedParameters
                     };

@@ -1370,7 +1370,7 @@ namespace Accounts
 			{
 				return FDef.Names[0];
 			}
-			return AppContext.AppSession().AccountData.DCache.DefaultAssetName;
+			return AppContext.AppSession().AccountData.DCache.BaseCurrency;
 		}
 
 		static PositionRow()

@@ -93,9 +93,9 @@ namespace Accounts
             set
             {
                 this.trade = value;
-                bool b = trade == null || trade.TradeInstrument == null || Core2.AppContext.AppSession().AccountData.DCache == null;
-                baseAsset = b ? null : Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(Trade.TradeInstrument.Exp1);
-                assetTerm = b ? null : Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(Trade.TradeInstrument.Exp2);
+                bool b = trade == null || trade.Instrument == null || Core2.AppContext.AppSession().AccountData.DCache == null;
+                baseAsset = b ? null : Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(Trade.Instrument.Exp1);
+                assetTerm = b ? null : Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(Trade.Instrument.Exp2);
             }
         }
 
@@ -122,12 +122,12 @@ namespace Accounts
 
         public override Account GetCurrentAccount()
         {
-            return trade?.TradeAccount;
+            return trade?.Account;
         }
 
         public override Trading.Orders.IInstrument GetCurrentInstrument()
         {
-            return trade?.TradeInstrument;
+            return trade?.Instrument;
         }
 
         public override QuickTableComparingType GetDataType(int columnIndex)
@@ -186,13 +186,13 @@ namespace Accounts
             {
                 return null;
             }
-            var instrument = trade.TradeInstrument;
+            var instrument = trade.Instrument;
             // With UseRawPrice off and a data cache present, the live cross price for the trade's
             // side is used. Otherwise the trade's stored CrossPriceToUsd is used. The display text
             // in getColumnLabel always uses the stored rate.
             double crossPrice = instrument != null && ((CachedInstrument)instrument).DataCache != null && !useRawPrice ?
                 ((CachedInstrument)instrument).DataCache.CrossRates.GetCrossPrice(instrument, trade.Operation) :
-                (double)trade.CrossPriceToUsd;
+                (double)trade.OpenCrossPrice;
             switch (column)
             {
                 case COL_TRADE_ID:
@@ -205,9 +205,9 @@ namespace Accounts
                     return trade.OrderId;
                 case COL_INSTRUMENT:
                     {
-                        if (trade.TradeInstrument != null)
+                        if (trade.Instrument != null)
                         {
-                            return trade.TradeInstrument.DisplayName;
+                            return trade.Instrument.DisplayName;
                         }
                         if (!string.IsNullOrEmpty(trade.InstrumentName))
                         {
@@ -218,7 +218,7 @@ namespace Accounts
                 case COL_ACCOUNT:
                     // Resolved through the trade's own data cache. The cell is empty when there is
                     // no cache or no matching account.
-                    var account = ((DataCacheBusinessObject)trade).DataCache?.GetAccountData().GetAccountById(trade.TradeAccountId.ToString());
+                    var account = ((DataCacheBusinessObject)trade).DataCache?.GetAccountData().GetAccountById(trade.AccountId.ToString());
                     return account?.AccountLogin ?? string.Empty;
                 case COL_OPERATION:
                     {
@@ -236,12 +236,12 @@ namespace Accounts
                     // Sells are negative. For example, a sell of 2 lots with lot size 100 gives
                     // -200 when amounts are shown in units, and -2 when they are shown in lots.
                     int signFactor = trade.Operation == SIDE_BUY ? 1 : -1;
-                    return (SessionSettings.IsQuantityInLots || trade.TradeInstrument == null ?
-                              trade.TradeAmount :
-                              trade.TradeAmount * trade.TradeInstrument.LotSize) * signFactor;
+                    return (SessionSettings.IsQuantityInLots || trade.Instrument == null ?
+                              trade.Amount :
+                              trade.Amount * trade.Instrument.LotSize) * signFactor;
 
                 case COL_PRICE:
-                    return Utils.Round(trade.TradePrice, 0d);
+                    return Utils.Round(trade.Price, 0d);
                 case COL_COMMISSION:
                     // The cell value is the commission converted and truncated to the target
                     // asset. The label recomputes the text from the stored rate.
@@ -251,19 +251,19 @@ namespace Accounts
                 case COL_REALIZED_PROFIT_LOSS:
                     // Decimal profit times the cross price. Casting a NaN or out-of-range cross
                     // price to decimal throws OverflowException.
-                    var realizedProfitLoss = (double)(trade.RealizedProfitLoss * (decimal)crossPrice);
+                    var realizedProfitLoss = (double)(trade.PnL * (decimal)crossPrice);
                     return TargetAsset?.TruncatePrice(realizedProfitLoss) ?? realizedProfitLoss;
 
                 case COL_TIME:
                     // Time and Date return the same local DateTime. Only the label differs: Time
                     // shows the long time, and Date uses the default ToString.
-                    return SessionSettings.ToLocalTime(trade.TradeDateTime, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
+                    return SessionSettings.ToLocalTime(trade.Time, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
 
                 case COL_DATE:
-                    return SessionSettings.ToLocalTime(trade.TradeDateTime, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
+                    return SessionSettings.ToLocalTime(trade.Time, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
                 case COL_EXT_ID:
                 case COL_EXTERNAL_TRADE_NO:
-                    return trade.ExternalTradeNo;
+                    return trade.ExtId;
 
                 case COL_LOGIN:
                     return string.Empty;
@@ -279,16 +279,16 @@ namespace Accounts
                     var purchaseValue = GetPurchaseValue(crossPrice);
                     return TargetAsset?.TruncatePrice(purchaseValue) ?? purchaseValue;
                 case COL_EXCHANGE:
-                    return trade.TradeInstrument?.TradingExchange ?? trade.TradeExchange;
+                    return trade.Instrument?.TradingExchange ?? trade.Exchange;
                 case COL_ORDER_TYPE:
                     // An order type of 0 means none and shows as empty text.
                     if (trade.OrderType != 0)
                         return Instruments2.OrderTypeText.GetText(trade.OrderType, null);
                     return "";
                 case COL_INSTR_TYPE:
-                    if (trade.TradeInstrument != null)
+                    if (trade.Instrument != null)
                     {
-                        return Utils.GetInstrumentTypeName(trade.TradeInstrument);
+                        return Utils.GetInstrumentTypeName(trade.Instrument);
                     }
                     return Utils.GetInstrumentCategory(trade.GetInstrumentType(), false);
                 case COL_NET_P_L:
@@ -300,7 +300,7 @@ namespace Accounts
                         // The bought column passes true for a buy, and the sold column passes the
                         // inverse, so each trade fills exactly one of the two sides. Without an
                         // instrument, the trade's own bought/sold amounts are used, or 0.
-                        return Totals.TradeSums.GetSideAmount(trade.Operation == SIDE_BUY, trade.TradeAmount, trade.TradePrice, trade.TradeInstrument);
+                        return Totals.TradeSums.GetSideAmount(trade.Operation == SIDE_BUY, trade.Amount, trade.Price, trade.Instrument);
                     }
                     if (trade != null && trade.GetBoughtAmount().HasValue)
                     {
@@ -310,7 +310,7 @@ namespace Accounts
                 case COL_SOLD:
                     if (instrument != null)
                     {
-                        return Totals.TradeSums.GetSideAmount(!(trade.Operation == SIDE_BUY), trade.TradeAmount, trade.TradePrice, trade.TradeInstrument);
+                        return Totals.TradeSums.GetSideAmount(!(trade.Operation == SIDE_BUY), trade.Amount, trade.Price, trade.Instrument);
                     }
                     if (trade != null && trade.GetSoldAmount().HasValue)
                     {
@@ -328,14 +328,14 @@ namespace Accounts
                     return 0d;
                 case COL_EXPIRATION_DATE:
                     DateTime expirationDate = DateTime.MinValue;
-                    if (trade != null && trade.TradeInstrument != null)
+                    if (trade != null && trade.Instrument != null)
                     {
                         // Bonds and T-bills expire at their maturity date, and other instruments
                         // at ExpDateReal. DateTime.MinValue means no date, and the label shows it
                         // as empty.
-                        expirationDate = trade.TradeInstrument.InstrType == InstrumentTypeEnum.BOND || trade.TradeInstrument.InstrType == InstrumentTypeEnum.TBILL
-                            ? trade.TradeInstrument.MaturityDate
-                            : trade.TradeInstrument.ExpDateReal;
+                        expirationDate = trade.Instrument.InstrType == InstrumentTypeEnum.BOND || trade.Instrument.InstrType == InstrumentTypeEnum.TBILL
+                            ? trade.Instrument.MaturityDate
+                            : trade.Instrument.ExpDateReal;
                     }
                     if (expirationDate != default(DateTime))
                     {
@@ -349,9 +349,9 @@ namespace Accounts
                     }
                     return trade.GetExternalOrderId();
                 case COL_PRODUCT_TYPE:
-                    if (trade.TradeInstrument != null)
+                    if (trade.Instrument != null)
                     {
-                        return InstrumentFormatter.GetProductTypeName(trade.TradeInstrument, trade.ProductTypeId);
+                        return InstrumentFormatter.GetProductTypeName(trade.Instrument, trade.ProductType);
                     }
                     return "";
                 case COL_COST_BASE:
@@ -370,7 +370,7 @@ namespace Accounts
                 case COL_LEVERAGE:
                     // Leverage is shown only when the account's margin type for this instrument
                     // and product type is Leverage. Otherwise it is null, and the label shows N/A.
-                    if (trade == null || RiskPlan.GetCalculateMarginType(trade.TradeAccount, trade.TradeInstrument, trade.ProductTypeId) != MarginTypes.Leverage)
+                    if (trade == null || RiskPlan.GetCalculateMarginType(trade.Account, trade.Instrument, trade.ProductType) != MarginTypes.Leverage)
                     {
                         return null;
                     }
@@ -386,7 +386,7 @@ namespace Accounts
         /// </summary>
         private static decimal GetNetProfit(Trading.Orders.TradeExecution trade)
         {
-            return trade != null ? trade.RealizedProfitLoss - trade.TradeCommission : 0;
+            return trade != null ? trade.PnL - trade.Commission : 0;
         }
 
         /// <summary>
@@ -397,30 +397,30 @@ namespace Accounts
         /// </summary>
         private double GetPurchaseValue(double crossPrice)
         {
-            var instrument = trade.TradeInstrument;
+            var instrument = trade.Instrument;
             if (instrument != null)
             {
-                return (double)(decimal)(trade.TradePrice * trade.TradeAmount * instrument.LotSize * IPosition.GetContractFactor(instrument))
+                return (double)(decimal)(trade.Price * trade.Amount * instrument.LotSize * IPosition.GetContractFactor(instrument))
                     * instrument.FaceValueMultiplier * crossPrice;
             }
-            if (trade.PurchaseValue > 0d)
+            if (trade.Exposure > 0d)
             {
-                return trade.PurchaseValue * crossPrice;
+                return trade.Exposure * crossPrice;
             }
-            return (double)(decimal)(trade.TradePrice * trade.TradeAmount) * crossPrice;
+            return (double)(decimal)(trade.Price * trade.Amount) * crossPrice;
         }
 
         private double GetCommission(double crossPrice)
         {
             // decimal.MaxValue marks an unknown commission and is passed through without
             // conversion or sign change.
-            if (trade.TradeCommission == decimal.MaxValue)
+            if (trade.Commission == decimal.MaxValue)
             {
-                return (double)trade.TradeCommission;
+                return (double)trade.Commission;
             }
             // Commission is a cost, so it is shown negative. For example, 5 at cross price 1.2
             // gives -6.
-            return -(double)(trade.TradeCommission * (decimal)crossPrice);
+            return -(double)(trade.Commission * (decimal)crossPrice);
         }
 
         public virtual string getColumnLabel(int column, out object value)
@@ -448,23 +448,23 @@ namespace Accounts
                     return trade.TradeId;
 
                 case COL_AMOUNT:
-                    double amountOfCont = SessionSettings.IsQuantityInLots || trade.TradeInstrument == null ? trade.TradeAmount : trade.TradeAmount * trade.TradeInstrument.LotSize;
+                    double amountOfCont = SessionSettings.IsQuantityInLots || trade.Instrument == null ? trade.Amount : trade.Amount * trade.Instrument.LotSize;
                     // Without an FDataCache, the amount is shown as a plain number with no
                     // instrument formatting.
                     if (((DataCacheBusinessObject)trade).FDataCache != null)
                     {
-                        return PriceFormatter.FormatAmount(trade.TradeInstrument, amountOfCont, SessionSettings.IsQuantityInLots, trade.ProductTypeId);
+                        return PriceFormatter.FormatAmount(trade.Instrument, amountOfCont, SessionSettings.IsQuantityInLots, trade.ProductType);
                     }
                     return amountOfCont.ToString();
 
                 case COL_PRICE:
                     // A NaN price shows as empty text.
-                    if (double.IsNaN(trade.TradePrice))
+                    if (double.IsNaN(trade.Price))
                     {
                         return string.Empty;
                     }
 
-                    Trading.Orders.IInstrument extInstr = trade.TradeInstrument;
+                    Trading.Orders.IInstrument extInstr = trade.Instrument;
 
                     if (extInstr != null)
                     {
@@ -479,7 +479,7 @@ namespace Accounts
                         return Charting.Localization2.Translate("general.N_A");
                     }
 
-                    return FormatColumnValue((double)(-trade.TradeCommission * trade.CrossPriceToUsd));
+                    return FormatColumnValue((double)(-trade.Commission * trade.OpenCrossPrice));
 
                 case COL_REALIZED_PROFIT_LOSS:
                     if ((double)value == double.MaxValue)
@@ -487,7 +487,7 @@ namespace Accounts
                         return Charting.Localization2.Translate("general.N_A");
                     }
 
-                    return FormatColumnValue((double)(trade.RealizedProfitLoss * trade.CrossPriceToUsd));
+                    return FormatColumnValue((double)(trade.PnL * trade.OpenCrossPrice));
 
                 case COL_TIME:
                     return ((DateTime)value).ToLongTimeString();
@@ -500,7 +500,7 @@ namespace Accounts
                         {
                             return "";
                         }
-                        Trading.Orders.IInstrument priceInstrument = trade.TradeInstrument;
+                        Trading.Orders.IInstrument priceInstrument = trade.Instrument;
                         if (priceInstrument != null)
                         {
                             return priceInstrument.formatPrice(externalPrice, true);
@@ -509,25 +509,25 @@ namespace Accounts
                     }
 
                 case COL_PURCHASE_PRICE:
-                    if (trade != null && trade.TradeAccount != null)
+                    if (trade != null && trade.Account != null)
                     {
                         // For FOR_URS accounts from a different session than the current context,
                         // the value is shown in the instrument's term currency at cross price 1.
                         // If the term asset is unknown, its name is appended to the raw value.
-                        if (trade.TradeAccount.AccountType == AccountType.FOR_URS && trade.TradeInstrument != null)
+                        if (trade.Account.AccountType == AccountType.FOR_URS && trade.Instrument != null)
                         {
-                            if (Core2.AppContext.Current == null || ((DataCacheBusinessObject)trade.TradeAccount).DataCache?.GetAccountData() != ((Core2.AppContext)Core2.AppContext.Current).AccountData)
+                            if (Core2.AppContext.Current == null || ((DataCacheBusinessObject)trade.Account).DataCache?.GetAccountData() != ((Core2.AppContext)Core2.AppContext.Current).AccountData)
                             {
                                 if (assetTerm == null)
                                 {
-                                    return $"{value} {trade.TradeInstrument.Exp2}";
+                                    return $"{value} {trade.Instrument.Exp2}";
                                 }
                                 return assetTerm.formatPrice(GetPurchaseValue(1d));
                             }
                         }
                         // Other accounts show the value converted with the stored rate and
                         // truncated to the account's precision.
-                        return trade.TradeAccount.formatTruncatePrice(GetPurchaseValue((double)trade.CrossPriceToUsd));
+                        return trade.Account.formatTruncatePrice(GetPurchaseValue((double)trade.OpenCrossPrice));
                     }
                     return "";
 
@@ -537,12 +537,12 @@ namespace Accounts
                         return Charting.Localization2.Translate("general.N_A");
                     }
 
-                    return FormatColumnValue((double)(GetNetProfit(trade) * trade.CrossPriceToUsd));
+                    return FormatColumnValue((double)(GetNetProfit(trade) * trade.OpenCrossPrice));
 
                 case COL_BOUGHT:
-                    if (trade != null && trade.TradeInstrument != null)
+                    if (trade != null && trade.Instrument != null)
                     {
-                        return Totals.TradeSums.FormatSideAmount((double)value, trade.Operation == SIDE_BUY, trade.TradeInstrument, baseAsset, assetTerm);
+                        return Totals.TradeSums.FormatSideAmount((double)value, trade.Operation == SIDE_BUY, trade.Instrument, baseAsset, assetTerm);
                     }
                     if (trade != null && !string.IsNullOrEmpty(trade.GetBoughtText()))
                     {
@@ -551,9 +551,9 @@ namespace Accounts
                     return value.ToString();
 
                 case COL_SOLD:
-                    if (trade != null && trade.TradeInstrument != null)
+                    if (trade != null && trade.Instrument != null)
                     {
-                        return Totals.TradeSums.FormatSideAmount((double)value, !(trade.Operation == SIDE_BUY), trade.TradeInstrument, baseAsset, assetTerm);
+                        return Totals.TradeSums.FormatSideAmount((double)value, !(trade.Operation == SIDE_BUY), trade.Instrument, baseAsset, assetTerm);
                     }
                     if (trade != null && !string.IsNullOrEmpty(trade.GetSoldText()))
                     {
@@ -562,15 +562,15 @@ namespace Accounts
                     return value.ToString();
 
                 case COL_REBATES:
-                    return FormatColumnValue(trade.Rebates * (double)trade.CrossPriceToUsd);
+                    return FormatColumnValue(trade.Rebates * (double)trade.OpenCrossPrice);
 
                 case COL_STRIKE_PRICE:
                     // Zero or negative strike prices show as empty text.
                     if ((double)value > 0d)
                     {
-                        if (trade != null && trade.TradeInstrument != null)
+                        if (trade != null && trade.Instrument != null)
                         {
-                            return trade.TradeInstrument.formatPrice((double)value, true);
+                            return trade.Instrument.formatPrice((double)value, true);
                         }
                         return value.ToString();
                     }
@@ -597,7 +597,7 @@ namespace Accounts
         private string FormatColumnValue(double valueCrossPr)
         {
             // Reading TradeAccount here has no effect on the result.
-            _ = trade.TradeAccount;
+            _ = trade.Account;
             Asset targetCurrency = TargetAsset;
             if (targetCurrency != null)
             {
@@ -623,7 +623,7 @@ namespace Accounts
         {
             get
             {
-                Account account = trade.TradeAccount;
+                Account account = trade.Account;
                 Asset assetBalanceAssetName = null;
                 if (account != null)
                 {
@@ -631,9 +631,9 @@ namespace Accounts
                     {
                         if (Core2.AppContext.Current == null || ((DataCacheBusinessObject)account).DataCache?.GetAccountData() != ((Core2.AppContext)Core2.AppContext.Current).AccountData)
                         {
-                            if (trade.TradeInstrument != null)
+                            if (trade.Instrument != null)
                             {
-                                return trade.TradeAccount.GetAssetBalanceByName(CommissionPlan.GetTargetCurrency(account, trade.TradeInstrument, trade.Operation == SIDE_BUY)).Asset;
+                                return trade.Account.GetAssetBalanceByName(CommissionPlan.GetTargetCurrency(account, trade.Instrument, trade.Operation == SIDE_BUY)).Asset;
                             }
                         }
                     }

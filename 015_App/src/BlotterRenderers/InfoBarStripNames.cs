@@ -42,7 +42,7 @@ namespace BlotterRenderers
 
         extension(com.TalnoNor.Trading.util.Utils)
         {
-            public static string __nee5b038547bf41933753ef8c => com.TalnoNor.Trading.util.Utils.DefaultAccountLogin;
+            public static string __nee5b038547bf41933753ef8c => com.TalnoNor.Trading.util.Utils.CurrentAccountLogin;
         }
     }
 }

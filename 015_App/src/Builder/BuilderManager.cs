@@ -659,22 +659,22 @@ namespace Builder
 				if (context.BuildMode == BuildMode.Optimization)
 				{
 					BuilderBackTesterPanel backTesterPanel = context.BackTesterPanel;
-					if (backTesterPanel != null && backTesterPanel.ScriptItem == item)
+					if (backTesterPanel != null && backTesterPanel.testItem == item)
 						ApplyChartSettings(backTesterPanel, item);
 					BuilderBackTesterPanel optimizerPanel = context.BackTesterPanel;
-					if (optimizerPanel != null && optimizerPanel.ScriptItem == item)
+					if (optimizerPanel != null && optimizerPanel.testItem == item)
 						ApplyChartSettings(optimizerPanel, item);
 				}
 				else
 				{
 					BuilderBackTesterPanel optimizerPanel = context.BackTesterPanel;
-					if (optimizerPanel != null && optimizerPanel.ScriptItem == item)
+					if (optimizerPanel != null && optimizerPanel.testItem == item)
 						ApplyChartSettings(optimizerPanel, item);
 					IScriptModule module = item?.EditorsPanel != null ? item.EditorsPanel.ProjectModule : null;
 					if (module != null && ((ModuleBase)module).ModuleType != ProjectType.Indicator)
 					{
 						BuilderBackTesterPanel backTesterPanel = context.BackTesterPanel;
-						if (backTesterPanel != null && backTesterPanel.ScriptItem == item)
+						if (backTesterPanel != null && backTesterPanel.testItem == item)
 							ApplyChartSettings(backTesterPanel, item);
 					}
 					if (context.ResultsPanel != null)

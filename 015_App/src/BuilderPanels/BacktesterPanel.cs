@@ -20,7 +20,7 @@ namespace BuilderPanels
             ThemeChanged();
             // Marks the window as changed whenever the tester reports an update; the handler is
             // detached in Dispose so the tester does not keep this panel alive.
-            Tester.Updated += OnTesterUpdated;
+            backTester.Updated += OnTesterUpdated;
         }
         #endregion
         #region IDockingPanel realization
@@ -79,8 +79,8 @@ namespace BuilderPanels
         {
             // Tester is checked for null here because Dispose can run after it has been released;
             // unsubscribing first prevents a callback into a disposed panel.
-            if (Tester != null)
-                Tester.Updated -= OnTesterUpdated;
+            if (backTester != null)
+                backTester.Updated -= OnTesterUpdated;
             base.Dispose(disposing);
         }
     }

@@ -265,16 +265,16 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
                         try
                         {
                             int inst = -1;
-                            if (chart.ScriptItem.Instrument.InstrumentDescription
+                            if (chart.testItem.Instrument.InstrumentDescription
                                 == mev.Trade.Instrument.InstrumentDescription)
                             {
                                 inst = 0;
                             }
                             else
                             {
-                                for (int i = 0; i < chart.ScriptItem.AdditionalData.Count; i++)
+                                for (int i = 0; i < chart.testItem.AdditionalData.Count; i++)
                                 {
-                                    if (chart.ScriptItem.AdditionalData[i].instrument.InstrumentDescription
+                                    if (chart.testItem.AdditionalData[i].instrument.InstrumentDescription
                                         == mev.Trade.Instrument.InstrumentDescription)
                                     {
                                         inst = i + 1;

@@ -16,15 +16,5 @@ namespace BuilderPanels
         public int Column;
 
         public int Length;
-
-        public EditorsPanel Document
-        {
-            get { return Panel; }
-        }
-
-        public string MatchText
-        {
-            get { return Text; }
-        }
     }
 }

@@ -90,8 +90,8 @@ namespace BuilderPanels
                 }
                 // Select is given the end offset (Offset + match length), not a length, so the
                 // selection runs from the match start to its end.
-                findResults[row_index].Document.Editor.SelectRange(findResults[row_index].Offset,
-                                        findResults[row_index].Offset + findResults[row_index].MatchText.Length);
+                findResults[row_index].Panel.Editor.SelectRange(findResults[row_index].Offset,
+                                        findResults[row_index].Offset + findResults[row_index].Text.Length);
             }
             catch
             {
@@ -125,7 +125,7 @@ namespace BuilderPanels
             for (int i = 0; i < results.Count; i++)
             {
                 // Each row shows the whole line containing the match, not only the matched text.
-                resultsTable.GetOrCreateRow(new OutputMessage(" " + results[i].Document.Title + ":   \"" + results[i].Document.Editor.GetLineTextAt(results[i].Offset) + "\"\n",
+                resultsTable.GetOrCreateRow(new OutputMessage(" " + results[i].Panel.Title + ":   \"" + results[i].Panel.Editor.GetLineTextAt(results[i].Offset) + "\"\n",
                       Core2.AppContext.AppSession().GetSettings()));
             }
             resultsTable.IsLiveUpdating = (false);

@@ -165,7 +165,7 @@ namespace BuilderPanels
             for (int i = 0; i < targetsTable.Rows.Count; i++)
             {
                 TargetRow targetRow2 = targetsTable.Rows[i].Item as TargetRow;
-                if (targetRow2 != null && targetRow2.Target.IsUsed)
+                if (targetRow2 != null && targetRow2.Target.show)
                 {
                     c++;
                 }
@@ -549,7 +549,7 @@ namespace BuilderPanels
                     TargetRow row = new TargetRow(target);
                     TableRow arg = targetsTable.GetOrCreateRow(row);
                     SetupRowEditors(arg, row);
-                    if (target.IsUsed)
+                    if (target.show)
                     {
                         num++;
                     }

@@ -128,7 +128,7 @@ namespace BuilderPanels
         {
             public PerformanceDataControl(SessionSettings settings) : base(settings)
             {
-                if (Utils.EnableMargin)
+                if (Utils.isMarginTrading)
                 {
                     // With margin enabled, the last header column is replaced by Gross P/L,
                     // Projected balance and Open P/L, so the header gains two columns in total.

@@ -159,7 +159,7 @@ namespace DebugVisualization
 					editor = new CellEditorFactory
 					{
 						EditorKind = 55,
-						InstrumentFilter = InstrumentTypeFlags.All
+						InstrumentTypes = InstrumentTypeFlags.All
 					};
 					row.Cells[i, true].IsSelected = false;
 					row.Cells[i, true].Style = editor;

@@ -46,7 +46,7 @@ namespace GradationScale
         public static void CleanListAndCacheInformation(IEnumerable<Trading.CustomLists.CustomList> lists, global::FeatureToggles toggles, CancellationToken cancellation)
         {
             TradeHistory.DataCache2 dataCache = toggles == null ? null : global::FeatureToggles.AccountData?.DCache;
-            Algorithms.AlgorithmCache algorithms = dataCache?.AlgorithmCache;
+            Algorithms.AlgorithmCache algorithms = dataCache?.marketDepthCache;
             if (algorithms == null)
                 return;
             var shownListIds = new HashSet<int>();

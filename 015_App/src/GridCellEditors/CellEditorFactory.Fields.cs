@@ -17,12 +17,5 @@ namespace GridCellEditors
 
         /// <summary>The kinds of instrument an instrument cell's picker lists (EditorKind 55; All unless set).</summary>
         public Actions.InstrumentTypeFlags InstrumentTypes;
-
-        /// <summary>The same kinds under the name the script data editor sets them by.</summary>
-        public Actions.InstrumentTypeFlags InstrumentFilter
-        {
-            get { return InstrumentTypes; }
-            set { InstrumentTypes = value; }
-        }
     }
 }

@@ -15,11 +15,5 @@ namespace MarketDepth
         protected SessionSettings anyk;
 
         protected VerticalPanelDataProvider2 anyj;
-
-        protected VerticalPanelDataProvider2 mVerticalPanelDataProvider
-        {
-            get { return anyj; }
-            set { anyj = value; }
-        }
     }
 }

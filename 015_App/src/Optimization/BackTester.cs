@@ -868,7 +868,7 @@ namespace Optimization
                     else
                     {
                         var defAsMessage = new AssetMessage();
-                        defAsMessage.Name = sourceCache.DefaultAssetName;
+                        defAsMessage.Name = sourceCache.BaseCurrency;
                         defAsMessage.MinValue = 0;
                         testerCache.newMessage(this, defAsMessage);
                         var assets = sourceCache.GetAssets();

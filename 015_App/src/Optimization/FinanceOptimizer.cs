@@ -238,8 +238,8 @@ namespace Optimization {
 		internal double GetTargetValue(StatisticReport report, List<OptTarget> target) {
 			double num = 0.0;
 			foreach (OptTarget target2 in target) {
-				if (target2.IsUsed) {
-					num += target2.Weight * GetTargetValue(report, target2.TargetType);
+				if (target2.show) {
+					num += target2.Weight * GetTargetValue(report, target2.target);
 				}
 			}
 			return num;
@@ -287,8 +287,8 @@ namespace Optimization {
 		internal double GetTargetValue(BacktestResult perfrormance, List<OptTarget> target) {
 			double num = 0.0;
 			foreach (OptTarget target2 in target) {
-				if (target2.IsUsed) {
-					num += target2.Weight * GetTargetValue(perfrormance, target2.TargetType);
+				if (target2.show) {
+					num += target2.Weight * GetTargetValue(perfrormance, target2.target);
 				}
 			}
 			return num;

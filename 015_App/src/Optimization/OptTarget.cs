@@ -33,17 +33,6 @@ namespace Optimization
             get { return new OptTarget(Target.Profit, true, 1); }
         }
 
-        public Target TargetType
-        {
-            get { return target; }
-        }
-
-        public bool IsUsed
-        {
-            get { return show; }
-            set { show = value; }
-        }
-
         public int Weight
         {
             get { return position; }

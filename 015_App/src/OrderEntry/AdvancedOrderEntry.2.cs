@@ -102,9 +102,9 @@ namespace OrderEntry
             this.lotsInput.InputValidated += this.OnSubmitStateChanged;
             this.lotsInput.TypeChanged += this.QtyControl_QuantityTypeChanged;
             this.lotsInput.TypeChanged += this.HandleAccountErrorState;
-            this.disclosedCombobox.SetHasErrorTooltip(true);
-            this.disclosedCombobox.SetShowSpinButtons(false);
-            NumericInput input = this.disclosedCombobox;
+            this.disclosedQtyNumeric.SetHasErrorTooltip(true);
+            this.disclosedQtyNumeric.SetShowSpinButtons(false);
+            NumericInput input = this.disclosedQtyNumeric;
             // The handler is appended to the existing delegate rather than replacing it, so
             // earlier subscribers keep receiving changes.
             input.SetValueChangedHandler((EventHandler)Delegate.Combine(input.GetValueChangedHandler(), new EventHandler(this.OnLotAmountChanged)));
@@ -132,7 +132,7 @@ namespace OrderEntry
             this.lotsInput.TabIndex = 6;
             base.Controls.Add(this.lotsInput);
             this.InitializeSLTPControl(this.SLTPMode);
-            this.submitButton.Style = AdvancedButtonStyle.Buy;
+            this.placeOrderButton.Style = AdvancedButtonStyle.Buy;
             this.OrderEntryState.SetCancelRequest(new CancelRequest());
             this.CancelRequestObject.SetCompletedHandler(this.RefreshControlsSafely);
             base.Height = 600;
@@ -154,7 +154,7 @@ namespace OrderEntry
             this.Localize();
             // The risk details control is shown only when a localized label exists for it.
             bool visible = !Localizer.IsHidden("panel.newOrderEntry.riskDetailsLabel");
-            this.slideLimitRiskDetailsControl.Visible = visible;
+            this.riskDetailsPanel.Visible = visible;
             this.InitializeMarketDataControl();
             foreach (DataCache dataCache in this.app.GetDataCaches())
             {
@@ -462,11 +462,11 @@ namespace OrderEntry
                             OrderValidationContext context = new OrderValidationContext
                             {
                                 Account = account,
-                                Instrument = instrument
+                                Request = instrument
                             };
                             context.SetPanelKind(orderEntryPanelType);
                             context.SetProtectedOrdersMode(isProtectedOrdersMode);
-                            context.CheckSession = checkSession;
+                            context.IsVisible = checkSession;
                             OrderValidationContext state = context;
                             bool flag4 = keyValuePair.Value.IsAvailable(state);
                             if (flag4)
@@ -605,13 +605,13 @@ namespace OrderEntry
             // but still refreshes the button.
             if (side == 10000)
             {
-                this.submitButton.Style = AdvancedButtonStyle.Buy;
+                this.placeOrderButton.Style = AdvancedButtonStyle.Buy;
             }
             else if (side == 10001)
             {
-                this.submitButton.Style = AdvancedButtonStyle.Sell;
+                this.placeOrderButton.Style = AdvancedButtonStyle.Sell;
             }
-            this.submitButton.Refresh();
+            this.placeOrderButton.Refresh();
         }
     }
 }

@@ -23,10 +23,6 @@ namespace OrderEntry
 {
     partial class AdvancedOrderEntry
     {
-        // The margin recalculation request is read by the GUI tick (FlushPendingUpdates) under the names
-        // recalculationForced / recalculationPending.
-        private bool forceRecalculation { get { return recalculationForced; } set { recalculationForced = value; } }
-        private bool recalculationRequested { get { return recalculationPending; } set { recalculationPending = value; } }
         private bool stopLimitReplacedByStop;
         private CancellationTokenSource marginRequestCancellation;
         private VwapPanel vwapPanel;

@@ -90,12 +90,12 @@ namespace OrderEntry
             if (SelectedSymbol == null || OrderEntryState == null || currentSessionSettings == null)
                 return;
 
-            recalculationRequested = true;
+            recalculationPending = true;
 
             // A plain request never clears an earlier forced one, because the force flag is only
             // ever set here.
             if (forceUpdate)
-                forceRecalculation = true;
+                recalculationForced = true;
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace OrderEntry
             if (isCashMode)
                 lotsInput.Invoke(new Action(() => lotsInput.CashAmount = double.NaN));
 
-            marginInfoControl?.UpdateMarginData(marginParameters, selectedAssetBalance, counterAssetBalance);
+            marginInfoControl?.UpdateMarginData(marginParameters, operationAssetBalance, accountAssetBalance);
 
             // Only the latest margin request may publish results; the previous source is cancelled
             // before being replaced.
@@ -153,9 +153,9 @@ namespace OrderEntry
                         if (!lotsInput.IsCashMode)
                             return;
                         lotsInput.CashAmount = amount.Value;
-                        slTpControl.CashAmount = (decimal)amount.Value;
+                        _slTpPanel.CashAmount = (decimal)amount.Value;
                         StopLossValue = lotsInput.Quantity;
-                        slTpControl.RefreshValues();
+                        _slTpPanel.RefreshValues();
                     }));
 
                 ApplyServerMargin(marginParameters, maginValue);
@@ -164,7 +164,7 @@ namespace OrderEntry
 
         private void ApplyServerMargin(MarginParameters marginParameters, MarginResult serverMargin)
         {
-            marginInfoControl?.SetServerMargin(marginParameters, serverMargin, selectedAssetBalance, counterAssetBalance);
+            marginInfoControl?.SetServerMargin(marginParameters, serverMargin, operationAssetBalance, accountAssetBalance);
         }
 
         /// <summary>
@@ -373,10 +373,10 @@ namespace OrderEntry
             }
 
             RequestRecalculation();
-            if (slTpControl != null)
+            if (_slTpPanel != null)
             {
-                slTpControl.SlValue = ReceivedQuantity.GetValueOrDefault();
-                slTpControl.TpValue = ReceivedPrice.GetValueOrDefault();
+                _slTpPanel.SlValue = ReceivedQuantity.GetValueOrDefault();
+                _slTpPanel.TpValue = ReceivedPrice.GetValueOrDefault();
             }
             if (vwapPanel != null)
                 vwapPanel.Settings.Price = ReceivedQuantity.GetValueOrDefault();
@@ -385,7 +385,7 @@ namespace OrderEntry
         private double GetPositionSize()
         {
             var symbol = SelectedSymbol;
-            var size = positionSizeCalculator.CalculatePositionSize();
+            var size = priceCalculator.CalculatePositionSize();
             // The calculator returns units; with lots enabled, 300 units at a lot size of 100
             // become 3 lots.
             if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots && symbol != null)
@@ -402,98 +402,98 @@ namespace OrderEntry
             var list = new Dictionary<string, object>();
             var fixedStr = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.Type.Fixed");
             var percStr = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.Type.Percentage");
-            var selectedTypeString = positionSizeCalculator.GetCalculationType() == PriceCalculator.CalculationType.Fixed ? fixedStr : percStr;
+            var selectedTypeString = priceCalculator.GetCalculationType() == PriceCalculator.CalculationType.Fixed ? fixedStr : percStr;
             list.Add(fixedStr, PriceCalculator.CalculationType.Fixed);
             list.Add(percStr, PriceCalculator.CalculationType.Percentage);
-            riskNumericGroup.SetItems(list, selectedTypeString);
+            positionSizingRiskNumeric.SetItems(list, selectedTypeString);
         }
 
         private void OnCalculationTypeChanged(PriceCalculator.CalculationType newType)
         {
-            riskNumericGroup.GetNumeric().RemoveCustomError();
+            positionSizingRiskNumeric.GetNumeric().RemoveCustomError();
             double value;
 
             if (newType == PriceCalculator.CalculationType.Fixed)
             {
                 // The chosen asset balance wins; the account default is used when none is
                 // selected.
-                var assetBalance = selectedAssetBalance ?? SelectedAccount?.assetBalanceDefault;
-                value = positionSizeCalculator.GetCashRisk();
-                riskNumericGroup.SetDecimalPlaces(assetBalance?.Asset?.Point ?? 2);
+                var assetBalance = operationAssetBalance ?? SelectedAccount?.assetBalanceDefault;
+                value = priceCalculator.GetCashRisk();
+                positionSizingRiskNumeric.SetDecimalPlaces(assetBalance?.Asset?.Point ?? 2);
                 var minChange = (decimal)(assetBalance?.Asset?.MinChange ?? 0.01d);
-                riskNumericGroup.SetStep(minChange);
-                riskNumericGroup.SetIncrement(minChange);
+                positionSizingRiskNumeric.SetStep(minChange);
+                positionSizingRiskNumeric.SetIncrement(minChange);
                 // In fixed mode the smallest accepted risk is one minimum price step of the asset,
                 // 0.01 if that is unknown.
-                riskNumericGroup.SetMinimum(minChange);
-                riskNumericGroup.SetMaximum(decimal.MaxValue);
-                riskNumericGroup.GetUnitLabel().Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
-                riskNumericGroup.GetUnitLabel().Text = assetBalance?.ToString();
+                positionSizingRiskNumeric.SetMinimum(minChange);
+                positionSizingRiskNumeric.SetMaximum(decimal.MaxValue);
+                positionSizingRiskNumeric.GetUnitLabel().Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
+                positionSizingRiskNumeric.GetUnitLabel().Text = assetBalance?.ToString();
                 // The label names the other measure, which riskResultLabel shows as the derived
                 // value.
                 riskTypeLabel.Text = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.PercentageRisk");
             }
             else
             {
-                value = positionSizeCalculator.GetPercentRisk();
-                riskNumericGroup.SetDecimalPlaces(2);
-                riskNumericGroup.SetIncrement(0.01m);
-                riskNumericGroup.SetMaximum(new decimal(100));
-                riskNumericGroup.SetMinimum(new decimal(0.01));
-                riskNumericGroup.SetStep(new decimal(0.01));
-                riskNumericGroup.GetUnitLabel().Font = Core2.AppContext2.Current2().GetTheme().GetSymbolFont();
-                riskNumericGroup.GetUnitLabel().Text = "%";
+                value = priceCalculator.GetPercentRisk();
+                positionSizingRiskNumeric.SetDecimalPlaces(2);
+                positionSizingRiskNumeric.SetIncrement(0.01m);
+                positionSizingRiskNumeric.SetMaximum(new decimal(100));
+                positionSizingRiskNumeric.SetMinimum(new decimal(0.01));
+                positionSizingRiskNumeric.SetStep(new decimal(0.01));
+                positionSizingRiskNumeric.GetUnitLabel().Font = Core2.AppContext2.Current2().GetTheme().GetSymbolFont();
+                positionSizingRiskNumeric.GetUnitLabel().Text = "%";
                 riskTypeLabel.Text = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.CashRisk");
             }
             // The type is set before the value, so the numeric shows the risk in the new unit.
-            positionSizeCalculator.SetCalculationType(newType);
-            AdvancedNumeric.SetNumericValue(riskNumericGroup.GetNumeric(), value);
+            priceCalculator.SetCalculationType(newType);
+            AdvancedNumeric.SetNumericValue(positionSizingRiskNumeric.GetNumeric(), value);
         }
 
         private void RecalculatePositionSize()
         {
             var symbol = SelectedSymbol;
             var account = SelectedAccount;
-            var assetBalance = selectedAssetBalance ?? SelectedAccount?.assetBalanceDefault;
-            var slTpHolder = slTpControl.GetSlTpHolder();
+            var assetBalance = operationAssetBalance ?? SelectedAccount?.assetBalanceDefault;
+            var slTpHolder = _slTpPanel.GetSlTpHolder();
             // Sizing needs a stop loss; with no stop-loss entry the quantity stays unchanged.
             if (symbol == null || account == null || assetBalance == null || slTpHolder.IsEmpty())
                 return;
 
-            positionSizeCalculator.SetAssetPrecision(assetBalance.Asset.Point);
-            positionSizeCalculator.SetContractSize(IPosition.GetContractSize(symbol));
-            positionSizeCalculator.SetBalance(Utils.GetAssetValue(AssetField.Balance, account, assetBalance, null));
+            priceCalculator.SetAssetPrecision(assetBalance.Asset.Point);
+            priceCalculator.SetContractSize(IPosition.GetContractSize(symbol));
+            priceCalculator.SetBalance(Utils.GetAssetValue(AssetField.Balance, account, assetBalance, null));
             // The cross rate falls back to 1 when the account has no data cache.
-            positionSizeCalculator.SetCrossRate(((DataCacheBusinessObject)account).DataCache?.CrossRates.GetCrossPrice(assetBalance.Asset.Name, symbol.Exp2) ?? 1);
-            positionSizeCalculator.SetOperation(Operation);
+            priceCalculator.SetCrossRate(((DataCacheBusinessObject)account).DataCache?.CrossRates.GetCrossPrice(assetBalance.Asset.Name, symbol.Exp2) ?? 1);
+            priceCalculator.SetOperation(Operation);
             // For this type the current ask for buys or bid for sells is used; stop-limit uses the
             // stop price, every other type the order price.
             if (OrderEntryState.GetOrderType() == 10031)
-                positionSizeCalculator.SetPrice(Operation == OperationBuy ? symbol.Level1.getAsk(account) : symbol.Level1.getBid(account));
+                priceCalculator.SetPrice(Operation == OperationBuy ? symbol.Level1.getAsk(account) : symbol.Level1.getBid(account));
             else if (OrderEntryState.GetOrderType() == OrderTypeStopLimit)
-                positionSizeCalculator.SetPrice((double)ReceivedPrice.GetValueOrDefault());
+                priceCalculator.SetPrice((double)ReceivedPrice.GetValueOrDefault());
             else
-                positionSizeCalculator.SetPrice((double)ReceivedQuantity.GetValueOrDefault());
+                priceCalculator.SetPrice((double)ReceivedQuantity.GetValueOrDefault());
             // The stop-loss distance is derived from an offset in offset mode and from an absolute
             // stop price otherwise.
-            var value = slTpHolder.IsOffsetMode() ? PriceCalculator.GetOffsetDistance(symbol, Operation == OperationBuy, true, positionSizeCalculator.GetPrice(), slTpHolder.SlValue, slTpHolder.SlMode) : PriceCalculator.GetPriceDistance(symbol, Operation == OperationBuy, positionSizeCalculator.GetPrice(), slTpHolder.SlValue, slTpHolder.SlValue, slTpHolder.SlMode);
-            positionSizeCalculator.SetStopLossDistance(value);
-            if (positionSizeCalculator.GetCalculationType() == PriceCalculator.CalculationType.Fixed)
+            var value = slTpHolder.IsOffsetMode() ? PriceCalculator.GetOffsetDistance(symbol, Operation == OperationBuy, true, priceCalculator.GetPrice(), slTpHolder.SlValue, slTpHolder.SlMode) : PriceCalculator.GetPriceDistance(symbol, Operation == OperationBuy, priceCalculator.GetPrice(), slTpHolder.SlValue, slTpHolder.SlValue, slTpHolder.SlMode);
+            priceCalculator.SetStopLossDistance(value);
+            if (priceCalculator.GetCalculationType() == PriceCalculator.CalculationType.Fixed)
             {
-                riskResultLabel.Text = $"{positionSizeCalculator.GetPercentRisk()}%";
-                if (positionSizeCalculator.GetRiskInput() > positionSizeCalculator.GetMaxCashRisk())
-                    riskNumericGroup.GetNumeric().SetCustomError(Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueGreaterMax") + positionSizeCalculator.GetMaxCashRisk());
+                riskResultLabel.Text = $"{priceCalculator.GetPercentRisk()}%";
+                if (priceCalculator.GetRiskInput() > priceCalculator.GetMaxCashRisk())
+                    positionSizingRiskNumeric.GetNumeric().SetCustomError(Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueGreaterMax") + priceCalculator.GetMaxCashRisk());
                 else
-                    riskNumericGroup.GetNumeric().RemoveCustomError();
+                    positionSizingRiskNumeric.GetNumeric().RemoveCustomError();
 
             }
             else
             {
-                riskResultLabel.Text = assetBalance.formatPrice(positionSizeCalculator.GetCashRisk());
-                if (positionSizeCalculator.GetRiskInput() > 100)
-                    riskNumericGroup.GetNumeric().SetCustomError(Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueGreaterMax") + " 100");
+                riskResultLabel.Text = assetBalance.formatPrice(priceCalculator.GetCashRisk());
+                if (priceCalculator.GetRiskInput() > 100)
+                    positionSizingRiskNumeric.GetNumeric().SetCustomError(Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueGreaterMax") + " 100");
                 else
-                    riskNumericGroup.GetNumeric().RemoveCustomError();
+                    positionSizingRiskNumeric.GetNumeric().RemoveCustomError();
             }
 
             var size = GetPositionSize();
@@ -535,8 +535,8 @@ namespace OrderEntry
                 .ToList()
                 .ForEach(label => label.CustomForeColor = foreColor);
 
-            if (slTpControl != null)
-                slTpControl.SlLabelForeColor = slTpControl.SlPriceRiskForeColor = slTpControl.SlLimitForeColor = foreColor;
+            if (_slTpPanel != null)
+                _slTpPanel.SlLabelForeColor = _slTpPanel.SlPriceRiskForeColor = _slTpPanel.SlLimitForeColor = foreColor;
         }
 
         protected virtual void InitializeMarginInfoControlState()

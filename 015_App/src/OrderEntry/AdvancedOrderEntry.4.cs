@@ -75,20 +75,20 @@ namespace OrderEntry
                 // A Tif already selected in the combo wins over both, so repopulating after an
                 // instrument or order type change keeps the user's choice when it is still
                 // offered.
-                if (tifComboBox.SelectedItem != null)
+                if (tiffButtonList.SelectedItem != null)
                 {
-                    currentTifValue = (int)((Utils.ComboItem)tifComboBox.SelectedItem).value;
+                    currentTifValue = (int)((Utils.ComboItem)tiffButtonList.SelectedItem).value;
                 }
 
                 // Clearing must follow reading the selection, since Items.Clear drops
                 // SelectedItem.
-                tifComboBox.Items.Clear();
+                tiffButtonList.Items.Clear();
 
                 OrderParams ot = Core2.AppContext.AppSession().AccountData.OrderTypes.GetOrderTypeById(orderType);
                 // When the order type is unknown or cannot run for this instrument, account and
                 // destination, the combo is left empty; the finally block still runs and appends
                 // the expiry dates.
-                if (ot == null || !ot.CanRun(new OrderValidationContext { Instrument = instrument, Account = SelectedAccount, Destination = _destination })) return;
+                if (ot == null || !ot.CanRun(new OrderValidationContext { Request = instrument, Account = SelectedAccount, Destination = _destination })) return;
 
                 // Добавляем
                 for (int z = 0; z < AppTitles.TifOrder.Length; z++)
@@ -98,23 +98,23 @@ namespace OrderEntry
                     // same index, so the two arrays must stay aligned.
                     if (OrderBuilder.IsTifAllowed(instrument, Tif, orderType))
                     {
-                        tifComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(AppTitles.TifNames[z]), Tif));
+                        tiffButtonList.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(AppTitles.TifNames[z]), Tif));
                     }
                 }
                 // If the remembered Tif is not among the offered ones, the first offered item is
                 // taken; with an empty list nothing is selected.
-                if (!ComboBoxHelper.SelectValue(tifComboBox, currentTifValue) && tifComboBox.Items.Count > 0)
+                if (!ComboBoxHelper.SelectValue(tiffButtonList, currentTifValue) && tiffButtonList.Items.Count > 0)
                 {
-                    tifComboBox.SelectedIndex = 0;
+                    tiffButtonList.SelectedIndex = 0;
                 }
 
                 // Expiry time is recomputed only for Good Till Date and End Of Week, so an order
                 // being edited keeps its expiry when just the Tif changes.
                 if (setExpireTime)
                 {
-                    if (tifComboBox.SelectedItem != null && (
-                  (int)((Utils.ComboItem)tifComboBox.SelectedItem).value == TifGoodTillDate ||
-                  (int)((Utils.ComboItem)tifComboBox.SelectedItem).value == TifEndOfWeek))
+                    if (tiffButtonList.SelectedItem != null && (
+                  (int)((Utils.ComboItem)tiffButtonList.SelectedItem).value == TifGoodTillDate ||
+                  (int)((Utils.ComboItem)tiffButtonList.SelectedItem).value == TifEndOfWeek))
                     {
                         ExpireTime = Utils.GetExpireTime(orderType, Utils.CutExpireTimeAtHourEnd, Utils.CutExpireTimeAtEvening, Utils.CutExpireTimeAtMorning, instrument);
                     }
@@ -123,10 +123,10 @@ namespace OrderEntry
             finally
             {
                 _updatingTifButtons = false;
-                AppendTifDatesToCombo(ExpireTime, tifComboBox);
+                AppendTifDatesToCombo(ExpireTime, tiffButtonList);
             }
 
-            tifComboBox.Refresh();
+            tiffButtonList.Refresh();
         }
 
         /// <summary>
@@ -161,11 +161,11 @@ namespace OrderEntry
                 // Saved values are copied back only when order type, instrument description and
                 // account login all match, so values for another instrument are never carried
                 // over.
-                if (MatchesSavedParams(_savedAdvancedParams, sQAUB))
+                if (MatchesSavedParams(advancedParamSet, sQAUB))
                 {
                     foreach (PropertyItem prop in pendingParams)
                     {
-                        var savedProp = PropertyItem.FindProperty(_savedAdvancedParams.AdvancedParams, prop.GetName());
+                        var savedProp = PropertyItem.FindProperty(advancedParamSet.AdvancedParams, prop.GetName());
                         if (savedProp != null)
                         {
                             prop.SetValue(savedProp.GetValue());
@@ -210,7 +210,7 @@ namespace OrderEntry
         {
             return savedParams != null
                 && savedParams.OrderTypeId == selectedOrderType.GetOrderType()
-                && savedParams.Instrument != null && savedParams.Instrument.Description == OrderEntryState.GetInstrument().Description
+                && savedParams.Request != null && savedParams.Request.Description == OrderEntryState.GetInstrument().Description
                 && savedParams.Account != null && savedParams.Account.AccountLogin == OrderEntryState.GetAccountLogin();
         }
         #endregion PopulateADvancedControls
@@ -317,7 +317,7 @@ namespace OrderEntry
             var instrument = SelectedSymbol;
 
             // Starts from the table value; a valid quick lot or a stored point value replaces it.
-            double quantityValue = (double)controlsParams["Quantity"].CurrentValue;
+            double quantityValue = (double)controlsParams["Quantity"].noQoute;
 
             // Если есть валидный текущий квик лот - записываем его в точку
             // (this version's box holds a plain amount: a quick lot is valid while it is above 0)
@@ -337,9 +337,9 @@ namespace OrderEntry
             // both the step and the minimum, and the maximum is int.MaxValue.
             if (lotsInput.IsLotsMode)
             {
-                if (selectedAssetBalance != null)
+                if (operationAssetBalance != null)
                 {
-                    var asset = selectedAssetBalance.Asset;
+                    var asset = operationAssetBalance.Asset;
 
                     // заполняем контрол.
                     decimal point = (decimal)asset.MinChange;
@@ -363,19 +363,19 @@ namespace OrderEntry
             {
                 // иначе обновление кол-ва
                 lotsInput.CountLots = controlsParams["Quantity"].PointValue;
-                lotsInput.Step = controlsParams["Quantity"].ChangeValue;
+                lotsInput.Step = controlsParams["Quantity"].maxIncrement;
                 lotsInput.Step = CalculateQuantityStep();
 
                 double currentQuantity = 0;
                 if (controlsParams.ContainsKey("Quantity"))
-                    currentQuantity = (double)controlsParams["Quantity"].CurrentValue;
+                    currentQuantity = (double)controlsParams["Quantity"].noQoute;
                 // Asset limits are applied first and then replaced by the table limits when an
                 // instrument is selected.
                 lotsInput.UpdateAssetMinMax(instrument, (decimal)currentQuantity);
                 if (instrument != null)
                 {
-                    lotsInput.MinAllowed = controlsParams["Quantity"].MinValue;
-                    lotsInput.MaxAllowed = controlsParams["Quantity"].MaxValue;
+                    lotsInput.MinAllowed = controlsParams["Quantity"].minAmount;
+                    lotsInput.MaxAllowed = controlsParams["Quantity"].maxAmount;
                 }
             }
 
@@ -388,20 +388,20 @@ namespace OrderEntry
         protected virtual void ApplyControlsParamsTable(Dictionary<string, ControlParameter> controlsParams, DefaultValueUpdate updateToDefaultValue)
         {
             var instrument = SelectedSymbol;
-            bool disclosedQtyEnabled = controlsParams["DisclosedQty"].IsEnabled;
+            bool disclosedQtyEnabled = controlsParams["DisclosedQty"].visible;
 
-            disclosedCombobox.Enabled = disclosedQtyEnabled;
-            disclosedCombobox.SetPointStep(controlsParams["Quantity"].PointValue);
-            disclosedCombobox.SetChangeStep(controlsParams["Quantity"].ChangeValue);
-            disclosedCombobox.SetStep(CalculateQuantityStep());
+            disclosedQtyNumeric.Enabled = disclosedQtyEnabled;
+            disclosedQtyNumeric.SetPointStep(controlsParams["Quantity"].PointValue);
+            disclosedQtyNumeric.SetChangeStep(controlsParams["Quantity"].maxIncrement);
+            disclosedQtyNumeric.SetStep(CalculateQuantityStep());
             if (instrument != null)
             {
-                disclosedCombobox.SetMinValue(controlsParams["Quantity"].MinValue);
-                disclosedCombobox.SetMaxValue(controlsParams["Quantity"].MaxValue);
+                disclosedQtyNumeric.SetMinValue(controlsParams["Quantity"].minAmount);
+                disclosedQtyNumeric.SetMaxValue(controlsParams["Quantity"].maxAmount);
             }
 
             if ((updateToDefaultValue & DefaultValueUpdate.UPDATE_QUANTITY) == DefaultValueUpdate.UPDATE_QUANTITY)
-                AdvancedNumeric.SetNumericValue(disclosedCombobox.Numeric, (double)controlsParams["Quantity"].CurrentValue);
+                AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.Numeric, (double)controlsParams["Quantity"].noQoute);
 
             if (_slTpPanel != null && _slTpPanel.IsAllowUpdateSLTP)
                 _slTpPanel.ApplyControlsParamsTable(controlsParams, _slTpPanel.GetSlTpHolder());
@@ -456,7 +456,7 @@ namespace OrderEntry
                 // Amount is reset so only the quantity set below defines order size.
                 OrderEntryState.SetAmount(0);
                 double quantityBase = (double)lotsInput.Quantity;
-                double quantityMarket = (double)disclosedCombobox.GetValue();
+                double quantityMarket = (double)disclosedQtyNumeric.GetValue();
 
                 // если квантити контрол показывает не единицы а лоты , то конвертируем лоты в ед.
                 if (!IsAccountTradable)
@@ -539,7 +539,7 @@ namespace OrderEntry
                 if (np?.GetValue() != null)
                     OrderEntryState.SetComment(np.GetValue().ToString());
                 // With no Tif selected, Day is used.
-                Duration = tifComboBox.SelectedItem != null ? (int)((Utils.ComboItem)tifComboBox.SelectedItem).value : TifDay;
+                Duration = tiffButtonList.SelectedItem != null ? (int)((Utils.ComboItem)tiffButtonList.SelectedItem).value : TifDay;
 
                 if (advancedOrderType != null)
                     OrderEntryState.SetOrderType(advancedOrderType.GetOrderType());
@@ -632,9 +632,9 @@ namespace OrderEntry
                 CancelRequestObject.RemoveRefreshHandler(RefreshControlsSafely);
                 CancelRequestObject = null;
             }
-            if (tifComboBox != null)
+            if (tiffButtonList != null)
             {
-                tifComboBox.OnSameItemSelected -= tiffButtonList_OnSameItemSelected;
+                tiffButtonList.OnSameItemSelected -= tiffButtonList_OnSameItemSelected;
             }
             // The handler is only attached after initialization, so it is only removed then.
             if (IsInitialized)
@@ -667,8 +667,8 @@ namespace OrderEntry
                 lotsInput.Dispose();
                 lotsInput = null;
             }
-            if (_counterpartyInfo != null)
-                _counterpartyInfo.StateChanged -= OnRefreshRequested;
+            if (dataSourceControl != null)
+                dataSourceControl.StateChanged -= OnRefreshRequested;
             if (disposing && components != null)
                 components.Dispose();
 
@@ -720,7 +720,7 @@ namespace OrderEntry
                 BeginInvoke(new Action(RefreshProductTypes));
                 return;
             }
-            productTypeCombo.Items.Clear();
+            productTypeComboBox.Items.Clear();
             var prodTypes = GetAvailableProductTypes();
 
             // With no product types, or only General (the "no product type" of a plan), the combo stays empty and the state takes the
@@ -732,18 +732,18 @@ namespace OrderEntry
                 return;
             }
             foreach (var pT in prodTypes)
-                productTypeCombo.Items.Add(new Utils.ComboItem(InstrumentFormatter.GetProductTypeName(OrderEntryState.GetInstrument(), pT), pT));
+                productTypeComboBox.Items.Add(new Utils.ComboItem(InstrumentFormatter.GetProductTypeName(OrderEntryState.GetInstrument(), pT), pT));
             // A single product type is shown but locked; with several the default is preselected
             // and can be changed.
             if (prodTypes.Count == 1)
             {
-                productTypeCombo.Enabled = false;
-                ComboBoxHelper.SelectValue(productTypeCombo, prodTypes[0]);
+                productTypeComboBox.Enabled = false;
+                ComboBoxHelper.SelectValue(productTypeComboBox, prodTypes[0]);
             }
             else
             {
-                productTypeCombo.Enabled = true;
-                ComboBoxHelper.SelectValue(productTypeCombo, InstrumentFormatter.GetDefaultProductType(OrderEntryState.GetInstrument(), SelectedAccount));
+                productTypeComboBox.Enabled = true;
+                ComboBoxHelper.SelectValue(productTypeComboBox, InstrumentFormatter.GetDefaultProductType(OrderEntryState.GetInstrument(), SelectedAccount));
             }
             RaiseUpdateOrderParams();
             this.UpdateControls();

@@ -242,7 +242,7 @@ namespace OrderEntry
                 var prop = PropertyItem.Find(advancedParamList, "panel.newOrderEntry.Counterparty");
                 if (prop != null)
                 {
-                    isAllowedResponce = AccountFilterEvaluator.CheckCounterparty(prop.GetValue()?.ToString(), prop.isMandatory);
+                    isAllowedResponce = AccountFilterEvaluator.CheckCounterparty(prop.GetValue()?.ToString(), prop.IsRequired);
                 }
             }
 
@@ -260,7 +260,7 @@ namespace OrderEntry
                 isAllowedResponce = AccountFilterEvaluator.Evaluate(info);
                 // A non-empty SL/TP error overrides the general result even when that result
                 // allowed the order.
-                string tpslErrorMessage = slTpControl.CheckSLTPOrderParams();
+                string tpslErrorMessage = _slTpPanel.CheckSLTPOrderParams();
                 if (!string.IsNullOrEmpty(tpslErrorMessage))
                 {
                     isAllowedResponce = ValidationResult.Create(tpslErrorMessage);
@@ -297,9 +297,9 @@ namespace OrderEntry
             if (isAllowedResponce == null)
                 return;
 
-            submitButton.SetEnabilityByIsAllowed(isAllowedResponce.IsAllowed, isAllowedResponce.GetMessage());
+            placeOrderButton.SetEnabilityByIsAllowed(isAllowedResponce.IsAllowed, isAllowedResponce.GetMessage());
 
-            slTpControl?.ProcessCustomErrors();
+            _slTpPanel?.ProcessCustomErrors();
         }
 
         /// <summary>
@@ -368,8 +368,8 @@ namespace OrderEntry
 
         protected void ApplyOperation()
         {
-            if (slTpControl != null)
-                slTpControl.Operation = Operation;
+            if (_slTpPanel != null)
+                _slTpPanel.Operation = Operation;
         }
 
         protected void SetLoadingState(bool isLoading)
@@ -386,13 +386,13 @@ namespace OrderEntry
             RequestRecalculation(true);
 
             CommitAndHideEditor();
-            if (slTpControl != null)
+            if (_slTpPanel != null)
             {
-                slTpControl.AssetBalance = operationAssetBalance;
+                _slTpPanel.AssetBalance = operationAssetBalance;
                 // The SL/TP rows take the account and instrument, as the modify panel hands them its order's:
                 // their steps, decimals and limits are the instrument's.
-                slTpControl.Account = SelectedAccount;
-                slTpControl.CurrentOrder = SelectedSymbol;
+                _slTpPanel.Account = SelectedAccount;
+                _slTpPanel.CurrentOrder = SelectedSymbol;
             }
             if (lotsInput != null)
                 lotsInput.AssetBalance = operationAssetBalance;
@@ -472,7 +472,7 @@ namespace OrderEntry
             // 30 give 100/30 = 3.33, ceiling 4, shown as 120.
             if (minRatio.HasValue && TakeProfitValue < minRatio.Value * StopLossValue)
             {
-                decimal increment = disclosedCombobox.GetIncrement();
+                decimal increment = disclosedQtyNumeric.GetIncrement();
                 double minValue = 0;
                 // A zero increment would divide by zero, so the message shows 0 instead.
                 if (increment != 0)
@@ -486,21 +486,21 @@ namespace OrderEntry
 
             if (message != null)
             {
-                disclosedCombobox.InnerControl.SetCustomError(message);
+                disclosedQtyNumeric.InnerControl.SetCustomError(message);
                 if (lotsInput.Visible)
                     lotsInput.Refresh();
             }
             else
             {
                 message = Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr");
-                disclosedCombobox.InnerControl.RemoveCustomError();
+                disclosedQtyNumeric.InnerControl.RemoveCustomError();
                 // The box is not repainted while the user is editing it, so typing is not
                 // disturbed.
-                if (!disclosedCombobox.IsEditing())
-                    ((Control)disclosedCombobox).Refresh();
+                if (!disclosedQtyNumeric.IsEditing())
+                    ((Control)disclosedQtyNumeric).Refresh();
             }
             // The tooltip always shows either the error text or the normal description.
-            TooltipManager.GetInstance().SetToolTip((Control)disclosedCombobox, message, false, false);
+            TooltipManager.GetInstance().SetToolTip((Control)disclosedQtyNumeric, message, false, false);
         }
 
         public virtual void Populate()
@@ -511,7 +511,7 @@ namespace OrderEntry
 
             SetLoadingState(false);
             PopulateAccounts();
-            PopulatePowerOfAttorneyCombo(powerOfAttorneyComboBox, SelectedAccount);
+            PopulatePowerOfAttorneyCombo(powerOfAttorneyList, SelectedAccount);
         }
 
         public virtual void Reinitilize()
@@ -527,8 +527,8 @@ namespace OrderEntry
                 newQuoteAction(pendingQuote);
                 pendingQuote = null;
             }
-            if (slTpControl != null)
-                slTpControl.Tick();
+            if (_slTpPanel != null)
+                _slTpPanel.Tick();
             if (lotsInput != null && lotsInput.IsCalculatorEnabled)
                 RecalculatePositionSize();
             UpdateDisclosedValidation();

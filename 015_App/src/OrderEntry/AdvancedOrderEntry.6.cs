@@ -95,13 +95,13 @@ namespace OrderEntry
             if (global::OrderTypes.PowerOfAttorneyService.IsPowerOfAttorneyEnabled())
             {
                 powerOfAttorneyLabel.Bounds = new Rectangle(x, yPos, num, 21);
-                powerOfAttorneyComboBox.Bounds = new Rectangle(num5, yPos, num4, 21);
+                powerOfAttorneyList.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
-                powerOfAttorneyLabel.Visible = (powerOfAttorneyComboBox.Visible = true);
+                powerOfAttorneyLabel.Visible = (powerOfAttorneyList.Visible = true);
             }
             else
             {
-                powerOfAttorneyLabel.Visible = (powerOfAttorneyComboBox.Visible = false);
+                powerOfAttorneyLabel.Visible = (powerOfAttorneyList.Visible = false);
             }
 
             //instrument
@@ -122,13 +122,13 @@ namespace OrderEntry
             // field width, and the right half starts 5 px early so the two overlap slightly.
             if (!Utils.IsRightToLeft)
             {
-                buySideRadiobutton.Bounds = new Rectangle(num5 - 3, yPos, num4 / 2, 21);
-                sellSideRadiobutton.Bounds = new Rectangle(num5 + num4 / 2 - 5, yPos, num4 / 2, 21);
+                buySideCheckBox.Bounds = new Rectangle(num5 - 3, yPos, num4 / 2, 21);
+                sellSideCheckBox.Bounds = new Rectangle(num5 + num4 / 2 - 5, yPos, num4 / 2, 21);
             }
             else
             {
-                buySideRadiobutton.Bounds = new Rectangle(num5 + num4 / 2 - 5, yPos, num4 / 2, 21);
-                sellSideRadiobutton.Bounds = new Rectangle(num5 - 3, yPos, num4 / 2, 21);
+                buySideCheckBox.Bounds = new Rectangle(num5 + num4 / 2 - 5, yPos, num4 / 2, 21);
+                sellSideCheckBox.Bounds = new Rectangle(num5 - 3, yPos, num4 / 2, 21);
             }
 
             // The side row advances 2 px less than a normal row.
@@ -151,42 +151,42 @@ namespace OrderEntry
             // The disclosed row needs four things: a label not hidden by localization, an enabled
             // combo, at least one order type, and no open position.
             if (!Localizer.IsHidden("panel.newOrderEntry.disclosedLabel")
-                && disclosedCombobox.Enabled
-                && cboOrderTypes.Items.Count > 0 && !IsPositionOpen)
+                && disclosedQtyNumeric.Enabled
+                && orderTypeComboBox.Items.Count > 0 && !IsPositionOpen)
             {
-                disclosedLabel.Visible = (disclosedCombobox.Visible = true);
+                disclosedLabel.Visible = (disclosedQtyNumeric.Visible = true);
                 disclosedLabel.Bounds = new Rectangle(x, yPos, num, disclosedLabel.Height);
-                disclosedCombobox.Bounds = new Rectangle(num5, yPos, num4, disclosedCombobox.Height);
+                disclosedQtyNumeric.Bounds = new Rectangle(num5, yPos, num4, disclosedQtyNumeric.Height);
                 yPos += height + num6;
             }
             else
             {
-                disclosedLabel.Visible = (disclosedCombobox.Visible = false);
+                disclosedLabel.Visible = (disclosedQtyNumeric.Visible = false);
             }
             //type
-            typePanelLabel.Bounds = new Rectangle(x, yPos, num, 21);
-            cboOrderTypes.Bounds = new Rectangle(num5, yPos, num4, 21);
+            orderTypeLabel.Bounds = new Rectangle(x, yPos, num, 21);
+            orderTypeComboBox.Bounds = new Rectangle(num5, yPos, num4, 21);
             yPos += height + num6;
-            typePanelLabel.Visible = (cboOrderTypes.Visible = true);
+            orderTypeLabel.Visible = (orderTypeComboBox.Visible = true);
             bool visible = true;
-            tifComboBox.Visible = visible;
-            tifPanelLabel.Visible = visible;
+            tiffButtonList.Visible = visible;
+            tifLabel.Visible = visible;
             if (visible)
             {
-                tifPanelLabel.Bounds = new Rectangle(x, yPos, num, 21);
-                tifComboBox.Bounds = new Rectangle(num5, yPos, num4, 21);
+                tifLabel.Bounds = new Rectangle(x, yPos, num, 21);
+                tiffButtonList.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
             }
             if (HasPendingOrders)
             {
-                productTypeLabel.Visible = (productTypeCombo.Visible = true);
-                productTypeLabel.Bounds = new Rectangle(x, yPos, num, 21);
-                productTypeCombo.Bounds = new Rectangle(num5, yPos, num4, 21);
+                labelProductType.Visible = (productTypeComboBox.Visible = true);
+                labelProductType.Bounds = new Rectangle(x, yPos, num, 21);
+                productTypeComboBox.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
             }
             else
             {
-                productTypeLabel.Visible = (productTypeCombo.Visible = false);
+                labelProductType.Visible = (productTypeComboBox.Visible = false);
             }
 
             if (leverageControl != null)
@@ -205,7 +205,7 @@ namespace OrderEntry
                 }
             }
 
-            if (cboOrderTypes.SelectedItem != null)
+            if (orderTypeComboBox.SelectedItem != null)
             {
                 ArrangeParamControls(num, num4, height, num6, x, ref yPos);
             }
@@ -215,9 +215,9 @@ namespace OrderEntry
             }
             if (lotsInput != null && lotsInput.IsCalculatorEnabled)
             {
-                accountRiskLabel.Visible = (riskNumericGroup.Visible = true);
+                accountRiskLabel.Visible = (positionSizingRiskNumeric.Visible = true);
                 accountRiskLabel.Bounds = new Rectangle(x, yPos, num, 21);
-                riskNumericGroup.Bounds = new Rectangle(num5, yPos, num4, 21);
+                positionSizingRiskNumeric.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
                 riskTypeLabel.Visible = (riskResultLabel.Visible = true);
                 riskTypeLabel.Bounds = new Rectangle(x, yPos, num, 21);
@@ -228,7 +228,7 @@ namespace OrderEntry
             {
                 // Both risk rows are hidden through a single chained assignment.
                 AdvancedLabel label = accountRiskLabel;
-                AdvancedNumericGroup input = riskNumericGroup;
+                AdvancedNumericGroup input = positionSizingRiskNumeric;
                 bool hidden;
                 riskTypeLabel.Visible = hidden = (riskResultLabel.Visible = false);
                 label.Visible = input.Visible = hidden;
@@ -248,22 +248,22 @@ namespace OrderEntry
                 }
             }
 
-            if (slTpControl != null)
+            if (_slTpPanel != null)
             {
                 // As with lotsInput, the height comes from UpdateControls. The stop-loss panel
                 // must be arranged before yPos reads its Height.
-                slTpControl.Bounds = new Rectangle(0, yPos, num8, 0);
-                slTpControl.UpdateControls(currentSessionSettings, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, x, num, num5, num4, height, num6);
+                _slTpPanel.Bounds = new Rectangle(0, yPos, num8, 0);
+                _slTpPanel.UpdateControls(currentSessionSettings, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, x, num, num5, num4, height, num6);
                 // lotsInput is dereferenced here without the null check used above, so this block
                 // relies on lotsInput being set whenever stopLossPanel is.
-                slTpControl.SL_ShowActivatingButton = !lotsInput.IsCalculatorEnabled;
-                yPos += slTpControl.Height;
+                _slTpPanel.SL_ShowActivatingButton = !lotsInput.IsCalculatorEnabled;
+                yPos += _slTpPanel.Height;
             }
-            CommentLabel.Visible = (careCommentControl.Visible = IsCareCommentVisible);
+            careCommentLabel.Visible = (careCommentTextBox.Visible = IsCareCommentVisible);
             if (IsCareCommentVisible)
             {
-                CommentLabel.Bounds = new Rectangle(x, yPos, num, 21);
-                careCommentControl.Bounds = new Rectangle(num5, yPos, num4, 21);
+                careCommentLabel.Bounds = new Rectangle(x, yPos, num, 21);
+                careCommentTextBox.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
             }
             if (riskInfoPanel != null)
@@ -319,11 +319,11 @@ namespace OrderEntry
                 // positiveReqButton, which starts at x + dimension + 2.
                 if (IsInitialized)
                 {
-                    submitButton.Bounds = new Rectangle(num7, 0, (num + num4) / 2 - 4, 26);
+                    placeOrderButton.Bounds = new Rectangle(num7, 0, (num + num4) / 2 - 4, 26);
                 }
                 else
                 {
-                    submitButton.Bounds = new Rectangle(num7, 0, num4 + num, 26);
+                    placeOrderButton.Bounds = new Rectangle(num7, 0, num4 + num, 26);
                 }
                 cancelRequestButton.Visible = true;
                 SetLoadingState(false);
@@ -336,24 +336,24 @@ namespace OrderEntry
             {
                 if (!IsInitialized)
                 {
-                    negativeRequestLabel.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
+                    labCancelInfo.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
                 }
-                negativeRequestLabel.Bounds = new Rectangle(x, 0, num + num4, 25);
+                labCancelInfo.Bounds = new Rectangle(x, 0, num + num4, 25);
                 int dimension = (num4 + num) / 2;
-                positiveReqButton.Bounds = new Rectangle(x + dimension + 2, 0, dimension - 4, 26);
-                positiveReqButton.Visible = true;
+                cancelButton.Bounds = new Rectangle(x + dimension + 2, 0, dimension - 4, 26);
+                cancelButton.Visible = true;
                 // The progress bar covers exactly the cancel button's area and shows only before
                 // initialization.
-                progressBarPanel.Bounds = cancelRequestButton.Bounds;
-                progressBarPanel.Visible = !IsInitialized;
+                cancelPanel.Bounds = cancelRequestButton.Bounds;
+                cancelPanel.Visible = !IsInitialized;
                 // The extra row height is added only before initialization. Once initialized, the
                 // buttons share an existing row.
                 yPos += !IsInitialized ? height + num6 : 0;
             }
             else
             {
-                progressBarPanel.Visible = false;
-                positiveReqButton.Visible = false;
+                cancelPanel.Visible = false;
+                cancelButton.Visible = false;
             }
 
             int num12 = yPos + 8;
@@ -383,9 +383,9 @@ namespace OrderEntry
 			if (message is Quote1Message)
 			{
 				lastQuote = (Quote1Message)message;
-				if (slTpControl != null)
+				if (_slTpPanel != null)
 				{
-					slTpControl.MarkDirty();
+					_slTpPanel.MarkDirty();
 				}
 				// A quote request is answered only if its reply arrives within 1 second
 				// (10,000,000 ticks). Later replies are ignored.
@@ -461,9 +461,9 @@ namespace OrderEntry
                     UpdateControls();
                 }
 
-                if (slTpControl != null)
+                if (_slTpPanel != null)
                 {
-                    slTpControl.MarkDirty();
+                    _slTpPanel.MarkDirty();
                 }
             }
             catch { }
@@ -568,37 +568,37 @@ namespace OrderEntry
 
 		public virtual void ThemeChanged()
 		{
-			if (positiveReqButton != null)
+			if (cancelButton != null)
 			{
-				positiveReqButton.Font = Core2.AppContext2.Current2().GetFonts().GetButtonFont();
+				cancelButton.Font = Core2.AppContext2.Current2().GetFonts().GetButtonFont();
 			}
-			if (submitButton != null)
+			if (placeOrderButton != null)
 			{
-				submitButton.Font = Core2.AppContext2.Current2().GetFonts().GetButtonFont();
+				placeOrderButton.Font = Core2.AppContext2.Current2().GetFonts().GetButtonFont();
 			}
 
 			com.TalnoNor.Trading.ThemeColors themeColors = Core2.AppContext2.Current2().ThemeColors.Colors;
-			disclosedCombobox.BackColor = themeColors.Window_BackgroundColor;
+			disclosedQtyNumeric.BackColor = themeColors.Window_BackgroundColor;
 			separatingPanel.BackColor = themeColors.Window_BackgroundColor;
 			separatingPanel.Separator.SetTopColor(themeColors.Window_SeparatorTopColor);
 			separatingPanel.Separator.BottomColor = themeColors.Window_SeparatorBottomColor;
 			// Color.Empty resets BackColor, so the radio buttons take their parent's background.
-			buySideRadiobutton.BackColor = Color.Empty;
-			sellSideRadiobutton.BackColor = Color.Empty;
-			buySideRadiobutton.CustomForeColor = themeColors.BuyColor;
-			sellSideRadiobutton.CustomForeColor = themeColors.SellColor;
+			buySideCheckBox.BackColor = Color.Empty;
+			sellSideCheckBox.BackColor = Color.Empty;
+			buySideCheckBox.CustomForeColor = themeColors.BuyColor;
+			sellSideCheckBox.CustomForeColor = themeColors.SellColor;
 			// Only the sell button gets explicit border colors, and only in the high-contrast
 			// black theme.
 			if (Core2.AppContext2.Current2().GetTheme() == ThemeCode.HighContrastBlack)
 			{
-				sellSideRadiobutton.SetCustomColors(themeColors.RadioButton_DefaultBorderColor, themeColors.SellColor, themeColors.RadioButton_DisabledBorderColor, themeColors.SellColor, themeColors.RadioButton_CheckedDisabledBackgroundColor);
+				sellSideCheckBox.SetCustomColors(themeColors.RadioButton_DefaultBorderColor, themeColors.SellColor, themeColors.RadioButton_DisabledBorderColor, themeColors.SellColor, themeColors.RadioButton_CheckedDisabledBackgroundColor);
 			}
 			symbolSelector.ApplyTheme();
 			AccountList.ThemeChanged();
-			disclosedCombobox.ThemeChanged();
-			if (slTpControl != null)
+			disclosedQtyNumeric.ThemeChanged();
+			if (_slTpPanel != null)
 			{
-				slTpControl.ThemeChanged();
+				_slTpPanel.ThemeChanged();
 			}
 			lotsInput.ThemeChanged();
 			BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
@@ -627,23 +627,23 @@ namespace OrderEntry
 
 		public virtual void Localize()
 		{
-			disclosedCombobox.InnerControl.SetCustomErrorHeader(Charting.Localization2.Translate("advancedNumeric.ErrorHeaderText"));
-			typePanelLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.typePanel");
+			disclosedQtyNumeric.InnerControl.SetCustomErrorHeader(Charting.Localization2.Translate("advancedNumeric.ErrorHeaderText"));
+			orderTypeLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.typePanel");
 			powerOfAttorneyLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney");
-			tifPanelLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.tifPanel");
-			productTypeLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.ProductType");
-			sellSideRadiobutton.Text = Charting.Localization2.Translate("panel.newOrderEntry.sellSideCheckBox");
-			buySideRadiobutton.Text = Charting.Localization2.Translate("panel.newOrderEntry.buySideCheckBox");
+			tifLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.tifPanel");
+			labelProductType.Text = Charting.Localization2.Translate("panel.newOrderEntry.ProductType");
+			sellSideCheckBox.Text = Charting.Localization2.Translate("panel.newOrderEntry.sellSideCheckBox");
+			buySideCheckBox.Text = Charting.Localization2.Translate("panel.newOrderEntry.buySideCheckBox");
 			sideLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.Side");
-			CommentLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.careCommentLabel");
+			careCommentLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.careCommentLabel");
 			TooltipManager.Instance().SetToolTip(riskDetailsPanel, Charting.Localization2.Translate("panel.newOrderEntry.riskDetailsPanel"), false, false);
-			submitButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton");
+			placeOrderButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton");
 			instrumentLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.instrumentLabel");
 			accountLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.accountLabel");
-			positiveReqButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.cancelButton");
+			cancelButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.cancelButton");
 			// A cancel button hidden by localization is hidden here. UpdateControls may later make
 			// it visible again.
-			positiveReqButton.Visible = !Localizer.IsHidden("panel.newOrderEntry.cancelButton");
+			cancelButton.Visible = !Localizer.IsHidden("panel.newOrderEntry.cancelButton");
 			TooltipManager.Instance().SetToolTip(AccountList, Charting.Localization2.Translate("panel.newOrderEntry.usersLookup.ToolTip"), false, false);
 			symbolSelector.Localize();
 			disclosedLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.disclosedLabel");
@@ -657,16 +657,16 @@ namespace OrderEntry
 				overnightExecutionCheckBox.ActiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.Active");
 				overnightExecutionCheckBox.InactiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.InActive");
 			}
-			if (slTpControl != null)
+			if (_slTpPanel != null)
 			{
-				slTpControl.Localize();
+				_slTpPanel.Localize();
 			}
 			lotsInput?.Localize();
 			leverageControl?.Localize();
 			// Order types, power-of-attorney entries and calculation types are rebuilt so that
 			// their display texts use the new language.
 			RefreshOrderTypes();
-			PopulatePowerOfAttorneyCombo(powerOfAttorneyComboBox, SelectedAccount);
+			PopulatePowerOfAttorneyCombo(powerOfAttorneyList, SelectedAccount);
 			if (riskInfoPanel != null)
 			{
 				riskInfoPanel.Localize();
@@ -675,16 +675,16 @@ namespace OrderEntry
 			AccountList?.Localize();
 			InitializeCalculationTypes();
 			accountRiskLabel.Text = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk");
-			TooltipManager.Instance().SetToolTip(riskNumericGroup.GetInputControl(), Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk.Tooltip"), false, false);
-			TooltipManager.Instance().SetToolTip(this.cboOrderTypes, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(powerOfAttorneyComboBox, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(positionSizingRiskNumeric.GetInputControl(), Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk.Tooltip"), false, false);
+			TooltipManager.Instance().SetToolTip(this.orderTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(powerOfAttorneyList, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(powerOfAttorneyLabel, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.Tooltip"), TooltipDirection2.LeftCenter, Rectangle.Empty, false, false);
-			TooltipManager.Instance().SetToolTip(this.tifComboBox, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.productTypeCombo, Charting.Localization2.Translate("panel.newOrderEntry.ProductType.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.disclosedCombobox, Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.submitButton, Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.positiveReqButton, Charting.Localization2.Translate("panel.newOrderEntry.cancelButton.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.careCommentControl, Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxTooltip"), TooltipDirection2.Default, Rectangle.Empty, false, false);
+			TooltipManager.Instance().SetToolTip(this.tiffButtonList, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(this.productTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.ProductType.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(this.disclosedQtyNumeric, Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(this.placeOrderButton, Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(this.cancelButton, Charting.Localization2.Translate("panel.newOrderEntry.cancelButton.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(this.careCommentTextBox, Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxTooltip"), TooltipDirection2.Default, Rectangle.Empty, false, false);
 		}
     }
 }

@@ -164,9 +164,9 @@ namespace OrderEntry
 					int operation = (int)param.GetOperation();
 					// 10000 is BUY; any other operation value is taken as SELL.
 					if (operation == 10000)//2	10000	BUY
-						buySideRadiobutton.Checked = true;
+						buySideCheckBox.Checked = true;
 					else//1	10001	SELL
-						sellSideRadiobutton.Checked = true;
+						sellSideCheckBox.Checked = true;
 
 					Operation = operation;
 				}
@@ -192,7 +192,7 @@ namespace OrderEntry
 							}
 						}
 
-						ComboBoxHelper.SelectValue(cboOrderTypes, ordertype);
+						ComboBoxHelper.SelectValue(orderTypeComboBox, ordertype);
 					}
 
 					if (advancedOrderType != null)
@@ -226,7 +226,7 @@ namespace OrderEntry
 					// The flag stays set only while the combo selection changes, so its change
 					// handler can tell a programmatic change from a user one.
 					isSilentExpireTimeChange = true;
-					ComboBoxHelper.SelectValue(tifComboBox, exp);
+					ComboBoxHelper.SelectValue(tiffButtonList, exp);
 					isSilentExpireTimeChange = false;
 
 					if (param.GetExpireTime() != null)
@@ -236,15 +236,15 @@ namespace OrderEntry
 						if (exp == 11003 || exp == 11005)
 						{
 							ExpireTime = (DateTime)param.GetExpireTime();
-							AppendTifDatesToCombo(ExpireTime, this.tifComboBox);
-							tifComboBox.Refresh();
+							AppendTifDatesToCombo(ExpireTime, this.tiffButtonList);
+							tiffButtonList.Refresh();
 						}
 					}
 				}
 
 				if (param.GetProductType() != null)
 				{
-					ComboBoxHelper.SelectValue(productTypeCombo, (int)param.GetProductType());
+					ComboBoxHelper.SelectValue(productTypeComboBox, (int)param.GetProductType());
 				}
 
 				if (param.GetQuantity() != null)
@@ -275,7 +275,7 @@ namespace OrderEntry
 						if (!IsAccountTradable)
 							q = q * (decimal)SelectedSymbol.LotSize;
 
-						disclosedCombobox.SetValue(q);
+						disclosedQtyNumeric.SetValue(q);
 					}
 				}
 
@@ -289,7 +289,7 @@ namespace OrderEntry
 
 				if (param.GetAdditionalProperties() != null)
 				{
-					slTpControl.SetState(param.GetAdditionalProperties());
+					_slTpPanel.SetState(param.GetAdditionalProperties());
 				}
 
 				if (param.GetLeverage() != null && leverageControl != null && HasLeverages)
@@ -300,7 +300,7 @@ namespace OrderEntry
 				if (!string.IsNullOrWhiteSpace(param.GetComment()))
 				{
 					if (IsCareCommentVisible)
-						careCommentControl.Text = param.GetComment();
+						careCommentTextBox.Text = param.GetComment();
 				}
 
 				if (loaSwitch != null)
@@ -314,7 +314,7 @@ namespace OrderEntry
 					if (param.GetPlacedFrom() != null)
 					{
 						OrderEntryState.SetPlacedFrom(param.GetPlacedFrom().Value);
-						OnSubmitClicked(this.submitButton, System.EventArgs.Empty);
+						OnSubmitClicked(this.placeOrderButton, System.EventArgs.Empty);
 					}
 				}
 			}
@@ -419,19 +419,19 @@ namespace OrderEntry
 
 		public void SelectOrderType(int OrderType)
 		{
-			for (int i = 0; i < cboOrderTypes.Items.Count; i++)
+			for (int i = 0; i < orderTypeComboBox.Items.Count; i++)
 			{
-				Utils.ComboItem cbi = cboOrderTypes.Items[i] as Utils.ComboItem;
+				Utils.ComboItem cbi = orderTypeComboBox.Items[i] as Utils.ComboItem;
 				if (cbi?.value != null)
 				{
 					// Selects the last matching type found, but a null-valued item stops the scan
 					// and is selected as soon as it is reached.
 					if ((cbi.value as OrderParams).GetOrderType() == OrderType)
-						cboOrderTypes.SelectedIndex = i;
+						orderTypeComboBox.SelectedIndex = i;
 				}
 				else if (cbi != null && cbi.value == null)
 				{
-					cboOrderTypes.SelectedIndex = i;
+					orderTypeComboBox.SelectedIndex = i;
 					break;
 				}
 			}
@@ -454,11 +454,11 @@ namespace OrderEntry
 				case "SL":
 				case "SLL":
 					if (IsStopLossEnabled)
-						slTpControl.FocusControl(controlName);
+						_slTpPanel.FocusControl(controlName);
 					break;
 				case "TP":
 					if (IsTakeProfitEnabled)
-						slTpControl.FocusControl(controlName);
+						_slTpPanel.FocusControl(controlName);
 					break;
 				case "Price":
 				case "StopPrice":
@@ -469,17 +469,17 @@ namespace OrderEntry
 
 		public void FillSlTpParameters(OrderParameters orderParameters)
 		{
-			if (slTpControl != null)
+			if (_slTpPanel != null)
 			{
-				orderParameters.SetSlTpHolder(slTpControl.GetSlTpHolder());
+				orderParameters.SetSlTpHolder(_slTpPanel.GetSlTpHolder());
 			}
 		}
 
 		public void RefreshSlTp()
 		{
-			if (slTpControl != null)
+			if (_slTpPanel != null)
 			{
-				slTpControl.RefreshAll();
+				_slTpPanel.RefreshAll();
 			}
 		}
 
@@ -494,7 +494,7 @@ namespace OrderEntry
 			// call.
 			PlaceOrderRequested += OnOrderParametersConfirmed;
 			if (!string.IsNullOrEmpty(placeOrderButtonText))
-				submitButton.Text = placeOrderButtonText;
+				placeOrderButton.Text = placeOrderButtonText;
 
 			IsInitialized = true;
 
@@ -541,9 +541,9 @@ namespace OrderEntry
 			if (checkDisclosedQty)
 			{
 				// A disclosed quantity is only rejected when its control is visible.
-				if (!disclosedCombobox.IsValid() && disclosedCombobox.Visible)
+				if (!disclosedQtyNumeric.IsValid() && disclosedQtyNumeric.Visible)
 				{
-					var errorString = disclosedCombobox.InnerControl.ErrorText;
+					var errorString = disclosedQtyNumeric.InnerControl.ErrorText;
 					AdvancedMessageBox.ShowErrorDialog(String.IsNullOrEmpty(errorString) ? Charting.Localization2.Translate("panel.OE.IncorrectAmount") : errorString, null);
 					return false;
 				}
@@ -602,7 +602,7 @@ namespace OrderEntry
 			{
 				// SL or TP fails only when it is filled but holds an incorrect value; empty fields
 				// pass.
-				if (slTpControl.IsSlEnabled && !slTpControl.IsSlCorrectValue || slTpControl.IsTpEnabled && !slTpControl.IsTpCorrectValue)
+				if (_slTpPanel.IsSlEnabled && !_slTpPanel.IsSlCorrectValue || _slTpPanel.IsTpEnabled && !_slTpPanel.IsTpCorrectValue)
 				{
 					AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.OE.IncorrectSlTP"), null);
 					return false;
@@ -662,25 +662,25 @@ namespace OrderEntry
 				return;
 
 			int ctrlsWidth = 0;
-			if (subPanelOrderEntry != null)
+			if (sidePanel != null)
 			{
-				subPanelOrderEntry.UpdateLayout(this.Width, IsOrderEntryReadOnly);
-				ctrlsWidth = subPanelOrderEntry.Width;
+				sidePanel.UpdateLayout(this.Width, IsOrderEntryReadOnly);
+				ctrlsWidth = sidePanel.Width;
 			}
 
 			// Six pixels are reserved for a scrollbar only in a visible tab and when the sub-panel
 			// is absent or not in column layout.
-			int scrollBarWidth = ((IsHostedInVisibleTab == true) && ((subPanelOrderEntry == null) || (subPanelOrderEntry.IsExpanded == false))) ? 6 : 0;
+			int scrollBarWidth = ((IsHostedInVisibleTab == true) && ((sidePanel == null) || (sidePanel.IsExpanded == false))) ? 6 : 0;
 
 			OrderEntryParametersControl.Bounds = new Rectangle(this.Width - ctrlsWidth - OrderEntryParametersControl.Width - scrollBarWidth + 1, 0, 10, this.Height);
 
-			if (subPanelOrderEntry != null)
+			if (sidePanel != null)
 			{
 				// In column layout the parameters control is moved left so it does not overlap the
 				// sub-panel.
-				if ((OrderEntryParametersControl.Bounds.Right > subPanelOrderEntry.Bounds.X) && (subPanelOrderEntry.IsExpanded == true))
+				if ((OrderEntryParametersControl.Bounds.Right > sidePanel.Bounds.X) && (sidePanel.IsExpanded == true))
 				{
-					OrderEntryParametersControl.Location = new Point(subPanelOrderEntry.Bounds.X - OrderEntryParametersControl.Bounds.Width + 1, OrderEntryParametersControl.Location.Y);
+					OrderEntryParametersControl.Location = new Point(sidePanel.Bounds.X - OrderEntryParametersControl.Bounds.Width + 1, OrderEntryParametersControl.Location.Y);
 				}
 			}
 		}
@@ -711,7 +711,7 @@ namespace OrderEntry
 
 			if (selectedAccount == null && chNet == false)
 			{
-				selectedAccount = commandCache.GetAccountCache().FindAccount(Utils.DefaultAccountLogin);
+				selectedAccount = commandCache.GetAccountCache().FindAccount(Utils.CurrentAccountLogin);
 			}
 
 			AccountList.AddItems(accounts, true, selectedAccount, !chNet);

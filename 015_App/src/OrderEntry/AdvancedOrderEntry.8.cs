@@ -38,9 +38,9 @@ namespace OrderEntry
 					// selection handlers skip opening the expiry chooser. The finally block lowers
 					// it even if rewriting the item text throws.
 					isTifUpdating = true;
-					ComboBoxHelper.SelectValue(tifComboBox, 11003);
-					(tifComboBox.SelectedItem as ComboItem).Text = Charting.Localization2.Translate(Charting.ActiveTradeManager.GetTifName(Duration)) + " " + ExpireTime.ToShortDateString();
-					tifComboBox.Refresh();
+					ComboBoxHelper.SelectValue(tiffButtonList, 11003);
+					(tiffButtonList.SelectedItem as ComboItem).Text = Charting.Localization2.Translate(Charting.ActiveTradeManager.GetTifName(Duration)) + " " + ExpireTime.ToShortDateString();
+					tiffButtonList.Refresh();
 				}
 				finally
 				{
@@ -89,7 +89,7 @@ namespace OrderEntry
 					marginCalculator.Symbol = SelectedSymbol;
 				}
 				Subscribe();
-				symbolInfoPanel.Symbol = SelectedSymbol;
+				symbolInfoStrip.Symbol = SelectedSymbol;
 				if (SelectedSymbol != null)
 				{
 					this.SymbolSelected?.Invoke(SelectedSymbol.InstrumentDescription);
@@ -138,7 +138,7 @@ namespace OrderEntry
 				}
 				StartAsync();
 				RefreshOrderTypes();
-				PopulatePowerOfAttorneyCombo(powerOfAttorneyComboBox, SelectedAccount);
+				PopulatePowerOfAttorneyCombo(powerOfAttorneyList, SelectedAccount);
 				previousAccount = SelectedAccount;
 				// Listeners receive the first account of the list, which need not be
 				// SelectedAccount.
@@ -183,7 +183,7 @@ namespace OrderEntry
 		}
       private void OnBuyOperationChecked(object sender, EventArgs e)
 		{
-			if (buySideRadiobutton.Checked)
+			if (buySideCheckBox.Checked)
 			{
 				Operation = 10000;
 			}
@@ -193,13 +193,13 @@ namespace OrderEntry
 			}
 			if (marginCalculator != null)
 			{
-				marginCalculator.Parameters.IsBuy = buySideRadiobutton.Checked;
+				marginCalculator.Parameters.IsBuy = buySideCheckBox.Checked;
 			}
 			submitPanel.RefreshState();
 			RaiseUpdateOrderParams();
 			if (submitPanel != null)
 			{
-				submitPanel.Operation = (buySideRadiobutton.Checked ? 10000 : 10001);
+				submitPanel.Operation = (buySideCheckBox.Checked ? 10000 : 10001);
 			}
 			SetSideButtonStyle(Operation);
 			RefreshAccountSymbolState();
@@ -211,7 +211,7 @@ namespace OrderEntry
 		}
       private void OnSellOperationChecked(object sender, EventArgs e)
 		{
-			if (sellSideRadiobutton.Checked)
+			if (sellSideCheckBox.Checked)
 			{
 				Operation = 10001;
 			}
@@ -223,7 +223,7 @@ namespace OrderEntry
 			{
 				// The side is always read from buyRadioButton, so both side handlers give the
 				// calculator the same value.
-				marginCalculator.Parameters.IsBuy = buySideRadiobutton.Checked;
+				marginCalculator.Parameters.IsBuy = buySideCheckBox.Checked;
 			}
 			submitPanel.RefreshState();
 			RaiseUpdateOrderParams();
@@ -250,7 +250,7 @@ namespace OrderEntry
 			{
 				marginCalculator.Parameters.Lots = StopLossValue;
 			}
-			AdvancedNumeric.SetNumericValue(disclosedCombobox.InnerNumeric, StopLossValue);
+			AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.InnerNumeric, StopLossValue);
 			UpdateDependentParams(null);
 			if (SelectedSymbol != null)
 			{
@@ -269,7 +269,7 @@ namespace OrderEntry
 		}
       private void OnLotAmountChanged(object sender, EventArgs e)
 		{
-			double num = (double)disclosedCombobox.GetValue();
+			double num = (double)disclosedQtyNumeric.GetValue();
 			// When the account is not tradable, the input is divided by the instrument lot size
 			// before it is stored. For example, 500 with LotSize 100 stores 5. TakeProfitValue
 			// keeps the undivided 500.
@@ -278,7 +278,7 @@ namespace OrderEntry
 				num /= OrderEntryState.GetInstrument().LotSize;
 			}
 			OrderEntryState.SetAmount(num);
-			TakeProfitValue = disclosedCombobox.GetValue();
+			TakeProfitValue = disclosedQtyNumeric.GetValue();
 		}
       private void OnProductTypeChanged(object sender, EventArgs e)
 		{
@@ -392,9 +392,9 @@ namespace OrderEntry
 		}
       private void OnAccountComboChanged(object sender, EventArgs e)
 		{
-			if (powerOfAttorneyComboBox.SelectedItem != null)
+			if (powerOfAttorneyList.SelectedItem != null)
 			{
-				OrderEntryState.SetPowerOfAttorney((string)((ComboItem)powerOfAttorneyComboBox.SelectedItem).value);
+				OrderEntryState.SetPowerOfAttorney((string)((ComboItem)powerOfAttorneyList.SelectedItem).value);
 			}
 		}
       private void ResetInterface()
@@ -478,7 +478,7 @@ namespace OrderEntry
 		}
       private void OnRiskAmountChanged(object sender, EventArgs e)
 		{
-			positionSizeCalculator.SetRiskAmount(riskResultLabel.GetValue());
+			priceCalculator.SetRiskAmount(riskResultLabel.GetValue());
 		}
       protected virtual void tiffButtonList_OnSameItemSelected(object sender, EventArgs e)
 		{
@@ -487,15 +487,15 @@ namespace OrderEntry
 			if (!isTifUpdating)
 			{
 				DateTime tiffCalendarThisDay = ExpireTime;
-				ApplyExpireTimeToTif(tifComboBox, ref tiffCalendarThisDay, FindForm());
+				ApplyExpireTimeToTif(tiffButtonList, ref tiffCalendarThisDay, FindForm());
 				ExpireTime = tiffCalendarThisDay;
 			}
 		}
       protected virtual void tiffButtonList_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			if (tifComboBox.SelectedItem != null)
+			if (tiffButtonList.SelectedItem != null)
 			{
-				Duration = (int)((ComboItem)tifComboBox.SelectedItem).value;
+				Duration = (int)((ComboItem)tiffButtonList.SelectedItem).value;
 				if (marginCalculator != null)
 				{
 					marginCalculator.Parameters.TimeInForce = Duration;
@@ -506,7 +506,7 @@ namespace OrderEntry
 				DateTime tiffCalendarThisDay = ExpireTime;
 				if (!isTifUpdating)
 				{
-					ApplyExpireTimeToTif(tifComboBox, ref tiffCalendarThisDay, FindForm());
+					ApplyExpireTimeToTif(tiffButtonList, ref tiffCalendarThisDay, FindForm());
 					ExpireTime = tiffCalendarThisDay;
 				}
 				// The order-type refresh runs only when that localization key is absent.

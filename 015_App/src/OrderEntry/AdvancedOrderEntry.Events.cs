@@ -28,8 +28,6 @@ namespace OrderEntry
         // Listeners of the order parameters are told of a change (RaiseUpdateOrderParams).
         private Action OnUpdateOrderParams => UpdateOrderParams;
         private protected AccountLookup.AccountLookup2 accountComboBox => accountList;
-        private AssetBalance selectedAssetBalance => operationAssetBalance;
-        private AssetBalance counterAssetBalance => accountAssetBalance;
         private Charting.UserSession commandCache
         {
             get { return app; }

@@ -27,9 +27,6 @@ namespace OrderEntry
 		private IDisposable spread_Greeks_Urls;
 		private IDisposable roundingLotsProvider;
 
-		/// <summary>The entry's sub-panel (the section at its side), under the care-button layout's name.</summary>
-		private ExpandablePanel subPanelOrderEntry => sidePanel;
-
 		private TradingIdeas2.ExpiryInfoPanel expiryInfoStrip;
 
 		/// <summary>
@@ -51,9 +48,6 @@ namespace OrderEntry
 
 		private readonly SymbolInfoPanel symbolInfoStrip = new SymbolInfoPanel();
 
-		/// <summary>The chosen instrument's line (kept with the selected symbol; the layout does not place it).</summary>
-		private SymbolInfoPanel symbolInfoPanel => symbolInfoStrip;
-
 		// The view menu's "show the info block all the time" item and the VWAP strip's real-time switch.
 		private readonly ToolStripMenuItem infoBlockMenuItem = new ToolStripMenuItem();
 		private readonly AdvancedRadioButton realtimeRadioButton = new AdvancedRadioButton();
@@ -64,13 +58,9 @@ namespace OrderEntry
 		// The advanced parameters an order brought (ApplyOrderParameters); PopulateAdvancedControls restores their
 		// values when the order type, instrument and account match.
 		private OrderValidationContext advancedParamSet;
-		private OrderValidationContext _savedAdvancedParams => advancedParamSet;
 
 		// The order's tag (no tag input is laid out in this rendering: the tag is empty).
 		private readonly AdvancedTextBox _tagTextBox = new AdvancedTextBox();
-
-		/// <summary>The data source strip, whose refresh the entry follows (its OnRefreshOe).</summary>
-		private DataSourceControl _counterpartyInfo => dataSourceControl;
 
 		private bool settingsSourceReleased;
 

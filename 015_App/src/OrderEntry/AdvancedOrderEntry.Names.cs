@@ -13,27 +13,6 @@ namespace OrderEntry
 	{
 		protected AdvancedComboBox powerOfAttorneyList = new AdvancedComboBox();
 
-		protected AdvancedComboBox powerOfAttorneyComboBox
-		{
-			get { return powerOfAttorneyList; }
-		}
-
-		protected AdvancedLabel typePanelLabel
-		{
-			get { return orderTypeLabel; }
-		}
-
-		// The buy and sell side switches the designer piece creates as buySideCheckBox/sellSideCheckBox.
-		protected AdvancedRadioButton buySideRadiobutton
-		{
-			get { return buySideCheckBox; }
-		}
-
-		protected AdvancedRadioButton sellSideRadiobutton
-		{
-			get { return sellSideCheckBox; }
-		}
-
 		// The symbol lookup the construction piece creates as symbolsLookup.
 		protected AccountLookup.AdvancedSymbolLookup symbolSelector
 		{
@@ -63,45 +42,6 @@ namespace OrderEntry
 		{
 			get { return storedOrderTypeProperties; }
 		}
-		protected AdvancedLabel auxControl3 => powerOfAttorneyLabel;
-		protected AdvancedLabel auxControl9 => disclosedLabel;
-		protected AdvancedLabel auxControl10 => instrumentLabel;
-
-		// The place-order button the designer piece creates as placeOrderButton.
-		protected AdvancedButton submitButton
-		{
-			get { return placeOrderButton; }
-		}
-
-		// The product-type row, the time-in-force (validity) combo, the quantity caption and the
-		// comment row as the order entries derived from this one name them.
-		protected AdvancedComboBox productTypeCombo
-		{
-			get { return productTypeComboBox; }
-		}
-
-		protected AdvancedLabel productTypeLabel
-		{
-			get { return labelProductType; }
-		}
-
-		protected AdvancedLabel lotsLabel
-		{
-			get { return amountLabel; }
-		}
-
-		// The same rows as the layout piece names them: the time-in-force row ("tifPanel"), the
-		// product-type row, the care comment row, the leverage list, and the account-risk row of the
-		// position-size calculator ("PositionSizeCalculator.AccountRisk").
-		protected AdvancedLabel tifPanelLabel
-		{
-			get { return tifLabel; }
-		}
-
-		protected AdvancedLabel CommentLabel
-		{
-			get { return careCommentLabel; }
-		}
 
 		protected AdvancedLabel accountRiskLabel
 		{
@@ -119,53 +59,10 @@ namespace OrderEntry
 			get { return secondaryPositionSizingRiskResultLabel; }
 		}
 
-		// The care-order comment box the designer piece creates as careCommentTextBox.
-		protected AdvancedTextBox careCommentControl
-		{
-			get { return careCommentTextBox; }
-		}
-
-		protected AdvancedComboBox tifComboBox
-		{
-			get { return tiffButtonList; }
-		}
-
-		// The order-type, product-type, SL/TP, risk and disclosed-quantity controls the designer
-		// piece creates (orderTypeComboBox, productTypeComboBox, _slTpPanel, positionSizingRiskNumeric,
-		// disclosedQtyNumeric), under the names other pieces read them by.
-		protected AdvancedComboBox cboOrderTypes
-		{
-			get { return orderTypeComboBox; }
-		}
-
-		protected OrderEntry2.SlTpControl slTpControl
-		{
-			get { return _slTpPanel; }
-			// A derived entry puts its own SL/TP box in (InitializeSLTPControl).
-			set { _slTpPanel = value; }
-		}
-
-		protected Controls2.AdvancedNumericGroup riskNumericGroup
-		{
-			get { return positionSizingRiskNumeric; }
-		}
-
-		protected NumericInput disclosedCombobox
-		{
-			get { return disclosedQtyNumeric; }
-		}
-
 		// The overnight-execution switch the designer piece creates as overnightExecutionControl.
 		protected OvernightExecutionControl overnightExecutionCheckBox
 		{
 			get { return overnightExecutionControl; }
-		}
-
-		// The side row and the comment box under the names the chart's and the MAM entries use:
-		// the side caption, the buy and sell switches, the care comment box.
-		protected AdvancedLabel directionLabel
-		{
-			get { return sideLabel; }
 		}
 
 		/// <summary>The session settings the entry was created with (its constructor's argument).</summary>
@@ -179,9 +76,6 @@ namespace OrderEntry
 		// (their texts are the placeOrderButton / cancelButton keys), and the cancel-request strip
 		// (cancelPanel with its caption labCancelInfo) laid over the row until the entry is ready.
 		protected System.Windows.Forms.Panel cancelRequestButton => buttonsPanel;
-		protected AdvancedButton positiveReqButton => cancelButton;
-		protected AdvancedLabel negativeRequestLabel => labCancelInfo;
-		protected Controls2.CustomPanel progressBarPanel => cancelPanel;
 
 		/// <summary>
 		/// The order is being sent: the builder's busy state (its BusyChanged, which SetControlsBlocked

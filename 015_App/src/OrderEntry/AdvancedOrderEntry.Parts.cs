@@ -10,10 +10,6 @@ namespace OrderEntry
 	{
 		private readonly OrderEntryOptions orderOptions = new OrderEntryOptions();
 
-		// The risk details strip under the name the constructor gives it (it shows it only when the
-		// strip has a localized label).
-		private Controls2.CustomPanel slideLimitRiskDetailsControl => riskDetailsPanel;
-
 		// The toolbar the other rendering docks at the entry's side (with its side panel): this
 		// entry builds none, so it stays null and the layout gives it no width.
 		private System.Windows.Forms.Control sideToolbar;

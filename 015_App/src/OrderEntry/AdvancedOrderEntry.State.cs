@@ -47,7 +47,5 @@ namespace OrderEntry
 		// The position-size calculator the constructor creates (priceCalculator); the sizing piece
 		// names it positionSizeCalculator.
 		private Pricing.PriceCalculator priceCalculator;
-
-		private Pricing.PriceCalculator positionSizeCalculator => priceCalculator;
 	}
 }

@@ -280,7 +280,7 @@ namespace OrderEntry
         /// </summary>
         public bool HasPendingOrders
         {
-            get { return productTypeCombo.Items.Count > 0; }
+            get { return productTypeComboBox.Items.Count > 0; }
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace OrderEntry
             {
                 // Each read calls ProcessIsTrading, so the result is recomputed on every access
                 // and is not cached.
-                return ProcessIsTrading().TradingAllowed;
+                return ProcessIsTrading().IsAllowed;
             }
         }
 
@@ -333,7 +333,7 @@ namespace OrderEntry
                     return false;
                 }
 
-                return account.IsAllowOTHTrading;
+                return account.AllowTradingOnPrepostMarket;
             }
         }
 

@@ -18,21 +18,7 @@ namespace OrderEntry
         public decimal maxAmount;
         public decimal noQoute;
 
-        /// <summary>The value the input starts from.</summary>
-        public decimal CurrentValue => noQoute;
-
-        public decimal MinValue => minAmount;
-
-        public decimal MaxValue => maxAmount;
-
-        /// <summary>The step an arrow click changes the value by.</summary>
-        public decimal ChangeValue => maxIncrement;
-
         /// <summary>The decimals the input shows (its digits after the point).</summary>
         public decimal PointValue => precision;
-
-        /// <summary>The input is shown for the order type, so it can be used.</summary>
-        public bool IsEnabled => visible;
-        public int DecimalPlaces => precision;
     }
 }

@@ -145,8 +145,8 @@ namespace OrderEntry
             IsAdvancedQuantityVisible = false;
             IsOrderTypeEnabled = false;
 
-            if (slTpControl != null)
-                slTpControl.SlTrailingStopAllowed = false;
+            if (_slTpPanel != null)
+                _slTpPanel.SlTrailingStopAllowed = false;
 
             // Any change of group selection applies an empty account list; the group's own account
             // is picked through the overridden getter.
@@ -211,11 +211,11 @@ namespace OrderEntry
             headerLabel.Bounds = new Rectangle(BorderOffset + 1, Top - 22, InputWidth + InversedInputWidth, 15);
             accountLabel.Visible = AccountList.IsShown = false;
 
-            auxControl10.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
+            instrumentLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
             symbolSelector.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
 
             Top += Height + VerticalGap;
-            auxControl10.Visible = symbolSelector.Visible = true;
+            instrumentLabel.Visible = symbolSelector.Visible = true;
             if (IsAdvancedDurationVisible == false)
             {
                 symbolSelector.Enabled = false;
@@ -223,13 +223,13 @@ namespace OrderEntry
             sideLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
             if (!Utils.IsReversedButtonsOrder)
             {
-                sellSideRadiobutton.Bounds = new Rectangle(InputLeft - 3, Top, InputWidth / 2, Height);
-                buySideRadiobutton.Bounds = new Rectangle(InputLeft + InputWidth / 2 - 5 , Top, InputWidth / 2, Height);
+                sellSideCheckBox.Bounds = new Rectangle(InputLeft - 3, Top, InputWidth / 2, Height);
+                buySideCheckBox.Bounds = new Rectangle(InputLeft + InputWidth / 2 - 5 , Top, InputWidth / 2, Height);
             }
             else
             {
-                sellSideRadiobutton.Bounds = new Rectangle(InputLeft + InputWidth / 2 - 5, Top, InputWidth / 2, Height);
-                buySideRadiobutton.Bounds = new Rectangle(InputLeft - 3, Top, InputWidth / 2, Height);
+                sellSideCheckBox.Bounds = new Rectangle(InputLeft + InputWidth / 2 - 5, Top, InputWidth / 2, Height);
+                buySideCheckBox.Bounds = new Rectangle(InputLeft - 3, Top, InputWidth / 2, Height);
             }
             
             Top += Height + VerticalGap;
@@ -242,18 +242,18 @@ namespace OrderEntry
             }
 
             disclosedHintLabel.Visible = false;
-            if (!Localizer.IsHidden("panel.newOrderEntry.disclosedLabel") && disclosedCombobox.Enabled && !IsPositionOpen)
+            if (!Localizer.IsHidden("panel.newOrderEntry.disclosedLabel") && disclosedQtyNumeric.Enabled && !IsPositionOpen)
             {
-                auxControl9.Visible = disclosedCombobox.Visible = true;
+                disclosedLabel.Visible = disclosedQtyNumeric.Visible = true;
 
-                auxControl9.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
-                disclosedCombobox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+                disclosedLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
+                disclosedQtyNumeric.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
 
                 Top += Height + VerticalGap;
             }
             else
             {
-                auxControl9.Visible = disclosedCombobox.Visible = false;
+                disclosedLabel.Visible = disclosedQtyNumeric.Visible = false;
 
             }
 
@@ -267,26 +267,26 @@ namespace OrderEntry
 
             b1 = true;
 
-            tifComboBox.Visible = b1;
-            tifPanelLabel.Visible = b1;
+            tiffButtonList.Visible = b1;
+            tifLabel.Visible = b1;
 
             if(b1)
             {
-                tifPanelLabel.Bounds = new Rectangle(BorderOffset, Top , InversedInputWidth, Height);
-                tifComboBox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+                tifLabel.Bounds = new Rectangle(BorderOffset, Top , InversedInputWidth, Height);
+                tiffButtonList.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
                 Top += Height + VerticalGap;
             }
 
             if (HasPendingOrders)
             {
-                productTypeLabel.Visible = productTypeCombo.Visible = true;
-                productTypeLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
-                productTypeCombo.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+                labelProductType.Visible = productTypeComboBox.Visible = true;
+                labelProductType.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
+                productTypeComboBox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
                 Top += Height + VerticalGap;
             }
             else
             {
-                productTypeLabel.Visible = productTypeCombo.Visible = false;
+                labelProductType.Visible = productTypeComboBox.Visible = false;
             }
 
             if (orderTypeComboBox.SelectedItem != null)
@@ -315,15 +315,15 @@ namespace OrderEntry
                 }
             }
 
-            if (slTpControl != null)
+            if (_slTpPanel != null)
             {
-                slTpControl.Bounds = new Rectangle(0, Top, this.Width, 0);
+                _slTpPanel.Bounds = new Rectangle(0, Top, this.Width, 0);
                 // The SL/TP rows are always laid out in the group entry; trailing stops as the account
                 // allows them (isAllowTS), SL and TP as switched on. The stop limits come from the
                 // order type's parameters (ApplyControlsParamsTable), not from the layout call.
-                slTpControl.UpdateControls(isAllowTS, true, IsStopLossEnabled, IsTakeProfitEnabled, BorderOffset, InversedInputWidth, InputLeft, InputWidth, Height, VerticalGap);
+                _slTpPanel.UpdateControls(isAllowTS, true, IsStopLossEnabled, IsTakeProfitEnabled, BorderOffset, InversedInputWidth, InputLeft, InputWidth, Height, VerticalGap);
 
-                Top += slTpControl.Height;
+                Top += _slTpPanel.Height;
             }
             #region Size Management
 
@@ -350,11 +350,11 @@ namespace OrderEntry
                 {
                     // The submit button takes only the left half here, which leaves room for the
                     // cancel button beside it.
-                    submitButton.Bounds = new Rectangle(BorderOffset + 1, 0, (InversedInputWidth + InputWidth) / 2 - 4, 26);
+                    placeOrderButton.Bounds = new Rectangle(BorderOffset + 1, 0, (InversedInputWidth + InputWidth) / 2 - 4, 26);
                 }
                 else
                 {
-                    submitButton.Bounds = new Rectangle(BorderOffset + 1, 0, InputWidth + InversedInputWidth, 26);
+                    placeOrderButton.Bounds = new Rectangle(BorderOffset + 1, 0, InputWidth + InversedInputWidth, 26);
                 }
                 
                 submitButtonPanel.Visible = true;
@@ -367,21 +367,21 @@ namespace OrderEntry
             {
                 if (!IsInitialized)
                 {
-                    negativeRequestLabel.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
+                    labCancelInfo.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
                 }
-                negativeRequestLabel.Bounds = new Rectangle(BorderOffset, 0, InversedInputWidth + InputWidth, 25);
+                labCancelInfo.Bounds = new Rectangle(BorderOffset, 0, InversedInputWidth + InputWidth, 25);
                 int controlWidth = (InputWidth + InversedInputWidth) / 2;
                 cancelRequestButton.Bounds = new Rectangle(BorderOffset + controlWidth + 2, 0, controlWidth - 4, 26);
                 cancelRequestButton.Visible = true;
-                progressBarPanel.Bounds = submitButtonPanel.Bounds;
-                progressBarPanel.Visible = !IsInitialized;
+                cancelPanel.Bounds = submitButtonPanel.Bounds;
+                cancelPanel.Visible = !IsInitialized;
 
                 Top += !IsInitialized ? Height + VerticalGap : 0;
 
             }
             else
             {
-                progressBarPanel.Visible = false;
+                cancelPanel.Visible = false;
                 cancelRequestButton.Visible = false;
             }
 
@@ -516,8 +516,8 @@ namespace OrderEntry
                 t.Account = onOrderAccount;
             }
 
-            if (slTpControl != null)
-                slTpControl.Account = onOrderAccount;
+            if (_slTpPanel != null)
+                _slTpPanel.Account = onOrderAccount;
 
             UpdateIsAllowTS();
 

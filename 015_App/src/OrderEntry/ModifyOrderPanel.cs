@@ -118,12 +118,12 @@ namespace OrderEntry
 			{
 				// A managed order's protective orders are not edited here (the control shows nothing for it).
 				ProtectiveOrdersMode orderMode = order.IsManaged ? ProtectiveOrdersMode.Hidden : ProtectiveOrdersMode.SlTpOnly;
-				slTpControl = new ProtectiveSlTpControl(orderMode, mode);
-				slTpControl.SL_ShowActivatingButton = false;
-				slTpControl.Operation = Operation;
-				slTpControl.OrderParamsChanged += RaiseUpdateOrderParams;
-				slTpControl.LayoutChanged = UpdateControls;
-				Controls.Add(slTpControl);
+				_slTpPanel = new ProtectiveSlTpControl(orderMode, mode);
+				_slTpPanel.SL_ShowActivatingButton = false;
+				_slTpPanel.Operation = Operation;
+				_slTpPanel.OrderParamsChanged += RaiseUpdateOrderParams;
+				_slTpPanel.LayoutChanged = UpdateControls;
+				Controls.Add(_slTpPanel);
 			}
 			else
 			{
@@ -133,9 +133,9 @@ namespace OrderEntry
 		
 		protected async Task SendModifyOrderAsync(OrderModifyRequest data, bool showConfirm = true)
 		{
-			data.SlTpHolder = slTpControl.GetSlTpHolder();
-			data.SetSlOvernightExecution(slTpControl.SlOvernightExecution);
-			data.SetTpOvernightExecution(slTpControl.TpOvernightExecution);
+			data.SlTpHolder = _slTpPanel.GetSlTpHolder();
+			data.SetSlOvernightExecution(_slTpPanel.SlOvernightExecution);
+			data.SetTpOvernightExecution(_slTpPanel.TpOvernightExecution);
 			data.SetShowConfirmation(showConfirm);
 			data.BlockHandler = SetBlocked;
 			data.SetQuickSlTpParams(requestState);
@@ -143,14 +143,14 @@ namespace OrderEntry
 			// Expiry is kept in local time on the panel and converted to UTC only here; the empty
 			// date and DateTime.MinValue mean no expiry and are passed through unconverted.
 			data.SetExpireTime(ExpireTime != Utils.GetEmptyDate() && ExpireTime != DateTime.MinValue ? Core2.AppContext.AppSession().GetSettings().ToServerTime(ExpireTime, Core2.AppContext.AppSession().AccountData.DCache, false) : ExpireTime);
-			data.AdvancedParams = advancedParamList;
+			data.AdvancedParameters = advancedParamList;
 			// With no power-of-attorney combo or an empty list, "-1" is sent in place of a
 			// selected value.
 			data.SetPowerOfAttorney(powerOfAttorney != null && powerOfAttorney.Items.Count > 0 ? (string)((Utils.ComboItem)powerOfAttorney.SelectedItem).value : "-1");
 
 			if (OrderTypeAdvancedParams.IsReceivedByAvailable())
 			{
-				PropertyItem receivedByField = PropertyItem.Find(data.AdvancedParams, "panel.newOrderEntry.ReceivedBy");
+				PropertyItem receivedByField = PropertyItem.Find(data.AdvancedParameters, "panel.newOrderEntry.ReceivedBy");
 				if (receivedByField != null)
 				{
 					object res = receivedByField.GetValue();
@@ -204,7 +204,7 @@ namespace OrderEntry
 			if (advancedOrderType != null)
 			{
 				advancedOrderType.Attach(orderPosition);
-				advancedOrderType.Populate(orderPosition, new OrderValidationContext{IsByGroup = isByGroup});
+				advancedOrderType.Populate(orderPosition, new OrderValidationContext{IsEnabled = isByGroup});
 			}
 			
 			RefreshAccountSymbolState();
@@ -297,25 +297,25 @@ namespace OrderEntry
 			isTpAllowed = Utils.IsTakeProfitAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
 			IsCareModeEnabled = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SLTP", (object)orderPosition != null && orderPosition.GetAccount() != null ? orderPosition.GetAccount() : null);
 			
-			if (slTpControl != null)
+			if (_slTpPanel != null)
 			{
-				slTpControl.Account = orderPosition.GetAccount();
-				slTpControl.CurrentOrder = orderPosition.GetInstrument();
+				_slTpPanel.Account = orderPosition.GetAccount();
+				_slTpPanel.CurrentOrder = orderPosition.GetInstrument();
 				// As in the line that picks the order type, positions use 10031 in place of an
 				// order type.
-				slTpControl.PriceType = !isPosition ? order.GetOrderType() : 10031;
-				slTpControl.Quantity = (decimal)orderPosition.GetQuantity();
-				slTpControl.SlValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0d);
-				slTpControl.TpValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0d);
-				slTpControl.OrderPosition = orderPosition;
+				_slTpPanel.PriceType = !isPosition ? order.GetOrderType() : 10031;
+				_slTpPanel.Quantity = (decimal)orderPosition.GetQuantity();
+				_slTpPanel.SlValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0d);
+				_slTpPanel.TpValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0d);
+				_slTpPanel.OrderPosition = orderPosition;
 
 				if (isPosition)
 				{
-					slTpControl.IsBreakevenVisible = !Localizer.IsHidden("panel.newOrderEntry.breakeven");
-					slTpControl.BreakevenPrice = Utils.GetBreakevenPrice((IPosition)(object)orderPosition);
+					_slTpPanel.IsBreakevenVisible = !Localizer.IsHidden("panel.newOrderEntry.breakeven");
+					_slTpPanel.BreakevenPrice = Utils.GetBreakevenPrice((IPosition)(object)orderPosition);
 				}
 
-				slTpControl.SlTpState = orderPosition.SlTpHolder;
+				_slTpPanel.SlTpState = orderPosition.SlTpHolder;
 			}
 			
 			// For a position the side is flipped, because closing it trades the opposite way; the
@@ -358,11 +358,11 @@ namespace OrderEntry
 		
 		void RefreshPositionPrice()
 		{
-			if (slTpControl == null) return;
+			if (_slTpPanel == null) return;
 			if (!isPosition) return;
 			// Only positions refresh their SL value from the current price; order panels keep the
 			// value set during Populate.
-			slTpControl.SlValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0.0);
+			_slTpPanel.SlValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0.0);
 		}
 
 		protected override void UpdateInterface(DefaultValueUpdate updateToDefaultValue)
@@ -564,22 +564,22 @@ namespace OrderEntry
 				powerOfAttorneyPanel.Visible = false;
 			}
 			
-			if(slTpControl != null)
+			if(_slTpPanel != null)
 			{
 				// The SL/TP control is given zero height and sizes itself in UpdateControls; its
 				// resulting height is then added to the running top.
-				slTpControl.Bounds = new Rectangle(0, top, Width, 0);
-				slTpControl.UpdateControls(isSltpEditable, IsCareModeEnabled, isSlAllowed, isTpAllowed, 9, controlValueXloc - 9 - 3, controlValueXloc - 3, 200, 25, 8);
-				top += slTpControl.Height;	
+				_slTpPanel.Bounds = new Rectangle(0, top, Width, 0);
+				_slTpPanel.UpdateControls(isSltpEditable, IsCareModeEnabled, isSlAllowed, isTpAllowed, 9, controlValueXloc - 9 - 3, controlValueXloc - 3, 200, 25, 8);
+				top += _slTpPanel.Height;	
 			}
 			
-			CommentLabel.Visible = careCommentControl.Visible = IsCareCommentVisible;
+			careCommentLabel.Visible = careCommentTextBox.Visible = IsCareCommentVisible;
 			
 			if(IsCareCommentVisible)
 			{
 				top += 8;
-				CommentLabel.Bounds = new Rectangle(9, top, 98, 25);
-				careCommentControl.Bounds = new Rectangle(controlXloc, top, 200, 25);
+				careCommentLabel.Bounds = new Rectangle(9, top, 98, 25);
+				careCommentTextBox.Bounds = new Rectangle(controlXloc, top, 200, 25);
 				top += 33;
 			}
 			
@@ -603,9 +603,9 @@ namespace OrderEntry
 			// ModifyOrderPanel3 shows this label inside its own panel without a trailing colon.
 			powerOfAttorneyLbl.Text = Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney") + (this is ModifyOrderPanel3 ? "" : ":");
 			
-			if (slTpControl != null)
+			if (_slTpPanel != null)
 			{
-				slTpControl.Localize();
+				_slTpPanel.Localize();
 			}
 
 			modifyProductTypeControl?.Localize();
@@ -614,7 +614,7 @@ namespace OrderEntry
 		
 		public override void Tick()
 		{
-			if (slTpControl != null) slTpControl.Tick();
+			if (_slTpPanel != null) _slTpPanel.Tick();
 			if (quoteChanged)
 			{
 				RefreshPositionPrice();
@@ -626,11 +626,11 @@ namespace OrderEntry
 		
 		public string ValidateSltpParams()
 		{
-			if(slTpControl != null)
+			if(_slTpPanel != null)
 			{
 				if(isSlAllowed || isTpAllowed || isSltpEditable)
 				{
-					return slTpControl.CheckSLTPOrderParams();
+					return _slTpPanel.CheckSLTPOrderParams();
 				}
 			}
 			
@@ -653,7 +653,7 @@ namespace OrderEntry
 					UpdateDisclosedValidation();
 				}
 			}
-			bool result = lotsInput != null && lotsInput.IsValid && (disclosedCombobox.IsValid() || !flag);
+			bool result = lotsInput != null && lotsInput.IsValid && (disclosedQtyNumeric.IsValid() || !flag);
 
 			IPosition position = orderPosition as IPosition;
 			if (position != null && ProductTypeAllowed && AccountFilterEvaluator.GetProductTypeModifyState(position).IsAllowed)
@@ -661,17 +661,17 @@ namespace OrderEntry
 				result = result && modifyProductTypeControl.IsNumericEnabled;
 			}
 
-			if (slTpControl == null)
+			if (_slTpPanel == null)
 			{
 				return result;
 			}
 
 			// A required comment must not be empty, and an enabled SL or TP must hold a correct
 			// value; a disabled one is not checked.
-			return (!IsCareCommentVisible || careCommentControl.Text.Length != 0)
+			return (!IsCareCommentVisible || careCommentTextBox.Text.Length != 0)
 				&& ((result
-						 && (!slTpControl.IsSlEnabled || slTpControl.IsSlCorrectValue)
-						 && (!slTpControl.IsTpEnabled || slTpControl.IsTpCorrectValue)
+						 && (!_slTpPanel.IsSlEnabled || _slTpPanel.IsSlCorrectValue)
+						 && (!_slTpPanel.IsTpEnabled || _slTpPanel.IsTpCorrectValue)
 					 )
 					);
 		}
@@ -681,13 +681,13 @@ namespace OrderEntry
 			// BuildSltpParams changes the holder of the order or position in place, and that same
 			// object is applied to the control.
 			SlTpHolder slTp = BuildSltpParams(orderPosition, isQuickSLTPParams.IsSlSelected(), isQuickSLTPParams.IsTpSelected(), offset);
-			slTpControl.ApplyHolder(slTp);
+			_slTpPanel.ApplyHolder(slTp);
 			var position = orderPosition as IPosition;
 
 			if (position != null)
 			{
-				slTpControl.SlOvernightExecution = ModifyOrderScreen.GetSltpAllowed(true, position, slTp);
-				slTpControl.TpOvernightExecution = ModifyOrderScreen.GetSltpAllowed(false, position, slTp);
+				_slTpPanel.SlOvernightExecution = ModifyOrderScreen.GetSltpAllowed(true, position, slTp);
+				_slTpPanel.TpOvernightExecution = ModifyOrderScreen.GetSltpAllowed(false, position, slTp);
 			}
 			
 			// The change is sent without confirmation only when SL or TP is selected.
@@ -854,9 +854,9 @@ namespace OrderEntry
 			leverageLabel = new AdvancedLabel();
 			orderAmountValue = new AdvancedLabel();
 			InitializeSLTPControl(SLTPMode);
-			((UserControl)careCommentControl).TextChanged += OnCareCommentTextChanged;
-			Controls.Add(CommentLabel);
-			Controls.Add(careCommentControl);
+			((UserControl)careCommentTextBox).TextChanged += OnCareCommentTextChanged;
+			Controls.Add(careCommentLabel);
+			Controls.Add(careCommentTextBox);
 		}
 		
 		protected virtual void AddStaticControls()
@@ -910,7 +910,7 @@ namespace OrderEntry
 		{
 			get 
 			{ 
-				OrderValidationContext param = new OrderValidationContext{Instrument = orderPosition.GetInstrument(), Account = orderPosition.GetAccount(), Operation = orderPosition.GetSide(), IsNewOrder = false, AdvancedParams = advancedParamList};
+				OrderValidationContext param = new OrderValidationContext{Request = orderPosition.GetInstrument(), Account = orderPosition.GetAccount(), Operation = orderPosition.GetSide(), IsActive = false, AdvancedParams = advancedParamList};
 				param.SetQuantityLocked(IsQuantityLocked);
 				param.SetAdvancedQuantityVisible(IsAdvancedQuantityVisible);
 				param.SetAdvancedPriceVisible(IsAdvancedPriceVisible);
@@ -962,7 +962,7 @@ namespace OrderEntry
 			
 			isBlocked = block;
 			mainGroupBox.Enabled = !block;
-			slTpControl.Enabled = !block;
+			_slTpPanel.Enabled = !block;
 		}
 		
 		protected void UnblockAndClose()
@@ -1014,9 +1014,9 @@ namespace OrderEntry
 			leverageLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
 			leverageLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
 			
-			if (slTpControl != null)
+			if (_slTpPanel != null)
 			{
-				slTpControl.ThemeChanged();
+				_slTpPanel.ThemeChanged();
 			}
 			
 			modifyProductTypeControl?.ThemeChanged();
@@ -1025,15 +1025,15 @@ namespace OrderEntry
 
 		private void OnCareCommentTextChanged(object sender, EventArgs e)
 		{
-			if(careCommentControl.Text.Length == 0)
+			if(careCommentTextBox.Text.Length == 0)
 			{
-				careCommentControl.SetTextBoxState(AdvancedTextBoxState.Error, null, false);
-				ErrorTipManager.SetError(careCommentControl, AppContext2.Current2().GetString("screen.error.title"), Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
+				careCommentTextBox.SetTextBoxState(AdvancedTextBoxState.Error, null, false);
+				ErrorTipManager.SetError(careCommentTextBox, AppContext2.Current2().GetString("screen.error.title"), Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
 			}
 			else
 			{
-				ErrorTipManager.ClearError(careCommentControl);
-				careCommentControl.ResetState();
+				ErrorTipManager.ClearError(careCommentTextBox);
+				careCommentTextBox.ResetState();
 			}
 		}
 		

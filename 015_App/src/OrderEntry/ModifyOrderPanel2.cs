@@ -105,7 +105,7 @@ namespace OrderEntry
                 modifyParam.SetQuantity((double)orderQty);
                 modifyParam.SetDisclosedQuantity((double)minQty);
                 // If no duration is selected, the order's current time in force is kept.
-                int tif = tifComboBox.SelectedItem != null ? (int)(tifComboBox.SelectedItem as Utils.ComboItem).value : _modifyOrder.GetTimeInForce();
+                int tif = tiffButtonList.SelectedItem != null ? (int)(tiffButtonList.SelectedItem as Utils.ComboItem).value : _modifyOrder.GetTimeInForce();
                 modifyParam.SetTimeInForce(tif);
                 string bindTo;
                 bindTo = bindToComboBox.SelectedItem != null ? bindToComboBox.SelectedItem.ToString() : Charting.Localization2.Translate("screen.modifyOrder.[none]");
@@ -122,7 +122,7 @@ namespace OrderEntry
                 }
 
                 modifyParam.SetBindTo(bindTo);
-                modifyParam.SetComment(careCommentControl.Text);
+                modifyParam.SetComment(careCommentTextBox.Text);
                 modifyParam.SetOvernight(_modifyOrder.IsOvernight());
                 SendModifyOrderAsync(modifyParam, showConfirm);
             }
@@ -138,9 +138,9 @@ namespace OrderEntry
             orderTypeValueLabel.Text = OrderTypeText.GetText(_modifyOrder.GetOrderType(), null);
             orderTypeValueLabel.Tag = _modifyOrder.GetOrderType();
             PopulateTifs(_modifyOrder.GetOrderType(), _modifyOrder.GetInstrument(), _modifyOrder.GetAccount().ToString(), _modifyOrder.GetTimeInForce(), false);
-            tifComboBox.Enabled = canModifyDuration;
-            setMarketPriceButton.Enabled = canSetMarketPrice;
-            AdvancedOrderEntry.PopulatePowerOfAttorneyCombo(powerOfAttorneyComboBox, SelectedAccount);
+            tiffButtonList.Enabled = allowModifyTif;
+            setMarketPriceButton.Enabled = allowModifyPrice;
+            AdvancedOrderEntry.PopulatePowerOfAttorneyCombo(powerOfAttorneyList, SelectedAccount);
 
             // The bind controls are enabled only when binding is allowed for the account and bind
             // modification is not disabled.
@@ -277,39 +277,39 @@ namespace OrderEntry
                 lotsInput.SetDefaultValue(_modifyOrder.GetInstrument(), (decimal)idealQty);
             }
 
-            disclosedCombobox.SetDigits(digits);
-            disclosedCombobox.SetStepAmount(stepAmount);
-            disclosedCombobox.SetMaximumValue(disclosedMaxAmount);
-            disclosedCombobox.SetMinimumValue(disclosedMinAmount);
+            disclosedQtyNumeric.SetDigits(digits);
+            disclosedQtyNumeric.SetStepAmount(stepAmount);
+            disclosedQtyNumeric.SetMaximumValue(disclosedMaxAmount);
+            disclosedQtyNumeric.SetMinimumValue(disclosedMinAmount);
 
             if (!offsetMode.IsQuantityInLots)
             {
                 AdvancedNumeric.SetNumericValue(lotsInput.GetNumeric(), _minAmount * lotSize);
-                AdvancedNumeric.SetNumericValue(disclosedCombobox.Numeric, _disclosedQty * lotSize);
+                AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.Numeric, _disclosedQty * lotSize);
             }
             else
             {
                 AdvancedNumeric.SetNumericValue(lotsInput.GetNumeric(), _minAmount);
-                AdvancedNumeric.SetNumericValue(disclosedCombobox.Numeric, _disclosedQty);
+                AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.Numeric, _disclosedQty);
             }
 
             // The backing values are seeded from the inputs. ModifyOrder then sends the populated
             // quantities even if the user edits nothing.
             StopLossValue = lotsInput.Quantity;
-            TakeProfitValue = disclosedCombobox.GetValue();
+            TakeProfitValue = disclosedQtyNumeric.GetValue();
 
-            lotsInput.Enabled = canModifyQuantity;
+            lotsInput.Enabled = allowModifyAmount;
             // The disclosed-quantity rule (018's TradeAllowance.IsDurationAllowed): market or limit orders with a GTC
             // duration, not on options, futures or CFDs outside MCX.
-            disclosedCombobox.Enabled = canModifyQuantity && _modifyOrder != null && AccountFilterEvaluator.IsDurationAllowed(_modifyOrder.GetOrderType(), Duration, _modifyOrder.GetInstrument());
-            careCommentControl.Text = _modifyOrder?.GetComment() ?? string.Empty;
+            disclosedQtyNumeric.Enabled = allowModifyAmount && _modifyOrder != null && AccountFilterEvaluator.IsDurationAllowed(_modifyOrder.GetOrderType(), Duration, _modifyOrder.GetInstrument());
+            careCommentTextBox.Text = _modifyOrder?.GetComment() ?? string.Empty;
         }
 
         protected override void jbInit()
         {
             base.jbInit();
             
-            mainPanel.Paint += modifyPanel_Paint;
+            mainGroupBox.Paint += modifyPanel_Paint;
 
             // BindTo Order
             bindToLabel = new AdvancedLabel();
@@ -360,7 +360,7 @@ namespace OrderEntry
             overnightPictureBox.SizeMode = PictureBoxSizeMode.CenterImage;
 
             marketPricePanel = new Panel();
-            marketPricePanel.Controls.Add(marketPriceValueLabel);
+            marketPricePanel.Controls.Add(marketPriceValue);
             marketPricePanel.Controls.Add(setMarketPriceButton);
             marketPricePanel.Location = new Point(116, 112);
             marketPricePanel.Margin = new Padding(0, 2, 3, 2);
@@ -368,14 +368,14 @@ namespace OrderEntry
             marketPricePanel.Size = new Size(200, 22);
             marketPricePanel.TabIndex = 35;
 
-            marketPriceValueLabel.Location = new Point(25, 0);
-            marketPriceValueLabel.Name = "marketPriceValue";
-            marketPriceValueLabel.ShowToolTip = false;
-            marketPriceValueLabel.Size = new Size(177, 22);
-            marketPriceValueLabel.Text = "";
-            marketPriceValueLabel.TextAlign = ContentAlignment.MiddleLeft;
-            marketPriceValueLabel.TextAlignment = StringAlignment.Near;
-            marketPriceValueLabel.TextLineAlignment = StringAlignment.Center;
+            marketPriceValue.Location = new Point(25, 0);
+            marketPriceValue.Name = "marketPriceValue";
+            marketPriceValue.ShowToolTip = false;
+            marketPriceValue.Size = new Size(177, 22);
+            marketPriceValue.Text = "";
+            marketPriceValue.TextAlign = ContentAlignment.MiddleLeft;
+            marketPriceValue.TextAlignment = StringAlignment.Near;
+            marketPriceValue.TextLineAlignment = StringAlignment.Center;
 
             setMarketPriceButton = new AdvancedButton();
             setMarketPriceButton.AccessibleRole = AccessibleRole.PushButton;
@@ -396,62 +396,62 @@ namespace OrderEntry
             setMarketPriceButton.Click += SetMarketPriceButton_Click;
 
             lotsInput.InputValidated += LotsInput_ValueChanged;
-            disclosedCombobox.ValueChangedHandler += OnDisclosedQtyChanged;
+            disclosedQtyNumeric.ValueChangedHandler += OnDisclosedQtyChanged;
         }
 
         protected override void AddStaticControls()
         {
             base.AddStaticControls();
 
-            mainPanel.Controls.Add(marketPriceLabel);
-            mainPanel.Controls.Add(marketPricePanel);
-            marketPricePanel.Controls.Add(marketPriceValueLabel);
+            mainGroupBox.Controls.Add(marketPriceText);
+            mainGroupBox.Controls.Add(marketPricePanel);
+            marketPricePanel.Controls.Add(marketPriceValue);
             marketPricePanel.Controls.Add(setMarketPriceButton);
             // UpdateControls positions only rows registered in rowPositions. A control added here
             // without its row keeps its designer location.
-            rowPositions.Add(OrderPanelRow.MarketPrice, 0);
+            rowTops.Add(OrderPanelRow.MarketPrice, 0);
 
-            mainPanel.Controls.Add(tifPanelLabel);
-            mainPanel.Controls.Add(tifComboBox);
-            rowPositions.Add(OrderPanelRow.Duration, 0);
+            mainGroupBox.Controls.Add(tifLabel);
+            mainGroupBox.Controls.Add(tiffButtonList);
+            rowTops.Add(OrderPanelRow.Duration, 0);
 
             // The bind row is added only when binding is permitted for the account, the order is
             // not a group order (HasGroup: it carries a group id) and the localizer has no "bind_to" key.
             if(_modifyOrder.GetConnection().GetPermissions().IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.HasGroup() && !Localizer.HasKey("screen.modifyOrder.bind_to"))
             {
-                mainPanel.Controls.Add(bindToLabel);
-                mainPanel.Controls.Add(bindToComboBox);
-                rowPositions.Add(OrderPanelRow.BindTo, 0);
+                mainGroupBox.Controls.Add(bindToLabel);
+                mainGroupBox.Controls.Add(bindToComboBox);
+                rowTops.Add(OrderPanelRow.BindTo, 0);
             }
 
-            mainPanel.Controls.Add(orderTypeLabel);
-            mainPanel.Controls.Add(orderTypeValueLabel);
-            mainPanel.Controls.Add(overnightPictureBox);
-            rowPositions.Add(OrderPanelRow.OrderType, 0);
+            mainGroupBox.Controls.Add(orderTypeLabel);
+            mainGroupBox.Controls.Add(orderTypeValueLabel);
+            mainGroupBox.Controls.Add(overnightPictureBox);
+            rowTops.Add(OrderPanelRow.OrderType, 0);
 
             // Without quantity permission, a read-only label is shown instead of the inputs.
-            if (!canModifyQuantity)
+            if (!allowModifyAmount)
             {
-                mainPanel.Controls.Add(quantityValueLabel);
+                mainGroupBox.Controls.Add(orderAmountValue);
             }
             else
             {
-                mainPanel.Controls.Add(lotsInput);
+                mainGroupBox.Controls.Add(lotsInput);
                 // The disclosed quantity input is added only when the localizer lacks the
                 // "disclosedQty" key.
                 if (!Localizer.HasKey("screen.modifyOrder.disclosedQty"))
                 {
-                    mainPanel.Controls.Add(disclosedCombobox);
+                    mainGroupBox.Controls.Add(disclosedQtyNumeric);
                 }
             }
 
             if (global::OrderTypes.PowerOfAttorneyService.IsPowerOfAttorneyEnabled())
             {
-                mainPanel.Controls.Add(powerOfAttorneyLabel);
-                mainPanel.Controls.Add(powerOfAttorneyComboBox);
-                rowPositions.Add(OrderPanelRow.PowerOfAttorney, 0);
+                mainGroupBox.Controls.Add(powerOfAttorneyLabel);
+                mainGroupBox.Controls.Add(powerOfAttorneyList);
+                rowTops.Add(OrderPanelRow.PowerOfAttorney, 0);
             }
-            mainPanel.Controls.Add(advancedControlsPanel);
+            mainGroupBox.Controls.Add(advancedControlsPanel);
         }
 
         public override void Localize()
@@ -459,17 +459,17 @@ namespace OrderEntry
             base.Localize();
 
             orderNumberLabel.Text = Charting.Localization2.Translate(IsByGroup ? "screen.modifyOrder.MAM Group ID" : "screen.modifyOrder.orderNumber");
-            tifPanelLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.duration");
+            tifLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.duration");
             bindToLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.bind_to");
             orderTypeLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.ordertype");
 
             TooltipManager.Instance().SetToolTip(lotsInput.GetNumeric(), Charting.Localization2.Translate("screen.modifyOrder.AmountNumeric.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(tifComboBox, Charting.Localization2.Translate("screen.modifyOrder.durationNumeric.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(tiffButtonList, Charting.Localization2.Translate("screen.modifyOrder.durationNumeric.ToolTip"), false, false);
             TooltipManager.Instance().SetToolTip(bindToComboBox, Charting.Localization2.Translate("screen.modifyOrder.bindToNumeric.ToolTip"), false, false);
             TooltipManager.Instance().SetToolTip(setMarketPriceButton, Charting.Localization2.Translate("screen.modifyOrder.setMarketPriceTooltip"), false, false);
-            TooltipManager.Instance().SetToolTip(disclosedCombobox, Charting.Localization2.Translate("screen.modifyOrder.DisclosedQtyNumeric.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(cboOrderTypes, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
-            TooltipManager.Instance().SetToolTip(tifComboBox, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
+            TooltipManager.Instance().SetToolTip(disclosedQtyNumeric, Charting.Localization2.Translate("screen.modifyOrder.DisclosedQtyNumeric.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(orderTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
+            TooltipManager.Instance().SetToolTip(tiffButtonList, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
 
             // Populating again rebuilds the "none" item in the current language.
             Populate();
@@ -478,10 +478,10 @@ namespace OrderEntry
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            mainPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            mainGroupBox.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
 
             lotsInput.ThemeChanged();
-            disclosedCombobox.ThemeChanged();
+            disclosedQtyNumeric.ThemeChanged();
 
             orderTypeValueLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
             orderTypeValueLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
@@ -510,36 +510,36 @@ namespace OrderEntry
 
             int left = 120;
 
-            if(rowPositions.ContainsKey(OrderPanelRow.PowerOfAttorney))
+            if(rowTops.ContainsKey(OrderPanelRow.PowerOfAttorney))
             {
-                powerOfAttorneyComboBox.Width = 200;
-                powerOfAttorneyComboBox.Location = new Point(left, rowPositions[OrderPanelRow.PowerOfAttorney]);
-                powerOfAttorneyLabel.Location = new Point(9, rowPositions[OrderPanelRow.PowerOfAttorney]);
+                powerOfAttorneyList.Width = 200;
+                powerOfAttorneyList.Location = new Point(left, rowTops[OrderPanelRow.PowerOfAttorney]);
+                powerOfAttorneyLabel.Location = new Point(9, rowTops[OrderPanelRow.PowerOfAttorney]);
                 powerOfAttorneyLabel.Height = 22;
-                powerOfAttorneyLabel.Visible = powerOfAttorneyComboBox.Visible = true;
+                powerOfAttorneyLabel.Visible = powerOfAttorneyList.Visible = true;
             }
 
-            if(rowPositions.ContainsKey(OrderPanelRow.Quantity))
+            if(rowTops.ContainsKey(OrderPanelRow.Quantity))
             {
-                lotsInput.Bounds = new Rectangle(left, rowPositions[OrderPanelRow.Quantity], 200, 25);
+                lotsInput.Bounds = new Rectangle(left, rowTops[OrderPanelRow.Quantity], 200, 25);
             }
             // The disclosed quantity is shown only when its row exists, the input is enabled and
             // no position is open.
-            if(rowPositions.ContainsKey(OrderPanelRow.DisclosedQuantity) && disclosedCombobox.Enabled && !IsPositionOpen)
+            if(rowTops.ContainsKey(OrderPanelRow.DisclosedQuantity) && disclosedQtyNumeric.Enabled && !IsPositionOpen)
             {
-                auxControl9.Visible = disclosedCombobox.Visible = true;
-                disclosedCombobox.Location = new Point(left, rowPositions[OrderPanelRow.DisclosedQuantity]);
-                disclosedCombobox.Width = 200;
+                disclosedLabel.Visible = disclosedQtyNumeric.Visible = true;
+                disclosedQtyNumeric.Location = new Point(left, rowTops[OrderPanelRow.DisclosedQuantity]);
+                disclosedQtyNumeric.Width = 200;
             }
             else
             {
-                auxControl9.Visible = disclosedCombobox.Visible = false;
+                disclosedLabel.Visible = disclosedQtyNumeric.Visible = false;
             }
 
-            if(rowPositions.ContainsKey(OrderPanelRow.OrderType))
+            if(rowTops.ContainsKey(OrderPanelRow.OrderType))
             {
-                orderTypeValueLabel.Location = new Point(left, rowPositions[OrderPanelRow.OrderType]);
-                orderTypeLabel.Location = new Point(9, rowPositions[OrderPanelRow.OrderType]);
+                orderTypeValueLabel.Location = new Point(left, rowTops[OrderPanelRow.OrderType]);
+                orderTypeLabel.Location = new Point(9, rowTops[OrderPanelRow.OrderType]);
                 orderTypeLabel.Height = 22;
                 // The icon sits right after the auto-sized type label, so it must be placed after
                 // that label is moved.
@@ -552,23 +552,23 @@ namespace OrderEntry
                 overnightPictureBox.Visible = false;
             }
 
-            if(rowPositions.ContainsKey(OrderPanelRow.MarketPrice))
+            if(rowTops.ContainsKey(OrderPanelRow.MarketPrice))
             {
-                marketPriceLabel.Location = new Point(9, rowPositions[OrderPanelRow.MarketPrice]);
-                marketPricePanel.Location = new Point(left, rowPositions[OrderPanelRow.MarketPrice]);
-                marketPriceLabel.Height = 22;
+                marketPriceText.Location = new Point(9, rowTops[OrderPanelRow.MarketPrice]);
+                marketPricePanel.Location = new Point(left, rowTops[OrderPanelRow.MarketPrice]);
+                marketPriceText.Height = 22;
             }
-            if(rowPositions.ContainsKey(OrderPanelRow.Duration))
+            if(rowTops.ContainsKey(OrderPanelRow.Duration))
             {
-                tifComboBox.Width = 200;
-                tifComboBox.Location = new Point(left, rowPositions[OrderPanelRow.Duration]);
-                tifPanelLabel.Location = new Point(9, rowPositions[OrderPanelRow.Duration]);
-                tifPanelLabel.Height = 22;
+                tiffButtonList.Width = 200;
+                tiffButtonList.Location = new Point(left, rowTops[OrderPanelRow.Duration]);
+                tifLabel.Location = new Point(9, rowTops[OrderPanelRow.Duration]);
+                tifLabel.Height = 22;
             }
-            if(rowPositions.ContainsKey(OrderPanelRow.BindTo))
+            if(rowTops.ContainsKey(OrderPanelRow.BindTo))
             {
-                bindToComboBox.Location = new Point(left, rowPositions[OrderPanelRow.BindTo]);
-                bindToLabel.Location = new Point(9, rowPositions[OrderPanelRow.BindTo]);
+                bindToComboBox.Location = new Point(left, rowTops[OrderPanelRow.BindTo]);
+                bindToLabel.Location = new Point(9, rowTops[OrderPanelRow.BindTo]);
                 bindToLabel.Height = 22;
             }
         }
@@ -584,10 +584,10 @@ namespace OrderEntry
         {
             base.tiffButtonList_SelectedIndexChanged(sender, e);
 
-            int TIFValue = tifComboBox.SelectedItem != null ? (int)(tifComboBox.SelectedItem as Utils.ComboItem).value : _modifyOrder.GetTimeInForce();
+            int TIFValue = tiffButtonList.SelectedItem != null ? (int)(tiffButtonList.SelectedItem as Utils.ComboItem).value : _modifyOrder.GetTimeInForce();
             // The disclosed quantity is editable only for limit types (Limit, Care) with a
             // good-till-cancel duration, and not for DEAL, FX or CFD instruments.
-            disclosedCombobox.Enabled = canModifyQuantity && _modifyOrder != null &&
+            disclosedQtyNumeric.Enabled = allowModifyAmount && _modifyOrder != null &&
                                      (_modifyOrder.GetOrderType() == OrderTypeLimit ||
                                       global::OrderTypes.OrderStatusMapper.IsLimitOrderType(_modifyOrder.GetOrderType())) &&
                                      TIFValue == TifGoodTillCancel &&
@@ -604,7 +604,7 @@ namespace OrderEntry
             Graphics g = e.Graphics;
             // The info band ends 7 pixels below the stop price label when the order has a trigger
             // price, otherwise below the order number.
-            int drawTo = (Position.GetTriggerPrice().HasValue ? orderNumberValueLabel.Bottom : orderNumberValueLabel.Bottom) + 7;
+            int drawTo = (Position.GetTriggerPrice().HasValue ? orderNumberValue.Bottom : orderNumberValue.Bottom) + 7;
             int drawFrom = Width;
             g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowInfoAreaBrush, 0, 0, drawFrom, drawTo);
         }
@@ -616,7 +616,7 @@ namespace OrderEntry
             // The disclosed quantity follows the entered quantity minus the filled quantity,
             // converted to units for non-tradable accounts. For example, 2 filled with a lot
             // size of 100 and 500 entered gives 300.
-            AdvancedNumeric.SetNumericValue(disclosedCombobox.Numeric, StopLossValue - quantityCondition);
+            AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.Numeric, StopLossValue - quantityCondition);
             // The form field manager is optional and is updated only when present.
             if(_formFieldMngr != null)
             {
@@ -627,7 +627,7 @@ namespace OrderEntry
 
         private void OnDisclosedQtyChanged(object sender, EventArgs e)
         {
-            TakeProfitValue = disclosedCombobox.GetValue();
+            TakeProfitValue = disclosedQtyNumeric.GetValue();
         }
 
         private void SetMarketPriceButton_Click(object sender, EventArgs e)
@@ -645,17 +645,17 @@ namespace OrderEntry
             {
                 // An activated stop limit edits its limit price, otherwise its stop price.
                 f = PropertyItem.Find(advancedParamList, _modifyOrder.IsActivatedLimit ? "Price" : "StopPrice");
-                if (f != null && !string.IsNullOrEmpty(marketPriceValueLabel.Text))
+                if (f != null && !string.IsNullOrEmpty(marketPriceValue.Text))
                 {
-                    f.SetValue(double.Parse(marketPriceValueLabel.Text));
+                    f.SetValue(double.Parse(marketPriceValue.Text));
                 }
             }
             else
             {
                 f = PropertyItem.Find(advancedParamList, "Price");
-                if (f != null && !string.IsNullOrEmpty(marketPriceValueLabel.Text))
+                if (f != null && !string.IsNullOrEmpty(marketPriceValue.Text))
                 {
-                    if (double.TryParse(marketPriceValueLabel.Text, out double price))
+                    if (double.TryParse(marketPriceValue.Text, out double price))
                     {
                         f.SetValue(price);
                     }
@@ -665,9 +665,9 @@ namespace OrderEntry
                 if (f == null)
                 {
                     f = PropertyItem.Find(advancedParamList, "StopPrice");
-                    if (f != null && !string.IsNullOrEmpty(marketPriceValueLabel.Text))
+                    if (f != null && !string.IsNullOrEmpty(marketPriceValue.Text))
                     {
-                        if (double.TryParse(marketPriceValueLabel.Text, out double stopPrice))
+                        if (double.TryParse(marketPriceValue.Text, out double stopPrice))
                         {
                             f.SetValue(stopPrice);
                         }

@@ -22,7 +22,7 @@ namespace OrderEntry
 		private SlTpAmountHandler slTpAmountHandler;
 
 		/// <summary>The SL / TP state beside the panel's SL/TP control (made at first use, over that control).</summary>
-		private SlTpAmountHandler sltpHandler => slTpAmountHandler ?? (slTpAmountHandler = new SlTpAmountHandler(slTpControl));
+		private SlTpAmountHandler sltpHandler => slTpAmountHandler ?? (slTpAmountHandler = new SlTpAmountHandler(_slTpPanel));
 
 		/// <summary>The position's amount in lots.</summary>
 		private double amount => position?.GetAmount() ?? 0.0;

@@ -104,7 +104,7 @@ namespace OrderEntry
                 orderRequest.SetOpenPrice(Utils.ToValidDouble(((Position)this.position).GetOpenPrice(), 0d));
                 orderRequest.SetClose(((Position)this.position).IsCloseByPosition());
                 // "-1" is sent when no power-of-attorney entry is selected.
-                orderRequest.SetPowerOfAttorneyID(powerOfAttorneyComboBox.SelectedItem != null ? (string)((Utils.ComboItem)powerOfAttorneyComboBox.SelectedItem).value : "-1");
+                orderRequest.SetPowerOfAttorneyID(powerOfAttorneyList.SelectedItem != null ? (string)((Utils.ComboItem)powerOfAttorneyList.SelectedItem).value : "-1");
                 orderRequest.SetOrderType(((Position)this.position).GetOrderType());
 
                 if (OrderTypeAdvancedParams.AllowExpertAdvisorFunctionality())
@@ -220,7 +220,7 @@ namespace OrderEntry
         public override void Populate()
         {
             base.Populate();
-            AdvancedOrderEntry.PopulatePowerOfAttorneyCombo(this.powerOfAttorneyComboBox, SelectedAccount);
+            AdvancedOrderEntry.PopulatePowerOfAttorneyCombo(this.powerOfAttorneyList, SelectedAccount);
 
             if (sltpHandler != null)
             {
@@ -362,8 +362,8 @@ namespace OrderEntry
             if (global::OrderTypes.PowerOfAttorneyService.IsPowerOfAttorneyEnabled())
             {
                 this.powerOfAttorneyPanel.Controls.Add(this.powerOfAttorneyLbl);
-                this.powerOfAttorneyPanel.Controls.Add(this.powerOfAttorneyComboBox);
-                this.powerOfAttorneyLbl.Visible = this.powerOfAttorneyComboBox.Visible = true;
+                this.powerOfAttorneyPanel.Controls.Add(this.powerOfAttorneyList);
+                this.powerOfAttorneyLbl.Visible = this.powerOfAttorneyList.Visible = true;
             }
 
             this.mainGroupBox.Controls.Add(this.advancedControlsPanel);

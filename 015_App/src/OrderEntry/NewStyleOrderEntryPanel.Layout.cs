@@ -8,7 +8,6 @@ namespace OrderEntry
     /// </summary>
     public partial class NewStyleOrderEntryPanel
     {
-        protected bool sltpVisible => isAllowTS;
 
         /// <summary>The origin reported for closes from the close-position dialog (set by the constructor).</summary>
         private com.TalnoNor.Trading.util.PlacedFrom cancelPlacedFrom;

@@ -125,27 +125,27 @@ namespace OrderEntry
          accountLabel.Visible = false;
          AccountList.ShowEnabled = false;
          symbolSelector.Visible = false;
-         cboOrderTypes.Visible = false;
+         orderTypeComboBox.Visible = false;
          priceLabel.Visible = false;
          priceInput.Visible = false;
          stopPriceInput.Visible = false;
          stopPriceLabel.Visible = false;
          orderTypeLabel.Visible = false;
          orderTypeCombo.Visible = false;
-         directionLabel.Visible = false;
-         buySideRadiobutton.Visible = false;
-         sellSideRadiobutton.Visible = false;
+         sideLabel.Visible = false;
+         buySideCheckBox.Visible = false;
+         sellSideCheckBox.Visible = false;
 
          // Only the TIF selector stays visible out of the standard fields.
-         tifComboBox.Visible = isTifVisible;
+         tiffButtonList.Visible = isTifVisible;
          tifLabel.Visible = isTifVisible;
 
-         productTypeCombo.Visible = false;
-         productTypeLabel.Visible = false;
+         productTypeComboBox.Visible = false;
+         labelProductType.Visible = false;
          advancedControlsPanel.Visible = false;
-         careCommentControl.Visible = false;
+         careCommentTextBox.Visible = false;
          priceLabel.Visible = false;
-         CommentLabel.Visible = false;
+         careCommentLabel.Visible = false;
 
          IsAdvancedExpiryVisible = false;
          IsSkipConfirmation = true;
@@ -156,8 +156,8 @@ namespace OrderEntry
          IsPriceLocked = false;
          leverageControl?.SetLabelVisible(false);
 
-         if (slTpControl != null)
-            slTpControl.ShowInfoButton = false;
+         if (_slTpPanel != null)
+            _slTpPanel.ShowInfoButton = false;
 
          this.EnsureActionButtons();
       }
@@ -366,29 +366,29 @@ namespace OrderEntry
             // ProductType
             if (HasPendingOrders)
             {
-               productTypeLabel.Visible =
-               productTypeCombo.Visible = true;
+               labelProductType.Visible =
+               productTypeComboBox.Visible = true;
 
-               productTypeLabel.Bounds = new Rectangle(labelLeftOffset, labelTopOffset, left,
+               labelProductType.Bounds = new Rectangle(labelLeftOffset, labelTopOffset, left,
                                               21);
-               productTypeCombo.Bounds = new Rectangle(labelControlLeftOffset, labelTopOffset, controlHeight,
+               productTypeComboBox.Bounds = new Rectangle(labelControlLeftOffset, labelTopOffset, controlHeight,
                                               21);
 
                labelTopOffset += labelWidth + minOffset - 3;
             }
             else
             {
-               productTypeLabel.Visible =
-                  productTypeCombo.Visible = false;
+               labelProductType.Visible =
+                  productTypeComboBox.Visible = false;
             }
-            tifComboBox.Visible = tifLabel.Visible = isTifVisible;
+            tiffButtonList.Visible = tifLabel.Visible = isTifVisible;
 
             if (isTifVisible)
             {
                tifLabel.Bounds =
                   new Rectangle(labelLeftOffset, labelTopOffset, left, labelWidth);
 
-               tifComboBox.Bounds =
+               tiffButtonList.Bounds =
                   new Rectangle(labelControlLeftOffset, labelTopOffset, controlHeight, labelWidth);
 
                labelTopOffset += labelWidth + minOffset;
@@ -429,20 +429,20 @@ namespace OrderEntry
 
             // The SL/TP control is laid out only after the handle exists, and its height is known
             // only after UpdateControls.
-            if (slTpControl != null && Created)
+            if (_slTpPanel != null && Created)
             {
-               slTpControl.Bounds = new Rectangle(left, labelTopOffset, Width, 0);
-               slTpControl.UpdateControls(sltpVisible, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, labelLeftOffset, left, labelControlLeftOffset, controlHeight, labelWidth, minOffset);
-               labelTopOffset += slTpControl.Height;
+               _slTpPanel.Bounds = new Rectangle(left, labelTopOffset, Width, 0);
+               _slTpPanel.UpdateControls(isAllowTS, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, labelLeftOffset, left, labelControlLeftOffset, controlHeight, labelWidth, minOffset);
+               labelTopOffset += _slTpPanel.Height;
 
-               if (slTpControl.Visible)
+               if (_slTpPanel.Visible)
                   labelTopOffset += offset + minOffset;
             }
          }
          else
          {
-            productTypeLabel.Visible =
-               productTypeCombo.Visible =
+            labelProductType.Visible =
+               productTypeComboBox.Visible =
                   expiryLabel.Visible = false;
 
             if (lotsInput != null)
@@ -452,10 +452,10 @@ namespace OrderEntry
             if (overnightExecutionCheckBox != null)
                overnightExecutionCheckBox.Visible = false;
 
-            if (slTpControl != null)
-               slTpControl.Visible = false;
+            if (_slTpPanel != null)
+               _slTpPanel.Visible = false;
 
-            tifComboBox.Visible =
+            tiffButtonList.Visible =
                tifLabel.Visible = false;
          }
 
@@ -530,7 +530,7 @@ namespace OrderEntry
 
          // The default order stacks sell buttons above buy buttons. The inverted setting mirrors
          // that order, with buy on top. A 5 + 2 + 8 = 15 pixel gap separates the two groups.
-         if (!Utils.InvertQuickOrdersButton)
+         if (!Utils.IsReversedButtonsOrder)
          {
             if (showAdd_Anonymous_Button)
             {
@@ -723,10 +723,10 @@ namespace OrderEntry
          // the instrument default. The session-derived value is always replaced.
          tif = currentTif.HasValue ? currentTif.Value : Utils.GetCorrectTifByInstrument(orderType, instrument);
 
-         if (tifComboBox.SelectedItem != null)
-            tif = (int)((Utils.ComboItem)tifComboBox.SelectedItem).value;
+         if (tiffButtonList.SelectedItem != null)
+            tif = (int)((Utils.ComboItem)tiffButtonList.SelectedItem).value;
 
-         tifComboBox.Items.Clear();
+         tiffButtonList.Items.Clear();
          try
          {
             var tiffList = new List<Utils.ComboItem>();
@@ -736,7 +736,7 @@ namespace OrderEntry
             var _tiffList = new ArrayListCustom();
             _tiffList.AddRange(tiffList);
 
-            tifComboBox.Items = _tiffList;
+            tiffButtonList.Items = _tiffList;
 
             // The chart bar gets the union of TIFs for limit, stop and stop-limit orders,
             // de-duplicated by value and keeping first occurrence. This lets one list serve
@@ -758,18 +758,18 @@ namespace OrderEntry
 
             // A previous TIF no longer offered falls back to the first entry. An empty list keeps
             // no selection.
-            if (!ComboBoxHelper.IsValueInCombo(tifComboBox, tif) && tifComboBox.Items.Count > 0)
-               tifComboBox.SelectedIndex = 0;
+            if (!ComboBoxHelper.IsValueInCombo(tiffButtonList, tif) && tiffButtonList.Items.Count > 0)
+               tiffButtonList.SelectedIndex = 0;
 
             // An instrument close to or past its expiry gets a date not earlier than its last trade date
             setExpireTime = setExpireTime && 
                             (expireTime == DateTime.MinValue || (instrument.isFutureSymbol() && instrument.LastTradeDate < expireTime));
-            if (setExpireTime && tifComboBox.SelectedItem != null)
+            if (setExpireTime && tiffButtonList.SelectedItem != null)
             {
                // Only these two TIF values take the computed expiry date, and others leave
                // expireTime as is.
-               if ((int)((Utils.ComboItem)tifComboBox.SelectedItem).value == 11003 ||
-                   (int)((Utils.ComboItem)tifComboBox.SelectedItem).value == 11005)
+               if ((int)((Utils.ComboItem)tiffButtonList.SelectedItem).value == 11003 ||
+                   (int)((Utils.ComboItem)tiffButtonList.SelectedItem).value == 11005)
                {
                   expireTime = selectedDateTime;
                }
@@ -782,11 +782,11 @@ namespace OrderEntry
          {
             // This runs even after an exception, so the dates are appended and the guard flag is
             // always reset.
-            AppendTifDatesToCombo(expireTime, tifComboBox);
+            AppendTifDatesToCombo(expireTime, tiffButtonList);
             populatingTifs = false;
          }
 
-         tifComboBox.Refresh();
+         tiffButtonList.Refresh();
       }
 
 
@@ -797,7 +797,7 @@ namespace OrderEntry
       public static void AddTifItems(List<Utils.ComboItem> tiffList, Instrument instrument, Account account, int orderType)
       {
          OrderParams orderParams = AppContext.AppSession().AccountData.OrderTypes.GetOrderParams(orderType);
-         if (orderParams == null || !orderParams.IsAllowed(new OrderValidationContext() { Instrument = instrument, Account = account }))
+         if (orderParams == null || !orderParams.IsAllowed(new OrderValidationContext() { Request = instrument, Account = account }))
             return;
 
          for (int tifPos = 0; tifPos < AppTitles.TifTypes.Length; tifPos++)
@@ -871,8 +871,8 @@ namespace OrderEntry
             overnightExecutionCheckBox.InactiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.InActive");
          }
 
-         if (slTpControl != null)
-            slTpControl.SetInfoText(Charting.Localization2.Translate("panel.advancedChart.OE.SLTP.InfoText"));
+         if (_slTpPanel != null)
+            _slTpPanel.SetInfoText(Charting.Localization2.Translate("panel.advancedChart.OE.SLTP.InfoText"));
 
          chartQuantityBar?.Localize();
       }
@@ -915,8 +915,8 @@ namespace OrderEntry
             tradingAllowed = AccountFilterEvaluator.CheckTradePermissionAllSessions(new AccountFilter(new List<Account>() { SelectedAccount }, SelectedSymbol,
                    10031, OrderEntryState.GetConversionCurrency()));
                    
-            sellMarketButton.SetEnabilityByIsAllowed(tradingAllowed.TradingAllowed, tradingAllowed.GetAllowedTime());
-            buyMarketButton.SetEnabilityByIsAllowed(tradingAllowed.TradingAllowed, tradingAllowed.GetAllowedTime());
+            sellMarketButton.SetEnabilityByIsAllowed(tradingAllowed.IsAllowed, tradingAllowed.GetAllowedTime());
+            buyMarketButton.SetEnabilityByIsAllowed(tradingAllowed.IsAllowed, tradingAllowed.GetAllowedTime());
 
             tradingAllowed = AccountFilterEvaluator.CheckTradePermissionAllSessions(new AccountFilter(new List<Account>() { SelectedAccount }, SelectedSymbol,
                    10030, OrderEntryState.GetConversionCurrency()));
@@ -924,18 +924,18 @@ namespace OrderEntry
             ValidationResult tradingAllowedBuy = tradingAllowed;
             ValidationResult tradingAllowedSell = tradingAllowed;
             Account acc = SelectedAccount;
-            if (tradingAllowed.TradingAllowed && acc != null)
+            if (tradingAllowed.IsAllowed && acc != null)
             {
                tradingAllowedBuy = AccountFilterEvaluator.CheckInstrumentTrading(SelectedSymbol, AccountFilterEvaluator.TradeOperation.BuyItem);
                tradingAllowedSell = AccountFilterEvaluator.CheckInstrumentTrading(SelectedSymbol, AccountFilterEvaluator.TradeOperation.SellItem);
             }
             
-            sellBidButton.SetEnabilityByIsAllowed(tradingAllowedSell.TradingAllowed && acc != null, tradingAllowedSell.GetAllowedTime());
-            buyAskButton.SetEnabilityByIsAllowed(tradingAllowedBuy.TradingAllowed && acc != null, tradingAllowedBuy.GetAllowedTime());
+            sellBidButton.SetEnabilityByIsAllowed(tradingAllowedSell.IsAllowed && acc != null, tradingAllowedSell.GetAllowedTime());
+            buyAskButton.SetEnabilityByIsAllowed(tradingAllowedBuy.IsAllowed && acc != null, tradingAllowedBuy.GetAllowedTime());
             // The add-ask button follows the buy permission and the add-bid button follows the
             // sell permission, matching the sides their handlers submit.
-            addAskButton.SetEnabilityByIsAllowed(tradingAllowedBuy.TradingAllowed && acc != null, tradingAllowedBuy.GetAllowedTime());
-            addBidButton.SetEnabilityByIsAllowed(tradingAllowedSell.TradingAllowed && acc != null, tradingAllowedSell.GetAllowedTime());
+            addAskButton.SetEnabilityByIsAllowed(tradingAllowedBuy.IsAllowed && acc != null, tradingAllowedBuy.GetAllowedTime());
+            addBidButton.SetEnabilityByIsAllowed(tradingAllowedSell.IsAllowed && acc != null, tradingAllowedSell.GetAllowedTime());
          }
 
          // The result of the last check, the limit one, is returned when the buttons exist.
@@ -1022,7 +1022,7 @@ namespace OrderEntry
             // The origin is set after ApplyOperation so it is not replaced when the state is
             // rebuilt. Submission must come last.
             OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
-            OnSubmitClicked(submitButton, EventArgs.Empty);
+            OnSubmitClicked(placeOrderButton, EventArgs.Empty);
          }
       }
 
@@ -1036,7 +1036,7 @@ namespace OrderEntry
             SetPrice((decimal)quoteMessage.AskSpread(SelectedAccount, SelectedSymbol, true));
             ApplyOperation();
             OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
-            OnSubmitClicked(submitButton, EventArgs.Empty);
+            OnSubmitClicked(placeOrderButton, EventArgs.Empty);
          }
       }
 
@@ -1050,7 +1050,7 @@ namespace OrderEntry
             SetPrice((decimal)quoteMessage.AskSpread(SelectedAccount, SelectedSymbol, true));
             ApplyOperation();
             OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
-            OnSubmitClicked(submitButton, EventArgs.Empty);
+            OnSubmitClicked(placeOrderButton, EventArgs.Empty);
          }
       }
 
@@ -1064,7 +1064,7 @@ namespace OrderEntry
             SetPrice((decimal)quoteMessage.BidSpread(SelectedAccount, SelectedSymbol, true));
             ApplyOperation();
             OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
-            OnSubmitClicked(submitButton, EventArgs.Empty);
+            OnSubmitClicked(placeOrderButton, EventArgs.Empty);
          }
       }
 
@@ -1074,7 +1074,7 @@ namespace OrderEntry
          SelectOrderType(10031);
          ApplyOperation();
          OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
-         OnSubmitClicked(submitButton, EventArgs.Empty);
+         OnSubmitClicked(placeOrderButton, EventArgs.Empty);
       }
 
       private void OnSellMarketClick(object sender, EventArgs e)
@@ -1083,11 +1083,11 @@ namespace OrderEntry
          SelectOrderType(10031);
          ApplyOperation();
          OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
-         OnSubmitClicked(submitButton, EventArgs.Empty);
+         OnSubmitClicked(placeOrderButton, EventArgs.Empty);
       }
       private void CreateQuickButtons()
       {
-         tifComboBox.TooltipDirection = TooltipDirection2.Left;
+         tiffButtonList.TooltipDirection = TooltipDirection2.Left;
          this.orderModePanel = new Panel();
          this.Controls.Add(orderModePanel);
          orderModePanel.TabStop = false;
@@ -1303,9 +1303,9 @@ namespace OrderEntry
 
          return orderParams.IsAllowed(new OrderValidationContext()
          {
-            Instrument = SelectedSymbol,
+            Request = SelectedSymbol,
             Account = SelectedAccount,
-            CheckSession = checkSession
+            IsVisible = checkSession
          });
       }
 
@@ -1317,7 +1317,7 @@ namespace OrderEntry
 
          return orderParams.IsAllowed(new OrderValidationContext()
          {
-            Instrument = SelectedSymbol,
+            Request = SelectedSymbol,
             Account = SelectedAccount
          });
       }
@@ -1334,8 +1334,8 @@ namespace OrderEntry
          get
          {
             // With nothing selected, the product type defaults to General (the "no product type" of the plans).
-            return productTypeCombo.SelectedItem != null
-                      ? (ProductType)((Utils.ComboItem)productTypeCombo.SelectedItem).value
+            return productTypeComboBox.SelectedItem != null
+                      ? (ProductType)((Utils.ComboItem)productTypeComboBox.SelectedItem).value
                       : ProductType.General;
          }
       }
@@ -1383,7 +1383,7 @@ namespace OrderEntry
                      int? psordertype = baseOrderPosition.GetOrderType();
                      if ((psordertype == 10073 || psordertype == 10033)
                          && AccountFilterEvaluator.CheckTradePermissionAllSessions(new AccountFilter( 
-                           new List<Account> { SelectedAccount }, SelectedSymbol, 10033, OrderEntryState.GetConversionCurrency())).TradingAllowed)
+                           new List<Account> { SelectedAccount }, SelectedSymbol, 10033, OrderEntryState.GetConversionCurrency())).IsAllowed)
                      {
                         baseOrderPosition.SetOrderType(10033);
 

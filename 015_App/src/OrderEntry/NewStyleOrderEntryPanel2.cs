@@ -75,21 +75,21 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		int ElementHeight = 25;
 		int num4 = 2;
 		int ElementSpacing = 10;
-		if (compoundingApplies)
+		if (isOcoAllowed)
 		{
 			yOffset += num4 + ElementSpacing - 3;
 		}
-		if (rdlcCompoundChange != null && rblCompoundPref != null && compoundingApplies)
+		if (singleOrderButton != null && ocoOrderButton != null && isOcoAllowed)
 		{
-			pnlCompound.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, rdlcCompoundChange.Height);
-			rdlcCompoundChange.Bounds = new Rectangle(rdlcCompoundChange.Location, new Size(named525Width / 2, rdlcCompoundChange.Height));
-			rblCompoundPref.Bounds = new Rectangle(new Point(rdlcCompoundChange.Location.X + rdlcCompoundChange.Width, rblCompoundPref.Location.Y), new Size(named525Width - rdlcCompoundChange.Width, rblCompoundPref.Height));
-			yOffset += pnlCompound.Height + ElementSpacing;
-			pnlCompound.Visible = true;
+			orderModePanel.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, singleOrderButton.Height);
+			singleOrderButton.Bounds = new Rectangle(singleOrderButton.Location, new Size(named525Width / 2, singleOrderButton.Height));
+			ocoOrderButton.Bounds = new Rectangle(new Point(singleOrderButton.Location.X + singleOrderButton.Width, ocoOrderButton.Location.Y), new Size(named525Width - singleOrderButton.Width, ocoOrderButton.Height));
+			yOffset += orderModePanel.Height + ElementSpacing;
+			orderModePanel.Visible = true;
 		}
-		else if (rdlcCompoundChange != null && rblCompoundPref != null)
+		else if (singleOrderButton != null && ocoOrderButton != null)
 		{
-			pnlCompound.Visible = false;
+			orderModePanel.Visible = false;
 		}
 		if (lotsInput != null)
 		{
@@ -101,25 +101,25 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		}
 		if (HasPendingOrders)
 		{
-			productTypeLabel.Visible = productTypeCombo.Visible = true;
-			productTypeLabel.Bounds = new Rectangle(named525Offset, yOffset, named525IconWidth, 21);
-			productTypeCombo.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 21);
+			labelProductType.Visible = productTypeComboBox.Visible = true;
+			labelProductType.Bounds = new Rectangle(named525Offset, yOffset, named525IconWidth, 21);
+			productTypeComboBox.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 21);
 			yOffset += ElementHeight + ElementSpacing - 3;
 		}
 		else
 		{
-			productTypeLabel.Visible = productTypeCombo.Visible = false;
+			labelProductType.Visible = productTypeComboBox.Visible = false;
 		}
 		pnlLongShort.Bounds = new Rectangle(named525Spacing, yOffset, num3, num4);
 		yOffset += num4 + ElementSpacing;
 		pnlLongShort.Visible = true;
 		bool flag = true;
-		tifComboBox.Visible = flag;
-		tifPanelLabel.Visible = flag;
+		tiffButtonList.Visible = flag;
+		tifLabel.Visible = flag;
 		if (flag)
 		{
-			tifPanelLabel.Bounds = new Rectangle(named525Offset, yOffset, named525IconWidth, ElementHeight);
-			tifComboBox.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, ElementHeight);
+			tifLabel.Bounds = new Rectangle(named525Offset, yOffset, named525IconWidth, ElementHeight);
+			tiffButtonList.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, ElementHeight);
 			yOffset += ElementHeight + ElementSpacing;
 		}
 		if (leverageControl != null)
@@ -136,14 +136,14 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 				leverageControl.Visible = false;
 			}
 		}
-		if (slTpControl != null)
+		if (_slTpPanel != null)
 		{
-			slTpControl.Bounds = new Rectangle(0, yOffset, base.Width, 0);
-			slTpControl.UpdateControls(sltpVisible, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, named525Offset, named525IconWidth, named525FullOffset, named525Width, ElementHeight, ElementSpacing);
-			yOffset += slTpControl.Height;
+			_slTpPanel.Bounds = new Rectangle(0, yOffset, base.Width, 0);
+			_slTpPanel.UpdateControls(isAllowTS, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, named525Offset, named525IconWidth, named525FullOffset, named525Width, ElementHeight, ElementSpacing);
+			yOffset += _slTpPanel.Height;
 			// The extra spacing is added only while the percentage section is visible, but its own
 			// height is always added.
-			if (slTpControl.Visible)
+			if (_slTpPanel.Visible)
 			{
 				yOffset += num4 + ElementSpacing;
 			}
@@ -159,96 +159,96 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		// and r2 at x 72, and each is 54 wide.
 		Rectangle r = new Rectangle(named525Offset + 2, yOffset, (named525IconWidth + named525Width) / 2 - 5, 26);
 		Rectangle r2 = new Rectangle(named525Offset + (named525IconWidth + named525Width) / 2 + 7, yOffset, (named525IconWidth + named525Width) / 2 - 5, 26);
-		if (renderMain && IsAdvancedCommentVisible)
+		if (isMarketAllowed && IsAdvancedCommentVisible)
 		{
-			if (btnBuy != null)
+			if (sellMarketButton != null)
 			{
 				visible4 = true;
-				btnBuy.Visible = true;
+				sellMarketButton.Visible = true;
 			}
-			if (mBtnBuy != null)
+			if (buyMarketButton != null)
 			{
 				visible = true;
-				mBtnBuy.Visible = true;
+				buyMarketButton.Visible = true;
 			}
 		}
 		else
 		{
 			bool bDisplay = IsAdvancedCommentVisible;
-			if (btnBuy != null)
+			if (sellMarketButton != null)
 			{
 				// When the forced-render flag is off, a button needs both its visibility setting
 				// and permission for its order type.
 				visible4 = bDisplay && IsOrderTypeAllowed(10031, false);
-				btnBuy.Visible = visible4;
+				sellMarketButton.Visible = visible4;
 			}
-			if (mBtnBuy != null)
+			if (buyMarketButton != null)
 			{
 				visible = bDisplay && IsOrderTypeAllowed(10031, false);
-				mBtnBuy.Visible = visible;
+				buyMarketButton.Visible = visible;
 			}
 		}
-		if (renderOptional && IsLimitButtonVisible)
+		if (isLimitAllowed && IsLimitButtonVisible)
 		{
-			if (btnHybrid != null)
+			if (sellBidButton != null)
 			{
 				visible5 = true;
-				btnHybrid.Visible = true;
+				sellBidButton.Visible = true;
 			}
-			if (mBtnMidMarket != null)
+			if (buyAskButton != null)
 			{
 				visible2 = true;
-				mBtnMidMarket.Visible = true;
+				buyAskButton.Visible = true;
 			}
 		}
 		else
 		{
 			bool bDisplay = IsLimitButtonVisible;
-			if (btnHybrid != null)
+			if (sellBidButton != null)
 			{
 				visible5 = bDisplay && IsOrderTypeAllowed(10030, false);
-				btnHybrid.Visible = visible5;
+				sellBidButton.Visible = visible5;
 			}
-			if (mBtnMidMarket != null)
+			if (buyAskButton != null)
 			{
 				visible2 = bDisplay && IsOrderTypeAllowed(10030, false);
-				mBtnMidMarket.Visible = visible2;
+				buyAskButton.Visible = visible2;
 			}
 		}
-		if (renderOptional && IsMarketButtonVisible)
+		if (isLimitAllowed && IsMarketButtonVisible)
 		{
-			if (btnOnPrice != null)
+			if (addAskButton != null)
 			{
 				visible6 = true;
-				btnOnPrice.Visible = true;
+				addAskButton.Visible = true;
 			}
-			if (mBtnOnPrice != null)
+			if (addBidButton != null)
 			{
 				visible3 = true;
-				mBtnOnPrice.Visible = true;
+				addBidButton.Visible = true;
 			}
 		}
 		else
 		{
 			bool bDisplay = IsMarketButtonVisible;
-			if (btnOnPrice != null)
+			if (addAskButton != null)
 			{
 				visible6 = bDisplay && IsOrderTypeAllowed(10030, false);
-				btnOnPrice.Visible = visible6;
+				addAskButton.Visible = visible6;
 			}
-			if (mBtnOnPrice != null)
+			if (addBidButton != null)
 			{
 				visible3 = bDisplay && IsOrderTypeAllowed(10030, false);
-				mBtnOnPrice.Visible = visible3;
+				addBidButton.Visible = visible3;
 			}
 		}
 		// Both branches stack the same two button groups but in opposite order. r and r2 always
 		// follow the row below the last button placed from the first group.
-		if (!Utils.InvertQuickOrdersButton)
+		if (!Utils.IsReversedButtonsOrder)
 		{
 			if (visible6)
 			{
-				btnOnPrice.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				addAskButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				// Each action button is 26 high plus an 8-pixel gap, giving a step of 34.
 				yOffset += 34;
 				r.Y = yOffset;
@@ -256,14 +256,14 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 			}
 			if (visible5)
 			{
-				btnHybrid.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				sellBidButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				yOffset += 34;
 				r.Y = yOffset;
 				r2.Y = yOffset;
 			}
 			if (visible4)
 			{
-				btnBuy.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				sellMarketButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				yOffset += 34;
 				r.Y = yOffset;
 				r2.Y = yOffset;
@@ -276,17 +276,17 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 			}
 			if (visible)
 			{
-				mBtnBuy.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				buyMarketButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				yOffset += 34;
 			}
 			if (visible2)
 			{
-				mBtnMidMarket.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				buyAskButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				yOffset += 34;
 			}
 			if (visible3)
 			{
-				mBtnOnPrice.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				addBidButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				yOffset += 34;
 			}
 		}
@@ -294,17 +294,17 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		{
 			if (visible3)
 			{
-				mBtnOnPrice.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				addBidButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				yOffset += 34;
 			}
 			if (visible2)
 			{
-				mBtnMidMarket.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				buyAskButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				yOffset += 34;
 			}
 			if (visible)
 			{
-				mBtnBuy.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				buyMarketButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				yOffset += 34;
 			}
 			if (visible6 || visible5 || visible4)
@@ -313,21 +313,21 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 			}
 			if (visible4)
 			{
-				btnBuy.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				sellMarketButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				yOffset += 34;
 				r.Y = yOffset;
 				r2.Y = yOffset;
 			}
 			if (visible5)
 			{
-				btnHybrid.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				sellBidButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				yOffset += 34;
 				r.Y = yOffset;
 				r2.Y = yOffset;
 			}
 			if (visible6)
 			{
-				btnOnPrice.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				addAskButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
 				yOffset += 34;
 				r.Y = yOffset;
 				r2.Y = yOffset;
@@ -345,87 +345,87 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 			{
 				// The request-cancel caption is set only in the pending-request case, so the
 				// initialized case keeps whatever text the label already has.
-				negativeRequestLabel.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
+				labCancelInfo.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
 			}
 			// These two controls are placed at y 0, not at the running yOffset.
-			negativeRequestLabel.Bounds = new Rectangle(named525Offset, 0, named525IconWidth + named525Width, 25);
+			labCancelInfo.Bounds = new Rectangle(named525Offset, 0, named525IconWidth + named525Width, 25);
 			int num5 = (named525Width + named525IconWidth) / 2;
-			positiveReqButton.Bounds = new Rectangle(named525Offset + num5 + 2, 0, num5 - 4, 25);
-			positiveReqButton.Visible = true;
-			progressBarPanel.Bounds = new Rectangle(0, btnBuy.Top, num3, mBtnOnPrice.Bottom - btnBuy.Top);
-			progressBarPanel.Visible = !IsInitialized;
+			cancelButton.Bounds = new Rectangle(named525Offset + num5 + 2, 0, num5 - 4, 25);
+			cancelButton.Visible = true;
+			cancelPanel.Bounds = new Rectangle(0, sellMarketButton.Top, num3, addBidButton.Bottom - sellMarketButton.Top);
+			cancelPanel.Visible = !IsInitialized;
 			// Space is reserved only in the pending-request case, where btnCancel is visible.
 			yOffset += (!IsInitialized ? ElementHeight + ElementSpacing : 0);
 		}
 		else
 		{
-			progressBarPanel.Visible = false;
-			positiveReqButton.Visible = false;
+			cancelPanel.Visible = false;
+			cancelButton.Visible = false;
 		}
-		if (btnAccountButton != null)
+		if (closePositionsButton != null)
 		{
 			if (ClosePosButtonVisible)
 			{
-				btnAccountButton.Visible = true;
-				btnAccountButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
+				closePositionsButton.Visible = true;
+				closePositionsButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
 				yOffset += 33;
 			}
 			else
 			{
-				btnAccountButton.Visible = false;
+				closePositionsButton.Visible = false;
 			}
 		}
 		// This button can be removed through its localizer key, whatever the reverseBtn setting
 		// is.
-		if (btnEditButton != null && !Localizer.IsHidden("panel.newOrderEntry.reversePosButton"))
+		if (reversePositionsButton != null && !Localizer.IsHidden("panel.newOrderEntry.reversePosButton"))
 		{
 			if (ReversePosButtonVisible)
 			{
-				btnEditButton.Visible = true;
-				btnEditButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
+				reversePositionsButton.Visible = true;
+				reversePositionsButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
 				yOffset += 33;
 			}
 			else
 			{
-				btnEditButton.Visible = false;
+				reversePositionsButton.Visible = false;
 			}
 		}
-		if (UpdateOrRealTradeBtn != null)
+		if (cancelBidsButton != null)
 		{
 			if (CancelBidsButtonVisible)
 			{
-				UpdateOrRealTradeBtn.Visible = true;
-				UpdateOrRealTradeBtn.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
+				cancelBidsButton.Visible = true;
+				cancelBidsButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
 				yOffset += 33;
 			}
 			else
 			{
-				UpdateOrRealTradeBtn.Visible = false;
+				cancelBidsButton.Visible = false;
 			}
 		}
-		if (btnAccountSummary != null)
+		if (cancelAsksButton != null)
 		{
 			if (CancelAsksButtonVisible)
 			{
-				btnAccountSummary.Visible = true;
-				btnAccountSummary.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
+				cancelAsksButton.Visible = true;
+				cancelAsksButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
 				yOffset += 33;
 			}
 			else
 			{
-				btnAccountSummary.Visible = false;
+				cancelAsksButton.Visible = false;
 			}
 		}
-		if (btnClosePosition != null)
+		if (cancelAllButton != null)
 		{
 			if (CancelAllButtonVisible)
 			{
-				btnClosePosition.Visible = true;
-				btnClosePosition.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
+				cancelAllButton.Visible = true;
+				cancelAllButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
 			}
 			else
 			{
-				btnClosePosition.Visible = false;
+				cancelAllButton.Visible = false;
 			}
 		}
 		// The reported width is num3 + 2, and the height stays at the current Height instead of
@@ -478,7 +478,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 			// zero.
 			orderParameters.SetPrice(ReceivedQuantity.HasValue ? (double)ReceivedQuantity.Value : (double?)null);
 		}
-		orderParameters.SetSlTp(slTpControl.GetSlTpHolder());
+		orderParameters.SetSlTp(_slTpPanel.GetSlTpHolder());
 		// The order quantity is read from StopLossValue, not from ReceivedQuantity.
 		decimal num = StopLossValue;
 		if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots && SelectedSymbol != null)

@@ -70,9 +70,6 @@ namespace OrderEntry
             }
         }
 
-        /// <summary>The order type's parameters sent with the change.</summary>
-        public ArrayList AdvancedParams { get { return AdvancedParameters; } set { AdvancedParameters = value; } }
-
         public PositionBase GetOrder() => Position;
 
         public void SetOrderType(int orderType) { Priority = orderType; }

@@ -30,8 +30,6 @@ namespace OrderEntry
         private bool priceLocked;
         private bool careModeEnabled;
         private OrderEntryPanelKind panelKind;
-
-        public IInstrument Instrument { get { return Request; } set { Request = value; } }
         public new IInstrument Symbol { get { return Request; } set { Request = value; } }
 
         public Account Account { get { return TradingAccount; } set { TradingAccount = value; } }
@@ -51,18 +49,8 @@ namespace OrderEntry
         /// <summary>The route the order goes to (none: the order type's default).</summary>
         public string Destination { get; set; }
 
-        /// <summary>Whether the instrument's trading session is checked too (the order type's checkSession).</summary>
-        public bool CheckSession { get { return IsVisible; } set { IsVisible = value; } }
-
-        /// <summary>The order is modified for a whole account group.</summary>
-        public bool IsByGroup { get { return IsEnabled; } set { IsEnabled = value; } }
-
         /// <summary>The quantity (or, for the entry's price fields, the value) entered.</summary>
         public new decimal Quantity { get { return quantity; } set { quantity = value; } }
-
-        /// <summary>A new order rather than a modification: the order types read it as IsActive (a new ticket's
-        /// price fields start at the market, a modified order's keep the order's prices).</summary>
-        public bool IsNewOrder { get { return IsActive; } set { IsActive = value; } }
 
         public double? Lot => lot;
         public OrderEntryPanelKind PanelKind => panelKind;

@@ -17,7 +17,6 @@ namespace OrderEntry
 	/// </summary>
 	public partial class StandardMarketDepthOrderEntryPanel
 	{
-		private AdvancedLabel accountSelector => accountLabel;
 
 		private readonly Control routeSelector = Hidden();
 		private readonly Control routeLabel = Hidden();

@@ -96,9 +96,9 @@ namespace OrderEntry
 
             // The order of these rules sets the order in which the optional controls are placed in
             // UpdateControls.
-            controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(productTypeCombo, () => HasPendingOrders));
+            controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(productTypeComboBox, () => HasPendingOrders));
             controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(leverageControl, () => HasLeverages));
-            controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(careCommentControl, () => IsCareCommentVisible));
+            controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(careCommentTextBox, () => IsCareCommentVisible));
             controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(overnightExecutionCheckBox, () => CanTradeOtherSymbol));
 
             // Layout needs the visibility rules registered above, so this call has to come after
@@ -225,16 +225,16 @@ namespace OrderEntry
             {
                 return;
             }
-            accountSelector.Visible = AccountList.IsVisible = false;
+            accountLabel.Visible = AccountList.IsVisible = false;
             routeSelector.Visible = routeLabel.Visible = false;
             stopLossSelector.Visible = takeProfitSelector.Visible = trailingStopSelector.Visible = false;
             marginInfoControl.Visible = false;
             expiryDatePicker.Visible = expiryTimePicker.Visible = false;
             expiryLabel.Visible = false;
             positionInfoControl.Visible = false;
-            directionLabel.Visible = false;
+            sideLabel.Visible = false;
             accountInfoControl.Visible = false;
-            careCommentControl.Visible = false;
+            careCommentTextBox.Visible = false;
             quantityTypeSelector.Visible = false;
             if (advancedParamsView != null)
             {
@@ -258,14 +258,14 @@ namespace OrderEntry
             int acTifPriceY = leftColumnY + 25 + 2;
             int rowY = 0;
 
-            slTpControl.Bounds = new Rectangle(columnX, slOnlyPanelY, columnWidth, 25);
-            slTpControl.Visible = isStopLossTakeProfitVisible;
+            _slTpPanel.Bounds = new Rectangle(columnX, slOnlyPanelY, columnWidth, 25);
+            _slTpPanel.Visible = isStopLossTakeProfitVisible;
 
-            cboOrderTypes.Bounds = new Rectangle(columnX, leftColumnY, columnWidth, 25);
-            cboOrderTypes.Visible = true;
+            orderTypeComboBox.Bounds = new Rectangle(columnX, leftColumnY, columnWidth, 25);
+            orderTypeComboBox.Visible = true;
 
-            tifComboBox.Bounds = new Rectangle(middleColumnX, leftColumnY, columnWidth, 25);
-            tifComboBox.Visible = true;
+            tiffButtonList.Bounds = new Rectangle(middleColumnX, leftColumnY, columnWidth, 25);
+            tiffButtonList.Visible = true;
 
             // Skip value 0 puts the first visible optional control in the third column of the
             // order type row; the loop further down places the rest starting from skip 1.
@@ -273,12 +273,12 @@ namespace OrderEntry
 
             if (HasPendingOrders)
             {
-                productTypeCombo.Size = new Size(columnWidth, 25);
-                productTypeCombo.Visible = true;
+                productTypeComboBox.Size = new Size(columnWidth, 25);
+                productTypeComboBox.Visible = true;
             }
             else
             {
-                productTypeCombo.Visible = false;
+                productTypeComboBox.Visible = false;
             }
 
             // Leverage
@@ -298,10 +298,10 @@ namespace OrderEntry
             }
 
             // Care comment
-            if (careCommentControl != null)
+            if (careCommentTextBox != null)
             {
-                careCommentControl.Size = new Size(columnWidth, 25);
-                careCommentControl.Visible = IsCareCommentVisible;
+                careCommentTextBox.Size = new Size(columnWidth, 25);
+                careCommentTextBox.Visible = IsCareCommentVisible;
             }
 
             // ETH
@@ -336,7 +336,7 @@ namespace OrderEntry
             {
                 // Consecutive controls that share a tag name belong to the same parameter (a label
                 // and its editor), so the column only advances when the tag name changes.
-                if ((dataGridControls[index].Tag is ParamControlTag && ((ParamControlTag) dataGridControls[index].Tag).Property.GetName() !=
+                if ((dataGridControls[index].Tag is ParamControlTag && ((ParamControlTag) dataGridControls[index].Tag).panelData.GetName() !=
                      prevRowName) ||
                     (dataGridControls[index].Tag is string && (string) dataGridControls[index].Tag != prevRowName))
                 {
@@ -351,7 +351,7 @@ namespace OrderEntry
                         initdTblCellsCol++;
                     }
 
-                    prevRowName = dataGridControls[index].Tag is ParamControlTag ? ((ParamControlTag) dataGridControls[index].Tag).Property.GetName() : (string) dataGridControls[index].Tag;
+                    prevRowName = dataGridControls[index].Tag is ParamControlTag ? ((ParamControlTag) dataGridControls[index].Tag).panelData.GetName() : (string) dataGridControls[index].Tag;
                 }
 
                 dataGridControls[index].Width = columnWidth;

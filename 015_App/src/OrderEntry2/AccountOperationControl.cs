@@ -176,7 +176,7 @@ namespace OrderEntry2
                 for (int i = 0; i < this.table.Rows.Count; i++) {
                     if (this.table.Rows[i].Item is AccountOperationRow) {
                         AccountOperationRow ao = (AccountOperationRow)this.table.Rows[i].Item;
-                        if (ao.AccountOperation != null && (ao.AccountOperation.RequestId == accOperInfo.RequestId)) {
+                        if (ao.AccountOperation != null && (ao.AccountOperation.Id == accOperInfo.Id)) {
                             iItem = this.table.Rows[i];
                             break;
                         }
@@ -242,11 +242,11 @@ namespace OrderEntry2
                         accOperInfo.CrossPrice = (double)value;
                         // Example: a price of 1.25 and an amount of 100 give a counter amount of
                         // 125, rounded to asset.Point decimal places.
-                        accOperInfo.CounterAmount = Math.Round(Math.Abs((double)value * accOperInfo.Amount), asset.Point);
+                        accOperInfo.Total = Math.Round(Math.Abs((double)value * accOperInfo.Amount), asset.Point);
                         break;
                     case 10:
 
-                        accOperInfo.CounterAmount = (double)value;
+                        accOperInfo.Total = (double)value;
                         // This is the inverse of the calculation above and is rounded to 5
                         // decimals to match the price editor's 5 decimal places. An amount of 0
                         // makes the result infinite or NaN.
@@ -280,7 +280,7 @@ namespace OrderEntry2
             // carries the possibly edited amount and cross price.
             if (index == 8 || index == 9) {
                 AccountOperationRequest pReq = new AccountOperationRequest();
-                pReq.SetRequestId(ao.AccountOperation.RequestId);
+                pReq.SetRequestId(ao.AccountOperation.Id);
                 pReq.SetAmount(ao.AccountOperation.Amount);
                 pReq.SetCrossPrice(ao.AccountOperation.CrossPrice);
                 pReq.SetAction(index == 8 ? 1 : 2);

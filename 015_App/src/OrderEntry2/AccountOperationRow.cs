@@ -140,7 +140,7 @@ namespace OrderEntry2
                 switch (column) {
                     case 0:
 
-                        return accountOperation.RequestId;
+                        return accountOperation.Id;
                     case 1:
                         if ((account != null)) {
                             return account.AccountLogin;
@@ -181,13 +181,13 @@ namespace OrderEntry2
                     case 7:
                         // The operation time is converted to session time on every read rather
                         // than stored.
-                        return Core2.AppContext.AppSession().GetSettings().ToLocalTime(accountOperation.OperationTime, Core2.AppContext.AppSession().AccountData.DCache);
+                        return Core2.AppContext.AppSession().GetSettings().ToLocalTime(accountOperation.Time, Core2.AppContext.AppSession().AccountData.DCache);
                     case 8:
                         return null;
                     case 9:
                         return null;
                     case 10:
-                        return accountOperation.CounterAmount;
+                        return accountOperation.Total;
                     default:
                         return "";
                 }

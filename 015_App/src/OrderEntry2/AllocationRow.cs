@@ -145,19 +145,19 @@ namespace OrderEntry2
 					{
 						return 0.0d;
 					}
-					return group.Balance;
+					return group.TotalBalance;
 				case 2:
 					if (group == null)
 					{
 						return 0.0d;
 					}
-					return group.Equity;
+					return group.TotalEquity;
 				case 3:
 					if (group == null)
 					{
 						return 0.0d;
 					}
-					return group.AvailableMargin;
+					return group.TotalFreeMargin;
 				case 4:
 					return 0.0d;
 				case 5:
@@ -165,7 +165,7 @@ namespace OrderEntry2
 					{
 						return "";
 					}
-					return group.AllocationType.ToString();
+					return group.Allocation.ToString();
 				case 6:
 					return "";
 				default:
@@ -197,7 +197,7 @@ namespace OrderEntry2
 					var cache = accountData.DCache;
 					if (cache != null)
 					{
-						text = cache.DefaultAssetName;
+						text = cache.BaseCurrency;
 					}
 				}
 				if (column == 4)

@@ -416,7 +416,7 @@ namespace OrderEntry2
         {
             // With the default-value flag the quantity is taken from the "Quantity" parameter;
             // otherwise the value typed in the control is kept across the instrument update.
-            double quantityOld = (updateToDefaultValue & OrderEntry.DefaultValueUpdate.UPDATE_QUANTITY) == OrderEntry.DefaultValueUpdate.UPDATE_QUANTITY ? (double)controlsParams["Quantity"].CurrentValue : (double)this.quantityNumeric.NumericValue;
+            double quantityOld = (updateToDefaultValue & OrderEntry.DefaultValueUpdate.UPDATE_QUANTITY) == OrderEntry.DefaultValueUpdate.UPDATE_QUANTITY ? (double)controlsParams["Quantity"].noQoute : (double)this.quantityNumeric.NumericValue;
 
             Bindings2.ComboBoxHelper.ProcessCodeParams(this.quantityNumeric, instrument, sessionSettings, account);
 
@@ -425,7 +425,7 @@ namespace OrderEntry2
             AdvancedNumeric.SetNumericValue(this.quantityNumeric.NumericControl, quantityOld);
 
             // The step of the quantity control is the "Quantity" parameter's step.
-            this.quantityNumeric.Increment = controlsParams["Quantity"].ChangeValue;
+            this.quantityNumeric.Increment = controlsParams["Quantity"].maxIncrement;
         }
 
         #region OnPaint

@@ -21,9 +21,6 @@ namespace OrderEntry2
 		private Func<SortedDictionary<OrderConfirmationParameter, string>> orderParameters;
 
 		private Panel bottomPanel => _bottomPanel;
-		private AdvancedButton firstButton => _okButton;
-		private AdvancedButton secondButton => _cancelButton;
-		private AdvancedCheckBox showNextCheckBox => _showNextTimeCheckBox;
 
 		private MessageBoxOptions defaultButton
 		{
@@ -72,11 +69,6 @@ namespace OrderEntry2
 		private string noItemsText;
 		private string itemsCheckedText;
 		protected AdvancedButton mainButton;
-
-		// The subclasses' names of the main button whose drop-down lists the items, of the
-		// multi-select switch and the "none selected" text, and of the flag the main button's click
-		// sets (the drop-down is open until the subclass takes the chosen values).
-		protected AdvancedButton dropDownButton => mainButton;
 
 		public bool AllowMultiSelect
 		{

@@ -71,8 +71,8 @@ namespace OrderEntry2
             minimumSize.Width = (maximumSize.Width = 372);
             MinimumSize = minimumSize;
             MaximumSize = maximumSize;
-            ((Control)firstButton).Bounds = new Rectangle(156, ((Control)firstButton).Location.Y + 2, 98, ((Control)firstButton).Height);
-            ((Control)secondButton).Bounds = new Rectangle(((Control)firstButton).Right + 4, ((Control)secondButton).Location.Y + 2, 98, ((Control)secondButton).Height);
+            ((Control)_okButton).Bounds = new Rectangle(156, ((Control)_okButton).Location.Y + 2, 98, ((Control)_okButton).Height);
+            ((Control)_cancelButton).Bounds = new Rectangle(((Control)_okButton).Right + 4, ((Control)_cancelButton).Location.Y + 2, 98, ((Control)_cancelButton).Height);
             CreateParameterPanel(confirmationParams.GetConfirmationParamsList());
             orderParameters = confirmationParams.GetConfirmationProvider();
             // Without a provider no background refresh runs and the rows keep their initial
@@ -245,7 +245,7 @@ namespace OrderEntry2
             using (ConfirmationDialog<T> dialog = new ConfirmationDialog<T>(confirmParams, message, caption, buttons))
             {
                 dialog.Icon = icon;
-                ((CheckBox)dialog.showNextCheckBox).Checked = defCheckBoxState;
+                ((CheckBox)dialog._showNextTimeCheckBox).Checked = defCheckBoxState;
                 // CommissionInfo must be set after the constructor built the parameter panel,
                 // because the commission label is placed below the panel's current bottom.
                 dialog.CommissionInfo = commissionInfo;
@@ -261,8 +261,8 @@ namespace OrderEntry2
                 // showNextParam comes back false.
                 if (!showNextParam)
                 {
-                    ((Control)dialog.showNextCheckBox).Visible = false;
-                    ((CheckBox)dialog.showNextCheckBox).Checked = false;
+                    ((Control)dialog._showNextTimeCheckBox).Visible = false;
+                    ((CheckBox)dialog._showNextTimeCheckBox).Checked = false;
                 }
                 dialog.ShowInTaskbar = true;
                 // Applied once before showing so the labels created in the constructor get theme
@@ -286,7 +286,7 @@ namespace OrderEntry2
             using (ConfirmationDialog<T> dialog = new ConfirmationDialog<T>(confirmParams, message, caption, buttons))
             {
                 dialog.Icon = icon;
-                ((CheckBox)dialog.showNextCheckBox).Checked = defCheckBoxState;
+                ((CheckBox)dialog._showNextTimeCheckBox).Checked = defCheckBoxState;
                 dialog.CommissionInfo = commissionInfo;
                 dialog.AdditionalErrors = additionalErrorStrings;
                 dialog.Warnings = warnings;
@@ -296,8 +296,8 @@ namespace OrderEntry2
                 }
                 if (!showNextParam)
                 {
-                    ((Control)dialog.showNextCheckBox).Visible = false;
-                    ((CheckBox)dialog.showNextCheckBox).Checked = false;
+                    ((Control)dialog._showNextTimeCheckBox).Visible = false;
+                    ((CheckBox)dialog._showNextTimeCheckBox).Checked = false;
                 }
                 dialog.ShowInTaskbar = true;
                 dialog.ThemeChanged();

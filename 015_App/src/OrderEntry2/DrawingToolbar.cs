@@ -47,7 +47,7 @@ namespace OrderEntry2
             CanOverflow = false;
             actionProcessor = processor;
             actionProcessor.StateChanged += OnProcessorStateChanged;
-            if (Utils.UseRssContext)
+            if (Utils.IsRssManagementMode)
             {
                 RssManagement.AppContext.Current.GuiTick1 += OnGuiTick;
             }
@@ -274,7 +274,7 @@ namespace OrderEntry2
             {
                 actionProcessor.StateChanged -= OnProcessorStateChanged;
             }
-            if (Utils.UseRssContext && RssManagement.AppContext.Current != null)
+            if (Utils.IsRssManagementMode && RssManagement.AppContext.Current != null)
             {
                 RssManagement.AppContext.Current.GuiTick1 -= OnGuiTick;
             }

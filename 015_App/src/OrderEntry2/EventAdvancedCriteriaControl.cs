@@ -112,7 +112,7 @@ namespace OrderEntry2
 
             // Kinds without a checkbox are always shown, so any new EventKind appears until a
             // checkbox is added for it.
-            switch (ev.Kind)
+            switch (ev.eventType)
             {
                 case EventKind.Exception:
                     return exceptionCB.Checked;

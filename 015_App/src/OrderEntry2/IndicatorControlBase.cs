@@ -187,15 +187,15 @@ namespace OrderEntry2
         {
             // 198 is the floor for the drop-down width. LoadAccounts widens it to fit the
             // accounts.
-            dropDownButton.MinimumDropDownSize = new Size(198, 25);
-            dropDownButton.StandartContextMenuBehaviour = false;
+            mainButton.MinimumDropDownSize = new Size(198, 25);
+            mainButton.StandartContextMenuBehaviour = false;
             // Values are reported once, when the popup closes, not on each check.
-            dropDownButton.PopupClose += delegate
+            mainButton.PopupClose += delegate
             {
                 RaiseValuesChanged();
             };
-            dropDownButton.TextAlignment = StringAlignment.Near;
-            dropDownButton.TextLeftOffset = 8;
+            mainButton.TextAlignment = StringAlignment.Near;
+            mainButton.TextLeftOffset = 8;
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace OrderEntry2
         /// </summary>
         public void LoadAccounts(List<Tuple<Account, bool>> data)
         {
-            dropDownButton.DropDownItems.Clear();
+            mainButton.DropDownItems.Clear();
 
             List<Account> accounts = data.Select(delegate (Tuple<Account, bool> x)
             {
@@ -215,17 +215,17 @@ namespace OrderEntry2
             int maxDealerWidth = AccountTypeMenuItem.GetMaxAccountTypeWidth(accounts);
             // Adds 28 pixels to the widest account text. For example, a widest text of 200 gives
             // 228, and a widest text of 150 gives 178, which is raised to 198.
-            int num = AccountTypeMenuItem.GetMaxItemWidth(accounts, ((Control)dropDownButton).Font, checkPreferences, maxDealerWidth) + 28;
+            int num = AccountTypeMenuItem.GetMaxItemWidth(accounts, ((Control)mainButton).Font, checkPreferences, maxDealerWidth) + 28;
             int num2 = Math.Max(198, num);
 
-            dropDownButton.MinimumDropDownSize = new Size(Math.Max(198, num), 25);
+            mainButton.MinimumDropDownSize = new Size(Math.Max(198, num), 25);
 
             foreach (Tuple<Account, bool> dataItem in data)
             {
                 // Every item gets the same dealer width and total width, so the columns line up.
                 AccountCheckItem item = new AccountCheckItem(dataItem.Item1, checkPreferences, maxDealerWidth, num2);
                 item.Checked = dataItem.Item2;
-                dropDownButton.DropDownItems.Add(item);
+                mainButton.DropDownItems.Add(item);
             }
         }
 
@@ -239,14 +239,14 @@ namespace OrderEntry2
 
         private IEnumerable<AccountCheckItem> GetItems()
         {
-            return from item in dropDownButton?.DropDownItems?.OfType<AccountCheckItem>() ?? Enumerable.Empty<AccountCheckItem>()
+            return from item in mainButton?.DropDownItems?.OfType<AccountCheckItem>() ?? Enumerable.Empty<AccountCheckItem>()
                    select item;
         }
 
         /// <summary>
         /// Counts every drop-down item, while SelectedCount looks only at AccountCheckItem entries.
         /// </summary>
-        public override int Count => dropDownButton?.DropDownItems?.Count ?? 0;
+        public override int Count => mainButton?.DropDownItems?.Count ?? 0;
 
         public override int SelectedCount => GetItems().Count((item) => item.Checked);
 

@@ -244,7 +244,7 @@ namespace OrderEntry2
                 case ColumnInitialMargin:
 
                     if (accountItem != null && accountItem.GetAccount() != null)
-                        return accountItem.InitialMargin * ConversionRate;
+                        return accountItem.MarginRequirement * ConversionRate;
                     return 0.0;
 
                 case ColumnMaintenanceMargin:
@@ -347,7 +347,7 @@ namespace OrderEntry2
                 case ColumnInitialMargin:
                     if (accountItem != null && accountItem.GetAccount() != null)
                     {
-                        value = accountItem.InitialMargin;
+                        value = accountItem.MarginRequirement;
                         if (accountItem.AssetBalance == null)
                             return accountItem.GetAccount().assetBalanceDefault.formatTruncatePrice(value);
                         return accountItem.AssetBalance.formatTruncatePrice(value);
@@ -397,7 +397,7 @@ namespace OrderEntry2
                         // currency.
                         if (accountItem.ManagementFeeType != EMamManagementFeeType.FLAT_FEE)
                             return $"{value} %";
-                        return $"{value} {accountItem.ManagementFeeCurrency}";
+                        return $"{value} {accountItem.FeeAssetName}";
                     }
                     return "0.0 %";
 

@@ -495,19 +495,19 @@ namespace OrderEntry2
 										// previous calculation stay in place.
 										if (del.CostForEnabling != 0d)
 										{
-											accountMember.AccountItem.InitialMargin = del.CostForEnabling;
+											accountMember.AccountItem.MarginRequirement = del.CostForEnabling;
 											accountMember.AccountItem.MarginReleased = del.CostForDisabling;
 
-											accountMember.AccountItem.FundsAfterTrade = finInst;
-											accountMember.AccountItem.FundsDifference  = diff;
+											accountMember.AccountItem.AfterTradeFunds = finInst;
+											accountMember.AccountItem.ImpactOnPortfolio  = diff;
 										}
 									}
 									else
 									{
-										accountMember.AccountItem.InitialMargin   = 0;
+										accountMember.AccountItem.MarginRequirement   = 0;
 										accountMember.AccountItem.MarginReleased   = 0;
-										accountMember.AccountItem.FundsDifference  = 0;
-										accountMember.AccountItem.FundsAfterTrade = 0;
+										accountMember.AccountItem.ImpactOnPortfolio  = 0;
+										accountMember.AccountItem.AfterTradeFunds = 0;
 									}
 								}
 								#endregion
@@ -523,7 +523,7 @@ namespace OrderEntry2
 									// check still applies to them.
 									bool checkDenyModule = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_DO_NOT_MARGIN", account);
 									accountGroup.ActiveCount++;
-									if (checkDenyModule == true && accountMember.AccountItem.AccountState != null && accountMember.AccountItem.InitialMargin > accountMember.AccountItem.AccountState.AvailableMargin)
+									if (checkDenyModule == true && accountMember.AccountItem.AccountState != null && accountMember.AccountItem.MarginRequirement > accountMember.AccountItem.AccountState.AvailableMargin)
 									{
 										row.Cells[11, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
@@ -536,7 +536,7 @@ namespace OrderEntry2
 									{
 										row.Cells[11, true].BackColor = row.Cells[0, true].BackColor;
 									}
-									if (checkDenyModule && accountMember.AccountItem.FundsAfterTrade < 0)
+									if (checkDenyModule && accountMember.AccountItem.AfterTradeFunds < 0)
 									{
 										row.Cells[14, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;

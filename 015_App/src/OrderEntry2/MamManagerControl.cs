@@ -1011,7 +1011,7 @@ namespace OrderEntry2
                                     {
                                         if (list[j].ToString() == (string)value)
                                         {
-                                            this.SelectedGroup.AllocationType = (AllocationType)list[j].value;
+                                            this.SelectedGroup.Allocation = (AllocationType)list[j].value;
                                             // The type is also written to the manager's instance,
                                             // found by name, so the change reaches the stored
                                             // group even if the row holds a different object.
@@ -1020,7 +1020,7 @@ namespace OrderEntry2
                                             {
                                                 break;
                                             }
-                                            group.AllocationType = this.SelectedGroup.AllocationType;
+                                            group.Allocation = this.SelectedGroup.Allocation;
                                             break;
                                         }
                                     }
@@ -1058,7 +1058,7 @@ namespace OrderEntry2
         {
             if (this.SelectedGroup != null && this.accountTable != null)
             {
-                if (this.SelectedGroup.AllocationType == AllocationType.Fixed || this.SelectedGroup.AllocationType == AllocationType.Persentage)
+                if (this.SelectedGroup.Allocation == AllocationType.Fixed || this.SelectedGroup.Allocation == AllocationType.Persentage)
                 {
                     this.accountTable.tableColumns[5].Hidden = false;
                 }

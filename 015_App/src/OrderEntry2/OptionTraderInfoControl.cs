@@ -341,12 +341,12 @@ namespace OrderEntry2
                     {
                         if ( !paperPositions[i].GetSymbol().isOptionSymbol() ||
                             (paperPositions[i].GetSymbol().isOptionSymbol() &&
-                            paperPositions[i].EnvVolatility != 0.0))
+                            paperPositions[i].ImpliedVolatility != 0.0))
                         {
-                            analyzedCallsDelta += (decimal) paperPositions[i].EnvDelta;
-                            analyzedCallsGamma += (decimal) paperPositions[i].EnvGamma;
-                            analyzedCallsVega += (decimal) paperPositions[i].EnvVega;
-                            analyzedCallsTheta += (decimal) paperPositions[i].EnvTheta;
+                            analyzedCallsDelta += (decimal) paperPositions[i].Delta;
+                            analyzedCallsGamma += (decimal) paperPositions[i].Gamma;
+                            analyzedCallsVega += (decimal) paperPositions[i].Vega;
+                            analyzedCallsTheta += (decimal) paperPositions[i].Theta;
                         }
                     }
                 }

@@ -18,7 +18,6 @@ namespace OrderEntry2
 		protected Controls2.AdvancedNumericGroup slPriceInput => slNumeric;
 		protected NumericInput tpPriceInput => tpNumericInput;
 		protected NumericInput slLimitOffsetInput => slLimitNumeric;
-		protected AdvancedLabel slLimitOffsetLabel => slLimitLabel;
 		protected AdvancedLabel slPriceLabel => slLabel;
 
 		protected AdvancedLabel slTypeLabel => slTriggerLabel;

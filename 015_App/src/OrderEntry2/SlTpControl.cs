@@ -540,7 +540,7 @@ namespace OrderEntry2
                     return false;
                 if (Account == null)
                     return false;
-                return account.IsAllowOTHTrading;
+                return account.AllowTradingOnPrepostMarket;
             }
         }
 

@@ -679,9 +679,9 @@ namespace OrderEntry2
             {
                 account = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindByLogin(newAccNames);
             }
-            if (account == null && !string.IsNullOrEmpty(Utils.DefaultAccountLogin))
+            if (account == null && !string.IsNullOrEmpty(Utils.CurrentAccountLogin))
             {
-                account = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindByLogin(Utils.DefaultAccountLogin);
+                account = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindByLogin(Utils.CurrentAccountLogin);
             }
             accountsLookup.AddItems(accList, true, account, true);
 

@@ -1706,7 +1706,7 @@ namespace Positions
         {
             Parties.__na3352957f0d2c28d331a7c23 query = new Parties.__na3352957f0d2c28d331a7c23
             {
-                __nd360cee2f8b0007b8f2174e1 = (Core2.AppContext.AppSession().AccountData?.GetCurrentUser()?.Account?.AccountId ?? string.Empty)
+                InstrumentsAccount = (Core2.AppContext.AppSession().AccountData?.GetCurrentUser()?.Account?.AccountId ?? string.Empty)
             };
             query.SetInstrument(instrument);
             query.__n899b3e39b712f549fc2ed9e0(new Parties.TimeFrame(0, 4));

@@ -327,7 +327,7 @@ namespace Positions
 				return;
 			}
 			EventLogItem logItem = item as EventLogItem;
-			if (logItem != null && logItem.Event.Kind == Instruments2.EventKind.ClientMsg)
+			if (logItem != null && logItem.Event.eventType == Instruments2.EventKind.ClientMsg)
 			{
 				SendEvent(logItem.Event);
 			}

@@ -1580,7 +1580,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 new Utils.ComboItem("property.quotes.MDOrderSide.Offers".GetString(), 1)
             };
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel;
-            p.ConditionalPropObject = 0;
+            p.CompareValue = 0;
             p.EditorKind = EditorKind.FirstColumn;
             // Listing the tier keys here lets the editor refresh their visibility when the side
             // changes.
@@ -1590,7 +1590,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.BidLayer0ForeBrush.GetColor(), level2Panel.BidLayer0BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color1_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color1".GetString());
-            p.ConditionalPropObject = 0;
+            p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
             p.SortIndex = 2;
@@ -1599,7 +1599,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.BidLayer1ForeBrush.GetColor(), level2Panel.BidLayer1BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color2_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color2".GetString());
-            p.ConditionalPropObject = 0;
+            p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
             p.SortIndex = 3;
@@ -1608,7 +1608,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.BidLayer2ForeBrush.GetColor(), level2Panel.BidLayer2BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color3_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color3".GetString());
-            p.ConditionalPropObject = 0;
+            p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
             p.SortIndex = 4;
@@ -1617,7 +1617,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.BidLayer3ForeBrush.GetColor(), level2Panel.BidLayer3BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color4_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color4".GetString());
-            p.ConditionalPropObject = 0;
+            p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
             p.SortIndex = 5;
@@ -1626,7 +1626,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.BidLayer4ForeBrush.GetColor(), level2Panel.BidLayer4BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color5_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color5".GetString());
-            p.ConditionalPropObject = 0;
+            p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
             p.SortIndex = 6;
@@ -1635,7 +1635,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.AskLayer0ForeBrush.GetColor(), level2Panel.AskLayer0BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color1_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color1".GetString());
-            p.ConditionalPropObject = 1;
+            p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
             p.SortIndex = 2;
@@ -1644,7 +1644,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.AskLayer1ForeBrush.GetColor(), level2Panel.AskLayer1BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color2_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color2".GetString());
-            p.ConditionalPropObject = 1;
+            p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
             p.SortIndex = 3;
@@ -1653,7 +1653,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.AskLayer2ForeBrush.GetColor(), level2Panel.AskLayer2BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color3_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color3".GetString());
-            p.ConditionalPropObject = 1;
+            p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
             p.SortIndex = 4;
@@ -1662,7 +1662,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.AskLayer3ForeBrush.GetColor(), level2Panel.AskLayer3BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color4_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color4".GetString());
-            p.ConditionalPropObject = 1;
+            p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
             p.SortIndex = 5;
@@ -1671,7 +1671,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.AskLayer4ForeBrush.GetColor(), level2Panel.AskLayer4BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color5_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color5".GetString());
-            p.ConditionalPropObject = 1;
+            p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
             p.SortIndex = 6;
@@ -1680,7 +1680,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.MostSaturatedAskBackBrush.GetColor(), level2Panel.MostSaturatedAskForeBrush.GetColor());
             p = new PropertyItem("property.quotes.MostSaturatedAskColor", cc, 183, "property.colors_param");
             // Shown for the coloring-method values 1, 3 and 2, matching the IsVisible modes below.
-            p.ConditionalPropObject = new int[] { 1, 3, 2 };
+            p.CompareValue = new int[] { 1, 3, 2 };
             p.IsVisible = level2Panel.DisplayMode == DepthMode.RelativeToVolume ||
                           level2Panel.DisplayMode == DepthMode.ByUpdateTime ||
                           level2Panel.DisplayMode == DepthMode.StepToMaxVolume;
@@ -1690,7 +1690,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
             cc = new ColorPair(level2Panel.MostSaturatedBidBackBrush.GetColor(), level2Panel.MostSaturatedBidForeBrush.GetColor());
             p = new PropertyItem("property.quotes.MostSaturatedBidColor", cc, 183, "property.colors_param");
-            p.ConditionalPropObject = new int[] { 1, 3, 2 };
+            p.CompareValue = new int[] { 1, 3, 2 };
             p.IsVisible = level2Panel.DisplayMode == DepthMode.RelativeToVolume ||
                           level2Panel.DisplayMode == DepthMode.ByUpdateTime ||
                           level2Panel.DisplayMode == DepthMode.StepToMaxVolume;
@@ -1700,7 +1700,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
             cc = new ColorPair(level2Panel.MostSaturatedAskForeColor.GetColor(), level2Panel.MostSaturatedAskBackColor.GetColor());
             p = new PropertyItem("quotes.SizeHistogramAskColor", cc, 183, "property.colors_param");
-            p.ConditionalPropObject = new int[] { 7 };
+            p.CompareValue = new int[] { 7 };
             p.IsVisible = level2Panel.DisplayMode == DepthMode.SizeHistogram;
             p.Group = tiersGroupId;
             p.SortIndex = 9;
@@ -1708,7 +1708,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
             cc = new ColorPair(level2Panel.MostSaturatedBidForeColor.GetColor(), level2Panel.MostSaturatedBidBackColor.GetColor());
             p = new PropertyItem("quotes.SizeHistogramBidColor", cc, 183, "property.colors_param");
-            p.ConditionalPropObject = new int[] { 7 };
+            p.CompareValue = new int[] { 7 };
             p.IsVisible = level2Panel.DisplayMode == DepthMode.SizeHistogram;
             p.Group = tiersGroupId;
             p.SortIndex = 10;
@@ -1947,7 +1947,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
             tmp = new PropertyItem("property.quotes.StepToMaxVolume", Convert.ToDecimal(level2Panel.FixedVolume).ToString(),
                 3, "property.colors_param");
-            tmp.ConditionalPropObject = 2;
+            tmp.CompareValue = 2;
             tmp.IsVisible = level2Panel.DisplayMode == DepthMode.StepToMaxVolume;
             tmp.Group = tiersGroupId;
             tmp.SortIndex = 13;
@@ -1963,7 +1963,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             sourceConditionList.ForEach(sc => sourceConditions.Add(sc.GetClone()));
             tmp = new PropertyItem("property.MarketDepth.SourceCondition", new AccountSelection.SourceConditionsList(sourceConditions) { MarketMakers = level2Panel?.GetMarketMakers() },
                 211, "property.colors_param");
-            tmp.ConditionalPropObject = 6;
+            tmp.CompareValue = 6;
             tmp.IsVisible = level2Panel != null &&
                             level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
             tmp.Group = tiersGroupId;
@@ -1972,7 +1972,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             myProperties.Add(tmp);
 
             tmp = new PropertyItem("property.MarketDepth.SourceCondition.ColorWholeRow", sourceConditionWholeRow, 4, "property.colors_param");
-            tmp.ConditionalPropObject = 6;
+            tmp.CompareValue = 6;
             tmp.IsVisible = level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
             // The two whole-row flags are mutually exclusive: each is disabled while the other is
             // set.
@@ -1988,7 +1988,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             List<Condition<double>> volumeConditions = [];
             VolumeConditions.ForEach(vc => volumeConditions.Add(vc.GetClone()));
             tmp = new PropertyItem("property.MarketDepth.VolumeCondition", new AccountSelection.VolumeConditionsList(volumeConditions), 211, "property.colors_param");
-            tmp.ConditionalPropObject = 6;
+            tmp.CompareValue = 6;
             tmp.IsVisible = level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
             tmp.Group = tiersGroupId;
             tmp.Context = PropertyContext.Conditions;
@@ -1996,7 +1996,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             myProperties.Add(tmp);
 
             tmp = new PropertyItem("property.MarketDepth.VolumeCondition.ColorWholeRow", volumeConditionWholeRow, 4, "property.colors_param");
-            tmp.ConditionalPropObject = 6;
+            tmp.CompareValue = 6;
             tmp.IsVisible = level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
             tmp.Enabled = !sourceConditionWholeRow;
             tmp.Group = tiersGroupId;
@@ -2007,7 +2007,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             myProperties.Add(tmp);
 
             tmp = new PropertyItem("property.marketDepth.highlightNewOrder", level2Panel.ShowTimeHighlight, 4, "property.appearance");
-            tmp.ConditionalPropObject = 1;
+            tmp.CompareValue = 1;
             // Highlighting new orders can be edited only when aggregation is None.
             tmp.Enabled = level2Panel.ZeroPriceLevel == Parties.AggregationMethod.None;
             tmp.SortIndex = 18;

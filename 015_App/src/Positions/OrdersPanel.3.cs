@@ -244,7 +244,7 @@ namespace Positions
 						int num = this.CountSingleOrders(pathr2_1, out itemModifyMessage);
 						// When CountSingleOrders returns zero or less, the button takes the Value
 						// of a failure result and is never asked about conversion to market.
-						this.toolBarButton11.Enabled = num <= 0 ? ValidationResult.Create("Unable to modify order opened through MAM panel").TradingAllowed : AccountFilterEvaluator.CheckOrdersExecuteAtMarket(pathr2_1.ToArray()).Value;
+						this.toolBarButton11.Enabled = num <= 0 ? ValidationResult.Create("Unable to modify order opened through MAM panel").IsAllowed : AccountFilterEvaluator.CheckOrdersExecuteAtMarket(pathr2_1.ToArray()).Value;
 						string str1 = path2_2.GetInstrument()?.DisplayName ?? "";
 						// The button label gets the first selected order's instrument name; with
 						// no instrument it ends with a trailing space. The else branch puts back

@@ -212,7 +212,7 @@ namespace Positions
                     // buttons then stay unchanged.
                     clxForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
                     closeForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
-                    reverseForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanReverse(poss[0], true, false).TradingAllowed;
+                    reverseForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanReverse(poss[0], true, false).IsAllowed;
                     reverseSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanReversePositions(poss.ToArray(), false).isActive;
                     closeSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanClosePositions(poss.ToArray(), true).IsAllowed;
                     string message;

@@ -259,10 +259,5 @@ namespace Positions
 
 		/// <summary>Whether the toolbar may be shown at all (the toolbar item is not hidden by the localization).</summary>
 		private bool ToolbarAllowed;
-
-		private bool CanShowToolBar
-		{
-			get { return ToolbarAllowed; }
-		}
 	}
 }

@@ -474,11 +474,11 @@ namespace Positions
 			bool flag = positionRow?.Position == null;
 			// A row needs quotes when its position, or its stop or limit order, matches the
 			// account filter; rows with no position never do.
-			return !flag && (AccountFilterEvaluator.EvaluatePosition(positionRow.Position).TradingAllowed || AccountFilterEvaluator.EvaluateOrders(new Order[]
+			return !flag && (AccountFilterEvaluator.EvaluatePosition(positionRow.Position).IsAllowed || AccountFilterEvaluator.EvaluateOrders(new Order[]
 			{
 				positionRow.Position.GetStopOrder(),
 				positionRow.Position.GetLimitOrder()
-			}).TradingAllowed);
+			}).IsAllowed);
 		}
 		public override string ToString()
 		{

@@ -46,7 +46,7 @@ namespace Positions
                     }, item.Security(), 10031, item.ProductType));
                     // Security ids are kept distinct, so the count reflects distinct shares rather
                     // than rows. Rows without an account are skipped.
-                    if (item.IsShare() && validationResult.TradingAllowed && !shareSecurityIds.Contains(item.SecurityId()))
+                    if (item.IsShare() && validationResult.IsAllowed && !shareSecurityIds.Contains(item.SecurityId()))
                     {
                         shareSecurityIds.Add(item.SecurityId());
                     }
@@ -87,12 +87,12 @@ namespace Positions
             showTotalsMenuItem.Checked = PositionStore.ShowTotals;
             showToolBarMenuItem.Checked = ShowToolBar;
             showZeroPositionsMenuItem.Checked = ShowZeroPositions;
-            showToolBarMenuItem.Available = CanShowToolBar;
+            showToolBarMenuItem.Available = ToolbarAllowed;
             abandonMenuItem.Available = CanAbandonPositions(selectedPositions);
             exerciseMenuItem.Available = CanExercisePositions(selectedPositions);
             // An empty selection hides this item. Otherwise every selected position must pass the
             // position filter.
-            closeSelectedMenuItem.Available = selectedPositions.Count > 0 && selectedPositions.All((IPosition pos) => AccountFilterEvaluator.EvaluatePosition(pos).TradingAllowed);
+            closeSelectedMenuItem.Available = selectedPositions.Count > 0 && selectedPositions.All((IPosition pos) => AccountFilterEvaluator.EvaluatePosition(pos).IsAllowed);
             // Without the toolbar buttons menu, only the context menu items are updated. The
             // toolbar part below runs only when that menu exists.
             if ((object)toolbarButtonsMenu == null)

@@ -583,7 +583,7 @@ namespace Positions
                 long dt22 = session.CurrentSessionSettings.__n7cad954dcbc1751a5356b189(dt2_, session.AccountData.DCache, false).Ticks;
 
                 var data = new __na3352957f0d2c28d331a7c23();
-                data.__nd360cee2f8b0007b8f2174e1 = account != null ? account.AccountId : "";
+                data.InstrumentsAccount = account != null ? account.AccountId : "";
                 data.FromTicks = dt12;
                 data.ToTicks = dt22;
 

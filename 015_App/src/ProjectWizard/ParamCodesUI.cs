@@ -601,8 +601,8 @@ namespace ProjectWizard
 			{
 				case 0:
 					{
-						value = target.IsUsed;
-						if ( target.IsUsed )
+						value = target.show;
+						if ( target.show )
 						{
 							return "used";
 						}
@@ -610,7 +610,7 @@ namespace ProjectWizard
 					}
 
 				case 1:
-					value = target.TargetType.ToString();
+					value = target.target.ToString();
 					return GetTargetName();
 
 				case 2:
@@ -626,7 +626,7 @@ namespace ProjectWizard
 			switch ( column )
 			{
 				case 0:
-					return target.IsUsed;
+					return target.show;
 				case 1:
 					return GetTargetName();
 				case 2:
@@ -643,7 +643,7 @@ namespace ProjectWizard
 			switch ( index )
 			{
 				case 0:
-					target.IsUsed = (bool)value;
+					target.show = (bool)value;
 					return;
 				case 2:
 					// Weight must arrive as a boxed int. The name column (1) is read-only and
@@ -656,11 +656,11 @@ namespace ProjectWizard
 		private string GetTargetName()
 		{
 			// Falls back to the raw enum name when no localized string exists.
-			if ( Resources.Localizer.HasKey( "enum.Target." + target.TargetType.ToString() ) )
+			if ( Resources.Localizer.HasKey( "enum.Target." + target.target.ToString() ) )
 			{
-				return Charting.Localization2.Translate( "enum.Target." + target.TargetType.ToString() );
+				return Charting.Localization2.Translate( "enum.Target." + target.target.ToString() );
 			}
-			return target.TargetType.ToString();
+			return target.target.ToString();
 		}
 		static TargetRow()
 		{

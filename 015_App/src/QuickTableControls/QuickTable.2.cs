@@ -333,7 +333,7 @@ namespace QuickTableControls
             // A new dictionary replaces the old one instead of being cleared, so any caller still
             // holding the old instance is not affected.
             rowsByItemId = new Dictionary<string, TableRow>();
-            rowCache.Clear();
+            cachedRows.Clear();
             if (IsEditing)
             {
                 EndEdit(false);

@@ -585,7 +585,7 @@ namespace QuickTableControls
 				return;
 			}
 			List<QuickTableColumn> list = new List<QuickTableColumn>();
-			list.AddRange(displayColumns.ToArray());
+			list.AddRange(displayOrderColumns.ToArray());
 			// Removing first makes IndexOf(column2) refer to the list without column1. For
 			// example, in [A,B,C], moving A after C gives [B,C,A].
 			list.Remove(column1);

@@ -130,9 +130,9 @@ namespace QuickTableControls
             QuickTableColumn lastColumn = null;
             QuickTableColumn firstColumn = null;
 
-            for (int index3 = 0; index3 < displayColumns.Count; ++index3)
+            for (int index3 = 0; index3 < displayOrderColumns.Count; ++index3)
             {
-                QuickTableColumn column = displayColumns[index3];
+                QuickTableColumn column = displayOrderColumns[index3];
 
                 // Header bounds are only updated for columns that are included and not hidden.
                 // Hidden columns keep whatever bounds they had from an earlier paint.
@@ -171,13 +171,13 @@ namespace QuickTableControls
                         rectangle1.Width = (int) Math.Round(num8 - 2 * SpacingWidth);
                         if (rectangle1.Width > 10)
                         {
-                            SolidBrush _headerBrush = headerTextBrush;
+                            SolidBrush _headerBrush = headerForeDrawColor;
                             Font font2 = font1;
 
                             if (column.HeaderFont != null)
                                 font2 = column.HeaderFont;
 
-                            StringFormat sf = headerFormat;
+                            StringFormat sf = wrapCenterFormat;
                             if (column.HeaderFormat != null)
                                 sf = column.HeaderFormat;
 
@@ -186,7 +186,7 @@ namespace QuickTableControls
                             // control trimming or alignment when the text is tight.
                             SizeF sizeF = gr.MeasureString(column.HeaderText, font2);
                             if (sizeF.Width > rectangle1.Width - 20.0)
-                                sf = defaultFormat;
+                                sf = leftFormat;
 
                             if (column.HasHeaderCheckBox)
                             {
@@ -233,7 +233,7 @@ namespace QuickTableControls
                                         if (rectangle1.Width < sizeF.Width + column.FilterButtonBounds.Width)
                                         {
                                             rectangle1.Width -= 14;
-                                            sf = defaultFormat;
+                                            sf = leftFormat;
                                         }
                                     }
                                 }
@@ -357,9 +357,9 @@ namespace QuickTableControls
                             if (PaintRow != null)
                                 PaintRow(gr, row);
 
-                            for (int index5 = 0; index5 < displayColumns.Count; ++index5)
+                            for (int index5 = 0; index5 < displayOrderColumns.Count; ++index5)
                             {
-                                QuickTableColumn tableColumn = displayColumns[index5];
+                                QuickTableColumn tableColumn = displayOrderColumns[index5];
 
                                 if (tableColumn != null && tableColumn.Visible &&
                                     !tableColumn.Hidden &&
@@ -440,11 +440,11 @@ namespace QuickTableControls
 
                                     if (rectangle1.Width > 5)
                                     {
-                                        StringFormat stringFormat = defaultFormat;
+                                        StringFormat stringFormat = leftFormat;
                                         if (tableColumn.FooterFormat != null)
                                             stringFormat = tableColumn.FooterFormat;
                                         else if (tableColumn.Alignment == AccountSelection.ColumnAlignment.Right)
-                                            stringFormat = rightAlignedFormat;
+                                            stringFormat = rightFormat;
 
                                         // This sets a 20-pixel tab stop on a shared StringFormat
                                         // instance, so the change affects every other place that
@@ -769,9 +769,9 @@ namespace QuickTableControls
 
             // Sort markers, filter buttons and vertical lines are drawn after the rows so rows
             // cannot paint over them.
-            for (int index6 = 0; index6 < displayColumns.Count; ++index6)
+            for (int index6 = 0; index6 < displayOrderColumns.Count; ++index6)
             {
-                QuickTableColumn column = displayColumns[index6];
+                QuickTableColumn column = displayOrderColumns[index6];
 
                 if (column != null && column.Visible && !column.Hidden)
                 {
@@ -943,7 +943,7 @@ namespace QuickTableControls
                 rectangle4.Y += 2;
                 rectangle4.Height -= 4;
                 ThemeManager.DrawShadowedText(s, Font, gr, group.IsExpanded ? expandedGroupTextBrush : groupTextBrush, null,
-                    rectangle4, defaultFormat, App.Runtime.ImageAlignment.None);
+                    rectangle4, leftFormat, App.Runtime.ImageAlignment.None);
 
                 ItemInfo itemInfo;
                 if (ColumnSettingsByName.TryGetValue(group.GroupKey, out itemInfo))
@@ -962,9 +962,9 @@ namespace QuickTableControls
                     gr.DrawImageUnscaledAndClipped(image, rectangle5);
                 }
 
-                for (int index2 = 0; index2 < aggregatedColumns.Count; ++index2)
+                for (int index2 = 0; index2 < aggregatedColumnIndexes.Count; ++index2)
                 {
-                    int index3 = aggregatedColumns[index2];
+                    int index3 = aggregatedColumnIndexes[index2];
 
                     // Totals are not drawn in the first column, and not where they would overlap
                     // the group label.
@@ -977,12 +977,12 @@ namespace QuickTableControls
                                 column.HeaderBounds.Width, rowHeight);
                             if (!rectangle6.IntersectsWith(rectangle4))
                             {
-                                StringFormat stringFormat = defaultFormat;
+                                StringFormat stringFormat = leftFormat;
 
                                 if (column.FooterFormat != null)
                                     stringFormat = column.FooterFormat;
                                 else if (column.Alignment == AccountSelection.ColumnAlignment.Right)
-                                    stringFormat = rightAlignedFormat;
+                                    stringFormat = rightFormat;
 
                                 Font font2 = font1;
                                 gr.DrawString(group.Cells[index3, true].Text, font2, groupTextBrush, rectangle6, stringFormat);
@@ -1003,9 +1003,9 @@ namespace QuickTableControls
                 if (footerBackBrush != null)
                     gr.FillRectangle(footerBackBrush, invalid);
 
-                for (int index1 = 0; index1 < displayColumns.Count; ++index1)
+                for (int index1 = 0; index1 < displayOrderColumns.Count; ++index1)
                 {
-                    QuickTableColumn column = displayColumns[index1];
+                    QuickTableColumn column = displayOrderColumns[index1];
                     if (column.Visible && !column.Hidden)
                     {
                         if (column.ShowFooter && column.HasFooter)
@@ -1019,11 +1019,11 @@ namespace QuickTableControls
 
                             SolidBrush brush = null;
 
-                            StringFormat format = defaultFormat;
+                            StringFormat format = leftFormat;
                             if (column.FooterFormat != null)
                                 format = column.FooterFormat;
                             else if (column.Alignment == AccountSelection.ColumnAlignment.Right)
-                                format = rightAlignedFormat;
+                                format = rightFormat;
 
                             brush = textBrush;
                             if (footerTextBrush != null)
@@ -1077,8 +1077,8 @@ namespace QuickTableControls
                 if (tableColumns[activeColumnIndex].HeaderFont != null)
                     font4 = columns[activeColumnIndex].HeaderFont;
 
-                SolidBrush brush = headerTextBrush;
-                gr.DrawString(tableColumns[activeColumnIndex].HeaderText, font4, brush, rectangle6, headerFormat);
+                SolidBrush brush = headerForeDrawColor;
+                gr.DrawString(tableColumns[activeColumnIndex].HeaderText, font4, brush, rectangle6, wrapCenterFormat);
 
                 if (num7 != -1 && num7 != activeColumnIndex)
                 {
@@ -1268,7 +1268,7 @@ namespace QuickTableControls
                     gr.DrawString(emptyText, font1, textBrush, num17 + 42f, ClientRectangle.Height / 2 - font1.Height / 2);
                 }
                 else
-                    gr.DrawString(emptyText, font1, textBrush, ClientRectangle, centeredFormat);
+                    gr.DrawString(emptyText, font1, textBrush, ClientRectangle, centerFormat);
             }
 
             if (drawBorder)

@@ -159,7 +159,7 @@ namespace QuickTableControls {
 				{
 					// Moves by the distance from the thumb's right edge to the click, scaled into
 					// pixels, so the thumb jumps toward the clicked point.
-					ScrollHorizontal(e.Location.X - horizontalThumbHitRect.Right - (int)(horizontalOffset * horizontalScale));
+					ScrollHorizontal(e.Location.X - horizontalThumb.Right - (int)(horizontalOffset * horizontalScale));
 				}
 				else if (!isLocked && allowColumnResize
 					&& (HU.Area == HitArea.HeaderSplitter || columnSelectMode == ColumnSelectMode.ByBorder && HU.Area == HitArea.ColumnEdge)
@@ -566,15 +566,15 @@ namespace QuickTableControls {
 				columnsMenu.Items.Clear();
 				List<ToolStripItem> items = new List<ToolStripItem>();
 
-				for (int i = 0; i < allColumns.Count; i++)
-					if (!allColumns[i].Hidden)
+				for (int i = 0; i < columns.Count; i++)
+					if (!columns[i].Hidden)
 					{
 						ToolStripMenuItem columnItem = new ToolStripMenuItem();
 						// Long headers are cut to 47 characters plus "...", which is 50 in total.
-						columnItem.Text = allColumns[i].HeaderText.Length <= 50 ?
-							allColumns[i].HeaderText :
-							allColumns[i].HeaderText.Substring(0, 50 - "...".Length) + "...";
-						columnItem.Tag = allColumns[i];
+						columnItem.Text = columns[i].HeaderText.Length <= 50 ?
+							columns[i].HeaderText :
+							columns[i].HeaderText.Substring(0, 50 - "...".Length) + "...";
+						columnItem.Tag = columns[i];
 						columnItem.Checked = ((QuickTableColumn)columnItem.Tag).Visible;
 						items.Add(columnItem);
 					}
@@ -711,7 +711,7 @@ namespace QuickTableControls {
 			HitTestInfo2 hideHS = new HitTestInfo2();
 			try
 			{
-				if (headerRect.Contains(pt))
+				if (headerBounds.Contains(pt))
 				{
 					hideHS.Area = HitArea.Header; 
 
@@ -757,16 +757,16 @@ namespace QuickTableControls {
 				}
 				else if (hasVerticalScroll && !hideScrollBars && !IsHoverActive)
 				{
-					if (verticalThumbRect.Contains(pt))
+					if (verticalThumb.Contains(pt))
 						hideHS.Area = HitArea.VerticalScrollThumb;
-					else if (verticalScrollRect.Contains(pt))
+					else if (verticalTrack.Contains(pt))
 						hideHS.Area = HitArea.VerticalScrollTrack;
 				}
 				if (hasHorizontalScroll && !hideScrollBars)
 				{
-					if (horizontalThumbHitRect.Contains(pt))
+					if (horizontalThumb.Contains(pt))
 						hideHS.Area = HitArea.HorizontalScrollThumb;
-					else if (horizontalScrollRect.Contains(pt))
+					else if (horizontalTrack.Contains(pt))
 						hideHS.Area = HitArea.HorizontalScrollTrack;
 				}
 

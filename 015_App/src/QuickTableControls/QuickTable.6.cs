@@ -46,7 +46,7 @@ namespace QuickTableControls
             // would change the collection during the foreach and throw.
             var columns2Remove = new List<QuickTableColumn>();
 
-            foreach (QuickTableColumn column in this.allColumns)
+            foreach (QuickTableColumn column in this.columns)
             {
                 if (predicate.Invoke(column))
                 {
@@ -62,7 +62,7 @@ namespace QuickTableControls
             // Removing columns shifts the positions of the ones that remain, so every remaining
             // column recomputes its index before cells, comparers and the view are rebuilt in that
             // order.
-            foreach (QuickTableColumn column in this.allColumns)
+            foreach (QuickTableColumn column in this.columns)
             {
                 column.ResetIndex();
             }

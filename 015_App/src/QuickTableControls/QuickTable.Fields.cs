@@ -64,8 +64,6 @@ namespace QuickTableControls
         private int horizontalOffset;
         private ChartActionToolStrip columnMenu;
         private Rectangle horizontalTrack;
-        // The columns in display order (the table paints its headers and cells through them).
-        private List<QuickTableColumn> displayColumns { get { return displayOrderColumns; } }
         private List<int> internalColumnIds = new List<int>();
         private int activeColumnIndex = -1;
         private int totalColumnWidth;
@@ -80,7 +78,6 @@ namespace QuickTableControls
         private bool hasHeaderRow;
         private Pen gridPen;
         private List<TableRow> cachedRows;
-        private List<QuickTableColumn> allColumns { get { return columns; } }
         private bool IsHoverActive;
         private int visibleRowCount;
         private Rectangle verticalThumb;
@@ -97,9 +94,6 @@ namespace QuickTableControls
         private bool isDirty;
         private bool interactive;
         private List<QuickTableColumn> formulaColumns = new List<QuickTableColumn>();
-        // The cell and header formats the paint reads are the ones the constructor makes: cells left
-        // (default) or right aligned, headers centred and wrapped, the empty-table text centred.
-        private StringFormat defaultFormat { get { return leftFormat; } }
         private ContextMenuStrip columnsMenu { get { return columnMenu; } }
         private ColumnMonitor columnMonitor;
         private int clientHeight;
@@ -139,7 +133,6 @@ namespace QuickTableControls
         private int scrollTrackHeight;
         private int scrollDragOffset;
         private int scrollBarAlpha = 255;
-        private StringFormat rightAlignedFormat { get { return rightFormat; } }
         private Point mouseDownLocation;
         private bool liveUpdating;
         private bool keepMenuOpen;
@@ -195,9 +188,6 @@ namespace QuickTableControls
         private Color hoverTextColor;
         private SolidBrush hoverTextBrush;
         private int horizontalScale;
-        // The header text is drawn with the brush HeaderForeColor makes.
-        private SolidBrush headerTextBrush { get { return headerForeDrawColor; } }
-        private StringFormat headerFormat { get { return wrapCenterFormat; } }
         private bool hasHorizontalScroll;
         private Action<QuickTable> handleAfterPainting;
         private string guid;
@@ -233,12 +223,9 @@ namespace QuickTableControls
         private bool allowCopy;
         private bool allowColumnResize;
         private int alertColumnIndex = -1;
-        private List<int> aggregatedColumns { get { return aggregatedColumnIndexes; } }
         private bool wasDragged;
         private List<int> visibleColumnIndexes = new List<int>();
-        private Rectangle verticalThumbRect { get { return verticalThumb; } }
         private bool verticalThumbDragging;
-        private Rectangle verticalScrollRect { get { return verticalTrack; } }
         private bool useAlternateHighlight;
         private List<int> updatedColumnIndices;
         private bool treeMode;
@@ -280,7 +267,6 @@ namespace QuickTableControls
         private Rectangle scrollDownBounds;
         private double scaleFactor;
         private int rowCreateCount;
-        private List<TableRow> rowCache { get { return cachedRows; } }
         private int resizingColumnIndex;
         private bool reserveScrollBarSpace;
         private SolidBrush refreshTextBrush;
@@ -305,9 +291,7 @@ namespace QuickTableControls
         private Brush hoverRowBrush;
         private Brush hoverButtonBrush;
         private SolidBrush hoverBackBrush;
-        private Rectangle horizontalThumbHitRect { get { return horizontalThumb; } }
         private bool horizontalThumbDragging;
-        private Rectangle horizontalScrollRect { get { return horizontalTrack; } }
         private double horizontalRatio;
         private int hitRowIndex = -1;
         private bool highlightUpdates;
@@ -316,7 +300,6 @@ namespace QuickTableControls
         private Color highlightBackColor;
         private List<string> hiddenColumnNames;
         private Pen headerTextPen;
-        private Rectangle headerRect { get { return headerBounds; } }
         private SolidBrush headerForeDrawColor;
         private HeaderAction headerAction;
         private bool hasVerticalScroll;
@@ -377,7 +360,6 @@ namespace QuickTableControls
         private Brush checkedButtonBrush;
         private Color checkedButtonBorderColor;
         private bool checkTextFits;
-        private StringFormat centeredFormat { get { return centerFormat; } }
         private Brush buttonBrush;
         private Color buttonBorderColor;
         private bool autoSizeOnHeaderClick;

@@ -646,8 +646,8 @@ namespace QuickTableControls
             List<int> result = new List<int>();
             // The indexes are returned in display order, each mapped back to its position in
             // tableColumns.
-            for (int q = 0; q < displayColumns.Count; q++)
-                if (displayColumns[q].Visible && !displayColumns[q].Hidden) result.Add(tableColumns.IndexOf(displayColumns[q]));
+            for (int q = 0; q < displayOrderColumns.Count; q++)
+                if (displayOrderColumns[q].Visible && !displayOrderColumns[q].Hidden) result.Add(tableColumns.IndexOf(displayOrderColumns[q]));
             return result;
         }
         #endregion

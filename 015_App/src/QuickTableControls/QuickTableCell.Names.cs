@@ -63,13 +63,6 @@ namespace QuickTableControls
             set { FormattedText = value; }
         }
 
-        /// <summary>The cell's text under the name the instrument details panel's painter reads it by.</summary>
-        public string AdditionalData
-        {
-            get { return Text; }
-            set { Text = value; }
-        }
-
         /// <summary>A check box cell's state: its value (a check box cell holds a bool, which a click inverts).</summary>
         public bool Checked
         {

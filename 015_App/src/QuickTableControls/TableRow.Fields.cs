@@ -172,12 +172,6 @@ namespace QuickTableControls
         /// <summary>Where the row was drawn last.</summary>
         public Rectangle Bounds;
 
-        /// <summary>The row's drawn rectangle under the name the settings form's separator rows read.</summary>
-        public Rectangle DataLineRect
-        {
-            get { return Bounds; }
-        }
-
         public bool Selectable
         {
             get { return _isSelectable; }

@@ -225,11 +225,11 @@ namespace RssManagement {
             }
 
             MailRequest eventArguments = new MailRequest();
-            eventArguments.Recipients = arrayEmails;
+            eventArguments.Addresses = arrayEmails;
             eventArguments.Subject = subjectBox.Text;
             eventArguments.Body = bodyBox.Text;
-            eventArguments.AsFile = asFileCheckBox.Checked;
-            eventArguments.Attachments = MailService.Current().SaveImagesToTemp(new Image[] { pictureBox.Image });
+            eventArguments.AttachImages = asFileCheckBox.Checked;
+            eventArguments.ImagePaths = MailService.Current().SaveImagesToTemp(new Image[] { pictureBox.Image });
             eventArguments.Callback = OnSendCompleted;
             MailService.Current().QueueMessage(eventArguments);
         }

@@ -11,10 +11,5 @@ namespace Scalper
     {
         internal List<BaseTradingTool> linkedTools;
         internal List<BaseTradingTool> renderedOrders;
-
-        protected List<BaseTradingTool> childTools => linkedTools;
-
-        // The order cells moved back with it when a move is declined (renderedOrders).
-        internal List<BaseTradingTool> assignedTools => renderedOrders;
     }
 }

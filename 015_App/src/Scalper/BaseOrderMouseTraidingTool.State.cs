@@ -12,7 +12,6 @@ namespace Scalper
 	internal abstract partial class BaseTradingTool
 	{
 		protected ScalperRenderers.MouseTradingRenderer renderer;
-		internal ScalperRenderers.MouseTradingRenderer TradingRenderer => renderer;
 		// The theme's images of the tools, loaded by LoadImages.
 		protected static Image positionImage;
 		protected static Image orderImage;

@@ -123,8 +123,8 @@ namespace Scalper
 			base.ThemeChanged();
 			// RendererType at its default value gets the blue palette, and any other value gets
 			// the red one.
-			this.OrderBackBrush = new SolidBrush(TradingRenderer.RendererType == default ? Color.FromArgb(30, 81, 134) : Color.FromArgb(113, 42, 42));
-			this.AskBackBrush = new SolidBrush(TradingRenderer.RendererType == default ? Color.FromArgb(49, 135, 223) : Color.FromArgb(190, 70, 70));
+			this.OrderBackBrush = new SolidBrush(renderer.RendererType == default ? Color.FromArgb(30, 81, 134) : Color.FromArgb(113, 42, 42));
+			this.AskBackBrush = new SolidBrush(renderer.RendererType == default ? Color.FromArgb(49, 135, 223) : Color.FromArgb(190, 70, 70));
 		}
 		protected override void DrawIcon(Graphics gr, Brush backBrush, Rectangle iconRect)
 		{
@@ -133,14 +133,14 @@ namespace Scalper
 				new Rectangle(iconRect.X + 1, iconRect.Y + (iconRect.Height - BaseTradingTool.orderImage.Height) / 2, BaseTradingTool.orderImage.Width,
 					BaseTradingTool.orderImage.Height));
 			Rectangle textRectangle = new Rectangle(iconRect.X + 15, iconRect.Y, iconRect.Width - 17, iconRect.Height);
-			gr.DrawString(OrderTypeString, TradingRenderer.TextFont, AskForeBrush, textRectangle, ForeStringFormat);
+			gr.DrawString(OrderTypeString, renderer.TextFont, AskForeBrush, textRectangle, ForeStringFormat);
 		}
 		public override void Draw(Graphics gr, Rectangle cellRect, DrawOptions advParam)
 		{
 			// A further 15 pixels are kept for the cancel button when the tool is in a non-default
 			// state. ProcessButtonXClick uses the same 15-pixel strip at the right edge.
 			int infoWidth = cellRect.Width - IconWidth - (State != default ? 15 : 0);
-			int infoTextWidth = (int)Math.Floor(gr.MeasureString(getInfoText(false), TradingRenderer.TextFont).Width);
+			int infoTextWidth = (int)Math.Floor(gr.MeasureString(getInfoText(false), renderer.TextFont).Width);
 			// The text is abbreviated when the full text is as wide as the space or wider. For
 			// example, a full text of 80 pixels in a 120-pixel cell with a 42-pixel icon leaves 78
 			// pixels, so it is abbreviated.
@@ -178,14 +178,14 @@ namespace Scalper
 					return newTool;
 				// Two different orders at one price are merged into a group, and an order meeting
 				// a position is combined into a split tool.
-				ToolGroup toolInfo = new ToolGroup(this.TradingRenderer);
+				ToolGroup toolInfo = new ToolGroup(this.renderer);
 				toolInfo.AddTool(newTool);
 				toolInfo.AddTool(this);
 				return toolInfo;
 			}
 			if (newTool is PositionTool)
 			{
-				SplitTool orderBundle = new SplitTool(this.TradingRenderer);
+				SplitTool orderBundle = new SplitTool(this.renderer);
 				orderBundle.AddTool(newTool);
 				orderBundle.AddTool(this);
 				return orderBundle;
@@ -201,16 +201,16 @@ namespace Scalper
                 // The marker moves back to the order's confirmed price only after the modification
                 // is accepted. For a stop-limit that is the activation price, rounded to the
                 // instrument's price step.
-                if (this.TradingRenderer.TryRemoveToolAt(newPrice, this))
+                if (this.renderer.TryRemoveToolAt(newPrice, this))
                 {
                     double price = this.Order.GetOrderType() == StopLimitOrderType
                         ? this.Order.GetStopPrice()
                         : ((BaseOrderPosition) this.Order).GetPrice();
                     price = (double)((BaseOrderPosition) this.Order).Instrument.RoundPriceToNearestPointSize(price); // округляем до точности инструмента
-                    this.TradingRenderer.PlaceTool(price, this);
+                    this.renderer.PlaceTool(price, this);
                 }
 
-                ResetAssignedTools(this.assignedTools);
+                ResetAssignedTools(this.renderedOrders);
 			};
 			ChartStyles.UpdateCallback declineMoveHandler = () =>
 			{
@@ -233,18 +233,18 @@ namespace Scalper
 			foreach (BaseTradingTool tool in assignedTools)
 			{
 				// Nested tools are reset first, depth first, before their parent.
-				ResetAssignedTools(tool.assignedTools);
+				ResetAssignedTools(tool.renderedOrders);
 
 				if (tool is PendingOrderTool pendingTool)
 				{
 					double value;
 					// Only pending orders with an id and a recorded starting price are moved back
 					// to their valid price. Their starting price then becomes the valid one.
-					if (!string.IsNullOrEmpty(tool.Id) && pendingTool.TradingRenderer.InitialPrices.TryGetValue(tool.Id, out value))
+					if (!string.IsNullOrEmpty(tool.Id) && pendingTool.renderer.InitialPrices.TryGetValue(tool.Id, out value))
 					{
 						// изменяем начальную цену и конечную цену заявки
-						pendingTool.TradingRenderer.TryRemoveToolAt(value, tool);
-						pendingTool.TradingRenderer.PlaceTool(pendingTool.ValidPrice, tool);
+						pendingTool.renderer.TryRemoveToolAt(value, tool);
+						pendingTool.renderer.PlaceTool(pendingTool.ValidPrice, tool);
 						pendingTool.OriginalPrice = pendingTool.ValidPrice;
 					}
 				}

@@ -19,18 +19,5 @@ namespace Scalper
 		internal double OriginalPrice { get; set; }
 		// Marks a tool made for an SL/TP level that does not exist yet.
 		internal bool IsNew { get; set; }
-
-		// The mouse-trading renderer sets the drag price as DragPrice.
-		internal double DragPrice
-		{
-			get { return pendingPrice; }
-			set { pendingPrice = value; }
-		}
-
-		protected BaseOrderPosition parentPosition
-		{
-			get { return parentOrder; }
-			set { parentOrder = value; }
-		}
 	}
 }

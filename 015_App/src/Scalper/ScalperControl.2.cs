@@ -107,58 +107,58 @@ namespace Scalper
 
             // Order-entry flags are applied only when order entry is shown and the order entry
             // exists. Otherwise these keys are ignored until the next callback.
-            if (this.showOrderEntry && this.orderSettingsPanel != null)
+            if (this.showOrderEntry && this.tradeDetailsUc != null)
             {
-                if (this.orderSettingsPanel != null)
+                if (this.tradeDetailsUc != null)
                 {
                     // Missing keys fall back to true rather than keeping the current value. The
                     // unboxing cast throws if the stored value is not a bool.
-                    this.orderSettingsPanel.IsAdvancedCommentVisible = (bool)PropertyItem.GetValue(properties, "property.OE_ShowBuyMarketSellMarket", true);
+                    this.tradeDetailsUc.IsAdvancedCommentVisible = (bool)PropertyItem.GetValue(properties, "property.OE_ShowBuyMarketSellMarket", true);
                 }
-                if (this.orderSettingsPanel != null)
+                if (this.tradeDetailsUc != null)
                 {
-                    this.orderSettingsPanel.IsLimitButtonVisible = (bool)PropertyItem.GetValue(properties, "property.OE_ShowSellBidBuyASk", true);
+                    this.tradeDetailsUc.IsLimitButtonVisible = (bool)PropertyItem.GetValue(properties, "property.OE_ShowSellBidBuyASk", true);
                 }
-                if (this.orderSettingsPanel != null)
+                if (this.tradeDetailsUc != null)
                 {
-                    this.orderSettingsPanel.IsMarketButtonVisible = (bool)PropertyItem.GetValue(properties, "property.OE_AddBidAddAsk", true);
+                    this.tradeDetailsUc.IsMarketButtonVisible = (bool)PropertyItem.GetValue(properties, "property.OE_AddBidAddAsk", true);
                 }
 
                 // These keys have no "property." prefix, unlike most others. A key that is present
                 // but holds null is ignored.
                 flag2 = PropertyItem.FindProperty(properties, "OE_ClosePos");
-                if (this.orderSettingsPanel != null && flag2 != null && flag2.GetValue() != null)
+                if (this.tradeDetailsUc != null && flag2 != null && flag2.GetValue() != null)
                 {
-                    this.orderSettingsPanel.ClosePosButtonVisible = (bool)flag2.GetValue();
+                    this.tradeDetailsUc.ClosePosButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_ReversePos");
-                if (this.orderSettingsPanel != null && flag2 != null && flag2.GetValue() != null)
+                if (this.tradeDetailsUc != null && flag2 != null && flag2.GetValue() != null)
                 {
-                    this.orderSettingsPanel.ReversePosButtonVisible = (bool)flag2.GetValue();
+                    this.tradeDetailsUc.ReversePosButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_CancelBids");
-                if (this.orderSettingsPanel != null && flag2 != null && flag2.GetValue() != null)
+                if (this.tradeDetailsUc != null && flag2 != null && flag2.GetValue() != null)
                 {
-                    this.orderSettingsPanel.CancelBidsButtonVisible = (bool)flag2.GetValue();
+                    this.tradeDetailsUc.CancelBidsButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_CancelAsks");
-                if (this.orderSettingsPanel != null && flag2 != null && (flag2.GetValue() != null))
+                if (this.tradeDetailsUc != null && flag2 != null && (flag2.GetValue() != null))
                 {
-                    this.orderSettingsPanel.CancelAsksButtonVisible = (bool)flag2.GetValue();
+                    this.tradeDetailsUc.CancelAsksButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_CancelAll");
-                if (this.orderSettingsPanel != null && flag2 != null && (flag2.GetValue() != null))
+                if (this.tradeDetailsUc != null && flag2 != null && (flag2.GetValue() != null))
                 {
-                    this.orderSettingsPanel.CancelAllButtonVisible = (bool)flag2.GetValue();
+                    this.tradeDetailsUc.CancelAllButtonVisible = (bool)flag2.GetValue();
                 }
 
                 // Runs after all the flags are assigned, so the menu refreshes once with the
                 // complete set.
-                this.orderSettingsPanel.UpdateControls();
+                this.tradeDetailsUc.UpdateControls();
             }
 
             flag2 = PropertyItem.FindProperty(properties, "property.scalper.setup.comboCancelPopType");
@@ -297,7 +297,7 @@ namespace Scalper
             // Key suffixes start at 0 here, e.g. "property.WorkingQty0". The bar and overlay
             // indicator keys below start at 1. Only indices below workingQuantities.Length are
             // read.
-            for (int i = 0; i < this.workingQuantities.Length; i++)
+            for (int i = 0; i < this.quantityModels.Length; i++)
             {
                 flag2 = PropertyItem.FindProperty(properties, "property.WorkingQty" + i);
                 if (flag2 != null)
@@ -305,7 +305,7 @@ namespace Scalper
                     var check = flag2.GetValue();
                     if (check is string s)
                     {
-                        this.workingQuantities[i].lotQty = Utils.ParseLongHard((string)s);
+                        this.quantityModels[i].lotQty = Utils.ParseLongHard((string)s);
                     }
                 }
 
@@ -315,7 +315,7 @@ namespace Scalper
                     var check = flag2.GetValue();
                     if (check is string s)
                     {
-                        this.workingQuantities[i].lotQtyPlusStep = Utils.ParseLongHard(s);
+                        this.quantityModels[i].lotQtyPlusStep = Utils.ParseLongHard(s);
                     }
                 }
 
@@ -325,7 +325,7 @@ namespace Scalper
                     var check = flag2.GetValue();
                     if (check is string s)
                     {
-                        this.workingQuantities[i].lotQtyMinusStep = Utils.ParseLongHard(s);
+                        this.quantityModels[i].lotQtyMinusStep = Utils.ParseLongHard(s);
                     }
                 }
             }
@@ -338,10 +338,10 @@ namespace Scalper
                 // alternate 1, alternate 2. A shorter list throws ArgumentOutOfRangeException.
                 if (check1 is List<ScalperTradingModel> smm)
                 {
-                    this.scalpMode_1 = smm[0];
-                    this.scalpMode_2 = smm[1];
-                    this.scalpMode_alt1 = smm[2];
-                    this.scalpMode_alt2 = smm[3];
+                    this.openPositionModel = smm[0];
+                    this.closePositionModel = smm[1];
+                    this.increasePositionModel = smm[2];
+                    this.decreasePositionModel = smm[3];
                 }
             }
 
@@ -351,7 +351,7 @@ namespace Scalper
                 // Convert.ToInt32 accepts int, string or bool values. Only 1 turns ticks mode on,
                 // and any other number turns it off. A null value converts to 0, which also turns
                 // it off.
-                this.quoteMode.ShowQuotes = (Convert.ToInt32(flag2.GetValue()) == 1);
+                this.tickRenderer.ShowQuotes = (Convert.ToInt32(flag2.GetValue()) == 1);
             }
 
             flag2 = PropertyItem.FindProperty(properties, "property.TicksMode.QuoteShift");
@@ -360,7 +360,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int i)
                 {
-                    this.quoteMode.QuoteShift = i;
+                    this.tickRenderer.QuoteShift = i;
                 }
             }
 
@@ -369,13 +369,13 @@ namespace Scalper
             {
                 // The value is parsed from its ToString form, so strings and numbers are both
                 // accepted. A null value throws here.
-                this.ScalperTradingPanel.TreshertMinOrderSize = Utils.ParseLongHard((flag2.GetValue()).ToString());
+                this.timeSalesRenderer.TreshertMinOrderSize = Utils.ParseLongHard((flag2.GetValue()).ToString());
             }
 
             flag2 = PropertyItem.FindProperty(properties, "property.MonitoredSize");
             if (flag2 != null)
             {
-                this.ScalperTradingPanel.TreshertMaxOrderSize = Utils.ParseLongHard((flag2.GetValue()).ToString());
+                this.timeSalesRenderer.TreshertMaxOrderSize = Utils.ParseLongHard((flag2.GetValue()).ToString());
             }
 
             flag2 = PropertyItem.FindProperty(properties, "property.TradeBidColors");
@@ -384,8 +384,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.ScalperTradingPanel.BuyBackColor = c.GetBackground();
-                    this.ScalperTradingPanel.BuyTextColor = c.GetForeground();
+                    this.timeSalesRenderer.BuyBackColor = c.GetBackground();
+                    this.timeSalesRenderer.BuyTextColor = c.GetForeground();
                 }
             }
 
@@ -395,8 +395,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.ScalperTradingPanel.SellBackColor = c.GetBackground();
-                    this.ScalperTradingPanel.SellTextColor = c.GetForeground();
+                    this.timeSalesRenderer.SellBackColor = c.GetBackground();
+                    this.timeSalesRenderer.SellTextColor = c.GetForeground();
                 }
             }
 
@@ -406,8 +406,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.ScalperTradingPanel.SpreadBackColor = c.GetBackground();
-                    this.ScalperTradingPanel.SpreadTextColor = c.GetForeground();
+                    this.timeSalesRenderer.SpreadBackColor = c.GetBackground();
+                    this.timeSalesRenderer.SpreadTextColor = c.GetForeground();
                 }
             }
 
@@ -417,8 +417,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is PenSettings p)
                 {
-                    this.quoteMode.BidColor = p.Color;
-                    this.quoteMode.BidLineWidth = p.Width;
+                    this.tickRenderer.BidColor = p.Color;
+                    this.tickRenderer.BidLineWidth = p.Width;
                 }
             }
 
@@ -428,8 +428,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is PenSettings p)
                 {
-                    this.quoteMode.AskColor = p.Color;
-                    this.quoteMode.AskLineWidth = p.Width;
+                    this.tickRenderer.AskColor = p.Color;
+                    this.tickRenderer.AskLineWidth = p.Width;
                 }
             }
 
@@ -437,9 +437,9 @@ namespace Scalper
             // The font is rebuilt only when the size actually changes, which avoids creating a new
             // Font object on every callback. The size is compared as a whole number, e.g. a stored
             // 9 against a current 9.0f counts as equal and leaves the font in place.
-            if (flag2 != null && flag2.GetValue() is int && (int)flag2.GetValue() != this.marketDepthRenderer.TextFont.Size)
+            if (flag2 != null && flag2.GetValue() is int && (int)flag2.GetValue() != this.scalperRenderer.TextFont.Size)
             {
-                this.marketDepthRenderer.TextFont = new System.Drawing.Font(this.marketDepthRenderer.TextFont.FontFamily, (float)(int)flag2.GetValue());
+                this.scalperRenderer.TextFont = new System.Drawing.Font(this.scalperRenderer.TextFont.FontFamily, (float)(int)flag2.GetValue());
             }
 
             flag2 = PropertyItem.FindProperty(properties, "property.TickHeightPixel");
@@ -449,7 +449,7 @@ namespace Scalper
                 if (check is int i)
                 {
                     // The stored int is written to nbTicksPerOrder on the collapse-spread object.
-                    this.priceScale.RowHeight = i;
+                    this.scaleSettings.RowHeight = i;
                 }
             }
 
@@ -458,7 +458,7 @@ namespace Scalper
             // an int before being cast to the enum.
             if (flag2 != null && (flag2.GetValue() is int || flag2.GetValue() is string))
             {
-                this.marketDepthRenderer.VolumeColoring = (VolumeColoringMode)((int)Convert.ToInt32(flag2.GetValue()));
+                this.scalperRenderer.VolumeColoring = (VolumeColoringMode)((int)Convert.ToInt32(flag2.GetValue()));
             }
 
             flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.CustomMaxVolumeSize");
@@ -467,7 +467,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int i)
                 {
-                    this.marketDepthRenderer.CustomMaxVolumeSize = i;
+                    this.scalperRenderer.CustomMaxVolumeSize = i;
                 }
             }
 
@@ -477,7 +477,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is bool b)
                 {
-                    this.marketDepthRenderer.ShowGridLines = b;
+                    this.scalperRenderer.ShowGridLines = b;
                 }
             }
 
@@ -487,7 +487,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int i)
                 {
-                    this.marketDepthRenderer.SizeUnit = (Positions.LotsMode)i;
+                    this.scalperRenderer.SizeUnit = (Positions.LotsMode)i;
                 }
             }
 
@@ -499,8 +499,8 @@ namespace Scalper
                 // truncated to an int for the digit count.
                 if (check is RoundingSetting v)
                 {
-                    this.marketDepthRenderer.RoundSize = v.IsChecked;
-                    this.marketDepthRenderer.RoundSizeDigits = (int)v.Amount;
+                    this.scalperRenderer.RoundSize = v.IsChecked;
+                    this.scalperRenderer.RoundSizeDigits = (int)v.Amount;
                 }
             }
 
@@ -510,8 +510,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is RoundingSetting v)
                 {
-                    this.marketDepthRenderer.HighlightOrders = v.IsChecked;
-                    this.marketDepthRenderer.HighlightOrdersThreshold = (int)v.Amount;
+                    this.scalperRenderer.HighlightOrders = v.IsChecked;
+                    this.scalperRenderer.HighlightOrdersThreshold = (int)v.Amount;
                 }
             }
 
@@ -521,7 +521,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is bool b)
                 {
-                    this.marketDepthRenderer.PricesInSpread = b;
+                    this.scalperRenderer.PricesInSpread = b;
                 }
             }
 
@@ -531,7 +531,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is bool collapsespread)
                 {
-                    this.priceScale.CompactSpread = collapsespread;
+                    this.scaleSettings.CompactSpread = collapsespread;
                 }
             }
 
@@ -541,7 +541,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is bool b)
                 {
-                    this.marketDepthRenderer.ReverseSizeBar = b;
+                    this.scalperRenderer.ReverseSizeBar = b;
                 }
             }
 
@@ -613,8 +613,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.marketDepthRenderer.AskBackgroundColor = c.GetBackground();
-                    this.marketDepthRenderer.AskTextColor = c.GetForeground();
+                    this.scalperRenderer.AskBackgroundColor = c.GetBackground();
+                    this.scalperRenderer.AskTextColor = c.GetForeground();
                 }
             }
 
@@ -624,8 +624,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.marketDepthRenderer.BidBackgroundColor = c.GetBackground();
-                    this.marketDepthRenderer.BidTextColor = c.GetForeground();
+                    this.scalperRenderer.BidBackgroundColor = c.GetBackground();
+                    this.scalperRenderer.BidTextColor = c.GetForeground();
                 }
             }
 
@@ -635,8 +635,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.marketDepthRenderer.BestAskBackgroundColor = c.GetBackground();
-                    this.marketDepthRenderer.BestAskTextColor = c.GetForeground();
+                    this.scalperRenderer.BestAskBackgroundColor = c.GetBackground();
+                    this.scalperRenderer.BestAskTextColor = c.GetForeground();
                 }
             }
 
@@ -646,8 +646,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.marketDepthRenderer.BestBidBackgroundColor = c.GetBackground();
-                    this.marketDepthRenderer.BestBidTextColor = c.GetForeground();
+                    this.scalperRenderer.BestBidBackgroundColor = c.GetBackground();
+                    this.scalperRenderer.BestBidTextColor = c.GetForeground();
                 }
             }
 
@@ -657,8 +657,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.marketDepthRenderer.SpreadBackgroundColor = c.GetBackground();
-                    this.marketDepthRenderer.SpreadTextColor = c.GetForeground();
+                    this.scalperRenderer.SpreadBackgroundColor = c.GetBackground();
+                    this.scalperRenderer.SpreadTextColor = c.GetForeground();
                 }
             }
 
@@ -668,9 +668,9 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is PenSettings p)
                 {
-                    this.marketDepthRenderer.HoverPenColor = p.Color;
-                    this.marketDepthRenderer.HoverPenWidth = p.Width;
-                    this.marketDepthRenderer.HoverPenStyle = p.Style;
+                    this.scalperRenderer.HoverPenColor = p.Color;
+                    this.scalperRenderer.HoverPenWidth = p.Width;
+                    this.scalperRenderer.HoverPenStyle = p.Style;
                 }
             }
 
@@ -680,7 +680,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int icolor)
                 {
-                    this.marketDepthRenderer.GridColor = System.Drawing.Color.FromArgb((int)icolor);
+                    this.scalperRenderer.GridColor = System.Drawing.Color.FromArgb((int)icolor);
                 }
             }
 
@@ -692,8 +692,8 @@ namespace Scalper
                 {
                     // The background and foreground of this pair are assigned to the FORE and BACK
                     // members respectively.
-                    this.marketDepthRenderer.VolumeAskTextColor = c.GetBackground();
-                    this.marketDepthRenderer.VolumeAskBackgroundColor = c.GetForeground();
+                    this.scalperRenderer.VolumeAskTextColor = c.GetBackground();
+                    this.scalperRenderer.VolumeAskBackgroundColor = c.GetForeground();
                 }
             }
 
@@ -703,8 +703,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.marketDepthRenderer.VolumeBidTextColor = c.GetBackground();
-                    this.marketDepthRenderer.VolumeBidBackgroundColor = c.GetForeground();
+                    this.scalperRenderer.VolumeBidTextColor = c.GetBackground();
+                    this.scalperRenderer.VolumeBidBackgroundColor = c.GetForeground();
                 }
             }
 
@@ -714,8 +714,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.marketDepthRenderer.PlusOrderBackgroundColor = c.GetBackground();
-                    this.marketDepthRenderer.PlusOrderTextColor = c.GetForeground();
+                    this.scalperRenderer.PlusOrderBackgroundColor = c.GetBackground();
+                    this.scalperRenderer.PlusOrderTextColor = c.GetForeground();
                 }
             }
 
@@ -725,8 +725,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.marketDepthRenderer.MinusOrderBackgroundColor = c.GetBackground();
-                    this.marketDepthRenderer.MinusOrderTextColor = c.GetForeground();
+                    this.scalperRenderer.MinusOrderBackgroundColor = c.GetBackground();
+                    this.scalperRenderer.MinusOrderTextColor = c.GetForeground();
                 }
             }
 
@@ -736,7 +736,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int icolor)
                 {
-                    this.marketDepthRenderer.MaxVolumeAskBackgroundColor = Color.FromArgb((int)icolor);
+                    this.scalperRenderer.MaxVolumeAskBackgroundColor = Color.FromArgb((int)icolor);
                 }
             }
 
@@ -746,7 +746,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int icolor)
                 {
-                    this.marketDepthRenderer.MaxVolumeBidBackgroundColor = Color.FromArgb((int)icolor);
+                    this.scalperRenderer.MaxVolumeBidBackgroundColor = Color.FromArgb((int)icolor);
                 }
             }
 
@@ -802,9 +802,9 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is PenSettings p)
                 {
-                    this.marketDepthRenderer.PositionLineVisible = p.Checked;
-                    this.marketDepthRenderer.PositionLinePenWidth = p.Width;
-                    this.marketDepthRenderer.PositionLinePenStyle = p.Style;
+                    this.scalperRenderer.PositionLineVisible = p.Checked;
+                    this.scalperRenderer.PositionLinePenWidth = p.Width;
+                    this.scalperRenderer.PositionLinePenStyle = p.Style;
                 }
             }
 
@@ -814,17 +814,17 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is PenSettings p)
                 {
-                    this.marketDepthRenderer.OrderLineVisible = p.Checked;
-                    this.marketDepthRenderer.OrderLinePenWidth = p.Width;
-                    this.marketDepthRenderer.OrderLinePenStyle = p.Style;
+                    this.scalperRenderer.OrderLineVisible = p.Checked;
+                    this.scalperRenderer.OrderLinePenWidth = p.Width;
+                    this.scalperRenderer.OrderLinePenStyle = p.Style;
                 }
             }
 
             // The linked object receives the same full property list and applies its own keys from
             // it.
-            if (orderSettingsPanel != null)
+            if (tradeDetailsUc != null)
             {
-                orderSettingsPanel.callBack(properties);
+                tradeDetailsUc.callBack(properties);
             }
 
             isChanged = false;

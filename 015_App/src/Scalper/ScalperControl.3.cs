@@ -99,9 +99,9 @@ namespace Scalper
 			canPlaceOrders = true;
 			canModifyOrders = true;
 			canClosePositions = true;
-			stopLossTicks = 10.0;
+			slTicksOffset = 10.0;
 			stopLossStep = 1.0;
-			takeProfitTicks = 10.0;
+			tpTicksOffset = 10.0;
 			takeProfitStep = 1.0;
 			slippageTicks = 10.0;
 			lastClickPrice = -1.0;
@@ -380,14 +380,14 @@ namespace Scalper
 		{
 			try
 			{
-				panelWidth = Width;
-				panelHeight = Height;
+				clientWidth = Width;
+				clientHeight = Height;
 				LayoutControls();
 				// A minimised or collapsed control reports a zero size. The host keeps its last
 				// valid size instead.
-				if (panelWidth > 0 && panelHeight > 0)
+				if (clientWidth > 0 && clientHeight > 0)
 				{
-					panelHost.SetSize(panelWidth, panelHeight);
+					panelHost.SetSize(clientWidth, clientHeight);
 					panelHost.NeedsRedraw = true;
 				}
 				base.OnResize(e);

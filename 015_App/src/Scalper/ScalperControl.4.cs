@@ -87,7 +87,7 @@ namespace Scalper
                 }
             }
 
-            orderSettingsPanel?.UpdateActionAvailability();
+            tradeDetailsUc?.UpdateActionAvailability();
 
             // The position is recorded only at the end, so the branches above compare the new
             // order against the previous refresh.
@@ -95,17 +95,17 @@ namespace Scalper
             {
                 currentPosition = order;
                 positionPrice = currentPosition != null ? ((OrderBase)currentPosition).GetPrice() : 0.0;
-                chartHost.NeedsRedraw = true;
+                panelHost.NeedsRedraw = true;
             }
         }
 
         public void ResetLadder()
         {
             StartCooldown();
-            orderSettingsPanel?.Reinitilize();
+            tradeDetailsUc?.Reinitilize();
         }
 
-        public void PopulateLadder() => orderSettingsPanel?.Populate();
+        public void PopulateLadder() => tradeDetailsUc?.Populate();
 
         /// <summary>
         /// Refresh passes skipped after a reset.
@@ -142,20 +142,20 @@ namespace Scalper
                 orderBuilder.RemoveOrderValidator(OrderSupport.OrderDialogs.ShowOrderDialog);
             }
 
-            if (orderSettingsPanel != null)
+            if (tradeDetailsUc != null)
             {
-                orderSettingsPanel.BeforeSubmitOrder -= OnOrderTypeChanged;
-                orderSettingsPanel.UpdateOrderParams -= RefreshFromOrder;
-                orderSettingsPanel = null;
+                tradeDetailsUc.BeforeSubmitOrder -= OnOrderTypeChanged;
+                tradeDetailsUc.UpdateOrderParams -= RefreshFromOrder;
+                tradeDetailsUc = null;
             }
 
             UnsubscribeQuotes();
             // Unregistered before disposal so the registry no longer holds a disposed host.
-            Core2.ChartPanelHost.Unregister(chartHost);
+            Core2.ChartPanelHost.Unregister(panelHost);
 
-            chartHost?.Dispose();
+            panelHost?.Dispose();
 
-            ((Charting.IInstrumentView)infoOverlay).Dispose();
+            ((Charting.IInstrumentView)infoPresenter).Dispose();
 
             base.Dispose(disposing);
         }
@@ -176,7 +176,7 @@ namespace Scalper
                 orderControlSeparatorHeightOffset = 0;
             }
 
-            int headerHeight = (priceScale != null) ? priceScale.RowHeight : 16;
+            int headerHeight = (scaleSettings != null) ? scaleSettings.RowHeight : 16;
 
             ladderRect.Y = isBookerMode ? headerHeight : 0;
             if (showSidePanel)
@@ -207,7 +207,7 @@ namespace Scalper
 
             profileRect = sidePanelRect;
 
-            infoOverlay.SetRectangles(
+            infoPresenter.SetRectangles(
                 new Rectangle(0, 
                     clientHeight - traderButtonsAreaHeight - infoPanelAreaHeight - 94,
                     300,
@@ -252,7 +252,7 @@ namespace Scalper
 
             // Strips are inset from the top and bottom by this amount, which is why their height
             // subtracts it twice.
-            int indicatorTop = priceScale.RowHeight + orderControlSeparatorHeightOffset + 3;
+            int indicatorTop = scaleSettings.RowHeight + orderControlSeparatorHeightOffset + 3;
             if (showSidePanel)
             {
                 indicatorRect0.X = sidePanelRect.X + priceFieldWidth;
@@ -286,14 +286,14 @@ namespace Scalper
             if (instrument == null)
                 return;
             // Negative delta because scrolling down moves the centre toward lower prices.
-            var cp = priceScale.ShiftCenterPrice(priceScale.GetCenterPrice(), -deltaTicks, topPrice, bottomPrice, ladderRect.Height);
-            var minDelta = priceScale.GetPriceStep(priceScale.GetCenterPrice(), Instruments2.PriceDirection.Up);
+            var cp = scaleSettings.ShiftCenterPrice(scaleSettings.GetCenterPrice(), -deltaTicks, topPrice, bottomPrice, ladderRect.Height);
+            var minDelta = scaleSettings.GetPriceStep(scaleSettings.GetCenterPrice(), Instruments2.PriceDirection.Up);
             // Keeps the centre at least one tick from zero while keeping its sign, so a small
             // scroll cannot leave it at or near zero.
             if (Math.Abs(cp) < minDelta)
                 cp = Math.Sign(cp) * minDelta;
-            priceScale.SetCenterPrice(cp);
-            chartHost.NeedsRedraw = true;
+            scaleSettings.SetCenterPrice(cp);
+            panelHost.NeedsRedraw = true;
         }
 
         /// <summary>
@@ -304,9 +304,9 @@ namespace Scalper
         {
             if (instrument == null)
                 return;
-            var cp = priceScale.ShiftCenterPrice(priceScale.GetCenterPrice(), deltaTicks, topPrice, bottomPrice, ladderRect.Height);
-            priceScale.SetCenterPrice(cp);
-            chartHost.NeedsRedraw = true;
+            var cp = scaleSettings.ShiftCenterPrice(scaleSettings.GetCenterPrice(), deltaTicks, topPrice, bottomPrice, ladderRect.Height);
+            scaleSettings.SetCenterPrice(cp);
+            panelHost.NeedsRedraw = true;
         }
 
         private void SubscribeQuotes() => instrument?.SubscribeListener(this, ChartPane.Quote1, 0, true);
@@ -320,7 +320,7 @@ namespace Scalper
             if (message is com.TalnoNor.Trading.message.Quote1Message)
             {
                 OnQuote1Received((com.TalnoNor.Trading.message.Quote1Message)message);
-                chartHost.NeedsRedraw = true;
+                panelHost.NeedsRedraw = true;
                 return;
             }
 
@@ -342,7 +342,7 @@ namespace Scalper
                     return;
 
                 OnQuote3Received((com.TalnoNor.Trading.message.Quote3Message)message);
-                chartHost.NeedsRedraw = true;
+                panelHost.NeedsRedraw = true;
             }
         }
 
@@ -359,11 +359,11 @@ namespace Scalper
             // during a drag.
             Capture = true;
 
-            if (infoOverlay.HandleClick(true))
+            if (infoPresenter.HandleClick(true))
                 return;
             dragStarted = false;
 
-            mouseDownCenterPrice = priceScale.GetCenterPrice();
+            mouseDownCenterPrice = scaleSettings.GetCenterPrice();
             dragMode = DragMode.None;
 
             var hoverObject = HitTest(e.X, e.Y);
@@ -414,7 +414,7 @@ namespace Scalper
             if (areSelectedAccountVerified && !com.TalnoNor.Trading.util.Utils.IsOneClickTradingEnabled() && IsOrderingEnabled && ShowLots && hoverObject.Price != 0.0)
                 if (hoverObject.Area == ChartMode.ModifyButton || hoverObject.Area == ChartMode.ReverseButton)
                     highlightedPrice = hoverObject.Price;
-            chartHost.NeedsRedraw = true;
+            panelHost.NeedsRedraw = true;
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
@@ -425,21 +425,21 @@ namespace Scalper
             dragMode = DragMode.None;
             highlightedPrice = -1;
 
-            if (draggedOrders.Count > 0)
+            if (m_movementOrders.Count > 0)
             {
-                var modifyToPrice = draggedOrders[0].TargetPrice;
+                var modifyToPrice = m_movementOrders[0].TargetPrice;
                 var rcHover = ClientRectangle.Contains(hoverInfo.X, hoverInfo.Y);
                 // A modify request is sent only when the drop price differs from the press price
                 // and the pointer is still inside the control.
                 if (mouseDownHit.Price != modifyToPrice && rcHover)
                 {
                     var orderToModify = new List<Order>();
-                    for (int i = 0; i < draggedOrders.Count; ++i)
-                        if (!draggedOrders[i].Order.IsSLOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToLeft(((OrderBase)draggedOrders[i].Order).TriggerPrice, ((OrderBase)draggedOrders[i].Order).GetCurrentPrice()))
-                            if (!draggedOrders[i].Order.IsTPOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToRight(((OrderBase)draggedOrders[i].Order).TriggerPrice, ((OrderBase)draggedOrders[i].Order).GetCurrentPrice()))
+                    for (int i = 0; i < m_movementOrders.Count; ++i)
+                        if (!m_movementOrders[i].Order.IsSLOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToLeft(((OrderBase)m_movementOrders[i].Order).TriggerPrice, ((OrderBase)m_movementOrders[i].Order).GetCurrentPrice()))
+                            if (!m_movementOrders[i].Order.IsTPOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToRight(((OrderBase)m_movementOrders[i].Order).TriggerPrice, ((OrderBase)m_movementOrders[i].Order).GetCurrentPrice()))
                             {
-                                orderToModify.Add(draggedOrders[i].Order);
-                                pendingModifications.Add(draggedOrders[i]);
+                                orderToModify.Add(m_movementOrders[i].Order);
+                                modifyingOrders.Add(m_movementOrders[i]);
                             }
                     
                     var sendFrom = isBookerMode  ? com.TalnoNor.Trading.util.PlacedFrom.LADDER_VIEW : com.TalnoNor.Trading.util.PlacedFrom.SCALPER;
@@ -449,8 +449,8 @@ namespace Scalper
                 }
             }
             // The drag list is cleared on every mouse-up, whether or not a modify was sent.
-            draggedOrders.Clear();
-            chartHost.NeedsRedraw = true;
+            m_movementOrders.Clear();
+            panelHost.NeedsRedraw = true;
         }
 
         protected override void OnMouseEnter(EventArgs e)
@@ -465,15 +465,15 @@ namespace Scalper
             overlayPanel.HandleMouseLeave(e);
 
             isMouseOver = false;
-            chartHost.NeedsRedraw = true;
+            panelHost.NeedsRedraw = true;
         }
 
         #endregion
 
         public void RequestRedraw()
         {
-            if (chartHost != null)
-                chartHost.NeedsRedraw = true;
+            if (panelHost != null)
+                panelHost.NeedsRedraw = true;
         }
 
         /// <summary>
@@ -485,7 +485,7 @@ namespace Scalper
             var gr = e.Graphics;
             var gr_hdc = gr.GetHdc();
             var tmp = Core2.ChartHostRegistry.CreateCompatibleDC(gr_hdc);
-            Assets.NativeGdi.SelectObject(tmp, chartHost.BitmapHandle);
+            Assets.NativeGdi.SelectObject(tmp, panelHost.BitmapHandle);
             Core2.ChartHostRegistry.BitBlt(gr_hdc, 0, 0, clientWidth, clientHeight, tmp, 0, 0, Core2.ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
             Core2.ChartHostRegistry.DeleteDC(tmp);
             // The device context must be released before the Graphics object can be used again.
@@ -518,9 +518,9 @@ namespace Scalper
             // Rows that fit in the ladder height; the cached items are reused only when their
             // first price equals the centre price and their count equals this row count, otherwise
             // they are rebuilt.
-            var closest4PriceToCenter = priceScale.GetRowCount(ladderRect.Height);
+            var closest4PriceToCenter = scaleSettings.GetRowCount(ladderRect.Height);
             var needToRecalc = false;
-            if (dataCopy.Count > 0 && dataCopy[0].Price != priceScale.GetCenterPrice())
+            if (dataCopy.Count > 0 && dataCopy[0].Price != scaleSettings.GetCenterPrice())
                 needToRecalc = true;
             else if (dataCopy.Count != closest4PriceToCenter)
                 needToRecalc = true;
@@ -534,26 +534,26 @@ namespace Scalper
                 if (dataCopy.Count < closest4PriceToCenter - 1)
                 {
                     DrawMessage(gr, "Loading data...");
-                    ((Charting.IInstrumentView)infoOverlay).Draw(gr);
+                    ((Charting.IInstrumentView)infoPresenter).Draw(gr);
                     return;
                 }
 
                 quotesChanged = true;
             }
 
-            ordersByPrice = GroupOrdersByPrice(account, instrument, GetOrderPrice, -1, marketDepthRenderer, SelectedProductType);
+            priceLevels = GroupOrdersByPrice(account, instrument, GetOrderPrice, -1, scalperRenderer, SelectedProductType);
 
             // Auto-centering runs only once per request and never while a queued move is still
             // playing out; a zero tick size, centre or top/bottom price would make the tick counts
             // below meaningless.
-            if (priceScale.TickSize != 0 && !centeringInProgress && bottomPrice != 0 && topPrice != 0 && priceScale.GetCenterPrice() != 0 && needsAutocenter)
+            if (scaleSettings.TickSize != 0 && !centeringInProgress && bottomPrice != 0 && topPrice != 0 && scaleSettings.GetCenterPrice() != 0 && needsAutocenter)
             {
-                var linesToBottomLine = (int)instrument.CaclulateTicks(priceScale.GetCenterPrice(), (decimal)bottomPrice - (decimal)priceScale.GetCenterPrice(), true) * Math.Sign(priceScale.GetCenterPrice() - bottomPrice);
-                var linesToTopLine = (int)instrument.CaclulateTicks(topPrice, (decimal)priceScale.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice) - (decimal)topPrice, true) * Math.Sign(topPrice - priceScale.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice));
+                var linesToBottomLine = (int)instrument.CaclulateTicks(scaleSettings.GetCenterPrice(), (decimal)bottomPrice - (decimal)scaleSettings.GetCenterPrice(), true) * Math.Sign(scaleSettings.GetCenterPrice() - bottomPrice);
+                var linesToTopLine = (int)instrument.CaclulateTicks(topPrice, (decimal)scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice) - (decimal)topPrice, true) * Math.Sign(topPrice - scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice));
                 if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
-                    linesToTopLine = (int)instrument.CaclulateTicks(bottomPrice, (decimal)priceScale.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice) - (decimal)bottomPrice, true) * Math.Sign(bottomPrice - priceScale.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice));
+                    linesToTopLine = (int)instrument.CaclulateTicks(bottomPrice, (decimal)scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice) - (decimal)bottomPrice, true) * Math.Sign(bottomPrice - scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice));
                 else if (autocenterType == AutocenterType.Top)
-                    linesToBottomLine = (int)instrument.CaclulateTicks(priceScale.GetCenterPrice(), (decimal)topPrice - (decimal)priceScale.GetCenterPrice(), true) * Math.Sign(priceScale.GetCenterPrice() - topPrice);
+                    linesToBottomLine = (int)instrument.CaclulateTicks(scaleSettings.GetCenterPrice(), (decimal)topPrice - (decimal)scaleSettings.GetCenterPrice(), true) * Math.Sign(scaleSettings.GetCenterPrice() - topPrice);
 
                 var removeTopLines = false;
                 var removeBottomLines = false;
@@ -568,26 +568,26 @@ namespace Scalper
 
                 if ((linesToBottomLine < 3 || removeTopLines))
                 {
-                    var center = priceScale.AlignCenterPrice(ladderRect, (topPrice + bottomPrice) / 2);
+                    var center = scaleSettings.AlignCenterPrice(ladderRect, (topPrice + bottomPrice) / 2);
                     if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
-                        center = priceScale.AlignCenterPrice(ladderRect, bottomPrice);
+                        center = scaleSettings.AlignCenterPrice(ladderRect, bottomPrice);
                     else if (autocenterType == AutocenterType.Top)
-                        center = priceScale.AlignCenterPrice(ladderRect, topPrice);
+                        center = scaleSettings.AlignCenterPrice(ladderRect, topPrice);
 
                     // The centre moves in steps of three ticks, one step per painted frame. If it
                     // is more than 50 such steps away, it jumps in one go instead. For example,
                     // with a tick of 0.25 the step is 0.75, so any distance over 37.5 jumps.
-                    if (Math.Abs((decimal)(center - priceScale.GetCenterPrice()) / (decimal)(priceScale.TickSize * 3)) > 50)
+                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.TickSize * 3)) > 50)
                         centerQueue.Enqueue(center);
                     else
                     {
                         // Walking upward in decimal avoids adding float steps over and over; the
                         // exact target is added last if the steps do not land on it.
-                        decimal centerUP = (decimal)priceScale.GetCenterPrice();
+                        decimal centerUP = (decimal)scaleSettings.GetCenterPrice();
                         while (centerUP < (decimal)center)
                         {
                             centerQueue.Enqueue((double)centerUP);
-                            centerUP += (decimal)(priceScale.TickSize * 3);
+                            centerUP += (decimal)(scaleSettings.TickSize * 3);
                         }
                         if ((double)centerUP != center)
                             centerQueue.Enqueue(center);
@@ -595,24 +595,24 @@ namespace Scalper
                 }
                 else if (linesToTopLine <= 3 || removeBottomLines)
                 {
-                    var center = priceScale.AlignCenterPrice(ladderRect, (topPrice + bottomPrice) / 2);
+                    var center = scaleSettings.AlignCenterPrice(ladderRect, (topPrice + bottomPrice) / 2);
                     if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
-                        center = priceScale.AlignCenterPrice(ladderRect, bottomPrice);
+                        center = scaleSettings.AlignCenterPrice(ladderRect, bottomPrice);
                     else if (autocenterType == AutocenterType.Top)
-                        center = priceScale.AlignCenterPrice(ladderRect, topPrice);
+                        center = scaleSettings.AlignCenterPrice(ladderRect, topPrice);
 
-                    if (Math.Abs((decimal)(center - priceScale.GetCenterPrice()) / (decimal)(priceScale.TickSize * 3)) > 50)
+                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.TickSize * 3)) > 50)
                         centerQueue.Enqueue(center);
                     else
                     {
                         // Walking downward includes the target itself when a step lands on it
                         // exactly, so the trailing enqueue only adds the target when it was
                         // overshot.
-                        decimal centerDown = (decimal)priceScale.GetCenterPrice();
+                        decimal centerDown = (decimal)scaleSettings.GetCenterPrice();
                         while (centerDown >= (decimal)center)
                         {
                             centerQueue.Enqueue((double)centerDown);
-                            centerDown -= (decimal)(priceScale.TickSize * 3);
+                            centerDown -= (decimal)(scaleSettings.TickSize * 3);
                         }
                         if ((double)centerDown != center)
                             centerQueue.Enqueue(center);
@@ -627,13 +627,13 @@ namespace Scalper
             DrawTickGrid(gr); // Grid
 
             if (showSidePanel)
-                Cumulative.Draw(gr, profileRect, dataCopy.ToArray(), maxBidVolume, maxAskVolume, marketDepthRenderer.BuyBrush, marketDepthRenderer.SellBrush, marketDepthRenderer.TextFont, instrument, marketDepthRenderer.MaxVolumeBidBackgroundColor, marketDepthRenderer.MaxVolumeAskBackgroundColor);
+                Cumulative.Draw(gr, profileRect, dataCopy.ToArray(), maxBidVolume, maxAskVolume, scalperRenderer.BuyBrush, scalperRenderer.SellBrush, scalperRenderer.TextFont, instrument, scalperRenderer.MaxVolumeBidBackgroundColor, scalperRenderer.MaxVolumeAskBackgroundColor);
 
             if (showSidePanel)
             {
-                overlays[0].Draw(gr, sidePanelRect, priceScale.RowHeight, ladderRect.Height);
-                overlays[1].Draw(gr, sidePanelRect, priceScale.RowHeight, ladderRect.Height);
-                overlays[2].Draw(gr, sidePanelRect, priceScale.RowHeight, ladderRect.Height);
+                overlayIndicators[0].Draw(gr, sidePanelRect, scaleSettings.RowHeight, ladderRect.Height);
+                overlayIndicators[1].Draw(gr, sidePanelRect, scaleSettings.RowHeight, ladderRect.Height);
+                overlayIndicators[2].Draw(gr, sidePanelRect, scaleSettings.RowHeight, ladderRect.Height);
             }
 
             if (showSidePanel)
@@ -644,33 +644,33 @@ namespace Scalper
             }
 
             if (showSidePanel)
-                quoteMode.DrawTicks(gr, sidePanelRect, recentTrades.ToArray(), ladderRect.Height);
+                tickRenderer.DrawTicks(gr, sidePanelRect, quoteHistory.ToArray(), ladderRect.Height);
 
             List<IPosition> positions = null;
             if (isBookerMode && account != null)
                 positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.GetPositions().GetPositions(instrument, account) ?? new List<IPosition>();
-            marketDepthRenderer.DrawMarketDepth(gr, ladderRect, instrument, account, topPrice, bottomPrice, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, ordersByPrice, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, draggedOrders, headerRect, positions);
+            scalperRenderer.DrawMarketDepth(gr, ladderRect, instrument, account, topPrice, bottomPrice, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, priceLevels, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, m_movementOrders, headerRect, positions);
 
-            ScalperTradingPanel.Draw(gr, sidePanelRect, historyItems.ToArray(), topPrice, bottomPrice, instrument, marketDepthRenderer.TextFont, marketDepthRenderer.BuyBrush, marketDepthRenderer.SellBrush, ladderRect.Height);
+            timeSalesRenderer.Draw(gr, sidePanelRect, tradeHistory.ToArray(), topPrice, bottomPrice, instrument, scalperRenderer.TextFont, scalperRenderer.BuyBrush, scalperRenderer.SellBrush, ladderRect.Height);
 
             overlayPanel.Draw(gr);
 
             var overlayRect = overlayPanel.Bounds;
-            gr.DrawLine(borderPen, overlayRect.X - 1, overlayRect.Y, overlayRect.X - 1, overlayRect.Y + overlayRect.Height);
+            gr.DrawLine(infoGridPen, overlayRect.X - 1, overlayRect.Y, overlayRect.X - 1, overlayRect.Y + overlayRect.Height);
 
             DrawLadderCells(gr);
 
             DrawHoverTooltip(gr);
 
-            ((Charting.IInstrumentView)infoOverlay).Draw(gr);
+            ((Charting.IInstrumentView)infoPresenter).Draw(gr);
 
             // One queued centre is applied per frame and another redraw is requested, so a long
             // move is animated over several frames rather than shown at once.
             if (centerQueue.Count > 0)
             {
                 double dataCenter = centerQueue.Dequeue();
-                priceScale.SetCenterPrice(dataCenter);
-                chartHost.NeedsRedraw = true;
+                scaleSettings.SetCenterPrice(dataCenter);
+                panelHost.NeedsRedraw = true;
             }
             else
                 centeringInProgress = false;
@@ -683,17 +683,17 @@ namespace Scalper
 
         private void DrawTickGrid(Graphics gr)
         {
-            var rowCount = priceScale.GetRowCount(clientHeight);
+            var rowCount = scaleSettings.GetRowCount(clientHeight);
             int y;
             double price;
             // Grid lines are drawn half a row below each row's top.
-            var stepToTickOffset = (int)Math.Round(priceScale.RowHeight / 2d);
+            var stepToTickOffset = (int)Math.Round(scaleSettings.RowHeight / 2d);
             for (int i = 0; i < rowCount; ++i)
             {
-                y = sidePanelRect.Y + ladderRect.Y + i * priceScale.RowHeight;
-                price = (double)instrument.CalculatePrice(priceScale.GetCenterPrice(), -i, true);
+                y = sidePanelRect.Y + ladderRect.Y + i * scaleSettings.RowHeight;
+                price = (double)instrument.CalculatePrice(scaleSettings.GetCenterPrice(), -i, true);
 
-                var ticksize = priceScale.GetPriceStep(price, 0);
+                var ticksize = scaleSettings.GetPriceStep(price, 0);
                 var largeStepInTick = RowHeight * ticksize;
                 var bigStepInTicks = ColumnWidth * ticksize;
 

@@ -70,43 +70,43 @@ namespace Scalper
             // Shares step by 1, while other instruments step by the current instrument's lot size.
             // Note that the type is read from the session's selected instrument and not from
             // currentInstrument.
-            int step = Core2.AppContext.AppSession().GetSelectedInstrument().IsShares() ? 1 : this.tradedInstrument.LotSize;
+            int step = Core2.AppContext.AppSession().GetSelectedInstrument().IsShares() ? 1 : this.instrument.LotSize;
             double bestbid = PriceFormatter.GetMinLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
             double bestask = PriceFormatter.GetMaxLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
             decimal tickSize = PriceFormatter.GetLotStep(this.TradingAccount, this.Instrument, this.SelectedProductType);
 
-            ThemeManager.DrawShadowedText(this.workingQuantities[0].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect1, RenderResources.DefaultFormat, ImageAlignment.Default);
+            ThemeManager.DrawShadowedText(this.quantityModels[0].GetDisplayText(step), this.regularFont, gr, bidPen, countPen, this.quantityRect1, RenderResources.DefaultFormat, ImageAlignment.Default);
             // The caption is drawn inside a 3-pixel inset so it does not touch the border. The
             // inset is undone right after, so the rect stays unchanged for the error bubble and
             // the border.
             quantityRect1.Inflate(-3, 0);
-            ThemeManager.DrawShadowedText(this.quantityCaption1, this.cellFont, gr, askPen, countPen, this.quantityRect1, RenderResources.PriceCellFormat, ImageAlignment.Default);
+            ThemeManager.DrawShadowedText(this.quantity1Text, this.regularFont, gr, askPen, countPen, this.quantityRect1, RenderResources.PriceCellFormat, ImageAlignment.Default);
             quantityRect1.Inflate(3, 0);
 
-            string error = this.ValidateLots(bestbid, bestask, tickSize, this.workingQuantities[0]);
+            string error = this.ValidateLots(bestbid, bestask, tickSize, this.quantityModels[0]);
             if (!string.IsNullOrEmpty(error))
             {
                 this.DrawErrorBubble(error, gr, this.quantityRect1, hitInfo.Area == HitTestArea.Quantity1);
             }
 
-            ThemeManager.DrawShadowedText(this.workingQuantities[1].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect2, RenderResources.DefaultFormat, ImageAlignment.Default);
+            ThemeManager.DrawShadowedText(this.quantityModels[1].GetDisplayText(step), this.regularFont, gr, bidPen, countPen, this.quantityRect2, RenderResources.DefaultFormat, ImageAlignment.Default);
             quantityRect2.Inflate(-3, 0);
-            ThemeManager.DrawShadowedText(this.quantityCaption2, this.cellFont, gr, askPen, countPen, this.quantityRect2, RenderResources.PriceCellFormat, ImageAlignment.Default);
+            ThemeManager.DrawShadowedText(this.quantity2Text, this.regularFont, gr, askPen, countPen, this.quantityRect2, RenderResources.PriceCellFormat, ImageAlignment.Default);
             quantityRect2.Inflate(3, 0);
 
 
-            string error2 = this.ValidateLots(bestbid, bestask, tickSize, this.workingQuantities[1]);
+            string error2 = this.ValidateLots(bestbid, bestask, tickSize, this.quantityModels[1]);
             if (!string.IsNullOrEmpty(error2))
             {
                 this.DrawErrorBubble(error2, gr, this.quantityRect2, hitInfo.Area == HitTestArea.Quantity2);
             }
 
-            ThemeManager.DrawShadowedText(this.workingQuantities[2].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect3, RenderResources.DefaultFormat, ImageAlignment.Default);
+            ThemeManager.DrawShadowedText(this.quantityModels[2].GetDisplayText(step), this.regularFont, gr, bidPen, countPen, this.quantityRect3, RenderResources.DefaultFormat, ImageAlignment.Default);
             quantityRect3.Inflate(-3, 0);
-            ThemeManager.DrawShadowedText(this.quantityCaption3, this.cellFont, gr, askPen, countPen, this.quantityRect3, RenderResources.PriceCellFormat, ImageAlignment.Default);
+            ThemeManager.DrawShadowedText(this.quantity3Text, this.regularFont, gr, askPen, countPen, this.quantityRect3, RenderResources.PriceCellFormat, ImageAlignment.Default);
             quantityRect3.Inflate(3, 0);
 
-            string error3 = this.ValidateLots(bestbid, bestask, tickSize, this.workingQuantities[2]);
+            string error3 = this.ValidateLots(bestbid, bestask, tickSize, this.quantityModels[2]);
             if (!string.IsNullOrEmpty(error3))
             {
                 this.DrawErrorBubble(error3, gr, this.quantityRect3, hitInfo.Area == HitTestArea.Quantity3);
@@ -121,7 +121,7 @@ namespace Scalper
                         gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetAskColorBrush(), this.stopLossRect);
                     }
                     this.stopLossRect.Inflate(-3, 0);
-                    ThemeManager.DrawShadowedText(this.stopLossCaption, this.cellFont, gr, askPen, countPen, this.stopLossRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
+                    ThemeManager.DrawShadowedText(this.stopLossText, this.regularFont, gr, askPen, countPen, this.stopLossRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
                     this.stopLossRect.Inflate(3, 0);
                 }
                 if (showTakeProfit)
@@ -131,7 +131,7 @@ namespace Scalper
                         gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetAskColorBrush(), this.takeProfitRect);
                     }
                     this.takeProfitRect.Inflate(-3, 0);
-                    ThemeManager.DrawShadowedText(this.takeProfitCaption, this.cellFont, gr, askPen, countPen, this.takeProfitRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
+                    ThemeManager.DrawShadowedText(this.takeProfitText, this.regularFont, gr, askPen, countPen, this.takeProfitRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
                     this.takeProfitRect.Inflate(3, 0);
                 }
                 if (showStopLoss)
@@ -139,11 +139,11 @@ namespace Scalper
                     // In Ticks mode the tick offset field is used, and in any other mode the price
                     // offset. Both go through ConvertOffset into the mode's unit before they are
                     // formatted.
-                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.StopLossMode == OffsetModeView.Ticks ? this.stopLossTicks : this.stopLossOffset, this.Instrument, this.StopLossMode), this.Instrument, this.StopLossMode), this.cellFont, gr, bidPen, countPen, this.stopLossRect, RenderResources.DefaultFormat, ImageAlignment.Default);
+                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.StopLossMode == OffsetModeView.Ticks ? this.slTicksOffset : this.slPointsOffset, this.Instrument, this.StopLossMode), this.Instrument, this.StopLossMode), this.regularFont, gr, bidPen, countPen, this.stopLossRect, RenderResources.DefaultFormat, ImageAlignment.Default);
                 }
                 if (showTakeProfit)
                 {
-                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.TakeProfitMode == OffsetModeView.Ticks ? this.takeProfitTicks : this.takeProfitOffset, this.Instrument, this.TakeProfitMode), this.Instrument, this.TakeProfitMode), this.cellFont, gr, bidPen, countPen, this.takeProfitRect, RenderResources.DefaultFormat, ImageAlignment.Default);
+                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.TakeProfitMode == OffsetModeView.Ticks ? this.tpTicksOffset : this.tpPointsOffset, this.Instrument, this.TakeProfitMode), this.Instrument, this.TakeProfitMode), this.regularFont, gr, bidPen, countPen, this.takeProfitRect, RenderResources.DefaultFormat, ImageAlignment.Default);
                 }
             }
 
@@ -157,15 +157,15 @@ namespace Scalper
             this.stopLossRect.Y--;
             this.takeProfitRect.Y--;
 
-            gr.DrawRectangle(this.borderPen, this.quantityRect1);
-            gr.DrawRectangle(this.borderPen, this.quantityRect2);
-            gr.DrawRectangle(this.borderPen, this.quantityRect3);
-            gr.DrawRectangle(this.borderPen, this.infoRect1);
-            gr.DrawRectangle(this.borderPen, this.infoRect2);
-            gr.DrawRectangle(this.borderPen, this.infoRect3);
-            gr.DrawRectangle(this.borderPen, this.infoRect4);
-            gr.DrawRectangle(this.borderPen, this.stopLossRect);
-            gr.DrawRectangle(this.borderPen, this.takeProfitRect);
+            gr.DrawRectangle(this.infoGridPen, this.quantityRect1);
+            gr.DrawRectangle(this.infoGridPen, this.quantityRect2);
+            gr.DrawRectangle(this.infoGridPen, this.quantityRect3);
+            gr.DrawRectangle(this.infoGridPen, this.infoRect1);
+            gr.DrawRectangle(this.infoGridPen, this.infoRect2);
+            gr.DrawRectangle(this.infoGridPen, this.infoRect3);
+            gr.DrawRectangle(this.infoGridPen, this.infoRect4);
+            gr.DrawRectangle(this.infoGridPen, this.stopLossRect);
+            gr.DrawRectangle(this.infoGridPen, this.takeProfitRect);
         }
 
         private void DrawHoverTooltip(Graphics gr)
@@ -331,11 +331,11 @@ namespace Scalper
             List<LadderItem> list = new List<LadderItem>();
             // A zero row height would make the price range meaningless, so an empty ladder is
             // returned.
-            if (this.priceScale.RowHeight == 0.0)
+            if (this.scaleSettings.RowHeight == 0.0)
             {
                 return list;
             }
-            MarketDepth2 depth = DepthProvider.GetMarketDepth(this.tradedInstrument, this.TradingAccount);
+            MarketDepth2 depth = DepthProvider.GetMarketDepth(this.instrument, this.TradingAccount);
             if (depth == null)
             {
                 return list;
@@ -344,9 +344,9 @@ namespace Scalper
             DepthSide askOrderBook = depth.GetAskBook(this.TradingAccount);
             this.bestBid = ScalperControl.GetBidPrice(this.Instrument, this.TradingAccount);
             this.bestAsk = ScalperControl.GetAskPrice(this.Instrument, this.TradingAccount);
-            this.priceScale.SetTopPrice(this.priceScale.AdjustTopPrice(this.priceScale.GetTopPrice(), 0m, this.bestBid, this.bestAsk, this.ladderRect.Height));
-            double topPrice = this.priceScale.GetTopPrice();
-            double bottomPrice = this.priceScale.GetBottomPrice(this.ladderRect.Height, this.bestBid, this.bestAsk);
+            this.scaleSettings.SetTopPrice(this.scaleSettings.AdjustTopPrice(this.scaleSettings.GetTopPrice(), 0m, this.bestBid, this.bestAsk, this.ladderRect.Height));
+            double topPrice = this.scaleSettings.GetTopPrice();
+            double bottomPrice = this.scaleSettings.GetBottomPrice(this.ladderRect.Height, this.bestBid, this.bestAsk);
             double maxSizeBid = 0.0;
             double maxSizeAsk = 0.0;
             double sumBidinRange = 0.0;
@@ -359,7 +359,7 @@ namespace Scalper
             // pushed up one price step so it sits above the bid.
             if (this.bestBid == this.bestAsk)
             {
-                this.bestAsk = (double)this.tradedInstrument.CalculatePrice(this.bestAsk, 1m, true);
+                this.bestAsk = (double)this.instrument.CalculatePrice(this.bestAsk, 1m, true);
             }
             double bidSum = 0.0;
             double askSum = 0.0;
@@ -385,25 +385,25 @@ namespace Scalper
             // In the absolute coloring modes, a configured MaxVolume (given in lots) replaces the
             // observed maximum as the scale for size bars. For example, 50 lots with a lot size of
             // 100 gives a scale of 5000.
-            if (this.marketDepthRenderer.VolumeColoring == VolumeColoringMode.AbsoluteValue || this.marketDepthRenderer.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue)
+            if (this.scalperRenderer.VolumeColoring == VolumeColoringMode.AbsoluteValue || this.scalperRenderer.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue)
             {
-                if (this.marketDepthRenderer.MaxVolume != 0.0)
+                if (this.scalperRenderer.MaxVolume != 0.0)
                 {
-                    maxSize = this.marketDepthRenderer.MaxVolume * (double)this.tradedInstrument.LotSize;
+                    maxSize = this.scalperRenderer.MaxVolume * (double)this.instrument.LotSize;
                 }
             }
             List<LadderItem> result = new List<LadderItem>();
             // Cumulative ratios share one scale for both sides, so bid and ask depth bars stay
             // comparable. If nothing is in range this is 0, and the ratios become NaN or infinity.
             double maxSumInRange = Math.Max(sumBidinRange, sumAskinRange);
-            double bid = this.tradedInstrument.Level1.getBid(this.currentAccount);
-            double ask = this.tradedInstrument.Level1.getAsk(this.currentAccount);
+            double bid = this.instrument.Level1.getBid(this.account);
+            double ask = this.instrument.Level1.getAsk(this.account);
             int index = 0;
             int count = askItems.Count;
             // Cumulative sizes start from the volume that lies between the ladder edge and the
             // first visible level, so totals include unseen nearer levels.
             double cumulativeSize = askStartSize;
-            double price = Math.Max((ask == 0.0) ? (bid + this.priceScale.GetPriceStep(bid, PriceDirection.Up)) : ask, bottomPrice);
+            double price = Math.Max((ask == 0.0) ? (bid + this.scaleSettings.GetPriceStep(bid, PriceDirection.Up)) : ask, bottomPrice);
             // Skips ask entries below the first ladder price so that index points at the first ask
             // the walk can match. The ask list is assumed to be in ascending price order.
             while (index < count && askItems[index] != null && askItems[index].Price < price)
@@ -435,8 +435,8 @@ namespace Scalper
                     cumulativeSize = askItem.CumulativeSize;
                     askItem.CumulativeRatio = askItem.CumulativeSize / maxSumInRange;
                     askItem.IsMaxSize = (askItem.Size >= maxSizeAsk);
-                    askItem.BackColor = Level2Panel.GetVolumeColor(this.marketDepthRenderer.MaxVolumeBidBackgroundColor, this.marketDepthRenderer.MaxVolumeAskBackgroundColor, false, minSizeAsk, ((this.marketDepthRenderer.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeAsk) - minSizeAsk, askItem.Size);
-                    askItem.ForeColor = this.marketDepthRenderer.AskTextColor;
+                    askItem.BackColor = Level2Panel.GetVolumeColor(this.scalperRenderer.MaxVolumeBidBackgroundColor, this.scalperRenderer.MaxVolumeAskBackgroundColor, false, minSizeAsk, ((this.scalperRenderer.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeAsk) - minSizeAsk, askItem.Size);
+                    askItem.ForeColor = this.scalperRenderer.AskTextColor;
                 }
                 else
                 {
@@ -452,17 +452,17 @@ namespace Scalper
                 {
                     result.Add(askItem);
                 }
-                price += this.priceScale.GetPriceStep(price, PriceDirection.Up);
+                price += this.scaleSettings.GetPriceStep(price, PriceDirection.Up);
             }
             // The ask rows were collected from the lowest price to the highest. Reversing them
             // puts the highest price first, so the list reads top to bottom like the screen.
             result.Reverse();
-            if (!this.priceScale.CompactSpread)
+            if (!this.scaleSettings.CompactSpread)
             {
                 int spreadRows = 0;
                 // The spread rows run from one step below the ask down to just above the bid,
                 // capped at the top price. They are flagged as bid-side rows and carry no size.
-                price = Math.Min(this.priceScale.GetTopPrice(), ask - this.priceScale.GetPriceStep(ask, PriceDirection.Down));
+                price = Math.Min(this.scaleSettings.GetTopPrice(), ask - this.scaleSettings.GetPriceStep(ask, PriceDirection.Down));
                 while (!double.IsNaN(price) && (double)(decimal)price > bid)
                 {
                     price = (double)(decimal)price;
@@ -474,7 +474,7 @@ namespace Scalper
                     {
                         break;
                     }
-                    price -= this.priceScale.GetPriceStep(price, PriceDirection.Down);
+                    price -= this.scaleSettings.GetPriceStep(price, PriceDirection.Down);
                 }
             }
             index = 0;
@@ -490,7 +490,7 @@ namespace Scalper
             // Bid rows are walked downward from min(bid, top price) until the price falls below
             // the bottom price. Each iteration rounds through decimal for the same reason as the
             // ask walk.
-            for (; !double.IsNaN(price) && (double)(decimal)price >= bottomPrice; price -= this.priceScale.GetPriceStep(price, PriceDirection.Down))
+            for (; !double.IsNaN(price) && (double)(decimal)price >= bottomPrice; price -= this.scaleSettings.GetPriceStep(price, PriceDirection.Down))
             {
                 price = (double)(decimal)price;
                 LadderItem bidItem = null;
@@ -510,8 +510,8 @@ namespace Scalper
                     bidCumulativeSize = bidItem.CumulativeSize;
                     bidItem.CumulativeRatio = bidItem.CumulativeSize / maxSumInRange;
                     bidItem.IsMaxSize = (bidItem.Size >= maxSizeBid);
-                    bidItem.BackColor = Level2Panel.GetVolumeColor(this.marketDepthRenderer.MaxVolumeBidBackgroundColor, this.marketDepthRenderer.MaxVolumeAskBackgroundColor, true, minSizeBid, ((this.marketDepthRenderer.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeBid) - minSizeBid, bidItem.Size);
-                    bidItem.ForeColor = this.marketDepthRenderer.BidTextColor;
+                    bidItem.BackColor = Level2Panel.GetVolumeColor(this.scalperRenderer.MaxVolumeBidBackgroundColor, this.scalperRenderer.MaxVolumeAskBackgroundColor, true, minSizeBid, ((this.scalperRenderer.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeBid) - minSizeBid, bidItem.Size);
+                    bidItem.ForeColor = this.scalperRenderer.BidTextColor;
                 }
                 else
                 {
@@ -630,7 +630,7 @@ namespace Scalper
                     else
                     {
                         sumInRange += size;
-                        string text = Level2QuoteItem.FormatVolume(size, this.marketDepthRenderer.SizeUnit, this.marketDepthRenderer.RoundSize, this.marketDepthRenderer.RoundSizeDigits, this.tradedInstrument);
+                        string text = Level2QuoteItem.FormatVolume(size, this.scalperRenderer.SizeUnit, this.scalperRenderer.RoundSize, this.scalperRenderer.RoundSizeDigits, this.instrument);
                         list.Add(new LadderItem(price, size, text, 0.0, 0.0, bid));
                     }
                 }
@@ -653,7 +653,7 @@ namespace Scalper
                 }
                 this.DecayHighlights();
                 this.needsRebuild = false;
-                this.chartHost.NeedsRedraw = true;
+                this.panelHost.NeedsRedraw = true;
                 return;
             }
             this.DecayHighlights();
@@ -702,9 +702,9 @@ namespace Scalper
 
             // The first nonzero bid centres the ladder on the mid price when no top price has been
             // set yet.
-            if (this.priceScale.GetTopPrice() == 0.0 && this.bestBid != 0.0)
+            if (this.scaleSettings.GetTopPrice() == 0.0 && this.bestBid != 0.0)
             {
-                this.priceScale.SetTopPrice(this.priceScale.GetCenteredTopPrice(this.ladderRect, (this.bestBid + this.bestAsk) / 2.0));
+                this.scaleSettings.SetTopPrice(this.scaleSettings.GetCenteredTopPrice(this.ladderRect, (this.bestBid + this.bestAsk) / 2.0));
             }
         }
 

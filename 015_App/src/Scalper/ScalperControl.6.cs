@@ -182,7 +182,7 @@ namespace Scalper
 		{
 			base.OnMouseMove(e);
 
-			if (tradedInstrument == null)
+			if (instrument == null)
 				return;
 
 			// Any mouse move stops a running initial movement before the hit test.
@@ -228,8 +228,8 @@ namespace Scalper
 				if (m_movementSource == DragMode.Orders && Math.Abs(m_lastMovementInfo.Y - e.Y) >= 3)
 				{
 					List<PriceLevelInfo> info = GroupOrdersByPrice(
-								currentAccount,
-								tradedInstrument,
+								account,
+								instrument,
 								GetOrderPrice,
 								m_lastMovementInfo.Price, null, SelectedProductType);
 					m_movementSource = DragMode.None;
@@ -266,23 +266,23 @@ namespace Scalper
 					// The pixel offset is rounded to whole pips. For example, with a PipHeight of
 					// 4, a move of 10 pixels down gives round(2.5), which is 2 pips under banker's
 					// rounding.
-					int nrOfPipsFromSignal = (int)System.Math.Round(((double)((double)e.Y - m_lastMovementInfo.Y)) / priceScale.RowHeight);
+					int nrOfPipsFromSignal = (int)System.Math.Round(((double)((double)e.Y - m_lastMovementInfo.Y)) / scaleSettings.RowHeight);
 
-					double newEntryPrice = (double)tradedInstrument.CalculatePrice(m_entryStartDragPrice, nrOfPipsFromSignal, true);
-					double minEntryRate = priceScale.GetPriceStep(m_entryStartDragPrice, nrOfPipsFromSignal > 0 ? PriceDirection.Down : PriceDirection.Up);
+					double newEntryPrice = (double)instrument.CalculatePrice(m_entryStartDragPrice, nrOfPipsFromSignal, true);
+					double minEntryRate = scaleSettings.GetPriceStep(m_entryStartDragPrice, nrOfPipsFromSignal > 0 ? PriceDirection.Down : PriceDirection.Up);
 					// The new entry price is never allowed to fall below the minimum for the drag
 					// direction.
 					if (newEntryPrice < minEntryRate) newEntryPrice = minEntryRate;
 
-					priceScale.SetEntryPrice(newEntryPrice);
+					scaleSettings.SetEntryPrice(newEntryPrice);
 				}
 			}
 
 			UpdateCursor();
 
-			if ((m_positionInfoControl != null) && (!infoOverlay.HitTestArrow(e.X, e.Y)))
+			if ((positionInfoPanel != null) && (!infoPresenter.HitTestArrow(e.X, e.Y)))
 			{
-				PositionInfoControl.PositionInfoTypeEnum typeEnum = m_positionInfoControl.HitTestItem(e);
+				PositionInfoControl.PositionInfoTypeEnum typeEnum = positionInfoPanel.HitTestItem(e);
 
 				if (typeEnum == PositionInfoControl.PositionInfoTypeEnum.None)
 				{
@@ -295,9 +295,9 @@ namespace Scalper
 				}
 			}
 
-			((IInstrumentView)infoOverlay).MouseMove(e.X, e.Y);
+			((IInstrumentView)infoPresenter).MouseMove(e.X, e.Y);
 
-			chartHost.NeedsRepaint = true;
+			panelHost.NeedsRepaint = true;
 		}
 
 		private void UpdateCursor()
@@ -413,11 +413,11 @@ namespace Scalper
 					info.Area == HitTestArea.TPBarLeft)
 				{
 					bool result_succ = true;
-					double interval_price = priceScale.YToPrice(info.Y,
+					double interval_price = scaleSettings.YToPrice(info.Y,
 						ladderRect.Y,
 						ladderRect.Height,
-						m_firstVisibleBar,
-						m_lastVisibleBar);
+						bid,
+						ask);
 
 					// Over the SL or TP bar, the cursor is green when the price is on the allowed
 					// side of the open price, which is below it for side 10000 and above it
@@ -466,11 +466,11 @@ namespace Scalper
 		{
 			try
 			{
-				for (int i = 0; i < ordersByPrice.Count; i++)
+				for (int i = 0; i < priceLevels.Count; i++)
 				{
 					// This is an exact double comparison against the level prices. The empty catch
 					// makes any failure while reading the list count as no level.
-					if (ordersByPrice[i].Price == price)
+					if (priceLevels[i].Price == price)
 						return true;
 				}
 			}
@@ -508,8 +508,8 @@ namespace Scalper
 			else if (ladderRect.Contains(x, y))
 			{
 				int left = ladderRect.X;
-				int middle = ladderRect.Right - marketDepthRenderer.OrderColumnWidth - marketDepthRenderer.InfoColumnWidth;
-				int right = ladderRect.Right - marketDepthRenderer.OrderColumnWidth;
+				int middle = ladderRect.Right - scalperRenderer.OrderColumnWidth - scalperRenderer.InfoColumnWidth;
+				int right = ladderRect.Right - scalperRenderer.OrderColumnWidth;
 
 				// The bounds are strict, so a point exactly on the left, middle or right boundary
 				// is not SL or TP. It falls to Line, or to no area if line orders are off.
@@ -525,7 +525,7 @@ namespace Scalper
 				{
 					info.Area = HitTestArea.Line;
 					// IsLimitPart is true for the left half of the order column.
-					info.IsLimitPart = right + marketDepthRenderer.OrderColumnWidth / 2 >= x;
+					info.IsLimitPart = right + scalperRenderer.OrderColumnWidth / 2 >= x;
 				}
 			}
 			else if (m_buyArea.Contains(x, y))
@@ -554,7 +554,7 @@ namespace Scalper
 			}
 
 			// The price is computed for every point, even one outside the chart area.
-			info.Price = priceScale.YToPrice(y, ladderRect.Y, ladderRect.Height, m_firstVisibleBar, m_lastVisibleBar);
+			info.Price = scaleSettings.YToPrice(y, ladderRect.Y, ladderRect.Height, bid, ask);
 			return info;
 		}
 
@@ -713,11 +713,11 @@ namespace Scalper
 
 		private void HandleBaseOrderChanged(DataCache sender, OrderBase baseOrderPosition)
 		{
-			if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Instrument, tradedInstrument))
+			if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Instrument, instrument))
 			{
 				RemovePendingOrder(baseOrderPosition);
-				chartHost.NeedsRepaint = true;
-				marketDepthRenderer.OrdersChanged = true;
+				panelHost.NeedsRepaint = true;
+				scalperRenderer.OrdersChanged = true;
 			}
 		}
 
@@ -725,9 +725,9 @@ namespace Scalper
 		{
 			// A pending local id is swapped for its server id once the server assigns a real one,
 			// meaning anything that is not empty and not "-1".
-			if (m_pendingOrderIds.Contains(((OrderBase)order).GetId()) && !string.IsNullOrEmpty(order.GetRemoteId()) && order.GetRemoteId() != "-1")
+			if (openedOrderIds.Contains(((OrderBase)order).GetId()) && !string.IsNullOrEmpty(order.GetRemoteId()) && order.GetRemoteId() != "-1")
 			{
-				m_pendingOrderIds.Remove(((OrderBase)order).GetId());
+				openedOrderIds.Remove(((OrderBase)order).GetId());
 				m_placedOrderIds.Add(order.GetRemoteId());
 			}
 

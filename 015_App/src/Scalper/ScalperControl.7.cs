@@ -50,9 +50,9 @@ namespace Scalper
         /// </summary>
         private void HandleOrderRemoved(DataCache sender, IPosition pos)
         {
-            if (m_pendingOrderIds.Contains(((BaseOrderPosition)pos).GetId()))
+            if (openedOrderIds.Contains(((BaseOrderPosition)pos).GetId()))
             {
-                m_pendingOrderIds.Remove(((BaseOrderPosition)pos).GetId());
+                openedOrderIds.Remove(((BaseOrderPosition)pos).GetId());
             }
         }
 
@@ -62,14 +62,14 @@ namespace Scalper
         /// </summary>
         public void ResetPendingOrders()
         {
-            if (draggedOrders.Count > 0)
+            if (m_movementOrders.Count > 0)
             {
-                draggedOrders.Clear();
+                m_movementOrders.Clear();
             }
             // -1.0 is the "no first click" marker that OnMouseClick checks before it builds a
             // two-price order.
             firstClickPrice = -1.0;
-            chartHost.NeedsRepaint = true;
+            panelHost.NeedsRepaint = true;
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace Scalper
             base.OnMouseClick(e);
             // Accounts are filtered against the single TradingAccount, while the orders below are
             // placed on the account field.
-            if (!toolbar.HandleClick(e.X, e.Y))
+            if (!overlayPanel.HandleClick(e.X, e.Y))
             {
                 var hit = HitTest(e.X, e.Y); var clickPrice = hit.Price; List<Account> accounts = new List<Account>();
                 accounts.Add(TradingAccount);
@@ -182,9 +182,9 @@ namespace Scalper
                                 }
                                 if (isStrategyMode)
                                 {
-                                    double slValue = (StopLossMode == OffsetModeView.Ticks) ? stopLossTicks : stopLossOffset;
+                                    double slValue = (StopLossMode == OffsetModeView.Ticks) ? slTicksOffset : slPointsOffset;
                                     OrderSide slType = (StopLossMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
-                                    double tpValue = (TakeProfitMode == OffsetModeView.Ticks) ? takeProfitTicks : takeProfitOffset;
+                                    double tpValue = (TakeProfitMode == OffsetModeView.Ticks) ? tpTicksOffset : tpPointsOffset;
                                     OrderSide tpType = (TakeProfitMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
                                     orderBuilder.SetPlacedFrom(PlacedFrom.TRADINGSYSTEMLIST);
                                     orderBuilder.SetStrategyId(strategyPanel.StrategyId);
@@ -192,7 +192,7 @@ namespace Scalper
                                     // Strategy mode passes the panel's stop-loss and take-profit
                                     // settings. Workspace mode below places the two-price order
                                     // without them.
-                                    PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, stopLossTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimit(), Utils.StopLimitOffset, Utils.tif_Stop, true); 
+                                    PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, slTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimit(), Utils.StopLimitOffset, Utils.tif_Stop, true); 
                                     return;
                                 }
                                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
@@ -212,8 +212,8 @@ namespace Scalper
                                     // The price is recomputed from the pixel Y rather than
                                     // hit.Price. When there is no current position, the click
                                     // places nothing.
-                                    double price = priceScale.YToPrice(hit.Y, ladderRect.Y, ladderRect.Height, bid, ask);
-                                    ModifyPositionAction(position, price, stopLossTrailing, isStrategyMode ? PlacedFrom.TRADINGSYSTEMLIST : PlacedFrom.SCALPER);
+                                    double price = scaleSettings.YToPrice(hit.Y, ladderRect.Y, ladderRect.Height, bid, ask);
+                                    ModifyPositionAction(position, price, slTrailing, isStrategyMode ? PlacedFrom.TRADINGSYSTEMLIST : PlacedFrom.SCALPER);
                                     return;
                                 }
                             }
@@ -267,9 +267,9 @@ namespace Scalper
                                 {
                                     return;
                                 }
-                                double slValue = (StopLossMode == OffsetModeView.Ticks) ? stopLossTicks : stopLossOffset;
+                                double slValue = (StopLossMode == OffsetModeView.Ticks) ? slTicksOffset : slPointsOffset;
                                 OrderSide slType = (StopLossMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
-                                double tpValue = (TakeProfitMode == OffsetModeView.Ticks) ? takeProfitTicks : takeProfitOffset;
+                                double tpValue = (TakeProfitMode == OffsetModeView.Ticks) ? tpTicksOffset : tpPointsOffset;
                                 OrderSide tpType = (TakeProfitMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
                                 if (isStrategyMode)
                                 {
@@ -282,12 +282,12 @@ namespace Scalper
                                     orderBuilder.SetLeverage(Utils.GetLeverage(account, instrument));
                                     // Strategy orders take the duration and expiry from the
                                     // strategy panel, not from the general defaults.
-                                    PlaceOrder(orderBuilder, instrument, account, orderType, price, side, quantity, strategyPanel.Duration, SelectedProductType, stopPrice, IsStopLossEnabled, stopLossTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(strategyPanel.ExpireTime), false, 0.0, 0, true);
+                                    PlaceOrder(orderBuilder, instrument, account, orderType, price, side, quantity, strategyPanel.Duration, SelectedProductType, stopPrice, IsStopLossEnabled, slTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(strategyPanel.ExpireTime), false, 0.0, 0, true);
                                     return;
                                 }
                                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                                 orderBuilder.SetLeverage(Utils.GetLeverage(account, instrument));
-                                PlaceOrder(orderBuilder, instrument, account, orderType, price, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, stopLossTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), false, 0.0, 0, true);
+                                PlaceOrder(orderBuilder, instrument, account, orderType, price, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, slTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), false, 0.0, 0, true);
                                 return;
                             }
                         }
@@ -552,7 +552,7 @@ namespace Scalper
             if (parameter == null || parameter.Message == null || parameter.Message.Contains("error"))
             {
                 modifyingOrders.Clear();
-                chartHost.NeedsRepaint = true;
+                panelHost.NeedsRepaint = true;
             }
         }
 
@@ -562,11 +562,11 @@ namespace Scalper
         /// </summary>
         private double GetOrderPrice(Order o)
         {
-            for (int i = 0; i < draggedOrders.Count; i++)
+            for (int i = 0; i < m_movementOrders.Count; i++)
             {
-                if (draggedOrders[i].Order.GetId() == o.GetId())
+                if (m_movementOrders[i].Order.GetId() == o.GetId())
                 {
-                    return draggedOrders[i].Price;
+                    return m_movementOrders[i].Price;
                 }
             }
             for (int j = 0; j < modifyingOrders.Count; j++)
@@ -612,11 +612,11 @@ namespace Scalper
         {
             get
             {
-                if (activeModelIndex >= 0 && activeModelIndex < workingQuantities.Length)
+                if (activeModelIndex >= 0 && activeModelIndex < quantityModels.Length)
                 {
-                    return workingQuantities[activeModelIndex];
+                    return quantityModels[activeModelIndex];
                 }
-                return workingQuantities[0];
+                return quantityModels[0];
             }
         }
 
@@ -627,7 +627,7 @@ namespace Scalper
         public void SetActivePreset(int index)
         {
             activeModelIndex = index;
-            chartHost.NeedsRepaint = true;
+            panelHost.NeedsRepaint = true;
         }
 
         /// <summary>
@@ -708,7 +708,7 @@ namespace Scalper
                 }
                 // In limited mode the account must support type 10031, otherwise type 10030. The
                 // check uses the default product type, not the one selected in the panel.
-                int securityCode = (scalpMode_1.ScalperTradingModelType == ScalperTradingModelType.Limit) ? 10031 : 10030;
+                int securityCode = (openPositionModel.ScalperTradingModelType == ScalperTradingModelType.Limit) ? 10031 : 10030;
                 return AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account>
             {
                 account

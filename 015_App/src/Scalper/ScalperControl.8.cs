@@ -158,11 +158,11 @@ namespace Scalper
                     break;
 
                 case ScalperLevelOffsetLimitType.Last:
-                    if (tradedInstrument != null && tradedInstrument.LastQuote != null)
+                    if (instrument != null && instrument.LastQuote != null)
                     {
                         // Only reached when LastQuote is present, so the last price comes from a
                         // live level 1.
-                        distance = tradedInstrument.Level1.getLastPrice(account, true);
+                        distance = instrument.Level1.getLastPrice(account, true);
                     }
                     break;
             }
@@ -182,7 +182,7 @@ namespace Scalper
             // missing side or an exception. Callers pass that 0 on as the order price.
             try
             {
-                if (tradedInstrument == null)
+                if (instrument == null)
                 {
                     return 0;
                 }
@@ -193,7 +193,7 @@ namespace Scalper
                 }
                 // Side 10000 prices against bids and any other side against offers.
                 DepthSide executor = (buysell == 10000 ? depth.GetBidBook(TradingAccount) : depth.GetAskBook(TradingAccount));
-                return executor == null ? 0 : executor.GetFillPrice(amount, tradedInstrument);
+                return executor == null ? 0 : executor.GetFillPrice(amount, instrument);
             }
             catch (Exception ex)
             {
@@ -230,12 +230,12 @@ namespace Scalper
                 {
                     placedFrom = 10030;
 
-                    if (tradedInstrument != null)
+                    if (instrument != null)
                     {
                         // Buy prices move down from the base by LimitOffset. Example: LimitOffset
                         // 3 is passed as -3, so the base is moved three steps against the buyer's
                         // side.
-                        price = (double)tradedInstrument.CalculatePrice(ResolveLimitPrice(model), (decimal)(-model.LimitOffset), true);
+                        price = (double)instrument.CalculatePrice(ResolveLimitPrice(model), (decimal)(-model.LimitOffset), true);
                     }
                     else
                     {
@@ -260,9 +260,9 @@ namespace Scalper
                 // they are marked as placed without rules. Every send path in this class uses the
                 // same choice.
                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
-                orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
+                orderBuilder.SetOrderTag(Utils.GetOrderTag(account, instrument));
 
-                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
+                PlaceOrder(orderBuilder, instrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, instrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, instrument), false, 0, 0, true);
             }
         }
 
@@ -290,10 +290,10 @@ namespace Scalper
                 {
                     placedFrom = 10030;
 
-                    if (tradedInstrument != null)
+                    if (instrument != null)
                     {
                         // Sell prices use +LimitOffset, mirroring the buy path's negated offset.
-                        price = (double)tradedInstrument.CalculatePrice(ResolveLimitPrice(model), (decimal)model.LimitOffset, true);
+                        price = (double)instrument.CalculatePrice(ResolveLimitPrice(model), (decimal)model.LimitOffset, true);
                     }
                     else
                     {
@@ -312,9 +312,9 @@ namespace Scalper
                 }
 
                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
-                orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
+                orderBuilder.SetOrderTag(Utils.GetOrderTag(account, instrument));
 
-                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
+                PlaceOrder(orderBuilder, instrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, instrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, instrument), false, 0, 0, true);
             }
         }
 
@@ -356,7 +356,7 @@ namespace Scalper
 
                     // The offset sign depends on the side. Example: for side 10000 with
                     // LimitOffset 2 it is -2, and for the other side it is +2.
-                    price = (double)tradedInstrument.CalculatePrice(ResolveLimitPrice(model), (decimal)(-model.LimitOffset * (bidask == 10000 ? 1 : -1)), true);
+                    price = (double)instrument.CalculatePrice(ResolveLimitPrice(model), (decimal)(-model.LimitOffset * (bidask == 10000 ? 1 : -1)), true);
                 }
                 else if (model.ScalperTradingModelType == ScalperTradingModelType.PutOverVolume)
                 {
@@ -370,8 +370,8 @@ namespace Scalper
                 }
 
                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
-                orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
-                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
+                orderBuilder.SetOrderTag(Utils.GetOrderTag(account, instrument));
+                PlaceOrder(orderBuilder, instrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, instrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, instrument), false, 0, 0, true);
             }
         }
 
@@ -422,7 +422,7 @@ namespace Scalper
                     placedFrom = 10030;
                     // Same sign rule as the close path: negative for side 10000, positive
                     // otherwise.
-                    price = (double)tradedInstrument.CalculatePrice(ResolveLimitPrice(model), (decimal)(model.LimitOffset * (bidask == 10000 ? -1 : 1)), true);
+                    price = (double)instrument.CalculatePrice(ResolveLimitPrice(model), (decimal)(model.LimitOffset * (bidask == 10000 ? -1 : 1)), true);
                 }
                 else if (model.ScalperTradingModelType == ScalperTradingModelType.PutOverVolume)
                 {
@@ -436,9 +436,9 @@ namespace Scalper
                 }
 
                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
-                orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
+                orderBuilder.SetOrderTag(Utils.GetOrderTag(account, instrument));
 
-                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
+                PlaceOrder(orderBuilder, instrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, instrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, instrument), false, 0, 0, true);
             }
         }
 
@@ -447,7 +447,7 @@ namespace Scalper
             // Both the local flag and the persisted level settings are set, so the stopped state
             // is kept in both places.
             scalperStopped = true;
-            scalperLevelSettings.Stopped = true;
+            scalperLevelSettings.scalperStopped = true;
         }
 
         public void ClosePositionAtMarket()
@@ -547,7 +547,7 @@ namespace Scalper
                 List<String> ids = new List<string>();
                 // Collects ids from both the bid and ask order lists at every grouped price level
                 // for this account, instrument and product type.
-                List<PriceLevelInfo> activeOrders = GroupOrdersByPrice(account, tradedInstrument, GetOrderPrice, -1, null, SelectedProductType);
+                List<PriceLevelInfo> activeOrders = GroupOrdersByPrice(account, instrument, GetOrderPrice, -1, null, SelectedProductType);
                 for (int j = 0; j < activeOrders.Count; j++)
                 {
                     for (int asks = 0; asks < activeOrders[j].ViewedBidOrders.Count; asks++)
@@ -685,11 +685,11 @@ namespace Scalper
             }
 
             orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
-            orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
+            orderBuilder.SetOrderTag(Utils.GetOrderTag(account, instrument));
 
             // The order is sent with placedFrom 10030 at scalperLevelPrice, with the default validity of a market order (GetDefaultTif)
             // and no expiration time.
-            PlaceOrder(orderBuilder, tradedInstrument, account, 10030, scalperLevelPrice, 10001, amount, Utils.GetDefaultTif(10030, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, null, false, 0, 0, true);
+            PlaceOrder(orderBuilder, instrument, account, 10030, scalperLevelPrice, 10001, amount, Utils.GetDefaultTif(10030, instrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, null, false, 0, 0, true);
         }
 
     }

@@ -42,11 +42,11 @@ namespace Scalper
 
 			// The placement source is stamped before the lot is adjusted and the order is sent, so
 			// the order carries the scalper or chart origin.
-			lastOrderInstrument.SetPlacedFrom(isFutureScalper ? PlacedFrom.SCALPER : PlacedFrom.CHART_OE);
+			orderBuilder.SetPlacedFrom(isFutureScalper ? PlacedFrom.SCALPER : PlacedFrom.CHART_OE);
 
-			lastOrderInstrument.ModifyEntryOrderLot(Utils.GetProperAmount(account, instrument));
+			orderBuilder.ModifyEntryOrderLot(Utils.GetProperAmount(account, instrument));
 
-			PlaceOrder(lastOrderInstrument, instrument, account, 10030, m_lastVisibleBar, 10000, quantity, Utils.GetDefaultTif(10030, instrument), SelectedProductType
+			PlaceOrder(orderBuilder, instrument, account, 10030, ask, 10000, quantity, Utils.GetDefaultTif(10030, instrument), SelectedProductType
 				, 0d, false, false, 0d, OrderSide.Ticks, default(double?), false, 0d, OrderSide.Ticks, default(DateTime?), false, 0d, 0, true);
 		}
 

@@ -8,6 +8,5 @@ namespace Scalper
 	partial class ScalperControl
 	{
 		private Trading.Orders.OrderBuilder orderBuilder;
-		private Trading.Orders.OrderBuilder lastOrderInstrument => orderBuilder;
 	}
 }

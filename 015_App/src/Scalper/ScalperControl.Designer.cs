@@ -33,24 +33,24 @@ namespace Scalper
                 arrayList1.Add(new PropertyItem("property.weakGrid",
                     new PenSettings(GridColor, BottomPadding, LevelSpacing)
                     {
-                        IsEx = true,
-                        Checked = weakGridEnabled
+                        ShowCheckBox = true,
+                        Checked = weakGridVisible
                     }, 187, list) { PropertyOrder = 0, _fltr__filterForeignValues = { "property.weakGridStep" } });
 
                 var weakGridStep = new PropertyItem("property.weakGridStep", RowHeight, 0, list)
-                { PropertyOrder = 1, Enabled = weakGridEnabled, ConditionalPropObject = weakGridEnabled };
+                { PropertyOrder = 1, Enabled = weakGridVisible, CompareValue = weakGridVisible };
                 weakGridStep.SetMinValue(1);
                 arrayList1.Add(weakGridStep);
 
                 arrayList1.Add(new PropertyItem("property.strongGrid",
                     new PenSettings(TextColor, LeftPadding, TopPadding)
                     {
-                        IsEx = true,
-                        Checked = strongGridEnabled
+                        ShowCheckBox = true,
+                        Checked = strongGridVisible
                     }, 187, list) { PropertyOrder = 2, _fltr__filterForeignValues = { "property.strongGridStep" } });
 
                 var strongGridStep = new PropertyItem("property.strongGridStep", ColumnWidth, 0, list)
-                { PropertyOrder = 3, Enabled = strongGridEnabled, ConditionalPropObject = strongGridEnabled };
+                { PropertyOrder = 3, Enabled = strongGridVisible, CompareValue = strongGridVisible };
                 strongGridStep.SetMinValue(1);
                 arrayList1.Add(strongGridStep);
 
@@ -63,14 +63,14 @@ namespace Scalper
                 comboVis.Add(new ComboItem(Charting.Localization2.Translate("panel.scalper.autocenterType.ask"), (int)ScalperAutocenterType.Ask));
 
                 arrayList1.Add(new PropertyItem("property.AutocenterType", (int)autocenterType, 185, list)
-                { PropertyOrder = 5, DefValue = 0, ArgAsObject = comboVis.ToArray(), Enabled = AutoCenter });
+                { PropertyOrder = 5, DefaultValue = 0, ArgAsObject = comboVis.ToArray(), Enabled = AutoCenter });
 
                 list = "property.Trading";
 
                 arrayList1.Add(new PropertyItem("property.scalper.setup.comboCancelPopType", (int)PrimarySwitcher, 185, list)
                 {
                     PropertyOrder = 0,
-                    DefValue = 0,
+                    DefaultValue = 0,
                     ArgAsObject = new object[] {
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.LIFO"), 0),
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.FIFO"), 1)},
@@ -79,7 +79,7 @@ namespace Scalper
                 arrayList1.Add(new PropertyItem("property.scalper.setup.comboReplacePopType", (int)SecondarySwitcher, 185, list)
                 {
                     PropertyOrder = 1,
-                    DefValue = 0,
+                    DefaultValue = 0,
                     ArgAsObject = new object[] {
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.LIFO"), 0),
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.FIFO"), 1)},
@@ -89,23 +89,23 @@ namespace Scalper
 
                 if (isCompactMode)
                 {
-                    if (orderSettingsPanel != null)
+                    if (tradeDetailsUc != null)
                     {
                         var sepItemName = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.QuickTrading");
 
-                        var p29 = new PropertyItem("property.OE_ShowBuyMarketSellMarket", orderSettingsPanel.IsAdvancedCommentVisible, 4, list);
+                        var p29 = new PropertyItem("property.OE_ShowBuyMarketSellMarket", tradeDetailsUc.IsAdvancedCommentVisible, 4, list);
                         p29.PropertyOrder = 0;
                         p29.ParentGroup = sepItemName;
                         arrayList1.Add(p29);
 
                         if (AdvancedOrderEntry.CanChangeCloseReverseOrder)
                         {
-                            var p300 = new PropertyItem("property.OE_ShowSellBidBuyASk", orderSettingsPanel.IsLimitButtonVisible, 4, list);
+                            var p300 = new PropertyItem("property.OE_ShowSellBidBuyASk", tradeDetailsUc.IsLimitButtonVisible, 4, list);
                             p300.PropertyOrder = 1;
                             p300.ParentGroup = sepItemName;
                             arrayList1.Add(p300);
 
-                            var pyyy = new PropertyItem("property.OE_AddBidAddAsk", orderSettingsPanel.IsMarketButtonVisible, 4, list);
+                            var pyyy = new PropertyItem("property.OE_AddBidAddAsk", tradeDetailsUc.IsMarketButtonVisible, 4, list);
                             pyyy.PropertyOrder = 2;
                             pyyy.ParentGroup = sepItemName;
                             arrayList1.Add(pyyy);
@@ -115,7 +115,7 @@ namespace Scalper
 
                         if (!Localizer.IsHidden("panel.newOrderEntry.closePosButton"))
                         {
-                            var p30 = new PropertyItem("OE_ClosePos", orderSettingsPanel.ClosePosButtonVisible, 4, list);
+                            var p30 = new PropertyItem("OE_ClosePos", tradeDetailsUc.ClosePosButtonVisible, 4, list);
                             p30.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.closePosButton"));
                             p30.PropertyOrder = 0;
                             p30.ParentGroup = sepItemName;
@@ -123,7 +123,7 @@ namespace Scalper
                         }
                         if (!Localizer.IsHidden("panel.newOrderEntry.reversePosButton"))
                         {
-                            var p31 = new PropertyItem("OE_ReversePos", orderSettingsPanel.ReversePosButtonVisible, 4, list);
+                            var p31 = new PropertyItem("OE_ReversePos", tradeDetailsUc.ReversePosButtonVisible, 4, list);
                             p31.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton"));
                             p31.PropertyOrder = 1;
                             p31.ParentGroup = sepItemName;
@@ -131,7 +131,7 @@ namespace Scalper
                         }
                         if (!Localizer.IsHidden("panel.newOrderEntry.cancelBidsButton"))
                         {
-                            var p32 = new PropertyItem("OE_CancelBids", orderSettingsPanel.CancelBidsButtonVisible, 4, list);
+                            var p32 = new PropertyItem("OE_CancelBids", tradeDetailsUc.CancelBidsButtonVisible, 4, list);
                             p32.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton"));
                             p32.PropertyOrder = 2;
                             p32.ParentGroup = sepItemName;
@@ -139,7 +139,7 @@ namespace Scalper
                         }
                         if (!Localizer.IsHidden("panel.newOrderEntry.cancelAsksButton"))
                         {
-                            var p33 = new PropertyItem("OE_CancelAsks", orderSettingsPanel.CancelAsksButtonVisible, 4, list);
+                            var p33 = new PropertyItem("OE_CancelAsks", tradeDetailsUc.CancelAsksButtonVisible, 4, list);
                             p33.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton"));
                             p33.PropertyOrder = 3;
                             p33.ParentGroup = sepItemName;
@@ -147,7 +147,7 @@ namespace Scalper
                         }
                         if (!Localizer.IsHidden("panel.newOrderEntry.cancelAllButton"))
                         {
-                            var p34 = new PropertyItem("OE_CancelAll", orderSettingsPanel.CancelAllButtonVisible, 4, list);
+                            var p34 = new PropertyItem("OE_CancelAll", tradeDetailsUc.CancelAllButtonVisible, 4, list);
                             p34.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton"));
                             p34.PropertyOrder = 4;
                             p34.ParentGroup = sepItemName;
@@ -161,7 +161,7 @@ namespace Scalper
                     arrayList1.Add(new PropertyItem("property.ScalperProductType", (int)productType, 185, Utils.ShowProductType ? list : "property.hidden")
                     {
                         PropertyOrder = 1,
-                        DefValue = 0,
+                        DefaultValue = 0,
                         ArgAsObject = new object[] {
                         new ComboItem(Charting.Localization2.Translate("ScalperProductType.GeneralDefaults"), -1) }
                         .Concat(Core2.AppContext.AppSession().AccountData.DCache.ProductTypes
@@ -211,7 +211,7 @@ namespace Scalper
 
                     var parSL = new PropertyItem("property.SL_VALUE", stopLossValue, 210, contrSLName)
                     {
-                        ConditionalPropObject = new[]{ OffsetModeView.Points, OffsetModeView.Currency,  OffsetModeView.TicksFractionalForForex},
+                        CompareValue = new[]{ OffsetModeView.Points, OffsetModeView.Currency,  OffsetModeView.TicksFractionalForForex},
                         Enabled = offsetMode != OffsetModeView.Percent,
                         PropertyOrder = 9
                     };
@@ -219,7 +219,7 @@ namespace Scalper
                     arrayList1.Add(parSL);
                     var parTP = new PropertyItem("property.TP_VALUE", takeProfitValue, 210, contrTPName)
                     {
-                        ConditionalPropObject = new[]{ OffsetModeView.Points, OffsetModeView.Currency,  OffsetModeView.TicksFractionalForForex},
+                        CompareValue = new[]{ OffsetModeView.Points, OffsetModeView.Currency,  OffsetModeView.TicksFractionalForForex},
                         Enabled = offsetMode != OffsetModeView.Percent,
                         PropertyOrder = 10
                     };
@@ -227,7 +227,7 @@ namespace Scalper
                     arrayList1.Add(parTP);
                     var parSLPercent = new PropertyItem("property.SL_VALUE_PERCENT", stopLossPercent, 1, contrSLName)
                     {
-                        ConditionalPropObject = new[] { OffsetModeView.Percent },
+                        CompareValue = new[] { OffsetModeView.Percent },
                         Enabled = offsetMode == OffsetModeView.Percent,
                         PropertyOrder = 9
                     };
@@ -238,7 +238,7 @@ namespace Scalper
                     arrayList1.Add(parSLPercent);
                     var parTPPercent = new PropertyItem("property.TP_VALUE_PERCENT", takeProfitPercent, 1, contrTPName)
                     {
-                        ConditionalPropObject = new[] { OffsetModeView.Percent },
+                        CompareValue = new[] { OffsetModeView.Percent },
                         Enabled = offsetMode == OffsetModeView.Percent,
                         PropertyOrder = 10
                     };
@@ -263,12 +263,12 @@ namespace Scalper
                     //
                     //working sizes
                     //
-                    for (var i = 0; i < workingQuantities.Length; i++)
+                    for (var i = 0; i < quantityModels.Length; i++)
                     {
 
                         valuegroup = "#" + i.ToString() + "#" + "property.WorkingQty" + (i + 1).ToString();
 
-                        var workingQty = new PropertyItem("property.WorkingQty" + i.ToString(), ((decimal)workingQuantities[i].Quantity).ToString(), 3, list)
+                        var workingQty = new PropertyItem("property.WorkingQty" + i.ToString(), ((decimal)quantityModels[i].Quantity).ToString(), 3, list)
                         {
                             PropertyOrder = 1,
                             ParentGroup = valuegroup,
@@ -277,7 +277,7 @@ namespace Scalper
                         workingQty.SetMinValue(0.01);
                         workingQty.SetDisplayName(Charting.Localization2.Translate("property.WorkingQty"));
                         arrayList1.Add(workingQty);
-                        var increaseQty = new PropertyItem("property.IncreaseQty" + i.ToString(), ((decimal)workingQuantities[i].IncreaseQty).ToString(),
+                        var increaseQty = new PropertyItem("property.IncreaseQty" + i.ToString(), ((decimal)quantityModels[i].IncreaseQty).ToString(),
                             3, list)
                         {
                             PropertyOrder = 2,
@@ -287,7 +287,7 @@ namespace Scalper
                         increaseQty.SetMinValue(0.01);
                         increaseQty.SetDisplayName(Charting.Localization2.Translate("property.IncreaseQty"));
                         arrayList1.Add(increaseQty);
-                        var decreaseQty = new PropertyItem("property.DecreaseQty" + i.ToString(), ((decimal)workingQuantities[i].DecreaseQty).ToString(),
+                        var decreaseQty = new PropertyItem("property.DecreaseQty" + i.ToString(), ((decimal)quantityModels[i].DecreaseQty).ToString(),
                             3, list)
                         {
                             PropertyOrder = 3,
@@ -298,7 +298,7 @@ namespace Scalper
                         decreaseQty.SetDisplayName(Charting.Localization2.Translate("property.DecreaseQty"));
                         arrayList1.Add(decreaseQty);
                     }
-                    var tradingModels = new List<ScalperTradingModel>() { scalpMode_1.Clone(), scalpMode_2.Clone(), scalpMode_alt1.Clone(), scalpMode_alt2.Clone() };
+                    var tradingModels = new List<ScalperTradingModel>() { openPositionModel.Clone(), closePositionModel.Clone(), increasePositionModel.Clone(), decreasePositionModel.Clone() };
                     var pr66 = new PropertyItem("ScalperTradingModel", tradingModels, 191, list)
                     {
                         ArgAsObject = new object[] { Instrument },
@@ -327,7 +327,7 @@ namespace Scalper
                     {
                         PropertyOrder = 1,
                         Enabled = tickRenderer.ShowQuotes,
-                        ConditionalPropObject = (int)TimeSalesMode.Quotes_Trades,
+                        CompareValue = (int)TimeSalesMode.Quotes_Trades,
                         ParentGroup = valuegroup
                     };
                     quoteShift.SetMinValue(1);
@@ -335,7 +335,7 @@ namespace Scalper
 
                     valuegroup = "#1#property.Filters";
 
-                    var minShownSize = new PropertyItem("property.MinShownSize", Convert.ToDecimal(ScalperTradingPanel.MinShownSize).ToString(), 3, list)
+                    var minShownSize = new PropertyItem("property.MinShownSize", Convert.ToDecimal(timeSalesRenderer.MinShownSize).ToString(), 3, list)
                     {
                         PropertyOrder = 1,
                         ParentGroup = valuegroup,
@@ -343,7 +343,7 @@ namespace Scalper
                     };
                     minShownSize.SetMinValue(0.00000001);
                     arrayList1.Add(minShownSize);
-                    var monitoredSize = new PropertyItem("property.MonitoredSize", Convert.ToDecimal(ScalperTradingPanel.MonitoredSize).ToString(), 3, list)
+                    var monitoredSize = new PropertyItem("property.MonitoredSize", Convert.ToDecimal(timeSalesRenderer.MonitoredSize).ToString(), 3, list)
                     {
                         PropertyOrder = 2,
                         ParentGroup = valuegroup,
@@ -352,20 +352,20 @@ namespace Scalper
                     monitoredSize.SetMinValue(0.00000001);
                     arrayList1.Add(monitoredSize);
                     valuegroup = "#2#property.Appearence";
-                    ColorPair p23 = new ColorPair(ScalperTradingPanel.SellBackColor, ScalperTradingPanel.SellTextColor);
+                    ColorPair p23 = new ColorPair(timeSalesRenderer.SellBackColor, timeSalesRenderer.SellTextColor);
                     arrayList1.Add(new PropertyItem("property.TradeAskColors", p23, 183, list)
                     {
                         PropertyOrder = 4,
                         ParentGroup = valuegroup
                     });
                     
-                    p23 = new ColorPair(ScalperTradingPanel.BuyBackColor, ScalperTradingPanel.BuyTextColor);
+                    p23 = new ColorPair(timeSalesRenderer.BuyBackColor, timeSalesRenderer.BuyTextColor);
                     arrayList1.Add(new PropertyItem("property.TradeBidColors", p23, 183, list)
                     {
                         PropertyOrder = 5,
                         ParentGroup = valuegroup
                     });
-                    p23 = new ColorPair(ScalperTradingPanel.SpreadBackColor, ScalperTradingPanel.SpreadTextColor);
+                    p23 = new ColorPair(timeSalesRenderer.SpreadBackColor, timeSalesRenderer.SpreadTextColor);
                     arrayList1.Add(new PropertyItem("property.TradeSpreadColors", p23, 183, list)
                     {
                         PropertyOrder = 6,
@@ -374,7 +374,7 @@ namespace Scalper
 
                     arrayList1.Add(new PropertyItem("property.TickAskStyle", new PenSettings(tickRenderer.AskColor, 0, tickRenderer.AskLineWidth)
                     {
-                        IsEx = false,
+                        ShowCheckBox = false,
                         _convertForeignWhenChild = true
                     }, 187, list)
                     {
@@ -385,7 +385,7 @@ namespace Scalper
 
                     arrayList1.Add(new PropertyItem("property.TickBidStyle", new PenSettings(tickRenderer.BidColor, 0, tickRenderer.BidLineWidth)
                     {
-                        IsEx = false,
+                        ShowCheckBox = false,
                         _convertForeignWhenChild = true
                     }, 187, list)
                     {
@@ -403,7 +403,7 @@ namespace Scalper
 
                 list = "property.Market depth"; valuegroup = "#0#property.LvL 2 view";
 
-                var MDFont = new PropertyItem("panel.scalper.marketDepthChartRender.Font", marketDepthRenderer.TextFont.Size, 0, list);
+                var MDFont = new PropertyItem("panel.scalper.marketDepthChartRender.Font", scalperRenderer.TextFont.Size, 0, list);
                 MDFont.SetMinValue(6);
                 MDFont.SetMaxValue(32);
                 MDFont.SetStep(1);
@@ -411,7 +411,7 @@ namespace Scalper
                 MDFont.PropertyOrder = 0;
                 arrayList1.Add(MDFont);
 
-                var tickHeight = new PropertyItem("property.TickHeightPixel", priceScale.RowHeight, 0, list)
+                var tickHeight = new PropertyItem("property.TickHeightPixel", scaleSettings.RowHeight, 0, list)
                 {
                     PropertyOrder = 2,
                     ParentGroup = valuegroup
@@ -419,7 +419,7 @@ namespace Scalper
                 tickHeight.SetMinValue(1);
                 arrayList1.Add(tickHeight);
 
-                var VolumeColoringModePr = new PropertyItem("property.VolumeColoringMode", (int)marketDepthRenderer.VolumeColoring, 185, list)
+                var VolumeColoringModePr = new PropertyItem("property.VolumeColoringMode", (int)scalperRenderer.VolumeColoring, 185, list)
                 {
                     PropertyOrder = 3,
                     EditorKind = EditorKind.ComboBox,
@@ -435,20 +435,20 @@ namespace Scalper
                 VolumeColoringModePr.ParentGroup = valuegroup;
                 arrayList1.Add(VolumeColoringModePr);
 
-                var customMaxVolumeSize = new PropertyItem("panel.scalper.marketDepthChartRender.CustomMaxVolumeSize", (int)marketDepthRenderer.CustomMaxVolumeSize, 0, list)
+                var customMaxVolumeSize = new PropertyItem("panel.scalper.marketDepthChartRender.CustomMaxVolumeSize", (int)scalperRenderer.CustomMaxVolumeSize, 0, list)
                 {
                     PropertyOrder = 4,
-                    ConditionalPropObject = new int[] { 1, 3 },
-                    Enabled = marketDepthRenderer.VolumeColoring == VolumeColoringMode.RelativeCustomVolume || marketDepthRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume,
+                    CompareValue = new int[] { 1, 3 },
+                    Enabled = scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeCustomVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume,
                     ParentGroup = valuegroup
                 };
                 customMaxVolumeSize.SetMinValue(1);
                 arrayList1.Add(customMaxVolumeSize);
 
-                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowSizeInLots", (int)marketDepthRenderer.SizeUnit, 185, list)
+                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowSizeInLots", (int)scalperRenderer.SizeUnit, 185, list)
                 {
                     PropertyOrder = 5,
-                    DefValue = 0,
+                    DefaultValue = 0,
                     ArgAsObject = new object[] {
                         new ComboItem(Localizer.GetString(
                             "MDLotsMode.General", new string[] { Core2.AppContext.AppSession().GetSettings().IsQuantityInLots?
@@ -459,7 +459,7 @@ namespace Scalper
                     ParentGroup = valuegroup
                 });
 
-                var roundSize = new PropertyItem("panel.scalper.marketDepthChartRender.RoundSizeWithPrecision", new RoundingSetting(marketDepthRenderer.RoundSize, (double)marketDepthRenderer.RoundSizeDigits), 186, list)
+                var roundSize = new PropertyItem("panel.scalper.marketDepthChartRender.RoundSizeWithPrecision", new RoundingSetting(scalperRenderer.RoundSize, (double)scalperRenderer.RoundSizeDigits), 186, list)
                 {
                     PropertyOrder = 6,
                     ParentGroup = valuegroup
@@ -470,7 +470,7 @@ namespace Scalper
                 roundSize.SetStep(1);
                 arrayList1.Add(roundSize);
 
-                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowVerticalGrid", marketDepthRenderer.ShowGridLines, 4, list)
+                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowVerticalGrid", scalperRenderer.ShowGridLines, 4, list)
                 {
                     ParentGroup = valuegroup,
                     PropertyOrder = 7
@@ -478,7 +478,7 @@ namespace Scalper
 
                 if (!isCompactMode)
                 {
-                    var highLightOrders = new PropertyItem("panel.scalper.marketDepthChartRender.HighLightOrders", new RoundingSetting(marketDepthRenderer.HighlightOrders, (double)marketDepthRenderer.HighlightOrdersThreshold), 186, list)
+                    var highLightOrders = new PropertyItem("panel.scalper.marketDepthChartRender.HighLightOrders", new RoundingSetting(scalperRenderer.HighlightOrders, (double)scalperRenderer.HighlightOrdersThreshold), 186, list)
                     {
                         PropertyOrder = 8,
                         ParentGroup = valuegroup
@@ -490,18 +490,18 @@ namespace Scalper
                     arrayList1.Add(highLightOrders);
                 }// end if
 
-                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowPricesInSpread", marketDepthRenderer.PricesInSpread, 4, list)
+                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowPricesInSpread", scalperRenderer.PricesInSpread, 4, list)
                 {
                     PropertyOrder = 9,
                     ParentGroup = valuegroup
                 });
-                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.CollapseSpread", priceScale.CompactSpread, 4, list)
+                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.CollapseSpread", scaleSettings.CompactSpread, 4, list)
                 {
                     PropertyOrder = 9,
                     ParentGroup = valuegroup
                 });
 
-                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ReverseSizeBar", marketDepthRenderer.ReverseSizeBar, 4, list)
+                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ReverseSizeBar", scalperRenderer.ReverseSizeBar, 4, list)
                 {
                     PropertyOrder = 10,
                     ParentGroup = valuegroup
@@ -561,47 +561,47 @@ namespace Scalper
 
                 valuegroup = "#2#property.Lvl 2 view";
 
-                var pxf = new ColorPair(marketDepthRenderer.AskBackgroundColor, marketDepthRenderer.AskTextColor);
+                var pxf = new ColorPair(scalperRenderer.AskBackgroundColor, scalperRenderer.AskTextColor);
                
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.Asks", pxf, 183, list)
                 {
                     PropertyOrder = 1,
-                    ConditionalPropObject = new int[] { 1, 0 },
-                    Enabled = !(marketDepthRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || marketDepthRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
+                    CompareValue = new int[] { 1, 0 },
+                    Enabled = !(scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
                     ParentGroup = valuegroup
                 });
 
-                var p1s = new ColorPair(marketDepthRenderer.BidBackgroundColor, marketDepthRenderer.BidTextColor);
+                var p1s = new ColorPair(scalperRenderer.BidBackgroundColor, scalperRenderer.BidTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.Bids", p1s, 183, list)
                 {
                     PropertyOrder = 2,
-                    ConditionalPropObject = new int[] { 1, 0 },
-                    Enabled = !(marketDepthRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || marketDepthRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
+                    CompareValue = new int[] { 1, 0 },
+                    Enabled = !(scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
                     ParentGroup = valuegroup
                 });
 
-                var p2s = new ColorPair(marketDepthRenderer.SpreadBackgroundColor, marketDepthRenderer.SpreadTextColor);
+                var p2s = new ColorPair(scalperRenderer.SpreadBackgroundColor, scalperRenderer.SpreadTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.Spreads", p2s, 183, list)
                 {
                     PropertyOrder = 5,
                     ParentGroup = valuegroup
                 });
 
-                var p3s = new ColorPair(marketDepthRenderer.BestAskBackgroundColor, marketDepthRenderer.BestAskTextColor);
+                var p3s = new ColorPair(scalperRenderer.BestAskBackgroundColor, scalperRenderer.BestAskTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.BestAsk", p3s, 183, list)
                 {
                     PropertyOrder = 3,
-                    ConditionalPropObject = new int[] { 1, 0 },
-                    Enabled = !(marketDepthRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || marketDepthRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
+                    CompareValue = new int[] { 1, 0 },
+                    Enabled = !(scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
                     ParentGroup = valuegroup
                 });
 
-                var p4s = new ColorPair(marketDepthRenderer.BestBidBackgroundColor, marketDepthRenderer.BestBidTextColor);
+                var p4s = new ColorPair(scalperRenderer.BestBidBackgroundColor, scalperRenderer.BestBidTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.BestBid", p4s, 183, list)
                 {
                     PropertyOrder = 4,
-                    ConditionalPropObject = new int[] { 1, 0 },
-                    Enabled = !(marketDepthRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || marketDepthRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
+                    CompareValue = new int[] { 1, 0 },
+                    Enabled = !(scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
                     ParentGroup = valuegroup
                 });
 
@@ -610,30 +610,30 @@ namespace Scalper
                 valuegroup = "#2#property.Additional";
 
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.Hover",
-                    new PenSettings(marketDepthRenderer.HoverPenColor, marketDepthRenderer.HoverPenStyle, marketDepthRenderer.HoverPenWidth)
+                    new PenSettings(scalperRenderer.HoverPenColor, scalperRenderer.HoverPenStyle, scalperRenderer.HoverPenWidth)
                     {
-                        IsEx = false
+                        ShowCheckBox = false
                     }, 187, list)
                 {
                     PropertyOrder = 10,
                     ParentGroup = valuegroup
                 });
 
-                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.Grid", marketDepthRenderer.GridColor.ToArgb(), 2, list)
+                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.Grid", scalperRenderer.GridColor.ToArgb(), 2, list)
                 {
                     PropertyOrder = 11,
                     ParentGroup = valuegroup
                 });
 
                 valuegroup = "#2#property.Coloring scheme";
-                var p15 = new ColorPair(marketDepthRenderer.VolumeAskBackgroundColor, marketDepthRenderer.VolumeAskTextColor);
+                var p15 = new ColorPair(scalperRenderer.VolumeAskBackgroundColor, scalperRenderer.VolumeAskTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.VolumeAskTextColor", p15, 183, list)
                 {
                     PropertyOrder = 4,
                     ParentGroup = valuegroup
                 });
 
-                var p16 = new ColorPair(marketDepthRenderer.VolumeBidBackgroundColor, marketDepthRenderer.VolumeBidTextColor);
+                var p16 = new ColorPair(scalperRenderer.VolumeBidBackgroundColor, scalperRenderer.VolumeBidTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.VolumeBidTextColor", p16, 183, list)
                 {
                     PropertyOrder = 5,
@@ -642,14 +642,14 @@ namespace Scalper
 
                 if (!isCompactMode)
                 {
-                    var p17 = new ColorPair(marketDepthRenderer.PlusOrderBackgroundColor, marketDepthRenderer.PlusOrderTextColor);
+                    var p17 = new ColorPair(scalperRenderer.PlusOrderBackgroundColor, scalperRenderer.PlusOrderTextColor);
                     arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.PlusOrderTextColor", p17, 183, list)
                     {
                         PropertyOrder = 6,
                         ParentGroup = valuegroup
                     });
 
-                    var p18 = new ColorPair(marketDepthRenderer.MinusOrderBackgroundColor, marketDepthRenderer.MinusOrderTextColor);
+                    var p18 = new ColorPair(scalperRenderer.MinusOrderBackgroundColor, scalperRenderer.MinusOrderTextColor);
                     arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.MinusOrderTextColor", p18, 183, list)
                     {
                         PropertyOrder = 7,
@@ -657,13 +657,13 @@ namespace Scalper
                     });
                 }// end if
 
-                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.MaxVolumeAskBackgroundColor", marketDepthRenderer.MaxVolumeAskBackgroundColor.ToArgb(), 2, list)
+                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.MaxVolumeAskBackgroundColor", scalperRenderer.MaxVolumeAskBackgroundColor.ToArgb(), 2, list)
                 {
                     PropertyOrder = 8,
                     ParentGroup = valuegroup
                 });
 
-                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.MaxVolumeBidBackgroundColor", marketDepthRenderer.MaxVolumeBidBackgroundColor.ToArgb(), 2, list)
+                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.MaxVolumeBidBackgroundColor", scalperRenderer.MaxVolumeBidBackgroundColor.ToArgb(), 2, list)
                 {
                     PropertyOrder = 9,
                     ParentGroup = valuegroup
@@ -671,9 +671,9 @@ namespace Scalper
 
                 valuegroup = "#2#property.Trading";
 
-                if (orderSettingsPanel != null)
+                if (tradeDetailsUc != null)
                 {
-                    ArrayList tradeArr = orderSettingsPanel.Properties;
+                    ArrayList tradeArr = tradeDetailsUc.Properties;
                     foreach (PropertyItem p48 in tradeArr)
                     {
                         if (p48.GetCategoryName() != "property.hidden")
@@ -686,10 +686,10 @@ namespace Scalper
                     arrayList1.AddRange(tradeArr);
                 }
 
-                var pcmc0 = new PropertyItem("property.PositionPenStyle", new PenSettings(marketDepthRenderer.TradingLineColor, marketDepthRenderer.PositionLinePenStyle, marketDepthRenderer.PositionLinePenWidth)
+                var pcmc0 = new PropertyItem("property.PositionPenStyle", new PenSettings(scalperRenderer.TradingLineColor, scalperRenderer.PositionLinePenStyle, scalperRenderer.PositionLinePenWidth)
                 {
-                    IsEx = true,
-                    Checked = marketDepthRenderer.PositionLineVisible,
+                    ShowCheckBox = true,
+                    Checked = scalperRenderer.PositionLineVisible,
                     _convertForeignOnChange = true
                 }, 187, list)
                 {
@@ -698,10 +698,10 @@ namespace Scalper
                 };
                 arrayList1.Add(pcmc0);
 
-                var pcmc1 = new PropertyItem("property.OrderPenStyle", new PenSettings(marketDepthRenderer.TradingLineColor, marketDepthRenderer.OrderLinePenStyle, marketDepthRenderer.OrderLinePenWidth)
+                var pcmc1 = new PropertyItem("property.OrderPenStyle", new PenSettings(scalperRenderer.TradingLineColor, scalperRenderer.OrderLinePenStyle, scalperRenderer.OrderLinePenWidth)
                 {
-                    IsEx = true,
-                    Checked = marketDepthRenderer.OrderLineVisible,
+                    ShowCheckBox = true,
+                    Checked = scalperRenderer.OrderLineVisible,
                     _convertForeignOnChange = true
                 }, 187, list)
                 {
@@ -730,13 +730,13 @@ namespace Scalper
                         {
                             PropertyOrder = 1 + i * 10,
                             Enabled = impulseIndicators[i].Enabled,
-                            ConditionalPropObject = true
+                            CompareValue = true
                         });
                         var barMaxVolume = new PropertyItem("property.BarMaxVolume" + (i + 1).ToString(), impulseIndicators[i].MaxVolumeSize, 1, list)
                         {
                             PropertyOrder = 2 + i * 10,
                             Enabled = impulseIndicators[i].Enabled,
-                            ConditionalPropObject = true
+                            CompareValue = true
                         };
                         barMaxVolume.SetMinValue(1);
                         barMaxVolume.SetStep(1);
@@ -797,11 +797,11 @@ namespace Scalper
                     //
 
                     list = "property.Overlay indicator";
-                    for (int i = 0; i < overlays.Length; i++)
+                    for (int i = 0; i < overlayIndicators.Length; i++)
                     {
                         valuegroup = "#" + i.ToString() + "#" + "property.Overlay " + (i + 1).ToString();
 
-                        var overlayVisible = new PropertyItem("property.OverlayVisible" + (i + 1).ToString(), overlays[i].Visible, 4, list)
+                        var overlayVisible = new PropertyItem("property.OverlayVisible" + (i + 1).ToString(), overlayIndicators[i].Visible, 4, list)
                         {
                             PropertyOrder = i * 10,
                             _fltr__filterForeignValues = { "property.OverlaySymbol" + (i + 1).ToString(), "property.OverlayDataType" + (i + 1).ToString(), "property.OverlayStyle" + (i + 1).ToString() },
@@ -810,18 +810,18 @@ namespace Scalper
                         overlayVisible.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlayVisible"));
                         arrayList1.Add(overlayVisible);
 
-                        var obj = overlays[i].Instrument != null ? overlays[i].Instrument.InstrumentDescription : null;
+                        var obj = overlayIndicators[i].Instrument != null ? overlayIndicators[i].Instrument.InstrumentDescription : null;
                         var overlaySymbol = new PropertyItem("property.OverlaySymbol" + (i + 1).ToString(), obj, 55, list)
                         {
                             PropertyOrder = 1 + i * 10,
                             ParentGroup = valuegroup,
-                            Enabled = overlays[i].Visible,
-                            ConditionalPropObject = true
+                            Enabled = overlayIndicators[i].Visible,
+                            CompareValue = true
                         };
                         overlaySymbol.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlaySymbol"));
                         arrayList1.Add(overlaySymbol);
 
-                        var overlayDataType = new PropertyItem("property.OverlayDataType" + (i + 1).ToString(), overlays[i].PriceSource, 185, list)
+                        var overlayDataType = new PropertyItem("property.OverlayDataType" + (i + 1).ToString(), overlayIndicators[i].PriceSource, 185, list)
                         {
                             PropertyOrder = 2 + i * 10,
                             ArgAsObject = new ComboItem[]{
@@ -829,23 +829,23 @@ namespace Scalper
                                 new ComboItem(Charting.Localization2.Translate("property.Ask"), 1000),
                                 new ComboItem(Charting.Localization2.Translate("property.Last"), 4)}.ToArray(),
                             ParentGroup = valuegroup,
-                            Enabled = overlays[i].Visible,
-                            ConditionalPropObject = true
+                            Enabled = overlayIndicators[i].Visible,
+                            CompareValue = true
                         };
                         overlayDataType.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlayDataType"));
                         arrayList1.Add(overlayDataType);
 
-                        var overlayStyle = new PropertyItem("property.OverlayStyle" + (i + 1).ToString(), new PenSettings(overlays[i].OverlayColor, overlays[i].LineDash, overlays[i].LineWidth)
+                        var overlayStyle = new PropertyItem("property.OverlayStyle" + (i + 1).ToString(), new PenSettings(overlayIndicators[i].OverlayColor, overlayIndicators[i].LineDash, overlayIndicators[i].LineWidth)
                         {
-                            IsEx = false,
+                            ShowCheckBox = false,
                             Checked = true
                         }, 187, list)
                         {
 
                             PropertyOrder = 3 + i * 10,
                             ParentGroup = valuegroup,
-                            Enabled = overlays[i].Visible,
-                            ConditionalPropObject = true
+                            Enabled = overlayIndicators[i].Visible,
+                            CompareValue = true
                         };
                         overlayStyle.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlayStyle"));
                         arrayList1.Add(overlayStyle);
@@ -854,9 +854,9 @@ namespace Scalper
 
                     valuegroup = "#5#property.Overlays";
 
-                    if (overlays.Length > 0)
+                    if (overlayIndicators.Length > 0)
                     {
-                        var overlayShift = new PropertyItem("property.OverlayShift", overlays[0].Shift, 0, list)
+                        var overlayShift = new PropertyItem("property.OverlayShift", overlayIndicators[0].Shift, 0, list)
                         {
                             PropertyOrder = 44,
                             ParentGroup = valuegroup
@@ -865,14 +865,14 @@ namespace Scalper
                         overlayShift.SetMaxValue(10);
                         overlayShift.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlayShift"));
                         arrayList1.Add(overlayShift);
-                        var priceMarkerVisible = new PropertyItem("property.PriceMarkerVisible", overlays[0].PriceMarkerVisible, 4, list)
+                        var priceMarkerVisible = new PropertyItem("property.PriceMarkerVisible", overlayIndicators[0].PriceMarkerVisible, 4, list)
                         {
                             PropertyOrder = 45,
                             ParentGroup = valuegroup
                         };
                         priceMarkerVisible.SetDisplayName(Charting.Localization2.Translate("property.PriceMarkerVisible"));
                         arrayList1.Add(priceMarkerVisible);
-                        var rightMarginPercent = new PropertyItem("property.RightMarginPercent", overlays[0].RightMarginPercent, 0, list)
+                        var rightMarginPercent = new PropertyItem("property.RightMarginPercent", overlayIndicators[0].RightMarginPercent, 0, list)
                         {
                             PropertyOrder = 46,
                             ParentGroup = valuegroup
@@ -884,19 +884,19 @@ namespace Scalper
                     }
                 }// end !isCompactMode
 
-                if (tradedInstrument != null)
+                if (instrument != null)
                 {
-                    arrayList1.Add(new PropertyItem("symbol", tradedInstrument.InstrumentDescription.Serialize(),
+                    arrayList1.Add(new PropertyItem("symbol", instrument.InstrumentDescription.Serialize(),
                         3, "property.hidden"));
                 }
-                if (tradedInstrument != null)
+                if (instrument != null)
                 {
                     arrayList1.Add(new PropertyItem("MARKET_DEPTH_CHART_WIDTH", marketDepthChartWidth,
                         0, "property.hidden"));
                 }
-                if (currentAccount != null)
+                if (account != null)
                 {
-                    var accoutpr = new PropertyItem("account", currentAccount.AccountLogin,
+                    var accoutpr = new PropertyItem("account", account.AccountLogin,
                         3, "property.hidden");
                     arrayList1.Add(accoutpr);
                 }

@@ -70,6 +70,5 @@ namespace Scalper
 		// The collapsible instrument info box over the ladder (created by the constructor piece); the layout
 		// and paint pieces reach it as infoOverlay.
 		private Charting.InfoPresenter infoPresenter;
-		private Charting.InfoPresenter infoOverlay => infoPresenter;
 	}
 }

@@ -22,7 +22,6 @@ namespace Scalper
 		// The trader buttons strip laid out at the ladder's foot (buttonsRect); the click handler asks it first
 		// as the toolbar.
 		private readonly ScalperOverlayPanel overlayPanel = new ScalperOverlayPanel();
-		private ScalperOverlayPanel toolbar => overlayPanel;
 		private StrategyOrderPanel strategyPanel;
 
 		// What belongs to the traded instrument and is dropped when it changes: the prices marked on the ladder,
@@ -38,16 +37,12 @@ namespace Scalper
 		// The entry order types whose position the ladder lets the user protect with a stop-loss or take-profit
 		// (limit 10030, market 10031, stop-limit 10033 and 10077: the types the ladder itself places).
 		private readonly HashSet<int> allowedOrderTypes = new HashSet<int> { 10030, 10031, 10033, 10077 };
-		private List<Quote3Record> historyItems => tradeHistory;
 
 		// The instrument switch asks the ladder to be rebuilt (priceLadder.NeedsRebuild = needsRebuild, which the
 		// quote piece (.5) acts on); StopScalper sets the stopped state in the level settings (= scalperStopped).
 		private ScalperControl priceLadder => this;
 		private ScalperControl scalperLevelSettings => this;
 		private bool NeedsRebuild { get { return needsRebuild; } set { needsRebuild = value; } }
-		private bool Stopped { get { return scalperStopped; } set { scalperStopped = value; } }
-		private double m_firstVisibleBar => bid;
-		private double m_lastVisibleBar => ask;
 		// The position whose SL/TP line is moved in the advanced mode: none in this layout (the cursor check
 		// that reads it is skipped while it is null).
 		private OrderTypes.PositionBase m_advancedMovementInfo;

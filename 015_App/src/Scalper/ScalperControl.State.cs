@@ -14,10 +14,6 @@ namespace Scalper
 		// What the ladder trades
 		private TradeInstrument instrument;
 		private com.TalnoNor.Trading.cache.Account account;
-		// The pieces read the traded instrument and account under these names too (Instrument and
-		// TradingAccount set them).
-		private TradeInstrument tradedInstrument => instrument;
-		private com.TalnoNor.Trading.cache.Account currentAccount => account;
 		private OrderTypes.Position2 currentPosition;
 		private com.TalnoNor.Trading.controls.element.Scalper.ScalperProductType productType;
 
@@ -68,12 +64,6 @@ namespace Scalper
 		private com.TalnoNor.Trading.util.OffsetModeView offsetMode;
 		private com.TalnoNor.Trading.util.OffsetModeView slOffsetMode;
 		private com.TalnoNor.Trading.util.OffsetModeView tpOffsetMode;
-		// The four trading models the constructor makes (open, close, increase, decrease a position), in that
-		// order under the names of the settings pieces: Properties lists them, callBack takes them back.
-		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_1 { get => openPositionModel; set => openPositionModel = value; }
-		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_2 { get => closePositionModel; set => closePositionModel = value; }
-		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_alt1 { get => increasePositionModel; set => increasePositionModel = value; }
-		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_alt2 { get => decreasePositionModel; set => decreasePositionModel = value; }
 		private com.TalnoNor.Trading.util.ScalperTradingModel buyTradingModel;
 		private com.TalnoNor.Trading.util.ScalperTradingModel sellTradingModel;
 		private com.TalnoNor.Trading.util.ScalperTradingModel closeTradingModel;
@@ -86,8 +76,6 @@ namespace Scalper
 		// The quantity presets (the constructor makes three); the order pieces call them models, the
 		// preset cells quantities.
 		private ScalperModel[] quantityModels;
-		// The same presets as the settings list stores them (working quantity and its steps).
-		private ScalperModel[] workingQuantities => quantityModels;
 		private int activeModelIndex;
 		private int selectedQuantityIndex;
 		private int cooldownTicks;
@@ -111,8 +99,6 @@ namespace Scalper
 		private bool showPositionLine;
 		private bool showLots;
 		private bool showOrderEntry;
-		// The ladder piece (.4) refreshes, resets and fills it, and unwires its order events, as orderSettingsPanel.
-		private OrderEntry.NewStyleOrderEntryPanel2 orderSettingsPanel { get => tradeDetailsUc; set => tradeDetailsUc = value; }
 		private bool showVolumes;
 		private bool showImpulse;
 		private bool showBuyLines;
@@ -178,9 +164,6 @@ namespace Scalper
 		private int clientWidth;
 		private int clientHeight;
 		private int ladderWidth;
-		// The size OnResize takes (panelWidth, panelHeight) is the client size the layout and the paint read.
-		private int panelWidth { get => clientWidth; set => clientWidth = value; }
-		private int panelHeight { get => clientHeight; set => clientHeight = value; }
 		private int marketDepthChartWidth;
 		private int rowHeight;
 		private int columnWidth;
@@ -229,23 +212,12 @@ namespace Scalper
 		// Parts
 		// The ladder's price scale, shared with the renderers; the layout and painting pieces call it priceScale.
 		private ScalperScale.PriceScale scaleSettings;
-		private ScalperScale.PriceScale priceScale => scaleSettings;
 		private int centerLevel;
-		private ScalperRenderer marketDepthRenderer => scalperRenderer;
 		// The panel's "show cumulative" menu item reads and toggles the cumulative-volume bars as Cumulative.Enabled.
 		public VolumeBarPainter Cumulative => volumeBarPainter;
-		private TickRenderer quoteMode => tickRenderer;
-		private TimeSalesRenderer ScalperTradingPanel => timeSalesRenderer;
-		// The settings pieces name the indicator arrays the constructor creates so.
-		private ScalperOverlayIndicator[] overlays => overlayIndicators;
-		private System.Collections.Generic.List<QuoteSnapshot> recentTrades => quoteHistory;
 		// The orders of the instrument grouped by price: the constructor piece (.3) creates the list, the paint piece (.4)
 		// refills it as ordersByPrice, the mouse piece (.6) looks a price up in it as m_priceLevels.
 		private List<PriceLevelInfo> priceLevels;
-		private List<PriceLevelInfo> ordersByPrice { get => priceLevels; set => priceLevels = value; }
-		// The paint host the constructor piece creates (panelHost); the layout and paint pieces read it as
-		// chartHost and renderState, the mouse piece as m_repaintState, the ladder builder (.5) as ladderView.
-		private Core2.ChartPanelHost chartHost => panelHost;
 
 		// Colours, brushes, pens, fonts
 		private Color bidColor;
@@ -279,10 +251,8 @@ namespace Scalper
 		private Brush bubbleBackBrush;
 		private Brush bubbleTitleBrush;
 		private Brush bubbleTextBrush;
-		private Pen borderPen => infoGridPen;
 		private Pen majorGridPen;
 		private Pen minorGridPen;
-		private Font cellFont => regularFont;
 		private static Font hintFont;
 		private Font regularFont;
 		private Font boldFont;
@@ -309,18 +279,6 @@ namespace Scalper
 		private Cursor m_movementLineCursor;
 		private Cursor m_movementSplitCursor;
 		private Cursor m_movingLimitOrderCursor;
-		private double stopLossOffset => slPointsOffset;
-		private double takeProfitOffset => tpPointsOffset;
-		private double stopLossTicks { get => slTicksOffset; set => slTicksOffset = value; }
-		private double takeProfitTicks { get => tpTicksOffset; set => tpTicksOffset = value; }
-		private bool stopLossTrailing => slTrailing;
-		private bool weakGridEnabled => weakGridVisible;
-		private bool strongGridEnabled => strongGridVisible;
-		private string quantityCaption1 => quantity1Text;
-		private string quantityCaption2 => quantity2Text;
-		private string quantityCaption3 => quantity3Text;
-		private string stopLossCaption => stopLossText;
-		private string takeProfitCaption => takeProfitText;
 
 		// Texts
 		private string acc;
@@ -359,16 +317,9 @@ namespace Scalper
 		// mouse-up and price pieces read them as draggedOrders), those whose move request is pending, the
 		// ladder rows built from the book.
 		private List<DraggingOrder> m_movementOrders = new List<DraggingOrder>();
-		private List<DraggingOrder> draggedOrders => m_movementOrders;
 		private List<DraggingOrder> modifyingOrders = new List<DraggingOrder>();
-		// The mouse-up piece (.4) adds each dropped order whose move it sends as pendingModifications; RemovePendingOrder
-		// (.7) takes it out of modifyingOrders when the answer comes: one list.
-		private List<DraggingOrder> pendingModifications => modifyingOrders;
 		private List<LadderItem> ladderItems;
 		private HashSet<string> openedOrderIds = new HashSet<string>();
-		// The mouse piece (.6) names the position strip and the data-source box so.
-		private PositionInfo.PositionInfoPanel m_positionInfoControl => positionInfoPanel;
-		private HashSet<string> m_pendingOrderIds => openedOrderIds;
 		private HashSet<string> m_placedOrderIds = new HashSet<string>();
 	}
 }

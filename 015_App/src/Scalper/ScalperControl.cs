@@ -108,13 +108,13 @@ namespace Scalper
 		{
 			get
 			{
-				return priceScale.CenterOnPrice;
+				return scaleSettings.CenterOnPrice;
 			}
 			set
 			{
-				if (priceScale.CenterOnPrice != value)
+				if (scaleSettings.CenterOnPrice != value)
 				{
-					priceScale.CenterOnPrice = value;
+					scaleSettings.CenterOnPrice = value;
 					// Set before UpdatePrices so the next layout pass recentres the ladder.
 					needsRecenter = true;
 					UpdatePrices(instrument);
@@ -270,7 +270,7 @@ namespace Scalper
 				}
 				Cumulative.SetInstrument(instrument);
 				priceLadder.NeedsRebuild = true;
-				chartHost.NeedsRedraw = true;
+				panelHost.NeedsRedraw = true;
 			}
 		}
 		/// <summary>
@@ -281,16 +281,16 @@ namespace Scalper
 		{
 			if (ins == null)
 			{
-				priceScale.SetReferencePrice(0);
-				priceScale.PointSize = 0;
+				scaleSettings.SetReferencePrice(0);
+				scaleSettings.PointSize = 0;
 				ask = (bid = 0);
 				return;
 			}
-			priceScale.SetInstrument(ins);
-			priceScale.PointSize = ins.PointSize;
+			scaleSettings.SetInstrument(ins);
+			scaleSettings.PointSize = ins.PointSize;
 			if (ins.LastQuote == null)
 			{
-				priceScale.SetReferencePrice(0);
+				scaleSettings.SetReferencePrice(0);
 				ask = (bid = 0);
 				return;
 			}
@@ -300,18 +300,18 @@ namespace Scalper
 			double val2 = instrument.Level1.getAsk(TradingAccount);
 			if (double.IsNaN(val) || double.IsNaN(val2))
 			{
-				priceScale.SetReferencePrice(0);
+				scaleSettings.SetReferencePrice(0);
 				ask = (bid = 0);
 				return;
 			}
 			val = (double)instrument.RoundPriceToNearestPointSize(val);
 			val2 = (double)instrument.RoundPriceToNearestPointSize(val2);
-			priceScale.SetReferencePrice(val);
+			scaleSettings.SetReferencePrice(val);
 			bid = val;
 			ask = val2;
 			// Centres on the rounded mid price; with bid 100.25 and ask 100.75 the centre level
 			// gets 100.50, which need not lie on a point step.
-			priceScale.CenterAt(centerLevel, (decimal)(bid + ask) / 2m);
+			scaleSettings.CenterAt(centerLevel, (decimal)(bid + ask) / 2m);
 		}
 		public com.TalnoNor.Trading.cache.Account TradingAccount
 		{
@@ -339,7 +339,7 @@ namespace Scalper
 					detailsPanel.SetAccount(account);
 				}
 				UpdatePrices(instrument);
-				chartHost.NeedsRedraw = true;
+				panelHost.NeedsRedraw = true;
 			}
 		}
 		/// <summary>

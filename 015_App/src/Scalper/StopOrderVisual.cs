@@ -59,7 +59,7 @@ namespace Scalper
         {
             get
             {
-                return base.AllowDrag && Utils.IsStopLossAllowed(this.parentPosition.Symbol, this.parentPosition.GetAccount());
+                return base.AllowDrag && Utils.IsStopLossAllowed(this.parentOrder.Symbol, this.parentOrder.GetAccount());
             }
         }
 
@@ -69,7 +69,7 @@ namespace Scalper
             {
                 // Adding a stop-loss from this cell is offered only for orders, never for an open
                 // position, and only when stop-losses are allowed for the symbol and account.
-                return !(this.parentPosition is IPosition) && Utils.IsStopLossAllowed(this.parentPosition.Symbol, this.parentPosition.GetAccount());
+                return !(this.parentOrder is IPosition) && Utils.IsStopLossAllowed(this.parentOrder.Symbol, this.parentOrder.GetAccount());
             }
         }
 
@@ -90,7 +90,7 @@ namespace Scalper
                 // Stop-limit shows the limit price; plain stop shows the stop price, or the
                 // activation price when the stop order type is 10033. Without a stop order, the
                 // parent order's price is used, and NaN when the parent is not an Order.
-                return this.isStopLimit ? ((this.order == null) ? (this.parentPosition as Order)?.GetStopLossLimitPrice() ?? double.NaN : this.order.GetPrice()) : ((this.order != null) ? ((this.order.GetOrderType() == 10033) ? this.order.GetStopPrice() : this.order.GetPrice()) : (this.parentPosition as Order)?.GetStopPrice() ?? double.NaN);
+                return this.isStopLimit ? ((this.order == null) ? (this.parentOrder as Order)?.GetStopLossLimitPrice() ?? double.NaN : this.order.GetPrice()) : ((this.order != null) ? ((this.order.GetOrderType() == 10033) ? this.order.GetStopPrice() : this.order.GetPrice()) : (this.parentOrder as Order)?.GetStopPrice() ?? double.NaN);
             }
         }
 
@@ -145,7 +145,7 @@ namespace Scalper
         {
             get
             {
-                return this.parentPosition.SlTpHolder.IsTrailing();
+                return this.parentOrder.SlTpHolder.IsTrailing();
             }
         }
 
@@ -155,7 +155,7 @@ namespace Scalper
             {
                 // Toggling trailing needs the same activation rule as closing for stop-limit, plus
                 // an account filter check for action 10034 on this account and instrument.
-                return (!this.isStopLimit || this.order != null && ((BaseOrderPosition) this.order).IsActivatedLimit) && this.parentPosition != null && AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { this.parentPosition.GetAccount() }, this.parentPosition.GetInstrument(), 10034, this.parentPosition.ProductType)).IsAllowed;
+                return (!this.isStopLimit || this.order != null && ((BaseOrderPosition) this.order).IsActivatedLimit) && this.parentOrder != null && AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { this.parentOrder.GetAccount() }, this.parentOrder.GetInstrument(), 10034, this.parentOrder.ProductType)).IsAllowed;
             }
         }
 
@@ -198,9 +198,9 @@ namespace Scalper
             {
                 this.isBusy = false;
                 this.pendingPrice = double.NaN;
-                if (this.childTools != null && this.childTools.Count > 0)
+                if (this.linkedTools != null && this.linkedTools.Count > 0)
                 {
-                    PendingOrderTool tool = this.childTools[0] as PendingOrderTool;
+                    PendingOrderTool tool = this.linkedTools[0] as PendingOrderTool;
                     if (tool != null)
                     {
                         tool.pendingPrice = double.NaN;
@@ -214,17 +214,17 @@ namespace Scalper
             {
                 ChartStyles.UpdateCallback handler = delegate
                 {
-                    if (this.childTools != null)
+                    if (this.linkedTools != null)
                     {
-                        if (this.childTools.Count > 0)
+                        if (this.linkedTools.Count > 0)
                         {
-                            base.renderer.TotalVolumeRenderer.TryRemoveToolAt(newPrice, this.childTools[0]);
+                            base.renderer.TotalVolumeRenderer.TryRemoveToolAt(newPrice, this.linkedTools[0]);
                         }
                     }
 
                     this.pendingPrice = double.NaN;
                 };
-                visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ModifyAttachedStopLoss, new VisualTradingArgs
+                visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.ModifyAttachedStopLoss, new VisualTradingArgs
                 {
                     NewPrice = newPrice,
                     OnSuccess = handler,
@@ -242,7 +242,7 @@ namespace Scalper
                 }
                 this.pendingPrice = double.NaN;
             };
-            visualTradingController.VisualTrading(this.parentPosition, this.isStopLimit ? VisualTradingAction.ModifyStopLossLimit : VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
+            visualTradingController.VisualTrading(this.parentOrder, this.isStopLimit ? VisualTradingAction.ModifyStopLossLimit : VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
             {
                 NewPrice = newPrice,
                 IsTrailingStop = this.IsTrailing,
@@ -261,7 +261,7 @@ namespace Scalper
             }
             if (this.AllowClose && visualTradingController != null)
             {
-                visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.CancelStopLoss, null);
+                visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.CancelStopLoss, null);
             }
             return true;
         }
@@ -289,8 +289,8 @@ namespace Scalper
                 // Flips trailing mode while keeping the current stop price, so only the mode
                 // changes.
                 bool slMode = !this.IsTrailing;
-                double price = (this.order == null) ? (this.parentPosition as Order)?.GetStopPrice() ?? double.NaN : this.order.GetPrice();
-                visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
+                double price = (this.order == null) ? (this.parentOrder as Order)?.GetStopPrice() ?? double.NaN : this.order.GetPrice();
+                visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
                 {
                     NewPrice = price,
                     IsTrailingStop = slMode,
@@ -312,19 +312,19 @@ namespace Scalper
                 return true;
             }
             bool flag = false;
-            if (this.parentPosition is IPosition)
+            if (this.parentOrder is IPosition)
             {
                 // For an open position the stop must lie on the loss side of the open price; a buy
                 // (side 10000) stop at or above the open price is rejected.
-                flag = ((this.parentPosition.GetSide() == 10000) ? (newPrice > this.parentPosition.GetOpenPrice()) : (newPrice < this.parentPosition.GetOpenPrice()));
+                flag = ((this.parentOrder.GetSide() == 10000) ? (newPrice > this.parentOrder.GetOpenPrice()) : (newPrice < this.parentOrder.GetOpenPrice()));
             }
             else
             {
-                double num = this.parentPosition.GetPrice();
+                double num = this.parentOrder.GetPrice();
                 // For an order the rounded stop must not reach the order price on the profitable
                 // side: a buy stop at or above the price is rejected, and a sell stop at or below
                 // it.
-                flag = ((this.parentPosition.GetSide() == 10000) ? ((double) this.parentPosition.GetInstrument().RoundPriceToNearestPointSize(newPrice) >= num) : ((double) this.parentPosition.GetInstrument().RoundPriceToNearestPointSize(newPrice) <= num));
+                flag = ((this.parentOrder.GetSide() == 10000) ? ((double) this.parentOrder.GetInstrument().RoundPriceToNearestPointSize(newPrice) >= num) : ((double) this.parentOrder.GetInstrument().RoundPriceToNearestPointSize(newPrice) <= num));
             }
             return !flag;
         }
@@ -341,7 +341,7 @@ namespace Scalper
         {
             if (this.IsTrailing)
             {
-                backBrush = ((this.parentPosition.GetSide() == 10000) ? this.trailingBuyBrush : this.trailingSellBrush);
+                backBrush = ((this.parentOrder.GetSide() == 10000) ? this.trailingBuyBrush : this.trailingSellBrush);
             }
             // The 15 pixel strip left of the remaining width is painted in the trailing colour
             // when trailing is on, so trailing is visible even without hover.
@@ -399,13 +399,13 @@ namespace Scalper
     {
         protected override string OrderTypeString => "STL";
 
-        public override double ValidPrice => ((BaseOrderPosition) this.order)?.GetPrice() ?? this.parentPosition.GetPrice();
+        public override double ValidPrice => ((BaseOrderPosition) this.order)?.GetPrice() ?? this.parentOrder.GetPrice();
 
         public override bool AllowClose
         {
             get
             {
-                return AccountFilterEvaluator.CheckOrderCancel((Order) this.parentPosition, false, false, false).IsAllowed;
+                return AccountFilterEvaluator.CheckOrderCancel((Order) this.parentOrder, false, false, false).IsAllowed;
             }
         }
 
@@ -456,11 +456,11 @@ namespace Scalper
             }
         }
 
-        protected override BaseOrderPosition ParentBaseOrderPosition => this.parentPosition;
+        protected override BaseOrderPosition ParentBaseOrderPosition => this.parentOrder;
 
         public void SetOrder(Order order)
         {
-            this.parentPosition = order;
+            this.parentOrder = order;
         }
 
         public StopLimitOrderCell(Order order, Order parent, MouseTradingRenderer traidingRenderer) : base(order, parent, traidingRenderer)
@@ -476,7 +476,7 @@ namespace Scalper
             }
             if (this.AllowClose && visualTradingController != null)
             {
-                visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ORDER_CANCEL, null);
+                visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.ORDER_CANCEL, null);
             }
             return true;
         }
@@ -489,16 +489,16 @@ namespace Scalper
             {
                 if (this.renderer.TryRemoveToolAt(newPrice, this))
                 {
-                    this.renderer.PlaceTool(this.parentPosition.GetPrice(), this);
+                    this.renderer.PlaceTool(this.parentOrder.GetPrice(), this);
                 }
-                OrderTool.ResetAssignedTools(this.childTools);
+                OrderTool.ResetAssignedTools(this.linkedTools);
             };
             ChartStyles.UpdateCallback object2 = delegate
             {
                 this.isBusy = false;
             };
             this.isBusy = true;
-            visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ModifyStopLimit, new VisualTradingArgs
+            visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.ModifyStopLimit, new VisualTradingArgs
             {
                 NewPrice = newPrice,
                 OnSuccess = @object,

@@ -13,7 +13,5 @@ namespace Scalper2
 
         public double Price => amgt;
         public double Size => amgu;
-        public LevelKind Kind => amgv;
-        public LevelFlags Flags => amgw;
     }
 }

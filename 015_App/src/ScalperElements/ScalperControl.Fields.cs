@@ -31,7 +31,6 @@ namespace ScalperElements
         private int autoScrollDelay;
         private bool mouseTraidingRenderersWidthsAssigned;
         private Cursor customCursor;
-        private Scalper2.ScalperGeneralSettings settings => ColumnsRenderer;
         private Resources.VisualTradingController visualTradingController => VisualTradingController;
     }
 }

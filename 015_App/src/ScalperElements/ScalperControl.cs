@@ -174,12 +174,12 @@ namespace ScalperElements
             base.InitRenderers();
             positionInfo = new PositionInfoPanel(null);
             overlayRenderer = new VisualTradingOverlay();
-            Renderers.Add(highLowRenderer = new HighLowRenderer(settings, ScalperParam));
+            Renderers.Add(highLowRenderer = new HighLowRenderer(ColumnsRenderer, ScalperParam));
             Renderers.Add(headerRenderer = new HeaderRenderer());
-            Renderers.Add(buyMouseTraidingRenderer = new MouseTradingRenderer(settings, ScalperParam, MouseTraidingRendererType.Buy, visualTradingController, overlayRenderer));
-            Renderers.Add(priceRenderer = new ScalperPriceRenderer(settings, ScalperParam));
-            Renderers.Add(sizeRenderer = new ScalperSizeRenderer(settings, ScalperParam));
-            Renderers.Add(sellMouseTraidingRenderer = new MouseTradingRenderer(settings, ScalperParam, MouseTraidingRendererType.Sell, visualTradingController, overlayRenderer));
+            Renderers.Add(buyMouseTraidingRenderer = new MouseTradingRenderer(ColumnsRenderer, ScalperParam, MouseTraidingRendererType.Buy, visualTradingController, overlayRenderer));
+            Renderers.Add(priceRenderer = new ScalperPriceRenderer(ColumnsRenderer, ScalperParam));
+            Renderers.Add(sizeRenderer = new ScalperSizeRenderer(ColumnsRenderer, ScalperParam));
+            Renderers.Add(sellMouseTraidingRenderer = new MouseTradingRenderer(ColumnsRenderer, ScalperParam, MouseTraidingRendererType.Sell, visualTradingController, overlayRenderer));
 
             // Order here is left-to-right layout order; the last column takes whatever width
             // remains.

@@ -544,7 +544,7 @@ namespace ScalperRenderers
                 Rectangle rectangle = new Rectangle( isSell ? Bounds.X + 1 : Bounds.X, y + 1, isSell ? Bounds.Width - 1 : Bounds.Width, Model.rowHeight - 1 );
                 Double price = Model.GetPriceByRow( i );
 
-                if( data.Kind == LevelKind.LastPrice )
+                if( data.amgv == LevelKind.LastPrice )
                     gr.FillRectangle( Settings.scalperLastPriceBrush, rectangle );
 
                 BaseTradingTool baseTool = null;
@@ -1079,7 +1079,7 @@ namespace ScalperRenderers
                             // DragTools there looks children up by Id.
                             scalperRenderer.toolIdToPriceCollection[draggingTool.renderedOrders[0].Id] = draggingInitialPrice;
                             scalperRenderer.DragTools( draggingTool.renderedOrders );
-                            pendingTool.DragPrice = draggingInitialPrice;
+                            pendingTool.pendingPrice = draggingInitialPrice;
                             scalperRenderer.ShiftPendingTools( 0d );
                             ShiftPendingTools( 0d );
                         }
@@ -1110,7 +1110,7 @@ namespace ScalperRenderers
                     draggingPrice = currentPrice;
                     if( draggingTool is PendingOrderTool tool )
                     {
-                        tool.DragPrice = draggingPrice;
+                        tool.pendingPrice = draggingPrice;
                         toolTipRenderer.DraggingPosition = e.Location;
                         toolTipRenderer.DraggingIsValid = isNewPriceValid;
                     }
@@ -1175,7 +1175,7 @@ namespace ScalperRenderers
                     draggingPrice = rowPrice;
                     if( draggingTool is PendingOrderTool pendingTool )
                     {
-                        pendingTool.DragPrice = draggingPrice;
+                        pendingTool.pendingPrice = draggingPrice;
                     }
                 }
             }
@@ -1308,7 +1308,7 @@ namespace ScalperRenderers
                 // StopLimitOrderCell, otherwise this one.
                 if( pendingTool != null && !pendingTool.alwaysDragWithStopLossTool && !pendingTool.IsValidNewPrice( draggingPrice ) )
                 {
-                    pendingTool.DragPrice = draggingPrice = draggingInitialPrice;
+                    pendingTool.pendingPrice = draggingPrice = draggingInitialPrice;
                     if( pendingTool is StopLimitOrderCell )
                         ResetPendingToolPrices( scalperRenderer );
                     else
@@ -1411,7 +1411,7 @@ namespace ScalperRenderers
             FlushPendingTools( !alwaysDragWithStopLossTool );
             // NaN clears the dragged tool's preview price.
             if( draggingTool is PendingOrderTool pendingTool )
-                pendingTool.DragPrice = Double.NaN;
+                pendingTool.pendingPrice = Double.NaN;
             draggingInitialPrice = 0d;
             draggingInitialMousePoint = Point.Empty;
             draggingTool = null;
@@ -1490,7 +1490,7 @@ namespace ScalperRenderers
                 {
                     PlaceTool( pair.Key, pair.Value );
                     if( pair.Value is PendingOrderTool pendingTool )
-                        pendingTool.DragPrice = pair.Key;
+                        pendingTool.pendingPrice = pair.Key;
                 }
             }
 
@@ -1518,7 +1518,7 @@ namespace ScalperRenderers
                 // set keeps its own DragPrice.
                 if( pendingTool != null && Double.IsNaN( pendingTool.ValidPrice ) )
                 {
-                    pendingTool.DragPrice = key;
+                    pendingTool.pendingPrice = key;
                 }
             }
 

@@ -166,40 +166,40 @@ namespace ScalperRenderers
 				// Only one highlight is applied per row, in this order: best bid, best ask, high,
 				// low, settlement, previous settlement. A level that is both best bid and session
 				// high shows only the best bid colours.
-				if (level.Flags != 0)
+				if (level.amgw != 0)
 				{
 					// When a flag is set but its option is off, this transparent brush fills the
 					// cell, so the row keeps the plain price colour.
 					Brush brush2 = new SolidBrush(Color.Transparent);
-					if (level.Flags.HasFlag(LevelFlags.HighestBid))
+					if (level.amgw.HasFlag(LevelFlags.HighestBid))
 					{
 						brush2 = bestBidCellBrush;
 						brush = bestBidFontBrush;
 					}
-					else if (level.Flags.HasFlag(LevelFlags.LowestOffer))
+					else if (level.amgw.HasFlag(LevelFlags.LowestOffer))
 					{
 						brush2 = bestAskCellBrush;
 						brush = bestAskFontBrush;
 					}
-					else if (level.Flags.HasFlag(LevelFlags.HighestPrice) && showHighLow)
+					else if (level.amgw.HasFlag(LevelFlags.HighestPrice) && showHighLow)
 					{
 						text = "H:";
 						brush2 = Settings.HighPriceCellBrush;
 						brush = Settings.HighPriceFontBrush;
 					}
-					else if (level.Flags.HasFlag(LevelFlags.LowestPrice) && showHighLow)
+					else if (level.amgw.HasFlag(LevelFlags.LowestPrice) && showHighLow)
 					{
 						text = "L:";
 						brush2 = Settings.LowPriceCellBrush;
 						brush = Settings.LowPriceFontBrush;
 					}
-					else if (level.Flags.HasFlag(LevelFlags.SettlementPrice) && showSettlement)
+					else if (level.amgw.HasFlag(LevelFlags.SettlementPrice) && showSettlement)
 					{
 						text = "S:";
 						brush2 = settlementCellBrush;
 						brush = settlementFontBrush;
 					}
-					else if (level.Flags.HasFlag(LevelFlags.PreviousSettlementPrice) && showPrevSettlement)
+					else if (level.amgw.HasFlag(LevelFlags.PreviousSettlementPrice) && showPrevSettlement)
 					{
 						text = "Ps:";
 						brush2 = prevSettlementCellBrush;
@@ -210,7 +210,7 @@ namespace ScalperRenderers
 				string text2 = Model.Instrument.formatPrice(level.Price, true);
 				// The animation fill is drawn after the highlight and before the text, so it
 				// overlays the cell colour but not the price.
-				if (level.Kind == LevelKind.Animate)
+				if (level.amgv == LevelKind.Animate)
 				{
 					gr.FillRectangle((Brush)Settings.AnimationBrush, rectangle);
 				}

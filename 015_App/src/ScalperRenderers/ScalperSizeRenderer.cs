@@ -77,7 +77,7 @@ namespace ScalperRenderers
 				Level2Item level = Model.Levels[i];
 				int num = bounds.Y + i * Model.RowHeight;
 				Rectangle layoutRectangle = new Rectangle(bounds.X, num, bounds.Width, Model.RowHeight);
-				if (level.Kind == LevelKind.Animate)
+				if (level.amgv == LevelKind.Animate)
 				{
 					gr.FillRectangle((Brush)Settings.AnimationBrush, layoutRectangle);
 				}
@@ -105,7 +105,7 @@ namespace ScalperRenderers
 				{
 					// Bids, or all levels when the sides are not opposed, anchor to the left edge;
 					// asks anchor to the right edge.
-					if (level.Kind == 0 || !antagonistic)
+					if (level.amgv == 0 || !antagonistic)
 					{
 						brush = bidFontBrush;
 						format = bidFormat;
@@ -120,7 +120,7 @@ namespace ScalperRenderers
 				}
 				else if (fillMode == CellFillMode.FullCells)
 				{
-					if (level.Kind == 0 || !antagonistic)
+					if (level.amgv == 0 || !antagonistic)
 					{
 						brush = bidFontBrush;
 						format = bidFormat;
@@ -133,7 +133,7 @@ namespace ScalperRenderers
 						layoutRectangle2 = new Rectangle(bounds.Right - width, num, width, Model.RowHeight);
 					}
 				}
-				else if (level.Kind == 0 || !antagonistic)
+				else if (level.amgv == 0 || !antagonistic)
 				{
 					brush = bidFontBrush;
 					format = bidBarFormat;
@@ -223,7 +223,7 @@ namespace ScalperRenderers
 				item = new PropertyItem("property.Scalper.ScalperSizeRenderer.CustomMaxVolumeSize", (int)customMaxVolume, 0, "property.colors_param")
 				{
 					SortIndex = 2,
-					ConditionalPropObject = new int[1] { 2 },
+					CompareValue = new int[1] { 2 },
 					Enabled = (sizeBarType == SizeBarType.VolumeUsingMaxVolumeSize),
 					Group = text
 				};

@@ -397,11 +397,11 @@ namespace Screens
                         Title = GetEditorTitle(ifField.Type),
                         LockSize = true,
 
-                        WindowSize = new Size(400, 519),
+                        PreferredSize = new Size(400, 519),
 
-                        PanelSettings = panelSettings,
+                        LabelSettings = panelSettings,
 
-                        ExpandCategories = true,
+                        IsExpanded = true,
                         ShowSymbolSearch = ifField.Type == InfoBarDataType.Symbols,
                     }, this, Location, true);
 
@@ -556,7 +556,7 @@ namespace Screens
                     // With no stored accounts, the editor starts with the accounts matching the
                     // default account.
                     if (accountInfoBar.GetAccounts() == null || !accountInfoBar.GetAccounts().Any())
-                        accounts = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccounts(Utils.DefaultAccountLogin).ToList();
+                        accounts = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccounts(Utils.CurrentAccountLogin).ToList();
                     else
                         accounts = GetAccounts(accountInfoBar.GetAccounts());
 
@@ -714,7 +714,7 @@ namespace Screens
                             }
                         }
                         else
-                            accountsItem.SetAccounts(new List<string> { Utils.DefaultAccountLogin });
+                            accountsItem.SetAccounts(new List<string> { Utils.CurrentAccountLogin });
                     }
                     break;
 

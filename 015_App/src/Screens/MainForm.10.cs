@@ -218,29 +218,13 @@ namespace Screens
         /// </summary>
         public bool SkipWorkspaceLoading { get; set; }
         private AdvancedToolStrip toolStrip { get { return mainToolStrip; } }
-        private InfoBarStrip window { get { return infoBar; } }
-        private StatusBarControl statusBar { get { return statusBarControl; } }
-        private GroupedMenuStrip mainMenu { get { return menuStrip; } }
-        private NotifyIcon trayIcon { get { return notifyIcon; } }
-        private AdvancedPanel toolBar { get { return bottomWindowPanel; } }
-        private SidebarControl sidePanel { get { return sidebarControl; } }
-        private ConnectionStatusBox connectionStatusBox { get { return connectionPanel; } }
-        private AdvancedPanel contentHost { get { return mainPanel; } }
-        private AdvancedPanel sidebarHost { get { return centerPanel; } }
-        private AdvancedPanel accountBarHost { get { return captionPanel; } }
 
         // The restore bounds and state the settings give (callBack) and the window keeps (OnMove,
         // OnResize), under both pieces' names.
         private int x { get { return _mainFormPreX; } set { _mainFormPreX = value; } }
         private int y { get { return _mainFormPreY; } set { _mainFormPreY = value; } }
-        private int lw { get { return _mainFormPrewidth; } set { _mainFormPrewidth = value; } }
-        private int lh { get { return _mainFormPreheight; } set { _mainFormPreheight = value; } }
-        private bool maximized { get { return maximizeOnLoad; } set { maximizeOnLoad = value; } }
 
         // The window a toolbar button is being dragged as, while it is open.
         private FloatingWindow floatingWindow { get { return FloatingWindow.Current; } }
-
-        // The session start's progress goes to the startup screen.
-        private StartupScreen startupListener { get { return startupScreen; } }
     }
 }

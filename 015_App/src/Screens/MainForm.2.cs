@@ -47,8 +47,8 @@ namespace Screens {
 			if (Builder.BuilderManager.Instance != null)
 				Builder.BuilderManager.Instance.RelocalizeUi();
 
-			if (sidePanel != null)
-				sidePanel.Localize();
+			if (sidebarControl != null)
+				sidebarControl.Localize();
 
 			// Cached texts are cleared before the docked windows re-read them, so they pick up the
 			// new language rather than stale strings.
@@ -172,7 +172,7 @@ namespace Screens {
 			ApplyTheme();
 			if (mainToolStrip != null) mainToolStrip.ThemeChanged();
 			if (infoBar != null) infoBar.ThemeChanged();
-			if (sidePanel != null) sidePanel.ThemeChanged();
+			if (sidebarControl != null) sidebarControl.ThemeChanged();
 			// Accesses bottomWindowPanel and workspaceTabs without a null check, unlike the
 			// optional controls above, so ThemeChanged expects both to exist.
 			bottomWindowPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_BottomWindowPanel_BackColor;

@@ -157,18 +157,18 @@ namespace Screens
 
             // The ribbon items must be assigned before FindItemById runs below, because the
             // lookups search these items.
-            mainMenu.Groups = ribbonTabStripItems;
-            mainMenu.ButtonClicked += new ActionEventHandler(ActionRegistry.ActionDispatcher.Execute);
+            menuStrip.Groups = ribbonTabStripItems;
+            menuStrip.ButtonClicked += new ActionEventHandler(ActionRegistry.ActionDispatcher.Execute);
 
 
             // FindItemById looks for these ids in the ribbon. "ACCOUNT_CLOSEALLPOS",
             // "ACCOUNT_CLOSEALLORDERS" and "PANELS_ASSET_BALANCES_PANEL" are not added by this
             // method, so they can only be found if they arrive from somewhere else, such as the
             // account widget items.
-            closeAllPositionsItem = mainMenu.FindItemById("ACCOUNT_CLOSEALLPOS");
-            closeAllOrdersItem = mainMenu.FindItemById("ACCOUNT_CLOSEALLORDERS");
-            strategyManagerItem = mainMenu.FindItemById("PANELS_NAMEMAMMANAGERPANEL");
-            assetBalancesItem = mainMenu.FindItemById("PANELS_ASSET_BALANCES_PANEL");
+            closeAllPositionsItem = menuStrip.FindItemById("ACCOUNT_CLOSEALLPOS");
+            closeAllOrdersItem = menuStrip.FindItemById("ACCOUNT_CLOSEALLORDERS");
+            strategyManagerItem = menuStrip.FindItemById("PANELS_NAMEMAMMANAGERPANEL");
+            assetBalancesItem = menuStrip.FindItemById("PANELS_ASSET_BALANCES_PANEL");
 
 
             ScriptMenu.ShowScripts();
@@ -191,7 +191,7 @@ namespace Screens
             if (FeatureToggles.IsAccountBarEnabled())
             {
                 accountDetailsWidget = new AccountDetailsWidget();
-                accountBarHost.Controls.Add(accountDetailsWidget);
+                captionPanel.Controls.Add(accountDetailsWidget);
                 accountDetailsWidget.SizeChanged += (obj, e) =>
                 {
 

@@ -134,7 +134,7 @@ namespace Screens
 				cacheIterator = 0;
 				try
 				{
-					sidePanel?.UpdateConnectionStatus();
+					sidebarControl?.UpdateConnectionStatus();
 					currentPanel.UpdateTotal();
 					if (workspace != null)
 					{
@@ -292,11 +292,11 @@ namespace Screens
 			}
 			Rectangle bounds = Bounds;
 			int num = 53;
-			if (window != null && window.Parent != null && toolStrip != null && toolStrip.Parent != null)
+			if (infoBar != null && infoBar.Parent != null && toolStrip != null && toolStrip.Parent != null)
 			{
-				if (window.Visible && window.Parent.Dock == DockStyle.Top && !window.InHeaderNow)
+				if (infoBar.Visible && infoBar.Parent.Dock == DockStyle.Top && !infoBar.InHeaderNow)
 				{
-					num += window.Height;
+					num += infoBar.Height;
 				}
 				if (toolStrip.Visible && toolStrip.Parent.Dock == DockStyle.Top && !toolStrip.InHeaderNow)
 				{
@@ -304,19 +304,19 @@ namespace Screens
 				}
 				bounds.Y += num;
 				bounds.Height -= num;
-				bounds.Height -= (toolBar.Visible ? toolBar.Height : 0);
-				bounds.Height -= (window.Visible && window.Parent.Dock == DockStyle.Bottom ? window.Height : 0);
+				bounds.Height -= (bottomWindowPanel.Visible ? bottomWindowPanel.Height : 0);
+				bounds.Height -= (infoBar.Visible && infoBar.Parent.Dock == DockStyle.Bottom ? infoBar.Height : 0);
 				bounds.Height -= (toolStrip.Visible && toolStrip.Parent.Dock == DockStyle.Bottom ? toolStrip.Height : 0);
 				int num2 = 1;
-				int num3 = num2 + sidePanel.Width;
-				if (window.Parent != null)
+				int num3 = num2 + sidebarControl.Width;
+				if (infoBar.Parent != null)
 				{
-					if (window.Visible && window.Parent.Dock == DockStyle.Left)
+					if (infoBar.Visible && infoBar.Parent.Dock == DockStyle.Left)
 					{
-						num3 += window.Width;
+						num3 += infoBar.Width;
 					}
 					bounds.X += num3;
-					bounds.Width -= num3 + num2 + (window.Visible && window.Parent.Dock == DockStyle.Right ? window.Width : 0);
+					bounds.Width -= num3 + num2 + (infoBar.Visible && infoBar.Parent.Dock == DockStyle.Right ? infoBar.Width : 0);
 				}
 				// If the docked bars take more height than the form has, the panels keep their
 				// previous bounds rather than get a negative height.
@@ -437,7 +437,7 @@ namespace Screens
 				{
 					properties.Add(new PropertyItem("property.general.favoriteInstruments", favorites, 3, "property.hidden"));
 				}
-				PropertyItem[] bounds = { new PropertyItem("x", x, 0, "property.hidden"), new PropertyItem("y", y, 0, "property.hidden"), new PropertyItem("w", lw, 0, "property.hidden"), new PropertyItem("h", lh, 0, "property.hidden"), new PropertyItem("property.windowState", (int)WindowState, 0, "property.hidden") };
+				PropertyItem[] bounds = { new PropertyItem("x", x, 0, "property.hidden"), new PropertyItem("y", y, 0, "property.hidden"), new PropertyItem("w", _mainFormPrewidth, 0, "property.hidden"), new PropertyItem("h", _mainFormPreheight, 0, "property.hidden"), new PropertyItem("property.windowState", (int)WindowState, 0, "property.hidden") };
 				foreach (PropertyItem item in bounds)
 				{
 					properties.Remove(PropertyItem.Find(properties, item.Name));

@@ -50,8 +50,8 @@ namespace Screens
       set
       {
         this.inTray = value;
-        this.trayIcon.Visible = this.inTray;
-        this.trayIcon.Text = Charting.Localization2.Translate("general.statusbar.clickToRestore") + " ";
+        this.notifyIcon.Visible = this.inTray;
+        this.notifyIcon.Text = Charting.Localization2.Translate("general.statusbar.clickToRestore") + " ";
         this.Visible = !this.inTray;
         // changingWindowState is raised around the WindowState assignment, so handlers reacting to
         // that change can tell this restore apart from a user change.
@@ -333,15 +333,15 @@ namespace Screens
         // missing host, go to the Tooltiper queue.
         if (!Core2.FeatureToggles.IsWebNotificationsEnabled() && !flag1 && reportTooltip != null)
         {
-          if (reportTooltip.ReportMessage.GetOrigin() == MessageOrigin.Default && this.statusBar != null)
+          if (reportTooltip.ReportMessage.GetOrigin() == MessageOrigin.Default && this.statusBarControl != null)
           {
-            this.statusBar.EnqueueTooltip(tooltip);
+            this.statusBarControl.EnqueueTooltip(tooltip);
             return;
           }
           Tooltiper.Instance.Enqueue(tooltip);
           return;
         }
-        this.statusBar.EnqueueTooltip(tooltip);
+        this.statusBarControl.EnqueueTooltip(tooltip);
       }
     }
 
@@ -359,14 +359,14 @@ namespace Screens
       }
       else
       {
-        if (this.statusBar == null || messageInfo == null)
+        if (this.statusBarControl == null || messageInfo == null)
           return;
         if (messageInfo.IsPopup)
         {
           // The popup is shown on the notification host's thread. The store is updated on the
           // calling thread whether or not a popup is shown.
-          if (this.statusBar.InvokeRequired)
-            this.statusBar.BeginInvoke((Delegate) new Action(() => MessageInfoDialog.Show(messageInfo)));
+          if (this.statusBarControl.InvokeRequired)
+            this.statusBarControl.BeginInvoke((Delegate) new Action(() => MessageInfoDialog.Show(messageInfo)));
           else
             MessageInfoDialog.Show(messageInfo);
         }
@@ -389,7 +389,7 @@ namespace Screens
       else
       {
         LayoutRefresher.RefreshFonts();
-        this.mainMenu?.Update();
+        this.menuStrip?.Update();
         this.ResizeCaptionControls();
       }
     }
@@ -409,7 +409,7 @@ namespace Screens
       {
         LayoutRefresher.RefreshFonts();
         LayoutRefresher.RefreshPanels();
-        this.mainMenu?.Update();
+        this.menuStrip?.Update();
         this.ResizeCaptionControls();
       }
     }
@@ -452,9 +452,9 @@ namespace Screens
     public static void RefreshExternalMenuIcons()
     {
       List<string> list = ExternalComponentManager.Instance.GetMainMenuComponents().Select<IExternalComponentInMainMenu, string>((Func<IExternalComponentInMainMenu, string>) (x => x.ComponentName.ToString())).ToList<string>();
-      for (int index1 = 0; index1 < MainForm.CurrentForm.mainMenu.Items.Count; ++index1)
+      for (int index1 = 0; index1 < MainForm.CurrentForm.menuStrip.Items.Count; ++index1)
       {
-        ToolStripMenuItem toolStripMenuItem1 = (ToolStripMenuItem) MainForm.CurrentForm.mainMenu.Items[index1];
+        ToolStripMenuItem toolStripMenuItem1 = (ToolStripMenuItem) MainForm.CurrentForm.menuStrip.Items[index1];
         for (int index2 = 0; index2 < toolStripMenuItem1.DropDownItems.Count; ++index2)
         {
           ToolStripItem toolStripItem = toolStripMenuItem1.DropDownItems[index2];
@@ -477,15 +477,15 @@ namespace Screens
     /// </summary>
     public static void RebuildExternalMenus()
     {
-      if (MainForm.CurrentForm.mainMenu == null)
+      if (MainForm.CurrentForm.menuStrip == null)
         return;
       string pluginsMenuItemTagName = "ribbon.tools.plug-ins";
       List<IExternalComponentInMainMenu> list = ExternalComponentManager.Instance.GetMainMenuComponents();
       List<string> list1 = list.Select<IExternalComponentInMainMenu, string>((Func<IExternalComponentInMainMenu, string>) (x => x.ComponentName.ToString())).ToList<string>();
-      for (int index = 0; index < MainForm.CurrentForm.mainMenu.Items.Count; ++index)
+      for (int index = 0; index < MainForm.CurrentForm.menuStrip.Items.Count; ++index)
       {
         MainForm.ExternalMenuContext menuContext = new MainForm.ExternalMenuContext();
-        ToolStripMenuItem toolStripMenuItem = (ToolStripMenuItem) MainForm.CurrentForm.mainMenu.Items[index];
+        ToolStripMenuItem toolStripMenuItem = (ToolStripMenuItem) MainForm.CurrentForm.menuStrip.Items[index];
         List<ToolStripItem> toolStripItemList = new List<ToolStripItem>();
         for (int i = 0; i < toolStripMenuItem.DropDownItems.Count; ++i)
         {
@@ -597,7 +597,7 @@ namespace Screens
           if (pluginsGroup.Items.Count <= 0 || !pluginsGroup.Visible)
             break;
           pluginsGroup.Enabled = !flag;
-          toolStripMenuItem.DropDownItems.Add((ToolStripItem) GroupedMenuStrip.CreateGroupItem(pluginsGroup, new EventHandler(MainForm.Instance.mainMenu.OnItemClicked)));
+          toolStripMenuItem.DropDownItems.Add((ToolStripItem) GroupedMenuStrip.CreateGroupItem(pluginsGroup, new EventHandler(MainForm.Instance.menuStrip.OnItemClicked)));
           break;
         }
       }
@@ -662,7 +662,7 @@ namespace Screens
           }
         }
       }
-      MainForm.CurrentForm.mainMenu.Invalidate();
+      MainForm.CurrentForm.menuStrip.Invalidate();
     }
 
     /// <summary>

@@ -65,7 +65,7 @@ namespace Screens {
             this.notifyIcon.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnTrayMouseClick);
 
             // sidebarControl
-            this.sidebarHost.Controls.Add(this.sidebarControl);
+            this.centerPanel.Controls.Add(this.sidebarControl);
             this.sidebarControl.Dock = System.Windows.Forms.DockStyle.Left;
             this.sidebarControl.Name = "sidebarControl";
             this.sidebarControl.Padding = new System.Windows.Forms.Padding(0, 3, 0, 3);
@@ -76,7 +76,7 @@ namespace Screens {
             this.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(34)))), ((int)(((byte)(34)))), ((int)(((byte)(34)))));
             this.ClientSize = new System.Drawing.Size(1047, 600);
             this.ControlBox = false;
-            this.contentHost.Controls.Add(this.toolStripContainer);
+            this.mainPanel.Controls.Add(this.toolStripContainer);
             this.KeyPreview = true;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
@@ -111,7 +111,7 @@ namespace Screens {
             /// fresh placement is made so the next drag starts clean.
             /// </summary>
             public void EndDragging() {
-                Application2.Instance.ActiveWorkspace.mOldPlacement = this.mDockInfo;
+                Application2.Instance.ActiveWorkspace.FloatingPlacement = this.mDockInfo;
                 ActionRegistry.ActionDispatcher.Execute(this.mDockChild);
                 this.mDockChild = null;
                 this.mDockInfo = new Docking2.DockingPlacementInfo();

@@ -362,7 +362,7 @@ namespace Screens
 						FormWindowState formWindowState = (FormWindowState)PropertyItem.GetValue(properties, "property.windowState", WindowState);
 						if (formWindowState == FormWindowState.Maximized)
 						{
-							maximized = true;
+							maximizeOnLoad = true;
 						}
 					}
 					catch
@@ -416,8 +416,8 @@ namespace Screens
 					{
 						Width = num4;
 						Height = num5;
-						lw = num4;
-						lh = num5;
+						_mainFormPrewidth = num4;
+						_mainFormPreheight = num5;
 					}
 				}
 				catch (Exception)
@@ -473,7 +473,7 @@ namespace Screens
 				}
 				try
 				{
-					Utils.isAbbreviateVolumes = (bool)PropertyItem.GetValue(properties, "property.isAbbreviateVolumes", Utils.isAbbreviateVolumes);
+					Utils.AbbreviateVolumes = (bool)PropertyItem.GetValue(properties, "property.isAbbreviateVolumes", Utils.AbbreviateVolumes);
 					ToolTipSettings.showToolTips = (bool)PropertyItem.GetValue(properties, "property.isShowToolTips", ToolTipSettings.showToolTips);
 					Utils.RoundAvgPrice = (bool)PropertyItem.GetValue(properties, "property.IsRoundedAvgPrice", Utils.RoundAvgPrice);
 					Utils.showCommissionsOE = (bool)PropertyItem.GetValue(properties, "property.showCommissionsOE", Utils.showCommissionsOE);
@@ -514,7 +514,7 @@ namespace Screens
 				SettingsSnapshot.isSent = (bool)PropertyItem.GetValue(properties, "IsSendedGeneralSettingsSnapshot", SettingsSnapshot.isSent);
 				// These run only when the main block did not throw, since an exception there jumps
 				// straight to the outer catch.
-				window?.callBack(properties);
+				infoBar?.callBack(properties);
 				if (isExtended)
 				{
 					if (SettingsUpdated != null)
@@ -560,15 +560,15 @@ namespace Screens
 				RefreshPanelBounds();
 			}
 			PropertyItem properties4 = PropertyItem.Find(properties, "infoToolStrip.Parent.Dock");
-			if (properties4 != null && window != null && window.Parent != null)
+			if (properties4 != null && infoBar != null && infoBar.Parent != null)
 			{
 				// The saved value is a DockStyle stored as an int. Anything other than Top puts
 				// the strip in the bottom panel.
 				DockStyle dockStyle = (DockStyle)(int)properties4.GetValue();
-				if (window.Parent.Dock != dockStyle)
+				if (infoBar.Parent.Dock != dockStyle)
 				{
-					window.Parent.Controls.Remove(window);
-					((dockStyle == DockStyle.Top) ? toolStripContainer.TopToolStripPanel : toolStripContainer.BottomToolStripPanel).Controls.Add(window);
+					infoBar.Parent.Controls.Remove(infoBar);
+					((dockStyle == DockStyle.Top) ? toolStripContainer.TopToolStripPanel : toolStripContainer.BottomToolStripPanel).Controls.Add(infoBar);
 					RefreshPanelBounds();
 				}
 			}
@@ -603,13 +603,13 @@ namespace Screens
 			{
 				try
 				{
-					Core2.AppContext.AppSession().GetSession().SelectedTimeZoneIds.Clear();
+					Core2.AppContext.AppSession().GetSession().TimeZoneIds.Clear();
 					// The selection is replaced only when the key holds a string, with entries
 					// separated by ';'. For example, "UTC;;Tokyo" gives two ids.
 					string[] array2 = properties3.GetValue().ToString().Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 					foreach (string item2 in array2)
 					{
-						Core2.AppContext.AppSession().GetSession().SelectedTimeZoneIds.Add(item2);
+						Core2.AppContext.AppSession().GetSession().TimeZoneIds.Add(item2);
 					}
 				}
 				catch

@@ -39,7 +39,7 @@ namespace Screens
 			try
 			{
 				FilterDataLoader filterDataLoader = new FilterDataLoader();
-				startupListener?.OnStarting(wasInitialized);
+				startupScreen?.OnStarting(wasInitialized);
 				await AppContext.AppSession().AccountData.InitializeAsync();
 				Account account = null;
 				if (!string.IsNullOrEmpty(Utils.CurrentAccountLogin))
@@ -65,7 +65,7 @@ namespace Screens
 				await Task.Run(() => ReloadAsync());
 				OnDataCacheUpdated(null);
 
-				startupListener?.OnDataLoaded();
+				startupScreen?.OnDataLoaded();
 				// When the instrument list is fixed and the default instrument is not found by
 				// description, the sorted list is built off the UI thread.
 				if (AppContext.AppSession().AccountData.DCache != null && !AppContext.AppSession().AccountData.DCache.Instruments.NonFixedList && (await AppContext.AppSession().AccountData.GetInstrumentCache().GetForLookupByDescriptionAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
@@ -78,7 +78,7 @@ namespace Screens
 				RefreshLayout();
 				AlertManagement.AlertManager.Instance.Load();
 				Telemetry.UsageStatistics.GetInstance().MarkStarted();
-				startupListener?.OnReady();
+				startupScreen?.OnReady();
 				if (playStartupSound)
 				{
 					App.Sounds.SoundManager.PlayStartupSound();
@@ -121,13 +121,13 @@ namespace Screens
 			}
 			catch (Exception ex)
 			{
-				startupListener?.OnError(ex);
+				startupScreen?.OnError(ex);
 			}
 			finally
 			{
 				// Set even after an error, so a later call is treated as a restart.
 				isInitialized = true;
-				startupListener?.OnFinished(wasInitialized);
+				startupScreen?.OnFinished(wasInitialized);
 			}
 		}
 

@@ -76,9 +76,9 @@ namespace Screens
 			// function is disabled the flag stays false even after the permission returns, until
 			// the property is set again.
 			adminPanelVisible = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN") && adminPanelVisible;
-			if (window != null)
+			if (infoBar != null)
 			{
-				window.Visible = adminPanelVisible;
+				infoBar.Visible = adminPanelVisible;
 			}
 			RefreshPanelBounds();
 		}
@@ -91,9 +91,9 @@ namespace Screens
 			set
 			{
 				statusBarVisible = value;
-				if (statusBar != null)
+				if (statusBarControl != null)
 				{
-					statusBar.Visible = statusBarVisible;
+					statusBarControl.Visible = statusBarVisible;
 				}
 				RefreshPanelBounds();
 			}
@@ -183,7 +183,7 @@ namespace Screens
 			loadedModuleFiles = new List<string>();
 			pendingMessages = new List<ReportMessage>();
 			InitializeComponent();
-			connectionStatusBox.ConnectionStatusChanged += sidePanel.SetConnectionStatus;
+			connectionPanel.ConnectionStatusChanged += sidebarControl.SetConnectionStatus;
 			CloseOnEscape = false;
 			Closing += OnMainFormClosing;
 			BuildTabStrip();
@@ -241,7 +241,7 @@ namespace Screens
 				}
 				// Caption layout depends on the menu strip and toolbar built just above, so these
 				// calls must follow them.
-				RegisterCaptionHandlers(mainMenu, captionPanel, null, toolStrip);
+				RegisterCaptionHandlers(menuStrip, captionPanel, null, toolStrip);
 				ResizeCaptionControls();
 				ThemeChanged();
 				StartTimers();
@@ -263,9 +263,9 @@ namespace Screens
 					Core2.AppContext.AppSession().AccountData.LoadBasketOrderSettings(xmlNode2);
 				}
 				XmlNode xmlNode3 = SettingsXml.GetNode("NewStatusBar");
-				if (statusBar != null)
+				if (statusBarControl != null)
 				{
-					statusBar.XmlState = xmlNode3 as XmlElement;
+					statusBarControl.XmlState = xmlNode3 as XmlElement;
 				}
 				XmlNode xmlNode4 = SettingsXml.GetNode("AccoutDetailsWidget");
 				if (accountDetailsWidget != null)
@@ -289,12 +289,12 @@ namespace Screens
 				dockManager.RestoreWorkspaces();
 				// This uses statusBar without the null check applied above, so a missing status
 				// bar fails here and lands in the catch.
-				Utils.PropertiesChanged = statusBar.OnPropertiesChanged;
+				Utils.PropertiesChanged = statusBarControl.OnPropertiesChanged;
 				Icon = Localizer.GetIcon("resources.Icon.ico");
-				trayIcon.Icon = Localizer.GetIcon("resources.Icon.ico");
-				trayIcon.BalloonTipIcon = ToolTipIcon.Info;
-				trayIcon.BalloonTipText = Charting.ActiveTradeManager.GetProductName();
-				trayIcon.Text = Charting.Localization2.Translate("general.statusbar.clickToRestore") + " " + Charting.ActiveTradeManager.GetProductName();
+				notifyIcon.Icon = Localizer.GetIcon("resources.Icon.ico");
+				notifyIcon.BalloonTipIcon = ToolTipIcon.Info;
+				notifyIcon.BalloonTipText = Charting.ActiveTradeManager.GetProductName();
+				notifyIcon.Text = Charting.Localization2.Translate("general.statusbar.clickToRestore") + " " + Charting.ActiveTradeManager.GetProductName();
 				UpdateTitle();
 				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleLoadedHandler(OnModuleLoaded);
 				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleReloadedHandler(OnModuleLoaded);
@@ -456,9 +456,9 @@ namespace Screens
 			// Hooks are released first so no global input reaches a form that is being torn down.
 			GlobalHooks.SetActive(false);
 			base.Destroy();
-			if (trayIcon != null)
+			if (notifyIcon != null)
 			{
-				trayIcon.Visible = false;
+				notifyIcon.Visible = false;
 			}
 			try
 			{
@@ -492,9 +492,9 @@ namespace Screens
 		private void ApplyTheme()
 		{
 			GroupedDataGridView.LoadFilterIcons();
-			if (statusBar != null)
+			if (statusBarControl != null)
 			{
-				statusBar.ThemeChanged();
+				statusBarControl.ThemeChanged();
 			}
 			for (int i = 0; i < dockManager.Panels.Count; i++)
 			{
@@ -513,11 +513,11 @@ namespace Screens
 			// actions.
 			ActionRegistry.ActionDispatcher.ResetActions();
 			base.Reinitialize();
-			sidePanel?.Reset();
-			sidePanel?.UpdateVisibility();
-			statusBar.Clear();
-			statusBar.ShowSystemTooltip("dealTicket.messages.connectedSuccessfullyMessage");
-			window?.RefreshData();
+			sidebarControl?.Reset();
+			sidebarControl?.UpdateVisibility();
+			statusBarControl.Clear();
+			statusBarControl.ShowSystemTooltip("dealTicket.messages.connectedSuccessfullyMessage");
+			infoBar?.RefreshData();
 			Tooltiper.Instance.ClearQueue();
 			toolStrip.Rebuild();
 			toolStrip.Localize();

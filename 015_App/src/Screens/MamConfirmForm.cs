@@ -108,7 +108,7 @@ namespace Screens
 
             // Selecting the item raises cbAllocationType_SelectedIndexChanged, which writes the
             // same type back into the clone.
-            Bindings2.ComboBoxHelper.SelectValue(cbAllocationType, group.AllocationType);
+            Bindings2.ComboBoxHelper.SelectValue(cbAllocationType, group.Allocation);
             ThemeChanged();
 
             // Holds off numQuantity_ValueChanged while updateMamData writes the group's own
@@ -133,7 +133,7 @@ namespace Screens
                     return;
                 }
 
-                mamGroup.AllocationType = ( AllocationType )(( ComboItem )cbAllocationType.SelectedItem).value;
+                mamGroup.Allocation = ( AllocationType )(( ComboItem )cbAllocationType.SelectedItem).value;
             }
             catch ( Exception ex )
             {
@@ -770,8 +770,8 @@ namespace Screens
                             {
                                 // The keys are copied first so the loop does not enumerate
                                 // descLimits while AddDescriptionLimit writes into it.
-                                InstrumentDescription[] dscs = new InstrumentDescription[accounts[i].descLimits.Count];
-                                accounts[i].descLimits.Keys.CopyTo(dscs, 0);
+                                InstrumentDescription[] dscs = new InstrumentDescription[accounts[i].balances.Count];
+                                accounts[i].balances.Keys.CopyTo(dscs, 0);
 
                                 for (int s = 0; s < dscs.Length; ++s)
                                 {
@@ -783,7 +783,7 @@ namespace Screens
                             else
                             {   
                                 //uncheck account
-                                accounts[i].descLimits.Clear();
+                                accounts[i].balances.Clear();
                             }
                             // Stops at the first match, so each caller account takes the values of
                             // one group entry only.

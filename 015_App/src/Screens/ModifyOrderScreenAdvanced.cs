@@ -211,7 +211,7 @@ namespace Screens
         public static bool? GetSltpAllowed(bool isSL, IPosition position, SlTpHolder slTpHolder)
         {
             BaseOrderPosition basePosition = (BaseOrderPosition)position;
-            if (!basePosition.GetAccount().IsAllowOTHTrading)
+            if (!basePosition.GetAccount().AllowTradingOnPrepostMarket)
             {
                 return null;
             }
@@ -379,7 +379,7 @@ namespace Screens
                 if (receivedBy.HasValue)
                 {
                     ValidationResult result = TradeHistory.TradeAllowance.CheckReceivedBy(receivedBy.Value);
-                    if (!result.TradingAllowed)
+                    if (!result.IsAllowed)
                     {
                         errrr = result.GetErrorText();
                         isButtonEnabled = false;
@@ -427,7 +427,7 @@ namespace Screens
                 Order order = this.orderPosition as Order;
                 if (order != null)
                 {
-                    return TradeHistory.TradeAllowance.CheckOrderModify(order).TradingAllowed;
+                    return TradeHistory.TradeAllowance.CheckOrderModify(order).IsAllowed;
                 }
             }
             return false;

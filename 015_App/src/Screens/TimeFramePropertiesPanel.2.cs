@@ -25,9 +25,9 @@ namespace Screens
 
             if (!String.IsNullOrEmpty(SelectedAggregationKey))
             {
-                if (_propPanelList.ContainsKey(SelectedAggregationKey))
+                if (panelsByKey.ContainsKey(SelectedAggregationKey))
                 {
-                    FitHeightToPanel(_propPanelList[SelectedAggregationKey]);
+                    FitHeightToPanel(panelsByKey[SelectedAggregationKey]);
                 }
             }
         }
@@ -44,7 +44,7 @@ namespace Screens
             {
                 // The page with no editable values is sized only down to the more-settings button,
                 // whatever else it contains.
-                newHeight = panel_label.Height + btn_moreSetting.Bottom + 5;
+                newHeight = aggregationTypePanel.Height + btn_moreSetting.Bottom + 5;
             }
             else
             {
@@ -55,7 +55,7 @@ namespace Screens
                 {
                     // The height is the header label plus the lowest child's bottom edge plus a 5
                     // pixel margin. Example: a 20 pixel label and a lowest bottom of 130 give 155.
-                    newHeight = panel_label.Height + list.Max(control => control.Bottom) + 5;
+                    newHeight = aggregationTypePanel.Height + list.Max(control => control.Bottom) + 5;
                 }
             }
 
@@ -88,7 +88,7 @@ namespace Screens
                 {
                     if (SelectedAggregationKey == "marketProfile")
                     {
-                        if (marketProfilePeriodCombo.SelectedItem == null || marketProfileBarPeriodCombo.SelectedItem == null)
+                        if (mpBuildFromComboBox.SelectedItem == null || mpBasedOnComboBox.SelectedItem == null)
                         {
                             // With either period list still unselected there is nothing to
                             // compare, so the combination is treated as valid rather than blocking
@@ -97,10 +97,10 @@ namespace Screens
                         }
                         // The ComboItem value is cast straight to TimePeriods, so these lists must
                         // hold only TimePeriods values or this cast throws.
-                        TimePeriods profileBuildFromTimePeriod = (TimePeriods)((ComboItem)marketProfilePeriodCombo.SelectedItem).value;
-                        int profileBuildFromInterval     = (int)marketProfileCountInput.GetValue();
-                        TimePeriods profileBasedOnTimePeriod = (TimePeriods)((ComboItem)marketProfileBarPeriodCombo.SelectedItem).value;
-                        int profileBasedOnInterval = (int)marketProfileBarCountInput.GetValue();
+                        TimePeriods profileBuildFromTimePeriod = (TimePeriods)((ComboItem)mpBuildFromComboBox.SelectedItem).value;
+                        int profileBuildFromInterval     = (int)mpBuildFromValueNumeric.GetValue();
+                        TimePeriods profileBasedOnTimePeriod = (TimePeriods)((ComboItem)mpBasedOnComboBox.SelectedItem).value;
+                        int profileBasedOnInterval = (int)mpBasedOnValueNumeric.GetValue();
                         // Seconds are turned into minutes here, so 90 seconds becomes 1.5 minutes
                         // and can be compared against minute-based periods. Math.Abs keeps a
                         // negative interval from flipping the comparison below.
@@ -131,112 +131,112 @@ namespace Screens
             // strings are measured with those wrap-up steps turned off.
             ApplyLabelAutoSizeFlags(this);
 
-            cl_clusterLbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.BuildFrom");
-            numericIntType_valueLbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.Value");
-            cl_clusterLbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.DataType");
-            pairFirstModeLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.Parameter1");
-            pairSecondModeLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.Parameter2");
-            imbalanceRatioLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.SetPercentage");
-            chkMinDifferenceLbl.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.MinDifference");
-            clusterGroupsLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.BuyerSellerFilter");
-            clusterGroupsList.AllItemsText = Charting.Localization2.Translate("screen.lookup.scripts.all");
-            clusterGroupsList.NoItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.No types");
-            clusterGroupsList.ItemsCheckedText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.types");
+            clusterBuildFromLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.BuildFrom");
+            clusterValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.Value");
+            clusterDataTypeLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.DataType");
+            clusterPar1Label.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.Parameter1");
+            clusterPar2Label.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.Parameter2");
+            setPercentageLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.SetPercentage");
+            minDifferenceLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.MinDifference");
+            clusterBuyerSellerLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.BuyerSellerFilter");
+            clusterBuyerSellerSelector.AllItemsText = Charting.Localization2.Translate("screen.lookup.scripts.all");
+            clusterBuyerSellerSelector.NoItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.No types");
+            clusterBuyerSellerSelector.ItemsCheckedText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.types");
             // The lookup texts are assigned first and then its type label is refreshed, so it
             // shows the translated wording.
-            clusterGroupsList.RefreshButtonText();
+            clusterBuyerSellerSelector.RefreshButtonText();
 
-            tl_mplbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.ProfileBasedOn");
-            tl_mpcl1.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.ProfileBasedOn.Value");
-            tl_mplbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.BuildFrom");
-            tl_mpcl2.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.BuildFrom.Value");
-            tl_tlbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.tick_value_label");
-            tl_tlbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.time_buildFrom_label");
-            tl_tlbl3.Text = Charting.Localization2.Translate("chart.timeframeselector.time_value_label");
-            haLbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_numeric_label");
-            haLbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_combobox_label");
-            tl_rlbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.range_value_label");
-            tl_vrlbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.volumeRange_value_label");
-            r_lbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_buildFrom_label");
-            r_lbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_value_label");
-            r_lbl3.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_reversal_label");
-            r_lbl4.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_style_label");
-            r_lbl5.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_extension_label");
-            r_lbl6.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_inversion_label");
-            k_lbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.kagi_buildFrom_label");
-            k_lbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.kagi_value_label");
-            k_lbl3.Text = Charting.Localization2.Translate("chart.timeframeselector.kagi_reversal_label");
-            pnf_lbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_buildFrom_label");
-            pnf_lbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_value_label");
-            pnf_lbl5.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_box_label");
-            pnf_lbl3.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_reversal_label");
-            pnf_lbl4.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_style_label");
-            lb_lbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.lineBreak_buildFrom_label");
-            lb_lbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.lineBreak_value_label");
-            lb_lbl3.Text = Charting.Localization2.Translate("chart.timeframeselector.lineBreak_lineBreaks_label");
-            volVbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.volume_value_label");
-            chkShowLots.Text = Charting.Localization2.Translate("property.tickLevel2.ShowMarketData");
-            chkVolumesDots.Text = Charting.Localization2.Translate("chart.timeframeselector.VolumeDots");
-            renkoFirstCheckBox.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_show_wicks");
-            renkoSecondCheckBox.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_build_uncompleted_bar");
-            renkoNew_showOnly50Percent.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_new_box_on_break");
+            mpBasedOnLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.ProfileBasedOn");
+            mpBasedOnValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.ProfileBasedOn.Value");
+            mpBuildFromLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.BuildFrom");
+            mpBuildFromValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.BuildFrom.Value");
+            tickValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.tick_value_label");
+            timeBuildFromLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.time_buildFrom_label");
+            timeValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.time_value_label");
+            timeHeikenAshiNumericLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_numeric_label");
+            timeHeikenAshiComboLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_combobox_label");
+            rangeValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.range_value_label");
+            volumeRangeValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.volumeRange_value_label");
+            renkoBuildFromLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_buildFrom_label");
+            renkoValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_value_label");
+            renkoReversalLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_reversal_label");
+            renkoStyleLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_style_label");
+            renkoExtensionLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_extension_label");
+            renkoNewExtensionLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_inversion_label");
+            kagiBuildFromLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.kagi_buildFrom_label");
+            kagiValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.kagi_value_label");
+            kagiReversalLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.kagi_reversal_label");
+            pnfBuildFromLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_buildFrom_label");
+            pnfValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_value_label");
+            pnfBoxLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_box_label");
+            pnfReversalLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_reversal_label");
+            pnfStyleLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_style_label");
+            lineBreakBuildFromLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.lineBreak_buildFrom_label");
+            lineBreakValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.lineBreak_value_label");
+            lineBreakLinesLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.lineBreak_lineBreaks_label");
+            volumeValueLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.volume_value_label");
+            level2SurfaceCheckBox.Text = Charting.Localization2.Translate("property.tickLevel2.ShowMarketData");
+            volumeDotsCheckBox.Text = Charting.Localization2.Translate("chart.timeframeselector.VolumeDots");
+            showWicksCheckBox.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_show_wicks");
+            buildCurrentBarCheckBox.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_build_uncompleted_bar");
+            newBoxOnBreakCheckBox.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_new_box_on_break");
 
-            tl_applylbl.Text = Charting.Localization2.Translate("ChartObjectTFTableItem.TFName");
+            aggregationTypeLabel.Text = Charting.Localization2.Translate("ChartObjectTFTableItem.TFName");
 
-            for (int i = 0; i < buildFromTimechartTimePeriods.Items.Count; i++)
+            for (int i = 0; i < timeBuildFromComboBox.Items.Count; i++)
             {
                 // List items are translated through their enum value, which gives keys of the form
                 // "enum.TimePeriods.<value>"; this needs every item to be a ComboItem.
-                string value = ((ComboItem)buildFromTimechartTimePeriods.Items[i]).value.ToString();
-                ((ComboItem)buildFromTimechartTimePeriods.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
+                string value = ((ComboItem)timeBuildFromComboBox.Items[i]).value.ToString();
+                ((ComboItem)timeBuildFromComboBox.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
             }
 
-            for (int i = 0; i < comboBoxtimePeriod_HeikenAshi.Items.Count; i++)
+            for (int i = 0; i < timeHeikenAshiComboBox.Items.Count; i++)
             {
-                string value = ((ComboItem)comboBoxtimePeriod_HeikenAshi.Items[i]).value.ToString();
-                ((ComboItem)comboBoxtimePeriod_HeikenAshi.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
+                string value = ((ComboItem)timeHeikenAshiComboBox.Items[i]).value.ToString();
+                ((ComboItem)timeHeikenAshiComboBox.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
             }
 
             // One index walks four build-from lists, so k_cb_BuildFrom, pnf_cb_BuildFrom and
             // lb_cb_BuildFrom must hold at least as many items as r_cb_buildfrom and in the same
             // order, otherwise they get the wrong text or the index runs past their end.
-            for (int i = 0; i < renkoPeriodCombo.Items.Count; i++)
+            for (int i = 0; i < renkoBuildFromComboBox.Items.Count; i++)
             {
-                string value = ((ComboItem)renkoPeriodCombo.Items[i]).value.ToString();
-                ((ComboItem)renkoPeriodCombo.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
-                ((ComboItem)kagiPeriodCombo.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
-                ((ComboItem)pnfPeriodCombo.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
-                ((ComboItem)lineBreakPeriodCombo.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
+                string value = ((ComboItem)renkoBuildFromComboBox.Items[i]).value.ToString();
+                ((ComboItem)renkoBuildFromComboBox.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
+                ((ComboItem)kagiBuildFromComboBox.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
+                ((ComboItem)pnfBuildFromComboBox.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
+                ((ComboItem)lineBreakBuildFromComboBox.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
             }
 
-            for (int i = 0; i < pnf_cb_style.Items.Count; i++)
+            for (int i = 0; i < pnfStyleComboBox.Items.Count; i++)
             {
-                string value = ((ComboItem)pnf_cb_style.Items[i]).value.ToString();
-                ((ComboItem)pnf_cb_style.Items[i]).Text = Charting.Localization2.Translate($"enum.PNFStyle.{value}");
+                string value = ((ComboItem)pnfStyleComboBox.Items[i]).value.ToString();
+                ((ComboItem)pnfStyleComboBox.Items[i]).Text = Charting.Localization2.Translate($"enum.PNFStyle.{value}");
             }
 
-            ToolTipController.Current().SetToolTip(tickCount, Charting.Localization2.Translate("chart.timeframeselector.tick_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(customSecondTimeIntervalForTimeChart_textLbl, Charting.Localization2.Translate("chart.timeframeselector.time_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(buildFromTimechartTimePeriods, Charting.Localization2.Translate("chart.timeframeselector.time_buildFrom.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(heiken_mod_multiplier, Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_numeric.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(comboBoxtimePeriod_HeikenAshi, Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_combobox.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(priceRange, Charting.Localization2.Translate("chart.timeframeselector.time_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(volumeRangeBarSize, Charting.Localization2.Translate("chart.timeframeselector.volumeRange_value_numeric.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(renkoCountInput, Charting.Localization2.Translate("chart.timeframeselector.renko_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(renkoPeriodCombo, Charting.Localization2.Translate("chart.timeframeselector.renko_buildFrom.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(renkoBrickSizeInput, Charting.Localization2.Translate("chart.timeframeselector.renko_reversal.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(renko_style, Charting.Localization2.Translate("chart.timeframeselector.renko_style.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(k_cb_tlt, Charting.Localization2.Translate("chart.timeframeselector.kagi_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(kagiPeriodCombo, Charting.Localization2.Translate("chart.timeframeselector.kagi_buildFrom.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(k_cb_Reversal, Charting.Localization2.Translate("chart.timeframeselector.kagi_reversal.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(pnfCountInput, Charting.Localization2.Translate("chart.timeframeselector.pnf_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(pnfPeriodCombo, Charting.Localization2.Translate("chart.timeframeselector.pnf_buildFrom.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(pnfReversalInput, Charting.Localization2.Translate("chart.timeframeselector.pnf_reversal.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(pnf_cb_style, Charting.Localization2.Translate("chart.timeframeselector.pnf_style.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(pnfBoxSizeInput, Charting.Localization2.Translate("chart.timeframeselector.pnf_box.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(lb_cb_tlt, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(lineBreakPeriodCombo, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_buildFrom.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(lb_cb_LineBreaks, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_lineBreaks.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(tickValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.tick_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(timeValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.time_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(timeBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.time_buildFrom.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(timeHeikenAshiNumeric, Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_numeric.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(timeHeikenAshiComboBox, Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_combobox.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(rangeValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.time_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(volumeRangeValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.volumeRange_value_numeric.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(renkoValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.renko_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(renkoBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.renko_buildFrom.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(renkoReversalNumeric, Charting.Localization2.Translate("chart.timeframeselector.renko_reversal.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(renkoStyleComboBox, Charting.Localization2.Translate("chart.timeframeselector.renko_style.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(kagiValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.kagi_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(kagiBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.kagi_buildFrom.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(kagiReversalNumeric, Charting.Localization2.Translate("chart.timeframeselector.kagi_reversal.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(pnfValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.pnf_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(pnfBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.pnf_buildFrom.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(pnfReversalNumeric, Charting.Localization2.Translate("chart.timeframeselector.pnf_reversal.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(pnfStyleComboBox, Charting.Localization2.Translate("chart.timeframeselector.pnf_style.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(pnfBoxNumeric, Charting.Localization2.Translate("chart.timeframeselector.pnf_box.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(lineBreakValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(lineBreakBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_buildFrom.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(lineBreakLinesNumeric, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_lineBreaks.ToolTip"), false, false);
         }
 
         /// <summary>
@@ -266,10 +266,10 @@ namespace Screens
         /// </summary>
         private void LocalizeRenkoStyleItems()
         {
-            for (int i = 0; i < renko_style.Items.Count; i++)
+            for (int i = 0; i < renkoStyleComboBox.Items.Count; i++)
             {
-                string value = ((ComboItem)renko_style.Items[i]).value.ToString();
-                ((ComboItem)renko_style.Items[i]).Text = Charting.Localization2.Translate($"enum.RenkoStyle.{value}");
+                string value = ((ComboItem)renkoStyleComboBox.Items[i]).value.ToString();
+                ((ComboItem)renkoStyleComboBox.Items[i]).Text = Charting.Localization2.Translate($"enum.RenkoStyle.{value}");
             }
         }
 
@@ -284,34 +284,34 @@ namespace Screens
             panel_content.BackColor = AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor;
             // Every registered settings page, visible or not, gets the content colour, so
             // switching pages after a theme change shows no stale background.
-            foreach (AdvancedStyledPanel item in _propPanelList.Values)
+            foreach (AdvancedStyledPanel item in panelsByKey.Values)
             {
                 item.BackColor = AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor;
             }
 
             // The numeric and text inputs are told about the change one by one; an input added to
             // the panel must be added here too, or it keeps the old theme.
-            tickCount.ThemeChanged();
-            customSecondTimeIntervalForTimeChart_textLbl.ThemeChanged();
-            heiken_mod_multiplier.ThemeChanged();
-            priceRange.ThemeChanged();
-            volumeRangeBarSize.ThemeChanged();
-            renkoCountInput.ThemeChanged();
-            renkoBrickSizeInput.ThemeChanged();
-            renko_noChangesColor.ThemeChanged();
-            renko_downColor.ThemeChanged();
-            k_cb_tlt.ThemeChanged();
-            k_cb_Reversal.ThemeChanged();
-            pnfCountInput.ThemeChanged();
-            pnfReversalInput.ThemeChanged();
-            pnfBoxSizeInput.ThemeChanged();
-            lb_cb_tlt.ThemeChanged();
-            lb_cb_LineBreaks.ThemeChanged();
-            volumeRange.ThemeChanged();
-            clusterCountInput.ThemeChanged();
+            tickValueNumeric.ThemeChanged();
+            timeValueNumeric.ThemeChanged();
+            timeHeikenAshiNumeric.ThemeChanged();
+            rangeValueNumeric.ThemeChanged();
+            volumeRangeValueNumeric.ThemeChanged();
+            renkoValueNumeric.ThemeChanged();
+            renkoReversalNumeric.ThemeChanged();
+            renkoNewExtensionNumeric.ThemeChanged();
+            renkoExtensionNumeric.ThemeChanged();
+            kagiValueNumeric.ThemeChanged();
+            kagiReversalNumeric.ThemeChanged();
+            pnfValueNumeric.ThemeChanged();
+            pnfReversalNumeric.ThemeChanged();
+            pnfBoxNumeric.ThemeChanged();
+            lineBreakValueNumeric.ThemeChanged();
+            lineBreakLinesNumeric.ThemeChanged();
+            volumeValueNumeric.ThemeChanged();
+            clusterValueNumeric.ThemeChanged();
             marketProfileValue_numericInt.ThemeChanged();
-            marketProfileCountInput.ThemeChanged();
-            marketProfileBarCountInput.ThemeChanged();
+            mpBuildFromValueNumeric.ThemeChanged();
+            mpBasedOnValueNumeric.ThemeChanged();
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Screens
                     case "tick":
                         // Tick frames store their tick count as a negative range, e.g. a count of
                         // 50 becomes -50.
-                        int p = -(int)tickCount.getValue();
+                        int p = -(int)tickValueNumeric.getValue();
                         // A count of 1 is stored as 0 rather than -1, so a saved 0 means one-tick
                         // bars; the setter turns 0 back into 1.
                         p = p == -1 ? 0 : p;
@@ -39,29 +39,29 @@ namespace Screens
                         // The order flow and volume dots flags are only kept while their check
                         // boxes are visible, so a hidden but checked box never reaches the saved
                         // frame.
-                        tf._showLots = chkShowLots.Visible && chkShowLots.Checked;
-                        tf._showVolumesDots = chkVolumesDots.Visible && chkVolumesDots.Checked;
+                        tf.IsLevel2Visible = level2SurfaceCheckBox.Visible && level2SurfaceCheckBox.Checked;
+                        tf.IsVolumeDotsVisible = volumeDotsCheckBox.Visible && volumeDotsCheckBox.Checked;
                         break;
                     case "time":
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)buildFromTimechartTimePeriods.SelectedItem).value, (int)customSecondTimeIntervalForTimeChart_textLbl.getValue()), -1, IChartData.Create(ChartDataType.TICK_CHART, -1, ""), null, false);
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)timeBuildFromComboBox.SelectedItem).value, (int)timeValueNumeric.getValue()), -1, IChartData.Create(ChartDataType.TICK_CHART, -1, ""), null, false);
                         break;
                     case "priceRange":
                         // Price range frames are marked by the fixed range 2011; the setter checks
                         // for this same value to restore the price range controls, so both sides
                         // must change together.
-                        tf = new TimeFrame(2011, -1, new PriceRangeData("") { Interval = (int)priceRange.getValue() }, null, false);
+                        tf = new TimeFrame(2011, -1, new PriceRangeData("") { RangeSize = (int)rangeValueNumeric.getValue() }, null, false);
                         break;
                     case "renkoNew":
-                        RenkoStyle rstyle = (RenkoStyle)((ComboItem)renko_style.SelectedItem).value;
-                        int upBarsColor = (int)renkoBrickSizeInput.getValue();
-                        int downBarsColor = (int)renko_downColor.getValue();
-                        int noChangesBarsColor = (int)renko_noChangesColor.getValue();
-                        bool hideNoChangebars = renkoFirstCheckBox.Checked;
-                        bool showPercent = renkoSecondCheckBox.Checked;
-                        bool renkoNew_OnlyShow50 = renkoNew_showOnly50Percent.Checked;
+                        RenkoStyle rstyle = (RenkoStyle)((ComboItem)renkoStyleComboBox.SelectedItem).value;
+                        int upBarsColor = (int)renkoReversalNumeric.getValue();
+                        int downBarsColor = (int)renkoExtensionNumeric.getValue();
+                        int noChangesBarsColor = (int)renkoNewExtensionNumeric.getValue();
+                        bool hideNoChangebars = showWicksCheckBox.Checked;
+                        bool showPercent = buildCurrentBarCheckBox.Checked;
+                        bool renkoNew_OnlyShow50 = newBoxOnBreakCheckBox.Checked;
 
-                        TimePeriods mod = (TimePeriods)((ComboItem)renkoPeriodCombo.SelectedItem).value;
-                        int mod_InMinutesMultiplier = (int)renkoCountInput.getValue();
+                        TimePeriods mod = (TimePeriods)((ComboItem)renkoBuildFromComboBox.SelectedItem).value;
+                        int mod_InMinutesMultiplier = (int)renkoValueNumeric.getValue();
 
                         // Without wicks on a one-tick base, the current bar is always built
                         // whatever the check box says.
@@ -75,40 +75,40 @@ namespace Screens
                         tf = new TimeFrame(TimeFrame.getModfactor(mod, mod_InMinutesMultiplier), -1, renkoDaataType, null, false);
                         break;
                     case "kagi":
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)kagiPeriodCombo.SelectedItem).value, (int)k_cb_tlt.getValue()), -1,
-                            new KagiData((int)k_cb_Reversal.getValue()), null, false);
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)kagiBuildFromComboBox.SelectedItem).value, (int)kagiValueNumeric.getValue()), -1,
+                            new KagiData((int)kagiReversalNumeric.getValue()), null, false);
                         break;
                     case "pnf":
-                        int range = (int)pnfBoxSizeInput.getValue();
-                        PNFStyle style = (PNFStyle)((ComboItem)pnf_cb_style.SelectedItem).value;
-                        int reversal = (int)pnfReversalInput.getValue();
+                        int range = (int)pnfBoxNumeric.getValue();
+                        PNFStyle style = (PNFStyle)((ComboItem)pnfStyleComboBox.SelectedItem).value;
+                        int reversal = (int)pnfReversalNumeric.getValue();
                         PointAndFigureData pnfType = new PointAndFigureData(range, style, reversal);
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)pnfPeriodCombo.SelectedItem).value,
-                            (int)pnfCountInput.getValue()), -1, pnfType, null, false);
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)pnfBuildFromComboBox.SelectedItem).value,
+                            (int)pnfValueNumeric.getValue()), -1, pnfType, null, false);
                         break;
                     case "lineBreak":
-                        LineBreakData lineBreakType = new LineBreakData((int)lb_cb_LineBreaks.getValue());
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)lineBreakPeriodCombo.SelectedItem).value,
-                            (int)lb_cb_tlt.getValue()), -1, lineBreakType, null, false);
+                        LineBreakData lineBreakType = new LineBreakData((int)lineBreakLinesNumeric.getValue());
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)lineBreakBuildFromComboBox.SelectedItem).value,
+                            (int)lineBreakValueNumeric.getValue()), -1, lineBreakType, null, false);
                         break;
                     case "volume":
                         // Volume frames carry the volume size directly as the range, not a
                         // modfactor.
-                        tf = new TimeFrame((int)volumeRange.getValue(), -1, IChartData.Create(ChartDataType.TICK_CHART, -1, ""), null, false);
+                        tf = new TimeFrame((int)volumeValueNumeric.getValue(), -1, IChartData.Create(ChartDataType.TICK_CHART, -1, ""), null, false);
                         break;
                     case "cluster":
-                        VolumeMode vm = (VolumeMode)((ComboItem)volumeModeCombo.SelectedItem).value;
+                        VolumeMode vm = (VolumeMode)((ComboItem)clusterDataTypeComboBox.SelectedItem).value;
                         VolumeProfileData clusterTypes = VolumeProfileData.Default;
                         // Without type filtering the default profile data is used and the check
                         // list is ignored.
-                        if (filterClusterTypes)
+                        if (clusterGroupsVisible)
                         {
                             // When every type is checked, the profile data is built with its first
                             // argument false.
-                            bool allItemsChecked = clusterGroupsList.Values.Count(item => item.Checked) == clusterGroupsList.Values.Count;
+                            bool allItemsChecked = clusterBuyerSellerSelector.Values.Count(item => item.Checked) == clusterBuyerSellerSelector.Values.Count;
                             // Only checked items count; each item's Tag holds a list of type
                             // codes.
-                            IEnumerable<List<int>> items = clusterGroupsList.Values.Where(item => item.Checked).Select(x => (List<int>)x.Tag);
+                            IEnumerable<List<int>> items = clusterBuyerSellerSelector.Values.Where(item => item.Checked).Select(x => (List<int>)x.Tag);
                             List<int> notCheckedItems = new List<int>();
                             foreach (var currentItems in items)
                             {
@@ -125,38 +125,38 @@ namespace Screens
                                 // This mode needs two sub-modes, read from the two price type
                                 // combos in order; the setter restores them only when exactly two
                                 // are stored.
-                                volumeChartDataType = new ClusterData(vm, clusterTypes, new List<VolumeMode>() { (VolumeMode)((ComboItem)pairFirstModeCombo.SelectedItem).value, (VolumeMode)((ComboItem)pairSecondModeCombo.SelectedItem).value });
+                                volumeChartDataType = new ClusterData(vm, clusterTypes, new List<VolumeMode>() { (VolumeMode)((ComboItem)clusterPar1ComboBox.SelectedItem).value, (VolumeMode)((ComboItem)clusterPar2ComboBox.SelectedItem).value });
                                 break;
                             case VolumeMode.VolumeImbalance:
                                 // Imbalance always uses delta and bid/ask as sub-modes, plus the
                                 // range and percent values.
-                                volumeChartDataType = new ClusterData(vm, clusterTypes, new List<VolumeMode>() { VolumeMode.Delta, VolumeMode.BuySell }, (int)sat_rangeValue.getValue(), (int)sat_percentValue.getValue());
+                                volumeChartDataType = new ClusterData(vm, clusterTypes, new List<VolumeMode>() { VolumeMode.Delta, VolumeMode.BuySell }, (int)setPercentageNumeric.getValue(), (int)minDifferenceNumeric.getValue());
                                 break;
                             default:
                                 volumeChartDataType = new ClusterData(vm, clusterTypes);
                                 break;
                         }
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)clusterPeriodCombo.SelectedItem).value,
-                            (int)clusterCountInput.getValue()), -1, volumeChartDataType, null, false);
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)clusterBuildFromComboBox.SelectedItem).value,
+                            (int)clusterValueNumeric.getValue()), -1, volumeChartDataType, null, false);
                         break;
                     case "marketProfile":
-                        TimePeriods modmp = (TimePeriods)((ComboItem)marketProfilePeriodCombo.SelectedItem).value;
-                        int modmpm = (int)marketProfileCountInput.getValue();
-                        TimePeriods modvp = (TimePeriods)((ComboItem)marketProfileBarPeriodCombo.SelectedItem).value;
-                        int modvpm = (int)marketProfileBarCountInput.getValue();
+                        TimePeriods modmp = (TimePeriods)((ComboItem)mpBuildFromComboBox.SelectedItem).value;
+                        int modmpm = (int)mpBuildFromValueNumeric.getValue();
+                        TimePeriods modvp = (TimePeriods)((ComboItem)mpBasedOnComboBox.SelectedItem).value;
+                        int modvpm = (int)mpBasedOnValueNumeric.getValue();
                         // The volume profile period and multiplier go inside the data; the frame's
                         // own modfactor comes from the market profile controls.
                         MarketProfileData mpType = new MarketProfileData(modvp, modvpm);
                         tf = new TimeFrame(TimeFrame.getModfactor(modmp, modmpm), -1, mpType, null, false);
                         break;
                     case "HeikenAshi":
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)comboBoxtimePeriod_HeikenAshi.SelectedItem).value,
-                            (int)heiken_mod_multiplier.getValue()), -1, ChartDataType.HEKIN_ASHI, null, null);
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)timeHeikenAshiComboBox.SelectedItem).value,
+                            (int)timeHeikenAshiNumeric.getValue()), -1, ChartDataType.HEKIN_ASHI, null, null);
                         break;
                     case "VolumeRange":
                         // The bar size is read as an int and then widened to decimal, so
                         // fractional sizes cannot be entered here.
-                        tf = new TimeFrame(0, -1, new VolumeRangeData((decimal)(int)volumeRangeBarSize.getValue()), null, false);
+                        tf = new TimeFrame(0, -1, new VolumeRangeData((decimal)(int)volumeRangeValueNumeric.getValue()), null, false);
                         break;
                     default:
                         break;
@@ -178,9 +178,9 @@ namespace Screens
                     TimePeriods mod = value.GetTimePeriod();
                     // The visibility rules are reapplied before the flags are restored.
                     UpdateOrderFlowVisibility();
-                    chkShowLots.Checked = value._showLots;
+                    level2SurfaceCheckBox.Checked = value.IsLevel2Visible;
                     UpdateVolumeDotsVisibility();
-                    chkVolumesDots.Checked = value._showVolumesDots;
+                    volumeDotsCheckBox.Checked = value.IsVolumeDotsVisible;
 
                     switch (value.GetChartDataType())
                     {
@@ -190,29 +190,29 @@ namespace Screens
                             // before the range checks.
                             if (value.GetCompareType() == SeriesKind.Cluster)
                             {
-                                ComboBoxHelper.setComboBox(clusterPeriodCombo, mod);
+                                ComboBoxHelper.setComboBox(clusterBuildFromComboBox, mod);
                                 // The stored range is turned back into a multiplier for the given
                                 // period.
-                                clusterCountInput.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                                clusterValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
 
                                 ClusterData vc = value.ChartData as ClusterData;
                                 if (vc != null)
                                 {
-                                    ComboBoxHelper.setComboBox(volumeModeCombo, vc.GetVolumeMode());
+                                    ComboBoxHelper.setComboBox(clusterDataTypeComboBox, vc.GetVolumeMode());
                                     if (vc.GetVolumeMode() == VolumeMode.CustomPair)
                                     {
                                         if (vc.getSubModes().Count == 2)
                                         {
-                                            ComboBoxHelper.setComboBox(pairFirstModeCombo, vc.getSubModes()[0]);
-                                            ComboBoxHelper.setComboBox(pairSecondModeCombo, vc.getSubModes()[1]);
+                                            ComboBoxHelper.setComboBox(clusterPar1ComboBox, vc.getSubModes()[0]);
+                                            ComboBoxHelper.setComboBox(clusterPar2ComboBox, vc.getSubModes()[1]);
                                         }
                                     }
                                     else if (vc.GetVolumeMode() == VolumeMode.VolumeImbalance)
                                     {
                                         // Values missing from older settings fall back to 150 and
                                         // 30.
-                                        sat_rangeValue.setValue(vc.Range ?? 150);
-                                        sat_percentValue.setValue(vc.Percent ?? 30);
+                                        setPercentageNumeric.setValue(vc.Range ?? 150);
+                                        minDifferenceNumeric.setValue(vc.MinDifference ?? 30);
                                     }
                                 }
 
@@ -223,83 +223,83 @@ namespace Screens
                             }
                             else if (value.GetCompareType() == SeriesKind.MarketProfile)
                             {
-                                ComboBoxHelper.setComboBox(marketProfilePeriodCombo, mod);
-                                marketProfileCountInput.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                                ComboBoxHelper.setComboBox(mpBuildFromComboBox, mod);
+                                mpBuildFromValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
 
                                 MarketProfileData md = value.ChartData as MarketProfileData;
                                 if (md != null)
                                 {
-                                    ComboBoxHelper.setComboBox(marketProfileBarPeriodCombo, md.VPModfactor);
-                                    marketProfileBarCountInput.setValue(md.VPModfactorMultiplier);
+                                    ComboBoxHelper.setComboBox(mpBasedOnComboBox, md.BuildFromPeriod);
+                                    mpBasedOnValueNumeric.setValue(md.BuildFromPeriodValue);
                                 }
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "marketProfile");
                             }
                             else if (value.GetRange() <= 0)
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "tick");
-                                tickCount.setValue(value.GetRange() == 0 ? 1 : -value.GetRange());
+                                tickValueNumeric.setValue(value.GetRange() == 0 ? 1 : -value.GetRange());
                             }
                             else if (value.GetRange() == 2011)
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "priceRange");
-                                priceRange.setValue(((PriceRangeData)value.ChartData).Interval);
+                                rangeValueNumeric.setValue(((PriceRangeData)value.ChartData).RangeSize);
                             }
                             else
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "time");
-                                ComboBoxHelper.setComboBox(buildFromTimechartTimePeriods, mod);
-                                customSecondTimeIntervalForTimeChart_textLbl.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                                ComboBoxHelper.setComboBox(timeBuildFromComboBox, mod);
+                                timeValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
                             }
                             break;
                         case ChartDataType.HEKIN_ASHI:
                             ComboBoxHelper.setComboBox(chartTypeCombo, "HeikenAshi");
-                            ComboBoxHelper.setComboBox(comboBoxtimePeriod_HeikenAshi, mod);
-                            heiken_mod_multiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            ComboBoxHelper.setComboBox(timeHeikenAshiComboBox, mod);
+                            timeHeikenAshiNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
                             break;
                         case ChartDataType.RENKO_CHART:
-                            ComboBoxHelper.setComboBox(renkoPeriodCombo, mod);
-                            renkoCountInput.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            ComboBoxHelper.setComboBox(renkoBuildFromComboBox, mod);
+                            renkoValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
                             // Renko settings are rebuilt by parsing the frame's stored data
                             // string.
                             RenkoData renkoSettins = new RenkoData(value.GetOrignalData());
-                            renkoBrickSizeInput.setValue(renkoSettins.getUpBarsColor());
-                            ComboBoxHelper.setComboBox(renko_style, renkoSettins.getStyle());
-                            renko_downColor.setValue(renkoSettins.getDownBarsColor());
-                            renko_noChangesColor.setValue(renkoSettins.getNoChangesBarsColor());
+                            renkoReversalNumeric.setValue(renkoSettins.getUpBarsColor());
+                            ComboBoxHelper.setComboBox(renkoStyleComboBox, renkoSettins.getStyle());
+                            renkoExtensionNumeric.setValue(renkoSettins.getDownBarsColor());
+                            renkoNewExtensionNumeric.setValue(renkoSettins.getNoChangesBarsColor());
 
-                            renkoFirstCheckBox.Checked = renkoSettins.getHideNochange();
-                            renkoSecondCheckBox.Checked = renkoSettins.getShowPercents();
-                            renkoNew_showOnly50Percent.Checked = renkoSettins.getShowOnly50Percent();
+                            showWicksCheckBox.Checked = renkoSettins.getHideNochange();
+                            buildCurrentBarCheckBox.Checked = renkoSettins.getShowPercents();
+                            newBoxOnBreakCheckBox.Checked = renkoSettins.getShowOnly50Percent();
 
                             ComboBoxHelper.setComboBox(chartTypeCombo, "renkoNew");
                             break;
                         case ChartDataType.KAGI_CHART:
-                            ComboBoxHelper.setComboBox(kagiPeriodCombo, mod);
-                            k_cb_tlt.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            ComboBoxHelper.setComboBox(kagiBuildFromComboBox, mod);
+                            kagiValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
                             // The stored data is a '$'-separated string whose first field is the
                             // kagi range.
-                            k_cb_Reversal.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[0]));
+                            kagiReversalNumeric.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[0]));
                             ComboBoxHelper.setComboBox(chartTypeCombo, "kagi");
                             break;
                         case ChartDataType.LINE_BREAK:
-                            ComboBoxHelper.setComboBox(lineBreakPeriodCombo, mod);
-                            lb_cb_tlt.setValue(TimeFrame.getRange(value.GetRange(), mod));
-                            lb_cb_LineBreaks.setValue(((LineBreakData)value.ChartData).getLineBreaks());
+                            ComboBoxHelper.setComboBox(lineBreakBuildFromComboBox, mod);
+                            lineBreakValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            lineBreakLinesNumeric.setValue(((LineBreakData)value.ChartData).getLineBreaks());
                             ComboBoxHelper.setComboBox(chartTypeCombo, "lineBreak");
                             break;
                         case ChartDataType.PNF:
-                            ComboBoxHelper.setComboBox(pnfPeriodCombo, mod);
-                            pnfCountInput.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            ComboBoxHelper.setComboBox(pnfBuildFromComboBox, mod);
+                            pnfValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
                             // Point and figure fields are range, style and reversal, at positions
                             // 0, 1 and 2.
-                            pnfReversalInput.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[2]));
-                            pnfBoxSizeInput.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[0]));
-                            ComboBoxHelper.setComboBox(pnf_cb_style, (RenkoStyle)Convert.ToInt32(value.GetOrignalData().Split('$')[1]));
+                            pnfReversalNumeric.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[2]));
+                            pnfBoxNumeric.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[0]));
+                            ComboBoxHelper.setComboBox(pnfStyleComboBox, (RenkoStyle)Convert.ToInt32(value.GetOrignalData().Split('$')[1]));
                             ComboBoxHelper.setComboBox(chartTypeCombo, "pnf");
                             break;
                         case ChartDataType.VOLUME_RANGE:
                             ComboBoxHelper.setComboBox(chartTypeCombo, "VolumeRange");
-                            volumeRangeBarSize.setValue(((VolumeRangeData)value.ChartData).getBarValueDecimal());
+                            volumeRangeValueNumeric.setValue(((VolumeRangeData)value.ChartData).getBarValueDecimal());
                             break;
                         default:
                             // Unknown data types fall back to the time chart type, leaving its
@@ -319,31 +319,31 @@ namespace Screens
         {
             UpdateOrderFlowVisibility();
             UpdateVolumeDotsVisibility();
-            if (!chkShowLots.Visible)
+            if (!level2SurfaceCheckBox.Visible)
             {
-                chkShowLots.Checked = false;
+                level2SurfaceCheckBox.Checked = false;
             }
-            if (!chkVolumesDots.Visible)
+            if (!volumeDotsCheckBox.Visible)
             {
-                chkVolumesDots.Checked = false;
+                volumeDotsCheckBox.Checked = false;
             }
         }
         private void UpdateOrderFlowVisibility()
         {
             // Shown only for one-tick charts when the account has the order flow function.
-            chkShowLots.Visible = tickCount.getValue() == 1 && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_ORDER_FLOW_SURFACE");
+            level2SurfaceCheckBox.Visible = tickValueNumeric.getValue() == 1 && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_ORDER_FLOW_SURFACE");
         }
 
         private void UpdateVolumeDotsVisibility()
         {
             // Shown only for one-tick charts when the account has the volume dots function.
-            chkVolumesDots.Visible = tickCount.getValue() == 1 && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS");
+            volumeDotsCheckBox.Visible = tickValueNumeric.getValue() == 1 && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS");
         }
 
         private void HandleChartTypeChanged(object sender, EventArgs e)
         {
             // The extension and inversion rows only apply to the two advanced renko styles.
-            RenkoStyle rstyle = (RenkoStyle)((ComboItem)renko_style.SelectedItem).value;
+            RenkoStyle rstyle = (RenkoStyle)((ComboItem)renkoStyleComboBox.SelectedItem).value;
             if (rstyle == RenkoStyle.AdvancedClassic || rstyle == RenkoStyle.AdvancedHighLow)
             {
                 SetRenkoOptionsVisible(true);
@@ -366,7 +366,7 @@ namespace Screens
 
         private void HandleRenkoStyleSelected(object sender, EventArgs e)
         {
-            RenkoStyle rstyle = (RenkoStyle)((ComboItem)renko_style.SelectedItem).value;
+            RenkoStyle rstyle = (RenkoStyle)((ComboItem)renkoStyleComboBox.SelectedItem).value;
             if (rstyle == RenkoStyle.AdvancedClassic || rstyle == RenkoStyle.AdvancedHighLow)
             {
                 SetRenkoOptionsVisible(true);
@@ -381,10 +381,10 @@ namespace Screens
         /// </summary>
         private void SetRenkoOptionsVisible(bool show)
         {
-            renko_downColor.Visible = show;
-            renko_noChangesColor.Visible = show;
-            r_lbl6.Visible = show;
-            r_lbl5.Visible = show;
+            renkoExtensionNumeric.Visible = show;
+            renkoNewExtensionNumeric.Visible = show;
+            renkoNewExtensionLabel.Visible = show;
+            renkoExtensionLabel.Visible = show;
         }
 
         /// <summary>
@@ -393,15 +393,15 @@ namespace Screens
         /// </summary>
         private void UpdateBrickSize(object sender, EventArgs e)
         {
-            if ((TimePeriods)((ComboItem)comboBoxtimePeriod_HeikenAshi.SelectedItem).value == TimePeriods.Tick)
+            if ((TimePeriods)((ComboItem)timeHeikenAshiComboBox.SelectedItem).value == TimePeriods.Tick)
             {
-                heiken_mod_multiplier.setMinimum(2);
-                heiken_mod_multiplier.setValue(2);
+                timeHeikenAshiNumeric.setMinimum(2);
+                timeHeikenAshiNumeric.setValue(2);
             }
             else
             {
-                heiken_mod_multiplier.setMinimum(1);
-                heiken_mod_multiplier.setValue(1);
+                timeHeikenAshiNumeric.setMinimum(1);
+                timeHeikenAshiNumeric.setValue(1);
             }
         }
     }

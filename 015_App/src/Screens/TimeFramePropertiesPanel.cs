@@ -35,19 +35,19 @@ namespace Screens
                 { "volume", volumePanel },
                 { "cluster", clusterPanel },
                 { "marketProfile", marketProfilePanel },
-                { "renkoNew", renkoPanel },
+                { "renkoNew", renkoNewPanel },
                 { "VolumeRange", volumeRangePanel },
                 {
                     "priceRange",
-                    priceRangePanel
+                    rangePanel
                 }
             };
             foreach (com.TalnoNor.Trading.cash.PNFStyle value in Enum.GetValues(typeof(com.TalnoNor.Trading.cash.PNFStyle)))
             {
                 com.TalnoNor.Trading.util.Utils.ComboItem item = new com.TalnoNor.Trading.util.Utils.ComboItem("", value);
-                pnf_cb_style.Items.Add(item);
+                pnfStyleComboBox.Items.Add(item);
             }
-            pnf_cb_style.SelectedIndex = 0;
+            pnfStyleComboBox.SelectedIndex = 0;
             foreach (com.TalnoNor.Trading.cash.TimePeriods value2 in Enum.GetValues(typeof(com.TalnoNor.Trading.cash.TimePeriods)))
             {
                 // Tick and second periods are offered only when tick history is
@@ -59,64 +59,64 @@ namespace Screens
                 // The same ComboItem instance goes into every period combo, so its display text is
                 // shared by all of them.
                 com.TalnoNor.Trading.util.Utils.ComboItem item2 = new com.TalnoNor.Trading.util.Utils.ComboItem("", value2);
-                clusterPeriodCombo.Items.Add(item2);
-                marketProfilePeriodCombo.Items.Add(item2);
-                marketProfileBarPeriodCombo.Items.Add(item2);
-                renkoPeriodCombo.Items.Add(item2);
-                kagiPeriodCombo.Items.Add(item2);
-                pnfPeriodCombo.Items.Add(item2);
-                lineBreakPeriodCombo.Items.Add(item2);
-                comboBoxtimePeriod_HeikenAshi.Items.Add(item2);
+                clusterBuildFromComboBox.Items.Add(item2);
+                mpBuildFromComboBox.Items.Add(item2);
+                mpBasedOnComboBox.Items.Add(item2);
+                renkoBuildFromComboBox.Items.Add(item2);
+                kagiBuildFromComboBox.Items.Add(item2);
+                pnfBuildFromComboBox.Items.Add(item2);
+                lineBreakBuildFromComboBox.Items.Add(item2);
+                timeHeikenAshiComboBox.Items.Add(item2);
                 // The time aggregation never gets Tick, even when tick history is enabled.
                 if (value2 != com.TalnoNor.Trading.cash.TimePeriods.Tick)
                 {
-                    buildFromTimechartTimePeriods.Items.Add(item2);
+                    timeBuildFromComboBox.Items.Add(item2);
                 }
             }
-            clusterPeriodCombo.SelectedIndex = 0;
+            clusterBuildFromComboBox.SelectedIndex = 0;
             // Items 0, 1 and 2 here are positions in the period list, not fixed periods, because
             // Tick and Second are left out when tick history is off. The time combo also never
             // holds Tick, so its index 1 points at a different period than index 1 in the other
             // combos.
-            buildFromTimechartTimePeriods.SelectedIndex = renkoPeriodCombo.SelectedIndex = kagiPeriodCombo.SelectedIndex = pnfPeriodCombo.SelectedIndex = lineBreakPeriodCombo.SelectedIndex = 1;
-            comboBoxtimePeriod_HeikenAshi.SelectedIndex = 2;
-            tickCount.Minimum = 1m;
-            customSecondTimeIntervalForTimeChart_textLbl.Minimum = 1m;
-            priceRange.Minimum = 1m;
+            timeBuildFromComboBox.SelectedIndex = renkoBuildFromComboBox.SelectedIndex = kagiBuildFromComboBox.SelectedIndex = pnfBuildFromComboBox.SelectedIndex = lineBreakBuildFromComboBox.SelectedIndex = 1;
+            timeHeikenAshiComboBox.SelectedIndex = 2;
+            tickValueNumeric.Minimum = 1m;
+            timeValueNumeric.Minimum = 1m;
+            rangeValueNumeric.Minimum = 1m;
             priceRangeCountInput.Minimum = 1m;
-            renkoCountInput.Minimum = 1m;
-            renkoBrickSizeInput.Minimum = 1m;
-            k_cb_tlt.Minimum = 1m;
-            k_cb_Reversal.Minimum = 1m;
-            pnfCountInput.Minimum = 1m;
-            pnfBoxSizeInput.Minimum = 1m;
+            renkoValueNumeric.Minimum = 1m;
+            renkoReversalNumeric.Minimum = 1m;
+            kagiValueNumeric.Minimum = 1m;
+            kagiReversalNumeric.Minimum = 1m;
+            pnfValueNumeric.Minimum = 1m;
+            pnfBoxNumeric.Minimum = 1m;
             // Point-and-figure reversal starts at 2 while every other count and size starts at 1.
-            pnfReversalInput.Minimum = 2m;
-            lb_cb_tlt.Minimum = 1m;
-            lb_cb_LineBreaks.Minimum = 1m;
-            volumeRange.Minimum = 1m;
-            clusterCountInput.Minimum = 1m;
-            marketProfileCountInput.Minimum = 1m;
-            marketProfileBarCountInput.Minimum = 1m;
-            heiken_mod_multiplier.Minimum = 1m;
+            pnfReversalNumeric.Minimum = 2m;
+            lineBreakValueNumeric.Minimum = 1m;
+            lineBreakLinesNumeric.Minimum = 1m;
+            volumeValueNumeric.Minimum = 1m;
+            clusterValueNumeric.Minimum = 1m;
+            mpBuildFromValueNumeric.Minimum = 1m;
+            mpBasedOnValueNumeric.Minimum = 1m;
+            timeHeikenAshiNumeric.Minimum = 1m;
             // Subscribed before the defaults are applied, so later changes to the aggregation
             // combo refresh which parameter panel is shown.
             chartTypeCombo.SelectedIndexChanged += OnAggregationChanged;
             base.Width = 222;
-            volumeModeCombo.SelectedValueChanged += OnVolumeModeChanged;
+            clusterDataTypeComboBox.SelectedValueChanged += OnVolumeModeChanged;
             FillVolumeModeItems();
             // Only the market profile inputs raise ValidStateChanged, so other parameter edits do
             // not re-run the validity check through these handlers.
-            marketProfileBarPeriodCombo.SelectedValueChanged += RaiseValidStateChanged;
-            marketProfilePeriodCombo.SelectedValueChanged += RaiseValidStateChanged;
-            marketProfileBarCountInput.ValueChanged += RaiseValidStateChanged;
-            marketProfileCountInput.ValueChanged += RaiseValidStateChanged;
+            mpBasedOnComboBox.SelectedValueChanged += RaiseValidStateChanged;
+            mpBuildFromComboBox.SelectedValueChanged += RaiseValidStateChanged;
+            mpBasedOnValueNumeric.ValueChanged += RaiseValidStateChanged;
+            mpBuildFromValueNumeric.ValueChanged += RaiseValidStateChanged;
             // These selections need the combos filled, so FillVolumeModeItems must run first.
-            Bindings2.ComboBoxHelper.SetSelectedValue(pairFirstModeCombo, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
-            Bindings2.ComboBoxHelper.SetSelectedValue(pairSecondModeCombo, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
-            Bindings2.ComboBoxHelper.SetSelectedValue(volumeModeCombo, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
-            Bindings2.ComboBoxHelper.SetSelectedValue(marketProfilePeriodCombo, com.TalnoNor.Trading.cash.TimePeriods.Minute);
-            Bindings2.ComboBoxHelper.SetSelectedValue(marketProfileBarPeriodCombo, com.TalnoNor.Trading.cash.TimePeriods.Minute);
+            Bindings2.ComboBoxHelper.SetSelectedValue(clusterPar1ComboBox, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
+            Bindings2.ComboBoxHelper.SetSelectedValue(clusterPar2ComboBox, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
+            Bindings2.ComboBoxHelper.SetSelectedValue(clusterDataTypeComboBox, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
+            Bindings2.ComboBoxHelper.SetSelectedValue(mpBuildFromComboBox, com.TalnoNor.Trading.cash.TimePeriods.Minute);
+            Bindings2.ComboBoxHelper.SetSelectedValue(mpBasedOnComboBox, com.TalnoNor.Trading.cash.TimePeriods.Minute);
             // Applied last so the defaults override the Minute selections made just above for the
             // market profile combos.
             ApplyDefaultValues();
@@ -153,11 +153,11 @@ namespace Screens
             list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.MaxTickVolume"), com.TalnoNor.Trading.cash.VolumeMode.MaxTickVolume));
             list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.DeltaDivVolume"), com.TalnoNor.Trading.cash.VolumeMode.DeltaRatio));
             list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.Trades"), com.TalnoNor.Trading.cash.VolumeMode.Trades));
-            pairFirstModeCombo.Items.AddRange(list);
-            pairSecondModeCombo.Items.AddRange(list);
+            clusterPar1ComboBox.Items.AddRange(list);
+            clusterPar2ComboBox.Items.AddRange(list);
             list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.CustomPair"), com.TalnoNor.Trading.cash.VolumeMode.CustomPair));
             list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.VolumeImbalance"), com.TalnoNor.Trading.cash.VolumeMode.VolumeImbalance));
-            volumeModeCombo.Items.AddRange(list);
+            clusterDataTypeComboBox.Items.AddRange(list);
         }
 
         /// <summary>
@@ -201,8 +201,8 @@ namespace Screens
             {
                 list.Add(new com.TalnoNor.Trading.util.Utils.BoolValue(item.Key, true, item.Value, null));
             }
-            clusterGroupsList.Values = list;
-            clusterGroupsList.RefreshList();
+            clusterBuyerSellerSelector.Values = list;
+            clusterBuyerSellerSelector.RefreshList();
         }
 
         /// <summary>
@@ -211,9 +211,9 @@ namespace Screens
         /// </summary>
         private void EnsureAnyItemChecked(object sender, EventArgs e)
         {
-            if (!clusterGroupsList.IsAnyItemChecked)
+            if (!clusterBuyerSellerSelector.IsAnyItemChecked)
             {
-                clusterGroupsList.SetAllChecked(true);
+                clusterBuyerSellerSelector.SetAllChecked(true);
             }
         }
 
@@ -227,26 +227,26 @@ namespace Screens
             {
                 components.Dispose();
             }
-            if (volumeModeCombo != null)
+            if (clusterDataTypeComboBox != null)
             {
-                volumeModeCombo.SelectedValueChanged -= OnVolumeModeChanged;
+                clusterDataTypeComboBox.SelectedValueChanged -= OnVolumeModeChanged;
             }
-            if (marketProfileBarPeriodCombo != null)
+            if (mpBasedOnComboBox != null)
             {
-                marketProfileBarPeriodCombo.SelectedValueChanged -= RaiseValidStateChanged;
+                mpBasedOnComboBox.SelectedValueChanged -= RaiseValidStateChanged;
             }
-            if (marketProfilePeriodCombo != null)
+            if (mpBuildFromComboBox != null)
             {
-                marketProfilePeriodCombo.SelectedValueChanged -= RaiseValidStateChanged;
+                mpBuildFromComboBox.SelectedValueChanged -= RaiseValidStateChanged;
             }
-            if (marketProfileBarCountInput != null)
+            if (mpBasedOnValueNumeric != null)
             {
-                NumericInput numericInput = marketProfileBarCountInput;
+                NumericInput numericInput = mpBasedOnValueNumeric;
                 numericInput.ValueChanged -= RaiseValidStateChanged;
             }
-            if (marketProfileCountInput != null)
+            if (mpBuildFromValueNumeric != null)
             {
-                NumericInput numericInput2 = marketProfileCountInput;
+                NumericInput numericInput2 = mpBuildFromValueNumeric;
                 numericInput2.ValueChanged -= RaiseValidStateChanged;
             }
             base.Dispose(disposing);
@@ -259,13 +259,13 @@ namespace Screens
         public void SetMultiInstrumentMode(bool IsMultiInstrumentSelected)
         {
             isMultiInstrumentSelected = IsMultiInstrumentSelected;
-            renko_style.Items.Clear();
+            renkoStyleComboBox.Items.Clear();
             foreach (com.TalnoNor.Trading.cash.RenkoStyle value in Enum.GetValues(typeof(com.TalnoNor.Trading.cash.RenkoStyle)))
             {
                 com.TalnoNor.Trading.util.Utils.ComboItem item = new com.TalnoNor.Trading.util.Utils.ComboItem("", value);
-                renko_style.Items.Add(item);
+                renkoStyleComboBox.Items.Add(item);
             }
-            renko_style.SelectedIndex = 0;
+            renkoStyleComboBox.SelectedIndex = 0;
             // Runs after the items exist, because the ComboItems are created with empty text.
             LocalizeRenkoStyleItems();
             RebuildTimeFrameItems();
@@ -375,33 +375,33 @@ namespace Screens
         /// </summary>
         private void LayoutControls()
         {
-            decimal value = renkoCountInput.Value;
+            decimal value = renkoValueNumeric.Value;
             // The second checkbox is hidden only when the first period is selected with a count of
             // exactly 1.
-            bool flag = renkoPeriodCombo.SelectedIndex == 0 && value == 1m;
-            renkoSecondCheckBox.Visible = !flag;
+            bool flag = renkoBuildFromComboBox.SelectedIndex == 0 && value == 1m;
+            buildCurrentBarCheckBox.Visible = !flag;
             int num = 5;
             int num2 = 1;
-            r_lbl1.Location = new System.Drawing.Point(7, num + 5);
-            renkoPeriodCombo.Location = new System.Drawing.Point(132, num2 + 5);
+            renkoBuildFromLabel.Location = new System.Drawing.Point(7, num + 5);
+            renkoBuildFromComboBox.Location = new System.Drawing.Point(132, num2 + 5);
             num += 29;
             num2 += 30;
-            r_lbl2.Location = new System.Drawing.Point(7, num + 5);
-            renkoCountInput.Location = new System.Drawing.Point(132, num2 + 5);
+            renkoValueLabel.Location = new System.Drawing.Point(7, num + 5);
+            renkoValueNumeric.Location = new System.Drawing.Point(132, num2 + 5);
             num += 29;
             num2 += 30;
-            r_lbl3.Location = new System.Drawing.Point(7, num + 5);
-            renkoBrickSizeInput.Location = new System.Drawing.Point(132, num2 + 5);
+            renkoReversalLabel.Location = new System.Drawing.Point(7, num + 5);
+            renkoReversalNumeric.Location = new System.Drawing.Point(132, num2 + 5);
             num += 29;
             num2 += 30;
             renkoStyleLabel.Location = new System.Drawing.Point(7, num + 5);
-            renko_style.Location = new System.Drawing.Point(132, num2 + 5);
+            renkoStyleComboBox.Location = new System.Drawing.Point(132, num2 + 5);
             // The two advanced styles add two input rows (extension, inversion); with those styles the checkboxes move
             // down two rows.
             bool flag2 = true;
-            if (renko_style.SelectedItem != null)
+            if (renkoStyleComboBox.SelectedItem != null)
             {
-                com.TalnoNor.Trading.cash.RenkoStyle renkoStyle = (com.TalnoNor.Trading.cash.RenkoStyle)((com.TalnoNor.Trading.util.Utils.ComboItem)renko_style.SelectedItem).value;
+                com.TalnoNor.Trading.cash.RenkoStyle renkoStyle = (com.TalnoNor.Trading.cash.RenkoStyle)((com.TalnoNor.Trading.util.Utils.ComboItem)renkoStyleComboBox.SelectedItem).value;
                 if (renkoStyle == com.TalnoNor.Trading.cash.RenkoStyle.AdvancedClassic || renkoStyle == com.TalnoNor.Trading.cash.RenkoStyle.AdvancedHighLow)
                 {
                     flag2 = false;
@@ -411,30 +411,30 @@ namespace Screens
             {
                 num += 29;
                 num2 += 30;
-                r_lbl6.Location = new System.Drawing.Point(7, num + 5);
-                renko_noChangesColor.Location = new System.Drawing.Point(132, num2 + 5);
+                renkoNewExtensionLabel.Location = new System.Drawing.Point(7, num + 5);
+                renkoNewExtensionNumeric.Location = new System.Drawing.Point(132, num2 + 5);
                 num += 29;
                 num2 += 30;
-                r_lbl5.Location = new System.Drawing.Point(7, num + 5);
-                renko_downColor.Location = new System.Drawing.Point(132, num2 + 5);
+                renkoExtensionLabel.Location = new System.Drawing.Point(7, num + 5);
+                renkoExtensionNumeric.Location = new System.Drawing.Point(132, num2 + 5);
             }
             num += 26;
             num2 += 26;
-            renkoFirstCheckBox.Location = new System.Drawing.Point(7, num + 5);
+            showWicksCheckBox.Location = new System.Drawing.Point(7, num + 5);
             if (!flag)
             {
                 num += 21;
                 num2 += 21;
-                renkoSecondCheckBox.Location = new System.Drawing.Point(7, num + 5);
+                buildCurrentBarCheckBox.Location = new System.Drawing.Point(7, num + 5);
             }
             num += 21;
             num2 += 21;
-            renkoNew_showOnly50Percent.Location = new System.Drawing.Point(7, num + 5);
+            newBoxOnBreakCheckBox.Location = new System.Drawing.Point(7, num + 5);
             // Height is refitted only when the renko panel is showing, so a hidden panel never
             // changes the reported height.
-            if (renkoPanel.Visible)
+            if (renkoNewPanel.Visible)
             {
-                FitHeightToPanel(renkoPanel);
+                FitHeightToPanel(renkoNewPanel);
             }
         }
 
@@ -456,15 +456,15 @@ namespace Screens
         {
             // Assumes a ComboItem is selected. This holds once the constructor has set TotalVolume, but
             // would fail if the selection were ever cleared.
-            com.TalnoNor.Trading.util.Utils.ComboItem comboItem = (com.TalnoNor.Trading.util.Utils.ComboItem)volumeModeCombo.SelectedItem;
-            com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox advancedComboBox = pairFirstModeCombo;
-            com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox advancedComboBox2 = pairSecondModeCombo;
-            bool flag2 = pairFirstModeLabel.Visible = pairSecondModeLabel.Visible = (com.TalnoNor.Trading.cash.VolumeMode)comboItem.value == com.TalnoNor.Trading.cash.VolumeMode.CustomPair;
+            com.TalnoNor.Trading.util.Utils.ComboItem comboItem = (com.TalnoNor.Trading.util.Utils.ComboItem)clusterDataTypeComboBox.SelectedItem;
+            com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox advancedComboBox = clusterPar1ComboBox;
+            com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox advancedComboBox2 = clusterPar2ComboBox;
+            bool flag2 = clusterPar1Label.Visible = clusterPar2Label.Visible = (com.TalnoNor.Trading.cash.VolumeMode)comboItem.value == com.TalnoNor.Trading.cash.VolumeMode.CustomPair;
             advancedComboBox2.Visible = flag2;
             advancedComboBox.Visible = flag2;
-            NumericInput numericInput = sat_rangeValue;
-            NumericInput numericInput2 = sat_percentValue;
-            flag2 = imbalanceRatioLabel.Visible = chkMinDifferenceLbl.Visible = (com.TalnoNor.Trading.cash.VolumeMode)comboItem.value == com.TalnoNor.Trading.cash.VolumeMode.VolumeImbalance;
+            NumericInput numericInput = setPercentageNumeric;
+            NumericInput numericInput2 = minDifferenceNumeric;
+            flag2 = setPercentageLabel.Visible = minDifferenceLabel.Visible = (com.TalnoNor.Trading.cash.VolumeMode)comboItem.value == com.TalnoNor.Trading.cash.VolumeMode.VolumeImbalance;
             numericInput2.Visible = flag2;
             numericInput.Visible = flag2;
             LayoutVolumeSetting((com.TalnoNor.Trading.cash.VolumeMode)comboItem.value);
@@ -475,13 +475,13 @@ namespace Screens
             // The pair and imbalance modes each show two extra rows, so the groups block moves
             // from y 92 to 150.
             int num = ((volumeMode != com.TalnoNor.Trading.cash.VolumeMode.CustomPair && volumeMode != com.TalnoNor.Trading.cash.VolumeMode.VolumeImbalance) ? 92 : 150);
-            clusterGroupsLabel.Location = new System.Drawing.Point(7, num + 5);
-            clusterGroupsList.Location = new System.Drawing.Point(132, num + 5);
+            clusterBuyerSellerLabel.Location = new System.Drawing.Point(7, num + 5);
+            clusterBuyerSellerSelector.Location = new System.Drawing.Point(132, num + 5);
         }
 
         private void SetVolumeBlockVisible(bool isVisible)
         {
-            clusterGroupsLabel.Visible = clusterGroupsList.Visible = isVisible;
+            clusterBuyerSellerLabel.Visible = clusterBuyerSellerSelector.Visible = isVisible;
         }
 
         private void ApplyDefaultValues()
@@ -489,35 +489,35 @@ namespace Screens
             bool flag = Core2.AppContext.AppSession().AccountData.DCache.GetCapabilities().Supports(0);
             // Without capability 0, index 2 is used. Because the period list is filtered, the
             // period that index 2 stands for depends on tick history.
-            renkoPeriodCombo.SelectedIndex = ((!flag) ? 2 : 0);
+            renkoBuildFromComboBox.SelectedIndex = ((!flag) ? 2 : 0);
             // Both branches give 1, so the renko count default is always 1.
-            renkoCountInput.Value = ((!flag) ? 1 : 1);
-            renkoBrickSizeInput.Value = 10m;
-            Bindings2.ComboBoxHelper.SetSelectedValue(renko_style, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
-            renko_downColor.Value = 50m;
-            renko_noChangesColor.Value = 50m;
-            renkoFirstCheckBox.Checked = false;
-            renkoSecondCheckBox.Checked = true;
-            renkoNew_showOnly50Percent.Checked = false;
-            kagiPeriodCombo.SelectedIndex = ((!flag) ? 2 : 0);
-            k_cb_tlt.Value = 1m;
-            k_cb_Reversal.Value = 10m;
-            pnfPeriodCombo.SelectedIndex = ((!flag) ? 2 : 0);
-            pnfCountInput.Value = 1m;
-            pnfReversalInput.Value = 3m;
-            pnfBoxSizeInput.Value = 5m;
+            renkoValueNumeric.Value = ((!flag) ? 1 : 1);
+            renkoReversalNumeric.Value = 10m;
+            Bindings2.ComboBoxHelper.SetSelectedValue(renkoStyleComboBox, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
+            renkoExtensionNumeric.Value = 50m;
+            renkoNewExtensionNumeric.Value = 50m;
+            showWicksCheckBox.Checked = false;
+            buildCurrentBarCheckBox.Checked = true;
+            newBoxOnBreakCheckBox.Checked = false;
+            kagiBuildFromComboBox.SelectedIndex = ((!flag) ? 2 : 0);
+            kagiValueNumeric.Value = 1m;
+            kagiReversalNumeric.Value = 10m;
+            pnfBuildFromComboBox.SelectedIndex = ((!flag) ? 2 : 0);
+            pnfValueNumeric.Value = 1m;
+            pnfReversalNumeric.Value = 3m;
+            pnfBoxNumeric.Value = 5m;
             // The point-and-figure style combo holds PNFStyle items but is given a RenkoStyle
             // value, so the match relies on how SetSelectedValue compares them.
-            Bindings2.ComboBoxHelper.SetSelectedValue(pnf_cb_style, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
-            lineBreakPeriodCombo.SelectedIndex = 2;
-            lb_cb_tlt.Value = 1m;
-            lb_cb_LineBreaks.Value = 3m;
-            clusterPeriodCombo.SelectedIndex = 2;
-            clusterCountInput.Value = 15m;
-            marketProfilePeriodCombo.SelectedIndex = 3;
-            marketProfileCountInput.Value = 1m;
-            marketProfileBarPeriodCombo.SelectedIndex = 2;
-            marketProfileBarCountInput.Value = 1m;
+            Bindings2.ComboBoxHelper.SetSelectedValue(pnfStyleComboBox, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
+            lineBreakBuildFromComboBox.SelectedIndex = 2;
+            lineBreakValueNumeric.Value = 1m;
+            lineBreakLinesNumeric.Value = 3m;
+            clusterBuildFromComboBox.SelectedIndex = 2;
+            clusterValueNumeric.Value = 15m;
+            mpBuildFromComboBox.SelectedIndex = 3;
+            mpBuildFromValueNumeric.Value = 1m;
+            mpBasedOnComboBox.SelectedIndex = 2;
+            mpBasedOnValueNumeric.Value = 1m;
         }
 
         private void OnAggregationChanged(object sender, EventArgs e)

@@ -40,7 +40,7 @@ namespace SymbolLookup
         public SymbolLookupForm()
         {
             this.MinimumSize = new System.Drawing.Size(382, 25);
-            focusOnShow = false;
+            focusTextBoxOnShowingFormFlag = false;
             base.HasCaption = false;
             base.ShowInTaskbar = false;
             base.FormBorderStyle = FormBorderStyle.None;

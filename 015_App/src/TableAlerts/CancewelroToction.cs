@@ -31,7 +31,7 @@ namespace TableAlerts {
 		
 		public CancewelroToction(Alert alert) : base(alert) {
 			orderIds = string.Empty;
-			ActionName = Charting.Localization2.Translate("screen.tableAlerts.action.cancelOrder");
+			cya = Charting.Localization2.Translate("screen.tableAlerts.action.cancelOrder");
 		}
 		
 		public override int GetActionCode()
@@ -120,7 +120,7 @@ namespace TableAlerts {
 		{
 			// The clone gets a copy of the ID list and the state, but no progress from a run in
 			// flight.
-			return new CancewelroToction(newAlert){ActionState = this.ActionState,orderIds = this.orderIds};
+			return new CancewelroToction(newAlert){Enabled = this.Enabled,orderIds = this.orderIds};
 		}		
 		
 		[Browsable(false)]

@@ -32,7 +32,7 @@ namespace TableAlerts {
         public ClosePositionAction(Alert alert) : base(alert)
         {
             positionIds = string.Empty;
-            ActionName = Charting.Localization2.Translate("screen.tableAlerts.action.closePosition");;
+            cya = Charting.Localization2.Translate("screen.tableAlerts.action.closePosition");;
         }
 
         public override int GetActionCode()
@@ -150,7 +150,7 @@ namespace TableAlerts {
 		
 		public override object Clone(Alert newAlert)
 		{
-			return new ClosePositionAction(newAlert){ActionState = this.ActionState,positionIds = this.positionIds};
+			return new ClosePositionAction(newAlert){Enabled = this.Enabled,positionIds = this.positionIds};
 		}
 		
 		[Browsable(false)]

@@ -12,7 +12,5 @@ namespace TableItems
 		{
 			panelData = property;
 		}
-
-		public ChartStyles.PropertyItem Property => panelData;
 	}
 }

@@ -37,7 +37,7 @@ namespace TradingIdeas
             // The cache reference is kept in a field so that later unsubscription and the
             // comparison in UpdateCacheOnSetInstrumentChange act on the same instance that was
             // subscribed.
-            cache = FeatureToggles.FeatureFlags.DCache.IdeasCache;
+            cache = FeatureToggles.FeatureFlags.DCache.quoteCache;
             subscribeToCache(cache);
 
             // This handler is removed again in Dispose. Without that, the main form would keep
@@ -123,9 +123,9 @@ namespace TradingIdeas
             // is still awaiting could therefore interleave items from both runs.
             _listControlUser.RemoveAllItems();
             Refresh();
-            var trandingIdeas = FeatureToggles.FeatureFlags.DCache.IdeasCache
+            var trandingIdeas = FeatureToggles.FeatureFlags.DCache.quoteCache
                 .Signals
-                .OrderByDescending(x => x.SignalDate);
+                .OrderByDescending(x => x.SignalTime);
             foreach (var tradingIdea in trandingIdeas)
             {
                 var ideaControl = new TradingIdeaControl(_listControlUser, application);
@@ -343,7 +343,7 @@ namespace TradingIdeas
                         // a reference comparison, not a comparison by Id.
                         if (signal == contSignal)
                             return;
-                        if (signal.SignalDate > _listControlUser[i].Idea.SignalDate)
+                        if (signal.SignalTime > _listControlUser[i].Idea.SignalTime)
                         {
                             index = i;
                             break;
@@ -408,10 +408,10 @@ namespace TradingIdeas
         /// </summary>
         private void UpdateCacheOnSetInstrumentChange()
         {
-            if (cache == FeatureToggles.FeatureFlags.DCache.IdeasCache)
+            if (cache == FeatureToggles.FeatureFlags.DCache.quoteCache)
                 return;
             unsubscribeFromCache(cache);
-            cache = FeatureToggles.FeatureFlags.DCache.IdeasCache;
+            cache = FeatureToggles.FeatureFlags.DCache.quoteCache;
             subscribeToCache(cache);
         }
 
@@ -426,7 +426,7 @@ namespace TradingIdeas
                 return;
             }
             isNoData = false;
-            foreach (var tradingStrategySubscription in FeatureToggles.FeatureFlags.DCache.IdeasCache.Strategies)
+            foreach (var tradingStrategySubscription in FeatureToggles.FeatureFlags.DCache.quoteCache.Strategies)
             {
                 if (tradingStrategySubscription.SubscriptionState == TradingStrategySubscriptionStatus.SubscribedToNoIdeasAvailable)
                 {

@@ -60,7 +60,7 @@ namespace TradingIdeas2
 
         private void OnAgreeClick(object sender, EventArgs e)
         {
-            appContext.AccountData.DCache.IdeasCache.SubscribeStrategy(strategy);
+            appContext.AccountData.DCache.quoteCache.SubscribeStrategy(strategy);
         }
 
         public void SetIdea(TradingStrategy stragegy)

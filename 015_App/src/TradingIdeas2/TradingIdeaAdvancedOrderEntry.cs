@@ -75,7 +75,7 @@ namespace TradingIdeas2
                     // Events are suppressed while reverting, otherwise setting the combo would
                     // re-enter this handler and ask again.
                     productTypeEventsEnabled = false;
-                    ComboBoxHelper.SetSelectedValue(productTypeCombo, previousProductType);
+                    ComboBoxHelper.SetSelectedValue(productTypeComboBox, previousProductType);
                     productTypeEventsEnabled = true;
                 }
                 else
@@ -114,10 +114,10 @@ namespace TradingIdeas2
                 orderParameters.SetSide(tradingIdea.Side);
                 orderParameters.SetPrice(tradingIdea.Price);
                 orderParameters.SetStopPrice(tradingIdea.StopPrice);
-                orderParameters.SetOrderType(tradingIdea.OrderType);
+                orderParameters.SetOrderType(tradingIdea.VolumeType);
                 orderParameters.SetTimeInForce(tradingIdea.TimeInForce);
                 orderParameters.SetExpirationDate(tradingIdea.ExpirationTime);
-                orderParameters.SetProductType(tradingIdea.ProductType);
+                orderParameters.SetProductType(tradingIdea.Product);
                 ApplyParams(orderParameters);
             }
             finally { productTypeEventsEnabled = true; }
@@ -170,13 +170,13 @@ namespace TradingIdeas2
             string localizedTitle = Charting.Localization2.Translate(title);
             // The confirmation text is built before this point, so it still shows unchecked legs.
             // Only the request sent on has them cleared to NaN.
-            if (!slTpControl.IsSlEnabled) { slTp.SlValue = slTp.SlLimitValue = double.NaN; }
-            if (!slTpControl.IsTpEnabled) { slTp.TpValue = double.NaN; }
+            if (!_slTpPanel.IsSlEnabled) { slTp.SlValue = slTp.SlLimitValue = double.NaN; }
+            if (!_slTpPanel.IsTpEnabled) { slTp.TpValue = double.NaN; }
             OrderRequest request = new OrderRequest();
             request.SetInstrument(SelectedSymbol);
             request.SetAccount(SelectedAccount);
             request.SetSide(Operation);
-            request.SetOrderType(tradingIdea.OrderType);
+            request.SetOrderType(tradingIdea.VolumeType);
             request.SetIsIdeaOrder(true);
             request.SetSlTp(slTp);
             request.SetIsModify(false);
@@ -189,13 +189,13 @@ namespace TradingIdeas2
             // confirmations from the dialog.
             if (showNext || !string.IsNullOrEmpty(warnings))
             {
-                string productName = Utils.GetUnspreadedPriceAttention(tradingIdea.GetInstrument(), tradingIdea.OrderType);
+                string productName = Utils.GetUnspreadedPriceAttention(tradingIdea.GetInstrument(), tradingIdea.VolumeType);
                 PopupManager.Current2().HideAll();
                 if (AdvancedMessageBox.ShowWithInstrumentAndWarnings(text, localizedTitle, MessageBoxButtons.YesNo, ref showNext, tradingIdea.GetInstrument(), tradingIdea.GetAccount(), this, warnings, showNext, productName) != DialogResult.Yes) { return; }
             }
             // A declined dialog returns early above, so the order is only placed after Yes or when
             // no dialog was needed.
-            Core2.AppContext.AppSession().AccountData.DCache.IdeasCache.PlaceRealOrder(TradingIdea, warnings);
+            Core2.AppContext.AppSession().AccountData.DCache.quoteCache.PlaceRealOrder(TradingIdea, warnings);
         }
 
         public override void Tick()
@@ -224,7 +224,7 @@ namespace TradingIdeas2
         {
             if (TradingIdea.GetInstrument() == null) { return; }
             bool offsetView = Utils.IsOffsetModeEnabled() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
-            bool trailingStop = TradingIdea.StopLossOffsetType == OrderSide.TRAILING;
+            bool trailingStop = TradingIdea.StopLossKind == OrderSide.TRAILING;
             SlTpHolder slTp = CalculateSlTp();
             double slPrice = slTp.SlValue;
             double tpPrice = slTp.TpValue;
@@ -289,8 +289,8 @@ namespace TradingIdeas2
         private SlTpHolder CalculateSlTp()
         {
             bool offsetView = Utils.IsOffsetModeEnabled() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
-            OrderSide tpOffsetType = TradingIdea.TakeProfitOffsetType;
-            OrderSide slOffsetType = TradingIdea.StopLossOffsetType;
+            OrderSide tpOffsetType = TradingIdea.StopPriceKind;
+            OrderSide slOffsetType = TradingIdea.StopLossKind;
             Instrument instrument = TradingIdea.GetInstrument();
             Account account = SelectedAccount;
             int orderType = 10030;
@@ -298,23 +298,23 @@ namespace TradingIdeas2
             decimal price = (decimal)TradingIdea.Price;
             decimal stopPrice = (decimal)TradingIdea.StopPrice;
             double slPrice = double.NaN;
-            double stopLoss = tradingIdea.StopLoss;
-            double slLimitPrice = TradingIdea.StopLossLimit;
+            double stopLoss = tradingIdea.StopPrice;
+            double slLimitPrice = TradingIdea.StopLossPrice;
             OrderSide resultTpOffsetType;
             double tpPrice;
             if (offsetView && tpOffsetType == OrderSide.OFFSET)
             {
                 // The take profit offset is made negative for any side other than 10000, so the
                 // offset points in the profit direction for both buys and sells.
-                decimal signedTakeProfit = (decimal)TradingIdea.TakeProfit * ((side != 10000) ? -1m : 1m);
+                decimal signedTakeProfit = (decimal)TradingIdea.TakeProfitPrice * ((side != 10000) ? -1m : 1m);
                 // orderType is fixed at 10030 above, so the 10076 branch is never taken here and
                 // CalculateOffset always runs.
-                tpPrice = ((orderType != 10076) ? ((double)Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, signedTakeProfit, new bool?(false), true)) : TradingIdea.TakeProfit);
+                tpPrice = ((orderType != 10076) ? ((double)Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, signedTakeProfit, new bool?(false), true)) : TradingIdea.TakeProfitPrice);
                 resultTpOffsetType = OrderSide.OFFSET;
             }
             else if (!offsetView && tpOffsetType == OrderSide.PRICE)
             {
-                tpPrice = TradingIdea.TakeProfit;
+                tpPrice = TradingIdea.TakeProfitPrice;
                 resultTpOffsetType = OrderSide.PRICE;
             }
             else if (offsetView && tpOffsetType == OrderSide.PRICE)
@@ -322,20 +322,20 @@ namespace TradingIdeas2
                 // Price-to-offset distance measured toward profit. For example, on side 10000 with
                 // price 100 and take profit 105 the offset is 5; on the other side with take
                 // profit 95 it is also 5.
-                tpPrice = (double)((side == 10000) ? ((decimal)TradingIdea.TakeProfit - price) : (price - (decimal)TradingIdea.TakeProfit));
+                tpPrice = (double)((side == 10000) ? ((decimal)TradingIdea.TakeProfitPrice - price) : (price - (decimal)TradingIdea.TakeProfitPrice));
                 resultTpOffsetType = OrderSide.OFFSET;
             }
             else if (!offsetView && tpOffsetType == OrderSide.OFFSET)
             {
-                decimal signedTakeProfit = (decimal)TradingIdea.TakeProfit * ((side != 10000) ? -1m : 1m);
-                decimal tpOffset = (orderType != 10076) ? Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, signedTakeProfit, new bool?(false), true) : ((decimal)TradingIdea.TakeProfit);
+                decimal signedTakeProfit = (decimal)TradingIdea.TakeProfitPrice * ((side != 10000) ? -1m : 1m);
+                decimal tpOffset = (orderType != 10076) ? Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, signedTakeProfit, new bool?(false), true) : ((decimal)TradingIdea.TakeProfitPrice);
                 tpPrice = (double)Utils.TakeProfitOffsetToPrice(orderType, side == 10000, true, tpOffset, instrument, account, price, stopPrice, null);
                 resultTpOffsetType = OrderSide.PRICE;
             }
             else
             {
-                tpPrice = TradingIdea.TakeProfit;
-                resultTpOffsetType = TradingIdea.TakeProfitOffsetType;
+                tpPrice = TradingIdea.TakeProfitPrice;
+                resultTpOffsetType = TradingIdea.StopPriceKind;
             }
             // A trailing stop is always shown as an offset, whether offset view is on or not,
             // because a trailing distance has no fixed price.
@@ -453,7 +453,7 @@ namespace TradingIdeas2
         
         private decimal GetQuantityInLots()
         {
-            if (quantityTypeControl != null && !quantityTypeControl.IsInLots())
+            if (lotsInput != null && !lotsInput.IsInLots())
             {
                 // Converts units to lots. For example, 50000 units with LotSize 100000 gives 0.5
                 // lots.
@@ -475,15 +475,15 @@ namespace TradingIdeas2
             stopPriceLabel.Visible = false;
             stopPriceTypeLabel.Visible = (stopPriceInput.Visible = false);
             validityPanel.Visible = false;
-            tifComboBox.Visible = false;
-            if (slTpControl != null) { slTpControl.Visible = false; }
+            tiffButtonList.Visible = false;
+            if (_slTpPanel != null) { _slTpPanel.Visible = false; }
             expirationLabel.Visible = false;
             expirationPicker.Visible = false;
             sideLabel.Visible = false;
             sideSelector.Visible = false;
-            productTypeLabel.Visible = (productTypeCombo.Visible = HasPendingOrders && !isReadOnly);
-            CommentLabel.Visible = false;
-            careCommentControl.Visible = false;
+            labelProductType.Visible = (productTypeComboBox.Visible = HasPendingOrders && !isReadOnly);
+            careCommentLabel.Visible = false;
+            careCommentTextBox.Visible = false;
             advancedControlsPanel.Visible = false;
             if (marginInfoControl != null) { marginInfoControl.Visible = false; }
             bool showExpiry = IsAdvancedExpiryVisible && advancedExpiryControl != null && advancedExpiryControl.HasCustomExpiry;
@@ -521,10 +521,10 @@ namespace TradingIdeas2
             else { lotsInput.Visible = false; }
             if (!isReadOnly && HasPendingOrders)
             {
-                productTypeLabel.Location = new Point(left, top + 4);
-                productTypeCombo.Width = inputWidth;
-                productTypeCombo.Location = new Point(inputLeft, top);
-                top += productTypeCombo.Height + 8;
+                labelProductType.Location = new Point(left, top + 4);
+                productTypeComboBox.Width = inputWidth;
+                productTypeComboBox.Location = new Point(inputLeft, top);
+                top += productTypeComboBox.Height + 8;
             }
             if (!isReadOnly && leverageControl != null)
             {
@@ -567,12 +567,12 @@ namespace TradingIdeas2
             if (btnBuySellOrder != null) { btnBuySellOrder.Text = TradingIdea.Side == 10000 ? Charting.Localization2.Translate("panel.tradingIdeasV2.SubscriberOE.PlaceBuyOrder") : Charting.Localization2.Translate("panel.tradingIdeasV2.SubscriberOE.PlaceSellOrder"); }
             // The heading switches to the stop-limit text when the idea carries a stop-limit
             // value, one that is not NaN.
-            if (lblStopLoss != null) { lblStopLoss.Text = Charting.Localization2.Translate(double.IsNaN(TradingIdea.StopLossLimit) ? "panel.tradingIdeasV2.SubscriberOE.StopLoss" : "panel.tradingIdeasV2.SubscriberOE.StopLossLimit"); }
+            if (lblStopLoss != null) { lblStopLoss.Text = Charting.Localization2.Translate(double.IsNaN(TradingIdea.StopLossPrice) ? "panel.tradingIdeasV2.SubscriberOE.StopLoss" : "panel.tradingIdeasV2.SubscriberOE.StopLossLimit"); }
             if (lblTakeProfit != null) { lblTakeProfit.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.SubscriberOE.TakeProfit"); }
             if (lblLimitPrice != null) { lblLimitPrice.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.SubscriberOE.LimitPrice"); }
             // This appends to the existing text, so every Localize call adds another colon unless
             // base.Localize resets lotsLabel.
-            if (lotsLabel != null) { lotsLabel.Text += ":"; }
+            if (amountLabel != null) { amountLabel.Text += ":"; }
         }
 
 

@@ -182,7 +182,7 @@ namespace TradingIdeas2
       set
       {
         idea = value;
-        IEnumerable<TradingStrategy> enumerable = appContext.Session.DCache.IdeasCache.Strategies.Where((TradingStrategy x) => x.Id == idea.StrategyId);
+        IEnumerable<TradingStrategy> enumerable = appContext.Session.DCache.quoteCache.Strategies.Where((TradingStrategy x) => x.Id == idea.StrategyId);
         if (enumerable.Count() != 1)
           return;
         
@@ -278,17 +278,17 @@ namespace TradingIdeas2
       chartControl.AccountSelected += new Action<Account>(OnAccountChanged);
       this.Controls.Add(chartControl);
       int num = chartControl.Left;
-      if (!string.IsNullOrEmpty(Idea.AttachmentUrl))
+      if (!string.IsNullOrEmpty(Idea.StrategyDescription))
       {
         fileAttachment = new AttachmentControl();
-        string text = AttachmentCache.GetPath(Idea.AttachmentUrl);
+        string text = AttachmentCache.GetPath(Idea.StrategyDescription);
         if (!string.IsNullOrEmpty(text))
         {
           fileAttachment.AttachmentPath = text;
         }
         else
         {
-          DownloadFile(Idea.AttachmentUrl, SetAttachmentPath);
+          DownloadFile(Idea.StrategyDescription, SetAttachmentPath);
         }
         fileAttachment.LayoutControls(68, 20, 115, 19);
         fileAttachment.ButtonActivated += OnAttachmentActivated;
@@ -298,17 +298,17 @@ namespace TradingIdeas2
         num = (fileAttachment.Right + 3);
         this.Controls.Add(fileAttachment);
       }
-      if (!string.IsNullOrEmpty(Idea.ScreenUrl))
+      if (!string.IsNullOrEmpty(Idea.Path))
       {
         screenAttachment = new AttachmentControl();
-        string text2 = AttachmentCache.GetPath(Idea.ScreenUrl);
+        string text2 = AttachmentCache.GetPath(Idea.Path);
         if (!string.IsNullOrEmpty(text2))
         {
           screenAttachment.AttachmentPath = text2;
         }
         else
         {
-          DownloadFile(Idea.ScreenUrl, SetScreenPath);
+          DownloadFile(Idea.Path, SetScreenPath);
         }
         screenAttachment.LayoutControls(45, 20, 93, 19);
         screenAttachment.ButtonActivated += OnScreenActivated;
@@ -584,7 +584,7 @@ namespace TradingIdeas2
         
       }
       
-      appContext.Session.DCache.IdeasCache.SendSignalRemoval(idea);
+      appContext.Session.DCache.quoteCache.SendSignalRemoval(idea);
     }
     
     private void UpdateSideIndicator()
@@ -797,7 +797,7 @@ namespace TradingIdeas2
       orderEntry?.ThemeChanged();
       if (fileAttachment != null)
       {
-        bool flag = string.Equals(System.IO.Path.GetExtension(Idea.AttachmentUrl), ".pdf", StringComparison.OrdinalIgnoreCase);
+        bool flag = string.Equals(System.IO.Path.GetExtension(Idea.StrategyDescription), ".pdf", StringComparison.OrdinalIgnoreCase);
         Bitmap normalImage = (flag ? AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.pdf_icon_default.png", false) : AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.jpeg_icon_default.png", false));
         Bitmap hoverImage = (flag ? AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.pdf_icon_hover.png", false) : AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.jpeg_icon_hover.png", false));
         fileAttachment.SetImages(normalImage, hoverImage);

@@ -44,10 +44,6 @@ namespace VerticalPanelProviders
         }
         private Action<VerticalPanelDataProvider2> configureDelegate;
 
-        public Func<string, VerticalPanelDataProvider2, ThemeSettings, string> OnFormatValue { get => this.GetValueDelegate; set => this.GetValueDelegate = value; }
-        public Func<VerticalPanelDataProvider2, ThemeSettings, List<string>> OnGetVisibleKeys { get => this.GetItemsDelegate; set => this.GetItemsDelegate = value; }
-        public Func<VerticalPanelDataProvider2, ThemeSettings, List<VerticalPanelDataProviderItem>> OnBuildItems { get => this.GetPanelItemsDelegate; set => this.GetPanelItemsDelegate = value; }
-
         public string GetItemValue(string id, VerticalPanelDataProvider2 provider, ThemeSettings sett)
         {
             return this.GetValueDelegate != null ? this.GetValueDelegate(id, provider, sett) : string.Empty;

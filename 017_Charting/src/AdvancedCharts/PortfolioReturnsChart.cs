@@ -921,7 +921,7 @@ namespace AdvancedCharts
 		{
 			LayoutInfo advancedChartPriceScaleLayoutInfo = base.GetAdvancedChartPriceScaleLayoutInfo(gr);
 			// The price scale width is fixed regardless of label length.
-			advancedChartPriceScaleLayoutInfo.PriceAxisWidth = 65;
+			advancedChartPriceScaleLayoutInfo.PriceScaleWidth = 65;
 			return advancedChartPriceScaleLayoutInfo;
 		}
 		private void EnsureAutoScale()

@@ -90,9 +90,6 @@ namespace ChartStyles
         /// <summary>The editor hides the colour or the width (a ray's style sets only the dash).</summary>
         public bool HideColor { get { return !UseColor; } set { UseColor = !value; } }
         public bool HideWidth { get { return !width; } set { width = !value; } }
-        public bool Numered { get { return changeLineDash; } set { changeLineDash = value; } }
-        public bool VisibleThicknessSelector { get { return width; } set { width = value; } }
-        public bool IsEx { get { return ShowCheckBox; } set { ShowCheckBox = value; } }
         /// <summary>The scalper's pen settings: a pen shown as a child of its group (no check box of its own), and a pen whose switch applies as soon as it changes (held; nothing reads them yet).</summary>
         public bool _convertForeignWhenChild { get; set; }
         public bool _convertForeignOnChange { get; set; }

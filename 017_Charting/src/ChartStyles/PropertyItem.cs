@@ -80,8 +80,6 @@ namespace ChartStyles
         }
 
         public static new PropertyItem FindProperty(ArrayList properties, string name) { return Find(properties, name); }
-        /// <summary>The setting must be filled in (DynProperty.IsRequired), under the order entry's name.</summary>
-        public bool isMandatory { get { return IsRequired; } set { IsRequired = value; } }
 
         /// <summary>
         /// The value of the setting of the given name in a list of settings, or the given default when the list has
@@ -141,7 +139,6 @@ namespace ChartStyles
         public void SetCaption(string text) { Caption = text; }
         public void SetLabel(string text) { Caption = text; }
         public void __n65c267927cd92d4decd92b62(string text) { Caption = text; }
-        public string LabelText { get { return Caption; } set { Caption = value; } }
 
         public void SetDescription(string text) { Description = text; }
         public void setDescription(string text) { Description = text; }
@@ -327,7 +324,6 @@ namespace ChartStyles
         public bool activated { get; set; } = true;
         /// <summary>Which objects the setting applies to (0: this object).</summary>
         public int Scope { get; set; }
-        public object ConditionalPropObject { get { return CompareValue; } set { CompareValue = value; } }
 #endregion
 #region Choices and limits
         public object Values { get { return Items; } set { Items = (object[])value; } }
@@ -369,7 +365,6 @@ namespace ChartStyles
         /// </summary>
         public void SetPointsCount(int count) { DecimalPlaces = count; }
         public void SetResKey(string text) { Caption = text; }
-        public object DefValue { get { return DefaultValue; } set { DefaultValue = value; } }
         public List<string> _fltr__filterForeignValues { get { return DependentNames ?? (DependentNames = new List<string>()); } set { DependentNames = value; } }
         public void SetPlaces(int value) { DecimalPlaces = value; }
 

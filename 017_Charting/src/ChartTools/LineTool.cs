@@ -87,7 +87,7 @@ namespace ChartTools
 				};
 				// The label location combo is enabled only while a data format other than None is
 				// chosen, as set just below.
-				property.ConditionalPropObject = new int[] { 1 };
+				property.CompareValue = new int[] { 1 };
 				property.__nc886bc6262302a859163d5fb = 0;
 				property.PropertyOrder = 31;
 				property.IsVisible = (dataFormat != LineDataFormat.None);

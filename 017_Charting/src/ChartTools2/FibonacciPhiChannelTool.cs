@@ -69,8 +69,8 @@ namespace ChartTools2
                 properties.Add(new PropertyItem("property.Ray style", new LineStyle(Color.Empty,
                     RayStyle, 1)
                 {
-                    Numered = true,
-                    VisibleThicknessSelector = true
+                    changeLineDash = true,
+                    width = true
                 }, 187, "property.appearance")
                 {
                     PropertyOrder = 5

@@ -80,7 +80,7 @@ namespace ChartTools2
                 };
                 // Location shows only while the data format is not None; the format item lists it
                 // as dependent so the pair is re-evaluated together.
-                location.ConditionalPropObject = new int[] { 1 };
+                location.CompareValue = new int[] { 1 };
                 location.IsVisible = dataFormat != HorizontalLineDataFormat.None;
                 location.ValueType = 0;
                 location.PropertyOrder = 31;

@@ -153,7 +153,7 @@ namespace ChartTools2 {
 				// Enabled only while the mode is SetQty. EnablingValue lets the editor switch the
 				// field when the combo changes.
 				qtyProperty.Enabled = positionCalculator.GetCalculateBy() == PositionCalculator.CalculateBy.SetQty;
-				qtyProperty.ConditionalPropObject = (int)PositionCalculator.CalculateBy.SetQty;
+				qtyProperty.CompareValue = (int)PositionCalculator.CalculateBy.SetQty;
 				propertyList.Add(qtyProperty);
 
 				PropertyItem riskValueProperty = new PropertyItem("chart.tools.LongSortPositionTool.RiskValue", positionCalculator.GetRiskValue(), 1, "property.appearance");
@@ -165,7 +165,7 @@ namespace ChartTools2 {
 				riskValueProperty.Tooltip = "chart.tools.LongSortPositionTool.RiskValue.Tooltip".Localize();
 				riskValueProperty.PropertyOrder = index++;
 				riskValueProperty.Enabled = positionCalculator.GetCalculateBy() == PositionCalculator.CalculateBy.AvailableFunds;
-				riskValueProperty.ConditionalPropObject = (int)PositionCalculator.CalculateBy.AvailableFunds;
+				riskValueProperty.CompareValue = (int)PositionCalculator.CalculateBy.AvailableFunds;
 				propertyList.Add(riskValueProperty);
 
 				// Order takes index without incrementing it, because index is reset to 35 on the

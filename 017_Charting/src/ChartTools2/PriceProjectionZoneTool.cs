@@ -170,7 +170,7 @@ namespace ChartTools2
                         prop = PropertyItem.Find(res, $"Y{i}");
                         if (prop != null)
                         {
-                            prop.ConditionalPropObject = prop.IsVisible = false;
+                            prop.CompareValue = prop.IsVisible = false;
                         }
                     }
                 }

@@ -226,7 +226,7 @@ namespace Charting
 
                 var localizedTimeRuler = new ChartStyles.LineStyle(GridColor, GridLineStyle, GridWidth)
                 {
-                    IsEx = true,
+                    ShowCheckBox = true,
                     Checked = gridVisible
                 };
 
@@ -262,7 +262,7 @@ namespace Charting
                 // Nap 
                 var daySeparatorsVisibility = new ChartStyles.LineStyle(dayPen.Color, daySeparatorWidth, (int)dayPen.Width)
                 {
-                    IsEx = true,
+                    ShowCheckBox = true,
                     Checked = showDaySeparators
                 };
 
@@ -277,7 +277,7 @@ namespace Charting
                 // Hét 
                 var weekSeparatorsVisibility = new ChartStyles.LineStyle(weekPen.Color, weekSeparatorWidth, (int)weekPen.Width)
                 {
-                    IsEx = true,
+                    ShowCheckBox = true,
                     Checked = showWeekSeparators
                 };
 
@@ -289,7 +289,7 @@ namespace Charting
 
                 var monthSeparatorsVisibility = new ChartStyles.LineStyle(monthPen.Color, MonthSeparatorWidth, (int)monthPen.Width)
                 {
-                    IsEx = true,
+                    ShowCheckBox = true,
                     Checked = showMonthSeparators
                 };
 
@@ -302,7 +302,7 @@ namespace Charting
                 // Év 
                 var yearSeparatorsVisibility = new ChartStyles.LineStyle(yearPen.Color, yearSeparatorWidth, (int)yearPen.Width)
                 {
-                    IsEx = true,
+                    ShowCheckBox = true,
                     Checked = showYearSeparators
                 };
 

@@ -40,7 +40,7 @@ namespace Charting
             }
 
             // Nothing is drawn without series data from a ChartSeries2.
-            if (bargraphParams.Series == null || bargraphParams.Series.Series is not ChartSeries2 dataSeeries)
+            if (bargraphParams.SeriesRenderer == null || bargraphParams.SeriesRenderer.Series is not ChartSeries2 dataSeeries)
                 return;
 
             if (Visible)

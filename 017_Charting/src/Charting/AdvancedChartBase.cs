@@ -701,7 +701,7 @@ namespace Charting
                     {
                         // The tooltip rectangle is converted to screen coordinates through the
                         // parent when one exists, otherwise through this control.
-                        TooltipTypes.ToolTipR.getInstance().SetToolTip(this, newToolTip.Text, newToolTip.Image, Parent != null ? Parent.RectangleToScreen(newToolTip.Rect) : RectangleToScreen(newToolTip.Rect), false, false);
+                        TooltipTypes.ToolTipR.getInstance().SetToolTip(this, newToolTip.Text, newToolTip.Image, Parent != null ? Parent.RectangleToScreen(newToolTip.Bounds) : RectangleToScreen(newToolTip.Bounds), false, false);
                     }
                     else
                     {

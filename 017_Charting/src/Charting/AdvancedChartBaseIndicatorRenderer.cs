@@ -224,7 +224,7 @@ namespace Charting
         /// <param name="color">Цвет индикатора</param>
         protected void AddValuePlate(ChartWindow window, DrawParams p, global::TradeHistory.IDoubleVector vector, int color)
         {
-            var s = (ChartSeries2)p.Series.Series;
+            var s = (ChartSeries2)p.SeriesRenderer.Series;
             // The plate shows the value at the last bar; no plate is added when that bar cannot be
             // found.
             int index = s.GetIndex(s.Count - 1, CompareMode.Exact);
@@ -250,7 +250,7 @@ namespace Charting
                     {
                         str = FormatPlateText(val, p, s.Scale.ScaleType, window.ScaleRenderer);
                     }
-                    p.Markers.Add(new ChartDrawItem(MarkerKind.LeftPlate, val, new SolidBrush(Color.FromArgb(color)), str, null, null, null, -1));
+                    p.Labels.Add(new ChartDrawItem(MarkerKind.LeftPlate, val, new SolidBrush(Color.FromArgb(color)), str, null, null, null, -1));
                 }
             }
         }

@@ -84,12 +84,8 @@ namespace Charting
         public AdvancedChartControl hzz => this;
         public void Reload(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
         public void RefreshCurrentChart(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
-
-        #endregion
-
-        #region tools
-
-        internal ChartToolController ToolManager => this.ToolCreator;
+#endregion
+#region tools
         public DrawingBehavior ToolBehavior => this.SyncDrawingsMode;
         public ZoomSelectionTool RectZoom => this.ZoomSelection;
         public App.CumulativeCharts.RectangleSelectTool Selection => this.ClickOverlay;
@@ -108,7 +104,6 @@ namespace Charting
         public App.CumulativeCharts.BarPatternRenderer BarPattern => this.DragRenderer;
         public VisualTradingChartTool TradingRenderer => this.OrdersRenderer;
         public VolumeIndicator VolumeBars => this.VolumeRenderer;
-        internal DividendsInfoWindow Dividends => this.TimeLabelRenderer;
         public HighLowOverlay DayRange => this.HighLowRenderer;
         /// <summary>The chart's range controls and magnifier as the cross-hair asks them (ChartRangeTools.cs: none is shown in this program).</summary>
         public ChartRangeTool PeriodRangeTool { get; } = new ChartRangeTool();

@@ -1078,7 +1078,7 @@ namespace Charting
                     SizeF sizeF = gr.MeasureString(this.DropMessage, AppHost.AppContext2.Current().GetFonts().GetDefaultFont());
                     Rectangle rectangle = new Rectangle(this.DropPoint.X + 15, this.DropPoint.Y, (int)sizeF.Width + 3, 21);
                     AppHost.AppContext2.DrawButtonBackground(gr, this.DragOverImage, rectangle, AdvancedButtonGroupLocation.Single, true);
-                    gr.DrawString(this.DropMessage, AppHost.AppContext2.Current().GetFonts().GetDefaultFont(), AppHost.AppContext2.Current().AppTheme.Brushes.ContentTextBrush, rectangle, StringFormats.Centered);
+                    gr.DrawString(this.DropMessage, AppHost.AppContext2.Current().GetFonts().GetDefaultFont(), AppHost.AppContext2.Current().AppTheme.Brushes.ContentTextBrush, rectangle, StringFormats.CenterCenter);
                 }
             }
             catch
@@ -2690,7 +2690,7 @@ namespace Charting
                 item.SortIndex = 20;
                 // EnableValues lists the scale type values (1 and 2) under which this item is
                 // enabled.
-                item.ConditionalPropObject = new int[]
+                item.CompareValue = new int[]
                 {
                     1,
                     2
@@ -2705,7 +2705,7 @@ namespace Charting
                 item.ParentGroup = separator;
                 arrayList.Add(item);
                 item = new PropertyItem("logBase", this.ScaleSettings.LogScale.LogBase, 1, "property.Price Scale");
-                item.ConditionalPropObject = new int[]
+                item.CompareValue = new int[]
                 {
                     2
                 };
@@ -2746,7 +2746,7 @@ namespace Charting
                 if (this.ActionProcessorField.GetAdvancedChartActionState(ContextMenuFactory.CreateActionMessage(MenuAction.FitIndicator, null, true)).Enabled)
                 {
                     item = new PropertyItem("FitIndicator", this.MainWindow2.AutoscaleOptions.FitIndicators, 4, "property.Price Scale");
-                    item.ConditionalPropObject = Convert.ToInt32(true);
+                    item.CompareValue = Convert.ToInt32(true);
                     item.Enabled = this.MainWindow2.AutoScale;
                     item.SortIndex = 1;
                     item.ParentGroup = separator;
@@ -2755,7 +2755,7 @@ namespace Charting
                 if (this.ActionProcessorField.GetAdvancedChartActionState(ContextMenuFactory.CreateActionMessage(MenuAction.FitOrders, null, true)).Enabled)
                 {
                     item = new PropertyItem("FitOrders", this.OrdersRenderer.AutoscalePositions, 4, "property.Price Scale");
-                    item.ConditionalPropObject = Convert.ToInt32(true);
+                    item.CompareValue = Convert.ToInt32(true);
                     item.Enabled = this.MainWindow2.AutoScale;
                     item.SortIndex = 2;
                     item.ParentGroup = separator;
@@ -2767,7 +2767,7 @@ namespace Charting
                     if (highLow != null)
                     {
                         item = new PropertyItem("FitHighLow", highLow.UseInAutoscale, 4, "property.Price Scale");
-                        item.ConditionalPropObject = Convert.ToInt32(true);
+                        item.CompareValue = Convert.ToInt32(true);
                         item.Enabled = this.MainWindow2.AutoScale;
                         item.SortIndex = 3;
                         item.ParentGroup = separator;
@@ -2775,7 +2775,7 @@ namespace Charting
                     }
                 }
                 item = new PropertyItem("FitDrawings", this.MainWindow2.Tools.UseInAutoscale, 4, "property.Price Scale");
-                item.ConditionalPropObject = Convert.ToInt32(true);
+                item.CompareValue = Convert.ToInt32(true);
                 item.Enabled = this.MainWindow2.AutoScale;
                 item.SortIndex = 4;
                 item.ParentGroup = separator;
@@ -2784,7 +2784,7 @@ namespace Charting
                 {
                     item = new PropertyItem("FitAlerts", this.OrdersRenderer.AutoscaleOrders, 4, "property.Price Scale")
                     {
-                        ConditionalPropObject = Convert.ToInt32(true),
+                        CompareValue = Convert.ToInt32(true),
                         Enabled = this.MainWindow2.AutoScale,
                         SortIndex = 5,
                         ParentGroup = separator
@@ -2793,7 +2793,7 @@ namespace Charting
                 }
                 // Recentring is the opposite case: it applies only with manual scale.
                 item = new PropertyItem("RecenterChart", this.MainWindow2.Recenter, 4, "property.Price Scale");
-                item.ConditionalPropObject = Convert.ToInt32(false);
+                item.CompareValue = Convert.ToInt32(false);
                 item.Enabled = !this.MainWindow2.AutoScale;
                 item.SortIndex = 5;
                 item.ParentGroup = separator;
@@ -2867,7 +2867,7 @@ namespace Charting
                 arrayList.Add(item);
                 item = new PropertyItem("property.Volume.CustomAmount", customAmount, 1, AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
                 item.SortIndex = 7;
-                item.ConditionalPropObject = new int[]
+                item.CompareValue = new int[]
                 {
                     8,
                     9,

@@ -238,7 +238,7 @@ namespace Charting
             DrawParams addParams = (DrawParams)advParams;
             // Set before any drawing so the anchor mode is visible to everything drawn in this
             // pass.
-            addParams.RenderOptions[RenderKey.chart_AnghorToBar] = DrawMode.AnchorToBar;
+            addParams.Properties[RenderKey.chart_AnghorToBar] = DrawMode.AnchorToBar;
             UpdateDrawContext(window, addParams);
 
             Rectangle clientRect = window.ClientRectangle;
@@ -1592,7 +1592,7 @@ namespace Charting
 
                 if (profile.PointOfControl == CashSettings.PointOfControlType.Line)
                 {
-                    float Y = (float)window.Scaler.PriceToY(profData.PocPrice);
+                    float Y = (float)window.Scaler.PriceToY(profData.middleLevelVolume);
                     // The point-of-control line stops 15 pixels before the next column, leaving
                     // room for the marker triangle drawn in the 10..5 pixel band.
                     gr.DrawLine(pocPen, (float)dX, Y, (float)dX + scX - 15, Y);
@@ -1613,8 +1613,8 @@ namespace Charting
                 {
                     // The value-area edges are pushed out by half a text line so the letters of
                     // the outermost rows sit inside.
-                    float valueAreaY0 = (float)window.Scaler.PriceToY(profData.ValueAreaHigh) - textHeigh / 2;
-                    float valueAreaY1 = (float)window.Scaler.PriceToY(profData.ValueAreaLow) + textHeigh / 2;
+                    float valueAreaY0 = (float)window.Scaler.PriceToY(profData.abovePriceLevel) - textHeigh / 2;
+                    float valueAreaY1 = (float)window.Scaler.PriceToY(profData.belowPriceLevel) + textHeigh / 2;
 
                     if (profile.ValueArea == CashSettings.ValueAreaType.Vertical)
                     {
@@ -1643,16 +1643,16 @@ namespace Charting
                     }
                 }
 
-                if (profData.SinglePrices != null && profData.SinglePrices.Count > 0)
+                if (profData.levelsReversalIndices != null && profData.levelsReversalIndices.Count > 0)
                 {
-                    foreach (double sinPrice in profData.SinglePrices)
+                    foreach (double sinPrice in profData.levelsReversalIndices)
                     {
                         float singleLineY = (float)window.Scaler.PriceToY(sinPrice);
                         gr.DrawLine(singlesPen, dX, singleLineY, dX + scX - 5, singleLineY);
                     }
                 }
 
-                foreach (KeyValuePair<double, string> needToDrawPair in profData.Letters)
+                foreach (KeyValuePair<double, string> needToDrawPair in profData.ProfilePriceLevels)
                 {
                     double needToDrawPrice = needToDrawPair.Key;
                     float needToDrawY = (float)window.Scaler.PriceToY(needToDrawPrice);
@@ -1894,7 +1894,7 @@ namespace Charting
                 return profileBrush;
             }
 
-            if (data.ColorData == null)
+            if (data.CellDeltas == null)
             {
                 return profileBrush;
             }
@@ -1907,7 +1907,7 @@ namespace Charting
 
                 case CashSettings.ProfileColoringType.DeltaProfile:
                 case CashSettings.ProfileColoringType.UpdownProfile:
-                    if ((int)data.ColorData > 0)
+                    if ((int)data.CellDeltas > 0)
                     {
                         return positiveBrush;
                     }
@@ -1915,7 +1915,7 @@ namespace Charting
                     return negativeBrush;
 
                 case CashSettings.ProfileColoringType.DeltaPrice:
-                    if (((Dictionary<double, int>)data.ColorData).TryGetValue(price, out int delta))
+                    if (((Dictionary<double, int>)data.CellDeltas).TryGetValue(price, out int delta))
                     {
                         if (delta > 0)
                         {
@@ -1928,7 +1928,7 @@ namespace Charting
                     return profileBrush;
 
                 case CashSettings.ProfileColoringType.VolumePrice:
-                    if (((Dictionary<double, int>)data.ColorData).TryGetValue(price, out int volume))
+                    if (((Dictionary<double, int>)data.CellDeltas).TryGetValue(price, out int volume))
                     {
                         // The volume value is used directly as alpha. Color.FromArgb throws for
                         // values outside 0..255.
@@ -1938,7 +1938,7 @@ namespace Charting
                     return profileBrush;
 
                 case CashSettings.ProfileColoringType.DeltaBars:
-                    if (!((Dictionary<double, List<int>>)data.ColorData).TryGetValue(price, out lvc) || index >= lvc.Count)
+                    if (!((Dictionary<double, List<int>>)data.CellDeltas).TryGetValue(price, out lvc) || index >= lvc.Count)
                     {
                         return profileBrush;
                     }
@@ -1948,7 +1948,7 @@ namespace Charting
                     return new SolidBrush(Color.FromArgb(Math.Abs(lvc[index]), lvc[index] <= 0 ? negativeBrush.Color : positiveBrush.Color));
 
                 case CashSettings.ProfileColoringType.UpdownBars:
-                    if (!((Dictionary<double, List<int>>)data.ColorData).TryGetValue(price, out lvc))
+                    if (!((Dictionary<double, List<int>>)data.CellDeltas).TryGetValue(price, out lvc))
                     {
                         return profileBrush;
                     }
@@ -1966,7 +1966,7 @@ namespace Charting
                     return negativeBrush;
 
                 case CashSettings.ProfileColoringType.VolumeBars:
-                    if (!((Dictionary<double, List<int>>)data.ColorData).TryGetValue(price, out lvc))
+                    if (!((Dictionary<double, List<int>>)data.CellDeltas).TryGetValue(price, out lvc))
                     {
                         return profileBrush;
                     }
@@ -2227,7 +2227,7 @@ namespace Charting
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.Operator", (int)this.settings.FilterOperator, 185, type);
                     obj.CategoryType = 2;
-                    obj.ConditionalPropObject = true;
+                    obj.CompareValue = true;
                     obj.VisibilityOpenRoot = 0;
                     obj.ArgAsObject = new object[] { new Utils.ComboItem("=", 4), new Utils.ComboItem(">", 2), new Utils.ComboItem(">=", 3), new Utils.ComboItem("<", 0), new Utils.ComboItem("<=", 1) };
                     obj.ConditionalProp = this.settings.ShowValueFilter;
@@ -2240,7 +2240,7 @@ namespace Charting
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.FilterValue", this.settings.FilterValue, 1, type);
                     obj.CategoryType = 3;
-                    obj.ConditionalPropObject = true;
+                    obj.CompareValue = true;
                     obj.ConditionalProp = this.settings.ShowValueFilter;
                     obj.SetDoubleLimits(0);
                     obj.SetDoubleStep(step);
@@ -2283,7 +2283,7 @@ namespace Charting
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.HighlightMax.Colors", new global::Charting.ColorPair(this.maxTextBrush.GetColor(), this.maxBackBrush.GetColor()), 183, type);
                     obj.CategoryType = 8;
-                    obj.ConditionalPropObject = true;
+                    obj.CompareValue = true;
                     obj.ConditionalProp = this.highlightMax && this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() != VolumeMode.Delta;
                     properities.Add(obj);
 
@@ -2293,7 +2293,7 @@ namespace Charting
                     rodPair.SetFirstText(Localization2.Translate("property.borderColor"));
                     obj = new ChartStyles.PropertyItem(rodName, rodPair, 183, type);
                     obj.CategoryType = 9;
-                    obj.ConditionalPropObject = true;
+                    obj.CompareValue = true;
                     obj.ConditionalProp = this.highlightMax && this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
                     properities.Add(obj);
 
@@ -2333,13 +2333,13 @@ namespace Charting
                     deltaPair.SetSecondText(Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.SellColor"));
                     obj = new ChartStyles.PropertyItem(colorComboName, deltaPair, 183, type);
                     obj.CategoryType = 18;
-                    obj.ConditionalPropObject = 3;
+                    obj.CompareValue = 3;
                     obj.ConditionalProp = this.colorScheme == ClusterColorScheme.ByDelta;
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.ColorScheme.Color", volumeSchemeBrush.Color.ToArgb(), 2, type);
                     obj.CategoryType = 19;
-                    obj.ConditionalPropObject = new int[] { 2, 1 };
+                    obj.CompareValue = new int[] { 2, 1 };
                     obj.ConditionalProp = this.colorScheme != ClusterColorScheme.ByDelta && this.colorScheme != ClusterColorScheme.NoSchema;
                     properities.Add(obj);
 
@@ -2355,7 +2355,7 @@ namespace Charting
                     obj.CategoryType = 22;
                     obj.SetDoubleStep(0.00001);
                     obj.SetDoubleLimits(0.00001);
-                    obj.ConditionalPropObject = 1;
+                    obj.CompareValue = 1;
                     obj.Enabled = this.settings.StepMode == PriceStepMode.StepType_Custom;
                     properities.Add(obj);
 
@@ -2404,7 +2404,7 @@ namespace Charting
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.PointOfControlStyle", new ChartStyles.LineStyle(pocPen.Color, (int)pocPen.DashStyle, (int)pocPen.Width), 187, type);
                     obj.CategoryType = 8;
-                    obj.ConditionalPropObject = new int[] { 2 };
+                    obj.CompareValue = new int[] { 2 };
                     obj.ConditionalProp = settings.PointOfControl == CashSettings.PointOfControlType.Line;
                     properities.Add(obj);
 
@@ -2422,25 +2422,25 @@ namespace Charting
                     obj.SetDoubleMaxValue(100);
                     obj.SetDoubleStep(1);
                     obj.SetPointsCount(0);
-                    obj.ConditionalPropObject = new int[] { 1, 2, 3 };
+                    obj.CompareValue = new int[] { 1, 2, 3 };
                     obj.ConditionalProp = this.settings.ValueArea != CashSettings.ValueAreaType.None;
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ValueAreaStyleVertical", new ChartStyles.LineStyle(valueAreaVerticalPen.Color, (int)valueAreaVerticalPen.DashStyle, (int)valueAreaVerticalPen.Width), 187, type);
                     obj.CategoryType = 14;
-                    obj.ConditionalPropObject = new int[] { 1, 2, 3 };
+                    obj.CompareValue = new int[] { 1, 2, 3 };
                     obj.ConditionalProp = this.settings.ValueArea != CashSettings.ValueAreaType.None;
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ValueAreaStyleHorisontal", new ChartStyles.LineStyle(valueAreaHorizontalPen.Color, (int)valueAreaHorizontalPen.DashStyle, (int)valueAreaHorizontalPen.Width), 187, type);
                     obj.CategoryType = 15;
-                    obj.ConditionalPropObject = new int[] { 2, 3 };
+                    obj.CompareValue = new int[] { 2, 3 };
                     obj.ConditionalProp = this.settings.ValueArea != CashSettings.ValueAreaType.None && this.settings.ValueArea != CashSettings.ValueAreaType.Vertical;
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ColorScheme.GradientColor", valueAreaGradientColor.ToArgb(), 2, type);
                     obj.CategoryType = 16;
-                    obj.ConditionalPropObject = new int[] { 2, 3 };
+                    obj.CompareValue = new int[] { 2, 3 };
                     obj.ConditionalProp = this.settings.ValueArea != CashSettings.ValueAreaType.None && this.settings.ValueArea != CashSettings.ValueAreaType.Vertical;
                     properities.Add(obj);
 
@@ -2452,7 +2452,7 @@ namespace Charting
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.SinglesStyle", new ChartStyles.LineStyle(singlesPen.Color, (int)singlesPen.DashStyle, (int)singlesPen.Width), 187, type);
                     obj.CategoryType = 18;
-                    obj.ConditionalPropObject = true;
+                    obj.CompareValue = true;
                     obj.ConditionalProp = this.settings.ShowSingles;
                     properities.Add(obj);
 
@@ -2475,13 +2475,13 @@ namespace Charting
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ColorScheme.Color", profileBrush.Color.ToArgb(), 2, type);
                     obj.CategoryType = 22;
-                    obj.ConditionalPropObject = new int[] { 0 };
+                    obj.CompareValue = new int[] { 0 };
                     obj.ConditionalProp = settings.ColoringType == CashSettings.ProfileColoringType.Single;
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ColorScheme.VolumeColor", profileVolumeColor.ToArgb(), 2, type);
                     obj.CategoryType = 23;
-                    obj.ConditionalPropObject = new int[] { 6, 7 };
+                    obj.CompareValue = new int[] { 6, 7 };
                     obj.ConditionalProp = this.settings.ColoringType == CashSettings.ProfileColoringType.VolumePrice || this.settings.ColoringType == CashSettings.ProfileColoringType.VolumeBars;
                     properities.Add(obj);
 
@@ -2491,7 +2491,7 @@ namespace Charting
                     pairColor.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Negative"));
                     obj = new ChartStyles.PropertyItem(nameBPP, pairColor, 183, type);
                     obj.CategoryType = 24;
-                    obj.ConditionalPropObject = new int[] { 1, 2, 3, 4, 5 };
+                    obj.CompareValue = new int[] { 1, 2, 3, 4, 5 };
                     obj.ConditionalProp = settings.ColoringType != CashSettings.ProfileColoringType.Single && settings.ColoringType != CashSettings.ProfileColoringType.VolumePrice && settings.ColoringType != CashSettings.ProfileColoringType.VolumeBars;
                     properities.Add(obj);
                 }
@@ -2505,7 +2505,7 @@ namespace Charting
                 obj = new ChartStyles.PropertyItem(name324, pair32, 183, type);
                 obj.CategoryType = 2;
                 int[] arrrr = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_barsColor);
-                obj.ConditionalPropObject = arrrr;
+                obj.CompareValue = arrrr;
                 obj.ConditionalProp = arrrr.Contains((int)advancedChart.ChartStyle);
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);
@@ -2517,7 +2517,7 @@ namespace Charting
                 obj = new ChartStyles.PropertyItem(name33, pair33, 183, type);
                 obj.CategoryType = 3;
                 int[] arrr = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_wickColor);
-                obj.ConditionalPropObject = arrr;
+                obj.CompareValue = arrr;
                 obj.ConditionalProp = arrr.Contains((int)advancedChart.ChartStyle);
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);
@@ -2529,7 +2529,7 @@ namespace Charting
                 obj = new ChartStyles.PropertyItem(name34, pair34, 183, type);
                 obj.CategoryType = 4;
                 int[] arrr2 = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_bodyColor);
-                obj.ConditionalPropObject = arrr2;
+                obj.CompareValue = arrr2;
                 obj.ConditionalProp = arrr2.Contains((int)advancedChart.ChartStyle);
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);
@@ -2537,7 +2537,7 @@ namespace Charting
                 obj = new ChartStyles.PropertyItem("property.Doji", dojiPen.Color.ToArgb(), 2, type);
                 obj.CategoryType = 5;
                 int[] arrr3 = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_dojiColor);
-                obj.ConditionalPropObject = arrr3;
+                obj.CompareValue = arrr3;
                 obj.ConditionalProp = arrr3.Contains((int)advancedChart.ChartStyle);
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);
@@ -2545,7 +2545,7 @@ namespace Charting
                 obj = new ChartStyles.PropertyItem("property.barsHiLowColor", linePen.Color.ToArgb(), 2, type);
                 obj.CategoryType = 6;
                 int[] arrr4 = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_solidPriceColor);
-                obj.ConditionalPropObject = arrr4;
+                obj.CompareValue = arrr4;
                 obj.ConditionalProp = arrr4.Contains((int)advancedChart.ChartStyle);
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);
@@ -2554,7 +2554,7 @@ namespace Charting
                 obj = new ChartStyles.PropertyItem("property.solidPriceColor", solidGradientBrush.LinearColors[0].ToArgb(), 2, type);
                 obj.CategoryType = 7;
                 int[] arrr5 = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_lastPriceLineColor);
-                obj.ConditionalPropObject = arrr5;
+                obj.CompareValue = arrr5;
                 obj.ConditionalProp = arrr5.Contains((int)advancedChart.ChartStyle);
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);
@@ -2562,7 +2562,7 @@ namespace Charting
                 obj = new ChartStyles.PropertyItem("property.AskLineColor", askLinePen.Color.ToArgb(), 2, type);
                 obj.CategoryType = 5;
                 int[] arr5 = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_AskLineColor);
-                obj.ConditionalPropObject = arr5;
+                obj.CompareValue = arr5;
                 // The bid entry reuses the ask list's emptiness test, so both show or hide
                 // together.
                 obj.ConditionalProp = arr5.Length > 0 && advancedChart.CurrentTimeFrame.SourceKind != 4;
@@ -2571,7 +2571,7 @@ namespace Charting
 
                 obj = new ChartStyles.PropertyItem("property.BidLineColor", bidLinePen.Color.ToArgb(), 2, type);
                 obj.CategoryType = 6;
-                obj.ConditionalPropObject = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_BidLineColor);
+                obj.CompareValue = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_BidLineColor);
                 obj.ConditionalProp = arr5.Length > 0 && advancedChart.CurrentTimeFrame.SourceKind != 4;
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);
@@ -2579,7 +2579,7 @@ namespace Charting
                 obj = new ChartStyles.PropertyItem("property.LastPriceLineColor", lastPriceLinePen.Color.ToArgb(), 2, type);
                 obj.CategoryType = 5;
                 int[] arr6 = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_forestLatestPeriodLineColor);
-                obj.ConditionalPropObject = arr6;
+                obj.CompareValue = arr6;
                 obj.ConditionalProp = arr6.Length > 0 && advancedChart.CurrentTimeFrame.SourceKind == 4;
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);
@@ -2587,7 +2587,7 @@ namespace Charting
                 obj = new ChartStyles.PropertyItem("property.HistogramLineColor", histogramLinePen.Color.ToArgb(), 2, type);
                 obj.CategoryType = 5;
                 int[] arr7 = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_histogramLineColor);
-                obj.ConditionalPropObject = arr7;
+                obj.CompareValue = arr7;
                 obj.ConditionalProp = arr7.Contains((int)advancedChart.ChartStyle);
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);

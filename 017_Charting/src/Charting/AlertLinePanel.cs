@@ -230,7 +230,7 @@ namespace Charting
             {
                 priceBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertHoveredBrush;
             }
-            else if (this.grabHandle.Contains(param.MousePoint) || this.bellRect.Contains(param.MousePoint) || this.editRect.Contains(param.MousePoint) || this.removeRect.Contains(param.MousePoint))
+            else if (this.grabHandle.Contains(param.MouseLocation) || this.bellRect.Contains(param.MouseLocation) || this.editRect.Contains(param.MouseLocation) || this.removeRect.Contains(param.MouseLocation))
             {
                 priceBrush = this.GetHoverBrush();
             }
@@ -457,7 +457,7 @@ namespace Charting
             }
             else
             {
-                if (!rect.Contains(param.MousePoint))
+                if (!rect.Contains(param.MouseLocation))
                 {
                     return this.GetNormalBrush();
                 }
@@ -471,7 +471,7 @@ namespace Charting
             {
                 return AlertLinePanel.linePen;
             }
-            bool hovered = rect.Contains(param.MousePoint);
+            bool hovered = rect.Contains(param.MouseLocation);
             switch (this.alert.Settings.Importance)
             {
                 case AlertImportance.Low:

@@ -255,11 +255,11 @@ namespace Charting
 			}
 			DrawParams drawParams = advParams as DrawParams;
 			// Nothing is drawn until SetSeries has supplied both the series and the legend.
-			if (drawParams == null || drawParams.Series == null || instrumentSeries == null || legendBrushes == null)
+			if (drawParams == null || drawParams.SeriesRenderer == null || instrumentSeries == null || legendBrushes == null)
 			{
 				return;
 			}
-			ChartSeries2 series = drawParams.Series.MainSeries;
+			ChartSeries2 series = drawParams.SeriesRenderer.MainSeries;
 			Rectangle clientRectangle = window.ClientRectangle;
 			List<BarInfo> bars = series.Bars;
 			gr.SetClip(clientRectangle);

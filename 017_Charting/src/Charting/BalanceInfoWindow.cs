@@ -38,7 +38,7 @@ namespace Charting
 			{
 				return;
 			}
-			ChartSeries2 series = ((DrawParams)obj).Series.Series as ChartSeries2;
+			ChartSeries2 series = ((DrawParams)obj).SeriesRenderer.Series as ChartSeries2;
 			if (series == null)
 			{
 				return;
@@ -47,16 +47,16 @@ namespace Charting
 			int index = count - 1;
 			if (!showLastValue)
 			{
-				index = (int)series.TimeToIndex(chartWindow.Scaler.XToTime(cursorLocation.X), null);
+				index = (int)series.TimeToIndex(chartWindow.Scaler.XToTime(mouseDownLocation.X), null);
 			}
-			cry[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
+			drawItems[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
 				.ToShortDateString() : "---");
 			AssetBalance assetBalanceDefault = Account?.assetBalanceDefault;
 			// NaN marks "no bar" and shows as "---".
 			double balance = ((index >= 0 && index < count) ? series.GetValue(index, 3) : double.NaN);
 			// Uses the default asset's price formatting when an account is known, else two
 			// decimals.
-			cry[InfoWindowItemType.PortfolioBalance].Value = ((!double.IsNaN(balance)) ? ((assetBalanceDefault != null) ? assetBalanceDefault.formatTruncatePrice(balance) : balance.ToString("N2")) : "---");
+			drawItems[InfoWindowItemType.PortfolioBalance].Value = ((!double.IsNaN(balance)) ? ((assetBalanceDefault != null) ? assetBalanceDefault.formatTruncatePrice(balance) : balance.ToString("N2")) : "---");
 		}
 
 		protected override ArrayList GetVisibilityProperties(string group, string separatorGroup = null)

@@ -124,13 +124,6 @@ namespace Charting
             public double belowPriceLevel;
             public List<double> levelsReversalIndices;
             public object CellDeltas;
-
-            public Dictionary<double, string> Letters => ProfilePriceLevels;
-            public double PocPrice => middleLevelVolume;
-            public double ValueAreaHigh => abovePriceLevel;
-            public double ValueAreaLow => belowPriceLevel;
-            public List<double> SinglePrices => levelsReversalIndices;
-            public object ColorData => CellDeltas;
         }
     }
 }

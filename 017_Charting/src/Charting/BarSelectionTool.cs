@@ -73,7 +73,7 @@ namespace Charting
             {
                 // advParams must be a DrawParams here; any other type throws, and the empty catch
                 // below swallows it, so nothing is drawn.
-                var chart = ((DrawParams)advParams).Series.Series as ChartSeries2;
+                var chart = ((DrawParams)advParams).SeriesRenderer.Series as ChartSeries2;
                 if (chart == null)
                 {
                     return;

@@ -387,7 +387,7 @@ namespace Charting
 
             // The header column sits to the right of the chart area. panelRect is kept so that
             // GetContextMenu can hit-test it.
-            panelWidthScreen = panelDrawParams.screenWidth.PriceAxisWidth;
+            panelWidthScreen = panelDrawParams.screenWidth.PriceScaleWidth;
             panelRect = new Rectangle(clientRect.Right, clientRect.Top, (int)panelWidthScreen, clientRect.Height);
 
             DrawHeader(gr, clientRect.Right, clientRect.Top, clientRect.Bottom, panelWidthScreen, rowHeight);
@@ -416,7 +416,7 @@ namespace Charting
                     cellRect.Y = top + (rowDrawed * cellHeight);
                     gr.FillRectangle(headerBrush, cellRect.X, cellRect.Y, cellRect.Width, cellRect.Height);
                     gr.DrawRectangle(headerPen, cellRect.X, cellRect.Y, cellRect.Width, cellRect.Height);
-                    gr.DrawString(modeNames[m], font, headerFontBrush, cellRect, TextFormats.Centered);
+                    gr.DrawString(modeNames[m], font, headerFontBrush, cellRect, TextFormats.CenterCenter);
                     rowDrawed++;
                 }
             }

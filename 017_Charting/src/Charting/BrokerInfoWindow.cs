@@ -26,7 +26,7 @@ namespace Charting
             set
             {
                 biv = value;
-                cry = InitItems();
+                drawItems = InitItems();
                 Localize();
             }
         }
@@ -35,7 +35,7 @@ namespace Charting
         {
             get
             {
-                return csj;
+                return docked;
             }
         }
 
@@ -43,7 +43,7 @@ namespace Charting
         {
             // The box starts in dock mode 3; GetDockedCorrection only adds an offset when both
             // boxes share mode 1 or 2.
-            csj = (DockMode)3;
+            docked = (DockMode)3;
             // The initial position sits one pixel right of the window origin and 15 pixels below
             // the top correction.
             csb.Location = new Point(window.fhe + 1, window.fhf + GetTopCorrection() + 15);
@@ -53,9 +53,9 @@ namespace Charting
         protected override List<DataBoxWindow.InfoWindowItem> GetCandidatesToDraw()
         {
             List<DataBoxWindow.InfoWindowItem> list = new List<DataBoxWindow.InfoWindowItem>();
-            foreach (KeyValuePair<InfoWindowItemType, DataBoxWindow.InfoWindowItem> item in cry)
+            foreach (KeyValuePair<InfoWindowItemType, DataBoxWindow.InfoWindowItem> item in drawItems)
             {
-                list.Add(cry[item.Key]);
+                list.Add(drawItems[item.Key]);
             }
             return list;
         }
@@ -87,7 +87,7 @@ namespace Charting
         /// </summary>
         private int GetDockedCorrection()
         {
-            DataBoxWindow dataBox = ctg.Host?.hzz?.DataBox;
+            DataBoxWindow dataBox = chartWindow.Host?.hzz?.DataBox;
             if (dataBox == null)
             {
                 return 1;

@@ -178,11 +178,11 @@ namespace Charting
             LayoutInfo chartLayout = chartControl.GetAdvancedChartPriceScaleLayoutInfo(gr);
             Rectangle chartRect = window.ClientRectangle;
             // If right and left price scales are dispayed, we get the whole width.
-            chartRect.X += chartLayout.LeftScaleWidth;
+            chartRect.X += chartLayout.LeftAxisWidth;
             // Width is taken from both scales so the text is centred over the plot area alone.
-            chartRect.Width -= chartLayout.LeftScaleWidth;
+            chartRect.Width -= chartLayout.LeftAxisWidth;
 
-            chartRect.Width -= chartLayout.PriceAxisWidth;
+            chartRect.Width -= chartLayout.PriceScaleWidth;
 
             // Adjust font size.
             int charSize = Math.Min(141, chartRect.Height / 4);
@@ -368,7 +368,7 @@ namespace Charting
 
                 // The colour property depends on the mode; a mode value of 0 (None) is the
                 // dependency value.
-                mode.ConditionalPropObject = 0;
+                mode.CompareValue = 0;
                 mode.EditorKind = PropertyEditorKind.Default;
 
                 collection.Add(mode);
@@ -378,7 +378,7 @@ namespace Charting
                     ParentGroup = waterMarkGroup,
                     PropertyOrder = 2
                 };
-                clrProperty.ConditionalPropObject = new[] {(int) WatermarkMode.Symbol,
+                clrProperty.CompareValue = new[] {(int) WatermarkMode.Symbol,
                     (int) WatermarkMode.Description, (int) WatermarkMode.SymbolDescription, (int) WatermarkMode.SymbolLogo};
 
                 collection.Add(clrProperty);

@@ -142,7 +142,7 @@ anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Eraser,
 anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Selection, false, true), true);
 if (mode == SnapMode.All)
 anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.TradingTool, false, true), true);
-anyAction |= chart.ToolManager.Cancel();
+anyAction |= chart.ToolCreator.Cancel();
 anyAction |= chart.MainWindow.ToolManager.CancelMoving();
 anyAction |= chart.TradingRenderer.Deactivate();
 }
@@ -418,7 +418,7 @@ if (action.Details is DataCacheToolToolType)
 {
 DataCacheToolToolType toolType = (DataCacheToolToolType)action.Details;
 if (chart != null) {
-chart.ToolManager.Reset(toolType);
+chart.ToolCreator.Reset(toolType);
 }
 }
 break;
@@ -753,7 +753,7 @@ chartObject = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLin
 (chartObject as PreviousCloseLine).ShowPrevSettlementPrice = !(chartObject as PreviousCloseLine).ShowPrevSettlementPrice;
 break;
 case CursorMode.Dividends:
-chart.Dividends.Visible = !chart.Dividends.Visible;
+chart.TimeLabelRenderer.Visible = !chart.TimeLabelRenderer.Visible;
 break;
 }
 }
@@ -1155,7 +1155,7 @@ advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_moving_checked.png"
 advancedChartActionState.Payload = "arrow_icon";
 // The default tool counts as active only when no drawing tool is set and none of the four modes is
 // on. ProcessAdvancedChartAction relies on this to skip a needless reset.
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool == null &&
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool == null &&
 !GetAdvancedChartActionState(ChartAction.Create(ChartProperty.ZoomByRect, null, true)).IsChecked &&
 !GetAdvancedChartActionState(ChartAction.Create(ChartProperty.Eraser, null, true)).IsChecked &&
 !GetAdvancedChartActionState(ChartAction.Create(ChartProperty.Selection, null, true)).IsChecked &&
@@ -1469,220 +1469,220 @@ case DataCacheToolToolType.Line:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_line_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_line_checked.png";
 advancedChartActionState.Payload = "lines_group.line";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Line;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.Line;
 break;
 case DataCacheToolToolType.LineArrow:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_arrow_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_arrow_default.png";
 advancedChartActionState.Payload = "icons_group.narrow_arrow";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.LineArrow;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.LineArrow;
 break;
 case DataCacheToolToolType.HorizontalLine:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_horizontal_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_horizontal_checked.png";
 advancedChartActionState.Payload = "lines_group.horizontal_line";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.HorizontalLine;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.HorizontalLine;
 break;
 case DataCacheToolToolType.VerticalLine:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_vertical_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_vertical_checked.png";
 advancedChartActionState.Payload = "lines_group.vertical_line";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.VerticalLine;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.VerticalLine;
 break;
 case DataCacheToolToolType.Triangle:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_triangle_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_triangle_checked.png";
 advancedChartActionState.Payload = "figure_group.triangle";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Triangle;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.Triangle;
 break;
 case DataCacheToolToolType.Rectangle:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_rectangle_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_rectangle_checked.png";
 advancedChartActionState.Payload = "figure_group.rectangle";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Rectangle;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.Rectangle;
 break;
 case DataCacheToolToolType.Polygon:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_poligon_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_poligon_checked.png";
 advancedChartActionState.Payload = "figure_group.poligon";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Polygon;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.Polygon;
 break;
 case DataCacheToolToolType.Circle:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_circle_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_circle_checked.png";
 advancedChartActionState.Payload = "figure_group.circle";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Circle;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.Circle;
 break;
 case DataCacheToolToolType.Ellipse:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_ellipse_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_ellipse_checked.png";
 advancedChartActionState.Payload = "figure_group.elipse";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Ellipse;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.Ellipse;
 break;
 case DataCacheToolToolType.AndrewsPitchFork:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_andrew_pitchfork_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_andrew_pitchfork_checked.png";
 advancedChartActionState.Payload = "lines_group.andrews_pitchfork";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.AndrewsPitchFork;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.AndrewsPitchFork;
 break;
 case DataCacheToolToolType.PriceChannel:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_price_channel_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_price_channel_checked.png";
 advancedChartActionState.Payload = "lines_group.price_chanel";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.PriceChannel;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.PriceChannel;
 break;
 case DataCacheToolToolType.FibonacciRetracement:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fibretr_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fibretr_checked.png";
 advancedChartActionState.Payload = "fib_group.fibonacci_retracement";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciRetracement;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.FibonacciRetracement;
 break;
 case DataCacheToolToolType.FibonacciExpansion:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_exp_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_exp_checked.png";
 advancedChartActionState.Payload = "fib_group.fibonacci_expansion";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciExpansion;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.FibonacciExpansion;
 break;
 case DataCacheToolToolType.FibonacciArc:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_arc_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_arc_checked.png";
 advancedChartActionState.Payload = "fib_group.fibonacci_ark";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciArc;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.FibonacciArc;
 break;
 case DataCacheToolToolType.FibonacciSpiral:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_spiral_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_spiral_checked.png";
 advancedChartActionState.Payload = "fib_group.fibonacci_spiral";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciSpiral;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.FibonacciSpiral;
 break;
 case DataCacheToolToolType.FibonacciEllipse:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_ellipses_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_ellipses_checked.png";
 advancedChartActionState.Payload = "fib_group.fibonacci_ellipses";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciEllipse;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.FibonacciEllipse;
 break;
 case DataCacheToolToolType.FibonacciFans:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_fan_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_fan_checked.png";
 advancedChartActionState.Payload = "fib_group.fibonacci_fans";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciFans;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.FibonacciFans;
 break;
 case DataCacheToolToolType.FibonacciPhiChannel:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_phi_channel_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_phi_channel_checked.png";
 advancedChartActionState.Payload = "fib_group.fibonacci_phichannel";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciPhiChannel;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.FibonacciPhiChannel;
 break;
 case DataCacheToolToolType.FibonacciTimeGoal:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_tga_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_tga_checked.png";
 advancedChartActionState.Payload = "fib_group.fibonacci_time_goal_analysis";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciTimeGoal;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.FibonacciTimeGoal;
 break;
 case DataCacheToolToolType.FibonacciTimeZone:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_tz_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_tz_checked.png";
 advancedChartActionState.Payload = "fib_group.fibonacci_time_zone";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciTimeZone;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.FibonacciTimeZone;
 break;
 case DataCacheToolToolType.GannLine:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_gann_line_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_gann_line_checked.png";
 advancedChartActionState.Payload = "gann_group.gann_line";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.GannLine;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.GannLine;
 break;
 case DataCacheToolToolType.GannFan:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_gann_fan_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_gann_fan_checked.png";
 advancedChartActionState.Payload = "gann_group.gann_fan";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.GannFan;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.GannFan;
 break;
 case DataCacheToolToolType.GannGrid:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_gann_grid_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_gann_grid_checked.png";
 advancedChartActionState.Payload = "gann_group.gann_grid";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.GannGrid;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.GannGrid;
 break;
 case DataCacheToolToolType.InfoLine:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_infoline_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_infoline_checked.png";
 advancedChartActionState.Payload = "ruler";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.InfoLine;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.InfoLine;
 break;
 case DataCacheToolToolType.Symbol:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_symbol_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_symbol_checked.png";
 advancedChartActionState.Payload = "lines_group.line";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Symbol;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.Symbol;
 break;
 case DataCacheToolToolType.Text:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_text_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_text_checked.png";
 advancedChartActionState.Payload = "text";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Text;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.Text;
 break;
 case DataCacheToolToolType.RegressionChanel:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_regression_chanel_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_regression_chanel_checked.png";
 advancedChartActionState.Payload = "lines_group.regression_channel";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.RegressionChanel;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.RegressionChanel;
 break;
 case DataCacheToolToolType.ABCPatern:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_abc_patern_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_abc_patern_checked.png";
 advancedChartActionState.Payload = "abc_group.abc";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ABCPatern;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.ABCPatern;
 break;
 case DataCacheToolToolType.PPZ:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_ppz_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_ppz_checked.png";
 advancedChartActionState.Payload = "abc_group.ppz";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.PPZ;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.PPZ;
 break;
 case DataCacheToolToolType.TopBottomPattern:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_top_bottom_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_top_bottom_checked.png";
 advancedChartActionState.Payload = "abc_group.top_bottom";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.TopBottomPattern;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.TopBottomPattern;
 break;
 case DataCacheToolToolType.ButterflyGartley:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_butterfly_gartley_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_butterfly_gartley_checked.png";
 advancedChartActionState.Payload = "abc_group.gartley";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ButterflyGartley;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.ButterflyGartley;
 break;
 case DataCacheToolToolType.CustomVolumeProfile:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_custom_volume_profile_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_custom_volume_profile_checked.png";
 // Shown only when the volume profile function is present.
-advancedChartActionState.IsChecked = chart.ToolManager?.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.CustomVolumeProfile;
+advancedChartActionState.IsChecked = chart.ToolCreator?.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.CustomVolumeProfile;
 advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
 advancedChartActionState.ButtonKey = "chart.tools.VolumeProfile.ToolTip";
 break;
 case DataCacheToolToolType.PriceLabel:
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_price_label_default.png";
 advancedChartActionState.Payload = "price_label";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.PriceLabel;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.PriceLabel;
 break;
 case DataCacheToolToolType.ElliottImpulse:
 advancedChartActionState.Payload = "elliott_waves_group.impulse";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ElliottImpulse;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.ElliottImpulse;
 break;
 case DataCacheToolToolType.ElliottCorrection:
 advancedChartActionState.Payload = "elliott_waves_group.correction";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ElliottCorrection;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.ElliottCorrection;
 break;
 case DataCacheToolToolType.ElliottTriangle:
 advancedChartActionState.Payload = "elliott_waves_group.triangle";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ElliottTriangle;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.ElliottTriangle;
 break;
 case DataCacheToolToolType.ElliottTripleCombo:
 advancedChartActionState.Payload = "elliott_waves_group.triple_combo";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ElliottTripleCombo;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.ElliottTripleCombo;
 break;
 case DataCacheToolToolType.ElliottDoubleCombo:
 advancedChartActionState.Payload = "elliott_waves_group.double_combo";
-advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ElliottDoubleCombo;
+advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.ElliottDoubleCombo;
 break;
 default:
 break;
@@ -1913,7 +1913,7 @@ advancedChartActionState.IsChecked = previousClose.ShowPrevSettlementPrice;
 break;
 case CursorMode.Dividends:
 advancedChartActionState.MenuKey = "panel.DividendsCalendar.AdvancedChartDividendsRenderer.DividendPaymentHistory";
-advancedChartActionState.IsChecked = chart.Dividends.Visible;
+advancedChartActionState.IsChecked = chart.TimeLabelRenderer.Visible;
 advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_DIVIDENDS");
 break;
 }

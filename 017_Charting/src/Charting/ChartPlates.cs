@@ -37,7 +37,7 @@ namespace Charting {
 			DrawMode ba = DrawMode.BelowChart;
 			if (window.IsMainWindow) {
 				var dp = advParams as DrawParams;
-				ba = dp != null && dp.RenderOptions.ContainsKey(RenderKey.DrawMode) ? (DrawMode)dp.RenderOptions[RenderKey.DrawMode] : DrawMode.BelowChart;
+				ba = dp != null && dp.Properties.ContainsKey(RenderKey.DrawMode) ? (DrawMode)dp.Properties[RenderKey.DrawMode] : DrawMode.BelowChart;
 			} else {
 				ba = DrawMode.AboveChart;
 			}
@@ -210,7 +210,7 @@ namespace Charting {
 		}
 
 		public override void Draw(System.Drawing.Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null) {
-			var cashItemSeries = ((DrawParams)advParams).Series.Series as ChartSeries2;
+			var cashItemSeries = ((DrawParams)advParams).SeriesRenderer.Series as ChartSeries2;
 			if (cashItemSeries == null || IsEmpty)
 				return;
 

@@ -383,7 +383,7 @@ namespace Charting
         {
             DrawParams param = (DrawParams)advParams;
 
-            var Series = param.Series.Series;
+            var Series = param.SeriesRenderer.Series;
 
             if (useSmoothingMode)
                 gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
@@ -411,12 +411,12 @@ namespace Charting
         {
             DrawMode toolsVisibility = DrawMode.Invisible;
 
-            if (param.RenderOptions.ContainsKey(RenderKey.ToolsVisible))
+            if (param.Properties.ContainsKey(RenderKey.ToolsVisible))
             {
-                toolsVisibility = (DrawMode)param.RenderOptions[RenderKey.ToolsVisible];
+                toolsVisibility = (DrawMode)param.Properties[RenderKey.ToolsVisible];
             }
 
-            ChartSeries2 series = param.ChartInfo.CurrentSeries;
+            ChartSeries2 series = param.Chart.CurrentSeries;
 
             for (int i = 0; i < tools.Count; i++)
             {
@@ -766,7 +766,7 @@ namespace Charting
 
                 // A press that never went past the minimum drag distance is treated as a click,
                 // not a move.
-                if (tool.Movement.BodyDragged)
+                if (tool.Movement.IsMovingWhole)
                 {
                     tool.ProcessMoveFinish();
                     finish = true;
@@ -801,12 +801,12 @@ namespace Charting
                     // block the drag start.
                     snapMode.Snap(e.eventWindow, ref sx, ref sy);
 
-                    if (!d.BodyDragged && tool.CheckMinDistanceForStartMoving(x, y))
+                    if (!d.IsMovingWhole && tool.CheckMinDistanceForStartMoving(x, y))
                     {
                         tool.ProcessMoveStart(sx, sy);
                     }
 
-                    if (d.BodyDragged)
+                    if (d.IsMovingWhole)
                     {
                         tool.ProcessNewPosition(e.eventWindow, sx, sy, useSnapMode && chart != null ? chart.CurrentSeries : null);
                         e.eventValid = true;

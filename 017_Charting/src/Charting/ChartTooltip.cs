@@ -31,12 +31,6 @@ namespace Charting
             Bounds = bounds;
         }
 
-        public Rectangle Rect
-        {
-            get { return Bounds; }
-            set { Bounds = value; }
-        }
-
         public static bool AreDifferent(ChartTooltip a, ChartTooltip b)
         {
             if (a == null || b == null)

@@ -163,7 +163,7 @@ namespace Charting
             DrawParams layoutInfo = advParams as DrawParams;
             if (layoutInfo != null)
             {
-                this.OnLayout(layoutInfo.Layout);
+                this.OnLayout(layoutInfo.LayoutInfo);
                 // Resets the mode so renderers of this window draw normally regardless of what the
                 // previous window used.
                 layoutInfo.Properties[RenderKey.Mode] = DrawMode.Normal;
@@ -367,7 +367,7 @@ namespace Charting
             }
 
             // set width of right price axis
-            this.rightOffset = info == null ? lastPriceAxisWidth : info.PriceAxisWidth;
+            this.rightOffset = info == null ? lastPriceAxisWidth : info.PriceScaleWidth;
             if (info != null)
                 // and width of left axis
                 this.leftOffset = info.LeftAxisWidth;
@@ -429,7 +429,7 @@ namespace Charting
             this.LayoutDockedElements();
 
             // finally, set new status bar width
-            if (info != null) lastPriceAxisWidth = info.PriceAxisWidth;
+            if (info != null) lastPriceAxisWidth = info.PriceScaleWidth;
         }
 
         private void LayoutDockedElements()

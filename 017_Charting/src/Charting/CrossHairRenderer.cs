@@ -319,7 +319,7 @@ namespace Charting
 
             if (chart.Navigator.IsDragging && chart.Navigator.IsZooming)
                 return;
-            if (chart.Magnifier != null && chart.Magnifier.HitTest(drawParams.MousePoint))
+            if (chart.Magnifier != null && chart.Magnifier.HitTest(drawParams.MouseLocation))
                 return;
 
             GAIB instrument = drawParams.Instrument;
@@ -327,9 +327,9 @@ namespace Charting
             // Must run before the line drawing below, which reads the cached images.
             UpdateCacheBitmaps(clientRect);
 
-            if (drawParams.MousePoint != Point.Empty)
+            if (drawParams.MouseLocation != Point.Empty)
             {
-                DrawHorizontalLine(gr, clientRect, drawParams.MousePoint.Y);
+                DrawHorizontalLine(gr, clientRect, drawParams.MouseLocation.Y);
 
                 int windowExtraHeightDelta = 0;
                 if (window == chart.MainWindow)
@@ -340,12 +340,12 @@ namespace Charting
                     windowExtraHeightDelta = toolbar != null && toolbar.IsEmpty ? window.TitleArea.Bounds.Height : 0;
                 }
 
-                string formattedValue = priceFormatter != null ? priceFormatter(drawParams.HoverYValue) : FormatPrice(window, drawParams, instrument, drawParams.HoverYValue, (ChartSeries2)drawParams.Series.Series);
+                string formattedValue = priceFormatter != null ? priceFormatter(drawParams.HoverYValue) : FormatPrice(window, drawParams, instrument, drawParams.HoverYValue, (ChartSeries2)drawParams.SeriesRenderer.Series);
 
                 // The plate sits just right of the client area in the price axis, centred on the
                 // mouse Y: with a 12-pixel font its top is Y - 7.
                 Rectangle lastPriceRect = new Rectangle(clientRect.Right,
-                         drawParams.MousePoint.Y - parentChart.priceScaleRendererSettings.font.Height / 2 - 1,
+                         drawParams.MouseLocation.Y - parentChart.priceScaleRendererSettings.font.Height / 2 - 1,
                          window.PriceAxisWidth - 2,
                          parentChart.priceScaleRendererSettings.plateFont.Height + 2);
 
@@ -366,13 +366,13 @@ namespace Charting
                     // The overlay label sits at X 0 on the left side, at the same height as the
                     // main price label.
                     Rectangle overlayPriceRect = new Rectangle(0,
-                         drawParams.MousePoint.Y - parentChart.priceScaleRendererSettings.font.Height / 2 - 1,
+                         drawParams.MouseLocation.Y - parentChart.priceScaleRendererSettings.font.Height / 2 - 1,
                          window.PriceAxisWidth - 2,
                          parentChart.priceScaleRendererSettings.plateFont.Height + 2);
                     DrawPriceLabel(gr, clientRect, overlayPriceRect, windowExtraHeightDelta, overlayValue);
                 }
 
-                DrawVerticalLines(gr, windowsContainer, clientRect, drawParams.MousePoint.X);
+                DrawVerticalLines(gr, windowsContainer, clientRect, drawParams.MouseLocation.X);
 
                 // Lines are drawn before these hover checks, so hovering a range control hides
                 // only the time label.
@@ -394,7 +394,7 @@ namespace Charting
                     // The bar's time as the chart captions a bar for its period (client time zone).
                     string timeFormated = dtm.Year > 1 ? Charting3.PeriodHelper.FormatDateByPeriod(dtm, chart.CurrentTimeFrame.GetPeriod(), AppHost.AppContext.CurrentContext().GetSession(), AppHost.AppContext.CurrentContext().DateCache.DCache) : "-";
 
-                    DrawTimeLabel(gr, clientRect, drawParams.MousePoint.X, timeFormated);
+                    DrawTimeLabel(gr, clientRect, drawParams.MouseLocation.X, timeFormated);
                 }
             }
         }
@@ -410,7 +410,7 @@ namespace Charting
                 if (!ChartStyles.Localizer.IsDefaultLanguage())
                     lastPriceRect.Y -= 1;
 
-                gr.DrawString(formattedValue, parentChart.priceScaleRendererSettings.plateFont, priceFontBrush, lastPriceRect, GraphicsHelpers.StringFormats.Center);
+                gr.DrawString(formattedValue, parentChart.priceScaleRendererSettings.plateFont, priceFontBrush, lastPriceRect, GraphicsHelpers.StringFormats.Centered);
             }
         }
 
@@ -432,7 +432,7 @@ namespace Charting
                 if (!ChartStyles.Localizer.IsDefaultLanguage())
                     timePlateRect.Y -= 1;
 
-                gr.DrawString(timeFormated, parentChart.timeScaleRendererSettings.font, timeFontBrush, timePlateRect, GraphicsHelpers.StringFormats.Center);
+                gr.DrawString(timeFormated, parentChart.timeScaleRendererSettings.font, timeFontBrush, timePlateRect, GraphicsHelpers.StringFormats.Centered);
             }
         }
 

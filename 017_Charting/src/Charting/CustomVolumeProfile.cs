@@ -108,10 +108,10 @@ namespace Charting
             // parameters when flagged.
             if (needToCache)
             {
-                CacheData(advCore.esq);
+                CacheData(advCore.Instrument);
             }
 
-            DrawBars(gr, window, Rectangle, _levelPrices, _levelVolumes, _cachedPoints.Count, _levelStep, advCore.esq, _maxValue, _minValue);
+            DrawBars(gr, window, Rectangle, _levelPrices, _levelVolumes, _cachedPoints.Count, _levelStep, advCore.Instrument, _maxValue, _minValue);
         }
 
         public override void Dispose()

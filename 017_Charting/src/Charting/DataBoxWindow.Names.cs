@@ -73,16 +73,9 @@ namespace Charting
         protected Dictionary<InfoWindowItemType, InfoWindowItem> drawItems;
         protected internal ItemGroup lastDataType;
         protected ItemGroup group { get { return lastDataType; } set { lastDataType = value; } }
-        // The same members under the hashed names the broker box uses: its rows, the group shown,
-        // its dock side, where it is drawn, and the window it belongs to.
-        protected Dictionary<InfoWindowItemType, InfoWindowItem> cry { get { return drawItems; } set { drawItems = value; } }
-        protected DockMode csj { get { return docked; } set { docked = value; } }
         protected internal ref Rectangle csb => ref bounds;
-        protected ChartWindow ctg => chartWindow;
         /// <summary>Where the box is drawn in the window.</summary>
         public Rectangle Bounds => bounds;
-        /// <summary>Where the cursor was last seen over the window.</summary>
-        protected Point cursorLocation => mouseDownLocation;
 
         protected partial class InfoWindowItem
         {

@@ -385,7 +385,7 @@ namespace Charting
             if (chartWindow.fid.huk.CurrentInstrument == null)
                 return;
 
-            ChartSeries2 cashItemSeries = ((DrawParams)obj).Series.Series as ChartSeries2;
+            ChartSeries2 cashItemSeries = ((DrawParams)obj).SeriesRenderer.Series as ChartSeries2;
             if (cashItemSeries == null) return;
 
             // The Close row becomes a settlement row only for whole-day bars (period divisible by
@@ -1209,7 +1209,7 @@ namespace Charting
             {
                 PropertyOrder = 1,
             };
-            boolProp.ConditionalPropObject = new int[]
+            boolProp.CompareValue = new int[]
             {
                 1
                 ,2
@@ -1247,7 +1247,7 @@ namespace Charting
                     // them.
                     boolProp.PropertyOrder = num++;
                     boolProp.ParentGroup = separatorGroup;
-                    boolProp.ConditionalPropObject = new int[]
+                    boolProp.CompareValue = new int[]
                     {
                         1
                        ,2
@@ -1267,7 +1267,7 @@ namespace Charting
 
             ChartStyles.PropertyItem bp = new ChartStyles.PropertyItem("property.infoWindow_fore_back_color", new global::Charting.ColorPair(KeyForeColor, BackColor), 183, group)
             {
-                ConditionalPropObject = new int[]
+                CompareValue = new int[]
                     {
                         1
                         ,2
@@ -1287,7 +1287,7 @@ namespace Charting
                         2,
                         group)
             {
-                ConditionalPropObject = new int[]
+                CompareValue = new int[]
                     {
                         1
                         ,2
@@ -1304,7 +1304,7 @@ namespace Charting
                         2,
                         group)
             {
-                ConditionalPropObject = new int[]
+                CompareValue = new int[]
                     {
                         1
                         ,2
@@ -1321,7 +1321,7 @@ namespace Charting
                         2,
                         group)
             {
-                ConditionalPropObject = new int[]
+                CompareValue = new int[]
                     {
                         1
                         ,2

@@ -27,24 +27,9 @@ namespace Charting
         /// Per-pass switches (how the current window's renderers draw, whether tools show, ...).
         /// </summary>
         public Dictionary<RenderKey, DrawMode> Properties = new Dictionary<RenderKey, DrawMode>();
-
-        public LayoutInfo Layout => LayoutInfo;
         /// <summary>The bar statistics table's layout (the chart's table layout, else this paint's).</summary>
         public LayoutInfo screenWidth => Chart?.TableLayout ?? LayoutInfo;
-        public Font LabelFont => Font;
-        public Dictionary<RenderKey, DrawMode> RenderOptions => Properties;
-        public List<ChartDrawItem> Markers => Labels;
-        public Point MousePoint => MouseLocation;
-        /// <summary>The series renderer the drawing is for (the indicators renderer points a copy at each overlay's).</summary>
-        public AdvancedChartRenderer Series { get { return SeriesRenderer; } set { SeriesRenderer = value; } }
-        public AdvancedChartControl ChartInfo => Chart;
         public CashItemSettings Settings => SeriesRenderer?.Settings;
-
-        /// <summary>
-        /// The chart's instrument and account under other names.
-        /// </summary>
-        public Trading.Orders.IInstrument esq => Instrument;
-        public com.TalnoNor.Trading.cache.Account esr => Account;
         public double HoverXValue => Chart != null ? Chart.HoverValueX : 0d;
         public double HoverYValue => Chart != null ? Chart.HoverValueY : 0d;
 

@@ -40,7 +40,7 @@ namespace Charting
 			}
 			// Throws if obj is not a DrawParams; only a null or non-ChartSeries2 series is
 			// tolerated.
-			ChartSeries2 series = ((DrawParams)obj).Series.Series as ChartSeries2;
+			ChartSeries2 series = ((DrawParams)obj).SeriesRenderer.Series as ChartSeries2;
 			if (series == null)
 			{
 				return;
@@ -51,12 +51,12 @@ namespace Charting
 			// "---".
 			if (!showLastValue)
 			{
-				index = (int)series.TimeToIndex(chartWindow.Scaler.XToTime(cursorLocation.X), null);
+				index = (int)series.TimeToIndex(chartWindow.Scaler.XToTime(mouseDownLocation.X), null);
 			}
-			cry[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
+			drawItems[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
 				.ToShortDateString() : "---");
 			// Drawdown is read from value field 3 of the series and printed as a percent.
-			cry[InfoWindowItemType.Drawdown].Value = ((index >= 0 && index < count) ? (series.GetValue(index, 3).ToString("N2") + "%") : "---");
+			drawItems[InfoWindowItemType.Drawdown].Value = ((index >= 0 && index < count) ? (series.GetValue(index, 3).ToString("N2") + "%") : "---");
 		}
 
 		protected override ArrayList GetVisibilityProperties(string group, string separatorGroup = null)

@@ -21,7 +21,7 @@ namespace Charting
             if (Position == null)
                 return;
             Position.showPricesOnPriceScale = !Position.ShowPricesOnPriceScale;
-            Toolbar.m_advancedChart.Invalidate();
+            renderer.m_advancedChart.Invalidate();
         }
     }
 }

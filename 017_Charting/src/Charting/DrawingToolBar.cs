@@ -101,7 +101,7 @@ namespace Charting
 
             // The toolbar is confined to the plot area between the price scales and above the time
             // scale.
-            _drawingRectangle = new Rectangle(advChartPriceScaleLayout.PriceAxisWidth, windowsContainer.chartRectangle.Location.X, windowsContainer.chartRectangle.Width - advChartPriceScaleLayout.LeftScaleWidth - advChartPriceScaleLayout.PriceAxisWidth, xAxisHeight);
+            _drawingRectangle = new Rectangle(advChartPriceScaleLayout.PriceScaleWidth, windowsContainer.chartRectangle.Location.X, windowsContainer.chartRectangle.Width - advChartPriceScaleLayout.LeftAxisWidth - advChartPriceScaleLayout.PriceScaleWidth, xAxisHeight);
 
             // Cleared before the inactive check so a hidden toolbar leaves no stale hit areas.
             _availableButtons.Clear();

@@ -12,7 +12,7 @@ namespace Charting
         public override void ProcessAction()
         {
             ChartAction action = ChartAction.Create(ChartProperty.Indicators, ScreenType.GetScriptLookup, true);
-            Toolbar.m_advancedChart.ActionProcessor.ProcessAdvancedChartAction(action, false);
+            renderer.m_advancedChart.ActionProcessor.ProcessAdvancedChartAction(action, false);
         }
     }
 }

@@ -12,18 +12,18 @@ namespace Charting
         {
             get
             {
-                CrossHairRenderer crosshair = Toolbar?.m_advancedChart?.Crosshair;
+                CrossHairRenderer crosshair = renderer?.m_advancedChart?.Crosshair;
                 return crosshair != null && crosshair.Visible;
             }
         }
 
         public override void ProcessAction()
         {
-            CrossHairRenderer crosshair = Toolbar?.m_advancedChart?.Crosshair;
+            CrossHairRenderer crosshair = renderer?.m_advancedChart?.Crosshair;
             if (crosshair == null)
                 return;
             crosshair.Visible = !crosshair.Visible;
-            Toolbar.m_advancedChart.Invalidate();
+            renderer.m_advancedChart.Invalidate();
         }
     }
 }

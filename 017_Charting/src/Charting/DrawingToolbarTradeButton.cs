@@ -18,7 +18,7 @@ namespace Charting
         {
             get
             {
-                AdvancedChartControl chart = Toolbar?.m_advancedChart;
+                AdvancedChartControl chart = renderer?.m_advancedChart;
                 return Position != null && Position.PositionRenderer != null && chart != null
                     && AppHost.AppContext.CurrentContext().DateCache.IsFunctionAllowed("FUNCTION_TRADING", null)
                     && Position.PositionRenderer.CanPlaceOrder(chart.CurrentAccount, chart.CurrentInstrument);
@@ -27,7 +27,7 @@ namespace Charting
 
         public override void ProcessAction()
         {
-            AdvancedChartControl chart = Toolbar?.m_advancedChart;
+            AdvancedChartControl chart = renderer?.m_advancedChart;
             if (Position?.PositionRenderer == null || chart == null)
                 return;
             bool isLong = Position.ToolType == com.TalnoNor.Trading.cache.Tools.DataCacheToolToolType.LongPosition;

@@ -270,7 +270,7 @@ namespace Charting {
             // through HitTest.
             this.isOverHighLabel = false;
             this.isOverLowLabel = false;
-            AdvancedChartRenderer core = mqParams.Series;
+            AdvancedChartRenderer core = mqParams.SeriesRenderer;
             ChartSeries2 series = this.chart.CurrentSeries;
             if (core != null && mqParams.Instrument != null && series != null) {
                 // 确认绘制范围
@@ -300,7 +300,7 @@ namespace Charting {
                     if (core.MinPrice != -1d && !double.IsNaN(core.MinPrice)) {
                         double lowPrice = core.MinPrice;
                         string lowText = this.FormatLabel(LabelType.Low, lowPrice, series);
-                        Size lowSize = this.MeasureLabel(lowText, mqParams.LabelFont, gr);
+                        Size lowSize = this.MeasureLabel(lowText, mqParams.Font, gr);
                         // The range label sits flush against the right edge with a 3 px gap. For
                         // example, a right edge of 800 and a text width of 60 give a left edge of
                         // 737.
@@ -323,7 +323,7 @@ namespace Charting {
                     if (core.MaxPrice != -1d && !double.IsNaN(core.MaxPrice)) {
                         double highPrice = core.MaxPrice;
                         string highText = this.FormatLabel(LabelType.High, highPrice, series);
-                        Size highSize = this.MeasureLabel(highText, mqParams.LabelFont, gr);
+                        Size highSize = this.MeasureLabel(highText, mqParams.Font, gr);
                         int rectLeft = window.ClientRectangle.Right - (highSize.Width + 3);
                         int highY = (int)window.PriceScaler.PriceToY(highPrice);
                         highPriceItem = new PriceLabel(LabelType.High, rectLeft, rectLeft + highSize.Width, highText, highY) {
@@ -341,7 +341,7 @@ namespace Charting {
                         if (axises[axisIndex].IsDayHigh) {
                             double price = axises[axisIndex].High;
                             string milliText = this.FormatLabel(LabelType.High, price, series);
-                            Size milliSize = this.MeasureLabel(milliText, mqParams.LabelFont, gr);
+                            Size milliSize = this.MeasureLabel(milliText, mqParams.Font, gr);
                             // The label starts half a bar plus num pixels right of the bar's time
                             // X. For example, oneUpy 8 and num 1 add 5 px.
                             int milliTextX = (int)window.PriceScaler.TimeToX(axises[axisIndex].Time, null) + oneUpy / 2 + num;
@@ -354,7 +354,7 @@ namespace Charting {
                         if (axises[axisIndex].IsDayLow) {
                             double price = axises[axisIndex].Low;
                             string milliText = this.FormatLabel(LabelType.Low, price, series);
-                            Size milliSize = this.MeasureLabel(milliText, mqParams.LabelFont, gr);
+                            Size milliSize = this.MeasureLabel(milliText, mqParams.Font, gr);
                             int milliTextX = (int)window.PriceScaler.TimeToX(axises[axisIndex].Time, null) + oneUpy / 2 + num;
                             int milliTextY = (int)window.PriceScaler.PriceToY(price);
                             this.labels.Add(new PriceLabel(LabelType.Low, milliTextX, milliTextX + milliSize.Width, milliText, milliTextY) {
@@ -422,7 +422,7 @@ namespace Charting {
                     // Only labels that were drawn advance lastx or lasty. A hidden label therefore
                     // never pushes the next one further left.
                     if (isDrawbale) {
-                        this.DrawLabel(gr, this.labels[i], mqParams.LabelFont);
+                        this.DrawLabel(gr, this.labels[i], mqParams.Font);
                         if (this.labels[i].Type == LabelType.High) {
                             lastx = this.labels[i].Left;
                         } else if (this.labels[i].Type == LabelType.Low) {
@@ -437,10 +437,10 @@ namespace Charting {
                 }
                 // 重绘最高价、最低价（遮盖）。
                 if (!summitIsShown && highPriceItem != null) {
-                    this.DrawLabel(gr, highPriceItem, mqParams.LabelFont);
+                    this.DrawLabel(gr, highPriceItem, mqParams.Font);
                 }
                 if (!bottomIsShown && lowPriceItem != null) {
-                    this.DrawLabel(gr, lowPriceItem, mqParams.LabelFont);
+                    this.DrawLabel(gr, lowPriceItem, mqParams.Font);
                 }
                 // 还原
                 gr.SmoothingMode = mode;
@@ -533,7 +533,7 @@ namespace Charting {
             priceStr = text + ": " + priceStr;
             double y = window.PriceScaler.PriceToY(price);
 
-            int width = TextRenderer.MeasureText(priceStr, p.LabelFont).Width;
+            int width = TextRenderer.MeasureText(priceStr, p.Font).Width;
             int innerRectLeft = 1;
             // When a selected overlay shows a legend, the label starts after the legend's width so
             // the two do not overlap. Otherwise it starts 1 px inside the plot.
@@ -543,7 +543,7 @@ namespace Charting {
             // 提前记录参考价标签
             this.labels.Add(new PriceLabel(type, window.PlotBounds.X + innerRectLeft, window.PlotBounds.X + innerRectLeft + width, priceStr, (int)y));
 
-            int textHeight = (int)gr.MeasureString(priceStr, p.LabelFont).Height + 3;
+            int textHeight = (int)gr.MeasureString(priceStr, p.Font).Height + 3;
             // Height is set on the label just added. Nothing can be added between that Add and
             // this line.
             this.labels.Last().Height = textHeight;

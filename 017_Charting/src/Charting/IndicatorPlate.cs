@@ -64,7 +64,7 @@ namespace Charting {
             // Clipping keeps lines and marks that are projected outside this window from painting
             // over neighbouring panes. The clip is cleared at the end of Draw.
             gr.SetClip(window.ClientRectangle);
-            ChartSeries2 cashItemSeries = (ChartSeries2)mqWindowParams.Series.Series;
+            ChartSeries2 cashItemSeries = (ChartSeries2)mqWindowParams.SeriesRenderer.Series;
             // The value converter applies only in the main window, where cnd is 0. Sub-windows
             // plot raw indicator values.
             ValueConverter converter = cnd == 0 ? mqWindowParams.Settings?.ActiveConverter : null;
@@ -167,7 +167,7 @@ namespace Charting {
                             // overlap. Hovering adds 1 px.
                             int width = Math.Min(tickSize,
                                                  indicatorModule.LineWidths[i] + (cnf ? 1 : 0));
-                            int penStyle = indicatorModule.__naf4717f091e39be7f6adf56c[i];
+                            int penStyle = indicatorModule.LineStyles[i];
                             CommonVectorStorage barsColorGradientProc =
                                 new LineMarkerColors(indicatorModule.Lines[i]);
                             int max = window.fhi;

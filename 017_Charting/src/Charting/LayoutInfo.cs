@@ -25,8 +25,5 @@ namespace Charting
 
         public int OverlayScaleWidth;
         public bool ShowOverlayScale;
-
-        public int PriceAxisWidth { get { return PriceScaleWidth; } set { PriceScaleWidth = value; } }
-        public int LeftScaleWidth { get { return LeftAxisWidth; } set { LeftAxisWidth = value; } }
     }
 }

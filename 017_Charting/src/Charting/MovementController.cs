@@ -16,20 +16,8 @@ namespace Charting
         public int StartX;
         public int StartY;
         public double[][] InitialPoints;
-
-        /// <summary>
-        /// The drawing's body is being dragged.
-        /// </summary>
-        public bool BodyDragged => IsMovingWhole;
-        public bool fsq { get { return IsMoving; } set { IsMoving = value; } }
-        public int fss { get { return StartY; } set { StartY = value; } }
-        /// <summary>The handle being moved (-1: none), the point it started from, and whether the move is over.</summary>
-        public int PointIndex { get { return MovingPointIndex; } set { MovingPointIndex = value; } }
         public double[] CurrentPoint;
-        public double[] StartPoint { get { return CurrentPoint; } set { CurrentPoint = value; } }
         public bool IsCompleted { get { return !IsMoving; } set { IsMoving = !value; } }
-        /// <summary>Where the mouse last went down or moved over the drawing (the position drawing's click point).</summary>
-        public Point ClickPoint => LastMouseLocation;
         /// <summary>A layout of the drawing's points waits for the next paint.</summary>
         public bool IsLayoutPending;
 

@@ -724,18 +724,18 @@ namespace Charting
                             break;
                     }
 
-                    param.Markers.Add(new ChartDrawItem(MarkerKind.Order, yPrice,
+                    param.Labels.Add(new ChartDrawItem(MarkerKind.Order, yPrice,
                            dragPointColor, yText, null, null, null, -1));
 
                     if (priceSl != -1)
                     {
-                        param.Markers.Add(new ChartDrawItem(MarkerKind.Order, yPriceLine,
+                        param.Labels.Add(new ChartDrawItem(MarkerKind.Order, yPriceLine,
                             NeutralBackground, order.Instrument.formatPrice(priceSl, true),
                             null, null, null, -1));
                     }
                     if (priceTp != -1)
                     {
-                        param.Markers.Add(new ChartDrawItem(MarkerKind.Order, nPriceLine,
+                        param.Labels.Add(new ChartDrawItem(MarkerKind.Order, nPriceLine,
                             NeutralBackground, order.Instrument.formatPrice(priceTp, true),
                             null, null, null, -1));
                     }

@@ -190,7 +190,7 @@ namespace Charting
                     // the scale height. Each label gets the font size plus 30 pixels.
                     double step = CalcStep(maxV, minV, scaleTop, scaleBottom, fntheight + 18 + 12);
 
-                    Instrument instrument = param.esq;
+                    Instrument instrument = param.Instrument;
                     // Minumum of interval between ticks.
                     double minPointSize = instrument != null ? (double) instrument.MinimumPipsSize(true) : pipFallback;
 
@@ -199,8 +199,8 @@ namespace Charting
                     {
                         case WindowType.ChartWindow:
                         case WindowType.IndicatorWindow:
-                            _seriesDataType = param.Series != null && param.Series.Series != null
-                                                  ? ((ChartSeries2) param.Series.Series).Settings.ScaleType
+                            _seriesDataType = param.SeriesRenderer != null && param.SeriesRenderer.Series != null
+                                                  ? ((ChartSeries2) param.SeriesRenderer.Series).Settings.ScaleType
                                                   : DataMode.PRICES;
                             break;
                         case WindowType.NetMonitorWindow:
@@ -354,7 +354,7 @@ namespace Charting
         /// </summary>
         public static string FormatScaleLabel(double vi, DrawParams advParamsObj, DataMode seriesDataType, PriceScaleRenderer2 scaleRenderer)
         {
-            Instrument instrument = advParamsObj.esq;
+            Instrument instrument = advParamsObj.Instrument;
 
 			string labelMarkString = string.Empty;
             if (scaleRenderer.formatter != null)
@@ -381,7 +381,7 @@ namespace Charting
 			{
 				// Points mode assumes indicatorSerie is set; the scale's log value is converted
 				// back to the price before formatting.
-				double value = ((ChartSeries2)advParamsObj.Series.Series).Settings.LogScale.FromScale(vi);
+				double value = ((ChartSeries2)advParamsObj.SeriesRenderer.Series).Settings.LogScale.FromScale(vi);
 				if (instrument != null)
 					labelMarkString = instrument.formatPrice(value, false);
 			}

@@ -16,7 +16,7 @@ namespace Charting
         public override void ProcessAction()
         {
             ChartAction action = ChartAction.Create(ChartProperty.REMOVE, Chart, true);
-            Toolbar.m_advancedChart.ActionProcessor.ProcessAdvancedChartAction(action, false);
+            renderer.m_advancedChart.ActionProcessor.ProcessAdvancedChartAction(action, false);
         }
     }
 }

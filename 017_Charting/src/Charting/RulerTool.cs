@@ -19,14 +19,14 @@ namespace Charting
 
             // Drawing needs a start point, a symbol, the right button still held and the tool not
             // suppressed; a released button or a cleared start point hides the ruler.
-            if (czt != Point.Empty && !IsSuppressed && drawParams != null && drawParams.esq != null &&
+            if (czt != Point.Empty && !IsSuppressed && drawParams != null && drawParams.Instrument != null &&
                 drawParams.Settings.RulerEnabled && IsRightButtonPressed)
             {
                 //if we have just a big release mouse up, we don't want to display anything
                 if (Math.Abs(czt.X - czu.X) > 5 || Math.Abs(czt.Y - czu.Y) > 5)
                 {
                     Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().GetLabelFont();
-                    ChartSeries2 series = drawParams.Series.Series as ChartSeries2;
+                    ChartSeries2 series = drawParams.SeriesRenderer.Series as ChartSeries2;
                     if (ww.ClientRectangle.Contains(czt))
                         if (ww.ClientRectangle.Contains(czu) && series != null)
                         {
@@ -47,8 +47,8 @@ namespace Charting
                             switch (series.ecc.ScaleType)
                             {
                                 case DataMode.Price:
-                                    startPriceText = drawParams.esq.formatPrice(startPrice, true);
-                                    endPriceText = drawParams.esq.formatPrice(endPrice, true);
+                                    startPriceText = drawParams.Instrument.formatPrice(startPrice, true);
+                                    endPriceText = drawParams.Instrument.formatPrice(endPrice, true);
                                     break;
                                 case DataMode.Percent:
                                     startPriceText = startPrice.ToString("N2") + "%";
@@ -65,16 +65,16 @@ namespace Charting
                                     // label shows the real price rather than the axis value.
                                     startPrice = series.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(startPrice);
                                     endPrice = series.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(endPrice);
-                                    startPriceText = drawParams.esq.formatPrice(startPrice, true);
-                                    endPriceText = drawParams.esq.formatPrice(endPrice, true);
+                                    startPriceText = drawParams.Instrument.formatPrice(startPrice, true);
+                                    endPriceText = drawParams.Instrument.formatPrice(endPrice, true);
                                     break;
                             }
 
                             // Rounding happens after the mode switch, so the difference, percent,
                             // ticks and profit all use prices on the symbol's price step, while
                             // the start label keeps the unrounded text.
-                            startPrice = drawParams.esq.roundPrice(startPrice);
-                            endPrice = drawParams.esq.roundPrice(endPrice);
+                            startPrice = drawParams.Instrument.roundPrice(startPrice);
+                            endPrice = drawParams.Instrument.roundPrice(endPrice);
 
                             DataBoxWindow infoWindow = ww.fid.huk.DataBox;
 
@@ -97,14 +97,14 @@ namespace Charting
                             string profitLabel = Localization2.Translate("Chart.Ruler.Profit:");
                             string profitText = "";
 
-                            string priceDiffText = drawParams.esq.formatPrice(Math.Abs(endPrice - startPrice), true);
+                            string priceDiffText = drawParams.Instrument.formatPrice(Math.Abs(endPrice - startPrice), true);
                             string percentText = PriceTimeMeasure.FormatPercentChange(endPrice, startPrice);
                             string priceText = priceDiffText + " " + percentText;
 
-                            double ticks = Convert.ToDouble(priceDiffText) / (double)drawParams.esq.PipsSize;
+                            double ticks = Convert.ToDouble(priceDiffText) / (double)drawParams.Instrument.PipsSize;
 
-                            GAIB symbol = drawParams.esq;
-                            Account account = drawParams.esr;
+                            GAIB symbol = drawParams.Instrument;
+                            Account account = drawParams.Account;
                             // The rate from the symbol's quote currency into the account's base
                             // currency for a long position (the data cache's cross rates).
                             // With no account the cross price is 1.0; with an account but no data
@@ -116,7 +116,7 @@ namespace Charting
                             // of the result is used, and its sign is dropped below.
                             decimal profit = (RiskCalculation.RiskCalculator.CalculatePriceRisk(new RiskCalculation.PriceRiskParams(symbol, account, 10000, 1.0m, (decimal)startPrice, crossPrice, (decimal)endPrice, null, null, com.TalnoNor.Trading.util.Utils.__n8ec8bb1b7a871e549e80d81c)).Item2);
 
-                            profitText = drawParams.esr != null ? drawParams.esr.formatTruncatePrice((double)Math.Abs(profit)) : Math.Abs(profit).ToString("f2");
+                            profitText = drawParams.Account != null ? drawParams.Account.formatTruncatePrice((double)Math.Abs(profit)) : Math.Abs(profit).ToString("f2");
 
                             long startTime = (long)ww.fie.__nfeeee86dc05033041960e662(czt.X);
                             int startIndex = (int)series.TimeToIndex(startTime, null);

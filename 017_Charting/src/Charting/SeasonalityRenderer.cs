@@ -485,7 +485,7 @@ namespace Charting
         /// </summary>
         public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)
         {
-            var cashItemSeries = ((DrawParams)advParams).Series.Series as ChartSeries2;
+            var cashItemSeries = ((DrawParams)advParams).SeriesRenderer.Series as ChartSeries2;
             if (!Visible || cashItemSeries == null || cashItemSeries.CashItem == null || SeasonalityError != SesonalityErrorEnum.None)
                 return;
 

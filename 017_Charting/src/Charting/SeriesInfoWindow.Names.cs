@@ -9,8 +9,6 @@ namespace Charting
     partial class SeriesInfoWindow
     {
 
-        private StringFormat stringFormat => valueStringFormat;
-
         private WindowTimes TimeConverter => new WindowTimes(chartWindow);
 
         private sealed class WindowTimes

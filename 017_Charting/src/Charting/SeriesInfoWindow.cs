@@ -29,7 +29,7 @@ namespace Charting
         public SeriesInfoWindow(ChartWindow window) : base(window)
         {
             group = ItemGroup.None;
-            valueStringFormat = (StringFormat)TextFormats.Centered.Clone();
+            valueStringFormat = (StringFormat)TextFormats.CenterCenter.Clone();
         }
         #endregion
 
@@ -39,7 +39,7 @@ namespace Charting
             DrawParams mouseEventArgsWrap = obj as DrawParams;
             if (mouseEventArgsWrap != null)
             {
-                ChartSeries2 ser = mouseEventArgsWrap.Series.Series as ChartSeries2;
+                ChartSeries2 ser = mouseEventArgsWrap.SeriesRenderer.Series as ChartSeries2;
                 if (ser != null)
                 {
                     // By default the last bar is used. When IsLast is false, the bar under the
@@ -47,7 +47,7 @@ namespace Charting
                     int nItem = ser.Count - 1;
                     if (!IsLast)
                     {
-                        nItem = (int)ser.TimeToIndex(TimeConverter.ToDecimal(cursorLocation.X), null);
+                        nItem = (int)ser.TimeToIndex(TimeConverter.ToDecimal(mouseDownLocation.X), null);
                     }
                     decimal barStart = Decimal.Zero;
                     decimal barEnd = Decimal.Zero;
@@ -95,7 +95,7 @@ namespace Charting
             // Every value box is sized for the widest expected percentage text, so the boxes line
             // up whatever the value.
             var valueSize = gr
-                .MeasureString("-000.00%", item.Font, rect.Size, stringFormat).ToSize();
+                .MeasureString("-000.00%", item.Font, rect.Size, valueStringFormat).ToSize();
             valueSize.Width += 4;
 
             Rectangle valueRect = new Rectangle(rect.Location, valueSize);

@@ -343,7 +343,7 @@ namespace Charting
             // Drag state is cleared only when no drag is in progress and no dropped price is
             // waiting for confirmation; otherwise an update arriving mid-drag would snap the
             // marker back.
-            if(!fqw.fsq && ftc == -1)
+            if(!fqw.IsMoving && ftc == -1)
 			    CancelMoving();
 
 			// A follower marker drops its base override so its offsets are measured from the
@@ -442,7 +442,7 @@ namespace Charting
                     int size = 0;
                     AppContext2.DrawButtonRect(gr, b, null, new Rectangle(fwq.X, fwq.Y - 1, fwq.Width, fwq.Height + 1), null, AdvancedButtonGroupLocation.None, true, 7);
                     gr.DrawLine(lp, fwq.Right - 1, fwq.Top, fwq.Right - 1, fwq.Bottom - 1);
-                    gr.DrawString(ftk.ToString(), fva, Brushes.White, fwq, StringFormats.Centered);
+                    gr.DrawString(ftk.ToString(), fva, Brushes.White, fwq, StringFormats.CenterCenter);
                     
                     // The extra-hours icon is 23 pixels wide only when the order allows trading
                     // outside regular hours; otherwise its width is zero and it takes no space.
@@ -594,7 +594,7 @@ namespace Charting
 								break;
 						}
 
-						param.Markers.Add(new ChartDrawItem(MarkerKind.StopEntry, moveP, b1, s, null, null, null, -1));
+						param.Labels.Add(new ChartDrawItem(MarkerKind.StopEntry, moveP, b1, s, null, null, null, -1));
 					}
                 }
 
@@ -696,7 +696,7 @@ namespace Charting
 				// Dragging starts only from the label or the description, and only after the
 				// pointer moves MinDistanceForStartMoving pixels vertically.
 				if (activeItem == HitArea.EffectiveTime || activeItem == HitArea.StopLoss)
-					return Math.Abs(fqw.fss - y) >= MinDistanceForStartMoving;
+					return Math.Abs(fqw.StartY - y) >= MinDistanceForStartMoving;
 			}
 
 			return false;
@@ -917,7 +917,7 @@ namespace Charting
 				case HitArea.EffectiveTime :
 				case HitArea.StopLoss :
 					if(!this.AllowModify) return null;
-                    return fqw.fsq ? fwk : fwj;
+                    return fqw.IsMoving ? fwk : fwj;
 			}
 			return null;
 		}

@@ -21,7 +21,7 @@ namespace Charting
 
                 // The name "GridTime" must match the lookup in callBack.
                 PropertyItem gridTime = new PropertyItem("GridTime", pattern, 187, "property.appearance");
-                gridTime.LabelText = "#-3#" + Localization2.Translate("property.SeparatorGroup.Grid");
+                gridTime.Caption = "#-3#" + Localization2.Translate("property.SeparatorGroup.Grid");
                 gridTime.PropertyOrder = 1;
                 properties.Add(gridTime);
 

@@ -72,7 +72,7 @@ namespace Charting
                 return;
 
             DrawParams lParam = (DrawParams) advParams;
-            ChartSeries2 currentCashItemSeries = lParam.Series.Series as ChartSeries2;
+            ChartSeries2 currentCashItemSeries = lParam.SeriesRenderer.Series as ChartSeries2;
 
             if (currentCashItemSeries == null)
                 return;

@@ -8,7 +8,5 @@ namespace Charting
     public abstract partial class ToolbarButtonBase
     {
         protected ToolbarRenderer renderer;
-
-        protected ToolbarRenderer Toolbar => renderer;
     }
 }

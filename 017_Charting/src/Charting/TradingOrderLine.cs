@@ -207,7 +207,7 @@ namespace Charting
                 // draw icon.
                 gr.DrawImageUnscaledAndClipped(orderImage,
                     new Rectangle(App.Runtime.ThemeManager.CenterImageOrigin(new Rectangle(m_entryCashItemRectangle.Location, new Size(20, m_entryCashItemRectangle.Height)), orderImage.Size), orderImage.Size));
-                gr.DrawString("LMT", TradingChartTool.OrderFont, fontBrush, new Rectangle(m_entryCashItemRectangle.X + 20, m_entryCashItemRectangle.Y, m_entryCashItemRectangle.Width - 20, m_entryCashItemRectangle.Height), StringFormats.Centered);
+                gr.DrawString("LMT", TradingChartTool.OrderFont, fontBrush, new Rectangle(m_entryCashItemRectangle.X + 20, m_entryCashItemRectangle.Y, m_entryCashItemRectangle.Width - 20, m_entryCashItemRectangle.Height), StringFormats.CenterCenter);
 
                 // draw overnight mark.
                 if (m_OvernightRectangle.Width > 0)
@@ -259,7 +259,7 @@ namespace Charting
                     gr.FillRectangle(bgBrush, m_QuantityRectangle);
                     gr.DrawLine(separatorPen, m_QuantityRectangle.Right - 1, m_QuantityRectangle.Top,
                         m_QuantityRectangle.Right - 1, m_QuantityRectangle.Bottom - 1);
-                    gr.DrawString(qStr, TradingChartTool.OrderFont, fontBrush, m_QuantityRectangle, StringFormats.Centered);
+                    gr.DrawString(qStr, TradingChartTool.OrderFont, fontBrush, m_QuantityRectangle, StringFormats.CenterCenter);
 
                     // draw info.
                     var strInfo = LimitPriceText;
@@ -269,7 +269,7 @@ namespace Charting
                     gr.FillRectangle(bgBrush, m_InfoRectangle);
                     gr.DrawLine(separatorPen, m_InfoRectangle.Right - 1, m_InfoRectangle.Top,
                         m_InfoRectangle.Right - 1, m_InfoRectangle.Bottom - 1);
-                    gr.DrawString(strInfo, TradingChartTool.OrderFont, fontBrush, m_InfoRectangle, StringFormats.Centered);
+                    gr.DrawString(strInfo, TradingChartTool.OrderFont, fontBrush, m_InfoRectangle, StringFormats.CenterCenter);
 
                     // The close button appears only on an activated limit, outside watermark mode,
                     // when cancel or close is allowed and trading is enabled.
@@ -767,13 +767,13 @@ namespace Charting
                 Brushes.Black,
                 new Rectangle(linkRectangle.X + 20, linkRectangle.Y,
                     32, linkRectangle.Height),
-                StringFormats.Centered);
+                StringFormats.CenterCenter);
 
             gr.DrawString(infoStr, TradingChartTool.OrderFont,
                 Brushes.Black,
                 new Rectangle(linkRectangle.X + 52, linkRectangle.Y,
                     linkRectangle.Width - 52, linkRectangle.Height),
-                StringFormats.Centered);
+                StringFormats.CenterCenter);
 
             // Arrow is a 10 px wide, 5 px tall triangle at the horizontal centre, pointing out of
             // the top or bottom edge.

@@ -554,7 +554,7 @@ namespace Charting
             DrawParams dp = (DrawParams)advParams;
 
             //run only on current instrument
-            if (!(dp.Series.Series is ChartSeries2))
+            if (!(dp.SeriesRenderer.Series is ChartSeries2))
                 return;
 
             // The shared trade dictionaries are rebuilt by the markers during base.Draw, so they
@@ -704,7 +704,7 @@ namespace Charting
                             int hwidth = (int)Math.Max(gr.MeasureString(buytxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(window.ClientRectangle.Right - hwidth - 3, lineY - 18, hwidth, 16);
                             AppHost.AppContext2.DrawButtonRect(gr, _quickTradeInfo.Side == SideBuy ? TradingChartTool.BuyLineBrush : TradingChartTool.SellLineBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                            gr.DrawString(Instrument.formatPrice(_quickTransactionValue, true), TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
+                            gr.DrawString(Instrument.formatPrice(_quickTransactionValue, true), TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                         }
                         // The left button maps to the buy hint and the right button to the sell
                         // hint. Passing _quickTradeInfo makes the hints describe the second click
@@ -738,14 +738,14 @@ namespace Charting
                             int hwidth = (int)Math.Max(gr.MeasureString(buytxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(_mouseLocation.X - hwidth - 10, _mouseLocation.Y - 24, hwidth, 16);
                             AppHost.AppContext2.DrawButtonRect(gr, buybrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                            gr.DrawString(buytxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
+                            gr.DrawString(buytxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                         }
                         if (sellbrush != null)
                         {
                             int hwidth = (int)Math.Max(gr.MeasureString(selltxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(_mouseLocation.X + 10, _mouseLocation.Y - 24, hwidth, 16);
                             AppHost.AppContext2.DrawButtonRect(gr, sellbrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                            gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
+                            gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                         }
                         // In drag-trade mode a step counter is shown below the cursor: 1/2 before
                         // the first click, 2/2 once the first price is stored.
@@ -760,7 +760,7 @@ namespace Charting
                             {
                                 labelrect = new Rectangle(_mouseLocation.X + 10, _mouseLocation.Y + 12, 50, 16);
                                 AppHost.AppContext2.DrawButtonRect(gr, TradingChartTool.MultiplierBackgroundBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                                gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
+                                gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                             }
                         }
                     }

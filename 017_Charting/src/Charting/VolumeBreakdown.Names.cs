@@ -12,7 +12,6 @@ namespace Charting
     public partial class VolumeBreakdown
     {
         public DateTime Period { get { return from; } set { from = value; } }
-        public DateTime PeriodEnd { get { return to; } set { to = value; } }
 
         public Dictionary<double, BarStatisticsData> clusters { get { return _historicalPnLCumulated; } set { _historicalPnLCumulated = value; } }
 
@@ -23,8 +22,6 @@ namespace Charting
         public Rectangle Bounds { get { return bounds; } set { bounds = value; } }
 
         public double[] Levels => levels;
-        public double[] Volumes => values;
-        public double MaxValue => maxAbs;
 
         /// <summary>The sums of the positive and of the negative values (a delta mode has both).</summary>
         public double TotalPositive

@@ -255,14 +255,14 @@ namespace Charting
                 item = new ChartStyles.PropertyItem("VolumeDots.TimeRange", (int)timeRange.TotalMinutes, 0, "property.VolumeDots");
                 item.SetMinimum(0);
                 item.PropertyOrder = order++;
-                item.ConditionalPropObject = new int[] { (int)AggregationScheme.ByTime };
+                item.CompareValue = new int[] { (int)AggregationScheme.ByTime };
                 item.IsVisible = aggregation == AggregationScheme.ByTime;
                 result.Add(item);
 
                 item = new ChartStyles.PropertyItem("VolumeDots.MaxVolume", maxDotVolume, 0, "property.VolumeDots");
                 item.SetMinimum(0);
                 item.PropertyOrder = order++;
-                item.ConditionalPropObject = new int[] { (int)AggregationScheme.ByVolume };
+                item.CompareValue = new int[] { (int)AggregationScheme.ByVolume };
                 item.IsVisible = aggregation == AggregationScheme.ByVolume;
                 result.Add(item);
 

@@ -136,7 +136,7 @@ namespace Charting
                     if (advType == AdvancedChartDrawingType.LinesBreak || advType == AdvancedChartDrawingType.Kagi)
                         return;
 
-                    ChartSeries2 cashSeries = CashSeries ?? curAdvParams.Series?.Series as ChartSeries2;
+                    ChartSeries2 cashSeries = CashSeries ?? curAdvParams.SeriesRenderer?.Series as ChartSeries2;
                     if (cashSeries == null)
                         return;
 
@@ -186,7 +186,7 @@ namespace Charting
                         int lastIndex = cashSeries.Count - 1;
                         double currentVolume = cashSeries.GetVolumeValue(lastIndex);
                         int itemId = cashSeries.GetIndex(lastIndex, CompareMode.Exact);
-                        ModifyDataBySettingsFilter(ref currentVolume, itemId, curAdvParams.esq, cashSeries);
+                        ModifyDataBySettingsFilter(ref currentVolume, itemId, curAdvParams.Instrument, cashSeries);
                         // Refreshes the newest bar's average from the running sum before drawing,
                         // so the line and the colouring reflect the current volume even between
                         // quotes.
@@ -209,7 +209,7 @@ namespace Charting
 
                         // Calculate heights
                         nextGraphVolume = items[i].Volume;
-                        ModifyDataBySettingsFilter(ref nextGraphVolume, items[i].SourceIndex, curAdvParams.esq, cashSeries);
+                        ModifyDataBySettingsFilter(ref nextGraphVolume, items[i].SourceIndex, curAdvParams.Instrument, cashSeries);
                         if (i > 0)
                             currentGraphVolume = items[i - 1].Volume;
                         else
@@ -218,7 +218,7 @@ namespace Charting
                         int currentGraphVolumeHeight = (int)((wnd.Bottom - Math.Abs(nextGraphVolume) * heightScale));
                         // Filtered after the height has been computed, so only the colouring
                         // comparison uses the filtered predecessor volume.
-                        ModifyDataBySettingsFilter(ref currentGraphVolume, items[i].SourceIndex - 1, curAdvParams.esq, cashSeries);
+                        ModifyDataBySettingsFilter(ref currentGraphVolume, items[i].SourceIndex - 1, curAdvParams.Instrument, cashSeries);
 
                         double ma;
                         if (drawMovingAverageMarker && items[i].SourceIndex != -1 && movingAverageCache.TryGetValue(items[i].SourceIndex, out ma) && !double.IsNaN(ma))
@@ -266,10 +266,10 @@ namespace Charting
                         currentGraphVolume = curIndex != 0 ? cashSeries.GetVolumeValue(curIndex - 1) : 0;
                         if (curAdvParams != null)
                         {
-                            ModifyDataBySettingsFilter(ref currentVolume, curIndex, curAdvParams.esq, cashSeries);
+                            ModifyDataBySettingsFilter(ref currentVolume, curIndex, curAdvParams.Instrument, cashSeries);
                             string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ?
-                                ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, curAdvParams.esq) :
-                                Utils.RoundTick(currentVolume, AccountMetrics.GetVolumeUnit(curAdvParams.esq, currentVolume, true, Utils.DefaultRounding), null);
+                                ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, curAdvParams.Instrument) :
+                                Utils.RoundTick(currentVolume, AccountMetrics.GetVolumeUnit(curAdvParams.Instrument, currentVolume, true, Utils.DefaultRounding), null);
 
                             int height = (int)(wnd.Bottom - Math.Abs(currentVolume) * heightScale);
                             // Keeps the latest-bar marker at least 6 px above the bottom, so a
@@ -282,7 +282,7 @@ namespace Charting
                                 cashSeries.GetValue(curIndex, 2),
                                 currentGraphVolume, currentVolume, movingAverageCache.ContainsKey(index) ? movingAverageCache[index] : -1);
 
-                            curAdvParams.Markers.Add(new ChartDrawItem(
+                            curAdvParams.Labels.Add(new ChartDrawItem(
                                 MarkerKind.Volume, -1, currentBrush, volumeText, null, null, null, height));
                         }
                     }
@@ -316,8 +316,8 @@ namespace Charting
         {
             if (barRect.Width > 10)
             {
-                string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ? ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, param != null ? param.esq : null) : 
-                    Utils.RoundTick(currentVolume, param != null ? AccountMetrics.GetVolumeUnit(param.esq, currentVolume, true, Utils.DefaultRounding) : null, null);
+                string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ? ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, param != null ? param.Instrument : null) : 
+                    Utils.RoundTick(currentVolume, param != null ? AccountMetrics.GetVolumeUnit(param.Instrument, currentVolume, true, Utils.DefaultRounding) : null, null);
                 SizeF measuredText = gr.MeasureString(volumeText, textFont);
                 // The label is drawn only when it fits with a 4 px margin on each side. Bars 10 px
                 // wide or narrower are never labelled.

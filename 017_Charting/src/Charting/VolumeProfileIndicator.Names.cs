@@ -8,8 +8,5 @@ namespace Charting
         /// </summary>
         protected double ProfileTotalPositive;
         protected double ProfileTotalNegative;
-
-        /// <summary>The price step the periods' levels are rounded to (the profile's step, pipsSize).</summary>
-        protected double Switched => pipsSize;
     }
 }

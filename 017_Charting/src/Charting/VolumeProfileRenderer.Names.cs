@@ -10,13 +10,5 @@ namespace Charting
         protected double MaxPrice { get { return maxValue; } set { maxValue = value; } }
 
         protected double MinPrice { get { return minValue; } set { minValue = value; } }
-
-        /// <summary>The price step the user set for the custom step mode.</summary>
-        protected double TickSize { get { return customStep; } set { customStep = value; } }
-
-        protected Charting3.ChartHost BaseCashItem => dataSource;
-
-        /// <summary>The load running in the background (cleared when it has finished).</summary>
-        protected System.Threading.Thread loadRequest { get { return loadThread; } set { loadThread = value; } }
     }
 }

@@ -511,9 +511,9 @@ namespace Charting
 			// advParams must be a DrawParams here; any other object makes this cast throw.
 			DrawParams drawParams = (DrawParams)advParams;
 			DrawMode drawMode = DrawMode.None;
-			if (drawParams.RenderOptions.ContainsKey(RenderKey.Coloring))
+			if (drawParams.Properties.ContainsKey(RenderKey.Coloring))
 			{
-				drawMode = (DrawMode)drawParams.RenderOptions[RenderKey.Coloring];
+				drawMode = (DrawMode)drawParams.Properties[RenderKey.Coloring];
 			}
 			// In indicator colouring mode only the range selector is drawn, not the histogram.
 			if (drawMode == DrawMode.Volume_Profile_Indicator && dateRangeRenderer != null)
@@ -1115,7 +1115,7 @@ namespace Charting
 				item.IsVisible = visible;
 				item.PropertyOrder = 0;
 				item.ParentGroup = separatorGroup;
-				item.ConditionalPropObject = (int)Docking;
+				item.CompareValue = (int)Docking;
 				item.LinkedProperties.AddRange(AssignedPropertyForVisible(prefix));
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.Filter.Active", filterActive, 4, group);
@@ -1201,7 +1201,7 @@ namespace Charting
 				item.IsVisible = visible;
 				item.Enabled = (Visible && totalsModes.Contains((int)volumeMode));
 				item.PropertyOrder = 7;
-				item.ConditionalPropObject = totalsModes;
+				item.CompareValue = totalsModes;
 				item.ParentGroup = separatorGroup;
 				arrayList.Add(item);
 				int decimalsCount = 2;
@@ -1215,7 +1215,7 @@ namespace Charting
 				item.PropertyOrder = 6;
 				item.ParentGroup = separatorGroup;
 				// Shown only for the custom-amount result types.
-				item.ConditionalPropObject = new int[]
+				item.CompareValue = new int[]
 				{
 					8,
 					9,
@@ -1260,7 +1260,7 @@ namespace Charting
 				item.SetDecimals(5);
 				item.SetMaximum(999999999.0);
 				item.Enabled = (priceStep == PriceStepMode.Custom);
-				item.ConditionalPropObject = 1;
+				item.CompareValue = 1;
 				if (instrument != null)
 				{
 					double minStep;
@@ -1342,7 +1342,7 @@ namespace Charting
 				{
 					item.IsVisible = visible;
 					item.Enabled = (Visible && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.CashDataRange);
-					item.ConditionalPropObject = 1;
+					item.CompareValue = 1;
 					item.PropertyOrder = 8;
 					item.ParentGroup = separatorGroup;
 				}
@@ -1351,7 +1351,7 @@ namespace Charting
 			item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.CalculatingPeriod", (int)calculatingPeriod, 185, group);
 			item.IsVisible = visible;
 			item.Enabled = (Visible && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.FromPeriod);
-			item.ConditionalPropObject = 0;
+			item.CompareValue = 0;
 			item.PropertyOrder = 9;
 			item.ParentGroup = separatorGroup;
 			item.ComboMode = 0;
@@ -1376,7 +1376,7 @@ namespace Charting
 			item.PropertyOrder = 10;
 			item.ParentGroup = separatorGroup;
 			item.Enabled = (Visible && calculatingPeriod == ChartStyles.DateTimePeriodType.CustomRange && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.FromPeriod);
-			item.ConditionalPropObject = 6;
+			item.CompareValue = 6;
 			item.Items = new object[]
 			{
 				DateTimePickerType.KeepDateRange

@@ -84,9 +84,9 @@ namespace Charting
 
             DrawParams drawParams = (DrawParams)advParams;
             DrawMode mode = DrawMode.Background;
-            if (drawParams.RenderOptions.ContainsKey(RenderKey.DrawMode))
+            if (drawParams.Properties.ContainsKey(RenderKey.DrawMode))
             {
-                mode = (DrawMode)drawParams.RenderOptions[RenderKey.DrawMode];
+                mode = (DrawMode)drawParams.Properties[RenderKey.DrawMode];
             }
 
             for (int i = 0; i < this.renderers.Count; i++)

@@ -463,8 +463,8 @@ namespace Charting
 			// Under WithShift, the wheel zooms only with exactly Shift held. Under WithoutShift,
 			// it zooms only when Shift is not held. Shift combined with other modifiers does not
 			// count as Shift.
-			if (Utils.WheelZoomMode == ChartStyles.WheelZoomMode.WithShift && Control.ModifierKeys != Keys.Shift
-				|| Utils.WheelZoomMode == ChartStyles.WheelZoomMode.WithoutShift && Control.ModifierKeys == Keys.Shift)
+			if (Utils.chartMouseWheelAction == ChartStyles.WheelZoomMode.WithShift && Control.ModifierKeys != Keys.Shift
+				|| Utils.chartMouseWheelAction == ChartStyles.WheelZoomMode.WithoutShift && Control.ModifierKeys == Keys.Shift)
 				return false;
 			
 			// Integer division: a delta smaller than one notch, such as 60 with a notch of 120,

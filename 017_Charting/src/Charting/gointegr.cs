@@ -57,7 +57,7 @@ namespace Charting
                 // not leak into the next item or the caller.
                 DrawParams newParams = (DrawParams)par.Clone();
                 newParams.Instrument = AdvChartItems[i].fkb.Symbol;
-                newParams.Series = AdvChartItems[i].fkb.Series;
+                newParams.SeriesRenderer = AdvChartItems[i].fkb.Series;
 
                 if (AdvChartItems[i].fkb.ShowPriceLabel && newParams.Instrument != null)
                 {
@@ -368,11 +368,11 @@ namespace Charting
 
                 // Centres the preview on the cursor but keeps it inside the window: at X 30 with
                 // width 150 it is pinned to 0.
-                if ((par.MousePoint.X - tooltipBounds.Width / 2) < 0)
+                if ((par.MouseLocation.X - tooltipBounds.Width / 2) < 0)
                     xPos = 0;
-                else if ((par.MousePoint.X + tooltipBounds.Width / 2) >= (window.Bounds.Width - 1))
+                else if ((par.MouseLocation.X + tooltipBounds.Width / 2) >= (window.Bounds.Width - 1))
                     xPos = window.Bounds.Width - tooltipBounds.Width - 1;
-                else xPos = (par.MousePoint.X - tooltipBounds.Width / 2);
+                else xPos = (par.MouseLocation.X - tooltipBounds.Width / 2);
 
                 // The preview sits directly above the vertical pointer position set through
                 // PointerY.
@@ -406,10 +406,10 @@ namespace Charting
                 // it, so the border stays on top.
                 App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, containerBounds, 8, "", hashbrush, Color.Empty, null, false, null, null, false, false);
 
-                Point pathPosition = new Point(par.MousePoint.X, mouseCoordinate);
+                Point pathPosition = new Point(par.MouseLocation.X, mouseCoordinate);
                 // A small 4 px arrow points from the preview down to the cursor position.
-                Point pathPositionLeftPoint = new Point(par.MousePoint.X + 4, mouseCoordinate - 4);
-                Point pathPositionRightPoint = new Point(par.MousePoint.X - 4, mouseCoordinate - 4);
+                Point pathPositionLeftPoint = new Point(par.MouseLocation.X + 4, mouseCoordinate - 4);
+                Point pathPositionRightPoint = new Point(par.MouseLocation.X - 4, mouseCoordinate - 4);
 
                 gr.FillPolygon(hashbrush, new Point[] { pathPosition, pathPositionLeftPoint, pathPositionRightPoint });
                 gr.DrawLines(tooltipBorderPen, new Point[] { pathPositionRightPoint, pathPosition, pathPositionLeftPoint });
@@ -622,8 +622,8 @@ namespace Charting
                 // bin being drawn.
                 ProfileTotalPositive = profile.TotalPositive;
                 ProfileTotalNegative = profile.TotalNegative;
-                DrawBars(gr, window, profile.Bounds, profile.Levels, profile.Volumes, profile.clusters.Count,
-                    profile.MaxValue, Chart.CurrentInstrument, profile.MinPrice, profile.MaxPrice);
+                DrawBars(gr, window, profile.Bounds, profile.Levels, profile.values, profile.clusters.Count,
+                    profile.maxAbs, Chart.CurrentInstrument, profile.MinPrice, profile.MaxPrice);
             }
             gr.ResetClip();
         }
@@ -701,7 +701,7 @@ namespace Charting
 
                 var item = new VolumeBin();
                 item.Period = dtn;
-                item.PeriodEnd = dtk;
+                item.to = dtk;
 
                 VolumeProfiles.Add(item);
 
@@ -721,7 +721,7 @@ namespace Charting
                 // on the same list never see it half cleared.
                 lock (VolumeProfiles)
                 {
-                    if (BaseCashItem == null)
+                    if (dataSource == null)
                         return;
 
                     // In tick price mode no period bins are built and the list stays empty. This
@@ -738,8 +738,8 @@ namespace Charting
                         {
                             foreach (VolumeBin volumeProfile in VolumeProfiles)
                             {
-                                ClusterSelection selection = source.GetSelection(DataSource, Chart.CurrentAccount, volumeProfile.Period.Ticks, volumeProfile.PeriodEnd.Ticks, null, false);
-                                volumeProfile.clusters = BarStatisticsData.Collect((ClusterHistory)DataSource, volumeProfile.Period, volumeProfile.PeriodEnd, Switched,
+                                ClusterSelection selection = source.GetSelection(DataSource, Chart.CurrentAccount, volumeProfile.Period.Ticks, volumeProfile.to.Ticks, null, false);
+                                volumeProfile.clusters = BarStatisticsData.Collect((ClusterHistory)DataSource, volumeProfile.Period, volumeProfile.to, pipsSize,
                                     ref volumeProfile.MinPrice, ref volumeProfile.MaxPrice);
 
                                 volumeProfile.Compute(Chart.CurrentInstrument, volumeMode, customAmount);
@@ -754,7 +754,7 @@ namespace Charting
                     else
                         ClearData();
                 }
-                loadRequest = null;
+                loadThread = null;
             }
             finally
             {
@@ -782,7 +782,7 @@ namespace Charting
                 // Bins share their boundary instants, so a trade exactly on a boundary matches two
                 // bins. The loop keeps the last match, which is the older bin because the list
                 // runs newest first.
-                if (vp.Period <= q.cTime && vp.PeriodEnd >= q.cTime)
+                if (vp.Period <= q.cTime && vp.to >= q.cTime)
                 {
                     profile = vp;
                 }
@@ -795,7 +795,7 @@ namespace Charting
             // The price grid uses TickSize when the step is custom or no instrument is available,
             // and otherwise the instrument's minimum pip size.
             double priceStepVal = (this.PriceStep == PriceStepMode.Custom || Chart == null || 
-                Chart.CurrentInstrument == null) ? TickSize : 
+                Chart.CurrentInstrument == null) ? customStep : 
                 (double)Chart.CurrentInstrument.MinimumPipsSize(false);
            
             // The cluster key is the price rounded to the nearest grid step, while min and max
@@ -866,7 +866,7 @@ namespace Charting
 
             foreach (VolumeBin vp in VolumeProfiles)
             {
-                if (vp.clusters.Count == 0 || vp.PeriodEnd <= dt0 || vp.Period >= dt1)
+                if (vp.clusters.Count == 0 || vp.to <= dt0 || vp.Period >= dt1)
                     vp.Bounds = Rectangle.Empty;
                 else
                 {
@@ -874,7 +874,7 @@ namespace Charting
                     // with bar centres.
                     int left = (int)window.PositionToPixels.XPositionToPixels(vp.Period.Ticks, bytesestimator) + dx;
                     int top = clientRect.Top;
-                    int right = (int)window.PositionToPixels.XPositionToPixels(vp.PeriodEnd.Ticks, bytesestimator);
+                    int right = (int)window.PositionToPixels.XPositionToPixels(vp.to.Ticks, bytesestimator);
                     int bottom = clientRect.Bottom;
 
                     vp.Bounds = new Rectangle(left, top, right - left + dx, bottom - top);

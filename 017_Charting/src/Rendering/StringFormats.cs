@@ -15,9 +15,6 @@ namespace Rendering
             LineAlignment = StringAlignment.Center
         };
 
-        /// <summary>Centred both ways, under the crosshair plates' and position drawing's names.</summary>
-        public static StringFormat Center => Centered;
-
         /// <summary>Text laid out without the extra space GDI+ adds around it (the typographic format).</summary>
         public static readonly StringFormat NonSpacedStringFormat = new StringFormat(StringFormat.GenericTypographic);
 

@@ -8,9 +8,6 @@ namespace Accounts
     /// </summary>
     public partial class AccountInfo
     {
-        public string AccountId => Id;
-
-        public List<AccountBalance> ChildAccounts => Balances;
     }
 
     public partial class AccountBalance

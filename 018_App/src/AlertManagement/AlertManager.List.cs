@@ -18,7 +18,5 @@ namespace AlertManagement
             alerts.TryGetValue(alertId, out InstrumentAlert alert);
             SendCommand(alertId, alert?.AccountId, command);
         }
-
-        public AlertSettings.InstrumentAlertSettings Settings => DefaultSettings;
     }
 }

@@ -14,23 +14,5 @@ namespace Charting
 
     public partial class EmailMessage
     {
-        public string[] Recipients
-        {
-            get { return Addresses; }
-            set { Addresses = value; }
-        }
-
-        public string[] Attachments
-        {
-            get { return ImagePaths; }
-            set { ImagePaths = value; }
-        }
-
-        /// <summary>The images go as attached files rather than embedded in the body (AttachImages).</summary>
-        public bool AsFile
-        {
-            get { return AttachImages; }
-            set { AttachImages = value; }
-        }
     }
 }

@@ -13,14 +13,14 @@ namespace Charting
 		{
 			TradeHistory.DataCache2 cache = this.DCache;
 			if (cache != null)
-				cache.News.NewsReceived += handler;
+				cache.tradeSessionManager.NewsReceived += handler;
 		}
 
 		public void RemoveNewsListener(Action<NewsItem> handler)
 		{
 			TradeHistory.DataCache2 cache = this.DCache;
 			if (cache != null)
-				cache.News.NewsReceived -= handler;
+				cache.tradeSessionManager.NewsReceived -= handler;
 		}
 	}
 }

@@ -220,7 +220,7 @@ namespace Heatmap
             EntitlementSubscriptions.ProductManager dCache = TradeHistory.TradeApplication.Instance.TradeManager.DCache.GetEntitlementCache();
             bool extendedAllowed = dCache.IsInstrumentAllowed(true, Instrument.InstrumentId, Instrument.getInstrumentGroupId(), Instrument.TradingExchange);
             bool regularAllowed = dCache.IsInstrumentAllowed(false, Instrument.InstrumentId, Instrument.getInstrumentGroupId(), Instrument.TradingExchange);
-            HeatmapCaching.HeatmapDataCache marketPricingContext = TradeHistory.TradeApplication.Instance.TradeManager.DCache.AlgorithmCache.Tracker;
+            HeatmapCaching.HeatmapDataCache marketPricingContext = TradeHistory.TradeApplication.Instance.TradeManager.DCache.marketDepthCache.Tracker;
             if (regularAllowed)
             {
                 return marketPricingContext.GetCachedData(heatmapCacheInfo, new HeatmapCaching.TradableKey(Instrument.TradableId, false));

@@ -1451,7 +1451,7 @@ namespace Indicators
 			calculationWatch = new Stopwatch();
 			subIndicatorsWatch = new Stopwatch();
 			LinesCount = 1;
-			Series[0] = new EmptySeries(0, LineDisplayTimeFrame, LineShiftValue);
+			Series[0] = new EmptySeries(0, FirstBar, LastBar);
 			InitLines();
 			LineColors[0] = System.Drawing.Color.White.ToArgb();
 			LineVisible[0] = false;

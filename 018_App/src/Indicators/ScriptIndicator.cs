@@ -155,10 +155,7 @@ namespace Indicators
             if (index >= 0 && index < lineWidths.Length)
                 lineWidths[index] = width;
         }
-        internal int[] __naf4717f091e39be7f6adf56c => LineStyles;
         internal bool[] akbu => ShowLines;
-        internal int[] akcd => LineArrowCode;
-        internal bool akca { get { return SeparateWindow; } set { SeparateWindow = value; } }
         internal ICSharpScript akaw => Script;
 
         private string shortName;
@@ -175,16 +172,6 @@ namespace Indicators
         {
             shortName = value;
         }
-
-        /// <summary>
-        /// Per line time shifts, under the name the script API reads them by.
-        /// </summary>
-        public List<int> LineDisplayTimeFrame => FirstBar;
-
-        /// <summary>
-        /// Per line value shifts, under the name the script API reads them by.
-        /// </summary>
-        public List<double> LineShiftValue => LastBar;
 
         /// <summary>
         /// Digits of the values shown in the data window; -1 takes the instrument's.
@@ -310,15 +297,6 @@ namespace Indicators
         /// The script this indicator runs.
         /// </summary>
         public new CSharpScript Script => IScript as CSharpScript;
-
-        /// <summary>
-        /// How the script runs (live, debugged, in a backtest).
-        /// </summary>
-        public WatchKind WatchKind
-        {
-            get { return CurrentMode; }
-            set { CurrentMode = value; }
-        }
 
         public bool IsVisual => MainChart != null;
 
@@ -846,7 +824,7 @@ namespace Indicators
                 return null;
             args = args ?? new object[0];
             IScriptItem item = source.Quotes != null
-                ? source.Quotes.InitializeIndicator(name, source.InstrumentDescription, source.Period, 0, WatchKind, args)
+                ? source.Quotes.InitializeIndicator(name, source.InstrumentDescription, source.Period, 0, CurrentMode, args)
                 : IndicatorBase.CreateIndicator(name, args);
             return Bind(item, source);
         }

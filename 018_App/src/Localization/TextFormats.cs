@@ -10,7 +10,5 @@ namespace Localization
 		public static readonly StringFormat CenterCenter = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
 		public static readonly StringFormat LeftCenter = new StringFormat { Alignment = StringAlignment.Near, LineAlignment = StringAlignment.Center };
 		public static readonly StringFormat RightCenter = new StringFormat { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Center };
-		public static StringFormat Centered => CenterCenter;
-		public static StringFormat Default => LeftCenter;
 	}
 }

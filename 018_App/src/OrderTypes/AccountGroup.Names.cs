@@ -17,20 +17,11 @@ namespace OrderTypes
         public IInstrument GetInstrument() { return Instrument; }
         public void SetInstrument(IInstrument instrument) { Instrument = instrument; }
 
-        /// <summary>How the order quantity is split over the accounts (Allocation).</summary>
-        public AllocationType AllocationType { get { return Allocation; } set { Allocation = value; } }
-
         public int AccountsCount { get { return Accounts.Count; } }
 
         /// <summary>The group's member accounts with their allocation settings.</summary>
         public List<MamAccountSettings> GetAccounts() { return Accounts; }
         public List<MamAccountSettings> GetItems() { return Accounts; }
-
-        /// <summary>The group's totals as the MAM group row shows them (TotalBalance, TotalEquity,
-        /// TotalFreeMargin: the sums over its accounts that the recalculation keeps).</summary>
-        public double Balance { get { return TotalBalance; } }
-        public double Equity { get { return TotalEquity; } }
-        public double AvailableMargin { get { return TotalFreeMargin; } }
 
         /// <summary>The group's quantity (in lots) under the MAM confirm form's method names (Quantity).</summary>
         public double GetQuantity() { return Quantity; }

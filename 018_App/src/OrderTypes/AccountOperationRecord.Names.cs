@@ -10,11 +10,6 @@ namespace OrderTypes
     /// </summary>
     public partial class AccountOperationRecord
     {
-        public string RequestId
-        {
-            get => Id;
-            set => Id = value;
-        }
 
         public string AccountId
         {
@@ -51,18 +46,6 @@ namespace OrderTypes
         {
             get => LotMultiplier;
             set => LotMultiplier = value;
-        }
-
-        public double CounterAmount
-        {
-            get => Total;
-            set => Total = value;
-        }
-
-        public DateTime OperationTime
-        {
-            get => Time;
-            set => Time = value;
         }
     }
 }

@@ -5,9 +5,6 @@ namespace OrderTypes
 {
     public partial class GroupOperation
     {
-        /// <summary>The MAM confirmation's names: the amounts per instrument (= balances) and setting one (= SetAmounts; the
-        /// last argument, which the confirmation passes as null, is not used).</summary>
-        public System.Collections.Generic.Dictionary<LorbeVik.Cache.Instruments.InstrumentDescription, OrderQuantity> descLimits => balances;
 
         public void AddDescriptionLimit(LorbeVik.Cache.Instruments.InstrumentDescription symbol, double amount, double disclosedQty, double koef, object unused)
         {

@@ -8,12 +8,6 @@ namespace OrderTypes
     /// </summary>
     public partial class LogEntry
     {
-        /// <summary>The entry's kind (exception, system, trading ...) as the event filters read it (= eventType).</summary>
-        public QuoteField2 Kind
-        {
-            get { return eventType; }
-            set { eventType = value; }
-        }
 
         /// <summary>Formats the confirmation rows in place (= FormatConfirmationData).</summary>
         public static void PopulateAppPropertiesRoomToCompare(string[][] data, TradeHistory.SessionSettings sesSettings, IInstrument reportIns)

@@ -34,18 +34,8 @@ namespace OrderTypes
             set => Limit = value;
         }
 
-        /// <summary>The asset the management fee is charged in (= FeeAssetName).</summary>
-        public string ManagementFeeCurrency => FeeAssetName;
-
         /// <summary>The performance fee, in percent.</summary>
         public double PerformanceFee;
-
-        /// <summary>The initial margin the member's part of the order needs (= MarginRequirement).</summary>
-        public double InitialMargin
-        {
-            get => MarginRequirement;
-            set => MarginRequirement = value;
-        }
 
         /// <summary>The maintenance margin of the member's part of the order.</summary>
         public double MaintenanceMargin;
@@ -57,18 +47,6 @@ namespace OrderTypes
         public double AfterTradeFunds;
 
         public double MarginReleased;
-
-        public double FundsAfterTrade
-        {
-            get => AfterTradeFunds;
-            set => AfterTradeFunds = value;
-        }
-
-        public double FundsDifference
-        {
-            get => ImpactOnPortfolio;
-            set => ImpactOnPortfolio = value;
-        }
 
         /// <summary>The member account's balance the checks read (= Balance).</summary>
         public com.TalnoNor.Trading.cache.AssetBalance AccountState

@@ -41,7 +41,5 @@ namespace Parties
 		}
 
 		public int? Range => Percentage;
-
-		public int? Percent => MinDifference;
 	}
 }

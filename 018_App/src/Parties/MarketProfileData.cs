@@ -17,9 +17,5 @@ namespace Parties
 		public MarketProfileData(string additionalKey) : base(additionalKey)
 		{
 		}
-
-		public TimePeriods VPModfactor => BuildFromPeriod;
-
-		public int VPModfactorMultiplier => BuildFromPeriodValue;
 	}
 }

@@ -11,12 +11,5 @@ namespace Parties
 		public PriceRangeData(string additionalKey = "") : base(additionalKey)
 		{
 		}
-
-		/// <summary>The range size in points (RangeSize).</summary>
-		public int Interval
-		{
-			get { return RangeSize; }
-			set { RangeSize = value; }
-		}
 	}
 }

@@ -59,20 +59,6 @@ namespace Parties
 			return SeriesKind.Default;
 		}
 
-		/// <summary>The level 2 (order flow) surface is shown on the chart (IsLevel2Visible).</summary>
-		public bool _showLots
-		{
-			get { return IsLevel2Visible; }
-			set { IsLevel2Visible = value; }
-		}
-
-		/// <summary>The volume dots are shown (IsVolumeDotsVisible).</summary>
-		public bool _showVolumesDots
-		{
-			get { return IsVolumeDotsVisible; }
-			set { IsVolumeDotsVisible = value; }
-		}
-
 		/// <summary>
 		/// The chart mode as the editor's data kind (a ClusterData for a cluster study, RenkoData for
 		/// renko settings ...): a mode read back from a key is rebuilt from that key; any other mode as it is.

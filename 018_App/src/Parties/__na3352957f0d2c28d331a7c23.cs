@@ -10,11 +10,6 @@ namespace Parties
     /// </summary>
     public class __na3352957f0d2c28d331a7c23 : HistoryRequest
     {
-        public string __nd360cee2f8b0007b8f2174e1
-        {
-            get { return InstrumentsAccount; }
-            set { InstrumentsAccount = value; }
-        }
 
         /// <summary>The panel showing the data sits in a chart.</summary>
         public bool ChartIntegrated { get; private set; }

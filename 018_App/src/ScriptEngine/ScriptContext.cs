@@ -202,7 +202,7 @@ namespace ScriptEngine
             scriptGlobals.Clear();
             instrumentsFromSymbols.Clear();
             m_instrumentTableChangeCounter.Clear();
-            if (scriptInd.WatchKind == WatchKind.Live || scriptInd.ProjectType == ProjectType.Indicator)
+            if (scriptInd.CurrentMode == WatchKind.Live || scriptInd.ProjectType == ProjectType.Indicator)
             {
                 UpdateSpreads();
             }
@@ -240,7 +240,7 @@ namespace ScriptEngine
                         instr = DataCache.TradeConnection.DCache.Instruments.FindInstrument(instrDescr);
                     // Live scripts are subscribed to quotes and instrument updates the first time
                     // they resolve the instrument.
-                    if (instr != null && Indicator.WatchKind == WatchKind.Live)
+                    if (instr != null && Indicator.CurrentMode == WatchKind.Live)
                         Indicator.SubscribeInstrument(instr?.InstrumentDescription, SubscriptionFlags.Quotes | SubscriptionFlags.Instrument);
 
                     instrumentsFromSymbols[instrDescr] = instr;
@@ -290,7 +290,7 @@ namespace ScriptEngine
             int offset = start;
             int to = Math.Min(start + count, availableDataCount);
             // Backtests scan no further than index 2000.
-            if (Indicator.WatchKind == WatchKind.Backtest)
+            if (Indicator.CurrentMode == WatchKind.Backtest)
                 to = Math.Min(to, 2000);
 
             double value = ci[start, priceType];

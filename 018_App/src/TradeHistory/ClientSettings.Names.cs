@@ -37,9 +37,6 @@ namespace TradeHistory
 		/// </summary>
 		public TimeZoneInfo GetTerminalTimeZone() { return ActiveTimeZone; }
 
-		/// <summary>The zones the status-bar clock offers (TimeZoneIds, which the main window refills from the saved list).</summary>
-		public List<string> SelectedTimeZoneIds => TimeZoneIds;
-
 		/// <summary>The ten zones offered by default (a copy: ServerTimeZoneIds holds the same ten TimeZoneIds starts with).</summary>
 		public List<string> DefaultTimeZoneIds => new List<string>(ServerTimeZoneIds);
 

@@ -24,7 +24,6 @@ namespace TradeHistory
 
 		/// <summary>The server's number format (its DOUBLE_FORMAT rule, the one Utils.ResolveDoubleFormat applies); null when unset.</summary>
 		public string GetNumberFormat() { return Rules?.GetRuleValue("DOUBLE_FORMAT", null); }
-		public string DefaultAssetName { get { return BaseCurrency; } }
 
 		/// <summary>The connection's assets (GetAssets).</summary>
 		public Asset[] Assets { get { return GetAssets(); } }
@@ -42,12 +41,6 @@ namespace TradeHistory
 
 		/// <summary>The connection's working order of that id (null when there is none).</summary>
 		public OrderTypes.ProtectiveOrder FindOrder(string orderId) { return OpenOrdersCache?.FindOrder(orderId); }
-
-		/// <summary>The connection's algorithm store (market consensus, heatmap, high/low lists).</summary>
-		public Algorithms.AlgorithmCache AlgorithmCache { get { return marketDepthCache; } }
-
-		/// <summary>The connection's news feeds (subscriptions, feed names, history).</summary>
-		public NewsSubscriptions News { get { return tradeSessionManager; } }
 
 		/// <summary>The connection's omnibus accounts (the account cache's omnibus store) and its change notification.</summary>
 		public Accounts.AccountOmnibusCache GetOmnibusCache() { return accountCache?.Omnibus as Accounts.AccountOmnibusCache; }
@@ -69,9 +62,6 @@ namespace TradeHistory
 		public OrderTypes.GroupRegistry UserGroups() { return OrderCache; }
 		public OrderTypes.GroupRegistry GetUserGroupCache() { return OrderCache; }
 		public OrderTypes.GroupRegistry accountGroups() { return OrderCache; }
-
-		/// <summary>The connection's trading ideas (strategies and their signals).</summary>
-		public TradingIdeas.TradingIdeaCache IdeasCache { get { return quoteCache; } }
 		/// <summary>The connection's quote cache (the quote controller as a QuoteCache, as PortfolioInstrument reads it); null for another controller.</summary>
 		public QuoteCache ReturnQuoteCache() { return quoteController as QuoteCache; }
 		/// <summary>The connection's level-2 books (its one book, the quote cache, id 0); null without a quote cache.</summary>

@@ -75,7 +75,7 @@ namespace TradeHistory
                     obj = ProjectRegistry.GetXmlValue(xmlDoc, "line" + i.ToString() + ".Style", true);
                     if (obj != null)
                     {
-                        scriptIndicator.__naf4717f091e39be7f6adf56c[i - 1] = int.Parse((string)obj);
+                        scriptIndicator.LineStyles[i - 1] = int.Parse((string)obj);
                     }
                     obj = ProjectRegistry.GetXmlValue(xmlDoc, "line" + i.ToString() + ".Width", true);
                     if (obj != null)
@@ -85,7 +85,7 @@ namespace TradeHistory
                     obj = ProjectRegistry.GetXmlValue(xmlDoc, "line" + i.ToString() + ".Symbol", true);
                     if (obj != null)
                     {
-                        scriptIndicator.akcd[i - 1] = int.Parse((string)obj);
+                        scriptIndicator.LineArrowCode[i - 1] = int.Parse((string)obj);
                     }
                     obj = ProjectRegistry.GetXmlValue(xmlDoc, "line" + i.ToString() + ".Visible", true);
                     if (obj != null)
@@ -96,7 +96,7 @@ namespace TradeHistory
                 obj = ProjectRegistry.GetXmlValue(xmlDoc, "separateWindow", true);
                 if (obj != null)
                 {
-                    scriptIndicator.akca = bool.Parse((string)obj);
+                    scriptIndicator.SeparateWindow = bool.Parse((string)obj);
                 }
             }
             // Levels are filled only for C# indicators. A failure here is logged and the indicator

@@ -11,7 +11,6 @@ namespace TradeHistory
     {
         public static TradeAccessResult NotAllowed(IsAllowedResponceReason reason) => Create(reason);
         public static TradeAccessResult Denied(IsAllowedResponceReason reason) => Create(reason);
-        public bool TradingAllowed => IsAllowed;
         public bool IsRestricted => !IsAllowed;
 
         public string GetMessage() => Message;

@@ -19,28 +19,8 @@ namespace TradingIdeas
         /// </summary>
         public GAIB GetDetails() { return Instrument; }
 
-        public double TakeProfit => TakeProfitPrice;
-
-        // The wire's stop-loss price is StopPrice (SlPrice); StopLossPrice holds its limit (SlLimitPrice, NaN when absent).
-        public double StopLoss => StopPrice;
-
-        public double StopLossLimit => StopLossPrice;
-
-        /// <summary>How the stop loss is given (price, offset ...).</summary>
-        public PriceType StopLossOffsetType => StopLossKind;
-
-        /// <summary>How the take profit is given (StopPriceKind holds the wire's TpPriceType).</summary>
-        public PriceType TakeProfitOffsetType => StopPriceKind;
-
         /// <summary>The signal's title (Remarks holds the wire's TradingSignalTitle).</summary>
         public string GetTitle() { return Remarks; }
-
-        /// <summary>The address of the attached file (StrategyDescription) and of the screenshot (Path).</summary>
-        public string AttachmentUrl => StrategyDescription;
-
-        public string ScreenUrl => Path;
-
-        public ProductType ProductType => Product;
 
         /// <summary>The product the user picked for the idea (the override), else the idea's own.</summary>
         public ProductType SelectedProductType
@@ -49,17 +29,12 @@ namespace TradingIdeas
             set { ProductTypeOverride = value; }
         }
 
-        /// <summary>The order type code of the idea (10073 a stop order, as IsShort reads it).</summary>
-        public int OrderType => VolumeType;
-
         public bool IsUnread => !IsSeen;
 
         public void MarkSeen() { SetSeen(true); }
 
         /// <summary>The idea's comment (Description holds the wire's Comment; Remarks is its title).</summary>
         public string GetComment() { return Description; }
-
-        public DateTime SignalDate => SignalTime;
 
         private DateTime? expirationTime;
 
@@ -81,7 +56,7 @@ namespace TradingIdeas
         /// </summary>
         public TradingSignal GetLatestVersion()
         {
-            return hv.AppContext.axjs.ugo.DCache?.IdeasCache?.GetSignal(Id) ?? this;
+            return hv.AppContext.axjs.ugo.DCache?.quoteCache?.GetSignal(Id) ?? this;
         }
     }
 }

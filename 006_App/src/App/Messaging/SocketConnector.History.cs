@@ -67,7 +67,7 @@ internal partial class SocketConnector {
 			if (Utils.IsDebug == true && Utils.IsLoggedMessageType(fields.GetShort(this.FieldIds.MsgType))) {
 				Utils.DebugPrint(" out: " + fields);
 			}
-			if (FullLogSettings.Arrival != null) {
+			if (FullLogSettings.ContentCreated != null) {
 				this.owner.RaiseFullLog(fields, fields.GetShort(this.FieldIds.MsgType), true, buffer.Length);
 			}
 			int length = buffer.Length;

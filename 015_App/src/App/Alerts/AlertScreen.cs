@@ -78,7 +78,7 @@ namespace App.Alerts
             get
             {
                 Account account = GetAccount();
-                return account != null && account.IsAllowOTHTrading;
+                return account != null && account.AllowTradingOnPrepostMarket;
             }
         }
 

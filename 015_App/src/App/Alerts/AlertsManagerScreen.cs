@@ -297,7 +297,7 @@ namespace App.Alerts
             labelSettings.IsRequired = true;
             // Half the window width less 20; for a width of 390 this gives 175.
             labelSettings.DefaultWidth = this.Width / 2 - 20;
-            ButtonBarInfo info = new ButtonBarInfo(AlertsManager.GetInstance().Settings.Properties, AlertsManager.GetInstance().Settings, FormMode.Default);
+            ButtonBarInfo info = new ButtonBarInfo(AlertsManager.GetInstance().DefaultSettings.Properties, AlertsManager.GetInstance().DefaultSettings, FormMode.Default);
             info.HeaderText = screenTitle;
             info.ShowFooter = true;
             info.PreferredSize = new Size(this.Width, 456);

@@ -26,12 +26,6 @@ namespace App.Binding
 		/// <summary>Whether the field was shown when its editor was made (a change makes the form rebuild its list).</summary>
 		public readonly bool WasVisible;
 
-		/// <summary>The edited field (the name the form's layout code reads it by).</summary>
-		public AppPaths.ConnectionField Property
-		{
-			get { return Field; }
-		}
-
 		public BindingRelation(AppPaths.ConnectionField field, ArrayList target, RefreshHandler committed, Action<AppPaths.ConnectionField> valueChanged, List<string> relatedFields)
 		{
 			Field = field;

@@ -12,15 +12,6 @@ namespace App.Binding
         {
             get { return buttonLayout == ControlLayout.FormMode.Preview ? ControlLayout.FormMode.Preview : ControlLayout.FormMode.Normal; }
         }
-        // The same switches the form's main piece keeps: ask about unsaved changes on closing, and a title given by the caller.
-        private bool promptOnClose
-        {
-            get { return showWarningOnClose; }
-        }
-        private bool titleFixed
-        {
-            get { return hasCustomTitle; }
-        }
         private AdvancedButton applyButton;
         private AdvancedButton setDefaultButton;
         private AdvancedButton loadDefaultButton;
@@ -28,10 +19,6 @@ namespace App.Binding
         private ISettingsPage extraChangeApplier;
         private ISettingsPage changeCanceller;
         private RefreshHandler appliedCallback;
-        private bj.IPropertiesApplier propertiesApplier
-        {
-            get { return changeApplier; }
-        }
         private bj.IPropertiesCallbackApplier callbackApplier;
     }
 }

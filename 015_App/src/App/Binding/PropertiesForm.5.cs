@@ -345,7 +345,7 @@ namespace App.Binding {
         }
 
         private void ReloadProperties() {
-            RefreshIfChanged(propertiesPanel, UpdateContent);
+            RefreshIfChanged(contentPanel, UpdateContent);
         }
 
         /// <summary>
@@ -359,9 +359,9 @@ namespace App.Binding {
             {
                 if (settingsTable.GetControls()[i].Tag is BindingRelation) {
                     var data = (BindingRelation) settingsTable.GetControls()[i].Tag;
-                    settingsTable.GetControls()[i].Enabled = data.Property.Enabled;
+                    settingsTable.GetControls()[i].Enabled = data.Field.Enabled;
 
-                    if (data.WasVisible != data.Property.IsVisible || data.Property.NeedsRefresh) {
+                    if (data.WasVisible != data.Field.IsVisible || data.Field.NeedsRefresh) {
                         propListChanged = true;
                         break;
                     }
@@ -394,8 +394,8 @@ namespace App.Binding {
 
         public string SelectedSchemeName {
             get {
-                if (selectedScheme != null)
-                    return selectedScheme.Name;
+                if (currentScheme != null)
+                    return currentScheme.Name;
                 return null;
             }
         }
@@ -434,11 +434,11 @@ namespace App.Binding {
 
             properties.Clear();
             SettingsSource = null;
-            selectedScheme = null;
+            currentScheme = null;
 
             if (disposing && components != null) components.Dispose();
 
-            foreach (var item in settingsPages) {
+            foreach (var item in pages) {
                 if (item is ISettingsNotifier) {
                     ((ISettingsNotifier)item).SettingsChanged -= OnSettingsPageChanged;
                 }
@@ -458,8 +458,8 @@ namespace App.Binding {
             applied = true;
             // Every applier gets its own copy. HasChanges is reset only at the end, so a failing
             // applier leaves the changes flagged.
-            if (propertiesApplier != null) {
-                propertiesApplier.ApplyProperties(GetPropertiesCopy() as System.Collections.ArrayList);
+            if (changeApplier != null) {
+                changeApplier.ApplyProperties(GetPropertiesCopy() as System.Collections.ArrayList);
             }
 
             if (callbackApplier != null) {
@@ -487,15 +487,15 @@ namespace App.Binding {
 
         private void OnSetDefaultClicked(object sender, EventArgs e) {
             if (SettingsSource is SchemePropertiesOwner) {
-                for (int j = 0; j < settingsPages.Count; j++) {
-                    if (settingsPages[j] is bj.IPropertiesApplier) {
-                        (settingsPages[j] as bj.IPropertiesApplier).ApplyProperties(properties);
+                for (int j = 0; j < pages.Count; j++) {
+                    if (pages[j] is bj.IPropertiesApplier) {
+                        (pages[j] as bj.IPropertiesApplier).ApplyProperties(properties);
                     }
-                    else if (settingsPages[j] is bj.IPropertiesCallbackApplier) {
-                        (settingsPages[j] as bj.IPropertiesCallbackApplier).ApplyProperties(properties);
+                    else if (pages[j] is bj.IPropertiesCallbackApplier) {
+                        (pages[j] as bj.IPropertiesCallbackApplier).ApplyProperties(properties);
                     }
                     else {
-                        settingsPages[j].ApplyChanges();
+                        pages[j].ApplyChanges();
                     }
                 }
 
@@ -518,8 +518,8 @@ namespace App.Binding {
                     // previous state.
                     UpdateControls(props);
 
-                    if (propertiesApplier != null) {
-                        propertiesApplier.LoadProperties(props);
+                    if (changeApplier != null) {
+                        changeApplier.LoadProperties(props);
                     }
 
                     if (callbackApplier != null) {
@@ -546,8 +546,8 @@ namespace App.Binding {
                     AppPaths.ConnectionField.CopyValues(mpro, props);
                     UpdateControls(mpro);
 
-                    if (propertiesApplier != null) {
-                        propertiesApplier.LoadProperties(mpro);
+                    if (changeApplier != null) {
+                        changeApplier.LoadProperties(mpro);
                     }
 
                     if (callbackApplier != null) {
@@ -565,7 +565,7 @@ namespace App.Binding {
         public void ApplyLocalizedText() {
             // A fixed title is kept; otherwise a named scheme gets its localized name followed by
             // the common suffix.
-            if (!titleFixed) {
+            if (!hasCustomTitle) {
                 if (SettingsSource is NamedScheme) {
                     Text = Charting.Localization2.Translate(((NamedScheme) SettingsSource).Name) + " " +
                            Charting.Localization2.Translate("screen.properties.common");
@@ -575,8 +575,8 @@ namespace App.Binding {
                 }
             }
 
-            applyToAllMenuItem.Text = Charting.Localization2.Translate("screen.properties.applyToAll");
-            applyMenuItem.Text = Charting.Localization2.Translate("screen.properties.apply");
+            menuItem1.Text = Charting.Localization2.Translate("screen.properties.applyToAll");
+            menuItem2.Text = Charting.Localization2.Translate("screen.properties.apply");
             okButton.Text = Charting.Localization2.Translate("screen.properties.ok");
             cancelButton.Text = Charting.Localization2.Translate("screen.properties.cancel");
             applyButton.Text = Charting.Localization2.Translate("screen.properties.apply");
@@ -604,15 +604,15 @@ namespace App.Binding {
 
                 App.Grid.GridColorUpdater.GetInstance().ApplyColors();
 
-                for (int j = 0; j < settingsPages.Count; j++) {
-                    if (settingsPages[j] is bj.IPropertiesApplier) {
-                        (settingsPages[j] as bj.IPropertiesApplier).ApplyProperties(properties);
+                for (int j = 0; j < pages.Count; j++) {
+                    if (pages[j] is bj.IPropertiesApplier) {
+                        (pages[j] as bj.IPropertiesApplier).ApplyProperties(properties);
                     }
-                    else if (settingsPages[j] is bj.IPropertiesCallbackApplier) {
-                        (settingsPages[j] as bj.IPropertiesCallbackApplier).ApplyProperties(properties);
+                    else if (pages[j] is bj.IPropertiesCallbackApplier) {
+                        (pages[j] as bj.IPropertiesCallbackApplier).ApplyProperties(properties);
                     }
                     else {
-                        settingsPages[j].ApplyChanges();
+                        pages[j].ApplyChanges();
                     }
                 }
 
@@ -630,7 +630,7 @@ namespace App.Binding {
             // prompting is enabled. A No answer keeps the form open.
             if (hasChanges) {
                 if (!applied) {
-                    if (promptOnClose) {
+                    if (showWarningOnClose) {
                         DialogResult dr = MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.properties.unsavedChanges"),
                             Text,
                             MessageBoxButtons.YesNo,
@@ -648,7 +648,7 @@ namespace App.Binding {
 
         private void OnCancelClicked(object sender, EventArgs e) {
             if (formMode == ControlLayout.FormMode.Normal || formMode == ControlLayout.FormMode.Preview) {
-                if (hasChanges && promptOnClose) {
+                if (hasChanges && showWarningOnClose) {
                     DialogResult dr = MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.properties.unsavedChanges"),
                         Text,
                         MessageBoxButtons.YesNo,
@@ -666,8 +666,8 @@ namespace App.Binding {
                     changeCanceller.CancelChanges();
                 }
 
-                for (int i = 0; i < settingsPages.Count; i++) {
-                    settingsPages[i].CancelChanges();
+                for (int i = 0; i < pages.Count; i++) {
+                    pages[i].CancelChanges();
                 }
 
                 Close();

@@ -11,10 +11,6 @@ namespace App.Binding
     /// </summary>
     partial class PropertiesForm
     {
-        private Forms2.ScrollablePanel propertiesPanel
-        {
-            get { return contentPanel; }
-        }
 
         /// <summary>A settings page reports a change of its own settings: the form has changes to apply.</summary>
         private void OnSettingsPageChanged(object sender, System.EventArgs e)
@@ -42,12 +38,12 @@ namespace App.Binding
                     byName[field.GetName()] = field;
                 }
             }
-            foreach (System.Windows.Forms.Control control in propertiesPanel.GetControls())
+            foreach (System.Windows.Forms.Control control in contentPanel.GetControls())
             {
                 BindingRelation relation = control.Tag as BindingRelation;
                 ConnectionField field;
-                if (relation != null && relation.Property != null && relation.Property.GetName() != null
-                    && byName.TryGetValue(relation.Property.GetName(), out field))
+                if (relation != null && relation.Field != null && relation.Field.GetName() != null
+                    && byName.TryGetValue(relation.Field.GetName(), out field))
                 {
                     ApplyProperty(field, control);
                 }

@@ -16,17 +16,6 @@ namespace App.Binding
         /// <summary>The preview a category shows beside its editors; no category of the program brings one.</summary>
         private Resources.IThemeable previewPanel;
 
-        /// <summary>The apply button's two items under the names the form's .5 piece sets their texts by.</summary>
-        private ToolStripMenuItem applyToAllMenuItem
-        {
-            get { return menuItem1; }
-        }
-
-        private ToolStripMenuItem applyMenuItem
-        {
-            get { return menuItem2; }
-        }
-
         /// <summary>The handler the form follows the workspace's / main window's applied settings with (= OnCallerChanged).</summary>
         private Action OnWorkspaceSettingsChanged
         {

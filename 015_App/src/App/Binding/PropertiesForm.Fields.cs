@@ -40,11 +40,5 @@ namespace App.Binding
         private RssManagement.RssManagerPanel rssPanel;
         /// <summary>The category button whose settings are shown.</summary>
         private CategoryButton selectedCategoryButton;
-        /// <summary>The category shown, under the name the form's other piece reads it by (currentScheme).</summary>
-        private SettingsScheme selectedScheme
-        {
-            get { return currentScheme; }
-            set { currentScheme = value; }
-        }
     }
 }

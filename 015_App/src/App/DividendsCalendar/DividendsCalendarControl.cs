@@ -356,7 +356,7 @@ namespace App.DividendsCalendar
 			{
 				return;
 			}
-			if (!response.IsSuccess && response.ErrorCode == 445)
+			if (!response.Success && response.ErrorCode == 445)
 			{
 				string message = Charting.Localization2.Translate($"BusinessRejectMessage.{response.ErrorCode}");
 				string caption = Charting.Localization2.Translate("panel.DividendsCalendar");
@@ -364,7 +364,7 @@ namespace App.DividendsCalendar
 			}
 			// The cached list is kept so a day type change can regroup the week without requesting
 			// data again.
-			loadedDividends.AddRange(response.Dividends);
+			loadedDividends.AddRange(response.Records);
 			AddDividendRows(loadedDividends);
 			FillWeekItems(loadedDividends);
 			// The weekday highlighted in the calendar becomes the initial week-table column, and

@@ -195,15 +195,15 @@ namespace App.Panels {
 
 
         string IValueProvider.GetFormattedValue(string key) {
-            return GetDisplayValue(key, mVerticalPanelDataProvider, null);
+            return GetDisplayValue(key, anyj, null);
         }
 
         object IValueProvider.GetValue(string key) {
-            return GetValue(key, mVerticalPanelDataProvider, false);
+            return GetValue(key, anyj, false);
         }
 
         public string GetDisplayValue(string key, VerticalPanelDataProvider2 provider = null, SessionSettings settings = null) {
-            return GetValue(key, mVerticalPanelDataProvider, true).ToString();
+            return GetValue(key, anyj, true).ToString();
         }
 
         public static string GetHeaderGroup(string headerKey) {
@@ -698,7 +698,7 @@ namespace App.Panels {
             // Order matters. The balance subscription moves to the new account first, and the rows
             // are rebuilt before the toolbar reads them.
             UpdateAccountCurrenciesAndItems(GetAccount());
-            LoadSelectedAccountItems(mVerticalPanelDataProvider, mQuoteSettings, AppContext.AppSession().FeatureFlags, selectAccount.SelectedAccounts, out mCurrentAccountGroupAccount);
+            LoadSelectedAccountItems(anyj, mQuoteSettings, AppContext.AppSession().FeatureFlags, selectAccount.SelectedAccounts, out mCurrentAccountGroupAccount);
             populateToolBar();
             // No linking broadcast while the selector fills itself, so loading the list does not
             // change the other windows.
@@ -729,9 +729,9 @@ namespace App.Panels {
                 // is refilled. It is reset in finally, which also repopulates the table.
                 isPopulateToolBar = true;
                 isShowComboBoxData = false;
-                if (mVerticalPanelDataProvider.Value is List<AccountRow>)
+                if (anyj.Value is List<AccountRow>)
                 {
-                    List<AccountRow> assetBalanceItems = (List<AccountRow>)mVerticalPanelDataProvider.Value;
+                    List<AccountRow> assetBalanceItems = (List<AccountRow>)anyj.Value;
                     // The asset combo appears only for a single account that holds more than one
                     // asset balance.
                     if (assetBalanceItems.Count == 1)
@@ -760,7 +760,7 @@ namespace App.Panels {
                 {
                     ShowToolBar = toolStripComboBoxAsset.Visible = true;
                     toolStripComboBoxAsset.Items.Clear();
-                    List<AssetBalance> assetBalance = new List<AssetBalance>(((List<AccountRow>)mVerticalPanelDataProvider.Value)[0].Account.GetAssetBalances());
+                    List<AssetBalance> assetBalance = new List<AssetBalance>(((List<AccountRow>)anyj.Value)[0].Account.GetAssetBalances());
                     assetBalance.Sort((a, b) => a.Asset.Name.CompareTo(b.Asset.Name));
                     foreach (AssetBalance asset in assetBalance)
                     {
@@ -768,7 +768,7 @@ namespace App.Panels {
                     }
                     // Starts on the session's default asset. The first name alphabetically is used
                     // only when the session has no cache.
-                    nameAsset = AppContext.AppSession().FeatureFlags != null && AppContext.AppSession().FeatureFlags.DCache != null ? AppContext.AppSession().FeatureFlags.DCache.DefaultAssetName : assetBalance[0].Asset.Name;
+                    nameAsset = AppContext.AppSession().FeatureFlags != null && AppContext.AppSession().FeatureFlags.DCache != null ? AppContext.AppSession().FeatureFlags.DCache.BaseCurrency : assetBalance[0].Asset.Name;
                 }
                 else
                 {
@@ -815,7 +815,7 @@ namespace App.Panels {
             {
                 // The selected asset is taken from the first row. It is null when there are no
                 // rows.
-                List<AccountRow> assetBalanceItems = mVerticalPanelDataProvider.Value as List<AccountRow>;
+                List<AccountRow> assetBalanceItems = anyj.Value as List<AccountRow>;
                 if ((assetBalanceItems != null) && (assetBalanceItems.Count >0))
                 {
                     return assetBalanceItems[0].currentAssetBalance.Asset;
@@ -825,7 +825,7 @@ namespace App.Panels {
             set
             {
                 Asset asset = value;
-                List<AccountRow> assetBalanceItems = mVerticalPanelDataProvider.Value as List<AccountRow>;
+                List<AccountRow> assetBalanceItems = anyj.Value as List<AccountRow>;
                 if ((assetBalanceItems != null) && (assetBalanceItems.Count > 0))
                 {
                     // A null asset keeps the first row's current asset.
@@ -888,12 +888,12 @@ namespace App.Panels {
 
         public override void InitializeDataProvider()
         {
-            mVerticalPanelDataProvider = new VerticalPanelDataProvider2(mQuoteSettings);
-            mVerticalPanelDataProvider.AllItems = CreateProviderItems(mVerticalPanelDataProvider, mQuoteSettings);
-            mVerticalPanelDataProvider.OnFormatValue = GetDisplayValue;
-            mVerticalPanelDataProvider.OnGetVisibleKeys = GetVisibleKeys;
-            mVerticalPanelDataProvider.ConfigureDelegate = DisposeAssetItems;
-            mVerticalPanelDataProvider.OnBuildItems = GetProviderItems;
+            anyj = new VerticalPanelDataProvider2(mQuoteSettings);
+            anyj.AllItems = CreateProviderItems(anyj, mQuoteSettings);
+            anyj.GetValueDelegate = GetDisplayValue;
+            anyj.GetItemsDelegate = GetVisibleKeys;
+            anyj.ConfigureDelegate = DisposeAssetItems;
+            anyj.GetPanelItemsDelegate = GetProviderItems;
             isAccountsInfoBlockVisible = IsAccountsInfoBlockVisible;
         }
 
@@ -1818,7 +1818,7 @@ namespace App.Panels {
             {
                 return com.TalnoNor.Trading.cache.Account.GetFirstAccount(selectAccount.SelectedAccounts);
             }
-            List<AccountRow> accInfo = mVerticalPanelDataProvider.Value as List<AccountRow>;
+            List<AccountRow> accInfo = anyj.Value as List<AccountRow>;
             if (accInfo != null && accInfo.Count > 0)
             {
                 return accInfo[0].Account;
@@ -1893,11 +1893,11 @@ namespace App.Panels {
             // they were last built.
             if (isAccountsInfoBlockVisible != _isAccountsInfoBlockVisible)
             {
-                mVerticalPanelDataProvider.AllItems = CreateProviderItems(mVerticalPanelDataProvider, mQuoteSettings);
+                anyj.AllItems = CreateProviderItems(anyj, mQuoteSettings);
                 isAccountsInfoBlockVisible = _isAccountsInfoBlockVisible;
             }
 
-            mVerticalPanelDataProvider.LoadVisibleItems(mVerticalPanelDataProvider, mQuoteSettings);
+            anyj.LoadVisibleItems(anyj, mQuoteSettings);
 
             if (panelLink != null && FeatureToggles != null)
             {
@@ -2227,7 +2227,7 @@ namespace App.Panels {
                     if (acc.assetBalanceDefault != null)
                     {
                         var accountDetailCur = new AccountRow(acc, FeatureToggles.CurrentSessionSettings, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
-                        mVerticalPanelDataProvider.Value = new List<AccountRow> { accountDetailCur };
+                        anyj.Value = new List<AccountRow> { accountDetailCur };
                     }
                     populateToolBar();
                 }

@@ -122,8 +122,8 @@ namespace App.Panels
 
             // The selector is only written when its list really differs, so linking does not
             // re-fire selection events for the same accounts.
-            if (_accountSelector != null && !Account.IsEqualLists(_accountSelector.SelectedItems, accounts))
-                _accountSelector.SelectedItems = accounts;
+            if (accountLookup != null && !Account.IsEqualLists(accountLookup.SelectedItems, accounts))
+                accountLookup.SelectedItems = accounts;
         }
 
         public override async void SymbolLinking_In(InstrumentDescription symbol, ApplicationPanelBase app = null)
@@ -137,14 +137,14 @@ namespace App.Panels
                 // echoing the same symbol back cause no reload.
                 if (Instrument == null || !symbol.Equals(Instrument?.InstrumentDescription))
                 {
-                    if (_instrLookup != null)
+                    if (symbolLookup != null)
                     {
-                        if (_instrLookup.IsBusy)
+                        if (symbolLookup.IsBusy)
                         {
                             // While the symbol selector is busy, only the latest incoming symbol
                             // is kept and later ones replace it, so a burst of link events ends on
                             // the last symbol.
-                            pendingInstrumentDescription = symbol;
+                            _wastakenInstrumentId = symbol;
                             return;
                         }
 
@@ -156,7 +156,7 @@ namespace App.Panels
                             {
                                 // The second argument is false; the selector's handling of the
                                 // chosen instrument follows from there.
-                                _instrLookup.SelectInstrument(instrument, false);
+                                symbolLookup.SelectInstrument(instrument, false);
                             }
                         }
                     }
@@ -282,10 +282,10 @@ namespace App.Panels
                 }
             }
 
-            if (_orderEntryBtn != null)
+            if (oeButton != null)
             {
-                _orderEntryBtn.Checked = chartControl.IsOrderEntryVisible();
-                _orderEntryBtn.Invalidate();
+                oeButton.Checked = chartControl.IsOrderEntryVisible();
+                oeButton.Invalidate();
             }
         }
 
@@ -304,7 +304,7 @@ namespace App.Panels
 
             _orderEntry.MinimumSize = new Size(0, 0);
             _orderEntry.Width = 126;
-            _toolStripContainer.Controls.Add(_orderEntry);
+            customToolStripContainer1.Controls.Add(_orderEntry);
             _orderEntry.UpdateControls();
             _orderEntry.ThemeChanged();
 
@@ -325,7 +325,7 @@ namespace App.Panels
         {
             _quantityBar = new ChartQuantityBarControl(chartControl);
             _orderEntry?.AttachQuantityBar(_quantityBar);
-            _toolStripContainer.ContentPanel.Controls.Add(_quantityBar);
+            customToolStripContainer1.ContentPanel.Controls.Add(_quantityBar);
         }
 
         private void UpdateBindedOrdersState()
@@ -338,7 +338,7 @@ namespace App.Panels
                 var isAllowed = false;
                 if (quAction != null)
                     isAllowed = quAction.FirewallIsAllowed(new OrderValidationContext
-                        { Instrument = Instrument, Account = chartControl?.GetAccount() });
+                        { Request = Instrument, Account = chartControl?.GetAccount() });
 
                 // Order buttons on the quantity bar need both the account's binded orders
                 // permission and the firewall check on the action above to pass.
@@ -529,12 +529,12 @@ namespace App.Panels
                             arrayList.Add(property2);
                         }
 
-                    if (_toolsToolStrip != null)
+                    if (chartToolBar != null)
                     {
-                        if (_toolsToolStrip.Parent != null)
-                            arrayList.Add(new PropertyItem("ToolsToolStripDockPosition", (int)_toolsToolStrip.Parent.Dock, 0, "property.hidden"));
+                        if (chartToolBar.Parent != null)
+                            arrayList.Add(new PropertyItem("ToolsToolStripDockPosition", (int)chartToolBar.Parent.Dock, 0, "property.hidden"));
 
-                        arrayList.AddRange(_toolsToolStrip.Properties);
+                        arrayList.AddRange(chartToolBar.Properties);
                     }
                     if (chartControl.GetInstrument() != null)
                     {
@@ -660,7 +660,7 @@ namespace App.Panels
             {
                 // The saved symbol is only parked here, not applied, so the chart can pick it up
                 // later once it is ready to take a symbol.
-                pendingInstrumentDescription = InstrumentFormatter.Deserialize(property.GetValue().ToString());
+                _wastakenInstrumentId = InstrumentFormatter.Deserialize(property.GetValue().ToString());
             }
 
             property = PropertyItem.Find(properties, "account");
@@ -686,8 +686,8 @@ namespace App.Panels
             _primaryToolbar.callBack(properties);
             _secondaryToolbar.callBack(properties);
 
-            if (_toolsToolStrip != null)
-                _toolsToolStrip.callBack(properties);
+            if (chartToolBar != null)
+                chartToolBar.callBack(properties);
             DockStyle dockStyle = DockStyle.Left;
             property = PropertyItem.Find(properties, "ToolsToolStripDockPosition");
             // The dock side is applied only when stored as an int; otherwise the strip stays where
@@ -711,32 +711,32 @@ namespace App.Panels
 
         private void SetToolStripDock(DockStyle style)
         {
-            if (_toolStripContainer == null)
+            if (customToolStripContainer1 == null)
                 return;
 
-            if (_toolsToolStrip.Parent != null)
+            if (chartToolBar.Parent != null)
             {
                 // Nothing is moved when the strip is already on the asked side; otherwise it is
                 // taken out of its old panel before it is added to the new one.
-                if (_toolsToolStrip.Parent.Dock == style)
+                if (chartToolBar.Parent.Dock == style)
                     return;
-                _toolsToolStrip.Parent.Controls.Remove(_toolsToolStrip);
+                chartToolBar.Parent.Controls.Remove(chartToolBar);
             }
 
             switch (style)
             {
                 case DockStyle.Right:
-                    _toolStripContainer.RightToolStripPanel.Controls.Add(_toolsToolStrip);
+                    customToolStripContainer1.RightToolStripPanel.Controls.Add(chartToolBar);
                     break;
                 case DockStyle.Top:
-                    _toolStripContainer.TopToolStripPanel.Controls.Add(_toolsToolStrip);
+                    customToolStripContainer1.TopToolStripPanel.Controls.Add(chartToolBar);
                     break;
                 case DockStyle.Bottom:
-                    _toolStripContainer.BottomToolStripPanel.Controls.Add(_toolsToolStrip);
+                    customToolStripContainer1.BottomToolStripPanel.Controls.Add(chartToolBar);
                     break;
                 // Any other dock value, such as Fill or None, puts the strip on the left.
                 default:
-                    _toolStripContainer.LeftToolStripPanel.Controls.Add(_toolsToolStrip);
+                    customToolStripContainer1.LeftToolStripPanel.Controls.Add(chartToolBar);
                     break;
             }
         }

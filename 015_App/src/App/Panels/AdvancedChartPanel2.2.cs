@@ -132,7 +132,7 @@ namespace App.Panels
                 symbolLookup.SymbolChanged += symbolLookup_SelectedItemsChange;
                 symbolLookup.TabStop = false;
                 toolStrip.TopToolbar.Add(symbolLookup);
-                _instrLookup = symbolLookup;
+                symbolLookup = symbolLookup;
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.AccountLookup))

@@ -49,7 +49,7 @@ namespace App.Panels
             // The toolbar is placed in the left panel by default; the container's other panels are
             // visible so that it can be dragged to any edge.
             customToolStripContainer1.LeftToolStripPanel.Controls.Add((Control)chartToolBar);
-            panel.Controls.Add(customToolStripContainer1);
+            mainChartPanelFiller.Controls.Add(customToolStripContainer1);
         }
         private void OnToolbarEndDrag(object sender, EventArgs eventArgs)
         {
@@ -85,7 +85,7 @@ namespace App.Panels
         {
             // This assumes that the selected item is always a Utils.ComboItem; if nothing is
             // selected, it throws. Items whose value is not an IndicatorInfo are ignored.
-            IndicatorInfo indicator = ((Utils.ComboItem)_rangeCombo.SelectedItem).value as IndicatorInfo;
+            IndicatorInfo indicator = ((Utils.ComboItem)styleTypeCombobox.SelectedItem).value as IndicatorInfo;
             if (indicator != null)
             {
                 ((ICommandExecutor<ChartCommandType>)chartControl.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestRunIndicator), indicator);
@@ -192,16 +192,16 @@ namespace App.Panels
         {
             // The template menu may call back from another thread, so the update is moved onto the
             // UI thread.
-            if (_templateBtn.InvokeRequired)
+            if (templateListButton.InvokeRequired)
             {
                 Invoke(new Action(UncheckButton));
                 return;
             }
-            _templateBtn.Checked = false;
+            templateListButton.Checked = false;
         }
         private void OnDrawingTypeChanged(object sender, EventArgs e)
         {
-            var drawingType = drawingTypeComboBox.SelectedItem as Utils.ComboItem;
+            var drawingType = drawingStyleCombobox.SelectedItem as Utils.ComboItem;
             // Filling the combo from the model selects the chart's own style again: only another
             // style is a request (the model's change would fill the combo anew).
             if (drawingType != null && !Equals(drawingType.value, chartControl.GetDrawingType()))
@@ -239,7 +239,7 @@ namespace App.Panels
         }
         private void OnAccountListChanged(List<Account> accounts)
         {
-            Account = _accountSelector.SelectedItem as Account;
+            Account = accountLookup.SelectedItem as Account;
         }
         public override void populate()
         {
@@ -259,7 +259,7 @@ namespace App.Panels
                 {
                     chartControl.CommandProcessor.DoUpdate = true;
                 }
-                if (_accountSelector != null)
+                if (accountLookup != null)
                 {
                     RefreshAccounts();
                 }
@@ -278,13 +278,13 @@ namespace App.Panels
                         }
                     }
                 }
-                if (_orderEntryPanel != null)
+                if (_orderEntry != null)
                 {
-                    _orderEntryPanel.Populate();
+                    _orderEntry.Populate();
                     // The side order entry is filled first (its accounts), then set to the symbol
                     // that is already selected.
                     if (symbolLookup != null)
-                        _orderEntryPanel.SetSymbol(symbolLookup.SelectedInstrument);
+                        _orderEntry.SetSymbol(symbolLookup.SelectedInstrument);
                 }
                 base.populate();
                 if (timeFrameToolStripMenu != null)

@@ -36,24 +36,24 @@ namespace App.Panels{
 		public override void destroy(){
 			try{
 				Instrument=null;
-				if(_accountSelector!=null){_accountSelector.Dispose();_accountSelector=null;
+				if(accountLookup!=null){accountLookup.Dispose();accountLookup=null;
 				}
-				if(_instrLookup!=null){_instrLookup.SymbolChanged-=symbolLookup_SelectedItemsChange;_instrLookup.Dispose();_instrLookup=null;
+				if(symbolLookup!=null){symbolLookup.SymbolChanged-=symbolLookup_SelectedItemsChange;symbolLookup.Dispose();symbolLookup=null;
 				}
-				if(_toolsToolStrip!=null){_toolsToolStrip.BeginDrag-=OnToolbarBeginDrag;_toolsToolStrip.EndDrag-=OnToolbarEndDrag;_toolsToolStrip.Dispose();_toolsToolStrip=null;
+				if(chartToolBar!=null){chartToolBar.BeginDrag-=OnToolbarBeginDrag;chartToolBar.EndDrag-=OnToolbarEndDrag;chartToolBar.Dispose();chartToolBar=null;
 				}
-				if(_orderEntryPanel!=null){
-					_orderEntryPanel.UpdateOrderParams-=OnOrderEntryRefresh;_orderEntryPanel.AccountSelected-=OnAccountSelected;_orderEntryPanel.SymbolSelected-=OnSymbolSelected;_orderEntryPanel.Dispose();_orderEntryPanel=null;
+				if(_orderEntry!=null){
+					_orderEntry.UpdateOrderParams-=OnOrderEntryRefresh;_orderEntry.AccountSelected-=OnAccountSelected;_orderEntry.SymbolSelected-=OnSymbolSelected;_orderEntry.Dispose();_orderEntry=null;
 				}
-				if(_accountSelector!=null){
-					((System.ComponentModel.Component)_accountSelector).Dispose();_accountSelector=null;
+				if(accountLookup!=null){
+					((System.ComponentModel.Component)accountLookup).Dispose();accountLookup=null;
 				}
 				Core2.AppContext.AppSession().AccountData.GetChartStorage().RemoveFileChangedHandler(new Core2.ChartFileHandler(ReloadChartsByFile));
 				_currentTemplate=null;
 				// This has to run before the _priceChart block further down. It unhooks
 				// _priceChart.ApplyRange, and _priceChart is still set at this point.
 				if(_allPriceAnalysis!=null){
-					((IAnalysisChart)_allPriceAnalysis).RemoveRangeChangedHandler(new Action<double,double>(_priceChart.SetTimeRange));
+					((IAnalysisChart)_allPriceAnalysis).RemoveRangeChangedHandler(new Action<double,double>(allPricePanel.SetTimeRange));
 					((ChartElement)_allPriceAnalysis).Dispose();_allPriceAnalysis=null;
 				}
 				if(widget!=null){
@@ -67,24 +67,24 @@ namespace App.Panels{
 				}
 				if(chartControl!=null){chartControl.DisposeChart();chartControl.Dispose();chartControl=null;
 				}
-				if(_toolBar!=null){_toolBar.CheckedChanged-=OnToolBarCheckedChanged;
+				if(toolboxPanel!=null){toolboxPanel.CheckedChanged-=OnToolBarCheckedChanged;
 				}
 				// The base tear-down runs here, after the chart host and toolbar are released but
 				// before the price chart is. Moving it changes which parts still exist while the
 				// base class cleans up.
 				base.destroy();
-				if(_priceChart!=null){
-					_priceChart.PricesSelectionChanged-=SetPriceSeries;_priceChart.PricesAccepted-=AddPriceMarkers;_priceChart.DataLoadFinished-=OnChartRefreshRequested;_priceChart.LoadingStateChanged-=OnChartAutoScaleChanged;
-					_priceChart.destroy();_priceChart.Dispose();_priceChart=null;
+				if(allPricePanel!=null){
+					allPricePanel.PricesSelectionChanged-=SetPriceSeries;allPricePanel.PricesAccepted-=AddPriceMarkers;allPricePanel.DataLoadFinished-=OnChartRefreshRequested;allPricePanel.LoadingStateChanged-=OnChartAutoScaleChanged;
+					allPricePanel.destroy();allPricePanel.Dispose();allPricePanel=null;
 				}
 			}catch(Exception ex){Utils.HandleException(ex);
 			}
-			if(panelBidAskInfo!=null){panelBidAskInfo.DataLoadFinished-=OnChartRefreshRequested;panelBidAskInfo.LoadingStateChanged-=OnChartAutoScaleChanged;
-				panelBidAskInfo.destroy();panelBidAskInfo.Dispose();panelBidAskInfo=null;
+			if(timeSalesPanel!=null){timeSalesPanel.DataLoadFinished-=OnChartRefreshRequested;timeSalesPanel.LoadingStateChanged-=OnChartAutoScaleChanged;
+				timeSalesPanel.destroy();timeSalesPanel.Dispose();timeSalesPanel=null;
 			}
-			if(_dateRangeBar!=null){
-				_dateRangeBar.RemoveRangeSelectedHandler(new Action<DateTime,DateTime>(RequestDataRange));
-				((ChartElement)_dateRangeBar).Dispose();_dateRangeBar=null;
+			if(timeSalesIndicator!=null){
+				timeSalesIndicator.RemoveRangeSelectedHandler(new Action<DateTime,DateTime>(RequestDataRange));
+				((ChartElement)timeSalesIndicator).Dispose();timeSalesIndicator=null;
 			}
 			if(_timeSalesAnalysis!=null){
 				((IAnalysisChart)_timeSalesAnalysis).RemoveRangeChangedHandler(new Action<double,double>(RequestDataRangeFromTicks));
@@ -107,10 +107,10 @@ namespace App.Panels{
 		public override void RecalculateTotal(){base.RecalculateTotal();
 			if(widget!=null){widget.Recalculate();
 			}
-			if(_priceChart!=null){_priceChart.RecalculateTotal();}
-			if(panelBidAskInfo!=null){panelBidAskInfo.RecalculateTotal();
+			if(allPricePanel!=null){allPricePanel.RecalculateTotal();}
+			if(timeSalesPanel!=null){timeSalesPanel.RecalculateTotal();
 			}
-			_orderEntryPanel?.Recalculate();
+			_orderEntry?.Recalculate();
 			// IsLoadly latches the first time series 0 leaves ConnectionState.None, so
 			// NotifyLoaded and OnDataLoaded fire once per load, not on every recalculation. Only
 			// the first series is checked. With no series, the flag keeps its value.
@@ -118,7 +118,7 @@ namespace App.Panels{
 				IsLoadly=true;
 				if(widget!=null){widget.NotifyLoaded();
 				}
-				if(_priceChart!=null){_priceChart.OnDataLoaded();}
+				if(allPricePanel!=null){allPricePanel.OnDataLoaded();}
 			}
 			// Clearing the latch when series 0 drops back to None lets the next reconnect fire the
 			// loaded notifications again.
@@ -130,66 +130,66 @@ namespace App.Panels{
 		/// current theme, so images from the previous theme are replaced on every switch.
 		/// </summary>
 		public override void ThemeChanged(){base.ThemeChanged();
-			if(_instrLookup!=null){_instrLookup.ApplyTheme();
+			if(symbolLookup!=null){symbolLookup.ApplyTheme();
 			}
-			if(_priceChart!=null){_priceChart.ThemeChanged();}
-			if(panelBidAskInfo!=null){panelBidAskInfo.ThemeChanged();
+			if(allPricePanel!=null){allPricePanel.ThemeChanged();}
+			if(timeSalesPanel!=null){timeSalesPanel.ThemeChanged();
 			}
 			if(widget!=null){((ChartHost)widget).ThemeChanged();}
-			if(_orderEntryPanel!=null){_orderEntryPanel.ThemeChanged();}
-			if(_toolsToolStrip!=null){_toolsToolStrip.ThemeChanged();}
-			if(_accountSelector!=null){_accountSelector.ThemeChanged();}
+			if(_orderEntry!=null){_orderEntry.ThemeChanged();}
+			if(chartToolBar!=null){chartToolBar.ThemeChanged();}
+			if(accountLookup!=null){accountLookup.ThemeChanged();}
 			Theme theme=Core2.AppContext2.Current2().ThemeColors;
-			if(toolBtnCP!=null){
+			if(overlayButton!=null){
 				Bitmap mc_active_exclude=theme.GetBitmap("h_chart.16x16_icon_overlay.png",false);Bitmap mc_checked_exclude=theme.GetBitmap("h_chart.16x16_icon_overlay_checked.png",false);Bitmap mc_on=theme.GetBitmap("h_chart.16x16_icon_overlay_hovered.png",false);
 				ButtonStyle2 toolBtnCPStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				toolBtnCPStyle.SetCheckStatusImages(mc_active_exclude,mc_on,mc_active_exclude,mc_active_exclude);toolBtnCPStyle.SetUncheckedStatusImages(mc_checked_exclude,mc_checked_exclude,mc_checked_exclude,mc_checked_exclude);
-				toolBtnCP.ApplyStyles(toolBtnCPStyle);toolBtnCP.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_overlay_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_overlay_hover.png",false));
+				overlayButton.ApplyStyles(toolBtnCPStyle);overlayButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_overlay_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_overlay_hover.png",false));
 			}
-			if(newBtnCP!=null){
+			if(addIndicatorButton!=null){
 				Bitmap mc_active_stu=theme.GetBitmap("h_chart.16x16_icon_indicators.png",false);Bitmap mc_checked_stu=theme.GetBitmap("h_chart.16x16_icon_indicators_checked.png",false);Bitmap mc_on_stu=theme.GetBitmap("h_chart.16x16_icon_indicators_hovered.png",false);
 				ButtonStyle2 newBtnCPStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				newBtnCPStyle.SetCheckStatusImages(mc_active_stu,mc_on_stu,mc_active_stu,mc_active_stu);newBtnCPStyle.SetUncheckedStatusImages(mc_checked_stu,mc_checked_stu,mc_checked_stu,mc_checked_stu);
-				newBtnCP.ApplyStyles(newBtnCPStyle);newBtnCP.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_indicator_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_indicator_hover.png",false));
+				addIndicatorButton.ApplyStyles(newBtnCPStyle);addIndicatorButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_indicator_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_indicator_hover.png",false));
 			}
-			if(_objectManagerBtn!=null){
+			if(objectManagerButton!=null){
 				Bitmap mc_active_stu=theme.GetBitmap("h_chart.16x16_icon_objectManager.png",false);Bitmap mc_checked_stu=theme.GetBitmap("h_chart.16x16_icon_objectManager_checked.png",false);Bitmap mc_on_stu=theme.GetBitmap("h_chart.16x16_icon_objectManager_hovered.png",false);
 				ButtonStyle2 objectManagerStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				objectManagerStyle.SetCheckStatusImages(mc_active_stu,mc_on_stu,mc_active_stu,mc_active_stu);objectManagerStyle.SetUncheckedStatusImages(mc_checked_stu,mc_checked_stu,mc_checked_stu,mc_checked_stu);
-				_objectManagerBtn.ApplyStyles(objectManagerStyle);
-				_objectManagerBtn.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.object_manager_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.object_manager_hover.png",false));
+				objectManagerButton.ApplyStyles(objectManagerStyle);
+				objectManagerButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.object_manager_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.object_manager_hover.png",false));
 			}
-			if(_drawingBtn!=null){
+			if(toolsButton!=null){
 				Bitmap mc_active_stu=theme.GetBitmap("h_chart.16x16_icon_drawings.png",false);Bitmap mc_checked_stu=theme.GetBitmap("h_chart.16x16_icon_drawings_checked.png",false);Bitmap mc_on_stu=theme.GetBitmap("h_chart.16x16_icon_drawings_hovered.png",false);
 				ButtonStyle2 drawingStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				drawingStyle.SetCheckStatusImages(mc_active_stu,mc_on_stu,mc_active_stu,mc_active_stu);drawingStyle.SetUncheckedStatusImages(mc_checked_stu,mc_checked_stu,mc_checked_stu,mc_checked_stu);
-				_drawingBtn.ApplyStyles(drawingStyle);_drawingBtn.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.show_hide_drawing_toolbar_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.show_hide_drawing_toolbar_hover.png",false));
+				toolsButton.ApplyStyles(drawingStyle);toolsButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.show_hide_drawing_toolbar_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.show_hide_drawing_toolbar_hover.png",false));
 			}
-			if(_analyticsBtn!=null){
+			if(analyseToolsButton!=null){
 				Bitmap mc_active_stu=theme.GetBitmap("h_chart.16x16_icon_analytics.png",false);Bitmap mc_checked_stu=theme.GetBitmap("h_chart.16x16_icon_analytics_checked.png",false);Bitmap mc_on_stu=theme.GetBitmap("h_chart.16x16_icon_analytics_hovered.png",false);
 				ButtonStyle2 analyticsStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				analyticsStyle.SetCheckStatusImages(mc_active_stu,mc_on_stu,mc_active_stu,mc_active_stu);analyticsStyle.SetUncheckedStatusImages(mc_checked_stu,mc_checked_stu,mc_checked_stu,mc_checked_stu);
-				_analyticsBtn.ApplyStyles(analyticsStyle);
+				analyseToolsButton.ApplyStyles(analyticsStyle);
 			}
-			if(_templateBtn!=null){
+			if(templateListButton!=null){
 				Bitmap mc_active_stu=theme.GetBitmap("h_chart.templateList.png",false);Bitmap mc_checked_stu=theme.GetBitmap("h_chart.templateList_checked.png",false);Bitmap mc_on_stu=theme.GetBitmap("h_chart.templateList_hovered.png",false);
 				ButtonStyle2 templateStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				templateStyle.SetCheckStatusImages(mc_active_stu,mc_on_stu,mc_active_stu,mc_active_stu);templateStyle.SetUncheckedStatusImages(mc_checked_stu,mc_checked_stu,mc_checked_stu,mc_checked_stu);
-				_templateBtn.ApplyStyles(templateStyle);
+				templateListButton.ApplyStyles(templateStyle);
 			}
 			// Only the mouse-trading button gets separate disabled images in the last slot,
 			// because it is the one that UpdateTotal enables and disables.
-			if(TradingOnBtnCP!=null){
+			if(mouseTradeButton!=null){
 				Bitmap mc_active=theme.GetBitmap("p_visual_trading.mouse_trading_button_default.png",false);Bitmap mc_on=theme.GetBitmap("p_visual_trading.mouse_trading_button_hover.png",false);Bitmap mc_checked=theme.GetBitmap("p_visual_trading.mouse_trading_button_checked.png",false);Bitmap mc_active_exclude=theme.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png",false);Bitmap mc_checked_exclude=theme.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png",false);
 				ButtonStyle2 TradingOnBtnCPStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				TradingOnBtnCPStyle.SetCheckStatusImages(mc_active,mc_on,mc_active,mc_active_exclude);TradingOnBtnCPStyle.SetUncheckedStatusImages(mc_checked,mc_checked,mc_checked,mc_checked_exclude);
-				TradingOnBtnCP.ApplyStyles(TradingOnBtnCPStyle);TradingOnBtnCP.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.mouse_trading_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.mouse_trading_hover.png",false));
+				mouseTradeButton.ApplyStyles(TradingOnBtnCPStyle);mouseTradeButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.mouse_trading_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.mouse_trading_hover.png",false));
 			}
-			if(_orderEntryBtn!=null){
+			if(oeButton!=null){
 				Bitmap mc_active=theme.GetBitmap("p_visual_trading.chart_trading_button_default.png",false);Bitmap mc_on=theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png",false);Bitmap mc_checked=theme.GetBitmap("p_visual_trading.chart_trading_button_checked.png",false);
 				ButtonStyle2 orderEntryStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				orderEntryStyle.SetCheckStatusImages(mc_active,mc_on,mc_active,mc_active);orderEntryStyle.SetUncheckedStatusImages(mc_checked,mc_checked,mc_checked,mc_checked);
-				_orderEntryBtn.ApplyStyles(orderEntryStyle);_orderEntryBtn.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_hover.png",false));
+				oeButton.ApplyStyles(orderEntryStyle);oeButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_hover.png",false));
 			}
 			// The colours are read from the current theme each time, so the selector bar follows a
 			// theme switch without being rebuilt.
@@ -203,10 +203,10 @@ namespace App.Panels{
 			}
 			if(_allPriceAnalysis!=null){_allPriceAnalysis.DateSelectBar.SetForeColor(Core2.AppContext2.Current2().ThemeColors.Colors.Chart_AllPriceDateRangeColor);
 			}
-			if(_toolBar!=null){_toolBar.ThemeChanged();
+			if(toolboxPanel!=null){toolboxPanel.ThemeChanged();
 			}
 			if(_instrumentInfoCP!=null) _instrumentInfoCP.ThemeChanged();
-			_accountSelector?.ThemeChanged();
+			accountLookup?.ThemeChanged();
 			_diagramStrip?.ThemeChanged();
 			_techIndicatorsStrip?.ThemeChanged();
 		}
@@ -216,52 +216,52 @@ namespace App.Panels{
 		/// </summary>
 		public override void Localize(){
 			base.Localize();
-			if(_orderEntryPanel!=null){_orderEntryPanel.Localize();
+			if(_orderEntry!=null){_orderEntry.Localize();
 			}
-			if(_priceChart!=null){_priceChart.Localize();}
+			if(allPricePanel!=null){allPricePanel.Localize();}
 			if(_allPriceAnalysis!=null){((IAnalysisChart)_allPriceAnalysis).Caption=Localization2.Translate("panel.AllPrice.Name");
 			}
-			if(panelBidAskInfo!=null){panelBidAskInfo.Localize();
+			if(timeSalesPanel!=null){timeSalesPanel.Localize();
 			}
 			if(_timeSalesAnalysis!=null){((IAnalysisChart)_timeSalesAnalysis).Caption=Localization2.Translate("chart.timeAndSalesBarAnalysis.Name");
 			}
-			if(toolBtnCP!=null){toolBtnCP.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.OverlayTooltip");}
-			if(_toolsToolStrip!=null){_toolsToolStrip.Localize();}
-			if(_toolBar!=null){_toolBar.Localize();}
+			if(overlayButton!=null){overlayButton.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.OverlayTooltip");}
+			if(chartToolBar!=null){chartToolBar.Localize();}
+			if(toolboxPanel!=null){toolboxPanel.Localize();}
 			// The first two drop-down items keep their resource key in Tag, so the menu needs at
 			// least two items. A Tag that is not a string passes null to the lookup.
-			if(dateCBCP!=null){dateCBCP.DropDownItems[0].Text=Localization2.Translate(dateCBCP.DropDownItems[0].Tag as string);
-				dateCBCP.DropDownItems[1].Text=Localization2.Translate(dateCBCP.DropDownItems[1].Tag as string);dateCBCP.Tooltip=Localization2.Translate("chart.timeframeselector.rangeDateButton.ToolTip");
+			if(lastDateSelector!=null){lastDateSelector.DropDownItems[0].Text=Localization2.Translate(lastDateSelector.DropDownItems[0].Tag as string);
+				lastDateSelector.DropDownItems[1].Text=Localization2.Translate(lastDateSelector.DropDownItems[1].Tag as string);lastDateSelector.Tooltip=Localization2.Translate("chart.timeframeselector.rangeDateButton.ToolTip");
 			}
-			if(_drawingBtn!=null){_drawingBtn.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.drawingButton.ToolTip");
-				_drawingBtn.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingTool");}
-			if(_analyticsBtn!=null){_analyticsBtn.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.AnalyseToolsButton.ToolTip");_analyticsBtn.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.analyseTools");
+			if(toolsButton!=null){toolsButton.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.drawingButton.ToolTip");
+				toolsButton.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingTool");}
+			if(analyseToolsButton!=null){analyseToolsButton.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.AnalyseToolsButton.ToolTip");analyseToolsButton.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.analyseTools");
 			}
-			if(TradingOnBtnCP!=null){TradingOnBtnCP.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.mouseTradeButton.ToolTip");
+			if(mouseTradeButton!=null){mouseTradeButton.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.mouseTradeButton.ToolTip");
 			}
-			if(_orderEntryBtn!=null){_orderEntryBtn.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.oeButton.ToolTip");
+			if(oeButton!=null){oeButton.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.oeButton.ToolTip");
 			}
-			if(newBtnCP!=null){newBtnCP.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.addIndicator.ButtonToolTip");
+			if(addIndicatorButton!=null){addIndicatorButton.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.addIndicator.ButtonToolTip");
 			}
-			if(_objectManagerBtn!=null){_objectManagerBtn.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.objectManager.ButtonToolTip");
+			if(objectManagerButton!=null){objectManagerButton.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.objectManager.ButtonToolTip");
 			}
-			if(_templateBtn!=null){_templateBtn.Tooltip=Localization2.Translate("chart.TemplateList.TemplateButton.Tooltip");}
-			if(_instrLookup!=null){_instrLookup.Localize();
+			if(templateListButton!=null){templateListButton.Tooltip=Localization2.Translate("chart.TemplateList.TemplateButton.Tooltip");}
+			if(symbolLookup!=null){symbolLookup.Localize();
 			}
-			if(_accountSelector!=null){ToolTipManager.Current().SetToolTip((Control)_accountSelector,Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"),false,false);
+			if(accountLookup!=null){ToolTipManager.Current().SetToolTip((Control)accountLookup,Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"),false,false);
 			}
-			if(_accountSelector!=null){_accountSelector.UpdateTexts();}
+			if(accountLookup!=null){accountLookup.UpdateTexts();}
 			// Period items are translated through the key "chart.tool." plus the lowercased item
 			// value. For example, a value of Line looks up "chart.tool.line".
-			if(drawingTypeComboBox!=null){foreach(Utils.ComboItem t in drawingTypeComboBox.Items){t.Text=Localization2.Translate("chart.tool."+t.value.ToString().ToLower());
-				}ToolTipManager.Current().SetToolTip((Control)drawingTypeComboBox,Localization2.Translate("chart.StyleButton.ToolTip"),false,false);drawingTypeComboBox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingStyle");}
+			if(drawingStyleCombobox!=null){foreach(Utils.ComboItem t in drawingStyleCombobox.Items){t.Text=Localization2.Translate("chart.tool."+t.value.ToString().ToLower());
+				}ToolTipManager.Current().SetToolTip((Control)drawingStyleCombobox,Localization2.Translate("chart.StyleButton.ToolTip"),false,false);drawingStyleCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingStyle");}
 			// Range items use their value text directly as the resource key.
-			if(_rangeCombo!=null){foreach(Utils.ComboItem t in _rangeCombo.Items){t.Text=Localization2.Translate(t.value.ToString());
-				}ToolTipManager.Current().SetToolTip((Control)_rangeCombo,Localization2.Translate("chart.timeframeselector.rangeButton.ToolTip"),false,false);_rangeCombo.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.dataPeriod");
+			if(styleTypeCombobox!=null){foreach(Utils.ComboItem t in styleTypeCombobox.Items){t.Text=Localization2.Translate(t.value.ToString());
+				}ToolTipManager.Current().SetToolTip((Control)styleTypeCombobox,Localization2.Translate("chart.timeframeselector.rangeButton.ToolTip"),false,false);styleTypeCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.dataPeriod");
 			}
 			if(widget!=null)((ChartHost)widget).Localize();
 			if(_instrumentInfoCP!=null){_instrumentInfoCP.Localize();}
-			_accountSelector?.Localize();
+			accountLookup?.Localize();
 		}
 		/// <summary>
 		/// This runs on every update and decides whether the mouse-trading and order-entry buttons
@@ -269,9 +269,9 @@ namespace App.Panels{
 		/// trading permission.
 		/// </summary>
 		public override void UpdateTotal(){base.UpdateTotal();
-			_orderEntryPanel?.Tick();
-			if(_priceChart!=null){_priceChart.UpdateTotal();}
-			if(panelBidAskInfo!=null){panelBidAskInfo.UpdateTotal();
+			_orderEntry?.Tick();
+			if(allPricePanel!=null){allPricePanel.UpdateTotal();}
+			if(timeSalesPanel!=null){timeSalesPanel.UpdateTotal();
 			}
 			var instrument=Instrument;
 			// Mouse trading starts as allowed only outside view-only mode, and never for option
@@ -291,16 +291,16 @@ namespace App.Panels{
 			// The button is touched only when its state actually differs. This keeps
 			// RefreshCursorState from running on every tick. View-only is applied again, so the
 			// button stays disabled in view-only mode whatever enable holds.
-			if(TradingOnBtnCP!=null && (TradingOnBtnCP.Enabled!=enable || ((Control)TradingOnBtnCP).Visible!=trading_activity)){TradingOnBtnCP.Enabled=!Utils.IsViewOnly() && enable;((Control)TradingOnBtnCP).Visible=trading_activity;
+			if(mouseTradeButton!=null && (mouseTradeButton.Enabled!=enable || ((Control)mouseTradeButton).Visible!=trading_activity)){mouseTradeButton.Enabled=!Utils.IsViewOnly() && enable;((Control)mouseTradeButton).Visible=trading_activity;
 				RefreshCursorState();}
 			// Order-entry visibility follows the same change-only rule. UpdateOrderEntryVisibility
 			// runs only when the button is shown or hidden.
-			if(_orderEntryBtn!=null && ((Control)_orderEntryBtn).Visible!=is_trading_activity){((Control)_orderEntryBtn).Visible=is_trading_activity;
+			if(oeButton!=null && ((Control)oeButton).Visible!=is_trading_activity){((Control)oeButton).Visible=is_trading_activity;
 				UpdateOrderEntryVisibility();}
 		}
 		public override void UpdateGraphics(){base.UpdateGraphics();
-			_orderEntryPanel?.UpdateGraphics();}
+			_orderEntry?.UpdateGraphics();}
 		public override void UpdateItems(){base.UpdateItems();
-			if(_priceChart!=null){_priceChart.UpdateItems();}if(panelBidAskInfo!=null){panelBidAskInfo.UpdateItems();}}
+			if(allPricePanel!=null){allPricePanel.UpdateItems();}if(timeSalesPanel!=null){timeSalesPanel.UpdateItems();}}
 	}
 }

@@ -49,7 +49,7 @@ namespace App.Panels
 					for(int k=0;k<child.ChildNodes.Count;k++)
 						if(child.ChildNodes[k].Attributes["name"].Value=="instrument")
 						{
-							pendingInstrumentDescription = InstrumentFormatter.FromString(child.ChildNodes[k].Attributes["value"].Value);
+							_wastakenInstrumentId = InstrumentFormatter.FromString(child.ChildNodes[k].Attributes["value"].Value);
 							break;
 						}
 				// Sub-panel settings are only stored here and are applied when the sub-panels
@@ -161,7 +161,7 @@ namespace App.Panels
 						// 10076 never opens the ticket.
 						bool isTicket=chartControl.Options.UseOrderTicket? (placeOrderParams.GetOrderType()!=10076):false;
 						if(!isTicket)
-							placeOrderParams.SetPlacedFrom(_orderEntryPanel.VisualPlacedFrom);
+							placeOrderParams.SetPlacedFrom(_orderEntry.VisualPlacedFrom);
 						placeOrderParams.SetOrderType(tradingSettings.OrderType);
 						placeOrderParams.SetTimeInForce(tradingSettings.TimeInForce);
 						
@@ -174,8 +174,8 @@ namespace App.Panels
 							// 10033 for the selected account, instrument and product type;
 							// otherwise the order keeps its plain stop type.
 							var checkResult = AccountFilterEvaluator.Evaluate(new TradeHistory.AccountFilter(
-								new List<com.TalnoNor.Trading.cache.Account>(){_orderEntryPanel.SelectedAccount},
-								Instrument, 10033, _orderEntryPanel.ProductType));
+								new List<com.TalnoNor.Trading.cache.Account>(){_orderEntry.SelectedAccount},
+								Instrument, 10033, _orderEntry.ProductType));
 							if(checkResult.IsAllowed)
 							{
 								placeOrderParams.SetExecutionType(10033);
@@ -203,15 +203,15 @@ namespace App.Panels
 							AdvancedChartTradingOperationValues.Order.SetOrderType(tradingSettings.OrderType);
 							holdData.OrderType = tradingSettings.OrderType;
 						}
-						if (_orderEntryPanel.Visible)
-							_orderEntryPanel.ApplyParams(AdvancedChartTradingOperationValues.Order);
+						if (_orderEntry.Visible)
+							_orderEntry.ApplyParams(AdvancedChartTradingOperationValues.Order);
 						// Only one path runs: the separate ticket form or the embedded order entry
 						// panel. Both are still refreshed with UpdateParams above when the panel
 						// is visible.
 						if (isTicket)
 							TradeViaOe(AdvancedChartTradingOperationValues.Order);
 						else
-							_orderEntryPanel.ApplyParams(AdvancedChartTradingOperationValues.Order);
+							_orderEntry.ApplyParams(AdvancedChartTradingOperationValues.Order);
 						return;
 					}
 				case VisualTradingAction.SetRightScale:
@@ -241,7 +241,7 @@ namespace App.Panels
 						return;
 					}
 				default:
-					_orderEntryPanel.VisualTrading(parentBaseOrderPosition, AdvancedChartTradingOperation, AdvancedChartTradingOperationValues);
+					_orderEntry.VisualTrading(parentBaseOrderPosition, AdvancedChartTradingOperation, AdvancedChartTradingOperationValues);
 					return;
 			}
 		}
@@ -308,7 +308,7 @@ namespace App.Panels
 					placeOrderParams.SetInstrumentDescription(Instrument?.InstrumentDescription);
 				if (placeOrderParams.GetProductType() == null)
 				{
-					var productType = _orderEntryPanel.ProductType;
+					var productType = _orderEntry.ProductType;
 					placeOrderParams.SetProductType(productType);
 				}
 				if (placeOrderParams.GetQuantity() == null)

@@ -91,7 +91,7 @@ namespace App.Panels
 					// Only the first selected instrument is applied to the chart, but the whole
 					// selection is returned to the caller. An empty selection returns null and
 					// leaves the chart unchanged.
-					List<InstrumentDescription> instrumentDescriptions = AdvancedSymbolLookupDropDownForm.SelectInstruments(_instrLookup.DataProvider, this, false, null, false, true, SymbolLookupMode.Default);
+					List<InstrumentDescription> instrumentDescriptions = AdvancedSymbolLookupDropDownForm.SelectInstruments(symbolLookup.DataProvider, this, false, null, false, true, SymbolLookupMode.Default);
 					if (instrumentDescriptions.Count == 0)
 					{
 						return null;
@@ -100,11 +100,11 @@ namespace App.Panels
 					// current instrument but the descriptions are still returned.
 					var instrumentObject = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(instrumentDescriptions[0]);
 					if (instrumentObject != null)
-						_instrLookup.SelectInstrument(instrumentObject, false);
+						symbolLookup.SelectInstrument(instrumentObject, false);
 					return instrumentDescriptions;
 				case ScreenAction.TogglePeriodOptions:
-					_objectManagerBtn.Checked = true;
-					((Control)_objectManagerBtn).Invalidate();
+					objectManagerButton.Checked = true;
+					((Control)objectManagerButton).Invalidate();
 					if (parameters != null && parameters["objectManagerType"] is ObjectManagerType)
 					{
 						ChartObjectManagerForm.ShowForPanel(this, (ObjectManagerType)parameters["objectManagerType"]);
@@ -144,11 +144,11 @@ namespace App.Panels
 					{
 						// The toggle is shown as checked only while the script picker is open. It
 						// is reset afterwards whatever the picker returns.
-						newBtnCP.Checked = true;
-						((Control)newBtnCP).Invalidate();
+						addIndicatorButton.Checked = true;
+						((Control)addIndicatorButton).Invalidate();
 						scriptLookup = ScriptsLookupScreen.ShowScriptPicker((ScriptLookupMode)parameters["ScriptLookupMode"]);
-						newBtnCP.Checked = false;
-						((Control)newBtnCP).Invalidate();
+						addIndicatorButton.Checked = false;
+						((Control)addIndicatorButton).Invalidate();
 					}
 					return scriptLookup;
 				case ScreenAction.AddOverlayFromScript:
@@ -282,7 +282,7 @@ namespace App.Panels
 						// Adding the editor again each time is harmless: a control that is already
 						// in the collection stays where it is, and BringToFront keeps it above the
 						// chart.
-						_toolStripContainer.ContentPanel.Controls.Add(editFastOrderBarPanel);
+						customToolStripContainer1.ContentPanel.Controls.Add(editFastOrderBarPanel);
 						((Control)editFastOrderBarPanel).BringToFront();
 						((Control)editFastOrderBarPanel.InnerControl).Focus();
 					}
@@ -389,14 +389,14 @@ namespace App.Panels
 				((Control)allPriceSplitter).Width = 5;
 				((Splitter)allPriceSplitter).MinExtra = 100;
 				((Control)allPriceSplitter).Visible = false;
-				sidePanelHost.Controls.Add(allPriceSplitter);
+				panel1.Controls.Add(allPriceSplitter);
 
 				allPricePanel = new AllPricePanel(Core, allPriceSettings);
 				allPricePanel.TopLevel = false;
 				allPricePanel.FormBorderStyle = FormBorderStyle.None;
 				allPricePanel.IsEmbedded = true;
 				allPricePanel.Dock = allPriceSettings.GetDock();
-				allPricePanel.Width = sidePanelWidth;
+				allPricePanel.Width = splitterPosition;
 				allPricePanel.PricesSelectionChanged += SetPriceSeries;
 				allPricePanel.PricesAccepted += AddPriceMarkers;
 				allPricePanel.DataLoadFinished += OnChartRefreshRequested;
@@ -404,10 +404,10 @@ namespace App.Panels
 
 				// Settings restored before the panel existed are applied once and then dropped, so
 				// a later call never re-applies stale XML.
-				if (allPricePendingSettings != null)
+				if (pendingAllPriceSettings != null)
 				{
-					allPricePanel.SetXmlSettings(allPricePendingSettings);
-					allPricePendingSettings = null;
+					allPricePanel.SetXmlSettings(pendingAllPriceSettings);
+					pendingAllPriceSettings = null;
 				}
 				if (allPriceXmlSettings != null)
 				{
@@ -415,7 +415,7 @@ namespace App.Panels
 					allPriceXmlSettings = null;
 				}
 
-				sidePanelHost.Controls.Add(allPricePanel);
+				panel1.Controls.Add(allPricePanel);
 			}
 
 			if (allPriceAnalysis == null)
@@ -467,7 +467,7 @@ namespace App.Panels
 				((Control)timeSalesSplitter).Width = 5;
 				((Splitter)timeSalesSplitter).MinExtra = 100;
 				((Control)timeSalesSplitter).Visible = false;
-				sidePanelHost.Controls.Add(timeSalesSplitter);
+				panel1.Controls.Add(timeSalesSplitter);
 
 				timeSalesPanel = new TimeSalesPanel(Core, false, false, false, true, true);
 				timeSalesPanel.TopLevel = false;
@@ -475,15 +475,15 @@ namespace App.Panels
 				timeSalesPanel.Dock = timeSalesSettings.GetDock();
 				timeSalesPanel.IsEmbedded = true;
 				timeSalesPanel.SetPanelPadding(new Padding(0));
-				timeSalesPanel.Width = sidePanelWidth;
+				timeSalesPanel.Width = splitterPosition;
 				timeSalesPanel.IsAutoSelected = false;
 				timeSalesPanel.DataLoadFinished += OnChartRefreshRequested;
 				timeSalesPanel.LoadingStateChanged += OnChartAutoScaleChanged;
 
-				if (timeSalesPendingSettings != null)
+				if (pendingTimeSalesSettings != null)
 				{
-					timeSalesPanel.SetXmlSettings(timeSalesPendingSettings);
-					timeSalesPendingSettings = null;
+					timeSalesPanel.SetXmlSettings(pendingTimeSalesSettings);
+					pendingTimeSalesSettings = null;
 				}
 				if (timeSalesXmlSettings != null)
 				{
@@ -491,7 +491,7 @@ namespace App.Panels
 					timeSalesXmlSettings = null;
 				}
 
-				sidePanelHost.Controls.Add(timeSalesPanel);
+				panel1.Controls.Add(timeSalesPanel);
 			}
 
 			if (timeSalesAnalysis == null)
@@ -533,7 +533,7 @@ namespace App.Panels
 		{
 			// The chart is hidden whenever the panel is not larger than the minimum size in both
 			// dimensions.
-			ChartVisible = Width > minChartSize.Width && Height > minChartSize.Height;
+			ChartVisible = Width > minimumChartSize.Width && Height > minimumChartSize.Height;
 			base.OnResize(e);
 		}
 
@@ -554,9 +554,9 @@ namespace App.Panels
 			// only the toggle buttons above are refreshed before that.
 			if (!isLayoutReady) return;
 
-			if (_toolsToolStrip != null)
+			if (chartToolBar != null)
 			{
-				_toolsToolStrip.UpdateLayout();
+				chartToolBar.UpdateLayout();
 			}
 			if (refreshPanel != null)
 			{
@@ -657,8 +657,8 @@ namespace App.Panels
 
 		public void ResetObjectManagerToggle()
 		{
-			_objectManagerBtn.Checked = false;
-			((Control)_objectManagerBtn).Invalidate();
+			objectManagerButton.Checked = false;
+			((Control)objectManagerButton).Invalidate();
 		}
 
 		private void OnToolBarCheckedChanged(object sender, bool visible)

@@ -220,7 +220,7 @@ namespace App.Panels
                     break;
 
                 case 187:
-                    this._orderEntryPanel.ApplyPositionQuantity();
+                    this._orderEntry.ApplyPositionQuantity();
                     break;
 
                 case 206:
@@ -290,8 +290,8 @@ namespace App.Panels
         /// </summary>
         private void SetPriceSeries(List<double> prices)
         {
-            if (this.chartControl != null && this.priceLevels != null)
-                this.priceLevels.Prices = prices;
+            if (this.chartControl != null && this.allPriceMarkers != null)
+                this.allPriceMarkers.Prices = prices;
         }
 
         /// <summary>

@@ -197,16 +197,16 @@ namespace App.Panels
 					}
 					break;
 				case AdvancedChartModelItem.DrawingTypes:
-					if (drawingTypeComboBox != null)
+					if (drawingStyleCombobox != null)
 					{
-						((ArrayList)drawingTypeComboBox.Items).Clear();
+						((ArrayList)drawingStyleCombobox.Items).Clear();
 						List<AdvancedChartDrawingType> drawingTypes = chartControl.ViewSettings.AvailableDrawingTypes;
 						foreach (AdvancedChartDrawingType drawingType in drawingTypes)
 						{
-							((ArrayList)drawingTypeComboBox.Items).Add((object)new Utils.ComboItem(Localization2.Translate("chart.tool." + drawingType.ToString().ToLower()), (object)drawingType));
+							((ArrayList)drawingStyleCombobox.Items).Add((object)new Utils.ComboItem(Localization2.Translate("chart.tool." + drawingType.ToString().ToLower()), (object)drawingType));
 						}
-						ComboBoxHelper.SelectValue(drawingTypeComboBox, (object)chartControl.GetDrawingType());
-						((Control)drawingTypeComboBox).Enabled = drawingTypes.Count > 1;
+						ComboBoxHelper.SelectValue(drawingStyleCombobox, (object)chartControl.GetDrawingType());
+						((Control)drawingStyleCombobox).Enabled = drawingTypes.Count > 1;
 					}
 					break;
 				case AdvancedChartModelItem.Periods:
@@ -293,8 +293,8 @@ namespace App.Panels
 			// Typed characters open the instrument add screen only when the search box is hidden (or
 			// not made, as on the back tester's chart), an order entry panel exists and does not have
 			// focus, and no hotkey is being edited. Otherwise the key goes to the base handler.
-			bool handled = _instrLookup == null || !_instrLookup.Visible;
-			handled = handled && _orderEntryPanel != null && !((Control)_orderEntryPanel).ContainsFocus;
+			bool handled = symbolLookup == null || !symbolLookup.Visible;
+			handled = handled && _orderEntry != null && !((Control)_orderEntry).ContainsFocus;
 			handled = handled && !HotkeyManager.IsEditing();
 			if (handled)
 			{
@@ -313,7 +313,7 @@ namespace App.Panels
 			List<InstrumentDescription> instr = InstrumentAddScreen.Instance.SelectedInstruments;
 			Instrument = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(instr[0]);
 			UpdatePanelName();
-			_instrLookup.Text = Instrument.DisplayName;
+			symbolLookup.Text = Instrument.DisplayName;
 		}
 
 		internal void OpenScreen()
@@ -378,7 +378,7 @@ namespace App.Panels
 			if (inlineQuantityEditor != null && ((Control)inlineQuantityEditor).Visible)
 			{
 				((Control)inlineQuantityEditor.Editor).Tag = null;
-				_toolStripContainer.ContentPanel.Controls.Remove((Control)(object)inlineQuantityEditor);
+				customToolStripContainer1.ContentPanel.Controls.Remove((Control)(object)inlineQuantityEditor);
 			}
 		}
 
@@ -455,7 +455,7 @@ namespace App.Panels
 				operation = ChartsAnalyseToolsExecutorCommand.ClickOnTool;
 				break;
 			}
-			_toolBar.ProcessCommand(operation, new object[1] { parameters[1] });
+			toolboxPanel.ProcessCommand(operation, new object[1] { parameters[1] });
 		}
 
 		public void ProcessCommand(string command, params object[] parameters)

@@ -14,8 +14,6 @@ namespace App.Panels
         private BarAnalysisElement _timeSalesAnalysis { get { return timeSalesAnalysis; } set { timeSalesAnalysis = value; } }
         private TimeSalesIndicator timeSalesIndicator;
         private PriceMarkersElement allPriceMarkers;
-        // The markers under the name the price selection handler (.7) gives them: the selected prices are marked on the chart.
-        private PriceMarkersElement priceLevels { get { return allPriceMarkers; } }
         private AllPrice_Model allPriceSettings = new AllPrice_Model();
         private TimeSalesSideSettings timeSalesSettings = new TimeSalesSideSettings();
         // The tool bar's all-prices button shows the side panel's state (shown or not).

@@ -43,9 +43,6 @@ namespace App.Panels
 
         /// <summary>A symbol that arrived while the chart was initializing; applied once it is ready.</summary>
         private LorbeVik.Cache.Instruments.InstrumentDescription _wastakenInstrumentId;
-        /// <summary>The parked symbol under the other pieces' names (read from the saved settings, or arrived while the symbol
-        /// lookup was busy).</summary>
-        private LorbeVik.Cache.Instruments.InstrumentDescription pendingInstrumentDescription { get { return _wastakenInstrumentId; } set { _wastakenInstrumentId = value; } }
 
         /// <summary>The account login read from the saved settings, applied once the account lookup is filled.</summary>
         private string pendingAccountLogin;
@@ -53,8 +50,6 @@ namespace App.Panels
 
         private int splitterPosition;
         private Size minimumChartSize;
-        /// <summary>The smallest size at which the chart is shown (the layout piece's name).</summary>
-        private Size minChartSize { get { return minimumChartSize; } set { minimumChartSize = value; } }
         private bool chartVisible;
         private bool autoLoadSymbols;
         private bool toolBarEnabled;
@@ -66,8 +61,6 @@ namespace App.Panels
         /// exist (applied when they are made), under both pieces' names; and the settings handed to them as a whole.</summary>
         private System.Xml.XmlElement pendingAllPriceSettings;
         private System.Xml.XmlElement pendingTimeSalesSettings;
-        private System.Xml.XmlElement allPricePendingSettings { get { return pendingAllPriceSettings; } set { pendingAllPriceSettings = value; } }
-        private System.Xml.XmlElement timeSalesPendingSettings { get { return pendingTimeSalesSettings; } set { pendingTimeSalesSettings = value; } }
         private System.Xml.XmlElement allPriceXmlSettings;
         private System.Xml.XmlElement timeSalesXmlSettings;
 
@@ -81,24 +74,18 @@ namespace App.Panels
         protected global::Positions.ButtonPanel MainToolStrip => toolStrip;
         protected Control ToolbarPanel => toolBar;
         private Panel panel1;
-        /// <summary>The panel that fills the chart's part (jbInit makes it as mainChartPanelFiller, on top in panel1); the layout piece puts the tool strip container with the chart in it.</summary>
-        private Panel panel { get { return mainChartPanelFiller; } set { mainChartPanelFiller = value; } }
         /// <summary>Set while populate() refills the combo boxes (marks the changes as made by code; no piece reads it yet).</summary>
         private bool m_populatingComboBoxs;
         private Panel mainChartPanelFiller;
         private ToolStripContainer customToolStripContainer1;
 
         private global::OrderEntry.NewStyleOrderEntryPanel _orderEntry;
-        private global::OrderEntry.NewStyleOrderEntryPanel _orderEntryPanel { get { return _orderEntry; } set { _orderEntry = value; } }
         private AdvancedOrderEntryPanel orderEntryForm;
         private AllPricePanel allPricePanel;
         private global::Positions.TimeSalesPanel timeSalesPanel;
         private global::Controls2.AdvancedSplitter allPriceSplitter;
         private global::Controls2.AdvancedSplitter timeSalesSplitter;
         private global::OrderEntry2.DrawingToolbar chartToolBar;
-        /// <summary>The drawing tools' strip (.3 builds it as chartToolBar) under the other pieces' names: the settings piece saves
-        /// and moves its dock side, the layout piece lays it out, ToolBarPanel hands it out.</summary>
-        private global::OrderEntry2.DrawingToolbar _toolsToolStrip { get { return chartToolBar; } set { chartToolBar = value; } }
         private global::OrderEntry2.TimeFrameSelector styleControl;
         private AnalyseToolsMenu toolboxPanel;
         private global::AccountLookup.AdvancedSymbolLookup symbolLookup;
@@ -117,42 +104,11 @@ namespace App.Panels
         private AdvancedButton overlayButton;
         private AdvancedButton templateListButton;
         private AdvancedButton toolsButton;
-        /// <summary>
-        /// The tool strip's buttons (.2 makes them) under the names the theme and texts piece (.4) gives them: the same
-        /// tooltip keys tell which is which (mouse trading, add indicator, overlay, order entry, drawing tools, analysis
-        /// tools, object manager, template list; the date button's two drop-down items carry their keys in Tag); the order
-        /// entry's toggle is its button; the button that shows whether mouse trading is on (RefreshCursorState) is the
-        /// mouse trading button.
-        /// </summary>
-        private AdvancedButton TradingOnBtnCP { get { return mouseTradeButton; } }
-        private AdvancedButton newBtnCP { get { return addIndicatorButton; } }
-        private AdvancedButton toolBtnCP { get { return overlayButton; } }
-        private AdvancedButton _orderEntryBtn { get { return oeButton; } }
-        private AdvancedButton _drawingBtn { get { return toolsButton; } }
-        private AdvancedButton _analyticsBtn { get { return analyseToolsButton; } }
-        private AdvancedButton _objectManagerBtn { get { return objectManagerButton; } }
-        private AdvancedButton _templateBtn { get { return templateListButton; } }
-        private AdvancedButton dateCBCP { get { return lastDateSelector; } }
         private AdvancedButton btnTimeSales;
         private AdvancedButton btnTransfer;
         private AdvancedButton btnAllPrice;
-        private AdvancedComboBox _rangeCombo { get { return styleTypeCombobox; } }
         private AdvancedComboBox _timeframeComboBox;
         private AdvancedComboBox periodComboBox;
-        /// <summary>The drawing style combo (.2 makes it) under the name the model's changes fill it by (.8).</summary>
-        private AdvancedComboBox drawingTypeComboBox => drawingStyleCombobox;
-
-        /// <summary>The container .3 builds around the chart (the chart in its content panel, the drawing strip docked at a
-        /// side) under the other pieces' names: the settings piece re-docks the strip in it, the quantity bar and the inline
-        /// quantity editor go into its content panel.</summary>
-        private ToolStripContainer _toolStripContainer { get { return customToolStripContainer1; } set { customToolStripContainer1 = value; } }
-
-        /// <summary>
-        /// The tool bar's symbol and account lookups (.2 makes them) under the other pieces' names: the
-        /// teardown, theme and texts piece and the account/symbol linking code (.4, .UI) reach them so.
-        /// </summary>
-        private global::AccountLookup.AdvancedSymbolLookup _instrLookup { get { return symbolLookup; } set { symbolLookup = value; } }
-        private global::AccountLookup.AccountLookup2 _accountSelector { get { return accountLookup; } set { accountLookup = value; } }
 
         /// <summary>What PopulateWaitFinish was handed: run once, after the chart has been populated.</summary>
         private System.Action populateCallback;
@@ -164,7 +120,6 @@ namespace App.Panels
         private Panel pnlToolbar => toolStrip;
         /// <summary>The drawing tools' strip, which the tool strip's drawing button shows and hides (IsRefreshEnabled).</summary>
         private Control refreshPanel => chartToolBar;
-        private Panel sidePanelHost => panel1;
         private Panel toolStripPanel => toolStrip;
         private Panel toolBarContainer => toolBar;
     }

@@ -15,18 +15,6 @@ namespace App.Panels
         private bool widgetReleased;
         private AdvancedChart widget { get { return widgetReleased ? null : ichartVM; } set { widgetReleased = value == null; } }
 
-        /// <summary>The analysis tools menu (.3 hooks its shown / hidden notice).</summary>
-        private AnalyseToolsMenu _toolBar { get { return toolboxPanel; } set { toolboxPanel = value; } }
-
-        /// <summary>The all-prices side panel (.6 hooks its price selection, accepted prices, load end and loading state).</summary>
-        private AllPricePanel _priceChart { get { return allPricePanel; } set { allPricePanel = value; } }
-
-        /// <summary>The time-and-sales side panel (.6 hooks its load end and loading state).</summary>
-        private global::Positions.TimeSalesPanel panelBidAskInfo { get { return timeSalesPanel; } set { timeSalesPanel = value; } }
-
-        /// <summary>The time-and-sales indicator, whose selected time range the panel requests data for.</summary>
-        private TimeSalesIndicator _dateRangeBar { get { return timeSalesIndicator; } set { timeSalesIndicator = value; } }
-
         /// <summary>
         /// Parts of the panel's header that restyle and relabel themselves: the instrument info, the chart style strip and
         /// the indicators strip. No piece of this rendering makes them, so they stay null.

@@ -37,9 +37,6 @@ namespace App.Panels
             }
         }
 
-        /// <summary>The side panels' width: the splitter position the panel starts with.</summary>
-        private int sidePanelWidth { get { return splitterPosition; } }
-
         /// <summary>The layout is ready once the layout piece made the container around the chart.</summary>
         private bool isLayoutReady { get { return customToolStripContainer1 != null; } }
 

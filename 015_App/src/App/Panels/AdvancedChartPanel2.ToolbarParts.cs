@@ -29,8 +29,5 @@ namespace App.Panels
         }
 
         private IMouseTradeController mouseTradeController;
-
-        /// <summary>The quick-trade bar over the chart, shown while mouse trading is on (RefreshCursorState).</summary>
-        private OrderEntry2.ChartQuantityBarControl priceScaleToolbar => _quantityBar;
     }
 }

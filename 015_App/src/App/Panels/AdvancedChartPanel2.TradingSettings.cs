@@ -8,7 +8,7 @@ namespace App.Panels
     /// </summary>
     partial class AdvancedChartPanel2
     {
-        private ChartTradingSettings tradingSettings => new ChartTradingSettings(_orderEntryPanel.OrderEntryState, Instrument);
+        private ChartTradingSettings tradingSettings => new ChartTradingSettings(_orderEntry.OrderEntryState, Instrument);
 
         private sealed class ChartTradingSettings
         {

@@ -60,9 +60,9 @@ namespace App.Panels
             set
             {
                 panelXmlSettings = value;
-                if (_priceChart != null)
+                if (allPricePanel != null)
                 {
-                    _priceChart.XmlSettings = panelXmlSettings;
+                    allPricePanel.XmlSettings = panelXmlSettings;
                 }
             }
         }
@@ -77,9 +77,9 @@ namespace App.Panels
             set
             {
                 secondaryXmlSettings = value;
-                if (panelBidAskInfo != null)
+                if (timeSalesPanel != null)
                 {
-                    panelBidAskInfo.XmlSettings = secondaryXmlSettings;
+                    timeSalesPanel.XmlSettings = secondaryXmlSettings;
                 }
             }
         }
@@ -112,9 +112,9 @@ namespace App.Panels
                     chartToolBar.Visible = false;
                 }
 
-                if (_toolsToolStrip != null)
+                if (chartToolBar != null)
                 {
-                    _toolsToolStrip.Visible = false;
+                    chartToolBar.Visible = false;
                 }
 
                 toolStripPanel.Visible = false;
@@ -175,7 +175,7 @@ namespace App.Panels
                     // The side order entry trades the chart's instrument.
                     if (_orderEntry != null) _orderEntry.SetSymbol(value);
                     SymbolLinking_Out(value != null ? value.InstrumentDescription : null);
-                    if (panelBidAskInfo != null && panelBidAskInfo.SymbolView != null) panelBidAskInfo.SymbolView.Reset();
+                    if (timeSalesPanel != null && timeSalesPanel.SymbolView != null) timeSalesPanel.SymbolView.Reset();
                 }
             }
         }
@@ -239,15 +239,15 @@ namespace App.Panels
         /// </summary>
         private void RefreshCursorState()
         {
-            if (TradingOnBtnCP != null)
+            if (mouseTradeButton != null)
             {
-                TradingOnBtnCP.Checked = IsLogScaleEnabled || IsAutoScaleEnabled;
-                if (chartToolBar != null) chartToolBar.ScaleModeActive = TradingOnBtnCP.Checked;
+                mouseTradeButton.Checked = IsLogScaleEnabled || IsAutoScaleEnabled;
+                if (chartToolBar != null) chartToolBar.ScaleModeActive = mouseTradeButton.Checked;
                 chartControl.UpdateCursor(null);
-                TradingOnBtnCP.Invalidate();
+                mouseTradeButton.Invalidate();
             }
 
-            if (priceScaleToolbar != null) priceScaleToolbar.ControlVisible = TradingOnBtnCP != null && TradingOnBtnCP.Checked && TradingOnBtnCP.Enabled;
+            if (_quantityBar != null) _quantityBar.ControlVisible = mouseTradeButton != null && mouseTradeButton.Checked && mouseTradeButton.Enabled;
         }
 
         public string LinkedSymbol
@@ -376,25 +376,25 @@ namespace App.Panels
         /// </summary>
         protected virtual async void PopulateSymbols()
         {
-            if (_instrLookup == null)
+            if (symbolLookup == null)
             {
                 return;
             }
 
             TradableInstrument a = null;
-            if (pendingInstrumentDescription != null)
+            if (_wastakenInstrumentId != null)
             {
-                a = await Core2.AppContext.AppSession().Services.GetInstrumentCache().GetForLookupByDescriptionAsync(pendingInstrumentDescription);
-                pendingInstrumentDescription = null;
+                a = await Core2.AppContext.AppSession().Services.GetInstrumentCache().GetForLookupByDescriptionAsync(_wastakenInstrumentId);
+                _wastakenInstrumentId = null;
             }
 
-            _instrLookup?.SetSortType(Data2.InstrumentSortType.Alphabetical);
-            _instrLookup?.SelectInstrument(a, false);
+            symbolLookup?.SetSortType(Data2.InstrumentSortType.Alphabetical);
+            symbolLookup?.SelectInstrument(a, false);
         }
 
         protected void RefreshAccounts()
         {
-            if (_accountSelector == null)
+            if (accountLookup == null)
             {
                 return;
             }
@@ -414,9 +414,9 @@ namespace App.Panels
                 b = FeatureToggles.FeatureFlags.GetAccountCache().FindByLogin(a);
             }
 
-            if (b == null && !string.IsNullOrEmpty(com.TalnoNor.Trading.util.Utils.DefaultAccountLogin))
+            if (b == null && !string.IsNullOrEmpty(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin))
             {
-                b = FeatureToggles.FeatureFlags.GetAccountCache().FindByLogin(com.TalnoNor.Trading.util.Utils.DefaultAccountLogin);
+                b = FeatureToggles.FeatureFlags.GetAccountCache().FindByLogin(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin);
             }
 
             // The account is assigned before the selector is populated so the selector opens with
@@ -427,7 +427,7 @@ namespace App.Panels
             }
 
             System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> c = FeatureToggles.FeatureFlags.GetAccountCache().GetAccounts(false, true, false);
-            _accountSelector.AddItems(c, true, b, true);
+            accountLookup.AddItems(c, true, b, true);
         }
 
         private void ReloadChartsByFile(Resources.ScriptLookupMode mode, string fileName, string moduleName)
@@ -505,7 +505,7 @@ namespace App.Panels
 
         public OrderEntry2.DrawingToolbar ToolBarPanel
         {
-            get { return _toolsToolStrip; }
+            get { return chartToolBar; }
         }
     }
 }

@@ -539,7 +539,7 @@ namespace App.Panels {
       accountSelector = new UserSelector(application.FeatureFlags);
       accountSelector.Dock = DockStyle.Fill;
       if (canLoadAccounts)
-        accountSelector.PopulateUsers(Utils.DefaultAccountLogin, true);
+        accountSelector.PopulateUsers(Utils.CurrentAccountLogin, true);
       accountSelector.SelectAllAccounts();
       accountSelector.UserChanged += filterChanged;
       accountSelector.RefreshTooltip();

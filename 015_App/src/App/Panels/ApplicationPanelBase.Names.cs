@@ -59,13 +59,6 @@ namespace App.Panels
             set { PositionStore = value; }
         }
 
-        /// <summary>The same search box under the calendars' and the high/low list's name.</summary>
-        protected SearchControl searchControl
-        {
-            get { return findTarget; }
-            set { findTarget = value; }
-        }
-
         /// <summary>destroy() has run (or runs): the flag destroy() sets, under the names the panels'
         /// own destroy() overrides check before they unsubscribe a second time.</summary>
         protected bool IsDestroyed

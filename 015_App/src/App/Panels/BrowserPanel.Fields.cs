@@ -24,13 +24,6 @@ namespace App.Panels
     {
         private bool isDetachedChanged;
 
-        /// <summary>The same flag under the name the constructor also clears.</summary>
-        private bool DetachedChanged
-        {
-            get { return isDetachedChanged; }
-            set { isDetachedChanged = value; }
-        }
-
         /// <summary>The dark theme is active: the page's dark variant is shown.</summary>
         private bool _isDarkTheme
         {

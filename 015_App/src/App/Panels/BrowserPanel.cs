@@ -46,7 +46,7 @@ namespace App.Panels
 
             InitializeComponent();
 
-            DetachedChanged = false;
+            isDetachedChanged = false;
             isDetachedChanged = false;
             IsColumnManagerAvailable = false;
 
@@ -428,7 +428,7 @@ namespace App.Panels
                 // newlines turned into <BR>.
                 LoadContent(new PageContent() { ContentDark = NormalizeEols(url), ShowAsIs = false }, isLoadDocument);
             }
-            if (Utils.GAEnabled) Utils.Log("Browser panel", url, EventKind.BROWSER);
+            if (Utils.IsAnalyticsEnabled) Utils.Log("Browser panel", url, EventKind.BROWSER);
         }
 
         public void LoadContent(PageContent content, bool isLoadDocument)
@@ -459,7 +459,7 @@ namespace App.Panels
                 return false;
             }
             Process.Start(new ProcessStartInfo(url));
-            if (Utils.GAEnabled)
+            if (Utils.IsAnalyticsEnabled)
                 Utils.Log("External Browser", url, EventKind.BROWSER);
             return true;
         }
@@ -475,7 +475,7 @@ namespace App.Panels
                 p.PositionOnOwner();
                 p.LoadUrl(url, true);
             }
-            if (Utils.GAEnabled)
+            if (Utils.IsAnalyticsEnabled)
                 Utils.Log("External Browser", url, EventKind.BROWSER);
         }
 

@@ -312,7 +312,7 @@ namespace App.Panels
                     return resultString + ' ' + (settings.ShowInAccountCurrency
                                ? settings.DCache.GetAccountCache().GetAccounts(true, true, false)[0]
                                      .Currency
-                               : settings.DCache.DefaultAssetName);
+                               : settings.DCache.BaseCurrency);
                 }
                 return resultString;
 

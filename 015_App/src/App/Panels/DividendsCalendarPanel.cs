@@ -139,10 +139,10 @@ namespace App.Panels
         {
             // The search control is created once. Later requests only retarget it to the
             // requesting table.
-            if (searchControl == null)
+            if (findTarget == null)
             {
                 InitializeSearchControl(setupTable, null);
-                searchControl.SearchTriggered += (obj, e) => searchControl.GetSelectedRows();
+                findTarget.SearchTriggered += (obj, e) => findTarget.GetSelectedRows();
             }
             else
             {

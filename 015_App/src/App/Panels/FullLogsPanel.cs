@@ -573,7 +573,7 @@ namespace App.Panels
 				{
 					if (MessageEventCache.isEventCacheActive())
 					{
-						foreach (RawMessage item in MessageEventCache.CachedEvents)
+						foreach (RawMessage item in MessageEventCache.collectedItems)
 						{
 							this.processMessage(item);
 						}
@@ -650,12 +650,12 @@ namespace App.Panels
 		}
 		private static void subscribe(Action<RawMessage> action)
 		{
-			MessagesRepository.Arrival += action;
+			MessagesRepository.ContentCreated += action;
 		}
 
 		private static void unsubscribe(Action<RawMessage> action)
 		{
-			MessagesRepository.Arrival -= action;
+			MessagesRepository.ContentCreated -= action;
 		}
 
 		private void onMessageArrived(RawMessage msg)
@@ -674,7 +674,7 @@ namespace App.Panels
 		{
 			try
 			{
-				var messageId = (FulLogMessagesType)msg.MessageTypeId;
+				var messageId = (FulLogMessagesType)msg.Code;
 
 				if (!showUncompressed)
 				{
@@ -729,14 +729,14 @@ namespace App.Panels
 						{
 							entry = new MessageStatistics();
 							entry.MessagesCount = 1;
-							entry.totalMessageSize = msg.MessageSizeInBytes;
+							entry.totalMessageSize = msg.Length;
 							entry.MessageId = messageId;
 							this.statisticsByMessageId[messageId] = entry;
 						}
 						else
 						{
 							entry.MessagesCount++;
-							entry.totalMessageSize += msg.MessageSizeInBytes;
+							entry.totalMessageSize += msg.Length;
 						}
 					}
 				}

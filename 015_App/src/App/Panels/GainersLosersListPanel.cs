@@ -1188,7 +1188,7 @@ namespace App.Panels
             algorithmsCombobox.SelectedIndex = -1;
             algorithmsCombobox.Items.Clear();
             int selectedIndex = 0;
-            AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.AlgorithmCache;
+            AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.marketDepthCache;
             if (algorithmsCache != null)
             {
                 List<Algorithm2> instances = algorithmsCache.GetAllAlgorithmObjects(AlgorithmType.Gainers);
@@ -1230,7 +1230,7 @@ namespace App.Panels
         /// </summary>
         private void AlgorithmsCombobox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.AlgorithmCache;
+            AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.marketDepthCache;
             if (this.selectedAlgorithmId != -1)
             {
                 algorithmsCache?.DetachAlgorithmMessageProcessor(this, this.selectedAlgorithmId);

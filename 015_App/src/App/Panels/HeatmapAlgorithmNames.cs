@@ -12,7 +12,7 @@ namespace App.Panels
         extension(TradeHistory.DataCache2 dataCache)
         {
             /// <summary>The data cache's algorithm cache.</summary>
-            public Algorithms.AlgorithmCache TickChecker => dataCache.AlgorithmCache;
+            public Algorithms.AlgorithmCache TickChecker => dataCache.marketDepthCache;
         }
 
         extension(Algorithms.AlgorithmCache cache)

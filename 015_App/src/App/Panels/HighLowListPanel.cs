@@ -404,7 +404,7 @@ namespace App.Panels
             try
             {
                 symbolLookup.SetInstrumentTypeFilter(InstrumentSortType.STOCK);
-                AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.AlgorithmCache;
+                AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.marketDepthCache;
                 if (highVolAlgorithmCacheItemCollection != null)
                 {
                     foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetItems(AlgorithmType.HighLowbyLogic))
@@ -527,7 +527,7 @@ namespace App.Panels
 
         public void SubscribeAlgorithms()
         {
-            AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.AlgorithmCache;
+            AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.marketDepthCache;
             if (highVolAlgorithmCacheItemCollection != null)
             {
                 foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetItems(AlgorithmType.HighLowbyLogic))
@@ -539,7 +539,7 @@ namespace App.Panels
 
         public void UnsubscribeAlgorithms()
         {
-            AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.AlgorithmCache;
+            AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.marketDepthCache;
             if (highVolAlgorithmCacheItemCollection != null)
             {
                 foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetItems(AlgorithmType.HighLowbyLogic))
@@ -577,7 +577,7 @@ namespace App.Panels
         /// </summary>
         private void Sep4_Click(object sender, EventArgs e)
         {
-            if (searchControl == null)
+            if (findTarget == null)
             {
                 InitializeSearchControl(currentColumns, toolbarPanel);
             }

@@ -162,10 +162,10 @@ namespace App.Panels
         /// </summary>
         private void onInstrumentTableSearchTriggered(QuickTable table)
         {
-            if (searchControl == null)
+            if (findTarget == null)
             {
                 InitializeSearchControl(table, null);
-                searchControl.SearchTriggered += (obj, e) => searchControl.SelectFirstItem();
+                findTarget.SearchTriggered += (obj, e) => findTarget.SelectFirstItem();
             }
             else
             {
@@ -222,7 +222,7 @@ namespace App.Panels
             
         private void OnSearchTriggered(object obj, EventArgs e)
         {
-            searchControl.SelectFirstItem();
+            findTarget.SelectFirstItem();
         }
         
         #region Table

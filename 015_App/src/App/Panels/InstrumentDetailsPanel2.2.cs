@@ -19,7 +19,7 @@ namespace App.Panels {
 		/// reverse of that order.
 		/// </summary>
 		private static ValueTuple<Dictionary<string, VerticalPanelDataProviderItem>, Dictionary<string, VerticalPanelDataProviderItem>, Dictionary<string, VerticalPanelDataProviderItem>, Dictionary<string, VerticalPanelDataProviderItem>, Dictionary<string, VerticalPanelDataProviderItem>, Dictionary<string, VerticalPanelDataProviderItem>> BuildPanelItemGroups() {
-			var group = GroupSchedule;
+			var group = SYMBOL_CATEGORY_SESSION_INFO;
 			var sinceTimeMap = new Dictionary<string, VerticalPanelDataProviderItem>();
 			// Covers only DayPeriods values 0 to 2, which become SortIndex 180 to 182, after every
 			// other group.
@@ -39,7 +39,7 @@ namespace App.Panels {
 			// range at 90.
 			for (int i = 0; i < AllCategories.Length; i++) {
 				generalMap[AllCategories[i]] = new VerticalPanelDataProviderItem() {
-					group = generalGroup,
+					group = SYMBOL_CATEGORY_GENERAL_INFO,
 					SortIndex = 70 + i,
 					localizationKey = AllCategories[i],
 					id = AllCategories[i]
@@ -48,7 +48,7 @@ namespace App.Panels {
 			var feesMap = new Dictionary<string, VerticalPanelDataProviderItem>();
 			for (int i = 0; i < CommissionItem.Fee.Length; i++) {
 				feesMap[CommissionItem.Fee[i]] = new VerticalPanelDataProviderItem() {
-					group = FeesGroup,
+					group = SYMBOL_CATEGORY_FEES,
 					SortIndex = 90 + i,
 					localizationKey = CommissionItem.Fee[i],
 					id = CommissionItem.Fee[i]
@@ -58,14 +58,14 @@ namespace App.Panels {
 			// Side and currency go after the fee rows, at 110 and 115. They assume fewer than 20
 			// fees.
 			feesMap[FeeSideLabel] = new VerticalPanelDataProviderItem() {
-				group = FeesGroup,
+				group = SYMBOL_CATEGORY_FEES,
 				SortIndex = 110,
 				localizationKey = FeeSideLabel,
 				id = FeeSideLabel,
 			};
 
 			feesMap[FeeCurrencyLabel] = new VerticalPanelDataProviderItem() {
-				group = FeesGroup,
+				group = SYMBOL_CATEGORY_FEES,
 				SortIndex = 115,
 				localizationKey = FeeCurrencyLabel,
 				id = FeeCurrencyLabel,
@@ -74,7 +74,7 @@ namespace App.Panels {
 			var rebateMap = new Dictionary<string, VerticalPanelDataProviderItem>();
 			for (int i = 0; i < Rebate.Length; i++) {
 				rebateMap[Rebate[i]] = new VerticalPanelDataProviderItem() {
-					group = RebateGroup,
+					group = SYMBOL_CATEGORY_REBATES,
 					SortIndex = 130 + i,
 					localizationKey = Rebate[i],
 					id = Rebate[i]
@@ -83,7 +83,7 @@ namespace App.Panels {
 			var chargesMap = new Dictionary<string, VerticalPanelDataProviderItem>();
 			for (int i = 0; i < Charges.Length; i++) {
 				chargesMap[Charges[i]] = new VerticalPanelDataProviderItem() {
-					group = FeesGroup,
+					group = SYMBOL_CATEGORY_FEES,
 					SortIndex = 120 + i,
 					localizationKey = Charges[i],
 					id = Charges[i]
@@ -94,7 +94,7 @@ namespace App.Panels {
 				// Other charges are placed in ChargesGroup, not a group of their own, at SortIndex
 				// 140 and up. That puts them after the rebate rows, which start at 130.
 				otherChargesMap[OtherCharges[i]] = new VerticalPanelDataProviderItem() {
-					group = FeesGroup,
+					group = SYMBOL_CATEGORY_FEES,
 					SortIndex = 140 + i,
 					localizationKey = OtherCharges[i],
 					id = OtherCharges[i]

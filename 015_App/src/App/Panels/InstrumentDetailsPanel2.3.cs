@@ -26,9 +26,9 @@ namespace App.Panels
 			{
 				// The three group names are read once and reused for every row, so all rows of one
 				// group share the same value.
-				var text = generalGroup;
-				var text2 = GroupTrading;
-				var text3 = GroupSchedule;
+				var text = SYMBOL_CATEGORY_GENERAL_INFO;
+				var text2 = SYMBOL_CATEGORY_TRADING_INFO;
+				var text3 = SYMBOL_CATEGORY_SESSION_INFO;
 				// One counter numbers every row across all groups. Groups do not restart at zero,
 				// so a row's index depends on how many rows come before it in this method.
 				var num = 0;
@@ -38,8 +38,8 @@ namespace App.Panels
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = Ticker,
-					Id = Ticker
+					LocalizationKey = _SYMBOL,
+					Id = _SYMBOL
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
@@ -52,8 +52,8 @@ namespace App.Panels
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = IssuerName,
-					Id = IssuerName
+					LocalizationKey = _ISSUER,
+					Id = _ISSUER
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
@@ -66,8 +66,8 @@ namespace App.Panels
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyMarketDataExchange,
-					Id = KeyMarketDataExchange
+					LocalizationKey = _EXCHANGE_MARKET_DATA,
+					Id = _EXCHANGE_MARKET_DATA
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
@@ -80,113 +80,113 @@ namespace App.Panels
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyBondType,
-					Id = KeyBondType
+					LocalizationKey = _BOND_TYPE,
+					Id = _BOND_TYPE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyBondSubType,
-					Id = KeyBondSubType
+					LocalizationKey = _BOND_SUB_TYPE,
+					Id = _BOND_SUB_TYPE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyFractionalTypes,
-					Id = KeyFractionalTypes
+					LocalizationKey = _FRACTIONAL_TYPES,
+					Id = _FRACTIONAL_TYPES
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = UnderlyingInstrument,
-					Id = UnderlyingInstrument
+					LocalizationKey = _UNDERLIER,
+					Id = _UNDERLIER
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyDeliveryMethod,
-					Id = KeyDeliveryMethod
+					LocalizationKey = _DELIVERY_METHOD,
+					Id = _DELIVERY_METHOD
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyContractMonthDate,
-					Id = KeyContractMonthDate
+					LocalizationKey = _CONTACT_MONTH,
+					Id = _CONTACT_MONTH
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyFirstTradeDate,
-					Id = KeyFirstTradeDate
+					LocalizationKey = _FIRST_TRADE_DATE,
+					Id = _FIRST_TRADE_DATE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyLastTradeDate,
-					Id = KeyLastTradeDate
+					LocalizationKey = _LAST_TRADE_DATE,
+					Id = _LAST_TRADE_DATE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyNoticeDate,
-					Id = KeyNoticeDate
+					LocalizationKey = _NOTICE_DATE,
+					Id = _NOTICE_DATE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeySettlementDate,
-					Id = KeySettlementDate
+					LocalizationKey = _SETTLEMENT_DATE,
+					Id = _SETTLEMENT_DATE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyStrikePrice,
-					Id = KeyStrikePrice
+					LocalizationKey = _STRIKE_PRICE,
+					Id = _STRIKE_PRICE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyTradingBalance,
-					Id = KeyTradingBalance
+					LocalizationKey = _TRADING_BALANCE,
+					Id = _TRADING_BALANCE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = MaturityDate,
-					Id = MaturityDate
+					LocalizationKey = _MATURITY_DATE,
+					Id = _MATURITY_DATE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = Nominal,
-					Id = Nominal
+					LocalizationKey = _FACE_VALUE,
+					Id = _FACE_VALUE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyCouponRate,
-					Id = KeyCouponRate
+					LocalizationKey = _COUPON_RATE,
+					Id = _COUPON_RATE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyCouponCycle,
-					Id = KeyCouponCycle
+					LocalizationKey = _COUPON_CYCLE,
+					Id = _COUPON_CYCLE
 				});
 				// Only a few rows set DynPropertyControltype; every other row keeps the default
 				// from VerticalPanelDataProviderItem. This value is repeated on GeneralKey24 and
@@ -195,45 +195,45 @@ namespace App.Panels
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyYieldRate,
-					Id = KeyYieldRate,
+					LocalizationKey = _YTM,
+					Id = _YTM,
 					DynPropertyControltype = 208
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyAccruedInterest,
-					Id = KeyAccruedInterest,
+					LocalizationKey = _ACCRUED_INTEREST,
+					Id = _ACCRUED_INTEREST,
 					DynPropertyControltype = 208
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyPreviousCouponDate,
-					Id = KeyPreviousCouponDate
+					LocalizationKey = _PREVIOUS_PAYMENT_DATE,
+					Id = _PREVIOUS_PAYMENT_DATE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyNextCouponDate,
-					Id = KeyNextCouponDate
+					LocalizationKey = _NEXT_PAYMENT_DATE,
+					Id = _NEXT_PAYMENT_DATE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyCurrency,
-					Id = KeyCurrency
+					LocalizationKey = _EXP1,
+					Id = _EXP1
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyYield,
-					Id = KeyYield,
+					LocalizationKey = _YIELD,
+					Id = _YIELD,
 					DynPropertyControltype = 208
 				});
 				list.Add(new VerticalPanelDataProviderItem
@@ -247,36 +247,36 @@ namespace App.Panels
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeySubCategory,
-					Id = KeySubCategory
+					LocalizationKey = _INSTRUMENT_INDUSTRY,
+					Id = _INSTRUMENT_INDUSTRY
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyCategory,
-					Id = KeyCategory
+					LocalizationKey = _INSTRUMENT_SECTOR,
+					Id = _INSTRUMENT_SECTOR
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyExerciseStyle,
-					Id = KeyExerciseStyle
+					LocalizationKey = _OPTION_EXERCISE_STYLE,
+					Id = _OPTION_EXERCISE_STYLE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyDaysPerMonth,
-					Id = KeyDaysPerMonth
+					LocalizationKey = _BOND_DAYS_PER_MONTH,
+					Id = _BOND_DAYS_PER_MONTH
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = KeyDaysPerYear,
-					Id = KeyDaysPerYear
+					LocalizationKey = _BOND_DAYS_PER_YEAR,
+					Id = _BOND_DAYS_PER_YEAR
 				});
 				// From here on, rows belong to the trading group. Their SortIndex carries on from
 				// the last general row and does not restart.
@@ -284,57 +284,57 @@ namespace App.Panels
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeySessionInfo,
-					Id = KeySessionInfo
+					LocalizationKey = _TRADING_STATUS,
+					Id = _TRADING_STATUS
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyAllowedOperations,
-					Id = KeyAllowedOperations
+					LocalizationKey = _ALLOWED_OPERATIONS,
+					Id = _ALLOWED_OPERATIONS
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyAllowedOrderTypes,
-					Id = KeyAllowedOrderTypes
+					LocalizationKey = _ALLOWED_ORDER_TYPES,
+					Id = _ALLOWED_ORDER_TYPES
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyTradingType,
-					Id = KeyTradingType
+					LocalizationKey = _PRODUCT_TYPE,
+					Id = _PRODUCT_TYPE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyDeliveryStatus,
-					Id = KeyDeliveryStatus
+					LocalizationKey = _DELIVERY_STATUS,
+					Id = _DELIVERY_STATUS
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyExchangeSession,
-					Id = KeyExchangeSession
+					LocalizationKey = _CURRENT_SESSION,
+					Id = _CURRENT_SESSION
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyTradingStatus,
-					Id = KeyTradingStatus
+					LocalizationKey = _SESSION_STATUS,
+					Id = _SESSION_STATUS
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyTradingHalted,
-					Id = KeyTradingHalted
+					LocalizationKey = _TRADINGD_BLOCKED_ON_SESSION,
+					Id = _TRADINGD_BLOCKED_ON_SESSION
 				});
 				// This is the only trading row with its own DynPropertyControltype, and its value
 				// differs from the one used on the general rows.
@@ -342,114 +342,114 @@ namespace App.Panels
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyNextHoliday,
-					Id = KeyNextHoliday,
+					LocalizationKey = _NEXT_HOLIDAY,
+					Id = _NEXT_HOLIDAY,
 					DynPropertyControltype = 51
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyQuoteCurrency,
-					Id = KeyQuoteCurrency
+					LocalizationKey = _QUOTIONG_CURRENCY,
+					Id = _QUOTIONG_CURRENCY
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = Lot,
-					Id = Lot
+					LocalizationKey = _LOT_SIZE_CONTRACT_MULTIPLIER,
+					Id = _LOT_SIZE_CONTRACT_MULTIPLIER
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyTickCost,
-					Id = KeyTickCost
+					LocalizationKey = _TICK_COST,
+					Id = _TICK_COST
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyContractMultiplier,
-					Id = KeyContractMultiplier
+					LocalizationKey = _CONTRACT_MULTIPLIER,
+					Id = _CONTRACT_MULTIPLIER
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = PointSize,
-					Id = PointSize
+					LocalizationKey = _TICK_SIZE,
+					Id = _TICK_SIZE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey15,
-					Id = TradingKey15
+					LocalizationKey = _MIN_LOT,
+					Id = _MIN_LOT
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyMaxOrderQty,
-					Id = KeyMaxOrderQty
+					LocalizationKey = _MAX_LOT,
+					Id = _MAX_LOT
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey17,
-					Id = TradingKey17
+					LocalizationKey = KeyMaxPositionQty,
+					Id = KeyMaxPositionQty
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = MaxLotInCash,
-					Id = MaxLotInCash
+					LocalizationKey = _MAX_LOT_IN_CASH,
+					Id = _MAX_LOT_IN_CASH
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyMaxPositionQtyPerSymbol,
-					Id = KeyMaxPositionQtyPerSymbol
+					LocalizationKey = _MAX_POSITION_QTY_PER_SYMBOL,
+					Id = _MAX_POSITION_QTY_PER_SYMBOL
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyMaxPositionValuePerSymbol,
-					Id = KeyMaxPositionValuePerSymbol
+					LocalizationKey = _MAX_POSITION_VALUE_PER_SYMBOL,
+					Id = _MAX_POSITION_VALUE_PER_SYMBOL
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey21,
-					Id = TradingKey21
+					LocalizationKey = KeyQtyPerOrder,
+					Id = KeyQtyPerOrder
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey22,
-					Id = TradingKey22
+					LocalizationKey = _LOT_STEP,
+					Id = _LOT_STEP
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyLowLimit,
-					Id = KeyLowLimit
+					LocalizationKey = _LOW_LIMIT,
+					Id = _LOW_LIMIT
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyHighLimit,
-					Id = KeyHighLimit
+					LocalizationKey = _HI_LIMIT,
+					Id = _HI_LIMIT
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
@@ -493,85 +493,85 @@ namespace App.Panels
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey28,
-					Id = TradingKey28
+					LocalizationKey = _ALLOW_SHORT_POSITIONS_CFD,
+					Id = _ALLOW_SHORT_POSITIONS_CFD
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey29,
-					Id = TradingKey29
+					LocalizationKey = _ALLOW_SHORT_POSITIONS_TOTALRETURN,
+					Id = _ALLOW_SHORT_POSITIONS_TOTALRETURN
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyTradingSessionName,
-					Id = KeyTradingSessionName
+					LocalizationKey = _EXCHANGE_TRADE_SESSION,
+					Id = _EXCHANGE_TRADE_SESSION
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyNormalMarketSize,
-					Id = KeyNormalMarketSize
+					LocalizationKey = _NORMAL_MARKET_SIZE,
+					Id = _NORMAL_MARKET_SIZE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyAllowOvernight,
-					Id = KeyAllowOvernight
+					LocalizationKey = _ALLOW_OVERNIGHT_TRADING,
+					Id = _ALLOW_OVERNIGHT_TRADING
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyEtb,
-					Id = KeyEtb
+					LocalizationKey = _ETB,
+					Id = _ETB
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyDeliveryUnit,
-					Id = KeyDeliveryUnit
+					LocalizationKey = _DELIVERY_UNIT,
+					Id = _DELIVERY_UNIT
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyLevel1LotSize,
-					Id = KeyLevel1LotSize
+					LocalizationKey = _LOT_SIZE,
+					Id = _LOT_SIZE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyPriceQuoteUnit,
-					Id = KeyPriceQuoteUnit
+					LocalizationKey = _PRICE_QUOTE_UNIT,
+					Id = _PRICE_QUOTE_UNIT
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyTenderPeriodEndDate,
-					Id = KeyTenderPeriodEndDate
+					LocalizationKey = _TENDER_PERIOD_END_DATE,
+					Id = _TENDER_PERIOD_END_DATE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyTenderPeriodStartDate,
-					Id = KeyTenderPeriodStartDate
+					LocalizationKey = _TENDER_PERIOD_START_DATE,
+					Id = _TENDER_PERIOD_START_DATE
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = KeyTradingUnit,
-					Id = KeyTradingUnit
+					LocalizationKey = _TRADING_UNIT,
+					Id = _TRADING_UNIT
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{

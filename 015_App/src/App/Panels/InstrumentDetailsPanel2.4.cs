@@ -28,9 +28,9 @@ namespace App.Panels
 		/// applied over the new row; any dictionary may be null, in which case rows keep their
 		/// defaults. Returns an empty list when the symbol is not an Instrument.
 		/// </summary>
-		public List<VerticalPanelDataProviderItem> GetPanelItems(VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett) => BuildPanelItems(VerticalPanelDataProvider, sett, VerticalProviderDataProviderDictionary, marginTypesItem, Commission, tickSizeCostTypesItem, dynamicTypesItem, Settings, limitWorningsTypesItem); public static List<VerticalPanelDataProviderItem> BuildPanelItems(VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett, Dictionary<string, VerticalPanelDataProviderItem> sessionTypesItem, Dictionary<string, VerticalPanelDataProviderItem> marginTypesItem, Dictionary<string, VerticalPanelDataProviderItem> feeTypesItem, Dictionary<string, VerticalPanelDataProviderItem> tickSizeCostTypesItem, Dictionary<string, VerticalPanelDataProviderItem> dynamicTypesItem, Dictionary<string, VerticalPanelDataProviderItem> rebateTypesItem, Dictionary<string, VerticalPanelDataProviderItem> limitWorningsTypesItem)
+		public List<VerticalPanelDataProviderItem> GetPanelItems(VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett) => BuildPanelItems(VerticalPanelDataProvider, sett, dayPeriodItems, marginItems, feeItems, tickSizeCostTypesItem, dynamicTypesItem, rebateItems, limitItems); public static List<VerticalPanelDataProviderItem> BuildPanelItems(VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett, Dictionary<string, VerticalPanelDataProviderItem> sessionTypesItem, Dictionary<string, VerticalPanelDataProviderItem> marginTypesItem, Dictionary<string, VerticalPanelDataProviderItem> feeTypesItem, Dictionary<string, VerticalPanelDataProviderItem> tickSizeCostTypesItem, Dictionary<string, VerticalPanelDataProviderItem> dynamicTypesItem, Dictionary<string, VerticalPanelDataProviderItem> rebateTypesItem, Dictionary<string, VerticalPanelDataProviderItem> limitWorningsTypesItem)
         {
-            string sessionItemsGroup = GroupSchedule;
+            string sessionItemsGroup = SYMBOL_CATEGORY_SESSION_INFO;
 
 
             List<VerticalPanelDataProviderItem> res = new List<VerticalPanelDataProviderItem>();
@@ -62,7 +62,7 @@ namespace App.Panels
 
                     var item = new VerticalPanelDataProviderItem
                     {
-                        Group = generalGroup,
+                        Group = SYMBOL_CATEGORY_GENERAL_INFO,
                         SortIndex = tickIndex + 150,
                         LocalizationKey = locKey,
                         Id = allTickList[tickIndex]
@@ -83,13 +83,13 @@ namespace App.Panels
             #region 	InstrumentTypes	
 
             {
-                for (int i2 = 0; i2 < instrumentTypesList.Length; i2++)
+                for (int i2 = 0; i2 < _MARGIN_IN_ACCOUNT_CURRENCY_LIST.Length; i2++)
                 {
                     // Only prefixed keys are looked at for margin types. After this block, every
                     // key, prefixed or not, still gets a plain margin row.
-                    if (IsKeyPrefixed(instrumentTypesList[i2]))
+                    if (IsKeyPrefixed(_MARGIN_IN_ACCOUNT_CURRENCY_LIST[i2]))
                     {
-                        string[] instrType = instrumentTypesList[i2].Split('.');
+                        string[] instrType = _MARGIN_IN_ACCOUNT_CURRENCY_LIST[i2].Split('.');
 
                         ProductType productType = ProductType.None;
                         if (instrType.Length == 3)
@@ -108,7 +108,7 @@ namespace App.Panels
                             // The product-type suffix is removed before building tier keys. It is
                             // added back below as "." plus the product type, so the tier Ids keep
                             // it.
-                            AddMarginKey(instrumentTypesList[i2].Replace(string.Format(".{0}", productType), string.Empty), instrumentTypes, account, instrument,
+                            AddMarginKey(_MARGIN_IN_ACCOUNT_CURRENCY_LIST[i2].Replace(string.Format(".{0}", productType), string.Empty), instrumentTypes, account, instrument,
                                 productType);
 
                             foreach (string instr_type in instrumentTypes)
@@ -116,7 +116,7 @@ namespace App.Panels
                                 // Each tier key holds a base key and a special name joined by the
                                 // separator. Index 1 requires that the separator is present with a
                                 // non-empty part after it.
-                                var val = instr_type.Split(new string[] { seperatorSpecialName }, StringSplitOptions.RemoveEmptyEntries);
+                                var val = instr_type.Split(new string[] { GuiSeparator }, StringSplitOptions.RemoveEmptyEntries);
                                 string sp = val[1]; //spectial name
                                 string prefix = string.Concat(Charting.Localization2.Translate("InstrumentDetailsPanel.TierMargin"), " ", sp);
                                 string pstfix = productType != ProductType.None ? productType.ToString() : string.Empty;
@@ -140,7 +140,7 @@ namespace App.Panels
                             {
                                 string pstfix = productType != ProductType.None ? productType.ToString() : string.Empty;
                                 string dotPstfix = productType != ProductType.None ? "." : string.Empty;
-                                string prefix = instrumentTypesList[i2].Replace(string.Format(".{0}", productType), string.Empty);
+                                string prefix = _MARGIN_IN_ACCOUNT_CURRENCY_LIST[i2].Replace(string.Format(".{0}", productType), string.Empty);
                                 string locKey = prefix ?? "";
 
                                 string specialStart = string.Empty;
@@ -150,7 +150,7 @@ namespace App.Panels
                                 if (levs.Count > 1)
                                 {
                                     string val = (j + 1).ToString();
-                                    locKey += string.Concat(seperatorSpecialName, val);
+                                    locKey += string.Concat(GuiSeparator, val);
                                     specialStart = string.Concat(" ", val);
                                 }
 
@@ -158,13 +158,13 @@ namespace App.Panels
                                 {
                                     locKey += string.Concat(dotPstfix, pstfix);
                                 }
-                                AddMarginItem(locKey, string.Concat(Charting.Localization2.Translate(singleRiskPlan ? prefix : instrumentTypesList[i2]), specialStart), string.Empty, marginTypesItem, res, i2 + 70);
+                                AddMarginItem(locKey, string.Concat(Charting.Localization2.Translate(singleRiskPlan ? prefix : _MARGIN_IN_ACCOUNT_CURRENCY_LIST[i2]), specialStart), string.Empty, marginTypesItem, res, i2 + 70);
                             }
                         }
                     }
                     // The Leveraged branch falls through to here, so a leveraged key gets a plain
                     // margin row as well as its numbered leverage rows.
-                    AddMarginItem(instrumentTypesList[i2], instrumentTypesList[i2], string.Empty, marginTypesItem, res, i2 + 70);
+                    AddMarginItem(_MARGIN_IN_ACCOUNT_CURRENCY_LIST[i2], _MARGIN_IN_ACCOUNT_CURRENCY_LIST[i2], string.Empty, marginTypesItem, res, i2 + 70);
                 }
             }
             #endregion
@@ -203,7 +203,7 @@ namespace App.Panels
 
                     var item = new VerticalPanelDataProviderItem
                     {
-                        Group = FeesGroup,
+                        Group = SYMBOL_CATEGORY_FEES,
                         SortIndex = i2 + 90,
                         LocalizationKey = locKey,
                         Id = feeTypes[i2],
@@ -240,7 +240,7 @@ namespace App.Panels
                     string locKey = name;
                     var item = new VerticalPanelDataProviderItem
                     {
-                        Group = RebateGroup,
+                        Group = SYMBOL_CATEGORY_REBATES,
                         SortIndex = i2 + 120,
                         LocalizationKey = locKey,
                         Id = rebateTypes[i2]
@@ -294,14 +294,14 @@ namespace App.Panels
             #region Limit Worinings
             {
                 List<string> allLimitWorningsList = new List<string>();
-                AddPretradeRiskRows(dailyLimitsKey, allLimitWorningsList, VerticalPanelDataProvider, sett);
-                AddPretradeRiskRows(pretradeWarningsKey, allLimitWorningsList, VerticalPanelDataProvider, sett);
+                AddPretradeRiskRows(PretradeRiskRow1, allLimitWorningsList, VerticalPanelDataProvider, sett);
+                AddPretradeRiskRows(PretradeRiskRow2, allLimitWorningsList, VerticalPanelDataProvider, sett);
 
                 SymbolInfoDataContainer<PretradeRiskInfo> pretradeRiskInfo;
                 // Risk rows follow the provider's limit-types item when it exists. Otherwise they
                 // start at 250.
                 int generalStartingOrder = 250;
-                var ri = VerticalPanelDataProvider.AllItems.FirstOrDefault(x => x.Id == dailyLimitsKey);
+                var ri = VerticalPanelDataProvider.AllItems.FirstOrDefault(x => x.Id == PretradeRiskRow1);
                 if (ri != null)
                     generalStartingOrder = ri.SortIndex;
                 for (int i2 = 0; i2 < allLimitWorningsList.Count; i2++)
@@ -317,7 +317,7 @@ namespace App.Panels
 
                     var item = new VerticalPanelDataProviderItem
                     {
-                        Group = generalGroup,
+                        Group = SYMBOL_CATEGORY_GENERAL_INFO,
                         SortIndex = generalStartingOrder + i2,
                         LocalizationKey = locKey,
                         Id = allLimitWorningsList[i2]
@@ -393,7 +393,7 @@ namespace App.Panels
                     List<string> keys = instrument.SMFlags.Flags.Keys.ToList();
                     var item = new VerticalPanelDataProviderItem
                     {
-                        Group = GroupTrading
+                        Group = SYMBOL_CATEGORY_TRADING_INFO
                     };
                     // Flag rows are placed after the provider's last existing item, one slot
                     // apart. When the provider has no items, the null result falls through to
@@ -430,7 +430,7 @@ namespace App.Panels
         {
             var item = new VerticalPanelDataProviderItem
             {
-                Group = marginTypesGroup,
+                Group = SYMBOL_CATEGORY_MARGIN_REG,
                 SortIndex = sortIndex,
                 LocalizationKey = key,
                 HeaderPrefix = prefix,
@@ -468,7 +468,7 @@ namespace App.Panels
             }
 
             List<ProductType> availableProductTypes = RiskPlan.GetAvailableProductTypes(VerticalPanelDataProvider.Account, (Instrument)VerticalPanelDataProvider.Value);
-            if (availableProductTypes.Count == 1 || key == KeyExchangeSession)
+            if (availableProductTypes.Count == 1 || key == _CURRENT_SESSION)
                 return GetDetailValue(key, VerticalPanelDataProvider, sett, availableProductTypes[0]);
             return GetDetailValue(key, VerticalPanelDataProvider, sett, ProductType.None);
         }

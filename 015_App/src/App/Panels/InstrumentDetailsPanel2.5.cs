@@ -52,100 +52,100 @@ namespace App.Panels
                 if (instrument == null)
                     return string.Empty;
 
-                if (key == Ticker)
+                if (key == _SYMBOL)
                     return instrument.DisplayName;
                 if (key == Description)
                     return instrument.Description ?? string.Empty;
-                else if (key == IssuerName)
+                else if (key == _ISSUER)
                     return instrument.Issuer;
                 else if (key == KeySourceSymbol)//SourceSymbolName
                     return instrument.SourceName;
                 else if (key == Exchange)
                     return instrument.TradingExchange;
-                else if (key == KeyMarketDataExchange)//MarketDataExchangeName
+                else if (key == _EXCHANGE_MARKET_DATA)//MarketDataExchangeName
                     return instrument.MarketDataExchange;
                 else if (key == InstrumentType)
                     return Utils.GetInstrumentTypeName(instrument);
-                else if (key == KeyBondType)
+                else if (key == _BOND_TYPE)
                     return InstrumentFormatter.GetBondTypeText(instrument.BondType);
-                else if (key == KeyBondSubType)//BondSubType
+                else if (key == _BOND_SUB_TYPE)//BondSubType
                     return InstrumentFormatter.GetBondTypeText(instrument.BondSubType);
-                else if (key == KeyFractionalTypes)//FractionalTypes
+                else if (key == _FRACTIONAL_TYPES)//FractionalTypes
                     return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.FractionalTypes.GetValueOrDefault()));
-                else if (key == UnderlyingInstrument)//BaseInstrument
+                else if (key == _UNDERLIER)//BaseInstrument
                     return instrument.ForwardBaseInstrument != null ? instrument.ForwardBaseInstrument.ShortName : "";
-                else if (key == KeyDeliveryMethod)//DeliveryMethod
+                else if (key == _DELIVERY_METHOD)//DeliveryMethod
                     return instrument.DeliveryMethod == DeliveryMethodType.Physically ? Charting.Localization2.Translate("InstrumentDetailsPanel.Physically") : Charting.Localization2.Translate("InstrumentDetailsPanel.Cash");
-                else if (key == KeyContractMonthDate)//ContractMonthDate
+                else if (key == _CONTACT_MONTH)//ContractMonthDate
                     return GetShortTradeDate(instrument.ContractMonthDate, instrument, SessionDirection.UTC, sett);
-                else if (key == KeyFirstTradeDate)//FirstTradeDate
+                else if (key == _FIRST_TRADE_DATE)//FirstTradeDate
                     return instrument.FirstTradeDate == DateTime.MinValue
                         ? string.Empty : GetShortTradeDate(instrument.FirstTradeDate, instrument, SessionDirection.None, sett);
-                else if (key == KeyLastTradeDate)//LastTradeDate
+                else if (key == _LAST_TRADE_DATE)//LastTradeDate
                     return instrument.LastTradeDate != default 
                         ? GetShortTradeDate(instrument.LastTradeDate, instrument, SessionDirection.UTC, sett) : "---";
-                else if (key == KeyNoticeDate)//NoticeDate
+                else if (key == _NOTICE_DATE)//NoticeDate
                     return instrument.NoticeDate == DateTime.MinValue
                         ? string.Empty : GetShortTradeDate(instrument.NoticeDate, instrument, SessionDirection.UTC, sett);
-                else if (key == KeySettlementDate)//SettlementDate
+                else if (key == _SETTLEMENT_DATE)//SettlementDate
                     return GetShortTradeDate(instrument.SettlementDate, instrument, SessionDirection.UTC, sett);
-                else if (key == KeyAutoCloseDate)//AutoCloseDate
+                else if (key == _CLOSE_OUT_DEADLINE)//AutoCloseDate
                     return GetShortTradeDate(instrument.AutoCloseDate, instrument, SessionDirection.UTC, sett);
-                else if (key == KeyStrikePrice)//StrikePrice
+                else if (key == _STRIKE_PRICE)//StrikePrice
                     return instrument.StrikePrice.ToString();
-                else if (key == KeyTradingBalance)//TradingBalance
+                else if (key == _TRADING_BALANCE)//TradingBalance
                     return instrument.TradingBalance == 254 ? Charting.Localization2.Translate("InstrumentDetailsPanel.immediate") :
                         instrument.TradingBalance == 255 ? Charting.Localization2.Translate("InstrumentDetailsPanel.T+0") :
                         "T + " + instrument.TradingBalance;
-                else if (key == MaturityDate)//MaturityDate
+                else if (key == _MATURITY_DATE)//MaturityDate
                     return instrument.MaturityDate != default 
                         ? GetShortTradeDate(instrument.MaturityDate, instrument, SessionDirection.UTC, sett) : "---";
-                else if (key == Nominal)
+                else if (key == _FACE_VALUE)
                     return instrument.FaceValue.ToString();
-                else if (key == KeyCouponRate)//CouponRate
+                else if (key == _COUPON_RATE)//CouponRate
                     return instrument.CouponRate.ToString() + " %";
-                else if (key == KeyCouponCycle)
+                else if (key == _COUPON_CYCLE)
                 {
                     return GetCouponCycleText(instrument.CouponCycle);
                 }
-                else if (key == KeyYieldRate)//YieldRate
+                else if (key == _YTM)//YieldRate
                     return instrument.YieldRate.ToString() + " %";
-                else if (key == KeyAccruedInterest)
+                else if (key == _ACCRUED_INTEREST)
                     return instrument.formatPrice(instrument.AccruedInterest, includeSign: true) +
                         " " + instrument.Exp2;
-                else if (key == KeyDaysPerMonth)
+                else if (key == _BOND_DAYS_PER_MONTH)
                     return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.DaysPerMonth));
-                else if (key == KeyDaysPerYear)
+                else if (key == _BOND_DAYS_PER_YEAR)
                     return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.DaysPerYear));
-                else if (key == KeyPreviousCouponDate)
+                else if (key == _PREVIOUS_PAYMENT_DATE)
                     return instrument.CouponDatePrevUTC != default ? sett.ToLocalTime(instrument.CouponDatePrevUTC, ((CachedInstrument)instrument).DataCache).ToShortDateString() : "---";
-                else if (key == KeyNextCouponDate)
+                else if (key == _NEXT_PAYMENT_DATE)
                     return instrument.CouponDateNextUTC != default ? sett.ToLocalTime(instrument.CouponDateNextUTC, ((CachedInstrument)instrument).DataCache).ToShortDateString() : "---";
-                else if (key == KeyCurrency)
+                else if (key == _EXP1)
                     return instrument.Exp1;
-                else if (key == KeyYield)//Yield
+                else if (key == _YIELD)//Yield
                     return instrument.YieldRate.ToString() + " %";
                 else if (key == Isin)
                     return instrument.ISIN;
-                else if (key == KeyCategory)
+                else if (key == _INSTRUMENT_SECTOR)
                     return InstrumentList.GetCategoryText(instrument);
-                else if (key == KeySubCategory)
+                else if (key == _INSTRUMENT_INDUSTRY)
                     return InstrumentList.GetSubCategoryText(instrument);
-                else if (key == KeyExerciseStyle)
+                else if (key == _OPTION_EXERCISE_STYLE)
                     return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.ExerciseStyle.Value));
-                else if (key == KeySessionInfo)
+                else if (key == _TRADING_STATUS)
                     return InstrumentFormatter.GetSessionInfoText(instrument, sett);
-                else if (key == KeyAllowedOperations)
+                else if (key == _ALLOWED_OPERATIONS)
                 {
                     string centers = GetAllowedOperationsText(instrument, sett);
                     return !string.IsNullOrEmpty(centers) ? centers : Charting.Localization2.Translate("panel.watchlist.cell.Not allow");
                 }
-                else if (key == KeyAllowedOrderTypes)
+                else if (key == _ALLOWED_ORDER_TYPES)
                 {
                     string centers = GetAllowedOrderTypesText(instrument, sett);
                     return !string.IsNullOrEmpty(centers) ? centers : Charting.Localization2.Translate("panel.watchlist.cell.Not allow");
                 }
-                else if (key == KeyTradingType) // TradingType
+                else if (key == _PRODUCT_TYPE) // TradingType
                 {
                     var productTypes = RiskPlan.GetAvailableProductTypes(account, instrument);
                     if (productTypes.Count == 2)
@@ -153,15 +153,15 @@ namespace App.Panels
                     else
                         return productTypes.Count > 0 ? InstrumentFormatter.GetProductTypeName(instrument, productTypes[0]) : string.Empty;
                 }
-                else if (key == KeyDeliveryStatus) // Delivery status
+                else if (key == _DELIVERY_STATUS) // Delivery status
                 {
                     // The delivery status only means something once the last trade date has
                     // passed. Until then the row shows "---".
                     return instrument.LastTradeDate < Utils.GetServerTime() ? GetDeliveryStatusText(instrument.DeliveryStatus) : "---";
                 }
-                else if (key == KeyExchangeSession)
+                else if (key == _CURRENT_SESSION)
                     return instrument.ExchangeSessionName;
-                else if (key == KeyTradingStatus)
+                else if (key == _SESSION_STATUS)
                 {
                     // An explicit session status id of -1 means none is set. Open or closed is
                     // then derived from the session, the same way as the halted row below.
@@ -171,13 +171,13 @@ namespace App.Panels
                         return instrument.Session.BlockTrading || instrument.Session.CurrentSessionPeriod == null
                             ? Charting.Localization2.Translate("InstrumentDetailsPanel.Close") : Charting.Localization2.Translate("InstrumentDetailsPanel.Open");
                 }
-                else if (key == KeyTradingHalted)
+                else if (key == _TRADINGD_BLOCKED_ON_SESSION)
                 {
                     return (instrument.Session.BlockTrading || instrument.Session.CurrentSessionPeriod == null)
                             ? Charting.Localization2.Translate("InstrumentDetailsPanel.Yes")
                             : Charting.Localization2.Translate("InstrumentDetailsPanel.No");
                 }
-                else if (key == KeyNextHoliday)
+                else if (key == _NEXT_HOLIDAY)
                 {
                     // Holidays are already sorted, so the first one on or after the server's today
                     // date is the next holiday. When none is found the row is empty.
@@ -200,9 +200,9 @@ namespace App.Panels
                     }
                     return "";
                 }
-                else if (key == KeyQuoteCurrency)
+                else if (key == _QUOTIONG_CURRENCY)
                     return instrument.Exp2;
-                else if (key == Lot || key.Contains(KeyTickCost))
+                else if (key == _LOT_SIZE_CONTRACT_MULTIPLIER || key.Contains(_TICK_COST))
                 {
                     // For equity, futures and commodity CFDs, and for tick cost on index futures,
                     // the value comes from this branch and never reaches the generic lot size code
@@ -211,7 +211,7 @@ namespace App.Panels
                     if (instrument.InstrType == InstrumentTypeEnum.VT_EquityCFD ||
                         instrument.InstrType == InstrumentTypeEnum.VT_FuturesCFD ||
                         instrument.InstrType == InstrumentTypeEnum.VT_CommodityCFD ||
-                        (instrument.InstrType == InstrumentTypeEnum.VT_IndexFuture && key.Contains(KeyTickCost)))
+                        (instrument.InstrType == InstrumentTypeEnum.VT_IndexFuture && key.Contains(_TICK_COST)))
                     {
                         double tickCost = instrument.FuturesTickCoast;
                         // A negative tick cost means none was supplied, so it is derived as lot
@@ -220,7 +220,7 @@ namespace App.Panels
                         if (tickCost < 0)
                             tickCost = instrument.LotSize * instrument.PointSize;
 
-                        if (key.Contains(KeyTickCost))
+                        if (key.Contains(_TICK_COST))
                         {
                             string[] items = key.Split(CommissionItem.CommisionSplitterArr, StringSplitOptions.RemoveEmptyEntries);
                             if (items.Length == 6)
@@ -232,7 +232,7 @@ namespace App.Panels
                             else
                                 return tickCost.ToString();
                         }
-                        else if (key == Lot)
+                        else if (key == _LOT_SIZE_CONTRACT_MULTIPLIER)
                         {
                             if (instrument.QuotingType == QuotingType.Qty)
                                 return instrument.LotSize.ToString() + (instrument.InstrType == InstrumentTypeEnum.VT_Equity ? " " + instrument.Exp2 : string.Empty);
@@ -245,20 +245,20 @@ namespace App.Panels
                     string lotSizeString = instrument.LotSize.ToString();
                     if (instrument.isForexSymbol())
                         lotSizeString += " " + instrument.Exp1;
-                    if (key == Lot)
+                    if (key == _LOT_SIZE_CONTRACT_MULTIPLIER)
                         return lotSizeString;
 
                     // contract multiplier == tickCost
                     var contractMutiplier = instrument.FuturesTickCoast;
-                    if (key.Contains(KeyTickCost))
+                    if (key.Contains(_TICK_COST))
                         return contractMutiplier.ToString();
                 }
-                else if (key == KeyContractMultiplier)
+                else if (key == _CONTRACT_MULTIPLIER)
                 {
                     var contractMultiplier = instrument.ContractMultiplier;
                     return contractMultiplier.ToString() + " " + instrument.Exp1;
                 }
-                else if (key.Contains(PointSize))
+                else if (key.Contains(_TICK_SIZE))
                 {
                     // Tick size keys use the same 6-part fee layout as tick cost. Otherwise only
                     // the point size is shown.
@@ -273,7 +273,7 @@ namespace App.Panels
                     else
                         return ps < 0.0001 ? ps.ToString("0.###########") : ps.ToString();
                 }
-                else if (key == KeyMaxOrderQty)
+                else if (key == _MAX_LOT)
                 {
                     var maxQty = PriceFormatter.GetMaxOrderQty(instrument, account, productType);
                     return maxQty.ToString();
@@ -287,7 +287,7 @@ namespace App.Panels
                     else
                         return Charting.Localization2.Translate("InstrumentDetailsPanel.None");
                 }
-                else if (key == MaxLotInCash)
+                else if (key == _MAX_LOT_IN_CASH)
                 {
                     var flv = instrument.MaxLotInCash;
                     // A null value or -1 means no limit is set. Otherwise the number is shown with
@@ -296,7 +296,7 @@ namespace App.Panels
 
                     return strValue;
                 }
-                else if (key == KeyMaxPositionQtyPerSymbol)
+                else if (key == _MAX_POSITION_QTY_PER_SYMBOL)
                 {
                     int? maxLot = RiskPlan.GetMaxPositionQtyPerSymbol(account, instrument, productType);
 
@@ -306,7 +306,7 @@ namespace App.Panels
                     else
                         return Charting.Localization2.Translate("InstrumentDetailsPanel.None");
                 }
-                else if (key == KeyMaxPositionValuePerSymbol)
+                else if (key == _MAX_POSITION_VALUE_PER_SYMBOL)
                 {
                     double? maxValue = RiskPlan.GetMaxPositionValuePerSymbol(account, instrument, productType);
                     if (maxValue.HasValue && maxValue.Value != -1)
@@ -330,9 +330,9 @@ namespace App.Panels
                     decimal qtyPerOrder = PriceFormatter.GetQtyPerOrder(account, instrument, productType);
                     return qtyPerOrder.ToString();
                 }
-                else if (key == KeyLowLimit)
+                else if (key == _LOW_LIMIT)
                     return instrument.Limits.GetLowLimitText();
-                else if (key == KeyHighLimit)
+                else if (key == _HI_LIMIT)
                     return instrument.Limits.GetHighLimitText();
                 else if (key == CommissionItem.KEY_ShortSwapInfo)
                     return instrument.ShortSwapInfo;
@@ -351,29 +351,29 @@ namespace App.Panels
                 {
                     return GetShortPositionText(instrument, productType, account);
                 }
-                else if (key == KeyTradingSessionName)
+                else if (key == _EXCHANGE_TRADE_SESSION)
                     return instrument.ExchangeSessionName;
-                else if (key == KeyNormalMarketSize)
+                else if (key == _NORMAL_MARKET_SIZE)
                     return instrument.Level1.getNormalMarketSize;
-                else if (key == KeyAllowOvernight)
+                else if (key == _ALLOW_OVERNIGHT_TRADING)
                 {
                     var overnight = RiskPlan.AllowOvernightTradingNullable(account, instrument, productType);
                     // A null overnight setting is shown as Disabled.
                     return (overnight != null && overnight.Value) ? Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled") : Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
                 }
-                else if (key == KeyEtb)
+                else if (key == _ETB)
                     return instrument.Level1.GetETB();
-                else if (key == KeyDeliveryUnit)
+                else if (key == _DELIVERY_UNIT)
                     return instrument.Level1.GetDeliveryUnit();
-                else if (key == KeyLevel1LotSize)
+                else if (key == _LOT_SIZE)
                     return instrument.Level1.GetLotSize();
-                else if (key == KeyPriceQuoteUnit)
+                else if (key == _PRICE_QUOTE_UNIT)
                     return instrument.Level1.GetPriceQuoteUnit();
-                else if (key == KeyTenderPeriodEndDate)
+                else if (key == _TENDER_PERIOD_END_DATE)
                     return instrument.Level1.GetTenderPeriodEndDate();
-                else if (key == KeyTenderPeriodStartDate)
+                else if (key == _TENDER_PERIOD_START_DATE)
                     return instrument.Level1.GetTenderPeriodStartDate();
-                else if (key == KeyTradingUnit)
+                else if (key == _TRADING_UNIT)
                     return instrument.Level1.GetTradingUnit();
                 else if (instrument.SMFlags.products.ContainsKey(key))
                     return Charting.Localization2.Translate(instrument.SMFlags.products[key]);
@@ -392,44 +392,44 @@ namespace App.Panels
 
                 // The margin info row is just a heading text. Its values come from the prefixed
                 // margin keys below.
-                if (key == KeyMarginInfo)
+                if (key == _MARGIN_BY_Account)
                     return Charting.Localization2.Translate("InstrumentDetailsPanel.Depend from account");
 
                 // Margin multipliers overnight
-                if (key.StartsWith(KeyOvernightMarginPrefix))
+                if (key.StartsWith(_MARGIN_OVERNIGHT))
                 {
-                    int id = ParseCommissionIndex(key, KeyOvernightMarginPrefix);
+                    int id = ParseCommissionIndex(key, _MARGIN_OVERNIGHT);
                     var mValue = overnightMarginMultipliers[id];
                     return
                         mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType, olVariant: true);
                 }
                 // Margin multipliers overnight short
-                if (key.StartsWith(KeyOvernightShortMarginPrefix))
+                if (key.StartsWith(_MARGIN_OVERNIGHT_SELL))
                 {
-                    int id = ParseCommissionIndex(key, KeyOvernightShortMarginPrefix);
+                    int id = ParseCommissionIndex(key, _MARGIN_OVERNIGHT_SELL);
                     var mValue = overnightShortMarginMultipliers[id];
                     return
                         mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType, olVariant: true);
                 }
                 // Margin multipliers
-                if (key.StartsWith(MarginTypeKey))
+                if (key.StartsWith(_MARGIN))
                 {
-                    int id = ParseCommissionIndex(key, MarginTypeKey);
+                    int id = ParseCommissionIndex(key, _MARGIN);
                     var mValue = marginMultipliers[id];
                     return mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
                 }
                 // Margin multipliers short
-                if (key.StartsWith(KeyShortMarginPrefix))
+                if (key.StartsWith(_MARGIN_SELL))
                 {
-                    int id = ParseCommissionIndex(key, KeyShortMarginPrefix);
+                    int id = ParseCommissionIndex(key, _MARGIN_SELL);
                     var mValue = shortMarginMultipliers[id];
                     return
                         mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
                 }
                 // Margin multipliers
-                if (key.StartsWith(KeyIntradayMarginPrefix))
+                if (key.StartsWith(_MARGIN_DAY))
                 {
-                    int id = ParseCommissionIndex(key, KeyIntradayMarginPrefix);
+                    int id = ParseCommissionIndex(key, _MARGIN_DAY);
                     var mValue = marginMultipliers[id];
                     return mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
                 }
@@ -466,14 +466,14 @@ namespace App.Panels
                     var mValue = marginMultipliers[id];
                     return mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
                 }
-                if (key == MarginTypeKey)
+                if (key == _MARGIN)
                 {
                     var currency = account.Currency;
                     return RiskPlan.GetInitMargin(account, instrument, productType) + " " + currency;
                 }
-                if (key.StartsWith(KeyLeveragePrefix))
+                if (key.StartsWith(_LEVERAGE))
                 {
-                    int id = ParseCommissionIndex(key, KeyLeveragePrefix);
+                    int id = ParseCommissionIndex(key, _LEVERAGE);
                     var format = Charting.Localization2.Translate("controls.LeverageListControl.LeverageFormat");
                     var value = RiskPlan.GetLeverages(account, instrument, productType)[id];
                     return string.Format(format, value.ToString());
@@ -483,12 +483,12 @@ namespace App.Panels
                 var res = CommissionPlan.TryGetComissionDataValue(key, account, instrument);
                 if (res.Item1)
                     return res.Item2;
-                if (key == KeyCustodialPlan)
+                if (key == _CUSTODIAL_FEE)
                 {
                     var ap = ((CachedInstrument)instrument).DataCache.GetCustodialPlanCache().GetPlan(account.CustodialPlanId, instrument);
                     return ap?.GetDescription();
                 }
-                if (key == KeyShortPositionInterest)
+                if (key == _SHORT_POSITION_INTEREST)
                     return instrument.ShortPositionInterest.Value.ToString("N2") + "%";
 
                 if (CommissionItem.TryGetSwapCommission(key, instrument, out var commValue))

@@ -70,7 +70,7 @@ namespace App.Panels
                 {
                     itemsForTable = new List<string>
                     {
-                        Ticker,
+                        _SYMBOL,
                         ExchangeTicker,
                         Description,
                         ShortName,
@@ -78,16 +78,16 @@ namespace App.Panels
                         InstrumentType,
                         Exchange,
                         InstrumentId,
-                        IssuerName,
+                        _ISSUER,
                         IssueCountry,
-                        KeyStrikePrice,
+                        _STRIKE_PRICE,
                         SettlementType,
                         TradingCurrency,
                         QuotingTypeKey,
                         QuotingBasis,
                         MinQuoteIncrement,
                         ListingLevel,
-                        Lot,
+                        _LOT_SIZE_CONTRACT_MULTIPLIER,
                         PriceType,
                         ExchangeTimeZone,
                         UserTimeZone,
@@ -103,19 +103,19 @@ namespace App.Panels
                 {
                     itemsForTable = new List<string>
                     {
-                        Ticker,
+                        _SYMBOL,
                         ExchangeTicker,
                         Description,
                         ShortName,
                         Section,
                         Exchange,
-                        MaturityDate,
+                        _MATURITY_DATE,
                         IssueCountry,
                         TradingCurrency,
                         QuotingTypeKey,
                         QuotingBasis,
                         MinQuoteIncrement,
-                        Lot,
+                        _LOT_SIZE_CONTRACT_MULTIPLIER,
                         PriceType,
                         ExchangeTimeZone,
                         UserTimeZone,
@@ -135,12 +135,12 @@ namespace App.Panels
                 // Each AddProductTypeKeys call adds either the plain key or one key per available
                 // product type, so the same field can appear more than once in the table.
                 AddProductTypeKeys(IssueSize, account, instrument, itemsForTable);
-                AddProductTypeKeys(Nominal, account, instrument, itemsForTable);
+                AddProductTypeKeys(_FACE_VALUE, account, instrument, itemsForTable);
                 // -1 marks an unset cash lot limit, just as null does, and neither one shows the
                 // row.
                 if (instrument.MaxLotInCash != null && instrument.MaxLotInCash != -1)
                 {
-                    itemsForTable.Add(MaxLotInCash);
+                    itemsForTable.Add(_MAX_LOT_IN_CASH);
                 }
                 AddProductTypeKeys(BasicRiskRate, account, instrument, itemsForTable);
                 AddProductTypeKeys(VariableRiskRate, account, instrument, itemsForTable);
@@ -157,14 +157,14 @@ namespace App.Panels
             {
                 itemsForTable = new List<string>
                 {
-                    Ticker,
+                    _SYMBOL,
                     ExchangeTicker,
                     Description,
                     ShortName,
                     Section,
                     InstrumentType,
                     InstrumentId,
-                    IssuerName,
+                    _ISSUER,
                     IssueCountry,
                     SettlementType,
                     FundType,
@@ -173,7 +173,7 @@ namespace App.Panels
                     QuotingBasis,
                     MinQuoteIncrement,
                     ListingLevel,
-                    Lot,
+                    _LOT_SIZE_CONTRACT_MULTIPLIER,
                     PriceType,
                     ExchangeTimeZone,
                     UserTimeZone,
@@ -186,12 +186,12 @@ namespace App.Panels
                 };
                 if (!string.IsNullOrEmpty(instrument.ISIN)) itemsForTable.Add(Isin);
                 // Of all the branches, only FundsETF shows ExerciseStyle, and only when it is set.
-                if (instrument.ExerciseStyle != null) itemsForTable.Add(KeyExerciseStyle);
+                if (instrument.ExerciseStyle != null) itemsForTable.Add(_OPTION_EXERCISE_STYLE);
                 AddProductTypeKeys(IssueSize, account, instrument, itemsForTable);
-                AddProductTypeKeys(Nominal, account, instrument, itemsForTable);
+                AddProductTypeKeys(_FACE_VALUE, account, instrument, itemsForTable);
                 if (instrument.MaxLotInCash != null && instrument.MaxLotInCash != -1)
                 {
-                    itemsForTable.Add(MaxLotInCash);
+                    itemsForTable.Add(_MAX_LOT_IN_CASH);
                 }
                 AddProductTypeKeys(BasicRiskRate, account, instrument, itemsForTable);
                 AddProductTypeKeys(VariableRiskRate, account, instrument, itemsForTable);
@@ -206,9 +206,9 @@ namespace App.Panels
             {
                 itemsForTable = new List<string>
                 {
-                    Ticker,
+                    _SYMBOL,
                     ExchangeTicker,
-                    KeyBondType,
+                    _BOND_TYPE,
                     Description,
                     ShortName,
                     Section,
@@ -219,29 +219,29 @@ namespace App.Panels
                     QuotingTypeKey,
                     QuotingBasis,
                     MinQuoteIncrement,
-                    Lot,
+                    _LOT_SIZE_CONTRACT_MULTIPLIER,
                     PriceType,
                     ExchangeTimeZone,
                     UserTimeZone,
                     DefaultPointCost,
-                    UnderlyingInstrument,
+                    _UNDERLIER,
                     ForIis,
                     InstrumentIdCode,
                     SendToBroker,
                     DurationInfo,
                     SettlementType,
-                    MaturityDate,
+                    _MATURITY_DATE,
                     ExpirationDate,
                     IssueDate,
                     OfferDate,
-                    KeyNextCouponDate,
+                    _NEXT_PAYMENT_DATE,
                     CouponPeriod,
                 };
                 // Zero-coupon bonds get no coupon rate or accrued coupon rows.
                 if (instrument.CouponCycle != BondCouponCycleEnum.Zerro)
                 {
-                    itemsForTable.Add(KeyCouponRate);
-                    itemsForTable.Add(KeyAccruedInterest);
+                    itemsForTable.Add(_COUPON_RATE);
+                    itemsForTable.Add(_ACCRUED_INTEREST);
                 }
                 // These rows are added after the coupon rows so they always come after them,
                 // whether or not the coupon rows are present.
@@ -257,10 +257,10 @@ namespace App.Panels
                 if (!string.IsNullOrEmpty(instrument.ISIN)) itemsForTable.Add(Isin);
 
                 AddProductTypeKeys(IssueSize, account, instrument, itemsForTable);
-                AddProductTypeKeys(Nominal, account, instrument, itemsForTable);
+                AddProductTypeKeys(_FACE_VALUE, account, instrument, itemsForTable);
                 if (instrument.MaxLotInCash != null && instrument.MaxLotInCash != -1)
                 {
-                    itemsForTable.Add(MaxLotInCash);
+                    itemsForTable.Add(_MAX_LOT_IN_CASH);
                 }
                 AddProductTypeKeys(BasicRiskRate, account, instrument, itemsForTable);
                 AddProductTypeKeys(VariableRiskRate, account, instrument, itemsForTable);
@@ -276,7 +276,7 @@ namespace App.Panels
 
                 itemsForTable = new List<string>
                 {
-                    Ticker,
+                    _SYMBOL,
                     ExchangeTicker,
                     Description,
                     ShortName,
@@ -285,18 +285,18 @@ namespace App.Panels
                     QuotingTypeKey,
                     QuotingBasis,
                     MinQuoteIncrement,
-                    Lot,
+                    _LOT_SIZE_CONTRACT_MULTIPLIER,
                     PriceType,
                     ExchangeTimeZone,
                     UserTimeZone,
                     DefaultPointCost,
-                    UnderlyingInstrument,
+                    _UNDERLIER,
                     ForIis,
                     InstrumentIdCode,
                     SendToBroker,
                     DurationInfo,
                     SettlementType,
-                    MaturityDate,
+                    _MATURITY_DATE,
                     ExpirationDate,
                     OptionType,
                     OrderPriceExpirationTime,
@@ -304,10 +304,10 @@ namespace App.Panels
                 };
                 if (!string.IsNullOrEmpty(instrument.ISIN)) itemsForTable.Add(Isin);
                 AddProductTypeKeys(IssueSize, account, instrument, itemsForTable);
-                AddProductTypeKeys(Nominal, account, instrument, itemsForTable);
+                AddProductTypeKeys(_FACE_VALUE, account, instrument, itemsForTable);
                 if (instrument.MaxLotInCash != null && instrument.MaxLotInCash != -1)
                 {
-                    itemsForTable.Add(MaxLotInCash);
+                    itemsForTable.Add(_MAX_LOT_IN_CASH);
                 }
                 AddProductTypeKeys(BasicRiskRate, account, instrument, itemsForTable);
                 AddProductTypeKeys(VariableRiskRate, account, instrument, itemsForTable);
@@ -322,7 +322,7 @@ namespace App.Panels
             {
                 itemsForTable = new List<string>
                 {
-                    Ticker,
+                    _SYMBOL,
                     ExchangeTicker,
                     Description,
                     ShortName,
@@ -333,9 +333,9 @@ namespace App.Panels
                     QuotingBasis,
                     MinQuoteIncrement,
                     DurationInfo,
-                    MaturityDate,
+                    _MATURITY_DATE,
                     ListingLevel,
-                    Lot,
+                    _LOT_SIZE_CONTRACT_MULTIPLIER,
                     PriceType,
                     ExchangeTimeZone,
                     UserTimeZone,
@@ -348,10 +348,10 @@ namespace App.Panels
                 };
                 if (!string.IsNullOrEmpty(instrument.ISIN)) itemsForTable.Add(Isin);
                 AddProductTypeKeys(IssueSize, account, instrument, itemsForTable);
-                AddProductTypeKeys(Nominal, account, instrument, itemsForTable);
+                AddProductTypeKeys(_FACE_VALUE, account, instrument, itemsForTable);
                 if (instrument.MaxLotInCash != null && instrument.MaxLotInCash != -1)
                 {
-                    itemsForTable.Add(MaxLotInCash);
+                    itemsForTable.Add(_MAX_LOT_IN_CASH);
                 }
                 AddProductTypeKeys(BasicRiskRate, account, instrument, itemsForTable);
                 AddProductTypeKeys(VariableRiskRate, account, instrument, itemsForTable);
@@ -367,7 +367,7 @@ namespace App.Panels
 
                 itemsForTable = new List<string>
                 {
-                    Ticker,
+                    _SYMBOL,
                     ExchangeTicker,
                     ShortName,
                     Description,
@@ -376,11 +376,11 @@ namespace App.Panels
                     QuotingTypeKey,
                     QuotingBasis,
                     MinQuoteIncrement,
-                    Lot,
+                    _LOT_SIZE_CONTRACT_MULTIPLIER,
                     PriceType,
                     ExchangeTimeZone,
                     UserTimeZone,
-                    UnderlyingInstrument,
+                    _UNDERLIER,
                     ForIis,
                     InstrumentIdCode,
                     SendToBroker,
@@ -393,10 +393,10 @@ namespace App.Panels
                 // name.
                 if (instrument.Exp1 != instrument.ShortName) itemsForTable.Add(Exerciseremark);
                 AddProductTypeKeys(IssueSize, account, instrument, itemsForTable);
-                AddProductTypeKeys(Nominal, account, instrument, itemsForTable);
+                AddProductTypeKeys(_FACE_VALUE, account, instrument, itemsForTable);
                 if (instrument.MaxLotInCash != null && instrument.MaxLotInCash != -1)
                 {
-                    itemsForTable.Add(MaxLotInCash);
+                    itemsForTable.Add(_MAX_LOT_IN_CASH);
                 }
                 AddProductTypeKeys(BasicRiskRate, account, instrument, itemsForTable);
                 AddProductTypeKeys(VariableRiskRate, account, instrument, itemsForTable);
@@ -409,7 +409,7 @@ namespace App.Panels
                 // Unlike the other branches, FX/Depo adds ISIN and maturity date last, after the
                 // fee and rebate rows. DateTime.MinValue here means no maturity date.
                 if (!string.IsNullOrEmpty(instrument.ISIN)) itemsForTable.Add(Isin);
-                if (instrument.MaturityDate != DateTime.MinValue) itemsForTable.Add(MaturityDate);
+                if (instrument.MaturityDate != DateTime.MinValue) itemsForTable.Add(_MATURITY_DATE);
 
             }
             else
@@ -418,7 +418,7 @@ namespace App.Panels
                 // SingleStockFutureBox, which are then adjusted below.
                 itemsForTable = new List<string>
                 {
-                    Ticker,
+                    _SYMBOL,
                     ExchangeTicker,
                     Description,
                     ShortName,
@@ -427,11 +427,11 @@ namespace App.Panels
                     QuotingTypeKey,
                     QuotingBasis,
                     MinQuoteIncrement,
-                    Lot,
+                    _LOT_SIZE_CONTRACT_MULTIPLIER,
                     PriceType,
                     ExchangeTimeZone,
                     UserTimeZone,
-                    UnderlyingInstrument,
+                    _UNDERLIER,
                     ForIis,
                     InstrumentIdCode,
                     SendToBroker,
@@ -441,10 +441,10 @@ namespace App.Panels
                     OrderPriceValidationRange,
                 };
                 AddProductTypeKeys(IssueSize, account, instrument, itemsForTable);
-                AddProductTypeKeys(Nominal, account, instrument, itemsForTable);
+                AddProductTypeKeys(_FACE_VALUE, account, instrument, itemsForTable);
                 if (instrument.MaxLotInCash != null && instrument.MaxLotInCash != -1)
                 {
-                    itemsForTable.Add(MaxLotInCash);
+                    itemsForTable.Add(_MAX_LOT_IN_CASH);
                 }
                 AddProductTypeKeys(BasicRiskRate, account, instrument, itemsForTable);
                 AddProductTypeKeys(VariableRiskRate, account, instrument, itemsForTable);
@@ -459,7 +459,7 @@ namespace App.Panels
                     if (pointCostIndex >= 0)
                     {
                         itemsForTable.RemoveAt(pointCostIndex);
-                        itemsForTable.Insert(pointCostIndex, KeyTickCost);
+                        itemsForTable.Insert(pointCostIndex, _TICK_COST);
                     }
                 }
                 if (instrumentType == InstrumentTypeEnum.INDICES)
@@ -522,17 +522,17 @@ namespace App.Panels
             }
             // The ETB value is compared with the localized N/A string, so this row depends on the
             // current UI language's text for N/A.
-            if (instrument.Level1.GetETB() != Charting.Localization2.Translate("general.N_A")) itemsForTable.Add(KeyEtb);
+            if (instrument.Level1.GetETB() != Charting.Localization2.Translate("general.N_A")) itemsForTable.Add(_ETB);
 
-            if (!string.IsNullOrEmpty(instrument.Level1.GetTradingUnit())) itemsForTable.Add(KeyTradingUnit);
-            if (!string.IsNullOrEmpty(instrument.Level1.GetPriceQuoteUnit())) itemsForTable.Add(KeyPriceQuoteUnit);
-            if (!string.IsNullOrEmpty(instrument.Level1.GetDeliveryUnit())) itemsForTable.Add(KeyDeliveryUnit);
-            if (!string.IsNullOrEmpty(instrument.Level1.GetLotSize())) itemsForTable.Add(KeyLevel1LotSize);
+            if (!string.IsNullOrEmpty(instrument.Level1.GetTradingUnit())) itemsForTable.Add(_TRADING_UNIT);
+            if (!string.IsNullOrEmpty(instrument.Level1.GetPriceQuoteUnit())) itemsForTable.Add(_PRICE_QUOTE_UNIT);
+            if (!string.IsNullOrEmpty(instrument.Level1.GetDeliveryUnit())) itemsForTable.Add(_DELIVERY_UNIT);
+            if (!string.IsNullOrEmpty(instrument.Level1.GetLotSize())) itemsForTable.Add(_LOT_SIZE);
 
             if (!string.IsNullOrEmpty(instrument.Level1.GetTenderPeriodStartDate()))
-                itemsForTable.Add(KeyTenderPeriodStartDate);
+                itemsForTable.Add(_TENDER_PERIOD_START_DATE);
             if (!string.IsNullOrEmpty(instrument.Level1.GetTenderPeriodEndDate()))
-                itemsForTable.Add(KeyTenderPeriodEndDate);
+                itemsForTable.Add(_TENDER_PERIOD_END_DATE);
 
             AddPretradeRiskRows(PretradeRiskRow1, itemsForTable, VerticalPanelDataProvider, sett);
             AddPretradeRiskRows(PretradeRiskRow2, itemsForTable, VerticalPanelDataProvider, sett);
@@ -718,8 +718,8 @@ namespace App.Panels
             if (instrument.VariableTickList == null || instrument.VariableTickList.Count <= 1)
             {
                 if (instrument.QuotingType == QuotingType.Percentage)
-                    itemsForTable.Add(KeyTickCost);
-                itemsForTable.Add(PointSize);
+                    itemsForTable.Add(_TICK_COST);
+                itemsForTable.Add(_TICK_SIZE);
             }
             else
             {
@@ -727,9 +727,9 @@ namespace App.Panels
                 // sizes plus the single DefaultPointCost row below.
                 if (instrument.QuotingType != QuotingType.Points)
                 {
-                    AddVariableTickItems(itemsForTable, instrument, KeyTickCost);
+                    AddVariableTickItems(itemsForTable, instrument, _TICK_COST);
                 }
-                AddVariableTickItems(itemsForTable, instrument, PointSize);
+                AddVariableTickItems(itemsForTable, instrument, _TICK_SIZE);
             }
 
 
@@ -749,7 +749,7 @@ namespace App.Panels
         private static void AddVariableTickItems(List<string> itemsForTable, InstrumentFormatter instrument, string key)
         {
             // Tick cost per band is listed only for futures and options.
-            if(key == KeyTickCost && instrument.isFutureOrOption())//не выводим для не фьюч/опционов
+            if(key == _TICK_COST && instrument.isFutureOrOption())//не выводим для не фьюч/опционов
             {
                 for (int i = 1; i < instrument.VariableTickList.Count; i++)
                 {
@@ -769,7 +769,7 @@ namespace App.Panels
                                 $"{GuiSeparator}" + $"{instrument.VariableTickList[i].TickCost}" + $"{GuiSeparator}" + $"{instrument.VariableTickList[i].IncludeLeftBorder}" + $"{GuiSeparator}" + $"{isLastItem}");
                 }
             }
-            if (key == PointSize)
+            if (key == _TICK_SIZE)
             {
                 for (int i = 1; i < instrument.VariableTickList.Count; i++)
                 {
@@ -786,7 +786,7 @@ namespace App.Panels
                     {
                         rightBorder = -1; //infinity
                     }
-                    itemsForTable.Add($"{PointSize}" + $"{GuiSeparator}" + $"{instrument.VariableTickList[i].LeftBorder}" + $"{GuiSeparator}" + $"{rightBorder}" + $"{GuiSeparator}" + $"{pointSizeStr}" +
+                    itemsForTable.Add($"{_TICK_SIZE}" + $"{GuiSeparator}" + $"{instrument.VariableTickList[i].LeftBorder}" + $"{GuiSeparator}" + $"{rightBorder}" + $"{GuiSeparator}" + $"{pointSizeStr}" +
                                 $"{GuiSeparator}" + $"{instrument.VariableTickList[i].IncludeLeftBorder}" + $"{GuiSeparator}" + $"{isLastItem}");
                 }
             }

@@ -51,94 +51,94 @@ namespace App.Panels
                 forbidden.AddRange(
                     new string[]
                     {
-                        InstrumentDetailsPanel2.KeyAllowedOperations,
-                        InstrumentDetailsPanel2.KeyAllowedOrderTypes,
+                        InstrumentDetailsPanel2._ALLOWED_OPERATIONS,
+                        InstrumentDetailsPanel2._ALLOWED_ORDER_TYPES,
                         InstrumentDetailsPanel2.ChangeMarginModesKey,
-                        InstrumentDetailsPanel2.KeyDeliveryStatus,
-                        InstrumentDetailsPanel2.KeyNextHoliday,
-                        InstrumentDetailsPanel2.KeyTickCost,
-                        InstrumentDetailsPanel2.TradingKey15,
-                        InstrumentDetailsPanel2.TradingItemKey7,
-                        InstrumentDetailsPanel2.TradingItemKey8,
+                        InstrumentDetailsPanel2._DELIVERY_STATUS,
+                        InstrumentDetailsPanel2._NEXT_HOLIDAY,
+                        InstrumentDetailsPanel2._TICK_COST,
+                        InstrumentDetailsPanel2._MIN_LOT,
+                        InstrumentDetailsPanel2._MIN_LOT_CFD,
+                        InstrumentDetailsPanel2._MIN_LOT_TR,
                         InstrumentDetailsPanel2.MarginAvailableKey,
-                        InstrumentDetailsPanel2.KeyMaxOrderQty,
-                        InstrumentDetailsPanel2.TradingItemKey10,
-                        InstrumentDetailsPanel2.TradingItemKey11,
-                        InstrumentDetailsPanel2.KeyMaxPositionQtyPerSymbol,
-                        InstrumentDetailsPanel2.TradingItemKey12,
-                        InstrumentDetailsPanel2.TradingItemKey13,
-                        InstrumentDetailsPanel2.KeyMaxPositionValuePerSymbol,
-                        InstrumentDetailsPanel2.TradingItemKey14,
-                        InstrumentDetailsPanel2.TradingItemKey15,
-                        InstrumentDetailsPanel2.TradingKey22,
+                        InstrumentDetailsPanel2._MAX_LOT,
+                        InstrumentDetailsPanel2._MAX_LOT_CFD,
+                        InstrumentDetailsPanel2._MAX_LOT_TR,
+                        InstrumentDetailsPanel2._MAX_POSITION_QTY_PER_SYMBOL,
+                        InstrumentDetailsPanel2._MAX_POSITION_QTY_PER_SYMBOL_CFD,
+                        InstrumentDetailsPanel2._MAX_POSITION_QTY_PER_SYMBOL_TR,
+                        InstrumentDetailsPanel2._MAX_POSITION_VALUE_PER_SYMBOL,
+                        InstrumentDetailsPanel2._MAX_POSITION_VALUE_PER_SYMBOL_CFD,
+                        InstrumentDetailsPanel2._MAX_POSITION_VALUE_PER_SYMBOL_TR,
+                        InstrumentDetailsPanel2._LOT_STEP,
                         InstrumentDetailsPanel2.SkipStopAndProfitKey,
                         InstrumentDetailsPanel2.SkipEntryRateKey,
                         CommissionItem.KEY_ShortSwapInfo,
                         CommissionItem.KEY_SwapBuy,
                         CommissionItem.KEY_SwapSell,
                         "InstrumentDetailsPanel.AllowShortPositions",
-                        InstrumentDetailsPanel2.TradingKey28,
-                        InstrumentDetailsPanel2.TradingKey29,
-                        InstrumentDetailsPanel2.MarginTypeKey,
-                        InstrumentDetailsPanel2.KeyOvernightMarginPrefix,
-                        InstrumentDetailsPanel2.KeyIntradayMarginPrefix,
-                        InstrumentDetailsPanel2.MarginItemKey3,
-                        InstrumentDetailsPanel2.KeyShortMarginPrefix,
-                        InstrumentDetailsPanel2.MarginItemKey5,
-                        InstrumentDetailsPanel2.MarginItemKey6,
-                        InstrumentDetailsPanel2.MarginItemKey7,
-                        InstrumentDetailsPanel2.KeyOvernightShortMarginPrefix,
-                        InstrumentDetailsPanel2.MarginItemKey9,
-                        InstrumentDetailsPanel2.MarginItemKey10,
-                        InstrumentDetailsPanel2.MarginItemKey11,
-                        InstrumentDetailsPanel2.MarginItemKey12,
-                        InstrumentDetailsPanel2.MarginItemKey13,
-                        InstrumentDetailsPanel2.MarginItemKey14,
-                        InstrumentDetailsPanel2.MarginItemKey15,
-                        InstrumentDetailsPanel2.MarginItemKey16,
-                        InstrumentDetailsPanel2.MarginItemKey17,
-                        InstrumentDetailsPanel2.MarginItemKey18,
-                        InstrumentDetailsPanel2.MarginItemKey19,
-                        InstrumentDetailsPanel2.MarginItemKey20,
-                        InstrumentDetailsPanel2.MarginItemKey21,
-                        InstrumentDetailsPanel2.MarginItemKey22,
-                        InstrumentDetailsPanel2.MarginItemKey23,
-                        InstrumentDetailsPanel2.MarginItemKey24,
-                        InstrumentDetailsPanel2.MarginItemKey25,
-                        InstrumentDetailsPanel2.MarginItemKey26
+                        InstrumentDetailsPanel2._ALLOW_SHORT_POSITIONS_CFD,
+                        InstrumentDetailsPanel2._ALLOW_SHORT_POSITIONS_TOTALRETURN,
+                        InstrumentDetailsPanel2._MARGIN,
+                        InstrumentDetailsPanel2._MARGIN_OVERNIGHT,
+                        InstrumentDetailsPanel2._MARGIN_DAY,
+                        InstrumentDetailsPanel2._MARGIN_BUY,
+                        InstrumentDetailsPanel2._MARGIN_SELL,
+                        InstrumentDetailsPanel2._MARGIN_DAY_BUY,
+                        InstrumentDetailsPanel2._MARGIN_DAY_SELL,
+                        InstrumentDetailsPanel2._MARGIN_OVERNIGHT_BUY,
+                        InstrumentDetailsPanel2._MARGIN_OVERNIGHT_SELL,
+                        InstrumentDetailsPanel2._MARGIN_CFD,
+                        InstrumentDetailsPanel2._MARGIN_OVERNIGHT_CFD,
+                        InstrumentDetailsPanel2._MARGIN_DAY_CFD,
+                        InstrumentDetailsPanel2._MARGIN_BUY_CFD,
+                        InstrumentDetailsPanel2._MARGIN_SELL_CFD,
+                        InstrumentDetailsPanel2._MARGIN_DAY_BUY_CFD,
+                        InstrumentDetailsPanel2._MARGIN_DAY_SELL_CFD,
+                        InstrumentDetailsPanel2._MARGIN_OVERNIGHT_BUY_CFD,
+                        InstrumentDetailsPanel2._MARGIN_OVERNIGHT_SELL_CFD,
+                        InstrumentDetailsPanel2._MARGIN_TR,
+                        InstrumentDetailsPanel2._MARGIN_OVERNIGHT_TR,
+                        InstrumentDetailsPanel2._MARGIN_DAY_TR,
+                        InstrumentDetailsPanel2._MARGIN_BUY_TR,
+                        InstrumentDetailsPanel2._MARGIN_SELL_TR,
+                        InstrumentDetailsPanel2._MARGIN_DAY_BUY_TR,
+                        InstrumentDetailsPanel2._MARGIN_DAY_SELL_TR,
+                        InstrumentDetailsPanel2._MARGIN_OVERNIGHT_BUY_TR,
+                        InstrumentDetailsPanel2._MARGIN_OVERNIGHT_SELL_TR
                     });
             }
             else if (currentInstrument.TradingBalance == 254)
             {
                 forbidden.AddRange(new string[]
                 {
-                    InstrumentDetailsPanel2.MarginTypeKey,
-                    InstrumentDetailsPanel2.KeyOvernightMarginPrefix,
-                    InstrumentDetailsPanel2.KeyIntradayMarginPrefix,
-                    InstrumentDetailsPanel2.MarginItemKey3,
-                    InstrumentDetailsPanel2.KeyShortMarginPrefix,
-                    InstrumentDetailsPanel2.MarginItemKey5,
-                    InstrumentDetailsPanel2.MarginItemKey6,
-                    InstrumentDetailsPanel2.MarginItemKey7,
-                    InstrumentDetailsPanel2.KeyOvernightShortMarginPrefix,
-                    InstrumentDetailsPanel2.MarginItemKey9,
-                    InstrumentDetailsPanel2.MarginItemKey10,
-                    InstrumentDetailsPanel2.MarginItemKey11,
-                    InstrumentDetailsPanel2.MarginItemKey12,
-                    InstrumentDetailsPanel2.MarginItemKey13,
-                    InstrumentDetailsPanel2.MarginItemKey14,
-                    InstrumentDetailsPanel2.MarginItemKey15,
-                    InstrumentDetailsPanel2.MarginItemKey16,
-                    InstrumentDetailsPanel2.MarginItemKey17,
-                    InstrumentDetailsPanel2.MarginItemKey18,
-                    InstrumentDetailsPanel2.MarginItemKey19,
-                    InstrumentDetailsPanel2.MarginItemKey20,
-                    InstrumentDetailsPanel2.MarginItemKey21,
-                    InstrumentDetailsPanel2.MarginItemKey22,
-                    InstrumentDetailsPanel2.MarginItemKey23,
-                    InstrumentDetailsPanel2.MarginItemKey24,
-                    InstrumentDetailsPanel2.MarginItemKey25,
-                    InstrumentDetailsPanel2.MarginItemKey26,
+                    InstrumentDetailsPanel2._MARGIN,
+                    InstrumentDetailsPanel2._MARGIN_OVERNIGHT,
+                    InstrumentDetailsPanel2._MARGIN_DAY,
+                    InstrumentDetailsPanel2._MARGIN_BUY,
+                    InstrumentDetailsPanel2._MARGIN_SELL,
+                    InstrumentDetailsPanel2._MARGIN_DAY_BUY,
+                    InstrumentDetailsPanel2._MARGIN_DAY_SELL,
+                    InstrumentDetailsPanel2._MARGIN_OVERNIGHT_BUY,
+                    InstrumentDetailsPanel2._MARGIN_OVERNIGHT_SELL,
+                    InstrumentDetailsPanel2._MARGIN_CFD,
+                    InstrumentDetailsPanel2._MARGIN_OVERNIGHT_CFD,
+                    InstrumentDetailsPanel2._MARGIN_DAY_CFD,
+                    InstrumentDetailsPanel2._MARGIN_BUY_CFD,
+                    InstrumentDetailsPanel2._MARGIN_SELL_CFD,
+                    InstrumentDetailsPanel2._MARGIN_DAY_BUY_CFD,
+                    InstrumentDetailsPanel2._MARGIN_DAY_SELL_CFD,
+                    InstrumentDetailsPanel2._MARGIN_OVERNIGHT_BUY_CFD,
+                    InstrumentDetailsPanel2._MARGIN_OVERNIGHT_SELL_CFD,
+                    InstrumentDetailsPanel2._MARGIN_TR,
+                    InstrumentDetailsPanel2._MARGIN_OVERNIGHT_TR,
+                    InstrumentDetailsPanel2._MARGIN_DAY_TR,
+                    InstrumentDetailsPanel2._MARGIN_BUY_TR,
+                    InstrumentDetailsPanel2._MARGIN_SELL_TR,
+                    InstrumentDetailsPanel2._MARGIN_DAY_BUY_TR,
+                    InstrumentDetailsPanel2._MARGIN_DAY_SELL_TR,
+                    InstrumentDetailsPanel2._MARGIN_OVERNIGHT_BUY_TR,
+                    InstrumentDetailsPanel2._MARGIN_OVERNIGHT_SELL_TR,
                     CommissionItem.KEY_SwapBuy,
                     CommissionItem.KEY_SwapSell
                 });
@@ -175,7 +175,7 @@ namespace App.Panels
             // DateTime.MinValue marks an instrument with no settlement date, so the row is hidden.
             if (currentInstrument.SettlementDate == DateTime.MinValue)
             {
-                forbidden.Add(InstrumentDetailsPanel2.KeySettlementDate);
+                forbidden.Add(InstrumentDetailsPanel2._SETTLEMENT_DATE);
             }
 
             // All() returns true on an empty sequence, so an account with no available product
@@ -183,7 +183,7 @@ namespace App.Panels
             bool cond=RiskPlan.GetAvailableProductTypes(account, currentInstrument).All((ProductType p) => RiskPlan.GetCalculateMarginTypeNullable(account, currentInstrument, p) == MarginTypes.FlatRate);
             if (cond)
             {
-                forbidden.Add(MarginTypeKey);
+                forbidden.Add(_MARGIN);
             }
 
             if (list != null)
@@ -225,14 +225,14 @@ namespace App.Panels
 
                 if (condMarginType)
                 {
-                    list.Add(MarginTypeKey);
+                    list.Add(_MARGIN);
                 }
 
                 // A null or -1 limit is treated as "no limit", so the max-quantity row is hidden
                 // rather than shown with a sentinel value.
                 if (!num2.HasValue || num2.Value == -1)
                 {
-                    list.Add(KeyMaxPositionQtyPerSymbol);
+                    list.Add(_MAX_POSITION_QTY_PER_SYMBOL);
                 }
 
                 double? valueOrDefault = RiskPlan.GetMaxPositionValuePerSymbol(account, instrument, productType);
@@ -241,7 +241,7 @@ namespace App.Panels
                 // hidden.
                 if (!valueOrDefault.HasValue || valueOrDefault.Value == -1.0)
                 {
-                    list.Add(KeyMaxPositionValuePerSymbol);
+                    list.Add(_MAX_POSITION_VALUE_PER_SYMBOL);
                 }
 
                 // Per-product keys get a product suffix only when more than one product type is
@@ -359,9 +359,9 @@ namespace App.Panels
 
         private string GetGroupDisplayText(string groupValue)
         {
-            if (groupValue == InstrumentDetailsPanel2.FeesGroup)
+            if (groupValue == InstrumentDetailsPanel2.SYMBOL_CATEGORY_FEES)
             {
-                return GetSessionDateText(this.mVerticalPanelDataProvider);
+                return GetSessionDateText(this.anyj);
             }
 
             return Charting.Localization2.Translate(groupValue);
@@ -406,10 +406,10 @@ namespace App.Panels
             {
                 try
                 {
-                    if (this.mVerticalPanelDataProvider.Value != null)
+                    if (this.anyj.Value != null)
                     {
                         XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("Instrument");
-                        xmlElement.SetAttribute("Name", InstrumentFormatter.FormatName((Instrument)this.mVerticalPanelDataProvider.Value));
+                        xmlElement.SetAttribute("Name", InstrumentFormatter.FormatName((Instrument)this.anyj.Value));
                         XmlElement xmlSettings = base.XmlSettings;
                         xmlSettings.AppendChild(xmlElement);
                         return xmlSettings;
@@ -462,7 +462,7 @@ namespace App.Panels
         {
             try
             {
-                this.UnsubscribeInstrumentUpdates(this.mVerticalPanelDataProvider);
+                this.UnsubscribeInstrumentUpdates(this.anyj);
                 if (this.instrumentsLookup != null)
                 {
                     this.instrumentsLookup.SymbolChanged -= this.OnInstrumentChanged;
@@ -527,7 +527,7 @@ namespace App.Panels
 
             try
             {
-                Instrument instrument = (Instrument)this.mVerticalPanelDataProvider.Value;
+                Instrument instrument = (Instrument)this.anyj.Value;
 
                 // Skips the cache lookup when the requested symbol is already shown, avoiding a
                 // redundant reselect and relink loop.
@@ -680,9 +680,9 @@ namespace App.Panels
         {
             base.ReInitialize();
             Instrument instrument = this.instrumentsLookup.SelectedInstrument;
-            this.UnsubscribeInstrumentUpdates(this.mVerticalPanelDataProvider);
-            this.mVerticalPanelDataProvider.Value = instrument;
-            this.SubscribeInstrumentUpdates(this.mVerticalPanelDataProvider);
+            this.UnsubscribeInstrumentUpdates(this.anyj);
+            this.anyj.Value = instrument;
+            this.SubscribeInstrumentUpdates(this.anyj);
             this.PopulateTable();
         }
 
@@ -744,9 +744,9 @@ namespace App.Panels
         {
             Instrument instrument = this.instrumentsLookup.SelectedInstrument;
             this.PositionStore.CustomToolTip = (instrument is SyntheticInstrument) ? Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic") : (string)null;
-            this.UnsubscribeInstrumentUpdates(this.mVerticalPanelDataProvider);
-            this.mVerticalPanelDataProvider.Value = instrument;
-            this.SubscribeInstrumentUpdates(this.mVerticalPanelDataProvider);
+            this.UnsubscribeInstrumentUpdates(this.anyj);
+            this.anyj.Value = instrument;
+            this.SubscribeInstrumentUpdates(this.anyj);
             this.PopulateTable();
             if (instrument != null)
             {

@@ -31,17 +31,8 @@ namespace App.Panels
         private string[] instrumentKeys = new string[0];
         private string[] marginKeys = new string[0];
         private string[] limitKeys = new string[0];
-
-        // The six maps BuildPanelItemGroups returns (sinceTime, general, fees, charges, rebate,
-        // otherCharges), under the names InitializeDataProvider assigns them to.
-        private Dictionary<string, VerticalPanelDataProviderItem> VerticalProviderDataProviderDictionary { get => dayPeriodItems; set => dayPeriodItems = value; }
-        private Dictionary<string, VerticalPanelDataProviderItem> Bonds { get => instrumentItems; set => instrumentItems = value; }
-        private Dictionary<string, VerticalPanelDataProviderItem> Commission { get => feeItems; set => feeItems = value; }
         private Dictionary<string, VerticalPanelDataProviderItem> ExchangeCommission;
-        private Dictionary<string, VerticalPanelDataProviderItem> Settings { get => rebateItems; set => rebateItems = value; }
         private Dictionary<string, VerticalPanelDataProviderItem> Extension;
-        private Dictionary<string, VerticalPanelDataProviderItem> marginTypesItem => marginItems;
-        private Dictionary<string, VerticalPanelDataProviderItem> limitWorningsTypesItem => limitItems;
         private Dictionary<string, VerticalPanelDataProviderItem> tickSizeCostTypesItem = new Dictionary<string, VerticalPanelDataProviderItem>();
         private Dictionary<string, VerticalPanelDataProviderItem> dynamicTypesItem = new Dictionary<string, VerticalPanelDataProviderItem>();
     }

@@ -7,18 +7,10 @@ namespace App.Panels
         // Rows that repeat per item (commissions, margins, variable ticks) append "^*^" and the item, as
         // ParseCommissionIndex and DrawTwoColumnText split them.
         private const string GuiSeparator = comissionSplitter;
-        private static string Ticker => _SYMBOL;
         private static string Description => _DESCRIPTION;
         private static string InstrumentType => _ASSET_CLASS;
         private static string Exchange => _EXCHANGE_TRADING;
-        private static string IssuerName => _ISSUER;
-        private static string Lot => _LOT_SIZE_CONTRACT_MULTIPLIER;
         private static string Isin => _ISIN;
-        private static string Nominal => _FACE_VALUE;
-        private static string MaxLotInCash => _MAX_LOT_IN_CASH;
-        private static string MaturityDate => _MATURITY_DATE;
-        private static string PointSize => _TICK_SIZE;
-        private static string UnderlyingInstrument => _UNDERLIER;
         private const string ExchangeTicker = "InstrumentDetailsPanel.ExchangeTicker";
         private const string ShortName = "InstrumentDetailsPanel.ShortName";
         private const string Section = "InstrumentDetailsPanel.Section";
@@ -75,28 +67,10 @@ namespace App.Panels
         private const string AmortizationType = "InstrumentDetailsPanel.AmortizationType";
         private const string product_type_position = "InstrumentDetailsPanel.ProductType.Position";
         private const string product_type_transaction = "InstrumentDetailsPanel.ProductType.Transaction";
-
-        // The group (category) of the rows under the names the pieces use, and the separators and pre-trade
-        // risk keys .4 reads under its own names: the category keys of InstrumentDetailsPanel2.cs and the keys above.
-        private static string generalGroup => SYMBOL_CATEGORY_GENERAL_INFO;
-        private static string GroupTrading => SYMBOL_CATEGORY_TRADING_INFO;
-        private static string GroupSchedule => SYMBOL_CATEGORY_SESSION_INFO;
-        private static string FeesGroup => SYMBOL_CATEGORY_FEES;
-        private static string RebateGroup => SYMBOL_CATEGORY_REBATES;
-        private static string marginTypesGroup => SYMBOL_CATEGORY_MARGIN_REG;
-        private static string seperatorSpecialName => GuiSeparator;
-        private static string dailyLimitsKey => PretradeRiskRow1;
-        private static string pretradeWarningsKey => PretradeRiskRow2;
         private const string MarginAvailableKey = "InstrumentDetailsPanel.MarginAvailable";
-        // The margin row: hidden for a flat-rate margin, per product as key + "." + suffix (= _MARGIN_CFD ...).
-        private static string MarginTypeKey => _MARGIN;
         private const string ChangeMarginModesKey = "InstrumentDetailsPanel.ChangeMarginModes";
         private const string SkipStopAndProfitKey = "InstrumentDetailsPanel.SkipStopAndProfit";
         private const string SkipEntryRateKey = "InstrumentDetailsPanel.SkipEntryRate";
-
-        /// <summary>The margin and leverage row keys with their CFD and total-return variants (a three-part key
-        /// names its product type last) that the margin section of BuildPanelItems (.4) walks: the .cs list.</summary>
-        private static string[] instrumentTypesList => _MARGIN_IN_ACCOUNT_CURRENCY_LIST;
 
         /// <summary>
         /// The general-information rows BuildPanelItemGroups (.2) lays out from sort index 70: the .cs keys of the
@@ -143,6 +117,6 @@ namespace App.Panels
         private const string dayLongPostfix = ".DayLong";
 
         /// <summary>The keys whose rows repeat per price band of a variable tick size.</summary>
-        private static string[] VariableTickProperties => new[] { KeyTickCost, PointSize };
+        private static string[] VariableTickProperties => new[] { _TICK_COST, _TICK_SIZE };
     }
 }

@@ -286,7 +286,7 @@ namespace App.Panels
         {
             try
             {
-                TradingInstrument instrument = (TradingInstrument)mVerticalPanelDataProvider.Value;
+                TradingInstrument instrument = (TradingInstrument)anyj.Value;
                 if (commissionPlan.GetCommissionItem(instrument) != null)
                     PopulateTable();
             }
@@ -301,7 +301,7 @@ namespace App.Panels
         /// </summary>
         private void OnInstrumentChanged(DataCache sender, TradingInstrument instr)
         {
-            if ((object)instr != mVerticalPanelDataProvider.Value)
+            if ((object)instr != anyj.Value)
                 return;
 
             _session_changed = true;
@@ -328,7 +328,7 @@ namespace App.Panels
 
             _session_changed = false;
 
-            if (mVerticalPanelDataProvider?.Value != null && mVerticalPanelDataProvider.AllItems.Count > 0)
+            if (anyj?.Value != null && anyj.AllItems.Count > 0)
             {
                 OnInstrumentChanged(null);
             }
@@ -487,7 +487,7 @@ namespace App.Panels
                 // Each registered order type is tested against a context that carries only the
                 // instrument, so the result does not depend on side, quantity or account.
                 OrderValidationContext par = new OrderValidationContext();
-                par.Instrument = currentInstrument;
+                par.Request = currentInstrument;
                 foreach (KeyValuePair<string, OrderParams> item in Core2.AppContext.AppSession().AccountData.OrderTypes.GetItems())
                 {
                     if (item.Value.IsAvailable(par))
@@ -511,7 +511,7 @@ namespace App.Panels
             switch (swapType)
             {
                 case SwapType.SWAP_IN_CURRENCY:
-                    return main + " " + Core2.AppContext.AppSession().AccountData.DCache.DefaultAssetName;
+                    return main + " " + Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency;
                 case SwapType.SWAP_IN_PERCENT:
                     return main + " %";
                 case SwapType.SWAP_IN_PIPS:
@@ -592,11 +592,11 @@ namespace App.Panels
         /// </summary>
         public void DrawTwoColumnText(Graphics gr, CellPaintEventArgs ev)
         {
-            if (ev.Cell.AdditionalData.Contains(comissionSplitter))
+            if (ev.Cell.Text.Contains(comissionSplitter))
             {
                 // Splitting drops empty entries, so both halves must be non-empty; otherwise index
                 // 1 does not exist.
-                string[] firstAndSecondComissions = ev.Cell.AdditionalData.Split(CommissionItem.CommisionSplitterArr, StringSplitOptions.RemoveEmptyEntries);
+                string[] firstAndSecondComissions = ev.Cell.Text.Split(CommissionItem.CommisionSplitterArr, StringSplitOptions.RemoveEmptyEntries);
                 SizeF firstSize = gr.MeasureString(firstAndSecondComissions[0], ev.Font);
                 SizeF secondSize = gr.MeasureString(firstAndSecondComissions[1], ev.Font);
                 float firstComisionWidth = ev.Cell.Bounds.Width / 2f;
@@ -689,7 +689,7 @@ namespace App.Panels
         /// </summary>
         public override void InitializeDataProvider()
         {
-            mVerticalPanelDataProvider = new VerticalPanelDataProvider2(DefInstrument)
+            anyj = new VerticalPanelDataProvider2(DefInstrument)
             {
                 Account = CurrentAccount,
                 AssetBalance = CurrentAccount?.assetBalanceDefault
@@ -697,14 +697,14 @@ namespace App.Panels
 
             List<VerticalPanelDataProviderItem> vpdpis = GetPanelItems();
 
-            mVerticalPanelDataProvider.AllItems = vpdpis;
+            anyj.AllItems = vpdpis;
 
-            (VerticalProviderDataProviderDictionary, Bonds, Commission, ExchangeCommission, Settings, Extension) = BuildPanelItemGroups();
+            (dayPeriodItems, instrumentItems, feeItems, ExchangeCommission, rebateItems, Extension) = BuildPanelItemGroups();
 
-            mVerticalPanelDataProvider.GetValueDelegate = ResolveProductTypeKey;
-            mVerticalPanelDataProvider.GetItemsDelegate = GetInstrumentItems;
-            mVerticalPanelDataProvider.GetPanelItemsDelegate = GetPanelItems;
-            mVerticalPanelDataProvider.ConfigureDelegate = ConfigureDataProvider;
+            anyj.GetValueDelegate = ResolveProductTypeKey;
+            anyj.GetItemsDelegate = GetInstrumentItems;
+            anyj.GetPanelItemsDelegate = GetPanelItems;
+            anyj.ConfigureDelegate = ConfigureDataProvider;
         }
 
         #endregion

@@ -183,12 +183,12 @@ namespace App.Panels
 
 		private void SubscribeNews()
 		{
-			Core2.AppContext.AppSession().AccountData.DCache.News.SubscribeAll(this);
+			Core2.AppContext.AppSession().AccountData.DCache.tradeSessionManager.SubscribeAll(this);
 		}
 
 		private void UnsubscribeNews()
 		{
-			Core2.AppContext.AppSession().AccountData.DCache.News.UnsubscribeAll(this);
+			Core2.AppContext.AppSession().AccountData.DCache.tradeSessionManager.UnsubscribeAll(this);
 		}
 
 		public void OnAddNews(NewsRecord news)
@@ -529,7 +529,7 @@ namespace App.Panels
 
 		private void FillRoutes()
 		{
-			Dictionary<int, string> allRoutes = FeatureToggles.FeatureFlags.DCache.News.GetRoutes();
+			Dictionary<int, string> allRoutes = FeatureToggles.FeatureFlags.DCache.tradeSessionManager.GetRoutes();
 
 			// With no feeds, the combo box is left as it is and any pending route stays queued.
 			if (allRoutes.Count == 0)
@@ -823,7 +823,7 @@ namespace App.Panels
 				int displaylimit = currentRouteId == -1 ? (comboBoxRoute.Items.Count - 1) * limit : limit;
 				PositionStore.MaxRowCount = displaylimit;
 
-				foreach (NewsRecord news in Core2.AppContext.AppSession().AccountData.DCache.News.LoadHistory(filterStartDate, filterEndDate, currentRouteId, limit, token.Token))
+				foreach (NewsRecord news in Core2.AppContext.AppSession().AccountData.DCache.tradeSessionManager.LoadHistory(filterStartDate, filterEndDate, currentRouteId, limit, token.Token))
 				{
 					if (token.IsCancellationRequested)
 					{
@@ -843,7 +843,7 @@ namespace App.Panels
 			}
 
 			// The feed picker is only shown when there is more than one feed to choose from.
-			feedPanel.Visible = FeatureToggles.FeatureFlags.DCache.News.GetRoutes().Count > 1;
+			feedPanel.Visible = FeatureToggles.FeatureFlags.DCache.tradeSessionManager.GetRoutes().Count > 1;
 		}
 	}
 }

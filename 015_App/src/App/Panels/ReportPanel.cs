@@ -332,10 +332,10 @@ namespace App.Panels
 				//Add sheets, table by table included
 				foreach (ReportTable tbl in lastReport.m_Tables)
 				{
-					string tableName = Charting.Localization2.Translate(tbl.TableType);
-					if (!string.IsNullOrEmpty(tbl.Filter))
+					string tableName = Charting.Localization2.Translate(tbl.Name);
+					if (!string.IsNullOrEmpty(tbl.Description))
 					{
-						tableName += " (" + Charting.Localization2.Translate(tbl.Filter) + ")";
+						tableName += " (" + Charting.Localization2.Translate(tbl.Description) + ")";
 					}
 
 					_excel.FillRow(new string[] { tableName }, row, 1, new bool[] { true });
@@ -713,7 +713,7 @@ namespace App.Panels
 
 				try
 				{
-					 tableName = tbl.TableType;
+					 tableName = tbl.Name;
 					 if (!string.IsNullOrEmpty(tableName))
 					 {
 						 if (tableName.StartsWith("Custom Report:"))
@@ -736,9 +736,9 @@ namespace App.Panels
 							 tableName = Charting.Localization2.Translate(tableName);
 					 }
 
-					 if (!string.IsNullOrEmpty(tbl.Filter))
+					 if (!string.IsNullOrEmpty(tbl.Description))
 					 {
-						 tableName = tableName + " (" + Charting.Localization2.Translate(tbl.Filter) + ")";
+						 tableName = tableName + " (" + Charting.Localization2.Translate(tbl.Description) + ")";
 					 }
 				}
 				catch(Exception )
@@ -754,9 +754,9 @@ namespace App.Panels
 				{
 					string addTableCaption = "";
 
-					if (!string.IsNullOrEmpty(tbl.RepTableLimit))
+					if (!string.IsNullOrEmpty(tbl.FetchSize))
 					{
-						string limitStr = tbl.RepTableLimit;
+						string limitStr = tbl.FetchSize;
 						double limitVal = 0;
 						if (double.TryParse(limitStr, out limitVal))
 						{
@@ -984,14 +984,14 @@ namespace App.Panels
 				foreach (var rep in report.m_Tables)
 				{
 					string tableName;
-					var langResult = Localizer.HasKey("AdditionalProperty." + rep.TableType);
+					var langResult = Localizer.HasKey("AdditionalProperty." + rep.Name);
 					if (langResult)
-						tableName = Charting.Localization2.Translate("AdditionalProperty." + rep.TableType);
+						tableName = Charting.Localization2.Translate("AdditionalProperty." + rep.Name);
 					else
-						tableName = Charting.Localization2.Translate(rep.TableType);
-					if (!string.IsNullOrEmpty(rep.Filter))
+						tableName = Charting.Localization2.Translate(rep.Name);
+					if (!string.IsNullOrEmpty(rep.Description))
 					{
-						tableName = tableName + " (" + Charting.Localization2.Translate(rep.Filter) + ")";
+						tableName = tableName + " (" + Charting.Localization2.Translate(rep.Description) + ")";
 					}
 
 					ExportInfo exportInfo = new ExportInfo(rep);

@@ -686,9 +686,9 @@ namespace App.Panels
 					firstAccount = accountData.GetAccountCache().GetAccountByLogin(scalperControl.TradingAccount.ToString());
 				}
 				
-				if (firstAccount == null && !string.IsNullOrEmpty(Utils.DefaultAccountLogin))
+				if (firstAccount == null && !string.IsNullOrEmpty(Utils.CurrentAccountLogin))
 				{
-					firstAccount = accountData.GetAccountCache().GetAccountByLogin(Utils.DefaultAccountLogin);
+					firstAccount = accountData.GetAccountCache().GetAccountByLogin(Utils.CurrentAccountLogin);
 				}
 				if (firstAccount == null && accountData.IsAdministrator())
 				{

@@ -23,17 +23,11 @@ namespace App.Panels
 		protected AccountLookup.AccountLookup2 accountSelector => xft;
 
 		protected Scalper.ScalperControlBase ViewPanelContent;
-		private Scalper.ScalperControlBase xfq
-		{
-			get { return ViewPanelContent; }
-			set { ViewPanelContent = value; }
-		}
 
 		private AdvancedButton xfw;
 		private AdvancedButton xfx;
 
 		protected ToolStripMenuItem autoCenterPopup;
-		private ToolStripMenuItem xfp => autoCenterPopup;
 
 		private string xfu;
 		private InstrumentDescription xfv;

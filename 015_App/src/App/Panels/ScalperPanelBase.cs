@@ -49,15 +49,15 @@ namespace App.Panels
 		{
 			get
 			{
-				return this.xfq?.IsActive ?? false;
+				return this.ViewPanelContent?.IsActive ?? false;
 			}
 			set
 			{
-				if (this.xfq == null)
+				if (this.ViewPanelContent == null)
 				{
 					return;
 				}
-				this.xfq.IsActive = value;
+				this.ViewPanelContent.IsActive = value;
 			}
 		}
 
@@ -65,15 +65,15 @@ namespace App.Panels
 		{
 			get
 			{
-				return this.xfq?.HoverEnabled ?? false;
+				return this.ViewPanelContent?.HoverEnabled ?? false;
 			}
 			set
 			{
-				if (this.xfq == null)
+				if (this.ViewPanelContent == null)
 				{
 					return;
 				}
-				this.xfq.HoverEnabled = value;
+				this.ViewPanelContent.HoverEnabled = value;
 			}
 		}
 
@@ -160,7 +160,7 @@ namespace App.Panels
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			this.xfq?.ThemeChanged();
+			this.ViewPanelContent?.ThemeChanged();
 			AccountLookup.AccountLookup2 accountLookup = this.xft;
 			if (accountLookup != null)
 			{
@@ -216,7 +216,7 @@ namespace App.Panels
 			{
 				symbolLookup.Localize();
 			}
-			this.xfq?.Localize();
+			this.ViewPanelContent?.Localize();
 			AccountLookup.AccountLookup2 accountLookup = this.xft;
 			if (accountLookup != null)
 			{
@@ -230,19 +230,19 @@ namespace App.Panels
 			this.DragEnter -= new DragEventHandler(this.OnPanelDragEnter);
 			this.DragDrop -= new DragEventHandler(this.OnPanelDragDrop);
 			// The event handlers are removed after base.destroy, and xfq is disposed last.
-			this.xfq?.Dispose();
+			this.ViewPanelContent?.Dispose();
 		}
 
 		public override void OnModifierKeyPressed(Keys key, bool isKeyDown)
 		{
 			base.OnModifierKeyPressed(key, isKeyDown);
-			this.xfq?.OnModifierKeyChanged(key, isKeyDown);
+			this.ViewPanelContent?.OnModifierKeyChanged(key, isKeyDown);
 		}
 
 		public override void preparePopup()
 		{
 			base.preparePopup();
-			this.xfp.Checked = this.AutoCenter;
+			this.autoCenterPopup.Checked = this.AutoCenter;
 		}
 
 		public override void SymbolLinking_In(InstrumentDescription newName, ApplicationPanelBase app = null)
@@ -393,9 +393,9 @@ namespace App.Panels
 		private void OnAccountsChanged(List<Account> s)
 		{
 			Account firstAccount = Account.GetFirstAccount(this.xft.SelectedItems);
-			if (this.xfq != null)
+			if (this.ViewPanelContent != null)
 			{
-				this.xfq.Account = firstAccount;
+				this.ViewPanelContent.Account = firstAccount;
 			}
 			// Fire-and-forget: exceptions from the async symbol refresh are not observed here.
 			this.UpdateSymbolLookupAsync();
@@ -410,9 +410,9 @@ namespace App.Panels
 		private void OnSymbolChanged(object sender)
 		{
 			GAIB instrument = this.xfs.SelectedInstrument;
-			if (this.xfq != null)
+			if (this.ViewPanelContent != null)
 			{
-				this.xfq.Instrument = instrument;
+				this.ViewPanelContent.Instrument = instrument;
 			}
 			// A cleared symbol is not linked out, but the panel name still refreshes.
 			if (instrument != null)
@@ -470,7 +470,7 @@ namespace App.Panels
 			this.xfw.Checked = this.AutoCenter;
 			this.xfx.Refresh();
 			this.xfw.Refresh();
-			this.xfq.MarkDirty();
+			this.ViewPanelContent.MarkDirty();
 		}
 
 		private void OnPanelDragEnter(object sender, DragEventArgs e)
@@ -528,9 +528,9 @@ namespace App.Panels
 				properties.Add(propertyItem);
 				propertyItem = new PropertyItem("symbol", InstrumentFormatter.__n175cd6b0ebbc105864ce8744(this.CurrentInstrument), 3, "property.hidden");
 				properties.Add(propertyItem);
-				if (this.xfq != null)
+				if (this.ViewPanelContent != null)
 				{
-					properties.AddRange(this.xfq.Properties);
+					properties.AddRange(this.ViewPanelContent.Properties);
 				}
 				return properties;
 			}
@@ -551,7 +551,7 @@ namespace App.Panels
 				// asynchronously on the next account change, in UpdateSymbolLookupAsync.
 				this.xfv = InstrumentFormatter.__n238dd3e5997a3a145657895e(item.__n52a838dbc41e7db394fb808d().ToString());
 			}
-			this.xfq?.callBack(properties);
+			this.ViewPanelContent?.callBack(properties);
 			this.SetCheckedButtons();
 		}
 	}

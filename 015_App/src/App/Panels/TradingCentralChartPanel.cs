@@ -220,7 +220,7 @@ namespace App.Panels
             // The price-scale plate of the level (ChartDrawItem: kind, price, background, text,
             // foreground, border, font, height), exactly as the indicator renderer adds its values'
             // plates (AdvancedChartBaseIndicatorRenderer: MarkerKind.LeftPlate, value, brush, text).
-            drawingAdvancedParams.Markers.Add(new ChartDrawItem(MarkerKind.LeftPlate, lValue, brush, lValue.ToString(), null, null, null, -1));
+            drawingAdvancedParams.Labels.Add(new ChartDrawItem(MarkerKind.LeftPlate, lValue, brush, lValue.ToString(), null, null, null, -1));
 
         }
         #endregion

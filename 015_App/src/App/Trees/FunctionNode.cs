@@ -136,11 +136,6 @@ namespace App.Trees
             set { Object = value; }
         }
 
-        public Rectangle NodeBounds
-        {
-            get { return Bounds; }
-        }
-
         /// <summary>What the tree keeps with the node besides the object it stands for (a connection, a marker ...).</summary>
         public object Tag { get; set; }
 

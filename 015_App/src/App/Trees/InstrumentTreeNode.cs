@@ -88,12 +88,6 @@ namespace App.Trees
 
         public List<InstrumentTreeNode> Childs { get; private set; }
 
-        public int ftg
-        {
-            get { return realLevel; }
-            set { realLevel = value; }
-        }
-
         private NodeImageSet buttonImages;
 
         /// <summary>The node's button as images and a click action (null: no button): sets MenuButton.</summary>

@@ -159,7 +159,7 @@ namespace App.Trees
                 throw new InvalidOperationException("Node from another tree!");
 
             editingTextBox = new AdvancedTextBox();
-            editingTextBox.Bounds = node.NodeBounds;
+            editingTextBox.Bounds = node.Bounds;
             editingTextBox.TextChanged += new EventHandler(editNodeTextChanged);
             editingTextBox.Tag = node;
             editingTextBox.Text = node.Text;
@@ -170,7 +170,7 @@ namespace App.Trees
             // Caps the box at the control's right edge, less 8 pixels when the scroll bar shows.
             // For example, a 300-wide control with the node at X 40 and the scroll bar visible
             // gives a limit of 252.
-            editingTextBox.MaximumSize = new Size(this.Width - node.NodeBounds.X - extraWidth, this.Height);
+            editingTextBox.MaximumSize = new Size(this.Width - node.Bounds.X - extraWidth, this.Height);
             this.Controls.Add(editingTextBox);
             editingTextBox.Focus();
             editingTextBox.SelectAll();

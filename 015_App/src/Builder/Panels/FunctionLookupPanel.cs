@@ -157,7 +157,7 @@ namespace Builder.Panels
 			dragPending = false;
 			// The node is found from the press point rather than the current pointer, because the
 			// pointer has already moved by the time the drag begins.
-			FunctionNode node = functionsTree.FlattenedNodes.FirstOrDefault((FunctionNode n) => n.NodeBounds.Contains(dragStartPoint));
+			FunctionNode node = functionsTree.FlattenedNodes.FirstOrDefault((FunctionNode n) => n.Bounds.Contains(dragStartPoint));
 			if (node != null)
 			{
 				// A trailing parenthesised parameter list, together with the whitespace before it,

@@ -139,7 +139,7 @@ string account)
 
                 if (omnibus != null)
                 {
-                    foreach (var acc in omnibus.ChildAccounts)
+                    foreach (var acc in omnibus.Balances)
                     {
                         // Child account ids the main cache does not know are skipped; for example
                         // an omnibus with three children of which one is not cached filters the

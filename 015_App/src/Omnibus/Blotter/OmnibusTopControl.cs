@@ -227,7 +227,7 @@ GetValue();
             if (Account.IsAllLookupAccount(accounts)) {
                 var omnibusChildrens = _appLink.AccountData.GetCache().GetOmnibusCache().GetOmnibusAccounts();
 
-                AccountSelectionChanged?.Invoke(omnibusChildrens.Select(x => x.AccountId).ToList());
+                AccountSelectionChanged?.Invoke(omnibusChildrens.Select(x => x.Id).ToList());
             }
             else {
                 AccountSelectionChanged?.Invoke(accounts.Select(x => x.AccountLogin).ToList());

@@ -54,15 +54,6 @@ namespace TalnoNor.Workspaces
         }
 
         /// <summary>
-        /// Where the next panel opens: the drop of a toolbar button dragged into the workspace.
-        /// </summary>
-        public Docking2.DockingPlacementInfo mOldPlacement
-        {
-            get { return FloatingPlacement; }
-            set { FloatingPlacement = value; }
-        }
-
-        /// <summary>
         /// A panel whose dock state changed (e.g. it went into auto-hide) is laid out again in the
         /// workspace's dock panel.
         /// </summary>

@@ -220,13 +220,13 @@ namespace App.CumulativeCharts
                     gr.DrawLine(downPen, x, sameLow, window.ClientRectangle.Width, sameLow);
                     gr.FillRectangle(upBrush, new Rectangle(x, sameUp - selectHeight, upButtonRect.Right - x, selectHeight));
                     gr.DrawImageUnscaled(arrowUpBitmap, x + selectHeight / 2 - arrowUpBitmap.Width / 2, sameUp - selectHeight / 2 - arrowUpBitmap.Height / 2);
-                    gr.DrawString(sameStr, font, textBrush, sameTextRect, GraphicsTools.TextFormats.Centered);
+                    gr.DrawString(sameStr, font, textBrush, sameTextRect, GraphicsTools.TextFormats.CenterCenter);
                     gr.DrawLine(separatorPen, upButtonRect.Left - 1, upButtonRect.Top + 1, upButtonRect.Left - 1, upButtonRect.Bottom - 2);
                     gr.DrawImageUnscaled(addLineBitmap, upButtonRect.Left + upButtonRect.Width / 2 - addLineBitmap.Width / 2, upButtonRect.Top + upButtonRect.Height / 2 - addLineBitmap.Height / 2);
 
                     gr.FillRectangle(downBrush, new Rectangle(x, sameLow, downButtonRect.Right - x, selectHeight));
                     gr.DrawImageUnscaled(arrowDownBitmap, x + selectHeight / 2 - arrowUpBitmap.Width / 2, sameLow + selectHeight / 2 - arrowUpBitmap.Height / 2);
-                    gr.DrawString(wholeStr, font, textBrush, wholeTextRect, GraphicsTools.TextFormats.Centered);
+                    gr.DrawString(wholeStr, font, textBrush, wholeTextRect, GraphicsTools.TextFormats.CenterCenter);
                     gr.DrawLine(separatorPen, downButtonRect.Left - 1, downButtonRect.Top + 1, downButtonRect.Left - 1, downButtonRect.Bottom - 2);
                     gr.DrawImageUnscaled(addLineBitmap, downButtonRect.Left + downButtonRect.Width / 2 - addLineBitmap.Width / 2, downButtonRect.Top + downButtonRect.Height / 2 - addLineBitmap.Height / 2);
 

@@ -68,8 +68,8 @@ namespace App.CumulativeCharts
                 {
                     // A custom format function takes precedence over the panel calculator. Without
                     // either one, the value is skipped.
-                    DataMode ps = p.Series.Settings.ScaleType;
-                    CashItemSettings m = p.Series.Settings;
+                    DataMode ps = p.SeriesRenderer.Settings.ScaleType;
+                    CashItemSettings m = p.SeriesRenderer.Settings;
 
                     string formatString = string.Empty;
                     double valueY = item;
@@ -82,12 +82,12 @@ namespace App.CumulativeCharts
 
                         formatString = _priceFormatFunc(valueY);
                     }
-                    else if (p.esq != null)
+                    else if (p.Instrument != null)
                     {
                         switch (ps)
                         {
                             case DataMode.Price:
-                                formatString = p.esq.formatPrice(item, true);
+                                formatString = p.Instrument.formatPrice(item, true);
                                 break;
                             case DataMode.Percent:
                                 {
@@ -100,7 +100,7 @@ namespace App.CumulativeCharts
                             case DataMode.Profit:
                                 {
                                     valueY = m.ProfitCalcuator.Convert(item);
-                                    formatString = p.esq.formatPrice(m.ProfitCalcuator.BackConvert(valueY), true);
+                                    formatString = p.Instrument.formatPrice(m.ProfitCalcuator.BackConvert(valueY), true);
                                     break;
                                 }
                         }

@@ -35,7 +35,7 @@ namespace App.Drawing
 			// An even LineCount is reduced by one, so margin is always odd; for example 4 gives 3
 			// and 5 stays 5.
 			int margin = ((tool.LineCount % 2) == 0) ? tool.LineCount - 1 : tool.LineCount;
-			ChartSeries2 series = (ChartSeries2)param.Series.Series;
+			ChartSeries2 series = (ChartSeries2)param.SeriesRenderer.Series;
 			
 			if (tool.HarmonicType == PatternType.mixed)
             {
@@ -248,8 +248,8 @@ namespace App.Drawing
                     // ChangePointsArtLaw stays set.
                     if (drawTool.LineGroups[i][drawTool.LineGroups[i].Length - 1].getNo() - drawTool.LineGroups[i][0].getNo() >= drawTool.MinLength)
                     {
-                        ChartSeries2 series = (ChartSeries2)param.Series.Series;
-                        DataMode chartType = param.Series.settings.ScaleType;
+                        ChartSeries2 series = (ChartSeries2)param.SeriesRenderer.Series;
+                        DataMode chartType = param.SeriesRenderer.settings.ScaleType;
                         // The five points are drawn as two triangles: points 0 to 2 and points 2
                         // to 4, sharing the middle point.
                         SD.Point[] points1 = new SD.Point[3];

@@ -167,7 +167,7 @@ namespace App.Drawing
 				num = param.Settings.Converters.RelativeScale.FromPrice(num);
 				break;
 			}
-			return param.esq.formatPrice(num, false);
+			return param.Instrument.formatPrice(num, false);
 		}
 		
 		private void AdjustLabelPoint(ChartWindow ww, int x, int y)

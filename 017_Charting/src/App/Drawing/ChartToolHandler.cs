@@ -66,10 +66,10 @@ namespace App.Drawing
 			// After the base hit test, the dragged point's side is compared with the profile
 			// docking. When it matches, or when no point is hit and the profile is undocked,
 			// activation is taken as a completed move with no point dragged.
-			if (moveState.PointIndex > -1)
+			if (moveState.MovingPointIndex > -1)
 			{
-				int index = moveState.PointIndex;
-				int otherIndex = moveState.PointIndex == 0 ? 1 : 0;
+				int index = moveState.MovingPointIndex;
+				int otherIndex = moveState.MovingPointIndex == 0 ? 1 : 0;
 				dock = screenPoints[index][0] < screenPoints[otherIndex][0] ? DockStyle.Left : DockStyle.Right;
 			}
 			else
@@ -80,7 +80,7 @@ namespace App.Drawing
 			{
 				moveState.StartX = x;
 				moveState.StartY = y;
-				moveState.PointIndex = -1;
+				moveState.MovingPointIndex = -1;
 				moveState.CurrentPoint = null;
 				moveState.IsCompleted = true;
 				return true;

@@ -48,7 +48,7 @@ namespace App.Drawing
 			if (curvePoints == null) return;
             // While a handle is being moved and the left button is no longer held, an exact
             // ellipse is drawn from the two screen points.
-            if (moveState.PointIndex >= 0 && Control.MouseButtons != MouseButtons.Left)
+            if (moveState.MovingPointIndex >= 0 && Control.MouseButtons != MouseButtons.Left)
             {
                 int cx, cy, x1, y1, radius;
                 getSizes(out cx, out cy, out x1, out y1, out radius);

@@ -30,7 +30,7 @@ namespace App.Drawing
 
 		public override void Draw(Graphics gr, ChartWindow ww, DrawParams param)
 		{
-			series = param.Series.Series as ChartSeries2;
+			series = param.SeriesRenderer.Series as ChartSeries2;
 			DrawSpiral(gr, ww, false);
 			base.Draw(gr, ww, param);
 		}

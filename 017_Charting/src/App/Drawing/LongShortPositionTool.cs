@@ -64,7 +64,7 @@ namespace App.Drawing
             riskRewardLabel = string.Empty;
             // The shared center format is cloned so this instance owns its own copy and does not
             // hold the shared object.
-            textFormat = TextStyles.StringFormats.Center.Clone() as StringFormat;
+            textFormat = TextStyles.StringFormats.Centered.Clone() as StringFormat;
             this.chart = chart;
             placeOrderButton = new HitTester();
         }
@@ -72,7 +72,7 @@ namespace App.Drawing
         {
             // Only a click on the place-order button opens the order screen. Clicks anywhere else
             // are left to the base drawing logic.
-            if (!this.placeOrderButton.IsHit(this.Interaction.ClickPoint))
+            if (!this.placeOrderButton.IsHit(this.Interaction.LastMouseLocation))
             {
                 return;
             }
@@ -304,9 +304,9 @@ namespace App.Drawing
             string openText = instrument.formatPrice((double)instrument.RoundPriceToNearestPointSize(calculator.GetOpenPrice()), true);
             string stopText = instrument.formatPrice((double)instrument.RoundPriceToNearestPointSize(calculator.GetStopLossPrice()), true);
             string profitText = instrument.formatPrice((double)instrument.RoundPriceToNearestPointSize(calculator.GetTakeProfitPrice()), true);
-            param.Markers.Add(new ChartDrawItem(MarkerKind.PriceScaleLabel, calculator.GetOpenPrice(), longShortPositionDataCacheTool.OpenPricePlateBrush, openText, null, null, null, -1));
-            param.Markers.Add(new ChartDrawItem(MarkerKind.PriceScaleLabel, calculator.GetStopLossPrice(), longShortPositionDataCacheTool.StopLossOpaqueBrush, stopText, null, null, null, -1));
-            param.Markers.Add(new ChartDrawItem(MarkerKind.PriceScaleLabel, calculator.GetTakeProfitPrice(), longShortPositionDataCacheTool.TakeProfitOpaqueBrush, profitText, null, null, null, -1));
+            param.Labels.Add(new ChartDrawItem(MarkerKind.PriceScaleLabel, calculator.GetOpenPrice(), longShortPositionDataCacheTool.OpenPricePlateBrush, openText, null, null, null, -1));
+            param.Labels.Add(new ChartDrawItem(MarkerKind.PriceScaleLabel, calculator.GetStopLossPrice(), longShortPositionDataCacheTool.StopLossOpaqueBrush, stopText, null, null, null, -1));
+            param.Labels.Add(new ChartDrawItem(MarkerKind.PriceScaleLabel, calculator.GetTakeProfitPrice(), longShortPositionDataCacheTool.TakeProfitOpaqueBrush, profitText, null, null, null, -1));
         }
         private void DrawPlaceOrderButton(Graphics gr, ChartTools2.LongShortPositionTool longShortPositionDataCacheTool, SolidBrush bottomBackground, SolidBrush bottomPlateBackground, Rectangle bindToRectangle, bool isLong)
         {
@@ -349,7 +349,7 @@ namespace App.Drawing
         {
             // When the whole tool is dragged, no per-point constraints apply and every point moves
             // freely.
-            if (!this.Interaction.BodyDragged)
+            if (!this.Interaction.IsMovingWhole)
             {
                 switch (pointNo)
                 {

@@ -34,7 +34,7 @@ namespace App.Drawing
 			// An odd swing window keeps a centre bar with equal bars on each side; an even value
 			// is lowered by one, so 4 becomes 3.
 			int num4 = ((tool.SwingWindow % 2 != 0) ? tool.SwingWindow : (tool.SwingWindow - 1));
-			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.Series.Series;
+			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.SeriesRenderer.Series;
 			List<ChartPoint> list = new List<ChartPoint>();
 			
 			if (tool.PriceType == ZonePriceType.Close)
@@ -399,7 +399,7 @@ namespace App.Drawing
 				CalculateZones(gr, ww, param, tool, byDescription);
 			}
 			
-			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.Series.Series;
+			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.SeriesRenderer.Series;
 			
 			if (tool.Zones == null)
 			{
@@ -423,7 +423,7 @@ namespace App.Drawing
 				int num4 = 0;
 				int num5 = 0;
 				
-				ChartSeries2 mainSeries = (ChartSeries2)param.Series.Series;
+				ChartSeries2 mainSeries = (ChartSeries2)param.SeriesRenderer.Series;
 				DataMode chartPointType = param.Settings.Converters.ScaleType;
 				
 				switch (chartPointType)

@@ -108,7 +108,7 @@ namespace App.Drawing
                     Tool.DataPoints[1][0] = (double)ww.Converter.XToTime(ScreenPoints[1][0]);
                     Tool.DataPoints[2][0] = (double)ww.Converter.XToTime(ScreenPoints[2][0]);
 
-                    switch (param.ChartInfo.PriceScale.ScaleType)
+                    switch (param.Chart.PriceScale.ScaleType)
                     {
                         case DataMode.Normal:
                             // Synchronize normal coords with array
@@ -118,18 +118,18 @@ namespace App.Drawing
                             break;
                         case DataMode.Logarithmic:
                             // Synchronize normal coords with array
-                            Tool.DataPoints[0][1] = param.Series.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[0][1]));
-                            Tool.DataPoints[1][1] = param.Series.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[1][1]));
-                            Tool.DataPoints[2][1] = param.Series.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[2][1]));
+                            Tool.DataPoints[0][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[0][1]));
+                            Tool.DataPoints[1][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[1][1]));
+                            Tool.DataPoints[2][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[2][1]));
                             break;
                         case DataMode.Percent:
-                            Tool.DataPoints[0][1] = param.Series.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[0][1]));
-                            Tool.DataPoints[1][1] = param.Series.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[1][1]));
-                            Tool.DataPoints[2][1] = param.Series.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[2][1]));
+                            Tool.DataPoints[0][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[0][1]));
+                            Tool.DataPoints[1][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[1][1]));
+                            Tool.DataPoints[2][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[2][1]));
                             break;
                     }
 
-                    UpdateScreenPointsALL(ww, param.ChartInfo.MainSeries, false);
+                    UpdateScreenPointsALL(ww, param.Chart.MainSeries, false);
                     return;
                 }
 
@@ -198,7 +198,7 @@ namespace App.Drawing
                 // Sub-windows use the raw converter value.
                 if (ww.IsMainWindow)
                 {
-                    switch (param.ChartInfo.PriceScale.ScaleType)
+                    switch (param.Chart.PriceScale.ScaleType)
                     {
                         case DataMode.Normal:
                             price1 = ww.Converter.YToPrice(DrawPoints[2].Y);
@@ -209,8 +209,8 @@ namespace App.Drawing
                             price2 = ww.Converter.YToPrice(DrawPoints[3].Y);
                             break;
                         case DataMode.Percent:
-                            price1 = param.Series.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(DrawPoints[2].Y));
-                            price2 = param.Series.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(DrawPoints[3].Y));
+                            price1 = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(DrawPoints[2].Y));
+                            price2 = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(DrawPoints[3].Y));
                             break;
                     }
                 }

@@ -37,7 +37,7 @@ namespace App.Drawing
 			int ind_end = (int)Math.Floor(ww.scaler.DataFromPixel((decimal)minValue));
 
 			List<double[]> selPoints = new List<double[]>();
-			ChartSeries2 advChartSer = (ChartSeries2)param.Series.Series;
+			ChartSeries2 advChartSer = (ChartSeries2)param.SeriesRenderer.Series;
 			int curr = 0;
 
 			for (int x = ind_start; x <= ind_end; x++)
@@ -51,7 +51,7 @@ namespace App.Drawing
 					// three bars give x = 1, 2, 3.
 					currPoint[0] = curr + 1;
 
-					switch (param.ChartInfo.Settings.ScaleType)
+					switch (param.Chart.Settings.ScaleType)
 					{
 						case DataMode.month: currPoint[1] = advChartSer.GetValue(x, sp.PriceTypeCode); break;
 						case DataMode.log: currPoint[1] = advChartSer.drawData.LogScale.Value(advChartSer.GetValue(x, sp.PriceTypeCode)); break;
@@ -110,11 +110,11 @@ namespace App.Drawing
 				if (sp.slope != null)
 				{
 					System.Drawing.Point[] pp = new System.Drawing.Point[6];
-					ChartSeries2 series = (ChartSeries2)param.Series.Series;
+					ChartSeries2 series = (ChartSeries2)param.SeriesRenderer.Series;
 
 					// Перевод значения канала из шкалы регрессии в цену.
 					Func<double, double> toPrice = null;
-					switch (param.ChartInfo.Settings.ScaleType)
+					switch (param.Chart.Settings.ScaleType)
 					{
 						// In this mode regression values are already prices, so no conversion is
 						// needed.

@@ -48,7 +48,7 @@ namespace App.Drawing
             int pointNo = FindSelectedPoint(x, y);
             if (pointNo > -1)
             {
-                MoveInfo.PointIndex = pointNo;
+                MoveInfo.MovingPointIndex = pointNo;
                 return true;
             }
 
@@ -58,7 +58,7 @@ namespace App.Drawing
             {
                 MoveInfo.StartX = x;
                 MoveInfo.StartY = y;
-                MoveInfo.StartPoint = null;
+                MoveInfo.CurrentPoint = null;
                 Chart.Mode = ChartMode.MovingDrawing;
             }
 
@@ -111,7 +111,7 @@ namespace App.Drawing
         /// </summary>
         public List<ChartStyles.ChartPoint> FindSwingPoints(int indexBegin, int indexEnd, int factorialDimension, ChartSeries2 mainCashItemSeries, int priceIndex, DrawParams param)
         {
-            DataMode dataMode = param.ChartInfo.PriceScale.ScaleType;
+            DataMode dataMode = param.Chart.PriceScale.ScaleType;
 
             List<ChartStyles.ChartPoint> ticks = new List<ChartStyles.ChartPoint>();
 

@@ -11,7 +11,5 @@ namespace App.Content2
         public static bool isEventCacheActive() => IsCollecting;
 
         public static void setEventCacheActive(bool active) => IsCollecting = active;
-
-        public static List<MessageRecord> CachedEvents => collectedItems;
     }
 }

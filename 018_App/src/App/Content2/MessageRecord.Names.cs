@@ -7,15 +7,11 @@ namespace App.Content2
     /// </summary>
     partial class MessageRecord
     {
-        /// <summary>The message's code (= Code).</summary>
-        public int MessageTypeId => Code;
 
         /// <summary>The record's id as text (= Id), by which the panel pairs an uncompressed message with the records after it.</summary>
         public string ID => Id.ToString();
 
         public FulLogMessageDirection Direction => Side;
-
-        public int MessageSizeInBytes => Length;
 
         /// <summary>When the panel received the record, as it shows the time; set by the panel.</summary>
         public string MessageReceiveTimeString;

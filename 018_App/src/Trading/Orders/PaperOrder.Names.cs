@@ -13,12 +13,6 @@ namespace Trading.Orders
         public double OptionStrike() { return StrikePrice; }
         public GAIB GetSymbol() { return Instrument; }
 
-        public double EnvDelta => Delta;
-        public double EnvGamma => Gamma;
-        public double EnvTheta => Theta;
-        public double EnvVega => Vega;
-        public double EnvVolatility => ImpliedVolatility;
-
         // The order terms under the order ticket's names: the time in force (TIF) and the expiry of a
         // good-till-date order (GtdExpireTime).
         public int TimeInForce { get => TIF; set => TIF = value; }

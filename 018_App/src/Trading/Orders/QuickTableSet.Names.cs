@@ -17,14 +17,6 @@ namespace Trading.Orders
 
     public partial class QuickTable
     {
-        /// <summary>The table's name, a localization key (= Name).</summary>
-        public string TableType => Name;
-
-        /// <summary>The table's filter text, shown after the name in brackets (= Description).</summary>
-        public string Filter => Description;
-
-        /// <summary>The row limit of the table (= FetchSize): the panel warns when the rows reach it.</summary>
-        public string RepTableLimit => FetchSize;
     }
 
     public partial class QuickTableRow

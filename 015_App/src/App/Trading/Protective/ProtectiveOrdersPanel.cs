@@ -20,12 +20,12 @@ namespace App.Trading.Protective
             // The quantity comes from the risk calculation, not from the lots input, which is
             // hidden in UpdateControls.
             IsQuantityLocked = false;
-            ((Control)lotsLabel).Visible = false;
+            ((Control)amountLabel).Visible = false;
             IsAutoRefreshEnabled = false;
             IsOrderTypeEnabled = false;
             // The common params control shares the SL/TP control's calculator, so it must be
             // created after InitializeSLTPControl has run in the base constructor.
-            commonParamsControl = new ProtectiveSlTpCommonParamsControl(sessionSettings, ((ProtectiveSlTpControl)slTpControl).Calculator);
+            commonParamsControl = new ProtectiveSlTpCommonParamsControl(sessionSettings, ((ProtectiveSlTpControl)_slTpPanel).Calculator);
             Controls.Add(commonParamsControl);
             commonParamsControl.BringToFront();
             AccountList.SelectedItemsChanged += OnAccountsChanged;
@@ -44,11 +44,11 @@ namespace App.Trading.Protective
         {
             // The panel always uses the risk calculator mode; SubmitOrder and the constructor cast
             // slTpControl to ProtectiveSlTpControl.
-            slTpControl = new ProtectiveSlTpControl(ProtectiveOrdersMode.RiskCalculator, mode);
-            slTpControl.Operation = Operation;
-            slTpControl.OrderParamsChanged += RaiseUpdateOrderParams;
-            slTpControl.LayoutChanged = UpdateControls;
-            Controls.Add(slTpControl);
+            _slTpPanel = new ProtectiveSlTpControl(ProtectiveOrdersMode.RiskCalculator, mode);
+            _slTpPanel.Operation = Operation;
+            _slTpPanel.OrderParamsChanged += RaiseUpdateOrderParams;
+            _slTpPanel.LayoutChanged = UpdateControls;
+            Controls.Add(_slTpPanel);
         }
 
         protected override int LeftControlWidth => 120;
@@ -99,7 +99,7 @@ namespace App.Trading.Protective
         {
             // The quantity is recalculated at submit time so the order uses current prices, not
             // the last Tick value.
-            double num = ((ProtectiveSlTpControl)slTpControl).CalculateQuantity();
+            double num = ((ProtectiveSlTpControl)_slTpPanel).CalculateQuantity();
             lotsInput.SetValue((decimal)num);
             base.SubmitOrder();
         }

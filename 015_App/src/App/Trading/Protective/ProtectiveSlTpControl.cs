@@ -72,10 +72,10 @@ namespace App.Trading.Protective
             UpdateMaxRiskInput();
             if (controlsParams.TryGetValue("Quantity", out var value))
             {
-                quantityInput.SetMinimum(value.MinValue);
-                quantityInput.SetMaximum(value.MaxValue);
-                quantityInput.SetIncrement(value.ChangeValue);
-                quantityInput.SetDecimalPlaces(value.DecimalPlaces);
+                quantityInput.SetMinimum(value.minAmount);
+                quantityInput.SetMaximum(value.maxAmount);
+                quantityInput.SetIncrement(value.maxIncrement);
+                quantityInput.SetDecimalPlaces(value.precision);
             }
             // Risk calculation needs a stop loss, so in RiskCalculator mode SL is switched on even
             // if the holder had it off.
@@ -249,7 +249,7 @@ namespace App.Trading.Protective
                 ((Control)slOffsetLabel).Visible = false;
                 ((Control)slLimitButton).Visible = false;
                 ((Control)slLimitOffsetInput).Visible = false;
-                ((Control)slLimitOffsetLabel).Visible = false;
+                ((Control)slLimitLabel).Visible = false;
                 ((Control)slLimitLabel).Visible = false;
                 slTypeSelector.Visible = true;
                 slPricePanel.Visible = true;

@@ -18,9 +18,6 @@ namespace com.TalnoNor.Trading.cache
         public bool IntradayRiskManagement;
         public bool AllowTradingOnPrepostMarket;
 
-        /// <summary>Trading outside the regular hours allowed (the pre/post-market switch).</summary>
-        public bool IsAllowOTHTrading => AllowTradingOnPrepostMarket;
-
         /// <summary>Flagged as a pattern day trader, and whether the protection against it is on.</summary>
         public bool DayTraderPattern;
         public bool DayTraderPatternProtection;
@@ -49,9 +46,6 @@ namespace com.TalnoNor.Trading.cache
 
         /// <summary>The interests-on-balance plan of the account (null until the connection sent it).</summary>
         public OrderTypes.InterestTracker interestPlan => FDataCache?.fundamentalInfos[InterestsOnBalancePlanId] as OrderTypes.InterestTracker;
-
-        public int CurrentPositions => OpenPosNumber;
-        public int CurrentPendingOrders => OpenOrdNumber;
         public double CurrentTotalPositionQty;
         public int CurrentOrdersCountPerDay;
     }

@@ -15,11 +15,5 @@ namespace com.TalnoNor.Trading.util
 
         /// <summary>The sell button stands where the buy button is (false: buy first).</summary>
         public static bool IsReversedButtonsOrder;
-
-        public static bool InvertQuickOrdersButton
-        {
-            get => IsReversedButtonsOrder;
-            set => IsReversedButtonsOrder = value;
-        }
     }
 }

@@ -247,8 +247,6 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The program setting "chartMouseWheelAction": whether the wheel zooms the chart with or without Shift.</summary>
         public static ChartStyles.WheelZoomMode chartMouseWheelAction = ChartStyles.WheelZoomMode.WithoutShift;
 
-        public static ChartStyles.WheelZoomMode WheelZoomMode => chartMouseWheelAction;
-
         /// <summary>The server's current time, in UTC as the server keeps its times (the time-and-sales and aggressor panels cap their periods with it).</summary>
         public static DateTime __ncc2d7961bc5e06ffccdd308b() { return Utils.ServerUtcTime; }
 

@@ -46,8 +46,6 @@ namespace com.TalnoNor.Trading.util
         public static int tif_Stop;
         public static DateTime months56_Stop;
         public static bool isMarginTrading;
-        /// <summary>The back tester's performance table's name of isMarginTrading.</summary>
-        public static bool EnableMargin => isMarginTrading;
         public static bool DefaultOvernightExecution;
         public static bool RoundAvgPrice;
         public static bool useStopLimitInsteadStop;
@@ -97,28 +95,12 @@ namespace com.TalnoNor.Trading.util
         public static bool bMainFormCanBeHiddenFromTaskbar;
         public static bool showLanguageSelectorOnLogin;
 
-        /// <summary>
-        /// The abbreviated volumes (1.2K, 3M) setting under the name the settings screen gives it.
-        /// </summary>
-        public static bool isAbbreviateVolumes
-        {
-            get { return AbbreviateVolumes; }
-            set { AbbreviateVolumes = value; }
-        }
-
         // Logins the settings keep: the knowledge base, the script server, the account last used.
         public static string login = string.Empty;
         public static string password = string.Empty;
         public static string SSPLogin = string.Empty;
         public static string SSPPassword = string.Empty;
         public static string CurrentAccountLogin = string.Empty;
-
-        /// <summary>The default account's login as the panels name it (CurrentAccountLogin).</summary>
-        public static string DefaultAccountLogin
-        {
-            get { return CurrentAccountLogin; }
-            set { CurrentAccountLogin = value; }
-        }
 
         // Routing defaults of a dealer: the account, order type, expiration, placement and
         // closing columns offered first.
@@ -165,8 +147,6 @@ namespace com.TalnoNor.Trading.util
         public static bool IsHelpOnline;
         public static bool ArrangmentLoadMode;
         public static bool IsRssManagementMode;
-        // The drawing toolbar's name of it: the RSS management context drives the GUI ticks.
-        public static bool UseRssContext => IsRssManagementMode;
         public static bool IsSafeMode;
         public static bool RunOverNightMarginNotificationMessageHandler = true;
         public static Action PropertiesChanged;
@@ -175,12 +155,6 @@ namespace com.TalnoNor.Trading.util
         /// True while a trial (test) licence is in use; set where the licence is read.
         /// </summary>
         public static bool IsTestLic;
-
-        // The same switch under the browser panel's name (the analytics of the pages it opens).
-        public static bool GAEnabled
-        {
-            get { return IsAnalyticsEnabled; }
-        }
 
         public static string GetAppVersion() { return ApplicationVersion ?? GetVersionLabel(); }
 
