@@ -165,7 +165,7 @@ namespace Builder
 		{
 			get
 			{
-				return AppTitles.GetTitle();
+				return ActiveTradeManager.GetProductName();
 			}
 		}
 
@@ -221,7 +221,7 @@ namespace Builder
 		{
 			get
 			{
-				return AppTitles.GetTitle();
+				return ActiveTradeManager.GetProductName();
 			}
 		}		
 
@@ -659,22 +659,22 @@ namespace Builder
 				if (context.BuildMode == BuildMode.Optimization)
 				{
 					BuilderBackTesterPanel backTesterPanel = context.BackTesterPanel;
-					if (backTesterPanel != null && backTesterPanel.ScriptItem == item)
+					if (backTesterPanel != null && backTesterPanel.testItem == item)
 						ApplyChartSettings(backTesterPanel, item);
 					BuilderBackTesterPanel optimizerPanel = context.BackTesterPanel;
-					if (optimizerPanel != null && optimizerPanel.ScriptItem == item)
+					if (optimizerPanel != null && optimizerPanel.testItem == item)
 						ApplyChartSettings(optimizerPanel, item);
 				}
 				else
 				{
 					BuilderBackTesterPanel optimizerPanel = context.BackTesterPanel;
-					if (optimizerPanel != null && optimizerPanel.ScriptItem == item)
+					if (optimizerPanel != null && optimizerPanel.testItem == item)
 						ApplyChartSettings(optimizerPanel, item);
 					IScriptModule module = item?.EditorsPanel != null ? item.EditorsPanel.ProjectModule : null;
 					if (module != null && ((ModuleBase)module).ModuleType != ProjectType.Indicator)
 					{
 						BuilderBackTesterPanel backTesterPanel = context.BackTesterPanel;
-						if (backTesterPanel != null && backTesterPanel.ScriptItem == item)
+						if (backTesterPanel != null && backTesterPanel.testItem == item)
 							ApplyChartSettings(backTesterPanel, item);
 					}
 					if (context.ResultsPanel != null)
@@ -920,7 +920,7 @@ namespace Builder
 								// The file is first handed to an already running builder process.
 								// Only if that send fails is a new instance started, with the path
 								// quoted after "/f:". That step rewrites the entry in filesArray.
-								Process runningBuilder = ProcessMessenger.FindProcess(AppTitles.GetTitle());
+								Process runningBuilder = ProcessMessenger.FindProcess(ActiveTradeManager.GetProductName());
 								bool isSent = false;
 								if (runningBuilder != null)
 								{
@@ -1643,7 +1643,7 @@ namespace Builder
 					if (this.searchRestarted)
 					{
 						this.searchRestarted = false;
-						AdvancedMessageBox.ShowErrorDialog("Can not find \"" + what + "\" in open documents!", AppTitles.GetTitle());
+						AdvancedMessageBox.ShowErrorDialog("Can not find \"" + what + "\" in open documents!", ActiveTradeManager.GetProductName());
 						return;
 					}
 					this.searchRestarted = true;

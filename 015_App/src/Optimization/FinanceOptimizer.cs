@@ -208,7 +208,7 @@ namespace Optimization {
 				ParameterRange parameterRange = parameters[m];
 				arrayList[parameterRange.Index] = parameterRange.ValueAt(xChr.GetValue(m));
 			}
-			if (runner.StoreResults && ((CStrategyProxy)strategy).Language != ExecutionMode.Script) {
+			if (runner.StoreResults && ((CStrategyProxy)strategy).RuntimeMode != ExecutionMode.Script) {
 				filePerformance.Parameters = arrayList;
 				// Slot 2 gets the fitness, slot 0 the running evaluation number and slot 33 the
 				// result index. evaluationCount grows only here, and UpdateProgress relies on it.
@@ -238,8 +238,8 @@ namespace Optimization {
 		internal double GetTargetValue(StatisticReport report, List<OptTarget> target) {
 			double num = 0.0;
 			foreach (OptTarget target2 in target) {
-				if (target2.IsUsed) {
-					num += target2.Weight * GetTargetValue(report, target2.TargetType);
+				if (target2.show) {
+					num += target2.Weight * GetTargetValue(report, target2.target);
 				}
 			}
 			return num;
@@ -287,8 +287,8 @@ namespace Optimization {
 		internal double GetTargetValue(BacktestResult perfrormance, List<OptTarget> target) {
 			double num = 0.0;
 			foreach (OptTarget target2 in target) {
-				if (target2.IsUsed) {
-					num += target2.Weight * GetTargetValue(perfrormance, target2.TargetType);
+				if (target2.show) {
+					num += target2.Weight * GetTargetValue(perfrormance, target2.target);
 				}
 			}
 			return num;

@@ -92,12 +92,6 @@ namespace QuickTableControls
             get { return _cells; }
         }
 
-        /// <summary>The row's cells under the positions buttons panel's name.</summary>
-        public CellCollection Cell
-        {
-            get { return _cells; }
-        }
-
         public QuickTable Table
         {
             get { return _table; }
@@ -177,12 +171,6 @@ namespace QuickTableControls
 
         /// <summary>Where the row was drawn last.</summary>
         public Rectangle Bounds;
-
-        /// <summary>The row's drawn rectangle under the name the settings form's separator rows read.</summary>
-        public Rectangle DataLineRect
-        {
-            get { return Bounds; }
-        }
 
         public bool Selectable
         {

@@ -113,7 +113,7 @@ namespace Scalper2
                 {
                     ValueType = 0,
                     ArgAsObject = CreatePopTypeItems(),
-                    ToolTip = Charting.Localization2.Translate("property.scalper.setup.comboCancelPopType.tooltip"),
+                    InfoText = Charting.Localization2.Translate("property.scalper.setup.comboCancelPopType.tooltip"),
                     PropertyOrder = 55,
                     Group = baseGroup
                 });
@@ -122,7 +122,7 @@ namespace Scalper2
                 {
                     ValueType = 0,
                     ArgAsObject = CreatePopTypeItems(),
-                    ToolTip = Charting.Localization2.Translate("property.scalper.setup.comboReplacePopType.tooltip"),
+                    InfoText = Charting.Localization2.Translate("property.scalper.setup.comboReplacePopType.tooltip"),
                     PropertyOrder = 60,
                     Group = baseGroup
                 });
@@ -198,14 +198,14 @@ namespace Scalper2
             if (property?.Value is ColorPair highPair)
             {
                 HighFontColor = highPair.FirstColor;
-                HighColor = highPair.BackColor;
+                HighColor = highPair.SecondColor;
             }
 
             property = PropertyItem.Find(properties, "Scalper.ScalperGeneralSettings.LowColor");
             if (property?.Value is ColorPair lowPair)
             {
                 LowFontColor = lowPair.FirstColor;
-                LowColor = lowPair.BackColor;
+                LowColor = lowPair.SecondColor;
             }
 
             property = PropertyItem.Find(properties, "property.scalper.setup.comboCancelPopType");

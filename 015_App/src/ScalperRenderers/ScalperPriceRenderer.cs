@@ -166,40 +166,40 @@ namespace ScalperRenderers
 				// Only one highlight is applied per row, in this order: best bid, best ask, high,
 				// low, settlement, previous settlement. A level that is both best bid and session
 				// high shows only the best bid colours.
-				if (level.Flags != 0)
+				if (level.amgw != 0)
 				{
 					// When a flag is set but its option is off, this transparent brush fills the
 					// cell, so the row keeps the plain price colour.
 					Brush brush2 = new SolidBrush(Color.Transparent);
-					if (level.Flags.HasFlag(LevelFlags.HighestBid))
+					if (level.amgw.HasFlag(LevelFlags.HighestBid))
 					{
 						brush2 = bestBidCellBrush;
 						brush = bestBidFontBrush;
 					}
-					else if (level.Flags.HasFlag(LevelFlags.LowestOffer))
+					else if (level.amgw.HasFlag(LevelFlags.LowestOffer))
 					{
 						brush2 = bestAskCellBrush;
 						brush = bestAskFontBrush;
 					}
-					else if (level.Flags.HasFlag(LevelFlags.HighestPrice) && showHighLow)
+					else if (level.amgw.HasFlag(LevelFlags.HighestPrice) && showHighLow)
 					{
 						text = "H:";
 						brush2 = Settings.HighPriceCellBrush;
 						brush = Settings.HighPriceFontBrush;
 					}
-					else if (level.Flags.HasFlag(LevelFlags.LowestPrice) && showHighLow)
+					else if (level.amgw.HasFlag(LevelFlags.LowestPrice) && showHighLow)
 					{
 						text = "L:";
 						brush2 = Settings.LowPriceCellBrush;
 						brush = Settings.LowPriceFontBrush;
 					}
-					else if (level.Flags.HasFlag(LevelFlags.SettlementPrice) && showSettlement)
+					else if (level.amgw.HasFlag(LevelFlags.SettlementPrice) && showSettlement)
 					{
 						text = "S:";
 						brush2 = settlementCellBrush;
 						brush = settlementFontBrush;
 					}
-					else if (level.Flags.HasFlag(LevelFlags.PreviousSettlementPrice) && showPrevSettlement)
+					else if (level.amgw.HasFlag(LevelFlags.PreviousSettlementPrice) && showPrevSettlement)
 					{
 						text = "Ps:";
 						brush2 = prevSettlementCellBrush;
@@ -210,24 +210,24 @@ namespace ScalperRenderers
 				string text2 = Model.Instrument.formatPrice(level.Price, true);
 				// The animation fill is drawn after the highlight and before the text, so it
 				// overlays the cell colour but not the price.
-				if (level.Kind == LevelKind.Animate)
+				if (level.amgv == LevelKind.Animate)
 				{
 					gr.FillRectangle((Brush)Settings.AnimationBrush, rectangle);
 				}
-				gr.DrawString(text2, Settings.Font, brush, rectangle, priceFormat);
+				gr.DrawString(text2, Settings.PriceFont, brush, rectangle, priceFormat);
 				if (!string.IsNullOrEmpty(text))
 				{
 					// The label sits just left of the centred price text. Example: cell 100 wide,
 					// price 40 wide, label 12 wide gives (100-40)/2-12 = 18, which is above 3, so
 					// the label is drawn at x+18 in a box 14 wide.
-					int num2 = (int)gr.MeasureString(text2, Settings.Font).Width;
-					int num3 = (int)gr.MeasureString(text, Settings.Font).Width;
+					int num2 = (int)gr.MeasureString(text2, Settings.PriceFont).Width;
+					int num3 = (int)gr.MeasureString(text, Settings.PriceFont).Width;
 					// If the gap left of the price is 3 pixels or less the label is dropped rather
 					// than overlapping the price.
 					if ((rectangle.Width - num2) / 2 - num3 > 3)
 					{
 						Rectangle layoutRectangle = new Rectangle(rectangle.X + (rectangle.Width - num2) / 2 - num3, rectangle.Y, num3 + 2, rectangle.Height);
-						gr.DrawString(text, Settings.Font, brush, layoutRectangle, labelFormat);
+						gr.DrawString(text, Settings.PriceFont, brush, layoutRectangle, labelFormat);
 					}
 				}
 			}

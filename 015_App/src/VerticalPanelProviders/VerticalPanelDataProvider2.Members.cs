@@ -15,8 +15,6 @@ namespace VerticalPanelProviders
     /// </summary>
     public partial class VerticalPanelDataProvider2
     {
-        public object Items { get => this.Value; set => this.Value = value; }
-        public object Symbol { get => this.Value; set => this.Value = value; }
 
         /// <summary>The settings the values are formatted with.</summary>
         public ThemeSettings Settings { get; set; }
@@ -45,10 +43,6 @@ namespace VerticalPanelProviders
             set { this.configureDelegate = value; this.ValueChanged = value == null ? null : new Events.SenderEventHandler(sender => value(this)); }
         }
         private Action<VerticalPanelDataProvider2> configureDelegate;
-
-        public Func<string, VerticalPanelDataProvider2, ThemeSettings, string> OnFormatValue { get => this.GetValueDelegate; set => this.GetValueDelegate = value; }
-        public Func<VerticalPanelDataProvider2, ThemeSettings, List<string>> OnGetVisibleKeys { get => this.GetItemsDelegate; set => this.GetItemsDelegate = value; }
-        public Func<VerticalPanelDataProvider2, ThemeSettings, List<VerticalPanelDataProviderItem>> OnBuildItems { get => this.GetPanelItemsDelegate; set => this.GetPanelItemsDelegate = value; }
 
         public string GetItemValue(string id, VerticalPanelDataProvider2 provider, ThemeSettings sett)
         {

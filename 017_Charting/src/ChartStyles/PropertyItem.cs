@@ -80,8 +80,6 @@ namespace ChartStyles
         }
 
         public static new PropertyItem FindProperty(ArrayList properties, string name) { return Find(properties, name); }
-        /// <summary>The setting must be filled in (DynProperty.IsRequired), under the order entry's name.</summary>
-        public bool isMandatory { get { return IsRequired; } set { IsRequired = value; } }
 
         /// <summary>
         /// The value of the setting of the given name in a list of settings, or the given default when the list has
@@ -141,8 +139,6 @@ namespace ChartStyles
         public void SetCaption(string text) { Caption = text; }
         public void SetLabel(string text) { Caption = text; }
         public void __n65c267927cd92d4decd92b62(string text) { Caption = text; }
-        public string LabelText { get { return Caption; } set { Caption = value; } }
-        public string header { get { return Caption; } set { Caption = value; } }
 
         public void SetDescription(string text) { Description = text; }
         public void setDescription(string text) { Description = text; }
@@ -152,9 +148,6 @@ namespace ChartStyles
         public bool AllowMultiple { get; set; }
 
         public void SetTooltip(string text) { Tooltip = text; }
-        public string ToolTip { get { return Tooltip; } set { Tooltip = value; } }
-        public string tooltip { get { return Tooltip; } set { Tooltip = value; } }
-        public string __neced13011273044fe187d281 { get { return Tooltip; } set { Tooltip = value; } }
         /// <summary>The item's XML (an element; null for an item that is not serialized).</summary>
         public XmlElement ToXmlElement() { return ToXmlNode() as XmlElement; }
         /// <summary>The heatmap settings' name of the item's key.</summary>
@@ -188,14 +181,11 @@ namespace ChartStyles
 
         /// <summary>The parameter may be used: shown and editable.</summary>
         public bool CanUse => !IsHidden && !IsReadOnly;
-        public bool Visible { get { return IsVisible; } set { IsVisible = value; } }
-        public bool visible { get { return IsVisible; } set { IsVisible = value; } }
 
         /// <summary>
         /// The editor lets the setting be changed.
         /// </summary>
         public bool Enabled { get { return enabledValue; } set { enabledValue = value; IsEnabledFlag = value; } }
-        public bool enabled { get { return Enabled; } set { Enabled = value; } }
 
         /// <summary>
         /// What the order entries and panels keep with a setting: whether the user may configure it
@@ -215,7 +205,6 @@ namespace ChartStyles
         /// <summary>The text the settings form shows for the value instead of the value itself (empty: nothing).</summary>
         public string DisplayValue { get; set; }
         public void SetDisplayValue(string text) { DisplayValue = text; }
-        public int Index { get { return SortIndex; } set { SortIndex = value; } }
         public string GroupKey { get; set; }
         public string FormattedCategory { get; set; }
 
@@ -234,8 +223,6 @@ namespace ChartStyles
             }
         }
         private PropertyEditorKind editorKind;
-        /// <summary>The back tester's name for EditorKind.</summary>
-        public PropertyEditorKind Editor { get { return EditorKind; } set { EditorKind = value; } }
 
         /// <summary>
         /// The back tester's name for the dependency callback (DynProperty.ApplyDependencies calls it
@@ -317,7 +304,6 @@ namespace ChartStyles
         /// <summary>The chart panel's names: the ids of the settings tied to this one (= DependentNames); the
         /// position in its group (= SortIndex: the order-entry options are numbered 0, 1, 2 ... in list order).</summary>
         public List<string> RelatedIds => DependentNames ?? (DependentNames = new List<string>());
-        public int Type { get { return SortIndex; } set { SortIndex = value; } }
         /// <summary>Appends a display text to Variants (the chart panel gives each button option its button's caption).</summary>
         public void AddValue(string text)
         {
@@ -327,8 +313,6 @@ namespace ChartStyles
             grown[old.Length] = text;
             Variants = grown;
         }
-        /// <summary>The sort position of the property (the tools' name for Order).</summary>
-        public int id { get { return SortIndex; } set { SortIndex = value; } }
         /// <summary>Display values shown in place of the stored values (a combo's texts).</summary>
         public object[] attConvertValues { get; set; }
         /// <summary>The index of a colour editor whose back colour does not follow the property (-1: none).</summary>
@@ -340,7 +324,6 @@ namespace ChartStyles
         public bool activated { get; set; } = true;
         /// <summary>Which objects the setting applies to (0: this object).</summary>
         public int Scope { get; set; }
-        public object ConditionalPropObject { get { return CompareValue; } set { CompareValue = value; } }
 #endregion
 #region Choices and limits
         public object Values { get { return Items; } set { Items = (object[])value; } }
@@ -382,7 +365,6 @@ namespace ChartStyles
         /// </summary>
         public void SetPointsCount(int count) { DecimalPlaces = count; }
         public void SetResKey(string text) { Caption = text; }
-        public object DefValue { get { return DefaultValue; } set { DefaultValue = value; } }
         public List<string> _fltr__filterForeignValues { get { return DependentNames ?? (DependentNames = new List<string>()); } set { DependentNames = value; } }
         public void SetPlaces(int value) { DecimalPlaces = value; }
 

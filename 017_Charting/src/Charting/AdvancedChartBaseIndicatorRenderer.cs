@@ -224,7 +224,7 @@ namespace Charting
         /// <param name="color">Цвет индикатора</param>
         protected void AddValuePlate(ChartWindow window, DrawParams p, global::TradeHistory.IDoubleVector vector, int color)
         {
-            var s = (ChartSeries2)p.Series.Series;
+            var s = (ChartSeries2)p.SeriesRenderer.Series;
             // The plate shows the value at the last bar; no plate is added when that bar cannot be
             // found.
             int index = s.GetIndex(s.Count - 1, CompareMode.Exact);
@@ -234,7 +234,7 @@ namespace Charting
                 var str = "";
                 // In percent or points mode the raw value is turned back into that unit so it
                 // lines up with the scale.
-                switch (window.IsMainWindow && window.Owner.Settings.Prefs != null ? window.Owner.Settings.Prefs.mode : DataMode.DEFAULT)
+                switch (window.IsMainWindow && window.Owner.Settings.Prefs != null ? window.Owner.Settings.Prefs.ScaleType : DataMode.DEFAULT)
                 {
                     case DataMode.PERCENTS:
                         val = window.Owner.Settings.Prefs.RelativeScale.ConvertBack(val);
@@ -248,9 +248,9 @@ namespace Charting
                 {
                     if (string.IsNullOrEmpty(str))
                     {
-                        str = FormatPlateText(val, p, s.Scale.mode, window.ScaleRenderer);
+                        str = FormatPlateText(val, p, s.Scale.ScaleType, window.ScaleRenderer);
                     }
-                    p.Markers.Add(new ChartDrawItem(MarkerKind.LeftPlate, val, new SolidBrush(Color.FromArgb(color)), str, null, null, null, -1));
+                    p.Labels.Add(new ChartDrawItem(MarkerKind.LeftPlate, val, new SolidBrush(Color.FromArgb(color)), str, null, null, null, -1));
                 }
             }
         }

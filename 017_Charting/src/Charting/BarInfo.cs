@@ -45,16 +45,8 @@ namespace Charting
         public bool IsDayHigh { get; set; }
         public bool IsDayLow { get; set; }
         public PeriodType Separator { get; set; }
-
-        #endregion
-
-        #region other names
-
-        /// <summary>
-        /// The names other parts read the same values under.
-        /// </summary>
-        public int Index => SourceIndex;
-        public int Id => SourceIndex;
+#endregion
+#region other names
         public DateTime eev => new DateTime(OpenTime);
         public DateTime eew => new DateTime(CloseTime);
         public bool AfterSession => !IsMainSession;
@@ -132,13 +124,6 @@ namespace Charting
             public double belowPriceLevel;
             public List<double> levelsReversalIndices;
             public object CellDeltas;
-
-            public Dictionary<double, string> Letters => ProfilePriceLevels;
-            public double PocPrice => middleLevelVolume;
-            public double ValueAreaHigh => abovePriceLevel;
-            public double ValueAreaLow => belowPriceLevel;
-            public List<double> SinglePrices => levelsReversalIndices;
-            public object ColorData => CellDeltas;
         }
     }
 }

@@ -72,28 +72,15 @@ namespace Charting
         /// <summary>The box's rows by kind, and the group of rows shown now.</summary>
         protected Dictionary<InfoWindowItemType, InfoWindowItem> drawItems;
         protected internal ItemGroup lastDataType;
-
-        // The names the derived boxes use for the same members.
-        protected Dictionary<InfoWindowItemType, InfoWindowItem> items => drawItems;
         protected ItemGroup group { get { return lastDataType; } set { lastDataType = value; } }
-        // The same members under the hashed names the broker box uses: its rows, the group shown,
-        // its dock side, where it is drawn, and the window it belongs to.
-        protected Dictionary<InfoWindowItemType, InfoWindowItem> cry { get { return drawItems; } set { drawItems = value; } }
-        protected DockMode csj { get { return docked; } set { docked = value; } }
         protected internal ref Rectangle csb => ref bounds;
-        protected ChartWindow ctg => chartWindow;
         /// <summary>Where the box is drawn in the window.</summary>
         public Rectangle Bounds => bounds;
-        /// <summary>Where the cursor was last seen over the window.</summary>
-        protected Point cursorLocation => mouseDownLocation;
 
         protected partial class InfoWindowItem
         {
             /// <summary>The font of the row (the box sets it on a theme change).</summary>
             public Font Font { get; set; }
-            /// <summary>The row's value text, and its caption.</summary>
-            public string Text { get { return Value; } set { Value = value; } }
-            public string value { get { return Value; } set { Value = value; } }
         }
 
         protected partial class MultiLineItem

@@ -29,7 +29,7 @@ namespace Charting
         public SeriesInfoWindow(ChartWindow window) : base(window)
         {
             group = ItemGroup.None;
-            valueStringFormat = (StringFormat)TextFormats.Centered.Clone();
+            valueStringFormat = (StringFormat)TextFormats.CenterCenter.Clone();
         }
         #endregion
 
@@ -39,7 +39,7 @@ namespace Charting
             DrawParams mouseEventArgsWrap = obj as DrawParams;
             if (mouseEventArgsWrap != null)
             {
-                ChartSeries2 ser = mouseEventArgsWrap.Series.Series as ChartSeries2;
+                ChartSeries2 ser = mouseEventArgsWrap.SeriesRenderer.Series as ChartSeries2;
                 if (ser != null)
                 {
                     // By default the last bar is used. When IsLast is false, the bar under the
@@ -47,7 +47,7 @@ namespace Charting
                     int nItem = ser.Count - 1;
                     if (!IsLast)
                     {
-                        nItem = (int)ser.TimeToIndex(TimeConverter.ToDecimal(cursorLocation.X), null);
+                        nItem = (int)ser.TimeToIndex(TimeConverter.ToDecimal(mouseDownLocation.X), null);
                     }
                     decimal barStart = Decimal.Zero;
                     decimal barEnd = Decimal.Zero;
@@ -73,7 +73,7 @@ namespace Charting
                     var chartInfoSample = new InfoWindowItem
                     {
                         Label = item.Asset?.DisplayName ?? Localization2.Translate("general.N_A"),
-                        value = AssetReturnsRenderer.FormatPercent(item.Return),
+                        Value = AssetReturnsRenderer.FormatPercent(item.Return),
                         Font = AppContext2.GetInstance().GetAppearance().GetAppFont()
                     };
                     // The Instrument can be null here, but Dictionary.TryGetValue throws on a null
@@ -95,7 +95,7 @@ namespace Charting
             // Every value box is sized for the widest expected percentage text, so the boxes line
             // up whatever the value.
             var valueSize = gr
-                .MeasureString("-000.00%", item.Font, rect.Size, stringFormat).ToSize();
+                .MeasureString("-000.00%", item.Font, rect.Size, valueStringFormat).ToSize();
             valueSize.Width += 4;
 
             Rectangle valueRect = new Rectangle(rect.Location, valueSize);
@@ -106,7 +106,7 @@ namespace Charting
             // the text follows each instrument's legend colour.
             using (SolidBrush blackShadowBrush = new SolidBrush(Utils.ToGrayscale(item.valueForeground.Color, true)))
             {
-                gr.DrawString(item.value, item.Font, blackShadowBrush, valueRect, valueStringFormat);
+                gr.DrawString(item.Value, item.Font, blackShadowBrush, valueRect, valueStringFormat);
             }
 
             curX += item.ValueWidth;

@@ -268,13 +268,13 @@ namespace Charting
                 ArrayList properties = base.Properties;
                 ChartStyles.PropertyItem visibleProperty = new ChartStyles.PropertyItem("VWAPRenderer.Visible", Visible, 4, "property.VWAP")
                 {
-                    id = 10
+                    PropertyOrder = 10
                 };
                 properties.Add(visibleProperty);
                 ChartStyles.PropertyItem historicalProperty = new ChartStyles.PropertyItem("VWAPRenderer.IsHistoricalMode", isHistoricalMode, 4, "property.VWAP")
                 {
-                    id = 30,
-                    tooltip = Localization2.Translate("VWAPRenderer.IsHistoricalMode.Tooltip")
+                    PropertyOrder = 30,
+                    InfoText = Localization2.Translate("VWAPRenderer.IsHistoricalMode.Tooltip")
                 };
                 properties.Add(historicalProperty);
                 ChartStyles.PropertyItem hiddenLinesProperty = new ChartStyles.PropertyItem("WAPRenderer.IsVisibleLines", ShowLines, 4, "property.hidden");
@@ -928,17 +928,17 @@ namespace Charting
                     string plotName = $"#{number}#{Localization2.Translate("VWAPLineRenderer.Line")} #{number}";
                     ChartStyles.PropertyItem visible = new ChartStyles.PropertyItem($"{prefix}Visible", isVisible, 4, "property.VWAP")
                     {
-                        id = 10
+                        PropertyOrder = 10
                     };
                     visible.setDescription(Localization2.Translate("VWAPLineRenderer.Visible"));
                     visible.hasNotDefaultValue = plotName;
                     plot.Add(visible);
                     ChartStyles.PropertyItem cycle = new ChartStyles.PropertyItem($"{prefix}CalculationCycle", (int)calculationCycle, 185, "property.VWAP")
                     {
-                        id = 20
+                        PropertyOrder = 20
                     };
                     cycle.setDescription(Localization2.Translate("VWAPLineRenderer.CalculationCycle"));
-                    cycle.tooltip = Localization2.Translate("VWAPLineRenderer.CalculationCycle.Tooltip");
+                    cycle.InfoText = Localization2.Translate("VWAPLineRenderer.CalculationCycle.Tooltip");
                     cycle.PropertyOrder = 0;
                     cycle.hasNotDefaultValue = plotName;
                     List<object> lineCycles = new List<object>();
@@ -953,7 +953,7 @@ namespace Charting
                     plot.Add(cycle);
                     ChartStyles.PropertyItem customCycle = new ChartStyles.PropertyItem($"{prefix}CustomCycle", CustomCycleLength, 0, "property.VWAP")
                     {
-                        id = 25
+                        PropertyOrder = 25
                     };
                     customCycle.setDescription(Localization2.Translate("VWAPLineRenderer.CustomCycle"));
                     // Custom cycles are limited to 1 to 30 days, and intraday cycles to 1 to 1440
@@ -962,31 +962,31 @@ namespace Charting
                     customCycle.setMaximum(30);
                     customCycle.condition = calculationCycle == VWAPCalculationCycle.Custom;
                     customCycle.conditionedPropertyTabIndex = 0;
-                    customCycle.tooltip = Localization2.Translate("VWAPLineRenderer.CustomCycle.Tooltip");
+                    customCycle.InfoText = Localization2.Translate("VWAPLineRenderer.CustomCycle.Tooltip");
                     customCycle.hasNotDefaultValue = plotName;
                     plot.Add(customCycle);
                     ChartStyles.PropertyItem timeIntervalProperty = new ChartStyles.PropertyItem($"{prefix}TimeInterval", timeInterval, 212, "property.VWAP")
                     {
-                        id = 30
+                        PropertyOrder = 30
                     };
                     timeIntervalProperty.setDescription(Localization2.Translate("VWAPLineRenderer.TimeInterval"));
                     timeIntervalProperty.hasNotDefaultValue = plotName;
                     plot.Add(timeIntervalProperty);
                     ChartStyles.PropertyItem intradayCycleThreshold = new ChartStyles.PropertyItem($"{prefix}IntradayCycle", intradayCycle, 0, "property.VWAP")
                     {
-                        id = 40
+                        PropertyOrder = 40
                     };
                     intradayCycleThreshold.setMinimum(1);
                     intradayCycleThreshold.setMaximum(1440);
                     intradayCycleThreshold.condition = calculationCycle == VWAPCalculationCycle.Intraday;
                     intradayCycleThreshold.conditionedPropertyTabIndex = 1;
                     intradayCycleThreshold.setDescription(Localization2.Translate("VWAPLineRenderer.IntradayCycle"));
-                    intradayCycleThreshold.tooltip = Localization2.Translate("VWAPLineRenderer.IntradayCycle.Tooltip");
+                    intradayCycleThreshold.InfoText = Localization2.Translate("VWAPLineRenderer.IntradayCycle.Tooltip");
                     intradayCycleThreshold.hasNotDefaultValue = plotName;
                     plot.Add(intradayCycleThreshold);
                     ChartStyles.PropertyItem penStyle = new ChartStyles.PropertyItem($"{prefix}LineSettings", Appearance.Clone(), 187, "property.VWAP")
                     {
-                        id = 50
+                        PropertyOrder = 50
                     };
                     penStyle.setDescription(Localization2.Translate("VWAPLineRenderer.LineSettings"));
                     penStyle.hasNotDefaultValue = plotName;

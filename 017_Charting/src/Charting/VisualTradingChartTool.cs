@@ -554,7 +554,7 @@ namespace Charting
             DrawParams dp = (DrawParams)advParams;
 
             //run only on current instrument
-            if (!(dp.Series.Series is ChartSeries2))
+            if (!(dp.SeriesRenderer.Series is ChartSeries2))
                 return;
 
             // The shared trade dictionaries are rebuilt by the markers during base.Draw, so they
@@ -704,7 +704,7 @@ namespace Charting
                             int hwidth = (int)Math.Max(gr.MeasureString(buytxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(window.ClientRectangle.Right - hwidth - 3, lineY - 18, hwidth, 16);
                             AppHost.AppContext2.DrawButtonRect(gr, _quickTradeInfo.Side == SideBuy ? TradingChartTool.BuyLineBrush : TradingChartTool.SellLineBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                            gr.DrawString(Instrument.formatPrice(_quickTransactionValue, true), TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
+                            gr.DrawString(Instrument.formatPrice(_quickTransactionValue, true), TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                         }
                         // The left button maps to the buy hint and the right button to the sell
                         // hint. Passing _quickTradeInfo makes the hints describe the second click
@@ -738,14 +738,14 @@ namespace Charting
                             int hwidth = (int)Math.Max(gr.MeasureString(buytxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(_mouseLocation.X - hwidth - 10, _mouseLocation.Y - 24, hwidth, 16);
                             AppHost.AppContext2.DrawButtonRect(gr, buybrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                            gr.DrawString(buytxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
+                            gr.DrawString(buytxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                         }
                         if (sellbrush != null)
                         {
                             int hwidth = (int)Math.Max(gr.MeasureString(selltxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(_mouseLocation.X + 10, _mouseLocation.Y - 24, hwidth, 16);
                             AppHost.AppContext2.DrawButtonRect(gr, sellbrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                            gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
+                            gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                         }
                         // In drag-trade mode a step counter is shown below the cursor: 1/2 before
                         // the first click, 2/2 once the first price is stored.
@@ -760,7 +760,7 @@ namespace Charting
                             {
                                 labelrect = new Rectangle(_mouseLocation.X + 10, _mouseLocation.Y + 12, 50, 16);
                                 AppHost.AppContext2.DrawButtonRect(gr, TradingChartTool.MultiplierBackgroundBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                                gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
+                                gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                             }
                         }
                     }
@@ -1271,28 +1271,28 @@ namespace Charting
                     string tooltip;
                     tooltip = $"#0#{Localization2.Translate("property.SeparatorGroup.OpenPositions")}";
                     prProp = new ChartStyles.PropertyItem("property.showPositions", _showPositions, 4, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.LinkedProperties.AddRange(new string[] { "PositionBuyStyleWidth", "property.PositionSellStyleWidth" });
                     prProp.PropertyOrder = 0;
                     arrayList.Add(prProp);
 
                     ChartStyles.LineStyle styleHolder = new ChartStyles.LineStyle(_positionBuyStylePen.Color, PositionBuyStyleWidth, (int)_positionBuyStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("PositionBuyStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
-                    prProp.Visible = _showPositions;
+                    prProp.InfoText = tooltip;
+                    prProp.IsVisible = _showPositions;
                     prProp.PropertyOrder = 1;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_positionSellStylePen.Color, PositionSellStyleWidth, (int)_positionSellStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.PositionSellStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
-                    prProp.Visible = _showPositions;
+                    prProp.InfoText = tooltip;
+                    prProp.IsVisible = _showPositions;
                     prProp.PropertyOrder = 2;
                     arrayList.Add(prProp);
 
                     tooltip = $"#1#{Localization2.Translate("property.SeparatorGroup.ActiveOrders")}";
                     prProp = new ChartStyles.PropertyItem("property.showOrders", _showOrders, 4, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.LinkedProperties.AddRange(new string[] {
                         "property.OrderBuyStyleWidth",
                         "property.OrderSellStyleWidth",
@@ -1302,34 +1302,34 @@ namespace Charting
 
                     styleHolder = new ChartStyles.LineStyle(_orderBuyStylePen.Color, OrderBuyStyleWidth, (int)_orderBuyStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.OrderBuyStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
-                    prProp.Visible = _showOrders;
+                    prProp.InfoText = tooltip;
+                    prProp.IsVisible = _showOrders;
                     prProp.PropertyOrder = 4;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_orderSellStylePen.Color, OrderSellStyleWidth, (int)_orderSellStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.OrderSellStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
-                    prProp.Visible = _showOrders;
+                    prProp.InfoText = tooltip;
+                    prProp.IsVisible = _showOrders;
                     prProp.PropertyOrder = 5;
                     arrayList.Add(prProp);
 
                     tooltip = $"#2#{Localization2.Translate("property.SeparatorGroup.ExecutedOrders")}";
                     prProp = new ChartStyles.PropertyItem("property.showEvents", ShowEvents, 4, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.PropertyOrder = 10;
                     arrayList.Add(prProp);
 
                     tooltip = $"#3#{Localization2.Translate("property.SeparatorGroup.additional")}";
                     prProp = new ChartStyles.PropertyItem("ShowVisualTradingOnLeftSide", _showOnLeftSide, 4, "property.Visual Trading");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.PropertyOrder = 20;
                     arrayList.Add(prProp);
 
                     //Show or hide VT OEP
                     prProp = new ChartStyles.PropertyItem("property.ShowVisualTradingOePanel", _isTradePanelEnabled, 4, "property.Visual Trading");
                     prProp.Description = Localization2.Translate("property.ShowVisualTradingOePanel.Tooltip");
-                    prProp.ToolTip = tooltip;
+                    prProp.InfoText = tooltip;
                     prProp.PropertyOrder = 21;
                     prProp.Enabled = !_isReadOnly && !AdvancedChartControl.TradingLimitingEnabled;
                     arrayList.Add(prProp);

@@ -136,7 +136,7 @@ namespace Charting
                     if (advType == AdvancedChartDrawingType.LinesBreak || advType == AdvancedChartDrawingType.Kagi)
                         return;
 
-                    ChartSeries2 cashSeries = CashSeries ?? curAdvParams.Series?.Series as ChartSeries2;
+                    ChartSeries2 cashSeries = CashSeries ?? curAdvParams.SeriesRenderer?.Series as ChartSeries2;
                     if (cashSeries == null)
                         return;
 
@@ -186,7 +186,7 @@ namespace Charting
                         int lastIndex = cashSeries.Count - 1;
                         double currentVolume = cashSeries.GetVolumeValue(lastIndex);
                         int itemId = cashSeries.GetIndex(lastIndex, CompareMode.Exact);
-                        ModifyDataBySettingsFilter(ref currentVolume, itemId, curAdvParams.esq, cashSeries);
+                        ModifyDataBySettingsFilter(ref currentVolume, itemId, curAdvParams.Instrument, cashSeries);
                         // Refreshes the newest bar's average from the running sum before drawing,
                         // so the line and the colouring reflect the current volume even between
                         // quotes.
@@ -204,25 +204,25 @@ namespace Charting
                     for (int i = items.Count - 1; i >= 0; x -= itemWidth, i--)
                     {
                         // Get the current X shift: the left edge of the bar's slot.
-                        x = window.PointsConverter.BarIndexToPixel(items[i].Index) - itemWidth / 2.0;
+                        x = window.PointsConverter.BarIndexToPixel(items[i].SourceIndex) - itemWidth / 2.0;
                         int curX = (int)x + deltaPixels;
 
                         // Calculate heights
                         nextGraphVolume = items[i].Volume;
-                        ModifyDataBySettingsFilter(ref nextGraphVolume, items[i].Id, curAdvParams.esq, cashSeries);
+                        ModifyDataBySettingsFilter(ref nextGraphVolume, items[i].SourceIndex, curAdvParams.Instrument, cashSeries);
                         if (i > 0)
                             currentGraphVolume = items[i - 1].Volume;
                         else
-                            currentGraphVolume = items[0].Index > 0 ? cashSeries.GetVolumeValue(items[0].Index - 1) : 0;
+                            currentGraphVolume = items[0].SourceIndex > 0 ? cashSeries.GetVolumeValue(items[0].SourceIndex - 1) : 0;
 
                         int currentGraphVolumeHeight = (int)((wnd.Bottom - Math.Abs(nextGraphVolume) * heightScale));
                         // Filtered after the height has been computed, so only the colouring
                         // comparison uses the filtered predecessor volume.
-                        ModifyDataBySettingsFilter(ref currentGraphVolume, items[i].Id - 1, curAdvParams.esq, cashSeries);
+                        ModifyDataBySettingsFilter(ref currentGraphVolume, items[i].SourceIndex - 1, curAdvParams.Instrument, cashSeries);
 
                         double ma;
-                        if (drawMovingAverageMarker && items[i].Id != -1 && movingAverageCache.TryGetValue(items[i].Id, out ma) && !double.IsNaN(ma))
-                            movingAverageLine.Add(new Point((int)x + pixelsInLine / 2, (int)(wnd.Bottom - Math.Abs(movingAverageCache[items[i].Id]) * heightScale)));
+                        if (drawMovingAverageMarker && items[i].SourceIndex != -1 && movingAverageCache.TryGetValue(items[i].SourceIndex, out ma) && !double.IsNaN(ma))
+                            movingAverageLine.Add(new Point((int)x + pixelsInLine / 2, (int)(wnd.Bottom - Math.Abs(movingAverageCache[items[i].SourceIndex]) * heightScale)));
 
                         if (this.filterActive)
                         {
@@ -252,7 +252,7 @@ namespace Charting
                         }
                         else
                         {
-                            currentBrush = GetCurrentBrush(items[i].Open, items[i].Close, currentGraphVolume, nextGraphVolume, movingAverageCache.ContainsKey(items[i].Id) ? movingAverageCache[items[i].Id] : -1);
+                            currentBrush = GetCurrentBrush(items[i].Open, items[i].Close, currentGraphVolume, nextGraphVolume, movingAverageCache.ContainsKey(items[i].SourceIndex) ? movingAverageCache[items[i].SourceIndex] : -1);
                             Rectangle curRect = new Rectangle(curX - deltaPixels, currentGraphVolumeHeight, pixelsInLine, wnd.Bottom - currentGraphVolumeHeight);
                             gr.FillRectangle(currentBrush, curRect);
                             DrawVolumeText(gr, curRect, nextGraphVolume, curAdvParams);
@@ -266,10 +266,10 @@ namespace Charting
                         currentGraphVolume = curIndex != 0 ? cashSeries.GetVolumeValue(curIndex - 1) : 0;
                         if (curAdvParams != null)
                         {
-                            ModifyDataBySettingsFilter(ref currentVolume, curIndex, curAdvParams.esq, cashSeries);
+                            ModifyDataBySettingsFilter(ref currentVolume, curIndex, curAdvParams.Instrument, cashSeries);
                             string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ?
-                                ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, curAdvParams.esq) :
-                                Utils.RoundTick(currentVolume, AccountMetrics.GetVolumeUnit(curAdvParams.esq, currentVolume, true, Utils.DefaultRounding), null);
+                                ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, curAdvParams.Instrument) :
+                                Utils.RoundTick(currentVolume, AccountMetrics.GetVolumeUnit(curAdvParams.Instrument, currentVolume, true, Utils.DefaultRounding), null);
 
                             int height = (int)(wnd.Bottom - Math.Abs(currentVolume) * heightScale);
                             // Keeps the latest-bar marker at least 6 px above the bottom, so a
@@ -282,7 +282,7 @@ namespace Charting
                                 cashSeries.GetValue(curIndex, 2),
                                 currentGraphVolume, currentVolume, movingAverageCache.ContainsKey(index) ? movingAverageCache[index] : -1);
 
-                            curAdvParams.volumeData.Add(new ChartDrawItem(
+                            curAdvParams.Labels.Add(new ChartDrawItem(
                                 MarkerKind.Volume, -1, currentBrush, volumeText, null, null, null, height));
                         }
                     }
@@ -292,11 +292,11 @@ namespace Charting
                         // Extends the moving-average line one slot beyond each window edge, using
                         // the neighbouring ids, so the clipped line reaches both borders instead
                         // of stopping at the outermost visible bar.
-                        int lastId = items[items.Count - 1].Id;
+                        int lastId = items[items.Count - 1].SourceIndex;
                         double lastMovingAverage;
                         if (lastId != -1 && movingAverageCache.TryGetValue(lastId + 1, out lastMovingAverage) && !double.IsNaN(lastMovingAverage))
                             movingAverageLine.Insert(0, new Point(wnd.Right + itemWidth + pixelsInLine / 2, (int)(wnd.Bottom - Math.Abs(lastMovingAverage) * heightScale)));
-                        int firstId = items[0].Id;
+                        int firstId = items[0].SourceIndex;
                         double firstMovingAverage;
                         if (firstId != -1 && movingAverageCache.TryGetValue(firstId - 1, out firstMovingAverage) && !double.IsNaN(firstMovingAverage))
                             movingAverageLine.Add(new Point(wnd.Left - itemWidth + pixelsInLine / 2, (int)(wnd.Bottom - Math.Abs(firstMovingAverage) * heightScale)));
@@ -316,8 +316,8 @@ namespace Charting
         {
             if (barRect.Width > 10)
             {
-                string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ? ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, param != null ? param.esq : null) : 
-                    Utils.RoundTick(currentVolume, param != null ? AccountMetrics.GetVolumeUnit(param.esq, currentVolume, true, Utils.DefaultRounding) : null, null);
+                string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ? ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, param != null ? param.Instrument : null) : 
+                    Utils.RoundTick(currentVolume, param != null ? AccountMetrics.GetVolumeUnit(param.Instrument, currentVolume, true, Utils.DefaultRounding) : null, null);
                 SizeF measuredText = gr.MeasureString(volumeText, textFont);
                 // The label is drawn only when it fits with a 4 px margin on each side. Bars 10 px
                 // wide or narrower are never labelled.
@@ -597,7 +597,7 @@ namespace Charting
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Active", filterActive, 4, "property.Volume");
-                prop.enabled = Visible;
+                prop.Enabled = Visible;
                 prop.PropertyOrder = 2;
                 prop.actList = new List<String>() {
                         "property.VolumeBars.Filter.Operator",
@@ -617,19 +617,19 @@ namespace Charting
                         new Utils.ComboItem("<", (int)ComparingSymbols.Less),
                         new Utils.ComboItem("<=", (int)ComparingSymbols.LessOrEqual),
                     };
-                prop.visible = filterActive;
+                prop.IsVisible = filterActive;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Value", filterValue, 0, "property.Volume");
                 prop.PropertyOrder = 4;
-                prop.visible = filterActive;
+                prop.IsVisible = filterActive;
                 prop.SetMin(0);
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeHeightPercent", volumeHeightPercent, 0, "property.Volume");
                 prop.PropertyOrder = 5;
                 prop.SetMax(100);
-                prop.enabled = Visible;
+                prop.Enabled = Visible;
                 prop.SetMin(0);
                 prop.SetPrecision(0);
                 properties.Add(prop);
@@ -645,23 +645,23 @@ namespace Charting
                 prop.PropertyOrder = 8;
                 // Colouring mode is disabled in VolumeDelta, where GetCurrentBrush always returns
                 // the fixed brush.
-                prop.enabled = Visible && cashSettings != null && cashSettings.RawVolumeColoringMode != VolumeMode.Delta;
+                prop.Enabled = Visible && cashSettings != null && cashSettings.RawVolumeColoringMode != VolumeMode.Delta;
                 prop.showForSeries = new int[] { 0, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeFixedColor", fixedColorBrush.Color.ToArgb(), 2, "property.Volume");
                 prop.PropertyOrder = 9;
-                prop.enabled = Visible;
+                prop.Enabled = Visible;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeUpColor", upBrush.Color.ToArgb(), 2, "property.Volume");
                 prop.PropertyOrder = 10;
-                prop.enabled = Visible;
+                prop.Enabled = Visible;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeDownColor", downBrush.Color.ToArgb(), 2, "property.Volume");
                 prop.PropertyOrder = 11;
-                prop.enabled = Visible;
+                prop.Enabled = Visible;
                 properties.Add(prop);
 
                 // The font colour and the latest-volume marker are offered only while tick data
@@ -669,13 +669,13 @@ namespace Charting
                 if (actionProcessor != null && actionProcessor.GetAdvancedChartActionState(ContextMenuFactory.CreateActionInfo(MenuAction.ToggleHistogramTickDataMode, null, true)).IsChecked)
                 {
                     prop = new ChartStyles.PropertyItem("property.Volume.FontColor", textColor.ToArgb(), 2, "property.Volume");
-                    prop.enabled = Visible;
+                    prop.Enabled = Visible;
                     prop.PropertyOrder = 13;
                     properties.Add(prop);
 
                     prop = new ChartStyles.PropertyItem("property.showVolumeMarker", showVolumeMarker, 4, "property.Volume");
                     prop.PropertyOrder = 20;
-                    prop.enabled = Visible;
+                    prop.Enabled = Visible;
                     properties.Add(prop);
                 }
 
@@ -688,7 +688,7 @@ namespace Charting
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Line", movingAverageLineStyle.Clone(), 187, "property.Volume");
-                prop.visible = drawMovingAverageMarker;
+                prop.IsVisible = drawMovingAverageMarker;
                 prop.PropertyOrder = 16;
                 properties.Add(prop);
 

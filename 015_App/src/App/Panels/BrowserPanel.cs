@@ -46,7 +46,7 @@ namespace App.Panels
 
             InitializeComponent();
 
-            DetachedChanged = false;
+            isDetachedChanged = false;
             isDetachedChanged = false;
             IsColumnManagerAvailable = false;
 
@@ -428,7 +428,7 @@ namespace App.Panels
                 // newlines turned into <BR>.
                 LoadContent(new PageContent() { ContentDark = NormalizeEols(url), ShowAsIs = false }, isLoadDocument);
             }
-            if (Utils.GAEnabled) Utils.Log("Browser panel", url, EventKind.BROWSER);
+            if (Utils.IsAnalyticsEnabled) Utils.Log("Browser panel", url, EventKind.BROWSER);
         }
 
         public void LoadContent(PageContent content, bool isLoadDocument)
@@ -459,7 +459,7 @@ namespace App.Panels
                 return false;
             }
             Process.Start(new ProcessStartInfo(url));
-            if (Utils.GAEnabled)
+            if (Utils.IsAnalyticsEnabled)
                 Utils.Log("External Browser", url, EventKind.BROWSER);
             return true;
         }
@@ -475,7 +475,7 @@ namespace App.Panels
                 p.PositionOnOwner();
                 p.LoadUrl(url, true);
             }
-            if (Utils.GAEnabled)
+            if (Utils.IsAnalyticsEnabled)
                 Utils.Log("External Browser", url, EventKind.BROWSER);
         }
 
@@ -497,7 +497,7 @@ namespace App.Panels
             UpdateHeader(externalLink);
             // A POST link whose object is not the token post type is ignored, leaving the header
             // updated but the page unchanged.
-            if (externalLink.Type == ExternalLinkType.POST)
+            if (externalLink.LinkType == ExternalLinkType.POST)
             {
                 LinkTokenLangPostExternalLink ln = externalLink as LinkTokenLangPostExternalLink;
                 if (ln == null) return;
@@ -511,7 +511,7 @@ namespace App.Panels
 
         public void UpdateHeader(ExternalLinkBase externalLink)
         {
-            string resName = "ExternalLinkResources.ToolName." + externalLink.Name;
+            string resName = "ExternalLinkResources.ToolName." + externalLink.Title;
             string localized = Charting.Localization2.Translate(resName);
             // When the resource is missing the localizer returns the key itself, which is detected
             // here so the default header is used instead.

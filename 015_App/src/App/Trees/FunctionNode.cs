@@ -130,21 +130,10 @@ namespace App.Trees
         /// <summary>The object the node stands for (an account, a script, an info-bar item ...).</summary>
         public object Object { get; set; }
 
-        public object Data
-        {
-            get { return Object; }
-            set { Object = value; }
-        }
-
         public object Value
         {
             get { return Object; }
             set { Object = value; }
-        }
-
-        public Rectangle NodeBounds
-        {
-            get { return Bounds; }
         }
 
         /// <summary>What the tree keeps with the node besides the object it stands for (a connection, a marker ...).</summary>

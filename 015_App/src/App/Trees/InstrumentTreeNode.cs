@@ -86,19 +86,7 @@ namespace App.Trees
         /// <summary>A second object the lookup keeps with the node.</summary>
         public object SubTag1 { get; set; }
 
-        public object Data
-        {
-            get { return Tag; }
-            set { Tag = value; }
-        }
-
         public List<InstrumentTreeNode> Childs { get; private set; }
-
-        public int ftg
-        {
-            get { return realLevel; }
-            set { realLevel = value; }
-        }
 
         private NodeImageSet buttonImages;
 

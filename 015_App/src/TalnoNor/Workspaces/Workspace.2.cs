@@ -30,14 +30,6 @@ namespace TalnoNor.Workspaces
         }
 
         /// <summary>
-        /// The panels of the workspace (a panel asks whether it lies in the selected one).
-        /// </summary>
-        public ArrayList Items
-        {
-            get { return panels; }
-        }
-
-        /// <summary>
         /// The panel that takes the keys when no panel of the workspace is active.
         /// </summary>
         public TradePanel DefaultPanel
@@ -59,15 +51,6 @@ namespace TalnoNor.Workspaces
         public void RegisterForm(TradePanel panel, bool show, bool blotterPartPanel)
         {
             AddPanel(panel, show, blotterPartPanel);
-        }
-
-        /// <summary>
-        /// Where the next panel opens: the drop of a toolbar button dragged into the workspace.
-        /// </summary>
-        public Docking2.DockingPlacementInfo mOldPlacement
-        {
-            get { return FloatingPlacement; }
-            set { FloatingPlacement = value; }
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace App.Drawing
 			if (curvePoints == null) return;
             // While a handle is being moved and the left button is no longer held, an exact
             // ellipse is drawn from the two screen points.
-            if (moveState.PointIndex >= 0 && Control.MouseButtons != MouseButtons.Left)
+            if (moveState.MovingPointIndex >= 0 && Control.MouseButtons != MouseButtons.Left)
             {
                 int cx, cy, x1, y1, radius;
                 getSizes(out cx, out cy, out x1, out y1, out radius);
@@ -121,11 +121,11 @@ namespace App.Drawing
                 double y = r2*Math.Cos(sin)*Math.Sin(p) + r1*Math.Cos(p)*Math.Sin(sin);
                 // In line modes the price is mapped back through the series scaler so the stored
                 // point matches its unscaled value.
-                if (cashItemSeries != null && cashItemSeries.settings.mode == DataMode.charLine)
+                if (cashItemSeries != null && cashItemSeries.settings.ScaleType == DataMode.charLine)
                 {
                     additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.LogScale.fromScale(ww.valueConvert.pixelToPrice(y + cy)) });
                 }
-                else if (cashItemSeries != null && cashItemSeries.settings.mode == DataMode.lineBar)
+                else if (cashItemSeries != null && cashItemSeries.settings.ScaleType == DataMode.lineBar)
                 {
                     additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.RelativeScale.fromScale(ww.valueConvert.pixelToPrice(y + cy)) }); 
                 }

@@ -34,7 +34,7 @@ namespace App.Drawing
 			// An odd swing window keeps a centre bar with equal bars on each side; an even value
 			// is lowered by one, so 4 becomes 3.
 			int num4 = ((tool.SwingWindow % 2 != 0) ? tool.SwingWindow : (tool.SwingWindow - 1));
-			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.Series.Series;
+			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.SeriesRenderer.Series;
 			List<ChartPoint> list = new List<ChartPoint>();
 			
 			if (tool.PriceType == ZonePriceType.Close)
@@ -134,7 +134,7 @@ namespace App.Drawing
 			
 			// NoZones stays true unless Draw fills at least one zone.
 			tool.NoZones = true;
-			DataMode dataMode = param.Settings.Converters.Mode;
+			DataMode dataMode = param.Settings.Converters.ScaleType;
 			for (int k = 0; k < tool.Zones.Count; k++)
 			{
 				FilterControlPoints(mainCashItemSeries, tool, num2, tool.ResponseTime, num, tool.IsFixedHeight, dataMode, tool.Zones[k], tool.PriceType);
@@ -399,7 +399,7 @@ namespace App.Drawing
 				CalculateZones(gr, ww, param, tool, byDescription);
 			}
 			
-			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.Series.Series;
+			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.SeriesRenderer.Series;
 			
 			if (tool.Zones == null)
 			{
@@ -423,8 +423,8 @@ namespace App.Drawing
 				int num4 = 0;
 				int num5 = 0;
 				
-				ChartSeries2 mainSeries = (ChartSeries2)param.Series.Series;
-				DataMode chartPointType = param.Settings.Converters.Mode;
+				ChartSeries2 mainSeries = (ChartSeries2)param.SeriesRenderer.Series;
+				DataMode chartPointType = param.Settings.Converters.ScaleType;
 				
 				switch (chartPointType)
 				{

@@ -8,9 +8,6 @@ namespace CommonLib.ExternalLinks
     /// </summary>
     public partial class ExternalLinkBase
     {
-        public string Name => Title;
-
-        public ExternalLinkType Type => LinkType;
 
         public string Serialize()
         {
