@@ -155,6 +155,52 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// The order entry panel's symbol comes back at the next start: its saved settings (GetXmlSettings, as the
+        /// workspace saves a panel) given to a new panel as the workspace loads it (SetXmlSettings), then populated as
+        /// the workspace populates its panels, show the symbol chosen before.
+        /// </summary>
+        [Fact]
+        public void OrderEntryTakesItsSymbolBackFromTheWorkspace()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            App.Panels.ApplicationPanelBase panel = null;
+            App.Panels.ApplicationPanelBase restored = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                // The panel factory as the main window makes it, with the session.
+                App.Panels.AccessControl panels = new App.Panels.AccessControl(Core2.AppContext.AppSession());
+                panel = panels.CreatePanel("NAME_ADVANCED_ORDER_ENTRY_PANEL");
+                panel.SetPanelMode();
+                panel.populate();
+                ((OrderEntry.AdvancedOrderEntry)panel.EntryControl).SetSymbol(eurUsd);
+
+                restored = panels.CreatePanel("NAME_ADVANCED_ORDER_ENTRY_PANEL");
+                restored.SetXmlSettings(panel.GetXmlSettings(true, true, false));
+                restored.SetPanelMode();
+                restored.populate();
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return restored.getInstrument() == eurUsd; }), "the order entry's symbol did not come back");
+            }
+            finally
+            {
+                panel?.Dispose();
+                restored?.Dispose();
+                DisposeReplacedMarginBlocks();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The entry's constructor makes a margin info block and then the one it shows in its place, so the first is
         /// held only by the main window's tick: disposed here, on the thread that made it, rather than by the
         /// finalizer after the test run's window system has closed.

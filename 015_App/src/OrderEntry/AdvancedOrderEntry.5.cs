@@ -512,6 +512,12 @@ namespace OrderEntry
             SetLoadingState(false);
             PopulateAccounts();
             PopulatePowerOfAttorneyCombo(powerOfAttorneyComboBox, SelectedAccount);
+            // The symbol the saved workspace named (callBack) is set once the data has loaded, and then forgotten.
+            if (restoredSymbol != null)
+            {
+                _ = ChangeInstrumentAsync(restoredSymbol);
+                restoredSymbol = null;
+            }
         }
 
         public virtual void Reinitilize()

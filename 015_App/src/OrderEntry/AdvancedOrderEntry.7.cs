@@ -87,8 +87,8 @@ namespace OrderEntry
 				tmp = PropertyItem.Find(properties, "Symbol");
 				if ((tmp != null) && ((tmp.GetValue() != null) && (symbolSelector != null)))
 				{
-					// The symbol is only stored here; it is not applied to the selector at this
-					// point.
+					// The symbol is only stored here; Populate applies it to the selector once
+					// the data has loaded.
 					restoredSymbol = InstrumentFormatter.Parse(tmp.GetValue().ToString());
 				}
 				if (properties != null)

@@ -84,7 +84,7 @@ namespace OrderEntry
 		// The order is not a basket order.
 		private bool orderBasket;
 
-		/// <summary>The instrument the saved layout named (kept; the selector is set from the link, not from it).</summary>
+		/// <summary>The instrument the saved layout named (set in the selector by Populate).</summary>
 		private LorbeVik.Cache.Instruments.InstrumentDescription restoredSymbol;
 
 		/// <summary>The control focused when no input is named: the quantity.</summary>
