@@ -132,39 +132,85 @@ namespace Tests.Panels015
 
         /// <summary>
         /// Reload of a changed strategy: when the library of a listed strategy changes in the strategies folder, the
-        /// trade manager marks the strategy for reload (which enables the panel's update entry).
+        /// trade manager marks the strategy for reload (which enables the panel's update entry). The row menu's update,
+        /// applied, puts a copy built from the changed library in its place, stopped as the running one was, and the
+        /// copy started trades on the demo account.
         /// </summary>
         [Fact]
-        public void AStrategyWhoseLibraryChangesIsMarkedForReload()
+        public void AStrategyWhoseLibraryChangesIsReloadedStoppedAndRunsAgain()
         {
             string library = CompileLiveStrategy();
-            Tests.Core018.PositionTests.Connect(server.Address);
+            DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
             TradingDataManager manager = TradeApplication.Instance.TradeManager;
             System.IO.Directory.CreateDirectory(AppConfig.MyScriptsStrategiesFolder);
             string path = System.IO.Path.Combine(AppConfig.MyScriptsStrategiesFolder, "Reload" + Guid.NewGuid().ToString("N") + ".dll");
             System.IO.File.Copy(library, path);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            TalnoNor.Workspaces.Workspace workspace = null;
+            if (workspaces.ActiveWorkspace == null)
+            {
+                workspaces.AddNewWorkspace();
+                workspace = workspaces.ActiveWorkspace;
+            }
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+            System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            var panel = (App.AutoTrading.AutoTradingPanel)new App.Panels.AccessControl(Core2.AppContext.AppSession()).CreatePanel("AUTOTRADINGPANEL");
+            // Answers the update's question with Apply.
+            var apply = new System.Windows.Forms.Timer { Interval = 200 };
+            apply.Tick += (s, e) => { foreach (OrderEntry2.AdvancedMessageBox box in System.Windows.Forms.Application.OpenForms.OfType<OrderEntry2.AdvancedMessageBox>().ToList()) box.DialogResult = System.Windows.Forms.DialogResult.OK; };
             Indicators.CustomColumnFactory strategy = null;
             try
             {
                 manager.ModuleStore.LoadFile(path, false);
                 ProjectModel.ProjectEntry entry = manager.ModuleStore.FindByKey(path, Runtime.Shared.ProjectType.Strategy);
                 strategy = Indicators.CustomColumnFactory.Load(entry.FileName, entry.Document);
+                strategy.Mode = Indicators.CustomColumnFactory.ModeOff;
+                strategy.InstrumentDescription = cache.Instruments.GetByDescriptionOrDefault(null).InstrumentDescription;
+                strategy.callBack(new ArrayList { new DynProperty("Account", new System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> { cache.GetCurrentUser().Account }, 57, "property.appearance") });
                 // The events of the copy above pass before the strategy is listed.
                 System.Threading.Thread.Sleep(1000);
-                manager.ChangeStrategy(strategy, ItemAction.Add, ChangeType.All);
+                Assert.True(manager.AttachStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType));
+                App.AutoTrading.AutoTradingPanel.RunStrategy(strategy);
                 Assert.False(strategy.NeedsReload);
 
                 System.IO.File.Copy(library, path, true);
                 Assert.True(Tests.Core018.PositionTests.WaitFor(() => strategy.NeedsReload), "not marked for reload");
+                Assert.Same(strategy, panel.CurrentStrategy);
+                apply.Start();
+                panel.ItemsMenu.Items.OfType<System.Windows.Forms.ToolStripMenuItem>().Single(i => i.Text == Localization2.Translate("panel.AutoTradingItem.update")).PerformClick();
+                apply.Stop();
+
+                Indicators.CustomColumnFactory reloaded = manager.StrategyList.Single();
+                Assert.NotSame(strategy, reloaded);
+                strategy = reloaded;
+                Assert.Equal(Indicators.CustomColumnFactory.ModeOff, reloaded.Mode);
+                App.AutoTrading.AutoTradingPanel.RunStrategy(reloaded);
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { System.Windows.Forms.Application.DoEvents(); return OwnTrading(cache, reloaded, 1); }), "the reloaded strategy does not trade: " + State(reloaded));
             }
             finally
             {
+                apply.Dispose();
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
                 if (strategy != null)
                 {
+                    strategy.Mode = Indicators.CustomColumnFactory.ModeOff;
                     manager.skipRemoveConfirm = true;
                     manager.ChangeStrategy(strategy, ItemAction.Remove, ChangeType.All);
                     manager.skipRemoveConfirm = false;
                 }
+                panel.destroy();
+                panel.Dispose();
+                foreach (App.ConnectionSetup.ConfirmationScreen notice in App.ConnectionSetup.ConfirmationScreen.OpenScreens.ToList())
+                    notice.Dispose();
+                App.ConnectionSetup.ConfirmationScreen.OpenScreens.Clear();
+                if (workspace != null)
+                    workspaces.CloseWorkspace(workspace, false);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
                 System.IO.File.Delete(path);
                 TradeApplication.Instance.Connections.DisconnectAll();
             }

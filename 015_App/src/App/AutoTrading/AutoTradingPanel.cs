@@ -1184,7 +1184,12 @@ namespace App.AutoTrading
 
 						manager.RemoveStrategy(strategy);
 
-						Strategy updatedStrategy = manager.StartStrategy(project.FileName, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType);
+						// A strategy loaded from its library starts in ModeOn; the rebuilt one is
+						// listed stopped, as the add dialog lists a new one, and is started again
+						// from its row.
+						Strategy updatedStrategy = manager.GetStrategyByName(project.FileName);
+						updatedStrategy.Mode = Strategy.ModeOff;
+						manager.AttachStrategy(updatedStrategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType);
 						ArrayList newProperties = updatedStrategy.Properties;
 
 						// Mode is never carried over. Hash-prefixed properties are kept only when
