@@ -242,6 +242,52 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// An instrument chosen in the chart panel's overlay dialog (XYZ on the EUR/USD chart, OK) is laid over
+        /// the chart: its bars load from the stand-in's history for the overlay's own instrument and are drawn
+        /// beside the chart's own, which stay drawn.
+        /// </summary>
+        [Fact]
+        public void OverlayChosenInTheOverlayDialogDrawsItsBars()
+        {
+            Connect();
+            Form form = null;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            try
+            {
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                Dictionary<int, int> before = ChartTests.Paint(chart);
+                int Bars(Dictionary<int, int> colours) => ChartTests.Count(colours, chart.MainPriceRenderer.UpBrush.Color) + ChartTests.Count(colours, chart.MainPriceRenderer.DownBrush.Color);
+                timer.Tick += (sender, e) =>
+                {
+                    ChartOverlays.OverlayScreen dialog = Application.OpenForms.OfType<ChartOverlays.OverlayScreen>().FirstOrDefault();
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    var lookup = (AccountLookup.AdvancedSymbolLookup)typeof(ChartOverlays.OverlayScreen).GetField("symbolLookup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                    lookup.SelectInstrument((object)TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("XYZ"));
+                    dialog.DialogResult = DialogResult.OK;
+                };
+                timer.Start();
+                ChartOverlays.OverlayScreen.ShowNewOverlayDialog(chart);
+
+                InstrumentChartController overlay = Assert.Single(chart.Overlays);
+                Assert.Equal("XYZ", overlay.instrumentCache?.InstrumentDescription?.InstrumentName);
+                Assert.True(WaitFor(() => overlay.Renderer.Series is ChartSeries2 bars && bars.Count > 50), "no bars reached the overlay");
+                Dictionary<int, int> after = ChartTests.Paint(chart);
+                Assert.True(Bars(after) > Bars(before) + 100, "overlay bars not drawn: " + Bars(before) + " then " + Bars(after));
+            }
+            finally
+            {
+                timer.Dispose();
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The program's start steps that a login needs: the vendor plug-in found beside the program,
         /// the application set up, its connection list from the settings' connection node, the active
         /// one connected; waits until the session's data is loaded.

@@ -938,7 +938,7 @@ namespace Charting
                 {
                     if (this.Overlays[k].Renderer != null && this.Overlays[k].Renderer.Series != null && this.Overlays[k].IsActive)
                     {
-                        int num5 = this.Overlays[k].Window.LeftPriceScale.MeasureLabelWidth(((ChartSeries2)this.Overlays[k].Renderer.Series)?.Settings, gr, this.Overlays[k].InstrumentItem);
+                        int num5 = this.Overlays[k].Window.LeftPriceScale.MeasureLabelWidth(((ChartSeries2)this.Overlays[k].Renderer.Series)?.Settings, gr, this.Overlays[k].instrumentCache);
                         if (num < num5)
                         {
                             num = num5;
@@ -1054,7 +1054,7 @@ namespace Charting
                         overlay.PriceScale.Visible = (this.SelectedOverlay == this.Overlays[i] && this.SelectedOverlay.IsActive);
                         if (overlay.Renderer != null && overlay.Renderer.Series != null)
                         {
-                            ((ChartSeries2)overlay.Renderer.Series).BuildBarInfos(num, this.MainWindow2.LastBar, overlay.InstrumentItem);
+                            ((ChartSeries2)overlay.Renderer.Series).BuildBarInfos(num, this.MainWindow2.LastBar, overlay.instrumentCache);
                         }
                     }
                 }
@@ -1960,7 +1960,7 @@ namespace Charting
                     request.SetSelection(new ChartSelection(timeFrame.GetPeriod(), overlay.HistoryType, timeFrame.Mode, this.ChartModel.Account?.SpreadPlan, timeFrame.GetSessionType()));
                     request.FromTicks = this.ChartModel.RangeStart.Ticks;
                     request.ToTicks = this.ChartModel.HistoryStartDate.Ticks;
-                    request.SetInstrument(overlay.InstrumentItem);
+                    request.SetInstrument(overlay.instrumentCache);
                     this.CreateHistoryParams();
                     // LinkedSeries aligns the overlay bars to the current main series.
                     LinkedSeries series = new LinkedSeries(CashItem.Load(overlay.Instrument, request, this.DataCache, true), this.ChartModel.RangeStart, this.ChartModel.HistoryStartDate, overlay.Settings, this.CurrentSeriesRenderer.Series as ChartSeries2);
@@ -3419,7 +3419,7 @@ namespace Charting
                 xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("instrument"));
                 // A resolved instrument is serialized with InstrumentComparer; otherwise the raw
                 // description is used.
-                xmlElement.Attributes["instrument"].Value = ((overlay.InstrumentItem != null) ? InstrumentComparer.Serialize(overlay.InstrumentItem) : overlay.Instrument.Serialize());
+                xmlElement.Attributes["instrument"].Value = ((overlay.instrumentCache != null) ? InstrumentComparer.Serialize(overlay.instrumentCache) : overlay.Instrument.Serialize());
                 xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("HistoryType"));
                 xmlElement.Attributes["HistoryType"].Value = overlay.HistoryType.ToString();
                 xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("Style"));

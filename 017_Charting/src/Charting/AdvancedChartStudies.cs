@@ -474,7 +474,7 @@ namespace Charting
 
         public override string getTextName()
         {
-            var instrument = overlay?.InstrumentItem;
+            var instrument = overlay?.instrumentCache;
             return instrument == null ? "Overlay" : instrument.ShortName;
         }
 
@@ -484,7 +484,7 @@ namespace Charting
             if (series == null || lastMouseHoverBarIndex < 0 || lastMouseHoverBarIndex >= series.Count)
                 return "---";
             double value = series.GetValue(lastMouseHoverBarIndex, 4); // level 4: the close
-            var instrument = overlay.InstrumentItem;
+            var instrument = overlay.instrumentCache;
             return instrument != null ? instrument.formatPrice(value, true) : value.ToString("0.#####");
         }
 

@@ -177,7 +177,7 @@ namespace Charting
             seriesHost.fie = new SeriesPanel( seriesHost, chart.eiy.Series as ChartSeries2 );
             seriesHost.Renderers.Add( drawing );
 
-            dataSource.dnt = seriesHost;
+            dataSource.parentWindow = seriesHost;
 
             settingsProxy = new CashSettings( chart.eil );
 
@@ -216,7 +216,6 @@ namespace Charting
         protected internal SolidBrush fillBrush;
         public int HistoryType { get; set; }
         protected internal InstrumentDescription instrumentDescription;
-        public Trading.Orders.IInstrument InstrumentItem { get; set; }
         public bool IsVisible { get; set; }
         protected internal int scale;
         protected internal SubWindow seriesHost;
@@ -229,7 +228,7 @@ namespace Charting
 
         #region Fields the code above uses
 
-        protected internal Trading.Orders.IInstrument instrumentCache;
+        public Trading.Orders.IInstrument instrumentCache;
         /// <summary>The overlay's series settings (scale mode and converters), made from the chart's model.</summary>
         protected internal CashItemSettings settingsProxy;
 

@@ -798,7 +798,6 @@ namespace Charting
 
         #region Fields
 
-        protected internal SubWindow dnt;
         public Func<double, string> LabelFormatter { get; set; }
         public double MinChange { get; set; }
         public double MinStep { get; set; }

@@ -273,8 +273,8 @@ namespace App.Panels
                             // Each provider's instrument is looked up again by its description in
                             // the current cache, so the chart points to the refreshed instrument
                             // objects rather than old ones.
-                            if (indicatorProvider.InstrumentItem != null)
-                                indicatorProvider.InstrumentItem = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetByDescription(indicatorProvider.InstrumentItem?.InstrumentDescription);
+                            if (indicatorProvider.instrumentCache != null)
+                                indicatorProvider.instrumentCache = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetByDescription(indicatorProvider.instrumentCache?.InstrumentDescription);
                         }
                     }
                 }
