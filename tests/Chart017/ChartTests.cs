@@ -474,6 +474,29 @@ namespace Tests.Chart017
             }
         }
 
+        /// <summary>
+        /// The left volume profile's date range, written as the workspace writes the chart's settings and
+        /// read back as it restores them at a restart, gives the profile the saved range.
+        /// </summary>
+        [Fact]
+        public void VolumeProfileRangeComesBackFromTheSavedChart()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                var range = new Tuple<DateTime, DateTime>(new DateTime(2026, 12, 1, 9, 30, 0), new DateTime(2026, 12, 1, 16, 0, 0));
+                ChartStyles.PropertyItem saved = ChartStyles.PropertyItem.Find(chart.Properties, "LeftVolumeProfile.RangeDate");
+                saved.Value = range;
+                chart.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem(saved.ToXmlNode()) });
+
+                Assert.Equal(range, ChartStyles.PropertyItem.Find(chart.Properties, "LeftVolumeProfile.RangeDate").GetValue());
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
         /// <summary>The value a data box row shows (its item named as InfoWindowItemType).</summary>
         private static double DataBoxValue(AdvancedChartControl chart, string item)
         {

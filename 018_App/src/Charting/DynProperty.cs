@@ -444,10 +444,13 @@ namespace Charting
                             }
                         case 5:
                         case 7:
-                            // Types 5 and 7 are written as whole numbers; see the truncation in
-                            // ToXmlNode.
-                            this.value = com.TalnoNor.Trading.util.Utils.ParseNumber(s);
-                            break;
+                            {
+                                // Types 5 and 7 are written as whole numbers; see the truncation in
+                                // ToXmlNode. A date range (type 5) is its two ends (with their kind), "from;to".
+                                string[] rangeEnds = s.Split(';');
+                                this.value = rangeEnds.Length == 2 ? (object)new Tuple<DateTime, DateTime>(DateTime.FromBinary(long.Parse(rangeEnds[0])), DateTime.FromBinary(long.Parse(rangeEnds[1]))) : com.TalnoNor.Trading.util.Utils.ParseNumber(s);
+                                break;
+                            }
                         case 8:
                             // Type 8 is stored as a tick count. For example, "600000000" is one
                             // minute.
@@ -1041,6 +1044,10 @@ namespace Charting
                 {
                     xmlElement2.Attributes["value"].Value = ((double)this.value).ToString(InvariantFormat);
                 }
+            }
+            else if (this.value is Tuple<DateTime, DateTime> range)
+            {
+                xmlElement2.Attributes["value"].Value = range.Item1.ToBinary() + ";" + range.Item2.ToBinary();
             }
             else if (this.type == 8)
             {
