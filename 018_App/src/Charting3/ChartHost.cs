@@ -362,7 +362,9 @@ namespace Charting3
 
         public double GetVolume(int index)
         {
-            return bars[index].Volume;
+            // Under the writers' lock, as GetInterval: a quote thread that counted the bars before a reload gets 0.
+            lock (syncRoot)
+                return index >= 0 && index < barsCount ? bars[index].Volume : 0;
         }
 
         /// <summary>
@@ -370,7 +372,9 @@ namespace Charting3
         /// </summary>
         public double GetVolumeAsk(int index)
         {
-            return bars[index].AskVolume;
+            // Under the writers' lock, as GetInterval: a quote thread that counted the bars before a reload gets 0.
+            lock (syncRoot)
+                return index >= 0 && index < barsCount ? bars[index].AskVolume : 0;
         }
 
         /// <summary>
