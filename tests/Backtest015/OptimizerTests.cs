@@ -48,7 +48,7 @@ namespace Tests.Backtest015
             protected override double SuitabilityFunction(Chromosome xChr)
             {
                 Evaluations++;
-                return Math.Pow(xChr[0] - 3, 2) + Math.Pow(xChr[1] - 2, 2);
+                return -Math.Pow(xChr[0] - 3, 2) - Math.Pow(xChr[1] - 2, 2);
             }
         }
 
@@ -148,13 +148,16 @@ namespace Tests.Backtest015
         /// <summary>
         /// An optimization as the builder's run starts it in optimization mode (the compiled strategy run with the IDE's
         /// item, the optimizer panel open, whose inputs' ranges and targets the run takes): the builder optimizes walk-forward, so for each window the
-        /// brute-force search over the strategy's round trips (1 to 3, scored by the trades) runs its passes as back
+        /// search (exhaustive, or particle swarm) over the strategy's round trips (1 to 3, scored by the trades) runs its passes as back
         /// tests on script agents (ScriptAgent.exe, logged in to the simulated server with the saved connection), each
         /// with its own inputs; the window's best, 3 round trips, is re-tested on the window's check days, and both are
-        /// reported to the optimizer panel's walk-forward table.
+        /// reported to the optimizer panel's walk-forward table. The particle swarm's moved particles meet passes already
+        /// run, whose scores and results the optimizer reuses.
         /// </summary>
-        [Fact]
-        public void AnOptimizationRunsItsPassesOnScriptAgentsAndReportsItsWindows()
+        [Theory]
+        [InlineData(OptimizationAlgorithm.BruteForce)]
+        [InlineData(OptimizationAlgorithm.ParticleSwarm)]
+        public void AnOptimizationRunsItsPassesOnScriptAgentsAndReportsItsWindows(OptimizationAlgorithm algorithm)
         {
             string strategy = BackTesterTests.CompileStrategy("RoundTrips", StrategySource);
             Action restoreSettings = Tests.ScriptAgent013.AgentRoundTripTests.LogInForAgents(server);
@@ -193,7 +196,7 @@ namespace Tests.Backtest015
                 {
                     new ChartStyles.PropertyItem("Range", (int)RangeType.Custom, 3, "property.General"),
                     new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddDays(-7), now), 3, "property.General"),
-                    new ChartStyles.PropertyItem("OptAlgoType", (int)OptimizationAlgorithm.BruteForce, 185, "property.General"),
+                    new ChartStyles.PropertyItem("OptAlgoType", (int)algorithm, 185, "property.General"),
                     new ChartStyles.PropertyItem("ISPeriod", 1, 0, "property.General"),
                     new ChartStyles.PropertyItem("OSPeriod", 1, 0, "property.General")
                 });

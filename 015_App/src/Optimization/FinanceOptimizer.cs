@@ -114,13 +114,15 @@ namespace Optimization {
 				return 0.0;
 			}
 			string key = xChr.ToString();
-			// The key is already cached. If the score is known it is reused. If its test is still
+			// The key is already cached. If the score is known it is reused, with its result (a
+			// swarm's particle that moves here would keep the result of the position it left). If its test is still
 			// running, the chromosome joins the waiters that ProcessResult will score, and 0
 			// stands in until then.
 			if (resultCache.ContainsKey(key)) {
 				UpdateProgress();
 				PendingResult pendingResult = resultCache[key];
 				if (pendingResult.Fitness != null) {
+					xChr.AttachResult(pendingResult.Result);
 					return pendingResult.Fitness.Value;
 				}
 				pendingResult.Chromosomes.Add(xChr);
@@ -222,7 +224,7 @@ namespace Optimization {
 				filePerformance.OptimizationResult = optimizationRow;
 				filePerformance.Save();
 				if (runner.DeferResults) {
-					xChr.AttachResult(filePerformance);
+					xChr.AttachResult(pendingResult.Result = filePerformance);
 					runner.ResultView.Refresh();
 				} else {
 					runner.AddResult(filePerformance);
@@ -484,6 +486,8 @@ namespace Optimization {
 			public List<CDNAChr> Chromosomes;
 
 			public double? Fitness;
+
+			public object Result;
 		}
 	}
 }
