@@ -106,6 +106,36 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// A panel that opens runs more than one history load on pool threads (the constructor's populate and the
+        /// panel factory's), and a load that is superseded may still add the row it is at: the same logged entry,
+        /// read by two loads, is listed once.
+        /// </summary>
+        [Fact]
+        public void TwoHistoryLoadsListALoggedEntryOnce()
+        {
+            App.Panels.ApplicationPanelBase panel = null;
+            try
+            {
+                PositionTests.Connect(server.Address);
+                string action = "Filled " + Guid.NewGuid().ToString("N");
+                TradeApplication.Instance.TradeManager.ReportLog.AddEntryAndFlush(new LogEntry(DateTime.Now, action, "", QuoteField2.Trading, Trading.Orders.QuoteField.In));
+                panel = new Positions.EventLogPanel(Trading.Core.AppContext.TerminalContext());
+                panel.SetPanelMode(null);
+                var range = new OrderEntry2.DateRangeChangedArgs(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), OrderEntry2.PeriodRangeMode.Custom) { Categories = new System.Collections.Hashtable { { "Trading", true } } };
+                var load = typeof(Positions.EventLogPanel).GetMethod("LoadEvents", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                System.Threading.Tasks.Task.WaitAll(System.Threading.Tasks.Task.Run(() => load.Invoke(panel, new object[] { range, System.Threading.CancellationToken.None })),
+                    System.Threading.Tasks.Task.Run(() => load.Invoke(panel, new object[] { range, System.Threading.CancellationToken.None })));
+                Application.DoEvents();
+                Assert.Equal(1, panel.QuickTable.Rows.ToArray().Count(row => row.Cells.Any(cell => cell.Text != null && cell.Text.Contains(action))));
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The texts of the panel's rows since the start (of one order's, given its number).</summary>
         private static string[] Reports(App.Panels.ApplicationPanelBase panel, DateTime start, string orderNumber)
         {

@@ -858,6 +858,9 @@ namespace OrderTypes
                             // table returns no entries.
                             if (e != null && e.dateTime >= startTime && e.dateTime <= endTime && hash.ContainsKey(e.eventType.ToString()))
                             {
+                                // An entry's id is its file and line, so every load of the log gives the
+                                // same entry the same id and a table keyed by it lists the entry once.
+                                e.Id = Path.GetFileName(logFiles[i]) + ":" + j;
                                 newLog.Add(e);
                             }
                             ev = "";
