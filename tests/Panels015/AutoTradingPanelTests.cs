@@ -216,6 +216,86 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The builder's start of a strategy (the editor's run request: the module's strategy set up in the setup dialog,
+        /// its mode on, and attached to the session's data manager): the strategy is initialized as the auto trader's start
+        /// initializes it, and trades on the demo account chosen in the dialog.
+        /// </summary>
+        [Fact]
+        public void AStrategyStartedFromTheBuilderIsInitializedAndTrades()
+        {
+            string library = CompileLiveStrategy();
+            DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+            TradingDataManager manager = TradeApplication.Instance.TradeManager;
+            System.IO.Directory.CreateDirectory(AppConfig.MyScriptsStrategiesFolder);
+            string path = System.IO.Path.Combine(AppConfig.MyScriptsStrategiesFolder, "Builder" + Guid.NewGuid().ToString("N") + ".dll");
+            System.IO.File.Copy(library, path);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            TalnoNor.Workspaces.Workspace workspace = null;
+            if (workspaces.ActiveWorkspace == null)
+            {
+                workspaces.AddNewWorkspace();
+                workspace = workspaces.ActiveWorkspace;
+            }
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+            System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            // The user in the setup dialog: picks the demo account and presses OK (which hands the edited properties to the strategy).
+            var setup = new System.Windows.Forms.Timer { Interval = 200 };
+            setup.Tick += (s, e) =>
+            {
+                foreach (App.Binding.PropertiesForm form in System.Windows.Forms.Application.OpenForms.OfType<App.Binding.PropertiesForm>().ToList())
+                {
+                    ArrayList edited = form.SettingsSource.Properties;
+                    DynProperty.FindProperty(edited, "Account").Value = new System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> { cache.GetCurrentUser().Account };
+                    form.SettingsSource.callBack(edited);
+                    form.DialogResult = System.Windows.Forms.DialogResult.OK;
+                }
+            };
+            Indicators.CustomColumnFactory strategy = null;
+            try
+            {
+                manager.ModuleStore.LoadFile(path, false);
+                if (Builder.BuilderManager.Instance == null)
+                    Builder.BuilderManager.Startup();
+                var module = new App.Scripting.ScriptModule(Builder.BuilderManager.Instance.Solution, "LiveRoundTrip", Runtime.Shared.ProgramLanguage.CSharp);
+                var symbol = cache.Instruments.GetByDescriptionOrDefault(null).InstrumentDescription;
+                setup.Start();
+                typeof(Builder.BuilderManager).GetMethod("OnRunStrategyRequested", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { new object[] { module, symbol, 1 }, EventArgs.Empty });
+                setup.Stop();
+
+                strategy = manager.StrategyList.Single();
+                Assert.Equal(Indicators.CustomColumnFactory.ModeOn, strategy.Mode);
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => strategy.IsStarted), "the strategy started from the builder is not initialized");
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { System.Windows.Forms.Application.DoEvents(); return OwnTrading(cache, strategy, 1); }), "the strategy started from the builder does not trade: " + State(strategy));
+            }
+            finally
+            {
+                setup.Dispose();
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                if (strategy != null)
+                {
+                    strategy.Mode = Indicators.CustomColumnFactory.ModeOff;
+                    manager.skipRemoveConfirm = true;
+                    manager.ChangeStrategy(strategy, ItemAction.Remove, ChangeType.All);
+                    manager.skipRemoveConfirm = false;
+                }
+                foreach (App.ConnectionSetup.ConfirmationScreen notice in App.ConnectionSetup.ConfirmationScreen.OpenScreens.ToList())
+                    notice.Dispose();
+                App.ConnectionSetup.ConfirmationScreen.OpenScreens.Clear();
+                if (workspace != null)
+                    workspaces.CloseWorkspace(workspace, false);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                System.IO.File.Delete(path);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         // What the strategy did, for a failure's message.
         private static string State(Indicators.CustomColumnFactory strategy)
         {

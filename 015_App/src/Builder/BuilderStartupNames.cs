@@ -12,7 +12,8 @@ namespace Builder
     ///   opens it); null while no builder listens;
     /// - UserSession.GetModules(): the session's module store as a ModuleRepository; StartStrategy(strategy,
     ///   symbol, period, historyType): the strategy attached to the session's data manager on that symbol and
-    ///   period (TradingDataManager.AttachStrategy);
+    ///   period (TradingDataManager.AttachStrategy) and, with its mode on, run as the auto trader runs it
+    ///   (AutoTradingPanel.RunStrategy, which initializes it);
     /// - IAccountPerformItems.Create(typeName, params): the strategy loaded from its file and settings document as
     ///   the data manager loads strategies (CustomColumnFactory.Load); null when the loaded strategy is not a
     ///   performance item.
@@ -50,7 +51,11 @@ namespace Builder
                 Indicators.CustomColumnFactory factory = strategy as Indicators.CustomColumnFactory;
                 if (factory == null || session.Manager == null)
                     return false;
-                return session.Manager.AttachStrategy(factory, symbol, period, historyType);
+                if (!session.Manager.AttachStrategy(factory, symbol, period, historyType))
+                    return false;
+                if (factory.Mode == Indicators.CustomColumnFactory.ModeOn)
+                    App.AutoTrading.AutoTradingPanel.RunStrategy(factory);
+                return true;
             }
         }
 
