@@ -63,11 +63,16 @@ namespace Tests.Backtest015
                 settings["Maximum of iterations"] = 10;
                 IDataSeriesSource search = OptimizerBase.CreateAlgorithm((int)type, 20, problem);
                 search.Values = settings;
-                // As OptimizationRunner.RunOptimization: the first epoch, then the next ones until the search ends.
-                search.Refresh();
-                while (search.IsReady())
+                // As OptimizationRunner.RunOptimization for each walk-forward window: the first epoch, then the next ones
+                // until the search ends; a later window's search runs as many epochs as the first's.
+                var epochs = new int[2];
+                for (int window = 0; window < 2; window++)
                 {
+                    search.Refresh();
+                    while (search.IsReady())
+                        epochs[window]++;
                 }
+                Assert.True(epochs[1] == epochs[0], type + " ran " + epochs[0] + " then " + epochs[1] + " epochs");
                 Chromosome best = search.Source;
                 if (type == OptimizationAlgorithm.BruteForce)
                 {
@@ -150,15 +155,17 @@ namespace Tests.Backtest015
         /// item, the optimizer panel open, whose inputs' ranges and targets the run takes): the builder optimizes walk-forward, so for each window the
         /// search (exhaustive, or particle swarm) over the strategy's round trips (1 to 3, scored by the trades) runs its passes as back
         /// tests on script agents (ScriptAgent.exe, logged in to the simulated server with the saved connection), each
-        /// with its own inputs; the window's best, 3 round trips, is re-tested on the window's check days, and both are
-        /// reported to the optimizer panel's walk-forward table. The particle swarm's moved particles meet passes already
-        /// run, whose scores and results the optimizer reuses.
+        /// with its own inputs; the window's best, 3 round trips (1 when the item minimizes its target), is re-tested on the
+        /// window's check days, and both are reported to the optimizer panel's walk-forward table. The particle swarm's
+        /// moved particles meet passes already run, whose scores and results the optimizer reuses.
         /// </summary>
         [Theory]
-        [InlineData(OptimizationAlgorithm.BruteForce)]
-        [InlineData(OptimizationAlgorithm.ParticleSwarm)]
-        public void AnOptimizationRunsItsPassesOnScriptAgentsAndReportsItsWindows(OptimizationAlgorithm algorithm)
+        [InlineData(OptimizationAlgorithm.BruteForce, OptimizeDirection.Maximize)]
+        [InlineData(OptimizationAlgorithm.ParticleSwarm, OptimizeDirection.Maximize)]
+        [InlineData(OptimizationAlgorithm.BruteForce, OptimizeDirection.Minimize)]
+        public void AnOptimizationRunsItsPassesOnScriptAgentsAndReportsItsWindows(OptimizationAlgorithm algorithm, OptimizeDirection direction)
         {
+            int best = direction == OptimizeDirection.Maximize ? 3 : 1;
             string strategy = BackTesterTests.CompileStrategy("RoundTrips", StrategySource);
             Action restoreSettings = Tests.ScriptAgent013.AgentRoundTripTests.LogInForAgents(server);
             int[] agentsBefore = Tests.ScriptAgent013.AgentRoundTripTests.RunningAgents();
@@ -197,6 +204,7 @@ namespace Tests.Backtest015
                     new ChartStyles.PropertyItem("Range", (int)RangeType.Custom, 3, "property.General"),
                     new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddDays(-7), now), 3, "property.General"),
                     new ChartStyles.PropertyItem("OptAlgoType", (int)algorithm, 185, "property.General"),
+                    new ChartStyles.PropertyItem("Optimize", (int)direction, 0, "property.General"),
                     new ChartStyles.PropertyItem("ISPeriod", 1, 0, "property.General"),
                     new ChartStyles.PropertyItem("OSPeriod", 1, 0, "property.General")
                 });
@@ -221,15 +229,16 @@ namespace Tests.Backtest015
                 Assert.Equal(optimized.Count, retested.Count);
                 for (int i = 0; i < optimized.Count; i++)
                 {
-                    // The window's best is the most round trips, as the passes ran their own (with the strategy's default
-                    // every pass makes one): the best pass made 3 trades, and is re-tested with its 3 round trips.
-                    Assert.Equal(3, Convert.ToInt32(optimized[i].ParameterValues[0]));
-                    Assert.Equal(3, Convert.ToInt32(optimized[i].Values[17]));
+                    // The window's best is the most round trips (the fewest when minimized), as the passes ran their own
+                    // (with the strategy's default every pass makes one): the best pass made its trades, and is re-tested
+                    // with its round trips.
+                    Assert.Equal(best, Convert.ToInt32(optimized[i].ParameterValues[0]));
+                    Assert.Equal(best, Convert.ToInt32(optimized[i].Values[17]));
                     Assert.Equal(Convert.ToDouble(optimized[i].Values[17]), optimized[i].ResultValue, 6);
                     Assert.Equal(optimized[i].ParameterValues[0], retested[i].ParameterValues[0]);
                     // The re-test on the window's check days (the first window's too, at the start of the loaded
-                    // history) replays them to the strategy with the best inputs: its 3 round trips.
-                    Assert.Equal(3, Convert.ToInt32(retested[i].Values[17]));
+                    // history) replays them to the strategy with the best inputs: its round trips.
+                    Assert.Equal(best, Convert.ToInt32(retested[i].Values[17]));
                 }
                 Assert.NotEmpty(Tests.ScriptAgent013.AgentRoundTripTests.RunningAgents().Except(agentsBefore));
             }

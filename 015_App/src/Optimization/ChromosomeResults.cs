@@ -17,12 +17,12 @@ namespace Optimization
 
         /// <summary>
         /// The search keeps the chromosome of the lowest fitness (Chromosome.IsBetterThan), while the optimizer's scores
-        /// are higher-better (the targets' weighted sum; a broken limit scores below zero): the score is kept negated, as
-        /// the problem's Evaluate gives it in the Maximize mode (ServiceMode.Maximize).
+        /// are the targets' weighted sum (a broken limit scores below zero): the score is kept as the problem's Evaluate
+        /// gives it in its mode, negated to maximize it (ServiceMode.Maximize), as it is to minimize it.
         /// </summary>
-        internal static void GenerationFitness(this Chromosome chromosome, double fitness)
+        internal static void GenerationFitness(this Chromosome chromosome, double fitness, Trading.Extras.ServiceMode mode)
         {
-            chromosome.Fitness = -fitness;
+            chromosome.Fitness = mode != default(Trading.Extras.ServiceMode) ? -fitness : fitness;
         }
 
         internal static void AttachResult(this Chromosome chromosome, object result)

@@ -197,7 +197,7 @@ namespace Optimization {
 			var pendingResult = resultCache[xChr.ToString()];
 			pendingResult.Fitness = num;
 			for (int k = 0; k < pendingResult.Chromosomes.Count; k++) {
-				pendingResult.Chromosomes[k].GenerationFitness(num);
+				pendingResult.Chromosomes[k].GenerationFitness(num, Mode);
 			}
 			// Rebuilds the full input list from the strategy's current values, then overwrites
 			// only the optimized slots with this chromosome's values.
@@ -230,7 +230,7 @@ namespace Optimization {
 					runner.AddResult(filePerformance);
 				}
 			}
-			xChr.GenerationFitness(num);
+			xChr.GenerationFitness(num, Mode);
 			UpdateProgress();
 		}
 

@@ -60,6 +60,8 @@ namespace Optimization.Algorithms
         /// </summary>
         public void Refresh()
         {
+            // A new run (a walk-forward window's) counts its epochs from the first again.
+            Progress = 0;
             for (int i = 0; i < particleCount; i++)
                 particles[i].Evaluation = Task.Evaluate(particles[i]);
             Task.WaitForEnditeration();
