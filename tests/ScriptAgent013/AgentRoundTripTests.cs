@@ -132,12 +132,18 @@ namespace Tests.ScriptAgent013
             return AgentChannels.__n7159e6af45bb3d6c01127c6a(-1, AgentChannels.__nb136f2f43122a4631b7c1586()).Select(w => w.ProcessId).ToArray();
         }
 
-        /// <summary>Ends the agents started since the given ones ran (they would end three minutes after their last task).</summary>
+        /// <summary>
+        /// Ends the agents started since the given ones ran (they would end three minutes after their last task), those
+        /// still starting too: a later test's settings would meet an agent that outlived its test.
+        /// </summary>
         internal static void EndAgents(int[] before)
         {
-            foreach (int id in RunningAgents().Except(before))
+            var agents = RunningAgents().Concat(Directory.GetDirectories("/proc").Select(d => Path.GetFileName(d)).Where(d => d.All(char.IsDigit))
+                .Where(d => { try { return File.ReadAllText("/proc/" + d + "/cmdline").Contains("ScriptAgent.exe"); } catch (IOException) { return false; } catch (UnauthorizedAccessException) { return false; } })
+                .Select(int.Parse));
+            foreach (int id in agents.Distinct().Except(before))
             {
-                try { Process.GetProcessById(id).Kill(); } catch (ArgumentException) { }
+                try { Process.GetProcessById(id).Kill(); } catch (ArgumentException) { } catch (InvalidOperationException) { }
             }
         }
     }
