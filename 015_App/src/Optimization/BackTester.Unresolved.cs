@@ -204,37 +204,6 @@ namespace Optimization
             ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.DCache.SetOptimizationMode(isAutonomous);
         }
 
-        static partial void FindMainChart(StrategyItem item, int k, CashItem[] histories, ref CashItem nogChart)
-        {
-            var cache = ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.GetQuoteCache(RouteNames.TESTER.ToString());
-            // For the additional entry at MainChartIndex, the main chart is the history
-            // matching the item's period and the main instrument's default type. Failing that,
-            // a tester-route cache item is built from its first history. With no match
-            // MainItem stays null, and RunTest falls back to the result data.
-            if (item.MainChartIndex >= 0 && k == item.MainChartIndex)
-            {
-                foreach (var h in histories)
-                {
-                    if (item.TimeFrameInfo.GetPeriod() == h.GetPeriod() &&
-                        item.MainInstrument.DefaultChartHistoryType == h.HistoryType)
-                    {
-                        nogChart = h;
-                        break;
-                    }
-                }
-                if (nogChart == null && histories.Length > 0 && histories[0].Instrument != null)
-                {
-                    var h = histories[0];
-                    var nogDescr = 
-                        h.GetInstrument().ChangeRouteToTESTER();
-                    nogChart = cache.GetCashItem(nogDescr,
-                        h.TimeFrame.With
-                        (item.TimeFrameInfo.GetPeriod(),
-                        item.MainInstrument.DefaultChartHistoryType));
-                }
-            }
-        }
-
         static partial void LoadLargeData(StrategyItem item, int periodId, BarData.TimeFrameInfo info, int historyType, QuoteCache quoteCashe, Instrument ins, DateTime startTime, DateTime stopTIme, bool customTimeRange, int daysCount, BarData.HistoryRequest cs, ref CashItem streamed)
         {
             var sp = TerminalCore.ApplicationContext.TerminalContext().SpreadPlans().GetDefault();

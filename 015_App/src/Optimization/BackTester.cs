@@ -2672,7 +2672,34 @@ namespace Optimization
                     }
                     history.Add(addingHistoryItem);
                 }
-                FindMainChart(item, k, histories, ref nogChart);
+                // For the additional entry at SymbolIndex (the instrument the back tester's chart
+                // shows), the main chart is the history matching the item's period and the main
+                // instrument's default type. Failing that, a tester-route cache item is built from
+                // its first history. With no match MainItem stays null, and RunTest falls back to
+                // the result data.
+                if (item.SymbolIndex >= 0 && k == item.SymbolIndex)
+                {
+                    var cache = TradeHistory.TradeApplication.TradePanel.TradeManager.GetQuoteCache(RouteNames.TESTER.ToString());
+                    foreach (var h in histories)
+                    {
+                        if (item.TimeFrameInfo.Period == h.GetPeriod() &&
+                            item.Instrument.DefaultChartHistoryType == h.HistoryType)
+                        {
+                            nogChart = h;
+                            break;
+                        }
+                    }
+                    if (nogChart == null && histories.Length > 0 && histories[0].GetInstrument() != null)
+                    {
+                        var h = histories[0];
+                        var nogDescr = 
+                            h.InstrumentDescription.ChangeRouteToTESTER();
+                        nogChart = cache[nogDescr,
+                            h.TimeFrame.With
+                            (item.TimeFrameInfo.Period,
+                            item.Instrument.DefaultChartHistoryType)];
+                    }
+                }
             }
             return new CashItemWindow(history) { StartTime = startTime, EndTime = stopTime, IsLoaded = item.Range == RangeType.Custom, MainItem = nogChart };
         }
@@ -2938,7 +2965,6 @@ namespace Optimization
         partial void BeginLoad(ScriptInstance script);
         partial void EndLoad(ScriptInstance script);
         partial void SetDataCacheOptimizationMode(bool isAutonomous);
-        static partial void FindMainChart(StrategyItem item, int k, CashItem[] histories, ref CashItem nogChart);
         static partial void LoadLargeData(StrategyItem item, int periodId, BarData.TimeFrameInfo info, int historyType, QuoteCache quoteCashe, Instrument ins, DateTime startTime, DateTime stopTIme, bool customTimeRange, int daysCount, BarData.HistoryRequest cs, ref CashItem streamed);
     }
 }

@@ -1,0 +1,71 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Builder;
+using Optimization;
+using Tests.Connect006;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Backtest015
+{
+    /// <summary>
+    /// Steps of a back test's set-up that read the item's settings: the test window's main chart.
+    /// </summary>
+    public class BackTesterStepsTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public BackTesterStepsTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// With an additional instrument chosen as the one the back tester's chart shows, the test
+        /// window's main chart is that instrument's history of the item's period and main history type.
+        /// </summary>
+        [Fact]
+        public void TestWindowMainChartIsTheAdditionalInstrumentTheChartShows()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            try
+            {
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                Assert.True(BuilderManager.Instance.Tester.ConnectTester(), BuilderManager.Instance.Tester.pendingMessage);
+                var gbp = TradeApplication.Instance.TradeManager.DCache.Instruments.GetAllInstruments().First(i => i.ShortName == "GBP/USD");
+                BackTestSettings item = new BackTestSettings(null);
+                DateTime now = DateTime.UtcNow;
+                item.ApplyProperties(null, new ArrayList
+                {
+                    new ChartStyles.PropertyItem("Range", (int)RangeType.Custom, 3, "property.General"),
+                    new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddHours(-1), now), 3, "property.General"),
+                    new ChartStyles.PropertyItem("Additional Data", new List<com.TalnoNor.Trading.util.ScripItemBackTestingData>
+                    {
+                        new com.TalnoNor.Trading.util.ScripItemBackTestingData { instrument = gbp, HistoryType = 0 }
+                    }, 176, "property.General")
+                });
+                Assert.Null(BackTester.LoadTestData(item, null).MainItem);
+
+                item.SymbolIndex = 0;
+                Statistics.CashItemWindow window = BackTester.LoadTestData(item, null);
+                Assert.NotNull(window.MainItem);
+                Assert.Contains(window.MainItem, window.Items);
+                Assert.Equal(gbp.InstrumentDescription, window.MainItem.InstrumentDescription);
+                Assert.Equal(item.Instrument.DefaultChartHistoryType, window.MainItem.HistoryType);
+                Assert.Equal(item.TimeFrameInfo.Period, window.MainItem.GetPeriod());
+                Assert.True(window.MainItem.Count > 0);
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+    }
+}
