@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.Backtest015
 {
     /// <summary>
-    /// Steps of a back test's set-up that read the item's settings: the test window's main chart.
+    /// Steps of a back test's set-up: the test window's main chart, and the history of a large range.
     /// </summary>
     public class BackTesterStepsTests : IClassFixture<StandInServer>
     {
@@ -64,6 +64,40 @@ namespace Tests.Backtest015
             {
                 com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
                 TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The history of a large range, as a back test loads it (StreamingCashItem): every one-minute
+        /// bar of 80 days, more than one history answer keeps (its latest 100,000), each bar once.
+        /// </summary>
+        [Fact]
+        public void LargeRangeHistoryGetsAllItsBars()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            try
+            {
+                var manager = TradeApplication.Instance.TradeManager;
+                var eur = manager.DCache.Instruments.GetAllInstruments().First(i => i.ShortName == "EUR/USD");
+                DateTime now = DateTime.UtcNow;
+                var request = new Charting3.HistoryRequest();
+                request.Options = new Charting3.TimeFrameInfo(1, 1, TradeApplication.Instance.Session.SpreadPlan);
+                request.FromTicks = now.AddDays(-80).Ticks;
+                request.ToTicks = now.Ticks;
+                request.SetInstrument(eur);
+                var history = new LargeData.StreamingCashItem(eur.InstrumentDescription, manager.ActiveCache, request.Options);
+                history.Load(request);
+
+                var bars = history.GetBars();
+                Assert.True(bars.Count > Charting3.ChartHost.MaxBarsCount, "bars " + bars.Count);
+                Assert.InRange(bars[0].LeftTicks, request.FromTicks - TimeSpan.TicksPerMinute, request.FromTicks);
+                Assert.InRange(bars[bars.Count - 1].LeftTicks, request.ToTicks - 2 * TimeSpan.TicksPerMinute, request.ToTicks);
+                Assert.Equal(bars.Count - 1, (bars[bars.Count - 1].LeftTicks - bars[0].LeftTicks) / TimeSpan.TicksPerMinute);
+                Assert.True(history.PotentiallyBigData);
+            }
+            finally
+            {
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }

@@ -203,46 +203,5 @@ namespace Optimization
         {
             ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.DCache.SetOptimizationMode(isAutonomous);
         }
-
-        static partial void LoadLargeData(StrategyItem item, int periodId, BarData.TimeFrameInfo info, int historyType, QuoteCache quoteCashe, Instrument ins, DateTime startTime, DateTime stopTIme, bool customTimeRange, int daysCount, BarData.HistoryRequest cs, ref CashItem streamed)
-        {
-            var sp = TerminalCore.ApplicationContext.TerminalContext().SpreadPlans().GetDefault();
-            var addingCashItem = quoteCashe.GetCashItem(ins?.InstrumentDescription, new BarData.TimeFrameInfo(periodId, historyType, sp));
-            if (addingCashItem is StreamingCashItem)
-            {
-                streamed = addingCashItem;
-                return;
-            }
-            if (customTimeRange)
-            {
-                // For a custom range, the day count that IsLargeData sees is the number of whole
-                // days between start and stop.
-                daysCount = (stopTIme - startTime).Days;
-            }
-            if (IsLargeData(item, periodId, daysCount))
-            {
-                var tqc = new StreamingCashItem(ins?.InstrumentDescription, quoteCashe, new BarData.TimeFrameInfo(info.GetPeriod(), historyType));
-                cs.SetVendor(quoteCashe.GetDataCache().GetVendor());
-                cs.SetTradableId(ins.TradableId);
-                var hist = new HistoryLoader(cs);
-                tqc.Load((ExportDataSettings)null, true, hist);
-                streamed = tqc;
-            }
-        }
-        /// <summary>
-        /// Decides whether history is streamed rather than held in memory. The day count is
-        /// multiplied by the number of instruments, main plus additional. Period 1 streams from 365
-        /// instrument-days and period 0 from 10, so period 0 over 4 days with 2 additional
-        /// instruments gives 12 and streams. Other periods never stream.
-        /// </summary>
-        private static bool IsLargeData(StrategyItem item, int period, int daysCount)
-        {
-            double iterationCount = 1 + item.AdditionalData.Count;
-            if (period == 1)
-            {
-                return daysCount * iterationCount >= 365;
-            }
-            return period == 0 && daysCount * iterationCount >= 10;
-        }
     }
 }

@@ -2753,17 +2753,38 @@ namespace Optimization
             cs.SetInstrument(ins);
             // The account id is empty when there is no current user or account.
             cs.InstrumentsAccount = md?.DCache?.GetCurrentUser()?.Account != null ? md.DCache.GetCurrentUser().Account.AccountId : "";
-            CashItem streamed = null;
-            LoadLargeData(item, periodId, info, historyType, quoteCashe, ins, startTime, stopTIme, customTimeRange, daysCount, cs, ref streamed);
-            if (streamed != null)
+            if (customTimeRange)
             {
-                return streamed;
+                // For a custom range, the day count that IsLargeData sees is the number of whole
+                // days between start and stop.
+                daysCount = (stopTIme - startTime).Days;
+            }
+            if (IsLargeData(item, periodId, daysCount))
+            {
+                var tqc = new StreamingCashItem(ins?.InstrumentDescription, quoteCashe, new BarData.TimeFrameInfo(info.Period, historyType, sp));
+                tqc.Load(cs);
+                return tqc;
             }
             List<BarData.BaseInterval> bars = null;
             quoteCashe.CallOnReload(ref bars, cs);
             var readyCash = new BarData.ExportedHistorySeries(ins?.InstrumentDescription, quoteCashe,
                 new BarData.TimeFrameInfo(periodId, historyType, sp), bars ?? new List<BarData.BaseInterval>(), 0);
             return readyCash;
+        }
+        /// <summary>
+        /// Decides whether history is loaded in parts (StreamingCashItem) rather than in one request. The day count is
+        /// multiplied by the number of instruments, main plus additional. Period 1 streams from 365
+        /// instrument-days and period 0 from 10, so period 0 over 4 days with 2 additional
+        /// instruments gives 12 and streams. Other periods never stream.
+        /// </summary>
+        private static bool IsLargeData(StrategyItem item, int period, int daysCount)
+        {
+            double iterationCount = 1 + item.AdditionalData.Count;
+            if (period == 1)
+            {
+                return daysCount * iterationCount >= 365;
+            }
+            return period == 0 && daysCount * iterationCount >= 10;
         }
         /// <summary>
         /// Returns the histories a replay needs for one instrument, with the requested type first.
@@ -2965,6 +2986,5 @@ namespace Optimization
         partial void BeginLoad(ScriptInstance script);
         partial void EndLoad(ScriptInstance script);
         partial void SetDataCacheOptimizationMode(bool isAutonomous);
-        static partial void LoadLargeData(StrategyItem item, int periodId, BarData.TimeFrameInfo info, int historyType, QuoteCache quoteCashe, Instrument ins, DateTime startTime, DateTime stopTIme, bool customTimeRange, int daysCount, BarData.HistoryRequest cs, ref CashItem streamed);
     }
 }
