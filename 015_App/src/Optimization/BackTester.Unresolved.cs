@@ -84,7 +84,7 @@ namespace Optimization
     /// Steps of a back test that rest on parts of the terminal not in this build: the connection's
     /// tester mode and settings, the price type, the script cache's optimization and
     /// delayed-quote flags, the run's duration, the script loading brackets and indicator settings
-    /// store, the streamed history of large ranges and the window's main chart.
+    /// store.
     /// </summary>
     internal partial class BackTester
     {

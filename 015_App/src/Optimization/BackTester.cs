@@ -2968,8 +2968,7 @@ namespace Optimization
         /// <summary>
         /// Steps of the run that rest on parts of the terminal not in this build
         /// (BackTester.Unresolved.cs): the connection's tester mode and settings, the price type, the script cache's optimization and delayed-quote flags, the run's duration,
-        /// the script loading brackets and settings store, the streamed history of large ranges and
-        /// the window's main chart. Without that part the run goes on without them.
+        /// the script loading brackets and settings store. Without that part the run goes on without them.
         /// </summary>
         partial void SetTesterConnectionMode();
         partial void ApplyTesterConnectionSettings();
