@@ -276,7 +276,7 @@ namespace Charting
                         formattedValue = HoverWindowYValue.ToString("N2") + "%";
                         break;
                     case DataMode.StockPriceIncrement:
-                        formattedValue = instrument.formatPrice(instrument.roundPrice(cashItemSeries.Settings.RelativeScale.ToIncrement(HoverWindowYValue)), true);
+                        formattedValue = instrument.formatPrice(instrument.roundPrice(cashItemSeries.Settings.LogScale.FromScale(HoverWindowYValue)), true);
                         break;
                 }
             }
