@@ -47,10 +47,10 @@ namespace ChartTools2
 
                 foreach (PropertyItem objectProperty in properties)
                 {
-                    if (objectProperty.Name == "property.Points" || objectProperty.Name == "property.hidden" || objectProperty.GroupName == "Stick to period"
+                    if (objectProperty.Group == "property.Points" || objectProperty.Group == "property.hidden" || objectProperty.GroupName == "Stick to period"
                         || objectProperty.GroupName == "Color"
                         || objectProperty.GroupName == "property.IsSyncActive" || objectProperty.GroupName == "IsBackground"
-                        || objectProperty.Name == "property.Visibility"
+                        || objectProperty.Group == "property.Visibility"
                         || objectProperty.GroupName == "IsLockLocation")
                         result.Add(objectProperty);
                 }

@@ -64,9 +64,9 @@ namespace ChartTools2
 
                 foreach (PropertyItem objectProperty in properties)
                 {
-                    if (objectProperty.Name == "property.Points" || objectProperty.Name == "property.hidden" || objectProperty.GroupName == "Stick to period"
+                    if (objectProperty.Group == "property.Points" || objectProperty.Group == "property.hidden" || objectProperty.GroupName == "Stick to period"
                         || objectProperty.GroupName == "IsBackground"
-                        || objectProperty.GroupName == "property.IsSyncActive" || objectProperty.Name == "property.Visibility")
+                        || objectProperty.GroupName == "property.IsSyncActive" || objectProperty.Group == "property.Visibility")
                         result.Add(objectProperty);
                 }
                 return result;

@@ -86,8 +86,8 @@ namespace ChartTools2
                 result.Add(new PropertyItem("Font Color", this.Color.ToArgb(), 2, "property.appearance"));
                 foreach (PropertyItem property in properties)
                 {
-                    if (property.Name == "property.Points" || property.Name == "property.hidden" || property.GroupName == "Stick to period" || property.GroupName == "IsBackground"
-                        || property.GroupName == "property.IsSyncActive" || property.Name == "property.Visibility"
+                    if (property.Group == "property.Points" || property.Group == "property.hidden" || property.GroupName == "Stick to period" || property.GroupName == "IsBackground"
+                        || property.GroupName == "property.IsSyncActive" || property.Group == "property.Visibility"
                         || property.GroupName == "IsLockLocation")
                         result.Add(property);
                 }
