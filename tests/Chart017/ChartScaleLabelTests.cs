@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.Chart017
 {
-    /// <summary>The cross-hair's price label on the log scale, and a text drawing kept over a restart.</summary>
+    /// <summary>The cross-hair's price label and a drawing on the log scale, and a text drawing kept over a restart.</summary>
     public class ChartScaleLabelTests : IClassFixture<Tests.Connect006.StandInServer>
     {
         public ChartScaleLabelTests(Tests.Connect006.StandInServer server)
@@ -72,6 +72,45 @@ namespace Tests.Chart017
                 tools.RemoveTool(text);
                 if (restored != null)
                     tools.RemoveTool(restored);
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// A trend line drawn on the chart stays at its prices when the price scale is switched to
+        /// logarithmic: its ends stand where the log scale shows their prices.
+        /// </summary>
+        [Fact]
+        public void DrawingStaysAtItsPricesOnTheLogScale()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            ChartTools.ToolManager tools = ChartTools.ToolManager.Instance;
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                chart.ViewSettings.Instrument = ChartTests.EurUsd();
+                ChartTests.Paint(chart);
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Line, true), false);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 100, 300);
+                ChartTests.Mouse(chart, "OnMouseDown", MouseButtons.Left, 100, 300);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.Left, 400, 100);
+                ChartTests.Mouse(chart, "OnMouseUp", MouseButtons.Left, 400, 100);
+                ChartDrawing line = Assert.Single(chart.MainWindow2.Tools.Tools);
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.YAxisScale, DataMode.Logarithmic, true), false);
+                ChartTests.Paint(chart);
+                CashItemSettings scale = chart.CurrentSeries.Settings;
+                for (int i = 0; i < 2; i++)
+                {
+                    int y = line.ScreenPoints[i][1];
+                    double shown = scale.LogScale.FromScale(chart.MainWindow.Axes.YToPrice(y));
+                    double pixel = System.Math.Abs(scale.LogScale.FromScale(chart.MainWindow.Axes.YToPrice(y + 1)) - shown);
+                    Assert.InRange(line.Tool.Points[i][1], shown - pixel, shown + pixel);
+                }
+            }
+            finally
+            {
+                foreach (ChartDrawing drawing in new System.Collections.Generic.List<ChartDrawing>(chart.MainWindow2.Tools.Tools))
+                    tools.RemoveTool(drawing.Tool);
                 form.Close();
             }
         }

@@ -104,9 +104,9 @@ namespace Charting
         {
             if (drawingTool == null) return;
 
-            // The series scale mode is used only when the window uses series scaling and the
+            // The series scale mode is used only in the price window (the series' own) when the
             // series has scale info; otherwise prices map straight to the first value.
-            var chartType = ww.UseSeriesScale && cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
+            var chartType = ww.IsPriceWindow && cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
 
             // On the first pass only the base points are converted; additional points are
             // converted after the subclass recomputes them in UpdateAdditionalPoints.
@@ -156,7 +156,7 @@ namespace Charting
             // checking it first.
             if (pointNo < 0 || pointNo >= drawingTool.Points.Length) return;
 
-            var chartType = ww.UseSeriesScale && cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
+            var chartType = ww.IsPriceWindow && cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
 
             var x = ww.Axes.XToTime(newX);
             var y = ww.Axes.YToPrice(newY);
@@ -761,7 +761,7 @@ namespace Charting
                 // build up.
                 if (movement.InitialPoints == null)
                 {
-                    // Unlike UpdateScreenPointsALL, this ignores ww.UseSeriesScale and uses the
+                    // Unlike UpdateScreenPointsALL, this ignores ww.IsPriceWindow and uses the
                     // series scale whenever scale info is present.
                     var scaleMode = cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
                     var points = drawingTool.ClonePoints();

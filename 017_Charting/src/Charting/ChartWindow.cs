@@ -935,7 +935,6 @@ namespace Charting
 
         protected ICoordinateMapper converter;
         protected bool inverted;
-        protected bool useSeriesScale;
 
         /// <summary>
         /// Maps data to screen and back in this window (bars and times along x, values along y).
@@ -1144,12 +1143,6 @@ namespace Charting
         public bool Recenter { get; set; }
 
         public bool DrawCrossHair { get; set; } = true;
-
-        public bool UseSeriesScale
-        {
-            get { return useSeriesScale; }
-            set { useSeriesScale = value; }
-        }
 
         public bool Collapsed { get { return mgrCollapsed; } set { mgrCollapsed = value; } }
         public bool IsCollapsed => mgrCollapsed;
