@@ -328,7 +328,7 @@ namespace Scalper
             {
                 // Quote2 messages only mark the ladder as stale; they do not ask for a redraw
                 // here.
-                quotesChanged = true;
+                needsRebuild = true;
                 return;
             }
         
@@ -511,7 +511,7 @@ namespace Scalper
                     DrawMessage(gr, defaultMessage);
 
                 // Marks the data as changed, so the next pass builds the ladder again.
-                quotesChanged = true;
+                needsRebuild = true;
                 return;
             }
 
@@ -538,7 +538,7 @@ namespace Scalper
                     return;
                 }
 
-                quotesChanged = true;
+                needsRebuild = true;
             }
 
             priceLevels = GroupOrdersByPrice(account, instrument, GetOrderPrice, -1, scalperRenderer, SelectedProductType);
@@ -678,7 +678,7 @@ namespace Scalper
 
         private void DrawMessage(Graphics gr, string txt = "Loading data...")
         {
-            gr.DrawString(txt, Font, textBrush, ClientRectangle, RenderResources.CenterFormat);
+            gr.DrawString(txt, Font, labelBrush, ClientRectangle, RenderResources.CenterFormat);
         }
 
         private void DrawTickGrid(Graphics gr)

@@ -115,7 +115,6 @@ namespace Scalper
 		private bool needsRecenter;
 		private bool needsRebuild;
 		private bool centeringInProgress;
-		private bool quotesChanged;
 		private bool aggregateLevels;
 		private bool usePositionAmount;
 		private bool usePositionQuantity;
@@ -238,7 +237,6 @@ namespace Scalper
 		private Color backgroundColor;
 		private static SolidBrush buyActiveColor;
 		private static SolidBrush sellActiveColor;
-		private Brush textBrush;
 		// The info cells under the ladder (DrawLadderCells) are painted with the info brushes, pen and the regular
 		// font that ThemeChanged makes (background, values, captions, borders); the separator beside the trader
 		// buttons with the info grid's pen too.

@@ -1,0 +1,91 @@
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using App.Runtime;
+using Charting;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using Tests.Connect006;
+using Tests.Core018;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    /// <summary>The matrix panel (Terminal menu, NEW_MATRIXPANEL) against the stand-in trading server.</summary>
+    public class MatrixTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public MatrixTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// With mouse trading switched on in the matrix's toolbar, a left click on a row of its ladder below the market
+        /// sends a buy limit order at that row's price; a left click on the order in the orders column cancels it.
+        /// </summary>
+        [Fact]
+        public void MatrixClickPlacesAndCancelsALimitOrder()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            App.Panels.MatrixPanel panel = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                _ = Screens.MainForm.Instance.Handle;
+                panel = new App.Panels.MatrixPanel(Core2.AppContext.AppSession()) { Size = new Size(500, 1400) };
+                panel.Show();
+                _ = panel.Handle;
+                Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+                ladder.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                // The account is handed on once the symbol is quoted.
+                Assert.True(PositionTests.WaitFor(() => ladder.Instrument.LastQuote != null), "the symbol has no quote");
+                panel.populate();
+                panel.UpdateTotal();
+                // The position limit set in the matrix's settings, and its toolbar's mouse trading button.
+                ladder.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("property.LimitPosition", "10", 3, null) });
+                typeof(App.Panels.ScalperPanel).GetMethod("mouseTrading_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
+
+                // The ladder painted (onto a bitmap here) until it shows the market, then scrolled well below it.
+                MethodInfo paint = typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance);
+                System.Func<bool> drawn = () =>
+                {
+                    Application.DoEvents();
+                    using (Bitmap buffer = new Bitmap(ladder.Width, ladder.Height))
+                    using (Graphics graphics = Graphics.FromImage(buffer))
+                        paint.Invoke(ladder, new object[] { new PaintEventArgs(graphics, new Rectangle(Point.Empty, ladder.Size)) });
+                    return true;
+                };
+                Assert.True(PositionTests.WaitFor(() => drawn() && ladder.HitTest(ladder.Width / 3, ladder.Height / 2).Price > 1), "the ladder has no prices");
+                ladder.ScrollDown(600);
+                MethodInfo click = typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
+                Point row = new Point(ladder.Width / 3, ladder.Height);
+                while (ladder.HitTest(row.X, row.Y).Area != Scalper.HitTestArea.SLBarLeft)
+                    row.Y--;
+                row.Y -= 6;
+                double price = ladder.HitTest(row.X, row.Y).Price;
+                click.Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.Left, 1, row.X, row.Y, 0) });
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1), "the click placed no order");
+                Assert.Equal(price, orders.Orders[0].Price, 5);
+
+                Assert.True(PositionTests.WaitFor(() => drawn() && ladder.HitTest(ladder.Width - 3, row.Y).Area == Scalper.HitTestArea.Line), "the orders column takes no click");
+                click.Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.Left, 1, ladder.Width - 3, row.Y, 0) });
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the click cancelled no order");
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+    }
+}
