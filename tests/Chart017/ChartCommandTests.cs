@@ -390,12 +390,12 @@ namespace Tests.Chart017
                 Application.DoEvents();
                 Accounts.TemplateStore.Instance.SaveTemplate(name, panel.GetXmlSettings(true, true, true), panel.GetXmlSettings(false, true, true));
                 panel.Chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ChartStyle, new ChartStyleOption(ChartStyleKind.Line), true), false);
-                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.DrawingType);
+                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.dhv);
 
                 string path = Accounts.TemplateStore.Instance.Templates.Single(template => template.name == name).path;
                 panel.ApplyTemplate(name, (XmlElement)Accounts.TemplateStore.Instance.LoadMainSettings(path).FirstChild,
                     (XmlElement)Accounts.TemplateStore.Instance.LoadInstrumentsSettings(path).FirstChild);
-                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Candle, panel.Chart.MainPriceRenderer.DrawingType);
+                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Candle, panel.Chart.MainPriceRenderer.dhv);
             }
             finally
             {

@@ -54,7 +54,7 @@ namespace Tests.Chart017
                 Assert.Equal(com.TalnoNor.Trading.cache.Tools.DataCacheToolToolType.Line, chart.ToolCreator.CurrentTool.ToolType);
                 Open();
                 Child(Item(ChartActionType.ChartStyle), new ChartStyleOption(ChartStyleKind.Line)).PerformClick();
-                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, chart.MainPriceRenderer.DrawingType);
+                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, chart.MainPriceRenderer.dhv);
             }
             finally
             {
@@ -202,7 +202,7 @@ namespace Tests.Chart017
 
                 combo.SelectedIndex = line;
                 Application.DoEvents();
-                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.DrawingType);
+                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.dhv);
             }
             finally
             {

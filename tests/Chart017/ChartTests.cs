@@ -151,7 +151,7 @@ namespace Tests.Chart017
             {
                 chart.ApplyCashItem(Bars(60, 0.5));
                 chart.ViewSettings.DrawingType = AdvancedChartDrawingType.Line;
-                Assert.Equal(AdvancedChartDrawingType.Line, chart.MainPriceRenderer.DrawingType);
+                Assert.Equal(AdvancedChartDrawingType.Line, chart.MainPriceRenderer.dhv);
                 Dictionary<int, int> line = Paint(chart);
                 Assert.True(Count(line, chart.MainPriceRenderer.linePen.Color) > 200);
                 Assert.Equal(0, Count(line, chart.MainPriceRenderer.UpBrush.Color));
@@ -180,10 +180,10 @@ namespace Tests.Chart017
                 System.Collections.ArrayList saved = chart.Properties;
 
                 restored = new AdvancedChartControl(null, (AppHost.AppContext)AppHost.AppContext.CurrentContext());
-                Assert.Equal(AdvancedChartDrawingType.Candle, restored.MainPriceRenderer.DrawingType);
+                Assert.Equal(AdvancedChartDrawingType.Candle, restored.MainPriceRenderer.dhv);
                 Assert.False(restored.VolumeBars.Visible);
                 restored.callBack(saved);
-                Assert.Equal(AdvancedChartDrawingType.Bar, restored.MainPriceRenderer.DrawingType);
+                Assert.Equal(AdvancedChartDrawingType.Bar, restored.MainPriceRenderer.dhv);
                 Assert.True(restored.VolumeBars.Visible);
             }
             finally

@@ -43,7 +43,7 @@ namespace Tests.Chart017
                 Parties.ClusterData cluster = new Parties.ClusterData(VolumeMode.TotalVolume, CashFilter.Default);
                 chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(1, -1, cluster, null, false));
                 Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars), "the cluster style was not taken");
-                Assert.Equal(AdvancedChartDrawingType.Cluster, chart.MainPriceRenderer.DrawingType);
+                Assert.Equal(AdvancedChartDrawingType.Cluster, chart.MainPriceRenderer.dhv);
                 System.Drawing.Color border = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterBorderColor;
                 Assert.True(Pumped(() =>
                 {
@@ -83,7 +83,7 @@ namespace Tests.Chart017
                 Parties.MarketProfileData profile = new Parties.MarketProfileData(TimePeriods.Minute, 5);
                 chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(60, -1, profile, null, false));
                 Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars), "the market profile style was not taken");
-                Assert.Equal(AdvancedChartDrawingType.Profile, chart.MainPriceRenderer.DrawingType);
+                Assert.Equal(AdvancedChartDrawingType.Profile, chart.MainPriceRenderer.dhv);
                 Assert.True(Pumped(() =>
                 {
                     ChartTests.Paint(chart);

@@ -83,16 +83,16 @@ namespace Tests.OrderEntry015
 
                 var low = box.ValidateQuantity(0.05);
                 Assert.False(low.IsAllowed);
-                Assert.EndsWith("(0.1)", low.GetErrorText());
+                Assert.EndsWith("(0.1)", low.Message);
 
                 var high = box.ValidateQuantity(51);
                 Assert.False(high.IsAllowed);
-                Assert.EndsWith("(50)", high.GetErrorText());
-                Assert.NotEqual(low.GetErrorText(), high.GetErrorText());
+                Assert.EndsWith("(50)", high.Message);
+                Assert.NotEqual(low.Message, high.Message);
 
                 var infinite = box.ValidateQuantity(double.PositiveInfinity);
                 Assert.False(infinite.IsAllowed);
-                Assert.DoesNotContain("(", infinite.GetErrorText());
+                Assert.DoesNotContain("(", infinite.Message);
             }
             finally
             {

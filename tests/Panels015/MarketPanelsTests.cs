@@ -273,7 +273,7 @@ namespace Tests.Panels015
             Scripts014.ChartScriptTests.Connect(server);
             try
             {
-                App.Requests.DividendsResult result = Core2.AppContext.AppSession().AccountData.DCache.GetCalendarCache()
+                App.Requests.DividendsResult result = Core2.AppContext.AppSession().AccountData.DCache.NotificationCache
                     .GetDividends(new System.DateTime(2026, 6, 14), new System.DateTime(2026, 6, 20), null);
                 App.Calendar.DividendCalendarEntry dividend = Assert.Single(result.Records);
                 Assert.Equal("XYZ", dividend.Symbol);

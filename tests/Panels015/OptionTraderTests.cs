@@ -155,7 +155,7 @@ namespace Tests.Panels015
                         .Invoke(calls, new object[] { new PaintEventArgs(graphics, new Rectangle(0, 0, 800, 300)) });
                 }
                 QuickTableControls.TableRow row = ((List<QuickTableControls.TableRow>)typeof(QuickTableControls.QuickTable).GetField("cachedRows", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(calls)).First();
-                Func<string> shown = () => string.Join("|", Enumerable.Range(0, calls.tableColumns.Count).Select(i => row.Cells[i, true]?.FormattedValue));
+                Func<string> shown = () => string.Join("|", Enumerable.Range(0, calls.tableColumns.Count).Select(i => row.Cells[i, true]?.FormattedText));
                 string first = shown();
 
                 workspaces.RestoreWorkspaces();

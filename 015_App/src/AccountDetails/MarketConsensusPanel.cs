@@ -162,8 +162,8 @@ namespace AccountDetails
             if (InstrumentFilterTable != null)
             {
                 InstrumentFilterTable.BackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_FilterPanelBackgroundColor;
-                InstrumentFilterTable.TextBox_BackColor = AppStyle.GetInstance().CurrentTheme.Brushes.MarketConsensusPanel_FilterPanel_TextBoxBackground();
-                InstrumentFilterTable.TextBox_ForeColor = AppStyle.GetInstance().CurrentTheme.Brushes.MarketConsensusPanel_FilterPanel_TextBoxForeground();
+                InstrumentFilterTable.TextBox_BackColor = AppStyle.GetInstance().CurrentTheme.Brushes.TextBoxBackgroundBrush;
+                InstrumentFilterTable.TextBox_ForeColor = AppStyle.GetInstance().CurrentTheme.Brushes.TextBoxForegroundBrush;
             }
         }
 
@@ -174,13 +174,13 @@ namespace AccountDetails
             if (LongTable != null)
             {
                 LongTable.Localize();
-                LongTable.NoDataText = Charting.Localization2.Translate("general.WaitingForData");
+                LongTable.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
             }
             ShortBarChart?.Localize();
             if (ShortTable != null)
             {
                 ShortTable.Localize();
-                ShortTable.NoDataText = Charting.Localization2.Translate("general.WaitingForData");
+                ShortTable.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
             }
             if (InstrumentFilterTable != null)
             {
@@ -329,7 +329,7 @@ namespace AccountDetails
                 SelectInstrument(table, lastSelectedInstrument);
             }
             table.ScrollToPosition(lastScrollPosition);
-            table.RefreshItems();
+            table.ApplyLink();
         }
 
         /// <summary>

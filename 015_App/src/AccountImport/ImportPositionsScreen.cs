@@ -262,7 +262,7 @@ namespace AccountImport
                     var instrumentDescription = importedPosition.GetInstrument();
                     // Counterparties are looked up through the instrument's route. If the
                     // instrument, cache or route is missing, any value is accepted.
-                    var counterparties = ((CachedInstrument)instrumentDescription)?.DataCache?.GetRoutes().FindRouteById(instrumentDescription.RouteId)?.Counterparties;
+                    var counterparties = ((CachedInstrument)instrumentDescription)?.DataCache?.RouteCache.FindRouteById(instrumentDescription.RouteId)?.Counterparties;
                     if (!String.IsNullOrEmpty(value) && counterparties != null && !counterparties.Contains(value))
                     {
                         return new ItemUpdateResult(false, string.Empty);
@@ -484,7 +484,7 @@ namespace AccountImport
                     return false;
                 // When the terminal shows amounts in units instead of lots, the amount is divided
                 // by the lot size. For example, 250000 with a lot size of 100000 gives 2.5 lots.
-                var quantity = !AppContext.AppSession().GetSession().IsAmountInLots()
+                var quantity = !AppContext.AppSession().GetSession().IsEnabled
                     ? importedPosition.Amount / instrumentInfo.LotSize
                     : importedPosition.Amount;
 

@@ -10,18 +10,6 @@ namespace AccountLookup
     /// </summary>
     public partial class AccountLookup2
     {
-        public bool IsVisible
-        {
-            get { return ShowEnabled; }
-            set { ShowEnabled = value; }
-        }
-
-        public bool IsShown
-        {
-            get { return ShowEnabled; }
-            set { ShowEnabled = value; }
-        }
-
         /// <summary>
         /// Whether an account can be typed into the combo (its text box shown: DropDown) or only picked from the
         /// list (DropDownList); the order entry makes its account combo a pick list.
@@ -30,12 +18,6 @@ namespace AccountLookup
         {
             get { return DropDownStyle == System.Windows.Forms.ComboBoxStyle.DropDown; }
             set { DropDownStyle = value ? System.Windows.Forms.ComboBoxStyle.DropDown : System.Windows.Forms.ComboBoxStyle.DropDownList; }
-        }
-
-        /// <summary>Localize under the chart panel's name: re-shows the lookup's texts in the current language.</summary>
-        public void UpdateTexts()
-        {
-            Localize();
         }
     }
 }

@@ -631,7 +631,7 @@ namespace AccountLookup
                 }
                 // Groups are preselected either when everything is selected or when their name is
                 // in the saved comma list.
-                if (isAllSelected || (filterList != null && filterList.Contains(group.GetName())))
+                if (isAllSelected || (filterList != null && filterList.Contains(group.Name)))
                 {
                     selectedNodes.Add(node);
                 }
@@ -645,7 +645,7 @@ namespace AccountLookup
                 {
                     return null;
                 }
-                var userGroup = account.DataCache?.UserGroups().GetUserGroup((long)account.User.GroupId);
+                var userGroup = account.DataCache?.OrderCache.GetUserGroup((long)account.User.GroupId);
                 if (userGroup == null) return null;
                 return GetGroupNode(userGroup, treeView, types); 
             }
@@ -662,18 +662,18 @@ namespace AccountLookup
                     // Groups are keyed by id plus vendor name, so equal ids from different vendors
                     // stay separate nodes, and a group reached twice is reused instead of being
                     // added twice.
-                    var key = userGroup.GetId().ToString() + "(" + userGroup.VendorName + ")";
+                    var key = userGroup.GroupId.ToString() + "(" + userGroup.VendorName + ")";
                     if (types.ContainsKey(key))
                     {
                         group = (FunctionNode)types[key];
                     }
                     else
                     {
-                        group = new FunctionNode(userGroup.GetDisplayName());
+                        group = new FunctionNode(userGroup.GroupName);
                         group.Image = groupIcon;
 
                         group.SelectedImage = checkedGroupIcon;
-                        group.Object = new ObjectInfo(userGroup, true, userGroup.GetDisplayName());
+                        group.Object = new ObjectInfo(userGroup, true, userGroup.GroupName);
                         if (footerVisible)
                         {
                             group.Checkable = true;
@@ -683,12 +683,12 @@ namespace AccountLookup
                         // A group with a positive parent id is attached under its parent's node,
                         // which is built recursively first. If the parent cannot be found, the
                         // group stays at the root.
-                        if (userGroup.GetParentId() > 0)
+                        if (userGroup.SuperGroupId > 0)
                         {
                             var groupsCache = Core2.AppContext.AppSession().AccountData.GetDataCache(userGroup.VendorName);
                             if (groupsCache != null)
                             {
-                                var parentUserGroup = groupsCache.UserGroups().GetUserGroup(userGroup.GetParentId());
+                                var parentUserGroup = groupsCache.OrderCache.GetUserGroup(userGroup.SuperGroupId);
                                 if (parentUserGroup != null)
                                 {
                                     groupsCollection = GetGroupNode(parentUserGroup, treeView, types).Children;
@@ -787,7 +787,7 @@ namespace AccountLookup
 
                     // The account of the logged-in user gets the extra marker icon; all other
                     // accounts get only the default brush.
-                    if (((accountNode.Object as ObjectInfo).Object as Account).User == Core2.AppContext.AppSession().AccountData.DCache.GetCurrentSession().GetUser())
+                    if (((accountNode.Object as ObjectInfo).Object as Account).User == Core2.AppContext.AppSession().AccountData.DCache.LoginInfo.GetUser())
                     {
                         accountNode.IconAlt = Core2.AppContext2.Current2().Icons().LoggedUserIcon();
                         accountNode.IconAltBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.LoggedUserBrush();
@@ -833,7 +833,7 @@ namespace AccountLookup
                             item.SelectedImage = checkedAccountIcon;
 
                             SetAccountIcons(account, item);
-                            if (((item.Object as ObjectInfo).Object as Account).User == Core2.AppContext.AppSession().AccountData.DCache.GetCurrentSession().GetUser())
+                            if (((item.Object as ObjectInfo).Object as Account).User == Core2.AppContext.AppSession().AccountData.DCache.LoginInfo.GetUser())
                             {
                                 item.IconAlt = Core2.AppContext2.Current2().Icons().LoggedUserIcon();
                                 item.IconAltBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.AccountLookupLoggedColor);
@@ -1038,7 +1038,7 @@ namespace AccountLookup
                         for (int i = 0; i < groups.Count; i++)
                         {
                             group = groups[i];
-                            if (MatchesFilter(group.GetName(), searchConstraints))
+                            if (MatchesFilter(group.Name, searchConstraints))
                             {
                                 accGroup.Children.Add(CreateGroupNode(group));
                                 accountTree.SetCollapsedState(accGroup, true, false, true);
@@ -1060,7 +1060,7 @@ namespace AccountLookup
                         // user, when MAM mode is on, or when the LookupDialogHiddenFlag bit (4) is
                         // clear in its visibility flags. For example, flags 5 include bit 4, so
                         // that account moves to the linked group; flags 3 do not.
-                        if (account.User == Core2.AppContext.AppSession().AccountData.DCache.GetCurrentSession().GetUser() || isMamMode || (((int)account.AccountVisibilityFlag) & LookupDialogHiddenFlag) != LookupDialogHiddenFlag)
+                        if (account.User == Core2.AppContext.AppSession().AccountData.DCache.LoginInfo.GetUser() || isMamMode || (((int)account.AccountVisibilityFlag) & LookupDialogHiddenFlag) != LookupDialogHiddenFlag)
                         {
                             AddAccountNode(account, accountTree, nodeTypes, searchConstraints, structure, true, null, false);
                         }

@@ -96,12 +96,6 @@ namespace AccountLookup
             ResetLookup(lastSymbol, selectAll);
         }
 
-        /// <summary>LoadThemeResources: reloads the theme's icons, pens and brushes and repaints.</summary>
-        public void ApplyTheme()
-        {
-            LoadThemeResources();
-        }
-
         /// <summary>ResetLookup under the order entry's name: shows the given instrument.</summary>
         public void SetSymbol(TradableInstrument symbol, bool selectAll)
         {

@@ -96,7 +96,7 @@ namespace AccountLookup
 		{
 			get
 			{
-				return Core2.AppContext.AppSession().AccountData.DCache.GetPermissions().isAllowedForMyUser("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE");
+				return Core2.AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE");
 			}
 		}
 

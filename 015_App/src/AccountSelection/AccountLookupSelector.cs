@@ -60,7 +60,7 @@ namespace AccountSelection
             accountSelector.ForceShow = true;
             // Unlike the user selector, cache is dereferenced without a null check, so an unknown
             // vendor name throws here.
-            accountSelector.AddItems(cache.GetAccountCache().GetFilteredAccounts(true, true, false), false, Account.GetDefaultAccout(), true);
+            accountSelector.AddItems(cache.AccountCache.GetFilteredAccounts(true, true, false), false, Account.GetDefaultAccout(), true);
             // Subscribed after AddItems, so the default selection applied while filling does not
             // raise AccountsChanged.
             accountSelector.SelectedItemsChanged += AccountSelector_AccountChanged;

@@ -84,7 +84,7 @@ namespace AccountSelection
                             {
                                 num3 = 20;
                             }
-                            e.Graphics.DrawString(emptySpaceHint, Font, AppContext2.Current2().ThemeColors.Brushes.GetHintTextBrush(), new Rectangle(num3, clientRectangle3.Height / 2 + clientRectangle3.Top, clientRectangle3.Width - 20, 200));
+                            e.Graphics.DrawString(emptySpaceHint, Font, AppContext2.Current2().ThemeColors.Brushes.SearchControlForegroundInfoTextBrush, new Rectangle(num3, clientRectangle3.Height / 2 + clientRectangle3.Top, clientRectangle3.Width - 20, 200));
                             e.Graphics.DrawImage(infoIcon, num3 - 35, clientRectangle3.Height / 2 - 10 + clientRectangle3.Top, 32, 32);
                         }
                     }
@@ -99,7 +99,7 @@ namespace AccountSelection
                         {
                             num5 = 20;
                         }
-                        e.Graphics.DrawString(emptySpaceHint, Font, AppContext2.Current2().ThemeColors.Brushes.GetHintTextBrush(), new Rectangle(num5, clientRectangle4.Height / 2 + clientRectangle4.Top, clientRectangle4.Width - 20, 200));
+                        e.Graphics.DrawString(emptySpaceHint, Font, AppContext2.Current2().ThemeColors.Brushes.SearchControlForegroundInfoTextBrush, new Rectangle(num5, clientRectangle4.Height / 2 + clientRectangle4.Top, clientRectangle4.Width - 20, 200));
                         e.Graphics.DrawImage(infoIcon, num5 - 35, clientRectangle4.Height / 2 - 10 + clientRectangle4.Top, 32, 32);
                     }
                 }
@@ -3314,12 +3314,12 @@ namespace AccountSelection
                                             cellBounds.Width = num9 - 1;
                                             if (!base.SelectedRows.Contains(base.Rows[e.RowIndex]))
                                             {
-                                                e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetBarBrush(), cellBounds);
+                                                e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.DataBarBackBrush, cellBounds);
                                             }
                                             if (column.DisplayMode == ViewMode.text_value)
                                             {
                                                 string text = cellInfo.Text;
-                                                this.DrawOutlinedText(e.Graphics, text, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.GetBarTextOutlineBrush(), AppContext2.Current2().ThemeColors.Brushes.GetBarTextBrush(), e.CellBounds, this.centerFormat);
+                                                this.DrawOutlinedText(e.Graphics, text, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.DataBarText2Brush, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
                                             }
                                         }
                                         else
@@ -3345,7 +3345,7 @@ namespace AccountSelection
                                             }
                                             if (!base.SelectedRows.Contains(base.Rows[e.RowIndex]))
                                             {
-                                                e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetBarBrush(), cellBounds);
+                                                e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.DataBarBackBrush, cellBounds);
                                             }
                                             bool flag2 = false;
                                             string text2 = null;
@@ -3365,7 +3365,7 @@ namespace AccountSelection
                                             }
                                             if (column.DisplayMode == ViewMode.text_value && !flag2)
                                             {
-                                                this.DrawOutlinedText(e.Graphics, text2, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.GetBarTextOutlineBrush(), AppContext2.Current2().ThemeColors.Brushes.GetBarTextBrush(), e.CellBounds, this.centerFormat);
+                                                this.DrawOutlinedText(e.Graphics, text2, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.DataBarText2Brush, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
                                             }
                                         }
                                     }
@@ -3391,12 +3391,12 @@ namespace AccountSelection
                                         }
                                         if (!base.SelectedRows.Contains(base.Rows[e.RowIndex]))
                                         {
-                                            e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetBarBrush(), cellBounds);
+                                            e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.DataBarBackBrush, cellBounds);
                                         }
                                         if (column.DisplayMode == ViewMode.text_value)
                                         {
                                             string text3 = cellInfo.Text;
-                                            this.DrawOutlinedText(e.Graphics, text3, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.GetBarTextOutlineBrush(), AppContext2.Current2().ThemeColors.Brushes.GetBarTextBrush(), e.CellBounds, this.centerFormat);
+                                            this.DrawOutlinedText(e.Graphics, text3, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.DataBarText2Brush, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
                                         }
                                     }
                                     else
@@ -3427,11 +3427,11 @@ namespace AccountSelection
                                         {
                                             cellBounds.Width = 1;
                                         }
-                                        e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetBarBrush(), cellBounds);
+                                        e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.DataBarBackBrush, cellBounds);
                                         if (column.DisplayMode == ViewMode.text_value)
                                         {
                                             string text4 = cellInfo.Text;
-                                            this.DrawOutlinedText(e.Graphics, text4, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.GetBarTextOutlineBrush(), AppContext2.Current2().ThemeColors.Brushes.GetBarTextBrush(), e.CellBounds, this.centerFormat);
+                                            this.DrawOutlinedText(e.Graphics, text4, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.DataBarText2Brush, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
                                         }
                                     }
                                     e.Handled = true;
@@ -3456,7 +3456,7 @@ namespace AccountSelection
                         // text is shown.
                         if (column.GraphicCapacity == 0 || ((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).History.Count == 1)
                         {
-                            e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Current2().ThemeColors.Brushes.GetSparklineTextBrush(), e.CellBounds, column.GraphFormat);
+                            e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, column.GraphFormat);
                             e.Handled = true;
                             return;
                         }
@@ -3478,7 +3478,7 @@ namespace AccountSelection
                             e.Graphics.DrawLine(this.graphPen, (float)e.CellBounds.X, (float)(e.CellBounds.Y + e.CellBounds.Height / 2), (float)e.CellBounds.X + (float)num14, (float)(e.CellBounds.Y + e.CellBounds.Height / 2));
                             e.Graphics.DrawLine(this.graphPen, (float)e.CellBounds.X + (float)num14, (float)(e.CellBounds.Y + e.CellBounds.Height / 2), (float)e.CellBounds.X + (float)num14, (float)e.CellBounds.Bottom - 1f);
                             e.Graphics.DrawArc(new Pen(Color.FromArgb(68, 68, 68)), (float)e.CellBounds.X + (float)num14, (float)(e.CellBounds.Y + e.CellBounds.Height / 2), 2f, 2f, 0f, 360f);
-                            e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Current2().ThemeColors.Brushes.GetSparklineTextBrush(), e.CellBounds, column.GraphFormat);
+                            e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, column.GraphFormat);
                             e.Handled = true;
                             return;
                         }
@@ -3507,7 +3507,7 @@ namespace AccountSelection
                         points[points.Length - 1] = points[points.Length - 3];
                         e.Graphics.DrawLines(this.graphPen, points);
                         e.Graphics.DrawArc(new Pen(Color.FromArgb(68, 68, 68)), points[points.Length - 1].X, points[points.Length - 1].Y, 2f, 2f, 0f, 360f);
-                        e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Current2().ThemeColors.Brushes.GetSparklineTextBrush(), e.CellBounds, column.GraphFormat);
+                        e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, column.GraphFormat);
                         e.Handled = true;
                         return;
                     }

@@ -85,7 +85,7 @@ namespace AccountSelection
 			{
 				if (DisplayVendor)
 				{
-					return Report.ToString() + " on " + ((DataCacheBusinessObject)Report).FDataCache?.GetKey();
+					return Report.ToString() + " on " + ((DataCacheBusinessObject)Report).FDataCache?.RouteName;
 				}
 				return Report.ToString();
 			}
@@ -224,11 +224,11 @@ namespace AccountSelection
 					Account acc = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccount(value);
 					if (acc != null && ((DataCacheBusinessObject)acc).DataCache != null)
 					{
-						string valueDataCacheName = ((DataCacheBusinessObject)acc).DataCache.GetKey();
+						string valueDataCacheName = ((DataCacheBusinessObject)acc).DataCache.RouteName;
 						int selectIndex = -1;
 						for (int j = 0; j < reportTypeCombo.Items.Count; j++)
 						{
-							string currentDataCacheName = ((DataCacheBusinessObject)((ReportItem)reportTypeCombo.Items[j]).Report).FDataCache?.GetKey();
+							string currentDataCacheName = ((DataCacheBusinessObject)((ReportItem)reportTypeCombo.Items[j]).Report).FDataCache?.RouteName;
 							if (valueDataCacheName == currentDataCacheName)
 							{
 								selectIndex = j;
@@ -559,7 +559,7 @@ namespace AccountSelection
 								pTable.Parameters.SetAccount("");
 							}
 						}
-						pTable.Parameters.SetOwner(Core2.AppContext.AppSession().AccountData.DCache.GetLoginInfo().GetUser().Account.Owner);
+						pTable.Parameters.SetOwner(Core2.AppContext.AppSession().AccountData.DCache.LoginInfo.GetUser().Account.Owner);
 					}
 				}
 				// The controls are disabled before the thread starts, so the UI is locked before
@@ -576,9 +576,9 @@ namespace AccountSelection
 						if (allowedReport.ExternalType)
 						{
 							ReportResponseHandler d = OnReportResponse;
-							if (dataCache != null && dataCache.GetConnection() != null)
+							if (dataCache != null && dataCache.VendorStream != null)
 							{
-								ReportResponse responce = dataCache.GetConnection().GetReport(pTable2);
+								ReportResponse responce = dataCache.VendorStream.GetReport(pTable2);
 								d?.Invoke(pTable2, responce);
 							}
 							else
@@ -653,7 +653,7 @@ namespace AccountSelection
 			buttonPanel.Visible = false;
 			SuspendLayout();
 			// This must come before CreateParamControl below, which reads the key.
-			currentDataCacheKey = ((DataCacheBusinessObject)((ReportItem)reportTypeCombo.SelectedItem).Report).FDataCache?.GetKey();
+			currentDataCacheKey = ((DataCacheBusinessObject)((ReportItem)reportTypeCombo.SelectedItem).Report).FDataCache?.RouteName;
 			if (fromDatePicker != null)
 			{
 				fromDatePicker.TextChanged -= new EventHandler(FromDatePicker_TextChanged);
@@ -888,7 +888,7 @@ namespace AccountSelection
 						if (selectedUserGroup != null)
 						{
 							string isShowSummaryCData = (((LookupSelectorBase)c).IsSummaryChecked ? "1" : "0");
-							customXomlRightPart += $"<param name='userGroupId' type='{(int)rp.ParamType}' value='{selectedUserGroup.GetId()}' />";
+							customXomlRightPart += $"<param name='userGroupId' type='{(int)rp.ParamType}' value='{selectedUserGroup.GroupId}' />";
 							customXomlRightPart += $"<param name='showSummary' type='{(int)rp.ParamType}' value='{isShowSummaryCData}' />";
 						}
 						value = null;

@@ -61,7 +61,7 @@ namespace AccountSelection
             userSelector.AllowMultySelect = true;
             // When the vendor lookup in the base constructor found nothing, an empty list is
             // loaded instead of throwing.
-            userSelector.AddItems(cache?.GetAccountCache().GetUsers() ?? new List<User>(), false, null, true);
+            userSelector.AddItems(cache?.AccountCache.GetUsers() ?? new List<User>(), false, null, true);
             userSelector.Location = new Point(0, 0);
             userSelector.Size = userSelector.MinimumSize = new Size(200, 25);
             Controls.Add(userSelector);

@@ -70,10 +70,10 @@ namespace Accounts
             // unassigned, and the UserGroup column then shows an empty string.
             if (this.account != null && this.account.User != null && this.account.DataCache != null)
             {
-                var group = this.account.DataCache.GetUserGroupCache().GetUserGroup(this.account.User.GroupId);
+                var group = this.account.DataCache.OrderCache.GetUserGroup(this.account.User.GroupId);
                 if (group != null)
                 {
-                    currencyName = group.GetName();
+                    currencyName = group.GroupName;
                     // This return only ends the constructor early; nothing follows it, so it does
                     // not skip any setup.
                     return;
@@ -570,7 +570,7 @@ namespace Accounts
 
                 case AccountValueId.MaxDailyProfit:
                     // When there is no data cache the rule lookup is skipped and the result is 0.
-                    return account.DataCache?.GetRules().getRuleDoubleValue("VALUE_DAILY_PROFIT_TARGET", account) ?? 0d;
+                    return account.DataCache?.Rules.getRuleDoubleValue("VALUE_DAILY_PROFIT_TARGET", account) ?? 0d;
                 case AccountValueId.VolumeLimitForEquities:
                     return InstrumentTypeVolumeLimit.GetLimitValues(account, assetBalance, InstrumentTypeEnum.EQUITIES).Item2;
                 case AccountValueId.VolumeLimitForFutures:

@@ -41,7 +41,7 @@ namespace Accounts
             this.Source.AddUpdateHandler(new EventHandler(this.OnNewsUpdated));
             // The process-wide counter supplies an id only when the record has none. Interlocked
             // keeps ids from rows built on different threads unique.
-            this.itemId = ((this.Source.GetId() == null) ? System.Threading.Interlocked.Increment(ref NewsItemRow.idCounter).ToString() : this.Source.GetId());
+            this.itemId = ((this.Source.Id == null) ? System.Threading.Interlocked.Increment(ref NewsItemRow.idCounter).ToString() : this.Source.Id);
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace Accounts
                 case 0:
                     // The received time is converted with the logged-in account's data cache when
                     // one exists, otherwise with the record's own cache.
-                    return SessionSettings.GetConvertedTimeString(this.Source.GetReceivedTime(), Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : this.Source.FDataCache);
+                    return SessionSettings.GetConvertedTimeString(this.Source.GetDate(), Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : this.Source.FDataCache);
                 case 1:
                     return this.Source.GetSource();
                 case 2:
@@ -207,9 +207,9 @@ namespace Accounts
                     }
                     return this.Source.GetTitle().Replace("\n", "");
                 case 3:
-                    if (!string.IsNullOrEmpty(this.Source.GetContent()))
+                    if (!string.IsNullOrEmpty(this.Source.GetText()))
                     {
-                        string text = this.Source.GetContent();
+                        string text = this.Source.GetText();
                         // The bare "![CDATA[" prefix is checked before the "<![CDATA[" form, and
                         // either one is stripped. Only trailing ']' characters are trimmed here,
                         // so a closing '>' stays in the content text.
@@ -244,7 +244,7 @@ namespace Accounts
                 case 6:
                     return this.Source.GetLevel();
                 case 7:
-                    return this.Source.GetLink();
+                    return this.Source.GetUrl();
                 default:
                     // Any index past 7 that has no extra value ends here with an exception.
                     throw new System.ArgumentException("Illegal column number for News: " + column);

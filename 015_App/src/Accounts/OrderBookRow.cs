@@ -387,7 +387,7 @@ namespace Accounts
             // Falls through to the generic formatting when the cache has no entry text for this
             // order.
             if (column == 6) {
-                String ot = OrderTypeText.FromOrderTypeEntry(((DataCacheBusinessObject) orderHistory).DataCache?.GetOrderCache().FindOrderType(orderHistory.OrderNumber));
+                String ot = OrderTypeText.FromOrderTypeEntry(((DataCacheBusinessObject) orderHistory).DataCache?.OpenOrdersCache.FindOrderType(orderHistory.OrderNumber));
                 if (!String.IsNullOrEmpty(ot)) {
                     return ot;
                 }

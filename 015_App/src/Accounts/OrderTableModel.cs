@@ -61,10 +61,10 @@ namespace Accounts
         {
             if (currentOrder != null && currentOrder.GetAccount() != null && currentOrder.GetAccount().User != null && currentOrder.GetAccount().DataCache != null)
             {
-                App.Alerts.GroupMessage groupItem = currentOrder.GetAccount().DataCache.GetUserGroupCache().FindGroup(currentOrder.GetAccount().User.GroupId);
+                App.Alerts.GroupMessage groupItem = currentOrder.GetAccount().DataCache.OrderCache.FindGroup(currentOrder.GetAccount().User.GroupId);
                 if (groupItem != null)
                 {
-                    userGroupName = groupItem.GetName();
+                    userGroupName = groupItem.GroupName;
                 }
             }
             else

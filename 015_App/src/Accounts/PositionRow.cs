@@ -55,10 +55,10 @@ namespace Accounts
 			// It is reset to empty only when the account, user or cache is missing.
 			if(position!=null&&position.GetAccount()!=null&&position.GetAccount().User!=null&&position.GetAccount().DataCache!=null)
 			{
-				GroupItem FClientGroup=position.GetAccount().DataCache.GetUserGroupCache().GetUserGroup(position.GetAccount().User.GroupId);
+				GroupItem FClientGroup=position.GetAccount().DataCache.OrderCache.GetUserGroup(position.GetAccount().User.GroupId);
 				if(FClientGroup!=null)
 				{
-					groupName=FClientGroup.GetName();
+					groupName=FClientGroup.GroupName;
 				}
 			}
 			else
@@ -125,7 +125,7 @@ namespace Accounts
 			{
 				// A net position carries its exercise status on the position found through its net
 				// id. When the cache has no such entry, the row's own position is used.
-				FPos=(position.GetConnection().GetPositionCache().FindPosition(position.GetNetPositionId()) ??position);
+				FPos=(position.GetConnection().OpenOrdersCache.FindPosition(position.GetNetPositionId()) ??position);
 			}
 			bool FValue;
 			OptionExerciseStatus? FOESt2=FPos.OptionExerciseStatus;

@@ -45,7 +45,7 @@ namespace Accounts
 			}
 			// The statement must be set before this call, because unlike the lookups below this
 			// line does not check it for null.
-			this.Row.Cells[16, true].ToolTipText = this.statement.GetDetails();
+			this.Row.Cells[16, true].TooltipText = this.statement.GetDetails();
 		}
 
 		// Token: 0x17000B35 RID: 2869

@@ -218,7 +218,7 @@ namespace Accounts
                 case COL_ACCOUNT:
                     // Resolved through the trade's own data cache. The cell is empty when there is
                     // no cache or no matching account.
-                    var account = ((DataCacheBusinessObject)trade).DataCache?.GetAccountData().GetAccountById(trade.AccountId.ToString());
+                    var account = ((DataCacheBusinessObject)trade).DataCache?.AccountCache.GetAccountById(trade.AccountId.ToString());
                     return account?.AccountLogin ?? string.Empty;
                 case COL_OPERATION:
                     {
@@ -290,7 +290,7 @@ namespace Accounts
                     {
                         return Utils.GetInstrumentTypeName(trade.Instrument);
                     }
-                    return Utils.GetInstrumentCategory(trade.GetInstrumentType(), false);
+                    return Utils.GetInstrumentCategory(trade.InstrumentType, false);
                 case COL_NET_P_L:
                     var netPL = (double)(GetNetProfit(trade) * (decimal)crossPrice);
                     return TargetAsset?.TruncatePrice(netPL) ?? netPL;
@@ -302,9 +302,9 @@ namespace Accounts
                         // instrument, the trade's own bought/sold amounts are used, or 0.
                         return Totals.TradeSums.GetSideAmount(trade.Operation == SIDE_BUY, trade.Amount, trade.Price, trade.Instrument);
                     }
-                    if (trade != null && trade.GetBoughtAmount().HasValue)
+                    if (trade != null && trade.BoughtAmount.HasValue)
                     {
-                        return (double)trade.GetBoughtAmount().Value;
+                        return (double)trade.BoughtAmount.Value;
                     }
                     return 0d;
                 case COL_SOLD:
@@ -312,18 +312,18 @@ namespace Accounts
                     {
                         return Totals.TradeSums.GetSideAmount(!(trade.Operation == SIDE_BUY), trade.Amount, trade.Price, trade.Instrument);
                     }
-                    if (trade != null && trade.GetSoldAmount().HasValue)
+                    if (trade != null && trade.SoldAmount.HasValue)
                     {
-                        return (double)trade.GetSoldAmount().Value;
+                        return (double)trade.SoldAmount.Value;
                     }
                     return 0d;
                 case COL_REBATES:
                     var rebates = trade.Rebates * crossPrice;
                     return TargetAsset?.TruncatePrice(rebates) ?? rebates;
                 case COL_STRIKE_PRICE:
-                    if (trade != null && trade.GetStrikePrice() > 0d)
+                    if (trade != null && trade.StrikePrice > 0d)
                     {
-                        return trade.GetStrikePrice();
+                        return trade.StrikePrice;
                     }
                     return 0d;
                 case COL_EXPIRATION_DATE:
@@ -347,7 +347,7 @@ namespace Accounts
                     {
                         return "";
                     }
-                    return trade.GetExternalOrderId();
+                    return trade.ExternalOrderId;
                 case COL_PRODUCT_TYPE:
                     if (trade.Instrument != null)
                     {
@@ -362,11 +362,11 @@ namespace Accounts
                 case COL_SPREAD_ID:
                     return "";
                 case COL_EXECUTION_VENUE:
-                    return trade.GetExecutionVenue();
+                    return trade.ExecutionVenue;
                 case COL_SPREAD_NAME:
                     return "";
                 case COL_DESCRIPTION:
-                    return trade.GetDescription();
+                    return trade.Description;
                 case COL_LEVERAGE:
                     // Leverage is shown only when the account's margin type for this instrument
                     // and product type is Leverage. Otherwise it is null, and the label shows N/A.
@@ -374,7 +374,7 @@ namespace Accounts
                     {
                         return null;
                     }
-                    return trade.GetLeverage();
+                    return trade.Leverage;
 
                 default:
                     return null;
@@ -516,7 +516,7 @@ namespace Accounts
                         // If the term asset is unknown, its name is appended to the raw value.
                         if (trade.Account.AccountType == AccountType.FOR_URS && trade.Instrument != null)
                         {
-                            if (Core2.AppContext.Current == null || ((DataCacheBusinessObject)trade.Account).DataCache?.GetAccountData() != ((Core2.AppContext)Core2.AppContext.Current).AccountData)
+                            if (Core2.AppContext.Current == null || ((DataCacheBusinessObject)trade.Account).DataCache?.AccountCache != ((Core2.AppContext)Core2.AppContext.Current).AccountData)
                             {
                                 if (assetTerm == null)
                                 {
@@ -544,9 +544,9 @@ namespace Accounts
                     {
                         return Totals.TradeSums.FormatSideAmount((double)value, trade.Operation == SIDE_BUY, trade.Instrument, baseAsset, assetTerm);
                     }
-                    if (trade != null && !string.IsNullOrEmpty(trade.GetBoughtText()))
+                    if (trade != null && !string.IsNullOrEmpty(trade.Bought))
                     {
-                        return trade.GetBoughtText();
+                        return trade.Bought;
                     }
                     return value.ToString();
 
@@ -555,9 +555,9 @@ namespace Accounts
                     {
                         return Totals.TradeSums.FormatSideAmount((double)value, !(trade.Operation == SIDE_BUY), trade.Instrument, baseAsset, assetTerm);
                     }
-                    if (trade != null && !string.IsNullOrEmpty(trade.GetSoldText()))
+                    if (trade != null && !string.IsNullOrEmpty(trade.Sold))
                     {
-                        return trade.GetSoldText();
+                        return trade.Sold;
                     }
                     return value.ToString();
 
@@ -629,7 +629,7 @@ namespace Accounts
                 {
                     if (account.AccountType == AccountType.FOR_URS)
                     {
-                        if (Core2.AppContext.Current == null || ((DataCacheBusinessObject)account).DataCache?.GetAccountData() != ((Core2.AppContext)Core2.AppContext.Current).AccountData)
+                        if (Core2.AppContext.Current == null || ((DataCacheBusinessObject)account).DataCache?.AccountCache != ((Core2.AppContext)Core2.AppContext.Current).AccountData)
                         {
                             if (trade.Instrument != null)
                             {

@@ -1491,9 +1491,9 @@ namespace Accounts
 				// A restricted result disables the cell and clears its Restriction. Otherwise the
 				// cell is enabled and the result's restriction is stored.
 				orderCell.IsEnabled = !orderResult.IsRestricted;
-				orderCell.Restriction = orderResult.IsRestricted ? null : orderResult.GetRestriction();
+				orderCell.Restriction = orderResult.IsRestricted ? null : orderResult.Message;
 				marketOrderCell.IsEnabled = !marketOrderResult.IsRestricted;
-				marketOrderCell.Restriction = marketOrderResult.IsRestricted ? null : marketOrderResult.GetRestriction();
+				marketOrderCell.Restriction = marketOrderResult.IsRestricted ? null : marketOrderResult.Message;
 			}
 		}
 	}

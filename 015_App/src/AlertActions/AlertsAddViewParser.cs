@@ -330,7 +330,7 @@ namespace QuickTableControls
 			FullRowSelect = true;
 			ShowHorizontalGridLines = false;
 			ShowVerticalGridLines = false;
-			MultiSelect = false;
+			AllowMultiSelect = false;
 			ShowContextMenu = false;
 			selectionMode = TableSelectionMode.Single;
 			HeaderVisible = false;

@@ -37,7 +37,7 @@ namespace AllocationModels
             get
             {
                 // Rows are keyed by model id, so two models with the same id share a row.
-                return model.GetModelId().ToString();
+                return model.PortfolioId.ToString();
             }
         }
 
@@ -60,27 +60,27 @@ namespace AllocationModels
             switch (column)
             {
                 case 0:
-                    return model.GetModelName();
+                    return model.Name;
 
                 case 1:
-                    return model.GetModelDescription();
+                    return model.Currency;
 
                 case 2:
                     // Always shown with two decimals and a percent sign, for example 12.5 becomes
                     // "12.50%".
-                    return model.GetLiquidation().ToString("N2") + "%";
+                    return model.RebalanceThreshold.ToString("N2") + "%";
 
                 case 3:
 
                     // DateTime.MinValue means no creation date was set and is shown as N/A.
-                    if (model.GetCreationDate() != DateTime.MinValue)
+                    if (model.Timestamp != DateTime.MinValue)
                     {
                         return
                             Utils.FormatDateTimeFromMillis
                             (
                                 SessionSettings != null
-                                ? SessionSettings.ToLocalTime(model.GetCreationDate(), Core2.AppContext.AppSession().AccountData.DCache)
-                                : model.GetCreationDate()
+                                ? SessionSettings.ToLocalTime(model.Timestamp, Core2.AppContext.AppSession().AccountData.DCache)
+                                : model.Timestamp
                             );
                     }
 
@@ -106,18 +106,18 @@ namespace AllocationModels
             switch (column)
             {
                 case 0:
-                    return model.GetModelName();
+                    return model.Name;
 
                 case 1:
-                    return model.GetModelDescription();
+                    return model.Currency;
 
                 case 2:
                     // The raw value is returned unformatted so that sorting and the graph use the
                     // number and not the text.
-                    return model.GetLiquidation();
+                    return model.RebalanceThreshold;
 
                 case 3:
-                    return model.GetCreationDate();
+                    return model.Timestamp;
 
                 default:
                     return string.Empty;

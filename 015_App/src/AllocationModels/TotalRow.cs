@@ -100,7 +100,7 @@ namespace AllocationModels
 		{
 			listeners = new List<IItemListener>();
 			Allocation = allocation;
-			Instrument = allocation?.GetInstrument();
+			Instrument = allocation?.Instrument;
 		}
 
 		public virtual string ItemId
@@ -108,7 +108,7 @@ namespace AllocationModels
 			get
 			{
 				// Also the key RemoveRow uses, so both must keep the "tradableId:routeId" format.
-				return $"{Allocation.GetTradableId()}:{Allocation.GetRouteId()}";
+				return $"{Allocation.TradableId}:{Allocation.RouteId}";
 			}
 		}
 
@@ -158,7 +158,7 @@ namespace AllocationModels
 			case 5:
 				return InstrumentList.GetIndustry(Instrument) ?? Charting.Localization2.Translate("general.N_A");
 			case 6:
-				return Allocation.GetPercentage().ToString("N2") + "%";
+				return Allocation.Weight.ToString("N2") + "%";
 			case 7:
 				return string.Empty;
 			case 8:
@@ -201,7 +201,7 @@ namespace AllocationModels
 			case 5:
 				return InstrumentList.GetIndustry(Instrument) ?? string.Empty;
 			case 6:
-				return Allocation.GetPercentage();
+				return Allocation.Weight;
 			case 7:
 				return string.Empty;
 			case 8:

@@ -81,7 +81,7 @@ namespace AssetAllocation
 			// Rows are ordered by column 8, the SortIndex that SortRows assigns, so they keep the
 			// SortRows order rather than an order the user picks.
 			allocationTable.SortColumnIndex = 8;
-			allocationTable.MultiSelect = true;
+			allocationTable.AllowMultiSelect = true;
 			allocationTable.KeyDown += new KeyEventHandler(OnTableKeyDown);
 			value.Controls.Add(titleLabel);
 			Controls.Add(allocationTable);
@@ -106,7 +106,7 @@ namespace AssetAllocation
 			{
 				// The key has to match AllocationRow.ItemId, "tradableId:routeId", or no row is
 				// found.
-				allocationTable.RemoveRow(string.Format("{0}:{1}", allocation.GetTradableId(), allocation.GetRouteId()));
+				allocationTable.RemoveRow(string.Format("{0}:{1}", allocation.TradableId, allocation.RouteId));
 			}
 		}
 
@@ -126,7 +126,7 @@ namespace AssetAllocation
 			if (index == 6 && value is double)
 			{
 				double num = (double)value;
-				if (allocation.GetInstrument() == null)
+				if (allocation.Instrument == null)
 				{
 					modelAccount.SetCashAllocation(num);
 				}
@@ -215,18 +215,18 @@ namespace AssetAllocation
 			ModelAllocation cashAllocation = new ModelAllocation();
 			cashAllocation.SetTradableId("-1");
 			cashAllocation.SetRouteId(-1);
-			cashAllocation.SetPercentage(modelAccount.GetCashAllocation());
+			cashAllocation.SetPercentage(modelAccount.CashBalance);
 			ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(cashAllocation, context?.GetSettings())));
 			List<ModelAllocation> allocations = modelAccount.GetAllocations();
 			for (int i = 0; i < allocations.Count; i++)
 			{
 				ModelAllocation allocation = allocations[i];
-				if (long.TryParse(allocation.GetTradableId(), out long result))
+				if (long.TryParse(allocation.TradableId, out long result))
 				{
 					// GetRouteId() is read with .Value, so any allocation with a numeric tradable
 					// id must carry a route id.
-					allocation.SetInstrument(((InstrumentCache)context.Caches.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(result, allocation.GetRouteId().Value));
-					if (allocation.GetInstrument() != null)
+					allocation.SetInstrument(((InstrumentCache)context.Caches.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(result, allocation.RouteId.Value));
+					if (allocation.Instrument != null)
 					{
 						ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(allocation, context?.GetSettings())));
 					}
@@ -318,7 +318,7 @@ namespace AssetAllocation
 						item.RefreshColumns(totalRow);
 						break;
 					}
-					num += (decimal)allocationRow.Allocation.GetPercentage();
+					num += (decimal)allocationRow.Allocation.Weight;
 				}
 			}
 			catch
@@ -361,7 +361,7 @@ namespace AssetAllocation
 				case 7:
 					// Only rows with an instrument get a remove button, so the cash row cannot be
 					// removed.
-					if (allocation.GetInstrument() != null)
+					if (allocation.Instrument != null)
 					{
 						style = new CellStyle();
 						style.Kind = 174;

@@ -391,7 +391,7 @@ namespace Builder
 					OptimizedParameter curPr = null;
 					for (int o = 0; o < optimizedParameters.Count; o++)
 					{
-						if (curP.GetName() == optimizedParameters[o].GetName())
+						if (curP.Address == optimizedParameters[o].Address)
 						{
 							curPr = optimizedParameters[o];
 							break;
@@ -403,23 +403,23 @@ namespace Builder
 					{
 						// A parameter with the same name but a changed type is rebuilt from
 						// scratch, because its stored value and limits may not fit the new type.
-						isNewType = curP.GetVariableType() != curPr.GetVariableType();
+						isNewType = curP.DataType != curPr.DataType;
 					}
 
 					if (curPr == null || isNewType)
 					{
 						OptimizedParameter newPr = new OptimizedParameter(
-							curP.GetName(),
-							curP.GetDescription(),
-							curP.GetVariableType(),
-							curP.GetCategory(),
+							curP.Address,
+							curP.Comment,
+							curP.DataType,
+							curP.OrderNumber,
 							curP.GetValue());
-						newPr.SetMinLimit(curP.MinLimit());
-						newPr.SetMaxLimit(curP.MaxLimit());
-						newPr.SetStep(curP.GetStep());
-						newPr.SetPrecision(curP.GetPrecision());
-						newPr.SetListValues(curP.GetListValues());
-						newPr.SetListNames(curP.GetListNames());
+						newPr.SetMinLimit(curP.Min);
+						newPr.SetMaxLimit(curP.Max);
+						newPr.SetStep(curP.Increment);
+						newPr.SetPrecision(curP.DecimalPlaces);
+						newPr.SetListValues(curP.ChoiceValues);
+						newPr.SetListNames(curP.ChoiceKeys);
 						optimizedParameters.Add(newPr);
 						if (curPr != null)
 						{
@@ -428,12 +428,12 @@ namespace Builder
 					}
 					else
 					{
-						curPr.SetMinLimit(curP.MinLimit());
-						curPr.SetMaxLimit(curP.MaxLimit());
-						curPr.SetStep(curP.GetStep());
-						curPr.SetPrecision(curP.GetPrecision());
-						curPr.SetListValues(curP.GetListValues());
-						curPr.SetListNames(curP.GetListNames());
+						curPr.SetMinLimit(curP.Min);
+						curPr.SetMaxLimit(curP.Max);
+						curPr.SetStep(curP.Increment);
+						curPr.SetPrecision(curP.DecimalPlaces);
+						curPr.SetListValues(curP.ChoiceValues);
+						curPr.SetListNames(curP.ChoiceKeys);
 					}
 				}
 
@@ -444,7 +444,7 @@ namespace Builder
 					bool find = false;
 					for (int o = 0; o < Parameters.Count; o++)
 					{
-						if (curProp.GetName() == Parameters[o].GetName())
+						if (curProp.Address == Parameters[o].Address)
 						{
 							find = true;
 							break;
@@ -469,7 +469,7 @@ namespace Builder
 
 				foreach (OptimizedParameter item in Parameters)
 				{
-					orderedList.Add(optimizedParameters.Find(x => x.GetName() == item.GetName()));
+					orderedList.Add(optimizedParameters.Find(x => x.Address == item.Address));
 				}
 
 				optimizedParameters.Clear();
@@ -506,7 +506,7 @@ namespace Builder
 					InputVarDescriptorOptimizatorSettings curPr = null;
 					for (int o = 0; o < inputVarSettings.Count; o++)
 					{
-						if (curP.GetName() == inputVarSettings[o].Name)
+						if (curP.Address == inputVarSettings[o].Name)
 						{
 							curPr = inputVarSettings[o];
 							break;
@@ -516,14 +516,14 @@ namespace Builder
 					bool isNewType = false;
 					if (curPr != null)
 					{
-						isNewType = curP.GetVariableType() != curPr.DataType;
+						isNewType = curP.DataType != curPr.DataType;
 					}
 
 					if (curPr == null || isNewType)
 					{
 						InputVarDescriptorOptimizatorSettings newPr = new InputVarDescriptorOptimizatorSettings();
-						newPr.Name = curP.GetName();
-						double min = curP.MinLimit();
+						newPr.Name = curP.Address;
+						double min = curP.Min;
 						// int.MinValue marks a parameter with no lower limit, and the optimizer
 						// starts it at 0. Any other limit is clamped to -1e9 so the search range
 						// stays finite.
@@ -532,14 +532,14 @@ namespace Builder
 						else if (min < -1000000000)
 							min = -1000000000;
 						newPr.Min = min;
-						double max = curP.MaxLimit();
+						double max = curP.Max;
 						// int.MaxValue marks a parameter with no upper limit, and the default is
 						// 100. Any other upper limit is clamped to 1e9.
 						if (max == int.MaxValue) max = 100;
 						else if (max > 1000000000) max = 1000000000;
 						newPr.Max = max;
-						newPr.DataType = curP.GetVariableType();
-						newPr.Precision = curP.GetPrecision();
+						newPr.DataType = curP.DataType;
+						newPr.Precision = curP.DecimalPlaces;
 						inputVarSettings.Add(newPr);
 						if (curPr != null)
 						{
@@ -551,14 +551,14 @@ namespace Builder
 						// Ranges the user has already edited are kept, as long as each bound still
 						// lies inside the parameter's current limits. A bound that falls outside
 						// is reset to the nearest limit.
-						if (curPr.Min < curP.MinLimit() || curPr.Min > curP.MaxLimit())
+						if (curPr.Min < curP.Min || curPr.Min > curP.Max)
 						{
-							curPr.Min = curP.MinLimit();
+							curPr.Min = curP.Min;
 						}
 
-						if (curPr.Max < curP.MinLimit() || curPr.Max > curP.MaxLimit())
+						if (curPr.Max < curP.Min || curPr.Max > curP.Max)
 						{
-							curPr.Max = curP.MaxLimit();
+							curPr.Max = curP.Max;
 						}
 					}
 				}
@@ -570,7 +570,7 @@ namespace Builder
 					bool find = false;
 					for (int o = 0; o < Parameters.Count; o++)
 					{
-						if (curProp.Name == Parameters[o].GetName())
+						if (curProp.Name == Parameters[o].Address)
 						{
 							find = true;
 							break;
@@ -594,7 +594,7 @@ namespace Builder
 				{
 					// This has the same ordering rule as SyncParameters: inputVarSettings follows
 					// the order of Parameters, one entry per name.
-					_optimizationInputVarSettings.Add(inputVarSettings.Find(x => x.Name == item.GetName()));
+					_optimizationInputVarSettings.Add(inputVarSettings.Find(x => x.Name == item.Address));
 				}
 
 				inputVarSettings.Clear();
@@ -1216,18 +1216,18 @@ namespace Builder
 						prop = PropertyItem.FindPropertyByName(properties, varName);
 						if (prop != null)
 						{
-							if (varInput.GetVariableType() == ScriptDataTypes.Int && prop.GetValue() is double)
+							if (varInput.DataType == ScriptDataTypes.Int && prop.GetValue() is double)
 							{
 								// The numeric editor returns a double, so it is truncated to int
 								// for integer inputs.
 								varInput.SetValue((int)(double)prop.GetValue());
 							}
-							else if (prop.GetDataType() == 27 && varInput.GetListValues() != null && varInput.GetListValues().Count > 0)
+							else if (prop.GetDataType() == 27 && varInput.ChoiceValues != null && varInput.ChoiceValues.Count > 0)
 							{
-								var index = varInput.GetListNames().IndexOf(prop.GetValue());
+								var index = varInput.ChoiceKeys.IndexOf(prop.GetValue());
 								index = index == -1 ? 0 : index;
 
-								varInput.SetValue(varInput.GetListValues()[index]);
+								varInput.SetValue(varInput.ChoiceValues[index]);
 							}
 							else if (prop.GetDataType() == 55)
 							{

@@ -41,7 +41,7 @@ namespace BuilderPanels
 
                     performItems = value;
 
-                    ((FilteredTradeSource)Chart.TradingRenderer.GetRenderer()).PerfItem = value;
+                    ((FilteredTradeSource)Chart.TradingRenderer.OrderEntry).PerfItem = value;
 
                     // The handler is attached only to IAccountPerformItems, because only that type
                     // raises instrument-change events.
@@ -1073,7 +1073,7 @@ namespace BuilderPanels
             // The renderer is installed here because the CurrentPerformItems setter casts
             // GetRenderer() to FilteredTradeSource.
             Chart.TradingRenderer.SetRenderer(new FilteredTradeSource(app, Chart.TradingRenderer));
-            Chart.TradingRenderer.GetRenderer().AttachContext((Core2.AppContext)Core2.AppContext.GetCurrent());
+            Chart.TradingRenderer.OrderEntry.AttachContext((Core2.AppContext)Core2.AppContext.GetCurrent());
         }
 
         protected override List<App.Panels.AdvancedChartPanel2.AdvancedChartToolbarButtonsType> ForbiddenButtons

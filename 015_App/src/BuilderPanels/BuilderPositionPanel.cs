@@ -29,7 +29,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
                     // compares target and method.
                     performItems.PositionClosed -= new Indicators.PositionEventHandler(OnPositionMessage);
                     performItems.ClosedPositionEvent -= new Indicators.ClosedPositionEventHandler(OnClosedPosition);
-                    ((Core2.AppContext)Core2.AppContext.GetInstance()).AccountData.DCache.RequestTable().PositionClosed -= new TradeHistory.OrderUpdateHandler(OnPositionFlattened);
+                    ((Core2.AppContext)Core2.AppContext.GetInstance()).AccountData.DCache.OpenOrdersCache.PositionClosed -= new TradeHistory.OrderUpdateHandler(OnPositionFlattened);
                 }
                 // Anything that is not an IAccountPerformItems is stored as null, so such a value
                 // shows an empty table and gets no subscriptions.
@@ -42,7 +42,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
                     performItems.PositionClosed += new Indicators.PositionEventHandler(OnPositionMessage);
                     performItems.ClosedPositionEvent += new Indicators.ClosedPositionEventHandler(OnClosedPosition);
                     // A position flattened (closed) in the shared order book removes its row (the book's PositionClosed).
-                    ((Core2.AppContext)Core2.AppContext.GetInstance()).AccountData.DCache.RequestTable().PositionClosed += new TradeHistory.OrderUpdateHandler(OnPositionFlattened);
+                    ((Core2.AppContext)Core2.AppContext.GetInstance()).AccountData.DCache.OpenOrdersCache.PositionClosed += new TradeHistory.OrderUpdateHandler(OnPositionFlattened);
                 }
             }
             catch
@@ -91,7 +91,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
             // Rows are added in bulk with live updating on, then one repaint is requested at the
             // end instead of one per row.
             PositionStore.IsLiveUpdating = true;
-            foreach (IPosition pos in performItems.HoldingsBox.DataCache.RequestTable().PositionBox())
+            foreach (IPosition pos in performItems.HoldingsBox.DataCache.OpenOrdersCache.PositionBox())
             {
                 // Only positions whose id passes FlatIDs on this result are listed, not every
                 // position in the shared cache.
@@ -203,7 +203,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         }
         // The row is built from the cache's current position for the message id; an id not found
         // in the cache adds nothing.
-        IPosition npmi = performItems.HoldingsBox.DataCache.RequestTable().PositionByID(message.PositionId);
+        IPosition npmi = performItems.HoldingsBox.DataCache.OpenOrdersCache.PositionByID(message.PositionId);
         if (npmi != null)
         {
             PositionStore.GetOrCreateRow(new Accounts.PositionRow(npmi, FeatureToggles.CurrentSessionSettings));

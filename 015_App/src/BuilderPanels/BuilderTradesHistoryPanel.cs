@@ -260,7 +260,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
                     // 0 is the main instrument and index i+1 is OtherInstruments[i], matched by
                     // instrument description. A failed switch is swallowed and the jump still
                     // runs.
-                    if (cw.GetInstrument().TradableId != mev.Trade.TradableID)
+                    if (cw.CurrentInstrument.TradableId != mev.Trade.TradableID)
                     {
                         try
                         {

@@ -127,9 +127,9 @@ namespace BuilderPanels
 			// The two lines drawn at r.Y and r.Y + 1 give the separator edge.
 			Rectangle r = new Rectangle(e.ClipRectangle.Left, buttonPanel.Top, e.ClipRectangle.Width, buttonPanel.Height+5);
 			
-			e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetFooterBrush(), r);
-			e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.GetFooterTopPen(), 0, r.Y, r.Width, r.Y);
-			e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.GetFooterShadowPen(), 0, r.Y + 1, r.Width, r.Y + 1);
+			e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowConfirmAreaBackgroundBrush, r);
+			e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorConfirmTopPen, 0, r.Y, r.Width, r.Y);
+			e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorConfirmBottomPen, 0, r.Y + 1, r.Width, r.Y + 1);
 		}
 		
 		private void TabStrip_SelectedTabChanged(TabChangedEventArgs ev)

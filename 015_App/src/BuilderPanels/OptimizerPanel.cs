@@ -263,7 +263,7 @@ namespace BuilderPanels
                 InputVarDescriptorOptimizatorSettings inputVarDescriptorOptimizatorSettings = null;
                 for (int i = 0; i < scriptItem.OptimizationSettings.Count; i++)
                 {
-                    if (scriptItem.OptimizationSettings[i].Name == paramItem.Descriptor.GetName())
+                    if (scriptItem.OptimizationSettings[i].Name == paramItem.Descriptor.Address)
                     {
                         inputVarDescriptorOptimizatorSettings = scriptItem.OptimizationSettings[i];
                         break;
@@ -376,7 +376,7 @@ namespace BuilderPanels
             resultsTable.SortColumnIndex = 2;
             resultsTable.ShowFilterRow = false;
             resultsTable.AllowGrouping = false;
-            resultsTable.MultiSelect = true;
+            resultsTable.AllowMultiSelect = true;
             resultsTable.AllowDelete = true;
             resultsTable.AllowTotal = false;
             resultsTable.AllowGrouping = false;
@@ -400,7 +400,7 @@ namespace BuilderPanels
             walkForwardTable.AllowDelete = true;
             walkForwardTable.AllowGrouping = false;
             walkForwardTable.PopupMenu = popupMenu;
-            walkForwardTable.MultiSelect = true;
+            walkForwardTable.AllowMultiSelect = true;
             walkForwardTable.AllowTotal = false;
             walkForwardTable.ShowColumnMenu = false;
             walkForwardTable.Visible = false;
@@ -1098,22 +1098,22 @@ namespace BuilderPanels
             for (int num2 = parameters.Count - 1; num2 >= 0; num2--)
             {
                 OptimizedParameter descriptor = parameters[num2];
-                if (descriptor.GetDataType() != ScriptDataTypes.Int && descriptor.GetDataType() != ScriptDataTypes.Double)
+                if (descriptor.DataType != ScriptDataTypes.Int && descriptor.DataType != ScriptDataTypes.Double)
                 {
                     continue;
                 }
 
                 ParameterRange range = null;
-                if (descriptor.GetValues() != null)
+                if (descriptor.ChoiceValues != null)
                 {
-                    if (descriptor.GetValues().Count == 1)
+                    if (descriptor.ChoiceValues.Count == 1)
                     {
                         continue;
                     }
 
                     // A parameter with a value list gets a grouped range over those values rather
                     // than a min/max range.
-                    range = new GroupedParameterRange(descriptor.GetValues());
+                    range = new GroupedParameterRange(descriptor.ChoiceValues);
                 }
                 else
                 {
@@ -1124,7 +1124,7 @@ namespace BuilderPanels
                 range.DisplayName = descriptor.GetDisplayName();
                 if (string.IsNullOrEmpty(range.DisplayName))
                 {
-                    string text = descriptor.GetName();
+                    string text = descriptor.Address;
                     // When no display name is set, everything up to and including the first dot is
                     // dropped. For example, "Inputs.Period" becomes "Period". A name without a dot
                     // is used as is.
@@ -1141,7 +1141,7 @@ namespace BuilderPanels
                 InputVarDescriptorOptimizatorSettings inputVarDescriptorOptimizatorSettings = null;
                 for (int i = 0; i < scriptItem.OptimizationSettings.Count; i++)
                 {
-                    if (scriptItem.OptimizationSettings[i].Name == descriptor.GetName())
+                    if (scriptItem.OptimizationSettings[i].Name == descriptor.Address)
                     {
                         inputVarDescriptorOptimizatorSettings = scriptItem.OptimizationSettings[i];
                         break;
@@ -1161,28 +1161,28 @@ namespace BuilderPanels
                 // These four checks clamp Min and Max into the descriptor's [GetMin, GetMax]. With
                 // a range of [1, 10] and saved values Min −5 and Max 20, the result is 1 and 10.
                 // Min is not forced to stay at or below Max.
-                if (optimizerItem.Parameter.Min < descriptor.GetMin())
+                if (optimizerItem.Parameter.Min < descriptor.Min)
                 {
-                    optimizerItem.Parameter.Min = descriptor.GetMin();
+                    optimizerItem.Parameter.Min = descriptor.Min;
                 }
 
-                if (optimizerItem.Parameter.Max < descriptor.GetMin())
+                if (optimizerItem.Parameter.Max < descriptor.Min)
                 {
-                    optimizerItem.Parameter.Max = descriptor.GetMin();
+                    optimizerItem.Parameter.Max = descriptor.Min;
                 }
 
-                if (optimizerItem.Parameter.Min > descriptor.GetMax())
+                if (optimizerItem.Parameter.Min > descriptor.Max)
                 {
-                    optimizerItem.Parameter.Min = descriptor.GetMax();
+                    optimizerItem.Parameter.Min = descriptor.Max;
                 }
 
-                if (optimizerItem.Parameter.Max > descriptor.GetMax())
+                if (optimizerItem.Parameter.Max > descriptor.Max)
                 {
-                    optimizerItem.Parameter.Max = descriptor.GetMax();
+                    optimizerItem.Parameter.Max = descriptor.Max;
                 }
 
                 // The step always comes from the descriptor. Saved settings do not carry a step.
-                optimizerItem.Parameter.Step = descriptor.GetStep();
+                optimizerItem.Parameter.Step = descriptor.Increment;
                 if (optimizerItem.Enabled)
                 {
                     num++;
@@ -1448,7 +1448,7 @@ namespace BuilderPanels
                 style.Items = ConstraintItem.TargetNames;
                 style.Kind = 27;
                 row.Cells[0, true].Style = style;
-                row.Cells[0, true].ReadOnly = false;
+                row.Cells[0, true].IsEnabled = false;
                 style = new CellStyle();
                 // The condition choices are the keys of ConditionTypes, in the dictionary's own
                 // order.
@@ -1457,7 +1457,7 @@ namespace BuilderPanels
                 style.Items = new List<string>(array);
                 style.Kind = 27;
                 row.Cells[1, true].Style = style;
-                row.Cells[1, true].ReadOnly = false;
+                row.Cells[1, true].IsEnabled = false;
                 style = new CellStyle();
                 style.Kind = 1;
                 style.Minimum = -999999m;
@@ -1465,13 +1465,13 @@ namespace BuilderPanels
                 style.DecimalPlaces = 2;
                 style.Increment = 0.01m;
                 row.Cells[2, true].Style = style;
-                row.Cells[2, true].ReadOnly = false;
+                row.Cells[2, true].IsEnabled = false;
                 style = new CellStyle();
                 style.Kind = 174;
                 style.Image = removeImage;
                 style.HoverImage = removeHoverImage;
                 row.Cells[3, true].Style = style;
-                row.Cells[3, true].ReadOnly = false;
+                row.Cells[3, true].IsEnabled = false;
             }
 
             if (item is TargetRow)
@@ -1479,17 +1479,17 @@ namespace BuilderPanels
                 CellStyle style2 = new CellStyle();
                 style2.Kind = 4;
                 row.Cells[0, true].Style = style2;
-                row.Cells[0, true].ReadOnly = false;
+                row.Cells[0, true].IsEnabled = false;
                 style2 = new CellStyle();
                 row.Cells[1, true].Style = style2;
-                row.Cells[1, true].ReadOnly = true;
+                row.Cells[1, true].IsEnabled = true;
                 style2 = new CellStyle();
                 style2.Kind = 0;
                 style2.Minimum = -1000m;
                 style2.Maximum = 1000m;
                 style2.Increment = 1m;
                 row.Cells[2, true].Style = style2;
-                row.Cells[2, true].ReadOnly = false;
+                row.Cells[2, true].IsEnabled = false;
             }
         }
 
@@ -1554,7 +1554,7 @@ namespace BuilderPanels
                     CellStyle style = new CellStyle();
                     style.Kind = 4;
                     row.Cells[0, true].Style = style;
-                    row.Cells[0, true].ReadOnly = false;
+                    row.Cells[0, true].IsEnabled = false;
                     if (Parameter is GroupedParameterRange)
                     {
                         return;
@@ -1564,34 +1564,34 @@ namespace BuilderPanels
                     style.Kind = 1;
                     if (descr != null)
                     {
-                        style.Minimum = (decimal)descr.GetMin();
-                        style.Maximum = (decimal)descr.GetMax();
+                        style.Minimum = (decimal)descr.Min;
+                        style.Maximum = (decimal)descr.Max;
                     }
 
                     style.DecimalPlaces = Parameter.Precision;
                     style.Increment = (decimal)Math.Pow(10, -Parameter.Precision);
                     row.Cells[2, true].Style = style;
-                    row.Cells[2, true].ReadOnly = false;
+                    row.Cells[2, true].IsEnabled = false;
                     style = new CellStyle();
                     style.Kind = 1;
                     if (descr != null)
                     {
-                        style.Minimum = (decimal)descr.GetMin();
-                        style.Maximum = (decimal)descr.GetMax();
+                        style.Minimum = (decimal)descr.Min;
+                        style.Maximum = (decimal)descr.Max;
                     }
 
                     style.DecimalPlaces = Parameter.Precision;
                     style.Increment = (decimal)Math.Pow(10, -Parameter.Precision);
                     row.Cells[3, true].Style = style;
-                    row.Cells[3, true].ReadOnly = false;
-                    if (descr != null && descr.GetDataType() == ScriptDataTypes.Double)
+                    row.Cells[3, true].IsEnabled = false;
+                    if (descr != null && descr.DataType == ScriptDataTypes.Double)
                     {
                         style = new CellStyle();
                         style.Kind = 0;
                         style.Minimum = 0m;
                         style.Maximum = 6m;
                         row.Cells[4, true].Style = style;
-                        row.Cells[4, true].ReadOnly = false;
+                        row.Cells[4, true].IsEnabled = false;
                     }
                 }
             }

@@ -38,9 +38,9 @@ namespace BuilderPanels
 					{
 						currentPerformItems.AddOrderEvent -= AddOrderEvent;
 						DataCache cache = ((AppContext)AppContext.GetCurrent()).FeatureFlags.DCache;
-						cache.RequestTable().OrderRemoved -= OnOrderRemoved;
-						cache.RequestTable().HedgePositionClosed -= PositionHs_RemoveOrderEvent;
-						cache.RequestTable().NetPositionClosed -= PositionNett_RemoveOrderEvent;
+						cache.OpenOrdersCache.OrderRemoved -= OnOrderRemoved;
+						cache.OpenOrdersCache.HedgePositionClosed -= PositionHs_RemoveOrderEvent;
+						cache.OpenOrdersCache.NetPositionClosed -= PositionNett_RemoveOrderEvent;
 					}
 					// A value that is not an IAccountPerformItems becomes null here, which leaves
 					// the panel empty and unsubscribed.
@@ -52,9 +52,9 @@ namespace BuilderPanels
 					{
 						currentPerformItems.AddOrderEvent += AddOrderEvent;
 						DataCache cache = ((AppContext)AppContext.GetCurrent()).FeatureFlags.DCache;
-						cache.RequestTable().OrderRemoved += OnOrderRemoved;
-						cache.RequestTable().HedgePositionClosed += PositionHs_RemoveOrderEvent;
-						cache.RequestTable().NetPositionClosed += PositionNett_RemoveOrderEvent;
+						cache.OpenOrdersCache.OrderRemoved += OnOrderRemoved;
+						cache.OpenOrdersCache.HedgePositionClosed += PositionHs_RemoveOrderEvent;
+						cache.OpenOrdersCache.NetPositionClosed += PositionNett_RemoveOrderEvent;
 					}
 				}
 				catch { }
@@ -94,7 +94,7 @@ namespace BuilderPanels
 				PositionStore.IsLiveUpdating = true;
 				// Orders come from the account's own data cache, not the session cache, and only
 				// orders passing the source's currency filter are listed.
-				foreach (Order order in ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.RequestTable().OrdersList())
+				foreach (Order order in ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.OpenOrdersCache.OrdersList())
 				{
 					if (ShowSlTpOrders)
 					{
@@ -228,7 +228,7 @@ namespace BuilderPanels
 
 			// The message only gives the ticket number; the full order is read from the account's
 			// cache, and unknown tickets are ignored.
-			Order rec = ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.RequestTable().GetOrderByTicket(message.OrderNumber);
+			Order rec = ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.OpenOrdersCache.GetOrderByTicket(message.OrderNumber);
 			if (rec == null)
 				return;
 			if (ShowSlTpOrders || (!rec.IsSLOrder && !rec.IsTPOrder))

@@ -176,121 +176,121 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CurrencyBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselForexDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CurrencyHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselForexHoveredBrush;
             }
             case InstrumentTypeEnum.Metal:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.MetalBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselSpotDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.MetalHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselSpotHoveredBrush;
             }
             case InstrumentTypeEnum.INDICES:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.IndexBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselIndicesDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.IndexHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselIndicesHoveredBrush;
             }
             case InstrumentTypeEnum.CFD:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CfdBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCfdDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CfdHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCfdHoveredBrush;
             }
             case InstrumentTypeEnum.EQUITIES:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.StockBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselEquitiesDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.StockHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselEquitiesHoveredBrush;
             }
             case InstrumentTypeEnum.CRYPTO_CCY:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CryptoBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCryDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CryptoHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCryHoveredBrush;
             }
             case InstrumentTypeEnum.Energy:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.EnergyBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselFuturesDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.EnergyHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselFuturesHoveredBrush;
             }
             case InstrumentTypeEnum.OPTIONS:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.OptionBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselOptionsDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.OptionHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselOptionsHoveredBrush;
             }
             case InstrumentTypeEnum.BOND:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.BondBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselBondDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.BondHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselBondHoveredBrush;
             }
             case InstrumentTypeEnum.FORWARD:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.ForwardBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselForwardDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.ForwardHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselForwardHoveredBrush;
             }
             case InstrumentTypeEnum.FUTURES:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.FutureBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselFuturesDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.FutureHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselFuturesHoveredBrush;
             }
             case InstrumentTypeEnum.Spread:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.SpreadBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselSbDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.SpreadHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselSbHoveredBrush;
             }
             case InstrumentTypeEnum.Combination:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CombinationBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselPflDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CombinationHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselPflHoveredBrush;
             }
             case InstrumentTypeEnum.FUND:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.MutualFundBrush();
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselEtfDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.MutualFundHoverBrush();
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselEtfHoveredBrush;
             }
         }
         // Types with no case above, such as any added to the enum later, get the default type
         // colours rather than failing.
         if (!isHovered)
         {
-            return ThemeManager.GetCurrent().ThemeBrushes.Brushes.DefaultTypeBrush();
+            return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCorporateDefaultBrush;
         }
-        return ThemeManager.GetCurrent().ThemeBrushes.Brushes.DefaultTypeHoverBrush();
+        return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCorporateHoveredBrush;
     }
 }

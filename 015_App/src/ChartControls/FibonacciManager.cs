@@ -227,7 +227,7 @@ namespace ChartControls
             #region PERCENT
             tColumn = new CellStyle();
             row.Cells[0, true].Style = tColumn;
-            row.Cells[0, true].ReadOnly = true;
+            row.Cells[0, true].IsEnabled = true;
             #endregion
 
             #region VALUE
@@ -244,7 +244,7 @@ namespace ChartControls
             tColumn.DecimalPlaces = 2;
             tColumn.Increment = 0.01m;
             row.Cells[1, true].Style = tColumn;
-            row.Cells[1, true].ReadOnly = false;
+            row.Cells[1, true].IsEnabled = false;
             #endregion
 
             #region REMOVE BUTTON
@@ -254,7 +254,7 @@ namespace ChartControls
             tColumn.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
             tColumn.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
             row.Cells[2, true].Style = tColumn;
-            row.Cells[2, true].ReadOnly = false;
+            row.Cells[2, true].IsEnabled = false;
             #endregion
         }
 

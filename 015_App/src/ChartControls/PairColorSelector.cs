@@ -38,7 +38,7 @@ namespace ChartControls
                 }
                 else
                 {
-                    firstSelector.SelectedColor = colorPair.GetFirstColor();
+                    firstSelector.SelectedColor = colorPair.FirstColor;
                 }
                 if (colorPair.IsSecondEmpty())
                 {
@@ -46,16 +46,16 @@ namespace ChartControls
                 }
                 else
                 {
-                    secondSelector.SelectedColor = colorPair.GetSecondColor();
+                    secondSelector.SelectedColor = colorPair.SecondColor;
                 }
                 // A null caption keeps the current localized caption.
-                if (colorPair.GetFirstText() != null)
+                if (colorPair.Title != null)
                 {
-                    FirstText = colorPair.GetFirstText();
+                    FirstText = colorPair.Title;
                 }
-                if (colorPair.GetSecondText() != null)
+                if (colorPair.Subtitle != null)
                 {
-                    SecondText = colorPair.GetSecondText();
+                    SecondText = colorPair.Subtitle;
                 }
             }
         }
@@ -65,12 +65,12 @@ namespace ChartControls
         /// </summary>
         private void OnFirstColorChanged(object sender, EventArgs e)
         {
-            colorPair = new ColorPair(firstSelector.SelectedColor, colorPair.GetSecondColor());
+            colorPair = new ColorPair(firstSelector.SelectedColor, colorPair.SecondColor);
             ColorsChanged?.Invoke(this, EventArgs.Empty);
         }
         private void OnSecondColorChanged(object sender, EventArgs e)
         {
-            colorPair = new ColorPair(colorPair.GetFirstColor(), secondSelector.SelectedColor);
+            colorPair = new ColorPair(colorPair.FirstColor, secondSelector.SelectedColor);
             ColorsChanged?.Invoke(this, EventArgs.Empty);
         }
         public string FirstText { set => firstSelector.Caption = value; }

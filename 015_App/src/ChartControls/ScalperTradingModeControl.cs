@@ -506,7 +506,7 @@ namespace ChartControls {
 			// 
 			this.volumeNumeric.SetLargeIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
 			this.volumeNumeric.SetAllowWheel(true);
-			this.volumeNumeric.SetSmallIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
+			this.volumeNumeric.SetIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
 			this.volumeNumeric.SetBorderColor(System.Drawing.Color.Empty);
 			this.volumeNumeric.Location = new System.Drawing.Point(318, 7);
 			this.volumeNumeric.Name = "volumeNumeric";
@@ -519,7 +519,7 @@ namespace ChartControls {
 			// 
 			this.offsetNumeric.SetLargeIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
 			this.offsetNumeric.SetAllowWheel(true);
-			this.offsetNumeric.SetSmallIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
+			this.offsetNumeric.SetIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
 			this.offsetNumeric.SetBorderColor(System.Drawing.Color.Empty);
 			this.offsetNumeric.Location = new System.Drawing.Point(422, 29);
 			this.offsetNumeric.Name = "offsetNumeric";

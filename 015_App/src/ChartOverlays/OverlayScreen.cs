@@ -295,16 +295,16 @@ namespace ChartOverlays
             if (over.Instrument != null)
                 symbolLookup.SelectInstrumentInternalAsync(over.Symbol, false);
             ComboBoxHelper.SelectValue(sourceTypeCombo, over.HistoryType);
-            ComboBoxHelper.SelectValue(styleCombo, over.GetDrawingType());
-            barsBodyColor.Value = (new ColorPair(over.Series.GetUpBodyBrush().Color, over.Series.GetDownBodyBrush().Color));
+            ComboBoxHelper.SelectValue(styleCombo, over.DrawingType);
+            barsBodyColor.Value = (new ColorPair(over.Series.UpBrush.Color, over.Series.DownBrush.Color));
             barsBorderColor.Value = (new ColorPair(over.Series.dhw.Color, over.Series.dhz.Color));
             wickColor.Value = (new ColorPair(over.Series.diu.Color, over.Series.dit.Color));
             barsHiLowColor.Color = over.GetHiLowColor();
-            solidPriceColor.Color = over.Series.GetSolidPriceColor();
+            solidPriceColor.Color = over.Series.GradientColor;
             dojiColor.Color = over.Series.dhy.Color;
             histogramLineColor.Color = over.Series.HistogramPen.Color;
             priceMarkerCheckBox.Checked = over.ShowMarker;
-            ComboBoxHelper.SelectValue(priceScalingCombo, over.GetSeparateScale());
+            ComboBoxHelper.SelectValue(priceScalingCombo, over.IsActive);
         }
 
         /// <summary>
@@ -334,12 +334,12 @@ namespace ChartOverlays
                         {
                             // The up body gets a new brush while the down body's existing brush is
                             // recoloured in place. Both leave the brush holding the chosen colour.
-                            over.Series.SetUpBodyBrush(new SolidBrush(form.barsBodyColor.Value.GetFirst()));
-                            over.Series.GetDownBodyBrush().Color = form.barsBodyColor.Value.GetSecond();
-                            over.Series.UpBarPen.Color = over.Series.dhw.Color = form.barsBorderColor.Value.GetFirst();
+                            over.Series.SetUpBodyBrush(new SolidBrush(form.barsBodyColor.Value.FirstColor));
+                            over.Series.DownBrush.Color = form.barsBodyColor.Value.GetSecond();
+                            over.Series.UpBarPen.Color = over.Series.dhw.Color = form.barsBorderColor.Value.FirstColor;
                             over.Series.DownBarPen.Color = over.Series.dhz.Color = form.barsBorderColor.Value.GetSecond();
 
-                            over.Series.diu.Color = form.wickColor.Value.GetFirst();
+                            over.Series.diu.Color = form.wickColor.Value.FirstColor;
                             over.Series.dit.Color = form.wickColor.Value.GetSecond();
 
                             over.Series.dhy.Color = form.dojiColor.Color;
@@ -376,11 +376,11 @@ namespace ChartOverlays
 
                         // On edit, the bar pens follow the body colours, whereas when adding, the
                         // bar pens follow the border colours.
-                        over.Series.UpBarPen.Color = over.Series.GetUpBodyBrush().Color = form.barsBodyColor.Value.GetFirst();
-                        over.Series.DownBarPen.Color = over.Series.GetDownBodyBrush().Color = form.barsBodyColor.Value.GetSecond();
-                        over.Series.dhw.Color = form.barsBorderColor.Value.GetFirst();
+                        over.Series.UpBarPen.Color = over.Series.UpBrush.Color = form.barsBodyColor.Value.FirstColor;
+                        over.Series.DownBarPen.Color = over.Series.DownBrush.Color = form.barsBodyColor.Value.GetSecond();
+                        over.Series.dhw.Color = form.barsBorderColor.Value.FirstColor;
                         over.Series.dhz.Color = form.barsBorderColor.Value.GetSecond();
-                        over.Series.diu.Color = form.wickColor.Value.GetFirst();
+                        over.Series.diu.Color = form.wickColor.Value.FirstColor;
                         over.Series.dit.Color = form.wickColor.Value.GetSecond();
 
                         over.SetHiLowColor(form.barsHiLowColor.Color);

@@ -11,7 +11,7 @@ namespace ControlLayout
     {
         private static Products.ProductCache Cache
         {
-            get { return TradingSession.ApplicationContext.TerminalContext().DataSource.DCache.GetProductCache(); }
+            get { return TradingSession.ApplicationContext.TerminalContext().DataSource.DCache.TradeRiskCache; }
         }
 
         public static ArrayList ProductProperties

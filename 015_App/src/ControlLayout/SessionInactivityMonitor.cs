@@ -424,7 +424,7 @@ namespace ControlLayout
             handler.AddMessage(information);
 
             // Sending is skipped without an error when there is no cache or vendor connection.
-            TerminalCore.ApplicationContext.TerminalContext().DataSource.DCache?.GetVendorConnection()?.SendMessageToVendor(handler);
+            TerminalCore.ApplicationContext.TerminalContext().DataSource.DCache?.VendorStream?.SendMessageToVendor(handler);
         }
     }
 }

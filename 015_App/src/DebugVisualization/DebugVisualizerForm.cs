@@ -172,7 +172,7 @@ namespace DebugVisualization
                 // Refresh is suppressed while rows are rebuilt and the list is refreshed once
                 // after the loop.
                 m_grid.IsUpdating = true;
-                m_grid.ClearItems();
+                m_grid.ResetRows();
                 int I = 0;
             
                 

@@ -49,9 +49,9 @@ namespace DebugVisualization
 			GridData.BindTable(new BackTestingRow(), null);
 			GridData.IgnoreEvents = false;
 			GridData.IsDynamicChanges = false;
-			GridData.MultiSelect = false;
+			GridData.AllowMultiSelect = false;
 			GridData.IsHScrollBar = true;
-			GridData.ShowHeaders = false;
+			GridData.HeaderVisible = false;
 			GridData.ReadOnly = false;
 			GridData.IsShowNewString = false;
 			GridData.Alignment = GridAlignment.Left;

@@ -105,7 +105,7 @@ namespace Dividends
 			}
 			// Several instruments can share a tradable id. The one trading on the dividend's
 			// exchange is chosen, and null is returned when none matches.
-			return instrumentsCache.GetInstrumentsByTradableId(dividendsItem.GetTradableId().ToString()).FirstOrDefault((Instrument2 instrument) => instrument.TradingExchange == dividendsItem.GetExchange());
+			return instrumentsCache.GetInstrumentsByTradableId(dividendsItem.Identifier.ToString()).FirstOrDefault((Instrument2 instrument) => instrument.TradingExchange == dividendsItem.Remarks);
 		}
 
 		public ColumnParams GetColumnParams(int i)
@@ -141,11 +141,11 @@ namespace Dividends
 			case 8:
 				// Amount and currency are formatted together. getValue still returns the bare
 				// decimal for sorting.
-				return DividendsData.FormatAmount(dividendsItem.GetDividends(), dividendsItem.GetCurrency());
+				return DividendsData.FormatAmount(dividendsItem.Amount, dividendsItem.Currency);
 			case 9:
-				if (dividendsItem.GetTaxation().HasValue)
+				if (dividendsItem.Rate.HasValue)
 				{
-					return dividendsItem.GetTaxation().Value.ToString();
+					return dividendsItem.Rate.Value.ToString();
 				}
 				return Charting.Localization2.Translate("general.N_A");
 			default:
@@ -162,25 +162,25 @@ namespace Dividends
 			switch (column)
 			{
 			case 0:
-				return dividendsItem.GetSymbol();
+				return dividendsItem.Symbol;
 			case 1:
-				return dividendsItem.GetDescription();
+				return dividendsItem.CompanyName;
 			case 2:
-				return dividendsItem.GetExchange();
+				return dividendsItem.Remarks;
 			case 3:
-				return dividendsItem.GetAnnouncementDate();
+				return dividendsItem.AnnouncementDate;
 			case 4:
-				return dividendsItem.GetDeclarationDate();
+				return dividendsItem.DeclarationDate;
 			case 5:
-				return dividendsItem.GetExecutionDate();
+				return dividendsItem.ExDate;
 			case 6:
-				return dividendsItem.GetRecordDate();
+				return dividendsItem.RecordDate;
 			case 7:
-				return dividendsItem.GetPaymentDate();
+				return dividendsItem.PaymentDate;
 			case 8:
-				return dividendsItem.GetDividends();
+				return dividendsItem.Amount;
 			case 9:
-				return dividendsItem.GetTaxation();
+				return dividendsItem.Rate;
 			default:
 				return null;
 			}
@@ -190,21 +190,21 @@ namespace Dividends
 		{
 			// An entry passes only if its exchange is in the allowed list. An empty list therefore
 			// rejects every entry.
-			bool flag = allowedExchanges.Contains(dividendsItem.GetExchange());
+			bool flag = allowedExchanges.Contains(dividendsItem.Remarks);
 			DateTime dateTime;
 			switch (dividendsDayType)
 			{
 			case DividendsDayType.Announcement:
-				dateTime = dividendsItem.GetAnnouncementDate();
+				dateTime = dividendsItem.AnnouncementDate;
 				break;
 			case DividendsDayType.Declaration:
-				dateTime = dividendsItem.GetDeclarationDate();
+				dateTime = dividendsItem.DeclarationDate;
 				break;
 			case DividendsDayType.Ex:
-				dateTime = dividendsItem.GetExecutionDate();
+				dateTime = dividendsItem.ExDate;
 				break;
 			case DividendsDayType.Payment:
-				dateTime = dividendsItem.GetPaymentDate();
+				dateTime = dividendsItem.PaymentDate;
 				break;
 			// Day types not listed here, such as a record-date type if present, compare against
 			// default(DateTime). Its weekday is Monday, so a weekday filter set to Monday matches

@@ -282,7 +282,7 @@ namespace GridCellEditors
 					UiHelper.ApplyNumericIntervals(((NumericWrapper)control).Numeric, info.NumericIntervals);
 					try
 					{
-						((NumericWrapper)control).SetSmallIncrement((decimal)Math.Pow(10, -(double)info.DecimalPlaces));
+						((NumericWrapper)control).SetIncrement((decimal)Math.Pow(10, -(double)info.DecimalPlaces));
 					}
 					catch
 					{ }

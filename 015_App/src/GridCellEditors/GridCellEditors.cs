@@ -103,7 +103,7 @@ namespace GridCellEditors
          // affect this pass.
          foreach (ColumnCell cell in new List<ColumnCell>(cells.Values))
          {
-            cell.FormattedValue = null;
+            cell.FormattedText = null;
             cell.PreviousValue = null;
          }
       }

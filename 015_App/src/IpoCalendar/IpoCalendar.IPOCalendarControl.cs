@@ -112,12 +112,12 @@ namespace IpoCalendar
             {
                 if (isLoading)
                 {
-                    _ipoUpcomingQuickTable.EmptyMessage = _ipoListedQuickTable.EmptyMessage = _weekQuickTable.EmptyMessage = _placeholderMessage;
+                    _ipoUpcomingQuickTable.EmptyText = _ipoListedQuickTable.EmptyText = _weekQuickTable.EmptyText = _placeholderMessage;
                     return;
                 }
                 // An empty or null result shows the "no results" message. A non-empty result
                 // clears the message so the table draws only its rows.
-                _ipoUpcomingQuickTable.EmptyMessage = _ipoListedQuickTable.EmptyMessage = _weekQuickTable.EmptyMessage =
+                _ipoUpcomingQuickTable.EmptyText = _ipoListedQuickTable.EmptyText = _weekQuickTable.EmptyText =
                     ipoInfoItems == null || ipoInfoItems.Count == 0 ? _noResultsMessage : null;
             }
 
@@ -467,7 +467,7 @@ namespace IpoCalendar
             {
                 foreach (string exchangeName in product.GetExchanges())
                 {
-                    var tableItem = new ExchangeItemRow(new ExchangeItem(exchangeName, product.GetCategory()), _sessionSettings);
+                    var tableItem = new ExchangeItemRow(new ExchangeItem(exchangeName, product.Exchange), _sessionSettings);
                     var row = _exchangesQuickTable.GetOrCreateRow(tableItem);
                     var checkBoxStyle = new CellStyle { LeftPadding = 4 };
                     row.Cells[0, true].Style = checkBoxStyle;

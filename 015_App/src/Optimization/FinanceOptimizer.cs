@@ -145,7 +145,7 @@ namespace Optimization {
 						// the matching property item by alias.
 						OptimizedParameter optimizedParameter = ((CStrategyProxy)strategy).GetInputParameter(parameterRange.Index);
 						object obj = parameterRange.ValueAt(xChr.GetValue(i));
-						((CStrategyProxy)strategy).SetInputValue(optimizedParameter.GetName(), obj);
+						((CStrategyProxy)strategy).SetInputValue(optimizedParameter.Address, obj);
 						string alias = PropertyHelper.GetInputPrefix(optimizedParameter);
 						PropertyItem propertyItem = PropertyItem.Find(arrayList, alias);
 						if (propertyItem != null) {

@@ -83,7 +83,7 @@ namespace Optimization
                     OptimizationParameter2 info = inputsInfo[i];
                     InputParameter fInfo = ((ScriptProcess)sgy).GetInputParameter(info.Index);
                     object value = info.ValueAt(parameters.Matrix[0, i]);
-                    ((ScriptProcess)sgy).SetInputValue(fInfo.GetName(), value);
+                    ((ScriptProcess)sgy).SetInputValue(fInfo.Address, value);
                 }
             if (tester.TryPrepare(sgy, data, true))
             {

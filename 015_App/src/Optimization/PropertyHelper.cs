@@ -17,7 +17,7 @@ namespace Optimization
         /// <summary>The name of the grid item that holds the input.</summary>
         internal static string GetInputPrefix(Bytecode.InputItem input)
         {
-            return input.GetName();
+            return input.Address;
         }
 
         /// <summary>One grid item per input, in the inputs' order.</summary>
@@ -31,8 +31,8 @@ namespace Optimization
                 string name = GetInputPrefix(input);
                 object value = input.GetValue();
                 ChartStyles.PropertyItem item;
-                ArrayList names = input.GetListNames();
-                ArrayList values = input.GetListValues();
+                ArrayList names = input.ChoiceKeys;
+                ArrayList values = input.ChoiceValues;
                 if (names != null && names.Count > 0)
                 {
                     // A list input shows the name of its current value (the first name when the value is not listed).
@@ -42,16 +42,16 @@ namespace Optimization
                 }
                 else
                 {
-                    switch (input.GetVariableType())
+                    switch (input.DataType)
                     {
                         case ScriptDataTypes.Int:
-                            item = input.GetMax() > input.GetMin()
-                                ? new ChartStyles.PropertyItem(name, Convert.ToInt32(value), 0, "property.Inputs", new object[] { (int)input.GetMin(), (int)input.GetMax() })
+                            item = input.Max > input.Min
+                                ? new ChartStyles.PropertyItem(name, Convert.ToInt32(value), 0, "property.Inputs", new object[] { (int)input.Min, (int)input.Max })
                                 : new ChartStyles.PropertyItem(name, Convert.ToInt32(value), 0, "property.Inputs");
                             break;
                         case ScriptDataTypes.Double:
-                            item = input.GetMax() > input.GetMin()
-                                ? new ChartStyles.PropertyItem(name, Convert.ToDouble(value), 1, "property.Inputs", new object[] { input.GetMin(), input.GetMax() })
+                            item = input.Max > input.Min
+                                ? new ChartStyles.PropertyItem(name, Convert.ToDouble(value), 1, "property.Inputs", new object[] { input.Min, input.Max })
                                 : new ChartStyles.PropertyItem(name, Convert.ToDouble(value), 1, "property.Inputs");
                             break;
                         case ScriptDataTypes.Boolean:

@@ -172,7 +172,7 @@ namespace Optimization
 						{
 							var pm=strat.Parameters[i];
 							var ip=bs.GetInputParameter(pm.Index);
-							bs.SetInputValue(ip.GetName(), optimizedResult.ParameterValues[i]);
+							bs.SetInputValue(ip.Address, optimizedResult.ParameterValues[i]);
 						}
 
 						algorithmTester.RunTest(bs, dataBktst, true);

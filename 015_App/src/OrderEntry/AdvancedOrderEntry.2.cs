@@ -103,7 +103,7 @@ namespace OrderEntry
             this.lotsInput.TypeChanged += this.QtyControl_QuantityTypeChanged;
             this.lotsInput.TypeChanged += this.HandleAccountErrorState;
             this.disclosedQtyNumeric.SetHasErrorTooltip(true);
-            this.disclosedQtyNumeric.SetShowSpinButtons(false);
+            this.disclosedQtyNumeric.SetShowButtons(false);
             NumericInput input = this.disclosedQtyNumeric;
             // The handler is appended to the existing delegate rather than replacing it, so
             // earlier subscribers keep receiving changes.
@@ -138,7 +138,7 @@ namespace OrderEntry
             base.Height = 600;
             // The margin info block over the entry's own order (its builder) and session settings.
             this.marginInfoControl = new MarginInfoControl(sessionSettings, this.OrderEntryState);
-            this.marginInfoControl.IsExpanded = false;
+            this.marginInfoControl.IsShown = false;
             // The loading state is set before the margin controls are initialized and the controls
             // are first laid out.
             this.SetLoadingState(true);
@@ -337,7 +337,7 @@ namespace OrderEntry
             // left empty when no route is found or the route lists no counterparties.
             if (!(instr == null) && instr.InstrType != InstrumentTypeEnum.EVENT)
             {
-                Route route = ((CachedInstrument)instr).DataCache?.GetRoutes()?.FindRouteById(instr.RouteId);
+                Route route = ((CachedInstrument)instr).DataCache?.RouteCache?.FindRouteById(instr.RouteId);
                 if (route != null)
                 {
                     if (route.Counterparties.Count != 0)
@@ -538,7 +538,7 @@ namespace OrderEntry
                     // The cancel request runs off the calling thread. Any failure message comes
                     // back through ShowParameterMessage, on whatever thread the service invokes
                     // the callback.
-                    System.Threading.Tasks.Task.Run(() => Core2.AppContext.AppSession().AccountData.DCache.GetOrderService().CancelOrders(ids,
+                    System.Threading.Tasks.Task.Run(() => Core2.AppContext.AppSession().AccountData.DCache.ConnectionManager.CancelOrders(ids,
                         new Connections.ResultCallback(ShowParameterMessage), null, panel));
                 }
             }
@@ -568,7 +568,7 @@ namespace OrderEntry
             {
                 // With an account, the route-setting override only grants the trailing stop when
                 // FUNCTION_TRAILING_STOP is also allowed. A null DataCache counts as not allowed.
-                isAllowed = (isAllowed || (account.DataCache?.GetPermissions().IsAllowed("FUNCTION_DONT_USE_ROUTE_SETTING_FOR_CLOSE_TS_ORDER", account) == true) && (account.DataCache?.GetPermissions().IsAllowed("FUNCTION_TRAILING_STOP", account) == true));
+                isAllowed = (isAllowed || (account.DataCache?.Rules.IsAllowed("FUNCTION_DONT_USE_ROUTE_SETTING_FOR_CLOSE_TS_ORDER", account) == true) && (account.DataCache?.Rules.IsAllowed("FUNCTION_TRAILING_STOP", account) == true));
             }
             else
             {

@@ -392,12 +392,12 @@ namespace OrderEntry
 
             disclosedQtyNumeric.Enabled = disclosedQtyEnabled;
             disclosedQtyNumeric.SetPointStep(controlsParams["Quantity"].PointValue);
-            disclosedQtyNumeric.SetChangeStep(controlsParams["Quantity"].maxIncrement);
-            disclosedQtyNumeric.SetStep(CalculateQuantityStep());
+            disclosedQtyNumeric.SetIncrement(controlsParams["Quantity"].maxIncrement);
+            disclosedQtyNumeric.SetIncrement(CalculateQuantityStep());
             if (instrument != null)
             {
-                disclosedQtyNumeric.SetMinValue(controlsParams["Quantity"].minAmount);
-                disclosedQtyNumeric.SetMaxValue(controlsParams["Quantity"].maxAmount);
+                disclosedQtyNumeric.SetMinimum(controlsParams["Quantity"].minAmount);
+                disclosedQtyNumeric.SetMaximum(controlsParams["Quantity"].maxAmount);
             }
 
             if ((updateToDefaultValue & DefaultValueUpdate.UPDATE_QUANTITY) == DefaultValueUpdate.UPDATE_QUANTITY)

@@ -297,7 +297,7 @@ namespace OrderEntry
             if (isAllowedResponce == null)
                 return;
 
-            placeOrderButton.SetEnabilityByIsAllowed(isAllowedResponce.IsAllowed, isAllowedResponce.GetMessage());
+            placeOrderButton.SetEnabilityByIsAllowed(isAllowedResponce.IsAllowed, isAllowedResponce.Message);
 
             _slTpPanel?.ProcessCustomErrors();
         }
@@ -472,7 +472,7 @@ namespace OrderEntry
             // 30 give 100/30 = 3.33, ceiling 4, shown as 120.
             if (minRatio.HasValue && TakeProfitValue < minRatio.Value * StopLossValue)
             {
-                decimal increment = disclosedQtyNumeric.GetIncrement();
+                decimal increment = disclosedQtyNumeric.Increment;
                 double minValue = 0;
                 // A zero increment would divide by zero, so the message shows 0 instead.
                 if (increment != 0)

@@ -142,7 +142,7 @@ namespace OrderEntry
                 // The height of 0 is only a starting value. ArrangeControls sizes the panel, and
                 // yPos must be advanced after that call, using the height it produced.
                 lotsInput.Bounds = new Rectangle(0, yPos, num8, 0);
-                lotsInput.ArrangeControls(IsOcoEnabled, x, num, num5, num4, height, num6);
+                lotsInput.LayoutControls(IsOcoEnabled, x, num, num5, num4, height, num6);
                 yPos += lotsInput.Height;
                 lotsInput.UpdateCalculatorState(false, IsAutoRefreshEnabled, IsStopLossEnabled);
             }
@@ -593,7 +593,7 @@ namespace OrderEntry
 			{
 				sellSideCheckBox.SetCustomColors(themeColors.RadioButton_DefaultBorderColor, themeColors.SellColor, themeColors.RadioButton_DisabledBorderColor, themeColors.SellColor, themeColors.RadioButton_CheckedDisabledBackgroundColor);
 			}
-			symbolSelector.ApplyTheme();
+			symbolSelector.LoadThemeResources();
 			AccountList.ThemeChanged();
 			disclosedQtyNumeric.ThemeChanged();
 			if (_slTpPanel != null)

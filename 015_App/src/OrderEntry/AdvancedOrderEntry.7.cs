@@ -519,7 +519,7 @@ namespace OrderEntry
 					{
 						if (enabilityControl.LinkedControl is NumericInput crossRateInput)
 						{
-							if (!crossRateInput.IsValid())
+							if (!crossRateInput.CorrectValue)
 							{
 								AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.OE.IncorrectCrossPrice"), null);
 								return false;
@@ -531,7 +531,7 @@ namespace OrderEntry
 			}
 
 			if (checkAmount)
-				if (!lotsInput.IsValueValid)
+				if (!lotsInput.IsValid)
 				{
 					string errorString = lotsInput.ErrorText;
 					AdvancedMessageBox.ShowErrorDialog(String.IsNullOrEmpty(errorString) ? Charting.Localization2.Translate("panel.OE.IncorrectAmount") : errorString, null);
@@ -541,7 +541,7 @@ namespace OrderEntry
 			if (checkDisclosedQty)
 			{
 				// A disclosed quantity is only rejected when its control is visible.
-				if (!disclosedQtyNumeric.IsValid() && disclosedQtyNumeric.Visible)
+				if (!disclosedQtyNumeric.CorrectValue && disclosedQtyNumeric.Visible)
 				{
 					var errorString = disclosedQtyNumeric.InnerControl.ErrorText;
 					AdvancedMessageBox.ShowErrorDialog(String.IsNullOrEmpty(errorString) ? Charting.Localization2.Translate("panel.OE.IncorrectAmount") : errorString, null);
@@ -582,7 +582,7 @@ namespace OrderEntry
 						bool correctPrice = true;
 						if (advControl is NumericInput numericInput)
 						{
-							correctPrice = numericInput.IsValid();
+							correctPrice = numericInput.CorrectValue;
 						}
 						else if (advControl is AdvancedNumeric advNumeric)
 						{
@@ -634,7 +634,7 @@ namespace OrderEntry
 						IPosition posFirst = ls.First();
 						// In quantity mode lots are used as is; otherwise they are scaled by lot
 						// size, e.g. 2 lots with LotSize 100000 gives 200000.
-						result = Core2.AppContext.AppSession().GetSession().IsQuantityMode() ? ((PositionInfo)posFirst).GetLots()
+						result = Core2.AppContext.AppSession().GetSession().IsEnabled ? ((PositionInfo)posFirst).GetLots()
 						: ((PositionInfo)posFirst).GetLots() * instrument.LotSize;
 						break;
 					}
@@ -642,14 +642,14 @@ namespace OrderEntry
 					{
 					// Gross takes only the most recently opened position, not the total.
 					IPosition posLast = ls.OrderBy(pos => pos.GetOpenTime()).Last();
-						result = Core2.AppContext.AppSession().GetSession().IsQuantityMode() ? ((PositionInfo)posLast).GetLots()
+						result = Core2.AppContext.AppSession().GetSession().IsEnabled ? ((PositionInfo)posLast).GetLots()
 						: ((PositionInfo)posLast).GetLots() * instrument.LotSize;
 						break;
 					}
 				case TradingPositionType.Hedge:
 					// Hedge adds up every matching position, e.g. 1.5 + 0.5 lots gives 2 before
 					// any lot-size scaling.
-					result = Core2.AppContext.AppSession().GetSession().IsQuantityMode() ? ls.Sum(pos => ((PositionInfo)pos).GetLots())
+					result = Core2.AppContext.AppSession().GetSession().IsEnabled ? ls.Sum(pos => ((PositionInfo)pos).GetLots())
 					: ls.Sum(pos => ((PositionInfo)pos).GetLots()) * instrument.LotSize;
 					break;
 				}

@@ -74,7 +74,7 @@ namespace OrderEntry
 		{
 			if (string.IsNullOrEmpty(ConnectionStringBox.Text))
 			{
-				AdvancedMessageBox.ShowError(Charting.Localization2.Translate("general.testConnection.HostNameEmpty"), Text);
+				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.testConnection.HostNameEmpty"), Text);
 				return;
 			}
 			// Removes whitespace, then commas, from both ends: " a,b, " becomes "a,b".

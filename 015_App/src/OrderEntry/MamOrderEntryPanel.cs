@@ -73,14 +73,14 @@ namespace OrderEntry
                     if (selectedGroup != null)
                     {
                         // choose first enabled not empty account from selected group
-                        tradingAccount = selectedGroup.GetItems()?.FirstOrDefault(
-                            groupItem => groupItem.GetAccount() != null &&
+                        tradingAccount = selectedGroup.Accounts?.FirstOrDefault(
+                            groupItem => groupItem.LinkedAccount != null &&
                                          groupItem.IsEnabled == true &&
-                                         groupItem.IsExcluded == false)?.GetAccount();
+                                         groupItem.IsExcluded == false)?.LinkedAccount;
 
                         // if there is no one fit account, chose first not empty account regardless enabled or disabled status
                         if (tradingAccount == null)
-                            tradingAccount = selectedGroup.GetItems()?.FirstOrDefault(groupItem => groupItem.GetAccount() != null)?.GetAccount();
+                            tradingAccount = selectedGroup.Accounts?.FirstOrDefault(groupItem => groupItem.LinkedAccount != null)?.LinkedAccount;
 
                         // The group name is recorded even when no member has an account, in which
                         // case the getter returns null.
@@ -106,10 +106,10 @@ namespace OrderEntry
                 if (selectedGroup == null)
                     return accountList;
 
-                foreach (var groupItem in selectedGroup.GetItems())
+                foreach (var groupItem in selectedGroup.Accounts)
                 {
                     if (groupItem.IsEnabled == true)
-                        accountList.Add(groupItem.GetAccount());
+                        accountList.Add(groupItem.LinkedAccount);
                 }
 
                 return accountList;
@@ -209,7 +209,7 @@ namespace OrderEntry
 
 
             headerLabel.Bounds = new Rectangle(BorderOffset + 1, Top - 22, InputWidth + InversedInputWidth, 15);
-            accountLabel.Visible = AccountList.IsShown = false;
+            accountLabel.Visible = AccountList.ShowEnabled = false;
 
             instrumentLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
             symbolSelector.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
@@ -237,7 +237,7 @@ namespace OrderEntry
             if (lotsInput != null)
             {
                 lotsInput.Bounds = new Rectangle(0, Top, this.Width, 0);
-                lotsInput.ArrangeControls(true, BorderOffset, InversedInputWidth, InputLeft, InputWidth, Height, VerticalGap);
+                lotsInput.LayoutControls(true, BorderOffset, InversedInputWidth, InputLeft, InputWidth, Height, VerticalGap);
                 Top += lotsInput.Height;
             }
 
@@ -422,20 +422,20 @@ namespace OrderEntry
         protected override List<ProductType> GetAvailableProductTypes()
         {
             // A null or empty group has no accounts to query, so no product type is offered.
-            if (selectedMamGroup == null || selectedMamGroup.GetItems().Count == 0)
+            if (selectedMamGroup == null || selectedMamGroup.Accounts.Count == 0)
                 return new List<ProductType>();
 
             // Product types are intersected across every member: start from the first account's
             // list, then drop any type another member lacks. With members allowing {A,B,C}, {A,C}
             // and {C,A}, the result is {A,C}.
-            List<ProductType> productTypes = RiskPlan.GetAvailableProductTypes(selectedMamGroup.GetItems()[0].GetAccount(), OrderEntryState.GetInstrument());
+            List<ProductType> productTypes = RiskPlan.GetAvailableProductTypes(selectedMamGroup.Accounts[0].LinkedAccount, OrderEntryState.GetInstrument());
 
-            if (selectedMamGroup.GetItems().Count == 1)
+            if (selectedMamGroup.Accounts.Count == 1)
                 return productTypes;
 
-            for (int i = 1; i < selectedMamGroup.GetItems().Count; i++)
+            for (int i = 1; i < selectedMamGroup.Accounts.Count; i++)
             {
-                List<ProductType> productTypesOther = RiskPlan.GetAvailableProductTypes(selectedMamGroup.GetItems()[i].GetAccount(), OrderEntryState.GetInstrument());
+                List<ProductType> productTypesOther = RiskPlan.GetAvailableProductTypes(selectedMamGroup.Accounts[i].LinkedAccount, OrderEntryState.GetInstrument());
 
                 for (int j = 0; j < productTypes.Count; j++)
                 {

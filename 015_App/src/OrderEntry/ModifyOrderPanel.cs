@@ -391,7 +391,7 @@ namespace OrderEntry
 		
 		public override void UpdateControls()
 		{
-			((DataCacheBusinessObject)orderPosition.GetAccount()).DataCache?.GetPermissions().isAllowedForMyUser("FUNCTION_POSITIONSADMIN");
+			((DataCacheBusinessObject)orderPosition.GetAccount()).DataCache?.Rules.isAllowedForMyUser("FUNCTION_POSITIONSADMIN");
 			// Positions use a wider label column and a smaller row step than orders: x 177 and
 			// step 28 against 123/120 and 31.
 			int controlValueXloc = isPosition ? 177 : 123;
@@ -653,7 +653,7 @@ namespace OrderEntry
 					UpdateDisclosedValidation();
 				}
 			}
-			bool result = lotsInput != null && lotsInput.IsValid && (disclosedQtyNumeric.IsValid() || !flag);
+			bool result = lotsInput != null && lotsInput.IsValid && (disclosedQtyNumeric.CorrectValue || !flag);
 
 			IPosition position = orderPosition as IPosition;
 			if (position != null && ProductTypeAllowed && AccountFilterEvaluator.GetProductTypeModifyState(position).IsAllowed)

@@ -144,9 +144,9 @@ namespace OrderEntry
 
             // The bind controls are enabled only when binding is allowed for the account and bind
             // modification is not disabled.
-            if (_modifyOrder != null && _modifyOrder.GetConnection() != null && _modifyOrder.GetConnection().GetPermissions() != null)
+            if (_modifyOrder != null && _modifyOrder.GetConnection() != null && _modifyOrder.GetConnection().Rules != null)
             {
-                var permissions = _modifyOrder.GetConnection().GetPermissions();
+                var permissions = _modifyOrder.GetConnection().Rules;
                 bool bindEnabled = permissions.IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !permissions.IsAllowed("FUNCTION_DISABLE_BINDORDER_MODIFY");
                 bindToLabel.Enabled = bindToComboBox.Enabled = bindEnabled;
             }
@@ -160,14 +160,14 @@ namespace OrderEntry
                 IPosition boundOrder = _modifyOrder.GetBoundPosition();
                 if (boundOrder != null)
                 {
-                    bindToComboBox.Items.Add(boundOrder.GetDisplayId());
-                    bindToComboBox.SelectedItem = boundOrder.GetDisplayId();
+                    bindToComboBox.Items.Add(boundOrder.PositionId);
+                    bindToComboBox.SelectedItem = boundOrder.PositionId;
                     // An existing bound position cannot be changed. The combo is disabled even if
                     // the permission check above enabled it.
                     bindToComboBox.Enabled = false;
                 }
             }
-            else if (Core2.AppContext.AppSession().AccountData.DCache.GetPermissions().isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE"))
+            else if (Core2.AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE"))
             {
                 // A set is used so that an OCO group shared by several orders of this account
                 // appears once. Empty group ids are skipped below.
@@ -274,13 +274,13 @@ namespace OrderEntry
                     // For a non-tradable account the default is scaled from lots to units.
                     idealQty *= lotSize;
                 }
-                lotsInput.SetDefaultValue(_modifyOrder.GetInstrument(), (decimal)idealQty);
+                lotsInput.InitializeAmount(_modifyOrder.GetInstrument(), (decimal)idealQty);
             }
 
-            disclosedQtyNumeric.SetDigits(digits);
-            disclosedQtyNumeric.SetStepAmount(stepAmount);
-            disclosedQtyNumeric.SetMaximumValue(disclosedMaxAmount);
-            disclosedQtyNumeric.SetMinimumValue(disclosedMinAmount);
+            disclosedQtyNumeric.SetDecimalPlaces(digits);
+            disclosedQtyNumeric.SetIncrement(stepAmount);
+            disclosedQtyNumeric.SetMaximum(disclosedMaxAmount);
+            disclosedQtyNumeric.SetMinimum(disclosedMinAmount);
 
             if (!offsetMode.IsQuantityInLots)
             {
@@ -417,7 +417,7 @@ namespace OrderEntry
 
             // The bind row is added only when binding is permitted for the account, the order is
             // not a group order (HasGroup: it carries a group id) and the localizer has no "bind_to" key.
-            if(_modifyOrder.GetConnection().GetPermissions().IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.HasGroup() && !Localizer.HasKey("screen.modifyOrder.bind_to"))
+            if(_modifyOrder.GetConnection().Rules.IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.HasGroup() && !Localizer.HasKey("screen.modifyOrder.bind_to"))
             {
                 mainGroupBox.Controls.Add(bindToLabel);
                 mainGroupBox.Controls.Add(bindToComboBox);

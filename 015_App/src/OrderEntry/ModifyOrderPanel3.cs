@@ -99,10 +99,10 @@ namespace OrderEntry
             {
                 OrderModifyRequest orderRequest = new OrderModifyRequest((Position)position, IsByGroup);
                 orderRequest.SetPammGroup(IsByGroup);
-                orderRequest.SetProductType(((Position)this.position).GetProductType());
+                orderRequest.SetProductType(((Position)this.position).ProductType);
                 // A missing or invalid open price is sent as 0.
                 orderRequest.SetOpenPrice(Utils.ToValidDouble(((Position)this.position).GetOpenPrice(), 0d));
-                orderRequest.SetClose(((Position)this.position).IsCloseByPosition());
+                orderRequest.SetClose(((Position)this.position).GetOriginator());
                 // "-1" is sent when no power-of-attorney entry is selected.
                 orderRequest.SetPowerOfAttorneyID(powerOfAttorneyList.SelectedItem != null ? (string)((Utils.ComboItem)powerOfAttorneyList.SelectedItem).value : "-1");
                 orderRequest.SetOrderType(((Position)this.position).GetOrderType());

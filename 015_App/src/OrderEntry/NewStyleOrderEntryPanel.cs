@@ -359,7 +359,7 @@ namespace OrderEntry
             {
                lotsInput.Visible = true;
                lotsInput.Bounds = new Rectangle(left, labelTopOffset, Width, 0);
-               lotsInput.ArrangeControls(true, labelLeftOffset, left, labelControlLeftOffset, controlHeight, labelWidth, minOffset);
+               lotsInput.LayoutControls(true, labelLeftOffset, left, labelControlLeftOffset, controlHeight, labelWidth, minOffset);
                labelTopOffset += lotsInput.Height;
             }
 
@@ -915,8 +915,8 @@ namespace OrderEntry
             tradingAllowed = AccountFilterEvaluator.CheckTradePermissionAllSessions(new AccountFilter(new List<Account>() { SelectedAccount }, SelectedSymbol,
                    10031, OrderEntryState.GetConversionCurrency()));
                    
-            sellMarketButton.SetEnabilityByIsAllowed(tradingAllowed.IsAllowed, tradingAllowed.GetAllowedTime());
-            buyMarketButton.SetEnabilityByIsAllowed(tradingAllowed.IsAllowed, tradingAllowed.GetAllowedTime());
+            sellMarketButton.SetEnabilityByIsAllowed(tradingAllowed.IsAllowed, tradingAllowed.Message);
+            buyMarketButton.SetEnabilityByIsAllowed(tradingAllowed.IsAllowed, tradingAllowed.Message);
 
             tradingAllowed = AccountFilterEvaluator.CheckTradePermissionAllSessions(new AccountFilter(new List<Account>() { SelectedAccount }, SelectedSymbol,
                    10030, OrderEntryState.GetConversionCurrency()));
@@ -930,12 +930,12 @@ namespace OrderEntry
                tradingAllowedSell = AccountFilterEvaluator.CheckInstrumentTrading(SelectedSymbol, AccountFilterEvaluator.TradeOperation.SellItem);
             }
             
-            sellBidButton.SetEnabilityByIsAllowed(tradingAllowedSell.IsAllowed && acc != null, tradingAllowedSell.GetAllowedTime());
-            buyAskButton.SetEnabilityByIsAllowed(tradingAllowedBuy.IsAllowed && acc != null, tradingAllowedBuy.GetAllowedTime());
+            sellBidButton.SetEnabilityByIsAllowed(tradingAllowedSell.IsAllowed && acc != null, tradingAllowedSell.Message);
+            buyAskButton.SetEnabilityByIsAllowed(tradingAllowedBuy.IsAllowed && acc != null, tradingAllowedBuy.Message);
             // The add-ask button follows the buy permission and the add-bid button follows the
             // sell permission, matching the sides their handlers submit.
-            addAskButton.SetEnabilityByIsAllowed(tradingAllowedBuy.IsAllowed && acc != null, tradingAllowedBuy.GetAllowedTime());
-            addBidButton.SetEnabilityByIsAllowed(tradingAllowedSell.IsAllowed && acc != null, tradingAllowedSell.GetAllowedTime());
+            addAskButton.SetEnabilityByIsAllowed(tradingAllowedBuy.IsAllowed && acc != null, tradingAllowedBuy.Message);
+            addBidButton.SetEnabilityByIsAllowed(tradingAllowedSell.IsAllowed && acc != null, tradingAllowedSell.Message);
          }
 
          // The result of the last check, the limit one, is returned when the buttons exist.

@@ -192,8 +192,8 @@ namespace OrderEntry
                 },
                 SelectedSymbol, placeFormId, OrderEntryState.GetProductType()));
             }
-            buyButton.SetEnabilityByIsAllowed(result.IsAllowed, result.GetReason());
-            sellButton.SetEnabilityByIsAllowed(result.IsAllowed, result.GetReason());
+            buyButton.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
+            sellButton.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
 
             bool hasClientActiveOrders = Core2.AppContext.AppSession().AccountData.GetTradingCache().HasOrders(SelectedSymbol, SelectedAccount, null);
             ValidationResult cancelAllResult;
@@ -212,7 +212,7 @@ namespace OrderEntry
             {
                 cancelAllResult = AccountFilterEvaluator.CheckSessionOperation(SelectedSymbol, SessionOpeartions.Cancel, SelectedAccount);
             }
-            cancelAllButton.SetEnabilityByIsAllowed(cancelAllResult.IsAllowed, cancelAllResult.GetReason());
+            cancelAllButton.SetEnabilityByIsAllowed(cancelAllResult.IsAllowed, cancelAllResult.Message);
 
             return result;
         }
@@ -225,7 +225,7 @@ namespace OrderEntry
             {
                 return;
             }
-            accountLabel.Visible = AccountList.IsVisible = false;
+            accountLabel.Visible = AccountList.ShowEnabled = false;
             routeSelector.Visible = routeLabel.Visible = false;
             stopLossSelector.Visible = takeProfitSelector.Visible = trailingStopSelector.Visible = false;
             marginInfoControl.Visible = false;

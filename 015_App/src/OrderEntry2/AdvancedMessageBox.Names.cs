@@ -9,11 +9,6 @@ namespace OrderEntry2
     /// </summary>
     public partial class AdvancedMessageBox
     {
-        public static DialogResult ShowError(string message, string caption = null)
-        {
-            return ShowErrorDialog(message, caption);
-        }
-
         public static DialogResult ShowErrorMarshaled(string message, string caption = null)
         {
             return ShowErrorOnUiThread(message, caption);

@@ -139,7 +139,7 @@ namespace OrderEntry2
 					{
 						return "";
 					}
-					return group.GetName();
+					return group.Name;
 				case 1:
 					if (group == null)
 					{
@@ -187,9 +187,9 @@ namespace OrderEntry2
 				// is available.
 				if (accountData.IsMultiAccount)
 				{
-					if (Group != null && Group.GetAccounts().Count > 0 && Group.GetAccounts()[0].GetAccountInfo() != null)
+					if (Group != null && Group.GetAccounts().Count > 0 && Group.GetAccounts()[0].LinkedAccount != null)
 					{
-						text = Group.GetAccounts()[0].GetAccountInfo().Currency;
+						text = Group.GetAccounts()[0].LinkedAccount.Currency;
 					}
 				}
 				else
@@ -480,7 +480,7 @@ namespace OrderEntry2
 					//draw separator
 					if (isDrawSeparator)
 					{
-						e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.GetSeparatorPen(), x, 0, x, panelHeight);
+						e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.ToolStripSeparatorPen, x, 0, x, panelHeight);
 						x--;
 						totalWidth += 2;
 					}

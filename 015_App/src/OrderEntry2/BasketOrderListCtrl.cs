@@ -455,15 +455,15 @@ namespace OrderEntry2
 
 			if (this.Parent is App.Panels.ApplicationPanelBase panel)
 			{
-				if (panel.zep != null)
+				if (panel.CommandHandler != null)
 				{
-					if (panel.zep.axny)
+					if (panel.CommandHandler.axny)
 					{
-						panel.zep.ahto();
+						panel.CommandHandler.ahto();
 					}
 					else
 					{
-						panel.zep.ahtp();
+						panel.CommandHandler.ahtp();
 					}
 				}
 			}

@@ -120,10 +120,10 @@ namespace OrderEntry2
 		public void ThemeChanged()
 		{
 			Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
-			connectedBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.GetConnectedBrush();
-			disconnectedBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.GetDisconnectedBrush();
-			reconnectingBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.GetReconnectingBrush();
-			pingBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.GetPingBrush();
+			connectedBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.ConnectionStatusConnectedBrush;
+			disconnectedBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.ConnectionStatusDisconnectedBrush;
+			reconnectingBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.ConnectionStatusReconnectingBrush;
+			pingBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.TextBoxForegroundBrush;
 			UpdateImage();
 		}
 
@@ -168,9 +168,9 @@ namespace OrderEntry2
 			try
 			{
 				Connection.PingRequest obj = new Connection.PingRequest();
-				if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.GetVendor() != null)
+				if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.VendorStream != null)
 				{
-					Core2.AppContext.AppSession().AccountData.DCache.GetVendor().SendMessageToVendor(obj);
+					Core2.AppContext.AppSession().AccountData.DCache.VendorStream.SendMessageToVendor(obj);
 					// The ping is measured by sending a request to the vendor on every paint; with
 					// no data cache or vendor, the last value is reused instead.
 					return obj.GetPingTime();

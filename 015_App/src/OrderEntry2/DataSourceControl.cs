@@ -118,7 +118,7 @@ namespace OrderEntry2 {
       defaultTextBrush       = BrushFactory.CreateSolidBrush(colors.DataSourceOeDefaultTextColor);
       hoveredBorderPen       = BrushFactory.ToPen(colors.DataSourceOeHoveredBorderPenColor);
       defaultBorderPen       = BrushFactory.ToPen(colors.DataSourceOeDefaultBorderPenColor);
-      separatorBrush         = theme.Brushes.SeparatorBrush();
+      separatorBrush         = theme.Brushes.GetSeparatorBrush();
 
       collapseImage = theme.GetBitmap("components.DataSource.9x5_oe_arrow_collapse_default.png", false);
       collapseHoverImage = theme.GetBitmap("components.DataSource.9x5_oe_arrow_collapse_hover.png", false);

@@ -1384,7 +1384,7 @@ namespace OrderEntry2
 				gr.FillRectangle(new SolidBrush(BackColor), clientRectangle);
 				clientRectangle.Height--;
 				clientRectangle.Width--;
-				gr.DrawRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.GetBorderPen(), clientRectangle);
+				gr.DrawRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.WindowBorderDefaultPen, clientRectangle);
 				Pen pen2 = new Pen(Color.FromArgb(121, 122, 116));
 				pen2.DashStyle = DashStyle.Dash;
 				pen2.Width = 1f;

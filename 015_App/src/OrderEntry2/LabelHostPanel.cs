@@ -341,32 +341,32 @@ namespace OrderEntry2
 
             if (_labelType == LabelType.Text)
             {
-                Brush br = AppContext2.Current2().ThemeColors.Brushes.GetBrush();
-                Pen pen = AppContext2.Current2().ThemeColors.Brushes.GetPen();
+                Brush br = AppContext2.Current2().ThemeColors.Brushes.TextBoxBackgroundBrush;
+                Pen pen = AppContext2.Current2().ThemeColors.Brushes.InputBorderPen;
                 if (img == AdvancedTextBox.disabledStateImage)
                 {
-                    br = AppContext2.Current2().ThemeColors.Brushes.GetDisabledBackgroundBrush();
-                    pen = AppContext2.Current2().ThemeColors.Brushes.GetDisabledBackgroundPen();
+                    br = AppContext2.Current2().ThemeColors.Brushes.TextBoxBackgroundDisabledBrush;
+                    pen = AppContext2.Current2().ThemeColors.Brushes.InputBorderDisabledPen;
                 }
                 else if (img == AdvancedTextBox.editingStateImage)
                 {
-                    br = AppContext2.Current2().ThemeColors.Brushes.GetEditingStateBrush();
-                    pen = AppContext2.Current2().ThemeColors.Brushes.GetEditingStatePen();
+                    br = AppContext2.Current2().ThemeColors.Brushes.TextBoxBackgroundActiveBrush;
+                    pen = AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
                 }
                 else if (img == AdvancedTextBox.hoverStateImage)
                 {
-                    br = AppContext2.Current2().ThemeColors.Brushes.GetStaticButtonsSmallerCellsHoverBrush();
-                    pen = AppContext2.Current2().ThemeColors.Brushes.GetStaticButtonsSmallerCellsHoverPen();
+                    br = AppContext2.Current2().ThemeColors.Brushes.TextBoxBackgroundHoverBrush;
+                    pen = AppContext2.Current2().ThemeColors.Brushes.InputBorderHoverPen;
                 }
                 else if (img == AdvancedTextBox.errorStateImage)
                 {
-                    br = AppContext2.Current2().ThemeColors.Brushes.GetEditingStateBrush();
-                    pen = AppContext2.Current2().ThemeColors.Brushes.GetErrorStatePen();
+                    br = AppContext2.Current2().ThemeColors.Brushes.TextBoxBackgroundActiveBrush;
+                    pen = AppContext2.Current2().ThemeColors.Brushes.InputBorderErrorPen;
                 }
 
                 // Shrinking by the pen width keeps the right and bottom stroke inside the overlay.
                 AppHost.AppContext2.DrawButtonRect(e.Graphics, br, pen, new Rectangle(rect.X, rect.Y, rect.Width - (int)pen.Width, rect.Height - (int)pen.Width), (Image)null, AdvancedButtonGroupLocation.Single, true, 7);
-                SolidBrush brush = (_customLabelBrush != null) ? _customLabelBrush : AppContext2.Current2().ThemeColors.Brushes.GetBlackBrush();
+                SolidBrush brush = (_customLabelBrush != null) ? _customLabelBrush : AppContext2.Current2().ThemeColors.Brushes.TextBoxForegroundBrush;
                 e.Graphics.DrawString(LabelText, this.LabelFont, brush, 3 + this._textOffset, this._labeledControl.TopTextOffset);
                 if (_border)
                 {

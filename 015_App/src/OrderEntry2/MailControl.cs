@@ -56,7 +56,7 @@ namespace OrderEntry2
             ms.Subject = subjectTextBox.Text;
             ms.Body = richTextBox.Text;
             ms.Callback = new global::Charting.MailSenderCallback(OnSuccessResultHandler);
-            global::Charting.SmtpMailer.Current2().QueueMessage(ms);
+            global::Charting.SmtpMailer.Instance.QueueMessage(ms);
         }
 
         /// <summary>

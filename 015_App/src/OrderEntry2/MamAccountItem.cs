@@ -63,7 +63,7 @@ namespace OrderEntry2
         /// 1 when the row is already in base currency or has no asset balance. For example a
         /// balance of 500 with a cross price of 1.1 shows as 550 in getValue.
         /// </summary>
-        private double ConversionRate { get { if (IsBaseCurrency || accountItem.AssetBalance == null) return 1; else return (double)accountItem.GetAccount().FDataCache.CrossRates.GetCrossPrice(accountItem.AssetBalance.Asset.Name, Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency); /* the mid rate (AVG_MID): the cache's default table */ } }
+        private double ConversionRate { get { if (IsBaseCurrency || accountItem.AssetBalance == null) return 1; else return (double)accountItem.LinkedAccount.FDataCache.CrossRates.GetCrossPrice(accountItem.AssetBalance.Asset.Name, Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency); /* the mid rate (AVG_MID): the cache's default table */ } }
         /// <summary>
         /// Parameterless form leaves accountItem null, so every getValue path that checks for null
         /// falls back to 0, false or an empty string.
@@ -179,12 +179,12 @@ namespace OrderEntry2
 
                     if (accountItem != null)
                     {
-                        if (accountItem.GetInstrument() != null)
+                        if (accountItem.Instrument != null)
                         {
                             // In lots mode the raw quantity is shown; otherwise it is lots times
                             // LotSize, done in decimal so products like 3 × 0.1 do not pick up
                             // binary rounding noise before going back to double.
-                            return (SessionSettings.IsQuantityInLots == true) ? accountItem.GetQuantity() : (double)((decimal)accountItem.GetQuantity() * (decimal)accountItem.GetInstrument().LotSize);
+                            return (SessionSettings.IsQuantityInLots == true) ? accountItem.GetQuantity() : (double)((decimal)accountItem.GetQuantity() * (decimal)accountItem.Instrument.LotSize);
                         }
                         return accountItem.GetQuantity();
                     }
@@ -192,29 +192,29 @@ namespace OrderEntry2
 
                 case ColumnMaxQty:
 
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                     {
-                        if (accountItem.GetInstrument() != null)
+                        if (accountItem.Instrument != null)
                         {
                             // Same lots-versus-units rule as the Qty column, applied to the cap.
-                            return (SessionSettings.IsQuantityInLots == true) ? accountItem.MaxQuantity : (double)((decimal)accountItem.MaxQuantity * (decimal)accountItem.GetInstrument().LotSize);
+                            return (SessionSettings.IsQuantityInLots == true) ? accountItem.MaxQuantity : (double)((decimal)accountItem.MaxQuantity * (decimal)accountItem.Instrument.LotSize);
                         }
                         return accountItem.MaxQuantity;
                     }
                     return 0.0;
                 case ColumnUserLogin:
-                    if (accountItem != null && accountItem.GetAccount() != null)
-                        return accountItem.GetAccount().UserLogin;
+                    if (accountItem != null && accountItem.LinkedAccount != null)
+                        return accountItem.LinkedAccount.UserLogin;
                     return "";
 
                 case ColumnAccount:
                     if (accountItem != null)
-                        return accountItem.GetAccountName();
+                        return accountItem.AccountLogin;
                     return "";
 
                 case ColumnCoefficient:
                     if (accountItem != null)
-                        return accountItem.GetCoefficient();
+                        return accountItem.Ratio;
                     return 0.0;
                 case ColumnPercent:
                     if (accountItem != null)
@@ -223,45 +223,45 @@ namespace OrderEntry2
 
                 case ColumnBalance:
 
-                    if (accountItem != null && accountItem.GetAccount() != null)
-                        return Utils.GetFieldValue(AssetField.BALANCE, accountItem.GetAccount(), accountItem.AssetBalance, null) * ConversionRate;
+                    if (accountItem != null && accountItem.LinkedAccount != null)
+                        return Utils.GetFieldValue(AssetField.BALANCE, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
                     return 0.0;
                 case ColumnCurBalance:
 
-                    if (accountItem != null && accountItem.GetAccount() != null)
-                        return Utils.GetFieldValue(AssetField.CUR_BALANCE, accountItem.GetAccount(), accountItem.AssetBalance, null) * ConversionRate;
+                    if (accountItem != null && accountItem.LinkedAccount != null)
+                        return Utils.GetFieldValue(AssetField.CUR_BALANCE, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
                     return 0.0;
 
 
                 case ColumnAvailableMargin:
-                    if (accountItem != null && accountItem.GetAccount() != null)
-                        return Utils.GetFieldValue(AssetField.FUNDS, accountItem.GetAccount(), accountItem.AssetBalance, null) * ConversionRate;
+                    if (accountItem != null && accountItem.LinkedAccount != null)
+                        return Utils.GetFieldValue(AssetField.FUNDS, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
                     return 0.0;
                 case ColumnMarginAvailableReal:
-                    if (accountItem != null && accountItem.GetAccount() != null)
-                        return Utils.GetFieldValue(AssetField.FUNDS_AVAILABLE_REAL, accountItem.GetAccount(), accountItem.AssetBalance, null) * ConversionRate;
+                    if (accountItem != null && accountItem.LinkedAccount != null)
+                        return Utils.GetFieldValue(AssetField.FUNDS_AVAILABLE_REAL, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
                     return 0.0;
                 case ColumnInitialMargin:
 
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                         return accountItem.MarginRequirement * ConversionRate;
                     return 0.0;
 
                 case ColumnMaintenanceMargin:
 
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                         return accountItem.MaintenanceMargin * ConversionRate;
                     return 0.0;
 
                 case ColumnImpactOnPortfolio:
 
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                         return accountItem.ImpactOnPortfolio * ConversionRate;
                     return 0.0;
 
                 case ColumnAfterTradeFunds:
 
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                         return accountItem.AfterTradeFunds * ConversionRate;
                     return 0.0;
                 case ColumnRemove:
@@ -278,8 +278,8 @@ namespace OrderEntry2
                 case ColumnMaintMargin:
                     // Needs an asset balance as well as an account; without one the column reads
                     // 0.
-                    if (accountItem != null && accountItem.GetAccount() != null && accountItem.AssetBalance != null)
-                        return Utils.GetFieldValue(AssetField.PL_PERCENT, accountItem.GetAccount(), accountItem.AssetBalance, null);
+                    if (accountItem != null && accountItem.LinkedAccount != null && accountItem.AssetBalance != null)
+                        return Utils.GetFieldValue(AssetField.PL_PERCENT, accountItem.LinkedAccount, accountItem.AssetBalance, null);
                     return 0.0;
                 default:
                     return "";
@@ -303,94 +303,94 @@ namespace OrderEntry2
 
                     // Qty reuses the already converted value from getValue and formats it by the
                     // instrument, so lots mode decides both the number and its format.
-                    if (accountItem.GetInstrument() != null)
-                        return PriceFormatter.FormatVolume(accountItem.GetInstrument(), (double)o, SessionSettings.IsQuantityInLots, Utils.QuantityFormat);
+                    if (accountItem.Instrument != null)
+                        return PriceFormatter.FormatVolume(accountItem.Instrument, (double)o, SessionSettings.IsQuantityInLots, Utils.QuantityFormat);
 
                     return o.ToString();
 
                 case ColumnBalance:
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                     {
                         // Labels show the unconverted amount in the row's own currency, unlike
                         // getValue which multiplies by ConversionRate; the asset balance wins over
                         // the account balance when present.
-                        double balance = (accountItem.AssetBalance != null) ? accountItem.AssetBalance.Balance : accountItem.GetAccount().Balance;
+                        double balance = (accountItem.AssetBalance != null) ? accountItem.AssetBalance.Balance : accountItem.LinkedAccount.Balance;
                         if (accountItem.AssetBalance == null)
-                            return AccountItem.GetAccount().formatTruncatePrice(balance);
+                            return AccountItem.LinkedAccount.formatTruncatePrice(balance);
                         return accountItem.AssetBalance.formatTruncatePrice(balance);
                     }
 
                     return "0.0";
 
                 case ColumnCurBalance:
-                    if (accountItem != null && accountItem.GetAccount() != null)
-                        return Utils.FormatFieldValue(AssetField.CUR_BALANCE, accountItem.GetAccount(), accountItem.AssetBalance, null);
+                    if (accountItem != null && accountItem.LinkedAccount != null)
+                        return Utils.FormatFieldValue(AssetField.CUR_BALANCE, accountItem.LinkedAccount, accountItem.AssetBalance, null);
                     return "0.0";
 
                 case ColumnAvailableMargin:
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                     {
                         // No asset balance gives 0, formatted with the account's default asset
                         // balance.
                         value = accountItem.AssetBalance?.AvailableMargin ?? 0d;
                         if (accountItem.AssetBalance == null)
-                            return accountItem.GetAccount().assetBalanceDefault.formatTruncatePrice(value);
+                            return accountItem.LinkedAccount.assetBalanceDefault.formatTruncatePrice(value);
                         return accountItem.AssetBalance.formatTruncatePrice(value);
                     }
                     return "0.0";
 
                 case ColumnMarginAvailableReal:
-                    if (accountItem != null && accountItem.GetAccount() != null)
-                        return Utils.FormatFieldValue(AssetField.FUNDS_AVAILABLE_REAL, accountItem.GetAccount(), accountItem.AssetBalance, null);
+                    if (accountItem != null && accountItem.LinkedAccount != null)
+                        return Utils.FormatFieldValue(AssetField.FUNDS_AVAILABLE_REAL, accountItem.LinkedAccount, accountItem.AssetBalance, null);
                     return "0.0";
 
                 case ColumnInitialMargin:
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                     {
                         value = accountItem.MarginRequirement;
                         if (accountItem.AssetBalance == null)
-                            return accountItem.GetAccount().assetBalanceDefault.formatTruncatePrice(value);
+                            return accountItem.LinkedAccount.assetBalanceDefault.formatTruncatePrice(value);
                         return accountItem.AssetBalance.formatTruncatePrice(value);
                     }
                     return "0.0";
 
                 case ColumnMaintenanceMargin:
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                     {
                         value = accountItem.MaintenanceMargin;
                         if (accountItem.AssetBalance == null)
-                            return accountItem.GetAccount().assetBalanceDefault.formatTruncatePrice(value);
+                            return accountItem.LinkedAccount.assetBalanceDefault.formatTruncatePrice(value);
                         return accountItem.AssetBalance.formatTruncatePrice(value);
                     }
                     return "0.0";
 
                 case ColumnImpactOnPortfolio:
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                     {
                         value = accountItem.ImpactOnPortfolio;
                         if (accountItem.AssetBalance == null)
-                            return accountItem.GetAccount().assetBalanceDefault.formatTruncatePrice(value);
+                            return accountItem.LinkedAccount.assetBalanceDefault.formatTruncatePrice(value);
                         return accountItem.AssetBalance.formatTruncatePrice(value);
                     }
                     return "0.0";
 
                 case ColumnAfterTradeFunds:
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                     {
                         value = accountItem.AfterTradeFunds;
                         if (accountItem.AssetBalance == null)
-                            return accountItem.GetAccount().assetBalanceDefault.formatTruncatePrice(value);
+                            return accountItem.LinkedAccount.assetBalanceDefault.formatTruncatePrice(value);
                         return accountItem.AssetBalance.formatTruncatePrice(value);
                     }
                     return "0.0";
 
                 case ColumnFeeType:
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                         return Charting.Localization2.Translate(accountItem.ManagementFeeType.ToString());
                     return "";
 
                 case ColumnManagementFee:
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                     {
                         value = accountItem.ManagementFee;
                         // Non-fixed fee types show as a percentage; a fixed fee shows with its fee
@@ -402,13 +402,13 @@ namespace OrderEntry2
                     return "0.0 %";
 
                 case ColumnPerformanceFee:
-                    if (accountItem != null && accountItem.GetAccount() != null)
+                    if (accountItem != null && accountItem.LinkedAccount != null)
                         return $"{accountItem.PerformanceFee} %";
                     return "0.0 %";
 
                 case ColumnMaintMargin:
-                    if (accountItem != null && accountItem.GetAccount() != null && accountItem.AssetBalance != null)
-                        return Utils.FormatFieldValue(AssetField.PL_PERCENT, accountItem.GetAccount(), accountItem.AssetBalance, null);
+                    if (accountItem != null && accountItem.LinkedAccount != null && accountItem.AssetBalance != null)
+                        return Utils.FormatFieldValue(AssetField.PL_PERCENT, accountItem.LinkedAccount, accountItem.AssetBalance, null);
                     return "0.0 %";
 
                 default:
@@ -421,7 +421,7 @@ namespace OrderEntry2
                         if (column == ColumnInitialMargin || column == ColumnMaintenanceMargin || column == ColumnImpactOnPortfolio || column == ColumnAfterTradeFunds)
                         {
                             if (accountItem.AssetBalance == null)
-                                return accountItem.GetAccount().assetBalanceDefault.formatTruncatePrice(value);
+                                return accountItem.LinkedAccount.assetBalanceDefault.formatTruncatePrice(value);
                             return accountItem.AssetBalance.formatTruncatePrice(value);
                         }
                         else if (column == ColumnAvailableMargin)

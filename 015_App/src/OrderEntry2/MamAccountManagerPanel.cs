@@ -303,7 +303,7 @@ namespace OrderEntry2
 				{
 					// An account login that the session does not know is assigned a null account.
 					// RefreshRow then disables such a member and locks its checkbox.
-					Mgr.GetAccounts()[ i ].SetAccount(accs.ContainsKey(Mgr.GetAccounts()[i].GetAccountLogin())?accs[Mgr.GetAccounts()[i].GetAccountLogin()]:null);
+					Mgr.GetAccounts()[ i ].SetAccount(accs.ContainsKey(Mgr.GetAccounts()[i].AccountLogin)?accs[Mgr.GetAccounts()[i].AccountLogin]:null);
 					MamAccountItem item_acc_member = new MamAccountItem( Mgr.GetAccounts()[ i ], Core2.AppContext.AppSession().GetSettings() );
 					RefreshRow(item_acc_member);
 				}
@@ -330,14 +330,14 @@ namespace OrderEntry2
 				if(this.tableView == null || accountMember == null || accountMember.AccountItem == null)
 					return;
 				// Исключенные из РС
-				if (accountMember.AccountItem.GetAccount() == null)
+				if (accountMember.AccountItem.LinkedAccount == null)
 					accountMember.AccountItem.Enabled = false;
 
 				TableRow row = this.tableView.GetOrCreateRow(accountMember);
 				InitRowColorSettings(accountMember);
 				SetRowReadableSettings (row);
 
-				if(accountMember.AccountItem.GetAccount() == null)
+				if(accountMember.AccountItem.LinkedAccount == null)
 				{
 					row.Cells[0, true].IsEnabled = true;
 				}
@@ -390,7 +390,7 @@ namespace OrderEntry2
 				MamAccountItem accountMember = (MamAccountItem)row.Item;
 				// Rows without a linked account get no editor styles, so their checkbox and
 				// quantity cells stay plain.
-				if (accountMember == null || accountMember.AccountItem == null || accountMember.AccountItem.GetAccount() == null)
+				if (accountMember == null || accountMember.AccountItem == null || accountMember.AccountItem.LinkedAccount == null)
 					return;
 				for(int i = 0; i < tableView.tableColumns.Count; i++ )
 				{
@@ -440,7 +440,7 @@ namespace OrderEntry2
 		{
 			try
 			{
-				if (tableView == null || accountGroup == null || accountGroup.GetInstrument() == null)
+				if (tableView == null || accountGroup == null || accountGroup.Instrument == null)
 					return;
 
 				accountGroup.ErrorCount = 0;
@@ -458,26 +458,26 @@ namespace OrderEntry2
 							// раскрашиваем строки, если включены в РС
 							InitRowColorSettings(accountMember);
 							row.NeedsRefresh = true;
-							if (accountMember.AccountItem.GetAccount() != null) // если не исключен
+							if (accountMember.AccountItem.LinkedAccount != null) // если не исключен
 							{
 								#region Аккаунт связан с реальным счетом, поэтому расчет возможен
-								Account account = accountMember.AccountItem.GetAccount();
+								Account account = accountMember.AccountItem.LinkedAccount;
 								if (needsRefresh)
 								{
 									// A calculation needs account data and either a last quote or
 									// a price type other than 10031. Otherwise all four margin and
 									// funds values are set to zero.
-									if (account != null && account.DataCache != null && ((accountGroup.GetInstrument().LastQuote != null) || (accountGroup.GetPriceType() != 10031)))
+									if (account != null && account.DataCache != null && ((accountGroup.Instrument.LastQuote != null) || (accountGroup.GetPriceType() != 10031)))
 									{
 										// Without a last quote, both bid and ask are zero when the
 										// nominal cost is computed.
-										decimal ask = accountGroup.GetInstrument().LastQuote != null ? (decimal)Utils.Round(accountGroup.GetInstrument().LastQuote.AskSpread(account, accountGroup.GetInstrument(), true), 0d) : 0;
-										decimal bid = accountGroup.GetInstrument().LastQuote != null ? (decimal)Utils.Round(accountGroup.GetInstrument().LastQuote.BidSpread(account, accountGroup.GetInstrument(), true), 0d) : 0;
+										decimal ask = accountGroup.Instrument.LastQuote != null ? (decimal)Utils.Round(accountGroup.Instrument.LastQuote.AskSpread(account, accountGroup.Instrument, true), 0d) : 0;
+										decimal bid = accountGroup.Instrument.LastQuote != null ? (decimal)Utils.Round(accountGroup.Instrument.LastQuote.BidSpread(account, accountGroup.Instrument, true), 0d) : 0;
 
 										double cost = (double)CalculateNominalCost(accountGroup.GetPriceType(), accountGroup.OperationType == 10000, bid, ask, (decimal)accountGroup.GetVolume(), (decimal)(accountGroup.GetPrice() ?? 0d));
 										MarginParameters l = new MarginParameters();
 										l.SetAccount(account);
-										l.SetInstrument(accountGroup.GetInstrument());
+										l.SetInstrument(accountGroup.Instrument);
 										l.SetQuantity(accountMember.AccountItem.GetQuantity());
 										l.SetSide(accountGroup.OperationType);
 										l.SetLastPrice(cost);
@@ -781,7 +781,7 @@ namespace OrderEntry2
 				return;
 
 			// Messages about accounts outside this group do not cause a recalculation.
-			if (accountGroup.GetAccounts().Any(acc => acc.GetAccount()?.AccountId == accOperMessage.AccountID))
+			if (accountGroup.GetAccounts().Any(acc => acc.LinkedAccount?.AccountId == accOperMessage.AccountID))
 			{
 				needsRefresh = true;
 			}
@@ -961,7 +961,7 @@ namespace OrderEntry2
 		internal void RemoveUnknownAccounts()
 		{
 			var allAccounts = Core2.AppContext.AppSession().AccountData.GetAccounts().Values.ToList();
-			Core2.AppContext.AppSession().AccountData.GetGroupManager().GetGroups().ForEach(group => group.GetAccounts().RemoveAll(accountInGroup => !allAccounts.Any(account => account.AccountLogin == accountInGroup.GetAccountLogin())));
+			Core2.AppContext.AppSession().AccountData.GetGroupManager().GetGroups().ForEach(group => group.GetAccounts().RemoveAll(accountInGroup => !allAccounts.Any(account => account.AccountLogin == accountInGroup.AccountLogin)));
 		}
 
 		protected override void Dispose(bool disposing)

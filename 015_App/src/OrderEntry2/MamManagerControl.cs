@@ -881,14 +881,14 @@ namespace OrderEntry2
             string groupName = null;
             if (this.selectedGroup != null)
             {
-                groupName = this.selectedGroup.GetName();
+                groupName = this.selectedGroup.Name;
             }
             for (int i = 0; i < this.groupTable.Rows.Count; i++)
             {
                 // Every row is cast to AllocationRow, and its Group is read without a null check,
                 // so all rows in the group table must carry a group.
                 AllocationRow row = (AllocationRow)this.groupTable.Rows[i].Item;
-                if (groupName != null && groupName == row.Group.GetName())
+                if (groupName != null && groupName == row.Group.Name)
                 {
                     num = i;
                 }
@@ -978,14 +978,14 @@ namespace OrderEntry2
                                 }
                                 if (flag)
                                 {
-                                    groupManager.RenameGroup(row.Group.GetName(), text);
+                                    groupManager.RenameGroup(row.Group.Name, text);
                                 }
                                 else
                                 {
                                     AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.AccountGroups.IllegalName"), null);
                                 }
                             }
-                            else if (row.Group.GetName() != text && groupManager.GroupExists(text))
+                            else if (row.Group.Name != text && groupManager.GroupExists(text))
                             {
                                 AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.AccountGroups.groupExists"), null);
                             }
@@ -1015,7 +1015,7 @@ namespace OrderEntry2
                                             // The type is also written to the manager's instance,
                                             // found by name, so the change reaches the stored
                                             // group even if the row holds a different object.
-                                            AccountGroup group = Core2.AppContext.AppSession().AccountData.GetGroupManager().FindGroup(this.SelectedGroup.GetName());
+                                            AccountGroup group = Core2.AppContext.AppSession().AccountData.GetGroupManager().FindGroup(this.SelectedGroup.Name);
                                             if (group == null)
                                             {
                                                 break;
@@ -1281,7 +1281,7 @@ namespace OrderEntry2
                 for (int i = 0; i < this.groupTable.Rows.Count; i++)
                 {
                     AllocationRow row = this.groupTable.Rows[i].Item as AllocationRow;
-                    if (row != null && row.Group != null && row.Group.GetName() == oldName)
+                    if (row != null && row.Group != null && row.Group.Name == oldName)
                     {
                         row.Group.SetName(newName);
                         row.Row.NeedsRefresh = true;
@@ -1340,7 +1340,7 @@ namespace OrderEntry2
                     AllocationRow selectedRow = list[j];
                     if (selectedRow != null && selectedRow.Group != null)
                     {
-                        Core2.AppContext.AppSession().AccountData.GetGroupManager().RemoveGroup(selectedRow.Group.GetName());
+                        Core2.AppContext.AppSession().AccountData.GetGroupManager().RemoveGroup(selectedRow.Group.Name);
                     }
                 }
             }
@@ -1362,7 +1362,7 @@ namespace OrderEntry2
                 for (int i = 0; i < this.groupTable.Rows.Count; i++)
                 {
                     AllocationRow row = this.groupTable.Rows[i].Item as AllocationRow;
-                    if (row != null && row.Group != null && row.Group.GetName() == group.GetName())
+                    if (row != null && row.Group != null && row.Group.Name == group.Name)
                     {
                         found = row;
                         break;
@@ -1453,7 +1453,7 @@ namespace OrderEntry2
                     MamAccountItem accountItem = (MamAccountItem)this.accountTable.SelectedRows[i];
                     if (accountItem.AccountItem != null)
                     {
-                        list.Add(accountItem.AccountItem.GetLogin());
+                        list.Add(accountItem.AccountItem.AccountLogin);
                     }
                 }
                 this.isUpdatingAccounts = true;

@@ -24,7 +24,7 @@ namespace OrderEntry2
 			}
 		}
 
-		public bool IsNumericEnabled => modifyQuantityNumericControl.IsCorrectValue();
+		public bool IsNumericEnabled => modifyQuantityNumericControl.CorrectValue;
 
 		/// <summary>
 		/// Lists the product types the position can move to. The position's current type is always
@@ -179,7 +179,7 @@ namespace OrderEntry2
 					num4 *= (decimal)num;
 				}
 				modifyQuantityNumericControl.SetIncrement(num2);
-				modifyQuantityNumericControl.SetMultiplier(num3);
+				modifyQuantityNumericControl.SetLargeIncrement(num3);
 				modifyQuantityNumericControl.SetDecimalPlaces(num5);
 				modifyQuantityNumericControl.SetValue(num4);
 			}
@@ -234,11 +234,11 @@ namespace OrderEntry2
 			}
 			else if (!IsNumericEnabled)
 			{
-				modifyQuantityEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.GetErrorBorderPen();
+				modifyQuantityEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderErrorPen;
 			}
 			else if (modifyQuantityNumericControl.Focused)
 			{
-				modifyQuantityEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.GetFocusBorderPen();
+				modifyQuantityEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
 			}
 			else
 			{
@@ -357,8 +357,8 @@ namespace OrderEntry2
 			targetProductTypeCombobox.ToolStripItemText = "";
 			targetProductTypeCombobox.TooltipDirection = TooltipDirection2.Default;
 			targetProductTypeCombobox.UseVisualStyleBackColor = true;
-			modifyQuantityNumericControl.SetStep((decimal)1m);
-			modifyQuantityNumericControl.SetCtrlIncrement((decimal)1m);
+			modifyQuantityNumericControl.SetIncrement((decimal)1m);
+			modifyQuantityNumericControl.SetLargeIncrement((decimal)1m);
 			modifyQuantityNumericControl.SetHasErrorTooltip(hasErrorTooltip: false);
 			modifyQuantityNumericControl.SetCustomBackColor(Color.Empty);
 			modifyQuantityNumericControl.SetEvenOddMode(com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None);

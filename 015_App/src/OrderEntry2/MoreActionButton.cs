@@ -150,7 +150,7 @@ namespace OrderEntry2
 		{
 			defaultImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.more_action_default_button.png", false);
 			hoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.more_action_hover_button.png", false);
-			defaultBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.MoreActionBackground();
+			defaultBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.AppWindowBackgroundBrush;
 			hoverBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.AppWindow_MoreActionBackColor);
 		}
 	}

@@ -722,11 +722,11 @@ namespace OrderEntry2
 
 		public static void LoadBrushes()
 		{
-			DisabledBorderPen = AppContext2.Current2().ThemeColors.Brushes.GetDisabledBorderPen();
-			FocusedBorderPen = AppContext2.Current2().ThemeColors.Brushes.GetFocusedBorderPen();
-			ErrorBorderPen = AppContext2.Current2().ThemeColors.Brushes.GetErrorBorderPen();
-			HoverBorderPen = AppContext2.Current2().ThemeColors.Brushes.GetHoverBorderPen();
-			DefaultBorderPen = AppContext2.Current2().ThemeColors.Brushes.GetDefaultBorderPen();
+			DisabledBorderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderDisabledPen;
+			FocusedBorderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
+			ErrorBorderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderErrorPen;
+			HoverBorderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderHoverPen;
+			DefaultBorderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderPen;
 		}
 
 		protected override void Dispose(bool disposing)

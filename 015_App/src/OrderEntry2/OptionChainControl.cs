@@ -266,7 +266,7 @@ namespace OrderEntry2
                     style.DecimalPlaces = 0;
                 }
                 row.Cells[3, true].Style = style;
-                row.Cells[3, true].ReadOnly = !strikeExist;
+                row.Cells[3, true].IsEnabled = !strikeExist;
             }
         }
 
@@ -274,7 +274,7 @@ namespace OrderEntry2
         {
             // Rows are keyed by expiry, series version and strike, the same key that
             // UpdateRowState uses.
-            TableRow row = gridChain.FindRow(OptionTrader.MakeStrikeKey(paper.ExpDate(), paper.SerieVersion(), (decimal)paper.OptionStrike()));
+            TableRow row = gridChain.FindRow(OptionTrader.MakeStrikeKey(paper.ExpDate(), paper.StrikeSuffix, (decimal)paper.StrikePrice));
             if (row == null || row.Item == null)
                 return;
 
@@ -645,7 +645,7 @@ namespace OrderEntry2
                 // A cell's current ReadOnly flag is taken as "strike exists". ApplyQuantityStyle
                 // changes nothing for false, so rows that were never made editable stay as they
                 // are.
-                ApplyQuantityStyle(row, !row.Cells[3, true].ReadOnly);
+                ApplyQuantityStyle(row, !row.Cells[3, true].IsEnabled);
             }
 
             // After the quantity styles change, all items are refreshed and pending updates are

@@ -403,18 +403,18 @@ namespace OrderEntry2
 
                 r.Cells[0, true].Style = new CellStyle();
                 r.Cells[0, true].Style.Kind = 4;
-                r.Cells[0, true].IsEditable = false;
+                r.Cells[0, true].IsEnabled = false;
 
                 r.Cells[1, true].Style = new CellStyle();
                 r.Cells[1, true].Style.Kind = 1;
-                r.Cells[1, true].IsEditable = false;
+                r.Cells[1, true].IsEnabled = false;
 
                 // The line width cell accepts 1 to 10.
                 r.Cells[3, true].Style = new CellStyle();
                 r.Cells[3, true].Style.Kind = 0;
                 r.Cells[3, true].Style.Maximum = 10m;
                 r.Cells[3, true].Style.Minimum = 1m;
-                r.Cells[3, true].IsEditable = false;
+                r.Cells[3, true].IsEnabled = false;
             }
 
             UpdateLineProps(null, null);

@@ -88,7 +88,7 @@ namespace OrderEntry2
             optionTrader.PaperPositionCache.AddPositionAddedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
             optionTrader.PaperPositionCache.AddPositionChangedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
             optionTrader.PaperPositionCache.AddDataChangedHandler(new DataEventHandler(OnOrderPositionChanged));
-            optionTrader.PaperPositionCache.AddPositionRemovedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+            optionTrader.PaperPositionCache.AddPositionClosedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
             optionTrader.PaperPositionCache.AddPositionClosedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
 
             Screens.MainForm.Instance.GuiTick1 += new RefreshHandler(OnGuiTick);
@@ -176,7 +176,7 @@ namespace OrderEntry2
                 cacheQuote.RemovePositionAddedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
                 cacheQuote.RemovePositionChangedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
                 cacheQuote.RemoveDataChangedHandler(new DataEventHandler(OnOrderPositionChanged));
-                cacheQuote.RemovePositionRemovedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+                cacheQuote.RemovePositionClosedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
                 cacheQuote.RemovePositionClosedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
 
                 // This is cleared only after the handlers are detached. Any later use of
@@ -221,7 +221,7 @@ namespace OrderEntry2
                 }
 
                 var paperPositions =
-                        _optionTrader.PaperPositionCache.GetPapers();
+                        _optionTrader.PaperPositionCache.ActivePapers;
 
                 var account = _optionTrader.GetAccount();
 
@@ -330,17 +330,17 @@ namespace OrderEntry2
                 var analyzedCallsTheta = (decimal)0;
 
                 List<Paper> paperPositions =
-                    _optionTrader.PaperPositionCache.GetPapers();
+                    _optionTrader.PaperPositionCache.ActivePapers;
 
                 for (var i = 0; i < paperPositions.Count; i++)
                 {
                     // Only positions marked for analysis and having a symbol count toward the
                     // totals. An option with zero volatility is skipped, while a non-option is
                     // always included.
-                    if (paperPositions[i].Analyze && paperPositions[i].GetSymbol() != null )
+                    if (paperPositions[i].Analyze && paperPositions[i].Instrument != null )
                     {
-                        if ( !paperPositions[i].GetSymbol().isOptionSymbol() ||
-                            (paperPositions[i].GetSymbol().isOptionSymbol() &&
+                        if ( !paperPositions[i].Instrument.isOptionSymbol() ||
+                            (paperPositions[i].Instrument.isOptionSymbol() &&
                             paperPositions[i].ImpliedVolatility != 0.0))
                         {
                             analyzedCallsDelta += (decimal) paperPositions[i].Delta;

@@ -818,7 +818,7 @@ namespace OrderEntry2
 					// The style is attached to the cell before SortType is set, so this relies on
 					// the cell keeping a reference to the style object.
 					itemColumnType.SortType = Data2.InstrumentSortType.AllInstruments;
-					row.Cells[0, true].ReadOnly = false;
+					row.Cells[0, true].IsEnabled = false;
 
 					itemColumnType = new QuickTableControls.CellStyle();
 					itemColumnType.Kind = 1;
@@ -830,14 +830,14 @@ namespace OrderEntry2
 					itemColumnType.Increment = new decimal(1, 0, 0, false, 2);
 					itemColumnType.DecimalPlaces = 2;
 					row.Cells[1, true].Style = itemColumnType;
-					row.Cells[1, true].ReadOnly = false;
+					row.Cells[1, true].IsEnabled = false;
 
 					itemColumnType = new QuickTableControls.CellStyle();
 					itemColumnType.Kind = 174;
 					itemColumnType.Image = removeImage;
 					itemColumnType.HoverImage = removeHoverImage;
 					row.Cells[4, true].Style = itemColumnType;
-					row.Cells[4, true].ReadOnly = false;
+					row.Cells[4, true].IsEnabled = false;
 
 					if (portfoliosTable.SelectedTableRows.Count > 0)
 						(portfoliosTable.SelectedTableRows[0].Item as PortfolioTableItem).Resubscribe();
@@ -850,14 +850,14 @@ namespace OrderEntry2
 				{
 					QuickTableControls.CellStyle itemColumnType = new QuickTableControls.CellStyle();
 					row.Cells[0, true].Style = itemColumnType;
-					row.Cells[0, true].ReadOnly = false;
+					row.Cells[0, true].IsEnabled = false;
 
 					itemColumnType = new QuickTableControls.CellStyle();
 					itemColumnType.Kind = 174;
 					itemColumnType.Image = removeImage;
 					itemColumnType.HoverImage = removeHoverImage;
 					row.Cells[2, true].Style = itemColumnType;
-					row.Cells[2, true].ReadOnly = false;
+					row.Cells[2, true].IsEnabled = false;
 
 					(row.Item as PortfolioTableItem).Resubscribe();
 				}

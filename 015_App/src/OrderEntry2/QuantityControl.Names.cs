@@ -24,19 +24,9 @@ namespace OrderEntry2
 
 		/// <summary>The amount entered is a correct value for the input (its inner numeric's CorrectValue).</summary>
 		public bool IsValid => GetNumeric().CorrectValue;
-		public bool IsValueValid => GetNumeric().CorrectValue;
 
 		/// <summary>Focuses the named part ("Quantity": the amount input).</summary>
 		public void FocusElement(string controlName) { FocusControl(controlName); }
-
-		/// <summary>
-		/// Lays the box out on the entry's rows (shown, left margin, caption width, input left,
-		/// input width, row height, gap), as LayoutControls does.
-		/// </summary>
-		public void ArrangeControls(bool isAllowAmountNumeric, int leftBorder, int leftControlWidth, int rightControlX, int rightControlWidth, int controlHeight, int hSeparator)
-		{
-			LayoutControls(isAllowAmountNumeric, leftBorder, leftControlWidth, rightControlX, rightControlWidth, controlHeight, hSeparator);
-		}
 
 		/// <summary>
 		/// Puts the mode in force again after it was set: the listeners of TypeChanged (the entry,
@@ -47,9 +37,6 @@ namespace OrderEntry2
 			TypeChanged?.Invoke();
 		}
 
-		/// <summary>Binds the instrument and starts the amount at the given value.</summary>
-		public void SetDefaultValue(Instrument instrument, decimal value) { InitializeAmount(instrument, value); }
-
 		/// <summary>
 		/// Puts the box on a background of the host's colour (a card that is not the window colour):
 		/// the box and its amount part, which ThemeChanged paints in the window colour.
@@ -59,9 +46,6 @@ namespace OrderEntry2
 			BackColor = color;
 			amountNumeric.BackColor = color;
 		}
-
-		/// <summary>The amount is entered in lots (IsLotsMode), as the idea card's order entry asks before converting it.</summary>
-		public bool IsInLots() => IsLotsMode;
 
 		/// <summary>Whether an amount is entered (a quantity above zero).</summary>
 		public bool HasValue => Quantity > 0;

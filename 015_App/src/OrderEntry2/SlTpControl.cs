@@ -627,7 +627,7 @@ namespace OrderEntry2
 
             // Стоп-лимит
             this.slLimitNumeric.SetMaximum(new Decimal(9999999999));
-            this.slLimitNumeric.SetTradingNumeric(true);
+            this.slLimitNumeric.ChangeColorByTradingFlag(true);
             this.slLimitNumeric.SetValueChangedHandler(this.slLimitNumeric.GetValueChangedHandler() + new System.EventHandler(this.slLimitNumeric_ValueChanged));
 
             // TP
@@ -1972,9 +1972,9 @@ namespace OrderEntry2
             if (!this.slNumeric.Enabled)
                 this.slEnabilityControl.CheckBox.CustomBorderPen = null;
             else if (!this.IsSlCorrectValue)
-                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.GetErrorPen();
+                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderErrorPen;
             else if (this.slNumeric.GetNumeric().Focused)
-                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.GetFocusPen();
+                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
             else
                 this.slEnabilityControl.CheckBox.CustomBorderPen = null;
         }
@@ -1984,9 +1984,9 @@ namespace OrderEntry2
             if (!this.tpNumeric.Enabled)
                 this.tpEnabilityControl.CheckBox.CustomBorderPen = null;
             else if (!this.IsTpCorrectValue)
-                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.GetErrorPen();
+                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderErrorPen;
             else if (tpNumeric.Focused)
-                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.GetFocusPen();
+                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
             else
                 this.tpEnabilityControl.CheckBox.CustomBorderPen = null;
 
@@ -2338,12 +2338,12 @@ namespace OrderEntry2
             // 
             // slLimitNumeric
             // 
-            this.slLimitNumeric.SetAltInc(new decimal(new int[] {
+            this.slLimitNumeric.SetShiftIncrement(new decimal(new int[] {
                                                                  1,
                                                                  0,
                                                                  0,
                                                                  0}));
-            this.slLimitNumeric.SetCtrlInc(new decimal(new int[] {
+            this.slLimitNumeric.SetLargeIncrement(new decimal(new int[] {
                                                                  1,
                                                                  0,
                                                                  0,

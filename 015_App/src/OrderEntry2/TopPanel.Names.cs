@@ -26,7 +26,6 @@ namespace OrderEntry2
 	/// </summary>
 	public partial class TopPanel
 	{
-
 		/// <summary>The header's symbol lookup as the depth panel hooks it (its focus and close).</summary>
 		public AdvancedSymbolLookup LookupPopup => symbolLookup;
 
@@ -46,13 +45,6 @@ namespace OrderEntry2
 		public string AccountName
 		{
 			set { AccountLogin = value; }
-		}
-
-		/// <summary>The market depth's name for IsExpanded: the quote grid shown (and subscribed).</summary>
-		public bool QuotesVisible
-		{
-			get { return IsExpanded; }
-			set { IsExpanded = value; }
 		}
 	}
 }

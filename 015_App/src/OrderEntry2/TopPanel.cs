@@ -574,7 +574,7 @@ namespace OrderEntry2
                 bool mAllowed = !Utils.IsViewOnly();
                 if (mAccount != null)
                 {
-                    mAllowed &= mAccount.FDataCache?.GetPermissions().IsAllowed("FUNCTION_TRADING", mAccount) ?? false;
+                    mAllowed &= mAccount.FDataCache?.Rules.IsAllowed("FUNCTION_TRADING", mAccount) ?? false;
                 }
                 if (mAllowed && ((global::App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(forcedSymbolID) is Instrument nonTradable && !nonTradable.RouteIsTradable) // an instrument on no trading route (an index feed) cannot be traded
                 {
@@ -635,7 +635,7 @@ namespace OrderEntry2
         {
             if (IsOptionsMode)
             {
-                optionInfoButton.Visible = Core2.AppContext.AppSession().AccountData.DCache.GetPermissions().isAllowedForMyUser("FUNCTION_TRADING") && !Resources.Localizer.IsHidden("panel.MDTopPanel.optionInfoButton.ToolTip");
+                optionInfoButton.Visible = Core2.AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_TRADING") && !Resources.Localizer.IsHidden("panel.MDTopPanel.optionInfoButton.ToolTip");
             }
             RefreshAccounts();
             GetInstrumentFromSearchInstrumentAsync();
@@ -886,7 +886,7 @@ namespace OrderEntry2
             mAccount = newAccount;
             if (!IsOptionsMode)
             {
-                MouseTradingVisible = !Core2.AppContext.AppSession().AccountData.DCache.GetPermissions().isAllowedForMyUser("FUNCTION_HIDE_TRADING_BUTTONS_IN_MDTOP");
+                MouseTradingVisible = !Core2.AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_HIDE_TRADING_BUTTONS_IN_MDTOP");
             }
         }
         #endregion

@@ -117,7 +117,7 @@ namespace PortfolioViews
             backgroundPanel.SetBorderColors(borderColor, Color.Empty);
             headerPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.MetricCard_NameBackgroundColor;
             Bitmap bitmap = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
-            SolidBrush brush_FontSizeGrade = AppContext2.Current2().ThemeColors.Brushes.GetHoverBackgroundBrush();
+            SolidBrush brush_FontSizeGrade = AppContext2.Current2().ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush;
             removeButton.ApplyCustomBackgroundStyle(null, brush_FontSizeGrade, null, brush_FontSizeGrade, brush_FontSizeGrade);
             removeButton.ApplyImages(bitmap, bitmap, bitmap, bitmap, bitmap, bitmap, false);
         }

@@ -166,7 +166,7 @@ namespace PortfolioViews
             {
                 // The chart only changes when the response is OK and its data is a list of this
                 // type; otherwise the old data stays.
-                if (message.getResponseData() is List<PortfolioStatisticsDataMessage> ps)
+                if (message.Payload is List<PortfolioStatisticsDataMessage> ps)
                 {
                     portfolioGrowthChartInstance.SetChartData(ps, accountFiltered);
                 }

@@ -81,11 +81,11 @@ namespace PositionPanels
 		/// </summary>
 		private double GetActualWeight()
 		{
-			var px = Position?.GetDataCache()?.GetPortfolioManager().GetPositionShare(Position?.GetInstrument(), Position?.GetAccount());
+			var px = Position?.GetDataCache()?.DepthCache.GetPositionShare(Position?.GetInstrument(), Position?.GetAccount());
 			if (px == null)
 				return double.NaN;
 
-			return px.GetPercent();
+			return px.Amount;
 		}
 
 		private double GetTargetWeight()
@@ -94,7 +94,7 @@ namespace PositionPanels
 			if (position == null)
 				return double.NaN;
 
-			var api = position?.GetDataCache()?.GetPortfolioManager().GetTargetAllocations().GetInstrumentMetrics(position?.GetInstrument(), position?.GetAccount())?.GetWeight();
+			var api = position?.GetDataCache()?.DepthCache.GetTargetAllocations().GetInstrumentMetrics(position?.GetInstrument(), position?.GetAccount())?.Weight;
 			if (api == null)
 				return double.NaN;
 
@@ -155,7 +155,7 @@ namespace PositionPanels
 
 			// Target weights live outside the position rows, so changes to them are tracked
 			// through this subscription; it is removed in destroy.
-			Core2.AppContext.AppSession().AccountData.DCache.GetPortfolioManager().GetTargetAllocations().Subscribe(new Action(OnTargetAllocationsChanged));
+			Core2.AppContext.AppSession().AccountData.DCache.DepthCache.GetTargetAllocations().Subscribe(new Action(OnTargetAllocationsChanged));
 		}
 
 		/// <summary>
@@ -297,7 +297,7 @@ namespace PositionPanels
 
 		public override void destroy()
 		{
-			Core2.AppContext.AppSession().AccountData.DCache.GetPortfolioManager().GetTargetAllocations().Unsubscribe(new Action(OnTargetAllocationsChanged));
+			Core2.AppContext.AppSession().AccountData.DCache.DepthCache.GetTargetAllocations().Unsubscribe(new Action(OnTargetAllocationsChanged));
 
 			base.destroy();
 		}

@@ -281,7 +281,7 @@ namespace Positions
             this.keq.TabItems.__n62ea3aae0d2d4fd07c266ed7(this.keu);
             this.keq.SelectedTabIndex = 0;
             base.InitializeSearchControl(null, this.kez);
-            this.zep.Padding = new global::System.Windows.Forms.Padding(0, 0, 0, 0);
+            this.CommandHandler.Padding = new global::System.Windows.Forms.Padding(0, 0, 0, 0);
             this.CreateTradeSelector();
             this.BuildPopupMenu(false);
             this.kfh = new OrderEntry2.CollapsiblePanel(this.kfb, new global::System.Windows.Forms.Panel(), 25);
@@ -1105,7 +1105,7 @@ namespace Positions
         private void OnSelectedTabChanged(TabChangedEventArgs ev)
         {
             this.PositionStore = (ev.NewSelectedTabItem.AttachedControl as QuickTableControls.QuickTable);
-            if (this.zep != null)
+            if (this.CommandHandler != null)
             {
                 base.SetUpSearchControl(this.PositionStore, this.kez, false);
             }

@@ -222,7 +222,7 @@ namespace Positions
       this.PositionStore.Dock = DockStyle.Fill;
       this.PositionStore.HasInsertedColumns = true;
       this.PositionStore.AllowTotal = true;
-      this.PositionStore.ShowTotalRow = true;
+      this.PositionStore.AllowTotal = true;
       this.PositionStore.PopupMenu = this.PopupMenu;
       this.PositionStore.AmountText = new QuickTable.AmountTextHandler(this.SetAmountText);
 
@@ -552,13 +552,13 @@ namespace Positions
         case PanelMode.UserGroup:
           if (this.userGroupLookup != null)
           {
-            List<GroupItem> userGroups = multiDataCache.DCache.GetUserGroupCache().GetUserGroups();
+            List<GroupItem> userGroups = multiDataCache.DCache.OrderCache.GetUserGroups();
             this.userGroupLookup.AddItems(userGroups, false, null, true);
             // Stored ids are restored only if at least one is a real group; -1 is what the code
             // stores when "All" is selected.
             if (this.selectedGroupIds != null && this.selectedGroupIds.Any(groupId => groupId != -1))
             {
-              List<GroupItem> selectedItems = userGroups.Where(x => this.selectedGroupIds.Contains(x.GetId())).ToList();
+              List<GroupItem> selectedItems = userGroups.Where(x => this.selectedGroupIds.Contains(x.GroupId)).ToList();
               this.userGroupLookup.SelectedItems = selectedItems;
             }
             else
@@ -758,8 +758,8 @@ namespace Positions
 
       // Selecting "All" is stored as the single id -1; otherwise the selected group ids are
       // stored.
-      this.selectedGroupIds = !this.userGroupLookup.SelectedItems.Any(group => group.GetName() == "All")
-          ? new List<long>(this.userGroupLookup.SelectedItems.Select(group => group.GetId()))
+      this.selectedGroupIds = !this.userGroupLookup.SelectedItems.Any(group => group.GroupName == "All")
+          ? new List<long>(this.userGroupLookup.SelectedItems.Select(group => group.GroupId))
           : new List<long> { -1 };
     }
 
@@ -1049,14 +1049,14 @@ namespace Positions
           {
             groupsToUse = this.userGroupLookup.SelectedItems;
           }
-          if (groupsToUse.Any(group => group.GetName() == "All"))
+          if (groupsToUse.Any(group => group.GroupName == "All"))
           {
             return new List<Account> { AccountLookup2.AllAccountItem };
           }
 
           return groupsToUse
             .SelectMany(group => this.Core.MessageHub.GetAccountCache()
-              .GetAccountsByGroup(group.GetId()))
+              .GetAccountsByGroup(group.GroupId))
             .ToList();
         default:
           return null;
@@ -1453,8 +1453,8 @@ namespace Positions
 
       Task.Run(() => this.ReloadTable()).ContinueWith(t =>
       {
-        List<Account> accounts = !userGroups.Any(group => group.GetName() == "All")
-          ? userGroups.SelectMany(group => this.Core.MessageHub.GetAccountCache().GetAccountsByGroup(group.GetId())).ToList()
+        List<Account> accounts = !userGroups.Any(group => group.GroupName == "All")
+          ? userGroups.SelectMany(group => this.Core.MessageHub.GetAccountCache().GetAccountsByGroup(group.GroupId)).ToList()
           : new List<Account> { AccountLookup2.AllAccountItem };
 
         if (this.PositionStore.SelectedRows.Count == 0)
@@ -1554,9 +1554,9 @@ namespace Positions
     internal async Task RefreshSelectedGroupsAsync()
     {
       ConcurrentBag<long> groupsToUse;
-      if (!this.userGroupLookup.SelectedItems.Any(group => group.GetName() == "All"))
+      if (!this.userGroupLookup.SelectedItems.Any(group => group.GroupName == "All"))
       {
-        groupsToUse = new ConcurrentBag<long>(this.userGroupLookup.SelectedItems.Select(group => group.GetId()));
+        groupsToUse = new ConcurrentBag<long>(this.userGroupLookup.SelectedItems.Select(group => group.GroupId));
       }
       else
       {
@@ -1700,10 +1700,10 @@ namespace Positions
     /// </summary>
     private List<Account> GetAccountsByGroups()
     {
-      if (!this.userGroupLookup.SelectedItems.Any(group => group.GetName() == "All"))
+      if (!this.userGroupLookup.SelectedItems.Any(group => group.GroupName == "All"))
       {
         return this.userGroupLookup.SelectedItems
-          .SelectMany(group => this.Core.MessageHub.GetAccountCache().GetAccountsByGroup(group.GetId()))
+          .SelectMany(group => this.Core.MessageHub.GetAccountCache().GetAccountsByGroup(group.GroupId))
           .ToList();
       }
 

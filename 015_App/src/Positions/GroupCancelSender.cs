@@ -22,7 +22,7 @@ namespace Positions
 			if (request == null || dataCache == null)
 				return new Connections.OrderResult("no data cache", null, false);
 			var ids = new List<string>();
-			foreach (OrderTypes.ProtectiveOrder order in dataCache.GetOrderCache()?.GetOrders() ?? new List<OrderTypes.ProtectiveOrder>())
+			foreach (OrderTypes.ProtectiveOrder order in dataCache.OpenOrdersCache?.GetOrders() ?? new List<OrderTypes.ProtectiveOrder>())
 			{
 				if (order == null || order.GetGroupId().ToString() != request.BusinessEntity)
 					continue;

@@ -105,7 +105,7 @@ namespace Positions
             {
                 var manager = TradeApplication.Instance?.TradeManager;
                 DataCache2 cache = manager?.DataCaches?.FirstOrDefault(c => c != null && ReferenceEquals(c.GetOrders(), orders));
-                var executor = cache?.GetOrderManager();
+                var executor = cache?.ConnectionManager;
                 return executor != null && global::OrderEntry.OrderEntryExtensions.CancelOrders(executor, ids, callback, cancelObjects, placedFrom);
             }
         }

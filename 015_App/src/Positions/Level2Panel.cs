@@ -528,7 +528,7 @@ namespace Positions
                         // Sorted books are read with the Sorted flag. Separated-source instruments
                         // also add Reset and New, and these flags are passed to GetEntries and to
                         // the comparer.
-                        Route route = value != null ? ((CachedInstrument)value).DataCache?.GetRoutes().FindRouteById(value.RouteId) : null;
+                        Route route = value != null ? ((CachedInstrument)value).DataCache?.RouteCache.FindRouteById(value.RouteId) : null;
                         if (route != null)
                         {
                             if (route.SortedMD.HasValue)
@@ -1399,7 +1399,7 @@ namespace Positions
                     return false;
                 }
 
-                Route route = ((CachedInstrument)Instrument2).DataCache?.GetRoutes().FindRouteByName(Instrument2.RouteName);
+                Route route = ((CachedInstrument)Instrument2).DataCache?.RouteCache.FindRouteByName(Instrument2.RouteName);
                 return route != null && route.IsAllowableOrderType(OrderTypeMarket) && Instrument2.IsAllowOrderType(OrderTypeMarket);
             }
 

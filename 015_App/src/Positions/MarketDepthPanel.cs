@@ -69,7 +69,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             }
             if (level2Panel != null && level2Panel.HeaderBar != null)
             {
-                level2Panel.HeaderBar.QuotesVisible = quotesVisible;
+                level2Panel.HeaderBar.IsExpanded = quotesVisible;
             }
         }
     }

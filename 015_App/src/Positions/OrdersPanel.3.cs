@@ -33,7 +33,7 @@ namespace Positions
 		/// </summary>
 		public static void CancelMostRecent(Instrument instrument, Account account, PlacedFrom placeFrom)
 		{
-			List<Order> marketPositions = Core2.AppContext.AppSession().AccountData.DCache.GetPositionCache().GetMarketPositions(instrument, account.AccountId);
+			List<Order> marketPositions = Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.GetMarketPositions(instrument, account.AccountId);
 			if (marketPositions.Count == 0)
 				return;
 			Order latestPosition = marketPositions[0];
@@ -61,7 +61,7 @@ namespace Positions
 		/// </summary>
 		public static void CancelAllForInstrument(Instrument instrument, Account account, PlacedFrom placeFrom)
 		{
-			List<Order> marketPositions = Core2.AppContext.AppSession().AccountData.DCache.GetPositionCache().GetMarketPositions(instrument, account.AccountId);
+			List<Order> marketPositions = Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.GetMarketPositions(instrument, account.AccountId);
 			int num = 1;
 			Instrument instrument1 = instrument;
 			Account account1 = account;

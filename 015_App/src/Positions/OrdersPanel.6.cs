@@ -294,7 +294,7 @@ namespace Positions
 			}
 			Order order = orders[0];
 			Account account = ((TradeOrder)order).GetAccount();
-			if (Core2.AppContext.AppSession().AccountData.DCache.GetCachedWarehouseData().IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
+			if (Core2.AppContext.AppSession().AccountData.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
 			{
 				string[] array = new string[orders.Count];
 				string[] array2 = new string[orders.Count];
@@ -356,7 +356,7 @@ namespace Positions
 			}
 			Order order = orders[0];
 			Account account = ((TradeOrder)order).GetAccount();
-			if (Core2.AppContext.AppSession().AccountData.DCache.GetCachedWarehouseData().IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
+			if (Core2.AppContext.AppSession().AccountData.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
 			{
 				for (int i = 0; i < orders.Count; i++)
 				{
@@ -662,7 +662,7 @@ namespace Positions
 					{
 						// Only orders that pass validation go into the list. The account check
 						// always reads row 0, not row i. When no order passes, nothing is shown.
-						if (arrayList[i] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[i]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.IsAccountNull(((OrderTableModel)arrayList[0]).GetCurrentAccount(), null))
+						if (arrayList[i] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[i]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.CheckAccount(((OrderTableModel)arrayList[0]).GetCurrentAccount(), null))
 						{
 							list.Add((TradeOrder)((OrderTableModel)arrayList[i]).CurrentOrder);
 						}
@@ -673,7 +673,7 @@ namespace Positions
 						return;
 					}
 				}
-				else if (arrayList.Count == 1 && arrayList[0] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[0]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.IsAccountNull(((OrderTableModel)arrayList[0]).GetCurrentAccount(), null))
+				else if (arrayList.Count == 1 && arrayList[0] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[0]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.CheckAccount(((OrderTableModel)arrayList[0]).GetCurrentAccount(), null))
 				{
 					OrderActions.ModifyOrder(((OrderTableModel)arrayList[0]).CurrentOrder, placedFrom, this);
 					// placedFrom is set to OTHER after a single modify, so a later

@@ -143,9 +143,9 @@ namespace Positions
                         // order when no position matches. The continue below keeps them from also
                         // opening the plain modify screen. Quick SL/TP skips this branch and
                         // modifies the order itself.
-                        if (row.CurrentOrder.DataCache.GetOrderCache().IsSlOrTpOrder(row.CurrentOrder) && !isQuickSLTP)
+                        if (row.CurrentOrder.DataCache.OpenOrdersCache.IsSlOrTpOrder(row.CurrentOrder) && !isQuickSLTP)
                         {
-                            IPosition m = row.CurrentOrder.DataCache.GetOrderCache().FindPosition(Status);
+                            IPosition m = row.CurrentOrder.DataCache.OpenOrdersCache.FindPosition(Status);
                             if (m != null)
                             {
                                 // When the position's instrument is blocked for its account, the
@@ -173,7 +173,7 @@ namespace Positions
                             else
                             {
 
-                                Order cmd = row.CurrentOrder.DataCache.GetOrderCache().FindOrder(Status);
+                                Order cmd = row.CurrentOrder.DataCache.OpenOrdersCache.FindOrder(Status);
                                 if (cmd != null)
                                 {
                                     // The master order always opens with zero offset and quick
@@ -503,7 +503,7 @@ namespace Positions
             {
                 if (mdc != null)
                 {
-                    List<Order> execs = mdc.GetOrderCache().GetGroupOrders(groupId);
+                    List<Order> execs = mdc.OpenOrdersCache.GetGroupOrders(groupId);
                     if (execs.Count > 0)
                     {
                         // The request waits for a response, so it runs off the UI thread. Nothing

@@ -69,10 +69,10 @@ namespace Positions
                     // not only visible rows.
                     if (needCancelOrders && mode == PositionCloseAction.CLOSE_ALL)
                     {
-                        tOrders = ((PositionMessageCache)AppContext.AppSession().AccountData.DCache.GetCache()).GetClosePositionMessages();
+                        tOrders = ((PositionMessageCache)AppContext.AppSession().AccountData.DCache.OpenOrdersCache).GetClosePositionMessages();
                         foreach (var t in tOrders)
-                            if (!string.IsNullOrEmpty(t.GetId()))
-                                positionIds.Add(t.GetId());
+                            if (!string.IsNullOrEmpty(t.Comment))
+                                positionIds.Add(t.Comment);
                     }
                     else
                     {
@@ -102,19 +102,19 @@ namespace Positions
                                         pItPosition.Tradable, pItPosition.GetAccount()))
                                     {
                                         var container = ((PositionMessageCache)
-                                            AppContext.AppSession().AccountData.DCache.GetCache()).CreateClosePositionMessage(oPz);
+                                            AppContext.AppSession().AccountData.DCache.OpenOrdersCache).CreateClosePositionMessage(oPz);
                                         // A message is taken only when its account login and
                                         // tradable id match the selected position, and it is not
                                         // already queued.
-                                        if (container.Account != null && container.GetInstrumentDescription() != null &&
-                                            container.Account.AccountLogin == pItPosition.GetAccount().AccountLogin && container.GetInstrumentDescription().TradableId == pItPosition.Tradable.TradableId && !tOrders.Contains(container))
+                                        if (container.Account != null && container.Instrument != null &&
+                                            container.Account.AccountLogin == pItPosition.GetAccount().AccountLogin && container.Instrument.TradableId == pItPosition.Tradable.TradableId && !tOrders.Contains(container))
                                         {
                                             // Messages without an id cannot be closed by id and
                                             // are skipped.
-                                            if (!string.IsNullOrEmpty(container.GetId()))
+                                            if (!string.IsNullOrEmpty(container.Comment))
                                             {
                                                 tOrders.Add(container);
-                                                positionIds.Add(container.GetId());
+                                                positionIds.Add(container.Comment);
                                             }
                                         }
                                     }
@@ -138,15 +138,15 @@ namespace Positions
 
                             foreach (var t in tOrders)
                             {
-                                if (!string.IsNullOrEmpty(t.GetId()))
+                                if (!string.IsNullOrEmpty(t.Comment))
                                 {
                                     // Close all takes every visible id without looking up the
                                     // cached position.
                                     if (mode == PositionCloseAction.CLOSE_ALL)
-                                        positionIds.Add(t.GetId());
+                                        positionIds.Add(t.Comment);
                                     else
                                     {
-                                        var pos = AppContext.AppSession().AccountData.DCache.GetCache().FindPositionById(t.GetId());
+                                        var pos = AppContext.AppSession().AccountData.DCache.OpenOrdersCache.FindPositionById(t.Comment);
                                         // Ids whose position is no longer cached are skipped.
                                         if (pos != null)
                                         {
@@ -160,12 +160,12 @@ namespace Positions
                                                     if (profitability.Value > 0) //profitable
                                                     {
                                                         if (mode == PositionCloseAction.CLOSE_PROFIT)
-                                                            positionIds.Add(t.GetId());
+                                                            positionIds.Add(t.Comment);
                                                     }
                                                     else if (profitability.Value < 0)
                                                     {
                                                         if (mode == PositionCloseAction.CLOSE_LOSS)
-                                                            positionIds.Add(t.GetId());
+                                                            positionIds.Add(t.Comment);
                                                     }
 
                                                 }
@@ -174,9 +174,9 @@ namespace Positions
                                             {
                                                 //long - 10000 else 10001
                                                 if (pos.GetSide() == 10000 && mode == PositionCloseAction.CLOSE_LONG)
-                                                    positionIds.Add(t.GetId());
+                                                    positionIds.Add(t.Comment);
                                                 else if (pos.GetSide() == 10001 && mode == PositionCloseAction.CLOSE_SHORT)
-                                                    positionIds.Add(t.GetId());
+                                                    positionIds.Add(t.Comment);
                                             }
                                         }
                                     }

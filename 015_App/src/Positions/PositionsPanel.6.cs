@@ -505,7 +505,7 @@ namespace Positions
 					if (AccountFilterEvaluator.CheckPositionClose(position, false, false).IsAllowed)
 					{
 						ClosePositionOrder closePositionOrder = OrderFactories.ClosePositionOrderFactory.Create(position, placedFrom);
-						((TradePosition)position).GetConnection().GetOrderService().ClosePositionOnVendor(closePositionOrder);
+						((TradePosition)position).GetConnection().ConnectionManager.ClosePositionOnVendor(closePositionOrder);
 					}
 				}
 			});
@@ -524,7 +524,7 @@ namespace Positions
 					if (AccountFilterEvaluator.CanReverse((TradePosition)position, false, false).IsAllowed)
 					{
 						App.Messages.OrderRequestMessage request = OrderExecutor.CreateReverseOrderMessage((TradePosition)position, (ActiveTradeManager.PlacedFrom)(int)placedFrom);
-						((TradePosition)position).GetConnection().GetOrderService().ReversePosition(request);
+						((TradePosition)position).GetConnection().ConnectionManager.ReversePosition(request);
 					}
 				}
 			});

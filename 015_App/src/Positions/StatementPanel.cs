@@ -289,7 +289,7 @@ namespace Positions
             if (statements.Count==0)
             {
                 _waitingControler.Stop();
-                PositionStore.EmptyMessage = PositionStore.Rows.Count == 0 ? noDataString : null;
+                PositionStore.EmptyText = PositionStore.Rows.Count == 0 ? noDataString : null;
             }
             else
             {
@@ -307,7 +307,7 @@ namespace Positions
                 PositionStore.RequestRepaint();
               PositionStore.RebuildGroups(null);
                 _waitingControler.Stop();
-                PositionStore.EmptyMessage = PositionStore.Rows.Count == 0 ? noDataString : null;
+                PositionStore.EmptyText = PositionStore.Rows.Count == 0 ? noDataString : null;
             }
         }
         public  void LoadInBackground(object obj)

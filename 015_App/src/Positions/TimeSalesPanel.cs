@@ -329,7 +329,7 @@ namespace Positions
             else
             {
                 this.InitializeSearchControl(null, SymbolsLookupPanel);
-                zep.Padding = new Padding(0, 0, 0, 0);
+                CommandHandler.Padding = new Padding(0, 0, 0, 0);
             }
 
             this.symbolsLookup = new AdvancedSymbolLookup(app.AccountData, ChartPane.Tick2, (ChartSymbol)null);

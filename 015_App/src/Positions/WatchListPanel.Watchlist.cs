@@ -163,7 +163,7 @@ namespace Positions
             PopupMenu.Items.Add(b);
             // Decided once when the menu is built. The item stays hidden unless the reports cache
             // knows the contract specification report.
-            b.Visible = FeatureToggles.FeatureFlags.DCache != null && FeatureToggles.FeatureFlags.DCache.GetReportsCache().GetReportInfo("_REPORTKEY_Contract Specification Report") != null;
+            b.Visible = FeatureToggles.FeatureFlags.DCache != null && FeatureToggles.FeatureFlags.DCache.GetReportManager().GetReportInfo("_REPORTKEY_Contract Specification Report") != null;
             b.MergeIndex = 36;
             viewInstrumentReportMI = b;
 
@@ -1087,7 +1087,7 @@ namespace Positions
                     // has to run afterwards, or the button images it sets on the old style would
                     // be lost.
                     row.Cells[i, true].Style = state;
-                    row.Cells[i, true].ReadOnly = false;
+                    row.Cells[i, true].IsEnabled = false;
                 }
             }
 

@@ -28,11 +28,11 @@ namespace Products
         public List<ProductInfo> GetProducts()
         {
             List<ProductInfo> list = new List<ProductInfo>();
-            if (products == null || products.GetProducts() == null)
+            if (products == null || products.Products == null)
             {
                 return list;
             }
-            foreach (EntitlementSubscriptions.ProductEntitlement product in products.GetProducts())
+            foreach (EntitlementSubscriptions.ProductEntitlement product in products.Products)
             {
                 if (product != null)
                 {
@@ -62,7 +62,7 @@ namespace Products
                 List<string> exchanges = product.GetExchanges();
                 if (exchanges.Count == 0)
                 {
-                    types.Add(new ProductSetting(product.GetName(), active));
+                    types.Add(new ProductSetting(product.Symbol, active));
                 }
                 foreach (string exchange in exchanges)
                 {

@@ -19,12 +19,12 @@ namespace Products
 
         public int GetId()
         {
-            return Product.GetId();
+            return Product.ProductId;
         }
 
         public string GetName()
         {
-            return Product.GetName();
+            return Product.Symbol;
         }
 
         public bool IsEnabled()

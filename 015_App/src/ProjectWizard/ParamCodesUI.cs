@@ -235,8 +235,8 @@ namespace ProjectWizard
 				enabled = descriptor.IsEnabled;
 				// Precision is assigned here and again below for numeric types, and overridden to
 				// 0 for booleans.
-				parameterRange.Precision = descriptor.GetPrecision();
-				double value = descriptor.GetMinValue();
+				parameterRange.Precision = descriptor.DecimalPlaces;
+				double value = descriptor.Min;
 				// An int.MinValue minimum is treated as an unset bound and becomes 0. Any other
 				// minimum below -1e9 is clamped to -1e9.
 				if ( value == -2147483648.0 )
@@ -248,7 +248,7 @@ namespace ProjectWizard
 					value = -1000000000.0;
 				}
 				parameterRange.Min = value;
-				double num = descriptor.GetMaxValue();
+				double num = descriptor.Max;
 				// An int.MaxValue maximum is treated as unset and becomes 100. Any other maximum
 				// above 1e9 is clamped to 1e9.
 				if ( num == 2147483647.0 )
@@ -262,13 +262,13 @@ namespace ProjectWizard
 				parameterRange.Max = num;
 				// Booleans are optimized as non-numeric with precision 0. This return skips the
 				// numeric precision set below.
-				if ( descr.GetDataType() == Runtime.Shared.ScriptDataTypes.Boolean )
+				if ( descr.DataType == Runtime.Shared.ScriptDataTypes.Boolean )
 				{
 					parameterRange.Precision = 0;
 					parameterRange.IsNumeric = false;
 					return;
 				}
-				parameterRange.Precision = descr.GetPrecision();
+				parameterRange.Precision = descr.DecimalPlaces;
 				parameterRange.IsNumeric = true;
 			}
 		}

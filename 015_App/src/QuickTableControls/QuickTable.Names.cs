@@ -55,13 +55,6 @@ namespace QuickTableControls
             set { allowColumnMove = value; }
         }
 
-        /// <summary>The total row is shown (= AllowTotal; the omnibus accounts grid switches it off).</summary>
-        public bool ShowTotalRow
-        {
-            get { return AllowTotal; }
-            set { AllowTotal = value; }
-        }
-
         public bool ShowFilterRow
         {
             get { return allowFilter; }
@@ -176,29 +169,11 @@ namespace QuickTableControls
             set { selectionMode = value ? selectionMode | TableSelectionMode.MultiRow : selectionMode & ~TableSelectionMode.MultiRow; }
         }
 
-        public bool MultiSelect
-        {
-            get { return AllowMultiSelect; }
-            set { AllowMultiSelect = value; }
-        }
-
         /// <summary>The text shown in an empty table (e.g. "Loading...", "No data").</summary>
         public string EmptyText
         {
             get { return emptyText; }
             set { emptyText = value; RequestRepaint(); }
-        }
-
-        public string NoDataText
-        {
-            get { return EmptyText; }
-            set { EmptyText = value; }
-        }
-
-        public string EmptyMessage
-        {
-            get { return EmptyText; }
-            set { EmptyText = value; }
         }
 
         /// <summary>The text of the table's search/filter box.</summary>
@@ -293,12 +268,6 @@ namespace QuickTableControls
             set { columnTotalProvider = value; }
         }
 
-        public bool ShowHeaders
-        {
-            get { return HeaderVisible; }
-            set { HeaderVisible = value; }
-        }
-
         /// <summary>Raised when a row is double clicked.</summary>
         public event GridRowEventHandler RowDoubleClicked;
 
@@ -352,32 +321,10 @@ namespace QuickTableControls
             RequestRepaint();
         }
 
-        /// <summary>The table is drawn again (RequestRepaint).</summary>
-        public void Redraw()
-        {
-            RequestRepaint();
-        }
-
         /// <summary>Removes all rows.</summary>
         public void Clear()
         {
             ResetRows();
-        }
-
-        public void ClearItems()
-        {
-            ResetRows();
-        }
-
-        /// <summary>The rows take their items' current values again (cells recomputed) and the table is redrawn.</summary>
-        public void RefreshItems()
-        {
-            UpdateAllItems(true);
-        }
-
-        public void RefreshRows()
-        {
-            UpdateAllItems(true);
         }
 
         /// <summary>Rows are being added in a batch: the table sorts and repaints once at the end.</summary>

@@ -178,7 +178,7 @@ namespace QuickTableControls
 
         public void RefreshList()
         {
-            RefreshItems();
+            ApplyLink();
         }
             /// <summary>The panel's tool strip shown with the table (the returns and groups panels hand it over); held.</summary>
         public System.Windows.Forms.ToolStrip LinkedToolBar { get; set; }
@@ -228,7 +228,7 @@ namespace QuickTableControls
         /// <summary>The rows take their items' current values again (= RefreshItems; the positions panel after applying settings).</summary>
         public void RefreshData()
         {
-            RefreshItems();
+            ApplyLink();
         }
 
         /// <summary>The rows by item id under the positions panel's name (it asks whether any position row exists).</summary>

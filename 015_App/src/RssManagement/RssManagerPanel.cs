@@ -64,7 +64,7 @@ namespace RssManagement
             view.tableColumns[3].IsEditable = false;
             view.AfterEditItem += HandleCheckBoxEnabled;
             view.AfterButtonItem += HandleTableEditBegin;
-            view.NoDataText = Charting.Localization2.Translate(NO_RSS_FEEDS_TO_DISPLAY_TEXT);
+            view.EmptyText = Charting.Localization2.Translate(NO_RSS_FEEDS_TO_DISPLAY_TEXT);
         }
 
         private void HandleBtnAddClick(object sender, EventArgs e)

@@ -99,10 +99,10 @@ namespace Scalper
             this.sellBarColor = AppContext2.Current2().ThemeColors.Colors.Scalper_ImpulceIndicator_SellBarColor;
             this.buyOverflowColor = AppContext2.Current2().ThemeColors.Colors.Scalper_ImpulceIndicator_BuyBarOverflowColor;
             this.sellOverflowColor = AppContext2.Current2().ThemeColors.Colors.Scalper_ImpulceIndicator_SellBarOverflowColor;
-            this.buyBarBrush = AppContext2.Current2().ThemeColors.Brushes.GetImpulseBuyBarBrush();
-            this.sellBarBrush = AppContext2.Current2().ThemeColors.Brushes.GetImpulseSellBarBrush();
-            this.buyOverflowBrush = AppContext2.Current2().ThemeColors.Brushes.GetImpulseBuyOverflowBrush();
-            this.sellOverflowBrush = AppContext2.Current2().ThemeColors.Brushes.GetImpulseSellOverflowBrush();
+            this.buyBarBrush = AppContext2.Current2().ThemeColors.Brushes.ScalperImpulseBuyBarBrush;
+            this.sellBarBrush = AppContext2.Current2().ThemeColors.Brushes.ScalperImpulseSellBarBrush;
+            this.buyOverflowBrush = AppContext2.Current2().ThemeColors.Brushes.ScalperImpulseBuyBarOverflowBrush;
+            this.sellOverflowBrush = AppContext2.Current2().ThemeColors.Brushes.ScalperImpulseSellBarOverflowBrush;
             this.borderPen = new Pen(AppContext2.Current2().ThemeColors.Colors.Scalper_ImpulceIndicator_BorderPenColor);
         }
 

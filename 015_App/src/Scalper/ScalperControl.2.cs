@@ -384,8 +384,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.timeSalesRenderer.BuyBackColor = c.GetBackground();
-                    this.timeSalesRenderer.BuyTextColor = c.GetForeground();
+                    this.timeSalesRenderer.BuyBackColor = c.FirstColor;
+                    this.timeSalesRenderer.BuyTextColor = c.SecondColor;
                 }
             }
 
@@ -395,8 +395,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.timeSalesRenderer.SellBackColor = c.GetBackground();
-                    this.timeSalesRenderer.SellTextColor = c.GetForeground();
+                    this.timeSalesRenderer.SellBackColor = c.FirstColor;
+                    this.timeSalesRenderer.SellTextColor = c.SecondColor;
                 }
             }
 
@@ -406,8 +406,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.timeSalesRenderer.SpreadBackColor = c.GetBackground();
-                    this.timeSalesRenderer.SpreadTextColor = c.GetForeground();
+                    this.timeSalesRenderer.SpreadBackColor = c.FirstColor;
+                    this.timeSalesRenderer.SpreadTextColor = c.SecondColor;
                 }
             }
 
@@ -591,8 +591,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.Cumulative.BidFullSumColor = c.GetBackground();
-                    this.Cumulative.BidTextColor = c.GetForeground();
+                    this.Cumulative.BidFullSumColor = c.FirstColor;
+                    this.Cumulative.BidTextColor = c.SecondColor;
                 }
             }
 
@@ -602,8 +602,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.Cumulative.AskFullSumColor = c.GetBackground();
-                    this.Cumulative.AskTextColor = c.GetForeground();
+                    this.Cumulative.AskFullSumColor = c.FirstColor;
+                    this.Cumulative.AskTextColor = c.SecondColor;
                 }
             }
 
@@ -613,8 +613,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.scalperRenderer.AskBackgroundColor = c.GetBackground();
-                    this.scalperRenderer.AskTextColor = c.GetForeground();
+                    this.scalperRenderer.AskBackgroundColor = c.FirstColor;
+                    this.scalperRenderer.AskTextColor = c.SecondColor;
                 }
             }
 
@@ -624,8 +624,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.scalperRenderer.BidBackgroundColor = c.GetBackground();
-                    this.scalperRenderer.BidTextColor = c.GetForeground();
+                    this.scalperRenderer.BidBackgroundColor = c.FirstColor;
+                    this.scalperRenderer.BidTextColor = c.SecondColor;
                 }
             }
 
@@ -635,8 +635,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.scalperRenderer.BestAskBackgroundColor = c.GetBackground();
-                    this.scalperRenderer.BestAskTextColor = c.GetForeground();
+                    this.scalperRenderer.BestAskBackgroundColor = c.FirstColor;
+                    this.scalperRenderer.BestAskTextColor = c.SecondColor;
                 }
             }
 
@@ -646,8 +646,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.scalperRenderer.BestBidBackgroundColor = c.GetBackground();
-                    this.scalperRenderer.BestBidTextColor = c.GetForeground();
+                    this.scalperRenderer.BestBidBackgroundColor = c.FirstColor;
+                    this.scalperRenderer.BestBidTextColor = c.SecondColor;
                 }
             }
 
@@ -657,8 +657,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.scalperRenderer.SpreadBackgroundColor = c.GetBackground();
-                    this.scalperRenderer.SpreadTextColor = c.GetForeground();
+                    this.scalperRenderer.SpreadBackgroundColor = c.FirstColor;
+                    this.scalperRenderer.SpreadTextColor = c.SecondColor;
                 }
             }
 
@@ -692,8 +692,8 @@ namespace Scalper
                 {
                     // The background and foreground of this pair are assigned to the FORE and BACK
                     // members respectively.
-                    this.scalperRenderer.VolumeAskTextColor = c.GetBackground();
-                    this.scalperRenderer.VolumeAskBackgroundColor = c.GetForeground();
+                    this.scalperRenderer.VolumeAskTextColor = c.FirstColor;
+                    this.scalperRenderer.VolumeAskBackgroundColor = c.SecondColor;
                 }
             }
 
@@ -703,8 +703,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.scalperRenderer.VolumeBidTextColor = c.GetBackground();
-                    this.scalperRenderer.VolumeBidBackgroundColor = c.GetForeground();
+                    this.scalperRenderer.VolumeBidTextColor = c.FirstColor;
+                    this.scalperRenderer.VolumeBidBackgroundColor = c.SecondColor;
                 }
             }
 
@@ -714,8 +714,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.scalperRenderer.PlusOrderBackgroundColor = c.GetBackground();
-                    this.scalperRenderer.PlusOrderTextColor = c.GetForeground();
+                    this.scalperRenderer.PlusOrderBackgroundColor = c.FirstColor;
+                    this.scalperRenderer.PlusOrderTextColor = c.SecondColor;
                 }
             }
 
@@ -725,8 +725,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.scalperRenderer.MinusOrderBackgroundColor = c.GetBackground();
-                    this.scalperRenderer.MinusOrderTextColor = c.GetForeground();
+                    this.scalperRenderer.MinusOrderBackgroundColor = c.FirstColor;
+                    this.scalperRenderer.MinusOrderTextColor = c.SecondColor;
                 }
             }
 
@@ -758,8 +758,8 @@ namespace Scalper
                 {
                     // Each ColorPair feeds two independent colours, taken from its background and
                     // foreground.
-                    this.AskColor = c.GetBackground();
-                    this.BidColor = c.GetForeground();
+                    this.AskColor = c.FirstColor;
+                    this.BidColor = c.SecondColor;
                 }
             }
 
@@ -769,8 +769,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.PositionColor = c.GetBackground();
-                    this.LastTradeColor = c.GetForeground();
+                    this.PositionColor = c.FirstColor;
+                    this.LastTradeColor = c.SecondColor;
                 }
             }
 
@@ -780,8 +780,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.SellOrderColor = c.GetBackground();
-                    this.BuyOrderColor = c.GetForeground();
+                    this.SellOrderColor = c.FirstColor;
+                    this.BuyOrderColor = c.SecondColor;
                 }
             }
 
@@ -791,8 +791,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.TargetColor = c.GetBackground();
-                    this.StopColor = c.GetForeground();
+                    this.TargetColor = c.FirstColor;
+                    this.StopColor = c.SecondColor;
                 }
             }
 

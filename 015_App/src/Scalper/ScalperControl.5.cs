@@ -39,7 +39,7 @@ namespace Scalper
             Brush bidPen = valueTextBrush;
             Brush askPen = priceTextBrush;
             Brush countPen = null;
-            Brush infoPen = AppContext2.Current2().ThemeColors.Brushes.GetAskColorBrush();
+            Brush infoPen = AppContext2.Current2().ThemeColors.Brushes.SellBrush;
 
             if (selectedQuantityIndex == 0)
             {
@@ -118,7 +118,7 @@ namespace Scalper
                 {
                     if (IsStopLossEnabled)
                     {
-                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetAskColorBrush(), this.stopLossRect);
+                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.SellBrush, this.stopLossRect);
                     }
                     this.stopLossRect.Inflate(-3, 0);
                     ThemeManager.DrawShadowedText(this.stopLossText, this.regularFont, gr, askPen, countPen, this.stopLossRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
@@ -128,7 +128,7 @@ namespace Scalper
                 {
                     if (IsTakeProfitEnabled)
                     {
-                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetAskColorBrush(), this.takeProfitRect);
+                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.SellBrush, this.takeProfitRect);
                     }
                     this.takeProfitRect.Inflate(-3, 0);
                     ThemeManager.DrawShadowedText(this.takeProfitText, this.regularFont, gr, askPen, countPen, this.takeProfitRect, RenderResources.PriceCellFormat, ImageAlignment.Default);

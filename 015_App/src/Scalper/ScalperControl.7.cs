@@ -539,7 +539,7 @@ namespace Scalper
             {
                 // Nothing is cancelled when the instrument has no DataCache. The cast throws if
                 // the instrument is not a CachedInstrument.
-                List<string> list = (List<string>)obj; ((CachedInstrument)instrument).DataCache?.GetOrderManager().CancelOrders(list, new CloseCallback(OnCancelOrdersCompleted), null, isStrategyMode ? PlacedFrom.TRADINGSYSTEMLIST : PlacedFrom.SCALPER);
+                List<string> list = (List<string>)obj; ((CachedInstrument)instrument).DataCache?.ConnectionManager.CancelOrders(list, new CloseCallback(OnCancelOrdersCompleted), null, isStrategyMode ? PlacedFrom.TRADINGSYSTEMLIST : PlacedFrom.SCALPER);
             }
         }
 

@@ -1056,19 +1056,19 @@ namespace Scalper
                 if (!HeaderRect.IsEmpty)
                 {
 
-                    gr.FillRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.__n2e4dda3d7428292e2ed1e884(), HeaderRect);
+                    gr.FillRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.TableHeaderBackBrush, HeaderRect);
 
                     Rectangle tRect = HeaderRect;
                     tRect.Width = column2_X - column1_X;
-                    gr.DrawString(sizeHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
+                    gr.DrawString(sizeHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
 
                     tRect.X = column2_X;
                     tRect.Width = column3_X - column2_X;
-                    gr.DrawString(priceHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
+                    gr.DrawString(priceHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
 
                     tRect.X = column3_X;
                     tRect.Width = column4_X - column3_X;
-                    gr.DrawString(ordersHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
+                    gr.DrawString(ordersHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
                 }
 
                 // With nothing hovered and nothing being dragged, the method stops here, so no

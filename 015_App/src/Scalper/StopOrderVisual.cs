@@ -374,8 +374,8 @@ namespace Scalper
         {
             base.ThemeChanged();
             this.trailingImage = AppContext2.Current2().ThemeColors.GetBitmap("p_visual_trading.superDomTrStop_14x14.png", false);
-            this.trailingBuyBrush = AppContext2.Current2().ThemeColors.Brushes.GetTrailingBuyBrush();
-            this.trailingSellBrush = AppContext2.Current2().ThemeColors.Brushes.GetTrailingSellBrush();
+            this.trailingBuyBrush = AppContext2.Current2().ThemeColors.Brushes.ChartVisualTradingTrailingBuyBackBrush;
+            this.trailingSellBrush = AppContext2.Current2().ThemeColors.Brushes.ChartVisualTradingTrailingSellBackBrush;
         }
 
         public override bool StillHover(Point location, Rectangle cellRect)

@@ -316,7 +316,7 @@ namespace Screens
 		private void SendChangeRequest(object obj)
 		{
 			string text = null;
-			if (cache != null && cache.GetConnection() != null && ((VendorConnection)cache.GetConnection()).Connected)
+			if (cache != null && cache.VendorStream != null && ((VendorConnection)cache.VendorStream).Connected)
 			{
 				PasswordChangeRequest changePasswordRequest = BuildChangeRequest(cache, ((Control)oldPasswordTextBox).Text, ((Control)newPasswordTextBox).Text);
 				ChangeResult err = changePasswordRequest.GetErr();
@@ -340,9 +340,9 @@ namespace Screens
 						// "ERROR_CLOSE" tells ShowResult to close the dialog as cancelled.
 						if (ConfirmCodeForm.Confirm(changePasswordRequest))
 						{
-							if (cache.GetConnection() != null)
+							if (cache.VendorStream != null)
 							{
-								((VendorConnection)cache.GetConnection()).SendMessageToVendor(changePasswordRequest);
+								((VendorConnection)cache.VendorStream).SendMessageToVendor(changePasswordRequest);
 							}
 							if (err == ChangeResult.CHPWD_OK)
 							{
@@ -423,7 +423,7 @@ namespace Screens
 			changePasswordRequest.SetOldPassword(oldPassword);
 			changePasswordRequest.SetErr(ChangeResult.CHPWD_UnknownError);
 			changePasswordRequest.SetResult("Error");
-			VendorSession session = dataCache?.GetConnection();
+			VendorSession session = dataCache?.VendorStream;
 			if (session == null)
 			{
 				changePasswordRequest.SetResult("Connection lost.");

@@ -114,7 +114,7 @@ namespace Screens {
 			this.objectTable.BindTable(new ObjectManagerItem(null, ObjectManagerType.Indicators, 0),null);
 			this.objectTable.ColoringRowsEnabled = false;
 			this.objectTable.ShowColumnMenu = false;
-			this.objectTable.MultiSelect=true;
+			this.objectTable.AllowMultiSelect=true;
 			this.objectTable.AfterEditItem += new QuickTable.AfterEditHandler(this.OnEditItem);
 			this.objectTable.AfterButtonItem += new QuickTable.AfterButtonHandler(this.OnButtonItem);
 			

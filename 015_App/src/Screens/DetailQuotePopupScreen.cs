@@ -43,7 +43,7 @@ namespace Screens
             // the Apply button.
             if (listItems.Count == 0)
             {
-                this.quickTable.NoDataText = Charting.Localization2.Translate("screen.DetailQuoteDesign.NoAvalibleElements");
+                this.quickTable.EmptyText = Charting.Localization2.Translate("screen.DetailQuoteDesign.NoAvalibleElements");
                 this.advancedButton1.Enabled = false;
                 return;
             }

@@ -189,7 +189,7 @@ namespace Screens {
             DataCache dCache = this.session.AccountData.DCache;
             int userId;
             // A non-numeric primary account user ID skips both list loads.
-            if (!int.TryParse(dCache.GetAccountInfo().GetUser().Account.UserID, out userId)) {
+            if (!int.TryParse(dCache.LoginInfo.GetUser().Account.UserID, out userId)) {
                 return;
             }
             // Baskets load before watch lists, one at a time, because each call awaits its own

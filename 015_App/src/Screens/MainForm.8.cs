@@ -143,7 +143,7 @@ namespace Screens
 					Utils.overnightMargin_Notification = (bool)PropertyItem.GetValue(properties, "general.OvernightMarginNotificationMessage", Utils.overnightMargin_Notification);
 					Utils.showInstrumentHalt = (bool)PropertyItem.GetValue(properties, "general.ShowInstrumentHalt", Utils.showInstrumentHalt);
 					Utils.isShowConfirms = (bool)PropertyItem.GetValue(properties, "property.general.showConfirms", Utils.isShowConfirms);
-					session.GetSession().SetLotsVisible((bool)PropertyItem.GetValue(properties, "property.general.showLotsFX", session.GetSession().IsLotsVisible()));
+					session.GetSession().SetLotsVisible((bool)PropertyItem.GetValue(properties, "property.general.showLotsFX", session.GetSession().IsEnabled));
 					i = PropertyItem.Find(properties, "property.general.defaultSymbol");
 					if (i != null && i.GetValue() is InstrumentDescription)
 					{
@@ -171,10 +171,10 @@ namespace Screens
 					}
 					Utils.offsetModeView = num;
 					Utils.percentDefaultValue = (int)PropertyItem.GetValue(properties, "property.defaultValueSLTP", Utils.percentDefaultValue);
-					session.GetSession().ChangeTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", session.GetSession().GetTimeZoneId()));
+					session.GetSession().ChangeTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", session.GetSession().TimeZoneId));
 					ScriptConsoleVersionForm.lastPath = (string)PropertyItem.GetValue(properties, "ScriptConsoleVersion.lastPath");
 					i = PropertyItem.Find(properties, "property.general.favoriteSymbols");
-					session.GetSession().SetFavoriteSymbols((i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.GetSession().GetFavoriteSymbols());
+					session.GetSession().SetFavoriteSymbols((i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.GetSession().Favorites);
 					session.GetSession().SetFavoriteUsers((string)PropertyItem.GetValue(properties, "property.general.favoriteUsers", session.GetSession().GetFavoriteUsers()));
 					session.GetSession().SetFavoriteScripts((string)PropertyItem.GetValue(properties, "property.general.favoriteScripts", session.GetSession().GetFavoriteScripts()));
 					Utils.OERiskDefaultValues = (string)PropertyItem.GetValue(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
@@ -446,7 +446,7 @@ namespace Screens
 					{
 						// Once the cache has loaded, the list is replaced and refreshed at once;
 						// before that it is only stored, for later use.
-						if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.IsLoaded())
+						if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.IsReady)
 						{
 							session.AccountData.MultiSymbols().Replace(list);
 							Core2.AppContext.AppSession().AccountData.MultiSymbols().Refresh();
@@ -620,7 +620,7 @@ namespace Screens
 			PropertyItem obj2 = PropertyItem.Find(properties, "instruments_defaults");
 			if (obj2 != null)
 			{
-				Core2.AppContext.AppSession().GetSession().InstrumentDefaults().Load(obj2.GetValue() as string, migrateTriggers);
+				Core2.AppContext.AppSession().GetSession().AlertSettings.Load(obj2.GetValue() as string, migrateTriggers);
 			}
 			obj2 = PropertyItem.Find(properties, "rss_sources");
 			if (obj2 != null)

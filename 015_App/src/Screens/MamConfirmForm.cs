@@ -70,9 +70,9 @@ namespace Screens
                     decimal max = 1000000000.0m;
                     decimal min = 0m;
                     decimal inc = 1.0m;
-                    int decimals = PriceFormatter.GetQuantityDecimals(mamGroup.GetPrimaryContract(), Core2.AppContext.AppSession().GetSession().IsLotsMode(), mamGroup.Product, null);
+                    int decimals = PriceFormatter.GetQuantityDecimals(mamGroup.GetPrimaryContract(), Core2.AppContext.AppSession().GetSession().IsEnabled, mamGroup.Product, null);
 
-                    if (Core2.AppContext.AppSession().GetSession().IsLotsMode())
+                    if (Core2.AppContext.AppSession().GetSession().IsEnabled)
                     {
                         min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product);
                         max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product);
@@ -551,7 +551,7 @@ namespace Screens
                     // The group keeps quantity in lots. In units mode the value is divided by
                     // LotSize, so 250 units with LotSize 100 is stored as 2.5 lots.
                     mamGroup.SetQuantity(
-                        Core2.AppContext.AppSession().GetSession().IsLotsMode() ? 
+                        Core2.AppContext.AppSession().GetSession().IsEnabled ? 
                         (double)this.numQuantity.Value : 
                         (double)this.numQuantity.Value / mamGroup.GetPrimaryContract().LotSize);
                 }
@@ -598,9 +598,9 @@ namespace Screens
                 }
 
                 //trading mode dependant
-                decimal quantity = Core2.AppContext.AppSession().GetSession().IsLotsMode() ? 
-                    (decimal)mamGroup.GetQuantity() : 
-                    (decimal)mamGroup.GetQuantity() * (decimal)mamGroup.GetPrimaryContract().LotSize;
+                decimal quantity = Core2.AppContext.AppSession().GetSession().IsEnabled ? 
+                    (decimal)mamGroup.Quantity : 
+                    (decimal)mamGroup.Quantity * (decimal)mamGroup.GetPrimaryContract().LotSize;
                 
                 // This runs while updatingMAMSettings is still false, so the value set here is not
                 // written back to the group.
@@ -761,7 +761,7 @@ namespace Screens
                     {
                         // Accounts are matched by comparing the GetAccount results with ==. Caller
                         // accounts with no match in the group keep their limits unchanged.
-                        if (accounts[i].account.GetAccount() == mamGroup.GetAccounts()[j].GetAccount())
+                        if (accounts[i].account.GetAccount() == mamGroup.GetAccounts()[j].LinkedAccount)
                         {
                             // Only accounts that are checked, not excluded and given a positive
                             // quantity receive limits. All others have their description limits

@@ -381,7 +381,7 @@ namespace Screens
                     ValidationResult result = TradeHistory.TradeAllowance.CheckReceivedBy(receivedBy.Value);
                     if (!result.IsAllowed)
                     {
-                        errrr = result.GetErrorText();
+                        errrr = result.Message;
                         isButtonEnabled = false;
                     }
                 }

@@ -352,8 +352,8 @@ namespace Screens
 			if (row.Cells[1, true].Text.Trim() == string.Empty)
 			{
 				int offset = 9;
-				gr.DrawLine(AppContext2.Current2().ThemeColors.Brushes.SeparatorDarkPen(), row.Bounds.Left, row.Bounds.Top + offset, row.Bounds.Right, row.Bounds.Top + offset);
-				gr.DrawLine(AppContext2.Current2().ThemeColors.Brushes.SeparatorLightPen(), row.Bounds.Left, row.Bounds.Top + offset + 1, row.Bounds.Right, row.Bounds.Top + offset + 1);
+				gr.DrawLine(AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorTopPen, row.Bounds.Left, row.Bounds.Top + offset, row.Bounds.Right, row.Bounds.Top + offset);
+				gr.DrawLine(AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorBottomPen, row.Bounds.Left, row.Bounds.Top + offset + 1, row.Bounds.Right, row.Bounds.Top + offset + 1);
 			}
 		}
 

@@ -203,7 +203,7 @@ namespace Screens
             item.Tag = Tag;
             item._checked = Checked;
             quickTable.GetOrCreateRow(item);
-            item.Row.Cells[1, true].ReadOnly = false;
+            item.Row.Cells[1, true].IsEnabled = false;
             item.Row.Cells[1, true].Style = new QuickTableControls.CellStyle();
             item.Row.Cells[1, true].Style.Kind = 4;
             return item;

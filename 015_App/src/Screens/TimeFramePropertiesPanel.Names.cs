@@ -8,7 +8,6 @@ namespace Screens
     /// </summary>
     partial class TimeFramePropertiesPanel
     {
-
         /// <summary>
         /// The time frame the controls show (= Series). A time frame that is not a Parties.TimeFrame
         /// is rebuilt as one from its period, history type, chart mode, spread plan, session flag and
@@ -27,12 +26,6 @@ namespace Screens
                         IsVolumeDotsVisible = value.IsVolumeDotsVisible
                     };
             }
-        }
-
-        /// <summary>The instrument whose periods the panel offers (= LoadInstrumentPeriods).</summary>
-        public void uuf(Instrument instrument)
-        {
-            LoadInstrumentPeriods(instrument);
         }
 
         /// <summary>The saved time frame can be shown here (= IsTimeFrameVisible).</summary>

@@ -202,7 +202,7 @@ namespace Screens
                 list.Add(new com.TalnoNor.Trading.util.Utils.BoolValue(item.Key, true, item.Value, null));
             }
             clusterBuyerSellerSelector.Values = list;
-            clusterBuyerSellerSelector.RefreshList();
+            clusterBuyerSellerSelector.RefreshButtonText();
         }
 
         /// <summary>

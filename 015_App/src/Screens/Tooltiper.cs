@@ -76,8 +76,8 @@ namespace Screens
             rejectedIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("d_system_alerts.close_account_rejected.png", false);
             closeImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
             closeHoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_close_hover.png", false);
-            hoverBackgroundBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.GetHoverBackgroundBrush();
-            backgroundBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.GetBackgroundBrush();
+            hoverBackgroundBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush;
+            backgroundBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.WindowBackgroundBrush;
             defaultTextBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.DealTicket_MarginTitleColor);
             messageBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.DealTicket_MessageColor);
             infoBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.CloseAccountDealTicket_MessageColor_Info);
@@ -252,7 +252,7 @@ namespace Screens
                         }
                         gr.FillRectangle(backgroundBrush, currentTooltip.Bounds);
                         Rectangle clientRectangle = ClientRectangle;
-                        Pen borderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.GetBorderPen();
+                        Pen borderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.WindowBorderDefaultPen;
                         // A 1-pixel pen draws outside the right and bottom edges, so those sides
                         // are pulled in by one; wider pens are inset on every side.
                         if (borderPen.Width == 1f)

@@ -284,7 +284,7 @@ namespace Screens
                 for (int k = 0; k < accountsList.Count; k++)
                 {
                     // An account with no DataCache counts as not allowed.
-                    var isAllowed = accountsList[k].DataCache?.GetPermissions().IsAllowed("FUNCTION_PART_IN_TRANSFER", accountsList[k]) ?? false;
+                    var isAllowed = accountsList[k].DataCache?.Rules.IsAllowed("FUNCTION_PART_IN_TRANSFER", accountsList[k]) ?? false;
                     if (!accountsList[k].IsMasterAccount & isAllowed)
                     {
                         accounts.Add(accountsList[k]);
@@ -769,7 +769,7 @@ namespace Screens
             // The entered value is clamped into [minimum, maximum]. Writing the clamped value
             // raises this handler again, and only that second pass, with an in-range value, stores
             // transferAmount.
-            decimal amount = Math.Min(this.amountNumeric.GetValue(), this.amountNumeric.GetMaximum());
+            decimal amount = Math.Min(this.amountNumeric.GetValue(), this.amountNumeric.Maximum);
 
             if (amount < this.amountNumeric.GetMinimum())
             {
@@ -791,7 +791,7 @@ namespace Screens
         {
             // Execute needs an idle form, a permitted operation, a positive stored amount and a
             // valid input, all four at once.
-            this.ExecuteButton.Enabled = !isBusy && operationAllowed && transferAmount > decimal.Zero && this.amountNumeric.IsValid();
+            this.ExecuteButton.Enabled = !isBusy && operationAllowed && transferAmount > decimal.Zero && this.amountNumeric.CorrectValue;
         }
 
         private void OnCancelClick(object sender, EventArgs e)
@@ -1187,9 +1187,9 @@ namespace Screens
             // 
             // amountNumeric
             // 
-            this.amountNumeric.SetStep(new decimal(new int[] { 1, 0, 0, 0 }));
+            this.amountNumeric.SetIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
             this.amountNumeric.SetSelectAllOnFocus(true);
-            this.amountNumeric.SetLargeStep(new decimal(new int[] { 1, 0, 0, 0 }));
+            this.amountNumeric.SetLargeIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
             this.amountNumeric.SetCustomBackColor(Color.Empty);
             this.amountNumeric.Location = new Point(127, 28);
             this.amountNumeric.Name = "withdrawalNumeric";

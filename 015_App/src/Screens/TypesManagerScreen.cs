@@ -101,7 +101,7 @@ namespace Screens {
             this.numSLPercent.Maximum = this.numTPPercent.Maximum = decimal.MaxValue;
 
             this.tableDefaultLots.BindTable(new QuickTableRow(new IRowSource()), null);
-            this.tableDefaultLots.ShowHeaders = false;
+            this.tableDefaultLots.HeaderVisible = false;
             this.tableDefaultLots.AllowSorting = false;
             this.tableDefaultLots.ColoringRowsEnabled = false;
             this.tableDefaultLots.ShowContextMenu = false;
@@ -176,7 +176,7 @@ namespace Screens {
                 instance.Activate();
             } else {
                 if (!SettingsAudit.CanEditTypesSettings()) {
-                    AdvancedMessageBox.ShowErrorDialog(ValidationResult.Denied(IsAllowedResponceReason.NoPermission).GetReasonText(), null);
+                    AdvancedMessageBox.ShowErrorDialog(ValidationResult.Denied(IsAllowedResponceReason.NoPermission).Message, null);
                     return;
                 }
 
@@ -588,7 +588,7 @@ namespace Screens {
             row.Cells[0, true].Style = checkWidget;
 
             // (The cell's ReadOnly: cleared after its editor is set, so the table edits it.)
-            row.Cells[0, true].ReadOnly = false;
+            row.Cells[0, true].IsEnabled = false;
 
             var decWidget = new CellStyle();
             decWidget.Kind = 1;
@@ -599,7 +599,7 @@ namespace Screens {
             decWidget.Maximum = 9999999.0m;
             row.Cells[1, true].Style = decWidget;
 
-            row.Cells[1, true].ReadOnly = false;
+            row.Cells[1, true].IsEnabled = false;
         }
 
         /// <summary>
@@ -619,7 +619,7 @@ namespace Screens {
                 accessResult = ValidationResult.Denied(IsAllowedResponceReason.NoPermission);
             }
 
-            this.btnOk.SetEnabilityByIsAllowed(accessResult.IsAllowed, accessResult.GetReasonText());
+            this.btnOk.SetEnabilityByIsAllowed(accessResult.IsAllowed, accessResult.Message);
         }
 
         private void OnCancelClick(object sender, EventArgs e) {

@@ -41,7 +41,7 @@ namespace Screens
             base.ThemeChanged();
             // Base theming runs first so the colours and fonts set here are not overwritten by it.
             BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            backgroundBrush = AppContext2.Current2().ThemeColors.Brushes.GetBackgroundBrush();
+            backgroundBrush = AppContext2.Current2().ThemeColors.Brushes.WindowBackgroundBrush;
 
             progressTitleLabel.Font = AppContext2.Current2().GetFonts().GetRegularFont();
             titleLabel.Font = AppContext2.Current2().GetFonts().GetTitleFont();

@@ -311,19 +311,19 @@ namespace Screens
                 // The remaining balance is recomputed from the current amount so the two inputs
                 // stay consistent after an account or asset switch.
                 avaliabeValue = (decimal)cacheAssetBalance.GetWithdrawalAvailable() - amount;
-                avaliableNumeric.SetVisiblePrecision(cacheAssetBalance.Asset.Point);
-                withdrawalNumeric.SetVisiblePrecision(cacheAssetBalance.Asset.Point);
-                avaliableNumeric.SetMinimumStep((decimal)cacheAssetBalance.Asset.MinChange);
-                withdrawalNumeric.SetMinimumStep((decimal)cacheAssetBalance.Asset.MinChange);
+                avaliableNumeric.SetDecimalPlaces(cacheAssetBalance.Asset.Point);
+                withdrawalNumeric.SetDecimalPlaces(cacheAssetBalance.Asset.Point);
+                avaliableNumeric.SetIncrement((decimal)cacheAssetBalance.Asset.MinChange);
+                withdrawalNumeric.SetIncrement((decimal)cacheAssetBalance.Asset.MinChange);
                 withdrawalNumeric.SetXMultiplierReferenceValue((decimal)cacheAssetBalance.Asset.MinChange);
             }
             else
             {
                 avaliabeValue = Decimal.Zero;
-                avaliableNumeric.SetVisiblePrecision(2);
-                withdrawalNumeric.SetVisiblePrecision(2);
-                avaliableNumeric.SetMinimumStep(0.01m);
-                withdrawalNumeric.SetMinimumStep(0.01m);
+                avaliableNumeric.SetDecimalPlaces(2);
+                withdrawalNumeric.SetDecimalPlaces(2);
+                avaliableNumeric.SetIncrement(0.01m);
+                withdrawalNumeric.SetIncrement(0.01m);
             }
 
             // Switching account or asset always clears the entered amount.
@@ -431,7 +431,7 @@ namespace Screens
                 // The button is enabled only if the trading function is allowed, the amount is
                 // non-zero, both inputs are valid and the available funds cover amount plus fee.
                 executeButton.Enabled = api.AccountData.VerifyTradingFunction("FUNCTION_RESERVER_WITHDRAWAL", api.AccountData.OperationType) &&
-                    amount != Decimal.Zero && withdrawalNumeric.IsValid() && avaliableNumeric.IsValid() && cachedAvailable >= finalSum;
+                    amount != Decimal.Zero && withdrawalNumeric.CorrectValue && avaliableNumeric.CorrectValue && cachedAvailable >= finalSum;
             }
             else
             {
@@ -488,7 +488,7 @@ namespace Screens
             bool oldRecursion = recursion;
             try
             {
-                decimal value = Utils.RoundUp(avaliableNumeric.Value, avaliableNumeric.GetVisiblePrecision());
+                decimal value = Utils.RoundUp(avaliableNumeric.Value, avaliableNumeric.DecimalPlaces);
                 if (value < avaliableNumeric.MinimumValue)
                     value = avaliableNumeric.MinimumValue;
 
@@ -615,7 +615,7 @@ namespace Screens
                 // The value is rounded up to the visible precision and clamped to the minimum. If
                 // that changes the value, the ValueChanged raised by the write runs this handler
                 // again with the rounded value, so this pass stops.
-                decimal value = Utils.RoundUp(withdrawalNumeric.Value, withdrawalNumeric.GetVisiblePrecision());
+                decimal value = Utils.RoundUp(withdrawalNumeric.Value, withdrawalNumeric.DecimalPlaces);
                 if (value < withdrawalNumeric.MinimumValue)
                     value = withdrawalNumeric.MinimumValue;
 

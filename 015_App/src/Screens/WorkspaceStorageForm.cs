@@ -27,7 +27,7 @@ namespace Screens
             table = new QuickTable();
             // A template item with no values only supplies the column layout to the table.
             table.BindTable(new WorkspaceStorageItem(null, null, null), null);
-            table.ShowHeaders = false;
+            table.HeaderVisible = false;
             table.AllowColumnReorder = false;
             table.AllowColumnResize = false;
             table.ShowContextMenu = false;

@@ -133,10 +133,10 @@ namespace TradingIdeas
 
                 // Details are loaded one at a time in date order, so the list fills progressively
                 // and keeps the descending order.
-                if (tradingIdea.GetDetails() == null)
+                if (tradingIdea.Instrument == null)
                     await tradingIdea.ResolveInstrument();
 
-                if (tradingIdea.GetDetails() != null)
+                if (tradingIdea.Instrument != null)
                 {
                     _listControlUser.AddItem(ideaControl);
                     if (addToCarouselControl)
@@ -328,9 +328,9 @@ namespace TradingIdeas
             // control needs it.
             if (signal == null || FeatureToggles == null)
                 return;
-            if (signal.GetDetails() == null)
+            if (signal.Instrument == null)
                 await signal.ResolveInstrument();
-            if (signal.GetDetails() != null)
+            if (signal.Instrument != null)
             {
                 RunOnUiThread(() =>
                 {

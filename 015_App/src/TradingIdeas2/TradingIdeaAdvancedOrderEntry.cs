@@ -68,7 +68,7 @@ namespace TradingIdeas2
             currentProductType = OrderEntryState.GetSelectedProductType();
             if (!isReadOnly && productTypeEventsEnabled)
             {
-                string text = string.Format(Charting.Localization2.Translate("panel.tradingIdeasV2.ModifyProductType"), InstrumentFormatter.FormatProductType(TradingIdea.GetInstrument(), previousProductType), InstrumentFormatter.FormatProductType(TradingIdea.GetInstrument(), currentProductType));
+                string text = string.Format(Charting.Localization2.Translate("panel.tradingIdeasV2.ModifyProductType"), InstrumentFormatter.FormatProductType(TradingIdea.Instrument, previousProductType), InstrumentFormatter.FormatProductType(TradingIdea.Instrument, currentProductType));
                 TotalPanel.ShortcutsEnabled = false;
                 if (AdvancedMessageBox.ShowWithFocus(text, Charting.Localization2.Translate("general.confirmation"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", default(OrderEntry2.MessageBoxOptions)) != DialogResult.Yes)
                 {
@@ -100,17 +100,17 @@ namespace TradingIdeas2
                 // parameters raises no confirmation. The finally block re-enables them even on the
                 // early return.
                 productTypeEventsEnabled = false;
-                if (TradingIdea.GetInstrument() != null) { SetSymbol(TradingIdea.GetInstrument()); }
+                if (TradingIdea.Instrument != null) { SetSymbol(TradingIdea.Instrument); }
                 else { return; }
                 // The null check after base.Populate comes too late to guard the GetInstrument
                 // call above, which already dereferences TradingIdea.
                 base.Populate(); if (TradingIdea == null) return;
                 Localize();
                 btnBuySellOrder.Style = TradingIdea.Side == 10000 ? AdvancedStyle.AdvancedButtonStyle.Buy : AdvancedStyle.AdvancedButtonStyle.Sell;
-                lblLimitPriceValue.Text = TradingIdea.GetInstrument().formatPrice(TradingIdea.Price, true);
+                lblLimitPriceValue.Text = TradingIdea.Instrument.formatPrice(TradingIdea.Price, true);
                 UpdateSlTpLabels();
                 OrderParameters orderParameters = new OrderParameters();
-                orderParameters.SetInstrumentDescription(tradingIdea.GetInstrument()?.InstrumentDescription);
+                orderParameters.SetInstrumentDescription(tradingIdea.Instrument?.InstrumentDescription);
                 orderParameters.SetSide(tradingIdea.Side);
                 orderParameters.SetPrice(tradingIdea.Price);
                 orderParameters.SetStopPrice(tradingIdea.StopPrice);
@@ -134,7 +134,7 @@ namespace TradingIdeas2
             }
             if (btnBuySellOrder != null)
             {
-                btnBuySellOrder.SetEnabilityByIsAllowed(result.IsAllowed, result.GetMessage());
+                btnBuySellOrder.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
                 btnBuySellOrder.Tooltip = btnBuySellOrder.Text;
             }
             return result;
@@ -143,7 +143,7 @@ namespace TradingIdeas2
         private void BtnBuySellOrder_Click(object sender, EventArgs e)
         {
             if (tradingIdea == null) { return; }
-            if (tradingIdea.GetInstrument() == null) return;
+            if (tradingIdea.Instrument == null) return;
             // Quantity is always stored on the idea in lots, whatever unit the input shows.
             double value = (double)GetQuantityInLots();
             tradingIdea.SetAccount(SelectedAccount);
@@ -189,9 +189,9 @@ namespace TradingIdeas2
             // confirmations from the dialog.
             if (showNext || !string.IsNullOrEmpty(warnings))
             {
-                string productName = Utils.GetUnspreadedPriceAttention(tradingIdea.GetInstrument(), tradingIdea.VolumeType);
+                string productName = Utils.GetUnspreadedPriceAttention(tradingIdea.Instrument, tradingIdea.VolumeType);
                 PopupManager.Current2().HideAll();
-                if (AdvancedMessageBox.ShowWithInstrumentAndWarnings(text, localizedTitle, MessageBoxButtons.YesNo, ref showNext, tradingIdea.GetInstrument(), tradingIdea.GetAccount(), this, warnings, showNext, productName) != DialogResult.Yes) { return; }
+                if (AdvancedMessageBox.ShowWithInstrumentAndWarnings(text, localizedTitle, MessageBoxButtons.YesNo, ref showNext, tradingIdea.Instrument, tradingIdea.Account, this, warnings, showNext, productName) != DialogResult.Yes) { return; }
             }
             // A declined dialog returns early above, so the order is only placed after Yes or when
             // no dialog was needed.
@@ -222,7 +222,7 @@ namespace TradingIdeas2
 
         private void UpdateSlTpLabels()
         {
-            if (TradingIdea.GetInstrument() == null) { return; }
+            if (TradingIdea.Instrument == null) { return; }
             bool offsetView = Utils.IsOffsetModeEnabled() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
             bool trailingStop = TradingIdea.StopLossKind == OrderSide.TRAILING;
             SlTpHolder slTp = CalculateSlTp();
@@ -231,7 +231,7 @@ namespace TradingIdeas2
             double slLimitPrice = slTp.SlLimitValue;
             OrderSide slOffsetType = slTp.SlMode;
             OrderSide tpOffsetType = slTp.TpMode;
-            Instrument instrument = TradingIdea.GetInstrument();
+            Instrument instrument = TradingIdea.Instrument;
             Account account = SelectedAccount;
             int orderType = 10030;
             int side = TradingIdea.Side;
@@ -291,7 +291,7 @@ namespace TradingIdeas2
             bool offsetView = Utils.IsOffsetModeEnabled() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
             OrderSide tpOffsetType = TradingIdea.StopPriceKind;
             OrderSide slOffsetType = TradingIdea.StopLossKind;
-            Instrument instrument = TradingIdea.GetInstrument();
+            Instrument instrument = TradingIdea.Instrument;
             Account account = SelectedAccount;
             int orderType = 10030;
             int side = TradingIdea.Side;
@@ -453,11 +453,11 @@ namespace TradingIdeas2
         
         private decimal GetQuantityInLots()
         {
-            if (lotsInput != null && !lotsInput.IsInLots())
+            if (lotsInput != null && !lotsInput.IsLotsMode)
             {
                 // Converts units to lots. For example, 50000 units with LotSize 100000 gives 0.5
                 // lots.
-                return lotsInput.Quantity / (decimal)TradingIdea.GetInstrument().LotSize;
+                return lotsInput.Quantity / (decimal)TradingIdea.Instrument.LotSize;
             }
             return lotsInput.Quantity;
         }
@@ -469,7 +469,7 @@ namespace TradingIdeas2
                 panel1.Location = new Point(0, 0);
                 panel1.Width = Width;
             }
-            accountLabel.Visible = AccountList.IsVisible = false;
+            accountLabel.Visible = AccountList.ShowEnabled = false;
             orderTypeLabel.Visible = orderTypeCombo.Visible = false;
             priceLabel.Visible = (priceInput.Visible = priceTypeLabel.Visible = false);
             stopPriceLabel.Visible = false;
@@ -515,7 +515,7 @@ namespace TradingIdeas2
                 // flag.
                 top += 16;
                 lotsInput.Bounds = new Rectangle(0, top, Width, 0);
-                lotsInput.ArrangeControls(true, left + 2, inputWidth, inputLeft, inputWidth, 25, 0);
+                lotsInput.LayoutControls(true, left + 2, inputWidth, inputLeft, inputWidth, 25, 0);
                 top += lotsInput.Height + 8;
             }
             else { lotsInput.Visible = false; }

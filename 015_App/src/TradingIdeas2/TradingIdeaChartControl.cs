@@ -40,7 +40,7 @@ namespace TradingIdeas2
         private void UpdateChart()
         {
             if (this.chart == null) return;
-            this.chart.Instrument = this.signal?.GetLatestVersion()?.GetInstrument();
+            this.chart.Instrument = this.signal?.GetLatestVersion()?.Instrument;
             this.chart.populate();
             // After repopulating, the line drawing tool is selected by default.
             this.chart.ChartView.Commands

@@ -20,7 +20,7 @@ namespace TradingIdeas2
                 this.signal = value;
                 if (this.signal != null)
                 {
-                    this.commentPanel.Text = this.signal.GetComment();
+                    this.commentPanel.Text = this.signal.Description;
                 }
             }
         }
@@ -33,7 +33,7 @@ namespace TradingIdeas2
             this.guid = GuidFactory.NewGuid();
 
             this.commentPanel = new CommentPanel(
-                signal.GetComment()) { Dock = DockStyle.Fill };
+                signal.Description) { Dock = DockStyle.Fill };
 
             this.commentPanel.CommentModeChanged += new Action<CommentPanel.ToggleState, int>(this.CommentPanel_HeightChanged);
             this.Controls.Add(this.commentPanel);

@@ -187,11 +187,11 @@ namespace TradingIdeas2
           return;
         
         TradingStrategy strategy = enumerable.First();
-        labelTitle.Text = idea.GetTitle();
+        labelTitle.Text = idea.Remarks;
         labelName.Text = strategy.GetAuthorName();
         labelCompanyName.Text = strategy.GetCompanyName();
-        labelSymbol.Text = idea.GetInstrument() != null ? idea.GetInstrument().DisplayName : "";
-        labelComment.Text = idea.GetComment();
+        labelSymbol.Text = idea.Instrument != null ? idea.Instrument.DisplayName : "";
+        labelComment.Text = idea.Description;
         this.BackColor = GetBackgroundColor();
         Image image = strategy.GetLogo();
         if (image != null)
@@ -216,10 +216,10 @@ namespace TradingIdeas2
     {
       get
       {
-        if (Idea.GetInstrument().IsCfd)
+        if (Idea.Instrument.IsCfd)
           return InstrumentTypeEnum.CFD;
         
-        return Idea.GetInstrument().InstrType;
+        return Idea.Instrument.InstrType;
       }
     }
   
@@ -789,8 +789,8 @@ namespace TradingIdeas2
       collapsePanel.BackColor = AppContext2.Current2().ThemeColors.Colors.RiskDetailsPanelBackgroundDefaultColor;
       collapsePanel.BackgroundImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.icon_arrow_up_default.png", false);
       this.BackColor = GetBackgroundColor();
-      labelLifeTime.BackgroundBrush = AppContext2.Current2().ThemeColors.Brushes.LifeTimeBackgroundBrush();
-      labelLifeTime.ProgressBrush = AppContext2.Current2().ThemeColors.Brushes.LifeTimeProgressBrush();
+      labelLifeTime.BackgroundBrush = AppContext2.Current2().ThemeColors.Brushes.ProgressBarBackgroundBrush;
+      labelLifeTime.ProgressBrush = AppContext2.Current2().ThemeColors.Brushes.ProgressBarFillBrush;
       labelLifeTime.ForegroundBrush = AppContext2.Current2().ThemeColors.Brushes.TradingIdeaLifeTimeForeBrush;
       chartControl?.ThemeChanged();
       commentControl?.ThemeChanged();

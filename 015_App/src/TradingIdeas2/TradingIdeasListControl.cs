@@ -446,8 +446,8 @@ namespace TradingIdeas2
                 carousel.BackColor = isAnalyst
                     ? AppContext2.Current2().ThemeColors.Colors.TradingIdeasCarouselBackColor_Analyst
                     : AppContext2.Current2().ThemeColors.Colors.TradingIdeasCarouselBackColor_Client;
-                carousel.SelectedPen = AppContext2.Current2().ThemeColors.Brushes.TradingIdeasCarouselActiveBrush();
-                carousel.UnselectedPen = AppContext2.Current2().ThemeColors.Brushes.TradingIdeasCarouselBackBrush();
+                carousel.SelectedPen = AppContext2.Current2().ThemeColors.Brushes.TradingIdeasCarouselHoveredForePen;
+                carousel.UnselectedPen = AppContext2.Current2().ThemeColors.Brushes.TradingIdeasCarouselDefaultForePen;
                 carousel.Font = AppContext2.Current2().GetFonts().RichTextBoxRegularFont();
             }
 

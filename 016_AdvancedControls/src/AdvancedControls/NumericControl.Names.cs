@@ -132,15 +132,6 @@ namespace AdvancedControls
 		/// <summary>Where the next allowed value is shown.</summary>
 		public AdvancedButtonGroupLocation NextConditionalValueLocation { get; set; } = AdvancedButtonGroupLocation.None;
 
-		/// <summary>The order entry's and alert screen's names of the bounds and the large step (Minimum, Maximum, LargeIncrement).</summary>
-		public void SetMinValue(decimal minimum) => Minimum = minimum;
-
-		public void SetMaxValue(decimal maximum) => Maximum = maximum;
-
-		public decimal GetLowerBound() => Minimum;
-
-		public void SetLargeStep(decimal step) => CtrlIncrement = step;
-
 		/// <summary>Method names of CustomBorderColor, DecimalPlaces and RoundToValue.</summary>
 		public void SetCustomBorderColor(Color color) => CustomBorderColor = color;
 
@@ -151,27 +142,17 @@ namespace AdvancedControls
 		// The step values are rounded to (the protective panel's risk and quantity inputs: the asset's minimal change).
 		public void SetRoundingStep(decimal step) => RoundToValue = step;
 
-		// The base step of the arrows (= Increment, as SetStep).
-		public void SetBaseStep(decimal step) => Increment = step;
-
 		// The unit shown with the value (the inner box's hint).
 		public void SetValueDescription(string text) => InnerNumeric.ValueDescription = text;
 
 		// The user is typing in the box (it has the focus), so a repaint would disturb the input.
 		public bool IsEditing() => InnerNumeric != null && InnerNumeric.ContainsFocus;
 
-		/// <summary>Whether the value is correct (CorrectValue: in range, no error set).</summary>
-		public bool IsValid() => CorrectValue;
-
 		public void SetShiftIncrement(decimal increment) => AltIncrement = increment;
 
 		public void SetEvenOddMode(EvenOddMode mode) => EvenOddMode = mode;
 
 		public void SetCoefficient(decimal coefficient) => Coefficient = coefficient;
-
-		public void SetStep(decimal step) => Increment = step;
-
-		public void SetCtrlIncrement(decimal increment) => CtrlIncrement = increment;
 
 		public void SetAltIncrement(decimal increment) => AltIncrement = increment;
 
@@ -180,55 +161,24 @@ namespace AdvancedControls
 		/// <summary>Whether the mouse wheel steps the value (AdvancedNumeric.AllowWheel).</summary>
 		public void SetAllowWheel(bool allow) => InnerNumeric.AllowWheel = allow;
 
-		/// <summary>The plain step, below the Ctrl (large) step (= Increment).</summary>
-		public void SetSmallIncrement(decimal increment) => Increment = increment;
-
 		public void SetReadOnly(bool readOnly) => ReadOnly = readOnly;
 
 		public void SetKeyDownHandler(KeyEventHandler handler) => KeyDownHandler = handler;
 
-		public void SetTradingNumeric(bool tradingNumeric) => TradingNumeric = tradingNumeric;
-
-		public void SetButtonGroupLocation(AdvancedButtonGroupLocation location) => LocationStyle = location;
-
 		public void SetButtonsLocation(AdvancedButtonGroupLocation location) => LocationStyle = location;
-
-		public decimal GetMaximum() => Maximum;
 
 		public void SetShowUpDown(bool show) => ShowControlButtons = show;
 
 		/// <summary>Nothing is typed in the box (a range end left open).</summary>
 		public bool IsEmpty() => string.IsNullOrWhiteSpace(InputText);
 
-		/// <summary>The asset's precision (its Point, digits after the separator) and its smallest change as the step.</summary>
-		public void SetVisiblePrecision(int digits) => DecimalPlaces = digits;
-
 		public void SetPoint(int digits) => DecimalPlaces = digits;
-
-		public void SetMinimumStep(decimal step) => Increment = step;
-
-		public void SetDigits(int digits) => DecimalPlaces = digits;
-
-		public void SetStepAmount(decimal step) => Increment = step;
-
-		public void SetMaximumValue(decimal maximum) => Maximum = maximum;
-
-		public void SetMinimumValue(decimal minimum) => Minimum = minimum;
-
-		/// <summary>The value parses and no custom error is set (CorrectValue).</summary>
-		public bool IsCorrectValue() => CorrectValue;
-
-		public bool HasValidValue() => CorrectValue;
 
 		public void AddCorrectValueStateChanged(EventHandler handler) => CorrectValueStateChanged += handler;
 
 		public void SetShowButtons(bool value) => ShowControlButtons = value;
 
-		public void SetCtrlInc(decimal increment) => CtrlIncrement = increment;
-
 		public void SetLargeIncrement(decimal increment) => CtrlIncrement = increment;
-		// The quantity box's large step under the name the product-type control sets it by.
-		public void SetMultiplier(decimal step) => CtrlIncrement = step;
 
 		public void SetBorderColor(Color color) => CustomBorderColor = color;
 
@@ -236,13 +186,7 @@ namespace AdvancedControls
 
 		public void SetQuantity(decimal quantity) => Value = quantity;
 
-		public void SetAltInc(decimal increment) => AltIncrement = increment;
-
 		public void SetAllowNegative(bool allow) => AllowMinus = allow;
-
-		public decimal GetIncrement() => Increment;
-
-		public int GetVisiblePrecision() => DecimalPlaces;
 
 		public Color CustomBackColor
 		{
@@ -253,26 +197,13 @@ namespace AdvancedControls
 		/// <summary>Whether an invalid value shows the error tip (on unless cleared).</summary>
 		public void SetHasErrorTooltip(bool hasErrorTooltip) => InnerNumeric.HasErrorTooltip = hasErrorTooltip;
 
-		/// <summary>The order entries' names: the up/down buttons shown (= ShowControlButtons); the box reporting a value out
-		/// of its range or step (its error tip, = SetHasErrorTooltip); the quantity's point
-		/// (its digits, = DecimalPlaces) and its change step (= Increment); the arrows' step (= ArrowIncrement).</summary>
-		public void SetShowSpinButtons(bool show) => ShowControlButtons = show;
-
 		public void SetPointStep(decimal step) => DecimalPlaces = (int)step;
-
-		public void SetChangeStep(decimal step) => Increment = step;
 
 		/// <summary>What the box does with its value when it loses the focus (= LostFocusAction).</summary>
 		public void SetLostFocusAction(HitArea action) => LostFocusAction = action;
 
 		/// <summary>Empties the box's text (the value is kept until a new one is typed).</summary>
 		public void ClearText() { if (InnerNumeric != null) InnerNumeric.Text = string.Empty; }
-
-		/// <summary>The lowest value the box takes (= Minimum).</summary>
-		public void SetLowerThreshold(decimal minimum) => Minimum = minimum;
-
-		/// <summary>The middle step, between the arrows' step and the Ctrl step (= ShiftIncrement).</summary>
-		public void SetMediumIncrement(decimal increment) => AltIncrement = increment;
 
 		private decimal defaultValue;
 		private bool resetOnDoubleClick;

@@ -113,8 +113,8 @@ namespace AdvancedCharts
             /// <summary>The series' drawing type under the growth chart's name.</summary>
             public AdvancedChartDrawingType ChartStyle
             {
-                get { return renderer.DrawingType; }
-                set { renderer.DrawingType = value; }
+                get { return renderer.dhv; }
+                set { renderer.dhv = value; }
             }
         }
 

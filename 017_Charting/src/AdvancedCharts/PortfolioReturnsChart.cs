@@ -344,17 +344,17 @@ namespace AdvancedCharts
 								string text2 = text;
 								if (text2 == "chart.infoWindow.displayVariants.AttachedToCursor")
 								{
-									menuItem.Checked = (this.infoWindow.DisplayMode == DataBoxWindow.DisplayVariant.AttachedToCursor);
+									menuItem.Checked = (this.infoWindow.Variant == DataBoxWindow.DisplayVariant.AttachedToCursor);
                                     continue;
 								}
 								if (text2 == "chart.infoWindow.displayVariants.SeparateWindow")
 								{
-									menuItem.Checked = (this.infoWindow.DisplayMode == DataBoxWindow.DisplayVariant.SeparateWindow);
+									menuItem.Checked = (this.infoWindow.Variant == DataBoxWindow.DisplayVariant.SeparateWindow);
                                     continue;
 								}
 								if (text2 == "chart.infoWindow.displayVariants.Hidden")
 								{
-									menuItem.Checked = (this.infoWindow.DisplayMode == DataBoxWindow.DisplayVariant.Hidden);
+									menuItem.Checked = (this.infoWindow.Variant == DataBoxWindow.DisplayVariant.Hidden);
                                     continue;
 								}
 								if (text2 == "panel.PortfolioManagement.ReturnsPanel.Selector.Daily")
@@ -404,17 +404,17 @@ namespace AdvancedCharts
 			string text = id;
 			if (text == "chart.infoWindow.displayVariants.AttachedToCursor")
 			{
-				this.infoWindow.DisplayMode = DataBoxWindow.DisplayVariant.AttachedToCursor;
+				this.infoWindow.Variant = DataBoxWindow.DisplayVariant.AttachedToCursor;
 				return;
 			}
 			if (text == "chart.infoWindow.displayVariants.SeparateWindow")
 			{
-				this.infoWindow.DisplayMode = DataBoxWindow.DisplayVariant.SeparateWindow;
+				this.infoWindow.Variant = DataBoxWindow.DisplayVariant.SeparateWindow;
 				return;
 			}
 			if (text == "chart.infoWindow.displayVariants.Hidden")
 			{
-				this.infoWindow.DisplayMode = DataBoxWindow.DisplayVariant.Hidden;
+				this.infoWindow.Variant = DataBoxWindow.DisplayVariant.Hidden;
 				return;
 			}
 			if (text == "panel.PortfolioManagement.ReturnsPanel.Selector.Daily")

@@ -55,8 +55,6 @@ namespace Charting
         }
 #endregion
 #region model, time frame, instrument, settings
-        public TradableInstrument GetInstrument() { return this.CurrentInstrument; }
-        public com.TalnoNor.Trading.cache.Account GetAccount() { return this.CurrentAccount; }
         /// <summary>The main series' price scale settings (scale type: normal, logarithmic, percent; its converters).</summary>
         public CashItemSettings PriceScale => this.MainSeries?.Scale;
 
@@ -77,11 +75,9 @@ namespace Charting
         /// The chart itself, where a part asks for "the chart" or "its view" of a control.
         /// </summary>
         public AdvancedChartControl Chart => this;
-        public AdvancedChartControl ChartView => this;
         public AdvancedChartControl Panel => this;
         public AdvancedChartControl Panels => this;
         public DataBoxWindow DataBox => this.ChartSession;
-        public AdvancedChartControl hzz => this;
         public void Reload(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
         public void RefreshCurrentChart(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
 #endregion
@@ -90,9 +86,6 @@ namespace Charting
         public ZoomSelectionTool RectZoom => this.ZoomSelection;
         public App.CumulativeCharts.RectangleSelectTool Selection => this.ClickOverlay;
         public App.CumulativeCharts.EraserTool Eraser => this.InfoOverlay;
-        /// <summary>The chart's state under the data box's and ruler's hashed names: the chart itself,
-        /// its instrument, its history mode, its bar source and its data box.</summary>
-        public AdvancedChartControl huk => this;
         public ChartSeriesKind hwi => this.ChartModel.hxy;
         /// <summary>The settings the price scales are made with.</summary>
         public CustomMarkingsIndicator ekj => this.PriceScaleSettings;
@@ -171,7 +164,6 @@ namespace Charting
         /// <summary>The chart's own context menu (the panel's shared menu, or a chart's own), shown instead of the default one.</summary>
         public System.Windows.Forms.ContextMenuStrip ChartMenu { get { return this.ContextMenuOverride; } set { this.ContextMenuOverride = value; } }
         public ChartScrollBar Navigator => this.WindowsContainer?.Navigator;
-        public ChartScrollBar ScrollBar => this.WindowsContainer?.Navigator;
 
         /// <summary>
         /// The volume profiles: of the session and of the visible range (docked left and right),
@@ -199,7 +191,6 @@ namespace Charting
         public ChartSeries2 GetMainSeries() { return this.MainSeries; }
         public VolumeDotsRenderer VolumeDotsIndicator => this.MarkerRenderer;
         public BarStatisticsIndicator GetBarStatisticIndicator() { return this.JumpRenderer; }
-        public bool IsSnap2Candle() { return this.SnapModeEnabled; }
         public void SetSnapToCandle(bool snap) { this.SnapModeEnabled = snap; }
         /// <summary>
         /// Scrolls the chart to show the time (the object manager's "show on chart"): the default

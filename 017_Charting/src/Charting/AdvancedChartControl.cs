@@ -2502,7 +2502,7 @@ namespace Charting
                     }
                     return;
                 case ChartPropertyKey.DrawingType:
-                    this.CurrentSeriesRenderer.DrawingType = this.ChartModel.DrawingType;
+                    this.CurrentSeriesRenderer.dhv = this.ChartModel.DrawingType;
                     return;
                 // Only a timeframe change falls through to the code after the switch; every other
                 // key returns.

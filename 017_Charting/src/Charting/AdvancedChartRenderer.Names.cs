@@ -9,13 +9,6 @@ namespace Charting
     /// </summary>
     public partial class AdvancedChartRenderer
     {
-        /// <summary>How the bars are drawn (candles, bars, line ...).</summary>
-        public AdvancedChartDrawingType DrawingType
-        {
-            get { return drawingType; }
-            set { drawingType = value; }
-        }
-
         /// <summary>The series the renderer draws, as the chart's main series (the asset returns renderer's name).</summary>
         public ChartSeries2 MainSeries => Series as ChartSeries2;
 
@@ -25,15 +18,7 @@ namespace Charting
         /// <summary>The renderer's bars are still being loaded (the chart sets it while an overlay loads).</summary>
         public bool IsLoading { get; set; }
 
-        /// <summary>
-        /// The renderer's colours under the overlay settings dialog's names (the same pens and
-        /// brushes its own "bodyColor", "borderColor", "wickColor", "Doji", "HistogramLineColor"
-        /// and "solidPriceColor" settings set): the bodies, the bar pens (which follow the
-        /// bodies), the borders, the wicks, the doji, the histogram line and fill, the solid price.
-        /// </summary>
-        public System.Drawing.SolidBrush GetUpBodyBrush() { return UpBrush; }
         public void SetUpBodyBrush(System.Drawing.SolidBrush brush) { UpBrush = brush; }
-        public System.Drawing.SolidBrush GetDownBodyBrush() { return DownBrush; }
         public System.Drawing.Pen UpBarPen => dotUpPen;
         public System.Drawing.Pen DownBarPen => dotDownPen;
         /// <summary>The candle pens under the script plate's names (it recolours a marked bar's candle):
@@ -45,7 +30,6 @@ namespace Charting
         public System.Drawing.Pen dhy { get { return dojiPen; } set { dojiPen = value; } }
         public System.Drawing.Pen HistogramPen => histogramLinePen;
         public System.Drawing.Drawing2D.ColorBlend HistogramFill => forestBlend;
-        public System.Drawing.Color GetSolidPriceColor() { return GradientColor; }
         public void SetSolidPriceColor(System.Drawing.Color color) { GradientColor = color; }
     }
 }

@@ -2632,23 +2632,23 @@ namespace Charting
             if (obj != null)
             {
                 var selector1 = (global::Charting.ColorPair)obj.GetValue();
-                this.maxTextBrush.SetColor(selector1.GetFirstColor());
-                this.maxBackBrush.SetColor(selector1.GetSecondColor());
+                this.maxTextBrush.SetColor(selector1.FirstColor);
+                this.maxBackBrush.SetColor(selector1.SecondColor);
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.BorderBuySellMaxValue.Colors");
             if (obj != null)
             {
                 var selector1 = (global::Charting.ColorPair)obj.GetValue();
-                this.maxDeltaBorderPen.Color = selector1.GetFirstColor();
+                this.maxDeltaBorderPen.Color = selector1.FirstColor;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ClusterUpDownColors");
             if (obj != null)
             {
                 var selector = (global::Charting.ColorPair)obj.GetValue();
-                clusterUpPen.SetColor(selector.GetFirstColor());
-                clusterDownPen.SetColor(selector.GetSecondColor());
+                clusterUpPen.SetColor(selector.FirstColor);
+                clusterDownPen.SetColor(selector.SecondColor);
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.DojiColor");
@@ -2675,8 +2675,8 @@ namespace Charting
             if (obj != null)
             {
                 var delta = (global::Charting.ColorPair)obj.GetValue();
-                deltaBuyBrush.Color = delta.GetFirstColor();
-                deltaSellBrush.Color = delta.GetSecondColor();
+                deltaBuyBrush.Color = delta.FirstColor;
+                deltaSellBrush.Color = delta.SecondColor;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ColorScheme.Color");
@@ -2795,8 +2795,8 @@ namespace Charting
             if (obj != null)
             {
                 var friendlyPair = (global::Charting.ColorPair)obj.GetValue();
-                positiveBrush.Color = friendlyPair.GetFirstColor();
-                negativeBrush.Color = friendlyPair.GetSecondColor();
+                positiveBrush.Color = friendlyPair.FirstColor;
+                negativeBrush.Color = friendlyPair.SecondColor;
             }
 
             object resultSmth1;
@@ -2806,24 +2806,24 @@ namespace Charting
             resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.bodyColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
-                UpBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
-                DownBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).GetSecondColor());
-                dotUpPen.Color = ((global::Charting.ColorPair)resultSmth1).GetFirstColor();
-                dotDownPen.Color = ((global::Charting.ColorPair)resultSmth1).GetSecondColor();
+                UpBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).FirstColor);
+                DownBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).SecondColor);
+                dotUpPen.Color = ((global::Charting.ColorPair)resultSmth1).FirstColor;
+                dotDownPen.Color = ((global::Charting.ColorPair)resultSmth1).SecondColor;
             }
 
             resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.borderColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownBorderColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
-                upBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
-                downBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetSecondColor());
+                upBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).FirstColor);
+                downBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).SecondColor);
             }
 
             resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.wickColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickDownBorderColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
-                wickUpPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
-                wickDownPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetSecondColor());
+                wickUpPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).FirstColor);
+                wickDownPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).SecondColor);
             }
 
             resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.Doji");
@@ -2879,7 +2879,7 @@ namespace Charting
                 var selector2 = obj.GetValue() as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
-                    this.strongBuyBrush.SetColor(selector2.GetFirstColor());
+                    this.strongBuyBrush.SetColor(selector2.FirstColor);
                 }
             }
 
@@ -2889,7 +2889,7 @@ namespace Charting
                 var selector2 = obj.GetValue() as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
-                    this.strongSellBrush.SetColor(selector2.GetFirstColor());
+                    this.strongSellBrush.SetColor(selector2.FirstColor);
                 }
             }
 
@@ -2899,7 +2899,7 @@ namespace Charting
                 var selector2 = obj.GetValue() as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
-                    this.neutralBrush.SetColor(selector2.GetFirstColor());
+                    this.neutralBrush.SetColor(selector2.FirstColor);
                 }
             }
         }

@@ -464,8 +464,8 @@ namespace Charting
 			item = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor");
 			if (item?.GetValue() is ColorPair colorPair)
 			{
-				PositiveColor = colorPair.GetFirstColor();
-				NegativeColor = colorPair.GetSecondColor();
+				PositiveColor = colorPair.FirstColor;
+				NegativeColor = colorPair.SecondColor;
 			}
 			item = PropertyItem.Find(v, "AssetRetursDrawingType");
 			if (item != null && item.GetValue() is int value)

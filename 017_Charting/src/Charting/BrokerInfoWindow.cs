@@ -87,7 +87,7 @@ namespace Charting
         /// </summary>
         private int GetDockedCorrection()
         {
-            DataBoxWindow dataBox = chartWindow.Host?.hzz?.DataBox;
+            DataBoxWindow dataBox = chartWindow.Host?.Chart?.DataBox;
             if (dataBox == null)
             {
                 return 1;

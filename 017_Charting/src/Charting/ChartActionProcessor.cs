@@ -504,7 +504,7 @@ if (!chart.MainWindow.CanZoomIn && rectState.IsChecked) {
 ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Zoom, new ChartMouseEvent(AlertFlags.ZoomByRect), true), false);
 rectZoomSuspended = true;
 }
-if (chart.ScrollBar != null) {
+if (chart.Navigator != null) {
 chart.Invalidate();
 }
 anyAction = true;
@@ -524,7 +524,7 @@ else {
 chart.MainWindow.ZoomOut();
 chart.CheckAndSeti1(chart.MainWindow.Position, false, null, null, false, false);
 }
-if (chart.ScrollBar != null) {
+if (chart.Navigator != null) {
 chart.Invalidate();
 }
 // Restores rect zoom that was switched off at the zoom-in limit. The zoom-out has just made
@@ -547,7 +547,7 @@ anyAction = ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.DefaultT
 else {
 // Null Details makes ZoomByRect flip, which here turns rect zoom on.
 anyAction = ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.ZoomByRect, null, true), false);
-if (chart.ScrollBar != null) {
+if (chart.Navigator != null) {
 chart.Invalidate();
 }
 }

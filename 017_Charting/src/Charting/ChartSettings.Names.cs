@@ -5,7 +5,6 @@ namespace Charting
     /// </summary>
     public partial class ChartSettings
     {
-
         /// <summary>
         /// How the chart shows its series' values: as they are (Regular), or multiplied or
         /// divided by the series' factor (DataMode.Multiply / Divide, the series settings'
@@ -19,9 +18,6 @@ namespace Charting
 
         /// <summary>The server does not allow the charts' volume bars (the main form sets it from FUNCTION_CHART_VOLUME_BARS on every reload).</summary>
         public static bool VolumeBarsDisabled { get; set; }
-
-        /// <summary>The chart's account, whose data cache the chart panel asks for the trading permission.</summary>
-        public com.TalnoNor.Trading.cache.Account GetDataCache() { return this.Account; }
 
         /// <summary>
         /// The back tester sets the chart's history depth, period and history type with these: the

@@ -16,8 +16,6 @@ namespace Charting
         public AutoscaleChoice AutoscaleOptions { get; } = new AutoscaleChoice();
         /// <summary>The width of one bar's column in pixels (the bar statistics table's column width).</summary>
         public float rightBarsWidth => (float)BarSpacing;
-        /// <summary>The area the values are drawn in (the panels' name for PlotRectangle).</summary>
-        public System.Drawing.Rectangle GetPanelValuesRectangle() { return PlotRectangle; }
         /// <summary>The left edge of the window's view.</summary>
         public int ViewLeft => ClientRectangle.Left;
 
@@ -46,7 +44,6 @@ namespace Charting
         /// <summary>The lowest and highest value the window shows (its vertical scale); the overlays' windows take them over.</summary>
         public double MinVisibleQuoteType => minValue;
         public double MaxVisibleQuoteType => maxValue;
-        public System.Drawing.Rectangle GetPlotBounds() { return PlotRectangle; }
         /// <summary>The renderers docked at the window's edges (scales, side panels).</summary>
         public List<ChartIndicatorBase> DockedElements => dockedElements;
         /// <summary>The last visible bar to apply once the scrolling in progress ends (null: none waiting).</summary>
@@ -66,7 +63,6 @@ namespace Charting
         /// settings (the relative converter, the label mode).
         /// </summary>
         public bool hasDifference => IsMainWindow && diffSettings != null && diffSettings.ScaleType == DataMode.Relative;
-        public ChartWindow mainItemDiffSelected => this;
         public ChartWindow curMainItemForDiffPosDataSelected => this;
         public CashItemSettings diffSettings => Chart?.ScaleSettings;
 

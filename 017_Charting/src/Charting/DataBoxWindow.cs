@@ -382,7 +382,7 @@ namespace Charting
         protected virtual void UpdateData(object obj)
         {
             // Nothing is updated until the chart has its data source.
-            if (chartWindow.fid.huk.CurrentInstrument == null)
+            if (chartWindow.fid.Chart.CurrentInstrument == null)
                 return;
 
             ChartSeries2 cashItemSeries = ((DrawParams)obj).SeriesRenderer.Series as ChartSeries2;
@@ -390,7 +390,7 @@ namespace Charting
 
             // The Close row becomes a settlement row only for whole-day bars (period divisible by
             // 1440) on futures or options, and only when the account permits that function.
-            bool isDaily = cashItemSeries.CashItem.__nee2f52935c00479a74907091() % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.FUTURES || this.instrument.InstrType == InstrumentTypeEnum.OPTIONS) && AppHost.AppContext.CurrentContext().DateCache.DCache.__nfe0dab164762fa59bab76427().IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
+            bool isDaily = cashItemSeries.CashItem.__nee2f52935c00479a74907091() % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.FUTURES || this.instrument.InstrType == InstrumentTypeEnum.OPTIONS) && AppHost.AppContext.CurrentContext().DateCache.DCache.Rules.IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
             // The label is rewritten only when the state flips, so it is not re-localized on every
             // frame.
             if (isCloseSettlement != isDaily)
@@ -399,9 +399,9 @@ namespace Charting
                 UpdateCloseLabel();
             }
 
-            ChartSeriesKind dataType = chartWindow.fid.huk.hwi;
-            int defaultChartType = chartWindow.fid.huk.CurrentInstrument.DefaultChartHistoryType;
-            int chartRange = chartWindow.fid.huk.CurrentCashItem.__nee2f52935c00479a74907091();
+            ChartSeriesKind dataType = chartWindow.fid.Chart.hwi;
+            int defaultChartType = chartWindow.fid.Chart.CurrentInstrument.DefaultChartHistoryType;
+            int chartRange = chartWindow.fid.Chart.CurrentCashItem.__nee2f52935c00479a74907091();
 
             bool isBarCash = dataType == ChartSeriesKind.Cash || dataType == ChartSeriesKind.Undefined;
             bool isCashCandle = dataType == ChartSeriesKind.Default && (defaultChartType == 1

@@ -6,17 +6,14 @@ namespace Charting
     /// </summary>
     public partial class InstrumentChartController
     {
-
         /// <summary>The overlay's own price scale (its window's overlay scale).</summary>
         public PriceScaleRenderer2 PriceScale => Window?.LeftPriceScale;
 
         /// <summary>The overlay's plate in the main window's title area (its legend entry); null while it has none.</summary>
         public OverlayPlate LegendArea => chart?.MainWindow2?.TitleArea?.GetOverlayPlate(this, false);
-        public com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType GetDrawingType() { return DrawingType; }
         public void SetDrawingType(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType type) { DrawingType = type; }
         public System.Drawing.Color GetHiLowColor() { return drawing.linePen.Color; }
         public void SetHiLowColor(System.Drawing.Color color) { drawing.linePen.Color = color; }
-        public bool GetSeparateScale() { return IsActive; }
         public void SetSeparateScale(bool separate) { IsActive = separate; }
         public void SetOverlayItem(LorbeVik.Cache.Instruments.InstrumentDescription description) { Instrument = description; }
     }

@@ -8,7 +8,6 @@ namespace Charting
     /// </summary>
     partial class SeriesInfoWindow
     {
-
         private WindowTimes TimeConverter => new WindowTimes(chartWindow);
 
         private sealed class WindowTimes
@@ -42,10 +41,5 @@ namespace Charting
     /// <summary>The returns chart sets and reads its info box's display by the box's own variants.</summary>
     partial class SeriesInfoWindow
     {
-        public new DisplayVariant DisplayMode
-        {
-            get { return Variant; }
-            set { Variant = value; }
-        }
     }
 }

@@ -30,7 +30,7 @@ namespace Charting
                 return false;
             }
 
-            AdvancedChartDrawingType type = drawing.DrawingType;
+            AdvancedChartDrawingType type = drawing.dhv;
             // These drawing types are never snapped.
             if ((type == AdvancedChartDrawingType.Dot)
                     || (type == AdvancedChartDrawingType.DotLine)

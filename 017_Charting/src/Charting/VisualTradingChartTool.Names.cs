@@ -7,6 +7,5 @@ namespace Charting
     public partial class VisualTradingChartTool
     {
         public void SetRenderer(OrderEntryControl source) { this.OrderEntry = source; }
-        public OrderEntryControl GetRenderer() { return this.OrderEntry; }
     }
 }

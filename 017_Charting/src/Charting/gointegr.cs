@@ -359,10 +359,10 @@ namespace Charting
                 var info = InfoItem.Series as ChartSeries2;
                 // No preview is drawn for profile charts or before a window, parameters and series
                 // are available.
-                if (window == null || par == null || info == null || chartPlot.MainPriceRenderer.DrawingType == AdvancedChartDrawingType.Profile)
+                if (window == null || par == null || info == null || chartPlot.MainPriceRenderer.dhv == AdvancedChartDrawingType.Profile)
                     return;
 
-                InfoItem.DrawingType = chartPlot.MainPriceRenderer.DrawingType;
+                InfoItem.dhv = chartPlot.MainPriceRenderer.dhv;
 
                 int xPos;
 

@@ -45,7 +45,7 @@ namespace Charting2
 				"panel.PortfolioManagement.DrawDownsPanel.LastRenderer.Style",
 				"panel.PortfolioManagement.DrawDownsPanel.LastRenderer.Color");
 			ViewOptions.IsLocked = true;
-			eiy.DrawingType = AdvancedChartDrawingType.DotLine;
+			eiy.dhv = AdvancedChartDrawingType.DotLine;
 			ChartWindow.RightOffset = 8;
 			PercentScale.ShowTitle = false;
 			TimeScale.ShowSessions = false;
@@ -415,13 +415,13 @@ namespace Charting2
                             switch (id)
                             {
                                 case "chart.infoWindow.displayVariants.AttachedToCursor":
-                                    item.Checked = infoWindow.DisplayMode == DataBoxWindow.DisplayVariant.AttachedToCursor;
+                                    item.Checked = infoWindow.Variant == DataBoxWindow.DisplayVariant.AttachedToCursor;
                                     break;
                                 case "chart.infoWindow.displayVariants.SeparateWindow":
-                                    item.Checked = infoWindow.DisplayMode == DataBoxWindow.DisplayVariant.SeparateWindow;
+                                    item.Checked = infoWindow.Variant == DataBoxWindow.DisplayVariant.SeparateWindow;
                                     break;
                                 case "chart.infoWindow.displayVariants.Hidden":
-                                    item.Checked = infoWindow.DisplayMode == DataBoxWindow.DisplayVariant.Hidden;
+                                    item.Checked = infoWindow.Variant == DataBoxWindow.DisplayVariant.Hidden;
                                     break;
                                 case "chart.mainlayer.crosshair":
                                     item.Checked = CrossHair.Enabled;
@@ -465,13 +465,13 @@ namespace Charting2
             switch (id)
             {
                 case "chart.infoWindow.displayVariants.AttachedToCursor":
-                    infoWindow.DisplayMode = DataBoxWindow.DisplayVariant.AttachedToCursor;
+                    infoWindow.Variant = DataBoxWindow.DisplayVariant.AttachedToCursor;
                     break;
                 case "chart.infoWindow.displayVariants.SeparateWindow":
-                    infoWindow.DisplayMode = DataBoxWindow.DisplayVariant.SeparateWindow;
+                    infoWindow.Variant = DataBoxWindow.DisplayVariant.SeparateWindow;
                     break;
                 case "chart.infoWindow.displayVariants.Hidden":
-                    infoWindow.DisplayMode = DataBoxWindow.DisplayVariant.Hidden;
+                    infoWindow.Variant = DataBoxWindow.DisplayVariant.Hidden;
                     break;
                 case "chart.mainlayer.crosshair":
                     // The crosshair toggle flips the current state. UpdateAllChecks reads

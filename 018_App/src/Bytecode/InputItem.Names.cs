@@ -8,33 +8,17 @@ namespace Bytecode
 	/// </summary>
 	public partial class InputItem
 	{
-		public string GetName() { return Address; }
-		public string GetDescription() { return Comment; }
-		public ScriptDataTypes GetVariableType() { return DataType; }
-		public ScriptDataTypes GetDataType() { return DataType; }
-		public int GetCategory() { return OrderNumber; }
 		public object GetValue() { return Value; }
 		public void SetValue(object value) { Value = value; }
 
 		/// <summary>The caption of the input: its comment, or its address when it has none.</summary>
 		public string GetDisplayName() { return string.IsNullOrEmpty(Comment) ? Address : Comment; }
 
-		public double MinLimit() { return Min; }
-		public double MaxLimit() { return Max; }
 		public void SetMinLimit(double value) { Min = value; }
 		public void SetMaxLimit(double value) { Max = value; }
-		public double GetMin() { return Min; }
-		public double GetMax() { return Max; }
-		public double GetMinValue() { return Min; }
-		public double GetMaxValue() { return Max; }
-		public double GetStep() { return Increment; }
 		public void SetStep(double value) { Increment = value; }
-		public int GetPrecision() { return DecimalPlaces; }
 		public void SetPrecision(int value) { DecimalPlaces = value; }
-		public ArrayList GetListValues() { return ChoiceValues; }
-		public ArrayList GetValues() { return ChoiceValues; }
 		public void SetListValues(ArrayList values) { ChoiceValues = values; }
-		public ArrayList GetListNames() { return ChoiceKeys; }
 		public void SetListNames(ArrayList names) { ChoiceKeys = names; }
 
 		/// <summary>

@@ -10,15 +10,7 @@ namespace Charting
     {
         public bool IsFirstEmpty() { return FirstColor == Color.Empty; }
         public bool IsSecondEmpty() { return SecondColor == Color.Empty; }
-        public Color GetFirstColor() { return FirstColor; }
-        public Color GetSecondColor() { return SecondColor; }
-        public Color GetFirst() { return FirstColor; }
         public Color GetSecond() { return SecondColor; }
-        // The scalper's pairs are (background, foreground).
-        public Color GetBackground() { return FirstColor; }
-        public Color GetForeground() { return SecondColor; }
-        public string GetFirstText() { return Title; }
-        public string GetSecondText() { return Subtitle; }
 
         bool foregroundOnly;
         /// <summary>

@@ -8,8 +8,6 @@ namespace Charting
     public partial class SmtpMailer
     {
         public static SmtpMailer Current() { return Instance; }
-
-        public static SmtpMailer Current2() { return Instance; }
     }
 
     public partial class EmailMessage

@@ -38,7 +38,7 @@ namespace Charting
 		private App.Portfolio.FreeAccounts noFreeAccounts;
 
 		/// <summary>The portfolio groups panel's name of the active connection's portfolio cache.</summary>
-		public App.Portfolio.PortfolioCache getMainCP() { return this.DCache?.GetPortfolioManager(); }
+		public App.Portfolio.PortfolioCache getMainCP() { return this.DCache?.DepthCache; }
 
 		/// <summary>The order-history records of the session's connections.</summary>
 		public OrderHistorySource TradesInfo()

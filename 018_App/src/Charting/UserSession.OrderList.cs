@@ -23,7 +23,7 @@ namespace Charting
 
 	public partial class UserSession
 	{
-		public SessionOrderList GetOrderCacheHandler() { return new SessionOrderList(this.DCache?.GetOrderCache()); }
+		public SessionOrderList GetOrderCacheHandler() { return new SessionOrderList(this.DCache?.OpenOrdersCache); }
 
 		/// <summary>The session's accounts as the watchlist asks them: this session (its selected account).</summary>
 		public UserSession GetAccountsStorage() { return this; }

@@ -27,6 +27,6 @@ namespace Charting
 
 	public partial class UserSession
 	{
-		public SessionTrades GetTrades() { return new SessionTrades(this.DCache?.GetOrderCache()); }
+		public SessionTrades GetTrades() { return new SessionTrades(this.DCache?.OpenOrdersCache); }
 	}
 }

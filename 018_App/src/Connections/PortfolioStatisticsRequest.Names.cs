@@ -9,16 +9,9 @@ namespace Connections
     {
         public com.TalnoNor.Trading.message.PortfolioStatisticsType GetStatisticsType() => StatisticsType;
 
-        public object GetData() => Payload;
-
         public void SetData(object data) => Payload = data;
 
         public bool responseOkay() => IsLast;
 
-        public bool isResult() => IsLast;
-
-        public object getResponseData() => Payload;
-
-        public object getResult() => Payload;
-    }
+   }
 }

@@ -13,26 +13,6 @@ namespace EntitlementSubscriptions
     /// </summary>
     public partial class ProductEntitlement
     {
-        public int GetId() => ProductId;
-
-        public int GetProductId() => ProductId;
-
-        public string GetName() => Symbol;
-
-        public string GetProductName() => Symbol;
-
-        public string GetDescription() => Description;
-
-        public string GetCurrency() => Currency;
-
-        public byte[] GetLogo() => Image;
-
-        public double GetProPrice() => MaxPrice;
-
-        public double GetNonProPrice() => MinPrice;
-
-        public string GetCategory() => Exchange;
-
         /// <summary>The exchanges the product's price levels name, each once.</summary>
         public List<string> GetExchanges()
         {
@@ -41,10 +21,6 @@ namespace EntitlementSubscriptions
             return PriceLevels.Where(level => level?.Exchanges != null).SelectMany(level => level.Exchanges).Where(name => !string.IsNullOrEmpty(name)).Distinct().ToList();
         }
 
-        public com.TalnoNor.Trading.commons.cache.EntitlementSystem.EntitlementProductRequestType GetRequestType() => RequestType;
-
-        public EntitlementStatus GetRequestStatus() => Status;
-
         public SubscribeStatus GetSubscribedStatus() => IsSubscribed ? SubscribeStatus.Subscribed : (IsPending ? SubscribeStatus.Pending : SubscribeStatus.NotSubscribed);
 
         /// <summary>The date and the time of day of the last request (local time); empty while there was none.</summary>
@@ -52,21 +28,7 @@ namespace EntitlementSubscriptions
 
         public string GetRequestTime() => UpdatedAt == System.DateTime.MinValue ? string.Empty : UpdatedLocal.ToShortTimeString();
 
-        public System.DateTime GetLastRequestTime() => UpdatedAt;
-
-        public bool HasPendingRequest() => IsPending;
-
-        public bool IsRequestCancellable() => IsPending;
-
-        public bool IsUnsubscribeDisabled() => IsReadOnly;
-
         public bool IsAutoRenewal() => false;
-
-        /// <summary>The catalogue shows the product at all (it is on the shelf).</summary>
-        public bool __n4170ec486d631f02677e3af3() => IsVisible;
-
-        /// <summary>The catalogue's product id.</summary>
-        public int __nb4423d8dd23c9c5c8b2fce91() => ProductId;
 
         /// <summary>"Rented but expired": the user's unsubscription of it went through, so it may be rented again.</summary>
         public bool __n85ff1bc212ffb37eb6d0ed08() => !IsSubscribed && RequestType == com.TalnoNor.Trading.commons.cache.EntitlementSystem.EntitlementProductRequestType.Unsubscribe && Status == EntitlementStatus.Approved;

@@ -16,8 +16,6 @@ namespace EntitlementSubscriptions
         /// <summary>Raised after an entitlement answer changed a product's request state.</summary>
         public event Action<ProductEntitlement> ProductStatusChanged;
 
-        public List<ProductEntitlement> GetProducts() => Products;
-
         /// <summary>
         /// The user's products entitle him to the instrument's gainers / losers data (delayed or live) on the
         /// exchange (= IsInstrumentAllowed; the record names no instrument group, so none matches by group).

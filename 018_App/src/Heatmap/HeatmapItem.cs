@@ -217,7 +217,7 @@ namespace Heatmap
         /// </summary>
         private HeatmapCaching.PriceLevel GetPriceLevel()
         {
-            EntitlementSubscriptions.ProductManager dCache = TradeHistory.TradeApplication.Instance.TradeManager.DCache.GetEntitlementCache();
+            EntitlementSubscriptions.ProductManager dCache = TradeHistory.TradeApplication.Instance.TradeManager.DCache.TradeRiskCache;
             bool extendedAllowed = dCache.IsInstrumentAllowed(true, Instrument.InstrumentId, Instrument.getInstrumentGroupId(), Instrument.TradingExchange);
             bool regularAllowed = dCache.IsInstrumentAllowed(false, Instrument.InstrumentId, Instrument.getInstrumentGroupId(), Instrument.TradingExchange);
             HeatmapCaching.HeatmapDataCache marketPricingContext = TradeHistory.TradeApplication.Instance.TradeManager.DCache.marketDepthCache.Tracker;

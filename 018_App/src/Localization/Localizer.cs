@@ -69,14 +69,6 @@ namespace Localization
 			}
 		}
 
-		public static string ayow
-		{
-			get
-			{
-				return Localization2.CurrentLocale;
-			}
-		}
-
 		public static string GetCurrentLanguage()
 		{
 			return Localization2.CurrentLocale;

@@ -12,19 +12,14 @@ namespace OrderTypes
     /// </summary>
     public partial class AccountGroup : Instruments2.IInstrumentItem
     {
-        public string GetName() { return Name; }
         public void SetName(string name) { Name = name; }
-        public IInstrument GetInstrument() { return Instrument; }
         public void SetInstrument(IInstrument instrument) { Instrument = instrument; }
 
         public int AccountsCount { get { return Accounts.Count; } }
 
         /// <summary>The group's member accounts with their allocation settings.</summary>
         public List<MamAccountSettings> GetAccounts() { return Accounts; }
-        public List<MamAccountSettings> GetItems() { return Accounts; }
 
-        /// <summary>The group's quantity (in lots) under the MAM confirm form's method names (Quantity).</summary>
-        public double GetQuantity() { return Quantity; }
         public void SetQuantity(double quantity) { Quantity = quantity; }
     }
 }

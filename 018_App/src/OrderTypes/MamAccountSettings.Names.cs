@@ -11,18 +11,7 @@ namespace OrderTypes
     {
         private double quantity;
 
-        public com.TalnoNor.Trading.cache.Account GetAccount() { return LinkedAccount; }
-        public com.TalnoNor.Trading.cache.Account GetAccountInfo() { return LinkedAccount; }
-        public string GetAccountLogin() { return AccountLogin; }
-
-        public string GetAccountName() => AccountLogin;
-
-        public IInstrument GetInstrument() => Instrument;
-
-        /// <summary>The member's allocation coefficient (= Ratio).</summary>
-        public double GetCoefficient() => Ratio;
-
-        /// <summary>The quantity allocated to the member, in lots.</summary>
+/// <summary>The quantity allocated to the member, in lots.</summary>
         public double GetQuantity() => quantity;
 
         public void SetQuantity(double value) => quantity = value;
@@ -66,8 +55,6 @@ namespace OrderTypes
         public bool HasError;
 
         public string ErrorText;
-
-        public string GetLogin() => AccountLogin;
 
         /// <summary>The MAM confirmation's names: the member ticked in its list (= IsSelected) and the quantity allocated to it.</summary>
         public bool Checked

@@ -17,8 +17,6 @@ namespace OrderTypes
 
         public string GetUrl() => Url;
 
-        public string GetHeadline() => Title;
-
         public string GetText() => Body;
 
         public void SetText(string text) => Body = text;
@@ -27,21 +25,13 @@ namespace OrderTypes
         // priority, link; the message carries no symbol) and the repaint when the entry changes (Apply).
         public event EventHandler Updated;
 
-        public string GetId() => Id;
-
-        public DateTime GetReceivedTime() => Time;
-
         public string GetSource() => Source;
 
         public string GetTitle() => Title;
 
-        public string GetContent() => Body;
-
         public string GetCategory() => Category;
 
         public int GetLevel() => Impact;
-
-        public string GetLink() => Url;
 
         public string GetSymbol() => null;
 

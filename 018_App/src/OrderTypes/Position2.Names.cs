@@ -14,13 +14,8 @@ namespace OrderTypes
 		/// <summary>The instrument's lot size; 1 without an instrument or a lot size.</summary>
 		public static int GetLotSize(Trading.Orders.IInstrument instrument) => instrument == null || instrument.LotSize <= 0 ? 1 : instrument.LotSize;
 
-		/// <summary>The id shown for the position (its PositionId).</summary>
-		public string GetDisplayId() => PositionId;
-
 		/// <summary>The side word (buy/sell, or long/short), with the option's expiry and strike when asked (= GetDescription).</summary>
 		public string GetSideText(bool showExpStrike, bool isPositionShortLongWords, ClientSettings sett) => GetDescription(showExpStrike, isPositionShortLongWords, sett);
-
-		public ProductType GetProductType() => ProductType;
 
 		public com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus? GetExerciseStatus() => ExerciseStatus;
 
@@ -33,9 +28,6 @@ namespace OrderTypes
 		/// <summary>The position's P/L after fees in the account currency (= GetNetProfit(true)).</summary>
 		public double GetTotalProfit() => GetNetProfit(true);
 
-		/// <summary>The position is closed by an opposite position rather than by a market order (no such close here: false).</summary>
-		public bool IsCloseByPosition() => false;
-
 		/// <summary>The modify panel's names: the position's instrument as a cached instrument (its lot size and price format), and its connection's data cache.</summary>
 		public global::Trading.Orders.CachedInstrument GetTrader() => Instrument as global::Trading.Orders.CachedInstrument;
 
@@ -43,6 +35,6 @@ namespace OrderTypes
 		/// A leg of a net position whose net (super) position the book no longer holds; false for a position
 		/// that is not a leg.
 		/// </summary>
-		public bool IsOrphan() => HasSuperPosition && DataCache?.GetOrderCache()?.FindPosition(SuperPositionId) == null;
+		public bool IsOrphan() => HasSuperPosition && DataCache?.OpenOrdersCache?.FindPosition(SuperPositionId) == null;
 	}
 }

@@ -34,7 +34,7 @@ namespace OrderTypes
             string id = BoundOrderId;
             if (string.IsNullOrEmpty(id) || id == "-1")
                 return null;
-            var book = DataCache?.GetOrderCache();
+            var book = DataCache?.OpenOrdersCache;
             return (PositionBase)book?.FindOrder(id) ?? book?.FindPositionById(id);
         }
 

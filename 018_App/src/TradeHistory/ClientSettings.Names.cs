@@ -14,28 +14,15 @@ namespace TradeHistory
 	{
 #region quantity in lots
 		public bool ShowAmountInLots() { return IsEnabled; }
-		public bool IsQuantityMode() { return IsEnabled; }
-		public bool IsAmountInLots() { return IsEnabled; }
-		public bool IsLotsMode() { return IsEnabled; }
 		/// <summary>Quantities are entered in units (not in lots).</summary>
 		public bool IsQuantityInUnits() { return !IsEnabled; }
-		public bool IsLotsVisible() { return IsEnabled; }
 		public void SetLotsVisible(bool value) { IsEnabled = value; }
 
 		#endregion
 
-		/// <summary>The instrument-type defaults of the settings (their manager), as the main window loads them.</summary>
-		public global::InstrumentDefaults.SettingsManager InstrumentDefaults() { return AlertSettings; }
-
 		#region time zone
 
-		public string GetTimeZoneId() { return TimeZoneId; }
 		public void ChangeTimeZone(string timeZoneId) { TimeZoneId = timeZoneId; }
-
-		/// <summary>
-		/// The zone times are shown in (null while none is resolved).
-		/// </summary>
-		public TimeZoneInfo GetTerminalTimeZone() { return ActiveTimeZone; }
 
 		/// <summary>The ten zones offered by default (a copy: ServerTimeZoneIds holds the same ten TimeZoneIds starts with).</summary>
 		public List<string> DefaultTimeZoneIds => new List<string>(ServerTimeZoneIds);
@@ -49,9 +36,6 @@ namespace TradeHistory
 		public void AddRenamedHandler(Action<string, string> handler) { ListRenamed += handler; }
 		public void RemoveRenamedHandler(Action<string, string> handler) { ListRenamed -= handler; }
 
-		/// <summary>The favourite symbol lists (Favorites), and the favourite users and scripts the settings keep as the
-		/// texts they were saved as (property.general.favoriteUsers / favoriteScripts).</summary>
-		public LorbeVik.Cache.Instruments.FavoritesList GetFavoriteSymbols() { return Favorites; }
 		public void SetFavoriteSymbols(LorbeVik.Cache.Instruments.FavoritesList list) { Favorites = list; }
 
 		private string favoriteUsers = string.Empty;
@@ -62,7 +46,6 @@ namespace TradeHistory
 		public string GetFavoriteScripts() { return favoriteScripts; }
 		public void SetFavoriteScripts(string value) { favoriteScripts = value ?? string.Empty; }
 
-
-		#endregion
+#endregion
 	}
 }

@@ -13,11 +13,5 @@ namespace TradeHistory
         public static TradeAccessResult Denied(IsAllowedResponceReason reason) => Create(reason);
         public bool IsRestricted => !IsAllowed;
 
-        public string GetMessage() => Message;
-        public string GetReason() => Message;
-        public string GetReasonText() => Message;
-        public string GetErrorText() => Message;
-        public string GetRestriction() => Message;
-        public string GetAllowedTime() => Message;
     }
 }

@@ -11,17 +11,6 @@ namespace TradingIdeas
     /// </summary>
     public partial class TradingSignal
     {
-        public GAIB GetInstrument() { return Instrument; }
-
-        /// <summary>
-        /// The part of the signal resolved after its message arrives: the instrument (null until
-        /// ResolveInstrument has found it), and the loading of it.
-        /// </summary>
-        public GAIB GetDetails() { return Instrument; }
-
-        /// <summary>The signal's title (Remarks holds the wire's TradingSignalTitle).</summary>
-        public string GetTitle() { return Remarks; }
-
         /// <summary>The product the user picked for the idea (the override), else the idea's own.</summary>
         public ProductType SelectedProductType
         {
@@ -33,9 +22,6 @@ namespace TradingIdeas
 
         public void MarkSeen() { SetSeen(true); }
 
-        /// <summary>The idea's comment (Description holds the wire's Comment; Remarks is its title).</summary>
-        public string GetComment() { return Description; }
-
         private DateTime? expirationTime;
 
         /// <summary>When the idea ends: its time plus its lifetime, unless set (a removed idea ends at once).</summary>
@@ -44,8 +30,6 @@ namespace TradingIdeas
             get { return expirationTime ?? SignalTime.AddMinutes(LifetimeMinutes); }
             set { expirationTime = value; }
         }
-
-        public Account GetAccount() { return Account; }
 
         public void SetAccount(Account account) { Account = account; }
 

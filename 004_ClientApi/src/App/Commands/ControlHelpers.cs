@@ -721,7 +721,7 @@ namespace App.Commands
             {
                 GUID = cell.Guid,
                 Value = GetCellValue(cell),
-                ReadOnly = ((cell.ReadOnlyCondition != null) ? cell.ReadOnlyCondition() : cell.ReadOnly),
+                ReadOnly = ((cell.ReadOnlyCondition != null) ? cell.ReadOnlyCondition() : cell.IsEnabled),
                 ToolTip = cell.ToolTip,
                 DisplayRectangle = cell.Bounds
             };
@@ -731,9 +731,9 @@ namespace App.Commands
         {
             // Button cells with an empty Value fall back to their string form, and to an empty
             // string when that is null.
-            if (cell.CellButtons != null && string.IsNullOrEmpty(Convert.ToString(cell.Value)))
+            if (cell.ExistingButton != null && string.IsNullOrEmpty(Convert.ToString(cell.Value)))
             {
-                return cell.StringValue ?? string.Empty;
+                return cell.FormattedText ?? string.Empty;
             }
             return cell.Value;
         }

@@ -101,7 +101,7 @@ namespace ClientApi.Parameters
                         values.Values = funk(row.Data);
                     else
                         for (int i = 0; i < table.columns.Count && i < row.Cells.Count; i++)
-                            values.Values[table.columns[i].Key] = row.Cells[i].FormattedValue;
+                            values.Values[table.columns[i].Key] = row.Cells[i].FormattedText;
                     data.Rows.Add(values);
                 }
             });

@@ -261,7 +261,7 @@ namespace App.Alerts
         /// </summary>
         private void OnValueChanged(object sender, EventArgs e)
         {
-            if (valueNumeric.HasValidValue())
+            if (valueNumeric.CorrectValue)
             {
                 if (alert.Settings.GetAlertType() == AlertType.Volume && alert.Instrument != null)
                 {
@@ -338,11 +338,11 @@ namespace App.Alerts
 
             if (isEdit)
             {
-                Task.Run(() => AlertManager.Current2().SendModifyRequest(alert));
+                Task.Run(() => AlertManager.Instance.SendModifyRequest(alert));
             }
             else
             {
-                AlertManager.Current2().SendCreateRequest(alert);
+                AlertManager.Instance.SendCreateRequest(alert);
             }
             Close();
         }
@@ -1072,7 +1072,7 @@ namespace App.Alerts
                 {
                     ComboBoxHelper.ApplyQuantitySettings(valueNumeric.InnerControl, alert.Instrument, AppContext.AppSession().GetSettings(), GetAccount());
 
-                    valueNumeric.SetMinimum(valueNumeric.GetLowerBound());
+                    valueNumeric.SetMinimum(valueNumeric.Minimum);
                     valueNumeric.SetMaximum(new decimal(-1, -1, -1, false, (byte)0));
 
                     if (isSetValue)
@@ -1717,10 +1717,10 @@ namespace App.Alerts
 
             valueNumeric.SetAutoValidate(true);
             valueNumeric.SetLostFocusAction(LostFocusAction.Custom);
-            valueNumeric.SetBaseStep(new decimal(new int[] { 1, 0, 0, 0 }));
+            valueNumeric.SetIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
             valueNumeric.SetCoefficient(new decimal(new int[] { 1, 0, 0, 0 }));
             valueNumeric.SetCheckBounds(true);
-            valueNumeric.SetCtrlIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
+            valueNumeric.SetLargeIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
             valueNumeric.SetCustomBackColor(Color.Empty);
             valueNumeric.SetDecimalPlaces(0);
             valueNumeric.SetEvenOddMode(EvenOddMode.None);

@@ -280,7 +280,7 @@ namespace App.Alerts
                 }
             }
             // Runs for every click, including columns that have no action.
-            quickTable.Redraw();
+            quickTable.RequestRepaint();
         }
 
         void HandleAddAlertClick(object sender, EventArgs e)
@@ -322,7 +322,7 @@ namespace App.Alerts
             InstrumentAlertRow trigger = new InstrumentAlertRow(alert, TerminalUi.ApplicationContext.TerminalContext().Provider);
             GridRow row = quickTable.GetOrCreateRow(trigger);
             UpdateRowImages(row);
-            quickTable.Redraw();
+            quickTable.RequestRepaint();
             Text = string.Format("{0} ({1})", screenTitle, quickTable.Rows.Count);
             Refresh();
         }
@@ -359,7 +359,7 @@ namespace App.Alerts
                 {
                     UpdateRowImages(item);
                     item.RefreshColumns(item.Item);
-                    quickTable.Redraw();
+                    quickTable.RequestRepaint();
                     break;
                 }
             }

@@ -727,22 +727,22 @@ namespace App.AutoTrading
 
 			// Each table's refresh flag is cleared before RefreshData runs, so a change that
 			// arrives during the refresh sets the flag again for the next pass.
-			if (tradeHistoryPanel != null && tradeHistoryPanel.MainTable.RefreshPending)
+			if (tradeHistoryPanel != null && tradeHistoryPanel.ActiveTable.RefreshPending)
 			{
-				tradeHistoryPanel.MainTable.RefreshPending = false;
-				tradeHistoryPanel.MainTable.RefreshData();
+				tradeHistoryPanel.ActiveTable.RefreshPending = false;
+				tradeHistoryPanel.ActiveTable.RefreshData();
 			}
 
-			if (orderBookPanel != null && orderBookPanel.MainTable.RefreshPending)
+			if (orderBookPanel != null && orderBookPanel.ActiveTable.RefreshPending)
 			{
-				orderBookPanel.MainTable.RefreshPending = false;
-				orderBookPanel.MainTable.RefreshData();
+				orderBookPanel.ActiveTable.RefreshPending = false;
+				orderBookPanel.ActiveTable.RefreshData();
 			}
 
-			if (logPanel != null && logPanel.MainTable.RefreshPending)
+			if (logPanel != null && logPanel.ActiveTable.RefreshPending)
 			{
-				logPanel.MainTable.RefreshPending = false;
-				logPanel.MainTable.RefreshData();
+				logPanel.ActiveTable.RefreshPending = false;
+				logPanel.ActiveTable.RefreshData();
 			}
 
 			UpdateTabTitles();
@@ -769,14 +769,14 @@ namespace App.AutoTrading
 				for (int i = 0; i < subPanels.Count; i++)
 					subPanels[i].RecalculateTotal();
 
-				if (positionsPanel != null && positionsPanel.MainTable != null)
-					positionsPanel.MainTable.RecalculateTotal();
+				if (positionsPanel != null && positionsPanel.ActiveTable != null)
+					positionsPanel.ActiveTable.RecalculateTotal();
 
-				if (ordersPanel != null && ordersPanel.MainTable != null)
-					ordersPanel.MainTable.RecalculateTotal();
+				if (ordersPanel != null && ordersPanel.ActiveTable != null)
+					ordersPanel.ActiveTable.RecalculateTotal();
 
 				if (strategiesTable != null)
-					strategiesTable.RefreshRows();
+					strategiesTable.ApplyLink();
 
 				if (statisticsPanel != null)
 					statisticsPanel.UpdateData(true);
@@ -821,7 +821,7 @@ namespace App.AutoTrading
 			strategiesTable.ShowGridLines = false;
 			strategiesTable.HeaderVisible = false;
 			strategiesTable.FullRowSelect = true;
-			strategiesTable.MultiSelect = false;
+			strategiesTable.AllowMultiSelect = false;
 			strategiesTable.AllowSorting = false;
 			strategiesTable.ShowColumnMenu = false;
 			strategiesTable.AllowTotal = false;
@@ -859,10 +859,10 @@ namespace App.AutoTrading
 			strategiesTable.tableColumns[3].IsButtonColumn = true;
 			strategiesTable.tableColumns[4].IsButtonColumn = true;
 
-			strategiesTable.RefreshItems();
+			strategiesTable.ApplyLink();
 			strategiesTable.Dock = DockStyle.Fill;
 			strategiesTable.SendToBack();
-			MainTable = strategiesTable;
+			ActiveTable = strategiesTable;
 
 			editMenuItem.Click += new EventHandler(OnEditClick);
 			updateMenuItem.Click += new EventHandler(OnUpdateClick);
@@ -1321,7 +1321,7 @@ namespace App.AutoTrading
 				}
 			}
 
-			strategiesTable.Redraw();
+			strategiesTable.RequestRepaint();
 		}
 
 		private void LoadStrategyChart(Strategy strat)
@@ -1776,11 +1776,11 @@ namespace App.AutoTrading
 			{
 				// The tab positions 0 to 4 are fixed to positions, trades, orders, order book and
 				// logs. Any failure here is ignored so that the periodic refresh keeps going.
-				layout.BottomTabs.TabItems[0].Text = Localization2.Translate("panel.positions") + positionsPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[1].Text = Localization2.Translate("Panels.BackTester.tradesTabItem") + tradeHistoryPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[2].Text = Localization2.Translate("panel.orders") + ordersPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[3].Text = Localization2.Translate("Panels.BackTester.ordersTabItem") + orderBookPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[4].Text = Localization2.Translate("Panels.BackTester.logsTabItem") + logPanel.MainTable.CountText;
+				layout.BottomTabs.TabItems[0].Text = Localization2.Translate("panel.positions") + positionsPanel.ActiveTable.CountText;
+				layout.BottomTabs.TabItems[1].Text = Localization2.Translate("Panels.BackTester.tradesTabItem") + tradeHistoryPanel.ActiveTable.CountText;
+				layout.BottomTabs.TabItems[2].Text = Localization2.Translate("panel.orders") + ordersPanel.ActiveTable.CountText;
+				layout.BottomTabs.TabItems[3].Text = Localization2.Translate("Panels.BackTester.ordersTabItem") + orderBookPanel.ActiveTable.CountText;
+				layout.BottomTabs.TabItems[4].Text = Localization2.Translate("Panels.BackTester.logsTabItem") + logPanel.ActiveTable.CountText;
 				layout.BottomTabs.Refresh();
 			}
 			catch

@@ -787,7 +787,7 @@ namespace App.Binding
 				quickTable.FullRowSelect = true;
 				quickTable.ToggleMode = GridToggle.Enabled;
 				quickTable.HeaderVisible = true;
-				quickTable.MultiSelect = false;
+				quickTable.AllowMultiSelect = false;
 				quickTable.ShowRowHeaders = false;
 				quickTable.AllowEdit = false;
 				quickTable.columns[1].IsCheckBox = true;

@@ -233,8 +233,8 @@ namespace App.Binding
             if (row.Cells[1, true].RawText.Trim() == string.Empty)
             {
                 const int yOffset = 9;
-                gr.DrawLine(ThemeManager.Instance.ThemeBrushes.Brushes.GridCellBorderAfterRow(), row.Bounds.Left + 5, row.Bounds.Top + yOffset, row.Bounds.Right - 9, row.Bounds.Top + yOffset);
-                gr.DrawLine(ThemeManager.Instance.ThemeBrushes.Brushes.GridCellBorderFocusedDark(), row.Bounds.Left + 5, row.Bounds.Top + yOffset + 1, row.Bounds.Right - 9, row.Bounds.Top + yOffset + 1);
+                gr.DrawLine(ThemeManager.Instance.ThemeBrushes.Brushes.TableGridPen, row.Bounds.Left + 5, row.Bounds.Top + yOffset, row.Bounds.Right - 9, row.Bounds.Top + yOffset);
+                gr.DrawLine(ThemeManager.Instance.ThemeBrushes.Brushes.WindowBorderFocusedPen, row.Bounds.Left + 5, row.Bounds.Top + yOffset + 1, row.Bounds.Right - 9, row.Bounds.Top + yOffset + 1);
             }
         }
 

@@ -84,7 +84,7 @@ namespace App.ConnectionSetup
             InitializeFavoritesTable();
             ApplyLocalizedTexts();
             ThemeChanged();
-            timeFramePropertiesPanel.uuf(instrument);
+            timeFramePropertiesPanel.LoadInstrumentPeriods(instrument);
             var isMarketList = instrument?.InstrType == InstrumentTypeEnum.MARKET_LIST;
             timeFramePropertiesPanel.SetMultiInstrumentMode(isMarketList);
             FillFavoritesTable(savedTFInfoItems);

@@ -100,7 +100,7 @@ namespace App.ConnectionSetup {
                 GridCellEditors.CellEditorFactory editor = new GridCellEditors.CellEditorFactory();
                 // Only the terminal's own time zone is pre-checked, not the stored selection; with
                 // no terminal zone nothing is checked.
-                item.Row.Cells[0, true].Checked = ((ApplicationContext.TerminalContext().GetSession().GetTerminalTimeZone() != null) ? (ApplicationContext.TerminalContext().GetSession().GetTerminalTimeZone().Id == timeZone.Id) : false);
+                item.Row.Cells[0, true].Checked = ((ApplicationContext.TerminalContext().GetSession().ActiveTimeZone != null) ? (ApplicationContext.TerminalContext().GetSession().ActiveTimeZone.Id == timeZone.Id) : false);
                 if (item.Row.Cells[0, true].Checked) {
                     item.Row.Cells[0, true].Text = "";
                 }
@@ -110,7 +110,7 @@ namespace App.ConnectionSetup {
             }
 
             timeZoneGrid.IsUpdating = false;
-            timeZoneGrid.RefreshRows();
+            timeZoneGrid.ApplyLink();
         }
 
         private void TimeZoneGrid_RowCheckChanged(object sender, GridItem item, int index, object value, int comboIndex) {
@@ -143,8 +143,8 @@ namespace App.ConnectionSetup {
             ApplicationContext.TerminalContext().GetSession().TimeZoneIds.AddRange(ApplicationContext.TerminalContext().GetSession().DefaultTimeZoneIds);
             // The terminal time zone is always kept in the reset list even when the defaults omit
             // it.
-            if (ApplicationContext.TerminalContext().GetSession().GetTerminalTimeZone() != null && !ApplicationContext.TerminalContext().GetSession().TimeZoneIds.Contains(ApplicationContext.TerminalContext().GetSession().GetTerminalTimeZone().Id)) {
-                ApplicationContext.TerminalContext().GetSession().TimeZoneIds.Add(ApplicationContext.TerminalContext().GetSession().GetTerminalTimeZone().Id);
+            if (ApplicationContext.TerminalContext().GetSession().ActiveTimeZone != null && !ApplicationContext.TerminalContext().GetSession().TimeZoneIds.Contains(ApplicationContext.TerminalContext().GetSession().ActiveTimeZone.Id)) {
+                ApplicationContext.TerminalContext().GetSession().TimeZoneIds.Add(ApplicationContext.TerminalContext().GetSession().ActiveTimeZone.Id);
             }
 
             // Reload rebuilds the grid and the working copy from the just-reset settings.

@@ -387,7 +387,7 @@ namespace App.DividendsCalendar
 			weekItems.Clear();
 			foreach (DividendsItem dividendsItem in dividendsItems)
 			{
-				weekItems.Add(dividendsItem.GetDate(SelectedDayType), new WeekDayEntry(dividendsItem.GetSymbol(), dividendsItem.GetExchange()));
+				weekItems.Add(dividendsItem.GetDate(SelectedDayType), new WeekDayEntry(dividendsItem.Symbol, dividendsItem.Remarks));
 			}
 		}
 
@@ -398,7 +398,7 @@ namespace App.DividendsCalendar
 			{
 				foreach (string item2 in item.GetExchanges())
 				{
-					ExchangeItemRow exchangeRow = new ExchangeItemRow(new ExchangeItem(item2, item.GetCategory()), sessionSettings);
+					ExchangeItemRow exchangeRow = new ExchangeItemRow(new ExchangeItem(item2, item.Exchange), sessionSettings);
 					TableRow row = exchangesTable.GetOrCreateRow(exchangeRow);
 					row.Cells[0, true].Style = new CellStyle
 					{

@@ -24,7 +24,7 @@ namespace App.ModelCards
             {
                 model = value;
                 Name = value?.Name;
-                Description = value?.GetModelDescription();
+                Description = value?.Currency;
                 LastUpdate = value != null ? value.Timestamp : DateTime.MinValue;
             }
         }

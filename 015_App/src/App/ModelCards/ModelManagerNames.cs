@@ -15,12 +15,12 @@ namespace App.ModelCards
         /// <summary>The session's portfolio manager (its data cache's; null without a connection).</summary>
         public static PortfolioCache __n107683b3f1dcc97a8d824810(this UserSession session)
         {
-            return session?.DCache?.GetPortfolioManager();
+            return session?.DCache?.DepthCache;
         }
 
         public static PortfolioCache __n107683b3f1dcc97a8d824810(this DataCache2 cache)
         {
-            return cache?.GetPortfolioManager();
+            return cache?.DepthCache;
         }
 
         /// <summary>
@@ -85,13 +85,13 @@ namespace App.ModelCards
         /// <summary>The model's id, by which the details window finds it (GetModelId).</summary>
         public static int __naf3d6d7629e37433abd1ccf2(this PortfolioSnapshot model)
         {
-            return model.GetModelId();
+            return model.PortfolioId;
         }
 
         /// <summary>The model's id, as a removal request names it (GetModelId).</summary>
         public static int __n3e72e8acaacf59214beeaaaf(this PortfolioSnapshot model)
         {
-            return model.GetModelId();
+            return model.PortfolioId;
         }
     }
 

@@ -534,7 +534,7 @@ namespace App.ModelCards {
 
         private void OnModelAddedOrUpdated(GroupAccount model)
         {
-            if (cardsListControl.FindModel(x => x is CardModel card && card.awqv.GetModelId() == model.GetModelId()) is CardModel cardFound)
+            if (cardsListControl.FindModel(x => x is CardModel card && card.awqv.PortfolioId == model.PortfolioId) is CardModel cardFound)
             {
                 cardFound.awqv = model;
                 return;
@@ -545,7 +545,7 @@ namespace App.ModelCards {
 
         private void OnModelRemoved(GroupAccount model)
         {
-            if (!(cardsListControl.FindModel(x => x is CardModel card && card.awqv.GetModelId() == model.GetModelId()) is CardModel cardModel))
+            if (!(cardsListControl.FindModel(x => x is CardModel card && card.awqv.PortfolioId == model.PortfolioId) is CardModel cardModel))
                 return;
 
             cardsListControl.RemoveModel(cardModel);

@@ -140,7 +140,7 @@ namespace App.MutualClosing
                 case ColumnIdx.Position:
                     // These casts assume the position is a TradePosition; any other IPosition
                     // implementation throws InvalidCastException here.
-                    return ((Position)Position).GetDisplayId();
+                    return ((Position)Position).PositionId;
 
                 case ColumnIdx.Side:
                     return ((Position)Position).GetSideText(false, true, null);

@@ -34,7 +34,7 @@ namespace App.Panels
             if (account == null || account.DataCache == null)
                 return null;
             var result = new GroupPositionValue();
-            var positions = account.DataCache.GetPositionCache()?.ActivePositions;
+            var positions = account.DataCache.OpenOrdersCache?.ActivePositions;
             if (positions == null)
                 return result;
             foreach (OrderTypes.Position2 position in positions.ToArray())

@@ -84,7 +84,7 @@ namespace App.Panels {
         public override bool ShowToolBar{get => base.ShowToolBar;set{panel3.Visible = base.ShowToolBar = value;}}
         #region Public methods
 
-        private bool IsAccountsInfoBlockVisible => AppContext.AppSession().FeatureFlags.IsFunctionAllowed("FUNCTION_EXT_RISK", AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser());
+        private bool IsAccountsInfoBlockVisible => AppContext.AppSession().FeatureFlags.IsFunctionAllowed("FUNCTION_EXT_RISK", AppContext.AppSession().FeatureFlags.DCache.GetUsers().GetCurrentUser());
 
         public static bool IsAccountLinking {
             get {
@@ -684,9 +684,9 @@ namespace App.Panels {
             // skipped.
             foreach (AccountsGroupItem currentGroupAccount in currentGroupAcc.Accounts)
             {
-                if (currentGroupAccount.GetAccount() != null && currentGroupAccount.GetAccount().assetBalanceDefault != null)
+                if (currentGroupAccount.LinkedAccount != null && currentGroupAccount.LinkedAccount.assetBalanceDefault != null)
                 {
-                    var assetBalanceItem = new AccountRow(currentGroupAccount.GetAccount(), sett, currentGroupAccount.GetAccount().assetBalanceDefault, currentGroupAccount.GetAccount().assetBalanceDefault.Asset);
+                    var assetBalanceItem = new AccountRow(currentGroupAccount.LinkedAccount, sett, currentGroupAccount.LinkedAccount.assetBalanceDefault, currentGroupAccount.LinkedAccount.assetBalanceDefault.Asset);
                     overalInfo.Add(assetBalanceItem);
                 }
             }
@@ -1167,7 +1167,7 @@ namespace App.Panels {
                     // When the current user may not see results but the account allows the
                     // display-results function, dynamic and buying-power fields show N/A. Fixed
                     // numeric columns were already returned above, so this does not affect them.
-                    if (!Utils.IsPrivilegedUser(AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser()) && AppContext.AppSession().FeatureFlags.DCache.GetRules().IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].Account) /* the data cache's rules (AccountFees in the other rendering) */)
+                    if (!Utils.IsPrivilegedUser(AppContext.AppSession().FeatureFlags.DCache.GetUsers().GetCurrentUser()) && AppContext.AppSession().FeatureFlags.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].Account) /* the data cache's rules (AccountFees in the other rendering) */)
                     {
                         return Charting.Localization2.Translate("general.N_A");
                     }
@@ -1922,7 +1922,7 @@ namespace App.Panels {
 
                     selectAccount.RefreshTooltip();
 
-                    var primaryAccount = AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser().Account; // the session user's primary account
+                    var primaryAccount = AppContext.AppSession().FeatureFlags.DCache.GetUsers().GetCurrentUser().Account; // the session user's primary account
                     selectAccount.PopulateUsers(primaryAccount.AccountLogin, true);
                     AccountListBoxes.Clear();
                     AccountListBoxes.Add(selectAccount.AccountLookup);
@@ -2221,7 +2221,7 @@ namespace App.Panels {
             // logged in.
             if (selectAccount == null)
             {
-                if (global::FeatureToggles.FeatureFlags?.DCache?.GetUserManager().GetCurrentUser() != null)
+                if (global::FeatureToggles.FeatureFlags?.DCache?.GetUsers().GetCurrentUser() != null)
                 {
                     var acc = AppContext.AppSession().FeatureFlags.Accounts.GetCurrentAccount();
                     if (acc.assetBalanceDefault != null)

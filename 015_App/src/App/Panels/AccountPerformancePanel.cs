@@ -165,7 +165,7 @@ namespace App.Panels
             // maximum on the button the ring fills after 600 ticks, e.g. 300 ticks gives 15 of 30,
             // which is half full.
             TimeSecond++;
-            RefreshControl.Progress = TimeSecond / 20f;
+            RefreshControl.Elapsed = TimeSecond / 20f;
 
             // Every 600th tick fires an automatic refresh. RefreshControl_Click resets TimeSecond
             // to 0, so after a manual click the next automatic refresh is again 600 ticks away.

@@ -338,11 +338,11 @@ namespace App.Panels
                 var isAllowed = false;
                 if (quAction != null)
                     isAllowed = quAction.FirewallIsAllowed(new OrderValidationContext
-                        { Request = Instrument, Account = chartControl?.GetAccount() });
+                        { Request = Instrument, Account = chartControl?.CurrentAccount });
 
                 // Order buttons on the quantity bar need both the account's binded orders
                 // permission and the firewall check on the action above to pass.
-                _quantityBar.ShowOrderButtons = Account?.FDataCache?.GetPermissions().IsAllowed("FUNCTION_BINDEDORDERS", Account) == true && isAllowed;
+                _quantityBar.ShowOrderButtons = Account?.FDataCache?.Rules.IsAllowed("FUNCTION_BINDEDORDERS", Account) == true && isAllowed;
                 // This reads _orderEntry without a null check, so it relies on InitializeOESystem
                 // having run first.
                 _quantityBar.OvernightVisible = _orderEntry.CanTradeOtherSymbol;
@@ -536,19 +536,19 @@ namespace App.Panels
 
                         arrayList.AddRange(chartToolBar.Properties);
                     }
-                    if (chartControl.GetInstrument() != null)
+                    if (chartControl.CurrentInstrument != null)
                     {
                         // Symbol, account, snap and tools panel values go in the hidden group:
                         // they are saved with the layout but not shown as options.
-                        arrayList.Add(new PropertyItem("symbol", chartControl.GetInstrument().InstrumentDescription.Serialize(), 3, "property.hidden"));
+                        arrayList.Add(new PropertyItem("symbol", chartControl.CurrentInstrument.InstrumentDescription.Serialize(), 3, "property.hidden"));
                     }
 
-                    if (chartControl.GetAccount() != null)
+                    if (chartControl.CurrentAccount != null)
                     {
-                        arrayList.Add(new PropertyItem("account", chartControl.GetAccount().AccountLogin, 3, "property.hidden"));
+                        arrayList.Add(new PropertyItem("account", chartControl.CurrentAccount.AccountLogin, 3, "property.hidden"));
                     }
 
-                    arrayList.Add(new PropertyItem("SnapToCandle", chartControl.IsSnap2Candle(), 4, "property.hidden"));
+                    arrayList.Add(new PropertyItem("SnapToCandle", chartControl.SnapModeEnabled, 4, "property.hidden"));
 
                     arrayList.Add(new PropertyItem("ShowToolsPanel", IsRefreshEnabled, 4, "property.hidden"));
 

@@ -130,7 +130,7 @@ namespace App.Panels{
 		/// current theme, so images from the previous theme are replaced on every switch.
 		/// </summary>
 		public override void ThemeChanged(){base.ThemeChanged();
-			if(symbolLookup!=null){symbolLookup.ApplyTheme();
+			if(symbolLookup!=null){symbolLookup.LoadThemeResources();
 			}
 			if(allPricePanel!=null){allPricePanel.ThemeChanged();}
 			if(timeSalesPanel!=null){timeSalesPanel.ThemeChanged();
@@ -250,7 +250,7 @@ namespace App.Panels{
 			}
 			if(accountLookup!=null){ToolTipManager.Current().SetToolTip((Control)accountLookup,Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"),false,false);
 			}
-			if(accountLookup!=null){accountLookup.UpdateTexts();}
+			if(accountLookup!=null){accountLookup.Localize();}
 			// Period items are translated through the key "chart.tool." plus the lowercased item
 			// value. For example, a value of Line looks up "chart.tool.line".
 			if(drawingStyleCombobox!=null){foreach(Utils.ComboItem t in drawingStyleCombobox.Items){t.Text=Localization2.Translate("chart.tool."+t.value.ToString().ToLower());
@@ -283,10 +283,10 @@ namespace App.Panels{
 			bool is_trading_activity=_orderEntryAllowed && !_dataContext.FeatureFlags.IsHidden("PROTECTIVE_ORDERS");
 			// Permissions are checked only when the host has a data cache. Without one, enable
 			// keeps the value from the view-only and instrument test.
-			if(widget!=null && widget.ViewSettings.GetDataCache()!=null){
+			if(widget!=null && widget.ViewSettings.Account!=null){
 				// A missing FDataCache counts as not permitted because of the ?? false. Trading
 				// also has to be enabled in the session's account data.
-				enable&=(((DataCacheBusinessObject)widget.ViewSettings.GetDataCache()).FDataCache?.GetPermissions().IsAllowed("FUNCTION_TRADING",widget.ViewSettings.GetDataCache())??false) && Core2.AppContext.AppSession().AccountData.TradingStatus.IsEnabled();
+				enable&=(((DataCacheBusinessObject)widget.ViewSettings.Account).FDataCache?.Rules.IsAllowed("FUNCTION_TRADING",widget.ViewSettings.Account)??false) && Core2.AppContext.AppSession().AccountData.TradingStatus.IsEnabled();
 			}
 			// The button is touched only when its state actually differs. This keeps
 			// RefreshCursorState from running on every tick. View-only is applied again, so the

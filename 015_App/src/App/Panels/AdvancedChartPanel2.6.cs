@@ -682,11 +682,11 @@ namespace App.Panels
 
 		public void CycleDrawingType()
 		{
-			List<AdvancedChartDrawingType> drawingClasses = chartControl.AnalysisModeDrawingTypeProvider.GetTypesListWithUpdatedShowModeStatus(chartControl.GetInstrument());
+			List<AdvancedChartDrawingType> drawingClasses = chartControl.AnalysisModeDrawingTypeProvider.GetTypesListWithUpdatedShowModeStatus(chartControl.CurrentInstrument);
 			// IndexOf returns -1 when the current drawing type is not in the list, so the +1
 			// starts the cycle at the first entry. Example: with 3 types and the current one at
 			// index 2, the next index is 3, which wraps to 0.
-			int newIndexOfDrawingClasses = drawingClasses.IndexOf(chartControl.eiy.DrawingType) + 1;
+			int newIndexOfDrawingClasses = drawingClasses.IndexOf(chartControl.eiy.dhv) + 1;
 			if (newIndexOfDrawingClasses >= drawingClasses.Count)
 			{
 				newIndexOfDrawingClasses = 0;

@@ -163,7 +163,7 @@ namespace App.Panels
                     return null;
                 }
 
-                return chartControl.GetInstrument();
+                return chartControl.CurrentInstrument;
             }
             set
             {
@@ -189,13 +189,13 @@ namespace App.Panels
                     return null;
                 }
 
-                return chartControl.GetAccount();
+                return chartControl.CurrentAccount;
             }
             set
             {
                 // Setting the same account again, or null, does nothing and does not rebroadcast
                 // to linked panels.
-                if (chartControl == null || value == null || chartControl.GetAccount() == value)
+                if (chartControl == null || value == null || chartControl.CurrentAccount == value)
                 {
                     return;
                 }

@@ -9,27 +9,6 @@ namespace App.Panels
             set { ShowToolBar = value; }
         }
 
-        /// <summary>The panel's table under the name the list panels use (= PositionStore; the column manager works on it).</summary>
-        protected QuickTableControls.QuickTable _lTbl
-        {
-            get { return PositionStore; }
-            set { PositionStore = value; }
-        }
-
-        /// <summary>The panel's table under its hashed name (= PositionStore: the vertical panels' base fills it, the history viewers create it).</summary>
-        protected internal QuickTableControls.QuickTable zeo
-        {
-            get { return PositionStore; }
-            set { PositionStore = value; }
-        }
-
-        /// <summary>The panel's main table (= PositionStore), as the MAM manager panel binds its allocation grid to it.</summary>
-        public QuickTableControls.QuickTable MainTable
-        {
-            get { return PositionStore; }
-            set { PositionStore = value; }
-        }
-
         /// <summary>The panel's limited size (SetSizeLimited's width / height), as the dialog that hosts a panel takes it.</summary>
         public int ytw => limitedWidth;
 
@@ -93,13 +72,6 @@ namespace App.Panels
             set { isAutoHeight = value; }
         }
 
-        /// <summary>The export dialog offers printing (AllowPrintMenuPoint).</summary>
-        public bool AllowPrint
-        {
-            get { return AllowPrintMenuPoint; }
-            set { AllowPrintMenuPoint = value; }
-        }
-
         /// <summary>The header shows the settings button (the Settings flag of HeaderButtons).</summary>
         public bool ShowSettingsButton
         {
@@ -121,13 +93,6 @@ namespace App.Panels
             set { isMenuButtonVisible = value; }
         }
 
-        /// <summary>The form paints through a double buffer (DoubleBuffered).</summary>
-        public bool UseDoubleBuffering
-        {
-            get { return DoubleBuffered; }
-            set { DoubleBuffered = value; }
-        }
-
         /// <summary>The panel is closing (set once a close starts, even if it is then cancelled).</summary>
         protected bool IsClosing
         {
@@ -144,13 +109,6 @@ namespace App.Panels
         }
 
         protected System.Windows.Forms.Control ContentPanel
-        {
-            get { return this; }
-        }
-
-        /// <summary>The same content host under its hashed name (the time and sales and aggressor balance panels zero its Padding;
-        /// the basket list asks it to lay its content out again through axny / ahto / ahtp).</summary>
-        protected internal ApplicationPanelBase zep
         {
             get { return this; }
         }

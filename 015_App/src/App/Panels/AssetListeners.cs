@@ -160,7 +160,7 @@ namespace App.Panels
 
         public RouteCaches.IRouteLookup GetRouteCache()
         {
-            return cache.GetRouteCache();
+            return cache.RouteCache;
         }
 
         public DataSourceInstrumentCache GetInstrumentCache()

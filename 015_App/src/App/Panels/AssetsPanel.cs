@@ -614,7 +614,7 @@ namespace App.Panels
             PositionStore.AllowSorting = true;
             PositionStore.AllowColumnReorder = true;
             PositionStore.FixedColumns = 0;
-            PositionStore.MultiSelect = false;
+            PositionStore.AllowMultiSelect = false;
             PositionStore.ShowGridLines = true;
             PositionStore.AllowEditing = false;
             PositionStore.AllowTotal = true;
@@ -829,7 +829,7 @@ namespace App.Panels
 
                     // moreMsg holds a localization key, not display text. It is resolved here into
                     // the tooltip.
-                    row.Cells[columnIndex, true].ToolTipText = Charting.Localization2.Translate(moreMsg);
+                    row.Cells[columnIndex, true].TooltipText = Charting.Localization2.Translate(moreMsg);
                     break;
                 case 14:    // Exchange Cell
                     cellParams = new QuickTableControls.CellStyle();

@@ -547,7 +547,7 @@ namespace App.Panels
                 // are unlocked right after collection, before the background thread starts.
                 for (var i = 0; i < _tradeList2.Rows.Count; i++)
                 {
-                    _tradeList2.Rows[i].Cells[13, true].ReadOnly = true;
+                    _tradeList2.Rows[i].Cells[13, true].IsEnabled = true;
                 }
 
                 var submittingOrderList = new List<BasketOrder2>();
@@ -590,7 +590,7 @@ namespace App.Panels
 
                 for (var i = 0; i < _tradeList2.Rows.Count; i++)
                 {
-                    _tradeList2.Rows[i].Cells[13, true].ReadOnly = false;
+                    _tradeList2.Rows[i].Cells[13, true].IsEnabled = false;
                 }
 
                 // Applies the comment clearing and the read-only toggles before the worker thread
@@ -1338,7 +1338,7 @@ namespace App.Panels
                 {
                     var notMoreMax = !error.Contains(Charting.Localization2.Translate("general.trading.qtyMoreMaxQty"));
                     var notLessMin = !error.Contains(Charting.Localization2.Translate("general.trading.qtyLessMinQty"));
-                    var stepValid = !error.Contains(PriceFormatter.GetQuantityStepErrorText());
+                    var stepValid = !error.Contains(PriceFormatter.WrongAmountMultiplicity);
                     quantityValid = notMoreMax && notLessMin && stepValid;
                 }
 
@@ -2038,7 +2038,7 @@ namespace App.Panels
                                     // The route lookup result is not used.
                                     if (order.GetInstrument() != null && ((CachedInstrument) order.GetInstrument()).DataCache != null)
                                     {
-                                        ((CachedInstrument) order.GetInstrument()).DataCache.Routes().FindRouteByName(order.GetInstrument().RouteName);
+                                        ((CachedInstrument) order.GetInstrument()).DataCache.RouteCache.FindRouteByName(order.GetInstrument().RouteName);
                                     }
 
                                     var types = AccountFilterEvaluator.GetAllowedOrderTypes(order.GetAccount(), order.GetInstrument(), false, true,
@@ -2436,7 +2436,7 @@ namespace App.Panels
                             // loop tail still runs afterwards and, with style null for leverage
                             // when there are no leverages, makes that cell read-only.
                             row.Cells[34, true].Style = style;
-                            row.Cells[34, true].ReadOnly = false;
+                            row.Cells[34, true].IsEnabled = false;
                             break;
                         case 40:
                             var leverages = RiskPlan.GetLeverages(order.GetAccount(), order.GetInstrument(), order.ProductType, true);
@@ -2455,7 +2455,7 @@ namespace App.Panels
                                 }
 
                                 row.Cells[40, true].Style = style;
-                                row.Cells[40, true].ReadOnly = false;
+                                row.Cells[40, true].IsEnabled = false;
                             }
 
                             break;
@@ -2476,7 +2476,7 @@ namespace App.Panels
                             break;
                     }
 
-                    row.Cells[i, true].ReadOnly = !enabled || style == null;
+                    row.Cells[i, true].IsEnabled = !enabled || style == null;
                     row.Cells[i, true].Style = style;
                 }
 
@@ -2534,7 +2534,7 @@ namespace App.Panels
                 var row = basketOrderItem.Row;
                 if (row != null && row.Cells.Count > index)
                 {
-                    row.Cells[index, true].ReadOnly = !isEditable;
+                    row.Cells[index, true].IsEnabled = !isEditable;
                 }
 
                 UpdateSideColor(row);
@@ -2608,9 +2608,9 @@ namespace App.Panels
 
                 var account = _app.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
-                    ((DataCacheBusinessObject) account).DataCache.GetPermissions() != null)
+                    ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
-                    var isAllowedStops = ((DataCacheBusinessObject) account).DataCache.GetPermissions().IsAllowed("FUNCTION_SLTP", account);
+                    var isAllowedStops = ((DataCacheBusinessObject) account).DataCache.Rules.IsAllowed("FUNCTION_SLTP", account);
                     stopLossAllowed = Utils.IsStopLossAllowed(item.GetCurrentInstrument(), account) && isAllowedStops;
                     takeProfitAllowed = Utils.IsTakeProfitAllowed(item.GetCurrentInstrument(), account) && isAllowedStops;
                 }
@@ -2639,7 +2639,7 @@ namespace App.Panels
             try
             {
                 var session = Core2.AppContext.AppSession();
-                if (session.FeatureFlags == null || session.FeatureFlags.DCache == null || !session.FeatureFlags.DCache.IsLoaded())
+                if (session.FeatureFlags == null || session.FeatureFlags.DCache == null || !session.FeatureFlags.DCache.IsReady)
                 {
                     return false;
                 }
@@ -2654,7 +2654,7 @@ namespace App.Panels
                 if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
                 {
                     var routeName = InstrumentFormatter.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
-                    Route route = ((CachedInstrument) instrument).DataCache.GetRoutes().FindRouteByName(routeName);
+                    Route route = ((CachedInstrument) instrument).DataCache.RouteCache.FindRouteByName(routeName);
                     if (route != null)
                     {
                         solvedOrderType = route.IsAllowableOrderType(10034) && route.IsAllowableOrderType(10073);
@@ -2664,9 +2664,9 @@ namespace App.Panels
                 bool trailingAllowed;
                 var account = session.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
-                    ((DataCacheBusinessObject) account).DataCache.GetPermissions() != null)
+                    ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
-                    trailingAllowed = ((DataCacheBusinessObject) account).DataCache.GetPermissions().IsAllowed("FUNCTION_TRAILING_STOP", account);
+                    trailingAllowed = ((DataCacheBusinessObject) account).DataCache.Rules.IsAllowed("FUNCTION_TRAILING_STOP", account);
                 }
                 else
                 {
@@ -2755,7 +2755,7 @@ namespace App.Panels
                             // but does have subscribed symbols. The cast throws for an unknown
                             // account, and that is swallowed below.
                             if (((DataCacheBusinessObject) account).DataCache != null && instruments.GetByDescription(basketItem.InstrumentInfo) == null &&
-                                ((DataCacheBusinessObject) account).DataCache.Routes().GetSubscribedSymbols().Length != 0)
+                                ((DataCacheBusinessObject) account).DataCache.RouteCache.GetSubscribedSymbols().Length != 0)
                             {
                                 order.SetInstrumentDescription(null);
                             }

@@ -158,7 +158,7 @@ namespace App.Panels
                         {
                             // Bound stop-loss and take-profit labels are only resolved when the
                             // account's rules allow the SL/TP function.
-                            if (item.GetConnection().GetRules().IsAllowed("FUNCTION_SLTP",
+                            if (item.GetConnection().Rules.IsAllowed("FUNCTION_SLTP",
                                 item.GetAccount()))
                             {
                                 var a = item as Order;
@@ -171,11 +171,11 @@ namespace App.Panels
                                         // a position; lookup errors are swallowed and the row
                                         // falls back to the plain order type.
                                         order =
-                                            item.GetConnection().GetCache().FindOrder(a.GetBoundPositionId());
+                                            item.GetConnection().OpenOrdersCache.FindOrder(a.GetBoundPositionId());
                                         if (order == null)
                                         {
                                             order =
-                                                item.GetConnection().GetCache().FindPosition(
+                                                item.GetConnection().OpenOrdersCache.FindPosition(
                                                     a.GetBoundPositionId());
                                         }
                                     }
@@ -310,7 +310,7 @@ namespace App.Panels
                     // In account-currency mode the suffix is the base currency of the first
                     // account in the list, so an empty account list would throw.
                     return resultString + ' ' + (settings.ShowInAccountCurrency
-                               ? settings.DCache.GetAccountCache().GetAccounts(true, true, false)[0]
+                               ? settings.DCache.AccountCache.GetAccounts(true, true, false)[0]
                                      .Currency
                                : settings.DCache.BaseCurrency);
                 }

@@ -28,8 +28,8 @@ namespace App.Panels
             InitializeComponent();
             _dividendsCalendarControl = new DividendsCalendarControl(this,
                 app.GetSettings(),
-                app.AccountData.DCache.GetCalendarCache(),
-                app.AccountData.DCache.GetInstrumentFilter(),
+                app.AccountData.DCache.NotificationCache,
+                app.AccountData.DCache.TradeRiskCache,
                 app.AccountData.GetInstrumentCache())
             { Dock = DockStyle.Fill };
             _dividendsCalendarControl.SearchRequested += OnAnchorTableInitiated;
@@ -80,7 +80,7 @@ namespace App.Panels
             base.ApplyPropertiesCompleted();
             // _lTbl is only borrowed temporarily for the column manager, so it is cleared once
             // properties have been applied.
-            _lTbl = null;
+            ActiveTable = null;
         }
 
         public override void ThemeChanged()
@@ -131,7 +131,7 @@ namespace App.Panels
         {
             // The base column manager works on _lTbl, so the requesting table is assigned before
             // the manager is opened.
-            _lTbl = setupTable;
+            ActiveTable = setupTable;
             clickColumnManager(this, EventArgs.Empty);
         }
 

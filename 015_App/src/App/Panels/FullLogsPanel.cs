@@ -571,7 +571,7 @@ namespace App.Panels
 				// logging still starts.
 				try
 				{
-					if (MessageEventCache.isEventCacheActive())
+					if (MessageEventCache.IsCollecting)
 					{
 						foreach (RawMessage item in MessageEventCache.collectedItems)
 						{

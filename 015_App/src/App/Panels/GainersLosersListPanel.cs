@@ -766,15 +766,15 @@ namespace App.Panels
             if (property != null && property.Value is ColorPair)
             {
                 ColorPair colorOption = (ColorPair)property.Value;
-                tableControlGainers.tableColumns[0].BackColor = colorOption.GetBackground();
-                tableControlGainers.tableColumns[0].FontColor = colorOption.GetForeground();
+                tableControlGainers.tableColumns[0].BackColor = colorOption.FirstColor;
+                tableControlGainers.tableColumns[0].FontColor = colorOption.SecondColor;
             }
             property = PropertyItem.Find(properties, "Externalpanels.GainersLosersList.Property.LosersColor");
             if (property != null && property.Value is ColorPair)
             {
                 ColorPair colorOption = (ColorPair)property.Value;
-                tableControlLosers.tableColumns[0].BackColor = colorOption.GetBackground();
-                tableControlLosers.tableColumns[0].FontColor = colorOption.GetForeground();
+                tableControlLosers.tableColumns[0].BackColor = colorOption.FirstColor;
+                tableControlLosers.tableColumns[0].FontColor = colorOption.SecondColor;
             }
         }
 

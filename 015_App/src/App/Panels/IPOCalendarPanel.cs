@@ -31,7 +31,7 @@ namespace App.Panels
         {
             InitializeComponent();
             instrumentsTable = new IPOCalendarControl(this, app.CurrentSessionSettings,
-                new IpoCalendar.IPOManagement(app.AccountData.DCache), app.AccountData.DCache.GetUserCache())
+                new IpoCalendar.IPOManagement(app.AccountData.DCache), app.AccountData.DCache.TradeRiskCache)
             {
                 Dock = DockStyle.Fill
             };

@@ -495,7 +495,7 @@ namespace App.Panels
 
             if (instrumentsLookup != null)
             {
-                instrumentsLookup.ApplyTheme();
+                instrumentsLookup.LoadThemeResources();
             }
         }
 
@@ -762,7 +762,7 @@ namespace App.Panels
         protected override void PopulateTable()
         {
             base.PopulateTable();
-            bool hasFeesTableValue = Core2.AppContext.AppSession().AccountData.DCache.GetAccountCache().HasFeesTableValue();
+            bool hasFeesTableValue = Core2.AppContext.AppSession().AccountData.DCache.AccountCache.HasFeesTableValue();
             if (!hasFeesTableValue && this.linkedAccount == null && !AccountDetailsPanel.IsAccountLinking)
             {
                 string text = string.Format(Charting.Localization2.Translate("InstrumentDetailsPanel.Fees.Tooltip"), Core2.AppContext.AppSession().AccountData.GetAccountCache().GetCurrentAccount());

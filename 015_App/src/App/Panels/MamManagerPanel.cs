@@ -225,9 +225,9 @@ namespace App.Panels
         {
             // The allocation grid is bound lazily on first request so the base column logic has a
             // table to work with.
-            if (MainTable == null)
+            if (ActiveTable == null)
             {
-                MainTable = managerControl.Grid;
+                ActiveTable = managerControl.Grid;
             }
             return base.GetColumns();
         }

@@ -308,7 +308,7 @@ namespace App.Panels
 							if (instrument.RoutesSupported != null && instrument.RoutesSupported.Count > 0)
 							{
 								int routeId = instrument.RoutesSupported[0];
-								Route route = instrument.DataCache?.GetRoutesCache().FindRouteById(routeId);
+								Route route = instrument.DataCache?.RouteCache.FindRouteById(routeId);
 								Instrument foundInstrument = Core2.AppContext.AppSession().AccountData.InstrumentCache.GetInstrumentByTradableIdRouteId(instrument.TradableId, route.RouteId);
 
 								if (foundInstrument != null)
@@ -529,7 +529,7 @@ namespace App.Panels
 
 		private void FillRoutes()
 		{
-			Dictionary<int, string> allRoutes = FeatureToggles.FeatureFlags.DCache.tradeSessionManager.GetRoutes();
+			Dictionary<int, string> allRoutes = FeatureToggles.FeatureFlags.DCache.tradeSessionManager.RouteNames;
 
 			// With no feeds, the combo box is left as it is and any pending route stays queued.
 			if (allRoutes.Count == 0)
@@ -671,7 +671,7 @@ namespace App.Panels
 
 					summaryMessage.SetNewsId(item.GetNewsId());
 
-					item.DataCache?.GetSender()?.SendMessageToVendor(summaryMessage);
+					item.DataCache?.VendorStream?.SendMessageToVendor(summaryMessage);
 
 					string htmlContent = "";
 
@@ -698,7 +698,7 @@ namespace App.Panels
 			}
 			else
 			{
-				filePath = string.IsNullOrEmpty(item.GetText()) ? item.GetHeadline().Trim() : item.GetText().Trim();
+				filePath = string.IsNullOrEmpty(item.GetText()) ? item.GetTitle().Trim() : item.GetText().Trim();
 			}
 
 			filePath = Utils.DecodeFilePath(filePath);
@@ -843,7 +843,7 @@ namespace App.Panels
 			}
 
 			// The feed picker is only shown when there is more than one feed to choose from.
-			feedPanel.Visible = FeatureToggles.FeatureFlags.DCache.tradeSessionManager.GetRoutes().Count > 1;
+			feedPanel.Visible = FeatureToggles.FeatureFlags.DCache.tradeSessionManager.RouteNames.Count > 1;
 		}
 	}
 }

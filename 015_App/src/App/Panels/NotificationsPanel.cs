@@ -128,10 +128,10 @@ namespace App.Panels
                 notificationList.Clear2();
 
                 DataCache dataCache = Core.MessageHub.DCache;
-                string userID = dataCache.GetCache().GetActiveUser().Pin;
+                string userID = dataCache.OpenOrdersCache.GetActiveUser().Pin;
                 // The return value is unused. Loaded messages reach the panel only through
                 // OnNotificationReceived, which fills pendingNotifications.
-                await Task.Run(() => { dataCache.GetMessageCache().LoadUserNotifications(userID); });
+                await Task.Run(() => { dataCache.EventCache.LoadUserNotifications(userID); });
                 while (isDataLoading) await Task.Delay(50);
                 foreach (NotificationInfo notificationInfo in pendingNotifications) notificationList.UpdateNotification(notificationInfo, false);
                 notificationList.EnsureProductSelected();
@@ -187,7 +187,7 @@ namespace App.Panels
         private void OnNotificationReceived(BrokerMessageInfo messageInfo)
         {
             Product product = null;
-            if (messageInfo.ProductId != null) product = Core.MessageHub.DCache.GetProductCache().GetProduct(messageInfo.ProductId.Value);
+            if (messageInfo.ProductId != null) product = Core.MessageHub.DCache.TradeRiskCache.GetProduct(messageInfo.ProductId.Value);
             NotificationInfo notificationInfo = new NotificationInfo(messageInfo, product);
             // During a populate, messages are buffered and replayed once loading ends. Otherwise
             // the call is marshalled to the UI thread with BeginInvoke.
@@ -224,7 +224,7 @@ namespace App.Panels
         {
             Task.Run(() =>
             {
-                Core.MessageHub.DCache.GetMessageCache().MarkRead(messageID, false);
+                Core.MessageHub.DCache.EventCache.MarkRead(messageID, false);
             });
         }
 

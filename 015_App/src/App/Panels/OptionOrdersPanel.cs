@@ -34,12 +34,12 @@ namespace App.Panels
             this._optionTrader = optionTrader;
             // Any external update to the trader's cache triggers a full repopulate.
             _optionTrader.PaperPositionCache.addExternalUpdateEventHandler(new RefreshHandler(populate));
-            _optionTrader.PaperPositionCache.addOrderCreatedEventHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
-            _optionTrader.PaperPositionCache.addOrderRemovedEventHandler(new DataEventHandler(_optionTrader_OrderRemoved));
+            _optionTrader.PaperPositionCache.AddOrderChangedHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
+            _optionTrader.PaperPositionCache.AddDataChangedHandler(new DataEventHandler(_optionTrader_OrderRemoved));
             _optionTrader.PaperPositionCache.addStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded));
             _optionTrader.PaperPositionCache.addTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded));
-            _optionTrader.PaperPositionCache.addTakeOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
-            _optionTrader.PaperPositionCache.addStopOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
+            _optionTrader.PaperPositionCache.addTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
+            _optionTrader.PaperPositionCache.addStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
 
             IsShouldAutoSelectNextRow = false;
 
@@ -72,12 +72,12 @@ namespace App.Panels
             {
                 // Must mirror the subscriptions in the constructor one for one.
                 _optionTrader.PaperPositionCache.removeExternalUpdateEventHandler(new RefreshHandler(populate));
-                _optionTrader.PaperPositionCache.removeOrderCreatedEventHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
-                _optionTrader.PaperPositionCache.removeOrderRemovedEventHandler(new DataEventHandler(_optionTrader_OrderRemoved));
+                _optionTrader.PaperPositionCache.RemoveOrderChangedHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
+                _optionTrader.PaperPositionCache.RemoveDataChangedHandler(new DataEventHandler(_optionTrader_OrderRemoved));
                 _optionTrader.PaperPositionCache.removeStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded));
                 _optionTrader.PaperPositionCache.removeTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded));
-                _optionTrader.PaperPositionCache.removeTakeOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
-                _optionTrader.PaperPositionCache.removeStopOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
+                _optionTrader.PaperPositionCache.removeTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
+                _optionTrader.PaperPositionCache.removeStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
                 _optionTrader = null;
             }
             base.destroy();
@@ -122,7 +122,7 @@ namespace App.Panels
                 return new List<Order>();
             }
             List<Order> list = new List<Order>();
-            foreach (Order order in _optionTrader.PaperPositionCache.GetOrderList())
+            foreach (Order order in _optionTrader.PaperPositionCache.Orders)
             {
                 if (activeOnly || (!order.IsSLOrder && !order.IsTPOrder))
                 {

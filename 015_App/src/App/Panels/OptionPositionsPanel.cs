@@ -37,10 +37,10 @@ namespace App.Panels
         public OptionPositionsPanel(OptionTrader optionTrader) : base(Core2.AppContext.AppSession(), true)
         {
             this._optionTrader = optionTrader;
-            _optionTrader.PaperPositionCache.addPaperCreatedEventHandler(new PaperPositionHandler(_optionTrader_PaperCreated));
-            _optionTrader.PaperPositionCache.addPaperRemovedEventHandler(new PaperPositionHandler(_optionTrader_PaperRemoved));
-            _optionTrader.PaperPositionCache.addPaperChangedEventHandler(new PaperChangedHandler(_optionTrader_PaperChanged));
-            _optionTrader.PaperPositionCache.addPopulatedEventHandler(new RefreshHandler(_optionTrader_PaperPopulated));
+            _optionTrader.PaperPositionCache.AddPaperAddedHandler(new PaperPositionHandler(_optionTrader_PaperCreated));
+            _optionTrader.PaperPositionCache.AddPaperRemovedHandler(new PaperPositionHandler(_optionTrader_PaperRemoved));
+            _optionTrader.PaperPositionCache.AddPaperChangedHandler(new PaperChangedHandler(_optionTrader_PaperChanged));
+            _optionTrader.PaperPositionCache.AddRepopulateHandler(new RefreshHandler(_optionTrader_PaperPopulated));
 
             IsShouldAutoSelectNextRow = false;
 
@@ -70,10 +70,10 @@ namespace App.Panels
             // unsubscribing because _optionTrader has been cleared.
             if (_optionTrader?.PaperPositionCache != null)
             {
-                _optionTrader.PaperPositionCache.removePaperCreatedEventHandler(new PaperPositionHandler(_optionTrader_PaperCreated));
-                _optionTrader.PaperPositionCache.removePaperRemovedEventHandler(new PaperPositionHandler(_optionTrader_PaperRemoved));
-                _optionTrader.PaperPositionCache.removePaperChangedEventHandler(new PaperChangedHandler(_optionTrader_PaperChanged));
-                _optionTrader.PaperPositionCache.removePopulatedEventHandler(new RefreshHandler(_optionTrader_PaperPopulated));
+                _optionTrader.PaperPositionCache.RemovePaperAddedHandler(new PaperPositionHandler(_optionTrader_PaperCreated));
+                _optionTrader.PaperPositionCache.RemovePaperRemovedHandler(new PaperPositionHandler(_optionTrader_PaperRemoved));
+                _optionTrader.PaperPositionCache.RemovePaperChangedHandler(new PaperChangedHandler(_optionTrader_PaperChanged));
+                _optionTrader.PaperPositionCache.RemoveRepopulateHandler(new RefreshHandler(_optionTrader_PaperPopulated));
                 _optionTrader = null;
             }
             base.destroy();
@@ -138,7 +138,7 @@ namespace App.Panels
             {
                 return new List<IPosition>();
             }
-            List<Paper> paperList = _optionTrader.PaperPositionCache.getPaperList();
+            List<Paper> paperList = _optionTrader.PaperPositionCache.ActivePapers;
             List<IPosition> list = new List<IPosition>();
             foreach (Paper paper in paperList)
             {

@@ -411,7 +411,7 @@ namespace App.Panels
                 {
                     // The report key must match the server's report name exactly; if it is absent
                     // the panel falls back to loading from the cache.
-                    AllowedReport reportByKey = FeatureToggles.FeatureFlags.DCache.Allowed().GetReportByKey("_TECHNICALREPORTKEY_Order Book Report");
+                    AllowedReport reportByKey = FeatureToggles.FeatureFlags.DCache.GetReportManager().GetReportByKey("_TECHNICALREPORTKEY_Order Book Report");
                     if (reportByKey != null)
                     {
                         smartLoadingEnabled = true;

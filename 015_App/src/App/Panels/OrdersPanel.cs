@@ -41,7 +41,7 @@ namespace App.Panels
             HasHeader = (ShowToolBar = false);
             AllowLinking = false;
             AllowCopy = false;
-            AllowPrint = false;
+            AllowPrintMenuPoint = false;
             IsInitialized = false;
             ShowStatusBar = false;
             // Hides column 29 only when the column list is long enough to contain it.

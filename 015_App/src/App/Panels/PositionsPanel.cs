@@ -61,7 +61,7 @@ namespace App.Panels
             HasHeader = (ShowToolBar = false);
             AllowLinking = false;
             AllowCopy = false;
-            AllowPrint = false;
+            AllowPrintMenuPoint = false;
             IsInitialized = false;
             ShowStatusBar = false;
             // Hides column 25 only when the column list is long enough to contain it.

@@ -158,7 +158,7 @@ namespace App.Panels
         /// </summary>
         public void UpdateProduct(Product product)
         {
-            if (CategoryControlExists(product.__nb4423d8dd23c9c5c8b2fce91()))
+            if (CategoryControlExists(product.ProductId))
             {
                 if (ProductMatchesFilter(product))
                 {
@@ -166,7 +166,7 @@ namespace App.Panels
                 }
                 else
                 {
-                    RemoveProductFromCategory(product.__nb4423d8dd23c9c5c8b2fce91());
+                    RemoveProductFromCategory(product.ProductId);
                 }
             }
             else
@@ -183,10 +183,10 @@ namespace App.Panels
                 return;
             }
 
-            var categoryControl = scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.Category == product.GetCategory());
+            var categoryControl = scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.Category == product.Exchange);
             if (categoryControl == null)
             {
-                categoryControl = new CategoryControl(product.GetCategory()) { Dock = System.Windows.Forms.DockStyle.Top};
+                categoryControl = new CategoryControl(product.Exchange) { Dock = System.Windows.Forms.DockStyle.Top};
                 categoryControl.ProductActionClick += ProductActionButtonClick;
                 categoryControl.CollapsedChanged += CategoryExpandedStateChanged;
 
@@ -202,14 +202,14 @@ namespace App.Panels
 
         private void UpdateProductInCategory(Product product)
         {
-            var categoryControl = scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.ContainsProduct(product.__nb4423d8dd23c9c5c8b2fce91()));
+            var categoryControl = scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.ContainsProduct(product.ProductId));
             if (categoryControl != null)
             {
                 // If the product's category changed, it is moved. The old category control is
                 // removed once it becomes empty, so no empty headers stay behind.
-                if (categoryControl.Category != product.GetCategory())
+                if (categoryControl.Category != product.Exchange)
                 {
-                    categoryControl.RemoveProduct(product.__nb4423d8dd23c9c5c8b2fce91());
+                    categoryControl.RemoveProduct(product.ProductId);
                     if (categoryControl.ProductCount == 0)
                     {
                         DisposeAndRemoveCategoryControl(categoryControl);
@@ -315,7 +315,7 @@ namespace App.Panels
         private bool ProductMatchesFilter(Product entitlementProduct)
         {
             // A product failing this check is never shown, under any filter.
-            if (!entitlementProduct.__n4170ec486d631f02677e3af3())
+            if (!entitlementProduct.IsVisible)
             {
                 return false;
             }

@@ -34,7 +34,7 @@ namespace App.Panels
 				{
 					return -1;
 				}
-				return entitlementHistory.GetNumber();
+				return entitlementHistory.Id;
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace App.Panels
 				{
 					return string.Empty;
 				}
-				return entitlementHistory.GetName();
+				return entitlementHistory.Name;
 			}
 		}
 
@@ -63,7 +63,7 @@ namespace App.Panels
 					// -1 marks a missing response; it may match no defined member of the enum.
 					return unchecked((EntitlementProductRequestStatus)(-1));
 				}
-				return entitlementHistory.GetStatus();
+				return entitlementHistory.Status;
 			}
 		}
 
@@ -75,7 +75,7 @@ namespace App.Panels
 				{
 					return unchecked((EntitlementProductRequestType)(-1));
 				}
-				return entitlementHistory.GetRequestType();
+				return entitlementHistory.RequestType;
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace App.Panels
 				{
 					return default(System.DateTime);
 				}
-				return entitlementHistory.GetCreationDate();
+				return entitlementHistory.Date;
 			}
 		}
 
@@ -122,17 +122,17 @@ namespace App.Panels
 			{
 				case 0:
 				{
-					return entitlementHistory.GetName();
+					return entitlementHistory.Name;
 				}
 				case 1:
 				{
-					return entitlementHistory.GetRequestType().ToString();
+					return entitlementHistory.RequestType.ToString();
 				}
 				case 2:
 				{
 					// The status text is localized through its enum key, while the type in column
 					// 1 uses the plain enum name.
-					return Charting.Localization2.Translate(EnumText.GetLocalizationKey<EntitlementProductRequestStatus>(entitlementHistory.GetStatus()));
+					return Charting.Localization2.Translate(EnumText.GetLocalizationKey<EntitlementProductRequestStatus>(entitlementHistory.Status));
 				}
 				case 3:
 				{
@@ -140,9 +140,9 @@ namespace App.Panels
 					// available, otherwise the stored value as is.
 					if (SessionSettings != null)
 					{
-						return SessionSettings.ToLocalTime(entitlementHistory.GetCreationDate(), Core2.AppContext.AppSession().AccountData.DCache).ToString();
+						return SessionSettings.ToLocalTime(entitlementHistory.Date, Core2.AppContext.AppSession().AccountData.DCache).ToString();
 					}
-					return entitlementHistory.GetCreationDate().ToString();
+					return entitlementHistory.Date.ToString();
 				}
 				// Column 4 is the cancel column and carries no text or value.
 				case 4:
@@ -151,7 +151,7 @@ namespace App.Panels
 				}
 				case 5:
 				{
-					return entitlementHistory.GetComment();
+					return entitlementHistory.Description;
 				}
 				default:
 				{
@@ -166,19 +166,19 @@ namespace App.Panels
 			{
 				case 0:
 				{
-					return entitlementHistory.GetName();
+					return entitlementHistory.Name;
 				}
 				case 1:
 				{
-					return entitlementHistory.GetRequestType();
+					return entitlementHistory.RequestType;
 				}
 				case 2:
 				{
-					return entitlementHistory.GetStatus();
+					return entitlementHistory.Status;
 				}
 				case 3:
 				{
-					return entitlementHistory.GetCreationDate();
+					return entitlementHistory.Date;
 				}
 				case 4:
 				{
@@ -186,7 +186,7 @@ namespace App.Panels
 				}
 				case 5:
 				{
-					return entitlementHistory.GetComment();
+					return entitlementHistory.Description;
 				}
 				default:
 				{

@@ -102,26 +102,26 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 	/// </summary>
 	public void HandleResponse(EntitlementResponse responseMessage)
 	{
-		EntitlementCache dCache = Core?.AccountData?.DCache?.GetEntitlementCache();
+		EntitlementCache dCache = Core?.AccountData?.DCache?.TradeRiskCache;
 		if (dCache == null)
 		{
 			return;
 		}
 		lock (syncLock)
 		{
-			Product product = dCache.GetProduct(responseMessage.GetProductId());
+			Product product = dCache.GetProduct(responseMessage.ProductId);
 			if (product != null)
 			{
 				// ToList snapshots the matching rows so the table can change while they are
 				// restyled.
-				foreach (TableRow item in quickTable.Rows.Where(row => row.Item is ProductRequestTableModel model && model.Number == product.GetProductId()).ToList())
+				foreach (TableRow item in quickTable.Rows.Where(row => row.Item is ProductRequestTableModel model && model.Number == product.ProductId).ToList())
 				{
 					UpdateRowStyle(item);
 					item.RefreshColumns(item.Item);
 				}
 				// Each response becomes a new history row in addition to the restyled existing
 				// rows.
-				ProductHistoryItem historyItem = new ProductHistoryItem(product.GetProductId(), product.GetProductName());
+				ProductHistoryItem historyItem = new ProductHistoryItem(product.ProductId, product.Symbol);
 				historyItem.ApplyResponse(responseMessage);
 				AddHistoryItem(historyItem);
 			}
@@ -151,7 +151,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 	/// </summary>
 	private void UpdateRowStyle(TableRow row)
 	{
-		if (!(row?.Item is ProductRequestTableModel model) || !(Core?.AccountData?.DCache?.GetEntitlementCache() is EntitlementCache dCache))
+		if (!(row?.Item is ProductRequestTableModel model) || !(Core?.AccountData?.DCache?.TradeRiskCache is EntitlementCache dCache))
 		{
 			return;
 		}
@@ -169,7 +169,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 				// The remove button is enabled only on the row matching the product's current
 				// pending request, by status and exact request time; older pending rows stay
 				// disabled.
-				flag = product != null && product.GetRequestStatus() == RequestStatus.Pending && model.Type == RequestStatus.Pending && product.GetLastRequestTime() == model.DateTime;
+				flag = product != null && product.Status == RequestStatus.Pending && model.Type == RequestStatus.Pending && product.UpdatedAt == model.DateTime;
 			}
 			if (style != null)
 			{
@@ -208,7 +208,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 	/// </summary>
 	private async Task LoadHistoryAsync(DateTime from, DateTime to)
 	{
-		EntitlementCache dCache = Core?.AccountData?.DCache?.GetEntitlementCache();
+		EntitlementCache dCache = Core?.AccountData?.DCache?.TradeRiskCache;
 		if (dCache == null)
 		{
 			return;
@@ -221,7 +221,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 
 	private Task CancelRequestAsync(int productId)
 	{
-		EntitlementCache dCache = Core?.AccountData?.DCache?.GetEntitlementCache();
+		EntitlementCache dCache = Core?.AccountData?.DCache?.TradeRiskCache;
 		if (dCache != null)
 		{
 			return dCache.CancelAsync(productId);

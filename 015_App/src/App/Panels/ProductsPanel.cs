@@ -74,7 +74,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 		Controls.Add(tabHost);
 		subscriptionsPanel.ProductActionClick += OnProductAction;
 		subscriptionsPanel.FilterChanged += RefreshAllProducts;
-		EntitlementCache dCache = Core2.AppContext.AppSession().AccountData.DCache.GetEntitlementCache();
+		EntitlementCache dCache = Core2.AppContext.AppSession().AccountData.DCache.TradeRiskCache;
 		// Without an entitlement cache the panel still builds, but it gets no live product or
 		// request updates.
 		if (dCache != null)
@@ -98,10 +98,10 @@ public partial class ProductsPanel : ApplicationPanelBase
 	{
 		base.populate();
 		ReloadAll();
-		EntitlementCache dCache = Core2.AppContext.AppSession().AccountData.DCache.GetEntitlementCache();
+		EntitlementCache dCache = Core2.AppContext.AppSession().AccountData.DCache.TradeRiskCache;
 		if (dCache != null)
 		{
-			foreach (Product item in dCache.GetProducts())
+			foreach (Product item in dCache.Products)
 			{
 				// Products that are subscribed with auto-renewal are skipped here; every other
 				// product is pushed to the view after the full reload.
@@ -149,7 +149,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 	{
 		subscriptionsPanel.ProductActionClick -= OnProductAction;
 		subscriptionsPanel.FilterChanged -= RefreshAllProducts;
-		EntitlementCache dCache = Core2.AppContext.AppSession().AccountData.DCache.GetEntitlementCache();
+		EntitlementCache dCache = Core2.AppContext.AppSession().AccountData.DCache.TradeRiskCache;
 		if (dCache != null)
 		{
 			dCache.ProductStatusChanged -= UpdateProductView;
@@ -226,10 +226,10 @@ public partial class ProductsPanel : ApplicationPanelBase
 	private void RefreshAllProducts()
 	{
 		subscriptionsPanel.RebuildCategories();
-		EntitlementCache dCache = Core2.AppContext.AppSession().AccountData.DCache.GetEntitlementCache();
+		EntitlementCache dCache = Core2.AppContext.AppSession().AccountData.DCache.TradeRiskCache;
 		if (dCache != null)
 		{
-			foreach (Product item in dCache.GetProducts())
+			foreach (Product item in dCache.Products)
 			{
 				UpdateProductView(item);
 			}
@@ -242,13 +242,13 @@ public partial class ProductsPanel : ApplicationPanelBase
 	/// </summary>
 	private void OnProductAction(int productId)
 	{
-		EntitlementCache dCache = Core2.AppContext.AppSession().AccountData.DCache.GetEntitlementCache();
+		EntitlementCache dCache = Core2.AppContext.AppSession().AccountData.DCache.TradeRiskCache;
 		if (dCache != null)
 		{
 			Product product = dCache.GetProduct(productId);
 			if (product != null)
 			{
-				if (product.HasPendingRequest())
+				if (product.IsPending)
 				{
 					CancelRequestAsync(dCache, product);
 				}
@@ -271,12 +271,12 @@ public partial class ProductsPanel : ApplicationPanelBase
 		if (showConfirmations)
 		{
 			string text = Charting.Localization2.Translate("panel.Products.Unsubscribe.PopupMessageCaption");
-			if (AdvancedMessageBox.ShowWithInstrumentAndWarnings(string.Format(Charting.Localization2.Translate("panel.Products.Unsubscribe.PopupMessage"), product.GetProductName()), text, MessageBoxButtons.YesNo, ref showConfirmations, null, null, null, null, true, Charting.Localization2.Translate("panel.Products.Unsubscribe.WarningMessage")) != DialogResult.Yes)
+			if (AdvancedMessageBox.ShowWithInstrumentAndWarnings(string.Format(Charting.Localization2.Translate("panel.Products.Unsubscribe.PopupMessage"), product.Symbol), text, MessageBoxButtons.YesNo, ref showConfirmations, null, null, null, null, true, Charting.Localization2.Translate("panel.Products.Unsubscribe.WarningMessage")) != DialogResult.Yes)
 			{
 				return;
 			}
 		}
-		entitlementSystemCache.Unsubscribe(product.GetProductId());
+		entitlementSystemCache.Unsubscribe(product.ProductId);
 	}
 
 	private async Task SubscribeAsync(EntitlementCache entitlementSystemCache, Product product)
@@ -291,7 +291,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 		}
 		// An empty entitlement list subscribes straight away; a non-empty one must be signed, and
 		// if signing returns nothing the subscription is dropped.
-		List<Entitlement> result = await entitlementSystemCache.GetEntitlementsAsync(product.GetProductId());
+		List<Entitlement> result = await entitlementSystemCache.GetEntitlementsAsync(product.ProductId);
 		bool accepted = true;
 		if (result.Count > 0)
 		{
@@ -303,7 +303,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 		}
 		if (accepted)
 		{
-			entitlementSystemCache.Subscribe(product.GetProductId(), result);
+			entitlementSystemCache.Subscribe(product.ProductId, result);
 		}
 	}
 
@@ -313,13 +313,13 @@ public partial class ProductsPanel : ApplicationPanelBase
 	/// </summary>
 	private Task CancelRequestAsync(EntitlementCache entitlementSystemCache, Product product)
 	{
-		string text = $"{product.GetRequestDate()} {product.GetRequestType()} {product.GetProductName()}";
+		string text = $"{product.GetRequestDate()} {product.RequestType} {product.Symbol}";
 		string text2 = Charting.Localization2.Translate("panel.Products.Request.CancelRequest");
 		if (AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panel.Products.Request.CancelRequest.Message"), text), text2, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) != DialogResult.Yes)
 		{
 			return Task.FromResult(result: false);
 		}
-		return entitlementSystemCache.CancelAsync(product.GetProductId());
+		return entitlementSystemCache.CancelAsync(product.ProductId);
 	}
 
 	private void UpdateSubscriptionsTabText()

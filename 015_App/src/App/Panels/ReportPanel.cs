@@ -1152,7 +1152,7 @@ namespace App.Panels
 				DataCache dCache = ((CachedInstrument)AppContext.AppSession().AccountData.InstrumentService.GetInstrumentByTradableIdRouteId(ins[0].TradableId, ins[0].RouteId)).DataCache;
 				// A null cache or a missing report title ends the call quietly; the lookup is by
 				// the exact title string.
-				AllowedReport rep = dCache?.GetReportsCache().GetFromTitle("_REPORTKEY_Contract Specification Report");
+				AllowedReport rep = dCache?.GetReportManager().GetFromTitle("_REPORTKEY_Contract Specification Report");
 				if (rep == null)
 					return;
 
@@ -1171,7 +1171,7 @@ namespace App.Panels
 				// Instruments are joined with a trailing comma, e.g. two instruments "A" and "B"
 				// give "A,B,". The list is placed inside a single-quoted attribute as is.
 				param.AddParam("<param name='instruments' type='5' value='" + instrs + "' />");
-				Report ret = dCache.Connection().ReportsService().GetReport(param);
+				Report ret = dCache.Connection().VendorStream.GetReport(param);
 
 
 				// The report is fetched on a pool thread, so opening it is marshalled back to the

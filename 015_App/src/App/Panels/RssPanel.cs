@@ -337,12 +337,12 @@ namespace App.Panels
 				chosenSources.Clear();
 				foreach (FeedSourceInfo sfd in Core2.AppContext.AppSession().GetSettings().__nb114205cc8c35d47aedcd293().igcB())
 				{
-					if (sfd.__n5be5bd3448e8684eae2515dc())
+					if (sfd.Active)
 					{
 						Utils.BoolValue value = new Utils.BoolValue();
 						value.Checked = true;
-						value.Value = sfd.__n8c77df1b0434302e427dc16f();
-						value.Tag = sfd.__nc3c55c6ffc1498f39cd3700e();
+						value.Value = sfd.NameLabel;
+						value.Tag = sfd.SourceUrl;
 						chosenSources.Add(value);
 					}
 				}

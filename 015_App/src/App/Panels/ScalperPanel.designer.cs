@@ -255,7 +255,7 @@ namespace App.Panels
                 bool afEn = !Utils.HideAccountLoginInMonitoring() && scalperControl.HasAllowedAccount;
                 if (scalperControl.TradingAccount != null)
                 {
-					afEn &= scalperControl.TradingAccount.FDataCache?.GetFunctionControl().IsAllowed("FUNCTION_TRADING", scalperControl.TradingAccount) ?? false;
+					afEn &= scalperControl.TradingAccount.FDataCache?.Rules.IsAllowed("FUNCTION_TRADING", scalperControl.TradingAccount) ?? false;
                 }
                 mouseTrading.Enabled = autoTrading.Enabled = afEn;
 				UpdatePanelSkin();

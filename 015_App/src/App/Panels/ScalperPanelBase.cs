@@ -311,7 +311,7 @@ namespace App.Panels
 			Account account = this.xft.SelectedItem as Account;
 			if (account != null)
 			{
-				flag &= (account.FDataCache?.__nfe0dab164762fa59bab76427().IsAllowed("FUNCTION_TRADING", account) ?? false);
+				flag &= (account.FDataCache?.Rules.IsAllowed("FUNCTION_TRADING", account) ?? false);
 			}
 			// NAMB instruments turn mouse trading off whatever the account allows.
 			if (flag && this.CurrentInstrument != null && this.CurrentInstrument is NAMB)

@@ -412,7 +412,7 @@ namespace App.Portfolio {
                         // swapped for a two-element array: portfolio returns first, benchmark
                         // returns second. The ReturnsWithStat branch of ProcessStatisticsMessage
                         // expects exactly this shape and ignores anything else.
-                        object[] value = { message.GetData(), portfolioInfoMessage.GetData() };
+                        object[] value = { message.Payload, portfolioInfoMessage.Payload };
                         message.SetData(value);
                     }
 
@@ -440,7 +440,7 @@ namespace App.Portfolio {
         private void ProcessStatisticsMessage(PortfolioStatisticsMessage message) {
             if (message != null
                 && ((IBrokerResponseCase)message).IsSuccess()
-                && message.GetData() != null) {
+                && message.Payload != null) {
                 var account = Core.AccountData.GetAccounts().GetAccount(((IBrokerResponseCase)message).GetAccountId());
                 void addChartData(List<DailyReturn> portfolioReturns, List<AdditionalReturn> benchmarkReturns) {
                     foreach (var dailyResult in portfolioReturns) {
@@ -469,7 +469,7 @@ namespace App.Portfolio {
 
                 switch (message.GetStatisticsType()) {
                     case PortfolioStatisticsType.ReturnsWithStat:
-                        var getResults = message.GetData() as object[];
+                        var getResults = message.Payload as object[];
                         if (getResults == null || getResults.Length != 2) {
                             return;
                         }
@@ -483,7 +483,7 @@ namespace App.Portfolio {
                         addChartData(portfolioReturns, benchmarkReturns);
                         break;
                     case PortfolioStatisticsType.AssetsReturnsWithStat:
-                        var statistics = message.GetData() as List<AssetReturn>;
+                        var statistics = message.Payload as List<AssetReturn>;
                         if (statistics == null) {
                             return;
                         }
@@ -492,7 +492,7 @@ namespace App.Portfolio {
                         break;
                     case PortfolioStatisticsType.ReturnsStatisticsDetails:
                     case PortfolioStatisticsType.AssetsReturnReturnStatisticsDetails:
-                        var portfolioInfoDetails = message.GetData() as List<StatisticDetailsRange>;
+                        var portfolioInfoDetails = message.Payload as List<StatisticDetailsRange>;
                         if (portfolioInfoDetails == null) {
                             return;
                         }

@@ -241,7 +241,7 @@ namespace App.PortfolioDrawDowns
 			
 			// If the result is missing or not a list of series, the chart and table keep their
 			// previous contents, but the loading state is still cleared below.
-			if (message.isResult() && message.getResult() is List<BalanceSeriesResult> drawDownResult)
+			if (message.IsLast && message.Payload is List<BalanceSeriesResult> drawDownResult)
 			{
 				chartPanelDrawDowns.SetSeries(drawDownResult);
 				setDrawDownsSeries(drawDownResult);

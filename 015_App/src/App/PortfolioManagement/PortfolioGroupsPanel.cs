@@ -395,7 +395,7 @@ namespace App.PortfolioManagement
 
                 // The cell's style and editability come from the last call to this method, so
                 // later calls overwrite earlier styling.
-                row.Cells[i, true].ReadOnly = false;
+                row.Cells[i, true].IsEnabled = false;
 				row.Cells[i, true].Style = col;
             }
         }
@@ -412,7 +412,7 @@ namespace App.PortfolioManagement
 
             // Puts column 0 back to a plain toggle and clears the warning colour that
             // ModelHasBeenChanged sets.
-            row.Cells[0, true].ReadOnly = false;
+            row.Cells[0, true].IsEnabled = false;
             row.Cells[0, true].Style = col;
             row.BackColor = Color.Empty;
         }
@@ -429,7 +429,7 @@ namespace App.PortfolioManagement
                 HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_attention_hover.png", false)
             };
 
-            row.Cells[0, true].ReadOnly = false;
+            row.Cells[0, true].IsEnabled = false;
             row.Cells[0, true].Style = col;
             // The orange background and attention icon mark that the group's model changed and a
             // rebalance is needed. The cell's button press then leads to the warning in

@@ -68,7 +68,7 @@ namespace App.Products
         public void UpdateProduct(Product product)
         {
             // Cards with no match are ignored; this never adds a card.
-            ProductCardControl card = scrollerPanel.GetControlsCollection().OfType<ProductCardControl>().FirstOrDefault(cardControl => cardControl.ProductId == product.GetId());
+            ProductCardControl card = scrollerPanel.GetControlsCollection().OfType<ProductCardControl>().FirstOrDefault(cardControl => cardControl.ProductId == product.ProductId);
             if (card != null)
             {
                 card.ApplyProduct(product, true);

@@ -120,17 +120,17 @@ namespace App.Products
         /// </summary>
         public void ApplyProduct(Product product, bool updatePriceText)
         {
-            ProductId = product.GetId();
-            nameLabel.Text = product.GetName();
+            ProductId = product.ProductId;
+            nameLabel.Text = product.Symbol;
             // A product with a pending cancellable request is shown with the cancel button
             // whatever this flag says; the request check comes first in both style and text
             // selection.
             isSubscribable = !product.IsSubscribed;
-            requestExistsAndCancellable = product.IsRequestCancellable();
-            if (!String.IsNullOrEmpty(product.GetDescription()))
+            requestExistsAndCancellable = product.IsPending;
+            if (!String.IsNullOrEmpty(product.Description))
             {
                 infoPictureBox.Visible = true;
-                TooltipManager.Instance().SetToolTip(infoPictureBox, product.GetDescription(), false, false);
+                TooltipManager.Instance().SetToolTip(infoPictureBox, product.Description, false, false);
             }
             else
             {
@@ -149,7 +149,7 @@ namespace App.Products
                         "{0} {1} {2}",
                         product.GetRequestDate(),
                         product.GetRequestTime(),
-                        product.GetName()
+                        product.Symbol
                     );
             }
             else
@@ -157,7 +157,7 @@ namespace App.Products
                 cancelTooltipValues = null;
             }
 
-            Bitmap productLogo = ComboBoxHelper.LoadProductLogo(product.GetLogo(), logoPictureBox.Size);
+            Bitmap productLogo = ComboBoxHelper.LoadProductLogo(product.Image, logoPictureBox.Size);
             if (productLogo != null)
             {
                 logoPictureBox.Image = productLogo;
@@ -174,7 +174,7 @@ namespace App.Products
             // logoPictureBox.Image.
             UpdateShadowImages();
 
-            priceObject = new ProductPrices(product.GetProPrice(), product.GetNonProPrice(), cache?.FindAssetByName(product.GetCurrency()));
+            priceObject = new ProductPrices(product.MaxPrice, product.MinPrice, cache?.FindAssetByName(product.Currency));
 
             UpdateProductPriceBrush();
 
@@ -183,7 +183,7 @@ namespace App.Products
                 UpdateProductPrice();
             // A subscribed product whose unsubscribe is disabled has no possible action, so the
             // button is hidden. The flags and styles above are still updated for it.
-            if (product.IsSubscribed && product.IsUnsubscribeDisabled())
+            if (product.IsSubscribed && product.IsReadOnly)
             {
                 actionButton.Visible = false;
             }

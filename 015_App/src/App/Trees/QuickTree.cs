@@ -498,10 +498,10 @@ namespace App.Trees
                 if (emptyTreeMessageOffsetX > 0)
                 {
                     gr.DrawImageUnscaled(AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", ImageScale.Normal), emptyTreeMessageOffsetX, ClientRectangle.Height / 2 - 16);
-                    gr.DrawString(localizedEmptyTreeMessage, Font, AppContext2.Current2().ThemeColors.Brushes.WindowText(), emptyTreeMessageOffsetX + 42, ClientRectangle.Height / 2 - Font.Height / 2);
+                    gr.DrawString(localizedEmptyTreeMessage, Font, AppContext2.Current2().ThemeColors.Brushes.LabelForeBrush, emptyTreeMessageOffsetX + 42, ClientRectangle.Height / 2 - Font.Height / 2);
                     return;
                 }
-                gr.DrawString(localizedEmptyTreeMessage, Font, AppContext2.Current2().ThemeColors.Brushes.WindowText(), ClientRectangle, RenderResources.DefaultStringFormat);
+                gr.DrawString(localizedEmptyTreeMessage, Font, AppContext2.Current2().ThemeColors.Brushes.LabelForeBrush, ClientRectangle, RenderResources.DefaultStringFormat);
 
                 return;
             }

@@ -87,7 +87,7 @@ new MarketDepth.AccountItem(omnibusAccountsDatum, _appLink?.GetSettings()));
             accountsDataGridPanel
 .ShowFilterRow = false;
             accountsDataGridPanel
-.ShowTotalRow = false;
+.AllowTotal = false;
 
             accountsDataGridPanel
 .Dock = DockStyle.Fill;

@@ -5,16 +5,6 @@ namespace Trading.Orders2
     internal partial class OrderFilter
     {
         /// <summary>
-        /// The orders panel's name of the foreign-account confirmation (ConfirmForeignAccount) before it modifies an
-        /// order: true when the order may go ahead. The second argument (the dialog's owner) is taken and not read:
-        /// the question is shown on the main window.
-        /// </summary>
-        public static bool IsAccountNull(Account acc, object owner)
-        {
-            return ConfirmForeignAccount(acc);
-        }
-
-        /// <summary>
         /// The transfer form's name of the same confirmation (Screens/TransferForm: checked on Execute for the account the
         /// money leaves): true when the transfer may go ahead. The owner argument is taken and not read, as above.
         /// </summary>

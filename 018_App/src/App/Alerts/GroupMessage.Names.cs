@@ -9,14 +9,6 @@ namespace App.Alerts
     /// </summary>
     public partial class GroupMessage : Instruments2.IInstrumentItem
     {
-        public long GetId() { return GroupId; }
-
-        public long GetParentId() { return SuperGroupId; }
-
-        public string GetDisplayName() { return GroupName; }
-
-        public string GetName() { return GroupName; }
-
         public string VendorName => GroupTree?.RouteName;
     }
 }

@@ -26,29 +26,5 @@ namespace App.Calendar
             }
         }
 
-        public string GetSymbol() => Symbol;
-
-        /// <summary>The dividends table's names: the company, the five dates, the amount and its currency, the tax rate and the instrument's id.</summary>
-        public string GetDescription() => CompanyName;
-
-        public DateTime GetAnnouncementDate() => AnnouncementDate;
-
-        public DateTime GetDeclarationDate() => DeclarationDate;
-
-        public DateTime GetExecutionDate() => ExDate;
-
-        public DateTime GetRecordDate() => RecordDate;
-
-        public DateTime GetPaymentDate() => PaymentDate;
-
-        public double? GetDividends() => Amount;
-
-        public string GetCurrency() => Currency;
-
-        public double? GetTaxation() => Rate;
-
-        public long GetTradableId() => Identifier;
-
-        public string GetExchange() => Remarks;
-    }
+   }
 }

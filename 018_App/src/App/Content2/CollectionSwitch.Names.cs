@@ -8,8 +8,6 @@ namespace App.Content2
     /// </summary>
     internal static partial class CollectionSwitch
     {
-        public static bool isEventCacheActive() => IsCollecting;
-
         public static void setEventCacheActive(bool active) => IsCollecting = active;
     }
 }

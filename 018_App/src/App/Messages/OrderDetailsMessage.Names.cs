@@ -14,11 +14,7 @@ namespace App.Messages
 
         public void SetInstrumentDescription(InstrumentDescription description) => Instrument = description;
 
-        public InstrumentDescription GetInstrumentDescription() => Instrument;
-
         public void SetId(string positionId) => Comment = positionId;
-
-        public string GetId() => Comment;
 
         public void SetProductType(ProductType productType) => ProductType = productType;
     }

@@ -45,7 +45,6 @@ namespace Trading.Orders
 
         /// <summary>The step check of a quantity or cash amount (= ValidateQuantity) and its message for quantities.</summary>
         public static string CheckQuantityStep(decimal minChange, double quantity, bool isQtyInCash) { return ValidateQuantity(minChange, quantity, isQtyInCash); }
-        public static string GetQuantityStepErrorText() { return WrongAmountMultiplicity; }
 
         /// <summary>The order entry's constant quantity step of the instrument (= GetLotStepDouble).</summary>
         public static double getQuantityConstIncrement(GAIB instrument, ProductType productType, Account account) { return GetLotStepDouble(instrument, productType, account); }

@@ -14,46 +14,30 @@ namespace Trading.Orders
     /// </summary>
     public partial class OptionPaperBook
     {
-        public List<PaperOrder> GetPapers() { return ActivePapers; }
-        public List<PaperOrder> getPaperList() { return ActivePapers; }
-        public List<ProtectiveOrder> GetOrderList() { return Orders; }
-
         // The book refreshes its papers inside the quote handler itself; it has no refresh phase
         // a caller could see from outside.
         public bool IsRefreshingQuotes() { return false; }
 
         public void AddPaperAddedHandler(PaperHandler handler) { PaperAdded += handler; }
         public void RemovePaperAddedHandler(PaperHandler handler) { PaperAdded -= handler; }
-        public void addPaperCreatedEventHandler(PaperHandler handler) { PaperAdded += handler; }
-        public void removePaperCreatedEventHandler(PaperHandler handler) { PaperAdded -= handler; }
 
         public void AddPaperRemovedHandler(PaperHandler handler) { PaperRemoved += handler; }
         public void RemovePaperRemovedHandler(PaperHandler handler) { PaperRemoved -= handler; }
-        public void addPaperRemovedEventHandler(PaperHandler handler) { PaperRemoved += handler; }
-        public void removePaperRemovedEventHandler(PaperHandler handler) { PaperRemoved -= handler; }
 
         public void AddPaperChangedHandler(PaperQuoteHandler handler) { PaperUpdated += handler; }
         public void RemovePaperChangedHandler(PaperQuoteHandler handler) { PaperUpdated -= handler; }
-        public void addPaperChangedEventHandler(PaperQuoteHandler handler) { PaperUpdated += handler; }
-        public void removePaperChangedEventHandler(PaperQuoteHandler handler) { PaperUpdated -= handler; }
 
         public void AddRepopulateHandler(ChangeHandler handler) { Refreshed += handler; }
         public void RemoveRepopulateHandler(ChangeHandler handler) { Refreshed -= handler; }
-        public void addPopulatedEventHandler(ChangeHandler handler) { Refreshed += handler; }
-        public void removePopulatedEventHandler(ChangeHandler handler) { Refreshed -= handler; }
 
         public void addExternalUpdateEventHandler(ChangeHandler handler) { OrdersReloaded += handler; }
         public void removeExternalUpdateEventHandler(ChangeHandler handler) { OrdersReloaded -= handler; }
 
         public void AddOrderChangedHandler(Action<DataCache2, ProtectiveOrder> handler) { OrderTracked += handler; }
         public void RemoveOrderChangedHandler(Action<DataCache2, ProtectiveOrder> handler) { OrderTracked -= handler; }
-        public void addOrderCreatedEventHandler(Action<DataCache2, ProtectiveOrder> handler) { OrderTracked += handler; }
-        public void removeOrderCreatedEventHandler(Action<DataCache2, ProtectiveOrder> handler) { OrderTracked -= handler; }
 
         public void AddDataChangedHandler(OrderEventHandler handler) { OrderCancelled += handler; }
         public void RemoveDataChangedHandler(OrderEventHandler handler) { OrderCancelled -= handler; }
-        public void addOrderRemovedEventHandler(OrderEventHandler handler) { OrderCancelled += handler; }
-        public void removeOrderRemovedEventHandler(OrderEventHandler handler) { OrderCancelled -= handler; }
 
         public void AddPositionAddedHandler(Action<DataCache2, OpenPosition> handler) { PositionOpened += handler; }
         public void RemovePositionAddedHandler(Action<DataCache2, OpenPosition> handler) { PositionOpened -= handler; }
@@ -61,8 +45,6 @@ namespace Trading.Orders
         // A closed position leaves the book: the closing and the removal are one event here.
         public void AddPositionClosedHandler(Action<DataCache2, OpenPosition> handler) { PositionClosed += handler; }
         public void RemovePositionClosedHandler(Action<DataCache2, OpenPosition> handler) { PositionClosed -= handler; }
-        public void AddPositionRemovedHandler(Action<DataCache2, OpenPosition> handler) { PositionClosed += handler; }
-        public void RemovePositionRemovedHandler(Action<DataCache2, OpenPosition> handler) { PositionClosed -= handler; }
 
         // A position changes in the book when its stop loss or take profit is set.
         public void AddPositionChangedHandler(Action<DataCache2, OpenPosition> handler) { StopLossSet += handler; TakeProfitSet += handler; }
@@ -70,11 +52,7 @@ namespace Trading.Orders
 
         public void addStopOrderAddedEventHandler(Action<DataCache2, OpenPosition> handler) { StopLossSet += handler; }
         public void removeStopOrderAddedEventHandler(Action<DataCache2, OpenPosition> handler) { StopLossSet -= handler; }
-        public void addStopOrderRemovedEventHandler(Action<DataCache2, OpenPosition> handler) { StopLossSet += handler; }
-        public void removeStopOrderRemovedEventHandler(Action<DataCache2, OpenPosition> handler) { StopLossSet -= handler; }
         public void addTakeOrderAddedEventHandler(Action<DataCache2, OpenPosition> handler) { TakeProfitSet += handler; }
         public void removeTakeOrderAddedEventHandler(Action<DataCache2, OpenPosition> handler) { TakeProfitSet -= handler; }
-        public void addTakeOrderRemovedEventHandler(Action<DataCache2, OpenPosition> handler) { TakeProfitSet += handler; }
-        public void removeTakeOrderRemovedEventHandler(Action<DataCache2, OpenPosition> handler) { TakeProfitSet -= handler; }
     }
 }

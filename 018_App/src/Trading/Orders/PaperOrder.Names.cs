@@ -9,9 +9,6 @@ namespace Trading.Orders
     public partial class PaperOrder
     {
         public DateTime ExpDate() { return ExpireDate; }
-        public string SerieVersion() { return StrikeSuffix; }
-        public double OptionStrike() { return StrikePrice; }
-        public GAIB GetSymbol() { return Instrument; }
 
         // The order terms under the order ticket's names: the time in force (TIF) and the expiry of a
         // good-till-date order (GtdExpireTime).

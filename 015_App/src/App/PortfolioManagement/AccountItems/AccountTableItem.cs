@@ -97,7 +97,7 @@ namespace App.PortfolioManagement.AccountItems
 
                 case 3:
                     return (account as DataCacheBusinessObject)?.DataCache
-                        .accountGroups().getGroup(account.User.GroupId)?.GetName()
+                        .OrderCache.getGroup(account.User.GroupId)?.GroupName
                            ?? Charting.Localization2.Translate("general.N_A");
 
                 case 4:

@@ -202,22 +202,22 @@ namespace App.PortfolioManagement.Charts
         private List<ChartDataPoint> getInstrumentAllocation()
         {
             List<ChartDataPoint> chartData = new List<ChartDataPoint>();
-            chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
-            model.GetAllocations().ForEach(x => chartData.Add(new ChartDataPoint(x.GetData().DisplayName, x.GetPercentage())));
+            chartData.Add(new ChartDataPoint(cashLabel, model.CashBalance));
+            model.GetAllocations().ForEach(x => chartData.Add(new ChartDataPoint(x.Instrument.DisplayName, x.Weight)));
             return chartData;
         }
 
         private List<ChartDataPoint> getInstrumentTypeAllocation()
         {
             List<ChartDataPoint> chartData = new List<ChartDataPoint>();
-            chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
+            chartData.Add(new ChartDataPoint(cashLabel, model.CashBalance));
 
             var result = new Dictionary<InstrumentTypeEnum, double>();
             foreach (var x in model.GetAllocations())
             {
                 // CFDs are counted under Other whatever their own instrument type is.
-                var key = x.GetData().CFD ? InstrumentTypeEnum.Other : x.GetData().InstrType;
-                var value = x.GetPercentage();
+                var key = x.Instrument.CFD ? InstrumentTypeEnum.Other : x.Instrument.InstrType;
+                var value = x.Weight;
                 // Adds up the percentages of instructions that share a type; for example two
                 // stocks at 10 and 15 give one slice of 25.
                 if (!result.TryGetValue(key, out double total))
@@ -241,11 +241,11 @@ namespace App.PortfolioManagement.Charts
         private List<ChartDataPoint> getCountryAllocation()
         {
             List<ChartDataPoint> chartData = new List<ChartDataPoint>();
-            chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
+            chartData.Add(new ChartDataPoint(cashLabel, model.CashBalance));
 
             var result = model.GetAllocations()
-                .GroupBy(x => x.GetData().CountryId)
-                .Select(c => new ChartDataPoint(InstrumentImageProvider.GetCountryName(c.Key) ?? naLabel, c.Sum(x => x.GetPercentage()))).ToList();
+                .GroupBy(x => x.Instrument.CountryId)
+                .Select(c => new ChartDataPoint(InstrumentImageProvider.GetCountryName(c.Key) ?? naLabel, c.Sum(x => x.Weight))).ToList();
             chartData.AddRange(result);
 
             return chartData;
@@ -254,11 +254,11 @@ namespace App.PortfolioManagement.Charts
         private List<ChartDataPoint> getSectorAllocation()
         {
             List<ChartDataPoint> chartData = new List<ChartDataPoint>();
-            chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
+            chartData.Add(new ChartDataPoint(cashLabel, model.CashBalance));
 
             var result = model.GetAllocations()
-                .GroupBy(x => InstrumentList.GetSectorName(x.GetData()))
-                .Select(c => new ChartDataPoint(c.Key ?? naLabel, c.Sum(x => x.GetPercentage()))).ToList();
+                .GroupBy(x => InstrumentList.GetSectorName(x.Instrument))
+                .Select(c => new ChartDataPoint(c.Key ?? naLabel, c.Sum(x => x.Weight))).ToList();
 
             chartData.AddRange(result);
 
@@ -268,11 +268,11 @@ namespace App.PortfolioManagement.Charts
         private List<ChartDataPoint> getIndustryAllocation()
         {
             List<ChartDataPoint> chartData = new List<ChartDataPoint>();
-            chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
+            chartData.Add(new ChartDataPoint(cashLabel, model.CashBalance));
 
             var result = model.GetAllocations()
-                .GroupBy(x => InstrumentList.GetIndustryName(x.GetData()))
-                .Select(c => new ChartDataPoint(c.Key ?? naLabel, c.Sum(x => x.GetPercentage()))).ToList();
+                .GroupBy(x => InstrumentList.GetIndustryName(x.Instrument))
+                .Select(c => new ChartDataPoint(c.Key ?? naLabel, c.Sum(x => x.Weight))).ToList();
             chartData.AddRange(result);
 
             return chartData;
@@ -281,11 +281,11 @@ namespace App.PortfolioManagement.Charts
         private List<ChartDataPoint> getCurrencyAllocation()
         {
             List<ChartDataPoint> chartData = new List<ChartDataPoint>();
-            chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
+            chartData.Add(new ChartDataPoint(cashLabel, model.CashBalance));
 
             var result = model.GetAllocations()
-                .GroupBy(x => x.GetData().Exp2)
-                .Select(c => new ChartDataPoint(c.Key, c.Sum(x => x.GetPercentage()))).ToList();
+                .GroupBy(x => x.Instrument.Exp2)
+                .Select(c => new ChartDataPoint(c.Key, c.Sum(x => x.Weight))).ToList();
             chartData.AddRange(result);
 
             return chartData;

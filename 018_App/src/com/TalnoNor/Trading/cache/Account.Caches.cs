@@ -10,12 +10,12 @@ namespace com.TalnoNor.Trading.cache
         /// </summary>
         public RouteCaches.IRouteLookup GetRoutes()
         {
-            return FDataCache?.GetRoutes();
+            return FDataCache?.RouteCache;
         }
 
         public Rules GetPermissions()
         {
-            return FDataCache?.GetPermissions();
+            return FDataCache?.Rules;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace com.TalnoNor.Trading.cache
         public static App.Portfolio.PortfolioCache GetGlobalContext(this IAccountRepository repository)
         {
             DataCache2 cache = (repository as Accounts2.AccountCache)?.OwnerCache ?? Charting.UserSession.Current?.DCache;
-            return cache?.GetPortfolioManager();
+            return cache?.DepthCache;
         }
 
         /// <summary>The accounts' status figures: the store itself (each account carries its own).</summary>

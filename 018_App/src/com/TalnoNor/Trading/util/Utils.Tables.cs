@@ -32,7 +32,7 @@ namespace com.TalnoNor.Trading.util
         public static string AllAccountsString = "All";
 
         /// <summary>The portfolio manager of the session's connection has the user's portfolio group (a model system) loaded.</summary>
-        public static bool IsModelConnected() => TradeApplication.Instance?.TradeManager?.DCache?.GetPortfolioManager()?.CurrentGroup != null;
+        public static bool IsModelConnected() => TradeApplication.Instance?.TradeManager?.DCache?.DepthCache?.CurrentGroup != null;
 
         public static bool IsSimplifiedMode = false;
 

@@ -382,7 +382,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
             // right edge, so it follows the letterboxing.
             CloseButton.Margin = new Thickness(0, 51 + (PictureCanvas.ActualHeight - actualMaxImageHeight) / 2, (PictureCanvas.ActualWidth - actualMaxImageWidth) / 2 + 1, 0);
 
-            Brush color = item.IsUnderlined() ? AppContext2.Current2().ThemeColors.Brushes.Opal1() : AppContext2.Current2().ThemeColors.Brushes.Onyx();
+            Brush color = item.IsUnderlined() ? AppContext2.Current2().ThemeColors.Brushes.OnBoardingHeaderBrush : AppContext2.Current2().ThemeColors.Brushes.OnBoardingTextBrush;
             string text = Charting.Localization2.Translate(item.LocalizationKey());
 
             double canvasLeft = 0f;
@@ -410,7 +410,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
 
             if (item.IsUnderlined())
             {
-                Brush underLineColor = AppContext2.Current2().ThemeColors.Brushes.Onyx();
+                Brush underLineColor = AppContext2.Current2().ThemeColors.Brushes.OnBoardingTextBrush;
                 Label label = new Label
                 {
                     Height = (K + 0.02 / K) * item.FontHeight(),
@@ -486,10 +486,10 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
         public void ThemeChanged()
         {
             OnBoardingButtonTextDefaultBrush = AppContext2.Current2().ThemeColors.Brushes.DefaultTextForeground();
-            OnBoardingBackDefaultBrush = AppContext2.Current2().ThemeColors.Brushes.Stone1();
-            OnBoardingButtonBackHoverBrush = AppContext2.Current2().ThemeColors.Brushes.OnyxPurple();
-            OnBoardingCloseButtonBackHoverBrush = AppContext2.Current2().ThemeColors.Brushes.PurpleViolet();
-            OnBoardingStartButtonHovertBrush = AppContext2.Current2().ThemeColors.Brushes.Opal();
+            OnBoardingBackDefaultBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingBackDefaultBrush;
+            OnBoardingButtonBackHoverBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingButtonBackHoverBrush;
+            OnBoardingCloseButtonBackHoverBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingCloseButtonBackHoverBrush;
+            OnBoardingStartButtonHovertBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingStartButtonHoverBrush;
             TextFontFamily = AppContext2.Current2().FontsManager().MainFontFamily;
         }
 
@@ -520,7 +520,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
             Label label = new Label
             {
                 Height = actualMaxImageHeight * text.FontHeight(),
-                Foreground = AppContext2.Current2().ThemeColors.Brushes.Opal1(),
+                Foreground = AppContext2.Current2().ThemeColors.Brushes.OnBoardingHeaderBrush,
                 FontSize = actualMaxImageHeight * text.FontSize(),
                 FontWeight = FontWeight.FromOpenTypeWeight(FONT_WEIGHT),
                 FontFamily = TextFontFamily,

@@ -1,7 +1,0 @@
-namespace App.Alerts
-{
-    public partial class EntitlementResponseMessage
-    {
-        public int GetProductId() => ProductId;
-    }
-}
