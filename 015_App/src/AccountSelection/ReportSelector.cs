@@ -957,7 +957,7 @@ namespace AccountSelection
 				DataCache userDC = Core2.AppContext.AppSession().AccountData.GetDataCache(currentDataCacheKey);
 				// Returns null when the cache has exactly one account; the caller then skips the
 				// param.
-				if (userDC == null || userDC.GetAccounts().GetFilteredAccounts(true, true, false).Count != 1)
+				if (userDC == null || userDC.AccountCache.GetFilteredAccounts(true, true, false).Count != 1)
 				{
 					LookupSelectorBase rv2 = LookupSelectorBase.Create(currentDataCacheKey, param.ParamType);
 					// Multi-select is allowed for every account type except AccountsAndGroups.

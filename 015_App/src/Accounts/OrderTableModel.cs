@@ -694,10 +694,10 @@ namespace Accounts
                         Order linkedOrder = null;
                         if (currentOrder != null && currentOrder.GetDataCache() != null)
                         {
-                            linkedOrder = currentOrder.GetDataCache().GetOrders().FindOrder(currentOrder.GetBindToId());
+                            linkedOrder = currentOrder.GetDataCache().OpenOrdersCache.FindOrder(currentOrder.GetBindToId());
                             if (linkedOrder == null)
                             {
-                                linkedOrder = currentOrder.GetDataCache().GetOrders().FindHistoryOrder(currentOrder.GetBindToId());
+                                linkedOrder = currentOrder.GetDataCache().OpenOrdersCache.FindHistoryOrder(currentOrder.GetBindToId());
                             }
                         }
 

@@ -413,7 +413,7 @@ namespace Builder
 							curP.Comment,
 							curP.DataType,
 							curP.OrderNumber,
-							curP.GetValue());
+							curP.Value);
 						newPr.SetMinLimit(curP.Min);
 						newPr.SetMaxLimit(curP.Max);
 						newPr.SetStep(curP.Increment);

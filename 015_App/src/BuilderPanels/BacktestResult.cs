@@ -789,7 +789,7 @@ public partial class BacktestResult : IPerformItems
                                 string newInstrument = InstrumentFormatter.ConvertToNewInstrument(instrumentStr);
                                 orderHistory.Instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentAutoCreation().GetInstrumentByTradableIdRouteId(newInstrument, orderHistory.RouteId);
                             }
-                            orderHistory.Account = dataCache.GetAccounts().GetAccountById(orderHistory.AccountStr);
+                            orderHistory.Account = dataCache.AccountCache.GetAccountById(orderHistory.AccountStr);
                         }
                     }
                 }
@@ -840,7 +840,7 @@ public partial class BacktestResult : IPerformItems
                 DataCache routeDataCache = Core2.AppContext.Current.AccountData.GetDataCache(RouteNames.TESTER.ToString());
                 if (routeDataCache != null)
                 {
-                    account = routeDataCache.GetAccounts().GetAccountById(this.AccountName);
+                    account = routeDataCache.AccountCache.GetAccountById(this.AccountName);
                 }
                 if (account != null)
                 {

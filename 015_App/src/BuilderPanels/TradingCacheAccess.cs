@@ -6,7 +6,7 @@ namespace BuilderPanels
         /// <summary>The cache's order book (DataCache2.GetOrders()) read by account.</summary>
         internal static Core2.TradingCache GetTradingCache(this TradeHistory.DataCache2 cache)
         {
-            return new Core2.TradingCache(cache != null ? cache.GetOrders() : null);
+            return new Core2.TradingCache(cache != null ? cache.OpenOrdersCache : null);
         }
     }
 }

@@ -78,7 +78,7 @@ namespace ChartControls
         /// <summary>
         /// The same hint is copied to both selectors.
         /// </summary>
-        public string Hint { get => hint; set { hint = value; firstSelector.Hint = value; secondSelector.Hint = value; } }
+        public string Hint { get => hint; set { hint = value; firstSelector.ColorName = value; secondSelector.ColorName = value; } }
         public event EventHandler ColorsChanged;
         /// <summary>
         /// Both child buttons get the theme change before this control repaints.

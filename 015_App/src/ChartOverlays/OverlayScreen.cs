@@ -61,10 +61,10 @@ namespace ChartOverlays
             barsBodyColor.Value = (new ColorPair(AppContext2.Current2().ThemeColors.Colors.Chart_BarsUpColor, AppContext2.Current2().ThemeColors.Colors.Chart_BarsDownColor));
             barsBorderColor.Value = (new ColorPair(AppContext2.Current2().ThemeColors.Colors.Chart_BarsUpBorderColor, AppContext2.Current2().ThemeColors.Colors.Chart_BarsDownBorderColor));
             wickColor.Value = (new ColorPair(AppContext2.Current2().ThemeColors.Colors.Chart_WickUpBorderColor, AppContext2.Current2().ThemeColors.Colors.Chart_WickDownBorderColor));
-            barsHiLowColor.Color = AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor;
-            solidPriceColor.Color = AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor;
-            dojiColor.Color = AppContext2.Current2().ThemeColors.Colors.Chart_BarsHiLowColor;
-            histogramLineColor.Color = AppContext2.Current2().ThemeColors.Colors.Chart_BarsForestColor;
+            barsHiLowColor.SelectedColor = AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor;
+            solidPriceColor.SelectedColor = AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor;
+            dojiColor.SelectedColor = AppContext2.Current2().ThemeColors.Colors.Chart_BarsHiLowColor;
+            histogramLineColor.SelectedColor = AppContext2.Current2().ThemeColors.Colors.Chart_BarsForestColor;
 
             LoadSourceTypes(cw);
 
@@ -299,10 +299,10 @@ namespace ChartOverlays
             barsBodyColor.Value = (new ColorPair(over.Series.UpBrush.Color, over.Series.DownBrush.Color));
             barsBorderColor.Value = (new ColorPair(over.Series.dhw.Color, over.Series.dhz.Color));
             wickColor.Value = (new ColorPair(over.Series.diu.Color, over.Series.dit.Color));
-            barsHiLowColor.Color = over.GetHiLowColor();
-            solidPriceColor.Color = over.Series.GradientColor;
-            dojiColor.Color = over.Series.dhy.Color;
-            histogramLineColor.Color = over.Series.HistogramPen.Color;
+            barsHiLowColor.SelectedColor = over.GetHiLowColor();
+            solidPriceColor.SelectedColor = over.Series.GradientColor;
+            dojiColor.SelectedColor = over.Series.dhy.Color;
+            histogramLineColor.SelectedColor = over.Series.HistogramPen.Color;
             priceMarkerCheckBox.Checked = over.ShowMarker;
             ComboBoxHelper.SelectValue(priceScalingCombo, over.IsActive);
         }
@@ -335,20 +335,20 @@ namespace ChartOverlays
                             // The up body gets a new brush while the down body's existing brush is
                             // recoloured in place. Both leave the brush holding the chosen colour.
                             over.Series.SetUpBodyBrush(new SolidBrush(form.barsBodyColor.Value.FirstColor));
-                            over.Series.DownBrush.Color = form.barsBodyColor.Value.GetSecond();
+                            over.Series.DownBrush.Color = form.barsBodyColor.Value.SecondColor;
                             over.Series.UpBarPen.Color = over.Series.dhw.Color = form.barsBorderColor.Value.FirstColor;
-                            over.Series.DownBarPen.Color = over.Series.dhz.Color = form.barsBorderColor.Value.GetSecond();
+                            over.Series.DownBarPen.Color = over.Series.dhz.Color = form.barsBorderColor.Value.SecondColor;
 
                             over.Series.diu.Color = form.wickColor.Value.FirstColor;
-                            over.Series.dit.Color = form.wickColor.Value.GetSecond();
+                            over.Series.dit.Color = form.wickColor.Value.SecondColor;
 
-                            over.Series.dhy.Color = form.dojiColor.Color;
-                            over.Series.HistogramPen.Color = form.histogramLineColor.Color;
+                            over.Series.dhy.Color = form.dojiColor.SelectedColor;
+                            over.Series.HistogramPen.Color = form.histogramLineColor.SelectedColor;
                             // The histogram fill is a three-stop gradient of the line colour, with
                             // alpha 230 at both ends and 90 in the middle.
-                            over.Series.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.Color), Color.FromArgb(90, form.histogramLineColor.Color), Color.FromArgb(230, form.histogramLineColor.Color) };
-                            over.SetHiLowColor(form.barsHiLowColor.Color);
-                            over.Series.SetSolidPriceColor(form.solidPriceColor.Color);
+                            over.Series.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.SelectedColor), Color.FromArgb(90, form.histogramLineColor.SelectedColor), Color.FromArgb(230, form.histogramLineColor.SelectedColor) };
+                            over.SetHiLowColor(form.barsHiLowColor.SelectedColor);
+                            over.Series.SetSolidPriceColor(form.solidPriceColor.SelectedColor);
                             over.ShowMarker = form.priceMarkerCheckBox.Checked;
                             over.SetSeparateScale((bool)((ComboItem)form.priceScalingCombo.SelectedItem).value);
                         }
@@ -377,17 +377,17 @@ namespace ChartOverlays
                         // On edit, the bar pens follow the body colours, whereas when adding, the
                         // bar pens follow the border colours.
                         over.Series.UpBarPen.Color = over.Series.UpBrush.Color = form.barsBodyColor.Value.FirstColor;
-                        over.Series.DownBarPen.Color = over.Series.DownBrush.Color = form.barsBodyColor.Value.GetSecond();
+                        over.Series.DownBarPen.Color = over.Series.DownBrush.Color = form.barsBodyColor.Value.SecondColor;
                         over.Series.dhw.Color = form.barsBorderColor.Value.FirstColor;
-                        over.Series.dhz.Color = form.barsBorderColor.Value.GetSecond();
+                        over.Series.dhz.Color = form.barsBorderColor.Value.SecondColor;
                         over.Series.diu.Color = form.wickColor.Value.FirstColor;
-                        over.Series.dit.Color = form.wickColor.Value.GetSecond();
+                        over.Series.dit.Color = form.wickColor.Value.SecondColor;
 
-                        over.SetHiLowColor(form.barsHiLowColor.Color);
-                        over.Series.SetSolidPriceColor(form.solidPriceColor.Color);
-                        over.Series.dhy.Color = form.dojiColor.Color;
-                        over.Series.HistogramPen.Color = form.histogramLineColor.Color;
-                        over.Series.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.Color), Color.FromArgb(90, form.histogramLineColor.Color), Color.FromArgb(230, form.histogramLineColor.Color) };
+                        over.SetHiLowColor(form.barsHiLowColor.SelectedColor);
+                        over.Series.SetSolidPriceColor(form.solidPriceColor.SelectedColor);
+                        over.Series.dhy.Color = form.dojiColor.SelectedColor;
+                        over.Series.HistogramPen.Color = form.histogramLineColor.SelectedColor;
+                        over.Series.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.SelectedColor), Color.FromArgb(90, form.histogramLineColor.SelectedColor), Color.FromArgb(230, form.histogramLineColor.SelectedColor) };
                         over.ShowMarker = form.priceMarkerCheckBox.Checked;
                         over.SetSeparateScale((bool)((ComboItem)form.priceScalingCombo.SelectedItem).value);
                         cw.RequestRedraw();

@@ -149,7 +149,7 @@ namespace Optimization {
 						string alias = PropertyHelper.GetInputPrefix(optimizedParameter);
 						PropertyItem propertyItem = PropertyItem.Find(arrayList, alias);
 						if (propertyItem != null) {
-							propertyItem.SetValue(optimizedParameter.GetValue());
+							propertyItem.SetValue(optimizedParameter.Value);
 						}
 					}
 					TestThread testThread = new TestThread {
@@ -204,7 +204,7 @@ namespace Optimization {
 			var arrayList = new ArrayList(((CStrategyProxy)strategy).InputCount);
 			for (int l = 0; l < ((CStrategyProxy)strategy).InputCount; l++) {
 				OptimizedParameter optimizedParameter = ((CStrategyProxy)strategy).GetInputParameter(l);
-				arrayList.Add(optimizedParameter.GetValue());
+				arrayList.Add(optimizedParameter.Value);
 			}
 			for (int m = 0; m < parameters.Count; m++) {
 				ParameterRange parameterRange = parameters[m];

@@ -92,7 +92,7 @@ namespace Optimization
                 sgy = parameters.Strategy = tester.AlgorithmCopy;
                 double[,] bounds = new double[1, inputsInfo.Count];
                 for (int i = 0; i < inputsInfo.Count; i++)
-                    bounds[0, i] = Convert.ToDouble(((ScriptProcess)sgy).GetInputParameter(inputsInfo[i].Index).GetValue());
+                    bounds[0, i] = Convert.ToDouble(((ScriptProcess)sgy).GetInputParameter(inputsInfo[i].Index).Value);
                 // An empty matrix is created from those values. A one-row matrix is overwritten
                 // with them. Larger matrices are kept as they are.
                 if (parameters.Matrix == null || parameters.Matrix.GetLength(0) == 0)

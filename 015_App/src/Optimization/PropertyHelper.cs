@@ -29,7 +29,7 @@ namespace Optimization
             foreach (Bytecode.InputItem input in inputs)
             {
                 string name = GetInputPrefix(input);
-                object value = input.GetValue();
+                object value = input.Value;
                 ChartStyles.PropertyItem item;
                 ArrayList names = input.ChoiceKeys;
                 ArrayList values = input.ChoiceValues;

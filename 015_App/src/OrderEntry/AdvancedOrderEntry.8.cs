@@ -69,7 +69,7 @@ namespace OrderEntry
 				if (lotsInput != null)
 				{
 					lotsInput.SetEnabledState(isEnabled: true, IsAutoRefreshEnabled, isSellAllowed);
-					lotsInput.Symbol = SelectedSymbol;
+					lotsInput.SelectedInstrument = SelectedSymbol;
 				}
 				if (submitPanel != null)
 				{
@@ -171,7 +171,7 @@ namespace OrderEntry
 				if (lotsInput != null)
 				{
 					lotsInput.SetEnabledState(isEnabled: true, IsAutoRefreshEnabled, isSellAllowed);
-					lotsInput.Account = selAcc;
+					lotsInput.SelectedAccount = selAcc;
 				}
 				PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetAccountLogin(), null, true);
 				PopulateLeverages();
@@ -294,7 +294,7 @@ namespace OrderEntry
 			}
 			if (lotsInput != null)
 			{
-				lotsInput.ProductType = productType;
+				lotsInput.ProductKind = productType;
 			}
 			UpdateInterface(DefaultValueUpdate.updateButtons);
 			RequestRecalculation(true);

@@ -155,7 +155,7 @@ namespace OrderEntry
             // item 0, so SelectedIndex 0 means "not bound".
             bindToComboBox.Items.Clear();
             bindToComboBox.Items.Add(Charting.Localization2.Translate("screen.modifyOrder.[none]"));
-            if (AccountFilterEvaluator.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.Session.GetOrders().HasBoundOrder(_modifyOrder))
+            if (AccountFilterEvaluator.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.Session.OpenOrdersCache.HasBoundOrder(_modifyOrder))
             {
                 IPosition boundOrder = _modifyOrder.GetBoundPosition();
                 if (boundOrder != null)
@@ -173,7 +173,7 @@ namespace OrderEntry
                 // appears once. Empty group ids are skipped below.
                 var existingLinkedOrderIds = new HashSet<string>();
 
-                foreach (Order order in _modifyOrder.GetConnection().GetOrders().GetOrders())
+                foreach (Order order in _modifyOrder.GetConnection().OpenOrdersCache.GetOrders())
                 {
                     if (order.GetAccount() == _modifyOrder.GetAccount())
                     {
@@ -202,7 +202,7 @@ namespace OrderEntry
             {
                 // Without advanced OCO mode, the candidate ids come from the order collection's
                 // binder.
-                foreach (string customId in ((IOrderBinder)_modifyOrder.GetConnection().GetOrders()).GetBindCandidates(_modifyOrder, true))
+                foreach (string customId in ((IOrderBinder)_modifyOrder.GetConnection().OpenOrdersCache).GetBindCandidates(_modifyOrder, true))
                 {
                     bindToComboBox.Items.Add(customId);
                 }
@@ -241,7 +241,7 @@ namespace OrderEntry
                 stepAmount *= lotSize;
             }
 
-            lotsInput.Instrument = Position?.GetInstrument();
+            lotsInput.SelectedInstrument = Position?.GetInstrument();
             lotsInput.DecimalPlaces = digits;
             lotsInput.Step = stepAmount;
             lotsInput.MaxAllowed = maxAmount;

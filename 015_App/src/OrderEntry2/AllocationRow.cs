@@ -187,9 +187,9 @@ namespace OrderEntry2
 				// is available.
 				if (accountData.IsMultiAccount)
 				{
-					if (Group != null && Group.GetAccounts().Count > 0 && Group.GetAccounts()[0].LinkedAccount != null)
+					if (Group != null && Group.Accounts.Count > 0 && Group.Accounts[0].LinkedAccount != null)
 					{
-						text = Group.GetAccounts()[0].LinkedAccount.Currency;
+						text = Group.Accounts[0].LinkedAccount.Currency;
 					}
 				}
 				else

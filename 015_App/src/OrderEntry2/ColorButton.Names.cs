@@ -10,12 +10,6 @@ namespace OrderEntry2
 	/// </summary>
 	public partial class ColorButton
 	{
-		public Color Color
-		{
-			get { return SelectedColor; }
-			set { SelectedColor = value; }
-		}
-
 		public string Caption
 		{
 			set { ButtonText = value; }
@@ -24,12 +18,6 @@ namespace OrderEntry2
 		public string Label
 		{
 			set { ButtonText = value; }
-		}
-
-		public string Hint
-		{
-			get { return ColorName; }
-			set { ColorName = value; }
 		}
 
 		/// <summary>

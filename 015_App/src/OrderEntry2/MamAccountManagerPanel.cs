@@ -299,12 +299,12 @@ namespace OrderEntry2
 				// Each member is linked to the session's account of its login; linking loads the
 				// member's fee terms from the user's own bindings (SetAccount), as this version
 				// keeps no fee allocations per main account to hand over.
-				for( int i = 0; i < Mgr.GetAccounts().Count; i++ )
+				for( int i = 0; i < Mgr.Accounts.Count; i++ )
 				{
 					// An account login that the session does not know is assigned a null account.
 					// RefreshRow then disables such a member and locks its checkbox.
-					Mgr.GetAccounts()[ i ].SetAccount(accs.ContainsKey(Mgr.GetAccounts()[i].AccountLogin)?accs[Mgr.GetAccounts()[i].AccountLogin]:null);
-					MamAccountItem item_acc_member = new MamAccountItem( Mgr.GetAccounts()[ i ], Core2.AppContext.AppSession().GetSettings() );
+					Mgr.Accounts[ i ].SetAccount(accs.ContainsKey(Mgr.Accounts[i].AccountLogin)?accs[Mgr.Accounts[i].AccountLogin]:null);
+					MamAccountItem item_acc_member = new MamAccountItem( Mgr.Accounts[ i ], Core2.AppContext.AppSession().GetSettings() );
 					RefreshRow(item_acc_member);
 				}
 
@@ -781,7 +781,7 @@ namespace OrderEntry2
 				return;
 
 			// Messages about accounts outside this group do not cause a recalculation.
-			if (accountGroup.GetAccounts().Any(acc => acc.LinkedAccount?.AccountId == accOperMessage.AccountID))
+			if (accountGroup.Accounts.Any(acc => acc.LinkedAccount?.AccountId == accOperMessage.AccountID))
 			{
 				needsRefresh = true;
 			}
@@ -961,7 +961,7 @@ namespace OrderEntry2
 		internal void RemoveUnknownAccounts()
 		{
 			var allAccounts = Core2.AppContext.AppSession().AccountData.GetAccounts().Values.ToList();
-			Core2.AppContext.AppSession().AccountData.GetGroupManager().GetGroups().ForEach(group => group.GetAccounts().RemoveAll(accountInGroup => !allAccounts.Any(account => account.AccountLogin == accountInGroup.AccountLogin)));
+			Core2.AppContext.AppSession().AccountData.GetGroupManager().GetGroups().ForEach(group => group.Accounts.RemoveAll(accountInGroup => !allAccounts.Any(account => account.AccountLogin == accountInGroup.AccountLogin)));
 		}
 
 		protected override void Dispose(bool disposing)

@@ -226,9 +226,9 @@ namespace OrderEntry2
         private void OnDataLoaded()
         {
             this.accountManager.RemoveUnknownAccounts();
-            if (this.selectedGroup != null && this.selectedGroup.GetAccounts() != null)
+            if (this.selectedGroup != null && this.selectedGroup.Accounts != null)
             {
-                foreach (AccountsGroupItem item in this.selectedGroup.GetAccounts())
+                foreach (AccountsGroupItem item in this.selectedGroup.Accounts)
                 {
                     item.Reset();
                 }

@@ -7,8 +7,6 @@ namespace OrderEntry2
 	/// </summary>
 	partial class NumericComboCtrl
 	{
-		public AdvancedNumeric NumericControl => GetNumericControl();
-
 		public AdvancedNumeric Numeric => GetNumericControl();
 	}
 }

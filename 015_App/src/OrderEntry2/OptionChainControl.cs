@@ -274,7 +274,7 @@ namespace OrderEntry2
         {
             // Rows are keyed by expiry, series version and strike, the same key that
             // UpdateRowState uses.
-            TableRow row = gridChain.FindRow(OptionTrader.MakeStrikeKey(paper.ExpDate(), paper.StrikeSuffix, (decimal)paper.StrikePrice));
+            TableRow row = gridChain.FindRow(OptionTrader.MakeStrikeKey(paper.ExpireDate, paper.StrikeSuffix, (decimal)paper.StrikePrice));
             if (row == null || row.Item == null)
                 return;
 

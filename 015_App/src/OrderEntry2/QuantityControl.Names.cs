@@ -14,12 +14,7 @@ namespace OrderEntry2
 		}
 		public double Amount => (double)Quantity;
 		public void SetQuantity(decimal value) { Quantity = value; }
-		public void SetValue(decimal value) { Quantity = value; }
 
-		public Instrument Symbol { get { return SelectedInstrument; } set { SelectedInstrument = value; } }
-		public Instrument Instrument { get { return SelectedInstrument; } set { SelectedInstrument = value; } }
-		public com.TalnoNor.Trading.cache.Account Account { get { return SelectedAccount; } set { SelectedAccount = value; } }
-		public com.TalnoNor.Trading.cache.ProductType ProductType { get { return ProductKind; } set { ProductKind = value; } }
 		public bool IsCashMode => QuantityMode == QuantityEnums.QuantityMode.CashQuantity;
 
 		/// <summary>The amount entered is a correct value for the input (its inner numeric's CorrectValue).</summary>

@@ -6,12 +6,6 @@ namespace PositionInfo
 	/// </summary>
 	public partial class FooterPanel
 	{
-		public GAIB Instrument
-		{
-			get { return DisplayMode; }
-			set { DisplayMode = value; }
-		}
-
 		public void UpdateValues()
 		{
 			ResetState();

@@ -39,9 +39,9 @@ namespace PositionInfo
             this.instrument = instrument;
             Account account = extraSettings as Account;
             List<IPosition> positions = new List<IPosition>();
-            if (instrument != null && account != null && instrument.DataCache != null && instrument.DataCache.GetPositions() != null)
+            if (instrument != null && account != null && instrument.DataCache != null && instrument.DataCache.OpenOrdersCache != null)
             {
-                positions = instrument.DataCache.GetPositions().GetPositions(instrument, account).Where(p => p != null && p.HasAmount).ToList();
+                positions = instrument.DataCache.OpenOrdersCache.GetPositions(instrument, account).Where(p => p != null && p.HasAmount).ToList();
             }
 
             if (positions.Count == 0)

@@ -104,7 +104,7 @@ namespace Positions
                 com.TalnoNor.Trading.util.PlacedFrom placedFrom)
             {
                 var manager = TradeApplication.Instance?.TradeManager;
-                DataCache2 cache = manager?.DataCaches?.FirstOrDefault(c => c != null && ReferenceEquals(c.GetOrders(), orders));
+                DataCache2 cache = manager?.DataCaches?.FirstOrDefault(c => c != null && ReferenceEquals(c.OpenOrdersCache, orders));
                 var executor = cache?.ConnectionManager;
                 return executor != null && global::OrderEntry.OrderEntryExtensions.CancelOrders(executor, ids, callback, cancelObjects, placedFrom);
             }

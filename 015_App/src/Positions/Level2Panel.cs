@@ -553,7 +553,7 @@ namespace Positions
                         // every level row.
                         expirationData = instrument != null ? Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(instrument.Exp2) : null;
 
-                        footerPanel.Instrument = instrument;
+                        footerPanel.DisplayMode = instrument;
 
                         SubscribeOnInsturmentEvents(instrument);
 
@@ -735,13 +735,13 @@ namespace Positions
                 // subscription here needs a matching unsubscribe there. They are the order book's
                 // (GetDataCache().GetOrders()) and the data cache's RemovePositionEvent, as the scalper's.
                 scrollBar.SubscribeForParentContainerMouseEvents(null);
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionOpened += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionModified += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderOpened += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionOpened += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionModified += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderChanged += OnTradingDataChanged;
                 Core2.AppContext.AppSession().AccountData.GetDataCache().RemovePositionEvent += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionClosed += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionClosed += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderRemoved += OnTradingDataChanged;
 
                 refreshTimer = new System.Threading.Timer(OnRefreshTimer);
                 refreshTimer.Change(100, 200);
@@ -1421,7 +1421,7 @@ namespace Positions
             {
                 if (obj is List<string> && instrument != null)
                 {
-                    ((CachedInstrument)instrument).DataCache?.GetOrders().CancelOrders((List<string>)obj, null, null, PlacedFrom.MARKETDEPTH);
+                    ((CachedInstrument)instrument).DataCache?.OpenOrdersCache.CancelOrders((List<string>)obj, null, null, PlacedFrom.MARKETDEPTH);
                 }
             }
 
@@ -2406,13 +2406,13 @@ namespace Positions
                         refreshTimer.Dispose();
                     }
 
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionOpened -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionModified -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderOpened -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionOpened -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionModified -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderChanged -= OnTradingDataChanged;
                     Core2.AppContext.AppSession().AccountData.GetDataCache().RemovePositionEvent -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionClosed -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionClosed -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderRemoved -= OnTradingDataChanged;
 
                     UnsubscribeOnInsturmentEvents(instrument);
 

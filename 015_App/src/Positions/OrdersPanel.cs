@@ -30,12 +30,12 @@ namespace Positions
             // so the two lists must be kept in step or the panel keeps receiving events after
             // disconnect. The order book's events: OrderOpened (a new working order), OrderChanged
             // (the book's OrderUpdated: an order's fields were updated) and OrderRemoved.
-            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened += BaseDataCache_AddOrderEvent;
+            Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderOpened += BaseDataCache_AddOrderEvent;
             Core2.AppContext.AppSession().AccountData.GetDataCache().AddTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
             Core2.AppContext.AppSession().AccountData.GetDataCache().AddStopOrderAddedHandler(HandlePositionAddedStopOrder);
-            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged += HandleOrderUpdated;
+            Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderChanged += HandleOrderUpdated;
             Core2.AppContext.AppSession().AccountData.GetDataCache().AddOrderChangedHandler(HandleOrderChanged);
-            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved += BaseDataCache_RemoveOrderEvent;
+            Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderRemoved += BaseDataCache_RemoveOrderEvent;
             Core2.AppContext.AppSession().AccountData.GetDataCache().AddTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.AppSession().AccountData.GetDataCache().AddStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
             Instruments2.ActionGate.SubscribeSessionChanged(ReloadIfVisible);
@@ -46,12 +46,12 @@ namespace Positions
 
         protected override void OnDisconnectFromCore()
         {
-            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened -= BaseDataCache_AddOrderEvent;
+            Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderOpened -= BaseDataCache_AddOrderEvent;
             Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
             Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveStopOrderAddedHandler(HandlePositionAddedStopOrder);
-            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged -= HandleOrderUpdated;
+            Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderChanged -= HandleOrderUpdated;
             Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveOrderChangedHandler(HandleOrderChanged);
-            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved -= BaseDataCache_RemoveOrderEvent;
+            Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderRemoved -= BaseDataCache_RemoveOrderEvent;
             Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
             Instruments2.ActionGate.UnsubscribeSessionChanged(ReloadIfVisible);

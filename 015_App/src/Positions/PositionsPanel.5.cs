@@ -138,7 +138,7 @@ namespace Positions
             // cancelled.
             PositionStore.BeginUpdate();
             PositionStore.IsUpdating = true;
-            PositionStore.Clear();
+            PositionStore.ResetRows();
         }
 
         private void ApplyAccountCurrency()
@@ -220,7 +220,7 @@ namespace Positions
 
             if (!FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SHOW_POSITIONS", null))
             {
-                PositionStore.Clear();
+                PositionStore.ResetRows();
                 return;
             }
 

@@ -464,7 +464,7 @@ namespace Positions
 			bool flag = !Application2.Instance.Panels.Contains(this);
 			if (!flag)
 			{
-				this.PositionStore?.Clear();
+				this.PositionStore?.ResetRows();
 				this.populate();
 			}
 		}

@@ -321,12 +321,6 @@ namespace QuickTableControls
             RequestRepaint();
         }
 
-        /// <summary>Removes all rows.</summary>
-        public void Clear()
-        {
-            ResetRows();
-        }
-
         /// <summary>Rows are being added in a batch: the table sorts and repaints once at the end.</summary>
         public bool IsUpdating
         {

@@ -269,7 +269,7 @@ namespace QuickTableControls
                 return;
             var cell = rows[hit.RowIndex].Cells[hit.ColumnIndex, true];
             if (cell != null)
-                ShowTooltip(cell.ToolTip, shownTooltipArea);
+                ShowTooltip(cell.TooltipText, shownTooltipArea);
         }
     }
 }

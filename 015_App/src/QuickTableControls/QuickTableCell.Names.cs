@@ -14,12 +14,6 @@ namespace QuickTableControls
             set { isEnabledGetter = value; }
         }
 
-        public string ToolTip
-        {
-            get { return TooltipText; }
-            set { TooltipText = value; }
-        }
-
         /// <summary>A click on the cell also selects its row (the default; false: the click goes to the cell only, e.g. its check box, and the row selection stays).</summary>
         public bool IsSelectable { get; set; } = true;
 
@@ -28,12 +22,6 @@ namespace QuickTableControls
         {
             get { return Value is bool isChecked && isChecked; }
             set { Value = value; }
-        }
-
-        public System.Drawing.Color TextColor
-        {
-            get { return ForeColor; }
-            set { ForeColor = value; }
         }
 
         public System.Drawing.SolidBrush backBrush

@@ -229,9 +229,9 @@ namespace RssManagement {
             eventArguments.Subject = subjectBox.Text;
             eventArguments.Body = bodyBox.Text;
             eventArguments.AttachImages = asFileCheckBox.Checked;
-            eventArguments.ImagePaths = MailService.Current().SaveImagesToTemp(new Image[] { pictureBox.Image });
+            eventArguments.ImagePaths = MailService.Instance.SaveImagesToTemp(new Image[] { pictureBox.Image });
             eventArguments.Callback = OnSendCompleted;
-            MailService.Current().QueueMessage(eventArguments);
+            MailService.Instance.QueueMessage(eventArguments);
         }
 
         private void OnCancelClick(object sender, EventArgs e) 

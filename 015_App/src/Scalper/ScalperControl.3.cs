@@ -173,13 +173,13 @@ namespace Scalper
 			// order book's (GetOrders()): OrderOpened, PositionOpened, PositionModified, OrderChanged
 			// (an order updated), PositionClosed, PositionUpdated, OrderRemoved; a position's removal is
 			// the data cache's RemovePositionEvent (the book's PositionClosed2).
-			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened += new Action<DataCache, Order>(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionModified += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged += new TradeHistory.OrderEventHandler(HandleOrderUpdated);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionClosed += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionUpdated += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved += new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderOpened += new Action<DataCache, Order>(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionModified += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderChanged += new TradeHistory.OrderEventHandler(HandleOrderUpdated);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionClosed += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionUpdated += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderRemoved += new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
 			Core2.AppContext.AppSession().AccountData.GetDataCache().RemovePositionEvent += new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
 			PrimarySwitcher = PopUpType.None;
 			SecondarySwitcher = PopUpType.None;

@@ -126,14 +126,14 @@ namespace Scalper
             var dataCache = Core2.AppContext.AppSession().AccountData.GetDataCache();
             // Each removal passes a fresh delegate for the same method and target; delegate
             // equality matches these against the handlers that were added.
-            dataCache.GetOrders().OrderOpened -= new Action<DataCache, Order>(HandleBaseOrderChanged);
-            dataCache.GetOrders().PositionOpened -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-            dataCache.GetOrders().PositionClosed -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-            dataCache.GetOrders().OrderChanged -= new TradeHistory.OrderEventHandler(HandleOrderUpdated);
+            dataCache.OpenOrdersCache.OrderOpened -= new Action<DataCache, Order>(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.PositionOpened -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.PositionClosed -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.OrderChanged -= new TradeHistory.OrderEventHandler(HandleOrderUpdated);
             dataCache.RemovePositionEvent -= new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
-            dataCache.GetOrders().PositionUpdated -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-            dataCache.GetOrders().PositionModified -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-            dataCache.GetOrders().OrderRemoved -= new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.PositionUpdated -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.PositionModified -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.OrderRemoved -= new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
 
             if (orderBuilder != null)
             {
@@ -648,7 +648,7 @@ namespace Scalper
 
             List<IPosition> positions = null;
             if (isBookerMode && account != null)
-                positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.GetPositions().GetPositions(instrument, account) ?? new List<IPosition>();
+                positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.OpenOrdersCache.GetPositions(instrument, account) ?? new List<IPosition>();
             scalperRenderer.DrawMarketDepth(gr, ladderRect, instrument, account, topPrice, bottomPrice, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, priceLevels, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, m_movementOrders, headerRect, positions);
 
             timeSalesRenderer.Draw(gr, sidePanelRect, tradeHistory.ToArray(), topPrice, bottomPrice, instrument, scalperRenderer.TextFont, scalperRenderer.BuyBrush, scalperRenderer.SellBrush, ladderRect.Height);

@@ -1538,7 +1538,7 @@ namespace Scalper
 
             if (order.GetBindToId() != "-1")
             {
-                if (((__na7f8801c06be0fead0fb6cf4)order).GetDataCache().GetOrders().FindOrder(order.GetBindToId()) != null)
+                if (((__na7f8801c06be0fead0fb6cf4)order).GetDataCache().OpenOrdersCache.FindOrder(order.GetBindToId()) != null)
                 {
                     if (((__na7f8801c06be0fead0fb6cf4)order).GetId().Contains("-SL"))
                         return true;
@@ -1559,7 +1559,7 @@ namespace Scalper
 
             if (order.GetBindToId() != "-1")
             {
-                if (((__na7f8801c06be0fead0fb6cf4)order).GetDataCache().GetOrders().FindOrder(order.GetBindToId()) != null)
+                if (((__na7f8801c06be0fead0fb6cf4)order).GetDataCache().OpenOrdersCache.FindOrder(order.GetBindToId()) != null)
                 {
                     if (((__na7f8801c06be0fead0fb6cf4)order).GetId().Contains("-TP"))
                         return true;
@@ -1901,7 +1901,7 @@ namespace Scalper
             var unusedColor = new List<string>();
             foreach (var item in orderBrushes.Keys)
             {
-                Order cachedOrder = Core2.AppContext.AppSession().AccountData.DCache.GetOrders().FindOrder(item);
+                Order cachedOrder = Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.FindOrder(item);
                 if (cachedOrder == null || cachedOrder.GetBindToId() == "-1" || cachedOrder.IsSLOrder || cachedOrder.IsTPOrder)
                 {
                     // The fallback brush is shared and never enters the free pool. The Contains

@@ -757,16 +757,16 @@ namespace Screens
                         continue;
                     }
 
-                    for (int j = 0; j < mamGroup.GetAccounts().Count; ++j)
+                    for (int j = 0; j < mamGroup.Accounts.Count; ++j)
                     {
                         // Accounts are matched by comparing the GetAccount results with ==. Caller
                         // accounts with no match in the group keep their limits unchanged.
-                        if (accounts[i].account.GetAccount() == mamGroup.GetAccounts()[j].LinkedAccount)
+                        if (accounts[i].account.GetAccount() == mamGroup.Accounts[j].LinkedAccount)
                         {
                             // Only accounts that are checked, not excluded and given a positive
                             // quantity receive limits. All others have their description limits
                             // cleared, which drops them from the order.
-                            if (mamGroup.GetAccounts()[j].Checked && !mamGroup.GetAccounts()[j].IsExcluded && mamGroup.GetAccounts()[j].GetQuantity() > 0.0)
+                            if (mamGroup.Accounts[j].Checked && !mamGroup.Accounts[j].IsExcluded && mamGroup.Accounts[j].GetQuantity() > 0.0)
                             {
                                 // The keys are copied first so the loop does not enumerate
                                 // descLimits while AddDescriptionLimit writes into it.
@@ -777,7 +777,7 @@ namespace Screens
                                 {
                                     // Each existing description gets the allocated quantity as
                                     // both of its limits. No new descriptions are added.
-                                    accounts[i].AddDescriptionLimit(dscs[s], mamGroup.GetAccounts()[j].GetQuantity(), mamGroup.GetAccounts()[j].GetQuantity(), 1.0, null); 
+                                    accounts[i].AddDescriptionLimit(dscs[s], mamGroup.Accounts[j].GetQuantity(), mamGroup.Accounts[j].GetQuantity(), 1.0, null); 
                                 }                                
                             }
                             else

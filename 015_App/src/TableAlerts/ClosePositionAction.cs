@@ -182,7 +182,7 @@ namespace TableAlerts {
                 // from the session's main trading state only.
                 foreach (TradeHistory.DataCache2 tradingState in Core2.AppContext.AppSession().AccountData.GetDataCaches())
                 {
-                    foreach (IPosition sv in tradingState.GetPositions().Positions)
+                    foreach (IPosition sv in tradingState.OpenOrdersCache.Positions)
                     {
                         listItems.Add(new Utils.ComboItem(((ITradingEntity)sv).GetId() + " " + ((ITradingEntity)sv).GetInstrument().DisplayName, ((ITradingEntity)sv).GetId()));
                     }

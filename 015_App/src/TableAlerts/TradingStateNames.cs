@@ -10,7 +10,7 @@ namespace TableAlerts
 	{
 		public static List<OrderTypes.ProtectiveOrder> GetOrders(this TradeHistory.DataCache2 state, bool addSLTP)
 		{
-			return state.GetOrders().GetOrders(addSLTP);
+			return state.OpenOrdersCache.GetOrders(addSLTP);
 		}
 	}
 }

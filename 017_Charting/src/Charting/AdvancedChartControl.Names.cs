@@ -75,8 +75,6 @@ namespace Charting
         /// The chart itself, where a part asks for "the chart" or "its view" of a control.
         /// </summary>
         public AdvancedChartControl Chart => this;
-        public AdvancedChartControl Panel => this;
-        public AdvancedChartControl Panels => this;
         public DataBoxWindow DataBox => this.ChartSession;
         public void Reload(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
         public void RefreshCurrentChart(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }

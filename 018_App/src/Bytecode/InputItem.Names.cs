@@ -8,7 +8,6 @@ namespace Bytecode
 	/// </summary>
 	public partial class InputItem
 	{
-		public object GetValue() { return Value; }
 		public void SetValue(object value) { Value = value; }
 
 		/// <summary>The caption of the input: its comment, or its address when it has none.</summary>

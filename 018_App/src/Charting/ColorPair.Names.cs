@@ -10,7 +10,6 @@ namespace Charting
     {
         public bool IsFirstEmpty() { return FirstColor == Color.Empty; }
         public bool IsSecondEmpty() { return SecondColor == Color.Empty; }
-        public Color GetSecond() { return SecondColor; }
 
         bool foregroundOnly;
         /// <summary>

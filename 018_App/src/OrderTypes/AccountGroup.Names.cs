@@ -17,9 +17,6 @@ namespace OrderTypes
 
         public int AccountsCount { get { return Accounts.Count; } }
 
-        /// <summary>The group's member accounts with their allocation settings.</summary>
-        public List<MamAccountSettings> GetAccounts() { return Accounts; }
-
         public void SetQuantity(double quantity) { Quantity = quantity; }
     }
 }

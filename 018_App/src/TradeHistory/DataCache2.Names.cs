@@ -22,8 +22,6 @@ namespace TradeHistory
 		/// <summary>The connection's assets (GetAssets).</summary>
 		public Asset[] Assets { get { return GetAssets(); } }
 
-		public IOrderBook GetOrders() { return OpenOrdersCache; }
-		public IOrderBook GetPositions() { return OpenOrdersCache; }
 		public IOrderBook GetTradeHistory() { return OpenOrdersCache; }
 
 		/// <summary>The connection's open position of that id (null when there is none).</summary>
@@ -57,9 +55,7 @@ namespace TradeHistory
 		public DataCache2 GetUsers() { return this; }
 		public User GetCurrentUser() { return LoginInfo?.CurrentUser; }
 
-public IAccountRepository GetAccounts() { return AccountCache; }
 		public IAccountRepository Accounts() { return AccountCache; }
-		public IAccountRepository accounts() { return AccountCache; }
 
 public com.TalnoNor.Trading.cache.Account FindAccount(string id) { return AccountCache?.FindAccount(id); }
 
@@ -69,7 +65,6 @@ public com.TalnoNor.Trading.cache.Account FindAccount(string id) { return Accoun
 
 		/// <summary>The connection's report store (the reports the user may run, the trades and order-book reports) under the panels' names.</summary>
 		public Reports.ReportCache GetReportManager() { return reportService; }
-		public DataCache2 Connection() { return this; }
 
 		public TradeSession getCurrentConnection() { return VendorStream; }
 		/// <summary>The connection's order store, as the modify panel asks whether an order is managed: this cache.</summary>

@@ -722,7 +722,7 @@ namespace App.Commands
                 GUID = cell.Guid,
                 Value = GetCellValue(cell),
                 ReadOnly = ((cell.ReadOnlyCondition != null) ? cell.ReadOnlyCondition() : cell.IsEnabled),
-                ToolTip = cell.ToolTip,
+                ToolTip = cell.TooltipText,
                 DisplayRectangle = cell.Bounds
             };
         }

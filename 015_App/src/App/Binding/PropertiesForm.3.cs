@@ -700,9 +700,9 @@ namespace App.Binding
 				DataCache cache = __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.DCache; // (the session's data cache, as :374 reads it)
 				if (!string.IsNullOrEmpty(accountId))
 				{
-					account = cache.GetAccounts().FindAccount(prop.GetValue().ToString());
+					account = cache.AccountCache.FindAccount(prop.GetValue().ToString());
 				}
-				multiSelectBox.Fill(cache.GetAccounts().GetAccountList(true, true, false), false, account);
+				multiSelectBox.Fill(cache.AccountCache.GetAccountList(true, true, false), false, account);
 				multiSelectBox.StandardSelectedItemsChanged += new EventHandler(HandleSelectionChanged);
 				control = multiSelectBox;
 				break;

@@ -259,7 +259,7 @@ namespace App.ConnectionSetup
         /// </summary>
         private void FillFavoritesTable(List<TimeFrameInfo> savedTFInfoItems)
         {
-            this.favoritesTable.Clear();
+            this.favoritesTable.ResetRows();
             for (var i = 0; i < savedTFInfoItems.Count; i++)
             {
                 var rowData = new TimeFrameRow(savedTFInfoItems[i], ApplicationContext.TerminalContext().GetSettings())

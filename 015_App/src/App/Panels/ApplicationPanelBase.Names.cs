@@ -27,17 +27,6 @@ namespace App.Panels
             get { return legacyItems; }
         }
 
-        /// <summary>
-        /// The panel's table (= PositionStore, what the column manager works on) under the name the
-        /// calendar panel uses: it points it at the table that asked for its settings, and clears it
-        /// once they are applied.
-        /// </summary>
-        protected QuickTableControls.QuickTable table
-        {
-            get { return PositionStore; }
-            set { PositionStore = value; }
-        }
-
         /// <summary>destroy() has run (or runs): the flag destroy() sets, under the names the panels'
         /// own destroy() overrides check before they unsubscribe a second time.</summary>
         protected bool IsDestroyed
@@ -97,15 +86,6 @@ namespace App.Panels
         protected bool IsClosing
         {
             get { return isClosing; }
-        }
-
-        /// <summary>
-        /// The control the panel's table and search bar sit in: the panel itself, whose Padding frames them
-        /// (the panels zero it right after placing the search bar).
-        /// </summary>
-        protected System.Windows.Forms.Control contentPanel
-        {
-            get { return this; }
         }
 
         protected System.Windows.Forms.Control ContentPanel

@@ -144,7 +144,7 @@ namespace App.Panels
 
             // Column 2 is the instrument column; a row without an order gets a tooltip for a null
             // instrument.
-            savedOrderItem.Row.Cells[2, true].ToolTip = Utils.GetInstrumentToolTip(savedOrderItem.Order?.GetInstrument());
+            savedOrderItem.Row.Cells[2, true].TooltipText = Utils.GetInstrumentToolTip(savedOrderItem.Order?.GetInstrument());
         }
 
         public override void ThemeChanged()
@@ -1463,7 +1463,7 @@ namespace App.Panels
         private void SetCellError(QuickTableControls.TableRow row, int columnIndex, string errorText)
         {
             row.Cells[columnIndex, true].backBrush = (SolidBrush)AppContext2.Current2().ThemeColors.Brushes.ErrorBackBrush();
-            row.Cells[columnIndex, true].ToolTip = errorText;
+            row.Cells[columnIndex, true].TooltipText = errorText;
         }
 
         /// <summary>
@@ -1477,7 +1477,7 @@ namespace App.Panels
                 row.Cells[columnIndex, true].backBrush = null;
                 if (columnIndex != 2)
                 {
-                    row.Cells[columnIndex, true].ToolTip = null;
+                    row.Cells[columnIndex, true].TooltipText = null;
                 }
             }
         }
@@ -2601,10 +2601,10 @@ namespace App.Panels
 
                 var stopLossAllowed = false;
                 var takeProfitAllowed = false;
-                var stopLossError = item.Row.Cells[30, true].ToolTip != null;
-                var takeProfitError = item.Row.Cells[31, true].ToolTip != null;
-                var stopLossOffsetError = item.Row.Cells[32, true].ToolTip != null;
-                var takeProfitOffsetError = item.Row.Cells[33, true].ToolTip != null;
+                var stopLossError = item.Row.Cells[30, true].TooltipText != null;
+                var takeProfitError = item.Row.Cells[31, true].TooltipText != null;
+                var stopLossOffsetError = item.Row.Cells[32, true].TooltipText != null;
+                var takeProfitOffsetError = item.Row.Cells[33, true].TooltipText != null;
 
                 var account = _app.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&

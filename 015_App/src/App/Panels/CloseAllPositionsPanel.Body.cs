@@ -117,7 +117,7 @@ namespace App.Panels
             }
             foreach (DataCache2 cache in session.GetDataCaches())
             {
-                IOrderBook book = cache?.GetOrders();
+                IOrderBook book = cache?.OpenOrdersCache;
                 if (book == null)
                 {
                     continue;

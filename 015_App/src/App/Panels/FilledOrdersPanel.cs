@@ -118,7 +118,7 @@ namespace App.Panels
         {
             if (filledOrderItem != null)
             {
-                filledOrderItem.Row.Cells[2, true].ToolTip =
+                filledOrderItem.Row.Cells[2, true].TooltipText =
                     com.TalnoNor.Trading.util.Utils.GetInstrumentToolTip(
                         filledOrderItem.GetCurrentInstrument());
             }
@@ -196,7 +196,7 @@ namespace App.Panels
 
             this.InitializeSearchControl(null, tradeSelector);
 
-            this.contentPanel.Padding = new Padding(0, 0, 0, 0);
+            this.ContentPanel.Padding = new Padding(0, 0, 0, 0);
 
             this.ReInitialize();
 

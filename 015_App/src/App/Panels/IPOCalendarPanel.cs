@@ -79,7 +79,7 @@ namespace App.Panels
         public override void ApplyPropertiesCompleted()
         {
             base.ApplyPropertiesCompleted();
-            table = null;
+            ActiveTable = null;
         }
 
         /// <summary>
@@ -145,14 +145,14 @@ namespace App.Panels
         public override void clickColumnManager(object sender, System.EventArgs e)
         {
             if (sender is QuickTable table)
-                this.table = table;
+                this.ActiveTable = table;
 
             base.clickColumnManager(sender, e);
         }
 
         private void onInstrumentTableSettingsTriggered(QuickTable table)
         {
-            this.table = table;
+            this.ActiveTable = table;
             clickColumnManager(this, EventArgs.Empty);
         }
 

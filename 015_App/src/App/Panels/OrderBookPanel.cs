@@ -363,7 +363,7 @@ namespace App.Panels
 
             InitializeSearchControl(null, searchBar);
 
-            contentPanel.Padding = new Padding(0, 0, 0, 0);
+            ContentPanel.Padding = new Padding(0, 0, 0, 0);
             ReInitialize();
 
             ProcessHotkeysMenu();
@@ -479,7 +479,7 @@ namespace App.Panels
             {
                 // Cell 1's tooltip (the symbol cell) follows the row's current instrument, so it is
                 // refreshed on each add and each language change.
-                orderBookItem.Row.Cells[1, true].ToolTip = Utils.GetInstrumentToolTip(orderBookItem.GetCurrentInstrument());
+                orderBookItem.Row.Cells[1, true].TooltipText = Utils.GetInstrumentToolTip(orderBookItem.GetCurrentInstrument());
             }
         }
 

@@ -14,7 +14,7 @@ namespace App.Panels
         extension(DataCache2 cache)
         {
             /// <summary>The data cache's book of positions and orders.</summary>
-            public IOrderBook GetDataCache() => cache.GetOrders();
+            public IOrderBook GetDataCache() => cache.OpenOrdersCache;
         }
 
         extension(IOrderBook book)

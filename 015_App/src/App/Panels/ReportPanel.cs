@@ -1171,7 +1171,7 @@ namespace App.Panels
 				// Instruments are joined with a trailing comma, e.g. two instruments "A" and "B"
 				// give "A,B,". The list is placed inside a single-quoted attribute as is.
 				param.AddParam("<param name='instruments' type='5' value='" + instrs + "' />");
-				Report ret = dCache.Connection().VendorStream.GetReport(param);
+				Report ret = dCache.GetUsers().VendorStream.GetReport(param);
 
 
 				// The report is fetched on a pool thread, so opening it is marshalled back to the

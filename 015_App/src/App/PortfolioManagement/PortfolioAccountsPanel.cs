@@ -56,16 +56,16 @@ namespace App.PortfolioManagement
             showExportButton = false;
             Width = 300;
             // The panel's table (the base creates none), filling the panel under the tool bar added below.
-            table = new QuickTable { Dock = DockStyle.Fill };
-            Controls.Add(table);
-            table.BindTable(new AccountRow(), this);
+            ActiveTable = new QuickTable { Dock = DockStyle.Fill };
+            Controls.Add(ActiveTable);
+            ActiveTable.BindTable(new AccountRow(), this);
             // Column 112 is the remove column. Marking it as a button column routes clicks to
             // AfterButtonItem instead of the cell editor.
-            table.tableColumns[112].IsButtonColumn = true;
-            table.AfterButtonItem += OnAfterViewCellValueChange;
-            table.AfterEditItem += OnViewCellValueChange;
-            table.KeyDown += OnKeyDown;
-            table.SelectionChanged += OnSelectionChanged;
+            ActiveTable.tableColumns[112].IsButtonColumn = true;
+            ActiveTable.AfterButtonItem += OnAfterViewCellValueChange;
+            ActiveTable.AfterEditItem += OnViewCellValueChange;
+            ActiveTable.KeyDown += OnKeyDown;
+            ActiveTable.SelectionChanged += OnSelectionChanged;
             InitializeColumns();
             SuspendLayout();
             toolBarPanel = new Panel();
@@ -107,15 +107,15 @@ namespace App.PortfolioManagement
         /// </summary>
         private void SelectRow(PmAccount obj)
         {
-            if (table.Rows.Count == 0 || obj == null)
+            if (ActiveTable.Rows.Count == 0 || obj == null)
             {
                 return;
             }
 
-            TableRow rowById = table.Rows.FirstOrDefault(r =>
+            TableRow rowById = ActiveTable.Rows.FirstOrDefault(r =>
                 ((AccountRow)r.Item).PortfolioAccount.AccountId == obj.AccountId);
                 
-            table.SelectItem(rowById);
+            ActiveTable.SelectItem(rowById);
         }
 
         /// <summary>
@@ -123,14 +123,14 @@ namespace App.PortfolioManagement
         /// </summary>
         internal PmAccount GetSelectedAccount()
         {
-            return (table.SelectedTableRows.FirstOrDefault()?.Item as AccountRow)?.PortfolioAccount;
+            return (ActiveTable.SelectedTableRows.FirstOrDefault()?.Item as AccountRow)?.PortfolioAccount;
         }
 
         private void OnSelectionChanged(object sender, EventArgs e)
         {
-            if (table.SelectedRows.Count > 0)
+            if (ActiveTable.SelectedRows.Count > 0)
             {
-                AccountSelected?.Invoke(((AccountRow)table.SelectedRows[0]).Account);
+                AccountSelected?.Invoke(((AccountRow)ActiveTable.SelectedRows[0]).Account);
                 return;
             }
 
@@ -146,7 +146,7 @@ namespace App.PortfolioManagement
             
             // The list is copied with ToList first, because each removal changes the table's rows
             // during the loop.
-            foreach (AccountRow r in table.SelectedRows.Cast<AccountRow>().Where(x=>x!=null).ToList())
+            foreach (AccountRow r in ActiveTable.SelectedRows.Cast<AccountRow>().Where(x=>x!=null).ToList())
             {
                 // Delete takes the same path as clicking the remove button in column 112.
                 OnAfterViewCellValueChange(r, 112);                
@@ -166,7 +166,7 @@ namespace App.PortfolioManagement
         {
             currentGroup = group;
             addButton.Enabled = currentGroup != null;
-            table.ResetRows();
+            ActiveTable.ResetRows();
             if (currentGroup != null)
             {
                 PopulateAccounts(currentGroup.GetPmAccounts());
@@ -205,10 +205,10 @@ namespace App.PortfolioManagement
         /// </summary>
         private void PopulateAccounts(List<PmAccount> pmAccounts)
         {
-            table.SaveGroupExpansion();
+            ActiveTable.SaveGroupExpansion();
             // Live updating stays on while the batch is added, and the repaint is requested only
             // once it is turned off.
-            table.IsLiveUpdating = true;
+            ActiveTable.IsLiveUpdating = true;
             foreach (PmAccount r in pmAccounts)
             {
                 // Accounts with no resolved Account object are skipped, because a row needs its
@@ -217,23 +217,23 @@ namespace App.PortfolioManagement
                 {
                     AccountRow accountRow = new AccountRow(r.Account, session?.GetSettings(), r.Account.assetBalanceDefault,
                         r.Account.assetBalanceDefault.Asset) { PortfolioAccount = r };
-                    TableRow row = table.GetOrCreateRow(accountRow);
+                    TableRow row = ActiveTable.GetOrCreateRow(accountRow);
                     SetupRowColors(row);
-                    AccountRow.ApplyRowColumns(table, row);
+                    AccountRow.ApplyRowColumns(ActiveTable, row);
                 }
             }
             // Groups are rebuilt after all rows exist. The expansion state saved above is the
             // state those groups are restored from.
-            table.RebuildGroups(null);
-            table.IsLiveUpdating = false;
-            table.RequestRepaint();
+            ActiveTable.RebuildGroups(null);
+            ActiveTable.IsLiveUpdating = false;
+            ActiveTable.RequestRepaint();
             // This event is raised even when pmAccounts is empty.
             ActiveAccountsChanged?.Invoke();
         }
         
         private void SetupRowColors(TableRow row)
         {
-            row.Cells[27, true].TextColor = AppContext2.Current2().ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
+            row.Cells[27, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
         }
 
         public override bool ShowToolBar
@@ -259,9 +259,9 @@ namespace App.PortfolioManagement
                 // change.
                 addButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
             }
-            if (table != null)
+            if (ActiveTable != null)
             {
-                foreach (TableRow item in table.Rows)
+                foreach (TableRow item in ActiveTable.Rows)
                 {
                     // Rows keep their own style for column 112 (see ApplyRowColumns), so the theme
                     // default does not reach it. The images must be set per row.
@@ -288,11 +288,11 @@ namespace App.PortfolioManagement
                 session.AccountData.GetFreeAccounts().RemoveAccountUnassignedHandler(OnAccountUnassigned);
             }
 
-            if (table != null)
+            if (ActiveTable != null)
             {
-                table.AfterButtonItem -= OnAfterViewCellValueChange;
-                table.AfterEditItem -= OnViewCellValueChange;
-                table.SelectionChanged -= OnSelectionChanged;
+                ActiveTable.AfterButtonItem -= OnAfterViewCellValueChange;
+                ActiveTable.AfterEditItem -= OnViewCellValueChange;
+                ActiveTable.SelectionChanged -= OnSelectionChanged;
             }
             base.destroy();
         }
@@ -311,7 +311,7 @@ namespace App.PortfolioManagement
         private void InitializeColumns()
         {
             var newColumnOrder = new[] {111, 1, 27, 2, 112};
-            for (int i = 0; i < table.tableColumns.Count; i++)
+            for (int i = 0; i < ActiveTable.tableColumns.Count; i++)
             {
                 if (newColumnOrder.Contains(i))
                 {
@@ -319,18 +319,18 @@ namespace App.PortfolioManagement
                     // if they start hidden.
                     if (i == 111 || i == 112)
                     {
-                        table.tableColumns[i].Hidden = false;
+                        ActiveTable.tableColumns[i].Hidden = false;
                     }
-                    table.tableColumns[i].DisplayIndex = Array.FindIndex(newColumnOrder, w => w == i);
-                    table.tableColumns[i].Visible = true;
+                    ActiveTable.tableColumns[i].DisplayIndex = Array.FindIndex(newColumnOrder, w => w == i);
+                    ActiveTable.tableColumns[i].Visible = true;
                 }
                 else
                 {
-                    table.tableColumns[i].Visible = false;
+                    ActiveTable.tableColumns[i].Visible = false;
                 }
             }
-            table.CollectUpdateColumns();
-            table.SortColumns();
+            ActiveTable.CollectUpdateColumns();
+            ActiveTable.SortColumns();
         }
 
         /// <summary>
@@ -354,7 +354,7 @@ namespace App.PortfolioManagement
             {
                 if (currentGroup.RemoveAccount(pmAccount))
                 {
-                    table.RemoveRow(accountItem.ItemId);
+                    ActiveTable.RemoveRow(accountItem.ItemId);
                     ActiveAccountsChanged?.Invoke();
                 }
             }
@@ -375,7 +375,7 @@ namespace App.PortfolioManagement
                 ActiveAccountsChanged?.Invoke();
             }
             accountItem.Row.RefreshColumns(accountItem);
-            table.RequestRepaint();
+            ActiveTable.RequestRepaint();
         }
 
         /// <summary>
@@ -404,7 +404,7 @@ namespace App.PortfolioManagement
         /// </summary>
         private void OnAccountUnassigned(int modelId, string accountId)
         {
-            foreach (var row in table.Rows)
+            foreach (var row in ActiveTable.Rows)
             {
                 var accountItem = (row?.Item as AccountRow);
                 PmAccount pmAccount = accountItem?.PortfolioAccount;

@@ -18,7 +18,7 @@ namespace Trading.Orders2
 
             public IOrderBook getPendingOrdersCache()
             {
-                return cache.GetOrders();
+                return cache.OpenOrdersCache;
             }
         }
 

@@ -56,14 +56,5 @@ public System.Drawing.Brush ItemBrush() { return CarouselItemBrush(); }
 
 public Pen TransparentBrushGreen0 => new Pen(Color.FromArgb(0, EntitlementProgressBarFilledPen.Color));
         public Pen TextColorGrey4 => new Pen(TextBoxForegroundDisabledBrush.Color);
-
-/// <summary>
-        /// The onboarding window's colours under the palette names it reads (WPF brushes, set by ApplyMediaBrushes):
-        /// the window copies DefaultTextForeground / Stone1 / OnyxPurple / PurpleViolet / Opal into its button text,
-        /// back, button hover, close-button hover and start-button hover brushes, so they are those slots; its page
-        /// texts are drawn in Onyx (plain text, and the underline) and Opal1 (underlined items, the last page's
-        /// line): the onboarding text and header colours.
-        /// </summary>
-        public System.Windows.Media.Brush DefaultTextForeground() { return OnBoardingButtonTextDefaultBrush; }
     }
 }

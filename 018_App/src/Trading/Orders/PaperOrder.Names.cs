@@ -8,8 +8,6 @@ namespace Trading.Orders
     /// </summary>
     public partial class PaperOrder
     {
-        public DateTime ExpDate() { return ExpireDate; }
-
         // The order terms under the order ticket's names: the time in force (TIF) and the expiry of a
         // good-till-date order (GtdExpireTime).
         public int TimeInForce { get => TIF; set => TIF = value; }

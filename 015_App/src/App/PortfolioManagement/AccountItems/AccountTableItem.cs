@@ -65,7 +65,7 @@ namespace App.PortfolioManagement.AccountItems
                     return account.Owner;
 
                 case 3:
-                    return (account as DataCacheBusinessObject)?.DataCache?.accounts().GetGlobalContext().getCallingCtxGroup().getUserContext(account)?.GetGroupName()
+                    return (account as DataCacheBusinessObject)?.DataCache?.AccountCache.GetGlobalContext().getCallingCtxGroup().getUserContext(account)?.GetGroupName()
                            ?? Charting.Localization2.Translate("general.N_A");
 
                 case 4:
@@ -104,7 +104,7 @@ namespace App.PortfolioManagement.AccountItems
                     // NaN stands for an unknown return when the account is not bound to a data
                     // cache.
                     return (account as DataCacheBusinessObject)?.DataCache != null ?
-                        (account as DataCacheBusinessObject).DataCache.accounts().statuses().getReturnToday(account) : double.NaN;
+                        (account as DataCacheBusinessObject).DataCache.AccountCache.statuses().getReturnToday(account) : double.NaN;
 
                 default:
                     return string.Empty;

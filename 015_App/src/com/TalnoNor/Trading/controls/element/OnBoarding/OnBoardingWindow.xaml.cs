@@ -485,7 +485,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
         }
         public void ThemeChanged()
         {
-            OnBoardingButtonTextDefaultBrush = AppContext2.Current2().ThemeColors.Brushes.DefaultTextForeground();
+            OnBoardingButtonTextDefaultBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingButtonTextDefaultBrush;
             OnBoardingBackDefaultBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingBackDefaultBrush;
             OnBoardingButtonBackHoverBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingButtonBackHoverBrush;
             OnBoardingCloseButtonBackHoverBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingCloseButtonBackHoverBrush;
