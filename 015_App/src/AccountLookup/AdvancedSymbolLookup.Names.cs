@@ -90,12 +90,6 @@ namespace AccountLookup
             ResetLookup(lastSymbol, selectAll);
         }
 
-        /// <summary>ResetLookup under the order entry's name.</summary>
-        public void Reset(TradableInstrument lastSymbol, bool selectAll)
-        {
-            ResetLookup(lastSymbol, selectAll);
-        }
-
         /// <summary>ResetLookup under the order entry's name: shows the given instrument.</summary>
         public void SetSymbol(TradableInstrument symbol, bool selectAll)
         {

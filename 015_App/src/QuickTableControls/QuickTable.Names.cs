@@ -107,12 +107,6 @@ namespace QuickTableControls
             set { drawBorder = !value; }
         }
 
-        public bool Borderless
-        {
-            get { return !drawBorder; }
-            set { drawBorder = !value; }
-        }
-
         public CellBorderStyle2 CellBorder
         {
             get { return borderStyle; }

@@ -132,18 +132,8 @@ namespace AdvancedControls
 		/// <summary>Where the next allowed value is shown.</summary>
 		public AdvancedButtonGroupLocation NextConditionalValueLocation { get; set; } = AdvancedButtonGroupLocation.None;
 
-		/// <summary>Method names of CustomBorderColor, DecimalPlaces and RoundToValue.</summary>
-		public void SetCustomBorderColor(Color color) => CustomBorderColor = color;
-
-		public int GetDecimalPlaces() => DecimalPlaces;
-
-		public void SetRoundToValue(decimal value) => RoundToValue = value;
-
 		// The step values are rounded to (the protective panel's risk and quantity inputs: the asset's minimal change).
 		public void SetRoundingStep(decimal step) => RoundToValue = step;
-
-		// The unit shown with the value (the inner box's hint).
-		public void SetValueDescription(string text) => InnerNumeric.ValueDescription = text;
 
 		// The user is typing in the box (it has the focus), so a repaint would disturb the input.
 		public bool IsEditing() => InnerNumeric != null && InnerNumeric.ContainsFocus;
@@ -153,8 +143,6 @@ namespace AdvancedControls
 		public void SetEvenOddMode(EvenOddMode mode) => EvenOddMode = mode;
 
 		public void SetCoefficient(decimal coefficient) => Coefficient = coefficient;
-
-		public void SetAltIncrement(decimal increment) => AltIncrement = increment;
 
 		public void SetWheelIncrement(decimal increment) => WheelIncrement = increment;
 
@@ -166,13 +154,6 @@ namespace AdvancedControls
 		public void SetKeyDownHandler(KeyEventHandler handler) => KeyDownHandler = handler;
 
 		public void SetButtonsLocation(AdvancedButtonGroupLocation location) => LocationStyle = location;
-
-		public void SetShowUpDown(bool show) => ShowControlButtons = show;
-
-		/// <summary>Nothing is typed in the box (a range end left open).</summary>
-		public bool IsEmpty() => string.IsNullOrWhiteSpace(InputText);
-
-		public void SetPoint(int digits) => DecimalPlaces = digits;
 
 		public void AddCorrectValueStateChanged(EventHandler handler) => CorrectValueStateChanged += handler;
 
@@ -210,8 +191,6 @@ namespace AdvancedControls
 
 		/// <summary>The value a double-click on the box puts back (when SetResetOnDoubleClick is on).</summary>
 		public void SetDefaultValue(decimal value) => defaultValue = value;
-
-		public decimal GetDefaultValue() => defaultValue;
 
 		/// <summary>A double-click on the box resets its value to the default one (SetDefaultValue).</summary>
 		public void SetResetOnDoubleClick(bool reset)

@@ -44,10 +44,6 @@ namespace Charting
         /// <summary>The lowest and highest value the window shows (its vertical scale); the overlays' windows take them over.</summary>
         public double MinVisibleQuoteType => minValue;
         public double MaxVisibleQuoteType => maxValue;
-        /// <summary>The renderers docked at the window's edges (scales, side panels).</summary>
-        public List<ChartIndicatorBase> DockedElements => dockedElements;
-        /// <summary>The last visible bar to apply once the scrolling in progress ends (null: none waiting).</summary>
-        public int? PendingLastVisibleIndex { get; set; }
         /// <summary>The window's first renderer of the type (FindRendererOfType).</summary>
         public T FindIndicator<T>() where T : ChartIndicatorBase { return FindRendererOfType<T>(); }
         public T FindElement<T>() where T : ChartIndicatorBase { return FindRendererOfType<T>(); }

@@ -65,8 +65,6 @@ namespace Charting
             Drawdown,
             Balance,
             None,
-            /// <summary>The Greeks box's name of its group.</summary>
-            HorizontalMiddle = Options,
         }
 
         /// <summary>The box's rows by kind, and the group of rows shown now.</summary>
@@ -85,9 +83,6 @@ namespace Charting
 
         protected partial class MultiLineItem
         {
-            /// <summary>The values shown side by side (or one per line), and their brushes.</summary>
-            public List<string> Values => lines;
-            public List<SolidBrush> ValueBrushes => valueBrushes;
         }
 
         /// <summary>Puts the box back at its start place in the window (docked at the top left).</summary>

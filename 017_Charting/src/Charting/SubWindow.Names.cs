@@ -11,8 +11,6 @@ namespace Charting
         public InstrumentChartController fkb { get; set; }
         public double fhn { get { return cMaxFloatY; } set { cMaxFloatY = value; } }
         public double fhm { get { return cMinFloatY; } set { cMinFloatY = value; } }
-        /// <summary>The settings of the series the window's scale shows (the chart's series settings).</summary>
-        public CashItemSettings CashItemSeriesSettings => Chart?.Settings;
 
         /// <summary>
         /// The scale mode of the overlay the window shows (its series settings' scale type) and

@@ -7,8 +7,6 @@ namespace Connections
     /// </summary>
     public partial class PortfolioStatisticsRequest : IBrokerResponseCase
     {
-        public com.TalnoNor.Trading.message.PortfolioStatisticsType GetStatisticsType() => StatisticsType;
-
         public void SetData(object data) => Payload = data;
 
         public bool responseOkay() => IsLast;

@@ -105,14 +105,6 @@ namespace Localization
 			return Localization2.IsRightToLeft();
 		}
 
-		/// <summary>
-		/// Languages written in ideographs or right to left, whose texts need the complex-script path.
-		/// </summary>
-		public static bool IsHieroglyphicLanguage()
-		{
-			return Localization2.IsComplexScriptLocale;
-		}
-
 		public static bool IsStandardFontHeight()
 		{
 			return !Localization2.IsComplexScriptLocale;
@@ -125,11 +117,6 @@ namespace Localization
 		{
 			string culture = Localization2.GetCulture().TwoLetterISOLanguageName;
 			return culture == "ja" || culture == "zh" || culture == "ko";
-		}
-
-		public static CultureInfo GetCulture()
-		{
-			return Localization2.GetCulture();
 		}
 
 		// ---- the console's key view ----

@@ -17,8 +17,6 @@ namespace OrderTypes
 		/// <summary>The side word (buy/sell, or long/short), with the option's expiry and strike when asked (= GetDescription).</summary>
 		public string GetSideText(bool showExpStrike, bool isPositionShortLongWords, ClientSettings sett) => GetDescription(showExpStrike, isPositionShortLongWords, sett);
 
-		public com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus? GetExerciseStatus() => ExerciseStatus;
-
 		/// <summary>The order that opened the position (OpenOrderId) while the book still holds it; null once it is gone.</summary>
 		public ProtectiveOrder GetOrder() => string.IsNullOrEmpty(OpenOrderId) ? null : DataCache?.OpenOrdersCache?.GetOrderById(OpenOrderId);
 

@@ -13,7 +13,6 @@ namespace TradeHistory
 	public partial class ClientSettings
 	{
 #region quantity in lots
-		public bool ShowAmountInLots() { return IsEnabled; }
 		/// <summary>Quantities are entered in units (not in lots).</summary>
 		public bool IsQuantityInUnits() { return !IsEnabled; }
 		public void SetLotsVisible(bool value) { IsEnabled = value; }

@@ -11,18 +11,11 @@ namespace TradeHistory
 	/// </summary>
 	public partial class DataCache2
 	{
-		public com.TalnoNor.Trading.cache.Rules Permissions() { return Rules; }
-		public com.TalnoNor.Trading.cache.Rules GetRulesManager() { return Rules; }
-		public com.TalnoNor.Trading.cache.Rules GetAccessRules() { return Rules; }
-		public com.TalnoNor.Trading.cache.Rules getAccessManager() { return Rules; }
-
 		/// <summary>The server's number format (its DOUBLE_FORMAT rule, the one Utils.ResolveDoubleFormat applies); null when unset.</summary>
 		public string GetNumberFormat() { return Rules?.GetRuleValue("DOUBLE_FORMAT", null); }
 
 		/// <summary>The connection's assets (GetAssets).</summary>
 		public Asset[] Assets { get { return GetAssets(); } }
-
-		public IOrderBook GetTradeHistory() { return OpenOrdersCache; }
 
 		/// <summary>The connection's open position of that id (null when there is none).</summary>
 		public OrderTypes.Position2 FindPosition(string positionId) { return OpenOrdersCache?.FindPositionById(positionId); }
@@ -55,8 +48,6 @@ namespace TradeHistory
 		public DataCache2 GetUsers() { return this; }
 		public User GetCurrentUser() { return LoginInfo?.CurrentUser; }
 
-		public IAccountRepository Accounts() { return AccountCache; }
-
 public com.TalnoNor.Trading.cache.Account FindAccount(string id) { return AccountCache?.FindAccount(id); }
 
 		/// <summary>The current portfolio group's accounts that no account group holds yet (one provider per connection).</summary>
@@ -66,14 +57,9 @@ public com.TalnoNor.Trading.cache.Account FindAccount(string id) { return Accoun
 		/// <summary>The connection's report store (the reports the user may run, the trades and order-book reports) under the panels' names.</summary>
 		public Reports.ReportCache GetReportManager() { return reportService; }
 
-		public TradeSession getCurrentConnection() { return VendorStream; }
-		/// <summary>The connection's order store, as the modify panel asks whether an order is managed: this cache.</summary>
-		public DataCache2 GetTradingStore() { return this; }
 		/// <summary>The exchanges' list settings the high / low list reads (none come from the server: the defaults).</summary>
 		public Algorithms.ExchangeConfig GetExchangeConfig() { return new Algorithms.ExchangeConfig(); }
 		public Connections.OrderResult SendClosePosition(App.Messages.OrderDetailsMessage message) { return ConnectionManager.ClosePositionOnVendor(message); }
-		/// <summary>The order is managed (worked by the server for its parent: its IsManaged).</summary>
-		public bool IsManaged(OrderTypes.ProtectiveOrder order) { return order != null && order.IsManaged; }
 
 }
 }
