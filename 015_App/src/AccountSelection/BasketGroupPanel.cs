@@ -26,7 +26,7 @@ namespace AccountSelection
             // numeric created there.
             InitializeComponent();
 
-            nominalNumeric.Numeric.TradingNumeric = true;
+            nominalNumeric.GetNumericControl().TradingNumeric = true;
 
             placeAllOrdersButton.Text = Charting.Localization2.Translate("panel.BasketOrder.placeAllOrder");
 
@@ -156,7 +156,7 @@ namespace AccountSelection
                 nominalNumeric.Increment = 1m;
                 // Any exception from setting the value is swallowed, so a failed apply leaves the
                 // numeric with minimum and increment already reset to 1.
-                AdvancedNumeric.SetNumericValue(nominalNumeric.Numeric, oldPrice);
+                AdvancedNumeric.SetNumericValue(nominalNumeric.GetNumericControl(), oldPrice);
             }
             catch { }
         }

@@ -12,7 +12,7 @@ namespace Bindings2
         /// </summary>
         public static void ProcessCodeParams(OrderEntry2.NumericComboCtrl box, Trading.Orders.IInstrument instrument, TradeHistory.SessionSettings settings, Account account)
         {
-            com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedNumeric numeric = box?.Numeric;
+            com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedNumeric numeric = box?.GetNumericControl();
             if (numeric == null || instrument == null)
             {
                 return;

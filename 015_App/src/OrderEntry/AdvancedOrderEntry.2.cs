@@ -230,7 +230,7 @@ namespace OrderEntry
             {
                 this.ApplyControlsParamsTable(this.CreateParamSettings(this.OrderEntryState.GetAccountLogin(), this.OrderEntryState.GetInstrument(), this.OrderEntryState.GetOrderType(), this.OrderEntryState.GetProductType()), updateToDefaultValue);
             }
-            this.lotsInput.RefreshLayout();
+            this.lotsInput.PerformLayout();
             this.UpdateControls();
         }
 

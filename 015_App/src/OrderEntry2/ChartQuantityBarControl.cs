@@ -288,7 +288,7 @@ namespace OrderEntry2
             this.quantityNumeric = new NumericComboCtrl();
             this.quantityNumeric.ControlName = "ChartQuantityBar.quantityNumeric";
             this.quantityNumeric.Size = new Size(112, 25);
-            this.quantityNumeric.Numeric.TradingNumeric = true;
+            this.quantityNumeric.GetNumericControl().TradingNumeric = true;
 
             // Панель для отдельного позиционирования контроллов однооких/однотипных заявоок
             this.orderButtonsPanel = new Panel();
@@ -422,7 +422,7 @@ namespace OrderEntry2
 
             // The quantity is restored after the instrument settings are applied, since they may
             // reset the control's value.
-            AdvancedNumeric.SetNumericValue(this.quantityNumeric.Numeric, quantityOld);
+            AdvancedNumeric.SetNumericValue(this.quantityNumeric.GetNumericControl(), quantityOld);
 
             // The step of the quantity control is the "Quantity" parameter's step.
             this.quantityNumeric.Increment = controlsParams["Quantity"].maxIncrement;

@@ -696,7 +696,7 @@ namespace OrderEntry2
 				{
 					warningPanel.Visible = true;
 					// The manager control that holds this table (the host panel's content) lays itself out again.
-					HostManager()?.RefreshLayout();
+					HostManager()?.PerformLayout();
 					// With one error only the View button shows. With two or more errors, Prev and
 					// Next replace it.
 					prevLink.Visible = nextLink.Visible = accountGroup.ErrorCount > 1;

@@ -15,11 +15,5 @@ namespace OrderEntry2
         /// down.
         /// </summary>
         public global::OrderEntry.MamOrderEntryPanel SymbolSelector => orderEntry;
-
-        /// <summary>Lays the control out again, as the account manager asks after its warning strip appears.</summary>
-        public void RefreshLayout()
-        {
-            PerformLayout();
-        }
     }
 }

@@ -51,11 +51,5 @@ namespace OrderEntry2
 			get { return amountNumeric.Enabled; }
 			set { amountNumeric.Enabled = value; }
 		}
-
-		/// <summary>Lays the control's parts out again after the entry changed its quantity style.</summary>
-		public void RefreshLayout()
-		{
-			PerformLayout();
-		}
 	}
 }

@@ -152,7 +152,7 @@ namespace OrderEntry2
 		/// </summary>
 		public string ErrorText
 		{
-			get { return amountNumeric.Numeric.ErrorText; }
+			get { return amountNumeric.GetNumericControl().ErrorText; }
 		}
 
 		/// <summary>
@@ -223,8 +223,8 @@ namespace OrderEntry2
 		/// </summary>
 		public bool AutoCorrectValue
 		{
-			get { return amountNumeric.Numeric.CorrectValue; }
-			set { amountNumeric.Numeric.CorrectValue = value; }
+			get { return amountNumeric.GetNumericControl().CorrectValue; }
+			set { amountNumeric.GetNumericControl().CorrectValue = value; }
 		}
 
 		/// <summary>
@@ -304,8 +304,8 @@ namespace OrderEntry2
 		/// </summary>
 		public bool IsTradingNumeric
 		{
-			get { return amountNumeric.Numeric.TradingNumeric; }
-			set { amountNumeric.Numeric.TradingNumeric = value; }
+			get { return amountNumeric.GetNumericControl().TradingNumeric; }
+			set { amountNumeric.GetNumericControl().TradingNumeric = value; }
 		}
 
 		/// <summary>
@@ -313,8 +313,8 @@ namespace OrderEntry2
 		/// </summary>
 		public bool AllowNegative
 		{
-			get { return amountNumeric.Numeric.AllowMinus; }
-			set { amountNumeric.Numeric.AllowMinus = value; }
+			get { return amountNumeric.GetNumericControl().AllowMinus; }
+			set { amountNumeric.GetNumericControl().AllowMinus = value; }
 		}
 
 		/// <summary>
@@ -480,7 +480,7 @@ namespace OrderEntry2
 			// check guards the decimal cast, which throws an OverflowException for NaN.
 			calculatedQuantity = Utils.RoundDouble(calculatedQuantity, amountNumeric.DecimalPlaces);
 			if (!double.IsNaN(calculatedQuantity))
-				calculatedQuantity = (double)Utils.RoundToIncrement(((decimal)calculatedQuantity), amountNumeric.Numeric.Increment);
+				calculatedQuantity = (double)Utils.RoundToIncrement(((decimal)calculatedQuantity), amountNumeric.GetNumericControl().Increment);
 			return calculatedQuantity;
 		}
 
@@ -537,7 +537,7 @@ namespace OrderEntry2
 		/// </summary>
 		internal void SetAmountValue(double value)
 		{
-			AdvancedNumeric.SetNumericValue(amountNumeric.Numeric, value);
+			AdvancedNumeric.SetNumericValue(amountNumeric.GetNumericControl(), value);
 		}
 
 		/// <summary>
@@ -603,18 +603,18 @@ namespace OrderEntry2
 
 			if (!string.IsNullOrEmpty(fullError))
 			{
-				amountNumeric.Numeric.SetCustomError(fullError);
+				amountNumeric.GetNumericControl().SetCustomError(fullError);
 				// CorrectValue is still true while the control shows no error. A refresh is forced
 				// so the new custom error appears. The else branch clears a shown error in the
 				// same way.
-				if (amountNumeric.Numeric.CorrectValue)
-					amountNumeric.Numeric.Refresh();
+				if (amountNumeric.GetNumericControl().CorrectValue)
+					amountNumeric.GetNumericControl().Refresh();
 			}
 			else
 			{
-				amountNumeric.Numeric.RemoveCustomError();
-				if (!amountNumeric.Numeric.CorrectValue)
-					amountNumeric.Numeric.Refresh();
+				amountNumeric.GetNumericControl().RemoveCustomError();
+				if (!amountNumeric.GetNumericControl().CorrectValue)
+					amountNumeric.GetNumericControl().Refresh();
 			}
 		}
 

@@ -117,7 +117,7 @@ namespace Screens
         {
             asset1ComboBox.Items.Clear();
 
-            List<Asset> assets = new List<Asset>(AppContext.AppSession().AccountData.DCache.Assets);
+            List<Asset> assets = new List<Asset>(AppContext.AppSession().AccountData.DCache.GetAssets());
             foreach (Asset asset in assets)
             {
                 asset1ComboBox.Items.Add(new Utils.ComboItem(asset.Name, asset));
@@ -266,7 +266,7 @@ namespace Screens
             Asset assetToWithdraw = null;
             if (!string.IsNullOrEmpty(assetStr))
             {
-                foreach (Asset asset in AppContext.AppSession().AccountData.DCache.Assets)
+                foreach (Asset asset in AppContext.AppSession().AccountData.DCache.GetAssets())
                 {
                     if (asset.Name == assetStr)
                     {

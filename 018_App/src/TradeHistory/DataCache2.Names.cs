@@ -14,9 +14,6 @@ namespace TradeHistory
 		/// <summary>The server's number format (its DOUBLE_FORMAT rule, the one Utils.ResolveDoubleFormat applies); null when unset.</summary>
 		public string GetNumberFormat() { return Rules?.GetRuleValue("DOUBLE_FORMAT", null); }
 
-		/// <summary>The connection's assets (GetAssets).</summary>
-		public Asset[] Assets { get { return GetAssets(); } }
-
 		/// <summary>The connection's open position of that id (null when there is none).</summary>
 		public OrderTypes.Position2 FindPosition(string positionId) { return OpenOrdersCache?.FindPositionById(positionId); }
 

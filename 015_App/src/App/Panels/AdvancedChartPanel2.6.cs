@@ -556,7 +556,7 @@ namespace App.Panels
 
 			if (chartToolBar != null)
 			{
-				chartToolBar.UpdateLayout();
+				chartToolBar.PerformLayout();
 			}
 			if (refreshPanel != null)
 			{
