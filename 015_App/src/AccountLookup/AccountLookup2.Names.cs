@@ -20,4 +20,4 @@ namespace AccountLookup
             set { DropDownStyle = value ? System.Windows.Forms.ComboBoxStyle.DropDown : System.Windows.Forms.ComboBoxStyle.DropDownList; }
         }
     }
-}
+    }

@@ -102,7 +102,7 @@ namespace OrderEntry
                 orderRequest.SetProductType(((Position)this.position).ProductType);
                 // A missing or invalid open price is sent as 0.
                 orderRequest.SetOpenPrice(Utils.ToValidDouble(((Position)this.position).GetOpenPrice(), 0d));
-                orderRequest.SetClose(((Position)this.position).GetOriginator());
+                orderRequest.SetClose(((Position)this.position).IsCloseByPosition());
                 // "-1" is sent when no power-of-attorney entry is selected.
                 orderRequest.SetPowerOfAttorneyID(powerOfAttorneyList.SelectedItem != null ? (string)((Utils.ComboItem)powerOfAttorneyList.SelectedItem).value : "-1");
                 orderRequest.SetOrderType(((Position)this.position).GetOrderType());

@@ -16,4 +16,4 @@ namespace OrderEntry2
         /// </summary>
         public global::OrderEntry.MamOrderEntryPanel SymbolSelector => orderEntry;
     }
-}
+    }

@@ -52,4 +52,4 @@ namespace OrderEntry2
 			set { amountNumeric.Enabled = value; }
 		}
 	}
-}
+	}

@@ -47,4 +47,4 @@ namespace OrderEntry2
 			set { AccountLogin = value; }
 		}
 	}
-}
+	}

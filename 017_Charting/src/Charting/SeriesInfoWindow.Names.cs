@@ -42,4 +42,4 @@ namespace Charting
     partial class SeriesInfoWindow
     {
     }
-}
+    }

@@ -11,7 +11,7 @@ namespace OrderTypes
     {
         private double quantity;
 
-/// <summary>The quantity allocated to the member, in lots.</summary>
+        /// <summary>The quantity allocated to the member, in lots.</summary>
         public double GetQuantity() => quantity;
 
         public void SetQuantity(double value) => quantity = value;

@@ -26,6 +26,9 @@ namespace OrderTypes
 		/// <summary>The position's P/L after fees in the account currency (= GetNetProfit(true)).</summary>
 		public double GetTotalProfit() => GetNetProfit(true);
 
+		/// <summary>The position is closed by an opposite position rather than by a market order (no such close here: false).</summary>
+		public bool IsCloseByPosition() => false;
+
 		/// <summary>The modify panel's names: the position's instrument as a cached instrument (its lot size and price format), and its connection's data cache.</summary>
 		public global::Trading.Orders.CachedInstrument GetTrader() => Instrument as global::Trading.Orders.CachedInstrument;
 

@@ -45,6 +45,6 @@ namespace TradeHistory
 		public string GetFavoriteScripts() { return favoriteScripts; }
 		public void SetFavoriteScripts(string value) { favoriteScripts = value ?? string.Empty; }
 
-#endregion
+		#endregion
 	}
 }

@@ -45,7 +45,7 @@ namespace TradeHistory
 		public DataCache2 GetUsers() { return this; }
 		public User GetCurrentUser() { return LoginInfo?.CurrentUser; }
 
-public com.TalnoNor.Trading.cache.Account FindAccount(string id) { return AccountCache?.FindAccount(id); }
+		public com.TalnoNor.Trading.cache.Account FindAccount(string id) { return AccountCache?.FindAccount(id); }
 
 		/// <summary>The current portfolio group's accounts that no account group holds yet (one provider per connection).</summary>
 		public App.Portfolio.FreeAccounts GetFreeAccounts() { return freeAccounts ?? (freeAccounts = new App.Portfolio.FreeAccounts(DepthCache)); }
@@ -58,5 +58,5 @@ public com.TalnoNor.Trading.cache.Account FindAccount(string id) { return Accoun
 		public Algorithms.ExchangeConfig GetExchangeConfig() { return new Algorithms.ExchangeConfig(); }
 		public Connections.OrderResult SendClosePosition(App.Messages.OrderDetailsMessage message) { return ConnectionManager.ClosePositionOnVendor(message); }
 
-}
+	}
 }

@@ -16,7 +16,7 @@ namespace App.Runtime {
 
         public SolidBrush GetSeparatorBrush() { return separatorBrush; }
 
-public System.Drawing.Brush ItemBrush() { return CarouselItemBrush(); }
+        public System.Drawing.Brush ItemBrush() { return CarouselItemBrush(); }
         public System.Drawing.Brush ItemHoverBrush() { return CarouselItemBrush(); }
 
         /// <summary>The toolbar buttons' default background, as a brush (the model card's buttons take it for their mouse states).</summary>
@@ -33,7 +33,7 @@ public System.Drawing.Brush ItemBrush() { return CarouselItemBrush(); }
         /// <summary>A text area's background (the text boxes' one).</summary>
         public System.Drawing.Brush txtBrush() { return TextBoxBackgroundBrush; }
 
-/// <summary>The background of a table cell in error: the error tooltip's background colour.</summary>
+        /// <summary>The background of a table cell in error: the error tooltip's background colour.</summary>
         public System.Drawing.Brush ErrorBackBrush()
         {
             Color back = ThemeManager.GetCurrent()?.Palette?.ScalperControl_TooltipError_BackColor ?? Color.Empty;
@@ -54,7 +54,7 @@ public System.Drawing.Brush ItemBrush() { return CarouselItemBrush(); }
             return carouselItemBrush;
         }
 
-public Pen TransparentBrushGreen0 => new Pen(Color.FromArgb(0, EntitlementProgressBarFilledPen.Color));
+        public Pen TransparentBrushGreen0 => new Pen(Color.FromArgb(0, EntitlementProgressBarFilledPen.Color));
         public Pen TextColorGrey4 => new Pen(TextBoxForegroundDisabledBrush.Color);
     }
 }
