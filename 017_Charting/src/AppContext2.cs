@@ -40,9 +40,6 @@ public partial class AppContext2
 	public void SetTheme(com.TalnoNor.Trading.ThemeCode code, bool resetLayouts) { global::App.Runtime.ThemeManager.Instance.ApplyTheme(code, resetLayouts); }
 
 	public Drawing.AppFonts GetFonts() { return global::App.Runtime.ThemeManager.Instance.ThemeState; }
-	public Drawing.AppFonts Fonts { get { return this.GetFonts(); } }
-	public Drawing.AppFonts FontSettings { get { return this.GetFonts(); } }
-	public Drawing.AppFonts CurrentFont { get { return this.GetFonts(); } }
 	/// <summary>The chart's font set (its label font: GetThemeSettings().GetLabelFont()).</summary>
 	public global::AppHost.FontSet GetThemeSettings() { return global::AppHost.AppContext2.GetInstance().GetFontSet(); }
 	/// <summary>The chart font set under its hashed name (as AppHost.AppContext2 has it).</summary>

@@ -273,7 +273,7 @@ namespace Tests.Chart017
                 System.Reflection.PropertyInfo category = typeof(Screens.PanelSettingsScreen).GetProperty("SelectedCategory", flags);
                 category.SetValue(settings, Enum.Parse(category.PropertyType, "View"));
                 var page = (Control)typeof(Screens.PanelSettingsScreen).GetField("categoryScrollablePanel", flags).GetValue(settings);
-                string[] view = panel.Properties.OfType<ChartStyles.PropertyItem>().Where(item => item.GetGroup() == "property.appearance" && item.IsVisible)
+                string[] view = panel.Properties.OfType<ChartStyles.PropertyItem>().Where(item => item.Group == "property.appearance" && item.IsVisible)
                     .Select(item => item.GetName()).ToArray();
                 Assert.NotEmpty(view);
                 Assert.All(view, name => Assert.NotEmpty(page.Controls.Find(name, true)));

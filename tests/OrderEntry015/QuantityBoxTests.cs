@@ -53,9 +53,9 @@ namespace Tests.OrderEntry015
 
                 box.DecimalPlaces = 2;
                 box.Step = 0.05m;
-                Assert.Equal(1.25, box.ConvertSize(1.2351), 10);
-                Assert.Equal(1.20, box.ConvertSize(1.2149), 10);
-                Assert.True(double.IsPositiveInfinity(box.ConvertSize(double.PositiveInfinity)));
+                Assert.Equal(1.25, box.RoundQuantity(1.2351), 10);
+                Assert.Equal(1.20, box.RoundQuantity(1.2149), 10);
+                Assert.True(double.IsPositiveInfinity(box.RoundQuantity(double.PositiveInfinity)));
             }
             finally
             {

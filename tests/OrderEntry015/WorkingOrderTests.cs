@@ -417,7 +417,7 @@ namespace Tests.OrderEntry015
                 Assert.True(Changed(empty, Tests.Chart017.ChartTests.Paint(chart)) > 200, "the alert line was not painted");
 
                 var alert = AlertManagement.AlertManager.Instance.Alerts.Single();
-                AlertManagement.AlertManager.GetInstance().SendCommand(alert.AlertID, com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
+                AlertManagement.AlertManager.Instance.SendCommand(alert.AlertID, com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return list.Rows.Count == 0 && chart.TradingRenderer.Tools.Count == 0; }), "the removed alert stayed");
             }
             finally

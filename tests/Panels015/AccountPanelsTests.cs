@@ -146,7 +146,7 @@ namespace Tests.Panels015
         {
             PositionTests.Connect(server.Address);
             TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.GetWorkspaceFolder());
+            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
             workspaces.AddNewWorkspace();
             TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
             App.Panels.ApplicationPanelBase panel = null;

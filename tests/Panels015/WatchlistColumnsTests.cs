@@ -31,7 +31,7 @@ namespace Tests.Panels015
                 foreach (ColumnKind kind in placed)
                 {
                     Assert.Equal((int)kind, table.tableColumns[(int)kind].Index);
-                    Assert.False(table.tableColumns[(int)kind].IsVisible);
+                    Assert.False(table.tableColumns[(int)kind].Visible);
                 }
             }
         }

@@ -41,7 +41,7 @@ namespace ScreenSettings
                 // The settings as the window shows them (its copies of the source's items, with their groups).
                 foreach (AppPaths.ConnectionField field in App.Binding.PropertiesForm.GetPropertyValues(properties))
                 {
-                    if (field.GetSection() != HiddenGroup)
+                    if (field.Group != HiddenGroup)
                         items.Add(field);
                 }
             });
@@ -54,8 +54,8 @@ namespace ScreenSettings
             return new SettingValue
             {
                 Name = item.GetName(),
-                Caption = field?.GetLocalizedName(),
-                Group = field?.GetSection(),
+                Caption = field?.LocalizedName,
+                Group = field?.Group,
                 Value = Convert.ToString(item.GetValue(), System.Globalization.CultureInfo.InvariantCulture)
             };
         }

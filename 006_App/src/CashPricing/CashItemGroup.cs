@@ -60,7 +60,7 @@ namespace CashPricing
                 currentSlot = 1;
             }
             UpdateCurrent();
-            readyState = currentItem.GetChartType();
+            readyState = currentItem.ChartType;
             // Lockstep advancing needs all three series non-empty and a kind of 0.
             hasAllItems = readyState == 0 && items[0] != null && items[0].Count > 0 && items[1] != null && items[1].Count > 0 && items[2] != null && items[2].Count > 0;
         }
@@ -138,7 +138,7 @@ namespace CashPricing
         {
             // The key is symbol and kind joined by "$"; period is left out so different periods
             // share a group.
-            return ci.Symbol + "$" + ci.GetChartType();
+            return ci.Symbol + "$" + ci.ChartType;
         }
     }
 }

@@ -209,7 +209,7 @@ namespace CashPricing
 
 					lastDealVolume = index == 0 ? CorrectVolume(list3.GetVolume(index3), ref v2) : v2[index];
 
-					if (list.GetChartType() == 0 && prices.Length == 1)
+					if (list.ChartType == 0 && prices.Length == 1)
 					{
 						var lastInt = list3.GetInterval(index3);
 						if (lastInt != null)
@@ -427,7 +427,7 @@ namespace CashPricing
 			}
 
 			var count = prices.Length;
-			if (count > 0 && series.GetChartType() != 0)
+			if (count > 0 && series.ChartType != 0)
 			{
 				// Example: a 60 s bar with 4 price types puts quotes 15 s apart from open time
 				// plus one tick.
@@ -496,7 +496,7 @@ namespace CashPricing
 						continue;
 					}
 
-					if (list.GetChartType() == 0)
+					if (list.ChartType == 0)
 					{
 						var quote = CreateAbstractBarItem(OnePrices, quoteTime, index: 0);
 
@@ -732,7 +732,7 @@ namespace CashPricing
 				// Logs a warning when bid and ask quote counts differ by more than 1%.
 				if (series != null && otherCount != 0 && (double)Math.Abs(count - otherCount) / count > 0.01)
 				{
-					Utils.LogWarning(string.Format("History on {0} seems to be broken - some data is missing", series.GetInstrument()));
+					Utils.LogWarn(string.Format("History on {0} seems to be broken - some data is missing", series.GetInstrument()));
 				}
 			}
 
@@ -825,7 +825,7 @@ namespace CashPricing
 				// by quotesPerBar.
 				quotesPerBar = this.prices.Length;
 
-				if (cig.currentItem.GetChartType() == 0)
+				if (cig.currentItem.ChartType == 0)
 				{
 					quotesPerBar = 1;
 				}

@@ -130,7 +130,7 @@ namespace TradeApi.History
                 return new List<int>();
             }
             // Non-bar items are always searched on Close, whatever the price type requested.
-            PriceType directed = ((cashItem.GetChartType() != 0) ? type : PriceType.Close);
+            PriceType directed = ((cashItem.ChartType != 0) ? type : PriceType.Close);
             // Inclusive range. From index 10 to index 14 covers 5 bars.
             int count = toIndex - fromIndex + 1;
             List<int> list2 = new List<int>();
@@ -168,7 +168,7 @@ namespace TradeApi.History
         {
             // Only regular items of chart type 0 map to trades or quotes. Every other item becomes
             // BarData.
-            if (ci.GetChartType() == 0 && ci.ChartDataType == ChartDataType.Default)
+            if (ci.ChartType == 0 && ci.ChartDataType == ChartDataType.Default)
             {
                 // Items whose data source equals TicksDataSource hold trades. Any other source
                 // gives best bid/offer data.

@@ -252,7 +252,7 @@ namespace AccountDetails
 
         private void PopulateAlgorithms()
         {
-            InstrumentFilterTable.ClearItems();
+            InstrumentFilterTable.Clear();
             AlgorithmCache cache = Core?.LogicManager?.DCache?.marketDepthCache;
             if (cache == null)
             {
@@ -293,7 +293,7 @@ namespace AccountDetails
             UnsubscribeFromAlgorithm();
             selectedInstrument = null;
             ClearTables();
-            InstrumentFilterTable.ClearItems();
+            InstrumentFilterTable.Clear();
             base.destroy();
         }
 
@@ -510,7 +510,7 @@ namespace AccountDetails
         /// </summary>
         private void FillTable(MarketConsensusMessage lastMessage, GridControl table)
         {
-            Account account = AppContext.GetInstance().LogicManager.GetAccountSelection().GetCurrentAccount();
+            Account account = AppContext.Instance.LogicManager.GetAccountSelection().GetCurrentAccount();
             bool isTopLong = table == LongTable;
             // The maximum is taken over all entries, including ones filtered out below, so visible
             // bars may never reach full width.
@@ -525,7 +525,7 @@ namespace AccountDetails
                 // only if an instrument was already set on it.
                 if (long.TryParse(item.TradableId, out var result))
                 {
-                    item.Instrument = AppContext.GetInstance().LogicManager.NonFixedInstruments.GetInstrumentByTradableId(result, item.RouteId);
+                    item.Instrument = AppContext.Instance.LogicManager.GetInstrumentCache().GetInstrumentByTradableId(result, item.RouteId);
                 }
                 if (item.Instrument != null && OrderValidator.IsAccountInstrumentVisible(account, item.Instrument))
                 {

@@ -149,7 +149,7 @@ namespace AccountImport
                         {
                             if (hidden)
                                 basketOrder.Discretion.ValueMode = OrderSide.HiddenOffset;
-                            else if (Utils.UseOffsetByDefault())
+                            else if (Utils.GetSltpOffsetMode())
                                 basketOrder.Discretion.ValueMode = OrderSide.Offset;
                             else
                                 basketOrder.Discretion.ValueMode = OrderSide.Price;

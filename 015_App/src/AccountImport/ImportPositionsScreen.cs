@@ -412,7 +412,7 @@ namespace AccountImport
             // Range checks use this converted value, but for ticks the text must also parse as
             // Int64. For example, "2.5|ticks" passes the range check and then fails the integer
             // check.
-            var value = Utils.ParseDouble(splited[0]);
+            var value = Utils.ParseNumber(splited[0]);
             if (measureToType == SpreadMeasure.Ticks)
             {
                 // Ticks must lie between 1 and 9 999 999 999 inclusive.
@@ -514,7 +514,7 @@ namespace AccountImport
                 orderBuilder.SetPrice(importedPosition.OpenPrice);
                 // NaN marks that there is no trigger price for this position.
                 orderBuilder.SetTriggerPrice(Double.NaN);
-                orderBuilder.SetCounterparty(importedPosition.GetCounterpartyName());
+                orderBuilder.SetCounterparty(importedPosition.CounterpartyName);
                 orderBuilder.SetSpread(importedPosition.ManualSpreadPlan);
                 orderBuilder.SetComment(importedPosition.Comment);
                 if (orderBuilder.Validate(AppContext.AppSession().GetSession(), true))

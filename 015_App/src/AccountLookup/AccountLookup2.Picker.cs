@@ -10,13 +10,6 @@ namespace AccountLookup
     /// </summary>
     public partial class AccountLookup2 : GridCellEditors.AccountEditor<Account>
     {
-        /// <summary>The popup shows its select-all box (the lookup's empty-selection switch drives it).</summary>
-        public bool ShowSelectAll
-        {
-            get { return AllowEmptySelection; }
-            set { AllowEmptySelection = value; }
-        }
-
         /// <summary>Whether the cell shows partial (sub-) accounts; they come with the accounts the caller offers.</summary>
         public bool DisplaySubAccounts { get; set; }
 

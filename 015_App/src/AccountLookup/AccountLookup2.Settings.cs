@@ -11,12 +11,6 @@ namespace AccountLookup
     /// </summary>
     public partial class AccountLookup2
     {
-        public bool AllowAll
-        {
-            get { return UseAllItem; }
-            set { UseAllItem = value; }
-        }
-
         /// <summary>AddItems: the accounts offered, whether the choice is kept, the account selected.</summary>
         public void Fill(List<Account> accounts, bool saveChoice, Account selected)
         {

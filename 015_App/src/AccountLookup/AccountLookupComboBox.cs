@@ -750,7 +750,7 @@ namespace AccountLookup
                         {
                             break;
                         }
-                        if ((item.Object as ObjectInfo).Object == account && !item.IsGroup)
+                        if ((item.Object as ObjectInfo).Object == account && !item.IsFolder)
                         {
                             accountNode = item;
                             break;
@@ -1111,7 +1111,7 @@ namespace AccountLookup
                             accountTree.Nodes.Add(hiddenAccountsGroup);
                         }
                     }
-                    else if (accountTree.Nodes.Count == 1 && accountTree.Nodes[0].IsGroup)
+                    else if (accountTree.Nodes.Count == 1 && accountTree.Nodes[0].IsFolder)
                     {
                         foreach (var child in accountTree.Nodes[0].Children)
                         {

@@ -45,12 +45,6 @@ namespace AccountLookup
 
         public event GridCellEditors.ObjectEventHandler Cancelled;
 
-        /// <summary>The instrument chosen (SelectedInstrument).</summary>
-        public TradableInstrument CurrentInstrument
-        {
-            get { return SelectedInstrument; }
-        }
-
         /// <summary>
         /// Lists the kinds of the cell: every kind, the portfolio instruments too with combo strategies; options only
         /// beside stocks (a stock lookup also offers options).

@@ -17,13 +17,6 @@ namespace AccountLookup
 
         public event InstrumentsChangedHandler InstrumentsChanged;
 
-        /// <summary>Several instruments may be picked (the lookup's list mode).</summary>
-        public bool MultiSelect
-        {
-            get { return IsListModeEnabled; }
-            set { IsListModeEnabled = value; }
-        }
-
         /// <summary>The single instrument picked (SelectedInstrument).</summary>
         public TradableInstrument Instrument
         {

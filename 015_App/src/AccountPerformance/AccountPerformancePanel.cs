@@ -200,7 +200,7 @@ namespace AccountPerformance
             endTime = ApplicationContext.TerminalContext().GetSettings().ToServerTime(endTime, dc, false);
             // The end of the range is clamped to the current time, so the server is never asked
             // for a future range.
-            if (endTime > Utils.GetCurrentTime()) endTime = Utils.GetCurrentTime();
+            if (endTime > Utils.ServerTime) endTime = Utils.ServerTime;
 
             try
             {
@@ -313,7 +313,7 @@ namespace AccountPerformance
             startTime = ApplicationContext.TerminalContext().GetSettings().ToServerTime(startTime, dc, false);
             endTime = ApplicationContext.TerminalContext().GetSettings().ToServerTime(endTime, dc, false);
 
-            if (endTime > Utils.GetCurrentTime()) endTime = Utils.GetCurrentTime();
+            if (endTime > Utils.ServerTime) endTime = Utils.ServerTime;
 
             List<AccountOperation> accountOperationItems = new List<AccountOperation>();
 
@@ -507,7 +507,7 @@ namespace AccountPerformance
                             }
                             else if (p.ToUpper().StartsWith("AMT"))
                             {
-                                qty = Utils.ParseDouble(p.Split('=')[1]);
+                                qty = Utils.ParseNumber(p.Split('=')[1]);
                             }
                             else if (p.ToUpper().StartsWith("SMB"))
                             {

@@ -231,7 +231,7 @@ namespace AccountPerformance
                     panel.UpdateControls();
                 }
                 if (panel != null)
-                    panel.ReadOnly = ReadOnlyMode;
+                    panel.IsOrderEntryReadOnly = ReadOnlyMode;
                 // A caller-supplied localization key overrides the default title.
                 if (!string.IsNullOrEmpty(LocalizationKey))
                     orderDialog.SetMode(Charting.Localization2.Translate(LocalizationKey), AllowCreate);

@@ -19,11 +19,6 @@ namespace AccountSelection
 
         public abstract int GetID();
 
-        public int GetId()
-        {
-            return GetID();
-        }
-
         public string Key
         {
             get { return HotKey; }
@@ -32,21 +27,10 @@ namespace AccountSelection
 
         public abstract string GetName();
 
-        public virtual string GetDescription()
-        {
-            return GetName();
-        }
-
         /// <summary>The description under the hotkeys page's name (the tooltip of the action's hotkey cell).</summary>
         public string Description
         {
-            get { return GetDescription(); }
-        }
-
-        /// <summary>The name the hotkeys page shows for the action.</summary>
-        public virtual string GetDisplayName()
-        {
-            return GetName();
+            get { return GetName(); }
         }
 
         /// <summary>Whether the action has settings of its own the hotkeys page can edit (only the actions the user adds do).</summary>

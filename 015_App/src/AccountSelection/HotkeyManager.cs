@@ -249,7 +249,7 @@ namespace AccountSelection
 			image = new CellStyle();
 			image.Image = clearIcon;
 			image.HoverImage = clearHoverIcon;
-			image.Flags = 174;
+			image.Kind = 174;
 			row.Cells[3, true].Style = image;
 
 			image = new CellStyle();
@@ -262,17 +262,17 @@ namespace AccountSelection
 			row.Cells[2, true].IsEnabled = false;
 			// Flags are set after the style is attached; this works only because the same
 			// CellStyle instance is shared with the cell.
-			image.Flags = 29;
+			image.Kind = 29;
 
 			image = new CellStyle();
 			row.Cells[4, true].Style = image;
-			image.Flags = 174;
+			image.Kind = 174;
 			image.Image = editIcon;
 			image.HoverImage = editHoverIcon;
 
 			image = new CellStyle();
 			row.Cells[5, true].Style = image;
-			image.Flags = 174;
+			image.Kind = 174;
 			image.Image = removeIcon;
 			image.HoverImage = removeHoverIcon;
 		}
@@ -588,7 +588,7 @@ namespace AccountSelection
 					// includes the name built with the guid.
 					if (ActionPair.Action is IndicatorUserAction)
 						return ActionPair.Action.ToString();
-					return ActionPair.Action.GetDisplayName();
+					return ActionPair.Action.GetName();
 				case 2:
 					if (string.IsNullOrEmpty(ActionPair.Action.HotKey))
 						return Charting.Localization2.Translate("property.hotkeyManager.noneHotkey");

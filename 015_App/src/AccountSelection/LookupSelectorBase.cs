@@ -72,7 +72,7 @@ namespace AccountSelection
             hasGroups = false;
             if (comboBox.Items.Count > 0)
             {
-                hasGroups = Core2.AppContext.AppSession().AccountData.GetCacheManager().HaveGroups();
+                hasGroups = Core2.AppContext.AppSession().AccountData.Manager.HaveGroups();
                 // Preselects the first group so SelectedGroup is never null once groups exist.
                 comboBox.SelectedIndex = 0;
             }

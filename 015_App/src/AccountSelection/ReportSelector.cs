@@ -497,7 +497,7 @@ namespace AccountSelection
 					ReportRequest pTable = (ReportRequest)i2.Value;
 					pTable.SetReportId(reportId);
 					pTable.SetReportKey(fixedParams);
-					pTable.Parameters.SetTimestamp(new DateTime?(Utility.GetNow()));
+					pTable.Parameters.SetTimestamp(new DateTime?(Utility.ServerTime));
 					// Expiration is 600000 ms, i.e. 10 minutes.
 					pTable.SetExpirationTime(new int?(600000));
 					DateTime fromDate;
@@ -522,9 +522,9 @@ namespace AccountSelection
 						{
 							// The end is clamped to now. For example, a toDate of today at
 							// 23:59:59 becomes the current time.
-							if (toDate > Utility.GetNow())
+							if (toDate > Utility.ServerTime)
 							{
-								toDate = Utility.GetNow();
+								toDate = Utility.ServerTime;
 							}
 							pTable.Parameters.SetRange(new DateRange(fromDate, toDate));
 						}
@@ -538,9 +538,9 @@ namespace AccountSelection
 					pTable.Parameters.SetPhone(TradeHistory.BrandingManager.FindRuleText("BRANDING_PHONE"));
 					pTable.Parameters.SetUrl(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_URL"));
 					pTable.Parameters.SetCompanyTitle(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_NAME"));
-					if (!string.IsNullOrEmpty(pTable.Parameters.GetAccount()))
+					if (!string.IsNullOrEmpty(pTable.Parameters.Title))
 					{
-						string[] accountMasks = pTable.Parameters.GetAccount().Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+						string[] accountMasks = pTable.Parameters.Title.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 						// The currency is set only for a single account. With several masks the
 						// account parameter is blanked and only the owner is sent.
 						string uniqueAccMask = ((accountMasks.Length != 0) ? accountMasks[0] : "");
@@ -874,7 +874,7 @@ namespace AccountSelection
 					// The date is converted to server time before it becomes Unix time; the local
 					// dates above stay unconverted for the range check.
 					param = Core2.AppContext.AppSession().GetSettings().ToServerTime(param, Core2.AppContext.AppSession().AccountData.DCache, false);
-					value = Utility.ToUnixMillis(param.Ticks).ToString();
+					value = Utility.toTicks(param.Ticks).ToString();
 					break;
 				}
 				case AllowedReportParamType.AccountLookup:
@@ -985,7 +985,7 @@ namespace AccountSelection
 				adtp.CustomFormat = Utility.GetDateTimeFormat(Charting.PropertyKindB.ONLY_DATE);
 				adtp.Format = DateTimePickerFormat.Custom;
 				adtp.Bounds = new Rectangle(0, 0, 100, 25);
-				DateTime dt = Utility.GetNow();
+				DateTime dt = Utility.ServerTime;
 				// From year 1, this gives limits of year 1951 and year 2031.
 				adtp.MinDate = DateTime.MinValue.AddYears(1950);
 				adtp.MaxDate = DateTime.MinValue.AddYears(2030);

@@ -152,7 +152,7 @@ namespace AccountSelection
             {
                 var accs = dataCache.GetAccountCache().GetFilteredAccounts(addMAM, true, false);
                 // A null or unknown def lets the lookup pick its own default.
-                usersLookup.AddItems(accs, true, dataCache.GetCacheManager().AccountsStore.FindAccountByFullName(def), true);
+                usersLookup.AddItems(accs, true, dataCache.Manager.AccountsStore.FindAccountByFullName(def), true);
             }
         }
 
@@ -160,7 +160,7 @@ namespace AccountSelection
         {
             if (dataCache != null)
             {
-                usersLookup.AddItems(accountsToPopulate, true, dataCache.GetCacheManager().AccountsStore.FindAccountByFullName(def), true);
+                usersLookup.AddItems(accountsToPopulate, true, dataCache.Manager.AccountsStore.FindAccountByFullName(def), true);
             }
         }
 

@@ -646,7 +646,7 @@ namespace Accounts
                         return PriceFormatter.FormatVolume(_basketOrder.GetInstrument(),
                                                                       (double)value, SessionSettings.IsQuantityInLots, _basketOrder.ProductType);
                     if (value is long)
-                        return Utils.QuantityFormatter.Format((long)value);
+                        return Utils.QuantityFormat.Format((long)value);
                     break;
                 case 13:
                     return string.Empty;
@@ -686,7 +686,7 @@ namespace Accounts
                         return PriceFormatter.FormatVolume(_basketOrder.GetInstrument(), (double)value,
                                                                       SessionSettings.IsQuantityInLots, _basketOrder.ProductType);
                     if (value is long)
-                        return Utils.QuantityFormatter.Format((long)value);
+                        return Utils.QuantityFormat.Format((long)value);
                     break;
                 case 30:
                 case 31:

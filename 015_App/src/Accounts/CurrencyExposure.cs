@@ -146,7 +146,7 @@ namespace Accounts
         {
             lock (positionLock)
             {
-                positions[((IPositionInfo)position).getPositionNumber()] = position;
+                positions[((IPositionInfo)position).PositionId] = position;
             }
             UpdateBaseCurrency();
         }
@@ -157,7 +157,7 @@ namespace Accounts
         public virtual bool removePosition(IPosition position)
         {
             lock (positionLock)
-                positions.Remove(((IPositionInfo)position).getPositionNumber());
+                positions.Remove(((IPositionInfo)position).PositionId);
 
             UpdateBaseCurrency();
             RecalculateTotals();
@@ -192,7 +192,7 @@ namespace Accounts
                 {
                     if (pos == null)
                         continue;
-                    var asset = ((IPositionInfo)pos).getAsset();
+                    var asset = ((IPositionInfo)pos).Account;
                     if (asset == null)
                         continue;
                     BaseCurrency = asset.Currency;
@@ -260,7 +260,7 @@ namespace Accounts
                     continue;
 
                 IPositionInfo info = (IPositionInfo)pos;
-                var order = info.getOrder();
+                var order = info.Instrument;
 
                 double posAmount = 0;
                 // Amount takes the base leg when this row is the first currency and the counter
@@ -290,15 +290,15 @@ namespace Accounts
                 }
 
                 string currency = PositionRow.GetSessionName();
-                var dataCache = ((DataCacheBusinessObject)info.getAsset()).FDataCache;
+                var dataCache = ((DataCacheBusinessObject)info.Account).FDataCache;
 
                 // A missing data cache gives a rate of 1, which leaves amounts unconverted.
                 double coefToCurrency = dataCache?.CrossRates.GetCrossPriceForPositionType(
-                        order, currency, info.GetSide(), info.getAsset()) ?? 1.0;
+                        order, currency, info.GetSide(), info.Account) ?? 1.0;
 
                 double coefToPositionCurrency = dataCache?.CrossRates.GetCrossPrice(
                     order.Exp1, currency, info.GetSide(), order.CrossRateForPositionsType,
-                    info.getAsset(), order.CrossRateKey) ?? 1.0;
+                    info.Account, order.CrossRateKey) ?? 1.0;
 
                 // A zero or negative rate means no usable quote; 1 is used so the sum is not
                 // zeroed or sign-flipped.

@@ -500,7 +500,7 @@ namespace Accounts
                 if (o is double && orderHistory != null && ((DataCacheBusinessObject) orderHistory).FDataCache != null) {
                     return PriceFormatter.FormatVolume(orderHistory.Instrument, (double) o, SessionSettings.IsQuantityInLots, orderHistory.ProductType);
                 } else if (o is int) {
-                    return Utils.IntegerFormatter.Format((int) o);
+                    return Utils.QuantityFormat.Format((int) o);
                 }
             }
 

@@ -490,7 +490,7 @@ namespace Accounts
                     if (marginType == MarginTypes.CPW) return currentOrder.GetLeverage();
                     else return null;
                 case 52:
-                    return currentOrder?.GetCareComment() ?? string.Empty;
+                    return currentOrder?.Comment ?? string.Empty;
                 case 53:
                     return currentOrder?.GetStrategyId() ?? string.Empty;
 

@@ -233,7 +233,7 @@ namespace Accounts
 				{
 					FForwardPrice=FTempInstr.ForwardBaseInstrument.Level1.getLastPrice(position.GetAccount(),true);
 				}
-				TimeSpan FDif=(FTempInstr.ExpDate-Utils.GetServerTime());
+				TimeSpan FDif=(FTempInstr.ExpDate-Utils.ServerTime);
 				// TotalDays is truncated toward zero before adding one, so any time left counts as
 				// at least one day. For example, 2.7 days gives 3, and half a day gives 1. A past
 				// expiry of more than one day gives zero or a negative count.
@@ -334,7 +334,7 @@ namespace Accounts
 				}
 				case 8:
 				{
-					return (position != null ? sessionSettings.ToLocalTime(position.GetOpenTime(),position.GetConnection()) : Utils.GetServerTime());
+					return (position != null ? sessionSettings.ToLocalTime(position.GetOpenTime(),position.GetConnection()) : Utils.ServerTime);
 				}
 				case 9:
 				{

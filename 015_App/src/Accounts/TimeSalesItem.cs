@@ -346,7 +346,7 @@ namespace Accounts
 				{
 					return PriceFormatter.FormatVolume(this.instrument, this.Size, SessionSettings.IsQuantityInLots, Utils.DefaultProductType);
 				}
-				return Utils.NumberFormatter.FormatLong((long)this.Size);
+				return Utils.GetNumberFormatter().FormatLong((long)this.Size);
 			}
 			else
 			{
@@ -360,7 +360,7 @@ namespace Accounts
 							// Showing the label can therefore change the stored bid.
 							return this.instrument.Level1.strBid(Core2.AppContext.AppSession().AccountData.GetSettings().GetPriceFormat(), out this.bid);
 						}
-						return Utils.NumberFormatter.FormatNumber(this.bid);
+						return Utils.GetNumberFormatter().FormatNumber(this.bid);
 					}
 					else
 					{
@@ -377,7 +377,7 @@ namespace Accounts
 							// the out argument.
 							return this.instrument.Level1.strAsk(Core2.AppContext.AppSession().AccountData.GetSettings().GetPriceFormat(), out this.ask);
 						}
-						return Utils.NumberFormatter.FormatNumber(this.ask);
+						return Utils.GetNumberFormatter().FormatNumber(this.ask);
 					}
 					else
 					{

@@ -230,7 +230,7 @@ namespace Accounts
 				case ColumnKind.field_last:
 					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getLastPrice(MyAccount, true), 0.0);
 				case ColumnKind.field_last_size:
-					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getLastSize(SessionSettings.GetSizeFormat()), 0.0);
+					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getLastSize(SessionSettings.IsQuantityInLots), 0.0);
 				// Date and Time share one raw value, the last message time converted to exchange
 				// time. DateTime.MinValue means no message yet.
 				case ColumnKind.Panel_Watchlist_Date:
@@ -239,11 +239,11 @@ namespace Accounts
 				case ColumnKind.field_bid:
 					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getBid(MyAccount), 0.0);
 				case ColumnKind.field_bid_size:
-					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getBidSize(SessionSettings.GetSizeFormat()), 0.0);
+					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getBidSize(SessionSettings.IsQuantityInLots), 0.0);
 				case ColumnKind.field_ask:
 					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getAsk(MyAccount), 0.0);
 				case ColumnKind.field_ask_size:
-					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getAskSize(SessionSettings.GetSizeFormat()), 0.0);
+					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getAskSize(SessionSettings.IsQuantityInLots), 0.0);
 				case ColumnKind.Panel_Watchlist_Change:
 					return Instrument == null ? 0.0 : Instrument.Level1.getChange(MyAccount) ?? 0.0;
 				case ColumnKind.Panel_Watchlist_Change_Pr:
@@ -317,7 +317,7 @@ namespace Accounts
 					}
 				case ColumnKind.Panel_Watchlist_Match_Volume:
 					{
-						return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getIndicativeAuctionVolume(SessionSettings.GetSizeFormat()), 0.0);
+						return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getIndicativeAuctionVolume(SessionSettings.IsQuantityInLots), 0.0);
 					}
 				case ColumnKind.Panel_Watchlist_Comment:
 					return !string.IsNullOrEmpty(Comment) ? Comment : string.Empty;
@@ -355,7 +355,7 @@ namespace Accounts
 					}
 				case ColumnKind.Panel_Watchlist_OffExchangeVolume:
 					{
-						return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getOffExchangeVolume(SessionSettings.GetSizeFormat()), 0.0);
+						return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getOffExchangeVolume(SessionSettings.IsQuantityInLots), 0.0);
 					}
 				case ColumnKind.Panel_Watchlist_OffExchangeValue:
 					{
@@ -509,7 +509,7 @@ namespace Accounts
 				case ColumnKind.field_last:
 					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strLastPrice(MyAccount);
 				case ColumnKind.field_last_size:
-					return Instrument == null || Instrument is SyntheticInstrument ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strLastSize(SessionSettings.GetSizeFormat());
+					return Instrument == null || Instrument is SyntheticInstrument ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strLastSize(SessionSettings.IsQuantityInLots);
 				case ColumnKind.Panel_Watchlist_Date:
 					{
 						DateTime date = (DateTime)value;
@@ -527,11 +527,11 @@ namespace Accounts
 				case ColumnKind.field_bid:
 					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strBid(MyAccount, out double bidValue);
 				case ColumnKind.field_bid_size:
-					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strBidSize(SessionSettings.GetSizeFormat());
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strBidSize(SessionSettings.IsQuantityInLots);
 				case ColumnKind.field_ask:
 					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strAsk(MyAccount, out double askValue);
 				case ColumnKind.field_ask_size:
-					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strAskSize(SessionSettings.GetSizeFormat());
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strAskSize(SessionSettings.IsQuantityInLots);
 				case ColumnKind.Panel_Watchlist_Change:
 					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strChange(MyAccount);
 				case ColumnKind.Panel_Watchlist_Change_Pr:
@@ -602,7 +602,7 @@ namespace Accounts
 					if (Instrument == null || Instrument is SyntheticInstrument)
 						return Charting.Localization2.Translate("panel.watchlist.NA");
 
-					return Instrument.Level1.strIndicativeAuctionVolume(SessionSettings.GetSizeFormat());
+					return Instrument.Level1.strIndicativeAuctionVolume(SessionSettings.IsQuantityInLots);
 				case ColumnKind.Panel_Watchlist_MainVolume:
 				case ColumnKind.Panel_Watchlist_VolumePreMarket:
 				case ColumnKind.Panel_Watchlist_VolumePostMarket:
@@ -696,7 +696,7 @@ namespace Accounts
 					}
 				case ColumnKind.Panel_Watchlist_OffExchangeVolume:
 					{
-						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strOffExchangeVolume(SessionSettings.GetSizeFormat());
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strOffExchangeVolume(SessionSettings.IsQuantityInLots);
 					}
 				case ColumnKind.Panel_Watchlist_OffExchangeValue:
 					{

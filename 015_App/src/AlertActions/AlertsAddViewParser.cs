@@ -220,10 +220,10 @@ namespace QuickTableControls
 				for (int i = 0; i < copyColumnCollection.Count; i++)
 				{
 					tableColumn = copyColumnCollection[i];
-					Screens.QuickTableItem item = new Screens.QuickTableItem(Charting.Localization2.Translate(tableColumn.GetText()));
+					Screens.QuickTableItem item = new Screens.QuickTableItem(Charting.Localization2.Translate(tableColumn.HeaderText));
 					item.Tag = tableColumn;
 					// The check box mirrors the column's current visibility.
-					item.IsChecked = tableColumn.IsVisible;
+					item.IsChecked = tableColumn.Visible;
 					GetOrCreateRow(item);
 					SetupRow(item.Row);
 				}

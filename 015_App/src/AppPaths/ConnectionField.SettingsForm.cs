@@ -14,11 +14,6 @@ namespace AppPaths
         /// </summary>
         public PropertyValue UiProperty { get; set; }
 
-        public PropertyValue GetUiProperty()
-        {
-            return UiProperty;
-        }
-
         /// <summary>
         /// A copy of the field for the settings form to edit: its value and everything it carries, with a list of
         /// dependent names of its own. A field of a panel's or the program's settings that is not a ConnectionField

@@ -36,22 +36,6 @@ namespace AppPaths
 		/// <summary>The field's extra parameters (its Items: e.g. the on / off texts of a toggle) in the method form the editors use.</summary>
 		public object[] GetParams() { return Items; }
 
-		/// <summary>The type code that says which editor shows the field.</summary>
-		public int GetFieldType() { return TypeCode; }
-		public int GetValueType() { return TypeCode; }
-
-		/// <summary>The field's key: its title and the root of its localization keys (".watermark" ...).</summary>
-		public string GetTitle() { return Name; }
-		public string GetLocalizedName() { return LocalizedName; }
-		public string GetSection() { return Group; }
-
-		public double GetMinimum() { return MinValue; }
-		public double GetMaximum() { return MaxValue; }
-		public double GetIncrement() { return Increment; }
-		public int GetDecimalPlaces() { return DecimalPlaces; }
-
-		public com.TalnoNor.Trading.util.FileTypesClassifier GetFileType() { return FileType; }
-
 		/// <summary>
 		/// Updates the fields of the list that depend on the field (ApplyDependencies); false when
 		/// it has none, so nothing needs to be shown again.
@@ -72,12 +56,6 @@ namespace AppPaths
 		public static ConnectionField getPropertyVo(ArrayList properties, string name)
 		{
 			return Find(properties, name) as ConnectionField;
-		}
-
-		/// <summary>The key a field of the same setting is removed by (its name).</summary>
-		public string QueryForDelete()
-		{
-			return Name;
 		}
 
 		/// <summary>Removes the field of that name from the list.</summary>
@@ -114,12 +92,9 @@ namespace AppPaths
 		/// </summary>
 		public double RoundTo { get; set; }
 		public double Coefficient { get; set; }
-		public double GetRoundTo() { return RoundTo; }
-		public double GetCoefficient() { return Coefficient; }
 
 		/// <summary>The name the field's editor is given instead of the field's name (null: the field's name).</summary>
 		public string ControlName { get; set; }
-		public string GetControlName() { return ControlName; }
 
 		/// <summary>Set by a field whose change alters the list of fields shown: the form builds its rows again.</summary>
 		public bool NeedsRefresh { get; set; }

@@ -9,14 +9,6 @@ namespace AppPaths
 		{
 		}
 
-		public static System.Xml.XmlDocument xmlDoc
-		{
-			get
-			{
-				return global::Charting.SettingsXmlStore.Document;
-			}
-		}
-
 		/// <summary>The settings document new settings elements are created in (the same document).</summary>
 		public static System.Xml.XmlDocument ActiveDocument
 		{

@@ -64,9 +64,9 @@ namespace BlotterRenderers
 
 		public virtual void ThemeChanged()
 		{
-			labelFont = AppContext2.Current2().Fonts.LabelFont();
-			valueFont = AppContext2.Current2().Fonts.ValueFont();
-			secondaryValueFont = AppContext2.Current2().Fonts.SecondaryValueFont();
+			labelFont = AppContext2.Current2().GetFonts().LabelFont();
+			valueFont = AppContext2.Current2().GetFonts().ValueFont();
+			secondaryValueFont = AppContext2.Current2().GetFonts().SecondaryValueFont();
 		}
 
 		public virtual void UpdateSize(Graphics gr)

@@ -100,7 +100,7 @@ namespace BlotterRenderers
 
         public void RefreshData()
         {
-            if (!Core2.AppContext.AppSession().AccountData.__nc5ef53ce921c47719b9780a4() || DataCollection?.Items == null)
+            if (!Core2.AppContext.AppSession().AccountData.IsReady || DataCollection?.Items == null)
             {
                 return;
             }

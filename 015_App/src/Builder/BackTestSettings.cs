@@ -901,7 +901,7 @@ namespace Builder
 				};
 				list.Add(prop);
 				//Вираховуємо різницю в часі між серверним і локальним
-				DateTime t = Utils.GetNow();
+				DateTime t = Utils.ServerTime;
 				// The stored cancel time is held in server terms (from the server's today,
 				// Utils.GetNow) and shown as the user's time (SessionSettings.ToLocalTime; the written
 				// clock's ConvertToServer, whose result the code names localTime). ApplyProperties
@@ -1213,7 +1213,7 @@ namespace Builder
 
 						string varName = PropertyHelper.GetInputPrefix(varInput);
 
-						prop = PropertyItem.FindPropertyByName(properties, varName);
+						prop = PropertyItem.Find(properties, varName);
 						if (prop != null)
 						{
 							if (varInput.DataType == ScriptDataTypes.Int && prop.GetValue() is double)
@@ -1263,7 +1263,7 @@ namespace Builder
 
 				try
 				{
-					prop = PropertyItem.FindPropertyByName(properties, "inputVarOptimizationsSettinsgs");
+					prop = PropertyItem.Find(properties, "inputVarOptimizationsSettinsgs");
 
 					if (prop != null && prop.GetValue() != null)
 					{
@@ -1278,7 +1278,7 @@ namespace Builder
 
 				try
 				{
-					prop = PropertyItem.FindPropertyByName(properties, "constrations");
+					prop = PropertyItem.Find(properties, "constrations");
 
 					if (prop != null && prop.GetValue() != null)
 					{
@@ -1301,7 +1301,7 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Symbol");
+				prop = PropertyItem.Find(properties, "Symbol");
 				if (prop != null)
 				{
 					if (prop.GetValue() == null)
@@ -1322,7 +1322,7 @@ namespace Builder
 					needRefresh = true;
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Range");
+				prop = PropertyItem.Find(properties, "Range");
 				if (prop != null && prop.GetValue() != null)
 				{
 					try
@@ -1334,7 +1334,7 @@ namespace Builder
 						// 10th at 23:59:59.
 						if (rangeType != RangeType.Custom)
 						{
-							rangeEnd = new DateTime(Utils.GetNow().Year, Utils.GetNow().Month, Utils.GetNow().Day, 23, 59, 59);
+							rangeEnd = new DateTime(Utils.ServerTime.Year, Utils.ServerTime.Month, Utils.ServerTime.Day, 23, 59, 59);
 							rangeStart = rangeEnd.AddDays(-BuilderSettings.RangeToDays(rangeType));
 						}
 					}
@@ -1346,7 +1346,7 @@ namespace Builder
 
 				if (rangeType == RangeType.Custom)
 				{
-					prop = PropertyItem.FindPropertyByName(properties, "RangeTime");
+					prop = PropertyItem.Find(properties, "RangeTime");
 					Tuple<DateTime, DateTime> tup = prop != null ? prop.GetValue() as Tuple<DateTime, DateTime> : null;
 					if (tup != null)
 					{
@@ -1359,7 +1359,7 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Modelling shema");
+				prop = PropertyItem.Find(properties, "Modelling shema");
 				if (prop != null && prop.GetValue() != null)
 				{
 					try
@@ -1371,25 +1371,25 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Balance, USD");
+				prop = PropertyItem.Find(properties, "Balance, USD");
 				if (prop != null && prop.GetValue() is double)
 				{
 					balance = (double)prop.GetValue();
 				}
-				prop = PropertyItem.FindPropertyByName(properties, "Maximum loss level, %");
+				prop = PropertyItem.Find(properties, "Maximum loss level, %");
 				if (prop != null && prop.GetValue() != null)
 				{
 					maxLossLevel = Convert.ToInt32(prop.GetValue());
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Latency");
+				prop = PropertyItem.Find(properties, "Latency");
 				if (prop != null)
 				{
 					// Latency is entered in whole milliseconds, for example 250 becomes 0.25 s.
 					latency = new TimeSpan(0, 0, 0, 0, (int)prop.GetValue());
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "SessionTimeInterval");
+				prop = PropertyItem.Find(properties, "SessionTimeInterval");
 				if (prop != null)
 				{
 					Tuple<bool, Interval<TimeSpan>> SessionTimeInterval = prop.GetValue() as Tuple<bool, Interval<TimeSpan>>;
@@ -1401,13 +1401,13 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "OrderTriggerMode");
+				prop = PropertyItem.Find(properties, "OrderTriggerMode");
 				if (prop != null && prop.GetValue() != null)
 				{
 					orderTriggerMode = (OrderTriggerMode)Convert.ToInt32(prop.GetValue());
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "CancelDayOrdersTime");
+				prop = PropertyItem.Find(properties, "CancelDayOrdersTime");
 				if (prop != null && prop.GetValue() != null)
 				{
 					// The grid may return either a TimeSpan or a double holding ticks, the same
@@ -1422,7 +1422,7 @@ namespace Builder
 					cancelDayOrdersTime = new TimeSpan(serverTime.Hour, serverTime.Minute, serverTime.Second);
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "OptAlgoType");
+				prop = PropertyItem.Find(properties, "OptAlgoType");
 				if (prop != null)
 				{
 					try
@@ -1434,7 +1434,7 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "OptTargetList");
+				prop = PropertyItem.Find(properties, "OptTargetList");
 				if (prop != null && prop.GetValue() is string && !String.IsNullOrEmpty(prop.GetValue() as String))
 				{
 					try
@@ -1471,7 +1471,7 @@ namespace Builder
 					catch { }
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "CycleLimit");
+				prop = PropertyItem.Find(properties, "CycleLimit");
 				if (prop != null)
 				{
 					try
@@ -1481,25 +1481,25 @@ namespace Builder
 					catch { }
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Use gradient");
+				prop = PropertyItem.Find(properties, "Use gradient");
 				if (prop != null && prop.GetValue() is bool)
 				{
 					useGradient = (bool)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Use elitism");
+				prop = PropertyItem.Find(properties, "Use elitism");
 				if (prop != null && prop.GetValue() is bool)
 				{
 					useElitism = (bool)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Use sharing");
+				prop = PropertyItem.Find(properties, "Use sharing");
 				if (prop != null && prop.GetValue() is bool)
 				{
 					useSharing = (bool)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Optimize");
+				prop = PropertyItem.Find(properties, "Optimize");
 				if (prop != null)
 				{
 					try
@@ -1509,67 +1509,67 @@ namespace Builder
 					catch { }
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Crossover probability");
+				prop = PropertyItem.Find(properties, "Crossover probability");
 				if (prop != null && prop.GetValue() is double)
 				{
 					crossoverProbability = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Chromosomes count");
+				prop = PropertyItem.Find(properties, "Chromosomes count");
 				if (prop != null && prop.GetValue() != null)
 				{
 					chromosomesCount = Convert.ToInt32(prop.GetValue());
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Mutation probability");
+				prop = PropertyItem.Find(properties, "Mutation probability");
 				if (prop != null && prop.GetValue() is double)
 				{
 					mutationProbability = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Local gravity factor");
+				prop = PropertyItem.Find(properties, "Local gravity factor");
 				if (prop != null && prop.GetValue() is double)
 				{
 					localGravityFactor = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Part to move");
+				prop = PropertyItem.Find(properties, "Part to move");
 				if (prop != null && prop.GetValue() is double)
 				{
 					partToMove = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Particles count");
+				prop = PropertyItem.Find(properties, "Particles count");
 				if (prop != null && prop.GetValue() is int)
 				{
 					particlesCount = (int)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Maximal velocity");
+				prop = PropertyItem.Find(properties, "Maximal velocity");
 				if (prop != null && prop.GetValue() is double)
 				{
 					maxVelocity = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Inertia");
+				prop = PropertyItem.Find(properties, "Inertia");
 				if (prop != null && prop.GetValue() is double)
 				{
 					inertia = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Global gravity factor");
+				prop = PropertyItem.Find(properties, "Global gravity factor");
 				if (prop != null && prop.GetValue() is double)
 				{
 					globalGravityFactor = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "LastJalvarexMode");
+				prop = PropertyItem.Find(properties, "LastJalvarexMode");
 				if (prop != null)
 				{
 					lastMode = (BuildMode)int.Parse(prop.GetValue().ToString());
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Additional Data");
+				prop = PropertyItem.Find(properties, "Additional Data");
 				if (prop != null)
 				{
 					additionalInstruments.Clear();
@@ -1586,26 +1586,26 @@ namespace Builder
 					needRefresh = true;
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "ISPeriod");
+				prop = PropertyItem.Find(properties, "ISPeriod");
 				if (prop != null)
 				{
 					isPeriod = new TimeSpan((int)prop.GetValue(), 0, 0, 0);
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "OSPeriod");
+				prop = PropertyItem.Find(properties, "OSPeriod");
 				if (prop != null)
 				{
 					osPeriod = new TimeSpan((int)prop.GetValue(), 0, 0, 0);
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "TFInfo");
+				prop = PropertyItem.Find(properties, "TFInfo");
 				if (prop != null && prop.GetValue() is TimeFrame)
 				{
 					needRefresh = true;
 					timeFrame = (TimeFrame)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "MultiAsset");
+				prop = PropertyItem.Find(properties, "MultiAsset");
 				if (prop != null && prop.GetValue() is Boolean && multiAsset != (Boolean)prop.GetValue())
 				{
 					multiAsset = (Boolean)prop.GetValue();
@@ -1621,20 +1621,20 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Balances");
+				prop = PropertyItem.Find(properties, "Balances");
 				if (prop != null)
 				{
 					balances.Clear();
 					balances = (Hashtable)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "isOptimize");
+				prop = PropertyItem.Find(properties, "isOptimize");
 				if (prop != null)
 				{
 					isOptimize = (bool)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "optimizeParameters");
+				prop = PropertyItem.Find(properties, "optimizeParameters");
 				if (prop != null)
 				{
 					List<OptimizerItem> optParams = new List<OptimizerItem>();
@@ -1667,7 +1667,7 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "elementsCount");
+				prop = PropertyItem.Find(properties, "elementsCount");
 				if (prop != null)
 				{
 					ElementCount = (int)prop.GetValue();

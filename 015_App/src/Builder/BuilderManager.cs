@@ -87,7 +87,7 @@ namespace Builder
 			// Order matters. The bootstrapper and context are set up before mainForm is read, and
 			// Instance is assigned before InitializeComponents, which relies on both.
 			new Core2.Bootstrapper();
-			Core2.AppContext.GetInstance().Initialize();
+			Core2.AppContext.Instance.Initialize();
 			mainForm = MainForm.Instance;
 			Instance = new BuilderManager();
 			Instance.InitializeComponents();
@@ -213,7 +213,7 @@ namespace Builder
 		{
 			get
 			{
-				return Core2.AppContext.GetInstance();
+				return Core2.AppContext.Instance;
 			}
 		}
 
@@ -287,7 +287,7 @@ namespace Builder
 
 		public void callBack(ArrayList properties)
 		{
-			Core2.AppContext.GetInstance().GetSettings().SetTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", Context.GetSettings().GetTimeZoneId()));
+			Core2.AppContext.Instance.GetSettings().SetTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", Context.GetSettings().GetTimeZoneId()));
 
 			if (settings != null)
 				settings.callBack(properties);
@@ -454,7 +454,7 @@ namespace Builder
 				fileDialog.DefaultExt = Path.GetExtension(fileName);
 			}
 			else
-				fileDialog.InitialDirectory = ProjectPaths.GetUserDataPath();
+				fileDialog.InitialDirectory = ProjectPaths.AppDataAppFolder;
 
 			bool res = fileDialog.ShowDialog() == DialogResult.OK;
 			if (res == true)
@@ -900,7 +900,7 @@ namespace Builder
 					else if (
 						!LanguageConfig.LanguageRegistry.Instance.AllExtensions
 							.Contains(ext)
-						|| (Utils.isWindows() && (ext == ".mq4" || ext == ".mqh" || ext == ".mql")))
+						|| (Utils.IsWinOS() && (ext == ".mq4" || ext == ".mqh" || ext == ".mql")))
 					{
 						isCalledLegally = false;
 						eErr = MessageCode.NotSupported;
@@ -1242,7 +1242,7 @@ namespace Builder
 			{
 				if (RssManagement.AppContext.Instance != null)
 				{
-					panel.CanUndock = panel.AllowClose = false;					
+					panel.IsUndockable = panel.AllowClose = false;					
 					panel.Locked = true;
 					DockPanel workspace = RssManagement.AppContext.Instance.MainDockPanel;
 
@@ -1936,14 +1936,14 @@ namespace Builder
 			// never reach other handlers.
 			if (e.KeyData == (Keys.N | Keys.Control))
 			{
-				if (mainForm == null || RssManagement.AppContext.Instance == null || !RssManagement.AppContext.Instance.IsBusy)
+				if (mainForm == null || RssManagement.AppContext.Instance == null || !RssManagement.AppContext.Instance.IsRunning)
 					CreateNewModule();
 				e.Handled = true;
 				return;
 			}
 			if (e.KeyData == (Keys.O | Keys.Control))
 			{
-				if (mainForm == null || RssManagement.AppContext.Instance == null || !RssManagement.AppContext.Instance.IsBusy)
+				if (mainForm == null || RssManagement.AppContext.Instance == null || !RssManagement.AppContext.Instance.IsRunning)
 					ShowOpenDialog();
 				e.Handled = true;
 			}
@@ -1995,7 +1995,7 @@ namespace Builder
 			}
 			else if (e.KeyData == (Keys.Tab | Keys.Back | Keys.Control))
 			{
-				if (runner != null && !RssManagement.AppContext.Instance.IsBusy)
+				if (runner != null && !RssManagement.AppContext.Instance.IsRunning)
 				{
 					RssManagement.AppContext.Instance.TabStrip.ScrollNext();
 				}

@@ -11,7 +11,7 @@ namespace Builder
             BuilderManager manager = BuilderManager.Instance;
             if (manager == null || strategy == null)
                 return;
-            string fileName = strategy.GetFileName();
+            string fileName = strategy.FilePath;
             if (!string.IsNullOrEmpty(fileName))
                 manager.OpenSourceFile(fileName);
         }

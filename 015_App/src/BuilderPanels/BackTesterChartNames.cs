@@ -55,9 +55,9 @@ namespace BuilderPanels
         {
             public bool Register(Indicators.ScriptIndicator module, bool update)
             {
-                if (store == null || module == null || string.IsNullOrEmpty(module.GetFileName()))
+                if (store == null || module == null || string.IsNullOrEmpty(module.FilePath))
                     return false;
-                return store.LoadFile(module.GetFileName(), update);
+                return store.LoadFile(module.FilePath, update);
             }
         }
     }

@@ -181,12 +181,12 @@ public partial class BacktestResult : IPerformItems
     {
         ProjectPaths.EnsureDirectory(ProjectPaths.GetReportsFolder());
         BacktestResult.resultsLoaded = true;
-        ProjectPaths.EnsureDirectory(ProjectPaths.GetGridSearchFolder());
-        ProjectPaths.EnsureDirectory(ProjectPaths.GetWalkForwardFolder());
+        ProjectPaths.EnsureDirectory(ProjectPaths.OptimizationFolder);
+        ProjectPaths.EnsureDirectory(ProjectPaths.WalkForwardingFolder);
         List<BacktestResult> list = new List<BacktestResult>();
         try
         {
-            string[] files = Directory.GetFiles(ProjectPaths.GetGridSearchFolder());
+            string[] files = Directory.GetFiles(ProjectPaths.OptimizationFolder);
             for (int i = 0; i < files.Length; i++)
             {
                 try
@@ -204,7 +204,7 @@ public partial class BacktestResult : IPerformItems
         }
         try
         {
-            string[] files2 = Directory.GetFiles(ProjectPaths.GetWalkForwardFolder());
+            string[] files2 = Directory.GetFiles(ProjectPaths.WalkForwardingFolder);
             for (int j = 0; j < files2.Length; j++)
             {
                 try
@@ -421,10 +421,10 @@ public partial class BacktestResult : IPerformItems
         switch (mode)
         {
         case BacktestResult.StorageLocation.GridSearch:
-            result = ProjectPaths.GetGridSearchFolder();
+            result = ProjectPaths.OptimizationFolder;
             break;
         case BacktestResult.StorageLocation.WalkForward:
-            result = ProjectPaths.GetWalkForwardFolder();
+            result = ProjectPaths.WalkForwardingFolder;
             break;
         case BacktestResult.StorageLocation.Reports:
             result = ProjectPaths.GetReportsFolder();
@@ -456,7 +456,7 @@ public partial class BacktestResult : IPerformItems
     {
         try
         {
-            string value = Path.Combine(ProjectPaths.GetWalkForwardFolder(), Path.GetFileName(this.fileName));
+            string value = Path.Combine(ProjectPaths.WalkForwardingFolder, Path.GetFileName(this.fileName));
             this.fileName = value;
             this.Save();
         }

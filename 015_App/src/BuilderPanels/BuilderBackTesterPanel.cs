@@ -725,7 +725,7 @@ namespace BuilderPanels
             // Non-Metastock runs draw against the current context, and OnBacktestFinished switches
             // back to the session context.
             if (backTester.CurrentModule != null && ((Scripting.ScriptIndicator)backTester.CurrentModule).GetProjectType() != Runtime.Shared.ProjectType.Metastock)
-                Chart.Context = Core2.AppContext.GetCurrent();
+                Chart.Context = Core2.AppContext.Instance;
         }
         private void OnBacktestStarted(object sender, EventArgs e)
         {
@@ -1073,7 +1073,7 @@ namespace BuilderPanels
             // The renderer is installed here because the CurrentPerformItems setter casts
             // GetRenderer() to FilteredTradeSource.
             Chart.TradingRenderer.SetRenderer(new FilteredTradeSource(app, Chart.TradingRenderer));
-            Chart.TradingRenderer.OrderEntry.AttachContext((Core2.AppContext)Core2.AppContext.GetCurrent());
+            Chart.TradingRenderer.OrderEntry.AttachContext((Core2.AppContext)Core2.AppContext.Instance);
         }
 
         protected override List<App.Panels.AdvancedChartPanel2.AdvancedChartToolbarButtonsType> ForbiddenButtons

@@ -355,7 +355,7 @@ namespace BuilderPanels
                 }
                 else
                 {
-                    defaultsolution = ProjectPaths.GetProjectDir();
+                    defaultsolution = ProjectPaths.MyScriptsFolder;
                 }
 
                 localpath = System.IO.Path.Combine(defaultsolution, System.IO.Path.GetFileName(source));

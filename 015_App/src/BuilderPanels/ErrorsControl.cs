@@ -199,7 +199,7 @@ namespace BuilderPanels
         private void MakeLabel(TableRow row, bool warning)
         {
             row.Cells[0, true].Style = new CellStyle();
-            row.Cells[0, true].Style.Flags = 174;
+            row.Cells[0, true].Style.Kind = 174;
             // Warning rows get infoIcon and error rows get warningIcon, so the names of the two
             // fields are swapped relative to the row kind they label. Keep this pairing in step
             // with ThemeChanged, which loads both bitmaps.

@@ -160,7 +160,7 @@ namespace BuilderPanels
 			FunctionNode node = ev != null ? ev.Node : null;
 			if (node != null && !string.IsNullOrEmpty(node.FullPath) && expandedStates != null)
 			{
-				if (!node.IsCollapsed)
+				if (!node.Collapsed)
 					expandedStates[node.FullPath] = true;
 				else
 					expandedStates.Remove(node.FullPath);
@@ -211,7 +211,7 @@ namespace BuilderPanels
 				// it untouched; per the dictionary contract a miss resets it to false, so an
 				// unknown root starts collapsed.
 				expandedStates.TryGetValue(WorkingDirectory, out value);
-				item.IsCollapsed = !value;
+				item.Collapsed = !value;
 				SetFolderImage(item, value);
 				FunctionNode item2 = null;
 				if (Directory.Exists(ProjectPaths.GetLibraryDirectory()))
@@ -219,7 +219,7 @@ namespace BuilderPanels
 					value = true;
 					item2 = BuildDirectoryNode(ProjectPaths.GetLibraryDirectory());
 					expandedStates.TryGetValue(ProjectPaths.GetLibraryDirectory(), out value);
-					item2.IsCollapsed = !value;
+					item2.Collapsed = !value;
 					SetFolderImage(item2, value);
 				}
 				List<FunctionNode> list = new List<FunctionNode>();
@@ -301,12 +301,12 @@ namespace BuilderPanels
 					if (expanded && !oneLevel)
 					{
 						item = BuildDirectoryNode(fullName);
-						item.IsCollapsed = !expanded;
+						item.Collapsed = !expanded;
 					}
 					else
 					{
 						item = BuildDirectoryNode(fullName, oneLevel: true);
-						item.IsCollapsed = !expanded;
+						item.Collapsed = !expanded;
 					}
 					item.Image = (expanded ? folderOpenImage : folderClosedImage);
 					directoryNode.Children.Add(item);
@@ -586,7 +586,7 @@ namespace BuilderPanels
 				// file.
 				if (selectedNode.Children.Count > 0)
 				{
-					if (!selectedNode.IsCollapsed)
+					if (!selectedNode.Collapsed)
 					{
 						treeView.SetCollapsedState(selectedNode, true, false, true);
 					}
@@ -1027,7 +1027,7 @@ namespace BuilderPanels
 		{
 			addedBackupNames = new Dictionary<string, bool>();
 			BuildLayout();
-			AllowFloating = false;
+			AllowFloat = false;
 			// The working directory is static and shared by all panels; the default only fills it
 			// when nothing has set it yet.
 			if (string.IsNullOrEmpty(workingDirectory))
@@ -1036,7 +1036,7 @@ namespace BuilderPanels
 			}
 			ThemeChanged();
 			CanMaximize = false;
-			CanMinimize = false;
+			AllowMinimize = false;
 		}
 	}
 }

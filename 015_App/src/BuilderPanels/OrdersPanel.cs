@@ -37,7 +37,7 @@ namespace BuilderPanels
 					if (currentPerformItems != null)
 					{
 						currentPerformItems.AddOrderEvent -= AddOrderEvent;
-						DataCache cache = ((AppContext)AppContext.GetCurrent()).FeatureFlags.DCache;
+						DataCache cache = ((AppContext)AppContext.Instance).FeatureFlags.DCache;
 						cache.OpenOrdersCache.OrderRemoved -= OnOrderRemoved;
 						cache.OpenOrdersCache.HedgePositionClosed -= PositionHs_RemoveOrderEvent;
 						cache.OpenOrdersCache.NetPositionClosed -= PositionNett_RemoveOrderEvent;
@@ -51,7 +51,7 @@ namespace BuilderPanels
 					if (currentPerformItems != null && ((IConnectable)currentPerformItems).IsConnected)
 					{
 						currentPerformItems.AddOrderEvent += AddOrderEvent;
-						DataCache cache = ((AppContext)AppContext.GetCurrent()).FeatureFlags.DCache;
+						DataCache cache = ((AppContext)AppContext.Instance).FeatureFlags.DCache;
 						cache.OpenOrdersCache.OrderRemoved += OnOrderRemoved;
 						cache.OpenOrdersCache.HedgePositionClosed += PositionHs_RemoveOrderEvent;
 						cache.OpenOrdersCache.NetPositionClosed += PositionNett_RemoveOrderEvent;

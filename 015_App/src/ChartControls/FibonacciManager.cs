@@ -116,7 +116,7 @@ namespace ChartControls
                 if (o is PropertyItem)
                 {
                     PropertyItem pr = o as PropertyItem;
-                    if (pr.GetGroup() == "property.Fibonacci")
+                    if (pr.Group == "property.Fibonacci")
                     {
                         if (!(pr.GetName() == "IsFibbonacci"))
                             toRemove.Add(o);
@@ -202,7 +202,7 @@ namespace ChartControls
                 if (o is PropertyItem)
                 {
                     PropertyItem Properties = o as PropertyItem;
-                    if (Properties.GetGroup() == "property.Fibonacci")
+                    if (Properties.Group == "property.Fibonacci")
                     {
                         FibonacciOptions tValue = Properties.GetValue() as FibonacciOptions;
                         if (tValue != null)

@@ -156,7 +156,7 @@ namespace ChartControls
                 // Price bounds are left open; only step and decimal places limit input.
                 cell.Minimum = decimal.MinValue;
                 cell.Maximum = decimal.MaxValue;
-                cell.Decimals = decPlaces;
+                cell.DecimalPlaces = decPlaces;
                 cell.Step = (decimal)inc;
                 row.Cells[2, true].Style = cell;
                 row.Cells[2, true].IsEnabled = false;

@@ -313,8 +313,8 @@ namespace ChartControls {
 				// The model keeps LimitOffset as an int, so the offset is compared and stored
 				// whole. Any failure in conversion or parsing is swallowed, and the model keeps
 				// its previous offset.
-				if(!updating && CurrentModel != null && CurrentModel.LimitOffset != (int)offsetLimitPrice.GetOffset()) {
-					CurrentModel.LimitOffset = Convert.ToInt32(offsetLimitPrice.GetOffset());
+				if(!updating && CurrentModel != null && CurrentModel.LimitOffset != (int)offsetLimitPrice.Ticks) {
+					CurrentModel.LimitOffset = Convert.ToInt32(offsetLimitPrice.Ticks);
 					OnChanged();
 				}
 			} catch(Exception) { }

@@ -84,12 +84,6 @@ namespace Core2
             NeedsRedraw = true;
         }
 
-        /// <summary>The style changed (the heat map's gradation scale on a theme change): = ThemeChanged.</summary>
-        public void ClearBuffer()
-        {
-            ThemeChanged();
-        }
-
         private void ReleaseBuffer()
         {
             if (bufferHandle != IntPtr.Zero)

@@ -31,8 +31,6 @@ namespace Core2
         {
             ScrollValueChanged += handler;
         }
-        public int __n0f6a3e384c5018c4ec3a803a() { return Minimum; }
-        public int __n0f3c4abec98204ec5ac252c9() { return Maximum; }
 
         /// <summary>
         /// The bar's orientation, as the option chain's designer sets it (hashed, declared as called). The bar is the

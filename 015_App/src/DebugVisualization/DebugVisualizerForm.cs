@@ -205,7 +205,7 @@ namespace DebugVisualization
                 m_grid.IsUpdating = false;
                 m_grid.Visible = true;
                 emptyLabel.Visible = false;
-                m_grid.RefreshList();
+                m_grid.ApplyLink();
                 textBoxX.Visible = false;
                 return;
             }

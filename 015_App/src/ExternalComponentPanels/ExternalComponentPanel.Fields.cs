@@ -15,12 +15,6 @@ namespace ExternalComponentPanels
         private bool _AllowAccountLinking;
         private bool _HasToolBar;
 
-        /// <summary>The plug-in component's name (the loader gets the component again by it).</summary>
-        public string PanelName
-        {
-            get { return ComponentName; }
-        }
-
         /// <summary>Whether the panel has a location of its own (kept when the plug-in is reloaded).</summary>
         public bool HasLocation { get; set; }
     }

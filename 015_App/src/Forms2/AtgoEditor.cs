@@ -9,10 +9,5 @@ namespace Forms2
 	/// </summary>
 	public class AtgoEditor : ChartControls.PairColorSelector
 	{
-		public string ToolTipText
-		{
-			get { return Hint; }
-			set { Hint = value; }
-		}
 	}
 }

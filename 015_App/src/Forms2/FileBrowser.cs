@@ -63,12 +63,6 @@ namespace Forms2
 			set { pathBox.Text = value ?? string.Empty; }
 		}
 
-		/// <summary>The path the setting stores.</summary>
-		public string FilePath
-		{
-			get { return Path; }
-		}
-
 		private string StartFolder()
 		{
 			string path = Path;

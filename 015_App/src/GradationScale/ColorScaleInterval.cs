@@ -29,8 +29,6 @@ namespace GradationScale
             return (Value > 0 ? "+" : string.Empty) + Value.ToString("0.##") + "%";
         }
 
-        public Color GetColor() { return Color; }
-
         public bool IsOn() { return on; }
 
         public void Change(bool isOn) { on = isOn; }

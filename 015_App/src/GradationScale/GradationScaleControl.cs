@@ -171,7 +171,7 @@ namespace GradationScale
 
             string intervalName = interval.GetText();
 
-            gr.FillRectangle(interval.IsOn() ? BrushFactory.CreateSolidBrush(interval.GetColor()) : BrushFactory.CreateSolidBrush(intervalInactiveColor), intervalRect);
+            gr.FillRectangle(interval.IsOn() ? BrushFactory.CreateSolidBrush(interval.Color) : BrushFactory.CreateSolidBrush(intervalInactiveColor), intervalRect);
             gr.DrawString(intervalName, textFont, textBrush, intervalRect, textFormat);
 
             // Point.Empty marks that the mouse has left the control, so the top-left pixel cannot
@@ -271,7 +271,7 @@ namespace GradationScale
 
         public void RefreshStyle()
         {
-            buffer.ClearBuffer();
+            buffer.ThemeChanged();
             textFont = AppContext2.Current2().GetFonts().GetFont();
             textBrush = new SolidBrush(settings.SymbolLevelFontColor);
             buffer.Invalidate = true;

@@ -122,7 +122,7 @@ namespace GradationScale
             }
             // FilteredOut is shown only when at least one sector exists and none of them passes
             // the check. An empty sector list gives None.
-            if (mapContainer.__n97a6b1d9c2544dfdc41aedcc().Count > 0 && mapContainer.__n97a6b1d9c2544dfdc41aedcc().All(sm => !sm.__na6fd15b10f33a7047d6079c5()))
+            if (mapContainer.__n97a6b1d9c2544dfdc41aedcc().Count > 0 && mapContainer.__n97a6b1d9c2544dfdc41aedcc().All(sm => !sm.Visible))
             {
                 SetInfoState(EmptyStateKind.FilteredOut);
             }
@@ -269,7 +269,7 @@ namespace GradationScale
         {
             foreach (var sector in mapContainer.__n97a6b1d9c2544dfdc41aedcc())
             {
-                if (sector.__na6fd15b10f33a7047d6079c5())
+                if (sector.Visible)
                 {
                     if (FilterMode == AreaFilterMode.Sectors)
                     {
@@ -284,7 +284,7 @@ namespace GradationScale
         {
             foreach (var industry in sectorMap.__n9fa38136a7a5e1a5795909be())
             {
-                if (industry.__na6fd15b10f33a7047d6079c5())
+                if (industry.Visible)
                 {
                     if (FilterMode != AreaFilterMode.Industries)
                     {
@@ -299,7 +299,7 @@ namespace GradationScale
         {
             foreach (var company in industryMap.__n9fa38136a7a5e1a5795909be())
             {
-                if (company.__na6fd15b10f33a7047d6079c5())
+                if (company.Visible)
                 {
                     industryAreas.Add(new HeatmapMessages.awo(company, settings.ViewSettings));
                 }
@@ -313,17 +313,17 @@ namespace GradationScale
         /// </summary>
         internal __nbd344a21d3dfc49231e159de.MapHitResult HitTest(Point location)
         {
-            var sector = mapContainer.__n97a6b1d9c2544dfdc41aedcc().FirstOrDefault(x => x.__na6fd15b10f33a7047d6079c5() && x.__n7917e90db1f0e9c080a717b6().Contains(location));
+            var sector = mapContainer.__n97a6b1d9c2544dfdc41aedcc().FirstOrDefault(x => x.Visible && x.Bounds.Contains(location));
             if (sector == null)
             {
                 return null;
             }
-            var industry = sector.__n9fa38136a7a5e1a5795909be().FirstOrDefault(x => x.__na6fd15b10f33a7047d6079c5() && x.__n7917e90db1f0e9c080a717b6().Contains(location));
+            var industry = sector.__n9fa38136a7a5e1a5795909be().FirstOrDefault(x => x.Visible && x.Bounds.Contains(location));
             if (industry == null)
             {
                 return sector;
             }
-            var company = industry.__n9fa38136a7a5e1a5795909be().FirstOrDefault(x => x.__na6fd15b10f33a7047d6079c5() && x.__n7917e90db1f0e9c080a717b6().Contains(location));
+            var company = industry.__n9fa38136a7a5e1a5795909be().FirstOrDefault(x => x.Visible && x.Bounds.Contains(location));
             if (company == null)
             {
                 return industry;

@@ -250,7 +250,7 @@ namespace GridCellEditors
 						MaximumSize = Size.Empty
 					};
 					((MultiSelectBox)control).OneItemMode = false;
-					((MultiSelectBox)control).ShowSelectAll = false;
+					((MultiSelectBox)control).AllowEmptySelection = false;
 					((MultiSelectBox)control).DisplaySubAccounts = info.AllowPartial;
 					((MultiSelectBox)control).SetItems(accounts, true, ApplicationContext.TerminalContext().Caches.GetAccounts().ParseSelection(info.Cell.Text));
 					HookAccountsApplied((MultiSelectBox)control); // the box's applied selection (Action<List<Account>>) ends the edit
@@ -498,7 +498,7 @@ namespace GridCellEditors
 				case 175:
 					return ((ImageEditor)editingControl).TimeFrame;
 				case 55:
-					return (editingControl as InstrumentPicker)?.CurrentInstrument?.InstrumentDescription;
+					return (editingControl as InstrumentPicker)?.SelectedInstrument?.InstrumentDescription;
 				case 57:
 					return ((MultiSelectBox)editingControl).SelectedItems;
 				case 2:

@@ -212,9 +212,9 @@ namespace Heatmap2
       CellColorSet cellColorSet = item?.getValue() as CellColorSet;
       if (cellColorSet != null)
       {
-        this.MinColor = cellColorSet.getMinColor();
-        this.MidColor = cellColorSet.getMidColor();
-        this.MaxColor = cellColorSet.getMaxColor();
+        this.MinColor = cellColorSet.MinColor;
+        this.MidColor = cellColorSet.MidColor;
+        this.MaxColor = cellColorSet.MaxColor;
       }
       // Enum items may arrive as an int from the editor or as a string from XML. A string that is
       // not a number makes int.Parse throw, and a value of another type is ignored.
@@ -333,7 +333,7 @@ namespace Heatmap2
       {
         // The && binds tighter than ||, so this reads as (common and listed) or (not common and
         // not listed).
-        if (isCommon && list.Contains(property.getID()) || !isCommon && !list.Contains(property.getID()))
+        if (isCommon && list.Contains(property.Name) || !isCommon && !list.Contains(property.Name))
           element.AppendChild((System.Xml.XmlNode) property.ToXmlElement());
       }
       return element;

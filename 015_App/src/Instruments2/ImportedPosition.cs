@@ -68,11 +68,6 @@ namespace Instruments2
 
         public string Comment { get; set; }
 
-        public string GetCounterpartyName()
-        {
-            return CounterpartyName;
-        }
-
         /// <summary>
         /// The manual order's properties the row sends with its order (the advanced parameters of the manual
         /// order type, as its order entry sends them): the execution algorithm and the user the position is

@@ -124,13 +124,13 @@ public class IpoAdvancedCalendar : Controls2.AdvancedCalendar {
         switch (SelectionType) {
             case CalendarViewMode.Week:
             case CalendarViewMode.Day: {
-                    this.SetMinDate(com.TalnoNor.Trading.util.Utils.GetNow().Date);
+                    this.SetMinDate(com.TalnoNor.Trading.util.Utils.ServerTime.Date);
                     this.SetMaxDate(System.DateTime.MaxValue);
                     break;
                 }
             case CalendarViewMode.Range: {
                     this.SetMinDate(System.DateTime.MinValue);
-                    this.SetMaxDate(com.TalnoNor.Trading.util.Utils.GetNow().Date);
+                    this.SetMaxDate(com.TalnoNor.Trading.util.Utils.ServerTime.Date);
                     break;
                 }
         }

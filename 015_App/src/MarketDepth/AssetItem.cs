@@ -326,7 +326,7 @@ namespace MarketDepth
 
 		private double ApplyLotSize(double input)
 		{
-			if (SessionSettings.__n2e956e9cfed586ad4f1a10a1())
+			if (SessionSettings.IsQuantityInLots)
 			{
 				return input;
 			}

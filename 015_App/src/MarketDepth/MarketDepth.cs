@@ -181,13 +181,13 @@ namespace MarketDepth
 				case 4:
 					return aoai.formatPricePrecision(aoam);
 				case 5:
-					return PriceFormatter.FormatVolume(aoai, (double)value, SessionSettings.__n2e956e9cfed586ad4f1a10a1(), Utils.DefaultProductType);
+					return PriceFormatter.FormatVolume(aoai, (double)value, SessionSettings.IsQuantityInLots, Utils.DefaultProductType);
 				case 8:
 					// With lots display switched on in the session settings, the day volume goes
 					// through the fractional formatter. Otherwise it is shown as a whole number.
-					if (Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1())
+					if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
 					{
-						return PriceFormatter.FormatVolume(aoai, (double)value, SessionSettings.__n2e956e9cfed586ad4f1a10a1(), Utils.DefaultProductType);
+						return PriceFormatter.FormatVolume(aoai, (double)value, SessionSettings.IsQuantityInLots, Utils.DefaultProductType);
 					}
 					return aoai.formatPrice((int)aoag.DayTradeVolume);
 				case 9:
@@ -257,7 +257,7 @@ namespace MarketDepth
 				return PortfolioLevel1Calculator.getFormatVolumePortfolio(size);
 			}
 			double amount = size;
-			bool inLots = Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1();
+			bool inLots = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
 			if (mdLotsMode == LotsMode.Lots)
 			{
 				inLots = true;
@@ -337,7 +337,7 @@ namespace MarketDepth
 					// The lots and units choice here repeats FormatVolume so that sorting uses the
 					// same scale as the displayed text. Quote sizes arrive in units and are
 					// divided by the lot size for lots.
-					bool inLots = Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1();
+					bool inLots = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
 					if (aoap == LotsMode.Lots)
 					{
 						inLots = true;
@@ -363,13 +363,13 @@ namespace MarketDepth
 				case 5:
 					// The total is divided by the lot size only when the session shows lots. The
 					// explicit per-row lots mode is not consulted here.
-					return aoao / (double)(Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1() ? aoaj : 1);
+					return aoao / (double)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? aoaj : 1);
 				case 6:
 					return aoag.Source;
 				case 7:
 					return aoal;
 				case 8:
-					if (Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1())
+					if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
 					{
 						// When the day volume in lots would fall below 0.01, the raw volume is
 						// returned instead, so tiny lot fractions are not shown.
@@ -389,7 +389,7 @@ namespace MarketDepth
 				case 11:
 					// Age is the current time minus the quote time, so this value changes on every
 					// read.
-					return Utils.__ncc2d7961bc5e06ffccdd308b() - ((QuoteMessage)aoag).cTime;
+					return Utils.ServerUtcTime - ((QuoteMessage)aoag).cTime;
 				case 12:
 					return aoag.NumberOfOrders;
 				}
@@ -401,7 +401,7 @@ namespace MarketDepth
 				case 1:
 					return aoah.Price;
 				case 2:
-					bool inLots = Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1();
+					bool inLots = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
 					if (aoap == LotsMode.Lots)
 					{
 						inLots = true;

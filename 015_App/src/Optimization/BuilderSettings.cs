@@ -51,14 +51,14 @@ namespace Optimization
                 entryDirectory = Path.GetDirectoryName(entryAssembly.Location);
 
             outputDirectories[ProjectType.Indicator] = ProjectPaths.Indicators();
-            outputDirectories[ProjectType.Strategy] = ProjectPaths.Experts();
+            outputDirectories[ProjectType.Strategy] = ProjectPaths.MyScriptsStrategiesFolder;
             // The program's other project types (macros, packages, custom columns) build into
             // their own folders under My scripts (ProjectPaths.GetProjectFolder).
             outputDirectories[ProjectType.Macros] = ProjectPaths.GetProjectFolder(ProjectType.Macros);
             outputDirectories[ProjectType.Package] = ProjectPaths.GetProjectFolder(ProjectType.Package);
             outputDirectories[ProjectType.CustomColumn] = ProjectPaths.GetProjectFolder(ProjectType.CustomColumn);
 
-            instanceId = ProjectPaths.GetInstanceId();
+            instanceId = ProjectPaths.AppDataAppFolder;
             maxRecentItems = 10;
             favoriteFunctions = "";
             useFolding = true;
@@ -418,7 +418,7 @@ namespace Optimization
         {
             // The instance id is read again before values are applied, so it follows the current
             // paths rather than the one from construction.
-            instanceId = ProjectPaths.GetInstanceId();
+            instanceId = ProjectPaths.AppDataAppFolder;
 
             foreach (PropertyItem p in v)
             {
@@ -578,7 +578,7 @@ namespace Optimization
         {
             get
             {
-                return ProjectPaths.GetProjectDir();
+                return ProjectPaths.MyScriptsFolder;
             }
         }
 

@@ -55,7 +55,7 @@ namespace Optimization
 
         public string PATH_MY_SCRIPTS
         {
-            get { return ProjectPaths.GetProjectDir(); }
+            get { return ProjectPaths.MyScriptsFolder; }
         }
 
         public string PCMMethod

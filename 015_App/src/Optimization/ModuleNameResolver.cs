@@ -90,7 +90,7 @@ namespace Optimization
 
         public DateTime DateOfCreation
         {
-            get { return com.TalnoNor.Trading.util.Utils.GetCurrentTime(); }
+            get { return com.TalnoNor.Trading.util.Utils.ServerTime; }
         }
 
         /// <summary>Tick 0 stands for "no expiration".</summary>

@@ -200,8 +200,8 @@ namespace Optimization
         {
             _name = what.Attributes["name"].Value;
             _index = int.Parse(what.Attributes["index"].Value);
-            _min = Utils.ParseDouble(what.Attributes["min"].Value);
-            _max = Utils.ParseDouble(what.Attributes["max"].Value);
+            _min = Utils.ParseNumber(what.Attributes["min"].Value);
+            _max = Utils.ParseNumber(what.Attributes["max"].Value);
             _precision = int.Parse(what.Attributes["precision"].Value);
         }
 

@@ -212,7 +212,7 @@ namespace Optimization
             {
                 System.Xml.XmlNode nodeRow = nodeMatrix.ChildNodes[iRow];
                 for (int iCol = 0; iCol < cols; iCol++)
-                    matrix[iRow, iCol] = com.TalnoNor.Trading.util.Utils.ParseDouble(nodeRow.ChildNodes[iCol].InnerText);
+                    matrix[iRow, iCol] = com.TalnoNor.Trading.util.Utils.ParseNumber(nodeRow.ChildNodes[iCol].InnerText);
             }
             ((OptimizationTask)algo.Scale).Matrix = matrix;
         }//ApplyMatrixXml(..)

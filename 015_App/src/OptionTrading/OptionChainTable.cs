@@ -815,11 +815,11 @@ namespace OptionTrading
                     num -= (strikeTable.Rows.Count((TableRow x) => x.Visible) - strikeTable.ScrollRange) / 2;
                     if (num < 0)
                     {
-                        scrollBar.Value = scrollBar.__n0f6a3e384c5018c4ec3a803a();
+                        scrollBar.Value = scrollBar.Minimum;
                     }
-                    else if (num > scrollBar.__n0f3c4abec98204ec5ac252c9())
+                    else if (num > scrollBar.Maximum)
                     {
-                        scrollBar.Value = scrollBar.__n0f3c4abec98204ec5ac252c9();
+                        scrollBar.Value = scrollBar.Maximum;
                     }
                     else
                     {

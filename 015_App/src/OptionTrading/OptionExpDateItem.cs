@@ -323,7 +323,7 @@ namespace OptionTrading
 				// Depending on a session setting, the position is shown either in lots as stored
 				// or in units. Lots are multiplied by lot size in decimal so products like 3 × 0.1
 				// come out exact.
-				double num2 = Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1() ? this.akin.Amount : ((double)((Decimal)this.akin.Amount * (Decimal)this.instrument.LotSize));
+				double num2 = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? this.akin.Amount : ((double)((Decimal)this.akin.Amount * (Decimal)this.instrument.LotSize));
 				return num2 * (double)num;
 			case 4:
 				return this.CalculateGreeks().Item3;
@@ -443,7 +443,7 @@ namespace OptionTrading
 					return num.ToString();
 				}
 				ProductType productType = (this.akin == null || num == 0.0) ? InstrumentFormatter.GetDefaultProductType(this.instrument, null) : this.akin.ProductType;
-				return PriceFormatter.__ne993a624a5a629bd167f922b(this.instrument, num, SessionSettings.__n2e956e9cfed586ad4f1a10a1(), productType);
+				return PriceFormatter.__ne993a624a5a629bd167f922b(this.instrument, num, SessionSettings.IsQuantityInLots, productType);
 			}
 			case 4:
 				return this.FormatGreek(num);

@@ -194,7 +194,7 @@ namespace OrderEntry
         {
             // Only these two order types trigger a recalculation when the order type changes. Type
             // 10034 is the same id that IsTrailingStopAllowed checks.
-            if (this.OrderEntryState.GetOrderType() == 10031 || this.OrderEntryState.GetOrderType() == 10034)
+            if (this.OrderEntryState.OrderType == 10031 || this.OrderEntryState.OrderType == 10034)
             {
                 this.RequestRecalculation(false);
             }
@@ -202,7 +202,7 @@ namespace OrderEntry
 
         protected virtual void QtyControl_QuantityTypeChanged()
         {
-            if (this.OrderEntryState.GetInstrument() != null)
+            if (this.OrderEntryState.Instrument != null)
             {
                 this.OnQuantityChanged(null, EventArgs.Empty);
             }
@@ -224,11 +224,11 @@ namespace OrderEntry
             {
                 // Without an order state, the default product type is used for the cash-trading
                 // check.
-                this.lotsInput.QuantityMode = (RiskPlan.GetIsCashTradingAllowed(this.SelectedAccount, this.SelectedSymbol, this.OrderEntryState?.GetProductType() ?? Utils.DefaultProductType) ? QuantityMode.CashQuantity : QuantityMode.RiskAmount);
+                this.lotsInput.QuantityMode = (RiskPlan.GetIsCashTradingAllowed(this.SelectedAccount, this.SelectedSymbol, this.OrderEntryState?.ProductType ?? Utils.DefaultProductType) ? QuantityMode.CashQuantity : QuantityMode.RiskAmount);
             }
             if (applyControlsParams)
             {
-                this.ApplyControlsParamsTable(this.CreateParamSettings(this.OrderEntryState.GetAccountLogin(), this.OrderEntryState.GetInstrument(), this.OrderEntryState.GetOrderType(), this.OrderEntryState.GetProductType()), updateToDefaultValue);
+                this.ApplyControlsParamsTable(this.CreateParamSettings(this.OrderEntryState.AccountName, this.OrderEntryState.Instrument, this.OrderEntryState.OrderType, this.OrderEntryState.ProductType), updateToDefaultValue);
             }
             this.lotsInput.PerformLayout();
             this.UpdateControls();

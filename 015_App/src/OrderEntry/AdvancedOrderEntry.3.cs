@@ -52,13 +52,13 @@ namespace OrderEntry
             var raw_price = ReceivedQuantity ?? 0;
             // For trailing-limit orders the entered value is an offset in ticks and is converted to
             // its price distance from the current quote before the execution price is derived.
-            var _price = OrderEntryState.GetOrderType() == OrderTypeTrailingLimit
+            var _price = OrderEntryState.OrderType == OrderTypeTrailingLimit
                 ? Utils.TicksFromRoundedOffset(symbol, account, Operation, raw_price, true, true)
                 : raw_price;
 
             // The expected fill price (018's SL/TP base price: the market side for market and trailing
             // orders, the stop price for stop-limit, else the order price); its first flag is unused.
-            var adjusted_exec_price = (double)Utils.CalculatePriceForSlTpUsingRiskAmount(false, OrderEntryState.GetOrderType(), OrderEntryState.GetOperation() == OperationBuy, ask_gain, bid_gain, _price, ReceivedPrice ?? 0);
+            var adjusted_exec_price = (double)Utils.CalculatePriceForSlTpUsingRiskAmount(false, OrderEntryState.OrderType, OrderEntryState.Side == OperationBuy, ask_gain, bid_gain, _price, ReceivedPrice ?? 0);
 
             var mp = new MarginParameters();
             mp.SetAccount(account);
@@ -66,17 +66,17 @@ namespace OrderEntry
             // When quantity is shown in units rather than lots, it is divided by the lot size;
             // with a lot size of 100, 500 units become 5 lots.
             mp.SetQuantity((double)(!currentSessionSettings.IsQuantityInLots ? StopLossValue / (decimal)PriceFormatter.GetLotSize(SelectedSymbol) : StopLossValue));
-            mp.SetOperation(OrderEntryState.GetOperation());
+            mp.SetOperation(OrderEntryState.Side);
             mp.SetExecutionPrice(adjusted_exec_price);
             mp.SetPrice((double)raw_price);
             // ReceivedPrice holds the stop price; 0 stands for no stop price.
             mp.SetStopPrice((double)(ReceivedPrice ?? 0));
-            mp.SetOrderType(OrderEntryState.GetOrderType());
-            mp.SetTimeInForce(OrderEntryState.GetTimeInForce());
+            mp.SetOrderType(OrderEntryState.OrderType);
+            mp.SetTimeInForce(OrderEntryState.TimeInForce);
             mp.SetCommission(commissionControl?.CommissionValue);
             mp.SetTrailingPercent(TrailingPercent);
             mp.SetOrderGroup(OrderEntryState.GetOrderGroup());
-            mp.SetExpirationDate(OrderEntryState.GetExpirationDate());
+            mp.SetExpirationDate(OrderEntryState.ExpireDate);
             return mp;
         }
 
@@ -143,7 +143,7 @@ namespace OrderEntry
                 if (token.IsCancellationRequested)
                     return;
 
-                var amount = maginValue?.GetAmount(OrderEntryState.GetOperation());
+                var amount = maginValue?.GetAmount(OrderEntryState.Side);
 
                 if (isCashMode && amount != null)
                     lotsInput.Invoke(new Action(() =>
@@ -392,7 +392,7 @@ namespace OrderEntry
                 size /= symbol.LotSize;
 
             if (lotsInput != null)
-                size = lotsInput.ConvertSize(size);
+                size = lotsInput.RoundQuantity(size);
 
             return size;
         }
@@ -468,9 +468,9 @@ namespace OrderEntry
             priceCalculator.SetOperation(Operation);
             // For this type the current ask for buys or bid for sells is used; stop-limit uses the
             // stop price, every other type the order price.
-            if (OrderEntryState.GetOrderType() == 10031)
+            if (OrderEntryState.OrderType == 10031)
                 priceCalculator.SetPrice(Operation == OperationBuy ? symbol.Level1.getAsk(account) : symbol.Level1.getBid(account));
-            else if (OrderEntryState.GetOrderType() == OrderTypeStopLimit)
+            else if (OrderEntryState.OrderType == OrderTypeStopLimit)
                 priceCalculator.SetPrice((double)ReceivedPrice.GetValueOrDefault());
             else
                 priceCalculator.SetPrice((double)ReceivedQuantity.GetValueOrDefault());
@@ -507,7 +507,7 @@ namespace OrderEntry
 
         private void UpdatePriceLabelColors()
         {
-            lotsInput?.UpdateState();
+            lotsInput?.UpdateLabelColor();
 
             // Calculated sizes are tinted; Color.Empty restores the default colour.
             var foreColor = lotsInput != null && lotsInput.IsCalculatorEnabled ? Core2.AppContext2.Current2().ThemeColors.Colors.TableTotalForeColor : System.Drawing.Color.Empty;
@@ -516,7 +516,7 @@ namespace OrderEntry
             string priceLabelTag;
             // Picks the label of the price that feeds the sizing, matching the price choice in
             // RecalculatePositionSize.
-            switch (OrderEntryState.GetOrderType())
+            switch (OrderEntryState.OrderType)
             {
                 case OrderTypeTrailingLimit:
                     priceLabelTag = "Tr. Stop Price";

@@ -70,7 +70,7 @@ namespace OrderEntry
                 }
                 else
                 {
-                    currentTifValue = Utils.GetSuitableTif(orderType, instrument);
+                    currentTifValue = Utils.GetDefaultTif(orderType, instrument);
                 }
                 // A Tif already selected in the combo wins over both, so repopulating after an
                 // instrument or order type change keeps the user's choice when it is still
@@ -210,8 +210,8 @@ namespace OrderEntry
         {
             return savedParams != null
                 && savedParams.OrderTypeId == selectedOrderType.GetOrderType()
-                && savedParams.Request != null && savedParams.Request.Description == OrderEntryState.GetInstrument().Description
-                && savedParams.Account != null && savedParams.Account.AccountLogin == OrderEntryState.GetAccountLogin();
+                && savedParams.Request != null && savedParams.Request.Description == OrderEntryState.Instrument.Description
+                && savedParams.Account != null && savedParams.Account.AccountLogin == OrderEntryState.AccountName;
         }
         #endregion PopulateADvancedControls
 
@@ -230,7 +230,7 @@ namespace OrderEntry
         /// Unsubscribe targets the instrument held in OrderEntryState, which may differ from
         /// SelectedSymbol if the symbol changed without the state being updated.
         /// </summary>
-        protected virtual TradeInstrument UnsubscribeTarget => OrderEntryState?.GetInstrument();
+        protected virtual TradeInstrument UnsubscribeTarget => OrderEntryState?.Instrument;
         protected virtual void Unsubscribe() =>
                     UnsubscribeTarget?.UnsubscribeListener(this, ChartPane.QUOTE, QuoteSubscriptionMode.SET);
         #endregion IListenerFor methods
@@ -246,7 +246,7 @@ namespace OrderEntry
             var result = new List<ProductType>();
 
             var account = SelectedAccount;
-            var instrument = OrderEntryState.GetInstrument();
+            var instrument = OrderEntryState.Instrument;
             if (!Utils.SortAccordingToLeverage || account == null || account.RiskPlan == null || instrument == null)
                 return result;
 
@@ -291,7 +291,7 @@ namespace OrderEntry
                     UpdateQuantityStyle(updateToDefaultValue, true);
                     return;
                 }
-                var controlsParams = CreateParamSettings(OrderEntryState.GetAccountLogin(), OrderEntryState.GetInstrument(), OrderEntryState.GetOrderType(), OrderEntryState.GetProductType());
+                var controlsParams = CreateParamSettings(OrderEntryState.AccountName, OrderEntryState.Instrument, OrderEntryState.OrderType, OrderEntryState.ProductType);
                 ApplyControlsParamsTable(controlsParams, updateToDefaultValue);
             }
             catch (Exception ex)
@@ -305,7 +305,7 @@ namespace OrderEntry
         protected virtual void UpdateIsAllowTS()
         {
             isAllowTS = IsTrailingStopAllowed(SelectedSymbol, SelectedAccount,
-                OrderEntryState?.GetProductType() ?? Utils.DefaultProductType);
+                OrderEntryState?.ProductType ?? Utils.DefaultProductType);
             // If trailing stop becomes disallowed for the new symbol, account or product type, the
             // SL trailing flag is switched off so it cannot be sent.
             if (_slTpPanel != null && _slTpPanel.IsSlTrailingStop && (!isAllowTS))
@@ -425,12 +425,12 @@ namespace OrderEntry
 
             int lotSize;
             decimal step;
-            if (OrderEntryState.GetInstrument() == null)
+            if (OrderEntryState.Instrument == null)
                 step = lotSize = 1;
             else
             {
-                step = PriceFormatter.GetLotStep(SelectedAccount, OrderEntryState.GetInstrument(), OrderEntryState.GetProductType());
-                lotSize = OrderEntryState.GetInstrument().LotSize;
+                step = PriceFormatter.GetLotStep(SelectedAccount, OrderEntryState.Instrument, OrderEntryState.ProductType);
+                lotSize = OrderEntryState.Instrument.LotSize;
             }
 
             if (!IsAccountTradable) // передается в едиинах, умножаем на лот
@@ -487,7 +487,7 @@ namespace OrderEntry
                 // previous order's offset cannot leak.
                 if (advancedOrderType.GetOrderType() == TrailingStopOrderType)
                 {
-                    OrderEntryState.SetTrailingOffset((double?)Utils.TicksFromRoundedOffset(instrument, SelectedAccount, Operation, (decimal)OrderEntryState.GetTrailingDistance(), true));
+                    OrderEntryState.SetTrailingOffset((double?)Utils.TicksFromRoundedOffset(instrument, SelectedAccount, Operation, (decimal)OrderEntryState.Price, true));
                 }
                 else
                     OrderEntryState.SetTrailingOffset(null);
@@ -515,7 +515,7 @@ namespace OrderEntry
                 np = PropertyItem.FindProperty(advancedParamList, "panel.newOrderEntry.Counterparty");
                 // A hidden counterparty or broker field is sent as null so the default is filled
                 // in.
-                if (np != null && np.GetTitleKey() != "property.hidden")
+                if (np != null && np.Group != "property.hidden")
                 {
                     OrderEntryState.SetCounterparty(np.GetValue()?.ToString());
                 }
@@ -525,7 +525,7 @@ namespace OrderEntry
                 }
 
                 np = PropertyItem.FindProperty(advancedParamList, "panel.newOrderEntry.ReceivedBy");
-                if (np != null && np.GetTitleKey() != "property.hidden")
+                if (np != null && np.Group != "property.hidden")
                 {
                     if (np.GetValue() is int id)
                         OrderEntryState.SetReceivedBy(id);
@@ -546,8 +546,8 @@ namespace OrderEntry
 
                 // For AON orders the price entered on the form is replaced by the current quote
                 // price for the operation side.
-                if (OrderEntryState.GetOrderType() == AonOrderType)
-                    OrderEntryState.SetPrice(OrderBuilder.GetPrice(OrderEntryState.GetInstrument(),
+                if (OrderEntryState.OrderType == AonOrderType)
+                    OrderEntryState.SetPrice(OrderBuilder.GetPrice(OrderEntryState.Instrument,
                         Operation,
                         SelectedAccount,
                         QuoteValid.ASK_BID_SIZE));
@@ -727,12 +727,12 @@ namespace OrderEntry
             // default product type.
             if (prodTypes.Count == 0 || (prodTypes.Count == 1 && prodTypes[0] == ProductType.General))
             {
-                OrderEntryState.SetProductType(InstrumentFormatter.GetDefaultProductType(OrderEntryState.GetInstrument(), SelectedAccount));
+                OrderEntryState.SetProductType(InstrumentFormatter.GetDefaultProductType(OrderEntryState.Instrument, SelectedAccount));
                 this.UpdateControls();
                 return;
             }
             foreach (var pT in prodTypes)
-                productTypeComboBox.Items.Add(new Utils.ComboItem(InstrumentFormatter.GetProductTypeName(OrderEntryState.GetInstrument(), pT), pT));
+                productTypeComboBox.Items.Add(new Utils.ComboItem(InstrumentFormatter.GetProductTypeName(OrderEntryState.Instrument, pT), pT));
             // A single product type is shown but locked; with several the default is preselected
             // and can be changed.
             if (prodTypes.Count == 1)
@@ -743,7 +743,7 @@ namespace OrderEntry
             else
             {
                 productTypeComboBox.Enabled = true;
-                ComboBoxHelper.SelectValue(productTypeComboBox, InstrumentFormatter.GetDefaultProductType(OrderEntryState.GetInstrument(), SelectedAccount));
+                ComboBoxHelper.SelectValue(productTypeComboBox, InstrumentFormatter.GetDefaultProductType(OrderEntryState.Instrument, SelectedAccount));
             }
             RaiseUpdateOrderParams();
             this.UpdateControls();

@@ -60,7 +60,7 @@ namespace OrderEntry
             if (Instrument != null)
             {
                 InstrumentDefaults instrumentLimits = Core2.AppContext.AppSession().GetSession().AlertSettings.GetInstrumentSettings(Instrument);
-                Account account = commandCache.GetCache().FindAccount(Account);
+                Account account = commandCache.DCache.FindAccount(Account);
 
                 // The cast truncates any fractional lot size.
                 int lotsize = (int)Instrument.LotSize;
@@ -248,8 +248,8 @@ namespace OrderEntry
 
             if (isAllowedResponce.IsAllowed)
             {
-                int orderTypeId = OrderEntryState.GetOrderTypeId();
-                AccountFilter info = new AccountFilter(accs, symb, orderTypeId, OrderEntryState.GetOrderCategory());
+                int orderTypeId = OrderEntryState.OrderType;
+                AccountFilter info = new AccountFilter(accs, symb, orderTypeId, OrderEntryState.ProductType);
                 info.SetTIFRules(Duration);
                 info.SetStopLossEnabled(IsStopLossEnabled);
                 info.SetTrailingStopEnabled(IsTrailingStopEnabled);
@@ -506,7 +506,7 @@ namespace OrderEntry
         public virtual void Populate()
         {
             // Nothing is populated until account data has loaded.
-            if (!Core2.AppContext.AppSession().AccountData.IsLoaded())
+            if (!Core2.AppContext.AppSession().AccountData.IsReady)
                 return;
 
             SetLoadingState(false);

@@ -505,12 +505,12 @@ namespace OrderEntry
                 // The logger is never passed null. A missing localized text is logged as "".
                 if (logText == null) { logText = ""; }
 
-                Utils.LogWarning(logText);
+                Utils.LogWarn(logText);
                 return;
             }
             
             // The third validation flag is false for order type id 10031.
-            if (!ValidateInput(true, true, OrderEntryState.GetOrderTypeId() != 10031, true))
+            if (!ValidateInput(true, true, OrderEntryState.OrderType != 10031, true))
             {
                 return;
             }
@@ -520,7 +520,7 @@ namespace OrderEntry
             GetDataFromForm();
             if (OnBeforeSubmitOrder != null)
             {
-                OnBeforeSubmitOrder(OrderEntryState.GetOrderTypeId());
+                OnBeforeSubmitOrder(OrderEntryState.OrderType);
             }
 
             try
@@ -556,7 +556,7 @@ namespace OrderEntry
                     {
                         OnSubmitOrderSuccess?.Invoke();
                     }
-                    else if (OrderEntryState.GetInstrument() != null && OrderEntryState.GetInstrument().PretradeRiskInfos.Count > 0 && OrderEntryState.GetOrderTypeId() == 10030 && !string.IsNullOrEmpty(PretradeRiskInfo.GetErrorByPretradeRisk(OrderEntryState.GetInstrument(), SelectedAccount, Operation, OrderEntryState.GetPrice())))
+                    else if (OrderEntryState.Instrument != null && OrderEntryState.Instrument.PretradeRiskInfos.Count > 0 && OrderEntryState.OrderType == 10030 && !string.IsNullOrEmpty(PretradeRiskInfo.GetErrorByPretradeRisk(OrderEntryState.Instrument, SelectedAccount, Operation, OrderEntryState.GetPrice())))
                     {
                         PretradeRiskNotifier.SetAcknowledged(false);
                         HandleControlChanged("Price");

@@ -92,7 +92,7 @@ namespace OrderEntry
 					restoredSymbol = InstrumentFormatter.Parse(tmp.GetValue().ToString());
 				}
 				if (properties != null)
-					lotsInput.MergeParamsList(properties);
+					lotsInput.SetProperties(properties);
 			}
 			catch (Exception ex)
 			{
@@ -112,7 +112,7 @@ namespace OrderEntry
 						PropertyItem prop = (PropertyItem)Properties[i];
 						// Account, ToAccount and Symbol are left out of saved XML, so restoring a
 						// layout never changes the account or symbol.
-						if ((prop.GetGroup() == "property.hidden") && (prop.GetName() != "Account") && (prop.GetName() != "ToAccount") && (prop.GetName() != "Symbol"))
+						if ((prop.Group == "property.hidden") && (prop.GetName() != "Account") && (prop.GetName() != "ToAccount") && (prop.GetName() != "Symbol"))
 						xmlElement.AppendChild(SettingsXml.XmlDocumentProvider.ImportNode(prop.ToXmlElement(), true));
 					}
 				}
@@ -251,7 +251,7 @@ namespace OrderEntry
 				{
 					// An explicit quantity switches the input to quantity mode before the value is
 					// set, so it is not read as lots.
-					lotsInput.BindQuantityInfo(DefaultQuantityType.Quantity);
+					lotsInput.SetQuantityType(DefaultQuantityType.Quantity);
 					UpdateQuantityStyle(DefaultValueUpdate.None, true);
 					lotsInput.Quantity = (decimal)param.GetQuantity();
 				}
@@ -394,7 +394,7 @@ namespace OrderEntry
 		public void SetPrice(decimal price, ArrayList advancedParams)
 		{
 			// Trailing stop orders (type 10034) keep their price under a different parameter name.
-			string name = (OrderEntryState.GetOrderType() == 10034)? "Tr. Stop Price" : "Price";
+			string name = (OrderEntryState.OrderType == 10034)? "Tr. Stop Price" : "Price";
 
 			PropertyItem priceItem = PropertyItem.Find(advancedParams, name);
 			// If the parameter is missing, no value is set, but the display helper is still called

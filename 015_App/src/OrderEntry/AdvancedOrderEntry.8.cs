@@ -106,7 +106,7 @@ namespace OrderEntry
 				ProcessIsTrading();
 				RefreshProductTypes();
 				RefreshAccountSymbolState();
-				PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetAccountLogin(), null, true);
+				PopulateTifs(OrderEntryState.OrderType, OrderEntryState.Instrument, OrderEntryState.AccountName, null, true);
 				PopulateLeverages();
 				// UpdateControls touches controls, so a call from another thread is marshalled to
 				// the UI thread and waited for.
@@ -173,7 +173,7 @@ namespace OrderEntry
 					lotsInput.SetEnabledState(isEnabled: true, IsAutoRefreshEnabled, isSellAllowed);
 					lotsInput.SelectedAccount = selAcc;
 				}
-				PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetAccountLogin(), null, true);
+				PopulateTifs(OrderEntryState.OrderType, OrderEntryState.Instrument, OrderEntryState.AccountName, null, true);
 				PopulateLeverages();
 				RaiseUpdateOrderParams();
 			}
@@ -275,7 +275,7 @@ namespace OrderEntry
 			// keeps the undivided 500.
 			if (!IsAccountTradable)
 			{
-				num /= OrderEntryState.GetInstrument().LotSize;
+				num /= OrderEntryState.Instrument.LotSize;
 			}
 			OrderEntryState.SetAmount(num);
 			TakeProfitValue = disclosedQtyNumeric.GetValue();
@@ -330,7 +330,7 @@ namespace OrderEntry
       private void OnOrderTypeSelected(object sender, EventArgs e)
 		{
 			// Parameters of the outgoing order type are cached before the new selection is read.
-			CacheOrderTypeParams(OrderEntryState.GetOrderTypeId());
+			CacheOrderTypeParams(OrderEntryState.OrderType);
 			if (orderTypeComboBox.SelectedItem != null)
 			{
 				advancedOrderType = (global::OrderTypes.OrderTypeBase)((ComboItem)orderTypeComboBox.SelectedItem).value;
@@ -345,7 +345,7 @@ namespace OrderEntry
 			OrderEntryState.SetOrderTypeId(advancedOrderType.GetOrderTypeId());
 			PopulateAdvancedControls();
 			UpdateDependentParams(null);
-			PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetAccountLogin(), null, true);
+			PopulateTifs(OrderEntryState.OrderType, OrderEntryState.Instrument, OrderEntryState.AccountName, null, true);
 			if (submitPanel != null)
 			{
 				submitPanel.OrderTypeId = advancedOrderType.GetOrderTypeId();

@@ -25,8 +25,8 @@ namespace OrderEntry
 			get
 			{
 				var builder = OrderEntryState;
-				var instrument = builder?.GetInstrument();
-				if (instrument == null || instrument.PretradeRiskInfos == null || instrument.PretradeRiskInfos.Count == 0 || builder.GetOrderTypeId() != 10030)
+				var instrument = builder?.Instrument;
+				if (instrument == null || instrument.PretradeRiskInfos == null || instrument.PretradeRiskInfos.Count == 0 || builder.OrderType != 10030)
 				{
 					return null;
 				}

@@ -14,13 +14,6 @@ namespace OrderEntry
     /// </summary>
     public partial class AdvancedOrderEntry : IBasketOrderForm
     {
-
-        public bool ReadOnly
-        {
-            get { return IsOrderEntryReadOnly; }
-            set { IsOrderEntryReadOnly = value; }
-        }
-
         public bool DialogMode { get; set; }
 
         public bool asmu { get; set; }

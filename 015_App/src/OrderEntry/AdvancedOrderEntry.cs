@@ -85,7 +85,7 @@ namespace OrderEntry
                 validationContext.SetIsStandardSymbol(IsSelectedSymbolStandard);
                 validationContext.SetCanShowEOTO(IsAdvancedPriceVisible);
                 validationContext.SetOrderEntryPanelType(OrderEntryPanelType);
-                validationContext.SetLot(OrderEntryState.GetLot());
+                validationContext.SetLot(OrderEntryState.Quantity);
                 return validationContext;
             }
         }
@@ -345,7 +345,7 @@ namespace OrderEntry
             {
                 // The list is fetched again on every read and depends on the builder's current
                 // product type. Keep the result in a local when it is used more than once.
-                return RiskPlan.GetLeverages(SelectedAccount, SelectedSymbol, OrderEntryState.GetProductType(), true);
+                return RiskPlan.GetLeverages(SelectedAccount, SelectedSymbol, OrderEntryState.ProductType, true);
             }
         }
 
@@ -368,14 +368,14 @@ namespace OrderEntry
 
         public virtual int Operation
         {
-            get { return OrderEntryState.GetOperation(); }
+            get { return OrderEntryState.Side; }
             // The event sends the value read back from the builder rather than the value that was
             // assigned, so listeners see the operation as the builder stored it.
             set
             {
                 OrderEntryState.SetOperation(value);
 #pragma warning disable RS0030 // Do not used banned APIs
-                OperationTypeChanged?.Invoke(OrderEntryState.GetOperation());
+                OperationTypeChanged?.Invoke(OrderEntryState.Side);
 #pragma warning restore RS0030 // Do not used banned APIs
             }
         }
@@ -383,13 +383,13 @@ namespace OrderEntry
         /// <summary>Limit order duration</summary>
         public virtual int Duration
         {
-            get { return OrderEntryState.GetDuration(); }
+            get { return OrderEntryState.TimeInForce; }
             set { OrderEntryState.SetDuration(value); }
         }
 
         public virtual DateTime ExpireTime
         {
-            get { return OrderEntryState.GetExpireTime(); }
+            get { return OrderEntryState.ExpireDate; }
             set { OrderEntryState.SetExpireTime(value); }
         }
 

@@ -246,7 +246,7 @@ namespace OrderEntry
 
             // One tick value is shared by both the update and the append branch, so the stamp is
             // the same whichever path is taken.
-            string modified = Utils.GetNow().Ticks.ToString();
+            string modified = Utils.ServerTime.Ticks.ToString();
 
             for (int i = 0; i < comp.Count; i++)
             {
@@ -307,7 +307,7 @@ namespace OrderEntry
                 {
                     // have to create new node
                     XmlElement ele = xmlDoc.CreateElement(CommonNodeName);
-                    ele.SetAttribute("modified", Utils.GetNow().Ticks.ToString());
+                    ele.SetAttribute("modified", Utils.ServerTime.Ticks.ToString());
                     ele.InnerXml = commonXml.OuterXml;
 
                     var node = FindChild(xmlDoc, RootNodeName);
@@ -415,7 +415,7 @@ namespace OrderEntry
 
         private static void MigrateLayouts()
         {
-            string path = AppPaths.AppPaths.GetUserLayoutsPath();
+            string path = AppPaths.AppPaths.LayoutsFolder;
 
             // Every loose .ttp file goes into the "dark" folder; LayoutsDirectory later reads from
             // the folder named after the current theme brushes.
@@ -473,7 +473,7 @@ namespace OrderEntry
         }
 
 
-        private static string LayoutsDirectory => Path.Combine(AppPaths.AppPaths.GetUserLayoutsPath(), ThemeManager.GetInstance().ThemeBrushes.Name);
+        private static string LayoutsDirectory => Path.Combine(AppPaths.AppPaths.LayoutsFolder, ThemeManager.GetInstance().ThemeBrushes.Name);
     }
 
     public class LayoutInfo

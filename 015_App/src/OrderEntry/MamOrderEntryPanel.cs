@@ -60,7 +60,7 @@ namespace OrderEntry
                 // user ids or no group.
                 OrderEntryState.SetGroupName(string.Empty);
 
-                string[] userIds = application.GetGroupManager().GetGroupAccounts(selectedAccountGroup.ToString());
+                string[] userIds = application.AccountGroups.GetGroupAccounts(selectedAccountGroup.ToString());
 
                 Account tradingAccount = null;
 
@@ -68,7 +68,7 @@ namespace OrderEntry
                 // is taken from that instance rather than from the lookup's selected item.
                 if (userIds != null && userIds.Length > 0)
                 {
-                    AccountGroup selectedGroup = application.GetGroupManager().FindGroup(selectedAccountGroup.ToString());
+                    AccountGroup selectedGroup = application.AccountGroups.FindGroup(selectedAccountGroup.ToString());
 
                     if (selectedGroup != null)
                     {
@@ -407,7 +407,7 @@ namespace OrderEntry
 
         public override void PopulateAccounts()
         {
-            mamGroupLookup.AddItems(application.GetGroupManager().GetAvailableGroups(), true, null, true);
+            mamGroupLookup.AddItems(application.AccountGroups.GetAvailableGroups(), true, null, true);
         }
 
         protected override void InitializeMarginInfoControl()
@@ -428,14 +428,14 @@ namespace OrderEntry
             // Product types are intersected across every member: start from the first account's
             // list, then drop any type another member lacks. With members allowing {A,B,C}, {A,C}
             // and {C,A}, the result is {A,C}.
-            List<ProductType> productTypes = RiskPlan.GetAvailableProductTypes(selectedMamGroup.Accounts[0].LinkedAccount, OrderEntryState.GetInstrument());
+            List<ProductType> productTypes = RiskPlan.GetAvailableProductTypes(selectedMamGroup.Accounts[0].LinkedAccount, OrderEntryState.Instrument);
 
             if (selectedMamGroup.Accounts.Count == 1)
                 return productTypes;
 
             for (int i = 1; i < selectedMamGroup.Accounts.Count; i++)
             {
-                List<ProductType> productTypesOther = RiskPlan.GetAvailableProductTypes(selectedMamGroup.Accounts[i].LinkedAccount, OrderEntryState.GetInstrument());
+                List<ProductType> productTypesOther = RiskPlan.GetAvailableProductTypes(selectedMamGroup.Accounts[i].LinkedAccount, OrderEntryState.Instrument);
 
                 for (int j = 0; j < productTypes.Count; j++)
                 {

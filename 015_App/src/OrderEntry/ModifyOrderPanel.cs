@@ -1107,7 +1107,7 @@ namespace OrderEntry
 					
 					// A trailing price is set when the holder had neither SL nor TP, or already
 					// had an SL under default tick offsets.
-					bool forceSL = (!currentSlTp.HasSl() && !currentSlTp.HasTp()) || (currentSlTp.HasSl() && Utils.IsOffsetModeDefault());
+					bool forceSL = (!currentSlTp.HasSl() && !currentSlTp.HasTp()) || (currentSlTp.HasSl() && Utils.GetSltpOffsetMode());
 					currentSlTp.SlMode = isPosition ? OrderSide.Price : slMode;
 					currentSlTp.SlValue = sl;
 					

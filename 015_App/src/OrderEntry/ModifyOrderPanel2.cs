@@ -53,7 +53,7 @@ namespace OrderEntry
         {
             if(applyControlsParams)
             {
-                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.GetAccountLogin(), OrderEntryState.GetInstrument(), OrderEntryState.GetOrderType(), OrderEntryState.GetProduct()), updateToDefaultValue);
+                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.AccountName, OrderEntryState.Instrument, OrderEntryState.OrderType, OrderEntryState.ProductType), updateToDefaultValue);
             }
         }
 

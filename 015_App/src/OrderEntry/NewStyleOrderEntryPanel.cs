@@ -721,7 +721,7 @@ namespace OrderEntry
 
          // The precedence is the user's current combo choice, then the explicit currentTif, then
          // the instrument default. The session-derived value is always replaced.
-         tif = currentTif.HasValue ? currentTif.Value : Utils.GetCorrectTifByInstrument(orderType, instrument);
+         tif = currentTif.HasValue ? currentTif.Value : Utils.GetDefaultTif(orderType, instrument);
 
          if (tiffButtonList.SelectedItem != null)
             tif = (int)((Utils.ComboItem)tiffButtonList.SelectedItem).value;
@@ -753,7 +753,7 @@ namespace OrderEntry
             _tiffFilteredList.AddRange(tiffFilteredList);
 
             if (chartQuantityBar != null)
-               chartQuantityBar.LoadTifOptions(_tiffFilteredList, Utils.GetCorrectTifByInstrument(10030, instrument), selectedDateTime, null,
+               chartQuantityBar.LoadTifOptions(_tiffFilteredList, Utils.GetDefaultTif(10030, instrument), selectedDateTime, null,
                   setExpireTime);
 
             // A previous TIF no longer offered falls back to the first entry. An empty list keeps
@@ -913,13 +913,13 @@ namespace OrderEntry
             // The market buttons share one permission check. The limit buttons also need an
             // account and a per-side instrument check.
             tradingAllowed = AccountFilterEvaluator.CheckTradePermissionAllSessions(new AccountFilter(new List<Account>() { SelectedAccount }, SelectedSymbol,
-                   10031, OrderEntryState.GetConversionCurrency()));
+                   10031, OrderEntryState.ProductType));
                    
             sellMarketButton.SetEnabilityByIsAllowed(tradingAllowed.IsAllowed, tradingAllowed.Message);
             buyMarketButton.SetEnabilityByIsAllowed(tradingAllowed.IsAllowed, tradingAllowed.Message);
 
             tradingAllowed = AccountFilterEvaluator.CheckTradePermissionAllSessions(new AccountFilter(new List<Account>() { SelectedAccount }, SelectedSymbol,
-                   10030, OrderEntryState.GetConversionCurrency()));
+                   10030, OrderEntryState.ProductType));
 
             ValidationResult tradingAllowedBuy = tradingAllowed;
             ValidationResult tradingAllowedSell = tradingAllowed;
@@ -957,7 +957,7 @@ namespace OrderEntry
             // For example, 500 with a lot size of 100 gives 5.
             if (!IsAccountTradable)
             {
-               quantity /= OrderEntryState.GetInstrument().LotSize;
+               quantity /= OrderEntryState.Instrument.LotSize;
             }
 
             OrderEntryState.SetQuantity(quantity);
@@ -1375,7 +1375,7 @@ namespace OrderEntry
                   // With TIF hidden, the order gets the instrument's default TIF for its type.
                   if (!this.isTifVisible)
                   {
-                     baseOrderPosition.SetTif(Utils.GetCorrectTifByInstrument(baseOrderPosition.GetOrderType().Value, SelectedSymbol));
+                     baseOrderPosition.SetTif(Utils.GetDefaultTif(baseOrderPosition.GetOrderType().Value, SelectedSymbol));
                   }
 
                   if (Utils.IsStopLimitEnabled())
@@ -1383,7 +1383,7 @@ namespace OrderEntry
                      int? psordertype = baseOrderPosition.GetOrderType();
                      if ((psordertype == 10073 || psordertype == 10033)
                          && AccountFilterEvaluator.CheckTradePermissionAllSessions(new AccountFilter( 
-                           new List<Account> { SelectedAccount }, SelectedSymbol, 10033, OrderEntryState.GetConversionCurrency())).IsAllowed)
+                           new List<Account> { SelectedAccount }, SelectedSymbol, 10033, OrderEntryState.ProductType)).IsAllowed)
                      {
                         baseOrderPosition.SetOrderType(10033);
 
@@ -1410,8 +1410,8 @@ namespace OrderEntry
                      OrderExtension extension = baseOrderPosition.GetExtension();
 
                      extension.StopLimitOffset = Utils.StopLimitOffsetPoints;
-                     baseOrderPosition.SetTif(Utils.GetCorrectTifByInstrument(extension.MainOrderType, SelectedSymbol));
-                     extension.StopTif = Utils.GetCorrectTifByInstrument(extension.OrderType, SelectedSymbol);
+                     baseOrderPosition.SetTif(Utils.GetDefaultTif(extension.MainOrderType, SelectedSymbol));
+                     extension.StopTif = Utils.GetDefaultTif(extension.OrderType, SelectedSymbol);
                   }
 
                   ApplyParams(AdvancedChartTradingOperationValues.Order);
@@ -1518,7 +1518,7 @@ namespace OrderEntry
          // TP, the user setting decides. This keeps SL and TP of one order in the same
          // representation.
          bool isOffestLocal = sltp.IsTpEmpty()
-            ? Utils.UseRelativeSlTp()
+            ? Utils.GetSltpOffsetMode()
             : !sltp.IsTpPriceMode();
 
          if (isTrStop)
@@ -1605,7 +1605,7 @@ namespace OrderEntry
             // A trailing stop dragged while locked is turned back into a plain stop. Positions, or
             // orders with relative SL/TP off, get an absolute price. Other orders get an offset in
             // the view's mode.
-            bool local_isOffestLocal = isPosition || !Utils.UseRelativeSlTp();
+            bool local_isOffestLocal = isPosition || !Utils.GetSltpOffsetMode();
             OrderSide ss = local_isOffestLocal
                ? OrderSide.Price
                : PriceCalculator.ToActivationMode(Utils.OffsetModeView);
@@ -1692,7 +1692,7 @@ namespace OrderEntry
          // This mirrors the SL rule. An existing fixed-mode SL decides the TP representation. With
          // no SL, or a trailing SL, the user's relative-SL/TP setting decides.
          bool isOffestLocal = sltp.IsSlEmpty() || sltp.IsTrailingStop()
-            ? Utils.UseRelativeSlTp()
+            ? Utils.GetSltpOffsetMode()
             : !sltp.IsSlPriceMode();
          
          if (!isPosition & isOffestLocal)

@@ -448,24 +448,24 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		base.GetDataFromForm();
 		// This runs after the base read so that the account key is built from the symbol the form
 		// has just stored.
-		OrderEntryState.SetAccountKey(GetAccountKey(SelectedAccount, OrderEntryState.GetSymbol()));
+		OrderEntryState.SetAccountKey(GetAccountKey(SelectedAccount, OrderEntryState.Instrument));
 	}
 
 	public OrderParameters BuildOrderRequest()
 	{
 		OrderParameters orderParameters = new OrderParameters();
-		if (OrderEntryState.GetOrderType() == 10031)
+		if (OrderEntryState.OrderType == 10031)
 		{
 			// For order type 10031, the live market price for the current operation and account is
 			// used, and 0.0 is sent when no price is available.
-			orderParameters.SetPrice(Utils.ValueOrDefault(OrderBuilder.GetMarketPrice(OrderEntryState.GetSymbol(), Operation, SelectedAccount, QuoteValid.LIVE), 0.0));
+			orderParameters.SetPrice(Utils.ValueOrDefault(OrderBuilder.GetMarketPrice(OrderEntryState.Instrument, Operation, SelectedAccount, QuoteValid.LIVE), 0.0));
 			orderParameters.SetOperation(Operation);
 		}
-		else if (OrderEntryState.GetOrderType() == 10073)
+		else if (OrderEntryState.OrderType == 10073)
 		{
 			orderParameters.SetStopPrice((double)ReceivedPrice.GetValueOrDefault());
 		}
-		else if (OrderEntryState.GetOrderType() == 10033 || OrderEntryState.GetOrderType() == 10076 || OrderEntryState.GetOrderType() == 10060)
+		else if (OrderEntryState.OrderType == 10033 || OrderEntryState.OrderType == 10076 || OrderEntryState.OrderType == 10060)
 		{
 			// For these three order types, ReceivedQuantity becomes the price and ReceivedPrice
 			// the stop price, and each missing value falls back to 0.
@@ -490,7 +490,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		}
 		orderParameters.SetQuantity((double)num);
 		orderParameters.SetDuration(Duration);
-		orderParameters.SetProductType(OrderEntryState.GetProductType());
+		orderParameters.SetProductType(OrderEntryState.ProductType);
 		return orderParameters;
 	}
 }

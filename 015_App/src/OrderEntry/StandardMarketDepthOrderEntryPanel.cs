@@ -120,7 +120,7 @@ namespace OrderEntry
 
         private void CancelAllButtonClick(object sender, EventArgs e)
         {
-            CancelAllOrders(OrderEntryState.GetInstrument(), CurrentAccount);
+            CancelAllOrders(OrderEntryState.Instrument, CurrentAccount);
         }
 
         private void SellButtonClick(object sender, EventArgs e)
@@ -137,9 +137,9 @@ namespace OrderEntry
         {
             if (applyControlsParams)
             {
-                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.GetAccountLogin(),
-                    OrderEntryState.GetInstrument(), OrderEntryState.GetOrderType(),
-                    OrderEntryState.GetProductType()), updateToDefaultValue);
+                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.AccountName,
+                    OrderEntryState.Instrument, OrderEntryState.OrderType,
+                    OrderEntryState.ProductType), updateToDefaultValue);
             }
         }
 
@@ -190,7 +190,7 @@ namespace OrderEntry
                 {
                     SelectedAccount
                 },
-                SelectedSymbol, placeFormId, OrderEntryState.GetProductType()));
+                SelectedSymbol, placeFormId, OrderEntryState.ProductType));
             }
             buyButton.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
             sellButton.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
@@ -484,7 +484,7 @@ namespace OrderEntry
             {
                 decimal minimalQuantity = (decimal) Utils.ToValidDouble(
                     PriceFormatter.GetMinimalQuantity(instrument, SelectedAccount,
-                        OrderEntryState.GetProductType()), 0);
+                        OrderEntryState.ProductType), 0);
                 // A minimal quantity of zero or less, including one that could not be parsed,
                 // leaves the current minimum unchanged. In unit mode the lot minimum is multiplied
                 // by the lot size, e.g. 0.1 lots * 100000 = 10000.
@@ -657,7 +657,7 @@ namespace OrderEntry
 
         public ArrayList GetOrdersList()
         {
-            return OrderEntryState.GetOrderList();
+            return OrderEntryState.Legs;
         }
 
         /// <summary>

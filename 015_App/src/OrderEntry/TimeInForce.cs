@@ -8,7 +8,7 @@ namespace OrderEntry
 		{
 			if (position is OrderTypes.ProtectiveOrder order)
 				return order.TimeInForce;
-			return com.TalnoNor.Trading.util.Utils.GetSuitableTif(10031, position?.GetInstrument());
+			return com.TalnoNor.Trading.util.Utils.GetDefaultTif(10031, position?.GetInstrument());
 		}
 	}
 }

@@ -427,11 +427,11 @@ namespace OrderEntry2
 			// instance.
 			CreateBrushes();
 
-			lockTradingPanel?.ApplyTheme();
+			lockTradingPanel?.LoadIcons();
 			eventLogPanel?.ApplyTheme();
-			dealTicketsPanel?.ApplyTheme();
-			entitlementProductsPanel?.ApplyTheme();
-			tradingIdeasPanel?.ApplyTheme();
+			dealTicketsPanel?.LoadImages();
+			entitlementProductsPanel?.LoadImages();
+			tradingIdeasPanel?.LoadImages();
 			updatePanel?.ApplyTheme();
 		}
 		private static void CreateBrushes()
@@ -602,7 +602,7 @@ namespace OrderEntry2
 			}
 			if (e.Button == MouseButtons.Left)
 			{
-				panel.OnLeftClick(e);
+				panel.OnPanelClick(e);
 			}
 
 			if (e.Button == MouseButtons.Right)
@@ -700,7 +700,7 @@ namespace OrderEntry2
 		{
 			if (command == NewStatusBarCommand.EventLogAction)
 			{
-				eventLogPanel?.OnLeftClick(null);
+				eventLogPanel?.OnPanelClick(null);
 			}
 		}
 

@@ -96,7 +96,7 @@ namespace OrderEntry2 {
     public void Localize() {
       instrumentView.Localize();
 
-      font = Core2.AppContext2.Current2().Fonts.GetDefaultFont();
+      font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
 
       text = Charting.Localization2.Translate("controls.DataSource.Text");
     }

@@ -224,22 +224,22 @@ namespace OrderEntry2
                 case ColumnBalance:
 
                     if (accountItem != null && accountItem.LinkedAccount != null)
-                        return Utils.GetFieldValue(AssetField.BALANCE, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
+                        return Utils.GetAssetValue(AssetField.BALANCE, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
                     return 0.0;
                 case ColumnCurBalance:
 
                     if (accountItem != null && accountItem.LinkedAccount != null)
-                        return Utils.GetFieldValue(AssetField.CUR_BALANCE, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
+                        return Utils.GetAssetValue(AssetField.CUR_BALANCE, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
                     return 0.0;
 
 
                 case ColumnAvailableMargin:
                     if (accountItem != null && accountItem.LinkedAccount != null)
-                        return Utils.GetFieldValue(AssetField.FUNDS, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
+                        return Utils.GetAssetValue(AssetField.FUNDS, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
                     return 0.0;
                 case ColumnMarginAvailableReal:
                     if (accountItem != null && accountItem.LinkedAccount != null)
-                        return Utils.GetFieldValue(AssetField.FUNDS_AVAILABLE_REAL, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
+                        return Utils.GetAssetValue(AssetField.FUNDS_AVAILABLE_REAL, accountItem.LinkedAccount, accountItem.AssetBalance, null) * ConversionRate;
                     return 0.0;
                 case ColumnInitialMargin:
 
@@ -279,7 +279,7 @@ namespace OrderEntry2
                     // Needs an asset balance as well as an account; without one the column reads
                     // 0.
                     if (accountItem != null && accountItem.LinkedAccount != null && accountItem.AssetBalance != null)
-                        return Utils.GetFieldValue(AssetField.PL_PERCENT, accountItem.LinkedAccount, accountItem.AssetBalance, null);
+                        return Utils.GetAssetValue(AssetField.PL_PERCENT, accountItem.LinkedAccount, accountItem.AssetBalance, null);
                     return 0.0;
                 default:
                     return "";
@@ -324,7 +324,7 @@ namespace OrderEntry2
 
                 case ColumnCurBalance:
                     if (accountItem != null && accountItem.LinkedAccount != null)
-                        return Utils.FormatFieldValue(AssetField.CUR_BALANCE, accountItem.LinkedAccount, accountItem.AssetBalance, null);
+                        return Utils.FormatAssetValue(AssetField.CUR_BALANCE, accountItem.LinkedAccount, accountItem.AssetBalance, null);
                     return "0.0";
 
                 case ColumnAvailableMargin:
@@ -341,7 +341,7 @@ namespace OrderEntry2
 
                 case ColumnMarginAvailableReal:
                     if (accountItem != null && accountItem.LinkedAccount != null)
-                        return Utils.FormatFieldValue(AssetField.FUNDS_AVAILABLE_REAL, accountItem.LinkedAccount, accountItem.AssetBalance, null);
+                        return Utils.FormatAssetValue(AssetField.FUNDS_AVAILABLE_REAL, accountItem.LinkedAccount, accountItem.AssetBalance, null);
                     return "0.0";
 
                 case ColumnInitialMargin:
@@ -408,7 +408,7 @@ namespace OrderEntry2
 
                 case ColumnMaintMargin:
                     if (accountItem != null && accountItem.LinkedAccount != null && accountItem.AssetBalance != null)
-                        return Utils.FormatFieldValue(AssetField.PL_PERCENT, accountItem.LinkedAccount, accountItem.AssetBalance, null);
+                        return Utils.FormatAssetValue(AssetField.PL_PERCENT, accountItem.LinkedAccount, accountItem.AssetBalance, null);
                     return "0.0 %";
 
                 default:
@@ -441,7 +441,7 @@ namespace OrderEntry2
 
         private bool HasMamAccounts()
         {
-            var groups = session?.AccountData?.GetGroupManager()?.GetAvailableGroups();
+            var groups = session?.AccountData?.AccountGroups?.GetAvailableGroups();
             if (groups == null)
             {
                 return false;

@@ -961,7 +961,7 @@ namespace OrderEntry2
 		internal void RemoveUnknownAccounts()
 		{
 			var allAccounts = Core2.AppContext.AppSession().AccountData.GetAccounts().Values.ToList();
-			Core2.AppContext.AppSession().AccountData.GetGroupManager().GetGroups().ForEach(group => group.Accounts.RemoveAll(accountInGroup => !allAccounts.Any(account => account.AccountLogin == accountInGroup.AccountLogin)));
+			Core2.AppContext.AppSession().AccountData.AccountGroups.GetGroups().ForEach(group => group.Accounts.RemoveAll(accountInGroup => !allAccounts.Any(account => account.AccountLogin == accountInGroup.AccountLogin)));
 		}
 
 		protected override void Dispose(bool disposing)

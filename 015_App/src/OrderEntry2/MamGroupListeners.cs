@@ -14,42 +14,42 @@ namespace OrderEntry2
     {
         public static void AddGroupAddedListener(this UserSession session, AccountGroupHandler handler)
         {
-            session.GetGroupManager().GroupCreated += handler;
+            session.AccountGroups.GroupCreated += handler;
         }
 
         public static void RemoveGroupAddedListener(this UserSession session, AccountGroupHandler handler)
         {
-            session.GetGroupManager().GroupCreated -= handler;
+            session.AccountGroups.GroupCreated -= handler;
         }
 
         public static void AddGroupRemovedListener(this UserSession session, AccountGroupHandler handler)
         {
-            session.GetGroupManager().GroupRemoved += handler;
+            session.AccountGroups.GroupRemoved += handler;
         }
 
         public static void RemoveGroupRemovedListener(this UserSession session, AccountGroupHandler handler)
         {
-            session.GetGroupManager().GroupRemoved -= handler;
+            session.AccountGroups.GroupRemoved -= handler;
         }
 
         public static void AddAccountAddedListener(this UserSession session, AccountHandler handler)
         {
-            session.GetGroupManager().AccountAdded += handler;
+            session.AccountGroups.AccountAdded += handler;
         }
 
         public static void RemoveAccountAddedListener(this UserSession session, AccountHandler handler)
         {
-            session.GetGroupManager().AccountAdded -= handler;
+            session.AccountGroups.AccountAdded -= handler;
         }
 
         public static void AddAccountRemovedListener(this UserSession session, AccountHandler handler)
         {
-            session.GetGroupManager().AccountRemoved += handler;
+            session.AccountGroups.AccountRemoved += handler;
         }
 
         public static void RemoveAccountRemovedListener(this UserSession session, AccountHandler handler)
         {
-            session.GetGroupManager().AccountRemoved -= handler;
+            session.AccountGroups.AccountRemoved -= handler;
         }
 
         // The rename listener is an OrderEntry2.RenameHandler; the manager's event takes the same
@@ -57,12 +57,12 @@ namespace OrderEntry2
         // method so that removing an equal listener removes it.
         public static void AddGroupRenamedListener(this UserSession session, RenameHandler handler)
         {
-            session.GetGroupManager().GroupRenamed += ToRenameEventHandler(handler);
+            session.AccountGroups.GroupRenamed += ToRenameEventHandler(handler);
         }
 
         public static void RemoveGroupRenamedListener(this UserSession session, RenameHandler handler)
         {
-            session.GetGroupManager().GroupRenamed -= ToRenameEventHandler(handler);
+            session.AccountGroups.GroupRenamed -= ToRenameEventHandler(handler);
         }
 
         private static RenameEventHandler ToRenameEventHandler(RenameHandler handler)

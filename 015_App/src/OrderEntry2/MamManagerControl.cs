@@ -578,7 +578,7 @@ namespace OrderEntry2
                 this.orderEntry.PopulateAccounts();
                 // After a rename the order-entry list is repopulated, which can drop its
                 // selection, so the group is looked up by its new name and reselected.
-                AccountGroup group = Core2.AppContext.AppSession().AccountData.GetGroupManager().FindGroup(newName);
+                AccountGroup group = Core2.AppContext.AppSession().AccountData.AccountGroups.FindGroup(newName);
                 if (group != null)
                 {
                     this.orderEntry.SelectMamGroup(group);
@@ -704,10 +704,10 @@ namespace OrderEntry2
                 if (this.selectedGroup != null)
                 {
                     this.selectedGroup.OperationType = this.orderEntry.Operation;
-                    this.selectedGroup.OrderType = this.orderEntry.OrderEntryState.GetOrderType();
+                    this.selectedGroup.OrderType = this.orderEntry.OrderEntryState.OrderType;
                     this.selectedGroup.SetReceivedQuantity((double)this.orderEntry.ReceivedQuantity.GetValueOrDefault());
                     this.selectedGroup.SetReceivedPrice((double)this.orderEntry.ReceivedPrice.GetValueOrDefault());
-                    this.selectedGroup.TimeInForce = this.orderEntry.OrderEntryState.GetTimeInForce();
+                    this.selectedGroup.TimeInForce = this.orderEntry.OrderEntryState.TimeInForce;
                 }
             }
         }
@@ -742,7 +742,7 @@ namespace OrderEntry2
                     }
                     if (this.selectedGroup != null)
                     {
-                        this.orderEntry.SetMamLotRange(this.selectedGroup.GetMinLot(), this.selectedGroup.GetMaxLot());
+                        this.orderEntry.SetMamLotRange(this.selectedGroup.Minimum, this.selectedGroup.Maximum);
                     }
                     this.orderEntry.Tick();
                     this.orderEntry.UpdateGraphics();
@@ -960,7 +960,7 @@ namespace OrderEntry2
                         if (row != null && value is string)
                         {
                             string text = (string)value;
-                            AccountGroupManager groupManager = Core2.AppContext.AppSession().AccountData.GetGroupManager();
+                            AccountGroupManager groupManager = Core2.AppContext.AppSession().AccountData.AccountGroups;
                             // A new name is accepted only if it is non-empty, not already a group
                             // name, and not equal to any account login. This keeps group names and
                             // account logins from colliding wherever the two are listed together.
@@ -1015,7 +1015,7 @@ namespace OrderEntry2
                                             // The type is also written to the manager's instance,
                                             // found by name, so the change reaches the stored
                                             // group even if the row holds a different object.
-                                            AccountGroup group = Core2.AppContext.AppSession().AccountData.GetGroupManager().FindGroup(this.SelectedGroup.Name);
+                                            AccountGroup group = Core2.AppContext.AppSession().AccountData.AccountGroups.FindGroup(this.SelectedGroup.Name);
                                             if (group == null)
                                             {
                                                 break;
@@ -1169,7 +1169,7 @@ namespace OrderEntry2
                 this.groupTable.ResetRows();
                 this.accountManager.RemoveUnknownAccounts();
                 this.propertiesHolder.ApplyAutoAllocation();
-                List<AccountGroup> list = Core2.AppContext.AppSession().AccountData.GetGroupManager().GetAvailableGroups();
+                List<AccountGroup> list = Core2.AppContext.AppSession().AccountData.AccountGroups.GetAvailableGroups();
                 for (int i = 0; i < list.Count; i++)
                 {
                     AllocationRow item = new AllocationRow(list[i], Core2.AppContext.AppSession().GetSettings());
@@ -1242,7 +1242,7 @@ namespace OrderEntry2
             try
             {
                 AllocationType allocationType = AllocationType.Fixed;
-                Core2.AppContext.AppSession().AccountData.GetGroupManager().CreateGroup(allocationType);
+                Core2.AppContext.AppSession().AccountData.AccountGroups.CreateGroup(allocationType);
             }
             catch (Exception ex)
             {
@@ -1340,7 +1340,7 @@ namespace OrderEntry2
                     AllocationRow selectedRow = list[j];
                     if (selectedRow != null && selectedRow.Group != null)
                     {
-                        Core2.AppContext.AppSession().AccountData.GetGroupManager().RemoveGroup(selectedRow.Group.Name);
+                        Core2.AppContext.AppSession().AccountData.AccountGroups.RemoveGroup(selectedRow.Group.Name);
                     }
                 }
             }
@@ -1407,7 +1407,7 @@ namespace OrderEntry2
                 this.isUpdatingAccounts = true;
                 string[] accLogins = (from x in list
                                       select x.AccountLogin).ToArray<string>();
-                Core2.AppContext.AppSession().AccountData.GetGroupManager().AddAccounts(group, accLogins);
+                Core2.AppContext.AppSession().AccountData.AccountGroups.AddAccounts(group, accLogins);
                 this.isUpdatingAccounts = false;
                 this.SelectedGroup = group;
                 this.selectedGroup.NotifyChanged();
@@ -1459,7 +1459,7 @@ namespace OrderEntry2
                 this.isUpdatingAccounts = true;
                 for (int j = 0; j < list.Count; j++)
                 {
-                    Core2.AppContext.AppSession().AccountData.GetGroupManager().RemoveAccount(group, list[j]);
+                    Core2.AppContext.AppSession().AccountData.AccountGroups.RemoveAccount(group, list[j]);
                 }
                 this.isUpdatingAccounts = false;
                 this.SelectedGroup = group;

@@ -211,7 +211,7 @@ namespace OrderEntry2
 		{
 			ToolTipManager.Current().SetToolTip(this.refreshButton, Charting.Localization2.Translate("panel.newOrderEntry.RefreshMarginReq"), false, false);
 			this.noDataPictureBoxWithText.Text = Charting.Localization2.Translate("MarginInfoControl.NotAllowedForSynth");
-			this.noDataPictureBoxWithText.Font = AppContext2.Current2().CurrentFont.Font15;
+			this.noDataPictureBoxWithText.Font = AppContext2.Current2().GetFonts().Font15;
 		}
 
 		public void UpdateMarginData(MarginParameters marginParameters, AssetBalance assBal, AssetBalance feeAssBal)
@@ -285,37 +285,37 @@ namespace OrderEntry2
 					{
 						return "---";
 					}
-					return assetBalance.formatTruncatePrice(Utils.GetAssetFieldValue(AssetField.Balance, account, assetBalance, null));
+					return assetBalance.formatTruncatePrice(Utils.GetAssetValue(AssetField.Balance, account, assetBalance, null));
 				case "OrderEntry.InfoBlock.Availible funds":
 					if (assetBalance == null)
 					{
 						return "---";
 					}
-					return assetBalance.formatTruncatePrice(Utils.GetAssetFieldValue(AssetField.AvailableFunds, account, assetBalance, null));
+					return assetBalance.formatTruncatePrice(Utils.GetAssetValue(AssetField.AvailableFunds, account, assetBalance, null));
 				case "OrderEntry.InfoBlock.Incoming funds":
 					if (assetBalance == null)
 					{
 						return "---";
 					}
-					return assetBalance.formatTruncatePrice(Utils.GetAssetFieldValue(AssetField.IncomingFunds, account, assetBalance, null));
+					return assetBalance.formatTruncatePrice(Utils.GetAssetValue(AssetField.IncomingFunds, account, assetBalance, null));
 				case "OrderEntry.InfoBlock.Margin availible":
 					if (assetBalance == null)
 					{
 						return "---";
 					}
-					return assetBalance.formatTruncatePrice(Utils.GetAssetFieldValue(AssetField.MarginAvailable, account, assetBalance, null));
+					return assetBalance.formatTruncatePrice(Utils.GetAssetValue(AssetField.MarginAvailable, account, assetBalance, null));
 				case "OrderEntry.InfoBlock.BlockedForStocksNew":
 					if (assetBalance == null)
 					{
 						return "---";
 					}
-					return assetBalance.formatTruncatePrice(Utils.GetAssetFieldValue(AssetField.BlockedForStocks, account, assetBalance, null));
+					return assetBalance.formatTruncatePrice(Utils.GetAssetValue(AssetField.BlockedForStocks, account, assetBalance, null));
 				case "OrderEntry.InfoBlock.BlockedForFixedIncome":
 					if (assetBalance == null)
 					{
 						return "---";
 					}
-					return assetBalance.formatTruncatePrice(Utils.GetAssetFieldValue(AssetField.BlockedForFixedIncome, account, assetBalance, null));
+					return assetBalance.formatTruncatePrice(Utils.GetAssetValue(AssetField.BlockedForFixedIncome, account, assetBalance, null));
 				case "OrderEntry.InfoBlock.Impact on portfolio":
 				{
 					double? impactOnPortfolio = flag ? serverMargin?.TaCashBuy : serverMargin?.TaCashSell;
@@ -867,7 +867,7 @@ namespace OrderEntry2
 			// and anything else is up.
 			string text2 = (array.Length > 1) ? array[0] : text;
 			Brush brush;
-			if ((text2.StartsWith("0") && Utils.ParseDouble(text2) == 0.0) || text2 == "---")
+			if ((text2.StartsWith("0") && Utils.ParseNumber(text2) == 0.0) || text2 == "---")
 			{
 				brush = ev.Brush;
 			}

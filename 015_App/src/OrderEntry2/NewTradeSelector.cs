@@ -85,8 +85,8 @@ namespace OrderEntry2
             RangePicker.CustomFormat = Utils.getDateTimeFormat();
             // The picker defaults to the start of the current UTC day, converted to terminal time,
             // for both ends.
-            RangePicker.Value = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow().Date, AppContext.AppSession().AccountData.DCache);
-            RangePicker.ToValue = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow().Date, AppContext.AppSession().AccountData.DCache);
+            RangePicker.Value = AppContext.AppSession().GetSettings().ToLocalTime(Utils.ServerUtcTime.Date, AppContext.AppSession().AccountData.DCache);
+            RangePicker.ToValue = AppContext.AppSession().GetSettings().ToLocalTime(Utils.ServerUtcTime.Date, AppContext.AppSession().AccountData.DCache);
             ThemeChanged();
             RefreshCaptions();
         }
@@ -372,11 +372,11 @@ namespace OrderEntry2
             // Both values start as terminal "now". The second is then truncated to 23:59:59 today
             // and serves as the default end for the rolling presets (Daily, 24 hours, 7/30/90
             // days).
-            DateTime dateTime = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
+            DateTime dateTime = AppContext.AppSession().GetSettings().ToLocalTime(Utils.ServerUtcTime, AppContext.AppSession().AccountData.DCache);
             DateTime dateTime2 = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 23, 59, 59);
             // This is a second, separate snapshot of terminal "now". The future-mode cases base
             // today, week and month on it and leave the first two values to be overwritten.
-            DateTime dateTime3 = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
+            DateTime dateTime3 = AppContext.AppSession().GetSettings().ToLocalTime(Utils.ServerUtcTime, AppContext.AppSession().AccountData.DCache);
             bool flag = false;
             Utils.ComboItem comboItem = periodComboBox.SelectedItem as Utils.ComboItem;
             // The period key is stored as the combo item's value, not its localized text. The
@@ -450,8 +450,8 @@ namespace OrderEntry2
                     // Choosing the future-mode range resets both picker ends to the current
                     // terminal time before reading them, so any earlier pick is discarded on each
                     // selection.
-                    RangePicker.Value = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
-                    RangePicker.ToValue = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
+                    RangePicker.Value = AppContext.AppSession().GetSettings().ToLocalTime(Utils.ServerUtcTime, AppContext.AppSession().AccountData.DCache);
+                    RangePicker.ToValue = AppContext.AppSession().GetSettings().ToLocalTime(Utils.ServerUtcTime, AppContext.AppSession().AccountData.DCache);
                     dateTime = RangePicker.Value;
                     dateTime2 = RangePicker.ToValue;
                     if (RangePicker.Format == DateTimePickerFormat.Short)

@@ -243,21 +243,21 @@ namespace OrderEntry2
                 }
 
                 portfolioAvailableLbl.SetValue(
-                    Utils.FormatAssetField(AssetField.AvailableMargin, account, account.assetBalanceDefault, null));
+                    Utils.FormatAssetValue(AssetField.AvailableMargin, account, account.assetBalanceDefault, null));
 
                 portfolioBuyingPowerLbl.SetValue(
-                    Utils.FormatAssetField(AssetField.BuyingPower, account, account.assetBalanceDefault, null));
+                    Utils.FormatAssetValue(AssetField.BuyingPower, account, account.assetBalanceDefault, null));
 
                 portfolioInitReqLbl.SetValue(
-                    Utils.FormatAssetField(AssetField.InitialMargin, account, account.assetBalanceDefault, null));
+                    Utils.FormatAssetValue(AssetField.InitialMargin, account, account.assetBalanceDefault, null));
 
                 portfolioMaintReqLbl.SetValue(
-                    Utils.FormatAssetField(AssetField.MaintenanceMargin, account, account.assetBalanceDefault, null));
+                    Utils.FormatAssetValue(AssetField.MaintenanceMargin, account, account.assetBalanceDefault, null));
 
-                double availablePlusRisks = Utils.GetAssetFieldValue(AssetField.AvailableMargin, account,
+                double availablePlusRisks = Utils.GetAssetValue(AssetField.AvailableMargin, account,
                     account.assetBalanceDefault, null);
 
-                double buyingPowerPlusRisks = Utils.GetAssetFieldValue(AssetField.BuyingPower, account,
+                double buyingPowerPlusRisks = Utils.GetAssetValue(AssetField.BuyingPower, account,
                     account.assetBalanceDefault, null);
 
                 // This takes the current available figure, subtracts the initial margin with

@@ -93,13 +93,13 @@ namespace OrderEntry2
         {
             try
             {
-                if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData.Manager.GetListNames() != null)
+                if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData.Manager.BasketNames != null)
                 {
                     int num = 1;
                     string text = Charting.Localization2.Translate("Panels.BasketOrders.BasketList.Name");
                     // Counts up from 1 until the store has no list with that name, so gaps are
                     // filled before higher numbers are used.
-                    while (Core2.AppContext.AppSession().AccountData.Manager.GetListNames().Contains(text + num.ToString()))
+                    while (Core2.AppContext.AppSession().AccountData.Manager.BasketNames.Contains(text + num.ToString()))
                     {
                         num++;
                     }
@@ -135,14 +135,14 @@ namespace OrderEntry2
 
         public override void Repopulate()
         {
-            if (Core2.AppContext.AppSession().AccountData.Manager.GetListNames().Count == 0)
+            if (Core2.AppContext.AppSession().AccountData.Manager.BasketNames.Count == 0)
             {
                 // Keeps at least one list in existence, which also triggers a further change
                 // notification.
                 CreateNewList(createDefault: true);
             }
             List<ChartActionMenuItem> list = new List<ChartActionMenuItem>();
-            foreach (string item2 in Core2.AppContext.AppSession().AccountData.Manager.GetListNames())
+            foreach (string item2 in Core2.AppContext.AppSession().AccountData.Manager.BasketNames)
             {
                 ChartActionMenuItem menuItem = new ChartActionMenuItem(item2, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png");
                 menuItem.KeepCloseButtonVisibility = true;

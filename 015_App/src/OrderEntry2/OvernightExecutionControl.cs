@@ -16,12 +16,6 @@ namespace OrderEntry2
 
 		private string inactiveInfoText;
 
-		public bool IsChecked
-		{
-			get { return Checked; }
-			set { Checked = value; }
-		}
-
 		public bool IsActive
 		{
 			get { return Checked; }

@@ -742,9 +742,9 @@ namespace OrderEntry2
 
 			Trading.Orders.PortfolioInstrument group = null;
 			// Hidden portfolios and portfolios that fail the destination filter are left out.
-			for (int i = 0; i < Core2.AppContext.AppSession().CacheManager.Portfolios().GetPortfolios().Count; i++)
+			for (int i = 0; i < Core2.AppContext.AppSession().CacheManager.Portfolios().Instruments.Count; i++)
 			{
-				group = Core2.AppContext.AppSession().CacheManager.Portfolios().GetPortfolios()[i];
+				group = Core2.AppContext.AppSession().CacheManager.Portfolios().Instruments[i];
 				if (!group.IsHidden && !SkipMultiInstrumentCondition(group))
 				{
 					PortfolioTableItem newGroup = new PortfolioTableItem(group);

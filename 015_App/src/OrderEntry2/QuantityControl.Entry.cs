@@ -29,12 +29,6 @@ namespace OrderEntry2
 			}
 		}
 
-		/// <summary>A size the calculator worked out, rounded to the box's decimals and step (RoundQuantity).</summary>
-		public double ConvertSize(double size) => RoundQuantity(size);
-
-		/// <summary>Tints the caption while the position-size calculator sets the amount (UpdateLabelColor).</summary>
-		public void UpdateState() => UpdateLabelColor();
-
 		/// <summary>The decimals the amount is shown with (DecimalPlaces): the lot's point (its digits) in the entry's words.</summary>
 		public decimal CountLots
 		{
@@ -63,18 +57,6 @@ namespace OrderEntry2
 		public void KillClickUpdates()
 		{
 			updateCounter = 0;
-		}
-
-		/// <summary>Applies saved properties to the box (SetProperties).</summary>
-		public void MergeParamsList(ArrayList properties)
-		{
-			SetProperties(properties);
-		}
-
-		/// <summary>Switches the unit the amount is entered in (SetQuantityType).</summary>
-		public void BindQuantityInfo(QuantityEnums.DefaultQuantityType type)
-		{
-			SetQuantityType(type);
 		}
 
 		/// <summary>

@@ -98,8 +98,8 @@ namespace OrderEntry2 {
       liveStreamsButton.CheckedStateChanged += OnButtonCheckedStateChanged;
       notificationsButton.CheckedStateChanged += OnButtonCheckedStateChanged;
 
-      Core2.AppContext.AppSession().AccountData.GetEventHub().CountChanged += new EventHandler<int>(OnTradingIdeasCountChanged);
-      Core2.AppContext.AppSession().AccountData.GetEventHub().CountNotified += new Action<int>(OnNotificationsCountChanged);
+      Core2.AppContext.AppSession().AccountData.Manager.CountChanged += new EventHandler<int>(OnTradingIdeasCountChanged);
+      Core2.AppContext.AppSession().AccountData.Manager.CountNotified += new Action<int>(OnNotificationsCountChanged);
 
       topPanel.AddButton(liveStreamsButton);
       topPanel.AddButton(notificationsButton);

@@ -470,10 +470,10 @@ namespace OrderEntry2
                 {
                     SlTpHolder holder = tradeItem.SlTpHolder;
                     if (holder.IsSlEmpty())
-                        return Utils.IsDefaultStopLossLimit();
+                        return Utils.IsStopLimitEnabled();
                     return !holder.IsSlLimitEmpty();
                 }
-                return Utils.IsDefaultStopLossLimit();
+                return Utils.IsStopLimitEnabled();
             }
         }
 
@@ -1327,7 +1327,7 @@ namespace OrderEntry2
 
             // Dual-price and market-offset orders have no single fixed price to enter SL/TP as, so
             // they always use offsets.
-            bool useOffset = Utils.IsOffsetModeDefault() || PriceType == PriceTypeDualPrice || PriceType == PriceTypeMarketOffset;
+            bool useOffset = Utils.GetSltpOffsetMode() || PriceType == PriceTypeDualPrice || PriceType == PriceTypeMarketOffset;
             OffsetModeView defaultMode = Utils.DefaultOffsetMode;
             switch (mode)
             {
@@ -1522,7 +1522,7 @@ namespace OrderEntry2
                 AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), sl);
                 slNumeric.GetNumeric().RoundToIncrement();
 
-                if (Utils.IsDefaultStopLossLimit())
+                if (Utils.IsStopLimitEnabled())
                 {
                     // In price mode the default stop-limit price is measured from the default stop
                     // price just computed, so sl must be set first.

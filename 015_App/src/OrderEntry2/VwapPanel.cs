@@ -214,7 +214,7 @@ namespace OrderEntry2
 			string spread;
 			// VWAP figures are only shown for market and limit kinds; any other kind, or a
 			// disabled entry mode, puts "-" in all three VWAP labels and reads no book.
-			if (_orderProcessor.GetOrderTypeId() != OrderTypeMarket && !OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.GetOrderTypeId()) || _lastDisplayData.Mode == OrderEntryMode.Disabled)
+			if (_orderProcessor.OrderType != OrderTypeMarket && !OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.OrderType) || _lastDisplayData.Mode == OrderEntryMode.Disabled)
 			{
 				vwapSellValue.Text = (vwapBuyValue.Text = (wvapSpread.Text = "-"));
 				return;
@@ -246,18 +246,18 @@ namespace OrderEntry2
 							// Compact mode, an account already set on the order builder, or no
 							// local account all fall back to the primary account; the same rule is
 							// used in UpdateQuotePrices so both rows price against one account.
-							var targetAccount = (_isCompact || !string.IsNullOrEmpty(_orderProcessor.GetAccountId()) || _account == null) ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.Account : _account;
+							var targetAccount = (_isCompact || !string.IsNullOrEmpty(_orderProcessor.AccountName) || _account == null) ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.Account : _account;
 							var buyCostResult = level2Data.GetAskBook(targetAccount);
 							var sellCostResult = level2Data.GetBidBook(targetAccount);
 							// For limit kinds each side is priced from the opposite book side,
 							// capped at the limit price, with a flag per side; market kinds walk
 							// their own side with no cap.
-							var calculatedAsk = (OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.GetOrderTypeId())) ? sellCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, true) : buyCostResult.GetVwapPrice(totalQuantity, null, null);
-							var calculatedBid = (OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.GetOrderTypeId())) ? buyCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, false) : sellCostResult.GetVwapPrice(totalQuantity, null, null);
+							var calculatedAsk = (OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.OrderType)) ? sellCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, true) : buyCostResult.GetVwapPrice(totalQuantity, null, null);
+							var calculatedBid = (OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.OrderType)) ? buyCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, false) : sellCostResult.GetVwapPrice(totalQuantity, null, null);
 							// The limit branch above computed each value from the opposite side,
 							// so the two are swapped back here to line them up with the ask and
 							// bid labels.
-							if (OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.GetOrderTypeId()))
+							if (OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.OrderType))
 							{
 								var temp = calculatedAsk;
 								calculatedAsk = calculatedBid;
@@ -457,7 +457,7 @@ namespace OrderEntry2
 				return;
 			}
 			var a = _orderAccessor;
-			var account = _isCompact || !string.IsNullOrEmpty(_orderProcessor.GetAccountId()) || _account == null ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.Account : _account;
+			var account = _isCompact || !string.IsNullOrEmpty(_orderProcessor.AccountName) || _account == null ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.Account : _account;
 			var text = N_AText;
 			var text2 = N_AText;
 			var text3 = System.String.Empty;

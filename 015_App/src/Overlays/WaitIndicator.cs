@@ -13,10 +13,5 @@ namespace Overlays
         public WaitIndicator(Control host) : base(host)
         {
         }
-
-        public void Hide()
-        {
-            HideLoading();
-        }
     }
 }

@@ -26,7 +26,7 @@ namespace Panels
         /// panel starts at 794 by 350, centered on its owner.
         /// </summary>
         public EconomicCalendar(AppContext FApp)
-            : base(AppContext.CurrentUser())
+            : base(AppContext.Instance)
         {
             app = FApp;
             IsDockable = true;

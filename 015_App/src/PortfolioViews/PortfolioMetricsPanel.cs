@@ -40,7 +40,7 @@ namespace PortfolioViews
             isLinkEnabled = false;
             isGroupEnabled = false;
             IsInitialized = false;
-            MaximizeButtonVisible = false;
+            AllowMaximize = false;
             Visible = true;
             IsDockable = true;
             FormBorderStyle = FormBorderStyle.None;

@@ -224,7 +224,7 @@ namespace PositionInfo
 		{
 			this.Cursor = null;
 			TooltipsManager.Current2().RemoveTooltip(this);
-			TooltipsManager.Current2().Hide();
+			TooltipsManager.Current2().ClearPending();
 		}
 
 		protected override void Dispose(bool disposing)

@@ -193,7 +193,7 @@ namespace Positions
             this.keh.AllowSorting = true;
             this.keh.AllowColumnReorder = true;
             this.keh.AllowTotal = true;
-            this.keh.qdn = true;
+            this.keh.sortDescending = true;
             this.keh.tableColumns[4].qzx = true;
             this.keh.tableColumns[5].qzx = true;
             this.keh.AfterEditItem += this.OnAfterEditItem;
@@ -214,7 +214,7 @@ namespace Positions
             this.kei.AllowSorting = true;
             this.kei.AllowColumnReorder = true;
             this.kei.AllowTotal = true;
-            this.kei.qdn = true;
+            this.kei.sortDescending = true;
             this.kei.tableColumns[4].qzx = true;
             this.kei.tableColumns[5].qzx = true;
             this.kei.AfterEditItem += this.OnAfterEditItem;
@@ -235,7 +235,7 @@ namespace Positions
             this.kej.AllowSorting = true;
             this.kej.AllowColumnReorder = true;
             this.kej.AllowTotal = true;
-            this.kej.qdn = true;
+            this.kej.sortDescending = true;
             this.kej.tableColumns[4].qzx = true;
             this.kej.tableColumns[5].qzx = true;
             // The Total table hides column 5, which the other three tables show.
@@ -526,7 +526,7 @@ namespace Positions
         /// </summary>
         public override void populate()
         {
-            if (!Core2.AppContext.AppSession().AccountData.__nc5ef53ce921c47719b9780a4())
+            if (!Core2.AppContext.AppSession().AccountData.IsReady)
             {
                 return;
             }
@@ -983,8 +983,8 @@ namespace Positions
                 return;
             }
             this.kev.RangePicker.AutoSize = true;
-            this.kfo = AggressorBalancePanel.GetSessionStart(this.kfk, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b());
-            this.kfn = AggressorBalancePanel.GetSessionEnd(this.kfk, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b());
+            this.kfo = AggressorBalancePanel.GetSessionStart(this.kfk, com.TalnoNor.Trading.util.Utils.ServerUtcTime);
+            this.kfn = AggressorBalancePanel.GetSessionEnd(this.kfk, com.TalnoNor.Trading.util.Utils.ServerUtcTime);
             this.kev.ajst.Visible = false;
             switch ((this.kev.ajss.SelectedItem as com.TalnoNor.Trading.util.Utils.ComboItem).value.ToString())
             {
@@ -1012,11 +1012,11 @@ namespace Positions
         private global::System.DateTime GetRangeEnd(global::System.DateTime selectedDate)
         {
             global::System.DateTime rangeEnd = AggressorBalancePanel.GetSessionEnd(this.kfk, selectedDate);
-            if (!(rangeEnd > com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b()))
+            if (!(rangeEnd > com.TalnoNor.Trading.util.Utils.ServerUtcTime))
             {
                 return rangeEnd;
             }
-            return com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b();
+            return com.TalnoNor.Trading.util.Utils.ServerUtcTime;
         }
 
         private void OnPanelLoad(object sender, global::System.EventArgs e)
@@ -1670,7 +1670,7 @@ namespace Positions
 
         private static global::System.DateTime GetSessionStart(com.TalnoNor.Trading.cache.Session sess)
         {
-            return AggressorBalancePanel.GetSessionStart(sess, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b());
+            return AggressorBalancePanel.GetSessionStart(sess, com.TalnoNor.Trading.util.Utils.ServerUtcTime);
         }
 
         /// <summary>
@@ -1694,7 +1694,7 @@ namespace Positions
         private static global::System.DateTime GetSessionDisplayDate(com.TalnoNor.Trading.cache.Session sess)
         {
             global::System.DateTime sessionDate = AggressorBalancePanel.GetSessionStart(sess).Date;
-            global::System.DateTime dateTime = new global::System.DateTime(sessionDate.Year, sessionDate.Month, sessionDate.Day, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b().Hour, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b().Minute, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b().Second);
+            global::System.DateTime dateTime = new global::System.DateTime(sessionDate.Year, sessionDate.Month, sessionDate.Day, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Hour, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Minute, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Second);
             return Core2.AppContext.AppSession().GetSettings().ToLocalTime(dateTime, Core2.AppContext.AppSession().AccountData.DCache);
         }
 
@@ -2238,8 +2238,8 @@ namespace Positions
             this.kev.RangePicker.ToMaxDate = global::System.DateTime.Now.Date;
             // Both range ends default to the converted current date. The picker allows the last 90
             // days.
-            this.kev.RangePicker.Value = Core2.AppContext.AppSession().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), Core2.AppContext.AppSession().AccountData.DCache);
-            this.kev.RangePicker.ToValue = Core2.AppContext.AppSession().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), Core2.AppContext.AppSession().AccountData.DCache);
+            this.kev.RangePicker.Value = Core2.AppContext.AppSession().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, Core2.AppContext.AppSession().AccountData.DCache);
+            this.kev.RangePicker.ToValue = Core2.AppContext.AppSession().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, Core2.AppContext.AppSession().AccountData.DCache);
             this.kev.RangePicker.DateTimePickerType = com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.Range;
             this.kev.AttachToHost(null);
             this.kev.GetRangeCompleted += this.OnRangeCompleted;

@@ -465,7 +465,7 @@ namespace Positions
       }
 
       ApplicationHost multiDataCache = Core2.AppContext.AppSession().FeatureFlags;
-      if (!multiDataCache.IsInitializationCompleted())
+      if (!multiDataCache.IsReady)
       {
         return;
       }

@@ -358,7 +358,7 @@ namespace Positions
 								if (text != null && text.Length != 0)
 								{
 									style = new CellStyle();
-									style.Flags = 174;
+									style.Kind = 174;
 									style.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", App.Runtime.ScaleMode.Default);
 									style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", App.Runtime.ScaleMode.Default);
 									flag = true;

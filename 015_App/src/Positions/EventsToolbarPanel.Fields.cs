@@ -31,9 +31,5 @@ namespace Positions
 
 		// The popup's settings as saved with the status bar (SavedProperties): its property list.
 		private EventsToolbarPanel propertyList => this;
-
-		private System.Collections.ArrayList GetItems() {
-			return Properties;
-		}
 	}
 }

@@ -144,7 +144,7 @@ namespace Positions {
 			get {
 				var n0 = Resources.SettingsXml.XmlDocumentProvider.CreateElement("properties");
 				if (popupInstance != null) {
-					var arr = popupInstance.propertyList.GetItems();
+					var arr = popupInstance.propertyList.Properties;
 					for (int i = 0; i < arr.Count; i++) {
 						n0.AppendChild(Resources.SettingsXml.XmlDocumentProvider.ImportNode((arr[i] as PropertyItem).ToXmlNode(), true));
 					}

@@ -1341,7 +1341,7 @@ namespace Positions
                     // does not change the panel's selected quantity.
                     int tempCount = orderEntryPanel.OrderEntryState.GetQuantityIndex();
 
-                    if (AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { orderEntryPanel.SelectedAccount }, instrument, ot, orderEntryPanel.OrderEntryState.GetProductType())).IsAllowed)
+                    if (AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { orderEntryPanel.SelectedAccount }, instrument, ot, orderEntryPanel.OrderEntryState.ProductType)).IsAllowed)
                     {
                         orderEntryPanel.OrderEntryState.SetPlacedFrom(PlacedFrom.MARKETDEPTH);
 
@@ -1359,7 +1359,7 @@ namespace Positions
                             side,
                             qty,
                             orderEntryPanel.Duration,
-                            orderEntryPanel.OrderEntryState.GetProductType(),
+                            orderEntryPanel.OrderEntryState.ProductType,
                             lockedPrice,
                             false,
                             false,
@@ -1857,7 +1857,7 @@ namespace Positions
 
             public bool IsRefreshDue(bool doubled, out long now)
             {
-                now = Utils.GetUtcNow().Ticks;
+                now = Utils.ServerUtcTime.Ticks;
                 // The window is 0.1 s, or 0.3 s when doubled. DateTime ticks are 100 ns each, so
                 // 1000000 ticks are 0.1 s.
                 if ((now - lastUpdateTicks) > (doubled ? 3000000 : 1000000))
@@ -2021,7 +2021,7 @@ namespace Positions
                     // bid-side action below sends it with the buy side.
                     ScalperControl.PlaceOrder(
                         orderEntryPanel.OrderEntryState, instrument, orderEntryPanel.SelectedAccount, OrderTypeMarket
-                        , price, SideSell, orderSize, orderEntryPanel.Duration, orderEntryPanel.OrderEntryState.GetProductType()
+                        , price, SideSell, orderSize, orderEntryPanel.Duration, orderEntryPanel.OrderEntryState.ProductType
                         , 0, false, false, 0, OrderSide.Default, null, false, 0, OrderSide.Default, null, false, 0, 0, true);
                 }
             }
@@ -2043,7 +2043,7 @@ namespace Positions
 
                     ScalperControl.PlaceOrder(
                         orderEntryPanel.OrderEntryState, instrument, orderEntryPanel.SelectedAccount, OrderTypeMarket
-                        , price, SideBuy, orderSize, orderEntryPanel.Duration, orderEntryPanel.OrderEntryState.GetProductType()
+                        , price, SideBuy, orderSize, orderEntryPanel.Duration, orderEntryPanel.OrderEntryState.ProductType
                         , 0, false, false, 0, OrderSide.Default, null, false, 0, OrderSide.Default, null, false, 0, 0, true);
                 }
             }
@@ -2132,7 +2132,7 @@ namespace Positions
             {
                 if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Symbol, instrument))
                 {
-                    long now = Utils.GetUtcNow().Ticks;
+                    long now = Utils.ServerUtcTime.Ticks;
                     // lastUpdateTicks moves forward at most once every 0.1 s, and the redraw is
                     // flagged on every change for this instrument.
                     if ((now - lastUpdateTicks) > 1000000)

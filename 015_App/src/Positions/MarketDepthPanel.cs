@@ -854,8 +854,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             new AccountFilter(
                 lstAccs,
                 instrument,
-                level2Panel.OrderEntryPanel.OrderEntryState.GetOrderType(),
-                level2Panel.OrderEntryPanel.OrderEntryState.GetProductType()));
+                level2Panel.OrderEntryPanel.OrderEntryState.OrderType,
+                level2Panel.OrderEntryPanel.OrderEntryState.ProductType));
         if (level2Panel != null)
         {
             level2Panel.RefreshTimerTick();
@@ -2069,7 +2069,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         double dv = 0;
         try
         {
-            dv = Utils.ParseDouble(o.ToString());
+            dv = Utils.ParseNumber(o.ToString());
             if (double.IsNaN(dv))
             {
                 err = "marketDepth.properties.Could not parse value of '{1}'".GetString(new[] { dp.GetDisplayName() }, null);
@@ -2083,7 +2083,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         }
         // Messages use as many decimals as the minimum has. A minimum of 0.00000001 gives format
         // N8; a minimum of 1 gives N0.
-        int decimals = Utils.GetDecimalPlaces(new decimal(dp.GetMinimum()), 20);
+        int decimals = Utils.CountDecimals(new decimal(dp.GetMinimum()), 20);
         string numFormat = "N" + decimals;
         if (dv < dp.GetMinimum())
         {
@@ -2296,7 +2296,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 p = PropertyItem.Find(properties, "property.quotes.StepToMaxVolume");
                 if (p != null)
                 {
-                    level2Panel.FixedVolume = Utils.ParseDouble(
+                    level2Panel.FixedVolume = Utils.ParseNumber(
                         (p.GetValue()).ToString());
                 }
 
@@ -2457,7 +2457,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 p2 = PropertyItem.Find(properties, "property.WorkingQty" + i.ToString());
                 if (p2 != null && p2.GetValue() != null)
                 {
-                    workingQuantities[i] = Utils.ParseDouble((string)p2.GetValue());
+                    workingQuantities[i] = Utils.ParseNumber((string)p2.GetValue());
                 }
 
             }
@@ -2609,11 +2609,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
         // For order type 10034 the stop value becomes the distance between the two prices. For
         // example, 101.5 against 100 gives 1.5.
-        if (DepthView.OrderEntryPanel.OrderEntryState.GetOrderType() == 10034)
+        if (DepthView.OrderEntryPanel.OrderEntryState.OrderType == 10034)
         {
             selectedPrice = Math.Abs(selectedPrice - currentPrice);
         }
-        else if (DepthView.OrderEntryPanel.OrderEntryState.GetOrderType() == 10033)
+        else if (DepthView.OrderEntryPanel.OrderEntryState.OrderType == 10033)
         {
             var multiplier = ea.Side == PriceClickArgs.ClickSide.Buy ? decimal.One : decimal.MinusOne;
             selectedPrice = (double)instrument.CalculatePrice(selectedPrice, multiplier, false);
@@ -2621,9 +2621,9 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         DepthView.OrderEntryPanel.SetStopPrice((decimal)selectedPrice);
         // Type 10034 derives its limit price as an offset from the stop value. Other types use the
         // stop value as the price directly.
-        if (DepthView.OrderEntryPanel.OrderEntryState.GetOrderType() == 10034)
+        if (DepthView.OrderEntryPanel.OrderEntryState.OrderType == 10034)
         {
-            DepthView.OrderEntryPanel.SetPrice(Utils.CalculateOffsetPrice(instrument, DepthView.OrderEntryPanel.SelectedAccount, DepthView.OrderEntryPanel.OrderEntryState.GetSide(), (decimal)selectedPrice, false));
+            DepthView.OrderEntryPanel.SetPrice(Utils.CalculateOffsetPrice(instrument, DepthView.OrderEntryPanel.SelectedAccount, DepthView.OrderEntryPanel.OrderEntryState.Side, (decimal)selectedPrice, false));
         }
         else
         {
@@ -2881,7 +2881,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 				flag = true;
 				break;
 			case VwapData.VwapState.Ready:
-                var point = vwapSubscription.GetValue(Utils.GetServerTime().Ticks);
+                var point = vwapSubscription.GetValue(Utils.ServerTime.Ticks);
                 if (point != null && instrument != null)
                 {
                     string str = instrument.formatPrice(point.GetPrice(), true);

@@ -168,7 +168,7 @@ namespace Positions
 		{
 			if (orderItem != null)
 			{
-				orderItem.Row.Cells[52, true].FormattedText = orderItem.CurrentOrder?.GetCareComment();
+				orderItem.Row.Cells[52, true].FormattedText = orderItem.CurrentOrder?.Comment;
 			}
 		}
 		

@@ -546,7 +546,7 @@ namespace Positions
             {
                 return;
             }
-            if (!Core2.AppContext.AppSession().AccountData.IsInitializationCompleted())
+            if (!Core2.AppContext.AppSession().AccountData.IsReady)
             {
                 return;
             }

@@ -302,7 +302,7 @@ namespace Positions
         {
             if (pos == null ||
                 pos.GetInstrument() == null ||
-                pos.getPortfolio() == null ||
+                pos.Account == null ||
                 AccountFilterEvaluator.CanReversePositions(new IPosition[] { pos }, false).isActive)
                 return true;
 

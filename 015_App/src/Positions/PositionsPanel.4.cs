@@ -98,7 +98,7 @@ namespace Positions
                                     }
                                     // Every cached position on the same tradable and account is
                                     // closed, not only the selected row.
-                                    foreach (var oPz in AppContext.AppSession().AccountData.GetCache().OpenOrdersCache.GetPositions(
+                                    foreach (var oPz in AppContext.AppSession().AccountData.DCache.OpenOrdersCache.GetPositions(
                                         pItPosition.Tradable, pItPosition.GetAccount()))
                                     {
                                         var container = ((PositionMessageCache)
@@ -206,7 +206,7 @@ namespace Positions
                 {
                     if (mode == PositionCloseAction.CLOSE_ALL || mode == PositionCloseAction.CLOSE_SELECTED)
                     {
-                        var orders = AppContext.AppSession().AccountData.GetCache().OpenOrdersCache.GetOrders();
+                        var orders = AppContext.AppSession().AccountData.DCache.OpenOrdersCache.GetOrders();
                         var orderIds = new List<string>();
 
                         var externalOrderList = new List<Order>();
@@ -278,7 +278,7 @@ namespace Positions
             var useLegalEntityName = true;
             // The panel setting wins when it is on; otherwise the cache settings decide.
             if (!AppContext.AppSession().AccountData.GetUserSettings().UseLegalEntityName)
-                useLegalEntityName = ((TotalsCalculator)AppContext.AppSession().AccountData.GetCache()).GetSettings().UseLegalEntityName;
+                useLegalEntityName = ((TotalsCalculator)AppContext.AppSession().AccountData.DCache).GetSettings().UseLegalEntityName;
             return position.GetProfit(useLegalEntityName);
         }
 
@@ -298,7 +298,7 @@ namespace Positions
 
                 for (var i = 0; i < ids.Count; i++)
                 {
-                    var pos = dc.GetCache().FindPosition(ids[i]);
+                    var pos = dc.DCache.FindPosition(ids[i]);
                     // Ids not found in the cache are dropped and so are removed from the caller's
                     // list below.
                     if (pos != null)
@@ -351,7 +351,7 @@ namespace Positions
 
                 foreach (var k in hashGroupPosition.Keys)
                 {
-                    var listGroup = dc.GetCache().OpenOrdersCache.GetGroupPositions(k);
+                    var listGroup = dc.DCache.OpenOrdersCache.GetGroupPositions(k);
 
                     // A group is closed as a group only when every one of its positions is in the
                     // request; a partial pick of a group stays in the list and is closed position

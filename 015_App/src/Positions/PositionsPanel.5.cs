@@ -213,7 +213,7 @@ namespace Positions
 
             // Positions are not loaded until account integration completes; a later populate call
             // is needed to fill the panel.
-            if (!Core2.AppContext.AppSession().AccountData.IsIntegrationCompleted())
+            if (!Core2.AppContext.AppSession().AccountData.IsReady)
             {
                 return;
             }
@@ -346,7 +346,7 @@ namespace Positions
                         {
                             // A repeated id overwrites the same key, so each group is closed only
                             // once.
-                            groupsPositions[groupNumber] = Core2.AppContext.AppSession().AccountData.GetCache().OpenOrdersCache.GetGroupPositions(groupNumber);
+                            groupsPositions[groupNumber] = Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.GetGroupPositions(groupNumber);
                         }
                     }
 
@@ -420,7 +420,7 @@ namespace Positions
             {
                 if (host != null)
                 {
-                    List<IPosition> positions = host.GetCache().OpenOrdersCache.GetGroupPositions(groupId);
+                    List<IPosition> positions = host.DCache.OpenOrdersCache.GetGroupPositions(groupId);
                     if (positions.Count > 0)
                     {
                         ThreadPool2.QueueUserWorkItem(CloseGroupPositionsCallback, new object[] { positions, placedFrom });

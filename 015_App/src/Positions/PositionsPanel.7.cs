@@ -42,12 +42,12 @@ namespace Positions
                 {
                     if (selRows[i] is PositionRow
                         && ((PositionRow)selRows[i]).Position.IsMine()
-                        && !((Position)((PositionRow)selRows[i]).Position).IsMasterSubGroupPart())
+                        && !((Position)((PositionRow)selRows[i]).Position).HasSuperPosition)
                         myPos.Add(((PositionRow)selRows[i]).Position);
 
                     // Subgroup parts are counted whether or not the position is the user's own.
                     if (selRows[i] is PositionRow
-                        && ((Position)((PositionRow)selRows[i]).Position).IsMasterSubGroupPart())
+                        && ((Position)((PositionRow)selRows[i]).Position).HasSuperPosition)
                         groupPartCount++;
                 }
                 // The warning number adds subgroup parts and positions for which IsPositionInvalid
@@ -140,7 +140,7 @@ namespace Positions
                                                  ((Position)pos).GetInstrumentFullName()
                                                  && p[1] == ((Position)pos).GetAccount().AccountLogin;
                                     }) != null
-                                    && !(((Position)pos).IsMasterSubGroupPart()))
+                                    && !(((Position)pos).HasSuperPosition))
                             myPos.Add(pos);
                     }
                     catch { }
@@ -250,7 +250,7 @@ namespace Positions
                 {
                     IPosition pos = allPositions[i];
                     if (pos != null && ((Position)pos).GetAccount() != null && accounts.Contains(((Position)pos).GetAccount().AccountLogin))
-                        if (!((Position)pos).IsMasterSubGroupPart())
+                        if (!((Position)pos).HasSuperPosition)
                             myPositions.Add(pos);
                         else
                             groupPartCount++;
@@ -285,7 +285,7 @@ namespace Positions
 
                         if (row.Visible && row.ParentExpanded)
                         {
-                            if (!((Position)pos).IsMasterSubGroupPart() && !pos.IsBlocked())
+                            if (!((Position)pos).HasSuperPosition && !pos.IsBlocked())
                                 gridRows.Add(pos);
                             else
                                 groupPartCount++;

@@ -101,7 +101,7 @@ namespace Positions
 
         public Font ItemFont
         {
-            get => (((Charting.IInstrumentView)presenter).GetFont());
+            get => (((Charting.IInstrumentView)presenter).Font);
             set
             {
                 ((Charting.IInstrumentView)presenter).SetFont(value);

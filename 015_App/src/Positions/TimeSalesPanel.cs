@@ -593,11 +593,11 @@ namespace Positions
                 data.__n899b3e39b712f549fc2ed9e0(new TimeFrame(
                     newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? 4 : 1,
                     account != null ? account.SpreadPlan : null));
-                data.__nd62cb066ff6dada05bf6fe2d().__n7d1f8eac72930b856ed8ca32(onlyMainSession);
+                data.Options.__n7d1f8eac72930b856ed8ca32(onlyMainSession);
 
                 // Конец периода не позже текущего времени
-                long epochNowDST = Utils.__ncc2d7961bc5e06ffccdd308b().Ticks;
-                if (dt22 > Utils.__ncc2d7961bc5e06ffccdd308b().Ticks)
+                long epochNowDST = Utils.ServerUtcTime.Ticks;
+                if (dt22 > Utils.ServerUtcTime.Ticks)
                     dt22 = epochNowDST;
 
                 try
@@ -1083,7 +1083,7 @@ namespace Positions
                 {
                     // The session setting is the default. LotsMode.Lots and LotsMode.RealSize
                     // override it in either direction, and only General follows the session.
-                    bool useLots = Core2.AppContext.AppSession().CurrentSessionSettings.__n2e956e9cfed586ad4f1a10a1();
+                    bool useLots = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
                     if (this.LotsMode == LotsMode.Lots) useLots = true;
                     else if (this.LotsMode == LotsMode.RealSize) useLots = false;
                     // Lots are applied only in RealVolumeWSingleTick mode. In other modes history
@@ -1835,7 +1835,7 @@ namespace Positions
                 double askQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.AskSize, 0.0);
                 double bidQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.BidSize, 0.0);
 
-                bool account = Core2.AppContext.AppSession().CurrentSessionSettings.__n2e956e9cfed586ad4f1a10a1();
+                bool account = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
                 if (LotsMode == LotsMode.Lots)
                 {
                     account = true; // перевести в лоты
@@ -2000,7 +2000,7 @@ namespace Positions
 
                 property = new PropertyItem("LotsMode", (int)LotsMode, 185, "property.appearance");
                 property.PropertyOrder = -1;
-                property.ArgAsObject = new object[] { new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new string[] { Core.CurrentSessionSettings.__n2e956e9cfed586ad4f1a10a1() ? Localization2.Translate("MDLotsMode.General.lots") : Localization2.Translate("MDLotsMode.General.real size") }, null), 0),
+                property.ArgAsObject = new object[] { new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new string[] { Core.CurrentSessionSettings.IsQuantityInLots ? Localization2.Translate("MDLotsMode.General.lots") : Localization2.Translate("MDLotsMode.General.real size") }, null), 0),
                     new Utils.ComboItem(Localization2.Translate("MDLotsMode.Lots"), 2),
                     new Utils.ComboItem(Localization2.Translate("MDLotsMode.RealSize"), 1) };
                 properties.Add(property);

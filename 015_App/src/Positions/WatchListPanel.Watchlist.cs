@@ -785,7 +785,7 @@ namespace Positions
                 // which the flag resets.
                 if (lastwlclick != -1)
                 {
-                    if (Utils.GetServerTime().Ticks - lastwlclick > 1000000L)
+                    if (Utils.ServerTime.Ticks - lastwlclick > 1000000L)
                     {
                         if (PositionStore.SelectedRows.Count > 0)
                         {
@@ -827,7 +827,7 @@ namespace Positions
             // marked dirty on every second call. A pending account link forces this on the next
             // call regardless of column visibility, and then clears the flag.
             waitTime++;
-            if (waitTime > 1 && (wc.tableColumns[(int)ColumnKind.OPEN_PNL].IsVisible || wc.tableColumns[(int)ColumnKind.OSPG].IsVisible) || accountLinkIn)
+            if (waitTime > 1 && (wc.tableColumns[(int)ColumnKind.OPEN_PNL].Visible || wc.tableColumns[(int)ColumnKind.OSPG].Visible) || accountLinkIn)
             {
                 accountLinkIn = false;
                 wc.MarkAllRowsDirty();
@@ -856,7 +856,7 @@ namespace Positions
         {
             // Every selection change restarts the delay, so quickly stepping through rows links
             // out only the row where the user stops.
-            lastwlclick = Utils.GetServerTime().Ticks;
+            lastwlclick = Utils.ServerTime.Ticks;
         }
         private void OeActiveStateChanged()
         {
@@ -967,7 +967,7 @@ namespace Positions
                 // before the server date. For example, with a server date of the 10th, an item
                 // expiring on the 9th or earlier is dropped. The survivors wait in
                 // _savedSymbolsBeforeSettingUp until populate() merges them.
-                _savedSymbolsBeforeSettingUp = restoredInstrumentItems.Where(i => !i.InstrumentDescription.Expire.HasValue || i.InstrumentDescription.Expire > Utils.GetServerTime().Date.AddDays(-1).Ticks).ToList();
+                _savedSymbolsBeforeSettingUp = restoredInstrumentItems.Where(i => !i.InstrumentDescription.Expire.HasValue || i.InstrumentDescription.Expire > Utils.ServerTime.Date.AddDays(-1).Ticks).ToList();
             }
         }
 

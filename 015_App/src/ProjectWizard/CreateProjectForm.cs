@@ -47,7 +47,7 @@ namespace ProjectWizard
             this.FormBorderStyle=FormBorderStyle.FixedSingle;
             this.Text="New module";
             this.butSaveTo.Text="...";
-            this.textSaveTo.Text=ProjectPaths.GetProjectDir();
+            this.textSaveTo.Text=ProjectPaths.MyScriptsFolder;
             // This is the seed value passed to GenerateUniqueName, which receives the form itself.
             this.textName.Text="Code_1";
             textName.Text = NewModuleInfo.GenerateUniqueName(this);

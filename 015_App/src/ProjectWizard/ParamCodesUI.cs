@@ -916,7 +916,7 @@ namespace ProjectWizard
 		{
 			get
 			{
-				return com.TalnoNor.Trading.util.Utils.GetCurrentTime();
+				return com.TalnoNor.Trading.util.Utils.ServerTime;
 			}
 		}
 		public DateTime ExpirationDate

@@ -26,12 +26,6 @@ namespace QuickTableControls
 
         public int Kind { get; set; }
 
-        public int Flags
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
         /// <summary>The kind under the name the QuickTable2 rendering's rows give it (174 a button ...).</summary>
         public int Style
         {
@@ -232,12 +226,6 @@ namespace QuickTableControls
         {
             get { return Kind == 51; }
             set { if (value) Kind = 51; }
-        }
-
-        public int Decimals
-        {
-            get { return DecimalPlaces; }
-            set { DecimalPlaces = value; }
         }
 
         public Image NormalImage

@@ -38,7 +38,7 @@ namespace QuickTableControls
 			// Set only on the very first row created, so it marks when rows started arriving.
 			if (firstRowTicks == 0L)
 			{
-				firstRowTicks = Utils.GetCurrentTime().Ticks;
+				firstRowTicks = Utils.ServerTime.Ticks;
 			}
 			rowCreateCount++;
 			TableRow row = null;

@@ -81,9 +81,9 @@ namespace QuickTableControls
                     if (tableColumns[index1].Visible && !columns[index1].Hidden)
                     {
                         if (tableColumns[index1].IsFixedWidth)
-                            num7 += columns[index1].ColumnWidth;
+                            num7 += columns[index1].Width;
                         else
-                            totalColumnWidth += columns[index1].ColumnWidth;
+                            totalColumnWidth += columns[index1].Width;
                     }
                 }
 
@@ -99,7 +99,7 @@ namespace QuickTableControls
                 for (int index2 = 0; index2 < columns.Count; ++index2)
                 {
                     if (tableColumns[index2].Visible && !columns[index2].Hidden)
-                        totalColumnWidth += columns[index2].ColumnWidth;
+                        totalColumnWidth += columns[index2].Width;
                 }
             }
 
@@ -144,9 +144,9 @@ namespace QuickTableControls
                         firstColumn = column;
 
                     if (column.IsFixedWidth)
-                        num8 = column.ColumnWidth;
+                        num8 = column.Width;
                     else
-                        num8 = column.ColumnWidth * num6;
+                        num8 = column.Width * num6;
 
                     // HeaderBounds is recorded even when the header is not shown. The cell, grid
                     // line, group total and footer code further down all use its X and Width.
@@ -376,17 +376,17 @@ namespace QuickTableControls
                                     // columns are scaled by num6 and rounded, matching what the
                                     // header pass did.
                                     if (tableColumn.IsFixedWidth)
-                                        rectangle1.Width = (int) tableColumn.ColumnWidth - 2 * SpacingWidth;
+                                        rectangle1.Width = (int) tableColumn.Width - 2 * SpacingWidth;
                                     else
-                                        rectangle1.Width = (int) Math.Round(tableColumn.ColumnWidth * num6) - 2 * SpacingWidth;
+                                        rectangle1.Width = (int) Math.Round(tableColumn.Width * num6) - 2 * SpacingWidth;
 
                                     rectangle2.X = (int) Math.Round(num5);
                                     rectangle2.Y = num4;
 
                                     if (tableColumn.IsFixedWidth)
-                                        rectangle2.Width = (int) tableColumn.ColumnWidth;
+                                        rectangle2.Width = (int) tableColumn.Width;
                                     else
-                                        rectangle2.Width = (int) Math.Round(tableColumn.ColumnWidth * num6);
+                                        rectangle2.Width = (int) Math.Round(tableColumn.Width * num6);
 
                                     // Cell bounds are the full column slot without spacing, as
                                     // used for hit testing. rectangle1 is the inset text area.
@@ -755,7 +755,7 @@ namespace QuickTableControls
                                     // The column advance here is not rounded, the same as in the
                                     // header pass, so cell X positions match the header X
                                     // positions.
-                                    num5 += tableColumn.ColumnWidth * (tableColumn.IsFixedWidth ? 1 : num6);
+                                    num5 += tableColumn.Width * (tableColumn.IsFixedWidth ? 1 : num6);
                                 }
                             }
 
@@ -1014,7 +1014,7 @@ namespace QuickTableControls
                             // SpacingWidth inset on both sides.
                             Rectangle r = new Rectangle((int) Math.Round(num5),
                                 num7,
-                                (int) Math.Round(column.IsFixedWidth ? column.ColumnWidth : column.ColumnWidth * num6), rowHeight);
+                                (int) Math.Round(column.IsFixedWidth ? column.Width : column.Width * num6), rowHeight);
                             r.Inflate(-SpacingWidth, 0);
 
                             SolidBrush brush = null;
@@ -1037,7 +1037,7 @@ namespace QuickTableControls
 
                         // The footer advance also includes columns that have no footer, so later
                         // footers stay aligned under their headers.
-                        num5 += column.IsFixedWidth ? column.ColumnWidth : column.ColumnWidth * num6;
+                        num5 += column.IsFixedWidth ? column.Width : column.Width * num6;
                     }
                 }
 

@@ -319,7 +319,7 @@ namespace QuickTableControls {
 										// Edit starts only for cells with IsEnabled false.
 										// InitializeRowCells gives checkbox formula cells exactly
 										// that, so they respond to clicks.
-										if (!isLocked && !cell.IsEnabled && cell.Style != null && tableColumns[HU.ColumnIndex].IsShown && HU.Area != HitArea.CellMargin)
+										if (!isLocked && !cell.IsEnabled && cell.Style != null && tableColumns[HU.ColumnIndex].Visible && HU.Area != HitArea.CellMargin)
 										{
 											if (BeforeEditItem?.Invoke(rows[HU.RowIndex]) ?? true)
 											{
@@ -717,7 +717,7 @@ namespace QuickTableControls {
 
 					for (int i = 0; i < columns.Count; i++)
 					{
-						if (tableColumns[i].IsShown && !tableColumns[i].Hidden &&
+						if (tableColumns[i].Visible && !tableColumns[i].Hidden &&
 							columns[i].Bounds.Contains(pt))
 						{
 							hideHS.ColumnIndex = i;
@@ -774,7 +774,7 @@ namespace QuickTableControls {
 				{
 					for (int i = 0; i < columns.Count; i++)
 					{
-						if (tableColumns[i].IsShown && !tableColumns[i].Hidden &&
+						if (tableColumns[i].Visible && !tableColumns[i].Hidden &&
 							pt.X >= columns[i].Bounds.Left && pt.X <= columns[i].Bounds.Right)
 						{
 							hideHS.ColumnIndex = i;

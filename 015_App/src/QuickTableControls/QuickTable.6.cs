@@ -94,7 +94,7 @@ namespace QuickTableControls
                     // stay parallel and the same length.
                     for (int j = 0; j < this.columns.Count; j++)
                     {
-                        if (this.tableColumns[j].IsVisible && !this.columns[j].Hidden)
+                        if (this.tableColumns[j].Visible && !this.columns[j].Hidden)
                         {
                             QuickTableCell cell = this.rows[i].Cells[j, true];
 
@@ -385,7 +385,7 @@ namespace QuickTableControls
                 {
                     // Columns with alerts that are not visible still get their cells updated, so
                     // conditions are evaluated on current values.
-                    if (!this.tableColumns[processedIndexes[i]].IsVisible)
+                    if (!this.tableColumns[processedIndexes[i]].Visible)
                     {
                         UpdateColumnCells(processedIndexes[i], false);
                     }
@@ -607,7 +607,7 @@ namespace QuickTableControls
 
             for (int i = 0; i < processedIndexes.Count; i++)
             {
-                if (!this.tableColumns[processedIndexes[i]].IsVisible)
+                if (!this.tableColumns[processedIndexes[i]].Visible)
                 {
                     UpdateColumnCells(processedIndexes[i], false);
                 }
@@ -1082,8 +1082,8 @@ namespace QuickTableControls
             }
 
             // The width is truncated to an int, so a width of 80.7 is saved as 80.
-            columnElement.SetAttribute("Width", ((int)column.ColumnWidth).ToString());
-            columnElement.SetAttribute("Visible", column.IsVisible.ToString());
+            columnElement.SetAttribute("Width", ((int)column.Width).ToString());
+            columnElement.SetAttribute("Visible", column.Visible.ToString());
             columnElement.SetAttribute("DisplayIndex", column.DisplayIndex.ToString());
             columnElement.SetAttribute("Alignment", ((int)column.HeaderAlignment).ToString());
 

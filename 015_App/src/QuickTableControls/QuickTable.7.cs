@@ -88,7 +88,7 @@ namespace QuickTableControls
                     continue;
                 xmlAttribute = (XmlAttribute)c.Attributes.GetNamedItem("Visible");
                 if (xmlAttribute != null)
-                    column.IsVisible = bool.Parse(xmlAttribute.Value);
+                    column.Visible = bool.Parse(xmlAttribute.Value);
                 xmlAttribute = (XmlAttribute)c.Attributes.GetNamedItem("DisplayIndex");
                 if (xmlAttribute != null)
                     column.DisplayIndex = int.Parse(xmlAttribute.Value);
@@ -118,7 +118,7 @@ namespace QuickTableControls
                     }
                     xmlAttribute = (XmlAttribute)c.Attributes.GetNamedItem("Width");
                     if (xmlAttribute != null)
-                        column.ColumnWidth = int.Parse(xmlAttribute.Value);
+                        column.Width = int.Parse(xmlAttribute.Value);
 
 
                     XmlNode font = c.SelectSingleNode("Font");
@@ -450,7 +450,7 @@ namespace QuickTableControls
                     SortRowsAsync(obj);
                     return;
                 }
-                if (!tableColumns[scrollDirection].IsVisible)
+                if (!tableColumns[scrollDirection].Visible)
                 {
                     UpdateColumnCells(scrollDirection, true);
                 }
@@ -689,7 +689,7 @@ namespace QuickTableControls
             {
                 for (int index = 0; index < columns.Count; index++)
                 {
-                    if (tableColumns[index].IsVisible)
+                    if (tableColumns[index].Visible)
                     {
                         for (int index2 = 0; index2 < rows.Count; index2++)
                         {

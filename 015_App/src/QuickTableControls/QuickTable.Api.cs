@@ -41,7 +41,6 @@ namespace QuickTableControls
 
         public event EventHandler TableDoubleClick;
 
-
         /// <summary>The sort type of each column, in binding order.</summary>
         public QuickTableComparingType[] ColumnDataTypes
         {
@@ -182,7 +181,7 @@ namespace QuickTableControls
             {
                 if (candidate == column)
                     return previous;
-                if (mode != ColumnSearchMode.Visible || (candidate.IsShown && !candidate.Hidden))
+                if (mode != ColumnSearchMode.Visible || (candidate.Visible && !candidate.Hidden))
                     previous = candidate;
             }
             return null;

@@ -5,7 +5,6 @@ namespace QuickTableControls
     /// </summary>
     public partial class QuickTable
     {
-
         /// <summary>The scroll bars are hidden (saved as the panel's "HideScrollBar" property).</summary>
         public bool qiw
         {
@@ -84,12 +83,6 @@ namespace QuickTableControls
         public bool qjs { get; set; }
         public bool qjw { get; set; }
         public bool qkx { get; set; }
-
-        public bool qdn
-        {
-            get { return sortDescending; }
-            set { sortDescending = value; }
-        }
 
         /// <summary>
         /// The header-row setting the vertical details panels give the table after a refill (their

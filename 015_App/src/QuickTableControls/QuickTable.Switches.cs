@@ -176,10 +176,6 @@ namespace QuickTableControls
         public bool TouchScrolling { get; set; }
         public bool UseFastRow { get; set; }
 
-        public void RefreshList()
-        {
-            ApplyLink();
-        }
             /// <summary>The panel's tool strip shown with the table (the returns and groups panels hand it over); held.</summary>
         public System.Windows.Forms.ToolStrip LinkedToolBar { get; set; }
 

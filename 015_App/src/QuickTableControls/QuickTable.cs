@@ -247,7 +247,7 @@ namespace QuickTableControls
 					ColumnParams columnParams = tableItem?.GetColumnParams(i);
 					if (columnParams != null)
 					{
-						tableColumns[i].IsShown = columnParams.IsShown;
+						tableColumns[i].Visible = columnParams.IsShown;
 						tableColumns[i].Hidden = columnParams.Hidden;
 					}
 				}
@@ -1004,7 +1004,7 @@ namespace QuickTableControls
 			{
 				// Visibility is taken from IsShown rather than from the check box that was just
 				// toggled.
-				target.Visible = !target.IsShown;
+				target.Visible = !target.Visible;
 				tableView.NeedsRepaint = true;
 			}
 		}
@@ -1155,7 +1155,7 @@ namespace QuickTableControls
 			column.SupportCommentMode = par.SupportCommentMode;
 			column.ShowValuesToolTip = par.ShowValuesToolTip;
 			column.IsClickable = par.IsClickable;
-			column.IsShown = par.IsShown;
+			column.Visible = par.IsShown;
 			column.Hidden = par.Hidden;
 			column.AllowSorting = par.IsComparable;
 			column.MinWidth = par.MinWidth;

@@ -96,52 +96,15 @@ namespace QuickTableControls
             set { key = value; }
         }
 
-        /// <summary>Key under the name the basket panel reads (the header's localization key).</summary>
-        public string LocalizationKey
-        {
-            get { return Key; }
-            set { Key = value; }
-        }
-
         public string Header
         {
             get { return HeaderText; }
             set { HeaderText = value; }
         }
 
-        public bool IsShown
-        {
-            get { return Visible; }
-            set { Visible = value; }
-        }
-
-        public bool IsVisible
-        {
-            get { return Visible; }
-            set { Visible = value; }
-        }
-
-        /// <summary>The column's caption (= HeaderText) and its visibility (= Visible) as the alerts' column list calls them.</summary>
-        public string GetText()
-        {
-            return HeaderText;
-        }
-
         public void SetVisible(bool visible)
         {
             Visible = visible;
-        }
-
-        public bool IsEnabled
-        {
-            get { return Enabled; }
-            set { Enabled = value; }
-        }
-
-        public int ColumnWidth
-        {
-            get { return Width; }
-            set { Width = value; }
         }
 
         public int MinWidth { get; set; } = 20;

@@ -4,12 +4,6 @@ namespace QuickTableControls
 {
     public partial class QuickTableColumn
     {
-        /// <summary>The column offers a filter: its header shows the filter button (Enabled).</summary>
-        public bool __n93e329e6b1551a67a4b9d9f0()
-        {
-            return Enabled;
-        }
-
         /// <summary>
         /// A filter command: parameters are the column, the filter's item (the localized "less/more/before/after"
         /// or a checklist value) and its value, applied as the column's SetFilter command applies them.

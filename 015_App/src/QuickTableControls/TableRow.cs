@@ -241,7 +241,7 @@ namespace QuickTableControls
                 QuickTableColumn column = _table.tableColumns[i];
                 // Formula, hidden and disabled columns are skipped unless the table forces them
                 // into every update.
-                if (column.IsEnabled && !column.Hidden && !column.IsFormulaColumn || _table.AlwaysUpdatedColumns.Contains(i))
+                if (column.Enabled && !column.Hidden && !column.IsFormulaColumn || _table.AlwaysUpdatedColumns.Contains(i))
                     columns.Add(i);
             }
             RefreshColumns(item, columns.ToArray(), true);
@@ -469,7 +469,7 @@ namespace QuickTableControls
             {
                 // Disabled columns get no cell object, but the collection is still sized to every
                 // column.
-                if (_table.tableColumns[i].IsEnabled)
+                if (_table.tableColumns[i].Enabled)
                     _cells.SetCell(i, new QuickTableCell());
             }
         }

@@ -81,7 +81,7 @@ namespace Reconnection
 				}
 				if (activeConnection.GetState() == ConnectionStatus.Disconnected)
 				{
-					AccountSession session = this.sessions.FindByAccount(activeConnection.GetAccountId());
+					AccountSession session = this.sessions.FindByAccount(activeConnection.Name);
 					if (session != null && session.IsActive())
 					{
 						session.SetActive(false);
@@ -196,7 +196,7 @@ namespace Reconnection
 							});
 						}
 					}
-					ConnectionError connectionError = state.Connection.GetLastConnectionError();
+					ConnectionError connectionError = state.Connection.LastErrorResponse;
 					if (connectionError != null && connectionError.GetCode() == 214)
 					{
 						this.ShowErrorAndStop(state, Charting.Localization2.Translate("User is blocked. Please contact support."));
@@ -231,13 +231,13 @@ namespace Reconnection
 				ClientConnection connection = ((ReconnectState)info).Connection;
 				var arrayList = connection.Properties;
 				ServerConnection server;
-				if (connection.GetActiveServer() == null || !connection.GetActiveServer().Connected)
+				if (connection.VendorConnectionObject == null || !connection.VendorConnectionObject.Connected)
 				{
 					server = connection.GetDefaultServer();
 				}
 				else
 				{
-					server = connection.GetActiveServer();
+					server = connection.VendorConnectionObject;
 				}
 				ChangePasswordForm form = new ChangePasswordForm(arrayList, server);
 				// Only an accepted change clears the stored error. Either way the reconnect is

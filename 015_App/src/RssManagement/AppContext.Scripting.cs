@@ -75,14 +75,6 @@ namespace RssManagement
 		}
 
 		/// <summary>
-		/// While a script runs, no module is created, opened or built.
-		/// </summary>
-		public bool IsBusy
-		{
-			get { return IsRunning; }
-		}
-
-		/// <summary>
 		/// An optimization is running: its settings tables are read-only meanwhile.
 		/// </summary>
 		public bool IsOptimizing

@@ -77,7 +77,7 @@ namespace Scalper
                 // volumes restart from server time.
                 this.UnsubscribeQuotes();
                 this.dataSource = value;
-                this.ResetVolumes(Utils.GetServerTime().Ticks);
+                this.ResetVolumes(Utils.ServerTime.Ticks);
                 this.SubscribeQuotes();
             }
         }

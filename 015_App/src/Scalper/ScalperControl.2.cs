@@ -252,7 +252,7 @@ namespace Scalper
             {
                 // The value must be a NumericValue. Any other non-null type throws
                 // InvalidCastException at this cast.
-                this.StopLossValue = Convert.ToDouble(((NumericValue)flag2.GetValue()).ToNumber());
+                this.StopLossValue = Convert.ToDouble(((NumericValue)flag2.GetValue()).Ticks);
             }
 
             flag2 = PropertyItem.FindProperty(properties, "property.SL_VALUE_PERCENT");
@@ -275,7 +275,7 @@ namespace Scalper
             flag2 = PropertyItem.FindProperty(properties, "property.TP_VALUE");
             if (flag2 != null && flag2.GetValue() != null)
             {
-                this.TakeProfitValue = Convert.ToDouble(((NumericValue)flag2.GetValue()).ToNumber());
+                this.TakeProfitValue = Convert.ToDouble(((NumericValue)flag2.GetValue()).Ticks);
             }
 
             flag2 = PropertyItem.FindProperty(properties, "property.TP_VALUE_PERCENT");
@@ -291,7 +291,7 @@ namespace Scalper
             flag2 = PropertyItem.FindProperty(properties, "property.TR_ST_Value");
             if (flag2 != null && flag2.GetValue() != null)
             {
-                this.TrialingStop = Convert.ToDouble(((NumericValue)flag2.GetValue()).ToNumber());
+                this.TrialingStop = Convert.ToDouble(((NumericValue)flag2.GetValue()).Ticks);
             }
 
             // Key suffixes start at 0 here, e.g. "property.WorkingQty0". The bar and overlay
@@ -920,7 +920,7 @@ namespace Scalper
             // them changed. This keeps their volume windows aligned.
             if (isChanged)
             {
-                long timer2 = Utils.UnixTimeStampUTC().Ticks;
+                long timer2 = Utils.ServerUtcTime.Ticks;
                 foreach (ImpulseIndicator panel in this.ImpulseIndicators)
                 {
                     panel.ResetVolumes(timer2);

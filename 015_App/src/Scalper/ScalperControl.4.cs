@@ -19,7 +19,7 @@ namespace Scalper
         /// </summary>
         public void UpdateLadder()
         {
-            var utcTicks = com.TalnoNor.Trading.util.Utils.GetServerNow().Ticks;
+            var utcTicks = com.TalnoNor.Trading.util.Utils.ServerTime.Ticks;
 
             // The indicator bars are advanced before the trading-allowed check so they keep moving
             // even when trading is off.

@@ -133,7 +133,7 @@ namespace Scalper
 					((OrderBase)position).GetId(),
 					-1,
 					null,
-					(GetPriorityOrderType(position, changedOrderType) != 11003 ? Utils.GetServerTime().AddYears(1) : DateTime.MinValue),
+					(GetPriorityOrderType(position, changedOrderType) != 11003 ? Utils.ServerTime.AddYears(1) : DateTime.MinValue),
 					false,
 					false,
 					ModifyFromScreen,

@@ -402,9 +402,9 @@ namespace Scalper
                     orderEntryBase.SetOrderType(orderType);
                     // A market order takes its price from the current quote for its side; the
                     // clicked price is ignored.
-                    if (orderEntryBase.GetOrderType() == 10031)
+                    if (orderEntryBase.OrderType == 10031)
                     {
-                        orderEntryBase.SetPrice(OrderBuilder.GetMarketPrice(orderEntryBase.GetInstrument(), orderEntryBase.GetSide(), account, QuoteValid.ValidForMarket));
+                        orderEntryBase.SetPrice(OrderBuilder.GetMarketPrice(orderEntryBase.Instrument, orderEntryBase.Side, account, QuoteValid.ValidForMarket));
                         orderEntryBase.SetStopPrice(double.NaN);
                     }
                     else if (OrderExecutionHelper.IsLimitOrderType(orderType))

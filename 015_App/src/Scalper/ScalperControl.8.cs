@@ -326,7 +326,7 @@ namespace Scalper
                 double price = 0;
                 // The closing order takes the current position's own side as its action.
                 int bidask = ((TradeItem)currentPosition).GetSide();
-                double amount = CurrentModel.CloseQuantity;
+                double amount = CurrentModel.Quantity;
 
                 if (usePositionAmount)
                 {
@@ -482,7 +482,7 @@ namespace Scalper
                 ClosePositionOrder reversePositionMessage = ClosePositionMessageFactory.Create(position, PlacedFrom.SCALPER);
                 // The send runs on a thread-pool task, off the UI thread. Any exception inside it
                 // is not caught by the surrounding try.
-                Task.Run(() => ((TradeItem)position).GetAccount().GetConnection().SendClosePosition(reversePositionMessage));
+                Task.Run(() => ((TradeItem)position).GetAccount().DataCache.SendClosePosition(reversePositionMessage));
             }
             catch (Exception ex)
             {

@@ -676,7 +676,7 @@ namespace Scalper
                     ArrayList tradeArr = tradeDetailsUc.Properties;
                     foreach (PropertyItem p48 in tradeArr)
                     {
-                        if (p48.GetCategoryName() != "property.hidden")
+                        if (p48.Group != "property.hidden")
                         {
                             p48.SetCategoryName(list);
                         }

@@ -13,11 +13,6 @@ namespace Scalper
         public double BuyQuantity { get; set; }
         public double SellQuantity { get; set; }
 
-        public double CloseQuantity
-        {
-            get { return Quantity; }
-        }
-
         public double IncreaseQty { get; set; } = 1.0;
 
         public double DecreaseQty { get; set; } = 1.0;

@@ -148,7 +148,7 @@ namespace Scalper
             // New pens and brushes are created on every colour, width or dash change, and the old
             // ones are not disposed here.
             linePen = new Pen(OverlayColor, LineWidth);
-            linePen = com.TalnoNor.Trading.util.Utils.ApplyDashStyle(linePen, LineDash);
+            linePen = com.TalnoNor.Trading.util.Utils.ApplyLineStyle(linePen, LineDash);
             labelBackBrush = new SolidBrush(OverlayColor);
             // The label text: black or white, whichever reads better on the overlay colour.
             labelTextBrush = new SolidBrush(ChartStyles.ColorHelper.GetContrastColor(OverlayColor));

@@ -1513,7 +1513,7 @@ namespace Scalper
         /// </summary>
         private string FormatAmount(GAIB ins, double amount)
         {
-            bool isLot = Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1();
+            bool isLot = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
             if (lotsMode == LotsMode.Lots)
             {
                 isLot = true;

@@ -424,7 +424,7 @@ namespace Scalper
                 // time; 11003 shows time only when the account has FUNCTION_SHOW_TIME_FOR_GTD.
                 if (this.ParentOrder.GetTimeInForce() == 11003 || this.ParentOrder.GetTimeInForce() == 11005)
                 {
-                    DateTime expiry = Core2.AppContext.AppSession().GetSettings().ToLocalTime(this.ParentOrder.GetExpireDate(), this.ParentOrder.GetDataCache());
+                    DateTime expiry = Core2.AppContext.AppSession().GetSettings().ToLocalTime(this.ParentOrder.ExpireTime, this.ParentOrder.GetDataCache());
                     string str3 = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") && this.ParentOrder.GetTimeInForce() != 11005 ? expiry.ToShortDateString() : expiry.ToString("dd.MM.yyyy HH:mm");
                     str2 = str2 + " (" + str3 + ")";
                 }

@@ -189,7 +189,7 @@ namespace Scalper2
                 newOrderPen.Color = penSettings.Color;
                 // SetDashStyle returns the pen it hands back, which replaces the field, so the
                 // alignment is set again afterwards on that result.
-                newOrderPen = Utils.SetDashStyle(newOrderPen, penSettings.Style);
+                newOrderPen = Utils.ApplyLineStyle(newOrderPen, penSettings.Style);
                 newOrderPen.Width = penSettings.Width;
                 newOrderPen.Alignment = PenAlignment.Inset;
             }

@@ -231,7 +231,7 @@ namespace Screens
             // The subject is the feedback type's value followed by the current date and time. It
             // assumes a type is selected, and Localize sets index 0, so SelectedItem is not null
             // here.
-            MailService.Instance.SendSupportReport((typeComboBox.SelectedItem as com.TalnoNor.Trading.util.Utils.ComboItem).value?.ToString() + " " + com.TalnoNor.Trading.util.Utils.GetCurrentTime().ToShortDateString() + " " + com.TalnoNor.Trading.util.Utils.GetCurrentTime().ToShortTimeString(), commentText.Text, list.ToArray(),
+            MailService.Instance.SendSupportReport((typeComboBox.SelectedItem as com.TalnoNor.Trading.util.Utils.ComboItem).value?.ToString() + " " + com.TalnoNor.Trading.util.Utils.ServerTime.ToShortDateString() + " " + com.TalnoNor.Trading.util.Utils.ServerTime.ToShortTimeString(), commentText.Text, list.ToArray(),
                 new ReportSentHandler(OnReportSent));
             // The form closes right after SendReport returns, and the result comes back later
             // through OnReportSent.

@@ -440,9 +440,9 @@ namespace Screens
 					changePasswordRequest.SetResult("AdditionalProperty." + result);
 				}
 			}
-			else if (!string.IsNullOrEmpty(changePasswordRequest.GetUserMessage()))
+			else if (!string.IsNullOrEmpty(changePasswordRequest.azpe))
 			{
-				changePasswordRequest.SetResult(changePasswordRequest.GetUserMessage());
+				changePasswordRequest.SetResult(changePasswordRequest.azpe);
 			}
 			else
 			{

@@ -21,11 +21,6 @@ namespace Screens
             return feature;
         }
 
-        public string GetTitle()
-        {
-            return DisplayText;
-        }
-
         public bool IsChecked()
         {
             return isChecked;

@@ -221,7 +221,7 @@ namespace Screens
             foreach (InfoBarOption option in infoBarFeatureSymbol.GetEntries().OfType<InfoBarOption>())
             {
                 ToolStripMenuItem tsmiInstrumentFeature = new ToolStripMenuItem();
-                tsmiInstrumentFeature.Text = option.GetTitle();
+                tsmiInstrumentFeature.Text = option.DisplayText;
                 tsmiInstrumentFeature.Tag = option;
                 tsmiInstrumentFeature.Checked = option.IsChecked();
                 // A feature is offered if it is already checked or if its id is among the
@@ -670,7 +670,7 @@ namespace Screens
                     {
                         // Every type-4 property that is true counts as a selected column. Its
                         // Index is the column number set in GetProperties.
-                        if (property.GetPropertyType() == 4 && (bool)property.GetValue())
+                        if (property.TypeCode == 4 && (bool)property.GetValue())
                             columns.Add(property.PropertyOrder);
                     }
 
@@ -695,7 +695,7 @@ namespace Screens
 
                         foreach (PropertyItem property in properties)
                         {
-                            if (property.GetPropertyType() == 4 && (bool)property.GetValue())
+                            if (property.TypeCode == 4 && (bool)property.GetValue())
                                 accountsItem.AddEntry(new InfoBarValue(-1, property.GetName()));
                         }
 

@@ -111,7 +111,7 @@ namespace Screens {
 				WorkspaceTabs.ActionTabTooltip = Charting.Localization2.Translate("workspace.ActionTab.Tooltip");
 				WorkspaceTabs.CloseTabTooltip = Charting.Localization2.Translate("workspace.CloseTab.Tooltip");
 				WorkspaceTabs.MoreTabTooltip = Charting.Localization2.Translate("workspace.MoreTab.Tooltip");
-				WorkspaceTabs.Font = Core2.AppContext2.Current2().Fonts.DefaultFont;
+				WorkspaceTabs.Font = Core2.AppContext2.Current2().GetFonts().DefaultFont;
 				WorkspaceTabs.OffsetBetweenTabs = 4;
 				WorkspaceTabs.UpdateTooltips();
 			}
@@ -204,7 +204,7 @@ namespace Screens {
 
 			foreach (DockPanel mdiWindow in Docking.Workspaces) {
 				// Only windows marked open are shown, but every window restores its layout.
-				if (mdiWindow.IsOpen) {
+				if (mdiWindow.IsVisible) {
 					mdiWindow.HostForm.Show();
 					mdiWindow.HostForm.BringToFront();
 

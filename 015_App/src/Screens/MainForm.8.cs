@@ -214,7 +214,7 @@ namespace Screens
 					// An expiry date saved in the past is clamped to today's date. For example, a
 					// stored date two days ago becomes today at midnight, and a future date is
 					// kept as it is.
-					DateTime dateTime = Utils.currentTime().Date;
+					DateTime dateTime = Utils.ServerTime.Date;
 					ExpiryValue timeInForceWrapper = PropertyItem.GetValue(properties, "TIF") as ExpiryValue;
 					if (timeInForceWrapper != null)
 					{

@@ -419,7 +419,7 @@ namespace Screens
 			}
 			// If the dock layout is not loaded yet, the run is deferred by setting a flag instead
 			// of running it now.
-			if (dockManager.IsLoaded)
+			if (dockManager.IsInitialized)
 			{
 				StartSession();
 			}
@@ -519,7 +519,7 @@ namespace Screens
 			statusBarControl.ShowSystemTooltip("dealTicket.messages.connectedSuccessfullyMessage");
 			infoBar?.RefreshData();
 			Tooltiper.Instance.ClearQueue();
-			toolStrip.Rebuild();
+			toolStrip.RebuildItems();
 			toolStrip.Localize();
 			accountDetailsWidget?.RefreshAll();
 			Charting.ChartSettings.VolumeBarsDisabled = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");

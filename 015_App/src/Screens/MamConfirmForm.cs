@@ -63,20 +63,20 @@ namespace Screens
 
             if (mamGroup != null)
             {
-                if (mamGroup.GetPrimaryContract() != null)
+                if (mamGroup.Instrument != null)
                 {
                     // These defaults apply only when the group has no primary contract. Otherwise
                     // the route's limits replace them.
                     decimal max = 1000000000.0m;
                     decimal min = 0m;
                     decimal inc = 1.0m;
-                    int decimals = PriceFormatter.GetQuantityDecimals(mamGroup.GetPrimaryContract(), Core2.AppContext.AppSession().GetSession().IsEnabled, mamGroup.Product, null);
+                    int decimals = PriceFormatter.GetQuantityDecimals(mamGroup.Instrument, Core2.AppContext.AppSession().GetSession().IsEnabled, mamGroup.Product, null);
 
                     if (Core2.AppContext.AppSession().GetSession().IsEnabled)
                     {
-                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product);
-                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product);
-                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.GetPrimaryContract(), mamGroup.Product, null);
+                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.Instrument, null, mamGroup.Product);
+                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.Instrument, null, mamGroup.Product);
+                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.Instrument, mamGroup.Product, null);
                     }
                     else
                     {
@@ -84,9 +84,9 @@ namespace Screens
                         // LotSize. For example, a minimum of 0.01 lots with LotSize 100000 becomes
                         // 1000 units. The increment is scaled the same way, so steps stay whole
                         // lots.
-                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product) * (decimal)mamGroup.GetPrimaryContract().LotSize;
-                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product) * (decimal)mamGroup.GetPrimaryContract().LotSize;
-                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.GetPrimaryContract(), mamGroup.Product, null) * (decimal)mamGroup.GetPrimaryContract().LotSize;
+                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.Instrument, null, mamGroup.Product) * (decimal)mamGroup.Instrument.LotSize;
+                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.Instrument, null, mamGroup.Product) * (decimal)mamGroup.Instrument.LotSize;
+                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.Instrument, mamGroup.Product, null) * (decimal)mamGroup.Instrument.LotSize;
                     }
                     // Maximum is set before Minimum. This keeps Minimum from ever being above
                     // Maximum while the range changes.
@@ -546,14 +546,14 @@ namespace Screens
                 {
                     return;
                 }
-                if (mamGroup != null && mamGroup.GetPrimaryContract() != null)
+                if (mamGroup != null && mamGroup.Instrument != null)
                 {
                     // The group keeps quantity in lots. In units mode the value is divided by
                     // LotSize, so 250 units with LotSize 100 is stored as 2.5 lots.
                     mamGroup.SetQuantity(
                         Core2.AppContext.AppSession().GetSession().IsEnabled ? 
                         (double)this.numQuantity.Value : 
-                        (double)this.numQuantity.Value / mamGroup.GetPrimaryContract().LotSize);
+                        (double)this.numQuantity.Value / mamGroup.Instrument.LotSize);
                 }
             }
             catch ( Exception ex )
@@ -592,7 +592,7 @@ namespace Screens
         {
             try
             {
-                if (mamGroup == null || mamGroup.GetPrimaryContract() == null)
+                if (mamGroup == null || mamGroup.Instrument == null)
                 {
                     return;
                 }
@@ -600,7 +600,7 @@ namespace Screens
                 //trading mode dependant
                 decimal quantity = Core2.AppContext.AppSession().GetSession().IsEnabled ? 
                     (decimal)mamGroup.Quantity : 
-                    (decimal)mamGroup.Quantity * (decimal)mamGroup.GetPrimaryContract().LotSize;
+                    (decimal)mamGroup.Quantity * (decimal)mamGroup.Instrument.LotSize;
                 
                 // This runs while updatingMAMSettings is still false, so the value set here is not
                 // written back to the group.
@@ -735,7 +735,7 @@ namespace Screens
             {
                 // Without a group or contract nothing can be allocated. The caller's account list
                 // is emptied and the dialog returns Cancel.
-                if (mamGroup == null || mamGroup.GetPrimaryContract() == null)
+                if (mamGroup == null || mamGroup.Instrument == null)
                 {
                     accounts.Clear();
 

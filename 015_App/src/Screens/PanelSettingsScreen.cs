@@ -921,7 +921,7 @@ namespace Screens
 				foreach (object prop in panelProperties)
 				{
 					PropertyItem dProp = prop as PropertyItem;
-					if (dProp != null && dProp.GetGroup() == groupName)
+					if (dProp != null && dProp.Group == groupName)
 					{
 						items.Add(dProp);
 					}
@@ -948,7 +948,7 @@ namespace Screens
 			for (int i = 0; i < panelProperties.Count; i++)
 			{
 				PropertyItem prop = panelProperties[i] as PropertyItem;
-				if (prop != null && prop.GetGroup() == dynPropGroup)
+				if (prop != null && prop.Group == dynPropGroup)
 				{
 					return true;
 				}
@@ -970,7 +970,7 @@ namespace Screens
 					{
 						// Properties in the "property.hidden" group are never passed back to the
 						// panel.
-						if (aa.GetGroup() != "property.hidden")
+						if (aa.Group != "property.hidden")
 						{
 							ar.Add(aa);
 						}

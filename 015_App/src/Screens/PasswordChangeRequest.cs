@@ -110,9 +110,6 @@ namespace Screens
 
         private bool resultSetAfterAnswer;
 
-        /// <summary>The server's own message (its error text), read when no result text is there.</summary>
-        public string GetUserMessage() { return azpe; }
-
         /// <summary>The count the message takes ({0}, the attempts left); -1: the answer carries none.</summary>
         public int GetErrorParameter() { return -1; }
 

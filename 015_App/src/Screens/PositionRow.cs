@@ -128,12 +128,12 @@ namespace Screens
                         {
                             if (useAccountCurrency)
                             {
-                                return com.TalnoNor.Trading.util.Utils.GetAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null);
+                                return com.TalnoNor.Trading.util.Utils.GetAssetValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null);
                             }
                             // Without account currency the current balance is converted by
                             // multiplying with the cross price, matching column 4, which switches
                             // to BalanceCrossPrice.
-                            return com.TalnoNor.Trading.util.Utils.GetAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null) * assetBalance.getCrossPrice();
+                            return com.TalnoNor.Trading.util.Utils.GetAssetValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null) * assetBalance.getCrossPrice();
                         }
                         return 0.0;
                     default:
@@ -166,7 +166,7 @@ namespace Screens
             {
                 if (assetBalance != null && ((Position)tradePosition).GetAccount() != null)
                 {
-                    return com.TalnoNor.Trading.util.Utils.FormatAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null);
+                    return com.TalnoNor.Trading.util.Utils.FormatAssetValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null);
                 }
                 return "0.0";
             }

@@ -252,10 +252,10 @@ namespace Screens
                 // The raw amount is taken as lots and multiplied by the instrument's LotSize; for
                 // example 3 lots with LotSize 100 show as 300. Account-operation amounts are
                 // already plain sums, so they skip this step.
-                if (!Core2.AppContext.AppSession().GetSettings().IsDCQ() && !bRTTradeNotificationBodyCase 
+                if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots && !bRTTradeNotificationBodyCase 
                     && reportMessage.Instrument != null)
                 {
-                    amount = PriceFormatter.FormatAmount(reportMessage.Instrument, Utils.ParseDouble(amount) * reportMessage.Instrument.LotSize, false, productType); // (the quantity text in units; the amount is the notice's number text)
+                    amount = PriceFormatter.FormatAmount(reportMessage.Instrument, Utils.ParseNumber(amount) * reportMessage.Instrument.LotSize, false, productType); // (the quantity text in units; the amount is the notice's number text)
                 }
 
                 // A plain stop order shows its stop price after "@", while a stop-limit order
@@ -396,7 +396,7 @@ namespace Screens
             // long shows the current UTC time rather than failing.
             if (long.TryParse(date.TrimEnd(';'), out _fDate))
             {
-                fDate = new DateTime(Utils.FromUnixTimeMs(_fDate), DateTimeKind.Utc); // (wire milliseconds -> ticks)
+                fDate = new DateTime(Utils.tomilliseconds(_fDate), DateTimeKind.Utc); // (wire milliseconds -> ticks)
             }
             else
             {

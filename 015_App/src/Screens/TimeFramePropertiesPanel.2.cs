@@ -104,8 +104,8 @@ namespace Screens
                         // Seconds are turned into minutes here, so 90 seconds becomes 1.5 minutes
                         // and can be compared against minute-based periods. Math.Abs keeps a
                         // negative interval from flipping the comparison below.
-                        double buildMinutes = Math.Abs(profileBuildFromTimePeriod == TimePeriods.Second ? profileBuildFromInterval / 60.0 : TimeFrame.GetMinutesForValueType(profileBuildFromTimePeriod, profileBuildFromInterval));
-                        double basedMinutes = Math.Abs(profileBasedOnTimePeriod == TimePeriods.Second ? profileBasedOnInterval / 60.0 : TimeFrame.GetMinutesForValueType(profileBasedOnTimePeriod, profileBasedOnInterval));
+                        double buildMinutes = Math.Abs(profileBuildFromTimePeriod == TimePeriods.Second ? profileBuildFromInterval / 60.0 : TimeFrame.GetPeriodMinutes(profileBuildFromTimePeriod, profileBuildFromInterval));
+                        double basedMinutes = Math.Abs(profileBasedOnTimePeriod == TimePeriods.Second ? profileBasedOnInterval / 60.0 : TimeFrame.GetPeriodMinutes(profileBasedOnTimePeriod, profileBasedOnInterval));
                         // Market profile is invalid when exactly one of the two periods is Tick,
                         // when the build-from span is shorter than the based-on span, or when it
                         // is not a whole multiple of it. Example: build from 60 minutes on 15

@@ -43,7 +43,7 @@ namespace Screens
                         tf.IsVolumeDotsVisible = volumeDotsCheckBox.Visible && volumeDotsCheckBox.Checked;
                         break;
                     case "time":
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)timeBuildFromComboBox.SelectedItem).value, (int)timeValueNumeric.getValue()), -1, IChartData.Create(ChartDataType.TICK_CHART, -1, ""), null, false);
+                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)timeBuildFromComboBox.SelectedItem).value, (int)timeValueNumeric.getValue()), -1, IChartData.Create(ChartDataType.TICK_CHART, -1, ""), null, false);
                         break;
                     case "priceRange":
                         // Price range frames are marked by the fixed range 2011; the setter checks
@@ -72,10 +72,10 @@ namespace Screens
 
                         RenkoData renkoDaataType = new RenkoData(rstyle, upBarsColor, downBarsColor, noChangesBarsColor, hideNoChangebars, showPercent, renkoNew_OnlyShow50);
 
-                        tf = new TimeFrame(TimeFrame.getModfactor(mod, mod_InMinutesMultiplier), -1, renkoDaataType, null, false);
+                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes(mod, mod_InMinutesMultiplier), -1, renkoDaataType, null, false);
                         break;
                     case "kagi":
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)kagiBuildFromComboBox.SelectedItem).value, (int)kagiValueNumeric.getValue()), -1,
+                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)kagiBuildFromComboBox.SelectedItem).value, (int)kagiValueNumeric.getValue()), -1,
                             new KagiData((int)kagiReversalNumeric.getValue()), null, false);
                         break;
                     case "pnf":
@@ -83,12 +83,12 @@ namespace Screens
                         PNFStyle style = (PNFStyle)((ComboItem)pnfStyleComboBox.SelectedItem).value;
                         int reversal = (int)pnfReversalNumeric.getValue();
                         PointAndFigureData pnfType = new PointAndFigureData(range, style, reversal);
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)pnfBuildFromComboBox.SelectedItem).value,
+                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)pnfBuildFromComboBox.SelectedItem).value,
                             (int)pnfValueNumeric.getValue()), -1, pnfType, null, false);
                         break;
                     case "lineBreak":
                         LineBreakData lineBreakType = new LineBreakData((int)lineBreakLinesNumeric.getValue());
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)lineBreakBuildFromComboBox.SelectedItem).value,
+                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)lineBreakBuildFromComboBox.SelectedItem).value,
                             (int)lineBreakValueNumeric.getValue()), -1, lineBreakType, null, false);
                         break;
                     case "volume":
@@ -136,7 +136,7 @@ namespace Screens
                                 volumeChartDataType = new ClusterData(vm, clusterTypes);
                                 break;
                         }
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)clusterBuildFromComboBox.SelectedItem).value,
+                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)clusterBuildFromComboBox.SelectedItem).value,
                             (int)clusterValueNumeric.getValue()), -1, volumeChartDataType, null, false);
                         break;
                     case "marketProfile":
@@ -147,10 +147,10 @@ namespace Screens
                         // The volume profile period and multiplier go inside the data; the frame's
                         // own modfactor comes from the market profile controls.
                         MarketProfileData mpType = new MarketProfileData(modvp, modvpm);
-                        tf = new TimeFrame(TimeFrame.getModfactor(modmp, modmpm), -1, mpType, null, false);
+                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes(modmp, modmpm), -1, mpType, null, false);
                         break;
                     case "HeikenAshi":
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)timeHeikenAshiComboBox.SelectedItem).value,
+                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)timeHeikenAshiComboBox.SelectedItem).value,
                             (int)timeHeikenAshiNumeric.getValue()), -1, ChartDataType.HEKIN_ASHI, null, null);
                         break;
                     case "VolumeRange":
@@ -193,13 +193,13 @@ namespace Screens
                                 ComboBoxHelper.setComboBox(clusterBuildFromComboBox, mod);
                                 // The stored range is turned back into a multiplier for the given
                                 // period.
-                                clusterValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                                clusterValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
 
                                 ClusterData vc = value.ChartData as ClusterData;
                                 if (vc != null)
                                 {
-                                    ComboBoxHelper.setComboBox(clusterDataTypeComboBox, vc.GetVolumeMode());
-                                    if (vc.GetVolumeMode() == VolumeMode.CustomPair)
+                                    ComboBoxHelper.setComboBox(clusterDataTypeComboBox, vc.MainDataType);
+                                    if (vc.MainDataType == VolumeMode.CustomPair)
                                     {
                                         if (vc.getSubModes().Count == 2)
                                         {
@@ -207,7 +207,7 @@ namespace Screens
                                             ComboBoxHelper.setComboBox(clusterPar2ComboBox, vc.getSubModes()[1]);
                                         }
                                     }
-                                    else if (vc.GetVolumeMode() == VolumeMode.VolumeImbalance)
+                                    else if (vc.MainDataType == VolumeMode.VolumeImbalance)
                                     {
                                         // Values missing from older settings fall back to 150 and
                                         // 30.
@@ -224,7 +224,7 @@ namespace Screens
                             else if (value.GetCompareType() == SeriesKind.MarketProfile)
                             {
                                 ComboBoxHelper.setComboBox(mpBuildFromComboBox, mod);
-                                mpBuildFromValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                                mpBuildFromValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
 
                                 MarketProfileData md = value.ChartData as MarketProfileData;
                                 if (md != null)
@@ -234,12 +234,12 @@ namespace Screens
                                 }
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "marketProfile");
                             }
-                            else if (value.GetRange() <= 0)
+                            else if (value.Period <= 0)
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "tick");
-                                tickValueNumeric.setValue(value.GetRange() == 0 ? 1 : -value.GetRange());
+                                tickValueNumeric.setValue(value.Period == 0 ? 1 : -value.Period);
                             }
-                            else if (value.GetRange() == 2011)
+                            else if (value.Period == 2011)
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "priceRange");
                                 rangeValueNumeric.setValue(((PriceRangeData)value.ChartData).RangeSize);
@@ -248,58 +248,58 @@ namespace Screens
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "time");
                                 ComboBoxHelper.setComboBox(timeBuildFromComboBox, mod);
-                                timeValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                                timeValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
                             }
                             break;
                         case ChartDataType.HEKIN_ASHI:
                             ComboBoxHelper.setComboBox(chartTypeCombo, "HeikenAshi");
                             ComboBoxHelper.setComboBox(timeHeikenAshiComboBox, mod);
-                            timeHeikenAshiNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            timeHeikenAshiNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
                             break;
                         case ChartDataType.RENKO_CHART:
                             ComboBoxHelper.setComboBox(renkoBuildFromComboBox, mod);
-                            renkoValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            renkoValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
                             // Renko settings are rebuilt by parsing the frame's stored data
                             // string.
-                            RenkoData renkoSettins = new RenkoData(value.GetOrignalData());
-                            renkoReversalNumeric.setValue(renkoSettins.getUpBarsColor());
-                            ComboBoxHelper.setComboBox(renkoStyleComboBox, renkoSettins.getStyle());
-                            renkoExtensionNumeric.setValue(renkoSettins.getDownBarsColor());
-                            renkoNewExtensionNumeric.setValue(renkoSettins.getNoChangesBarsColor());
+                            RenkoData renkoSettins = new RenkoData(value.AdditionalKey);
+                            renkoReversalNumeric.setValue(renkoSettins.BrickSize);
+                            ComboBoxHelper.setComboBox(renkoStyleComboBox, renkoSettins.Style);
+                            renkoExtensionNumeric.setValue(renkoSettins.Extension);
+                            renkoNewExtensionNumeric.setValue(renkoSettins.Inversion);
 
-                            showWicksCheckBox.Checked = renkoSettins.getHideNochange();
-                            buildCurrentBarCheckBox.Checked = renkoSettins.getShowPercents();
-                            newBoxOnBreakCheckBox.Checked = renkoSettins.getShowOnly50Percent();
+                            showWicksCheckBox.Checked = renkoSettins.ShowWicks;
+                            buildCurrentBarCheckBox.Checked = renkoSettins.BuildCurrentBar;
+                            newBoxOnBreakCheckBox.Checked = renkoSettins.NewBoxOnBreak;
 
                             ComboBoxHelper.setComboBox(chartTypeCombo, "renkoNew");
                             break;
                         case ChartDataType.KAGI_CHART:
                             ComboBoxHelper.setComboBox(kagiBuildFromComboBox, mod);
-                            kagiValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            kagiValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
                             // The stored data is a '$'-separated string whose first field is the
                             // kagi range.
-                            kagiReversalNumeric.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[0]));
+                            kagiReversalNumeric.setValue(Convert.ToInt32(value.AdditionalKey.Split('$')[0]));
                             ComboBoxHelper.setComboBox(chartTypeCombo, "kagi");
                             break;
                         case ChartDataType.LINE_BREAK:
                             ComboBoxHelper.setComboBox(lineBreakBuildFromComboBox, mod);
-                            lineBreakValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
-                            lineBreakLinesNumeric.setValue(((LineBreakData)value.ChartData).getLineBreaks());
+                            lineBreakValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
+                            lineBreakLinesNumeric.setValue(((LineBreakData)value.ChartData).LineCount);
                             ComboBoxHelper.setComboBox(chartTypeCombo, "lineBreak");
                             break;
                         case ChartDataType.PNF:
                             ComboBoxHelper.setComboBox(pnfBuildFromComboBox, mod);
-                            pnfValueNumeric.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            pnfValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
                             // Point and figure fields are range, style and reversal, at positions
                             // 0, 1 and 2.
-                            pnfReversalNumeric.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[2]));
-                            pnfBoxNumeric.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[0]));
-                            ComboBoxHelper.setComboBox(pnfStyleComboBox, (RenkoStyle)Convert.ToInt32(value.GetOrignalData().Split('$')[1]));
+                            pnfReversalNumeric.setValue(Convert.ToInt32(value.AdditionalKey.Split('$')[2]));
+                            pnfBoxNumeric.setValue(Convert.ToInt32(value.AdditionalKey.Split('$')[0]));
+                            ComboBoxHelper.setComboBox(pnfStyleComboBox, (RenkoStyle)Convert.ToInt32(value.AdditionalKey.Split('$')[1]));
                             ComboBoxHelper.setComboBox(chartTypeCombo, "pnf");
                             break;
                         case ChartDataType.VOLUME_RANGE:
                             ComboBoxHelper.setComboBox(chartTypeCombo, "VolumeRange");
-                            volumeRangeValueNumeric.setValue(((VolumeRangeData)value.ChartData).getBarValueDecimal());
+                            volumeRangeValueNumeric.setValue(((VolumeRangeData)value.ChartData).Volume);
                             break;
                         default:
                             // Unknown data types fall back to the time chart type, leaving its

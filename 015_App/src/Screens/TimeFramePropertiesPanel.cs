@@ -179,13 +179,13 @@ namespace Screens
             }
             // Groups are shown only when the static localizer flag allows it and the cache has at
             // least one group.
-            clusterGroupsVisible = !clusterBuyerSellerHidden && seriesCache.GetGroupCount() > 0;
+            clusterGroupsVisible = !clusterBuyerSellerHidden && seriesCache.Count > 0;
             SetVolumeBlockVisible(clusterGroupsVisible);
             List<com.TalnoNor.Trading.util.Utils.BoolValue> list = new List<com.TalnoNor.Trading.util.Utils.BoolValue>();
             // Groups are merged by name, and names come out sorted by the SortedDictionary. For
             // example, ids 3 and 7 both named "A" become one checked item carrying [3, 7].
             SortedDictionary<string, List<int>> sortedDictionary = new SortedDictionary<string, List<int>>();
-            foreach (int key in seriesCache.GetGroups().Keys)
+            foreach (int key in seriesCache.InstrumentsById.Keys)
             {
                 string t_ClusterColor = seriesCache.GetGroup(key).Name;
                 if (!sortedDictionary.TryGetValue(t_ClusterColor, out var value))
@@ -333,13 +333,13 @@ namespace Screens
             {
                 // A period value of 0 is treated like the tick aggregation and needs the same
                 // capability and tick history.
-                if (tFInfo.GetPeriodValue() == 0)
+                if (tFInfo.Period == 0)
                 {
                     return Core2.AppContext.AppSession().AccountData.DCache.GetCapabilities().Supports(0) && com.TalnoNor.Trading.util.Utils.IsTickHistoryEnabled();
                 }
                 // In Lite builds only time frames, and tick frames whose period is not 2011, stay
                 // visible.
-                return tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.Default || (tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.Default && tFInfo.GetPeriodValue() != 2011);
+                return tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.Default || (tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.Default && tFInfo.Period != 2011);
             }
             if (tFInfo.GetKind() == Parties.SeriesKind.Cluster)
             {
@@ -351,7 +351,7 @@ namespace Screens
             }
             bool flag = Core2.AppContext.AppSession().AccountData.DCache.GetCapabilities().Supports(0);
             // Period values 0 and 2011 depend only on capability 0 outside Lite builds.
-            if (tFInfo.GetPeriodValue() == 0 || tFInfo.GetPeriodValue() == 2011)
+            if (tFInfo.Period == 0 || tFInfo.Period == 2011)
             {
                 return flag;
             }

@@ -347,7 +347,7 @@ namespace Screens
             {
                 // The available balance given to the input is rounded to the asset's Point. The
                 // input uses it because SetUseAvailableBalance was enabled in the constructor.
-                this.amountNumeric.SetAvailableBalance((decimal)Utils.DDecimal(this.fromBalance.GetWithdrawalAvailable(), this.fromBalance.Asset.Point));
+                this.amountNumeric.SetAvailableBalance((decimal)Utils.Truncate(this.fromBalance.GetWithdrawalAvailable(), this.fromBalance.Asset.Point));
                 this.AvailableValueLabel.Text = this.fromBalance.formatTruncatePrice(this.fromBalance.GetWithdrawalAvailable());
             }
 

@@ -39,10 +39,5 @@ namespace Selectors
 				item.Selected = false;
 			SelectItem(null);
 		}
-
-		public void ClearItems()
-		{
-			Clear();
-		}
 	}
 }

@@ -13,20 +13,6 @@ namespace Session
 		{
 		}
 
-		/// <summary>
-		/// Quantities are shown in lots (IsQuantityInLots), under the names the deal ticket and the cancel
-		/// confirmation ask it by: when it is off, a quantity in lots is shown times the lot size (3 lots of 100: 300).
-		/// </summary>
-		public bool IsDCQ()
-		{
-			return IsQuantityInLots;
-		}
-
-		public bool __n2e956e9cfed586ad4f1a10a1()
-		{
-			return IsQuantityInLots;
-		}
-
 		/// <summary>The user's RSS sources, as the RSS panels read them.</summary>
 		public RssManagement.RssSourceList __nb114205cc8c35d47aedcd293()
 		{

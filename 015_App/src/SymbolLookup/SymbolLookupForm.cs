@@ -221,7 +221,7 @@ namespace SymbolLookup
                                 // Expiry nodes are matched by the short date string, so two
                                 // expiries that format the same under the current culture share
                                 // one node.
-                                InstrumentTreeNode expParent = parent.Childs.Find(a => a.DisplayName == strikeInstrumet.ExpDate.ToShortDateString());
+                                InstrumentTreeNode expParent = parent.Childs.Find(a => a.Title == strikeInstrumet.ExpDate.ToShortDateString());
 
                                 if (expParent == null)
                                 {
@@ -265,7 +265,7 @@ namespace SymbolLookup
 
                                     // In option-master mode the root is relabelled with the source
                                     // name of the futures base instrument.
-                                    parent.DisplayName = strikeInstrumet.ForwardBaseInstrument.SourceName;
+                                    parent.Title = strikeInstrumet.ForwardBaseInstrument.SourceName;
                                     parent.Tag = item;
                                 }
                                 else
@@ -273,7 +273,7 @@ namespace SymbolLookup
                                     // In option-master mode a non-futures root takes on the
                                     // option's own name, description and exchange, so each root
                                     // ends up showing the last option processed for that base.
-                                    parent.DisplayName = displayName;
+                                    parent.Title = displayName;
                                     parent.Description = description;
                                     parent.Exchange = exchanges;
                                     parent.Tag = strikeInstrumet;
@@ -391,7 +391,7 @@ namespace SymbolLookup
 
             foreach (var n in instrumentTree.RootNodes)
             {
-                if (n.DisplayName == baseInstrumentName)
+                if (n.Title == baseInstrumentName)
                 {
                     InstrumentTreeNode parent = n.Tag as InstrumentTreeNode;
 
@@ -412,7 +412,7 @@ namespace SymbolLookup
         {
             foreach (var n in instrumentTree.RootNodes)
             {
-                if (n.HasChildren)
+                if (n.HasChildNodes)
                 {
                     InstrumentTreeNode parent = n.Tag as InstrumentTreeNode;
                     if (parent != null)

@@ -68,7 +68,7 @@ namespace TableAlerts {
                     IPosition pos = null;
                     try
                     {
-                        pos = Core2.AppContext.AppSession().AccountData.GetTradingState().FindPosition(posIDArray[i]);
+                        pos = Core2.AppContext.AppSession().AccountData.DCache.FindPosition(posIDArray[i]);
                     }
                     catch
                     {

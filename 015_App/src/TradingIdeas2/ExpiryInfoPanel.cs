@@ -45,8 +45,8 @@ namespace TradingIdeas2
                 Trading.Orders.OrderBuilder state = orderState();
                 if (state == null)
                     return false;
-                int tif = state.GetTimeInForce();
-                DateTime expireTime = state.GetExpireTime();
+                int tif = state.TimeInForce;
+                DateTime expireTime = state.ExpireDate;
                 return (tif == 11003 || tif == 11005) && expireTime != DateTime.MinValue && expireTime != default(DateTime);
             }
         }
@@ -83,8 +83,8 @@ namespace TradingIdeas2
                 valueLabel.Text = string.Empty;
                 return;
             }
-            DateTime expireTime = state.GetExpireTime();
-            valueLabel.Text = state.GetTimeInForce() == 11003 ? expireTime.ToShortDateString() : expireTime.ToString();
+            DateTime expireTime = state.ExpireDate;
+            valueLabel.Text = state.TimeInForce == 11003 ? expireTime.ToShortDateString() : expireTime.ToString();
         }
     }
 }

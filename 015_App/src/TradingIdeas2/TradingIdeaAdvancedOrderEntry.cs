@@ -65,7 +65,7 @@ namespace TradingIdeas2
         {
             // previousProductType is kept so a declined change can restore the combo.
             previousProductType = currentProductType;
-            currentProductType = OrderEntryState.GetSelectedProductType();
+            currentProductType = OrderEntryState.ProductType;
             if (!isReadOnly && productTypeEventsEnabled)
             {
                 string text = string.Format(Charting.Localization2.Translate("panel.tradingIdeasV2.ModifyProductType"), InstrumentFormatter.FormatProductType(TradingIdea.Instrument, previousProductType), InstrumentFormatter.FormatProductType(TradingIdea.Instrument, currentProductType));
@@ -80,7 +80,7 @@ namespace TradingIdeas2
                 }
                 else
                 {
-                    TradingIdea.SelectedProductType = OrderEntryState.GetSelectedProductType();
+                    TradingIdea.SelectedProductType = OrderEntryState.ProductType;
                 }
                 TotalPanel.ShortcutsEnabled = true;
             }
@@ -149,7 +149,7 @@ namespace TradingIdeas2
             tradingIdea.SetAccount(SelectedAccount);
             tradingIdea.Quantity = value;
             tradingIdea.TrailingPercent = TrailingPercent;
-            tradingIdea.SelectedProductType = OrderEntryState.GetSelectedProductType();
+            tradingIdea.SelectedProductType = OrderEntryState.ProductType;
             if (leverageControl != null && HasLeverages)
             {
                 tradingIdea.SetLeverage(leverageControl.SelectedLeverage);
@@ -223,7 +223,7 @@ namespace TradingIdeas2
         private void UpdateSlTpLabels()
         {
             if (TradingIdea.Instrument == null) { return; }
-            bool offsetView = Utils.IsOffsetModeEnabled() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
+            bool offsetView = Utils.GetSltpOffsetMode() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
             bool trailingStop = TradingIdea.StopLossKind == OrderSide.TRAILING;
             SlTpHolder slTp = CalculateSlTp();
             double slPrice = slTp.SlValue;
@@ -237,7 +237,7 @@ namespace TradingIdeas2
             int side = TradingIdea.Side;
             decimal price = (decimal)TradingIdea.Price;
             decimal stopPrice = (decimal)TradingIdea.StopPrice;
-            ProductType productType = TradingIdea.ProductTypeOverride ?? OrderEntryState.GetSelectedProductType();
+            ProductType productType = TradingIdea.ProductTypeOverride ?? OrderEntryState.ProductType;
             decimal quantity = lotsInput.Quantity;
             double slValue = slPrice;
             if (!double.IsNaN(slLimitPrice))
@@ -288,7 +288,7 @@ namespace TradingIdeas2
         /// </summary>
         private SlTpHolder CalculateSlTp()
         {
-            bool offsetView = Utils.IsOffsetModeEnabled() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
+            bool offsetView = Utils.GetSltpOffsetMode() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
             OrderSide tpOffsetType = TradingIdea.StopPriceKind;
             OrderSide slOffsetType = TradingIdea.StopLossKind;
             Instrument instrument = TradingIdea.Instrument;

@@ -142,7 +142,7 @@ namespace TradingIdeas2
           orderEntry.ValidateIdeaRemoval = canRemoveCollapsed;
         
         if ((idea != null))
-          idea.ExpirationTime = Utils.GetServerTime();
+          idea.ExpirationTime = Utils.ServerTime;
         
         layoutDirty = true;
       }
@@ -745,7 +745,7 @@ namespace TradingIdeas2
       if ((idea == null))
         return;
       
-      TimeSpan timeSpan = idea.ExpirationTime - Utils.GetServerTime();
+      TimeSpan timeSpan = idea.ExpirationTime - Utils.ServerTime;
       if ((timeSpan > TimeSpan.Zero) && !canRemoveCollapsed)
         labelLifeTime.RemainingTime = timeSpan;
       else

@@ -90,10 +90,10 @@ namespace __nb55de7d91e5a9861e34f6897
         /// <summary>The filters of the sector and of the industry at the point (the industry's null outside one; both null off the map).</summary>
         public (FilterContainer, FilterContainer) GetAreasAt(Point location)
         {
-            SectorMap sector = sectors.FirstOrDefault(s => s.__na6fd15b10f33a7047d6079c5() && s.Bounds.Contains(location));
+            SectorMap sector = sectors.FirstOrDefault(s => s.Visible && s.Bounds.Contains(location));
             if (sector == null)
                 return (null, null);
-            IndustryMap industry = sector.__n9fa38136a7a5e1a5795909be().FirstOrDefault(i => i.__na6fd15b10f33a7047d6079c5() && i.Bounds.Contains(location));
+            IndustryMap industry = sector.__n9fa38136a7a5e1a5795909be().FirstOrDefault(i => i.Visible && i.Bounds.Contains(location));
             return (sector.Filter, industry != null ? industry.Filter : null);
         }
 
@@ -161,7 +161,7 @@ namespace __nb55de7d91e5a9861e34f6897
                     {
                         double change = tile.GetHeatmapData().Item.ChangePercentValue;
                         ColorScaleInterval cell = colorScale != null && !double.IsNaN(change) ? colorScale.Find(change) : null;
-                        tile.Color = cell != null ? cell.GetColor() : (viewSettings != null ? viewSettings.MidColor : Color.Gray);
+                        tile.Color = cell != null ? cell.Color : (viewSettings != null ? viewSettings.MidColor : Color.Gray);
                         tile.Dimmed = cell != null && !cell.IsOn();
                     }
         }

@@ -15,14 +15,5 @@ namespace __nbd344a21d3dfc49231e159de
         /// <summary>The current filter shows the area.</summary>
         internal bool Visible { get; set; } = true;
 
-        public bool __na6fd15b10f33a7047d6079c5()
-        {
-            return Visible;
-        }
-
-        public Rectangle __n7917e90db1f0e9c080a717b6()
-        {
-            return Bounds;
-        }
     }
 }

@@ -25,12 +25,6 @@ namespace AdvancedCharts
         {
         }
 
-        public event Action ChartUpdated
-        {
-            add { ReturnsStatisticsVisibleChanged += value; }
-            remove { ReturnsStatisticsVisibleChanged -= value; }
-        }
-
         /// <summary>The aggregation the chart's selector asks for, as the panel's range (by position: daily first, monthly second).</summary>
         public event Action<App.Portfolio.ChartRange> ChartStateChanged
         {
@@ -61,12 +55,6 @@ namespace AdvancedCharts
                     MainWindow.AutoScale = value;
                 MarkChartDirty();
             }
-        }
-
-        public bool IsLogScale
-        {
-            get { return BarStatisticsEnabled; }
-            set { BarStatisticsEnabled = value; }
         }
 
         public bool CanZoomOut => MainWindow != null && MainWindow.CanZoomOut;

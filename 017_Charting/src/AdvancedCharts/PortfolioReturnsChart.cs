@@ -761,7 +761,7 @@ namespace AdvancedCharts
 			// 1. It is also 1 when no dates are held, so the zoom range always stays at least 5
 			// wide.
 			this.ZoomLevel = ((this.returnsByDate.Values.Count > 0) ? Math.Max(1, this.returnsByDate.Values.Max((List<InstrumentInfo> instruments) => instruments.Count)) : 1);
-			this.RenderState.NeedsRedraw = true;
+			this.RenderState.Invalidated = true;
 			if (list.Count > 0)
 			{
 				// Reports each unresolved tradable id only once, showing the route id of its first
@@ -805,7 +805,7 @@ namespace AdvancedCharts
 			this.assetReturnsRenderer.ClearSeries();
 			this.instrumentBrushes.Clear();
 			this.returnsByDate.Clear();
-			this.RenderState.NeedsRedraw = true;
+			this.RenderState.Invalidated = true;
 		}
 		public void SetLevels(List<double> levels)
 		{

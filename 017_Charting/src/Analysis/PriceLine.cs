@@ -38,7 +38,7 @@ namespace Analysis
         // The previous pen is disposed before a new one is built, so each style change leaves a
         // single live pen.
         this.linePen = new Pen(this.style.Color, (float) this.style.Width);
-        Utils.__n66fb7215b9c86894b0b5526a(this.linePen, this.style.Style);
+        Utils.ApplyLineStyle(this.linePen, this.style.Style);
       }
     }
 

@@ -90,7 +90,6 @@ namespace ChartStyles
             PropertyItem item = Find(properties, name);
             return item != null ? item.GetValue() : defaultValue;
         }
-        public static new PropertyItem FindPropertyByName(ArrayList properties, string name) { return Find(properties, name); }
         public static object __nc7521206daa5857b3335b446(ArrayList properties, string name, object defaultValue = null) { return GetValue(properties, name, defaultValue); }
 
         /// <summary>
@@ -115,8 +114,6 @@ namespace ChartStyles
         public object GetPropertyValue() { return Value; }
         public object getValue() { return Value; }
         public object getPropValue() { return Value; }
-        public object GetCurrentValue() { return Value; }
-        public object getValueByType() { return Value; }
         public object __n52a838dbc41e7db394fb808d() { return Value; }
         public void SetValue(object value) { Value = value; }
         /// <summary>An offset setting's value (a Resources.NumericValue: ticks shown in the offset mode's unit).</summary>
@@ -124,15 +121,11 @@ namespace ChartStyles
 
         public string GetName() { return Name; }
         public string GetKey() { return Name; }
-        public string __n8c77df1b0434302e427dc16f() { return Name; }
         /// <summary>Read: the setting's name; set: the separator (sub-group title) it is shown under.</summary>
         public string GroupName { get { return Name; } set { ParentGroup = value; } }
-        public string GetGroup() { return Group; }
-        public string GetCategory() { return Group; }
         public void SetName(string name) { Name = name; }
         public void SetGroup(string group) { Group = group; }
         public void SetCategory(string group) { Group = group; }
-        public string GetCategoryName() { return Group; }
         public void SetCategoryName(string group) { Group = group; }
 
         public void SetDisplayName(string text) { Caption = text; }
@@ -150,12 +143,6 @@ namespace ChartStyles
         public void SetTooltip(string text) { Tooltip = text; }
         /// <summary>The item's XML (an element; null for an item that is not serialized).</summary>
         public XmlElement ToXmlElement() { return ToXmlNode() as XmlElement; }
-        /// <summary>The heatmap settings' name of the item's key.</summary>
-        public string getID() { return Name; }
-        /// <summary>The group key the item is shown under ("property.hidden": not shown).</summary>
-        public string GetTitleKey() { return Group; }
-        /// <summary>The editor type code given at construction (4: a check box).</summary>
-        public int GetPropertyType() { return TypeCode; }
         /// <summary>Takes the named item out of the list (= RemoveProperty).</summary>
         public static void ClearProperty(ArrayList properties, string name) { RemoveProperty(properties, name); }
 

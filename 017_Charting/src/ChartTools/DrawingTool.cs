@@ -302,7 +302,7 @@ namespace ChartTools
             {
                 linePen.Color = colorHighligth;
                 linePen.Width = fatLine;
-                Utils.ApplyDashStyle(linePen, styleId);
+                Utils.ApplyLineStyle(linePen, styleId);
             }
             catch
             {
@@ -323,7 +323,7 @@ namespace ChartTools
                 dottedPen.Color = colorHighligth;
                 dottedPen.Width = fatLine;
                 // The dotted pen always uses dash style 6, whatever style the user picked.
-                Utils.ApplyDashStyle(dottedPen, 6);
+                Utils.ApplyLineStyle(dottedPen, 6);
             }
             catch
             {
@@ -336,7 +336,7 @@ namespace ChartTools
             {
                 rayPen.Color = colorHighligth;
                 rayPen.Width = fatLine;
-                Utils.ApplyDashStyle(rayPen, rayStyle);
+                Utils.ApplyLineStyle(rayPen, rayStyle);
             }
             catch
             {
@@ -349,7 +349,7 @@ namespace ChartTools
             {
                 highlightPen.Color = ColorHighlight;
                 highlightPen.Width = fatLine;
-                Utils.ApplyDashStyle(highlightPen, styleId);
+                Utils.ApplyLineStyle(highlightPen, styleId);
             }
             catch
             {
@@ -1244,14 +1244,14 @@ namespace ChartTools
                             // IdNumber, chartID, State and WinNum are left out, so applying a
                             // template never moves a tool to another chart or changes its
                             // identity.
-                            if (prop1.GetSubIndexName() == "property.appearance"
-                                || prop1.GetSubIndexName() == "property.colors_param"
-                                || prop1.GetIndexName() == "chart.tools.points"
-                                || prop1.GetIndexName().Contains("Level")
-                                || prop1.GetIndexName().Contains("property.fib.Arc")
-                                || prop1.GetIndexName() == "K"
-                                || prop1.GetIndexName() == "Reverse"
-                                || prop1.GetSubIndexName() == "property.Visibility")
+                            if (prop1.Group == "property.appearance"
+                                || prop1.Group == "property.colors_param"
+                                || prop1.Name == "chart.tools.points"
+                                || prop1.Name.Contains("Level")
+                                || prop1.Name.Contains("property.fib.Arc")
+                                || prop1.Name == "K"
+                                || prop1.Name == "Reverse"
+                                || prop1.Group == "property.Visibility")
                             {
                                 returnValue.AppendChild(TradingPlatform.XmlDocument.ImportNode(((ToolProperty)prop[i]).ToXmlElement(), true));
                             }

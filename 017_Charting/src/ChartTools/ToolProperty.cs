@@ -41,12 +41,6 @@ namespace ChartTools
         {
         }
 
-        /// <summary>The setting's name (the drawings' name for it).</summary>
-        public string GetIndexName() { return Name; }
-
-        /// <summary>The group the setting is shown under ("property.appearance", "property.hidden" ...).</summary>
-        public string GetSubIndexName() { return Group; }
-
         /// <summary>The setting as the element a drawing scheme saves.</summary>
         public System.Xml.XmlElement ToXmlElement() { return (System.Xml.XmlElement)ToXmlNode(); }
 

@@ -35,12 +35,12 @@ namespace ChartTools2
 				ArrayList res = new ArrayList();
 				foreach (PropertyItem prop in props)
 				{
-					if (prop.GetGroup() == "property.Points" ||
-						prop.GetGroup() == "property.hidden" ||
+					if (prop.Group == "property.Points" ||
+						prop.Group == "property.hidden" ||
 						prop.GetName() == "Line" ||
 						prop.GetName() == "IsBackground"||
 						prop.GetName() == "property.IsSyncActive"||
-						prop.GetGroup() == "property.Visibility"||
+						prop.Group == "property.Visibility"||
 						prop.GetName() == "IsLockLocation"
 						)
 					{

@@ -59,7 +59,7 @@ namespace ChartTools2
             fibloStyle = 6;
             // Applies dash style 6 to the Fibonacci pen. The Properties editor reports the same
             // fibloStyle back.
-            Utils.AppendDashStyle(fibloColor, fibloStyle);
+            Utils.ApplyLineStyle(fibloColor, fibloStyle);
             fibloInsideCloud = true;
             created = false;
             anchorMode = AnchorMode.Fixed;
@@ -264,7 +264,7 @@ namespace ChartTools2
                 var ch = prop.GetValue() as LineStyle;
                 fibloColor.Color = ch.Color;
                 fibloColor.Width = (float)ch.Width;
-                Utils.AppendDashStyle(fibloColor, ch.Style);
+                Utils.ApplyLineStyle(fibloColor, ch.Style);
                 // ShowOuterLines is kept as the inside-cloud flag.
                 fibloInsideCloud = ((LineStyle)prop.GetValue()).ShowOuterLines;
             }

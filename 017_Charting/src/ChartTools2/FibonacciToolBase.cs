@@ -66,7 +66,7 @@ namespace ChartTools2
             {
                 // Builds a new Pen on each call, and the caller receives it inside the LevelStyle.
                 Pen pen = new Pen(highlight ? LightenColor(options[index].GetStyle().Color) : options[index].GetStyle().Color, (float) options[index].GetStyle().Width);
-                Utils.AppendDashStyle(pen, options[index].GetStyle().Dash);
+                Utils.ApplyLineStyle(pen, options[index].GetStyle().Dash);
                 Font captionFont = options[index].GetCaptionFont();
                 Color captionColor = options[index].GetCaptionColor();
                 return new LevelStyle(pen, captionFont, captionColor);
@@ -146,7 +146,7 @@ namespace ChartTools2
             {
                 // Takes every Fibonacci-category item except the marker and the negative-value
                 // switch. The remaining items are read as levels in the order they arrive.
-                if (item.GetCategory() == "property.Fibonacci" && item.GetName() != "IsFibbonacci" &&
+                if (item.Group == "property.Fibonacci" && item.GetName() != "IsFibbonacci" &&
                     !(item.GetName() == "EnableNegativeFibonacciValue"))
                 {
                     levelsProperties.Add(item);

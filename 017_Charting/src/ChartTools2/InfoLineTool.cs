@@ -85,13 +85,13 @@ namespace ChartTools2
                 lp.Add(fontColor);
                 foreach (PropertyItem pe in res)
                 {
-                    if (pe.GetGroup() == "property.Points"
-                        || pe.GetGroup() == "property.hidden"
+                    if (pe.Group == "property.Points"
+                        || pe.Group == "property.hidden"
                         || pe.GetName() == "Stick to period"
                         || pe.GetName() == "Color"
                         || pe.GetName() == "property.IsSyncActive"
                         || pe.GetName() == "IsBackground"
-                        || pe.GetGroup() == "property.Visibility"
+                        || pe.Group == "property.Visibility"
                         || pe.GetName() == "IsLockLocation"
                     )
                     {

@@ -328,7 +328,7 @@ namespace Charting
 
                 // The grid is only updated when the entry exists and holds a LineStyle; otherwise
                 // the current grid settings are kept.
-                if (gridBp != null && gridBp.GetCurrentValue() is ChartStyles.LineStyle horzGrid)
+                if (gridBp != null && gridBp.Value is ChartStyles.LineStyle horzGrid)
                 {
                     GridColor = horzGrid.Color;
                     GridLineStyle = horzGrid.Style;
@@ -349,12 +349,12 @@ namespace Charting
                 {
                     // Two value shapes are handled: a plain bool that only toggles visibility, and
                     // a full LineStyle that also carries colour and widths.
-                    if (gridBp.GetCurrentValue() is bool)
+                    if (gridBp.Value is bool)
                     {
-                        showDaySeparators = (bool)gridBp.GetCurrentValue()!;
+                        showDaySeparators = (bool)gridBp.Value!;
                     }
 
-                    if (gridBp.GetCurrentValue() is ChartStyles.LineStyle)
+                    if (gridBp.Value is ChartStyles.LineStyle)
                     {
                         var daySeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "DaySeparatorsVisibility");
                         showDaySeparators = daySeparatorsVisibility.Checked;
@@ -371,12 +371,12 @@ namespace Charting
                 gridBp = ChartStyles.PropertyItem.Find(properties, "WeekSeparatorsVisibility");
                 if (gridBp != null)
                 {
-                    if (gridBp.GetCurrentValue() is bool)
+                    if (gridBp.Value is bool)
                     {
-                        showWeekSeparators = (bool)gridBp.GetCurrentValue()!;
+                        showWeekSeparators = (bool)gridBp.Value!;
                     }
 
-                    if (gridBp.GetCurrentValue() is ChartStyles.LineStyle)
+                    if (gridBp.Value is ChartStyles.LineStyle)
                     {
                         var weekSeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "WeekSeparatorsVisibility");
                         showWeekSeparators = weekSeparatorsVisibility.Checked;
@@ -390,12 +390,12 @@ namespace Charting
                 gridBp = ChartStyles.PropertyItem.Find(properties, "MonthSeparatorsVisibility");
                 if (gridBp != null)
                 {
-                    if (gridBp.GetCurrentValue() is bool)
+                    if (gridBp.Value is bool)
                     {
-                        showMonthSeparators = (bool)gridBp.GetCurrentValue()!;
+                        showMonthSeparators = (bool)gridBp.Value!;
                     }
 
-                    if (gridBp.GetCurrentValue() is ChartStyles.LineStyle)
+                    if (gridBp.Value is ChartStyles.LineStyle)
                     {
                         var monthSeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "MonthSeparatorsVisibility");
                         showMonthSeparators = monthSeparatorsVisibility.Checked;
@@ -409,12 +409,12 @@ namespace Charting
                 gridBp = ChartStyles.PropertyItem.Find(properties, "YearSeparatorsVisibility");
                 if (gridBp != null)
                 {
-                    if (gridBp.GetCurrentValue() is bool)
+                    if (gridBp.Value is bool)
                     {
-                        showYearSeparators = (bool)gridBp.GetCurrentValue()!;
+                        showYearSeparators = (bool)gridBp.Value!;
                     }
 
-                    if (gridBp.GetCurrentValue() is ChartStyles.LineStyle)
+                    if (gridBp.Value is ChartStyles.LineStyle)
                     {
                         var yearSeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "YearSeparatorsVisibility");
                         showYearSeparators = yearSeparatorsVisibility.Checked;

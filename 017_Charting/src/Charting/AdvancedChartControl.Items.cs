@@ -8,11 +8,6 @@ namespace Charting
     /// </summary>
     public partial class AdvancedChartControl
     {
-        public List<AdvancedChartBaseIndicatorRenderer> GetChartItems() => this.IndicatorRenderers;
-
-        /// <summary>The manager of the chart's windows (hides the component's container, which the chart does not use).</summary>
-        public new ChartWindowManager Container => this.WindowsContainer;
-
         public ChartRenderState RenderState => new ChartRenderState(this);
     }
 
@@ -34,12 +29,6 @@ namespace Charting
                 if (value)
                     chart.RequestRedraw();
             }
-        }
-
-        public bool NeedsRedraw
-        {
-            get { return Invalidated; }
-            set { Invalidated = value; }
         }
     }
 }

@@ -115,7 +115,7 @@ namespace Charting
         /// </summary>
         public void ClearData()
         {
-            this.CurrentCashItem?.ResetData();
+            this.CurrentCashItem?.Clear();
             this.RequestRedraw();
         }
 

@@ -172,12 +172,6 @@ namespace Charting
             this.ReloadChart(reload, quietLoad, continueLoadingRequest);
         }
 
-        /// <summary>The session's settings changed (lots shown, formats): the chart draws anew with them.</summary>
-        public void UpdateSettings()
-        {
-            this.RequestRedraw();
-        }
-
         /// <summary>Whether the order entry beside the chart places OCO orders (the chart's visual trading shows them as one group).</summary>
         public bool OcoMode { get; private set; }
 

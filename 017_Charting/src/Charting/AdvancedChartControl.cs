@@ -556,7 +556,7 @@ namespace Charting
             this.ActionProcessorField = new DataProcessor(this);
             this.ToolCreator = new ToolFactory(new Func<DataCacheToolToolType, DrawingTool>(this.CreateTool), this);
             ChartTools.ToolManager.Instance.ToolChanged += new ToolEventHandler(this.OnToolChanged);
-            DateTime dateTime = Utils.GetServerTime();
+            DateTime dateTime = Utils.ServerTime;
             // The history end is the start of the next UTC day after the server date. For example,
             // a server time of 14:05 on day D gives 23:59:59 on D plus one second, which is
             // 00:00:00 on D+1. The hour of the server time does not change the result.
@@ -1480,7 +1480,7 @@ namespace Charting
                 {
                     if (this.CurrentCashItemRef != null)
                     {
-                        this.CurrentCashItemRef.ResetData();
+                        this.CurrentCashItemRef.Clear();
                     }
                     cashItem = this.CurrentCashItemRef;
                     if (reloadHistory)
@@ -3244,21 +3244,21 @@ namespace Charting
                 {
                     string fileName = Path.GetFileName(text);
                     string name = new DirectoryInfo(Path.GetDirectoryName(text)).Name;
-                    text = Path.Combine(AppPaths.GetIndicatorsFolder(), fileName);
+                    text = Path.Combine(AppPaths.IndicatorsFolder, fileName);
                     indicatorModule = this.AppContext.Cache.GetIndicatorModule(text) as ChartObject;
                     if (indicatorModule == null)
                     {
-                        text = Path.Combine(AppPaths.GetIndicatorsFolder(), name, fileName);
+                        text = Path.Combine(AppPaths.IndicatorsFolder, name, fileName);
                         indicatorModule = this.AppContext.Cache.GetIndicatorModule(text) as ChartObject;
                     }
                     if (indicatorModule == null)
                     {
-                        text = Path.Combine(AppPaths.GetUserIndicatorsFolder(), fileName);
+                        text = Path.Combine(AppPaths.MyScriptsIndicatorsFolder, fileName);
                         indicatorModule = this.AppContext.Cache.GetIndicatorModule(text) as ChartObject;
                     }
                     if (indicatorModule == null)
                     {
-                        text = Path.Combine(AppPaths.GetUserIndicatorsFolder(), name, fileName);
+                        text = Path.Combine(AppPaths.MyScriptsIndicatorsFolder, name, fileName);
                         indicatorModule = this.AppContext.Cache.GetIndicatorModule(text) as ChartObject;
                     }
                 }
@@ -3300,18 +3300,18 @@ namespace Charting
         {
             if (!string.IsNullOrEmpty(path) && path.Contains("[%PROGRAM%]"))
             {
-                return path.Replace("[%PROGRAM%]", AppPaths.GetProgramFolder());
+                return path.Replace("[%PROGRAM%]", AppPaths.ApplicationFolder);
             }
             return path;
         }
 
         private static string CollapseProgramPath(string path)
         {
-            if (!string.IsNullOrEmpty(path) && path.Contains(AppPaths.GetProgramFolder()))
+            if (!string.IsNullOrEmpty(path) && path.Contains(AppPaths.ApplicationFolder))
             {
                 // Replaces the install folder with a placeholder so saved paths do not depend on
                 // where the program is installed.
-                return path.Replace(AppPaths.GetProgramFolder(), "[%PROGRAM%]");
+                return path.Replace(AppPaths.ApplicationFolder, "[%PROGRAM%]");
             }
             return path;
         }

@@ -47,7 +47,7 @@ namespace Charting
 
             public bool IsTemporary()
             {
-                return string.IsNullOrEmpty(s.GetFileName());
+                return string.IsNullOrEmpty(s.FilePath);
             }
 
             public string SetupProperties

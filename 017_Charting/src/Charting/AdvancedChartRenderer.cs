@@ -138,9 +138,9 @@ namespace Charting
 
             this.advancedChart = advancedChart;
 
-            valueAreaHorizontalPen = Utils.ApplyDashStyle(new Pen(Color.Black, 1), 4);
-            pocPen = Utils.ApplyDashStyle(new Pen(Color.Blue, 1), 4);
-            singlesPen = Utils.ApplyDashStyle(new Pen(Color.Gray, 1), 4);
+            valueAreaHorizontalPen = Utils.ApplyLineStyle(new Pen(Color.Black, 1), 4);
+            pocPen = Utils.ApplyLineStyle(new Pen(Color.Blue, 1), 4);
+            singlesPen = Utils.ApplyLineStyle(new Pen(Color.Gray, 1), 4);
 
             forestBrush = new LinearGradientBrush(new PointF(0, 1), new PointF(0, 10), Color.Empty, Color.Empty);
             forestPen = new Pen(forestBrush);
@@ -2717,7 +2717,7 @@ namespace Charting
                 pocPen.Color = x.Color;
                 // ApplyDashStyle's result replaces the field. The colour is set before the call
                 // and the width after it, so both end up on the pen that is kept.
-                pocPen = Utils.ApplyDashStyle(pocPen, x.Style);
+                pocPen = Utils.ApplyLineStyle(pocPen, x.Style);
                 pocPen.Width = (float)x.Width;
             }
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValueArea");
@@ -2736,7 +2736,7 @@ namespace Charting
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
                 valueAreaVerticalPen.Color = x.Color;
-                valueAreaVerticalPen = Utils.ApplyDashStyle(valueAreaVerticalPen, x.Style);
+                valueAreaVerticalPen = Utils.ApplyLineStyle(valueAreaVerticalPen, x.Style);
                 valueAreaVerticalPen.Width = (float)x.Width;
             }
 
@@ -2745,7 +2745,7 @@ namespace Charting
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
                 valueAreaHorizontalPen.Color = x.Color;
-                valueAreaHorizontalPen = Utils.ApplyDashStyle(valueAreaHorizontalPen, x.Style);
+                valueAreaHorizontalPen = Utils.ApplyLineStyle(valueAreaHorizontalPen, x.Style);
                 valueAreaHorizontalPen.Width = (float)x.Width;
             }
 
@@ -2766,7 +2766,7 @@ namespace Charting
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
                 singlesPen.Color = x.Color;
-                singlesPen = Utils.ApplyDashStyle(singlesPen, x.Style);
+                singlesPen = Utils.ApplyLineStyle(singlesPen, x.Style);
                 singlesPen.Width = (float)x.Width;
             }
 

@@ -702,7 +702,7 @@ namespace Charting
             if (cashItem == null) return;
             TimeIntervalUtils.CashCalculator tableCollection = GetTableFromInfo();
             if (tableCollection != null)
-                tableCollection.Calculate(cashItem, chart.CurrentAccount, cashItem.GetOpenTime(0), Utils.GetCurrentTime().Ticks, cancellationToken, false);
+                tableCollection.Calculate(cashItem, chart.CurrentAccount, cashItem.GetOpenTime(0), Utils.ServerTime.Ticks, cancellationToken, false);
             calculatingTask = null;
         }
 
@@ -858,36 +858,36 @@ namespace Charting
 
             ChartStyles.PropertyItem pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.Visible");
             if (pt != null)
-                Visible = (bool)pt.getValueByType();
+                Visible = (bool)pt.Value;
 
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.CustomTotalAmount");
             if (pt != null)
-                cashSettings.CustomTotalAmount = (double)pt.getValueByType();
+                cashSettings.CustomTotalAmount = (double)pt.Value;
 
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.CustomBuyAmount");
             if (pt != null)
-                cashSettings.CustomBuyAmount = (double)pt.getValueByType();
+                cashSettings.CustomBuyAmount = (double)pt.Value;
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.CustomSellAmount");
             if (pt != null)
-                cashSettings.CustomSellAmount = (double)pt.getValueByType();
+                cashSettings.CustomSellAmount = (double)pt.Value;
 
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.FontColor");
             if (pt != null)
-                fontColor = Color.FromArgb((int)pt.getValueByType());
+                fontColor = Color.FromArgb((int)pt.Value);
 
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.GridColor");
             if (pt != null)
-                gridColor = Color.FromArgb((int)pt.getValueByType());
+                gridColor = Color.FromArgb((int)pt.Value);
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.HeaderFontColor");
             if (pt != null)
-                headerFontColor = Color.FromArgb((int)pt.getValueByType());
+                headerFontColor = Color.FromArgb((int)pt.Value);
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.HeaderGridColor");
             if (pt != null)
-                headerGridColor = Color.FromArgb((int)pt.getValueByType());
+                headerGridColor = Color.FromArgb((int)pt.Value);
 
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.HeaderGridColor");
             if (pt != null)
-                headerGridColor = Color.FromArgb((int)pt.getValueByType());
+                headerGridColor = Color.FromArgb((int)pt.Value);
 
             foreach (VolumeMode mode in Enum.GetValues(typeof(VolumeMode)))
             {
@@ -897,13 +897,13 @@ namespace Charting
                 pt = ChartStyles.PropertyItem.Find(v, $"property.BarStatistics.{mode}");
                 if (pt != null)
                 {
-                    modeSettings[mode].PositiveColor = ((global::Charting.ColorPair)pt.getValueByType()).GetPositiveColor();
-                    modeSettings[mode].NegativeColor = ((global::Charting.ColorPair)pt.getValueByType()).GetNegativeColor();
+                    modeSettings[mode].PositiveColor = ((global::Charting.ColorPair)pt.Value).GetPositiveColor();
+                    modeSettings[mode].NegativeColor = ((global::Charting.ColorPair)pt.Value).GetNegativeColor();
                 }
                 pt = ChartStyles.PropertyItem.Find(v, $"property.BarStatistics.{mode}.Visability");
                 if (pt != null)
                 {
-                    modeSettings[mode].Visible = (bool)pt.getValueByType();
+                    modeSettings[mode].Visible = (bool)pt.Value;
                 }
             }
         }

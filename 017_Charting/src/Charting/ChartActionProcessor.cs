@@ -351,7 +351,7 @@ case ChartProperty.PlateIndicatorEdit:
 if (chart != null && action.Details is PlateIndicatorHost) {
 // The script editor is opened on the indicator's source file. Details must wrap a
 // ProtectedIndicator.
-ht["fileName"] = ((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).GetFileName();
+ht["fileName"] = ((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).FilePath;
 chart.Screens.ShowScreen(ScreenType.ScriptEditor, ht);
 anyAction = true;
 }
@@ -1359,7 +1359,7 @@ string currentPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Locat
 // enabled only for indicators whose file lies outside the directory of the running assembly; the
 // tooltip explains when the item is shown but disabled.
 advancedChartActionState.IsVisible = (bool)chart.Screens.ShowScreen(ScreenType.ScriptEditorAllowed, new Hashtable());
-advancedChartActionState.IsEnabled = !((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).GetFileName().StartsWith(currentPath);
+advancedChartActionState.IsEnabled = !((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).FilePath.StartsWith(currentPath);
 if (advancedChartActionState.IsVisible && !advancedChartActionState.IsEnabled)
 advancedChartActionState.ButtonKey = "chart.menu.PlateIndicatorEdit.NotAllowed.ToolTip";
 }

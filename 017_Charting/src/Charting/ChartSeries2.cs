@@ -1414,7 +1414,7 @@ namespace Charting
                 {
                     // In profile-load mode the load covers from the first bar to now instead of
                     // the chart range.
-                    manager.LoadVolumeHistoryPeriod(CashItem_self, Settings.ArchiveInterval, CashItem_self.GetOpenTime(0), Utils.GetUtcNow().Ticks, token, forceReload);
+                    manager.LoadVolumeHistoryPeriod(CashItem_self, Settings.ArchiveInterval, CashItem_self.GetOpenTime(0), Utils.ServerUtcTime.Ticks, token, forceReload);
                 }
                 else
                 {
@@ -1482,7 +1482,7 @@ namespace Charting
             {
                 return Utils.FormatVolume(volume, string.Empty, null);
             }
-            if (!AppContext.CurrentContext().GetSettings().ShowVolumeInLots() || instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.TickCount)
+            if (!AppContext.CurrentContext().GetSettings().IsQuantityInLots || instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.TickCount)
             {
                 return Utils.FormatVolume(volume, AccountMetrics.GetVolumeUnit(instrument, volume, false, productType), null);
             }
@@ -2444,7 +2444,7 @@ namespace Charting
                     CashManager manager = this.GetICashManagerCallback();
                     if (manager != null)
                     {
-                        manager.LoadVolumeHistoryPeriod(ProfileInfoList, Settings.ArchiveInterval, pIdFrom, Utils.GetUtcNow().Ticks, null, false);
+                        manager.LoadVolumeHistoryPeriod(ProfileInfoList, Settings.ArchiveInterval, pIdFrom, Utils.ServerUtcTime.Ticks, null, false);
                     }
                 }
             }

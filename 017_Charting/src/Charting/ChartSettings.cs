@@ -354,7 +354,7 @@ namespace Charting
         // forward to the next midnight when the day changes.
         if (this.rangeKind == RangeKind.Exchange || this.rangeKind == RangeKind.ExchangeShiftFromServer)
           return this.historyBaseDate;
-        DateTime now = Utils.GetNow();
+        DateTime now = Utils.ServerTime;
         // The base is stored as midnight, one second past 23:59:59, so subtracting one second
         // gives the day it belongs to. For example, a base of 00:00:00 on the 6th maps to the 5th,
         // and a clock reading on the 6th then triggers a move to 00:00:00 on the 7th.
@@ -386,7 +386,7 @@ namespace Charting
         if (descr.Unit == 1)
         {
           if (this.rangeKind == RangeKind.Client)
-            dateTime = Utils.GetNow().AddMinutes((double) (-descr.Count));
+            dateTime = Utils.ServerTime.AddMinutes((double) (-descr.Count));
           else
             dateTime = dateTime.AddMinutes((double) (-descr.Count));
         }

@@ -36,7 +36,7 @@ namespace Charting
                 // In FromPeriod mode the bounds are computed from the current time in the DCache
                 // zone each time this is read, so the result moves with the clock; only Custom
                 // returns the stored periodStart unchanged.
-                DateTime dcache = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.LocalNow, AppHost.AppContext.CurrentContext().DateCache.DCache);
+                DateTime dcache = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerTime, AppHost.AppContext.CurrentContext().DateCache.DCache);
                 DateTime result = this.periodStart;
                 int dayOfWeek;
                 switch (this.calculatingPeriod)
@@ -106,7 +106,7 @@ namespace Charting
                 {
                     return this.priceRangeEnd;
                 }
-                DateTime dcache = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.LocalNow, AppHost.AppContext.CurrentContext().DateCache.DCache);
+                DateTime dcache = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerTime, AppHost.AppContext.CurrentContext().DateCache.DCache);
                 DateTime dateTime = this.periodEnd;
                 switch (this.calculatingPeriod)
                 {
@@ -185,7 +185,7 @@ namespace Charting
             this.visible = false;
             // All four bounds start at the same local time, giving an empty range until the user
             // edits them.
-            this.periodStart = (this.periodEnd = (this.priceRangeStart = (this.priceRangeEnd = com.TalnoNor.Trading.util.Utils.LocalNow)));
+            this.periodStart = (this.periodEnd = (this.priceRangeStart = (this.priceRangeEnd = com.TalnoNor.Trading.util.Utils.ServerTime)));
             this.PanelPosition = DockStyle.Left;
             this.highlightPriceLevels = true;
             this.style = new LineStyle(Color.Green, 0, 1);

@@ -152,19 +152,19 @@ namespace Charting {
             // 设置最高价/最低价画笔。
             this.highLowBrush = new SolidBrush(AppContext2.GetInstance().AppTheme.Colors.Chart_HighLow);
             this.highLowPen = new Pen(AppContext2.GetInstance().AppTheme.Colors.Chart_HighLow);
-            Utils.SetDashStyle(this.highLowPen, this.highLowDashStyle);
+            Utils.ApplyLineStyle(this.highLowPen, this.highLowDashStyle);
             // 设置昨收价画笔。
             this.prevCloseBrush = new SolidBrush(AppContext2.GetInstance().AppTheme.Colors.PrevCloseLineColor);
             this.prevClosePen = new Pen(AppContext2.GetInstance().AppTheme.Colors.PrevCloseLineColor);
-            Utils.SetDashStyle(this.prevClosePen, this.prevCloseDashStyle);
+            Utils.ApplyLineStyle(this.prevClosePen, this.prevCloseDashStyle);
             // 设置结算价画笔。
             this.settlementBrush = new SolidBrush(AppContext2.GetInstance().AppTheme.Colors.SettlementPriceLineColor);
             this.settlementPen = new Pen(AppContext2.GetInstance().AppTheme.Colors.SettlementPriceLineColor);
-            Utils.SetDashStyle(this.settlementPen, this.settlementDashStyle);
+            Utils.ApplyLineStyle(this.settlementPen, this.settlementDashStyle);
             // 设置昨结价画笔。
             this.prevSettlementBrush = new SolidBrush(AppContext2.GetInstance().AppTheme.Colors.PrevSettlementPriceLineColor);
             this.prevSettlementPen = new Pen(AppContext2.GetInstance().AppTheme.Colors.PrevSettlementPriceLineColor);
-            Utils.SetDashStyle(this.prevSettlementPen, this.prevSettlementDashStyle);
+            Utils.ApplyLineStyle(this.prevSettlementPen, this.prevSettlementDashStyle);
         }
         /// <summary>
         ///     处理鼠标移动事件。
@@ -813,7 +813,7 @@ namespace Charting {
                 this.highLowLineWidth = ((LineStyle)property.GetValue()).Width;
                 // The pen is rebuilt from colour, width and dash code, so the width chosen here
                 // applies to the drawn line.
-                this.highLowPen = Utils.SetDashedStyle(new Pen(((LineStyle)property.GetValue()).Color, this.highLowLineWidth), this.highLowDashStyle);
+                this.highLowPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.GetValue()).Color, this.highLowLineWidth), this.highLowDashStyle);
                 this.Visible = ((LineStyle)property.GetValue()).Checked;
             }
             #endregion
@@ -824,7 +824,7 @@ namespace Charting {
                 this.prevCloseBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
                 this.prevCloseDashStyle = ((LineStyle)property.GetValue()).Style;
                 this.prevCloseLineWidth = ((LineStyle)property.GetValue()).Width;
-                this.prevClosePen = Utils.SetDashedStyle(new Pen(((LineStyle)property.GetValue()).Color, this.prevCloseLineWidth), this.prevCloseDashStyle);
+                this.prevClosePen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.GetValue()).Color, this.prevCloseLineWidth), this.prevCloseDashStyle);
                 this.ShowPrevCloseLine = ((LineStyle)property.GetValue()).Checked;
             }
             #endregion
@@ -835,7 +835,7 @@ namespace Charting {
                 this.settlementBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
                 this.settlementDashStyle = ((LineStyle)property.GetValue()).Style;
                 this.settlementLineWidth = ((LineStyle)property.GetValue()).Width;
-                this.settlementPen = Utils.SetDashedStyle(new Pen(((LineStyle)property.GetValue()).Color, this.settlementLineWidth), this.settlementDashStyle);
+                this.settlementPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.GetValue()).Color, this.settlementLineWidth), this.settlementDashStyle);
                 // The field is written directly, so the setting is stored even while there is no
                 // chart data.
                 this.showSettlementPrice = ((LineStyle)property.GetValue()).Checked;
@@ -848,7 +848,7 @@ namespace Charting {
                 this.prevSettlementBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
                 this.prevSettlementDashStyle = ((LineStyle)property.GetValue()).Style;
                 this.prevSettlementLineWidth = ((LineStyle)property.GetValue()).Width;
-                this.prevSettlementPen = Utils.SetDashedStyle(new Pen(((LineStyle)property.GetValue()).Color, this.prevSettlementLineWidth), this.prevSettlementDashStyle);
+                this.prevSettlementPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.GetValue()).Color, this.prevSettlementLineWidth), this.prevSettlementDashStyle);
                 this.showPrevSettlementPrice = ((LineStyle)property.GetValue()).Checked;
             }
             #endregion

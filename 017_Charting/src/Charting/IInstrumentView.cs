@@ -15,8 +15,6 @@ namespace Charting
         {
         }
 
-        public Font GetFont() { return Font; }
-
         public void SetFont(Font font) { Font = font; }
     }
 }

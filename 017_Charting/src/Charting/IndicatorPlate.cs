@@ -213,7 +213,7 @@ namespace Charting {
                                                       ? barsColorGradientProc.GetColor(index)
                                                       : color, width);
                                 if (penStyle >= 0) {
-                                    com.TalnoNor.Trading.util.Utils.__n66fb7215b9c86894b0b5526a(pen, penStyle);
+                                    com.TalnoNor.Trading.util.Utils.ApplyLineStyle(pen, penStyle);
                                 }
                                 // Draws a vertical bar at the bar centre between this buffer's
                                 // value and its partner's.
@@ -891,7 +891,7 @@ namespace Charting {
                         ChartStyles.PropertyItem prop = props[i] as ChartStyles.PropertyItem;
                         // The window number is left out of templates, so loading a template never
                         // moves the indicator to another window.
-                        if (prop != null && prop.__n8c77df1b0434302e427dc16f() == "property.Win num") {
+                        if (prop != null && prop.Name == "property.Win num") {
                             continue;
                         }
                         tmp.AppendChild(

@@ -325,7 +325,7 @@ namespace Charting
         /// </summary>
         public override string DescriptionText()
         {
-            bool quantityInLots = AppHost.AppContext.CurrentContext().GetSettings().ShowVolumeInLots();
+            bool quantityInLots = AppHost.AppContext.CurrentContext().GetSettings().IsQuantityInLots;
             double orderQuantity = quantityInLots ? order.getQuantity() : order.getQuantity() * order
                 .getSymbol().LotSize;
 

@@ -246,7 +246,7 @@ namespace Charting
             {
                 m_HistoryParams = m_Chart.CreateHistoryParams();
                 m_HistoryParams.DateFrom = new DateTime(1972, 1, 1).Ticks;
-                m_HistoryParams.DateTo = new DateTime(Utils.AdjustedNow().Year - 1, 12, 31).Ticks;
+                m_HistoryParams.DateTo = new DateTime(Utils.ServerTime.Year - 1, 12, 31).Ticks;
                 Charting3.ChartHost item = AppHost.AppContext.CurrentContext().DateCache.GetCashItem(m_Chart.CurrentCashItem.InstrumentDescription, m_Chart.CurrentCashItem.TimeFrame.GetPeriodMinutes(), 0, null, false, m_HistoryParams);
                 SetNewCashItem(item);
             }

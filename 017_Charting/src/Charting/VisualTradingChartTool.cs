@@ -231,7 +231,7 @@ namespace Charting
             set
             {
                 _positionBuyStyleIndex = value;
-                _positionBuyStylePen = Utils.SetDashedStyle(_positionBuyStylePen, _positionBuyStyleIndex);
+                _positionBuyStylePen = Utils.ApplyLineStyle(_positionBuyStylePen, _positionBuyStyleIndex);
             }
         }
         public int PositionSellStyleWidth
@@ -240,7 +240,7 @@ namespace Charting
             set
             {
                 _positionSellStyleIndex = value;
-                _positionSellStylePen = Utils.SetDashedStyle(_positionSellStylePen, _positionSellStyleIndex);
+                _positionSellStylePen = Utils.ApplyLineStyle(_positionSellStylePen, _positionSellStyleIndex);
             }
         }
         public int OrderBuyStyleWidth
@@ -249,7 +249,7 @@ namespace Charting
             set
             {
                 _orderBuyStyleIndex = value;
-                _orderBuyStylePen = Utils.SetDashedStyle(_orderBuyStylePen, _orderBuyStyleIndex);
+                _orderBuyStylePen = Utils.ApplyLineStyle(_orderBuyStylePen, _orderBuyStyleIndex);
             }
         }
         public int OrderSellStyleWidth
@@ -258,7 +258,7 @@ namespace Charting
             set
             {
                 _orderSellStyleIndex = value;
-                _orderSellStylePen = Utils.SetDashedStyle(_orderSellStylePen, _orderSellStyleIndex);
+                _orderSellStylePen = Utils.ApplyLineStyle(_orderSellStylePen, _orderSellStyleIndex);
             }
         }
         //events
@@ -314,10 +314,10 @@ namespace Charting
             _toolsGroups = new Hashtable();
             _validTrades = new Dictionary<int, List<Charting.TradeMarker>>();
             _validTradesInverted = new Dictionary<int, List<Charting.TradeMarker>>();
-            _positionBuyStylePen = Utils.SetDashedStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor), 0);
-            _positionSellStylePen = Utils.SetDashedStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor), 0);
-            _orderBuyStylePen = Utils.SetDashedStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor), 4);
-            _orderSellStylePen = Utils.SetDashedStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor), 4);
+            _positionBuyStylePen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor), 0);
+            _positionSellStylePen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor), 0);
+            _orderBuyStylePen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor), 4);
+            _orderSellStylePen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor), 4);
             _orderBuyStyleIndex = 4;
             _orderSellStyleIndex = 4;
             _showOrders = true;

@@ -99,7 +99,7 @@ namespace Charting
 
                 movingAverageLineStyle.Set(value);
                 movingAveragePen = new Pen(movingAverageLineStyle.Color, (float)movingAverageLineStyle.Width);
-                Utils.SetDashStyle(movingAveragePen, movingAverageLine.Style);
+                Utils.ApplyLineStyle(movingAveragePen, movingAverageLine.Style);
             }
         }
 

@@ -118,7 +118,7 @@ namespace Charting
 				{
 					return customStartDate;
 				}
-				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.GetExchangeTime(), AppHost.AppContext.CurrentContext().DateCache.DCache);
+				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.CurrentContext().DateCache.DCache);
 				DateTime start = startDate;
 				switch (calculatingPeriod)
 				{
@@ -185,7 +185,7 @@ namespace Charting
 				{
 					return customEndDate;
 				}
-				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.GetExchangeTime(), AppHost.AppContext.CurrentContext().DateCache.DCache);
+				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.CurrentContext().DateCache.DCache);
 				DateTime endOfDay = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
 				DateTime dateTime = endDate;
 				switch (calculatingPeriod)
@@ -440,7 +440,7 @@ namespace Charting
 			window = ww;
 			dataProcessor = processor;
 			Visible = false;
-			startDate = (endDate = Utils.GetExchangeTime());
+			startDate = (endDate = Utils.ServerUtcTime);
 			volumeData = new Dictionary<double, BarStatisticsData>();
 			volumeMode = VolumeMode.volume;
 			customAmount = 0.0;

@@ -22,10 +22,5 @@ namespace Resources
 
         public Color MaxColor { get; }
 
-        public Color getMinColor() => MinColor;
-
-        public Color getMidColor() => MidColor;
-
-        public Color getMaxColor() => MaxColor;
     }
 }

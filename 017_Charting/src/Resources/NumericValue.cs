@@ -13,12 +13,6 @@ namespace Resources
         {
         }
 
-        /// <summary>The offset in ticks.</summary>
-        public double GetOffset() { return Ticks; }
-
         public void SetOffset(double ticks) { Ticks = ticks; }
-
-        /// <summary>The stored value as a number (the offset in ticks).</summary>
-        public double ToNumber() { return Ticks; }
     }
 }

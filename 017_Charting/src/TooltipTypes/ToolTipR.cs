@@ -153,11 +153,6 @@ namespace TooltipTypes
             ToolTipForm.Instance.HideTip();
         }
 
-        public void Hide()
-        {
-            ClearPending();
-        }
-
         public void AddTooltip(Control control, string text)
         {
             SetToolTip(control, text, false, false);

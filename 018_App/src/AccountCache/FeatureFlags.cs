@@ -10,7 +10,7 @@ namespace AccountCache {
         /// </summary>
         public static bool IsAccountLinkedWorkspace =>
             (
-                AppContext.axjs.ugo.HasFeatureFlag("ACCOUNT_LINKED_WORKSPACE")) || (LinkedWorkspaceOverride);
+                AppContext.Instance.ugo.HasFeatureFlag("ACCOUNT_LINKED_WORKSPACE")) || (LinkedWorkspaceOverride);
 
         public static bool LinkedWorkspaceOverride {
             get => linkedWorkspaceOverride;

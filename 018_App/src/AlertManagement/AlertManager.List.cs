@@ -11,8 +11,6 @@ namespace AlertManagement
     /// </summary>
     public partial class AlertManager
     {
-        public static AlertManager GetInstance() { return Instance; }
-
         public void SendCommand(long alertId, AlertCommand command)
         {
             alerts.TryGetValue(alertId, out InstrumentAlert alert);

@@ -49,15 +49,10 @@ namespace Charting
 
 		public static global::Trading.Core.AppContext Current { get { return AppContext.Instance; } }
 		public static global::Trading.Core.AppContext Core { get { return AppContext.Instance; } }
-		public static global::Trading.Core.AppContext axjs { get { return AppContext.Instance; } }
 		public static global::Trading.Core.AppContext axju { get { return AppContext.Instance; } }
 
 		public static global::Trading.Core.AppContext AppSession() { return AppContext.Instance; }
-		public static global::Trading.Core.AppContext CurrentUser() { return AppContext.Instance; }
-		public static global::Trading.Core.AppContext GetInstance() { return AppContext.Instance; }
-		public static global::Trading.Core.AppContext getInstance() { return AppContext.Instance; }
 		public static global::Trading.Core.AppContext CurrentContext() { return AppContext.Instance; }
-		public static global::Trading.Core.AppContext GetCurrent() { return AppContext.Instance; }
 		public static global::Trading.Core.AppContext GetDefault() { return AppContext.Instance; }
 		public static global::Trading.Core.AppContext GetSharedContext() { return AppContext.Instance; }
 		public static global::Trading.Core.AppContext __ncd62758df94e5f052056185f() { return AppContext.Instance; }
@@ -216,12 +211,9 @@ namespace Charting
 		{
 		}
 		public global::Session.SessionSettings CurrentSessionSettings { get { return this.GetSettings(); } }
-		public global::Session.SessionSettings ListService { get { return this.GetSettings(); } }
-		public global::Session.SessionSettings TimeSettings { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings CurrentSettings { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings Timezones { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings TimeManager { get { return this.GetSettings(); } }
-		public global::Session.SessionSettings TradingSettings { get { return this.GetSettings(); } }
 
 		/// <summary>
 		/// The user's time zone.

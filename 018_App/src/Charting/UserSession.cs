@@ -37,9 +37,6 @@ namespace Charting
 			}
 		}
 
-		/// <summary>The data manager (Manager), and the user groups of all connections, parents first (its MessageList).</summary>
-		public TradingDataManager GetCacheManager() { return this.Manager; }
-
 		/// <summary>The user's portfolio instruments (the data manager's local store); null before the application starts.</summary>
 		public App.DataSource.InstrumentLocalStore Portfolios() { return this.Manager?.PortfolioLookup as App.DataSource.InstrumentLocalStore; }
 
@@ -65,8 +62,6 @@ namespace Charting
 
 		public DataCache2 GetDataCache() { return this.DCache; }
 		public DataCache2 GetTradingData() { return this.DCache; }
-		public DataCache2 GetCache() { return this.DCache; }
-		public DataCache2 GetTradingState() { return this.DCache; }
 
 		/// <summary>
 		/// The data cache of one connection (vendor) of the user.
@@ -195,11 +190,7 @@ namespace Charting
 
 		public App.DataSource.InstrumentCache GetInstrumentCache() { return this.DCache?.Instruments; }
 		public App.DataSource.InstrumentCache Instruments { get { return this.GetInstrumentCache(); } }
-		public App.DataSource.InstrumentCache InstrumentCache { get { return this.GetInstrumentCache(); } }
-		public App.DataSource.InstrumentCache instrumentCache { get { return this.GetInstrumentCache(); } }
-		public App.DataSource.InstrumentCache InstrumentService { get { return this.GetInstrumentCache(); } }
 		public App.DataSource.InstrumentCache axsq { get { return this.GetInstrumentCache(); } }
-		public App.DataSource.InstrumentCache CacheProvider { get { return this.GetInstrumentCache(); } }
 
 		/// <summary>
 		/// A price on the instrument's tick grid.
@@ -240,33 +231,19 @@ namespace Charting
 		}
 
 		public RouteCaches.IRouteLookup GetRoutes() { return this.DCache?.RouteCache; }
-		public RouteCaches.IRouteLookup Routes { get { return this.GetRoutes(); } }
-
-		/// <summary>
-		/// The instruments cache, asked which instruments are non-fixed (stand for a series).
-		/// </summary>
-		public App.DataSource.InstrumentCache NonFixedInstruments { get { return this.GetInstrumentCache(); } }
 
 		public global::OrderTypes.OrderTypeCollection OrderTypes { get { return this.Manager?.sessionCalendar; } }
 
 		public global::OrderTypes.AccountGroupManager AccountGroups { get { return this.Manager?.AccountGroups; } }
-		public global::OrderTypes.AccountGroupManager GetGroupManager() { return this.AccountGroups; }
 
 		public global::OrderTypes.EventLogger GetEventLog() { return this.Manager?.ReportLog; }
 
 		public User GetCurrentUser() { return this.Manager?.CurrentUser; }
 		public User User { get { return this.GetCurrentUser(); } }
-		/// <summary>The account data is ready (IsReady): the panels load nothing before.</summary>
-		public bool __nc5ef53ce921c47719b9780a4() { return this.IsReady; }
-		public bool IsInitializationCompleted() { return this.IsReady; }
-		public bool IsIntegrationCompleted() { return this.IsReady; }
-		public bool DCacheReady() { return this.IsReady; }
-		public bool IsLoaded() { return this.IsReady; }
 		/// <summary>The user has more than one account.</summary>
 		public bool IsMultiAccount { get { return (this.GetAccountCache()?.AccountCount ?? 0) > 1; } }
 		/// <summary>The connection's base currency (DataCache2.BaseCurrency).</summary>
 		public string BaseCurrency { get { return this.DCache?.BaseCurrency; } }
-		public TradingDataManager GetEventHub() { return this.Manager; }
 		public TradingDataManager GetEvents() { return this.Manager; }
 		public TradingDataManager GetOrderEvents() { return this.Manager; }
 

@@ -156,11 +156,6 @@ namespace Charting3
         /// </summary>
         public int ChartType => period == 0 ? 0 : 1;
 
-        public int GetChartType()
-        {
-            return ChartType;
-        }
-
         /// <summary>
         /// Spread plan applied to the quotes of this series.
         /// </summary>
@@ -707,14 +702,6 @@ namespace Charting3
         public void ResetCache()
         {
             RefreshIndicators();
-        }
-
-        /// <summary>
-        /// Drops the bars (before the chart loads them anew).
-        /// </summary>
-        public void ResetData()
-        {
-            Clear();
         }
 
         /// <summary>

@@ -14,22 +14,15 @@ namespace Connections {
 
         public void SetReconnectInProgress(bool value) { reconnectInProgress = value; }
 
-        /// <summary>The connection's name: the route its data cache (the account's session) is kept under.</summary>
-        public string GetAccountId() { return Name; }
-
         public string GetLastError() { return StatusMessage; }
 
         public void SetLastError(string value) { StatusMessage = value; }
-
-        public ErrorResponse GetLastConnectionError() { return LastErrorResponse; }
 
         /// <summary>A connection that is no longer one of the list's active ones is not reconnected.</summary>
         public bool IsReconnectForbidden() { return Listener == null || !Listener.ActiveConnections.Contains(this); }
 
         /// <summary>After a failed attempt the connection counts as disconnected, so the next check retries it.</summary>
         public void ResetConnection() { currentState = ConnectionState.DISCONNECTED; }
-
-        public TradeSession GetActiveServer() { return VendorConnectionObject; }
 
         public TradeSession GetDefaultServer() { return VendorConnectionObject ?? VendorServices.GetOrderStream(VendorName); }
     }

@@ -5,6 +5,6 @@ namespace Indicators
     /// </summary>
     public partial class ScriptIndicator : App.Scripting.IScriptInstance
     {
-        public string GetModuleName() => !string.IsNullOrEmpty(ModuleName) ? ModuleName : System.IO.Path.GetFileNameWithoutExtension(GetFileName());
+        public string GetModuleName() => !string.IsNullOrEmpty(ModuleName) ? ModuleName : System.IO.Path.GetFileNameWithoutExtension(FilePath);
     }
 }

@@ -886,9 +886,6 @@ namespace Indicators
             }
         }
 
-        /// <summary>The script's source file (FilePath), which the editor opens.</summary>
-        public string GetFileName() { return FilePath; }
-
         public virtual ArrayList Properties
         {
             get

@@ -46,7 +46,7 @@ namespace MamAllocation
             {
                 ArrayList propertySpecs = new ArrayList();
 
-                var groups = multiDataCache.GetGroupManager().GetAvailableGroups();
+                var groups = multiDataCache.AccountGroups.GetAvailableGroups();
                 var modeProperty = new OrderProperty("MamManager.Settings.AutoAllocateAccounts", (Int32)MamSettingsProvider.AutoAllocateMode, 185, "property.Options");
                 modeProperty.SortIndex = 0;
                 // Group properties depend on the mode so the editor refreshes their read-only
@@ -74,7 +74,7 @@ namespace MamAllocation
 
         public void callBack(ArrayList properties)
         {
-            var groups = multiDataCache.GetGroupManager().GetAvailableGroups();
+            var groups = multiDataCache.AccountGroups.GetAvailableGroups();
             object mode = OrderProperty.Find(properties, "MamManager.Settings.AutoAllocateAccounts")?.Value;
             // Mode is updated only when the value is an int; otherwise the previous mode stays.
             if (mode is Int32)
@@ -105,7 +105,7 @@ namespace MamAllocation
             if (MamSettingsProvider.AutoAllocateMode == MamAllocationMode.None)
                 return;
             List<Account> accounts = multiDataCache.GetAccounts().Values.ToList();
-            var groups = multiDataCache.GetGroupManager().GetAvailableGroups();
+            var groups = multiDataCache.AccountGroups.GetAvailableGroups();
 
             // Accounts already in any group, matched by login, are excluded, so only unassigned
             // accounts are allocated.

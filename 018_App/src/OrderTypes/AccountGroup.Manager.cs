@@ -54,14 +54,7 @@ namespace OrderTypes
         /// <summary>The members' accounts are of more than one account type.</summary>
         public bool HasMixedTypes => Accounts.Where(a => a?.LinkedAccount != null).Select(a => a.LinkedAccount.AccountType).Distinct().Count() > 1;
 
-        /// <summary>The MAM confirmation's names: the group's instrument, and its members passing / failing the check.</summary>
-        public IInstrument GetPrimaryContract() => Instrument;
-
         public int IncorrectAccountCount => Accounts.Count(a => a != null && a.IsActive && a.HasError);
-
-        public double GetMinLot() => Minimum;
-
-        public double GetMaxLot() => Maximum;
 
         public void UpdateState() => Recalculate();
 

@@ -203,7 +203,7 @@ namespace OrderTypes
                         // neither stays a string.
                         if (long.TryParse(info.Value.ToString().TrimEnd(';'), out millis))
                         {
-                            dateTime = new DateTime(Utils.MillisecondsToTicks(millis), DateTimeKind.Utc);
+                            dateTime = new DateTime(Utils.tomilliseconds(millis), DateTimeKind.Utc);
                             info.Value = dateTime;
                         }
                         else if (DateTime.TryParse(info.Value.ToString().TrimEnd(';'), out dateTime))
@@ -326,7 +326,7 @@ namespace OrderTypes
                         long millis;
                         if (long.TryParse(data[i][1].TrimEnd(';'), out millis))
                         {
-                            time = new DateTime(Utils.MillisecondsToTicks(millis), DateTimeKind.Utc);
+                            time = new DateTime(Utils.tomilliseconds(millis), DateTimeKind.Utc);
                         }
                         else if (!DateTime.TryParse(data[i][1].TrimEnd(';'), out time))
                         {
@@ -350,7 +350,7 @@ namespace OrderTypes
                         long millis;
                         if (long.TryParse(data[i][1].TrimEnd(';'), out millis))
                         {
-                            openDate = new DateTime(Utils.MillisecondsToTicks(millis), DateTimeKind.Utc);
+                            openDate = new DateTime(Utils.tomilliseconds(millis), DateTimeKind.Utc);
                         }
                         else
                         {

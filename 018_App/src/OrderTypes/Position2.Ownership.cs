@@ -23,9 +23,6 @@ namespace OrderTypes
 			return owner.Id == me.Id;
 		}
 
-		/// <summary>A leg of another (super) position: it is reversed or closed through that position.</summary>
-		public bool IsMasterSubGroupPart() => HasSuperPosition;
-
 		/// <summary>The position's account is locked by somebody (a dealer), so the position is left alone.</summary>
 		public bool IsBlocked() => Account != null && Account.LockedBySomebody;
 

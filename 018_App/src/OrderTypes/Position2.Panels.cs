@@ -33,16 +33,6 @@ namespace OrderTypes
 		/// <summary>The kind of order that opened the position (10000 break-even, 10001 trailing stop loss); none is known: 0.</summary>
 		public int getOrderReason() => 0;
 
-		/// <summary>The portfolio the position belongs to: its account.</summary>
-		public Account getPortfolio() => Account;
-
-		/// <summary>The currency exposure row's names: the position's id, account, instrument and side.</summary>
-		public string getPositionNumber() => PositionId;
-
-		public Account getAsset() => Account;
-
-		public global::Trading.Orders.IInstrument getOrder() => Instrument;
-
 		/// <summary>The scale of an instrument's amount in the exposure (no instrument here scales it: 1).</summary>
 		public static double GetSlideCoefficient(global::Trading.Orders.IInstrument instrument) => 1.0;
 

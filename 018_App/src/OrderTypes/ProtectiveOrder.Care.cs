@@ -2,13 +2,6 @@ namespace OrderTypes
 {
     public partial class ProtectiveOrder
     {
-        /// <summary>The text attached to a care (manually worked) order: the order message's comment (the orders table's
-        /// "CareComment" column).</summary>
-        public string GetCareComment() => Comment;
-
-        /// <summary>The scalper's name of the expiry (= GetExpirationDate, the ExpireTime).</summary>
-        public System.DateTime GetExpireDate() => ExpireTime;
-
         /// <summary>
         /// A stop- or limit-type order: the types the stop-loss check counts as stops (10073, 10072, 10034,
         /// 10033) or the take-profit check as limits (10030, 10071).

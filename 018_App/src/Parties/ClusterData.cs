@@ -29,11 +29,6 @@ namespace Parties
 		{
 		}
 
-		public VolumeMode GetVolumeMode()
-		{
-			return MainDataType;
-		}
-
 		/// <summary>The pair's modes (empty when the study has none).</summary>
 		public IList<VolumeMode> getSubModes()
 		{

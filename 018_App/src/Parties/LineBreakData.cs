@@ -12,10 +12,5 @@ namespace Parties
 		public LineBreakData(string additionalKey) : base(additionalKey)
 		{
 		}
-
-		public int getLineBreaks()
-		{
-			return LineCount;
-		}
 	}
 }

@@ -21,39 +21,5 @@ namespace Parties
 		{
 		}
 
-		public RenkoStyle getStyle()
-		{
-			return Style;
-		}
-
-		public int getUpBarsColor()
-		{
-			return BrickSize;
-		}
-
-		public int getDownBarsColor()
-		{
-			return Extension;
-		}
-
-		public int getNoChangesBarsColor()
-		{
-			return Inversion;
-		}
-
-		public bool getHideNochange()
-		{
-			return ShowWicks;
-		}
-
-		public bool getShowPercents()
-		{
-			return BuildCurrentBar;
-		}
-
-		public bool getShowOnly50Percent()
-		{
-			return NewBoxOnBreak;
-		}
 	}
 }

@@ -16,35 +16,6 @@ namespace Parties
 		{
 		}
 
-		/// <summary>The period of count units (GetPeriodMinutes: ticks negative, one tick 0).</summary>
-		public static int getModfactor(TimePeriods unit, int count)
-		{
-			return TimeFrameInfo.GetPeriodMinutes(unit, count);
-		}
-
-		/// <summary>The count of units a period holds (GetPeriodCount, getModfactor's inverse).</summary>
-		public static int getRange(int period, TimePeriods unit)
-		{
-			return TimeFrameInfo.GetPeriodCount(period, unit);
-		}
-
-		/// <summary>The period (0 one tick, below 0 ticks, 2011 range bars, else minutes and the longer units' codes).</summary>
-		public int GetRange()
-		{
-			return Period;
-		}
-
-		public int GetPeriodValue()
-		{
-			return Period;
-		}
-
-		/// <summary>The chart mode's key (renko "size$style$...", kagi reversal, point and figure "box$style$reversal" ...).</summary>
-		public string GetOrignalData()
-		{
-			return AdditionalKey;
-		}
-
 		/// <summary>The study the mode carries: clusters, a market profile, or none.</summary>
 		public SeriesKind GetCompareType()
 		{

@@ -46,20 +46,5 @@ namespace Parties
 
 		public bool SecondUserOption { get; set; }
 
-		/// <summary>
-		/// The period value of a number of time units: minutes for intraday units (one hour is
-		/// 60), the day-based codes for days and longer (GetPeriodMinutes).
-		/// </summary>
-		public static int CreatePeriod(TimePeriods period, int count)
-		{
-			return TimeFrameInfo.GetPeriodMinutes(period, count);
-		}
-
-		/// <summary>The length in minutes of a number of time units (the market-profile settings compare their two periods by
-		/// it; the caller takes seconds and the absolute value itself): GetPeriodMinutes.</summary>
-		public static int GetMinutesForValueType(TimePeriods period, int count)
-		{
-			return TimeFrameInfo.GetPeriodMinutes(period, count);
-		}
 	}
 }

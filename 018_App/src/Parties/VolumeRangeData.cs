@@ -12,10 +12,5 @@ namespace Parties
 		public VolumeRangeData(string additionalKey) : base(additionalKey)
 		{
 		}
-
-		public decimal getBarValueDecimal()
-		{
-			return Volume;
-		}
 	}
 }

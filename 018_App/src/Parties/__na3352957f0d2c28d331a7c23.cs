@@ -10,13 +10,10 @@ namespace Parties
     /// </summary>
     public class __na3352957f0d2c28d331a7c23 : HistoryRequest
     {
-
         /// <summary>The panel showing the data sits in a chart.</summary>
         public bool ChartIntegrated { get; private set; }
 
         public void __n899b3e39b712f549fc2ed9e0(TimeFrameInfo timeFrame) { Options = timeFrame; }
-
-        public TimeFrameInfo __nd62cb066ff6dada05bf6fe2d() { return Options; }
 
         public void __n2cb81ac73427a96581fc28e4(bool chartIntegrated) { ChartIntegrated = chartIntegrated; }
 

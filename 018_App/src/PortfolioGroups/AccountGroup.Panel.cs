@@ -14,8 +14,5 @@ namespace PortfolioGroups
 
         /// <summary>The group's account entries (its PmAccounts), as the accounts table lists them.</summary>
         public System.Collections.Generic.List<PmAccount> GetPmAccounts() => new System.Collections.Generic.List<PmAccount>(Accounts.Values);
-
-        /// <summary>The group's name, as the accounts table's group column shows it.</summary>
-        public string GetGroupName() => Name;
     }
 }

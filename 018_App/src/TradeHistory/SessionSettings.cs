@@ -48,8 +48,6 @@ namespace TradeHistory
 			}
 		}
 
-		public string GetLanguage() { return this.Language; }
-
 		#endregion
 
 		#region quantities: in lots or in units
@@ -69,9 +67,6 @@ namespace TradeHistory
 			}
 		}
 		public bool GetShowLots() { return this.IsQuantityInLots; }
-		public bool ShowVolumeInLots() { return this.IsQuantityInLots; }
-		/// <summary>The size format the level 1 sizes are read with: in lots.</summary>
-		public bool GetSizeFormat() { return this.IsQuantityInLots; }
 		public bool AmountInUnit() { return !this.IsQuantityInLots; }
 
 		/// <summary>

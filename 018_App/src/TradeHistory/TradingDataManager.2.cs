@@ -46,7 +46,6 @@ namespace TradeHistory
 
         public void AddChangedHandler(Charting.BasketListHandler handler) { this.BasketUpdated += handler; }
         public void RemoveChangedHandler(Charting.BasketListHandler handler) { this.BasketUpdated -= handler; }
-        public List<string> GetListNames() { return this.BasketNames; }
         public Dictionary<string, List<OrderTypes.BasketOrder>> GetLists() { return this.BasketLists; }
 
         #endregion

@@ -672,7 +672,7 @@ namespace App.Commands
             {
                 // Columns that are hidden or have a zero-size rectangle are dropped, so exported
                 // columns may not line up with cell indexes.
-                if (column.IsVisible && column.Rectangle.Width > 0 && column.Rectangle.Height > 0)
+                if (column.Visible && column.Rectangle.Width > 0 && column.Rectangle.Height > 0)
                 {
                     tableData.ColumnsData.Add(column.ToColumnData());
                 }
@@ -703,7 +703,7 @@ namespace App.Commands
             {
                 // Cell i is matched to column i by position, and the same visibility and size
                 // rules as the column export are applied so rows and headers stay aligned.
-                if (row.Table.columns[i].IsVisible && row.Cells.GetCell(i, true).Bounds.Width > 0 && row.Cells.GetCell(i, true).Bounds.Height > 0)
+                if (row.Table.columns[i].Visible && row.Cells.GetCell(i, true).Bounds.Width > 0 && row.Cells.GetCell(i, true).Bounds.Height > 0)
                 {
                     rowData.CellsData.Add(row.Cells.GetCell(i, true).ToCellData());
                 }

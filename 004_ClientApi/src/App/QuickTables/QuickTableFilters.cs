@@ -71,7 +71,7 @@ namespace App.QuickTables
         {
             var ret = new Dictionary<string, Dictionary<string, object>>();
             // Only columns passing this check get an entry in the result.
-            foreach (var column in columns.Where(c => c.__n93e329e6b1551a67a4b9d9f0()))
+            foreach (var column in columns.Where(c => c.Enabled))
             {
                 // A second column with the same key makes Add below throw.
                 var hKey = column.Key;

@@ -27,7 +27,7 @@ namespace App.Decoders
 			msg.IndicativeAuctionVolume = fieldSet.GetNullableDouble(fids.IndicativeAuctionVolume);
 			msg.cTime = fieldSet.GetDateTime(fids.Date);
 			if (fieldSet.HasField(fids.LastTradedTime))
-				msg.LastTradedTime = new DateTime(Utils.FromUnixTimeMs(fieldSet.GetLong(fids.LastTradedTime)), DateTimeKind.Utc);
+				msg.LastTradedTime = new DateTime(Utils.tomilliseconds(fieldSet.GetLong(fids.LastTradedTime)), DateTimeKind.Utc);
 			msg.AvgTradedPrice = fieldSet.GetNullableDouble(fids.AvgTradedPrice);
 			msg.TotalBuyQuantity = fieldSet.GetNullableDouble(fids.TotalBuyQty);
 			msg.TotalSellQuantity = fieldSet.GetNullableDouble(fids.TotalSellQty);

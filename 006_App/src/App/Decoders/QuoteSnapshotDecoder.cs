@@ -25,7 +25,7 @@ namespace App.Decoders
       quote.SetVolume(fieldSet.GetNullableDouble(fields.Volume) ?? double.NaN);
       quote.SetClosePrice(fieldSet.GetNullableDouble(fields.ClosePrice) ?? double.NaN);
       // The timestamp is the local time of decoding, not a time sent by the feed.
-      quote.SetTime(Utils.GetCurrentTime());
+      quote.SetTime(Utils.ServerTime);
       return new Message[1]
       {
         quote

@@ -1987,7 +1987,7 @@ namespace App.IxmevoHistory
                 // from local time to cache time using today's date, so only its time of day is
                 // kept.
                 TimeSpan time = prop.Value is TimeSpan ? (TimeSpan)prop.Value : new TimeSpan((long)(double)prop.Value);
-                var now = util.Utils.GetCurrentTime();
+                var now = util.Utils.ServerTime;
                 var expireTime = global::Charting.AppContext.Instance.GetSettings().ToServerTime(new DateTime(now.Year, now.Month, now.Day, time.Hours, time.Minutes, time.Seconds), TradeApplication.Instance.TradeManager.DCache, false);
                 cancelDayOrdersTime = new TimeSpan(expireTime.Hour, expireTime.Minute, expireTime.Second);
             }

@@ -325,10 +325,10 @@ namespace App.Messaging
             {
                 List<HistoryBar> list = new List<HistoryBar>();
 
-                var dateTimeNow = Utils.GetUtcNow();
+                var dateTimeNow = Utils.ServerUtcTime;
 
                 PositionFilter snapshot = stream.DataStream.GetHistory(convertHistoryParams(historyParams));
-                Log.Trace("Get list time: " + (Utils.GetUtcNow() - dateTimeNow));
+                Log.Trace("Get list time: " + (Utils.ServerUtcTime - dateTimeNow));
 
                 if (snapshot == null)
                 {

@@ -261,9 +261,9 @@ namespace App.Messaging
                 parameters["toDate"] = Utils.toTicks(reportParams.Period.To().Ticks).ToString();
             }
 
-            if (!string.IsNullOrEmpty(reportParams.Options.GetAccount()))
+            if (!string.IsNullOrEmpty(reportParams.Options.Title))
             {
-                parameters[_Param_Login] = reportParams.Options.GetAccount();
+                parameters[_Param_Login] = reportParams.Options.Title;
             }
 
             if (string.IsNullOrEmpty(reportParams.Filter))

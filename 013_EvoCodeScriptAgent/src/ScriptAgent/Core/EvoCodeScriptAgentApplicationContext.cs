@@ -23,7 +23,7 @@ namespace ScriptAgent.Core {
         /// The inactivity clock starts when the app object is built, so the three-minute limit runs
         /// from construction until the first activity.
         /// </summary>
-        internal long lastActivityTicks = Utils.GetCurrentTime().Ticks;
+        internal long lastActivityTicks = Utils.ServerTime.Ticks;
         /// <summary>
         /// Results stay here for the life of the process. No shown code removes an entry, so a
         /// result can be read after its run ends.
@@ -61,7 +61,7 @@ namespace ScriptAgent.Core {
 
         private void OnTimerTick(object obj) {
             Builder.BuilderManager.ResumeDebugger();
-            DateTime c = Utils.GetCurrentTime();
+            DateTime c = Utils.ServerTime;
             // While a backtest is active and reporting, activity is refreshed every tick, so a
             // long run never hits the inactivity exit.
             if (Builder.BuilderManager.Instance != null && Builder.BuilderManager.Instance.Runner.IsRunning && !string.IsNullOrEmpty(activeBacktestId)) {
@@ -266,7 +266,7 @@ namespace ScriptAgent.Core {
                 case "BACKTESTING_TASK":
                     // A new task counts as activity, so the inactivity exit does not fire before
                     // the run starts reporting.
-                    at.lastActivityTicks = Utils.GetCurrentTime().Ticks;
+                    at.lastActivityTicks = Utils.ServerTime.Ticks;
                     InputData data = inputMsg.Data as InputData;
                     BackTestingResultInfo destributionResult = new BackTestingResultInfo();
                     // Dictionary.Add throws on a repeated ID before any of the state below

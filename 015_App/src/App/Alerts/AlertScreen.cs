@@ -313,7 +313,7 @@ namespace App.Alerts
             ApplyImportanceStyle();
         }
 
-        private void OnOvernightExecutionChanged(object sender, EventArgs e) => alert.IsAllowOTHTrading = overnightExecutionControl.IsChecked;
+        private void OnOvernightExecutionChanged(object sender, EventArgs e) => alert.IsAllowOTHTrading = overnightExecutionControl.Checked;
 
         private void OnCancelClick(object sender, EventArgs e) => Close();
 
@@ -652,7 +652,7 @@ namespace App.Alerts
             afterExecuteCombobox.SelectedIndexChanged += OnAfterExecuteChanged;
 
             // A null flag means "not chosen" and shows the application default.
-            overnightExecutionControl.IsChecked = alert.IsAllowOTHTrading ?? Utils.DefaultAllowOthTrading;
+            overnightExecutionControl.Checked = alert.IsAllowOTHTrading ?? Utils.DefaultAllowOthTrading;
             overnightExecutionControl.CheckedChanged += OnOvernightExecutionChanged;
 
             messageLabel.Text = Charting.Localization2.Translate("screen.Alerts.Message");
@@ -983,7 +983,7 @@ namespace App.Alerts
                 isValid = false;
                 applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.MessageError.Tooltip");
             }
-            else if (alert.Expiration < Utils.GetServerNow())
+            else if (alert.Expiration < Utils.ServerTime)
             {
                 isValid = false;
                 applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.ExpirationError.Tooltip");
@@ -1170,7 +1170,7 @@ namespace App.Alerts
                 lastLastPrice = lastPrice;
             }
 
-            if (applyButton.Enabled && alert.Expiration < Utils.GetServerNow())
+            if (applyButton.Enabled && alert.Expiration < Utils.ServerTime)
             {
                 ValidateAlert();
             }

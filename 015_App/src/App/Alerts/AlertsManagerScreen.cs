@@ -62,13 +62,13 @@ namespace App.Alerts
             InitializeTable();
             // Existing alerts are loaded before the events are hooked. This runs after
             // ApplyLocalization because each added row rewrites the title from screenTitle.
-            foreach (InstrumentAlert item in AlertsManager.GetInstance().Alerts)
+            foreach (InstrumentAlert item in AlertsManager.Instance.Alerts)
             {
                 HandleAlertAdded(item);
             }
-            AlertsManager.GetInstance().AlertCreated += HandleAlertAdded;
-            AlertsManager.GetInstance().AlertDeleted += HandleAlertRemoved;
-            AlertsManager.GetInstance().AlertModified += HandleAlertUpdated;
+            AlertsManager.Instance.AlertCreated += HandleAlertAdded;
+            AlertsManager.Instance.AlertDeleted += HandleAlertRemoved;
+            AlertsManager.Instance.AlertModified += HandleAlertUpdated;
         }
 
         string removeAlertMessage;
@@ -129,9 +129,9 @@ namespace App.Alerts
         {
             // The manager is a shared singleton, so these handlers must be removed here. Otherwise
             // it would keep calling into a closed form and keep that form reachable.
-            AlertsManager.GetInstance().AlertCreated -= HandleAlertAdded;
-            AlertsManager.GetInstance().AlertDeleted -= HandleAlertRemoved;
-            AlertsManager.GetInstance().AlertModified -= HandleAlertUpdated;
+            AlertsManager.Instance.AlertCreated -= HandleAlertAdded;
+            AlertsManager.Instance.AlertDeleted -= HandleAlertRemoved;
+            AlertsManager.Instance.AlertModified -= HandleAlertUpdated;
             quickTable.RowSelected -= HandleTableRowSelected;
             columnsManagerMenuItem.Click -= HandleColumnsManagerClick;
             addAlertButton.Click -= HandleAddAlertClick;
@@ -249,13 +249,13 @@ namespace App.Alerts
                         // just sent, before the row is refreshed.
                         if (alert.Alert.State == AlertState.Waiting)
                         {
-                            AlertsManager.GetInstance().SendCommand(alert.AlertId, AlertCommand.Stop);
+                            AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Stop);
                             img.Image = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_start_default.png", false);
                             img.HoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_start_hover.png", false);
                         }
                         else
                         {
-                            AlertsManager.GetInstance().SendCommand(alert.AlertId, AlertCommand.Activate);
+                            AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Activate);
                             img.Image = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_default.png", false);
                             img.HoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_hover.png", false);
                         }
@@ -273,7 +273,7 @@ namespace App.Alerts
                         closeOnDeactivate = false;
                         if (!Utils.AskConfirmations || MessageBoxHelper.ShowWithFocus(removeAlertMessage, Charting.Localization2.Translate("screen.Alerts.Alert"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question) == DialogResult.OK)
                         {
-                            AlertsManager.GetInstance().SendCommand(alert.AlertId, AlertCommand.Remove);
+                            AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Remove);
                         }
                         closeOnDeactivate = true;
                     break;
@@ -285,7 +285,7 @@ namespace App.Alerts
 
         void HandleAddAlertClick(object sender, EventArgs e)
         {
-            AlertScreen.ShowAlert(false, false, AlertsManager.GetInstance().CreateDefaultAlert(), this);
+            AlertScreen.ShowAlert(false, false, AlertsManager.Instance.CreateDefaultAlert(), this);
         }
 
         void HandleColumnsManagerClick(object sender, EventArgs e)
@@ -297,7 +297,7 @@ namespace App.Alerts
             labelSettings.IsRequired = true;
             // Half the window width less 20; for a width of 390 this gives 175.
             labelSettings.DefaultWidth = this.Width / 2 - 20;
-            ButtonBarInfo info = new ButtonBarInfo(AlertsManager.GetInstance().DefaultSettings.Properties, AlertsManager.GetInstance().DefaultSettings, FormMode.Default);
+            ButtonBarInfo info = new ButtonBarInfo(AlertsManager.Instance.DefaultSettings.Properties, AlertsManager.Instance.DefaultSettings, FormMode.Default);
             info.HeaderText = screenTitle;
             info.ShowFooter = true;
             info.PreferredSize = new Size(this.Width, 456);
@@ -374,7 +374,7 @@ namespace App.Alerts
         {
             if (!subscribed)
             {
-                AlertsManager.GetInstance().AlertExecuted += HandleAlertImportance;
+                AlertsManager.Instance.AlertExecuted += HandleAlertImportance;
                 subscribed = true;
             }
         }

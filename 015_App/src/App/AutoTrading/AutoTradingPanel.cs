@@ -276,7 +276,7 @@ namespace App.AutoTrading
 			HeaderStyle = PanelHeaderStyle.Compact;
 
 			AllowLinking = true;
-			CanFloat = false;
+			AllowFloat = false;
 			jbInit();
 			UpdatePanelName();
 			Localize();
@@ -832,7 +832,7 @@ namespace App.AutoTrading
 			strategiesTable.SelectionChanged += new EventHandler(OnSelectionChanged);
 			strategiesTable.MouseLeave += new EventHandler((sender, e) =>
 			{
-				TooltipManager.GetInstance().Hide();
+				TooltipManager.GetInstance().ClearPending();
 			});
 			strategiesTable.AllowSorting = false;
 			strategiesTable.AllowColumnReorder = false;
@@ -1274,7 +1274,7 @@ namespace App.AutoTrading
 				bool isExport = sender == exportMenuItem;
 				// Example: a strategy named Alpha exported at 14:05 on 3 March 2024 becomes
 				// Alpha_03_Mar_2024_(14_05).
-				string fileName = currentStrategy.Name + "_" + Utils.GetNow().ToString("dd_MMM_yyyy_(HH_mm)");
+				string fileName = currentStrategy.Name + "_" + Utils.ServerTime.ToString("dd_MMM_yyyy_(HH_mm)");
 				StrategyFileTransfer.Run(currentStrategy, !isExport, fileName);
 			}
 			catch (Exception ex) { Utils.Show(ex); }

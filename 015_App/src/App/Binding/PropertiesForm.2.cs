@@ -21,7 +21,7 @@ namespace App.Binding
 				return;
 			}
 			BrokerModels.DoubleValue doubleValue;
-			switch (prop.GetFieldType())
+			switch (prop.TypeCode)
 			{
 			case AppPaths.FieldType.Numeric:
 			case AppPaths.FieldType.PlainNumeric:
@@ -35,7 +35,7 @@ namespace App.Binding
 					}
 					AdvancedNumeric advancedNumeric = control is App.Trading.Ui.NumericEditor ? ((App.Trading.Ui.NumericEditor)control).Numeric : (control is Forms2.NumericWrapper ? ((Forms2.NumericWrapper)control).Numeric : (AdvancedNumeric)control);
 					AdvancedNumeric.SetNumericValue(advancedNumeric, Convert.ToDouble(prop.GetValue()));
-					if (prop.GetFieldType() == AppPaths.FieldType.Numeric && prop.ArgAsObject != null)
+					if (prop.TypeCode == AppPaths.FieldType.Numeric && prop.ArgAsObject != null)
 					{
 						// The trading mode is only ever switched on from Options[0], never turned
 						// off.

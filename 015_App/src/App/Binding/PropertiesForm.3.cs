@@ -72,7 +72,7 @@ namespace App.Binding
 			// the shared setup at the end, so that HandleInstrumentsChanged sees a control that
 			// already has its Tag.
 			bool flag = false;
-			switch (prop.GetFieldType())
+			switch (prop.TypeCode)
 			{
 			case 3:
 				control = new AdvancedTextBox();
@@ -82,16 +82,16 @@ namespace App.Binding
 				{
 					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
 				}
-				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.IsHidden(prop.GetTitle() + ".watermark"))
+				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetTitle() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				// This number marks no maximum; only a real limit becomes MaxLength. For example,
 				// a maximum of 64 allows 64 characters. A fractional maximum is truncated by the
 				// int cast.
-				if (prop.GetMaximum() != 999999999.0)
+				if (prop.MaxValue != 999999999.0)
 				{
-					((AdvancedTextBox)control).MaxLength = (int)prop.GetMaximum();
+					((AdvancedTextBox)control).MaxLength = (int)prop.MaxValue;
 				}
 				((AdvancedTextBox)control).TextChanged += new EventHandler(HandleTextValidating);
 				break;
@@ -107,9 +107,9 @@ namespace App.Binding
 				{
 					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
 				}
-				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.IsHidden(prop.GetTitle() + ".watermark"))
+				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetTitle() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				((AdvancedTextBox)control).TextChanged += new EventHandler(HandleTextValidating);
 				break;
@@ -117,10 +117,10 @@ namespace App.Binding
 			{
 				NumericEditorHost numericHost = new NumericEditorHost();
 				control = numericHost;
-				numericHost.NumericBox.Minimum = (decimal)prop.GetMinimum();
-				numericHost.NumericBox.Maximum = (decimal)prop.GetMaximum();
-				numericHost.NumericBox.DecimalPlaces = prop.GetDecimalPlaces();
-				numericHost.NumericBox.Increment = (decimal)prop.GetIncrement();
+				numericHost.NumericBox.Minimum = (decimal)prop.MinValue;
+				numericHost.NumericBox.Maximum = (decimal)prop.MaxValue;
+				numericHost.NumericBox.DecimalPlaces = prop.DecimalPlaces;
+				numericHost.NumericBox.Increment = (decimal)prop.Increment;
 				numericHost.NumericBox.AllowMinus = prop.AllowMinus;
 				ToolTipService.GetInstance().SetToolTip(numericHost.NumericBox, prop.InfoText, false, false);
 				// Only a Func<decimal> in the first option is used, as the host's value provider;
@@ -156,7 +156,7 @@ namespace App.Binding
 				AdvancedNumeric number = null;
 				// Type 190 with options becomes a numeric with preset buttons. Every option must
 				// be convertible to decimal, or Convert.ToDecimal throws and the dialog fails.
-				if (prop.GetFieldType() == 190 && prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
+				if (prop.TypeCode == 190 && prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
 				{
 					NumericEditor numericEditor = new NumericEditor();
 					number = numericEditor.Numeric;
@@ -167,7 +167,7 @@ namespace App.Binding
 					}
 					control = numericEditor;
 				}
-				else if (prop.GetFieldType() == 223)
+				else if (prop.TypeCode == 223)
 				{
 					ToggleHost toggleHost = new ToggleHost();
 					number = new AdvancedNumeric();
@@ -182,7 +182,7 @@ namespace App.Binding
 					};
 					control = toggleHost;
 				}
-				else if (prop.GetFieldType() == 203 && prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
+				else if (prop.TypeCode == 203 && prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
 				{
 					MenuControl menuControl = new MenuControl();
 					control = menuControl;
@@ -216,25 +216,25 @@ namespace App.Binding
 						}
 					}
 				}
-				number.Minimum = (decimal)prop.GetMinimum();
-				number.Maximum = (decimal)prop.GetMaximum();
-				number.Increment = (decimal)prop.GetIncrement();
+				number.Minimum = (decimal)prop.MinValue;
+				number.Maximum = (decimal)prop.MaxValue;
+				number.Increment = (decimal)prop.Increment;
 				number.AllowMinus = prop.AllowMinus;
 				number.Name = prop.GetName();
 				// Type 203 skips DecimalPlaces and keeps the MenuControl numeric's own setting.
-				if (prop.GetFieldType() != 203)
+				if (prop.TypeCode != 203)
 				{
-					number.DecimalPlaces = prop.GetDecimalPlaces();
+					number.DecimalPlaces = prop.DecimalPlaces;
 				}
 				// Zero or negative RoundTo and Coefficient mean not set, so the numeric keeps its
 				// defaults.
-				if (prop.GetRoundTo() > 0.0)
+				if (prop.RoundTo > 0.0)
 				{
-					number.RoundToValue = (decimal)prop.GetRoundTo();
+					number.RoundToValue = (decimal)prop.RoundTo;
 				}
-				if (prop.GetCoefficient() > 0.0)
+				if (prop.Coefficient > 0.0)
 				{
-					number.Coefficient = (decimal)prop.GetCoefficient();
+					number.Coefficient = (decimal)prop.Coefficient;
 				}
 				ApplyProperty(prop, control);
 				control.Font = ThemeManager.GetInstance().GetFonts().GetControlFont();
@@ -259,25 +259,25 @@ namespace App.Binding
 				advancedNumeric.Increment = decimalValue.GetIncrement();
 				advancedNumeric.AllowMinus = prop.AllowMinus;
 				advancedNumeric.RoundToValue = decimalValue.GetIncrement();
-				if (prop.GetRoundTo() > 0.0)
+				if (prop.RoundTo > 0.0)
 				{
-					advancedNumeric.RoundToValue = (decimal)prop.GetRoundTo();
+					advancedNumeric.RoundToValue = (decimal)prop.RoundTo;
 				}
-				if (prop.GetCoefficient() > 0.0)
+				if (prop.Coefficient > 0.0)
 				{
-					advancedNumeric.Coefficient = (decimal)prop.GetCoefficient();
+					advancedNumeric.Coefficient = (decimal)prop.Coefficient;
 				}
 				ApplyProperty(prop, control);
 				advancedNumeric.ValueChanged += new EventHandler(HandleNumericValueChanged);
 				break;
 			}
 			case 182:
-				control = new RangeSlider(prop.GetTitle())
+				control = new RangeSlider(prop.Name)
 				{
-					Minimum = prop.GetMinimum(),
-					Maximum = prop.GetMaximum(),
-					DecimalPlaces = prop.GetDecimalPlaces(),
-					Increment = prop.GetIncrement(),
+					Minimum = prop.MinValue,
+					Maximum = prop.MaxValue,
+					DecimalPlaces = prop.DecimalPlaces,
+					Increment = prop.Increment,
 					Values = (prop.GetValue() as object[])
 				};
 				((RangeSlider)control).ValueChanged += new EventHandler(HandleBanValueChanged);
@@ -289,10 +289,10 @@ namespace App.Binding
 					Name = prop.GetName()
 				};
 				control = new NumericWrapper(advancedNumeric2);
-				advancedNumeric2.Minimum = (decimal)prop.GetMinimum();
-				advancedNumeric2.Maximum = (decimal)prop.GetMaximum();
+				advancedNumeric2.Minimum = (decimal)prop.MinValue;
+				advancedNumeric2.Maximum = (decimal)prop.MaxValue;
 				advancedNumeric2.DecimalPlaces = 0;
-				advancedNumeric2.Increment = (decimal)prop.GetIncrement();
+				advancedNumeric2.Increment = (decimal)prop.Increment;
 				advancedNumeric2.AllowMinus = prop.AllowMinus;
 				// Integer field: an increment below 1 (for example 0.5 with zero decimals) would
 				// not move the value, so it is raised to 1.
@@ -342,8 +342,8 @@ namespace App.Binding
 			case 7:
 			case 8:
 				// The constructor flag is false only for type 7, the time-only custom format.
-				control = new AdvancedDateTimePicker(prop.GetFieldType() != 7);
-				if (prop.GetFieldType() == 8)
+				control = new AdvancedDateTimePicker(prop.TypeCode != 7);
+				if (prop.TypeCode == 8)
 				{
 					((AdvancedDateTimePicker)control).Format = DateTimePickerFormat.Time;
 					((AdvancedDateTimePicker)control).ButtonDropDown.Visible = false;
@@ -351,11 +351,11 @@ namespace App.Binding
 				else
 				{
 					((AdvancedDateTimePicker)control).Format = DateTimePickerFormat.Custom;
-					if (prop.GetFieldType() == 7)
+					if (prop.TypeCode == 7)
 					{
 						((AdvancedDateTimePicker)control).CustomFormat = Utils.GetDateTimeFormat(DateTimeFormatKind.Time);
 					}
-					else if (prop.GetFieldType() == 5)
+					else if (prop.TypeCode == 5)
 					{
 						((AdvancedDateTimePicker)control).CustomFormat = Utils.GetDateTimeFormat(DateTimeFormatKind.Date);
 						// Options[0] is read after only a null check on the array. With an empty
@@ -389,7 +389,7 @@ namespace App.Binding
 				}
 				else
 				{
-					((AdvancedDateTimePicker)control).Value = __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().GetSettings().ToLocalTime(new DateTime((long)((double)prop.GetValue())), __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.DCache);
+					((AdvancedDateTimePicker)control).Value = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.GetSettings().ToLocalTime(new DateTime((long)((double)prop.GetValue())), __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.Cache.DCache);
 				}
 				control.Font = ThemeManager.GetInstance().GetFonts().GetControlFont();
 				((AdvancedDateTimePicker)control).ValueChanged += new EventHandler(HandleDateRangeChanged);
@@ -415,7 +415,7 @@ namespace App.Binding
 				}
 				// Types 58, 77 and 14 swap the stored int for its display name, so SelectedItem
 				// can match a list entry by equality.
-				if (prop.GetFieldType() == 58)
+				if (prop.TypeCode == 58)
 				{
 					array = ValueConverter.GetPeriodNames();
 					List<string> list = new List<string>();
@@ -436,12 +436,12 @@ namespace App.Binding
 					array = list.ToArray();
 					obj = ValueConverter.GetPeriodName((int)obj);
 				}
-				if (prop.GetFieldType() == 77)
+				if (prop.TypeCode == 77)
 				{
 					array = ValueConverter.GetIntervalNames();
 					obj = ValueConverter.GetIntervalName((int)obj);
 				}
-				if (prop.GetFieldType() == 14)
+				if (prop.TypeCode == 14)
 				{
 					// Type 14 always shows the five LookupTable entries keyed "0" to "4". The
 					// value selects by the same string key.
@@ -456,7 +456,7 @@ namespace App.Binding
 				}
 				// Each item is wrapped in an ItemValueHolder. The selection is whichever wrapper's
 				// text equals the value's text; the last match wins.
-				if (prop.GetFieldType() == 127)
+				if (prop.TypeCode == 127)
 				{
 					object[] array3 = new object[array.Length];
 					for (int k = 0; k < array.Length; k++)
@@ -470,7 +470,7 @@ namespace App.Binding
 					}
 					array = array3;
 				}
-				if (prop.GetFieldType() == 11)
+				if (prop.TypeCode == 11)
 				{
 					UiHelper.ChartStyleSettings = UiHelper.CreateChartStyleSettings(prop.GetParams() != null);
 					array = new object[UiHelper.ChartStyleSettings.DashStyles.Length];
@@ -481,7 +481,7 @@ namespace App.Binding
 					}
 					((AdvancedComboBox)control).DrawItem += new DrawItemEventHandler(NativeGdi.DrawStyleItem);
 				}
-				if (prop.GetFieldType() == 12)
+				if (prop.TypeCode == 12)
 				{
 					array = new object[10];
 					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDownList;
@@ -494,7 +494,7 @@ namespace App.Binding
 				}
 				// ComboBoxFiller both fills the list and selects. obj is cleared so that nothing
 				// is added and SelectedItem is set to null afterwards.
-				if (prop.GetFieldType() == 6)
+				if (prop.TypeCode == 6)
 				{
 					ComboBoxFiller.Fill(control as AdvancedComboBox, prop.GetValue());
 					obj = null;
@@ -571,9 +571,9 @@ namespace App.Binding
 				// Type 56 is an image picker that shows a title. The constructors call ToString on
 				// the value, so a null value throws before the later null check is reached.
 				FileBrowser fileBrowser = null;
-				if (prop.GetFieldType() == 56)
+				if (prop.TypeCode == 56)
 				{
-					fileBrowser = new FileBrowser(prop.GetTitle(), prop.GetValue().ToString(), prop.Filter);
+					fileBrowser = new FileBrowser(prop.Name, prop.GetValue().ToString(), prop.Filter);
 				}
 				else
 				{
@@ -584,13 +584,13 @@ namespace App.Binding
 				{
 					fileBrowser.Path = prop.GetValue().ToString();
 				}
-				if (prop.GetFieldType() == 17)
+				if (prop.TypeCode == 17)
 				{
-					if (prop.GetFileType() == FileTypesClassifier.Audio)
+					if (prop.FileType == FileTypesClassifier.Audio)
 					{
 						fileBrowser.Filter = "Wav files (*.wav)|*.wav";
 					}
-					else if (prop.GetFileType() == FileTypesClassifier.Archive)
+					else if (prop.FileType == FileTypesClassifier.Archive)
 					{
 						fileBrowser.Filter = "Zip files (*.zip)|*.zip";
 						// The first option, if any, is the default archive file name.
@@ -600,7 +600,7 @@ namespace App.Binding
 						}
 					}
 				}
-				if (prop.GetFieldType() == 56)
+				if (prop.TypeCode == 56)
 				{
 					fileBrowser.Filter = "Image files (*.jpg, *.jpeg, *.jpe, *.bmp, *png) | *.jpg; *.jpeg; *.jpe; *.bmp; *.png";
 				}
@@ -613,7 +613,7 @@ namespace App.Binding
 			case 183:
 				control = new AtgoEditor();
 				((AtgoEditor)control).Value = (AtgoValue)prop.GetValue();
-				((AtgoEditor)control).ToolTipText = prop.InfoText;
+				((AtgoEditor)control).Hint = prop.InfoText;
 				((AtgoEditor)control).ColorsChanged += new EventHandler(HandleAtgoChanged);
 				break;
 			case 186:
@@ -652,7 +652,7 @@ namespace App.Binding
 				if (prop.GetValue() != null)
 				{
 					InstrumentDescription description = prop.GetValue() as InstrumentDescription;
-					instrument = ((IInstrumentCache)__nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.GetInstrumentCache()).FindInstrument(description);
+					instrument = ((IInstrumentCache)__nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.Cache.GetInstrumentCache()).FindInstrument(description);
 				}
 				flag = instrument == null;
 				((InstrumentPicker)control).SelectInstrument(instrument, false);
@@ -663,7 +663,7 @@ namespace App.Binding
 			{
 				InstrumentPicker instrumentPicker = new InstrumentPicker(null, InstrumentSelectorMode.Settings)
 				{
-					MultiSelect = true
+					IsListModeEnabled = true
 				};
 				instrumentPicker.SelectInstrument(null, false);
 				List<Instrument> instruments = new List<Instrument>();
@@ -672,7 +672,7 @@ namespace App.Binding
 				{
 					foreach (InstrumentDescription description in descriptions)
 					{
-						Instrument instrument = ((IInstrumentCache)__nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.GetInstrumentCache()).FindInstrument(description);
+						Instrument instrument = ((IInstrumentCache)__nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.Cache.GetInstrumentCache()).FindInstrument(description);
 						if (instrument != null)
 						{
 							instruments.Add(instrument);
@@ -692,12 +692,12 @@ namespace App.Binding
 			{
 				MultiSelectBox multiSelectBox = new MultiSelectBox
 				{
-					AllowAll = prop.AllowAll,
+					UseAllItem = prop.AllowAll,
 					AllowEmptySelection = prop.AllowNone
 				};
 				Account account = null;
 				string accountId = prop.GetValue() as string;
-				DataCache cache = __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.DCache; // (the session's data cache, as :374 reads it)
+				DataCache cache = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.Cache.DCache; // (the session's data cache, as :374 reads it)
 				if (!string.IsNullOrEmpty(accountId))
 				{
 					account = cache.AccountCache.FindAccount(prop.GetValue().ToString());
@@ -717,7 +717,7 @@ namespace App.Binding
 				AccountValue accountValue = prop.GetValue() as AccountValue;
 				if (!string.IsNullOrEmpty(accountValue.AccountId))
 				{
-					account = __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.GetAccounts().FindAccount(accountValue.AccountId);
+					account = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.Cache.GetAccounts().FindAccount(accountValue.AccountId);
 				}
 				valueControl.SetAccount(account, accountValue.SelectedValue);
 				if (account != null)
@@ -741,9 +741,9 @@ namespace App.Binding
 				{
 					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
 				}
-				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.IsHidden(prop.GetTitle() + ".watermark"))
+				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetTitle() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				((AdvancedTextBox)control).Multiline = true;
 				((AdvancedTextBox)control).Height = 120;
@@ -765,9 +765,9 @@ namespace App.Binding
 				{
 					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
 				}
-				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.IsHidden(prop.GetTitle() + ".watermark"))
+				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetTitle() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				((AdvancedTextBox)control).TextChanged += new EventHandler(HandleTextChanged);
 				((AdvancedTextBox)control).Multiline = true;
@@ -845,8 +845,8 @@ namespace App.Binding
 			case 180:
 			{
 				control = new BoolEditor();
-				((BoolEditor)control).Minimum = (int)prop.GetMinimum();
-				((BoolEditor)control).Maximum = (int)prop.GetMaximum();
+				((BoolEditor)control).Minimum = (int)prop.MinValue;
+				((BoolEditor)control).Maximum = (int)prop.MaxValue;
 				((BoolEditor)control).ValueChanged += new EventHandler(HandleBoolEditorChanged);
 				((BoolEditor)control).Value = (int)prop.GetValue();
 				// The editor may clamp the value to Minimum to Maximum. The clamped value is
@@ -932,7 +932,7 @@ namespace App.Binding
 					// which is 24 hours.
 					rangeEditor = new RangeEditor(false, new ValueRange<TimeSpan>(TimeSpan.Zero, TimeSpan.FromTicks(864000000000L)));
 				}
-				rangeEditor.Text = prop.GetTitle();
+				rangeEditor.Text = prop.Name;
 				rangeEditor.ValueChanged = (EventHandler)Delegate.Combine(rangeEditor.ValueChanged, new EventHandler(HandleRangeChanged));
 				control = rangeEditor;
 				break;
@@ -1006,7 +1006,7 @@ namespace App.Binding
 			}
 			case 218:
 			{
-				OptionControl optionControl = new OptionControl((int)prop.GetMinimum(), (int)prop.GetMaximum(), (int)prop.GetValue())
+				OptionControl optionControl = new OptionControl((int)prop.MinValue, (int)prop.MaxValue, (int)prop.GetValue())
 				{
 					SmallStep = 1u,
 					LargeStep = 1u
@@ -1057,7 +1057,7 @@ namespace App.Binding
 				LabeledTextHost labeledTextHost = new LabeledTextHost
 				{
 					Font = ThemeManager.GetInstance().GetFonts().GetControlFont(),
-					Text = prop.GetTitle()
+					Text = prop.Name
 				};
 				labeledTextHost.SetValue((string)prop.GetValue());
 				control = labeledTextHost;
@@ -1065,7 +1065,7 @@ namespace App.Binding
 			}
 			default:
 				control = new AdvancedLabel();
-				((AdvancedLabel)control).Text = "Unknown type+" + prop.GetFieldType().ToString();
+				((AdvancedLabel)control).Text = "Unknown type+" + prop.TypeCode.ToString();
 				break;
 			}
 			if (string.IsNullOrEmpty(control.Name))
@@ -1100,7 +1100,7 @@ namespace App.Binding
 			// Menu items for type 203 are filled only now, after the numeric was configured and
 			// tagged. Each option must be an object[] of {string key, value}. Malformed entries
 			// and duplicate keys are dropped by the empty catch.
-			if (prop.GetFieldType() == 203)
+			if (prop.TypeCode == 203)
 			{
 				Dictionary<string, object> dictionary = new Dictionary<string, object>();
 				// The cast assumes options are present. The 203 case above only builds a

@@ -588,23 +588,23 @@ namespace App.Binding
 
             // The field type code decides the shape of the stored value. Codes with no branch here
             // store nothing but are still raised below.
-            if (field.GetFieldType() == 0)
+            if (field.TypeCode == 0)
             {
                 // Casting the control's value to int drops the fraction, so 2.7 is stored as 2.
                 field.SetValue((int)control.Value);
             }
-            else if (field.GetFieldType() == 1 || field.GetFieldType() == 190)
+            else if (field.TypeCode == 1 || field.TypeCode == 190)
             {
                 field.SetValue((Double)control.Value);
             }
 
-            else if (field.GetFieldType() == 210)
+            else if (field.TypeCode == 210)
             {
 
                 ((DecimalValue)field.GetValue()).SetDecimal(Convert.ToDecimal(control.Value));
 
             }
-            else if (field.GetFieldType() == 203)
+            else if (field.TypeCode == 203)
             {
                 // For type 203 the menu sits two levels above the numeric control. The first
                 // checked menu item supplies the closing type.
@@ -640,11 +640,11 @@ namespace App.Binding
                 field.SetValue(new object[] { (Double)control.Value, closingType });
             }
 
-            else if (field.GetFieldType() == 200)
+            else if (field.TypeCode == 200)
             {
                 field.SetValue((Double)control.Value);
             }
-            else if (field.GetFieldType() == 223)
+            else if (field.TypeCode == 223)
             {
                 (field.GetValue() as DoubleValue).SetValue((Double)control.Value);
 
@@ -668,7 +668,7 @@ namespace App.Binding
             var relation = (BindingRelation)control.Tag;
             // Only field type 180 takes the checked state. Other types are raised without a new
             // value.
-            if (relation.Field.GetFieldType() == 180)
+            if (relation.Field.TypeCode == 180)
             {
                 relation.Field.SetValue(control.Value);
             }
@@ -684,7 +684,7 @@ namespace App.Binding
             }
 
             var relation = (BindingRelation)control.Tag;
-            if (relation.Field.GetFieldType() == 181)
+            if (relation.Field.TypeCode == 181)
             {
                 // A null optional value keeps the previous field value, but listeners are still
                 // notified.
@@ -794,21 +794,21 @@ namespace App.Binding
             if (selected == null)
                 return;
 
-            if (relation.Field.GetFieldType() == 58)
+            if (relation.Field.TypeCode == 58)
             {
 
                 selected = ValueConverter.ToTimeFrame(selected.ToString());
             }
-            else if (relation.Field.GetFieldType() == 77)
+            else if (relation.Field.TypeCode == 77)
             {
                 selected = ValueConverter.ToQuoteTimeFrame(selected.ToString());
             }
-            else if (relation.Field.GetFieldType() == 127)
+            else if (relation.Field.TypeCode == 127)
             {
                 // Type 127 expects an ItemValueHolder. Another item type throws here.
                 selected = ((ItemValueHolder)selected).Value;
             }
-            else if (relation.Field.GetFieldType() == 14)
+            else if (relation.Field.TypeCode == 14)
             {
                 // Type 14 looks up the entry whose text equals the shown item and stores its key
                 // as an int. If nothing matches, the item object itself is stored.
@@ -822,7 +822,7 @@ namespace App.Binding
 
                 }
             }
-            else if (relation.Field.GetFieldType() == 222)
+            else if (relation.Field.TypeCode == 222)
             {
                 var item = selected as Utils.ComboItem;
                 // Type 222 unwraps a ComboItem to its value. Any other item is stored as it is.
@@ -878,7 +878,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.FilePath);
+            relation.Field.SetValue(control.Path);
             RaiseRelation(relation);
         }
 

@@ -48,7 +48,7 @@ namespace App.Binding {
                 tDefinit = properties[i] as AppPaths.ConnectionField;
                 if (tDefinit == null) continue;
 
-                if ((tDefinit.GetCategory() != "property.hidden")
+                if ((tDefinit.Group != "property.hidden")
                     && !string.IsNullOrEmpty(tDefinit.GetName())
                     && (Charting.Localization2.TranslateIn(tDefinit.GetName(), "en") != "#hidden#")
                     && tDefinit.IsVisible)
@@ -71,7 +71,7 @@ namespace App.Binding {
                 // properties still get controls, passed to AddControlToPanel with visible set to
                 // false. A property is skipped entirely only if its category is "property.hidden",
                 // its name is empty, or its English text is "#hidden#".
-                if ((tDefinit.GetCategory() != "property.hidden")
+                if ((tDefinit.Group != "property.hidden")
                     && !string.IsNullOrEmpty(tDefinit.GetName())
                     && (Charting.Localization2.TranslateIn(tDefinit.GetName(), "en") != "#hidden#"))
                 {
@@ -107,7 +107,7 @@ namespace App.Binding {
                         {
                             t4 = new Forms2.GroupHeaderLabel();
                             t4.Text = localizedSeparatorText;
-                            t4.SetName(tDefinit.GetCategory() + ".label");
+                            t4.SetName(tDefinit.Group + ".label");
                         }
                         t4.Anchor = AnchorStyles.Top | AnchorStyles.Left;
                         AddControlToPanel(t4, ref y, true, settings, highDistanceBetweenControls, 15);
@@ -122,7 +122,7 @@ namespace App.Binding {
                     // creates a separate label.
                     if (!TryAddCustomControl(scrollablePanel, tDefinit, properties,
                         UpdatePropertyRelation, valueChangedFunc, transparentBackColor, ref y, settings)) {
-                        if (tDefinit.GetValueType() == 182)
+                        if (tDefinit.TypeCode == 182)
                         {
                             c = CreateControl(tDefinit, properties, UpdatePropertyRelation, valueChangedFunc);
                             c.BackColor = Color.Transparent;
@@ -131,7 +131,7 @@ namespace App.Binding {
                             AddControlToPanel(c, ref y, tDefinit.IsVisible, settings, highDistanceBetweenControls, 15);
                             scrollablePanel.GetControls().Add(c);
                         }
-                        else if (tDefinit.GetValueType() == 191)
+                        else if (tDefinit.TypeCode == 191)
                         {
                             c = CreateControl(tDefinit, properties, UpdatePropertyRelation, valueChangedFunc);
                             c.BackColor = Color.Transparent;
@@ -139,7 +139,7 @@ namespace App.Binding {
                             AddControlToPanel(c, ref y, tDefinit.IsVisible, settings, highDistanceBetweenControls, -1);
                             scrollablePanel.GetControls().Add(c);
                         }
-                        else if (tDefinit.GetValueType() == 186 || tDefinit.GetValueType() == 216) {
+                        else if (tDefinit.TypeCode == 186 || tDefinit.TypeCode == 216) {
                             c = CreateControl(tDefinit, properties, UpdatePropertyRelation, valueChangedFunc);
                             c.BackColor = Color.Transparent;
                             c.Anchor = AnchorStyles.Top | AnchorStyles.Left;
@@ -157,7 +157,7 @@ namespace App.Binding {
 
                             scrollablePanel.GetControls().Add(c);
                         }
-                        else if (tDefinit.GetValueType() == 56)
+                        else if (tDefinit.TypeCode == 56)
                         {
                             c = CreateControl(tDefinit, properties, UpdatePropertyRelation, valueChangedFunc);
                             c.Anchor = AnchorStyles.Top | AnchorStyles.Left;
@@ -165,7 +165,7 @@ namespace App.Binding {
                             AddControlToPanel(c, ref y, tDefinit.IsVisible, settings, highDistanceBetweenControls, 15);
                             scrollablePanel.GetControls().Add(c);
                         }
-                        else if (tDefinit.GetValueType() == 187) {
+                        else if (tDefinit.TypeCode == 187) {
                             c = CreateControl(tDefinit, properties, UpdatePropertyRelation, valueChangedFunc);
                             c.BackColor = Color.Transparent;
                             c.Anchor = AnchorStyles.Top | AnchorStyles.Left;
@@ -180,7 +180,7 @@ namespace App.Binding {
                             ((bj.ActionHost)c).LabelOffset = val2 - 2;
                             scrollablePanel.GetControls().Add(c);
                         }
-                        else if (tDefinit.GetValueType() == 188) {
+                        else if (tDefinit.TypeCode == 188) {
                             c = CreateControl(tDefinit, properties, UpdatePropertyRelation, valueChangedFunc);
                             c.BackColor = Color.Transparent;
                             c.Anchor = AnchorStyles.Top | AnchorStyles.Left;
@@ -189,7 +189,7 @@ namespace App.Binding {
                             c.Location = new Point(marginLeft, c.Location.Y);
                             scrollablePanel.GetControls().Add(c);
                         }
-                        else if (tDefinit.GetValueType() == 214)
+                        else if (tDefinit.TypeCode == 214)
                         {
                             c = CreateControl(tDefinit, properties, UpdatePropertyRelation, valueChangedFunc);
                             c.Anchor = AnchorStyles.Top | AnchorStyles.Left;
@@ -200,7 +200,7 @@ namespace App.Binding {
                             c.Location = new Point(3, c.Location.Y);
                             scrollablePanel.GetControls().Add(c);
                         }
-                        else if (tDefinit.GetValueType() == 224) {
+                        else if (tDefinit.TypeCode == 224) {
                             c = CreateControl(tDefinit, properties, UpdatePropertyRelation, valueChangedFunc);
                             c.Anchor = AnchorStyles.Top | AnchorStyles.Left;
                             c.Height = 25;
@@ -212,8 +212,8 @@ namespace App.Binding {
                         else {
                             c = CreateControl(tDefinit, properties, UpdatePropertyRelation, valueChangedFunc);
                             label = new AdvancedLabel();
-                            label.Text = !String.IsNullOrEmpty(tDefinit.GetLocalizedName())
-                                ? tDefinit.GetLocalizedName()
+                            label.Text = !String.IsNullOrEmpty(tDefinit.LocalizedName)
+                                ? tDefinit.LocalizedName
                                 : Charting.Localization2.Translate(tDefinit.GetName());
                             label.Name = tDefinit.GetName() + ".label";
                             label.Font = ThemeManager.GetCurrent().GetFonts()
@@ -286,11 +286,11 @@ namespace App.Binding {
                             c.Top = settings.GetValueY(label.Location.Y, label.Height);
                             c.Width = settings.DefaultWidth != -1 ? settings.DefaultWidth : 200;
 
-                            if (tDefinit.GetValueType() == 211) {
+                            if (tDefinit.TypeCode == 211) {
                                 c.Left = leftOffset;
                                 c.Width = num - subW;
                             }
-                            else if (tDefinit.GetValueType() == 21) {
+                            else if (tDefinit.TypeCode == 21) {
                                 c.Left = 0;
                                 c.Width = num;
                             }
@@ -303,8 +303,8 @@ namespace App.Binding {
 
                             scrollablePanel.GetControls().Add(c);
 
-                            if (!string.IsNullOrEmpty(tDefinit.GetControlName()))
-                                c.Name = tDefinit.GetControlName();
+                            if (!string.IsNullOrEmpty(tDefinit.ControlName))
+                                c.Name = tDefinit.ControlName;
                         }
                     }
 

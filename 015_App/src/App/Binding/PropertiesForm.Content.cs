@@ -11,7 +11,6 @@ namespace App.Binding
     /// </summary>
     partial class PropertiesForm
     {
-
         /// <summary>A settings page reports a change of its own settings: the form has changes to apply.</summary>
         private void OnSettingsPageChanged(object sender, System.EventArgs e)
         {
@@ -120,7 +119,7 @@ namespace App.Binding
                 foreach (object item in properties)
                 {
                     ConnectionField field = item as ConnectionField;
-                    if (field != null && (field.GetCategory() == currentScheme.Category || field.GetSection() == currentScheme.Category))
+                    if (field != null && (field.Group == currentScheme.Category || field.Group == currentScheme.Category))
                     {
                         shown.Add(field);
                     }

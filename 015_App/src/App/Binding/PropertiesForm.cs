@@ -213,7 +213,7 @@ namespace App.Binding
         {
             foreach (ConnectionField field in this.properties)
             {
-                PropertyValue uiProperty = field.GetUiProperty();
+                PropertyValue uiProperty = field.UiProperty;
                 if (uiProperty != null)
                 {
                     field.Enabled = enabled;
@@ -363,9 +363,9 @@ namespace App.Binding
             for (int i = 0; i < this.properties.Count; i++)
             {
                 ConnectionField field = (ConnectionField)this.properties[i];
-                if (!(field.GetCategory() == "property.hidden") && !string.IsNullOrEmpty(field.GetName()))
+                if (!(field.Group == "property.hidden") && !string.IsNullOrEmpty(field.GetName()))
                 {
-                    string groupKey = field.GetSection();
+                    string groupKey = field.Group;
                     if (groupKey == null)
                     {
                         groupKey = "";
@@ -375,7 +375,7 @@ namespace App.Binding
                         dictionary[groupKey] = new Dictionary<string, bool>();
                     }
                     Dictionary<string, bool> dictionary2 = dictionary[groupKey];
-                    string key = field.GetCategory();
+                    string key = field.Group;
                     if (key == null)
                     {
                         key = "";
@@ -547,7 +547,7 @@ namespace App.Binding
             // The reset button is offered only when a defaults file path exists. Tag 0 means reset
             // all and Tag 1 means reset the current category, so clicking the main part of the
             // split button resets all.
-            if (!string.IsNullOrEmpty(AppPaths.GetDefaultPropertiesPath()))
+            if (!string.IsNullOrEmpty(AppPaths.BrandDefProgramIniPath))
             {
                 AdvancedButton advancedButton = new AdvancedButton();
                 advancedButton.ShowSubItems = true;
@@ -618,7 +618,7 @@ namespace App.Binding
                 {
                     return;
                 }
-                string text = AppPaths.GetDefaultPropertiesPath();
+                string text = AppPaths.BrandDefProgramIniPath;
                 if (string.IsNullOrEmpty(text))
                 {
                     return;
@@ -632,7 +632,7 @@ namespace App.Binding
                     for (int i = 0; i < arrayList.Count; i++)
                     {
                         ConnectionField field = arrayList[i] as ConnectionField;
-                        if (field != null && field.GetCategory() != "property.hidden" && !TextResources.IsHidden(field.GetName()))
+                        if (field != null && field.Group != "property.hidden" && !TextResources.IsHidden(field.GetName()))
                         {
                             arrayList2.Add(field);
                         }
@@ -643,13 +643,13 @@ namespace App.Binding
                     for (int i = 0; i < arrayList.Count; i++)
                     {
                         ConnectionField field = arrayList[i] as ConnectionField;
-                        if (field != null && field.GetCategory() != "property.hidden")
+                        if (field != null && field.Group != "property.hidden")
                         {
                             // Matching on either category or section means that resetting a
                             // section row resets every category inside it. If no category has been
                             // selected, currentScheme is null and this throws, which the catch
                             // logs.
-                            if (field.GetCategory() == form.currentScheme.Category || field.GetSection() == form.currentScheme.Category)
+                            if (field.Group == form.currentScheme.Category || field.Group == form.currentScheme.Category)
                             {
                                 if (!TextResources.IsHidden(field.GetName()))
                                 {
@@ -838,7 +838,7 @@ namespace App.Binding
                         // Values are copied only between fields with the same name, type and
                         // category, and the first match wins. Fields of type 202 are never
                         // overwritten, and fields with no match keep their value.
-                        if (field2 != null && field.GetName() == field2.GetName() && field.GetFieldType() == field2.GetFieldType() && field.GetCategory() == field2.GetCategory() && field.GetFieldType() != 202)
+                        if (field2 != null && field.GetName() == field2.GetName() && field.TypeCode == field2.TypeCode && field.Group == field2.Group && field.TypeCode != 202)
                         {
                             field.SetValue(field2.GetValue());
                             break;

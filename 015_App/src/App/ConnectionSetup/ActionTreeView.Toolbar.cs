@@ -11,12 +11,6 @@ namespace App.ConnectionSetup
     /// </summary>
     internal partial class ActionTreeView
     {
-
-        public void Rebuild()
-        {
-            RebuildAndRefresh();
-        }
-
         private EventHandler<ActionNodeDropEventArgs> nodeDrop;
         private EventHandler<ActionNodeDropEventArgs> nodeDragOver;
 

@@ -368,8 +368,8 @@ namespace App.ConnectionSetup
 					treeViewCurrent.Nodes.Add(nodeA);
 				}
 
-				treeViewAvailable.Rebuild();
-				treeViewCurrent.Rebuild();
+				treeViewAvailable.RebuildAndRefresh();
+				treeViewCurrent.RebuildAndRefresh();
 			}
 			catch (Exception err)
 			{

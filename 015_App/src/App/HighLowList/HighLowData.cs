@@ -29,38 +29,10 @@ namespace App.HighLowList
         public DateTime Time { get; set; }
         public bool Monthly { get; set; }
 
-        public string GetSymbol() => Symbol;
-
-        public string GetInstrumentId() => InstrumentId;
-
-        public long GetTradableId() => TradableId;
-
-        public int GetQuoteRouteId() => QuoteRouteId;
-
-        public long GetSymbolId() => SymbolId;
-
-        public int GetRouteId() => RouteId;
-
-        /// <summary>The exchange's code (the list's exchange filter compares it).</summary>
-        public string GetExchange() => Exchange;
-
         /// <summary>The exchange's name as the table shows it (the code when no name came).</summary>
         public string GetExchangeName() => string.IsNullOrEmpty(ExchangeName) ? Exchange : ExchangeName;
 
-        public string GetMarket() => Market;
-
-        public HighLowEventType GetEventType() => EventType;
-
-        public double GetLast() => Last;
-
-        public double GetChange() => Change;
-
-        public double GetChangePercentage() => ChangePercentage;
-
         public double GetVolume() => Volume;
 
-        public DateTime GetTime() => Time;
-
-        public bool IsMonthly() => Monthly;
     }
 }

@@ -42,16 +42,16 @@ namespace App.HighLowList
             switch (column)
             {
                 case 0:
-                    if (!String.IsNullOrEmpty(highLow.GetSymbol()))
-                        return highLow.GetSymbol();
+                    if (!String.IsNullOrEmpty(highLow.Symbol))
+                        return highLow.Symbol;
                     if (fallbackInstrument == null)
                         return Charting.Localization2.Translate("general.N_A");
                     return fallbackInstrument.DisplayName;
 
-                case 1: return highLow.GetChange();
-                case 2: return highLow.GetChangePercentage();
-                case 3: return highLow.GetLast();
-                case 4: return highLow.GetTime();
+                case 1: return highLow.Change;
+                case 2: return highLow.ChangePercentage;
+                case 3: return highLow.Last;
+                case 4: return highLow.Time;
                 case 5: return highLow.GetVolume();
                 case 6: return highLow.GetExchangeName();
                 default: return null;
@@ -75,8 +75,8 @@ namespace App.HighLowList
                     // Without session settings only the time of day is shown, without the
                     // conversion applied below.
                     if (SessionSettings is null)
-                        return highLow.GetTime().TimeOfDay.ToString();
-                    return SessionSettings.ToLocalTime(highLow.GetTime(), Core2.AppContext.AppSession()?.AccountData?.DCache).ToString();
+                        return highLow.Time.TimeOfDay.ToString();
+                    return SessionSettings.ToLocalTime(highLow.Time, Core2.AppContext.AppSession()?.AccountData?.DCache).ToString();
 
                 case 5: return Utils.FormatVolume((double)value, value.ToString(), com.TalnoNor.Trading.util.Utils.AbbreviateVolumes);
 

@@ -229,12 +229,12 @@ namespace App.LiveStreams
 						{
 							// With no usable date, the start is set one minute before server time,
 							// which places it in the past.
-							info.StartTime = Utils.GetServerTimeUtc().ToLocalTime().AddMinutes(-1);
+							info.StartTime = Utils.ServerUtcTime.ToLocalTime().AddMinutes(-1);
 						}
 					}
 					else
 					{
-						info.StartTime = Utils.GetServerTimeUtc().ToLocalTime().AddMinutes(-1);
+						info.StartTime = Utils.ServerUtcTime.ToLocalTime().AddMinutes(-1);
 					}
 				}
 
@@ -463,7 +463,7 @@ namespace App.LiveStreams
 		{
 			// This reads through the LiveStreams getter, so it mutates the shared list in place.
 			// Returns true if anything was removed.
-			return LiveStreams.RemoveAll(liveStream => liveStream.ExpirationTimeUtc < Utils.GetCurrentTimeUtc()) > 0;
+			return LiveStreams.RemoveAll(liveStream => liveStream.ExpirationTimeUtc < Utils.ServerUtcTime) > 0;
 		}
 
 		private void CurrentSecondChanged()

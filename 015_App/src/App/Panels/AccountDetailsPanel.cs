@@ -928,7 +928,7 @@ namespace App.Panels {
                         (IsDefaultVisibleColumn(i.ToString()) ||
                             (item==null || item.visible)),
                         localizationKey = colParams.HeaderKey,
-                        tooltipKey = Utils.GetTooltipKey(colParams.HeaderKey, null),
+                        tooltipKey = Utils.GetDescriptionKey(colParams.HeaderKey, null),
                         Group = key,
                         SortIndex = GetColumnSortIndex(i),
                         ValueBackColor = item==null?Color.Empty:item.ValueBackColor,

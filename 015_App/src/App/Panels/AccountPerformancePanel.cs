@@ -585,7 +585,7 @@ namespace App.Panels
 
                 // Recovery factor is gross profit divided by the report's maximum drawdown, e.g.
                 // 500 / 200 = 2.50. A zero drawdown gives 0 rather than a division by zero.
-                double maxDrawDown = report.GetMaxDrawDown();
+                double maxDrawDown = report.MaximalDrawdown;
                 AppendReportRow(html, "panel.AccountPerformance.Report.RecoveryFactor",
                     FormatValue(maxDrawDown != 0d ? report.GrossProfit.Total / maxDrawDown : 0d),
                     FormatValue(maxDrawDown != 0d ? report.GrossProfit.Buy / maxDrawDown : 0d),

@@ -53,7 +53,7 @@ namespace App.Panels
                     _orderEntry.RefreshSlTp();
                     _orderEntry.UpdateLots(showLots);
                 }
-                chartControl?.UpdateSettings();
+                chartControl?.RequestRedraw();
             }
             catch (Exception e)
             {

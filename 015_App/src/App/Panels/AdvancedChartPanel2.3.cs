@@ -99,7 +99,7 @@ namespace App.Panels
             // conversion done in the manual branch.
             if ((sender as ToolStripItem)?.Tag as string == "chart.timeframeselector.Last")
             {
-                var date1 = Utils.GetCurrentTime();
+                var date1 = Utils.ServerTime;
                 date = date1;
                 chartControl.SelectedTimeFrameInfo.setLastDate(date.Value);
                 chartControl.SelectedTimeFrameInfo.SetInterval(HistoryIntervals.GetDefaultInterval(chartControl.CurrentTimeFrame.Group_SubGrp()));

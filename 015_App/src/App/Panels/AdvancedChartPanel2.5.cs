@@ -375,7 +375,7 @@ namespace App.Panels
 					// The handler is detached again in OnOeFormClosed, so the closed form does not
 					// keep this panel referenced.
 					orderEntryForm.OrderEntryControl.CancelRequested+=OnOeFormClosed;
-					orderEntryForm.CanDock=orderEntryForm.CanFloat=orderEntryForm.IsInitialized=false;
+					orderEntryForm.AllowDock=orderEntryForm.AllowFloat=orderEntryForm.IsInitialized=false;
 					orderEntryForm.IsTicket = true;
 					orderEntryForm.Owner = this;
 					Application2.Instance.ShowForm(orderEntryForm, true, true);

@@ -395,7 +395,7 @@ namespace App.Panels
 				allPricePanel.TopLevel = false;
 				allPricePanel.FormBorderStyle = FormBorderStyle.None;
 				allPricePanel.IsEmbedded = true;
-				allPricePanel.Dock = allPriceSettings.GetDock();
+				allPricePanel.Dock = allPriceSettings.Dock;
 				allPricePanel.Width = splitterPosition;
 				allPricePanel.PricesSelectionChanged += SetPriceSeries;
 				allPricePanel.PricesAccepted += AddPriceMarkers;
@@ -472,7 +472,7 @@ namespace App.Panels
 				timeSalesPanel = new TimeSalesPanel(Core, false, false, false, true, true);
 				timeSalesPanel.TopLevel = false;
 				timeSalesPanel.FormBorderStyle = FormBorderStyle.None;
-				timeSalesPanel.Dock = timeSalesSettings.GetDock();
+				timeSalesPanel.Dock = timeSalesSettings.Dock;
 				timeSalesPanel.IsEmbedded = true;
 				timeSalesPanel.SetPanelPadding(new Padding(0));
 				timeSalesPanel.Width = splitterPosition;
@@ -582,8 +582,8 @@ namespace App.Panels
 			{
 				allPricePanel.Visible = allPriceSettings.IsVisible;
 				((Control)allPriceSplitter).Visible = allPriceSettings.IsVisible;
-				allPricePanel.Dock = allPriceSettings.GetDock();
-				((Control)allPriceSplitter).Dock = allPriceSettings.GetDock();
+				allPricePanel.Dock = allPriceSettings.Dock;
+				((Control)allPriceSplitter).Dock = allPriceSettings.Dock;
 				((ChartElement)allPriceMarkers).Visible = allPriceSettings.ShowMarkers;
 			}
 
@@ -629,8 +629,8 @@ namespace App.Panels
 				UpdateSeparatedSourceMode();
 				timeSalesPanel.Visible = timeSalesSettings.IsVisible;
 				((Control)timeSalesSplitter).Visible = timeSalesSettings.IsVisible;
-				timeSalesPanel.Dock = timeSalesSettings.GetDock();
-				((Control)timeSalesSplitter).Dock = timeSalesSettings.GetDock();
+				timeSalesPanel.Dock = timeSalesSettings.Dock;
+				((Control)timeSalesSplitter).Dock = timeSalesSettings.Dock;
 				bool wasAnalysisVisible = ((ChartElement)timeSalesAnalysis).Visible;
 				bool wasIndicatorVisible = ((ChartElement)timeSalesIndicator).Visible;
 				((ChartElement)timeSalesIndicator).Visible = timeSalesSettings.IsVisible && timeSalesSettings.AnalysisMode == AnalysisDisplayMode.Indicator;

@@ -29,7 +29,7 @@ namespace App.Panels
         {
             if (store == null || template == null)
                 return null;
-            string module = !string.IsNullOrEmpty(template.ModuleName) ? template.ModuleName : Path.GetFileNameWithoutExtension(template.GetFileName() ?? "");
+            string module = !string.IsNullOrEmpty(template.ModuleName) ? template.ModuleName : Path.GetFileNameWithoutExtension(template.FilePath ?? "");
             var indicator = store.LoadByFileName(module, global::Runtime.Shared.ProjectType.Indicator);
             if (indicator == null)
                 return null;

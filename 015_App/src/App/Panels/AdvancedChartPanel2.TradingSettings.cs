@@ -21,17 +21,17 @@ namespace App.Panels
                 this.instrument = instrument;
             }
 
-            public int OrderType => entry.GetOrderType();
+            public int OrderType => entry.OrderType;
 
-            public int TimeInForce => entry.GetTimeInForce();
+            public int TimeInForce => entry.TimeInForce;
 
-            public System.DateTime ExpirationDate => entry.GetExpirationDate();
+            public System.DateTime ExpirationDate => entry.ExpireDate;
 
             public decimal DefaultQuantity
             {
                 get
                 {
-                    decimal lots = (decimal)entry.GetQuantity();
+                    decimal lots = (decimal)entry.Quantity;
                     bool inLots = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
                     return inLots || instrument == null ? lots : lots * (decimal)instrument.LotSize;
                 }

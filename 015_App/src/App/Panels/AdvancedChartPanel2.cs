@@ -100,7 +100,7 @@ namespace App.Panels
                 }
 
                 chartVisible = value;
-                if (chartControl != null) chartControl.Container.MainWindow.IsVisible = chartVisible;
+                if (chartControl != null) chartControl.WindowsContainer.MainWindow.IsVisible = chartVisible;
                 if (chartVisible)
                 {
                     UpdateToolBarLayout();
@@ -437,7 +437,7 @@ namespace App.Panels
                 // Each indicator item whose script module maps to the reloaded file is rebuilt in
                 // place; items that are not indicators, that have no indicator, or whose module
                 // lookup fails are left untouched. The file name comparison ignores case.
-                foreach (ChartItem q in chartControl.GetChartItems())
+                foreach (ChartItem q in chartControl.IndicatorRenderers)
                 {
                     IndicatorItem b = q as IndicatorItem;
                     if (b == null)
@@ -473,9 +473,9 @@ namespace App.Panels
                     // Every window's price scale may hold a renderer bound to this item, so each
                     // one is repointed to the new indicator before the item itself switches;
                     // otherwise a renderer could keep drawing the disposed instance.
-                    for (int g = 0; g < ((WindowsContainer)chartControl.Container).Windows.Count; g++)
+                    for (int g = 0; g < ((WindowsContainer)chartControl.WindowsContainer).Windows.Count; g++)
                     {
-                        ChartPriceScale i = ((WindowsContainer)chartControl.Container).Windows[g].GetComponent<ChartPriceScale>();
+                        ChartPriceScale i = ((WindowsContainer)chartControl.WindowsContainer).Windows[g].GetComponent<ChartPriceScale>();
                         if (i != null)
                         {
                             IndicatorRenderer k = i.FindRenderer(b, false) as IndicatorRenderer;

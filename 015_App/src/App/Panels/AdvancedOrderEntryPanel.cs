@@ -317,7 +317,7 @@ namespace App.Panels
                 return;
             }
 
-            if (!Core2.AppContext.AppSession().AccountData.__nc5ef53ce921c47719b9780a4())
+            if (!Core2.AppContext.AppSession().AccountData.IsReady)
             {
                 return;
             }

@@ -348,7 +348,7 @@ namespace App.Panels
             this.linkEnabled = false;
             this.toolBarVisible = true;
             this.settings = settings;
-            Dock = settings.GetDockStyle();
+            Dock = settings.Dock;
             SetPanelPadding(new Padding(0));
             this.statusBarVisible = false;
 

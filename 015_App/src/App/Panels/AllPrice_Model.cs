@@ -33,19 +33,16 @@ namespace App.Panels
         /// <summary>How the chart shows the figures (its bar analysis unless set), and the side it shows them on (the panel's dock side).</summary>
         public SeriesDisplayMode SeriesMode { get; set; } = SeriesDisplayMode.BarAnalysis;
 
-        public DockStyle GetDock() { return Dock; }
-        public DockStyle GetDockStyle() { return Dock; }
-
         /// <summary>The start of the range: today's date (server time) for today's session, else the date set.</summary>
         public DateTime GetFromTime()
         {
-            return IntervalMode == IntervalType.Today ? com.TalnoNor.Trading.util.Utils.GetServerNow().Date : fromTime;
+            return IntervalMode == IntervalType.Today ? com.TalnoNor.Trading.util.Utils.ServerTime.Date : fromTime;
         }
 
         /// <summary>The end of the range: the end of today (server time) for today's session, else the date set.</summary>
         public DateTime GetToTime()
         {
-            return IntervalMode == IntervalType.Today ? com.TalnoNor.Trading.util.Utils.GetServerNow().Date.AddDays(1) : toTime;
+            return IntervalMode == IntervalType.Today ? com.TalnoNor.Trading.util.Utils.ServerTime.Date.AddDays(1) : toTime;
         }
 
         public void SetFromTime(DateTime value) { fromTime = value; }

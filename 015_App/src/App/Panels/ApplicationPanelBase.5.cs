@@ -582,7 +582,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         // hidden-category items are left out.
                         foreach (PropertyItem prop in legacyItems)
                         {
-                            if (prop.GetCategory() != "property.hidden")
+                            if (prop.Group != "property.hidden")
                             {
                                 root.ChildNodes[i].AppendChild(
                                     SettingsXml.XmlDocumentProvider.ImportNode(

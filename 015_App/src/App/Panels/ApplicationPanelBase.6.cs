@@ -512,7 +512,7 @@ namespace App.Panels
             {
                 this.application.Services.GetAccountCache().AccountAdded += this.OnAccountOpened;
                 this.application.Services.GetAccountCache().AccountRemoved += this.OnAccountClosed;
-                this.application.Services.GetGroupManager().GroupRenamed += this.OnItemRenamed;
+                this.application.Services.AccountGroups.GroupRenamed += this.OnItemRenamed;
             }
         }
 
@@ -524,7 +524,7 @@ namespace App.Panels
                 // delegates added in OnConnectToCore by target and method.
                 this.application.Services.GetAccountCache().AccountAdded -= this.OnAccountOpened;
                 this.application.Services.GetAccountCache().AccountRemoved -= this.OnAccountClosed;
-                this.application.Services.GetGroupManager().GroupRenamed -= this.OnItemRenamed;
+                this.application.Services.AccountGroups.GroupRenamed -= this.OnItemRenamed;
             }
         }
 
@@ -635,8 +635,8 @@ namespace App.Panels
                     }
                     // Both groups are looked up after the rename. If GetByName returns null for
                     // the new name, null is what gets added to the picker.
-                    OrderTypes.AccountGroup accOld = this.application.Services.GetGroupManager().FindGroup(oldName);
-                    OrderTypes.AccountGroup accNew = this.application.Services.GetGroupManager().FindGroup(newName);
+                    OrderTypes.AccountGroup accOld = this.application.Services.AccountGroups.FindGroup(oldName);
+                    OrderTypes.AccountGroup accNew = this.application.Services.AccountGroups.FindGroup(newName);
                     for (int s = 0; s < AccountListBoxes.Count; s++)
                     {
                         AccountLookup2 comboBox = this.AccountListBoxes[s];
@@ -752,7 +752,7 @@ namespace App.Panels
             {
                 // The file name is built as default.<panel name>.<primaryKind>; a missing file is
                 // a no-op and errors are ignored.
-                var name = System.IO.Path.Combine(ProjectPaths.GetSettingsDirectory(), "default." + this.ToString() + "." + this.primaryKind);
+                var name = System.IO.Path.Combine(ProjectPaths.AppDataAppFolder, "default." + this.ToString() + "." + this.primaryKind);
                 if (System.IO.File.Exists(name))
                 {
                     System.IO.File.Delete(name);

@@ -49,14 +49,8 @@ namespace App.Panels
         public virtual bool CanMaximize { get; set; } = true;
         public virtual bool AllowMinimize { get; set; } = true;
         public virtual bool IsSizeFixed { get; set; }
-        public virtual bool AllowFloating { get { return AllowFloat; } set { AllowFloat = value; } }
-        public virtual bool CanMinimize { get { return AllowMinimize; } set { AllowMinimize = value; } }
         public virtual bool CanAutoHide { get; set; } = true;
         public virtual bool IsUndockable { get; set; } = true;
-        public virtual bool CanDock { get { return AllowDock; } set { AllowDock = value; } }
-        public virtual bool AllowDocking { get { return AllowDock; } set { AllowDock = value; } }
-        public virtual bool CanFloat { get { return AllowFloat; } set { AllowFloat = value; } }
-        public virtual bool CanUndock { get { return IsUndockable; } set { IsUndockable = value; } }
         /// <summary>The panel's content may be scrolled / the panel moved (the script IDE's fixed panels switch them off).</summary>
         public virtual bool ScrollAllowed { get; set; } = true;
         public virtual bool MoveAllowed { get; set; } = true;
@@ -66,11 +60,6 @@ namespace App.Panels
         public virtual bool ShowThemeUnderline { get; set; } = true;
         public virtual bool ConfigButtonVisible { get; set; } = true;
 
-        /// <summary>The header's buttons under the names the popup panels use (= the Allow flags the header reads).</summary>
-        public virtual bool MaximizeButtonVisible { get { return AllowMaximize; } set { AllowMaximize = value; } }
-        public virtual bool MinimizeButtonVisible { get { return AllowMinimize; } set { AllowMinimize = value; } }
-        public virtual bool DockButtonVisible { get { return AllowDock; } set { AllowDock = value; } }
-        public virtual bool UndockButtonVisible { get { return AllowFloat; } set { AllowFloat = value; } }
         /// <summary>The header's "save as default" and "more" buttons show.</summary>
         public virtual bool SaveAsDefaultVisible { get; set; } = true;
         public virtual bool MoreButtonVisible { get; set; } = true;

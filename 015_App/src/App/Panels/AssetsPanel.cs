@@ -540,7 +540,7 @@ namespace App.Panels
                     ProcessAccountsQueue();
                 }
 
-                waitIndicator.Hide();
+                waitIndicator.HideLoading();
             });
         }
 
@@ -717,7 +717,7 @@ namespace App.Panels
 
         private ValidationResult CanSellAsset()
         {
-            if (Utils.IsLockedByPassword())
+            if (Utils.IsEnabled)
             {
                 return ValidationResult.Create(IsAllowedResponceReason.LockTradingByPassword.ToString());
             }
@@ -796,7 +796,7 @@ namespace App.Panels
                     var moreMsg = "";
                     var isButtonActive = false;
 
-                    if (Utils.IsLockedByPassword())
+                    if (Utils.IsEnabled)
                     {
                         moreMsg = "IsAllowedResponceReason.LockTradingByPassword";
                     }

@@ -192,7 +192,7 @@ namespace App.Panels
             _noPlaceableOrders = true;
             // Remembered so RecalculateTotal can detect a switch between price and offset stops
             // and restyle the stop columns only then.
-            _useOffsetStops = Utils.UseOffsetStops();
+            _useOffsetStops = Utils.GetSltpOffsetMode();
             _copiedOrders = new List<BasketOrder2>();
             _app = app;
             IsSymbolInfoEnabled = true;
@@ -950,7 +950,7 @@ namespace App.Panels
             _tradeList2.ShowTotals = false;
             _tradeList2.KeyDown += OnTableKeyDown;
             _tradeList2.tableColumns[2].Extension = new ColumnFilter(false);
-            _tradeList2.tableColumns[29].Hidden = Localizer.IsHidden(_tradeList2.tableColumns[29].LocalizationKey);
+            _tradeList2.tableColumns[29].Hidden = Localizer.IsHidden(_tradeList2.tableColumns[29].Key);
             _tradeList2.tableColumns[30].Extension = new ColumnEditor();
             _tradeList2.tableColumns[32].Extension = new ColumnEditor();
             _tradeList2.tableColumns[5].Extension = new ColumnRenderer();
@@ -1601,7 +1601,7 @@ namespace App.Panels
                 // Rebuilt below from each row's IsOrderAllowed, which styling column 13
                 // recomputes.
                 _noPlaceableOrders = true;
-                var stopsModeChanged = _useOffsetStops != Utils.UseOffsetStops();
+                var stopsModeChanged = _useOffsetStops != Utils.GetSltpOffsetMode();
                 for (var i = 0; i < _tradeList2.Rows.Count; i++)
                 {
                     var item = _tradeList2.Rows[i].Data as BasketOrderItem;
@@ -1631,7 +1631,7 @@ namespace App.Panels
 
                 if (stopsModeChanged)
                 {
-                    _useOffsetStops = Utils.UseOffsetStops();
+                    _useOffsetStops = Utils.GetSltpOffsetMode();
                 }
             }
             catch (Exception ex)
@@ -2383,7 +2383,7 @@ namespace App.Panels
                             // Price stops (30, 31, 38) are editable only when offset stops are
                             // off; offset stops (32, 33, 39) only when they are on.
                             // UpdateStopsEditable later overrides these flags.
-                            enabled = !Utils.UseOffsetStops();
+                            enabled = !Utils.GetSltpOffsetMode();
                             break;
                         case 32:
                         case 33:
@@ -2418,7 +2418,7 @@ namespace App.Panels
                                 style.Maximum = 9999999M;
                             }
 
-                            enabled = Utils.UseOffsetStops();
+                            enabled = Utils.GetSltpOffsetMode();
                             break;
                         case 34:
                             style = new CellStyle
@@ -2930,7 +2930,7 @@ namespace App.Panels
                                                order.GetTif() == 11005;
                                 var selectedDate = order.GetExpireTime() != DateTime.MinValue
                                                        ? order.GetExpireTime()
-                                                       : Utils.GetServerNow();
+                                                       : Utils.ServerTime;
                                 var enabled = true;
                                 var info = Charting.Localization2.Translate("screen.DaySelector.SpecifyDate");
                                 var caption = Charting.Localization2.Translate("screen.DaySelector.GTDDate");
@@ -2973,7 +2973,7 @@ namespace App.Panels
                             // price stop, or a default offset when offset stops are on.
                             if (!order.IsTrailingStop() && (order.StopsSettings.IsOffsetMode() || order.StopsSettings.IsSlPriceMode()))
                             {
-                                useOffset = order.StopsSettings.IsOffsetMode() && Utils.UseOffsetStops();
+                                useOffset = order.StopsSettings.IsOffsetMode() && Utils.GetSltpOffsetMode();
                             }
                             else
                             {

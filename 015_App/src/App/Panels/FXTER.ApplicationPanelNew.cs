@@ -111,7 +111,7 @@ namespace App.Panels {
 			b.AddRange(KeyGestureParser.Instance().Actions);
 			Dictionary<int, string> c = new Dictionary<int, string>();
 			for (int d = 0; d < b.Count; d++) {
-				c[b[d].GetId()] = b[d].HotKey;
+				c[b[d].GetID()] = b[d].HotKey;
 			}
 			string fastr = null;
 			popupMenu.SuspendLayout();

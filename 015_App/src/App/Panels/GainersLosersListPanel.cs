@@ -603,7 +603,7 @@ namespace App.Panels
 
                     // The lookup may return null; a null description is then both sent and stored
                     // as the last one.
-                    InstrumentDescription instrumentDescriptionByTradableId = ((InstrumentCache)Core.AccountData.CacheProvider).GetBestMatchNonFixedInstrumentByTradableId(capitalMarketData.Tradable.InstrumentID, capitalMarketData.Tradable.Exchange)?.InstrumentDescription;
+                    InstrumentDescription instrumentDescriptionByTradableId = ((InstrumentCache)Core.AccountData.GetInstrumentCache()).GetBestMatchNonFixedInstrumentByTradableId(capitalMarketData.Tradable.InstrumentID, capitalMarketData.Tradable.Exchange)?.InstrumentDescription;
 
                     if (this.lastInstrumentDescription == (InstrumentDescription)null || !this.lastInstrumentDescription.Equals(instrumentDescriptionByTradableId))
                     {

@@ -313,7 +313,7 @@ namespace App.Panels
                 {
                     // Falls back to a best-match lookup by tradable and route id when the item was
                     // built without an instrument.
-                    instrument = Core.AccountData.GetInstrumentCache().GetBestMatchNonFixedInstrumentByTradableId(highLowData.Data.GetTradableId(), highLowData.Data.GetQuoteRouteId());
+                    instrument = Core.AccountData.GetInstrumentCache().GetBestMatchNonFixedInstrumentByTradableId(highLowData.Data.TradableId, highLowData.Data.QuoteRouteId);
                 }
                 if (instrument == null)
                 {
@@ -732,9 +732,9 @@ namespace App.Panels
                     // The exchange is collected before the check filter runs. An exchange that is
                     // currently unchecked still shows up in the selector, so the user can tick it
                     // later.
-                    if (!string.IsNullOrEmpty(highLowData.GetExchange()) && !highs.Contains(highLowData.GetExchange()))
+                    if (!string.IsNullOrEmpty(highLowData.Exchange) && !highs.Contains(highLowData.Exchange))
                     {
-                        highs.Add(highLowData.GetExchange());
+                        highs.Add(highLowData.Exchange);
                         result = true;
                     }
                     if (IsExchangeChecked(highLowData))
@@ -742,10 +742,10 @@ namespace App.Panels
                         // An instrument is resolved from the cache only when the event carries no
                         // instrument id; otherwise null is passed. Table_EventRowClicked looks it
                         // up later if it is still missing.
-                        InstrumentDesc instrumentDesc = string.IsNullOrEmpty(highLowData.GetInstrumentId()) ? Core.AccountData.GetInstrumentCache().GetNonFixedInstrumentByTradableIdRouteId(highLowData.GetTradableId(), highLowData.GetQuoteRouteId()) : null;
+                        InstrumentDesc instrumentDesc = string.IsNullOrEmpty(highLowData.InstrumentId) ? Core.AccountData.GetInstrumentCache().GetNonFixedInstrumentByTradableIdRouteId(highLowData.TradableId, highLowData.QuoteRouteId) : null;
                         HighLowItem item = new HighLowItem(highLowData, instrumentDesc, Core.CurrentSessionSettings); // the row's third argument is the session's settings
                         // Event types other than the four listed are dropped without adding a row.
-                        switch (highLowData.GetEventType())
+                        switch (highLowData.EventType)
                         {
                             case HighLowEventType.NewHigh:
                             case HighLowEventType.HighRetest:
@@ -772,12 +772,12 @@ namespace App.Panels
             bool flag = true;
             if (exchangeComboBox.SelectedCount != exchangeComboBox.Count)
             {
-                flag = exchangeComboBox.CheckedValues.Any((Utils.BoolValue exchange) => exchange.Tag.ToString() == highLowData.GetExchange());
+                flag = exchangeComboBox.CheckedValues.Any((Utils.BoolValue exchange) => exchange.Tag.ToString() == highLowData.Exchange);
             }
             bool flag2 = true;
             if (!symbolLookup.IsAllSelected)
             {
-                flag2 = symbolLookup.Instruments.Any((InstrumentDesc instrument) => instrument.TradableId == highLowData.GetTradableId().ToString() && instrument.QuoteRouteId == highLowData.GetQuoteRouteId());
+                flag2 = symbolLookup.Instruments.Any((InstrumentDesc instrument) => instrument.TradableId == highLowData.TradableId.ToString() && instrument.QuoteRouteId == highLowData.QuoteRouteId);
             }
             return flag && flag2;
         }
@@ -790,10 +790,10 @@ namespace App.Panels
         private bool IsHighLowList(HighLowData highLowData)
         {
             ExchangeConfig exchangeConfig = Core2.AppContext.AppSession().AccountData.DCache.GetExchangeConfig();
-            string symbolId = highLowData.GetSymbolId().ToString();
-            int routeId = highLowData.GetRouteId();
-            string market = highLowData.GetMarket();
-            if (highLowData.IsMonthly())
+            string symbolId = highLowData.SymbolId.ToString();
+            int routeId = highLowData.RouteId;
+            string market = highLowData.Market;
+            if (highLowData.Monthly)
             {
                 return !exchangeConfig.IsExcluded(false, symbolId, routeId, market) && exchangeConfig.IsExcluded(true, symbolId, routeId, market);
             }

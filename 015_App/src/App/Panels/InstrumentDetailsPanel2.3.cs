@@ -597,7 +597,7 @@ namespace App.Panels
 				// get no tooltip key.
 				foreach (var item in list)
 				{
-					item.tooltipKey = Utils.GetTooltipKey(item.localizationKey, null);
+					item.tooltipKey = Utils.GetDescriptionKey(item.localizationKey, null);
 				}
 				return list;
 			}

@@ -157,7 +157,7 @@ namespace App.Panels
                 {
                     // The delivery status only means something once the last trade date has
                     // passed. Until then the row shows "---".
-                    return instrument.LastTradeDate < Utils.GetServerTime() ? GetDeliveryStatusText(instrument.DeliveryStatus) : "---";
+                    return instrument.LastTradeDate < Utils.ServerTime ? GetDeliveryStatusText(instrument.DeliveryStatus) : "---";
                 }
                 else if (key == _CURRENT_SESSION)
                     return instrument.ExchangeSessionName;

@@ -43,7 +43,7 @@ namespace App.Panels
         public MamManagerPanel(Core2.AppContext FApp) : base(Core2.AppContext.AppSession())
         {
             mainApp = FApp;
-            AllowDocking = false;
+            AllowDock = false;
             ShowInMenu = true;
             AllowLinking = false;
             IsResizable = true;
@@ -142,7 +142,6 @@ namespace App.Panels
 
         public override void UpdateItemsAsync()
         {
-
         }
 
         public override void UpdateTotal()

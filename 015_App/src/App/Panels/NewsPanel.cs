@@ -294,7 +294,7 @@ namespace App.Panels
 				// sent to the linked panel.
 				if (index == 5 && !string.IsNullOrEmpty(newsRow.Source.GetSymbol()))
 				{
-					List<Instrument> instruments = Core2.AppContext.AppSession().AccountData.InstrumentCache.GetInstrumentsByDisplayName(newsRow.Source.GetSymbol());
+					List<Instrument> instruments = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentsByDisplayName(newsRow.Source.GetSymbol());
 
 					if (instruments != null && instruments.Count > 0)
 					{
@@ -309,7 +309,7 @@ namespace App.Panels
 							{
 								int routeId = instrument.RoutesSupported[0];
 								Route route = instrument.DataCache?.RouteCache.FindRouteById(routeId);
-								Instrument foundInstrument = Core2.AppContext.AppSession().AccountData.InstrumentCache.GetInstrumentByTradableIdRouteId(instrument.TradableId, route.RouteId);
+								Instrument foundInstrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(instrument.TradableId, route.RouteId);
 
 								if (foundInstrument != null)
 								{

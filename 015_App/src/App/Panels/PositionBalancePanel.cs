@@ -720,7 +720,7 @@ namespace App.Panels
         return;
       }
 
-      if (!Core2.AppContext.AppSession().AccountData.DCacheReady())
+      if (!Core2.AppContext.AppSession().AccountData.IsReady)
       {
         return;
       }

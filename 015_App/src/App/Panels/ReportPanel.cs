@@ -524,9 +524,9 @@ namespace App.Panels
 
 			if (brokerInfoImg != null)
 			{
-				if (!Directory.Exists(ProjectPaths.GetBrokerInfoImageDirectory()))
+				if (!Directory.Exists(ProjectPaths.ImagesFolder))
 				{
-					Directory.CreateDirectory(ProjectPaths.GetBrokerInfoImageDirectory());
+					Directory.CreateDirectory(ProjectPaths.ImagesFolder);
 				}
 
 				try
@@ -959,7 +959,7 @@ namespace App.Panels
 				m_repName.ToUpper();
 				// The current UTC date and time go into the file name. Slashes and colons are
 				// turned into dashes below so that the name is a valid file name.
-				fileName = m_repName + "_" + Utils.GetUTCdatetime().ToShortDateString() + "_" + Utils.GetUTCdatetime().ToShortTimeString() + ".csv";
+				fileName = m_repName + "_" + Utils.ServerUtcTime.ToShortDateString() + "_" + Utils.ServerUtcTime.ToShortTimeString() + ".csv";
 				fileName = fileName.Replace("/", "-");
 				fileName = System.Text.RegularExpressions.Regex.Replace(fileName, @"(.{2,}?):", "$1-");
 				dlg.FileName = fileName;
@@ -1149,7 +1149,7 @@ namespace App.Panels
 					return;
 				// Only the first instrument is used to find the data cache, so every instrument in
 				// the list is reported through that one connection.
-				DataCache dCache = ((CachedInstrument)AppContext.AppSession().AccountData.InstrumentService.GetInstrumentByTradableIdRouteId(ins[0].TradableId, ins[0].RouteId)).DataCache;
+				DataCache dCache = ((CachedInstrument)AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(ins[0].TradableId, ins[0].RouteId)).DataCache;
 				// A null cache or a missing report title ends the call quietly; the lookup is by
 				// the exact title string.
 				AllowedReport rep = dCache?.GetReportManager().GetFromTitle("_REPORTKEY_Contract Specification Report");
@@ -1158,7 +1158,7 @@ namespace App.Panels
 
 				ReportGenerationParams param = new ReportGenerationParams(rep.Id, rep.ToString());
 
-				param.ClientParams.When(Utils.GetUTCdatetime());
+				param.ClientParams.When(Utils.ServerUtcTime);
 				// The timeout is in milliseconds; 600000 is 10 minutes.
 				param.Timeout(600000); // 10 min
 

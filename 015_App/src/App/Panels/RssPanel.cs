@@ -144,7 +144,7 @@ namespace App.Panels
 			this.PositionStore.qiq = 0;
 			this.PositionStore.ShowFilterRow = false;
 			this.PositionStore.qhw = true;
-			this.PositionStore.qdn = true;
+			this.PositionStore.sortDescending = true;
 			this.PositionStore.AllowTotal = false;
 
 			this.PositionStore.MouseDoubleClick += new MouseEventHandler(this.Table_MouseDoubleClick);
@@ -479,7 +479,7 @@ namespace App.Panels
 			if (feedsDirty)
 			{
 				feedsDirty = false;
-				lastRefreshTime = Utils.__ncc2d7961bc5e06ffccdd308b();
+				lastRefreshTime = Utils.ServerUtcTime;
 				StartFeedLoading(true);
 
 				return;
@@ -489,7 +489,7 @@ namespace App.Panels
 			// overlapped.
 			if (feedLoader == null || !feedLoader.awmw)
 			{
-				DateTime now = Utils.__ncc2d7961bc5e06ffccdd308b();
+				DateTime now = Utils.ServerUtcTime;
 				// 60000 ms is one minute between automatic reloads.
 				if (now - lastRefreshTime > TimeSpan.FromMilliseconds(60000))
 				{

@@ -515,7 +515,7 @@ namespace App.Panels
 				ArrayList properties = base.Properties;
 				foreach (PropertyItem item in properties)
 				{
-					if (item.GetGroup() == "property.appearance")
+					if (item.Group == "property.appearance")
 					{
 						// The "#1#" prefix is kept in front of the localized group name, and the
 						// base-settings label is swapped in.

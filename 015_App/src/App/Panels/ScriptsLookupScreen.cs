@@ -1068,7 +1068,7 @@ namespace App.Panels
                 // The user data, the relative "Examples" folder and the install folder are
                 // searched recursively for .cs and .vb files. Earlier roots come first, so the
                 // first match by name wins.
-                var rootPaths = new string[] { ProjectPaths.GetUserDataDir(), "Examples", ProjectPaths.GetInstallDir() };
+                var rootPaths = new string[] { ProjectPaths.AppDataAppFolder, "Examples", ProjectPaths.ApplicationFolder };
                 foreach (var path in rootPaths)
                 {
                     if (Directory.Exists(path))
@@ -1143,9 +1143,9 @@ namespace App.Panels
             // Every type except strategies uses the indicators folder as its root for relative
             // paths and sorting.
             string sys = type == ProjectType.Strategy ?
-                            ProjectPaths.GetStrategiesFolder()
+                            ProjectPaths.MyScriptsStrategiesFolder
                             :
-                            ProjectPaths.GetIndicatorsFolder();
+                            ProjectPaths.IndicatorsFolder;
 
             ArrayList scripts = new ArrayList();
             for (int i = 0; i < filesList.Length; i++)
@@ -1472,7 +1472,7 @@ namespace App.Panels
             {
                 // A node is recorded as expanded when it is not collapsed. Children are saved
                 // recursively whether or not they are expanded.
-                SavableNode parentNode = new SavableNode(treeNode.Text, !treeNode.IsCollapsed);
+                SavableNode parentNode = new SavableNode(treeNode.Text, !treeNode.Collapsed);
                 if (treeNode.Children.Count > 0)
                 {
                     for (int i = 0; i < treeNode.Children.Count; i++)
@@ -1521,7 +1521,7 @@ namespace App.Panels
                     // wins.
                     if (savedNodesList[i].Node == treeNode.Text)
                     {
-                        treeNode.IsCollapsed = !savedNodesList[i].Expanded;
+                        treeNode.Collapsed = !savedNodesList[i].Expanded;
                         for (int j = 0; j < treeNode.Children.Count; j++)
                         {
                             LoadAllNodes(treeNode.Children[j], savedNodesList[i].Children);

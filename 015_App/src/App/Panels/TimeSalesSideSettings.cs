@@ -13,6 +13,5 @@ namespace App.Panels
         public AnalysisDisplayMode AnalysisMode { get; set; } = AnalysisDisplayMode.BarAnalysis;
         /// <summary>The settings the time-and-sales indicator is made with (held for it; none until set).</summary>
         public object IndicatorSettings { get; set; }
-        public DockStyle GetDock() { return Dock; }
     }
 }

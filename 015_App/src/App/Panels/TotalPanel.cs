@@ -20,11 +20,11 @@ public partial class TotalPanel : PanelFormBase // 汇总信息弹出窗口
         MinimizeBox = false;
         MaximizeBox = false;
         SaveAsDefaultVisible = false;
-        MaximizeButtonVisible = false;
-        MinimizeButtonVisible = false;
+        AllowMaximize = false;
+        AllowMinimize = false;
         MoreButtonVisible = false;
-        DockButtonVisible = false;
-        UndockButtonVisible = false;
+        AllowDock = false;
+        AllowFloat = false;
         PinAtMaximizePosition = true;
         SetPanelMode(null);  // 将面板模式设置为null
         populate(); // 填充数据

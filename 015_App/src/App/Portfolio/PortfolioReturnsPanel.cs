@@ -71,7 +71,7 @@ namespace App.Portfolio {
             // it fills its host.
             TopLevel = false;
             Dock = DockStyle.Fill;
-            AllowFloating = AllowMaximize = false;
+            AllowFloat = AllowMaximize = false;
             manageableParameters = false;
             IsInitialized = false;
             Visible = true;

@@ -45,8 +45,8 @@ namespace App.Portfolio
 
         public event Action ChartUpdated
         {
-            add => portfolioReturnsChart.ChartUpdated += value;
-            remove => portfolioReturnsChart.ChartUpdated -= value;
+            add => portfolioReturnsChart.ReturnsStatisticsVisibleChanged += value;
+            remove => portfolioReturnsChart.ReturnsStatisticsVisibleChanged -= value;
         }
 
         public event Action<ChartRange> ChartStateChanged
@@ -64,8 +64,8 @@ namespace App.Portfolio
         }
         public bool IsLogScale
         {
-            get => portfolioReturnsChart.IsLogScale;
-            set => portfolioReturnsChart.IsLogScale = value;
+            get => portfolioReturnsChart.BarStatisticsEnabled;
+            set => portfolioReturnsChart.BarStatisticsEnabled = value;
         }
 
         public bool CanZoomOut

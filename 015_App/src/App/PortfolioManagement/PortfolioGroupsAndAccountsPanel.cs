@@ -24,7 +24,7 @@ namespace App.PortfolioManagement
             TopLevel = false;
             Dock = DockStyle.Fill;
             #region RUS: Отключаем всю возможность делать панели плавающими
-            CanFloat = CanUndock = false;
+            AllowFloat = IsUndockable = false;
             CanBeClosed = false;
             IsInitialized = false;
             this.Visible = true;

@@ -58,7 +58,7 @@ namespace App.PortfolioManagement
             hasWatchButtons = false;
             HasHeader = true;
             FormBorderStyle = FormBorderStyle.None;
-            AllowDocking = true;
+            AllowDock = true;
             hasPosTable = false;
             hasMenuButtons = false;
             hasAddButtons = false;

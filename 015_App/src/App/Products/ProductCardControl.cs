@@ -76,8 +76,8 @@ namespace App.Products
         /// </summary>
         public void Localize()
         {
-            nameLabel.Font = AppContext2.Current2().Fonts.ProductNameFont();
-            priceLabel.Font = AppContext2.Current2().Fonts.ProductPriceFont();
+            nameLabel.Font = AppContext2.Current2().GetFonts().ProductNameFont();
+            priceLabel.Font = AppContext2.Current2().GetFonts().ProductPriceFont();
             subscribeLabel = Charting.Localization2.Translate("AdditionalProperty.Subscribe");
             subscribedLabel = Charting.Localization2.Translate("AdditionalProperty.Subscribed");
             unsubscribeLabel = Charting.Localization2.Translate("AdditionalProperty.Unsubscribe");

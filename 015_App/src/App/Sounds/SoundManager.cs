@@ -115,7 +115,7 @@ public class SoundManager
 		// the sound is silently skipped.
 		if (!File.Exists(text) || !Path.IsPathRooted(text))
 		{
-			string text2 = Path.Combine(AppPaths.AppPaths.GetBaseDirectory(), text);
+			string text2 = Path.Combine(AppPaths.AppPaths.ApplicationFolder, text);
 			if (File.Exists(text2))
 			{
 				text = text2;
@@ -213,7 +213,7 @@ public class SoundManager
 		}
 		if (!File.Exists(path))
 		{
-			string text = Path.Combine(AppPaths.AppPaths.GetBaseDirectory(), path);
+			string text = Path.Combine(AppPaths.AppPaths.ApplicationFolder, path);
 			if (File.Exists(text))
 			{
 				path = text;

@@ -254,7 +254,7 @@ namespace App.StrategyParams
                     // period, symbol, account) are dropped so only the strategy's own inputs are
                     // laid out. Removing from the list being walked skips the next item, so the
                     // index is stepped back after each removal.
-                    if (prop.GetCategory() == "property.Emulator" || prop.GetName() == "Mode" ||
+                    if (prop.Group == "property.Emulator" || prop.GetName() == "Mode" ||
                        prop.GetName() == "Trade24" || prop.GetName() == "StartTime" || prop.GetName() == "StopTime" || prop.GetName() == "Period" ||
                        prop.GetName() == "Symbol" || prop.GetName() == "Account")
                     {

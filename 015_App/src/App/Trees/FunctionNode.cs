@@ -153,12 +153,6 @@ namespace App.Trees
 
         public Brush IconAltBrush { get; set; }
 
-        public bool IsCollapsed
-        {
-            get { return Collapsed; }
-            set { Collapsed = value; }
-        }
-
         /// <summary>The node's children are being loaded.</summary>
         public bool IsBusy { get; set; }
 
@@ -167,12 +161,6 @@ namespace App.Trees
 
         /// <summary>The node is a group (a folder) of other nodes rather than an item.</summary>
         public bool IsFolder { get; set; }
-
-        public bool IsGroup
-        {
-            get { return IsFolder; }
-            set { IsFolder = value; }
-        }
 
         /// <summary>The user may rename the node.</summary>
         public bool Editable { get; set; }

@@ -64,12 +64,6 @@ namespace App.Trees
 
         public string Title { get; set; }
 
-        public string DisplayName
-        {
-            get { return Title; }
-            set { Title = value; }
-        }
-
         public string Description { get; set; }
 
         public string Exchange { get; set; }
@@ -111,11 +105,6 @@ namespace App.Trees
         public bool HasChildNodes
         {
             get { return Childs.Count > 0; }
-        }
-
-        public bool HasChildren
-        {
-            get { return HasChildNodes; }
         }
 
         /// <summary>The number shown after the title (e.g. how many items the search found under it).</summary>

@@ -66,8 +66,8 @@ namespace Omnibus.Blotter
             assetsPanel.TopLevel = false;
             assetsPanel.HasHeader = assetsPanel.ShowToolBar = false;
             assetsPanel.AllowClose = false;
-            assetsPanel.AllowDocking = false;
-            assetsPanel.AllowFloating = false;
+            assetsPanel.AllowDock = false;
+            assetsPanel.AllowFloat = false;
             assetsPanel.IsInitialized = false;
             assetsPanel.ShowLinkButton = false;
             assetsPanel.Visible = true;
@@ -87,8 +87,8 @@ namespace Omnibus.Blotter
             assetBalancesPanel.TopLevel = false;
             assetBalancesPanel.HasHeader = assetBalancesPanel.ShowToolBar = false;
             assetBalancesPanel.AllowClose = false;
-            assetBalancesPanel.AllowDocking = false;
-            assetBalancesPanel.AllowFloating = false;
+            assetBalancesPanel.AllowDock = false;
+            assetBalancesPanel.AllowFloat = false;
             assetBalancesPanel.IsInitialized = false;
             assetBalancesPanel.ShowLinkButton = false;
             assetBalancesPanel.Visible = true;
@@ -135,7 +135,7 @@ string account)
                 // Every step of the lookup may be null, so a missing app, cache or omnibus cache
                 // ends in an empty filter rather than an exception.
                 var cache = __appLink?.AccountData;
-                var omnibus = cache?.GetCache()?.GetOmnibusCache()?.FindOmnibusAccount(account);
+                var omnibus = cache?.DCache?.GetOmnibusCache()?.FindOmnibusAccount(account);
 
                 if (omnibus != null)
                 {
@@ -144,7 +144,7 @@ string account)
                         // Child account ids the main cache does not know are skipped; for example
                         // an omnibus with three children of which one is not cached filters the
                         // panels to two accounts.
-                        var acct = cache.GetCache().FindAccount(acc.AccountId);
+                        var acct = cache.DCache.FindAccount(acc.AccountId);
 
                         if (acct != null)
                         {

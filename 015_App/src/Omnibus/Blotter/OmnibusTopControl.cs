@@ -48,7 +48,7 @@ namespace Omnibus.Blotter {
 
             // The update listener is registered after the first fill; Dispose removes it only when
             // usersLookup is not null.
-            _appLink.AccountData.GetCache().GetOmnibusCache().AddUpdateListener(OnUpdateData);
+            _appLink.AccountData.DCache.GetOmnibusCache().AddUpdateListener(OnUpdateData);
 
             ThemeChanged();
             Localize();
@@ -182,7 +182,7 @@ Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel.TopPanel.R
             if (usersLookup != null)
             {
                 usersLookup.SelectedItemsChanged -= OnUsersLookupSelectionChanged;
-                _appLink.AccountData.GetCache().GetOmnibusCache().RemoveUpdateListener(OnUpdateData);
+                _appLink.AccountData.DCache.GetOmnibusCache().RemoveUpdateListener(OnUpdateData);
             }
         }
 
@@ -204,7 +204,7 @@ Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel.TopPanel.R
             if (_comboBoxShowAllData != null && _comboBoxShowAllData.GetValue() is string && usersLookup != null){
                 string lookupResult = (string) _comboBoxShowAllData.
 GetValue();
-                var account = _appLink.AccountData.GetCache().FindAccount(lookupResult);
+                var account = _appLink.AccountData.DCache.FindAccount(lookupResult);
                 if (account != null){
                     usersLookup.SelectedItems = account.ToList();
                 }
@@ -225,7 +225,7 @@ GetValue();
             // When "all" is selected, subscribers get the AccountId of every omnibus account;
             // otherwise they get the login of each selected account.
             if (Account.IsAllLookupAccount(accounts)) {
-                var omnibusChildrens = _appLink.AccountData.GetCache().GetOmnibusCache().GetOmnibusAccounts();
+                var omnibusChildrens = _appLink.AccountData.DCache.GetOmnibusCache().GetOmnibusAccounts();
 
                 AccountSelectionChanged?.Invoke(omnibusChildrens.Select(x => x.Id).ToList());
             }
@@ -238,7 +238,7 @@ GetValue();
         /// Loads available accounts into the lookup control.
         /// </summary>
         void populateAccounts() {
-            var accounts = _appLink.AccountData.GetCache().GetOmnibusCache().GetAccounts();
+            var accounts = _appLink.AccountData.DCache.GetOmnibusCache().GetAccounts();
             // Filling the list always resets the selection to "all", so a cache update drops any
             // selection the user made.
             usersLookup.AddItems(accounts, true, null, true);

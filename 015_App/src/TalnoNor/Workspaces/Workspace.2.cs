@@ -88,11 +88,6 @@ namespace TalnoNor.Workspaces
             AddPanel(panel, show, blotterPartPanel);
         }
 
-        public bool IsOpen
-        {
-            get { return IsVisible; }
-        }
-
         /// <summary>
         /// A panel of the workspace shows a trade grid.
         /// </summary>

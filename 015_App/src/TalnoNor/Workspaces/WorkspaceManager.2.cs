@@ -19,11 +19,6 @@ namespace TalnoNor.Workspaces
         private TradePanel currentPanel;
         private FileWatcher workspaceWatcher;
 
-        public bool IsLoaded
-        {
-            get { return IsInitialized; }
-        }
-
         /// <summary>
         /// The panels of every workspace.
         /// </summary>

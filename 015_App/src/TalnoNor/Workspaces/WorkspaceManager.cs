@@ -258,7 +258,7 @@ namespace TalnoNor.Workspaces
         {
             workspaces = new List<Workspace>();
 
-            workspaceWatcher = new FileWatcher(AppPaths.AppPaths.GetWorkspaceFolder(), "*.wrk", NotifyFilters.FileName);
+            workspaceWatcher = new FileWatcher(AppPaths.AppPaths.CurrentWorkspaceFolder, "*.wrk", NotifyFilters.FileName);
         }
 
         public void StartUpdateThread()
@@ -471,7 +471,7 @@ namespace TalnoNor.Workspaces
                     string tempName;
                     do
                     {
-                        tempName = Path.Combine(AppPaths.AppPaths.GetWorkspaceFolder(), string.Format("{0}-{1}{2}", dirName, i, ".wrk"));
+                        tempName = Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, string.Format("{0}-{1}{2}", dirName, i, ".wrk"));
                         i++;
                     } while (File.Exists(tempName));
 
@@ -646,7 +646,7 @@ namespace TalnoNor.Workspaces
                 for (; usedNames.Contains(string.Format("{0}{1}", defaultName, j)); j++) ;
 
                 wrk.Name = string.Format("{0}{1}", defaultName, j);
-                wrk.FilePath = Path.Combine(AppPaths.AppPaths.GetWorkspaceFolder(), wrk.Name + ".wrk");
+                wrk.FilePath = Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, wrk.Name + ".wrk");
             }
             else
             {
@@ -778,7 +778,7 @@ namespace TalnoNor.Workspaces
             if (string.IsNullOrEmpty(defaultWrkName))
                 return;
 
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.GetWorkspaceFolder());
+            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
 
             try
             {
@@ -787,8 +787,8 @@ namespace TalnoNor.Workspaces
                 if (!File.Exists(targetLocation))
                     return;
 
-                string destLocation =Path.Combine(AppPaths.AppPaths.GetWorkspaceFolder(), defaultWrkName);
-                var existingFiles = Directory.GetFiles(AppPaths.AppPaths.GetWorkspaceFolder(), "*.wrk");
+                string destLocation =Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, defaultWrkName);
+                var existingFiles = Directory.GetFiles(AppPaths.AppPaths.CurrentWorkspaceFolder, "*.wrk");
 
                 if (existingFiles.Contains(destLocation))
                     return;
@@ -804,7 +804,7 @@ namespace TalnoNor.Workspaces
             catch (FileNotFoundException fnex)
             {
                 string targetLocation = Path.Combine(LanguageManager.GetDefaultWorkspacePath(), defaultWrkName);
-                string destLocation = Path.Combine(AppPaths.AppPaths.GetWorkspaceFolder(), defaultWrkName);
+                string destLocation = Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, defaultWrkName);
                 Utils.ErrorLog(fnex, "targetLocation = " + targetLocation + "/ destLocation = " + destLocation);
             }
             catch (Exception ex)

@@ -60,8 +60,6 @@ namespace Trading.Orders
         public void ZQgB(string boundOrderId) { ExternalId = boundOrderId; }
         public void SetAccountLogin(string login) { AccountName = login; }
         public void SetAccount(string login) { AccountName = login; }
-        public string GetAccountLogin() => AccountName;
-        public string GetAccountId() => AccountName;
 
         public void SetGroupName(string name) { GroupName = name; }
         public bool IsGroupOrder() => !string.IsNullOrEmpty(GroupName);
@@ -69,15 +67,11 @@ namespace Trading.Orders
         // ---- instrument ----
 
         public void SetInstrument(IInstrument instrument) { Instrument = instrument; }
-        public IInstrument GetInstrument() => Instrument;
-        public IInstrument GetSymbol() => Instrument;
 
         // ---- side: 10000 buy, 10001 sell ----
 
         public void SetSide(int side) { Side = side; }
         public void SetOperation(int side) { Side = side; }
-        public int GetSide() => Side;
-        public int GetOperation() => Side;
 
         // ---- order type ----
 
@@ -86,21 +80,15 @@ namespace Trading.Orders
         /// <summary>The order type under the position import's name (10070: a position entered by hand).</summary>
         public void SetTransactionType(int orderType) { OrderType = orderType; }
         public void SetOrderTypeId(int orderType) { OrderType = orderType; }
-        public int GetOrderType() => OrderType;
-        public int GetOrderTypeId() => OrderType;
 
         // ---- validity ----
 
         public void SetTif(int tif) { TimeInForce = tif; }
         public void SetDuration(int tif) { TimeInForce = tif; }
-        public int GetTimeInForce() => TimeInForce;
-        public int GetDuration() => TimeInForce;
 
         /// <summary>The expiry of a good-till-date order (sent only with those validities).</summary>
         public void SetExpireTime(DateTime time) { ExpireDate = time; }
         public void SetExpireDate(DateTime time) { ExpireDate = time; }
-        public DateTime GetExpireTime() => ExpireDate;
-        public DateTime GetExpirationDate() => ExpireDate;
 
         // ---- prices ----
 
@@ -110,17 +98,12 @@ namespace Trading.Orders
         /// <summary>The stop (trigger) price under the import's name; NaN when there is none.</summary>
         public void SetTriggerPrice(double price) { StopPrice = price; }
 
-        /// <summary>A trailing stop's distance: such an order holds its offset in the price.</summary>
-        public double GetTrailingDistance() => Price;
-
         /// <summary>A trailing stop's price as the entry converted its offset; null for other orders.</summary>
         public void SetTrailingOffset(double? price) { TrailingStopPrice = price; }
 
         // ---- quantity ----
 
         public void SetQuantity(double quantity) { Quantity = quantity; }
-        public double GetQuantity() => Quantity;
-        public double GetLot() => Quantity;
 
         /// <summary>The quantity the order was first given (the scalper sets it with the quantity).</summary>
         public void SetInitialQuantity(double quantity) { initialQuantity = quantity; }
@@ -148,11 +131,6 @@ namespace Trading.Orders
         // ---- product type ----
 
         public void SetProductType(ProductType productType) { ProductType = productType; }
-        public ProductType GetProductType() => ProductType;
-        public ProductType GetSelectedProductType() => ProductType;
-        public ProductType GetProduct() => ProductType;
-        public ProductType GetOrderCategory() => ProductType;
-        public ProductType GetConversionCurrency() => ProductType;
 
         // ---- what the order message carries beside the terms ----
 
@@ -265,9 +243,6 @@ namespace Trading.Orders
 
         /// <summary>The order as an order request, for a caller that places it itself.</summary>
         private OrderEntry2.SltpMode? sltpMode;
-
-        /// <summary>The order type's parameter list the order carries (SetAdvancedParams), as the entries read it back.</summary>
-        public ArrayList GetOrderList() => Legs;
 
         /// <summary>The account group the order goes to (its name; none for a one-account order).</summary>
         public object GetOrderGroup() => GroupName;

@@ -24,7 +24,7 @@ namespace Trading.Orders2
             TimePicker.ButtonDropDown.Visible = true;
             TimePicker.CustomFormat = (useTime ? Utils.getDateTimeFormat() : Utils.getDateFormat());
             TimePicker.Format = DateTimePickerFormat.Custom;
-            DateTime systemTime = Utils.getSystemTime();
+            DateTime systemTime = Utils.ServerTime;
             bool flag = useMinDate;
             if (flag)
             {

@@ -70,7 +70,7 @@ namespace Trading.Plugins
         {
             get
             {
-                return Path.Combine(AppPaths.AppPaths.GetExtPanelsFolder(), "UnzipFolder");
+                return Path.Combine(AppPaths.AppPaths.MyPlugInsFolder, "UnzipFolder");
             }
         }
 
@@ -112,9 +112,9 @@ namespace Trading.Plugins
             LoadFolder(pluginDir);
             SubscribeOnFileChangedEvents(pluginDir);
 
-            AppPaths.AppPaths.CreateDirectory(AppPaths.AppPaths.GetExtPanelsFolder());
-            LoadFolder(AppPaths.AppPaths.GetExtPanelsFolder());
-            SubscribeOnFileChangedEvents(AppPaths.AppPaths.GetExtPanelsFolder());
+            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.MyPlugInsFolder);
+            LoadFolder(AppPaths.AppPaths.MyPlugInsFolder);
+            SubscribeOnFileChangedEvents(AppPaths.AppPaths.MyPlugInsFolder);
         }
 
         internal void LoadFolder(string loadFolderName)
@@ -260,7 +260,7 @@ namespace Trading.Plugins
 
         private void SubscribeOnFileChangedEvents(string folder)
         {
-            AppPaths.AppPaths.CreateDirectory(folder);
+            AppPaths.AppPaths.EnsureDirectory(folder);
             FileSystemWatcher externalLibrariesWatcher = new FileSystemWatcher()
             {
                 Path = folder,
@@ -285,7 +285,7 @@ namespace Trading.Plugins
 
         private void UpdateForm(ExternalComponentPanel panel)
         {
-            string formName = panel.PanelName;
+            string formName = panel.ComponentName;
             Point formLocation = panel.Location;
             bool formHasLocation = panel.HasLocation;
             panel.Close();
@@ -469,7 +469,7 @@ namespace Trading.Plugins
 
         internal void ImportFromDialog()
         {
-            var allUsersFolder = AppPaths.AppPaths.GetExtPanelsFolder();
+            var allUsersFolder = AppPaths.AppPaths.MyPlugInsFolder;
             if (!Directory.Exists(allUsersFolder))
             {
                 Directory.CreateDirectory(allUsersFolder);

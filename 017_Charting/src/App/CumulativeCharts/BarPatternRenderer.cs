@@ -93,7 +93,7 @@ namespace App.CumulativeCharts
             upBrush = new SolidBrush(upColor);
             upPen = new Pen(upColor);
 
-            daySeparatorPen = Utils.SetDashStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DaySeparateColor), 1);
+            daySeparatorPen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DaySeparateColor), 1);
 
             Localize();
             ThemeChanged();
@@ -570,7 +570,7 @@ namespace App.CumulativeCharts
                     {
                         UpColor = value.Color;
                         upPen.Width = (float)value.Width;
-                        Utils.SetDashStyle(upPen, value.Style);
+                        Utils.ApplyLineStyle(upPen, value.Style);
                     }
                 }
 
@@ -582,7 +582,7 @@ namespace App.CumulativeCharts
                     {
                         DownColor = value.Color;
                         downPen.Width = (float)value.Width;
-                        Utils.SetDashStyle(downPen, value.Style);
+                        Utils.ApplyLineStyle(downPen, value.Style);
                     }
                 }
 

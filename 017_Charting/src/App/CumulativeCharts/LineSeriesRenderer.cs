@@ -35,7 +35,7 @@ namespace App.CumulativeCharts
                 if (_pen != null)
                     _pen.Dispose();
                 _pen = new Pen(_colorStyleWidth.Color, (float) _colorStyleWidth.Width);
-                Utils.StylePen(_pen, _colorStyleWidth.Style);
+                Utils.ApplyLineStyle(_pen, _colorStyleWidth.Style);
             }
         }
 

@@ -134,11 +134,6 @@ namespace App.DataSource
             }
         }
 
-        /// <summary>
-        /// The portfolio panel's names: the registered instruments, a new one, dropping and renaming one.
-        /// </summary>
-        public List<MultiInstrument> GetPortfolios() { return this.Instruments; }
-
         public MultiInstrument CreatePortfolio(bool isHidden) { return this.CreateInstrument(isHidden); }
 
         public MultiInstrument FindInstrument(string name)

@@ -283,9 +283,9 @@ public static class HistoryFiles
             int num = 0;
             info.Depth = BitConverter.ToInt32(bytes, num);
             num += 4;
-            DateTime dateTime = new DateTime(Utils.FromStoredTime(BitConverter.ToInt64(bytes, num)));
+            DateTime dateTime = new DateTime(Utils.tomilliseconds(BitConverter.ToInt64(bytes, num)));
             num += 8;
-            DateTime dateTime2 = new DateTime(Utils.FromStoredTime(BitConverter.ToInt64(bytes, num)));
+            DateTime dateTime2 = new DateTime(Utils.tomilliseconds(BitConverter.ToInt64(bytes, num)));
             num += 8;
             // Rejects headers whose times fall outside 1970 to 2500, which covers garbage or
             // truncated headers.
@@ -651,7 +651,7 @@ public static class HistoryFiles
                 }
 
                 current.Header = newHeader;
-                current.Label = Path.Combine(dir, Utils.ToStoredTicks(current.Header.LastWrite.Ticks) + ".pfq");
+                current.Label = Path.Combine(dir, Utils.toTicks(current.Header.LastWrite.Ticks) + ".pfq");
                 current.Comment = "";
             }
             else

@@ -92,14 +92,14 @@ namespace App.MarketHistory {
                     for (int i = 0; i < 100; i++) {
                         double num2 = BitConverter.ToInt64(array, num);
                         num += 8;
-                        buffer.Volumes[i] = Utils.FromStoredTime((long)num2);
+                        buffer.Volumes[i] = Utils.tomilliseconds((long)num2);
                         QuoteCodecV1.ReadShortRecord(array, this.header.Offset, ref num, buffer.PrimaryPrices[i]);
                     }
                 } else {
                     for (int j = 0; j < 100; j++) {
                         double num3 = BitConverter.ToInt64(array, num);
                         num += 8;
-                        buffer.Volumes[j] = Utils.FromStoredTime((long)num3);
+                        buffer.Volumes[j] = Utils.tomilliseconds((long)num3);
                         QuoteCodecV1.ReadShortRecord(array, this.header.Offset, ref num, buffer.PrimaryPrices[j]);
                         QuoteCodecV1.ReadShortRecord(array, this.header.Offset, ref num, buffer.SecondaryPrices[j]);
                     }
@@ -108,14 +108,14 @@ namespace App.MarketHistory {
                 for (int k = 0; k < 100; k++) {
                     double num4 = BitConverter.ToInt64(array, num);
                     num += 8;
-                    buffer.Volumes[k] = Utils.FromStoredTime((long)num4);
+                    buffer.Volumes[k] = Utils.tomilliseconds((long)num4);
                     QuoteCodecV1.ReadPriceRecord(array, this.header.Offset, ref num, buffer.PrimaryPrices[k]);
                 }
             } else {
                 for (int l = 0; l < 100; l++) {
                     double num5 = BitConverter.ToInt64(array, num);
                     num += 8;
-                    buffer.Volumes[l] = Utils.FromStoredTime((long)num5);
+                    buffer.Volumes[l] = Utils.tomilliseconds((long)num5);
                     QuoteCodecV1.ReadPriceRecord(array, this.header.Offset, ref num, buffer.PrimaryPrices[l]);
                     QuoteCodecV1.ReadPriceRecord(array, this.header.Offset, ref num, buffer.SecondaryPrices[l]);
                 }

@@ -242,8 +242,8 @@ namespace App.MarketHistory {
             int num = 0;
 
             ByteCodec.WriteInt32(array, ref num, Header.Depth);
-            ByteCodec.WriteInt64(array, ref num, Utils.ToStoredTicks(Header.LastWrite.Ticks));
-            ByteCodec.WriteInt64(array, ref num, Utils.ToStoredTicks(Header.FirstTime.Ticks));
+            ByteCodec.WriteInt64(array, ref num, Utils.toTicks(Header.LastWrite.Ticks));
+            ByteCodec.WriteInt64(array, ref num, Utils.toTicks(Header.FirstTime.Ticks));
 
             // Width is stored as a period index that must fit in a byte, not as the raw period.
             array[num++] = (byte)PeriodHelper.GetPeriodIndex(Header.Width);

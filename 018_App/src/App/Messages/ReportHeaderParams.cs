@@ -35,7 +35,7 @@ namespace App.Messages
 
         public void When(DateTime time) { Options.SetTimestamp(time); }
 
-        public string For() => Options.GetAccount();
+        public string For() => Options.Title;
 
         public string Owner() => Options.Owner;
 

@@ -15,8 +15,6 @@ namespace App.Messages
 
         public void SetAccount(string account) { Title = account; }
 
-        public string GetAccount() { return Title; }
-
         public void SetTimestamp(DateTime? time) { StartDate = time; }
 
         public void SetRange(DateRange range)

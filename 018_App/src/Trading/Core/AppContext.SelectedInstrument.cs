@@ -4,8 +4,5 @@ namespace Trading.Core
 	{
 		/// <summary>The instrument selected in the session (null while none is selected).</summary>
 		public global::Trading.Orders.IInstrument SelectedInstrument { get; set; }
-
-		/// <summary>The session's selected instrument; null while none is selected.</summary>
-		public global::Trading.Orders.IInstrument GetSelectedInstrument() => SelectedInstrument;
 	}
 }

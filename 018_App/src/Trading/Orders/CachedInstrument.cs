@@ -278,7 +278,7 @@ namespace Trading.Orders
             RouteId = routeId;
             UpdateByMessage(mess);
             // A route id of -1 means no route, so no lookup is made and no error is logged.
-            var cachedRoute = routeId != -1 ? AppContext.Current.Business.Routes.FindRouteById(routeId) : null;
+            var cachedRoute = routeId != -1 ? AppContext.Current.Business.GetRoutes().FindRouteById(routeId) : null;
             if (cachedRoute != null)
             {
                 RouteName = cachedRoute.Name;
@@ -291,7 +291,7 @@ namespace Trading.Orders
                 // or the same.
                 if (cachedRoute.QuoteRouteId != null && cachedRoute.QuoteRouteId != cachedRoute.RouteId)
                 {
-                    var quoteRoute = AppContext.Current.Business.Routes.FindRouteById(cachedRoute.QuoteRouteId.Value);
+                    var quoteRoute = AppContext.Current.Business.GetRoutes().FindRouteById(cachedRoute.QuoteRouteId.Value);
                     if (quoteRoute != null)
                     {
                         QuoteRouteName = quoteRoute.Name;
@@ -307,7 +307,7 @@ namespace Trading.Orders
 
             if (mess.DataSourceRouteId != null)
             {
-                var dataSourceRoute = AppContext.Current.Business.Routes.FindRouteById(mess.DataSourceRouteId.Value);
+                var dataSourceRoute = AppContext.Current.Business.GetRoutes().FindRouteById(mess.DataSourceRouteId.Value);
                 if (dataSourceRoute != null)
                 {
                     dataSourceCalculator.Value.SetDayBarUpdateMode(dataSourceRoute.InstrumentDayBarMessageUpdateMode);
@@ -788,7 +788,7 @@ namespace Trading.Orders
         public double roundPrice(double price)
         {
             double pointsize = PointSizeOption(price);
-            return Utils.RoundToStep(price, pointsize);
+            return Utils.RoundToNearestStep(price, pointsize);
         }
         /// <summary>
         /// Round volume
@@ -3017,7 +3017,7 @@ namespace Trading.Orders
             // NaN returns 0 before the band lookup. Multi-band prices use their own band's step,
             // and an unmatched price throws.
             VariableTick tick = variableTicks.Count == 1 ? variableTicks[0] : FindTick(price);
-            return (decimal)Utils.RoundToStep(price, tick.PointSize);
+            return (decimal)Utils.RoundToNearestStep(price, tick.PointSize);
         }
 
         public decimal MinimumPointSize
@@ -3198,7 +3198,7 @@ namespace Trading.Orders
         {
             get
             {
-                var route = AppContext.Current.Business.Routes.FindRouteById(instrumentDescription.RouteId);
+                var route = AppContext.Current.Business.GetRoutes().FindRouteById(instrumentDescription.RouteId);
                 return route == null ? false : route.IsTradable;
             }
         }
@@ -3442,7 +3442,7 @@ namespace Trading.Orders
         {
             SessionOpeartions result = SessionOpeartions.None;
             if (instrument == null) return result;
-            if (AppContext.Current.Business.NonFixedInstruments.IsNonFixed(instrument.InstrumentDescription))
+            if (AppContext.Current.Business.GetInstrumentCache().IsNonFixed(instrument.InstrumentDescription))
             {
                 var fakeInstrument = instrument as NonFixedInstrument;
                 if (fakeInstrument != null)
@@ -3553,7 +3553,7 @@ namespace Trading.Orders
             string openLowerCase = Localizer.CurrentLanguage;
 
             string status = "";
-            var instrumentRoute = AppContext.Current.Business.Routes.FindRouteByName(instrument.RouteName);
+            var instrumentRoute = AppContext.Current.Business.GetRoutes().FindRouteByName(instrument.RouteName);
             // A missing or non-tradable route is shown as closed and indicative, whatever the
             // trading mode.
             if (instrumentRoute != null && !instrumentRoute.IsTradable || instrumentRoute == null)

@@ -651,7 +651,7 @@ namespace Trading.Orders
 						orderEntryBase.ExtraFlag = paper.IsAllowOTHTrading;
 						// Only papers whose request prepares successfully are queued for removal
 						// after Submit; an exception is logged and the loop moves on.
-						if (orderEntryBase.PrepareRequest(hv.AppContext.Current.ListService, true))
+						if (orderEntryBase.PrepareRequest(hv.AppContext.Current.GetSettings(), true))
 						{
 							list.Add(paper);
 							orderEntryBase.Origin = PlacedFrom.OPTION_MASTER;

@@ -50,17 +50,17 @@ namespace Trading.Orders
         /// </summary>
         private static double ClampQuantity(double value, double minQty, double maxQty, double lotStep)
         {
-            double num2 = Utils.RoundToStep(minQty, lotStep);
+            double num2 = Utils.RoundToNearestStep(minQty, lotStep);
             if (num2 < minQty)
             {
                 num2 += lotStep;
             }
-            double num3 = Utils.RoundToStep(maxQty, lotStep);
+            double num3 = Utils.RoundToNearestStep(maxQty, lotStep);
             if (num3 > maxQty)
             {
                 num3 -= lotStep;
             }
-            double num = Utils.RoundToStep(value, lotStep);
+            double num = Utils.RoundToNearestStep(value, lotStep);
             // A maxQty of 0 or less means there is no upper limit.
             if ((num3 > 0d) && (num > num3))
             {
@@ -394,7 +394,7 @@ namespace Trading.Orders
                 {
                     return 0d;
                 }
-                return Utils.NormalizeToStep(num2, this.LotStep);
+                return Utils.RoundToNearestStep(num2, this.LotStep);
             }
         }
 
@@ -476,7 +476,7 @@ namespace Trading.Orders
                 {
                     return 0d;
                 }
-                return Utils.NormalizeToStep(num3, this.Precision);
+                return Utils.RoundToNearestStep(num3, this.Precision);
             }
         }
 
@@ -503,7 +503,7 @@ namespace Trading.Orders
                 {
                     return 0d;
                 }
-                return Utils.NormalizeToStep(num3, this.Precision);
+                return Utils.RoundToNearestStep(num3, this.Precision);
             }
         }
 
@@ -527,7 +527,7 @@ namespace Trading.Orders
 
             var order = PositionCalculator.CalculateProfit(new PositionValuationInput(instrument, account, action, (decimal)volume, (decimal)stopLoss, (decimal)takeProfitMult, (decimal)price, null, null, ProductType.General));
 
-            return Utils.NormalizeToStep((double)order.Item2, this.Precision);
+            return Utils.RoundToNearestStep((double)order.Item2, this.Precision);
         }
     }
 }

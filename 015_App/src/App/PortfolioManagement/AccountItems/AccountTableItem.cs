@@ -65,7 +65,7 @@ namespace App.PortfolioManagement.AccountItems
                     return account.Owner;
 
                 case 3:
-                    return (account as DataCacheBusinessObject)?.DataCache?.AccountCache.GetGlobalContext().getCallingCtxGroup().getUserContext(account)?.GetGroupName()
+                    return (account as DataCacheBusinessObject)?.DataCache?.AccountCache.GetGlobalContext().getCallingCtxGroup().getUserContext(account)?.Name
                            ?? Charting.Localization2.Translate("general.N_A");
 
                 case 4:

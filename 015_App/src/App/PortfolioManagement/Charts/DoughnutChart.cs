@@ -44,12 +44,6 @@ namespace App.PortfolioManagement.Charts
             get { return chart; }
         }
 
-        /// <summary>The texts are the owner's (the description) and the slices' names: drawn again.</summary>
-        public void Localize()
-        {
-            Invalidate();
-        }
-
         public void ThemeChanged()
         {
             var colors = AppContext2.Current2().ThemeColors.Colors;

@@ -70,7 +70,7 @@ namespace App.PortfolioManagement.Charts
         public void Localize()
         {
             chartHost.Chart.SetDescription(Localization2.Translate(descriptionKey));
-            chartHost?.Localize();
+            chartHost?.Invalidate();
         }
 
         public void ThemeChanged()

@@ -92,7 +92,7 @@ namespace App.Trading.Protective
 
         public void RefreshAdvancedPanel()
         {
-            commonParamsControl.RefreshValues();
+            commonParamsControl.Invalidate();
         }
 
         public override void SubmitOrder()

@@ -61,12 +61,6 @@ namespace App.Trading.Protective
             Invalidate();
         }
 
-        /// <summary>The risk amounts follow the account's balance: redrawn from the calculator.</summary>
-        public void RefreshValues()
-        {
-            Invalidate();
-        }
-
         public void ThemeChanged()
         {
             var colors = AppContext2.Current2().ThemeColors.Colors;

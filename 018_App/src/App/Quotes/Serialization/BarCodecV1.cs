@@ -122,7 +122,7 @@ namespace App.Quotes.Serialization {
                 while (index1 < bytes.Length) {
                     long date = System.BitConverter.ToInt64(bytes, index1);
                     index1 = index1 + 8;
-                    date = com.TalnoNor.Trading.util.Utils.FromStoredTime(date);
+                    date = com.TalnoNor.Trading.util.Utils.tomilliseconds(date);
                     // A record with a time outside this range is not parsed. The offset has
                     // already moved past only the 8-byte time, so the next read starts inside that
                     // record's body.
@@ -300,7 +300,7 @@ namespace App.Quotes.Serialization {
         void IBarCodec.WriteRecord(HistoryRecord @record, byte[] bytes, ref int offset, Charting3.HistoryCatalog info) {
             // The time is passed through Utils.ToStoredTicks (ticks to Unix milliseconds) before storing. The reader applies Utils.FromStoredTime
             // on load.
-            global::Charting.ByteCodec.WriteInt64(bytes, ref offset, com.TalnoNor.Trading.util.Utils.ToStoredTicks(@record.Time.Ticks));
+            global::Charting.ByteCodec.WriteInt64(bytes, ref offset, com.TalnoNor.Trading.util.Utils.toTicks(@record.Time.Ticks));
             if (info.Width == 0) {
                 if (info.Version == 1) {
                     WriteRow(@record.TradeTick, bytes, ref offset, info);

@@ -107,7 +107,7 @@ namespace App.Quotes.Serialization {
                 while (index1 < bytes.Length) {
                     long date = System.BitConverter.ToInt64(bytes, index1);
                     index1 = index1 + 8;
-                    date = com.TalnoNor.Trading.util.Utils.FromStoredTime(date);
+                    date = com.TalnoNor.Trading.util.Utils.tomilliseconds(date);
                     // A time outside this range skips only the 8 time bytes, not the record body.
                     if (date >= 624511296000000000L && date <= 662380416000000000L) {
                         switch (period) {
@@ -291,7 +291,7 @@ namespace App.Quotes.Serialization {
         /// </summary>
         void IBarCodec.WriteRecord(HistoryRecord @record, byte[] bytes, ref int offset, Charting3.HistoryCatalog info) {
             // The time goes through Utils.aaqe on write. The reader applies Utils.FromStoredTime.
-            global::Charting.ByteCodec.WriteInt64(bytes, ref offset, com.TalnoNor.Trading.util.Utils.ToStoredTicks(@record.Time.Ticks));
+            global::Charting.ByteCodec.WriteInt64(bytes, ref offset, com.TalnoNor.Trading.util.Utils.toTicks(@record.Time.Ticks));
             if (info.Width == 0) {
                 if (info.Version == 1) {
                     WriteRow(@record.TradeTick, bytes, ref offset, info);

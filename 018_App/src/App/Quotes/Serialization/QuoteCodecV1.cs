@@ -85,7 +85,7 @@ namespace App.Quotes.Serialization
                 {
                     long nowtime = BitConverter.ToInt64(bytes, offset);
                     offset += 8;
-                    nowtime = Utils.FromStorageTime(nowtime);
+                    nowtime = Utils.tomilliseconds(nowtime);
 
                     // A record with a timestamp outside 1980 to 2100 is skipped after only its 8
                     // time bytes, so the next read starts inside its payload, not at the next
@@ -207,7 +207,7 @@ namespace App.Quotes.Serialization
         /// </summary>
         void IBarCodec.WriteRecord(HistoryRecord record, byte[] bytes, ref int offset, HistoryCatalog info)
         {
-            ByteCodec.WriteInt64(bytes, ref offset, Utils.ToStorageTime(record.Time.Ticks));
+            ByteCodec.WriteInt64(bytes, ref offset, Utils.toTicks(record.Time.Ticks));
             if (info.Version == 1)
             {
                 if (record.TradeTick == null)

@@ -135,7 +135,7 @@ namespace App.Quotes.Serialization
                 {
                     long nowtime = BitConverter.ToInt64(bytes, offset);
                     offset += 8;
-                    nowtime = Utils.FromStorageTime(nowtime);
+                    nowtime = Utils.tomilliseconds(nowtime);
                     if (nowtime < new DateTime(1980, 1, 1).Ticks || nowtime > new DateTime(2100, 1, 1).Ticks)
                         continue;
 
@@ -333,7 +333,7 @@ namespace App.Quotes.Serialization
         /// </summary>
         void IBarCodec.WriteRecord(HistoryRecord record, byte[] bytes, ref int offset, HistoryCatalog info)
         {
-            ByteCodec.WriteInt64(bytes, ref offset, Utils.ToStorageTime(record.Time.Ticks));
+            ByteCodec.WriteInt64(bytes, ref offset, Utils.toTicks(record.Time.Ticks));
 
             if (info.Width == 0)
             {                

@@ -126,7 +126,7 @@ namespace App.Quotes.Serialization
                 {
                     long nowtime = BitConverter.ToInt64(bytes, offset);
                     offset += 8;
-                    nowtime = Utils.FromStorageTime(nowtime);
+                    nowtime = Utils.tomilliseconds(nowtime);
                     // A timestamp outside 1980 to 2100 skips only its 8 bytes, leaving the rest of
                     // that record to be read as the next one.
                     if (nowtime < new DateTime(1980, 1, 1).Ticks || nowtime > new DateTime(2100, 1, 1).Ticks)
@@ -322,7 +322,7 @@ namespace App.Quotes.Serialization
         /// </summary>
         void IBarCodec.WriteRecord(HistoryRecord record, byte[] bytes, ref int offset, HistoryCatalog info)
         {
-            ByteCodec.WriteInt64(bytes, ref offset, Utils.ToStorageTime(record.Time.Ticks));
+            ByteCodec.WriteInt64(bytes, ref offset, Utils.toTicks(record.Time.Ticks));
 
             if (info.Width == 0)
             {                

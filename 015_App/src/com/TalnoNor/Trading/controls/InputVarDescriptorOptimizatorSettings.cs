@@ -49,8 +49,8 @@ namespace com.TalnoNor.Trading.controls{
 		internal InputVarDescriptorOptimizatorSettings(XmlNode what)
 		{
 			Name = what.Attributes["name"].Value;
-			Min = Utils.ParseDecimal(what.Attributes["min"].Value);
-			Max = Utils.ParseDecimal(what.Attributes["max"].Value);
+			Min = Utils.ParseNumber(what.Attributes["min"].Value);
+			Max = Utils.ParseNumber(what.Attributes["max"].Value);
 			Precision = int.Parse(what.Attributes["precision"].Value);
 			Use = bool.Parse(what.Attributes["use"].Value);
 		}

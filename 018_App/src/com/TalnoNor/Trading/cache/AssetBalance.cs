@@ -701,7 +701,7 @@ namespace com.TalnoNor.Trading.cache {
             
             // Point follows the minimum change, capped at 8 places, e.g. 0.001 gives 3.
             if (MinChange > 0) {
-                Point = Utils.GetDecimalPlaces((decimal) MinChange, 8);
+                Point = Utils.CountDecimals((decimal) MinChange, 8);
             }
 
             if (message.Level != null) {

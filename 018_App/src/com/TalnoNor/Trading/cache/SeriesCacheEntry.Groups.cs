@@ -9,18 +9,6 @@ namespace com.TalnoNor.Trading.cache
     /// </summary>
     public partial class SeriesCacheEntry
     {
-        /// <summary>The number of brokers of the route.</summary>
-        public int GetGroupCount()
-        {
-            return Count;
-        }
-
-        /// <summary>The brokers by id (the live lookup: id, shown text as Name, broker code).</summary>
-        public Dictionary<int, InstrumentInfo> GetGroups()
-        {
-            return InstrumentsById;
-        }
-
         /// <summary>The broker of that id (its Name is the broker's shown text), or null.</summary>
         public InstrumentInfo GetGroup(int id)
         {

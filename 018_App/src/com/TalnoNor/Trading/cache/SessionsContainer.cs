@@ -308,8 +308,8 @@ namespace com.TalnoNor.Trading.cache
             this.DayPeriod = dayPeriod;
             this.begins = begins;
             this.ends = ends;
-            this.Begin = GetBegin(Utils.LocalDateTime.DayOfWeek, false);
-            this.End = GetEnd(Utils.LocalDateTime.DayOfWeek, false);
+            this.Begin = GetBegin(Utils.ServerTime.DayOfWeek, false);
+            this.End = GetEnd(Utils.ServerTime.DayOfWeek, false);
         }
         public TradingSession(string description, DayPeriods dayPeriod, TimeSpan begin, TimeSpan end) : this()
         {

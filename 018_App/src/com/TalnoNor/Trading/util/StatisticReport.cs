@@ -164,11 +164,6 @@ namespace com.TalnoNor.Trading.util
             get { return MaximalDrawdown > 0 ? NetProfit.Total / MaximalDrawdown : 0; }
         }
 
-        public double GetMaxDrawDown()
-        {
-            return MaximalDrawdown;
-        }
-
         /// <summary>
         /// The mean time a position was held: from each opening row to the next closing row of the
         /// same symbol (CalculateAvgTimeInMarket).

@@ -46,10 +46,6 @@ namespace com.TalnoNor.Trading.util
             return pen;
         }
 
-        public static Pen SetDashStyle(Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
-        public static Pen ApplyDashStyle(Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
-        public static Pen SetDashedStyle(Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
-
         #endregion
 
         /// <summary>

@@ -446,7 +446,7 @@ namespace com.TalnoNor.Trading.util
                 Name = "AdditionalProperty.Time",
                 Value = order.LastUpdateTime == DateTime.MinValue
                     ? null
-                    : ToUnixMillis(order.LastUpdateTime.Ticks).ToString()
+                    : toTicks(order.LastUpdateTime.Ticks).ToString()
             };
 
             DetailField amountFilledProperty = new DetailField

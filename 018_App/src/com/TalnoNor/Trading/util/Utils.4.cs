@@ -61,7 +61,7 @@ namespace com.TalnoNor.Trading.util
             };
             DetailField value10 = new DetailField {
                 Name = "AdditionalProperty.Time",
-                Value = !message.CreatedAt.HasValue ? "" : ((message.CreatedAt.Value == DateTime.MinValue) ? null : ToUnixMillis(message.CreatedAt.Value.Ticks).ToString())
+                Value = !message.CreatedAt.HasValue ? "" : ((message.CreatedAt.Value == DateTime.MinValue) ? null : toTicks(message.CreatedAt.Value.Ticks).ToString())
             };
             DetailField value12 = new DetailField {
                 Name = "AdditionalProperty.Comment",
@@ -146,7 +146,7 @@ namespace com.TalnoNor.Trading.util
             };
             DetailField value6 = new DetailField {
                 Name = "AdditionalProperty.Time",
-                Value = ToUnixMillis(ServerUtcTime.Ticks).ToString()
+                Value = toTicks(ServerUtcTime.Ticks).ToString()
             };
             DetailField value7 = new DetailField {
                 Name = "AdditionalProperty.Message",

@@ -387,14 +387,8 @@ namespace com.TalnoNor.Trading.util
         }
 
         public static DateTime ServerNow { get { return Utils.ServerTime; } }
-        public static DateTime LocalNow { get { return Utils.ServerTime; } }
-        public static DateTime LocalDateTime { get { return Utils.ServerTime; } }
 
         public static DateTime Now() { return Utils.ServerTime; }
-        public static DateTime GetNow() { return Utils.ServerTime; }
-        public static DateTime GetServerTime() { return Utils.ServerTime; }
-        public static DateTime GetCurrentTime() { return Utils.ServerTime; }
-        public static DateTime GetUtcNow() { return Utils.ServerUtcTime; }
 
         #endregion
     }

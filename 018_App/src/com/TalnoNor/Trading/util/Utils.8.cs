@@ -32,11 +32,6 @@ namespace com.TalnoNor.Trading.util
             return unixMilliseconds * 10000L + Utils.UnixEpochTicks;
         }
 
-        public static long FromUnixTimeMs(long unixMilliseconds)
-        {
-            return Utils.tomilliseconds(unixMilliseconds);
-        }
-
         #endregion
 
         #region compression of wire fields

@@ -29,19 +29,6 @@ namespace com.TalnoNor.Trading.util
             return Math.Round(value, decimals, MidpointRounding.AwayFromZero);
         }
 
-        public static double ParseDouble(string text)
-        {
-            return Utils.ParseNumber(text);
-        }
-
-        /// <summary>
-        /// A decimal number read from settings text (either separator), as ParseDouble.
-        /// </summary>
-        public static double ParseDecimal(string text)
-        {
-            return Utils.ParseNumber(text);
-        }
-
         /// <summary>
         /// Cuts the value after that many decimals (towards zero), e.g. 1.239 to 2 decimals is 1.23.
         /// NaN (a level the account has not been sent) and values beyond decimal's range are
@@ -77,9 +64,6 @@ namespace com.TalnoNor.Trading.util
             }
             return (double)(Math.Round((decimal)value / (decimal)step, MidpointRounding.AwayFromZero) * (decimal)step);
         }
-
-        public static double RoundToStep(double value, double step) { return Utils.RoundToNearestStep(value, step); }
-        public static double NormalizeToStep(double value, double step) { return Utils.RoundToNearestStep(value, step); }
 
         /// <summary>
         /// The multiple of step at or below value.
@@ -117,7 +101,6 @@ namespace com.TalnoNor.Trading.util
             return count;
         }
 
-        public static int GetDecimalPlaces(decimal value, int max) { return Utils.CountDecimals(value, max); }
         public static int GetDecimalPlaces(decimal value) { return Utils.CountDecimals(value, 28); }
         public static int GetDecimalPlaces(double value, int min, int max) { return Math.Max(min, Utils.CountDecimals((decimal)value, max)); }
         public static int GetCountDigitsAfterPoint(decimal value) { return Utils.CountDecimals(value, 28); }
@@ -157,14 +140,6 @@ namespace com.TalnoNor.Trading.util
         #endregion
 
         #region times in the history files: milliseconds since 1970-01-01 UTC
-
-        public static long ToStorageTime(long dotNetTicks) { return Utils.toTicks(dotNetTicks); }
-        public static long ToStoredTicks(long dotNetTicks) { return Utils.toTicks(dotNetTicks); }
-        public static long ToUnixMillis(long dotNetTicks) { return Utils.toTicks(dotNetTicks); }
-
-        public static long FromStorageTime(long unixMilliseconds) { return Utils.tomilliseconds(unixMilliseconds); }
-        public static long FromStoredTime(long unixMilliseconds) { return Utils.tomilliseconds(unixMilliseconds); }
-        public static long MillisecondsToTicks(long unixMilliseconds) { return Utils.tomilliseconds(unixMilliseconds); }
 
         #endregion
     }

@@ -70,12 +70,6 @@ namespace com.TalnoNor.Trading.util
             return (double)(Math.Truncate((decimal)value * scale) / scale);
         }
 
-        /// <summary>The available balance cut to the asset's decimals (Truncate).</summary>
-        public static double DDecimal(double value, int digits)
-        {
-            return Utils.Truncate(value, digits);
-        }
-
         /// <summary>
         /// The value rounded away from zero to the given number of decimals: an entered amount with
         /// more decimals than the box shows goes up to the next shown step. Example: RoundUp(1.231m, 2)

@@ -138,31 +138,6 @@ namespace com.TalnoNor.Trading.util
 			return assetBalance.formatTruncatePrice(value);
 		}
 
-		public static double GetAssetFieldValue(AssetField field, Account account, AssetBalance assetBalance, Asset estimatedCurrency = null)
-		{
-			return Utils.GetAssetValue(field, account, assetBalance, estimatedCurrency);
-		}
-
-		public static double GetFieldValue(AssetField field, Account account, AssetBalance assetBalance, Asset estimatedCurrency = null)
-		{
-			return Utils.GetAssetValue(field, account, assetBalance, estimatedCurrency);
-		}
-
-		public static string FormatAssetFieldValue(AssetField field, Account account, AssetBalance assetBalance, Asset estimatedCurrency = null)
-		{
-			return Utils.FormatAssetValue(field, account, assetBalance, estimatedCurrency);
-		}
-
-		public static string FormatAssetField(AssetField field, Account account, AssetBalance assetBalance, Asset estimatedCurrency = null)
-		{
-			return Utils.FormatAssetValue(field, account, assetBalance, estimatedCurrency);
-		}
-
-		public static string FormatFieldValue(AssetField field, Account account, AssetBalance assetBalance, Asset estimatedCurrency = null)
-		{
-			return Utils.FormatAssetValue(field, account, assetBalance, estimatedCurrency);
-		}
-
 		/// <summary>
 		/// A user whose account figures are never hidden: one with the broker's permission level.
 		/// </summary>
@@ -178,9 +153,6 @@ namespace com.TalnoNor.Trading.util
 		{
 			return numberFormatter ?? (numberFormatter = new TradeHistory.NumberFormatter());
 		}
-
-		/// <summary>The shared number formatter (= GetNumberFormatter()), as the time and sales rows name it.</summary>
-		public static TradeHistory.NumberFormatter NumberFormatter => GetNumberFormatter();
 
 		/// <summary>
 		/// The figures GetAccountValue already computes under its own name.

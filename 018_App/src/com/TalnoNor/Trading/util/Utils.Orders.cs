@@ -182,11 +182,6 @@ namespace com.TalnoNor.Trading.util
 
         public static int GetDefaultTifForOrderType(int orderType, IInstrument instrument) { return Utils.GetDefaultTif(orderType, instrument); }
 
-        /// <summary>The instrument's default time in force for the order type, as the order entries name it (GetDefaultTif).</summary>
-        public static int GetCorrectTifByInstrument(int orderType, IInstrument instrument) { return Utils.GetDefaultTif(orderType, instrument); }
-
-        public static int GetSuitableTif(int orderType, IInstrument instrument) { return Utils.GetDefaultTif(orderType, instrument); }
-
         public static DateTime GetExpireTime(int orderType, DateTime expireDate, DateTime expireTime, DateTime defaultExpire, IInstrument instrument)
         {
             if (orderType == 10031)

@@ -22,24 +22,12 @@ namespace com.TalnoNor.Trading.util
 
         public static DateTime Time_Local() { return Utils.ServerTime; }
 
-        public static DateTime getSystemTime() { return Utils.ServerTime; }
-
         /// <summary>
         /// The date pickers' formats: date and short time, or the date alone (GetDateTimeFormat).
         /// </summary>
         public static string getDateTimeFormat() { return Utils.GetDateTimeFormat(global::Charting.PropertyKindB.DATE_TIME_SHORT); }
 
         public static string getDateFormat() { return Utils.GetDateTimeFormat(global::Charting.PropertyKindB.ONLY_DATE); }
-
-        /// <summary>
-        /// The dash style of a line by its index, under the names the chart tools call
-        /// ApplyLineStyle by.
-        /// </summary>
-        public static System.Drawing.Pen AppendDashStyle(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
-
-        public static System.Drawing.Pen StylePen(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
-
-        public static System.Drawing.Pen __n66fb7215b9c86894b0b5526a(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
 
         /// <summary>
         /// A new pen of that colour and width with the dash style of the line style index.
@@ -96,22 +84,6 @@ namespace com.TalnoNor.Trading.util
         /// <summary>A date and time in the user's date-time format (the model overview's creation date column).</summary>
         public static string FormatDateTimeFromMillis(DateTime value) { return value.ToString(Utils.getDateTimeFormat()); }
 
-        /// <summary>The server's time in UTC (ServerUtcTime).</summary>
-        public static DateTime GetUTCdatetime() { return Utils.ServerUtcTime; }
-
-        /// <summary>The exchange (server) clock in UTC, which the charts turn into display time.</summary>
-        public static DateTime GetExchangeTime() { return Utils.ServerUtcTime; }
-
-        /// <summary>The local time corrected by the server's clock (ServerTime).</summary>
-        public static DateTime AdjustedNow() { return Utils.ServerTime; }
-
-        public static DateTime UnixTimeStampUTC() { return Utils.ServerUtcTime; }
-
-        public static void LogWarning(string text) { Utils.LogWarn(text); }
-
-        /// <summary>The localization key of a header's tooltip: its ".descr" key when there is one (GetDescriptionKey).</summary>
-        public static string GetTooltipKey(string headerKey, string locale = null) { return Utils.GetDescriptionKey(headerKey, locale); }
-
         public static string GetToolTipFor(string key) { return Utils.GetDescriptionKey(key); }
 
         public static void DebugLog(string text) { Utils.DebugPrint(text); }
@@ -143,13 +115,6 @@ namespace com.TalnoNor.Trading.util
         /// <summary>Orders go out on one click, without a confirmation (the "one-click trading" setting).</summary>
         public static bool IsOneClickTradingEnabled() { return Utils.oneClickTrading; }
 
-        /// <summary>Whether stop loss and take profit are entered as offsets (GetSltpOffsetMode).</summary>
-        public static bool UseOffsetStops() { return Utils.GetSltpOffsetMode(); }
-
-        public static bool IsOffsetModeDefault() { return Utils.GetSltpOffsetMode(); }
-
-        public static bool UseRelativeSlTp() { return Utils.GetSltpOffsetMode(); }
-
         /// <summary>The user's view of offsets (ticks, points ...) under the order entries' names (OffsetMode).</summary>
         public static OffsetModeView DefaultOffsetMode { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
 
@@ -161,9 +126,6 @@ namespace com.TalnoNor.Trading.util
 
         public static OffsetModeView StopOffsetMode { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
 
-        /// <summary>Whether a stop loss gets a stop-limit leg (IsStopLimitEnabled), and the limit's distance in ticks.</summary>
-        public static bool IsDefaultStopLossLimit() { return Utils.IsStopLimitEnabled(); }
-
         public static int DefaultStopLossLimitOffset { get { return Utils.StopLimitOffset; } }
 
         public static int DefaultStopLimitOffset { get { return Utils.StopLimitOffset; } }
@@ -172,10 +134,6 @@ namespace com.TalnoNor.Trading.util
         public static DateTime GetToday() { return Utils.ServerTime.Date; }
 
         public static DateTime Today() { return Utils.ServerTime.Date; }
-
-        public static DateTime GetServerTimeUtc() { return Utils.ServerUtcTime; }
-
-        public static DateTime GetCurrentTimeUtc() { return Utils.ServerUtcTime; }
 
         public static void LogWarn(string text) { Utils.WriteLogLine("WARN", text); }
 
@@ -242,13 +200,8 @@ namespace com.TalnoNor.Trading.util
 
         public static DateTime GetLocalNow() { return DateTime.Now; }
 
-        public static DateTime GetServerNow() { return Utils.ServerTime; }
-
         /// <summary>The program setting "chartMouseWheelAction": whether the wheel zooms the chart with or without Shift.</summary>
         public static ChartStyles.WheelZoomMode chartMouseWheelAction = ChartStyles.WheelZoomMode.WithoutShift;
-
-        /// <summary>The server's current time, in UTC as the server keeps its times (the time-and-sales and aggressor panels cap their periods with it).</summary>
-        public static DateTime __ncc2d7961bc5e06ffccdd308b() { return Utils.ServerUtcTime; }
 
         /// <summary>The value, or the default when it is NaN (a quote size not sent).</summary>
         public static double __n36e2799ffcc205e2cf9af2ae(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
@@ -288,8 +241,6 @@ namespace com.TalnoNor.Trading.util
 
         /// <summary>The program runs on Mono (the account performance series skips its server permission check there).</summary>
         public static readonly bool isRunningOnMono = Type.GetType("Mono.Runtime") != null;
-
-        public static bool isWindows() { return Utils.IsWinOS(); }
 
         /// <summary>An exception the caller caught and goes on after: logged.</summary>
         public static void FireCaughtException(Exception e) { Utils.LogException(e, null); }
@@ -335,13 +286,6 @@ namespace com.TalnoNor.Trading.util
 
         public static bool __nfadb1f71c9f78ee457c5964c() { return Utils.GetSltpOffsetMode(); }
 
-        public static bool IsOffsetModeEnabled() { return Utils.GetSltpOffsetMode(); }
-
-        public static bool UseOffsetByDefault() { return Utils.GetSltpOffsetMode(); }
-
-        /// <summary>Whether trading is locked by the trading password (IsEnabled, the flag the trade checks refuse with LockTradingByPassword).</summary>
-        public static bool IsLockedByPassword() { return Utils.IsEnabled; }
-
         /// <summary>The view of SL/TP offsets the orders panel checks for percent (OffsetMode).</summary>
         public static OffsetModeView OffsetInSLTP { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
 
@@ -357,11 +301,7 @@ namespace com.TalnoNor.Trading.util
             get { return wholeNumberFormatter ?? (wholeNumberFormatter = new TradeHistory.NumberFormatter()); }
         }
 
-        public static TradeHistory.NumberFormatter QuantityFormatter { get { return Utils.QuantityFormat; } }
-
         public static TradeHistory.NumberFormatter IntegerFormat { get { return Utils.QuantityFormat; } }
-
-        public static TradeHistory.NumberFormatter IntegerFormatter { get { return Utils.QuantityFormat; } }
 
         /// <summary>The "no date yet" value of the tables and the high/low list (DateTime.MinValue).</summary>
         public static readonly DateTime MinDate = DateTime.MinValue;

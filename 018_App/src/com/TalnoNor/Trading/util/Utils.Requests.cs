@@ -113,8 +113,6 @@ namespace com.TalnoNor.Trading.util
         public static bool isLoggingMode;
         public static bool isWebTerminal;
 
-        public static DateTime currentTime() { return ServerTime; }
-
         /// <summary>
         /// The web order system is online: the terminal then runs inside it and the language
         /// follows it (false for the desktop terminal).

@@ -141,11 +141,6 @@ namespace com.TalnoNor.Trading.controls.element
             return Cursors.Default;
         }
 
-        public void OnLeftClick(MouseEventArgs e)
-        {
-            OnPanelClick(e);
-        }
-
         /// <summary>A right click: the panels have no action of their own for it (the bar shows its menu).</summary>
         public virtual void OnRightClick(MouseEventArgs e)
         {

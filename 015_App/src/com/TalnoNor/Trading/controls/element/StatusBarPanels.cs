@@ -59,7 +59,7 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			// The date tooltip is refreshed on every mouse move over the bar, not just over this
 			// panel, so the date stays current between redraws.
-			var serverTime = ApplicationContext.getInstance().GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.getInstance().IceConnection.DCache);
+			var serverTime = ApplicationContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.Instance.IceConnection.DCache);
 			SetTooltip(serverTime);
 		}
 
@@ -71,7 +71,7 @@ namespace com.TalnoNor.Trading.controls.element
 				TimeZoneSelectorForm.Instance.Show();
 			else
 			{
-				ApplicationContext.getInstance().GetSettings().SetTimeZone(((Utils.ComboItem)ZoneComboBox.SelectedItem).value.ToString());
+				ApplicationContext.Instance.GetSettings().SetTimeZone(((Utils.ComboItem)ZoneComboBox.SelectedItem).value.ToString());
 				WorkspaceManager.Instance.UpdateAllSettings();
 
 				// Focus goes back to the status bar so the drop-down list closes and stops taking
@@ -88,10 +88,10 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public override bool DrawPanel(Graphics gr, int leftBorder, bool shouldUpdateLocations)
 		{
-			var serverTime = ApplicationContext.getInstance().GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.getInstance().IceConnection.DCache);
+			var serverTime = ApplicationContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.Instance.IceConnection.DCache);
 			SetTooltip(serverTime);
 			// The label is the time plus the zone prefix, for example "14:05:09 (UTC+01:00)".
-			var time = String.Concat(serverTime.ToString("HH:mm:ss"), GetTimeZoneLabel(ApplicationContext.getInstance().GetSettings().GetTimeZone()));
+			var time = String.Concat(serverTime.ToString("HH:mm:ss"), GetTimeZoneLabel(ApplicationContext.Instance.GetSettings().GetTimeZone()));
 			SizeF size = gr.MeasureString(time, _parent.Font);
 			// Centers the text in the 128 px panel: text 100 px wide gives an offset of 14.
 			var leftOffset = (_width - size.Width) / 2;
@@ -127,7 +127,7 @@ namespace com.TalnoNor.Trading.controls.element
 				ZoneComboBox.Items.Add(info);
 			}
 
-			UiHelper.SelectComboItem(ZoneComboBox, ApplicationContext.getInstance().GetSettings().GetTimeZoneId());
+			UiHelper.SelectComboItem(ZoneComboBox, ApplicationContext.Instance.GetSettings().GetTimeZoneId());
 
 			ZoneComboBox.DroppedDown = true;
 			ZoneComboBox.Focus();
@@ -144,7 +144,7 @@ namespace com.TalnoNor.Trading.controls.element
 			items.Add(new Utils.ComboItem(Charting.Localization2.Translate("screen.TimeZoneSelector.TIMEZONE_SERVER"), "server"));
 			var tzInfo = new List<TimeZoneInfo>();
 
-			foreach (var id in ApplicationContext.getInstance().GetSettings().TimeZonesIds)
+			foreach (var id in ApplicationContext.Instance.GetSettings().TimeZonesIds)
 			{
 				// FindSystemTimeZoneById throws for an id that is not known on this machine, so a
 				// single unknown configured id stops the list from being built.
@@ -201,7 +201,7 @@ namespace com.TalnoNor.Trading.controls.element
 				{
 					// The element is named by ToString(), so that string is the key stored in the
 					// saved XML.
-					var content = AppPaths.XmlDocumentFactory.xmlDoc.CreateElement(this.ToString());
+					var content = AppPaths.XmlDocumentFactory.Document.CreateElement(this.ToString());
 					content.SetAttribute("Visible", this.Visible.ToString());
 					return content;
 				}
@@ -277,8 +277,8 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			_connectionState = BrokerResponses.ConnectionState.Disconnected;
 			_width = 32;
-			ApplicationContext.getInstance().GetConnections().AddStateChangedHandler(LockTradingPanelForStatusBar_ConnectionOnConnectionDown);
-			ApplicationContext.getInstance().GetConnections().AddStateAppliedHandler(LockTradingPanelForStatusBar_ConnectionOnConnectionApplied);
+			ApplicationContext.Instance.GetConnections().AddStateChangedHandler(LockTradingPanelForStatusBar_ConnectionOnConnectionDown);
+			ApplicationContext.Instance.GetConnections().AddStateAppliedHandler(LockTradingPanelForStatusBar_ConnectionOnConnectionApplied);
 			LoadTooltip();
 			UpdateTooltip();
 			LoadIcons();
@@ -302,7 +302,7 @@ namespace com.TalnoNor.Trading.controls.element
 			Utils.TryToLockWhenDisabled(false);
 			// Only the first connection's state is read. The list must not be empty or the indexer
 			// throws.
-			BrokerResponses.ClientConnection connetionState = ApplicationContext.getInstance().GetConnections().ConnectionStatesList[0];
+			BrokerResponses.ClientConnection connetionState = ApplicationContext.Instance.GetConnections().ConnectionStatesList[0];
 			if (connetionState != null)
 			{
 				_connectionState = connetionState.StateValue();
@@ -397,7 +397,7 @@ namespace com.TalnoNor.Trading.controls.element
 			// FUNCTION_TRADING action is allowed.
 			TradingLockForStatusBarIsVisible
 				= !AppPaths.Localization.HasKey("newStatusBar.lockTradingPanel")
-				  && ApplicationContext.getInstance().IceConnection.IsFunctionAllowed("FUNCTION_TRADING", null);
+				  && ApplicationContext.Instance.IceConnection.IsFunctionAllowed("FUNCTION_TRADING", null);
 			// The lock is re-applied only in the Trading state and only after the last dialog
 			// result was true.
 			if (_connectionState == BrokerResponses.ConnectionState.Trading && _ignoreDialogAutoDockPnlStatusChange)
@@ -485,7 +485,7 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			get
 			{
-				var content = AppPaths.XmlDocumentFactory.xmlDoc.CreateElement(this.ToString());
+				var content = AppPaths.XmlDocumentFactory.Document.CreateElement(this.ToString());
 				// Settings is appended into this document, so it has to belong to the same
 				// XmlDocument.
 				content.AppendChild(EventLogWindow.Settings);

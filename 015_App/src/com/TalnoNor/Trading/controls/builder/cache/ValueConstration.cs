@@ -110,7 +110,7 @@ namespace com.TalnoNor.Trading.controls.builder.cache
             double val;
             if (what.Attributes["valueName"] == null)
             {
-                val = Utils.ParseDouble(what.Attributes["value"].Value);
+                val = Utils.ParseNumber(what.Attributes["value"].Value);
                 return new ValueConstration(tgt, m, val) { Name = name };
             }
             else
