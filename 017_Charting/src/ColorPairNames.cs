@@ -10,23 +10,14 @@ public static class ColorPairNames
     #region first colour
 
     public static Color GetFirstColor(this Charting.ColorPair p) { return p.FirstColor; }
-    public static Color GetForeColor(this Charting.ColorPair p) { return p.FirstColor; }
-    public static Color GetLineColor(this Charting.ColorPair p) { return p.FirstColor; }
-    public static Color GetPositiveColor(this Charting.ColorPair p) { return p.FirstColor; }
-    public static Color GetColor(this Charting.ColorPair p) { return p.FirstColor; }
     public static Color BidColor(this Charting.ColorPair p) { return p.FirstColor; }
-    public static Color __nd33fa3850ca81cb4bd5079b6(this Charting.ColorPair p) { return p.FirstColor; }
 
     #endregion
 
     #region second colour
 
     public static Color GetSecondColor(this Charting.ColorPair p) { return p.SecondColor; }
-    public static Color GetBackColor(this Charting.ColorPair p) { return p.SecondColor; }
-    public static Color GetBackgroundColor(this Charting.ColorPair p) { return p.SecondColor; }
-    public static Color GetNegativeColor(this Charting.ColorPair p) { return p.SecondColor; }
     public static Color AskColor(this Charting.ColorPair p) { return p.SecondColor; }
-    public static Color __n66c702d7d4b7c4184dae33e2(this Charting.ColorPair p) { return p.SecondColor; }
 
     #endregion
 

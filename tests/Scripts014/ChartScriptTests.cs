@@ -102,7 +102,7 @@ namespace Tests.Scripts014
                 AdvancedChartBaseIndicatorRenderer plate = pane.SeriesGroup.Indicators.Single();
                 Tests.Chart017.ChartTests.Paint(chart);
                 double last = obv[0][obv.BarCount - 1];
-                Assert.InRange(pane.Converter.PriceToY(last), pane.ClientRectangle.Top, pane.ClientRectangle.Bottom);
+                Assert.InRange(pane.Converter.PriceToValue(last), pane.ClientRectangle.Top, pane.ClientRectangle.Bottom);
 
                 // Dragged on its scale (the pointer comes over it, presses, moves down), the pane's range
                 // stretches on its own: its scale turns manual, the prices' stays automatic.

@@ -72,7 +72,7 @@ namespace Tests.Scripts014
                         int right = window.ClientRectangle.Right;
                         foreach (var level in asks.Select(p => Tuple.Create(p, Color.IndianRed)).Concat(bids.Select(p => Tuple.Create(p, Color.DodgerBlue))))
                         {
-                            int y = (int)Math.Round(window.Converter.PriceToY(level.Item1));
+                            int y = (int)Math.Round(window.Converter.PriceToValue(level.Item1));
                             Assert.True(Enumerable.Range(right - 10, 8).Any(x => picture.GetPixel(x, y).ToArgb() == level.Item2.ToArgb()),
                                 "no " + level.Item2.Name + " bar at " + level.Item1 + " (y " + y + ")");
                         }

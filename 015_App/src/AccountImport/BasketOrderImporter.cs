@@ -325,7 +325,7 @@ namespace AccountImport
             Dictionary<string, string> parsedParams = ParseAdvancedParams(advancedParamsStr);
             foreach (PropertyItem item in items.OfType<PropertyItem>())
             {
-                if (!TryGetAdvancedParam(parsedParams, item.GetName(), out string text))
+                if (!TryGetAdvancedParam(parsedParams, item.Name, out string text))
                     continue;
 
                 switch (item.GetId())

@@ -7,11 +7,6 @@ namespace AccountImport
 	/// </summary>
 	internal static class PropertyItemNames
 	{
-		public static string GetName(this Charting.DynProperty item)
-		{
-			return item.Name;
-		}
-
 		public static void SetValue(this Charting.DynProperty item, object value)
 		{
 			item.Value = value;

@@ -109,16 +109,16 @@ namespace AccountPerformance
         /// </summary>
         public bool SubmitOrder(BasketOrder basketOrder, object oneClickTrading, PlacementInfo.PlacedFrom placedFrom)
         {
-            if (basketOrder == null || basketOrder.GetInstrument() == null || basketOrder.GetOrderType() == -1)
+            if (basketOrder == null || basketOrder.Instrument == null || basketOrder.GetOrderType() == -1)
                 return false;
             BeforeSubmit?.Invoke();
             // The order must be loaded first: the price type, side and price below are read back
             // from the manager.
-            basketManager.LoadOrder(basketOrder);
+            basketManager.LoadBasketOrder(basketOrder);
             // The manager is reused across calls. Clearing the converted price in the else branch
             // keeps an earlier submission's value from being carried over.
-            if (basketManager.GetPriceType() == 10034)
-                basketManager.SetConvertedPrice((double)Utils.ConvertPrice(basketOrder.GetInstrument(), basketOrder.GetAccountInfo(), basketManager.GetSide(), (decimal)basketManager.GetPrice(), true));
+            if (basketManager.OrderType == 10034)
+                basketManager.SetConvertedPrice((double)Utils.ConvertPrice(basketOrder.Instrument, basketOrder.CurrentAccount, basketManager.Side, (decimal)basketManager.GetPrice(), true));
             else
                 basketManager.SetConvertedPrice(null);
             // Placement source is set, and the order placed, only after validation against the
@@ -149,19 +149,19 @@ namespace AccountPerformance
         {
             if (basketOrder == null)
                 return null;
-            Instrument instrument = basketOrder.GetInstrument()
-                ?? ((IInstrumentCache)ApplicationContext.TerminalContext().DataManager.GetInstrumentCache()).GetInstrument(basketOrder.GetInstrumentDescription());
+            Instrument instrument = basketOrder.Instrument
+                ?? ((IInstrumentCache)ApplicationContext.TerminalContext().DataManager.GetInstrumentCache()).GetInstrument(basketOrder.Description);
             // When the session does not count in units, quantity is in lots: 3 lots with a LotSize
             // of 50 sends 150. For price type 10034 the first price is the raw number, otherwise
             // the instrument's formatted price.
             OrderRequest request = Utils.CreateConfirmation(
-                basketOrder.GetPriceType(),
+                basketOrder.OrderType,
                 basketOrder.GetSide(),
-                basketOrder.GetQuantity() * (ApplicationContext.TerminalContext().GetSession().IsQuantityInUnits() ? 1 : instrument.LotSize),
+                basketOrder.Quantity * (ApplicationContext.TerminalContext().GetSession().IsQuantityInUnits() ? 1 : instrument.LotSize),
                 basketOrder.GetOrderType(),
-                basketOrder.GetPriceType() == 10034 ? basketOrder.GetPrice().ToString() : instrument.formatPrice(basketOrder.GetPrice(), true),
+                basketOrder.OrderType == 10034 ? basketOrder.GetPrice().ToString() : instrument.formatPrice(basketOrder.GetPrice(), true),
                 instrument.formatPrice(basketOrder.GetPrice(), true),
-                basketOrder.GetAccountInfo()?.ToString() ?? basketOrder.GetAccount(),
+                basketOrder.CurrentAccount?.ToString() ?? basketOrder.Account,
                 instrument,
                 basketOrder.ProductType,
                 basketOrder.GetValidity(),
@@ -306,14 +306,14 @@ namespace AccountPerformance
             {
                 basketOrder.SetAccount(param.GetAccount().AccountLogin);
                 if (param.GetInstrumentDescription() != null)
-                    basketOrder.SetInstrumentDescription(param.GetInstrumentDescription());
+                    basketOrder.SetInstrument(param.GetInstrumentDescription());
                 if (param.GetSide().HasValue)
                     basketOrder.SetSide(param.GetSide().Value);
                 // A custom price type takes precedence over the plain one.
                 if (param.GetCustomPriceType().HasValue)
                     basketOrder.SetPriceType(param.GetCustomPriceType().Value);
-                else if (param.GetPriceType().HasValue)
-                    basketOrder.SetPriceType(param.GetPriceType().Value);
+                else if (param.GetOrderType().HasValue)
+                    basketOrder.SetPriceType(param.GetOrderType().Value);
                 if (param.GetTif().HasValue)
                     basketOrder.SetOrderType(param.GetTif().Value);
                 // Checked after the order type is set, so a type changed in this call decides
@@ -329,8 +329,8 @@ namespace AccountPerformance
                     basketOrder.SetDisclosedQuantity(param.GetDisclosedQuantity().Value);
                 if (param.GetPrice().HasValue)
                     basketOrder.SetPrice(param.GetPrice().Value);
-                if (param.GetTargetPrice().HasValue)
-                    basketOrder.SetTargetPrice(param.GetTargetPrice().Value);
+                if (param.GetStopPrice().HasValue)
+                    basketOrder.SetTargetPrice(param.GetStopPrice().Value);
                 if (param.GetAdvancedParams() != null)
                     basketOrder.AdvancedParams = param.GetAdvancedParams();
                 if (param.GetProductType().HasValue)
@@ -357,15 +357,15 @@ namespace AccountPerformance
                 if (basketOrder == null)
                     return null;
                 OrderParamTable parameters = new OrderParamTable();
-                parameters.SetInstrumentDescription(basketOrder.GetInstrument()?.InstrumentDescription);
+                parameters.SetInstrumentDescription(basketOrder.Instrument?.InstrumentDescription);
                 parameters.SetSide(basketOrder.GetSide());
-                parameters.SetPriceType(basketOrder.GetPriceType());
+                parameters.SetPriceType(basketOrder.OrderType);
                 parameters.SetTif(basketOrder.GetOrderType());
-                parameters.SetQuantity(basketOrder.GetQuantity());
+                parameters.SetQuantity(basketOrder.Quantity);
                 parameters.SetTriggerPrice(basketOrder.GetTriggerPrice());
                 parameters.SetPrice(basketOrder.GetPrice());
-                parameters.SetTargetPrice(basketOrder.GetTargetPrice());
-                parameters.SetAccount(basketOrder.GetAccountInfo() ?? tradeApp.DataManager.GetAccounts().FindAccount(basketOrder.GetAccount()));
+                parameters.SetStopPrice(basketOrder.StopPrice);
+                parameters.SetAccount(basketOrder.CurrentAccount ?? tradeApp.DataManager.GetAccounts().FindAccount(basketOrder.Account));
                 parameters.SetAdvancedParams(basketOrder.AdvancedParams);
                 parameters.SetProductType(basketOrder.ProductType);
                 // Legs are passed only when there is at least one, wrapped in a single OrderLeg.
@@ -373,10 +373,10 @@ namespace AccountPerformance
                 {
                     parameters.SetLeg(new OrderLeg
                     {
-                        Request = basketOrder.GetInstrument(),
-                        Account = basketOrder.GetAccountInfo(),
+                        Request = basketOrder.Instrument,
+                        Account = basketOrder.CurrentAccount,
                         Legs = basketOrder.Legs,
-                        PriceType = basketOrder.GetPriceType()
+                        PriceType = basketOrder.OrderType
                     });
                 }
                 return parameters;

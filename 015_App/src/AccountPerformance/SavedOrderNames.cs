@@ -30,28 +30,19 @@ namespace AccountPerformance
     /// </summary>
     public static class SavedOrderNames
     {
-        // The basket order.
-        public static IInstrument GetInstrument(this BasketOrder order) { return order.Instrument; }
-        public static InstrumentDescription GetInstrumentDescription(this BasketOrder order) { return order.Description; }
-        public static void SetInstrumentDescription(this BasketOrder order, InstrumentDescription description) { order.SetInstrument(description); }
-        public static int GetPriceType(this BasketOrder order) { return order.OrderType; }
         public static void SetPriceType(this BasketOrder order, int type) { order.OrderType = type; }
         public static int GetOrderType(this BasketOrder order) { return order.TimeInForce; }
         public static void SetOrderType(this BasketOrder order, int type) { order.TimeInForce = type; }
         public static ConditionSet GetValidity(this BasketOrder order) { return order.StopSettings; }
         public static int GetSide(this BasketOrder order) { return order.Operation; }
         public static void SetSide(this BasketOrder order, int side) { order.Operation = side; }
-        public static double GetQuantity(this BasketOrder order) { return order.Quantity; }
         public static void SetDisclosedQuantity(this BasketOrder order, double quantity) { order.DisclosedQty = quantity; }
         public static double GetPrice(this BasketOrder order) { return order.Price; }
         public static void SetPrice(this BasketOrder order, double price) { order.Price = price; }
-        public static double GetTargetPrice(this BasketOrder order) { return order.StopPrice; }
         public static void SetTargetPrice(this BasketOrder order, double price) { order.StopPrice = price; }
         public static DateTime GetTriggerPrice(this BasketOrder order) { return order.ExpiryDate; }
         public static void SetTriggerPrice(this BasketOrder order, DateTime expiry) { order.ExpiryDate = expiry; }
-        public static string GetAccount(this BasketOrder order) { return order.Account; }
         public static void SetAccount(this BasketOrder order, string account) { order.Account = account; }
-        public static Account GetAccountInfo(this BasketOrder order) { return order.CurrentAccount; }
 
         extension(BasketOrder order)
         {
@@ -89,8 +80,6 @@ namespace AccountPerformance
             }
         }
 
-        // The order parameters.
-        public static int? GetPriceType(this Instruments2.OrderParameters parameters) { return parameters.GetOrderType(); }
         public static void SetPriceType(this Instruments2.OrderParameters parameters, int type) { parameters.SetOrderType(type); }
         public static int? GetCustomPriceType(this Instruments2.OrderParameters parameters)
         {
@@ -99,8 +88,6 @@ namespace AccountPerformance
         }
         public static DateTime? GetTriggerPrice(this Instruments2.OrderParameters parameters) { return parameters.GetExpirationDate(); }
         public static void SetTriggerPrice(this Instruments2.OrderParameters parameters, DateTime? expiry) { parameters.SetExpirationDate(expiry); }
-        public static double? GetTargetPrice(this Instruments2.OrderParameters parameters) { return parameters.GetStopPrice(); }
-        public static void SetTargetPrice(this Instruments2.OrderParameters parameters, double? price) { parameters.SetStopPrice(price); }
         public static ArrayList GetLegs(this Instruments2.OrderParameters parameters) { return parameters.GetAdvancedParams()?.Legs; }
         public static void SetLeg(this Instruments2.OrderParameters parameters, OrderEntry.OrderValidationContext leg) { parameters.SetAdvancedParams(leg); }
 
@@ -141,9 +128,6 @@ namespace AccountPerformance
         }
 
         public static void SetConfirmationEnabled(this OrderTicket ticket, bool enabled) { ticket.ConfirmAlways = enabled; }
-        public static void LoadOrder(this OrderTicket ticket, BasketOrder order) { ticket.LoadBasketOrder(order); }
-        public static int GetPriceType(this OrderTicket ticket) { return ticket.OrderType; }
-        public static int GetSide(this OrderTicket ticket) { return ticket.Side; }
         public static double GetPrice(this OrderTicket ticket) { return ticket.Price; }
         public static void SetConvertedPrice(this OrderTicket ticket, double? price) { ticket.TrailingStopPrice = price; }
         public static bool Validate(this OrderTicket ticket, ClientSettings settings, bool priceRequired) { return ticket.Prepare(settings, priceRequired); }
@@ -155,7 +139,6 @@ namespace AccountPerformance
 
         extension(Utils)
         {
-
             public static decimal ConvertPrice(IInstrument instrument, Account account, int operation, decimal numberOfTicks, bool ignoreFractionalTicks)
             {
                 return Utils.OffsetPriceByTicks(instrument, account, operation, numberOfTicks, ignoreFractionalTicks);

@@ -34,11 +34,6 @@ namespace Actions
                 return provider.InstrumentCache;
             }
 
-            public Task<Trading.Orders.IInstrument> FindByDescriptionAsync(InstrumentDescription description)
-            {
-                return provider.FindInstrumentAsync(description);
-            }
-
             /// <summary>
             /// The instruments of the lookup's kinds: options only beside stocks, portfolio instruments with combo
             /// strategies (as the symbol lookup's picker maps these flags).
@@ -87,19 +82,9 @@ namespace Actions
                 return provider.SearchInstruments(callback, cancellationToken, pattern, exchanges, instrumentTypes, generateStrikes, optionMasterLookupMode, deliveryMethod);
             }
 
-            public Trading.Orders.IInstrument GetInstrumentDescriptionSync(InstrumentDescription description)
-            {
-                return provider.FindInstrument(description);
-            }
-
             public Trading.Orders.IInstrument GetInstrumentDescriptionByName(string name, bool useDisplayName)
             {
                 return provider.GetInstrumentByName(name, useDisplayName);
-            }
-
-            public List<string> GetExchangesList()
-            {
-                return provider.GetExchanges();
             }
         }
 

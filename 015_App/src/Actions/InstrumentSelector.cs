@@ -225,7 +225,7 @@ namespace Actions
             // Priority is the explicit default, then the previous instrument, then the provider's
             // default description. The third lookup is awaited only when both of the first two are
             // null.
-            var defaultSettingsInstrument = defaultInstrument?? previouseInstrument?? await DescriptionProvider.FindByDescriptionAsync(InstrumentDescription.DefaultInstrumentDescription);
+            var defaultSettingsInstrument = defaultInstrument?? previouseInstrument?? await DescriptionProvider.FindInstrumentAsync(InstrumentDescription.DefaultInstrumentDescription);
             lock (_lookupedInstrumentDescriptions)
             {
                 // A future or option that is not the same object as a list entry is swapped for
@@ -558,7 +558,7 @@ namespace Actions
 
         protected virtual Instrument GetNonFixedInstrument(InstrumentDescription instrDescr)
         {
-            return DescriptionProvider.GetInstrumentDescriptionSync(instrDescr);
+            return DescriptionProvider.FindInstrument(instrDescr);
         }
 
         internal Task<Instrument> GetNonFixedInstrumentByNameAsync(string text, string id, string route, bool useDisplayName)
@@ -713,7 +713,7 @@ namespace Actions
 
         public List<string> GetExchangeNames()
         {
-           return DescriptionProvider.GetExchangesList();
+           return DescriptionProvider.GetExchanges();
         }
     }
 }

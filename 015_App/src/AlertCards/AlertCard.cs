@@ -171,18 +171,18 @@ namespace AlertCards
         public void ThemeChanged()
 		{
             var ft = AppContext2.Current2().GetFontStyle();
-            symbolLabel.Font = ft.GetNormalFont();
+            symbolLabel.Font = ft.GetLabelFont();
             descriptionLabel.Font = ft.GetSmallFont();
-            commentLabel.Font = ft.GetNormalFont();
-            statusLabel.Font = ft.GetNormalFont();
+            commentLabel.Font = ft.GetLabelFont();
+            statusLabel.Font = ft.GetLabelFont();
 
             var theme = AppContext2.Current2().ThemeColors;
             var cols = theme.Colors;
 
-            symbolLabel.CustomForeColor  = cols.AlertCard_SymbolLabel_ForeColor;
-            descriptionLabel.CustomForeColor  = cols.AlertCard_DescriptionLabel_ForeColor;
-            commentLabel.CustomForeColor  = cols.AlertCard_CommentLabel_ForeColor;
-            BackColor   = cols.AlertCard_BackColor;
+            symbolLabel.CustomForeColor  = cols.ModelCard_ModelNameForegroudColor;
+            descriptionLabel.CustomForeColor  = cols.ProductCardDescriptionForegroundColor;
+            commentLabel.CustomForeColor  = cols.ModelCard_ModelDescriptionForegroundColor;
+            BackColor   = cols.ProductCardBackgroundDefaultColor;
 
             var startDefaultBitmap = theme.GetBitmap("common_icons.alert_card.16x16_icon_start_default.png", false);
             var startHoveredBitmap = theme.GetBitmap("common_icons.alert_card.16x16_icon_start_hover.png", false);
@@ -248,7 +248,7 @@ namespace AlertCards
             using (var graphicsPath = AppHost.AppContext2.CreateRoundedPath(new Rectangle(1, 1, Width - 2, Height - 2), Radius - 5, RoundAngles.All, false))
             {
                 using (var pen = new Pen(
-                    AppContext2.Current2().ThemeColors.Colors.AlertCard_HoveredBorderColor, 1))
+                    AppContext2.Current2().ThemeColors.Colors.ProductCardBorderHoverColor, 1))
                 {
                     pen.Alignment = PenAlignment.Inset;
                     e.Graphics.DrawPath(pen, graphicsPath);
@@ -283,9 +283,9 @@ namespace AlertCards
             var scheme = AppContext2.Current2().ThemeColors.Colors;
             statusLabel.CustomForeColor =
                 Alert.State == AlertState.Active ? 
-                    scheme.AlertCard_StatusLabel_Active_ForeColor : 
+                    scheme.AccountPerformance_AdvancedCroshHairDataPositiveColor : 
                 Alert.State == AlertState.Stopped ? 
-                    scheme.AlertCard_StatusLabel_Stopped_ForeColor : 
+                    scheme.AccountPerformance_AdvancedCroshHairDataNegativeColor : 
                         Color.Empty;
         }
 

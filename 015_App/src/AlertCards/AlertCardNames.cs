@@ -11,17 +11,6 @@ namespace AlertCards
     /// </summary>
     internal static class AlertCardNames
     {
-        extension(com.TalnoNor.Trading.ThemeColors colors)
-        {
-            public Color AlertCard_BackColor => colors.ProductCardBackgroundDefaultColor;
-            public Color AlertCard_HoveredBorderColor => colors.ProductCardBorderHoverColor;
-            public Color AlertCard_SymbolLabel_ForeColor => colors.ModelCard_ModelNameForegroudColor;
-            public Color AlertCard_DescriptionLabel_ForeColor => colors.ProductCardDescriptionForegroundColor;
-            public Color AlertCard_CommentLabel_ForeColor => colors.ModelCard_ModelDescriptionForegroundColor;
-            public Color AlertCard_StatusLabel_Active_ForeColor => colors.AccountPerformance_AdvancedCroshHairDataPositiveColor;
-            public Color AlertCard_StatusLabel_Stopped_ForeColor => colors.AccountPerformance_AdvancedCroshHairDataNegativeColor;
-        }
-
         extension(AlertState)
         {
             public static AlertState Stopped => AlertState.NotActive;
@@ -44,12 +33,6 @@ namespace AlertCards
                     return badge;
                 return new Bitmap(badge, size);
             }
-        }
-
-        extension(global::AppHost.FontSet fonts)
-        {
-            /// <summary>The card's regular text font (the set's label font).</summary>
-            public Font GetNormalFont() => fonts.GetLabelFont();
         }
     }
 }

@@ -64,9 +64,9 @@ namespace BlotterRenderers
 
 		public virtual void ThemeChanged()
 		{
-			labelFont = AppContext2.Current2().GetFonts().LabelFont();
-			valueFont = AppContext2.Current2().GetFonts().ValueFont();
-			secondaryValueFont = AppContext2.Current2().GetFonts().SecondaryValueFont();
+			labelFont = AppContext2.Current2().GetFonts().DetailsLabelFont();
+			valueFont = AppContext2.Current2().GetFonts().GetValueFont();
+			secondaryValueFont = AppContext2.Current2().GetFonts().GetSmallFont();
 		}
 
 		public virtual void UpdateSize(Graphics gr)

@@ -96,12 +96,12 @@ namespace Builder
 
 			if (Instrument != null)
 			{
-				list.Add(FormatInstrument(Instrument.DisplayName, timeFrame.GetPeriod()));
+				list.Add(FormatInstrument(Instrument.DisplayName, timeFrame.Period));
 			}
 
 			for (int i = 0; i < additionalInstruments.Count; i++)
 			{
-				list.Add(FormatInstrument(additionalInstruments[i].instrument.DisplayName, timeFrame.GetPeriod()));
+				list.Add(FormatInstrument(additionalInstruments[i].instrument.DisplayName, timeFrame.Period));
 			}
 
 			return list;
@@ -1834,7 +1834,7 @@ namespace Builder
 			// time frame; the three bar-based schemes yield a 1440 period; every other case yields
 			// period 1. The instance's own time frame is only tested for period and is not
 			// returned.
-			if (modellingScheme == ModellingScheme.Business || !TimeFrame.Equals(timeFrame, null) && timeFrame.GetPeriod() <= 0)
+			if (modellingScheme == ModellingScheme.Business || !TimeFrame.Equals(timeFrame, null) && timeFrame.Period <= 0)
 			{
 				return new TimeFrame(0, 0);
 			}

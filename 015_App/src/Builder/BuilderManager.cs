@@ -741,7 +741,7 @@ namespace Builder
 				btPanel.Chart.ViewSettings.SetInstrument(instrument);
 				btPanel.Chart.ViewSettings.SetTimeFrame(timeFrame);
 				btPanel.Chart.ViewSettings.SetHistoryType(OverlayHelper.GetHistoryType(ChartDataKind.Default, instrument.DefaultChartHistoryType));
-				List<ChartRange> ranges = ChartRanges.GetIntervals(timeFrame.GetPeriod());
+				List<ChartRange> ranges = ChartRanges.GetIntervals(timeFrame.Period);
 				int days = BuilderSettings.RangeToDays(scriptItem.Range);
 				// Integer division drops any remainder, so 45 days gives 1 month, and anything
 				// under 30 days gives 0 months, which disables the month test.

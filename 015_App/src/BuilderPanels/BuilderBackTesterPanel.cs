@@ -1062,7 +1062,7 @@ namespace BuilderPanels
 
                 module = quoteListenerController.GetIndicatorModule(name);
                 if (module == null)
-                    module = quoteListenerController.GetModuleLoader().LoadModule(name, Runtime.Shared.ProjectType.Metastock);
+                    module = quoteListenerController.GetModuleLoader().LoadByName(name, Runtime.Shared.ProjectType.Metastock);
             }
 
             return module as Indicators.ScriptIndicator;

@@ -203,7 +203,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         }
         // The row is built from the cache's current position for the message id; an id not found
         // in the cache adds nothing.
-        IPosition npmi = performItems.HoldingsBox.DataCache.OpenOrdersCache.PositionByID(message.PositionId);
+        IPosition npmi = performItems.HoldingsBox.DataCache.OpenOrdersCache.FindPositionById(message.PositionId);
         if (npmi != null)
         {
             PositionStore.GetOrCreateRow(new Accounts.PositionRow(npmi, FeatureToggles.CurrentSessionSettings));

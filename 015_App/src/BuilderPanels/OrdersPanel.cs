@@ -94,7 +94,7 @@ namespace BuilderPanels
 				PositionStore.IsLiveUpdating = true;
 				// Orders come from the account's own data cache, not the session cache, and only
 				// orders passing the source's currency filter are listed.
-				foreach (Order order in ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.OpenOrdersCache.OrdersList())
+				foreach (Order order in ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.OpenOrdersCache.Orders)
 				{
 					if (ShowSlTpOrders)
 					{
@@ -228,7 +228,7 @@ namespace BuilderPanels
 
 			// The message only gives the ticket number; the full order is read from the account's
 			// cache, and unknown tickets are ignored.
-			Order rec = ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.OpenOrdersCache.GetOrderByTicket(message.OrderNumber);
+			Order rec = ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.OpenOrdersCache.GetOrderById(message.OrderNumber);
 			if (rec == null)
 				return;
 			if (ShowSlTpOrders || (!rec.IsSLOrder && !rec.IsTPOrder))

@@ -21,13 +21,5 @@ namespace BuilderPanels
                 return session.Manager?.ModuleStore;
             }
         }
-
-        extension(TradeHistory.IndicatorManager loader)
-        {
-            public Indicators.ScriptIndicator LoadModule(string name, ProjectType projectType)
-            {
-                return loader.LoadByName(name, projectType);
-            }
-        }
     }
 }

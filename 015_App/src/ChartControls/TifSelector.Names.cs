@@ -46,8 +46,6 @@ namespace ChartControls
         {
             public IEnumerable<string> GeneratePermissionRoutingIDs() =>
                 (routes.Routes ?? new List<com.TalnoNor.Trading.cache.Route>()).Where(r => r != null).Select(r => r.Name);
-
-            public com.TalnoNor.Trading.cache.Route MakeRoutingIDRoute(string routingId) => routes.FindRouteByName(routingId);
         }
     }
 }

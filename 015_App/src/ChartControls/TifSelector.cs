@@ -50,7 +50,7 @@ namespace ChartControls {
             // A value is offered if at least one route allows it for at least one order type, so
             // the set is the union over all routes.
             foreach (String routingID in host.GetRoutes().GeneratePermissionRoutingIDs()) {
-                Route route = host.GetRoutes().MakeRoutingIDRoute(routingID);
+                Route route = host.GetRoutes().FindRouteByName(routingID);
                 foreach (int orderType in types) {
                     if (route.IsAllowableOrderType(orderType)) {
                         for (int i = 0; i < AppTitles.TifList.Length; i++) {

@@ -258,7 +258,7 @@ namespace ChartOverlays
                 DataCache cache = Core2.AppContext.AppSession().AccountData.DCache;
                 // The chart's period (minutes; 0 for ticks): the data cache lists the history types
                 // it offers for that period.
-                int settings = cw.CurrentTimeFrame != null ? cw.CurrentTimeFrame.GetPeriod() : 0;
+                int settings = cw.CurrentTimeFrame != null ? cw.CurrentTimeFrame.Period : 0;
                 sourceTypeCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
                 int[] hiast = cache.GetHistoryTypes(settings);
                 // The combo is rebuilt only when the number of types differs from the number of

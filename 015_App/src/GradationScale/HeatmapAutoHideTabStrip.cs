@@ -159,7 +159,7 @@ namespace GradationScale
             Bitmap bitmap2 = Core2.AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_hover.png", false);
             ButtonStyle2 buttonStyle = ButtonStyle2.Create(default(AdvancedButtonStyle));
             buttonStyle.SetImages(bitmap1, bitmap2, bitmap1, bitmap1);
-            buttonStyle.SetSelectedImages(bitmap1, bitmap1, bitmap1, bitmap1);
+            buttonStyle.SetCheckedImages(bitmap1, bitmap1, bitmap1, bitmap1);
             this.menuButton.ApplyStyles(buttonStyle);
         }
 

@@ -345,16 +345,16 @@ namespace GridCellEditors
                 // A NaN trail offset means no offset is set, so no icon is drawn.
                 return order != null
                         && order.GetOrderType() == OrderKind.TrailingStop
-                        && !double.IsNaN(order.GetTrailOffset());
+                        && !double.IsNaN(order.TrailingOffset);
             }
 
             if (tableItem is OrderRow)
             {
-                var order = ((OrderRow)tableItem).CachedOrder;
+                var order = ((OrderRow)tableItem).CurrentOrder;
                 if (order != null)
                 {
                     var order1 = order.GetOrder();
-                    return order1 != null && order1.GetOrderTypeId() == 10034;
+                    return order1 != null && order1.OrderType == 10034;
                 }
                 return false;
             }

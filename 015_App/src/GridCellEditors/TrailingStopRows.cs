@@ -15,28 +15,11 @@ namespace GridCellEditors
             public ProtectiveOrder Order => null;
         }
 
-        extension(OrderTableModel row)
-        {
-            /// <summary>The row's order (CurrentOrder).</summary>
-            public ProtectiveOrder CachedOrder => row.CurrentOrder;
-        }
-
         /// <summary>The order a cached order stands for: the order itself.</summary>
         public static ProtectiveOrder GetOrder(this ProtectiveOrder order)
         {
             return order;
         }
 
-        /// <summary>The order's type id (OrderType; 10034 is the trailing stop).</summary>
-        public static int GetOrderTypeId(this ProtectiveOrder order)
-        {
-            return order.OrderType;
-        }
-
-        /// <summary>The order's trail (TrailingOffset; NaN when none is set).</summary>
-        public static double GetTrailOffset(this ProtectiveOrder order)
-        {
-            return order.TrailingOffset;
-        }
     }
 }

@@ -343,10 +343,10 @@ namespace OrderEntry
                 case "Tr. Stop Price":
                     // When the trailing-limit type defines this property, the price comes from its
                     // own conversion instead of the raw property value.
-                    var trailingLimitDefaults = Core2.AppContext.AppSession().AccountData.OrderTypes.GetByType(OrderTypeTrailingLimit);
+                    var trailingLimitDefaults = Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(OrderTypeTrailingLimit);
                     if (trailingLimitDefaults != null && OrderTypeAdvancedParams.AdvancedParams != null && PropertyItem.Find(OrderTypeAdvancedParams.AdvancedParams, "Tr. Stop Price") != null)
                     {
-                        ReceivedQuantity = (decimal)trailingLimitDefaults.GetTrailingPrice(OrderTypeAdvancedParams);
+                        ReceivedQuantity = (decimal)trailingLimitDefaults.GetPrice(OrderTypeAdvancedParams);
                         break;
                     }
 

@@ -342,13 +342,13 @@ namespace OrderEntry
 				return;
 			}
 			UpdateStopLimitTooltip();
-			OrderEntryState.SetOrderTypeId(advancedOrderType.GetOrderTypeId());
+			OrderEntryState.SetOrderTypeId(advancedOrderType.OrderTypeId);
 			PopulateAdvancedControls();
 			UpdateDependentParams(null);
 			PopulateTifs(OrderEntryState.OrderType, OrderEntryState.Instrument, OrderEntryState.AccountName, null, true);
 			if (submitPanel != null)
 			{
-				submitPanel.OrderTypeId = advancedOrderType.GetOrderTypeId();
+				submitPanel.OrderTypeId = advancedOrderType.OrderTypeId;
 			}
 			UpdateInterface(forceFullUpdate ? DefaultValueUpdate.fullUpdate : DefaultValueUpdate.forOrderType);
 			bool isProxyInstrument = AccountFilterEvaluator.IsProxyInstrument(SelectedSymbol, SelectedAccount);

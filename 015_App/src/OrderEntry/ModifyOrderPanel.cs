@@ -199,7 +199,7 @@ namespace OrderEntry
 			// for orders this line relies on orderPosition being an Order whenever isPosition is
 			// false.
 			int orderType = isPosition ? 10031 : order.GetOrderType();
-			advancedOrderType = Core2.AppContext.AppSession().AccountData.OrderTypes.GetByType(orderType).CreateAdvanced();
+			advancedOrderType = Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(orderType).CreateAdvanced();
 			
 			if (advancedOrderType != null)
 			{

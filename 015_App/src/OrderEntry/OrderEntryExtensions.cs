@@ -138,9 +138,6 @@ namespace OrderEntry
 		/// <summary>The order type's key as the combo compares it: its type code.</summary>
 		public static int GetKey(this OrderTypeBase orderType) => orderType.OrderTypeId;
 
-		/// <summary>The trailing order's price for the entered parameters (the type's price).</summary>
-		public static decimal GetTrailingPrice(this OrderTypeBase orderType, OrderDetails advancedParams) => orderType.GetPrice(advancedParams);
-
 		/// <summary>The parameters the type changes when one of them changes (GetDependentProperties).</summary>
 		public static ArrayList RaisePropsProcess(this OrderTypeBase orderType, Charting.DynProperty changed, ArrayList allProperties, OrderDetails advancedParams)
 		{

@@ -13,8 +13,6 @@ namespace OrderEntry
     {
         public static int GetOrderType(this OrderTypeBase orderType) => orderType.OrderTypeId;
 
-        public static int GetOrderTypeId(this OrderTypeBase orderType) => orderType.OrderTypeId;
-
         public static int GetId(this OrderTypeBase orderType) => orderType.OrderTypeId;
 
         extension(OrderTypeBase orderType)
@@ -24,11 +22,7 @@ namespace OrderEntry
             public System.Collections.ArrayList ParamList => orderType.Properties;
         }
 
-        public static OrderTypeBase GetOrderType(this OrderTypeCollection orderTypes, int id) => orderTypes.FindOrderType(id);
-
         public static OrderTypeBase GetOrderTypeById(this OrderTypeCollection orderTypes, int id) => orderTypes.FindOrderType(id);
-
-        public static OrderTypeBase GetByType(this OrderTypeCollection orderTypes, int id) => orderTypes.FindOrderType(id);
 
         public static System.Collections.Generic.Dictionary<string, OrderTypeBase> GetOrderTypes(this OrderTypeCollection orderTypes) => orderTypes.GetAll();
 

@@ -574,7 +574,7 @@ namespace OrderEntry
         void populateTriggerProps(ArrayList actualProps, OrderValidationContext orderTypeAdvancedParams)
         {
             OrderParams orderTypeProps =
-                Core2.AppContext.AppSession().AccountData.OrderTypes.GetOrderType(10073);
+                Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(10073);
             if (orderTypeProps == null)
                 return;
             PropertyItem actualParam = orderTypeProps.GetParam("StopPrice", orderTypeAdvancedParams);
@@ -588,7 +588,7 @@ namespace OrderEntry
         void populateTrailLimitProps(ArrayList actualProps, OrderValidationContext orderTypeAdvancedParams)
         {
             OrderParams orderTypeProps =
-                Core2.AppContext.AppSession().AccountData.OrderTypes.GetOrderType(10030);
+                Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(10030);
             if (orderTypeProps == null)
                 return;
             PropertyItem actualParam =

@@ -231,7 +231,7 @@ namespace OrderEntry2
                     return;
                 }
                 AccountOperationInfo accOperInfo = ao.AccountOperation;
-                Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetLoadAccount(accOperInfo.CounterAccountId);
+                Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccountById(accOperInfo.CounterAccountId);
                 // Rounding precision comes from the counter account's default asset. If that
                 // account is missing, is a multi-asset account, or has no default balance, the
                 // registered asset of the operation is used instead.
@@ -401,7 +401,7 @@ namespace OrderEntry2
                             // The minimum is the negative of the maximum, so the counter amount
                             // may be entered as a negative value.
                             cmb.Minimum = new decimal(1316134902, 2328, 0, true, 1);
-                            Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetLoadAccount(ai.CounterAccountId);
+                            Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccountById(ai.CounterAccountId);
                             Asset asset = Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.FindAsset(ai.AssetId) : null;
                             if (account != null && account.AccountType != AccountType.MultiAsset)
                                 asset = account.assetBalanceDefault.Asset;

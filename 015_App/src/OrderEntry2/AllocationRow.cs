@@ -671,7 +671,7 @@ namespace OrderEntry2
 			// dealTicketsPanel is only created outside viewer mode.
 			if(tooltip.TooltipType == TooltipType.PromoteInteractiveResize && StatusBarOptions.InteractiveResizeEnabled)
 			{
-				dealTicketsPanel.ShowInteractive(tooltip);
+				dealTicketsPanel.ShowTooltip(tooltip);
 			}
 
 			if (Utils.ShowTooltips == false)

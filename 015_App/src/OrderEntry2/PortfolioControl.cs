@@ -693,7 +693,7 @@ namespace OrderEntry2
 		{
 			// Only Trading portfolios are listed by default. Subclasses can widen or change this
 			// together with SetMultiInstrumentDestinationPanel.
-			return mlt.GetDestinationPanel() != com.TalnoNor.Trading.cache.DestinationPanel.Trading;
+			return mlt.DestinationPanelValueProperty != com.TalnoNor.Trading.cache.DestinationPanel.Trading;
 		}
 		/// <summary>
 		/// 	by default, if we create new portfolio via manager panel, route is Trading, but can be set here, if some other is needed 

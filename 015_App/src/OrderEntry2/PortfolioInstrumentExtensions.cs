@@ -6,11 +6,6 @@ namespace OrderEntry2
 	/// </summary>
 	internal static class PortfolioInstrumentExtensions
 	{
-		public static com.TalnoNor.Trading.cache.DestinationPanel GetDestinationPanel(this global::Trading.Orders.PortfolioInstrument portfolio)
-		{
-			return portfolio.DestinationPanelValueProperty;
-		}
-
 		public static void SetDestinationPanel(this global::Trading.Orders.PortfolioInstrument portfolio, com.TalnoNor.Trading.cache.DestinationPanel panel)
 		{
 			portfolio.DestinationPanelValueProperty = panel;

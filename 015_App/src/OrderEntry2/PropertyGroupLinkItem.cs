@@ -34,7 +34,7 @@ namespace OrderEntry2 {
             dragDropGuid = GuidFactory.NewGuid();
             InitializeComponent();
             AutoScaleMode = AutoScaleMode.None;
-            linkLabel1.Font = AppContext2.Current2().__nfaa755ef422f60b294179d41().__na9f17a73ddc332be680f204c();
+            linkLabel1.Font = AppContext2.Current2().__nfaa755ef422f60b294179d41().GetDefaultFont();
             linkLabel1.LinkColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
             linkLabel1.ActiveLinkColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
             linkLabel1.DisabledLinkColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;

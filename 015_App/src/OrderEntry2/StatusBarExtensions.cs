@@ -10,11 +10,5 @@ namespace OrderEntry2
 		{
 			journal.AddEntry(entry);
 		}
-
-		/// <summary>Shows a ticket at once (the interactive-resize prompt), ahead of the queued ones.</summary>
-		public static void ShowInteractive(this com.TalnoNor.Trading.controls.element.DealTicketsPanelForStatusBar panel, Resources.ITooltip tooltip)
-		{
-			panel.ShowTooltip(tooltip);
-		}
 	}
 }

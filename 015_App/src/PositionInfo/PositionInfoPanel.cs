@@ -338,23 +338,23 @@ namespace PositionInfo
                 {
                     if (buyColors != null)
                     {
-                        item.BuyTextColor = buyColors.GetForeColor();
-                        item.BuyBackColor = buyColors.GetBackColor();
+                        item.BuyTextColor = buyColors.FirstColor;
+                        item.BuyBackColor = buyColors.SecondColor;
                     }
                     if (sellColors != null)
                     {
-                        item.SellTextColor = sellColors.GetForeColor();
-                        item.SellBackColor = sellColors.GetBackColor();
+                        item.SellTextColor = sellColors.FirstColor;
+                        item.SellBackColor = sellColors.SecondColor;
                     }
                     if (profitColors != null)
                     {
-                        item.ProfitTextColor = profitColors.GetForeColor();
-                        item.ProfitBackColor = profitColors.GetBackColor();
+                        item.ProfitTextColor = profitColors.FirstColor;
+                        item.ProfitBackColor = profitColors.SecondColor;
                     }
                     if (lossColors != null)
                     {
-                        item.LossTextColor = lossColors.GetForeColor();
-                        item.LossBackColor = lossColors.GetBackColor();
+                        item.LossTextColor = lossColors.FirstColor;
+                        item.LossBackColor = lossColors.SecondColor;
                     }
                 }
             }

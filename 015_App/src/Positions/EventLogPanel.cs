@@ -493,57 +493,57 @@ namespace Positions
 			if (property != null && property.GetValue() is ColorPair)
 			{
 				ColorPair colors = (ColorPair)property.GetValue();
-				eventColoring.MarginCallForeColor = colors.GetForeColor();
-				eventColoring.MarginCallBackColor = colors.GetBackColor();
+				eventColoring.MarginCallForeColor = colors.FirstColor;
+				eventColoring.MarginCallBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "property.RefusedColor");
 			if (property != null && property.GetValue() is ColorPair)
 			{
 				ColorPair colors = (ColorPair)property.GetValue();
-				eventColoring.RefusedForeColor = colors.GetForeColor();
-				eventColoring.RefusedBackColor = colors.GetBackColor();
+				eventColoring.RefusedForeColor = colors.FirstColor;
+				eventColoring.RefusedBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "FilledColor");
 			if (property != null && property.GetValue() is ColorPair)
 			{
 				ColorPair colors = (ColorPair)property.GetValue();
-				eventColoring.FilledForeColor = colors.GetForeColor();
-				eventColoring.FilledBackColor = colors.GetBackColor();
+				eventColoring.FilledForeColor = colors.FirstColor;
+				eventColoring.FilledBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "RiskWarning");
 			if (property != null && property.GetValue() is ColorPair)
 			{
 				ColorPair colors = (ColorPair)property.GetValue();
-				eventColoring.RiskWarningForeColor = colors.GetForeColor();
-				eventColoring.RiskWarningBackColor = colors.GetBackColor();
+				eventColoring.RiskWarningForeColor = colors.FirstColor;
+				eventColoring.RiskWarningBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "property.ModifyColor");
 			if (property != null && property.GetValue() is ColorPair)
 			{
 				ColorPair colors = (ColorPair)property.GetValue();
-				eventColoring.ModifyForeColor = colors.GetForeColor();
-				eventColoring.ModifyBackColor = colors.GetBackColor();
+				eventColoring.ModifyForeColor = colors.FirstColor;
+				eventColoring.ModifyBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "property.CreateColor");
 			if (property != null && property.GetValue() is ColorPair)
 			{
 				ColorPair colors = (ColorPair)property.GetValue();
-				eventColoring.CreateForeColor = colors.GetForeColor();
-				eventColoring.CreateBackColor = colors.GetBackColor();
+				eventColoring.CreateForeColor = colors.FirstColor;
+				eventColoring.CreateBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "property.RemoveColor");
 			if (property != null && property.GetValue() is ColorPair)
 			{
 				ColorPair colors = (ColorPair)property.GetValue();
-				eventColoring.RemoveForeColor = colors.GetForeColor();
-				eventColoring.RemoveBackColor = colors.GetBackColor();
+				eventColoring.RemoveForeColor = colors.FirstColor;
+				eventColoring.RemoveBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "property.RequestColor");
 			if (property != null && property.GetValue() is ColorPair)
 			{
 				ColorPair colors = (ColorPair)property.GetValue();
-				eventColoring.RequestForeColor = colors.GetForeColor();
-				eventColoring.RequestBackColor = colors.GetBackColor();
+				eventColoring.RequestForeColor = colors.FirstColor;
+				eventColoring.RequestBackColor = colors.SecondColor;
 			}
 			ApplyEventColors();
 		}

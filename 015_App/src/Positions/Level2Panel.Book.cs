@@ -26,8 +26,6 @@ namespace Positions
             public double GetCumulativeVolume() => entry.ExtraSize;
 
             public void SetAveragePrice(double price) { entry.ExtraPrice = price; }
-
-            public double GetAveragePrice() => entry.ExtraPrice;
         }
 
         extension(QuoteCacheBase side)
@@ -83,9 +81,6 @@ namespace Positions
         {
             /// <summary>How many market makers the route lists.</summary>
             public int GetCount() => participants.Count;
-
-            /// <summary>The market makers' names.</summary>
-            public List<string> GetNames() => participants.Names;
         }
 
         extension(QuoteCache book)

@@ -1059,7 +1059,7 @@ namespace Positions
                     deltaVolume = cumulativeVolume;
 
                     var temp = new LevelItem(instrument, msg, priceLeverCount, depthModel, expirationData,
-                        levelItem.GetCumulativeVolume(), levelItem.GetAveragePrice());
+                        levelItem.GetCumulativeVolume(), levelItem.ExtraPrice);
 
                     double cp = msg.Price;
 
@@ -2058,7 +2058,7 @@ namespace Positions
                 // distinct non-empty sources found in both sides of the book.
                 if (marketMakers?.GetCount() > 0)
                 {
-                    return marketMakers.GetNames();
+                    return marketMakers.Names;
                 }
 
                 Charting3.QuoteCacheBase bidsRO;

@@ -1275,7 +1275,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             var bgColorProperties = PropertyItem.Find(properties, "property.backgroundColors");
             if (bgColorProperties != null && bgColorProperties.GetValue() is ColorPair cc)
             {
-                level2Panel.TableBackColor = cc.GetBackColor();
+                level2Panel.TableBackColor = cc.SecondColor;
             }
             #endregion
 
@@ -1283,7 +1283,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             var gridColorProperties = PropertyItem.Find(properties, "property.gridColors");
             if (gridColorProperties != null && gridColorProperties.GetValue() is ColorPair cc1)
             {
-                level2Panel.FocusedItemForeColor = cc1.GetBackColor();
+                level2Panel.FocusedItemForeColor = cc1.SecondColor;
             }
             #endregion
             var oldBackColorProps = PropertyItem.Find(properties,
@@ -1292,20 +1292,20 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             // it is absent.
             if (oldBackColorProps != null && oldBackColorProps.GetValue() is ColorPair cc2)
             {
-                level2Panel.BidLayer0ForeBrush.SetColor(cc2.GetForeColor());
-                level2Panel.BidLayer0BackBrush.SetColor(cc2.GetBackColor());
-                level2Panel.AskLayer0ForeBrush.SetColor(cc2.GetForeColor());
-                level2Panel.AskLayer0BackBrush.SetColor(cc2.GetBackColor());
+                level2Panel.BidLayer0ForeBrush.SetColor(cc2.FirstColor);
+                level2Panel.BidLayer0BackBrush.SetColor(cc2.SecondColor);
+                level2Panel.AskLayer0ForeBrush.SetColor(cc2.FirstColor);
+                level2Panel.AskLayer0BackBrush.SetColor(cc2.SecondColor);
 
                 var oldAltBackColorProps = PropertyItem.Find(
                     properties,
                     "property.quotes.tair_color2");
                 if (oldAltBackColorProps != null && oldAltBackColorProps.GetValue() is ColorPair cc3)
                 {
-                    level2Panel.BidLayer1ForeBrush.SetColor(cc3.GetForeColor());
-                    level2Panel.BidLayer1BackBrush.SetColor(cc3.GetBackColor());
-                    level2Panel.AskLayer1ForeBrush.SetColor(cc3.GetForeColor());
-                    level2Panel.AskLayer1BackBrush.SetColor(cc3.GetBackColor());
+                    level2Panel.BidLayer1ForeBrush.SetColor(cc3.FirstColor);
+                    level2Panel.BidLayer1BackBrush.SetColor(cc3.SecondColor);
+                    level2Panel.AskLayer1ForeBrush.SetColor(cc3.FirstColor);
+                    level2Panel.AskLayer1BackBrush.SetColor(cc3.SecondColor);
                 }
 
                 var oldAlt2BackColorProps = PropertyItem.Find(
@@ -1313,10 +1313,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "property.quotes.tair_color3");
                 if (oldAlt2BackColorProps != null && oldAlt2BackColorProps.GetValue() is ColorPair cc4)
                 {
-                    level2Panel.BidLayer2ForeBrush.SetColor(cc4.GetForeColor());
-                    level2Panel.BidLayer2BackBrush.SetColor(cc4.GetBackColor());
-                    level2Panel.AskLayer2ForeBrush.SetColor(cc4.GetForeColor());
-                    level2Panel.AskLayer2BackBrush.SetColor(cc4.GetBackColor());
+                    level2Panel.BidLayer2ForeBrush.SetColor(cc4.FirstColor);
+                    level2Panel.BidLayer2BackBrush.SetColor(cc4.SecondColor);
+                    level2Panel.AskLayer2ForeBrush.SetColor(cc4.FirstColor);
+                    level2Panel.AskLayer2BackBrush.SetColor(cc4.SecondColor);
                 }
 
                 var oldAlt3BackColorProps = PropertyItem.Find(
@@ -1324,10 +1324,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "property.quotes.tair_color4");
                 if (oldAlt3BackColorProps != null && oldAlt3BackColorProps.GetValue() is ColorPair cc5)
                 {
-                    level2Panel.BidLayer3ForeBrush.SetColor(cc5.GetForeColor());
-                    level2Panel.BidLayer3BackBrush.SetColor(cc5.GetBackColor());
-                    level2Panel.AskLayer3ForeBrush.SetColor(cc5.GetForeColor());
-                    level2Panel.AskLayer3BackBrush.SetColor(cc5.GetBackColor());
+                    level2Panel.BidLayer3ForeBrush.SetColor(cc5.FirstColor);
+                    level2Panel.BidLayer3BackBrush.SetColor(cc5.SecondColor);
+                    level2Panel.AskLayer3ForeBrush.SetColor(cc5.FirstColor);
+                    level2Panel.AskLayer3BackBrush.SetColor(cc5.SecondColor);
                 }
 
                 var oldAlt4BackColorProps = PropertyItem.Find(
@@ -1335,10 +1335,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "property.quotes.tair_color5");
                 if (oldAlt4BackColorProps != null && oldAlt4BackColorProps.GetValue() is ColorPair cc6)
                 {
-                    level2Panel.BidLayer4ForeBrush.SetColor(cc6.GetForeColor());
-                    level2Panel.BidLayer4BackBrush.SetColor(cc6.GetBackColor());
-                    level2Panel.AskLayer4ForeBrush.SetColor(cc6.GetForeColor());
-                    level2Panel.AskLayer4BackBrush.SetColor(cc6.GetBackColor());
+                    level2Panel.BidLayer4ForeBrush.SetColor(cc6.FirstColor);
+                    level2Panel.BidLayer4BackBrush.SetColor(cc6.SecondColor);
+                    level2Panel.AskLayer4ForeBrush.SetColor(cc6.FirstColor);
+                    level2Panel.AskLayer4BackBrush.SetColor(cc6.SecondColor);
                 }
 
             }
@@ -1349,8 +1349,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color1_bids");
                 if (oldBackColorPropsBids != null && oldBackColorPropsBids.GetValue() is ColorPair cc2bids)
                 {
-                    level2Panel.BidLayer0ForeBrush.SetColor(cc2bids.GetForeColor());
-                    level2Panel.BidLayer0BackBrush.SetColor(cc2bids.GetBackColor());
+                    level2Panel.BidLayer0ForeBrush.SetColor(cc2bids.FirstColor);
+                    level2Panel.BidLayer0BackBrush.SetColor(cc2bids.SecondColor);
                 }
                 else
                 {
@@ -1359,10 +1359,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                         "property.quotes.tair_color1");
                     if (backColorProps != null && backColorProps.GetValue() is ColorPair cc2bidsFallback)
                     {
-                        level2Panel.BidLayer0ForeBrush.SetColor(cc2bidsFallback.GetForeColor());
-                        level2Panel.BidLayer0BackBrush.SetColor(cc2bidsFallback.GetBackColor());
-                        level2Panel.AskLayer0ForeBrush.SetColor(cc2bidsFallback.GetForeColor());
-                        level2Panel.AskLayer0BackBrush.SetColor(cc2bidsFallback.GetBackColor());
+                        level2Panel.BidLayer0ForeBrush.SetColor(cc2bidsFallback.FirstColor);
+                        level2Panel.BidLayer0BackBrush.SetColor(cc2bidsFallback.SecondColor);
+                        level2Panel.AskLayer0ForeBrush.SetColor(cc2bidsFallback.FirstColor);
+                        level2Panel.AskLayer0BackBrush.SetColor(cc2bidsFallback.SecondColor);
                     }
                 }
 
@@ -1371,8 +1371,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color2_bids");
                 if (oldAltBackColorPropsBids != null && oldAltBackColorPropsBids.GetValue() is ColorPair cc3bids)
                 {
-                    level2Panel.BidLayer1ForeBrush.SetColor(cc3bids.GetForeColor());
-                    level2Panel.BidLayer1BackBrush.SetColor(cc3bids.GetBackColor());
+                    level2Panel.BidLayer1ForeBrush.SetColor(cc3bids.FirstColor);
+                    level2Panel.BidLayer1BackBrush.SetColor(cc3bids.SecondColor);
                 }
 
                 var oldAlt2BackColorPropsBids = PropertyItem.Find(
@@ -1380,8 +1380,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color3_bids");
                 if (oldAlt2BackColorPropsBids != null && oldAlt2BackColorPropsBids.GetValue() is ColorPair cc4bids)
                 {
-                    level2Panel.BidLayer2ForeBrush.SetColor(cc4bids.GetForeColor());
-                    level2Panel.BidLayer2BackBrush.SetColor(cc4bids.GetBackColor());
+                    level2Panel.BidLayer2ForeBrush.SetColor(cc4bids.FirstColor);
+                    level2Panel.BidLayer2BackBrush.SetColor(cc4bids.SecondColor);
                 }
 
                 var oldAlt3BackColorPropsBids = PropertyItem.Find(
@@ -1389,8 +1389,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color4_bids");
                 if (oldAlt3BackColorPropsBids != null && oldAlt3BackColorPropsBids.GetValue() is ColorPair cc5bids)
                 {
-                    level2Panel.BidLayer3ForeBrush.SetColor(cc5bids.GetForeColor());
-                    level2Panel.BidLayer3BackBrush.SetColor(cc5bids.GetBackColor());
+                    level2Panel.BidLayer3ForeBrush.SetColor(cc5bids.FirstColor);
+                    level2Panel.BidLayer3BackBrush.SetColor(cc5bids.SecondColor);
                 }
 
                 var oldAlt4BackColorPropsBids = PropertyItem.Find(
@@ -1398,8 +1398,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color5_bids");
                 if (oldAlt4BackColorPropsBids != null && oldAlt4BackColorPropsBids.GetValue() is ColorPair cc6bids)
                 {
-                    level2Panel.BidLayer4ForeBrush.SetColor(cc6bids.GetForeColor());
-                    level2Panel.BidLayer4BackBrush.SetColor(cc6bids.GetBackColor());
+                    level2Panel.BidLayer4ForeBrush.SetColor(cc6bids.FirstColor);
+                    level2Panel.BidLayer4BackBrush.SetColor(cc6bids.SecondColor);
                 }
 
                 var oldBackColorPropsOffers = PropertyItem.Find(
@@ -1407,8 +1407,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color1_offers");
                 if (oldBackColorPropsOffers != null && oldBackColorPropsOffers.GetValue() is ColorPair cc2offers)
                 {
-                    level2Panel.AskLayer0ForeBrush.SetColor(cc2offers.GetForeColor());
-                    level2Panel.AskLayer0BackBrush.SetColor(cc2offers.GetBackColor());
+                    level2Panel.AskLayer0ForeBrush.SetColor(cc2offers.FirstColor);
+                    level2Panel.AskLayer0BackBrush.SetColor(cc2offers.SecondColor);
                 }
 
                 var oldAltBackColorPropsOffers = PropertyItem.Find(
@@ -1416,8 +1416,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color2_offers");
                 if (oldAltBackColorPropsOffers != null && oldAltBackColorPropsOffers.GetValue() is ColorPair cc3offers)
                 {
-                    level2Panel.AskLayer1ForeBrush.SetColor(cc3offers.GetForeColor());
-                    level2Panel.AskLayer1BackBrush.SetColor(cc3offers.GetBackColor());
+                    level2Panel.AskLayer1ForeBrush.SetColor(cc3offers.FirstColor);
+                    level2Panel.AskLayer1BackBrush.SetColor(cc3offers.SecondColor);
                 }
 
                 var oldAlt2BackColorPropsOffers = PropertyItem.Find(
@@ -1425,8 +1425,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color3_offers");
                 if (oldAlt2BackColorPropsOffers != null && oldAlt2BackColorPropsOffers.GetValue() is ColorPair cc4offers)
                 {
-                    level2Panel.AskLayer2ForeBrush.SetColor(cc4offers.GetForeColor());
-                    level2Panel.AskLayer2BackBrush.SetColor(cc4offers.GetBackColor());
+                    level2Panel.AskLayer2ForeBrush.SetColor(cc4offers.FirstColor);
+                    level2Panel.AskLayer2BackBrush.SetColor(cc4offers.SecondColor);
                 }
 
                 var oldAlt3BackColorPropsOffers = PropertyItem.Find(
@@ -1434,8 +1434,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color4_offers");
                 if (oldAlt3BackColorPropsOffers != null && oldAlt3BackColorPropsOffers.GetValue() is ColorPair cc5offers)
                 {
-                    level2Panel.AskLayer3ForeBrush.SetColor(cc5offers.GetForeColor());
-                    level2Panel.AskLayer3BackBrush.SetColor(cc5offers.GetBackColor());
+                    level2Panel.AskLayer3ForeBrush.SetColor(cc5offers.FirstColor);
+                    level2Panel.AskLayer3BackBrush.SetColor(cc5offers.SecondColor);
                 }
 
                 var oldAlt4BackColorPropsOffers = PropertyItem.Find(
@@ -1443,45 +1443,45 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color5_offers");
                 if (oldAlt4BackColorPropsOffers != null && oldAlt4BackColorPropsOffers.GetValue() is ColorPair cc6offers)
                 {
-                    level2Panel.AskLayer4ForeBrush.SetColor(cc6offers.GetForeColor());
-                    level2Panel.AskLayer4BackBrush.SetColor(cc6offers.GetBackColor());
+                    level2Panel.AskLayer4ForeBrush.SetColor(cc6offers.FirstColor);
+                    level2Panel.AskLayer4BackBrush.SetColor(cc6offers.SecondColor);
                 }
             }
 
             var tmp = PropertyItem.Find(properties, "property.quotes.monitor_color1");
             if (tmp != null && tmp.GetValue() is ColorPair a)
             {
-                level2Panel.BlackBackBrush.SetColor(a.GetForeColor());
-                level2Panel.NeutralBackBrush.SetColor(a.GetBackColor());
+                level2Panel.BlackBackBrush.SetColor(a.FirstColor);
+                level2Panel.NeutralBackBrush.SetColor(a.SecondColor);
             }
 
 
             tmp = PropertyItem.Find(properties, "property.quotes.monitor_color2");
             if (tmp != null && tmp.GetValue() is ColorPair b)
             {
-                level2Panel.BlackForeBrush.SetColor(b.GetForeColor());
-                level2Panel.RedBackBrush.SetColor(b.GetBackColor());
+                level2Panel.BlackForeBrush.SetColor(b.FirstColor);
+                level2Panel.RedBackBrush.SetColor(b.SecondColor);
             }
 
             tmp = PropertyItem.Find(properties, "quotes.LimitOrderColor");
             if (tmp != null && tmp.GetValue() is ColorPair d)
             {
-                level2Panel.BidOrderForeBrush.SetColor(d.GetForeColor());
-                level2Panel.BidOrderBackBrush.SetColor(d.GetBackColor());
+                level2Panel.BidOrderForeBrush.SetColor(d.FirstColor);
+                level2Panel.BidOrderBackBrush.SetColor(d.SecondColor);
             }
 
             tmp = PropertyItem.Find(properties, "quotes.StopOrderColor");
             if (tmp != null && tmp.GetValue() is ColorPair e)
             {
-                level2Panel.AskOrderForeBrush.SetColor(e.GetForeColor());
-                level2Panel.AskOrderBackBrush.SetColor(e.GetBackColor());
+                level2Panel.AskOrderForeBrush.SetColor(e.FirstColor);
+                level2Panel.AskOrderBackBrush.SetColor(e.SecondColor);
             }
             
             
             tmp = PropertyItem.Find(properties, "property.Selection");
             if (tmp != null && tmp.GetValue() is ColorPair futureColor)
             {
-                level2Panel.FocusedItemColor = futureColor.GetBackColor();
+                level2Panel.FocusedItemColor = futureColor.SecondColor;
             }
             
             tmp = PropertyItem.Find(properties, "property.quotes.MostSaturatedAskColor");
@@ -1489,37 +1489,37 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             {
                 // Back takes the pair's fore color and fore takes its back color. This mirrors the
                 // getter, which builds the pair as (back, fore), so the values round-trip.
-                level2Panel.MostSaturatedAskBackBrush.SetColor(c.GetForeColor());
-                level2Panel.MostSaturatedAskForeBrush.SetColor(c.GetBackColor());
+                level2Panel.MostSaturatedAskBackBrush.SetColor(c.FirstColor);
+                level2Panel.MostSaturatedAskForeBrush.SetColor(c.SecondColor);
             }
 
             tmp = PropertyItem.Find(properties, "property.quotes.MostSaturatedBidColor");
             if (tmp != null && tmp.GetValue() is ColorPair bidSaturated)
             {
-                level2Panel.MostSaturatedBidBackBrush.SetColor(bidSaturated.GetForeColor());
-                level2Panel.MostSaturatedBidForeBrush.SetColor(bidSaturated.GetBackColor());
+                level2Panel.MostSaturatedBidBackBrush.SetColor(bidSaturated.FirstColor);
+                level2Panel.MostSaturatedBidForeBrush.SetColor(bidSaturated.SecondColor);
             }
 
             tmp = PropertyItem.Find(properties, "property.quotes.highlightColor");
             if (tmp != null && tmp.GetValue() is ColorPair highlight)
             {
                 // Same swapped order as in the getter's highlight pair, so the values round-trip.
-                level2Panel.NewOrderBackColor.SetColor(highlight.GetForeColor());
-                level2Panel.NewOrderForeColor.SetColor(highlight.GetBackColor());
+                level2Panel.NewOrderBackColor.SetColor(highlight.FirstColor);
+                level2Panel.NewOrderForeColor.SetColor(highlight.SecondColor);
             }
 
             tmp = PropertyItem.Find(properties, "quotes.SizeHistogramAskColor");
             if (tmp != null && tmp.GetValue() is ColorPair histogramAsk)
             {
-                level2Panel.MostSaturatedAskForeColor.SetColor(histogramAsk.GetForeColor());
-                level2Panel.MostSaturatedAskBackColor.SetColor(histogramAsk.GetBackColor());
+                level2Panel.MostSaturatedAskForeColor.SetColor(histogramAsk.FirstColor);
+                level2Panel.MostSaturatedAskBackColor.SetColor(histogramAsk.SecondColor);
             }
 
             tmp = PropertyItem.Find(properties, "quotes.SizeHistogramBidColor");
             if (tmp != null && tmp.GetValue() is ColorPair histogramBid)
             {
-                level2Panel.MostSaturatedBidForeColor.SetColor(histogramBid.GetForeColor());
-                level2Panel.MostSaturatedBidBackColor.SetColor(histogramBid.GetBackColor());
+                level2Panel.MostSaturatedBidForeColor.SetColor(histogramBid.FirstColor);
+                level2Panel.MostSaturatedBidBackColor.SetColor(histogramBid.SecondColor);
             }
 
             if (level2Panel.TotalPanel != null)

@@ -454,10 +454,10 @@ namespace Positions
         {
             if (settings != null)
             {
-                if (settings.__n45c5851b047162d0a9026e41 == __n1aee3bbaf8a7a907dee17e66.DateRange)
+                if (settings.mode == __n1aee3bbaf8a7a907dee17e66.DateRange)
                 {
                     double from, to;
-                    if (settings.__n5af187980a312557eb51b059.__nb30ec24d30b535f9576205fa(out from, out to))
+                    if (settings.dateRange.__nb30ec24d30b535f9576205fa(out from, out to))
                         this.LoadInstrumentForPeriod(instrument, new DateTime((long)from), new DateTime((long)to), brokerFilter, onlyMainSession);
                 }
             }
@@ -660,8 +660,8 @@ namespace Positions
                                 data_.cTime = tick.LeftTime;
                                 if (histBuffer != null && tick.Kind.HasValue)
                                 {
-                                    data_.BuyerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.__n5bce2150a0298dbcc26dd494);
-                                    data_.SellerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.__nca73393de7e3a06129bdcd9c);
+                                    data_.BuyerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.High16);
+                                    data_.SellerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.Low16);
                                 }
                                 AddTradeItem(data_, newInstrument);
                             }
@@ -1132,7 +1132,7 @@ namespace Positions
                             {
                                 tsQuote = new TimeSalesItem(itemCounter.ToString(), instrument, mess.cTime, bid, mess.Price, Qty,
                                     mess.Exchange, ask, 0, 0, "", FeatureToggles.CurrentSessionSettings, correctAgressorFlag,
-                                    itemColors.__nd33fa3850ca81cb4bd5079b6(), itemColors.__n66c702d7d4b7c4184dae33e2());
+                                    itemColors.FirstColor, itemColors.SecondColor);
                             }
                             else if (!_showOnlyDifferentCounterparties || mess.BuyerSource != mess.SellerSource)
                             {
@@ -1140,7 +1140,7 @@ namespace Positions
                                     bid, mess.Price, Qty, isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Bid ? "-" : mess.BuyerSource, 
                                     isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Ask ? "-" : mess.SellerSource, ask, 0, 0, "", 
                                     FeatureToggles.CurrentSessionSettings, correctAgressorFlag,
-                                    itemColors.__nd33fa3850ca81cb4bd5079b6(), itemColors.__n66c702d7d4b7c4184dae33e2());
+                                    itemColors.FirstColor, itemColors.SecondColor);
                             }
 
                             // This path is reached only for the filtered-out print. itemCounter is
@@ -1579,8 +1579,8 @@ namespace Positions
                     var colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
                     for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                     {
-                        PositionStore.tableColumns[i].ValueUpForeColor = PickColor(PositionStore.tableColumns[i].ValueUpForeColor, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                        PositionStore.tableColumns[i].ValueUpBackColor = PickColor(PositionStore.tableColumns[i].ValueUpBackColor, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                        PositionStore.tableColumns[i].ValueUpForeColor = PickColor(PositionStore.tableColumns[i].ValueUpForeColor, colorProperty.FirstColor);
+                        PositionStore.tableColumns[i].ValueUpBackColor = PickColor(PositionStore.tableColumns[i].ValueUpBackColor, colorProperty.SecondColor);
                     }
                 }
                 property = PropertyItem.Find(properties, "property.DownTick");
@@ -1589,8 +1589,8 @@ namespace Positions
                     var colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
                     for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                     {
-                        PositionStore.tableColumns[i].ValueDownForeColor = PickColor(PositionStore.tableColumns[i].ValueDownForeColor, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                        PositionStore.tableColumns[i].ValueDownBackColor = PickColor(PositionStore.tableColumns[i].ValueDownBackColor, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                        PositionStore.tableColumns[i].ValueDownForeColor = PickColor(PositionStore.tableColumns[i].ValueDownForeColor, colorProperty.FirstColor);
+                        PositionStore.tableColumns[i].ValueDownBackColor = PickColor(PositionStore.tableColumns[i].ValueDownBackColor, colorProperty.SecondColor);
                     }
                 }
 
@@ -1599,43 +1599,43 @@ namespace Positions
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cMIDLO = PickColor(cMIDLO, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cMIDLOBackground = PickColor(cMIDLOBackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    cMIDLO = PickColor(cMIDLO, colorProperty.FirstColor);
+                    cMIDLOBackground = PickColor(cMIDLOBackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cBIDLO");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cBIDLO = PickColor(cBIDLO, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cBIDLObackground = PickColor(cBIDLObackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    cBIDLO = PickColor(cBIDLO, colorProperty.FirstColor);
+                    cBIDLObackground = PickColor(cBIDLObackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cBID");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cBID = PickColor(cBID, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cBIDbackground = PickColor(cBIDbackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    cBID = PickColor(cBID, colorProperty.FirstColor);
+                    cBIDbackground = PickColor(cBIDbackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cASKHI");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cASKHI = PickColor(cASKHI, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cASKHIbackground = PickColor(cASKHIbackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    cASKHI = PickColor(cASKHI, colorProperty.FirstColor);
+                    cASKHIbackground = PickColor(cASKHIbackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cASK");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cASK = PickColor(cASK, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cASKbackground = PickColor(cASKbackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    cASK = PickColor(cASK, colorProperty.FirstColor);
+                    cASKbackground = PickColor(cASKbackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cQUOTE");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cQUOTE = PickColor(cQUOTE, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cQUOTEbackground = PickColor(cQUOTEbackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    cQUOTE = PickColor(cQUOTE, colorProperty.FirstColor);
+                    cQUOTEbackground = PickColor(cQUOTEbackground, colorProperty.SecondColor);
                 }
 
                 if (PositionStore == null) return;
@@ -1661,7 +1661,7 @@ namespace Positions
                 if (item != null)
                 {
                     ColorPair itemColors = GetItemColors(item.Kind);
-                    item.SetColors(itemColors.__nd33fa3850ca81cb4bd5079b6(), itemColors.__n66c702d7d4b7c4184dae33e2());
+                    item.SetColors(itemColors.FirstColor, itemColors.SecondColor);
                     setAskStateColor(item, row);
                 }
             }

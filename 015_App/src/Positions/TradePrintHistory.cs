@@ -114,14 +114,5 @@ namespace Positions
                 return list;
             }
         }
-
-        extension(PackedFieldId brokers)
-        {
-            /// <summary>The buyer's broker id.</summary>
-            public int __n5bce2150a0298dbcc26dd494 => brokers.High16;
-
-            /// <summary>The seller's broker id.</summary>
-            public int __nca73393de7e3a06129bdcd9c => brokers.Low16;
-        }
     }
 }

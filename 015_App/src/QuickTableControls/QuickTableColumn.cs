@@ -1226,8 +1226,8 @@ namespace QuickTableControls {
             if (firstCol != null && firstCol.GetValue() is ColorPair)
             {
                 ColorPair colorPair = (ColorPair)firstCol.GetValue();
-                BackColor = colorPair.GetBackColor();
-                ForeColor = colorPair.GetForeColor();
+                BackColor = colorPair.SecondColor;
+                ForeColor = colorPair.FirstColor;
 
             }
             firstCol = PropertyItem.Find(properties, "property.valueUpColors");
@@ -1235,8 +1235,8 @@ namespace QuickTableControls {
             if (firstCol != null && firstCol.GetValue() is ColorPair)
             {
                 ColorPair colorPair = (ColorPair)firstCol.GetValue();
-                ValueUpBackColor = colorPair.GetBackColor();
-                ValueUpForeColor = colorPair.GetForeColor();
+                ValueUpBackColor = colorPair.SecondColor;
+                ValueUpForeColor = colorPair.FirstColor;
             }
 
             firstCol = PropertyItem.Find(properties, "property.valueDownColors");
@@ -1244,8 +1244,8 @@ namespace QuickTableControls {
             if (firstCol != null && firstCol.GetValue() is ColorPair)
             {
                 ColorPair colorPair = (ColorPair)firstCol.GetValue();
-                ValueDownBackColor = colorPair.GetBackColor();
-                ValueDownForeColor = colorPair.GetForeColor();
+                ValueDownBackColor = colorPair.SecondColor;
+                ValueDownForeColor = colorPair.FirstColor;
             }
 
             firstCol = PropertyItem.Find(properties, "ColouringMode");

@@ -323,15 +323,15 @@ namespace ScalperRenderers
 			ColorPair pair = item?.GetValue() as ColorPair;
 			if (pair != null)
 			{
-				BestAskFontColor = pair.GetForeColor();
-				BestAskCellColor = pair.GetBackColor();
+				BestAskFontColor = pair.FirstColor;
+				BestAskCellColor = pair.SecondColor;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.BestBidColor");
 			pair = item?.GetValue() as ColorPair;
 			if (pair != null)
 			{
-				BestBidFontColor = pair.GetForeColor();
-				BestBidCellColor = pair.GetBackColor();
+				BestBidFontColor = pair.FirstColor;
+				BestBidCellColor = pair.SecondColor;
 			}
 			// High/low visibility is read from a key under the high-low renderer, so it follows
 			// that column's visibility option.
@@ -354,15 +354,15 @@ namespace ScalperRenderers
 			pair = item?.GetValue() as ColorPair;
 			if (pair != null)
 			{
-				SettlementFontColor = pair.GetForeColor();
-				SettlementCellColor = pair.GetBackColor();
+				SettlementFontColor = pair.FirstColor;
+				SettlementCellColor = pair.SecondColor;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.PrevSettlementPriceColor");
 			pair = item?.GetValue() as ColorPair;
 			if (pair != null)
 			{
-				PrevSettlementFontColor = pair.GetForeColor();
-				PrevSettlementCellColor = pair.GetBackColor();
+				PrevSettlementFontColor = pair.FirstColor;
+				PrevSettlementCellColor = pair.SecondColor;
 			}
 		}
 	}

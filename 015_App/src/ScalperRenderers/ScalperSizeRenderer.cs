@@ -291,13 +291,13 @@ namespace ScalperRenderers
 			ColorPair pair = item?.GetValue() as ColorPair;
 			if (pair != null)
 			{
-				AskFontColor = pair.GetForeColor();
+				AskFontColor = pair.FirstColor;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperSizeRenderer.BidSizeBarsFontColor");
 			pair = item?.GetValue() as ColorPair;
 			if (pair != null)
 			{
-				BidFontColor = pair.GetForeColor();
+				BidFontColor = pair.FirstColor;
 			}
 		}
 	}

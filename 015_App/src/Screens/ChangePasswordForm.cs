@@ -233,7 +233,7 @@ namespace Screens
 			// so the user sees which account is being changed.
 			if (cache.GetTradeServerByID() != null && !cache.GetTradeServerByID().IsMainServer())
 			{
-				this.Text = this.Text + "(" + cache.GetTradeServerNameByID() + ")";
+				this.Text = this.Text + "(" + cache.RouteName + ")";
 			}
 		}
 
@@ -463,7 +463,7 @@ namespace Screens
 			{
 				for (int i = 0; i < Core2.AppContext.AppSession().GetVendorConnectionManager().Connections.Count; i++)
 				{
-					if (Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i].GetId() == cache.GetTradeServerNameByID()
+					if (Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i].GetId() == cache.RouteName
 						&& Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i].IsAuto())
 					{
 						Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i]

@@ -10,9 +10,6 @@ namespace Screens
             /// <summary>The trade server this cache is connected to.</summary>
             public TradeServerInfo GetTradeServerByID() => new TradeServerInfo(cache);
 
-            /// <summary>Its name: the route name the cache is keyed by.</summary>
-            public string GetTradeServerNameByID() => cache.RouteName;
-
             /// <summary>The password the connection logged in with.</summary>
             public SessionPasswordStore GetAccountManager() => new SessionPasswordStore(cache);
         }

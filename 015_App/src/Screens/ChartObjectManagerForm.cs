@@ -301,7 +301,7 @@ namespace Screens {
 					// the tool's anchor is on screen.
 					if(!(this.chartPanel.Chart.GetVisibleTimeRange().Max>drawing.DrawObject.Points[0][0]) ||
 						!(this.chartPanel.Chart.GetVisibleTimeRange().Min<drawing.DrawObject.Points[0][0]) ||
-						(drawing.DrawObject.GetPointCount()>=2 && (
+						(drawing.DrawObject.PointsCount>=2 && (
 						!(this.chartPanel.Chart.GetVisibleTimeRange().Max>drawing.DrawObject.Points[1][0]) ||
 						!(this.chartPanel.Chart.GetVisibleTimeRange().Min<drawing.DrawObject.Points[1][0]))
 					)){
@@ -446,7 +446,7 @@ namespace Screens {
 			this.indicatorsCount=this.chartPanel.Chart.GetIndicators().Count;
 			this.toolsCount=0;
 			foreach(KeyValuePair<ChartToolManager,int> tools in this.ToolManagers()){
-				this.toolsCount += tools.Key.Tools.Where(t=> t.DrawObject.IsGlobal() || (t.DrawObject.GetChartId().HasValue && t.DrawObject.GetChartId().Value==this.chartPanel.Chart.ChartID)).Count();
+				this.toolsCount += tools.Key.Tools.Where(t=> t.DrawObject.IsGlobal() || (t.DrawObject.ChartId.HasValue && t.DrawObject.ChartId.Value==this.chartPanel.Chart.ChartID)).Count();
 			}
 			this.overlaysCount=this.chartPanel.Chart.Overlays.Count;
 			this.UpdateTabTitles();
@@ -520,7 +520,7 @@ namespace Screens {
 			if(item!=null){
 				DrawingItem d = item.Data as DrawingItem;
 				if(d!=null){
-					row.Active = d.DrawObject.IsGlobal() || (d.DrawObject.GetChartId().HasValue && d.DrawObject.GetChartId().Value==this.chartPanel.Chart.ChartID);
+					row.Active = d.DrawObject.IsGlobal() || (d.DrawObject.ChartId.HasValue && d.DrawObject.ChartId.Value==this.chartPanel.Chart.ChartID);
 				}
 			}
 		}

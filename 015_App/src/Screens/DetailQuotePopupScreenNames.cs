@@ -16,12 +16,6 @@ namespace Screens
         private static readonly ConditionalWeakTable<QuickTableControls.QuickTable, FocusChoice> focusChoices =
             new ConditionalWeakTable<QuickTableControls.QuickTable, FocusChoice>();
 
-        extension(Trading.Core.AppContext context)
-        {
-            /// <summary>The session's settings (= GetSettings()).</summary>
-            public global::Session.SessionSettings SessionSettings() => context.GetSettings();
-        }
-
         extension(OrderEntry2.DetailQuoteCell cell)
         {
             /// <summary>The detail quote the cell draws (= Quote; null for an empty slot).</summary>

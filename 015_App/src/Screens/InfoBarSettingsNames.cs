@@ -29,11 +29,6 @@ namespace Screens
 			}
 		}
 
-		public static bool GetIsVisible(this InfoBarGroup group)
-		{
-			return group.Visible;
-		}
-
 		public static void SetIsVisible(this InfoBarGroup group, bool visible)
 		{
 			group.Visible = visible;
@@ -58,20 +53,9 @@ namespace Screens
 			return group.Items;
 		}
 
-		public static void AddEntry(this InfoBarGroup group, InfoBarEntry entry)
-		{
-			group.AddItem(entry);
-		}
-
 		public static string GetTitle(this InfoBarEntry entry)
 		{
 			return entry.DisplayText;
-		}
-
-		/// <summary>The key of the account field an account entry shows (its header key).</summary>
-		public static string GetKey(this AccountFieldEntry entry)
-		{
-			return entry.HeaderKey;
 		}
 
 		public static List<string> GetAccounts(this AccountInfoBarGroup group)

@@ -257,7 +257,7 @@ namespace Screens
                 {
                     FunctionNode tagNode = new FunctionNode(ig.Text);
                     tagNode.Object = new NodeTag(0, ig);
-                    tagNode.Checked = ig.GetIsVisible();
+                    tagNode.Checked = ig.Visible;
                     InitializeListViewItem(tagNode);
 
                     foreach (InfoBarEntry ifTitle in ig.GetEntries())
@@ -573,7 +573,7 @@ namespace Screens
                     accountInfoBarProperty.SetDisplayName(Charting.Localization2.Translate("property.routing.account"));
                     properties.Add(accountInfoBarProperty);
 
-                    List<string> accountsInfoBarView = accountInfoBar.GetEntries().Select(d => ((InfoBarValue)d).GetKey()).ToList();
+                    List<string> accountsInfoBarView = accountInfoBar.GetEntries().Select(d => ((InfoBarValue)d).HeaderKey).ToList();
                     var groupedAccounts = new Dictionary<string, List<AccountFieldInfo>>();
 
                     foreach (Account acc in Core2.AppContext.AppSession().AccountData.GetAccountCache().GetAccounts())
@@ -696,7 +696,7 @@ namespace Screens
                         foreach (PropertyItem property in properties)
                         {
                             if (property.TypeCode == 4 && (bool)property.GetValue())
-                                accountsItem.AddEntry(new InfoBarValue(-1, property.GetName()));
+                                accountsItem.AddItem(new InfoBarValue(-1, property.GetName()));
                         }
 
                         // The account selection is read only when the selector was visible,

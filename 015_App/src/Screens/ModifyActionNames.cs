@@ -69,9 +69,6 @@ namespace Screens
 
         extension(OrderTypes.ProtectiveOrder order)
         {
-            /// <summary>The order's type (10031 market, 10030 limit, 10073 stop ...).</summary>
-            public int GetTypeGroup() => order.OrderType;
-
             /// <summary>The order's quantity.</summary>
             public double GetVolume() => order.GetQuantity();
 
@@ -88,21 +85,8 @@ namespace Screens
             public static OrderConfirmationParameter ID => OrderConfirmationParameter.OrderId;
         }
 
-        extension(OrderTypes.PositionBase position)
-        {
-            /// <summary>The connection's data cache the order or position belongs to.</summary>
-            public TradeHistory.DataCache2 GetDataSource() => position.DataCache;
-        }
-
-        extension(TradeHistory.DataCache2 cache)
-        {
-            /// <summary>The connection's trading side: its order executor (place, cancel, modify).</summary>
-            public Indicators.OrderExecutor GetTradeConnection() => cache.ConnectionManager;
-        }
-
         extension(TradeHistory.TradeAllowance)
         {
-
             public static bool CanModifyPosition(OrderTypes.Position2 position) => TradeHistory.TradeAllowance.CheckPositionModify(position).IsAllowed;
         }
 

@@ -181,8 +181,8 @@ namespace Screens
                 double sL = order.GetPrice();
                 // A take-profit price is carried only for this type group; every other order sends
                 // 0.
-                double tp = order.GetTypeGroup() == 10073 ? order.GetPrice() : 0d;
-                int typeGroup = order.GetTypeGroup();
+                double tp = order.OrderType == 10073 ? order.GetPrice() : 0d;
+                int typeGroup = order.OrderType;
                 int id = order.GetSide();
                 double volume = order.GetVolume();
                 int orderKind = order.GetOrderKind();
@@ -312,7 +312,7 @@ namespace Screens
                 }
                 cancelOrderParams = OrderRequests.RequestFactory.CreateCancelParams(sltpOrder, (CloseCallback)null, (CancelRequest)null, ModifyFromScreen);
                 // The cancel is sent off the UI thread, and its result is not awaited.
-                Task.Run<CloseRequest>(() => ((BaseOrderPosition)sltpOrder).GetDataSource().GetTradeConnection().CancelOrder(cancelOrderParams));
+                Task.Run<CloseRequest>(() => ((BaseOrderPosition)sltpOrder).DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
             }
         }
 

@@ -76,7 +76,7 @@ namespace Screens
                 __n5a075586583024f5c5aaf831 cancelOrderParams = __n9c7c7a9fe14cf7d7fffea94d.CreateCancelParams(tdt, new CloseCallback(OnCloseResult), toCancelListener, tdu);
                 // Sent on the thread pool so the UI thread is not blocked; any callback from it
                 // may arrive on another thread.
-                Task.Run(() => ((__na7f8801c06be0fead0fb6cf4)tdt).__ne4cfb5278dac8913346954f4.__ne21e858161918dd63e54476c().__na37de03d7d43de508c2dccfa(cancelOrderParams));
+                Task.Run(() => ((__na7f8801c06be0fead0fb6cf4)tdt).DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
                 base.DialogResult = DialogResult.OK;
             }
         }
@@ -225,7 +225,7 @@ namespace Screens
             // Quantity is multiplied by 1 when the session flag is set, otherwise by the lot size,
             // e.g. 3 × 100 = 300. Type 10073 shows the same text as chars instead of a formatted
             // price.
-            return Utils.__n02f17d1735d8e6bace559bed(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.__n48c401d693ed44880c68e4fc(), chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.__ncd55bc2928ef6614e242b7d0(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).__n94a81c7e9f8adf0c97a25d64, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.__n016f7fd394792cbbf002f2e4());
+            return Utils.__n02f17d1735d8e6bace559bed(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.TimeInForce, chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.GetStopPrice(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).ProductType, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.__n016f7fd394792cbbf002f2e4());
         }
 
         // The default source is the chart's own trading (an order cancelled on the chart); the
@@ -242,7 +242,7 @@ namespace Screens
             if (Utils.ConfirmOrderCanceling || Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount()))
             {
                 string warningMessage = "";
-                List<Order> list = order.__ndb200ed7b77246e32ac7fd0d();
+                List<Order> list = order.GetLinkedOrders();
                 if (list.Count > 0)
                 {
                     warningMessage = Utils.__n3243c8fe8e55962f22d9bad4(order, list);
@@ -255,12 +255,12 @@ namespace Screens
             }
             // With no dialog to receive the result, the static handler reports it.
             __n5a075586583024f5c5aaf831 cancelOrderParams = __n9c7c7a9fe14cf7d7fffea94d.CreateCancelParams(order, new CloseCallback(DispatchClosedPositionNotice), null, Placed_from);
-            Task.Run(() => ((__na7f8801c06be0fead0fb6cf4)order).__ne4cfb5278dac8913346954f4.__ne21e858161918dd63e54476c().__na37de03d7d43de508c2dccfa(cancelOrderParams));
+            Task.Run(() => ((__na7f8801c06be0fead0fb6cf4)order).DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
         }
 
         public static DialogResult ShowCancelConfirmation(Order order, PlacedFrom Placed_from, bool autoPressButtonOk, IWin32Window owner = null, string warningMessage = "")
         {
-            ConfirmationParams<OrderConfirmationParameter> confirmationParams = CreateConfirmationParameters(order).__n23eed16013deb7eda05db269();
+            ConfirmationParams<OrderConfirmationParameter> confirmationParams = CreateConfirmationParameters(order).GetConfirmationParameters();
             confirmationParams.GetConfirmationParamsList()[OrderConfirmationParameter.OrderId] = ((__na7f8801c06be0fead0fb6cf4)order).GetId();
             DialogResult dialogResult;
             // The using block disposes the dialog after ShowDialog returns; only the result is

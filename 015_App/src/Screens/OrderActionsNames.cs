@@ -12,32 +12,10 @@ namespace Screens
     /// </summary>
     internal static class OrderActionsNames
     {
-        extension(OrderRequests.RequestFactory)
-        {
-        }
-
         extension(OrderTypes.PositionBase position)
         {
-            /// <summary>The connection's data cache of the order (= DataCache).</summary>
-            public TradeHistory.DataCache2 __ne4cfb5278dac8913346954f4 => position.DataCache;
-
-            /// <summary>The order's product type (= ProductType).</summary>
-            public ProductType __n94a81c7e9f8adf0c97a25d64 => position.ProductType;
-
             /// <summary>The order or position the change starts from: the order itself.</summary>
             public OrderTypes.PositionBase __n50c0b9e3a622ecd0e471e551() => position;
-        }
-
-        extension(TradeHistory.DataCache2 cache)
-        {
-            /// <summary>The connection's order executor (= GetTradeConnection).</summary>
-            public Indicators.OrderExecutor __ne21e858161918dd63e54476c() => cache.ConnectionManager;
-        }
-
-        extension(Indicators.OrderExecutor executor)
-        {
-            /// <summary>Sends the cancel (= CancelOrder).</summary>
-            public Connections.OrderResult __na37de03d7d43de508c2dccfa(App.Messages.GroupedOrderMessage message) => executor.CancelOrder(message);
         }
 
         extension(OrderTypes.ProtectiveOrder order)
@@ -48,23 +26,8 @@ namespace Screens
                 return order.Instrument != null ? order.Instrument.formatPrice(order.GetPrice(), true) : order.GetPrice().ToString();
             }
 
-            /// <summary>The order's time in force (= GetOrderKind).</summary>
-            public int __n48c401d693ed44880c68e4fc() => order.TimeInForce;
-
-            /// <summary>The order's stop price (= GetStopPrice).</summary>
-            public double __ncd55bc2928ef6614e242b7d0() => order.GetStopPrice();
-
             /// <summary>Whether the order works outside the trading hours (= IfEffectiveValue).</summary>
             public bool? __n016f7fd394792cbbf002f2e4() => order.IfEffectiveValue();
-
-            /// <summary>The orders bound to this one (its SL/TP; = GetLinkedOrders).</summary>
-            public List<OrderTypes.ProtectiveOrder> __ndb200ed7b77246e32ac7fd0d() => order.GetLinkedOrders();
-        }
-
-        extension(ModifyActionData data)
-        {
-            /// <summary>The confirmation's rows (= GetConfirmationParameters).</summary>
-            public OrderEntry2.ConfirmationParams<OrderConfirmationParameter> __n23eed16013deb7eda05db269() => data.GetConfirmationParameters();
         }
 
         extension(Utils)

@@ -182,7 +182,7 @@ namespace Screens
                     UpdateVolumeDotsVisibility();
                     volumeDotsCheckBox.Checked = value.IsVolumeDotsVisible;
 
-                    switch (value.GetChartDataType())
+                    switch (value.ChartDataType)
                     {
                         case ChartDataType.TICK_CHART:
                             // Cluster and market profile frames share the tick chart data type and
@@ -395,12 +395,12 @@ namespace Screens
         {
             if ((TimePeriods)((ComboItem)timeHeikenAshiComboBox.SelectedItem).value == TimePeriods.Tick)
             {
-                timeHeikenAshiNumeric.setMinimum(2);
+                timeHeikenAshiNumeric.SetMinimum(2);
                 timeHeikenAshiNumeric.setValue(2);
             }
             else
             {
-                timeHeikenAshiNumeric.setMinimum(1);
+                timeHeikenAshiNumeric.SetMinimum(1);
                 timeHeikenAshiNumeric.setValue(1);
             }
         }

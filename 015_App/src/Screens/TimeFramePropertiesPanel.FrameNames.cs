@@ -9,17 +9,6 @@ namespace Screens
     /// </summary>
     internal static class TimeFramePropertiesPanelFrameNames
     {
-        /// <summary>The chart data type (plain bars, renko, kagi ...).</summary>
-        internal static com.TalnoNor.Trading.cash.ChartDataType GetDataType(this Parties.TimeFrame timeFrame)
-        {
-            return timeFrame.ChartDataType;
-        }
-
-        internal static com.TalnoNor.Trading.cash.ChartDataType GetChartDataType(this Parties.TimeFrame timeFrame)
-        {
-            return timeFrame.ChartDataType;
-        }
-
         /// <summary>The study the time frame builds: clusters, a market profile, or none (GetCompareType).</summary>
         internal static Parties.SeriesKind GetKind(this Parties.TimeFrame timeFrame)
         {

@@ -15,10 +15,5 @@ namespace Screens
         {
             input.SetValue(value);
         }
-
-        internal static void setMinimum(this AdvancedControls.NumericControl input, decimal minimum)
-        {
-            input.SetMinimum(minimum);
-        }
     }
 }

@@ -339,7 +339,7 @@ namespace Screens
                 }
                 // In Lite builds only time frames, and tick frames whose period is not 2011, stay
                 // visible.
-                return tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.Default || (tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.Default && tFInfo.Period != 2011);
+                return tFInfo.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Default || (tFInfo.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Default && tFInfo.Period != 2011);
             }
             if (tFInfo.GetKind() == Parties.SeriesKind.Cluster)
             {
@@ -355,7 +355,7 @@ namespace Screens
             {
                 return flag;
             }
-            if (tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.VolumeRange)
+            if (tFInfo.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.VolumeRange)
             {
                 int[] array = Core2.AppContext.AppSession().AccountData.DCache.GetHistoryPeriods(0);
                 bool flag2 = array.Length != 0 && array.Contains(4);

@@ -278,8 +278,8 @@ public partial class ColoringAlert : AlertAction2
 		PropertyItem obj = PropertyItem.Find(v, "property.Coloring.Colors");
 		if (obj != null && obj.__n52a838dbc41e7db394fb808d() is ColorPair colors)
 		{
-			ForeColor = colors.__nd33fa3850ca81cb4bd5079b6();
-			BackColor = colors.__n66c702d7d4b7c4184dae33e2();
+			ForeColor = colors.FirstColor;
+			BackColor = colors.SecondColor;
 		}
 		obj = PropertyItem.Find(v, "columnIndex");
 		if (obj == null)

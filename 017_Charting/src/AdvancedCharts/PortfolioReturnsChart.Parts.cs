@@ -238,8 +238,6 @@ namespace AdvancedCharts
                 window.SetFixedZoomSteps(min, (int)Math.Ceiling(Math.Max(0, max - min) / 11.0));
             }
 
-            public void SetXScale(int barWidth) { window.SetZoomScale(barWidth); }
-
             /// <summary>The value scale fitted to the visible values once, even while the scale is manual.</summary>
             public void ApplyAutoScale()
             {

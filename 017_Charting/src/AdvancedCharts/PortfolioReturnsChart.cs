@@ -120,7 +120,7 @@ namespace AdvancedCharts
 				// The upper zoom bound grows by 5 per level. For example, level 3 gives a range of
 				// 5 to 15.
 				this.MainWindow.SetZoomRange(5, this.ZoomLevel * 5);
-				this.MainWindow.SetXScale(this.MainWindow.ZoomSteps[num]);
+				this.MainWindow.SetZoomScale(this.MainWindow.ZoomSteps[num]);
 			}
 		}
 		public PortfolioReturnsChart(TradeLogic context, AppHost.AppContext app) : base(context, app)
@@ -840,7 +840,7 @@ namespace AdvancedCharts
 						"action",
 						new Action(delegate()
 						{
-							this.MainWindow.SetXScale(this.MainWindow.ZoomSteps[this.MainWindow.ZoomSteps.Count - 1]);
+							this.MainWindow.SetZoomScale(this.MainWindow.ZoomSteps[this.MainWindow.ZoomSteps.Count - 1]);
 						})
 					}
 				});

@@ -62,7 +62,7 @@ namespace Analysis
       if (!this.Visible || this.price < 0.0 || double.IsNaN(this.price))
         return;
       Rectangle bounds = window.ClientRectangle;
-      int x = (int) window.fie.__n84cfae9b5d274466348d3427((Decimal) this.price, (ConversionOptions) null);
+      int x = (int) window.fie.TimeToPixel((Decimal) this.price, (ConversionOptions) null);
       // Lines that fall outside the client area horizontally are skipped, not clamped.
       if (bounds.X > x || x > bounds.Right)
         return;

@@ -138,8 +138,8 @@ namespace ChartTools
 			property = PropertyItem.Find(properties, "LableColors");
 			if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
 			{
-				Color fontColor = ((ColorPair)property.__n52a838dbc41e7db394fb808d()).__nd33fa3850ca81cb4bd5079b6();
-				Color backColor = ((ColorPair)property.__n52a838dbc41e7db394fb808d()).__n66c702d7d4b7c4184dae33e2();
+				Color fontColor = ((ColorPair)property.__n52a838dbc41e7db394fb808d()).FirstColor;
+				Color backColor = ((ColorPair)property.__n52a838dbc41e7db394fb808d()).SecondColor;
 				this.ForeColor = fontColor;
 				this.BackColor = backColor;
 			}

@@ -83,8 +83,8 @@ namespace ChartTools2 {
 
 			prop = PropertyItem.Find(properties, "LableColors");
 			if (prop != null && prop.GetValue() is ColorPair) {
-				var borderColor = ((ColorPair)prop.GetValue()).GetForeColor();
-				var innerColor = ((ColorPair)prop.GetValue()).GetBackColor();
+				var borderColor = ((ColorPair)prop.GetValue()).FirstColor;
+				var innerColor = ((ColorPair)prop.GetValue()).SecondColor;
 				this.ForeColor = borderColor;
 				this.BackColor = innerColor;
 			}

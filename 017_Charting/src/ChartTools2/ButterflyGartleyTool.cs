@@ -281,8 +281,8 @@ namespace ChartTools2
             prop = PropertyItem.Find(properties, "LableColors");
             if ((prop != null) && ((prop.GetValue()) is ColorPair))
             {
-                Color foreColor = ((ColorPair)prop.GetValue()).GetLineColor();
-                Color backColor = ((ColorPair)prop.GetValue()).GetBackgroundColor();
+                Color foreColor = ((ColorPair)prop.GetValue()).FirstColor;
+                Color backColor = ((ColorPair)prop.GetValue()).SecondColor;
                 ForeColor = foreColor;
                 BackColor = backColor;
             }

@@ -180,8 +180,8 @@ namespace ChartTools2
                 ColorPair colors = prop.__n52a838dbc41e7db394fb808d() as ColorPair;
                 if (colors != null)
                 {
-                    this.LabelForeColor = colors.__nd33fa3850ca81cb4bd5079b6();
-                    this.LabelBackColor = colors.__n66c702d7d4b7c4184dae33e2();
+                    this.LabelForeColor = colors.FirstColor;
+                    this.LabelBackColor = colors.SecondColor;
                 }
             }
         }

@@ -133,8 +133,8 @@ namespace ChartTools2
                 if (prop.GetValue() is global::Charting.ColorPair)
                 {
                     var boxf = (global::Charting.ColorPair) prop.GetValue();
-                    var dFormat = boxf.GetForeColor();
-                    var background = boxf.GetBackColor();
+                    var dFormat = boxf.FirstColor;
+                    var background = boxf.SecondColor;
                     this.ForeColor = dFormat;
                     this.BackColor = background;
                 }

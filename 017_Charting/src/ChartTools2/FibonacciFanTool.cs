@@ -103,8 +103,8 @@ namespace ChartTools2
             // "billet.backgr" is present, it overwrites the pair's result.
             if (property != null && property.GetPropertyValue() is ColorPair)
             {
-                Color regular = ((ColorPair)property.GetPropertyValue()).GetPositiveColor();
-                Color alternative = ((ColorPair)property.GetPropertyValue()).GetNegativeColor();
+                Color regular = ((ColorPair)property.GetPropertyValue()).FirstColor;
+                Color alternative = ((ColorPair)property.GetPropertyValue()).SecondColor;
                 ForeColor = regular;
                 BackColor = alternative;
             }

@@ -176,8 +176,8 @@ namespace ChartTools2
             // when present.
             if (property != null && property.GetPropertyValue() is ColorPair)
             {
-                Color regular = ((ColorPair)property.GetPropertyValue()).GetPositiveColor();
-                Color alternative = ((ColorPair)property.GetPropertyValue()).GetNegativeColor();
+                Color regular = ((ColorPair)property.GetPropertyValue()).FirstColor;
+                Color alternative = ((ColorPair)property.GetPropertyValue()).SecondColor;
                 ForeColor = regular;
                 BackColor = alternative;
             }

@@ -221,8 +221,8 @@ namespace ChartTools2
             property = PropertyItem.Find(properties, "LableColors");
             if ((property != null) && (property.GetPropertyValue() is ColorPair))
             {
-                Color regular = ((ColorPair)property.GetPropertyValue()).GetPositiveColor();
-                Color alternative = ((ColorPair)property.GetPropertyValue()).GetNegativeColor();
+                Color regular = ((ColorPair)property.GetPropertyValue()).FirstColor;
+                Color alternative = ((ColorPair)property.GetPropertyValue()).SecondColor;
                 ForeColor = regular;
                 BackColor = alternative;
             }

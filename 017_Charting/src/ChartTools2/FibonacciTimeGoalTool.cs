@@ -100,8 +100,8 @@ namespace ChartTools2 {
             // The pair is applied before the separate colour keys below, so those keys win when
             // they are present.
             if (propertyBase != null && propertyBase.GetValue() is ColorPair) {
-                Color fCLR = ((ColorPair)propertyBase.GetValue()).GetForeColor();
-                Color bCLR = ((ColorPair)propertyBase.GetValue()).GetBackColor();
+                Color fCLR = ((ColorPair)propertyBase.GetValue()).FirstColor;
+                Color bCLR = ((ColorPair)propertyBase.GetValue()).SecondColor;
                 ForeColor = fCLR;
                 BackColor = bCLR;
             }

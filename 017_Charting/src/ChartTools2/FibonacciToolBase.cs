@@ -67,8 +67,8 @@ namespace ChartTools2
                 // Builds a new Pen on each call, and the caller receives it inside the LevelStyle.
                 Pen pen = new Pen(highlight ? LightenColor(options[index].GetStyle().Color) : options[index].GetStyle().Color, (float) options[index].GetStyle().Width);
                 Utils.ApplyLineStyle(pen, options[index].GetStyle().Dash);
-                Font captionFont = options[index].GetCaptionFont();
-                Color captionColor = options[index].GetCaptionColor();
+                Font captionFont = options[index].CaptionFont;
+                Color captionColor = options[index].CaptionFontColor;
                 return new LevelStyle(pen, captionFont, captionColor);
             }
             // The highlight state picks HoverPen2 over BorderPen, so the fallback also shows

@@ -77,8 +77,8 @@ namespace ChartTools2 {
             // it when present.
             propertyBase = PropertyItem.Find(properties, "LableColors");
             if (propertyBase != null && propertyBase.GetValue() is ColorPair) {
-                Color fCLR = ((ColorPair)propertyBase.GetValue()).GetForeColor();
-                Color bCLR = ((ColorPair)propertyBase.GetValue()).GetBackColor();
+                Color fCLR = ((ColorPair)propertyBase.GetValue()).FirstColor;
+                Color bCLR = ((ColorPair)propertyBase.GetValue()).SecondColor;
                 ForeColor = fCLR;
                 BackColor = bCLR;
             }

@@ -140,8 +140,8 @@ namespace ChartTools2
             prop = PropertyItem.Find(properties, "LableColors");
             if (prop != null && prop.GetValue() is ColorPair)
             {
-                Color font = ((ColorPair)prop.GetValue()).GetForeColor();
-                Color back = ((ColorPair)prop.GetValue()).GetBackColor();
+                Color font = ((ColorPair)prop.GetValue()).FirstColor;
+                Color back = ((ColorPair)prop.GetValue()).SecondColor;
                 ForeColor = font;
                 BackColor = back;
             }

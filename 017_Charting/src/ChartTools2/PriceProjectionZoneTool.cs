@@ -241,8 +241,8 @@ namespace ChartTools2
             {
                 if (prop.GetValue() is ColorPair)
                 {
-                    Color back = ((ColorPair) prop.GetValue()).GetBackColor();
-                    Color font = ((ColorPair) prop.GetValue()).GetForeColor();
+                    Color back = ((ColorPair) prop.GetValue()).SecondColor;
+                    Color font = ((ColorPair) prop.GetValue()).FirstColor;
 
                     ForeColor = font;
                     BackColor = back;

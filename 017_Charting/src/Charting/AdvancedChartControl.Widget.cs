@@ -257,14 +257,5 @@ namespace Charting
     /// <summary>The chart panel's refresh callbacks (its RefreshHandler delegates) on the chart.</summary>
     public static class AdvancedChartControlRefreshNames
     {
-        public static void RefreshCallBack(this AdvancedChartControl chart, AdvancedControls.RefreshHandler handler)
-        {
-            chart.AddRefreshCallback(handler);
-        }
-
-        public static void RemoveRefreshHandler(this AdvancedChartControl chart, AdvancedControls.RefreshHandler handler)
-        {
-            chart.RemoveRefreshCallback(handler);
-        }
     }
 }

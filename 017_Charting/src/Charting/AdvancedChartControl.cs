@@ -198,7 +198,7 @@ namespace Charting
                 // CurrentTimeFrame is dereferenced here without a null check, even though the
                 // format arguments below use "?.". A null selection throws before the string is
                 // built.
-                PeriodHelper.ResolvePeriod(this.CurrentTimeFrame.GetPeriod(), ref period, ref order, null);
+                PeriodHelper.ResolvePeriod(this.CurrentTimeFrame.Period, ref period, ref order, null);
                 return string.Format("{0}:{1}:{2}:{3}", this.CurrentInstrument?.TradableId, this.CurrentInstrument?.RouteId, this.CurrentTimeFrame?.PriceType, period);
             }
         }
@@ -458,7 +458,7 @@ namespace Charting
                 this.Level2Flag = false;
             // The flag is copied into the timeframe only when the period is 0. For any other
             // period the selection keeps its own value.
-            if (this.CurrentTimeFrame != null && this.CurrentTimeFrame.GetPeriod() == 0)
+            if (this.CurrentTimeFrame != null && this.CurrentTimeFrame.Period == 0)
                 this.CurrentTimeFrame.ShowLevel2 = this.Level2Flag;
         }
 
@@ -480,7 +480,7 @@ namespace Charting
             // Uses the same licensing rule as ValidateLevel2, with its own function name.
             if (this.VolumeDotsFlag && !this.AppContext.Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS"))
                 this.VolumeDotsFlag = false;
-            if (this.CurrentTimeFrame != null && this.CurrentTimeFrame.GetPeriod() == 0)
+            if (this.CurrentTimeFrame != null && this.CurrentTimeFrame.Period == 0)
                 this.CurrentTimeFrame.ShowVolumeDots = this.VolumeDotsFlag;
         }
 
@@ -1957,7 +1957,7 @@ namespace Charting
                     request.SetAccount(this.ChartModel.Account);
                     // Each overlay uses the chart's period, session and aggregation (the time
                     // frame's mode: data type, cluster / profile study) with its own history type.
-                    request.SetSelection(new ChartSelection(timeFrame.GetPeriod(), overlay.HistoryType, timeFrame.Mode, this.ChartModel.Account?.SpreadPlan, timeFrame.GetSessionType()));
+                    request.SetSelection(new ChartSelection(timeFrame.Period, overlay.HistoryType, timeFrame.Mode, this.ChartModel.Account?.SpreadPlan, timeFrame.OnlyMainSession));
                     request.FromTicks = this.ChartModel.RangeStart.Ticks;
                     request.ToTicks = this.ChartModel.HistoryStartDate.Ticks;
                     request.SetInstrument(overlay.instrumentCache);
@@ -2043,13 +2043,13 @@ namespace Charting
                     switch (this.ScaleSettings.ScaleType)
                     {
                         case DataMode.Absolute:
-                            price = this.MainWindow2.Converter.PixelToPrice(this.MouseLocation.Y);
+                            price = this.MainWindow2.Converter.PriceToPixel(this.MouseLocation.Y);
                             break;
                         case DataMode.Relative:
-                            price = this.ScaleSettings.RelativeScale.FromScale(this.MainWindow2.Converter.PixelToPrice(this.MouseLocation.Y));
+                            price = this.ScaleSettings.RelativeScale.FromScale(this.MainWindow2.Converter.PriceToPixel(this.MouseLocation.Y));
                             break;
                         case DataMode.Logarithmic:
-                            price = this.ScaleSettings.LogScale.FromScale(this.MainWindow2.Converter.PixelToPrice(this.MouseLocation.Y));
+                            price = this.ScaleSettings.LogScale.FromScale(this.MainWindow2.Converter.PriceToPixel(this.MouseLocation.Y));
                             break;
                     }
                     Hashtable hashtable = new Hashtable();
@@ -3189,7 +3189,7 @@ namespace Charting
                     ChartObject processor = plate.Processor;
                     XmlElement xmlElement = XmlHelper.Document.CreateElement("indicator");
                     xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("name"));
-                    xmlElement.Attributes["name"].Value = CollapseProgramPath(((IScriptProcessor)processor).GetPath());
+                    xmlElement.Attributes["name"].Value = CollapseProgramPath(((IScriptProcessor)processor).FilePath);
                     ArrayList properties = plate.Properties;
                     PropertyItem item = PropertyItem.Find(properties, "property.Win num");
                     if (item != null)
@@ -3921,7 +3921,7 @@ namespace Charting
                     else if (indicator is ChartObject)
                     {
                         ChartObject chartObject = indicator as ChartObject;
-                        newIndicator = AppHost.AppContext.CurrentContext().Cache.GetIndicatorModule(((IScriptProcessor)chartObject).GetPath()) as ChartObject;
+                        newIndicator = AppHost.AppContext.CurrentContext().Cache.GetIndicatorModule(((IScriptProcessor)chartObject).FilePath) as ChartObject;
                         ((ChartObject)newIndicator).callBack(chartObject.Properties);
                         ((ChartObject)newIndicator).SetupProperties = "newIndicator";
                     }
@@ -4374,8 +4374,8 @@ namespace Charting
                     if (window == startWindow)
                     {
                         startWindow.AutoScale = false;
-                        startWindow.PriceMax = startWindow.Converter.PixelToPrice(r.Top);
-                        startWindow.PriceMin = startWindow.Converter.PixelToPrice(r.Bottom);
+                        startWindow.PriceMax = startWindow.Converter.PriceToPixel(r.Top);
+                        startWindow.PriceMin = startWindow.Converter.PriceToPixel(r.Bottom);
                     }
                     else if (!window.AutoScale)
                     {
@@ -4774,7 +4774,7 @@ namespace Charting
         {
             int period = 0;
             int order = 0;
-            PeriodHelper.ResolvePeriod(this.CurrentTimeFrame.GetPeriod(), ref period, ref order, null);
+            PeriodHelper.ResolvePeriod(this.CurrentTimeFrame.Period, ref period, ref order, null);
             int responsePeriod = 0;
             int responseOrder = 0;
             PeriodHelper.ResolvePeriod((int)historyReloadResponse.GetPeriod(), ref responsePeriod, ref responseOrder, null);
@@ -4865,7 +4865,7 @@ namespace Charting
         {
             get
             {
-                return this.ChartModel.CurrentSelection.GetPeriod();
+                return this.ChartModel.CurrentSelection.Period;
             }
             set
             {
@@ -5121,7 +5121,7 @@ namespace Charting
                 return PointF.Empty;
             }
             ChartScale converter = this.WindowsContainer.Windows2[windowNumber].Converter;
-            return new PointF((float)converter.TimeToPixel((decimal)time.Ticks, null), (float)converter.PriceToY(price));
+            return new PointF((float)converter.TimeToPixel((decimal)time.Ticks, null), (float)converter.PriceToValue(price));
         }
 
         double[] ChartHost.GetAbsolutelyCoord(double x, double y, int wn)
@@ -5134,7 +5134,7 @@ namespace Charting
             return new double[]
             {
                 (double)converter.PixelToTime(x),
-                converter.PixelToPrice(y)
+                converter.PriceToPixel(y)
             };
         }
 

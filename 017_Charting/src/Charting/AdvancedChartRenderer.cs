@@ -705,8 +705,8 @@ namespace Charting
                     continue;
                 }
 
-                int closeY = (int)window.Scaler.PriceToY(closePrice);
-                int volumeY = (int)window.Scaler.PriceToY(volume);
+                int closeY = (int)window.Scaler.PriceToValue(closePrice);
+                int volumeY = (int)window.Scaler.PriceToValue(volume);
 
                 // Points mapped far outside the screen are dropped rather than passed to the
                 // curve.
@@ -922,7 +922,7 @@ namespace Charting
                 counter--;
             }
 
-            int priceY = (int)window.Scaler.PriceToY(lastClosePrice);
+            int priceY = (int)window.Scaler.PriceToValue(lastClosePrice);
             if (priceY >= -1000 && priceY <= 10000)
             {
                 gr.DrawLine(histogramLinePen, window.ClientRectangle.Left, priceY, window.ClientRectangle.Right, priceY);
@@ -945,7 +945,7 @@ namespace Charting
                     continue;
                 }
 
-                int closeY = (int)window.Scaler.PriceToY(closePrice);
+                int closeY = (int)window.Scaler.PriceToValue(closePrice);
 
                 if (!Double.IsNaN(closePrice))
                 {
@@ -1015,8 +1015,8 @@ namespace Charting
                         double highP = (double)((decimal)highPrice - (decimal)step * j);
                         double lowP = (double)((decimal)highPrice - (decimal)step * (j + 1));
 
-                        int highY = (int)window.Scaler.PriceToY(highP);
-                        int lowY = (int)window.Scaler.PriceToY(lowP);
+                        int highY = (int)window.Scaler.PriceToValue(highP);
+                        int lowY = (int)window.Scaler.PriceToValue(lowP);
 
                         if (openPrice > closePrice)
                         {
@@ -1132,10 +1132,10 @@ namespace Charting
                         double highPrice = priceData[i].High;
                         double lowPrice = priceData[i].Low;
 
-                        int openY = (int)window.Scaler.PriceToY(openPrice);
-                        int closeY = (int)window.Scaler.PriceToY(closePrice);
-                        int highY = (int)window.Scaler.PriceToY(highPrice);
-                        int lowY = (int)window.Scaler.PriceToY(lowPrice);
+                        int openY = (int)window.Scaler.PriceToValue(openPrice);
+                        int closeY = (int)window.Scaler.PriceToValue(closePrice);
+                        int highY = (int)window.Scaler.PriceToValue(highPrice);
+                        int lowY = (int)window.Scaler.PriceToValue(lowPrice);
 
                         bool currUp = v[i];
                         // On a direction change the current polyline is ended at the open level
@@ -1228,7 +1228,7 @@ namespace Charting
 
             // Price span covered by one text line at the current scale. It is stored in the
             // settings for whoever builds the cluster rows.
-            settings.ClusterRowPriceHeight = window.Scaler.YToPrice(0.0) - window.Scaler.YToPrice((double)textSize.Height);
+            settings.ClusterRowPriceHeight = window.Scaler.PriceToPixel(0.0) - window.Scaler.PriceToPixel((double)textSize.Height);
             var historyOptions = cashItemSeries.CashItem;
             // For this data kind, high and low are replaced by the close, so only rows near the
             // close frame the box.
@@ -1249,10 +1249,10 @@ namespace Charting
                 double highPrice = BarStatisticsData.RoundToStep(isFakeChart ? v : currentPoint.High, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
                 double lowPrice = BarStatisticsData.RoundToStep(isFakeChart ? v : currentPoint.Low, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
 
-                int closeY = (int)window.Scaler.PriceToY(v);
-                int openY = (int)window.Scaler.PriceToY(openPrice);
-                int highY = (int)window.Scaler.PriceToY(highPrice);
-                int lowY = (int)window.Scaler.PriceToY(lowPrice);
+                int closeY = (int)window.Scaler.PriceToValue(v);
+                int openY = (int)window.Scaler.PriceToValue(openPrice);
+                int highY = (int)window.Scaler.PriceToValue(highPrice);
+                int lowY = (int)window.Scaler.PriceToValue(lowPrice);
 
                 if (!ClipToRect(clientRect, ref closeY, ref openY, ref highY, ref lowY))
                 {
@@ -1262,7 +1262,7 @@ namespace Charting
 
                 // Pixel height of one price step. Higher prices map to smaller Y, so this is
                 // positive for a positive step.
-                float intervalHeight = (float)(window.Scaler.PriceToY(v) - window.Scaler.PriceToY(v + settings.LastCalculatedProfilePipSize));
+                float intervalHeight = (float)(window.Scaler.PriceToValue(v) - window.Scaler.PriceToValue(v + settings.LastCalculatedProfilePipSize));
                 // Half a row plus one pixel, used to grow the box so the outer rows are fully
                 // enclosed.
                 int halfIntervalHeight = (int)Math.Round((double)(intervalHeight / 2)) + 1;
@@ -1285,11 +1285,11 @@ namespace Charting
                         // low.
                         if (maxPrice > highPrice)
                         {
-                            highY = (int)window.Scaler.PriceToY(maxPrice);
+                            highY = (int)window.Scaler.PriceToValue(maxPrice);
                         }
                         if (minPrice < lowPrice)
                         {
-                            lowY = (int)window.Scaler.PriceToY(minPrice);
+                            lowY = (int)window.Scaler.PriceToValue(minPrice);
                         }
                     }
 
@@ -1338,7 +1338,7 @@ namespace Charting
             sorted.Sort((double e1, double e2) => e2.CompareTo(e1));
             foreach (var price in sorted)
             {
-                float priceY = (float)window.Scaler.PriceToY(price);
+                float priceY = (float)window.Scaler.PriceToValue(price);
                 float textY = priceY - textHeightHalf;
                 float boxTop = (float)(priceY - (boxHeight / 2));
                 IList<float> valueWidthList = new List<float>();
@@ -1571,7 +1571,7 @@ namespace Charting
         {
             float textHeigh = gr.MeasureString("A", profileFont).Height;
             // Same row-height measure as the clusters, in profile font units.
-            settings.ProfileRowPriceHeight = window.Scaler.YToPrice(0.0) - window.Scaler.YToPrice((double)textHeigh);
+            settings.ProfileRowPriceHeight = window.Scaler.PriceToPixel(0.0) - window.Scaler.PriceToPixel((double)textHeigh);
             var priceData = cashItemSeries.Bars;
 
             CashSettings profile = cashItemSeries.Settings;
@@ -1592,7 +1592,7 @@ namespace Charting
 
                 if (profile.PointOfControl == CashSettings.PointOfControlType.Line)
                 {
-                    float Y = (float)window.Scaler.PriceToY(profData.middleLevelVolume);
+                    float Y = (float)window.Scaler.PriceToValue(profData.middleLevelVolume);
                     // The point-of-control line stops 15 pixels before the next column, leaving
                     // room for the marker triangle drawn in the 10..5 pixel band.
                     gr.DrawLine(pocPen, (float)dX, Y, (float)dX + scX - 15, Y);
@@ -1613,8 +1613,8 @@ namespace Charting
                 {
                     // The value-area edges are pushed out by half a text line so the letters of
                     // the outermost rows sit inside.
-                    float valueAreaY0 = (float)window.Scaler.PriceToY(profData.abovePriceLevel) - textHeigh / 2;
-                    float valueAreaY1 = (float)window.Scaler.PriceToY(profData.belowPriceLevel) + textHeigh / 2;
+                    float valueAreaY0 = (float)window.Scaler.PriceToValue(profData.abovePriceLevel) - textHeigh / 2;
+                    float valueAreaY1 = (float)window.Scaler.PriceToValue(profData.belowPriceLevel) + textHeigh / 2;
 
                     if (profile.ValueArea == CashSettings.ValueAreaType.Vertical)
                     {
@@ -1647,7 +1647,7 @@ namespace Charting
                 {
                     foreach (double sinPrice in profData.levelsReversalIndices)
                     {
-                        float singleLineY = (float)window.Scaler.PriceToY(sinPrice);
+                        float singleLineY = (float)window.Scaler.PriceToValue(sinPrice);
                         gr.DrawLine(singlesPen, dX, singleLineY, dX + scX - 5, singleLineY);
                     }
                 }
@@ -1655,7 +1655,7 @@ namespace Charting
                 foreach (KeyValuePair<double, string> needToDrawPair in profData.ProfilePriceLevels)
                 {
                     double needToDrawPrice = needToDrawPair.Key;
-                    float needToDrawY = (float)window.Scaler.PriceToY(needToDrawPrice);
+                    float needToDrawY = (float)window.Scaler.PriceToValue(needToDrawPrice);
                     string needToDrawString = needToDrawPair.Value;
                     if (needLETTERSS)
                     {
@@ -1986,8 +1986,8 @@ namespace Charting
         {
             FindMinMax(out double min, out double max, window);
 
-            float minFloatY = (float)window.Scaler.PriceToY(max);
-            float maxFloatY = (float)window.Scaler.PriceToY(min);
+            float minFloatY = (float)window.Scaler.PriceToValue(max);
+            float maxFloatY = (float)window.Scaler.PriceToValue(min);
 
             PointF ptBottom = new PointF(0, minFloatY);
             PointF ptUp = new PointF(0, maxFloatY);
@@ -2140,7 +2140,7 @@ namespace Charting
                             {
                                 result.AddRange(new int[] { 13 });
                             }
-                            else if (historyItem.GetPeriod() != 2011)
+                            else if (historyItem.Period != 2011)
                             {
                                 result.AddRange(new int[] { 1, 2 });
                             }
@@ -2158,7 +2158,7 @@ namespace Charting
                 if (chartOption == ChartDataType.Interval || chartOption == ChartDataType.Intraday || chartOption == ChartDataType.UnfixedInterval)
                 {
                     if (historyItem.GetSeriesDataKind() != ChartDataType.Interval ||
-                        historyItem.GetPeriod() != 0)
+                        historyItem.Period != 0)
                     {
                         result.AddRange(new int[] { 0, 6 });
                     }
@@ -2174,7 +2174,7 @@ namespace Charting
             }
             else if (prop == ChartPropertyKind.chart_BidLineColor || prop == ChartPropertyKind.chart_AskLineColor)
             {
-                if (historyItem.GetPeriod() == 0 &&
+                if (historyItem.Period == 0 &&
                     historyItem.GetSeriesDataKind() == ChartDataType.Interval)
                 {
                     result.AddRange(new int[] { 2 });
@@ -2189,7 +2189,7 @@ namespace Charting
             }
             else if (prop == ChartPropertyKind.chart_forestLatestPeriodLineColor)
             {
-                if (historyItem.GetPeriod() == 0 &&
+                if (historyItem.Period == 0 &&
                     historyItem.GetSeriesDataKind() == ChartDataType.Interval)
                 {
                     result.AddRange(new int[] { 3 });

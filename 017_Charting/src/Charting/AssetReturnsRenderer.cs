@@ -282,7 +282,7 @@ namespace Charting
 				// the cursor keeps full color and the rest fade.
 				if (mouseLocation != Point.Empty)
 				{
-					int hoverIndex = (int)series.TimeToIndex(window.Scaler.XToTime(mouseLocation.X), null);
+					int hoverIndex = (int)series.TimeToIndex(window.Scaler.PixelToTime(mouseLocation.X), null);
 					decimal barStart = 0m;
 					decimal barEnd = 0m;
 					series.GetBarBounds(hoverIndex, ref barStart, ref barEnd);
@@ -293,7 +293,7 @@ namespace Charting
 				}
 				// Starts left of the bar centre by half the assets' width, so the group sits
 				// roughly centred on the bar.
-				int x = (int)window.Scaler.TimeToX(bar.Time, null) + barWidth / 2 - instruments.Count / 2 * columnWidth;
+				int x = (int)window.Scaler.TimeToPixel(bar.Time, null) + barWidth / 2 - instruments.Count / 2 * columnWidth;
 				int zeroY = (int)window.Scaler.ValueToY(0.0);
 				// Bars too narrow for a 1 px column per asset are skipped entirely.
 				if (columnWidth == 0)

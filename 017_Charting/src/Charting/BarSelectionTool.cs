@@ -161,7 +161,7 @@ namespace Charting
                     // The hovered bar index is refreshed on every move inside the window, whether
                     // or not a modifier key is held.
                     this.index =
-                        (int)chart.TimeToIndex(e.Window.FastReverseTimeScale.GetTime(this.mouseLocation.X), null);
+                        (int)chart.TimeToIndex(e.Window.FastReverseTimeScale.PixelToTime(this.mouseLocation.X), null);
 
                     // While Shift is held the range only grows from the first bar toward the
                     // cursor; a cursor inside the range pulls in the nearer end. For range 10 to

@@ -164,11 +164,11 @@ namespace Charting
                 {
                     if (data.GetCollection() != null)
                     {
-                        tableSettings = ((CalculatorCatalog)data.GetCollection().GetCatalog()).GetByDescription(cashItem.GetDescription());
+                        tableSettings = ((CalculatorCatalog)data.GetCollection().GetCatalog()).GetByDescription(cashItem.InstrumentDescription);
                     }
                     else
                     {
-                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(cashItem.GetDescription());
+                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(cashItem.InstrumentDescription);
                     }
                 }
             }
@@ -341,7 +341,7 @@ namespace Charting
             ChartSeries2 serie = ActiveSeries;
             if (serie == null || window.Owner == null || serie.CashItem == null) return;
             // When this is true, every row is drawn with no figures, leaving just the grid.
-            bool skipCalculations = serie.CashItem.Info.GetChartType() == 0 && serie.CashItem.Info.LayerType != 4;
+            bool skipCalculations = serie.CashItem.Info.GetChartType() == 0 && serie.CashItem.Info.HistoryType != 4;
 
             gr.SetClip(clientRect);
 
@@ -529,13 +529,13 @@ namespace Charting
                         break;
                     }
                 case VolumeMode.buyVolumePercent:
-                    value = info == null ? 0 : info.PercentBuyVolume();
+                    value = info == null ? 0 : info.BuyPercent;
                     break;
                 case VolumeMode.sellVolumePercent:
-                    value = info == null ? 0 : info.PercentSellVolume();
+                    value = info == null ? 0 : info.SellPercent;
                     break;
                 case VolumeMode.delta:
-                    value = info == null ? 0 : info.DeltaVolume();
+                    value = info == null ? 0 : info.Delta;
                     break;
                 case VolumeMode.deltaPercent:
                     value = info == null ? 0 : info.DeltaPercent;
@@ -543,9 +543,9 @@ namespace Charting
                 // The custom amount is passed through PointerDrawer.ConvertAmount before the
                 // percentage is taken. The boundary pass in DetermineBoundaries passes the raw
                 // setting instead, so the two can be on different scales.
-                case VolumeMode.customTotalVolumePercent: value = (info == null) ? 0 : info.GetCustomTotalVolumePercent(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomTotalAmount, false)); break;
-                case VolumeMode.customBuytVolumePercent: value = (info == null) ? 0 : info.GetCustomBuyVolumePercent(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomBuyAmount, false)); break;
-                case VolumeMode.customSellVolumePercent: value = (info == null) ? 0 : info.GetCustomSellVolumePercent(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomSellAmount, false)); break;
+                case VolumeMode.customTotalVolumePercent: value = (info == null) ? 0 : info.PercentAbove(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomTotalAmount, false)); break;
+                case VolumeMode.customBuytVolumePercent: value = (info == null) ? 0 : info.BuyPercentAbove(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomBuyAmount, false)); break;
+                case VolumeMode.customSellVolumePercent: value = (info == null) ? 0 : info.SellPercentAbove(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomSellAmount, false)); break;
             }
 
             arb.Str = FormatVolume(value, mode, gr, cellWidth);
@@ -659,13 +659,13 @@ namespace Charting
                         case VolumeMode.averageTotalSize: value = info.AverageTotalSize; break;
                         case VolumeMode.averageBuySize: value = info.AverageBuySize; break;
                         case VolumeMode.averageSellSize: value = info.AverageSellSize; break;
-                        case VolumeMode.buyVolumePercent: value = info.PercentBuyVolume(); break;
-                        case VolumeMode.sellVolumePercent: value = info.PercentSellVolume(); break;
-                        case VolumeMode.delta: value = info.DeltaVolume(); break;
+                        case VolumeMode.buyVolumePercent: value = info.BuyPercent; break;
+                        case VolumeMode.sellVolumePercent: value = info.SellPercent; break;
+                        case VolumeMode.delta: value = info.Delta; break;
                         case VolumeMode.deltaPercent: value = info.DeltaPercent; break;
-                        case VolumeMode.customTotalVolumePercent: value = (info == null) ? 0 : info.GetCustomTotalVolumePercent(ActiveSeries.Settings.CustomTotalAmount); break;
-                        case VolumeMode.customBuytVolumePercent: value = (info == null) ? 0 : info.GetCustomBuyVolumePercent(ActiveSeries.Settings.CustomBuyAmount); break;
-                        case VolumeMode.customSellVolumePercent: value = (info == null) ? 0 : info.GetCustomSellVolumePercent(ActiveSeries.Settings.CustomSellAmount); break;
+                        case VolumeMode.customTotalVolumePercent: value = (info == null) ? 0 : info.PercentAbove(ActiveSeries.Settings.CustomTotalAmount); break;
+                        case VolumeMode.customBuytVolumePercent: value = (info == null) ? 0 : info.BuyPercentAbove(ActiveSeries.Settings.CustomBuyAmount); break;
+                        case VolumeMode.customSellVolumePercent: value = (info == null) ? 0 : info.SellPercentAbove(ActiveSeries.Settings.CustomSellAmount); break;
                     }
                     if (!calculatedVolumeModes.ContainsKey(mode))
                     {
@@ -897,8 +897,8 @@ namespace Charting
                 pt = ChartStyles.PropertyItem.Find(v, $"property.BarStatistics.{mode}");
                 if (pt != null)
                 {
-                    modeSettings[mode].PositiveColor = ((global::Charting.ColorPair)pt.Value).GetPositiveColor();
-                    modeSettings[mode].NegativeColor = ((global::Charting.ColorPair)pt.Value).GetNegativeColor();
+                    modeSettings[mode].PositiveColor = ((global::Charting.ColorPair)pt.Value).FirstColor;
+                    modeSettings[mode].NegativeColor = ((global::Charting.ColorPair)pt.Value).SecondColor;
                 }
                 pt = ChartStyles.PropertyItem.Find(v, $"property.BarStatistics.{mode}.Visability");
                 if (pt != null)

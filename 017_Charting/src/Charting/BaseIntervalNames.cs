@@ -13,7 +13,6 @@ namespace Charting
     {
         extension(BaseInterval b)
         {
-            public MainTypes SessionPeriodType => b.Session;
             /// <summary>The bar's start and end (ticks), as the date ranges read them.</summary>
             public double From => b.LeftTicks;
             public double To => b.RightTicks;

@@ -446,7 +446,7 @@ Charting3.TimeFrameInfo newTimeFrame = timeFrame;
 // The chosen time frame is not used as given. It is rebuilt through Derive on the chart's current
 // time frame: from period and range for data type 1, otherwise from period, data type and
 // parameter.
-newTimeFrame = chart.CurrentTimeFrame.CopyWith(timeFrame.GetPeriod(), timeFrame.GetDataType(), timeFrame.AdditionalKey);
+newTimeFrame = chart.CurrentTimeFrame.CopyWith(timeFrame.Period, timeFrame.ChartDataType, timeFrame.AdditionalKey);
 chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.Selection), newTimeFrame);
 }
 }
@@ -485,10 +485,10 @@ case AlertFlags.ZoomIn:
 // after gives position + 10. Point.Empty is (0, 0), so a real click at that exact point counts as
 // "no location".
 if (mouseEvent.MouseLocation != Point.Empty) {
-decimal timeBefore = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+decimal timeBefore = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barBefore = Math.Round(chart.MainWindow.Scale.TimeToBar(timeBefore));
 chart.MainWindow.ZoomIn();
-decimal timeAfter = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+decimal timeAfter = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barAfter = Math.Round(chart.MainWindow.Scale.TimeToBar(timeAfter));
 chart.CheckAndSeti1(chart.MainWindow.Position + (barBefore - barAfter), true, null, null, false, false);
 }
@@ -513,10 +513,10 @@ break;
 case AlertFlags.ZoomOut:
 {
 if (mouseEvent.MouseLocation != Point.Empty) {
-decimal timeBefore = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+decimal timeBefore = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barBefore = Math.Round(chart.MainWindow.Scale.TimeToBar(timeBefore));
 chart.MainWindow.ZoomOut();
-decimal timeAfter = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+decimal timeAfter = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barAfter = Math.Round(chart.MainWindow.Scale.TimeToBar(timeAfter));
 chart.CheckAndSeti1(chart.MainWindow.Position + (barBefore - barAfter), true, null, null, false, false);
 }
@@ -1796,7 +1796,7 @@ case ChartProperty.HistorySource:
 if (action.Details is AvailabilityQuery && chart.CurrentInstrument != null && chart.CurrentTimeFrame != null) {
 advancedChartActionState = GetActionState(
 (AvailabilityQuery)action.Details,
-chart.CurrentTimeFrame.GetPeriod(),
+chart.CurrentTimeFrame.Period,
 chart.CurrentInstrument, chart.HistoryType);
 }
 else
@@ -1967,7 +1967,7 @@ break;
 case ChartProperty.ShowEmptyBars:
 if (chart != null) {
 // Disabled when the current time frame has data type 2.
-advancedChartActionState.IsEnabled = !(chart.CurrentTimeFrame.GetDataType() == (ChartDataType)2);
+advancedChartActionState.IsEnabled = !(chart.CurrentTimeFrame.ChartDataType == (ChartDataType)2);
 advancedChartActionState.IsChecked = chart.Settings.ShouldRecalc;
 }
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowEmptyBars";

@@ -116,21 +116,21 @@ namespace Charting
             var points = CopyScreenPoints();
             for (var i = 0; i < numberOfPoints; i++)
             {
-                points[i][0] = (int)Math.Round(ww.Axes.TimeToX((decimal)drawingTool.Points[i][0], null));
+                points[i][0] = (int)Math.Round(ww.Axes.TimeToPixel((decimal)drawingTool.Points[i][0], null));
                 switch (chartType)
                 {
                     case DataMode.strgBarPriceTypeFirstValue:
-                        points[i][1] = (int)Math.Round(ww.Axes.PriceToY(drawingTool.Points[i][1]));
+                        points[i][1] = (int)Math.Round(ww.Axes.PriceToValue(drawingTool.Points[i][1]));
                         break;
                     case DataMode.strgBarPriceTypeSecondValue:
                         // Without scale info the y of this point is left as it was, while x has
                         // already been updated.
                         if (cashItemSeries?.ScaleInfo == null) continue;
-                        points[i][1] = (int)Math.Round(ww.Axes.PriceToY(cashItemSeries.ScaleInfo.LogScale.ToScale(drawingTool.Points[i][1])));
+                        points[i][1] = (int)Math.Round(ww.Axes.PriceToValue(cashItemSeries.ScaleInfo.LogScale.ToScale(drawingTool.Points[i][1])));
                         break;
                     case DataMode.strgBarPriceTypeThirdValue:
                         if (cashItemSeries?.ScaleInfo == null) continue;
-                        points[i][1] = (int)Math.Round(ww.Axes.PriceToY(cashItemSeries.ScaleInfo.RelativeScale.ToScale(drawingTool.Points[i][1])));
+                        points[i][1] = (int)Math.Round(ww.Axes.PriceToValue(cashItemSeries.ScaleInfo.RelativeScale.ToScale(drawingTool.Points[i][1])));
                         break;
                 }
             }
@@ -158,17 +158,17 @@ namespace Charting
 
             var chartType = ww.UseSeriesScale && cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
 
-            var x = ww.Axes.XToTime(newX);
-            var y = ww.Axes.YToPrice(newY);
+            var x = ww.Axes.PixelToTime(newX);
+            var y = ww.Axes.PriceToPixel(newY);
 
             if (cashItemSeries?.ScaleInfo != null)
                 switch (chartType)
                 {
                     case DataMode.strgBarPriceTypeSecondValue:
-                        y = cashItemSeries.ScaleInfo.LogScale.FromScale(ww.Axes.YToPrice(newY));
+                        y = cashItemSeries.ScaleInfo.LogScale.FromScale(ww.Axes.PriceToPixel(newY));
                         break;
                     case DataMode.strgBarPriceTypeThirdValue:
-                        y = cashItemSeries.ScaleInfo.RelativeScale.FromScale(ww.Axes.YToPrice(newY));
+                        y = cashItemSeries.ScaleInfo.RelativeScale.FromScale(ww.Axes.PriceToPixel(newY));
                         break;
                 }
 
@@ -768,17 +768,17 @@ namespace Charting
 
                     for (var i = 0; i < points.Length; i++)
                     {
-                        points[i][0] = window.Axes.TimeToX((decimal)drawingTool.Points[i][0], null);
+                        points[i][0] = window.Axes.TimeToPixel((decimal)drawingTool.Points[i][0], null);
                         switch (scaleMode)
                         {
                             case DataMode.strgBarPriceTypeFirstValue:
-                                points[i][1] = window.Axes.PriceToY(drawingTool.Points[i][1]);
+                                points[i][1] = window.Axes.PriceToValue(drawingTool.Points[i][1]);
                                 break;
                             case DataMode.strgBarPriceTypeSecondValue:
-                                points[i][1] = window.Axes.PriceToY(cashItemSeries.ScaleInfo.LogScale.ToScale(drawingTool.Points[i][1]));
+                                points[i][1] = window.Axes.PriceToValue(cashItemSeries.ScaleInfo.LogScale.ToScale(drawingTool.Points[i][1]));
                                 break;
                             case DataMode.strgBarPriceTypeThirdValue:
-                                points[i][1] = window.Axes.PriceToY(cashItemSeries.ScaleInfo.RelativeScale.ToScale(drawingTool.Points[i][1]));
+                                points[i][1] = window.Axes.PriceToValue(cashItemSeries.ScaleInfo.RelativeScale.ToScale(drawingTool.Points[i][1]));
                                 break;
                         }
                     }

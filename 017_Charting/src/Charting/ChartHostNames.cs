@@ -16,12 +16,7 @@ namespace Charting
     {
         extension(ChartHost c)
         {
-            /// <summary>The bar snap's names: the bars held, and the index of the bar at a time (FindIndex).</summary>
-            public int BarCount => c.Count;
             public int GetBarIndexByTime(long ticks) { return c.FindIntervalBE(ticks); }
-
-            /// <summary>The kind of data the series holds (hashed name of ChartDataType).</summary>
-            public com.TalnoNor.Trading.cash.ChartDataType __ned2e5bf826dc9c5bc8f9f9c4 => c.ChartDataType;
 
             /// <summary>
             /// A bar's volume and tick count as the data box reads them (the tick count as a whole
@@ -44,7 +39,6 @@ namespace Charting
             public TimeFrameInfo Interval => c.TimeFrame;
             public TimeFrameInfo PeriodValue => c.TimeFrame;
 
-            public int GetPeriodMinutes() { return c.GetPeriod(); }
             public int __nee2f52935c00479a74907091() { return c.GetPeriod(); }
 
             #endregion
@@ -57,8 +51,6 @@ namespace Charting
 
             public InstrumentDescription GetRoute() { return c.InstrumentDescription; }
             public InstrumentDescription GetInstrumentDescription() { return c.InstrumentDescription; }
-            public InstrumentDescription GetDescription() { return c.InstrumentDescription; }
-            public InstrumentDescription GetInstrumentName() { return c.InstrumentDescription; }
             public string GetSymbol() { return c.Symbol; }
 
             #endregion
@@ -71,7 +63,6 @@ namespace Charting
             public List<BaseInterval> GetTimes() { return c.GetItems(); }
             /// <summary>The length of the series' bars: its period (0: a tick series).</summary>
             public int GetLength() { return c.Period; }
-            public int FindIndexByTicks(long ticks) { return c.FindIntervalBE(ticks); }
 
             /// <summary>
             /// Level 0 is the bar's open time; any other level its close time.
@@ -113,8 +104,6 @@ namespace Charting
 
             #region events
 
-            public void AddNewItemCreated(HistoryBackupedModified handler) { c.AddLengthChangedHandler(handler); }
-            public void RemoveNewItemCreated(HistoryBackupedModified handler) { c.RemoveLengthChangedHandler(handler); }
             public void AddNewDataLoaded(EventHandler handler) { c.HistoryLoaded += handler; }
             public void RemoveNewDataLoaded(EventHandler handler) { c.HistoryLoaded -= handler; }
             public void AddNewQuoteInLastBarCallback(Action<ChartHost, QuoteMessage> handler) { c.QuoteReceived += handler; }

@@ -139,7 +139,7 @@ namespace Charting
         protected virtual PointF GetPoint(int index, ChartWindow window)
         {
             double value = Series.GetValue(index, 1);
-            double x = window.Scale.TimeToScreen(index);
+            double x = window.Scale.TimeToPixel(index);
             double y = window.Scale.ValueToScreen(value);
             return new PointF((float)x, (float)y);
         }

@@ -36,14 +36,14 @@ namespace Charting
             {
                 if (this.CashItem_self != null)
                 {
-                    this.CashItem_self.RemoveNewItemCreated(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
+                    this.CashItem_self.RemoveLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
                     this.CashItem_self.RemoveNewDataLoaded(new EventHandler(this.CashItemOnNewDataLoaded));
                     this.CashItem_self.RemoveNewQuoteInLastBarCallback(new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval));
                 }
                 this.CashItem_self = value;
                 if (this.CashItem_self != null)
                 {
-                    this.CashItem_self.AddNewItemCreated(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
+                    this.CashItem_self.AddLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
                     this.CashItem_self.AddNewDataLoaded(new EventHandler(this.CashItemOnNewDataLoaded));
                     this.CashItem_self.AddNewQuoteInLastBarCallback(new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval));
                 }
@@ -482,12 +482,12 @@ namespace Charting
                 if (this.CashItem_self != null)
                 {
                     // Indices not found fall back to the first and last cached items.
-                    int num5 = this.CashItem_self.FindIndexByTicks(ticks);
+                    int num5 = this.CashItem_self.FindIntervalBE(ticks);
                     if (num5 < 0)
                     {
                         num5 = 0;
                     }
-                    int num6 = this.CashItem_self.FindIndexByTicks(ticks2);
+                    int num6 = this.CashItem_self.FindIntervalBE(ticks2);
                     if (num6 < 0)
                     {
                         num6 = this.CashItem_self.Count - 1;
@@ -742,7 +742,7 @@ namespace Charting
                                 BarItem interval = CashItem_self.GetInterval(sourceIndex);
                                 if (interval != null)
                                 {
-                                    barInfo.IsMainSession = SessionPeriod.IsMainType(interval.SessionPeriodType);
+                                    barInfo.IsMainSession = SessionPeriod.IsMainType(interval.Session);
                                     barInfo.IsSessionStart = interval.IsSessionStart;
                                     barInfo.OpenTime = interval.LeftTicks;
                                     barInfo.CloseTime = interval.RightTicks;
@@ -967,7 +967,7 @@ namespace Charting
         {
             if (CashItem_self != null)
             {
-                CashItem_self.RemoveNewItemCreated(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
+                CashItem_self.RemoveLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
                 CashItem_self.RemoveNewDataLoaded(new EventHandler(this.CashItemOnNewDataLoaded));
                 CashItem_self.RemoveNewQuoteInLastBarCallback(new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval));
             }
@@ -1531,21 +1531,21 @@ namespace Charting
                 case VolumeMode.TotalVolume:
                     return level.Volume;
                 case VolumeMode.BuyVolume:
-                    return level.AskVolume;
+                    return level.BuyVolume;
                 case VolumeMode.SellVolume:
-                    return level.BidVolume;
+                    return level.SellVolume;
                 case VolumeMode.Delta:
                     return level.GetDelta();
                 case VolumeMode.LevelVolumePercent:
-                    return info.GetVolumePercent(level);
+                    return info.PercentOfVolume(level);
                 case VolumeMode.LevelDeltaPercent:
-                    return info.GetDeltaPercentOfTotal(level);
+                    return info.DeltaPercentOfSameSign(level);
                 case VolumeMode.TradeValue:
                     return level.TradeValue;
                 case VolumeMode.DeltaPercent:
-                    return level.GetDeltaPercent();
+                    return level.DeltaPercent;
                 case VolumeMode.Trades:
-                    return level.TradesCount;
+                    return level.TradeCount;
             }
             return 0.0d;
         }
@@ -1827,11 +1827,11 @@ namespace Charting
                 case VolumeMode.TotalVolume:
                     return info.Volume;
                 case VolumeMode.BuyVolume:
-                    return info.AskVolume;
+                    return info.BuyVolume;
                 case VolumeMode.SellVolume:
-                    return info.BidVolume;
+                    return info.SellVolume;
                 case VolumeMode.MaxTickVolume:
-                    return info.GetMaxVolume();
+                    return info.MaxSize;
                 case VolumeMode.MaxAskVolume:
                     return info.GetMaxAskVolume();
                 case VolumeMode.MaxBidVolume:
@@ -1843,7 +1843,7 @@ namespace Charting
                 case VolumeMode.BidVolumeAtPrice:
                     return info.GetBidVolumeAtPrice(this.CashItem_self[index, this.Settings.VolumePriceType]);
                 case VolumeMode.BuySell:
-                    return info.AskVolume + info.BidVolume;
+                    return info.BuyVolume + info.SellVolume;
             }
             return 0.0;
         }
@@ -2312,7 +2312,7 @@ namespace Charting
                 return 0;
             }
             long num = (long)this.GetValue(index, 0);
-            int num2 = this.ProfileInfoList.FindIndexByTicks(num);
+            int num2 = this.ProfileInfoList.FindIntervalBE(num);
             if (num2 < 0)
             {
                 return 0;

@@ -28,12 +28,12 @@ namespace Charting
         public void SetTimeFrame(Parties.TimeFrame timeFrame)
         {
             if (this.selection != null && timeFrame != null)
-                this.CurrentSelection = this.selection.CloneWith(timeFrame.GetPeriod(), this.selection.HistoryType);
+                this.CurrentSelection = this.selection.CloneWith(timeFrame.Period, this.selection.HistoryType);
         }
         public void SetHistoryType(int historyType)
         {
             if (this.selection != null)
-                this.CurrentSelection = this.selection.CloneWith(this.selection.GetPeriod(), historyType);
+                this.CurrentSelection = this.selection.CloneWith(this.selection.Period, historyType);
         }
 
         /// <summary>

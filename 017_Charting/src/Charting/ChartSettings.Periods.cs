@@ -24,7 +24,7 @@ namespace Charting
 
         /// <summary>The selection's period as a ChartPeriod (an empty entry without a selection).</summary>
         public ChartPeriod SelectedPeriod =>
-            this.CurrentSelection != null ? ToChartPeriod(this.CurrentSelection.GetPeriod(), this.CurrentSelection.ChartDataType) : new ChartPeriod();
+            this.CurrentSelection != null ? ToChartPeriod(this.CurrentSelection.Period, this.CurrentSelection.ChartDataType) : new ChartPeriod();
 
         private static ChartPeriod ToChartPeriod(int period, ChartDataType dataType)
         {

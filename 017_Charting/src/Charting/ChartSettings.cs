@@ -59,13 +59,13 @@ namespace Charting
       set
       {
         bool intervalChanged = false;
-        if (value != null && this.selection != null && value.GetPeriod() != this.selection.GetPeriod())
+        if (value != null && this.selection != null && value.Period != this.selection.Period)
           intervalChanged = true;
         // The selection is rebuilt when a data refresh is pending, when a different object is
         // passed in, or when the stored selection no longer matches the account's spread plan, the
         // instrument's default history type or the session flag. Otherwise only the intervals are
         // refreshed.
-        if (value != null && (this.refreshPending || value != this.selection || (this.instrument != null && this.account != null && (this.selection.SpreadPlan != this.account.SpreadPlan || this.selection.HistoryType != this.instrument.DefaultChartHistoryType || this.selection.IsMainSessionOnly() == this.showAllSessions))))
+        if (value != null && (this.refreshPending || value != this.selection || (this.instrument != null && this.account != null && (this.selection.SpreadPlan != this.account.SpreadPlan || this.selection.HistoryType != this.instrument.DefaultChartHistoryType || this.selection.OnlyMainSession == this.showAllSessions))))
         {
           this.refreshPending = false;
           // A cluster or profile selection whose function is not allowed is dropped.
@@ -94,7 +94,7 @@ namespace Charting
             // with code 15 and an empty string. Other requests are cloned with the history type
             // derived from the current mode.
             if ((value.GetKind() == SelectionKind.Cluster || value.GetKind() == SelectionKind.Profile) && this.instrument.InstrType == InstrumentTypeEnum.OPTIONS)
-              this.selection = new ChartSelection(15, HistoryMapper.GetHistoryType(this.historyMode, this.instrument), value.GetDataType(), string.Empty, spreadPlan, !this.showAllSessions);
+              this.selection = new ChartSelection(15, HistoryMapper.GetHistoryType(this.historyMode, this.instrument), value.ChartDataType, string.Empty, spreadPlan, !this.showAllSessions);
             else
               this.selection = value.CloneWith(HistoryMapper.GetHistoryType(this.historyMode, this.instrument), spreadPlan, !this.showAllSessions);
           }
@@ -173,7 +173,7 @@ namespace Charting
       List<AdvancedChartDrawingType> list = new List<AdvancedChartDrawingType>();
       if (currentSelection != null)
       {
-        switch (currentSelection.GetDataType())
+        switch (currentSelection.ChartDataType)
         {
           case ChartDataType.Default:
             if (currentSelection.GetKind() == SelectionKind.Cluster)
@@ -187,14 +187,14 @@ namespace Charting
               break;
             }
             // A period of 0 is a tick chart, which is drawn only as a line.
-            if (currentSelection.GetPeriod() == 0)
+            if (currentSelection.Period == 0)
             {
               list.Add(AdvancedChartDrawingType.Line);
               break;
             }
             // This branch adds the same styles as the plain time case. Its periods have their own
             // key in GetSelectionKey, so their remembered style is stored separately.
-            if (currentSelection.GetPeriod() % 2011 == 0)
+            if (currentSelection.Period % 2011 == 0)
             {
               list.Add(AdvancedChartDrawingType.Line);
               list.Add(AdvancedChartDrawingType.Bar);
@@ -258,7 +258,7 @@ namespace Charting
       // then the first allowed style.
       if (selKey != null && this.drawingTypeBySelection.ContainsKey(selKey) && this.allowedDrawingTypes.Contains(this.drawingTypeBySelection[selKey]))
         this.drawingType = this.drawingTypeBySelection[selKey];
-      else if (this.allowedDrawingTypes.Contains(AdvancedChartDrawingType.Candle) && currentSelection.GetDataType() != ChartDataType.TicTac)
+      else if (this.allowedDrawingTypes.Contains(AdvancedChartDrawingType.Candle) && currentSelection.ChartDataType != ChartDataType.TicTac)
         this.drawingType = AdvancedChartDrawingType.Candle;
       else if (this.allowedDrawingTypes.Contains(AdvancedChartDrawingType.Renko))
         this.drawingType = AdvancedChartDrawingType.Renko;
@@ -275,14 +275,14 @@ namespace Charting
         return;
       // The history types that the data cache offers for this period decide whether the chosen
       // mode is still usable.
-      List<int> numList = new List<int>((IEnumerable<int>) ((CacheInstrument) this.instrument).DataCache.GetHistoryTypes(this.selection.GetPeriod()));
+      List<int> numList = new List<int>((IEnumerable<int>) ((CacheInstrument) this.instrument).DataCache.GetHistoryTypes(this.selection.Period));
       bool flag;
       if (this.HistoryMode == ChartSeriesKind.Auto)
         flag = true;
       else if (this.HistoryMode == ChartSeriesKind.Trades)
-        flag = numList.Contains(this.selection.HistoryType) && this.selection.GetPeriod() != 0;
+        flag = numList.Contains(this.selection.HistoryType) && this.selection.Period != 0;
       else if (this.HistoryMode == ChartSeriesKind.Quotes)
-        flag = numList.Contains(this.selection.HistoryType) && this.selection.GetPeriod() == 0;
+        flag = numList.Contains(this.selection.HistoryType) && this.selection.Period == 0;
       else
         flag = numList.Contains(this.selection.HistoryType);
       if (flag)
@@ -294,16 +294,16 @@ namespace Charting
     {
       if (currentSelection != null)
       {
-        ChartDataType dataType = currentSelection.GetDataType();
+        ChartDataType dataType = currentSelection.ChartDataType;
         if (dataType == ChartDataType.Default)
         {
-          if (currentSelection.GetPeriod() == 0)
+          if (currentSelection.Period == 0)
             return "1Tick";
-          if (currentSelection.GetPeriod() % 2011 == 0)
+          if (currentSelection.Period % 2011 == 0)
             return "Range";
           return "Time";
         }
-        return currentSelection.GetDataType().ToString();
+        return currentSelection.ChartDataType.ToString();
       }
       return (string) null;
     }
@@ -329,7 +329,7 @@ namespace Charting
     {
       if (this.CurrentSelection == null)
         return;
-      this.intervals = HistoryIntervals.GetIntervals(this.CurrentSelection.GetPeriod());
+      this.intervals = HistoryIntervals.GetIntervals(this.CurrentSelection.Period);
       bool flag = false;
       for (int index = 0; index < this.intervals.Count; ++index)
       {
@@ -340,7 +340,7 @@ namespace Charting
         }
       }
       if (resetToDefault || !flag)
-        this.CurrentInterval = HistoryIntervals.GetDefaultInterval(this.CurrentSelection.GetPeriod());
+        this.CurrentInterval = HistoryIntervals.GetDefaultInterval(this.CurrentSelection.Period);
       else
         this.ApplyHistoryInterval(this.currentInterval);
       this.NotifyChanged(new ChartItemValue(ChartPropertyKey.Interval));
@@ -436,7 +436,7 @@ namespace Charting
         // Changing the mode rebuilds the selection with the mapped history type. The selection
         // setter may in turn set HistoryMode again, for example back to Auto or to Close.
         if (this.selection != null)
-          this.CurrentSelection = this.selection.CloneWith(this.selection.GetPeriod(), HistoryMapper.GetHistoryType(this.historyMode, this.instrument));
+          this.CurrentSelection = this.selection.CloneWith(this.selection.Period, HistoryMapper.GetHistoryType(this.historyMode, this.instrument));
         this.NotifyChanged(new ChartItemValue(ChartPropertyKey.HistoryMode));
       }
     }
@@ -518,7 +518,7 @@ namespace Charting
           {
             for (int index = 0; index < values.Length; ++index)
             {
-              ActionState et = DataProcessor.GetActionState(new AvailabilityQuery((ChartSeriesKind) values.GetValue(index)), this.selection.GetPeriod(), this.Instrument, this.HistoryMode);
+              ActionState et = DataProcessor.GetActionState(new AvailabilityQuery((ChartSeriesKind) values.GetValue(index)), this.selection.Period, this.Instrument, this.HistoryMode);
               if (et.IsAvailable)
                 list2.Add((object) new Utils.ComboItem(Localization2.Translate(et.TitleKey), (object) (int) (ChartSeriesKind) values.GetValue(index)));
             }
@@ -558,7 +558,7 @@ namespace Charting
         if (this.selection != null)
         {
           // The selection is passed through a hidden item as text and parsed back in callBack.
-          descriptor = new PropertyItem("timeFrameInfo", (object) this.selection.ToInfoString(), (short) 3, "property.hidden");
+          descriptor = new PropertyItem("timeFrameInfo", (object) this.selection.ToXmlString(), (short) 3, "property.hidden");
           descriptor.PropertyOrder = (byte) 2;
           arrayList.Add((object) descriptor);
         }

@@ -1092,13 +1092,13 @@ namespace Charting
             // mapped back to time and price. For example, if the first anchor sits at (100, 200)
             // and the click is at (160, 180), every anchor moves 60 px right and 20 px up, so the
             // clone keeps its shape.
-            double offsetX = x - ww.Scaler.TimeToX((decimal)clone.Points[0][0], null);
-            double offsetY = y - ww.Scaler.PriceToY(clone.Points[0][1]);
+            double offsetX = x - ww.Scaler.TimeToPixel((decimal)clone.Points[0][0], null);
+            double offsetY = y - ww.Scaler.PriceToValue(clone.Points[0][1]);
 
             foreach (double[] point in clone.Points)
             {
-                double time = (double)ww.Scaler.XToTime(ww.Scaler.TimeToX((decimal)point[0], null) + offsetX);
-                double price = (double)ww.Scaler.YToPrice(ww.Scaler.PriceToY(point[1]) + offsetY);
+                double time = (double)ww.Scaler.PixelToTime(ww.Scaler.TimeToPixel((decimal)point[0], null) + offsetX);
+                double price = (double)ww.Scaler.PriceToPixel(ww.Scaler.PriceToValue(point[1]) + offsetY);
                 double value = 0d;
 
                 // The scaler returns a linear price, but stored points are in the data mode of the

@@ -12,7 +12,6 @@ namespace Charting
     {
         #region value to y
 
-        public static double PriceToY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double ValueToY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double ValueToPixel(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double ValueToScreen(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
@@ -22,13 +21,11 @@ namespace Charting
         public static double GetY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double CalcY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double DataToScreenY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
-        public static double priceToPixel(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double PixelFromData(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double getYFromDouble(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double ToScreen(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double ToPixelY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double ConvertYValueToScreenCoordinate(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
-        public static double __n79042287831d5148e29f7352(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double __n9dd91b6912be1d1c806036ce(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
 
         /// <summary>
@@ -46,27 +43,20 @@ namespace Charting
 
         #region y to value
 
-        public static double YToPrice(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double ScreenToValue(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double YToValue(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
-        public static double PixelToPrice(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double PointToPrice(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double ScreenToWorldY(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double GetDataY(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
-        public static double pixelToPrice(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double CalcValueY(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double getScreenY(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double UnConvert(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
-        public static double __n0e31020071a17ae5a6ab2d78(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double __ne89285f0cfcbfa7dee87081b(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
 
         #endregion
 
         #region time to x
 
-        public static double TimeToX(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
-        public static double TimeToScreen(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
-        public static double ToPixelX(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double GetScreenX(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double ValueToX(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double GetX(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
@@ -75,45 +65,33 @@ namespace Charting
         public static double GetCoordinate(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double ConvertXValueToScreenCoordinate(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double XPositionToPixels(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
-        public static double __n84cfae9b5d274466348d3427(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double __n0a1364d157db9006df7e3eb3(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
 
         #endregion
 
         #region x to time
 
-        public static decimal XToTime(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         /// <summary>The time (ticks) at a pixel x; negative outside the time scale.</summary>
         public static decimal GetCursorTick(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal XToValue(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
-        public static decimal ScreenXToTimePoint(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
-        public static decimal GetTimeByX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal getScreenX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ScreenToDataX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ScreenToWorldX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal GetDataX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
-        public static decimal GetTime(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal CalcValueX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal PixelToValue(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ConvertScreenXCoordinateToValue(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
-        public static decimal __nfeeee86dc05033041960e662(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal __ncae4bed14142537e6ae4f32f(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
 
         #endregion
 
         #region bar index
 
-        public static double TimeToBarIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
         public static double DataFromPixel(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
         public static double ValueToIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
-        public static double GetBarIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
-        public static double WorldToBarIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
         public static double DataXToIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
-        public static double toBarIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
-        public static double GetBarIndexByTime(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
         public static double __na1ffb417eb7ea10b696e3aaf(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
 
-        public static double IndexToX(this ICoordinateMapper m, int index) { return m.BarIndexToPixel(index); }
         public static double barToPixel(this ICoordinateMapper m, int index) { return m.BarIndexToPixel(index); }
 
         /// <summary>

@@ -388,11 +388,11 @@ namespace Charting
                 if (window != null)
                 {
                     // The hover X is truncated to whole ticks before it is mapped to a bar.
-                    double barIndex = window.Scaler.WorldToBarIndex((decimal)(long)hoverX);
+                    double barIndex = window.Scaler.TimeToBar((decimal)(long)hoverX);
                     DateTime dtm = new DateTime(chart.CurrentSeries.GetTimeExact((int)barIndex, 0), DateTimeKind.Utc);
                     // Year 1 means no time was found for the bar, and "-" is shown instead.
                     // The bar's time as the chart captions a bar for its period (client time zone).
-                    string timeFormated = dtm.Year > 1 ? Charting3.PeriodHelper.FormatDateByPeriod(dtm, chart.CurrentTimeFrame.GetPeriod(), AppHost.AppContext.CurrentContext().GetSession(), AppHost.AppContext.CurrentContext().DateCache.DCache) : "-";
+                    string timeFormated = dtm.Year > 1 ? Charting3.PeriodHelper.FormatDateByPeriod(dtm, chart.CurrentTimeFrame.Period, AppHost.AppContext.CurrentContext().GetSession(), AppHost.AppContext.CurrentContext().DateCache.DCache) : "-";
 
                     DrawTimeLabel(gr, clientRect, drawParams.MouseLocation.X, timeFormated);
                 }

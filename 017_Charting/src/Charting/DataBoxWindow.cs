@@ -413,7 +413,7 @@ namespace Charting
             // The reduced Cash group is used only for a non-positive period that is neither a tick
             // chart nor a qualifying cash chart and whose data type is the default; everything
             // else gets the full group.
-            lastDataType = (cashItemSeries.CashItem.__nee2f52935c00479a74907091() <= 0 && !isCommonCondition && cashItemSeries.CashItem.__ned2e5bf826dc9c5bc8f9f9c4 == default(ChartDataType))
+            lastDataType = (cashItemSeries.CashItem.__nee2f52935c00479a74907091() <= 0 && !isCommonCondition && cashItemSeries.CashItem.ChartDataType == default(ChartDataType))
                 ? ItemGroup.Cash
                 : ItemGroup.All;
 
@@ -422,7 +422,7 @@ namespace Charting
             int barIndex = cashItemSeries.Count - 1;
 
             if (!isMouseLeave)
-                barIndex = (int)cashItemSeries.TimeToIndex(chartWindow.fie.__nfeeee86dc05033041960e662(mouseDownLocation.X), null);
+                barIndex = (int)cashItemSeries.TimeToIndex(chartWindow.fie.PixelToTime(mouseDownLocation.X), null);
 
             UpdateItemsValue(barIndex, cashItemSeries);
         }
@@ -1090,8 +1090,8 @@ namespace Charting
                 if (item != null && item.__n52a838dbc41e7db394fb808d() is global::Charting.ColorPair)
                 {
                     global::Charting.ColorPair share_color = (global::Charting.ColorPair)item.__n52a838dbc41e7db394fb808d();
-                    KeyForeColor = share_color.__nd33fa3850ca81cb4bd5079b6();
-                    BackColor = share_color.__n66c702d7d4b7c4184dae33e2();
+                    KeyForeColor = share_color.FirstColor;
+                    BackColor = share_color.SecondColor;
                 }
 
                 object value;

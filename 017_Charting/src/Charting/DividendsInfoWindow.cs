@@ -111,7 +111,7 @@ namespace Charting
                     int barWidth;
                     int barOffset;
                     AdvancedChartRenderer.CalculateBarMetrics(window, out barWidth, out barOffset);
-                    int x = (int)(window.fie.__n84cfae9b5d274466348d3427(bar.Time) + barWidth / 2 + barOffset);
+                    int x = (int)(window.fie.TimeToPixel(bar.Time) + barWidth / 2 + barOffset);
                     Rectangle iconRectangle = new Rectangle(x - 9, clientRectangle.Bottom - 19, 18, 18);
                     bool isHovered = iconRectangle.Contains(bjw);
                     // A bar counts as selected if this frame's click hit its icon. With no click

@@ -51,7 +51,7 @@ namespace Charting
 			// "---".
 			if (!showLastValue)
 			{
-				index = (int)series.TimeToIndex(chartWindow.Scaler.XToTime(mouseDownLocation.X), null);
+				index = (int)series.TimeToIndex(chartWindow.Scaler.PixelToTime(mouseDownLocation.X), null);
 			}
 			drawItems[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
 				.ToShortDateString() : "---");

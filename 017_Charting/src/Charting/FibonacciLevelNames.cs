@@ -12,14 +12,11 @@ namespace Charting
         extension(FibonacciLevel f)
         {
             public double GetValue() { return f.Level; }
-            public double __n8a427a611cabe469ace413c4() { return f.Level; }
             public void SetValue(double value) { f.Level = value; }
             public int[] GetScreenCoords() { return f.ExtraValues; }
             public void SetScreenCoords(int[] coords) { f.ExtraValues = coords; }
             public PenStyle GetStyle() { return f.Line; }
             public bool HasLineStyle() { return f.UseCustom; }
-            public Font GetCaptionFont() { return f.CaptionFont; }
-            public Color GetCaptionColor() { return f.CaptionFontColor; }
         }
 
         // A level's line style: its colour and dash style index.

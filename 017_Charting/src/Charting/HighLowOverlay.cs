@@ -305,7 +305,7 @@ namespace Charting {
                         // example, a right edge of 800 and a text width of 60 give a left edge of
                         // 737.
                         int rectLeft = window.ClientRectangle.Right - (lowSize.Width + 3);
-                        int lowY = (int)window.PriceScaler.PriceToY(lowPrice);
+                        int lowY = (int)window.PriceScaler.PriceToValue(lowPrice);
                         // This label is kept aside rather than added to labels. It is drawn only
                         // at the end, and only when no bar low label managed to draw.
                         lowPriceItem = new PriceLabel(LabelType.Low, rectLeft, rectLeft + lowSize.Width, lowText, lowY) {
@@ -315,7 +315,7 @@ namespace Charting {
                             // The line's Y is recomputed from the converted price, while the
                             // label's Y stays based on the unconverted price.
                             this.ConvertPrice(series, ref lowPrice);
-                            lowY = (int)window.PriceScaler.PriceToY(lowPrice);
+                            lowY = (int)window.PriceScaler.PriceToValue(lowPrice);
                             gr.DrawLine(this.highLowPen, rectangle.X + 1, lowY, rectangle.Right, lowY);
                         }
                     }
@@ -325,13 +325,13 @@ namespace Charting {
                         string highText = this.FormatLabel(LabelType.High, highPrice, series);
                         Size highSize = this.MeasureLabel(highText, mqParams.Font, gr);
                         int rectLeft = window.ClientRectangle.Right - (highSize.Width + 3);
-                        int highY = (int)window.PriceScaler.PriceToY(highPrice);
+                        int highY = (int)window.PriceScaler.PriceToValue(highPrice);
                         highPriceItem = new PriceLabel(LabelType.High, rectLeft, rectLeft + highSize.Width, highText, highY) {
                             Height = highSize.Height
                         };
                         if (this.showHighLine) {
                             this.ConvertPrice(series, ref highPrice);
-                            highY = (int)window.PriceScaler.PriceToY(highPrice);
+                            highY = (int)window.PriceScaler.PriceToValue(highPrice);
                             gr.DrawLine(this.highLowPen, rectangle.X + 1, highY, rectangle.Right, highY);
                         }
                     }
@@ -344,8 +344,8 @@ namespace Charting {
                             Size milliSize = this.MeasureLabel(milliText, mqParams.Font, gr);
                             // The label starts half a bar plus num pixels right of the bar's time
                             // X. For example, oneUpy 8 and num 1 add 5 px.
-                            int milliTextX = (int)window.PriceScaler.TimeToX(axises[axisIndex].Time, null) + oneUpy / 2 + num;
-                            int milliTextY = (int)window.PriceScaler.PriceToY(price);
+                            int milliTextX = (int)window.PriceScaler.TimeToPixel(axises[axisIndex].Time, null) + oneUpy / 2 + num;
+                            int milliTextY = (int)window.PriceScaler.PriceToValue(price);
                             this.labels.Add(new PriceLabel(LabelType.High, milliTextX, milliTextX + milliSize.Width, milliText, milliTextY) {
                                 Height = milliSize.Height
                             });
@@ -355,8 +355,8 @@ namespace Charting {
                             double price = axises[axisIndex].Low;
                             string milliText = this.FormatLabel(LabelType.Low, price, series);
                             Size milliSize = this.MeasureLabel(milliText, mqParams.Font, gr);
-                            int milliTextX = (int)window.PriceScaler.TimeToX(axises[axisIndex].Time, null) + oneUpy / 2 + num;
-                            int milliTextY = (int)window.PriceScaler.PriceToY(price);
+                            int milliTextX = (int)window.PriceScaler.TimeToPixel(axises[axisIndex].Time, null) + oneUpy / 2 + num;
+                            int milliTextY = (int)window.PriceScaler.PriceToValue(price);
                             this.labels.Add(new PriceLabel(LabelType.Low, milliTextX, milliTextX + milliSize.Width, milliText, milliTextY) {
                                 Height = milliSize.Height
                             });
@@ -368,11 +368,11 @@ namespace Charting {
                     this.DrawReferenceLine(LabelType.PrevClose, gr, window, mqParams);
                 }
                 // 绘制结算价
-                if (this.ShowSettlementPrice && !double.IsNaN(mqParams.Instrument.InstrumentDayInfo.GetSettlementPrice())) {
+                if (this.ShowSettlementPrice && !double.IsNaN(mqParams.Instrument.InstrumentDayInfo.SettlementPrice)) {
                     this.DrawReferenceLine(LabelType.Settlement, gr, window, mqParams);
                 }
                 // 绘制昨结价
-                if (this.showPrevSettlementPrice && !double.IsNaN(mqParams.Instrument.InstrumentDayInfo.GetPreSettlementPrice())) {
+                if (this.showPrevSettlementPrice && !double.IsNaN(mqParams.Instrument.InstrumentDayInfo.PrevSettlementPrice)) {
                     this.DrawReferenceLine(LabelType.PrevSettlement, gr, window, mqParams);
                 }
 
@@ -514,13 +514,13 @@ namespace Charting {
                     break;
                 }
                 case LabelType.Settlement: {
-                    price = p.Instrument.InstrumentDayInfo.GetSettlementPrice();
+                    price = p.Instrument.InstrumentDayInfo.SettlementPrice;
                     text = this.settlementCaption;
                     pen = this.settlementPen;
                     break;
                 }
                 case LabelType.PrevSettlement: {
-                    price = p.Instrument.InstrumentDayInfo.GetPreSettlementPrice();
+                    price = p.Instrument.InstrumentDayInfo.PrevSettlementPrice;
                     text = this.prevSettlementCaption;
                     pen = this.prevSettlementPen;
                     break;
@@ -531,7 +531,7 @@ namespace Charting {
             // axis mode.
             this.ConvertPrice(cashItemSeries, ref price, out priceStr);
             priceStr = text + ": " + priceStr;
-            double y = window.PriceScaler.PriceToY(price);
+            double y = window.PriceScaler.PriceToValue(price);
 
             int width = TextRenderer.MeasureText(priceStr, p.Font).Width;
             int innerRectLeft = 1;

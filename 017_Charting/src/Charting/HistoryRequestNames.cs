@@ -21,8 +21,6 @@ namespace Charting
                 set { r.InstrumentsAccount = value; }
             }
 
-            /// <summary>The time range of the request (ticks) and whether it has one; the most rows an export of it writes (its limit, or all).</summary>
-            public bool HasTimeRange() { return r.HasRange; }
             public long From => r.FromTicks;
             public long To => r.ToTicks;
             public int MaxCount => r.Limit ?? int.MaxValue;

@@ -128,16 +128,16 @@ namespace Charting {
                         // The segment runs from the centre of the previous bar (rightSide2) to the
                         // centre of the current bar (rightSide), one bar width apart.
                         double rightSide = xFirst + halfTickSize + window.BarSpacing;
-                        double left = window.fie.__n79042287831d5148e29f7352(currentVal2);
+                        double left = window.fie.PriceToValue(currentVal2);
                         double rightSide2 = xFirst + halfTickSize;
-                        double left2 = window.fie.__n79042287831d5148e29f7352(prevVal2);
+                        double left2 = window.fie.PriceToValue(prevVal2);
                         bool bShowShadow = width > 0 &&
                                            colorInt != 0 && colorBgInt != 0 &&
                                            (currentVal != 0 || currentValBg != 0 || prevVal != 0 ||
                                             prevValBg != 0);
                         if (bShowShadow) {
-                            double topLeft = window.fie.__n79042287831d5148e29f7352(currentValBg2);
-                            double topLeft2 = window.fie.__n79042287831d5148e29f7352(prevValBg2);
+                            double topLeft = window.fie.PriceToValue(currentValBg2);
+                            double topLeft2 = window.fie.PriceToValue(prevValBg2);
                             DrawGradientFill(gr, rightSide, rightSide2, left, left2, topLeft, topLeft2, colorShadow,
                                       colorBgShadow, width);
                         }
@@ -201,8 +201,8 @@ namespace Charting {
                                     yPrev = converter.__n4cd32d07bbc7153f194c1531(yPrev);
                                 }
 
-                                int y1 = (int) window.fie.__n79042287831d5148e29f7352(y);
-                                int y2 = (int) window.fie.__n79042287831d5148e29f7352(yPrev);
+                                int y1 = (int) window.fie.PriceToValue(y);
+                                int y2 = (int) window.fie.PriceToValue(yPrev);
 
                                 // A per-bar gradient color is used when it exists for this index
                                 // and is not Empty. Otherwise the line color is used.
@@ -220,7 +220,7 @@ namespace Charting {
                                 gr.DrawLine(pen, lootX, y1, lootX, y2);
                                 xFirst -= window.BarSpacing;
                             }
-                            if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
+                            if (indicatorModule.ShowLines[i]) {
                                 AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.LineColors[i]);
                             }
                             break;
@@ -294,7 +294,7 @@ namespace Charting {
                                     y = converter.__n4cd32d07bbc7153f194c1531(y);
                                 }
 
-                                int y1 = (int) window.fie.__n79042287831d5148e29f7352(y);
+                                int y1 = (int) window.fie.PriceToValue(y);
                                 // Type 9 draws a horizontal segment one bar wide at the value's y,
                                 // from the bar's left edge.
                                 gr.DrawLine(linePen, (int) xFirst, y1, (int) (xFirst + tickSize), y1);
@@ -310,13 +310,13 @@ namespace Charting {
                                         if (converter != null) {
                                             y12 = converter.__n4cd32d07bbc7153f194c1531(y12);
                                         }
-                                        int pY = (int) (window.fie.__n79042287831d5148e29f7352(y12));
+                                        int pY = (int) (window.fie.PriceToValue(y12));
                                         gr.DrawLine(linePen, (int) (xFirst), pY, (int) (xFirst), y1);
                                     }
                                 }
                                 xFirst -= window.BarSpacing;
                             }
-                            if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
+                            if (indicatorModule.ShowLines[i]) {
                                 AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.LineColors[i]);
                             }
                             break;
@@ -332,7 +332,7 @@ namespace Charting {
                                    indicatorModule.__nddd68959fe99edca475e453f[i], new LineMarkerColors(indicatorModule.Lines[i]),
                                    converter);
                             gr.SmoothingMode = oldSm; 
-                            if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
+                            if (indicatorModule.ShowLines[i]) {
                                 AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.LineColors[i]);
                             }
                             break;
@@ -411,7 +411,7 @@ namespace Charting {
                                 // Centres the text on the bar horizontally and on the value
                                 // vertically.
                                 float nx = (float) (xFirst + halfTickSize - Math.Round(sf.Width / 2));
-                                float ny = (float) (window.fie.__n79042287831d5148e29f7352(value) +
+                                float ny = (float) (window.fie.PriceToValue(value) +
                                                     (-sf.Height / 2));
                                 gr.DrawString(txt, titleFont, titleBrush, nx, ny);
                             }
@@ -437,7 +437,7 @@ namespace Charting {
                                 }
 
                                 float nx = (float) xFirst;
-                                float ny = (float) (window.fie.__n79042287831d5148e29f7352(value));
+                                float ny = (float) (window.fie.PriceToValue(value));
                                 for (int j = 0; j < points.Length; j++) {
                                     points[j].X += nx;
                                     points[j].Y += ny;
@@ -464,7 +464,7 @@ namespace Charting {
                                 // the value.
                                 float nx = (float) (xFirst + halfTickSize -
                                                     Math.Round((Double) (imageItem.Image.Width / 2)));
-                                float ny = (float) (window.fie.__n79042287831d5148e29f7352(value));
+                                float ny = (float) (window.fie.PriceToValue(value));
                                 gr.DrawImage(imageItem.Image, new PointF(nx, ny)); 
                             }
                         }
@@ -487,7 +487,7 @@ namespace Charting {
                             }
 
                             float x = (float) xFirst;
-                            float nY = (float) (window.fie.__n79042287831d5148e29f7352(value));
+                            float nY = (float) (window.fie.PriceToValue(value));
                             SizeF textSize = gr.MeasureString(text, font);
                             // Adds 3 px padding to the measured text. The box is drawn upward from
                             // the value's y, anchored at its bottom left.
@@ -520,7 +520,7 @@ namespace Charting {
                                     value = converter.__n4cd32d07bbc7153f194c1531(value);
                                 }
                                 float nx = (float) xFirst;
-                                float ny = (float) (window.fie.__n79042287831d5148e29f7352(value));
+                                float ny = (float) (window.fie.PriceToValue(value));
                                 gr.DrawLine(labPen, nx + (float) halfTickSize, ny, window.ClientRectangle.Right, ny);
                             }
                         }

@@ -24,8 +24,6 @@ namespace Charting
         {
             public bool __n643d4d084c56970ff9ad132d() { return s.Phase == ScriptPhase.Completed; }
 
-            public bool[] __ncdedaf6b3e5e4e5865db343e => s.ShowLines;
-
             public bool[] __nddd68959fe99edca475e453f => new bool[System.Math.Max(s.LinesCount, s.ShowLines.Length)];
 
             public bool __n7c7b3a345d87cb633208e6ee() { return true; }

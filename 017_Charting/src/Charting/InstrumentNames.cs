@@ -20,8 +20,6 @@ namespace Charting
             /// are those of the chart; the day statistics hold one high and low.
             /// </summary>
             public double GetDayHigh(int archiveInterval, int priceType) { return day.GetHighPrice(null); }
-            public double GetSettlementPrice() { return day.SettlementPrice; }
-            public double GetPreSettlementPrice() { return day.PrevSettlementPrice; }
             public double GetPrevClose() { return day.GetPrevClosePrice(null); }
             public double GetDayLow(int archiveInterval, int priceType) { return day.GetLowPrice(null); }
             /// <summary>The day's high / low for the account in the given history type (bid, ask, trades).</summary>

@@ -311,7 +311,7 @@ namespace Charting
 						// The start point is moved back by half a bar plus one pixel from the x of
 						// index series.Count. For example, with barWidth 7 it moves back 7/2 + 1 =
 						// 4 pixels.
-						lineLeft = (int)window.PriceScaler.IndexToX(series.Count) - barWidth / 2 - 1;
+						lineLeft = (int)window.PriceScaler.BarIndexToPixel(series.Count) - barWidth / 2 - 1;
 					}
 					if (showLast)
 					{

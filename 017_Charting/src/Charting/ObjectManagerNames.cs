@@ -35,13 +35,8 @@ namespace Charting
             /// <summary>A global (synchronized) tool is shown on every chart of the instrument.</summary>
             public bool IsGlobal() { return tool.IsSyncActive; }
 
-            /// <summary>The chart the tool was drawn on (none for a tool not bound to a chart).</summary>
-            public long? GetChartId() { return tool.ChartId; }
-
             /// <summary>The tool's unique key ("Drawing_n", the key saved in the scheme file).</summary>
             public string GetId() { return tool.DisplayName; }
-
-            public int GetPointCount() { return tool.PointsCount; }
         }
 
         extension(AdvancedChartBaseIndicatorRenderer renderer)

@@ -239,8 +239,8 @@ namespace Charting
         {
             get
             {
-                return ParentOrder.getTypeId() != OrderTypeStop ? ParentOrder.getPrice()
-                    : ParentOrder.getStopPrice();
+                return ParentOrder.OrderType != OrderTypeStop ? ParentOrder.GetPrice()
+                    : ParentOrder.GetStopPrice();
             }
         }
 
@@ -252,7 +252,7 @@ namespace Charting
         {
             get
             {
-                return ParentOrder.getPrice();
+                return ParentOrder.GetPrice();
             }
         }
 
@@ -260,7 +260,7 @@ namespace Charting
         {
             get
             {
-                return ParentOrder.getPrice();
+                return ParentOrder.GetPrice();
             }
         }
 
@@ -293,7 +293,7 @@ namespace Charting
             {
                 return;
             }
-            toolData.Points[0][0] = order.getTime().Ticks;
+            toolData.Points[0][0] = order.GetCreationTime().Ticks;
             toolData.Points[0][1] = Price;
 
             if (!MovingState.IsMoving)
@@ -326,7 +326,7 @@ namespace Charting
         public override string DescriptionText()
         {
             bool quantityInLots = AppHost.AppContext.CurrentContext().GetSettings().IsQuantityInLots;
-            double orderQuantity = quantityInLots ? order.getQuantity() : order.getQuantity() * order
+            double orderQuantity = quantityInLots ? order.GetQuantity() : order.GetQuantity() * order
                 .getSymbol().LotSize;
 
             return AccountMetrics.FormatQuantity(order.Instrument, orderQuantity, quantityInLots, order.Account);
@@ -397,7 +397,7 @@ namespace Charting
                         if (linkedOrder != null)
                         {
                             OrderChartTool linkedTool = renderer.FindTool(linkedOrder.getId(), linkedOrder
-                                .getTypeId() == OrderTypeStop
+                                .OrderType == OrderTypeStop
                                 ? typeof(TradingOrderLine) : typeof(OrderChartTool)) as OrderChartTool;
 
                             typeRect = arrowRect = overnightRect = qtyRect = leverageRect = closeOrderImageRect
@@ -408,9 +408,9 @@ namespace Charting
                                 bool highlighted = selection.Mode != 0
                                     || linkedTool.selection.Mode != 0;
 
-                                bool above = ParentOrder.getPrice() > linkedOrder.getPrice();
+                                bool above = ParentOrder.GetPrice() > linkedOrder.GetPrice();
 
-                                string qty = ParentOrder.getSymbol().formatPrice(ParentOrder.getPrice(), true);
+                                string qty = ParentOrder.getSymbol().formatPrice(ParentOrder.GetPrice(), true);
 
                                 // The tag is 23 px tall with a 5 px margin from the edge. Its
                                 // width is 55 px for the type, plus the measured price text, plus
@@ -419,7 +419,7 @@ namespace Charting
                                     : gr.ClipBounds.Bottom - 23f - 5f), 55 + (int)gr.MeasureString(qty, LabelFont).Width + 10,
                                     23);
 
-                                TradingOrderLine.DrawOrderTag(gr, above, highlighted, offscreenRect, ParentOrder.getTypeId(), qty);
+                                TradingOrderLine.DrawOrderTag(gr, above, highlighted, offscreenRect, ParentOrder.OrderType, qty);
                             }
                         }
                     }
@@ -430,7 +430,7 @@ namespace Charting
                 visible = true;
 
                 bool isHighlighted = selection.Mode != 0;
-                bool isBuy = order.getSide() == SideBuy;
+                bool isBuy = order.GetSide() == SideBuy;
                 bool isPair = order is PositionItem;
 
                 SolidBrush backgroundBrush = null;
@@ -579,7 +579,7 @@ namespace Charting
                     // can be modified. Stop orders never get them.
                     if (!order.HasSL && CanModifyStopLoss && !param.Settings.Performance.Enabled)
                     {
-                        if (isPair || ParentOrder.getTypeId() != OrderTypeStop)
+                        if (isPair || ParentOrder.OrderType != OrderTypeStop)
                         {
                             DrawSltpLevel(gr, true, window.IsPlotEnabled,
                                               ref priceSl, ref slTpRect, arrowRect);
@@ -593,7 +593,7 @@ namespace Charting
 
                     if (!order.HasTP && CanModifyTakeProfit && !param.Settings.Performance.Enabled)
                     {
-                        if (isPair || ParentOrder.getTypeId() != OrderTypeStop)
+                        if (isPair || ParentOrder.OrderType != OrderTypeStop)
                         {
                             DrawSltpLevel(gr, false, window.IsPlotEnabled,
                                               ref priceTp, ref tpRect, arrowRect);
@@ -633,7 +633,7 @@ namespace Charting
 
                 if (ParentOrder != null)
                 {
-                    gr.DrawString(OrderTypeText(ParentOrder.getTypeId()),
+                    gr.DrawString(OrderTypeText(ParentOrder.OrderType),
                         LabelFont, foregroundBrush, new Rectangle(arrowRect.X + 20, arrowRect.Y, arrowRect.Width - 20,
                         arrowRect.Height), TextFormats.CenterCenter);
                 }
@@ -655,12 +655,12 @@ namespace Charting
                     if (linkedOrder != null)
                     {
                         OrderChartTool linkedTool = renderer.FindTool(linkedOrder.getId(), linkedOrder
-                            .getTypeId() == OrderTypeStop
+                            .OrderType == OrderTypeStop
                             ? typeof(TradingOrderLine) : typeof(OrderChartTool)) as OrderChartTool;
-                        bool higher = ParentOrder.getPrice() > linkedOrder.getPrice();
+                        bool higher = ParentOrder.GetPrice() > linkedOrder.GetPrice();
 
                         int lineY = linkedTool != null && linkedTool.visible
-                            ? (int)window.PointsConverter.PriceToY(linkedOrder.getPrice())
+                            ? (int)window.PointsConverter.PriceToValue(linkedOrder.GetPrice())
                             : (int)(higher ? gr.ClipBounds.Bottom - arrowRect.Height + 5f
                             : gr.ClipBounds.Top + arrowRect.Height - 5f);
 
@@ -671,7 +671,7 @@ namespace Charting
 
                 if (!Collapsed || isHighlighted || Hovered)
                 {
-                    SolidBrush dragPointColor = order.getSide() == SideBuy
+                    SolidBrush dragPointColor = order.GetSide() == SideBuy
                         ? BuyPriceBrush : SellPriceBrush;
 
                     if (isMoving)
@@ -761,7 +761,7 @@ namespace Charting
             if (!visible)
             {
                 if (ParentOrder == null
-                    || (ParentOrder.getTypeId() != OrderTypeStop
+                    || (ParentOrder.OrderType != OrderTypeStop
                     && ParentOrder.getLinkedOrder() == null))
                 {
                     return false;
@@ -891,18 +891,18 @@ namespace Charting
             switch (dataType)
             {
                 case DataMode.Linear:
-                    newP = window.PointsConverter.YToPrice(y);
+                    newP = window.PointsConverter.PriceToPixel(y);
                     break;
                 case DataMode.Logarithmic:
                     if (cashItemSeries?.Scaling != null)
                     {
-                        newP = cashItemSeries.Scaling.LogScale.FromScale(window.PointsConverter.YToPrice(y));
+                        newP = cashItemSeries.Scaling.LogScale.FromScale(window.PointsConverter.PriceToPixel(y));
                     }
                     break;
                 case DataMode.InverseLogarithmic:
                     if (cashItemSeries?.Scaling != null)
                     {
-                        newP = cashItemSeries.Scaling.InverseLogScale.FromScale(window.PointsConverter.YToPrice(y));
+                        newP = cashItemSeries.Scaling.InverseLogScale.FromScale(window.PointsConverter.PriceToPixel(y));
                     }
                     break;
             }
@@ -915,7 +915,7 @@ namespace Charting
                 // point size before the comparison, so a level that rounds onto the compare price
                 // also counts as invalid. The flag makes the move finish discard the drag and
                 // turns the cursor into Cursors.No.
-                isNewPosOutOfGraph = orderLc.getSide() == SideBuy ? (double)orderLc.Instrument.RoundPriceToNearestPointSize(priceSl) >= SlComparePrice
+                isNewPosOutOfGraph = orderLc.GetSide() == SideBuy ? (double)orderLc.Instrument.RoundPriceToNearestPointSize(priceSl) >= SlComparePrice
                     : (double)orderLc.Instrument.RoundPriceToNearestPointSize(priceSl) <= SlComparePrice;
             }
             else if (mode == HitArea.TpRect)
@@ -924,7 +924,7 @@ namespace Charting
                 startPosTp = y;
                 // This is the mirror rule for take-profit. It is invalid at or below the compare
                 // price for a buy and at or above it for a sell.
-                isNewPosOutOfGraph = orderLc.getSide() == SideBuy ? (double)orderLc.Instrument.RoundPriceToNearestPointSize(priceTp) <= TpComparePrice
+                isNewPosOutOfGraph = orderLc.GetSide() == SideBuy ? (double)orderLc.Instrument.RoundPriceToNearestPointSize(priceTp) <= TpComparePrice
                     : (double)orderLc.Instrument.RoundPriceToNearestPointSize(priceTp) >= TpComparePrice;
             }
             else if (AllowModify)
@@ -958,13 +958,13 @@ namespace Charting
             }
             Instrument symbat = order.Instrument;
             Trade orderTrade = order.SlTpHolder;
-            double originalPrice = ParentOrder.getPrice();
+            double originalPrice = ParentOrder.GetPrice();
             // For a stop order the dragged line sits at the stop price, so the stop-to-limit gap
             // is subtracted to get the new limit price. For example, with limit 100.0, stop 101.5
             // and the line dragged to 103.0, the base price is 103.0 - 1.5 = 101.5. Stop-loss and
             // take-profit levels are then rebuilt around that base.
-            double newBasePrice = (double)symbat.RoundPriceToNearestPointSize(ParentOrder.getTypeId() == OrderTypeStop
-                ? newPrice - (ParentOrder.getStopPrice() - ParentOrder.getPrice()) : newPrice);
+            double newBasePrice = (double)symbat.RoundPriceToNearestPointSize(ParentOrder.OrderType == OrderTypeStop
+                ? newPrice - (ParentOrder.GetStopPrice() - ParentOrder.GetPrice()) : newPrice);
             double slTger;
             if (orderTrade.isSlCalcByPriceDistance())
             {
@@ -976,7 +976,7 @@ namespace Charting
             }
             else
             {
-                slTger = PriceUtils.CalculateSlTpPrice(symbat, order.getSide() == SideBuy,
+                slTger = PriceUtils.CalculateSlTpPrice(symbat, order.GetSide() == SideBuy,
                     true, newBasePrice, orderTrade.SlDistance,
                     orderTrade.SlValue);
             }
@@ -996,7 +996,7 @@ namespace Charting
             }
             else
             {
-                sllTger = PriceUtils.CalculateSllPrice(symbat, order.getSide() == SideBuy,
+                sllTger = PriceUtils.CalculateSllPrice(symbat, order.GetSide() == SideBuy,
                     newBasePrice, orderTrade.SlDistance, orderTrade.SllDistance, orderTrade.SlValue);
             }
             createTool(sllTool, window, y, cashItemSeries, dataType, newBasePrice, sllTger);
@@ -1013,9 +1013,9 @@ namespace Charting
             Trade orderTrade = order.SlTpHolder;
             // The original price is read from the order itself, not from the drag start, so the
             // shift is always relative to the price the server last reported.
-            double originalPrice = ParentOrder.getPrice();
-            double newBasePrice = (double)symbat.RoundPriceToNearestPointSize(ParentOrder.getTypeId() == OrderTypeStop
-                ? newPrice - (ParentOrder.getStopPrice() - ParentOrder.getPrice()) : newPrice);
+            double originalPrice = ParentOrder.GetPrice();
+            double newBasePrice = (double)symbat.RoundPriceToNearestPointSize(ParentOrder.OrderType == OrderTypeStop
+                ? newPrice - (ParentOrder.GetStopPrice() - ParentOrder.GetPrice()) : newPrice);
             double tpTger;
             if (orderTrade.isTpCalcByPriceDistance())
             {
@@ -1025,7 +1025,7 @@ namespace Charting
             }
             else
             {
-                tpTger = PriceUtils.CalculateSlTpPrice(symbat, order.getSide() == SideBuy,
+                tpTger = PriceUtils.CalculateSlTpPrice(symbat, order.GetSide() == SideBuy,
                     false, newBasePrice, orderTrade.TpDistance,
                     orderTrade.TpValue);
             }
@@ -1045,17 +1045,17 @@ namespace Charting
             {
                 case DataMode.Linear:
                     {
-                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToY(trade.stopPrice), 0);
+                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToValue(trade.stopPrice), 0);
                         break;
                     }
                 case DataMode.Logarithmic:
                     {
-                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToY(cashItemSeries.Scaling.LogScale.ToScale(trade.stopPrice)), 0);
+                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToValue(cashItemSeries.Scaling.LogScale.ToScale(trade.stopPrice)), 0);
                         break;
                     }
                 case DataMode.InverseLogarithmic:
                     {
-                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToY(cashItemSeries.Scaling.InverseLogScale.ToScale(trade.stopPrice)), 0);
+                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToValue(cashItemSeries.Scaling.InverseLogScale.ToScale(trade.stopPrice)), 0);
                         break;
                     }
             }
@@ -1272,7 +1272,7 @@ namespace Charting
                     // Clicking the off-screen tag of a linked order sends a to-market request at
                     // the order's current price.
                     case HitArea.OffscreenLabel:
-                        ChartStyles.TradingContext info = new ChartStyles.TradingContext() { NewPrice = order.getPrice() };
+                        ChartStyles.TradingContext info = new ChartStyles.TradingContext() { NewPrice = order.GetPrice() };
                         ((ChartStyles.IVisualTradingHost)context).VisualTrading(order, ChartStyles.VisualTradingAction.ORDER_MOBILE_TO_MARKET, info);
                         ResetMouse();
                         break;
@@ -1420,7 +1420,7 @@ namespace Charting
             out Image orderImage, out Image overnightImage, out Image closeOrderImage)
         {
             bool enabled = selection.Mode != 0;
-            bool isBuyOrder = order.getSide() == SideBuy;
+            bool isBuyOrder = order.GetSide() == SideBuy;
             bool isOrderTool = order is PositionItem;
 
             connectionLinesPen = isOrderTool ? renderer.PositionBuyPen : renderer.OrderBuyPen;
@@ -1450,7 +1450,7 @@ namespace Charting
             }
 
             orderImage = isOrderTool ? PositionImage
-                        : ParentOrder.getTypeId() == OrderTypeStop || ParentOrder.getLinkedOrder() != null ? StopOrderImage
+                        : ParentOrder.OrderType == OrderTypeStop || ParentOrder.getLinkedOrder() != null ? StopOrderImage
                         : PendingOrderImage;
 
             overnightImage = OvernightImage;
@@ -1469,7 +1469,7 @@ namespace Charting
         {
             bool enabled = selection.Mode != 0;
             int length = isSl ? 26 : -26;
-            if (order.getSide() == SideSell)
+            if (order.GetSide() == SideSell)
             {
                 length = isSl ? -26 : 26;
             }
@@ -1510,8 +1510,8 @@ namespace Charting
                 // parameter, so the price that is later sent is already on the instrument's grid.
                 priceValue = (double)order.Instrument.RoundPriceToNearestPointSize(priceValue);
 
-                double basePrice = order.getPrice();
-                string priceStr = FormatProfitLoss(order, basePrice, priceValue, order.getQuantity());
+                double basePrice = order.GetPrice();
+                string priceStr = FormatProfitLoss(order, basePrice, priceValue, order.GetQuantity());
 
                 OffsetModeView offsetMode = PriceUtils.GetOffsetMode(smbt);
                 string priceW = PriceUtils.FormatOffset(PriceUtils.ConvertOffset((double)PriceUtils.GetTickDistance(basePrice, priceValue, smbt), smbt, offsetMode), smbt, offsetMode)

@@ -22,21 +22,11 @@ namespace Charting
         {
             /// <summary>The order number or position id (the key the chart's tools are found by).</summary>
             public string getId() => p.PositionId;
-            public string getID() => p.PositionId;
             public string GetId() => p.PositionId;
-            public double getPrice() => p.GetPrice();
-            public int getSide() => p.GetSide();
-            public double getQuantity() => p.GetQuantity();
             public double GetAmount() => p.GetQuantity();
             public IInstrument getSymbol() => p.GetInstrument();
             public IInstrument GetSymbol() => p.GetInstrument();
-            public IInstrument GetInstrumentData() => p.GetInstrument();
-            public IInstrument FXInstrument => p.GetInstrument();
-            public IInstrument FXInstrumentAssetClass() => p.GetInstrument();
-            public com.TalnoNor.Trading.cache.Account GetAccountAccountType() => p.GetAccount();
             public string AccountId => p.GetAccount()?.AccountId;
-            public DateTime getTime() => p.GetCreationTime();
-            public DateTime getOrderTime() => p.GetCreationTime();
             /// <summary>The price the order or position stands at (a position's open price, an order's price).</summary>
             public double GetOrderPoint() => p.GetOpenPrice();
             /// <summary>The side of the order or position as an OrderSide (the chart's tools name it so).</summary>
@@ -62,8 +52,6 @@ namespace Charting
 
         extension(ProtectiveOrder o)
         {
-            public int getTypeId() => o.OrderType;
-            public double getStopPrice() => o.GetStopPrice();
             /// <summary>The stop price of a stop order (its trigger).</summary>
             public double GetTriggerPoint() => o.GetStopPrice();
             /// <summary>The order this one is linked to (stop-limit / OCO partner), or null.</summary>
@@ -74,15 +62,12 @@ namespace Charting
             /// <summary>018's orders carry no out-of-hours flag: null (the tools read null as "not set").</summary>
             public bool? getAllowOvernightTrading() => null;
             public bool? AllowOTHTrading() => null;
-            public com.TalnoNor.Trading.commons.TriggerPrice? TriggerPriceSide => o.TriggerType;
         }
 
         extension(Position2 pos)
         {
-            public string GetParentOrderId() => pos.OpenOrderId;
             public ProtectiveOrder getSlOrder() => pos.GetStopLossOrder();
             public ProtectiveOrder getTpOrder() => pos.GetTakeProfitOrder();
-            public double CrossPriceCoef => pos.OpenCrossPrice;
         }
 
         extension(TradeAccessResult r)
@@ -103,8 +88,6 @@ namespace Charting
                 return Math.Round((decimal)price / step, MidpointRounding.AwayFromZero) * step;
             }
             public double roundPrice(double price) => (double)instr.RoundPriceToNearestPointSize(price);
-            /// <summary>The name an export file of the instrument's history starts with (its shown name; path characters are stripped after).</summary>
-            public string FileName => instr.DisplayName;
         }
     }
 

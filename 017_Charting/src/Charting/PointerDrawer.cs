@@ -23,7 +23,7 @@ namespace Charting
             if (gr == null || window == null || double.IsNaN(price))
                 return;
             double value = converter != null ? converter.ToScale(price) : price;
-            float y = (float)window.Converter.PriceToY(value);
+            float y = (float)window.Converter.PriceToValue(value);
             Rectangle area = window.ClientRectangle;
             if (y < area.Top || y > area.Bottom)
                 return;

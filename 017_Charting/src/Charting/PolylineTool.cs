@@ -41,7 +41,7 @@ namespace Charting
 
             for (int i = Tool.BasePointsCount; i < ScreenPoints.Length; i++)
             {
-                float x = (float)ww.PointsConverter.TimeToX((decimal)Tool.Points[i][0], null);
+                float x = (float)ww.PointsConverter.TimeToPixel((decimal)Tool.Points[i][0], null);
                 float y = 0;
                 
                 // If a transformation mode is set but its object is missing, y stays 0.

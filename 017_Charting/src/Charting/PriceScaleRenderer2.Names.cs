@@ -8,13 +8,13 @@ namespace Charting
         /// <summary>The y of a price on this scale (its window's conversion).</summary>
         public double PriceToY(double price)
         {
-            return Window.Converter.PriceToY(price);
+            return Window.Converter.PriceToValue(price);
         }
 
         /// <summary>The price at a y of this scale (its window's conversion).</summary>
         public double YToPrice(double y)
         {
-            return Window.Converter.YToPrice(y);
+            return Window.Converter.PriceToPixel(y);
         }
     }
 }

@@ -39,8 +39,8 @@ namespace Charting
                             gr.FillEllipse(czq, czu.X - 3, czu.Y - 3, 6, 6);
                             gr.DrawLine(czr, czt, czu);
 
-                            double startPrice = ww.fie.__n0e31020071a17ae5a6ab2d78(czt.Y);
-                            double endPrice = ww.fie.__n0e31020071a17ae5a6ab2d78(czu.Y);
+                            double startPrice = ww.fie.PriceToPixel(czt.Y);
+                            double endPrice = ww.fie.PriceToPixel(czu.Y);
 
                             string startPriceText = string.Empty, endPriceText = string.Empty;
 
@@ -118,9 +118,9 @@ namespace Charting
 
                             profitText = drawParams.Account != null ? drawParams.Account.formatTruncatePrice((double)Math.Abs(profit)) : Math.Abs(profit).ToString("f2");
 
-                            long startTime = (long)ww.fie.__nfeeee86dc05033041960e662(czt.X);
+                            long startTime = (long)ww.fie.PixelToTime(czt.X);
                             int startIndex = (int)series.TimeToIndex(startTime, null);
-                            long endTime = (long)ww.fie.__nfeeee86dc05033041960e662(czu.X);
+                            long endTime = (long)ww.fie.PixelToTime(czu.X);
                             int endIndex = (int)series.TimeToIndex(endTime, null);
                             TimeSpan timeSpan = new TimeSpan(Math.Abs(startTime - endTime));
 
@@ -338,8 +338,8 @@ namespace Charting
             if (property != null && property.__n52a838dbc41e7db394fb808d() is global::Charting.ColorPair)
             {
                 global::Charting.ColorPair colors = (global::Charting.ColorPair)property.__n52a838dbc41e7db394fb808d();
-                czp = new SolidBrush(colors.__nd33fa3850ca81cb4bd5079b6());
-                SolidBrush backBrush = new SolidBrush(colors.__n66c702d7d4b7c4184dae33e2());
+                czp = new SolidBrush(colors.FirstColor);
+                SolidBrush backBrush = new SolidBrush(colors.SecondColor);
                 // The point and line colours follow the background colour only when it changes, so
                 // a theme colour set in ThemeChanged stays until the setting changes.
                 if (backBrush.Color != czo.Color)

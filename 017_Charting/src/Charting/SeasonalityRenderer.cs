@@ -115,7 +115,7 @@ namespace Charting
 
             DataMode dataType = (ww.IsMainWindow && cashItemSeries != null ? cashItemSeries.SeriesColors.ScaleType : DataMode.Open);
             if (cashItemSeries == null || cashItemSeries.List == null || cashItemSeries.List.Count == 0 ||
-                SeasonalityError != SesonalityErrorEnum.None || cashItemSeries.CashItem.GetPeriodMinutes() < 60)
+                SeasonalityError != SesonalityErrorEnum.None || cashItemSeries.CashItem.GetPeriod() < 60)
                 return false;
 
             foreach (var settings in m_Settings)
@@ -215,16 +215,16 @@ namespace Charting
                     {
                     }
                 }
-                if (m_Chart.CurrentTimeFrame.GetActualDataTypeInWindow() != ChartDataType.Default ||
+                if (m_Chart.CurrentTimeFrame.ChartDataType != ChartDataType.Default ||
                     m_Chart.CurrentTimeFrame.GetActualBaseSeriesTypeInWindow() != TimeIntervalUtils.SelectionKind.Bar ||
-                    m_Chart.CurrentTimeFrame.GetPeriodMinutes() == 2011 ||
-                    m_Chart.CurrentTimeFrame.GetPeriodMinutes() <= 0)
+                    m_Chart.CurrentTimeFrame.Period == 2011 ||
+                    m_Chart.CurrentTimeFrame.Period <= 0)
                 {
                     SeasonalityError = SesonalityErrorEnum.WrongAgregation;
                     return;
                 }
                 // Seasonality is only built from bars of 240 minutes or longer.
-                if (m_Chart.CurrentTimeFrame.GetPeriodMinutes() < 240)
+                if (m_Chart.CurrentTimeFrame.Period < 240)
                 {
                     SeasonalityError = SesonalityErrorEnum.WrongPeriod;
                     return;
@@ -247,7 +247,7 @@ namespace Charting
                 m_HistoryParams = m_Chart.CreateHistoryParams();
                 m_HistoryParams.DateFrom = new DateTime(1972, 1, 1).Ticks;
                 m_HistoryParams.DateTo = new DateTime(Utils.ServerTime.Year - 1, 12, 31).Ticks;
-                Charting3.ChartHost item = AppHost.AppContext.CurrentContext().DateCache.GetCashItem(m_Chart.CurrentCashItem.InstrumentDescription, m_Chart.CurrentCashItem.TimeFrame.GetPeriodMinutes(), 0, null, false, m_HistoryParams);
+                Charting3.ChartHost item = AppHost.AppContext.CurrentContext().DateCache.GetCashItem(m_Chart.CurrentCashItem.InstrumentDescription, m_Chart.CurrentCashItem.TimeFrame.Period, 0, null, false, m_HistoryParams);
                 SetNewCashItem(item);
             }
             catch { }
@@ -280,7 +280,7 @@ namespace Charting
             DateTime maxDate = newCashItem.GetItems().Count > 0 ? newCashItem.GetItems().Max(d => d.RightTime) : DateTime.MinValue;
             if (newCashItem.GetItems().Count > 0)
             {
-                if (newCashItem.GetPeriodMinutes() < 240)
+                if (newCashItem.GetPeriod() < 240)
                     SeasonalityError = SesonalityErrorEnum.WrongPeriod;
                 else if ((maxDate - newCashItem.GetItems()[0].LeftTime).TotalDays < 720)
                     SeasonalityError = SesonalityErrorEnum.HistoryLess;
@@ -616,7 +616,7 @@ namespace Charting
             // Subtracting 12 hours puts the point in the middle of the day before.
             DateTime dayCore = day.AddHours(-12);
             long dayTicks = dayCore.Ticks;
-            int px = (int)(window.Scale.TimeToScreen((decimal)dayTicks, null));
+            int px = (int)(window.Scale.TimeToPixel((decimal)dayTicks, null));
             int py = 0;
             switch (dataType)
             {

@@ -41,7 +41,7 @@ namespace Charting
 
                 // For a stop marker built from offsets alone, instruments of the listed asset
                 // classes cannot be cancelled from here.
-                if (ftk == SLTPOrder.SL && dummyOrder && OrderValidator.IsAssetClass(stop.FXInstrumentAssetClass(), stop.GetAccountAccountType()))
+                if (ftk == SLTPOrder.SL && dummyOrder && OrderValidator.IsAssetClass(stop.GetInstrument(), stop.GetAccount()))
                     return false;
 
                 return OrderValidator.CheckCancel(fte, false, false, false).Allowed || dummyOrder && OrderValidator.isOCO(stop).Allowed;
@@ -56,8 +56,8 @@ namespace Charting
                     if (fte == null || !fte.IsActivatedLimit) // hide if parent order is inactive
                         return false;
 
-                var request = new TradingSupervisionRequest(new List<Account> { ftd.GetAccountAccountType() },
-                                    ftd.FXInstrumentAssetClass(), 10034, ftd.AccountId);
+                var request = new TradingSupervisionRequest(new List<Account> { ftd.GetAccount() },
+                                    ftd.GetInstrument(), 10034, ftd.AccountId);
                 request.SetInternalTradingControl(true);
 
                 return OrderValidator.GetTradingSupervisionPermissions(request).Allowed;
@@ -104,15 +104,15 @@ namespace Charting
                 // Markers without an attached order get IDs from the parent ID and kind, which
                 // keeps stop, trailing and limit markers of one parent distinct.
                 if (fte == null)
-                    return string.Concat(ftd.getID(), "-", ftk.ToString());
+                    return string.Concat(ftd.PositionId, "-", ftk.ToString());
                 else
                     switch (ftk)
                     {
                         case SLTPOrder.TP:
-                            return string.Concat(((FXOrder)fte).getID(), "-", ftk.ToString());
+                            return string.Concat(((FXOrder)fte).PositionId, "-", ftk.ToString());
                     }
 
-                return ((FXOrder)fte).getID();
+                return ((FXOrder)fte).PositionId;
             }
         }
 
@@ -132,12 +132,12 @@ namespace Charting
                     {
                         var pos = ftd as PositionItem;
                         if (pos != null)
-                            fuv.FindTool(pos.getID(), typeof(PositionOverlay)).Collapsed = fsy;
+                            fuv.FindTool(pos.PositionId, typeof(PositionOverlay)).Collapsed = fsy;
                         else
                             if (((TradeOrder)ftd).GetOrderType() == OrderTypeStopLimit)
-                            fuv.FindTool(ftd.getID(), typeof(TradingOrderLine)).Collapsed = fsy;
+                            fuv.FindTool(ftd.PositionId, typeof(TradingOrderLine)).Collapsed = fsy;
                         else
-                            fuv.FindTool(ftd.getID(), typeof(OrderChartTool)).Collapsed = fsy;
+                            fuv.FindTool(ftd.PositionId, typeof(OrderChartTool)).Collapsed = fsy;
                     }
 
                     if (ftl != null)
@@ -176,7 +176,7 @@ namespace Charting
             get
             {
                 var slTpHolder = ftd.SlTpHolder;
-                var fxInstrument = ftd.FXInstrumentAssetClass();
+                var fxInstrument = ftd.GetInstrument();
                 // The exit side is opposite to the parent, so the offset direction depends on
                 // GetOppositeSide.
                 bool buyTrade = (int)ftd.GetOppositeSide() == (int)OrderSide.Buy;
@@ -290,13 +290,13 @@ namespace Charting
                 // marker starts collapsed or expanded to match it; without a match it stays
                 // collapsed.
                 if (pos != null)
-                    item = fuv.FindTool(pos.getID(), typeof(PositionOverlay));
+                    item = fuv.FindTool(pos.PositionId, typeof(PositionOverlay));
                 else
                 {
-                    item = fuv.FindTool(ftd.getID(), typeof(OrderChartTool));
+                    item = fuv.FindTool(ftd.PositionId, typeof(OrderChartTool));
 
                     if (item == null)
-                        item = fuv.FindTool(ftd.getID(), typeof(TradingOrderLine));
+                        item = fuv.FindTool(ftd.PositionId, typeof(TradingOrderLine));
                 }
 
 				if (item != null)
@@ -337,7 +337,7 @@ namespace Charting
 
 			// Slot zero holds the anchor: time from the parent's order time and price from Price,
 			// so moving the parent or its offsets moves the marker.
-			toolData.Points[0][0] = ftd.getOrderTime().Ticks;
+			toolData.Points[0][0] = ftd.GetCreationTime().Ticks;
 			toolData.Points[0][1] = Price;
 
             // Drag state is cleared only when no drag is in progress and no dropped price is
@@ -580,7 +580,7 @@ namespace Charting
 						else
 							moveP = fth != -1 ? fth : Price;
 
-						string s = ftd.FXInstrument.formatPrice(moveP, true);
+						string s = ftd.GetInstrument().formatPrice(moveP, true);
 
 						DataMode scaleType = window.fid.Chart.Settings != null ? (DataMode)window.fid.Chart.Settings.ScaleType : DataMode.Regular;
 						switch (scaleType)
@@ -635,7 +635,7 @@ namespace Charting
 					case DataMode.Regular:
 						{
 							double price = ftd.GetOrderPoint();
-							fsz = (int)Math.Round((double)window.fie.PriceToY(price), 0);
+							fsz = (int)Math.Round((double)window.fie.PriceToValue(price), 0);
 						}
 						break;
 
@@ -643,7 +643,7 @@ namespace Charting
 						{
 							double price = ftd.GetOrderPoint();
 							price = window.fid.Chart.Settings.LogScale.ConvertTo(price);
-							fsz = (int)Math.Round((double)window.fie.PriceToY(price), 0);
+							fsz = (int)Math.Round((double)window.fie.PriceToValue(price), 0);
 						}
 						break;
 
@@ -651,7 +651,7 @@ namespace Charting
 						{
 							double price = ftd.GetOrderPoint();
 							price = window.fid.Chart.Settings.InverseLogScale.ConvertTo(price);
-							fsz = (int)Math.Round((double)window.fie.PriceToY(price), 0);
+							fsz = (int)Math.Round((double)window.fie.PriceToValue(price), 0);
 						}
 						break;
 				}
@@ -717,17 +717,17 @@ namespace Charting
                 switch (scaleType)
                 {
                     case DataMode.Regular:
-                        fth = window.fie.YToPrice(y);
+                        fth = window.fie.PriceToPixel(y);
                         break;
 
                     case DataMode.Percent:
                         if (cashItemSeries?.ecc != null)
-                            fth = cashItemSeries.ecc.LogScale.CalculateOrig(window.fie.YToPrice(y));
+                            fth = cashItemSeries.ecc.LogScale.CalculateOrig(window.fie.PriceToPixel(y));
                         break;
 
                     case DataMode.Relative:
                         if(cashItemSeries?.ecc != null)
-                            fth = cashItemSeries.ecc.InverseLogScale.CalculateOrig(window.fie.YToPrice(y));
+                            fth = cashItemSeries.ecc.InverseLogScale.CalculateOrig(window.fie.PriceToPixel(y));
                         break;
                 }
                 fti = y;
@@ -738,11 +738,11 @@ namespace Charting
 				{
 					double spreadPrice = ftd.GetSpreadValueForOpen();
 
-					if (fte.TriggerPriceSide.HasValue)
+					if (fte.TriggerType.HasValue)
 					{
-						Quote1Message quote = ftd.FXInstrumentAssetClass().GetLastQuote(QuoteValid.Valid);
+						Quote1Message quote = ftd.GetInstrument().GetLastQuote(QuoteValid.Valid);
 						if (quote != null)
-							spreadPrice = fte.TriggerPriceSide.Value == TriggerPrice.Bid ? quote.BidSpread(ftd.GetAccountAccountType(), ftd.FXInstrumentAssetClass()) : quote.AskSpread(ftd.GetAccountAccountType(), ftd.FXInstrumentAssetClass());
+							spreadPrice = fte.TriggerType.Value == TriggerPrice.Bid ? quote.BidSpread(ftd.GetAccount(), ftd.GetInstrument()) : quote.AskSpread(ftd.GetAccount(), ftd.GetInstrument());
 					}
 
 					if (fte.IsSLOrder)
@@ -765,14 +765,14 @@ namespace Charting
 					{
 						case SLTPOrder.SL:
 							ftf = ( ftd.GetOppositeSide() == OrderSide.Buy ) ?
-								   ftd.FXInstrumentAssetClass().roundPrice(fth) >= orderPoint :
-								   ftd.FXInstrumentAssetClass().roundPrice(fth) <= orderPoint;
+								   ftd.GetInstrument().roundPrice(fth) >= orderPoint :
+								   ftd.GetInstrument().roundPrice(fth) <= orderPoint;
 							break;
 
 						case SLTPOrder.SLL:
 							ftf = ( ftd.GetOppositeSide() == OrderSide.Buy ) ?
-								   ftd.FXInstrumentAssetClass().roundPrice(fth) <= orderPoint :
-								   ftd.FXInstrumentAssetClass().roundPrice(fth) >= orderPoint;
+								   ftd.GetInstrument().roundPrice(fth) <= orderPoint :
+								   ftd.GetInstrument().roundPrice(fth) >= orderPoint;
 							break;
 					}
 				}
@@ -790,21 +790,21 @@ namespace Charting
                     ftl.fta = ftd.GetOrderPoint();
 
                     double basePrice = this.Price;
-                    decimal pipStep = ftd.FXInstrument.CaclulateTicks(basePrice, (decimal)ftl.Price - (decimal)basePrice, false);
+                    decimal pipStep = ftd.GetInstrument().CaclulateTicks(basePrice, (decimal)ftl.Price - (decimal)basePrice, false);
                     double newPrice = fth;
 
-                    ftl.fth = (double)ftd.FXInstrument.CalculatePrice(ftd.FXInstrument.roundPrice(newPrice), pipStep * Math.Sign(ftl.Price - basePrice), false);
+                    ftl.fth = (double)ftd.GetInstrument().CalculatePrice(ftd.GetInstrument().roundPrice(newPrice), pipStep * Math.Sign(ftl.Price - basePrice), false);
 
                     switch (scaleType)
                     {
                         case DataMode.Regular:
-                            ftl.fti = (int)Math.Round((double)window.fie.PriceToY(ftl.fth), 0);
+                            ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(ftl.fth), 0);
                             break;
                         case DataMode.Percent:
-                            ftl.fti = (int)Math.Round((double)window.fie.PriceToY(cashItemSeries.ecc.LogScale.ConvertTo(ftl.fth)), 0);
+                            ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(cashItemSeries.ecc.LogScale.ConvertTo(ftl.fth)), 0);
                             break;
                         case DataMode.Relative:
-                            ftl.fti = (int)Math.Round((double)window.fie.PriceToY(cashItemSeries.ecc.InverseLogScale.ConvertTo(ftl.fth)), 0);
+                            ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(cashItemSeries.ecc.InverseLogScale.ConvertTo(ftl.fth)), 0);
                             break;
                     }
                 }
@@ -829,7 +829,7 @@ namespace Charting
                 {
                     // Only price drops from the label or description send a change; on failure the
                     // drag state is cleared so the marker returns to the server's price.
-                    double price = ftd.FXInstrument != null ? ftd.FXInstrument.roundPrice(fth) : fth;
+                    double price = ftd.GetInstrument() != null ? ftd.GetInstrument().roundPrice(fth) : fth;
                     VisualTradingAction action;
                     if (ftk == SLTPOrder.SL)
                         action = VisualTradingAction.ORDER_SL;
@@ -997,7 +997,7 @@ namespace Charting
             if (ftl != null)
                 return string.Empty;
 
-            var assetClass = ftd.FXInstrumentAssetClass();
+            var assetClass = ftd.GetInstrument();
 
             double basePrice = ftd.GetOrderPoint();
             double newPrice = Price;

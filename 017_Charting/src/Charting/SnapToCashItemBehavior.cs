@@ -49,12 +49,12 @@ namespace Charting
 
             CashItemList cashItemsSeries = series.CashItem;
             ICoordinateMapper pointsConverter = window.PointsConverter;
-            if (cashItemsSeries.BarCount == 0)
+            if (cashItemsSeries.Count == 0)
             {
                 return false;
             }
 
-            decimal timeIndex = pointsConverter.ScreenXToTimePoint(screenX);
+            decimal timeIndex = pointsConverter.PixelToTime(screenX);
             // Screen X goes to a time point and then to a bar index; an index outside the list
             // means no bar is under the cursor.
             int barIndex = cashItemsSeries.GetBarIndexByTime((long)timeIndex);

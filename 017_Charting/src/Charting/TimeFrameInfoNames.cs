@@ -15,11 +15,8 @@ namespace Charting
         {
             #region period
 
-            public int GetPeriod() { return t.Period; }
             /// <summary>The length of the time frame's bars: its period (0: ticks).</summary>
             public int GetLength() { return t.Period; }
-            /// <summary>The period in minutes (its code: 0 ticks, 2011 range bars ...), as the seasonality reads it.</summary>
-            public int GetPeriodMinutes() { return t.Period; }
             public int GetTimeFrame() { return t.Period; }
             public int GetMinutes() { return t.Period; }
             /// <summary>The period code (the chart panel tests it for ticks, &lt;= 0, and for second bars, a multiple of 10093).</summary>
@@ -33,15 +30,9 @@ namespace Charting
             public int PriceType => t.HistoryType;
             /// <summary>The kind of chart (as ChartHost.GetChartType: 0 ticks, 1 bars) and the history type it is built from (4 trades).</summary>
             public int GetChartType() { return t.Period == 0 ? 0 : 1; }
-            public int LayerType => t.HistoryType;
             public int BarType => t.HistoryType;
             public int SourceKind => t.HistoryType;
             public SpreadPlan SpreadPlan => t.Plan;
-            public ChartDataType GetChartDataType() { return t.ChartDataType; }
-            public ChartDataType GetDataType() { return t.ChartDataType; }
-            public bool GetSessionType() { return t.OnlyMainSession; }
-            public bool IsMainSessionOnly() { return t.OnlyMainSession; }
-            public string ToInfoString() { return t.ToXmlString(); }
 
             /// <summary>
             /// What the series shows: clusters or a market profile (the study the time frame's
@@ -71,9 +62,6 @@ namespace Charting
                 SelectionKind kind = t.GetKind();
                 return kind == SelectionKind.Cluster || kind == SelectionKind.Profile ? kind : SelectionKind.Standard;
             }
-
-            /// <summary>The kind of bars the window draws (ChartDataType: plain bars, Renko, Kagi ...).</summary>
-            public ChartDataType GetActualDataTypeInWindow() { return t.ChartDataType; }
 
             /// <summary>
             /// The kind of series the window's bars are built from: Bar for plain time bars (a

@@ -227,7 +227,7 @@ namespace Charting
                 return;
             }
 
-            this.arrowTipX = (int)window.PointsConverter.TimeToX((decimal)time, null) + addPixels;
+            this.arrowTipX = (int)window.PointsConverter.TimeToPixel((decimal)time, null) + addPixels;
 
             // The price is placed on the chart's active scale (none for a linear scale).
             var scaleConverter = window.ToolManager.Chart.Settings?.ActiveConverter;

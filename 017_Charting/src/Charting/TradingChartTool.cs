@@ -157,8 +157,8 @@ namespace Charting
             // 1 in quote-currency mode, since no conversion is needed, or the order's cross rate
             // to the account currency.
             double amountCalcCoef;
-            if (ordOrPos is PositionItem java && java.CrossPriceCoef != 0d)
-                amountCalcCoef = java.CrossPriceCoef;
+            if (ordOrPos is PositionItem java && java.OpenCrossPrice != 0d)
+                amountCalcCoef = java.OpenCrossPrice;
             else
                 amountCalcCoef = loadProfitInQuoteCurrency ? 1d : ordOrPos.GetCrossRate();
             if (amountCalcCoef == 0d || double.IsNaN(amountCalcCoef))

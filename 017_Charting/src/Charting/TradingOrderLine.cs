@@ -95,18 +95,18 @@ namespace Charting
                     switch ((DataMode)(window.ToolManager.Chart.Settings != null ? (int)window.ToolManager.Chart.Settings.ScaleType : 0))
                     {
                         case DataMode.Value:
-                            _entryPriceY = (int)Math.Round(window.PriceArea.PriceToY(price), 0);
+                            _entryPriceY = (int)Math.Round(window.PriceArea.PriceToValue(price), 0);
                             break;
                         case DataMode.Log:
                             _entryPriceY =
                                 (int)Math.Round(
-                                    window.PriceArea.PriceToY(window.ToolManager.Chart.Settings.LogScale.Forward(price)),
+                                    window.PriceArea.PriceToValue(window.ToolManager.Chart.Settings.LogScale.Forward(price)),
                                     0);
                             break;
                         case DataMode.Para:
                             _entryPriceY =
                                 (int)Math.Round(
-                                    window.PriceArea.PriceToY(window.ToolManager.Chart.Settings.RelativeScale.Forward(price)),
+                                    window.PriceArea.PriceToValue(window.ToolManager.Chart.Settings.RelativeScale.Forward(price)),
                                     0);
                             break;
                     }
@@ -248,7 +248,7 @@ namespace Charting
                     var isFXOrder = AppHost.AppContext.CurrentContext().GetSettings().IsQuantityInLots;
                     var quantity = isFXOrder
                         ? m_Order.GetQuantity()
-                        : m_Order.GetQuantity() * m_Order.GetInstrumentData().LotSize;
+                        : m_Order.GetQuantity() * m_Order.GetInstrument().LotSize;
                     var qStr = AccountMetrics.FormatOrderSize(m_Order.Instrument, quantity, isFXOrder,
                         m_Order.TradingCurrency);
 
@@ -423,15 +423,15 @@ namespace Charting
                 switch (y3)
                 {
                     case DataMode.Value:
-                        price = window.PriceArea.YToPrice(y);
+                        price = window.PriceArea.PriceToPixel(y);
                         break;
                     case DataMode.Log:
                         if (cashItemSeries?.ScaleInfo != null)
-                            price = cashItemSeries.ScaleInfo.LogScale.Back(window.PriceArea.YToPrice(y));
+                            price = cashItemSeries.ScaleInfo.LogScale.Back(window.PriceArea.PriceToPixel(y));
                         break;
                     case DataMode.Para:
                         if (cashItemSeries?.ScaleInfo != null)
-                            price = cashItemSeries.ScaleInfo.RelativeScale.Back(window.PriceArea.YToPrice(y));
+                            price = cashItemSeries.ScaleInfo.RelativeScale.Back(window.PriceArea.PriceToPixel(y));
                         break;
                 }
 
@@ -447,18 +447,18 @@ namespace Charting
                     switch (y3)
                     {
                         case DataMode.Value:
-                            _entryPriceY = (int)Math.Round(window.PriceArea.PriceToY(m_LimitPriceAtMove), 0);
+                            _entryPriceY = (int)Math.Round(window.PriceArea.PriceToValue(m_LimitPriceAtMove), 0);
                             break;
 
                         case DataMode.Log:
                             _entryPriceY = (int)Math.Round(
-                                window.PriceArea.PriceToY(
+                                window.PriceArea.PriceToValue(
                                     window.ToolManager.Chart.Settings.LogScale.Forward(m_LimitPriceAtMove)), 0);
                             break;
 
                         case DataMode.Para:
                             _entryPriceY = (int)Math.Round(
-                                window.PriceArea.PriceToY(
+                                window.PriceArea.PriceToValue(
                                     window.ToolManager.Chart.Settings.RelativeScale.Forward(m_LimitPriceAtMove)), 0);
                             break;
                     }
@@ -492,18 +492,18 @@ namespace Charting
                 : 0))
             {
                 case DataMode.Value:
-                    _entryPriceY = (int)Math.Round(window.PriceArea.PriceToY(m_LimitPriceAtMove), 0);
+                    _entryPriceY = (int)Math.Round(window.PriceArea.PriceToValue(m_LimitPriceAtMove), 0);
                     break;
 
                 case DataMode.Log:
                     _entryPriceY = (int)Math.Round(
-                        window.PriceArea.PriceToY(
+                        window.PriceArea.PriceToValue(
                             window.ToolManager.Chart.Settings.LogScale.Forward(m_LimitPriceAtMove)), 0);
                     break;
 
                 case DataMode.Para:
                     _entryPriceY = (int)Math.Round(
-                        window.PriceArea.PriceToY(
+                        window.PriceArea.PriceToValue(
                             window.ToolManager.Chart.Settings.RelativeScale.Forward(m_LimitPriceAtMove)), 0);
                     break;
             }
@@ -675,7 +675,7 @@ namespace Charting
                 m_isMovingLimit && PriceAtDragMove != -1
                     ? PriceAtDragMove
                     : ParentOrder.GetPrice());
-            return m_Order.GetInstrumentData().formatPrice(price, true);
+            return m_Order.GetInstrument().formatPrice(price, true);
         }
 
         /// <summary>
@@ -803,7 +803,7 @@ namespace Charting
                         m_isMovingLimit
                             ? m_LimitPriceAtMove
                             : CurrentPrice);
-                return m_Order.GetInstrumentData().formatPrice(num, true);
+                return m_Order.GetInstrument().formatPrice(num, true);
             }
         }
 

@@ -31,7 +31,7 @@ namespace Charting
                 }
                 // The instrument is resolved before the checks, because Subscribe and the line
                 // refreshes depend on the flags those checks set.
-                instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(ChartSeries.CashItem.GetDescription());
+                instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(ChartSeries.CashItem.InstrumentDescription);
                 CheckAggregationSupport();
                 CheckInstrument();
                 Subscribe();
@@ -580,8 +580,8 @@ namespace Charting
                     if (items.TryGetValue(part.OpenTime, out VwapData.VWAPDataItem item) && item.GetValue() != 0.0)
                     {
                         Point newPoint = default(Point);
-                        newPoint.X = (int)window.Scaler.TimeToX((decimal)part.Time, null) + indentBetweenCandles + candleWidth / 2;
-                        newPoint.Y = (int)window.Scaler.PriceToY(owner.ConvertValue(item.GetValue()));
+                        newPoint.X = (int)window.Scaler.TimeToPixel((decimal)part.Time, null) + indentBetweenCandles + candleWidth / 2;
+                        newPoint.Y = (int)window.Scaler.PriceToValue(owner.ConvertValue(item.GetValue()));
                         // A new cycle start closes the current polyline. A finished polyline is
                         // kept only if it has at least two points, except for a one-minute
                         // intraday cycle, where single points are kept too.
@@ -613,8 +613,8 @@ namespace Charting
                                 Point newPoint = default(Point);
                                 // The live point is placed at latestTime. This is the open time of
                                 // the last update, which can lie past the last drawn bar.
-                                newPoint.X = (int)window.Scaler.TimeToX((decimal)latestTime, null) + indentBetweenCandles + candleWidth / 2;
-                                newPoint.Y = (int)window.Scaler.PriceToY(owner.ConvertValue(LatestValue.GetValue()));
+                                newPoint.X = (int)window.Scaler.TimeToPixel((decimal)latestTime, null) + indentBetweenCandles + candleWidth / 2;
+                                newPoint.Y = (int)window.Scaler.PriceToValue(owner.ConvertValue(LatestValue.GetValue()));
                                 currentPolyline.Add(newPoint);
                             }
                             polylines.Add(currentPolyline);

@@ -1631,19 +1631,19 @@ namespace Charting
                     {
                         // A new position takes its collapsed state from a parent order line still
                         // on the chart, otherwise from the state saved when it was removed.
-                        TradingChartTool posItem = FindTool(position.GetParentOrderId(), typeof(OrderChartTool));
+                        TradingChartTool posItem = FindTool(position.OpenOrderId, typeof(OrderChartTool));
                         bool? isCollapsed = null;
 
                         if (posItem != null)
                         {
                             isCollapsed = posItem.Collapsed;
                         }
-                        else if (!String.IsNullOrEmpty(position.GetParentOrderId()))
+                        else if (!String.IsNullOrEmpty(position.OpenOrderId))
                         {
-                            if (_toolsGroups.ContainsKey(position.GetParentOrderId()))
+                            if (_toolsGroups.ContainsKey(position.OpenOrderId))
                             {
-                                isCollapsed = (bool)_toolsGroups[position.GetParentOrderId()];
-                                _toolsGroups.Remove(position.GetParentOrderId());
+                                isCollapsed = (bool)_toolsGroups[position.OpenOrderId];
+                                _toolsGroups.Remove(position.OpenOrderId);
                             }
                         }
 

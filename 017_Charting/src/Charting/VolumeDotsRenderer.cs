@@ -253,7 +253,7 @@ namespace Charting
 				colorPair = (editorItem.GetValue() as global::Charting.ColorPair);
 				if (colorPair != null)
 				{
-					this.sellBrush.Color = colorPair.GetColor();
+					this.sellBrush.Color = colorPair.FirstColor;
 					this.sellHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.sellBrush.Color, 50);
 				}
 			}
@@ -263,7 +263,7 @@ namespace Charting
 				colorPair = (editorItem.GetValue() as global::Charting.ColorPair);
 				if (colorPair != null)
 				{
-					this.buyBrush.Color = colorPair.GetColor();
+					this.buyBrush.Color = colorPair.FirstColor;
 					this.buyHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.buyBrush.Color, 50);
 				}
 			}

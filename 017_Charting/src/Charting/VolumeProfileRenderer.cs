@@ -937,11 +937,11 @@ namespace Charting
 			case VolumeMode.ticks:
 				return info.GetTicks();
 			case VolumeMode.averageSize:
-				return info.GetAverageSize();
+				return info.AverageSize;
 			case VolumeMode.averageSizeBuy:
-				return info.GetAverageBuySize();
+				return info.AverageBuySize;
 			case VolumeMode.averageSizeSell:
-				return info.GetAverageSellSize();
+				return info.AverageSellSize;
 			case VolumeMode.customVolume:
 				return info.GetCustomVolume(PointerDrawer.ConvertAmount(instr, customAmount, false));
 			case VolumeMode.customVolumeBuy:
@@ -951,7 +951,7 @@ namespace Charting
 			case VolumeMode.trades:
 				return info.Trades;
 			case VolumeMode.customVolumeAverage:
-				return info.CustomVolumeAverage;
+				return info.AverageSize;
 			default:
 				return 0.0;
 			}
@@ -1085,7 +1085,7 @@ namespace Charting
 				TradeHistory.QuoteCache subscription = DataSource.Subscription;
 				if (((subscription != null) ? subscription.GetDataCache() : null) != null)
 				{
-					result = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(DataSource.GetDescription());
+					result = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(DataSource.InstrumentDescription);
 				}
 			}
 			return result;

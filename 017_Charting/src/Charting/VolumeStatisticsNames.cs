@@ -18,28 +18,13 @@ namespace Charting
             #region volumes and counts
 
             public double Volume => s.TotalVolume;
-            public double AskVolume => s.BuyVolume;
-            public double BidVolume => s.SellVolume;
             public int NumTrades => s.TradeCount;
             public int Trades => s.TradeCount;
-            public int TradesCount => s.TradeCount;
             public double AverageTotalSize => s.AverageSize;
 
             public double GetDelta() { return s.Delta; }
-            public double DeltaVolume() { return s.Delta; }
-            public double GetDeltaPercent() { return s.DeltaPercent; }
-            public double PercentBuyVolume() { return s.BuyPercent; }
-            public double PercentSellVolume() { return s.SellPercent; }
-            public double GetAverageSize() { return s.AverageSize; }
-            public double GetAverageBuySize() { return s.AverageBuySize; }
-            public double GetAverageSellSize() { return s.AverageSellSize; }
             public double GetTicks() { return s.TradeCount; }
 
-            /// <summary>
-            /// The largest trade, and the largest buy and sell trade (the sizes are the keys of the
-            /// size tallies).
-            /// </summary>
-            public double GetMaxVolume() { return s.MaxSize; }
             public double GetMaxAskVolume() { return MaxKey(s.BuyVolumesByPrice); }
             public double GetMaxBidVolume() { return MaxKey(s.SellVolumesByPrice); }
 
@@ -61,29 +46,14 @@ namespace Charting
 
             #region shares of trades above a custom size, shares of the bar
 
-            public double GetCustomTotalVolumePercent(double amount) { return s.PercentAbove(amount); }
-            public double GetCustomBuyVolumePercent(double amount) { return s.BuyPercentAbove(amount); }
-            public double GetCustomSellVolumePercent(double amount) { return s.SellPercentAbove(amount); }
-            public double GetVolumePercent(VolumeStatistics level) { return s.PercentOfVolume(level); }
-            public double GetDeltaPercentOfTotal(VolumeStatistics level) { return s.DeltaPercentOfSameSign(level); }
-
             /// <summary>
             /// The trades larger than a custom size: how many there are in all, among the buys and
             /// among the sells (the counts the custom percents above divide by the trade counts).
             /// </summary>
             public double GetCustomVolume(double amount) { return CountAbove(s.VolumesByPrice, amount); }
-            /// <summary>The custom-average volume mode's figure: the average size of the trades (it takes no custom amount).</summary>
-            public double CustomVolumeAverage => s.AverageSize;
             public double GetCustomBuyVolume(double amount) { return CountAbove(s.BuyVolumesByPrice, amount); }
             public double GetCustomSellVolume(double amount) { return CountAbove(s.SellVolumesByPrice, amount); }
 
-            // The all-prices table's names: the buy and sell shares, the shares of the trades above a size ("big"
-            // trades), the open interest summed over the trades.
-            public double GetBuyVolumePercent() { return s.BuyPercent; }
-            public double GetSellVolumePercent() { return s.SellPercent; }
-            public double GetBigTotalVolumePercent(double amount) { return s.PercentAbove(amount); }
-            public double GetBigBuyVolumePercent(double amount) { return s.BuyPercentAbove(amount); }
-            public double GetBigSellVolumePercent(double amount) { return s.SellPercentAbove(amount); }
             public double OpenInterest => s.OpenInterestSum;
 
             #endregion

@@ -421,7 +421,7 @@ namespace Charting
                 DateTime dateOfCurrentValue = new DateTime(par.Chart.CurrentSeries.GetTimeExact(tooltipContainer.EndPosition, 0), DateTimeKind.Utc);
                 // Year 1 means the time lookup gave no date, so a dash is shown instead.
                 // The bar's time as the chart captions a bar for its period (client time zone).
-                string dateText = (dateOfCurrentValue.Year > 1) ? Charting3.PeriodHelper.FormatDateByPeriod(dateOfCurrentValue, par.Chart.CurrentTimeFrame.GetPeriod(), AppHost.AppContext.CurrentContext().GetSession(), AppHost.AppContext.CurrentContext().DateCache.DCache) : "-";
+                string dateText = (dateOfCurrentValue.Year > 1) ? Charting3.PeriodHelper.FormatDateByPeriod(dateOfCurrentValue, par.Chart.CurrentTimeFrame.Period, AppHost.AppContext.CurrentContext().GetSession(), AppHost.AppContext.CurrentContext().DateCache.DCache) : "-";
                 gr.DrawString(dateText, timelineFont, tooltipTextBrush, infoItemBounds, formatStr);
             }
         }
@@ -893,7 +893,7 @@ namespace Charting
             // The exact value 2011 is left out of the minute-data comparison, so it does not count
             // as coarse by itself.
             if (ChartSelection.NotSetFilter(filter, null) ||
-                (filter.GetChartDataType() == ChartDataType.MinutesData && filter.GetSelectionKind() == SelectionKind.Base && filter.GetPeriodSeconds() > 0 && filter.GetPeriodSeconds() != 2011 && seconds <= filter.GetPeriodSeconds()))
+                (filter.ChartDataType == ChartDataType.MinutesData && filter.GetSelectionKind() == SelectionKind.Base && filter.GetPeriodSeconds() > 0 && filter.GetPeriodSeconds() != 2011 && seconds <= filter.GetPeriodSeconds()))
             {
                 return true;
             }
@@ -906,7 +906,7 @@ namespace Charting
                     return true;
             }
 
-            if (filter.GetChartDataType() == ChartDataType.DAYS_DATA && interval != TimePeriods.NONE
+            if (filter.ChartDataType == ChartDataType.DAYS_DATA && interval != TimePeriods.NONE
                 && seconds <= filter.GetPeriodSeconds())
                 return true;
 

@@ -24,7 +24,7 @@ namespace Charts
     {
       if (!this.Visible)
         return;
-      int y = (int) wnd.fie.__n79042287831d5148e29f7352(0.0);
+      int y = (int) wnd.fie.PriceToValue(0.0);
       gr.DrawLine(this.zeroLinePen, this.Rectangle.Left, y, this.Rectangle.Right, y);
       base.Draw(gr, wnd, windowsContainer, advParams);
     }

@@ -22,11 +22,7 @@ namespace Accounts2
             public Account GetAccountByLogin(string login) => accounts.GetByAccountLogin(login);
             public Account FindByLogin(string login) => accounts.GetByAccountLogin(login);
             public List<Account> GetAccountList(bool addMAM, bool addLinked, bool addSpread) => accounts.GetAccounts(addMAM, addLinked, addSpread);
-            public int GetAccountCount() => accounts.AccountCount;
             public bool HasMultipleAccounts() => accounts.AccountCount > 1;
-            /// <summary>The account operations' lookup of an operation's (counter) account by its id.</summary>
-            public Account GetLoadAccount(string accountId) => accounts.FindAccountById(accountId);
-            public List<Account> LookupAccounts() => accounts.GetAccounts();
             public Account LookupAccount(string login) => accounts.FindByLogin(login);
             public Account GetAccountFromLoad(string login) => accounts.FindByLogin(login);
             public bool IsMultiAccount() => accounts.HasMultipleAccounts();

@@ -11,17 +11,7 @@ namespace TradeHistory
 	{
 		extension(IOrderBook book)
 		{
-			/// <summary>The builder panels' names: an order by its id, the working orders, the positions, a position by its id.</summary>
-			public ProtectiveOrder GetOrderByTicket(string id) => book.GetOrderById(id);
-
-			public List<ProtectiveOrder> OrdersList() => book.Orders;
-
 			public List<Position2> PositionBox() => book.Positions;
-
-			public Position2 PositionByID(string id) => book.FindPositionById(id);
-
-			/// <summary>The balance panel's names: the open positions, and the aggregated (net) positions (the book keeps none: empty).</summary>
-			public List<Position2> GetAllPositions() => book.ActivePositions;
 
 			public List<Position2> GetAggregatedPositions() => new List<Position2>();
 
@@ -42,22 +32,10 @@ namespace TradeHistory
 
 			public List<ProtectiveOrder> GetActiveOrders(IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode) => book.GetOrders(instrument, account, side, addSLTP, mode);
 
-			public List<ProtectiveOrder> GetOpenOrders(bool addSLTP) => book.GetAllOrders(addSLTP);
-
-			/// <summary>The balance panel's subscriptions: the aggregated positions' listeners hear the opened / updated /
-			/// closed position events.</summary>
-			public void AddAccountImbalanceEventHandler(PositionEventHandler handler) => book.AddPositionAddedHandler(handler);
-			public void RemoveAccountImbalanceEventHandler(PositionEventHandler handler) => book.RemovePositionAddedHandler(handler);
-			public void AddAccountChangedHandler(PositionEventHandler handler) => book.AddPositionUpdatedHandler(handler);
-			public void RemoveAccountChangedHandler(PositionEventHandler handler) => book.RemovePositionUpdatedHandler(handler);
-			public void AddPositionEventHandler(OrderUpdateHandler handler) => book.AddPositionRemovedHandler(handler);
-			public void RemovePositionEventHandler(OrderUpdateHandler handler) => book.RemovePositionRemovedHandler(handler);
 			public void RegisterAccountImbalanceListener(PositionEventHandler handler) => book.AddPositionAddedHandler(handler);
 			public void UnregisterAccountImbalanceListener(PositionEventHandler handler) => book.RemovePositionAddedHandler(handler);
 			public void RegisterAccountChangedListener(PositionEventHandler handler) => book.AddPositionUpdatedHandler(handler);
 			public void UnregisterAccountChangedListener(PositionEventHandler handler) => book.RemovePositionUpdatedHandler(handler);
-			public void RegisterPositionUpdateListener(OrderUpdateHandler handler) => book.AddPositionRemovedHandler(handler);
-			public void UnregisterPositionUpdateListener(OrderUpdateHandler handler) => book.RemovePositionRemovedHandler(handler);
 		}
 	}
 }

@@ -691,7 +691,7 @@ namespace App.Alerts
 
             // With account linking on and an account found, only the linked group is offered.
             // Otherwise the cache's account list is used.
-            List<Account> accounts = isEnabled && alertAccount != null ? AppContext.AppSession().AccountData.GetLinkedAccountGroup().Accounts.ToList() : accountsCache.GetAccounts(false, true, false);
+            List<Account> accounts = isEnabled && alertAccount != null ? AppContext.AppSession().AccountData.GetAccountSelection().Accounts.ToList() : accountsCache.GetAccounts(false, true, false);
 
             if (alertAccount == null)
             {
@@ -728,7 +728,7 @@ namespace App.Alerts
             }
             else if (AccountLinking.IsEnabled())
             {
-                someAccounts = AppContext.AppSession().AccountData.GetAccountCache().GetAccountCount() > 1;
+                someAccounts = AppContext.AppSession().AccountData.GetAccountCache().AccountCount > 1;
             }
             else
             {

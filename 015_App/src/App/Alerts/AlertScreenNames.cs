@@ -32,12 +32,6 @@ namespace App.Alerts
             public System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> Accounts => linking.GetLinkedAccounts();
         }
 
-        extension(global::Charting.UserSession session)
-        {
-            /// <summary>The session's account linking (the linked accounts' group).</summary>
-            public global::Charting.AccountLinking GetLinkedAccountGroup() => session.GetAccountSelection();
-        }
-
         extension(OrderTypes.BasketOrder order)
         {
             /// <summary>The alert's order follows another instrument (null: none; SetInstrument moves its quote subscription).</summary>
@@ -56,7 +50,6 @@ namespace App.Alerts
 
         extension(Bindings2.ComboBoxHelper)
         {
-
             /// <summary>The value box takes the instrument's quantity rules for the account (precision, step, range; UiHelper).</summary>
             public static void ApplyQuantitySettings(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedNumeric numeric, global::Trading.Orders.IInstrument instrument, TradeHistory.SessionSettings settings, com.TalnoNor.Trading.cache.Account account)
             {

@@ -83,7 +83,7 @@ namespace App.Alerts
 				case 1:
 					// Condition text is type, comparison and formatted threshold joined by single
 					// spaces.
-					return com.TalnoNor.Trading.Alerts.InstrumentAlert.GetTypeStr(alert.Settings.GetVarType()) + " " + com.TalnoNor.Trading.Alerts.InstrumentAlert.GetConditionStr(alert.Settings.GetCondition()) + " " + alert.FormattedValue;
+					return com.TalnoNor.Trading.Alerts.InstrumentAlert.GetTypeStr(alert.Settings.GetAlertType()) + " " + com.TalnoNor.Trading.Alerts.InstrumentAlert.GetConditionStr(alert.Settings.GetCondition()) + " " + alert.FormattedValue;
 				default:
 					return null;
 			}

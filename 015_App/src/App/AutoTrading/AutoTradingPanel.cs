@@ -1344,7 +1344,7 @@ namespace App.AutoTrading
 					backtesterPanel.Chart.ViewSettings.SetTimeFrame(new Parties.TimeFrame(strat.Period, instrument.DefaultChartHistoryType));
 					// A strategy with no saved range falls back to a range derived from the time
 					// frame's period.
-					backtesterPanel.Chart.ViewSettings.SetRange(strat.ChartRange ?? global::Charting.HistoryIntervals.GetDefaultInterval(backtesterPanel.Chart.ViewSettings.CurrentSelection.GetPeriod()));
+					backtesterPanel.Chart.ViewSettings.SetRange(strat.ChartRange ?? global::Charting.HistoryIntervals.GetDefaultInterval(backtesterPanel.Chart.ViewSettings.CurrentSelection.Period));
 				}
 				catch
 				{
@@ -1970,10 +1970,10 @@ namespace App.AutoTrading
 				var property = new PropertyItem("AdditionalKey", timeFrame.AdditionalKey, 3, "property.hidden");
 				properties.Add(property);
 
-				property = new PropertyItem("ChartDataType", (int)timeFrame.GetChartDataType(), 0, "property.hidden");
+				property = new PropertyItem("ChartDataType", (int)timeFrame.ChartDataType, 0, "property.hidden");
 				properties.Add(property);
 
-				property = new PropertyItem("Period", timeFrame.GetPeriod(), 58, "property.appearance");
+				property = new PropertyItem("Period", timeFrame.Period, 58, "property.appearance");
 				properties.Add(property);
 			}
 
@@ -1983,7 +1983,7 @@ namespace App.AutoTrading
 			// current period is kept.
 			if (propertiesItem != null)
 				strat.TimeFrameInfo = strat.TimeFrameInfo
-					.CopyWith(strat.TimeFrameInfo.GetPeriod(), TradeHistory.TradeApplication.Instance.TradeManager.GetHistoryType(propertiesItem.Value as InstrumentDescription));
+					.CopyWith(strat.TimeFrameInfo.Period, TradeHistory.TradeApplication.Instance.TradeManager.GetHistoryType(propertiesItem.Value as InstrumentDescription));
 
 			strat.callBack(properties);
 		}
@@ -2068,7 +2068,7 @@ namespace App.AutoTrading
 			Position position = trading as Position;
 			if (position != null)
 				return strat.Contains(position.GetStrategyId())
-					|| position.GetParentOrderId() != "-1" && strat.Contains(position.GetParentOrderId());
+					|| position.OpenOrderId != "-1" && strat.Contains(position.OpenOrderId);
 
 			Trade trade = trading as Trade;
 			return trade != null && strat.Contains(trade.OrderId);

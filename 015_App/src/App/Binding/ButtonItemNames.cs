@@ -11,8 +11,6 @@ namespace App.Binding
 		extension(global::Charting.ButtonItem item)
 		{
 			public string Caption => item.text;
-
-			public EventHandler ClickHandler => item.clickHandler;
 		}
 	}
 }

@@ -13,11 +13,6 @@ namespace App.Binding
 			return offset.TickValue;
 		}
 
-		public static int GetDecimalPlaces(this global::Charting.PriceOffset offset)
-		{
-			return offset.DecimalPlaces;
-		}
-
 		public static decimal ToDecimal(this global::Charting.PriceOffset offset)
 		{
 			return offset.GetPriceOffset();

@@ -255,7 +255,7 @@ namespace App.Binding
 				DecimalValue decimalValue = (DecimalValue)prop.GetValue();
 				advancedNumeric.Minimum = decimalValue.GetIncrement();
 				advancedNumeric.Maximum = new decimal(100000000);
-				advancedNumeric.DecimalPlaces = decimalValue.GetDecimalPlaces();
+				advancedNumeric.DecimalPlaces = decimalValue.DecimalPlaces;
 				advancedNumeric.Increment = decimalValue.GetIncrement();
 				advancedNumeric.AllowMinus = prop.AllowMinus;
 				advancedNumeric.RoundToValue = decimalValue.GetIncrement();
@@ -891,7 +891,7 @@ namespace App.Binding
 				{
 					ButtonAction buttonAction = (ButtonAction)prop.GetValue();
 					control.Text = buttonAction.Caption;
-					control.Click += buttonAction.ClickHandler;
+					control.Click += buttonAction.clickHandler;
 				}
 				break;
 			case 211:

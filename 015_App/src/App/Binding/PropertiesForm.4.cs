@@ -396,7 +396,7 @@ namespace App.Binding
         {
             // The edit portion is the closed box's face. There only the line is drawn, with no
             // "px" label.
-            bool isAmount = ((DrawItemHelper)(object)e).IsEditPortion();
+            bool isAmount = ((DrawItemHelper)(object)e).IsEditArea;
 
             // Index -1 means there is no item to draw, which happens for an empty selection.
             if (e.Index == -1 || !(sender is AdvancedComboBox))

@@ -217,7 +217,7 @@ namespace App.Binding {
                                 : Charting.Localization2.Translate(tDefinit.GetName());
                             label.Name = tDefinit.GetName() + ".label";
                             label.Font = ThemeManager.GetCurrent().GetFonts()
-                                .GetLabelFont();
+                                .GetTextFont();
                             label.Anchor = AnchorStyles.Top | AnchorStyles.Left;
                             label.TextAlign = ContentAlignment.MiddleLeft;
                             // Without an explicit OffsetX the label takes half the width plus 9

@@ -82,17 +82,6 @@ namespace App.ModelCards
             return (response as global::Connections.TerminalMessage)?.azpe ?? string.Empty;
         }
 
-        /// <summary>The model's id, by which the details window finds it (GetModelId).</summary>
-        public static int __naf3d6d7629e37433abd1ccf2(this PortfolioSnapshot model)
-        {
-            return model.PortfolioId;
-        }
-
-        /// <summary>The model's id, as a removal request names it (GetModelId).</summary>
-        public static int __n3e72e8acaacf59214beeaaaf(this PortfolioSnapshot model)
-        {
-            return model.PortfolioId;
-        }
     }
 
     /// <summary>
@@ -102,11 +91,6 @@ namespace App.ModelCards
     /// </summary>
     public static class PanelHostNames
     {
-        extension(App.Panels.ApplicationPanelBase panel)
-        {
-            public App.Panels.IPanelHost atsz => panel.HostPanel;
-        }
-
         public static bool drp(this App.Panels.IPanelHost host, App.Panels.ApplicationPanelBase panel)
         {
             if (panel == null)

@@ -348,10 +348,10 @@ namespace App.ModelCards {
             var activeForm = GetInnermostPanel(ParentForm as App.Panels.ApplicationPanelBase);
             if (activeForm == null)
                 return System.Windows.Forms.Form.ActiveForm == this.ParentForm;
-            if (activeForm.atsz == null)
+            if (activeForm.HostPanel == null)
                 return System.Windows.Forms.Form.ActiveForm == activeForm;
 
-            return activeForm.atsz.drp(activeForm);
+            return activeForm.HostPanel.drp(activeForm);
         }
 
         /// <summary>
@@ -587,7 +587,7 @@ namespace App.ModelCards {
             if (!((cardModel as CardModel)?.awqv is GroupAccount modelCard))
                 return;
 
-            global::PortfolioManagement.ModelNavigator.aaww(this.Core, modelCard.__naf3d6d7629e37433abd1ccf2());
+            global::PortfolioManagement.ModelNavigator.aaww(this.Core, modelCard.PortfolioId);
         }
 
         private void OnRemoveModelRequested(ModelInfo cardModel)
@@ -598,7 +598,7 @@ namespace App.ModelCards {
             var portfolioSystemId = Core.FeatureFlags.DCache.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
             if (!portfolioSystemId.HasValue)
                 return;
-            var deleteModelRequest = new Connection.ModelSelectionRequest(portfolioSystemId.Value, modelCard.__n3e72e8acaacf59214beeaaaf());
+            var deleteModelRequest = new Connection.ModelSelectionRequest(portfolioSystemId.Value, modelCard.PortfolioId);
             Core.FeatureFlags.DCache?.__n8cbe0d8a635fd93d84e78380(deleteModelRequest);
         }
 

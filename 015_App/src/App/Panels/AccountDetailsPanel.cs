@@ -572,7 +572,7 @@ namespace App.Panels {
                 // that was passed in.
                 if (com.TalnoNor.Trading.cache.Account.IsAllLookupAccount(selectedAccs))
                 {
-                    var accList = multiCache.Accounts.LookupAccounts();
+                    var accList = multiCache.Accounts.GetAccounts();
                     for (int i = 0; i < accList.Count; i++)
                     {
                         var acc = accList[i];
@@ -603,7 +603,7 @@ namespace App.Panels {
             }
             else
             {
-                var accList = multiCache.Accounts.LookupAccounts();
+                var accList = multiCache.Accounts.GetAccounts();
                 if (accList != null && accList.Count > 0 && accList[0] != null)
                 {
                     var acc = accList[0];
@@ -2307,7 +2307,7 @@ namespace App.Panels {
                     VerticalPanelDataProviderItem verticalPanelDataProviderItemData;
                     // Settings can come as a complex property list or as serialized text. Both
                     // forms are applied onto the existing item.
-                    if (accountC.GetValueType() == ComplexPropertyType)
+                    if (accountC.TypeCode == ComplexPropertyType)
                     {
                         verticalPanelDataProviderItemData = new VerticalPanelDataProviderItem((ArrayList)accountC.GetValue());
                     }

@@ -66,7 +66,7 @@ namespace App.Panels
             ichartVM.ViewSettings.ModelItemChanged += new ChartItems.ItemChangedHandler<ChartPropertyKey>(MVCModelItemChanged);
 
             ichartVM.DataCallBack(new Action<ChartDataCollection>(ApplyCashUpdate));
-            ichartVM.RefreshCallBack(new RefreshHandler(InvokePopulateCallback));
+            ichartVM.AddRefreshCallback(new RefreshHandler(InvokePopulateCallback));
             ichartVM.ResizeCallBack(new EventHandler(OnContentPanelResized));
             this._remoteModel = new ChartViewModel(ichartVM.ViewSettings);
             this.accountService = new AccountProvider();

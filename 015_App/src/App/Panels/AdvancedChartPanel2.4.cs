@@ -60,7 +60,7 @@ namespace App.Panels{
 					widget.RemoveLoadedHandler(new Action(HandleLoaded));
 					widget.RemoveChartEventHandler(new Action<ChartDataCollection>(HandleChartEvent));
 					widget.RemoveChartEventHandler(new Action<ChartDataCollection>(ApplyCashUpdate));
-					widget.RemoveRefreshHandler(new RefreshHandler(InvokePopulateCallback));
+					widget.RemoveRefreshCallback(new RefreshHandler(InvokePopulateCallback));
 					widget.RemoveResizeHandler(new EventHandler(OnContentPanelResized));
 					if(widget.ViewSettings!=null)widget.ViewSettings.ModelItemChanged-=MVCModelItemChanged;
 					widget.Release();widget=null;

@@ -138,19 +138,19 @@ namespace App.Panels
                 case 5:
                     return ConvertVolume(this.info.GetDelta());
                 case 6:
-                    return this.info.GetBuyVolumePercent();
+                    return this.info.BuyPercent;
                 case 7:
-                    return this.info.GetSellVolumePercent();
+                    return this.info.SellPercent;
                 case 8:
-                    return this.info.GetDeltaPercent();
+                    return this.info.DeltaPercent;
                 case 9:
-                    return ConvertVolume(this.info.GetAverageSize());
+                    return ConvertVolume(this.info.AverageSize);
                 case 10:
-                    return this.info.GetBigTotalVolumePercent(VolumeUnits.ConvertAmount(this.symbolInfo, this.rangeFrom, false));
+                    return this.info.PercentAbove(VolumeUnits.ConvertAmount(this.symbolInfo, this.rangeFrom, false));
                 case 11:
-                    return this.info.GetBigSellVolumePercent(VolumeUnits.ConvertAmount(this.symbolInfo, this.rangeTo, false));
+                    return this.info.SellPercentAbove(VolumeUnits.ConvertAmount(this.symbolInfo, this.rangeTo, false));
                 case 12:
-                    return this.info.GetBigBuyVolumePercent(VolumeUnits.ConvertAmount(this.symbolInfo, this.sessionFilter, false));
+                    return this.info.BuyPercentAbove(VolumeUnits.ConvertAmount(this.symbolInfo, this.sessionFilter, false));
                 case 13:
                     return this.info.OpenInterest;
                 // Unknown columns yield 0.0 rather than throwing.

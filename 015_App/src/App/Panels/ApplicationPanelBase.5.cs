@@ -995,8 +995,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.GetValue() is ColorPair)
                     {
                         var color = (ColorPair)property.GetValue();
-                        accountLinkFilter.GroupHeaderBackColor = color.GetForeColor();
-                        accountLinkFilter.AlternateRowBackColor = color.GetBackColor();
+                        accountLinkFilter.GroupHeaderBackColor = color.FirstColor;
+                        accountLinkFilter.AlternateRowBackColor = color.SecondColor;
                     }
                 }
 
@@ -1006,8 +1006,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.GetValue() is ColorPair)
                     {
                         var color = (ColorPair)property.GetValue();
-                        accountLinkFilter.SelectionForeColor = color.GetForeColor();
-                        accountLinkFilter.SelectionBackColor = color.GetBackColor();
+                        accountLinkFilter.SelectionForeColor = color.FirstColor;
+                        accountLinkFilter.SelectionBackColor = color.SecondColor;
                     }
                 }
 
@@ -1017,8 +1017,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.GetValue() is ColorPair)
                     {
                         var color = (ColorPair)property.GetValue();
-                        accountLinkFilter.ColorLabelColor = color.GetForeColor();
-                        accountLinkFilter.SelectedRowBackColor = color.GetBackColor();
+                        accountLinkFilter.ColorLabelColor = color.FirstColor;
+                        accountLinkFilter.SelectedRowBackColor = color.SecondColor;
                     }
                 }
 
@@ -1028,8 +1028,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.GetValue() is ColorPair)
                     {
                         var color = (ColorPair)property.GetValue();
-                        accountLinkFilter.GroupBackColor = color.GetForeColor();
-                        accountLinkFilter.HoverTextColor = color.GetBackColor();
+                        accountLinkFilter.GroupBackColor = color.FirstColor;
+                        accountLinkFilter.HoverTextColor = color.SecondColor;
                     }
                 }
 
@@ -1039,7 +1039,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.GetValue() is ColorPair)
                     {
                         var color = (ColorPair)property.GetValue();
-                        accountLinkFilter.BorderColor = color.GetBackColor();
+                        accountLinkFilter.BorderColor = color.SecondColor;
                     }
                 }
 
@@ -1049,7 +1049,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.GetValue() is ColorPair)
                     {
                         var color = (ColorPair)property.GetValue();
-                        accountLinkFilter.HeaderBackColor = color.GetBackColor();
+                        accountLinkFilter.HeaderBackColor = color.SecondColor;
                     }
                 }
 
@@ -1058,8 +1058,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 {
                     if (property.GetValue() is ColorPair)
                     {
-                        var backColor = ((ColorPair)property.GetValue()).GetBackColor();
-                        var foreColor = ((ColorPair)property.GetValue()).GetForeColor();
+                        var backColor = ((ColorPair)property.GetValue()).SecondColor;
+                        var foreColor = ((ColorPair)property.GetValue()).FirstColor;
                         accountLinkFilter.FooterBackColor = backColor;
                         // An empty fore colour clears TotalRowBackColor only if the property
                         // carries the allowEmptyForeC tag. Otherwise the existing colour is kept.
@@ -1084,7 +1084,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     var parentRowColors = property.GetValue() as ColorPair;
                     if (parentRowColors != null)
                     {
-                        accountLinkFilter.HoverBackColor = parentRowColors.GetBackColor();
+                        accountLinkFilter.HoverBackColor = parentRowColors.SecondColor;
                     }
                 }
             }

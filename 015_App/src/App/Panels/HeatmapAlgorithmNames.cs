@@ -17,9 +17,6 @@ namespace App.Panels
 
         extension(Algorithms.AlgorithmCache cache)
         {
-            /// <summary>The announced calculations of the kind (a copy).</summary>
-            public List<Algorithms.AlgorithmInfo> CurrentAlgorithmsID(AlgorithmType algorithmType) => cache.GetAlgorithmsByType(algorithmType);
-
             public void AddSubscribtionComponentsAlgorithm(Algorithms.IMessageHandler panel, long algorithmId) => cache.Subscribe(panel, algorithmId);
 
             public void RemoveSubscribtionComponentsAlgorithm(Algorithms.IMessageHandler panel, long algorithmId) => cache.Unsubscribe(panel, algorithmId);

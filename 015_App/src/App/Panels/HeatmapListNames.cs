@@ -13,11 +13,5 @@ namespace App.Panels
             /// <summary>The custom lists the server sent.</summary>
             public global::Trading.CustomLists.CustomListCache GetLists() => instruments.StoredData;
         }
-
-        extension(global::Trading.CustomLists.CustomListCache lists)
-        {
-            /// <summary>The lists a heatmap shows: the industry lists (CustomListCache.GetCustomListsOfKind).</summary>
-            public List<global::Trading.CustomLists.CustomList> GetHeatmapLists() => lists.GetCustomListsOfKind();
-        }
     }
 }

@@ -205,7 +205,7 @@ namespace App.Panels
                 var algorithmWorker = AppContext.AppSession()?.AccountData?.DCache?.TickChecker;
                 if (algorithmWorker != null)
                 {
-                    long commonId = algorithmWorker.CurrentAlgorithmsID(AlgorithmType.HeatMapListId)
+                    long commonId = algorithmWorker.GetAlgorithmsByType(AlgorithmType.HeatMapListId)
                                            .FirstOrDefault(a => a.GetUserInstrumentListIDs().Contains(instrumentList.GetId()))
                                            ?.RequestID ?? -1;
                     // -1 is the "not found" marker from the lookup above, so nothing is removed
@@ -280,7 +280,7 @@ namespace App.Panels
             // AccountData itself is read without a null check.
             DataCache dc = FeatureToggles == null ? null : global::FeatureToggles.AccountData.DCache;
             if (dc?.Instruments is UserDataLists udl)
-                return udl.GetLists().GetHeatmapLists();
+                return udl.GetLists().GetCustomListsOfKind();
             else
                 return new List<InstrumentList>();
         }
@@ -369,7 +369,7 @@ namespace App.Panels
             List<InstrumentList> targetHeatmapLists = GetInstrumentLists();
             // A list can belong to several HeatMapListId algorithms; UnionWith keeps one entry per
             // list id because the set treats equal ids as duplicates.
-            foreach (Algorithm2 algorithm in algorithmWorker.CurrentAlgorithmsID(AlgorithmType.HeatMapListId))
+            foreach (Algorithm2 algorithm in algorithmWorker.GetAlgorithmsByType(AlgorithmType.HeatMapListId))
             {
                 var neededLists = targetHeatmapLists.Where(hml => algorithm.GetUserInstrumentListIDs().Contains(hml.GetId()));
                 if (neededLists != null)
@@ -397,11 +397,11 @@ namespace App.Panels
             // -1 means no HeatMapListId algorithm lists this instrument list, and it is never
             // passed to add or remove.
             if (oldInstrumentList != null)
-                oldAlgorithmCommonId = oecAlgorithnsHandler.CurrentAlgorithmsID(AlgorithmType.HeatMapListId)
+                oldAlgorithmCommonId = oecAlgorithnsHandler.GetAlgorithmsByType(AlgorithmType.HeatMapListId)
                     .FirstOrDefault(a => a.GetUserInstrumentListIDs().Contains(oldInstrumentList.GetId()))
                     ?.RequestID ?? -1;
             if (newInstrumentList != null)
-                newAlgorithmCommonId = oecAlgorithnsHandler.CurrentAlgorithmsID(AlgorithmType.HeatMapListId)
+                newAlgorithmCommonId = oecAlgorithnsHandler.GetAlgorithmsByType(AlgorithmType.HeatMapListId)
                     .FirstOrDefault(a => a.GetUserInstrumentListIDs().Contains(newInstrumentList.GetId()))
                     ?.RequestID ?? -1;
 

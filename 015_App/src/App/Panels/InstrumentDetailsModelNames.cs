@@ -199,12 +199,6 @@ namespace App.Panels
 			item.AddFeeItems(itemsForTable);
 		}
 
-		/// <summary>The custodial plans the cache holds (by plan id).</summary>
-		public static PlanRateCache GetCustodialPlanCache(this DataCache2 cache) => cache.DialogCache;
-
-		/// <summary>The commission cache that holds the custodial plans' rows.</summary>
-		public static PlanRateCache GetCommissionCache(this DataCache2 cache) => cache.DialogCache;
-
 		/// <summary>The custodial plan's row for the instrument (instrument, its group, else the plan's default).</summary>
 		public static MarkupRow GetPlan(this PlanRateCache cache, long planId, IInstrument instrument) =>
 			cache?.GetPlanRates(planId)?.GetRate(instrument);
@@ -248,8 +242,5 @@ namespace App.Panels
 	/// <summary>The fee tiers' locale under the panel's Localizer (Resources.Localizer) too.</summary>
 	internal static class InstrumentDetailsLocalizerNames
 	{
-		extension(global::Resources.Localizer)
-		{
-		}
 	}
 }

@@ -485,7 +485,7 @@ namespace App.Panels
                     return res.Item2;
                 if (key == _CUSTODIAL_FEE)
                 {
-                    var ap = ((CachedInstrument)instrument).DataCache.GetCustodialPlanCache().GetPlan(account.CustodialPlanId, instrument);
+                    var ap = ((CachedInstrument)instrument).DataCache.DialogCache.GetPlan(account.CustodialPlanId, instrument);
                     return ap?.GetDescription();
                 }
                 if (key == _SHORT_POSITION_INTEREST)

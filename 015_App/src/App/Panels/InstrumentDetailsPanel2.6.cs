@@ -867,7 +867,7 @@ namespace App.Panels
             }
             // The custodial table row is shown when the cache has a custodial plan row for the
             // account's custodial plan and this instrument.
-            if (account != null && Core2.AppContext.AppSession().AccountData.DCache.GetCommissionCache().GetCustodialCommisionPlanRow(account.CustodialPlanId, instrument) != null) itemsForTable.Add(CustodialTable);
+            if (account != null && Core2.AppContext.AppSession().AccountData.DCache.DialogCache.GetCustodialCommisionPlanRow(account.CustodialPlanId, instrument) != null) itemsForTable.Add(CustodialTable);
 
             if (instrument != null)
             {

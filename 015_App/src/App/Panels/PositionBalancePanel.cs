@@ -56,12 +56,12 @@ namespace App.Panels
       jbInit();
       // Every handler and listener added here is removed in destroy; both lists must stay in step,
       // or a closed panel will keep getting position events.
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddAccountImbalanceEventHandler(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddAccountChangedHandler(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionAddedHandler(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionUpdatedHandler(OnPositionUpdated);
       Core2.AppContext.AppSession().AccountData.GetTradingCache().RegisterAccountImbalanceListener(OnPositionUpdated);
       Core2.AppContext.AppSession().AccountData.GetTradingCache().RegisterAccountChangedListener(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionEventHandler(OnPositionRemoved);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().RegisterPositionUpdateListener(OnPositionRemoved);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
       HelpTopic = "balancePanel.helpIndex";
       UpdatePanelName();
     }
@@ -509,7 +509,7 @@ namespace App.Panels
       {
         // The open orders are loaded once and handed to every row, and any failure is ignored so
         // the base totals are still recalculated.
-        var orders = (Core2.AppContext.AppSession().AccountData.GetTradingCache() as TotalsCalculator).GetOpenOrders(true);
+        var orders = (Core2.AppContext.AppSession().AccountData.GetTradingCache() as TotalsCalculator).GetAllOrders(true);
         foreach (PositionBalanceRow balanceItem in balanceRows.Values)
         {
           balanceItem.SetOrders(orders);
@@ -670,10 +670,10 @@ namespace App.Panels
         userSelector.UserChanged -= OnUserChanged;
       if (PositionStore != null)
         PositionStore.RowDoubleClicked -= new GridRowEventHandler(OnRowDoubleClicked);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemoveAccountImbalanceEventHandler(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemoveAccountChangedHandler(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionEventHandler(OnPositionRemoved);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().UnregisterPositionUpdateListener(OnPositionRemoved);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionAddedHandler(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionUpdatedHandler(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
       Core2.AppContext.AppSession().AccountData.GetTradingCache().UnregisterAccountImbalanceListener(OnPositionUpdated);
       Core2.AppContext.AppSession().AccountData.GetTradingCache().UnregisterAccountChangedListener(OnPositionUpdated);
       base.destroy();
@@ -775,7 +775,7 @@ namespace App.Panels
       // Live-update mode is held for the whole replay and only turned off after the loop, so the
       // table repaints once rather than per position.
       PositionStore.IsLiveUpdating = true;
-      List<IPosition> positions = FeatureToggles.FeatureFlags.GetTradingCache().GetAllPositions();
+      List<IPosition> positions = FeatureToggles.FeatureFlags.GetTradingCache().ActivePositions;
       // Aggregated positions are appended to the plain ones, and both go through the same update
       // path, so their rows share the key scheme set by aggregateBySymbol.
       positions.AddRange(FeatureToggles.FeatureFlags.GetTradingCache().GetAggregatedPositions());

@@ -10,12 +10,6 @@ namespace App.Panels
     {
         extension(ProjectModel.ProjectEntry project)
         {
-            public string GetName() => project.FileName;
-
-            public string GetFileName() => project.FileName;
-
-            public string GetFullName() => project.VisibleName;
-
             public string ShortName => project.BaseName;
 
             public string GetScriptKey() => project.LowerPath;

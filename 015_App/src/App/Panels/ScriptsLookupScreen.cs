@@ -405,7 +405,7 @@ namespace App.Panels
 
             if (curScript != null)
             {
-                BuilderManager.Instance.OpenSourceFile(curScript.GetFileName());
+                BuilderManager.Instance.OpenSourceFile(curScript.FileName);
                 this.Close();
             }
         }
@@ -416,13 +416,13 @@ namespace App.Panels
 
             if (curScript != null)
             {
-                string curScriptName = curScript.GetFileName();
+                string curScriptName = curScript.FileName;
 
                 // Deletion is blocked while any running script has the same name. The list is
                 // re-read on each iteration.
                 for (int i = 0; i < AppContext.AppSession().AccountData.GetRunningScripts().Count; i++)
                 {
-                    if (((RunningScript)AppContext.AppSession().AccountData.GetRunningScripts()[i]).GetName() == curScript.GetName())
+                    if (((RunningScript)AppContext.AppSession().AccountData.GetRunningScripts()[i]).GetName() == curScript.FileName)
                     {
                         AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.lookup.scripts.CannotDeleteSelectedScript") + " " + curScriptName, global::Charting.ActiveTradeManager.GetProductName());
                         return;
@@ -556,7 +556,7 @@ namespace App.Panels
                 ScriptProject script = (treeView.SelectedNode.Value as ScriptTreeItem)?.Script as ScriptProject;
                 if (script != null)
                 {
-                    fullName = script.GetFullName();
+                    fullName = script.VisibleName;
                     shortName = script.ShortName;
                     // For a project, the script key is returned instead of the path.
                     // SelectedScriptPath is used only when the selection is not a project.
@@ -1155,11 +1155,11 @@ namespace App.Panels
 
                     // Files whose name starts with the excluded prefix are skipped, compared
                     // case-insensitively.
-                    if (script != null && !(script.GetFileName().ToLower().StartsWith(ProjectPaths.GetExcludedPrefix().ToLower())))
+                    if (script != null && !(script.FileName.ToLower().StartsWith(ProjectPaths.GetExcludedPrefix().ToLower())))
                     {
-                        if (filter == null || filter.Contains(script.GetFullName()))
+                        if (filter == null || filter.Contains(script.VisibleName))
                         {
-                            bool isNeedScripToAdd = (type == ProjectType.Macros) || IAccountPerformItems.IsScriptAllowed(script.GetFileName());
+                            bool isNeedScripToAdd = (type == ProjectType.Macros) || IAccountPerformItems.IsScriptAllowed(script.FileName);
 
                             // When _excludeMacroses is true, scripts that pass the allow check
                             // (every macro and every script IAccountPerformItems allows) are
@@ -1195,30 +1195,30 @@ namespace App.Panels
                     // A script is shown if the search matches its short name, full name,
                     // description or version.
                     if (IsMatch(script.ShortName, orSearch) ||
-                        IsMatch(script.GetFullName(), orSearch) || 
+                        IsMatch(script.VisibleName, orSearch) || 
                         IsMatch(script.GetDescription(), orSearch) ||
                         IsMatch(script.GetVersion(), orSearch))
                     {
                         // Lowercased so that folder segments and keys built from it do not depend
                         // on the file name's casing.
-                        string path = ScriptPaths.GetRelativePath(script.GetName(), sys).ToLower();
+                        string path = ScriptPaths.GetRelativePath(script.FileName, sys).ToLower();
 
                         if (script.IsSystem == false)
                         {
                             if (type == ProjectType.Indicator)
-                                path = GetFilePath(script.GetFullName(), script.Category);
+                                path = GetFilePath(script.VisibleName, script.Category);
                             else if (type == ProjectType.Strategy)
                             {
-                                path = GetFilePath(script.GetFullName(), script.Category);
+                                path = GetFilePath(script.VisibleName, script.Category);
                                 if (System.IO.Path.IsPathRooted(path))
-                                    path = GetFilePath(script.GetFullName(), script.Category);
+                                    path = GetFilePath(script.VisibleName, script.Category);
                             }
                             else if (type == ProjectType.Autobroker)
-                                path = GetFilePath(script.GetFullName(), script.Category);
+                                path = GetFilePath(script.VisibleName, script.Category);
                             else if (type == ProjectType.Lab)
-                                path = GetFilePath(script.GetFullName(), script.Category);
+                                path = GetFilePath(script.VisibleName, script.Category);
                             else if (type == ProjectType.Macros)
-                                path = GetFilePath(script.GetFullName(), script.Category);
+                                path = GetFilePath(script.VisibleName, script.Category);
                         }
                         // A system script with a category is nested under a folder named after
                         // that category.
@@ -1256,7 +1256,7 @@ namespace App.Panels
                                         // backslash. If the name has no backslash, Substring(0,
                                         // -1) throws, and the surrounding catch drops this script
                                         // from the tree.
-                                        subFolderNode.Key = script.GetName().ToLower().Substring(0, script.GetName().LastIndexOf('\\'));
+                                        subFolderNode.Key = script.FileName.ToLower().Substring(0, script.FileName.LastIndexOf('\\'));
                                         break;
                                     }
                                 }
@@ -1309,7 +1309,7 @@ namespace App.Panels
                             scriptItem.Description = "";
                         // A new FunctionNode's key is expected to be empty here, so in practice
                         // this gives the script's name.
-                        scriptNode.Key = scriptNode.Key ?? script.GetName();
+                        scriptNode.Key = scriptNode.Key ?? script.FileName;
 
                         node.Children.Add(scriptNode);
 

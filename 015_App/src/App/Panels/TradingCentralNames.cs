@@ -15,8 +15,6 @@ namespace App.Panels
         {
             /// <summary>The daily report is the technical analysis request.</summary>
             public TechnicalAnalysisRequest DailyRequest => service.TechnicalAnalysisQuery;
-            public AlertsRequest AlertsRequest => service.AlertsQuery;
-            public CandlestickRequest CandlestickRequest => service.CandlestickQuery;
 
             /// <summary>The instrument's ticker for the reports: the product all three requests ask about.</summary>
             public void SetTicker(string ticker) { service.Product = ticker; }
@@ -24,22 +22,17 @@ namespace App.Panels
 
         extension(TradingCentralRequest request)
         {
-            public int GetDays() { return request.Days; }
             public void SetDays(int days) { request.Days = days; }
-            public bool GetLastOnly() { return request.LastOnly; }
             public void SetLastOnly(bool lastOnly) { request.LastOnly = lastOnly; }
         }
 
         extension(TechnicalAnalysisRequest request)
         {
-            public Term GetTerm() { return request.Term; }
             public void SetTerm(Term term) { request.Term = term; }
         }
 
         extension(ChartInfo data)
         {
-            public string ImageLink => data.ImageUrl;
-            public ChartLevels ChartLevels => data.Levels;
             public Term Term => data.Horizon;
         }
     }

@@ -188,7 +188,7 @@ namespace App.Panels
                 if (blotterControl.SelectedTabContent == dailyInfoControl)
                 {
                     currentRequest = service.DailyRequest;
-                    collection.Add(property = new PropertyItem("panel.tradingCentral.Term", service.DailyRequest.GetTerm(), 185, "property.Options")
+                    collection.Add(property = new PropertyItem("panel.tradingCentral.Term", service.DailyRequest.Term, 185, "property.Options")
                     {
                         Items = new Utils.ComboItem[]
                         {
@@ -203,21 +203,21 @@ namespace App.Panels
                 }
                 else if (blotterControl.ActiveControl == alertsInfoControl)
                 {
-                    currentRequest = service.AlertsRequest;
+                    currentRequest = service.AlertsQuery;
                 }
                 else
                 {
-                    currentRequest = service.CandlestickRequest;
+                    currentRequest = service.CandlestickQuery;
                 }
 
                 var list = new ArrayList(collection);
 
-                property = new PropertyItem("panel.tradingCentral.Days", currentRequest.GetDays(), 0, "property.Options");
+                property = new PropertyItem("panel.tradingCentral.Days", currentRequest.Days, 0, "property.Options");
                 property.SetMinimum(1);
                 property.SetMaximum(termIndex);
                 list.Add(property);
 
-                property = new PropertyItem("panel.tradingCentral.LastOnly", currentRequest.GetLastOnly(), 4, "property.Options");
+                property = new PropertyItem("panel.tradingCentral.LastOnly", currentRequest.LastOnly, 4, "property.Options");
                 list.Add(property);
 
                 return list;
@@ -238,20 +238,20 @@ namespace App.Panels
 
                 if ((property = PropertyItem.Find(properties, "panel.tradingCentral.Days")) != null)
                 {
-                    send |= currentRequest.GetDays() != (Int32)property.GetValue();
+                    send |= currentRequest.Days != (Int32)property.GetValue();
                     currentRequest.SetDays((Int32)property.GetValue());
                 }
 
                 if ((property = PropertyItem.Find(properties, "panel.tradingCentral.LastOnly")) != null)
                 {
-                    send |= currentRequest.GetLastOnly() != (Boolean)property.GetValue();
+                    send |= currentRequest.LastOnly != (Boolean)property.GetValue();
                     currentRequest.SetLastOnly((Boolean)property.GetValue());
                 }
 
                 if ((property = PropertyItem.Find(properties, "panel.tradingCentral.Term")) != null)
                     if (currentRequest is TermReportRequest tc)
                     {
-                        send |= tc.GetTerm() != (Term)property.GetValue();
+                        send |= tc.Term != (Term)property.GetValue();
                         tc.SetTerm((Term)property.GetValue());
                     }
 
@@ -330,8 +330,8 @@ namespace App.Panels
         {
             if (dailyData.TryGetValue(dateTime, out var data))
             {
-                pictureBox.LoadAsync(data.ImageLink);
-                chartPanel.LevelsIndicator.Levels = data.ChartLevels;
+                pictureBox.LoadAsync(data.ImageUrl);
+                chartPanel.LevelsIndicator.Levels = data.Levels;
                 ApplyTerm(data.Term);
             }
             else
@@ -380,7 +380,7 @@ namespace App.Panels
 
             if (callbackRequest == service.DailyRequest)
                 dataType = DataType.TechnicalAnalysis;
-            else if (callbackRequest == service.AlertsRequest)
+            else if (callbackRequest == service.AlertsQuery)
                 dataType = DataType.Alert;
             else
                 dataType = DataType.Candlestick;
@@ -446,7 +446,7 @@ namespace App.Panels
                         // When the header term does not parse, the term from the current daily
                         // request is used instead.
                         if (!EnumParser.TryParse(header.Term, ref term))
-                            term = service.DailyRequest.GetTerm();
+                            term = service.DailyRequest.Term;
 
                         dailyData.Add(key, new DailyReportData(header.Media.Link, term, header.Option.Chartlevels));
                     }
@@ -592,7 +592,7 @@ namespace App.Panels
                     newFrequency = new ChartStyles.ChartScale(3, 43200);
                     break;
             }
-            if (current != null && newPeriod != current.GetPeriod())
+            if (current != null && newPeriod != current.Period)
             {
                 chart.ViewSettings.CurrentSelection = current.CloneWith(newPeriod, current.HistoryType);
                 chart.ViewSettings.SetRange(newFrequency);

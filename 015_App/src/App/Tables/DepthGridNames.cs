@@ -20,28 +20,10 @@ namespace App.Tables
                 set { host.NeedsRedraw = value; }
             }
 
-            /// <summary>The GDI handle of the back buffer (BitmapHandle).</summary>
-            public IntPtr BackBufferHandle => host.BitmapHandle;
-
             /// <summary>A back buffer of the control's new size (SetSize).</summary>
             public void CreateBackBuffer(int width, int height)
             {
                 host.SetSize(width, height);
-            }
-        }
-
-        extension(QuickTableControls.IExcelSyncExporter exporter)
-        {
-            /// <summary>The sheet takes the table's rows (UpdateData).</summary>
-            public void UpdateValues(object[,] data, Dictionary<int, Type> typesOfColumns)
-            {
-                exporter.UpdateData(data, typesOfColumns);
-            }
-
-            /// <summary>The sheet stops following the table (Stop).</summary>
-            public void StopSynchronization()
-            {
-                exporter.Stop();
             }
         }
 
@@ -73,10 +55,6 @@ namespace App.Tables
 
             /// <summary>The column of the market participant that quoted the level (Mp).</summary>
             public static LevelItemColumn Source => LevelItemColumn.Mp;
-        }
-
-        extension(Utils)
-        {
         }
     }
 }

@@ -586,7 +586,7 @@ namespace App.Tables
             // temporary DC must be deleted before the HDC is released back to Graphics.
             var dc = g.GetHdc();
             var doubleBufferContext = JalleTor.CreateCompatibleDC(dc);
-            GdiNative.SelectObject(doubleBufferContext, _timer.BackBufferHandle);
+            GdiNative.SelectObject(doubleBufferContext, _timer.BitmapHandle);
 
             JalleTor.BitBlt(dc, 0, 0, Width, Height, doubleBufferContext, 0, 0, JalleTor.TernaryRasterOperations.SRCCOPY);
             JalleTor.DeleteDC(doubleBufferContext);
@@ -656,7 +656,7 @@ namespace App.Tables
         {
             if (SynhrExcelExporter != null)
             {
-                SynhrExcelExporter.StopSynchronization();
+                SynhrExcelExporter.Stop();
                 SynhrExcelExporter = null;
             }
 
@@ -1689,7 +1689,7 @@ namespace App.Tables
                 // typeParams starts empty and is handed to the exporter together with the data.
                 // GetExportExcelData does not fill it.
                 object[,] dataValue = GetExportExcelData(VisibleColumnsForExcelSynchronization, typeParams);
-                SynhrExcelExporter.UpdateValues(dataValue, typeParams);
+                SynhrExcelExporter.UpdateData(dataValue, typeParams);
             }
             catch (Exception e)
             {
@@ -1697,7 +1697,7 @@ namespace App.Tables
 
                 if (SynhrExcelExporter != null)
                 {
-                    SynhrExcelExporter.StopSynchronization();
+                    SynhrExcelExporter.Stop();
                     SynhrExcelExporter = null;
                 }
             }

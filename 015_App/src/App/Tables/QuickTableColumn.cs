@@ -94,8 +94,8 @@ namespace App.Tables {
                 // is ignored.
                 if (value is ColorPair) {
                     var colors = value as ColorPair;
-                    this.BackColor = colors.GetBackColor();
-                    this.ForeColor = colors.GetForeColor();
+                    this.BackColor = colors.SecondColor;
+                    this.ForeColor = colors.FirstColor;
                 }
             }
         }

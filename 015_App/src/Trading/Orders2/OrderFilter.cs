@@ -47,7 +47,7 @@ namespace Trading.Orders2
             {
                 // The pending-order lookup wins. The closed-position cache is only consulted when
                 // no pending entry exists for the id.
-                CachedOrder obj = LogInManager.Instance.DCache.getPendingOrdersCache().getBaseOrderPosition(PosIds[i]);
+                CachedOrder obj = LogInManager.Instance.DCache.OpenOrdersCache.getBaseOrderPosition(PosIds[i]);
                 bool flag = obj != null;
                 if (flag)
                 {
@@ -55,7 +55,7 @@ namespace Trading.Orders2
                 }
                 else
                 {
-                    ClosedPosition obj2 = LogInManager.Instance.DCache.getPendingOrdersCache().getClosedPosition(PosIds[i]);
+                    ClosedPosition obj2 = LogInManager.Instance.DCache.OpenOrdersCache.getClosedPosition(PosIds[i]);
                     bool flag2 = obj2 != null;
                     if (flag2)
                     {
@@ -71,7 +71,7 @@ namespace Trading.Orders2
             {
                 for (int j = 0; j < list.Count; j++)
                 {
-                    list2.Add(list[j].getPosId());
+                    list2.Add(list[j].GetId());
                 }
             }
             return list2;

@@ -15,11 +15,6 @@ namespace Trading.Orders2
             {
                 return cache.GetCurrentUser()?.Login ?? cache.UserName;
             }
-
-            public IOrderBook getPendingOrdersCache()
-            {
-                return cache.OpenOrdersCache;
-            }
         }
 
         extension(IOrderBook book)
@@ -32,14 +27,6 @@ namespace Trading.Orders2
             public Position2 getClosedPosition(string id)
             {
                 return book.ClosedPositions?.Find(p => p.GetId() == id);
-            }
-        }
-
-        extension(PositionBase item)
-        {
-            public string getPosId()
-            {
-                return item.GetId();
             }
         }
     }

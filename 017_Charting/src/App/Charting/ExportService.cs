@@ -112,7 +112,7 @@ namespace App.Charting
 
                             sourceKey += cashItem.PriceType.ToString();
 
-                            string baseName = cashItem.GetInstrument().FileName;
+                            string baseName = cashItem.GetInstrument().DisplayName;
                             baseName += "_" + periodName;
                             baseName += "(" + Charting.Localization2.Translate(sourceKey) + ")";
                             // Strips path separators and the drive colon so the localized source
@@ -207,7 +207,7 @@ namespace App.Charting
                                     // Without a time range no bar is collected, and the export
                                     // ends as "Not data". The bar range excludes To; the tick
                                     // range includes it.
-                                    if (historyParams.HasTimeRange())
+                                    if (historyParams.HasRange)
                                     {
                                         if (interval.Ticks >= historyParams.From
                                             && interval.Ticks < historyParams.To)
@@ -341,7 +341,7 @@ namespace App.Charting
                             // Column 0 holds the timestamp in DateTime ticks. A value outside
                             // DateTime's range throws and ends the export as a failure.
                             long ticks = (long)cfi[i, 0];
-                            if (!historyParams.HasTimeRange() || (ticks >= historyParams.From && ticks <= historyParams.To))
+                            if (!historyParams.HasRange || (ticks >= historyParams.From && ticks <= historyParams.To))
                             {
                                 DateTime dateTime = new DateTime(ticks);
 

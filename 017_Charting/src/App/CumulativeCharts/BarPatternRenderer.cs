@@ -121,8 +121,8 @@ namespace App.CumulativeCharts
             get
             {
                 return chartControl.CurrentTimeFrame != null
-                    && (chartControl.CurrentTimeFrame.GetDataType() != default(ChartDataType)
-                        || chartControl.CurrentTimeFrame.GetKind() != default(TimeIntervalUtils.SelectionKind) && chartControl.CurrentTimeFrame.GetPeriod() == 2011);
+                    && (chartControl.CurrentTimeFrame.ChartDataType != default(ChartDataType)
+                        || chartControl.CurrentTimeFrame.GetKind() != default(TimeIntervalUtils.SelectionKind) && chartControl.CurrentTimeFrame.Period == 2011);
             }
         }
 

@@ -86,7 +86,7 @@ namespace App.CumulativeCharts
             if (cashItemSeries == null)
                 return -1;
 
-            int barIdx = (int)pc.GetBarIndexByTime(pc.GetTimeByX(scrX));
+            int barIdx = (int)pc.TimeToBar(pc.PixelToTime(scrX));
             if (barIdx >= 0)
             {
                 decimal Open = 0;

@@ -130,7 +130,7 @@ namespace App.CumulativeCharts {
                 Color borderColor = Color.FromArgb(200, rangeSettings.Color);
                 Color fillColor = Color.FromArgb(IsHovered ? 150 : 50, rangeSettings.Color);
 
-                int sx =(int)window.fie.__n84cfae9b5d274466348d3427((decimal)stick.Data,null);
+                int sx =(int)window.fie.TimeToPixel((decimal)stick.Data,null);
                 int gum = labelFont.Height+2;
                 int length = 80;
                 // Skips the marker when it and its label width lie fully outside the area on

@@ -30,8 +30,8 @@ namespace App.Drawing
             double maxValue = Math.Max(tool.GeneratrixPoints[0][0], tool.GeneratrixPoints[1][0]);            
 			// Ceiling and floor keep the scanned bar range inside the two user points, so a point
 			// placed between bars never pulls in a bar outside them.
-			int first = (int)Math.Ceiling(ww.valueConvert.toBarIndex((decimal)minValue)); 
-			int last = (int)Math.Floor(ww.valueConvert.toBarIndex((decimal)maxValue));
+			int first = (int)Math.Ceiling(ww.valueConvert.TimeToBar((decimal)minValue)); 
+			int last = (int)Math.Floor(ww.valueConvert.TimeToBar((decimal)maxValue));
 			// An even LineCount is reduced by one, so margin is always odd; for example 4 gives 3
 			// and 5 stays 5.
 			int margin = ((tool.LineCount % 2) == 0) ? tool.LineCount - 1 : tool.LineCount;
@@ -264,9 +264,9 @@ namespace App.Drawing
 									// In candle mode half a bar width in pixels is added after
 									// conversion, so the vertex sits on the bar center; the line
 									// modes instead add it to the bar index before conversion.
-									points1[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p].getPosition(), null) + (int)halfBarWidth, (int)ww.valueConvert.priceToPixel(drawTool.LineGroups[i][p].getVal()));
+									points1[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p].getPosition(), null) + (int)halfBarWidth, (int)ww.valueConvert.PriceToValue(drawTool.LineGroups[i][p].getVal()));
 										
-									points2[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p + 2].getPosition(), null) + (int)halfBarWidth, (int)ww.valueConvert.priceToPixel(drawTool.LineGroups[i][p + 2].getVal()));
+									points2[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p + 2].getPosition(), null) + (int)halfBarWidth, (int)ww.valueConvert.PriceToValue(drawTool.LineGroups[i][p + 2].getVal()));
                                 }
                                 break;
                             case DataMode.charLine:
@@ -274,20 +274,20 @@ namespace App.Drawing
                                 {
 									
                                     points1[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p].getPosition() + (decimal)halfBarWidth, null),
-                                        (int)ww.valueConvert.priceToPixel(series.settings.LogScale.toScale(drawTool.LineGroups[i][p].getVal())));
+                                        (int)ww.valueConvert.PriceToValue(series.settings.LogScale.toScale(drawTool.LineGroups[i][p].getVal())));
 									
                                     points2[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p + 2].getPosition() + (decimal)halfBarWidth, null),
-                                        (int)ww.valueConvert.priceToPixel(series.settings.LogScale.toScale(drawTool.LineGroups[i][p + 2].getVal())));
+                                        (int)ww.valueConvert.PriceToValue(series.settings.LogScale.toScale(drawTool.LineGroups[i][p + 2].getVal())));
                                 }
                                 break;
                             case DataMode.lineBar:
                                 for (int p = 0; p < 3; p++)
                                 {
 									points1[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p].getPosition() + (decimal)halfBarWidth, null), 
-										(int)ww.valueConvert.priceToPixel(series.settings.RelativeScale.toScale(drawTool.LineGroups[i][p].getVal())));
+										(int)ww.valueConvert.PriceToValue(series.settings.RelativeScale.toScale(drawTool.LineGroups[i][p].getVal())));
 									
                                     points2[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p + 2].getPosition() + (decimal)halfBarWidth, null), 
-										(int)ww.valueConvert.priceToPixel(series.settings.RelativeScale.toScale(drawTool.LineGroups[i][p + 2].getVal())));
+										(int)ww.valueConvert.PriceToValue(series.settings.RelativeScale.toScale(drawTool.LineGroups[i][p + 2].getVal())));
                                 }
                                 break;
                             default:

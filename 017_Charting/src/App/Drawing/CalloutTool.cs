@@ -156,7 +156,7 @@ namespace App.Drawing
 		{
 			// Converting to Y and back snaps the price to the current scale before it is
 			// formatted.
-			double num = ww.Scale.YToPrice(ww.Scale.PriceToY(Tool.ValuePoints[0][1]));
+			double num = ww.Scale.PriceToPixel(ww.Scale.PriceToValue(Tool.ValuePoints[0][1]));
 			// With no converters, the value is shown as plain price.
 			switch ((param.Settings.Converters == null) ? DataMode.Price : param.Settings.Converters.ScaleType)
 			{
@@ -180,7 +180,7 @@ namespace App.Drawing
 				ScreenPoints[1][0] = x + 10;
 				ScreenPoints[1][1] = y - 15;
 				Tool.ValuePoints[1][0] = (double)ww.Scale.XToValue(ScreenPoints[1][0]);
-				Tool.ValuePoints[1][1] = (double)ww.Scale.YToPrice(ScreenPoints[1][1]);
+				Tool.ValuePoints[1][1] = (double)ww.Scale.PriceToPixel(ScreenPoints[1][1]);
 			}
 			Tool.PointCount = 2;
 		}

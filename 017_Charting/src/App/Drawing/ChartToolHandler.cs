@@ -182,8 +182,8 @@ namespace App.Drawing
 			}
 			profileTool.UpdateProfileBounds(chart.CurrentSeries, volumeProfile);
 			double[][] points = drawingTool.ClonePoints();
-			int value = (int)volumeProfile.Window.Converter.ToPixelX((decimal)points[0][0], null);
-			int value2 = (int)volumeProfile.Window.Converter.ToPixelX((decimal)points[1][0], null);
+			int value = (int)volumeProfile.Window.Converter.TimeToPixel((decimal)points[0][0], null);
+			int value2 = (int)volumeProfile.Window.Converter.TimeToPixel((decimal)points[1][0], null);
 			int num = (int)volumeProfile.Window.Converter.ToPixelY(ConvertToScreenY(points[0][1]));
 			int num2 = (int)volumeProfile.Window.Converter.ToPixelY(ConvertToScreenY(points[1][1]));
 			int num3 = Math.Min(value, value2);

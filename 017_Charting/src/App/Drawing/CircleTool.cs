@@ -46,8 +46,8 @@ namespace App.Drawing
                     double[] point2;
                     double[] point3;
                     var ellipsePoints = this.CalculateEllipsePoints(ww, out point2, out point3, fqv.fsi, false, false, null);
-                    Point p2Screen = new Point((int)ww.fie.__n84cfae9b5d274466348d3427((decimal)(point2[0]), (ConversionOptions)null), (int)ww.fie.__n79042287831d5148e29f7352(point2[1]));
-                    Point p3Screen = new Point((int)ww.fie.__n84cfae9b5d274466348d3427((decimal)(point3[0]), (ConversionOptions)null), (int)ww.fie.__n79042287831d5148e29f7352(point3[1]));
+                    Point p2Screen = new Point((int)ww.fie.TimeToPixel((decimal)(point2[0]), (ConversionOptions)null), (int)ww.fie.PriceToValue(point2[1]));
+                    Point p3Screen = new Point((int)ww.fie.TimeToPixel((decimal)(point3[0]), (ConversionOptions)null), (int)ww.fie.PriceToValue(point3[1]));
                     // The preview outline appears only when a recomputed minor-axis point sits
                     // more than 2 pixels from the third anchor, so a shape that already matches
                     // its anchor is not drawn twice.
@@ -59,7 +59,7 @@ namespace App.Drawing
                         var screenPoints = new List<Point>();
                         for (int i = 0; i < ellipsePoints.Count; i++)
                         {
-                            screenPoints.Add(new Point((int)ww.fie.__n84cfae9b5d274466348d3427((decimal)(ellipsePoints[i][0]), (ConversionOptions)null), (int)ww.fie.__n79042287831d5148e29f7352(ellipsePoints[i][1])));
+                            screenPoints.Add(new Point((int)ww.fie.TimeToPixel((decimal)(ellipsePoints[i][0]), (ConversionOptions)null), (int)ww.fie.PriceToValue(ellipsePoints[i][1])));
                         }
 
                         this.DrawPoint(gr, ww, p2Screen.X, p2Screen.Y);
@@ -272,23 +272,23 @@ namespace App.Drawing
                     if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.ckx)
                         returnValues.Add(new[]
                         {
-                            (double)ww.fie.__nfeeee86dc05033041960e662(x+midPointX),
+                            (double)ww.fie.PixelToTime(x+midPointX),
                             (double)cashItemSeries.ecc.LogScale
-                                .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(midPointY+y))
+                                .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(midPointY+y))
                         });
                     else
                         if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.gre)
                         returnValues.Add(new[]
                         {
-                            (double)ww.fie.__nfeeee86dc05033041960e662(x+midPointX),
+                            (double)ww.fie.PixelToTime(x+midPointX),
                             (double)cashItemSeries.ecc.InverseLogScale
-                                .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(midPointY+y))
+                                .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(midPointY+y))
                         });
                     else
                         returnValues.Add(new[]
                         {
-                            (double)ww.fie.__nfeeee86dc05033041960e662(x+midPointX),
-                            ww.fie.__n0e31020071a17ae5a6ab2d78(midPointY+y)
+                            (double)ww.fie.PixelToTime(x+midPointX),
+                            ww.fie.PriceToPixel(midPointY+y)
                         });
                 }
             }
@@ -311,27 +311,27 @@ namespace App.Drawing
             var startPointX = midPointX + a * Math.Cos(delta) * Math.Cos(alpha) - minorAxis * Math.Sin(delta) * Math.Sin(alpha);
             var startPointY = midPointY + minorAxis * Math.Cos(alpha) * Math.Sin(delta) +
                 a * Math.Cos(delta) * Math.Sin(alpha);
-            point2[0] = (double)ww.fie.__nfeeee86dc05033041960e662(startPointX);
-            point3[0] = (double)ww.fie.__nfeeee86dc05033041960e662(startPointX + (midPointX - startPointX) * 2);
+            point2[0] = (double)ww.fie.PixelToTime(startPointX);
+            point3[0] = (double)ww.fie.PixelToTime(startPointX + (midPointX - startPointX) * 2);
             if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.ckx)
             {
                 point2[1] = cashItemSeries.ecc.LogScale
-                    .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(startPointY));
+                    .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY));
                 point3[1] = cashItemSeries.ecc.LogScale
-                    .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(startPointY + (midPointY - startPointY) * 2));
+                    .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY + (midPointY - startPointY) * 2));
             }
             else
             if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.gre)
             {
                 point2[1] = cashItemSeries.ecc.InverseLogScale
-                    .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(startPointY));
+                    .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY));
                 point3[1] = cashItemSeries.ecc.InverseLogScale
-                    .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(startPointY + (midPointY - startPointY) * 2));
+                    .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY + (midPointY - startPointY) * 2));
             }
             else
             {
-                point2[1] = ww.fie.__n0e31020071a17ae5a6ab2d78(startPointY);
-                point3[1] = ww.fie.__n0e31020071a17ae5a6ab2d78(startPointY + (midPointY - startPointY) * 2);
+                point2[1] = ww.fie.PriceToPixel(startPointY);
+                point3[1] = ww.fie.PriceToPixel(startPointY + (midPointY - startPointY) * 2);
             }
 
             return returnValues;

@@ -44,7 +44,7 @@ namespace App.Drawing
             {
                 // Levels below 1 percent are skipped, which also keeps a zero-size rectangle away
                 // from DrawArc.
-                if (arcs[i].__n8a427a611cabe469ace413c4() < 1.00)
+                if (arcs[i].Level < 1.00)
                     continue;
 
                 var length = Math.Sqrt(deltaY * deltaY + deltaX * deltaX);
@@ -69,10 +69,10 @@ namespace App.Drawing
                     // radius. Example: length 200 and level 61.8 give a radius of about 123 and a
                     // side of about 247.
                     gr.DrawArc(pen,
-                        (int)(fqo[1][0] - length * arcs[i].__n8a427a611cabe469ace413c4() / 100.00),
-                        (int)(fqo[1][1] - length * arcs[i].__n8a427a611cabe469ace413c4() / 100.00),
-                        (int)(2 * length * arcs[i].__n8a427a611cabe469ace413c4() / 100.00),
-                        (int)(2 * length * arcs[i].__n8a427a611cabe469ace413c4() / 100.00), 
+                        (int)(fqo[1][0] - length * arcs[i].Level / 100.00),
+                        (int)(fqo[1][1] - length * arcs[i].Level / 100.00),
+                        (int)(2 * length * arcs[i].Level / 100.00),
+                        (int)(2 * length * arcs[i].Level / 100.00), 
                         startAngle, sweepAngle);
                 }
             }
@@ -134,7 +134,7 @@ namespace App.Drawing
                             if (!(this.screenPolyline[0].Y <= -9.999999999999999E+08))
                                 for (var i = 0; i < arcs.Length; i++)
                                 {
-                                    if (arcs[i].__n8a427a611cabe469ace413c4() < 1.00)
+                                    if (arcs[i].Level < 1.00)
                                         continue;
 
                                     // Every level owns 40 consecutive samples. Sample 20 is at
@@ -166,7 +166,7 @@ namespace App.Drawing
                                     {
                                         using (var brush = new SolidBrush(arcColor.CaptionFontColor))
                                         {
-                                            var number = Charting.ChartDrawing.FormatFibonacciLevel(arcs[i].__n8a427a611cabe469ace413c4(), fillColors,
+                                            var number = Charting.ChartDrawing.FormatFibonacciLevel(arcs[i].Level, fillColors,
                                                 fqr.Instrument);
                                             var stringSize = gr.MeasureString(number, arcTool.gcs);
 
@@ -192,12 +192,12 @@ namespace App.Drawing
 
                                             var leftCoords =
                                                 new Point(
-                                                    fqo[1][0] - (int)(length * arcs[i].__n8a427a611cabe469ace413c4() / 100.00),
+                                                    fqo[1][0] - (int)(length * arcs[i].Level / 100.00),
                                                     fqo[1][1] - arcColor.CaptionFont.Height);
 
                                             var rightCoords =
                                                 new Point(
-                                                    fqo[1][0] + (int)(length * arcs[i].__n8a427a611cabe469ace413c4() / 100.00) -
+                                                    fqo[1][0] + (int)(length * arcs[i].Level / 100.00) -
                                                     (int)stringSize.Width - 8,
                                                     fqo[1][1] - arcColor.CaptionFont.Height);
 
@@ -464,10 +464,10 @@ namespace App.Drawing
 
             foreach (var value in arcTool.gjy)
             {
-                item = length * value.__n8a427a611cabe469ace413c4() / 100;
+                item = length * value.Level / 100;
                 // Flipping the sign of the vertical radius when the first anchor is above keeps
                 // sample 0 to 20 on the side where the half arc is drawn.
-                var height = length * (fqo[1][1] > fqo[0][1] ? -1 : 1) * value.__n8a427a611cabe469ace413c4() / 100;
+                var height = length * (fqo[1][1] > fqo[0][1] ? -1 : 1) * value.Level / 100;
                 // Zero-radius levels add no samples. That shifts every later level's 40-sample
                 // block, which DrawArcs reads by index.
                 if (item == 0 || height == 0)
@@ -482,23 +482,23 @@ namespace App.Drawing
                     if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.ckx)
                         returnValues.Add(new[]
                         {
-                            (double)ww.fie.__nfeeee86dc05033041960e662(x + startPointX),
+                            (double)ww.fie.PixelToTime(x + startPointX),
                             cashItemSeries.ecc.LogScale.__n028eb6a04815935da14a7fbf(ww.fie
-                                    .__n0e31020071a17ae5a6ab2d78( y + startPointY))
+                                    .PriceToPixel( y + startPointY))
                         });
                     else
                     if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.gre)
                         returnValues.Add(new[]
                         {
-                            (double)ww.fie.__nfeeee86dc05033041960e662(x + startPointX),
+                            (double)ww.fie.PixelToTime(x + startPointX),
                             cashItemSeries.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(ww.fie
-                                    .__n0e31020071a17ae5a6ab2d78( y + startPointY))
+                                    .PriceToPixel( y + startPointY))
                         });
                     else
                         returnValues.Add(new[]
                     {
-                        (double)ww.fie.__nfeeee86dc05033041960e662(x + startPointX),
-                        ww.fie.__n0e31020071a17ae5a6ab2d78(y + startPointY)
+                        (double)ww.fie.PixelToTime(x + startPointX),
+                        ww.fie.PriceToPixel(y + startPointY)
                     });
                 }
             }

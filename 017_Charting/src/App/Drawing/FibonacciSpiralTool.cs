@@ -51,7 +51,7 @@ namespace App.Drawing
 				List<Point> spiralPoints = new List<Point>();
 				for (int i = 0; i < spiral.Count; i++)
 				{
-					spiralPoints.Add(new Point((int)ww.Mapper.TimeToX((decimal)spiral[i][0], null), (int)ww.Mapper.PriceToY(spiral[i][1])));
+					spiralPoints.Add(new Point((int)ww.Mapper.TimeToPixel((decimal)spiral[i][0], null), (int)ww.Mapper.PriceToValue(spiral[i][1])));
 				}
 				Pen hoverPen = Tool.HoverPen2;
 				if (spiralPoints.Count > 4)
@@ -314,24 +314,24 @@ namespace App.Drawing
 				{
 					list.Add(new double[2]
 					{
-						(double)ww.Mapper.XToTime(offsetX + centerX),
-						cashItemSeries.Scale.LogScale.InverseTransform(ww.Mapper.YToPrice(centerY + offsetY))
+						(double)ww.Mapper.PixelToTime(offsetX + centerX),
+						cashItemSeries.Scale.LogScale.InverseTransform(ww.Mapper.PriceToPixel(centerY + offsetY))
 					});
 				}
 				else if (cashItemSeries != null && cashItemSeries.Scale.ScaleType == DataMode.Percent)
 				{
 					list.Add(new double[2]
 					{
-						(double)ww.Mapper.XToTime(offsetX + centerX),
-						cashItemSeries.Scale.RelativeScale.InverseTransform(ww.Mapper.YToPrice(centerY + offsetY))
+						(double)ww.Mapper.PixelToTime(offsetX + centerX),
+						cashItemSeries.Scale.RelativeScale.InverseTransform(ww.Mapper.PriceToPixel(centerY + offsetY))
 					});
 				}
 				else
 				{
 					list.Add(new double[2]
 					{
-						(double)ww.Mapper.XToTime(centerX + offsetX),
-						ww.Mapper.YToPrice(centerY + offsetY)
+						(double)ww.Mapper.PixelToTime(centerX + offsetX),
+						ww.Mapper.PriceToPixel(centerY + offsetY)
 					});
 				}
 			}

@@ -62,13 +62,13 @@ namespace App.Drawing
 					switch (mode)
 					{
 					case DataMode.Normal:
-						levelY = (int)ww.Mapper.PriceToY(price);
+						levelY = (int)ww.Mapper.PriceToValue(price);
 						break;
 					case DataMode.Logarithmic:
-						levelY = (int)ww.Mapper.PriceToY(ww.Chart.MainSeries.Scale.LogScale.Transform(price));
+						levelY = (int)ww.Mapper.PriceToValue(ww.Chart.MainSeries.Scale.LogScale.Transform(price));
 						break;
 					case DataMode.Percent:
-						levelY = (int)ww.Mapper.PriceToY(ww.Chart.MainSeries.Scale.RelativeScale.Transform(price));
+						levelY = (int)ww.Mapper.PriceToValue(ww.Chart.MainSeries.Scale.RelativeScale.Transform(price));
 						break;
 					}
 					LevelStyle style = tool.GetLevelStyle(highlight, levels, i);

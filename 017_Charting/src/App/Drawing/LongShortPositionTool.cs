@@ -149,7 +149,7 @@ namespace App.Drawing
             }
             // The period check is delegated to ChartTools2.LongShortPositionTool.IsValidPeriod;
             // when it fails, nothing is drawn.
-            if (!ChartTools2.LongShortPositionTool.IsValidPeriod(param.Chart.CurrentTimeFrame.GetPeriod()))
+            if (!ChartTools2.LongShortPositionTool.IsValidPeriod(param.Chart.CurrentTimeFrame.Period))
             {
                 return;
             }
@@ -381,7 +381,7 @@ namespace App.Drawing
                             this.ScreenPoints[3][0] = (this.ScreenPoints[1][0] = (int)newX);
                             // The screen X is converted back to time so the stored points agree
                             // with the screen points.
-                            this.Tool.Points[3][0] = (double)ww.Scaler.XToTime(newX);
+                            this.Tool.Points[3][0] = (double)ww.Scaler.PixelToTime(newX);
                             this.Tool.Points[1][0] = this.Tool.Points[3][0];
                         }
                         break;
@@ -451,11 +451,11 @@ namespace App.Drawing
         {
             // The clicked X is turned into a bar index so the default width can be counted in
             // bars.
-            int timeAxisIndex = (int)ww.Scaler.GetBarIndex(ww.Scaler.XToTime(x));
+            int timeAxisIndex = (int)ww.Scaler.TimeToBar(ww.Scaler.PixelToTime(x));
             int barsCount = this.GetDefaultBarsCount(param.Chart, timeAxisIndex);
             double minPrice = ww.MinPrice;
             double maxPrice = ww.MaxPrice;
-            double openPrice = (double)param.Instrument.RoundPriceToNearestPointSize(ww.Scaler.YToPrice(y));
+            double openPrice = (double)param.Instrument.RoundPriceToNearestPointSize(ww.Scaler.PriceToPixel(y));
             (double, double) prices = this.GetInitialPrices(openPrice, minPrice, maxPrice);
             double stopPrice = prices.Item1;
             double profitPrice = prices.Item2;
@@ -463,13 +463,13 @@ namespace App.Drawing
             // the stop, since GetInitialPrices flips the offset sign.
             double topPrice = this.IsLong ? profitPrice : stopPrice;
             double bottomPrice = this.IsLong ? stopPrice : profitPrice;
-            int topY = (int)ww.Scaler.PriceToY(topPrice);
-            int openY = (int)ww.Scaler.PriceToY(openPrice);
+            int topY = (int)ww.Scaler.PriceToValue(topPrice);
+            int openY = (int)ww.Scaler.PriceToValue(openPrice);
             int endX = (int)ww.Scaler.GetX(timeAxisIndex + barsCount);
-            int bottomY = (int)ww.Scaler.PriceToY(bottomPrice);
+            int bottomY = (int)ww.Scaler.PriceToValue(bottomPrice);
             this.ScreenPoints[1][0] = x;
             this.ScreenPoints[1][1] = bottomY;
-            this.Tool.Points[1][0] = (double)ww.Scaler.XToTime(this.ScreenPoints[1][0]);
+            this.Tool.Points[1][0] = (double)ww.Scaler.PixelToTime(this.ScreenPoints[1][0]);
             this.Tool.Points[1][1] = bottomPrice;
             this.ScreenPoints[0][1] = openY;
             this.Tool.Points[0][1] = openPrice;
@@ -477,13 +477,13 @@ namespace App.Drawing
             this.ScreenPoints[2][1] = openY;
             // The end time is one second before the bar at the end index, so the replay does not
             // take in that bar.
-            DateTime endTime = new DateTime((long)(double)ww.Scaler.XToTime(this.ScreenPoints[2][0]));
+            DateTime endTime = new DateTime((long)(double)ww.Scaler.PixelToTime(this.ScreenPoints[2][0]));
             endTime = endTime.AddSeconds(-1.0);
             this.Tool.Points[2][0] = endTime.Ticks;
             this.Tool.Points[2][1] = openPrice;
             this.ScreenPoints[3][0] = x;
             this.ScreenPoints[3][1] = topY;
-            this.Tool.Points[3][0] = (double)ww.Scaler.XToTime(this.ScreenPoints[3][0]);
+            this.Tool.Points[3][0] = (double)ww.Scaler.PixelToTime(this.ScreenPoints[3][0]);
             this.Tool.Points[3][1] = topPrice;
             this.Tool.PointsCount = 4;
         }
@@ -500,28 +500,28 @@ namespace App.Drawing
             this.Tool.Points[3][1] = topPrice;
             this.Tool.Points[1][0] = time;
             this.Tool.Points[1][1] = bottomPrice;
-            int endIndex = (int)ww.Scaler.GetBarIndex((decimal)time) + 2;
+            int endIndex = (int)ww.Scaler.TimeToBar((decimal)time) + 2;
             double endX = ww.Scaler.GetX(endIndex);
-            double endTime = new DateTime((long)(double)ww.Scaler.XToTime((double)endX)).AddSeconds(-1.0).Ticks;
+            double endTime = new DateTime((long)(double)ww.Scaler.PixelToTime((double)endX)).AddSeconds(-1.0).Ticks;
             this.Tool.Points[2][0] = endTime;
             this.Tool.Points[2][1] = openPrice;
             // ResetPoints recomputes every screen point from the stored points, so later drawing
             // matches the corrected data.
             this.ScreenPoints[0][0] = (int)ww.Scaler.GetX((decimal)this.Tool.Points[0][0], null);
-            this.ScreenPoints[0][1] = (int)ww.Scaler.PriceToY(this.Tool.Points[0][1]);
+            this.ScreenPoints[0][1] = (int)ww.Scaler.PriceToValue(this.Tool.Points[0][1]);
             this.ScreenPoints[3][0] = (int)ww.Scaler.GetX((decimal)this.Tool.Points[3][0], null);
-            this.ScreenPoints[3][1] = (int)ww.Scaler.PriceToY(this.Tool.Points[3][1]);
+            this.ScreenPoints[3][1] = (int)ww.Scaler.PriceToValue(this.Tool.Points[3][1]);
             this.ScreenPoints[1][0] = (int)ww.Scaler.GetX((decimal)this.Tool.Points[1][0], null);
-            this.ScreenPoints[1][1] = (int)ww.Scaler.PriceToY(this.Tool.Points[1][1]);
+            this.ScreenPoints[1][1] = (int)ww.Scaler.PriceToValue(this.Tool.Points[1][1]);
             this.ScreenPoints[2][0] = (int)endX;
-            this.ScreenPoints[2][1] = (int)ww.Scaler.PriceToY(this.Tool.Points[2][1]);
+            this.ScreenPoints[2][1] = (int)ww.Scaler.PriceToValue(this.Tool.Points[2][1]);
         }
         private double GetLastClosePrice(ChartWindow ww, DrawParams param)
         {
             ChartSeries2 series = param.Chart.CurrentSeries;
             // The last close is read at the zone's end bar, capped at the newest bar. Index 2 of
             // the series is read as the close value; an empty series gives index -1.
-            int index = Math.Min((int)ww.Scaler.GetBarIndex((decimal)this.Tool.Points[2][0]), series.Count - 1);
+            int index = Math.Min((int)ww.Scaler.TimeToBar((decimal)this.Tool.Points[2][0]), series.Count - 1);
             return param.Chart.CurrentSeries.GetValue(index, 2);
         }
         public override bool IsSelectCheck(int x, int y, Rectangle screenRect)
@@ -566,7 +566,7 @@ namespace App.Drawing
         }
         private int GetDefaultBarsCount(AdvancedChartControl advancedChart, int startIndex)
         {
-            int period = advancedChart.CurrentTimeFrame.GetPeriod();
+            int period = advancedChart.CurrentTimeFrame.Period;
             // Periods from 1 up to but not including 43200 get 15 bars; all others get 9. Units
             // follow GetPeriod.
             int barsCount = period >= 1 && period < 43200 ? 15 : 9;
@@ -680,8 +680,8 @@ namespace App.Drawing
             double openPrice = calculator.GetOpenPrice();
             double stopPrice = calculator.GetStopLossPrice();
             double profitPrice = calculator.GetTakeProfitPrice();
-            int startIndex = (int)ww.Scaler.GetBarIndex((decimal)this.Tool.Points[0][0]);
-            int endIndex = Math.Min((int)ww.Scaler.GetBarIndex((decimal)this.Tool.Points[2][0]), param.Chart.CurrentSeries.Count - 1);
+            int startIndex = (int)ww.Scaler.TimeToBar((decimal)this.Tool.Points[0][0]);
+            int endIndex = Math.Min((int)ww.Scaler.TimeToBar((decimal)this.Tool.Points[2][0]), param.Chart.CurrentSeries.Count - 1);
             ChartSeries2 series = param.Chart.CurrentSeries;
             for (int i = startIndex; i <= endIndex; i++)
             {
@@ -718,7 +718,7 @@ namespace App.Drawing
                         double minPrice = Math.Min(stopPrice, profitPrice);
                         if (lastClosePrice >= minPrice && lastClosePrice <= maxPrice)
                         {
-                            close = new Point(closeX, (int)ww.Scaler.PriceToY(lastClosePrice));
+                            close = new Point(closeX, (int)ww.Scaler.PriceToValue(lastClosePrice));
                         }
                     }
                 }

@@ -429,16 +429,16 @@ namespace App.Drawing
 				switch (chartPointType)
 				{
 				case DataMode.Price:
-					num4 = (int)ww.Scale.PriceToY(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0);
-					num5 = (int)ww.Scale.PriceToY(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0);
+					num4 = (int)ww.Scale.PriceToValue(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0);
+					num5 = (int)ww.Scale.PriceToValue(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0);
 					break;
 				case DataMode.Yield:
-					num4 = (int)ww.Scale.PriceToY(mainSeries.Converters.LogScale.ToPrice(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
-					num5 = (int)ww.Scale.PriceToY(mainSeries.Converters.LogScale.ToPrice(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num4 = (int)ww.Scale.PriceToValue(mainSeries.Converters.LogScale.ToPrice(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num5 = (int)ww.Scale.PriceToValue(mainSeries.Converters.LogScale.ToPrice(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
 					break;
 				case DataMode.Spread:
-					num4 = (int)ww.Scale.PriceToY(mainSeries.Converters.RelativeScale.ToPrice(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
-					num5 = (int)ww.Scale.PriceToY(mainSeries.Converters.RelativeScale.ToPrice(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num4 = (int)ww.Scale.PriceToValue(mainSeries.Converters.RelativeScale.ToPrice(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num5 = (int)ww.Scale.PriceToValue(mainSeries.Converters.RelativeScale.ToPrice(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
 					break;
 				}
 				
@@ -471,7 +471,7 @@ namespace App.Drawing
 							break;
 						}
 						
-						gr.FillEllipse(new SolidBrush(tool.Color), (int)ww.Scale.ValueToX((decimal)tool.Zones[i].Points[j].GetBarPosition(), null) - 3, (int)ww.Scale.PriceToY(num6) - 3, 6, 6);
+						gr.FillEllipse(new SolidBrush(tool.Color), (int)ww.Scale.ValueToX((decimal)tool.Zones[i].Points[j].GetBarPosition(), null) - 3, (int)ww.Scale.PriceToValue(num6) - 3, 6, 6);
 					}
 				}
 			}

@@ -104,28 +104,28 @@ namespace App.Drawing
                 if (ScreenPoints[2][0] == ScreenPoints[1][0] && ScreenPoints[2][1] == ScreenPoints[1][1])
                 {
                     // Change coordinates
-                    Tool.DataPoints[0][0] = (double)ww.Converter.XToTime(ScreenPoints[0][0]);
-                    Tool.DataPoints[1][0] = (double)ww.Converter.XToTime(ScreenPoints[1][0]);
-                    Tool.DataPoints[2][0] = (double)ww.Converter.XToTime(ScreenPoints[2][0]);
+                    Tool.DataPoints[0][0] = (double)ww.Converter.PixelToTime(ScreenPoints[0][0]);
+                    Tool.DataPoints[1][0] = (double)ww.Converter.PixelToTime(ScreenPoints[1][0]);
+                    Tool.DataPoints[2][0] = (double)ww.Converter.PixelToTime(ScreenPoints[2][0]);
 
                     switch (param.Chart.PriceScale.ScaleType)
                     {
                         case DataMode.Normal:
                             // Synchronize normal coords with array
-                            Tool.DataPoints[0][1] = ww.Converter.YToPrice(ScreenPoints[0][1]);
-                            Tool.DataPoints[1][1] = ww.Converter.YToPrice(ScreenPoints[1][1]);
-                            Tool.DataPoints[2][1] = ww.Converter.YToPrice(ScreenPoints[2][1]);
+                            Tool.DataPoints[0][1] = ww.Converter.PriceToPixel(ScreenPoints[0][1]);
+                            Tool.DataPoints[1][1] = ww.Converter.PriceToPixel(ScreenPoints[1][1]);
+                            Tool.DataPoints[2][1] = ww.Converter.PriceToPixel(ScreenPoints[2][1]);
                             break;
                         case DataMode.Logarithmic:
                             // Synchronize normal coords with array
-                            Tool.DataPoints[0][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[0][1]));
-                            Tool.DataPoints[1][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[1][1]));
-                            Tool.DataPoints[2][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[2][1]));
+                            Tool.DataPoints[0][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[0][1]));
+                            Tool.DataPoints[1][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[1][1]));
+                            Tool.DataPoints[2][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[2][1]));
                             break;
                         case DataMode.Percent:
-                            Tool.DataPoints[0][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[0][1]));
-                            Tool.DataPoints[1][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[1][1]));
-                            Tool.DataPoints[2][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[2][1]));
+                            Tool.DataPoints[0][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[0][1]));
+                            Tool.DataPoints[1][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[1][1]));
+                            Tool.DataPoints[2][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[2][1]));
                             break;
                     }
 
@@ -201,23 +201,23 @@ namespace App.Drawing
                     switch (param.Chart.PriceScale.ScaleType)
                     {
                         case DataMode.Normal:
-                            price1 = ww.Converter.YToPrice(DrawPoints[2].Y);
-                            price2 = ww.Converter.YToPrice(DrawPoints[3].Y);
+                            price1 = ww.Converter.PriceToPixel(DrawPoints[2].Y);
+                            price2 = ww.Converter.PriceToPixel(DrawPoints[3].Y);
                             break;
                         case DataMode.Logarithmic:
-                            price1 = ww.Converter.YToPrice(DrawPoints[2].Y);
-                            price2 = ww.Converter.YToPrice(DrawPoints[3].Y);
+                            price1 = ww.Converter.PriceToPixel(DrawPoints[2].Y);
+                            price2 = ww.Converter.PriceToPixel(DrawPoints[3].Y);
                             break;
                         case DataMode.Percent:
-                            price1 = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(DrawPoints[2].Y));
-                            price2 = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(DrawPoints[3].Y));
+                            price1 = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.PriceToPixel(DrawPoints[2].Y));
+                            price2 = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.PriceToPixel(DrawPoints[3].Y));
                             break;
                     }
                 }
                 else
                 {
-                    price1 = ww.Converter.YToPrice(DrawPoints[2].Y);
-                    price2 = ww.Converter.YToPrice(DrawPoints[3].Y);
+                    price1 = ww.Converter.PriceToPixel(DrawPoints[2].Y);
+                    price2 = ww.Converter.PriceToPixel(DrawPoints[3].Y);
                 }
 
                 Point position1 = Point.Empty;

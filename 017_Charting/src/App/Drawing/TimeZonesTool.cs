@@ -36,7 +36,7 @@ namespace App.Drawing
 			FibonacciTimeZoneTool tool = Tool as FibonacciTimeZoneTool;
 			Rectangle clientRect = ww.ClientRectangle;
 			Pen pen = (highlight ? tool.HoverPen2 : tool.BorderPen);
-			int startBar = (int)Math.Round(ww.Mapper.TimeToBarIndex((decimal)Tool.Points[0][0]));
+			int startBar = (int)Math.Round(ww.Mapper.TimeToBar((decimal)Tool.Points[0][0]));
 			int offset = 1;
 			int previous = 1;
 			// Offsets follow the Fibonacci sequence 1, 2, 3, 5, 8 and so on. The previous value is

@@ -11,15 +11,11 @@ namespace App.Rendering
     {
         extension(TradeAccessResultSet result)
         {
-            public bool isAllowed => result.IsAllowed;
-
             public List<TradeAccessResult> MethodNotAllowedResponses => result.Reasons;
         }
 
         extension(TradeAccessResult result)
         {
-            public bool isAllowed => result.IsAllowed;
-
             public string popilkaDescription()
             {
                 return result.Message;

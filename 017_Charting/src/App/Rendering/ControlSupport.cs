@@ -663,16 +663,16 @@ namespace App.Rendering
             if (toolStripItem != null)
             {
                 // A null response disables the item.
-                toolStripItem.Enabled = allowedResponce != null && allowedResponce.isAllowed;
+                toolStripItem.Enabled = allowedResponce != null && allowedResponce.IsAllowed;
 
                 // The tooltip shows the first nested reason that is not allowed. An allowed item,
                 // or one with no nested reasons, gets its tooltip cleared.
-                if (allowedResponce != null && !allowedResponce.isAllowed && allowedResponce.MethodNotAllowedResponses.Count > 0)
+                if (allowedResponce != null && !allowedResponce.IsAllowed && allowedResponce.MethodNotAllowedResponses.Count > 0)
                 {
                     //foreach_check_isAllowed
                     foreach (var nestedMethodAllowedResponse in allowedResponce.MethodNotAllowedResponses)
                     {
-                        if (nestedMethodAllowedResponse.isAllowed == false)
+                        if (nestedMethodAllowedResponse.IsAllowed == false)
                         {
                             toolStripItem.ToolTipText = nestedMethodAllowedResponse.popilkaDescription();
                             break;
@@ -690,10 +690,10 @@ namespace App.Rendering
         {
             if (toolStripItem != null)
             {
-                toolStripItem.Enabled = allowedResponce != null && allowedResponce.isAllowed;
+                toolStripItem.Enabled = allowedResponce != null && allowedResponce.IsAllowed;
                 // The tooltip is set only for a non-null, disallowed response; otherwise it is
                 // cleared.
-                toolStripItem.ToolTipText = allowedResponce != null && !allowedResponce.isAllowed ? allowedResponce.popilkaDescription() : null;
+                toolStripItem.ToolTipText = allowedResponce != null && !allowedResponce.IsAllowed ? allowedResponce.popilkaDescription() : null;
             }
         }
     }

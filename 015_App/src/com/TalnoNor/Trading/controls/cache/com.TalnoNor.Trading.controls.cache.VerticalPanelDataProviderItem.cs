@@ -85,8 +85,8 @@ namespace com.TalnoNor.Trading.controls.cache
                     var color = (ColorPair)a.__n52a838dbc41e7db394fb808d();
                     // A ColorPair is built as foreground then background, and read back in the
                     // same order.
-                    HeaderForeColor = color.__nd33fa3850ca81cb4bd5079b6();
-                    HeaderBackColor = color.__n66c702d7d4b7c4184dae33e2();
+                    HeaderForeColor = color.FirstColor;
+                    HeaderBackColor = color.SecondColor;
                 }
 
             a = PropertyItem.Find(v, "property.ValueColors");
@@ -94,8 +94,8 @@ namespace com.TalnoNor.Trading.controls.cache
                 if (a.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     var color = (ColorPair)a.__n52a838dbc41e7db394fb808d();
-                    ValueForeColor = color.__nd33fa3850ca81cb4bd5079b6();
-                    ValueBackColor = color.__n66c702d7d4b7c4184dae33e2();
+                    ValueForeColor = color.FirstColor;
+                    ValueBackColor = color.SecondColor;
                 }
         }
     }

@@ -23,14 +23,6 @@ namespace com.TalnoNor.Trading.controls.element
 			}
 		}
 
-		extension(Screens.ReportMessageTooltip ticket)
-		{
-			public global::App.Messages2.DetailMessage MessageDuplicateInfo
-			{
-				get { return ticket.ReportMessage; }
-			}
-		}
-
 		extension(global::App.Messages2.DetailMessage report)
 		{
 			public BrokerMessageKind.OrderSide GetOrderSide()

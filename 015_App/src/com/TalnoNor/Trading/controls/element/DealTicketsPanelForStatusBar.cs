@@ -206,7 +206,7 @@ namespace com.TalnoNor.Trading.controls.element
         public virtual bool IsErrorTicket(ITooltiper tooltip)
         {
             // Sell-side grid messages are drawn in error colours even though they are not errors.
-            if (tooltip is GridsMessage gridMesage && gridMesage.MessageDuplicateInfo.GetOrderSide() == BrokerMessageKind.OrderSide.Sell)
+            if (tooltip is GridsMessage gridMesage && gridMesage.ReportMessage.GetOrderSide() == BrokerMessageKind.OrderSide.Sell)
             {
                 return true;
             }
@@ -323,7 +323,7 @@ namespace com.TalnoNor.Trading.controls.element
                 case TooltiperType.ORDER:
                     // The ORDER type is assumed to be a GridsMessage. Any other type gives null
                     // here.
-                    App.Panels.AccessControl.Instance?.HandleReportMessage((tooltiper as GridsMessage).MessageDuplicateInfo, ApplicationContext.TerminalContext().GetMainForm(), ApplicationContext.TerminalContext().OrderButton.DCache);
+                    App.Panels.AccessControl.Instance?.HandleReportMessage((tooltiper as GridsMessage).ReportMessage, ApplicationContext.TerminalContext().GetMainForm(), ApplicationContext.TerminalContext().OrderButton.DCache);
                     break;
                 case TooltiperType.ERROR:
                 case TooltiperType.ERROR_REMOTE:
