@@ -17,12 +17,6 @@ namespace AccountLookup
 
         public event InstrumentsChangedHandler InstrumentsChanged;
 
-        /// <summary>The single instrument picked (SelectedInstrument).</summary>
-        public TradableInstrument Instrument
-        {
-            get { return SelectedInstrument; }
-        }
-
         /// <summary>The instruments picked in list mode (the lookup shows their count and names).</summary>
         public void SetInstruments(List<TradableInstrument> instruments)
         {

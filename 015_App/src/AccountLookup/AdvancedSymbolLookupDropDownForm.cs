@@ -1126,7 +1126,7 @@ namespace AccountLookup
 																		}
 																	}
 																	string futureDescr = (!instr.ForwardBaseInstrument.isOptionSymbol()) ? instr.ForwardBaseInstrument.Description : string.Empty;
-																	quickTreeNodeForward = new InstrumentTreeNode(tempForwardBasename, futureDescr, quickTreeNode2.TradingExchange)
+																	quickTreeNodeForward = new InstrumentTreeNode(tempForwardBasename, futureDescr, quickTreeNode2.Exchange)
 																	{
 																		Tag = instr.SourceName,
 																		Name = instr.ForwardBaseInstrument.DisplayName
@@ -1256,11 +1256,11 @@ namespace AccountLookup
 													{
 														if (showCheckBoxes)
 														{
-															quickTreeNode.Checked = true;
+															quickTreeNode.IsChecked = true;
 														}
 														else
 														{
-															quickTreeNode.Selected = true;
+															quickTreeNode.isSelected = true;
 														}
 														oldchoiseNodesInListNow.Add(quickTreeNode);
 													}
@@ -1461,7 +1461,7 @@ namespace AccountLookup
 								}
 							}
 						}
-						nodeCopy.Selected = true;
+						nodeCopy.isSelected = true;
 						for (InstrumentTreeNode parentNode = quickTree.FindParentNode(nodeCopy, null); parentNode != null; parentNode = quickTree.FindParentNode(parentNode, null))
 						{
 							if (parentNode.IsBusy)

@@ -118,7 +118,7 @@ namespace AccountPerformance
             // The manager is reused across calls. Clearing the converted price in the else branch
             // keeps an earlier submission's value from being carried over.
             if (basketManager.OrderType == 10034)
-                basketManager.SetConvertedPrice((double)Utils.ConvertPrice(basketOrder.Instrument, basketOrder.CurrentAccount, basketManager.Side, (decimal)basketManager.GetPrice(), true));
+                basketManager.SetConvertedPrice((double)Utils.ConvertPrice(basketOrder.Instrument, basketOrder.CurrentAccount, basketManager.Side, (decimal)basketManager.Price, true));
             else
                 basketManager.SetConvertedPrice(null);
             // Placement source is set, and the order placed, only after validation against the
@@ -159,8 +159,8 @@ namespace AccountPerformance
                 basketOrder.GetSide(),
                 basketOrder.Quantity * (ApplicationContext.TerminalContext().GetSession().IsQuantityInUnits() ? 1 : instrument.LotSize),
                 basketOrder.GetOrderType(),
-                basketOrder.OrderType == 10034 ? basketOrder.GetPrice().ToString() : instrument.formatPrice(basketOrder.GetPrice(), true),
-                instrument.formatPrice(basketOrder.GetPrice(), true),
+                basketOrder.OrderType == 10034 ? basketOrder.Price.ToString() : instrument.formatPrice(basketOrder.Price, true),
+                instrument.formatPrice(basketOrder.Price, true),
                 basketOrder.CurrentAccount?.ToString() ?? basketOrder.Account,
                 instrument,
                 basketOrder.ProductType,
@@ -194,7 +194,7 @@ namespace AccountPerformance
                         return;
                     basketOrder = new BasketOrder((Instrument)null, TradeHistory.TradeApplication.Instance);
                 }
-                basketOrder.SetAccount(tradeApp.DataManager.GetTradingSession().Account.AccountLogin);
+                basketOrder.SetAccount(tradeApp.DataManager.GetTradingSession().SelectedAccount.AccountLogin);
                 ApplyParameters(basketOrder, orderParameters);
             };
             BasketOrderPanel panel = null;
@@ -363,9 +363,9 @@ namespace AccountPerformance
                 parameters.SetTif(basketOrder.GetOrderType());
                 parameters.SetQuantity(basketOrder.Quantity);
                 parameters.SetTriggerPrice(basketOrder.GetTriggerPrice());
-                parameters.SetPrice(basketOrder.GetPrice());
+                parameters.SetPrice(basketOrder.Price);
                 parameters.SetStopPrice(basketOrder.StopPrice);
-                parameters.SetAccount(basketOrder.CurrentAccount ?? tradeApp.DataManager.GetAccounts().FindAccount(basketOrder.Account));
+                parameters.SetAccount(basketOrder.CurrentAccount ?? tradeApp.DataManager.AccountsStore.FindAccount(basketOrder.Account));
                 parameters.SetAdvancedParams(basketOrder.AdvancedParams);
                 parameters.SetProductType(basketOrder.ProductType);
                 // Legs are passed only when there is at least one, wrapped in a single OrderLeg.

@@ -37,7 +37,6 @@ namespace AccountPerformance
         public static int GetSide(this BasketOrder order) { return order.Operation; }
         public static void SetSide(this BasketOrder order, int side) { order.Operation = side; }
         public static void SetDisclosedQuantity(this BasketOrder order, double quantity) { order.DisclosedQty = quantity; }
-        public static double GetPrice(this BasketOrder order) { return order.Price; }
         public static void SetPrice(this BasketOrder order, double price) { order.Price = price; }
         public static void SetTargetPrice(this BasketOrder order, double price) { order.StopPrice = price; }
         public static DateTime GetTriggerPrice(this BasketOrder order) { return order.ExpiryDate; }
@@ -128,7 +127,6 @@ namespace AccountPerformance
         }
 
         public static void SetConfirmationEnabled(this OrderTicket ticket, bool enabled) { ticket.ConfirmAlways = enabled; }
-        public static double GetPrice(this OrderTicket ticket) { return ticket.Price; }
         public static void SetConvertedPrice(this OrderTicket ticket, double? price) { ticket.TrailingStopPrice = price; }
         public static bool Validate(this OrderTicket ticket, ClientSettings settings, bool priceRequired) { return ticket.Prepare(settings, priceRequired); }
         public static void SetPlacedFrom(this OrderTicket ticket, Charting.ActiveTradeManager.PlacedFrom placedFrom) { ticket.Origin = placedFrom; }
@@ -155,12 +153,5 @@ namespace AccountPerformance
 
         public static App.DataSource.InstrumentLookupAggregator GetInstrumentCache(this TradingDataManager manager) { return manager.Instruments; }
         public static ClientSettings GetTradingSession(this TradingDataManager manager) { return TradeApplication.Instance?.Session; }
-        public static Accounts2.IAccountRepository GetAccounts(this TradingDataManager manager) { return manager.AccountsStore; }
-
-        extension(ClientSettings settings)
-        {
-            /// <summary>The session's trading account (the one selected).</summary>
-            public Account Account => settings.SelectedAccount;
-        }
     }
 }

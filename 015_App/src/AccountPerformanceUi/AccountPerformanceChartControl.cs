@@ -619,7 +619,7 @@ namespace AccountPerformanceUi
             // points gives 20 px per point. A count of zero is guarded against.
             if (totalChart != null && ((IChartDataSource)totalChartSource).Count != 0)
             {
-                ((ChartPanel)totalChart).SetValuesDistance(((ChartPanel)totalChart).MainWindow.GetSize().Width / ((IChartDataSource)totalChartSource).Count);
+                ((ChartPanel)totalChart).SetValuesDistance(((ChartPanel)totalChart).MainWindow.ClientSize.Width / ((IChartDataSource)totalChartSource).Count);
             }
         }
 
@@ -685,7 +685,7 @@ namespace AccountPerformanceUi
 
                 if (((ChartHost)valueChart).HasCorrectData)
                 {
-                    ((ChartPanel)valueChart).SetValuesDistance(((ChartPanel)valueChart).MainWindow.GetSize().Width / ((IChartDataSource)valueChartSource).Count);
+                    ((ChartPanel)valueChart).SetValuesDistance(((ChartPanel)valueChart).MainWindow.ClientSize.Width / ((IChartDataSource)valueChartSource).Count);
                 }
 
                 ((ChartPanel)valueChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Trades"));

@@ -19,12 +19,6 @@ namespace AccountSelection
 
         public abstract int GetID();
 
-        public string Key
-        {
-            get { return HotKey; }
-            set { HotKey = value; }
-        }
-
         public abstract string GetName();
 
         /// <summary>The description under the hotkeys page's name (the tooltip of the action's hotkey cell).</summary>

@@ -129,11 +129,6 @@ namespace AccountSelection
 
         public object Menu { get; set; }
 
-        /// <summary>The header as the table first shows it: the key, which the table's Localize() translates.</summary>
-        public string HeaderText
-        {
-            get { return HeaderKey; }
-        }
         public bool IsHideByDefault { get { return !IsShown; } set { IsShown = !value; } }
         public bool IsHiddenByDefault { get { return !IsShown; } set { IsShown = !value; } }
         public bool ReadOnly { get { return !Editable; } set { Editable = !value; } }

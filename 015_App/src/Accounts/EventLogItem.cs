@@ -186,8 +186,8 @@ namespace Accounts
                     int j = columnIndex[i];
                     if (j < Row.Cells.Count)
                     {
-                        Row.Cells[j, true].BackColor = fBackColor;
-                        Row.Cells[j, true].ForeColor = fForeColor;
+                        Row.Cells[j, true].FillColor = fBackColor;
+                        Row.Cells[j, true].HighlightColor = fForeColor;
                     }
                 }
             }

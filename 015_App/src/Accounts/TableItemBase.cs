@@ -154,8 +154,8 @@ namespace Accounts
 				int num = columnIndex[i];
 				if (num < this.Row.Cells.Count)
 				{
-					this.Row.Cells[num, true].BackColor = Color.Empty;
-					this.Row.Cells[num, true].ForeColor = Color.Empty;
+					this.Row.Cells[num, true].FillColor = Color.Empty;
+					this.Row.Cells[num, true].HighlightColor = Color.Empty;
 				}
 			}
 		}

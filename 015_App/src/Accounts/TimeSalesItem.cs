@@ -497,8 +497,8 @@ namespace Accounts
 				// Indices past the row's cell count are skipped instead of throwing.
 				if (column < this.Row.Cells.Count)
 				{
-					this.Row.Cells[column, true].BackColor = this.backColor;
-					this.Row.Cells[column, true].ForeColor = this.foreColor;
+					this.Row.Cells[column, true].FillColor = this.backColor;
+					this.Row.Cells[column, true].HighlightColor = this.foreColor;
 				}
 			}
 		}

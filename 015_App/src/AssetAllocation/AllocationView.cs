@@ -275,11 +275,11 @@ namespace AssetAllocation
 				// of exactly 100.0 clears the color.
 				if (((TotalRow)totalRow.Item).Total != 100.0)
 				{
-					totalRow.Cells[6, true].ForeColor = Color.Red;
+					totalRow.Cells[6, true].HighlightColor = Color.Red;
 				}
 				else
 				{
-					totalRow.Cells[6, true].ForeColor = Color.Empty;
+					totalRow.Cells[6, true].HighlightColor = Color.Empty;
 				}
 			}
 		}

@@ -57,11 +57,6 @@ namespace ChartViews
             get { return this; }
         }
 
-        public Size GetSize()
-        {
-            return ClientSize;
-        }
-
         /// <summary>The caption of the x axis (trades, hours, days, months).</summary>
         public void SetValuesCaption(string caption)
         {

@@ -365,7 +365,7 @@ namespace GridCellEditors
                 // A trail offset of -1 is treated as unset for positions.
                 return order != null
                         && order.OrderType == OrderKind.TrailingStop
-                        && order.TrailOffset != -1;
+                        && order.TrailingOffset != -1;
             }
 
             return false;

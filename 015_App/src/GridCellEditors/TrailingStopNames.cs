@@ -19,10 +19,5 @@ namespace GridCellEditors
         {
             public ProtectiveOrder StopOrder => position.StopLossOrder;
         }
-
-        extension(ProtectiveOrder order)
-        {
-            public double TrailOffset => order.TrailingOffset;
-        }
     }
 }

@@ -31,7 +31,7 @@ namespace LiveStreams
         /// </summary>
         public bool IsLive
         {
-            get { return HasStart && !HasEnd && StartTime <= Utils.UtcNow().ToLocalTime(); }
+            get { return HasStart && !HasEnd && StartTime <= Utils.ServerUtcTime.ToLocalTime(); }
         }
 
         /// <summary>A stream with a known start (started or scheduled) shows its status.</summary>

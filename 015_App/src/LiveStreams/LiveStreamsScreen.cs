@@ -200,12 +200,12 @@ namespace LiveStreams
                         {
                             // When no usable publish date exists, the start is set one minute in
                             // the past so the entry counts as already begun.
-                            info.StartTime = Utils.UtcNow().ToLocalTime().AddMinutes(-1);
+                            info.StartTime = Utils.ServerUtcTime.ToLocalTime().AddMinutes(-1);
                         }
                     }
                     else
                     {
-                        info.StartTime = Utils.UtcNow().ToLocalTime().AddMinutes(-1);
+                        info.StartTime = Utils.ServerUtcTime.ToLocalTime().AddMinutes(-1);
                     }
                 }
 

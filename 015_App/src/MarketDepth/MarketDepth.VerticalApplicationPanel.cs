@@ -133,10 +133,10 @@ namespace MarketDepth
                 TableRow row = this.ActiveTable.GetOrCreateRow(this.anyj.VisibleItems[i]);
                 // Color.Empty means no custom colour, so the cell gets a null brush rather than a
                 // transparent one.
-                row.Cells[0, true].BackColor = this.anyj.VisibleItems[i].BackColors[0];
-                row.Cells[0, true].ForeColor = this.anyj.VisibleItems[i].ForeColors[0];
-                row.Cells[1, true].BackColor = this.anyj.VisibleItems[i].BackColors[1];
-                row.Cells[1, true].ForeColor = this.anyj.VisibleItems[i].ForeColors[1];
+                row.Cells[0, true].FillColor = this.anyj.VisibleItems[i].BackColors[0];
+                row.Cells[0, true].HighlightColor = this.anyj.VisibleItems[i].ForeColors[0];
+                row.Cells[1, true].FillColor = this.anyj.VisibleItems[i].BackColors[1];
+                row.Cells[1, true].HighlightColor = this.anyj.VisibleItems[i].ForeColors[1];
                 // Both cells of the row get the same localised tooltip when the row has a
                 // tooltip key.
                 if (!string.IsNullOrEmpty(anyj.VisibleItems[i].TooltipKey))

@@ -50,7 +50,7 @@ namespace Optimization
             if (entryAssembly != null)
                 entryDirectory = Path.GetDirectoryName(entryAssembly.Location);
 
-            outputDirectories[ProjectType.Indicator] = ProjectPaths.Indicators();
+            outputDirectories[ProjectType.Indicator] = ProjectPaths.MyScriptsIndicatorsFolder;
             outputDirectories[ProjectType.Strategy] = ProjectPaths.MyScriptsStrategiesFolder;
             // The program's other project types (macros, packages, custom columns) build into
             // their own folders under My scripts (ProjectPaths.GetProjectFolder).

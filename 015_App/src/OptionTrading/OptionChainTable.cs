@@ -698,11 +698,11 @@ namespace OptionTrading
                             StrikePriceItem rowData = row.Item as StrikePriceItem;
                             if (rowData != null && atmStrikes.Contains(rowData.StrikePrice))
                             {
-                                row.Cells[1, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_AtmStrikeCellColor;
+                                row.Cells[1, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_AtmStrikeCellColor;
                             }
                             else
                             {
-                                row.Cells[1, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_StrikeCellColor;
+                                row.Cells[1, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_StrikeCellColor;
                             }
                         }
 

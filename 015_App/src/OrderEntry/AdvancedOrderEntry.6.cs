@@ -556,7 +556,7 @@ namespace OrderEntry
                     {
                         OnSubmitOrderSuccess?.Invoke();
                     }
-                    else if (OrderEntryState.Instrument != null && OrderEntryState.Instrument.PretradeRiskInfos.Count > 0 && OrderEntryState.OrderType == 10030 && !string.IsNullOrEmpty(PretradeRiskInfo.GetErrorByPretradeRisk(OrderEntryState.Instrument, SelectedAccount, Operation, OrderEntryState.GetPrice())))
+                    else if (OrderEntryState.Instrument != null && OrderEntryState.Instrument.PretradeRiskInfos.Count > 0 && OrderEntryState.OrderType == 10030 && !string.IsNullOrEmpty(PretradeRiskInfo.GetErrorByPretradeRisk(OrderEntryState.Instrument, SelectedAccount, Operation, OrderEntryState.Price)))
                     {
                         PretradeRiskNotifier.SetAcknowledged(false);
                         HandleControlChanged("Price");

@@ -30,7 +30,7 @@ namespace OrderEntry
 				{
 					return null;
 				}
-				string error = PretradeRiskInfo.GetErrorByPretradeRisk(instrument, SelectedAccount, Operation, builder.GetPrice());
+				string error = PretradeRiskInfo.GetErrorByPretradeRisk(instrument, SelectedAccount, Operation, builder.Price);
 				return new RiskCheckResult(string.IsNullOrEmpty(error), error);
 			}
 		}

@@ -525,7 +525,7 @@ namespace OrderEntry2
 									accountGroup.ActiveCount++;
 									if (checkDenyModule == true && accountMember.AccountItem.AccountState != null && accountMember.AccountItem.MarginRequirement > accountMember.AccountItem.AccountState.AvailableMargin)
 									{
-										row.Cells[11, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+										row.Cells[11, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
 										// Each failing check overwrites errorMessageTooltip, so a
 										// row with several problems shows only the message of the
@@ -534,27 +534,27 @@ namespace OrderEntry2
 									}
 									else
 									{
-										row.Cells[11, true].BackColor = row.Cells[0, true].BackColor;
+										row.Cells[11, true].FillColor = row.Cells[0, true].FillColor;
 									}
 									if (checkDenyModule && accountMember.AccountItem.AfterTradeFunds < 0)
 									{
-										row.Cells[14, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+										row.Cells[14, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
 										errorMessageTooltip = "panel.MamAccountMrg.Warning.AfterTradeFunds<0";
 									}
 									else
 									{
-										row.Cells[14, true].BackColor = row.Cells[0, true].BackColor;
+										row.Cells[14, true].FillColor = row.Cells[0, true].FillColor;
 									}
 									if (accountMember.AccountItem.GetQuantity() <= 0)       // Неверное количество
 									{
-										row.Cells[1, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+										row.Cells[1, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
 										errorMessageTooltip = "panel.MamAccountMrg.Warning.Wrong quantity";
 									}
 									else
 									{
-										row.Cells[1, true].BackColor = row.Cells[0, true].BackColor;
+										row.Cells[1, true].FillColor = row.Cells[0, true].FillColor;
 									}
 								}
 								if (account != null)
@@ -573,7 +573,7 @@ namespace OrderEntry2
 										bool currentActiveUsd = (account.AccountType == AccountType.MultiAsset);
 										if (wasActiveUsd != currentActiveUsd)
 										{
-											row.Cells[4, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+											row.Cells[4, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
 											accountGroup.HasTypeMismatch = true;
 											accountMember.AccountItem.HasError = true;
 											errorMessageTooltip = "panel.MamAccountMrg.Warning.Wrong account type";
@@ -590,10 +590,10 @@ namespace OrderEntry2
 								}
 								else
 								{
-									row.Cells[1, true].BackColor = row.Cells[0, true].BackColor;
-									row.Cells[4, true].BackColor = row.Cells[0, true].BackColor;
-									row.Cells[10, true].BackColor = row.Cells[0, true].BackColor;
-									row.Cells[14, true].BackColor = row.Cells[0, true].BackColor;
+									row.Cells[1, true].FillColor = row.Cells[0, true].FillColor;
+									row.Cells[4, true].FillColor = row.Cells[0, true].FillColor;
+									row.Cells[10, true].FillColor = row.Cells[0, true].FillColor;
+									row.Cells[14, true].FillColor = row.Cells[0, true].FillColor;
 									accountMember.AccountItem.ErrorText = null;
 								}
 							}

@@ -2000,11 +2000,11 @@ namespace Positions
                 {
                     if (state)
                     {
-                        row.Cells[1, true].ForeColor = color;
+                        row.Cells[1, true].HighlightColor = color;
                     }
                     else
                     {
-                        row.Cells[1, true].ForeColor = global::System.Drawing.Color.Empty;
+                        row.Cells[1, true].HighlightColor = global::System.Drawing.Color.Empty;
                     }
                     Accounts.AggressoBalanceItem item = row.Item as Accounts.AggressoBalanceItem;
                     if (item.aofu.IsChecked != state)

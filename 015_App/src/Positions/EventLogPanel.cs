@@ -366,7 +366,7 @@ namespace Positions
 							}
 							// Hidden columns keep their style, so the icon is never attached to a
 							// column the user has hidden.
-							if (style != null && !PositionStore.tableColumns[i].IsHidden)
+							if (style != null && !PositionStore.tableColumns[i].Hidden)
 							{
 								row.Cells[i, true].DrawText = !flag;
 								row.Cells[i, true].Style = style;

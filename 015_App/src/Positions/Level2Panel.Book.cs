@@ -18,9 +18,6 @@ namespace Positions
     {
         extension(QuoteItem entry)
         {
-            /// <summary>The entry's quote (null for a working-order row).</summary>
-            public Quote2Message Quote => entry.QuoteMessage;
-
             public void SetCumulativeVolume(double volume) { entry.ExtraSize = volume; }
 
             public double GetCumulativeVolume() => entry.ExtraSize;

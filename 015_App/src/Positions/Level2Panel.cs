@@ -889,7 +889,7 @@ namespace Positions
                 double maxVolume = 0;
                 // minVolume starts from the first entry's size. If that entry has no quote, this
                 // throws before the loop that skips null quotes is reached.
-                double minVolume = copyDictionary.Count != 0 ? copyDictionary[0].Quote.Size : 0;
+                double minVolume = copyDictionary.Count != 0 ? copyDictionary[0].QuoteMessage.Size : 0;
 
                 // Working orders are merged in only when IsRefreshPending is set. The list is
                 // copied first so the entries returned by the book are not changed, then each
@@ -978,10 +978,10 @@ namespace Positions
                 {
                     for (int i = 0; i < copyDictionary.Count; i++)
                     {
-                        if (copyDictionary[i].Quote != null)
+                        if (copyDictionary[i].QuoteMessage != null)
                         {
-                            maxVolume = copyDictionary[i].Quote.Size > maxVolume ? copyDictionary[i].Quote.Size : maxVolume;
-                            minVolume = copyDictionary[i].Quote.Size < minVolume ? copyDictionary[i].Quote.Size : minVolume;
+                            maxVolume = copyDictionary[i].QuoteMessage.Size > maxVolume ? copyDictionary[i].QuoteMessage.Size : maxVolume;
+                            minVolume = copyDictionary[i].QuoteMessage.Size < minVolume ? copyDictionary[i].QuoteMessage.Size : minVolume;
                         }
                     }
 
@@ -999,10 +999,10 @@ namespace Positions
                 {
                     for (int i = 0; i < copyDictionary.Count; i++)
                     {
-                        if (copyDictionary[i].Quote != null)
+                        if (copyDictionary[i].QuoteMessage != null)
                         {
-                            maxLevelTime = copyDictionary[i].Quote.cTime > maxLevelTime ? copyDictionary[i].Quote.cTime : maxLevelTime;
-                            minLevelTime = copyDictionary[i].Quote.cTime < minLevelTime ? copyDictionary[i].Quote.cTime : minLevelTime;
+                            maxLevelTime = copyDictionary[i].QuoteMessage.cTime > maxLevelTime ? copyDictionary[i].QuoteMessage.cTime : maxLevelTime;
+                            minLevelTime = copyDictionary[i].QuoteMessage.cTime < minLevelTime ? copyDictionary[i].QuoteMessage.cTime : minLevelTime;
                         }
                     }
                 }
@@ -1039,7 +1039,7 @@ namespace Positions
                         continue;
                     }
 
-                    var msg = levelItem.Quote;
+                    var msg = levelItem.QuoteMessage;
                     // Only normal quotes with a price add to the cumulative volume and the
                     // average. Other rows keep the running totals of the rows above them.
                     if (msg.QuoteType == Leve2QuoteType.MMMQUOTE
@@ -1092,14 +1092,14 @@ namespace Positions
                     else if (DisplayMode == DepthMode.Volume || DisplayMode == DepthMode.FixedVolume)
                     {
                         temp.SetBackBrush(BrushFactory.CreateSolidBrush(
-                            GetVolumeColor(MostSaturatedBidForeBrush.GetColor(), MostSaturatedAskForeBrush.GetColor(), isBid, minVolume, residual, levelItem.Quote.Size)));
+                            GetVolumeColor(MostSaturatedBidForeBrush.GetColor(), MostSaturatedAskForeBrush.GetColor(), isBid, minVolume, residual, levelItem.QuoteMessage.Size)));
 
                         temp.SetForeBrush((isBid ? MostSaturatedBidBackBrush : MostSaturatedAskBackBrush).GetBrush());
                     }
                     else if (DisplayMode == DepthMode.Time)
                     {
                         var color = isBid ? MostSaturatedBidForeBrush.GetColor() : MostSaturatedAskForeBrush.GetColor();
-                        var deltaticks = levelItem.Quote.cTime - minLevelTime;
+                        var deltaticks = levelItem.QuoteMessage.cTime - minLevelTime;
                         // Alpha runs from 25 for the oldest level to 255 for the newest. When all
                         // times are equal, 0/0 gives NaN and the alpha falls back to 25.
                         var alpha = deltaticks.TotalMilliseconds / timeDelta.TotalMilliseconds;
@@ -1116,8 +1116,8 @@ namespace Positions
                         temp.SetBackBrush(layerBackBrushes[bkd][layerIndex].GetBrush());
                         temp.SetForeBrush(layerForeBrushes[bkd][layerIndex].GetBrush());
 
-                        string marketMaker = levelItem.Quote.Source;
-                        double size = levelItem.Quote.Size;
+                        string marketMaker = levelItem.QuoteMessage.Source;
+                        double size = levelItem.QuoteMessage.Size;
                         // Whichever of source and size is applied second wins where the two
                         // overlap, so the order is chosen from the source-coloring flag.
                         if (parentPanel.ColorRowBySource)
@@ -1159,7 +1159,7 @@ namespace Positions
                         // time seen on that side during the previous rebuild. Both times start at
                         // DateTime.MaxValue, so no row is highlighted on the first pass or after
                         // the mode is turned off.
-                        if (levelItem.Quote.cTime > (isBid ? lastBidTime : lastAskTime))
+                        if (levelItem.QuoteMessage.cTime > (isBid ? lastBidTime : lastAskTime))
                         {
                             temp.Highlight(NewOrderBackColor.GetBrush(), NewOrderForeColor.GetBrush());
                         }
@@ -2069,7 +2069,7 @@ namespace Positions
                     var bids = bidsRO.GetAllEntries();
                     var asks = asksRO.GetAllEntries();
 
-                    ret = bids.Union(asks).Where(v => !string.IsNullOrEmpty(v.Quote.Source)).Select(v => v.Quote.Source).Distinct().ToList();
+                    ret = bids.Union(asks).Where(v => !string.IsNullOrEmpty(v.QuoteMessage.Source)).Select(v => v.QuoteMessage.Source).Distinct().ToList();
                 }
 
                 return ret;

@@ -57,7 +57,7 @@ namespace Positions
 
         protected virtual List<IPosition> GetPositionList()
         {
-            var res = FeatureToggles.FeatureFlags.GetTradingCache().GetPositions();
+            var res = FeatureToggles.FeatureFlags.GetTradingCache().ActivePositions;
 
             res.AddRange(FeatureToggles.FeatureFlags.GetTradingCache().GetCompetitionPositions());
             res.AddRange(FeatureToggles.FeatureFlags.GetTradingCache().GetWatchlistPositions());

@@ -1946,12 +1946,12 @@ namespace Positions
                 case PriceDirection.Up:
                     // Column 7 shows the ask and column 6 the bid. Their tick colours come from
                     // column 0's up and down settings.
-                    tsq.Cells[7, true].ForeColor = PositionStore.tableColumns[0].ValueUpForeColor;
-                    tsq.Cells[7, true].BackColor = PositionStore.tableColumns[0].ValueUpBackColor;
+                    tsq.Cells[7, true].HighlightColor = PositionStore.tableColumns[0].ValueUpForeColor;
+                    tsq.Cells[7, true].FillColor = PositionStore.tableColumns[0].ValueUpBackColor;
                     break;
                 case PriceDirection.Down:
-                    tsq.Cells[7, true].ForeColor = PositionStore.tableColumns[0].ValueDownForeColor;
-                    tsq.Cells[7, true].BackColor = PositionStore.tableColumns[0].ValueDownBackColor;
+                    tsq.Cells[7, true].HighlightColor = PositionStore.tableColumns[0].ValueDownForeColor;
+                    tsq.Cells[7, true].FillColor = PositionStore.tableColumns[0].ValueDownBackColor;
                     break;
                 default:
                     break;
@@ -1960,12 +1960,12 @@ namespace Positions
             switch (item.aoxv)
             {
                 case PriceDirection.Up:
-                    tsq.Cells[6, true].ForeColor = PositionStore.tableColumns[0].ValueUpForeColor;
-                    tsq.Cells[6, true].BackColor = PositionStore.tableColumns[0].ValueUpBackColor;
+                    tsq.Cells[6, true].HighlightColor = PositionStore.tableColumns[0].ValueUpForeColor;
+                    tsq.Cells[6, true].FillColor = PositionStore.tableColumns[0].ValueUpBackColor;
                     break;
                 case PriceDirection.Down:
-                    tsq.Cells[6, true].ForeColor = PositionStore.tableColumns[0].ValueDownForeColor;
-                    tsq.Cells[6, true].BackColor = PositionStore.tableColumns[0].ValueDownBackColor;
+                    tsq.Cells[6, true].HighlightColor = PositionStore.tableColumns[0].ValueDownForeColor;
+                    tsq.Cells[6, true].FillColor = PositionStore.tableColumns[0].ValueDownBackColor;
                     break;
                 default:
                     break;

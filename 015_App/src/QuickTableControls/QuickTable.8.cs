@@ -43,8 +43,8 @@ namespace QuickTableControls
 						if (column.Hidden || !column.IsActive)
 							continue;
 						int o1 = 0, o2 = 0;
-						if ((int)graphics.MeasureString(column.HeaderText, column.Font ?? this.Font).Width + 20 > o1)
-							o1 = (int)graphics.MeasureString(column.HeaderText, column.Font ?? this.Font).Width + 20;
+						if ((int)graphics.MeasureString(column.HeaderText, column.CellFont ?? this.Font).Width + 20 > o1)
+							o1 = (int)graphics.MeasureString(column.HeaderText, column.CellFont ?? this.Font).Width + 20;
 						// With no rows, a column is sized by its header alone.
 						if (this.rows.Count > 0) {
 							for (int k = 0; k < this.rows.Count; k++) {
@@ -53,8 +53,8 @@ namespace QuickTableControls
 									continue;
 								else if (!row.IsVisible)
 									continue;
-								else if ((int)graphics.MeasureString(row.Cells[i, true].Text, column.Font ?? this.Font).Width + 20 > o2)
-									o2 = (int)graphics.MeasureString(row.Cells[i, true].Text, column.Font ?? this.Font).Width + 20;
+								else if ((int)graphics.MeasureString(row.Cells[i, true].Text, column.CellFont ?? this.Font).Width + 20 > o2)
+									o2 = (int)graphics.MeasureString(row.Cells[i, true].Text, column.CellFont ?? this.Font).Width + 20;
 							}
 							if (o2 > o1)
 								o1 = o2;

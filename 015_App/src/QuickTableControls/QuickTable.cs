@@ -1151,7 +1151,7 @@ namespace QuickTableControls
 			column.Kind = par.Kind;
 			column.Frozen = par.Frozen;
 			column.Width = par.Width;
-			column.HeaderText = par.HeaderText;
+			column.HeaderText = par.HeaderKey;
 			column.SupportCommentMode = par.SupportCommentMode;
 			column.ShowValuesToolTip = par.ShowValuesToolTip;
 			column.IsClickable = par.IsClickable;

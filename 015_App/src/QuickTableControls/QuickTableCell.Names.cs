@@ -27,7 +27,7 @@ namespace QuickTableControls
         public System.Drawing.SolidBrush backBrush
         {
             get { return BackBrush; }
-            set { BackColor = value != null ? value.Color : System.Drawing.Color.Empty; }
+            set { FillColor = value != null ? value.Color : System.Drawing.Color.Empty; }
         }
     }
 }

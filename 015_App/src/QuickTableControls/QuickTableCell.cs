@@ -61,18 +61,6 @@ namespace QuickTableControls
         /// <summary>Why the cell's action may not be used (e.g. an order the user may not place).</summary>
         public object Restriction { get; set; }
 
-        public Color BackColor
-        {
-            get { return FillColor; }
-            set { FillColor = value; }
-        }
-
-        public Color ForeColor
-        {
-            get { return HighlightColor; }
-            set { HighlightColor = value; }
-        }
-
         public SolidBrush BackBrush
         {
             get { return fillBrush; }

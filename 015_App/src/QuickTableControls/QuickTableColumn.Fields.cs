@@ -96,12 +96,6 @@ namespace QuickTableControls
             set { key = value; }
         }
 
-        public string Header
-        {
-            get { return HeaderText; }
-            set { HeaderText = value; }
-        }
-
         public void SetVisible(bool visible)
         {
             Visible = visible;
@@ -231,12 +225,6 @@ namespace QuickTableControls
 
         public Font HeaderFont { get; set; }
 
-        public Font Font
-        {
-            get { return CellFont; }
-            set { CellFont = value; }
-        }
-
         public StringFormat HeaderFormat
         {
             get { return headerStringFormat; }
@@ -245,18 +233,6 @@ namespace QuickTableControls
         public StringFormat FooterFormat
         {
             get { return cellStringFormat; }
-        }
-
-        public Color FontColor
-        {
-            get { return ForeColor; }
-            set { ForeColor = value; }
-        }
-
-        public Color TextColor
-        {
-            get { return ForeColor; }
-            set { ForeColor = value; }
         }
 
         public SolidBrush ForeBrush

@@ -27,13 +27,6 @@ namespace QuickTableControls
             }
         }
 
-        /// <summary>The column is hidden (= Hidden).</summary>
-        public bool IsHidden
-        {
-            get { return Hidden; }
-            set { Hidden = value; }
-        }
-
         /// <summary>The values are right-aligned (the older aggressor balance panel's RightAligned: Alignment Right).</summary>
         public bool qzx
         {

@@ -31,12 +31,6 @@ namespace QuickTableControls
 
         public string Description { get; set; }
 
-        /// <summary>The header's key (Key), its tool tip (the description) and where the header was drawn last (HeaderBounds), under the client API's names.</summary>
-        public string HeaderKey
-        {
-            get { return Key; }
-        }
-
         public string ToolTip
         {
             get { return Description; }

@@ -156,7 +156,7 @@ namespace Reconnection
 				{
 					if (this.sessions != null)
 					{
-						this.sessions.Reset();
+						this.sessions.ResetConnectionState();
 					}
 				}
 				catch

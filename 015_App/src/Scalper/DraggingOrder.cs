@@ -9,11 +9,5 @@ namespace Scalper
         public Order Order { get; set; }
 
         public double TargetPrice { get; set; }
-
-        public double Price
-        {
-            get { return TargetPrice; }
-            set { TargetPrice = value; }
-        }
     }
 }

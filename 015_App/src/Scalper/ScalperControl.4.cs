@@ -546,7 +546,7 @@ namespace Scalper
             // Auto-centering runs only once per request and never while a queued move is still
             // playing out; a zero tick size, centre or top/bottom price would make the tick counts
             // below meaningless.
-            if (scaleSettings.TickSize != 0 && !centeringInProgress && bottomPrice != 0 && topPrice != 0 && scaleSettings.GetCenterPrice() != 0 && needsAutocenter)
+            if (scaleSettings.PointSize != 0 && !centeringInProgress && bottomPrice != 0 && topPrice != 0 && scaleSettings.GetCenterPrice() != 0 && needsAutocenter)
             {
                 var linesToBottomLine = (int)instrument.CaclulateTicks(scaleSettings.GetCenterPrice(), (decimal)bottomPrice - (decimal)scaleSettings.GetCenterPrice(), true) * Math.Sign(scaleSettings.GetCenterPrice() - bottomPrice);
                 var linesToTopLine = (int)instrument.CaclulateTicks(topPrice, (decimal)scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice) - (decimal)topPrice, true) * Math.Sign(topPrice - scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice));
@@ -577,7 +577,7 @@ namespace Scalper
                     // The centre moves in steps of three ticks, one step per painted frame. If it
                     // is more than 50 such steps away, it jumps in one go instead. For example,
                     // with a tick of 0.25 the step is 0.75, so any distance over 37.5 jumps.
-                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.TickSize * 3)) > 50)
+                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.PointSize * 3)) > 50)
                         centerQueue.Enqueue(center);
                     else
                     {
@@ -587,7 +587,7 @@ namespace Scalper
                         while (centerUP < (decimal)center)
                         {
                             centerQueue.Enqueue((double)centerUP);
-                            centerUP += (decimal)(scaleSettings.TickSize * 3);
+                            centerUP += (decimal)(scaleSettings.PointSize * 3);
                         }
                         if ((double)centerUP != center)
                             centerQueue.Enqueue(center);
@@ -601,7 +601,7 @@ namespace Scalper
                     else if (autocenterType == AutocenterType.Top)
                         center = scaleSettings.AlignCenterPrice(ladderRect, topPrice);
 
-                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.TickSize * 3)) > 50)
+                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.PointSize * 3)) > 50)
                         centerQueue.Enqueue(center);
                     else
                     {
@@ -612,7 +612,7 @@ namespace Scalper
                         while (centerDown >= (decimal)center)
                         {
                             centerQueue.Enqueue((double)centerDown);
-                            centerDown -= (decimal)(scaleSettings.TickSize * 3);
+                            centerDown -= (decimal)(scaleSettings.PointSize * 3);
                         }
                         if ((double)centerDown != center)
                             centerQueue.Enqueue(center);

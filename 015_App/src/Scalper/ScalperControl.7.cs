@@ -566,14 +566,14 @@ namespace Scalper
             {
                 if (m_movementOrders[i].Order.GetId() == o.GetId())
                 {
-                    return m_movementOrders[i].Price;
+                    return m_movementOrders[i].TargetPrice;
                 }
             }
             for (int j = 0; j < modifyingOrders.Count; j++)
             {
                 if (modifyingOrders[j].Order == o)
                 {
-                    return modifyingOrders[j].Price;
+                    return modifyingOrders[j].TargetPrice;
                 }
             }
             return -1.0;

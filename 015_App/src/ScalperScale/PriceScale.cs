@@ -30,11 +30,6 @@ namespace ScalperScale
         /// <summary>The instrument's point size; 0 while no instrument is shown.</summary>
         public double PointSize { get; set; }
 
-        public double TickSize
-        {
-            get { return PointSize; }
-        }
-
         /// <summary>Keep the last price at the centre (the control's CenterOnPrice).</summary>
         public bool CenterOnPrice { get; set; }
 

@@ -856,7 +856,7 @@ namespace Screens {
 					case 1:
 						switch(type) {
 							case ObjectManagerType.Indicators:
-								return ((IndicatorItem)Data).WindowNumber;
+								return ((IndicatorItem)Data).WindowIndex;
 							case ObjectManagerType.DrawObjects:
 								return windowNumber;
 							case ObjectManagerType.Overlays:

@@ -259,7 +259,7 @@ namespace Screens
 				}
 				// The settings are saved first so the file read back here reflects the current
 				// session before logins and paths are stripped from the copy.
-				XmlDocument xmlDocument = Resources.SettingsXml.Load(System.IO.Path.Combine(Resources.ProjectPaths.AppDataAppFolder, Core2.AppContext.AppSession().GetIniFileName()));
+				XmlDocument xmlDocument = Resources.SettingsXml.LoadDocument(System.IO.Path.Combine(Resources.ProjectPaths.AppDataAppFolder, Core2.AppContext.AppSession().GetIniFileName()));
 				// Standalone mode only clears four path-like properties. The full client also
 				// strips logins, passwords, account data and caches.
 				if (Utils.IsBuilderApplication)

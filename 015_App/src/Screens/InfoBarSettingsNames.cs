@@ -58,11 +58,6 @@ namespace Screens
 			return entry.DisplayText;
 		}
 
-		public static List<string> GetAccounts(this AccountInfoBarGroup group)
-		{
-			return group.Accounts;
-		}
-
 		public static void SetAccounts(this AccountInfoBarGroup group, List<string> accounts)
 		{
 			group.Accounts = accounts;

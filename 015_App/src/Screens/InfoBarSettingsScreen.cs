@@ -148,7 +148,7 @@ namespace Screens
                 if (tag?.Item != null)
                 {
                     InfoBarItem infoBarItem = tag.Item as InfoBarItem;
-                    infoBarItem?.SetIsVisible(item.Checked);
+                    infoBarItem?.SetIsVisible(item.IsChecked);
                 }
             }
 
@@ -257,7 +257,7 @@ namespace Screens
                 {
                     FunctionNode tagNode = new FunctionNode(ig.Text);
                     tagNode.Object = new NodeTag(0, ig);
-                    tagNode.Checked = ig.Visible;
+                    tagNode.IsChecked = ig.Visible;
                     InitializeListViewItem(tagNode);
 
                     foreach (InfoBarEntry ifTitle in ig.GetEntries())
@@ -555,10 +555,10 @@ namespace Screens
                     List<Account> accounts;
                     // With no stored accounts, the editor starts with the accounts matching the
                     // default account.
-                    if (accountInfoBar.GetAccounts() == null || !accountInfoBar.GetAccounts().Any())
+                    if (accountInfoBar.Accounts == null || !accountInfoBar.Accounts.Any())
                         accounts = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccounts(Utils.CurrentAccountLogin).ToList();
                     else
-                        accounts = GetAccounts(accountInfoBar.GetAccounts());
+                        accounts = GetAccounts(accountInfoBar.Accounts);
 
                     // The account selector sits in a visible category only when the store has more
                     // than one account. With one account it is hidden, and ChangeInfoBarFieldData

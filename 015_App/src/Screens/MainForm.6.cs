@@ -370,7 +370,7 @@ namespace Screens
           else
             MessageInfoDialog.Show(messageInfo);
         }
-        Core2.AppContext.AppSession().AccountData.DCache.GetMessageInfoStore().Add(messageInfo, true);
+        Core2.AppContext.AppSession().AccountData.DCache.GetMessageInfoStore().AddNotification(messageInfo, true);
       }
     }
 

@@ -141,15 +141,6 @@ namespace Screens
             }
         }
 
-        extension(NotificationsModule.NotificationCounter store)
-        {
-            /// <summary>A message arrived: added to the list, counted as unread when asked and it is no pop-up.</summary>
-            public void Add(OrderTypes.IpoEntry messageInfo, bool updateCounter)
-            {
-                store.AddNotification(messageInfo, updateCounter);
-            }
-        }
-
         extension(Positions.OrderActionService service)
         {
             /// <summary>

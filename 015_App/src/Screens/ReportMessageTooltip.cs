@@ -400,7 +400,7 @@ namespace Screens
             }
             else
             {
-                fDate = Utils.UtcNow();
+                fDate = Utils.ServerUtcTime;
             }
 
             // Converts the UTC time into the session's display time before formatting. The result

@@ -186,7 +186,7 @@ namespace Screens
 					if (!importer.TryUpdateItemValue(rowItem.ItemData, columnIndex, item.Value).IsChanged)
 					{
 						rowItem.SetOverride(columnIndex, item.Value);
-						row.Cells[columnIndex, true].BackColor = AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+						row.Cells[columnIndex, true].FillColor = AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
 					}
 					row.Cells[columnIndex, true].IsTemporaryValue = false;
 					row.Cells[columnIndex, true].TemporaryValueStyle = new CellStyle
@@ -257,7 +257,7 @@ namespace Screens
 				// A rejected edit keeps the typed text as an override, so the cell shows what the
 				// user entered rather than the old item value.
 				importItem.SetOverride(index, value.ToString());
-				row.Cells[index, true].BackColor = AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+				row.Cells[index, true].FillColor = AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
 				AdvancedMessageBox.ShowErrorOnUiThread(string.IsNullOrEmpty(result.ErrMessage) ? $"Incorrect value {value} for {quickTable.tableColumns[index].HeaderText}" : result.ErrMessage, null);
 			}
 			row.RefreshColumns(item);
@@ -463,7 +463,7 @@ namespace Screens
 		private static void ResetCell(int index, TableItemAdapter<T> importItem, TableRow row)
 		{
 			importItem.RemoveOverride(index);
-			row.Cells[index, true].BackColor = Color.Empty;
+			row.Cells[index, true].FillColor = Color.Empty;
 		}
 	}
 }

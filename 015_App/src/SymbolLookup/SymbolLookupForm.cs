@@ -422,7 +422,7 @@ namespace SymbolLookup
                         {
                             // Roots grouping options on a futures base are forced unchecked after
                             // every repopulation.
-                            n.Checked = false;
+                            n.IsChecked = false;
                         }
                     }
                 }

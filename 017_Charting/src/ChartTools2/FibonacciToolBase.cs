@@ -65,8 +65,8 @@ namespace ChartTools2
             if (options != null && options[index] != null && options[index].HasLineStyle())
             {
                 // Builds a new Pen on each call, and the caller receives it inside the LevelStyle.
-                Pen pen = new Pen(highlight ? LightenColor(options[index].GetStyle().Color) : options[index].GetStyle().Color, (float) options[index].GetStyle().Width);
-                Utils.ApplyLineStyle(pen, options[index].GetStyle().Dash);
+                Pen pen = new Pen(highlight ? LightenColor(options[index].GetStyle().lineColor) : options[index].GetStyle().lineColor, (float) options[index].GetStyle().width);
+                Utils.ApplyLineStyle(pen, options[index].GetStyle().dashStyle);
                 Font captionFont = options[index].CaptionFont;
                 Color captionColor = options[index].CaptionFontColor;
                 return new LevelStyle(pen, captionFont, captionColor);

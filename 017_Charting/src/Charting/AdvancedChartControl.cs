@@ -2211,7 +2211,7 @@ namespace Charting
                 // On period 0 trade data with a price type other than 4, the mid price is used.
                 // Otherwise price type 4 uses the last price, 1 uses the bid, and any other uses
                 // the ask.
-                if (cashItem.GetPeriod() == 0 && cashItem.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Trades && cashItem.PriceType != 4)
+                if (cashItem.GetPeriod() == 0 && cashItem.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Trades && cashItem.HistoryType != 4)
                 {
                     if (!double.IsNaN(ask) && !double.IsNaN(bid))
                     {
@@ -2224,7 +2224,7 @@ namespace Charting
                 }
                 else
                 {
-                    price = (series.CashItem.PriceType == 4) ? last : ((series.CashItem.PriceType == 1) ? bid : ask);
+                    price = (series.CashItem.HistoryType == 4) ? last : ((series.CashItem.HistoryType == 1) ? bid : ask);
                 }
                 // double.MaxValue means no usable price, so the view is left alone.
                 if (price == double.MaxValue || double.IsNaN(price))

@@ -275,7 +275,7 @@ namespace Charting
                 MainTypes? lastSession = null;
                 if (historySourceStub.Count > 0)
                 {
-                    lastSession = historySourceStub.GetInterval(historySourceStub.Count - 1).SessionType;
+                    lastSession = historySourceStub.GetInterval(historySourceStub.Count - 1).Session;
                 }
 
                 // The newest bar's session type wins, and the quote's flags are used only when

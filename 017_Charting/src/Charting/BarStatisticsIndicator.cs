@@ -505,7 +505,7 @@ namespace Charting
                     value = info == null ? 0 : info.NumTrades;
                     break;
                 case VolumeMode.totalVolume:
-                    value = info == null ? 0 : info.Volume;
+                    value = info == null ? 0 : info.TotalVolume;
                     break;
                 case VolumeMode.buyVolume:
                     value = info == null ? 0 : info.BuyVolume;
@@ -515,7 +515,7 @@ namespace Charting
                     break;
                 case VolumeMode.averageTotalSize:
                     {
-                        value = info == null ? 0 : info.AverageTotalSize;
+                        value = info == null ? 0 : info.AverageSize;
                         break;
                     }
                 case VolumeMode.averageBuySize:
@@ -653,10 +653,10 @@ namespace Charting
                     switch (mode)
                     {
                         case VolumeMode.trades: value = info.NumTrades; break;
-                        case VolumeMode.totalVolume: value = info.Volume; break;
+                        case VolumeMode.totalVolume: value = info.TotalVolume; break;
                         case VolumeMode.buyVolume: value = info.BuyVolume; break;
                         case VolumeMode.sellVolume: value = info.SellVolume; break;
-                        case VolumeMode.averageTotalSize: value = info.AverageTotalSize; break;
+                        case VolumeMode.averageTotalSize: value = info.AverageSize; break;
                         case VolumeMode.averageBuySize: value = info.AverageBuySize; break;
                         case VolumeMode.averageSellSize: value = info.AverageSellSize; break;
                         case VolumeMode.buyVolumePercent: value = info.BuyPercent; break;

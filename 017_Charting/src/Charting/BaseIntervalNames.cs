@@ -16,11 +16,8 @@ namespace Charting
             /// <summary>The bar's start and end (ticks), as the date ranges read them.</summary>
             public double From => b.LeftTicks;
             public double To => b.RightTicks;
-            /// <summary>The bar's open time (ticks), as the export filters bars by the request's range.</summary>
-            public long Ticks => b.LeftTicks;
             public DateTime StartTime => b.LeftTime;
             public DateTime EndTime => b.RightTime;
-            public MainTypes SessionType => b.Session;
 
             /// <summary>
             /// A price of the bar by its slot (open, close, high, low).

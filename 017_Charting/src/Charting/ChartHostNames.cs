@@ -73,9 +73,6 @@ namespace Charting
 
             #region price and data type
 
-            public int BarType => c.HistoryType;
-            public int PriceType => c.HistoryType;
-            public int QuoteType => c.HistoryType;
             public int DataKind => c.DataType;
             public int SourceKind => c.HistoryType;
 

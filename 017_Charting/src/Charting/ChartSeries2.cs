@@ -832,8 +832,8 @@ namespace Charting
                         }
                         if (ins != null && ins.Session.CurrentSessionPeriod != null && CashItem_self != null && settings != null)
                         {
-                            double dayHigh = ins.InstrumentDayInfo.GetDayHigh(Settings.ArchiveInterval, CashItem_self.BarType);
-                            double dayLow = ins.InstrumentDayInfo.GetDayLow(Settings.ArchiveInterval, CashItem_self.BarType);
+                            double dayHigh = ins.InstrumentDayInfo.GetDayHigh(Settings.ArchiveInterval, CashItem_self.HistoryType);
+                            double dayLow = ins.InstrumentDayInfo.GetDayLow(Settings.ArchiveInterval, CashItem_self.HistoryType);
                             switch (settings.ScaleType)
                             {
                                 case DataMode.RelativeToSelectedPrice:
@@ -1455,7 +1455,7 @@ namespace Charting
         {
             BarItem chartInterval = ci.GetInterval(index);
             // Tick-timeframe items have per-bar statistics only for BarType 4.
-            if (chartInterval == null || (ci.CacheRoute.GetTimeFrame() == 0 && ci.CacheRoute.BarType != 4))
+            if (chartInterval == null || (ci.CacheRoute.GetTimeFrame() == 0 && ci.CacheRoute.HistoryType != 4))
             {
                 return null;
             }
@@ -1529,13 +1529,13 @@ namespace Charting
             switch (mode)
             {
                 case VolumeMode.TotalVolume:
-                    return level.Volume;
+                    return level.TotalVolume;
                 case VolumeMode.BuyVolume:
                     return level.BuyVolume;
                 case VolumeMode.SellVolume:
                     return level.SellVolume;
                 case VolumeMode.Delta:
-                    return level.GetDelta();
+                    return level.Delta;
                 case VolumeMode.LevelVolumePercent:
                     return info.PercentOfVolume(level);
                 case VolumeMode.LevelDeltaPercent:
@@ -1823,9 +1823,9 @@ namespace Charting
             switch (volumeMode)
             {
                 case VolumeMode.Delta:
-                    return info.GetDelta();
+                    return info.Delta;
                 case VolumeMode.TotalVolume:
-                    return info.Volume;
+                    return info.TotalVolume;
                 case VolumeMode.BuyVolume:
                     return info.BuyVolume;
                 case VolumeMode.SellVolume:
@@ -1939,13 +1939,13 @@ namespace Charting
                         switch (mode)
                         {
                             case CashItemSettings.ProfileColoringType.CellDelta:
-                                value = subProfileInfo != null ? (int)((decimal)subProfileInfo.GetDelta() / ((decimal)ins.LotSize * ins.LotStep)) : 0;
+                                value = subProfileInfo != null ? (int)((decimal)subProfileInfo.Delta / ((decimal)ins.LotSize * ins.LotStep)) : 0;
                                 break;
                             case CashItemSettings.ProfileColoringType.CellDirection:
                                 value = Math.Sign(subProfileClosePrice - subProfileOpenPrice);
                                 break;
                             case CashItemSettings.ProfileColoringType.CellVolume:
-                                value = subProfileInfo != null ? (int)((decimal)subProfileInfo.Volume / ((decimal)ins.LotSize * ins.LotStep)) : 0;
+                                value = subProfileInfo != null ? (int)((decimal)subProfileInfo.TotalVolume / ((decimal)ins.LotSize * ins.LotStep)) : 0;
                                 break;
                         }
 
@@ -2177,7 +2177,7 @@ namespace Charting
             switch (mode)
             {
                 case CashItemSettings.ProfileColoringType.BarDelta:
-                    profileLevel.CellDeltas = advancedViewProfileList != null ? Math.Sign(advancedViewProfileList.GetDelta()) : 0;
+                    profileLevel.CellDeltas = advancedViewProfileList != null ? Math.Sign(advancedViewProfileList.Delta) : 0;
                     break;
                 case CashItemSettings.ProfileColoringType.BarDirection:
                     profileLevel.CellDeltas = Math.Sign(cs.Close - cs.Open);
@@ -2195,7 +2195,7 @@ namespace Charting
                             BarStatisticsData level;
                             if (dictionary != null && dictionary.TryGetValue(key, out level) && level != null)
                             {
-                                lastSign = Math.Sign(level.GetDelta());
+                                lastSign = Math.Sign(level.Delta);
                                 levelSigns[key] = lastSign.Value;
                                 if (!firstSign.HasValue)
                                 {
@@ -2226,7 +2226,7 @@ namespace Charting
                 case CashItemSettings.ProfileColoringType.LevelVolume:
                     if (advancedViewProfileList != null && advancedViewProfileList.Levels != null)
                     {
-                        double maxVolume = dictionary.Where(x => profile.ContainsKey(x.Key)).Max(x => x.Value.Volume);
+                        double maxVolume = dictionary.Where(x => profile.ContainsKey(x.Key)).Max(x => x.Value.TotalVolume);
                         Dictionary<double, int> levelIntensity = new Dictionary<double, int>();
                         int? firstIntensity = null;
                         double firstPrice = 0d;
@@ -2240,7 +2240,7 @@ namespace Charting
                                 // Scales volume to an intensity from 100 to 255. For example,
                                 // volume 50 with a maximum of 100 gives 177. A zero maximum gives
                                 // 255.
-                                lastIntensity = maxVolume != 0d ? (int)(155d * level.Volume / maxVolume) + 100 : 255;
+                                lastIntensity = maxVolume != 0d ? (int)(155d * level.TotalVolume / maxVolume) + 100 : 255;
                                 levelIntensity[key] = lastIntensity.Value;
                                 if (!firstIntensity.HasValue)
                                 {

@@ -20,11 +20,6 @@ namespace Charting
         }
 
         // A level's line style: its colour and dash style index.
-        extension(PenStyle p)
-        {
-            public Color Color => p.lineColor;
-            public int Dash => p.dashStyle;
-            public int Width => p.width;
-        }
+
     }
 }

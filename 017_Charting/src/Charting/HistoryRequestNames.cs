@@ -21,7 +21,6 @@ namespace Charting
                 set { r.InstrumentsAccount = value; }
             }
 
-            public long From => r.FromTicks;
             public long To => r.ToTicks;
             public int MaxCount => r.Limit ?? int.MaxValue;
 

@@ -165,8 +165,8 @@ namespace Charting
 			// Bid and ask are shown as a pair only for an unaggregated (tick, period 0) series of the
 			// default data type.
 			bool showBidAndAsk = series.CashItem.Period == 0 && series.CashItem.ChartDataType == default(ChartDataType);
-			bool bidIsPrimary = series.CashItem.QuoteType != 1000;
-			bool showLast = series.CashItem.QuoteType == 4;
+			bool bidIsPrimary = series.CashItem.HistoryType != 1000;
+			bool showLast = series.CashItem.HistoryType == 4;
 			double primaryPrice = 0.0;
 			double secondaryPrice = 0.0;
 			double bid = 0.0;

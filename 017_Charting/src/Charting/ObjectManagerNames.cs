@@ -39,12 +39,6 @@ namespace Charting
             public string GetId() { return tool.DisplayName; }
         }
 
-        extension(AdvancedChartBaseIndicatorRenderer renderer)
-        {
-            /// <summary>The window the indicator is drawn in (0: the main window).</summary>
-            public int WindowNumber => renderer.WindowIndex;
-        }
-
         extension(InstrumentChartController overlay)
         {
             /// <summary>The overlay's series renderer on the chart (shown or hidden from the manager).</summary>

@@ -30,7 +30,6 @@ namespace Charting
             public int PriceType => t.HistoryType;
             /// <summary>The kind of chart (as ChartHost.GetChartType: 0 ticks, 1 bars) and the history type it is built from (4 trades).</summary>
             public int GetChartType() { return t.Period == 0 ? 0 : 1; }
-            public int BarType => t.HistoryType;
             public int SourceKind => t.HistoryType;
             public SpreadPlan SpreadPlan => t.Plan;
 

@@ -929,7 +929,7 @@ namespace Charting
 			switch (volumeMode)
 			{
 			case VolumeMode.volume:
-				return info.Volume;
+				return info.TotalVolume;
 			case VolumeMode.buyVolume:
 				return info.BuyVolume;
 			case VolumeMode.sellVolume:

@@ -17,12 +17,9 @@ namespace Charting
         {
             #region volumes and counts
 
-            public double Volume => s.TotalVolume;
             public int NumTrades => s.TradeCount;
             public int Trades => s.TradeCount;
-            public double AverageTotalSize => s.AverageSize;
 
-            public double GetDelta() { return s.Delta; }
             public double GetTicks() { return s.TradeCount; }
 
             public double GetMaxAskVolume() { return MaxKey(s.BuyVolumesByPrice); }
@@ -53,8 +50,6 @@ namespace Charting
             public double GetCustomVolume(double amount) { return CountAbove(s.VolumesByPrice, amount); }
             public double GetCustomBuyVolume(double amount) { return CountAbove(s.BuyVolumesByPrice, amount); }
             public double GetCustomSellVolume(double amount) { return CountAbove(s.SellVolumesByPrice, amount); }
-
-            public double OpenInterest => s.OpenInterestSum;
 
             #endregion
 

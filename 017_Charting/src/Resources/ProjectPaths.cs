@@ -33,12 +33,6 @@ namespace Resources
             return System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory);
         }
 
-        /// <summary>The compiled indicators' and strategies' (experts') folders of the user's scripts.</summary>
-        public static string Indicators()
-        {
-            return MyScriptsIndicatorsFolder;
-        }
-
         #endregion
 
         #region The panels' dialogs and the report's files

@@ -178,10 +178,5 @@ namespace Charting
 		{
 			SettingsXmlStore.SaveDocument(SettingsXmlStore.NewDocument(SettingsTemplate.Default), path);
 		}
-
-		public static XmlDocument Load(string path)
-		{
-			return SettingsXmlStore.LoadDocument(path);
-		}
 	}
 }

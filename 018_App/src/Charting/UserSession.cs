@@ -239,7 +239,6 @@ namespace Charting
 		public global::OrderTypes.EventLogger GetEventLog() { return this.Manager?.ReportLog; }
 
 		public User GetCurrentUser() { return this.Manager?.CurrentUser; }
-		public User User { get { return this.GetCurrentUser(); } }
 		/// <summary>The user has more than one account.</summary>
 		public bool IsMultiAccount { get { return (this.GetAccountCache()?.AccountCount ?? 0) > 1; } }
 		/// <summary>The connection's base currency (DataCache2.BaseCurrency).</summary>

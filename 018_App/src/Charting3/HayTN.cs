@@ -603,12 +603,12 @@ namespace Charting3 {
 
                 // Price type 4 takes a single-price message. Other types take bid and ask, both
                 // set to the close.
-                if (this.PriceType == 4) {
+                if (this.HistoryType == 4) {
                     com.TalnoNor.Trading.message.Quote3Message message = new com.TalnoNor.Trading.message.Quote3Message {
                         cTime = new DateTime(this._lastBar.LeftTicks),
                         Price = (double)close
                     };
-                    this._lastBar.AddMessage(message, this.PriceType, this.Period, null);
+                    this._lastBar.AddMessage(message, this.HistoryType, this.Period, null);
 
                 } else
                   {
@@ -617,7 +617,7 @@ namespace Charting3 {
                         Ask = (double)close,
                         Bid = (double)close
                     };
-                    this._lastBar.AddMessage(message, this.PriceType, this.Period, null);
+                    this._lastBar.AddMessage(message, this.HistoryType, this.Period, null);
 
                 }
             }
@@ -728,14 +728,14 @@ namespace Charting3 {
         private void BuildHistoryBar(BaseInterval bi) {
             // With PriceType 1000 the close value is used. In every other case the open value is
             // used as the price.
-            var close = this.PriceType == 1000 ? bi.Values[1] : bi.Values[0];
+            var close = this.HistoryType == 1000 ? bi.Values[1] : bi.Values[0];
 
             BaseInterval interval = null;
             BaseInterval lastInterval = this.BarCount == 0 ? null : this.Bars[this.BarCount - 1];
 
             // Only price types 1, 1000 and 4 build bars from history. Any other type leaves
             // interval null, and nothing is added.
-            if (this.PriceType == 1 || this.PriceType == 1000) {
+            if (this.HistoryType == 1 || this.HistoryType == 1000) {
                 var message = new com.TalnoNor.Trading.message.Quote1Message() {
                     Bid = close,
                     Ask = close,
@@ -745,7 +745,7 @@ namespace Charting3 {
                 };
                 interval = this.AppendMessage(message, lastInterval, BuildStage.История);
 
-            } else if (this.PriceType == 4) {
+            } else if (this.HistoryType == 4) {
                 var message = new com.TalnoNor.Trading.message.Quote3Message() {
                     Price = close,
                     Size = bi.Volume,
@@ -786,7 +786,7 @@ namespace Charting3 {
                 if (quote1 != null) {
                     // The spread-adjusted bid (type 1) or ask (type 1000) is copied into both
                     // sides. The bar then follows one price whichever side ApplyMessage reads.
-                    if (this.PriceType == 1) {
+                    if (this.HistoryType == 1) {
                         var item = quote1.BidSpread(this.Spread);
                         var fakeMessage = new com.TalnoNor.Trading.message.Quote1Message {
                             Bid = item,
@@ -797,7 +797,7 @@ namespace Charting3 {
                             Type = 1
                         };
                         interval = this.AppendMessage(fakeMessage, lastInterval, BuildStage.Последний);
-                    } else if (this.PriceType == 1000) {
+                    } else if (this.HistoryType == 1000) {
                         var item = quote1.AskSpread(this.Spread);
                         var fakeMessage = new com.TalnoNor.Trading.message.Quote1Message {
                             Bid = item,
@@ -929,7 +929,7 @@ namespace Charting3 {
 
             // Spread is applied only to live ticks (Последний). History values are taken as they
             // are.
-            interval.ApplyMessage(message, this.PriceType, buildsBarsFrom == BuildStage.Последний ? this.Spread : null, this.PriceMode);
+            interval.ApplyMessage(message, this.HistoryType, buildsBarsFrom == BuildStage.Последний ? this.Spread : null, this.PriceMode);
 
             double length = interval.Values[2] - interval.Values[3];
 
@@ -974,8 +974,8 @@ namespace Charting3 {
             // border is pushed 10000 ticks, which is one millisecond, past its left border, so its
             // width is never zero.
             BaseInterval nextInterval = this.CreateBar(message, 0, buildsBarsFrom);
-            nextInterval.ApplyQuote(message, this.PriceType, 0, buildsBarsFrom == BuildStage.Последний ? this.Spread : null);
-            if (this.PriceType != 4) {
+            nextInterval.ApplyQuote(message, this.HistoryType, 0, buildsBarsFrom == BuildStage.Последний ? this.Spread : null);
+            if (this.HistoryType != 4) {
                 nextInterval.Volume = 1;
             }
             nextInterval.RightTicks += 10000;

@@ -9,10 +9,5 @@ namespace Parties
 	/// </summary>
 	public abstract class IChartData : ChartMode
 	{
-		/// <summary>The chart mode of the chart data type (ChartMode.CreateMode).</summary>
-		public static ChartMode Create(ChartDataType chartDataType, int period, string additionalKey)
-		{
-			return ChartMode.CreateMode(chartDataType, period, additionalKey);
-		}
 	}
 }

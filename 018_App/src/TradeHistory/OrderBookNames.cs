@@ -18,10 +18,6 @@ namespace TradeHistory
 			/// <summary>The positions panel's name: the open positions in the logged-in user's own accounts (Position2.IsMine).</summary>
 			public List<Position2> GetListOpenMine() => Position2.OpenMine(book.ActivePositions);
 
-			/// <summary>The positions panel's three lists: the open positions, and those of trading competitions and of watchlist
-			/// paper trading, which the book does not keep (empty).</summary>
-			public List<Position2> GetPositions() => book.ActivePositions;
-
 			public List<Position2> GetCompetitionPositions() => new List<Position2>();
 
 			public List<Position2> GetWatchlistPositions() => new List<Position2>();

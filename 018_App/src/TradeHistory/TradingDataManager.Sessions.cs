@@ -12,10 +12,5 @@ namespace TradeHistory
         {
             return this.dataCaches.Values.FirstOrDefault((DataCache2 cache) => cache.RouteName == routeName);
         }
-
-        public void Reset()
-        {
-            this.ResetConnectionState();
-        }
     }
 }

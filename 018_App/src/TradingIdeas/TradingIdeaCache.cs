@@ -135,7 +135,7 @@ namespace TradingIdeas
         {
             get
             {
-                string login = hv.AppContext.Instance.ugo.User.Login;
+                string login = hv.AppContext.Instance.ugo.GetCurrentUser().Login;
                 return Strategies.Where(s => s.Title == login);
             }
         }

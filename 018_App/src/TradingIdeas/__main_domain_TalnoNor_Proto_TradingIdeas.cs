@@ -103,7 +103,7 @@ namespace TradingIdeas
                                                                     priceText, // трейлинг стоп
                                                                     account != null
                                                                         ? account.AccountLogin
-                                                                        : hv.AppContext.Instance.ugo.User.Account
+                                                                        : hv.AppContext.Instance.ugo.GetCurrentUser().Account
                                                                             .AccountLogin, signal.Instrument,
                                                                     signal.ProductTypeOverride.HasValue
                                                                         ? signal.ProductTypeOverride.Value

@@ -30,7 +30,7 @@ namespace App.Accessors2
             JsonHelper.tm((System.Windows.Forms.Control)table, delegate
             {
                 List<ITableColumn> columns = table.columns.Cast<ITableColumn>()
-                    .Where(c => string.IsNullOrEmpty(param.ColumnKey) || c.HeaderKey == param.ColumnKey).ToList();
+                    .Where(c => string.IsNullOrEmpty(param.ColumnKey) || c.Key == param.ColumnKey).ToList();
                 filters = QuickTableFilters.BuildFilterValues(columns);
             });
             return ApiResponse.CreateSuccessResponce(filters);

@@ -656,7 +656,7 @@ namespace App.Commands
             return new ColumnData
             {
                 DisplayIndex = column.DisplayIndex,
-                HeaderKey = column.HeaderKey,
+                HeaderKey = column.Key,
                 HeaderText = column.HeaderText,
                 ToolTip = column.ToolTip,
                 DisplayRectangle = column.Rectangle

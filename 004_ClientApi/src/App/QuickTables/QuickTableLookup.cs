@@ -42,7 +42,7 @@ namespace App.QuickTables
             {
                 foreach (ITableColumn column in table.columns)
                 {
-                    if (column.HeaderKey == columnKey)
+                    if (column.Key == columnKey)
                     {
                         found = column;
                         return;

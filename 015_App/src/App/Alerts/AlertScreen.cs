@@ -691,7 +691,7 @@ namespace App.Alerts
 
             // With account linking on and an account found, only the linked group is offered.
             // Otherwise the cache's account list is used.
-            List<Account> accounts = isEnabled && alertAccount != null ? AppContext.AppSession().AccountData.GetAccountSelection().Accounts.ToList() : accountsCache.GetAccounts(false, true, false);
+            List<Account> accounts = isEnabled && alertAccount != null ? AppContext.AppSession().AccountData.GetAccountSelection().GetLinkedAccounts().ToList() : accountsCache.GetAccounts(false, true, false);
 
             if (alertAccount == null)
             {

@@ -27,9 +27,6 @@ namespace App.Alerts
         {
             /// <summary>The panels' account linking is switched on (the account details panel's switch).</summary>
             public static bool IsEnabled() => App.Panels.AccountDetailsPanel.IsAccountLinking;
-
-            /// <summary>The accounts the linked panels show.</summary>
-            public System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> Accounts => linking.GetLinkedAccounts();
         }
 
         extension(OrderTypes.BasketOrder order)

@@ -537,7 +537,7 @@ namespace App.AutoTrading
 						// Status 0 draws the name in the normal table colour. Any other status
 						// draws it in the progress fill colour. The start and stop image follows
 						// the same status test.
-						row.Cells[0, true].ForeColor = item.Strategy.Mode == 0
+						row.Cells[0, true].HighlightColor = item.Strategy.Mode == 0
 							? ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor
 							: ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
 
@@ -1569,7 +1569,7 @@ namespace App.AutoTrading
 				{
 					autoTradeItem.Row.Cells[index, true].Button.Image = stopImage;
 					autoTradeItem.Row.Cells[index, true].Button.HoverImage = stopHoverImage;
-					autoTradeItem.Row.Cells[0, true].ForeColor = ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
+					autoTradeItem.Row.Cells[0, true].HighlightColor = ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
 					RunStrategyItem(autoTradeItem);
 				}
 				else if (autoTradeItem.Strategy.State == TradingState.Running)
@@ -1577,7 +1577,7 @@ namespace App.AutoTrading
 					StartStrategyItem(autoTradeItem);
 					autoTradeItem.Row.Cells[index, true].Button.Image = startImage;
 					autoTradeItem.Row.Cells[index, true].Button.HoverImage = startHoverImage;
-					autoTradeItem.Row.Cells[0, true].ForeColor = ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor;
+					autoTradeItem.Row.Cells[0, true].HighlightColor = ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor;
 				}
 			}
 			else if (index == 3)
@@ -1604,7 +1604,7 @@ namespace App.AutoTrading
 			if (item == null)
 				return;
 
-			row.Cells[0, true].ForeColor = item.Strategy.Mode == 0
+			row.Cells[0, true].HighlightColor = item.Strategy.Mode == 0
 				? ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor
 				: ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
 

@@ -941,8 +941,8 @@ namespace App.Binding
 			{
 				DateRangeEditor dateRangeEditor = new DateRangeEditor();
 				DateRangeValue dateRangeValue = (DateRangeValue)prop.GetValue();
-				dateRangeEditor.Start = dateRangeValue.Start;
-				dateRangeEditor.End = dateRangeValue.End;
+				dateRangeEditor.Start = dateRangeValue.StartDate;
+				dateRangeEditor.End = dateRangeValue.EndDate;
 				dateRangeEditor.Kind = dateRangeValue.Kind;
 				dateRangeEditor.ValueChanged += new EventHandler<DateRangeEditor.ValueChangedArgs>(HandleValueEditorChanged);
 				control = dateRangeEditor;

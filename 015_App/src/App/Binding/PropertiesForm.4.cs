@@ -353,7 +353,7 @@ namespace App.Binding
             else
             {
                 // An empty single selection stores the default description rather than null.
-                relation.Field.SetValue(control.Instrument != null ? control.Instrument.InstrumentDescription : InstrumentDescription.DefaultInstrumentDescription);
+                relation.Field.SetValue(control.SelectedInstrument != null ? control.SelectedInstrument.InstrumentDescription : InstrumentDescription.DefaultInstrumentDescription);
             }
             RaiseRelation(relation);
         }

@@ -625,7 +625,7 @@ namespace App.Binding
                 }
                 // The defaults file is parsed again on every reset. A file without a "properties"
                 // element throws here, and the catch below logs it.
-                ArrayList arrayList = PropertiesParser.Parse(XmlDocumentFactory.Load(text).GetElementsByTagName("properties")[0]);
+                ArrayList arrayList = PropertiesParser.Parse(XmlDocumentFactory.LoadDocument(text).GetElementsByTagName("properties")[0]);
                 ArrayList arrayList2 = new ArrayList();
                 if (num == 0)
                 {

@@ -13,10 +13,6 @@ namespace App.Binding
     {
         extension(global::Charting.DateRange range)
         {
-            public System.DateTime Start => range.StartDate;
-
-            public System.DateTime End => range.EndDate;
-
             public int Kind => 0;
         }
 

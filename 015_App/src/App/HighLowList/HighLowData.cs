@@ -32,7 +32,5 @@ namespace App.HighLowList
         /// <summary>The exchange's name as the table shows it (the code when no name came).</summary>
         public string GetExchangeName() => string.IsNullOrEmpty(ExchangeName) ? Exchange : ExchangeName;
 
-        public double GetVolume() => Volume;
-
     }
 }

@@ -52,7 +52,7 @@ namespace App.HighLowList
                 case 2: return highLow.ChangePercentage;
                 case 3: return highLow.Last;
                 case 4: return highLow.Time;
-                case 5: return highLow.GetVolume();
+                case 5: return highLow.Volume;
                 case 6: return highLow.GetExchangeName();
                 default: return null;
             }

@@ -175,7 +175,7 @@ namespace App.Panels
 							// otherwise the order keeps its plain stop type.
 							var checkResult = AccountFilterEvaluator.Evaluate(new TradeHistory.AccountFilter(
 								new List<com.TalnoNor.Trading.cache.Account>(){_orderEntry.SelectedAccount},
-								Instrument, 10033, _orderEntry.ProductType));
+								Instrument, 10033, _orderEntry.SelectedProductType));
 							if(checkResult.IsAllowed)
 							{
 								placeOrderParams.SetExecutionType(10033);
@@ -308,7 +308,7 @@ namespace App.Panels
 					placeOrderParams.SetInstrumentDescription(Instrument?.InstrumentDescription);
 				if (placeOrderParams.GetProductType() == null)
 				{
-					var productType = _orderEntry.ProductType;
+					var productType = _orderEntry.SelectedProductType;
 					placeOrderParams.SetProductType(productType);
 				}
 				if (placeOrderParams.GetQuantity() == null)

@@ -136,7 +136,7 @@ namespace App.Panels
                 case 4:
                     return ConvertVolume(this.info.SellVolume);
                 case 5:
-                    return ConvertVolume(this.info.GetDelta());
+                    return ConvertVolume(this.info.Delta);
                 case 6:
                     return this.info.BuyPercent;
                 case 7:
@@ -152,7 +152,7 @@ namespace App.Panels
                 case 12:
                     return this.info.BuyPercentAbove(VolumeUnits.ConvertAmount(this.symbolInfo, this.sessionFilter, false));
                 case 13:
-                    return this.info.OpenInterest;
+                    return this.info.OpenInterestSum;
                 // Unknown columns yield 0.0 rather than throwing.
                 default:
                     return 0.0;

@@ -2507,16 +2507,16 @@ namespace App.Panels
             switch (side)
             {
                 case 10000:
-                    row.Cells[3, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
+                    row.Cells[3, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
                     break;
 
                 case 10001:
                 case 10002:
-                    row.Cells[3, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
+                    row.Cells[3, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
                     break;
 
                 default:
-                    row.Cells[3, true].ForeColor = Color.Empty;
+                    row.Cells[3, true].HighlightColor = Color.Empty;
                     break;
             }
         }

@@ -744,13 +744,13 @@ namespace App.Panels
                 ColorPair colorOption;
                 int order = -10; // make it less than default so it will be first after default 
 
-                Color fontColor = tableControlGainers.tableColumns[0].FontColor;
+                Color fontColor = tableControlGainers.tableColumns[0].ForeColor;
                 colorOption = new ColorPair(tableControlGainers.tableColumns[0].BackColor, fontColor);
                 property = new PropertyItem("Externalpanels.GainersLosersList.Property.GainersColor", colorOption, 183, "property.colors_param");
                 property.PropertyOrder = order++;
                 arrayList.Add(property);
 
-                fontColor = tableControlLosers.tableColumns[0].FontColor;
+                fontColor = tableControlLosers.tableColumns[0].ForeColor;
                 colorOption = new ColorPair(tableControlLosers.tableColumns[0].BackColor, fontColor);
                 property = new PropertyItem("Externalpanels.GainersLosersList.Property.LosersColor", colorOption, 183, "property.colors_param");
                 property.PropertyOrder = order;
@@ -767,14 +767,14 @@ namespace App.Panels
             {
                 ColorPair colorOption = (ColorPair)property.Value;
                 tableControlGainers.tableColumns[0].BackColor = colorOption.FirstColor;
-                tableControlGainers.tableColumns[0].FontColor = colorOption.SecondColor;
+                tableControlGainers.tableColumns[0].ForeColor = colorOption.SecondColor;
             }
             property = PropertyItem.Find(properties, "Externalpanels.GainersLosersList.Property.LosersColor");
             if (property != null && property.Value is ColorPair)
             {
                 ColorPair colorOption = (ColorPair)property.Value;
                 tableControlLosers.tableColumns[0].BackColor = colorOption.FirstColor;
-                tableControlLosers.tableColumns[0].FontColor = colorOption.SecondColor;
+                tableControlLosers.tableColumns[0].ForeColor = colorOption.SecondColor;
             }
         }
 
@@ -811,15 +811,15 @@ namespace App.Panels
             if (tableControlGainers != null)
             {
                 tableControlGainers.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
-                tableControlGainers.tableColumns[0].Header = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.GainersSymbols.descr");
-                tableControlGainers.tableColumns[1].Header = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.ChangeGainers.descr");
+                tableControlGainers.tableColumns[0].HeaderText = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.GainersSymbols.descr");
+                tableControlGainers.tableColumns[1].HeaderText = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.ChangeGainers.descr");
             }
 
             if (tableControlLosers != null)
             {
                 tableControlLosers.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
-                tableControlLosers.tableColumns[0].Header = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.LosersSymbols.descr");
-                tableControlLosers.tableColumns[1].Header = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.ChangeLosers.descr");
+                tableControlLosers.tableColumns[0].HeaderText = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.LosersSymbols.descr");
+                tableControlLosers.tableColumns[1].HeaderText = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.ChangeLosers.descr");
             }
             if (this.groupingByMenu != null)
             {

@@ -629,12 +629,12 @@ namespace App.Panels
                 tableHigh.ThemeChanged();
                 // Column 3 takes the up color in the high table and the down color in the low
                 // table. This assumes each table has at least four columns once it is bound.
-                tableHigh.tableColumns[3].TextColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
+                tableHigh.tableColumns[3].ForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
             }
             if (tableLow?.RowFilter != null)
             {
                 tableLow.ThemeChanged();
-                tableLow.tableColumns[3].TextColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
+                tableLow.tableColumns[3].ForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
             }
             if (leftPanel != null)
             {

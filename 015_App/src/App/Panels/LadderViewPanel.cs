@@ -533,7 +533,7 @@ namespace App.Panels
             // several actions share a key.
             for (var index = 0; index < GetActions.Count; index++)
             {
-                if (GetActions[index].Key != null && GetActions[index].Key.ToLower() == combinedKey.ToLower())
+                if (GetActions[index].HotKey != null && GetActions[index].HotKey.ToLower() == combinedKey.ToLower())
                 {
                     action = GetActions[index];
                     break;

@@ -186,18 +186,18 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 		{
 			if (productRequestItem.Status == EntitlementProductRequestType.Subscribe)
 			{
-				row.Cells[1, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemSubscribeForegroundColor;
+				row.Cells[1, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemSubscribeForegroundColor;
 			}
 			switch (productRequestItem.Type)
 			{
 			case RequestStatus.Approved:
-				row.Cells[2, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemApprovedForegroundColor;
+				row.Cells[2, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemApprovedForegroundColor;
 				break;
 			case RequestStatus.Rejected:
-				row.Cells[2, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemRejectedForegroundColor;
+				row.Cells[2, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemRejectedForegroundColor;
 				break;
 			case RequestStatus.Cancelled:
-				row.Cells[2, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemCancelledForegroundColor;
+				row.Cells[2, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemCancelledForegroundColor;
 				break;
 			}
 		}

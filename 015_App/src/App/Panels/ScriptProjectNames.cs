@@ -10,11 +10,7 @@ namespace App.Panels
     {
         extension(ProjectModel.ProjectEntry project)
         {
-            public string ShortName => project.BaseName;
-
             public string GetScriptKey() => project.LowerPath;
-
-            public string ClassName => project.ProjectName;
 
             public string Category => project.GroupName;
 

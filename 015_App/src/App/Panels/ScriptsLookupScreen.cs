@@ -557,7 +557,7 @@ namespace App.Panels
                 if (script != null)
                 {
                     fullName = script.VisibleName;
-                    shortName = script.ShortName;
+                    shortName = script.BaseName;
                     // For a project, the script key is returned instead of the path.
                     // SelectedScriptPath is used only when the selection is not a project.
                     return script.GetScriptKey();
@@ -622,7 +622,7 @@ namespace App.Panels
         /// <param name="checkeNodes"></param>
         protected void CollectCheckedNodes(FunctionNode node, List<FunctionNode> checkeNodes)
         {
-            if (node.Checked)
+            if (node.IsChecked)
                 checkeNodes.Add(node);
 
             for (int i = 0; i < node.Children.Count; i++)
@@ -841,7 +841,7 @@ namespace App.Panels
                             }
                             if (script != null)
                             {
-                                _recentTreeNode = new ScriptTreeItem(script, script.ClassName);
+                                _recentTreeNode = new ScriptTreeItem(script, script.ProjectName);
                             }
                         }
 
@@ -1194,7 +1194,7 @@ namespace App.Panels
 
                     // A script is shown if the search matches its short name, full name,
                     // description or version.
-                    if (IsMatch(script.ShortName, orSearch) ||
+                    if (IsMatch(script.BaseName, orSearch) ||
                         IsMatch(script.VisibleName, orSearch) || 
                         IsMatch(script.GetDescription(), orSearch) ||
                         IsMatch(script.GetVersion(), orSearch))
@@ -1297,7 +1297,7 @@ namespace App.Panels
                         scriptNode.InfoImages = new NodeImageSet() { Image = infoImageNormal, HoverImage = infoImageHover, Click = new Action<object>(this.ImageClick) };
                         if (_useCheckBoxes)
                             scriptNode.Checkable = true;
-                        scriptNode.Value = new ScriptTreeItem(script, script.ClassName);
+                        scriptNode.Value = new ScriptTreeItem(script, script.ProjectName);
                         string[] scriptDetails = GetScriptDetails(script.Description, script.IsSystem);
                         ScriptTreeItem scriptItem = (ScriptTreeItem)scriptNode.Value;
 

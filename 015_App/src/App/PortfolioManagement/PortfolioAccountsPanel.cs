@@ -233,7 +233,7 @@ namespace App.PortfolioManagement
         
         private void SetupRowColors(TableRow row)
         {
-            row.Cells[27, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
+            row.Cells[27, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
         }
 
         public override bool ShowToolBar

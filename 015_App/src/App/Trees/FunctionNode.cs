@@ -139,12 +139,6 @@ namespace App.Trees
         /// <summary>What the tree keeps with the node besides the object it stands for (a connection, a marker ...).</summary>
         public object Tag { get; set; }
 
-        public bool Checked
-        {
-            get { return IsChecked; }
-            set { IsChecked = value; }
-        }
-
         /// <summary>The image drawn for the node while it is checked (Image while it is not).</summary>
         public Image CheckedImage { get; set; }
 

@@ -147,12 +147,6 @@ namespace App.Trees
             set { Title = value; }
         }
 
-        public string TradingExchange
-        {
-            get { return Exchange; }
-            set { Exchange = value; }
-        }
-
         /// <summary>The name of the underlying (base) instrument a group node stands for.</summary>
         public string BaseName { get; set; }
 
@@ -162,18 +156,6 @@ namespace App.Trees
         /// <summary>The small pictures of the instrument's categories by its country (the symbol lookup sets them beside
         /// FlagImage); held with the node.</summary>
         public System.Collections.Generic.List<Image> CategoryImages { get; set; }
-
-        public bool Checked
-        {
-            get { return IsChecked; }
-            set { IsChecked = value; }
-        }
-
-        public bool Selected
-        {
-            get { return isSelected; }
-            set { isSelected = value; }
-        }
 
         /// <summary>The node can be selected (group nodes of some lookups cannot).</summary>
         public bool Selectable { get; set; } = true;

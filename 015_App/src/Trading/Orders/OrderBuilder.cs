@@ -93,7 +93,6 @@ namespace Trading.Orders
         // ---- prices ----
 
         public void SetPrice(double price) { Price = price; }
-        public double GetPrice() => Price;
         public void SetStopPrice(double price) { StopPrice = price; }
         /// <summary>The stop (trigger) price under the import's name; NaN when there is none.</summary>
         public void SetTriggerPrice(double price) { StopPrice = price; }

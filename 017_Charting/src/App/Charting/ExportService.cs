@@ -92,7 +92,7 @@ namespace App.Charting
 
                         // A null settings object throws here, and the catch-all below reports that
                         // as a history-saving error.
-                        List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.PriceType).ConvertAll(f => (ExportField)f);
+                        List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.HistoryType).ConvertAll(f => (ExportField)f);
 
                         if (!Directory.Exists(settings.DirectoryName))
                         {
@@ -105,12 +105,12 @@ namespace App.Charting
 
                             // Tick history with PriceType 1 uses a different localization key
                             // prefix; the price type number is appended in both cases.
-                            if (cashItem.GetPeriod() == 0 && cashItem.PriceType == 1)
+                            if (cashItem.GetPeriod() == 0 && cashItem.HistoryType == 1)
                             {
                                 sourceKey = "chart.view.sourceTick";
                             }
 
-                            sourceKey += cashItem.PriceType.ToString();
+                            sourceKey += cashItem.HistoryType.ToString();
 
                             string baseName = cashItem.GetInstrument().DisplayName;
                             baseName += "_" + periodName;
@@ -209,8 +209,8 @@ namespace App.Charting
                                     // range includes it.
                                     if (historyParams.HasRange)
                                     {
-                                        if (interval.Ticks >= historyParams.From
-                                            && interval.Ticks < historyParams.To)
+                                        if (interval.LeftTicks >= historyParams.FromTicks
+                                            && interval.LeftTicks < historyParams.To)
                                         {
                                             intervals.Add(interval);
                                         }
@@ -341,7 +341,7 @@ namespace App.Charting
                             // Column 0 holds the timestamp in DateTime ticks. A value outside
                             // DateTime's range throws and ends the export as a failure.
                             long ticks = (long)cfi[i, 0];
-                            if (!historyParams.HasRange || (ticks >= historyParams.From && ticks <= historyParams.To))
+                            if (!historyParams.HasRange || (ticks >= historyParams.FromTicks && ticks <= historyParams.To))
                             {
                                 DateTime dateTime = new DateTime(ticks);
 
@@ -552,7 +552,7 @@ namespace App.Charting
 					}
 					InstrumentDescription instrumentDescription = cashItem.InstrumentDescription;
 					Instrument instrument = global::Charting.AppContext.CurrentContext().DateCache.GetInstrumentCache().GetByDescription(instrumentDescription);
-					List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.PriceType).ConvertAll(f => (ExportField)f);
+					List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.HistoryType).ConvertAll(f => (ExportField)f);
 					int exportedCount = 0;
 
 					int maxCount = historyParams.MaxCount;

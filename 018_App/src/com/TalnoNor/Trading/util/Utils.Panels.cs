@@ -18,8 +18,6 @@ namespace com.TalnoNor.Trading.util
             set { Utils.OffsetMode = value; }
         }
 
-        public static DateTime UtcNow() { return Utils.ServerUtcTime; }
-
         public static DateTime Time_Local() { return Utils.ServerTime; }
 
         /// <summary>
