@@ -9,15 +9,9 @@ public static class ColorPairNames
 {
     #region first colour
 
-    public static Color GetFirstColor(this Charting.ColorPair p) { return p.FirstColor; }
-    public static Color BidColor(this Charting.ColorPair p) { return p.FirstColor; }
-
     #endregion
 
     #region second colour
-
-    public static Color GetSecondColor(this Charting.ColorPair p) { return p.SecondColor; }
-    public static Color AskColor(this Charting.ColorPair p) { return p.SecondColor; }
 
     #endregion
 
@@ -26,11 +20,9 @@ public static class ColorPairNames
     public static void SetText(this Charting.ColorPair p, string text) { p.Title = text; }
     public static void SetFirstText(this Charting.ColorPair p, string text) { p.Title = text; }
     public static void SetFirstLabel(this Charting.ColorPair p, string text) { p.Title = text; }
-    public static void SetBidCaption(this Charting.ColorPair p, string text) { p.Title = text; }
     public static void SetPositiveDescription(this Charting.ColorPair p, string text) { p.Title = text; }
     public static void SetSecondText(this Charting.ColorPair p, string text) { p.Subtitle = text; }
     public static void SetSecondLabel(this Charting.ColorPair p, string text) { p.Subtitle = text; }
-    public static void SetAskCaption(this Charting.ColorPair p, string text) { p.Subtitle = text; }
     public static void SetNegativeDescription(this Charting.ColorPair p, string text) { p.Subtitle = text; }
     public static void SetEnabled(this Charting.ColorPair p, bool enabled) { p.IsEnabled = enabled; }
 
@@ -39,12 +31,6 @@ public static class ColorPairNames
     /// editor shows it when IsVisible.
     /// </summary>
     public static void SetSecondAsCheckbox(this Charting.ColorPair p, bool checkbox) { p.IsVisible = checkbox; }
-
-    /// <summary>
-    /// The bar statistics' rows: a row of an unsigned figure (no positive/negative split) is
-    /// edited as one colour; the row passes the inverse of its split flag.
-    /// </summary>
-    public static void SetHasNegative(this Charting.ColorPair p, bool singleColor) { p.SetSingleColor(singleColor); }
 
     #endregion
 }

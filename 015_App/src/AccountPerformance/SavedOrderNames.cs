@@ -132,9 +132,6 @@ namespace AccountPerformance
         public static void SetPlacedFrom(this OrderTicket ticket, Charting.ActiveTradeManager.PlacedFrom placedFrom) { ticket.Origin = placedFrom; }
         public static bool PlaceOrder(this OrderTicket ticket, object oneClickTrading, bool isAsyncSubmit, object owner) { return ticket.Submit(oneClickTrading, isAsyncSubmit, owner); }
 
-        // The confirmation built for a basket order.
-        public static OrderTypes.PositionBase ToOrder(this OrderConfirmation confirmation) { return confirmation.Order; }
-
         extension(Utils)
         {
             public static decimal ConvertPrice(IInstrument instrument, Account account, int operation, decimal numberOfTicks, bool ignoreFractionalTicks)

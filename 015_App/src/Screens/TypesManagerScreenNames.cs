@@ -11,12 +11,6 @@ namespace Screens
     /// </summary>
     internal static class TypesManagerScreenNames
     {
-        extension(InstrumentSortType)
-        {
-            /// <summary>By the instruments' names: the lookup's Alphabetical order.</summary>
-            public static InstrumentSortType ByName => InstrumentSortType.Alphabetical;
-        }
-
         extension(App.DataSource.InstrumentCache cache)
         {
             /// <summary>

@@ -97,11 +97,5 @@ namespace Charting
     public static class SeriesBarsNames
     {
         public static Charting3.ChartHost GetCache(this ChartSeries2 series) => series?.CashItem;
-
-        extension(Charting3.BaseInterval bar)
-        {
-            /// <summary>When the bar opens (its left time, in ticks).</summary>
-            public long Time => bar.LeftTicks;
-        }
     }
 }

@@ -12,13 +12,9 @@ namespace Charting
     {
         extension(AdvancedButtonGroupLocation)
         {
-            public static AdvancedButtonGroupLocation Center => AdvancedButtonGroupLocation.None;
             public static AdvancedButtonGroupLocation LeftBottom => AdvancedButtonGroupLocation.First;
             public static AdvancedButtonGroupLocation RightBottom => AdvancedButtonGroupLocation.Last;
             public static AdvancedButtonGroupLocation CenterBottom => AdvancedButtonGroupLocation.Middle;
-            public static AdvancedButtonGroupLocation Single => AdvancedButtonGroupLocation.None;
-            public static AdvancedButtonGroupLocation Right => AdvancedButtonGroupLocation.Last;
-            public static AdvancedButtonGroupLocation Left => AdvancedButtonGroupLocation.First;
             public static AdvancedButtonGroupLocation SmallRight => AdvancedButtonGroupLocation.Last;
             public static AdvancedButtonGroupLocation LargeLeft => AdvancedButtonGroupLocation.First;
         }

@@ -16,8 +16,6 @@ namespace Charting
             /// <summary>The bar's start and end (ticks), as the date ranges read them.</summary>
             public double From => b.LeftTicks;
             public double To => b.RightTicks;
-            public DateTime StartTime => b.LeftTime;
-            public DateTime EndTime => b.RightTime;
 
             /// <summary>
             /// A price of the bar by its slot (open, close, high, low).

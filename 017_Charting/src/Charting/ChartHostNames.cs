@@ -35,9 +35,7 @@ namespace Charting
             public TimeFrameInfo CacheRoute => c.TimeFrame;
             public TimeFrameInfo Selection => c.TimeFrame;
             public TimeFrameInfo Info => c.TimeFrame;
-            public TimeFrameInfo UID => c.TimeFrame;
             public TimeFrameInfo Interval => c.TimeFrame;
-            public TimeFrameInfo PeriodValue => c.TimeFrame;
 
             public int __nee2f52935c00479a74907091() { return c.GetPeriod(); }
 
@@ -51,7 +49,6 @@ namespace Charting
 
             public InstrumentDescription GetRoute() { return c.InstrumentDescription; }
             public InstrumentDescription GetInstrumentDescription() { return c.InstrumentDescription; }
-            public string GetSymbol() { return c.Symbol; }
 
             #endregion
 
@@ -59,7 +56,6 @@ namespace Charting
 
             public List<BaseInterval> GetIntervalsInfoList() { return c.GetItems(); }
             public List<BaseInterval> GetIntervals() { return c.GetItems(); }
-            public List<BaseInterval> GetBars() { return c.GetItems(); }
             public List<BaseInterval> GetTimes() { return c.GetItems(); }
             /// <summary>The length of the series' bars: its period (0: a tick series).</summary>
             public int GetLength() { return c.Period; }
@@ -73,7 +69,6 @@ namespace Charting
 
             #region price and data type
 
-            public int DataKind => c.DataType;
             public int SourceKind => c.HistoryType;
 
             #endregion
@@ -84,7 +79,6 @@ namespace Charting
             /// The quote cache that holds the stores of all time frames of the instrument.
             /// </summary>
             public TradeHistory.QuoteCache ProfileStorage => c.Quotes;
-            public bool ReloadMe(long fromTicks) { return c.BeginReloadMe(fromTicks); }
 
             /// <summary>
             /// The account whose sessions the bars follow: a store is not bound to one, so none.

@@ -22,11 +22,9 @@ namespace Charting
         public static double CalcY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double DataToScreenY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double PixelFromData(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
-        public static double getYFromDouble(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double ToScreen(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double ToPixelY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double ConvertYValueToScreenCoordinate(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
-        public static double __n9dd91b6912be1d1c806036ce(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
 
         /// <summary>
         /// The y of a value, kept between the given bottom and top pixels.
@@ -45,13 +43,10 @@ namespace Charting
 
         public static double ScreenToValue(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double YToValue(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
-        public static double PointToPrice(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double ScreenToWorldY(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
-        public static double GetDataY(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double CalcValueY(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double getScreenY(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double UnConvert(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
-        public static double __ne89285f0cfcbfa7dee87081b(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
 
         #endregion
 
@@ -65,7 +60,6 @@ namespace Charting
         public static double GetCoordinate(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double ConvertXValueToScreenCoordinate(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double XPositionToPixels(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
-        public static double __n0a1364d157db9006df7e3eb3(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
 
         #endregion
 
@@ -75,13 +69,9 @@ namespace Charting
         public static decimal GetCursorTick(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal XToValue(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal getScreenX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
-        public static decimal ScreenToDataX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ScreenToWorldX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
-        public static decimal GetDataX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal CalcValueX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
-        public static decimal PixelToValue(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ConvertScreenXCoordinateToValue(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
-        public static decimal __ncae4bed14142537e6ae4f32f(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
 
         #endregion
 
@@ -89,10 +79,6 @@ namespace Charting
 
         public static double DataFromPixel(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
         public static double ValueToIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
-        public static double DataXToIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
-        public static double __na1ffb417eb7ea10b696e3aaf(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
-
-        public static double barToPixel(this ICoordinateMapper m, int index) { return m.BarIndexToPixel(index); }
 
         /// <summary>
         /// A fractional bar position to x: between the x of the bar before and the bar after, in

@@ -30,20 +30,6 @@ namespace Charting
                 lock (list)
                     list.Remove(handler);
             }
-
-            public void NotifyHistoryReloaded(HistoryReloadResponse response)
-            {
-                if (response == null || !handlers.TryGetValue(s, out List<Action<HistoryReloadResponse>> list))
-                    return;
-                Action<HistoryReloadResponse>[] copy;
-                lock (list)
-                    copy = list.ToArray();
-                foreach (Action<HistoryReloadResponse> handler in copy)
-                {
-                    try { handler(response); }
-                    catch (Exception ex) { com.TalnoNor.Trading.util.Utils.LogException(ex); }
-                }
-            }
         }
     }
 }

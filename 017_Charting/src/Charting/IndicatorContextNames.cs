@@ -13,7 +13,6 @@ namespace Charting
     {
         extension(ScriptContextKind)
         {
-            public static ScriptContextKind Default => ScriptContextKind.Context0;
             public static ScriptContextKind MainChart => ScriptContextKind.Context1;
             public static ScriptContextKind Detached => ScriptContextKind.Context2;
         }

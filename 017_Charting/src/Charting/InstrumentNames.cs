@@ -8,11 +8,6 @@ namespace Charting
     /// </summary>
     public static class InstrumentNames
     {
-        extension(App.DataSource.InstrumentCache cache)
-        {
-            public IInstrument GetByDescription(LorbeVik.Cache.Instruments.InstrumentDescription description) { return description == null ? null : cache.GetInstrument(description); }
-        }
-
         extension(InstrumentQuoteState3 day)
         {
             /// <summary>

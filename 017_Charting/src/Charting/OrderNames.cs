@@ -22,16 +22,12 @@ namespace Charting
         {
             /// <summary>The order number or position id (the key the chart's tools are found by).</summary>
             public string getId() => p.PositionId;
-            public string GetId() => p.PositionId;
-            public double GetAmount() => p.GetQuantity();
             public IInstrument getSymbol() => p.GetInstrument();
-            public IInstrument GetSymbol() => p.GetInstrument();
             public string AccountId => p.GetAccount()?.AccountId;
             /// <summary>The price the order or position stands at (a position's open price, an order's price).</summary>
             public double GetOrderPoint() => p.GetOpenPrice();
             /// <summary>The side of the order or position as an OrderSide (the chart's tools name it so).</summary>
             public OrderSide GetOppositeSide() => p.GetSide() == SideSell ? OrderSide.Sell : OrderSide.Buy;
-            public OrderSide Side => p.GetSide() == SideSell ? OrderSide.Sell : OrderSide.Buy;
             /// <summary>The stop price of a market order with a stop (0 for others).</summary>
             public double GetMarketStopPrice() => p is ProtectiveOrder o ? o.GetStopPrice() : 0d;
             public bool HasBracketOrders() => p.HasSL || p.HasTP;
@@ -76,18 +72,6 @@ namespace Charting
             public bool Allowed => r != null && r.IsAllowed;
             public bool IsSuccess => r != null && r.IsAllowed;
             public bool AllowClosePosition => r != null && r.IsAllowed;
-        }
-
-        extension(IInstrument instr)
-        {
-            public decimal RoundPriceToNearestPointSize(double price)
-            {
-                if (instr is CachedInstrument c) return c.RoundPriceToNearestPointSize(price);
-                decimal step = instr == null ? 0m : instr.MinimumPointSize;
-                if (step <= 0m) return (decimal)price;
-                return Math.Round((decimal)price / step, MidpointRounding.AwayFromZero) * step;
-            }
-            public double roundPrice(double price) => (double)instr.RoundPriceToNearestPointSize(price);
         }
     }
 

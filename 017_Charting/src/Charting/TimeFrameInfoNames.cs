@@ -27,11 +27,9 @@ namespace Charting
 
             #region price type and data
 
-            public int PriceType => t.HistoryType;
             /// <summary>The kind of chart (as ChartHost.GetChartType: 0 ticks, 1 bars) and the history type it is built from (4 trades).</summary>
             public int GetChartType() { return t.Period == 0 ? 0 : 1; }
             public int SourceKind => t.HistoryType;
-            public SpreadPlan SpreadPlan => t.Plan;
 
             /// <summary>
             /// What the series shows: clusters or a market profile (the study the time frame's

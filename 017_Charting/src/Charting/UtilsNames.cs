@@ -176,7 +176,6 @@ namespace Charting
             /// PointerDrawer): the general one.
             /// </summary>
             public static ProductType DefaultRounding => ProductType.General;
-            public static ProductType DefaultAmountFormatter => ProductType.General;
             public static ProductType DefaultVolumeStep => ProductType.General;
             public static ProductType DefaultPrecision => ProductType.General;
             public static ProductType DefaultQuantityMode => ProductType.General;
@@ -190,7 +189,6 @@ namespace Charting
             /// A volume as text under the names of Utils.FormatVolume.
             /// </summary>
             public static string RoundTick(double volume, string text, bool? abbreviate) { return Utils.FormatVolume(volume, text, abbreviate); }
-            public static string formatAmountDouble(double volume, string text, bool? abbreviate) { return Utils.FormatVolume(volume, text, abbreviate); }
 #endregion
 #region log
             /// <summary>Writes the exception to the given stream (the drawing code passes Console.Error).</summary>
