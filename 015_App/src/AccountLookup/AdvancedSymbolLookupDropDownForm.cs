@@ -314,7 +314,7 @@ namespace AccountLookup
 				// series "W1" on 03/15 gives "W1 (3/15/2024)" in short-date form; without a series
 				// name the label is just the date.
 				string expDateText = (!string.IsNullOrEmpty(instr.SeriesGroupName)) ? (instr.SeriesGroupName + " (" + instr.ExpDate.ToShortDateString() + ")") : instr.ExpDate.ToShortDateString();
-				InstrumentTreeNode expDateNode = quickTreeNode.Childs.Find((InstrumentTreeNode a) => a.Text == expDateText);
+				InstrumentTreeNode expDateNode = quickTreeNode.Childs.Find((InstrumentTreeNode a) => a.Title == expDateText);
 				if (expDateNode == null)
 				{
 					expDateNode = new InstrumentTreeNode(expDateText);
@@ -325,7 +325,7 @@ namespace AccountLookup
 				// A PutCall of 0 is labelled Call and any other value Put, so the node text is
 				// e.g. "105.5 Call". Lookup by text merges duplicate strikes.
 				string strike = instr.StrikePrice.ToString() + " " + ((instr.PutCall == 0) ? "Call" : "Put");
-				InstrumentTreeNode strikeNode = expDateNode.Childs.Find((InstrumentTreeNode a) => a.Text == strike);
+				InstrumentTreeNode strikeNode = expDateNode.Childs.Find((InstrumentTreeNode a) => a.Title == strike);
 				if (strikeNode == null)
 				{
 					strikeNode = new InstrumentTreeNode(strike)
@@ -397,7 +397,7 @@ namespace AccountLookup
 							quickTreeNode.Childs.Add(parentNode);
 						}
 					}
-					InstrumentTreeNode expDateNode = parentNode.Childs.Find((InstrumentTreeNode a) => a.Text == instr.ExpDate.ToShortDateString());
+					InstrumentTreeNode expDateNode = parentNode.Childs.Find((InstrumentTreeNode a) => a.Title == instr.ExpDate.ToShortDateString());
 					if (expDateNode == null)
 					{
 						expDateNode = new InstrumentTreeNode(instr.ExpDate.ToShortDateString(), instr.SeriesDescription);
@@ -501,7 +501,7 @@ namespace AccountLookup
 			foreach (TradeInstrument instr in contracts)
 			{
 				string displayName = instr.DisplayName;
-				InstrumentTreeNode contractNode = quickTreeNode.Childs.Find((InstrumentTreeNode a) => a.Text == instr.DisplayName);
+				InstrumentTreeNode contractNode = quickTreeNode.Childs.Find((InstrumentTreeNode a) => a.Title == instr.DisplayName);
 				TradeInstrument savedInstrument = null;
 				InstrumentTreeNode tagNode = quickTreeNode.Tag as InstrumentTreeNode;
 				if (tagNode != null)
@@ -1077,7 +1077,7 @@ namespace AccountLookup
 														{
 															foreach (InstrumentTreeNode quickTreeNode3 in dictionary[tExch][currentType][groupHeader])
 															{
-																if (quickTreeNode3.Text == optionBaseName)
+																if (quickTreeNode3.Title == optionBaseName)
 																{
 																	quickTreeNode2 = quickTreeNode3;
 																	break;
@@ -1110,7 +1110,7 @@ namespace AccountLookup
 																// exists from another source, all forward labels get
 																// the source appended in parentheses to tell them
 																// apart. Example: "ESZ4 (SRC)".
-																InstrumentTreeNode quickTreeNodeForward = ((instr.ForwardBaseInstrument != null && instr.ForwardBaseInstrument.isFutureSymbol()) ? quickTreeNode2.Childs.Find((InstrumentTreeNode a) => (a.Text == tempForwardBasename || a.Text == tempForwardBasename + " (" + instr.SourceName + ")") && (a.Tag as string) == instr.SourceName) : quickTreeNode2);
+																InstrumentTreeNode quickTreeNodeForward = ((instr.ForwardBaseInstrument != null && instr.ForwardBaseInstrument.isFutureSymbol()) ? quickTreeNode2.Childs.Find((InstrumentTreeNode a) => (a.Title == tempForwardBasename || a.Title == tempForwardBasename + " (" + instr.SourceName + ")") && (a.Tag as string) == instr.SourceName) : quickTreeNode2);
 																bool needLazyLoadContractOnExpand = false;
 																if (quickTreeNodeForward == null)
 																{
@@ -1119,9 +1119,9 @@ namespace AccountLookup
 																		tempForwardBasename = tempForwardBasename + " (" + instr.SourceName + ")";
 																		foreach (InstrumentTreeNode quickTreeNode4 in quickTreeNode2.Childs)
 																		{
-																			if (!quickTreeNode4.Text.Contains(" ("))
+																			if (!quickTreeNode4.Title.Contains(" ("))
 																			{
-																				quickTreeNode4.Text = quickTreeNode4.Text + " (" + ((quickTreeNode4.Tag != null) ? quickTreeNode4.Tag.ToString() : null) + ")";
+																				quickTreeNode4.Title = quickTreeNode4.Title + " (" + ((quickTreeNode4.Tag != null) ? quickTreeNode4.Tag.ToString() : null) + ")";
 																			}
 																		}
 																	}
@@ -1136,7 +1136,7 @@ namespace AccountLookup
 																	needLazyLoadContractOnExpand = instr.ForwardBaseInstrument != null && !instr.ForwardBaseInstrument.AllContractsLoaded;
 																	quickTreeNode2.Childs.Add(quickTreeNodeForward);
 																}
-																InstrumentTreeNode expDateNode = quickTreeNodeForward.Childs.Find((InstrumentTreeNode a) => a.Text == instr.ExpDate.ToShortDateString());
+																InstrumentTreeNode expDateNode = quickTreeNodeForward.Childs.Find((InstrumentTreeNode a) => a.Title == instr.ExpDate.ToShortDateString());
 																if (expDateNode == null)
 																{
 																	expDateNode = new InstrumentTreeNode(instr.ExpDate.ToShortDateString(), instr.SeriesDescription);
@@ -1209,7 +1209,7 @@ namespace AccountLookup
 															}
 															else
 															{
-																quickTreeNode2.Text = instrDisplName;
+																quickTreeNode2.Title = instrDisplName;
 																quickTreeNode2.Description = instrDescription;
 																quickTreeNode2.Tag = instr;
 																quickTreeNode = quickTreeNode2;

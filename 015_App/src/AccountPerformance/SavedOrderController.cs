@@ -156,7 +156,7 @@ namespace AccountPerformance
             // the instrument's formatted price.
             OrderRequest request = Utils.CreateConfirmation(
                 basketOrder.OrderType,
-                basketOrder.GetSide(),
+                basketOrder.Operation,
                 basketOrder.Quantity * (ApplicationContext.TerminalContext().GetSession().IsQuantityInUnits() ? 1 : instrument.LotSize),
                 basketOrder.GetOrderType(),
                 basketOrder.OrderType == 10034 ? basketOrder.Price.ToString() : instrument.formatPrice(basketOrder.Price, true),
@@ -358,7 +358,7 @@ namespace AccountPerformance
                     return null;
                 OrderParamTable parameters = new OrderParamTable();
                 parameters.SetInstrumentDescription(basketOrder.Instrument?.InstrumentDescription);
-                parameters.SetSide(basketOrder.GetSide());
+                parameters.SetSide(basketOrder.Operation);
                 parameters.SetPriceType(basketOrder.OrderType);
                 parameters.SetTif(basketOrder.GetOrderType());
                 parameters.SetQuantity(basketOrder.Quantity);

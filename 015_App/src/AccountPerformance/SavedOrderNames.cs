@@ -34,7 +34,6 @@ namespace AccountPerformance
         public static int GetOrderType(this BasketOrder order) { return order.TimeInForce; }
         public static void SetOrderType(this BasketOrder order, int type) { order.TimeInForce = type; }
         public static ConditionSet GetValidity(this BasketOrder order) { return order.StopSettings; }
-        public static int GetSide(this BasketOrder order) { return order.Operation; }
         public static void SetSide(this BasketOrder order, int side) { order.Operation = side; }
         public static void SetDisclosedQuantity(this BasketOrder order, double quantity) { order.DisclosedQty = quantity; }
         public static void SetPrice(this BasketOrder order, double price) { order.Price = price; }

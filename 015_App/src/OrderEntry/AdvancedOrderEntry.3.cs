@@ -206,7 +206,7 @@ namespace OrderEntry
             foreach (var kvp in typesManager.GetAll().Where(kvp => alowedOrderTypes.Contains(kvp.Value.GetOrderType())))
             {
                 orderTypeComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(kvp.Key), kvp.Value));
-                if (kvp.Value.GetKey() == Utils.DefaultStopOrderKey)
+                if (kvp.Value.OrderTypeId == Utils.DefaultStopOrderKey)
                 {
                     stopParamsDefault = kvp.Value;
                 }

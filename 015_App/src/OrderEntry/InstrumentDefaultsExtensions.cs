@@ -12,7 +12,5 @@ namespace OrderEntry
 		public static List<DefaultLot> GetRows(this InstrumentTypeDefaults defaults) => defaults.DefaultLots ?? new List<DefaultLot>();
 
 		public static bool IsDefaultSize(this DefaultLot row) => row.Selected;
-
-		public static double GetSize(this DefaultLot row) => row.Lots;
 	}
 }

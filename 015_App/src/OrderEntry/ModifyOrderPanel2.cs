@@ -263,8 +263,8 @@ namespace OrderEntry
                     // rounded to the lot step. For example, with default rows of 0.5, 2 and 5 and
                     // a minimum of 1, the default is 2.
                     idealQty = subInstrumementsList.GetRows()
-                        .Where(l => l.IsDefaultSize() && l.GetSize() >= (double)minAmountInLots)
-                        .Select(l => l.GetSize())
+                        .Where(l => l.IsDefaultSize() && l.Lots >= (double)minAmountInLots)
+                        .Select(l => l.Lots)
                         .DefaultIfEmpty((double)minAmountInLots)
                         .Min();
                 }

@@ -135,9 +135,6 @@ namespace OrderEntry
 		/// <summary>The order type's value (its price) for the entered parameters (GetPriceValue).</summary>
 		public static double GetValue(this OrderTypeBase orderType, OrderDetails advancedParams) => orderType.GetPriceValue(advancedParams);
 
-		/// <summary>The order type's key as the combo compares it: its type code.</summary>
-		public static int GetKey(this OrderTypeBase orderType) => orderType.OrderTypeId;
-
 		/// <summary>The parameters the type changes when one of them changes (GetDependentProperties).</summary>
 		public static ArrayList RaisePropsProcess(this OrderTypeBase orderType, Charting.DynProperty changed, ArrayList allProperties, OrderDetails advancedParams)
 		{

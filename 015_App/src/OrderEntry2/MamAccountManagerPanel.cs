@@ -474,7 +474,7 @@ namespace OrderEntry2
 										decimal ask = accountGroup.Instrument.LastQuote != null ? (decimal)Utils.Round(accountGroup.Instrument.LastQuote.AskSpread(account, accountGroup.Instrument, true), 0d) : 0;
 										decimal bid = accountGroup.Instrument.LastQuote != null ? (decimal)Utils.Round(accountGroup.Instrument.LastQuote.BidSpread(account, accountGroup.Instrument, true), 0d) : 0;
 
-										double cost = (double)CalculateNominalCost(accountGroup.GetPriceType(), accountGroup.OperationType == 10000, bid, ask, (decimal)accountGroup.GetVolume(), (decimal)(accountGroup.GetPrice() ?? 0d));
+										double cost = (double)CalculateNominalCost(accountGroup.GetPriceType(), accountGroup.OperationType == 10000, bid, ask, (decimal)accountGroup.Quantity, (decimal)(accountGroup.GetPrice() ?? 0d));
 										MarginParameters l = new MarginParameters();
 										l.SetAccount(account);
 										l.SetInstrument(accountGroup.Instrument);

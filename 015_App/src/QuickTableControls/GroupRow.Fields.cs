@@ -8,12 +8,6 @@ namespace QuickTableControls
         /// <summary>The text the rows of the group share (what they are compared by).</summary>
         public string GroupName { get; set; }
 
-        public string Title
-        {
-            get { return GroupName; }
-            set { GroupName = value; }
-        }
-
         public string Key
         {
             get { return GroupName; }

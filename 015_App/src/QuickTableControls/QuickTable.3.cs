@@ -160,7 +160,7 @@ namespace QuickTableControls
 					else
 					{
 						group = new GroupRow(this);
-						group.Title = row.Cells[scrollDirection, true].GroupLabel ?? row.Cells[scrollDirection, true].Text;
+						group.GroupName = row.Cells[scrollDirection, true].GroupLabel ?? row.Cells[scrollDirection, true].Text;
 						group.GroupKey = row.Cells[scrollDirection, true].GroupValue;
 						visibleRows[groupKey] = group;
 						if (autoExpandGroups)

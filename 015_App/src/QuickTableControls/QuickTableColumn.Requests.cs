@@ -11,13 +11,6 @@ namespace QuickTableControls
             set { list = value; }
         }
 
-        /// <summary>The header text (= HeaderText), under the alerts list's name.</summary>
-        public string Title
-        {
-            get { return HeaderText; }
-            set { HeaderText = value; }
-        }
-
         /// <summary>A switch the time &amp; sales panel sets off on its second column (hashed name); kept as set.</summary>
         public bool avxn { get; set; }
     }

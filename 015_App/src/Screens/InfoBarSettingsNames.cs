@@ -53,11 +53,6 @@ namespace Screens
 			return group.Items;
 		}
 
-		public static string GetTitle(this InfoBarEntry entry)
-		{
-			return entry.DisplayText;
-		}
-
 		public static void SetAccounts(this AccountInfoBarGroup group, List<string> accounts)
 		{
 			group.Accounts = accounts;

@@ -262,9 +262,9 @@ namespace Screens
 
                     foreach (InfoBarEntry ifTitle in ig.GetEntries())
                     {
-                        if (!string.IsNullOrEmpty(ifTitle.GetTitle()))
+                        if (!string.IsNullOrEmpty(ifTitle.DisplayText))
                         {
-                            FunctionNode entryNode = new FunctionNode(ifTitle.GetTitle());
+                            FunctionNode entryNode = new FunctionNode(ifTitle.DisplayText);
                             entryNode.Object = new NodeTag(k, ifTitle);
                             InitializeListViewItem(entryNode);
 

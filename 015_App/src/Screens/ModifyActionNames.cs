@@ -69,9 +69,6 @@ namespace Screens
 
         extension(OrderTypes.ProtectiveOrder order)
         {
-            /// <summary>The order's quantity.</summary>
-            public double GetVolume() => order.GetQuantity();
-
             /// <summary>The order's time in force.</summary>
             public int GetOrderKind() => order.TimeInForce;
 

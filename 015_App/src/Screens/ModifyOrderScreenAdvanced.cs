@@ -184,7 +184,7 @@ namespace Screens
                 double tp = order.OrderType == 10073 ? order.GetPrice() : 0d;
                 int typeGroup = order.OrderType;
                 int id = order.GetSide();
-                double volume = order.GetVolume();
+                double volume = order.GetQuantity();
                 int orderKind = order.GetOrderKind();
                 string price = order.GetInstrument().formatPrice(sL, true);
                 string takeProfitPrice = order.GetInstrument().formatPrice(tp, true);

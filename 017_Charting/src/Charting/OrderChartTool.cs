@@ -327,7 +327,7 @@ namespace Charting
         {
             bool quantityInLots = AppHost.AppContext.CurrentContext().GetSettings().IsQuantityInLots;
             double orderQuantity = quantityInLots ? order.GetQuantity() : order.GetQuantity() * order
-                .getSymbol().LotSize;
+                .GetInstrument().LotSize;
 
             return AccountMetrics.FormatQuantity(order.Instrument, orderQuantity, quantityInLots, order.Account);
         }
@@ -410,7 +410,7 @@ namespace Charting
 
                                 bool above = ParentOrder.GetPrice() > linkedOrder.GetPrice();
 
-                                string qty = ParentOrder.getSymbol().formatPrice(ParentOrder.GetPrice(), true);
+                                string qty = ParentOrder.GetInstrument().formatPrice(ParentOrder.GetPrice(), true);
 
                                 // The tag is 23 px tall with a 5 px margin from the edge. Its
                                 // width is 55 px for the type, plus the measured price text, plus

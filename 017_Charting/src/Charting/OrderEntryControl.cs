@@ -191,7 +191,6 @@ namespace Charting
         extension(TradeExecution t)
         {
             public string TradeId => t.Id;
-            public double Quantity => t.Amount;
             public OrderSide Side => t.Operation == OrderNames.SideSell ? OrderSide.Sell : OrderSide.Buy;
             /// <summary>
             /// Full when the fill's order is no longer working (its last fill), else Partial.

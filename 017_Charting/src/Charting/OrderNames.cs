@@ -22,7 +22,6 @@ namespace Charting
         {
             /// <summary>The order number or position id (the key the chart's tools are found by).</summary>
             public string getId() => p.PositionId;
-            public IInstrument getSymbol() => p.GetInstrument();
             public string AccountId => p.GetAccount()?.AccountId;
             /// <summary>The price the order or position stands at (a position's open price, an order's price).</summary>
             public double GetOrderPoint() => p.GetOpenPrice();

@@ -41,7 +41,7 @@ namespace Charting
 
         public override string DescriptionText()
         {
-            return this.trade.Quantity.ToString() + "@" + this.trade.Price;
+            return this.trade.Amount.ToString() + "@" + this.trade.Price;
         }
 
         public override void Dispose()

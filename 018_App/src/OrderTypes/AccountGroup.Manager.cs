@@ -26,9 +26,6 @@ namespace OrderTypes
         /// <summary>The order type the group's price is for (= OrderType; 10031 market).</summary>
         public int GetPriceType() => OrderType;
 
-        /// <summary>The group order's total volume (= Quantity).</summary>
-        public double GetVolume() => Quantity;
-
         public int TimeInForce { get; set; }
 
         /// <summary>The state the manager hands on with the margin request, as it got it.</summary>

@@ -165,7 +165,7 @@ namespace App.Alerts
             quickTable.InitColumns(new InstrumentAlertRow(null, null), null);
             // Columns 2 to 4 hold the start/stop, edit and remove icons and carry no header text.
             // UpdateRowImages and HandleTableRowSelected rely on these same indices.
-            quickTable.columns[2].Title = quickTable.columns[3].Title = quickTable.columns[4].Title = string.Empty;
+            quickTable.columns[2].HeaderText = quickTable.columns[3].HeaderText = quickTable.columns[4].HeaderText = string.Empty;
 
             quickTable.RowSelected += HandleTableRowSelected;
             columnsManagerMenuItem.Click += this.HandleColumnsManagerClick;

@@ -890,7 +890,7 @@ namespace App.Binding
 				if (obj != null && prop.GetValue() is ButtonAction)
 				{
 					ButtonAction buttonAction = (ButtonAction)prop.GetValue();
-					control.Text = buttonAction.Caption;
+					control.Text = buttonAction.text;
 					control.Click += buttonAction.clickHandler;
 				}
 				break;

@@ -28,11 +28,6 @@ namespace App.MutualClosing
                 request.Contract = instrument;
             }
 
-            public global::Trading.Orders.IInstrument GetInstrument()
-            {
-                return request.Contract;
-            }
-
             public void SetInstrumentCode(InstrumentDescription description)
             {
                 request.Instrument = description;

@@ -386,7 +386,7 @@ namespace App.MutualClosing
 				fields.SetMessageType(50000);
 
 				fields.SetInstrument(((Position)position).GetInstrument());
-				fields.SetInstrumentCode(fields.GetInstrument().InstrumentDescription);
+				fields.SetInstrumentCode(fields.Contract.InstrumentDescription);
 
 				// The quantity is the smallest amount among the positions, which is the part that
 				// can be offset on both sides. For example, amounts of 5 and 3 give a quantity of

@@ -15,13 +15,6 @@ namespace App.Panels
             public Algorithms.AlgorithmCache TickChecker => dataCache.marketDepthCache;
         }
 
-        extension(Algorithms.AlgorithmCache cache)
-        {
-            public void AddSubscribtionComponentsAlgorithm(Algorithms.IMessageHandler panel, long algorithmId) => cache.Subscribe(panel, algorithmId);
-
-            public void RemoveSubscribtionComponentsAlgorithm(Algorithms.IMessageHandler panel, long algorithmId) => cache.Unsubscribe(panel, algorithmId);
-        }
-
         extension(Algorithms.AlgorithmInfo algorithm)
         {
             /// <summary>

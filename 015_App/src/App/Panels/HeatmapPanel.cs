@@ -211,7 +211,7 @@ namespace App.Panels
                     // -1 is the "not found" marker from the lookup above, so nothing is removed
                     // when no algorithm matches.
                     if (commonId != -1)
-                        algorithmWorker.RemoveSubscribtionComponentsAlgorithm(this, commonId);
+                        algorithmWorker.Unsubscribe(this, commonId);
                 }
             }
             // уничтожаем наш кэш
@@ -410,9 +410,9 @@ namespace App.Panels
             if (oldAlgorithmCommonId != newAlgorithmCommonId)
             {
                 if (oldAlgorithmCommonId != -1)
-                    oecAlgorithnsHandler.RemoveSubscribtionComponentsAlgorithm(this, oldAlgorithmCommonId);
+                    oecAlgorithnsHandler.Unsubscribe(this, oldAlgorithmCommonId);
                 if (newAlgorithmCommonId != -1)
-                    oecAlgorithnsHandler.AddSubscribtionComponentsAlgorithm(this, newAlgorithmCommonId);
+                    oecAlgorithnsHandler.Subscribe(this, newAlgorithmCommonId);
             }
 
             // Without a server calculation for the new list, the heatmap is not loaded and keeps

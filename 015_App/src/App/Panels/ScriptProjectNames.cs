@@ -14,8 +14,6 @@ namespace App.Panels
 
             public string Category => project.GroupName;
 
-            public bool IsSystem => project.IsBuiltIn;
-
             public string GetDescription() => project.VisibleName;
 
             public string GetVersion() => ReadText(project, "version");

@@ -349,8 +349,8 @@ namespace App.Panels
             if (treeView.SelectedNode != null)
             {
                 ScriptProject script = (treeView.SelectedNode.Value as ScriptTreeItem)?.Script as ScriptProject;
-                deleteScriptItem.Enabled = SelectedScriptPath != null && !script.IsSystem;
-                editScriptItem.Enabled = SelectedScriptPath != null && !script.IsSystem;
+                deleteScriptItem.Enabled = SelectedScriptPath != null && !script.IsBuiltIn;
+                editScriptItem.Enabled = SelectedScriptPath != null && !script.IsBuiltIn;
             }
             else
             {
@@ -1203,7 +1203,7 @@ namespace App.Panels
                         // on the file name's casing.
                         string path = ScriptPaths.GetRelativePath(script.FileName, sys).ToLower();
 
-                        if (script.IsSystem == false)
+                        if (script.IsBuiltIn == false)
                         {
                             if (type == ProjectType.Indicator)
                                 path = GetFilePath(script.VisibleName, script.Category);
@@ -1222,7 +1222,7 @@ namespace App.Panels
                         }
                         // A system script with a category is nested under a folder named after
                         // that category.
-                        if (script.IsSystem == true && !String.IsNullOrEmpty(script.Category))
+                        if (script.IsBuiltIn == true && !String.IsNullOrEmpty(script.Category))
                             path = script.Category + "\\" + path;
 
 
@@ -1272,7 +1272,7 @@ namespace App.Panels
                                     subFolderNode.Key = sys.ToLower();
                                     subFolderNode.Font = AppContext2.Current2().GetFonts().GetBoldFont();
                                     subFolderNode.IsFolder = true;
-                                    if (script.IsSystem)
+                                    if (script.IsBuiltIn)
                                     {
                                         subFolderNode.Image = Localizer.GetImage("resources.main.folder.png");
                                         subFolderNode.SelectedImage = Localizer.GetImage("resources.main.folderOpen.png");
@@ -1298,7 +1298,7 @@ namespace App.Panels
                         if (_useCheckBoxes)
                             scriptNode.Checkable = true;
                         scriptNode.Value = new ScriptTreeItem(script, script.ProjectName);
-                        string[] scriptDetails = GetScriptDetails(script.Description, script.IsSystem);
+                        string[] scriptDetails = GetScriptDetails(script.Description, script.IsBuiltIn);
                         ScriptTreeItem scriptItem = (ScriptTreeItem)scriptNode.Value;
 
                         // When the description is hidden, Description becomes an empty string
@@ -1421,7 +1421,7 @@ namespace App.Panels
             else if (e.KeyCode == Keys.Delete && SelectedScriptPath != null && treeView.SelectedNode != null && treeView.SelectedNode.Value is ScriptTreeItem)
             {
                 ScriptProject script = (treeView.SelectedNode.Value as ScriptTreeItem).Script as ScriptProject;
-                if (script != null && !script.IsSystem)
+                if (script != null && !script.IsBuiltIn)
                 {
                     DeleteScriptItem_Click(sender, e);
                 }

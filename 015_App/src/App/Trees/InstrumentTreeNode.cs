@@ -140,13 +140,6 @@ namespace App.Trees
         /// <summary>The button of the node's menu (drawn on the selected node).</summary>
         public NodeButton MenuButton { get; set; }
 
-        // The node's members under the names the other lookups give them.
-        public string Text
-        {
-            get { return Title; }
-            set { Title = value; }
-        }
-
         /// <summary>The name of the underlying (base) instrument a group node stands for.</summary>
         public string BaseName { get; set; }
 
