@@ -274,7 +274,7 @@ namespace Tests.Chart017
                 category.SetValue(settings, Enum.Parse(category.PropertyType, "View"));
                 var page = (Control)typeof(Screens.PanelSettingsScreen).GetField("categoryScrollablePanel", flags).GetValue(settings);
                 string[] view = panel.Properties.OfType<ChartStyles.PropertyItem>().Where(item => item.Group == "property.appearance" && item.IsVisible)
-                    .Select(item => item.GetName()).ToArray();
+                    .Select(item => item.Name).ToArray();
                 Assert.NotEmpty(view);
                 Assert.All(view, name => Assert.NotEmpty(page.Controls.Find(name, true)));
             }

@@ -22,7 +22,7 @@ namespace GetCommands2
             App.Binding.PropertiesForm screen = GeneralSettingsScreen.Find();
             if (screen == null)
                 return ApiResponse.CreateErrorResponse("Settings window not found");
-            ChartStyles.PropertyItem item = GeneralSettingsScreen.GetItems(screen).FirstOrDefault(i => i.GetName() == param.ItemName);
+            ChartStyles.PropertyItem item = GeneralSettingsScreen.GetItems(screen).FirstOrDefault(i => i.Name == param.ItemName);
             if (item == null)
                 return ApiResponse.CreateErrorResponse("Setting " + param.ItemName + " not found");
             return ApiResponse.CreateSuccessResponce(GeneralSettingsScreen.ToValue(item));

@@ -53,7 +53,7 @@ namespace ScreenSettings
             AppPaths.ConnectionField field = item as AppPaths.ConnectionField;
             return new SettingValue
             {
-                Name = item.GetName(),
+                Name = item.Name,
                 Caption = field?.LocalizedName,
                 Group = field?.Group,
                 Value = Convert.ToString(item.GetValue(), System.Globalization.CultureInfo.InvariantCulture)
@@ -71,7 +71,7 @@ namespace ScreenSettings
             {
                 AppPaths.ISettingsGroup source = screen.SettingsSource;
                 ArrayList properties = source?.Properties;
-                ChartStyles.PropertyItem item = properties?.OfType<ChartStyles.PropertyItem>().FirstOrDefault(p => p.GetName() == name);
+                ChartStyles.PropertyItem item = properties?.OfType<ChartStyles.PropertyItem>().FirstOrDefault(p => p.Name == name);
                 if (item == null)
                 {
                     result = "Setting " + name + " not found";

@@ -907,7 +907,7 @@ namespace Builder
 				// clock's ConvertToServer, whose result the code names localTime). ApplyProperties
 				// converts the edited value back with ToServerTime, so both conversions must use the
 				// same session settings and cache or the time drifts on each edit.
-				DateTime localTime = Core2.AppContext.AppSession().CurrentSessionSettings.ToLocalTime(new DateTime(t.Year, t.Month, t.Day, cancelDayOrdersTime.Hours, cancelDayOrdersTime.Minutes, cancelDayOrdersTime.Seconds), Core2.AppContext.AppSession().AccountData.DCache);
+				DateTime localTime = Core2.AppContext.AppSession().GetSettings().ToLocalTime(new DateTime(t.Year, t.Month, t.Day, cancelDayOrdersTime.Hours, cancelDayOrdersTime.Minutes, cancelDayOrdersTime.Seconds), Core2.AppContext.AppSession().AccountData.DCache);
 				// The value is passed as a double holding ticks. ApplyProperties rebuilds it with
 				// new TimeSpan((long)(double)value), so the type must stay a double.
 				prop = new PropertyItem("CancelDayOrdersTime", (double)new TimeSpan(localTime.Hour, localTime.Minute, localTime.Second).Ticks, 8, "property.General");
@@ -1004,7 +1004,7 @@ namespace Builder
 					{
 						prop = (PropertyItem)localList[i];
 						prop.PropertyOrder = 400 + i;
-						if (prop.GetName() == "Optimize")
+						if (prop.Name == "Optimize")
 						{
 							prop.ArgAsObject = new object[]
 							{
@@ -1018,13 +1018,13 @@ namespace Builder
 									),
 							};
 						}
-						else if (prop.GetName() == "Crossover probability" ||
-							prop.GetName() == "Mutation probability" || prop.GetName() == "Part to move")
+						else if (prop.Name == "Crossover probability" ||
+							prop.Name == "Mutation probability" || prop.Name == "Part to move")
 						{
 							prop.SetMin(0);
 							prop.SetMax(1);
 						}
-						else if (prop.GetName() == "Chromosomes count" || prop.GetName() == "Particles count")
+						else if (prop.Name == "Chromosomes count" || prop.Name == "Particles count")
 						{
 							prop.SetMin(1);
 							prop.SetMax(10000);
@@ -1416,7 +1416,7 @@ namespace Builder
 					DateTime tmpDT = Utils.GetLocalNow();
 					// The user's time back to server terms (SessionSettings.ToServerTime, with the
 					// written clock's ConvertToLocal(..., false) flag as its third argument).
-					DateTime serverTime = Core2.AppContext.AppSession().CurrentSessionSettings.ToServerTime(new DateTime(tmpDT.Year, tmpDT.Month, tmpDT.Day, localT.Hours, localT.Minutes, localT.Seconds), Core2.AppContext.AppSession().AccountData.DCache, false);
+					DateTime serverTime = Core2.AppContext.AppSession().GetSettings().ToServerTime(new DateTime(tmpDT.Year, tmpDT.Month, tmpDT.Day, localT.Hours, localT.Minutes, localT.Seconds), Core2.AppContext.AppSession().AccountData.DCache, false);
 					// Only the hour, minute and second are kept. The date that was used only to
 					// carry the conversion is dropped.
 					cancelDayOrdersTime = new TimeSpan(serverTime.Hour, serverTime.Minute, serverTime.Second);
@@ -1691,7 +1691,7 @@ namespace Builder
 
 		private bool UpdateOrderTriggerModes(PropertyItem mainProp, PropertyItem assignedProperty)
 		{
-			if (mainProp.GetName() == "Symbol")
+			if (mainProp.Name == "Symbol")
 			{
 				object[] ci = null;
 

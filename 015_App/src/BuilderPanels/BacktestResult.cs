@@ -751,7 +751,7 @@ public partial class BacktestResult : IPerformItems
                 }
                 // Restored positions and orders are bound to the current session's data cache,
                 // which is null when no session is open.
-                DataCache dataCache = (Core2.AppContext.Current != null && Core2.AppContext.Current.AccountData != null) ? Core2.AppContext.Current.AccountData.DCache : null;
+                DataCache dataCache = (Core2.AppContext.Instance != null && Core2.AppContext.Instance.AccountData != null) ? Core2.AppContext.Instance.AccountData.DCache : null;
                 elementsByTagName2 = xmlDocument.GetElementsByTagName("closedPositions");
                 if (elementsByTagName2.Count > 0)
                 {
@@ -837,7 +837,7 @@ public partial class BacktestResult : IPerformItems
                 Account account = null;
                 // The account is looked up in the backtesting route's cache (the tester's connection,
                 // registered under RouteNames.TESTER); when not found, Accounts keeps its earlier value.
-                DataCache routeDataCache = Core2.AppContext.Current.AccountData.GetDataCache(RouteNames.TESTER.ToString());
+                DataCache routeDataCache = Core2.AppContext.Instance.AccountData.GetDataCache(RouteNames.TESTER.ToString());
                 if (routeDataCache != null)
                 {
                     account = routeDataCache.AccountCache.GetAccountById(this.AccountName);

@@ -198,11 +198,11 @@ namespace BuilderPanels
 
         protected override void OnHelpRequested(HelpEventArgs hevent)
         {
-            if (RssManagement.AppContext.Current != null)
+            if (RssManagement.AppContext.Instance != null)
             {
-                if (RssManagement.AppContext.Current.BuildMode == RssManagement.BuildMode.Editing)
+                if (RssManagement.AppContext.Instance.BuildMode == RssManagement.BuildMode.Editing)
                     base.HelpTopic = "testerPanel.Editing.helpIndex";
-                else if (RssManagement.AppContext.Current.BuildMode == RssManagement.BuildMode.Backtesting)
+                else if (RssManagement.AppContext.Instance.BuildMode == RssManagement.BuildMode.Backtesting)
                     base.HelpTopic = "testerPanel.Backtesting.helpIndex";
 
             }
@@ -956,7 +956,7 @@ namespace BuilderPanels
         /// <param name="e">EventArgs.</param>
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            var currentProfile = RssManagement.AppContext.Current;
+            var currentProfile = RssManagement.AppContext.Instance;
             // F5 is swallowed while a profile is running, so the base panel's key handling is not
             // triggered mid-run.
             if (currentProfile != null && currentProfile.IsRunning && e.KeyCode == Keys.F5) return;

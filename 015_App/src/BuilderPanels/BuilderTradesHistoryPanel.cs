@@ -98,7 +98,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
                 PositionStore.IsLiveUpdating = true;
                 for (int i = 0; i < mlis.Count; i++)
                 {
-                    PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, new ITrade(account.DataCache, mlis[i])));
+                    PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().GetSettings(), new ITrade(account.DataCache, mlis[i])));
                 }
                 PositionStore.IsLiveUpdating = false;
                 PositionStore.RequestRepaint();
@@ -129,7 +129,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
     public override void jbInit()
     {
         PositionStore = new QuickTableControls.QuickTable();
-        PositionStore.BindTable(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, null), this);
+        PositionStore.BindTable(new Accounts.TradeRow(Core2.AppContext.AppSession().GetSettings(), null), this);
         PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
         PositionStore.PopupMenu = PopupMenu;
         PositionStore.RowDoubleClicked += new QuickTableControls.GridRowEventHandler(OnRowDoubleClicked);
@@ -201,7 +201,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         {
             // In TSL mode the action is enabled for any selection, since the jump is delegated to
             // ViewOnChartRequested subscribers rather than the builder chart.
-            bool stopJumping = RssManagement.AppContext.Current != null && RssManagement.AppContext.Current.stopFormatChart;
+            bool stopJumping = RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.stopFormatChart;
             viewOnChartMenuItem.Enabled = PositionStore.SelectedRows.Count > 0 && ((IsSelectedTradeOnChart() && !stopJumping) || isTslMode);
         }
     }
@@ -220,7 +220,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
             return false;
         }
 
-        BuilderBackTesterPanel chart = RssManagement.AppContext.Current != null ? RssManagement.AppContext.Current.BackTesterPanel : null;
+        BuilderBackTesterPanel chart = RssManagement.AppContext.Instance != null ? RssManagement.AppContext.Instance.BackTesterPanel : null;
 
         if (chart == null)
         {
@@ -251,7 +251,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
             }
             else
             {
-                BuilderBackTesterPanel chart = RssManagement.AppContext.Current != null ? RssManagement.AppContext.Current.BackTesterPanel : null;
+                BuilderBackTesterPanel chart = RssManagement.AppContext.Instance != null ? RssManagement.AppContext.Instance.BackTesterPanel : null;
 
                 if (chart != null)
                 {
@@ -339,7 +339,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         }
         lock (rowsLock)
         {
-            PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, new ITrade(sender.AccountValueProperty.DataCache, (com.TalnoNor.Trading.message.TradeMessage)msg)));
+            PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().GetSettings(), new ITrade(sender.AccountValueProperty.DataCache, (com.TalnoNor.Trading.message.TradeMessage)msg)));
         }
     }
 

@@ -343,7 +343,7 @@ namespace BuilderPanels
             if (vKeyCode == (Keys.Control | Keys.F4))
             {
                 // нужно было забиндить close all
-                RssManagement.AppContext.Current.CloseAllDocuments(false);
+                RssManagement.AppContext.Instance.CloseAllDocuments(false);
                 e.Handled = true;
                 return;
             }
@@ -351,7 +351,7 @@ namespace BuilderPanels
             if (vKeyCode == (Keys.Shift | Keys.Control | Keys.W))
             {
                 // нужно было забиндить close all without saving
-                RssManagement.AppContext.Current.CloseAllDocuments(true);
+                RssManagement.AppContext.Instance.CloseAllDocuments(true);
                 e.Handled = true;
                 return;
             }
@@ -396,7 +396,7 @@ namespace BuilderPanels
         /// </summary>
         internal async Task<bool> PrepareModuleAsync()
         {
-            if (RssManagement.AppContext.Current.IsClosing)
+            if (RssManagement.AppContext.Instance.IsClosing)
                 return false;
 
             if (BuilderManager.Instance == null || SourceModule == null || !(SourceModule is ProgModule))
@@ -1080,7 +1080,7 @@ namespace BuilderPanels
                 {
                     // All dropped paths are passed on, including ones whose extension is not
                     // supported.
-                    BuilderManager.OpenFiles(paths, RssManagement.AppContext.Current.TabStrip, BuilderManager.CheckType.None);
+                    BuilderManager.OpenFiles(paths, RssManagement.AppContext.Instance.TabStrip, BuilderManager.CheckType.None);
                 }
             }
             catch (Exception vE)

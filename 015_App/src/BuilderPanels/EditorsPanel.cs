@@ -288,9 +288,9 @@ namespace BuilderPanels
                 }
 
                 // Panels are registered only when not starting.
-                if (!this.isStarting && RssManagement.AppContext.Current != null)
+                if (!this.isStarting && RssManagement.AppContext.Instance != null)
                 {
-                    RssManagement.AppContext.Current.RegisterPanel(this);
+                    RssManagement.AppContext.Instance.RegisterPanel(this);
                 }
             }
         }
@@ -332,9 +332,9 @@ namespace BuilderPanels
 
                 // Unlike ActiveModule, registration here also waits until the application context
                 // is loaded.
-                if (RssManagement.AppContext.Current != null && RssManagement.AppContext.Current.IsLoaded && !this.isStarting)
+                if (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.IsLoaded && !this.isStarting)
                 {
-                    RssManagement.AppContext.Current.RegisterPanel(this);
+                    RssManagement.AppContext.Instance.RegisterPanel(this);
                 }
             }
         }
@@ -442,9 +442,9 @@ namespace BuilderPanels
                         }
                         else
                         {
-                            if (!isStarting && RssManagement.AppContext.Current != null)
+                            if (!isStarting && RssManagement.AppContext.Instance != null)
                             {
-                                RssManagement.AppContext.Current.RegisterPanel(this);
+                                RssManagement.AppContext.Instance.RegisterPanel(this);
                             }
                         }
                     }
@@ -514,8 +514,8 @@ namespace BuilderPanels
                 TradingScriptObject moduleState = solution.AddModule(path, false) as TradingScriptObject;
                 if (moduleState != null)
                 {
-                    if (RssManagement.AppContext.Current != null)
-                        moduleState.MaxVisibleBars = RssManagement.AppContext.Current.GetMaxVisibleBars();
+                    if (RssManagement.AppContext.Instance != null)
+                        moduleState.MaxVisibleBars = RssManagement.AppContext.Instance.GetMaxVisibleBars();
                     fileName = path;
                     Control control = null;
                     if (editor.Created)
@@ -603,7 +603,7 @@ namespace BuilderPanels
 
         void AfterModuleDeleted()
         {
-            RssManagement.AppContext evs = RssManagement.AppContext.Current;
+            RssManagement.AppContext evs = RssManagement.AppContext.Instance;
             if (evs != null)
             {
                 evs.CloseActivePanel(false);
@@ -1147,7 +1147,7 @@ namespace BuilderPanels
             }
             // Compile and build are disabled while a run is being prepared. This reads the context
             // without a null check.
-            compileToolStripMenuItem.Enabled = buildToolStripMenuItem.Enabled = !RssManagement.AppContext.Current.IsRunning;
+            compileToolStripMenuItem.Enabled = buildToolStripMenuItem.Enabled = !RssManagement.AppContext.Instance.IsRunning;
         }
 
         private void replaceToolStripMenuItem_Click(object sender, EventArgs e)

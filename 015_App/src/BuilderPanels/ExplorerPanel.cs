@@ -53,7 +53,7 @@ namespace BuilderPanels
 			// ExpandedStates); the program's QuickTree2 does not take an outside set, so the panel
 			// holds the set and records each change in OnNodeCollapseChanged (an expanded folder
 			// is stored as true, a collapsed one removed: the tree's ExpandedOnly rule).
-			expandedStates = RssManagement.AppContext.Current.ExplorerExpandedFolders;
+			expandedStates = RssManagement.AppContext.Instance.ExplorerExpandedFolders;
 			base.Controls.Add(treeView);
 			SetSizeLimited(340, 440);
 			PositionOnOwner();
@@ -390,7 +390,7 @@ namespace BuilderPanels
 			}
 			else
 			{
-				BuilderManager.OpenFiles(new string[1] { fileInfo.FullName }, RssManagement.AppContext.Current.TabStrip, CheckType.None);
+				BuilderManager.OpenFiles(new string[1] { fileInfo.FullName }, RssManagement.AppContext.Instance.TabStrip, CheckType.None);
 			}
 		}
 

@@ -180,7 +180,7 @@ namespace BuilderPanels
 
 			exportResultMenuItem.Enabled = isAllSelectedAllowed;
 
-            importResultMenuItem.Enabled = !BuilderManager.Instance.Runner.IsEnterprise && RssManagement.AppContext.Current.FileDialogs != null;
+            importResultMenuItem.Enabled = !BuilderManager.Instance.Runner.IsEnterprise && RssManagement.AppContext.Instance.FileDialogs != null;
 
 			// The Results submenu is disabled when none of its items can run.
 			resultsMenuItem.Enabled = exportInputsMenuItem.Enabled || exportResultMenuItem.Enabled || importResultMenuItem.Enabled;

@@ -65,7 +65,7 @@ namespace BuilderPanels
             }
         }
 
-        private BackTestSettings CurrentSettings => RssManagement.AppContext.Current.ActiveItem;
+        private BackTestSettings CurrentSettings => RssManagement.AppContext.Instance.ActiveItem;
 
         /// <summary>
         /// The chart tab (tab 0) exists only for optimization results. Walk-forward mode shows the
@@ -291,7 +291,7 @@ namespace BuilderPanels
         /// </summary>
         public OptimizerPanel(ChartActionToolStrip popupMenu, ObbemexOptimizerPanel panel)
         {
-            this.appContext = RssManagement.AppContext.Current;
+            this.appContext = RssManagement.AppContext.Instance;
             optimizationIndex = -1;
             optimizationIndexes = new List<int>();
             changedLimits = new List<GridItem>();
@@ -814,7 +814,7 @@ namespace BuilderPanels
                     return;
                 }
 
-                RssManagement.AppContext context = RssManagement.AppContext.Current;
+                RssManagement.AppContext context = RssManagement.AppContext.Instance;
                 IPerformItems result = optimizationRow.PerformItems;
                 optimizationRow.PerformItems.IsApplying = true;
                 for (int i = 0; i < context.MainDockPanel.Panels.Count; i++)
@@ -1501,7 +1501,7 @@ namespace BuilderPanels
         {
             try
             {
-                BackTestSettings settings = RssManagement.AppContext.Current.ActiveItem;
+                BackTestSettings settings = RssManagement.AppContext.Instance.ActiveItem;
                 List<ValueConstration> list = new List<ValueConstration>();
                 for (int i = 0; i < limitsTable.Rows.Count; i++)
                 {

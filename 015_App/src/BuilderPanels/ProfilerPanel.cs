@@ -88,7 +88,7 @@ namespace BuilderPanels
         private void onRowDoubleClick(QuickTable table, TableRow row)
         {
             ProfilingStatement statement = ((ProfilerStatementRow)row.Item).profilingStatement;
-            RssManagement.AppContext.Current.Editor.GoToLine(statement.StartLine, statement.StartColumn);
+            RssManagement.AppContext.Instance.Editor.GoToLine(statement.StartLine, statement.StartColumn);
         }
 
 		#region ToolPanel overriding
@@ -176,7 +176,7 @@ namespace BuilderPanels
             foreach (ProfilingStatement ps in profilingStatements.Values)
                 totalTime += ps.WorkingTime;
 
-            var editor = RssManagement.AppContext.Current.Editor;
+            var editor = RssManagement.AppContext.Instance.Editor;
 
             foreach (ProfilingStatement ps in profilingStatements.Values)
             {

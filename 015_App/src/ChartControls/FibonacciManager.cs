@@ -118,7 +118,7 @@ namespace ChartControls
                     PropertyItem pr = o as PropertyItem;
                     if (pr.Group == "property.Fibonacci")
                     {
-                        if (!(pr.GetName() == "IsFibbonacci"))
+                        if (!(pr.Name == "IsFibbonacci"))
                             toRemove.Add(o);
                     }
                 }
@@ -209,7 +209,7 @@ namespace ChartControls
                         {
                             // Unlike adding a level, a name that does not parse here throws out of
                             // this method.
-                            FibonacciTableItem tItem = new FibonacciTableItem(Convert.ToInt32(Properties.GetName().TrimStart("Level".ToCharArray())), tValue);
+                            FibonacciTableItem tItem = new FibonacciTableItem(Convert.ToInt32(Properties.Name.TrimStart("Level".ToCharArray())), tValue);
                             TableRow row = quickTable.GetOrCreateRow(tItem);
                             SetupRowColumns(row, tItem);
                         }

@@ -54,7 +54,7 @@ namespace ControlLayout
             {
                 // A product is synced only if a field with its name holds a value that differs
                 // from its current state. The task is started and not awaited.
-                if (dynProperties.Any((p) => p.GetName() == product.GetName() && (bool)p.GetValue() != product.IsEnabled()))
+                if (dynProperties.Any((p) => p.Name == product.GetName() && (bool)p.GetValue() != product.IsEnabled()))
                 {
                     SyncProductAsync(product);
                 }

@@ -273,7 +273,7 @@ namespace ExternalComponentPanels
                 for (int i = 0; i < value.ChildNodes.Count; i++)
                 {
                     PropertyItem ps = new PropertyItem(value.ChildNodes[i]);
-                    htProperties[ps.GetName()] = ps;
+                    htProperties[ps.Name] = ps;
                 }
 
                 ApplyProperties(htProperties);

@@ -56,13 +56,13 @@ namespace Heatmap2;
         /// </summary>
         public void callBack(ArrayList properties)
         {
-            object value = PropertyItem.Find(properties, "CustomListId")?.getValue();
+            object value = PropertyItem.Find(properties, "CustomListId")?.Value;
             if (value is int)
             {
                 int id = (int)value;
                 CustomListId = id;
             }
-            string text = PropertyItem.Find(properties, "CustomListName")?.getValue() as string;
+            string text = PropertyItem.Find(properties, "CustomListName")?.Value as string;
             if (text != null)
             {
                 CustomListName = text;

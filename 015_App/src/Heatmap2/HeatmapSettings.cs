@@ -198,18 +198,18 @@ namespace Heatmap2
     {
       PropertyItem item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SectorLevel.Color");
       if (item != null)
-        this.SectorLevelBackgroundColor = Color.FromArgb((int) item.getValue());
+        this.SectorLevelBackgroundColor = Color.FromArgb((int) item.Value);
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SectorLevel.FontColor");
       if (item != null)
-        this.SectorLevelFontColor = Color.FromArgb((int) item.getValue());
+        this.SectorLevelFontColor = Color.FromArgb((int) item.Value);
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.IndustryLevel.Color");
       if (item != null)
-        this.IndustryLevelBackgroundColor = Color.FromArgb((int) item.getValue());
+        this.IndustryLevelBackgroundColor = Color.FromArgb((int) item.Value);
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.IndustryLevel.FontColor");
       if (item != null)
-        this.IndustryLevelFontColor = Color.FromArgb((int) item.getValue());
+        this.IndustryLevelFontColor = Color.FromArgb((int) item.Value);
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.CellColors");
-      CellColorSet cellColorSet = item?.getValue() as CellColorSet;
+      CellColorSet cellColorSet = item?.Value as CellColorSet;
       if (cellColorSet != null)
       {
         this.MinColor = cellColorSet.MinColor;
@@ -222,74 +222,74 @@ namespace Heatmap2
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.TitleBy");
       if (item != null)
       {
-        value = item.getValue();
+        value = item.Value;
         if (value is int)
         {
           int num = (int) value;
           this.SymbolLevelTitleBy = (HeatmapTitleBy) num;
         }
-        else if (item.getValue() is string)
-          this.SymbolLevelTitleBy = (HeatmapTitleBy) int.Parse((string) item.getValue());
+        else if (item.Value is string)
+          this.SymbolLevelTitleBy = (HeatmapTitleBy) int.Parse((string) item.Value);
       }
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.FirstValue");
       if (item != null)
       {
-        value = item.getValue();
+        value = item.Value;
         if (value is int)
         {
           int num = (int) value;
           this.SymbolLevelFirstValue = (FirstValueType) num;
         }
-        else if (item.getValue() is string)
-          this.SymbolLevelFirstValue = (FirstValueType) int.Parse((string) item.getValue());
+        else if (item.Value is string)
+          this.SymbolLevelFirstValue = (FirstValueType) int.Parse((string) item.Value);
       }
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.SecondValue");
       if (item != null)
       {
-        value = item.getValue();
+        value = item.Value;
         if (value is int)
         {
           int num = (int) value;
           this.SymbolLevelSecondValue = (SecondValueType) num;
         }
-        else if (item.getValue() is string)
-          this.SymbolLevelSecondValue = (SecondValueType) int.Parse((string) item.getValue());
+        else if (item.Value is string)
+          this.SymbolLevelSecondValue = (SecondValueType) int.Parse((string) item.Value);
       }
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.Color");
       // Colour and bool items are cast with no type check, unlike the enum items, so a value of
       // any other type throws an InvalidCastException.
       if (item != null)
-        this.SymbolLevelFontColor = Color.FromArgb((int) item.getValue());
+        this.SymbolLevelFontColor = Color.FromArgb((int) item.Value);
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.Logo");
       if (item != null)
-        this.LogoVisible = (bool) item.getValue();
+        this.LogoVisible = (bool) item.Value;
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.SizeBy");
       if (item != null)
       {
-        value = item.getValue();
+        value = item.Value;
         if (value is int)
         {
           int num = (int) value;
           this.SymbolLevelSizeBy = (SizeByType) num;
         }
-        else if (item.getValue() is string)
-          this.SymbolLevelSizeBy = (SizeByType) int.Parse((string) item.getValue());
+        else if (item.Value is string)
+          this.SymbolLevelSizeBy = (SizeByType) int.Parse((string) item.Value);
       }
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.ColorBy");
       if (item != null)
       {
-        value = item.getValue();
+        value = item.Value;
         if (value is int)
         {
           int num = (int) value;
           this.SymbolLevelColorBy = (TreemapColorType) num;
         }
-        else if (item.getValue() is string)
-          this.SymbolLevelColorBy = (TreemapColorType) int.Parse((string) item.getValue());
+        else if (item.Value is string)
+          this.SymbolLevelColorBy = (TreemapColorType) int.Parse((string) item.Value);
       }
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.GradationScale.Visible");
       if (item != null)
-        this.GradationScaleVisible = (bool) item.getValue();
+        this.GradationScaleVisible = (bool) item.Value;
     }
 
     /// <summary>

@@ -75,7 +75,7 @@ internal class CustomListSettings : AppPaths.ISettingsGroup
     public void callBack(ArrayList properties)
     {
         AppPaths.ConnectionField propertyVo = AppPaths.ConnectionField.getPropertyVo(properties, "CustomListId");
-        object val = propertyVo?.getValue();
+        object val = propertyVo?.Value;
         // Only an int restores the id; a missing field or another type keeps the current id, so
         // after the default constructor it stays null.
         if (val is int)
@@ -87,7 +87,7 @@ internal class CustomListSettings : AppPaths.ISettingsGroup
         propertyVo = AppPaths.ConnectionField.getPropertyVo(properties, "CustomListName");
         if (propertyVo != null)
         {
-            string name = propertyVo.getValue() as string;
+            string name = propertyVo.Value as string;
             // A non-string value is ignored, leaving the current name in place.
             if (name != null)
             {

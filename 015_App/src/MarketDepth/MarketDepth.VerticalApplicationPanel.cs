@@ -85,11 +85,11 @@ namespace MarketDepth
                     // deserialiser.
                     if (propertyItems.GetDataType() == 221)
                     {
-                        var subitems = ((ArrayList)propertyItems.__n52a838dbc41e7db394fb808d()).OfType<PropertyItem>();
-                        items = subitems.Select(x => new VerticalPanelDataProviderItem((ArrayList)x.__n52a838dbc41e7db394fb808d())).ToList();
+                        var subitems = ((ArrayList)propertyItems.Value).OfType<PropertyItem>();
+                        items = subitems.Select(x => new VerticalPanelDataProviderItem((ArrayList)x.Value)).ToList();
                     } else
                     {
-                        items = __n26802bb78aabe429af9aea37.Deserialize(propertyItems.__n52a838dbc41e7db394fb808d().ToString()) as List<VerticalPanelDataProviderItem>;
+                        items = __n26802bb78aabe429af9aea37.Deserialize(propertyItems.Value.ToString()) as List<VerticalPanelDataProviderItem>;
                     }
                     // Saved settings are matched to current rows by id, so rows added or removed
                     // since saving are simply left at their defaults or ignored.

@@ -726,7 +726,7 @@ namespace Optimization
                 (!eventCancelArgs.Cancel) &&
                 (((ScriptProcess)eventCancelArgs.Script).GetProjectType() == ProjectType.Strategy))
             {
-                var addonsInfo = TesterWorkspace.Current;
+                var addonsInfo = TesterWorkspace.Instance;
                 if (addonsInfo != null)
                 {
                     // Both documents are tried in turn, so when both exist the test document's
@@ -1661,7 +1661,7 @@ namespace Optimization
         }
         private bool ShouldUpdateOnQuote(TradingStrategy testUnitStrategy)
         {
-            return !testUnitStrategy.UpdateImmediately || !TesterWorkspace.Current.IsAnimationEnabled();
+            return !testUnitStrategy.UpdateImmediately || !TesterWorkspace.Instance.IsAnimationEnabled();
         }
         /// <summary>
         /// Closing step of every run. Errors inside are swallowed, and the finally block always
@@ -2358,7 +2358,7 @@ namespace Optimization
             {
                 try
                 {
-                    var curAO = TesterWorkspace.Current;
+                    var curAO = TesterWorkspace.Instance;
                     if (curAO.BackTesterPanel == null)
                     {
                         return eventCancelArgs;
@@ -2465,7 +2465,7 @@ namespace Optimization
             try
             {
                 this.currentModule = module as ProjectModule;
-                var addonsInfo = TesterWorkspace.Current;
+                var addonsInfo = TesterWorkspace.Instance;
                 if (addonsInfo != null)
                 {
                     addonsInfo.IsAnimationEnabled();

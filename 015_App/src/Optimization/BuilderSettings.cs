@@ -422,7 +422,7 @@ namespace Optimization
 
             foreach (PropertyItem p in v)
             {
-                switch (p.GetName())
+                switch (p.Name)
                 {
                     case "builder.LastProject":
                         // Each value is cast to the type it was published with in Properties; a
@@ -515,7 +515,7 @@ namespace Optimization
             {
                 foreach (PropertyItem v in pe.Properties)
                 {
-                    switch (v.GetName())
+                    switch (v.Name)
                     {
                         // Company is shown in the editor but has no case here, so edits to it are
                         // never written back.

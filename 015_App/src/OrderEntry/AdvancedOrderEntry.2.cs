@@ -149,7 +149,7 @@ namespace OrderEntry
             this.UpdateControls();
             // These session-wide subscriptions and the GUI tick handler hold references to this
             // control. They are never removed in the code shown here.
-            Core2.AppContext.AppSession().AccountData.GetDataCache().OnUpdateInstrumentEvent += this.OnInstrumentUpdated;
+            Core2.AppContext.AppSession().AccountData.DCache.OnUpdateInstrumentEvent += this.OnInstrumentUpdated;
             Core2.AppContext.AppSession().AccountData.AddDataChangedHandler(this.OnDataChanged);
             this.Localize();
             // The risk details control is shown only when a localized label exists for it.

@@ -330,7 +330,7 @@ namespace OrderEntry
             if (prop == null)
                 return;
 
-            switch (prop.GetName())
+            switch (prop.Name)
             {
                 case "Price":
                     if (prop.GetValue() is double priceProp)

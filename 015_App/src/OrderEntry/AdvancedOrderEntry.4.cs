@@ -165,7 +165,7 @@ namespace OrderEntry
                 {
                     foreach (PropertyItem prop in pendingParams)
                     {
-                        var savedProp = PropertyItem.FindProperty(advancedParamSet.AdvancedParams, prop.GetName());
+                        var savedProp = PropertyItem.FindProperty(advancedParamSet.AdvancedParams, prop.Name);
                         if (savedProp != null)
                         {
                             prop.SetValue(savedProp.GetValue());

@@ -350,7 +350,7 @@ namespace OrderEntry
                 if ((storedProp.mode.HasFlag(ParamMode.MultiInstrument) && onlyMultiInstrumentProps) || (storedProp.mode.HasFlag(ParamMode.AccountProps) && processAccountPros))
                     continue;
 
-                PropertyItem actualProp = PropertyItem.Find(actualProps, storedProp.GetName());
+                PropertyItem actualProp = PropertyItem.Find(actualProps, storedProp.Name);
                 if (actualProp != null)
                 {
                     // The model value is set first and the matching editor is then synced to it; a
@@ -408,7 +408,7 @@ namespace OrderEntry
             for (int i = 0; i < advancedControlsPanel.GetControls().Count; i++)
             {
                 if (advancedControlsPanel.GetControls()[i].Tag is AutoRowLayout &&
-                   ((AutoRowLayout)advancedControlsPanel.GetControls()[i].Tag).panelData.GetName() == prop.GetName())
+                   ((AutoRowLayout)advancedControlsPanel.GetControls()[i].Tag).panelData.Name == prop.Name)
                 {
                     return advancedControlsPanel.GetControls()[i];
                 }

@@ -112,7 +112,7 @@ namespace OrderEntry
 						PropertyItem prop = (PropertyItem)Properties[i];
 						// Account, ToAccount and Symbol are left out of saved XML, so restoring a
 						// layout never changes the account or symbol.
-						if ((prop.Group == "property.hidden") && (prop.GetName() != "Account") && (prop.GetName() != "ToAccount") && (prop.GetName() != "Symbol"))
+						if ((prop.Group == "property.hidden") && (prop.Name != "Account") && (prop.Name != "ToAccount") && (prop.Name != "Symbol"))
 						xmlElement.AppendChild(SettingsXml.XmlDocumentProvider.ImportNode(prop.ToXmlElement(), true));
 					}
 				}

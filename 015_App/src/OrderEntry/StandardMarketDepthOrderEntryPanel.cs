@@ -336,7 +336,7 @@ namespace OrderEntry
             {
                 // Consecutive controls that share a tag name belong to the same parameter (a label
                 // and its editor), so the column only advances when the tag name changes.
-                if ((dataGridControls[index].Tag is ParamControlTag && ((ParamControlTag) dataGridControls[index].Tag).panelData.GetName() !=
+                if ((dataGridControls[index].Tag is ParamControlTag && ((ParamControlTag) dataGridControls[index].Tag).panelData.Name !=
                      prevRowName) ||
                     (dataGridControls[index].Tag is string && (string) dataGridControls[index].Tag != prevRowName))
                 {
@@ -351,7 +351,7 @@ namespace OrderEntry
                         initdTblCellsCol++;
                     }
 
-                    prevRowName = dataGridControls[index].Tag is ParamControlTag ? ((ParamControlTag) dataGridControls[index].Tag).panelData.GetName() : (string) dataGridControls[index].Tag;
+                    prevRowName = dataGridControls[index].Tag is ParamControlTag ? ((ParamControlTag) dataGridControls[index].Tag).panelData.Name : (string) dataGridControls[index].Tag;
                 }
 
                 dataGridControls[index].Width = columnWidth;
@@ -511,7 +511,7 @@ namespace OrderEntry
             {
                 for (int i = 0; i < orderType.ParamList.Count; i++)
                 {
-                    PropertyItem param = orderType.GetParam(((PropertyItem)orderType.ParamList[i]).GetName(), advancedParams);
+                    PropertyItem param = orderType.GetParam(((PropertyItem)orderType.ParamList[i]).Name, advancedParams);
                     actualProps.Add(param);
                 }
             }
@@ -644,7 +644,7 @@ namespace OrderEntry
                 }
                 else
                 {
-                    param.Descriptor = GetParamDescriptor(param.GetName(),
+                    param.Descriptor = GetParamDescriptor(param.Name,
                         currentTypeID);
                 }
             }

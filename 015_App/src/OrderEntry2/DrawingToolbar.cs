@@ -49,7 +49,7 @@ namespace OrderEntry2
             actionProcessor.StateChanged += OnProcessorStateChanged;
             if (Utils.IsRssManagementMode)
             {
-                RssManagement.AppContext.Current.GuiTick1 += OnGuiTick;
+                RssManagement.AppContext.Instance.GuiTick1 += OnGuiTick;
             }
             else
             {
@@ -274,9 +274,9 @@ namespace OrderEntry2
             {
                 actionProcessor.StateChanged -= OnProcessorStateChanged;
             }
-            if (Utils.IsRssManagementMode && RssManagement.AppContext.Current != null)
+            if (Utils.IsRssManagementMode && RssManagement.AppContext.Instance != null)
             {
-                RssManagement.AppContext.Current.GuiTick1 -= OnGuiTick;
+                RssManagement.AppContext.Instance.GuiTick1 -= OnGuiTick;
             }
             else if (Screens.MainForm.Instance != null)
             {
@@ -409,7 +409,7 @@ namespace OrderEntry2
         {
             foreach (PropertyItem property in properties)
             {
-                var name = property.GetName();
+                var name = property.Name;
                 if (name.StartsWith("DrawingToolbarDefaults."))
                 {
                     var cacheToolGroup = name.Replace("DrawingToolbarDefaults.", "");

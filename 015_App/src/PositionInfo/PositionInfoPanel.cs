@@ -424,22 +424,22 @@ namespace PositionInfo
             PropertyItem property = PropertyItem.Find(properties, "property.BuyColor");
             if (property != null && property.GetValue() is ColorPair)
             {
-                colors.Add(property.GetName(), property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.GetValue() as ColorPair);
             }
             property = PropertyItem.Find(properties, "property.SellColor");
             if (property != null && property.GetValue() is ColorPair)
             {
-                colors.Add(property.GetName(), property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.GetValue() as ColorPair);
             }
             property = PropertyItem.Find(properties, "property.ProfitColor");
             if (property != null && property.GetValue() is ColorPair)
             {
-                colors.Add(property.GetName(), property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.GetValue() as ColorPair);
             }
             property = PropertyItem.Find(properties, "property.LossColor");
             if (property != null && property.GetValue() is ColorPair)
             {
-                colors.Add(property.GetName(), property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.GetValue() as ColorPair);
             }
             foreach (PositionInfoItem item in items)
             {

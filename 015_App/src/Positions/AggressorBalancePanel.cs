@@ -846,14 +846,14 @@ namespace Positions
         {
             bool tradeTypeChanged = false;
             PropertyItem property = PropertyItem.Find(properties, "Symbol");
-            if (property != null && property.__n52a838dbc41e7db394fb808d() != null && this.kew != null)
+            if (property != null && property.Value != null && this.kew != null)
             {
-                this.kga = InstrumentFormatter.__n238dd3e5997a3a145657895e(property.__n52a838dbc41e7db394fb808d().ToString());
+                this.kga = InstrumentFormatter.__n238dd3e5997a3a145657895e(property.Value.ToString());
             }
             property = PropertyItem.Find(properties, "panel.aggressorBalancePanel.tradeType");
-            if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
+            if (property != null && property.Value is int)
             {
-                AggressorBalancePanel.IncludedTradesType includedTrades = (AggressorBalancePanel.IncludedTradesType)((int)property.__n52a838dbc41e7db394fb808d());
+                AggressorBalancePanel.IncludedTradesType includedTrades = (AggressorBalancePanel.IncludedTradesType)((int)property.Value);
                 if (this.kfs != includedTrades)
                 {
                     tradeTypeChanged = true;
@@ -867,7 +867,7 @@ namespace Positions
                 {
                     // Selected brokers are deserialized from the saved string. A null result is
                     // replaced with an empty dictionary so later lookups never hit null.
-                    this.kft = global::Serialization.SettingsSerializer.Deserialize<global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>>(property.__n52a838dbc41e7db394fb808d().ToString());
+                    this.kft = global::Serialization.SettingsSerializer.Deserialize<global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>>(property.Value.ToString());
                     if (this.kft == null)
                     {
                         this.kft = new global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>();
@@ -878,34 +878,34 @@ namespace Positions
             {
             }
             property = PropertyItem.Find(properties, "TabStrip.SelectedTab");
-            if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
+            if (property != null && property.Value is int)
             {
-                this.keq.SelectedTabIndex = (int)property.__n52a838dbc41e7db394fb808d();
+                this.keq.SelectedTabIndex = (int)property.Value;
             }
             property = PropertyItem.Find(properties, "LastSplitter1Distance");
             if (property != null)
             {
-                this.kgd = (int)property.__n52a838dbc41e7db394fb808d();
+                this.kgd = (int)property.Value;
             }
             property = PropertyItem.Find(properties, "LastSplitter2Distance");
             if (property != null)
             {
-                this.kge = (int)property.__n52a838dbc41e7db394fb808d();
+                this.kge = (int)property.Value;
             }
             property = PropertyItem.Find(properties, "LastDataCollapsedState");
             if (property != null)
             {
-                this.kgg = (bool)property.__n52a838dbc41e7db394fb808d();
+                this.kgg = (bool)property.Value;
             }
             property = PropertyItem.Find(properties, "LastDiagramsCollapsedState");
             if (property != null)
             {
-                this.kgh = (bool)property.__n52a838dbc41e7db394fb808d();
+                this.kgh = (bool)property.Value;
             }
             property = PropertyItem.Find(properties, "LastEvolutionIntimeCollapsedState");
             if (property != null)
             {
-                this.kgi = (bool)property.__n52a838dbc41e7db394fb808d();
+                this.kgi = (bool)property.Value;
             }
             this.kev.ApplyProperties(properties);
             if (tradeTypeChanged)

@@ -595,7 +595,7 @@ namespace Positions
 				}
 				else
 				{
-					EventSender.SendMultiple(message.Title, ev.Id, message.Lines, Core2.AppContext.AppSession().CurrentSessionSettings, Core2.AppContext.AppSession().AccountData.DCache, message.Instrument, flag);
+					EventSender.SendMultiple(message.Title, ev.Id, message.Lines, Core2.AppContext.AppSession().GetSettings(), Core2.AppContext.AppSession().AccountData.DCache, message.Instrument, flag);
 				}
 			}
 			catch (Exception ex)

@@ -735,13 +735,13 @@ namespace Positions
                 // subscription here needs a matching unsubscribe there. They are the order book's
                 // (GetDataCache().GetOrders()) and the data cache's RemovePositionEvent, as the scalper's.
                 scrollBar.SubscribeForParentContainerMouseEvents(null);
-                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderOpened += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionOpened += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionModified += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderChanged += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().RemovePositionEvent += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionClosed += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderRemoved += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderOpened += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionOpened += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionModified += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderChanged += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.RemovePositionEvent += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionClosed += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderRemoved += OnTradingDataChanged;
 
                 refreshTimer = new System.Threading.Timer(OnRefreshTimer);
                 refreshTimer.Change(100, 200);
@@ -2406,13 +2406,13 @@ namespace Positions
                         refreshTimer.Dispose();
                     }
 
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderOpened -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionOpened -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionModified -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderChanged -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().RemovePositionEvent -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionClosed -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderRemoved -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderOpened -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionOpened -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionModified -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderChanged -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.RemovePositionEvent -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionClosed -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderRemoved -= OnTradingDataChanged;
 
                     UnsubscribeOnInsturmentEvents(instrument);
 

@@ -348,7 +348,7 @@ namespace Positions
         {
             // Each report gets its own row item. GetOrCreateRow must run before ApplyValueToCell
             // so the item has a row to write to.
-            StatementItem panel = new StatementItem(statement, Core.CurrentSessionSettings);
+            StatementItem panel = new StatementItem(statement, Core.GetSettings());
             PositionStore.GetOrCreateRow(panel);
             panel.ApplyValueToCell();
         }

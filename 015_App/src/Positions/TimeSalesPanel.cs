@@ -490,8 +490,8 @@ namespace Positions
             }
 
             var session = Core2.AppContext.AppSession();
-            DateTime from = session.CurrentSessionSettings.ToLocalTime(dt1, session.AccountData.DCache);
-            DateTime to = session.CurrentSessionSettings.ToLocalTime(dt2, session.AccountData.DCache);
+            DateTime from = session.GetSettings().ToLocalTime(dt1, session.AccountData.DCache);
+            DateTime to = session.GetSettings().ToLocalTime(dt2, session.AccountData.DCache);
 
             GetTicksDataInternal(from, to, brokerFilter, onlyMainSession);
             // Live messages in history mode are shown only when they fall inside the original
@@ -579,8 +579,8 @@ namespace Positions
                 com.TalnoNor.Trading.cache.Account account = session.AccountData?.GetCurrentUser()?.Account;
                 // The bounds are converted back through session settings into tick counts. Later
                 // these ticks are compared directly with each tick's time field.
-                long dt12 = session.CurrentSessionSettings.__n7cad954dcbc1751a5356b189(dt1_, session.AccountData.DCache, false).Ticks;
-                long dt22 = session.CurrentSessionSettings.__n7cad954dcbc1751a5356b189(dt2_, session.AccountData.DCache, false).Ticks;
+                long dt12 = session.GetSettings().__n7cad954dcbc1751a5356b189(dt1_, session.AccountData.DCache, false).Ticks;
+                long dt22 = session.GetSettings().__n7cad954dcbc1751a5356b189(dt2_, session.AccountData.DCache, false).Ticks;
 
                 var data = new __na3352957f0d2c28d331a7c23();
                 data.InstrumentsAccount = account != null ? account.AccountId : "";
@@ -1083,7 +1083,7 @@ namespace Positions
                 {
                     // The session setting is the default. LotsMode.Lots and LotsMode.RealSize
                     // override it in either direction, and only General follows the session.
-                    bool useLots = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
+                    bool useLots = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
                     if (this.LotsMode == LotsMode.Lots) useLots = true;
                     else if (this.LotsMode == LotsMode.RealSize) useLots = false;
                     // Lots are applied only in RealVolumeWSingleTick mode. In other modes history
@@ -1574,9 +1574,9 @@ namespace Positions
                 base.CallbackColorProperties(properties);
                 //Обновление подсветки Uptick/Downtick
                 PropertyItem property = PropertyItem.Find(properties, "property.UpTick");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    var colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
+                    var colorProperty = (ColorPair)property.Value;
                     for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                     {
                         PositionStore.tableColumns[i].ValueUpForeColor = PickColor(PositionStore.tableColumns[i].ValueUpForeColor, colorProperty.FirstColor);
@@ -1584,9 +1584,9 @@ namespace Positions
                     }
                 }
                 property = PropertyItem.Find(properties, "property.DownTick");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    var colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
+                    var colorProperty = (ColorPair)property.Value;
                     for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                     {
                         PositionStore.tableColumns[i].ValueDownForeColor = PickColor(PositionStore.tableColumns[i].ValueDownForeColor, colorProperty.FirstColor);
@@ -1596,44 +1596,44 @@ namespace Positions
 
                 //Цвета сделок, пустые цвета не применяются
                 property = PropertyItem.Find(properties, "property.cMIDLO");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
+                    ColorPair colorProperty = (ColorPair)property.Value;
                     cMIDLO = PickColor(cMIDLO, colorProperty.FirstColor);
                     cMIDLOBackground = PickColor(cMIDLOBackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cBIDLO");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
+                    ColorPair colorProperty = (ColorPair)property.Value;
                     cBIDLO = PickColor(cBIDLO, colorProperty.FirstColor);
                     cBIDLObackground = PickColor(cBIDLObackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cBID");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
+                    ColorPair colorProperty = (ColorPair)property.Value;
                     cBID = PickColor(cBID, colorProperty.FirstColor);
                     cBIDbackground = PickColor(cBIDbackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cASKHI");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
+                    ColorPair colorProperty = (ColorPair)property.Value;
                     cASKHI = PickColor(cASKHI, colorProperty.FirstColor);
                     cASKHIbackground = PickColor(cASKHIbackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cASK");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
+                    ColorPair colorProperty = (ColorPair)property.Value;
                     cASK = PickColor(cASK, colorProperty.FirstColor);
                     cASKbackground = PickColor(cASKbackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cQUOTE");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
+                    ColorPair colorProperty = (ColorPair)property.Value;
                     cQUOTE = PickColor(cQUOTE, colorProperty.FirstColor);
                     cQUOTEbackground = PickColor(cQUOTEbackground, colorProperty.SecondColor);
                 }
@@ -1835,7 +1835,7 @@ namespace Positions
                 double askQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.AskSize, 0.0);
                 double bidQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.BidSize, 0.0);
 
-                bool account = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
+                bool account = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
                 if (LotsMode == LotsMode.Lots)
                 {
                     account = true; // перевести в лоты
@@ -2000,7 +2000,7 @@ namespace Positions
 
                 property = new PropertyItem("LotsMode", (int)LotsMode, 185, "property.appearance");
                 property.PropertyOrder = -1;
-                property.ArgAsObject = new object[] { new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new string[] { Core.CurrentSessionSettings.IsQuantityInLots ? Localization2.Translate("MDLotsMode.General.lots") : Localization2.Translate("MDLotsMode.General.real size") }, null), 0),
+                property.ArgAsObject = new object[] { new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new string[] { Core.GetSettings().IsQuantityInLots ? Localization2.Translate("MDLotsMode.General.lots") : Localization2.Translate("MDLotsMode.General.real size") }, null), 0),
                     new Utils.ComboItem(Localization2.Translate("MDLotsMode.Lots"), 2),
                     new Utils.ComboItem(Localization2.Translate("MDLotsMode.RealSize"), 1) };
                 properties.Add(property);
@@ -2061,25 +2061,25 @@ namespace Positions
             {
                 PropertyItem prop = PropertyItem.Find(properties, "property.MaxRowsTable");
                 if (prop != null)
-                    PositionStore.MaxRowCount = (int)prop.__n52a838dbc41e7db394fb808d();
+                    PositionStore.MaxRowCount = (int)prop.Value;
 
                 if (drawAskBidForTrades)
                 {
                     prop = PropertyItem.Find(properties, "property.IsShowAskBidInfo");
-                    if (prop != null && prop.__n52a838dbc41e7db394fb808d() is bool)
-                        this.IsAskBidInfoVisible = (bool)prop.__n52a838dbc41e7db394fb808d();
+                    if (prop != null && prop.Value is bool)
+                        this.IsAskBidInfoVisible = (bool)prop.Value;
                 }
 
                 prop = PropertyItem.Find(properties, "property.IsAggregated");
 
-                if (prop != null && prop.__n52a838dbc41e7db394fb808d() is bool)
-                    this.isQuoteLevel2 = (bool)prop.__n52a838dbc41e7db394fb808d();
+                if (prop != null && prop.Value is bool)
+                    this.isQuoteLevel2 = (bool)prop.Value;
 
 
                 prop = PropertyItem.Find(properties, "HideScrollBar");
 
-                if (PositionStore != null && prop != null && prop.__n52a838dbc41e7db394fb808d() is bool)
-                    PositionStore.qiw = (bool)prop.__n52a838dbc41e7db394fb808d();
+                if (PositionStore != null && prop != null && prop.Value is bool)
+                    PositionStore.qiw = (bool)prop.Value;
 
                 // LotsMode may come back as an int or as a numeric string. Anything else keeps the
                 // current mode. The combo values are General 0, RealSize 1 and Lots 2.
@@ -2100,15 +2100,15 @@ namespace Positions
 
                 if (prop != null)
                 {
-                    showAsLots = ((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).IsChecked;
-                    RoundedLotsPrecision = (int)((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).Amount;
+                    showAsLots = ((RoundingSetting)prop.Value).IsChecked;
+                    RoundedLotsPrecision = (int)((RoundingSetting)prop.Value).Amount;
                 }
 
                 prop = PropertyItem.Find(properties, "property.Time format");
 
-                if (PositionStore != null && prop != null && prop.__n52a838dbc41e7db394fb808d() is string)
+                if (PositionStore != null && prop != null && prop.Value is string)
                 {
-                    timeFormat = prop.__n52a838dbc41e7db394fb808d().ToString();
+                    timeFormat = prop.Value.ToString();
                     // A new time format is also pushed into rows that already exist, so old and
                     // new rows look the same.
                     for (var i = 0; i < PositionStore.Rows.Count; i++)
@@ -2118,7 +2118,7 @@ namespace Positions
                 prop = PropertyItem.Find(properties, "symbol");
                 if (prop != null)
                 {
-                    string descrToSelect = prop.__n52a838dbc41e7db394fb808d() as string;
+                    string descrToSelect = prop.Value as string;
                     if (descrToSelect != null && descrToSelect.Length > 0)
                     {
                         // The stored symbol is kept and selected later by PopulateSymbols. It is
@@ -2131,7 +2131,7 @@ namespace Positions
                 // This cast throws if the value is not a bool. The catch below then logs the error
                 // and skips this setting.
                 if (prop != null)
-                    _showOnlyDifferentCounterparties = (bool)prop.__n52a838dbc41e7db394fb808d();
+                    _showOnlyDifferentCounterparties = (bool)prop.Value;
             }
             catch (Exception ex)
             {

@@ -173,14 +173,14 @@ namespace Scalper
 			// order book's (GetOrders()): OrderOpened, PositionOpened, PositionModified, OrderChanged
 			// (an order updated), PositionClosed, PositionUpdated, OrderRemoved; a position's removal is
 			// the data cache's RemovePositionEvent (the book's PositionClosed2).
-			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderOpened += new Action<DataCache, Order>(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionModified += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderChanged += new TradeHistory.OrderEventHandler(HandleOrderUpdated);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionClosed += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.PositionUpdated += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().OpenOrdersCache.OrderRemoved += new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().RemovePositionEvent += new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
+			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderOpened += new Action<DataCache, Order>(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionModified += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderChanged += new TradeHistory.OrderEventHandler(HandleOrderUpdated);
+			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionClosed += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionUpdated += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderRemoved += new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.DCache.RemovePositionEvent += new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
 			PrimarySwitcher = PopUpType.None;
 			SecondarySwitcher = PopUpType.None;
 			productType = com.TalnoNor.Trading.controls.element.Scalper.ScalperProductType.GeneralDefaults;

@@ -123,7 +123,7 @@ namespace Scalper
                 refreshTimer = null;
             }
 
-            var dataCache = Core2.AppContext.AppSession().AccountData.GetDataCache();
+            var dataCache = Core2.AppContext.AppSession().AccountData.DCache;
             // Each removal passes a fresh delegate for the same method and target; delegate
             // equality matches these against the handlers that were added.
             dataCache.OpenOrdersCache.OrderOpened -= new Action<DataCache, Order>(HandleBaseOrderChanged);

@@ -631,17 +631,17 @@ namespace Scalper2
         public void callBack(ArrayList properties)
         {
             PropertyItem objByName1 = PropertyItem.Find(properties, "property.Autocenter");
-            if (objByName1 != null && objByName1.__n52a838dbc41e7db394fb808d() is bool)
-                this.autocenter = (bool)objByName1.__n52a838dbc41e7db394fb808d();
+            if (objByName1 != null && objByName1.Value is bool)
+                this.autocenter = (bool)objByName1.Value;
             PropertyItem objByName2 = PropertyItem.Find(properties, "property.AutocenterType");
-            if (objByName2 != null && objByName2.__n52a838dbc41e7db394fb808d() is int)
-                this.autocenterType = (AutocenterType)(int)objByName2.__n52a838dbc41e7db394fb808d();
+            if (objByName2 != null && objByName2.Value is int)
+                this.autocenterType = (AutocenterType)(int)objByName2.Value;
             PropertyItem objByName3 = PropertyItem.Find(properties, "Scalper.CollapseSpread");
             if (objByName3 == null)
                 return;
             // This cast throws if the collapse-spread value is not a bool. The other two settings
             // are checked by type first.
-            this.collapseSpread = (bool)objByName3.__n52a838dbc41e7db394fb808d();
+            this.collapseSpread = (bool)objByName3.Value;
         }
 
         public ScalperLadder()

@@ -696,7 +696,7 @@ namespace Screens
                         foreach (PropertyItem property in properties)
                         {
                             if (property.TypeCode == 4 && (bool)property.GetValue())
-                                accountsItem.AddItem(new InfoBarValue(-1, property.GetName()));
+                                accountsItem.AddItem(new InfoBarValue(-1, property.Name));
                         }
 
                         // The account selection is read only when the selector was visible,

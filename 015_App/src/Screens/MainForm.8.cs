@@ -468,7 +468,7 @@ namespace Screens
 				{
 					if (item.TypeCode == 29) // (the item's type code, the kind its constructor is given)
 					{
-						Utils.customProperties.Add(new NamedValue(item.GetName(), item.GetValue()?.ToString() ?? ""));
+						Utils.customProperties.Add(new NamedValue(item.Name, item.GetValue()?.ToString() ?? ""));
 					}
 				}
 				try
@@ -581,7 +581,7 @@ namespace Screens
 				for (int j = 0; j < properties.Count; j++)
 				{
 					PropertyItem properties6 = properties[j] as PropertyItem;
-					if (properties6 != null && properties6.GetName().Contains("algoTrader"))
+					if (properties6 != null && properties6.Name.Contains("algoTrader"))
 					{
 						RssManagement.AppContext.algoTraderProperties.Add(properties6);
 					}

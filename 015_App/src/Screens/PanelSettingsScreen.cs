@@ -1281,7 +1281,7 @@ namespace Screens
 				Dictionary<string, bool> disp_by_area = new Dictionary<string, bool>();
 				for (int i = 0; i < props.Count; i++)
 				{
-					disp_by_area[((PropertyItem)props[i]).GetName()] = true;
+					disp_by_area[((PropertyItem)props[i]).Name] = true;
 				}
 				PropertyItem cur_prop = null;
 				Dictionary<string, bool> remove_list = new Dictionary<string, bool>();
@@ -1307,7 +1307,7 @@ namespace Screens
 				for (int i = 0; i < props.Count; i++)
 				{
 					PropertyItem prop = (PropertyItem)props[i];
-					if (disp_by_area.ContainsKey(prop.GetName()))
+					if (disp_by_area.ContainsKey(prop.Name))
 					{
 						commonProperties.Add(prop);
 					}

@@ -276,7 +276,7 @@ public partial class ColoringAlert : AlertAction2
 	{
 		base.callBack(v);
 		PropertyItem obj = PropertyItem.Find(v, "property.Coloring.Colors");
-		if (obj != null && obj.__n52a838dbc41e7db394fb808d() is ColorPair colors)
+		if (obj != null && obj.Value is ColorPair colors)
 		{
 			ForeColor = colors.FirstColor;
 			BackColor = colors.SecondColor;
@@ -287,7 +287,7 @@ public partial class ColoringAlert : AlertAction2
 			return;
 		}
 		cyr.Clear();
-		List<int> list = ParseIndexes(obj.__n52a838dbc41e7db394fb808d().ToString());
+		List<int> list = ParseIndexes(obj.Value.ToString());
 		// The expected count excludes the same flagged columns, so picking every offered column
 		// sets cyt again.
 		int num = cys.Count;

@@ -202,7 +202,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		{
 			// A grid value that is not an OrderParameters sets OrderParams to null, which makes
 			// Run cancel.
-			OrderParams = obj.__n52a838dbc41e7db394fb808d() as OrderParameters;
+			OrderParams = obj.Value as OrderParameters;
 		}
 	}
 

@@ -98,7 +98,7 @@ public partial class PlaySoundAction : AlertAction2
 		{
 			// Only a property named "path" in the list is applied; without one the current path is
 			// kept.
-			this.SoundPath = pathProperty.__n52a838dbc41e7db394fb808d().ToString();
+			this.SoundPath = pathProperty.Value.ToString();
 		}
 	}
 }

@@ -55,8 +55,8 @@ namespace TableItems
 					var label = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel
 					{
 						Text = property.GetDisplayName(),
-						Tag = property.GetName(),
-						Name = CaptionPrefix + property.GetName(),
+						Tag = property.Name,
+						Name = CaptionPrefix + property.Name,
 						Bounds = new Rectangle(x, y, labelWidth, rowHeight),
 						TextAlign = ContentAlignment.MiddleLeft
 					};
@@ -168,7 +168,7 @@ namespace TableItems
 				editor = text;
 			}
 			editor.Enabled = !readOnly && !property.IsReadOnly;
-			editor.Name = property.GetName();
+			editor.Name = property.Name;
 			return editor;
 		}
 

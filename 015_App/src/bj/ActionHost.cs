@@ -32,7 +32,7 @@ namespace bj
             label.TextAlign = ContentAlignment.MiddleLeft;
             label.Location = new Point(13, 0);
             label.Size = new Size(labelOffset - 13, 25);
-            label.Text = field == null ? string.Empty : (string.IsNullOrEmpty(field.LocalizedName) ? Charting.Localization2.Translate(field.GetName()) : field.LocalizedName);
+            label.Text = field == null ? string.Empty : (string.IsNullOrEmpty(field.LocalizedName) ? Charting.Localization2.Translate(field.Name) : field.LocalizedName);
             label.ForeColor = ThemeManager.GetCurrent().ThemeBrushes.Colors.ContentColor;
             label.Font = ThemeManager.GetCurrent().GetFonts().GetTextFont();
 

@@ -111,15 +111,11 @@ namespace ChartStyles
         #region The setting's value, name and texts
 
         public object GetValue() { return Value; }
-        public object GetPropertyValue() { return Value; }
-        public object getValue() { return Value; }
         public object getPropValue() { return Value; }
-        public object __n52a838dbc41e7db394fb808d() { return Value; }
         public void SetValue(object value) { Value = value; }
         /// <summary>An offset setting's value (a Resources.NumericValue: ticks shown in the offset mode's unit).</summary>
         public void SetNumericValue(Resources.NumericValue value) { Value = value; }
 
-        public string GetName() { return Name; }
         public string GetKey() { return Name; }
         /// <summary>Read: the setting's name; set: the separator (sub-group title) it is shown under.</summary>
         public string GroupName { get { return Name; } set { ParentGroup = value; } }

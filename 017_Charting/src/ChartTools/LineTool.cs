@@ -120,50 +120,50 @@ namespace ChartTools
 			{
 				// The ray style can come in as a LineStyle from the grid or as a plain int, so
 				// both are accepted.
-				if (property.__n52a838dbc41e7db394fb808d() is LineStyle)
+				if (property.Value is LineStyle)
 				{
-					this.StyleRay = ((LineStyle)property.__n52a838dbc41e7db394fb808d()).Style;
+					this.StyleRay = ((LineStyle)property.Value).Style;
 				}
-				if (property.__n52a838dbc41e7db394fb808d() is int)
+				if (property.Value is int)
 				{
-					this.StyleRay = (int)property.__n52a838dbc41e7db394fb808d();
+					this.StyleRay = (int)property.Value;
 				}
 			}
 			property = PropertyItem.Find(properties, "chart.drawing.font");
 			if (property != null)
 			{
-				this.gcs = (Font)property.__n52a838dbc41e7db394fb808d();
+				this.gcs = (Font)property.Value;
 			}
 			this.gcm = DrawingTool.ParseRayMode(properties);
 			property = PropertyItem.Find(properties, "LableColors");
-			if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+			if (property != null && property.Value is ColorPair)
 			{
-				Color fontColor = ((ColorPair)property.__n52a838dbc41e7db394fb808d()).FirstColor;
-				Color backColor = ((ColorPair)property.__n52a838dbc41e7db394fb808d()).SecondColor;
+				Color fontColor = ((ColorPair)property.Value).FirstColor;
+				Color backColor = ((ColorPair)property.Value).SecondColor;
 				this.ForeColor = fontColor;
 				this.BackColor = backColor;
 			}
 			property = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
-			if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
+			if (property != null && property.Value is int)
 			{
-				this.labelLocation = (LabelLocation)(int)property.__n52a838dbc41e7db394fb808d();
+				this.labelLocation = (LabelLocation)(int)property.Value;
 			}
 			property = PropertyItem.Find(properties, "chart.tools.Line.dataFormat");
-			if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
+			if (property != null && property.Value is int)
 			{
-				this.dataFormat = (LineTool.LineDataFormat)(int)property.__n52a838dbc41e7db394fb808d();
+				this.dataFormat = (LineTool.LineDataFormat)(int)property.Value;
 			}
 			// "chart.drawing.billet.backgr" and "chart.drawing.fontColor" are read after
 			// "LableColors", so when both kinds are present these ARGB ints win.
 			property = PropertyItem.Find(properties, "chart.drawing.billet.backgr");
 			if (property != null)
 			{
-				this.BackColor = Color.FromArgb((int)property.__n52a838dbc41e7db394fb808d());
+				this.BackColor = Color.FromArgb((int)property.Value);
 			}
 			property = PropertyItem.Find(properties, "chart.drawing.fontColor");
 			if (property != null)
 			{
-				this.ForeColor = Color.FromArgb((int)property.__n52a838dbc41e7db394fb808d());
+				this.ForeColor = Color.FromArgb((int)property.Value);
 			}
 		}
 

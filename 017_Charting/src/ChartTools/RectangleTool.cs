@@ -67,7 +67,7 @@ namespace ChartTools
         /// </summary>
         public static bool HasPointChanges(ArrayList newProperties, ArrayList oldProperties, double[][] points, int maxPointsCount)
         {
-            var pointsLength = PropertyItem.Find(newProperties, "Points.Length")?.__n52a838dbc41e7db394fb808d();
+            var pointsLength = PropertyItem.Find(newProperties, "Points.Length")?.Value;
             if (pointsLength == null)
             {
                 return false;
@@ -98,9 +98,9 @@ namespace ChartTools
         {
             PropertyItem oldPoint = PropertyItem.Find(oldProperties, pointName);
             PropertyItem newPoint = PropertyItem.Find(newProperties, pointName);
-            if (newPoint != null && newPoint.__n52a838dbc41e7db394fb808d() is double &&
-                oldPoint != null && oldPoint.__n52a838dbc41e7db394fb808d() is double &&
-                (double)newPoint.__n52a838dbc41e7db394fb808d() != (double)oldPoint.__n52a838dbc41e7db394fb808d())
+            if (newPoint != null && newPoint.Value is double &&
+                oldPoint != null && oldPoint.Value is double &&
+                (double)newPoint.Value != (double)oldPoint.Value)
             {
                 return true;
             }

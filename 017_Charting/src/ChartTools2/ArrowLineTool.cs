@@ -37,11 +37,11 @@ namespace ChartTools2
 				{
 					if (prop.Group == "property.Points" ||
 						prop.Group == "property.hidden" ||
-						prop.GetName() == "Line" ||
-						prop.GetName() == "IsBackground"||
-						prop.GetName() == "property.IsSyncActive"||
+						prop.Name == "Line" ||
+						prop.Name == "IsBackground"||
+						prop.Name == "property.IsSyncActive"||
 						prop.Group == "property.Visibility"||
-						prop.GetName() == "IsLockLocation"
+						prop.Name == "IsLockLocation"
 						)
 					{
 						res.Add(prop);

@@ -169,7 +169,7 @@ namespace ChartTools2
             PropertyItem prop = PropertyItem.Find(properties, "chart.drawing.font");
             if (prop != null)
             {
-                Font font = prop.__n52a838dbc41e7db394fb808d() as Font;
+                Font font = prop.Value as Font;
                 if (font != null)
                     this.TextFont = font;
             }
@@ -177,7 +177,7 @@ namespace ChartTools2
             prop = PropertyItem.Find(properties, "chart.tools.labelcolors");
             if (prop != null)
             {
-                ColorPair colors = prop.__n52a838dbc41e7db394fb808d() as ColorPair;
+                ColorPair colors = prop.Value as ColorPair;
                 if (colors != null)
                 {
                     this.LabelForeColor = colors.FirstColor;

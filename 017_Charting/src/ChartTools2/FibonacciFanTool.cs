@@ -95,34 +95,34 @@ namespace ChartTools2
 
             var property = PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             if (property != null)
-                lFont = (Font)property.GetPropertyValue();
+                lFont = (Font)property.Value;
 
             // Цвет меток
             property = PropertyItem.Find(properties, "LableColors");
             // The colour pair is applied before the single colour properties. If "fontcolor" or
             // "billet.backgr" is present, it overwrites the pair's result.
-            if (property != null && property.GetPropertyValue() is ColorPair)
+            if (property != null && property.Value is ColorPair)
             {
-                Color regular = ((ColorPair)property.GetPropertyValue()).FirstColor;
-                Color alternative = ((ColorPair)property.GetPropertyValue()).SecondColor;
+                Color regular = ((ColorPair)property.Value).FirstColor;
+                Color alternative = ((ColorPair)property.Value).SecondColor;
                 ForeColor = regular;
                 BackColor = alternative;
             }
 
             property = PropertyItem.Find(properties, "chart.tools.FibFan.DataFormat");
             // Only an int value is accepted. Any other type keeps the current data format.
-            if ((property != null) && (property.GetPropertyValue() is int))
-                FibanacciDataFormat = (FanDataFormat)((int)property.GetPropertyValue());
+            if ((property != null) && (property.Value is int))
+                FibanacciDataFormat = (FanDataFormat)((int)property.Value);
             // Цвет шрифта
             property = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             // This cast is unchecked, so "fontcolor" must carry an ARGB int when present.
             if (property != null)
-                ForeColor = Color.FromArgb((int)property.GetPropertyValue());
+                ForeColor = Color.FromArgb((int)property.Value);
 
             // Цвет фона
             property = PropertyItem.Find(properties, "billet.backgr");
             if (property != null)
-                BackColor = Color.FromArgb((int)property.GetPropertyValue());
+                BackColor = Color.FromArgb((int)property.Value);
         }
 
         #region Fields

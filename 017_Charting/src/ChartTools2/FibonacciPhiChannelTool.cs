@@ -147,13 +147,13 @@ namespace ChartTools2
             {
                 // Both a LineStyle and a plain int are accepted for the ray style. Any other type
                 // leaves StyleRay unchanged.
-                if (property.GetPropertyValue() is LineStyle)
+                if (property.Value is LineStyle)
                 {
-                    StyleRay = ((LineStyle)property.GetPropertyValue()).Style;
+                    StyleRay = ((LineStyle)property.Value).Style;
                 }
-                if (property.GetPropertyValue() is int)
+                if (property.Value is int)
                 {
-                    StyleRay = (int)property.GetPropertyValue();
+                    StyleRay = (int)property.Value;
                 }
             }
 
@@ -161,23 +161,23 @@ namespace ChartTools2
             // The value is cast to Font without a check, so a present font property must hold a
             // Font.
             if (property != null)
-                lFont = (Font)property.GetPropertyValue();
+                lFont = (Font)property.Value;
 
             // This runs unconditionally, so RayMode is always rebuilt from the ray checkboxes.
             RayMode = DrawingTool.ParseRayMode(properties);
 
             property = PropertyItem.Find(properties, "fib.display.variants");
-            if ((property != null) && (property.GetPropertyValue() is int))
-                LevelsDisplayVariant = (LabelMode)((int)property.GetPropertyValue());
+            if ((property != null) && (property.Value is int))
+                LevelsDisplayVariant = (LabelMode)((int)property.Value);
 
             // Цвет меток
             property = PropertyItem.Find(properties, "LableColors");
             // The colour pair is set first. "billet.backgr" and "fontcolor" come later and win
             // when present.
-            if (property != null && property.GetPropertyValue() is ColorPair)
+            if (property != null && property.Value is ColorPair)
             {
-                Color regular = ((ColorPair)property.GetPropertyValue()).FirstColor;
-                Color alternative = ((ColorPair)property.GetPropertyValue()).SecondColor;
+                Color regular = ((ColorPair)property.Value).FirstColor;
+                Color alternative = ((ColorPair)property.Value).SecondColor;
                 ForeColor = regular;
                 BackColor = alternative;
             }
@@ -185,17 +185,17 @@ namespace ChartTools2
             // Цвет фона
             property = PropertyItem.Find(properties, "billet.backgr");
             if (property != null)
-                BackColor = Color.FromArgb((int)property.GetPropertyValue());
+                BackColor = Color.FromArgb((int)property.Value);
             // Цвет шрифта
             property = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (property != null)
-                ForeColor = Color.FromArgb((int)property.GetPropertyValue());
+                ForeColor = Color.FromArgb((int)property.Value);
 
             property = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
             // The label location is read last. Only an int is taken, and it is cast to
             // LabelLocation without a range check.
-            if (property != null && property.GetPropertyValue() is int)
-                ToolLabelLocation = (LabelLocation)(int)property.GetPropertyValue();
+            if (property != null && property.Value is int)
+                ToolLabelLocation = (LabelLocation)(int)property.Value;
         }
 
 

@@ -177,20 +177,20 @@ namespace ChartTools2
             // Цвет шрифта уровней фибоначчи
             var property = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (property != null)
-                ForeColor = Color.FromArgb((int)property.GetPropertyValue());
+                ForeColor = Color.FromArgb((int)property.Value);
             // Стиль луча
             property = PropertyItem.Find(properties, "property.Ray style");
             if (property != null)
             {
                 // The ray style may come back either as a LineStyle or as a bare int, so both
                 // forms are accepted. A value of any other type leaves StyleRay unchanged.
-                if (property.GetPropertyValue() is LineStyle)
+                if (property.Value is LineStyle)
                 {
-                    StyleRay = ((LineStyle)property.GetPropertyValue()).Style;
+                    StyleRay = ((LineStyle)property.Value).Style;
                 }
-                if (property.GetPropertyValue() is int)
+                if (property.Value is int)
                 {
-                    StyleRay = (int)property.GetPropertyValue();
+                    StyleRay = (int)property.Value;
                 }
             }
 
@@ -204,42 +204,42 @@ namespace ChartTools2
             // The value is cast without a type check, so this property must hold a Font if it is
             // present.
             if (property != null)
-                lFont = (Font)property.GetPropertyValue();
+                lFont = (Font)property.Value;
 
             // Цвет фона
             property = PropertyItem.Find(properties, "billet.backgr");
             if (property != null)
-                BackColor = Color.FromArgb((int)property.GetPropertyValue());
+                BackColor = Color.FromArgb((int)property.Value);
 
             property = PropertyItem.Find(properties, "fib.display.variants");
-            if ((property != null) && (property.GetPropertyValue() is int))
-                FibonacciLvlsDisplayVariant = (LabelMode)((int)property.GetPropertyValue());
+            if ((property != null) && (property.Value is int))
+                FibonacciLvlsDisplayVariant = (LabelMode)((int)property.Value);
 
             // The pair sets both colours. The "billet.backgr" and "fontcolor" reads after it run
             // again and take precedence when present, so the order of these blocks decides the
             // final colours.
             property = PropertyItem.Find(properties, "LableColors");
-            if ((property != null) && (property.GetPropertyValue() is ColorPair))
+            if ((property != null) && (property.Value is ColorPair))
             {
-                Color regular = ((ColorPair)property.GetPropertyValue()).FirstColor;
-                Color alternative = ((ColorPair)property.GetPropertyValue()).SecondColor;
+                Color regular = ((ColorPair)property.Value).FirstColor;
+                Color alternative = ((ColorPair)property.Value).SecondColor;
                 ForeColor = regular;
                 BackColor = alternative;
             }
 
             property = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
             // An int outside the LabelLocation range is still cast and stored as is.
-            if (property != null && property.GetPropertyValue() is int)
-                FibonacciLvlsLabelLocation = (LabelLocation)(int)property.GetPropertyValue();
+            if (property != null && property.Value is int)
+                FibonacciLvlsLabelLocation = (LabelLocation)(int)property.Value;
 
             // Цвет фона
             property = PropertyItem.Find(properties, "billet.backgr");
             if (property != null)
-                BackColor = Color.FromArgb((int)property.GetPropertyValue());
+                BackColor = Color.FromArgb((int)property.Value);
             // Цвет шрифта
             property = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (property != null)
-                ForeColor = Color.FromArgb((int)property.GetPropertyValue());
+                ForeColor = Color.FromArgb((int)property.Value);
         }
 
         #region Fields

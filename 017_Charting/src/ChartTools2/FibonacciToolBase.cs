@@ -146,8 +146,8 @@ namespace ChartTools2
             {
                 // Takes every Fibonacci-category item except the marker and the negative-value
                 // switch. The remaining items are read as levels in the order they arrive.
-                if (item.Group == "property.Fibonacci" && item.GetName() != "IsFibbonacci" &&
-                    !(item.GetName() == "EnableNegativeFibonacciValue"))
+                if (item.Group == "property.Fibonacci" && item.Name != "IsFibbonacci" &&
+                    !(item.Name == "EnableNegativeFibonacciValue"))
                 {
                     levelsProperties.Add(item);
                 }

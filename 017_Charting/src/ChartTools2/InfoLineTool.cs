@@ -87,12 +87,12 @@ namespace ChartTools2
                 {
                     if (pe.Group == "property.Points"
                         || pe.Group == "property.hidden"
-                        || pe.GetName() == "Stick to period"
-                        || pe.GetName() == "Color"
-                        || pe.GetName() == "property.IsSyncActive"
-                        || pe.GetName() == "IsBackground"
+                        || pe.Name == "Stick to period"
+                        || pe.Name == "Color"
+                        || pe.Name == "property.IsSyncActive"
+                        || pe.Name == "IsBackground"
                         || pe.Group == "property.Visibility"
-                        || pe.GetName() == "IsLockLocation"
+                        || pe.Name == "IsLockLocation"
                     )
                     {
                         lp.Add(pe);

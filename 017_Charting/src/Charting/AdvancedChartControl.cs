@@ -3383,11 +3383,11 @@ namespace Charting
             for (int i = 0; i < xml.ChildNodes.Count; i++)
             {
                 PropertyItem item = new ToolProperty(xml.ChildNodes[i]);
-                if (item.GetName() == "property.Win num" && item.GetValue() != null)
+                if (item.Name == "property.Win num" && item.GetValue() != null)
                 {
                     windowNumber = Convert.ToInt32(item.GetValue());
                 }
-                else if (item.GetName() == "ToolType" && item.GetValue() != null)
+                else if (item.Name == "ToolType" && item.GetValue() != null)
                 {
                     toolType = Convert.ToInt32(item.GetValue());
                 }

@@ -841,7 +841,7 @@ namespace Charting
                     val.SetSingleColor(!modeSettings[mode].HasPositiveNegative);
                     pt = new ChartStyles.PropertyItem(name, val, 183, CatName) { activated = Visible, PropertyOrder = counter++, Group = catName };
                     parameters.Add(pt);
-                    visibleProp.LinkedProperties.Add(pt.GetName());
+                    visibleProp.LinkedProperties.Add(pt.Name);
 
                     // Row visibility is exchanged through a property in the hidden category, which
                     // is how menu choices persist through callBack.

@@ -170,12 +170,12 @@ namespace Charting
             ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, "broker_infowindow_fx");
             if (property != null)
             {
-                csb.X = (int)(object)property.__n52a838dbc41e7db394fb808d();
+                csb.X = (int)(object)property.Value;
             }
             property = ChartStyles.PropertyItem.Find(properties, "broker_infowindow_fy");
             if (property != null)
             {
-                csb.Y = (int)(object)property.__n52a838dbc41e7db394fb808d();
+                csb.Y = (int)(object)property.Value;
             }
             ClearItems();
         }

@@ -1087,9 +1087,9 @@ namespace Charting
                 // Each saved property is optional; types are checked before casting, and any
                 // failure leaves the remaining settings unread.
                 ChartStyles.PropertyItem item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_fore_back_color");
-                if (item != null && item.__n52a838dbc41e7db394fb808d() is global::Charting.ColorPair)
+                if (item != null && item.Value is global::Charting.ColorPair)
                 {
-                    global::Charting.ColorPair share_color = (global::Charting.ColorPair)item.__n52a838dbc41e7db394fb808d();
+                    global::Charting.ColorPair share_color = (global::Charting.ColorPair)item.Value;
                     KeyForeColor = share_color.FirstColor;
                     BackColor = share_color.SecondColor;
                 }
@@ -1099,50 +1099,50 @@ namespace Charting
                 item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_value_fore_color");
                 if (item != null)
                 {
-                    value = item.__n52a838dbc41e7db394fb808d();
+                    value = item.Value;
                     if (value is int) ValueForeColor = Color.FromArgb((int)value);
                 }
 
                 item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_negative_value_fore_color");
                 if (item != null)
                 {
-                    value = item.__n52a838dbc41e7db394fb808d();
+                    value = item.Value;
                     if (value is int) NegativeValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(Color.FromArgb((int)value));
                 }
 
                 item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_positive_value_fore_color");
                 if (item != null)
                 {
-                    value = item.__n52a838dbc41e7db394fb808d();
+                    value = item.Value;
                     if (value is int) PositiveValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(Color.FromArgb((int)value));
                 }
 
                 item = ChartStyles.PropertyItem.Find(properties, "infowindow_Docked");
-                if (item != null && item.__n52a838dbc41e7db394fb808d() is int)
-                    Docked = (DockMode)(int)item.__n52a838dbc41e7db394fb808d();
+                if (item != null && item.Value is int)
+                    Docked = (DockMode)(int)item.Value;
 
                 item = ChartStyles.PropertyItem.Find(properties, "infowindow_fx");
                 if (item != null)
-                    bounds.X = (int)item.__n52a838dbc41e7db394fb808d();
+                    bounds.X = (int)item.Value;
 
                 item = ChartStyles.PropertyItem.Find(properties, "infowindow_fy");
                 if (item != null)
-                    bounds.Y = (int)item.__n52a838dbc41e7db394fb808d();
+                    bounds.Y = (int)item.Value;
 
                 foreach (KeyValuePair<InfoWindowItemType, InfoWindowItem> pair in drawItems)
                 {
                     item = ChartStyles.PropertyItem.Find(properties, "Is" + pair.Key.ToString() + "Visible");
-                    if (item != null && item.__n52a838dbc41e7db394fb808d() is bool)
-                        pair.Value.Visible = (bool)item.__n52a838dbc41e7db394fb808d();
+                    if (item != null && item.Value is bool)
+                        pair.Value.Visible = (bool)item.Value;
                 }
 
                 item = ChartStyles.PropertyItem.Find(properties, "chart.infoWindow.displayVariants");
-                if (item != null && item.__n52a838dbc41e7db394fb808d() is int)
-                    displayVariants = (DisplayVariant)(int)item.__n52a838dbc41e7db394fb808d();
+                if (item != null && item.Value is int)
+                    displayVariants = (DisplayVariant)(int)item.Value;
 
                 item = ChartStyles.PropertyItem.Find(properties, "chart.infoWindow.shortMode");
-                if (item != null && item.__n52a838dbc41e7db394fb808d() is bool)
-                    ShortMode = (bool)item.__n52a838dbc41e7db394fb808d();
+                if (item != null && item.Value is bool)
+                    ShortMode = (bool)item.Value;
             }
             catch
             {

@@ -179,7 +179,7 @@ namespace Charting
             ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(v, "IsVisibleDividendsInfoWindow");
             if (property != null)
             {
-                object value = property.__n52a838dbc41e7db394fb808d();
+                object value = property.Value;
                 if (value is bool flag)
                 {
                     // The window is only shown when the saved flag is true and the dividends

@@ -318,8 +318,8 @@ namespace Charting
         {
             // KeepRange is changed only when the stored value is a bool.
             ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.Find( properties, namePrefix + ".KeepRange" );
-            if ( prop != null && prop.__n52a838dbc41e7db394fb808d() is bool )
-                keepRange = (bool)prop.__n52a838dbc41e7db394fb808d();
+            if ( prop != null && prop.Value is bool )
+                keepRange = (bool)prop.Value;
 
             // On first load up to two sticks are read and appended; later loads only replace
             // existing sticks by index and never add or remove any.
@@ -329,7 +329,7 @@ namespace Charting
                 prop = ChartStyles.PropertyItem.Find( properties, namePrefix + ".dateRangeStick_" + i );
                 if ( prop != null )
                 {
-                    DateRangeStick value = SettingsSerializer.Deserialize<DateRangeStick>( prop.__n52a838dbc41e7db394fb808d().ToString() );
+                    DateRangeStick value = SettingsSerializer.Deserialize<DateRangeStick>( prop.Value.ToString() );
                     // Missing or undeserializable entries are skipped, so a first load may leave
                     // fewer than two sticks and TryGetRange then fails.
                     if ( value != null )

@@ -846,21 +846,21 @@ namespace Charting {
             ChartStyles.PropertyItem plate =
                 ChartStyles.PropertyItem.Find(props, "property.Win num");
             if (plate != null) {
-                cnd = Convert.ToInt32(plate.__n52a838dbc41e7db394fb808d());
+                cnd = Convert.ToInt32(plate.Value);
             }
             plate =
                 ChartStyles.PropertyItem.Find(props,
                                                 "IsBackground");
             // "IsBackground" takes precedence. OnTop is read only when that key is absent.
             if (plate != null) {
-                cng = !((bool) plate.__n52a838dbc41e7db394fb808d());
+                cng = !((bool) plate.Value);
             }
             else {
                 plate =
                     ChartStyles.PropertyItem.Find(props,
                                                     "OnTop");
                 if (plate != null) {
-                    object tag = plate.__n52a838dbc41e7db394fb808d();
+                    object tag = plate.Value;
                     if (tag is bool) {
                         bool tb = (bool) tag;
                         cng = tb;
@@ -873,8 +873,8 @@ namespace Charting {
             }
             plate = ChartStyles.PropertyItem.Find(props,
                                                     "indicator.visible");
-            if (plate != null && plate.__n52a838dbc41e7db394fb808d() != null) {
-                Visible = (bool) (plate.__n52a838dbc41e7db394fb808d());
+            if (plate != null && plate.Value != null) {
+                Visible = (bool) (plate.Value);
             }
             base.callBack(props);
         }

@@ -335,9 +335,9 @@ namespace Charting
             base.callBack(v);
             ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(v,
                 "property.infoWindow_fore_back_color");
-            if (property != null && property.__n52a838dbc41e7db394fb808d() is global::Charting.ColorPair)
+            if (property != null && property.Value is global::Charting.ColorPair)
             {
-                global::Charting.ColorPair colors = (global::Charting.ColorPair)property.__n52a838dbc41e7db394fb808d();
+                global::Charting.ColorPair colors = (global::Charting.ColorPair)property.Value;
                 czp = new SolidBrush(colors.FirstColor);
                 SolidBrush backBrush = new SolidBrush(colors.SecondColor);
                 // The point and line colours follow the background colour only when it changes, so

@@ -297,17 +297,17 @@ namespace Charting
             ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, "VWAPRenderer.Visible");
             if (property != null)
             {
-                Visible = (bool)property.getValue();
+                Visible = (bool)property.Value;
             }
             property = ChartStyles.PropertyItem.Find(properties, "VWAPRenderer.IsHistoricalMode");
             if (property != null)
             {
-                isHistoricalMode = (bool)property.getValue();
+                isHistoricalMode = (bool)property.Value;
             }
             property = ChartStyles.PropertyItem.Find(properties, "WAPRenderer.IsVisibleLines");
             if (property != null)
             {
-                object val = property.getValue();
+                object val = property.Value;
                 if (val is bool)
                 {
                     bool barsVisibleVal = (bool)val;
@@ -1006,14 +1006,14 @@ namespace Charting
                 ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, $"{prefix}Visible");
                 if (property != null)
                 {
-                    bool visible = (bool)property.getValue();
+                    bool visible = (bool)property.Value;
                     needsUpdate = isVisible != visible;
                     isVisible = visible;
                 }
                 property = ChartStyles.PropertyItem.Find(properties, $"{prefix}CalculationCycle");
                 if (property != null)
                 {
-                    object val = property.getValue();
+                    object val = property.Value;
                     if (val is int)
                     {
                         int calcCycleType = (int)val;
@@ -1026,22 +1026,22 @@ namespace Charting
                 property = ChartStyles.PropertyItem.Find(properties, $"{prefix}IntradayCycle");
                 if (property != null)
                 {
-                    intradayCycle = (int)property.getValue();
+                    intradayCycle = (int)property.Value;
                 }
                 property = ChartStyles.PropertyItem.Find(properties, $"{prefix}CustomCycle");
                 if (property != null)
                 {
-                    CustomCycleLength = (int)property.getValue();
+                    CustomCycleLength = (int)property.Value;
                 }
                 property = ChartStyles.PropertyItem.Find(properties, $"{prefix}TimeInterval");
                 if (property != null)
                 {
-                    timeInterval = (ChartStyles.ValueRange<TimeSpan>)property.getValue();
+                    timeInterval = (ChartStyles.ValueRange<TimeSpan>)property.Value;
                 }
                 property = ChartStyles.PropertyItem.Find(properties, $"{prefix}LineSettings");
                 if (property != null)
                 {
-                    Appearance = ((ChartStyles.LineStyle)property.getValue()).Clone();
+                    Appearance = ((ChartStyles.LineStyle)property.Value).Clone();
                 }
                 VwapData.VWAPSettings newSettings = GetVWAPSettings();
                 bool anySettingsChanged = !oldSettings.Equals(newSettings);

@@ -710,27 +710,27 @@ namespace Charting
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.showVolume");
             if (prop != null)
-                Visible = (Boolean)prop.getValue();
+                Visible = (Boolean)prop.Value;
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.Filter.Active");
             if (prop != null)
-                filterActive = (Boolean)prop.getValue();
+                filterActive = (Boolean)prop.Value;
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.Filter.Operator");
             if (prop != null)
-                filterOperator = (ComparingSymbols)(Int32)prop.getValue();
+                filterOperator = (ComparingSymbols)(Int32)prop.Value;
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.Filter.Value");
             if (prop != null)
-                filterValue = (Int32)prop.getValue();
+                filterValue = (Int32)prop.Value;
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeHeightPercent");
             if (prop != null)
-                volumeHeightPercent = (Int32)prop.getValue();
+                volumeHeightPercent = (Int32)prop.Value;
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeFixedColor");
             if (prop != null)
-                fixedColorBrush.Color = Color.FromArgb((int)prop.getValue());
+                fixedColorBrush.Color = Color.FromArgb((int)prop.Value);
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeUpColor");
             // Reads the value through GetPropValue with the current colour as default, unlike the
@@ -740,31 +740,31 @@ namespace Charting
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeDownColor");
             if (prop != null)
-                downBrush.Color = Color.FromArgb((int)prop.getValue());
+                downBrush.Color = Color.FromArgb((int)prop.Value);
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeColoringMode");
             if (prop != null)
-                volumeColoringMode = (VolumeColoringMode)Convert.ToInt32(prop.getValue());
+                volumeColoringMode = (VolumeColoringMode)Convert.ToInt32(prop.Value);
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.showVolumeMarker");
             if (prop != null)
-                showVolumeMarker = (Boolean)prop.getValue();
+                showVolumeMarker = (Boolean)prop.Value;
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.Volume.FontColor");
             if (prop != null)
-                textColor = Color.FromArgb((int)prop.getValue());
+                textColor = Color.FromArgb((int)prop.Value);
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.MovingAverage.Active");
             if (prop != null)
-                drawMovingAverageMarker = (Boolean)prop.getValue();
+                drawMovingAverageMarker = (Boolean)prop.Value;
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.MovingAverage.Period");
             if (prop != null)
-                movingAveragePeriod = (int)prop.getValue();
+                movingAveragePeriod = (int)prop.Value;
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.MovingAverage.Line");
             if (prop != null)
-                movingAverageLine = (ChartStyles.LineStyle)prop.getValue();
+                movingAverageLine = (ChartStyles.LineStyle)prop.Value;
 
             // Always recalculated after editing, because the period, the visibility or the
             // colouring mode may change what the cache must hold.

@@ -461,8 +461,8 @@ namespace Charting
         public override void callBack(ArrayList properties)
         {
             PropertyItem pp = PropertyItem.Find(properties, "property.TimelinePreview");
-            if (pp != null && pp.GetPropertyValue() != null)
-                timelinePreview = (bool)pp.GetPropertyValue();
+            if (pp != null && pp.Value != null)
+                timelinePreview = (bool)pp.Value;
             InfoItem.callBack(properties);
             InfoItem.InfoFont = new System.Drawing.Font(InfoItem.InfoFont.FontFamily, 4);
             base.callBack(properties);
@@ -957,12 +957,12 @@ namespace Charting
         protected override void AdditionalCallback(ArrayList properties, string prefix)
         {
             PropertyItem pp = PropertyItem.Find(properties, prefix + "VolumeProfile.CalculatingPeriod");
-            if (pp != null && pp.GetPropertyValue() is int)
-                calcPeriod = (TimePeriods)(int)pp.GetPropertyValue();
+            if (pp != null && pp.Value is int)
+                calcPeriod = (TimePeriods)(int)pp.Value;
 
             pp = PropertyItem.Find(properties, prefix + "VolumeProfile.StepValue");
-            if (pp != null && pp.GetPropertyValue() is int)
-                stepVal = (int)pp.GetPropertyValue();
+            if (pp != null && pp.Value is int)
+                stepVal = (int)pp.Value;
 
             // A period or step change can switch modes, so the data is either reloaded or cleared
             // here.

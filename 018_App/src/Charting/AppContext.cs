@@ -47,7 +47,6 @@ namespace Charting
 			}
 		}
 
-		public static global::Trading.Core.AppContext Current { get { return AppContext.Instance; } }
 		public static global::Trading.Core.AppContext Core { get { return AppContext.Instance; } }
 		public static global::Trading.Core.AppContext axju { get { return AppContext.Instance; } }
 
@@ -210,7 +209,6 @@ namespace Charting
 		public void RefreshSettings()
 		{
 		}
-		public global::Session.SessionSettings CurrentSessionSettings { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings CurrentSettings { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings Timezones { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings TimeManager { get { return this.GetSettings(); } }

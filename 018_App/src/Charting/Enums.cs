@@ -231,7 +231,7 @@ namespace Charting
         Screen16 = 16,
         Screen17 = 17,
         Screen18 = 18,
-        // The chart's names of the screens above (as ChartStyles ScreenTypeNames reads them); those the
+        // The chart's names of the screens above; those the
         // chart panel answers are its requests below that read the same parameters (the settings' default
         // page, the object manager's type, a panel's name, a script's file name, whether scripts may be
         // edited, an overlay, a message box's texts and action, mouse trading on or off, the cursor's time and price, a list of

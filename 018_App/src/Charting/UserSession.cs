@@ -60,7 +60,6 @@ namespace Charting
 			}
 		}
 
-		public DataCache2 GetDataCache() { return this.DCache; }
 		public DataCache2 GetTradingData() { return this.DCache; }
 
 		/// <summary>

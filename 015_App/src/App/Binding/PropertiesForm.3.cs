@@ -78,9 +78,9 @@ namespace App.Binding
 				control = new AdvancedTextBox();
 				control.Text = ((obj != null) ? obj.ToString() : string.Empty);
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
-				if (Localization.IsHidden(prop.GetName() + ".watermark"))
+				if (Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
@@ -103,9 +103,9 @@ namespace App.Binding
 					control.Text = obj.ToString();
 				}
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
-				if (Localization.IsHidden(prop.GetName() + ".watermark"))
+				if (Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
@@ -220,7 +220,7 @@ namespace App.Binding
 				number.Maximum = (decimal)prop.MaxValue;
 				number.Increment = (decimal)prop.Increment;
 				number.AllowMinus = prop.AllowMinus;
-				number.Name = prop.GetName();
+				number.Name = prop.Name;
 				// Type 203 skips DecimalPlaces and keeps the MenuControl numeric's own setting.
 				if (prop.TypeCode != 203)
 				{
@@ -245,7 +245,7 @@ namespace App.Binding
 			{
 				AdvancedNumeric advancedNumeric = new AdvancedNumeric
 				{
-					Name = prop.GetName()
+					Name = prop.Name
 				};
 				control = new NumericWrapper(advancedNumeric);
 				advancedNumeric.TradingNumeric = true;
@@ -286,7 +286,7 @@ namespace App.Binding
 			{
 				AdvancedNumeric advancedNumeric2 = new AdvancedNumeric
 				{
-					Name = prop.GetName()
+					Name = prop.Name
 				};
 				control = new NumericWrapper(advancedNumeric2);
 				advancedNumeric2.Minimum = (decimal)prop.MinValue;
@@ -522,7 +522,7 @@ namespace App.Binding
 				break;
 			case 193:
 				control = new AijlEditor(prop);
-				((AijlEditor)control).KeyPrefix = prop.GetName() + "." + ((control as AijlEditor).KeyPrefix);
+				((AijlEditor)control).KeyPrefix = prop.Name + "." + ((control as AijlEditor).KeyPrefix);
 				((AijlEditor)control).ValueChanged += new EventHandler(HandleAijlChanged);
 				break;
 			case 185:
@@ -737,9 +737,9 @@ namespace App.Binding
 				control = new AdvancedTextBox();
 				control.Text = ((obj != null) ? obj.ToString() : string.Empty);
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
-				if (Localization.IsHidden(prop.GetName() + ".watermark"))
+				if (Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
@@ -761,9 +761,9 @@ namespace App.Binding
 				control = new AdvancedTextBox();
 				control.Text = ((obj != null) ? obj.ToString() : string.Empty);
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
-				if (Localization.IsHidden(prop.GetName() + ".watermark"))
+				if (Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
@@ -1070,7 +1070,7 @@ namespace App.Binding
 			}
 			if (string.IsNullOrEmpty(control.Name))
 			{
-				control.Name = prop.GetName();
+				control.Name = prop.Name;
 			}
 			// The change handlers find the setting through this Tag. It overwrites any Tag a case
 			// set on the outer control; the inner numeric and text box Tags set in cases 223, 203
@@ -1082,7 +1082,7 @@ namespace App.Binding
 			// This runs again after the IsNullOrEmpty check above, so the name always ends up as
 			// prop.GetName(). That overrides a Name set inside a case, for example number.Name on
 			// an inner numeric when the outer control is a wrapper.
-			control.Name = prop.GetName();
+			control.Name = prop.Name;
 			// Account editors are pushed once through the selection handler so the bound value
 			// matches the initial selection. Any exception here is swallowed so that building the
 			// dialog does not fail.

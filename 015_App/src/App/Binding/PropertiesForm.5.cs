@@ -49,11 +49,11 @@ namespace App.Binding {
                 if (tDefinit == null) continue;
 
                 if ((tDefinit.Group != "property.hidden")
-                    && !string.IsNullOrEmpty(tDefinit.GetName())
-                    && (Charting.Localization2.TranslateIn(tDefinit.GetName(), "en") != "#hidden#")
+                    && !string.IsNullOrEmpty(tDefinit.Name)
+                    && (Charting.Localization2.TranslateIn(tDefinit.Name, "en") != "#hidden#")
                     && tDefinit.IsVisible)
                 {
-                    if (tDefinit.GetName() == "HeaderText") {
+                    if (tDefinit.Name == "HeaderText") {
                         tDefinit.ValueFormatter = RestoreNewLines;
                     }
 
@@ -72,8 +72,8 @@ namespace App.Binding {
                 // false. A property is skipped entirely only if its category is "property.hidden",
                 // its name is empty, or its English text is "#hidden#".
                 if ((tDefinit.Group != "property.hidden")
-                    && !string.IsNullOrEmpty(tDefinit.GetName())
-                    && (Charting.Localization2.TranslateIn(tDefinit.GetName(), "en") != "#hidden#"))
+                    && !string.IsNullOrEmpty(tDefinit.Name)
+                    && (Charting.Localization2.TranslateIn(tDefinit.Name, "en") != "#hidden#"))
                 {
                     AdvancedLabel label = null;
                     Control c = null;
@@ -214,8 +214,8 @@ namespace App.Binding {
                             label = new AdvancedLabel();
                             label.Text = !String.IsNullOrEmpty(tDefinit.LocalizedName)
                                 ? tDefinit.LocalizedName
-                                : Charting.Localization2.Translate(tDefinit.GetName());
-                            label.Name = tDefinit.GetName() + ".label";
+                                : Charting.Localization2.Translate(tDefinit.Name);
+                            label.Name = tDefinit.Name + ".label";
                             label.Font = ThemeManager.GetCurrent().GetFonts()
                                 .GetTextFont();
                             label.Anchor = AnchorStyles.Top | AnchorStyles.Left;
@@ -310,7 +310,7 @@ namespace App.Binding {
 
                     if (label != null) {
                         if (settings.IsReadOnly) {
-                            label.Tag = tDefinit.GetName();
+                            label.Tag = tDefinit.Name;
                         }
                     }
 
@@ -383,7 +383,7 @@ namespace App.Binding {
             for (int i = 0; i < array.Count; i++) {
                 if (array[i] is ChartStyles.PropertyItem) {
                     if (propsToIgnore == null || !propsToIgnore.Contains(((ChartStyles.PropertyItem) array[i])
-                        .GetName())) {
+                        .Name)) {
                         result.Add(AppPaths.ConnectionField.CopyOf((ChartStyles.PropertyItem) array[i]));
                     }
                 }

@@ -32,17 +32,17 @@ namespace App.Binding
             foreach (object item in props)
             {
                 ConnectionField field = item as ConnectionField;
-                if (field != null && field.GetName() != null)
+                if (field != null && field.Name != null)
                 {
-                    byName[field.GetName()] = field;
+                    byName[field.Name] = field;
                 }
             }
             foreach (System.Windows.Forms.Control control in contentPanel.GetControls())
             {
                 BindingRelation relation = control.Tag as BindingRelation;
                 ConnectionField field;
-                if (relation != null && relation.Field != null && relation.Field.GetName() != null
-                    && byName.TryGetValue(relation.Field.GetName(), out field))
+                if (relation != null && relation.Field != null && relation.Field.Name != null
+                    && byName.TryGetValue(relation.Field.Name, out field))
                 {
                     ApplyProperty(field, control);
                 }

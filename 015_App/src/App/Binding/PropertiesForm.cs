@@ -363,7 +363,7 @@ namespace App.Binding
             for (int i = 0; i < this.properties.Count; i++)
             {
                 ConnectionField field = (ConnectionField)this.properties[i];
-                if (!(field.Group == "property.hidden") && !string.IsNullOrEmpty(field.GetName()))
+                if (!(field.Group == "property.hidden") && !string.IsNullOrEmpty(field.Name))
                 {
                     string groupKey = field.Group;
                     if (groupKey == null)
@@ -632,7 +632,7 @@ namespace App.Binding
                     for (int i = 0; i < arrayList.Count; i++)
                     {
                         ConnectionField field = arrayList[i] as ConnectionField;
-                        if (field != null && field.Group != "property.hidden" && !TextResources.IsHidden(field.GetName()))
+                        if (field != null && field.Group != "property.hidden" && !TextResources.IsHidden(field.Name))
                         {
                             arrayList2.Add(field);
                         }
@@ -651,7 +651,7 @@ namespace App.Binding
                             // logs.
                             if (field.Group == form.currentScheme.Category || field.Group == form.currentScheme.Category)
                             {
-                                if (!TextResources.IsHidden(field.GetName()))
+                                if (!TextResources.IsHidden(field.Name))
                                 {
                                     arrayList2.Add(field);
                                 }
@@ -838,7 +838,7 @@ namespace App.Binding
                         // Values are copied only between fields with the same name, type and
                         // category, and the first match wins. Fields of type 202 are never
                         // overwritten, and fields with no match keep their value.
-                        if (field2 != null && field.GetName() == field2.GetName() && field.TypeCode == field2.TypeCode && field.Group == field2.Group && field.TypeCode != 202)
+                        if (field2 != null && field.Name == field2.Name && field.TypeCode == field2.TypeCode && field.Group == field2.Group && field.TypeCode != 202)
                         {
                             field.SetValue(field2.GetValue());
                             break;

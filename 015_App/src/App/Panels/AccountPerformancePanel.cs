@@ -1225,7 +1225,7 @@ namespace App.Panels
             if (period != null)
             {
                 ArrayList properties2 = new ArrayList();
-                properties2.Add(new PropertyItem(period.GetName(), Convert.ToInt32(period.GetValue()), 0, "property.hidden"));
+                properties2.Add(new PropertyItem(period.Name, Convert.ToInt32(period.GetValue()), 0, "property.hidden"));
                 tradeSelectornew.ApplyProperties(properties2);
             }
 

@@ -845,7 +845,7 @@ namespace App.Panels
                     if (value.ChildNodes[i].Name == "property")
                     {
                         PropertyItem propertyItem = new PropertyItem(value.ChildNodes[i]);
-                        legacyItems.Remove(PropertyItem.Find(legacyItems, propertyItem.GetName()));
+                        legacyItems.Remove(PropertyItem.Find(legacyItems, propertyItem.Name));
                         this.legacyItems.Add(propertyItem);
                     }
                 }

@@ -103,7 +103,7 @@ namespace App.Panels {
       this.BuildPopupMenu(true);
       this.isAccountLinkable = true;
       exposureGrid = new QuickTable();
-      exposureGrid.BindTable(new CurrencyExposure(application.CurrentSessionSettings), this);
+      exposureGrid.BindTable(new CurrencyExposure(application.GetSettings()), this);
       exposureGrid.ColumnsFilterPostProcess = true;
       exposureGrid.Dock = DockStyle.Fill;
       exposureGrid.DisableQualityIndicator = true;
@@ -355,7 +355,7 @@ namespace App.Panels {
           } 
           else {
             CurrencyExposure item = new CurrencyExposure(exp1, 
-                                             application?.CurrentSessionSettings,
+                                             application?.GetSettings(),
                                              ((Position)position).GetAccount().Currency,
                                              aggregateByCurrency);
             item.addPosition(position);
@@ -376,7 +376,7 @@ namespace App.Panels {
         } 
         else {
           CurrencyExposure fxItem = new CurrencyExposure(exp2,
-                                             application?.CurrentSessionSettings,
+                                             application?.GetSettings(),
                                              ((Position)position).GetAccount().Currency,
                                              aggregateByCurrency);
           fxItem.addPosition(position);

@@ -387,7 +387,7 @@ namespace App.Panels
                         // CopyTo runs after the instrument setup, so the saved field values
                         // overwrite whatever the constructor and RestoreQuantity produced.
                         clonedOrders[i].CopyTo(clonedOrder);
-                        var item = new BasketOrderItem(clonedOrder, _app, _app.CurrentSessionSettings);
+                        var item = new BasketOrderItem(clonedOrder, _app, _app.GetSettings());
                         AddItemRow(item);
                         UpdateLinkedEditable(item);
                     }
@@ -1847,7 +1847,7 @@ namespace App.Panels
             {
                 var order = new BasketOrder2(instrument, Core);
                 order.SetAccountName(GetAccount().ToString());
-                var item = new BasketOrderItem(order, _app, _app.CurrentSessionSettings);
+                var item = new BasketOrderItem(order, _app, _app.GetSettings());
                 AddItemRow(item);
                 UpdateMaximalAmount();
             }
@@ -1866,7 +1866,7 @@ namespace App.Panels
                     return;
                 }
 
-                var item = new BasketOrderItem(basketOrder, _app, _app.CurrentSessionSettings);
+                var item = new BasketOrderItem(basketOrder, _app, _app.GetSettings());
                 AddItemRow(item);
                 UpdateMaximalAmount();
             }
@@ -2125,13 +2125,13 @@ namespace App.Panels
                                         };
                                 if (order.GetInstrument() != null)
                                 {
-                                    var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
+                                    var calculateInSum = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                     var orderAccount = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetByName(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetLotMin(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetLotMax(order.GetInstrument(), orderAccount, order.ProductType);
-                                    if (!Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots)
+                                    if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
                                     {
                                         instrumentLot *= (decimal) order.GetInstrument().LotSize;
                                         instrumentSize *= (decimal) order.GetInstrument().LotSize;
@@ -2337,7 +2337,7 @@ namespace App.Panels
                                     };
                             if (order.GetInstrument() != null)
                             {
-                                var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
+                                var calculateInSum = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
                                 style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                 style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                 // The max-quantity limits run from 10% of the quantity, rounded up
@@ -2346,7 +2346,7 @@ namespace App.Panels
                                 // which is caught at the end of this method.
                                 var minQuantity = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / style.Step) * style.Step;
                                 var maxQuantity = (decimal) order.GetQuantity();
-                                if (!Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots)
+                                if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
                                 {
                                     minQuantity *= (decimal) order.GetInstrument().LotSize;
                                     maxQuantity *= (decimal) order.GetInstrument().LotSize;
@@ -2894,7 +2894,7 @@ namespace App.Panels
                             // divided back to lots. For example, 50 with a LotSize of 10 stores 5.
                             // Max quantity is reset to match, and the column 29 limits follow the
                             // 10% rule from UpdateGridViewRow.
-                            order.SetQuantity(!_app.CurrentSessionSettings.IsQuantityInLots
+                            order.SetQuantity(!_app.GetSettings().IsQuantityInLots
                                                   ? (double) value / order.GetInstrument().LotSize
                                                   : (double) value);
                             order.SetMaxQuantity(order.GetQuantity());
@@ -3099,7 +3099,7 @@ namespace App.Panels
                     case 29:
                         if (order.GetInstrument() != null)
                         {
-                            order.SetMaxQuantity(!_app.CurrentSessionSettings.IsQuantityInLots
+                            order.SetMaxQuantity(!_app.GetSettings().IsQuantityInLots
                                                      ? (double) value / order.GetInstrument().LotSize
                                                      : (double) value);
                         }

@@ -743,7 +743,7 @@ namespace App.Panels
                         // instrument id; otherwise null is passed. Table_EventRowClicked looks it
                         // up later if it is still missing.
                         InstrumentDesc instrumentDesc = string.IsNullOrEmpty(highLowData.InstrumentId) ? Core.AccountData.GetInstrumentCache().GetNonFixedInstrumentByTradableIdRouteId(highLowData.TradableId, highLowData.QuoteRouteId) : null;
-                        HighLowItem item = new HighLowItem(highLowData, instrumentDesc, Core.CurrentSessionSettings); // the row's third argument is the session's settings
+                        HighLowItem item = new HighLowItem(highLowData, instrumentDesc, Core.GetSettings()); // the row's third argument is the session's settings
                         // Event types other than the four listed are dropped without adding a row.
                         switch (highLowData.EventType)
                         {

@@ -30,7 +30,7 @@ namespace App.Panels
             Core2.AppContext app) : base(app)
         {
             InitializeComponent();
-            instrumentsTable = new IPOCalendarControl(this, app.CurrentSessionSettings,
+            instrumentsTable = new IPOCalendarControl(this, app.GetSettings(),
                 new IpoCalendar.IPOManagement(app.AccountData.DCache), app.AccountData.DCache.TradeRiskCache)
             {
                 Dock = DockStyle.Fill

@@ -20,7 +20,7 @@ namespace App.Panels
             {
                 return fields;
             }
-            global::Session.SessionSettings sett = Core2.AppContext.AppSession().CurrentSessionSettings;
+            global::Session.SessionSettings sett = Core2.AppContext.AppSession().GetSettings();
             var provider = new VerticalPanelDataProvider2(sett)
             {
                 Account = account,

@@ -139,7 +139,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 
 	private void AddHistoryItem(ProductHistoryItem historyItem)
 	{
-		ProductRequestTableModel model = new ProductRequestTableModel(Core.CurrentSessionSettings, historyItem);
+		ProductRequestTableModel model = new ProductRequestTableModel(Core.GetSettings(), historyItem);
 		TableRow row = quickTable.GetOrCreateRow(model);
 		UpdateRowStyle(row);
 		row.RefreshColumns(model);

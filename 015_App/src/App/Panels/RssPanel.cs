@@ -582,7 +582,7 @@ namespace App.Panels
 			PropertyItem qTableColumn = PropertyItem.Find(properties, "defaultRssSourcesToCheck");
 			if (qTableColumn != null)
 			{
-				this.CheckedSourceTags = SettingsSerializer.__nd764f84be93c8b7a75fc7d42<HashSet<String>>((string)qTableColumn.__n52a838dbc41e7db394fb808d());
+				this.CheckedSourceTags = SettingsSerializer.__nd764f84be93c8b7a75fc7d42<HashSet<String>>((string)qTableColumn.Value);
 			}
 
 		}

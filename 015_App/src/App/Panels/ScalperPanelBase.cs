@@ -542,14 +542,14 @@ namespace App.Panels
 			PropertyItem item = PropertyItem.Find(properties, "account");
 			if (item != null)
 			{
-				this.xfu = item.__n52a838dbc41e7db394fb808d().ToString();
+				this.xfu = item.Value.ToString();
 			}
 			item = PropertyItem.Find(properties, "symbol");
 			if (item != null)
 			{
 				// Only the parsed description is stored here. The instrument is looked up
 				// asynchronously on the next account change, in UpdateSymbolLookupAsync.
-				this.xfv = InstrumentFormatter.__n238dd3e5997a3a145657895e(item.__n52a838dbc41e7db394fb808d().ToString());
+				this.xfv = InstrumentFormatter.__n238dd3e5997a3a145657895e(item.Value.ToString());
 			}
 			this.ViewPanelContent?.callBack(properties);
 			this.SetCheckedButtons();

@@ -97,7 +97,7 @@ namespace App.Panels
     static ReportTableRow()
     {
       nextId = 0;
-      sessionSettings = Core2.AppContext.AppSession().CurrentSessionSettings;
+      sessionSettings = Core2.AppContext.AppSession().GetSettings();
     }
   }
 }

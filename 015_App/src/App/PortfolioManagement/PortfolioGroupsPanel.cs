@@ -545,7 +545,7 @@ namespace App.PortfolioManagement
         {
             base.callBack(properties);
 
-            Object val = PropertyItem.Find(properties, "GroupsPanelWidth")?.getValue();
+            Object val = PropertyItem.Find(properties, "GroupsPanelWidth")?.Value;
 
             // A missing value, or one that is not a boxed int, keeps the current width.
             if (val is int)

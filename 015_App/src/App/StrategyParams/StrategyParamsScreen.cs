@@ -254,9 +254,9 @@ namespace App.StrategyParams
                     // period, symbol, account) are dropped so only the strategy's own inputs are
                     // laid out. Removing from the list being walked skips the next item, so the
                     // index is stepped back after each removal.
-                    if (prop.Group == "property.Emulator" || prop.GetName() == "Mode" ||
-                       prop.GetName() == "Trade24" || prop.GetName() == "StartTime" || prop.GetName() == "StopTime" || prop.GetName() == "Period" ||
-                       prop.GetName() == "Symbol" || prop.GetName() == "Account")
+                    if (prop.Group == "property.Emulator" || prop.Name == "Mode" ||
+                       prop.Name == "Trade24" || prop.Name == "StartTime" || prop.Name == "StopTime" || prop.Name == "Period" ||
+                       prop.Name == "Symbol" || prop.Name == "Account")
                     {
                         // This removes the entry from the list the strategy itself returns, so the
                         // excluded properties are no longer in that list afterwards.
@@ -306,7 +306,7 @@ namespace App.StrategyParams
                     // without an editor keep their current values.
                     foreach (PropertyItem prop in GetExtensionParameters())
                     {
-                        account = PropertyItem.Find(props, prop.GetName());
+                        account = PropertyItem.Find(props, prop.Name);
                         if (account != null)
                         {
                             account.SetValue(prop.GetValue());

@@ -69,20 +69,20 @@ namespace com.TalnoNor.Trading.controls.cache
             PropertyItem a = PropertyItem.Find(v, "Id");
             if (a != null)
             {
-                if (a.__n52a838dbc41e7db394fb808d() is string)
-                    this.Id = (string)a.__n52a838dbc41e7db394fb808d();
+                if (a.Value is string)
+                    this.Id = (string)a.Value;
             }
             a = PropertyItem.Find(v, "visible");
             if (a != null)
             {
-                if (a.__n52a838dbc41e7db394fb808d() is bool)
-                    this.visible = (bool)a.__n52a838dbc41e7db394fb808d();
+                if (a.Value is bool)
+                    this.visible = (bool)a.Value;
             }
             a = PropertyItem.Find(v, "HeaderColors");
             if (a != null)
-                if (a.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (a.Value is ColorPair)
                 {
-                    var color = (ColorPair)a.__n52a838dbc41e7db394fb808d();
+                    var color = (ColorPair)a.Value;
                     // A ColorPair is built as foreground then background, and read back in the
                     // same order.
                     HeaderForeColor = color.FirstColor;
@@ -91,9 +91,9 @@ namespace com.TalnoNor.Trading.controls.cache
 
             a = PropertyItem.Find(v, "property.ValueColors");
             if (a != null)
-                if (a.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (a.Value is ColorPair)
                 {
-                    var color = (ColorPair)a.__n52a838dbc41e7db394fb808d();
+                    var color = (ColorPair)a.Value;
                     ValueForeColor = color.FirstColor;
                     ValueBackColor = color.SecondColor;
                 }
