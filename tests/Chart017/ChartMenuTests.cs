@@ -54,7 +54,7 @@ namespace Tests.Chart017
                 Assert.Equal(com.TalnoNor.Trading.cache.Tools.DataCacheToolToolType.Line, chart.ToolCreator.CurrentTool.ToolType);
                 Open();
                 Child(Item(ChartActionType.ChartStyle), new ChartStyleOption(ChartStyleKind.Line)).PerformClick();
-                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, chart.MainPriceRenderer.DrawingType);
+                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, chart.MainPriceRenderer.dhv);
             }
             finally
             {
@@ -202,7 +202,7 @@ namespace Tests.Chart017
 
                 combo.SelectedIndex = line;
                 Application.DoEvents();
-                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.DrawingType);
+                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.dhv);
             }
             finally
             {
@@ -273,8 +273,8 @@ namespace Tests.Chart017
                 System.Reflection.PropertyInfo category = typeof(Screens.PanelSettingsScreen).GetProperty("SelectedCategory", flags);
                 category.SetValue(settings, Enum.Parse(category.PropertyType, "View"));
                 var page = (Control)typeof(Screens.PanelSettingsScreen).GetField("categoryScrollablePanel", flags).GetValue(settings);
-                string[] view = panel.Properties.OfType<ChartStyles.PropertyItem>().Where(item => item.GetGroup() == "property.appearance" && item.IsVisible)
-                    .Select(item => item.GetName()).ToArray();
+                string[] view = panel.Properties.OfType<ChartStyles.PropertyItem>().Where(item => item.Group == "property.appearance" && item.IsVisible)
+                    .Select(item => item.Name).ToArray();
                 Assert.NotEmpty(view);
                 Assert.All(view, name => Assert.NotEmpty(page.Controls.Find(name, true)));
             }

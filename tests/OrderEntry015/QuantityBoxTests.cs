@@ -53,9 +53,9 @@ namespace Tests.OrderEntry015
 
                 box.DecimalPlaces = 2;
                 box.Step = 0.05m;
-                Assert.Equal(1.25, box.ConvertSize(1.2351), 10);
-                Assert.Equal(1.20, box.ConvertSize(1.2149), 10);
-                Assert.True(double.IsPositiveInfinity(box.ConvertSize(double.PositiveInfinity)));
+                Assert.Equal(1.25, box.RoundQuantity(1.2351), 10);
+                Assert.Equal(1.20, box.RoundQuantity(1.2149), 10);
+                Assert.True(double.IsPositiveInfinity(box.RoundQuantity(double.PositiveInfinity)));
             }
             finally
             {
@@ -83,16 +83,16 @@ namespace Tests.OrderEntry015
 
                 var low = box.ValidateQuantity(0.05);
                 Assert.False(low.IsAllowed);
-                Assert.EndsWith("(0.1)", low.GetErrorText());
+                Assert.EndsWith("(0.1)", low.Message);
 
                 var high = box.ValidateQuantity(51);
                 Assert.False(high.IsAllowed);
-                Assert.EndsWith("(50)", high.GetErrorText());
-                Assert.NotEqual(low.GetErrorText(), high.GetErrorText());
+                Assert.EndsWith("(50)", high.Message);
+                Assert.NotEqual(low.Message, high.Message);
 
                 var infinite = box.ValidateQuantity(double.PositiveInfinity);
                 Assert.False(infinite.IsAllowed);
-                Assert.DoesNotContain("(", infinite.GetErrorText());
+                Assert.DoesNotContain("(", infinite.Message);
             }
             finally
             {

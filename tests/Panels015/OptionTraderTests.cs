@@ -131,7 +131,7 @@ namespace Tests.Panels015
                 Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             }
             TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.GetWorkspaceFolder());
+            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
             workspaces.AddNewWorkspace();
             TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
             App.Panels.ApplicationPanelBase panel = null;
@@ -155,7 +155,7 @@ namespace Tests.Panels015
                         .Invoke(calls, new object[] { new PaintEventArgs(graphics, new Rectangle(0, 0, 800, 300)) });
                 }
                 QuickTableControls.TableRow row = ((List<QuickTableControls.TableRow>)typeof(QuickTableControls.QuickTable).GetField("cachedRows", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(calls)).First();
-                Func<string> shown = () => string.Join("|", Enumerable.Range(0, calls.tableColumns.Count).Select(i => row.Cells[i, true]?.FormattedValue));
+                Func<string> shown = () => string.Join("|", Enumerable.Range(0, calls.tableColumns.Count).Select(i => row.Cells[i, true]?.FormattedText));
                 string first = shown();
 
                 workspaces.RestoreWorkspaces();
@@ -189,7 +189,7 @@ namespace Tests.Panels015
                 Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             }
             TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.GetWorkspaceFolder());
+            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
             workspaces.AddNewWorkspace();
             TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
             App.Panels.ApplicationPanelBase panel = null;

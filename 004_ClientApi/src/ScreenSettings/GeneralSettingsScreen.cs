@@ -41,7 +41,7 @@ namespace ScreenSettings
                 // The settings as the window shows them (its copies of the source's items, with their groups).
                 foreach (AppPaths.ConnectionField field in App.Binding.PropertiesForm.GetPropertyValues(properties))
                 {
-                    if (field.GetSection() != HiddenGroup)
+                    if (field.Group != HiddenGroup)
                         items.Add(field);
                 }
             });
@@ -53,9 +53,9 @@ namespace ScreenSettings
             AppPaths.ConnectionField field = item as AppPaths.ConnectionField;
             return new SettingValue
             {
-                Name = item.GetName(),
-                Caption = field?.GetLocalizedName(),
-                Group = field?.GetSection(),
+                Name = item.Name,
+                Caption = field?.LocalizedName,
+                Group = field?.Group,
                 Value = Convert.ToString(item.GetValue(), System.Globalization.CultureInfo.InvariantCulture)
             };
         }
@@ -71,7 +71,7 @@ namespace ScreenSettings
             {
                 AppPaths.ISettingsGroup source = screen.SettingsSource;
                 ArrayList properties = source?.Properties;
-                ChartStyles.PropertyItem item = properties?.OfType<ChartStyles.PropertyItem>().FirstOrDefault(p => p.GetName() == name);
+                ChartStyles.PropertyItem item = properties?.OfType<ChartStyles.PropertyItem>().FirstOrDefault(p => p.Name == name);
                 if (item == null)
                 {
                     result = "Setting " + name + " not found";

@@ -162,8 +162,8 @@ namespace AccountDetails
             if (InstrumentFilterTable != null)
             {
                 InstrumentFilterTable.BackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_FilterPanelBackgroundColor;
-                InstrumentFilterTable.TextBox_BackColor = AppStyle.GetInstance().CurrentTheme.Brushes.MarketConsensusPanel_FilterPanel_TextBoxBackground();
-                InstrumentFilterTable.TextBox_ForeColor = AppStyle.GetInstance().CurrentTheme.Brushes.MarketConsensusPanel_FilterPanel_TextBoxForeground();
+                InstrumentFilterTable.TextBox_BackColor = AppStyle.GetInstance().CurrentTheme.Brushes.TextBoxBackgroundBrush;
+                InstrumentFilterTable.TextBox_ForeColor = AppStyle.GetInstance().CurrentTheme.Brushes.TextBoxForegroundBrush;
             }
         }
 
@@ -174,13 +174,13 @@ namespace AccountDetails
             if (LongTable != null)
             {
                 LongTable.Localize();
-                LongTable.NoDataText = Charting.Localization2.Translate("general.WaitingForData");
+                LongTable.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
             }
             ShortBarChart?.Localize();
             if (ShortTable != null)
             {
                 ShortTable.Localize();
-                ShortTable.NoDataText = Charting.Localization2.Translate("general.WaitingForData");
+                ShortTable.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
             }
             if (InstrumentFilterTable != null)
             {
@@ -252,7 +252,7 @@ namespace AccountDetails
 
         private void PopulateAlgorithms()
         {
-            InstrumentFilterTable.ClearItems();
+            InstrumentFilterTable.Clear();
             AlgorithmCache cache = Core?.LogicManager?.DCache?.marketDepthCache;
             if (cache == null)
             {
@@ -293,7 +293,7 @@ namespace AccountDetails
             UnsubscribeFromAlgorithm();
             selectedInstrument = null;
             ClearTables();
-            InstrumentFilterTable.ClearItems();
+            InstrumentFilterTable.Clear();
             base.destroy();
         }
 
@@ -329,7 +329,7 @@ namespace AccountDetails
                 SelectInstrument(table, lastSelectedInstrument);
             }
             table.ScrollToPosition(lastScrollPosition);
-            table.RefreshItems();
+            table.ApplyLink();
         }
 
         /// <summary>
@@ -510,7 +510,7 @@ namespace AccountDetails
         /// </summary>
         private void FillTable(MarketConsensusMessage lastMessage, GridControl table)
         {
-            Account account = AppContext.GetInstance().LogicManager.GetAccountSelection().GetCurrentAccount();
+            Account account = AppContext.Instance.LogicManager.GetAccountSelection().GetCurrentAccount();
             bool isTopLong = table == LongTable;
             // The maximum is taken over all entries, including ones filtered out below, so visible
             // bars may never reach full width.
@@ -525,7 +525,7 @@ namespace AccountDetails
                 // only if an instrument was already set on it.
                 if (long.TryParse(item.TradableId, out var result))
                 {
-                    item.Instrument = AppContext.GetInstance().LogicManager.NonFixedInstruments.GetInstrumentByTradableId(result, item.RouteId);
+                    item.Instrument = AppContext.Instance.LogicManager.GetInstrumentCache().GetInstrumentByTradableId(result, item.RouteId);
                 }
                 if (item.Instrument != null && OrderValidator.IsAccountInstrumentVisible(account, item.Instrument))
                 {

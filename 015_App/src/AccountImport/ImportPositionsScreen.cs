@@ -262,7 +262,7 @@ namespace AccountImport
                     var instrumentDescription = importedPosition.GetInstrument();
                     // Counterparties are looked up through the instrument's route. If the
                     // instrument, cache or route is missing, any value is accepted.
-                    var counterparties = ((CachedInstrument)instrumentDescription)?.DataCache?.GetRoutes().FindRouteById(instrumentDescription.RouteId)?.Counterparties;
+                    var counterparties = ((CachedInstrument)instrumentDescription)?.DataCache?.RouteCache.FindRouteById(instrumentDescription.RouteId)?.Counterparties;
                     if (!String.IsNullOrEmpty(value) && counterparties != null && !counterparties.Contains(value))
                     {
                         return new ItemUpdateResult(false, string.Empty);
@@ -412,7 +412,7 @@ namespace AccountImport
             // Range checks use this converted value, but for ticks the text must also parse as
             // Int64. For example, "2.5|ticks" passes the range check and then fails the integer
             // check.
-            var value = Utils.ParseDouble(splited[0]);
+            var value = Utils.ParseNumber(splited[0]);
             if (measureToType == SpreadMeasure.Ticks)
             {
                 // Ticks must lie between 1 and 9 999 999 999 inclusive.
@@ -484,7 +484,7 @@ namespace AccountImport
                     return false;
                 // When the terminal shows amounts in units instead of lots, the amount is divided
                 // by the lot size. For example, 250000 with a lot size of 100000 gives 2.5 lots.
-                var quantity = !AppContext.AppSession().GetSession().IsAmountInLots()
+                var quantity = !AppContext.AppSession().GetSession().IsEnabled
                     ? importedPosition.Amount / instrumentInfo.LotSize
                     : importedPosition.Amount;
 
@@ -514,7 +514,7 @@ namespace AccountImport
                 orderBuilder.SetPrice(importedPosition.OpenPrice);
                 // NaN marks that there is no trigger price for this position.
                 orderBuilder.SetTriggerPrice(Double.NaN);
-                orderBuilder.SetCounterparty(importedPosition.GetCounterpartyName());
+                orderBuilder.SetCounterparty(importedPosition.CounterpartyName);
                 orderBuilder.SetSpread(importedPosition.ManualSpreadPlan);
                 orderBuilder.SetComment(importedPosition.Comment);
                 if (orderBuilder.Validate(AppContext.AppSession().GetSession(), true))

@@ -249,30 +249,30 @@ namespace AccountSelection
 			image = new CellStyle();
 			image.Image = clearIcon;
 			image.HoverImage = clearHoverIcon;
-			image.Flags = 174;
+			image.Kind = 174;
 			row.Cells[3, true].Style = image;
 
 			image = new CellStyle();
 			// The tooltip needs the row item, its pair and its action; if any is missing, the
 			// hotkey cell gets a style with no tooltip.
 			if (row.Item != null && ((UserActionRow)row.Item).ActionPair != null && ((UserActionRow)row.Item).ActionPair.Action != null)
-				row.Cells[2, true].ToolTipText = ((UserActionRow)row.Item).ActionPair.Action.Description;
+				row.Cells[2, true].TooltipText = ((UserActionRow)row.Item).ActionPair.Action.Description;
 
 			row.Cells[2, true].Style = image;
 			row.Cells[2, true].IsEnabled = false;
 			// Flags are set after the style is attached; this works only because the same
 			// CellStyle instance is shared with the cell.
-			image.Flags = 29;
+			image.Kind = 29;
 
 			image = new CellStyle();
 			row.Cells[4, true].Style = image;
-			image.Flags = 174;
+			image.Kind = 174;
 			image.Image = editIcon;
 			image.HoverImage = editHoverIcon;
 
 			image = new CellStyle();
 			row.Cells[5, true].Style = image;
-			image.Flags = 174;
+			image.Kind = 174;
 			image.Image = removeIcon;
 			image.HoverImage = removeHoverIcon;
 		}
@@ -588,7 +588,7 @@ namespace AccountSelection
 					// includes the name built with the guid.
 					if (ActionPair.Action is IndicatorUserAction)
 						return ActionPair.Action.ToString();
-					return ActionPair.Action.GetDisplayName();
+					return ActionPair.Action.GetName();
 				case 2:
 					if (string.IsNullOrEmpty(ActionPair.Action.HotKey))
 						return Charting.Localization2.Translate("property.hotkeyManager.noneHotkey");

@@ -85,7 +85,7 @@ namespace AccountSelection
 			{
 				if (DisplayVendor)
 				{
-					return Report.ToString() + " on " + ((DataCacheBusinessObject)Report).FDataCache?.GetKey();
+					return Report.ToString() + " on " + ((DataCacheBusinessObject)Report).FDataCache?.RouteName;
 				}
 				return Report.ToString();
 			}
@@ -224,11 +224,11 @@ namespace AccountSelection
 					Account acc = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccount(value);
 					if (acc != null && ((DataCacheBusinessObject)acc).DataCache != null)
 					{
-						string valueDataCacheName = ((DataCacheBusinessObject)acc).DataCache.GetKey();
+						string valueDataCacheName = ((DataCacheBusinessObject)acc).DataCache.RouteName;
 						int selectIndex = -1;
 						for (int j = 0; j < reportTypeCombo.Items.Count; j++)
 						{
-							string currentDataCacheName = ((DataCacheBusinessObject)((ReportItem)reportTypeCombo.Items[j]).Report).FDataCache?.GetKey();
+							string currentDataCacheName = ((DataCacheBusinessObject)((ReportItem)reportTypeCombo.Items[j]).Report).FDataCache?.RouteName;
 							if (valueDataCacheName == currentDataCacheName)
 							{
 								selectIndex = j;
@@ -497,7 +497,7 @@ namespace AccountSelection
 					ReportRequest pTable = (ReportRequest)i2.Value;
 					pTable.SetReportId(reportId);
 					pTable.SetReportKey(fixedParams);
-					pTable.Parameters.SetTimestamp(new DateTime?(Utility.GetNow()));
+					pTable.Parameters.SetTimestamp(new DateTime?(Utility.ServerTime));
 					// Expiration is 600000 ms, i.e. 10 minutes.
 					pTable.SetExpirationTime(new int?(600000));
 					DateTime fromDate;
@@ -522,9 +522,9 @@ namespace AccountSelection
 						{
 							// The end is clamped to now. For example, a toDate of today at
 							// 23:59:59 becomes the current time.
-							if (toDate > Utility.GetNow())
+							if (toDate > Utility.ServerTime)
 							{
-								toDate = Utility.GetNow();
+								toDate = Utility.ServerTime;
 							}
 							pTable.Parameters.SetRange(new DateRange(fromDate, toDate));
 						}
@@ -538,9 +538,9 @@ namespace AccountSelection
 					pTable.Parameters.SetPhone(TradeHistory.BrandingManager.FindRuleText("BRANDING_PHONE"));
 					pTable.Parameters.SetUrl(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_URL"));
 					pTable.Parameters.SetCompanyTitle(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_NAME"));
-					if (!string.IsNullOrEmpty(pTable.Parameters.GetAccount()))
+					if (!string.IsNullOrEmpty(pTable.Parameters.Title))
 					{
-						string[] accountMasks = pTable.Parameters.GetAccount().Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+						string[] accountMasks = pTable.Parameters.Title.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 						// The currency is set only for a single account. With several masks the
 						// account parameter is blanked and only the owner is sent.
 						string uniqueAccMask = ((accountMasks.Length != 0) ? accountMasks[0] : "");
@@ -559,7 +559,7 @@ namespace AccountSelection
 								pTable.Parameters.SetAccount("");
 							}
 						}
-						pTable.Parameters.SetOwner(Core2.AppContext.AppSession().AccountData.DCache.GetLoginInfo().GetUser().Account.Owner);
+						pTable.Parameters.SetOwner(Core2.AppContext.AppSession().AccountData.DCache.LoginInfo.GetUser().Account.Owner);
 					}
 				}
 				// The controls are disabled before the thread starts, so the UI is locked before
@@ -576,9 +576,9 @@ namespace AccountSelection
 						if (allowedReport.ExternalType)
 						{
 							ReportResponseHandler d = OnReportResponse;
-							if (dataCache != null && dataCache.GetConnection() != null)
+							if (dataCache != null && dataCache.VendorStream != null)
 							{
-								ReportResponse responce = dataCache.GetConnection().GetReport(pTable2);
+								ReportResponse responce = dataCache.VendorStream.GetReport(pTable2);
 								d?.Invoke(pTable2, responce);
 							}
 							else
@@ -653,7 +653,7 @@ namespace AccountSelection
 			buttonPanel.Visible = false;
 			SuspendLayout();
 			// This must come before CreateParamControl below, which reads the key.
-			currentDataCacheKey = ((DataCacheBusinessObject)((ReportItem)reportTypeCombo.SelectedItem).Report).FDataCache?.GetKey();
+			currentDataCacheKey = ((DataCacheBusinessObject)((ReportItem)reportTypeCombo.SelectedItem).Report).FDataCache?.RouteName;
 			if (fromDatePicker != null)
 			{
 				fromDatePicker.TextChanged -= new EventHandler(FromDatePicker_TextChanged);
@@ -874,7 +874,7 @@ namespace AccountSelection
 					// The date is converted to server time before it becomes Unix time; the local
 					// dates above stay unconverted for the range check.
 					param = Core2.AppContext.AppSession().GetSettings().ToServerTime(param, Core2.AppContext.AppSession().AccountData.DCache, false);
-					value = Utility.ToUnixMillis(param.Ticks).ToString();
+					value = Utility.toTicks(param.Ticks).ToString();
 					break;
 				}
 				case AllowedReportParamType.AccountLookup:
@@ -888,7 +888,7 @@ namespace AccountSelection
 						if (selectedUserGroup != null)
 						{
 							string isShowSummaryCData = (((LookupSelectorBase)c).IsSummaryChecked ? "1" : "0");
-							customXomlRightPart += $"<param name='userGroupId' type='{(int)rp.ParamType}' value='{selectedUserGroup.GetId()}' />";
+							customXomlRightPart += $"<param name='userGroupId' type='{(int)rp.ParamType}' value='{selectedUserGroup.GroupId}' />";
 							customXomlRightPart += $"<param name='showSummary' type='{(int)rp.ParamType}' value='{isShowSummaryCData}' />";
 						}
 						value = null;
@@ -957,7 +957,7 @@ namespace AccountSelection
 				DataCache userDC = Core2.AppContext.AppSession().AccountData.GetDataCache(currentDataCacheKey);
 				// Returns null when the cache has exactly one account; the caller then skips the
 				// param.
-				if (userDC == null || userDC.GetAccounts().GetFilteredAccounts(true, true, false).Count != 1)
+				if (userDC == null || userDC.AccountCache.GetFilteredAccounts(true, true, false).Count != 1)
 				{
 					LookupSelectorBase rv2 = LookupSelectorBase.Create(currentDataCacheKey, param.ParamType);
 					// Multi-select is allowed for every account type except AccountsAndGroups.
@@ -985,7 +985,7 @@ namespace AccountSelection
 				adtp.CustomFormat = Utility.GetDateTimeFormat(Charting.PropertyKindB.ONLY_DATE);
 				adtp.Format = DateTimePickerFormat.Custom;
 				adtp.Bounds = new Rectangle(0, 0, 100, 25);
-				DateTime dt = Utility.GetNow();
+				DateTime dt = Utility.ServerTime;
 				// From year 1, this gives limits of year 1951 and year 2031.
 				adtp.MinDate = DateTime.MinValue.AddYears(1950);
 				adtp.MaxDate = DateTime.MinValue.AddYears(2030);

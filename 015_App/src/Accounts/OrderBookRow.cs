@@ -387,7 +387,7 @@ namespace Accounts
             // Falls through to the generic formatting when the cache has no entry text for this
             // order.
             if (column == 6) {
-                String ot = OrderTypeText.FromOrderTypeEntry(((DataCacheBusinessObject) orderHistory).DataCache?.GetOrderCache().FindOrderType(orderHistory.OrderNumber));
+                String ot = OrderTypeText.FromOrderTypeEntry(((DataCacheBusinessObject) orderHistory).DataCache?.OpenOrdersCache.FindOrderType(orderHistory.OrderNumber));
                 if (!String.IsNullOrEmpty(ot)) {
                     return ot;
                 }
@@ -500,7 +500,7 @@ namespace Accounts
                 if (o is double && orderHistory != null && ((DataCacheBusinessObject) orderHistory).FDataCache != null) {
                     return PriceFormatter.FormatVolume(orderHistory.Instrument, (double) o, SessionSettings.IsQuantityInLots, orderHistory.ProductType);
                 } else if (o is int) {
-                    return Utils.IntegerFormatter.Format((int) o);
+                    return Utils.QuantityFormat.Format((int) o);
                 }
             }
 

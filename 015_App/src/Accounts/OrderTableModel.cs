@@ -61,10 +61,10 @@ namespace Accounts
         {
             if (currentOrder != null && currentOrder.GetAccount() != null && currentOrder.GetAccount().User != null && currentOrder.GetAccount().DataCache != null)
             {
-                App.Alerts.GroupMessage groupItem = currentOrder.GetAccount().DataCache.GetUserGroupCache().FindGroup(currentOrder.GetAccount().User.GroupId);
+                App.Alerts.GroupMessage groupItem = currentOrder.GetAccount().DataCache.OrderCache.FindGroup(currentOrder.GetAccount().User.GroupId);
                 if (groupItem != null)
                 {
-                    userGroupName = groupItem.GetName();
+                    userGroupName = groupItem.GroupName;
                 }
             }
             else
@@ -490,7 +490,7 @@ namespace Accounts
                     if (marginType == MarginTypes.CPW) return currentOrder.GetLeverage();
                     else return null;
                 case 52:
-                    return currentOrder?.GetCareComment() ?? string.Empty;
+                    return currentOrder?.Comment ?? string.Empty;
                 case 53:
                     return currentOrder?.GetStrategyId() ?? string.Empty;
 
@@ -694,10 +694,10 @@ namespace Accounts
                         Order linkedOrder = null;
                         if (currentOrder != null && currentOrder.GetDataCache() != null)
                         {
-                            linkedOrder = currentOrder.GetDataCache().GetOrders().FindOrder(currentOrder.GetBindToId());
+                            linkedOrder = currentOrder.GetDataCache().OpenOrdersCache.FindOrder(currentOrder.GetBindToId());
                             if (linkedOrder == null)
                             {
-                                linkedOrder = currentOrder.GetDataCache().GetOrders().FindHistoryOrder(currentOrder.GetBindToId());
+                                linkedOrder = currentOrder.GetDataCache().OpenOrdersCache.FindHistoryOrder(currentOrder.GetBindToId());
                             }
                         }
 

@@ -96,12 +96,12 @@ namespace Builder
 
 			if (Instrument != null)
 			{
-				list.Add(FormatInstrument(Instrument.DisplayName, timeFrame.GetPeriod()));
+				list.Add(FormatInstrument(Instrument.DisplayName, timeFrame.Period));
 			}
 
 			for (int i = 0; i < additionalInstruments.Count; i++)
 			{
-				list.Add(FormatInstrument(additionalInstruments[i].instrument.DisplayName, timeFrame.GetPeriod()));
+				list.Add(FormatInstrument(additionalInstruments[i].instrument.DisplayName, timeFrame.Period));
 			}
 
 			return list;
@@ -391,7 +391,7 @@ namespace Builder
 					OptimizedParameter curPr = null;
 					for (int o = 0; o < optimizedParameters.Count; o++)
 					{
-						if (curP.GetName() == optimizedParameters[o].GetName())
+						if (curP.Address == optimizedParameters[o].Address)
 						{
 							curPr = optimizedParameters[o];
 							break;
@@ -403,23 +403,23 @@ namespace Builder
 					{
 						// A parameter with the same name but a changed type is rebuilt from
 						// scratch, because its stored value and limits may not fit the new type.
-						isNewType = curP.GetVariableType() != curPr.GetVariableType();
+						isNewType = curP.DataType != curPr.DataType;
 					}
 
 					if (curPr == null || isNewType)
 					{
 						OptimizedParameter newPr = new OptimizedParameter(
-							curP.GetName(),
-							curP.GetDescription(),
-							curP.GetVariableType(),
-							curP.GetCategory(),
-							curP.GetValue());
-						newPr.SetMinLimit(curP.MinLimit());
-						newPr.SetMaxLimit(curP.MaxLimit());
-						newPr.SetStep(curP.GetStep());
-						newPr.SetPrecision(curP.GetPrecision());
-						newPr.SetListValues(curP.GetListValues());
-						newPr.SetListNames(curP.GetListNames());
+							curP.Address,
+							curP.Comment,
+							curP.DataType,
+							curP.OrderNumber,
+							curP.Value);
+						newPr.SetMinLimit(curP.Min);
+						newPr.SetMaxLimit(curP.Max);
+						newPr.SetStep(curP.Increment);
+						newPr.SetPrecision(curP.DecimalPlaces);
+						newPr.SetListValues(curP.ChoiceValues);
+						newPr.SetListNames(curP.ChoiceKeys);
 						optimizedParameters.Add(newPr);
 						if (curPr != null)
 						{
@@ -428,12 +428,12 @@ namespace Builder
 					}
 					else
 					{
-						curPr.SetMinLimit(curP.MinLimit());
-						curPr.SetMaxLimit(curP.MaxLimit());
-						curPr.SetStep(curP.GetStep());
-						curPr.SetPrecision(curP.GetPrecision());
-						curPr.SetListValues(curP.GetListValues());
-						curPr.SetListNames(curP.GetListNames());
+						curPr.SetMinLimit(curP.Min);
+						curPr.SetMaxLimit(curP.Max);
+						curPr.SetStep(curP.Increment);
+						curPr.SetPrecision(curP.DecimalPlaces);
+						curPr.SetListValues(curP.ChoiceValues);
+						curPr.SetListNames(curP.ChoiceKeys);
 					}
 				}
 
@@ -444,7 +444,7 @@ namespace Builder
 					bool find = false;
 					for (int o = 0; o < Parameters.Count; o++)
 					{
-						if (curProp.GetName() == Parameters[o].GetName())
+						if (curProp.Address == Parameters[o].Address)
 						{
 							find = true;
 							break;
@@ -469,7 +469,7 @@ namespace Builder
 
 				foreach (OptimizedParameter item in Parameters)
 				{
-					orderedList.Add(optimizedParameters.Find(x => x.GetName() == item.GetName()));
+					orderedList.Add(optimizedParameters.Find(x => x.Address == item.Address));
 				}
 
 				optimizedParameters.Clear();
@@ -506,7 +506,7 @@ namespace Builder
 					InputVarDescriptorOptimizatorSettings curPr = null;
 					for (int o = 0; o < inputVarSettings.Count; o++)
 					{
-						if (curP.GetName() == inputVarSettings[o].Name)
+						if (curP.Address == inputVarSettings[o].Name)
 						{
 							curPr = inputVarSettings[o];
 							break;
@@ -516,14 +516,14 @@ namespace Builder
 					bool isNewType = false;
 					if (curPr != null)
 					{
-						isNewType = curP.GetVariableType() != curPr.DataType;
+						isNewType = curP.DataType != curPr.DataType;
 					}
 
 					if (curPr == null || isNewType)
 					{
 						InputVarDescriptorOptimizatorSettings newPr = new InputVarDescriptorOptimizatorSettings();
-						newPr.Name = curP.GetName();
-						double min = curP.MinLimit();
+						newPr.Name = curP.Address;
+						double min = curP.Min;
 						// int.MinValue marks a parameter with no lower limit, and the optimizer
 						// starts it at 0. Any other limit is clamped to -1e9 so the search range
 						// stays finite.
@@ -532,14 +532,14 @@ namespace Builder
 						else if (min < -1000000000)
 							min = -1000000000;
 						newPr.Min = min;
-						double max = curP.MaxLimit();
+						double max = curP.Max;
 						// int.MaxValue marks a parameter with no upper limit, and the default is
 						// 100. Any other upper limit is clamped to 1e9.
 						if (max == int.MaxValue) max = 100;
 						else if (max > 1000000000) max = 1000000000;
 						newPr.Max = max;
-						newPr.DataType = curP.GetVariableType();
-						newPr.Precision = curP.GetPrecision();
+						newPr.DataType = curP.DataType;
+						newPr.Precision = curP.DecimalPlaces;
 						inputVarSettings.Add(newPr);
 						if (curPr != null)
 						{
@@ -551,14 +551,14 @@ namespace Builder
 						// Ranges the user has already edited are kept, as long as each bound still
 						// lies inside the parameter's current limits. A bound that falls outside
 						// is reset to the nearest limit.
-						if (curPr.Min < curP.MinLimit() || curPr.Min > curP.MaxLimit())
+						if (curPr.Min < curP.Min || curPr.Min > curP.Max)
 						{
-							curPr.Min = curP.MinLimit();
+							curPr.Min = curP.Min;
 						}
 
-						if (curPr.Max < curP.MinLimit() || curPr.Max > curP.MaxLimit())
+						if (curPr.Max < curP.Min || curPr.Max > curP.Max)
 						{
-							curPr.Max = curP.MaxLimit();
+							curPr.Max = curP.Max;
 						}
 					}
 				}
@@ -570,7 +570,7 @@ namespace Builder
 					bool find = false;
 					for (int o = 0; o < Parameters.Count; o++)
 					{
-						if (curProp.Name == Parameters[o].GetName())
+						if (curProp.Name == Parameters[o].Address)
 						{
 							find = true;
 							break;
@@ -594,7 +594,7 @@ namespace Builder
 				{
 					// This has the same ordering rule as SyncParameters: inputVarSettings follows
 					// the order of Parameters, one entry per name.
-					_optimizationInputVarSettings.Add(inputVarSettings.Find(x => x.Name == item.GetName()));
+					_optimizationInputVarSettings.Add(inputVarSettings.Find(x => x.Name == item.Address));
 				}
 
 				inputVarSettings.Clear();
@@ -901,13 +901,13 @@ namespace Builder
 				};
 				list.Add(prop);
 				//Вираховуємо різницю в часі між серверним і локальним
-				DateTime t = Utils.GetNow();
+				DateTime t = Utils.ServerTime;
 				// The stored cancel time is held in server terms (from the server's today,
 				// Utils.GetNow) and shown as the user's time (SessionSettings.ToLocalTime; the written
 				// clock's ConvertToServer, whose result the code names localTime). ApplyProperties
 				// converts the edited value back with ToServerTime, so both conversions must use the
 				// same session settings and cache or the time drifts on each edit.
-				DateTime localTime = Core2.AppContext.AppSession().CurrentSessionSettings.ToLocalTime(new DateTime(t.Year, t.Month, t.Day, cancelDayOrdersTime.Hours, cancelDayOrdersTime.Minutes, cancelDayOrdersTime.Seconds), Core2.AppContext.AppSession().AccountData.DCache);
+				DateTime localTime = Core2.AppContext.AppSession().GetSettings().ToLocalTime(new DateTime(t.Year, t.Month, t.Day, cancelDayOrdersTime.Hours, cancelDayOrdersTime.Minutes, cancelDayOrdersTime.Seconds), Core2.AppContext.AppSession().AccountData.DCache);
 				// The value is passed as a double holding ticks. ApplyProperties rebuilds it with
 				// new TimeSpan((long)(double)value), so the type must stay a double.
 				prop = new PropertyItem("CancelDayOrdersTime", (double)new TimeSpan(localTime.Hour, localTime.Minute, localTime.Second).Ticks, 8, "property.General");
@@ -1004,7 +1004,7 @@ namespace Builder
 					{
 						prop = (PropertyItem)localList[i];
 						prop.PropertyOrder = 400 + i;
-						if (prop.GetName() == "Optimize")
+						if (prop.Name == "Optimize")
 						{
 							prop.ArgAsObject = new object[]
 							{
@@ -1018,13 +1018,13 @@ namespace Builder
 									),
 							};
 						}
-						else if (prop.GetName() == "Crossover probability" ||
-							prop.GetName() == "Mutation probability" || prop.GetName() == "Part to move")
+						else if (prop.Name == "Crossover probability" ||
+							prop.Name == "Mutation probability" || prop.Name == "Part to move")
 						{
 							prop.SetMin(0);
 							prop.SetMax(1);
 						}
-						else if (prop.GetName() == "Chromosomes count" || prop.GetName() == "Particles count")
+						else if (prop.Name == "Chromosomes count" || prop.Name == "Particles count")
 						{
 							prop.SetMin(1);
 							prop.SetMax(10000);
@@ -1213,21 +1213,21 @@ namespace Builder
 
 						string varName = PropertyHelper.GetInputPrefix(varInput);
 
-						prop = PropertyItem.FindPropertyByName(properties, varName);
+						prop = PropertyItem.Find(properties, varName);
 						if (prop != null)
 						{
-							if (varInput.GetVariableType() == ScriptDataTypes.Int && prop.GetValue() is double)
+							if (varInput.DataType == ScriptDataTypes.Int && prop.GetValue() is double)
 							{
 								// The numeric editor returns a double, so it is truncated to int
 								// for integer inputs.
 								varInput.SetValue((int)(double)prop.GetValue());
 							}
-							else if (prop.GetDataType() == 27 && varInput.GetListValues() != null && varInput.GetListValues().Count > 0)
+							else if (prop.GetDataType() == 27 && varInput.ChoiceValues != null && varInput.ChoiceValues.Count > 0)
 							{
-								var index = varInput.GetListNames().IndexOf(prop.GetValue());
+								var index = varInput.ChoiceKeys.IndexOf(prop.GetValue());
 								index = index == -1 ? 0 : index;
 
-								varInput.SetValue(varInput.GetListValues()[index]);
+								varInput.SetValue(varInput.ChoiceValues[index]);
 							}
 							else if (prop.GetDataType() == 55)
 							{
@@ -1263,7 +1263,7 @@ namespace Builder
 
 				try
 				{
-					prop = PropertyItem.FindPropertyByName(properties, "inputVarOptimizationsSettinsgs");
+					prop = PropertyItem.Find(properties, "inputVarOptimizationsSettinsgs");
 
 					if (prop != null && prop.GetValue() != null)
 					{
@@ -1278,7 +1278,7 @@ namespace Builder
 
 				try
 				{
-					prop = PropertyItem.FindPropertyByName(properties, "constrations");
+					prop = PropertyItem.Find(properties, "constrations");
 
 					if (prop != null && prop.GetValue() != null)
 					{
@@ -1301,7 +1301,7 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Symbol");
+				prop = PropertyItem.Find(properties, "Symbol");
 				if (prop != null)
 				{
 					if (prop.GetValue() == null)
@@ -1322,7 +1322,7 @@ namespace Builder
 					needRefresh = true;
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Range");
+				prop = PropertyItem.Find(properties, "Range");
 				if (prop != null && prop.GetValue() != null)
 				{
 					try
@@ -1334,7 +1334,7 @@ namespace Builder
 						// 10th at 23:59:59.
 						if (rangeType != RangeType.Custom)
 						{
-							rangeEnd = new DateTime(Utils.GetNow().Year, Utils.GetNow().Month, Utils.GetNow().Day, 23, 59, 59);
+							rangeEnd = new DateTime(Utils.ServerTime.Year, Utils.ServerTime.Month, Utils.ServerTime.Day, 23, 59, 59);
 							rangeStart = rangeEnd.AddDays(-BuilderSettings.RangeToDays(rangeType));
 						}
 					}
@@ -1346,7 +1346,7 @@ namespace Builder
 
 				if (rangeType == RangeType.Custom)
 				{
-					prop = PropertyItem.FindPropertyByName(properties, "RangeTime");
+					prop = PropertyItem.Find(properties, "RangeTime");
 					Tuple<DateTime, DateTime> tup = prop != null ? prop.GetValue() as Tuple<DateTime, DateTime> : null;
 					if (tup != null)
 					{
@@ -1359,7 +1359,7 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Modelling shema");
+				prop = PropertyItem.Find(properties, "Modelling shema");
 				if (prop != null && prop.GetValue() != null)
 				{
 					try
@@ -1371,25 +1371,25 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Balance, USD");
+				prop = PropertyItem.Find(properties, "Balance, USD");
 				if (prop != null && prop.GetValue() is double)
 				{
 					balance = (double)prop.GetValue();
 				}
-				prop = PropertyItem.FindPropertyByName(properties, "Maximum loss level, %");
+				prop = PropertyItem.Find(properties, "Maximum loss level, %");
 				if (prop != null && prop.GetValue() != null)
 				{
 					maxLossLevel = Convert.ToInt32(prop.GetValue());
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Latency");
+				prop = PropertyItem.Find(properties, "Latency");
 				if (prop != null)
 				{
 					// Latency is entered in whole milliseconds, for example 250 becomes 0.25 s.
 					latency = new TimeSpan(0, 0, 0, 0, (int)prop.GetValue());
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "SessionTimeInterval");
+				prop = PropertyItem.Find(properties, "SessionTimeInterval");
 				if (prop != null)
 				{
 					Tuple<bool, Interval<TimeSpan>> SessionTimeInterval = prop.GetValue() as Tuple<bool, Interval<TimeSpan>>;
@@ -1401,13 +1401,13 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "OrderTriggerMode");
+				prop = PropertyItem.Find(properties, "OrderTriggerMode");
 				if (prop != null && prop.GetValue() != null)
 				{
 					orderTriggerMode = (OrderTriggerMode)Convert.ToInt32(prop.GetValue());
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "CancelDayOrdersTime");
+				prop = PropertyItem.Find(properties, "CancelDayOrdersTime");
 				if (prop != null && prop.GetValue() != null)
 				{
 					// The grid may return either a TimeSpan or a double holding ticks, the same
@@ -1416,13 +1416,13 @@ namespace Builder
 					DateTime tmpDT = Utils.GetLocalNow();
 					// The user's time back to server terms (SessionSettings.ToServerTime, with the
 					// written clock's ConvertToLocal(..., false) flag as its third argument).
-					DateTime serverTime = Core2.AppContext.AppSession().CurrentSessionSettings.ToServerTime(new DateTime(tmpDT.Year, tmpDT.Month, tmpDT.Day, localT.Hours, localT.Minutes, localT.Seconds), Core2.AppContext.AppSession().AccountData.DCache, false);
+					DateTime serverTime = Core2.AppContext.AppSession().GetSettings().ToServerTime(new DateTime(tmpDT.Year, tmpDT.Month, tmpDT.Day, localT.Hours, localT.Minutes, localT.Seconds), Core2.AppContext.AppSession().AccountData.DCache, false);
 					// Only the hour, minute and second are kept. The date that was used only to
 					// carry the conversion is dropped.
 					cancelDayOrdersTime = new TimeSpan(serverTime.Hour, serverTime.Minute, serverTime.Second);
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "OptAlgoType");
+				prop = PropertyItem.Find(properties, "OptAlgoType");
 				if (prop != null)
 				{
 					try
@@ -1434,7 +1434,7 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "OptTargetList");
+				prop = PropertyItem.Find(properties, "OptTargetList");
 				if (prop != null && prop.GetValue() is string && !String.IsNullOrEmpty(prop.GetValue() as String))
 				{
 					try
@@ -1471,7 +1471,7 @@ namespace Builder
 					catch { }
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "CycleLimit");
+				prop = PropertyItem.Find(properties, "CycleLimit");
 				if (prop != null)
 				{
 					try
@@ -1481,25 +1481,25 @@ namespace Builder
 					catch { }
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Use gradient");
+				prop = PropertyItem.Find(properties, "Use gradient");
 				if (prop != null && prop.GetValue() is bool)
 				{
 					useGradient = (bool)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Use elitism");
+				prop = PropertyItem.Find(properties, "Use elitism");
 				if (prop != null && prop.GetValue() is bool)
 				{
 					useElitism = (bool)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Use sharing");
+				prop = PropertyItem.Find(properties, "Use sharing");
 				if (prop != null && prop.GetValue() is bool)
 				{
 					useSharing = (bool)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Optimize");
+				prop = PropertyItem.Find(properties, "Optimize");
 				if (prop != null)
 				{
 					try
@@ -1509,67 +1509,67 @@ namespace Builder
 					catch { }
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Crossover probability");
+				prop = PropertyItem.Find(properties, "Crossover probability");
 				if (prop != null && prop.GetValue() is double)
 				{
 					crossoverProbability = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Chromosomes count");
+				prop = PropertyItem.Find(properties, "Chromosomes count");
 				if (prop != null && prop.GetValue() != null)
 				{
 					chromosomesCount = Convert.ToInt32(prop.GetValue());
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Mutation probability");
+				prop = PropertyItem.Find(properties, "Mutation probability");
 				if (prop != null && prop.GetValue() is double)
 				{
 					mutationProbability = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Local gravity factor");
+				prop = PropertyItem.Find(properties, "Local gravity factor");
 				if (prop != null && prop.GetValue() is double)
 				{
 					localGravityFactor = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Part to move");
+				prop = PropertyItem.Find(properties, "Part to move");
 				if (prop != null && prop.GetValue() is double)
 				{
 					partToMove = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Particles count");
+				prop = PropertyItem.Find(properties, "Particles count");
 				if (prop != null && prop.GetValue() is int)
 				{
 					particlesCount = (int)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Maximal velocity");
+				prop = PropertyItem.Find(properties, "Maximal velocity");
 				if (prop != null && prop.GetValue() is double)
 				{
 					maxVelocity = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Inertia");
+				prop = PropertyItem.Find(properties, "Inertia");
 				if (prop != null && prop.GetValue() is double)
 				{
 					inertia = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Global gravity factor");
+				prop = PropertyItem.Find(properties, "Global gravity factor");
 				if (prop != null && prop.GetValue() is double)
 				{
 					globalGravityFactor = (double)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "LastJalvarexMode");
+				prop = PropertyItem.Find(properties, "LastJalvarexMode");
 				if (prop != null)
 				{
 					lastMode = (BuildMode)int.Parse(prop.GetValue().ToString());
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Additional Data");
+				prop = PropertyItem.Find(properties, "Additional Data");
 				if (prop != null)
 				{
 					additionalInstruments.Clear();
@@ -1586,26 +1586,26 @@ namespace Builder
 					needRefresh = true;
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "ISPeriod");
+				prop = PropertyItem.Find(properties, "ISPeriod");
 				if (prop != null)
 				{
 					isPeriod = new TimeSpan((int)prop.GetValue(), 0, 0, 0);
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "OSPeriod");
+				prop = PropertyItem.Find(properties, "OSPeriod");
 				if (prop != null)
 				{
 					osPeriod = new TimeSpan((int)prop.GetValue(), 0, 0, 0);
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "TFInfo");
+				prop = PropertyItem.Find(properties, "TFInfo");
 				if (prop != null && prop.GetValue() is TimeFrame)
 				{
 					needRefresh = true;
 					timeFrame = (TimeFrame)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "MultiAsset");
+				prop = PropertyItem.Find(properties, "MultiAsset");
 				if (prop != null && prop.GetValue() is Boolean && multiAsset != (Boolean)prop.GetValue())
 				{
 					multiAsset = (Boolean)prop.GetValue();
@@ -1621,20 +1621,20 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "Balances");
+				prop = PropertyItem.Find(properties, "Balances");
 				if (prop != null)
 				{
 					balances.Clear();
 					balances = (Hashtable)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "isOptimize");
+				prop = PropertyItem.Find(properties, "isOptimize");
 				if (prop != null)
 				{
 					isOptimize = (bool)prop.GetValue();
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "optimizeParameters");
+				prop = PropertyItem.Find(properties, "optimizeParameters");
 				if (prop != null)
 				{
 					List<OptimizerItem> optParams = new List<OptimizerItem>();
@@ -1667,7 +1667,7 @@ namespace Builder
 					}
 				}
 
-				prop = PropertyItem.FindPropertyByName(properties, "elementsCount");
+				prop = PropertyItem.Find(properties, "elementsCount");
 				if (prop != null)
 				{
 					ElementCount = (int)prop.GetValue();
@@ -1691,7 +1691,7 @@ namespace Builder
 
 		private bool UpdateOrderTriggerModes(PropertyItem mainProp, PropertyItem assignedProperty)
 		{
-			if (mainProp.GetName() == "Symbol")
+			if (mainProp.Name == "Symbol")
 			{
 				object[] ci = null;
 
@@ -1834,7 +1834,7 @@ namespace Builder
 			// time frame; the three bar-based schemes yield a 1440 period; every other case yields
 			// period 1. The instance's own time frame is only tested for period and is not
 			// returned.
-			if (modellingScheme == ModellingScheme.Business || !TimeFrame.Equals(timeFrame, null) && timeFrame.GetPeriod() <= 0)
+			if (modellingScheme == ModellingScheme.Business || !TimeFrame.Equals(timeFrame, null) && timeFrame.Period <= 0)
 			{
 				return new TimeFrame(0, 0);
 			}

@@ -181,12 +181,12 @@ public partial class BacktestResult : IPerformItems
     {
         ProjectPaths.EnsureDirectory(ProjectPaths.GetReportsFolder());
         BacktestResult.resultsLoaded = true;
-        ProjectPaths.EnsureDirectory(ProjectPaths.GetGridSearchFolder());
-        ProjectPaths.EnsureDirectory(ProjectPaths.GetWalkForwardFolder());
+        ProjectPaths.EnsureDirectory(ProjectPaths.OptimizationFolder);
+        ProjectPaths.EnsureDirectory(ProjectPaths.WalkForwardingFolder);
         List<BacktestResult> list = new List<BacktestResult>();
         try
         {
-            string[] files = Directory.GetFiles(ProjectPaths.GetGridSearchFolder());
+            string[] files = Directory.GetFiles(ProjectPaths.OptimizationFolder);
             for (int i = 0; i < files.Length; i++)
             {
                 try
@@ -204,7 +204,7 @@ public partial class BacktestResult : IPerformItems
         }
         try
         {
-            string[] files2 = Directory.GetFiles(ProjectPaths.GetWalkForwardFolder());
+            string[] files2 = Directory.GetFiles(ProjectPaths.WalkForwardingFolder);
             for (int j = 0; j < files2.Length; j++)
             {
                 try
@@ -421,10 +421,10 @@ public partial class BacktestResult : IPerformItems
         switch (mode)
         {
         case BacktestResult.StorageLocation.GridSearch:
-            result = ProjectPaths.GetGridSearchFolder();
+            result = ProjectPaths.OptimizationFolder;
             break;
         case BacktestResult.StorageLocation.WalkForward:
-            result = ProjectPaths.GetWalkForwardFolder();
+            result = ProjectPaths.WalkForwardingFolder;
             break;
         case BacktestResult.StorageLocation.Reports:
             result = ProjectPaths.GetReportsFolder();
@@ -456,7 +456,7 @@ public partial class BacktestResult : IPerformItems
     {
         try
         {
-            string value = Path.Combine(ProjectPaths.GetWalkForwardFolder(), Path.GetFileName(this.fileName));
+            string value = Path.Combine(ProjectPaths.WalkForwardingFolder, Path.GetFileName(this.fileName));
             this.fileName = value;
             this.Save();
         }
@@ -751,7 +751,7 @@ public partial class BacktestResult : IPerformItems
                 }
                 // Restored positions and orders are bound to the current session's data cache,
                 // which is null when no session is open.
-                DataCache dataCache = (Core2.AppContext.Current != null && Core2.AppContext.Current.AccountData != null) ? Core2.AppContext.Current.AccountData.DCache : null;
+                DataCache dataCache = (Core2.AppContext.Instance != null && Core2.AppContext.Instance.AccountData != null) ? Core2.AppContext.Instance.AccountData.DCache : null;
                 elementsByTagName2 = xmlDocument.GetElementsByTagName("closedPositions");
                 if (elementsByTagName2.Count > 0)
                 {
@@ -789,7 +789,7 @@ public partial class BacktestResult : IPerformItems
                                 string newInstrument = InstrumentFormatter.ConvertToNewInstrument(instrumentStr);
                                 orderHistory.Instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentAutoCreation().GetInstrumentByTradableIdRouteId(newInstrument, orderHistory.RouteId);
                             }
-                            orderHistory.Account = dataCache.GetAccounts().GetAccountById(orderHistory.AccountStr);
+                            orderHistory.Account = dataCache.AccountCache.GetAccountById(orderHistory.AccountStr);
                         }
                     }
                 }
@@ -837,10 +837,10 @@ public partial class BacktestResult : IPerformItems
                 Account account = null;
                 // The account is looked up in the backtesting route's cache (the tester's connection,
                 // registered under RouteNames.TESTER); when not found, Accounts keeps its earlier value.
-                DataCache routeDataCache = Core2.AppContext.Current.AccountData.GetDataCache(RouteNames.TESTER.ToString());
+                DataCache routeDataCache = Core2.AppContext.Instance.AccountData.GetDataCache(RouteNames.TESTER.ToString());
                 if (routeDataCache != null)
                 {
-                    account = routeDataCache.GetAccounts().GetAccountById(this.AccountName);
+                    account = routeDataCache.AccountCache.GetAccountById(this.AccountName);
                 }
                 if (account != null)
                 {

@@ -41,7 +41,7 @@ namespace BuilderPanels
 
                     performItems = value;
 
-                    ((FilteredTradeSource)Chart.TradingRenderer.GetRenderer()).PerfItem = value;
+                    ((FilteredTradeSource)Chart.TradingRenderer.OrderEntry).PerfItem = value;
 
                     // The handler is attached only to IAccountPerformItems, because only that type
                     // raises instrument-change events.
@@ -198,11 +198,11 @@ namespace BuilderPanels
 
         protected override void OnHelpRequested(HelpEventArgs hevent)
         {
-            if (RssManagement.AppContext.Current != null)
+            if (RssManagement.AppContext.Instance != null)
             {
-                if (RssManagement.AppContext.Current.BuildMode == RssManagement.BuildMode.Editing)
+                if (RssManagement.AppContext.Instance.BuildMode == RssManagement.BuildMode.Editing)
                     base.HelpTopic = "testerPanel.Editing.helpIndex";
-                else if (RssManagement.AppContext.Current.BuildMode == RssManagement.BuildMode.Backtesting)
+                else if (RssManagement.AppContext.Instance.BuildMode == RssManagement.BuildMode.Backtesting)
                     base.HelpTopic = "testerPanel.Backtesting.helpIndex";
 
             }
@@ -725,7 +725,7 @@ namespace BuilderPanels
             // Non-Metastock runs draw against the current context, and OnBacktestFinished switches
             // back to the session context.
             if (backTester.CurrentModule != null && ((Scripting.ScriptIndicator)backTester.CurrentModule).GetProjectType() != Runtime.Shared.ProjectType.Metastock)
-                Chart.Context = Core2.AppContext.GetCurrent();
+                Chart.Context = Core2.AppContext.Instance;
         }
         private void OnBacktestStarted(object sender, EventArgs e)
         {
@@ -956,7 +956,7 @@ namespace BuilderPanels
         /// <param name="e">EventArgs.</param>
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            var currentProfile = RssManagement.AppContext.Current;
+            var currentProfile = RssManagement.AppContext.Instance;
             // F5 is swallowed while a profile is running, so the base panel's key handling is not
             // triggered mid-run.
             if (currentProfile != null && currentProfile.IsRunning && e.KeyCode == Keys.F5) return;
@@ -1062,7 +1062,7 @@ namespace BuilderPanels
 
                 module = quoteListenerController.GetIndicatorModule(name);
                 if (module == null)
-                    module = quoteListenerController.GetModuleLoader().LoadModule(name, Runtime.Shared.ProjectType.Metastock);
+                    module = quoteListenerController.GetModuleLoader().LoadByName(name, Runtime.Shared.ProjectType.Metastock);
             }
 
             return module as Indicators.ScriptIndicator;
@@ -1073,7 +1073,7 @@ namespace BuilderPanels
             // The renderer is installed here because the CurrentPerformItems setter casts
             // GetRenderer() to FilteredTradeSource.
             Chart.TradingRenderer.SetRenderer(new FilteredTradeSource(app, Chart.TradingRenderer));
-            Chart.TradingRenderer.GetRenderer().AttachContext((Core2.AppContext)Core2.AppContext.GetCurrent());
+            Chart.TradingRenderer.OrderEntry.AttachContext((Core2.AppContext)Core2.AppContext.Instance);
         }
 
         protected override List<App.Panels.AdvancedChartPanel2.AdvancedChartToolbarButtonsType> ForbiddenButtons

@@ -116,9 +116,9 @@ namespace ChartControls
                 if (o is PropertyItem)
                 {
                     PropertyItem pr = o as PropertyItem;
-                    if (pr.GetGroup() == "property.Fibonacci")
+                    if (pr.Group == "property.Fibonacci")
                     {
-                        if (!(pr.GetName() == "IsFibbonacci"))
+                        if (!(pr.Name == "IsFibbonacci"))
                             toRemove.Add(o);
                     }
                 }
@@ -202,14 +202,14 @@ namespace ChartControls
                 if (o is PropertyItem)
                 {
                     PropertyItem Properties = o as PropertyItem;
-                    if (Properties.GetGroup() == "property.Fibonacci")
+                    if (Properties.Group == "property.Fibonacci")
                     {
                         FibonacciOptions tValue = Properties.GetValue() as FibonacciOptions;
                         if (tValue != null)
                         {
                             // Unlike adding a level, a name that does not parse here throws out of
                             // this method.
-                            FibonacciTableItem tItem = new FibonacciTableItem(Convert.ToInt32(Properties.GetName().TrimStart("Level".ToCharArray())), tValue);
+                            FibonacciTableItem tItem = new FibonacciTableItem(Convert.ToInt32(Properties.Name.TrimStart("Level".ToCharArray())), tValue);
                             TableRow row = quickTable.GetOrCreateRow(tItem);
                             SetupRowColumns(row, tItem);
                         }
@@ -227,7 +227,7 @@ namespace ChartControls
             #region PERCENT
             tColumn = new CellStyle();
             row.Cells[0, true].Style = tColumn;
-            row.Cells[0, true].ReadOnly = true;
+            row.Cells[0, true].IsEnabled = true;
             #endregion
 
             #region VALUE
@@ -244,7 +244,7 @@ namespace ChartControls
             tColumn.DecimalPlaces = 2;
             tColumn.Increment = 0.01m;
             row.Cells[1, true].Style = tColumn;
-            row.Cells[1, true].ReadOnly = false;
+            row.Cells[1, true].IsEnabled = false;
             #endregion
 
             #region REMOVE BUTTON
@@ -254,7 +254,7 @@ namespace ChartControls
             tColumn.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
             tColumn.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
             row.Cells[2, true].Style = tColumn;
-            row.Cells[2, true].ReadOnly = false;
+            row.Cells[2, true].IsEnabled = false;
             #endregion
         }
 

@@ -11,7 +11,7 @@ namespace ControlLayout
     {
         private static Products.ProductCache Cache
         {
-            get { return TradingSession.ApplicationContext.TerminalContext().DataSource.DCache.GetProductCache(); }
+            get { return TradingSession.ApplicationContext.TerminalContext().DataSource.DCache.TradeRiskCache; }
         }
 
         public static ArrayList ProductProperties
@@ -54,7 +54,7 @@ namespace ControlLayout
             {
                 // A product is synced only if a field with its name holds a value that differs
                 // from its current state. The task is started and not awaited.
-                if (dynProperties.Any((p) => p.GetName() == product.GetName() && (bool)p.GetValue() != product.IsEnabled()))
+                if (dynProperties.Any((p) => p.Name == product.GetName() && (bool)p.GetValue() != product.IsEnabled()))
                 {
                     SyncProductAsync(product);
                 }

@@ -172,7 +172,7 @@ namespace DebugVisualization
                 // Refresh is suppressed while rows are rebuilt and the list is refreshed once
                 // after the loop.
                 m_grid.IsUpdating = true;
-                m_grid.ClearItems();
+                m_grid.ResetRows();
                 int I = 0;
             
                 
@@ -205,7 +205,7 @@ namespace DebugVisualization
                 m_grid.IsUpdating = false;
                 m_grid.Visible = true;
                 emptyLabel.Visible = false;
-                m_grid.RefreshList();
+                m_grid.ApplyLink();
                 textBoxX.Visible = false;
                 return;
             }

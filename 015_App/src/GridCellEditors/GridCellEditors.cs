@@ -103,7 +103,7 @@ namespace GridCellEditors
          // affect this pass.
          foreach (ColumnCell cell in new List<ColumnCell>(cells.Values))
          {
-            cell.FormattedValue = null;
+            cell.FormattedText = null;
             cell.PreviousValue = null;
          }
       }
@@ -345,16 +345,16 @@ namespace GridCellEditors
                 // A NaN trail offset means no offset is set, so no icon is drawn.
                 return order != null
                         && order.GetOrderType() == OrderKind.TrailingStop
-                        && !double.IsNaN(order.GetTrailOffset());
+                        && !double.IsNaN(order.TrailingOffset);
             }
 
             if (tableItem is OrderRow)
             {
-                var order = ((OrderRow)tableItem).CachedOrder;
+                var order = ((OrderRow)tableItem).CurrentOrder;
                 if (order != null)
                 {
                     var order1 = order.GetOrder();
-                    return order1 != null && order1.GetOrderTypeId() == 10034;
+                    return order1 != null && order1.OrderType == 10034;
                 }
                 return false;
             }
@@ -365,7 +365,7 @@ namespace GridCellEditors
                 // A trail offset of -1 is treated as unset for positions.
                 return order != null
                         && order.OrderType == OrderKind.TrailingStop
-                        && order.TrailOffset != -1;
+                        && order.TrailingOffset != -1;
             }
 
             return false;

@@ -198,23 +198,23 @@ namespace Heatmap2
     {
       PropertyItem item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SectorLevel.Color");
       if (item != null)
-        this.SectorLevelBackgroundColor = Color.FromArgb((int) item.getValue());
+        this.SectorLevelBackgroundColor = Color.FromArgb((int) item.Value);
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SectorLevel.FontColor");
       if (item != null)
-        this.SectorLevelFontColor = Color.FromArgb((int) item.getValue());
+        this.SectorLevelFontColor = Color.FromArgb((int) item.Value);
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.IndustryLevel.Color");
       if (item != null)
-        this.IndustryLevelBackgroundColor = Color.FromArgb((int) item.getValue());
+        this.IndustryLevelBackgroundColor = Color.FromArgb((int) item.Value);
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.IndustryLevel.FontColor");
       if (item != null)
-        this.IndustryLevelFontColor = Color.FromArgb((int) item.getValue());
+        this.IndustryLevelFontColor = Color.FromArgb((int) item.Value);
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.CellColors");
-      CellColorSet cellColorSet = item?.getValue() as CellColorSet;
+      CellColorSet cellColorSet = item?.Value as CellColorSet;
       if (cellColorSet != null)
       {
-        this.MinColor = cellColorSet.getMinColor();
-        this.MidColor = cellColorSet.getMidColor();
-        this.MaxColor = cellColorSet.getMaxColor();
+        this.MinColor = cellColorSet.MinColor;
+        this.MidColor = cellColorSet.MidColor;
+        this.MaxColor = cellColorSet.MaxColor;
       }
       // Enum items may arrive as an int from the editor or as a string from XML. A string that is
       // not a number makes int.Parse throw, and a value of another type is ignored.
@@ -222,74 +222,74 @@ namespace Heatmap2
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.TitleBy");
       if (item != null)
       {
-        value = item.getValue();
+        value = item.Value;
         if (value is int)
         {
           int num = (int) value;
           this.SymbolLevelTitleBy = (HeatmapTitleBy) num;
         }
-        else if (item.getValue() is string)
-          this.SymbolLevelTitleBy = (HeatmapTitleBy) int.Parse((string) item.getValue());
+        else if (item.Value is string)
+          this.SymbolLevelTitleBy = (HeatmapTitleBy) int.Parse((string) item.Value);
       }
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.FirstValue");
       if (item != null)
       {
-        value = item.getValue();
+        value = item.Value;
         if (value is int)
         {
           int num = (int) value;
           this.SymbolLevelFirstValue = (FirstValueType) num;
         }
-        else if (item.getValue() is string)
-          this.SymbolLevelFirstValue = (FirstValueType) int.Parse((string) item.getValue());
+        else if (item.Value is string)
+          this.SymbolLevelFirstValue = (FirstValueType) int.Parse((string) item.Value);
       }
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.SecondValue");
       if (item != null)
       {
-        value = item.getValue();
+        value = item.Value;
         if (value is int)
         {
           int num = (int) value;
           this.SymbolLevelSecondValue = (SecondValueType) num;
         }
-        else if (item.getValue() is string)
-          this.SymbolLevelSecondValue = (SecondValueType) int.Parse((string) item.getValue());
+        else if (item.Value is string)
+          this.SymbolLevelSecondValue = (SecondValueType) int.Parse((string) item.Value);
       }
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.Color");
       // Colour and bool items are cast with no type check, unlike the enum items, so a value of
       // any other type throws an InvalidCastException.
       if (item != null)
-        this.SymbolLevelFontColor = Color.FromArgb((int) item.getValue());
+        this.SymbolLevelFontColor = Color.FromArgb((int) item.Value);
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.Logo");
       if (item != null)
-        this.LogoVisible = (bool) item.getValue();
+        this.LogoVisible = (bool) item.Value;
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.SizeBy");
       if (item != null)
       {
-        value = item.getValue();
+        value = item.Value;
         if (value is int)
         {
           int num = (int) value;
           this.SymbolLevelSizeBy = (SizeByType) num;
         }
-        else if (item.getValue() is string)
-          this.SymbolLevelSizeBy = (SizeByType) int.Parse((string) item.getValue());
+        else if (item.Value is string)
+          this.SymbolLevelSizeBy = (SizeByType) int.Parse((string) item.Value);
       }
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.ColorBy");
       if (item != null)
       {
-        value = item.getValue();
+        value = item.Value;
         if (value is int)
         {
           int num = (int) value;
           this.SymbolLevelColorBy = (TreemapColorType) num;
         }
-        else if (item.getValue() is string)
-          this.SymbolLevelColorBy = (TreemapColorType) int.Parse((string) item.getValue());
+        else if (item.Value is string)
+          this.SymbolLevelColorBy = (TreemapColorType) int.Parse((string) item.Value);
       }
       item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.GradationScale.Visible");
       if (item != null)
-        this.GradationScaleVisible = (bool) item.getValue();
+        this.GradationScaleVisible = (bool) item.Value;
     }
 
     /// <summary>
@@ -333,7 +333,7 @@ namespace Heatmap2
       {
         // The && binds tighter than ||, so this reads as (common and listed) or (not common and
         // not listed).
-        if (isCommon && list.Contains(property.getID()) || !isCommon && !list.Contains(property.getID()))
+        if (isCommon && list.Contains(property.Name) || !isCommon && !list.Contains(property.Name))
           element.AppendChild((System.Xml.XmlNode) property.ToXmlElement());
       }
       return element;

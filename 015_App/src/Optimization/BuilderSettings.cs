@@ -50,15 +50,15 @@ namespace Optimization
             if (entryAssembly != null)
                 entryDirectory = Path.GetDirectoryName(entryAssembly.Location);
 
-            outputDirectories[ProjectType.Indicator] = ProjectPaths.Indicators();
-            outputDirectories[ProjectType.Strategy] = ProjectPaths.Experts();
+            outputDirectories[ProjectType.Indicator] = ProjectPaths.MyScriptsIndicatorsFolder;
+            outputDirectories[ProjectType.Strategy] = ProjectPaths.MyScriptsStrategiesFolder;
             // The program's other project types (macros, packages, custom columns) build into
             // their own folders under My scripts (ProjectPaths.GetProjectFolder).
             outputDirectories[ProjectType.Macros] = ProjectPaths.GetProjectFolder(ProjectType.Macros);
             outputDirectories[ProjectType.Package] = ProjectPaths.GetProjectFolder(ProjectType.Package);
             outputDirectories[ProjectType.CustomColumn] = ProjectPaths.GetProjectFolder(ProjectType.CustomColumn);
 
-            instanceId = ProjectPaths.GetInstanceId();
+            instanceId = ProjectPaths.AppDataAppFolder;
             maxRecentItems = 10;
             favoriteFunctions = "";
             useFolding = true;
@@ -418,11 +418,11 @@ namespace Optimization
         {
             // The instance id is read again before values are applied, so it follows the current
             // paths rather than the one from construction.
-            instanceId = ProjectPaths.GetInstanceId();
+            instanceId = ProjectPaths.AppDataAppFolder;
 
             foreach (PropertyItem p in v)
             {
-                switch (p.GetName())
+                switch (p.Name)
                 {
                     case "builder.LastProject":
                         // Each value is cast to the type it was published with in Properties; a
@@ -515,7 +515,7 @@ namespace Optimization
             {
                 foreach (PropertyItem v in pe.Properties)
                 {
-                    switch (v.GetName())
+                    switch (v.Name)
                     {
                         // Company is shown in the editor but has no case here, so edits to it are
                         // never written back.
@@ -578,7 +578,7 @@ namespace Optimization
         {
             get
             {
-                return ProjectPaths.GetProjectDir();
+                return ProjectPaths.MyScriptsFolder;
             }
         }
 

@@ -145,11 +145,11 @@ namespace Optimization {
 						// the matching property item by alias.
 						OptimizedParameter optimizedParameter = ((CStrategyProxy)strategy).GetInputParameter(parameterRange.Index);
 						object obj = parameterRange.ValueAt(xChr.GetValue(i));
-						((CStrategyProxy)strategy).SetInputValue(optimizedParameter.GetName(), obj);
+						((CStrategyProxy)strategy).SetInputValue(optimizedParameter.Address, obj);
 						string alias = PropertyHelper.GetInputPrefix(optimizedParameter);
 						PropertyItem propertyItem = PropertyItem.Find(arrayList, alias);
 						if (propertyItem != null) {
-							propertyItem.SetValue(optimizedParameter.GetValue());
+							propertyItem.SetValue(optimizedParameter.Value);
 						}
 					}
 					TestThread testThread = new TestThread {
@@ -204,7 +204,7 @@ namespace Optimization {
 			var arrayList = new ArrayList(((CStrategyProxy)strategy).InputCount);
 			for (int l = 0; l < ((CStrategyProxy)strategy).InputCount; l++) {
 				OptimizedParameter optimizedParameter = ((CStrategyProxy)strategy).GetInputParameter(l);
-				arrayList.Add(optimizedParameter.GetValue());
+				arrayList.Add(optimizedParameter.Value);
 			}
 			for (int m = 0; m < parameters.Count; m++) {
 				ParameterRange parameterRange = parameters[m];

@@ -83,7 +83,7 @@ namespace Optimization
                     OptimizationParameter2 info = inputsInfo[i];
                     InputParameter fInfo = ((ScriptProcess)sgy).GetInputParameter(info.Index);
                     object value = info.ValueAt(parameters.Matrix[0, i]);
-                    ((ScriptProcess)sgy).SetInputValue(fInfo.GetName(), value);
+                    ((ScriptProcess)sgy).SetInputValue(fInfo.Address, value);
                 }
             if (tester.TryPrepare(sgy, data, true))
             {
@@ -92,7 +92,7 @@ namespace Optimization
                 sgy = parameters.Strategy = tester.AlgorithmCopy;
                 double[,] bounds = new double[1, inputsInfo.Count];
                 for (int i = 0; i < inputsInfo.Count; i++)
-                    bounds[0, i] = Convert.ToDouble(((ScriptProcess)sgy).GetInputParameter(inputsInfo[i].Index).GetValue());
+                    bounds[0, i] = Convert.ToDouble(((ScriptProcess)sgy).GetInputParameter(inputsInfo[i].Index).Value);
                 // An empty matrix is created from those values. A one-row matrix is overwritten
                 // with them. Larger matrices are kept as they are.
                 if (parameters.Matrix == null || parameters.Matrix.GetLength(0) == 0)
@@ -212,7 +212,7 @@ namespace Optimization
             {
                 System.Xml.XmlNode nodeRow = nodeMatrix.ChildNodes[iRow];
                 for (int iCol = 0; iCol < cols; iCol++)
-                    matrix[iRow, iCol] = com.TalnoNor.Trading.util.Utils.ParseDouble(nodeRow.ChildNodes[iCol].InnerText);
+                    matrix[iRow, iCol] = com.TalnoNor.Trading.util.Utils.ParseNumber(nodeRow.ChildNodes[iCol].InnerText);
             }
             ((OptimizationTask)algo.Scale).Matrix = matrix;
         }//ApplyMatrixXml(..)

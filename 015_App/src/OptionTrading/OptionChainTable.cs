@@ -698,11 +698,11 @@ namespace OptionTrading
                             StrikePriceItem rowData = row.Item as StrikePriceItem;
                             if (rowData != null && atmStrikes.Contains(rowData.StrikePrice))
                             {
-                                row.Cells[1, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_AtmStrikeCellColor;
+                                row.Cells[1, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_AtmStrikeCellColor;
                             }
                             else
                             {
-                                row.Cells[1, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_StrikeCellColor;
+                                row.Cells[1, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_StrikeCellColor;
                             }
                         }
 
@@ -815,11 +815,11 @@ namespace OptionTrading
                     num -= (strikeTable.Rows.Count((TableRow x) => x.Visible) - strikeTable.ScrollRange) / 2;
                     if (num < 0)
                     {
-                        scrollBar.Value = scrollBar.__n0f6a3e384c5018c4ec3a803a();
+                        scrollBar.Value = scrollBar.Minimum;
                     }
-                    else if (num > scrollBar.__n0f3c4abec98204ec5ac252c9())
+                    else if (num > scrollBar.Maximum)
                     {
-                        scrollBar.Value = scrollBar.__n0f3c4abec98204ec5ac252c9();
+                        scrollBar.Value = scrollBar.Maximum;
                     }
                     else
                     {

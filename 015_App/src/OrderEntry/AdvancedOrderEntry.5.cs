@@ -60,7 +60,7 @@ namespace OrderEntry
             if (Instrument != null)
             {
                 InstrumentDefaults instrumentLimits = Core2.AppContext.AppSession().GetSession().AlertSettings.GetInstrumentSettings(Instrument);
-                Account account = commandCache.GetCache().FindAccount(Account);
+                Account account = commandCache.DCache.FindAccount(Account);
 
                 // The cast truncates any fractional lot size.
                 int lotsize = (int)Instrument.LotSize;
@@ -248,8 +248,8 @@ namespace OrderEntry
 
             if (isAllowedResponce.IsAllowed)
             {
-                int orderTypeId = OrderEntryState.GetOrderTypeId();
-                AccountFilter info = new AccountFilter(accs, symb, orderTypeId, OrderEntryState.GetOrderCategory());
+                int orderTypeId = OrderEntryState.OrderType;
+                AccountFilter info = new AccountFilter(accs, symb, orderTypeId, OrderEntryState.ProductType);
                 info.SetTIFRules(Duration);
                 info.SetStopLossEnabled(IsStopLossEnabled);
                 info.SetTrailingStopEnabled(IsTrailingStopEnabled);
@@ -297,7 +297,7 @@ namespace OrderEntry
             if (isAllowedResponce == null)
                 return;
 
-            placeOrderButton.SetEnabilityByIsAllowed(isAllowedResponce.IsAllowed, isAllowedResponce.GetMessage());
+            placeOrderButton.SetEnabilityByIsAllowed(isAllowedResponce.IsAllowed, isAllowedResponce.Message);
 
             _slTpPanel?.ProcessCustomErrors();
         }
@@ -350,7 +350,7 @@ namespace OrderEntry
                 if ((storedProp.mode.HasFlag(ParamMode.MultiInstrument) && onlyMultiInstrumentProps) || (storedProp.mode.HasFlag(ParamMode.AccountProps) && processAccountPros))
                     continue;
 
-                PropertyItem actualProp = PropertyItem.Find(actualProps, storedProp.GetName());
+                PropertyItem actualProp = PropertyItem.Find(actualProps, storedProp.Name);
                 if (actualProp != null)
                 {
                     // The model value is set first and the matching editor is then synced to it; a
@@ -408,7 +408,7 @@ namespace OrderEntry
             for (int i = 0; i < advancedControlsPanel.GetControls().Count; i++)
             {
                 if (advancedControlsPanel.GetControls()[i].Tag is AutoRowLayout &&
-                   ((AutoRowLayout)advancedControlsPanel.GetControls()[i].Tag).panelData.GetName() == prop.GetName())
+                   ((AutoRowLayout)advancedControlsPanel.GetControls()[i].Tag).panelData.Name == prop.Name)
                 {
                     return advancedControlsPanel.GetControls()[i];
                 }
@@ -472,7 +472,7 @@ namespace OrderEntry
             // 30 give 100/30 = 3.33, ceiling 4, shown as 120.
             if (minRatio.HasValue && TakeProfitValue < minRatio.Value * StopLossValue)
             {
-                decimal increment = disclosedQtyNumeric.GetIncrement();
+                decimal increment = disclosedQtyNumeric.Increment;
                 double minValue = 0;
                 // A zero increment would divide by zero, so the message shows 0 instead.
                 if (increment != 0)
@@ -506,7 +506,7 @@ namespace OrderEntry
         public virtual void Populate()
         {
             // Nothing is populated until account data has loaded.
-            if (!Core2.AppContext.AppSession().AccountData.IsLoaded())
+            if (!Core2.AppContext.AppSession().AccountData.IsReady)
                 return;
 
             SetLoadingState(false);

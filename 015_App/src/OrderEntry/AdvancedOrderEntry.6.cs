@@ -142,7 +142,7 @@ namespace OrderEntry
                 // The height of 0 is only a starting value. ArrangeControls sizes the panel, and
                 // yPos must be advanced after that call, using the height it produced.
                 lotsInput.Bounds = new Rectangle(0, yPos, num8, 0);
-                lotsInput.ArrangeControls(IsOcoEnabled, x, num, num5, num4, height, num6);
+                lotsInput.LayoutControls(IsOcoEnabled, x, num, num5, num4, height, num6);
                 yPos += lotsInput.Height;
                 lotsInput.UpdateCalculatorState(false, IsAutoRefreshEnabled, IsStopLossEnabled);
             }
@@ -505,12 +505,12 @@ namespace OrderEntry
                 // The logger is never passed null. A missing localized text is logged as "".
                 if (logText == null) { logText = ""; }
 
-                Utils.LogWarning(logText);
+                Utils.LogWarn(logText);
                 return;
             }
             
             // The third validation flag is false for order type id 10031.
-            if (!ValidateInput(true, true, OrderEntryState.GetOrderTypeId() != 10031, true))
+            if (!ValidateInput(true, true, OrderEntryState.OrderType != 10031, true))
             {
                 return;
             }
@@ -520,7 +520,7 @@ namespace OrderEntry
             GetDataFromForm();
             if (OnBeforeSubmitOrder != null)
             {
-                OnBeforeSubmitOrder(OrderEntryState.GetOrderTypeId());
+                OnBeforeSubmitOrder(OrderEntryState.OrderType);
             }
 
             try
@@ -556,7 +556,7 @@ namespace OrderEntry
                     {
                         OnSubmitOrderSuccess?.Invoke();
                     }
-                    else if (OrderEntryState.GetInstrument() != null && OrderEntryState.GetInstrument().PretradeRiskInfos.Count > 0 && OrderEntryState.GetOrderTypeId() == 10030 && !string.IsNullOrEmpty(PretradeRiskInfo.GetErrorByPretradeRisk(OrderEntryState.GetInstrument(), SelectedAccount, Operation, OrderEntryState.GetPrice())))
+                    else if (OrderEntryState.Instrument != null && OrderEntryState.Instrument.PretradeRiskInfos.Count > 0 && OrderEntryState.OrderType == 10030 && !string.IsNullOrEmpty(PretradeRiskInfo.GetErrorByPretradeRisk(OrderEntryState.Instrument, SelectedAccount, Operation, OrderEntryState.Price)))
                     {
                         PretradeRiskNotifier.SetAcknowledged(false);
                         HandleControlChanged("Price");
@@ -593,7 +593,7 @@ namespace OrderEntry
 			{
 				sellSideCheckBox.SetCustomColors(themeColors.RadioButton_DefaultBorderColor, themeColors.SellColor, themeColors.RadioButton_DisabledBorderColor, themeColors.SellColor, themeColors.RadioButton_CheckedDisabledBackgroundColor);
 			}
-			symbolSelector.ApplyTheme();
+			symbolSelector.LoadThemeResources();
 			AccountList.ThemeChanged();
 			disclosedQtyNumeric.ThemeChanged();
 			if (_slTpPanel != null)

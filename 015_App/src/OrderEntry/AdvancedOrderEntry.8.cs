@@ -69,7 +69,7 @@ namespace OrderEntry
 				if (lotsInput != null)
 				{
 					lotsInput.SetEnabledState(isEnabled: true, IsAutoRefreshEnabled, isSellAllowed);
-					lotsInput.Symbol = SelectedSymbol;
+					lotsInput.SelectedInstrument = SelectedSymbol;
 				}
 				if (submitPanel != null)
 				{
@@ -106,7 +106,7 @@ namespace OrderEntry
 				ProcessIsTrading();
 				RefreshProductTypes();
 				RefreshAccountSymbolState();
-				PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetAccountLogin(), null, true);
+				PopulateTifs(OrderEntryState.OrderType, OrderEntryState.Instrument, OrderEntryState.AccountName, null, true);
 				PopulateLeverages();
 				// UpdateControls touches controls, so a call from another thread is marshalled to
 				// the UI thread and waited for.
@@ -171,9 +171,9 @@ namespace OrderEntry
 				if (lotsInput != null)
 				{
 					lotsInput.SetEnabledState(isEnabled: true, IsAutoRefreshEnabled, isSellAllowed);
-					lotsInput.Account = selAcc;
+					lotsInput.SelectedAccount = selAcc;
 				}
-				PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetAccountLogin(), null, true);
+				PopulateTifs(OrderEntryState.OrderType, OrderEntryState.Instrument, OrderEntryState.AccountName, null, true);
 				PopulateLeverages();
 				RaiseUpdateOrderParams();
 			}
@@ -275,7 +275,7 @@ namespace OrderEntry
 			// keeps the undivided 500.
 			if (!IsAccountTradable)
 			{
-				num /= OrderEntryState.GetInstrument().LotSize;
+				num /= OrderEntryState.Instrument.LotSize;
 			}
 			OrderEntryState.SetAmount(num);
 			TakeProfitValue = disclosedQtyNumeric.GetValue();
@@ -294,7 +294,7 @@ namespace OrderEntry
 			}
 			if (lotsInput != null)
 			{
-				lotsInput.ProductType = productType;
+				lotsInput.ProductKind = productType;
 			}
 			UpdateInterface(DefaultValueUpdate.updateButtons);
 			RequestRecalculation(true);
@@ -330,7 +330,7 @@ namespace OrderEntry
       private void OnOrderTypeSelected(object sender, EventArgs e)
 		{
 			// Parameters of the outgoing order type are cached before the new selection is read.
-			CacheOrderTypeParams(OrderEntryState.GetOrderTypeId());
+			CacheOrderTypeParams(OrderEntryState.OrderType);
 			if (orderTypeComboBox.SelectedItem != null)
 			{
 				advancedOrderType = (global::OrderTypes.OrderTypeBase)((ComboItem)orderTypeComboBox.SelectedItem).value;
@@ -342,13 +342,13 @@ namespace OrderEntry
 				return;
 			}
 			UpdateStopLimitTooltip();
-			OrderEntryState.SetOrderTypeId(advancedOrderType.GetOrderTypeId());
+			OrderEntryState.SetOrderTypeId(advancedOrderType.OrderTypeId);
 			PopulateAdvancedControls();
 			UpdateDependentParams(null);
-			PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetAccountLogin(), null, true);
+			PopulateTifs(OrderEntryState.OrderType, OrderEntryState.Instrument, OrderEntryState.AccountName, null, true);
 			if (submitPanel != null)
 			{
-				submitPanel.OrderTypeId = advancedOrderType.GetOrderTypeId();
+				submitPanel.OrderTypeId = advancedOrderType.OrderTypeId;
 			}
 			UpdateInterface(forceFullUpdate ? DefaultValueUpdate.fullUpdate : DefaultValueUpdate.forOrderType);
 			bool isProxyInstrument = AccountFilterEvaluator.IsProxyInstrument(SelectedSymbol, SelectedAccount);

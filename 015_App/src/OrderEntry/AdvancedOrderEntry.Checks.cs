@@ -25,12 +25,12 @@ namespace OrderEntry
 			get
 			{
 				var builder = OrderEntryState;
-				var instrument = builder?.GetInstrument();
-				if (instrument == null || instrument.PretradeRiskInfos == null || instrument.PretradeRiskInfos.Count == 0 || builder.GetOrderTypeId() != 10030)
+				var instrument = builder?.Instrument;
+				if (instrument == null || instrument.PretradeRiskInfos == null || instrument.PretradeRiskInfos.Count == 0 || builder.OrderType != 10030)
 				{
 					return null;
 				}
-				string error = PretradeRiskInfo.GetErrorByPretradeRisk(instrument, SelectedAccount, Operation, builder.GetPrice());
+				string error = PretradeRiskInfo.GetErrorByPretradeRisk(instrument, SelectedAccount, Operation, builder.Price);
 				return new RiskCheckResult(string.IsNullOrEmpty(error), error);
 			}
 		}

@@ -199,7 +199,7 @@ namespace OrderEntry
 			// for orders this line relies on orderPosition being an Order whenever isPosition is
 			// false.
 			int orderType = isPosition ? 10031 : order.GetOrderType();
-			advancedOrderType = Core2.AppContext.AppSession().AccountData.OrderTypes.GetByType(orderType).CreateAdvanced();
+			advancedOrderType = Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(orderType).CreateAdvanced();
 			
 			if (advancedOrderType != null)
 			{
@@ -391,7 +391,7 @@ namespace OrderEntry
 		
 		public override void UpdateControls()
 		{
-			((DataCacheBusinessObject)orderPosition.GetAccount()).DataCache?.GetPermissions().isAllowedForMyUser("FUNCTION_POSITIONSADMIN");
+			((DataCacheBusinessObject)orderPosition.GetAccount()).DataCache?.Rules.isAllowedForMyUser("FUNCTION_POSITIONSADMIN");
 			// Positions use a wider label column and a smaller row step than orders: x 177 and
 			// step 28 against 123/120 and 31.
 			int controlValueXloc = isPosition ? 177 : 123;
@@ -653,7 +653,7 @@ namespace OrderEntry
 					UpdateDisclosedValidation();
 				}
 			}
-			bool result = lotsInput != null && lotsInput.IsValid && (disclosedQtyNumeric.IsValid() || !flag);
+			bool result = lotsInput != null && lotsInput.IsValid && (disclosedQtyNumeric.CorrectValue || !flag);
 
 			IPosition position = orderPosition as IPosition;
 			if (position != null && ProductTypeAllowed && AccountFilterEvaluator.GetProductTypeModifyState(position).IsAllowed)
@@ -1107,7 +1107,7 @@ namespace OrderEntry
 					
 					// A trailing price is set when the holder had neither SL nor TP, or already
 					// had an SL under default tick offsets.
-					bool forceSL = (!currentSlTp.HasSl() && !currentSlTp.HasTp()) || (currentSlTp.HasSl() && Utils.IsOffsetModeDefault());
+					bool forceSL = (!currentSlTp.HasSl() && !currentSlTp.HasTp()) || (currentSlTp.HasSl() && Utils.GetSltpOffsetMode());
 					currentSlTp.SlMode = isPosition ? OrderSide.Price : slMode;
 					currentSlTp.SlValue = sl;
 					

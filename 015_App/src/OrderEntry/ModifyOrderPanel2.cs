@@ -53,7 +53,7 @@ namespace OrderEntry
         {
             if(applyControlsParams)
             {
-                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.GetAccountLogin(), OrderEntryState.GetInstrument(), OrderEntryState.GetOrderType(), OrderEntryState.GetProduct()), updateToDefaultValue);
+                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.AccountName, OrderEntryState.Instrument, OrderEntryState.OrderType, OrderEntryState.ProductType), updateToDefaultValue);
             }
         }
 
@@ -144,9 +144,9 @@ namespace OrderEntry
 
             // The bind controls are enabled only when binding is allowed for the account and bind
             // modification is not disabled.
-            if (_modifyOrder != null && _modifyOrder.GetConnection() != null && _modifyOrder.GetConnection().GetPermissions() != null)
+            if (_modifyOrder != null && _modifyOrder.GetConnection() != null && _modifyOrder.GetConnection().Rules != null)
             {
-                var permissions = _modifyOrder.GetConnection().GetPermissions();
+                var permissions = _modifyOrder.GetConnection().Rules;
                 bool bindEnabled = permissions.IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !permissions.IsAllowed("FUNCTION_DISABLE_BINDORDER_MODIFY");
                 bindToLabel.Enabled = bindToComboBox.Enabled = bindEnabled;
             }
@@ -155,25 +155,25 @@ namespace OrderEntry
             // item 0, so SelectedIndex 0 means "not bound".
             bindToComboBox.Items.Clear();
             bindToComboBox.Items.Add(Charting.Localization2.Translate("screen.modifyOrder.[none]"));
-            if (AccountFilterEvaluator.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.Session.GetOrders().HasBoundOrder(_modifyOrder))
+            if (AccountFilterEvaluator.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.Session.OpenOrdersCache.HasBoundOrder(_modifyOrder))
             {
                 IPosition boundOrder = _modifyOrder.GetBoundPosition();
                 if (boundOrder != null)
                 {
-                    bindToComboBox.Items.Add(boundOrder.GetDisplayId());
-                    bindToComboBox.SelectedItem = boundOrder.GetDisplayId();
+                    bindToComboBox.Items.Add(boundOrder.PositionId);
+                    bindToComboBox.SelectedItem = boundOrder.PositionId;
                     // An existing bound position cannot be changed. The combo is disabled even if
                     // the permission check above enabled it.
                     bindToComboBox.Enabled = false;
                 }
             }
-            else if (Core2.AppContext.AppSession().AccountData.DCache.GetPermissions().isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE"))
+            else if (Core2.AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE"))
             {
                 // A set is used so that an OCO group shared by several orders of this account
                 // appears once. Empty group ids are skipped below.
                 var existingLinkedOrderIds = new HashSet<string>();
 
-                foreach (Order order in _modifyOrder.GetConnection().GetOrders().GetOrders())
+                foreach (Order order in _modifyOrder.GetConnection().OpenOrdersCache.GetOrders())
                 {
                     if (order.GetAccount() == _modifyOrder.GetAccount())
                     {
@@ -202,7 +202,7 @@ namespace OrderEntry
             {
                 // Without advanced OCO mode, the candidate ids come from the order collection's
                 // binder.
-                foreach (string customId in ((IOrderBinder)_modifyOrder.GetConnection().GetOrders()).GetBindCandidates(_modifyOrder, true))
+                foreach (string customId in ((IOrderBinder)_modifyOrder.GetConnection().OpenOrdersCache).GetBindCandidates(_modifyOrder, true))
                 {
                     bindToComboBox.Items.Add(customId);
                 }
@@ -241,7 +241,7 @@ namespace OrderEntry
                 stepAmount *= lotSize;
             }
 
-            lotsInput.Instrument = Position?.GetInstrument();
+            lotsInput.SelectedInstrument = Position?.GetInstrument();
             lotsInput.DecimalPlaces = digits;
             lotsInput.Step = stepAmount;
             lotsInput.MaxAllowed = maxAmount;
@@ -263,8 +263,8 @@ namespace OrderEntry
                     // rounded to the lot step. For example, with default rows of 0.5, 2 and 5 and
                     // a minimum of 1, the default is 2.
                     idealQty = subInstrumementsList.GetRows()
-                        .Where(l => l.IsDefaultSize() && l.GetSize() >= (double)minAmountInLots)
-                        .Select(l => l.GetSize())
+                        .Where(l => l.IsDefaultSize() && l.Lots >= (double)minAmountInLots)
+                        .Select(l => l.Lots)
                         .DefaultIfEmpty((double)minAmountInLots)
                         .Min();
                 }
@@ -274,13 +274,13 @@ namespace OrderEntry
                     // For a non-tradable account the default is scaled from lots to units.
                     idealQty *= lotSize;
                 }
-                lotsInput.SetDefaultValue(_modifyOrder.GetInstrument(), (decimal)idealQty);
+                lotsInput.InitializeAmount(_modifyOrder.GetInstrument(), (decimal)idealQty);
             }
 
-            disclosedQtyNumeric.SetDigits(digits);
-            disclosedQtyNumeric.SetStepAmount(stepAmount);
-            disclosedQtyNumeric.SetMaximumValue(disclosedMaxAmount);
-            disclosedQtyNumeric.SetMinimumValue(disclosedMinAmount);
+            disclosedQtyNumeric.SetDecimalPlaces(digits);
+            disclosedQtyNumeric.SetIncrement(stepAmount);
+            disclosedQtyNumeric.SetMaximum(disclosedMaxAmount);
+            disclosedQtyNumeric.SetMinimum(disclosedMinAmount);
 
             if (!offsetMode.IsQuantityInLots)
             {
@@ -417,7 +417,7 @@ namespace OrderEntry
 
             // The bind row is added only when binding is permitted for the account, the order is
             // not a group order (HasGroup: it carries a group id) and the localizer has no "bind_to" key.
-            if(_modifyOrder.GetConnection().GetPermissions().IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.HasGroup() && !Localizer.HasKey("screen.modifyOrder.bind_to"))
+            if(_modifyOrder.GetConnection().Rules.IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.HasGroup() && !Localizer.HasKey("screen.modifyOrder.bind_to"))
             {
                 mainGroupBox.Controls.Add(bindToLabel);
                 mainGroupBox.Controls.Add(bindToComboBox);

@@ -37,7 +37,7 @@ namespace OrderEntry
 		public static TradingGateway GetTradingGateway(this TradeHistory.DataCache2 cache) => new TradingGateway(cache);
 
 		/// <summary>The connection's order gateway (the market-depth entry's name of GetOrderService).</summary>
-		public static Indicators.OrderExecutor GetOrderGateway(this TradeHistory.DataCache2 cache) => cache.GetOrderService();
+		public static Indicators.OrderExecutor GetOrderGateway(this TradeHistory.DataCache2 cache) => cache.ConnectionManager;
 
 		/// <summary>The connection's order service: its order executor.</summary>
 		public static Indicators.OrderExecutor GetOrderService(this TradeHistory.DataCache2 cache)
@@ -134,12 +134,6 @@ namespace OrderEntry
 
 		/// <summary>The order type's value (its price) for the entered parameters (GetPriceValue).</summary>
 		public static double GetValue(this OrderTypeBase orderType, OrderDetails advancedParams) => orderType.GetPriceValue(advancedParams);
-
-		/// <summary>The order type's key as the combo compares it: its type code.</summary>
-		public static int GetKey(this OrderTypeBase orderType) => orderType.OrderTypeId;
-
-		/// <summary>The trailing order's price for the entered parameters (the type's price).</summary>
-		public static decimal GetTrailingPrice(this OrderTypeBase orderType, OrderDetails advancedParams) => orderType.GetPrice(advancedParams);
 
 		/// <summary>The parameters the type changes when one of them changes (GetDependentProperties).</summary>
 		public static ArrayList RaisePropsProcess(this OrderTypeBase orderType, Charting.DynProperty changed, ArrayList allProperties, OrderDetails advancedParams)

@@ -120,7 +120,7 @@ namespace OrderEntry
 
         private void CancelAllButtonClick(object sender, EventArgs e)
         {
-            CancelAllOrders(OrderEntryState.GetInstrument(), CurrentAccount);
+            CancelAllOrders(OrderEntryState.Instrument, CurrentAccount);
         }
 
         private void SellButtonClick(object sender, EventArgs e)
@@ -137,9 +137,9 @@ namespace OrderEntry
         {
             if (applyControlsParams)
             {
-                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.GetAccountLogin(),
-                    OrderEntryState.GetInstrument(), OrderEntryState.GetOrderType(),
-                    OrderEntryState.GetProductType()), updateToDefaultValue);
+                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.AccountName,
+                    OrderEntryState.Instrument, OrderEntryState.OrderType,
+                    OrderEntryState.ProductType), updateToDefaultValue);
             }
         }
 
@@ -190,10 +190,10 @@ namespace OrderEntry
                 {
                     SelectedAccount
                 },
-                SelectedSymbol, placeFormId, OrderEntryState.GetProductType()));
+                SelectedSymbol, placeFormId, OrderEntryState.ProductType));
             }
-            buyButton.SetEnabilityByIsAllowed(result.IsAllowed, result.GetReason());
-            sellButton.SetEnabilityByIsAllowed(result.IsAllowed, result.GetReason());
+            buyButton.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
+            sellButton.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
 
             bool hasClientActiveOrders = Core2.AppContext.AppSession().AccountData.GetTradingCache().HasOrders(SelectedSymbol, SelectedAccount, null);
             ValidationResult cancelAllResult;
@@ -212,7 +212,7 @@ namespace OrderEntry
             {
                 cancelAllResult = AccountFilterEvaluator.CheckSessionOperation(SelectedSymbol, SessionOpeartions.Cancel, SelectedAccount);
             }
-            cancelAllButton.SetEnabilityByIsAllowed(cancelAllResult.IsAllowed, cancelAllResult.GetReason());
+            cancelAllButton.SetEnabilityByIsAllowed(cancelAllResult.IsAllowed, cancelAllResult.Message);
 
             return result;
         }
@@ -225,7 +225,7 @@ namespace OrderEntry
             {
                 return;
             }
-            accountLabel.Visible = AccountList.IsVisible = false;
+            accountLabel.Visible = AccountList.ShowEnabled = false;
             routeSelector.Visible = routeLabel.Visible = false;
             stopLossSelector.Visible = takeProfitSelector.Visible = trailingStopSelector.Visible = false;
             marginInfoControl.Visible = false;
@@ -336,7 +336,7 @@ namespace OrderEntry
             {
                 // Consecutive controls that share a tag name belong to the same parameter (a label
                 // and its editor), so the column only advances when the tag name changes.
-                if ((dataGridControls[index].Tag is ParamControlTag && ((ParamControlTag) dataGridControls[index].Tag).panelData.GetName() !=
+                if ((dataGridControls[index].Tag is ParamControlTag && ((ParamControlTag) dataGridControls[index].Tag).panelData.Name !=
                      prevRowName) ||
                     (dataGridControls[index].Tag is string && (string) dataGridControls[index].Tag != prevRowName))
                 {
@@ -351,7 +351,7 @@ namespace OrderEntry
                         initdTblCellsCol++;
                     }
 
-                    prevRowName = dataGridControls[index].Tag is ParamControlTag ? ((ParamControlTag) dataGridControls[index].Tag).panelData.GetName() : (string) dataGridControls[index].Tag;
+                    prevRowName = dataGridControls[index].Tag is ParamControlTag ? ((ParamControlTag) dataGridControls[index].Tag).panelData.Name : (string) dataGridControls[index].Tag;
                 }
 
                 dataGridControls[index].Width = columnWidth;
@@ -484,7 +484,7 @@ namespace OrderEntry
             {
                 decimal minimalQuantity = (decimal) Utils.ToValidDouble(
                     PriceFormatter.GetMinimalQuantity(instrument, SelectedAccount,
-                        OrderEntryState.GetProductType()), 0);
+                        OrderEntryState.ProductType), 0);
                 // A minimal quantity of zero or less, including one that could not be parsed,
                 // leaves the current minimum unchanged. In unit mode the lot minimum is multiplied
                 // by the lot size, e.g. 0.1 lots * 100000 = 10000.
@@ -511,7 +511,7 @@ namespace OrderEntry
             {
                 for (int i = 0; i < orderType.ParamList.Count; i++)
                 {
-                    PropertyItem param = orderType.GetParam(((PropertyItem)orderType.ParamList[i]).GetName(), advancedParams);
+                    PropertyItem param = orderType.GetParam(((PropertyItem)orderType.ParamList[i]).Name, advancedParams);
                     actualProps.Add(param);
                 }
             }
@@ -574,7 +574,7 @@ namespace OrderEntry
         void populateTriggerProps(ArrayList actualProps, OrderValidationContext orderTypeAdvancedParams)
         {
             OrderParams orderTypeProps =
-                Core2.AppContext.AppSession().AccountData.OrderTypes.GetOrderType(10073);
+                Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(10073);
             if (orderTypeProps == null)
                 return;
             PropertyItem actualParam = orderTypeProps.GetParam("StopPrice", orderTypeAdvancedParams);
@@ -588,7 +588,7 @@ namespace OrderEntry
         void populateTrailLimitProps(ArrayList actualProps, OrderValidationContext orderTypeAdvancedParams)
         {
             OrderParams orderTypeProps =
-                Core2.AppContext.AppSession().AccountData.OrderTypes.GetOrderType(10030);
+                Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(10030);
             if (orderTypeProps == null)
                 return;
             PropertyItem actualParam =
@@ -644,7 +644,7 @@ namespace OrderEntry
                 }
                 else
                 {
-                    param.Descriptor = GetParamDescriptor(param.GetName(),
+                    param.Descriptor = GetParamDescriptor(param.Name,
                         currentTypeID);
                 }
             }
@@ -657,7 +657,7 @@ namespace OrderEntry
 
         public ArrayList GetOrdersList()
         {
-            return OrderEntryState.GetOrderList();
+            return OrderEntryState.Legs;
         }
 
         /// <summary>

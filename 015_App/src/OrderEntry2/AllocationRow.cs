@@ -139,7 +139,7 @@ namespace OrderEntry2
 					{
 						return "";
 					}
-					return group.GetName();
+					return group.Name;
 				case 1:
 					if (group == null)
 					{
@@ -187,9 +187,9 @@ namespace OrderEntry2
 				// is available.
 				if (accountData.IsMultiAccount)
 				{
-					if (Group != null && Group.GetAccounts().Count > 0 && Group.GetAccounts()[0].GetAccountInfo() != null)
+					if (Group != null && Group.Accounts.Count > 0 && Group.Accounts[0].LinkedAccount != null)
 					{
-						text = Group.GetAccounts()[0].GetAccountInfo().Currency;
+						text = Group.Accounts[0].LinkedAccount.Currency;
 					}
 				}
 				else
@@ -427,11 +427,11 @@ namespace OrderEntry2
 			// instance.
 			CreateBrushes();
 
-			lockTradingPanel?.ApplyTheme();
+			lockTradingPanel?.LoadIcons();
 			eventLogPanel?.ApplyTheme();
-			dealTicketsPanel?.ApplyTheme();
-			entitlementProductsPanel?.ApplyTheme();
-			tradingIdeasPanel?.ApplyTheme();
+			dealTicketsPanel?.LoadImages();
+			entitlementProductsPanel?.LoadImages();
+			tradingIdeasPanel?.LoadImages();
 			updatePanel?.ApplyTheme();
 		}
 		private static void CreateBrushes()
@@ -480,7 +480,7 @@ namespace OrderEntry2
 					//draw separator
 					if (isDrawSeparator)
 					{
-						e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.GetSeparatorPen(), x, 0, x, panelHeight);
+						e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.ToolStripSeparatorPen, x, 0, x, panelHeight);
 						x--;
 						totalWidth += 2;
 					}
@@ -602,7 +602,7 @@ namespace OrderEntry2
 			}
 			if (e.Button == MouseButtons.Left)
 			{
-				panel.OnLeftClick(e);
+				panel.OnPanelClick(e);
 			}
 
 			if (e.Button == MouseButtons.Right)
@@ -671,7 +671,7 @@ namespace OrderEntry2
 			// dealTicketsPanel is only created outside viewer mode.
 			if(tooltip.TooltipType == TooltipType.PromoteInteractiveResize && StatusBarOptions.InteractiveResizeEnabled)
 			{
-				dealTicketsPanel.ShowInteractive(tooltip);
+				dealTicketsPanel.ShowTooltip(tooltip);
 			}
 
 			if (Utils.ShowTooltips == false)
@@ -700,7 +700,7 @@ namespace OrderEntry2
 		{
 			if (command == NewStatusBarCommand.EventLogAction)
 			{
-				eventLogPanel?.OnLeftClick(null);
+				eventLogPanel?.OnPanelClick(null);
 			}
 		}
 

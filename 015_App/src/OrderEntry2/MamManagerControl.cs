@@ -226,9 +226,9 @@ namespace OrderEntry2
         private void OnDataLoaded()
         {
             this.accountManager.RemoveUnknownAccounts();
-            if (this.selectedGroup != null && this.selectedGroup.GetAccounts() != null)
+            if (this.selectedGroup != null && this.selectedGroup.Accounts != null)
             {
-                foreach (AccountsGroupItem item in this.selectedGroup.GetAccounts())
+                foreach (AccountsGroupItem item in this.selectedGroup.Accounts)
                 {
                     item.Reset();
                 }
@@ -578,7 +578,7 @@ namespace OrderEntry2
                 this.orderEntry.PopulateAccounts();
                 // After a rename the order-entry list is repopulated, which can drop its
                 // selection, so the group is looked up by its new name and reselected.
-                AccountGroup group = Core2.AppContext.AppSession().AccountData.GetGroupManager().FindGroup(newName);
+                AccountGroup group = Core2.AppContext.AppSession().AccountData.AccountGroups.FindGroup(newName);
                 if (group != null)
                 {
                     this.orderEntry.SelectMamGroup(group);
@@ -704,10 +704,10 @@ namespace OrderEntry2
                 if (this.selectedGroup != null)
                 {
                     this.selectedGroup.OperationType = this.orderEntry.Operation;
-                    this.selectedGroup.OrderType = this.orderEntry.OrderEntryState.GetOrderType();
+                    this.selectedGroup.OrderType = this.orderEntry.OrderEntryState.OrderType;
                     this.selectedGroup.SetReceivedQuantity((double)this.orderEntry.ReceivedQuantity.GetValueOrDefault());
                     this.selectedGroup.SetReceivedPrice((double)this.orderEntry.ReceivedPrice.GetValueOrDefault());
-                    this.selectedGroup.TimeInForce = this.orderEntry.OrderEntryState.GetTimeInForce();
+                    this.selectedGroup.TimeInForce = this.orderEntry.OrderEntryState.TimeInForce;
                 }
             }
         }
@@ -742,7 +742,7 @@ namespace OrderEntry2
                     }
                     if (this.selectedGroup != null)
                     {
-                        this.orderEntry.SetMamLotRange(this.selectedGroup.GetMinLot(), this.selectedGroup.GetMaxLot());
+                        this.orderEntry.SetMamLotRange(this.selectedGroup.Minimum, this.selectedGroup.Maximum);
                     }
                     this.orderEntry.Tick();
                     this.orderEntry.UpdateGraphics();
@@ -881,14 +881,14 @@ namespace OrderEntry2
             string groupName = null;
             if (this.selectedGroup != null)
             {
-                groupName = this.selectedGroup.GetName();
+                groupName = this.selectedGroup.Name;
             }
             for (int i = 0; i < this.groupTable.Rows.Count; i++)
             {
                 // Every row is cast to AllocationRow, and its Group is read without a null check,
                 // so all rows in the group table must carry a group.
                 AllocationRow row = (AllocationRow)this.groupTable.Rows[i].Item;
-                if (groupName != null && groupName == row.Group.GetName())
+                if (groupName != null && groupName == row.Group.Name)
                 {
                     num = i;
                 }
@@ -960,7 +960,7 @@ namespace OrderEntry2
                         if (row != null && value is string)
                         {
                             string text = (string)value;
-                            AccountGroupManager groupManager = Core2.AppContext.AppSession().AccountData.GetGroupManager();
+                            AccountGroupManager groupManager = Core2.AppContext.AppSession().AccountData.AccountGroups;
                             // A new name is accepted only if it is non-empty, not already a group
                             // name, and not equal to any account login. This keeps group names and
                             // account logins from colliding wherever the two are listed together.
@@ -978,14 +978,14 @@ namespace OrderEntry2
                                 }
                                 if (flag)
                                 {
-                                    groupManager.RenameGroup(row.Group.GetName(), text);
+                                    groupManager.RenameGroup(row.Group.Name, text);
                                 }
                                 else
                                 {
                                     AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.AccountGroups.IllegalName"), null);
                                 }
                             }
-                            else if (row.Group.GetName() != text && groupManager.GroupExists(text))
+                            else if (row.Group.Name != text && groupManager.GroupExists(text))
                             {
                                 AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.AccountGroups.groupExists"), null);
                             }
@@ -1015,7 +1015,7 @@ namespace OrderEntry2
                                             // The type is also written to the manager's instance,
                                             // found by name, so the change reaches the stored
                                             // group even if the row holds a different object.
-                                            AccountGroup group = Core2.AppContext.AppSession().AccountData.GetGroupManager().FindGroup(this.SelectedGroup.GetName());
+                                            AccountGroup group = Core2.AppContext.AppSession().AccountData.AccountGroups.FindGroup(this.SelectedGroup.Name);
                                             if (group == null)
                                             {
                                                 break;
@@ -1169,7 +1169,7 @@ namespace OrderEntry2
                 this.groupTable.ResetRows();
                 this.accountManager.RemoveUnknownAccounts();
                 this.propertiesHolder.ApplyAutoAllocation();
-                List<AccountGroup> list = Core2.AppContext.AppSession().AccountData.GetGroupManager().GetAvailableGroups();
+                List<AccountGroup> list = Core2.AppContext.AppSession().AccountData.AccountGroups.GetAvailableGroups();
                 for (int i = 0; i < list.Count; i++)
                 {
                     AllocationRow item = new AllocationRow(list[i], Core2.AppContext.AppSession().GetSettings());
@@ -1242,7 +1242,7 @@ namespace OrderEntry2
             try
             {
                 AllocationType allocationType = AllocationType.Fixed;
-                Core2.AppContext.AppSession().AccountData.GetGroupManager().CreateGroup(allocationType);
+                Core2.AppContext.AppSession().AccountData.AccountGroups.CreateGroup(allocationType);
             }
             catch (Exception ex)
             {
@@ -1281,7 +1281,7 @@ namespace OrderEntry2
                 for (int i = 0; i < this.groupTable.Rows.Count; i++)
                 {
                     AllocationRow row = this.groupTable.Rows[i].Item as AllocationRow;
-                    if (row != null && row.Group != null && row.Group.GetName() == oldName)
+                    if (row != null && row.Group != null && row.Group.Name == oldName)
                     {
                         row.Group.SetName(newName);
                         row.Row.NeedsRefresh = true;
@@ -1340,7 +1340,7 @@ namespace OrderEntry2
                     AllocationRow selectedRow = list[j];
                     if (selectedRow != null && selectedRow.Group != null)
                     {
-                        Core2.AppContext.AppSession().AccountData.GetGroupManager().RemoveGroup(selectedRow.Group.GetName());
+                        Core2.AppContext.AppSession().AccountData.AccountGroups.RemoveGroup(selectedRow.Group.Name);
                     }
                 }
             }
@@ -1362,7 +1362,7 @@ namespace OrderEntry2
                 for (int i = 0; i < this.groupTable.Rows.Count; i++)
                 {
                     AllocationRow row = this.groupTable.Rows[i].Item as AllocationRow;
-                    if (row != null && row.Group != null && row.Group.GetName() == group.GetName())
+                    if (row != null && row.Group != null && row.Group.Name == group.Name)
                     {
                         found = row;
                         break;
@@ -1407,7 +1407,7 @@ namespace OrderEntry2
                 this.isUpdatingAccounts = true;
                 string[] accLogins = (from x in list
                                       select x.AccountLogin).ToArray<string>();
-                Core2.AppContext.AppSession().AccountData.GetGroupManager().AddAccounts(group, accLogins);
+                Core2.AppContext.AppSession().AccountData.AccountGroups.AddAccounts(group, accLogins);
                 this.isUpdatingAccounts = false;
                 this.SelectedGroup = group;
                 this.selectedGroup.NotifyChanged();
@@ -1453,13 +1453,13 @@ namespace OrderEntry2
                     MamAccountItem accountItem = (MamAccountItem)this.accountTable.SelectedRows[i];
                     if (accountItem.AccountItem != null)
                     {
-                        list.Add(accountItem.AccountItem.GetLogin());
+                        list.Add(accountItem.AccountItem.AccountLogin);
                     }
                 }
                 this.isUpdatingAccounts = true;
                 for (int j = 0; j < list.Count; j++)
                 {
-                    Core2.AppContext.AppSession().AccountData.GetGroupManager().RemoveAccount(group, list[j]);
+                    Core2.AppContext.AppSession().AccountData.AccountGroups.RemoveAccount(group, list[j]);
                 }
                 this.isUpdatingAccounts = false;
                 this.SelectedGroup = group;

@@ -470,10 +470,10 @@ namespace OrderEntry2
                 {
                     SlTpHolder holder = tradeItem.SlTpHolder;
                     if (holder.IsSlEmpty())
-                        return Utils.IsDefaultStopLossLimit();
+                        return Utils.IsStopLimitEnabled();
                     return !holder.IsSlLimitEmpty();
                 }
-                return Utils.IsDefaultStopLossLimit();
+                return Utils.IsStopLimitEnabled();
             }
         }
 
@@ -627,7 +627,7 @@ namespace OrderEntry2
 
             // Стоп-лимит
             this.slLimitNumeric.SetMaximum(new Decimal(9999999999));
-            this.slLimitNumeric.SetTradingNumeric(true);
+            this.slLimitNumeric.ChangeColorByTradingFlag(true);
             this.slLimitNumeric.SetValueChangedHandler(this.slLimitNumeric.GetValueChangedHandler() + new System.EventHandler(this.slLimitNumeric_ValueChanged));
 
             // TP
@@ -1327,7 +1327,7 @@ namespace OrderEntry2
 
             // Dual-price and market-offset orders have no single fixed price to enter SL/TP as, so
             // they always use offsets.
-            bool useOffset = Utils.IsOffsetModeDefault() || PriceType == PriceTypeDualPrice || PriceType == PriceTypeMarketOffset;
+            bool useOffset = Utils.GetSltpOffsetMode() || PriceType == PriceTypeDualPrice || PriceType == PriceTypeMarketOffset;
             OffsetModeView defaultMode = Utils.DefaultOffsetMode;
             switch (mode)
             {
@@ -1522,7 +1522,7 @@ namespace OrderEntry2
                 AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), sl);
                 slNumeric.GetNumeric().RoundToIncrement();
 
-                if (Utils.IsDefaultStopLossLimit())
+                if (Utils.IsStopLimitEnabled())
                 {
                     // In price mode the default stop-limit price is measured from the default stop
                     // price just computed, so sl must be set first.
@@ -1972,9 +1972,9 @@ namespace OrderEntry2
             if (!this.slNumeric.Enabled)
                 this.slEnabilityControl.CheckBox.CustomBorderPen = null;
             else if (!this.IsSlCorrectValue)
-                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.GetErrorPen();
+                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderErrorPen;
             else if (this.slNumeric.GetNumeric().Focused)
-                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.GetFocusPen();
+                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
             else
                 this.slEnabilityControl.CheckBox.CustomBorderPen = null;
         }
@@ -1984,9 +1984,9 @@ namespace OrderEntry2
             if (!this.tpNumeric.Enabled)
                 this.tpEnabilityControl.CheckBox.CustomBorderPen = null;
             else if (!this.IsTpCorrectValue)
-                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.GetErrorPen();
+                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderErrorPen;
             else if (tpNumeric.Focused)
-                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.GetFocusPen();
+                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
             else
                 this.tpEnabilityControl.CheckBox.CustomBorderPen = null;
 
@@ -2338,12 +2338,12 @@ namespace OrderEntry2
             // 
             // slLimitNumeric
             // 
-            this.slLimitNumeric.SetAltInc(new decimal(new int[] {
+            this.slLimitNumeric.SetShiftIncrement(new decimal(new int[] {
                                                                  1,
                                                                  0,
                                                                  0,
                                                                  0}));
-            this.slLimitNumeric.SetCtrlInc(new decimal(new int[] {
+            this.slLimitNumeric.SetLargeIncrement(new decimal(new int[] {
                                                                  1,
                                                                  0,
                                                                  0,

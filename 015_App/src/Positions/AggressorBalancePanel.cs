@@ -193,7 +193,7 @@ namespace Positions
             this.keh.AllowSorting = true;
             this.keh.AllowColumnReorder = true;
             this.keh.AllowTotal = true;
-            this.keh.qdn = true;
+            this.keh.sortDescending = true;
             this.keh.tableColumns[4].qzx = true;
             this.keh.tableColumns[5].qzx = true;
             this.keh.AfterEditItem += this.OnAfterEditItem;
@@ -214,7 +214,7 @@ namespace Positions
             this.kei.AllowSorting = true;
             this.kei.AllowColumnReorder = true;
             this.kei.AllowTotal = true;
-            this.kei.qdn = true;
+            this.kei.sortDescending = true;
             this.kei.tableColumns[4].qzx = true;
             this.kei.tableColumns[5].qzx = true;
             this.kei.AfterEditItem += this.OnAfterEditItem;
@@ -235,7 +235,7 @@ namespace Positions
             this.kej.AllowSorting = true;
             this.kej.AllowColumnReorder = true;
             this.kej.AllowTotal = true;
-            this.kej.qdn = true;
+            this.kej.sortDescending = true;
             this.kej.tableColumns[4].qzx = true;
             this.kej.tableColumns[5].qzx = true;
             // The Total table hides column 5, which the other three tables show.
@@ -281,7 +281,7 @@ namespace Positions
             this.keq.TabItems.__n62ea3aae0d2d4fd07c266ed7(this.keu);
             this.keq.SelectedTabIndex = 0;
             base.InitializeSearchControl(null, this.kez);
-            this.zep.Padding = new global::System.Windows.Forms.Padding(0, 0, 0, 0);
+            this.CommandHandler.Padding = new global::System.Windows.Forms.Padding(0, 0, 0, 0);
             this.CreateTradeSelector();
             this.BuildPopupMenu(false);
             this.kfh = new OrderEntry2.CollapsiblePanel(this.kfb, new global::System.Windows.Forms.Panel(), 25);
@@ -526,7 +526,7 @@ namespace Positions
         /// </summary>
         public override void populate()
         {
-            if (!Core2.AppContext.AppSession().AccountData.__nc5ef53ce921c47719b9780a4())
+            if (!Core2.AppContext.AppSession().AccountData.IsReady)
             {
                 return;
             }
@@ -846,14 +846,14 @@ namespace Positions
         {
             bool tradeTypeChanged = false;
             PropertyItem property = PropertyItem.Find(properties, "Symbol");
-            if (property != null && property.__n52a838dbc41e7db394fb808d() != null && this.kew != null)
+            if (property != null && property.Value != null && this.kew != null)
             {
-                this.kga = InstrumentFormatter.__n238dd3e5997a3a145657895e(property.__n52a838dbc41e7db394fb808d().ToString());
+                this.kga = InstrumentFormatter.__n238dd3e5997a3a145657895e(property.Value.ToString());
             }
             property = PropertyItem.Find(properties, "panel.aggressorBalancePanel.tradeType");
-            if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
+            if (property != null && property.Value is int)
             {
-                AggressorBalancePanel.IncludedTradesType includedTrades = (AggressorBalancePanel.IncludedTradesType)((int)property.__n52a838dbc41e7db394fb808d());
+                AggressorBalancePanel.IncludedTradesType includedTrades = (AggressorBalancePanel.IncludedTradesType)((int)property.Value);
                 if (this.kfs != includedTrades)
                 {
                     tradeTypeChanged = true;
@@ -867,7 +867,7 @@ namespace Positions
                 {
                     // Selected brokers are deserialized from the saved string. A null result is
                     // replaced with an empty dictionary so later lookups never hit null.
-                    this.kft = global::Serialization.SettingsSerializer.Deserialize<global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>>(property.__n52a838dbc41e7db394fb808d().ToString());
+                    this.kft = global::Serialization.SettingsSerializer.Deserialize<global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>>(property.Value.ToString());
                     if (this.kft == null)
                     {
                         this.kft = new global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>();
@@ -878,34 +878,34 @@ namespace Positions
             {
             }
             property = PropertyItem.Find(properties, "TabStrip.SelectedTab");
-            if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
+            if (property != null && property.Value is int)
             {
-                this.keq.SelectedTabIndex = (int)property.__n52a838dbc41e7db394fb808d();
+                this.keq.SelectedTabIndex = (int)property.Value;
             }
             property = PropertyItem.Find(properties, "LastSplitter1Distance");
             if (property != null)
             {
-                this.kgd = (int)property.__n52a838dbc41e7db394fb808d();
+                this.kgd = (int)property.Value;
             }
             property = PropertyItem.Find(properties, "LastSplitter2Distance");
             if (property != null)
             {
-                this.kge = (int)property.__n52a838dbc41e7db394fb808d();
+                this.kge = (int)property.Value;
             }
             property = PropertyItem.Find(properties, "LastDataCollapsedState");
             if (property != null)
             {
-                this.kgg = (bool)property.__n52a838dbc41e7db394fb808d();
+                this.kgg = (bool)property.Value;
             }
             property = PropertyItem.Find(properties, "LastDiagramsCollapsedState");
             if (property != null)
             {
-                this.kgh = (bool)property.__n52a838dbc41e7db394fb808d();
+                this.kgh = (bool)property.Value;
             }
             property = PropertyItem.Find(properties, "LastEvolutionIntimeCollapsedState");
             if (property != null)
             {
-                this.kgi = (bool)property.__n52a838dbc41e7db394fb808d();
+                this.kgi = (bool)property.Value;
             }
             this.kev.ApplyProperties(properties);
             if (tradeTypeChanged)
@@ -983,8 +983,8 @@ namespace Positions
                 return;
             }
             this.kev.RangePicker.AutoSize = true;
-            this.kfo = AggressorBalancePanel.GetSessionStart(this.kfk, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b());
-            this.kfn = AggressorBalancePanel.GetSessionEnd(this.kfk, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b());
+            this.kfo = AggressorBalancePanel.GetSessionStart(this.kfk, com.TalnoNor.Trading.util.Utils.ServerUtcTime);
+            this.kfn = AggressorBalancePanel.GetSessionEnd(this.kfk, com.TalnoNor.Trading.util.Utils.ServerUtcTime);
             this.kev.ajst.Visible = false;
             switch ((this.kev.ajss.SelectedItem as com.TalnoNor.Trading.util.Utils.ComboItem).value.ToString())
             {
@@ -1012,11 +1012,11 @@ namespace Positions
         private global::System.DateTime GetRangeEnd(global::System.DateTime selectedDate)
         {
             global::System.DateTime rangeEnd = AggressorBalancePanel.GetSessionEnd(this.kfk, selectedDate);
-            if (!(rangeEnd > com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b()))
+            if (!(rangeEnd > com.TalnoNor.Trading.util.Utils.ServerUtcTime))
             {
                 return rangeEnd;
             }
-            return com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b();
+            return com.TalnoNor.Trading.util.Utils.ServerUtcTime;
         }
 
         private void OnPanelLoad(object sender, global::System.EventArgs e)
@@ -1105,7 +1105,7 @@ namespace Positions
         private void OnSelectedTabChanged(TabChangedEventArgs ev)
         {
             this.PositionStore = (ev.NewSelectedTabItem.AttachedControl as QuickTableControls.QuickTable);
-            if (this.zep != null)
+            if (this.CommandHandler != null)
             {
                 base.SetUpSearchControl(this.PositionStore, this.kez, false);
             }
@@ -1670,7 +1670,7 @@ namespace Positions
 
         private static global::System.DateTime GetSessionStart(com.TalnoNor.Trading.cache.Session sess)
         {
-            return AggressorBalancePanel.GetSessionStart(sess, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b());
+            return AggressorBalancePanel.GetSessionStart(sess, com.TalnoNor.Trading.util.Utils.ServerUtcTime);
         }
 
         /// <summary>
@@ -1694,7 +1694,7 @@ namespace Positions
         private static global::System.DateTime GetSessionDisplayDate(com.TalnoNor.Trading.cache.Session sess)
         {
             global::System.DateTime sessionDate = AggressorBalancePanel.GetSessionStart(sess).Date;
-            global::System.DateTime dateTime = new global::System.DateTime(sessionDate.Year, sessionDate.Month, sessionDate.Day, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b().Hour, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b().Minute, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b().Second);
+            global::System.DateTime dateTime = new global::System.DateTime(sessionDate.Year, sessionDate.Month, sessionDate.Day, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Hour, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Minute, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Second);
             return Core2.AppContext.AppSession().GetSettings().ToLocalTime(dateTime, Core2.AppContext.AppSession().AccountData.DCache);
         }
 
@@ -2000,11 +2000,11 @@ namespace Positions
                 {
                     if (state)
                     {
-                        row.Cells[1, true].ForeColor = color;
+                        row.Cells[1, true].HighlightColor = color;
                     }
                     else
                     {
-                        row.Cells[1, true].ForeColor = global::System.Drawing.Color.Empty;
+                        row.Cells[1, true].HighlightColor = global::System.Drawing.Color.Empty;
                     }
                     Accounts.AggressoBalanceItem item = row.Item as Accounts.AggressoBalanceItem;
                     if (item.aofu.IsChecked != state)
@@ -2238,8 +2238,8 @@ namespace Positions
             this.kev.RangePicker.ToMaxDate = global::System.DateTime.Now.Date;
             // Both range ends default to the converted current date. The picker allows the last 90
             // days.
-            this.kev.RangePicker.Value = Core2.AppContext.AppSession().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), Core2.AppContext.AppSession().AccountData.DCache);
-            this.kev.RangePicker.ToValue = Core2.AppContext.AppSession().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), Core2.AppContext.AppSession().AccountData.DCache);
+            this.kev.RangePicker.Value = Core2.AppContext.AppSession().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, Core2.AppContext.AppSession().AccountData.DCache);
+            this.kev.RangePicker.ToValue = Core2.AppContext.AppSession().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, Core2.AppContext.AppSession().AccountData.DCache);
             this.kev.RangePicker.DateTimePickerType = com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.Range;
             this.kev.AttachToHost(null);
             this.kev.GetRangeCompleted += this.OnRangeCompleted;

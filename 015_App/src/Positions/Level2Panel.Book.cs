@@ -18,16 +18,11 @@ namespace Positions
     {
         extension(QuoteItem entry)
         {
-            /// <summary>The entry's quote (null for a working-order row).</summary>
-            public Quote2Message Quote => entry.QuoteMessage;
-
             public void SetCumulativeVolume(double volume) { entry.ExtraSize = volume; }
 
             public double GetCumulativeVolume() => entry.ExtraSize;
 
             public void SetAveragePrice(double price) { entry.ExtraPrice = price; }
-
-            public double GetAveragePrice() => entry.ExtraPrice;
         }
 
         extension(QuoteCacheBase side)
@@ -83,9 +78,6 @@ namespace Positions
         {
             /// <summary>How many market makers the route lists.</summary>
             public int GetCount() => participants.Count;
-
-            /// <summary>The market makers' names.</summary>
-            public List<string> GetNames() => participants.Names;
         }
 
         extension(QuoteCache book)
@@ -104,8 +96,8 @@ namespace Positions
                 com.TalnoNor.Trading.util.PlacedFrom placedFrom)
             {
                 var manager = TradeApplication.Instance?.TradeManager;
-                DataCache2 cache = manager?.DataCaches?.FirstOrDefault(c => c != null && ReferenceEquals(c.GetOrders(), orders));
-                var executor = cache?.GetOrderManager();
+                DataCache2 cache = manager?.DataCaches?.FirstOrDefault(c => c != null && ReferenceEquals(c.OpenOrdersCache, orders));
+                var executor = cache?.ConnectionManager;
                 return executor != null && global::OrderEntry.OrderEntryExtensions.CancelOrders(executor, ids, callback, cancelObjects, placedFrom);
             }
         }

@@ -528,7 +528,7 @@ namespace Positions
                         // Sorted books are read with the Sorted flag. Separated-source instruments
                         // also add Reset and New, and these flags are passed to GetEntries and to
                         // the comparer.
-                        Route route = value != null ? ((CachedInstrument)value).DataCache?.GetRoutes().FindRouteById(value.RouteId) : null;
+                        Route route = value != null ? ((CachedInstrument)value).DataCache?.RouteCache.FindRouteById(value.RouteId) : null;
                         if (route != null)
                         {
                             if (route.SortedMD.HasValue)
@@ -553,7 +553,7 @@ namespace Positions
                         // every level row.
                         expirationData = instrument != null ? Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(instrument.Exp2) : null;
 
-                        footerPanel.Instrument = instrument;
+                        footerPanel.DisplayMode = instrument;
 
                         SubscribeOnInsturmentEvents(instrument);
 
@@ -735,13 +735,13 @@ namespace Positions
                 // subscription here needs a matching unsubscribe there. They are the order book's
                 // (GetDataCache().GetOrders()) and the data cache's RemovePositionEvent, as the scalper's.
                 scrollBar.SubscribeForParentContainerMouseEvents(null);
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionOpened += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionModified += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().RemovePositionEvent += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionClosed += OnTradingDataChanged;
-                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderOpened += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionOpened += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionModified += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderChanged += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.RemovePositionEvent += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionClosed += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderRemoved += OnTradingDataChanged;
 
                 refreshTimer = new System.Threading.Timer(OnRefreshTimer);
                 refreshTimer.Change(100, 200);
@@ -889,7 +889,7 @@ namespace Positions
                 double maxVolume = 0;
                 // minVolume starts from the first entry's size. If that entry has no quote, this
                 // throws before the loop that skips null quotes is reached.
-                double minVolume = copyDictionary.Count != 0 ? copyDictionary[0].Quote.Size : 0;
+                double minVolume = copyDictionary.Count != 0 ? copyDictionary[0].QuoteMessage.Size : 0;
 
                 // Working orders are merged in only when IsRefreshPending is set. The list is
                 // copied first so the entries returned by the book are not changed, then each
@@ -978,10 +978,10 @@ namespace Positions
                 {
                     for (int i = 0; i < copyDictionary.Count; i++)
                     {
-                        if (copyDictionary[i].Quote != null)
+                        if (copyDictionary[i].QuoteMessage != null)
                         {
-                            maxVolume = copyDictionary[i].Quote.Size > maxVolume ? copyDictionary[i].Quote.Size : maxVolume;
-                            minVolume = copyDictionary[i].Quote.Size < minVolume ? copyDictionary[i].Quote.Size : minVolume;
+                            maxVolume = copyDictionary[i].QuoteMessage.Size > maxVolume ? copyDictionary[i].QuoteMessage.Size : maxVolume;
+                            minVolume = copyDictionary[i].QuoteMessage.Size < minVolume ? copyDictionary[i].QuoteMessage.Size : minVolume;
                         }
                     }
 
@@ -999,10 +999,10 @@ namespace Positions
                 {
                     for (int i = 0; i < copyDictionary.Count; i++)
                     {
-                        if (copyDictionary[i].Quote != null)
+                        if (copyDictionary[i].QuoteMessage != null)
                         {
-                            maxLevelTime = copyDictionary[i].Quote.cTime > maxLevelTime ? copyDictionary[i].Quote.cTime : maxLevelTime;
-                            minLevelTime = copyDictionary[i].Quote.cTime < minLevelTime ? copyDictionary[i].Quote.cTime : minLevelTime;
+                            maxLevelTime = copyDictionary[i].QuoteMessage.cTime > maxLevelTime ? copyDictionary[i].QuoteMessage.cTime : maxLevelTime;
+                            minLevelTime = copyDictionary[i].QuoteMessage.cTime < minLevelTime ? copyDictionary[i].QuoteMessage.cTime : minLevelTime;
                         }
                     }
                 }
@@ -1039,7 +1039,7 @@ namespace Positions
                         continue;
                     }
 
-                    var msg = levelItem.Quote;
+                    var msg = levelItem.QuoteMessage;
                     // Only normal quotes with a price add to the cumulative volume and the
                     // average. Other rows keep the running totals of the rows above them.
                     if (msg.QuoteType == Leve2QuoteType.MMMQUOTE
@@ -1059,7 +1059,7 @@ namespace Positions
                     deltaVolume = cumulativeVolume;
 
                     var temp = new LevelItem(instrument, msg, priceLeverCount, depthModel, expirationData,
-                        levelItem.GetCumulativeVolume(), levelItem.GetAveragePrice());
+                        levelItem.GetCumulativeVolume(), levelItem.ExtraPrice);
 
                     double cp = msg.Price;
 
@@ -1092,14 +1092,14 @@ namespace Positions
                     else if (DisplayMode == DepthMode.Volume || DisplayMode == DepthMode.FixedVolume)
                     {
                         temp.SetBackBrush(BrushFactory.CreateSolidBrush(
-                            GetVolumeColor(MostSaturatedBidForeBrush.GetColor(), MostSaturatedAskForeBrush.GetColor(), isBid, minVolume, residual, levelItem.Quote.Size)));
+                            GetVolumeColor(MostSaturatedBidForeBrush.GetColor(), MostSaturatedAskForeBrush.GetColor(), isBid, minVolume, residual, levelItem.QuoteMessage.Size)));
 
                         temp.SetForeBrush((isBid ? MostSaturatedBidBackBrush : MostSaturatedAskBackBrush).GetBrush());
                     }
                     else if (DisplayMode == DepthMode.Time)
                     {
                         var color = isBid ? MostSaturatedBidForeBrush.GetColor() : MostSaturatedAskForeBrush.GetColor();
-                        var deltaticks = levelItem.Quote.cTime - minLevelTime;
+                        var deltaticks = levelItem.QuoteMessage.cTime - minLevelTime;
                         // Alpha runs from 25 for the oldest level to 255 for the newest. When all
                         // times are equal, 0/0 gives NaN and the alpha falls back to 25.
                         var alpha = deltaticks.TotalMilliseconds / timeDelta.TotalMilliseconds;
@@ -1116,8 +1116,8 @@ namespace Positions
                         temp.SetBackBrush(layerBackBrushes[bkd][layerIndex].GetBrush());
                         temp.SetForeBrush(layerForeBrushes[bkd][layerIndex].GetBrush());
 
-                        string marketMaker = levelItem.Quote.Source;
-                        double size = levelItem.Quote.Size;
+                        string marketMaker = levelItem.QuoteMessage.Source;
+                        double size = levelItem.QuoteMessage.Size;
                         // Whichever of source and size is applied second wins where the two
                         // overlap, so the order is chosen from the source-coloring flag.
                         if (parentPanel.ColorRowBySource)
@@ -1159,7 +1159,7 @@ namespace Positions
                         // time seen on that side during the previous rebuild. Both times start at
                         // DateTime.MaxValue, so no row is highlighted on the first pass or after
                         // the mode is turned off.
-                        if (levelItem.Quote.cTime > (isBid ? lastBidTime : lastAskTime))
+                        if (levelItem.QuoteMessage.cTime > (isBid ? lastBidTime : lastAskTime))
                         {
                             temp.Highlight(NewOrderBackColor.GetBrush(), NewOrderForeColor.GetBrush());
                         }
@@ -1341,7 +1341,7 @@ namespace Positions
                     // does not change the panel's selected quantity.
                     int tempCount = orderEntryPanel.OrderEntryState.GetQuantityIndex();
 
-                    if (AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { orderEntryPanel.SelectedAccount }, instrument, ot, orderEntryPanel.OrderEntryState.GetProductType())).IsAllowed)
+                    if (AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { orderEntryPanel.SelectedAccount }, instrument, ot, orderEntryPanel.OrderEntryState.ProductType)).IsAllowed)
                     {
                         orderEntryPanel.OrderEntryState.SetPlacedFrom(PlacedFrom.MARKETDEPTH);
 
@@ -1359,7 +1359,7 @@ namespace Positions
                             side,
                             qty,
                             orderEntryPanel.Duration,
-                            orderEntryPanel.OrderEntryState.GetProductType(),
+                            orderEntryPanel.OrderEntryState.ProductType,
                             lockedPrice,
                             false,
                             false,
@@ -1399,7 +1399,7 @@ namespace Positions
                     return false;
                 }
 
-                Route route = ((CachedInstrument)Instrument2).DataCache?.GetRoutes().FindRouteByName(Instrument2.RouteName);
+                Route route = ((CachedInstrument)Instrument2).DataCache?.RouteCache.FindRouteByName(Instrument2.RouteName);
                 return route != null && route.IsAllowableOrderType(OrderTypeMarket) && Instrument2.IsAllowOrderType(OrderTypeMarket);
             }
 
@@ -1421,7 +1421,7 @@ namespace Positions
             {
                 if (obj is List<string> && instrument != null)
                 {
-                    ((CachedInstrument)instrument).DataCache?.GetOrders().CancelOrders((List<string>)obj, null, null, PlacedFrom.MARKETDEPTH);
+                    ((CachedInstrument)instrument).DataCache?.OpenOrdersCache.CancelOrders((List<string>)obj, null, null, PlacedFrom.MARKETDEPTH);
                 }
             }
 
@@ -1857,7 +1857,7 @@ namespace Positions
 
             public bool IsRefreshDue(bool doubled, out long now)
             {
-                now = Utils.GetUtcNow().Ticks;
+                now = Utils.ServerUtcTime.Ticks;
                 // The window is 0.1 s, or 0.3 s when doubled. DateTime ticks are 100 ns each, so
                 // 1000000 ticks are 0.1 s.
                 if ((now - lastUpdateTicks) > (doubled ? 3000000 : 1000000))
@@ -2021,7 +2021,7 @@ namespace Positions
                     // bid-side action below sends it with the buy side.
                     ScalperControl.PlaceOrder(
                         orderEntryPanel.OrderEntryState, instrument, orderEntryPanel.SelectedAccount, OrderTypeMarket
-                        , price, SideSell, orderSize, orderEntryPanel.Duration, orderEntryPanel.OrderEntryState.GetProductType()
+                        , price, SideSell, orderSize, orderEntryPanel.Duration, orderEntryPanel.OrderEntryState.ProductType
                         , 0, false, false, 0, OrderSide.Default, null, false, 0, OrderSide.Default, null, false, 0, 0, true);
                 }
             }
@@ -2043,7 +2043,7 @@ namespace Positions
 
                     ScalperControl.PlaceOrder(
                         orderEntryPanel.OrderEntryState, instrument, orderEntryPanel.SelectedAccount, OrderTypeMarket
-                        , price, SideBuy, orderSize, orderEntryPanel.Duration, orderEntryPanel.OrderEntryState.GetProductType()
+                        , price, SideBuy, orderSize, orderEntryPanel.Duration, orderEntryPanel.OrderEntryState.ProductType
                         , 0, false, false, 0, OrderSide.Default, null, false, 0, OrderSide.Default, null, false, 0, 0, true);
                 }
             }
@@ -2058,7 +2058,7 @@ namespace Positions
                 // distinct non-empty sources found in both sides of the book.
                 if (marketMakers?.GetCount() > 0)
                 {
-                    return marketMakers.GetNames();
+                    return marketMakers.Names;
                 }
 
                 Charting3.QuoteCacheBase bidsRO;
@@ -2069,7 +2069,7 @@ namespace Positions
                     var bids = bidsRO.GetAllEntries();
                     var asks = asksRO.GetAllEntries();
 
-                    ret = bids.Union(asks).Where(v => !string.IsNullOrEmpty(v.Quote.Source)).Select(v => v.Quote.Source).Distinct().ToList();
+                    ret = bids.Union(asks).Where(v => !string.IsNullOrEmpty(v.QuoteMessage.Source)).Select(v => v.QuoteMessage.Source).Distinct().ToList();
                 }
 
                 return ret;
@@ -2132,7 +2132,7 @@ namespace Positions
             {
                 if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Symbol, instrument))
                 {
-                    long now = Utils.GetUtcNow().Ticks;
+                    long now = Utils.ServerUtcTime.Ticks;
                     // lastUpdateTicks moves forward at most once every 0.1 s, and the redraw is
                     // flagged on every change for this instrument.
                     if ((now - lastUpdateTicks) > 1000000)
@@ -2406,13 +2406,13 @@ namespace Positions
                         refreshTimer.Dispose();
                     }
 
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionOpened -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionModified -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().RemovePositionEvent -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionClosed -= OnTradingDataChanged;
-                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderOpened -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionOpened -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionModified -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderChanged -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.RemovePositionEvent -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionClosed -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderRemoved -= OnTradingDataChanged;
 
                     UnsubscribeOnInsturmentEvents(instrument);
 

@@ -57,7 +57,7 @@ namespace Positions
 
         protected virtual List<IPosition> GetPositionList()
         {
-            var res = FeatureToggles.FeatureFlags.GetTradingCache().GetPositions();
+            var res = FeatureToggles.FeatureFlags.GetTradingCache().ActivePositions;
 
             res.AddRange(FeatureToggles.FeatureFlags.GetTradingCache().GetCompetitionPositions());
             res.AddRange(FeatureToggles.FeatureFlags.GetTradingCache().GetWatchlistPositions());
@@ -138,7 +138,7 @@ namespace Positions
             // cancelled.
             PositionStore.BeginUpdate();
             PositionStore.IsUpdating = true;
-            PositionStore.Clear();
+            PositionStore.ResetRows();
         }
 
         private void ApplyAccountCurrency()
@@ -213,14 +213,14 @@ namespace Positions
 
             // Positions are not loaded until account integration completes; a later populate call
             // is needed to fill the panel.
-            if (!Core2.AppContext.AppSession().AccountData.IsIntegrationCompleted())
+            if (!Core2.AppContext.AppSession().AccountData.IsReady)
             {
                 return;
             }
 
             if (!FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SHOW_POSITIONS", null))
             {
-                PositionStore.Clear();
+                PositionStore.ResetRows();
                 return;
             }
 
@@ -346,7 +346,7 @@ namespace Positions
                         {
                             // A repeated id overwrites the same key, so each group is closed only
                             // once.
-                            groupsPositions[groupNumber] = Core2.AppContext.AppSession().AccountData.GetCache().OpenOrdersCache.GetGroupPositions(groupNumber);
+                            groupsPositions[groupNumber] = Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.GetGroupPositions(groupNumber);
                         }
                     }
 
@@ -420,7 +420,7 @@ namespace Positions
             {
                 if (host != null)
                 {
-                    List<IPosition> positions = host.GetCache().OpenOrdersCache.GetGroupPositions(groupId);
+                    List<IPosition> positions = host.DCache.OpenOrdersCache.GetGroupPositions(groupId);
                     if (positions.Count > 0)
                     {
                         ThreadPool2.QueueUserWorkItem(CloseGroupPositionsCallback, new object[] { positions, placedFrom });

@@ -289,7 +289,7 @@ namespace Positions
             if (statements.Count==0)
             {
                 _waitingControler.Stop();
-                PositionStore.EmptyMessage = PositionStore.Rows.Count == 0 ? noDataString : null;
+                PositionStore.EmptyText = PositionStore.Rows.Count == 0 ? noDataString : null;
             }
             else
             {
@@ -307,7 +307,7 @@ namespace Positions
                 PositionStore.RequestRepaint();
               PositionStore.RebuildGroups(null);
                 _waitingControler.Stop();
-                PositionStore.EmptyMessage = PositionStore.Rows.Count == 0 ? noDataString : null;
+                PositionStore.EmptyText = PositionStore.Rows.Count == 0 ? noDataString : null;
             }
         }
         public  void LoadInBackground(object obj)
@@ -348,7 +348,7 @@ namespace Positions
         {
             // Each report gets its own row item. GetOrCreateRow must run before ApplyValueToCell
             // so the item has a row to write to.
-            StatementItem panel = new StatementItem(statement, Core.CurrentSessionSettings);
+            StatementItem panel = new StatementItem(statement, Core.GetSettings());
             PositionStore.GetOrCreateRow(panel);
             panel.ApplyValueToCell();
         }

@@ -329,7 +329,7 @@ namespace Positions
             else
             {
                 this.InitializeSearchControl(null, SymbolsLookupPanel);
-                zep.Padding = new Padding(0, 0, 0, 0);
+                CommandHandler.Padding = new Padding(0, 0, 0, 0);
             }
 
             this.symbolsLookup = new AdvancedSymbolLookup(app.AccountData, ChartPane.Tick2, (ChartSymbol)null);
@@ -454,10 +454,10 @@ namespace Positions
         {
             if (settings != null)
             {
-                if (settings.__n45c5851b047162d0a9026e41 == __n1aee3bbaf8a7a907dee17e66.DateRange)
+                if (settings.mode == __n1aee3bbaf8a7a907dee17e66.DateRange)
                 {
                     double from, to;
-                    if (settings.__n5af187980a312557eb51b059.__nb30ec24d30b535f9576205fa(out from, out to))
+                    if (settings.dateRange.__nb30ec24d30b535f9576205fa(out from, out to))
                         this.LoadInstrumentForPeriod(instrument, new DateTime((long)from), new DateTime((long)to), brokerFilter, onlyMainSession);
                 }
             }
@@ -490,8 +490,8 @@ namespace Positions
             }
 
             var session = Core2.AppContext.AppSession();
-            DateTime from = session.CurrentSessionSettings.ToLocalTime(dt1, session.AccountData.DCache);
-            DateTime to = session.CurrentSessionSettings.ToLocalTime(dt2, session.AccountData.DCache);
+            DateTime from = session.GetSettings().ToLocalTime(dt1, session.AccountData.DCache);
+            DateTime to = session.GetSettings().ToLocalTime(dt2, session.AccountData.DCache);
 
             GetTicksDataInternal(from, to, brokerFilter, onlyMainSession);
             // Live messages in history mode are shown only when they fall inside the original
@@ -579,8 +579,8 @@ namespace Positions
                 com.TalnoNor.Trading.cache.Account account = session.AccountData?.GetCurrentUser()?.Account;
                 // The bounds are converted back through session settings into tick counts. Later
                 // these ticks are compared directly with each tick's time field.
-                long dt12 = session.CurrentSessionSettings.__n7cad954dcbc1751a5356b189(dt1_, session.AccountData.DCache, false).Ticks;
-                long dt22 = session.CurrentSessionSettings.__n7cad954dcbc1751a5356b189(dt2_, session.AccountData.DCache, false).Ticks;
+                long dt12 = session.GetSettings().__n7cad954dcbc1751a5356b189(dt1_, session.AccountData.DCache, false).Ticks;
+                long dt22 = session.GetSettings().__n7cad954dcbc1751a5356b189(dt2_, session.AccountData.DCache, false).Ticks;
 
                 var data = new __na3352957f0d2c28d331a7c23();
                 data.InstrumentsAccount = account != null ? account.AccountId : "";
@@ -593,11 +593,11 @@ namespace Positions
                 data.__n899b3e39b712f549fc2ed9e0(new TimeFrame(
                     newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? 4 : 1,
                     account != null ? account.SpreadPlan : null));
-                data.__nd62cb066ff6dada05bf6fe2d().__n7d1f8eac72930b856ed8ca32(onlyMainSession);
+                data.Options.__n7d1f8eac72930b856ed8ca32(onlyMainSession);
 
                 // Конец периода не позже текущего времени
-                long epochNowDST = Utils.__ncc2d7961bc5e06ffccdd308b().Ticks;
-                if (dt22 > Utils.__ncc2d7961bc5e06ffccdd308b().Ticks)
+                long epochNowDST = Utils.ServerUtcTime.Ticks;
+                if (dt22 > Utils.ServerUtcTime.Ticks)
                     dt22 = epochNowDST;
 
                 try
@@ -660,8 +660,8 @@ namespace Positions
                                 data_.cTime = tick.LeftTime;
                                 if (histBuffer != null && tick.Kind.HasValue)
                                 {
-                                    data_.BuyerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.__n5bce2150a0298dbcc26dd494);
-                                    data_.SellerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.__nca73393de7e3a06129bdcd9c);
+                                    data_.BuyerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.High16);
+                                    data_.SellerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.Low16);
                                 }
                                 AddTradeItem(data_, newInstrument);
                             }
@@ -1083,7 +1083,7 @@ namespace Positions
                 {
                     // The session setting is the default. LotsMode.Lots and LotsMode.RealSize
                     // override it in either direction, and only General follows the session.
-                    bool useLots = Core2.AppContext.AppSession().CurrentSessionSettings.__n2e956e9cfed586ad4f1a10a1();
+                    bool useLots = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
                     if (this.LotsMode == LotsMode.Lots) useLots = true;
                     else if (this.LotsMode == LotsMode.RealSize) useLots = false;
                     // Lots are applied only in RealVolumeWSingleTick mode. In other modes history
@@ -1132,7 +1132,7 @@ namespace Positions
                             {
                                 tsQuote = new TimeSalesItem(itemCounter.ToString(), instrument, mess.cTime, bid, mess.Price, Qty,
                                     mess.Exchange, ask, 0, 0, "", FeatureToggles.CurrentSessionSettings, correctAgressorFlag,
-                                    itemColors.__nd33fa3850ca81cb4bd5079b6(), itemColors.__n66c702d7d4b7c4184dae33e2());
+                                    itemColors.FirstColor, itemColors.SecondColor);
                             }
                             else if (!_showOnlyDifferentCounterparties || mess.BuyerSource != mess.SellerSource)
                             {
@@ -1140,7 +1140,7 @@ namespace Positions
                                     bid, mess.Price, Qty, isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Bid ? "-" : mess.BuyerSource, 
                                     isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Ask ? "-" : mess.SellerSource, ask, 0, 0, "", 
                                     FeatureToggles.CurrentSessionSettings, correctAgressorFlag,
-                                    itemColors.__nd33fa3850ca81cb4bd5079b6(), itemColors.__n66c702d7d4b7c4184dae33e2());
+                                    itemColors.FirstColor, itemColors.SecondColor);
                             }
 
                             // This path is reached only for the filtered-out print. itemCounter is
@@ -1574,68 +1574,68 @@ namespace Positions
                 base.CallbackColorProperties(properties);
                 //Обновление подсветки Uptick/Downtick
                 PropertyItem property = PropertyItem.Find(properties, "property.UpTick");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    var colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
+                    var colorProperty = (ColorPair)property.Value;
                     for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                     {
-                        PositionStore.tableColumns[i].ValueUpForeColor = PickColor(PositionStore.tableColumns[i].ValueUpForeColor, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                        PositionStore.tableColumns[i].ValueUpBackColor = PickColor(PositionStore.tableColumns[i].ValueUpBackColor, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                        PositionStore.tableColumns[i].ValueUpForeColor = PickColor(PositionStore.tableColumns[i].ValueUpForeColor, colorProperty.FirstColor);
+                        PositionStore.tableColumns[i].ValueUpBackColor = PickColor(PositionStore.tableColumns[i].ValueUpBackColor, colorProperty.SecondColor);
                     }
                 }
                 property = PropertyItem.Find(properties, "property.DownTick");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    var colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
+                    var colorProperty = (ColorPair)property.Value;
                     for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                     {
-                        PositionStore.tableColumns[i].ValueDownForeColor = PickColor(PositionStore.tableColumns[i].ValueDownForeColor, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                        PositionStore.tableColumns[i].ValueDownBackColor = PickColor(PositionStore.tableColumns[i].ValueDownBackColor, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                        PositionStore.tableColumns[i].ValueDownForeColor = PickColor(PositionStore.tableColumns[i].ValueDownForeColor, colorProperty.FirstColor);
+                        PositionStore.tableColumns[i].ValueDownBackColor = PickColor(PositionStore.tableColumns[i].ValueDownBackColor, colorProperty.SecondColor);
                     }
                 }
 
                 //Цвета сделок, пустые цвета не применяются
                 property = PropertyItem.Find(properties, "property.cMIDLO");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cMIDLO = PickColor(cMIDLO, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cMIDLOBackground = PickColor(cMIDLOBackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    ColorPair colorProperty = (ColorPair)property.Value;
+                    cMIDLO = PickColor(cMIDLO, colorProperty.FirstColor);
+                    cMIDLOBackground = PickColor(cMIDLOBackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cBIDLO");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cBIDLO = PickColor(cBIDLO, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cBIDLObackground = PickColor(cBIDLObackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    ColorPair colorProperty = (ColorPair)property.Value;
+                    cBIDLO = PickColor(cBIDLO, colorProperty.FirstColor);
+                    cBIDLObackground = PickColor(cBIDLObackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cBID");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cBID = PickColor(cBID, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cBIDbackground = PickColor(cBIDbackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    ColorPair colorProperty = (ColorPair)property.Value;
+                    cBID = PickColor(cBID, colorProperty.FirstColor);
+                    cBIDbackground = PickColor(cBIDbackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cASKHI");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cASKHI = PickColor(cASKHI, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cASKHIbackground = PickColor(cASKHIbackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    ColorPair colorProperty = (ColorPair)property.Value;
+                    cASKHI = PickColor(cASKHI, colorProperty.FirstColor);
+                    cASKHIbackground = PickColor(cASKHIbackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cASK");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cASK = PickColor(cASK, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cASKbackground = PickColor(cASKbackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    ColorPair colorProperty = (ColorPair)property.Value;
+                    cASK = PickColor(cASK, colorProperty.FirstColor);
+                    cASKbackground = PickColor(cASKbackground, colorProperty.SecondColor);
                 }
                 property = PropertyItem.Find(properties, "property.cQUOTE");
-                if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (property != null && property.Value is ColorPair)
                 {
-                    ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
-                    cQUOTE = PickColor(cQUOTE, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                    cQUOTEbackground = PickColor(cQUOTEbackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                    ColorPair colorProperty = (ColorPair)property.Value;
+                    cQUOTE = PickColor(cQUOTE, colorProperty.FirstColor);
+                    cQUOTEbackground = PickColor(cQUOTEbackground, colorProperty.SecondColor);
                 }
 
                 if (PositionStore == null) return;
@@ -1661,7 +1661,7 @@ namespace Positions
                 if (item != null)
                 {
                     ColorPair itemColors = GetItemColors(item.Kind);
-                    item.SetColors(itemColors.__nd33fa3850ca81cb4bd5079b6(), itemColors.__n66c702d7d4b7c4184dae33e2());
+                    item.SetColors(itemColors.FirstColor, itemColors.SecondColor);
                     setAskStateColor(item, row);
                 }
             }
@@ -1835,7 +1835,7 @@ namespace Positions
                 double askQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.AskSize, 0.0);
                 double bidQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.BidSize, 0.0);
 
-                bool account = Core2.AppContext.AppSession().CurrentSessionSettings.__n2e956e9cfed586ad4f1a10a1();
+                bool account = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
                 if (LotsMode == LotsMode.Lots)
                 {
                     account = true; // перевести в лоты
@@ -1946,12 +1946,12 @@ namespace Positions
                 case PriceDirection.Up:
                     // Column 7 shows the ask and column 6 the bid. Their tick colours come from
                     // column 0's up and down settings.
-                    tsq.Cells[7, true].ForeColor = PositionStore.tableColumns[0].ValueUpForeColor;
-                    tsq.Cells[7, true].BackColor = PositionStore.tableColumns[0].ValueUpBackColor;
+                    tsq.Cells[7, true].HighlightColor = PositionStore.tableColumns[0].ValueUpForeColor;
+                    tsq.Cells[7, true].FillColor = PositionStore.tableColumns[0].ValueUpBackColor;
                     break;
                 case PriceDirection.Down:
-                    tsq.Cells[7, true].ForeColor = PositionStore.tableColumns[0].ValueDownForeColor;
-                    tsq.Cells[7, true].BackColor = PositionStore.tableColumns[0].ValueDownBackColor;
+                    tsq.Cells[7, true].HighlightColor = PositionStore.tableColumns[0].ValueDownForeColor;
+                    tsq.Cells[7, true].FillColor = PositionStore.tableColumns[0].ValueDownBackColor;
                     break;
                 default:
                     break;
@@ -1960,12 +1960,12 @@ namespace Positions
             switch (item.aoxv)
             {
                 case PriceDirection.Up:
-                    tsq.Cells[6, true].ForeColor = PositionStore.tableColumns[0].ValueUpForeColor;
-                    tsq.Cells[6, true].BackColor = PositionStore.tableColumns[0].ValueUpBackColor;
+                    tsq.Cells[6, true].HighlightColor = PositionStore.tableColumns[0].ValueUpForeColor;
+                    tsq.Cells[6, true].FillColor = PositionStore.tableColumns[0].ValueUpBackColor;
                     break;
                 case PriceDirection.Down:
-                    tsq.Cells[6, true].ForeColor = PositionStore.tableColumns[0].ValueDownForeColor;
-                    tsq.Cells[6, true].BackColor = PositionStore.tableColumns[0].ValueDownBackColor;
+                    tsq.Cells[6, true].HighlightColor = PositionStore.tableColumns[0].ValueDownForeColor;
+                    tsq.Cells[6, true].FillColor = PositionStore.tableColumns[0].ValueDownBackColor;
                     break;
                 default:
                     break;
@@ -2000,7 +2000,7 @@ namespace Positions
 
                 property = new PropertyItem("LotsMode", (int)LotsMode, 185, "property.appearance");
                 property.PropertyOrder = -1;
-                property.ArgAsObject = new object[] { new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new string[] { Core.CurrentSessionSettings.__n2e956e9cfed586ad4f1a10a1() ? Localization2.Translate("MDLotsMode.General.lots") : Localization2.Translate("MDLotsMode.General.real size") }, null), 0),
+                property.ArgAsObject = new object[] { new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new string[] { Core.GetSettings().IsQuantityInLots ? Localization2.Translate("MDLotsMode.General.lots") : Localization2.Translate("MDLotsMode.General.real size") }, null), 0),
                     new Utils.ComboItem(Localization2.Translate("MDLotsMode.Lots"), 2),
                     new Utils.ComboItem(Localization2.Translate("MDLotsMode.RealSize"), 1) };
                 properties.Add(property);
@@ -2061,25 +2061,25 @@ namespace Positions
             {
                 PropertyItem prop = PropertyItem.Find(properties, "property.MaxRowsTable");
                 if (prop != null)
-                    PositionStore.MaxRowCount = (int)prop.__n52a838dbc41e7db394fb808d();
+                    PositionStore.MaxRowCount = (int)prop.Value;
 
                 if (drawAskBidForTrades)
                 {
                     prop = PropertyItem.Find(properties, "property.IsShowAskBidInfo");
-                    if (prop != null && prop.__n52a838dbc41e7db394fb808d() is bool)
-                        this.IsAskBidInfoVisible = (bool)prop.__n52a838dbc41e7db394fb808d();
+                    if (prop != null && prop.Value is bool)
+                        this.IsAskBidInfoVisible = (bool)prop.Value;
                 }
 
                 prop = PropertyItem.Find(properties, "property.IsAggregated");
 
-                if (prop != null && prop.__n52a838dbc41e7db394fb808d() is bool)
-                    this.isQuoteLevel2 = (bool)prop.__n52a838dbc41e7db394fb808d();
+                if (prop != null && prop.Value is bool)
+                    this.isQuoteLevel2 = (bool)prop.Value;
 
 
                 prop = PropertyItem.Find(properties, "HideScrollBar");
 
-                if (PositionStore != null && prop != null && prop.__n52a838dbc41e7db394fb808d() is bool)
-                    PositionStore.qiw = (bool)prop.__n52a838dbc41e7db394fb808d();
+                if (PositionStore != null && prop != null && prop.Value is bool)
+                    PositionStore.qiw = (bool)prop.Value;
 
                 // LotsMode may come back as an int or as a numeric string. Anything else keeps the
                 // current mode. The combo values are General 0, RealSize 1 and Lots 2.
@@ -2100,15 +2100,15 @@ namespace Positions
 
                 if (prop != null)
                 {
-                    showAsLots = ((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).IsChecked;
-                    RoundedLotsPrecision = (int)((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).Amount;
+                    showAsLots = ((RoundingSetting)prop.Value).IsChecked;
+                    RoundedLotsPrecision = (int)((RoundingSetting)prop.Value).Amount;
                 }
 
                 prop = PropertyItem.Find(properties, "property.Time format");
 
-                if (PositionStore != null && prop != null && prop.__n52a838dbc41e7db394fb808d() is string)
+                if (PositionStore != null && prop != null && prop.Value is string)
                 {
-                    timeFormat = prop.__n52a838dbc41e7db394fb808d().ToString();
+                    timeFormat = prop.Value.ToString();
                     // A new time format is also pushed into rows that already exist, so old and
                     // new rows look the same.
                     for (var i = 0; i < PositionStore.Rows.Count; i++)
@@ -2118,7 +2118,7 @@ namespace Positions
                 prop = PropertyItem.Find(properties, "symbol");
                 if (prop != null)
                 {
-                    string descrToSelect = prop.__n52a838dbc41e7db394fb808d() as string;
+                    string descrToSelect = prop.Value as string;
                     if (descrToSelect != null && descrToSelect.Length > 0)
                     {
                         // The stored symbol is kept and selected later by PopulateSymbols. It is
@@ -2131,7 +2131,7 @@ namespace Positions
                 // This cast throws if the value is not a bool. The catch below then logs the error
                 // and skips this setting.
                 if (prop != null)
-                    _showOnlyDifferentCounterparties = (bool)prop.__n52a838dbc41e7db394fb808d();
+                    _showOnlyDifferentCounterparties = (bool)prop.Value;
             }
             catch (Exception ex)
             {

@@ -38,7 +38,7 @@ namespace QuickTableControls
 			// Set only on the very first row created, so it marks when rows started arriving.
 			if (firstRowTicks == 0L)
 			{
-				firstRowTicks = Utils.GetCurrentTime().Ticks;
+				firstRowTicks = Utils.ServerTime.Ticks;
 			}
 			rowCreateCount++;
 			TableRow row = null;
@@ -160,7 +160,7 @@ namespace QuickTableControls
 					else
 					{
 						group = new GroupRow(this);
-						group.Title = row.Cells[scrollDirection, true].GroupLabel ?? row.Cells[scrollDirection, true].Text;
+						group.GroupName = row.Cells[scrollDirection, true].GroupLabel ?? row.Cells[scrollDirection, true].Text;
 						group.GroupKey = row.Cells[scrollDirection, true].GroupValue;
 						visibleRows[groupKey] = group;
 						if (autoExpandGroups)

@@ -176,10 +176,6 @@ namespace QuickTableControls
         public bool TouchScrolling { get; set; }
         public bool UseFastRow { get; set; }
 
-        public void RefreshList()
-        {
-            RefreshItems();
-        }
             /// <summary>The panel's tool strip shown with the table (the returns and groups panels hand it over); held.</summary>
         public System.Windows.Forms.ToolStrip LinkedToolBar { get; set; }
 
@@ -228,7 +224,7 @@ namespace QuickTableControls
         /// <summary>The rows take their items' current values again (= RefreshItems; the positions panel after applying settings).</summary>
         public void RefreshData()
         {
-            RefreshItems();
+            ApplyLink();
         }
 
         /// <summary>The rows by item id under the positions panel's name (it asks whether any position row exists).</summary>
@@ -269,7 +265,7 @@ namespace QuickTableControls
                 return;
             var cell = rows[hit.RowIndex].Cells[hit.ColumnIndex, true];
             if (cell != null)
-                ShowTooltip(cell.ToolTip, shownTooltipArea);
+                ShowTooltip(cell.TooltipText, shownTooltipArea);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Scalper
         /// </summary>
         public void UpdateLadder()
         {
-            var utcTicks = com.TalnoNor.Trading.util.Utils.GetServerNow().Ticks;
+            var utcTicks = com.TalnoNor.Trading.util.Utils.ServerTime.Ticks;
 
             // The indicator bars are advanced before the trading-allowed check so they keep moving
             // even when trading is off.
@@ -123,17 +123,17 @@ namespace Scalper
                 refreshTimer = null;
             }
 
-            var dataCache = Core2.AppContext.AppSession().AccountData.GetDataCache();
+            var dataCache = Core2.AppContext.AppSession().AccountData.DCache;
             // Each removal passes a fresh delegate for the same method and target; delegate
             // equality matches these against the handlers that were added.
-            dataCache.GetOrders().OrderOpened -= new Action<DataCache, Order>(HandleBaseOrderChanged);
-            dataCache.GetOrders().PositionOpened -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-            dataCache.GetOrders().PositionClosed -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-            dataCache.GetOrders().OrderChanged -= new TradeHistory.OrderEventHandler(HandleOrderUpdated);
+            dataCache.OpenOrdersCache.OrderOpened -= new Action<DataCache, Order>(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.PositionOpened -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.PositionClosed -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.OrderChanged -= new TradeHistory.OrderEventHandler(HandleOrderUpdated);
             dataCache.RemovePositionEvent -= new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
-            dataCache.GetOrders().PositionUpdated -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-            dataCache.GetOrders().PositionModified -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-            dataCache.GetOrders().OrderRemoved -= new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.PositionUpdated -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.PositionModified -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.OrderRemoved -= new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
 
             if (orderBuilder != null)
             {
@@ -546,7 +546,7 @@ namespace Scalper
             // Auto-centering runs only once per request and never while a queued move is still
             // playing out; a zero tick size, centre or top/bottom price would make the tick counts
             // below meaningless.
-            if (scaleSettings.TickSize != 0 && !centeringInProgress && bottomPrice != 0 && topPrice != 0 && scaleSettings.GetCenterPrice() != 0 && needsAutocenter)
+            if (scaleSettings.PointSize != 0 && !centeringInProgress && bottomPrice != 0 && topPrice != 0 && scaleSettings.GetCenterPrice() != 0 && needsAutocenter)
             {
                 var linesToBottomLine = (int)instrument.CaclulateTicks(scaleSettings.GetCenterPrice(), (decimal)bottomPrice - (decimal)scaleSettings.GetCenterPrice(), true) * Math.Sign(scaleSettings.GetCenterPrice() - bottomPrice);
                 var linesToTopLine = (int)instrument.CaclulateTicks(topPrice, (decimal)scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice) - (decimal)topPrice, true) * Math.Sign(topPrice - scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice));
@@ -577,7 +577,7 @@ namespace Scalper
                     // The centre moves in steps of three ticks, one step per painted frame. If it
                     // is more than 50 such steps away, it jumps in one go instead. For example,
                     // with a tick of 0.25 the step is 0.75, so any distance over 37.5 jumps.
-                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.TickSize * 3)) > 50)
+                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.PointSize * 3)) > 50)
                         centerQueue.Enqueue(center);
                     else
                     {
@@ -587,7 +587,7 @@ namespace Scalper
                         while (centerUP < (decimal)center)
                         {
                             centerQueue.Enqueue((double)centerUP);
-                            centerUP += (decimal)(scaleSettings.TickSize * 3);
+                            centerUP += (decimal)(scaleSettings.PointSize * 3);
                         }
                         if ((double)centerUP != center)
                             centerQueue.Enqueue(center);
@@ -601,7 +601,7 @@ namespace Scalper
                     else if (autocenterType == AutocenterType.Top)
                         center = scaleSettings.AlignCenterPrice(ladderRect, topPrice);
 
-                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.TickSize * 3)) > 50)
+                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.PointSize * 3)) > 50)
                         centerQueue.Enqueue(center);
                     else
                     {
@@ -612,7 +612,7 @@ namespace Scalper
                         while (centerDown >= (decimal)center)
                         {
                             centerQueue.Enqueue((double)centerDown);
-                            centerDown -= (decimal)(scaleSettings.TickSize * 3);
+                            centerDown -= (decimal)(scaleSettings.PointSize * 3);
                         }
                         if ((double)centerDown != center)
                             centerQueue.Enqueue(center);
@@ -648,7 +648,7 @@ namespace Scalper
 
             List<IPosition> positions = null;
             if (isBookerMode && account != null)
-                positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.GetPositions().GetPositions(instrument, account) ?? new List<IPosition>();
+                positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.OpenOrdersCache.GetPositions(instrument, account) ?? new List<IPosition>();
             scalperRenderer.DrawMarketDepth(gr, ladderRect, instrument, account, topPrice, bottomPrice, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, priceLevels, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, m_movementOrders, headerRect, positions);
 
             timeSalesRenderer.Draw(gr, sidePanelRect, tradeHistory.ToArray(), topPrice, bottomPrice, instrument, scalperRenderer.TextFont, scalperRenderer.BuyBrush, scalperRenderer.SellBrush, ladderRect.Height);

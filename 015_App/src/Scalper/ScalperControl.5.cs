@@ -39,7 +39,7 @@ namespace Scalper
             Brush bidPen = valueTextBrush;
             Brush askPen = priceTextBrush;
             Brush countPen = null;
-            Brush infoPen = AppContext2.Current2().ThemeColors.Brushes.GetAskColorBrush();
+            Brush infoPen = AppContext2.Current2().ThemeColors.Brushes.SellBrush;
 
             if (selectedQuantityIndex == 0)
             {
@@ -70,7 +70,7 @@ namespace Scalper
             // Shares step by 1, while other instruments step by the current instrument's lot size.
             // Note that the type is read from the session's selected instrument and not from
             // currentInstrument.
-            int step = Core2.AppContext.AppSession().GetSelectedInstrument().IsShares() ? 1 : this.instrument.LotSize;
+            int step = Core2.AppContext.AppSession().SelectedInstrument.IsShares() ? 1 : this.instrument.LotSize;
             double bestbid = PriceFormatter.GetMinLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
             double bestask = PriceFormatter.GetMaxLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
             decimal tickSize = PriceFormatter.GetLotStep(this.TradingAccount, this.Instrument, this.SelectedProductType);
@@ -118,7 +118,7 @@ namespace Scalper
                 {
                     if (IsStopLossEnabled)
                     {
-                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetAskColorBrush(), this.stopLossRect);
+                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.SellBrush, this.stopLossRect);
                     }
                     this.stopLossRect.Inflate(-3, 0);
                     ThemeManager.DrawShadowedText(this.stopLossText, this.regularFont, gr, askPen, countPen, this.stopLossRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
@@ -128,7 +128,7 @@ namespace Scalper
                 {
                     if (IsTakeProfitEnabled)
                     {
-                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetAskColorBrush(), this.takeProfitRect);
+                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.SellBrush, this.takeProfitRect);
                     }
                     this.takeProfitRect.Inflate(-3, 0);
                     ThemeManager.DrawShadowedText(this.takeProfitText, this.regularFont, gr, askPen, countPen, this.takeProfitRect, RenderResources.PriceCellFormat, ImageAlignment.Default);

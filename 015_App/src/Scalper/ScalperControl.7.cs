@@ -402,9 +402,9 @@ namespace Scalper
                     orderEntryBase.SetOrderType(orderType);
                     // A market order takes its price from the current quote for its side; the
                     // clicked price is ignored.
-                    if (orderEntryBase.GetOrderType() == 10031)
+                    if (orderEntryBase.OrderType == 10031)
                     {
-                        orderEntryBase.SetPrice(OrderBuilder.GetMarketPrice(orderEntryBase.GetInstrument(), orderEntryBase.GetSide(), account, QuoteValid.ValidForMarket));
+                        orderEntryBase.SetPrice(OrderBuilder.GetMarketPrice(orderEntryBase.Instrument, orderEntryBase.Side, account, QuoteValid.ValidForMarket));
                         orderEntryBase.SetStopPrice(double.NaN);
                     }
                     else if (OrderExecutionHelper.IsLimitOrderType(orderType))
@@ -539,7 +539,7 @@ namespace Scalper
             {
                 // Nothing is cancelled when the instrument has no DataCache. The cast throws if
                 // the instrument is not a CachedInstrument.
-                List<string> list = (List<string>)obj; ((CachedInstrument)instrument).DataCache?.GetOrderManager().CancelOrders(list, new CloseCallback(OnCancelOrdersCompleted), null, isStrategyMode ? PlacedFrom.TRADINGSYSTEMLIST : PlacedFrom.SCALPER);
+                List<string> list = (List<string>)obj; ((CachedInstrument)instrument).DataCache?.ConnectionManager.CancelOrders(list, new CloseCallback(OnCancelOrdersCompleted), null, isStrategyMode ? PlacedFrom.TRADINGSYSTEMLIST : PlacedFrom.SCALPER);
             }
         }
 
@@ -566,14 +566,14 @@ namespace Scalper
             {
                 if (m_movementOrders[i].Order.GetId() == o.GetId())
                 {
-                    return m_movementOrders[i].Price;
+                    return m_movementOrders[i].TargetPrice;
                 }
             }
             for (int j = 0; j < modifyingOrders.Count; j++)
             {
                 if (modifyingOrders[j].Order == o)
                 {
-                    return modifyingOrders[j].Price;
+                    return modifyingOrders[j].TargetPrice;
                 }
             }
             return -1.0;

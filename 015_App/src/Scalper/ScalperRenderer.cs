@@ -1056,19 +1056,19 @@ namespace Scalper
                 if (!HeaderRect.IsEmpty)
                 {
 
-                    gr.FillRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.__n2e4dda3d7428292e2ed1e884(), HeaderRect);
+                    gr.FillRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.TableHeaderBackBrush, HeaderRect);
 
                     Rectangle tRect = HeaderRect;
                     tRect.Width = column2_X - column1_X;
-                    gr.DrawString(sizeHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
+                    gr.DrawString(sizeHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
 
                     tRect.X = column2_X;
                     tRect.Width = column3_X - column2_X;
-                    gr.DrawString(priceHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
+                    gr.DrawString(priceHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
 
                     tRect.X = column3_X;
                     tRect.Width = column4_X - column3_X;
-                    gr.DrawString(ordersHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
+                    gr.DrawString(ordersHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
                 }
 
                 // With nothing hovered and nothing being dragged, the method stops here, so no
@@ -1513,7 +1513,7 @@ namespace Scalper
         /// </summary>
         private string FormatAmount(GAIB ins, double amount)
         {
-            bool isLot = Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1();
+            bool isLot = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
             if (lotsMode == LotsMode.Lots)
             {
                 isLot = true;
@@ -1538,7 +1538,7 @@ namespace Scalper
 
             if (order.GetBindToId() != "-1")
             {
-                if (((__na7f8801c06be0fead0fb6cf4)order).GetDataCache().GetOrders().FindOrder(order.GetBindToId()) != null)
+                if (((__na7f8801c06be0fead0fb6cf4)order).GetDataCache().OpenOrdersCache.FindOrder(order.GetBindToId()) != null)
                 {
                     if (((__na7f8801c06be0fead0fb6cf4)order).GetId().Contains("-SL"))
                         return true;
@@ -1559,7 +1559,7 @@ namespace Scalper
 
             if (order.GetBindToId() != "-1")
             {
-                if (((__na7f8801c06be0fead0fb6cf4)order).GetDataCache().GetOrders().FindOrder(order.GetBindToId()) != null)
+                if (((__na7f8801c06be0fead0fb6cf4)order).GetDataCache().OpenOrdersCache.FindOrder(order.GetBindToId()) != null)
                 {
                     if (((__na7f8801c06be0fead0fb6cf4)order).GetId().Contains("-TP"))
                         return true;
@@ -1901,7 +1901,7 @@ namespace Scalper
             var unusedColor = new List<string>();
             foreach (var item in orderBrushes.Keys)
             {
-                Order cachedOrder = Core2.AppContext.AppSession().AccountData.DCache.GetOrders().FindOrder(item);
+                Order cachedOrder = Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.FindOrder(item);
                 if (cachedOrder == null || cachedOrder.GetBindToId() == "-1" || cachedOrder.IsSLOrder || cachedOrder.IsTPOrder)
                 {
                     // The fallback brush is shared and never enters the free pool. The Contains

@@ -233,7 +233,7 @@ namespace Screens
 			// so the user sees which account is being changed.
 			if (cache.GetTradeServerByID() != null && !cache.GetTradeServerByID().IsMainServer())
 			{
-				this.Text = this.Text + "(" + cache.GetTradeServerNameByID() + ")";
+				this.Text = this.Text + "(" + cache.RouteName + ")";
 			}
 		}
 
@@ -316,7 +316,7 @@ namespace Screens
 		private void SendChangeRequest(object obj)
 		{
 			string text = null;
-			if (cache != null && cache.GetConnection() != null && ((VendorConnection)cache.GetConnection()).Connected)
+			if (cache != null && cache.VendorStream != null && ((VendorConnection)cache.VendorStream).Connected)
 			{
 				PasswordChangeRequest changePasswordRequest = BuildChangeRequest(cache, ((Control)oldPasswordTextBox).Text, ((Control)newPasswordTextBox).Text);
 				ChangeResult err = changePasswordRequest.GetErr();
@@ -340,9 +340,9 @@ namespace Screens
 						// "ERROR_CLOSE" tells ShowResult to close the dialog as cancelled.
 						if (ConfirmCodeForm.Confirm(changePasswordRequest))
 						{
-							if (cache.GetConnection() != null)
+							if (cache.VendorStream != null)
 							{
-								((VendorConnection)cache.GetConnection()).SendMessageToVendor(changePasswordRequest);
+								((VendorConnection)cache.VendorStream).SendMessageToVendor(changePasswordRequest);
 							}
 							if (err == ChangeResult.CHPWD_OK)
 							{
@@ -423,7 +423,7 @@ namespace Screens
 			changePasswordRequest.SetOldPassword(oldPassword);
 			changePasswordRequest.SetErr(ChangeResult.CHPWD_UnknownError);
 			changePasswordRequest.SetResult("Error");
-			VendorSession session = dataCache?.GetConnection();
+			VendorSession session = dataCache?.VendorStream;
 			if (session == null)
 			{
 				changePasswordRequest.SetResult("Connection lost.");
@@ -440,9 +440,9 @@ namespace Screens
 					changePasswordRequest.SetResult("AdditionalProperty." + result);
 				}
 			}
-			else if (!string.IsNullOrEmpty(changePasswordRequest.GetUserMessage()))
+			else if (!string.IsNullOrEmpty(changePasswordRequest.azpe))
 			{
-				changePasswordRequest.SetResult(changePasswordRequest.GetUserMessage());
+				changePasswordRequest.SetResult(changePasswordRequest.azpe);
 			}
 			else
 			{
@@ -463,7 +463,7 @@ namespace Screens
 			{
 				for (int i = 0; i < Core2.AppContext.AppSession().GetVendorConnectionManager().Connections.Count; i++)
 				{
-					if (Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i].GetId() == cache.GetTradeServerNameByID()
+					if (Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i].GetId() == cache.RouteName
 						&& Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i].IsAuto())
 					{
 						Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i]

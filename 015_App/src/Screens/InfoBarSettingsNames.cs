@@ -29,11 +29,6 @@ namespace Screens
 			}
 		}
 
-		public static bool GetIsVisible(this InfoBarGroup group)
-		{
-			return group.Visible;
-		}
-
 		public static void SetIsVisible(this InfoBarGroup group, bool visible)
 		{
 			group.Visible = visible;
@@ -56,27 +51,6 @@ namespace Screens
 		public static List<InfoBarEntry> GetEntries(this InfoBarGroup group)
 		{
 			return group.Items;
-		}
-
-		public static void AddEntry(this InfoBarGroup group, InfoBarEntry entry)
-		{
-			group.AddItem(entry);
-		}
-
-		public static string GetTitle(this InfoBarEntry entry)
-		{
-			return entry.DisplayText;
-		}
-
-		/// <summary>The key of the account field an account entry shows (its header key).</summary>
-		public static string GetKey(this AccountFieldEntry entry)
-		{
-			return entry.HeaderKey;
-		}
-
-		public static List<string> GetAccounts(this AccountInfoBarGroup group)
-		{
-			return group.Accounts;
 		}
 
 		public static void SetAccounts(this AccountInfoBarGroup group, List<string> accounts)

@@ -148,7 +148,7 @@ namespace Screens
                 if (tag?.Item != null)
                 {
                     InfoBarItem infoBarItem = tag.Item as InfoBarItem;
-                    infoBarItem?.SetIsVisible(item.Checked);
+                    infoBarItem?.SetIsVisible(item.IsChecked);
                 }
             }
 
@@ -221,7 +221,7 @@ namespace Screens
             foreach (InfoBarOption option in infoBarFeatureSymbol.GetEntries().OfType<InfoBarOption>())
             {
                 ToolStripMenuItem tsmiInstrumentFeature = new ToolStripMenuItem();
-                tsmiInstrumentFeature.Text = option.GetTitle();
+                tsmiInstrumentFeature.Text = option.DisplayText;
                 tsmiInstrumentFeature.Tag = option;
                 tsmiInstrumentFeature.Checked = option.IsChecked();
                 // A feature is offered if it is already checked or if its id is among the
@@ -257,14 +257,14 @@ namespace Screens
                 {
                     FunctionNode tagNode = new FunctionNode(ig.Text);
                     tagNode.Object = new NodeTag(0, ig);
-                    tagNode.Checked = ig.GetIsVisible();
+                    tagNode.IsChecked = ig.Visible;
                     InitializeListViewItem(tagNode);
 
                     foreach (InfoBarEntry ifTitle in ig.GetEntries())
                     {
-                        if (!string.IsNullOrEmpty(ifTitle.GetTitle()))
+                        if (!string.IsNullOrEmpty(ifTitle.DisplayText))
                         {
-                            FunctionNode entryNode = new FunctionNode(ifTitle.GetTitle());
+                            FunctionNode entryNode = new FunctionNode(ifTitle.DisplayText);
                             entryNode.Object = new NodeTag(k, ifTitle);
                             InitializeListViewItem(entryNode);
 
@@ -555,10 +555,10 @@ namespace Screens
                     List<Account> accounts;
                     // With no stored accounts, the editor starts with the accounts matching the
                     // default account.
-                    if (accountInfoBar.GetAccounts() == null || !accountInfoBar.GetAccounts().Any())
+                    if (accountInfoBar.Accounts == null || !accountInfoBar.Accounts.Any())
                         accounts = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccounts(Utils.CurrentAccountLogin).ToList();
                     else
-                        accounts = GetAccounts(accountInfoBar.GetAccounts());
+                        accounts = GetAccounts(accountInfoBar.Accounts);
 
                     // The account selector sits in a visible category only when the store has more
                     // than one account. With one account it is hidden, and ChangeInfoBarFieldData
@@ -573,7 +573,7 @@ namespace Screens
                     accountInfoBarProperty.SetDisplayName(Charting.Localization2.Translate("property.routing.account"));
                     properties.Add(accountInfoBarProperty);
 
-                    List<string> accountsInfoBarView = accountInfoBar.GetEntries().Select(d => ((InfoBarValue)d).GetKey()).ToList();
+                    List<string> accountsInfoBarView = accountInfoBar.GetEntries().Select(d => ((InfoBarValue)d).HeaderKey).ToList();
                     var groupedAccounts = new Dictionary<string, List<AccountFieldInfo>>();
 
                     foreach (Account acc in Core2.AppContext.AppSession().AccountData.GetAccountCache().GetAccounts())
@@ -670,7 +670,7 @@ namespace Screens
                     {
                         // Every type-4 property that is true counts as a selected column. Its
                         // Index is the column number set in GetProperties.
-                        if (property.GetPropertyType() == 4 && (bool)property.GetValue())
+                        if (property.TypeCode == 4 && (bool)property.GetValue())
                             columns.Add(property.PropertyOrder);
                     }
 
@@ -695,8 +695,8 @@ namespace Screens
 
                         foreach (PropertyItem property in properties)
                         {
-                            if (property.GetPropertyType() == 4 && (bool)property.GetValue())
-                                accountsItem.AddEntry(new InfoBarValue(-1, property.GetName()));
+                            if (property.TypeCode == 4 && (bool)property.GetValue())
+                                accountsItem.AddItem(new InfoBarValue(-1, property.Name));
                         }
 
                         // The account selection is read only when the selector was visible,

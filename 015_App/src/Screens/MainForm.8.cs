@@ -143,7 +143,7 @@ namespace Screens
 					Utils.overnightMargin_Notification = (bool)PropertyItem.GetValue(properties, "general.OvernightMarginNotificationMessage", Utils.overnightMargin_Notification);
 					Utils.showInstrumentHalt = (bool)PropertyItem.GetValue(properties, "general.ShowInstrumentHalt", Utils.showInstrumentHalt);
 					Utils.isShowConfirms = (bool)PropertyItem.GetValue(properties, "property.general.showConfirms", Utils.isShowConfirms);
-					session.GetSession().SetLotsVisible((bool)PropertyItem.GetValue(properties, "property.general.showLotsFX", session.GetSession().IsLotsVisible()));
+					session.GetSession().SetLotsVisible((bool)PropertyItem.GetValue(properties, "property.general.showLotsFX", session.GetSession().IsEnabled));
 					i = PropertyItem.Find(properties, "property.general.defaultSymbol");
 					if (i != null && i.GetValue() is InstrumentDescription)
 					{
@@ -171,10 +171,10 @@ namespace Screens
 					}
 					Utils.offsetModeView = num;
 					Utils.percentDefaultValue = (int)PropertyItem.GetValue(properties, "property.defaultValueSLTP", Utils.percentDefaultValue);
-					session.GetSession().ChangeTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", session.GetSession().GetTimeZoneId()));
+					session.GetSession().ChangeTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", session.GetSession().TimeZoneId));
 					ScriptConsoleVersionForm.lastPath = (string)PropertyItem.GetValue(properties, "ScriptConsoleVersion.lastPath");
 					i = PropertyItem.Find(properties, "property.general.favoriteSymbols");
-					session.GetSession().SetFavoriteSymbols((i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.GetSession().GetFavoriteSymbols());
+					session.GetSession().SetFavoriteSymbols((i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.GetSession().Favorites);
 					session.GetSession().SetFavoriteUsers((string)PropertyItem.GetValue(properties, "property.general.favoriteUsers", session.GetSession().GetFavoriteUsers()));
 					session.GetSession().SetFavoriteScripts((string)PropertyItem.GetValue(properties, "property.general.favoriteScripts", session.GetSession().GetFavoriteScripts()));
 					Utils.OERiskDefaultValues = (string)PropertyItem.GetValue(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
@@ -214,7 +214,7 @@ namespace Screens
 					// An expiry date saved in the past is clamped to today's date. For example, a
 					// stored date two days ago becomes today at midnight, and a future date is
 					// kept as it is.
-					DateTime dateTime = Utils.currentTime().Date;
+					DateTime dateTime = Utils.ServerTime.Date;
 					ExpiryValue timeInForceWrapper = PropertyItem.GetValue(properties, "TIF") as ExpiryValue;
 					if (timeInForceWrapper != null)
 					{
@@ -446,7 +446,7 @@ namespace Screens
 					{
 						// Once the cache has loaded, the list is replaced and refreshed at once;
 						// before that it is only stored, for later use.
-						if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.IsLoaded())
+						if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.IsReady)
 						{
 							session.AccountData.MultiSymbols().Replace(list);
 							Core2.AppContext.AppSession().AccountData.MultiSymbols().Refresh();
@@ -468,7 +468,7 @@ namespace Screens
 				{
 					if (item.TypeCode == 29) // (the item's type code, the kind its constructor is given)
 					{
-						Utils.customProperties.Add(new NamedValue(item.GetName(), item.GetValue()?.ToString() ?? ""));
+						Utils.customProperties.Add(new NamedValue(item.Name, item.GetValue()?.ToString() ?? ""));
 					}
 				}
 				try
@@ -581,7 +581,7 @@ namespace Screens
 				for (int j = 0; j < properties.Count; j++)
 				{
 					PropertyItem properties6 = properties[j] as PropertyItem;
-					if (properties6 != null && properties6.GetName().Contains("algoTrader"))
+					if (properties6 != null && properties6.Name.Contains("algoTrader"))
 					{
 						RssManagement.AppContext.algoTraderProperties.Add(properties6);
 					}
@@ -620,7 +620,7 @@ namespace Screens
 			PropertyItem obj2 = PropertyItem.Find(properties, "instruments_defaults");
 			if (obj2 != null)
 			{
-				Core2.AppContext.AppSession().GetSession().InstrumentDefaults().Load(obj2.GetValue() as string, migrateTriggers);
+				Core2.AppContext.AppSession().GetSession().AlertSettings.Load(obj2.GetValue() as string, migrateTriggers);
 			}
 			obj2 = PropertyItem.Find(properties, "rss_sources");
 			if (obj2 != null)

@@ -63,20 +63,20 @@ namespace Screens
 
             if (mamGroup != null)
             {
-                if (mamGroup.GetPrimaryContract() != null)
+                if (mamGroup.Instrument != null)
                 {
                     // These defaults apply only when the group has no primary contract. Otherwise
                     // the route's limits replace them.
                     decimal max = 1000000000.0m;
                     decimal min = 0m;
                     decimal inc = 1.0m;
-                    int decimals = PriceFormatter.GetQuantityDecimals(mamGroup.GetPrimaryContract(), Core2.AppContext.AppSession().GetSession().IsLotsMode(), mamGroup.Product, null);
+                    int decimals = PriceFormatter.GetQuantityDecimals(mamGroup.Instrument, Core2.AppContext.AppSession().GetSession().IsEnabled, mamGroup.Product, null);
 
-                    if (Core2.AppContext.AppSession().GetSession().IsLotsMode())
+                    if (Core2.AppContext.AppSession().GetSession().IsEnabled)
                     {
-                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product);
-                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product);
-                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.GetPrimaryContract(), mamGroup.Product, null);
+                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.Instrument, null, mamGroup.Product);
+                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.Instrument, null, mamGroup.Product);
+                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.Instrument, mamGroup.Product, null);
                     }
                     else
                     {
@@ -84,9 +84,9 @@ namespace Screens
                         // LotSize. For example, a minimum of 0.01 lots with LotSize 100000 becomes
                         // 1000 units. The increment is scaled the same way, so steps stay whole
                         // lots.
-                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product) * (decimal)mamGroup.GetPrimaryContract().LotSize;
-                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product) * (decimal)mamGroup.GetPrimaryContract().LotSize;
-                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.GetPrimaryContract(), mamGroup.Product, null) * (decimal)mamGroup.GetPrimaryContract().LotSize;
+                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.Instrument, null, mamGroup.Product) * (decimal)mamGroup.Instrument.LotSize;
+                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.Instrument, null, mamGroup.Product) * (decimal)mamGroup.Instrument.LotSize;
+                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.Instrument, mamGroup.Product, null) * (decimal)mamGroup.Instrument.LotSize;
                     }
                     // Maximum is set before Minimum. This keeps Minimum from ever being above
                     // Maximum while the range changes.
@@ -546,14 +546,14 @@ namespace Screens
                 {
                     return;
                 }
-                if (mamGroup != null && mamGroup.GetPrimaryContract() != null)
+                if (mamGroup != null && mamGroup.Instrument != null)
                 {
                     // The group keeps quantity in lots. In units mode the value is divided by
                     // LotSize, so 250 units with LotSize 100 is stored as 2.5 lots.
                     mamGroup.SetQuantity(
-                        Core2.AppContext.AppSession().GetSession().IsLotsMode() ? 
+                        Core2.AppContext.AppSession().GetSession().IsEnabled ? 
                         (double)this.numQuantity.Value : 
-                        (double)this.numQuantity.Value / mamGroup.GetPrimaryContract().LotSize);
+                        (double)this.numQuantity.Value / mamGroup.Instrument.LotSize);
                 }
             }
             catch ( Exception ex )
@@ -592,15 +592,15 @@ namespace Screens
         {
             try
             {
-                if (mamGroup == null || mamGroup.GetPrimaryContract() == null)
+                if (mamGroup == null || mamGroup.Instrument == null)
                 {
                     return;
                 }
 
                 //trading mode dependant
-                decimal quantity = Core2.AppContext.AppSession().GetSession().IsLotsMode() ? 
-                    (decimal)mamGroup.GetQuantity() : 
-                    (decimal)mamGroup.GetQuantity() * (decimal)mamGroup.GetPrimaryContract().LotSize;
+                decimal quantity = Core2.AppContext.AppSession().GetSession().IsEnabled ? 
+                    (decimal)mamGroup.Quantity : 
+                    (decimal)mamGroup.Quantity * (decimal)mamGroup.Instrument.LotSize;
                 
                 // This runs while updatingMAMSettings is still false, so the value set here is not
                 // written back to the group.
@@ -735,7 +735,7 @@ namespace Screens
             {
                 // Without a group or contract nothing can be allocated. The caller's account list
                 // is emptied and the dialog returns Cancel.
-                if (mamGroup == null || mamGroup.GetPrimaryContract() == null)
+                if (mamGroup == null || mamGroup.Instrument == null)
                 {
                     accounts.Clear();
 
@@ -757,16 +757,16 @@ namespace Screens
                         continue;
                     }
 
-                    for (int j = 0; j < mamGroup.GetAccounts().Count; ++j)
+                    for (int j = 0; j < mamGroup.Accounts.Count; ++j)
                     {
                         // Accounts are matched by comparing the GetAccount results with ==. Caller
                         // accounts with no match in the group keep their limits unchanged.
-                        if (accounts[i].account.GetAccount() == mamGroup.GetAccounts()[j].GetAccount())
+                        if (accounts[i].account.GetAccount() == mamGroup.Accounts[j].LinkedAccount)
                         {
                             // Only accounts that are checked, not excluded and given a positive
                             // quantity receive limits. All others have their description limits
                             // cleared, which drops them from the order.
-                            if (mamGroup.GetAccounts()[j].Checked && !mamGroup.GetAccounts()[j].IsExcluded && mamGroup.GetAccounts()[j].GetQuantity() > 0.0)
+                            if (mamGroup.Accounts[j].Checked && !mamGroup.Accounts[j].IsExcluded && mamGroup.Accounts[j].GetQuantity() > 0.0)
                             {
                                 // The keys are copied first so the loop does not enumerate
                                 // descLimits while AddDescriptionLimit writes into it.
@@ -777,7 +777,7 @@ namespace Screens
                                 {
                                     // Each existing description gets the allocated quantity as
                                     // both of its limits. No new descriptions are added.
-                                    accounts[i].AddDescriptionLimit(dscs[s], mamGroup.GetAccounts()[j].GetQuantity(), mamGroup.GetAccounts()[j].GetQuantity(), 1.0, null); 
+                                    accounts[i].AddDescriptionLimit(dscs[s], mamGroup.Accounts[j].GetQuantity(), mamGroup.Accounts[j].GetQuantity(), 1.0, null); 
                                 }                                
                             }
                             else

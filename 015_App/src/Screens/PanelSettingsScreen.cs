@@ -352,8 +352,8 @@ namespace Screens
 			if (row.Cells[1, true].Text.Trim() == string.Empty)
 			{
 				int offset = 9;
-				gr.DrawLine(AppContext2.Current2().ThemeColors.Brushes.SeparatorDarkPen(), row.Bounds.Left, row.Bounds.Top + offset, row.Bounds.Right, row.Bounds.Top + offset);
-				gr.DrawLine(AppContext2.Current2().ThemeColors.Brushes.SeparatorLightPen(), row.Bounds.Left, row.Bounds.Top + offset + 1, row.Bounds.Right, row.Bounds.Top + offset + 1);
+				gr.DrawLine(AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorTopPen, row.Bounds.Left, row.Bounds.Top + offset, row.Bounds.Right, row.Bounds.Top + offset);
+				gr.DrawLine(AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorBottomPen, row.Bounds.Left, row.Bounds.Top + offset + 1, row.Bounds.Right, row.Bounds.Top + offset + 1);
 			}
 		}
 
@@ -921,7 +921,7 @@ namespace Screens
 				foreach (object prop in panelProperties)
 				{
 					PropertyItem dProp = prop as PropertyItem;
-					if (dProp != null && dProp.GetGroup() == groupName)
+					if (dProp != null && dProp.Group == groupName)
 					{
 						items.Add(dProp);
 					}
@@ -948,7 +948,7 @@ namespace Screens
 			for (int i = 0; i < panelProperties.Count; i++)
 			{
 				PropertyItem prop = panelProperties[i] as PropertyItem;
-				if (prop != null && prop.GetGroup() == dynPropGroup)
+				if (prop != null && prop.Group == dynPropGroup)
 				{
 					return true;
 				}
@@ -970,7 +970,7 @@ namespace Screens
 					{
 						// Properties in the "property.hidden" group are never passed back to the
 						// panel.
-						if (aa.GetGroup() != "property.hidden")
+						if (aa.Group != "property.hidden")
 						{
 							ar.Add(aa);
 						}
@@ -1281,7 +1281,7 @@ namespace Screens
 				Dictionary<string, bool> disp_by_area = new Dictionary<string, bool>();
 				for (int i = 0; i < props.Count; i++)
 				{
-					disp_by_area[((PropertyItem)props[i]).GetName()] = true;
+					disp_by_area[((PropertyItem)props[i]).Name] = true;
 				}
 				PropertyItem cur_prop = null;
 				Dictionary<string, bool> remove_list = new Dictionary<string, bool>();
@@ -1307,7 +1307,7 @@ namespace Screens
 				for (int i = 0; i < props.Count; i++)
 				{
 					PropertyItem prop = (PropertyItem)props[i];
-					if (disp_by_area.ContainsKey(prop.GetName()))
+					if (disp_by_area.ContainsKey(prop.Name))
 					{
 						commonProperties.Add(prop);
 					}

@@ -68,7 +68,7 @@ namespace TableAlerts {
                     IPosition pos = null;
                     try
                     {
-                        pos = Core2.AppContext.AppSession().AccountData.GetTradingState().FindPosition(posIDArray[i]);
+                        pos = Core2.AppContext.AppSession().AccountData.DCache.FindPosition(posIDArray[i]);
                     }
                     catch
                     {
@@ -91,7 +91,7 @@ namespace TableAlerts {
                         {
                             ClosePositionMessage netCloseParam = pos.CreateCloseMessage(PlacedFrom.TABLE_ALERT);
                             ((IClosePositionFields)netCloseParam).Callback = this.OnClosePositionResponse;
-                            ((ITradingEntity)pos).Owner.GetConnection().ClosePosition(netCloseParam);
+                            ((ITradingEntity)pos).Owner.VendorStream.ClosePosition(netCloseParam);
                         });
                     }
                     catch
@@ -182,7 +182,7 @@ namespace TableAlerts {
                 // from the session's main trading state only.
                 foreach (TradeHistory.DataCache2 tradingState in Core2.AppContext.AppSession().AccountData.GetDataCaches())
                 {
-                    foreach (IPosition sv in tradingState.GetPositions().Positions)
+                    foreach (IPosition sv in tradingState.OpenOrdersCache.Positions)
                     {
                         listItems.Add(new Utils.ComboItem(((ITradingEntity)sv).GetId() + " " + ((ITradingEntity)sv).GetInstrument().DisplayName, ((ITradingEntity)sv).GetId()));
                     }

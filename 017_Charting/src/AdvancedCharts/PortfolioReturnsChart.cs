@@ -120,7 +120,7 @@ namespace AdvancedCharts
 				// The upper zoom bound grows by 5 per level. For example, level 3 gives a range of
 				// 5 to 15.
 				this.MainWindow.SetZoomRange(5, this.ZoomLevel * 5);
-				this.MainWindow.SetXScale(this.MainWindow.ZoomSteps[num]);
+				this.MainWindow.SetZoomScale(this.MainWindow.ZoomSteps[num]);
 			}
 		}
 		public PortfolioReturnsChart(TradeLogic context, AppHost.AppContext app) : base(context, app)
@@ -344,17 +344,17 @@ namespace AdvancedCharts
 								string text2 = text;
 								if (text2 == "chart.infoWindow.displayVariants.AttachedToCursor")
 								{
-									menuItem.Checked = (this.infoWindow.DisplayMode == DataBoxWindow.DisplayVariant.AttachedToCursor);
+									menuItem.Checked = (this.infoWindow.Variant == DataBoxWindow.DisplayVariant.AttachedToCursor);
                                     continue;
 								}
 								if (text2 == "chart.infoWindow.displayVariants.SeparateWindow")
 								{
-									menuItem.Checked = (this.infoWindow.DisplayMode == DataBoxWindow.DisplayVariant.SeparateWindow);
+									menuItem.Checked = (this.infoWindow.Variant == DataBoxWindow.DisplayVariant.SeparateWindow);
                                     continue;
 								}
 								if (text2 == "chart.infoWindow.displayVariants.Hidden")
 								{
-									menuItem.Checked = (this.infoWindow.DisplayMode == DataBoxWindow.DisplayVariant.Hidden);
+									menuItem.Checked = (this.infoWindow.Variant == DataBoxWindow.DisplayVariant.Hidden);
                                     continue;
 								}
 								if (text2 == "panel.PortfolioManagement.ReturnsPanel.Selector.Daily")
@@ -404,17 +404,17 @@ namespace AdvancedCharts
 			string text = id;
 			if (text == "chart.infoWindow.displayVariants.AttachedToCursor")
 			{
-				this.infoWindow.DisplayMode = DataBoxWindow.DisplayVariant.AttachedToCursor;
+				this.infoWindow.Variant = DataBoxWindow.DisplayVariant.AttachedToCursor;
 				return;
 			}
 			if (text == "chart.infoWindow.displayVariants.SeparateWindow")
 			{
-				this.infoWindow.DisplayMode = DataBoxWindow.DisplayVariant.SeparateWindow;
+				this.infoWindow.Variant = DataBoxWindow.DisplayVariant.SeparateWindow;
 				return;
 			}
 			if (text == "chart.infoWindow.displayVariants.Hidden")
 			{
-				this.infoWindow.DisplayMode = DataBoxWindow.DisplayVariant.Hidden;
+				this.infoWindow.Variant = DataBoxWindow.DisplayVariant.Hidden;
 				return;
 			}
 			if (text == "panel.PortfolioManagement.ReturnsPanel.Selector.Daily")
@@ -761,7 +761,7 @@ namespace AdvancedCharts
 			// 1. It is also 1 when no dates are held, so the zoom range always stays at least 5
 			// wide.
 			this.ZoomLevel = ((this.returnsByDate.Values.Count > 0) ? Math.Max(1, this.returnsByDate.Values.Max((List<InstrumentInfo> instruments) => instruments.Count)) : 1);
-			this.RenderState.NeedsRedraw = true;
+			this.RenderState.Invalidated = true;
 			if (list.Count > 0)
 			{
 				// Reports each unresolved tradable id only once, showing the route id of its first
@@ -805,7 +805,7 @@ namespace AdvancedCharts
 			this.assetReturnsRenderer.ClearSeries();
 			this.instrumentBrushes.Clear();
 			this.returnsByDate.Clear();
-			this.RenderState.NeedsRedraw = true;
+			this.RenderState.Invalidated = true;
 		}
 		public void SetLevels(List<double> levels)
 		{
@@ -840,7 +840,7 @@ namespace AdvancedCharts
 						"action",
 						new Action(delegate()
 						{
-							this.MainWindow.SetXScale(this.MainWindow.ZoomSteps[this.MainWindow.ZoomSteps.Count - 1]);
+							this.MainWindow.SetZoomScale(this.MainWindow.ZoomSteps[this.MainWindow.ZoomSteps.Count - 1]);
 						})
 					}
 				});

@@ -38,7 +38,7 @@ namespace Analysis
         // The previous pen is disposed before a new one is built, so each style change leaves a
         // single live pen.
         this.linePen = new Pen(this.style.Color, (float) this.style.Width);
-        Utils.__n66fb7215b9c86894b0b5526a(this.linePen, this.style.Style);
+        Utils.ApplyLineStyle(this.linePen, this.style.Style);
       }
     }
 
@@ -62,7 +62,7 @@ namespace Analysis
       if (!this.Visible || this.price < 0.0 || double.IsNaN(this.price))
         return;
       Rectangle bounds = window.ClientRectangle;
-      int x = (int) window.fie.__n84cfae9b5d274466348d3427((Decimal) this.price, (ConversionOptions) null);
+      int x = (int) window.fie.TimeToPixel((Decimal) this.price, (ConversionOptions) null);
       // Lines that fall outside the client area horizontally are skipped, not clamped.
       if (bounds.X > x || x > bounds.Right)
         return;

@@ -35,13 +35,13 @@ namespace ChartTools2
 				ArrayList res = new ArrayList();
 				foreach (PropertyItem prop in props)
 				{
-					if (prop.GetGroup() == "property.Points" ||
-						prop.GetGroup() == "property.hidden" ||
-						prop.GetName() == "Line" ||
-						prop.GetName() == "IsBackground"||
-						prop.GetName() == "property.IsSyncActive"||
-						prop.GetGroup() == "property.Visibility"||
-						prop.GetName() == "IsLockLocation"
+					if (prop.Group == "property.Points" ||
+						prop.Group == "property.hidden" ||
+						prop.Name == "Line" ||
+						prop.Name == "IsBackground"||
+						prop.Name == "property.IsSyncActive"||
+						prop.Group == "property.Visibility"||
+						prop.Name == "IsLockLocation"
 						)
 					{
 						res.Add(prop);

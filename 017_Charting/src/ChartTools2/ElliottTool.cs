@@ -169,7 +169,7 @@ namespace ChartTools2
             PropertyItem prop = PropertyItem.Find(properties, "chart.drawing.font");
             if (prop != null)
             {
-                Font font = prop.__n52a838dbc41e7db394fb808d() as Font;
+                Font font = prop.Value as Font;
                 if (font != null)
                     this.TextFont = font;
             }
@@ -177,11 +177,11 @@ namespace ChartTools2
             prop = PropertyItem.Find(properties, "chart.tools.labelcolors");
             if (prop != null)
             {
-                ColorPair colors = prop.__n52a838dbc41e7db394fb808d() as ColorPair;
+                ColorPair colors = prop.Value as ColorPair;
                 if (colors != null)
                 {
-                    this.LabelForeColor = colors.__nd33fa3850ca81cb4bd5079b6();
-                    this.LabelBackColor = colors.__n66c702d7d4b7c4184dae33e2();
+                    this.LabelForeColor = colors.FirstColor;
+                    this.LabelBackColor = colors.SecondColor;
                 }
             }
         }

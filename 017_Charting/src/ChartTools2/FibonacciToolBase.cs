@@ -65,10 +65,10 @@ namespace ChartTools2
             if (options != null && options[index] != null && options[index].HasLineStyle())
             {
                 // Builds a new Pen on each call, and the caller receives it inside the LevelStyle.
-                Pen pen = new Pen(highlight ? LightenColor(options[index].GetStyle().Color) : options[index].GetStyle().Color, (float) options[index].GetStyle().Width);
-                Utils.AppendDashStyle(pen, options[index].GetStyle().Dash);
-                Font captionFont = options[index].GetCaptionFont();
-                Color captionColor = options[index].GetCaptionColor();
+                Pen pen = new Pen(highlight ? LightenColor(options[index].GetStyle().lineColor) : options[index].GetStyle().lineColor, (float) options[index].GetStyle().width);
+                Utils.ApplyLineStyle(pen, options[index].GetStyle().dashStyle);
+                Font captionFont = options[index].CaptionFont;
+                Color captionColor = options[index].CaptionFontColor;
                 return new LevelStyle(pen, captionFont, captionColor);
             }
             // The highlight state picks HoverPen2 over BorderPen, so the fallback also shows
@@ -146,8 +146,8 @@ namespace ChartTools2
             {
                 // Takes every Fibonacci-category item except the marker and the negative-value
                 // switch. The remaining items are read as levels in the order they arrive.
-                if (item.GetCategory() == "property.Fibonacci" && item.GetName() != "IsFibbonacci" &&
-                    !(item.GetName() == "EnableNegativeFibonacciValue"))
+                if (item.Group == "property.Fibonacci" && item.Name != "IsFibbonacci" &&
+                    !(item.Name == "EnableNegativeFibonacciValue"))
                 {
                     levelsProperties.Add(item);
                 }

@@ -85,14 +85,14 @@ namespace ChartTools2
                 lp.Add(fontColor);
                 foreach (PropertyItem pe in res)
                 {
-                    if (pe.GetGroup() == "property.Points"
-                        || pe.GetGroup() == "property.hidden"
-                        || pe.GetName() == "Stick to period"
-                        || pe.GetName() == "Color"
-                        || pe.GetName() == "property.IsSyncActive"
-                        || pe.GetName() == "IsBackground"
-                        || pe.GetGroup() == "property.Visibility"
-                        || pe.GetName() == "IsLockLocation"
+                    if (pe.Group == "property.Points"
+                        || pe.Group == "property.hidden"
+                        || pe.Name == "Stick to period"
+                        || pe.Name == "Color"
+                        || pe.Name == "property.IsSyncActive"
+                        || pe.Name == "IsBackground"
+                        || pe.Group == "property.Visibility"
+                        || pe.Name == "IsLockLocation"
                     )
                     {
                         lp.Add(pe);

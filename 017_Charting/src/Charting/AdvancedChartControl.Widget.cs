@@ -172,12 +172,6 @@ namespace Charting
             this.ReloadChart(reload, quietLoad, continueLoadingRequest);
         }
 
-        /// <summary>The session's settings changed (lots shown, formats): the chart draws anew with them.</summary>
-        public void UpdateSettings()
-        {
-            this.RequestRedraw();
-        }
-
         /// <summary>Whether the order entry beside the chart places OCO orders (the chart's visual trading shows them as one group).</summary>
         public bool OcoMode { get; private set; }
 
@@ -263,14 +257,5 @@ namespace Charting
     /// <summary>The chart panel's refresh callbacks (its RefreshHandler delegates) on the chart.</summary>
     public static class AdvancedChartControlRefreshNames
     {
-        public static void RefreshCallBack(this AdvancedChartControl chart, AdvancedControls.RefreshHandler handler)
-        {
-            chart.AddRefreshCallback(handler);
-        }
-
-        public static void RemoveRefreshHandler(this AdvancedChartControl chart, AdvancedControls.RefreshHandler handler)
-        {
-            chart.RemoveRefreshCallback(handler);
-        }
     }
 }

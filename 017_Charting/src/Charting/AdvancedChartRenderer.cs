@@ -138,9 +138,9 @@ namespace Charting
 
             this.advancedChart = advancedChart;
 
-            valueAreaHorizontalPen = Utils.ApplyDashStyle(new Pen(Color.Black, 1), 4);
-            pocPen = Utils.ApplyDashStyle(new Pen(Color.Blue, 1), 4);
-            singlesPen = Utils.ApplyDashStyle(new Pen(Color.Gray, 1), 4);
+            valueAreaHorizontalPen = Utils.ApplyLineStyle(new Pen(Color.Black, 1), 4);
+            pocPen = Utils.ApplyLineStyle(new Pen(Color.Blue, 1), 4);
+            singlesPen = Utils.ApplyLineStyle(new Pen(Color.Gray, 1), 4);
 
             forestBrush = new LinearGradientBrush(new PointF(0, 1), new PointF(0, 10), Color.Empty, Color.Empty);
             forestPen = new Pen(forestBrush);
@@ -275,7 +275,7 @@ namespace Charting
                 MainTypes? lastSession = null;
                 if (historySourceStub.Count > 0)
                 {
-                    lastSession = historySourceStub.GetInterval(historySourceStub.Count - 1).SessionType;
+                    lastSession = historySourceStub.GetInterval(historySourceStub.Count - 1).Session;
                 }
 
                 // The newest bar's session type wins, and the quote's flags are used only when
@@ -705,8 +705,8 @@ namespace Charting
                     continue;
                 }
 
-                int closeY = (int)window.Scaler.PriceToY(closePrice);
-                int volumeY = (int)window.Scaler.PriceToY(volume);
+                int closeY = (int)window.Scaler.PriceToValue(closePrice);
+                int volumeY = (int)window.Scaler.PriceToValue(volume);
 
                 // Points mapped far outside the screen are dropped rather than passed to the
                 // curve.
@@ -922,7 +922,7 @@ namespace Charting
                 counter--;
             }
 
-            int priceY = (int)window.Scaler.PriceToY(lastClosePrice);
+            int priceY = (int)window.Scaler.PriceToValue(lastClosePrice);
             if (priceY >= -1000 && priceY <= 10000)
             {
                 gr.DrawLine(histogramLinePen, window.ClientRectangle.Left, priceY, window.ClientRectangle.Right, priceY);
@@ -945,7 +945,7 @@ namespace Charting
                     continue;
                 }
 
-                int closeY = (int)window.Scaler.PriceToY(closePrice);
+                int closeY = (int)window.Scaler.PriceToValue(closePrice);
 
                 if (!Double.IsNaN(closePrice))
                 {
@@ -1015,8 +1015,8 @@ namespace Charting
                         double highP = (double)((decimal)highPrice - (decimal)step * j);
                         double lowP = (double)((decimal)highPrice - (decimal)step * (j + 1));
 
-                        int highY = (int)window.Scaler.PriceToY(highP);
-                        int lowY = (int)window.Scaler.PriceToY(lowP);
+                        int highY = (int)window.Scaler.PriceToValue(highP);
+                        int lowY = (int)window.Scaler.PriceToValue(lowP);
 
                         if (openPrice > closePrice)
                         {
@@ -1132,10 +1132,10 @@ namespace Charting
                         double highPrice = priceData[i].High;
                         double lowPrice = priceData[i].Low;
 
-                        int openY = (int)window.Scaler.PriceToY(openPrice);
-                        int closeY = (int)window.Scaler.PriceToY(closePrice);
-                        int highY = (int)window.Scaler.PriceToY(highPrice);
-                        int lowY = (int)window.Scaler.PriceToY(lowPrice);
+                        int openY = (int)window.Scaler.PriceToValue(openPrice);
+                        int closeY = (int)window.Scaler.PriceToValue(closePrice);
+                        int highY = (int)window.Scaler.PriceToValue(highPrice);
+                        int lowY = (int)window.Scaler.PriceToValue(lowPrice);
 
                         bool currUp = v[i];
                         // On a direction change the current polyline is ended at the open level
@@ -1228,7 +1228,7 @@ namespace Charting
 
             // Price span covered by one text line at the current scale. It is stored in the
             // settings for whoever builds the cluster rows.
-            settings.ClusterRowPriceHeight = window.Scaler.YToPrice(0.0) - window.Scaler.YToPrice((double)textSize.Height);
+            settings.ClusterRowPriceHeight = window.Scaler.PriceToPixel(0.0) - window.Scaler.PriceToPixel((double)textSize.Height);
             var historyOptions = cashItemSeries.CashItem;
             // For this data kind, high and low are replaced by the close, so only rows near the
             // close frame the box.
@@ -1249,10 +1249,10 @@ namespace Charting
                 double highPrice = BarStatisticsData.RoundToStep(isFakeChart ? v : currentPoint.High, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
                 double lowPrice = BarStatisticsData.RoundToStep(isFakeChart ? v : currentPoint.Low, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
 
-                int closeY = (int)window.Scaler.PriceToY(v);
-                int openY = (int)window.Scaler.PriceToY(openPrice);
-                int highY = (int)window.Scaler.PriceToY(highPrice);
-                int lowY = (int)window.Scaler.PriceToY(lowPrice);
+                int closeY = (int)window.Scaler.PriceToValue(v);
+                int openY = (int)window.Scaler.PriceToValue(openPrice);
+                int highY = (int)window.Scaler.PriceToValue(highPrice);
+                int lowY = (int)window.Scaler.PriceToValue(lowPrice);
 
                 if (!ClipToRect(clientRect, ref closeY, ref openY, ref highY, ref lowY))
                 {
@@ -1262,7 +1262,7 @@ namespace Charting
 
                 // Pixel height of one price step. Higher prices map to smaller Y, so this is
                 // positive for a positive step.
-                float intervalHeight = (float)(window.Scaler.PriceToY(v) - window.Scaler.PriceToY(v + settings.LastCalculatedProfilePipSize));
+                float intervalHeight = (float)(window.Scaler.PriceToValue(v) - window.Scaler.PriceToValue(v + settings.LastCalculatedProfilePipSize));
                 // Half a row plus one pixel, used to grow the box so the outer rows are fully
                 // enclosed.
                 int halfIntervalHeight = (int)Math.Round((double)(intervalHeight / 2)) + 1;
@@ -1285,11 +1285,11 @@ namespace Charting
                         // low.
                         if (maxPrice > highPrice)
                         {
-                            highY = (int)window.Scaler.PriceToY(maxPrice);
+                            highY = (int)window.Scaler.PriceToValue(maxPrice);
                         }
                         if (minPrice < lowPrice)
                         {
-                            lowY = (int)window.Scaler.PriceToY(minPrice);
+                            lowY = (int)window.Scaler.PriceToValue(minPrice);
                         }
                     }
 
@@ -1338,7 +1338,7 @@ namespace Charting
             sorted.Sort((double e1, double e2) => e2.CompareTo(e1));
             foreach (var price in sorted)
             {
-                float priceY = (float)window.Scaler.PriceToY(price);
+                float priceY = (float)window.Scaler.PriceToValue(price);
                 float textY = priceY - textHeightHalf;
                 float boxTop = (float)(priceY - (boxHeight / 2));
                 IList<float> valueWidthList = new List<float>();
@@ -1571,7 +1571,7 @@ namespace Charting
         {
             float textHeigh = gr.MeasureString("A", profileFont).Height;
             // Same row-height measure as the clusters, in profile font units.
-            settings.ProfileRowPriceHeight = window.Scaler.YToPrice(0.0) - window.Scaler.YToPrice((double)textHeigh);
+            settings.ProfileRowPriceHeight = window.Scaler.PriceToPixel(0.0) - window.Scaler.PriceToPixel((double)textHeigh);
             var priceData = cashItemSeries.Bars;
 
             CashSettings profile = cashItemSeries.Settings;
@@ -1592,7 +1592,7 @@ namespace Charting
 
                 if (profile.PointOfControl == CashSettings.PointOfControlType.Line)
                 {
-                    float Y = (float)window.Scaler.PriceToY(profData.middleLevelVolume);
+                    float Y = (float)window.Scaler.PriceToValue(profData.middleLevelVolume);
                     // The point-of-control line stops 15 pixels before the next column, leaving
                     // room for the marker triangle drawn in the 10..5 pixel band.
                     gr.DrawLine(pocPen, (float)dX, Y, (float)dX + scX - 15, Y);
@@ -1613,8 +1613,8 @@ namespace Charting
                 {
                     // The value-area edges are pushed out by half a text line so the letters of
                     // the outermost rows sit inside.
-                    float valueAreaY0 = (float)window.Scaler.PriceToY(profData.abovePriceLevel) - textHeigh / 2;
-                    float valueAreaY1 = (float)window.Scaler.PriceToY(profData.belowPriceLevel) + textHeigh / 2;
+                    float valueAreaY0 = (float)window.Scaler.PriceToValue(profData.abovePriceLevel) - textHeigh / 2;
+                    float valueAreaY1 = (float)window.Scaler.PriceToValue(profData.belowPriceLevel) + textHeigh / 2;
 
                     if (profile.ValueArea == CashSettings.ValueAreaType.Vertical)
                     {
@@ -1647,7 +1647,7 @@ namespace Charting
                 {
                     foreach (double sinPrice in profData.levelsReversalIndices)
                     {
-                        float singleLineY = (float)window.Scaler.PriceToY(sinPrice);
+                        float singleLineY = (float)window.Scaler.PriceToValue(sinPrice);
                         gr.DrawLine(singlesPen, dX, singleLineY, dX + scX - 5, singleLineY);
                     }
                 }
@@ -1655,7 +1655,7 @@ namespace Charting
                 foreach (KeyValuePair<double, string> needToDrawPair in profData.ProfilePriceLevels)
                 {
                     double needToDrawPrice = needToDrawPair.Key;
-                    float needToDrawY = (float)window.Scaler.PriceToY(needToDrawPrice);
+                    float needToDrawY = (float)window.Scaler.PriceToValue(needToDrawPrice);
                     string needToDrawString = needToDrawPair.Value;
                     if (needLETTERSS)
                     {
@@ -1986,8 +1986,8 @@ namespace Charting
         {
             FindMinMax(out double min, out double max, window);
 
-            float minFloatY = (float)window.Scaler.PriceToY(max);
-            float maxFloatY = (float)window.Scaler.PriceToY(min);
+            float minFloatY = (float)window.Scaler.PriceToValue(max);
+            float maxFloatY = (float)window.Scaler.PriceToValue(min);
 
             PointF ptBottom = new PointF(0, minFloatY);
             PointF ptUp = new PointF(0, maxFloatY);
@@ -2140,7 +2140,7 @@ namespace Charting
                             {
                                 result.AddRange(new int[] { 13 });
                             }
-                            else if (historyItem.GetPeriod() != 2011)
+                            else if (historyItem.Period != 2011)
                             {
                                 result.AddRange(new int[] { 1, 2 });
                             }
@@ -2158,7 +2158,7 @@ namespace Charting
                 if (chartOption == ChartDataType.Interval || chartOption == ChartDataType.Intraday || chartOption == ChartDataType.UnfixedInterval)
                 {
                     if (historyItem.GetSeriesDataKind() != ChartDataType.Interval ||
-                        historyItem.GetPeriod() != 0)
+                        historyItem.Period != 0)
                     {
                         result.AddRange(new int[] { 0, 6 });
                     }
@@ -2174,7 +2174,7 @@ namespace Charting
             }
             else if (prop == ChartPropertyKind.chart_BidLineColor || prop == ChartPropertyKind.chart_AskLineColor)
             {
-                if (historyItem.GetPeriod() == 0 &&
+                if (historyItem.Period == 0 &&
                     historyItem.GetSeriesDataKind() == ChartDataType.Interval)
                 {
                     result.AddRange(new int[] { 2 });
@@ -2189,7 +2189,7 @@ namespace Charting
             }
             else if (prop == ChartPropertyKind.chart_forestLatestPeriodLineColor)
             {
-                if (historyItem.GetPeriod() == 0 &&
+                if (historyItem.Period == 0 &&
                     historyItem.GetSeriesDataKind() == ChartDataType.Interval)
                 {
                     result.AddRange(new int[] { 3 });
@@ -2632,23 +2632,23 @@ namespace Charting
             if (obj != null)
             {
                 var selector1 = (global::Charting.ColorPair)obj.GetValue();
-                this.maxTextBrush.SetColor(selector1.GetFirstColor());
-                this.maxBackBrush.SetColor(selector1.GetSecondColor());
+                this.maxTextBrush.SetColor(selector1.FirstColor);
+                this.maxBackBrush.SetColor(selector1.SecondColor);
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.BorderBuySellMaxValue.Colors");
             if (obj != null)
             {
                 var selector1 = (global::Charting.ColorPair)obj.GetValue();
-                this.maxDeltaBorderPen.Color = selector1.GetFirstColor();
+                this.maxDeltaBorderPen.Color = selector1.FirstColor;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ClusterUpDownColors");
             if (obj != null)
             {
                 var selector = (global::Charting.ColorPair)obj.GetValue();
-                clusterUpPen.SetColor(selector.GetFirstColor());
-                clusterDownPen.SetColor(selector.GetSecondColor());
+                clusterUpPen.SetColor(selector.FirstColor);
+                clusterDownPen.SetColor(selector.SecondColor);
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.DojiColor");
@@ -2675,8 +2675,8 @@ namespace Charting
             if (obj != null)
             {
                 var delta = (global::Charting.ColorPair)obj.GetValue();
-                deltaBuyBrush.Color = delta.GetFirstColor();
-                deltaSellBrush.Color = delta.GetSecondColor();
+                deltaBuyBrush.Color = delta.FirstColor;
+                deltaSellBrush.Color = delta.SecondColor;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ColorScheme.Color");
@@ -2717,7 +2717,7 @@ namespace Charting
                 pocPen.Color = x.Color;
                 // ApplyDashStyle's result replaces the field. The colour is set before the call
                 // and the width after it, so both end up on the pen that is kept.
-                pocPen = Utils.ApplyDashStyle(pocPen, x.Style);
+                pocPen = Utils.ApplyLineStyle(pocPen, x.Style);
                 pocPen.Width = (float)x.Width;
             }
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValueArea");
@@ -2736,7 +2736,7 @@ namespace Charting
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
                 valueAreaVerticalPen.Color = x.Color;
-                valueAreaVerticalPen = Utils.ApplyDashStyle(valueAreaVerticalPen, x.Style);
+                valueAreaVerticalPen = Utils.ApplyLineStyle(valueAreaVerticalPen, x.Style);
                 valueAreaVerticalPen.Width = (float)x.Width;
             }
 
@@ -2745,7 +2745,7 @@ namespace Charting
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
                 valueAreaHorizontalPen.Color = x.Color;
-                valueAreaHorizontalPen = Utils.ApplyDashStyle(valueAreaHorizontalPen, x.Style);
+                valueAreaHorizontalPen = Utils.ApplyLineStyle(valueAreaHorizontalPen, x.Style);
                 valueAreaHorizontalPen.Width = (float)x.Width;
             }
 
@@ -2766,7 +2766,7 @@ namespace Charting
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
                 singlesPen.Color = x.Color;
-                singlesPen = Utils.ApplyDashStyle(singlesPen, x.Style);
+                singlesPen = Utils.ApplyLineStyle(singlesPen, x.Style);
                 singlesPen.Width = (float)x.Width;
             }
 
@@ -2795,8 +2795,8 @@ namespace Charting
             if (obj != null)
             {
                 var friendlyPair = (global::Charting.ColorPair)obj.GetValue();
-                positiveBrush.Color = friendlyPair.GetFirstColor();
-                negativeBrush.Color = friendlyPair.GetSecondColor();
+                positiveBrush.Color = friendlyPair.FirstColor;
+                negativeBrush.Color = friendlyPair.SecondColor;
             }
 
             object resultSmth1;
@@ -2806,24 +2806,24 @@ namespace Charting
             resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.bodyColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
-                UpBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
-                DownBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).GetSecondColor());
-                dotUpPen.Color = ((global::Charting.ColorPair)resultSmth1).GetFirstColor();
-                dotDownPen.Color = ((global::Charting.ColorPair)resultSmth1).GetSecondColor();
+                UpBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).FirstColor);
+                DownBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).SecondColor);
+                dotUpPen.Color = ((global::Charting.ColorPair)resultSmth1).FirstColor;
+                dotDownPen.Color = ((global::Charting.ColorPair)resultSmth1).SecondColor;
             }
 
             resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.borderColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownBorderColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
-                upBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
-                downBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetSecondColor());
+                upBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).FirstColor);
+                downBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).SecondColor);
             }
 
             resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.wickColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickDownBorderColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
-                wickUpPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
-                wickDownPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetSecondColor());
+                wickUpPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).FirstColor);
+                wickDownPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).SecondColor);
             }
 
             resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.Doji");
@@ -2879,7 +2879,7 @@ namespace Charting
                 var selector2 = obj.GetValue() as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
-                    this.strongBuyBrush.SetColor(selector2.GetFirstColor());
+                    this.strongBuyBrush.SetColor(selector2.FirstColor);
                 }
             }
 
@@ -2889,7 +2889,7 @@ namespace Charting
                 var selector2 = obj.GetValue() as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
-                    this.strongSellBrush.SetColor(selector2.GetFirstColor());
+                    this.strongSellBrush.SetColor(selector2.FirstColor);
                 }
             }
 
@@ -2899,7 +2899,7 @@ namespace Charting
                 var selector2 = obj.GetValue() as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
-                    this.neutralBrush.SetColor(selector2.GetFirstColor());
+                    this.neutralBrush.SetColor(selector2.FirstColor);
                 }
             }
         }

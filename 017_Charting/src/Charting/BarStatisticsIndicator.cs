@@ -164,11 +164,11 @@ namespace Charting
                 {
                     if (data.GetCollection() != null)
                     {
-                        tableSettings = ((CalculatorCatalog)data.GetCollection().GetCatalog()).GetByDescription(cashItem.GetDescription());
+                        tableSettings = ((CalculatorCatalog)data.GetCollection().GetCatalog()).GetByDescription(cashItem.InstrumentDescription);
                     }
                     else
                     {
-                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(cashItem.GetDescription());
+                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(cashItem.InstrumentDescription);
                     }
                 }
             }
@@ -341,7 +341,7 @@ namespace Charting
             ChartSeries2 serie = ActiveSeries;
             if (serie == null || window.Owner == null || serie.CashItem == null) return;
             // When this is true, every row is drawn with no figures, leaving just the grid.
-            bool skipCalculations = serie.CashItem.Info.GetChartType() == 0 && serie.CashItem.Info.LayerType != 4;
+            bool skipCalculations = serie.CashItem.Info.GetChartType() == 0 && serie.CashItem.Info.HistoryType != 4;
 
             gr.SetClip(clientRect);
 
@@ -505,7 +505,7 @@ namespace Charting
                     value = info == null ? 0 : info.NumTrades;
                     break;
                 case VolumeMode.totalVolume:
-                    value = info == null ? 0 : info.Volume;
+                    value = info == null ? 0 : info.TotalVolume;
                     break;
                 case VolumeMode.buyVolume:
                     value = info == null ? 0 : info.BuyVolume;
@@ -515,7 +515,7 @@ namespace Charting
                     break;
                 case VolumeMode.averageTotalSize:
                     {
-                        value = info == null ? 0 : info.AverageTotalSize;
+                        value = info == null ? 0 : info.AverageSize;
                         break;
                     }
                 case VolumeMode.averageBuySize:
@@ -529,13 +529,13 @@ namespace Charting
                         break;
                     }
                 case VolumeMode.buyVolumePercent:
-                    value = info == null ? 0 : info.PercentBuyVolume();
+                    value = info == null ? 0 : info.BuyPercent;
                     break;
                 case VolumeMode.sellVolumePercent:
-                    value = info == null ? 0 : info.PercentSellVolume();
+                    value = info == null ? 0 : info.SellPercent;
                     break;
                 case VolumeMode.delta:
-                    value = info == null ? 0 : info.DeltaVolume();
+                    value = info == null ? 0 : info.Delta;
                     break;
                 case VolumeMode.deltaPercent:
                     value = info == null ? 0 : info.DeltaPercent;
@@ -543,9 +543,9 @@ namespace Charting
                 // The custom amount is passed through PointerDrawer.ConvertAmount before the
                 // percentage is taken. The boundary pass in DetermineBoundaries passes the raw
                 // setting instead, so the two can be on different scales.
-                case VolumeMode.customTotalVolumePercent: value = (info == null) ? 0 : info.GetCustomTotalVolumePercent(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomTotalAmount, false)); break;
-                case VolumeMode.customBuytVolumePercent: value = (info == null) ? 0 : info.GetCustomBuyVolumePercent(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomBuyAmount, false)); break;
-                case VolumeMode.customSellVolumePercent: value = (info == null) ? 0 : info.GetCustomSellVolumePercent(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomSellAmount, false)); break;
+                case VolumeMode.customTotalVolumePercent: value = (info == null) ? 0 : info.PercentAbove(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomTotalAmount, false)); break;
+                case VolumeMode.customBuytVolumePercent: value = (info == null) ? 0 : info.BuyPercentAbove(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomBuyAmount, false)); break;
+                case VolumeMode.customSellVolumePercent: value = (info == null) ? 0 : info.SellPercentAbove(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomSellAmount, false)); break;
             }
 
             arb.Str = FormatVolume(value, mode, gr, cellWidth);
@@ -653,19 +653,19 @@ namespace Charting
                     switch (mode)
                     {
                         case VolumeMode.trades: value = info.NumTrades; break;
-                        case VolumeMode.totalVolume: value = info.Volume; break;
+                        case VolumeMode.totalVolume: value = info.TotalVolume; break;
                         case VolumeMode.buyVolume: value = info.BuyVolume; break;
                         case VolumeMode.sellVolume: value = info.SellVolume; break;
-                        case VolumeMode.averageTotalSize: value = info.AverageTotalSize; break;
+                        case VolumeMode.averageTotalSize: value = info.AverageSize; break;
                         case VolumeMode.averageBuySize: value = info.AverageBuySize; break;
                         case VolumeMode.averageSellSize: value = info.AverageSellSize; break;
-                        case VolumeMode.buyVolumePercent: value = info.PercentBuyVolume(); break;
-                        case VolumeMode.sellVolumePercent: value = info.PercentSellVolume(); break;
-                        case VolumeMode.delta: value = info.DeltaVolume(); break;
+                        case VolumeMode.buyVolumePercent: value = info.BuyPercent; break;
+                        case VolumeMode.sellVolumePercent: value = info.SellPercent; break;
+                        case VolumeMode.delta: value = info.Delta; break;
                         case VolumeMode.deltaPercent: value = info.DeltaPercent; break;
-                        case VolumeMode.customTotalVolumePercent: value = (info == null) ? 0 : info.GetCustomTotalVolumePercent(ActiveSeries.Settings.CustomTotalAmount); break;
-                        case VolumeMode.customBuytVolumePercent: value = (info == null) ? 0 : info.GetCustomBuyVolumePercent(ActiveSeries.Settings.CustomBuyAmount); break;
-                        case VolumeMode.customSellVolumePercent: value = (info == null) ? 0 : info.GetCustomSellVolumePercent(ActiveSeries.Settings.CustomSellAmount); break;
+                        case VolumeMode.customTotalVolumePercent: value = (info == null) ? 0 : info.PercentAbove(ActiveSeries.Settings.CustomTotalAmount); break;
+                        case VolumeMode.customBuytVolumePercent: value = (info == null) ? 0 : info.BuyPercentAbove(ActiveSeries.Settings.CustomBuyAmount); break;
+                        case VolumeMode.customSellVolumePercent: value = (info == null) ? 0 : info.SellPercentAbove(ActiveSeries.Settings.CustomSellAmount); break;
                     }
                     if (!calculatedVolumeModes.ContainsKey(mode))
                     {
@@ -702,7 +702,7 @@ namespace Charting
             if (cashItem == null) return;
             TimeIntervalUtils.CashCalculator tableCollection = GetTableFromInfo();
             if (tableCollection != null)
-                tableCollection.Calculate(cashItem, chart.CurrentAccount, cashItem.GetOpenTime(0), Utils.GetCurrentTime().Ticks, cancellationToken, false);
+                tableCollection.Calculate(cashItem, chart.CurrentAccount, cashItem.GetOpenTime(0), Utils.ServerTime.Ticks, cancellationToken, false);
             calculatingTask = null;
         }
 
@@ -841,7 +841,7 @@ namespace Charting
                     val.SetSingleColor(!modeSettings[mode].HasPositiveNegative);
                     pt = new ChartStyles.PropertyItem(name, val, 183, CatName) { activated = Visible, PropertyOrder = counter++, Group = catName };
                     parameters.Add(pt);
-                    visibleProp.LinkedProperties.Add(pt.GetName());
+                    visibleProp.LinkedProperties.Add(pt.Name);
 
                     // Row visibility is exchanged through a property in the hidden category, which
                     // is how menu choices persist through callBack.
@@ -858,36 +858,36 @@ namespace Charting
 
             ChartStyles.PropertyItem pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.Visible");
             if (pt != null)
-                Visible = (bool)pt.getValueByType();
+                Visible = (bool)pt.Value;
 
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.CustomTotalAmount");
             if (pt != null)
-                cashSettings.CustomTotalAmount = (double)pt.getValueByType();
+                cashSettings.CustomTotalAmount = (double)pt.Value;
 
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.CustomBuyAmount");
             if (pt != null)
-                cashSettings.CustomBuyAmount = (double)pt.getValueByType();
+                cashSettings.CustomBuyAmount = (double)pt.Value;
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.CustomSellAmount");
             if (pt != null)
-                cashSettings.CustomSellAmount = (double)pt.getValueByType();
+                cashSettings.CustomSellAmount = (double)pt.Value;
 
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.FontColor");
             if (pt != null)
-                fontColor = Color.FromArgb((int)pt.getValueByType());
+                fontColor = Color.FromArgb((int)pt.Value);
 
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.GridColor");
             if (pt != null)
-                gridColor = Color.FromArgb((int)pt.getValueByType());
+                gridColor = Color.FromArgb((int)pt.Value);
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.HeaderFontColor");
             if (pt != null)
-                headerFontColor = Color.FromArgb((int)pt.getValueByType());
+                headerFontColor = Color.FromArgb((int)pt.Value);
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.HeaderGridColor");
             if (pt != null)
-                headerGridColor = Color.FromArgb((int)pt.getValueByType());
+                headerGridColor = Color.FromArgb((int)pt.Value);
 
             pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.HeaderGridColor");
             if (pt != null)
-                headerGridColor = Color.FromArgb((int)pt.getValueByType());
+                headerGridColor = Color.FromArgb((int)pt.Value);
 
             foreach (VolumeMode mode in Enum.GetValues(typeof(VolumeMode)))
             {
@@ -897,13 +897,13 @@ namespace Charting
                 pt = ChartStyles.PropertyItem.Find(v, $"property.BarStatistics.{mode}");
                 if (pt != null)
                 {
-                    modeSettings[mode].PositiveColor = ((global::Charting.ColorPair)pt.getValueByType()).GetPositiveColor();
-                    modeSettings[mode].NegativeColor = ((global::Charting.ColorPair)pt.getValueByType()).GetNegativeColor();
+                    modeSettings[mode].PositiveColor = ((global::Charting.ColorPair)pt.Value).FirstColor;
+                    modeSettings[mode].NegativeColor = ((global::Charting.ColorPair)pt.Value).SecondColor;
                 }
                 pt = ChartStyles.PropertyItem.Find(v, $"property.BarStatistics.{mode}.Visability");
                 if (pt != null)
                 {
-                    modeSettings[mode].Visible = (bool)pt.getValueByType();
+                    modeSettings[mode].Visible = (bool)pt.Value;
                 }
             }
         }

@@ -351,7 +351,7 @@ case ChartProperty.PlateIndicatorEdit:
 if (chart != null && action.Details is PlateIndicatorHost) {
 // The script editor is opened on the indicator's source file. Details must wrap a
 // ProtectedIndicator.
-ht["fileName"] = ((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).GetFileName();
+ht["fileName"] = ((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).FilePath;
 chart.Screens.ShowScreen(ScreenType.ScriptEditor, ht);
 anyAction = true;
 }
@@ -446,7 +446,7 @@ Charting3.TimeFrameInfo newTimeFrame = timeFrame;
 // The chosen time frame is not used as given. It is rebuilt through Derive on the chart's current
 // time frame: from period and range for data type 1, otherwise from period, data type and
 // parameter.
-newTimeFrame = chart.CurrentTimeFrame.CopyWith(timeFrame.GetPeriod(), timeFrame.GetDataType(), timeFrame.AdditionalKey);
+newTimeFrame = chart.CurrentTimeFrame.CopyWith(timeFrame.Period, timeFrame.ChartDataType, timeFrame.AdditionalKey);
 chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.Selection), newTimeFrame);
 }
 }
@@ -485,10 +485,10 @@ case AlertFlags.ZoomIn:
 // after gives position + 10. Point.Empty is (0, 0), so a real click at that exact point counts as
 // "no location".
 if (mouseEvent.MouseLocation != Point.Empty) {
-decimal timeBefore = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+decimal timeBefore = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barBefore = Math.Round(chart.MainWindow.Scale.TimeToBar(timeBefore));
 chart.MainWindow.ZoomIn();
-decimal timeAfter = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+decimal timeAfter = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barAfter = Math.Round(chart.MainWindow.Scale.TimeToBar(timeAfter));
 chart.CheckAndSeti1(chart.MainWindow.Position + (barBefore - barAfter), true, null, null, false, false);
 }
@@ -504,7 +504,7 @@ if (!chart.MainWindow.CanZoomIn && rectState.IsChecked) {
 ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Zoom, new ChartMouseEvent(AlertFlags.ZoomByRect), true), false);
 rectZoomSuspended = true;
 }
-if (chart.ScrollBar != null) {
+if (chart.Navigator != null) {
 chart.Invalidate();
 }
 anyAction = true;
@@ -513,10 +513,10 @@ break;
 case AlertFlags.ZoomOut:
 {
 if (mouseEvent.MouseLocation != Point.Empty) {
-decimal timeBefore = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+decimal timeBefore = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barBefore = Math.Round(chart.MainWindow.Scale.TimeToBar(timeBefore));
 chart.MainWindow.ZoomOut();
-decimal timeAfter = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+decimal timeAfter = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barAfter = Math.Round(chart.MainWindow.Scale.TimeToBar(timeAfter));
 chart.CheckAndSeti1(chart.MainWindow.Position + (barBefore - barAfter), true, null, null, false, false);
 }
@@ -524,7 +524,7 @@ else {
 chart.MainWindow.ZoomOut();
 chart.CheckAndSeti1(chart.MainWindow.Position, false, null, null, false, false);
 }
-if (chart.ScrollBar != null) {
+if (chart.Navigator != null) {
 chart.Invalidate();
 }
 // Restores rect zoom that was switched off at the zoom-in limit. The zoom-out has just made
@@ -547,7 +547,7 @@ anyAction = ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.DefaultT
 else {
 // Null Details makes ZoomByRect flip, which here turns rect zoom on.
 anyAction = ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.ZoomByRect, null, true), false);
-if (chart.ScrollBar != null) {
+if (chart.Navigator != null) {
 chart.Invalidate();
 }
 }
@@ -1359,7 +1359,7 @@ string currentPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Locat
 // enabled only for indicators whose file lies outside the directory of the running assembly; the
 // tooltip explains when the item is shown but disabled.
 advancedChartActionState.IsVisible = (bool)chart.Screens.ShowScreen(ScreenType.ScriptEditorAllowed, new Hashtable());
-advancedChartActionState.IsEnabled = !((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).GetFileName().StartsWith(currentPath);
+advancedChartActionState.IsEnabled = !((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).FilePath.StartsWith(currentPath);
 if (advancedChartActionState.IsVisible && !advancedChartActionState.IsEnabled)
 advancedChartActionState.ButtonKey = "chart.menu.PlateIndicatorEdit.NotAllowed.ToolTip";
 }
@@ -1796,7 +1796,7 @@ case ChartProperty.HistorySource:
 if (action.Details is AvailabilityQuery && chart.CurrentInstrument != null && chart.CurrentTimeFrame != null) {
 advancedChartActionState = GetActionState(
 (AvailabilityQuery)action.Details,
-chart.CurrentTimeFrame.GetPeriod(),
+chart.CurrentTimeFrame.Period,
 chart.CurrentInstrument, chart.HistoryType);
 }
 else
@@ -1967,7 +1967,7 @@ break;
 case ChartProperty.ShowEmptyBars:
 if (chart != null) {
 // Disabled when the current time frame has data type 2.
-advancedChartActionState.IsEnabled = !(chart.CurrentTimeFrame.GetDataType() == (ChartDataType)2);
+advancedChartActionState.IsEnabled = !(chart.CurrentTimeFrame.ChartDataType == (ChartDataType)2);
 advancedChartActionState.IsChecked = chart.Settings.ShouldRecalc;
 }
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowEmptyBars";

@@ -16,12 +16,7 @@ namespace Charting
     {
         extension(ChartHost c)
         {
-            /// <summary>The bar snap's names: the bars held, and the index of the bar at a time (FindIndex).</summary>
-            public int BarCount => c.Count;
             public int GetBarIndexByTime(long ticks) { return c.FindIntervalBE(ticks); }
-
-            /// <summary>The kind of data the series holds (hashed name of ChartDataType).</summary>
-            public com.TalnoNor.Trading.cash.ChartDataType __ned2e5bf826dc9c5bc8f9f9c4 => c.ChartDataType;
 
             /// <summary>
             /// A bar's volume and tick count as the data box reads them (the tick count as a whole
@@ -40,11 +35,8 @@ namespace Charting
             public TimeFrameInfo CacheRoute => c.TimeFrame;
             public TimeFrameInfo Selection => c.TimeFrame;
             public TimeFrameInfo Info => c.TimeFrame;
-            public TimeFrameInfo UID => c.TimeFrame;
             public TimeFrameInfo Interval => c.TimeFrame;
-            public TimeFrameInfo PeriodValue => c.TimeFrame;
 
-            public int GetPeriodMinutes() { return c.GetPeriod(); }
             public int __nee2f52935c00479a74907091() { return c.GetPeriod(); }
 
             #endregion
@@ -57,9 +49,6 @@ namespace Charting
 
             public InstrumentDescription GetRoute() { return c.InstrumentDescription; }
             public InstrumentDescription GetInstrumentDescription() { return c.InstrumentDescription; }
-            public InstrumentDescription GetDescription() { return c.InstrumentDescription; }
-            public InstrumentDescription GetInstrumentName() { return c.InstrumentDescription; }
-            public string GetSymbol() { return c.Symbol; }
 
             #endregion
 
@@ -67,11 +56,9 @@ namespace Charting
 
             public List<BaseInterval> GetIntervalsInfoList() { return c.GetItems(); }
             public List<BaseInterval> GetIntervals() { return c.GetItems(); }
-            public List<BaseInterval> GetBars() { return c.GetItems(); }
             public List<BaseInterval> GetTimes() { return c.GetItems(); }
             /// <summary>The length of the series' bars: its period (0: a tick series).</summary>
             public int GetLength() { return c.Period; }
-            public int FindIndexByTicks(long ticks) { return c.FindIntervalBE(ticks); }
 
             /// <summary>
             /// Level 0 is the bar's open time; any other level its close time.
@@ -82,10 +69,6 @@ namespace Charting
 
             #region price and data type
 
-            public int BarType => c.HistoryType;
-            public int PriceType => c.HistoryType;
-            public int QuoteType => c.HistoryType;
-            public int DataKind => c.DataType;
             public int SourceKind => c.HistoryType;
 
             #endregion
@@ -96,7 +79,6 @@ namespace Charting
             /// The quote cache that holds the stores of all time frames of the instrument.
             /// </summary>
             public TradeHistory.QuoteCache ProfileStorage => c.Quotes;
-            public bool ReloadMe(long fromTicks) { return c.BeginReloadMe(fromTicks); }
 
             /// <summary>
             /// The account whose sessions the bars follow: a store is not bound to one, so none.
@@ -113,8 +95,6 @@ namespace Charting
 
             #region events
 
-            public void AddNewItemCreated(HistoryBackupedModified handler) { c.AddLengthChangedHandler(handler); }
-            public void RemoveNewItemCreated(HistoryBackupedModified handler) { c.RemoveLengthChangedHandler(handler); }
             public void AddNewDataLoaded(EventHandler handler) { c.HistoryLoaded += handler; }
             public void RemoveNewDataLoaded(EventHandler handler) { c.HistoryLoaded -= handler; }
             public void AddNewQuoteInLastBarCallback(Action<ChartHost, QuoteMessage> handler) { c.QuoteReceived += handler; }

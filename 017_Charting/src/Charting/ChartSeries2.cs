@@ -36,14 +36,14 @@ namespace Charting
             {
                 if (this.CashItem_self != null)
                 {
-                    this.CashItem_self.RemoveNewItemCreated(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
+                    this.CashItem_self.RemoveLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
                     this.CashItem_self.RemoveNewDataLoaded(new EventHandler(this.CashItemOnNewDataLoaded));
                     this.CashItem_self.RemoveNewQuoteInLastBarCallback(new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval));
                 }
                 this.CashItem_self = value;
                 if (this.CashItem_self != null)
                 {
-                    this.CashItem_self.AddNewItemCreated(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
+                    this.CashItem_self.AddLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
                     this.CashItem_self.AddNewDataLoaded(new EventHandler(this.CashItemOnNewDataLoaded));
                     this.CashItem_self.AddNewQuoteInLastBarCallback(new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval));
                 }
@@ -482,12 +482,12 @@ namespace Charting
                 if (this.CashItem_self != null)
                 {
                     // Indices not found fall back to the first and last cached items.
-                    int num5 = this.CashItem_self.FindIndexByTicks(ticks);
+                    int num5 = this.CashItem_self.FindIntervalBE(ticks);
                     if (num5 < 0)
                     {
                         num5 = 0;
                     }
-                    int num6 = this.CashItem_self.FindIndexByTicks(ticks2);
+                    int num6 = this.CashItem_self.FindIntervalBE(ticks2);
                     if (num6 < 0)
                     {
                         num6 = this.CashItem_self.Count - 1;
@@ -742,7 +742,7 @@ namespace Charting
                                 BarItem interval = CashItem_self.GetInterval(sourceIndex);
                                 if (interval != null)
                                 {
-                                    barInfo.IsMainSession = SessionPeriod.IsMainType(interval.SessionPeriodType);
+                                    barInfo.IsMainSession = SessionPeriod.IsMainType(interval.Session);
                                     barInfo.IsSessionStart = interval.IsSessionStart;
                                     barInfo.OpenTime = interval.LeftTicks;
                                     barInfo.CloseTime = interval.RightTicks;
@@ -832,8 +832,8 @@ namespace Charting
                         }
                         if (ins != null && ins.Session.CurrentSessionPeriod != null && CashItem_self != null && settings != null)
                         {
-                            double dayHigh = ins.InstrumentDayInfo.GetDayHigh(Settings.ArchiveInterval, CashItem_self.BarType);
-                            double dayLow = ins.InstrumentDayInfo.GetDayLow(Settings.ArchiveInterval, CashItem_self.BarType);
+                            double dayHigh = ins.InstrumentDayInfo.GetDayHigh(Settings.ArchiveInterval, CashItem_self.HistoryType);
+                            double dayLow = ins.InstrumentDayInfo.GetDayLow(Settings.ArchiveInterval, CashItem_self.HistoryType);
                             switch (settings.ScaleType)
                             {
                                 case DataMode.RelativeToSelectedPrice:
@@ -967,7 +967,7 @@ namespace Charting
         {
             if (CashItem_self != null)
             {
-                CashItem_self.RemoveNewItemCreated(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
+                CashItem_self.RemoveLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
                 CashItem_self.RemoveNewDataLoaded(new EventHandler(this.CashItemOnNewDataLoaded));
                 CashItem_self.RemoveNewQuoteInLastBarCallback(new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval));
             }
@@ -1414,7 +1414,7 @@ namespace Charting
                 {
                     // In profile-load mode the load covers from the first bar to now instead of
                     // the chart range.
-                    manager.LoadVolumeHistoryPeriod(CashItem_self, Settings.ArchiveInterval, CashItem_self.GetOpenTime(0), Utils.GetUtcNow().Ticks, token, forceReload);
+                    manager.LoadVolumeHistoryPeriod(CashItem_self, Settings.ArchiveInterval, CashItem_self.GetOpenTime(0), Utils.ServerUtcTime.Ticks, token, forceReload);
                 }
                 else
                 {
@@ -1455,7 +1455,7 @@ namespace Charting
         {
             BarItem chartInterval = ci.GetInterval(index);
             // Tick-timeframe items have per-bar statistics only for BarType 4.
-            if (chartInterval == null || (ci.CacheRoute.GetTimeFrame() == 0 && ci.CacheRoute.BarType != 4))
+            if (chartInterval == null || (ci.CacheRoute.GetTimeFrame() == 0 && ci.CacheRoute.HistoryType != 4))
             {
                 return null;
             }
@@ -1482,7 +1482,7 @@ namespace Charting
             {
                 return Utils.FormatVolume(volume, string.Empty, null);
             }
-            if (!AppContext.CurrentContext().GetSettings().ShowVolumeInLots() || instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.TickCount)
+            if (!AppContext.CurrentContext().GetSettings().IsQuantityInLots || instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.TickCount)
             {
                 return Utils.FormatVolume(volume, AccountMetrics.GetVolumeUnit(instrument, volume, false, productType), null);
             }
@@ -1529,23 +1529,23 @@ namespace Charting
             switch (mode)
             {
                 case VolumeMode.TotalVolume:
-                    return level.Volume;
+                    return level.TotalVolume;
                 case VolumeMode.BuyVolume:
-                    return level.AskVolume;
+                    return level.BuyVolume;
                 case VolumeMode.SellVolume:
-                    return level.BidVolume;
+                    return level.SellVolume;
                 case VolumeMode.Delta:
-                    return level.GetDelta();
+                    return level.Delta;
                 case VolumeMode.LevelVolumePercent:
-                    return info.GetVolumePercent(level);
+                    return info.PercentOfVolume(level);
                 case VolumeMode.LevelDeltaPercent:
-                    return info.GetDeltaPercentOfTotal(level);
+                    return info.DeltaPercentOfSameSign(level);
                 case VolumeMode.TradeValue:
                     return level.TradeValue;
                 case VolumeMode.DeltaPercent:
-                    return level.GetDeltaPercent();
+                    return level.DeltaPercent;
                 case VolumeMode.Trades:
-                    return level.TradesCount;
+                    return level.TradeCount;
             }
             return 0.0d;
         }
@@ -1823,15 +1823,15 @@ namespace Charting
             switch (volumeMode)
             {
                 case VolumeMode.Delta:
-                    return info.GetDelta();
+                    return info.Delta;
                 case VolumeMode.TotalVolume:
-                    return info.Volume;
+                    return info.TotalVolume;
                 case VolumeMode.BuyVolume:
-                    return info.AskVolume;
+                    return info.BuyVolume;
                 case VolumeMode.SellVolume:
-                    return info.BidVolume;
+                    return info.SellVolume;
                 case VolumeMode.MaxTickVolume:
-                    return info.GetMaxVolume();
+                    return info.MaxSize;
                 case VolumeMode.MaxAskVolume:
                     return info.GetMaxAskVolume();
                 case VolumeMode.MaxBidVolume:
@@ -1843,7 +1843,7 @@ namespace Charting
                 case VolumeMode.BidVolumeAtPrice:
                     return info.GetBidVolumeAtPrice(this.CashItem_self[index, this.Settings.VolumePriceType]);
                 case VolumeMode.BuySell:
-                    return info.AskVolume + info.BidVolume;
+                    return info.BuyVolume + info.SellVolume;
             }
             return 0.0;
         }
@@ -1939,13 +1939,13 @@ namespace Charting
                         switch (mode)
                         {
                             case CashItemSettings.ProfileColoringType.CellDelta:
-                                value = subProfileInfo != null ? (int)((decimal)subProfileInfo.GetDelta() / ((decimal)ins.LotSize * ins.LotStep)) : 0;
+                                value = subProfileInfo != null ? (int)((decimal)subProfileInfo.Delta / ((decimal)ins.LotSize * ins.LotStep)) : 0;
                                 break;
                             case CashItemSettings.ProfileColoringType.CellDirection:
                                 value = Math.Sign(subProfileClosePrice - subProfileOpenPrice);
                                 break;
                             case CashItemSettings.ProfileColoringType.CellVolume:
-                                value = subProfileInfo != null ? (int)((decimal)subProfileInfo.Volume / ((decimal)ins.LotSize * ins.LotStep)) : 0;
+                                value = subProfileInfo != null ? (int)((decimal)subProfileInfo.TotalVolume / ((decimal)ins.LotSize * ins.LotStep)) : 0;
                                 break;
                         }
 
@@ -2177,7 +2177,7 @@ namespace Charting
             switch (mode)
             {
                 case CashItemSettings.ProfileColoringType.BarDelta:
-                    profileLevel.CellDeltas = advancedViewProfileList != null ? Math.Sign(advancedViewProfileList.GetDelta()) : 0;
+                    profileLevel.CellDeltas = advancedViewProfileList != null ? Math.Sign(advancedViewProfileList.Delta) : 0;
                     break;
                 case CashItemSettings.ProfileColoringType.BarDirection:
                     profileLevel.CellDeltas = Math.Sign(cs.Close - cs.Open);
@@ -2195,7 +2195,7 @@ namespace Charting
                             BarStatisticsData level;
                             if (dictionary != null && dictionary.TryGetValue(key, out level) && level != null)
                             {
-                                lastSign = Math.Sign(level.GetDelta());
+                                lastSign = Math.Sign(level.Delta);
                                 levelSigns[key] = lastSign.Value;
                                 if (!firstSign.HasValue)
                                 {
@@ -2226,7 +2226,7 @@ namespace Charting
                 case CashItemSettings.ProfileColoringType.LevelVolume:
                     if (advancedViewProfileList != null && advancedViewProfileList.Levels != null)
                     {
-                        double maxVolume = dictionary.Where(x => profile.ContainsKey(x.Key)).Max(x => x.Value.Volume);
+                        double maxVolume = dictionary.Where(x => profile.ContainsKey(x.Key)).Max(x => x.Value.TotalVolume);
                         Dictionary<double, int> levelIntensity = new Dictionary<double, int>();
                         int? firstIntensity = null;
                         double firstPrice = 0d;
@@ -2240,7 +2240,7 @@ namespace Charting
                                 // Scales volume to an intensity from 100 to 255. For example,
                                 // volume 50 with a maximum of 100 gives 177. A zero maximum gives
                                 // 255.
-                                lastIntensity = maxVolume != 0d ? (int)(155d * level.Volume / maxVolume) + 100 : 255;
+                                lastIntensity = maxVolume != 0d ? (int)(155d * level.TotalVolume / maxVolume) + 100 : 255;
                                 levelIntensity[key] = lastIntensity.Value;
                                 if (!firstIntensity.HasValue)
                                 {
@@ -2312,7 +2312,7 @@ namespace Charting
                 return 0;
             }
             long num = (long)this.GetValue(index, 0);
-            int num2 = this.ProfileInfoList.FindIndexByTicks(num);
+            int num2 = this.ProfileInfoList.FindIntervalBE(num);
             if (num2 < 0)
             {
                 return 0;
@@ -2444,7 +2444,7 @@ namespace Charting
                     CashManager manager = this.GetICashManagerCallback();
                     if (manager != null)
                     {
-                        manager.LoadVolumeHistoryPeriod(ProfileInfoList, Settings.ArchiveInterval, pIdFrom, Utils.GetUtcNow().Ticks, null, false);
+                        manager.LoadVolumeHistoryPeriod(ProfileInfoList, Settings.ArchiveInterval, pIdFrom, Utils.ServerUtcTime.Ticks, null, false);
                     }
                 }
             }

@@ -382,7 +382,7 @@ namespace Charting
         protected virtual void UpdateData(object obj)
         {
             // Nothing is updated until the chart has its data source.
-            if (chartWindow.fid.huk.CurrentInstrument == null)
+            if (chartWindow.fid.Chart.CurrentInstrument == null)
                 return;
 
             ChartSeries2 cashItemSeries = ((DrawParams)obj).SeriesRenderer.Series as ChartSeries2;
@@ -390,7 +390,7 @@ namespace Charting
 
             // The Close row becomes a settlement row only for whole-day bars (period divisible by
             // 1440) on futures or options, and only when the account permits that function.
-            bool isDaily = cashItemSeries.CashItem.__nee2f52935c00479a74907091() % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.FUTURES || this.instrument.InstrType == InstrumentTypeEnum.OPTIONS) && AppHost.AppContext.CurrentContext().DateCache.DCache.__nfe0dab164762fa59bab76427().IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
+            bool isDaily = cashItemSeries.CashItem.__nee2f52935c00479a74907091() % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.FUTURES || this.instrument.InstrType == InstrumentTypeEnum.OPTIONS) && AppHost.AppContext.CurrentContext().DateCache.DCache.Rules.IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
             // The label is rewritten only when the state flips, so it is not re-localized on every
             // frame.
             if (isCloseSettlement != isDaily)
@@ -399,9 +399,9 @@ namespace Charting
                 UpdateCloseLabel();
             }
 
-            ChartSeriesKind dataType = chartWindow.fid.huk.hwi;
-            int defaultChartType = chartWindow.fid.huk.CurrentInstrument.DefaultChartHistoryType;
-            int chartRange = chartWindow.fid.huk.CurrentCashItem.__nee2f52935c00479a74907091();
+            ChartSeriesKind dataType = chartWindow.fid.Chart.hwi;
+            int defaultChartType = chartWindow.fid.Chart.CurrentInstrument.DefaultChartHistoryType;
+            int chartRange = chartWindow.fid.Chart.CurrentCashItem.__nee2f52935c00479a74907091();
 
             bool isBarCash = dataType == ChartSeriesKind.Cash || dataType == ChartSeriesKind.Undefined;
             bool isCashCandle = dataType == ChartSeriesKind.Default && (defaultChartType == 1
@@ -413,7 +413,7 @@ namespace Charting
             // The reduced Cash group is used only for a non-positive period that is neither a tick
             // chart nor a qualifying cash chart and whose data type is the default; everything
             // else gets the full group.
-            lastDataType = (cashItemSeries.CashItem.__nee2f52935c00479a74907091() <= 0 && !isCommonCondition && cashItemSeries.CashItem.__ned2e5bf826dc9c5bc8f9f9c4 == default(ChartDataType))
+            lastDataType = (cashItemSeries.CashItem.__nee2f52935c00479a74907091() <= 0 && !isCommonCondition && cashItemSeries.CashItem.ChartDataType == default(ChartDataType))
                 ? ItemGroup.Cash
                 : ItemGroup.All;
 
@@ -422,7 +422,7 @@ namespace Charting
             int barIndex = cashItemSeries.Count - 1;
 
             if (!isMouseLeave)
-                barIndex = (int)cashItemSeries.TimeToIndex(chartWindow.fie.__nfeeee86dc05033041960e662(mouseDownLocation.X), null);
+                barIndex = (int)cashItemSeries.TimeToIndex(chartWindow.fie.PixelToTime(mouseDownLocation.X), null);
 
             UpdateItemsValue(barIndex, cashItemSeries);
         }
@@ -1087,11 +1087,11 @@ namespace Charting
                 // Each saved property is optional; types are checked before casting, and any
                 // failure leaves the remaining settings unread.
                 ChartStyles.PropertyItem item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_fore_back_color");
-                if (item != null && item.__n52a838dbc41e7db394fb808d() is global::Charting.ColorPair)
+                if (item != null && item.Value is global::Charting.ColorPair)
                 {
-                    global::Charting.ColorPair share_color = (global::Charting.ColorPair)item.__n52a838dbc41e7db394fb808d();
-                    KeyForeColor = share_color.__nd33fa3850ca81cb4bd5079b6();
-                    BackColor = share_color.__n66c702d7d4b7c4184dae33e2();
+                    global::Charting.ColorPair share_color = (global::Charting.ColorPair)item.Value;
+                    KeyForeColor = share_color.FirstColor;
+                    BackColor = share_color.SecondColor;
                 }
 
                 object value;
@@ -1099,50 +1099,50 @@ namespace Charting
                 item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_value_fore_color");
                 if (item != null)
                 {
-                    value = item.__n52a838dbc41e7db394fb808d();
+                    value = item.Value;
                     if (value is int) ValueForeColor = Color.FromArgb((int)value);
                 }
 
                 item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_negative_value_fore_color");
                 if (item != null)
                 {
-                    value = item.__n52a838dbc41e7db394fb808d();
+                    value = item.Value;
                     if (value is int) NegativeValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(Color.FromArgb((int)value));
                 }
 
                 item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_positive_value_fore_color");
                 if (item != null)
                 {
-                    value = item.__n52a838dbc41e7db394fb808d();
+                    value = item.Value;
                     if (value is int) PositiveValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(Color.FromArgb((int)value));
                 }
 
                 item = ChartStyles.PropertyItem.Find(properties, "infowindow_Docked");
-                if (item != null && item.__n52a838dbc41e7db394fb808d() is int)
-                    Docked = (DockMode)(int)item.__n52a838dbc41e7db394fb808d();
+                if (item != null && item.Value is int)
+                    Docked = (DockMode)(int)item.Value;
 
                 item = ChartStyles.PropertyItem.Find(properties, "infowindow_fx");
                 if (item != null)
-                    bounds.X = (int)item.__n52a838dbc41e7db394fb808d();
+                    bounds.X = (int)item.Value;
 
                 item = ChartStyles.PropertyItem.Find(properties, "infowindow_fy");
                 if (item != null)
-                    bounds.Y = (int)item.__n52a838dbc41e7db394fb808d();
+                    bounds.Y = (int)item.Value;
 
                 foreach (KeyValuePair<InfoWindowItemType, InfoWindowItem> pair in drawItems)
                 {
                     item = ChartStyles.PropertyItem.Find(properties, "Is" + pair.Key.ToString() + "Visible");
-                    if (item != null && item.__n52a838dbc41e7db394fb808d() is bool)
-                        pair.Value.Visible = (bool)item.__n52a838dbc41e7db394fb808d();
+                    if (item != null && item.Value is bool)
+                        pair.Value.Visible = (bool)item.Value;
                 }
 
                 item = ChartStyles.PropertyItem.Find(properties, "chart.infoWindow.displayVariants");
-                if (item != null && item.__n52a838dbc41e7db394fb808d() is int)
-                    displayVariants = (DisplayVariant)(int)item.__n52a838dbc41e7db394fb808d();
+                if (item != null && item.Value is int)
+                    displayVariants = (DisplayVariant)(int)item.Value;
 
                 item = ChartStyles.PropertyItem.Find(properties, "chart.infoWindow.shortMode");
-                if (item != null && item.__n52a838dbc41e7db394fb808d() is bool)
-                    ShortMode = (bool)item.__n52a838dbc41e7db394fb808d();
+                if (item != null && item.Value is bool)
+                    ShortMode = (bool)item.Value;
             }
             catch
             {

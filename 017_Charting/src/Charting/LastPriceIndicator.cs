@@ -165,8 +165,8 @@ namespace Charting
 			// Bid and ask are shown as a pair only for an unaggregated (tick, period 0) series of the
 			// default data type.
 			bool showBidAndAsk = series.CashItem.Period == 0 && series.CashItem.ChartDataType == default(ChartDataType);
-			bool bidIsPrimary = series.CashItem.QuoteType != 1000;
-			bool showLast = series.CashItem.QuoteType == 4;
+			bool bidIsPrimary = series.CashItem.HistoryType != 1000;
+			bool showLast = series.CashItem.HistoryType == 4;
 			double primaryPrice = 0.0;
 			double secondaryPrice = 0.0;
 			double bid = 0.0;
@@ -311,7 +311,7 @@ namespace Charting
 						// The start point is moved back by half a bar plus one pixel from the x of
 						// index series.Count. For example, with barWidth 7 it moves back 7/2 + 1 =
 						// 4 pixels.
-						lineLeft = (int)window.PriceScaler.IndexToX(series.Count) - barWidth / 2 - 1;
+						lineLeft = (int)window.PriceScaler.BarIndexToPixel(series.Count) - barWidth / 2 - 1;
 					}
 					if (showLast)
 					{

@@ -22,26 +22,11 @@ namespace Charting
         {
             /// <summary>The order number or position id (the key the chart's tools are found by).</summary>
             public string getId() => p.PositionId;
-            public string getID() => p.PositionId;
-            public string GetId() => p.PositionId;
-            public double getPrice() => p.GetPrice();
-            public int getSide() => p.GetSide();
-            public double getQuantity() => p.GetQuantity();
-            public double GetAmount() => p.GetQuantity();
-            public IInstrument getSymbol() => p.GetInstrument();
-            public IInstrument GetSymbol() => p.GetInstrument();
-            public IInstrument GetInstrumentData() => p.GetInstrument();
-            public IInstrument FXInstrument => p.GetInstrument();
-            public IInstrument FXInstrumentAssetClass() => p.GetInstrument();
-            public com.TalnoNor.Trading.cache.Account GetAccountAccountType() => p.GetAccount();
             public string AccountId => p.GetAccount()?.AccountId;
-            public DateTime getTime() => p.GetCreationTime();
-            public DateTime getOrderTime() => p.GetCreationTime();
             /// <summary>The price the order or position stands at (a position's open price, an order's price).</summary>
             public double GetOrderPoint() => p.GetOpenPrice();
             /// <summary>The side of the order or position as an OrderSide (the chart's tools name it so).</summary>
             public OrderSide GetOppositeSide() => p.GetSide() == SideSell ? OrderSide.Sell : OrderSide.Buy;
-            public OrderSide Side => p.GetSide() == SideSell ? OrderSide.Sell : OrderSide.Buy;
             /// <summary>The stop price of a market order with a stop (0 for others).</summary>
             public double GetMarketStopPrice() => p is ProtectiveOrder o ? o.GetStopPrice() : 0d;
             public bool HasBracketOrders() => p.HasSL || p.HasTP;
@@ -62,8 +47,6 @@ namespace Charting
 
         extension(ProtectiveOrder o)
         {
-            public int getTypeId() => o.OrderType;
-            public double getStopPrice() => o.GetStopPrice();
             /// <summary>The stop price of a stop order (its trigger).</summary>
             public double GetTriggerPoint() => o.GetStopPrice();
             /// <summary>The order this one is linked to (stop-limit / OCO partner), or null.</summary>
@@ -74,15 +57,12 @@ namespace Charting
             /// <summary>018's orders carry no out-of-hours flag: null (the tools read null as "not set").</summary>
             public bool? getAllowOvernightTrading() => null;
             public bool? AllowOTHTrading() => null;
-            public com.TalnoNor.Trading.commons.TriggerPrice? TriggerPriceSide => o.TriggerType;
         }
 
         extension(Position2 pos)
         {
-            public string GetParentOrderId() => pos.OpenOrderId;
             public ProtectiveOrder getSlOrder() => pos.GetStopLossOrder();
             public ProtectiveOrder getTpOrder() => pos.GetTakeProfitOrder();
-            public double CrossPriceCoef => pos.OpenCrossPrice;
         }
 
         extension(TradeAccessResult r)
@@ -91,20 +71,6 @@ namespace Charting
             public bool Allowed => r != null && r.IsAllowed;
             public bool IsSuccess => r != null && r.IsAllowed;
             public bool AllowClosePosition => r != null && r.IsAllowed;
-        }
-
-        extension(IInstrument instr)
-        {
-            public decimal RoundPriceToNearestPointSize(double price)
-            {
-                if (instr is CachedInstrument c) return c.RoundPriceToNearestPointSize(price);
-                decimal step = instr == null ? 0m : instr.MinimumPointSize;
-                if (step <= 0m) return (decimal)price;
-                return Math.Round((decimal)price / step, MidpointRounding.AwayFromZero) * step;
-            }
-            public double roundPrice(double price) => (double)instr.RoundPriceToNearestPointSize(price);
-            /// <summary>The name an export file of the instrument's history starts with (its shown name; path characters are stripped after).</summary>
-            public string FileName => instr.DisplayName;
         }
     }
 

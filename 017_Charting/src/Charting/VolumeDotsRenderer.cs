@@ -120,7 +120,7 @@ namespace Charting
 			if (hoveredDot != null)
 			{
 				this.tooltipRectangle = hoveredRectangle;
-				DateTime dateTime = Utils.minLocal(hoveredDot.GetLastTime().Ticks, AppHost.AppContext.CurrentContext().DateCache.DCache, AppHost.AppContext.CurrentContext().TimeSettings.GetTimeZone(), AppHost.AppContext.CurrentContext().TimeSettings.GetDaylightSaving());
+				DateTime dateTime = Utils.minLocal(hoveredDot.GetLastTime().Ticks, AppHost.AppContext.CurrentContext().DateCache.DCache, AppHost.AppContext.CurrentContext().GetSettings().GetTimeZone(), AppHost.AppContext.CurrentContext().GetSettings().GetDaylightSaving());
 				this.tooltipText = string.Format("{0}{1}{2} {3}@{4}", new object[]
 				{
 					dateTime,
@@ -253,7 +253,7 @@ namespace Charting
 				colorPair = (editorItem.GetValue() as global::Charting.ColorPair);
 				if (colorPair != null)
 				{
-					this.sellBrush.Color = colorPair.GetColor();
+					this.sellBrush.Color = colorPair.FirstColor;
 					this.sellHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.sellBrush.Color, 50);
 				}
 			}
@@ -263,7 +263,7 @@ namespace Charting
 				colorPair = (editorItem.GetValue() as global::Charting.ColorPair);
 				if (colorPair != null)
 				{
-					this.buyBrush.Color = colorPair.GetColor();
+					this.buyBrush.Color = colorPair.FirstColor;
 					this.buyHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.buyBrush.Color, 50);
 				}
 			}

@@ -118,7 +118,7 @@ namespace Charting
 				{
 					return customStartDate;
 				}
-				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.GetExchangeTime(), AppHost.AppContext.CurrentContext().DateCache.DCache);
+				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.CurrentContext().DateCache.DCache);
 				DateTime start = startDate;
 				switch (calculatingPeriod)
 				{
@@ -185,7 +185,7 @@ namespace Charting
 				{
 					return customEndDate;
 				}
-				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.GetExchangeTime(), AppHost.AppContext.CurrentContext().DateCache.DCache);
+				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.CurrentContext().DateCache.DCache);
 				DateTime endOfDay = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
 				DateTime dateTime = endDate;
 				switch (calculatingPeriod)
@@ -440,7 +440,7 @@ namespace Charting
 			window = ww;
 			dataProcessor = processor;
 			Visible = false;
-			startDate = (endDate = Utils.GetExchangeTime());
+			startDate = (endDate = Utils.ServerUtcTime);
 			volumeData = new Dictionary<double, BarStatisticsData>();
 			volumeMode = VolumeMode.volume;
 			customAmount = 0.0;
@@ -929,7 +929,7 @@ namespace Charting
 			switch (volumeMode)
 			{
 			case VolumeMode.volume:
-				return info.Volume;
+				return info.TotalVolume;
 			case VolumeMode.buyVolume:
 				return info.BuyVolume;
 			case VolumeMode.sellVolume:
@@ -937,11 +937,11 @@ namespace Charting
 			case VolumeMode.ticks:
 				return info.GetTicks();
 			case VolumeMode.averageSize:
-				return info.GetAverageSize();
+				return info.AverageSize;
 			case VolumeMode.averageSizeBuy:
-				return info.GetAverageBuySize();
+				return info.AverageBuySize;
 			case VolumeMode.averageSizeSell:
-				return info.GetAverageSellSize();
+				return info.AverageSellSize;
 			case VolumeMode.customVolume:
 				return info.GetCustomVolume(PointerDrawer.ConvertAmount(instr, customAmount, false));
 			case VolumeMode.customVolumeBuy:
@@ -951,7 +951,7 @@ namespace Charting
 			case VolumeMode.trades:
 				return info.Trades;
 			case VolumeMode.customVolumeAverage:
-				return info.CustomVolumeAverage;
+				return info.AverageSize;
 			default:
 				return 0.0;
 			}
@@ -1085,7 +1085,7 @@ namespace Charting
 				TradeHistory.QuoteCache subscription = DataSource.Subscription;
 				if (((subscription != null) ? subscription.GetDataCache() : null) != null)
 				{
-					result = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(DataSource.GetDescription());
+					result = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(DataSource.InstrumentDescription);
 				}
 			}
 			return result;

@@ -359,10 +359,10 @@ namespace Charting
                 var info = InfoItem.Series as ChartSeries2;
                 // No preview is drawn for profile charts or before a window, parameters and series
                 // are available.
-                if (window == null || par == null || info == null || chartPlot.MainPriceRenderer.DrawingType == AdvancedChartDrawingType.Profile)
+                if (window == null || par == null || info == null || chartPlot.MainPriceRenderer.dhv == AdvancedChartDrawingType.Profile)
                     return;
 
-                InfoItem.DrawingType = chartPlot.MainPriceRenderer.DrawingType;
+                InfoItem.dhv = chartPlot.MainPriceRenderer.dhv;
 
                 int xPos;
 
@@ -421,7 +421,7 @@ namespace Charting
                 DateTime dateOfCurrentValue = new DateTime(par.Chart.CurrentSeries.GetTimeExact(tooltipContainer.EndPosition, 0), DateTimeKind.Utc);
                 // Year 1 means the time lookup gave no date, so a dash is shown instead.
                 // The bar's time as the chart captions a bar for its period (client time zone).
-                string dateText = (dateOfCurrentValue.Year > 1) ? Charting3.PeriodHelper.FormatDateByPeriod(dateOfCurrentValue, par.Chart.CurrentTimeFrame.GetPeriod(), AppHost.AppContext.CurrentContext().GetSession(), AppHost.AppContext.CurrentContext().DateCache.DCache) : "-";
+                string dateText = (dateOfCurrentValue.Year > 1) ? Charting3.PeriodHelper.FormatDateByPeriod(dateOfCurrentValue, par.Chart.CurrentTimeFrame.Period, AppHost.AppContext.CurrentContext().GetSession(), AppHost.AppContext.CurrentContext().DateCache.DCache) : "-";
                 gr.DrawString(dateText, timelineFont, tooltipTextBrush, infoItemBounds, formatStr);
             }
         }
@@ -461,8 +461,8 @@ namespace Charting
         public override void callBack(ArrayList properties)
         {
             PropertyItem pp = PropertyItem.Find(properties, "property.TimelinePreview");
-            if (pp != null && pp.GetPropertyValue() != null)
-                timelinePreview = (bool)pp.GetPropertyValue();
+            if (pp != null && pp.Value != null)
+                timelinePreview = (bool)pp.Value;
             InfoItem.callBack(properties);
             InfoItem.InfoFont = new System.Drawing.Font(InfoItem.InfoFont.FontFamily, 4);
             base.callBack(properties);
@@ -893,7 +893,7 @@ namespace Charting
             // The exact value 2011 is left out of the minute-data comparison, so it does not count
             // as coarse by itself.
             if (ChartSelection.NotSetFilter(filter, null) ||
-                (filter.GetChartDataType() == ChartDataType.MinutesData && filter.GetSelectionKind() == SelectionKind.Base && filter.GetPeriodSeconds() > 0 && filter.GetPeriodSeconds() != 2011 && seconds <= filter.GetPeriodSeconds()))
+                (filter.ChartDataType == ChartDataType.MinutesData && filter.GetSelectionKind() == SelectionKind.Base && filter.GetPeriodSeconds() > 0 && filter.GetPeriodSeconds() != 2011 && seconds <= filter.GetPeriodSeconds()))
             {
                 return true;
             }
@@ -906,7 +906,7 @@ namespace Charting
                     return true;
             }
 
-            if (filter.GetChartDataType() == ChartDataType.DAYS_DATA && interval != TimePeriods.NONE
+            if (filter.ChartDataType == ChartDataType.DAYS_DATA && interval != TimePeriods.NONE
                 && seconds <= filter.GetPeriodSeconds())
                 return true;
 
@@ -957,12 +957,12 @@ namespace Charting
         protected override void AdditionalCallback(ArrayList properties, string prefix)
         {
             PropertyItem pp = PropertyItem.Find(properties, prefix + "VolumeProfile.CalculatingPeriod");
-            if (pp != null && pp.GetPropertyValue() is int)
-                calcPeriod = (TimePeriods)(int)pp.GetPropertyValue();
+            if (pp != null && pp.Value is int)
+                calcPeriod = (TimePeriods)(int)pp.Value;
 
             pp = PropertyItem.Find(properties, prefix + "VolumeProfile.StepValue");
-            if (pp != null && pp.GetPropertyValue() is int)
-                stepVal = (int)pp.GetPropertyValue();
+            if (pp != null && pp.Value is int)
+                stepVal = (int)pp.Value;
 
             // A period or step change can switch modes, so the data is either reloaded or cleared
             // here.

@@ -69,14 +69,6 @@ namespace Localization
 			}
 		}
 
-		public static string ayow
-		{
-			get
-			{
-				return Localization2.CurrentLocale;
-			}
-		}
-
 		public static string GetCurrentLanguage()
 		{
 			return Localization2.CurrentLocale;
@@ -113,14 +105,6 @@ namespace Localization
 			return Localization2.IsRightToLeft();
 		}
 
-		/// <summary>
-		/// Languages written in ideographs or right to left, whose texts need the complex-script path.
-		/// </summary>
-		public static bool IsHieroglyphicLanguage()
-		{
-			return Localization2.IsComplexScriptLocale;
-		}
-
 		public static bool IsStandardFontHeight()
 		{
 			return !Localization2.IsComplexScriptLocale;
@@ -133,11 +117,6 @@ namespace Localization
 		{
 			string culture = Localization2.GetCulture().TwoLetterISOLanguageName;
 			return culture == "ja" || culture == "zh" || culture == "ko";
-		}
-
-		public static CultureInfo GetCulture()
-		{
-			return Localization2.GetCulture();
 		}
 
 		// ---- the console's key view ----

@@ -14,15 +14,8 @@ namespace OrderTypes
 		/// <summary>The instrument's lot size; 1 without an instrument or a lot size.</summary>
 		public static int GetLotSize(Trading.Orders.IInstrument instrument) => instrument == null || instrument.LotSize <= 0 ? 1 : instrument.LotSize;
 
-		/// <summary>The id shown for the position (its PositionId).</summary>
-		public string GetDisplayId() => PositionId;
-
 		/// <summary>The side word (buy/sell, or long/short), with the option's expiry and strike when asked (= GetDescription).</summary>
 		public string GetSideText(bool showExpStrike, bool isPositionShortLongWords, ClientSettings sett) => GetDescription(showExpStrike, isPositionShortLongWords, sett);
-
-		public ProductType GetProductType() => ProductType;
-
-		public com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus? GetExerciseStatus() => ExerciseStatus;
 
 		/// <summary>The order that opened the position (OpenOrderId) while the book still holds it; null once it is gone.</summary>
 		public ProtectiveOrder GetOrder() => string.IsNullOrEmpty(OpenOrderId) ? null : DataCache?.OpenOrdersCache?.GetOrderById(OpenOrderId);
@@ -43,6 +36,6 @@ namespace OrderTypes
 		/// A leg of a net position whose net (super) position the book no longer holds; false for a position
 		/// that is not a leg.
 		/// </summary>
-		public bool IsOrphan() => HasSuperPosition && DataCache?.GetOrderCache()?.FindPosition(SuperPositionId) == null;
+		public bool IsOrphan() => HasSuperPosition && DataCache?.OpenOrdersCache?.FindPosition(SuperPositionId) == null;
 	}
 }

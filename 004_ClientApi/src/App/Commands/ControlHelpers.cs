@@ -656,7 +656,7 @@ namespace App.Commands
             return new ColumnData
             {
                 DisplayIndex = column.DisplayIndex,
-                HeaderKey = column.HeaderKey,
+                HeaderKey = column.Key,
                 HeaderText = column.HeaderText,
                 ToolTip = column.ToolTip,
                 DisplayRectangle = column.Rectangle
@@ -672,7 +672,7 @@ namespace App.Commands
             {
                 // Columns that are hidden or have a zero-size rectangle are dropped, so exported
                 // columns may not line up with cell indexes.
-                if (column.IsVisible && column.Rectangle.Width > 0 && column.Rectangle.Height > 0)
+                if (column.Visible && column.Rectangle.Width > 0 && column.Rectangle.Height > 0)
                 {
                     tableData.ColumnsData.Add(column.ToColumnData());
                 }
@@ -703,7 +703,7 @@ namespace App.Commands
             {
                 // Cell i is matched to column i by position, and the same visibility and size
                 // rules as the column export are applied so rows and headers stay aligned.
-                if (row.Table.columns[i].IsVisible && row.Cells.GetCell(i, true).Bounds.Width > 0 && row.Cells.GetCell(i, true).Bounds.Height > 0)
+                if (row.Table.columns[i].Visible && row.Cells.GetCell(i, true).Bounds.Width > 0 && row.Cells.GetCell(i, true).Bounds.Height > 0)
                 {
                     rowData.CellsData.Add(row.Cells.GetCell(i, true).ToCellData());
                 }
@@ -721,8 +721,8 @@ namespace App.Commands
             {
                 GUID = cell.Guid,
                 Value = GetCellValue(cell),
-                ReadOnly = ((cell.ReadOnlyCondition != null) ? cell.ReadOnlyCondition() : cell.ReadOnly),
-                ToolTip = cell.ToolTip,
+                ReadOnly = ((cell.ReadOnlyCondition != null) ? cell.ReadOnlyCondition() : cell.IsEnabled),
+                ToolTip = cell.TooltipText,
                 DisplayRectangle = cell.Bounds
             };
         }
@@ -731,9 +731,9 @@ namespace App.Commands
         {
             // Button cells with an empty Value fall back to their string form, and to an empty
             // string when that is null.
-            if (cell.CellButtons != null && string.IsNullOrEmpty(Convert.ToString(cell.Value)))
+            if (cell.ExistingButton != null && string.IsNullOrEmpty(Convert.ToString(cell.Value)))
             {
-                return cell.StringValue ?? string.Empty;
+                return cell.FormattedText ?? string.Empty;
             }
             return cell.Value;
         }

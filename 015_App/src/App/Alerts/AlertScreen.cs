@@ -261,7 +261,7 @@ namespace App.Alerts
         /// </summary>
         private void OnValueChanged(object sender, EventArgs e)
         {
-            if (valueNumeric.HasValidValue())
+            if (valueNumeric.CorrectValue)
             {
                 if (alert.Settings.GetAlertType() == AlertType.Volume && alert.Instrument != null)
                 {
@@ -313,7 +313,7 @@ namespace App.Alerts
             ApplyImportanceStyle();
         }
 
-        private void OnOvernightExecutionChanged(object sender, EventArgs e) => alert.IsAllowOTHTrading = overnightExecutionControl.IsChecked;
+        private void OnOvernightExecutionChanged(object sender, EventArgs e) => alert.IsAllowOTHTrading = overnightExecutionControl.Checked;
 
         private void OnCancelClick(object sender, EventArgs e) => Close();
 
@@ -338,11 +338,11 @@ namespace App.Alerts
 
             if (isEdit)
             {
-                Task.Run(() => AlertManager.Current2().SendModifyRequest(alert));
+                Task.Run(() => AlertManager.Instance.SendModifyRequest(alert));
             }
             else
             {
-                AlertManager.Current2().SendCreateRequest(alert);
+                AlertManager.Instance.SendCreateRequest(alert);
             }
             Close();
         }
@@ -652,7 +652,7 @@ namespace App.Alerts
             afterExecuteCombobox.SelectedIndexChanged += OnAfterExecuteChanged;
 
             // A null flag means "not chosen" and shows the application default.
-            overnightExecutionControl.IsChecked = alert.IsAllowOTHTrading ?? Utils.DefaultAllowOthTrading;
+            overnightExecutionControl.Checked = alert.IsAllowOTHTrading ?? Utils.DefaultAllowOthTrading;
             overnightExecutionControl.CheckedChanged += OnOvernightExecutionChanged;
 
             messageLabel.Text = Charting.Localization2.Translate("screen.Alerts.Message");
@@ -691,7 +691,7 @@ namespace App.Alerts
 
             // With account linking on and an account found, only the linked group is offered.
             // Otherwise the cache's account list is used.
-            List<Account> accounts = isEnabled && alertAccount != null ? AppContext.AppSession().AccountData.GetLinkedAccountGroup().Accounts.ToList() : accountsCache.GetAccounts(false, true, false);
+            List<Account> accounts = isEnabled && alertAccount != null ? AppContext.AppSession().AccountData.GetAccountSelection().GetLinkedAccounts().ToList() : accountsCache.GetAccounts(false, true, false);
 
             if (alertAccount == null)
             {
@@ -728,7 +728,7 @@ namespace App.Alerts
             }
             else if (AccountLinking.IsEnabled())
             {
-                someAccounts = AppContext.AppSession().AccountData.GetAccountCache().GetAccountCount() > 1;
+                someAccounts = AppContext.AppSession().AccountData.GetAccountCache().AccountCount > 1;
             }
             else
             {
@@ -983,7 +983,7 @@ namespace App.Alerts
                 isValid = false;
                 applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.MessageError.Tooltip");
             }
-            else if (alert.Expiration < Utils.GetServerNow())
+            else if (alert.Expiration < Utils.ServerTime)
             {
                 isValid = false;
                 applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.ExpirationError.Tooltip");
@@ -1072,7 +1072,7 @@ namespace App.Alerts
                 {
                     ComboBoxHelper.ApplyQuantitySettings(valueNumeric.InnerControl, alert.Instrument, AppContext.AppSession().GetSettings(), GetAccount());
 
-                    valueNumeric.SetMinimum(valueNumeric.GetLowerBound());
+                    valueNumeric.SetMinimum(valueNumeric.Minimum);
                     valueNumeric.SetMaximum(new decimal(-1, -1, -1, false, (byte)0));
 
                     if (isSetValue)
@@ -1170,7 +1170,7 @@ namespace App.Alerts
                 lastLastPrice = lastPrice;
             }
 
-            if (applyButton.Enabled && alert.Expiration < Utils.GetServerNow())
+            if (applyButton.Enabled && alert.Expiration < Utils.ServerTime)
             {
                 ValidateAlert();
             }
@@ -1717,10 +1717,10 @@ namespace App.Alerts
 
             valueNumeric.SetAutoValidate(true);
             valueNumeric.SetLostFocusAction(LostFocusAction.Custom);
-            valueNumeric.SetBaseStep(new decimal(new int[] { 1, 0, 0, 0 }));
+            valueNumeric.SetIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
             valueNumeric.SetCoefficient(new decimal(new int[] { 1, 0, 0, 0 }));
             valueNumeric.SetCheckBounds(true);
-            valueNumeric.SetCtrlIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
+            valueNumeric.SetLargeIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
             valueNumeric.SetCustomBackColor(Color.Empty);
             valueNumeric.SetDecimalPlaces(0);
             valueNumeric.SetEvenOddMode(EvenOddMode.None);

@@ -27,15 +27,6 @@ namespace App.Alerts
         {
             /// <summary>The panels' account linking is switched on (the account details panel's switch).</summary>
             public static bool IsEnabled() => App.Panels.AccountDetailsPanel.IsAccountLinking;
-
-            /// <summary>The accounts the linked panels show.</summary>
-            public System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> Accounts => linking.GetLinkedAccounts();
-        }
-
-        extension(global::Charting.UserSession session)
-        {
-            /// <summary>The session's account linking (the linked accounts' group).</summary>
-            public global::Charting.AccountLinking GetLinkedAccountGroup() => session.GetAccountSelection();
         }
 
         extension(OrderTypes.BasketOrder order)
@@ -56,7 +47,6 @@ namespace App.Alerts
 
         extension(Bindings2.ComboBoxHelper)
         {
-
             /// <summary>The value box takes the instrument's quantity rules for the account (precision, step, range; UiHelper).</summary>
             public static void ApplyQuantitySettings(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedNumeric numeric, global::Trading.Orders.IInstrument instrument, TradeHistory.SessionSettings settings, com.TalnoNor.Trading.cache.Account account)
             {

@@ -62,13 +62,13 @@ namespace App.Alerts
             InitializeTable();
             // Existing alerts are loaded before the events are hooked. This runs after
             // ApplyLocalization because each added row rewrites the title from screenTitle.
-            foreach (InstrumentAlert item in AlertsManager.GetInstance().Alerts)
+            foreach (InstrumentAlert item in AlertsManager.Instance.Alerts)
             {
                 HandleAlertAdded(item);
             }
-            AlertsManager.GetInstance().AlertCreated += HandleAlertAdded;
-            AlertsManager.GetInstance().AlertDeleted += HandleAlertRemoved;
-            AlertsManager.GetInstance().AlertModified += HandleAlertUpdated;
+            AlertsManager.Instance.AlertCreated += HandleAlertAdded;
+            AlertsManager.Instance.AlertDeleted += HandleAlertRemoved;
+            AlertsManager.Instance.AlertModified += HandleAlertUpdated;
         }
 
         string removeAlertMessage;
@@ -129,9 +129,9 @@ namespace App.Alerts
         {
             // The manager is a shared singleton, so these handlers must be removed here. Otherwise
             // it would keep calling into a closed form and keep that form reachable.
-            AlertsManager.GetInstance().AlertCreated -= HandleAlertAdded;
-            AlertsManager.GetInstance().AlertDeleted -= HandleAlertRemoved;
-            AlertsManager.GetInstance().AlertModified -= HandleAlertUpdated;
+            AlertsManager.Instance.AlertCreated -= HandleAlertAdded;
+            AlertsManager.Instance.AlertDeleted -= HandleAlertRemoved;
+            AlertsManager.Instance.AlertModified -= HandleAlertUpdated;
             quickTable.RowSelected -= HandleTableRowSelected;
             columnsManagerMenuItem.Click -= HandleColumnsManagerClick;
             addAlertButton.Click -= HandleAddAlertClick;
@@ -165,7 +165,7 @@ namespace App.Alerts
             quickTable.InitColumns(new InstrumentAlertRow(null, null), null);
             // Columns 2 to 4 hold the start/stop, edit and remove icons and carry no header text.
             // UpdateRowImages and HandleTableRowSelected rely on these same indices.
-            quickTable.columns[2].Title = quickTable.columns[3].Title = quickTable.columns[4].Title = string.Empty;
+            quickTable.columns[2].HeaderText = quickTable.columns[3].HeaderText = quickTable.columns[4].HeaderText = string.Empty;
 
             quickTable.RowSelected += HandleTableRowSelected;
             columnsManagerMenuItem.Click += this.HandleColumnsManagerClick;
@@ -249,13 +249,13 @@ namespace App.Alerts
                         // just sent, before the row is refreshed.
                         if (alert.Alert.State == AlertState.Waiting)
                         {
-                            AlertsManager.GetInstance().SendCommand(alert.AlertId, AlertCommand.Stop);
+                            AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Stop);
                             img.Image = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_start_default.png", false);
                             img.HoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_start_hover.png", false);
                         }
                         else
                         {
-                            AlertsManager.GetInstance().SendCommand(alert.AlertId, AlertCommand.Activate);
+                            AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Activate);
                             img.Image = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_default.png", false);
                             img.HoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_hover.png", false);
                         }
@@ -273,19 +273,19 @@ namespace App.Alerts
                         closeOnDeactivate = false;
                         if (!Utils.AskConfirmations || MessageBoxHelper.ShowWithFocus(removeAlertMessage, Charting.Localization2.Translate("screen.Alerts.Alert"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question) == DialogResult.OK)
                         {
-                            AlertsManager.GetInstance().SendCommand(alert.AlertId, AlertCommand.Remove);
+                            AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Remove);
                         }
                         closeOnDeactivate = true;
                     break;
                 }
             }
             // Runs for every click, including columns that have no action.
-            quickTable.Redraw();
+            quickTable.RequestRepaint();
         }
 
         void HandleAddAlertClick(object sender, EventArgs e)
         {
-            AlertScreen.ShowAlert(false, false, AlertsManager.GetInstance().CreateDefaultAlert(), this);
+            AlertScreen.ShowAlert(false, false, AlertsManager.Instance.CreateDefaultAlert(), this);
         }
 
         void HandleColumnsManagerClick(object sender, EventArgs e)
@@ -297,7 +297,7 @@ namespace App.Alerts
             labelSettings.IsRequired = true;
             // Half the window width less 20; for a width of 390 this gives 175.
             labelSettings.DefaultWidth = this.Width / 2 - 20;
-            ButtonBarInfo info = new ButtonBarInfo(AlertsManager.GetInstance().DefaultSettings.Properties, AlertsManager.GetInstance().DefaultSettings, FormMode.Default);
+            ButtonBarInfo info = new ButtonBarInfo(AlertsManager.Instance.DefaultSettings.Properties, AlertsManager.Instance.DefaultSettings, FormMode.Default);
             info.HeaderText = screenTitle;
             info.ShowFooter = true;
             info.PreferredSize = new Size(this.Width, 456);
@@ -322,7 +322,7 @@ namespace App.Alerts
             InstrumentAlertRow trigger = new InstrumentAlertRow(alert, TerminalUi.ApplicationContext.TerminalContext().Provider);
             GridRow row = quickTable.GetOrCreateRow(trigger);
             UpdateRowImages(row);
-            quickTable.Redraw();
+            quickTable.RequestRepaint();
             Text = string.Format("{0} ({1})", screenTitle, quickTable.Rows.Count);
             Refresh();
         }
@@ -359,7 +359,7 @@ namespace App.Alerts
                 {
                     UpdateRowImages(item);
                     item.RefreshColumns(item.Item);
-                    quickTable.Redraw();
+                    quickTable.RequestRepaint();
                     break;
                 }
             }
@@ -374,7 +374,7 @@ namespace App.Alerts
         {
             if (!subscribed)
             {
-                AlertsManager.GetInstance().AlertExecuted += HandleAlertImportance;
+                AlertsManager.Instance.AlertExecuted += HandleAlertImportance;
                 subscribed = true;
             }
         }

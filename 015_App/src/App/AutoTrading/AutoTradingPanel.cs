@@ -276,7 +276,7 @@ namespace App.AutoTrading
 			HeaderStyle = PanelHeaderStyle.Compact;
 
 			AllowLinking = true;
-			CanFloat = false;
+			AllowFloat = false;
 			jbInit();
 			UpdatePanelName();
 			Localize();
@@ -537,7 +537,7 @@ namespace App.AutoTrading
 						// Status 0 draws the name in the normal table colour. Any other status
 						// draws it in the progress fill colour. The start and stop image follows
 						// the same status test.
-						row.Cells[0, true].ForeColor = item.Strategy.Mode == 0
+						row.Cells[0, true].HighlightColor = item.Strategy.Mode == 0
 							? ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor
 							: ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
 
@@ -727,22 +727,22 @@ namespace App.AutoTrading
 
 			// Each table's refresh flag is cleared before RefreshData runs, so a change that
 			// arrives during the refresh sets the flag again for the next pass.
-			if (tradeHistoryPanel != null && tradeHistoryPanel.MainTable.RefreshPending)
+			if (tradeHistoryPanel != null && tradeHistoryPanel.ActiveTable.RefreshPending)
 			{
-				tradeHistoryPanel.MainTable.RefreshPending = false;
-				tradeHistoryPanel.MainTable.RefreshData();
+				tradeHistoryPanel.ActiveTable.RefreshPending = false;
+				tradeHistoryPanel.ActiveTable.RefreshData();
 			}
 
-			if (orderBookPanel != null && orderBookPanel.MainTable.RefreshPending)
+			if (orderBookPanel != null && orderBookPanel.ActiveTable.RefreshPending)
 			{
-				orderBookPanel.MainTable.RefreshPending = false;
-				orderBookPanel.MainTable.RefreshData();
+				orderBookPanel.ActiveTable.RefreshPending = false;
+				orderBookPanel.ActiveTable.RefreshData();
 			}
 
-			if (logPanel != null && logPanel.MainTable.RefreshPending)
+			if (logPanel != null && logPanel.ActiveTable.RefreshPending)
 			{
-				logPanel.MainTable.RefreshPending = false;
-				logPanel.MainTable.RefreshData();
+				logPanel.ActiveTable.RefreshPending = false;
+				logPanel.ActiveTable.RefreshData();
 			}
 
 			UpdateTabTitles();
@@ -769,14 +769,14 @@ namespace App.AutoTrading
 				for (int i = 0; i < subPanels.Count; i++)
 					subPanels[i].RecalculateTotal();
 
-				if (positionsPanel != null && positionsPanel.MainTable != null)
-					positionsPanel.MainTable.RecalculateTotal();
+				if (positionsPanel != null && positionsPanel.ActiveTable != null)
+					positionsPanel.ActiveTable.RecalculateTotal();
 
-				if (ordersPanel != null && ordersPanel.MainTable != null)
-					ordersPanel.MainTable.RecalculateTotal();
+				if (ordersPanel != null && ordersPanel.ActiveTable != null)
+					ordersPanel.ActiveTable.RecalculateTotal();
 
 				if (strategiesTable != null)
-					strategiesTable.RefreshRows();
+					strategiesTable.ApplyLink();
 
 				if (statisticsPanel != null)
 					statisticsPanel.UpdateData(true);
@@ -821,7 +821,7 @@ namespace App.AutoTrading
 			strategiesTable.ShowGridLines = false;
 			strategiesTable.HeaderVisible = false;
 			strategiesTable.FullRowSelect = true;
-			strategiesTable.MultiSelect = false;
+			strategiesTable.AllowMultiSelect = false;
 			strategiesTable.AllowSorting = false;
 			strategiesTable.ShowColumnMenu = false;
 			strategiesTable.AllowTotal = false;
@@ -832,7 +832,7 @@ namespace App.AutoTrading
 			strategiesTable.SelectionChanged += new EventHandler(OnSelectionChanged);
 			strategiesTable.MouseLeave += new EventHandler((sender, e) =>
 			{
-				TooltipManager.GetInstance().Hide();
+				TooltipManager.GetInstance().ClearPending();
 			});
 			strategiesTable.AllowSorting = false;
 			strategiesTable.AllowColumnReorder = false;
@@ -859,10 +859,10 @@ namespace App.AutoTrading
 			strategiesTable.tableColumns[3].IsButtonColumn = true;
 			strategiesTable.tableColumns[4].IsButtonColumn = true;
 
-			strategiesTable.RefreshItems();
+			strategiesTable.ApplyLink();
 			strategiesTable.Dock = DockStyle.Fill;
 			strategiesTable.SendToBack();
-			MainTable = strategiesTable;
+			ActiveTable = strategiesTable;
 
 			editMenuItem.Click += new EventHandler(OnEditClick);
 			updateMenuItem.Click += new EventHandler(OnUpdateClick);
@@ -1274,7 +1274,7 @@ namespace App.AutoTrading
 				bool isExport = sender == exportMenuItem;
 				// Example: a strategy named Alpha exported at 14:05 on 3 March 2024 becomes
 				// Alpha_03_Mar_2024_(14_05).
-				string fileName = currentStrategy.Name + "_" + Utils.GetNow().ToString("dd_MMM_yyyy_(HH_mm)");
+				string fileName = currentStrategy.Name + "_" + Utils.ServerTime.ToString("dd_MMM_yyyy_(HH_mm)");
 				StrategyFileTransfer.Run(currentStrategy, !isExport, fileName);
 			}
 			catch (Exception ex) { Utils.Show(ex); }
@@ -1321,7 +1321,7 @@ namespace App.AutoTrading
 				}
 			}
 
-			strategiesTable.Redraw();
+			strategiesTable.RequestRepaint();
 		}
 
 		private void LoadStrategyChart(Strategy strat)
@@ -1344,7 +1344,7 @@ namespace App.AutoTrading
 					backtesterPanel.Chart.ViewSettings.SetTimeFrame(new Parties.TimeFrame(strat.Period, instrument.DefaultChartHistoryType));
 					// A strategy with no saved range falls back to a range derived from the time
 					// frame's period.
-					backtesterPanel.Chart.ViewSettings.SetRange(strat.ChartRange ?? global::Charting.HistoryIntervals.GetDefaultInterval(backtesterPanel.Chart.ViewSettings.CurrentSelection.GetPeriod()));
+					backtesterPanel.Chart.ViewSettings.SetRange(strat.ChartRange ?? global::Charting.HistoryIntervals.GetDefaultInterval(backtesterPanel.Chart.ViewSettings.CurrentSelection.Period));
 				}
 				catch
 				{
@@ -1569,7 +1569,7 @@ namespace App.AutoTrading
 				{
 					autoTradeItem.Row.Cells[index, true].Button.Image = stopImage;
 					autoTradeItem.Row.Cells[index, true].Button.HoverImage = stopHoverImage;
-					autoTradeItem.Row.Cells[0, true].ForeColor = ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
+					autoTradeItem.Row.Cells[0, true].HighlightColor = ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
 					RunStrategyItem(autoTradeItem);
 				}
 				else if (autoTradeItem.Strategy.State == TradingState.Running)
@@ -1577,7 +1577,7 @@ namespace App.AutoTrading
 					StartStrategyItem(autoTradeItem);
 					autoTradeItem.Row.Cells[index, true].Button.Image = startImage;
 					autoTradeItem.Row.Cells[index, true].Button.HoverImage = startHoverImage;
-					autoTradeItem.Row.Cells[0, true].ForeColor = ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor;
+					autoTradeItem.Row.Cells[0, true].HighlightColor = ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor;
 				}
 			}
 			else if (index == 3)
@@ -1604,7 +1604,7 @@ namespace App.AutoTrading
 			if (item == null)
 				return;
 
-			row.Cells[0, true].ForeColor = item.Strategy.Mode == 0
+			row.Cells[0, true].HighlightColor = item.Strategy.Mode == 0
 				? ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor
 				: ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
 
@@ -1776,11 +1776,11 @@ namespace App.AutoTrading
 			{
 				// The tab positions 0 to 4 are fixed to positions, trades, orders, order book and
 				// logs. Any failure here is ignored so that the periodic refresh keeps going.
-				layout.BottomTabs.TabItems[0].Text = Localization2.Translate("panel.positions") + positionsPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[1].Text = Localization2.Translate("Panels.BackTester.tradesTabItem") + tradeHistoryPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[2].Text = Localization2.Translate("panel.orders") + ordersPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[3].Text = Localization2.Translate("Panels.BackTester.ordersTabItem") + orderBookPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[4].Text = Localization2.Translate("Panels.BackTester.logsTabItem") + logPanel.MainTable.CountText;
+				layout.BottomTabs.TabItems[0].Text = Localization2.Translate("panel.positions") + positionsPanel.ActiveTable.CountText;
+				layout.BottomTabs.TabItems[1].Text = Localization2.Translate("Panels.BackTester.tradesTabItem") + tradeHistoryPanel.ActiveTable.CountText;
+				layout.BottomTabs.TabItems[2].Text = Localization2.Translate("panel.orders") + ordersPanel.ActiveTable.CountText;
+				layout.BottomTabs.TabItems[3].Text = Localization2.Translate("Panels.BackTester.ordersTabItem") + orderBookPanel.ActiveTable.CountText;
+				layout.BottomTabs.TabItems[4].Text = Localization2.Translate("Panels.BackTester.logsTabItem") + logPanel.ActiveTable.CountText;
 				layout.BottomTabs.Refresh();
 			}
 			catch
@@ -1970,10 +1970,10 @@ namespace App.AutoTrading
 				var property = new PropertyItem("AdditionalKey", timeFrame.AdditionalKey, 3, "property.hidden");
 				properties.Add(property);
 
-				property = new PropertyItem("ChartDataType", (int)timeFrame.GetChartDataType(), 0, "property.hidden");
+				property = new PropertyItem("ChartDataType", (int)timeFrame.ChartDataType, 0, "property.hidden");
 				properties.Add(property);
 
-				property = new PropertyItem("Period", timeFrame.GetPeriod(), 58, "property.appearance");
+				property = new PropertyItem("Period", timeFrame.Period, 58, "property.appearance");
 				properties.Add(property);
 			}
 
@@ -1983,7 +1983,7 @@ namespace App.AutoTrading
 			// current period is kept.
 			if (propertiesItem != null)
 				strat.TimeFrameInfo = strat.TimeFrameInfo
-					.CopyWith(strat.TimeFrameInfo.GetPeriod(), TradeHistory.TradeApplication.Instance.TradeManager.GetHistoryType(propertiesItem.Value as InstrumentDescription));
+					.CopyWith(strat.TimeFrameInfo.Period, TradeHistory.TradeApplication.Instance.TradeManager.GetHistoryType(propertiesItem.Value as InstrumentDescription));
 
 			strat.callBack(properties);
 		}
@@ -2068,7 +2068,7 @@ namespace App.AutoTrading
 			Position position = trading as Position;
 			if (position != null)
 				return strat.Contains(position.GetStrategyId())
-					|| position.GetParentOrderId() != "-1" && strat.Contains(position.GetParentOrderId());
+					|| position.OpenOrderId != "-1" && strat.Contains(position.OpenOrderId);
 
 			Trade trade = trading as Trade;
 			return trade != null && strat.Contains(trade.OrderId);

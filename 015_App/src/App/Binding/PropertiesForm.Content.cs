@@ -11,7 +11,6 @@ namespace App.Binding
     /// </summary>
     partial class PropertiesForm
     {
-
         /// <summary>A settings page reports a change of its own settings: the form has changes to apply.</summary>
         private void OnSettingsPageChanged(object sender, System.EventArgs e)
         {
@@ -33,17 +32,17 @@ namespace App.Binding
             foreach (object item in props)
             {
                 ConnectionField field = item as ConnectionField;
-                if (field != null && field.GetName() != null)
+                if (field != null && field.Name != null)
                 {
-                    byName[field.GetName()] = field;
+                    byName[field.Name] = field;
                 }
             }
             foreach (System.Windows.Forms.Control control in contentPanel.GetControls())
             {
                 BindingRelation relation = control.Tag as BindingRelation;
                 ConnectionField field;
-                if (relation != null && relation.Field != null && relation.Field.GetName() != null
-                    && byName.TryGetValue(relation.Field.GetName(), out field))
+                if (relation != null && relation.Field != null && relation.Field.Name != null
+                    && byName.TryGetValue(relation.Field.Name, out field))
                 {
                     ApplyProperty(field, control);
                 }
@@ -120,7 +119,7 @@ namespace App.Binding
                 foreach (object item in properties)
                 {
                     ConnectionField field = item as ConnectionField;
-                    if (field != null && (field.GetCategory() == currentScheme.Category || field.GetSection() == currentScheme.Category))
+                    if (field != null && (field.Group == currentScheme.Category || field.Group == currentScheme.Category))
                     {
                         shown.Add(field);
                     }

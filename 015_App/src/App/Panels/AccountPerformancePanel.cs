@@ -165,7 +165,7 @@ namespace App.Panels
             // maximum on the button the ring fills after 600 ticks, e.g. 300 ticks gives 15 of 30,
             // which is half full.
             TimeSecond++;
-            RefreshControl.Progress = TimeSecond / 20f;
+            RefreshControl.Elapsed = TimeSecond / 20f;
 
             // Every 600th tick fires an automatic refresh. RefreshControl_Click resets TimeSecond
             // to 0, so after a manual click the next automatic refresh is again 600 ticks away.
@@ -585,7 +585,7 @@ namespace App.Panels
 
                 // Recovery factor is gross profit divided by the report's maximum drawdown, e.g.
                 // 500 / 200 = 2.50. A zero drawdown gives 0 rather than a division by zero.
-                double maxDrawDown = report.GetMaxDrawDown();
+                double maxDrawDown = report.MaximalDrawdown;
                 AppendReportRow(html, "panel.AccountPerformance.Report.RecoveryFactor",
                     FormatValue(maxDrawDown != 0d ? report.GrossProfit.Total / maxDrawDown : 0d),
                     FormatValue(maxDrawDown != 0d ? report.GrossProfit.Buy / maxDrawDown : 0d),
@@ -1225,7 +1225,7 @@ namespace App.Panels
             if (period != null)
             {
                 ArrayList properties2 = new ArrayList();
-                properties2.Add(new PropertyItem(period.GetName(), Convert.ToInt32(period.GetValue()), 0, "property.hidden"));
+                properties2.Add(new PropertyItem(period.Name, Convert.ToInt32(period.GetValue()), 0, "property.hidden"));
                 tradeSelectornew.ApplyProperties(properties2);
             }
 

@@ -175,7 +175,7 @@ namespace App.Panels
 							// otherwise the order keeps its plain stop type.
 							var checkResult = AccountFilterEvaluator.Evaluate(new TradeHistory.AccountFilter(
 								new List<com.TalnoNor.Trading.cache.Account>(){_orderEntry.SelectedAccount},
-								Instrument, 10033, _orderEntry.ProductType));
+								Instrument, 10033, _orderEntry.SelectedProductType));
 							if(checkResult.IsAllowed)
 							{
 								placeOrderParams.SetExecutionType(10033);
@@ -308,7 +308,7 @@ namespace App.Panels
 					placeOrderParams.SetInstrumentDescription(Instrument?.InstrumentDescription);
 				if (placeOrderParams.GetProductType() == null)
 				{
-					var productType = _orderEntry.ProductType;
+					var productType = _orderEntry.SelectedProductType;
 					placeOrderParams.SetProductType(productType);
 				}
 				if (placeOrderParams.GetQuantity() == null)
@@ -375,7 +375,7 @@ namespace App.Panels
 					// The handler is detached again in OnOeFormClosed, so the closed form does not
 					// keep this panel referenced.
 					orderEntryForm.OrderEntryControl.CancelRequested+=OnOeFormClosed;
-					orderEntryForm.CanDock=orderEntryForm.CanFloat=orderEntryForm.IsInitialized=false;
+					orderEntryForm.AllowDock=orderEntryForm.AllowFloat=orderEntryForm.IsInitialized=false;
 					orderEntryForm.IsTicket = true;
 					orderEntryForm.Owner = this;
 					Application2.Instance.ShowForm(orderEntryForm, true, true);

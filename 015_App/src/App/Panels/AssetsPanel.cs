@@ -540,7 +540,7 @@ namespace App.Panels
                     ProcessAccountsQueue();
                 }
 
-                waitIndicator.Hide();
+                waitIndicator.HideLoading();
             });
         }
 
@@ -614,7 +614,7 @@ namespace App.Panels
             PositionStore.AllowSorting = true;
             PositionStore.AllowColumnReorder = true;
             PositionStore.FixedColumns = 0;
-            PositionStore.MultiSelect = false;
+            PositionStore.AllowMultiSelect = false;
             PositionStore.ShowGridLines = true;
             PositionStore.AllowEditing = false;
             PositionStore.AllowTotal = true;
@@ -717,7 +717,7 @@ namespace App.Panels
 
         private ValidationResult CanSellAsset()
         {
-            if (Utils.IsLockedByPassword())
+            if (Utils.IsEnabled)
             {
                 return ValidationResult.Create(IsAllowedResponceReason.LockTradingByPassword.ToString());
             }
@@ -796,7 +796,7 @@ namespace App.Panels
                     var moreMsg = "";
                     var isButtonActive = false;
 
-                    if (Utils.IsLockedByPassword())
+                    if (Utils.IsEnabled)
                     {
                         moreMsg = "IsAllowedResponceReason.LockTradingByPassword";
                     }
@@ -829,7 +829,7 @@ namespace App.Panels
 
                     // moreMsg holds a localization key, not display text. It is resolved here into
                     // the tooltip.
-                    row.Cells[columnIndex, true].ToolTipText = Charting.Localization2.Translate(moreMsg);
+                    row.Cells[columnIndex, true].TooltipText = Charting.Localization2.Translate(moreMsg);
                     break;
                 case 14:    // Exchange Cell
                     cellParams = new QuickTableControls.CellStyle();

@@ -144,7 +144,7 @@ namespace App.Panels
 
             // Column 2 is the instrument column; a row without an order gets a tooltip for a null
             // instrument.
-            savedOrderItem.Row.Cells[2, true].ToolTip = Utils.GetInstrumentToolTip(savedOrderItem.Order?.GetInstrument());
+            savedOrderItem.Row.Cells[2, true].TooltipText = Utils.GetInstrumentToolTip(savedOrderItem.Order?.GetInstrument());
         }
 
         public override void ThemeChanged()
@@ -192,7 +192,7 @@ namespace App.Panels
             _noPlaceableOrders = true;
             // Remembered so RecalculateTotal can detect a switch between price and offset stops
             // and restyle the stop columns only then.
-            _useOffsetStops = Utils.UseOffsetStops();
+            _useOffsetStops = Utils.GetSltpOffsetMode();
             _copiedOrders = new List<BasketOrder2>();
             _app = app;
             IsSymbolInfoEnabled = true;
@@ -387,7 +387,7 @@ namespace App.Panels
                         // CopyTo runs after the instrument setup, so the saved field values
                         // overwrite whatever the constructor and RestoreQuantity produced.
                         clonedOrders[i].CopyTo(clonedOrder);
-                        var item = new BasketOrderItem(clonedOrder, _app, _app.CurrentSessionSettings);
+                        var item = new BasketOrderItem(clonedOrder, _app, _app.GetSettings());
                         AddItemRow(item);
                         UpdateLinkedEditable(item);
                     }
@@ -547,7 +547,7 @@ namespace App.Panels
                 // are unlocked right after collection, before the background thread starts.
                 for (var i = 0; i < _tradeList2.Rows.Count; i++)
                 {
-                    _tradeList2.Rows[i].Cells[13, true].ReadOnly = true;
+                    _tradeList2.Rows[i].Cells[13, true].IsEnabled = true;
                 }
 
                 var submittingOrderList = new List<BasketOrder2>();
@@ -590,7 +590,7 @@ namespace App.Panels
 
                 for (var i = 0; i < _tradeList2.Rows.Count; i++)
                 {
-                    _tradeList2.Rows[i].Cells[13, true].ReadOnly = false;
+                    _tradeList2.Rows[i].Cells[13, true].IsEnabled = false;
                 }
 
                 // Applies the comment clearing and the read-only toggles before the worker thread
@@ -950,7 +950,7 @@ namespace App.Panels
             _tradeList2.ShowTotals = false;
             _tradeList2.KeyDown += OnTableKeyDown;
             _tradeList2.tableColumns[2].Extension = new ColumnFilter(false);
-            _tradeList2.tableColumns[29].Hidden = Localizer.IsHidden(_tradeList2.tableColumns[29].LocalizationKey);
+            _tradeList2.tableColumns[29].Hidden = Localizer.IsHidden(_tradeList2.tableColumns[29].Key);
             _tradeList2.tableColumns[30].Extension = new ColumnEditor();
             _tradeList2.tableColumns[32].Extension = new ColumnEditor();
             _tradeList2.tableColumns[5].Extension = new ColumnRenderer();
@@ -1338,7 +1338,7 @@ namespace App.Panels
                 {
                     var notMoreMax = !error.Contains(Charting.Localization2.Translate("general.trading.qtyMoreMaxQty"));
                     var notLessMin = !error.Contains(Charting.Localization2.Translate("general.trading.qtyLessMinQty"));
-                    var stepValid = !error.Contains(PriceFormatter.GetQuantityStepErrorText());
+                    var stepValid = !error.Contains(PriceFormatter.WrongAmountMultiplicity);
                     quantityValid = notMoreMax && notLessMin && stepValid;
                 }
 
@@ -1463,7 +1463,7 @@ namespace App.Panels
         private void SetCellError(QuickTableControls.TableRow row, int columnIndex, string errorText)
         {
             row.Cells[columnIndex, true].backBrush = (SolidBrush)AppContext2.Current2().ThemeColors.Brushes.ErrorBackBrush();
-            row.Cells[columnIndex, true].ToolTip = errorText;
+            row.Cells[columnIndex, true].TooltipText = errorText;
         }
 
         /// <summary>
@@ -1477,7 +1477,7 @@ namespace App.Panels
                 row.Cells[columnIndex, true].backBrush = null;
                 if (columnIndex != 2)
                 {
-                    row.Cells[columnIndex, true].ToolTip = null;
+                    row.Cells[columnIndex, true].TooltipText = null;
                 }
             }
         }
@@ -1601,7 +1601,7 @@ namespace App.Panels
                 // Rebuilt below from each row's IsOrderAllowed, which styling column 13
                 // recomputes.
                 _noPlaceableOrders = true;
-                var stopsModeChanged = _useOffsetStops != Utils.UseOffsetStops();
+                var stopsModeChanged = _useOffsetStops != Utils.GetSltpOffsetMode();
                 for (var i = 0; i < _tradeList2.Rows.Count; i++)
                 {
                     var item = _tradeList2.Rows[i].Data as BasketOrderItem;
@@ -1631,7 +1631,7 @@ namespace App.Panels
 
                 if (stopsModeChanged)
                 {
-                    _useOffsetStops = Utils.UseOffsetStops();
+                    _useOffsetStops = Utils.GetSltpOffsetMode();
                 }
             }
             catch (Exception ex)
@@ -1847,7 +1847,7 @@ namespace App.Panels
             {
                 var order = new BasketOrder2(instrument, Core);
                 order.SetAccountName(GetAccount().ToString());
-                var item = new BasketOrderItem(order, _app, _app.CurrentSessionSettings);
+                var item = new BasketOrderItem(order, _app, _app.GetSettings());
                 AddItemRow(item);
                 UpdateMaximalAmount();
             }
@@ -1866,7 +1866,7 @@ namespace App.Panels
                     return;
                 }
 
-                var item = new BasketOrderItem(basketOrder, _app, _app.CurrentSessionSettings);
+                var item = new BasketOrderItem(basketOrder, _app, _app.GetSettings());
                 AddItemRow(item);
                 UpdateMaximalAmount();
             }
@@ -2038,7 +2038,7 @@ namespace App.Panels
                                     // The route lookup result is not used.
                                     if (order.GetInstrument() != null && ((CachedInstrument) order.GetInstrument()).DataCache != null)
                                     {
-                                        ((CachedInstrument) order.GetInstrument()).DataCache.Routes().FindRouteByName(order.GetInstrument().RouteName);
+                                        ((CachedInstrument) order.GetInstrument()).DataCache.RouteCache.FindRouteByName(order.GetInstrument().RouteName);
                                     }
 
                                     var types = AccountFilterEvaluator.GetAllowedOrderTypes(order.GetAccount(), order.GetInstrument(), false, true,
@@ -2125,13 +2125,13 @@ namespace App.Panels
                                         };
                                 if (order.GetInstrument() != null)
                                 {
-                                    var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
+                                    var calculateInSum = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                     var orderAccount = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetByName(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetLotMin(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetLotMax(order.GetInstrument(), orderAccount, order.ProductType);
-                                    if (!Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots)
+                                    if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
                                     {
                                         instrumentLot *= (decimal) order.GetInstrument().LotSize;
                                         instrumentSize *= (decimal) order.GetInstrument().LotSize;
@@ -2337,7 +2337,7 @@ namespace App.Panels
                                     };
                             if (order.GetInstrument() != null)
                             {
-                                var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
+                                var calculateInSum = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
                                 style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                 style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                 // The max-quantity limits run from 10% of the quantity, rounded up
@@ -2346,7 +2346,7 @@ namespace App.Panels
                                 // which is caught at the end of this method.
                                 var minQuantity = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / style.Step) * style.Step;
                                 var maxQuantity = (decimal) order.GetQuantity();
-                                if (!Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots)
+                                if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
                                 {
                                     minQuantity *= (decimal) order.GetInstrument().LotSize;
                                     maxQuantity *= (decimal) order.GetInstrument().LotSize;
@@ -2383,7 +2383,7 @@ namespace App.Panels
                             // Price stops (30, 31, 38) are editable only when offset stops are
                             // off; offset stops (32, 33, 39) only when they are on.
                             // UpdateStopsEditable later overrides these flags.
-                            enabled = !Utils.UseOffsetStops();
+                            enabled = !Utils.GetSltpOffsetMode();
                             break;
                         case 32:
                         case 33:
@@ -2418,7 +2418,7 @@ namespace App.Panels
                                 style.Maximum = 9999999M;
                             }
 
-                            enabled = Utils.UseOffsetStops();
+                            enabled = Utils.GetSltpOffsetMode();
                             break;
                         case 34:
                             style = new CellStyle
@@ -2436,7 +2436,7 @@ namespace App.Panels
                             // loop tail still runs afterwards and, with style null for leverage
                             // when there are no leverages, makes that cell read-only.
                             row.Cells[34, true].Style = style;
-                            row.Cells[34, true].ReadOnly = false;
+                            row.Cells[34, true].IsEnabled = false;
                             break;
                         case 40:
                             var leverages = RiskPlan.GetLeverages(order.GetAccount(), order.GetInstrument(), order.ProductType, true);
@@ -2455,7 +2455,7 @@ namespace App.Panels
                                 }
 
                                 row.Cells[40, true].Style = style;
-                                row.Cells[40, true].ReadOnly = false;
+                                row.Cells[40, true].IsEnabled = false;
                             }
 
                             break;
@@ -2476,7 +2476,7 @@ namespace App.Panels
                             break;
                     }
 
-                    row.Cells[i, true].ReadOnly = !enabled || style == null;
+                    row.Cells[i, true].IsEnabled = !enabled || style == null;
                     row.Cells[i, true].Style = style;
                 }
 
@@ -2507,16 +2507,16 @@ namespace App.Panels
             switch (side)
             {
                 case 10000:
-                    row.Cells[3, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
+                    row.Cells[3, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
                     break;
 
                 case 10001:
                 case 10002:
-                    row.Cells[3, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
+                    row.Cells[3, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
                     break;
 
                 default:
-                    row.Cells[3, true].ForeColor = Color.Empty;
+                    row.Cells[3, true].HighlightColor = Color.Empty;
                     break;
             }
         }
@@ -2534,7 +2534,7 @@ namespace App.Panels
                 var row = basketOrderItem.Row;
                 if (row != null && row.Cells.Count > index)
                 {
-                    row.Cells[index, true].ReadOnly = !isEditable;
+                    row.Cells[index, true].IsEnabled = !isEditable;
                 }
 
                 UpdateSideColor(row);
@@ -2601,16 +2601,16 @@ namespace App.Panels
 
                 var stopLossAllowed = false;
                 var takeProfitAllowed = false;
-                var stopLossError = item.Row.Cells[30, true].ToolTip != null;
-                var takeProfitError = item.Row.Cells[31, true].ToolTip != null;
-                var stopLossOffsetError = item.Row.Cells[32, true].ToolTip != null;
-                var takeProfitOffsetError = item.Row.Cells[33, true].ToolTip != null;
+                var stopLossError = item.Row.Cells[30, true].TooltipText != null;
+                var takeProfitError = item.Row.Cells[31, true].TooltipText != null;
+                var stopLossOffsetError = item.Row.Cells[32, true].TooltipText != null;
+                var takeProfitOffsetError = item.Row.Cells[33, true].TooltipText != null;
 
                 var account = _app.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
-                    ((DataCacheBusinessObject) account).DataCache.GetPermissions() != null)
+                    ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
-                    var isAllowedStops = ((DataCacheBusinessObject) account).DataCache.GetPermissions().IsAllowed("FUNCTION_SLTP", account);
+                    var isAllowedStops = ((DataCacheBusinessObject) account).DataCache.Rules.IsAllowed("FUNCTION_SLTP", account);
                     stopLossAllowed = Utils.IsStopLossAllowed(item.GetCurrentInstrument(), account) && isAllowedStops;
                     takeProfitAllowed = Utils.IsTakeProfitAllowed(item.GetCurrentInstrument(), account) && isAllowedStops;
                 }
@@ -2639,7 +2639,7 @@ namespace App.Panels
             try
             {
                 var session = Core2.AppContext.AppSession();
-                if (session.FeatureFlags == null || session.FeatureFlags.DCache == null || !session.FeatureFlags.DCache.IsLoaded())
+                if (session.FeatureFlags == null || session.FeatureFlags.DCache == null || !session.FeatureFlags.DCache.IsReady)
                 {
                     return false;
                 }
@@ -2654,7 +2654,7 @@ namespace App.Panels
                 if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
                 {
                     var routeName = InstrumentFormatter.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
-                    Route route = ((CachedInstrument) instrument).DataCache.GetRoutes().FindRouteByName(routeName);
+                    Route route = ((CachedInstrument) instrument).DataCache.RouteCache.FindRouteByName(routeName);
                     if (route != null)
                     {
                         solvedOrderType = route.IsAllowableOrderType(10034) && route.IsAllowableOrderType(10073);
@@ -2664,9 +2664,9 @@ namespace App.Panels
                 bool trailingAllowed;
                 var account = session.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
-                    ((DataCacheBusinessObject) account).DataCache.GetPermissions() != null)
+                    ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
-                    trailingAllowed = ((DataCacheBusinessObject) account).DataCache.GetPermissions().IsAllowed("FUNCTION_TRAILING_STOP", account);
+                    trailingAllowed = ((DataCacheBusinessObject) account).DataCache.Rules.IsAllowed("FUNCTION_TRAILING_STOP", account);
                 }
                 else
                 {
@@ -2755,7 +2755,7 @@ namespace App.Panels
                             // but does have subscribed symbols. The cast throws for an unknown
                             // account, and that is swallowed below.
                             if (((DataCacheBusinessObject) account).DataCache != null && instruments.GetByDescription(basketItem.InstrumentInfo) == null &&
-                                ((DataCacheBusinessObject) account).DataCache.Routes().GetSubscribedSymbols().Length != 0)
+                                ((DataCacheBusinessObject) account).DataCache.RouteCache.GetSubscribedSymbols().Length != 0)
                             {
                                 order.SetInstrumentDescription(null);
                             }
@@ -2894,7 +2894,7 @@ namespace App.Panels
                             // divided back to lots. For example, 50 with a LotSize of 10 stores 5.
                             // Max quantity is reset to match, and the column 29 limits follow the
                             // 10% rule from UpdateGridViewRow.
-                            order.SetQuantity(!_app.CurrentSessionSettings.IsQuantityInLots
+                            order.SetQuantity(!_app.GetSettings().IsQuantityInLots
                                                   ? (double) value / order.GetInstrument().LotSize
                                                   : (double) value);
                             order.SetMaxQuantity(order.GetQuantity());
@@ -2930,7 +2930,7 @@ namespace App.Panels
                                                order.GetTif() == 11005;
                                 var selectedDate = order.GetExpireTime() != DateTime.MinValue
                                                        ? order.GetExpireTime()
-                                                       : Utils.GetServerNow();
+                                                       : Utils.ServerTime;
                                 var enabled = true;
                                 var info = Charting.Localization2.Translate("screen.DaySelector.SpecifyDate");
                                 var caption = Charting.Localization2.Translate("screen.DaySelector.GTDDate");
@@ -2973,7 +2973,7 @@ namespace App.Panels
                             // price stop, or a default offset when offset stops are on.
                             if (!order.IsTrailingStop() && (order.StopsSettings.IsOffsetMode() || order.StopsSettings.IsSlPriceMode()))
                             {
-                                useOffset = order.StopsSettings.IsOffsetMode() && Utils.UseOffsetStops();
+                                useOffset = order.StopsSettings.IsOffsetMode() && Utils.GetSltpOffsetMode();
                             }
                             else
                             {
@@ -3099,7 +3099,7 @@ namespace App.Panels
                     case 29:
                         if (order.GetInstrument() != null)
                         {
-                            order.SetMaxQuantity(!_app.CurrentSessionSettings.IsQuantityInLots
+                            order.SetMaxQuantity(!_app.GetSettings().IsQuantityInLots
                                                      ? (double) value / order.GetInstrument().LotSize
                                                      : (double) value);
                         }

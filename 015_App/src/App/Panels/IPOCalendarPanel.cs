@@ -30,8 +30,8 @@ namespace App.Panels
             Core2.AppContext app) : base(app)
         {
             InitializeComponent();
-            instrumentsTable = new IPOCalendarControl(this, app.CurrentSessionSettings,
-                new IpoCalendar.IPOManagement(app.AccountData.DCache), app.AccountData.DCache.GetUserCache())
+            instrumentsTable = new IPOCalendarControl(this, app.GetSettings(),
+                new IpoCalendar.IPOManagement(app.AccountData.DCache), app.AccountData.DCache.TradeRiskCache)
             {
                 Dock = DockStyle.Fill
             };
@@ -79,7 +79,7 @@ namespace App.Panels
         public override void ApplyPropertiesCompleted()
         {
             base.ApplyPropertiesCompleted();
-            table = null;
+            ActiveTable = null;
         }
 
         /// <summary>
@@ -145,14 +145,14 @@ namespace App.Panels
         public override void clickColumnManager(object sender, System.EventArgs e)
         {
             if (sender is QuickTable table)
-                this.table = table;
+                this.ActiveTable = table;
 
             base.clickColumnManager(sender, e);
         }
 
         private void onInstrumentTableSettingsTriggered(QuickTable table)
         {
-            this.table = table;
+            this.ActiveTable = table;
             clickColumnManager(this, EventArgs.Empty);
         }
 

@@ -157,7 +157,7 @@ namespace App.Panels
                 {
                     // The delivery status only means something once the last trade date has
                     // passed. Until then the row shows "---".
-                    return instrument.LastTradeDate < Utils.GetServerTime() ? GetDeliveryStatusText(instrument.DeliveryStatus) : "---";
+                    return instrument.LastTradeDate < Utils.ServerTime ? GetDeliveryStatusText(instrument.DeliveryStatus) : "---";
                 }
                 else if (key == _CURRENT_SESSION)
                     return instrument.ExchangeSessionName;
@@ -485,7 +485,7 @@ namespace App.Panels
                     return res.Item2;
                 if (key == _CUSTODIAL_FEE)
                 {
-                    var ap = ((CachedInstrument)instrument).DataCache.GetCustodialPlanCache().GetPlan(account.CustodialPlanId, instrument);
+                    var ap = ((CachedInstrument)instrument).DataCache.DialogCache.GetPlan(account.CustodialPlanId, instrument);
                     return ap?.GetDescription();
                 }
                 if (key == _SHORT_POSITION_INTEREST)

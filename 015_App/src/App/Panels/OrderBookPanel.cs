@@ -363,7 +363,7 @@ namespace App.Panels
 
             InitializeSearchControl(null, searchBar);
 
-            contentPanel.Padding = new Padding(0, 0, 0, 0);
+            ContentPanel.Padding = new Padding(0, 0, 0, 0);
             ReInitialize();
 
             ProcessHotkeysMenu();
@@ -411,7 +411,7 @@ namespace App.Panels
                 {
                     // The report key must match the server's report name exactly; if it is absent
                     // the panel falls back to loading from the cache.
-                    AllowedReport reportByKey = FeatureToggles.FeatureFlags.DCache.Allowed().GetReportByKey("_TECHNICALREPORTKEY_Order Book Report");
+                    AllowedReport reportByKey = FeatureToggles.FeatureFlags.DCache.GetReportManager().GetReportByKey("_TECHNICALREPORTKEY_Order Book Report");
                     if (reportByKey != null)
                     {
                         smartLoadingEnabled = true;
@@ -479,7 +479,7 @@ namespace App.Panels
             {
                 // Cell 1's tooltip (the symbol cell) follows the row's current instrument, so it is
                 // refreshed on each add and each language change.
-                orderBookItem.Row.Cells[1, true].ToolTip = Utils.GetInstrumentToolTip(orderBookItem.GetCurrentInstrument());
+                orderBookItem.Row.Cells[1, true].TooltipText = Utils.GetInstrumentToolTip(orderBookItem.GetCurrentInstrument());
             }
         }
 

@@ -41,7 +41,7 @@ namespace App.Panels
             HasHeader = (ShowToolBar = false);
             AllowLinking = false;
             AllowCopy = false;
-            AllowPrint = false;
+            AllowPrintMenuPoint = false;
             IsInitialized = false;
             ShowStatusBar = false;
             // Hides column 29 only when the column list is long enough to contain it.
@@ -64,7 +64,7 @@ namespace App.Panels
                 return;
             }
 
-            Order order = FeatureToggles.FeatureFlags.GetDataCache().GetOrders().FindOrder(message.OrderNumber);
+            Order order = FeatureToggles.FeatureFlags.DCache.OpenOrdersCache.FindOrder(message.OrderNumber);
             if (order != null)
             {
                 // Calls the base handler directly because this class overrides it with an empty

@@ -47,7 +47,7 @@ namespace App.Panels
                 return;
             }
 
-            IPosition position = FeatureToggles.FeatureFlags.GetDataCache().GetOrders().FindPositionById(message.PositionId);
+            IPosition position = FeatureToggles.FeatureFlags.DCache.OpenOrdersCache.FindPositionById(message.PositionId);
             if (position != null)
             {
                 // Calls the base handler directly because this class overrides it with an empty
@@ -61,7 +61,7 @@ namespace App.Panels
             HasHeader = (ShowToolBar = false);
             AllowLinking = false;
             AllowCopy = false;
-            AllowPrint = false;
+            AllowPrintMenuPoint = false;
             IsInitialized = false;
             ShowStatusBar = false;
             // Hides column 25 only when the column list is long enough to contain it.

@@ -144,7 +144,7 @@ namespace App.Panels
 			this.PositionStore.qiq = 0;
 			this.PositionStore.ShowFilterRow = false;
 			this.PositionStore.qhw = true;
-			this.PositionStore.qdn = true;
+			this.PositionStore.sortDescending = true;
 			this.PositionStore.AllowTotal = false;
 
 			this.PositionStore.MouseDoubleClick += new MouseEventHandler(this.Table_MouseDoubleClick);
@@ -337,12 +337,12 @@ namespace App.Panels
 				chosenSources.Clear();
 				foreach (FeedSourceInfo sfd in Core2.AppContext.AppSession().GetSettings().__nb114205cc8c35d47aedcd293().igcB())
 				{
-					if (sfd.__n5be5bd3448e8684eae2515dc())
+					if (sfd.Active)
 					{
 						Utils.BoolValue value = new Utils.BoolValue();
 						value.Checked = true;
-						value.Value = sfd.__n8c77df1b0434302e427dc16f();
-						value.Tag = sfd.__nc3c55c6ffc1498f39cd3700e();
+						value.Value = sfd.NameLabel;
+						value.Tag = sfd.SourceUrl;
 						chosenSources.Add(value);
 					}
 				}
@@ -479,7 +479,7 @@ namespace App.Panels
 			if (feedsDirty)
 			{
 				feedsDirty = false;
-				lastRefreshTime = Utils.__ncc2d7961bc5e06ffccdd308b();
+				lastRefreshTime = Utils.ServerUtcTime;
 				StartFeedLoading(true);
 
 				return;
@@ -489,7 +489,7 @@ namespace App.Panels
 			// overlapped.
 			if (feedLoader == null || !feedLoader.awmw)
 			{
-				DateTime now = Utils.__ncc2d7961bc5e06ffccdd308b();
+				DateTime now = Utils.ServerUtcTime;
 				// 60000 ms is one minute between automatic reloads.
 				if (now - lastRefreshTime > TimeSpan.FromMilliseconds(60000))
 				{
@@ -582,7 +582,7 @@ namespace App.Panels
 			PropertyItem qTableColumn = PropertyItem.Find(properties, "defaultRssSourcesToCheck");
 			if (qTableColumn != null)
 			{
-				this.CheckedSourceTags = SettingsSerializer.__nd764f84be93c8b7a75fc7d42<HashSet<String>>((string)qTableColumn.__n52a838dbc41e7db394fb808d());
+				this.CheckedSourceTags = SettingsSerializer.__nd764f84be93c8b7a75fc7d42<HashSet<String>>((string)qTableColumn.Value);
 			}
 
 		}

@@ -311,7 +311,7 @@ namespace App.Panels
 			Account account = this.xft.SelectedItem as Account;
 			if (account != null)
 			{
-				flag &= (account.FDataCache?.__nfe0dab164762fa59bab76427().IsAllowed("FUNCTION_TRADING", account) ?? false);
+				flag &= (account.FDataCache?.Rules.IsAllowed("FUNCTION_TRADING", account) ?? false);
 			}
 			// NAMB instruments turn mouse trading off whatever the account allows.
 			if (flag && this.CurrentInstrument != null && this.CurrentInstrument is NAMB)
@@ -515,7 +515,7 @@ namespace App.Panels
 				ArrayList properties = base.Properties;
 				foreach (PropertyItem item in properties)
 				{
-					if (item.GetGroup() == "property.appearance")
+					if (item.Group == "property.appearance")
 					{
 						// The "#1#" prefix is kept in front of the localized group name, and the
 						// base-settings label is swapped in.
@@ -542,14 +542,14 @@ namespace App.Panels
 			PropertyItem item = PropertyItem.Find(properties, "account");
 			if (item != null)
 			{
-				this.xfu = item.__n52a838dbc41e7db394fb808d().ToString();
+				this.xfu = item.Value.ToString();
 			}
 			item = PropertyItem.Find(properties, "symbol");
 			if (item != null)
 			{
 				// Only the parsed description is stored here. The instrument is looked up
 				// asynchronously on the next account change, in UpdateSymbolLookupAsync.
-				this.xfv = InstrumentFormatter.__n238dd3e5997a3a145657895e(item.__n52a838dbc41e7db394fb808d().ToString());
+				this.xfv = InstrumentFormatter.__n238dd3e5997a3a145657895e(item.Value.ToString());
 			}
 			this.ViewPanelContent?.callBack(properties);
 			this.SetCheckedButtons();

@@ -10,21 +10,9 @@ namespace App.Panels
     {
         extension(ProjectModel.ProjectEntry project)
         {
-            public string GetName() => project.FileName;
-
-            public string GetFileName() => project.FileName;
-
-            public string GetFullName() => project.VisibleName;
-
-            public string ShortName => project.BaseName;
-
             public string GetScriptKey() => project.LowerPath;
 
-            public string ClassName => project.ProjectName;
-
             public string Category => project.GroupName;
-
-            public bool IsSystem => project.IsBuiltIn;
 
             public string GetDescription() => project.VisibleName;
 

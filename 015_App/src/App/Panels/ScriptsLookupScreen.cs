@@ -349,8 +349,8 @@ namespace App.Panels
             if (treeView.SelectedNode != null)
             {
                 ScriptProject script = (treeView.SelectedNode.Value as ScriptTreeItem)?.Script as ScriptProject;
-                deleteScriptItem.Enabled = SelectedScriptPath != null && !script.IsSystem;
-                editScriptItem.Enabled = SelectedScriptPath != null && !script.IsSystem;
+                deleteScriptItem.Enabled = SelectedScriptPath != null && !script.IsBuiltIn;
+                editScriptItem.Enabled = SelectedScriptPath != null && !script.IsBuiltIn;
             }
             else
             {
@@ -405,7 +405,7 @@ namespace App.Panels
 
             if (curScript != null)
             {
-                BuilderManager.Instance.OpenSourceFile(curScript.GetFileName());
+                BuilderManager.Instance.OpenSourceFile(curScript.FileName);
                 this.Close();
             }
         }
@@ -416,13 +416,13 @@ namespace App.Panels
 
             if (curScript != null)
             {
-                string curScriptName = curScript.GetFileName();
+                string curScriptName = curScript.FileName;
 
                 // Deletion is blocked while any running script has the same name. The list is
                 // re-read on each iteration.
                 for (int i = 0; i < AppContext.AppSession().AccountData.GetRunningScripts().Count; i++)
                 {
-                    if (((RunningScript)AppContext.AppSession().AccountData.GetRunningScripts()[i]).GetName() == curScript.GetName())
+                    if (((RunningScript)AppContext.AppSession().AccountData.GetRunningScripts()[i]).GetName() == curScript.FileName)
                     {
                         AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.lookup.scripts.CannotDeleteSelectedScript") + " " + curScriptName, global::Charting.ActiveTradeManager.GetProductName());
                         return;
@@ -556,8 +556,8 @@ namespace App.Panels
                 ScriptProject script = (treeView.SelectedNode.Value as ScriptTreeItem)?.Script as ScriptProject;
                 if (script != null)
                 {
-                    fullName = script.GetFullName();
-                    shortName = script.ShortName;
+                    fullName = script.VisibleName;
+                    shortName = script.BaseName;
                     // For a project, the script key is returned instead of the path.
                     // SelectedScriptPath is used only when the selection is not a project.
                     return script.GetScriptKey();
@@ -622,7 +622,7 @@ namespace App.Panels
         /// <param name="checkeNodes"></param>
         protected void CollectCheckedNodes(FunctionNode node, List<FunctionNode> checkeNodes)
         {
-            if (node.Checked)
+            if (node.IsChecked)
                 checkeNodes.Add(node);
 
             for (int i = 0; i < node.Children.Count; i++)
@@ -841,7 +841,7 @@ namespace App.Panels
                             }
                             if (script != null)
                             {
-                                _recentTreeNode = new ScriptTreeItem(script, script.ClassName);
+                                _recentTreeNode = new ScriptTreeItem(script, script.ProjectName);
                             }
                         }
 
@@ -1068,7 +1068,7 @@ namespace App.Panels
                 // The user data, the relative "Examples" folder and the install folder are
                 // searched recursively for .cs and .vb files. Earlier roots come first, so the
                 // first match by name wins.
-                var rootPaths = new string[] { ProjectPaths.GetUserDataDir(), "Examples", ProjectPaths.GetInstallDir() };
+                var rootPaths = new string[] { ProjectPaths.AppDataAppFolder, "Examples", ProjectPaths.ApplicationFolder };
                 foreach (var path in rootPaths)
                 {
                     if (Directory.Exists(path))
@@ -1143,9 +1143,9 @@ namespace App.Panels
             // Every type except strategies uses the indicators folder as its root for relative
             // paths and sorting.
             string sys = type == ProjectType.Strategy ?
-                            ProjectPaths.GetStrategiesFolder()
+                            ProjectPaths.MyScriptsStrategiesFolder
                             :
-                            ProjectPaths.GetIndicatorsFolder();
+                            ProjectPaths.IndicatorsFolder;
 
             ArrayList scripts = new ArrayList();
             for (int i = 0; i < filesList.Length; i++)
@@ -1155,11 +1155,11 @@ namespace App.Panels
 
                     // Files whose name starts with the excluded prefix are skipped, compared
                     // case-insensitively.
-                    if (script != null && !(script.GetFileName().ToLower().StartsWith(ProjectPaths.GetExcludedPrefix().ToLower())))
+                    if (script != null && !(script.FileName.ToLower().StartsWith(ProjectPaths.GetExcludedPrefix().ToLower())))
                     {
-                        if (filter == null || filter.Contains(script.GetFullName()))
+                        if (filter == null || filter.Contains(script.VisibleName))
                         {
-                            bool isNeedScripToAdd = (type == ProjectType.Macros) || IAccountPerformItems.IsScriptAllowed(script.GetFileName());
+                            bool isNeedScripToAdd = (type == ProjectType.Macros) || IAccountPerformItems.IsScriptAllowed(script.FileName);
 
                             // When _excludeMacroses is true, scripts that pass the allow check
                             // (every macro and every script IAccountPerformItems allows) are
@@ -1194,35 +1194,35 @@ namespace App.Panels
 
                     // A script is shown if the search matches its short name, full name,
                     // description or version.
-                    if (IsMatch(script.ShortName, orSearch) ||
-                        IsMatch(script.GetFullName(), orSearch) || 
+                    if (IsMatch(script.BaseName, orSearch) ||
+                        IsMatch(script.VisibleName, orSearch) || 
                         IsMatch(script.GetDescription(), orSearch) ||
                         IsMatch(script.GetVersion(), orSearch))
                     {
                         // Lowercased so that folder segments and keys built from it do not depend
                         // on the file name's casing.
-                        string path = ScriptPaths.GetRelativePath(script.GetName(), sys).ToLower();
+                        string path = ScriptPaths.GetRelativePath(script.FileName, sys).ToLower();
 
-                        if (script.IsSystem == false)
+                        if (script.IsBuiltIn == false)
                         {
                             if (type == ProjectType.Indicator)
-                                path = GetFilePath(script.GetFullName(), script.Category);
+                                path = GetFilePath(script.VisibleName, script.Category);
                             else if (type == ProjectType.Strategy)
                             {
-                                path = GetFilePath(script.GetFullName(), script.Category);
+                                path = GetFilePath(script.VisibleName, script.Category);
                                 if (System.IO.Path.IsPathRooted(path))
-                                    path = GetFilePath(script.GetFullName(), script.Category);
+                                    path = GetFilePath(script.VisibleName, script.Category);
                             }
                             else if (type == ProjectType.Autobroker)
-                                path = GetFilePath(script.GetFullName(), script.Category);
+                                path = GetFilePath(script.VisibleName, script.Category);
                             else if (type == ProjectType.Lab)
-                                path = GetFilePath(script.GetFullName(), script.Category);
+                                path = GetFilePath(script.VisibleName, script.Category);
                             else if (type == ProjectType.Macros)
-                                path = GetFilePath(script.GetFullName(), script.Category);
+                                path = GetFilePath(script.VisibleName, script.Category);
                         }
                         // A system script with a category is nested under a folder named after
                         // that category.
-                        if (script.IsSystem == true && !String.IsNullOrEmpty(script.Category))
+                        if (script.IsBuiltIn == true && !String.IsNullOrEmpty(script.Category))
                             path = script.Category + "\\" + path;
 
 
@@ -1256,7 +1256,7 @@ namespace App.Panels
                                         // backslash. If the name has no backslash, Substring(0,
                                         // -1) throws, and the surrounding catch drops this script
                                         // from the tree.
-                                        subFolderNode.Key = script.GetName().ToLower().Substring(0, script.GetName().LastIndexOf('\\'));
+                                        subFolderNode.Key = script.FileName.ToLower().Substring(0, script.FileName.LastIndexOf('\\'));
                                         break;
                                     }
                                 }
@@ -1272,7 +1272,7 @@ namespace App.Panels
                                     subFolderNode.Key = sys.ToLower();
                                     subFolderNode.Font = AppContext2.Current2().GetFonts().GetBoldFont();
                                     subFolderNode.IsFolder = true;
-                                    if (script.IsSystem)
+                                    if (script.IsBuiltIn)
                                     {
                                         subFolderNode.Image = Localizer.GetImage("resources.main.folder.png");
                                         subFolderNode.SelectedImage = Localizer.GetImage("resources.main.folderOpen.png");
@@ -1297,8 +1297,8 @@ namespace App.Panels
                         scriptNode.InfoImages = new NodeImageSet() { Image = infoImageNormal, HoverImage = infoImageHover, Click = new Action<object>(this.ImageClick) };
                         if (_useCheckBoxes)
                             scriptNode.Checkable = true;
-                        scriptNode.Value = new ScriptTreeItem(script, script.ClassName);
-                        string[] scriptDetails = GetScriptDetails(script.Description, script.IsSystem);
+                        scriptNode.Value = new ScriptTreeItem(script, script.ProjectName);
+                        string[] scriptDetails = GetScriptDetails(script.Description, script.IsBuiltIn);
                         ScriptTreeItem scriptItem = (ScriptTreeItem)scriptNode.Value;
 
                         // When the description is hidden, Description becomes an empty string
@@ -1309,7 +1309,7 @@ namespace App.Panels
                             scriptItem.Description = "";
                         // A new FunctionNode's key is expected to be empty here, so in practice
                         // this gives the script's name.
-                        scriptNode.Key = scriptNode.Key ?? script.GetName();
+                        scriptNode.Key = scriptNode.Key ?? script.FileName;
 
                         node.Children.Add(scriptNode);
 
@@ -1421,7 +1421,7 @@ namespace App.Panels
             else if (e.KeyCode == Keys.Delete && SelectedScriptPath != null && treeView.SelectedNode != null && treeView.SelectedNode.Value is ScriptTreeItem)
             {
                 ScriptProject script = (treeView.SelectedNode.Value as ScriptTreeItem).Script as ScriptProject;
-                if (script != null && !script.IsSystem)
+                if (script != null && !script.IsBuiltIn)
                 {
                     DeleteScriptItem_Click(sender, e);
                 }
@@ -1472,7 +1472,7 @@ namespace App.Panels
             {
                 // A node is recorded as expanded when it is not collapsed. Children are saved
                 // recursively whether or not they are expanded.
-                SavableNode parentNode = new SavableNode(treeNode.Text, !treeNode.IsCollapsed);
+                SavableNode parentNode = new SavableNode(treeNode.Text, !treeNode.Collapsed);
                 if (treeNode.Children.Count > 0)
                 {
                     for (int i = 0; i < treeNode.Children.Count; i++)
@@ -1521,7 +1521,7 @@ namespace App.Panels
                     // wins.
                     if (savedNodesList[i].Node == treeNode.Text)
                     {
-                        treeNode.IsCollapsed = !savedNodesList[i].Expanded;
+                        treeNode.Collapsed = !savedNodesList[i].Expanded;
                         for (int j = 0; j < treeNode.Children.Count; j++)
                         {
                             LoadAllNodes(treeNode.Children[j], savedNodesList[i].Children);

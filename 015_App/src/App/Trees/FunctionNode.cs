@@ -139,12 +139,6 @@ namespace App.Trees
         /// <summary>What the tree keeps with the node besides the object it stands for (a connection, a marker ...).</summary>
         public object Tag { get; set; }
 
-        public bool Checked
-        {
-            get { return IsChecked; }
-            set { IsChecked = value; }
-        }
-
         /// <summary>The image drawn for the node while it is checked (Image while it is not).</summary>
         public Image CheckedImage { get; set; }
 
@@ -152,12 +146,6 @@ namespace App.Trees
         public Image IconAlt { get; set; }
 
         public Brush IconAltBrush { get; set; }
-
-        public bool IsCollapsed
-        {
-            get { return Collapsed; }
-            set { Collapsed = value; }
-        }
 
         /// <summary>The node's children are being loaded.</summary>
         public bool IsBusy { get; set; }
@@ -167,12 +155,6 @@ namespace App.Trees
 
         /// <summary>The node is a group (a folder) of other nodes rather than an item.</summary>
         public bool IsFolder { get; set; }
-
-        public bool IsGroup
-        {
-            get { return IsFolder; }
-            set { IsFolder = value; }
-        }
 
         /// <summary>The user may rename the node.</summary>
         public bool Editable { get; set; }

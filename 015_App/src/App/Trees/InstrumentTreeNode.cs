@@ -64,12 +64,6 @@ namespace App.Trees
 
         public string Title { get; set; }
 
-        public string DisplayName
-        {
-            get { return Title; }
-            set { Title = value; }
-        }
-
         public string Description { get; set; }
 
         public string Exchange { get; set; }
@@ -113,11 +107,6 @@ namespace App.Trees
             get { return Childs.Count > 0; }
         }
 
-        public bool HasChildren
-        {
-            get { return HasChildNodes; }
-        }
-
         /// <summary>The number shown after the title (e.g. how many items the search found under it).</summary>
         public int ItemsCount { get; set; }
 
@@ -151,19 +140,6 @@ namespace App.Trees
         /// <summary>The button of the node's menu (drawn on the selected node).</summary>
         public NodeButton MenuButton { get; set; }
 
-        // The node's members under the names the other lookups give them.
-        public string Text
-        {
-            get { return Title; }
-            set { Title = value; }
-        }
-
-        public string TradingExchange
-        {
-            get { return Exchange; }
-            set { Exchange = value; }
-        }
-
         /// <summary>The name of the underlying (base) instrument a group node stands for.</summary>
         public string BaseName { get; set; }
 
@@ -173,18 +149,6 @@ namespace App.Trees
         /// <summary>The small pictures of the instrument's categories by its country (the symbol lookup sets them beside
         /// FlagImage); held with the node.</summary>
         public System.Collections.Generic.List<Image> CategoryImages { get; set; }
-
-        public bool Checked
-        {
-            get { return IsChecked; }
-            set { IsChecked = value; }
-        }
-
-        public bool Selected
-        {
-            get { return isSelected; }
-            set { isSelected = value; }
-        }
 
         /// <summary>The node can be selected (group nodes of some lookups cannot).</summary>
         public bool Selectable { get; set; } = true;

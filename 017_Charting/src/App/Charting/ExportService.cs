@@ -92,7 +92,7 @@ namespace App.Charting
 
                         // A null settings object throws here, and the catch-all below reports that
                         // as a history-saving error.
-                        List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.PriceType).ConvertAll(f => (ExportField)f);
+                        List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.HistoryType).ConvertAll(f => (ExportField)f);
 
                         if (!Directory.Exists(settings.DirectoryName))
                         {
@@ -105,14 +105,14 @@ namespace App.Charting
 
                             // Tick history with PriceType 1 uses a different localization key
                             // prefix; the price type number is appended in both cases.
-                            if (cashItem.GetPeriod() == 0 && cashItem.PriceType == 1)
+                            if (cashItem.GetPeriod() == 0 && cashItem.HistoryType == 1)
                             {
                                 sourceKey = "chart.view.sourceTick";
                             }
 
-                            sourceKey += cashItem.PriceType.ToString();
+                            sourceKey += cashItem.HistoryType.ToString();
 
-                            string baseName = cashItem.GetInstrument().FileName;
+                            string baseName = cashItem.GetInstrument().DisplayName;
                             baseName += "_" + periodName;
                             baseName += "(" + Charting.Localization2.Translate(sourceKey) + ")";
                             // Strips path separators and the drive colon so the localized source
@@ -207,10 +207,10 @@ namespace App.Charting
                                     // Without a time range no bar is collected, and the export
                                     // ends as "Not data". The bar range excludes To; the tick
                                     // range includes it.
-                                    if (historyParams.HasTimeRange())
+                                    if (historyParams.HasRange)
                                     {
-                                        if (interval.Ticks >= historyParams.From
-                                            && interval.Ticks < historyParams.To)
+                                        if (interval.LeftTicks >= historyParams.FromTicks
+                                            && interval.LeftTicks < historyParams.To)
                                         {
                                             intervals.Add(interval);
                                         }
@@ -341,7 +341,7 @@ namespace App.Charting
                             // Column 0 holds the timestamp in DateTime ticks. A value outside
                             // DateTime's range throws and ends the export as a failure.
                             long ticks = (long)cfi[i, 0];
-                            if (!historyParams.HasTimeRange() || (ticks >= historyParams.From && ticks <= historyParams.To))
+                            if (!historyParams.HasRange || (ticks >= historyParams.FromTicks && ticks <= historyParams.To))
                             {
                                 DateTime dateTime = new DateTime(ticks);
 
@@ -552,7 +552,7 @@ namespace App.Charting
 					}
 					InstrumentDescription instrumentDescription = cashItem.InstrumentDescription;
 					Instrument instrument = global::Charting.AppContext.CurrentContext().DateCache.GetInstrumentCache().GetByDescription(instrumentDescription);
-					List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.PriceType).ConvertAll(f => (ExportField)f);
+					List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.HistoryType).ConvertAll(f => (ExportField)f);
 					int exportedCount = 0;
 
 					int maxCount = historyParams.MaxCount;

@@ -93,7 +93,7 @@ namespace App.CumulativeCharts
             upBrush = new SolidBrush(upColor);
             upPen = new Pen(upColor);
 
-            daySeparatorPen = Utils.SetDashStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DaySeparateColor), 1);
+            daySeparatorPen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DaySeparateColor), 1);
 
             Localize();
             ThemeChanged();
@@ -121,8 +121,8 @@ namespace App.CumulativeCharts
             get
             {
                 return chartControl.CurrentTimeFrame != null
-                    && (chartControl.CurrentTimeFrame.GetDataType() != default(ChartDataType)
-                        || chartControl.CurrentTimeFrame.GetKind() != default(TimeIntervalUtils.SelectionKind) && chartControl.CurrentTimeFrame.GetPeriod() == 2011);
+                    && (chartControl.CurrentTimeFrame.ChartDataType != default(ChartDataType)
+                        || chartControl.CurrentTimeFrame.GetKind() != default(TimeIntervalUtils.SelectionKind) && chartControl.CurrentTimeFrame.Period == 2011);
             }
         }
 
@@ -283,7 +283,7 @@ namespace App.CumulativeCharts
                 for (int i = startIndex; i < endIndex; i++)
                     pattern[i - startIndex] = barData[i, 2];
                 calculated = false;
-                chartControl.ChartView.RequestRedraw();
+                chartControl.Chart.RequestRedraw();
 
                 calculationThread = AppHost.ThreadPoolHost.Run(new System.Threading.WaitCallback(CalculateDataThread), null);
                 calculationThread.Name = "AdvancedChartBarPatternRenderer::CalculateData()";
@@ -317,7 +317,7 @@ namespace App.CumulativeCharts
                 calculationThread = null;
                 calculated = true;
 
-                chartControl.ChartView.RequestRedraw();
+                chartControl.Chart.RequestRedraw();
             }
             catch
             {
@@ -570,7 +570,7 @@ namespace App.CumulativeCharts
                     {
                         UpColor = value.Color;
                         upPen.Width = (float)value.Width;
-                        Utils.SetDashStyle(upPen, value.Style);
+                        Utils.ApplyLineStyle(upPen, value.Style);
                     }
                 }
 
@@ -582,7 +582,7 @@ namespace App.CumulativeCharts
                     {
                         DownColor = value.Color;
                         downPen.Width = (float)value.Width;
-                        Utils.SetDashStyle(downPen, value.Style);
+                        Utils.ApplyLineStyle(downPen, value.Style);
                     }
                 }
 

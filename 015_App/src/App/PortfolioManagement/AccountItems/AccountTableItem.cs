@@ -65,7 +65,7 @@ namespace App.PortfolioManagement.AccountItems
                     return account.Owner;
 
                 case 3:
-                    return (account as DataCacheBusinessObject)?.DataCache?.accounts().GetGlobalContext().getCallingCtxGroup().getUserContext(account)?.GetGroupName()
+                    return (account as DataCacheBusinessObject)?.DataCache?.AccountCache.GetGlobalContext().getCallingCtxGroup().getUserContext(account)?.Name
                            ?? Charting.Localization2.Translate("general.N_A");
 
                 case 4:
@@ -97,14 +97,14 @@ namespace App.PortfolioManagement.AccountItems
 
                 case 3:
                     return (account as DataCacheBusinessObject)?.DataCache
-                        .accountGroups().getGroup(account.User.GroupId)?.GetName()
+                        .OrderCache.getGroup(account.User.GroupId)?.GroupName
                            ?? Charting.Localization2.Translate("general.N_A");
 
                 case 4:
                     // NaN stands for an unknown return when the account is not bound to a data
                     // cache.
                     return (account as DataCacheBusinessObject)?.DataCache != null ?
-                        (account as DataCacheBusinessObject).DataCache.accounts().statuses().getReturnToday(account) : double.NaN;
+                        (account as DataCacheBusinessObject).DataCache.AccountCache.statuses().getReturnToday(account) : double.NaN;
 
                 default:
                     return string.Empty;

@@ -56,7 +56,7 @@ namespace App.PortfolioManagement.Accounts
         public override void populate()
         {
             base.populate();
-            var group = app?.AccountData.DCache?.accounts()?.GetGlobalContext().getCallingCtxGroup();
+            var group = app?.AccountData.DCache?.AccountCache?.GetGlobalContext().getCallingCtxGroup();
             // Without a calling context group there is nothing to list and the grid is left
             // unchanged.
             if (group == null)
@@ -66,7 +66,7 @@ namespace App.PortfolioManagement.Accounts
             // Rows are added with live updating switched on, and columns and totals are recomputed
             // only after all rows are in.
             accountsGrid.IsLiveUpdating = true;
-            foreach (Account account in group.getAccountsInModel(model.GetModelId()))
+            foreach (Account account in group.getAccountsInModel(model.PortfolioId))
             {
                 TableRow row = accountsGrid.GetOrCreateRow(new AccountTableItem(account, app?.GetSettings()));
                 // Each new row gets the theme colour for the owner column, because the grid does
@@ -83,7 +83,7 @@ namespace App.PortfolioManagement.Accounts
         {
             // Column index 2 is Owner in the AccountTableItem column order; reordering those
             // columns has to update this index.
-            row.Cells[2, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
+            row.Cells[2, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
         }
 
         public override void ThemeChanged()

@@ -69,33 +69,33 @@ namespace com.TalnoNor.Trading.controls.cache
             PropertyItem a = PropertyItem.Find(v, "Id");
             if (a != null)
             {
-                if (a.__n52a838dbc41e7db394fb808d() is string)
-                    this.Id = (string)a.__n52a838dbc41e7db394fb808d();
+                if (a.Value is string)
+                    this.Id = (string)a.Value;
             }
             a = PropertyItem.Find(v, "visible");
             if (a != null)
             {
-                if (a.__n52a838dbc41e7db394fb808d() is bool)
-                    this.visible = (bool)a.__n52a838dbc41e7db394fb808d();
+                if (a.Value is bool)
+                    this.visible = (bool)a.Value;
             }
             a = PropertyItem.Find(v, "HeaderColors");
             if (a != null)
-                if (a.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (a.Value is ColorPair)
                 {
-                    var color = (ColorPair)a.__n52a838dbc41e7db394fb808d();
+                    var color = (ColorPair)a.Value;
                     // A ColorPair is built as foreground then background, and read back in the
                     // same order.
-                    HeaderForeColor = color.__nd33fa3850ca81cb4bd5079b6();
-                    HeaderBackColor = color.__n66c702d7d4b7c4184dae33e2();
+                    HeaderForeColor = color.FirstColor;
+                    HeaderBackColor = color.SecondColor;
                 }
 
             a = PropertyItem.Find(v, "property.ValueColors");
             if (a != null)
-                if (a.__n52a838dbc41e7db394fb808d() is ColorPair)
+                if (a.Value is ColorPair)
                 {
-                    var color = (ColorPair)a.__n52a838dbc41e7db394fb808d();
-                    ValueForeColor = color.__nd33fa3850ca81cb4bd5079b6();
-                    ValueBackColor = color.__n66c702d7d4b7c4184dae33e2();
+                    var color = (ColorPair)a.Value;
+                    ValueForeColor = color.FirstColor;
+                    ValueBackColor = color.SecondColor;
                 }
         }
     }
