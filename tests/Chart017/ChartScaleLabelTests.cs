@@ -102,8 +102,8 @@ namespace Tests.Chart017
                 for (int i = 0; i < 2; i++)
                 {
                     int y = line.ScreenPoints[i][1];
-                    double shown = scale.LogScale.FromScale(chart.MainWindow.Axes.YToPrice(y));
-                    double pixel = System.Math.Abs(scale.LogScale.FromScale(chart.MainWindow.Axes.YToPrice(y + 1)) - shown);
+                    double shown = scale.LogScale.FromScale(chart.MainWindow.Axes.PriceToPixel(y));
+                    double pixel = System.Math.Abs(scale.LogScale.FromScale(chart.MainWindow.Axes.PriceToPixel(y + 1)) - shown);
                     Assert.InRange(line.Tool.Points[i][1], shown - pixel, shown + pixel);
                 }
             }
