@@ -246,7 +246,7 @@ namespace Tests.Chart017
             try
             {
                 Tests.Core018.PositionTests.Connect(server.Address);
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 Application.DoEvents();
@@ -290,7 +290,7 @@ namespace Tests.Chart017
             try
             {
                 Tests.Core018.PositionTests.Connect(server.Address);
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
@@ -340,7 +340,7 @@ namespace Tests.Chart017
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
                 TradeHistory.DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
                 var positions = (TradeHistory.PositionOrderCache)cache.OpenOrdersCache;
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
@@ -382,7 +382,7 @@ namespace Tests.Chart017
             string name = "ChartCommandTests " + Guid.NewGuid().ToString("N");
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
@@ -420,7 +420,7 @@ namespace Tests.Chart017
             AdvancedChartPanel2 panel = null;
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 Type panelBase = typeof(ApplicationPanelBase);

@@ -45,7 +45,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
 
@@ -73,7 +73,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 ChartHost bars = chart.CurrentSeries.CashItem;
@@ -104,7 +104,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
@@ -144,7 +144,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 ChartHost timeBars = chart.CurrentSeries.CashItem;
@@ -216,7 +216,7 @@ namespace Tests.Chart017
             try
             {
                 form.Show();
-                grid = new App.Panels.GridPanel(Trading.Core.AppContext.TerminalContext()) { TopLevel = false, Dock = DockStyle.Fill };
+                grid = new App.Panels.GridPanel(Trading.Core.AppContext.Instance) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(grid);
                 grid.Show();
                 Application.DoEvents();
@@ -255,7 +255,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 Dictionary<int, int> before = ChartTests.Paint(chart);
@@ -309,7 +309,7 @@ namespace Tests.Chart017
                 "</properties></connection></connectionList>");
             TradeApplication.Instance.LoadConnections(settings.DocumentElement);
             TradeApplication.Instance.Connections.ReconnectActive();
-            Assert.True(WaitFor(() => Core2.AppContext.AppSession().AccountData.IsReady), "the session's data was not loaded");
+            Assert.True(WaitFor(() => Core2.AppContext.Instance.AccountData.IsReady), "the session's data was not loaded");
         }
 
         /// <summary>

@@ -72,7 +72,7 @@ namespace Tests.Chart017
             {
                 DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(Pumped(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 Dictionary<int, int> before = ChartTests.Paint(chart);
@@ -126,11 +126,11 @@ namespace Tests.Chart017
                 DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
                 Func<XmlElement[], AdvancedChartPanel2> open = saved =>
                 {
-                    var opened = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                    var opened = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                     form.Controls.Add(opened);
                     opened.Show();
                     Array.ForEach(saved, opened.SetXmlSettings);
-                    opened.Chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
+                    opened.Chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
                     opened.Chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
                     Assert.True(Pumped(() => opened.Chart.CurrentSeries != null && opened.Chart.CurrentSeries.Count > 50 && !opened.Chart.IsLoading), "no bars reached the chart");
                     return opened;

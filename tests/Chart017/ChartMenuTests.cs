@@ -83,7 +83,7 @@ namespace Tests.Chart017
             AdvancedChartPanel2 panel = null;
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 Application.DoEvents();
@@ -129,7 +129,7 @@ namespace Tests.Chart017
             Timer timer = new Timer { Interval = 100 };
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 Application.DoEvents();
@@ -177,7 +177,7 @@ namespace Tests.Chart017
             AdvancedChartPanel2 panel = null;
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
@@ -260,7 +260,7 @@ namespace Tests.Chart017
             Form settings = null;
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 // The settings window asks the builder whether the panel is one of its own.

@@ -41,7 +41,7 @@ namespace Tests.Chart017
             }
 
             form = new Form { Size = new Size(700, 450), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
-            AppHost.AppContext context = (AppHost.AppContext)AppHost.AppContext.CurrentContext();
+            AppHost.AppContext context = (AppHost.AppContext)AppHost.AppContext.Instance;
             AdvancedChartControl chart = make != null ? make(context) : new AdvancedChartControl(null, context);
             chart.Dock = DockStyle.Fill;
             form.Controls.Add(chart);
@@ -179,7 +179,7 @@ namespace Tests.Chart017
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
                 System.Collections.ArrayList saved = chart.Properties;
 
-                restored = new AdvancedChartControl(null, (AppHost.AppContext)AppHost.AppContext.CurrentContext());
+                restored = new AdvancedChartControl(null, (AppHost.AppContext)AppHost.AppContext.Instance);
                 Assert.Equal(AdvancedChartDrawingType.Candle, restored.MainPriceRenderer.dhv);
                 Assert.False(restored.VolumeBars.Visible);
                 restored.callBack(saved);

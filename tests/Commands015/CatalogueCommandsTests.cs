@@ -86,7 +86,7 @@ namespace Tests.Commands015
             {
                 InBuilderWorkspace(workspace =>
                 {
-                    using (var output = (App.Panels.ApplicationPanelBase)new App.Panels.AccessControl(Core2.AppContext.AppSession()).CreatePanel("BUILDEROUTPUTPANEL"))
+                    using (var output = (App.Panels.ApplicationPanelBase)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BUILDEROUTPUTPANEL"))
                     {
                         var key = new KeyEventArgs(Keys.Control | Keys.B);
                         Screens.MainForm.ProcessHotkey(Screens.MainForm.Instance.Docking.ActiveWorkspace, key, output);
@@ -115,7 +115,7 @@ namespace Tests.Commands015
         {
             InBuilderWorkspace(workspace =>
             {
-                var factory = new App.Panels.AccessControl(Core2.AppContext.AppSession());
+                var factory = new App.Panels.AccessControl(Core2.AppContext.Instance);
                 Assert.IsType<BuilderPanels.OutputPanel>(factory.CreatePanel("BUILDEROUTPUTPANEL"));
                 Assert.IsType<BuilderPanels.BuilderWatchPanel>(factory.CreatePanel("BUILDERWATCHPANEL"));
                 var tester = Assert.IsType<BuilderPanels.BuilderBackTesterPanel>(factory.CreatePanel("BUILDERBACKTESTERPANEL"));

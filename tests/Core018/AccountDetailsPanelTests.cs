@@ -40,7 +40,7 @@ namespace Tests.Core018
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
-                using (App.Panels.AccountDetailsPanel panel = new App.Panels.AccountDetailsPanel(Core2.AppContext.AppSession(), Core2.AppContext.AppSession().GetSettings()))
+                using (App.Panels.AccountDetailsPanel panel = new App.Panels.AccountDetailsPanel(Core2.AppContext.Instance, Core2.AppContext.Instance.GetSettings()))
                 {
                     panel.SetPanelMode();
                     panel.populate();

@@ -135,8 +135,8 @@ namespace Tests.Core018
                 "</properties></connection></connectionList>");
             TradeApplication.Instance.LoadConnections(settings.DocumentElement);
             TradeApplication.Instance.Connections.ReconnectActive();
-            Assert.True(WaitFor(() => Core2.AppContext.AppSession().AccountData.IsReady), "the session's data was not loaded");
-            return (DataCache2)(object)Core2.AppContext.AppSession().AccountData.DCache;
+            Assert.True(WaitFor(() => Core2.AppContext.Instance.AccountData.IsReady), "the session's data was not loaded");
+            return (DataCache2)(object)Core2.AppContext.Instance.AccountData.DCache;
         }
 
         /// <summary>

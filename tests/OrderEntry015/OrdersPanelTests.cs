@@ -50,7 +50,7 @@ namespace Tests.OrderEntry015
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
-                panel = new Positions.OrdersPanel(Core2.AppContext.AppSession());
+                panel = new Positions.OrdersPanel(Core2.AppContext.Instance);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
                 panel.populate();
@@ -109,7 +109,7 @@ namespace Tests.OrderEntry015
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
-                panel = new Positions.PositionsPanel(Core2.AppContext.AppSession(), false);
+                panel = new Positions.PositionsPanel(Core2.AppContext.Instance, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
                 panel.populate();
@@ -167,7 +167,7 @@ namespace Tests.OrderEntry015
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 Trading.Orders.IInstrument gbpUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1002", 1);
                 string account = cache.AccountCache.FindUserByLogin("demo").Accounts[0].ToString();
-                panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Core2.AppContext.AppSession()).CreatePanel("BASKETPANEL");
+                panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BASKETPANEL");
                 panel.Show();
                 panel.SetPanelMode(null);
                 panel.populate();
@@ -206,7 +206,7 @@ namespace Tests.OrderEntry015
                 {
                     Application.DoEvents();
                     panel.RecalculateTotal();
-                    return Core2.AppContext.AppSession().AccountData.Manager.BasketLists.Values.Any(list => list.Count == 1 && list[0].Instrument == gbpUsd && list[0].Account == account);
+                    return Core2.AppContext.Instance.AccountData.Manager.BasketLists.Values.Any(list => list.Count == 1 && list[0].Instrument == gbpUsd && list[0].Account == account);
                 }), "the basket's order is not kept in its list");
             }
             finally
@@ -249,7 +249,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
-                panel = new Positions.PositionsPanel(Core2.AppContext.AppSession(), false);
+                panel = new Positions.PositionsPanel(Core2.AppContext.Instance, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
                 panel.populate();

@@ -49,7 +49,7 @@ namespace Tests.Panels015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
                 // As the panel factory makes it (PanelManager.CreateAssetBalancesPanel).
-                panel = new Positions.AssetBalancesPanel(Trading.Core.AppContext.TerminalContext()) { Size = new System.Drawing.Size(800, 300) };
+                panel = new Positions.AssetBalancesPanel(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
                 panel.SetPanelMode(null);
                 panel.populate();
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Texts(panel).Contains(Balance(account)); }), "the panel shows no balance");
@@ -83,7 +83,7 @@ namespace Tests.Panels015
                 Trading.Orders.IInstrument xyz = cache.Instruments.GetInstrumentByTradableIdRouteId("1004", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, xyz, PositionTests.Buy, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => account.GetAssetDataInfoByName("XYZ")?.GetTotalAmount() == 2), "the account holds no XYZ shares");
-                panel = new App.Panels.AssetsPanel(Trading.Core.AppContext.TerminalContext()) { Size = new System.Drawing.Size(800, 300) };
+                panel = new App.Panels.AssetsPanel(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
                 panel.SetPanelMode(null);
                 panel.populate();
                 string[] row = null;
@@ -183,7 +183,7 @@ namespace Tests.Panels015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 // As the panel factory makes it (PanelManager, NAME_RISK_CALCULATOR_PANEL).
-                panel = new App.Panels.RiskCalculatorPanel(Trading.Core.AppContext.TerminalContext());
+                panel = new App.Panels.RiskCalculatorPanel(Trading.Core.AppContext.Instance);
                 panel.Show();
                 panel.SetPanelMode(null);
                 panel.populate();

@@ -62,7 +62,7 @@ namespace Tests.Panels015
                 Assert.Equal(1, provider.Item.Report.NumberOfTrades.Total);
 
                 form = new Form { Size = new Size(700, 450), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
-                AccountPerformanceChartControl control = new AccountPerformanceChartControl(Core2.AppContext.AppSession());
+                AccountPerformanceChartControl control = new AccountPerformanceChartControl(Core2.AppContext.Instance);
                 control.Dock = DockStyle.Fill;
                 form.Controls.Add(control);
                 form.Show();
@@ -98,7 +98,7 @@ namespace Tests.Panels015
             BuilderPanels.PerformancePanel panel = null;
             try
             {
-                panel = new BuilderPanels.PerformancePanel(Core2.AppContext.AppSession(), true) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new BuilderPanels.PerformancePanel(Core2.AppContext.Instance, true) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 form.Show();
                 panel.Show();

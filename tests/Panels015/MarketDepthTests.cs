@@ -60,7 +60,7 @@ namespace Tests.Panels015
             }
             // The ladder follows the main window's background tick.
             _ = Screens.MainForm.Instance.Handle;
-            using (App.Panels.ApplicationPanelBase ladder = new App.Panels.AccessControl(Core2.AppContext.AppSession()).CreatePanel("LADDER_VIEW"))
+            using (App.Panels.ApplicationPanelBase ladder = new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("LADDER_VIEW"))
             {
                 Assert.NotNull(ladder);
                 // Its ladder's paint copies the ladder's drawing onto the device context of the paint's Graphics.

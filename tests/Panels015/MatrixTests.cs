@@ -41,7 +41,7 @@ namespace Tests.Panels015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 _ = Screens.MainForm.Instance.Handle;
-                panel = new App.Panels.MatrixPanel(Core2.AppContext.AppSession()) { Size = new Size(500, 1400) };
+                panel = new App.Panels.MatrixPanel(Core2.AppContext.Instance) { Size = new Size(500, 1400) };
                 panel.Show();
                 _ = panel.Handle;
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);

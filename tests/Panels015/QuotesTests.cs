@@ -43,7 +43,7 @@ namespace Tests.Panels015
             {
                 LorbeVik.Cache.Instruments.InstrumentDescription eurUsd =
                     LorbeVik.Cache.Instruments.InstrumentDescription.CreateInstrumentDescription(default, "1", "EUR/USD", "1001", 1);
-                WatchlistItem row = new WatchlistItem(eurUsd, Core2.AppContext.AppSession().GetSettings());
+                WatchlistItem row = new WatchlistItem(eurUsd, Core2.AppContext.Instance.GetSettings());
                 Updates updates = new Updates();
                 row.addItemListener(updates);
                 row.ResolveInstrument(SearchInstrumentType.BY_ID);
@@ -108,7 +108,7 @@ namespace Tests.Panels015
                 "</properties></connection></connectionList>");
             TradeApplication.Instance.LoadConnections(settings.DocumentElement);
             TradeApplication.Instance.Connections.ReconnectActive();
-            Assert.True(WaitFor(() => Core2.AppContext.AppSession().AccountData.IsReady), "the session's data was not loaded");
+            Assert.True(WaitFor(() => Core2.AppContext.Instance.AccountData.IsReady), "the session's data was not loaded");
         }
 
         /// <summary>

@@ -258,7 +258,7 @@ namespace Tests.Panels015
                 "</properties></connection></connectionList>");
             TradeApplication.Instance.LoadConnections(settings.DocumentElement);
             TradeApplication.Instance.Connections.ReconnectActive();
-            Assert.True(WaitFor(() => Core2.AppContext.AppSession().AccountData.IsReady), "the session's data was not loaded");
+            Assert.True(WaitFor(() => Core2.AppContext.Instance.AccountData.IsReady), "the session's data was not loaded");
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace AccountImport {
 			if (importParams == null) {
 				return importItem;
 			}
-			Core2.AppContext appContext = Core2.AppContext.AppSession();
+			Core2.AppContext appContext = Core2.AppContext.Instance;
 			return new ImportAccountOperationItem(new AccountOperationItemData(), appContext.GetSettings());
 		}
 

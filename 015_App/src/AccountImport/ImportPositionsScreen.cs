@@ -39,7 +39,7 @@ namespace AccountImport
         private OrderBuilder orderBuilder;
         private void InitOrderBuilder()
         {
-            orderBuilder = new OrderBuilder(AppContext.AppSession().AccountData);
+            orderBuilder = new OrderBuilder(AppContext.Instance.AccountData);
             orderBuilder.AddAccountGroupValidator(new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder));
             orderBuilder.AddOrderValidator(new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog));
         }
@@ -81,7 +81,7 @@ namespace AccountImport
                 return importedPositionEmpty;
             }
 
-            var context = AppContext.AppSession();
+            var context = AppContext.Instance;
             var mappingColumnsValues = new Dictionary<int,string>();
             foreach (string column in importParams.Keys)
             {
@@ -140,7 +140,7 @@ namespace AccountImport
                     {
                         return new ItemUpdateResult(false, "Field cannot be empty");
                     }
-                    var routeByRouteName = AppContext.AppSession().AccountData.GetRoutes().FindRouteByName(value);
+                    var routeByRouteName = AppContext.Instance.AccountData.GetRoutes().FindRouteByName(value);
                     if (routeByRouteName == null)
                     {
                         return new ItemUpdateResult(false, $"Can't find route {value}");
@@ -175,7 +175,7 @@ namespace AccountImport
                     // exchange list. Otherwise it must match an instrument for the current symbol
                     // and route.
                     if (ColumnLookup.FindInstruments(importedPosition.InstrumentName).Count == 0 &&
-                        AppContext.AppSession().AccountData.GetExchanges().Contains(value))
+                        AppContext.Instance.AccountData.GetExchanges().Contains(value))
                     {
                         importedPosition.ExchangeName = value;
                         return new ItemUpdateResult(true, String.Empty);
@@ -193,7 +193,7 @@ namespace AccountImport
                 case 0://Account
                     // A login that is not found leaves TradingAccount null. TrySubmitPosition then
                     // refuses the row.
-                    importedPosition.TradingAccount = AppContext.AppSession().AccountData.GetAccountCache().FindAccount(value);
+                    importedPosition.TradingAccount = AppContext.Instance.AccountData.GetAccountCache().FindAccount(value);
                     if (importedPosition.TradingAccount == null)
                     {
                         return new ItemUpdateResult(false, string.Empty);
@@ -226,7 +226,7 @@ namespace AccountImport
                 case 7://PowerOfAttorney
                     if (!String.IsNullOrEmpty(value))
                     {
-                        var poaAcc = AppContext.AppSession().AccountData.GetAccountCache().FindUser(value);
+                        var poaAcc = AppContext.Instance.AccountData.GetAccountCache().FindUser(value);
                         // A user who is not found is stored as "-1" rather than left empty. An
                         // empty cell leaves the earlier value unchanged.
                         importedPosition.PowerOfAttorney = poaAcc != null ? OrderTypes.PowerOfAttorneyService.ResolveUserId(poaAcc.Pin, importedPosition.TradingAccount) : "-1";
@@ -484,7 +484,7 @@ namespace AccountImport
                     return false;
                 // When the terminal shows amounts in units instead of lots, the amount is divided
                 // by the lot size. For example, 250000 with a lot size of 100000 gives 2.5 lots.
-                var quantity = !AppContext.AppSession().GetSession().IsEnabled
+                var quantity = !AppContext.Instance.GetSession().IsEnabled
                     ? importedPosition.Amount / instrumentInfo.LotSize
                     : importedPosition.Amount;
 
@@ -517,7 +517,7 @@ namespace AccountImport
                 orderBuilder.SetCounterparty(importedPosition.CounterpartyName);
                 orderBuilder.SetSpread(importedPosition.ManualSpreadPlan);
                 orderBuilder.SetComment(importedPosition.Comment);
-                if (orderBuilder.Validate(AppContext.AppSession().GetSession(), true))
+                if (orderBuilder.Validate(AppContext.Instance.GetSession(), true))
                 {
                     return orderBuilder.Send((object)true, false, (object)null);
                 }

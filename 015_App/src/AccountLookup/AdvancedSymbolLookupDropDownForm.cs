@@ -88,7 +88,7 @@ namespace AccountLookup
 				{
 					return this.provider.DataStore.NonFixedList;
 				}
-				return ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).NonFixedList;
+				return ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).NonFixedList;
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace AccountLookup
 		{
 			get
 			{
-				return Core2.AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE");
+				return Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE");
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace AccountLookup
 			get
 			{
 				int exchangeSelectionMode;
-				if (int.TryParse(Core2.AppContext.AppSession().AccountData.GetSetting("FUNCTION_INSTRUMENT_LOOKUP_EXCHANGE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out exchangeSelectionMode))
+				if (int.TryParse(Core2.AppContext.Instance.AccountData.GetSetting("FUNCTION_INSTRUMENT_LOOKUP_EXCHANGE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out exchangeSelectionMode))
 				{
 					return (SearchMode)exchangeSelectionMode;
 				}
@@ -122,7 +122,7 @@ namespace AccountLookup
 			get
 			{
 				int instrTypeSelectionMode;
-				if (int.TryParse(Core2.AppContext.AppSession().AccountData.GetSetting("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out instrTypeSelectionMode))
+				if (int.TryParse(Core2.AppContext.Instance.AccountData.GetSetting("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out instrTypeSelectionMode))
 				{
 					return (SearchMode)instrTypeSelectionMode;
 				}
@@ -942,7 +942,7 @@ namespace AccountLookup
 		/// </summary>
 		protected virtual void Populate(InstrumentQuickTree quickTree, List<TradeInstrument> populateList, string currentNameFilter, Func<string, TradeInstrument, bool> customFilter, List<string> currentExchangesFilter, List<InstrumentTypeEnum> currentTypeFilter, List<TradeInstrument> lastSelectedInstruments, HashSet<InstrumentTypeEnum> instrTypesToIgnore = null, bool isInstrumentsDefaultsMode = false, HashSet<InstrumentTypeEnum> existingInstumentTypes = null, UpdateUiCallback UpdateUICallback = null, bool showInstrumentsCount = true, List<string> AllExchanges = null, SelectionMode selectionMode = SelectionMode.SelectionMulty, bool showCheckBoxes = false)
 		{
-			Core2.AppContext.AppSession().InstrumentTreeChanged();
+			Core2.AppContext.Instance.InstrumentTreeChanged();
 			Dictionary<InstrumentTypeEnum, int> dicCounts = new Dictionary<InstrumentTypeEnum, int>();
 			Dictionary<InstrumentTypeEnum, int> dicFiltersCounts = new Dictionary<InstrumentTypeEnum, int>();
 			HashSet<string> exchangeExist = new HashSet<string>();
@@ -1702,7 +1702,7 @@ namespace AccountLookup
 				this.isWasChanged = false;
 				List<string> exchanges = null;
 				List<InstrumentTypeEnum> instrumentTypes = null;
-				if (this.HasNonFixedInstruments && Core2.AppContext.AppSession().AccountData.IsConnected && Core2.AppContext.AppSession().AccountData.DCache.Instruments != null)
+				if (this.HasNonFixedInstruments && Core2.AppContext.Instance.AccountData.IsConnected && Core2.AppContext.Instance.AccountData.DCache.Instruments != null)
 				{
 					exchanges = new List<string>();
 					foreach (string exch in this.selectedExchange)

@@ -110,7 +110,7 @@ namespace AccountPerformance
                 }
             }
             // check permissions for statistic data
-            if (!Utils.isRunningOnMono && !ApplicationContext.TerminalContext().Session.IsFunctionAllowed("FUNCTION_ACC_PERF", null))
+            if (!Utils.isRunningOnMono && !ApplicationContext.Instance.Session.IsFunctionAllowed("FUNCTION_ACC_PERF", null))
             {
                 return false;
             }
@@ -196,8 +196,8 @@ namespace AccountPerformance
         {
             if (Item == null) return false;
 
-            startTime = ApplicationContext.TerminalContext().GetSettings().ToServerTime(startTime, dc, false);
-            endTime = ApplicationContext.TerminalContext().GetSettings().ToServerTime(endTime, dc, false);
+            startTime = ApplicationContext.Instance.GetSettings().ToServerTime(startTime, dc, false);
+            endTime = ApplicationContext.Instance.GetSettings().ToServerTime(endTime, dc, false);
             // The end of the range is clamped to the current time, so the server is never asked
             // for a future range.
             if (endTime > Utils.ServerTime) endTime = Utils.ServerTime;
@@ -310,8 +310,8 @@ namespace AccountPerformance
             if (Item == null)
                 return false;
             PerformanceData apdp = this.Item as PerformanceData;
-            startTime = ApplicationContext.TerminalContext().GetSettings().ToServerTime(startTime, dc, false);
-            endTime = ApplicationContext.TerminalContext().GetSettings().ToServerTime(endTime, dc, false);
+            startTime = ApplicationContext.Instance.GetSettings().ToServerTime(startTime, dc, false);
+            endTime = ApplicationContext.Instance.GetSettings().ToServerTime(endTime, dc, false);
 
             if (endTime > Utils.ServerTime) endTime = Utils.ServerTime;
 
@@ -547,9 +547,9 @@ namespace AccountPerformance
         /// </summary>
         protected void UnsubscribeEvents()
         {
-            ApplicationContext.TerminalContext().Session.DCache.TradeCache.TradeAdded -= TradeMessageHandler;
-            ApplicationContext.TerminalContext().Session.Manager.AccountOperationInfo -= AccountOperationInfoMessageHandler;
-            ApplicationContext.TerminalContext().Session.Manager.AccountOperationReceived -= AccountOperationMessageHandler;
+            ApplicationContext.Instance.Session.DCache.TradeCache.TradeAdded -= TradeMessageHandler;
+            ApplicationContext.Instance.Session.Manager.AccountOperationInfo -= AccountOperationInfoMessageHandler;
+            ApplicationContext.Instance.Session.Manager.AccountOperationReceived -= AccountOperationMessageHandler;
         }
 
         /// <summary>
@@ -557,9 +557,9 @@ namespace AccountPerformance
         /// </summary>
         protected void SubscribeEvents()
         {
-            ApplicationContext.TerminalContext().Session.DCache.TradeCache.TradeAdded += TradeMessageHandler;
-            ApplicationContext.TerminalContext().Session.Manager.AccountOperationInfo += AccountOperationInfoMessageHandler;
-            ApplicationContext.TerminalContext().Session.Manager.AccountOperationReceived += AccountOperationMessageHandler;
+            ApplicationContext.Instance.Session.DCache.TradeCache.TradeAdded += TradeMessageHandler;
+            ApplicationContext.Instance.Session.Manager.AccountOperationInfo += AccountOperationInfoMessageHandler;
+            ApplicationContext.Instance.Session.Manager.AccountOperationReceived += AccountOperationMessageHandler;
         }
 
         /// <summary>

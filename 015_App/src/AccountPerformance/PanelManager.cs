@@ -484,7 +484,7 @@ typeof(TradeItem)
 
 		public OrderHistoryPanel CreateOrderHistoryPanel(bool populate, bool show)
 		{
-			OrderHistoryPanel b = new OrderHistoryPanel(ApplicationContext.TerminalContext());
+			OrderHistoryPanel b = new OrderHistoryPanel(ApplicationContext.Instance);
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -502,7 +502,7 @@ typeof(TradeItem)
 		/// <returns></returns>
 		public App.AutoTrading.AutoTradingPanel CreateAutoTradingPanel(bool populate, bool show)
 		{
-			App.AutoTrading.AutoTradingPanel b = new App.AutoTrading.AutoTradingPanel(ApplicationContext.TerminalContext());
+			App.AutoTrading.AutoTradingPanel b = new App.AutoTrading.AutoTradingPanel(ApplicationContext.Instance);
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -514,7 +514,7 @@ typeof(TradeItem)
 
 		public AssetsPanel CreateAssetsPanel(bool populate, bool show)
 		{
-			AssetsPanel b = new AssetsPanel(ApplicationContext.TerminalContext());
+			AssetsPanel b = new AssetsPanel(ApplicationContext.Instance);
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -543,7 +543,7 @@ typeof(TradeItem)
 
 		public virtual ExpositionPanel CreateExposurePanel(bool populate, bool show)
 		{
-			ExpositionPanel b = new ExpositionPanel(ApplicationContext.TerminalContext());
+			ExpositionPanel b = new ExpositionPanel(ApplicationContext.Instance);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
@@ -557,7 +557,7 @@ typeof(TradeItem)
 
 		public TradePanel CreateInstrumentDetailsPanel(bool populate, bool show)
 		{
-			TradePanel b = new InstrumentDetailsPanel(ApplicationContext.TerminalContext(), false);
+			TradePanel b = new InstrumentDetailsPanel(ApplicationContext.Instance, false);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
@@ -571,7 +571,7 @@ typeof(TradeItem)
 
 		public virtual AccountBalanceTraderPanel CreateBalancePanel(bool populate, bool show)
 		{
-			AccountBalanceTraderPanel b = new AccountBalanceTraderPanel(ApplicationContext.TerminalContext());
+			AccountBalanceTraderPanel b = new AccountBalanceTraderPanel(ApplicationContext.Instance);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			if (populate)
@@ -701,15 +701,15 @@ typeof(TradeItem)
 
 		public virtual TradePanel CreateSymbolPanel(bool populate, bool show)
 		{
-			TradePanel p = new ResizableHostForm(ApplicationContext.TerminalContext(), null, false, true);
+			TradePanel p = new ResizableHostForm(ApplicationContext.Instance, null, false, true);
 			return ShowPanel(populate, show, p, null);
 		}
 
 		public virtual TradePanel CreateOrderEntryPanel(bool populate, bool show, bool useDefaultSymbolLookupSelection = true, System.Windows.Forms.Screen parentScreen = null, LorbeVik.Cache.Instruments.InstrumentDescription defaultSymbol = null)
 		{
-			TradePanel p = ApplicationContext.TerminalContext().security.HasFeatureFlag("PROTECTIVE_ORDERS")
-				? new RiskCalculatorPanel(ApplicationContext.TerminalContext())
-				: new ResizableHostForm(ApplicationContext.TerminalContext(), null, false, useDefaultSymbolLookupSelection);
+			TradePanel p = ApplicationContext.Instance.security.HasFeatureFlag("PROTECTIVE_ORDERS")
+				? new RiskCalculatorPanel(ApplicationContext.Instance)
+				: new ResizableHostForm(ApplicationContext.Instance, null, false, useDefaultSymbolLookupSelection);
 			// The symbol is linked before ShowPanel, so populate already sees it.
 			if (defaultSymbol != (LorbeVik.Cache.Instruments.InstrumentDescription)null)
 			{
@@ -862,7 +862,7 @@ typeof(TradeItem)
 				}
 				else if (name == "TRADING_IDEAS_PANEL_V2")
 				{
-					return InitializeStandardPanel(new TradingIdeasPanel(ApplicationContext.TerminalContext()), populate, show);
+					return InitializeStandardPanel(new TradingIdeasPanel(ApplicationContext.Instance), populate, show);
 
 				}
 				else if (name == "EXPOSITIONPANEL")
@@ -968,7 +968,7 @@ typeof(TradeItem)
 				}
 				else if (name == "NAME_PRODUCTS_PANEL")
 				{
-					return InitializeStandardPanel(new ProductsPanel(ApplicationContext.TerminalContext(), false), populate, show);
+					return InitializeStandardPanel(new ProductsPanel(ApplicationContext.Instance, false), populate, show);
 
 				}
 				else if (name == "NEWREPORTSPANEL")
@@ -1023,21 +1023,21 @@ typeof(TradeItem)
 				}
 				else if (name == "NAME_OMNIBUS_ACCOUNT_MANAGEMENT_PANEL")
 				{
-					return InitializeStandardPanel(new OmnibusAccountManagementPanel(ApplicationContext.TerminalContext(), false), populate, show);
+					return InitializeStandardPanel(new OmnibusAccountManagementPanel(ApplicationContext.Instance, false), populate, show);
 
 				}
 				else if (name == "NAME_TRADING_CENTRAL_PANEL")
 				{
-					return InitializeStandardPanel(new TradingCentralPanel(ApplicationContext.TerminalContext(), false), populate, show);
+					return InitializeStandardPanel(new TradingCentralPanel(ApplicationContext.Instance, false), populate, show);
 
 				}
 				else if (name == "NAME_PORTFOLIO_MANAGEMENT_ACCOUNTS_PANEL")
 				{
-					return InitializeStandardPanel(new PortfolioAccountsPanel(ApplicationContext.TerminalContext(), false), populate, show);
+					return InitializeStandardPanel(new PortfolioAccountsPanel(ApplicationContext.Instance, false), populate, show);
 				}
 				else if (name == "NAME_PORTFOLIO_MANAGEMENT_MODELS_PANEL")
 				{
-					return InitializeStandardPanel(new PortfolioModelsPanel(ApplicationContext.TerminalContext(), false), populate, show);
+					return InitializeStandardPanel(new PortfolioModelsPanel(ApplicationContext.Instance, false), populate, show);
 
 				}
 				else if (name == "NAME_VIEW_BINARY_DB_PANEL")
@@ -1047,35 +1047,35 @@ typeof(TradeItem)
 				}
 				else if (name == "NAME_ALGORITHM_MARKET_CONSENSUS_PANEL")
 				{
-					return InitializeStandardPanel(new MarketConsensusPanel(ApplicationContext.TerminalContext()), populate, show);
+					return InitializeStandardPanel(new MarketConsensusPanel(ApplicationContext.Instance), populate, show);
 				}
 				else if (name == "NAME_ALGORITHM_HIGH_LOW_LIST_PANEL")
 				{
-					return InitializeStandardPanel(new HighLowListPanel(ApplicationContext.TerminalContext()), populate, show);
+					return InitializeStandardPanel(new HighLowListPanel(ApplicationContext.Instance), populate, show);
 				}
 				else if (name == "NAME_ALGORITHM_GAINERS_LOSERS_LIST_PANEL")
 				{
-					return InitializeStandardPanel(new GainersLosersListPanel(ApplicationContext.TerminalContext()), populate, show);
+					return InitializeStandardPanel(new GainersLosersListPanel(ApplicationContext.Instance), populate, show);
 				}
 				else if (name == "NAME_IPO_CALENDAR_PANEL")
 				{
-					return InitializeStandardPanel(new IpoCalendarPanel(ApplicationContext.TerminalContext()), populate, show);
+					return InitializeStandardPanel(new IpoCalendarPanel(ApplicationContext.Instance), populate, show);
 				}
 				else if (name == "NAME_DIVIDENDS_CALENDAR_PANEL")
 				{
-					return InitializeStandardPanel(new DividendsCalendarPanel(ApplicationContext.TerminalContext()), populate, show);
+					return InitializeStandardPanel(new DividendsCalendarPanel(ApplicationContext.Instance), populate, show);
 				}
 				else if (name == "NAME_HEATMAP_PANEL")
 				{
-					return InitializeStandardPanel(new HeatmapPanel(ApplicationContext.TerminalContext()), populate, show);
+					return InitializeStandardPanel(new HeatmapPanel(ApplicationContext.Instance), populate, show);
 				}
 				else if (name == "NAME_RISK_CALCULATOR_PANEL")
 				{
-					return InitializeStandardPanel(new RiskCalculatorPanel(ApplicationContext.TerminalContext()), populate, show);
+					return InitializeStandardPanel(new RiskCalculatorPanel(ApplicationContext.Instance), populate, show);
 				}
 				else if (name == "NAME_NOTIFICATIONS_PANEL")
 				{
-					return InitializeStandardPanel(new NotificationsPanel(ApplicationContext.TerminalContext()), populate, show);
+					return InitializeStandardPanel(new NotificationsPanel(ApplicationContext.Instance), populate, show);
 
 				}
 				else
@@ -1234,7 +1234,7 @@ typeof(TradeItem)
 		/// <returns></returns>
 		public TradePanel CreateEventsPanel(bool populate, bool show)
 		{
-			EventsPanel b = new EventsPanel(ApplicationContext.TerminalContext());
+			EventsPanel b = new EventsPanel(ApplicationContext.Instance);
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -1318,7 +1318,7 @@ typeof(TradeItem)
 
 		public TradePanel CreateUsersPanel(bool populate, bool show)
 		{
-			TradePanel b = new UsersPanel(ApplicationContext.TerminalContext());
+			TradePanel b = new UsersPanel(ApplicationContext.Instance);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
@@ -1332,7 +1332,7 @@ typeof(TradeItem)
 
 		public TradePanel CreateAssetBalancesPanel(bool populate, bool show)
 		{
-			TradePanel b = new UsersPanel(ApplicationContext.TerminalContext());
+			TradePanel b = new UsersPanel(ApplicationContext.Instance);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
@@ -1346,7 +1346,7 @@ typeof(TradeItem)
 
 		public TradePanel CreateAccountOperationPanel(bool populate, bool show)
 		{
-			TradePanel b = new AccountOperationPanel(ApplicationContext.TerminalContext());
+			TradePanel b = new AccountOperationPanel(ApplicationContext.Instance);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
@@ -1360,7 +1360,7 @@ typeof(TradeItem)
 
 		public TradePanel CreatePositionsPanel(bool populate, bool show, bool blotterPartPanel = false)
 		{
-			PositionsPanel b = new PositionsPanel(ApplicationContext.TerminalContext(), false);
+			PositionsPanel b = new PositionsPanel(ApplicationContext.Instance, false);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, blotterPartPanel);
 			b.SetPanelMode(null);
@@ -1622,7 +1622,7 @@ typeof(TradeItem)
 
 		public TradePanel CreateAggressorBalancePanel(bool populate, bool show)
 		{
-			AggressorBalancePanel b = new AggressorBalancePanel(ApplicationContext.TerminalContext(), false);
+			AggressorBalancePanel b = new AggressorBalancePanel(ApplicationContext.Instance, false);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);

@@ -150,14 +150,14 @@ namespace AccountPerformance
             if (basketOrder == null)
                 return null;
             Instrument instrument = basketOrder.Instrument
-                ?? ((IInstrumentCache)ApplicationContext.TerminalContext().DataManager.GetInstrumentCache()).GetInstrument(basketOrder.Description);
+                ?? ((IInstrumentCache)ApplicationContext.Instance.DataManager.GetInstrumentCache()).GetInstrument(basketOrder.Description);
             // When the session does not count in units, quantity is in lots: 3 lots with a LotSize
             // of 50 sends 150. For price type 10034 the first price is the raw number, otherwise
             // the instrument's formatted price.
             OrderRequest request = Utils.CreateConfirmation(
                 basketOrder.OrderType,
                 basketOrder.Operation,
-                basketOrder.Quantity * (ApplicationContext.TerminalContext().GetSession().IsQuantityInUnits() ? 1 : instrument.LotSize),
+                basketOrder.Quantity * (ApplicationContext.Instance.GetSession().IsQuantityInUnits() ? 1 : instrument.LotSize),
                 basketOrder.GetOrderType(),
                 basketOrder.OrderType == 10034 ? basketOrder.Price.ToString() : instrument.formatPrice(basketOrder.Price, true),
                 instrument.formatPrice(basketOrder.Price, true),
@@ -202,7 +202,7 @@ namespace AccountPerformance
             try
             {
                 bool isNewOrder = basketOrder == null || basketOrderParams?.Descriptor == null;
-                orderDialog = new ResizableHostForm(ApplicationContext.TerminalContext(), null, isNewOrder, true);
+                orderDialog = new ResizableHostForm(ApplicationContext.Instance, null, isNewOrder, true);
                 orderDialog.RememberPosition = false;
                 // Default settings are saved only on the first show.
                 if (!orderDialog.HasSavedSettings)

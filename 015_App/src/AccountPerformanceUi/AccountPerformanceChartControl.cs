@@ -367,16 +367,16 @@ namespace AccountPerformanceUi
                 // Volume is stored in lots. When the settings do not show lots it is multiplied by
                 // the instrument's LotSize. If the instrument is not found, the lot value is kept
                 // unchanged.
-                if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
+                if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
                 {
-                    var instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(statItem.tradableId, statItem.routeId);
+                    var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(statItem.tradableId, statItem.routeId);
                     if (instrument != null)
                     {
                         currVol *= instrument.LotSize;
                     }
                 }
 
-                currentTime = Core2.AppContext.AppSession().GetSettings().ToLocalTime(statItem.createdTime, Core2.AppContext.AppSession().AccountData.DCache);
+                currentTime = Core2.AppContext.Instance.GetSettings().ToLocalTime(statItem.createdTime, Core2.AppContext.Instance.AccountData.DCache);
 
                 if (minTradeTimeOfReport > currentTime)
                 {
@@ -638,7 +638,7 @@ namespace AccountPerformanceUi
 
             return Localization2.Translate(st.operationType) + ": " +
                        profitNoCommission +
-                       (st.volume == 0d ? "" : (", " + volume.ToString() + (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? " lots" : "")));
+                       (st.volume == 0d ? "" : (", " + volume.ToString() + (Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? " lots" : "")));
         }
 
         private void _FillPnLHistory_MainData(bool fullRefresh = true)
@@ -760,8 +760,8 @@ namespace AccountPerformanceUi
                 {
                     currVol = statItem.volume;
 
-                    var instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(statItem.tradableId, statItem.routeId);
-                    if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots
+                    var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(statItem.tradableId, statItem.routeId);
+                    if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots
                         && instrument != null)
                     {
                         currVol *= instrument.LotSize;
@@ -772,7 +772,7 @@ namespace AccountPerformanceUi
                     drawdownsData.Add(currentDrawdown);
                     balanceData.Add(currentBalance);
                     volumeData.Add(currVol);
-                    tradeTimeData.Add(Core2.AppContext.AppSession().GetSettings().ToLocalTime(statItem.createdTime, Core2.AppContext.AppSession().AccountData.DCache).ToString());
+                    tradeTimeData.Add(Core2.AppContext.Instance.GetSettings().ToLocalTime(statItem.createdTime, Core2.AppContext.Instance.AccountData.DCache).ToString());
 
                     itemNo = itemNo + 1;
                 }
@@ -1000,8 +1000,8 @@ namespace AccountPerformanceUi
             if (tradeEntryReportHistory.Count > 0)
             {
                 var periodsData = new SortedDictionary<int, List<StatisticItem>>();
-                var dsf = Core2.AppContext.AppSession().AccountData.DCache;
-                var tg = Core2.AppContext.AppSession().GetSettings();
+                var dsf = Core2.AppContext.Instance.AccountData.DCache;
+                var tg = Core2.AppContext.Instance.GetSettings();
 
                 int statItemSide = -1;
                 switch (rowType)
@@ -1321,7 +1321,7 @@ namespace AccountPerformanceUi
                             strXDataTradesPopulation.Add(itemNo.ToString());
                             cumulativePnLData.Add(cumulativeValue);
                             volumeCumulativePnLData.Add(currVol);
-                            tradeTimeCumulativePnLData.Add(Core2.AppContext.AppSession().GetSettings().ToLocalTime(tradesReportHistory[i].createdTime, Core2.AppContext.AppSession().AccountData.DCache).ToString());
+                            tradeTimeCumulativePnLData.Add(Core2.AppContext.Instance.GetSettings().ToLocalTime(tradesReportHistory[i].createdTime, Core2.AppContext.Instance.AccountData.DCache).ToString());
                             itemNo++;
                         }
                     }
@@ -1525,7 +1525,7 @@ namespace AccountPerformanceUi
 
         public void UpdateRiskVisibility(bool forceUpdate)
         {
-            bool riskFlag = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_EXT_RISK", (Account)null);
+            bool riskFlag = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_EXT_RISK", (Account)null);
             // A non-short-circuit OR is used. The state is re-applied when the flag changes or
             // when a forced update is requested.
             if ((allowExternalRisks != riskFlag) | forceUpdate)

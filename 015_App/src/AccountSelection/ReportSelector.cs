@@ -219,9 +219,9 @@ namespace AccountSelection
 			{
 				// The data cache is only matched when more than one exists; with a single cache
 				// the current report is kept.
-				if (Core2.AppContext.AppSession().AccountData.GetDataCaches().Count > 1)
+				if (Core2.AppContext.Instance.AccountData.GetDataCaches().Count > 1)
 				{
-					Account acc = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccount(value);
+					Account acc = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccount(value);
 					if (acc != null && ((DataCacheBusinessObject)acc).DataCache != null)
 					{
 						string valueDataCacheName = ((DataCacheBusinessObject)acc).DataCache.RouteName;
@@ -401,7 +401,7 @@ namespace AccountSelection
 			reportTypeCombo.Items.Clear();
 			// Null when there is no data cache manager; GetValueOrDefault then treats it as false,
 			// so vendor suffixes are hidden.
-			bool? displayVendor = Core2.AppContext.AppSession().AccountData.Manager?.DataCaches?.Count > 1;
+			bool? displayVendor = Core2.AppContext.Instance.AccountData.Manager?.DataCaches?.Count > 1;
 			if (reportList != null)
 			{
 				foreach (AllowedReport item in availableReports)
@@ -531,7 +531,7 @@ namespace AccountSelection
 					}
 					else
 					{
-						customXomlParams = $"<param name='showLots' value='{Core2.AppContext.AppSession().GetSettings().IsQuantityInLots}' />";
+						customXomlParams = $"<param name='showLots' value='{Core2.AppContext.Instance.GetSettings().IsQuantityInLots}' />";
 					}
 					pTable.Parameters.SetEmail(TradeHistory.BrandingManager.FindRuleText("BRANDING_EMAIL"));
 					pTable.Parameters.SetCompany(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_DESC"));
@@ -559,7 +559,7 @@ namespace AccountSelection
 								pTable.Parameters.SetAccount("");
 							}
 						}
-						pTable.Parameters.SetOwner(Core2.AppContext.AppSession().AccountData.DCache.LoginInfo.GetUser().Account.Owner);
+						pTable.Parameters.SetOwner(Core2.AppContext.Instance.AccountData.DCache.LoginInfo.GetUser().Account.Owner);
 					}
 				}
 				// The controls are disabled before the thread starts, so the UI is locked before
@@ -712,7 +712,7 @@ namespace AccountSelection
 					c.Bounds = new Rectangle(91, paramY, 200, 25);
 					if (p.Name == "IsShowLots")
 					{
-						((AdvancedCheckBox)c).Checked = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
+						((AdvancedCheckBox)c).Checked = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
 						c.Visible = false;
 						paramsPanel.Controls.Add(c);
 						continue;
@@ -873,7 +873,7 @@ namespace AccountSelection
 					}
 					// The date is converted to server time before it becomes Unix time; the local
 					// dates above stay unconverted for the range check.
-					param = Core2.AppContext.AppSession().GetSettings().ToServerTime(param, Core2.AppContext.AppSession().AccountData.DCache, false);
+					param = Core2.AppContext.Instance.GetSettings().ToServerTime(param, Core2.AppContext.Instance.AccountData.DCache, false);
 					value = Utility.toTicks(param.Ticks).ToString();
 					break;
 				}
@@ -954,7 +954,7 @@ namespace AccountSelection
 			case AllowedReportParamType.AccountGroup:
 			case AllowedReportParamType.AccountsAndGroups:
 			{
-				DataCache userDC = Core2.AppContext.AppSession().AccountData.GetDataCache(currentDataCacheKey);
+				DataCache userDC = Core2.AppContext.Instance.AccountData.GetDataCache(currentDataCacheKey);
 				// Returns null when the cache has exactly one account; the caller then skips the
 				// param.
 				if (userDC == null || userDC.AccountCache.GetFilteredAccounts(true, true, false).Count != 1)
@@ -973,7 +973,7 @@ namespace AccountSelection
 					UseAllItem = true,
 					ForceShow = true
 				};
-				List<Account> accountList = Core2.AppContext.AppSession().AccountData.GetAccounts().Values.ToList();
+				List<Account> accountList = Core2.AppContext.Instance.AccountData.GetAccounts().Values.ToList();
 				myControl.AddItems(accountList, true, null, true);
 				myControl.SelectedItems = AccountLookup2.AllAccountItem.ToList();
 				rv = myControl;

@@ -40,7 +40,7 @@ namespace Accounts
                 // currency at the mid price. For example, a balance of 100 at a cross price of 1.1
                 // shows as 110. The mid rate is the cache's default rate kind (AlertLevel.Default, the
                 // last/mid rate), read for the direct pair asset/base currency.
-                return UseAccountCurrency || assetBalance?.FDataCache == null ? 1d : assetBalance.FDataCache.CrossRates.GetCrossPrice(assetBalance.Asset.Name, Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency, AlertLevel.Default);
+                return UseAccountCurrency || assetBalance?.FDataCache == null ? 1d : assetBalance.FDataCache.CrossRates.GetCrossPrice(assetBalance.Asset.Name, Core2.AppContext.Instance.AccountData.DCache.BaseCurrency, AlertLevel.Default);
             }
         }
         public AccountRow(com.TalnoNor.Trading.cache.Account account, SessionSettings sessionSettings, com.TalnoNor.Trading.cache.AssetBalance assetBalance, com.TalnoNor.Trading.cache.Asset EstimatedCurrency) : base(sessionSettings)
@@ -50,7 +50,7 @@ namespace Accounts
             {
                 ""
             };
-            settings = Core2.AppContext.AppSession();
+            settings = Core2.AppContext.Instance;
             this.account = account;
             estimatedCurrency = EstimatedCurrency;
             try
@@ -91,7 +91,7 @@ namespace Accounts
             {
                 ""
             };
-            settings = Core2.AppContext.AppSession();
+            settings = Core2.AppContext.Instance;
         }
         public override com.TalnoNor.Trading.cache.Account GetCurrentAccount()
         {
@@ -1193,7 +1193,7 @@ namespace Accounts
             // columns, so this default often does not survive.
             columnParam.Hidden = currentStateColumns.Contains(valueId);
             columnParam.MenuIndex = this.GetMenuIndex(columnParam.HeaderKey);
-            ApplicationHost host = Core2.AppContext.AppSession().AccountData;
+            ApplicationHost host = Core2.AppContext.Instance.AccountData;
             if (host == null)
             {
                 return columnParam;
@@ -1377,7 +1377,7 @@ namespace Accounts
             {
                 // The ABBook column depends on the selected account, not on this row's account. It
                 // also needs back-office mode and an AB book value other than -1.
-                var acc = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetSelectedAccount();
+                var acc = Core2.AppContext.Instance.AccountData.GetAccountCache().GetSelectedAccount();
                 columnParam.Hidden = !FeatureToggles.IsBackOfficeMode() || acc == null ||
                                      Utils.GetAssetValue(AssetField.AbBook, acc, acc.assetBalanceDefault, null) == -1;
             }
@@ -1488,7 +1488,7 @@ namespace Accounts
             // the first asset balance supplies the header columns
             var assetBalance = assetBalances.FirstOrDefault();
 
-            AccountRow headers = new AccountRow(account, Core2.AppContext.AppSession().GetSettings(),
+            AccountRow headers = new AccountRow(account, Core2.AppContext.Instance.GetSettings(),
               assetBalance.Value, assetBalance.Value.Asset);
 
             for (int i = 0; i < headers.ColumnCount(); i++)
@@ -1518,7 +1518,7 @@ namespace Accounts
         {
             // Values are hidden only for users who are not privileged and whose rules enable the
             // display-results function. Summary columns and Balance always show.
-            return !Utils.IsPrivilegedUser(Core2.AppContext.AppSession().AccountData.DCache.GetUsers().GetCurrentUser()) && Core2.AppContext.AppSession().AccountData.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", account) && !(AccountRow.IsSummaryColumn(column) || column == AccountValueId.Balance);
+            return !Utils.IsPrivilegedUser(Core2.AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser()) && Core2.AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", account) && !(AccountRow.IsSummaryColumn(column) || column == AccountValueId.Balance);
         }
         /// <summary>
         /// The empty value has the type the column sorts by, so that sorting and totals do not see

@@ -143,7 +143,7 @@ namespace Accounts
         {
             if (string.IsNullOrEmpty(_accountName))
                 return null;
-            var context = _context ?? Core2.AppContext.AppSession();
+            var context = _context ?? Core2.AppContext.Instance;
             return context?.AccountData?.DCache?.AccountCache?.GetAccountByLogin(_accountName);
         }
 
@@ -616,7 +616,7 @@ namespace Accounts
         {
             if (element == null)
                 return null;
-            var context = Core2.AppContext.AppSession();
+            var context = Core2.AppContext.Instance;
             IInstrument instrument = null;
             var text = element.GetAttribute("Instrument");
             if (!string.IsNullOrEmpty(text))
@@ -654,7 +654,7 @@ namespace Accounts
         {
             if (description == null)
                 return null;
-            var instruments = (context ?? Core2.AppContext.AppSession())?.FeatureFlags?.Instruments as App.DataSource.InstrumentCache;
+            var instruments = (context ?? Core2.AppContext.Instance)?.FeatureFlags?.Instruments as App.DataSource.InstrumentCache;
             return instruments?.GetByDescription(description);
         }
 

@@ -70,7 +70,7 @@ namespace Accounts
                 return null;
             var orders = new List<BasketOrder2>(stored.Count);
             foreach (OrderTypes.BasketOrder entry in stored)
-                orders.Add(FromStored(entry, Core2.AppContext.AppSession()));
+                orders.Add(FromStored(entry, Core2.AppContext.Instance));
             return orders;
         }
     }

@@ -186,7 +186,7 @@ namespace Accounts
                 case 0:
                     // The received time is converted with the logged-in account's data cache when
                     // one exists, otherwise with the record's own cache.
-                    return SessionSettings.GetConvertedTimeString(this.Source.GetDate(), Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : this.Source.FDataCache);
+                    return SessionSettings.GetConvertedTimeString(this.Source.GetDate(), Core2.AppContext.Instance.AccountData != null ? Core2.AppContext.Instance.AccountData.DCache : this.Source.FDataCache);
                 case 1:
                     return this.Source.GetSource();
                 case 2:

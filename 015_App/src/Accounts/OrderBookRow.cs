@@ -35,8 +35,8 @@ namespace Accounts
             // process; the counter is static and not synchronised across threads.
             itemKey = "" + ++instanceCounter;
             this.dataCache = dataCache;
-            InstrumentExpiration instrumentExpiration1 = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(orderHistory.Instrument.Exp1) : null;
-            InstrumentExpiration cacheExpiration = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(orderHistory.Instrument.Exp2) : null;
+            InstrumentExpiration instrumentExpiration1 = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.Instance.AccountData.DCache != null ? Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(orderHistory.Instrument.Exp1) : null;
+            InstrumentExpiration cacheExpiration = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.Instance.AccountData.DCache != null ? Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(orderHistory.Instrument.Exp2) : null;
             this.expiryOne = instrumentExpiration1;
             this.expiryTwo = cacheExpiration;
         }
@@ -194,7 +194,7 @@ namespace Accounts
                 }
                 // A stored route name wins; otherwise the id is resolved through the route cache,
                 // and an unknown id is shown as its number.
-                Route route = Core2.AppContext.AppSession().AccountData.GetRoutes().FindRouteById(orderHistory.RouteId);
+                Route route = Core2.AppContext.Instance.AccountData.GetRoutes().FindRouteById(orderHistory.RouteId);
                 if (route == null) {
                     return orderHistory.RouteId.ToString();
                 } else {
@@ -569,7 +569,7 @@ namespace Accounts
             if (i == 9) {
                 // Route is visible by default only to users with the positions-admin function or
                 // trader users.
-                par.IsHiddenByDefault = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsUserTrader();
+                par.IsHiddenByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsUserTrader();
             }
             if (i == 14) {
                 par.IsHiddenByDefault = true;

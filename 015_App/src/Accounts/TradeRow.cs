@@ -93,9 +93,9 @@ namespace Accounts
             set
             {
                 this.trade = value;
-                bool b = trade == null || trade.Instrument == null || Core2.AppContext.AppSession().AccountData.DCache == null;
-                baseAsset = b ? null : Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(Trade.Instrument.Exp1);
-                assetTerm = b ? null : Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(Trade.Instrument.Exp2);
+                bool b = trade == null || trade.Instrument == null || Core2.AppContext.Instance.AccountData.DCache == null;
+                baseAsset = b ? null : Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(Trade.Instrument.Exp1);
+                assetTerm = b ? null : Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(Trade.Instrument.Exp2);
             }
         }
 
@@ -257,10 +257,10 @@ namespace Accounts
                 case COL_TIME:
                     // Time and Date return the same local DateTime. Only the label differs: Time
                     // shows the long time, and Date uses the default ToString.
-                    return SessionSettings.ToLocalTime(trade.Time, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
+                    return SessionSettings.ToLocalTime(trade.Time, Core2.AppContext.Instance.AccountData != null ? Core2.AppContext.Instance.AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
 
                 case COL_DATE:
-                    return SessionSettings.ToLocalTime(trade.Time, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
+                    return SessionSettings.ToLocalTime(trade.Time, Core2.AppContext.Instance.AccountData != null ? Core2.AppContext.Instance.AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
                 case COL_EXT_ID:
                 case COL_EXTERNAL_TRADE_NO:
                     return trade.ExtId;
@@ -269,7 +269,7 @@ namespace Accounts
                     return string.Empty;
                 case COL_ROUTE:
                     // Falls back to the numeric route id when the route is not found.
-                    var route = Core2.AppContext.AppSession().AccountData.GetRoutes().FindRouteById(trade.RouteId);
+                    var route = Core2.AppContext.Instance.AccountData.GetRoutes().FindRouteById(trade.RouteId);
                     if (route != null)
                         return route.Name;
                     return trade.RouteId.ToString();
@@ -666,12 +666,12 @@ namespace Accounts
             columnParam.ColumnIndex = GetMenuIndex(columnParam.HeaderKey);
             if (i == COL_EXTERNAL_PRICE)
             {
-                User user = Core2.AppContext.AppSession().AccountData.GetCurrentUser();
+                User user = Core2.AppContext.Instance.AccountData.GetCurrentUser();
                 columnParam.IsHideByDefault = user == null || !user.IsRoleBroker();
             }
             if (i == COL_ROUTE)
             {
-                columnParam.IsHideByDefault = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !Core2.FeatureToggles.IsRouteColumnEnabled();
+                columnParam.IsHideByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !Core2.FeatureToggles.IsRouteColumnEnabled();
             }
 
             // Limited view hides these columns by default. For ExtID, the check below overwrites
@@ -686,8 +686,8 @@ namespace Accounts
 
             if (i == COL_EXT_ID)
             {
-                User user = Core2.AppContext.AppSession().AccountData.DCache.GetUsers().GetCurrentUser();
-                bool v = Core2.AppContext.AppSession().AccountData.IsAllowedForUser("FUNCTION_USERSADMIN", user);
+                User user = Core2.AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser();
+                bool v = Core2.AppContext.Instance.AccountData.IsAllowedForUser("FUNCTION_USERSADMIN", user);
                 columnParam.IsHideByDefault = !v;
             }
 
@@ -719,13 +719,13 @@ namespace Accounts
 
             if (i == COL_EXECUTION_VENUE)
             {
-                bool isAccountCompanyIndividual = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") || Resources.Localizer.GetBoolean("panel.NewTrades.ExecutionVenue.ForceShow");
+                bool isAccountCompanyIndividual = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") || Resources.Localizer.GetBoolean("panel.NewTrades.ExecutionVenue.ForceShow");
                 columnParam.IsHideByDefault = !isAccountCompanyIndividual;
             }
 
             if (i == COL_PRICE)
             {
-                bool isShowAggregatedPrice = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_AGGREGATED_PRICE");
+                bool isShowAggregatedPrice = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_AGGREGATED_PRICE");
                 // Users with the aggregated price grant skip the price column on MOEX.
                 columnParam.SkipOnMoex = isShowAggregatedPrice;
             }

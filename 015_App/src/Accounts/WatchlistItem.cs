@@ -90,7 +90,7 @@ namespace Accounts
 			{
 				// Read on every call, so prices and day values follow the account that is current
 				// at the time, not the one at resolve.
-				return Core2.AppContext.AppSession().AccountData.GetActionGate().GetCurrentAccount();
+				return Core2.AppContext.Instance.AccountData.GetActionGate().GetCurrentAccount();
 			}
 		}
 
@@ -929,18 +929,18 @@ namespace Accounts
 				}
 				if (searchInstrumentType == SearchInstrumentType.BY_ID)
 				{
-					Instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(instDescr.TradableId, instDescr.RouteId);
+					Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(instDescr.TradableId, instDescr.RouteId);
 					// If the exact tradable and route pair is not cached, a continuous tradable id
 					// falls back to the continuous contract of the same instrument id.
 					if (Instrument == null && InstrumentDescription.IsContiniousTradableId(instDescr.TradableId))
-						Instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentsByInstrumentId(instDescr.InstrumentId).FirstOrDefault(instr => instr.IsContiniousContract);
+						Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByInstrumentId(instDescr.InstrumentId).FirstOrDefault(instr => instr.IsContiniousContract);
 				}
 				else if (searchInstrumentType == SearchInstrumentType.BY_DESCR)
-					Instrument = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(instDescr);
+					Instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(instDescr);
 
 				else if (searchInstrumentType == SearchInstrumentType.BY_EXPIRY)
 				{
-					List<TradableInstrument> instruments = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentsByDisplayName(Description.InstrumentName);
+					List<TradableInstrument> instruments = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByDisplayName(Description.InstrumentName);
 					instruments.Sort(new InstrumentComparer(Description.InstrumentName));
 					if (instruments.Count > 0)
 					{

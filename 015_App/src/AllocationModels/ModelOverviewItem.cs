@@ -79,7 +79,7 @@ namespace AllocationModels
                             Utils.FormatDateTimeFromMillis
                             (
                                 SessionSettings != null
-                                ? SessionSettings.ToLocalTime(model.Timestamp, Core2.AppContext.AppSession().AccountData.DCache)
+                                ? SessionSettings.ToLocalTime(model.Timestamp, Core2.AppContext.Instance.AccountData.DCache)
                                 : model.Timestamp
                             );
                     }

@@ -1817,7 +1817,7 @@ namespace Builder
 			if (!OpenFiles(modulesToLoad, null, CheckType.LoadOpenInBuilderInCleanMode))
 				return true;
 
-			EditorsPanel newEditorPanel = new EditorsPanel(Core2.AppContext.AppSession(), BuilderManager.Instance.Solution, !string.IsNullOrEmpty(specificFolder), fileName);
+			EditorsPanel newEditorPanel = new EditorsPanel(Core2.AppContext.Instance, BuilderManager.Instance.Solution, !string.IsNullOrEmpty(specificFolder), fileName);
 			newEditorPanel.AllowCompile = false;
 
 			if (!quitMode)
@@ -1840,7 +1840,7 @@ namespace Builder
 				newEditorPanel = null;
 
 				if (!string.IsNullOrEmpty(specificFolder))
-					((Modules.ModuleRepository)Core2.AppContext.AppSession().AccountData.GetModules()).RemoveModule(exeFileName, true);
+					((Modules.ModuleRepository)Core2.AppContext.Instance.AccountData.GetModules()).RemoveModule(exeFileName, true);
 			}
 
 			return true;
@@ -1858,7 +1858,7 @@ namespace Builder
 			if (wrk == null)
 				return;
 
-			EditorsPanel newEditorPanel = new EditorsPanel(Core2.AppContext.AppSession(), BuilderManager.Instance.Solution, false, inf.FileName);
+			EditorsPanel newEditorPanel = new EditorsPanel(Core2.AppContext.Instance, BuilderManager.Instance.Solution, false, inf.FileName);
 			newEditorPanel.Symbol = symbol;
 			newEditorPanel.Period = period;
 			newEditorPanel.RunStrategyRequested += new EventHandler(OnRunStrategyRequested);
@@ -1893,7 +1893,7 @@ namespace Builder
 				objs[1] as LorbeVik.Cache.Instruments.InstrumentDescription;
 			int period = (int)objs[2];
 			string strategyName = ((ModuleBase)abStrategy).Name;
-			Modules.ModuleSetup strategySetup = Core2.AppContext.AppSession().AccountData.GetModules().GetModuleSetup(strategyName, ProjectType.Strategy);
+			Modules.ModuleSetup strategySetup = Core2.AppContext.Instance.AccountData.GetModules().GetModuleSetup(strategyName, ProjectType.Strategy);
 			IAccountPerformItems strategy = IAccountPerformItems.Create(strategySetup.GetTypeName(), strategySetup.GetModuleParams());
 			if (strategy != null)
 			{
@@ -1903,7 +1903,7 @@ namespace Builder
 					mode.SetValue(Localization2.Translate("<strategy_setup_scr_mode>2"));
 				if (DialogService.ShowEditDialog(new ObjectEditRequest(properties, strategy, EditMode.Setup)))
 				{
-					Core2.AppContext.AppSession().AccountData.StartStrategy(strategy, symbol, period, 1);
+					Core2.AppContext.Instance.AccountData.StartStrategy(strategy, symbol, period, 1);
 				}
 			}
 		}

@@ -186,7 +186,7 @@ namespace BuilderPanels
         /// This uses the shared builder runner and hides the new-order, chart and new-panel menu
         /// items.
         /// </summary>
-        internal BuilderBackTesterPanel(Core2.AppContext app) : this(Builder.BuilderManager.Instance.Runner, Core2.AppContext.AppSession(), null, false, true, false)
+        internal BuilderBackTesterPanel(Core2.AppContext app) : this(Builder.BuilderManager.Instance.Runner, Core2.AppContext.Instance, null, false, true, false)
         {
             base.HelpTopic = "testerPanel.Editing.helpIndex";
         }
@@ -254,7 +254,7 @@ namespace BuilderPanels
         {
             // Nothing loads until the account connection is up, so a populate before login is
             // silently skipped.
-            if (!Core2.AppContext.AppSession().AccountData.IsConnected)
+            if (!Core2.AppContext.Instance.AccountData.IsConnected)
                 return;
 
             // OnConnectToCore runs only once per panel lifetime.
@@ -265,7 +265,7 @@ namespace BuilderPanels
             }
 
             if (TcTr.util.Utils.IsLiteMode)
-                Chart.ViewSettings.SetAccount(Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.Account); // the logged-in user's primary account
+                Chart.ViewSettings.SetAccount(Core2.AppContext.Instance.AccountData.GetCurrentUser()?.Account); // the logged-in user's primary account
 
             Chart.Options.UseSelectedInstrument = false;
 
@@ -736,7 +736,7 @@ namespace BuilderPanels
             if (TcTr.util.Utils.IsChartUpdateSuspended)
                 return;
 
-            Chart.Context = Core2.AppContext.AppSession();
+            Chart.Context = Core2.AppContext.Instance;
 
             try {
                 // Without visualisation the chart is fully repopulated at the end. With
@@ -797,7 +797,7 @@ namespace BuilderPanels
                                 // The previously selected instrument is kept; the first fill
                                 // defaults to the one described by the perform items.
                                 if (selectedInstrument == null)
-                                    selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription((indCPI as Indicators.ScriptIndicator).InstrumentDescription);
+                                    selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription((indCPI as Indicators.ScriptIndicator).InstrumentDescription);
 
                                 string comboboxText = null;
                                 int idx = 0;
@@ -922,7 +922,7 @@ namespace BuilderPanels
             }
             else
             {
-                selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription((TrCCI.InstrumentDescription)(symbolComboBox.SelectedItem as TcTr.util.Utils.ComboItem).value);
+                selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription((TrCCI.InstrumentDescription)(symbolComboBox.SelectedItem as TcTr.util.Utils.ComboItem).value);
                 Chart.Options.UseSelectedInstrument = true;
                 Chart.ViewSettings.SetInstrument(selectedInstrument);
                 Chart.Reload(false, false, false);

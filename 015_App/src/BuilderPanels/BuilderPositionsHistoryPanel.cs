@@ -89,7 +89,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
             // loaded flag's override short.
             for (int i = 0; i < performItems.ClosedPositions.Count; i++)
             {
-                benm.Add(new Accounts.ClosedPositionModel(Core2.AppContext.AppSession().GetSettings(), performItems.ClosedPositions[i]));
+                benm.Add(new Accounts.ClosedPositionModel(Core2.AppContext.Instance.GetSettings(), performItems.ClosedPositions[i]));
             }
 
             if (npmi)
@@ -144,7 +144,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
     public override void jbInit()
     {
         PositionStore = new QuickTableControls.QuickTable();
-        PositionStore.BindTable(new Accounts.ClosedPositionModel(Core2.AppContext.AppSession().GetSettings(), null), this);
+        PositionStore.BindTable(new Accounts.ClosedPositionModel(Core2.AppContext.Instance.GetSettings(), null), this);
         PositionStore.Dock = System.Windows.Forms.DockStyle.Fill;
         PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
         PositionStore.PopupMenu = PopupMenu;
@@ -216,7 +216,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
         {
             return;
         }
-        PositionStore.GetOrCreateRow(new Accounts.ClosedPositionModel(Core2.AppContext.AppSession().GetSettings(), closedPosition));
+        PositionStore.GetOrCreateRow(new Accounts.ClosedPositionModel(Core2.AppContext.Instance.GetSettings(), closedPosition));
     }
 
     private void OnClearClick(object sender, System.EventArgs e)

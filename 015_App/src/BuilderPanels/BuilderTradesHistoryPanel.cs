@@ -98,7 +98,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
                 PositionStore.IsLiveUpdating = true;
                 for (int i = 0; i < mlis.Count; i++)
                 {
-                    PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().GetSettings(), new ITrade(account.DataCache, mlis[i])));
+                    PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.Instance.GetSettings(), new ITrade(account.DataCache, mlis[i])));
                 }
                 PositionStore.IsLiveUpdating = false;
                 PositionStore.RequestRepaint();
@@ -129,7 +129,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
     public override void jbInit()
     {
         PositionStore = new QuickTableControls.QuickTable();
-        PositionStore.BindTable(new Accounts.TradeRow(Core2.AppContext.AppSession().GetSettings(), null), this);
+        PositionStore.BindTable(new Accounts.TradeRow(Core2.AppContext.Instance.GetSettings(), null), this);
         PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
         PositionStore.PopupMenu = PopupMenu;
         PositionStore.RowDoubleClicked += new QuickTableControls.GridRowEventHandler(OnRowDoubleClicked);
@@ -339,7 +339,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         }
         lock (rowsLock)
         {
-            PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().GetSettings(), new ITrade(sender.AccountValueProperty.DataCache, (com.TalnoNor.Trading.message.TradeMessage)msg)));
+            PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.Instance.GetSettings(), new ITrade(sender.AccountValueProperty.DataCache, (com.TalnoNor.Trading.message.TradeMessage)msg)));
         }
     }
 

@@ -116,17 +116,17 @@ namespace BuilderPanels
             if (results.Count == 0)
             {
                 resultsTable.GetOrCreateRow(new OutputMessage(" Find all \"" + what + "\" : no results!",
-                                        Core2.AppContext.AppSession().GetSettings()));
+                                        Core2.AppContext.Instance.GetSettings()));
                 return;
             }
 
             resultsTable.GetOrCreateRow(new OutputMessage(" Find all \"" + what + "\" : " + results.Count + " matching\n",
-                         Core2.AppContext.AppSession().GetSettings()));
+                         Core2.AppContext.Instance.GetSettings()));
             for (int i = 0; i < results.Count; i++)
             {
                 // Each row shows the whole line containing the match, not only the matched text.
                 resultsTable.GetOrCreateRow(new OutputMessage(" " + results[i].Panel.Title + ":   \"" + results[i].Panel.Editor.GetLineTextAt(results[i].Offset) + "\"\n",
-                      Core2.AppContext.AppSession().GetSettings()));
+                      Core2.AppContext.Instance.GetSettings()));
             }
             resultsTable.IsLiveUpdating = (false);
         }

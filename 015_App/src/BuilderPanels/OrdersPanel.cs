@@ -139,7 +139,7 @@ namespace BuilderPanels
 			PositionStore = new QuickTable();
 			// Template row with null order and settings; it only defines the columns used by the
 			// index-based settings below.
-			PositionStore.BindTable(new OrderTableModel(AppContext.AppSession().FeatureFlags, (Order)null, (SessionSettings)null), this);
+			PositionStore.BindTable(new OrderTableModel(AppContext.Instance.FeatureFlags, (Order)null, (SessionSettings)null), this);
 			PositionStore.Dock = DockStyle.Fill;
 			PositionStore.AmountText = new QuickTable.AmountTextHandler(SetAmountText);
 			PositionStore.PopupMenu = PopupMenu;

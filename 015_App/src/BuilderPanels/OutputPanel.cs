@@ -186,7 +186,7 @@ namespace BuilderPanels
                     for (int i = 0; i < parts.Length; i++)
                     {
                         outputTable.GetOrCreateRow(new OutputMessage(parts[i],
-                            Core2.AppContext.AppSession().GetSettings()));
+                            Core2.AppContext.Instance.GetSettings()));
                     }
                     // Layout is deferred so that a burst of rows is laid out once rather than once
                     // per row.
@@ -209,7 +209,7 @@ namespace BuilderPanels
                 try
                 {
                     outputTable.GetOrCreateRow(new OutputMessage(message,
-                        Core2.AppContext.AppSession().GetSettings()){Time = dateTime});
+                        Core2.AppContext.Instance.GetSettings()){Time = dateTime});
                     outputTable.SetUpDeferredLayout();
                 }
                 catch

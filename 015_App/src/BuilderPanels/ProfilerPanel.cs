@@ -195,7 +195,7 @@ namespace BuilderPanels
                             // The statement's text: its end column is inclusive, GetLineText's end is not.
                             statement = editor.GetLineText(ps.StartLine, ps.StartColumn, ps.EndColumn + 1);
                         }));
-                    PositionStore.GetOrCreateRow(new ProfilerStatementRow(ps, Core2.AppContext.AppSession().GetSettings(), (double)ps.WorkingTime / (double)totalTime * 100.0, statement));
+                    PositionStore.GetOrCreateRow(new ProfilerStatementRow(ps, Core2.AppContext.Instance.GetSettings(), (double)ps.WorkingTime / (double)totalTime * 100.0, statement));
                 }
                 catch
                 { }

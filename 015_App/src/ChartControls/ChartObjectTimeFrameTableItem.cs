@@ -31,7 +31,7 @@ namespace ChartControls
         };
 
         private ChartObjectTimeFrameTableItem()
-            : base(Core2.AppContext.AppSession().GetSettings())
+            : base(Core2.AppContext.Instance.GetSettings())
         {
         }
 

@@ -249,7 +249,7 @@ namespace ChartControls
         }
 
         private PointTableItem()
-            : base(Core2.AppContext.AppSession().GetSettings())
+            : base(Core2.AppContext.Instance.GetSettings())
         {
         }
 

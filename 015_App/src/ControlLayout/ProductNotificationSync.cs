@@ -11,7 +11,7 @@ namespace ControlLayout
     {
         private static Products.ProductCache Cache
         {
-            get { return TradingSession.ApplicationContext.TerminalContext().DataSource.DCache.TradeRiskCache; }
+            get { return TradingSession.ApplicationContext.Instance.DataSource.DCache.TradeRiskCache; }
         }
 
         public static ArrayList ProductProperties

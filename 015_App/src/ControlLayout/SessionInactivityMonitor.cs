@@ -156,7 +156,7 @@ namespace ControlLayout
             // No check while a dialog is open, while there is no Connected connection, or while
             // the login screen is up. The idle time still runs on, because LastCheckTime is only
             // reset after a dialog closes.
-            if (isDialogShown || (TerminalCore.ApplicationContext.TerminalContext().GetConnection() == null) || TerminalCore.ApplicationContext.TerminalContext().GetConnection().GetState() != global::Connections.ConnectionState.Connected || LoginScreenWPF.TryFindLoginScreen(out LoginScreenWPF _))
+            if (isDialogShown || (TerminalCore.ApplicationContext.Instance.GetConnection() == null) || TerminalCore.ApplicationContext.Instance.GetConnection().GetState() != global::Connections.ConnectionState.Connected || LoginScreenWPF.TryFindLoginScreen(out LoginScreenWPF _))
             {
                 return;
             }
@@ -424,7 +424,7 @@ namespace ControlLayout
             handler.AddMessage(information);
 
             // Sending is skipped without an error when there is no cache or vendor connection.
-            TerminalCore.ApplicationContext.TerminalContext().DataSource.DCache?.VendorStream?.SendMessageToVendor(handler);
+            TerminalCore.ApplicationContext.Instance.DataSource.DCache?.VendorStream?.SendMessageToVendor(handler);
         }
     }
 }

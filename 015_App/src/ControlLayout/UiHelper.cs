@@ -667,7 +667,7 @@ namespace ControlLayout
                     {
                         // A null SessionSettings is replaced by the terminal's current session
                         // settings, so callers may pass null.
-                        SessionSettings = TerminalCore.ApplicationContext.TerminalContext().GetSettings();
+                        SessionSettings = TerminalCore.ApplicationContext.Instance.GetSettings();
                     }
                     decimal num = (decimal)instrument.LotSize;
                     decimal minAmount = (decimal)Accesser.getMinDealAmount(instrument, account, Utils._CONST_DEALING_MODULE_BASE);
@@ -677,7 +677,7 @@ namespace ControlLayout
                     decimal num3 = (decimal)Accesser.getDealStepAmount(instrument) * ((instrument.getInstrumentTypeSettings() != null) ? instrument.getInstrumentTypeSettings().QtyInc : 1M);
                     int num4 = Accesser.getMaxPartialDealAmount(instrument, SessionSettings.isShowVolumeInMillions(), Utils._CONST_DEALING_MODULE_BASE);
                     decimal amt = minAmount;
-                    FastTradingAmountSet clientSettingsInstrumentFastTradingAmount = TerminalCore.ApplicationContext.TerminalContext().GetSettings().getClientSettingsInstrumentFastTradingAmount().getClientSettingsInstrumentFastTradingAmountByLiquidity(instrument);
+                    FastTradingAmountSet clientSettingsInstrumentFastTradingAmount = TerminalCore.ApplicationContext.Instance.GetSettings().getClientSettingsInstrumentFastTradingAmount().getClientSettingsInstrumentFastTradingAmountByLiquidity(instrument);
                     if (clientSettingsInstrumentFastTradingAmount != null)
                     {
                         // The start amount is the smallest active fast-trading amount that is not

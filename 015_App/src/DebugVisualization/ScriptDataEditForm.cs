@@ -86,7 +86,7 @@ namespace DebugVisualization
 					GridRow row = null;
 					if (dataArray != null && dataArray.Length > i)
 					{
-						BackTestingRow val = new BackTestingRow(dataArray[i], ApplicationContext.TerminalContext().GetSettings());
+						BackTestingRow val = new BackTestingRow(dataArray[i], ApplicationContext.Instance.GetSettings());
 						row = GridData.GetOrCreateRow(val);
 					}
 					else
@@ -113,7 +113,7 @@ namespace DebugVisualization
 				// full instrument through the terminal's instrument cache.
 				if (index == 0)
 				{
-					val.Data.instrument = ((IInstrumentCache)ApplicationContext.TerminalContext().AccountData.GetInstrumentCache()).GetInstrument((InstrumentDescription)value);
+					val.Data.instrument = ((IInstrumentCache)ApplicationContext.Instance.AccountData.GetInstrumentCache()).GetInstrument((InstrumentDescription)value);
 				}
 				if (val.Colorizer != null)
 				{

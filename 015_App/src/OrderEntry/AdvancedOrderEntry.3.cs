@@ -192,7 +192,7 @@ namespace OrderEntry
                 objInvoke.BeginInvoke(new RefreshHandler(RefreshOrderTypes));
                 return;
             }
-            var typesManager = Core2.AppContext.AppSession().AccountData.OrderTypes;
+            var typesManager = Core2.AppContext.Instance.AccountData.OrderTypes;
             if (typesManager == null)
                 return;
 
@@ -343,7 +343,7 @@ namespace OrderEntry
                 case "Tr. Stop Price":
                     // When the trailing-limit type defines this property, the price comes from its
                     // own conversion instead of the raw property value.
-                    var trailingLimitDefaults = Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(OrderTypeTrailingLimit);
+                    var trailingLimitDefaults = Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(OrderTypeTrailingLimit);
                     if (trailingLimitDefaults != null && OrderTypeAdvancedParams.AdvancedParams != null && PropertyItem.Find(OrderTypeAdvancedParams.AdvancedParams, "Tr. Stop Price") != null)
                     {
                         ReceivedQuantity = (decimal)trailingLimitDefaults.GetPrice(OrderTypeAdvancedParams);
@@ -388,7 +388,7 @@ namespace OrderEntry
             var size = priceCalculator.CalculatePositionSize();
             // The calculator returns units; with lots enabled, 300 units at a lot size of 100
             // become 3 lots.
-            if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots && symbol != null)
+            if (Core2.AppContext.Instance.GetSettings().IsQuantityInLots && symbol != null)
                 size /= symbol.LotSize;
 
             if (lotsInput != null)

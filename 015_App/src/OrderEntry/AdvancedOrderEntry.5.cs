@@ -59,7 +59,7 @@ namespace OrderEntry
             }
             if (Instrument != null)
             {
-                InstrumentDefaults instrumentLimits = Core2.AppContext.AppSession().GetSession().AlertSettings.GetInstrumentSettings(Instrument);
+                InstrumentDefaults instrumentLimits = Core2.AppContext.Instance.GetSession().AlertSettings.GetInstrumentSettings(Instrument);
                 Account account = commandCache.DCache.FindAccount(Account);
 
                 // The cast truncates any fractional lot size.
@@ -506,7 +506,7 @@ namespace OrderEntry
         public virtual void Populate()
         {
             // Nothing is populated until account data has loaded.
-            if (!Core2.AppContext.AppSession().AccountData.IsReady)
+            if (!Core2.AppContext.Instance.AccountData.IsReady)
                 return;
 
             SetLoadingState(false);

@@ -157,7 +157,7 @@ namespace OrderEntry
 					AccountList.SelectedItems = param.GetAccount().ToList();
 
 				if (param.GetInstrument() != null)
-					symbolSelector.SetSymbol(((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(param.GetInstrument()), false);
+					symbolSelector.SetSymbol(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(param.GetInstrument()), false);
 
 				if (param.GetOperation() != null)
 				{
@@ -183,9 +183,9 @@ namespace OrderEntry
 						OrderParams ordertype = null;
 						// Looks up by display name first; if that fails, scans the registry by
 						// numeric type and keeps the last entry with a matching type.
-						if (!Core2.AppContext.AppSession().AccountData.OrderTypes.GetOrderTypes().TryGetValue(orderName, out ordertype))
+						if (!Core2.AppContext.Instance.AccountData.OrderTypes.GetOrderTypes().TryGetValue(orderName, out ordertype))
 						{
-							foreach (var orderTypeEntry in Core2.AppContext.AppSession().AccountData.OrderTypes.GetOrderTypes())
+							foreach (var orderTypeEntry in Core2.AppContext.Instance.AccountData.OrderTypes.GetOrderTypes())
 							{
 								if (orderTypeEntry.Value.GetOrderType() == typ)
 									ordertype = orderTypeEntry.Value;
@@ -619,7 +619,7 @@ namespace OrderEntry
 			// Only positions on the currently selected symbol and account are counted (all of the
 			// position book's positions are filtered); references are compared, so an equal but
 			// distinct instrument object does not match.
-			var    ls = Core2.AppContext.AppSession().AccountData.GetTradingCache().Positions.OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetInstrument() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
+			var    ls = Core2.AppContext.Instance.AccountData.GetTradingCache().Positions.OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetInstrument() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
 
 			double result = 0;
 			// With no matching position the result stays 0, and ApplyPositionQuantity then leaves
@@ -634,7 +634,7 @@ namespace OrderEntry
 						IPosition posFirst = ls.First();
 						// In quantity mode lots are used as is; otherwise they are scaled by lot
 						// size, e.g. 2 lots with LotSize 100000 gives 200000.
-						result = Core2.AppContext.AppSession().GetSession().IsEnabled ? ((PositionInfo)posFirst).GetLots()
+						result = Core2.AppContext.Instance.GetSession().IsEnabled ? ((PositionInfo)posFirst).GetLots()
 						: ((PositionInfo)posFirst).GetLots() * instrument.LotSize;
 						break;
 					}
@@ -642,14 +642,14 @@ namespace OrderEntry
 					{
 					// Gross takes only the most recently opened position, not the total.
 					IPosition posLast = ls.OrderBy(pos => pos.GetOpenTime()).Last();
-						result = Core2.AppContext.AppSession().GetSession().IsEnabled ? ((PositionInfo)posLast).GetLots()
+						result = Core2.AppContext.Instance.GetSession().IsEnabled ? ((PositionInfo)posLast).GetLots()
 						: ((PositionInfo)posLast).GetLots() * instrument.LotSize;
 						break;
 					}
 				case TradingPositionType.Hedge:
 					// Hedge adds up every matching position, e.g. 1.5 + 0.5 lots gives 2 before
 					// any lot-size scaling.
-					result = Core2.AppContext.AppSession().GetSession().IsEnabled ? ls.Sum(pos => ((PositionInfo)pos).GetLots())
+					result = Core2.AppContext.Instance.GetSession().IsEnabled ? ls.Sum(pos => ((PositionInfo)pos).GetLots())
 					: ls.Sum(pos => ((PositionInfo)pos).GetLots()) * instrument.LotSize;
 					break;
 				}
@@ -706,7 +706,7 @@ namespace OrderEntry
 				selectedAccount = com.TalnoNor.Trading.cache.Account.GetFirstAccount(AccountList.SelectedItems);
 
 			bool chNet;
-			ExchangeInfo exch = Core2.AppContext.AppSession().AccountData.GetExchange();
+			ExchangeInfo exch = Core2.AppContext.Instance.AccountData.GetExchange();
 			chNet = exch != null && (exch.GetExchangeType() == ExchangeType.BackOffice || exch.GetExchangeType() == ExchangeType.FrontOffice);
 
 			if (selectedAccount == null && chNet == false)

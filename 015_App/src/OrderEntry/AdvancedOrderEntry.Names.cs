@@ -113,7 +113,7 @@ namespace OrderEntry
 		/// </summary>
 		public async System.Threading.Tasks.Task ChangeInstrumentAsync(LorbeVik.Cache.Instruments.InstrumentDescription symbol)
 		{
-			var instrument = await Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentAsync(symbol);
+			var instrument = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentAsync(symbol);
 			if (instrument != null)
 			{
 				SetSymbol(instrument);

@@ -87,7 +87,7 @@ namespace OrderEntry
 
 		public ModifyOrderPanel(BaseOrderPosition baseOrderPosition, CancelRequest CancelRequestObject, bool isByGroup = false)
 		{
-			accountData = Core2.AppContext.AppSession().AccountData;
+			accountData = Core2.AppContext.Instance.AccountData;
 			cancelRequest = CancelRequestObject;
 			orderPosition = baseOrderPosition;
 			isPosition = baseOrderPosition is IPosition;
@@ -142,7 +142,7 @@ namespace OrderEntry
 			data.CancelRequest = CancelRequestObject;
 			// Expiry is kept in local time on the panel and converted to UTC only here; the empty
 			// date and DateTime.MinValue mean no expiry and are passed through unconverted.
-			data.SetExpireTime(ExpireTime != Utils.GetEmptyDate() && ExpireTime != DateTime.MinValue ? Core2.AppContext.AppSession().GetSettings().ToServerTime(ExpireTime, Core2.AppContext.AppSession().AccountData.DCache, false) : ExpireTime);
+			data.SetExpireTime(ExpireTime != Utils.GetEmptyDate() && ExpireTime != DateTime.MinValue ? Core2.AppContext.Instance.GetSettings().ToServerTime(ExpireTime, Core2.AppContext.Instance.AccountData.DCache, false) : ExpireTime);
 			data.AdvancedParameters = advancedParamList;
 			// With no power-of-attorney combo or an empty list, "-1" is sent in place of a
 			// selected value.
@@ -199,7 +199,7 @@ namespace OrderEntry
 			// for orders this line relies on orderPosition being an Order whenever isPosition is
 			// false.
 			int orderType = isPosition ? 10031 : order.GetOrderType();
-			advancedOrderType = Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(orderType).CreateAdvanced();
+			advancedOrderType = Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(orderType).CreateAdvanced();
 			
 			if (advancedOrderType != null)
 			{
@@ -219,7 +219,7 @@ namespace OrderEntry
 				// The order stores expiry in UTC; it is shown in local time, and the empty or
 				// minimum date becomes DateTime.MinValue so that SendModifyOrderAsync passes it
 				// back untouched.
-				expireTime = order.GetExpireTime() != Utils.GetEmptyDate() && order.GetExpireTime() != DateTime.MinValue ? Core2.AppContext.AppSession().GetSettings().ToLocalTime(order.GetExpireTime(), Core2.AppContext.AppSession().AccountData.DCache) : DateTime.MinValue;
+				expireTime = order.GetExpireTime() != Utils.GetEmptyDate() && order.GetExpireTime() != DateTime.MinValue ? Core2.AppContext.Instance.GetSettings().ToLocalTime(order.GetExpireTime(), Core2.AppContext.Instance.AccountData.DCache) : DateTime.MinValue;
 			}
 			
 			instrumentLabel.Text = InstrumentFormatter.FormatName(orderPosition.InstrumentRoute.DisplayName);
@@ -254,11 +254,11 @@ namespace OrderEntry
 			{
 				if (isPosition)
 				{
-					list.AddRange(Core2.AppContext.AppSession().AccountData.GetTradingCache().GetGroupPositions(orderPosition.GetGroupId()));
+					list.AddRange(Core2.AppContext.Instance.AccountData.GetTradingCache().GetGroupPositions(orderPosition.GetGroupId()));
 				}
 				else
 				{
-					list.AddRange(Core2.AppContext.AppSession().AccountData.GetTradingCache().GetGroupOrders(orderPosition.GetGroupId()));
+					list.AddRange(Core2.AppContext.Instance.AccountData.GetTradingCache().GetGroupOrders(orderPosition.GetGroupId()));
 				}
 			}
 
@@ -286,16 +286,16 @@ namespace OrderEntry
 				}
 			}
 
-			orderAmountValue.Text = FormatQuantity(orderQuantity, Core2.AppContext.AppSession().GetSettings());
+			orderAmountValue.Text = FormatQuantity(orderQuantity, Core2.AppContext.Instance.GetSettings());
 			// Both assignments write StopLossValue, so only the second, based on visibleQuantity,
 			// survives. In units mode the value is multiplied by the product multiplier, for
 			// example 3 lots times 100 gives 300.
-			StopLossValue = (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? orderQuantity : orderQuantity * productMult);
-			StopLossValue = (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? visibleQuantity : visibleQuantity * productMult);
+			StopLossValue = (decimal)(Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? orderQuantity : orderQuantity * productMult);
+			StopLossValue = (decimal)(Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? visibleQuantity : visibleQuantity * productMult);
 			PopulateAdvancedControls();
 			isSlAllowed = Utils.IsStopLossAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
 			isTpAllowed = Utils.IsTakeProfitAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
-			IsCareModeEnabled = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SLTP", (object)orderPosition != null && orderPosition.GetAccount() != null ? orderPosition.GetAccount() : null);
+			IsCareModeEnabled = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP", (object)orderPosition != null && orderPosition.GetAccount() != null ? orderPosition.GetAccount() : null);
 			
 			if (_slTpPanel != null)
 			{

@@ -43,7 +43,7 @@ namespace OrderEntry
         public ModifyOrderPanel2(Order order, CancelRequest cancelRequestObject, bool isByGroup) : base(order, cancelRequestObject, isByGroup)
         {
             // This subscribes to order changes. Dispose removes the handler.
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().OrderChanged += new DataEventHandler(OnOrderChanged);
+            Core2.AppContext.Instance.AccountData.GetTradingCache().OrderChanged += new DataEventHandler(OnOrderChanged);
             // The quantity input is locked out of percent mode.
             lotsInput.LockPercent = QuantityMode.Locked;
             lotsInput.UpdateMaxQuantity();
@@ -94,7 +94,7 @@ namespace OrderEntry
                 decimal newQty = orderQty - (decimal)_modifyOrder.GetFilledQuantity();
                 decimal minQty = newQty < TakeProfitValue ? newQty : TakeProfitValue;
                 int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
-                if(!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
+                if(!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
                 {
                     // When quantities are shown in units, both values are divided by the lot size,
                     // so the request always carries lots. For example, 5000 units with a lot size
@@ -167,7 +167,7 @@ namespace OrderEntry
                     bindToComboBox.Enabled = false;
                 }
             }
-            else if (Core2.AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE"))
+            else if (Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE"))
             {
                 // A set is used so that an OCO group shared by several orders of this account
                 // appears once. Empty group ids are skipped below.
@@ -216,7 +216,7 @@ namespace OrderEntry
                 }
             }
 
-            var offsetMode = Core2.AppContext.AppSession().GetSettings();
+            var offsetMode = Core2.AppContext.Instance.GetSettings();
             int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
             decimal minAmount = (decimal)PriceFormatter.GetMinLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
             decimal disclosedMinAmount = (decimal)PriceFormatter.GetMinLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
@@ -252,7 +252,7 @@ namespace OrderEntry
             if (_modifyOrder != null && _modifyOrder.GetInstrument() != null)
             {
                 var instr = _modifyOrder.GetInstrument();
-                var subInstrumementsList = Core2.AppContext.AppSession().GetSettings().GetInstrumentDefaults()
+                var subInstrumementsList = Core2.AppContext.Instance.GetSettings().GetInstrumentDefaults()
                                   .Find(instr);
 
                 double idealQty = (double)minAmount;
@@ -577,7 +577,7 @@ namespace OrderEntry
         {
             base.Dispose(disposing);
             // The handler is removed after the base class has been disposed.
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().OrderChanged -= new DataEventHandler(OnOrderChanged);
+            Core2.AppContext.Instance.AccountData.GetTradingCache().OrderChanged -= new DataEventHandler(OnOrderChanged);
         }
 
         protected override void tiffButtonList_SelectedIndexChanged(object sender, EventArgs e)

@@ -50,7 +50,7 @@ namespace OrderEntry
             // Subscribes to position removal (the position book's PositionClosed) so the panel can
             // close when this position disappears. Dispose removes the handler again, so the two must
             // stay paired.
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionClosed += new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
+            Core2.AppContext.Instance.AccountData.GetTradingCache().PositionClosed += new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
             UpdateIsAllowTS();
             // The account comes from the position being modified, so it cannot be changed here (the
             // modify panel makes no account box of its own).
@@ -141,7 +141,7 @@ namespace OrderEntry
         /// </summary>
         private void ConfirmModifyProductType(IPosition position, ProductType newProductType, double amount)
         {
-            if (Core2.AppContext.AppSession().GetConnectionStatus().IsDisconnected())
+            if (Core2.AppContext.Instance.GetConnectionStatus().IsDisconnected())
             {
                 AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
                 return;
@@ -150,7 +150,7 @@ namespace OrderEntry
             if (Utils.AskConfirmation)
             {
                 if (AdvancedMessageBox.ShowWithInstrument(string.Format(Charting.Localization2.Translate("panel.positions.confirmation.ModifyProductType"), ((Position)position).Symbol, newProductType,
-                   ((Position)position).Instrument.DisplayName, Accounts.PositionRow.ConvertAmount(amount, ((Position)position).Instrument, Core2.AppContext.AppSession().GetSettings()), ((Position)position).Instrument.formatPrice(((Position)position).GetOpenPrice(), true)),
+                   ((Position)position).Instrument.DisplayName, Accounts.PositionRow.ConvertAmount(amount, ((Position)position).Instrument, Core2.AppContext.Instance.GetSettings()), ((Position)position).Instrument.formatPrice(((Position)position).GetOpenPrice(), true)),
                      Charting.Localization2.Translate("general.messageBox.Confirmation"), MessageBoxButtons.YesNo, ref Utils.AskConfirmation, null, null, null, null, true) == DialogResult.Yes)
                 {
                     ModifyProductTypeAsync(position, newProductType, amount);
@@ -243,7 +243,7 @@ namespace OrderEntry
                 StopLossValue = (decimal)amount;
                 // When amounts are shown in units rather than lots, the value is scaled by lot
                 // size. For example, amount 2 with lot size 100 gives 200.
-                if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
+                if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
                     StopLossValue = (decimal)amount * lotSize;
                 sltpHandler.position = position;
                 sltpHandler.isActivatedLimit = ((Position)position).IsActivatedLimit;
@@ -254,7 +254,7 @@ namespace OrderEntry
 
             openPrice.Text = ((Position)position).GetTrader().formatPricePrecision(((Position)position).GetOpenPrice());
             // The opening time is converted from the server's time to local display time.
-            created.Text = Core2.AppContext.AppSession().GetSettings().ToLocalTime(((Position)position).GetOpenTime(), ((Position)position).GetOwnerCache()).ToString();
+            created.Text = Core2.AppContext.Instance.GetSettings().ToLocalTime(((Position)position).GetOpenTime(), ((Position)position).GetOwnerCache()).ToString();
         }
 
         /// <summary> Localizes this object. </summary>
@@ -377,7 +377,7 @@ namespace OrderEntry
             base.Dispose(disposing);
             // The handler is removed with a fresh delegate for the same method, which .NET matches
             // by target and method, so it is the same subscription.
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionClosed -= new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
+            Core2.AppContext.Instance.AccountData.GetTradingCache().PositionClosed -= new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
         }
 
         /// <summary>

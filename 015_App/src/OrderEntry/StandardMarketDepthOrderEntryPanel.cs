@@ -105,7 +105,7 @@ namespace OrderEntry
             // them.
             UpdateControls();
 
-            UpdateLotsMinimum(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots);
+            UpdateLotsMinimum(Core2.AppContext.Instance.GetSettings().IsQuantityInLots);
         }
 
         private void BuyButtonClick(object sender, EventArgs e)
@@ -195,7 +195,7 @@ namespace OrderEntry
             buyButton.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
             sellButton.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
 
-            bool hasClientActiveOrders = Core2.AppContext.AppSession().AccountData.GetTradingCache().HasOrders(SelectedSymbol, SelectedAccount, null);
+            bool hasClientActiveOrders = Core2.AppContext.Instance.AccountData.GetTradingCache().HasOrders(SelectedSymbol, SelectedAccount, null);
             ValidationResult cancelAllResult;
             // Cancel all is enabled only when a symbol is selected, it has active orders, and the
             // cancel operation is allowed, in that order of checks.
@@ -439,7 +439,7 @@ namespace OrderEntry
             paddingDelta += 26;
             Height = paddingDelta;
 
-            UpdateLotsMinimum(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots);
+            UpdateLotsMinimum(Core2.AppContext.Instance.GetSettings().IsQuantityInLots);
             Refresh();
         }
 
@@ -491,7 +491,7 @@ namespace OrderEntry
                 if (minimalQuantity > 0M)
                 {
                     lotsInput.MinAllowed =
-                        Core2.AppContext.AppSession().GetSettings().IsQuantityInLots
+                        Core2.AppContext.Instance.GetSettings().IsQuantityInLots
                             ? minimalQuantity : minimalQuantity * (decimal) instrument.LotSize;
                 }
             }
@@ -518,7 +518,7 @@ namespace OrderEntry
 
             // The extra trigger and price fields from other order types are added unless the
             // account has the function that turns these static controls off.
-            if (!Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_DISABLE_STATIC_MD_CONTROLS", null))
+            if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_DISABLE_STATIC_MD_CONTROLS", null))
             {
                 switch (orderType.GetId())
                 {
@@ -574,7 +574,7 @@ namespace OrderEntry
         void populateTriggerProps(ArrayList actualProps, OrderValidationContext orderTypeAdvancedParams)
         {
             OrderParams orderTypeProps =
-                Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(10073);
+                Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(10073);
             if (orderTypeProps == null)
                 return;
             PropertyItem actualParam = orderTypeProps.GetParam("StopPrice", orderTypeAdvancedParams);
@@ -588,7 +588,7 @@ namespace OrderEntry
         void populateTrailLimitProps(ArrayList actualProps, OrderValidationContext orderTypeAdvancedParams)
         {
             OrderParams orderTypeProps =
-                Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(10030);
+                Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(10030);
             if (orderTypeProps == null)
                 return;
             PropertyItem actualParam =
@@ -701,7 +701,7 @@ namespace OrderEntry
 
                 List<Order>
                     activeOrders =
-                        Core2.AppContext.AppSession().AccountData.GetTradingCache()
+                        Core2.AppContext.Instance.AccountData.GetTradingCache()
                             .GetActiveOrders(instrument, account, null, true, OrderQueryMode.Client);
                 // The order list is read here and cancelled on a worker thread, so the UI does not
                 // wait for the gateway.

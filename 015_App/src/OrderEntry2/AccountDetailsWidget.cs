@@ -88,7 +88,7 @@ namespace OrderEntry2 {
 
         private Boolean HasMultipleOwners {
             get {
-                return Core2.AppContext.AppSession().AccountData.GetAccountCache().GetUsers().Count > 1;
+                return Core2.AppContext.Instance.AccountData.GetAccountCache().GetUsers().Count > 1;
             }
         }
 
@@ -159,7 +159,7 @@ namespace OrderEntry2 {
         /// </summary>
         private void CreatePanel() {
             Application2.Instance.IsLoading = true;
-            panel = new App.Panels.AccountDetailsPanel(Core2.AppContext.AppSession(), Core2.AppContext.AppSession().GetSettings());
+            panel = new App.Panels.AccountDetailsPanel(Core2.AppContext.Instance, Core2.AppContext.Instance.GetSettings());
             Screens.MainFormBase.registeredItems.Add(panel);
             panel.ShowInTaskbar = false;
             panel.IsInitializing = true;
@@ -325,7 +325,7 @@ namespace OrderEntry2 {
         }
 
         public void RefreshIfVisible() {
-            if (!Visible || !Core2.AppContext.AppSession().AccountData.DCache.IsReady) {
+            if (!Visible || !Core2.AppContext.Instance.AccountData.DCache.IsReady) {
                 return;
             }
             Refresh();
@@ -444,7 +444,7 @@ namespace OrderEntry2 {
         private void OnMenuOpening(Object sender, CancelEventArgs e) {
             RemoveAccountItems();
             if (!HasMultipleOwners) {
-                var accounts = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetFilteredAccounts(true, true);
+                var accounts = Core2.AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true);
                 if (accounts.Count > 1) {
                     var showLeverageString = accounts.Exists(acc => acc.PrefferedInstrumentType != global::LorbeVik.Cache.Instruments.InstrumentTypeEnum.UNKNOWN);
                     var maxIconWidth = AccountMenu.AccountTypeMenuItem.GetMaxAccountTypeWidth(accounts);

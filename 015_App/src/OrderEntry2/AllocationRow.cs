@@ -180,7 +180,7 @@ namespace OrderEntry2
 				// Values are rounded to 2 places before formatting. For example, 1234.567 becomes
 				// 1234.57.
 				double num = Math.Round((double)o, 2);
-				ApplicationHost accountData = Core2.AppContext.AppSession().AccountData;
+				ApplicationHost accountData = Core2.AppContext.Instance.AccountData;
 				string text = "";
 				// For multi-account sessions, the currency comes from the first account in the
 				// group. Otherwise it comes from the session cache, and it stays empty if neither
@@ -642,7 +642,7 @@ namespace OrderEntry2
 				global::App.Sounds.SoundManager.QueueSound("sound.orderRejected");
 			}
 
-			var journal = Core2.AppContext.AppSession()?.AccountData?.GetEventJournal();
+			var journal = Core2.AppContext.Instance?.AccountData?.GetEventJournal();
 			journal?.AddMessage(new AlertMessage(ActiveTradeManager.GetProductName(), orderRejectTooltip.GetHeader(), orderRejectTooltip.GetText(), EventKind.Trading, false)
 			{
 				Status = EventStatus.Error,
@@ -657,7 +657,7 @@ namespace OrderEntry2
 			dealTooltips.Enqueue(new TooltipContent("panel.tooltiper.System", localizeKey, TooltipType.Info));
 
 			//add system error logs to report too.
-			var session = Core2.AppContext.AppSession();
+			var session = Core2.AppContext.Instance;
 			if (session?.AccountData?.GetEventJournal() != null)
 			{
 				session.AccountData.GetEventJournal().AddMessage(

@@ -212,7 +212,7 @@ namespace OrderEntry2
 			previousClientWidth = clientWidth;
 			// These subscriptions keep the control referenced. Detach removes them and must run
 			// before the control is dropped.
-			Core2.AppContext.AppSession().AccountData.GetInstrumentCache().OnUpdateInstrumentEvent += OnInstrumentUpdated;
+			Core2.AppContext.Instance.AccountData.GetInstrumentCache().OnUpdateInstrumentEvent += OnInstrumentUpdated;
 			Screens.MainForm.Instance.GuiTick6 += OnGuiTick;
 		}
 
@@ -627,7 +627,7 @@ namespace OrderEntry2
 		/// </summary>
 		public void Detach()
 		{
-			Core2.AppContext.AppSession().AccountData.GetInstrumentCache().OnUpdateInstrumentEvent -= OnInstrumentUpdated;
+			Core2.AppContext.Instance.AccountData.GetInstrumentCache().OnUpdateInstrumentEvent -= OnInstrumentUpdated;
 			Screens.MainForm.Instance.GuiTick6 -= OnGuiTick;
 			Core2.ChartPanelHost.Unregister(renderer);
 			renderer.Dispose();
@@ -788,9 +788,9 @@ namespace OrderEntry2
 					com.TalnoNor.Trading.cache.Account account = PrimaryAccount;
 					if (account == null)
 					{
-						account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetDefaultAccount();
+						account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetDefaultAccount();
 					}
-					SessionSettings settings = Core2.AppContext.AppSession().GetSettings();
+					SessionSettings settings = Core2.AppContext.Instance.GetSettings();
 					bool isBank = settings.IsQuantityInLots; // the sizes' showLots flag (strLastSize/strBidSize/strAskSize): sizes in lots
 					// The last-message time shows "N/A" until a message has arrived (the
 					// DateTime.MinValue case).
@@ -2496,7 +2496,7 @@ namespace OrderEntry2
 			{
 				foreach (DetailQuoteCell item in items)
 				{
-					if (!string.IsNullOrEmpty(item.Quote.Rule) && !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed(item.Quote.Rule))
+					if (!string.IsNullOrEmpty(item.Quote.Rule) && !Core2.AppContext.Instance.AccountData.IsFunctionAllowed(item.Quote.Rule))
 					{
 						item.Quote.Allowed = false;
 					}

@@ -10,7 +10,7 @@ namespace OrderEntry2
         private Trading.Orders.PortfolioInstrument synchronizer;
 
         public InstrumentTableItem(Trading.Orders.PortfolioInstrument portfolio)
-            : base(Core2.AppContext.AppSession().GetSettings())
+            : base(Core2.AppContext.Instance.GetSettings())
         {
             synchronizer = portfolio;
         }

@@ -63,7 +63,7 @@ namespace OrderEntry2
         /// 1 when the row is already in base currency or has no asset balance. For example a
         /// balance of 500 with a cross price of 1.1 shows as 550 in getValue.
         /// </summary>
-        private double ConversionRate { get { if (IsBaseCurrency || accountItem.AssetBalance == null) return 1; else return (double)accountItem.LinkedAccount.FDataCache.CrossRates.GetCrossPrice(accountItem.AssetBalance.Asset.Name, Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency); /* the mid rate (AVG_MID): the cache's default table */ } }
+        private double ConversionRate { get { if (IsBaseCurrency || accountItem.AssetBalance == null) return 1; else return (double)accountItem.LinkedAccount.FDataCache.CrossRates.GetCrossPrice(accountItem.AssetBalance.Asset.Name, Core2.AppContext.Instance.AccountData.DCache.BaseCurrency); /* the mid rate (AVG_MID): the cache's default table */ } }
         /// <summary>
         /// Parameterless form leaves accountItem null, so every getValue path that checks for null
         /// falls back to 0, false or an empty string.
@@ -74,7 +74,7 @@ namespace OrderEntry2
             // the process; the increment is not synchronized.
             instanceCounter++;
             itemId = instanceCounter.ToString();
-            session = Core2.AppContext.AppSession();
+            session = Core2.AppContext.Instance;
         }
 
         public MamAccountItem(AccountsGroupItem accountsGroupItem, SessionSettings sessionSettings) : base(sessionSettings)
@@ -86,7 +86,7 @@ namespace OrderEntry2
             // Subscribes to account changes; Dispose must run to unsubscribe, or the account keeps
             // this row alive and keeps notifying it.
             accountsGroupItem.AddChangedListener(OnAccountItemChanged);
-            session = Core2.AppContext.AppSession();
+            session = Core2.AppContext.Instance;
         }
 
         /// <summary>
@@ -473,7 +473,7 @@ namespace OrderEntry2
 
                 // The connection's base currency names the total (this version configures no
                 // separate price currencies, which the other version put first).
-                string pps = Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency;
+                string pps = Core2.AppContext.Instance.AccountData.DCache.BaseCurrency;
 
                 return $"{r} {pps}";
             }

@@ -350,7 +350,7 @@ namespace OrderEntry2
 			{
 				// In design mode no session exists, so the defaults refresh handler is not hooked
 				// up.
-				AppContext.AppSession().GetSession().AlertSettings.SettingsChanged += OnInstrumentDefaultsRefreshed;
+				AppContext.Instance.GetSession().AlertSettings.SettingsChanged += OnInstrumentDefaultsRefreshed;
 			}
 			ThemeChanged();
 		}
@@ -455,7 +455,7 @@ namespace OrderEntry2
 				}
 				// Recent values are stored in lots, so an amount entered in units is divided by
 				// the lot size before it is recorded.
-				if (!AppContext.AppSession().GetSettings().IsQuantityInLots)
+				if (!AppContext.Instance.GetSettings().IsQuantityInLots)
 				{
 					val /= (decimal)aisd.LotSize;
 				}
@@ -581,7 +581,7 @@ namespace OrderEntry2
 					}
 				}
 				aisq.ClearDropDownItems();
-				InstrumentDefaults instrumentDefaults = AppContext.AppSession().GetSession().AlertSettings.GetInstrumentSettings(aisd);
+				InstrumentDefaults instrumentDefaults = AppContext.Instance.GetSession().AlertSettings.GetInstrumentSettings(aisd);
 				if (instrumentDefaults == null)
 				{
 					return;
@@ -599,7 +599,7 @@ namespace OrderEntry2
 					// Default lot sizes are held in lots; when the session shows amounts in units
 					// they are multiplied by the instrument's lot size for both the label and the
 					// tag.
-					if (!AppContext.AppSession().GetSettings().IsQuantityInLots && aisd != null)
+					if (!AppContext.Instance.GetSettings().IsQuantityInLots && aisd != null)
 					{
 						num2 *= aisd.LotSize;
 					}
@@ -631,7 +631,7 @@ namespace OrderEntry2
 					foreach (decimal item2 in value)
 					{
 						decimal tag = item2;
-						if (!AppContext.AppSession().GetSettings().IsQuantityInLots && aisd != null)
+						if (!AppContext.Instance.GetSettings().IsQuantityInLots && aisd != null)
 						{
 							tag *= (decimal)aisd.LotSize;
 						}
@@ -737,9 +737,9 @@ namespace OrderEntry2
 			}
 			// Each link in the chain is checked because the session or cache may already be gone
 			// at shutdown.
-			if (AppContext.AppSession() != null && AppContext.AppSession().GetSession() != null && AppContext.AppSession().GetSession().AlertSettings != null)
+			if (AppContext.Instance != null && AppContext.Instance.GetSession() != null && AppContext.Instance.GetSession().AlertSettings != null)
 			{
-				AppContext.AppSession().GetSession().AlertSettings.SettingsChanged -= OnInstrumentDefaultsRefreshed;
+				AppContext.Instance.GetSession().AlertSettings.SettingsChanged -= OnInstrumentDefaultsRefreshed;
 			}
 			base.Dispose(disposing);
 		}

@@ -79,7 +79,7 @@ namespace OrderEntry2
             gridChain = new QuickTable();
             // The table is bound to a placeholder item, built with an empty ticker, strike 0 and
             // today's date, so the columns exist before any real rows are added.
-            gridChain.BindTable(new OptionExpDateItem(optionTrader, AppContext.AppSession().GetSettings(), new ExpDateSerieInfo(Utils.Today()), string.Empty, 0m, 0, string.Empty), null);
+            gridChain.BindTable(new OptionExpDateItem(optionTrader, AppContext.Instance.GetSettings(), new ExpDateSerieInfo(Utils.Today()), string.Empty, 0m, 0, string.Empty), null);
             gridChain.AfterEditItem += Grid_AfterEditItem;
             gridChain.Dock = DockStyle.Fill;
             gridChain.FullRowSelect = true;
@@ -132,7 +132,7 @@ namespace OrderEntry2
                 }
                 // putCall 1 means puts; any other value takes the call side of each strike.
                 string id = putCall == 1 ? putId : callId;
-                OptionExpDateItem model = new OptionExpDateItem(optionTrader, AppContext.AppSession().GetSettings(), expDateSerieInfo, strike.StrikeVersion, (decimal)strike.StrikePrice, putCall, id);
+                OptionExpDateItem model = new OptionExpDateItem(optionTrader, AppContext.Instance.GetSettings(), expDateSerieInfo, strike.StrikeVersion, (decimal)strike.StrikePrice, putCall, id);
                 gridChain.GetOrCreateRow(model);
                 bool enabled = putCall == 1 ? strike.PutEnabled : strike.CallEnabled;
                 model.Enabled = enabled;
@@ -151,7 +151,7 @@ namespace OrderEntry2
 
         private void Grid_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            if (gridChain.SelectedTableRows.Count > 0 && AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_TRADING"))
+            if (gridChain.SelectedTableRows.Count > 0 && AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_TRADING"))
             {
                 OptionExpDateItem item = gridChain.SelectedTableRows[0].Item as OptionExpDateItem;
                 HitTestInfo2 hitInfo = gridChain.HitTest(e.Location);
@@ -254,11 +254,11 @@ namespace OrderEntry2
                 if (model != null && model.Instrument != null)
                 {
                     TradeInstrument inst = model.Instrument;
-                    style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(inst, AppContext.AppSession().GetSettings().IsQuantityInLots, Utils.DefaultProductType, null);
+                    style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(inst, AppContext.Instance.GetSettings().IsQuantityInLots, Utils.DefaultProductType, null);
                     // When quantities are shown in units, the spin step is the instrument's
                     // quantity step times LotSize. Example: step 1 and LotSize 100 give an
                     // increment of 100.
-                    style.Increment = (decimal)PriceFormatter.GetQuantityStep(inst, Utils.DefaultProductType, null) * (decimal)(!AppContext.AppSession().GetSettings().IsQuantityInLots ? inst.LotSize : 1);
+                    style.Increment = (decimal)PriceFormatter.GetQuantityStep(inst, Utils.DefaultProductType, null) * (decimal)(!AppContext.Instance.GetSettings().IsQuantityInLots ? inst.LotSize : 1);
                 }
                 else
                 {
@@ -323,7 +323,7 @@ namespace OrderEntry2
                         // Typed quantities are shown in units unless ShowLots is on, so they are
                         // divided by LotSize to get lots before building the paper. Example: 300
                         // typed with LotSize 100 gives 3 lots.
-                        doubleAmount = !AppContext.AppSession().GetSettings().IsQuantityInLots ? (doubleAmount / gridItem.Instrument.LotSize) : doubleAmount;
+                        doubleAmount = !AppContext.Instance.GetSettings().IsQuantityInLots ? (doubleAmount / gridItem.Instrument.LotSize) : doubleAmount;
                     }
 
                     // The sign of the typed amount picks buy (10000) or sell (10001); the paper
@@ -380,20 +380,20 @@ namespace OrderEntry2
                     switch (menuItem.Tag.ToString())
                     {
                         case "panel.neworder":
-                            menuItem.Visible = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING", null)
-                                || AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null);
+                            menuItem.Visible = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING", null)
+                                || AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null);
                             break;
                         case "panel.chart":
-                            menuItem.Visible = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART", null);
+                            menuItem.Visible = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART", null);
                             break;
                         case "panel.LadderViewPanel":
-                            menuItem.Visible = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SUPER_DOM", null);
+                            menuItem.Visible = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SUPER_DOM", null);
                             break;
                         case "panel.level2":
-                            menuItem.Visible = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_LEVEL2", null);
+                            menuItem.Visible = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_LEVEL2", null);
                             break;
                         case "OptionTraderPanel.ContextMenu.AddToWatchlist":
-                            menuItem.Visible = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_WATCHLIST", null);
+                            menuItem.Visible = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_WATCHLIST", null);
                             // The favourites submenu is rebuilt on every opening, so it reflects
                             // the lists that exist at that moment.
                             SymbolBasketOrderList.PopulateFavoritesMenu(menuItem, new EventHandler(AddToWatchlist_Click));
@@ -457,7 +457,7 @@ namespace OrderEntry2
                 return;
 
             // The favourite is looked up by the name stored in the clicked submenu item's Tag.
-            Favorite favorite = AppContext.AppSession().GetSettings().GetFavorites()[favoriteName];
+            Favorite favorite = AppContext.Instance.GetSettings().GetFavorites()[favoriteName];
             if (favorite == null)
                 return;
 
@@ -470,7 +470,7 @@ namespace OrderEntry2
 
             List<InstrumentItem> instruments = favorite.Instruments;
             instruments.Add(new InstrumentItem(description, null));
-            AppContext.AppSession().GetSettings().SaveFavorite(favoriteName, instruments);
+            AppContext.Instance.GetSettings().SaveFavorite(favoriteName, instruments);
         }
 
         public void UpdateQuote(Quote1Message quote, double undLastPrice)

@@ -49,7 +49,7 @@ namespace OrderEntry2
 						for (int i = 0; i < value.Instruments.Count; i++)
 						{
 							// The portfolio lists descriptions; the row takes the cached instrument (as the lookup and drop handlers below do).
-							MarketInstrument ins = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.GetInstrumentCache()).GetByDescription(value.Instruments[i]);
+							MarketInstrument ins = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).GetByDescription(value.Instruments[i]);
 							if (ins != null)
 							{
 								// The backing field is already set, so SelectedPortfolio here
@@ -217,7 +217,7 @@ namespace OrderEntry2
 
 			// The list button menu is rebuilt when the word groups change. Dispose removes this
 			// handler.
-			Core2.AppContext.AppSession().HotWords().AddChangedHandler(RebuildListButtonMenu);
+			Core2.AppContext.Instance.HotWords().AddChangedHandler(RebuildListButtonMenu);
 
 			ThemeChanged();
 			ApplyLocalizedText();
@@ -248,7 +248,7 @@ namespace OrderEntry2
 			fromLookupMenuItem.Click += OnFromLookupClick;
 			listButton.DropDownItems.Add(fromLookupMenuItem);
 
-			List<App.Panels.HotWordsGroup> hotWordsGroupsInstruments = App.Panels.HotWordsGroup.Load(Core2.AppContext.AppSession().HotWords().GetHotWordsGroups());
+			List<App.Panels.HotWordsGroup> hotWordsGroupsInstruments = App.Panels.HotWordsGroup.Load(Core2.AppContext.Instance.HotWords().GetHotWordsGroups());
 
 			// The separator is added only when at least one word group follows the lookup item.
 			if (hotWordsGroupsInstruments.Count > 0)
@@ -329,7 +329,7 @@ namespace OrderEntry2
 				{
 					// Descriptions the instrument cache cannot resolve are counted as invalid and
 					// skipped.
-					MarketInstrument instrument = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.GetInstrumentCache()).GetByDescription(list[count1]);
+					MarketInstrument instrument = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).GetByDescription(list[count1]);
 					if (instrument == null)
 					{
 						hasInvalidDescription++;
@@ -560,7 +560,7 @@ namespace OrderEntry2
 						{
 							// Names are stored in upper case. A non-empty answer is error text to
 							// show; an empty or null answer means the rename worked.
-							string answer = await Core2.AppContext.AppSession().CacheManager.Portfolios().RenameInstrument(group.Portfolio, value.ToString().ToUpper());
+							string answer = await Core2.AppContext.Instance.CacheManager.Portfolios().RenameInstrument(group.Portfolio, value.ToString().ToUpper());
 							if (!string.IsNullOrEmpty(answer))
 							{
 								AdvancedMessageBox.ShowErrorDialog(answer, Charting.Localization2.Translate("panel.portfolioInstruments"));
@@ -613,7 +613,7 @@ namespace OrderEntry2
 				// are rejected, and so is the portfolio itself, matched by display name.
 				case 0:
 					{
-						MarketInstrument ins = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.GetInstrumentCache()).GetByDescription(value as InstrumentDescription);
+						MarketInstrument ins = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).GetByDescription(value as InstrumentDescription);
 						if (ins != null && infoRow.Instrument != ins)
 						{
 							if (((Instruments2.IPortfolioEditor)currentPortfolio).GetInstrumentDescriptions().Contains(ins.InstrumentDescription))
@@ -674,7 +674,7 @@ namespace OrderEntry2
 			{
 				// The new portfolio is created and given its destination panel before its row is
 				// added, so it passes the filter in Populate later.
-				Trading.Orders.PortfolioInstrument toAdd = Core2.AppContext.AppSession().CacheManager.Portfolios().CreatePortfolio(false);
+				Trading.Orders.PortfolioInstrument toAdd = Core2.AppContext.Instance.CacheManager.Portfolios().CreatePortfolio(false);
 				SetMultiInstrumentDestinationPanel(toAdd);
 				PortfolioTableItem newGroup = new PortfolioTableItem(toAdd);
 				portfoliosTable.GetOrCreateRow(newGroup);
@@ -720,7 +720,7 @@ namespace OrderEntry2
 
 			try
 			{
-				Core2.AppContext.AppSession().CacheManager.Portfolios().Unregister(portfolio);
+				Core2.AppContext.Instance.CacheManager.Portfolios().Unregister(portfolio);
 				// The row is matched by portfolio reference. Any exception here is swallowed, so a
 				// missing row leaves the list unchanged.
 				portfoliosTable.RemoveRow(portfoliosTable.Rows.Find(m => (m.Item as PortfolioTableItem).Portfolio == portfolio).Item.ItemId);
@@ -742,9 +742,9 @@ namespace OrderEntry2
 
 			Trading.Orders.PortfolioInstrument group = null;
 			// Hidden portfolios and portfolios that fail the destination filter are left out.
-			for (int i = 0; i < Core2.AppContext.AppSession().CacheManager.Portfolios().Instruments.Count; i++)
+			for (int i = 0; i < Core2.AppContext.Instance.CacheManager.Portfolios().Instruments.Count; i++)
 			{
-				group = Core2.AppContext.AppSession().CacheManager.Portfolios().Instruments[i];
+				group = Core2.AppContext.Instance.CacheManager.Portfolios().Instruments[i];
 				if (!group.IsHidden && !SkipMultiInstrumentCondition(group))
 				{
 					PortfolioTableItem newGroup = new PortfolioTableItem(group);
@@ -965,7 +965,7 @@ namespace OrderEntry2
 			if (disposing)
 			{
 				// The word groups handler is removed only when disposing.
-				Core2.AppContext.AppSession().HotWords().RemoveChangedHandler(RebuildListButtonMenu);
+				Core2.AppContext.Instance.HotWords().RemoveChangedHandler(RebuildListButtonMenu);
 			}
 
 			base.Dispose(disposing);

@@ -197,7 +197,7 @@ namespace OrderEntry2
 					// settings show units, it is scaled by the lot size: for example, a raw
 					// quantity of 2.5 with a lot size of 100000 gives 250000.
 					return Core2.AppContext
-					.AppSession()
+					.Instance
 					.GetSession()
 					.IsEnabled
 						? (decimal)rawQuantity
@@ -215,7 +215,7 @@ namespace OrderEntry2
 		{
 			// This undoes the unit scaling done in Quantity, so the value is always in lots: a
 			// Quantity of 250000 with a lot size of 100000 shows as 2.5.
-			get { return Core2.AppContext.AppSession().GetSession().IsEnabled ? Quantity : (Quantity / (decimal)SelectedInstrument.LotSize); }
+			get { return Core2.AppContext.Instance.GetSession().IsEnabled ? Quantity : (Quantity / (decimal)SelectedInstrument.LotSize); }
 		}
 
 		/// <summary>
@@ -422,7 +422,7 @@ namespace OrderEntry2
 			// a zero price does not throw.
 			double accLotSize = (double)Utils.SafeDivide(((decimal)RawQuantity), accBaseCurrPrice);
 			if (!Core2.AppContext
-						.AppSession()
+						.Instance
 						.GetSession()
 						.IsEnabled)
 			{
@@ -433,7 +433,7 @@ namespace OrderEntry2
 			}
 			string estQuantityMax = PriceFormatter.FormatVolume(selectedInstrument, accLotSize,
 				Core2.AppContext
-					.AppSession()
+					.Instance
 					.GetSession()
 					.IsEnabled, ProductKind);
 
@@ -733,7 +733,7 @@ namespace OrderEntry2
 				// units, which reverses OnAmountChanged.
 				if (StoredQuantity != null)
 					SetAmountValue((double)(Core2.AppContext
-					.AppSession()
+					.Instance
 					.GetSession()
 					.IsEnabled
 						? StoredQuantity.Value
@@ -796,7 +796,7 @@ namespace OrderEntry2
 			// unit display. With no instrument selected, the value is stored as entered because
 			// there is no lot size to divide by.
 			StoredQuantity = (Core2.AppContext
-					.AppSession()
+					.Instance
 					.GetSession()
 					.IsEnabled
 					 || SelectedInstrument == null)

@@ -125,7 +125,7 @@ namespace OrderEntry2
         /// </summary>
         public virtual Boolean IsAllowUpdateSLTP
         {
-            get { return Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SLTP", (com.TalnoNor.Trading.cache.Account)null); }
+            get { return Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP", (com.TalnoNor.Trading.cache.Account)null); }
         }
 
         /// <summary>
@@ -739,7 +739,7 @@ namespace OrderEntry2
         public virtual SlTpHolder GetSlTpHolder()
         {
             SlTpHolder holder = new SlTpHolder();
-            if (!Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SLTP", Account))
+            if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP", Account))
                 return holder;
             if (IsSlEnabled)
             {
@@ -992,7 +992,7 @@ namespace OrderEntry2
         {
             if (!(isSL ? IsSlEnabled : IsTpEnabled)) return ""; // не ставили - не показываем
 
-            var pl_in_quote = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_PL_IN_QUOTE_CURRENCY");
+            var pl_in_quote = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_PL_IN_QUOTE_CURRENCY");
 
             var price = isSL ? SlBasePrice : TpBasePrice;
             var priceRiskOffset = GetPriceRiskOffset(isSL);
@@ -1001,7 +1001,7 @@ namespace OrderEntry2
             if (position != null)
                 cross_price = position.OpenCrossPrice;
             else if (pl_in_quote)
-                cross_price = Core2.AppContext.AppSession().AccountData.DCache.CrossRates.GetCrossPriceForPositionType(CurrentOrder, assetBalance.Asset.Name, Operation, Account);
+                cross_price = Core2.AppContext.Instance.AccountData.DCache.CrossRates.GetCrossPriceForPositionType(CurrentOrder, assetBalance.Asset.Name, Operation, Account);
             else
                 cross_price = 1d;
 
@@ -1479,7 +1479,7 @@ namespace OrderEntry2
             if (g == null)
                 return;
 
-            InstrumentDefaults defaults = Core2.AppContext.AppSession().GetSettings().GetInstrumentDefaults().Find(g);
+            InstrumentDefaults defaults = Core2.AppContext.Instance.GetSettings().GetInstrumentDefaults().Find(g);
             decimal slDefault, tpDefault;
             if (defaults != null)
             {

@@ -24,7 +24,7 @@ namespace Positions
 			string id = ((BaseOrderPosition)args.Position).GetOrderID();
 			if (Screens.ModifyOrderScreen.ActivateExisting(id))
 				return;
-			if (!Core2.AppContext.AppSession().GetConnection().IsConnected)
+			if (!Core2.AppContext.Instance.GetConnection().IsConnected)
 			{
 				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
 				return;

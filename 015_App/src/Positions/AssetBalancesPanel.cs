@@ -464,7 +464,7 @@ namespace Positions
         return;
       }
 
-      ApplicationHost multiDataCache = Core2.AppContext.AppSession().FeatureFlags;
+      ApplicationHost multiDataCache = Core2.AppContext.Instance.FeatureFlags;
       if (!multiDataCache.IsReady)
       {
         return;
@@ -1644,7 +1644,7 @@ namespace Positions
           return;
         }
 
-        if (Core2.AppContext.AppSession().AccountData.IsConnected)
+        if (Core2.AppContext.Instance.AccountData.IsConnected)
         {
           this.IsAccountLinked = true;
           AccountDetailsPanel.IsAccountLinking = true;

@@ -29,7 +29,7 @@ namespace Positions
 			string p27, object p28, object p29, object p30, object p31, object p32, object p33, short? leverage, object p35, object p36,
 			object p37, object p38)
 		{
-			var order = new Orders.ClosePositionOrder(Core2.AppContext.AppSession().AccountData);
+			var order = new Orders.ClosePositionOrder(Core2.AppContext.Instance.AccountData);
 			order.SetInstrument(instrument);
 			order.SetAccountLogin(account?.AccountLogin);
 			order.SetSide(side);
@@ -56,7 +56,7 @@ namespace Positions
 			Connections.OrderResult result;
 			if (order == null)
 				result = new Connections.OrderResult("no order", null, false);
-			else if (!order.Validate(Core2.AppContext.AppSession().GetSettings(), true))
+			else if (!order.Validate(Core2.AppContext.Instance.GetSettings(), true))
 				result = new Connections.OrderResult("the order is not valid", null, false);
 			else
 			{

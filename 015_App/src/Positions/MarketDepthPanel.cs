@@ -469,7 +469,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         {
             Account account = level2Panel.OrderEntryPanel.SelectedAccount;
             double amount = level2Panel.OrderEntryPanel.GetOpenPositionQuantity();
-            if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
+            if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
             {
                 amount /= instrument.LotSize;
             }
@@ -511,7 +511,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             }
 
             amount = (double)level2Panel.OrderEntryPanel.StopLossValue;
-            if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
+            if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
             {
                 amount /= instrument.LotSize;
             }
@@ -545,7 +545,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         {
             // The hotkey does nothing when order type 10030 has no handler. It then selects that
             // type and focuses the Price control.
-            if (Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(10030).
+            if (Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(10030).
                     GetHandler() == null)
             {
                 return;
@@ -951,7 +951,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 if (element.HasAttribute("IsVisibleOE"))
                 {
                     OrderEntryVisible = bool.Parse(element.Attributes["IsVisibleOE"].Value) && 
-                        Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING");
+                        Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING");
                 }
                 if (element.HasAttribute("IsVisibleQuotes"))
                 {
@@ -2038,7 +2038,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             myProperties.Add(tmp);
 
             // The VWAP interval is offered only when the account has the VWAP chart function.
-            if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_VWAP"))
+            if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VWAP"))
             {
                 id = $"#{2}#{"VWAP"}";
                 tmp = new PropertyItem("property.MD.VWAP.TimeInterval", vwapInterval, 212, "Market depth Additional");
@@ -2267,7 +2267,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     // checked against the instrument parsed from the "symbol" property above.
                     if ((tmpcpt == DepthMode.BySourceConditionsWholeRow || tmpcpt == DepthMode.ByVolumeConditionsWholeRow || tmpcpt == DepthMode.BySourceAndVolumeConditions) 
                         && !IsSourceColoringAvailable(instrument ??
-                                                      ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).
+                                                      ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).
                                                       GetByDescription(newInstrument)))
                     {
                         level2Panel.DisplayMode = DepthMode.ByPriceLevel;
@@ -2558,7 +2558,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 {
                     // As in SetXmlSettings, order entry needs both the saved flag and the trading
                     // function.
-                    OrderEntryVisible = bool.Parse(value.Attributes["IsVisibleOE"].Value) && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING");
+                    OrderEntryVisible = bool.Parse(value.Attributes["IsVisibleOE"].Value) && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING");
                 }
                 if (value.HasAttribute("IsVisibleInstrInfo"))
                 {

@@ -294,7 +294,7 @@ namespace Positions
 			}
 			Order order = orders[0];
 			Account account = ((TradeOrder)order).GetAccount();
-			if (Core2.AppContext.AppSession().AccountData.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
+			if (Core2.AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
 			{
 				string[] array = new string[orders.Count];
 				string[] array2 = new string[orders.Count];
@@ -356,7 +356,7 @@ namespace Positions
 			}
 			Order order = orders[0];
 			Account account = ((TradeOrder)order).GetAccount();
-			if (Core2.AppContext.AppSession().AccountData.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
+			if (Core2.AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
 			{
 				for (int i = 0; i < orders.Count; i++)
 				{
@@ -511,7 +511,7 @@ namespace Positions
 
         protected virtual List<Order> GetOrdersList(bool activeOnly)
         {
-            return Core2.AppContext.AppSession().AccountData.GetOrderCacheHandler().GetOrders(activeOnly);
+            return Core2.AppContext.Instance.AccountData.GetOrderCacheHandler().GetOrders(activeOnly);
         }
 
         /// <summary>
@@ -546,7 +546,7 @@ namespace Positions
             {
                 return;
             }
-            if (!Core2.AppContext.AppSession().AccountData.IsReady)
+            if (!Core2.AppContext.Instance.AccountData.IsReady)
             {
                 return;
             }
@@ -606,7 +606,7 @@ namespace Positions
 			if (arrayList.Count > 0)
 			{
 				Order order = ((OrderTableModel)arrayList[0]).CurrentOrder;
-				bool flag = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING");
+				bool flag = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING");
 				ValidationResult validationResult = AccountFilterEvaluator.ValidateOrderBook(order, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false);
 				// A validation failure message takes precedence over the missing trading
 				// permission message.

@@ -30,14 +30,14 @@ namespace Positions
             // so the two lists must be kept in step or the panel keeps receiving events after
             // disconnect. The order book's events: OrderOpened (a new working order), OrderChanged
             // (the book's OrderUpdated: an order's fields were updated) and OrderRemoved.
-            Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderOpened += BaseDataCache_AddOrderEvent;
-            Core2.AppContext.AppSession().AccountData.DCache.AddTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
-            Core2.AppContext.AppSession().AccountData.DCache.AddStopOrderAddedHandler(HandlePositionAddedStopOrder);
-            Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderChanged += HandleOrderUpdated;
-            Core2.AppContext.AppSession().AccountData.DCache.AddOrderChangedHandler(HandleOrderChanged);
-            Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderRemoved += BaseDataCache_RemoveOrderEvent;
-            Core2.AppContext.AppSession().AccountData.DCache.AddTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
-            Core2.AppContext.AppSession().AccountData.DCache.AddStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
+            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderOpened += BaseDataCache_AddOrderEvent;
+            Core2.AppContext.Instance.AccountData.DCache.AddTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
+            Core2.AppContext.Instance.AccountData.DCache.AddStopOrderAddedHandler(HandlePositionAddedStopOrder);
+            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderChanged += HandleOrderUpdated;
+            Core2.AppContext.Instance.AccountData.DCache.AddOrderChangedHandler(HandleOrderChanged);
+            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved += BaseDataCache_RemoveOrderEvent;
+            Core2.AppContext.Instance.AccountData.DCache.AddTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
+            Core2.AppContext.Instance.AccountData.DCache.AddStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
             Instruments2.ActionGate.SubscribeSessionChanged(ReloadIfVisible);
             Instruments2.ActionGate.SubscribeSessionTypeChanged(ReloadIfVisible);
 
@@ -46,14 +46,14 @@ namespace Positions
 
         protected override void OnDisconnectFromCore()
         {
-            Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderOpened -= BaseDataCache_AddOrderEvent;
-            Core2.AppContext.AppSession().AccountData.DCache.RemoveTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
-            Core2.AppContext.AppSession().AccountData.DCache.RemoveStopOrderAddedHandler(HandlePositionAddedStopOrder);
-            Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderChanged -= HandleOrderUpdated;
-            Core2.AppContext.AppSession().AccountData.DCache.RemoveOrderChangedHandler(HandleOrderChanged);
-            Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderRemoved -= BaseDataCache_RemoveOrderEvent;
-            Core2.AppContext.AppSession().AccountData.DCache.RemoveTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
-            Core2.AppContext.AppSession().AccountData.DCache.RemoveStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
+            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderOpened -= BaseDataCache_AddOrderEvent;
+            Core2.AppContext.Instance.AccountData.DCache.RemoveTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
+            Core2.AppContext.Instance.AccountData.DCache.RemoveStopOrderAddedHandler(HandlePositionAddedStopOrder);
+            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderChanged -= HandleOrderUpdated;
+            Core2.AppContext.Instance.AccountData.DCache.RemoveOrderChangedHandler(HandleOrderChanged);
+            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved -= BaseDataCache_RemoveOrderEvent;
+            Core2.AppContext.Instance.AccountData.DCache.RemoveTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
+            Core2.AppContext.Instance.AccountData.DCache.RemoveStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
             Instruments2.ActionGate.UnsubscribeSessionChanged(ReloadIfVisible);
             Instruments2.ActionGate.UnsubscribeSessionTypeChanged(ReloadIfVisible);
 

@@ -217,7 +217,7 @@ namespace Positions
                         int id = -1;
                         if (int.TryParse(ids[i], out id))
                         {
-                            var possibleOrders = Core2.AppContext.AppSession().AccountData.GetTradingCache().GetGroupOrders(id);
+                            var possibleOrders = Core2.AppContext.Instance.AccountData.GetTradingCache().GetGroupOrders(id);
                             if (possibleOrders.Count > 0 && possibleOrders[0] != null)
                             {
                                 execs[id] = possibleOrders[0];
@@ -271,7 +271,7 @@ namespace Positions
 
         private static void ShowToolTipMessage(CloseRequest parameter)
         {
-            System.Windows.Forms.Control c = Core2.AppContext.AppSession() != null ? ComboBoxHelper.UiThreadControl : null;
+            System.Windows.Forms.Control c = Core2.AppContext.Instance != null ? ComboBoxHelper.UiThreadControl : null;
             if (c != null)
             {
                 if (c.InvokeRequired)
@@ -346,7 +346,7 @@ namespace Positions
                 // That is caught below, and nothing is executed.
                 foreach (string id in ((ToolStripMenuItem)sender).Tag.ToString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    List<Order> possibleOrders = Core2.AppContext.AppSession().AccountData.GetTradingCache().GetGroupOrders(Convert.ToInt32(id));
+                    List<Order> possibleOrders = Core2.AppContext.Instance.AccountData.GetTradingCache().GetGroupOrders(Convert.ToInt32(id));
                     if (possibleOrders.Count > 0)
                     {
                         // Only the first order found for each id is executed.
@@ -491,7 +491,7 @@ namespace Positions
         }
         protected virtual void CancelAll_Click(object sender, EventArgs e)
         {
-            if (Core2.AppContext.AppSession().AccountData.DCache != null)
+            if (Core2.AppContext.Instance.AccountData.DCache != null)
             {
                 ClosePositionsForm.ShowCloseAllPositions(true, null, null, null);
             }

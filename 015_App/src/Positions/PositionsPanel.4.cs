@@ -51,7 +51,7 @@ namespace Positions
                 // Without a context the current session is used; the Task.Run calls below use this
                 // value.
                 if (app == null)
-                    app = AppContext.AppSession();
+                    app = AppContext.Instance;
 
                 var positionIds = new List<string>();
                 var instruments = new List<string[]>();
@@ -69,7 +69,7 @@ namespace Positions
                     // not only visible rows.
                     if (needCancelOrders && mode == PositionCloseAction.CLOSE_ALL)
                     {
-                        tOrders = ((PositionMessageCache)AppContext.AppSession().AccountData.DCache.OpenOrdersCache).GetClosePositionMessages();
+                        tOrders = ((PositionMessageCache)AppContext.Instance.AccountData.DCache.OpenOrdersCache).GetClosePositionMessages();
                         foreach (var t in tOrders)
                             if (!string.IsNullOrEmpty(t.Comment))
                                 positionIds.Add(t.Comment);
@@ -98,11 +98,11 @@ namespace Positions
                                     }
                                     // Every cached position on the same tradable and account is
                                     // closed, not only the selected row.
-                                    foreach (var oPz in AppContext.AppSession().AccountData.DCache.OpenOrdersCache.GetPositions(
+                                    foreach (var oPz in AppContext.Instance.AccountData.DCache.OpenOrdersCache.GetPositions(
                                         pItPosition.Tradable, pItPosition.GetAccount()))
                                     {
                                         var container = ((PositionMessageCache)
-                                            AppContext.AppSession().AccountData.DCache.OpenOrdersCache).CreateClosePositionMessage(oPz);
+                                            AppContext.Instance.AccountData.DCache.OpenOrdersCache).CreateClosePositionMessage(oPz);
                                         // A message is taken only when its account login and
                                         // tradable id match the selected position, and it is not
                                         // already queued.
@@ -146,7 +146,7 @@ namespace Positions
                                         positionIds.Add(t.Comment);
                                     else
                                     {
-                                        var pos = AppContext.AppSession().AccountData.DCache.OpenOrdersCache.FindPositionById(t.Comment);
+                                        var pos = AppContext.Instance.AccountData.DCache.OpenOrdersCache.FindPositionById(t.Comment);
                                         // Ids whose position is no longer cached are skipped.
                                         if (pos != null)
                                         {
@@ -188,8 +188,8 @@ namespace Positions
 
                 // With both of these functions, the id list is narrowed by the account filter
                 // before anything is closed.
-                if (AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") &&
-                    AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN"))
+                if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") &&
+                    AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN"))
                     positionIds = AccountFilter.FilterAccessibleItems(positionIds);
 
                 // The shared list is passed on purpose: ClosePositionsByIds rewrites it in place
@@ -206,7 +206,7 @@ namespace Positions
                 {
                     if (mode == PositionCloseAction.CLOSE_ALL || mode == PositionCloseAction.CLOSE_SELECTED)
                     {
-                        var orders = AppContext.AppSession().AccountData.DCache.OpenOrdersCache.GetOrders();
+                        var orders = AppContext.Instance.AccountData.DCache.OpenOrdersCache.GetOrders();
                         var orderIds = new List<string>();
 
                         var externalOrderList = new List<Order>();
@@ -277,8 +277,8 @@ namespace Positions
         {
             var useLegalEntityName = true;
             // The panel setting wins when it is on; otherwise the cache settings decide.
-            if (!AppContext.AppSession().AccountData.GetUserSettings().UseLegalEntityName)
-                useLegalEntityName = ((TotalsCalculator)AppContext.AppSession().AccountData.DCache).GetSettings().UseLegalEntityName;
+            if (!AppContext.Instance.AccountData.GetUserSettings().UseLegalEntityName)
+                useLegalEntityName = ((TotalsCalculator)AppContext.Instance.AccountData.DCache).GetSettings().UseLegalEntityName;
             return position.GetProfit(useLegalEntityName);
         }
 
@@ -293,7 +293,7 @@ namespace Positions
             {
                 // Positions are looked up in the given context, or in the current session when
                 // none is given.
-                var dc = (app != null) ? app.AccountData : AppContext.AppSession().AccountData;
+                var dc = (app != null) ? app.AccountData : AppContext.Instance.AccountData;
                 var listClosePos = new List<IPosition>();
 
                 for (var i = 0; i < ids.Count; i++)
@@ -326,7 +326,7 @@ namespace Positions
 
         public static void CloseGroupedPositions(List<IPosition> listClosePos, PlacedFrom placedFrom = PlacedFrom.OTHER)
         {
-            var app = AppContext.AppSession();
+            var app = AppContext.Instance;
             var dc = app.AccountData;
             try
             {

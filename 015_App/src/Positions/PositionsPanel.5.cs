@@ -213,7 +213,7 @@ namespace Positions
 
             // Positions are not loaded until account integration completes; a later populate call
             // is needed to fill the panel.
-            if (!Core2.AppContext.AppSession().AccountData.IsReady)
+            if (!Core2.AppContext.Instance.AccountData.IsReady)
             {
                 return;
             }
@@ -346,7 +346,7 @@ namespace Positions
                         {
                             // A repeated id overwrites the same key, so each group is closed only
                             // once.
-                            groupsPositions[groupNumber] = Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.GetGroupPositions(groupNumber);
+                            groupsPositions[groupNumber] = Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.GetGroupPositions(groupNumber);
                         }
                     }
 

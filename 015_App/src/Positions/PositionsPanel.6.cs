@@ -62,7 +62,7 @@ namespace Positions
 
 		private string BuildInAccountSuffix(PositionRow position)
 		{
-			if (AppContext.AppSession().FeatureFlags.IsSingleAccount)
+			if (AppContext.Instance.FeatureFlags.IsSingleAccount)
 			{
 				return string.Empty;
 			}
@@ -123,7 +123,7 @@ namespace Positions
 			catch
 			{
 			}
-			if (flag || !AppContext.AppSession().FeatureFlags.IsFunctionAllowed("FUNCTION_TRADING") || !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
+			if (flag || !AppContext.Instance.FeatureFlags.IsFunctionAllowed("FUNCTION_TRADING") || !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
 			{
 				return;
 			}
@@ -299,7 +299,7 @@ namespace Positions
 
 		public static bool CanClosePosition(IPosition p)
 		{
-			return !AppContext.AppSession().FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden("screen.closePosition.title") && !Utils.IsReadOnlyMode && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
+			return !AppContext.Instance.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden("screen.closePosition.title") && !Utils.IsReadOnlyMode && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
 		}
 
 		private void ModifyPositions(bool isSLselected, bool isTPselected, bool isProductTypeQtySelected, bool isByGroup, bool isQuickSLTP, double offset, PlacedFrom inModifyFromScreen, string focusControl = null)
@@ -468,7 +468,7 @@ namespace Positions
 		public static void ShowClosePositionDialog(IPosition position, PlacedFrom Placed_from = default(PlacedFrom), Form owner = null, bool showNextTimeCheckbox = true, bool ignoreLockTrading = false, double? qtyToClose = null)
 		{
 			// The dialog is not opened while disconnected, since the close could not be sent.
-			if (AppContext.AppSession().GetConnectionStatus().IsDisconnected())
+			if (AppContext.Instance.GetConnectionStatus().IsDisconnected())
 			{
 				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
 				return;

@@ -489,7 +489,7 @@ namespace Positions
                 subscribedInstrument?.SubscribeListener(this, subscribedInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? ChartPane.Tick3 : ChartPane.Tick2, 0, true);
             }
 
-            var session = Core2.AppContext.AppSession();
+            var session = Core2.AppContext.Instance;
             DateTime from = session.GetSettings().ToLocalTime(dt1, session.AccountData.DCache);
             DateTime to = session.GetSettings().ToLocalTime(dt2, session.AccountData.DCache);
 
@@ -575,7 +575,7 @@ namespace Positions
             ChartDataCollection tradeData = null;
             try
             {
-                var session = Core2.AppContext.AppSession();
+                var session = Core2.AppContext.Instance;
                 com.TalnoNor.Trading.cache.Account account = session.AccountData?.GetCurrentUser()?.Account;
                 // The bounds are converted back through session settings into tick counts. Later
                 // these ticks are compared directly with each tick's time field.
@@ -929,7 +929,7 @@ namespace Positions
             base.SymbolLinking_In(symbol, app);
             if (symbol != null && symbolsLookup != null)
             {
-                var instrument = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(symbol);
+                var instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(symbol);
                 if (instrument == null)
                     return;
 
@@ -1039,7 +1039,7 @@ namespace Positions
         {
             try
             {
-                var instrument = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache())
+                var instrument = await ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache())
                     .GetForLookupByDescriptionAsync(instrumentDescriptionToSelect);
 
                 symbolsLookup.SetInstrumentTypeFilter(InstrumentSortType.All);
@@ -1083,7 +1083,7 @@ namespace Positions
                 {
                     // The session setting is the default. LotsMode.Lots and LotsMode.RealSize
                     // override it in either direction, and only General follows the session.
-                    bool useLots = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
+                    bool useLots = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                     if (this.LotsMode == LotsMode.Lots) useLots = true;
                     else if (this.LotsMode == LotsMode.RealSize) useLots = false;
                     // Lots are applied only in RealVolumeWSingleTick mode. In other modes history
@@ -1422,7 +1422,7 @@ namespace Positions
             {
                 if (symbolsLookup != null)
                 {
-                    symbolsLookup.SelectInstrumentInternalAsync(((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(item.Description), false);
+                    symbolsLookup.SelectInstrumentInternalAsync(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(item.Description), false);
                     return;
                 }
                 if (SymbolRequested != null)
@@ -1835,7 +1835,7 @@ namespace Positions
                 double askQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.AskSize, 0.0);
                 double bidQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.BidSize, 0.0);
 
-                bool account = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
+                bool account = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                 if (LotsMode == LotsMode.Lots)
                 {
                     account = true; // перевести в лоты

@@ -79,7 +79,7 @@ namespace Positions
             PositionOnOwner();
             HelpTopic = "watchlistPanel.helpIndex";
             // Removed again in destroy().
-            Core2.AppContext.AppSession().FeatureFlags.GetInstrumentCache().addInstrumentUpdatedEventHandler(TradableDone);
+            Core2.AppContext.Instance.FeatureFlags.GetInstrumentCache().addInstrumentUpdatedEventHandler(TradableDone);
             // The list control has to exist before the search control is initialised with it on
             // the next line.
             InitializeWatchlistListCtrl();
@@ -513,7 +513,7 @@ namespace Positions
 
             DestroyWatchlistControl();
             SubscriptionsListCtrl();
-            Core2.AppContext.AppSession().FeatureFlags.GetInstrumentCache().removeInstrumentUpdatedEventHandler(TradableDone);
+            Core2.AppContext.Instance.FeatureFlags.GetInstrumentCache().removeInstrumentUpdatedEventHandler(TradableDone);
             instrumentListsMenuButton?.DropDownItems?.Clear();
             base.destroy();
             progressLitener?.Dispose();
@@ -554,12 +554,12 @@ namespace Positions
                 _watchlistListCtrl?.Repopulate();
                 return;
             }
-            if (!Core2.AppContext.AppSession().GetSettings().GetFavorites().ContainsName(_watchlistListCtrl.SelectedListName))
+            if (!Core2.AppContext.Instance.GetSettings().GetFavorites().ContainsName(_watchlistListCtrl.SelectedListName))
             {
                 _watchlistListCtrl.Repopulate();
                 return;
             }
-            var favoriteObject = Core2.AppContext.AppSession().GetSettings().GetFavorites()[_watchlistListCtrl.SelectedListName];
+            var favoriteObject = Core2.AppContext.Instance.GetSettings().GetFavorites()[_watchlistListCtrl.SelectedListName];
             var favoriteTypeEnum = favoriteObject.ListType;
             // Restored symbols are merged only for lists other than equation constituents. For
             // those lists they are cleared afterwards, so the merge happens once.
@@ -617,7 +617,7 @@ namespace Positions
         {
             // Choosing a list replaces the rows with that list's instruments (populate mode). None
             // as the search type never matches an existing row, so every item gets its own row.
-            LookupInstruments(new List<InstrumentItem>(Core2.AppContext.AppSession().GetSettings().GetFavorites()[_watchlistListCtrl.SelectedListName2].Instruments), true, SearchInstrumentType.None);
+            LookupInstruments(new List<InstrumentItem>(Core2.AppContext.Instance.GetSettings().GetFavorites()[_watchlistListCtrl.SelectedListName2].Instruments), true, SearchInstrumentType.None);
         }
 
         private void WatchlistControl_SymbolsDropped(object event_sender, EventArgs e)
@@ -674,7 +674,7 @@ namespace Positions
                 return;
             }
 
-            if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected)
+            if (!Core2.AppContext.Instance.FeatureFlags.IsConnected)
                 return;
 
             try
@@ -1277,7 +1277,7 @@ namespace Positions
                         }
                         else
                         {
-                            WatchlistItem rnew = new WatchlistItem(description, Core2.AppContext.AppSession().GetSettings()) { IsUserEditable = false, Comment = comment };
+                            WatchlistItem rnew = new WatchlistItem(description, Core2.AppContext.Instance.GetSettings()) { IsUserEditable = false, Comment = comment };
                             rnew.ResolveInstrument(searchInstrumentType);
                             //catch symbols out of throttle limit 
                             if (exceededLimitNonFixedList && rnew.Instrument != null)

@@ -222,7 +222,7 @@ namespace ProjectWizard
 				return parameterRange;
 			}
 		}
-		internal OptimizerItem() : base( Core2.AppContext.AppSession().GetSettings() )
+		internal OptimizerItem() : base( Core2.AppContext.Instance.GetSettings() )
 		{
 			enabled = true;
 		}
@@ -436,7 +436,7 @@ namespace ProjectWizard
 		{
 			return dataTypes[columnIndex];
 		}
-		internal ConstraintItem() : base( Core2.AppContext.AppSession().GetSettings() )
+		internal ConstraintItem() : base( Core2.AppContext.Instance.GetSettings() )
 		{
 			constraint = new com.TalnoNor.Trading.controls.builder.cache.ValueConstration( com.TalnoNor.Trading.controls.builder.cache.Target.ProfitFactor, com.TalnoNor.Trading.controls.builder.cache.CompareMode.MoreOrEqual, 1.0 );
 			extraNames = new List<string>();
@@ -567,7 +567,7 @@ namespace ProjectWizard
 				return target;
 			}
 		}
-		internal TargetRow() : base( Core2.AppContext.AppSession().GetSettings() )
+		internal TargetRow() : base( Core2.AppContext.Instance.GetSettings() )
 		{
 		}
 		internal TargetRow( OptTarget value ) : this()

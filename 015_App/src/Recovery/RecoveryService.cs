@@ -9,7 +9,7 @@ namespace Recovery
     {
         public static void StartRecovery()
         {
-            Core2.AppContext.AppSession().AccountData.Manager?.LoadStrategies();
+            Core2.AppContext.Instance.AccountData.Manager?.LoadStrategies();
         }
     }
 }

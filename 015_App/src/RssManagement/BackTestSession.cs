@@ -32,7 +32,7 @@ namespace RssManagement
 		/// <summary>The builder's strategies are written out with the workspace (the trading data manager's file of them).</summary>
 		public void SaveState()
 		{
-			Core2.AppContext.AppSession().AccountData.Manager?.SaveStrategies();
+			Core2.AppContext.Instance.AccountData.Manager?.SaveStrategies();
 		}
 	}
 }

@@ -36,7 +36,7 @@ namespace Scalper
                 // in the cache, the fallback is two decimals plus the currency code.
                 if (position.GetInstrument().IsCurrencyPriced)
                 {
-                    var asset = Core2.AppContext.AppSession()
+                    var asset = Core2.AppContext.Instance
                         .AccountData.DCache.FindAssetByName(position.GetCurrency());
                     if (asset == null)
                     {

@@ -57,7 +57,7 @@ namespace Scalper
 		{
 			get
 			{
-				if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
+				if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
 					return ((BaseOrderPosition)this.Order).GetQuantity() * ((BaseOrderPosition)this.Order).GetInstrument().LotSize;
 				else
 					return ((BaseOrderPosition)this.Order)?.GetQuantity() ?? 0;
@@ -277,7 +277,7 @@ namespace Scalper
 			if (Order == null)
 				return string.Empty;
 			string quantityInfo = PriceFormatter.FormatVolume(((BaseOrderPosition)this.Order).Instrument, OrderQty,
-				Core2.AppContext.AppSession().GetSettings().IsQuantityInLots,
+				Core2.AppContext.Instance.GetSettings().IsQuantityInLots,
 				((BaseOrderPosition)Order).QuantityFormat);
 			if (isAbbreviate)
 			{
@@ -288,10 +288,10 @@ namespace Scalper
 			if (Order.GetTimeInForce() == TimeInForceGtd ||
 			    Order.GetTimeInForce() == TimeInForceGtt)
 			{
-				DateTime expDatetime = Core2.AppContext.AppSession().GetSettings().ConvertToAccountTime(Order.GetExpireTime(), ((BaseOrderPosition) Order).GetAccount());
+				DateTime expDatetime = Core2.AppContext.Instance.GetSettings().ConvertToAccountTime(Order.GetExpireTime(), ((BaseOrderPosition) Order).GetAccount());
 				// GTT expiry always shows the time. GTD shows the time only when the account has
 				// the matching function, and otherwise shows just the date.
-				string expDatetimeString = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") || Order.GetTimeInForce() == TimeInForceGtt
+				string expDatetimeString = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") || Order.GetTimeInForce() == TimeInForceGtt
 					? expDatetime.ToString("dd.MM.yyyy HH:mm")
 					: expDatetime.ToShortDateString();
 				validityInfo += " (" + expDatetimeString + ")";

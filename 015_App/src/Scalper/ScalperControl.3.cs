@@ -163,7 +163,7 @@ namespace Scalper
 			refreshTimer = new System.Threading.Timer(OnRefreshTimerTick);
 			refreshTimer.Change(100, 200);
 			stopOnShow = true;
-			orderBuilder = new Trading.Orders.OrderBuilder(Core2.AppContext.AppSession().AccountData);
+			orderBuilder = new Trading.Orders.OrderBuilder(Core2.AppContext.Instance.AccountData);
 			orderBuilder.SetSource(10030);
 			orderBuilder.SetOrderOpenedCallback(new Action<string>(ParseOpenedOrderId));
 			orderBuilder.SetGroupCheck(new Func<System.Collections.Generic.List<MamAccount>, OrderTypes.AccountGroup, string, bool>(OrderSupport.OrderDialogs.ConfirmGroupOrder));
@@ -173,14 +173,14 @@ namespace Scalper
 			// order book's (GetOrders()): OrderOpened, PositionOpened, PositionModified, OrderChanged
 			// (an order updated), PositionClosed, PositionUpdated, OrderRemoved; a position's removal is
 			// the data cache's RemovePositionEvent (the book's PositionClosed2).
-			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderOpened += new Action<DataCache, Order>(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionModified += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderChanged += new TradeHistory.OrderEventHandler(HandleOrderUpdated);
-			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionClosed += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.PositionUpdated += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.OrderRemoved += new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.DCache.RemovePositionEvent += new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
+			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderOpened += new Action<DataCache, Order>(HandleBaseOrderChanged);
+			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionModified += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderChanged += new TradeHistory.OrderEventHandler(HandleOrderUpdated);
+			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionClosed += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionUpdated += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved += new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
+			Core2.AppContext.Instance.AccountData.DCache.RemovePositionEvent += new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
 			PrimarySwitcher = PopUpType.None;
 			SecondarySwitcher = PopUpType.None;
 			productType = com.TalnoNor.Trading.controls.element.Scalper.ScalperProductType.GeneralDefaults;

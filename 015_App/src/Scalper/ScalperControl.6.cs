@@ -68,7 +68,7 @@ namespace Scalper
 
 			// When the account has FUNCTION_USERSADMIN, fromScreen is sent as null instead of an
 			// empty string.
-			if (AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
+			if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
 				fromScreen = null;
 
 			OrderProcessor orderProcessor = ((OrderBase)position).GetDataCache().GetOrderProcessor();

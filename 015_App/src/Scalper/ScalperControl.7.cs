@@ -458,7 +458,7 @@ namespace Scalper
                         }
                         orderEntryBase.SetSlTp(value);
                     }
-                    if (orderEntryBase.Validate(Core2.AppContext.AppSession().GetSettings(), true))
+                    if (orderEntryBase.Validate(Core2.AppContext.Instance.GetSettings(), true))
                     {
                         // Any source other than these three is reported as placed from the
                         // scalper. After sending, the source is reset to the default for the next

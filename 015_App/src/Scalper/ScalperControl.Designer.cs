@@ -164,7 +164,7 @@ namespace Scalper
                         DefaultValue = 0,
                         ArgAsObject = new object[] {
                         new ComboItem(Charting.Localization2.Translate("ScalperProductType.GeneralDefaults"), -1) }
-                        .Concat(Core2.AppContext.AppSession().AccountData.DCache.ProductTypes
+                        .Concat(Core2.AppContext.Instance.AccountData.DCache.ProductTypes
                             .Select((j) => (object)new ComboItem(Charting.Localization2.Translate("ProductType." + j.ToString()), (int)j))).ToArray()
                     });
                     var limitPositionPr = new PropertyItem("property.LimitPosition", ((decimal)limitPosition).ToString(),
@@ -451,7 +451,7 @@ namespace Scalper
                     DefaultValue = 0,
                     ArgAsObject = new object[] {
                         new ComboItem(Localizer.GetString(
-                            "MDLotsMode.General", new string[] { Core2.AppContext.AppSession().GetSettings().IsQuantityInLots?
+                            "MDLotsMode.General", new string[] { Core2.AppContext.Instance.GetSettings().IsQuantityInLots?
                             Charting.Localization2.Translate("MDLotsMode.General.lots"):
                             Charting.Localization2.Translate("MDLotsMode.General.real size") }, null), 0),
                         new ComboItem(Charting.Localization2.Translate("MDLotsMode.RealSize"), 1),

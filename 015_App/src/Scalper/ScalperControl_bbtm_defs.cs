@@ -58,10 +58,10 @@ namespace Scalper
 					string externalId = order.GetExternalOrderId();
 
 					// The parent trade is looked up by linked id, then by external id.
-					ITrade current = Core2.AppContext.AppSession().AccountData.GetTrades().FindById(order.GetLinkedOrderId());
+					ITrade current = Core2.AppContext.Instance.AccountData.GetTrades().FindById(order.GetLinkedOrderId());
 					if (current == null)
 					{
-						current = Core2.AppContext.AppSession().AccountData.GetTrades().FindByExternalId(externalId);
+						current = Core2.AppContext.Instance.AccountData.GetTrades().FindByExternalId(externalId);
 					}
 
 					Order linkedOrder = current as Order;

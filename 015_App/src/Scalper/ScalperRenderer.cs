@@ -1513,7 +1513,7 @@ namespace Scalper
         /// </summary>
         private string FormatAmount(GAIB ins, double amount)
         {
-            bool isLot = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
+            bool isLot = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
             if (lotsMode == LotsMode.Lots)
             {
                 isLot = true;
@@ -1901,7 +1901,7 @@ namespace Scalper
             var unusedColor = new List<string>();
             foreach (var item in orderBrushes.Keys)
             {
-                Order cachedOrder = Core2.AppContext.AppSession().AccountData.DCache.OpenOrdersCache.FindOrder(item);
+                Order cachedOrder = Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.FindOrder(item);
                 if (cachedOrder == null || cachedOrder.GetBindToId() == "-1" || cachedOrder.IsSLOrder || cachedOrder.IsTPOrder)
                 {
                     // The fallback brush is shared and never enters the free pool. The Contains

@@ -417,15 +417,15 @@ namespace Scalper
                 {
                     return String.Empty;
                 }
-                String str = PriceFormatter.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Core2.AppContext.AppSession().GetSettings().IsQuantityInLots, this.ParentOrder.ProductType);
+                String str = PriceFormatter.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Core2.AppContext.Instance.GetSettings().IsQuantityInLots, this.ParentOrder.ProductType);
                 string key = "property." + ActiveTradeManager.GetTifName(this.ParentOrder.GetTimeInForce());
                 string str2 = Localization2.Translate(key);
                 // For TIF codes 11003 and 11005 the expiry is appended. Code 11005 always shows
                 // time; 11003 shows time only when the account has FUNCTION_SHOW_TIME_FOR_GTD.
                 if (this.ParentOrder.GetTimeInForce() == 11003 || this.ParentOrder.GetTimeInForce() == 11005)
                 {
-                    DateTime expiry = Core2.AppContext.AppSession().GetSettings().ToLocalTime(this.ParentOrder.ExpireTime, this.ParentOrder.GetDataCache());
-                    string str3 = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") && this.ParentOrder.GetTimeInForce() != 11005 ? expiry.ToShortDateString() : expiry.ToString("dd.MM.yyyy HH:mm");
+                    DateTime expiry = Core2.AppContext.Instance.GetSettings().ToLocalTime(this.ParentOrder.ExpireTime, this.ParentOrder.GetDataCache());
+                    string str3 = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") && this.ParentOrder.GetTimeInForce() != 11005 ? expiry.ToShortDateString() : expiry.ToString("dd.MM.yyyy HH:mm");
                     str2 = str2 + " (" + str3 + ")";
                 }
                 return str + " " + str2;

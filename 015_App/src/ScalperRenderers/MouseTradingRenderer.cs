@@ -165,15 +165,15 @@ namespace ScalperRenderers
             this.visualTradingController = visualTradingController;
             this.toolTipRenderer = toolTipRenderer;
 
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().AddOrderUpdatedHandler( new Action<DataCache, Order>( OnOrderUpdated ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().AddOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionUpdatedHandler( new AccountChangedHandler( OnPositionUpdated ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionRemovedHandler( new PositionChangedHandler( OnOrderRemoved ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().AddTakeProfitAddedHandler( new Action<DataCache, IPosition>( OnTakeProfitAdded ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().AddTakeProfitRemovedHandler( new Action<DataCache, IPosition>( OnTakeProfitRemoved ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().AddStopLossAddedHandler( new Action<DataCache, IPosition>( OnStopLossAdded ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().AddStopLossRemovedHandler( new Action<DataCache, IPosition>( OnStopLossRemoved ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().AddOrderUpdatedHandler( new Action<DataCache, Order>( OnOrderUpdated ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().AddOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionUpdatedHandler( new AccountChangedHandler( OnPositionUpdated ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionRemovedHandler( new PositionChangedHandler( OnOrderRemoved ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().AddTakeProfitAddedHandler( new Action<DataCache, IPosition>( OnTakeProfitAdded ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().AddTakeProfitRemovedHandler( new Action<DataCache, IPosition>( OnTakeProfitRemoved ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().AddStopLossAddedHandler( new Action<DataCache, IPosition>( OnStopLossAdded ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().AddStopLossRemovedHandler( new Action<DataCache, IPosition>( OnStopLossRemoved ) );
 
             model.PriceScrolled += OnPriceScrolled;
 
@@ -682,13 +682,13 @@ namespace ScalperRenderers
             toolIdToToolCollection.Clear();
             toolIdToPriceCollection.Clear();
             FlushPendingTools( true );
-            foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( Model.Instrument, Model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
+            foreach( Order order in Core2.AppContext.Instance.AccountData.GetTradingCache().GetOrders( Model.Instrument, Model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
             {
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) )
                     PlaceOrderTool( order, null );
             }
 
-            foreach( IPosition position in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
+            foreach( IPosition position in Core2.AppContext.Instance.AccountData.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
             {
                 PlaceOrderTool( (BaseOrderPosition)position, null );
             }
@@ -696,7 +696,7 @@ namespace ScalperRenderers
 
         public void RebuildTools()
         {
-            foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( Model.Instrument, Model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
+            foreach( Order order in Core2.AppContext.Instance.AccountData.GetTradingCache().GetOrders( Model.Instrument, Model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
             {
                 BaseTradingTool orderBaseTool;
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) && scalperRenderer.toolIdToToolCollection.TryGetValue( order.GetId(), out orderBaseTool ) )
@@ -744,7 +744,7 @@ namespace ScalperRenderers
                 }
             }
 
-            foreach( IPosition position in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
+            foreach( IPosition position in Core2.AppContext.Instance.AccountData.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
             {
                 BaseTradingTool positionBaseTool;
                 if( scalperRenderer.toolIdToToolCollection.TryGetValue( ( (BaseOrderPosition)position ).GetId(), out positionBaseTool ) )
@@ -1421,15 +1421,15 @@ namespace ScalperRenderers
         public override void Dispose()
         {
             base.Dispose();
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().RemoveOrderUpdatedHandler( new Action<DataCache, Order>( OnOrderUpdated ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().RemoveOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionRemovedHandler( new PositionChangedHandler( OnOrderRemoved ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionUpdatedHandler( new AccountChangedHandler( OnPositionUpdated ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().RemoveTakeProfitAddedHandler( new Action<DataCache, IPosition>( OnTakeProfitAdded ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().RemoveTakeProfitRemovedHandler( new Action<DataCache, IPosition>( OnTakeProfitRemoved ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().RemoveStopLossAddedHandler( new Action<DataCache, IPosition>( OnStopLossAdded ) );
-            Core2.AppContext.AppSession().AccountData.GetTradingCache().RemoveStopLossRemovedHandler( new Action<DataCache, IPosition>( OnStopLossRemoved ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveOrderUpdatedHandler( new Action<DataCache, Order>( OnOrderUpdated ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionRemovedHandler( new PositionChangedHandler( OnOrderRemoved ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionUpdatedHandler( new AccountChangedHandler( OnPositionUpdated ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveTakeProfitAddedHandler( new Action<DataCache, IPosition>( OnTakeProfitAdded ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveTakeProfitRemovedHandler( new Action<DataCache, IPosition>( OnTakeProfitRemoved ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveStopLossAddedHandler( new Action<DataCache, IPosition>( OnStopLossAdded ) );
+            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveStopLossRemovedHandler( new Action<DataCache, IPosition>( OnStopLossRemoved ) );
 
             scalperRenderer = null;
             Model.PriceScrolled -= OnPriceScrolled;

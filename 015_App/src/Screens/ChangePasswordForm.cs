@@ -461,12 +461,12 @@ namespace Screens
 			cache.GetAccountManager().SetPasswordFromPm(SecureStringHelper.ToSecureString(((Control)newPasswordTextBox).Text));
 			try
 			{
-				for (int i = 0; i < Core2.AppContext.AppSession().GetVendorConnectionManager().Connections.Count; i++)
+				for (int i = 0; i < Core2.AppContext.Instance.GetVendorConnectionManager().Connections.Count; i++)
 				{
-					if (Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i].GetId() == cache.RouteName
-						&& Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i].IsAuto())
+					if (Core2.AppContext.Instance.GetVendorConnectionManager().Connections[i].GetId() == cache.RouteName
+						&& Core2.AppContext.Instance.GetVendorConnectionManager().Connections[i].IsAuto())
 					{
-						Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i]
+						Core2.AppContext.Instance.GetVendorConnectionManager().Connections[i]
 							.SetPasswordSecure(SecureStringHelper.ToSecureString(((Control)newPasswordTextBox).Text));
 						break;
 					}
@@ -493,9 +493,9 @@ namespace Screens
 		{
 			// Only the first connection decides the server type. On a Single-type server, a change
 			// is allowed only when the account data contains ALLOW_CHANGE_PASSWORD.
-			if (Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[0]
+			if (Core2.AppContext.Instance.GetVendorConnectionManager().Connections[0]
 				.GetTradeServerType() != TradeServerType.Single
-				|| Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("ALLOW_CHANGE_PASSWORD"))
+				|| Core2.AppContext.Instance.AccountData.IsFunctionAllowed("ALLOW_CHANGE_PASSWORD"))
 			{
 				changePwd(null);
 			}

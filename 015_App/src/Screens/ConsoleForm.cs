@@ -58,7 +58,7 @@ namespace Screens
 			// Assumes at least one language is returned. Selecting index 0 of an empty list
 			// throws.
 			this.saveKeysComboBox.SelectedIndex = 0;
-			((Control)this.saveIniButton).Text = "Save " + Core2.AppContext.AppSession().GetIniFileName();
+			((Control)this.saveIniButton).Text = "Save " + Core2.AppContext.Instance.GetIniFileName();
 			// Values are pushed through SetNumericValue, presumably to respect the control's
 			// range: max bars is 100000 to 10000000, ping timeout at least 1000 ms, and ping
 			// period at least 100 ms.
@@ -259,7 +259,7 @@ namespace Screens
 				}
 				// The settings are saved first so the file read back here reflects the current
 				// session before logins and paths are stripped from the copy.
-				XmlDocument xmlDocument = Resources.SettingsXml.LoadDocument(System.IO.Path.Combine(Resources.ProjectPaths.AppDataAppFolder, Core2.AppContext.AppSession().GetIniFileName()));
+				XmlDocument xmlDocument = Resources.SettingsXml.LoadDocument(System.IO.Path.Combine(Resources.ProjectPaths.AppDataAppFolder, Core2.AppContext.Instance.GetIniFileName()));
 				// Standalone mode only clears four path-like properties. The full client also
 				// strips logins, passwords, account data and caches.
 				if (Utils.IsBuilderApplication)
@@ -272,7 +272,7 @@ namespace Screens
 				}
 				SaveFileDialog saveFileDialog = new SaveFileDialog();
 				saveFileDialog.Filter = "ini files | *.ini";
-				saveFileDialog.FileName = System.IO.Path.GetFileNameWithoutExtension(Core2.AppContext.AppSession().GetIniFileName());
+				saveFileDialog.FileName = System.IO.Path.GetFileNameWithoutExtension(Core2.AppContext.Instance.GetIniFileName());
 				saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 				if (saveFileDialog.ShowDialog() == DialogResult.OK)
 				{

@@ -42,7 +42,7 @@ namespace Screens
 		{
 			if (group is AccountInfoBarGroup)
 			{
-				return Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_ACCOUNTS");
+				return Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_ACCOUNTS");
 			}
 			return true;
 		}

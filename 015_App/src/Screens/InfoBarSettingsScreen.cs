@@ -227,7 +227,7 @@ namespace Screens
                 // A feature is offered if it is already checked or if its id is among the
                 // available features in the session cache. A checked feature therefore stays
                 // reachable so it can be unchecked.
-                tsmiInstrumentFeature.Available = option.IsChecked() || Core2.AppContext.AppSession().GetSettings().AvailableFeatureIds.Contains(option.GetFeature().Id);
+                tsmiInstrumentFeature.Available = option.IsChecked() || Core2.AppContext.Instance.GetSettings().AvailableFeatureIds.Contains(option.GetFeature().Id);
                 tsmiInstrumentFeature.Click += FeatureMenuItemClick;
                 instrumentFeaturesMenuItem.DropDownItems.Add(tsmiInstrumentFeature);
                 instrumentFeaturesMenuItem.DropDown.Closing += FeaturesDropDownClosing;
@@ -556,14 +556,14 @@ namespace Screens
                     // With no stored accounts, the editor starts with the accounts matching the
                     // default account.
                     if (accountInfoBar.Accounts == null || !accountInfoBar.Accounts.Any())
-                        accounts = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccounts(Utils.CurrentAccountLogin).ToList();
+                        accounts = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccounts(Utils.CurrentAccountLogin).ToList();
                     else
                         accounts = GetAccounts(accountInfoBar.Accounts);
 
                     // The account selector sits in a visible category only when the store has more
                     // than one account. With one account it is hidden, and ChangeInfoBarFieldData
                     // stores the default account instead.
-                    PropertyItem accountInfoBarProperty = new PropertyItem("Account", new AccountListValue(accounts, accountInfoBar.GetAggregate()), 206, Core2.AppContext.AppSession().AccountData.GetAccountCache().GetAccounts().Count > 1 ? "property.appearance" : "property.hidden")
+                    PropertyItem accountInfoBarProperty = new PropertyItem("Account", new AccountListValue(accounts, accountInfoBar.GetAggregate()), 206, Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccounts().Count > 1 ? "property.appearance" : "property.hidden")
                     {
                         IsReadOnly = true,
                         ControlIsBrowsable = true,
@@ -576,9 +576,9 @@ namespace Screens
                     List<string> accountsInfoBarView = accountInfoBar.GetEntries().Select(d => ((InfoBarValue)d).HeaderKey).ToList();
                     var groupedAccounts = new Dictionary<string, List<AccountFieldInfo>>();
 
-                    foreach (Account acc in Core2.AppContext.AppSession().AccountData.GetAccountCache().GetAccounts())
+                    foreach (Account acc in Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccounts())
                     {
-                        AccountRow balance = new AccountRow(acc, Core2.AppContext.AppSession().GetSettings(), acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
+                        AccountRow balance = new AccountRow(acc, Core2.AppContext.Instance.GetSettings(), acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
                         // Keys are grouped by header, and a key with an empty header is skipped.
                         // The same key can come from several accounts, so duplicates are removed
                         // below.
@@ -631,7 +631,7 @@ namespace Screens
                     };
                     properties.Add(symbolsProperty);
 
-                    using (WatchlistItem watchlistItem = new WatchlistItem(Core2.AppContext.AppSession().GetSettings()))
+                    using (WatchlistItem watchlistItem = new WatchlistItem(Core2.AppContext.Instance.GetSettings()))
                     {
                         for (int column = 0; column < watchlistItem.ColumnCount(); column++)
                         {
@@ -701,7 +701,7 @@ namespace Screens
 
                         // The account selection is read only when the selector was visible,
                         // meaning more than one account. Otherwise the default account is stored.
-                        if (Core2.AppContext.AppSession().AccountData.GetAccountCache().GetAccounts().Count > 1)
+                        if (Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccounts().Count > 1)
                         {
                             PropertyItem accountProperty = PropertyItem.Find(properties, "Account");
                             if (accountProperty != null)

@@ -146,7 +146,7 @@ namespace Screens
 
             public void OpenDealTicket()
             {
-                App.Panels.AccessControl.Instance?.ShowEventDialog(dealTicket.ReportMessage, Core2.AppContext.AppSession().GetSettings(), Core2.AppContext.AppSession().AccountData.DCache);
+                App.Panels.AccessControl.Instance?.ShowEventDialog(dealTicket.ReportMessage, Core2.AppContext.Instance.GetSettings(), Core2.AppContext.Instance.AccountData.DCache);
             }
         }
 

@@ -220,7 +220,7 @@ namespace Screens {
 
 			if (pendingReportMessages.Count > 0) {
 				for (int i = 0; i < pendingReportMessages.Count; i++) {
-					OnReportMessage(Core2.AppContext.AppSession().AccountData.DCache, pendingReportMessages[i]);
+					OnReportMessage(Core2.AppContext.Instance.AccountData.DCache, pendingReportMessages[i]);
 				}
 
 				pendingReportMessages.Clear();
@@ -257,12 +257,12 @@ namespace Screens {
 			var watch = Stopwatch.StartNew();
 			// Both waits are started before any await, so their handlers are attached before the
 			// custom-group request runs and an early echo for either list is not missed.
-			var initPositionRequestCache = WaitForUserListAsync(Core2.AppContext.AppSession().AccountData.DCache, 0, UserLists.UserListType.PositionRequest);
-			var initOrderRequestCache = WaitForUserListAsync(Core2.AppContext.AppSession().AccountData.DCache, 0, UserLists.UserListType.OrderRequest);
+			var initPositionRequestCache = WaitForUserListAsync(Core2.AppContext.Instance.AccountData.DCache, 0, UserLists.UserListType.PositionRequest);
+			var initOrderRequestCache = WaitForUserListAsync(Core2.AppContext.Instance.AccountData.DCache, 0, UserLists.UserListType.OrderRequest);
 			try
 			{
 				if (HasCustomGroupCache())
-					await WaitForUserListAsync(Core2.AppContext.AppSession().AccountData.DCache, 1, UserLists.UserListType.CustomGroupRequest);
+					await WaitForUserListAsync(Core2.AppContext.Instance.AccountData.DCache, 1, UserLists.UserListType.CustomGroupRequest);
 
 				await initPositionRequestCache;
 				await initOrderRequestCache;
@@ -361,11 +361,11 @@ namespace Screens {
 					Resources.SettingsXml.Add(TradeHistory.TradeApplication.Instance.Connections.ConnectionsNode);
 					Resources.SettingsXml.Add(WorkspaceState);
 					Resources.SettingsXml.Add(Docking.WorkspaceSettings);
-					var ofd = Core2.AppContext.AppSession().AccountData.SaveToXml();
+					var ofd = Core2.AppContext.Instance.AccountData.SaveToXml();
 					if (ofd != null)
 						Resources.SettingsXml.Add(ofd);
 
-					Resources.SettingsXml.Add(Core2.AppContext.AppSession().UserSettings().ToXml());
+					Resources.SettingsXml.Add(Core2.AppContext.Instance.UserSettings().ToXml());
 					Resources.SettingsXml.Add(AccountSelection.KeyGestureParser.Current().SettingsNode);
 
 					if (AccountDetailsWidget != null)
@@ -417,7 +417,7 @@ namespace Screens {
 				AccountPerformance.IAccountPerformItems.Flush();
 
 				Save(false);
-				Core2.AppContext.AppSession().Shutdown();
+				Core2.AppContext.Instance.Shutdown();
 			}
 			catch { }
 		}

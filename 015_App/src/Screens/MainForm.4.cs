@@ -42,20 +42,20 @@ namespace Screens
 				workspace = null;
 			}
 			List<App.Alerts.OvernightMarginMessage> list = null;
-			if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.pendingChatMessages.Count > 0)
+			if (Core2.AppContext.Instance.AccountData.DCache != null && Core2.AppContext.Instance.AccountData.DCache.pendingChatMessages.Count > 0)
 			{
 				// The queue is copied and cleared under its own lock, so notifications added by
 				// other threads are neither lost nor shown twice. Pop-ups are shown only after the
 				// lock is released.
-				lock (Core2.AppContext.AppSession().AccountData.DCache.pendingChatMessages)
+				lock (Core2.AppContext.Instance.AccountData.DCache.pendingChatMessages)
 				{
 					// Admin users have the queue cleared without seeing it, so their notifications
 					// are dropped rather than kept for later.
-					if (!Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN"))
+					if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN"))
 					{
-						list = new List<App.Alerts.OvernightMarginMessage>(Core2.AppContext.AppSession().AccountData.DCache.pendingChatMessages);
+						list = new List<App.Alerts.OvernightMarginMessage>(Core2.AppContext.Instance.AccountData.DCache.pendingChatMessages);
 					}
-					Core2.AppContext.AppSession().AccountData.DCache.pendingChatMessages.Clear();
+					Core2.AppContext.Instance.AccountData.DCache.pendingChatMessages.Clear();
 				}
 				// When the handler flag is off, the copied notifications are discarded, because
 				// the queue has already been cleared.
@@ -148,11 +148,11 @@ namespace Screens
 					Tooltiper.Instance.Tick();
 					if (_miInsertOrders != null)
 					{
-						_miInsertOrders.Enabled = (Core2.AppContext.AppSession().AccountData.GetSelection().GetSelectedItems().Count > 0);
+						_miInsertOrders.Enabled = (Core2.AppContext.Instance.AccountData.GetSelection().GetSelectedItems().Count > 0);
 					}
 					if (_miInsertProtectiveOrders != null)
 					{
-						_miInsertProtectiveOrders.Enabled = (Core2.AppContext.AppSession().AccountData.GetSelection().GetSelectedItems(true).Count > 0);
+						_miInsertProtectiveOrders.Enabled = (Core2.AppContext.Instance.AccountData.GetSelection().GetSelectedItems(true).Count > 0);
 					}
 					if (_quickOrdering != null)
 					{
@@ -160,11 +160,11 @@ namespace Screens
 					}
 					if (_miChart != null)
 					{
-						_miChart.Enabled = (Core2.AppContext.AppSession().AccountData.GetSelection().GetSelectedItems().Count > 0);
+						_miChart.Enabled = (Core2.AppContext.Instance.AccountData.GetSelection().GetSelectedItems().Count > 0);
 					}
 					if (_miChartProtected != null)
 					{
-						_miChartProtected.Enabled = (Core2.AppContext.AppSession().AccountData.GetSelection().GetSelectedItems(true).Count > 0);
+						_miChartProtected.Enabled = (Core2.AppContext.Instance.AccountData.GetSelection().GetSelectedItems(true).Count > 0);
 					}
 					if (_quickOrderingProtected != null)
 					{
@@ -248,7 +248,7 @@ namespace Screens
             message = string.Empty;
             caption = string.Empty;
 
-            Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetByAccountLogin(msg.AccountId.ToString());
+            Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(msg.AccountId.ToString());
 
             strings.Add(new string[] { Charting.Localization2.Translate("OvernightMarginNotificationMessage.Account:"), account != null ? account.AccountLogin : "" });
             strings.Add(new string[] { Charting.Localization2.Translate("OvernightMarginNotificationMessage.Margin available:"), msg.CurrentMargin.ToString("f2") });
@@ -261,7 +261,7 @@ namespace Screens
             strings.Add(new string[] { Charting.Localization2.Translate("OvernightMarginNotificationMessage.Overnight margin available:"), ovmarginAv.ToString("f2") });
 
             redText = string.Format(Localizer.GetString("OvernightMarginNotificationMessage.Warning",
-                new string[] { Core2.AppContext.AppSession().GetHolidays().GetLastTradingTime(msg.Date.AddYears(4), Core2.AppContext.AppSession().AccountData.DCache).ToShortTimeString() }, null));
+                new string[] { Core2.AppContext.Instance.GetHolidays().GetLastTradingTime(msg.Date.AddYears(4), Core2.AppContext.Instance.AccountData.DCache).ToShortTimeString() }, null));
 
             caption = Charting.Localization2.Translate("OvernightMarginNotificationMessage.Overnight coeficient changing");
             // A negative overnight margin picks the long message, and zero or more picks the short

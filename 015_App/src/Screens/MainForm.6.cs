@@ -102,7 +102,7 @@ namespace Screens
     {
       // EvoCode starts only outside safe mode and only for accounts holding the script-builder
       // permission. Otherwise the call does nothing.
-      if (Utils.IsSafeMode || !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER"))
+      if (Utils.IsSafeMode || !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER"))
         return;
       try
       {
@@ -137,9 +137,9 @@ namespace Screens
     {
       try
       {
-        for (int index = 0; index < Core2.AppContext.AppSession().AccountData.GetPerformItems().Count; ++index)
+        for (int index = 0; index < Core2.AppContext.Instance.AccountData.GetPerformItems().Count; ++index)
         {
-          IAccountPerformItems performItems = Core2.AppContext.AppSession().AccountData.GetPerformItems()[index];
+          IAccountPerformItems performItems = Core2.AppContext.Instance.AccountData.GetPerformItems()[index];
           if (!performItems.IsProcessed() && performItems.GetOrderId() != 0)
             PanelGroup.ProcessPerformItem(performItems);
         }
@@ -186,8 +186,8 @@ namespace Screens
         Utils.Log(ex);
         // The session error log is written only when a session and its account data exist, which
         // may not hold early in startup.
-        if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData != null)
-          Core2.AppContext.AppSession().AccountData.ErrorLog.Add(ex);
+        if (Core2.AppContext.Instance != null && Core2.AppContext.Instance.AccountData != null)
+          Core2.AppContext.Instance.AccountData.ErrorLog.Add(ex);
         CrashReporter.Report(true, ex, (string) null);
         UnexpectedErrorScreen.ShowScreen();
       }
@@ -316,7 +316,7 @@ namespace Screens
     public void ShowTooltip(Resources.ITooltip tooltip)
     {
       ReportMessageTooltip reportTooltip = tooltip as ReportMessageTooltip;
-      bool flag1 = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("TERMINAL_HTML");
+      bool flag1 = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML");
       // Triggered events follow the event-dialog setting. Every other notice, including ones that
       // are not report messages, follows the report-dialog setting.
       bool flag2 = reportTooltip != null && reportTooltip.ReportMessage.GetStatus() == Instruments2.EventStatus.Triggered ? NotificationSettings.ShowEventDialogs : NotificationSettings.ShowReportDialogs;
@@ -324,7 +324,7 @@ namespace Screens
       // to be a ReportMessageTooltip.
       if (tooltip.TooltipType == Resources.TooltipType.ToastrControl && flag2)
       {
-        AccessControl.Instance.ShowEventDialog(reportTooltip.ReportMessage, Core2.AppContext.AppSession().GetSettings(), Core2.AppContext.AppSession().AccountData.DCache);
+        AccessControl.Instance.ShowEventDialog(reportTooltip.ReportMessage, Core2.AppContext.Instance.GetSettings(), Core2.AppContext.Instance.AccountData.DCache);
       }
       else
       {
@@ -370,7 +370,7 @@ namespace Screens
           else
             MessageInfoDialog.Show(messageInfo);
         }
-        Core2.AppContext.AppSession().AccountData.DCache.GetMessageInfoStore().AddNotification(messageInfo, true);
+        Core2.AppContext.Instance.AccountData.DCache.GetMessageInfoStore().AddNotification(messageInfo, true);
       }
     }
 
@@ -586,7 +586,7 @@ namespace Screens
           }
           try
           {
-            Core2.AppContext.AppSession().AccountData.ReloadPermissions();
+            Core2.AppContext.Instance.AccountData.ReloadPermissions();
           }
           catch
           {

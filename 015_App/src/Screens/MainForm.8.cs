@@ -446,10 +446,10 @@ namespace Screens
 					{
 						// Once the cache has loaded, the list is replaced and refreshed at once;
 						// before that it is only stored, for later use.
-						if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.IsReady)
+						if (Core2.AppContext.Instance.AccountData.DCache != null && Core2.AppContext.Instance.AccountData.DCache.IsReady)
 						{
 							session.AccountData.MultiSymbols().Replace(list);
-							Core2.AppContext.AppSession().AccountData.MultiSymbols().Refresh();
+							Core2.AppContext.Instance.AccountData.MultiSymbols().Refresh();
 						}
 						else
 						{
@@ -460,7 +460,7 @@ namespace Screens
 				catch
 				{
 				}
-				Core2.AppContext.AppSession().AccountData.LoadSettings(properties);
+				Core2.AppContext.Instance.AccountData.LoadSettings(properties);
 				// Cleared first so that repeated loads do not pile up custom properties; only
 				// items of kind 29 are kept, and a null value becomes an empty string.
 				Utils.customProperties.Clear();
@@ -603,13 +603,13 @@ namespace Screens
 			{
 				try
 				{
-					Core2.AppContext.AppSession().GetSession().TimeZoneIds.Clear();
+					Core2.AppContext.Instance.GetSession().TimeZoneIds.Clear();
 					// The selection is replaced only when the key holds a string, with entries
 					// separated by ';'. For example, "UTC;;Tokyo" gives two ids.
 					string[] array2 = properties3.GetValue().ToString().Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 					foreach (string item2 in array2)
 					{
-						Core2.AppContext.AppSession().GetSession().TimeZoneIds.Add(item2);
+						Core2.AppContext.Instance.GetSession().TimeZoneIds.Add(item2);
 					}
 				}
 				catch
@@ -620,12 +620,12 @@ namespace Screens
 			PropertyItem obj2 = PropertyItem.Find(properties, "instruments_defaults");
 			if (obj2 != null)
 			{
-				Core2.AppContext.AppSession().GetSession().AlertSettings.Load(obj2.GetValue() as string, migrateTriggers);
+				Core2.AppContext.Instance.GetSession().AlertSettings.Load(obj2.GetValue() as string, migrateTriggers);
 			}
 			obj2 = PropertyItem.Find(properties, "rss_sources");
 			if (obj2 != null)
 			{
-				Core2.AppContext.AppSession().GetSession().RssSources().Load(obj2.GetValue() as string);
+				Core2.AppContext.Instance.GetSession().RssSources().Load(obj2.GetValue() as string);
 			}
 			if (!Utils.isWebTerminal)
 			{

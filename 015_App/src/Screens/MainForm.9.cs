@@ -40,26 +40,26 @@ namespace Screens
 			{
 				FilterDataLoader filterDataLoader = new FilterDataLoader();
 				startupScreen?.OnStarting(wasInitialized);
-				await AppContext.AppSession().AccountData.InitializeAsync();
+				await AppContext.Instance.AccountData.InitializeAsync();
 				Account account = null;
 				if (!string.IsNullOrEmpty(Utils.CurrentAccountLogin))
 				{
-					account = AppContext.AppSession().AccountData.GetAccountCache().FindByLogin(Utils.CurrentAccountLogin);
+					account = AppContext.Instance.AccountData.GetAccountCache().FindByLogin(Utils.CurrentAccountLogin);
 				}
 
 				// With no stored login, or one that no longer matches, the first listed account
 				// becomes the current login.
 				if (account == null)
 				{
-					List<Account> accounts = await Task.Run(() => AppContext.AppSession().AccountData.GetAccountCache().GetAccounts(true, true, false));
+					List<Account> accounts = await Task.Run(() => AppContext.Instance.AccountData.GetAccountCache().GetAccounts(true, true, false));
 					if (accounts.Count > 0)
 					{
 						Utils.CurrentAccountLogin = accounts[0].AccountLogin;
 					}
 				}
 
-				AppContext.AppSession().AccountData.PrepareSession();
-				AppContext.AppSession().AccountData.StartUpdates();
+				AppContext.Instance.AccountData.PrepareSession();
+				AppContext.Instance.AccountData.StartUpdates();
 				// ReloadAsync runs on a pool thread and its returned task is awaited by Task.Run's
 				// unwrapping overload.
 				await Task.Run(() => ReloadAsync());
@@ -68,9 +68,9 @@ namespace Screens
 				startupScreen?.OnDataLoaded();
 				// When the instrument list is fixed and the default instrument is not found by
 				// description, the sorted list is built off the UI thread.
-				if (AppContext.AppSession().AccountData.DCache != null && !AppContext.AppSession().AccountData.DCache.Instruments.NonFixedList && (await AppContext.AppSession().AccountData.GetInstrumentCache().GetForLookupByDescriptionAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
+				if (AppContext.Instance.AccountData.DCache != null && !AppContext.Instance.AccountData.DCache.Instruments.NonFixedList && (await AppContext.Instance.AccountData.GetInstrumentCache().GetForLookupByDescriptionAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
 				{
-					await Task.Run(() => AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentsByType(default(InstrumentSortType)));
+					await Task.Run(() => AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByType(default(InstrumentSortType)));
 				}
 
 				Reinitialize();
@@ -90,10 +90,10 @@ namespace Screens
 				{
 					// The provider is read again for the mode below; only the cached field is
 					// null-checked.
-					filterDataLoader.filterDataProvider = AppContext.AppSession().AccountData.GetFilterDataProvider();
+					filterDataLoader.filterDataProvider = AppContext.Instance.AccountData.GetFilterDataProvider();
 					if (filterDataLoader.filterDataProvider != null)
 					{
-						FilterMode filterMode = AppContext.AppSession().AccountData.GetFilterDataProvider().GetFilterMode();
+						FilterMode filterMode = AppContext.Instance.AccountData.GetFilterDataProvider().GetFilterMode();
 						switch (filterMode)
 						{
 						case FilterMode.Account:

@@ -75,7 +75,7 @@ namespace Screens
 			// The stored flag is ANDed with the account permission, so once the user-admin
 			// function is disabled the flag stays false even after the permission returns, until
 			// the property is set again.
-			adminPanelVisible = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN") && adminPanelVisible;
+			adminPanelVisible = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN") && adminPanelVisible;
 			if (infoBar != null)
 			{
 				infoBar.Visible = adminPanelVisible;
@@ -178,7 +178,7 @@ namespace Screens
 			childForms = new HashSet<Form>();
 			statusBarVisible = true;
 			displayMode = 1;
-			session = Core2.AppContext.AppSession();
+			session = Core2.AppContext.Instance;
 			dockManager = Application2.Instance;
 			loadedModuleFiles = new List<string>();
 			pendingMessages = new List<ReportMessage>();
@@ -225,7 +225,7 @@ namespace Screens
 			{
 				initializing = true;
 				new AccessControl(session);
-				Core2.AppContext.AppSession().AccountData.Manager.Connected += OnLoginCompleted;
+				Core2.AppContext.Instance.AccountData.Manager.Connected += OnLoginCompleted;
 				// Set before the remaining steps, so an exception later still leaves the form
 				// marked as initialized.
 				initialized = true;
@@ -260,7 +260,7 @@ namespace Screens
 				XmlNode xmlNode2 = SettingsXml.GetNode("BasketOrderSettings");
 				if (xmlNode2 != null)
 				{
-					Core2.AppContext.AppSession().AccountData.LoadBasketOrderSettings(xmlNode2);
+					Core2.AppContext.Instance.AccountData.LoadBasketOrderSettings(xmlNode2);
 				}
 				XmlNode xmlNode3 = SettingsXml.GetNode("NewStatusBar");
 				if (statusBarControl != null)
@@ -296,8 +296,8 @@ namespace Screens
 				notifyIcon.BalloonTipText = Charting.ActiveTradeManager.GetProductName();
 				notifyIcon.Text = Charting.Localization2.Translate("general.statusbar.clickToRestore") + " " + Charting.ActiveTradeManager.GetProductName();
 				UpdateTitle();
-				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleLoadedHandler(OnModuleLoaded);
-				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleReloadedHandler(OnModuleLoaded);
+				Core2.AppContext.Instance.AccountData.GetModuleLoader().AddModuleLoadedHandler(OnModuleLoaded);
+				Core2.AppContext.Instance.AccountData.GetModuleLoader().AddModuleReloadedHandler(OnModuleLoaded);
 				ChartTools.ToolManager.Instance.ToolsXml = SettingsXml.GetNode("ToolsCache") as XmlElement;
 				AlertManagement.AlertManager.Instance.DefaultSettings.XmlSettings = SettingsXml.GetNode("InstrumentAlertSettings") as XmlElement;
 				// Marks that saved settings have been read; any exception earlier leaves this
@@ -522,14 +522,14 @@ namespace Screens
 			toolStrip.RebuildItems();
 			toolStrip.Localize();
 			accountDetailsWidget?.RefreshAll();
-			Charting.ChartSettings.VolumeBarsDisabled = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
+			Charting.ChartSettings.VolumeBarsDisabled = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
 			ResizeCaptionControls();
 			ReinitializeModules();
 			// The basket is fetched a second time for the reload; when it is null no reload
 			// happens.
-			if (Core2.AppContext.AppSession().AccountData.GetOrderBasket() != null)
+			if (Core2.AppContext.Instance.AccountData.GetOrderBasket() != null)
 			{
-				Core2.AppContext.AppSession().AccountData.GetOrderBasket().Reload();
+				Core2.AppContext.Instance.AccountData.GetOrderBasket().Reload();
 			}
 			if (ReinitializeEvent != null)
 			{

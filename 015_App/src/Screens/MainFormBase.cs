@@ -31,9 +31,9 @@ namespace Screens
             buttonMaximizeRestore = maximizeButton;
 
             cacheBridge = new CacheBridge(this);
-            Core2.AppContext.AppSession().ClientSizeChanged += new System.EventHandler(cacheBridge.OnActivity);
-            Core2.AppContext.AppSession().AccountData.Manager.Connected += new System.EventHandler(multiDataCache_OnLoaded);
-            Core2.AppContext.AppSession().AccountData.OnIsAllowedChanged += new RefreshHandler(multiDataCache_OnIsAllowedChanged);
+            Core2.AppContext.Instance.ClientSizeChanged += new System.EventHandler(cacheBridge.OnActivity);
+            Core2.AppContext.Instance.AccountData.Manager.Connected += new System.EventHandler(multiDataCache_OnLoaded);
+            Core2.AppContext.Instance.AccountData.OnIsAllowedChanged += new RefreshHandler(multiDataCache_OnIsAllowedChanged);
         }
 
         protected virtual void multiDataCache_OnLoaded(object sender, EventArgs e)
@@ -142,7 +142,7 @@ namespace Screens
             try
             {
                 inTimerCallback = true;
-                Core2.AppContext.AppSession().AccountData.ProcessProgramIniAutoSave();
+                Core2.AppContext.Instance.AccountData.ProcessProgramIniAutoSave();
                 Reconnection.ReconnectManager.Instance.CheckConnection();
             }
             catch (Exception error)
@@ -361,7 +361,7 @@ namespace Screens
             }
             else
             {
-                Core2.AppContext.AppSession().Shutdown();
+                Core2.AppContext.Instance.Shutdown();
                 base.Dispose();
             }
         }

@@ -87,7 +87,7 @@ namespace Screens
 			// always gets through the equality check below and draws its properties.
 			selectedCategory = (PropertyCategory)(-1);
 			SetPadding(new Padding(1, 30, 1, 9));
-			ApplicationHost host = Core2.AppContext.AppSession().AccountData;
+			ApplicationHost host = Core2.AppContext.Instance.AccountData;
 			InitializeComponent();
 			addCustomColumnButton.Text = "";
 			addCustomColumnButton.ImageAlign = ContentAlignment.MiddleCenter;
@@ -253,7 +253,7 @@ namespace Screens
 			coloringConditionsTable.QuickFiltersCaption = "propertyScreen.alerts.EmptyColoringConditions";
 			coloringConditionsTable.AddConditionsTooltip = "propertyScreen.ColoringCondition.addButton.tooltip";
 			coloringFillTopPanel.Controls.Add(coloringConditionsTable);
-			SessionSettings sessionSettings = Core2.AppContext.AppSession().GetSettings();
+			SessionSettings sessionSettings = Core2.AppContext.Instance.GetSettings();
 			propertyGrid.GetOrCreateRow(new DataItem("property.Data Style", "", sessionSettings, PropertyCategory.DataStyle));
 			propertyGrid.GetOrCreateRow(new DataItem("property.View", "", sessionSettings, PropertyCategory.View));
 			propertyGrid.GetOrCreateRow(new DataItem("property.Colors", "", sessionSettings, PropertyCategory.Colors));
@@ -569,7 +569,7 @@ namespace Screens
 			bool is_alert_visible = chartPanel != null && chartPanel.ChartSettings.IsAlertsAllowed() && UserSettings.GuiInternalSettings.Current2().IsAlertsAllowed();
 			SetCategoryVisible(is_alert, is_alert_visible);
 			SetCategoryVisible(PropertyCategory.VisualTrading, panel is IPanelLinking && !Localizer.IsHidden("property.Visual Trading"));
-			SetCategoryVisible(PropertyCategory.ChartOE, panel is IPanelLinking && !(panel is BacktesterPanel) && !(panel is BuilderBackTesterPanel) && !Localizer.IsHidden("property.Chart OE") && FeatureToggles.IsTradingAllowed() && !AdvancedChart.IsViewOnly && !Core2.AppContext.AppSession().AccountData.IsFunctionRestricted("PROTECTIVE_ORDERS"));
+			SetCategoryVisible(PropertyCategory.ChartOE, panel is IPanelLinking && !(panel is BacktesterPanel) && !(panel is BuilderBackTesterPanel) && !Localizer.IsHidden("property.Chart OE") && FeatureToggles.IsTradingAllowed() && !AdvancedChart.IsViewOnly && !Core2.AppContext.Instance.AccountData.IsFunctionRestricted("PROTECTIVE_ORDERS"));
 			SetCategoryVisible(PropertyCategory.DataBox, panel is IPanelLinking || panel is PortfolioReturnsChartPanel || panel is PortfolioDrawDownsChartPanel || panel is PortfolioGrowthChartPanel);
 			SetCategoryVisible(PropertyCategory.DataStyle, panel is IPanelLinking || panel is PortfolioReturnsChartPanel || panel is PortfolioDrawDownsChartPanel || panel is PortfolioGrowthChartPanel);
 			SetCategoryVisible(PropertyCategory.Volume, panel is IPanelLinking);
@@ -667,7 +667,7 @@ namespace Screens
 			LoadAlerts();
 			LoadColoringAlerts();
 			bool isCustomRowVisible = !Localizer.IsHidden("screen.columnsManager.AddCustom");
-			bool isAllowCreateCustomRow = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER") || Utils.IsBuilderApplication;
+			bool isAllowCreateCustomRow = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER") || Utils.IsBuilderApplication;
 			// Custom columns need a position store that allows them. The add button additionally
 			// needs the script-builder function or the builder application.
 			if (panel.PositionStore == null || panel.PositionStore != null && !panel.PositionStore.AllowCustomColumns)

@@ -135,7 +135,7 @@ namespace Screens
                 }
                 if (!string.IsNullOrEmpty(_time))
                 {
-                    _time = FormatDateTime(_time, Core2.AppContext.AppSession().GetSettings());
+                    _time = FormatDateTime(_time, Core2.AppContext.Instance.GetSettings());
                 }
                 // The English word "at" is built in here rather than looked up from the localizer.
                 _text = operationType + " " + sumText + " " + account + " at " + _time;
@@ -192,7 +192,7 @@ namespace Screens
                         // looked up by its tradable id to get a display name.
                         if (instrument == reportMessage.Data[i][1])
                         {
-                            var tmpInstrumentInfo = Core2.AppContext.AppSession().AccountData.GetSubscribeResolver().GetInstrumentByTradableIdRouteId(reportMessage.Data[i][1], -1);
+                            var tmpInstrumentInfo = Core2.AppContext.Instance.AccountData.GetSubscribeResolver().GetInstrumentByTradableIdRouteId(reportMessage.Data[i][1], -1);
 
                             if (tmpInstrumentInfo != null)
                             {
@@ -252,7 +252,7 @@ namespace Screens
                 // The raw amount is taken as lots and multiplied by the instrument's LotSize; for
                 // example 3 lots with LotSize 100 show as 300. Account-operation amounts are
                 // already plain sums, so they skip this step.
-                if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots && !bRTTradeNotificationBodyCase 
+                if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots && !bRTTradeNotificationBodyCase 
                     && reportMessage.Instrument != null)
                 {
                     amount = PriceFormatter.FormatAmount(reportMessage.Instrument, Utils.ParseNumber(amount) * reportMessage.Instrument.LotSize, false, productType); // (the quantity text in units; the amount is the notice's number text)
@@ -268,7 +268,7 @@ namespace Screens
                 string timeStr = string.Empty;
                 if (!string.IsNullOrEmpty(_time))
                 {
-                    _time = FormatDateTime(_time, Core2.AppContext.AppSession().GetSettings());
+                    _time = FormatDateTime(_time, Core2.AppContext.Instance.GetSettings());
                     timeStr = Charting.Localization2.Translate("screen.ReportMessageTooltip.CreatedAt");
                     if (reportMessage.Name.ToLower().Contains("modified"))
                         timeStr = Charting.Localization2.Translate("screen.ReportMessageTooltip.ModifiedAt");
@@ -307,7 +307,7 @@ namespace Screens
             }
             if (!string.IsNullOrEmpty(_time))
             {
-                _time = FormatDateTime(_time, Core2.AppContext.AppSession().GetSettings());
+                _time = FormatDateTime(_time, Core2.AppContext.Instance.GetSettings());
             }
 
             _data = UpdateData(reportMessage.Data);
@@ -405,7 +405,7 @@ namespace Screens
 
             // Converts the UTC time into the session's display time before formatting. The result
             // has millisecond precision, for example "12:05:07.042".
-            fDate = sess.ToLocalTime(fDate, Core2.AppContext.AppSession().AccountData.DCache);
+            fDate = sess.ToLocalTime(fDate, Core2.AppContext.Instance.AccountData.DCache);
             return fDate.ToShortDateString() + " " + fDate.ToString("HH:mm:ss.fff");
         }
 

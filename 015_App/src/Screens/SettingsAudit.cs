@@ -18,7 +18,7 @@ namespace Screens
         /// </summary>
         public static bool CanEditTypesSettings()
         {
-            var session = Core2.AppContext.AppSession();
+            var session = Core2.AppContext.Instance;
             return session != null && session.AccountData != null;
         }
 
@@ -27,7 +27,7 @@ namespace Screens
         /// </summary>
         public static bool IsChangeLogEnabled()
         {
-            var session = Core2.AppContext.AppSession();
+            var session = Core2.AppContext.Instance;
             return session != null && session.AccountData != null && session.AccountData.IsFunctionAllowed(RulesSet.FUNCTION_EVENT_LOG);
         }
 

@@ -72,7 +72,7 @@ namespace Screens {
         private InstrumentDefaults currentDefaults;
 
         // Properties
-        private bool IsSltpAllowed => Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SLTP", null);
+        private bool IsSltpAllowed => Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP", null);
         private bool IsPercentOffsetAllowed => PriceCalculator.IsPercentOffsetSupported();
         private bool IsTriggerPriceAllowed => SLTPTriggerParameters.IsAllowedForUser;
 
@@ -145,14 +145,14 @@ namespace Screens {
 
             // Warrants are left out. CFD instruments are filtered under the CFD type rather than
             // their own instrument type.
-            foreach (var instr in ((InstrumentCache)Core2.AppContext.AppSession().AccountData.DCache.Instruments).getSortedInstruments(InstrumentSortType.ByName)) {
+            foreach (var instr in ((InstrumentCache)Core2.AppContext.Instance.AccountData.DCache.Instruments).getSortedInstruments(InstrumentSortType.ByName)) {
                 if (instr.InstrType != InstrumentTypeEnum.WARRANT) {
                     instruments.Add(instr);
                     availableInstrTypes.Add(instr.CFD ? InstrumentTypeEnum.CFD : instr.InstrType);
                 }
             }
 
-            var hwInstruments = Core2.AppContext.AppSession().AccountData.GetHardwareInstruments().HwsB();
+            var hwInstruments = Core2.AppContext.Instance.AccountData.GetHardwareInstruments().HwsB();
 
             // The hardware type is offered only when at least one hardware instrument exists.
             if (hwInstruments.Count > 0) {
@@ -184,7 +184,7 @@ namespace Screens {
                 instance.Show();
                 // The selected node is set after Show so the lookup is already created and visible
                 // when it fills.
-                instance.instrumentsLookup.SelectedNode = Core2.AppContext.AppSession().GetSettings().Client.AlertSettings.GetSettings();
+                instance.instrumentsLookup.SelectedNode = Core2.AppContext.Instance.GetSettings().Client.AlertSettings.GetSettings();
             }
 
             // Also applies to an already open dialog, adding the instrument to the existing one.
@@ -243,7 +243,7 @@ namespace Screens {
         public static List<PropertyItem> BuildAddedSettingItems() {
             var listeners = new List<PropertyItem>();
 
-            foreach (var item in Core2.AppContext.AppSession().GetSettings().Client.AlertSettings.GetSettings().GetItems()) {
+            foreach (var item in Core2.AppContext.Instance.GetSettings().Client.AlertSettings.GetSettings().GetItems()) {
                 listeners.AddRange(BuildSettingItems(item.Key, "added", item.Value, SettingChangeFlags.All));
             }
 
@@ -264,7 +264,7 @@ namespace Screens {
             @params[1] = action;
 
             if (item.Instrument != null) {
-                var instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(item.Instrument.TradableId, item.Instrument.RouteId);
+                var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(item.Instrument.TradableId, item.Instrument.RouteId);
 
                 if (instrument != null) {
                     @params[0] = instrument.DisplayName;
@@ -629,8 +629,8 @@ namespace Screens {
         private void OnOkClick(object sender, EventArgs e) {
             // The audit diff must run before SetInstrumentsDefaults, because afterwards the stored
             // defaults already equal the selection and no change would be found.
-            ApplySettingsChanges(Core2.AppContext.AppSession().GetSettings().Client.AlertSettings.GetSettings(), this.instrumentsLookup.SelectedNode);
-            Core2.AppContext.AppSession().GetSettings().Client.AlertSettings.ApplySettings(this.instrumentsLookup.SelectedNode);
+            ApplySettingsChanges(Core2.AppContext.Instance.GetSettings().Client.AlertSettings.GetSettings(), this.instrumentsLookup.SelectedNode);
+            Core2.AppContext.Instance.GetSettings().Client.AlertSettings.ApplySettings(this.instrumentsLookup.SelectedNode);
             this.Close();
         }
 

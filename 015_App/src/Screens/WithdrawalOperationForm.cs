@@ -117,7 +117,7 @@ namespace Screens
         {
             asset1ComboBox.Items.Clear();
 
-            List<Asset> assets = new List<Asset>(AppContext.AppSession().AccountData.DCache.GetAssets());
+            List<Asset> assets = new List<Asset>(AppContext.Instance.AccountData.DCache.GetAssets());
             foreach (Asset asset in assets)
             {
                 asset1ComboBox.Items.Add(new Utils.ComboItem(asset.Name, asset));
@@ -215,7 +215,7 @@ namespace Screens
         {
             // The disconnected-mode refusal applies only when no window exists. An open window is
             // reused even while disconnected.
-            if (AppContext.AppSession().ClientInformation.IsClientInDisconnectedMode() && instance == null)
+            if (AppContext.Instance.ClientInformation.IsClientInDisconnectedMode() && instance == null)
             {
                 AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.transfer.disconnected"), null);
                 return;
@@ -229,7 +229,7 @@ namespace Screens
             }
             else
             {
-                instance = new WithdrawalOperationForm(AppContext.AppSession(), activeAccount, selectedAsset);
+                instance = new WithdrawalOperationForm(AppContext.Instance, activeAccount, selectedAsset);
                 instance.isDrawCaptionSeparator = true;
                 instance.Show();
             }
@@ -266,7 +266,7 @@ namespace Screens
             Asset assetToWithdraw = null;
             if (!string.IsNullOrEmpty(assetStr))
             {
-                foreach (Asset asset in AppContext.AppSession().AccountData.DCache.GetAssets())
+                foreach (Asset asset in AppContext.Instance.AccountData.DCache.GetAssets())
                 {
                     if (asset.Name == assetStr)
                     {
@@ -738,9 +738,9 @@ namespace Screens
                 if (operation == null) return;
 
 
-                if (AppContext.AppSession().AccountData.DCache != null)
+                if (AppContext.Instance.AccountData.DCache != null)
                 {
-                    AppContext.AppSession().AccountData.DCache.SendReserveWithdrattRequest((IBrokerResponseCase)operation);
+                    AppContext.Instance.AccountData.DCache.SendReserveWithdrattRequest((IBrokerResponseCase)operation);
                 }
 
                 OnOperationResponse(operation);

@@ -10,7 +10,7 @@ namespace Security
 	{
 		public static bool IsHiddenStart()
 		{
-			var session = Core2.AppContext.AppSession();
+			var session = Core2.AppContext.Instance;
 			return session != null && session.AccountData != null && session.AccountData.IsFunctionAllowed("CA_LOGIN_CHECK");
 		}
 	}

@@ -22,12 +22,12 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		cya = Charting.Localization2.Translate("screen.tableAlerts.action.placeOrder");
 		// Each action owns an OrderBuilder and registers for account-data changes; Dispose removes
 		// both registrations.
-		OrderPlacer = new OrderBuilder(AppContext.AppSession().AccountData);
+		OrderPlacer = new OrderBuilder(AppContext.Instance.AccountData);
 		OrderPlacer.SetGroupCheck(OrderSupport.OrderDialogs.ConfirmGroupOrder);
 		OrderPlacer.SetAllocationCheck(OrderSupport.OrderDialogs.ShowOrderDialog);
 		OrderPlacer.jggB(false);
 		// The session's one EventHandler-shaped account callback (the account list changed).
-		AppContext.AppSession().AccountData.AddAccountTypeChangedHandler(OnAccountDataChanged);
+		AppContext.Instance.AccountData.AddAccountTypeChangedHandler(OnAccountDataChanged);
 	}
 
 	public override void Run(object obj)
@@ -42,7 +42,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		}
 		try
 		{
-			AppContext session = AppContext.AppSession();
+			AppContext session = AppContext.Instance;
 			// Several fields are read with .Value, so missing values throw and are reported by the
 			// catch below instead of placing a partial order.
 			OrderPlacer.SetOperation(OrderParams.GetOperation().Value);
@@ -155,7 +155,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 				return;
 			}
 			OrderParams = new OrderParameters();
-			OrderParams.SetAccount(AppContext.AppSession().AccountData.GetAccountCache().lQwB(value.Attributes["Account"].Value));
+			OrderParams.SetAccount(AppContext.Instance.AccountData.GetAccountCache().lQwB(value.Attributes["Account"].Value));
 			OrderParams.SetInstrument(InstrumentFormatter.__n238dd3e5997a3a145657895e(value.Attributes["Symbol"].Value));
 			// Operation, Duration, OrderType, Amount and Price are parsed without fallback, so a
 			// missing or malformed value throws out of the setter.
@@ -224,7 +224,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 	{
 		if (OrderParams != null)
 		{
-			InstrumentCache descriptionController = (InstrumentCache)AppContext.AppSession().AccountData.GetInstrumentCache();
+			InstrumentCache descriptionController = (InstrumentCache)AppContext.Instance.AccountData.GetInstrumentCache();
 			GAIB instrument = await descriptionController.GetForLookupByDescriptionAsync(OrderParams.GetInstrument());
 			// Nothing happens when the instrument is not found or has no DataCache, for subscribe
 			// and unsubscribe alike.
@@ -257,6 +257,6 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			OrderPlacer.RemoveGroupValidator(OrderSupport.OrderDialogs.ConfirmGroupOrder);
 			OrderPlacer.RemoveOrderValidator(OrderSupport.OrderDialogs.ShowOrderDialog);
 		}
-		AppContext.AppSession().AccountData.RemoveAccountTypeChangedHandler(OnAccountDataChanged);
+		AppContext.Instance.AccountData.RemoveAccountTypeChangedHandler(OnAccountDataChanged);
 	}
 }

@@ -9,11 +9,6 @@ namespace TerminalCore
 		{
 		}
 
-		public static global::Trading.Core.AppContext TerminalContext()
-		{
-			return Charting.AppContext.Instance;
-		}
-
 		/// <summary>
 		/// The terminal is trading: the user's session is logged in and connected (the settings checks show the
 		/// configuration error otherwise).

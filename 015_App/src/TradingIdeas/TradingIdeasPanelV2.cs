@@ -239,7 +239,7 @@ namespace TradingIdeas
             // Data-node updates are held off while the panel is set up, then released before
             // UpdateData runs.
             Application2.Instance.IsLayoutSuspended = true;
-            TradingIdeasPanelV2 panel = new TradingIdeasPanelV2(Core2.AppContext.AppSession());
+            TradingIdeasPanelV2 panel = new TradingIdeasPanelV2(Core2.AppContext.Instance);
             panel.ShowInTaskbar = false;
             panel.IsInitializing = true;
             panel.SetPanelMode();

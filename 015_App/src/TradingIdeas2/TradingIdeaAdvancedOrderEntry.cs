@@ -195,7 +195,7 @@ namespace TradingIdeas2
             }
             // A declined dialog returns early above, so the order is only placed after Yes or when
             // no dialog was needed.
-            Core2.AppContext.AppSession().AccountData.DCache.quoteCache.PlaceRealOrder(TradingIdea, warnings);
+            Core2.AppContext.Instance.AccountData.DCache.quoteCache.PlaceRealOrder(TradingIdea, warnings);
         }
 
         public override void Tick()
@@ -251,7 +251,7 @@ namespace TradingIdeas2
             string tpRiskText;
             // The quantity passed on is in units. When settings are in lots it is multiplied by
             // LotSize, for example 2 lots × 100000 = 200000.
-            Utils.CalculateSlTpRisks(true, true, orderType, side == 10000, offsetView || trailingStop, offsetView, (decimal)slValue, (decimal)tpPrice, instrument, account, GetAssetBalanceForOperation(account, instrument, side), price, stopPrice, Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? quantity * (decimal)instrument.LotSize : quantity, productType, out slRiskText, out tpRiskText, -1m, true, null, -1.0, true, null, default(double?), default(TriggerPrice?), default(TriggerPrice?));
+            Utils.CalculateSlTpRisks(true, true, orderType, side == 10000, offsetView || trailingStop, offsetView, (decimal)slValue, (decimal)tpPrice, instrument, account, GetAssetBalanceForOperation(account, instrument, side), price, stopPrice, Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? quantity * (decimal)instrument.LotSize : quantity, productType, out slRiskText, out tpRiskText, -1m, true, null, -1.0, true, null, default(double?), default(TriggerPrice?), default(TriggerPrice?));
             string text = (slOffsetType == OrderSide.PRICE) ? instrument.formatPrice(slPrice, true) : instrument.formatOffset(instrument.CaclulateTicks((double)price, (decimal)slPrice, true), true, false);
             if (!double.IsNaN(slLimitPrice))
             {

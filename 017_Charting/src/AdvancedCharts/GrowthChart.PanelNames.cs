@@ -15,7 +15,7 @@ namespace AdvancedCharts
     public partial class GrowthChart
     {
         public GrowthChart(Core2.AppContext app)
-            : this((AppHost.AppContext)AppHost.AppContext.CurrentContext())
+            : this((AppHost.AppContext)AppHost.AppContext.Instance)
         {
         }
 

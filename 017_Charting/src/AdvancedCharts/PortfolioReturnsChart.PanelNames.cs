@@ -21,7 +21,7 @@ namespace AdvancedCharts
         private bool reloadHooked;
 
         public PortfolioReturnsChart(object context, Core2.AppContext app)
-            : this(context as ChartStyles.ChartPanelContext, (AppHost.AppContext)AppHost.AppContext.CurrentContext())
+            : this(context as ChartStyles.ChartPanelContext, (AppHost.AppContext)AppHost.AppContext.Instance)
         {
         }
 

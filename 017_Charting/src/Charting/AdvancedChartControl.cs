@@ -534,7 +534,7 @@ namespace Charting
             this.VolumeProfileDocking = DockStyle.Right;
             this.ShowHistoryStatusFlag = true;
             this.Overlays = new List<InstrumentChartController>();
-            this.CurrentAppContext = AppHost.AppContext.CurrentContext();
+            this.CurrentAppContext = AppHost.AppContext.Instance;
             this.AppContext = app;
             // The model asks this predicate whether a menu action is allowed. An action is blocked
             // only while it is a key in DisabledActions; the value stored with it is ignored.
@@ -1395,7 +1395,7 @@ namespace Charting
             this.RenderTimer.Invalidated = true;
             // Loading is skipped silently while the cache is not ready. The token and ChartActions
             // state set by ReloadChart stay as they were.
-            if (!AppHost.AppContext.CurrentContext().Cache.IsReady)
+            if (!AppHost.AppContext.Instance.Cache.IsReady)
             {
                 return;
             }
@@ -1488,7 +1488,7 @@ namespace Charting
                         cashItem.Reload(0, null, true, request);
                     }
                 }
-                else if (timeFrame.GetAnalysisKind() == SelectionKind.Standard || (timeFrame.GetKind() == SelectionKind.Cluster && AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_CLUSTER")) || (timeFrame.GetKind() == SelectionKind.Profile && AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE")))
+                else if (timeFrame.GetAnalysisKind() == SelectionKind.Standard || (timeFrame.GetKind() == SelectionKind.Cluster && AppHost.AppContext.Instance.Cache.IsFunctionAllowed("FUNCTION_CHART_CLUSTER")) || (timeFrame.GetKind() == SelectionKind.Profile && AppHost.AppContext.Instance.Cache.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE")))
                 {
                     if (this.CurrentCashItemRef != null)
                     {
@@ -1911,7 +1911,7 @@ namespace Charting
         {
             try
             {
-                if (!AppHost.AppContext.CurrentContext().Cache.IsReady || this.DataCache == null)
+                if (!AppHost.AppContext.Instance.Cache.IsReady || this.DataCache == null)
                 {
                     return;
                 }
@@ -2837,7 +2837,7 @@ namespace Charting
                 double stepSize = 0.01;
                 // The custom amount's decimals and step follow the instrument's volume precision.
                 PointerDrawer.GetVolumePrecision(this.CurrentAccount, this.CurrentInstrument, out numOfDecimalsToRoundTo, out stepSize, Utils.DefaultVolumeStep);
-                item = new PropertyItem("property.Volume.UseTicksData", this.ScaleSettings.UseTicksData, 4, AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
+                item = new PropertyItem("property.Volume.UseTicksData", this.ScaleSettings.UseTicksData, 4, AppHost.AppContext.Instance.Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
                 item.LinkedProperties = new List<string>
                 {
                     "property.Volume.ResultType"
@@ -2846,7 +2846,7 @@ namespace Charting
                 item.IsReadOnly = false;
                 item.SortIndex = 1;
                 arrayList.Add(item);
-                item = new PropertyItem("property.Volume.ResultType", (int)volumeMode, 185, AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
+                item = new PropertyItem("property.Volume.ResultType", (int)volumeMode, 185, AppHost.AppContext.Instance.Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
                 item.Enabled = (this.VolumeRenderer.Visible && this.ScaleSettings.UseTicksData);
                 item.SortIndex = 6;
                 item.ValueType = 0;
@@ -2870,7 +2870,7 @@ namespace Charting
                     new Utils.ComboItem(Localization2.Translate("property.VolumeMode.BuySell"), 19)
                 };
                 arrayList.Add(item);
-                item = new PropertyItem("property.Volume.CustomAmount", customAmount, 1, AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
+                item = new PropertyItem("property.Volume.CustomAmount", customAmount, 1, AppHost.AppContext.Instance.Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
                 item.SortIndex = 7;
                 item.CompareValue = new int[]
                 {
@@ -3628,7 +3628,7 @@ namespace Charting
                 else
                 {
                     // The cache needs to know whether the series uses the dummy controller.
-                    bool isDummyProcessor = cashItem != null && cashItem.Controller == AppHost.AppContext.CurrentContext().Cache.GetDummyController();
+                    bool isDummyProcessor = cashItem != null && cashItem.Controller == AppHost.AppContext.Instance.Cache.GetDummyController();
                     this.DataCache.AddIndicator((IndicatorBase)indicator, isDummyProcessor, false);
                 }
             }
@@ -3921,7 +3921,7 @@ namespace Charting
                     else if (indicator is ChartObject)
                     {
                         ChartObject chartObject = indicator as ChartObject;
-                        newIndicator = AppHost.AppContext.CurrentContext().Cache.GetIndicatorModule(((IScriptProcessor)chartObject).FilePath) as ChartObject;
+                        newIndicator = AppHost.AppContext.Instance.Cache.GetIndicatorModule(((IScriptProcessor)chartObject).FilePath) as ChartObject;
                         ((ChartObject)newIndicator).callBack(chartObject.Properties);
                         ((ChartObject)newIndicator).SetupProperties = "newIndicator";
                     }
@@ -5144,7 +5144,7 @@ namespace Charting
             {
                 return Point.Empty;
             }
-            AppHost.AppContext.CurrentContext();
+            _ = AppHost.AppContext.Instance;
             // Calls from a non-UI thread are marshalled to the UI thread, because control
             // coordinates must be read there.
             if (UiInvoker.Current() != null && UiInvoker.Current().InvokeRequired())

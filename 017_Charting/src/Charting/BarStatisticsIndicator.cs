@@ -168,7 +168,7 @@ namespace Charting
                     }
                     else
                     {
-                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(cashItem.InstrumentDescription);
+                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.Instance.DateCache.GetInstrumentCache()).GetByDescription(cashItem.InstrumentDescription);
                     }
                 }
             }

@@ -469,11 +469,11 @@ namespace Charting
                 {
                     if (this.CashItem_self.ProfileStorage.GetDataCache() != null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
+                        instrument = ((CalculatorCatalog)AppContext.Instance.DateCache.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
                     }
                     if (instrument == null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
+                        instrument = ((CalculatorCatalog)AppContext.Instance.DateCache.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
                     }
                 }
                 Utils.CorrectChartDataPeriod(ref ticks, ref ticks2, this.CashItem_self?.GetRoute(), this.CashItem_self, null, false, false);
@@ -700,9 +700,9 @@ namespace Charting
                 bool weekChanged = false;
                 bool yearChanged = false;
                 bool monthChanged = false;
-                TimeZoneInfo timeZone = AppContext.CurrentContext().GetSettings().GetTimeZone();
-                string timeZoneName = AppContext.CurrentContext().GetSettings().GetTimeZoneName();
-                DataCache dataCache = AppContext.CurrentContext().DateCache.DCache;
+                TimeZoneInfo timeZone = AppContext.Instance.GetSettings().GetTimeZone();
+                string timeZoneName = AppContext.Instance.GetSettings().GetTimeZoneName();
+                DataCache dataCache = AppContext.Instance.DateCache.DCache;
                 CashItemSettings settings = Settings;
                 // prevTime starts at the bar before start, so a separator can appear on the first
                 // built bar.
@@ -1482,7 +1482,7 @@ namespace Charting
             {
                 return Utils.FormatVolume(volume, string.Empty, null);
             }
-            if (!AppContext.CurrentContext().GetSettings().IsQuantityInLots || instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.TickCount)
+            if (!AppContext.Instance.GetSettings().IsQuantityInLots || instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.TickCount)
             {
                 return Utils.FormatVolume(volume, AccountMetrics.GetVolumeUnit(instrument, volume, false, productType), null);
             }

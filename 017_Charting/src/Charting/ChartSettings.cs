@@ -71,7 +71,7 @@ namespace Charting
           // A cluster or profile selection whose function is not allowed is dropped.
           // EnsureSelection then falls back to a one-unit time selection. Returning here skips the
           // notification and the interval update for the rejected value.
-          if (!AppContext.CurrentContext().DateCache.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && value.GetKind() == SelectionKind.Cluster || !AppContext.CurrentContext().DateCache.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && value.GetKind() == SelectionKind.Profile)
+          if (!AppContext.Instance.DateCache.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && value.GetKind() == SelectionKind.Cluster || !AppContext.Instance.DateCache.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && value.GetKind() == SelectionKind.Profile)
           {
             this.selection = (ChartSelection) null;
             this.EnsureSelection();
@@ -86,8 +86,8 @@ namespace Charting
           SpreadPlan spreadPlan = value.SpreadPlan;
           if (this.account != null)
             spreadPlan = this.account.SpreadPlan;
-          else if (AppContext.CurrentContext().GetTradingServer() != null)
-            spreadPlan = AppContext.CurrentContext().GetTradingServer().GetDefaultSpreadPlan();
+          else if (AppContext.Instance.GetTradingServer() != null)
+            spreadPlan = AppContext.Instance.GetTradingServer().GetDefaultSpreadPlan();
           if (this.instrument != null)
           {
             // For options, a cluster or profile request is replaced by a fixed selection built
@@ -370,13 +370,13 @@ namespace Charting
 
     public void ApplyHistoryInterval(ChartScale descr)
     {
-      DataCache target = this.instrument == null || ((CacheInstrument) this.instrument).DataCache == null ? AppContext.CurrentContext().DateCache.DCache : ((CacheInstrument) this.instrument).DataCache;
-      DateTime dateTime = AppContext.CurrentContext().GetTradingServer().AdjustDate(this.HistoryStartDate, target, false);
+      DataCache target = this.instrument == null || ((CacheInstrument) this.instrument).DataCache == null ? AppContext.Instance.DateCache.DCache : ((CacheInstrument) this.instrument).DataCache;
+      DateTime dateTime = AppContext.Instance.GetTradingServer().AdjustDate(this.HistoryStartDate, target, false);
       // When the server cannot adjust the start date, the previous from-date is readjusted
       // instead, and the interval is not applied.
       if (dateTime == DateTime.MinValue)
       {
-        dateTime = AppContext.CurrentContext().GetTradingServer().AdjustDate(this.historyFromDate, target, false);
+        dateTime = AppContext.Instance.GetTradingServer().AdjustDate(this.historyFromDate, target, false);
         this.historyFromDate = dateTime;
       }
       else
@@ -397,7 +397,7 @@ namespace Charting
           if (this.Instrument == null)
           {
             Utils.SubtractTradingDays(ref dateTime, this.HistoryStartDate, descr.Count);
-            dateTime = AppContext.CurrentContext().GetTradingServer().AdjustDate(dateTime, target, false);
+            dateTime = AppContext.Instance.GetTradingServer().AdjustDate(dateTime, target, false);
           }
           else
             dateTime = dateTime.AddDays((double) (-descr.Count));
@@ -419,7 +419,7 @@ namespace Charting
           dateTime = num >= 0 || dateTime.Ticks - ticks >= 0L ? dateTime.AddYears(-descr.Count) : DateTime.MinValue;
         }
         else
-          dateTime = AppContext.CurrentContext().GetTradingServer().AdjustDate(this.historyFromDate, target, false);
+          dateTime = AppContext.Instance.GetTradingServer().AdjustDate(this.historyFromDate, target, false);
         this.historyFromDate = dateTime;
       }
     }

@@ -85,7 +85,7 @@ namespace Charting
                 }
                 // The user's function rights decide whether protective orders may be changed
                 // and whether prices may be changed from the chart.
-                var rights = AppHost.AppContext.CurrentContext().Cache;
+                var rights = AppHost.AppContext.Instance.Cache;
                 if (order is TradeOrder protectiveOrder && protectiveOrder.IsProtective && !rights.IsFunctionAllowed("PROTECTIVE_ORDERS"))
                 {
                     return false;
@@ -325,7 +325,7 @@ namespace Charting
         /// </summary>
         public override string DescriptionText()
         {
-            bool quantityInLots = AppHost.AppContext.CurrentContext().GetSettings().IsQuantityInLots;
+            bool quantityInLots = AppHost.AppContext.Instance.GetSettings().IsQuantityInLots;
             double orderQuantity = quantityInLots ? order.GetQuantity() : order.GetQuantity() * order
                 .GetInstrument().LotSize;
 

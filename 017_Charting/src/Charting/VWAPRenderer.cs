@@ -31,7 +31,7 @@ namespace Charting
                 }
                 // The instrument is resolved before the checks, because Subscribe and the line
                 // refreshes depend on the flags those checks set.
-                instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(ChartSeries.CashItem.InstrumentDescription);
+                instrument = ((CalculatorCatalog)AppHost.AppContext.Instance.DateCache.GetInstrumentCache()).GetByDescription(ChartSeries.CashItem.InstrumentDescription);
                 CheckAggregationSupport();
                 CheckInstrument();
                 Subscribe();
@@ -132,7 +132,7 @@ namespace Charting
         public VwapRenderer(AdvancedChartControl chart, Action toogleVWAPPlate)
         {
             showLines = true;
-            timeZone = AppHost.AppContext.CurrentContext().GetSettings().GetTimeZone();
+            timeZone = AppHost.AppContext.Instance.GetSettings().GetTimeZone();
             this.chart = chart;
             toggleVwapPlate = toogleVWAPPlate;
             lines = new List<VwapLineRenderer>();
@@ -328,7 +328,7 @@ namespace Charting
 
         public void RefreshTimeZone()
         {
-            TimeZoneInfo current = AppHost.AppContext.CurrentContext().GetSettings().GetTimeZone();
+            TimeZoneInfo current = AppHost.AppContext.Instance.GetSettings().GetTimeZone();
             if (timeZone != current)
             {
                 timeZone = current;

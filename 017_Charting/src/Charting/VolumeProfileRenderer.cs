@@ -118,7 +118,7 @@ namespace Charting
 				{
 					return customStartDate;
 				}
-				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.CurrentContext().DateCache.DCache);
+				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.Instance.DateCache.DCache);
 				DateTime start = startDate;
 				switch (calculatingPeriod)
 				{
@@ -165,7 +165,7 @@ namespace Charting
 				case ChartStyles.DateTimePeriodType.CustomRange:
 					return startDate;
 				}
-				return AppHost.AppContext.CurrentContext().GetSettings().ToServerTime(start, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+				return AppHost.AppContext.Instance.GetSettings().ToServerTime(start, AppHost.AppContext.Instance.DateCache.DCache, false);
 			}
 			set
 			{
@@ -185,7 +185,7 @@ namespace Charting
 				{
 					return customEndDate;
 				}
-				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.CurrentContext().DateCache.DCache);
+				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.Instance.DateCache.DCache);
 				DateTime endOfDay = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
 				DateTime dateTime = endDate;
 				switch (calculatingPeriod)
@@ -225,7 +225,7 @@ namespace Charting
 				case ChartStyles.DateTimePeriodType.CustomRange:
 					return endDate;
 				}
-				return AppHost.AppContext.CurrentContext().GetSettings().ToServerTime(dateTime, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+				return AppHost.AppContext.Instance.GetSettings().ToServerTime(dateTime, AppHost.AppContext.Instance.DateCache.DCache, false);
 			}
 			set
 			{
@@ -413,8 +413,8 @@ namespace Charting
 				}
 				// Bar times are converted to server time to compare them with StartDate and
 				// EndDate.
-				DateTime firstTime = AppHost.AppContext.CurrentContext().GetSettings().ToServerTime(new DateTime(bars.First().Time), AppHost.AppContext.CurrentContext().DateCache.DCache, false);
-				DateTime lastTime = AppHost.AppContext.CurrentContext().GetSettings().ToServerTime(new DateTime(bars.Last().Time), AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+				DateTime firstTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.First().Time), AppHost.AppContext.Instance.DateCache.DCache, false);
+				DateTime lastTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.Last().Time), AppHost.AppContext.Instance.DateCache.DCache, false);
 				return StartDate > lastTime || EndDate < firstTime;
 			}
 		}
@@ -715,7 +715,7 @@ namespace Charting
 					// skipped ones. For example, a sum of 90 over 3 levels shows 30.
 					total /= (double)prices.Count();
 				}
-				string text = "Total: " + AccountMetrics.FormatMoney(instrument, total, AppHost.AppContext.CurrentContext().GetSettings().GetCurrencyCode(), Utils.NumberFormat);
+				string text = "Total: " + AccountMetrics.FormatMoney(instrument, total, AppHost.AppContext.Instance.GetSettings().GetCurrencyCode(), Utils.NumberFormat);
 				// The text lines up with the last bar that was handled, and sits 1 px below the
 				// lowest label position.
 				int textX = (int)barRect.Left;
@@ -1085,7 +1085,7 @@ namespace Charting
 				TradeHistory.QuoteCache subscription = DataSource.Subscription;
 				if (((subscription != null) ? subscription.GetDataCache() : null) != null)
 				{
-					result = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(DataSource.InstrumentDescription);
+					result = ((CalculatorCatalog)AppHost.AppContext.Instance.DateCache.GetInstrumentCache()).GetByDescription(DataSource.InstrumentDescription);
 				}
 			}
 			return result;

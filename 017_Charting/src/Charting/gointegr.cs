@@ -421,7 +421,7 @@ namespace Charting
                 DateTime dateOfCurrentValue = new DateTime(par.Chart.CurrentSeries.GetTimeExact(tooltipContainer.EndPosition, 0), DateTimeKind.Utc);
                 // Year 1 means the time lookup gave no date, so a dash is shown instead.
                 // The bar's time as the chart captions a bar for its period (client time zone).
-                string dateText = (dateOfCurrentValue.Year > 1) ? Charting3.PeriodHelper.FormatDateByPeriod(dateOfCurrentValue, par.Chart.CurrentTimeFrame.Period, AppHost.AppContext.CurrentContext().GetSession(), AppHost.AppContext.CurrentContext().DateCache.DCache) : "-";
+                string dateText = (dateOfCurrentValue.Year > 1) ? Charting3.PeriodHelper.FormatDateByPeriod(dateOfCurrentValue, par.Chart.CurrentTimeFrame.Period, AppHost.AppContext.Instance.GetSession(), AppHost.AppContext.Instance.DateCache.DCache) : "-";
                 gr.DrawString(dateText, timelineFont, tooltipTextBrush, infoItemBounds, formatStr);
             }
         }
@@ -647,9 +647,9 @@ namespace Charting
                     // Aligns the start day to a multiple of stepVal counted from the 1st of the
                     // month: with stepVal 3 and day 8 the remainder is 1, so bins start on day 7.
                     remainder = (start.Day - 1) % stepVal;
-                    start = AppHost.AppContext.CurrentContext().GetTradingCalendar().UTCToHomeTime(
+                    start = AppHost.AppContext.Instance.GetTradingCalendar().UTCToHomeTime(
                         new DateTime(start.Year, start.Month, start.Day - remainder),
-                        AppHost.AppContext.CurrentContext().DateCache.DCache,
+                        AppHost.AppContext.Instance.DateCache.DCache,
                         false);
                     // Period lengths are in .NET ticks of 100 ns: 864000000000 ticks is one day,
                     // so with stepVal 3 the window is 3 days.
@@ -672,8 +672,8 @@ namespace Charting
                 case TimePeriods.Week:
                     // Moves back to Monday of the current week, since DayOfWeek counts Sunday as
                     // 0. On a Sunday this gives the following Monday, because -0 + 1 is +1.
-                    start = AppHost.AppContext.CurrentContext().GetTradingCalendar().UTCToHomeTime(new DateTime(start.Year, start.Month, start.Day).AddDays(-(int)start.DayOfWeek + 1),
-                        AppHost.AppContext.CurrentContext().DateCache.DCache,
+                    start = AppHost.AppContext.Instance.GetTradingCalendar().UTCToHomeTime(new DateTime(start.Year, start.Month, start.Day).AddDays(-(int)start.DayOfWeek + 1),
+                        AppHost.AppContext.Instance.DateCache.DCache,
                         false);
                     // One week is 6048000000000 ticks, which is 7 times the day period.
                     period = 6048000000000;

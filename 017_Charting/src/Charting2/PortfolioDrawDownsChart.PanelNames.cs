@@ -15,7 +15,7 @@ namespace Charting2
     public partial class PortfolioDrawDownsChart
     {
         public PortfolioDrawDownsChart(Core2.AppContext app)
-            : this((AppHost.AppContext)AppHost.AppContext.CurrentContext())
+            : this((AppHost.AppContext)AppHost.AppContext.Instance)
         {
         }
 

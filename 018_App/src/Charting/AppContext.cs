@@ -47,15 +47,6 @@ namespace Charting
 			}
 		}
 
-		public static global::Trading.Core.AppContext Core { get { return AppContext.Instance; } }
-		public static global::Trading.Core.AppContext axju { get { return AppContext.Instance; } }
-
-		public static global::Trading.Core.AppContext AppSession() { return AppContext.Instance; }
-		public static global::Trading.Core.AppContext CurrentContext() { return AppContext.Instance; }
-		public static global::Trading.Core.AppContext GetDefault() { return AppContext.Instance; }
-		public static global::Trading.Core.AppContext GetSharedContext() { return AppContext.Instance; }
-		public static global::Trading.Core.AppContext __ncd62758df94e5f052056185f() { return AppContext.Instance; }
-
 		/// <summary>
 		/// An instance of the last class of the line that derives from T (T itself when none does).
 		/// The classes are the names the callers reach the context by; they add nothing, so the last

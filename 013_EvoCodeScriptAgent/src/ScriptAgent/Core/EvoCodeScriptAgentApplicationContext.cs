@@ -157,7 +157,7 @@ namespace ScriptAgent.Core {
             Task.WaitAll(pendingTasks.ToArray());
             // The agent's data cache is its own session's (logged in with the saved connection): the run waits for it
             // within the same five minutes.
-            return TradeHistory.ThreadRunner.PollUntil(1000, timeOutInMinutes * 60, false, () => Core2.AppContext.AppSession().AccountData.IsReady);
+            return TradeHistory.ThreadRunner.PollUntil(1000, timeOutInMinutes * 60, false, () => Core2.AppContext.Instance.AccountData.IsReady);
         }
 
         /// <summary>

@@ -265,7 +265,7 @@ namespace App.Alerts
             {
                 if (alert.Settings.GetAlertType() == AlertType.Volume && alert.Instrument != null)
                 {
-                    if (AppContext.AppSession()?.GetSettings()?.IsCfdTrading() ?? false)
+                    if (AppContext.Instance?.GetSettings()?.IsCfdTrading() ?? false)
                     {
                         alert.Value = (double)(valueNumeric.GetValue() * (decimal)alert.Instrument.LotSize);
                     }
@@ -406,7 +406,7 @@ namespace App.Alerts
         /// </summary>
         private void OnExpirationChanged()
         {
-            alert.Expiration = AppContext.AppSession().GetSettings().ToServerTime(expirationPicker.ToValue, AppContext.AppSession().AccountData.DCache, false);
+            alert.Expiration = AppContext.Instance.GetSettings().ToServerTime(expirationPicker.ToValue, AppContext.Instance.AccountData.DCache, false);
             ValidateAlert();
         }
 
@@ -618,7 +618,7 @@ namespace App.Alerts
             // Example: 200 units with LotSize 100 shows 2.
             if (double.IsNaN(alert.Value) == false)
             {
-                if (alert.Settings.GetAlertType() == AlertType.Volume && (AppContext.AppSession()?.GetSettings()?.IsCfdTrading() ?? false) &&
+                if (alert.Settings.GetAlertType() == AlertType.Volume && (AppContext.Instance?.GetSettings()?.IsCfdTrading() ?? false) &&
                     alert.Instrument != null)
                 {
                     valueNumeric.SetValue((decimal)(alert.Value / alert.Instrument.LotSize));
@@ -644,7 +644,7 @@ namespace App.Alerts
 
             expirationLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Expiration");
             expirationPicker.MinDate = expirationPicker.ToMinDate = Utils.GetMinDate();
-            expirationPicker.ToValue = AppContext.AppSession().GetSettings().ToLocalTime(alert.Expiration, AppContext.AppSession().AccountData.DCache);
+            expirationPicker.ToValue = AppContext.Instance.GetSettings().ToLocalTime(alert.Expiration, AppContext.Instance.AccountData.DCache);
 
             afterExecuteLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute");
             ComboBoxHelper.FillEnum<AlertAfterExecuteAction>(afterExecuteCombobox, InstrumentAlert.GetAfterExecutionStr);
@@ -672,7 +672,7 @@ namespace App.Alerts
                 return;
             }
 
-            AccountsCache accountsCache = AppContext.AppSession().AccountData.GetAccountCache();
+            AccountsCache accountsCache = AppContext.Instance.AccountData.GetAccountCache();
             bool isEnabled = AccountLinking.IsEnabled();
             Account alertAccount = null;
 
@@ -691,7 +691,7 @@ namespace App.Alerts
 
             // With account linking on and an account found, only the linked group is offered.
             // Otherwise the cache's account list is used.
-            List<Account> accounts = isEnabled && alertAccount != null ? AppContext.AppSession().AccountData.GetAccountSelection().GetLinkedAccounts().ToList() : accountsCache.GetAccounts(false, true, false);
+            List<Account> accounts = isEnabled && alertAccount != null ? AppContext.Instance.AccountData.GetAccountSelection().GetLinkedAccounts().ToList() : accountsCache.GetAccounts(false, true, false);
 
             if (alertAccount == null)
             {
@@ -728,7 +728,7 @@ namespace App.Alerts
             }
             else if (AccountLinking.IsEnabled())
             {
-                someAccounts = AppContext.AppSession().AccountData.GetAccountCache().AccountCount > 1;
+                someAccounts = AppContext.Instance.AccountData.GetAccountCache().AccountCount > 1;
             }
             else
             {
@@ -1024,8 +1024,8 @@ namespace App.Alerts
 
                         if (isSetValue)
                         {
-                            AccountsCache accountsCache = AppContext.AppSession().AccountData.GetAccountCache();
-                            Account account = accountsCache.GetAccountById(alert.AccountId) ?? AppContext.AppSession().AccountData.GetAccountCache().GetDefaultAccount();
+                            AccountsCache accountsCache = AppContext.Instance.AccountData.GetAccountCache();
+                            Account account = accountsCache.GetAccountById(alert.AccountId) ?? AppContext.Instance.AccountData.GetAccountCache().GetDefaultAccount();
                             double value = InstrumentAlert.GetValueByType(alert.Instrument, account, alert.Settings.GetAlertType());
 
                             if (value != (double)valueNumeric.GetValue())
@@ -1070,7 +1070,7 @@ namespace App.Alerts
                 // quantity; a missing volume counts as 0.
                 case AlertType.Volume:
                 {
-                    ComboBoxHelper.ApplyQuantitySettings(valueNumeric.InnerControl, alert.Instrument, AppContext.AppSession().GetSettings(), GetAccount());
+                    ComboBoxHelper.ApplyQuantitySettings(valueNumeric.InnerControl, alert.Instrument, AppContext.Instance.GetSettings(), GetAccount());
 
                     valueNumeric.SetMinimum(valueNumeric.Minimum);
                     valueNumeric.SetMaximum(new decimal(-1, -1, -1, false, (byte)0));

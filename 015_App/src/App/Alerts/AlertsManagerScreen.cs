@@ -38,7 +38,7 @@ namespace App.Alerts
     {
         private IContainer components;
         private AdvancedButton addAlertButton;
-        public static readonly SavedOrderController defaultOrderDialog = new SavedOrderController(TerminalUi.ApplicationContext.TerminalContext()) { AllowCreate = true, ReadOnlyMode = true, LocalizationKey = "panel.newOrderEntry.placeOrderButtonDialogMode" };
+        public static readonly SavedOrderController defaultOrderDialog = new SavedOrderController(TerminalUi.ApplicationContext.Instance) { AllowCreate = true, ReadOnlyMode = true, LocalizationKey = "panel.newOrderEntry.placeOrderButtonDialogMode" };
         static AlertsManagerScreen instance;
         static bool subscribed = false;
 
@@ -319,7 +319,7 @@ namespace App.Alerts
                 return;
             }
 
-            InstrumentAlertRow trigger = new InstrumentAlertRow(alert, TerminalUi.ApplicationContext.TerminalContext().Provider);
+            InstrumentAlertRow trigger = new InstrumentAlertRow(alert, TerminalUi.ApplicationContext.Instance.Provider);
             GridRow row = quickTable.GetOrCreateRow(trigger);
             UpdateRowImages(row);
             quickTable.RequestRepaint();

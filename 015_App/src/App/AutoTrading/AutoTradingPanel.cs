@@ -909,7 +909,7 @@ namespace App.AutoTrading
 			layout.BringToFront();
 
 			// log panel
-			logPanel = new LogPanel(ShellContext.AppSession());
+			logPanel = new LogPanel(ShellContext.Instance);
 			logPanel.TopLevel = false;
 			logPanel.Dock = DockStyle.Fill;
 			logPanel.IsEmbedded = true;
@@ -924,7 +924,7 @@ namespace App.AutoTrading
 			logPanel.RegisterInWorkspace = false;
 
 			// trade history panel
-			tradeHistoryPanel = new TradeHistoryPanel(ShellContext.AppSession());
+			tradeHistoryPanel = new TradeHistoryPanel(ShellContext.Instance);
 			tradeHistoryPanel.TopLevel = false;
 			tradeHistoryPanel.IsStrategyMode = true;
 			tradeHistoryPanel.Dock = DockStyle.Fill;
@@ -943,7 +943,7 @@ namespace App.AutoTrading
 			tradeHistoryPanel.RegisterInWorkspace = false;
 
 			// order book panel
-			orderBookPanel = new OrderBookPanel(ShellContext.AppSession());
+			orderBookPanel = new OrderBookPanel(ShellContext.Instance);
 			orderBookPanel.TopLevel = false;
 			orderBookPanel.IsStrategyMode = true;
 			orderBookPanel.Dock = DockStyle.Fill;
@@ -961,7 +961,7 @@ namespace App.AutoTrading
 			orderBookPanel.RegisterInWorkspace = false;
 
 			// statistics panel
-			statisticsPanel = new StatisticsPanel(ShellContext.AppSession(), false);
+			statisticsPanel = new StatisticsPanel(ShellContext.Instance, false);
 			statisticsPanel.TopLevel = false;
 			statisticsPanel.Dock = DockStyle.Fill;
 			statisticsPanel.IsEmbedded = true;
@@ -975,7 +975,7 @@ namespace App.AutoTrading
 			statisticsPanel.AllowSaveSettings = true;
 
 			// backtester panel
-			backtesterPanel = new BacktesterPanel(Builder.BuilderManager.Instance?.Runner, ShellContext.AppSession(), null, true, true, true);
+			backtesterPanel = new BacktesterPanel(Builder.BuilderManager.Instance?.Runner, ShellContext.Instance, null, true, true, true);
 			backtesterPanel.TopLevel = false;
 			backtesterPanel.Dock = DockStyle.Fill;
 			backtesterPanel.IsEmbedded = true;

@@ -105,8 +105,8 @@ namespace App.Binding
 					AdvancedDateTimePicker obj = (AdvancedDateTimePicker)control;
 					// The saved value holds the tick count as a double and is cast back to ticks.
 					DateTime dateTime = new DateTime((long)(double)prop.GetValue());
-					var timeService = global::TerminalCore.ApplicationContext.TerminalContext().GetSettings();
-					obj.Value = timeService.ToLocalTime(dateTime, global::TerminalCore.ApplicationContext.TerminalContext().Settings.DCache);
+					var timeService = global::TerminalCore.ApplicationContext.Instance.GetSettings();
+					obj.Value = timeService.ToLocalTime(dateTime, global::TerminalCore.ApplicationContext.Instance.Settings.DCache);
 				}
 				catch (Exception ex4)
 				{

@@ -165,7 +165,7 @@ namespace App.ConnectionSetup
 
             this.favoritesTable = new QuickTable();
             this.favoritesTable.qwv = GridAlignment.Stretch;
-            this.favoritesTable.BindTable(new TimeFrameRow(null, ApplicationContext.TerminalContext().GetSettings()), null);
+            this.favoritesTable.BindTable(new TimeFrameRow(null, ApplicationContext.Instance.GetSettings()), null);
             this.favoritesTable.rde = true;
             this.favoritesTable.qwl = false;
             this.favoritesTable.qwj = false;
@@ -262,7 +262,7 @@ namespace App.ConnectionSetup
             this.favoritesTable.ResetRows();
             for (var i = 0; i < savedTFInfoItems.Count; i++)
             {
-                var rowData = new TimeFrameRow(savedTFInfoItems[i], ApplicationContext.TerminalContext().GetSettings())
+                var rowData = new TimeFrameRow(savedTFInfoItems[i], ApplicationContext.Instance.GetSettings())
                 {
                     akve = this.timeFramePropertiesPanel.uuj(savedTFInfoItems[i]),
                 };

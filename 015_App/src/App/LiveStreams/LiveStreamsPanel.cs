@@ -43,7 +43,7 @@ namespace App.LiveStreams
 		{
 			get
 			{
-				return AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_VIDEO");
+				return AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_VIDEO");
 			}
 		}
 
@@ -414,7 +414,7 @@ namespace App.LiveStreams
 			// post-resize step.
 			Application2.Instance.IsLayoutSuspended = true;
 
-			LiveStreamsPanel panel = new LiveStreamsPanel(AppContext.AppSession())
+			LiveStreamsPanel panel = new LiveStreamsPanel(AppContext.Instance)
 			{
 				ShowInTaskbar = false,
 				IsInitializing = true

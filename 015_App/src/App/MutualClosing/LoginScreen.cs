@@ -159,9 +159,9 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		// On relogin the LoginForm2 variant is used with the same session and connections.
 		if (IsRelogin)
 		{
-			return new LoginForm2(Core2.AppContext.AppSession(), TradeHistory.TradeApplication.Instance.Connections);
+			return new LoginForm2(Core2.AppContext.Instance, TradeHistory.TradeApplication.Instance.Connections);
 		}
-		return new LoginScreen(Core2.AppContext.AppSession(), TradeHistory.TradeApplication.Instance.Connections);
+		return new LoginScreen(Core2.AppContext.Instance, TradeHistory.TradeApplication.Instance.Connections);
 	}
 
 	private void OnGuideClicked(object sender, EventArgs e)
@@ -969,7 +969,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		string text = string.Empty;
 		// This polls every 500 ms until account data is loaded. It only ends early on cancel, so
 		// without data or a cancel it never returns.
-		while (!Core2.AppContext.AppSession().AccountData.IsReady)
+		while (!Core2.AppContext.Instance.AccountData.IsReady)
 		{
 			if (cancelRequested)
 			{
@@ -1232,7 +1232,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	private void ShowConnectionsDialog(object sender, EventArgs e)
 	{
 		ClearError();
-		using App.ConnectionSetup.SetupScreen connectionsForm = new App.ConnectionSetup.SetupScreen(connections, (__nace610bb5dc23c8bbc321a66.ApplicationContext)Core2.AppContext.AppSession());
+		using App.ConnectionSetup.SetupScreen connectionsForm = new App.ConnectionSetup.SetupScreen(connections, (__nace610bb5dc23c8bbc321a66.ApplicationContext)Core2.AppContext.Instance);
 		if (connectionsForm.ShowDialog() == DialogResult.OK)
 		{
 			// The connections list is rebuilt in comparer order from the dialog. Only the first

@@ -31,7 +31,7 @@ namespace App.MutualClosing
 			/// </summary>
 			public void OpenIfPermitted()
 			{
-				bool hh = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING", (Account)null);
+				bool hh = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING", (Account)null);
 				if (hh == false)
 				{
 					OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("Trade operations is not allowed for your account"), "Authentication error", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
@@ -134,11 +134,11 @@ namespace App.MutualClosing
 						// 100 in units mode give 200 - 100 = 100.
 						if (((Position)element).GetSide() == 10000)
 						{
-							total += (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
+							total += (decimal)(Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
 						}
 						else
 						{
-							total -= (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
+							total -= (decimal)(Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
 						}
 					}
 				}
@@ -165,7 +165,7 @@ namespace App.MutualClosing
 					side = Charting.Localization2.Translate("general.trading.position.Sell");
 				}
 
-				if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
+				if (Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
 				{
 					totalLabel.Text = string.Format("{0} {1}", side, Math.Abs(total));
 				}
@@ -294,7 +294,7 @@ namespace App.MutualClosing
 
 				// Only the first position's account is checked for the permission. The loop above
 				// has already confirmed that both positions share that account id.
-				if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_PARTIAL_CLOSE", ((Position)list[0]).GetAccount()))
+				if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_PARTIAL_CLOSE", ((Position)list[0]).GetAccount()))
 				{
 					return buy && sell;
 				}

@@ -18,7 +18,7 @@ namespace App.Panels
     public partial class AccountOperationPanel : ApplicationPanelBase
     {
         #region Constructors
-        public AccountOperationPanel(Core2.AppContext FApp) : base(Core2.AppContext.AppSession())
+        public AccountOperationPanel(Core2.AppContext FApp) : base(Core2.AppContext.Instance)
         {
             Core = FApp;
 

@@ -638,7 +638,7 @@ namespace App.Panels
         {
             // Converts the report time to local time through the session settings. It runs on the
             // export worker thread.
-            return Core2.AppContext.AppSession().GetSettings().ToLocalTime(time, Core2.AppContext.AppSession().AccountData.DCache).ToString();
+            return Core2.AppContext.Instance.GetSettings().ToLocalTime(time, Core2.AppContext.Instance.AccountData.DCache).ToString();
         }
 
         private static string FormatValue(double value)
@@ -770,7 +770,7 @@ namespace App.Panels
                     // Prefers the session's base currency as the default asset and falls back to
                     // the first asset by name. If that name is not in the list, the index falls
                     // back to 0, which is "All".
-                    string defaultAsset = Core2.AppContext.AppSession().AccountData != null && Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency : assets[0].Asset.Name;
+                    string defaultAsset = Core2.AppContext.Instance.AccountData != null && Core2.AppContext.Instance.AccountData.DCache != null ? Core2.AppContext.Instance.AccountData.DCache.BaseCurrency : assets[0].Asset.Name;
                     if (comboBox != null && comboBox.Items.Count > 0)
                     {
                         ComboBoxHelper.SelectItem(comboBox, defaultAsset);
@@ -836,7 +836,7 @@ namespace App.Panels
         {
             // Skips the reload entirely while the session does not allow requests. In that case no
             // loading overlay is shown.
-            if (!Core2.AppContext.AppSession().AccountData.IsRequestAllowed())
+            if (!Core2.AppContext.Instance.AccountData.IsRequestAllowed())
             {
                 return;
             }

@@ -98,7 +98,7 @@ namespace App.Panels
 					}
 					// GetByDescription may find no instrument; in that case the chart keeps its
 					// current instrument but the descriptions are still returned.
-					var instrumentObject = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(instrumentDescriptions[0]);
+					var instrumentObject = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(instrumentDescriptions[0]);
 					if (instrumentObject != null)
 						symbolLookup.SelectInstrument(instrumentObject, false);
 					return instrumentDescriptions;
@@ -249,7 +249,7 @@ namespace App.Panels
 					break;
 				case ScreenAction.IsTradingFlag:
 					return !Utils.SingleOrderMode && !Core2.FeatureToggles.IsViewerMode() && RssManagement.AppContext.ScriptFoundry != null &&
-					       Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER");
+					       Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER");
 				case ScreenAction.ShowEditOrderHandler:
 					var order = parameters["order"] as Order;
 					var rectArea = parameters["rectArea"] as Rectangle?;
@@ -276,7 +276,7 @@ namespace App.Panels
 						// mode the raw quantity is used as it is; otherwise it is multiplied by
 						// the instrument lot size. Example: a quantity of 2 with a lot size of 100
 						// shows as 200.
-						var lotSize = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? ((InstrumentOrderBase)order).GetQuantity() : ((InstrumentOrderBase)order).GetQuantity() * ((InstrumentOrderBase)order).GetInstrument().LotSize;
+						var lotSize = Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? ((InstrumentOrderBase)order).GetQuantity() : ((InstrumentOrderBase)order).GetQuantity() * ((InstrumentOrderBase)order).GetInstrument().LotSize;
 						editFastOrderBarPanel.SetQuantity((decimal)lotSize);
 
 						// Adding the editor again each time is harmless: a control that is already

@@ -311,7 +311,7 @@ namespace App.Panels
 		{
 			// Only the first selected instrument is loaded.
 			List<InstrumentDescription> instr = InstrumentAddScreen.Instance.SelectedInstruments;
-			Instrument = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(instr[0]);
+			Instrument = await ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(instr[0]);
 			UpdatePanelName();
 			symbolLookup.Text = Instrument.DisplayName;
 		}
@@ -406,7 +406,7 @@ namespace App.Panels
 				decimal quantity = inlineQuantityEditor.GetEnteredQuantity();
 				// When quantities are not entered in lots, units are turned into lots. For
 				// example, 500 entered with a LotSize of 100 gives 5.
-				quantity = (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? quantity : (quantity / (decimal)((OrderBase)order).GetInstrument().LotSize));
+				quantity = (Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? quantity : (quantity / (decimal)((OrderBase)order).GetInstrument().LotSize));
 				request.SetQuantity((double)quantity);
 				// Both the quantity and the initial quantity are set to the new value.
 				request.SetInitialQuantity((double)quantity);

@@ -61,7 +61,7 @@ namespace App.Panels
             InstrumentInfo inst = null;
             if (_wastakenInstrumentId != null)
             {
-                inst = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(_wastakenInstrumentId);
+                inst = await ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(_wastakenInstrumentId);
                 // Cleared after the lookup so a parked symbol is applied at most once.
                 _wastakenInstrumentId = null;
             }

@@ -317,7 +317,7 @@ namespace App.Panels
                 return;
             }
 
-            if (!Core2.AppContext.AppSession().AccountData.IsReady)
+            if (!Core2.AppContext.Instance.AccountData.IsReady)
             {
                 return;
             }

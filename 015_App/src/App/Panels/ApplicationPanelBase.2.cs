@@ -314,7 +314,7 @@ namespace App.Panels
         }
         private static void PropagateAccountLinks(List<Account> accounts, ApplicationPanelBase app) {
             LinkedAccounts = accounts;
-            var tmmData = Core2.AppContext.AppSession().AccountData.GetActionGate();
+            var tmmData = Core2.AppContext.Instance.AccountData.GetActionGate();
             if (tmmData != null) {
                 tmmData.SetLinkedAccounts(accounts);
             }
@@ -544,7 +544,7 @@ namespace App.Panels
             // and nothing is propagated.
             if (!AccountDetailsPanel.IsAccountLinking)
             {
-                var tmmData = Core2.AppContext.AppSession().AccountData.GetActionGate();
+                var tmmData = Core2.AppContext.Instance.AccountData.GetActionGate();
                 if (tmmData != null)
                 {
                     tmmData.GetLinkedAccounts().Clear();
@@ -561,13 +561,13 @@ namespace App.Panels
             // The all-accounts lookup maps to the configured primary account, and any other list
             // maps to its first entry. In multi-account mode, more than one account means there is
             // no single primary account.
-            var primaryAccount = Account.IsAllLookupAccount(accounts) ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.Account : accounts.FirstOrDefault();
+            var primaryAccount = Account.IsAllLookupAccount(accounts) ? Core2.AppContext.Instance.AccountData.GetCurrentUser()?.Account : accounts.FirstOrDefault();
             
             if (ActionGate.IsMultiAccountMode() && accounts.Count > 1){
                 primaryAccount = null;
             }
 
-            Core2.AppContext.AppSession().AccountData.GetAccountSelection().SetPrimaryAccount(primaryAccount);
+            Core2.AppContext.Instance.AccountData.GetAccountSelection().SetPrimaryAccount(primaryAccount);
 
             // With no primary account, the list is emptied, so other panels receive an empty list.
             // Through ApplyAccountLinking, that turns off their account filter.

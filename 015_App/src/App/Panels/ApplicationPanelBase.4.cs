@@ -485,7 +485,7 @@ namespace App.Panels
 			// The symbol info item is added only when the FUNCTION_SYMBOL_INFO rule allows it,
 			// outside arrangement load mode, and when it is enabled and not hidden. One instance
 			// is created lazily and reused on later builds.
-			if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SYMBOL_INFO"))
+			if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SYMBOL_INFO"))
 			{
 				if (!Utils.ArrangmentLoadMode && IsSymbolInfoEnabled && !Localizer.IsHidden("panel.menu.SymbolInfo"))
 				{

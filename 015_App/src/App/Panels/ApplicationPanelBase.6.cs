@@ -135,7 +135,7 @@ namespace App.Panels
                             description = newPanel.getInstrument()?.InstrumentDescription;
                         }
 
-                        var ins = Core2.AppContext.AppSession().Services.GetInstrumentCache().FindInstrument(description);
+                        var ins = Core2.AppContext.Instance.Services.GetInstrumentCache().FindInstrument(description);
                         // The symbol link is applied only when the description resolves to an
                         // instrument in the cache.
                         if (ins != null)
@@ -541,7 +541,7 @@ namespace App.Panels
                 // Master accounts and null accounts never leave the pickers.
                 if (acc == null || acc.IsMasterAccount) return;
 
-                if (this.IsHandleCreated && Core2.AppContext.AppSession().Services.IsConnected && AccountListBoxes != null && AccountListBoxes.Count > 0)
+                if (this.IsHandleCreated && Core2.AppContext.Instance.Services.IsConnected && AccountListBoxes != null && AccountListBoxes.Count > 0)
                 {
                     // Account events can come from a worker thread. The first account picker is
                     // used to move the call onto the UI thread, and the method then runs again
@@ -626,7 +626,7 @@ namespace App.Panels
                 // A rename with an empty old or new name is ignored.
                 if (string.IsNullOrEmpty(oldName) || string.IsNullOrEmpty(newName)) return;
 
-                if (Core2.AppContext.AppSession().Services.IsConnected && AccountListBoxes != null && AccountListBoxes.Count > 0)
+                if (Core2.AppContext.Instance.Services.IsConnected && AccountListBoxes != null && AccountListBoxes.Count > 0)
                 {
                     if (this.instrumentList[0].InvokeRequired)
                     {
@@ -866,7 +866,7 @@ namespace App.Panels
         public virtual Account GetAccount()
         {
             if (!AccountDetailsPanel.IsAccountLinking) return null;
-            return Core2.AppContext.AppSession().Services.GetAccountLookup().GetCurrentAccount();
+            return Core2.AppContext.Instance.Services.GetAccountLookup().GetCurrentAccount();
         }
 
         public virtual AssetBalance GetAssetBalance()

@@ -121,9 +121,9 @@ namespace App.Panels {
       ProcessHotkeysMenu();
       // Added and updated positions share one handler; removals use their own handler so they can
       // drop empty buckets.
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionOpened += UpdateForeignExchangePositions;
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionUpdated += UpdateForeignExchangePositions;
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionClosed += NormolizePositionMessage;
+      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionOpened += UpdateForeignExchangePositions;
+      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionUpdated += UpdateForeignExchangePositions;
+      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionClosed += NormolizePositionMessage;
       HelpTopic = "exposurePanel.helpIndex";
       
       UpdatePanelName();
@@ -153,7 +153,7 @@ namespace App.Panels {
       get 
       {
         try {
-          bool isTerminalHTML = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("TERMINAL_HTML");
+          bool isTerminalHTML = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML");
           ArrayList Properies = base.Properties;
           // Selected account names are stored as a hidden property so callBack can restore the
           // selection.
@@ -205,7 +205,7 @@ namespace App.Panels {
         }
       }
       try {
-        bool isTerminalHTML = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("TERMINAL_HTML");
+        bool isTerminalHTML = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML");
         PropertyItem serviceProperty = PropertyItem.Find(properties, "property.aggregateByCurrency");
         if (serviceProperty != null && serviceProperty.Value is bool && isTerminalHTML) {
           aggregateByCurrency = (bool)serviceProperty.Value;
@@ -409,9 +409,9 @@ namespace App.Panels {
       }
       // Each removal passes a new delegate; removal by delegate equality matches on target and
       // method, so this depends on the cache comparing handlers that way.
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionOpened -= UpdateForeignExchangePositions;
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionUpdated -= UpdateForeignExchangePositions;
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionClosed -= NormolizePositionMessage;
+      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionOpened -= UpdateForeignExchangePositions;
+      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionUpdated -= UpdateForeignExchangePositions;
+      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionClosed -= NormolizePositionMessage;
       foreach (CurrencyExposure item in exposureBuckets.Values) 
       {
         item.ClearPositions();
@@ -485,7 +485,7 @@ namespace App.Panels {
       // set either.
       if (statusKind != PanelState.Ready)
         return;
-      if (!Core2.AppContext.AppSession().AccountData.IsReady)
+      if (!Core2.AppContext.Instance.AccountData.IsReady)
         return;
 
       if (accountSelector != null && canLoadAccounts) 

@@ -250,7 +250,7 @@ namespace App.Panels
             _searchBar.AddButtonClick += OnAddButtonClick;
             _searchBar.SelectedNameListChanged += LoadSelectedNameList;
             InitializeSearchControl(null, _searchBar);
-            _basketService = new AccountPerformance.SavedOrderController(TerminalCore.ApplicationContext.TerminalContext());
+            _basketService = new AccountPerformance.SavedOrderController(TerminalCore.ApplicationContext.Instance);
             _basketService.ConnectionStateChanged += OnPlacingStateChanged;
             _basketService.ErrorReported += OnStatusMessage;
             _basketService.BeforeSubmit += OnPreparingParameters;
@@ -270,7 +270,7 @@ namespace App.Panels
 
         protected override void OnConnectToCore()
         {
-            Core2.AppContext.AppSession().FeatureFlags.TradesInfo().AddOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
+            Core2.AppContext.Instance.FeatureFlags.TradesInfo().AddOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
             base.OnConnectToCore();
         }
 
@@ -278,7 +278,7 @@ namespace App.Panels
         {
             // Removal builds a new delegate over the same method; it matches the one added in
             // OnConnectToCore because delegate equality compares target and method.
-            Core2.AppContext.AppSession().FeatureFlags.TradesInfo().RemoveOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
+            Core2.AppContext.Instance.FeatureFlags.TradesInfo().RemoveOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
             base.OnDisconnectFromCore();
         }
 
@@ -678,7 +678,7 @@ namespace App.Panels
                     var item = row.Data as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
                     {
-                        var account = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
+                        var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
 
                         var lot = (decimal) PriceFormatter.GetLotMin(item.Order.GetInstrument(), account, item.Order.ProductType);
                         var size = (decimal) PriceFormatter.GetLotMax(item.Order.GetInstrument(), account, item.Order.ProductType);
@@ -744,7 +744,7 @@ namespace App.Panels
                     }
 
                     var instrument = item.Order.GetInstrument();
-                    var account = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
+                    var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
 
                     var lot = (decimal) PriceFormatter.GetLotMin(instrument, account, item.Order.ProductType);
                     var step = (decimal) PriceFormatter.GetLotStepDouble(instrument, item.Order.ProductType, account);
@@ -1501,7 +1501,7 @@ namespace App.Panels
                         item.Order.RefreshState();
                         if (item.Order.GetInstrument() != null)
                         {
-                            var instruments = (InstrumentCache) Core2.AppContext.AppSession().FeatureFlags.Instruments;
+                            var instruments = (InstrumentCache) Core2.AppContext.Instance.FeatureFlags.Instruments;
                             item.Order.SetInstrument(instruments.GetByDescription(item.Order.GetInstrument()?.InstrumentDescription));
                         }
                     }
@@ -1984,7 +1984,7 @@ namespace App.Panels
                             style = new CellStyle {Format = 4};
                             break;
                         case 1:
-                            var accounts = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetAccounts(true, true, false);
+                            var accounts = Core2.AppContext.Instance.FeatureFlags.Accounts.GetAccounts(true, true, false);
                             strItems = new string[accounts.Count];
                             for (var l = 0; l < accounts.Count; l++)
                             {
@@ -2125,13 +2125,13 @@ namespace App.Panels
                                         };
                                 if (order.GetInstrument() != null)
                                 {
-                                    var calculateInSum = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
+                                    var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
-                                    var orderAccount = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetByName(order.GetAccountName());
+                                    var orderAccount = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetLotMin(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetLotMax(order.GetInstrument(), orderAccount, order.ProductType);
-                                    if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
+                                    if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
                                     {
                                         instrumentLot *= (decimal) order.GetInstrument().LotSize;
                                         instrumentSize *= (decimal) order.GetInstrument().LotSize;
@@ -2337,7 +2337,7 @@ namespace App.Panels
                                     };
                             if (order.GetInstrument() != null)
                             {
-                                var calculateInSum = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
+                                var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                                 style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                 style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                 // The max-quantity limits run from 10% of the quantity, rounded up
@@ -2346,7 +2346,7 @@ namespace App.Panels
                                 // which is caught at the end of this method.
                                 var minQuantity = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / style.Step) * style.Step;
                                 var maxQuantity = (decimal) order.GetQuantity();
-                                if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
+                                if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
                                 {
                                     minQuantity *= (decimal) order.GetInstrument().LotSize;
                                     maxQuantity *= (decimal) order.GetInstrument().LotSize;
@@ -2638,7 +2638,7 @@ namespace App.Panels
         {
             try
             {
-                var session = Core2.AppContext.AppSession();
+                var session = Core2.AppContext.Instance;
                 if (session.FeatureFlags == null || session.FeatureFlags.DCache == null || !session.FeatureFlags.DCache.IsReady)
                 {
                     return false;
@@ -2750,7 +2750,7 @@ namespace App.Panels
                         try
                         {
                             var account = _app.FeatureFlags.Accounts.GetByName(accountName);
-                            var instruments = (InstrumentCache) Core2.AppContext.AppSession().FeatureFlags.Instruments;
+                            var instruments = (InstrumentCache) Core2.AppContext.Instance.FeatureFlags.Instruments;
                             // The symbol is dropped when the new account's cache does not know it
                             // but does have subscribed symbols. The cast throws for an unknown
                             // account, and that is swallowed below.
@@ -2926,7 +2926,7 @@ namespace App.Panels
                             // value, and reading .Value then throws.
                             if (order.GetTif() == 11003 || order.GetTif() == 11005)
                             {
-                                var showTime = Core2.AppContext.AppSession().FeatureFlags.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) ||
+                                var showTime = Core2.AppContext.Instance.FeatureFlags.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) ||
                                                order.GetTif() == 11005;
                                 var selectedDate = order.GetExpireTime() != DateTime.MinValue
                                                        ? order.GetExpireTime()
@@ -3370,7 +3370,7 @@ namespace App.Panels
                         var item = (BasketOrderItem) _tradeList2.SelectedRows[i];
                         if (item.Order != null)
                         {
-                            var clonedOrder = new BasketOrder2(item.Order.GetInstrument(), Core2.AppContext.AppSession());
+                            var clonedOrder = new BasketOrder2(item.Order.GetInstrument(), Core2.AppContext.Instance);
                             item.Order.CopyTo(clonedOrder);
                             _copiedOrders.Add(clonedOrder);
                         }

@@ -303,7 +303,7 @@ namespace App.Panels
 
         private void OnReloadRequested(OrderEntry2.DateRangeChangedArgs prms)
         {
-            if (!Core2.AppContext.AppSession().FeatureFlags
+            if (!Core2.AppContext.Instance.FeatureFlags
                     .IsConnected)
             {
                 return;
@@ -557,11 +557,11 @@ namespace App.Panels
         protected override void OnDisconnectFromCore()
         {
             // A new fill is the data cache's trade source event TradeAdded (TradeCache).
-            Core2.AppContext.AppSession().FeatureFlags
+            Core2.AppContext.Instance.FeatureFlags
                 .DCache.TradeCache.TradeAdded -= MultiDataCache_AddNewTradeEvent;
-            Core2.AppContext.AppSession().FeatureFlags
+            Core2.AppContext.Instance.FeatureFlags
                 .DCache.TradeCache.RemoveTradeRemovedHandler(RemoveTradesByOrderId);
-            Core2.AppContext.AppSession().FeatureFlags
+            Core2.AppContext.Instance.FeatureFlags
                 .DCache.TradeCache.RemoveTradeUpdatedHandler(
                     MultiDataCache_UpdateNewTradeEvent);
             base.OnDisconnectFromCore();
@@ -569,11 +569,11 @@ namespace App.Panels
 
         protected override void OnConnectToCore()
         {
-            Core2.AppContext.AppSession().FeatureFlags
+            Core2.AppContext.Instance.FeatureFlags
                 .DCache.TradeCache.TradeAdded += MultiDataCache_AddNewTradeEvent;
-            Core2.AppContext.AppSession().FeatureFlags
+            Core2.AppContext.Instance.FeatureFlags
                 .DCache.TradeCache.AddTradeRemovedHandler(RemoveTradesByOrderId);
-            Core2.AppContext.AppSession().FeatureFlags
+            Core2.AppContext.Instance.FeatureFlags
                 .DCache.TradeCache.AddTradeUpdatedHandler(
                     MultiDataCache_UpdateNewTradeEvent);
             base.OnConnectToCore();
@@ -703,7 +703,7 @@ namespace App.Panels
             if (this.m_panelMode != FormActivation.PanelState.Active)
                 return;
 
-            if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected)
+            if (!Core2.AppContext.Instance.FeatureFlags.IsConnected)
             {
                 return;
             }

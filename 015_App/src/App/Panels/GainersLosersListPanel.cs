@@ -1163,7 +1163,7 @@ namespace App.Panels
         private bool CanShowItem(GainersLosersData gainerLoserData)
         {
             // The exchange code is used here, while filtering and grouping use item.Exchange.
-            var instrumentDescriptionsCache = Core2.AppContext.AppSession().AccountData.DCache.TradeRiskCache;
+            var instrumentDescriptionsCache = Core2.AppContext.Instance.AccountData.DCache.TradeRiskCache;
             string exchange = gainerLoserData.Interval.ToString();
             int instrumentId = gainerLoserData.InstrumentId;
             string curreancy = gainerLoserData.Currency;

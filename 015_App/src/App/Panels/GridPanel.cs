@@ -253,7 +253,7 @@ namespace App.Panels
 				{//simple chart panel
 					m_refreshButton.Visible = true;
 					m_refreshButton.Enabled = true;
-                    panel = new AdvancedChartPanel2(Core2.AppContext.AppSession(), false, PanelKind.GridPanel) {ShowOrderEntry = false};
+                    panel = new AdvancedChartPanel2(Core2.AppContext.Instance, false, PanelKind.GridPanel) {ShowOrderEntry = false};
 					panel.SaveDeafaultSettings(true);
 
 					panel.IsDetached = false;

@@ -202,7 +202,7 @@ namespace App.Panels
             {
                 // The subscription taken when a tab was selected is found again by matching the
                 // selected list's id, because the request id is not stored on the panel.
-                var algorithmWorker = AppContext.AppSession()?.AccountData?.DCache?.TickChecker;
+                var algorithmWorker = AppContext.Instance?.AccountData?.DCache?.TickChecker;
                 if (algorithmWorker != null)
                 {
                     long commonId = algorithmWorker.GetAlgorithmsByType(AlgorithmType.HeatMapListId)
@@ -346,7 +346,7 @@ namespace App.Panels
             // for an earlier set of lists does not keep going next to the new one.
             cancelHeatmapOptionsAbsenceChecking?.Cancel();
             cancelHeatmapOptionsAbsenceChecking = new CancellationTokenSource();
-            var algorithmWorker = AppContext.AppSession()?.AccountData?.DCache?.TickChecker;
+            var algorithmWorker = AppContext.Instance?.AccountData?.DCache?.TickChecker;
             // SelectedTabIndex is a tab position, not a list id, yet the comparer below checks it
             // against list ids, so the list ordered first is whichever has an id equal to the
             // selected tab's position.
@@ -389,7 +389,7 @@ namespace App.Panels
             InstrumentList oldInstrumentList = ev?.OldSelectedTabItem?.Tag as InstrumentList;
             // With no session, account data or TickChecker the handler returns early, so nothing
             // is subscribed or loaded.
-            var oecAlgorithnsHandler = AppContext.AppSession()?.AccountData?.DCache?.TickChecker;
+            var oecAlgorithnsHandler = AppContext.Instance?.AccountData?.DCache?.TickChecker;
             if (oecAlgorithnsHandler == null)
                 return;
             long oldAlgorithmCommonId = -1,
@@ -496,19 +496,19 @@ namespace App.Panels
                     case "panel.neworder":
                         // New order is shown to users with either the trading right or the
                         // positions admin right.
-                        item.Visible = container != null && (AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING", null) || AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null));
+                        item.Visible = container != null && (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING", null) || AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null));
                         break;
                     case "panel.chart":
-                        item.Visible = container != null && AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART", null);
+                        item.Visible = container != null && AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART", null);
                         break;
                     case "OptionTraderPanel.ContextMenu.AddToWatchlist":
-                        item.Visible = container != null && AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_WATCHLIST", null);
+                        item.Visible = container != null && AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_WATCHLIST", null);
                         // The watchlist submenu is rebuilt on every opening, so it always shows
                         // the watchlists as they are at that moment.
                         SymbolBasketOrderList.PopulateFavoritesMenu(item, new EventHandler(watchListMenuClick));
                         break;
                     case "panel.menu.SymbolInfo":
-                        item.Visible = container != null && AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SYMBOL_INFO", null);
+                        item.Visible = container != null && AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SYMBOL_INFO", null);
                         break;
                 }
             }
@@ -525,7 +525,7 @@ namespace App.Panels
             // FavoriteLists.
             string watchlistName = item.Tag as string;
             if (watchlistName == null) return;
-            Favorite favorite = AppContext.AppSession().GetSettings().GetFavorites()[watchlistName];
+            Favorite favorite = AppContext.Instance.GetSettings().GetFavorites()[watchlistName];
             if (favorite == null) return;
             // проверка есть ли уже
             if (favorite.Instruments.Any(instument => instument.InstrumentDescription == instDescr))
@@ -535,7 +535,7 @@ namespace App.Panels
             // The instrument is added to the watchlist's own Instruments collection and then saved
             // again under the same name.
             list.Add(new InstrumentItem(instDescr, null));
-            AppContext.AppSession().GetSettings().SaveFavorite(watchlistName, list);
+            AppContext.Instance.GetSettings().SaveFavorite(watchlistName, list);
         }
 
         private void control_menu_Click(object sender, EventArgs e)

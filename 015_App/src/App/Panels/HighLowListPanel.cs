@@ -789,7 +789,7 @@ namespace App.Panels
         /// </summary>
         private bool IsHighLowList(HighLowData highLowData)
         {
-            ExchangeConfig exchangeConfig = Core2.AppContext.AppSession().AccountData.DCache.GetExchangeConfig();
+            ExchangeConfig exchangeConfig = Core2.AppContext.Instance.AccountData.DCache.GetExchangeConfig();
             string symbolId = highLowData.SymbolId.ToString();
             int routeId = highLowData.RouteId;
             string market = highLowData.Market;

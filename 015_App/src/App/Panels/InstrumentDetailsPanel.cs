@@ -53,7 +53,7 @@ namespace App.Panels
 		public static void OpenInstrumentDetailsPanel(InstrumentDescription instrumentName, Control parent, Account account = null)
 		{
 			Application2.Instance.IsLayoutSuspended = true;
-			InstrumentDetailsPanel panel = new InstrumentDetailsPanel(AppContext.AppSession(), account);
+			InstrumentDetailsPanel panel = new InstrumentDetailsPanel(AppContext.Instance, account);
 			panel.SymbolLinking_In(instrumentName, null);
             Form form = GetParentForm(parent);
 			// Centres the panel over the top-level form, using the panel's size as fixed by the

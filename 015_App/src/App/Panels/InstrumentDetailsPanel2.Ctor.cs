@@ -21,9 +21,9 @@ namespace App.Panels
             instrumentsLookup = new AdvancedSymbolLookup(app.AccountData);
             jbInit();
             ShowToolBar = !hideTopPanel;
-            Core2.AppContext.AppSession().AccountData.GetInstrumentCache().OnUpdateInstrumentEvent += this.OnInstrumentChanged;
-            Core2.AppContext.AppSession().AccountData.GetAccountCache().AddAccountListener(new AccountChangedHandler(this.OnAccountChanged));
-            Core2.AppContext.AppSession().AccountData.AddCommissionPlanListener(new Action<CommissionPlan>(this.OnCommissionPlanChanged));
+            Core2.AppContext.Instance.AccountData.GetInstrumentCache().OnUpdateInstrumentEvent += this.OnInstrumentChanged;
+            Core2.AppContext.Instance.AccountData.GetAccountCache().AddAccountListener(new AccountChangedHandler(this.OnAccountChanged));
+            Core2.AppContext.Instance.AccountData.AddCommissionPlanListener(new Action<CommissionPlan>(this.OnCommissionPlanChanged));
             base.DragEnter += this.OnDragEnter;
             this.DragDrop += this.OnDragDrop;
             HelpTopic = "InstrumentDetails.helpIndex";

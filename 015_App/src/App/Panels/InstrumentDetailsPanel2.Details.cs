@@ -20,7 +20,7 @@ namespace App.Panels
             {
                 return fields;
             }
-            global::Session.SessionSettings sett = Core2.AppContext.AppSession().GetSettings();
+            global::Session.SessionSettings sett = Core2.AppContext.Instance.GetSettings();
             var provider = new VerticalPanelDataProvider2(sett)
             {
                 Account = account,

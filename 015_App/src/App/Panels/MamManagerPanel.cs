@@ -40,7 +40,7 @@ namespace App.Panels
             get { return managerControl; }
         }
 
-        public MamManagerPanel(Core2.AppContext FApp) : base(Core2.AppContext.AppSession())
+        public MamManagerPanel(Core2.AppContext FApp) : base(Core2.AppContext.Instance)
         {
             mainApp = FApp;
             AllowDock = false;
@@ -68,8 +68,8 @@ namespace App.Panels
             // function; with no symbol selector this whole step is skipped.
             if (managerControl.SymbolSelector != null)
             {
-                if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING") ||
-                    Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
+                if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING") ||
+                    Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
                 {
                     managerControl.ShowOrderEntry();
                 }

@@ -26,7 +26,7 @@ namespace App.Panels
         {
             if (entryPanel == null)
             {
-                entryPanel = new OrderEntry.StandardMarketDepthOrderEntryPanel(Core2.AppContext.AppSession().AccountData, Core2.AppContext.AppSession().GetSettings())
+                entryPanel = new OrderEntry.StandardMarketDepthOrderEntryPanel(Core2.AppContext.Instance.AccountData, Core2.AppContext.Instance.GetSettings())
                 {
                     Dock = DockStyle.Bottom
                 };

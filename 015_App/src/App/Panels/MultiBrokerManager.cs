@@ -5,7 +5,7 @@ namespace App.Panels
     {
         public static bool IsMultiBrokerModeOn()
         {
-            var manager = Core2.AppContext.AppSession()?.AccountData?.Manager;
+            var manager = Core2.AppContext.Instance?.AccountData?.Manager;
             return manager != null && manager.DataCaches != null && manager.DataCaches.Count > 1;
         }
     }

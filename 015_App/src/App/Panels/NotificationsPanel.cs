@@ -82,7 +82,7 @@ namespace App.Panels
         private static void CreatePanel(Rectangle workspaceFormBounds)
         {
             Application2.Instance.IsLayoutSuspended = true;
-            NotificationsPanel panel = new NotificationsPanel(Core2.AppContext.AppSession());
+            NotificationsPanel panel = new NotificationsPanel(Core2.AppContext.Instance);
             panel.ShowInTaskbar = false;
 
             panel.IsInitializing = true;

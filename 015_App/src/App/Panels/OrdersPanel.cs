@@ -36,7 +36,7 @@ namespace App.Panels
         }
 
         public OrdersPanel()
-            : base(AppContext.AppSession())
+            : base(AppContext.Instance)
         {
             HasHeader = (ShowToolBar = false);
             AllowLinking = false;

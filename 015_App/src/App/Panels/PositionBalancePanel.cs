@@ -56,12 +56,12 @@ namespace App.Panels
       jbInit();
       // Every handler and listener added here is removed in destroy; both lists must stay in step,
       // or a closed panel will keep getting position events.
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionAddedHandler(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionUpdatedHandler(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().RegisterAccountImbalanceListener(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().RegisterAccountChangedListener(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionAddedHandler(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionUpdatedHandler(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().RegisterAccountImbalanceListener(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().RegisterAccountChangedListener(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
       HelpTopic = "balancePanel.helpIndex";
       UpdatePanelName();
     }
@@ -277,7 +277,7 @@ namespace App.Panels
 
           ClosePositionsForm.ShowCloseAllPositions(false, null, symbols, userSelector?.SelectedAccounts);
         }
-        else if (Core2.AppContext.AppSession().AccountData.DCache != null)
+        else if (Core2.AppContext.Instance.AccountData.DCache != null)
         {
           ClosePositionsForm.ShowCloseAllPositions(false, null, null, null);
         }
@@ -390,7 +390,7 @@ namespace App.Panels
           PositionBalanceRow balanceItem = null;
           if (!balanceRows.TryGetValue(key, out balanceItem))
           {
-            TradableInstrument instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(position.TradableId, position.RouteId);
+            TradableInstrument instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(position.TradableId, position.RouteId);
             // A position whose instrument is not in the instrument cache gets no row, and later
             // updates for it will try the lookup again.
             if (instrument != null)
@@ -509,7 +509,7 @@ namespace App.Panels
       {
         // The open orders are loaded once and handed to every row, and any failure is ignored so
         // the base totals are still recalculated.
-        var orders = (Core2.AppContext.AppSession().AccountData.GetTradingCache() as TotalsCalculator).GetAllOrders(true);
+        var orders = (Core2.AppContext.Instance.AccountData.GetTradingCache() as TotalsCalculator).GetAllOrders(true);
         foreach (PositionBalanceRow balanceItem in balanceRows.Values)
         {
           balanceItem.SetOrders(orders);
@@ -536,7 +536,7 @@ namespace App.Panels
       {
         try
         {
-          bool TERMINAL_HTML = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("TERMINAL_HTML", null);
+          bool TERMINAL_HTML = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML", null);
 
           ArrayList res = base.Properties;
           if (TERMINAL_HTML)
@@ -563,7 +563,7 @@ namespace App.Panels
       base.callBack(properties);
       try
       {
-        bool TERMINAL_HTML = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("TERMINAL_HTML", null);
+        bool TERMINAL_HTML = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML", null);
         var AggregateBySymbol_Property = PropertyItem.Find(properties, "property.aggregateBySymbol");
 
         // The aggregate option is read only when TERMINAL_HTML applies; otherwise aggregation is
@@ -670,12 +670,12 @@ namespace App.Panels
         userSelector.UserChanged -= OnUserChanged;
       if (PositionStore != null)
         PositionStore.RowDoubleClicked -= new GridRowEventHandler(OnRowDoubleClicked);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionAddedHandler(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionUpdatedHandler(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().UnregisterAccountImbalanceListener(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetTradingCache().UnregisterAccountChangedListener(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionAddedHandler(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionUpdatedHandler(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().UnregisterAccountImbalanceListener(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().UnregisterAccountChangedListener(OnPositionUpdated);
       base.destroy();
     }
 
@@ -720,7 +720,7 @@ namespace App.Panels
         return;
       }
 
-      if (!Core2.AppContext.AppSession().AccountData.IsReady)
+      if (!Core2.AppContext.Instance.AccountData.IsReady)
       {
         return;
       }
@@ -744,7 +744,7 @@ namespace App.Panels
           {
             // The linked logins are looked up in the session's account cache (logins it does not
             // know are left out).
-            var accountCache = Core2.AppContext.AppSession().AccountData.DCache?.AccountCache;
+            var accountCache = Core2.AppContext.Instance.AccountData.DCache?.AccountCache;
             userSelector.SetSelectedAccounts(linkedAccountLogins == null || accountCache == null
                 ? new List<Account>()
                 : linkedAccountLogins.Select(login => accountCache.GetAccountByLogin(login)).Where(a => a != null).ToList());

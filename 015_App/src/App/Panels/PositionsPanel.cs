@@ -56,7 +56,7 @@ namespace App.Panels
             }
         }
         public PositionsPanel()
-            : base(AppContext.AppSession(), true)
+            : base(AppContext.Instance, true)
         {
             HasHeader = (ShowToolBar = false);
             AllowLinking = false;

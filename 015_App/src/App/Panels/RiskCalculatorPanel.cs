@@ -14,7 +14,7 @@ public partial class RiskCalculatorPanel : AdvancedOrderEntryPanel
 	/// The application argument is not used; the session comes from the static app context.
 	/// </summary>
 	public RiskCalculatorPanel(Core2.AppContext application)
-		: base(Core2.AppContext.AppSession(), null, hideOrderMessages: true, autoSyncCaptionWithSymbol: true)
+		: base(Core2.AppContext.Instance, null, hideOrderMessages: true, autoSyncCaptionWithSymbol: true)
 	{
 		InitializeComponent();
 		HelpTopic = string.Empty;

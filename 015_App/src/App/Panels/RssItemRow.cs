@@ -32,7 +32,7 @@ namespace App.Panels
         /// <param name="item">RSS сообщение</param>
         /// <param name="rssFeedName">источник новости</param>
         public RssItemRow(SyndicationItem item, string rssFeedName)
-            : base(Core2.AppContext.AppSession().GetSettings())
+            : base(Core2.AppContext.Instance.GetSettings())
         {
             // The counter is static and never reset, so each row, including the template row bound
             // in the table, gets a different fallback id; it is used only when there is no
@@ -129,7 +129,7 @@ namespace App.Panels
             {
                 case 0:
                     // значение, для сортировки и т.д.
-                    return SessionSettings.ToLocalTime(SyndicationItem.PublishDate.UtcDateTime, Core2.AppContext.AppSession().AccountData.DCache);
+                    return SessionSettings.ToLocalTime(SyndicationItem.PublishDate.UtcDateTime, Core2.AppContext.Instance.AccountData.DCache);
                 case 1:
                     return feedName;
                 case 2:

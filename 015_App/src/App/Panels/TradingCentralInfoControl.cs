@@ -303,7 +303,7 @@ namespace App.Panels
             SupportsTemplates = true;
             // The language at creation time is kept so UpdateSettings can tell whether it really
             // changed.
-            reportLanguage = AppContext.AppSession().GetSettings()?.Language;
+            reportLanguage = AppContext.Instance.GetSettings()?.Language;
 
             tradingCentralPanel = new TradingCentralPanel(application) { Dock = DockStyle.Fill };
             Controls.Add(tradingCentralPanel);
@@ -375,9 +375,9 @@ namespace App.Panels
 
             // Reports reload only when the language actually changes, not on every settings
             // update.
-            if (reportLanguage != AppContext.AppSession().GetSettings().Language)
+            if (reportLanguage != AppContext.Instance.GetSettings().Language)
             {
-                reportLanguage = AppContext.AppSession().GetSettings().Language;
+                reportLanguage = AppContext.Instance.GetSettings().Language;
                 tradingCentralPanel.LoadAllReports();
             }
         }

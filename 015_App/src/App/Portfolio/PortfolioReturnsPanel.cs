@@ -402,12 +402,12 @@ namespace App.Portfolio {
 
                     var message = new PortfolioStatisticsMessage(accountId, statisticsType);
                     var infoMessage = new PortfolioStatisticsMessage(accountId, infoDetails);
-                    Core2.AppContext.AppSession().AccountData.DCache.SendToVendor(message);
+                    Core2.AppContext.Instance.AccountData.DCache.SendToVendor(message);
                     // portfolioInfoDetails is set only for the Portfolio range, so the Assets
                     // range sends two requests and the Portfolio range sends three.
                     if (portfolioInfoDetails.HasValue) {
                         var portfolioInfoMessage = new PortfolioStatisticsMessage(accountId, portfolioInfoDetails.Value);
-                        Core2.AppContext.AppSession().AccountData.DCache.SendToVendor(portfolioInfoMessage);
+                        Core2.AppContext.Instance.AccountData.DCache.SendToVendor(portfolioInfoMessage);
                         // The returns request carries only the portfolio series, so its data is
                         // swapped for a two-element array: portfolio returns first, benchmark
                         // returns second. The ReturnsWithStat branch of ProcessStatisticsMessage
@@ -416,7 +416,7 @@ namespace App.Portfolio {
                         message.SetData(value);
                     }
 
-                    Core2.AppContext.AppSession().AccountData.DCache.SendToVendor(infoMessage);
+                    Core2.AppContext.Instance.AccountData.DCache.SendToVendor(infoMessage);
                     // The returns message is processed before the details message, so the table
                     // rows and daily series are in place before the details ranges are passed to
                     // the chart.

@@ -178,7 +178,7 @@ namespace App.PortfolioManagement
 
         private void OnAddDictionaryButtonClick(object sender, EventArgs e)
         {
-            var accountsProvider = Core2.AppContext.AppSession().AccountData?.DCache?.GetFreeAccounts();
+            var accountsProvider = Core2.AppContext.Instance.AccountData?.DCache?.GetFreeAccounts();
             if (accountsProvider == null || currentGroup == null)
             {
                 return;

@@ -61,7 +61,7 @@ namespace Omnibus.Blotter {
             // A cache update can come from any thread, so it is marshalled through the shared UI
             // thread control when that is needed. With no session or no such control the list is
             // filled on the calling thread.
-            if (Core2.AppContext.AppSession() != null && Bindings2.ComboBoxHelper.UiThreadControl != null && Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired) {
+            if (Core2.AppContext.Instance != null && Bindings2.ComboBoxHelper.UiThreadControl != null && Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired) {
                 Bindings2.ComboBoxHelper.UiThreadControl.Invoke(new Action(() => {
                     populateAccounts();
                 }));

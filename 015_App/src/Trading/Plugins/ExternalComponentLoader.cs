@@ -218,7 +218,7 @@ namespace Trading.Plugins
                                 IExternalComponent linkCom = null;
                                 try
                                 {
-                                    ApplicationContext.TerminalContext();
+                                    _ = ApplicationContext.Instance;
                                     if (UiHelper.MainInvokeControl != null && UiHelper.MainInvokeControl.InvokeRequired)
                                         linkCom = UiHelper.MainInvokeControl.Invoke(new Func<ConstructorInfo, IExternalComponent>(GetComponentInstance), ctorInfo) as IExternalComponent;
                                     else
@@ -291,7 +291,7 @@ namespace Trading.Plugins
             panel.Close();
 
             var newComponent = GetComponent(formName);
-            panel = new ExternalComponentPanel(ApplicationContext.TerminalContext(), newComponent);
+            panel = new ExternalComponentPanel(ApplicationContext.Instance, newComponent);
             panel.populate();
             WorkspaceManager.Instance.ActiveWorkspace.RegisterForm(panel, true, false);
 

@@ -312,7 +312,7 @@ namespace App.Drawing
         {
             // The button needs edit mode, the tool's own setting, and trading permission for the
             // current context.
-            if (this.State.Mode != ChartMode.Editing || !longShortPositionDataCacheTool.ShowPlaceOrderButton || !AppHost.AppContext.CurrentContext().DateCache.IsFunctionAllowed("FUNCTION_TRADING", null))
+            if (this.State.Mode != ChartMode.Editing || !longShortPositionDataCacheTool.ShowPlaceOrderButton || !AppHost.AppContext.Instance.DateCache.IsFunctionAllowed("FUNCTION_TRADING", null))
             {
                 return;
             }
@@ -763,7 +763,7 @@ namespace App.Drawing
             double quantity = calculator.CalculateQuantity();
             // Quantity is shown in units unless the settings show it in lots, in which case it is
             // multiplied by the lot size.
-            if (!AppHost.AppContext.CurrentContext().GetSettings().IsQuantityInLots)
+            if (!AppHost.AppContext.Instance.GetSettings().IsQuantityInLots)
             {
                 quantity *= (double)instrument.LotSize;
             }

@@ -442,7 +442,7 @@ namespace App.Trading.Protective
             double num2 = num / CurrentOrder.LotSize;
             int directParameter = PriceFormatter.GetQuantityPrecision(CurrentOrder, true, Product, Account);
             double result = Utils.Round(num2, directParameter);
-            if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
+            if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
             {
                 return result * CurrentOrder.LotSize;
             }

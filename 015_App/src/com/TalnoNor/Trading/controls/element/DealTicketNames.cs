@@ -63,7 +63,7 @@ namespace com.TalnoNor.Trading.controls.element
 			{
 				if (report != null)
 				{
-					access.ShowEventDialog(report, Core2.AppContext.AppSession().GetSettings(), dataCache);
+					access.ShowEventDialog(report, Core2.AppContext.Instance.GetSettings(), dataCache);
 				}
 			}
 		}
