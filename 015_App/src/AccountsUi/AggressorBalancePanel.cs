@@ -902,13 +902,13 @@ namespace AccountsUi
         public override void callBack(ArrayList properties)
         {
             bool tradesChanged = false;
-            DynProperty prop = DynProperty.getPropertyByName(properties, "Symbol");
+            DynProperty prop = DynProperty.FindProperty(properties, "Symbol");
             if (prop != null && prop.Value != null && symbolLookup != null)
             {
                 pendingSymbol = NumberFormat.ParseInstrument(prop.Value.ToString());
             }
 
-            prop = DynProperty.getPropertyByName(properties, "panel.aggressorBalancePanel.tradeType");
+            prop = DynProperty.FindProperty(properties, "panel.aggressorBalancePanel.tradeType");
             if (prop != null && prop.Value is int)
             {
                 IncludedTrades oldIncludedTrades = includedTrades;
@@ -922,7 +922,7 @@ namespace AccountsUi
             }
             try
             {
-                prop = DynProperty.getPropertyByName(properties, "SelectedBrokers");
+                prop = DynProperty.FindProperty(properties, "SelectedBrokers");
                 if (prop != null)
                 {
                     // A serialized value that fails to parse keeps the previous selection, because
@@ -937,37 +937,37 @@ namespace AccountsUi
             }
             catch { }
 
-            prop = DynProperty.getPropertyByName(properties, "TabStrip.SelectedTab");
+            prop = DynProperty.FindProperty(properties, "TabStrip.SelectedTab");
             if (prop != null && prop.Value is int)
             {
                 tabStrip.SelectedTabIndex = (int)prop.Value;
             }
 
-            prop = DynProperty.getPropertyByName(properties, "LastSplitter1Distance");
+            prop = DynProperty.FindProperty(properties, "LastSplitter1Distance");
             if (prop != null)
             {
                 splitter1Distance = (int)prop.Value;
             }
 
-            prop = DynProperty.getPropertyByName(properties, "LastSplitter2Distance");
+            prop = DynProperty.FindProperty(properties, "LastSplitter2Distance");
             if (prop != null)
             {
                 splitter2Distance = (int)prop.Value;
             }
 
-            prop = DynProperty.getPropertyByName(properties, "LastDataCollapsedState");
+            prop = DynProperty.FindProperty(properties, "LastDataCollapsedState");
             if (prop != null)
             {
                 dataCollapsed = (bool)prop.Value;
             }
 
-            prop = DynProperty.getPropertyByName(properties, "LastDiagramsCollapsedState");
+            prop = DynProperty.FindProperty(properties, "LastDiagramsCollapsedState");
             if (prop != null)
             {
                 diagramsCollapsed = (bool)prop.Value;
             }
 
-            prop = DynProperty.getPropertyByName(properties, "LastEvolutionIntimeCollapsedState");
+            prop = DynProperty.FindProperty(properties, "LastEvolutionIntimeCollapsedState");
             if (prop != null)
             {
                 evolutionCollapsed = (bool)prop.Value;

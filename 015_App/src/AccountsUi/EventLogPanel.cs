@@ -472,56 +472,56 @@ namespace AccountsUi
         public override void CallbackColorProperties(ArrayList properties)
         {
             base.CallbackColorProperties(properties);
-            DynProperty t = DynProperty.getPropertyByName(properties, "property.MarginCallColor");
+            DynProperty t = DynProperty.FindProperty(properties, "property.MarginCallColor");
             if (t != null && (t.Value is PairColor))
             {
                 PairColor c = (PairColor)t.Value;
                 _eventColoring.EventLog_MarginCallForeColor = c.Color1;
                 _eventColoring.EventLog_MarginCallBackColor = c.Color2;
             }
-            t = DynProperty.getPropertyByName(properties, "property.RefusedColor");
+            t = DynProperty.FindProperty(properties, "property.RefusedColor");
             if (t != null && (t.Value is PairColor))
             {
                 PairColor c = (PairColor)t.Value;
                 _eventColoring.EventLog_RefusedForeColor = c.Color1;
                 _eventColoring.EventLog_RefusedBackColor = c.Color2;
             }
-            t = DynProperty.getPropertyByName(properties, "FilledColor");
+            t = DynProperty.FindProperty(properties, "FilledColor");
             if (t != null && (t.Value is PairColor))
             {
                 PairColor c = (PairColor)t.Value;
                 _eventColoring.EventLog_FilledForeColor = c.Color1;
                 _eventColoring.EventLog_FilledBackColor = c.Color2;
             }
-            t = DynProperty.getPropertyByName(properties, "RiskWarning");
+            t = DynProperty.FindProperty(properties, "RiskWarning");
             if (t != null && (t.Value is PairColor))
             {
                 PairColor c = (PairColor)t.Value;
                 _eventColoring.EventLog_RiskWarningForeColor = c.Color1;
                 _eventColoring.EventLog_RiskWarningBackColor = c.Color2;
             }
-            t = DynProperty.getPropertyByName(properties, "property.ModifyColor");
+            t = DynProperty.FindProperty(properties, "property.ModifyColor");
             if (t != null && (t.Value is PairColor))
             {
                 PairColor c = (PairColor)t.Value;
                 _eventColoring.EventLog_ModifyForeColor = c.Color1;
                 _eventColoring.EventLog_ModifyBackColor = c.Color2;
             }
-            t = DynProperty.getPropertyByName(properties, "property.CreateColor");
+            t = DynProperty.FindProperty(properties, "property.CreateColor");
             if (t != null && (t.Value is PairColor))
             {
                 PairColor c = (PairColor)t.Value;
                 _eventColoring.EventLog_CreateForeColor = c.Color1;
                 _eventColoring.EventLog_CreateBackColor = c.Color2;
             }
-            t = DynProperty.getPropertyByName(properties, "property.RemoveColor");
+            t = DynProperty.FindProperty(properties, "property.RemoveColor");
             if (t != null && (t.Value is PairColor))
             {
                 PairColor c = (PairColor)t.Value;
                 _eventColoring.EventLog_RemoveForeColor = c.Color1;
                 _eventColoring.EventLog_RemoveBackColor = c.Color2;
             }
-            t = DynProperty.getPropertyByName(properties, "property.RequestColor");
+            t = DynProperty.FindProperty(properties, "property.RequestColor");
             if (t != null && (t.Value is PairColor))
             {
                 PairColor c = (PairColor)t.Value;

@@ -1270,21 +1270,21 @@ namespace AccountsUi
         {
             try
             {
-                DynProperty dp = DynProperty.getPropertyByName(properties, "property.backgroundColors");
+                DynProperty dp = DynProperty.FindProperty(properties, "property.backgroundColors");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
                     this.level2Grid.TableBackColor = pc.Color2;
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.gridColors");
+                dp = DynProperty.FindProperty(properties, "property.gridColors");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
                     this.level2Grid.HighlightColor = pc.Color2;
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.quotes.tair_color1");
+                dp = DynProperty.FindProperty(properties, "property.quotes.tair_color1");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
@@ -1292,7 +1292,7 @@ namespace AccountsUi
                     level2Grid.BidLayer0BackBrush.SetColor(pc.Color2);
                     level2Grid.OfferLayer0ForeBrush.SetColor(pc.Color1);
                     level2Grid.OfferLayer0BackBrush.SetColor(pc.Color2);
-                    dp = DynProperty.getPropertyByName(properties, "property.quotes.tair_color2");
+                    dp = DynProperty.FindProperty(properties, "property.quotes.tair_color2");
                     if (dp != null && dp.Value is PairColor)
                     {
                         pc = (PairColor)dp.Value;
@@ -1302,7 +1302,7 @@ namespace AccountsUi
                         level2Grid.OfferLayer1BackBrush.SetColor(pc.Color2);
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "property.quotes.tair_color3");
+                    dp = DynProperty.FindProperty(properties, "property.quotes.tair_color3");
                     if (dp != null && dp.Value is PairColor)
                     {
                         pc = (PairColor)dp.Value;
@@ -1312,7 +1312,7 @@ namespace AccountsUi
                         level2Grid.OfferLayer2BackBrush.SetColor(pc.Color2);
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "property.quotes.tair_color4");
+                    dp = DynProperty.FindProperty(properties, "property.quotes.tair_color4");
                     if (dp != null && dp.Value is PairColor)
                     {
                         pc = (PairColor)dp.Value;
@@ -1322,7 +1322,7 @@ namespace AccountsUi
                         level2Grid.OfferLayer3BackBrush.SetColor(pc.Color2);
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "property.quotes.tair_color5");
+                    dp = DynProperty.FindProperty(properties, "property.quotes.tair_color5");
                     if (dp != null && dp.Value is PairColor)
                     {
                         pc = (PairColor)dp.Value;
@@ -1334,7 +1334,7 @@ namespace AccountsUi
                 }
                 else
                 {
-                    dp = DynProperty.getPropertyByName(properties, "quotes.tair_color1_bids");
+                    dp = DynProperty.FindProperty(properties, "quotes.tair_color1_bids");
                     if (dp != null && dp.Value is PairColor)
                     {
                         PairColor pc = (PairColor)dp.Value;
@@ -1343,7 +1343,7 @@ namespace AccountsUi
                     }
                     else
                     {
-                        dp = DynProperty.getPropertyByName(properties, "property.quotes.tair_color1");
+                        dp = DynProperty.FindProperty(properties, "property.quotes.tair_color1");
                         if (dp != null && dp.Value is PairColor)
                         {
                             PairColor pc = (PairColor)dp.Value;
@@ -1354,7 +1354,7 @@ namespace AccountsUi
                         }
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "quotes.tair_color2_bids");
+                    dp = DynProperty.FindProperty(properties, "quotes.tair_color2_bids");
                     if (dp != null && dp.Value is PairColor)
                     {
                         PairColor pc = (PairColor)dp.Value;
@@ -1362,7 +1362,7 @@ namespace AccountsUi
                         level2Grid.BidLayer1BackBrush.SetColor(pc.Color2);
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "quotes.tair_color3_bids");
+                    dp = DynProperty.FindProperty(properties, "quotes.tair_color3_bids");
                     if (dp != null && dp.Value is PairColor)
                     {
                         PairColor pc = (PairColor)dp.Value;
@@ -1370,7 +1370,7 @@ namespace AccountsUi
                         level2Grid.BidLayer2BackBrush.SetColor(pc.Color2);
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "quotes.tair_color4_bids");
+                    dp = DynProperty.FindProperty(properties, "quotes.tair_color4_bids");
                     if (dp != null && dp.Value is PairColor)
                     {
                         PairColor pc = (PairColor)dp.Value;
@@ -1378,7 +1378,7 @@ namespace AccountsUi
                         level2Grid.BidLayer3BackBrush.SetColor(pc.Color2);
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "quotes.tair_color5_bids");
+                    dp = DynProperty.FindProperty(properties, "quotes.tair_color5_bids");
                     if (dp != null && dp.Value is PairColor)
                     {
                         PairColor pc = (PairColor)dp.Value;
@@ -1386,7 +1386,7 @@ namespace AccountsUi
                         level2Grid.BidLayer4BackBrush.SetColor(pc.Color2);
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "quotes.tair_color1_offers");
+                    dp = DynProperty.FindProperty(properties, "quotes.tair_color1_offers");
                     if (dp != null && dp.Value is PairColor)
                     {
                         PairColor pc = (PairColor)dp.Value;
@@ -1394,7 +1394,7 @@ namespace AccountsUi
                         level2Grid.OfferLayer0BackBrush.SetColor(pc.Color2);
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "quotes.tair_color2_offers");
+                    dp = DynProperty.FindProperty(properties, "quotes.tair_color2_offers");
                     if (dp != null && dp.Value is PairColor)
                     {
                         PairColor pc = (PairColor)dp.Value;
@@ -1402,7 +1402,7 @@ namespace AccountsUi
                         level2Grid.OfferLayer1BackBrush.SetColor(pc.Color2);
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "quotes.tair_color3_offers");
+                    dp = DynProperty.FindProperty(properties, "quotes.tair_color3_offers");
                     if (dp != null && dp.Value is PairColor)
                     {
                         PairColor pc = (PairColor)dp.Value;
@@ -1410,7 +1410,7 @@ namespace AccountsUi
                         level2Grid.OfferLayer2BackBrush.SetColor(pc.Color2);
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "quotes.tair_color4_offers");
+                    dp = DynProperty.FindProperty(properties, "quotes.tair_color4_offers");
                     if (dp != null && dp.Value is PairColor)
                     {
                         PairColor pc = (PairColor)dp.Value;
@@ -1418,7 +1418,7 @@ namespace AccountsUi
                         level2Grid.OfferLayer3BackBrush.SetColor(pc.Color2);
                     }
 
-                    dp = DynProperty.getPropertyByName(properties, "quotes.tair_color5_offers");
+                    dp = DynProperty.FindProperty(properties, "quotes.tair_color5_offers");
                     if (dp != null && dp.Value is PairColor)
                     {
                         PairColor pc = (PairColor)dp.Value;
@@ -1427,7 +1427,7 @@ namespace AccountsUi
                     }
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.quotes.monitor_color1");
+                dp = DynProperty.FindProperty(properties, "property.quotes.monitor_color1");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
@@ -1435,7 +1435,7 @@ namespace AccountsUi
                     level2Grid.YellowBrush.SetColor(pc.Color2);
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.quotes.monitor_color2");
+                dp = DynProperty.FindProperty(properties, "property.quotes.monitor_color2");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
@@ -1443,7 +1443,7 @@ namespace AccountsUi
                     level2Grid.RedBrush.SetColor(pc.Color2);
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "quotes.LimitOrderColor");
+                dp = DynProperty.FindProperty(properties, "quotes.LimitOrderColor");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
@@ -1451,7 +1451,7 @@ namespace AccountsUi
                     level2Grid.LimitOrderBackBrush.SetColor(pc.Color2);
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "quotes.StopOrderColor");
+                dp = DynProperty.FindProperty(properties, "quotes.StopOrderColor");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
@@ -1459,14 +1459,14 @@ namespace AccountsUi
                     level2Grid.StopOrderBackBrush.SetColor(pc.Color2);
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.Selection");
+                dp = DynProperty.FindProperty(properties, "property.Selection");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
                     this.level2Grid.FocusedItemColor = pc.Color2;
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.quotes.MostSaturatedAskColor");
+                dp = DynProperty.FindProperty(properties, "property.quotes.MostSaturatedAskColor");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
@@ -1474,7 +1474,7 @@ namespace AccountsUi
                     this.level2Grid.MostSaturatedAskBackBrush.SetColor(pc.Color2);
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.quotes.MostSaturatedBidColor");
+                dp = DynProperty.FindProperty(properties, "property.quotes.MostSaturatedBidColor");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
@@ -1482,7 +1482,7 @@ namespace AccountsUi
                     this.level2Grid.MostSaturatedBidBackBrush.SetColor(pc.Color2);
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.quotes.highlightColor");
+                dp = DynProperty.FindProperty(properties, "property.quotes.highlightColor");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
@@ -1490,7 +1490,7 @@ namespace AccountsUi
                     this.level2Grid.HighlightNewOrderBackBrush.SetColor(pc.Color2);
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "quotes.SizeHistogramAskColor");
+                dp = DynProperty.FindProperty(properties, "quotes.SizeHistogramAskColor");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
@@ -1498,7 +1498,7 @@ namespace AccountsUi
                     this.level2Grid.AskBarBackBrush.SetColor(pc.Color2);
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "quotes.SizeHistogramBidColor");
+                dp = DynProperty.FindProperty(properties, "quotes.SizeHistogramBidColor");
                 if (dp != null && dp.Value is PairColor)
                 {
                     PairColor pc = (PairColor)dp.Value;
@@ -2061,7 +2061,7 @@ namespace AccountsUi
                 DynProperty dp;
                 if (level2Grid.quotesPanel != null)
                 {
-                    DynProperty linkProperty = DynProperty.getPropertyByName(properties, "symbol");
+                    DynProperty linkProperty = DynProperty.FindProperty(properties, "symbol");
                     if (linkProperty != null)
                     {
                         string symbol = linkProperty.Value as string;
@@ -2075,7 +2075,7 @@ namespace AccountsUi
                         }
                     }
 
-                    linkProperty = DynProperty.getPropertyByName(properties, "account");
+                    linkProperty = DynProperty.FindProperty(properties, "account");
                     if (linkProperty != null)
                     {
                         string accountName = linkProperty.Value as string;
@@ -2089,7 +2089,7 @@ namespace AccountsUi
                 base.callBack(properties);
                 try
                 {
-                    DynProperty precisionProperty = DynProperty.getPropertyByName(properties, "property.RoundedLotsPrecision");
+                    DynProperty precisionProperty = DynProperty.FindProperty(properties, "property.RoundedLotsPrecision");
                     if (precisionProperty != null)
                     {
                         RoundLots = ((BoolNumeric)precisionProperty.Value).Flag;
@@ -2099,13 +2099,13 @@ namespace AccountsUi
                     DynProperty layoutProperty = null;
                     if (level2Grid != null)
                     {
-                        layoutProperty = DynProperty.getPropertyByName(properties, "Font");
+                        layoutProperty = DynProperty.FindProperty(properties, "Font");
                         if (layoutProperty != null)
                         {
                             level2Grid.Font = (Font)layoutProperty.Value;
                         }
 
-                        layoutProperty = DynProperty.getPropertyByName(properties, "property.gridShow");
+                        layoutProperty = DynProperty.FindProperty(properties, "property.gridShow");
                         if (layoutProperty != null)
                         {
                             int gridType = (int)Grid.GridLayoutMode;
@@ -2121,7 +2121,7 @@ namespace AccountsUi
                             Grid.GridLayoutMode = (GridSizeMode)gridType;
                         }
 
-                        layoutProperty = DynProperty.getPropertyByName(properties, "property.autosize");
+                        layoutProperty = DynProperty.FindProperty(properties, "property.autosize");
                         if (layoutProperty != null)
                         {
                             level2Grid.AutoSize = (bool)layoutProperty.Value;
@@ -2134,7 +2134,7 @@ namespace AccountsUi
 
                 try
                 {
-                    DynProperty koefProperty = DynProperty.getPropertyByName(properties, "koefRightPanelWidth");
+                    DynProperty koefProperty = DynProperty.FindProperty(properties, "koefRightPanelWidth");
                     if (koefProperty != null)
                     {
                         koefRightPanelWidth = (double)koefProperty.Value;
@@ -2146,7 +2146,7 @@ namespace AccountsUi
 
                 try
                 {
-                    DynProperty m = DynProperty.getPropertyByName(properties, "MarketDepth.AggregateMethod");
+                    DynProperty m = DynProperty.FindProperty(properties, "MarketDepth.AggregateMethod");
                     bool isLegacyColoring;
                     if (m != null)
                     {
@@ -2171,7 +2171,7 @@ namespace AccountsUi
                     }
 
                     isLegacyColoring = false;
-                    m = DynProperty.getPropertyByName(properties, "property.MarketDepth.ColoringMethod");
+                    m = DynProperty.FindProperty(properties, "property.MarketDepth.ColoringMethod");
                     if (m != null)
                     {
                         ColoringMethod coloring = (ColoringMethod)Convert.ToInt32(m.Value);
@@ -2193,7 +2193,7 @@ namespace AccountsUi
                         }
                     }
 
-                    m = DynProperty.getPropertyByName(properties, "property.quotes.StepToMaxVolume");
+                    m = DynProperty.FindProperty(properties, "property.quotes.StepToMaxVolume");
                     if (m != null)
                     {
                         level2Grid.FixedVolumeScale = Utils.ParseDouble(m.Value.ToString());
@@ -2201,7 +2201,7 @@ namespace AccountsUi
 
                     if (!isLegacyColoring)
                     {
-                        m = DynProperty.getPropertyByName(properties, "MarketDepth.VolumeCondition.Serialize");
+                        m = DynProperty.FindProperty(properties, "MarketDepth.VolumeCondition.Serialize");
                         if (m != null)
                         {
                             try
@@ -2219,7 +2219,7 @@ namespace AccountsUi
                             }
                         }
 
-                        m = DynProperty.getPropertyByName(properties, "MarketDepth.SourceCondition.Serialize");
+                        m = DynProperty.FindProperty(properties, "MarketDepth.SourceCondition.Serialize");
                         if (m != null)
                         {
                             try
@@ -2237,7 +2237,7 @@ namespace AccountsUi
                         }
                     }
 
-                    m = DynProperty.getPropertyByName(properties, "property.MarketDepth.VolumeCondition");
+                    m = DynProperty.FindProperty(properties, "property.MarketDepth.VolumeCondition");
                     if (m != null)
                     {
                         VolumeConditionList volumeList = m.Value as VolumeConditionList;
@@ -2249,7 +2249,7 @@ namespace AccountsUi
                         }
                     }
 
-                    m = DynProperty.getPropertyByName(properties, "property.MarketDepth.SourceCondition");
+                    m = DynProperty.FindProperty(properties, "property.MarketDepth.SourceCondition");
                     if (m != null)
                     {
                         SourceConditionList sourceList = m.Value as SourceConditionList;
@@ -2262,13 +2262,13 @@ namespace AccountsUi
 
                     if (!isLegacyColoring)
                     {
-                        m = DynProperty.getPropertyByName(properties, "property.MarketDepth.VolumeCondition.ColorWholeRow");
+                        m = DynProperty.FindProperty(properties, "property.MarketDepth.VolumeCondition.ColorWholeRow");
                         if (m != null)
                         {
                             volumeConditionColorWholeRow = (bool)m.Value;
                         }
 
-                        m = DynProperty.getPropertyByName(properties, "property.MarketDepth.SourceCondition.ColorWholeRow");
+                        m = DynProperty.FindProperty(properties, "property.MarketDepth.SourceCondition.ColorWholeRow");
                         if (m != null)
                         {
                             sourceConditionColorWholeRow = (bool)m.Value;
@@ -2281,7 +2281,7 @@ namespace AccountsUi
 
                 try
                 {
-                    DynProperty scrollProperty = DynProperty.getPropertyByName(properties, "VertScrollShow");
+                    DynProperty scrollProperty = DynProperty.FindProperty(properties, "VertScrollShow");
                     if (scrollProperty != null)
                     {
                         VertScrollVisible = (bool)scrollProperty.Value;
@@ -2293,7 +2293,7 @@ namespace AccountsUi
 
                 try
                 {
-                    DynProperty quotesProperty = DynProperty.getPropertyByName(properties, "IsVisibleQuotes");
+                    DynProperty quotesProperty = DynProperty.FindProperty(properties, "IsVisibleQuotes");
                     if (quotesProperty != null)
                     {
                         QuotesVisible = (bool)quotesProperty.Value;
@@ -2305,7 +2305,7 @@ namespace AccountsUi
 
                 try
                 {
-                    DynProperty highlightProperty = DynProperty.getPropertyByName(properties, "property.marketDepth.highlightNewOrder");
+                    DynProperty highlightProperty = DynProperty.FindProperty(properties, "property.marketDepth.highlightNewOrder");
                     if (highlightProperty != null)
                     {
                         level2Grid.UseTimeOrdering = (bool)highlightProperty.Value;
@@ -2317,7 +2317,7 @@ namespace AccountsUi
 
                 try
                 {
-                    DynProperty ownOrdersProperty = DynProperty.getPropertyByName(properties, "property.MD.ShowOwnOrders");
+                    DynProperty ownOrdersProperty = DynProperty.FindProperty(properties, "property.MD.ShowOwnOrders");
                     if (ownOrdersProperty != null && ownOrdersProperty.Value is bool)
                     {
                         level2Grid.ShowOwnOrders = (bool)ownOrdersProperty.Value;
@@ -2327,7 +2327,7 @@ namespace AccountsUi
                 {
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.MirrorShow");
+                dp = DynProperty.FindProperty(properties, "property.MirrorShow");
                 if (dp != null && level2Grid != null)
                 {
                     level2Grid.RightToLeftBars = (bool)dp.Value;
@@ -2335,7 +2335,7 @@ namespace AccountsUi
 
                 for (int i = 0; i < orderQtyTitles.Count; i++)
                 {
-                    dp = DynProperty.getPropertyByName(properties, "property.WorkingQty" + i.ToString());
+                    dp = DynProperty.FindProperty(properties, "property.WorkingQty" + i.ToString());
                     if (dp != null && dp.Value != null)
                     {
                         orderQtyTitles[i] = Utils.ParseDouble((string)dp.Value);
@@ -2343,19 +2343,19 @@ namespace AccountsUi
                 }
 
                 VWAPSettings oldSettings = GetVWAPSettings();
-                dp = DynProperty.getPropertyByName(properties, "property.MD.VWAP.TimeInterval");
+                dp = DynProperty.FindProperty(properties, "property.MD.VWAP.TimeInterval");
                 if (dp != null)
                 {
                     vWAPTimeInterval = (Range<TimeSpan>)dp.Value;
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.MD.VWAP.UseTickData");
+                dp = DynProperty.FindProperty(properties, "property.MD.VWAP.UseTickData");
                 if (dp != null)
                 {
                     useTickData = (bool)dp.Value;
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.MD.VWAP.CalculationPrice");
+                dp = DynProperty.FindProperty(properties, "property.MD.VWAP.CalculationPrice");
                 if (dp != null)
                 {
                     vwapCalculationPrice = (VWAPCalculationPrice)dp.Value;
@@ -2367,7 +2367,7 @@ namespace AccountsUi
                     UpdateVwapLabel();
                 }
 
-                dp = DynProperty.getPropertyByName(properties, "property.MD.AutoSubOrderPrice");
+                dp = DynProperty.FindProperty(properties, "property.MD.AutoSubOrderPrice");
                 if (dp != null)
                 {
                     level2Grid.RaiseClickEvents = (bool)dp.Value;
@@ -2390,7 +2390,7 @@ namespace AccountsUi
         {
             try
             {
-                DynProperty dp = DynProperty.getPropertyByName(properties, "property.MirrorShow");
+                DynProperty dp = DynProperty.FindProperty(properties, "property.MirrorShow");
                 if (dp != null && level2Grid != null)
                 {
                     level2Grid.RightToLeftBars = (bool)dp.Value;

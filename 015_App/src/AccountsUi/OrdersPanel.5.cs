@@ -57,7 +57,7 @@ namespace AccountsUi
 			{
 				try
 				{
-					object showSLTPValue = DynProperty.getPropValue(properties, "show_sl_tp");
+					object showSLTPValue = DynProperty.GetValue(properties, "show_sl_tp");
 					ToolStripMenuItem showSLTP = GetMenuCommandById("panel.orders.menu.Show_SL/TP");
 					if (showSLTPValue != null && showSLTP != null && showSLTPValue is bool)
 					{
@@ -73,57 +73,57 @@ namespace AccountsUi
 			// which are caught silently. The base class is still called afterwards.
 			try
 			{
-				DynProperty dp = DynProperty.getPropertyByName(properties, "CancelAllButtonMI");
+				DynProperty dp = DynProperty.FindProperty(properties, "CancelAllButtonMI");
 				if (dp != null)
 				{
 					cancelAllButtonMI.Checked = (bool)dp.Value;
 				}
-				dp = DynProperty.getPropertyByName(properties, "CancelBuyButtonMI");
+				dp = DynProperty.FindProperty(properties, "CancelBuyButtonMI");
 				if (dp != null)
 				{
 					cancelBuyButtonMI.Checked = (bool)dp.Value;
 				}
-				dp = DynProperty.getPropertyByName(properties, "CancelSellButtonMI");
+				dp = DynProperty.FindProperty(properties, "CancelSellButtonMI");
 				if (dp != null)
 				{
 					cancelSellButtonMI.Checked = (bool)dp.Value;
 				}
-				dp = DynProperty.getPropertyByName(properties, "CancelStopsButtonMI");
+				dp = DynProperty.FindProperty(properties, "CancelStopsButtonMI");
 				if (dp != null)
 				{
 					cancelStopsButtonMI.Checked = (bool)dp.Value;
 				}
-				dp = DynProperty.getPropertyByName(properties, "CancelLimitsButtonMI");
+				dp = DynProperty.FindProperty(properties, "CancelLimitsButtonMI");
 				if (dp != null)
 				{
 					cancelLimitsButtonMI.Checked = (bool)dp.Value;
 				}
-				dp = DynProperty.getPropertyByName(properties, "CancelDayButtonMI");
+				dp = DynProperty.FindProperty(properties, "CancelDayButtonMI");
 				if (dp != null)
 				{
 					cancelDayButtonMI.Checked = (bool)dp.Value;
 				}
-				dp = DynProperty.getPropertyByName(properties, "CancelGTCButtonMI");
+				dp = DynProperty.FindProperty(properties, "CancelGTCButtonMI");
 				if (dp != null)
 				{
 					cancelGTCButtonMI.Checked = (bool)dp.Value;
 				}
-				dp = DynProperty.getPropertyByName(properties, "CancelSelectedButtonMI");
+				dp = DynProperty.FindProperty(properties, "CancelSelectedButtonMI");
 				if (dp != null)
 				{
 					cancelSelectedButtonMI.Checked = (bool)dp.Value;
 				}
-				dp = DynProperty.getPropertyByName(properties, "CancelByInstrumentButtonMI");
+				dp = DynProperty.FindProperty(properties, "CancelByInstrumentButtonMI");
 				if (dp != null)
 				{
 					cancelByInstrumentButtonMI.Checked = (bool)dp.Value;
 				}
-				dp = DynProperty.getPropertyByName(properties, "ModifyOrderButtonMI");
+				dp = DynProperty.FindProperty(properties, "ModifyOrderButtonMI");
 				if (dp != null)
 				{
 					modifyOrderButtonMI.Checked = (bool)dp.Value;
 				}
-				dp = DynProperty.getPropertyByName(properties, "AsMarketButtonMI");
+				dp = DynProperty.FindProperty(properties, "AsMarketButtonMI");
 				if (dp != null)
 				{
 					asMarketButtonMI.Checked = (bool)dp.Value;

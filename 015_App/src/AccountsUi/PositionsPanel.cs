@@ -547,46 +547,46 @@ namespace AccountsUi
         {
             try
             {
-                DynProperty prop = DynProperty.getPropertyByName(properties, "panel.positions.properties.DisplayTrades");
+                DynProperty prop = DynProperty.FindProperty(properties, "panel.positions.properties.DisplayTrades");
                 if (prop != null)
                     DisplayTrades = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "CloseAllButtonMI");
+                prop = DynProperty.FindProperty(properties, "CloseAllButtonMI");
                 if (prop != null)
                     miCloseAllButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "CLXAllButtonMI");
+                prop = DynProperty.FindProperty(properties, "CLXAllButtonMI");
                 if (prop != null)
                     miCLXAllButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "ReverseAllButtonMI");
+                prop = DynProperty.FindProperty(properties, "ReverseAllButtonMI");
                 if (prop != null)
                     miReverseAllButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "CloseNegativeButtonMI");
+                prop = DynProperty.FindProperty(properties, "CloseNegativeButtonMI");
                 if (prop != null)
                     miCloseNegativeButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "ClosePositiveButtonMI");
+                prop = DynProperty.FindProperty(properties, "ClosePositiveButtonMI");
                 if (prop != null)
                     miClosePositiveButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "CloseLongButtonMI");
+                prop = DynProperty.FindProperty(properties, "CloseLongButtonMI");
                 if (prop != null)
                     miCLoseLongButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "CloseShortButtonMI");
+                prop = DynProperty.FindProperty(properties, "CloseShortButtonMI");
                 if (prop != null)
                     miCloseShortButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "CloseForInstrumentButtonMI");
+                prop = DynProperty.FindProperty(properties, "CloseForInstrumentButtonMI");
                 if (prop != null)
                     miCloseForInstrumentButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "CloseSelectedButtonMI");
+                prop = DynProperty.FindProperty(properties, "CloseSelectedButtonMI");
                 if (prop != null)
                     miCloseSelectedButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "ReverseForInstrumentButtonMI");
+                prop = DynProperty.FindProperty(properties, "ReverseForInstrumentButtonMI");
                 if (prop != null)
                     miReverseForInstrumentButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "ReverseSelectedButtonMI");
+                prop = DynProperty.FindProperty(properties, "ReverseSelectedButtonMI");
                 if (prop != null)
                     miReverseSelectedButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "CLXForInstrumentButtonMI");
+                prop = DynProperty.FindProperty(properties, "CLXForInstrumentButtonMI");
                 if (prop != null)
                     miCLXForInstrumentButton.Checked = (bool)prop.Value;
-                prop = DynProperty.getPropertyByName(properties, "BreakevenButtonMI");
+                prop = DynProperty.FindProperty(properties, "BreakevenButtonMI");
                 if (prop != null)
                     miBreakevenButton.Checked = (bool)prop.Value;
             }
@@ -603,7 +603,7 @@ namespace AccountsUi
                 ArrayList colorProps = base.ColorProperties;
                 // Only the comment of the inherited parent-row colour property is replaced; the
                 // property itself is left unchanged.
-                DynProperty prop = DynProperty.getPropertyByName(colorProps, "parentRowColors");
+                DynProperty prop = DynProperty.FindProperty(colorProps, "parentRowColors");
                 if (prop != null)
                 {
                     prop.PropertyComment = Localizer.getMessage("panel.positions.properties.highlightSuperposition");

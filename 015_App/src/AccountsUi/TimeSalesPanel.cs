@@ -1943,8 +1943,8 @@ namespace AccountsUi
         public override ArrayList Properties {
             get {
                 ArrayList list = base.Properties;
-                DynProperty.removeProp(list, "property.AutoSort");
-                DynProperty.removeProp(list, "sortLocked");
+                DynProperty.RemoveProperty(list, "property.AutoSort");
+                DynProperty.RemoveProperty(list, "sortLocked");
 
                 DynProperty prop;
 
@@ -2035,22 +2035,22 @@ namespace AccountsUi
         {
             base.callBack(properties);
             try {
-                DynProperty prop = DynProperty.getPropertyByName(properties, "property.MaxRowsTable");
+                DynProperty prop = DynProperty.FindProperty(properties, "property.MaxRowsTable");
                 if (prop != null)
                     SelectionState.MaxRows = (int)prop.Value;
 
                 if (_IsQuoteLevel1)
                 {
-                    prop = DynProperty.getPropertyByName(properties, "property.IsShowAskBidInfo");
+                    prop = DynProperty.FindProperty(properties, "property.IsShowAskBidInfo");
                     if (prop != null && prop.Value is bool)
                         ShowAskBidInfo = (bool)prop.Value;
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "property.IsAggregated");
+                prop = DynProperty.FindProperty(properties, "property.IsAggregated");
                 if (prop != null && prop.Value is bool)
                     isAggregated = (bool)prop.Value;
 
-                prop = DynProperty.getPropertyByName(properties, "HideScrollBar");
+                prop = DynProperty.FindProperty(properties, "HideScrollBar");
                 if (SelectionState != null && prop != null && prop.Value is bool)
                     SelectionState.IsScrollMode = (bool)prop.Value;
 
@@ -2058,7 +2058,7 @@ namespace AccountsUi
                 {
                     // The saved value may come back as an int or, after a round trip through text,
                     // as a numeric string. A missing value keeps the current mode.
-                    object modeObj = DynProperty.getPropValue(properties, "LotsMode");
+                    object modeObj = DynProperty.GetValue(properties, "LotsMode");
                     int mode = (int)LotsMode;
                     if (modeObj is int)
                         mode = (int)modeObj;
@@ -2066,7 +2066,7 @@ namespace AccountsUi
                         mode = int.Parse((string)modeObj);
                     LotsMode = (LotsMode)mode;
 
-                    DynProperty precisionProp = DynProperty.getPropertyByName(properties, "property.TimeSales.RoundedLotsPrecision");
+                    DynProperty precisionProp = DynProperty.FindProperty(properties, "property.TimeSales.RoundedLotsPrecision");
                     if (precisionProp != null)
                     {
                         isRoundedLots = ((BoolNumeric)precisionProp.Value).IsRounded;
@@ -2076,7 +2076,7 @@ namespace AccountsUi
 
                 // The time format is pushed to existing rows as well, unlike the lot settings,
                 // which only affect new rows.
-                prop = DynProperty.getPropertyByName(properties, "property.Time format");
+                prop = DynProperty.FindProperty(properties, "property.Time format");
                 if (SelectionState != null && prop != null && prop.Value is string)
                 {
                     time_format = prop.Value.ToString();
@@ -2086,7 +2086,7 @@ namespace AccountsUi
 
                 // The symbol is only stored here. PopulateSymbols resolves it later and then
                 // clears it.
-                prop = DynProperty.getPropertyByName(properties, "symbol");
+                prop = DynProperty.FindProperty(properties, "symbol");
                 if (prop != null)
                 {
                     var val = prop.Value as string;
@@ -2096,7 +2096,7 @@ namespace AccountsUi
                     }
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "property.ShowOnlyDifferentCounterparties");
+                prop = DynProperty.FindProperty(properties, "property.ShowOnlyDifferentCounterparties");
                 if (prop != null)
                 {
                     _SeparatedSourceMode = (bool)prop.Value;
@@ -2113,7 +2113,7 @@ namespace AccountsUi
             try {
                 base.CallbackColorProperties(properties);
 
-                DynProperty prop = DynProperty.getPropertyByName(properties, "property.UpTick");
+                DynProperty prop = DynProperty.FindProperty(properties, "property.UpTick");
                 if (prop != null && prop.Value is PairColor)
                 {
                     PairColor color = (PairColor)prop.Value;
@@ -2124,7 +2124,7 @@ namespace AccountsUi
                     }
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "property.DownTick");
+                prop = DynProperty.FindProperty(properties, "property.DownTick");
                 if (prop != null && prop.Value is PairColor)
                 {
                     PairColor color = (PairColor)prop.Value;
@@ -2135,7 +2135,7 @@ namespace AccountsUi
                     }
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "property.cMIDLO");
+                prop = DynProperty.FindProperty(properties, "property.cMIDLO");
                 if (prop != null && prop.Value is PairColor)
                 {
                     PairColor color = (PairColor)prop.Value;
@@ -2143,7 +2143,7 @@ namespace AccountsUi
                     tsMidLoBrushBak = ColorHelper.IsEmptyColor(color.Color2) ? tsMidLoBrushBak : color.Color2;
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "cMIDHI");
+                prop = DynProperty.FindProperty(properties, "cMIDHI");
                 if (prop != null && prop.Value is PairColor)
                 {
                     PairColor color = (PairColor)prop.Value;
@@ -2151,7 +2151,7 @@ namespace AccountsUi
                     tsMidHiBrushBak = ColorHelper.IsEmptyColor(color.Color2) ? tsMidHiBrushBak : color.Color2;
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "property.cBIDLO");
+                prop = DynProperty.FindProperty(properties, "property.cBIDLO");
                 if (prop != null && prop.Value is PairColor)
                 {
                     PairColor color = (PairColor)prop.Value;
@@ -2159,7 +2159,7 @@ namespace AccountsUi
                     tsBidLoBrushBak = ColorHelper.IsEmptyColor(color.Color2) ? tsBidLoBrushBak : color.Color2;
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "property.cBID");
+                prop = DynProperty.FindProperty(properties, "property.cBID");
                 if (prop != null && prop.Value is PairColor)
                 {
                     PairColor color = (PairColor)prop.Value;
@@ -2167,7 +2167,7 @@ namespace AccountsUi
                     tsBidBrushBak = ColorHelper.IsEmptyColor(color.Color2) ? tsBidBrushBak : color.Color2;
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "property.cASKHI");
+                prop = DynProperty.FindProperty(properties, "property.cASKHI");
                 if (prop != null && prop.Value is PairColor)
                 {
                     PairColor color = (PairColor)prop.Value;
@@ -2175,7 +2175,7 @@ namespace AccountsUi
                     tsAskHiBrushBak = ColorHelper.IsEmptyColor(color.Color2) ? tsAskHiBrushBak : color.Color2;
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "property.cASK");
+                prop = DynProperty.FindProperty(properties, "property.cASK");
                 if (prop != null && prop.Value is PairColor)
                 {
                     PairColor color = (PairColor)prop.Value;
@@ -2183,7 +2183,7 @@ namespace AccountsUi
                     tsAskBrushBak = ColorHelper.IsEmptyColor(color.Color2) ? tsAskBrushBak : color.Color2;
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "property.cQUOTE");
+                prop = DynProperty.FindProperty(properties, "property.cQUOTE");
                 if (prop != null && prop.Value is PairColor)
                 {
                     PairColor color = (PairColor)prop.Value;
@@ -2228,13 +2228,13 @@ namespace AccountsUi
         public override void AfterAppluColumnPropertiesCallback(ArrayList properties)
         {
             ArrayList list = new ArrayList();
-            DynProperty up = DynProperty.getPropertyByName(properties, "property.UpTick");
+            DynProperty up = DynProperty.FindProperty(properties, "property.UpTick");
             if (up != null)
             {
                 list.Add(up);
             }
 
-            DynProperty dn = DynProperty.getPropertyByName(properties, "property.DownTick");
+            DynProperty dn = DynProperty.FindProperty(properties, "property.DownTick");
             if (dn != null)
             {
                 list.Add(dn);

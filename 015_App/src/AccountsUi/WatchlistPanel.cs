@@ -915,14 +915,14 @@ namespace AccountsUi
         {
             base.callBack(properties);
 
-            DynProperty dp = DynProperty.getPropertyByName(properties, "SelectedNameList");
+            DynProperty dp = DynProperty.FindProperty(properties, "SelectedNameList");
             // An empty stored name leaves the current selected list name unchanged.
             if (dp != null && !string.IsNullOrEmpty(dp.Value.ToString()))
             {
                 watchlistListCtrl.selectedListName = dp.Value.ToString();
             }
 
-            dp = DynProperty.getPropertyByName(properties, "symbols");
+            dp = DynProperty.FindProperty(properties, "symbols");
             if (dp != null)
             {
                 // A null result means the value is not in the item-list format. It is then read as

@@ -152,7 +152,7 @@ namespace Alerts
 			get
 			{
 				ArrayList list = base.Properties;
-				DynProperty.removeProp(list, "property.disableAfetrRun");
+				DynProperty.RemoveProperty(list, "property.disableAfetrRun");
 
 				List<Utils.ComboItem> coll = new List<Utils.ComboItem>();
 				foreach (Calendar.Order order in AppContext2.AppContext.CurrentUser().OrderManager.GetPortfolio().GetOrders(true))
@@ -171,7 +171,7 @@ namespace Alerts
 		public override void callBack(ArrayList v)
 		{
 			base.callBack(v);
-			DynProperty chJ = DynProperty.getPropertyByName(v, "orderID");
+			DynProperty chJ = DynProperty.FindProperty(v, "orderID");
 			if (chJ != null)
 			{
 				orderIds = chJ.Value.ToString();

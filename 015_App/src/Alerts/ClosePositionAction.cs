@@ -175,7 +175,7 @@ namespace Alerts
 			get
 			{
 				ArrayList list = base.Properties;
-				DynProperty.removeProp(list, "property.disableAfetrRun");
+				DynProperty.RemoveProperty(list, "property.disableAfetrRun");
 
 				List<Utils.ComboItem> coll = new List<Utils.ComboItem>();
 				// Lists visible positions from every data cache, not only the current portfolio.
@@ -198,7 +198,7 @@ namespace Alerts
 		public override void callBack(ArrayList v)
 		{
 			base.callBack(v);
-			DynProperty chJ = DynProperty.getPropertyByName(v, "positionID");
+			DynProperty chJ = DynProperty.FindProperty(v, "positionID");
 			// A null value keeps the earlier IDs rather than clearing them.
 			if (chJ != null && chJ.Value != null)
 			{

@@ -146,7 +146,7 @@ namespace Alerts
     public override void callBack(ArrayList v)
     {
       base.callBack(v);
-      DynProperty property = DynProperty.getPropertyByName(
+      DynProperty property = DynProperty.FindProperty(
         v,
         "AdditionalProperty.message"
         );
@@ -215,7 +215,7 @@ namespace Alerts
     public override void callBack(ArrayList v)
     {
       base.callBack(v);
-      DynProperty property = DynProperty.getPropertyByName(v, "path");
+      DynProperty property = DynProperty.FindProperty(v, "path");
       if (property != null)
         SoundPath = property.Value.ToString();
     }
@@ -388,7 +388,7 @@ namespace Alerts
       {
         System.Collections.ArrayList list = base.Properties;
         // The disable-after-run option is removed from this action's editor.
-        DynProperty item = DynProperty.getPropertyByName(list, "property.disableAfetrRun");
+        DynProperty item = DynProperty.FindProperty(list, "property.disableAfetrRun");
         if (item != null)
           list.Remove(item);
         var clrs = new PairColor(che, chd);
@@ -422,7 +422,7 @@ namespace Alerts
     public override void callBack(ArrayList v)
     {
       base.callBack(v);
-      DynProperty property = DynProperty.getPropertyByName(v, "property.Coloring.Colors");
+      DynProperty property = DynProperty.FindProperty(v, "property.Coloring.Colors");
       if (property != null && property.Value is PairColor)
       {
         PairColor clrs = (PairColor)property.Value;
@@ -431,7 +431,7 @@ namespace Alerts
       }
       // Choosing every offered column switches to all-columns mode and leaves chf empty. For
       // example, with 5 columns and 1 hidden, maxCount is 4, so picking 4 indexes sets chh.
-      property = DynProperty.getPropertyByName(v, "columnIndex");
+      property = DynProperty.FindProperty(v, "columnIndex");
       if (property != null)
       {
         chf.Clear();
@@ -698,7 +698,7 @@ namespace Alerts
     public override void callBack(ArrayList v)
     {
       base.callBack(v);
-      DynProperty property = DynProperty.getPropertyByName(v, "orderProps");
+      DynProperty property = DynProperty.FindProperty(v, "orderProps");
       if (property != null)
         chq = (Hashtable)property.Value;
     }

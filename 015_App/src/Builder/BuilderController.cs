@@ -222,7 +222,7 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
     }
 
     public void callBack(ArrayList properties){
-        AppContext2.AppContext.GetInstance().GetDateTimeManager().SetTimeZoneId((string)DynProperty.getPropValue(properties, "CurrentTimeZone", Context.GetDateTimeManager().GetTimeZoneId()));
+        AppContext2.AppContext.GetInstance().GetDateTimeManager().SetTimeZoneId((string)DynProperty.GetValue(properties, "CurrentTimeZone", Context.GetDateTimeManager().GetTimeZoneId()));
         if (settings != null) {
             settings.callBack(properties);
         }
@@ -1108,32 +1108,32 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
             IProjectModule info = module;
             EditableModuleInfo editable = module as EditableModuleInfo;
             bool changed = false;
-            DynProperty property = DynProperty.getPropertyByName(result, info.Name + ":Version");
+            DynProperty property = DynProperty.FindProperty(result, info.Name + ":Version");
             if (property != null) {
                 editable.Version = property.Value.ToString();
                 changed = true;
             }
-            property = DynProperty.getPropertyByName(result, info.Name + ":Copyright");
+            property = DynProperty.FindProperty(result, info.Name + ":Copyright");
             if (property != null) {
                 editable.Copyright = property.Value.ToString();
                 changed = true;
             }
-            property = DynProperty.getPropertyByName(result, info.Name + ":Company");
+            property = DynProperty.FindProperty(result, info.Name + ":Company");
             if (property != null) {
                 editable.Company = property.Value.ToString();
                 changed = true;
             }
-            property = DynProperty.getPropertyByName(result, info.Name + ":Comments");
+            property = DynProperty.FindProperty(result, info.Name + ":Comments");
             if (property != null) {
                 editable.Comments = property.Value.ToString();
                 changed = true;
             }
-            property = DynProperty.getPropertyByName(result, info.Name + ":Author");
+            property = DynProperty.FindProperty(result, info.Name + ":Author");
             if (property != null) {
                 editable.Author = property.Value.ToString();
                 changed = true;
             }
-            property = DynProperty.getPropertyByName(result, info.Name + ":Name");
+            property = DynProperty.FindProperty(result, info.Name + ":Name");
             if (property != null) {
                 editable.Name = property.Value.ToString();
                 changed = true;
@@ -1636,7 +1636,7 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
         StrategyScript strategy = StrategyScript.Create(entry.GetName(), entry.GetProperties());
         if (strategy != null) {
             ArrayList properties = ((InputVariableHelper) strategy).Properties;
-            DynProperty dynProperty = DynProperty.getPropertyByName(properties, "Mode");
+            DynProperty dynProperty = DynProperty.FindProperty(properties, "Mode");
             if (dynProperty != null) {
                 dynProperty.Value = Localizer.Translate("<strategy_setup_scr_mode>2");
             }

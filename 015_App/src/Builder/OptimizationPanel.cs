@@ -933,7 +933,7 @@ namespace Builder
 					{
 						InputVariable inputVariable = chartInputs[index];
 						string pName = InputVariableHelper.GetPropertyName(inputVariable);
-						dynProperty = DynProperty.getPropertyByName(properties, pName);
+						dynProperty = DynProperty.FindProperty(properties, pName);
 						if (dynProperty != null)
 						{
 							// Integer inputs can come back from the grid as double, so they are
@@ -973,7 +973,7 @@ namespace Builder
 				}
 				try
 				{
-					dynProperty = DynProperty.getPropertyByName(properties, "inputVarOptimizationsSettinsgs");
+					dynProperty = DynProperty.FindProperty(properties, "inputVarOptimizationsSettinsgs");
 					if (dynProperty != null && dynProperty.Value != null)
 						inputOptimizationSettings = JsonHelper.Deserialize(dynProperty.Value.ToString()) as List<InputVarDescriptorOptimizatorSettings>;
 				}
@@ -983,7 +983,7 @@ namespace Builder
 				}
 				try
 				{
-					dynProperty = DynProperty.getPropertyByName(properties, "constrations");
+					dynProperty = DynProperty.FindProperty(properties, "constrations");
 					if (dynProperty != null && dynProperty.Value != null)
 						constraints = JsonHelper.Deserialize(dynProperty.Value.ToString()) as List<ValueConstration>;
 				}
@@ -993,7 +993,7 @@ namespace Builder
 				}
 				if (BuilderController.ReadModuleInfo(projModule, properties) && projModule is ProjectModule projectModule && projectModule.IsChanged)
 					projectModule.Save();
-				dynProperty = DynProperty.getPropertyByName(properties, "Symbol");
+				dynProperty = DynProperty.FindProperty(properties, "Symbol");
 				if (dynProperty != null)
 				{
 					MainInstrument = dynProperty.Value != null ? ((IInstrumentCache)AppContext2.AppContext.CurrentUser().CachedObjects.GetInstrumentCache()).getInstrumentByDescription(dynProperty.Value as InstrumentDescription) : null;
@@ -1001,7 +1001,7 @@ namespace Builder
 						MainInstrument = GetDefaultInstrument();
 					flag = true;
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "Range");
+				dynProperty = DynProperty.FindProperty(properties, "Range");
 				if (dynProperty != null && dynProperty.Value != null)
 				{
 					try
@@ -1022,7 +1022,7 @@ namespace Builder
 				}
 				if (range == RangeKind.Custom)
 				{
-					dynProperty = DynProperty.getPropertyByName(properties, "RangeTime");
+					dynProperty = DynProperty.FindProperty(properties, "RangeTime");
 					// Custom dates are rebuilt with Utc kind and their sub-second parts are
 					// dropped.
 					if (dynProperty != null && dynProperty.Value is Tuple<DateTime, DateTime> rangeTime)
@@ -1033,7 +1033,7 @@ namespace Builder
 						rangeEnd = new DateTime(date2.Year, date2.Month, date2.Day, date2.Hour, date2.Minute, date2.Second, DateTimeKind.Utc);
 					}
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "Modelling shema");
+				dynProperty = DynProperty.FindProperty(properties, "Modelling shema");
 				if (dynProperty != null && dynProperty.Value != null)
 				{
 					try
@@ -1044,25 +1044,25 @@ namespace Builder
 					{
 					}
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "Balance, USD");
+				dynProperty = DynProperty.FindProperty(properties, "Balance, USD");
 				if (dynProperty != null && dynProperty.Value is double)
 					balance = (double)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "Maximum loss level, %");
+				dynProperty = DynProperty.FindProperty(properties, "Maximum loss level, %");
 				if (dynProperty != null && dynProperty.Value != null)
 					maxLossLevel = Convert.ToInt32(dynProperty.Value);
-				dynProperty = DynProperty.getPropertyByName(properties, "Latency");
+				dynProperty = DynProperty.FindProperty(properties, "Latency");
 				if (dynProperty != null)
 					latency = new TimeSpan(0, 0, 0, 0, (int)dynProperty.Value);
-				dynProperty = DynProperty.getPropertyByName(properties, "SessionTimeInterval");
+				dynProperty = DynProperty.FindProperty(properties, "SessionTimeInterval");
 				if (dynProperty != null && dynProperty.Value is Tuple<bool, Range<TimeSpan>> sessionTuple)
 				{
 					onlyMainSession = sessionTuple.Item1;
 					sessionInterval = sessionTuple.Item2;
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "OrderTriggerMode");
+				dynProperty = DynProperty.FindProperty(properties, "OrderTriggerMode");
 				if (dynProperty != null && dynProperty.Value != null)
 					orderTriggerMode = (OrderTriggerMode)Convert.ToInt32(dynProperty.Value);
-				dynProperty = DynProperty.getPropertyByName(properties, "CancelDayOrdersTime");
+				dynProperty = DynProperty.FindProperty(properties, "CancelDayOrdersTime");
 				if (dynProperty != null && dynProperty.Value != null)
 				{
 					TimeSpan timeSpan1 = dynProperty.Value is TimeSpan ? (TimeSpan)dynProperty.Value : new TimeSpan((long)(double)dynProperty.Value);
@@ -1072,7 +1072,7 @@ namespace Builder
 					DateTime dateTime = AppContext2.AppContext.CurrentUser().GetSessionTimeFilter().MoveToTheBeginOfTheSession(new DateTime(now.Year, now.Month, now.Day, timeSpan1.Hours, timeSpan1.Minutes, timeSpan1.Seconds), AppContext2.AppContext.CurrentUser().CachedObjects.DCache, false);
 					cancelDayOrdersTime = new TimeSpan(dateTime.Hour, dateTime.Minute, dateTime.Second);
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "OptAlgoType");
+				dynProperty = DynProperty.FindProperty(properties, "OptAlgoType");
 				if (dynProperty != null)
 				{
 					try
@@ -1083,7 +1083,7 @@ namespace Builder
 					{
 					}
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "OptTargetList");
+				dynProperty = DynProperty.FindProperty(properties, "OptTargetList");
 				if (dynProperty != null && dynProperty.Value is string && !string.IsNullOrEmpty(dynProperty.Value as string))
 				{
 					try
@@ -1121,7 +1121,7 @@ namespace Builder
 					{
 					}
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "CycleLimit");
+				dynProperty = DynProperty.FindProperty(properties, "CycleLimit");
 				if (dynProperty != null)
 				{
 					try
@@ -1132,16 +1132,16 @@ namespace Builder
 					{
 					}
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "Use gradient");
+				dynProperty = DynProperty.FindProperty(properties, "Use gradient");
 				if (dynProperty != null && dynProperty.Value is bool)
 					useGradient = (bool)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "Use elitism");
+				dynProperty = DynProperty.FindProperty(properties, "Use elitism");
 				if (dynProperty != null && dynProperty.Value is bool)
 					useElitism = (bool)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "Use sharing");
+				dynProperty = DynProperty.FindProperty(properties, "Use sharing");
 				if (dynProperty != null && dynProperty.Value is bool)
 					useSharing = (bool)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "Optimize");
+				dynProperty = DynProperty.FindProperty(properties, "Optimize");
 				if (dynProperty != null)
 				{
 					try
@@ -1152,37 +1152,37 @@ namespace Builder
 					{
 					}
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "Crossover probability");
+				dynProperty = DynProperty.FindProperty(properties, "Crossover probability");
 				if (dynProperty != null && dynProperty.Value is double)
 					crossoverProbability = (double)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "Chromosomes count");
+				dynProperty = DynProperty.FindProperty(properties, "Chromosomes count");
 				if (dynProperty != null && dynProperty.Value != null)
 					chromosomesCount = Convert.ToInt32(dynProperty.Value);
-				dynProperty = DynProperty.getPropertyByName(properties, "Mutation probability");
+				dynProperty = DynProperty.FindProperty(properties, "Mutation probability");
 				if (dynProperty != null && dynProperty.Value is double)
 					mutationProbability = (double)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "Local gravity factor");
+				dynProperty = DynProperty.FindProperty(properties, "Local gravity factor");
 				if (dynProperty != null && dynProperty.Value is double)
 					localGravityFactor = (double)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "Part to move");
+				dynProperty = DynProperty.FindProperty(properties, "Part to move");
 				if (dynProperty != null && dynProperty.Value is double)
 					partToMove = (double)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "Particles count");
+				dynProperty = DynProperty.FindProperty(properties, "Particles count");
 				if (dynProperty != null && dynProperty.Value is int)
 					particlesCount = (int)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "Maximal velocity");
+				dynProperty = DynProperty.FindProperty(properties, "Maximal velocity");
 				if (dynProperty != null && dynProperty.Value is double)
 					maximalVelocity = (double)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "Inertia");
+				dynProperty = DynProperty.FindProperty(properties, "Inertia");
 				if (dynProperty != null && dynProperty.Value is double)
 					inertia = (double)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "Global gravity factor");
+				dynProperty = DynProperty.FindProperty(properties, "Global gravity factor");
 				if (dynProperty != null && dynProperty.Value is double)
 					globalGravityFactor = (double)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "LastJalvarexMode");
+				dynProperty = DynProperty.FindProperty(properties, "LastJalvarexMode");
 				if (dynProperty != null)
 					lastMode = (LogMode)int.Parse(dynProperty.Value.ToString());
-				dynProperty = DynProperty.getPropertyByName(properties, "Additional Data");
+				dynProperty = DynProperty.FindProperty(properties, "Additional Data");
 				if (dynProperty != null)
 				{
 					additionalData.Clear();
@@ -1196,19 +1196,19 @@ namespace Builder
 					}
 					flag = true;
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "ISPeriod");
+				dynProperty = DynProperty.FindProperty(properties, "ISPeriod");
 				if (dynProperty != null)
 					inSamplePeriod = new TimeSpan((int)dynProperty.Value, 0, 0, 0);
-				dynProperty = DynProperty.getPropertyByName(properties, "OSPeriod");
+				dynProperty = DynProperty.FindProperty(properties, "OSPeriod");
 				if (dynProperty != null)
 					outOfSamplePeriod = new TimeSpan((int)dynProperty.Value, 0, 0, 0);
-				dynProperty = DynProperty.getPropertyByName(properties, "TFInfo");
+				dynProperty = DynProperty.FindProperty(properties, "TFInfo");
 				if (dynProperty != null && dynProperty.Value is ChartSeries)
 				{
 					flag = true;
 					timeFrame = (ChartSeries)dynProperty.Value;
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "MultiAsset");
+				dynProperty = DynProperty.FindProperty(properties, "MultiAsset");
 				// Switching multi-asset mode resets the subscriptions, and the active session is
 				// reloaded only when it belongs to this panel.
 				if (dynProperty != null && dynProperty.Value is bool && multiAsset != (bool)dynProperty.Value)
@@ -1221,7 +1221,7 @@ namespace Builder
 					if (session != null && ReferenceEquals(session.Controller.OptimizationPanel, this))
 						session.Controller.Reload(false);
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "Balances");
+				dynProperty = DynProperty.FindProperty(properties, "Balances");
 				if (dynProperty != null)
 				{
 					balances.Clear();
@@ -1229,10 +1229,10 @@ namespace Builder
 					// effect on the new one.
 					balances = (Hashtable)dynProperty.Value;
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "isOptimize");
+				dynProperty = DynProperty.FindProperty(properties, "isOptimize");
 				if (dynProperty != null)
 					isOptimize = (bool)dynProperty.Value;
-				dynProperty = DynProperty.getPropertyByName(properties, "optimizeParameters");
+				dynProperty = DynProperty.FindProperty(properties, "optimizeParameters");
 				if (dynProperty != null)
 				{
 					List<OptimizationParameter> optimizationParameterList = new List<OptimizationParameter>();
@@ -1262,7 +1262,7 @@ namespace Builder
 						Console.WriteLine(ex);
 					}
 				}
-				dynProperty = DynProperty.getPropertyByName(properties, "elementsCount");
+				dynProperty = DynProperty.FindProperty(properties, "elementsCount");
 				if (dynProperty != null)
 					ElementsCount = (int)dynProperty.Value;
 				// flag is set when the symbol, range, additional data or time frame was read, and

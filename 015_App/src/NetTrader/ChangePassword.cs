@@ -46,7 +46,7 @@ namespace NetTrader
             string oldPwd = string.Empty;
             // Compares against the password stored in the connection properties; when that
             // property is absent, oldPwd stays empty and only an empty old-password entry passes.
-            DynProperty dp = DynProperty.getPropertyByName(orderConnectionProperties, "password");
+            DynProperty dp = DynProperty.FindProperty(orderConnectionProperties, "password");
             if (dp != null)
             {
                 oldPwd = (string)dp.Value;

@@ -270,7 +270,7 @@ namespace NetTrader
                     if (!childExists)
                     {
                         com.TalnoNor.Trading.util.DynProperty vendorName =
-                            com.TalnoNor.Trading.util.DynProperty.getPropertyByName(newConnection.Properties, "vendorName");
+                            com.TalnoNor.Trading.util.DynProperty.FindProperty(newConnection.Properties, "vendorName");
 
                         if (vendorName != null)
                         {
@@ -1039,7 +1039,7 @@ namespace NetTrader
                 
                 string fullUrl = "";
 
-                com.TalnoNor.Trading.util.DynProperty serverSSL = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(m_Properties, "useSSL");
+                com.TalnoNor.Trading.util.DynProperty serverSSL = com.TalnoNor.Trading.util.DynProperty.FindProperty(m_Properties, "useSSL");
                 if (serverSSL != null && serverSSL.Value is bool && (bool)serverSSL.Value == true)
                     fullUrl = "https://" + tempUrl;
                 else
@@ -1075,7 +1075,7 @@ namespace NetTrader
                 m_TestSucceeded = req.isSuccess();
                 // This default stands unless the request writes a failReason property.
                 m_TestFailReason = "Unexpected error during connect";
-                com.TalnoNor.Trading.util.DynProperty prop = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(m_Properties, "failReason");
+                com.TalnoNor.Trading.util.DynProperty prop = com.TalnoNor.Trading.util.DynProperty.FindProperty(m_Properties, "failReason");
                 if (prop != null)
                 {
                     m_TestFailReason = (string)prop.Value;
@@ -1142,7 +1142,7 @@ namespace NetTrader
         /// </summary>
         void OnPropertyChanged(com.TalnoNor.Trading.util.DynProperty prop)
         {
-            com.TalnoNor.Trading.util.DynProperty vendorName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(m_Properties, "vendorName");
+            com.TalnoNor.Trading.util.DynProperty vendorName = com.TalnoNor.Trading.util.DynProperty.FindProperty(m_Properties, "vendorName");
 
             if (m_CurrentConnection == null || vendorName == null)
                 return;
@@ -1151,7 +1151,7 @@ namespace NetTrader
             if (m_CurrentConnection.getVendorName() != vendorNameStr)
             {
                 m_CurrentConnection.setVendorName(vendorNameStr);
-                com.TalnoNor.Trading.util.DynProperty hostPop = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(com.TalnoNor.Trading.VendorServices.GetOrderLoginParameters(m_CurrentConnection.getVendorName()), "hostName");
+                com.TalnoNor.Trading.util.DynProperty hostPop = com.TalnoNor.Trading.util.DynProperty.FindProperty(com.TalnoNor.Trading.VendorServices.GetOrderLoginParameters(m_CurrentConnection.getVendorName()), "hostName");
                 if (hostPop != null && hostPop.Value is string)
                     m_CurrentConnection.setHostName(hostPop.Value as string);
                 ShowProperties();
@@ -1172,7 +1172,7 @@ namespace NetTrader
             bool hasError = false;
 
             com.TalnoNor.Trading.util.DynProperty name =
-                com.TalnoNor.Trading.util.DynProperty.getPropertyByName(fields, "name");
+                com.TalnoNor.Trading.util.DynProperty.FindProperty(fields, "name");
 
             if (name != null && name.Value is string)
             {
@@ -1226,7 +1226,7 @@ namespace NetTrader
 
             // The host is rejected only when present as an empty string. A connection without a
             // hostName property passes.
-            name = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(fields, "hostName");
+            name = com.TalnoNor.Trading.util.DynProperty.FindProperty(fields, "hostName");
             if (name != null && name.Value is string &&
                 string.IsNullOrEmpty(name.Value.ToString()))
             {

@@ -593,7 +593,7 @@ namespace NetTrader
             // The hidden InfoBarDataType property added by GetDefaultPropertiesFor tells which
             // group the edited properties belong to; without it nothing is saved, but the tree is
             // still rebuilt.
-            DynProperty property = DynProperty.getPropertyByName(properties, "InfoBarDataType");
+            DynProperty property = DynProperty.FindProperty(properties, "InfoBarDataType");
 
             if (property != null)
             {
@@ -769,7 +769,7 @@ namespace NetTrader
                         if (AppContext.CurrentUser().Shell.Accounts().All().Count > 1)
                         {
                         DynProperty prop =
-           DynProperty.getPropertyByName(
+           DynProperty.FindProperty(
                properties, "Account");
                         if (prop != null)
                         {
@@ -803,7 +803,7 @@ namespace NetTrader
                         propertiesList.Add(prop.SortIndex);
                 }
 
-                DynProperty property = DynProperty.getPropertyByName(
+                DynProperty property = DynProperty.FindProperty(
                     properties, "Symbols");
                 if (property != null)
                 {

@@ -47,19 +47,19 @@ namespace NetTrader
 					}
 					try
 					{
-						DynProperty dynPropSendDelay = DynProperty.getPropertyByName(properties, "property.errorSendingDelay");
+						DynProperty dynPropSendDelay = DynProperty.FindProperty(properties, "property.errorSendingDelay");
 						bool flag = dynPropSendDelay != null;
 						if (flag)
 						{
 							Globals.errorSendingDelay = (int)dynPropSendDelay.Value;
 						}
-						DynProperty dynPropLoggingMode = DynProperty.getPropertyByName(properties, "LoggingMode");
+						DynProperty dynPropLoggingMode = DynProperty.FindProperty(properties, "LoggingMode");
 						bool flag2 = dynPropLoggingMode != null;
 						if (flag2)
 						{
 							Utils.IsLoggingMode = (bool)dynPropLoggingMode.Value;
 						}
-						DynProperty dynPropLogFilterList = DynProperty.getPropertyByName(properties, "LogMessageFilter");
+						DynProperty dynPropLogFilterList = DynProperty.FindProperty(properties, "LogMessageFilter");
 						bool flag3 = dynPropLogFilterList != null;
 						if (flag3)
 						{
@@ -93,9 +93,9 @@ namespace NetTrader
 					// and the result negated again, so a missing key leaves the value unchanged.
 					// For example, a current value of true gives a fallback of false, and the
 					// result is back to true.
-					object val = DynProperty.getPropValue(properties, "general.WarnIfWrongOrderParam", (object)!Utils.WARN_IF_WRONG_ORDER_PARAMS);
+					object val = DynProperty.GetValue(properties, "general.WarnIfWrongOrderParam", (object)!Utils.WARN_IF_WRONG_ORDER_PARAMS);
 					Utils.WARN_IF_WRONG_ORDER_PARAMS = !(bool)val;
-					DynProperty dynPropWarnIfTodayVolumeExeed = DynProperty.getPropertyByName(properties, "general.WarnIfTodayVolumeExeed");
+					DynProperty dynPropWarnIfTodayVolumeExeed = DynProperty.FindProperty(properties, "general.WarnIfTodayVolumeExeed");
 					bool flag6 = dynPropWarnIfTodayVolumeExeed != null;
 					if (flag6)
 					{
@@ -104,35 +104,35 @@ namespace NetTrader
 						Utils.WARN_IF_TODAY_VOLUME_EXEED_VALUE = ((Localization.BoolNumeric)dynPropWarnIfTodayVolumeExeed.Value).value;
 						Utils.WARN_IF_TODAY_VOLUME_EXEED_FLAG = ((Localization.BoolNumeric)dynPropWarnIfTodayVolumeExeed.Value).enabled;
 					}
-					DynProperty dynPropWarnIfQtyExceed = DynProperty.getPropertyByName(properties, "general.WarnIfOrderQtyExceed");
+					DynProperty dynPropWarnIfQtyExceed = DynProperty.FindProperty(properties, "general.WarnIfOrderQtyExceed");
 					bool flag7 = dynPropWarnIfQtyExceed != null;
 					if (flag7)
 					{
 						Utils.WARN_IF_QTY_EXCEED_VALUE = ((Localization.BoolNumeric)dynPropWarnIfQtyExceed.Value).value;
 						Utils.WARN_IF_QTY_EXCEED_FLAG = ((Localization.BoolNumeric)dynPropWarnIfQtyExceed.Value).enabled;
 					}
-					DynProperty dynPropWarnIfSumQtyExceed = DynProperty.getPropertyByName(properties, "general.WarnIfOrderCapitalExceed");
+					DynProperty dynPropWarnIfSumQtyExceed = DynProperty.FindProperty(properties, "general.WarnIfOrderCapitalExceed");
 					bool flag8 = dynPropWarnIfSumQtyExceed != null;
 					if (flag8)
 					{
 						Utils.WARN_IF_SUM_QTY_EXCEED_VALUE = ((Localization.BoolNumeric)dynPropWarnIfSumQtyExceed.Value).value;
 						Utils.WARN_IF_SUM_QTY_EXCEED_FLAG = ((Localization.BoolNumeric)dynPropWarnIfSumQtyExceed.Value).enabled;
 					}
-					DynProperty dynPropWarnIfTodayGrossLess = DynProperty.getPropertyByName(properties, "general.WarnIfTodayGrossLess");
+					DynProperty dynPropWarnIfTodayGrossLess = DynProperty.FindProperty(properties, "general.WarnIfTodayGrossLess");
 					bool flag9 = dynPropWarnIfTodayGrossLess != null;
 					if (flag9)
 					{
 						Utils.WARN_IF_TODAY_GROSS_LESS_FLAG = ((Localization.BoolNumeric)dynPropWarnIfTodayGrossLess.Value).enabled;
 						Utils.WARN_IF_TODAY_GROSS_LESS_VALUE = ((Localization.BoolNumeric)dynPropWarnIfTodayGrossLess.Value).value;
 					}
-					DynProperty dynPropWarnIfAvailableFundsLess = DynProperty.getPropertyByName(properties, "general.WarnIfAvailibleFundsLess");
+					DynProperty dynPropWarnIfAvailableFundsLess = DynProperty.FindProperty(properties, "general.WarnIfAvailibleFundsLess");
 					bool flag10 = dynPropWarnIfAvailableFundsLess != null;
 					if (flag10)
 					{
 						Utils.WARN_IF_AVAILABLE_FUNDS_LESS_FLAG = ((Localization.BoolNumeric)dynPropWarnIfAvailableFundsLess.Value).enabled;
 						Utils.WARN_IF_AVAILABLE_FUNDS_LESS_VALUE = ((Localization.BoolNumeric)dynPropWarnIfAvailableFundsLess.Value).value;
 					}
-					DynProperty dynPropWarnIfManualPriceDifferFromMarketPrice = DynProperty.getPropertyByName(properties, "property.general.WarnIfManualPriceDifferFromMarketPrice");
+					DynProperty dynPropWarnIfManualPriceDifferFromMarketPrice = DynProperty.FindProperty(properties, "property.general.WarnIfManualPriceDifferFromMarketPrice");
 					bool flag11 = dynPropWarnIfManualPriceDifferFromMarketPrice != null;
 					if (flag11)
 					{
@@ -140,26 +140,26 @@ namespace NetTrader
 						Utils.WARN_IF_MANUAL_PRICE_DIFFERS_FROM_MARKET_PRICE_VALUE_PERCENT = (double)((Localization.BoolNumeric)dynPropWarnIfManualPriceDifferFromMarketPrice.Value).value;
 					}
 					Configuration.ConfigLoader.callBack(properties);
-					Utils.OVERNIGHT_MARGIN_NOTIFICATION = (bool)DynProperty.getPropValue(properties, "general.OvernightMarginNotificationMessage", (object)Utils.OVERNIGHT_MARGIN_NOTIFICATION);
-					Utils.SHOW_PLACED_FROM_BROKER_ORDER = (bool)DynProperty.getPropValue(properties, "general.ShowInstrumentHalt", (object)Utils.SHOW_PLACED_FROM_BROKER_ORDER);
-					Utils.SHOW_ORDER_CONFIRMS = (bool)DynProperty.getPropValue(properties, "property.general.showConfirms", (object)Utils.SHOW_ORDER_CONFIRMS);
-					AppContext3.GetParameters().SetForexLots((bool)DynProperty.getPropValue(properties, "property.general.showLotsFX", (object)AppContext3.GetParameters().GetForexLots()));
-					DynProperty dynProdefaultSymbol = DynProperty.getPropertyByName(properties, "property.general.defaultSymbol");
+					Utils.OVERNIGHT_MARGIN_NOTIFICATION = (bool)DynProperty.GetValue(properties, "general.OvernightMarginNotificationMessage", (object)Utils.OVERNIGHT_MARGIN_NOTIFICATION);
+					Utils.SHOW_PLACED_FROM_BROKER_ORDER = (bool)DynProperty.GetValue(properties, "general.ShowInstrumentHalt", (object)Utils.SHOW_PLACED_FROM_BROKER_ORDER);
+					Utils.SHOW_ORDER_CONFIRMS = (bool)DynProperty.GetValue(properties, "property.general.showConfirms", (object)Utils.SHOW_ORDER_CONFIRMS);
+					AppContext3.GetParameters().SetForexLots((bool)DynProperty.GetValue(properties, "property.general.showLotsFX", (object)AppContext3.GetParameters().GetForexLots()));
+					DynProperty dynProdefaultSymbol = DynProperty.FindProperty(properties, "property.general.defaultSymbol");
 					bool flag13 = dynProdefaultSymbol != null && dynProdefaultSymbol.Value is InstrumentDescription;
 					if (flag13)
 					{
 						InstrumentDescription.DefaultInstrumentDescription = (InstrumentDescription)dynProdefaultSymbol.Value;
 					}
-					Utils.DISK_SPACE_LIMIT = (string)DynProperty.getPropValue(properties, "property.general.DiskSpaceLimit", (object)Utils.DISK_SPACE_LIMIT);
+					Utils.DISK_SPACE_LIMIT = (string)DynProperty.GetValue(properties, "property.general.DiskSpaceLimit", (object)Utils.DISK_SPACE_LIMIT);
 					AppContext3.setMessageLogLevel(Localization.ApplicationInfo.getSelectedSeverity());
-					Utils.enableSLTPOffsetMode((bool)DynProperty.getPropValue(properties, "property.sltpOffsetMode", (object)Utils.getSLTPOffsetMode()));
-					DynProperty dynPropOffsetMode = DynProperty.getPropertyByName(properties, "property.OffsetMode");
+					Utils.enableSLTPOffsetMode((bool)DynProperty.GetValue(properties, "property.sltpOffsetMode", (object)Utils.getSLTPOffsetMode()));
+					DynProperty dynPropOffsetMode = DynProperty.FindProperty(properties, "property.OffsetMode");
 					// When no explicit offset mode is saved, the older fractional-ticks setting is
 					// used instead. It can only switch the mode to Ticks, never away from it.
 					bool flag14 = dynPropOffsetMode == null;
 					if (flag14)
 					{
-						DynProperty dynProUseFTForex = DynProperty.getPropertyByName(properties, "general.UseFractinalTicksForForex");
+						DynProperty dynProUseFTForex = DynProperty.FindProperty(properties, "general.UseFractinalTicksForForex");
 						bool flag15 = dynProUseFTForex != null && (bool)dynProUseFTForex.Value;
 						if (flag15)
 						{
@@ -168,28 +168,28 @@ namespace NetTrader
 					}
 					else
 					{
-						Utils.OFFSET_MODE = (OffsetModeView)Convert.ToInt32((object)DynProperty.getPropValue(properties, "property.OffsetMode", (object)Utils.OFFSET_MODE));
+						Utils.OFFSET_MODE = (OffsetModeView)Convert.ToInt32((object)DynProperty.GetValue(properties, "property.OffsetMode", (object)Utils.OFFSET_MODE));
 					}
-					Utils.DEFAULT_SLTP_VALUE = (int)DynProperty.getPropValue(properties, "property.defaultValueSLTP", (object)Utils.DEFAULT_SLTP_VALUE);
-					Utils.IS_DEFAULT_SLTP_VALUE = (bool)DynProperty.getPropValue(properties, "property.isDefaultValueSLTP", (object)Utils.IS_DEFAULT_SLTP_VALUE);
-					AppContext3.GetParameters().SetTimeZone((string)DynProperty.getPropValue(properties, "CurrentTimeZone", (object)AppContext3.GetParameters().GetTimeZone()));
-					AppSettings2.ScriptConsoleSettings.ScriptConsoleIni = (string)DynProperty.getPropValue(properties, "ScriptConsoleVersion.lastPath");
-					DynProperty favSymbols = DynProperty.getPropertyByName(properties, "property.general.favoriteSymbols");
+					Utils.DEFAULT_SLTP_VALUE = (int)DynProperty.GetValue(properties, "property.defaultValueSLTP", (object)Utils.DEFAULT_SLTP_VALUE);
+					Utils.IS_DEFAULT_SLTP_VALUE = (bool)DynProperty.GetValue(properties, "property.isDefaultValueSLTP", (object)Utils.IS_DEFAULT_SLTP_VALUE);
+					AppContext3.GetParameters().SetTimeZone((string)DynProperty.GetValue(properties, "CurrentTimeZone", (object)AppContext3.GetParameters().GetTimeZone()));
+					AppSettings2.ScriptConsoleSettings.ScriptConsoleIni = (string)DynProperty.GetValue(properties, "ScriptConsoleVersion.lastPath");
+					DynProperty favSymbols = DynProperty.FindProperty(properties, "property.general.favoriteSymbols");
 					// The favorites are only replaced when the saved value is non-null. Otherwise
 					// the current list is written back unchanged.
 					AppContext3.GetParameters().SetFavoriteSymbols((favSymbols?.Value != null) ? Calendar.NumberFormat.ParseFavorites(favSymbols.Value.ToString()) : AppContext3.GetParameters().GetFavoriteSymbols());
-					favSymbols = DynProperty.getPropertyByName(properties, "property.general.favoriteInstruments");
+					favSymbols = DynProperty.FindProperty(properties, "property.general.favoriteInstruments");
 					AppContext3.GetParameters().SetFavoriteInstruments((favSymbols?.Value != null) ? FavoritesList.Deserialize(favSymbols.Value.ToString()) : AppContext3.GetParameters().GetFavoriteInstruments());
-					AppContext3.GetParameters().SetFavoriteUsers((string)DynProperty.getPropValue(properties, "property.general.favoriteUsers", (object)AppContext3.GetParameters().GetFavoriteUsers()));
-					AppContext3.GetParameters().SetFavoriteScripts((string)DynProperty.getPropValue(properties, "property.general.favoriteScripts", (object)AppContext3.GetParameters().GetFavoriteScripts()));
-					Utils.OERiskManagementDefaultValues = (string)DynProperty.getPropValue(properties, "OERiskDefaultValues", (object)Utils.OERiskManagementDefaultValues);
+					AppContext3.GetParameters().SetFavoriteUsers((string)DynProperty.GetValue(properties, "property.general.favoriteUsers", (object)AppContext3.GetParameters().GetFavoriteUsers()));
+					AppContext3.GetParameters().SetFavoriteScripts((string)DynProperty.GetValue(properties, "property.general.favoriteScripts", (object)AppContext3.GetParameters().GetFavoriteScripts()));
+					Utils.OERiskManagementDefaultValues = (string)DynProperty.GetValue(properties, "OERiskDefaultValues", (object)Utils.OERiskManagementDefaultValues);
 					OrderEntry2.OERiskManagementDefaultValuesSingleton.InitFromXML(Utils.OERiskManagementDefaultValues);
-					Utils.USE_STOPLIMIT_INSTEAD_STOP = (bool)DynProperty.getPropValue(properties, "property.useStopLimitInsteadStop", (object)Utils.USE_STOPLIMIT_INSTEAD_STOP);
-					Utils.STOPLIMIT_OFFSET = (int)DynProperty.getPropValue(properties, "property.stopLimitOffset", (object)Utils.STOPLIMIT_OFFSET);
+					Utils.USE_STOPLIMIT_INSTEAD_STOP = (bool)DynProperty.GetValue(properties, "property.useStopLimitInsteadStop", (object)Utils.USE_STOPLIMIT_INSTEAD_STOP);
+					Utils.STOPLIMIT_OFFSET = (int)DynProperty.GetValue(properties, "property.stopLimitOffset", (object)Utils.STOPLIMIT_OFFSET);
 					// Today's instrument date is computed once and shared by all three
 					// time-in-force defaults below.
 					DateTime tif_gtdDate = Utils.GetInstrumentDateTime().Date;
-					Localization.TifSetting tif = DynProperty.getPropValue(properties, "TIF") as Localization.TifSetting;
+					Localization.TifSetting tif = DynProperty.GetValue(properties, "TIF") as Localization.TifSetting;
 					bool flag16 = tif != null;
 					if (flag16)
 					{
@@ -199,14 +199,14 @@ namespace NetTrader
 						// date is kept.
 						Utils.TIF_GTD_DATE_DEFAULT = ((tif.gtdDate < tif_gtdDate) ? tif_gtdDate : tif.gtdDate);
 					}
-					tif = (DynProperty.getPropValue(properties, "property.TIF_Limit_And_Stop_Limit") as Localization.TifSetting);
+					tif = (DynProperty.GetValue(properties, "property.TIF_Limit_And_Stop_Limit") as Localization.TifSetting);
 					bool flag17 = tif != null;
 					if (flag17)
 					{
 						Utils.TIF_Limit_And_Stop_Limit_DEFAULT = tif.tif;
 						Utils.TIF_Limit_And_Stop_Limit_GTD_DATE_DEFAULT = ((tif.gtdDate < tif_gtdDate) ? tif_gtdDate : tif.gtdDate);
 					}
-					tif = (DynProperty.getPropValue(properties, "property.TIF_Stop") as Localization.TifSetting);
+					tif = (DynProperty.GetValue(properties, "property.TIF_Stop") as Localization.TifSetting);
 					bool flag18 = tif != null;
 					if (flag18)
 					{
@@ -215,63 +215,63 @@ namespace NetTrader
 					}
 					// With no saved product type, the default depends on IsShowMarginTo: margin if
 					// it is set, cash otherwise.
-					Utils.DefaultProductType = (ProductType)DynProperty.getPropValue(properties, "property.DefaultProductType", (object)(Utils.IsShowMarginTo ? ProductType.margin : ProductType.cash));
-					Utils.bindChanged((bool)DynProperty.getPropValue(properties, "property.layout.bindOE", (object)Utils.getBindOE()));
-					Utils.SHOW_SYMBOL_SELECTOR_IN_DETAILS = (bool)DynProperty.getPropValue(properties, "property.layout.useBindDetails", (object)Utils.SHOW_SYMBOL_SELECTOR_IN_DETAILS);
-					Utils.IS_BIND_ENABLED = (bool)DynProperty.getPropValue(properties, "property.layout.linking", (object)Utils.IS_BIND_ENABLED);
-					Utils.SPECIFIC_WORKSPACE_NAME = (string)DynProperty.getPropValue(properties, "property.layout.specificWorkspace", (object)Utils.SPECIFIC_WORKSPACE_NAME);
-					Utils.setConfirmedOrderCreate((bool)DynProperty.getPropValue(properties, "property.oe.confirmOrderCreate", (object)Utils.isConfirmedOrderCreate()));
-					Utils.is_Confirmed_Order_Cancel = (bool)DynProperty.getPropValue(properties, "property.oe.confirmOrderCancel", (object)Utils.is_Confirmed_Order_Cancel);
-					Utils.is_Confirmed_Order_Change = (bool)DynProperty.getPropValue(properties, "property.oe.confirmOrderChange", (object)Utils.is_Confirmed_Order_Change);
-					Utils.IS_CONFIRMED_POSITION_CLOSE = (bool)DynProperty.getPropValue(properties, "property.oe.confirmClosePosition", (object)Utils.IS_CONFIRMED_POSITION_CLOSE);
-					Utils.IS_CONFIRMED_POSITION_REVERSE = (bool)DynProperty.getPropValue(properties, "property.oe.confirmReversePosition", (object)Utils.IS_CONFIRMED_POSITION_REVERSE);
-					Utils.ALERTS_CONFIRM_WINDOW = (bool)DynProperty.getPropValue(properties, "screen.Alerts.Confirmation.Property", (object)Utils.ALERTS_CONFIRM_WINDOW);
-					Utils.IDEAS_CONFIRM_ORDER_DELETE = (bool)DynProperty.getPropValue(properties, "oeIdeas.confirmOrderDelete", (object)Utils.IDEAS_CONFIRM_ORDER_DELETE);
-					Utils.IDEAS_CONFIRM_ORDER_PLACEMENT = (bool)DynProperty.getPropValue(properties, "oeIdeas.confirmOrderPlacement", (object)Utils.IDEAS_CONFIRM_ORDER_PLACEMENT);
-					DealTicketSettings.IsAddTicketToActiveWorkspace = (bool)DynProperty.getPropValue(properties, "property.dealTickets.openOnWorkspace", (object)DealTicketSettings.IsAddTicketToActiveWorkspace);
-					Utils.PreferedRoutingAccount = (string)DynProperty.getPropValue(properties, "routing.account", (object)Utils.PreferedRoutingAccount);
-					Utils.OrderTypesRoutingParameters = (string)DynProperty.getPropValue(properties, "property.routing.orderType", (object)Utils.OrderTypesRoutingParameters);
-					Utils.ExpirationRoutingParameters = (string)DynProperty.getPropValue(properties, "routing.expiration", (object)Utils.ExpirationRoutingParameters);
-					Utils.PlacementRoutingParameters = (string)DynProperty.getPropValue(properties, "routing.placement", (object)Utils.PlacementRoutingParameters);
-					Utils.ClosingRoutingParameters = (string)DynProperty.getPropValue(properties, "routing.closing", (object)Utils.ClosingRoutingParameters);
-					Utils.WARN_IF_RUNNING_STARTEGY = (bool)DynProperty.getPropValue(properties, "property.tsl.warnRunningStrategy", (object)Utils.WARN_IF_RUNNING_STARTEGY);
-					Utils.isShowAllMarginInOE = (bool)DynProperty.getPropValue(properties, "property.oe.showFullMarginInOE", (object)Utils.isShowAllMarginInOE);
-					Utils.IsMatrixOneClickTrading = (bool)DynProperty.getPropValue(properties, "property.matrixOneClickTrading", (object)Utils.IsMatrixOneClickTrading);
-					Utils.IsCenterByTrade = (bool)DynProperty.getPropValue(properties, "property.matrixScrollToCenterByTrade", (object)Utils.IsCenterByTrade);
+					Utils.DefaultProductType = (ProductType)DynProperty.GetValue(properties, "property.DefaultProductType", (object)(Utils.IsShowMarginTo ? ProductType.margin : ProductType.cash));
+					Utils.bindChanged((bool)DynProperty.GetValue(properties, "property.layout.bindOE", (object)Utils.getBindOE()));
+					Utils.SHOW_SYMBOL_SELECTOR_IN_DETAILS = (bool)DynProperty.GetValue(properties, "property.layout.useBindDetails", (object)Utils.SHOW_SYMBOL_SELECTOR_IN_DETAILS);
+					Utils.IS_BIND_ENABLED = (bool)DynProperty.GetValue(properties, "property.layout.linking", (object)Utils.IS_BIND_ENABLED);
+					Utils.SPECIFIC_WORKSPACE_NAME = (string)DynProperty.GetValue(properties, "property.layout.specificWorkspace", (object)Utils.SPECIFIC_WORKSPACE_NAME);
+					Utils.setConfirmedOrderCreate((bool)DynProperty.GetValue(properties, "property.oe.confirmOrderCreate", (object)Utils.isConfirmedOrderCreate()));
+					Utils.is_Confirmed_Order_Cancel = (bool)DynProperty.GetValue(properties, "property.oe.confirmOrderCancel", (object)Utils.is_Confirmed_Order_Cancel);
+					Utils.is_Confirmed_Order_Change = (bool)DynProperty.GetValue(properties, "property.oe.confirmOrderChange", (object)Utils.is_Confirmed_Order_Change);
+					Utils.IS_CONFIRMED_POSITION_CLOSE = (bool)DynProperty.GetValue(properties, "property.oe.confirmClosePosition", (object)Utils.IS_CONFIRMED_POSITION_CLOSE);
+					Utils.IS_CONFIRMED_POSITION_REVERSE = (bool)DynProperty.GetValue(properties, "property.oe.confirmReversePosition", (object)Utils.IS_CONFIRMED_POSITION_REVERSE);
+					Utils.ALERTS_CONFIRM_WINDOW = (bool)DynProperty.GetValue(properties, "screen.Alerts.Confirmation.Property", (object)Utils.ALERTS_CONFIRM_WINDOW);
+					Utils.IDEAS_CONFIRM_ORDER_DELETE = (bool)DynProperty.GetValue(properties, "oeIdeas.confirmOrderDelete", (object)Utils.IDEAS_CONFIRM_ORDER_DELETE);
+					Utils.IDEAS_CONFIRM_ORDER_PLACEMENT = (bool)DynProperty.GetValue(properties, "oeIdeas.confirmOrderPlacement", (object)Utils.IDEAS_CONFIRM_ORDER_PLACEMENT);
+					DealTicketSettings.IsAddTicketToActiveWorkspace = (bool)DynProperty.GetValue(properties, "property.dealTickets.openOnWorkspace", (object)DealTicketSettings.IsAddTicketToActiveWorkspace);
+					Utils.PreferedRoutingAccount = (string)DynProperty.GetValue(properties, "routing.account", (object)Utils.PreferedRoutingAccount);
+					Utils.OrderTypesRoutingParameters = (string)DynProperty.GetValue(properties, "property.routing.orderType", (object)Utils.OrderTypesRoutingParameters);
+					Utils.ExpirationRoutingParameters = (string)DynProperty.GetValue(properties, "routing.expiration", (object)Utils.ExpirationRoutingParameters);
+					Utils.PlacementRoutingParameters = (string)DynProperty.GetValue(properties, "routing.placement", (object)Utils.PlacementRoutingParameters);
+					Utils.ClosingRoutingParameters = (string)DynProperty.GetValue(properties, "routing.closing", (object)Utils.ClosingRoutingParameters);
+					Utils.WARN_IF_RUNNING_STARTEGY = (bool)DynProperty.GetValue(properties, "property.tsl.warnRunningStrategy", (object)Utils.WARN_IF_RUNNING_STARTEGY);
+					Utils.isShowAllMarginInOE = (bool)DynProperty.GetValue(properties, "property.oe.showFullMarginInOE", (object)Utils.isShowAllMarginInOE);
+					Utils.IsMatrixOneClickTrading = (bool)DynProperty.GetValue(properties, "property.matrixOneClickTrading", (object)Utils.IsMatrixOneClickTrading);
+					Utils.IsCenterByTrade = (bool)DynProperty.GetValue(properties, "property.matrixScrollToCenterByTrade", (object)Utils.IsCenterByTrade);
 					WorkspaceSettings.Current.callBack(properties);
 					// Language is applied outside demo mode. In demo mode it is applied only when
 					// Deserialize_UserTablesTypeColumns returns false. It is also skipped when the
 					// saved language equals the current one.
 					bool flag19 = !IsDemoMode || (IsDemoMode && !Utils.Deserialize_UserTablesTypeColumns());
-					DynProperty dynProLanguage = DynProperty.getPropertyByName(properties, "Language");
+					DynProperty dynProLanguage = DynProperty.FindProperty(properties, "Language");
 					bool flag32 = flag19 && dynProLanguage != null && dynProLanguage.Value != null && Localization.Localizer.GetCurrentLanguage() != dynProLanguage.Value.ToString();
 					if (flag32)
 					{
 						this.ApplyLanguage2(dynProLanguage.Value.ToString());
 					}
-					DynProperty dynProToolbar = DynProperty.getPropertyByName(properties, "ribbon.enviroment.showToolbar");
+					DynProperty dynProToolbar = DynProperty.FindProperty(properties, "ribbon.enviroment.showToolbar");
 					bool flag20 = dynProToolbar != null && dynProToolbar.Value is bool;
 					if (flag20)
 					{
 						this.ToolbarVisible = false;
 					}
-					DynProperty dynProInfoToolbar = DynProperty.getPropertyByName(properties, "ribbon.enviroment.showInfoToolbar");
+					DynProperty dynProInfoToolbar = DynProperty.FindProperty(properties, "ribbon.enviroment.showInfoToolbar");
 					bool flag21 = dynProInfoToolbar != null && dynProInfoToolbar.Value is bool;
 					if (flag21)
 					{
 						this.AdminPanelVisible = (bool)dynProInfoToolbar.Value;
 					}
-					Utils.setSerial((string)DynProperty.getPropValue(properties, "property.general.serial", (object)Utils.getSerial()));
+					Utils.setSerial((string)DynProperty.GetValue(properties, "property.general.serial", (object)Utils.getSerial()));
 					// The dispatcher call is made only when the saved lock-trading flag differs
 					// from the current one. An exception thrown by the awaited call lands in the
 					// catch below and is logged.
-					bool flag22 = (bool)DynProperty.getPropValue(properties, "general.lockTrading", (object)Utils.getLockOrderEntryFlag()) != Utils.getLockOrderEntryFlag();
+					bool flag22 = (bool)DynProperty.GetValue(properties, "general.lockTrading", (object)Utils.getLockOrderEntryFlag()) != Utils.getLockOrderEntryFlag();
 					if (flag22)
 					{
 						await AccountLookup.ActionDispatcher.Instance.deal_server_async("ENVIROMENT_LOCKTRADING", "0");
 					}
-					string skinName = (string)DynProperty.getPropValue(properties, "style");
-					DynProperty dynProAccountLinkingEnabled = DynProperty.getPropertyByName(properties, "AccountLinkingEnabled");
+					string skinName = (string)DynProperty.GetValue(properties, "style");
+					DynProperty dynProAccountLinkingEnabled = DynProperty.FindProperty(properties, "AccountLinkingEnabled");
 					bool flag23 = dynProAccountLinkingEnabled != null && (bool)dynProAccountLinkingEnabled.Value;
 					if (flag23)
 					{
@@ -289,7 +289,7 @@ namespace NetTrader
 					{
 						// A saved minimized state is treated as normal, so the window does not
 						// restore to a minimized state.
-						FormWindowState st = (FormWindowState)DynProperty.getPropValue(properties, "property.windowState", base.WindowState);
+						FormWindowState st = (FormWindowState)DynProperty.GetValue(properties, "property.windowState", base.WindowState);
 						bool flag3 = st == FormWindowState.Minimized;
 						if (flag3)
 						{
@@ -309,10 +309,10 @@ namespace NetTrader
 				{
 					// The saved keys are x, y, w and h. Any value that is not a boxed int throws,
 					// and the catch then maximizes the window.
-					int neww = (int)DynProperty.getPropValue(properties, "x", base.Left);
-					int newh = (int)DynProperty.getPropValue(properties, "y", base.Top);
-					int neww2 = (int)DynProperty.getPropValue(properties, "w", base.Width);
-					int newh2 = (int)DynProperty.getPropValue(properties, "h", base.Height);
+					int neww = (int)DynProperty.GetValue(properties, "x", base.Left);
+					int newh = (int)DynProperty.GetValue(properties, "y", base.Top);
+					int neww2 = (int)DynProperty.GetValue(properties, "w", base.Width);
+					int newh2 = (int)DynProperty.GetValue(properties, "h", base.Height);
 					int xmin = 0;
 					int ymin = 0;
 					int xmax = 0;
@@ -377,15 +377,15 @@ namespace NetTrader
 				}
 				try
 				{
-					Utils.SAVE_LOAD_OFFLINE_FLAG = (bool)DynProperty.getPropValue(properties, "property.saveloadOffline", (object)Utils.SAVE_LOAD_OFFLINE_FLAG);
-					AppContext3.Services.GetAccountParameters().SetAccountGroups((string)DynProperty.getPropValue(properties, "property.general.accountgroups", (object)AppContext3.Services.GetAccountParameters().getAccountGroups()));
+					Utils.SAVE_LOAD_OFFLINE_FLAG = (bool)DynProperty.GetValue(properties, "property.saveloadOffline", (object)Utils.SAVE_LOAD_OFFLINE_FLAG);
+					AppContext3.Services.GetAccountParameters().SetAccountGroups((string)DynProperty.GetValue(properties, "property.general.accountgroups", (object)AppContext3.Services.GetAccountParameters().getAccountGroups()));
 				}
 				catch (Exception)
 				{
 				}
 				try
 				{
-					object grr = DynProperty.getPropValue(properties, "property.general.multiSymbols", (object)AppContext3.Services.GetMultiHolder().getDefaultSymbol());
+					object grr = DynProperty.GetValue(properties, "property.general.multiSymbols", (object)AppContext3.Services.GetMultiHolder().getDefaultSymbol());
 					List<Calendar.MultiSymbolItem> vip = null;
 					bool flag11 = grr is List<Calendar.MultiSymbolItem>;
 					if (flag11)
@@ -444,13 +444,13 @@ namespace NetTrader
 				}
 				try
 				{
-					Utils.IsAbbreviateVolumes = (bool)DynProperty.getPropValue(properties, "property.isAbbreviateVolumes", (object)Utils.IsAbbreviateVolumes);
-					AppSettings.ToolTipHelper.IsShowToolTips = (bool)DynProperty.getPropValue(properties, "property.isShowToolTips", (object)AppSettings.ToolTipHelper.IsShowToolTips);
-					Utils.IsRoundedAvgPrice = (bool)DynProperty.getPropValue(properties, "property.IsRoundedAvgPrice", (object)Utils.IsRoundedAvgPrice);
-					Utils.IsShowCommission = (bool)DynProperty.getPropValue(properties, "property.showCommissionsOE", (object)Utils.IsShowCommission);
-					Utils.IsLevel2 = (bool)DynProperty.getPropValue(properties, "property.showLevel2OE", (object)Utils.IsLevel2);
-					CoreTypes.ChartSettings.RANGE_HEIGHT = (int)DynProperty.getPropValue(properties, "property.chartProp.rangeHeight", (object)CoreTypes.ChartSettings.RANGE_HEIGHT);
-					DynProperty dynProModalExternalTabOpacity = DynProperty.getPropertyByName(properties, "property.backgroundSymbolsOpacity");
+					Utils.IsAbbreviateVolumes = (bool)DynProperty.GetValue(properties, "property.isAbbreviateVolumes", (object)Utils.IsAbbreviateVolumes);
+					AppSettings.ToolTipHelper.IsShowToolTips = (bool)DynProperty.GetValue(properties, "property.isShowToolTips", (object)AppSettings.ToolTipHelper.IsShowToolTips);
+					Utils.IsRoundedAvgPrice = (bool)DynProperty.GetValue(properties, "property.IsRoundedAvgPrice", (object)Utils.IsRoundedAvgPrice);
+					Utils.IsShowCommission = (bool)DynProperty.GetValue(properties, "property.showCommissionsOE", (object)Utils.IsShowCommission);
+					Utils.IsLevel2 = (bool)DynProperty.GetValue(properties, "property.showLevel2OE", (object)Utils.IsLevel2);
+					CoreTypes.ChartSettings.RANGE_HEIGHT = (int)DynProperty.GetValue(properties, "property.chartProp.rangeHeight", (object)CoreTypes.ChartSettings.RANGE_HEIGHT);
+					DynProperty dynProModalExternalTabOpacity = DynProperty.FindProperty(properties, "property.backgroundSymbolsOpacity");
 					bool flag15 = dynProModalExternalTabOpacity != null;
 					if (flag15)
 					{
@@ -458,34 +458,34 @@ namespace NetTrader
 						// example, 75 becomes 0.75.
 						Utils.MODAL_EXTERNAL_TAB_OPACITY = Convert.ToInt32(dynProModalExternalTabOpacity.Value) / 100f;
 					}
-					DynProperty dynProChartMouseWheelAction = DynProperty.getPropertyByName(properties, "chartMouseWheelAction");
+					DynProperty dynProChartMouseWheelAction = DynProperty.FindProperty(properties, "chartMouseWheelAction");
 					bool flag16 = dynProChartMouseWheelAction != null;
 					if (flag16)
 					{
 						Utils.chartMouseWheelAction = (Localization.MouseWheelAction)Convert.ToInt32(dynProChartMouseWheelAction.Value);
 					}
-					StateManagement.ApplicationState.SetAutoacceptAutogeneratedIdeas((bool)DynProperty.getPropValue(properties, "property.AutogenerateIdeasMode", (object)StateManagement.ApplicationState.GetAutoacceptAutogeneratedIdeas()));
-					StateManagement.ApplicationState.SetOverrideTradingAmount((bool)DynProperty.getPropValue(properties, "property.SetTradingAmountForIdeaFromOrderDetails", (object)StateManagement.ApplicationState.GetOverrideTradingAmount()));
+					StateManagement.ApplicationState.SetAutoacceptAutogeneratedIdeas((bool)DynProperty.GetValue(properties, "property.AutogenerateIdeasMode", (object)StateManagement.ApplicationState.GetAutoacceptAutogeneratedIdeas()));
+					StateManagement.ApplicationState.SetOverrideTradingAmount((bool)DynProperty.GetValue(properties, "property.SetTradingAmountForIdeaFromOrderDetails", (object)StateManagement.ApplicationState.GetOverrideTradingAmount()));
 				}
 				catch
 				{
 				}
 				try
 				{
-					Utils.DEFAULT_ROWS_IN_MARKET_DEPTH = (int)DynProperty.getPropValue(properties, "property.defRowsInMarketDepth", (object)Utils.DEFAULT_ROWS_IN_MARKET_DEPTH);
-					Utils.SynhronizeCursor = (bool)DynProperty.getPropValue(properties, "property.synhronizeCursor", (object)Utils.SynhronizeCursor);
-					Utils.ChartPeriodDefaultValuesXml = (string)DynProperty.getPropValue(properties, "property.chartPeriodDefaultValues", (object)Utils.ChartPeriodDefaultValuesXml);
+					Utils.DEFAULT_ROWS_IN_MARKET_DEPTH = (int)DynProperty.GetValue(properties, "property.defRowsInMarketDepth", (object)Utils.DEFAULT_ROWS_IN_MARKET_DEPTH);
+					Utils.SynhronizeCursor = (bool)DynProperty.GetValue(properties, "property.synhronizeCursor", (object)Utils.SynhronizeCursor);
+					Utils.ChartPeriodDefaultValuesXml = (string)DynProperty.GetValue(properties, "property.chartPeriodDefaultValues", (object)Utils.ChartPeriodDefaultValuesXml);
 					Localization.ChartPeriodSettings.InitializeFromXML(Utils.ChartPeriodDefaultValuesXml);
 				}
 				catch (Exception)
 				{
 				}
-				Utils.isBID_ASKContent = (bool)DynProperty.getPropValue(properties, "property.cellscin.useSellBuy", (object)Utils.isBID_ASKContent);
-				Utils.HIDE_QUICK_OE = (bool)DynProperty.getPropValue(properties, "HideQuickOE", (object)Utils.HIDE_QUICK_OE);
-				Utils.KB_LOGIN = (string)DynProperty.getPropValue(properties, "kbLogin", (object)Utils.KB_LOGIN);
-				Utils.KB_PASSWORD = (string)DynProperty.getPropValue(properties, "kbPassword", (object)Utils.KB_PASSWORD);
-				Utils.NAPI_LOGIN = (string)DynProperty.getPropValue(properties, "property.ScriptServerLogin", (object)Utils.NAPI_LOGIN);
-				Utils.NAPI_PASSWORD = (string)DynProperty.getPropValue(properties, "property.ScriptServerPassword", (object)Utils.NAPI_PASSWORD);
+				Utils.isBID_ASKContent = (bool)DynProperty.GetValue(properties, "property.cellscin.useSellBuy", (object)Utils.isBID_ASKContent);
+				Utils.HIDE_QUICK_OE = (bool)DynProperty.GetValue(properties, "HideQuickOE", (object)Utils.HIDE_QUICK_OE);
+				Utils.KB_LOGIN = (string)DynProperty.GetValue(properties, "kbLogin", (object)Utils.KB_LOGIN);
+				Utils.KB_PASSWORD = (string)DynProperty.GetValue(properties, "kbPassword", (object)Utils.KB_PASSWORD);
+				Utils.NAPI_LOGIN = (string)DynProperty.GetValue(properties, "property.ScriptServerLogin", (object)Utils.NAPI_LOGIN);
+				Utils.NAPI_PASSWORD = (string)DynProperty.GetValue(properties, "property.ScriptServerPassword", (object)Utils.NAPI_PASSWORD);
 				// The info toolbar receives the settings only if it has already been created.
 				if (InfoToolStrip != null)
 				{
@@ -516,8 +516,8 @@ namespace NetTrader
 			// Toolbar placement runs outside the main try, so it still happens after an error
 			// above. Only Right, Left and Bottom move the toolbar, and any other saved value
 			// leaves it where it is.
-			toolStipParentDock = DynProperty.getPropertyByName(properties, "toolStrip.Parent.Dock");
-			DynProperty dynProToolStripInHeaderNow = DynProperty.getPropertyByName(properties, "toolStrip.Parent.toolStripInHeaderNow");
+			toolStipParentDock = DynProperty.FindProperty(properties, "toolStrip.Parent.Dock");
+			DynProperty dynProToolStripInHeaderNow = DynProperty.FindProperty(properties, "toolStrip.Parent.toolStripInHeaderNow");
 			bool flag17 = toolStipParentDock != null && ToolStrip2 != null && ToolStrip2.Parent != null;
 			if (flag17)
 			{
@@ -558,14 +558,14 @@ namespace NetTrader
 				// toolbar did not move.
 				LayoutChildBounds();
 			}
-			infoToolStripParentDock = DynProperty.getPropertyByName(properties, "infoToolStrip.Parent.Dock");
+			infoToolStripParentDock = DynProperty.FindProperty(properties, "infoToolStrip.Parent.Dock");
 			bool flag23 = infoToolStripParentDock != null && InfoToolStrip != null && InfoToolStrip.Parent != null;
 			if (flag23)
 			{
 				// The saved value must be a boxed int holding a DockStyle. Top places the info
 				// toolbar in the top panel, and every other value places it in the bottom panel.
 				DockStyle dock = (DockStyle)((int)infoToolStripParentDock.Value);
-				DynProperty infoToolStripInHeaderNow = DynProperty.getPropertyByName(properties, "infoToolStrip.InHeaderNow");
+				DynProperty infoToolStripInHeaderNow = DynProperty.FindProperty(properties, "infoToolStrip.InHeaderNow");
 				bool flag24 = InfoToolStrip.Parent.Dock != dock;
 				if (flag24)
 				{
@@ -575,7 +575,7 @@ namespace NetTrader
 					LayoutChildBounds();
 				}
 			}
-			this.showAlgoTrader = (bool)DynProperty.getPropValue(properties, "AlgoTraderVisible", false);
+			this.showAlgoTrader = (bool)DynProperty.GetValue(properties, "AlgoTraderVisible", false);
 			// The algo listener list is built only on the first call. Later calls keep the
 			// existing list, even if the properties have changed.
 			bool flag28 = RssManagement.AppState.algoListeners == null;
@@ -593,7 +593,7 @@ namespace NetTrader
 					}
 				}
 			}
-			DynProperty dynPropForColorDialog = DynProperty.getPropertyByName(properties, "ColorDialog_UserColors");
+			DynProperty dynPropForColorDialog = DynProperty.FindProperty(properties, "ColorDialog_UserColors");
 			bool flag30 = dynPropForColorDialog != null && dynPropForColorDialog.Value is string;
 			if (flag30)
 			{
@@ -605,7 +605,7 @@ namespace NetTrader
 				{
 				}
 			}
-			dynPropForColorDialog = DynProperty.getPropertyByName(properties, "SelectedTimeZones");
+			dynPropForColorDialog = DynProperty.FindProperty(properties, "SelectedTimeZones");
 			bool flag31 = dynPropForColorDialog != null && dynPropForColorDialog.Value is string;
 			if (flag31)
 			{
@@ -628,45 +628,45 @@ namespace NetTrader
 				}
 			}
 			OrderEntry.MenuBuilder.callBack(properties);
-			dynPropForColorDialog = DynProperty.getPropertyByName(properties, "instruments_defaults");
+			dynPropForColorDialog = DynProperty.FindProperty(properties, "instruments_defaults");
 			if (dynPropForColorDialog != null)
 			{
 				AppContext2.AppContext.CurrentUser().GetParameters().getHolderSymbols().setColumns(dynPropForColorDialog.Value as string);
 			}
-			dynPropForColorDialog = DynProperty.getPropertyByName(properties, "rss_sources");
+			dynPropForColorDialog = DynProperty.FindProperty(properties, "rss_sources");
 			if (dynPropForColorDialog != null)
 			{
 				AppContext2.AppContext.CurrentUser().GetParameters().getHolderNews().setColumns(dynPropForColorDialog.Value as string);
 			}
-			dynPropForColorDialog = DynProperty.getPropertyByName(properties, "update_time");
+			dynPropForColorDialog = DynProperty.FindProperty(properties, "update_time");
 			if (dynPropForColorDialog != null)
 			{
 				// These settings are unboxed directly to int. A stored value of any other type
 				// throws, and nothing here catches it.
 				RssManagement.RssUpdater.update_time = (int)dynPropForColorDialog.Value;
 			}
-			dynPropForColorDialog = DynProperty.getPropertyByName(properties, "PingTimeOut");
+			dynPropForColorDialog = DynProperty.FindProperty(properties, "PingTimeOut");
 			if (dynPropForColorDialog != null)
 			{
 				Dispatch.PingSettings.PingTimeOut = (int)dynPropForColorDialog.Value;
 			}
-			dynPropForColorDialog = DynProperty.getPropertyByName(properties, "PingPeriod");
+			dynPropForColorDialog = DynProperty.FindProperty(properties, "PingPeriod");
 			if (dynPropForColorDialog != null)
 			{
 				Dispatch.PingSettings.PingPeriod = (int)dynPropForColorDialog.Value;
 			}
-			dynPropForColorDialog = DynProperty.getPropertyByName(properties, "ShowLanguageSelectorOnLoginScreenProgramIni");
+			dynPropForColorDialog = DynProperty.FindProperty(properties, "ShowLanguageSelectorOnLoginScreenProgramIni");
 			bool flag33 = dynPropForColorDialog != null;
 			if (flag33)
 			{
 				Utils.ShowLanguageSelectorOnLoginScreenProgramIni = new bool?((bool)dynPropForColorDialog.Value);
 			}
-			Utils.HideTradingIdeasPopup = (bool)DynProperty.getPropValue(properties, "hideTradingIdeasPopup", (object)Utils.HideTradingIdeasPopup);
+			Utils.HideTradingIdeasPopup = (bool)DynProperty.GetValue(properties, "hideTradingIdeasPopup", (object)Utils.HideTradingIdeasPopup);
 			// The onboarding flag is passed on only while IsStart is false.
 			bool flag34 = !Utils.IsStart;
 			if (flag34)
 			{
-				dynPropForColorDialog = DynProperty.getPropertyByName(properties, "OnBoardingIsShown");
+				dynPropForColorDialog = DynProperty.FindProperty(properties, "OnBoardingIsShown");
 				bool flag35 = dynPropForColorDialog != null;
 				if (flag35)
 				{
@@ -676,7 +676,7 @@ namespace NetTrader
 					};
 				}
 			}
-			dynPropForColorDialog = DynProperty.getPropertyByName(properties, "MaxBarsInHistoryRequest");
+			dynPropForColorDialog = DynProperty.FindProperty(properties, "MaxBarsInHistoryRequest");
 			bool flag36 = dynPropForColorDialog != null;
 			if (flag36)
 			{

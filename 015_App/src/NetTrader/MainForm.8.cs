@@ -57,17 +57,17 @@ namespace NetTrader
                     try
                     {
                         DynProperty property;
-                        if ((property = DynProperty.getPropertyByName(properties, "property.errorSendingDelay")) != null)
+                        if ((property = DynProperty.FindProperty(properties, "property.errorSendingDelay")) != null)
                         {
                             Globals.ErrorSendingDelay = (int)property.Value;
                         }
 
-                        if ((property = DynProperty.getPropertyByName(properties, "LoggingMode")) != null)
+                        if ((property = DynProperty.FindProperty(properties, "LoggingMode")) != null)
                         {
                             Utils.IsLoggingMode = (bool)property.Value;
                         }
 
-                        if ((property = DynProperty.getPropertyByName(properties, "LogMessageFilter")) != null)
+                        if ((property = DynProperty.FindProperty(properties, "LogMessageFilter")) != null)
                         {
                             // A comma-separated list of short codes, e.g. "12, 40,,x" adds 12 and
                             // 40. Empty entries and unparsable items are dropped silently.
@@ -92,10 +92,10 @@ namespace NetTrader
 
                     // The stored flag means "warn", which is the inverse of the hide flag, so the
                     // current value is negated for the default and the result is negated back.
-                    Utils.IsHideQtyParamErrorMessages = !(bool)DynProperty.getPropValue(properties, "general.WarnIfWrongOrderParam", !Utils.IsHideQtyParamErrorMessages);
+                    Utils.IsHideQtyParamErrorMessages = !(bool)DynProperty.GetValue(properties, "general.WarnIfWrongOrderParam", !Utils.IsHideQtyParamErrorMessages);
 
                     DynProperty dynProperty;
-                    if ((dynProperty = DynProperty.getPropertyByName(properties, "general.WarnIfTodayVolumeExeed")) != null)
+                    if ((dynProperty = DynProperty.FindProperty(properties, "general.WarnIfTodayVolumeExeed")) != null)
                     {
                         // Each threshold property holds a BoolNumeric pair. A value of another
                         // type throws and ends this whole block, skipping every later setting in
@@ -104,31 +104,31 @@ namespace NetTrader
                         Utils.AlertModeValueOfTodayVolumeExceeded = ((BoolNumeric)dynProperty.Value).AlertMode;
                     }
 
-                    if ((dynProperty = DynProperty.getPropertyByName(properties, "general.WarnIfOrderQtyExceed")) != null)
+                    if ((dynProperty = DynProperty.FindProperty(properties, "general.WarnIfOrderQtyExceed")) != null)
                     {
                         Utils.AlertmountValueOfOrderSizeExceeded = ((BoolNumeric)dynProperty.Value).AlertValue;
                         Utils.AlertModeValueOfOrderSizeExceeded = ((BoolNumeric)dynProperty.Value).AlertMode;
                     }
 
-                    if ((dynProperty = DynProperty.getPropertyByName(properties, "general.WarnIfOrderCapitalExceed")) != null)
+                    if ((dynProperty = DynProperty.FindProperty(properties, "general.WarnIfOrderCapitalExceed")) != null)
                     {
                         Utils.AlertmountValueOfOrderCapitalExceeded = ((BoolNumeric)dynProperty.Value).AlertValue;
                         Utils.AlertModeValueOfOrderCapitalExceeded = ((BoolNumeric)dynProperty.Value).AlertMode;
                     }
 
-                    if ((dynProperty = DynProperty.getPropertyByName(properties, "general.WarnIfTodayGrossLess")) != null)
+                    if ((dynProperty = DynProperty.FindProperty(properties, "general.WarnIfTodayGrossLess")) != null)
                     {
                         Utils.AlertmountValueOfTodayGrossLess = ((BoolNumeric)dynProperty.Value).AlertValue;
                         Utils.AlertModeValueOfTodayGrossLess = ((BoolNumeric)dynProperty.Value).AlertMode;
                     }
 
-                    if ((dynProperty = DynProperty.getPropertyByName(properties, "general.WarnIfAvailibleFundsLess")) != null)
+                    if ((dynProperty = DynProperty.FindProperty(properties, "general.WarnIfAvailibleFundsLess")) != null)
                     {
                         Utils.AlertmountValueOfFundsLess = ((BoolNumeric)dynProperty.Value).AlertValue;
                         Utils.AlertModeValueOfFundsLess = ((BoolNumeric)dynProperty.Value).AlertMode;
                     }
 
-                    if ((dynProperty = DynProperty.getPropertyByName(properties, "property.general.WarnIfManualPriceDifferFromMarketPrice")) != null)
+                    if ((dynProperty = DynProperty.FindProperty(properties, "property.general.WarnIfManualPriceDifferFromMarketPrice")) != null)
                     {
                         Utils.IsManulaPriceDifferenceAlertEnabled = ((BoolNumeric)dynProperty.Value).AlertValue;
                         // AlertValue here switches the alert on and AlertMode carries the percent,
@@ -140,62 +140,62 @@ namespace NetTrader
                     // skips everything after it in this block.
                     ConfigLoader.Load(properties);
 
-                    Utils.AlertOvernightMargin = (bool)DynProperty.getPropValue(properties, "general.OvernightMarginNotificationMessage", Utils.AlertOvernightMargin);
-                    Utils.ShowInstrumentHaltMessage = (bool)DynProperty.getPropValue(properties, "general.ShowInstrumentHalt", Utils.ShowInstrumentHaltMessage);
-                    Utils.IsShowConfirmation = (bool)DynProperty.getPropValue(properties, "property.general.showConfirms", Utils.IsShowConfirmation);
+                    Utils.AlertOvernightMargin = (bool)DynProperty.GetValue(properties, "general.OvernightMarginNotificationMessage", Utils.AlertOvernightMargin);
+                    Utils.ShowInstrumentHaltMessage = (bool)DynProperty.GetValue(properties, "general.ShowInstrumentHalt", Utils.ShowInstrumentHaltMessage);
+                    Utils.IsShowConfirmation = (bool)DynProperty.GetValue(properties, "property.general.showConfirms", Utils.IsShowConfirmation);
 
-                    session.GetCache().SetShowTableInLot((bool)DynProperty.getPropValue(properties, "property.general.showLotsFX", session.GetCache().GetShowTableInLot()));
+                    session.GetCache().SetShowTableInLot((bool)DynProperty.GetValue(properties, "property.general.showLotsFX", session.GetCache().GetShowTableInLot()));
 
                     // The type check means a stale or differently typed value keeps the current
                     // default instrument.
-                    if ((dynProperty = DynProperty.getPropertyByName(properties, "property.general.defaultSymbol")) != null && dynProperty.Value is InstrumentDescription)
+                    if ((dynProperty = DynProperty.FindProperty(properties, "property.general.defaultSymbol")) != null && dynProperty.Value is InstrumentDescription)
                     {
                         InstrumentDescription.DefaultInstrumentDescription = (InstrumentDescription)dynProperty.Value;
                     }
 
-                    Utils.DiskSpaceLimit = (string)DynProperty.getPropValue(properties, "property.general.DiskSpaceLimit", Utils.DiskSpaceLimit);
+                    Utils.DiskSpaceLimit = (string)DynProperty.GetValue(properties, "property.general.DiskSpaceLimit", Utils.DiskSpaceLimit);
                     // Pushes the current fractional-points flag to the session. It is read from
                     // ApplicationInfo, not from the properties.
                     session.OnUseFractionalPointsChanged(ApplicationInfo.UseFractionalPoints());
 
-                    Utils.SetOffsetMode((bool)DynProperty.getPropValue(properties, "property.sltpOffsetMode", Utils.GetOffsetMode()));
+                    Utils.SetOffsetMode((bool)DynProperty.GetValue(properties, "property.sltpOffsetMode", Utils.GetOffsetMode()));
 
                     // When the newer OffsetMode key is absent, the older fractional-ticks flag is
                     // read instead. If it is true, the mode becomes FractionInTick. If it is false
                     // or absent, the current mode stays.
-                    if (DynProperty.getPropertyByName(properties, "property.OffsetMode") == null)
+                    if (DynProperty.FindProperty(properties, "property.OffsetMode") == null)
                     {
-                        DynProperty migrate = DynProperty.getPropertyByName(properties, "general.UseFractinalTicksForForex");
+                        DynProperty migrate = DynProperty.FindProperty(properties, "general.UseFractinalTicksForForex");
                         if (migrate != null && (bool)migrate.Value)
                             Utils.OffsetModeValue = OffsetModeView.FractionInTick;
                     }
                     else
-                        Utils.OffsetModeValue = (OffsetModeView)Convert.ToInt32(DynProperty.getPropValue(properties, "property.OffsetMode", Utils.OffsetModeValue));
+                        Utils.OffsetModeValue = (OffsetModeView)Convert.ToInt32(DynProperty.GetValue(properties, "property.OffsetMode", Utils.OffsetModeValue));
 
-                    Utils.TriggerDefaultValue = (int)DynProperty.getPropValue(properties, "property.defaultValueSLTP", Utils.TriggerDefaultValue);
-                    Utils.UseDefaultSetting = (bool)DynProperty.getPropValue(properties, "property.isDefaultValueSLTP", Utils.UseDefaultSetting);
+                    Utils.TriggerDefaultValue = (int)DynProperty.GetValue(properties, "property.defaultValueSLTP", Utils.TriggerDefaultValue);
+                    Utils.UseDefaultSetting = (bool)DynProperty.GetValue(properties, "property.isDefaultValueSLTP", Utils.UseDefaultSetting);
 
-                    session.GetCache().SetTimeZoneId((string)DynProperty.getPropValue(properties, "CurrentTimeZone", session.GetCache().GetTimeZoneId()));
+                    session.GetCache().SetTimeZoneId((string)DynProperty.GetValue(properties, "CurrentTimeZone", session.GetCache().GetTimeZoneId()));
 
                     // No default is passed, so this path can become null when the key is missing.
-                    ScriptConsoleControl.LastPathExplicitlyInScript = (string)DynProperty.getPropValue(properties, "ScriptConsoleVersion.lastPath");
+                    ScriptConsoleControl.LastPathExplicitlyInScript = (string)DynProperty.GetValue(properties, "ScriptConsoleVersion.lastPath");
 
-                    dynProperty = DynProperty.getPropertyByName(properties, "property.general.favoriteSymbols");
+                    dynProperty = DynProperty.FindProperty(properties, "property.general.favoriteSymbols");
                     // Favorites are replaced only when a non-null value is stored. Otherwise the
                     // current list is set back unchanged.
                     session.GetCache().SetFavoriteSymbols((dynProperty?.Value != null) ? NumberFormat.Deserialize(dynProperty.Value.ToString()) : session.GetCache().GetFavoriteSymbols());
-                    dynProperty = DynProperty.getPropertyByName(properties, "property.general.favoriteInstruments");
+                    dynProperty = DynProperty.FindProperty(properties, "property.general.favoriteInstruments");
                     session.GetCache().SetFavoritesList((dynProperty?.Value != null) ? FavoritesList.Deserialize(dynProperty.Value.ToString()) : session.GetCache().GetFavoritesList());
 
-                    session.GetCache().SetFavoriteUsers((string)DynProperty.getPropValue(properties, "property.general.favoriteUsers", session.GetCache().GetFavoriteUsers()));
-                    session.GetCache().SetFavoriteScripts((string)DynProperty.getPropValue(properties, "property.general.favoriteScripts", session.GetCache().GetFavoriteScripts()));
+                    session.GetCache().SetFavoriteUsers((string)DynProperty.GetValue(properties, "property.general.favoriteUsers", session.GetCache().GetFavoriteUsers()));
+                    session.GetCache().SetFavoriteScripts((string)DynProperty.GetValue(properties, "property.general.favoriteScripts", session.GetCache().GetFavoriteScripts()));
 
-                    Utils.OERiskDefaultValues = (string)DynProperty.getPropValue(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
+                    Utils.OERiskDefaultValues = (string)DynProperty.GetValue(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
                     // The zoom scale is derived from the risk-defaults string just loaded, so the
                     // two lines must stay in this order.
                     ImageBoxes.SetZoomScale(Utils.OERiskDefaultValues);
-                    Utils.UseStopLimit = (bool)DynProperty.getPropValue(properties, "property.useStopLimitInsteadStop", Utils.UseStopLimit);
-                    Utils.StopLimitOffset = (int)DynProperty.getPropValue(properties, "property.stopLimitOffset", Utils.StopLimitOffset);
+                    Utils.UseStopLimit = (bool)DynProperty.GetValue(properties, "property.useStopLimitInsteadStop", Utils.UseStopLimit);
+                    Utils.StopLimitOffset = (int)DynProperty.GetValue(properties, "property.stopLimitOffset", Utils.StopLimitOffset);
 
                     // Expiry dates are clamped to the start of the saved TIF day. A stored date
                     // earlier than that is raised to it, so an expiry is never set before that
@@ -204,19 +204,19 @@ namespace NetTrader
                     var tifNow = tIF.Date;
                     // The plain "TIF" key feeds the limit setting. Each of the three keys is
                     // optional and independent.
-                    TifSetting limitAndStopTif = DynProperty.getPropValue(properties, "TIF") as TifSetting;
+                    TifSetting limitAndStopTif = DynProperty.GetValue(properties, "TIF") as TifSetting;
                     if (limitAndStopTif != null)
                     {
                         Utils.TifOptionForLimit = limitAndStopTif.Option;
                         Utils.TifDateTimeUTCForLimit = limitAndStopTif.DateTime < tifNow ? tifNow : limitAndStopTif.DateTime;
                     }
-                    limitAndStopTif = DynProperty.getPropValue(properties, "property.TIF_Limit_And_Stop_Limit") as TifSetting;
+                    limitAndStopTif = DynProperty.GetValue(properties, "property.TIF_Limit_And_Stop_Limit") as TifSetting;
                     if (limitAndStopTif != null)
                     {
                         Utils.TifOptionForLimitAndStopLimit = limitAndStopTif.Option;
                         Utils.TifDateTimeUTCForLimitAndStopLimit = limitAndStopTif.DateTime < tifNow ? tifNow : limitAndStopTif.DateTime;
                     }
-                    limitAndStopTif = DynProperty.getPropValue(properties, "property.TIF_Stop") as TifSetting;
+                    limitAndStopTif = DynProperty.GetValue(properties, "property.TIF_Stop") as TifSetting;
                     if (limitAndStopTif != null)
                     {
                         Utils.TifOptionForStop = limitAndStopTif.Option;
@@ -225,42 +225,42 @@ namespace NetTrader
 
                     // When no value is stored, the default depends on whether product type
                     // selection is used: None if it is, Open if not.
-                    Utils.DefaultProductType = (ProductType)DynProperty.getPropValue(properties, "property.DefaultProductType", (Utils.UseProductTypeSelection) ? ProductType.None : ProductType.Open);
+                    Utils.DefaultProductType = (ProductType)DynProperty.GetValue(properties, "property.DefaultProductType", (Utils.UseProductTypeSelection) ? ProductType.None : ProductType.Open);
 
-                    Utils.SetBindOE((bool)DynProperty.getPropValue(properties, "property.layout.bindOE", Utils.GetBindOE()));
+                    Utils.SetBindOE((bool)DynProperty.GetValue(properties, "property.layout.bindOE", Utils.GetBindOE()));
 
-                    Utils.UseBindDetails = (bool)DynProperty.getPropValue(properties, "property.layout.useBindDetails", Utils.UseBindDetails);
-                    Utils.OeLinking = (bool)DynProperty.getPropValue(properties, "property.layout.linking", Utils.OeLinking);
+                    Utils.UseBindDetails = (bool)DynProperty.GetValue(properties, "property.layout.useBindDetails", Utils.UseBindDetails);
+                    Utils.OeLinking = (bool)DynProperty.GetValue(properties, "property.layout.linking", Utils.OeLinking);
 
-                    Utils.NameLastLeftActiveWorkspace = (string)DynProperty.getPropValue(properties, "property.layout.specificWorkspace", Utils.NameLastLeftActiveWorkspace);
+                    Utils.NameLastLeftActiveWorkspace = (string)DynProperty.GetValue(properties, "property.layout.specificWorkspace", Utils.NameLastLeftActiveWorkspace);
 
-                    Utils.SetConfirmOrderCreate((bool)DynProperty.getPropValue(properties, "property.oe.confirmOrderCreate", Utils.GetConfirmOrderCreate()));
-                    Utils.ConfirmOrderCancel = (bool)DynProperty.getPropValue(properties, "property.oe.confirmOrderCancel", Utils.ConfirmOrderCancel);
-                    Utils.ConfirmOrderChange = (bool)DynProperty.getPropValue(properties, "property.oe.confirmOrderChange", Utils.ConfirmOrderChange);
-                    Utils.ConfirmClosePosition = (bool)DynProperty.getPropValue(properties, "property.oe.confirmClosePosition", Utils.ConfirmClosePosition);
-                    Utils.ConfirmReversePosition = (bool)DynProperty.getPropValue(properties, "property.oe.confirmReversePosition", Utils.ConfirmReversePosition);
+                    Utils.SetConfirmOrderCreate((bool)DynProperty.GetValue(properties, "property.oe.confirmOrderCreate", Utils.GetConfirmOrderCreate()));
+                    Utils.ConfirmOrderCancel = (bool)DynProperty.GetValue(properties, "property.oe.confirmOrderCancel", Utils.ConfirmOrderCancel);
+                    Utils.ConfirmOrderChange = (bool)DynProperty.GetValue(properties, "property.oe.confirmOrderChange", Utils.ConfirmOrderChange);
+                    Utils.ConfirmClosePosition = (bool)DynProperty.GetValue(properties, "property.oe.confirmClosePosition", Utils.ConfirmClosePosition);
+                    Utils.ConfirmReversePosition = (bool)DynProperty.GetValue(properties, "property.oe.confirmReversePosition", Utils.ConfirmReversePosition);
 
-                    Utils.ConfirmOrderDeletion = (bool)DynProperty.getPropValue(properties, "screen.Alerts.Confirmation.Property", Utils.ConfirmOrderDeletion);
-                    Utils.ConfirmOredetinIdeasDelete = (bool)DynProperty.getPropValue(properties, "oeIdeas.confirmOrderDelete", Utils.ConfirmOredetinIdeasDelete);
-                    Utils.ConfirmOredetinIdeasPlace = (bool)DynProperty.getPropValue(properties, "oeIdeas.confirmOrderPlacement", Utils.ConfirmOredetinIdeasPlace);
+                    Utils.ConfirmOrderDeletion = (bool)DynProperty.GetValue(properties, "screen.Alerts.Confirmation.Property", Utils.ConfirmOrderDeletion);
+                    Utils.ConfirmOredetinIdeasDelete = (bool)DynProperty.GetValue(properties, "oeIdeas.confirmOrderDelete", Utils.ConfirmOredetinIdeasDelete);
+                    Utils.ConfirmOredetinIdeasPlace = (bool)DynProperty.GetValue(properties, "oeIdeas.confirmOrderPlacement", Utils.ConfirmOredetinIdeasPlace);
 
-                    DealTicketSettings.OpenOnWorkSpace = (bool)DynProperty.getPropValue(properties, "property.dealTickets.openOnWorkspace", DealTicketSettings.OpenOnWorkSpace);
+                    DealTicketSettings.OpenOnWorkSpace = (bool)DynProperty.GetValue(properties, "property.dealTickets.openOnWorkspace", DealTicketSettings.OpenOnWorkSpace);
 
 
 
-                    Utils.DefaultRoutingAccount = (string)DynProperty.getPropValue(properties, "routing.account", Utils.DefaultRoutingAccount);
-                    Utils.DefaultRoutingOrderType = (string)DynProperty.getPropValue(properties, "property.routing.orderType", Utils.DefaultRoutingOrderType);
-                    Utils.DefaultRoutingExpiration = (string)DynProperty.getPropValue(properties, "routing.expiration", Utils.DefaultRoutingExpiration);
-                    Utils.DefaultRoutingPlacement = (string)DynProperty.getPropValue(properties, "routing.placement", Utils.DefaultRoutingPlacement);
-                    Utils.DefaultRoutingClosing = (string)DynProperty.getPropValue(properties, "routing.closing", Utils.DefaultRoutingClosing);
+                    Utils.DefaultRoutingAccount = (string)DynProperty.GetValue(properties, "routing.account", Utils.DefaultRoutingAccount);
+                    Utils.DefaultRoutingOrderType = (string)DynProperty.GetValue(properties, "property.routing.orderType", Utils.DefaultRoutingOrderType);
+                    Utils.DefaultRoutingExpiration = (string)DynProperty.GetValue(properties, "routing.expiration", Utils.DefaultRoutingExpiration);
+                    Utils.DefaultRoutingPlacement = (string)DynProperty.GetValue(properties, "routing.placement", Utils.DefaultRoutingPlacement);
+                    Utils.DefaultRoutingClosing = (string)DynProperty.GetValue(properties, "routing.closing", Utils.DefaultRoutingClosing);
 
-                    Utils.WarnRunningStrategy = (bool)DynProperty.getPropValue(properties, "property.tsl.warnRunningStrategy", Utils.WarnRunningStrategy);
+                    Utils.WarnRunningStrategy = (bool)DynProperty.GetValue(properties, "property.tsl.warnRunningStrategy", Utils.WarnRunningStrategy);
 
-                    Utils.ShowFullMarginInOE = (bool)DynProperty.getPropValue(properties, "property.oe.showFullMarginInOE", Utils.ShowFullMarginInOE);
+                    Utils.ShowFullMarginInOE = (bool)DynProperty.GetValue(properties, "property.oe.showFullMarginInOE", Utils.ShowFullMarginInOE);
 
                     //for OneClick trading
-                    Utils.OneClickTrading = (bool)DynProperty.getPropValue(properties, "property.matrixOneClickTrading", Utils.OneClickTrading);
-                    Utils.ScrollToCenterByTrade = (bool)DynProperty.getPropValue(properties, "property.matrixScrollToCenterByTrade", Utils.ScrollToCenterByTrade);
+                    Utils.OneClickTrading = (bool)DynProperty.GetValue(properties, "property.matrixOneClickTrading", Utils.OneClickTrading);
+                    Utils.ScrollToCenterByTrade = (bool)DynProperty.GetValue(properties, "property.matrixScrollToCenterByTrade", Utils.ScrollToCenterByTrade);
 
                     WorkspaceSettings.TradingPairs.Load(properties);
 
@@ -268,38 +268,38 @@ namespace NetTrader
                     // Equivalent to "not advanced, or not demo". The advanced demo build never
                     // switches language from settings.
                     if (!isAdvanced || (isAdvanced && !Utils.IsDemo()))
-                        if ((Language = DynProperty.getPropertyByName(properties, "Language")) != null &&
+                        if ((Language = DynProperty.FindProperty(properties, "Language")) != null &&
                             Language.Value != null && Localizer.GetCurrentLanguage() != Language.Value.ToString())
                             ApplyLanguage2(Language.Value.ToString());
 
                     DynProperty ribbonVisible;
                     // Any stored bool, true or false, hides the toolbar. The stored value itself
                     // is not used.
-                    if ((ribbonVisible = DynProperty.getPropertyByName(properties, "ribbon.enviroment.showToolbar")) != null && ribbonVisible.Value is bool)
+                    if ((ribbonVisible = DynProperty.FindProperty(properties, "ribbon.enviroment.showToolbar")) != null && ribbonVisible.Value is bool)
                     {
                         this.ToolbarVisible = false;
                     }
 
                     DynProperty showInfoToolbar;
-                    if ((showInfoToolbar = DynProperty.getPropertyByName(properties, "ribbon.enviroment.showInfoToolbar")) != null
+                    if ((showInfoToolbar = DynProperty.FindProperty(properties, "ribbon.enviroment.showInfoToolbar")) != null
                         && showInfoToolbar.Value is bool)
                     {
                         this.AdminPanelVisible = (bool)showInfoToolbar.Value;
                     }
 
-                    Utils.SetSerial((string)DynProperty.getPropValue(properties, "property.general.serial",
+                    Utils.SetSerial((string)DynProperty.GetValue(properties, "property.general.serial",
                         Utils.GetSerial()));
 
                     // The trade-lock setting is sent to the dispatcher only when the stored value
                     // differs from the current one.
-                    if ((bool)DynProperty.getPropValue(properties, "general.lockTrading", Utils.GetLockTrading()) != Utils.GetLockTrading())
+                    if ((bool)DynProperty.GetValue(properties, "general.lockTrading", Utils.GetLockTrading()) != Utils.GetLockTrading())
                     {
                         await ActionDispatcher.Instance.SetParameterAsync("ENVIROMENT_LOCKTRADING", "0");
                     }
 
-                    string token = (string)DynProperty.getPropValue(properties, "style");
+                    string token = (string)DynProperty.GetValue(properties, "style");
 
-                    DynProperty AccountLinkingEnabled = DynProperty.getPropertyByName(properties, "AccountLinkingEnabled");
+                    DynProperty AccountLinkingEnabled = DynProperty.FindProperty(properties, "AccountLinkingEnabled");
                     // Only switches linking on. A stored false leaves the current state unchanged.
                     if (AccountLinkingEnabled != null && (bool)AccountLinkingEnabled.Value)
                         AccountDetailsPanel.AccountLinkingEnabled = true;
@@ -317,7 +317,7 @@ namespace NetTrader
                         // A minimized state is turned into normal so the window never reopens
                         // minimized. Maximized is recorded in _isMaximized rather than applied
                         // here.
-                        FormWindowState wState = (FormWindowState)DynProperty.getPropValue(properties, "property.windowState", this.WindowState);
+                        FormWindowState wState = (FormWindowState)DynProperty.GetValue(properties, "property.windowState", this.WindowState);
                         if (wState == FormWindowState.Minimized) wState = FormWindowState.Normal;
                         if (wState == FormWindowState.Maximized) _isMaximized = true;
                     }
@@ -331,10 +331,10 @@ namespace NetTrader
 
                     // Saved bounds. Missing keys fall back to the current bounds. A non-int value
                     // throws, and the catch below maximizes the window.
-                    int valX = (int)DynProperty.getPropValue(properties, "x", this.Left);
-                    int valY = (int)DynProperty.getPropValue(properties, "y", this.Top);
-                    int valW = (int)DynProperty.getPropValue(properties, "w", this.Width);
-                    int valH = (int)DynProperty.getPropValue(properties, "h", this.Height);
+                    int valX = (int)DynProperty.GetValue(properties, "x", this.Left);
+                    int valY = (int)DynProperty.GetValue(properties, "y", this.Top);
+                    int valW = (int)DynProperty.GetValue(properties, "w", this.Width);
+                    int valH = (int)DynProperty.GetValue(properties, "h", this.Height);
 
 
 
@@ -387,8 +387,8 @@ namespace NetTrader
 
                 try
                 {
-                    Utils.UseDiskCache = (bool)DynProperty.getPropValue(properties, "property.saveloadOffline", Utils.UseDiskCache);
-                    session.DataCache.GetAccounts().SetAccountsGroup((string)DynProperty.getPropValue(properties, "property.general.accountgroups", session.DataCache.GetAccounts().GetAccountsGroup()));
+                    Utils.UseDiskCache = (bool)DynProperty.GetValue(properties, "property.saveloadOffline", Utils.UseDiskCache);
+                    session.DataCache.GetAccounts().SetAccountsGroup((string)DynProperty.GetValue(properties, "property.general.accountgroups", session.DataCache.GetAccounts().GetAccountsGroup()));
                 }
                 catch (Exception)
                 {
@@ -396,7 +396,7 @@ namespace NetTrader
 
                 try
                 {
-                    object ob = DynProperty.getPropValue(properties, "property.general.multiSymbols", session.DataCache.GetMultiSymbols().Serialize());
+                    object ob = DynProperty.GetValue(properties, "property.general.multiSymbols", session.DataCache.GetMultiSymbols().Serialize());
                     List<MultiSymbolItem> syms = null;
                     if (ob is List<MultiSymbolItem>) syms = (List<MultiSymbolItem>)ob;
                     if (syms != null)
@@ -446,22 +446,22 @@ namespace NetTrader
 
                 try
                 {
-                    Utils.UseAbbreviateVolumes = (bool)DynProperty.getPropValue(properties, "property.isAbbreviateVolumes", Utils.UseAbbreviateVolumes);
-                    ToolTipHelper.IsShowToolTips = (bool)DynProperty.getPropValue(properties, "property.isShowToolTips", ToolTipHelper.IsShowToolTips);
-                    Utils.UseRoundedAveragePrice = (bool)DynProperty.getPropValue(properties, "property.IsRoundedAvgPrice", Utils.UseRoundedAveragePrice);
-                    Utils.ShowCommissionOE = (bool)DynProperty.getPropValue(properties, "property.showCommissionsOE", Utils.ShowCommissionOE);
-                    Utils.ShowLevel2OE = (bool)DynProperty.getPropValue(properties, "property.showLevel2OE", Utils.ShowLevel2OE);
+                    Utils.UseAbbreviateVolumes = (bool)DynProperty.GetValue(properties, "property.isAbbreviateVolumes", Utils.UseAbbreviateVolumes);
+                    ToolTipHelper.IsShowToolTips = (bool)DynProperty.GetValue(properties, "property.isShowToolTips", ToolTipHelper.IsShowToolTips);
+                    Utils.UseRoundedAveragePrice = (bool)DynProperty.GetValue(properties, "property.IsRoundedAvgPrice", Utils.UseRoundedAveragePrice);
+                    Utils.ShowCommissionOE = (bool)DynProperty.GetValue(properties, "property.showCommissionsOE", Utils.ShowCommissionOE);
+                    Utils.ShowLevel2OE = (bool)DynProperty.GetValue(properties, "property.showLevel2OE", Utils.ShowLevel2OE);
 
-                    ChartSettings.RangeHeight = (int)DynProperty.getPropValue(properties, "property.chartProp.rangeHeight", ChartSettings.RangeHeight);
-                    DynProperty prop = DynProperty.getPropertyByName(properties, "property.backgroundSymbolsOpacity");
+                    ChartSettings.RangeHeight = (int)DynProperty.GetValue(properties, "property.chartProp.rangeHeight", ChartSettings.RangeHeight);
+                    DynProperty prop = DynProperty.FindProperty(properties, "property.backgroundSymbolsOpacity");
                     // Stored as a whole percent, e.g. 75 becomes 0.75.
                     if (prop != null) Utils.BackgroundSymbolsOpacity = Convert.ToInt32(prop.Value) / 100f;
 
-                    prop = DynProperty.getPropertyByName(properties, "chartMouseWheelAction");
+                    prop = DynProperty.FindProperty(properties, "chartMouseWheelAction");
                     if (prop != null) Utils.ChartMouseWheelAction = (MouseWheelAction)Convert.ToInt32(prop.Value);
 
-                    ApplicationState.SetAutogenerateIdeasEnabled((bool)DynProperty.getPropValue(properties, "property.AutogenerateIdeasMode", ApplicationState.IsAutogenerateIdeasEnabled()));
-                    ApplicationState.SetStartTradingAmount((bool)DynProperty.getPropValue(properties, "property.SetTradingAmountForIdeaFromOrderDetails", ApplicationState.GetStartTradingAmount()));
+                    ApplicationState.SetAutogenerateIdeasEnabled((bool)DynProperty.GetValue(properties, "property.AutogenerateIdeasMode", ApplicationState.IsAutogenerateIdeasEnabled()));
+                    ApplicationState.SetStartTradingAmount((bool)DynProperty.GetValue(properties, "property.SetTradingAmountForIdeaFromOrderDetails", ApplicationState.GetStartTradingAmount()));
                 }
                 catch
                 {
@@ -469,9 +469,9 @@ namespace NetTrader
 
                 try
                 {
-                    Utils.DefaultRowsInMarketDepth = (int)DynProperty.getPropValue(properties, "property.defRowsInMarketDepth", Utils.DefaultRowsInMarketDepth);
-                    Utils.UseSynhronize = (bool)DynProperty.getPropValue(properties, "property.synhronizeCursor", Utils.UseSynhronize);
-                    Utils.DefaultChartPeriodValues = (string)DynProperty.getPropValue(properties, "property.chartPeriodDefaultValues", Utils.DefaultChartPeriodValues);
+                    Utils.DefaultRowsInMarketDepth = (int)DynProperty.GetValue(properties, "property.defRowsInMarketDepth", Utils.DefaultRowsInMarketDepth);
+                    Utils.UseSynhronize = (bool)DynProperty.GetValue(properties, "property.synhronizeCursor", Utils.UseSynhronize);
+                    Utils.DefaultChartPeriodValues = (string)DynProperty.GetValue(properties, "property.chartPeriodDefaultValues", Utils.DefaultChartPeriodValues);
                     // The chart periods are parsed from the string just loaded, so the two lines
                     // must stay in this order.
                     ChartPeriodSettings.Deserialize(Utils.DefaultChartPeriodValues);
@@ -481,16 +481,16 @@ namespace NetTrader
                 }
                 // These lines are outside any inner try block, so a wrong type here skips the rest
                 // up to the outer catch.
-                Utils.OrderEntryOnFx = (bool)DynProperty.getPropValue(properties, "property.cellscin.useSellBuy", Utils.OrderEntryOnFx);
+                Utils.OrderEntryOnFx = (bool)DynProperty.GetValue(properties, "property.cellscin.useSellBuy", Utils.OrderEntryOnFx);
                 // The value from "HideQuickOE" is assigned directly to ShowQuickOE with no
                 // negation.
-                Utils.ShowQuickOE = (bool)DynProperty.getPropValue(properties, "HideQuickOE", Utils.ShowQuickOE);
+                Utils.ShowQuickOE = (bool)DynProperty.GetValue(properties, "HideQuickOE", Utils.ShowQuickOE);
 
-                Utils.KBLogin = (string)DynProperty.getPropValue(properties, "kbLogin", Utils.KBLogin);
-                Utils.KBPassword = (string)DynProperty.getPropValue(properties, "kbPassword", Utils.KBPassword);
+                Utils.KBLogin = (string)DynProperty.GetValue(properties, "kbLogin", Utils.KBLogin);
+                Utils.KBPassword = (string)DynProperty.GetValue(properties, "kbPassword", Utils.KBPassword);
 
-                Utils.ScriptServerLogin = (string)DynProperty.getPropValue(properties, "property.ScriptServerLogin", Utils.ScriptServerLogin);
-                Utils.ScriptServerPassword = (string)DynProperty.getPropValue(properties, "property.ScriptServerPassword", Utils.ScriptServerPassword);
+                Utils.ScriptServerLogin = (string)DynProperty.GetValue(properties, "property.ScriptServerLogin", Utils.ScriptServerLogin);
+                Utils.ScriptServerPassword = (string)DynProperty.GetValue(properties, "property.ScriptServerPassword", Utils.ScriptServerPassword);
 
                 if (infoToolStrip != null)
                     infoToolStrip.callBack(properties);
@@ -522,7 +522,7 @@ namespace NetTrader
 
             // Toolbar docking runs after the outer try block, so it applies even when the settings
             // above failed.
-            DynProperty toolStripDock = DynProperty.getPropertyByName(properties, "toolStrip.Parent.Dock");
+            DynProperty toolStripDock = DynProperty.FindProperty(properties, "toolStrip.Parent.Dock");
             if (toolStripDock != null && toolStrip != null && toolStrip.Parent != null)
             {
                 // The strip is moved only when it is not already in the target panel. Any other
@@ -551,7 +551,7 @@ namespace NetTrader
                 LayoutChildBounds();
             }
 
-            DynProperty infoToolStripDock = DynProperty.getPropertyByName(properties, "infoToolStrip.Parent.Dock");
+            DynProperty infoToolStripDock = DynProperty.FindProperty(properties, "infoToolStrip.Parent.Dock");
             if (infoToolStripDock != null && infoToolStrip != null && infoToolStrip.Parent != null)
             {
                 // The stored value is a DockStyle number. Any value other than Top sends the strip
@@ -566,7 +566,7 @@ namespace NetTrader
             }
 
             //AlgoTrader
-            this.AlgoTraderVisible = (bool)DynProperty.getPropValue(properties, "AlgoTraderVisible", false);
+            this.AlgoTraderVisible = (bool)DynProperty.GetValue(properties, "AlgoTraderVisible", false);
             // Filled only once per process. Later calls keep the first set of properties whose
             // names contain "algoTrader".
             if (AppState.AlgoTraderProperties == null)
@@ -583,7 +583,7 @@ namespace NetTrader
             }
 
             DynProperty colors;
-            if ((colors = DynProperty.getPropertyByName(properties, "ColorDialog_UserColors")) != null && colors.Value is string)
+            if ((colors = DynProperty.FindProperty(properties, "ColorDialog_UserColors")) != null && colors.Value is string)
             {
                 try
                 {
@@ -595,7 +595,7 @@ namespace NetTrader
             }
 
             DynProperty timeZones;
-            if ((timeZones = DynProperty.getPropertyByName(properties, "SelectedTimeZones")) != null && timeZones.Value is string)
+            if ((timeZones = DynProperty.FindProperty(properties, "SelectedTimeZones")) != null && timeZones.Value is string)
             {
                 try
                 {
@@ -615,46 +615,46 @@ namespace NetTrader
             MenuBuilder.SetSetting(properties);
 
             DynProperty dic;
-            if ((dic = DynProperty.getPropertyByName(properties, "instruments_defaults")) != null)
+            if ((dic = DynProperty.FindProperty(properties, "instruments_defaults")) != null)
             {
                 // A non-string value is passed as null to Deserialize.
                 AppContext2.AppContext.CurrentUser().GetCache().GetOeLotAndSideParameters().Deserialize(dic.Value as string);
             }
 
-            if ((dic = DynProperty.getPropertyByName(properties, "rss_sources")) != null)
+            if ((dic = DynProperty.FindProperty(properties, "rss_sources")) != null)
             {
                 AppContext2.AppContext.CurrentUser().GetCache().GetRssSources().Deserialize(dic.Value as string);
             }
 
 
             DynProperty update;
-            if ((update = DynProperty.getPropertyByName(properties, "update_time")) != null)
+            if ((update = DynProperty.FindProperty(properties, "update_time")) != null)
             {
                 // Direct casts, so a stored value that is not an int throws, and nothing catches
                 // it here.
                 RffxControl.UpdateTime = (int)update.Value;
             }
 
-            if ((update = DynProperty.getPropertyByName(properties, "PingTimeOut")) != null)
+            if ((update = DynProperty.FindProperty(properties, "PingTimeOut")) != null)
             {
                 PingSettings.PingTimeOut = (int)update.Value;
             }
-            if ((update = DynProperty.getPropertyByName(properties, "PingPeriod")) != null)
+            if ((update = DynProperty.FindProperty(properties, "PingPeriod")) != null)
             {
                 PingSettings.PingPeriod = (int)update.Value;
             }
 
-            if ((update = DynProperty.getPropertyByName(properties, "ShowLanguageSelectorOnLoginScreenProgramIni")) != null)
+            if ((update = DynProperty.FindProperty(properties, "ShowLanguageSelectorOnLoginScreenProgramIni")) != null)
             {
                 Utils.ShowLanguageSelectorOnLoginScreenProgramIni = (bool)update.Value;
             }
 
-            Utils.HideTradingIdeasPopup = (bool)DynProperty.getPropValue(properties, "hideTradingIdeasPopup", Utils.HideTradingIdeasPopup);
+            Utils.HideTradingIdeasPopup = (bool)DynProperty.GetValue(properties, "hideTradingIdeasPopup", Utils.HideTradingIdeasPopup);
 
             if (!Utils.OmnibusDemoModeUsed)
             {
                 // OnBoarding properties
-                update = DynProperty.getPropertyByName(properties, "OnBoardingIsShown");
+                update = DynProperty.FindProperty(properties, "OnBoardingIsShown");
                 if (update != null)
                 {
                     // The onboarding window gets a new list holding only this property. Nothing is
@@ -663,7 +663,7 @@ namespace NetTrader
                 }
             }
 
-            if ((update = DynProperty.getPropertyByName(properties, "MaxBarsInHistoryRequest")) != null)
+            if ((update = DynProperty.FindProperty(properties, "MaxBarsInHistoryRequest")) != null)
             {
                 var val = update.Value;
                 // The type check keeps a non-int value from throwing. The current limit then stays

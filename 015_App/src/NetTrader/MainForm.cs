@@ -417,7 +417,7 @@ namespace NetTrader
 
         public void LoadLocaleProperties(ArrayList properties)
         {
-            string language = (string)com.TalnoNor.Trading.util.DynProperty.getPropValue(properties, "Language");
+            string language = (string)com.TalnoNor.Trading.util.DynProperty.GetValue(properties, "Language");
             // A missing or empty Language property falls back to "en".
             ApplyLanguage(string.IsNullOrEmpty(language) ? "en" : language);
 
@@ -427,7 +427,7 @@ namespace NetTrader
         private static void ApplyColorScheme(ArrayList properties)
         {
             com.TalnoNor.Trading.util.DynProperty propertyByName =
-                com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.colorScheme");
+                com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.colorScheme");
             if (propertyByName?.Value != null)
             {
                 // The stored value is converted to an integer and cast to the theme enum. A value

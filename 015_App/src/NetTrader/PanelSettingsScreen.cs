@@ -1487,7 +1487,7 @@ namespace NetTrader
 
                     foreach (var availableProperty in availableProperties)
                     {
-                        dynProp = DynProperty.getPropertyByName(properties, availableProperty.Key);
+                        dynProp = DynProperty.FindProperty(properties, availableProperty.Key);
                         if (dynProp == null || dynProp.Type == 3)
                         {
                             expectedRemovedProps[availableProperty.Key] = true;
@@ -1910,7 +1910,7 @@ namespace NetTrader
                 }
                 // The "enable" property is removed from the editor, because the rule's Enabled
                 // state is managed in the list.
-                DynProperty.removeProp(properties, "enable");
+                DynProperty.RemoveProperty(properties, "enable");
                 coloringActionProperties = properties;
                 ActionDispatcher.FillPanel(coloringScrollablePanel, properties, null, OnPropChanged, true, false, true, -1, null, 8, 15);
             }

@@ -188,7 +188,7 @@ namespace OmnibusControls
 
         public void callBack(System.Collections.ArrayList properties)
         {
-            DynProperty omnibusAccountValue = DynProperty.getPropertyByName(properties, "OmnibusAccount");
+            DynProperty omnibusAccountValue = DynProperty.FindProperty(properties, "OmnibusAccount");
             if (omnibusAccountValue != null && omnibusAccountValue.Value is string && usersLookup != null)
             {
                 string omnibusAccount = (string)omnibusAccountValue.Value;

@@ -139,18 +139,18 @@ namespace OrderEntry
         {
             // Each name is optional; a missing entry leaves that checkbox as it is. Each
             // assignment that changes a state raises EvCriteriaState once.
-            DynProperty prop = DynProperty.getPropertyByName(properties, "Exception");
+            DynProperty prop = DynProperty.FindProperty(properties, "Exception");
             if (prop != null)
             {
                 exceptionCheckBox.Checked = (bool)prop.Value;
             }
-            prop = DynProperty.getPropertyByName(properties, "System");
+            prop = DynProperty.FindProperty(properties, "System");
             if (prop != null)
                 systemCheckBox.Checked = (bool)prop.Value;
-            prop = DynProperty.getPropertyByName(properties, "Trading");
+            prop = DynProperty.FindProperty(properties, "Trading");
             if (prop != null)
                 tradingCheckBox.Checked = (bool)prop.Value;
-            prop = DynProperty.getPropertyByName(properties, "Updater");
+            prop = DynProperty.FindProperty(properties, "Updater");
             if (prop != null)
                 updaterCheckBox.Checked = (bool)prop.Value;
         }

@@ -191,7 +191,7 @@ namespace OrderEntry {
                 item.Click += OnCategoryItemClick;
                 buttonAction.DropDownItems.Add(item);
 
-                DynProperty dyn = DynProperty.getPropertyByName(properties, item.Name);
+                DynProperty dyn = DynProperty.FindProperty(properties, item.Name);
 
                 if (dyn != null) {
                     // This cast assumes the stored value for the category is a bool.
@@ -207,7 +207,7 @@ namespace OrderEntry {
                 item.Click += OnCategoryItemClick;
                 buttonAction.DropDownItems.Add(item);
 
-                dyn = DynProperty.getPropertyByName(properties, item.Name);
+                dyn = DynProperty.FindProperty(properties, item.Name);
 
                 if (dyn != null) {
                     item.Checked = (bool)dyn.Value;
@@ -222,7 +222,7 @@ namespace OrderEntry {
                 item.Visible = !Localizer.IsHidden("panel.EventLog.propertiesForTemplate.Trading");
                 buttonAction.DropDownItems.Add(item);
 
-                dyn = DynProperty.getPropertyByName(properties, item.Name);
+                dyn = DynProperty.FindProperty(properties, item.Name);
 
                 if (dyn != null) {
                     item.Checked = (bool)dyn.Value;
@@ -236,7 +236,7 @@ namespace OrderEntry {
                 item.Click += OnCategoryItemClick;
                 buttonAction.DropDownItems.Add(item);
 
-                dyn = DynProperty.getPropertyByName(properties, item.Name);
+                dyn = DynProperty.FindProperty(properties, item.Name);
 
                 if (dyn != null) {
                     item.Checked = (bool)dyn.Value;
@@ -321,7 +321,7 @@ namespace OrderEntry {
 
         public void ApplyProperties(ArrayList properties) {
             try {
-                DynProperty property = DynProperty.getPropertyByName(properties, "NewTradeSelector.periodSelIndex");
+                DynProperty property = DynProperty.FindProperty(properties, "NewTradeSelector.periodSelIndex");
 
                 if (property != null) {
                     int selIndex = (int)property.Value;
@@ -335,7 +335,7 @@ namespace OrderEntry {
 
                 if (buttonAction != null) {
                     foreach (ToolStripMenuItem item in buttonAction.DropDownItems.OfType<ToolStripMenuItem>()) {
-                        property = DynProperty.getPropertyByName(properties, item.Name);
+                        property = DynProperty.FindProperty(properties, item.Name);
 
                         if (property != null) {
                             if (property.Value is bool) {

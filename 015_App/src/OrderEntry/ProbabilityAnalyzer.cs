@@ -447,7 +447,7 @@ namespace OrderEntry
         public void callBack(ArrayList properties)
         {
             // SIMULATION MODEL
-            DynProperty dp = DynProperty.getPropertyByName(properties, propertyPrefix + "SimulationModel");
+            DynProperty dp = DynProperty.FindProperty(properties, propertyPrefix + "SimulationModel");
             // A property that is missing from the list leaves the current value unchanged. The
             // same rule applies to every block below.
             if (dp != null)
@@ -456,27 +456,27 @@ namespace OrderEntry
             }
 
             // SIMULATION EXAMPLES
-            dp = DynProperty.getPropertyByName(properties, propertyPrefix + "SimulationExamples");
+            dp = DynProperty.FindProperty(properties, propertyPrefix + "SimulationExamples");
             if (dp != null)
             {
                 this.simulationExamples = (int)dp.Value;
             }
 
             // SCENARIO
-            dp = DynProperty.getPropertyByName(properties, propertyPrefix + "Scenario");
+            dp = DynProperty.FindProperty(properties, propertyPrefix + "Scenario");
             if (dp != null)
             {
                 this.scenario = (ProbabilityScenario)(int)dp.Value;
             }
             // SCENARIO
-            dp = DynProperty.getPropertyByName(properties, propertyPrefix + "Scenario");
+            dp = DynProperty.FindProperty(properties, propertyPrefix + "Scenario");
             if (dp != null)
             {
                 this.scenario = (ProbabilityScenario)(int)dp.Value;
             }
 
             // HISTORY PERIOD
-            dp = DynProperty.getPropertyByName(properties, propertyPrefix + "HistoryPeriod");
+            dp = DynProperty.FindProperty(properties, propertyPrefix + "HistoryPeriod");
             if (dp != null)
             {
                 // A changed period takes effect on the next Calculate, which sees that it differs
@@ -484,13 +484,13 @@ namespace OrderEntry
                 this.historyPeriod = (int)dp.Value;
             }
             // CALCULATION TYPE
-            dp = DynProperty.getPropertyByName(properties, propertyPrefix + "CalculationType");
+            dp = DynProperty.FindProperty(properties, propertyPrefix + "CalculationType");
             if (dp != null)
             {
                 this.calculationType = (ProbabilityCalculationType)(int)dp.Value;
             }
             // DAYS
-            dp = DynProperty.getPropertyByName(properties, propertyPrefix + "Days");
+            dp = DynProperty.FindProperty(properties, propertyPrefix + "Days");
             if (dp != null)
             {
                 this.days = (int)dp.Value;

@@ -1374,7 +1374,7 @@ namespace OrderEntry {
         }
 
         public void callBack(ArrayList properties) {
-            DynProperty propertyByName = DynProperty.getPropertyByName(properties, "IsViewRelativeSlTp");
+            DynProperty propertyByName = DynProperty.FindProperty(properties, "IsViewRelativeSlTp");
             if (propertyByName != null && propertyByName.Value is bool) {
                 this.ViewRelativeSlTp = (bool)propertyByName.Value;
             }

@@ -151,7 +151,7 @@ namespace OrderEntry
         {
             try
             {
-                DynProperty p = DynProperty.getPropertyByName(properties, "Spread");
+                DynProperty p = DynProperty.FindProperty(properties, "Spread");
                 if (p != null)
                 {
                     if (p.Value is int)
@@ -167,7 +167,7 @@ namespace OrderEntry
                     }
                 }
 
-                p = DynProperty.getPropertyByName(properties, "property.SpreadType");
+                p = DynProperty.FindProperty(properties, "property.SpreadType");
                 if (p != null)
                 {
                     if (p.Value is int)
@@ -184,7 +184,7 @@ namespace OrderEntry
                     }
                 }
 
-                p = DynProperty.getPropertyByName(properties, "SpreadValue");
+                p = DynProperty.FindProperty(properties, "SpreadValue");
                 if (p != null)
                 {
                     if (spreadValueBox != null)

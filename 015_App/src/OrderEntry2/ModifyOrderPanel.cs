@@ -624,14 +624,14 @@ namespace OrderEntry2
 				decimal productPriceOffsetValue;
 				Utils.getTrailVarPlusOffset(Order.InstrumentDescr, out productTifType, out productPriceOffsetValue, Order.getOrderType() == 10034, Order.LastQuotePrice, Order.getOrderSide(), Order.getOriginalPivot(),
 					Order.getTrail(), Order.getHighValue(), Order.ActivationPrice, null);
-				property = DynProperty.getPropertyByName(prProperties, "Tr. Stop Price");
+				property = DynProperty.FindProperty(prProperties, "Tr. Stop Price");
 				if (property != null) property.Value = (double)productPriceOffsetValue;
 			}
 			else if (Order.getOrderType() == 10033) // activated stop or stop-loss fixed
 			{
 				// For 10033 the target is "Price" when the order is an activated limit, otherwise
 				// "StopPrice".
-				property = DynProperty.getPropertyByName(prProperties, Order.IsActivatedLimit ? "Price" : "StopPrice");
+				property = DynProperty.FindProperty(prProperties, Order.IsActivatedLimit ? "Price" : "StopPrice");
 				if (property != null && !String.IsNullOrEmpty(marketPriceValue.Text))
 					property.Value = double.Parse(marketPriceValue.Text);
 			}
@@ -639,13 +639,13 @@ namespace OrderEntry2
 			{
 				// The "Price" property is tried first. "StopPrice" is tried only when no "Price"
 				// property exists. Text that does not parse leaves the value unchanged.
-				property = DynProperty.getPropertyByName(prProperties, "Price");
+				property = DynProperty.FindProperty(prProperties, "Price");
 				double val;
 				if (property != null && !String.IsNullOrEmpty(marketPriceValue.Text) && double.TryParse(marketPriceValue.Text, out val))
 					property.Value = val;
 				if (property == null)
 				{
-					property = DynProperty.getPropertyByName(prProperties, "StopPrice");
+					property = DynProperty.FindProperty(prProperties, "StopPrice");
 					if (property != null && !String.IsNullOrEmpty(marketPriceValue.Text) && double.TryParse(marketPriceValue.Text, out val))
 						property.Value = val;
 				}

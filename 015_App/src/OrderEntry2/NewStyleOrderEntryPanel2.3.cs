@@ -48,7 +48,7 @@ namespace OrderEntry2
         {
             try
             {
-                DynProperty itemProp = DynProperty.getPropertyByName(properties, "Account");
+                DynProperty itemProp = DynProperty.FindProperty(properties, "Account");
                 // Each property is applied only if present, of the expected type, and its target
                 // control exists, so a partial property set updates only what it names.
                 if (itemProp != null && itemProp.Value is string && accountsList != null)
@@ -59,7 +59,7 @@ namespace OrderEntry2
 
                 if (orderInfoPanel != null)
                 {
-                    itemProp = DynProperty.getPropertyByName(properties, "vwapPanelVisible");
+                    itemProp = DynProperty.FindProperty(properties, "vwapPanelVisible");
                     if (itemProp != null && itemProp.Value is bool)
                     {
                         orderInfoPanel.VwapPanelVisible = (bool)itemProp.Value;
@@ -71,14 +71,14 @@ namespace OrderEntry2
                     tradingTools.callBack(properties);
                 }
 
-                itemProp = DynProperty.getPropertyByName(properties, "ToAccount");
+                itemProp = DynProperty.FindProperty(properties, "ToAccount");
                 if (itemProp != null && itemProp.Value is string s && toAccountsList != null)
                 {
                     // If needed, select To Account with itemProp
                     toAccountsList.SelectedItems = s;
                 }
 
-                itemProp = DynProperty.getPropertyByName(properties, "Symbol");
+                itemProp = DynProperty.FindProperty(properties, "Symbol");
                 if (itemProp != null && itemProp.Value != null && symbolSelector != null)
                 {
                     itemProp.Value.ToString();
@@ -86,7 +86,7 @@ namespace OrderEntry2
                     symbolSetting = Calendar.NumberFormat.Parse(itemProp.Value.ToString());
                 }
 
-                itemProp = DynProperty.getPropertyByName(properties, "Level1PanelVisible");
+                itemProp = DynProperty.FindProperty(properties, "Level1PanelVisible");
                 if (itemProp != null && itemProp.Value is bool b)
                 {
                     ShowAdvancedControls = b;

@@ -68,7 +68,7 @@ namespace OrderEntry2
             // "Price".
             string priceName = OrderProcessor.GetOrderType() == 10034 ? "Tr. Stop Price" : "Price";
 
-            DynProperty dp = DynProperty.getPropertyByName(currCustomData, priceName);
+            DynProperty dp = DynProperty.FindProperty(currCustomData, priceName);
             if (dp != null)
             {
                 dp.Value = (double)price;
@@ -83,7 +83,7 @@ namespace OrderEntry2
         /// </summary>
         public void SetStopPriceProperty(decimal price)
         {
-            DynProperty dp = DynProperty.getPropertyByName(currCustomData, "StopPrice");
+            DynProperty dp = DynProperty.FindProperty(currCustomData, "StopPrice");
             if (dp != null)
             {
                 dp.Value = (double)price;

@@ -160,7 +160,7 @@ namespace OrderEntry2
                 }
                 // Only properties that still exist under the same name in the new set get a value;
                 // the rest are dropped.
-                DynProperty propertyByName = DynProperty.getPropertyByName(actualProps, property.Name);
+                DynProperty propertyByName = DynProperty.FindProperty(actualProps, property.Name);
                 if (propertyByName != null)
                 {
                     propertyByName.Value = property.Value;
@@ -217,7 +217,7 @@ namespace OrderEntry2
                 editedOrder.Side = quantityControl.getTransactionType();
                 editedOrder.SetAdditionalOrderOptions(OrderType2.db2us(orderTypeParams, OrderTypeAdvancedParams));
                 editedOrder.SetPrice1(OrderType2.db2us(dynProperties, "StopPrice"));
-                DynProperty spreadReference = DynProperty.getPropertyByName(dynProperties, "controls.SpreadControl.Spread");
+                DynProperty spreadReference = DynProperty.FindProperty(dynProperties, "controls.SpreadControl.Spread");
                 if (spreadReference != null)
                 {
                     // The spread value property holds an object array of value then measure; if it
@@ -225,7 +225,7 @@ namespace OrderEntry2
                     SpreadDefinition.SpreadType spreadType = (SpreadDefinition.SpreadType)(int)spreadReference.Value;
                     SpreadDefinition.SpreadMeasure spreadMeasure = 0;
                     double spreadValue = 0.0;
-                    spreadReference = DynProperty.getPropertyByName(dynProperties, "controls.SpreadControl.SpreadValue");
+                    spreadReference = DynProperty.FindProperty(dynProperties, "controls.SpreadControl.SpreadValue");
                     if ((spreadReference != null) && (spreadReference.Value is object[]))
                     {
                         spreadValue = (double) ((object[]) spreadReference.Value)[0];

@@ -493,20 +493,20 @@ namespace OrderEntry2
                 // price.
                 if (instr.OrderTypeIDonChange()==10030)
                 {                 
-                    priceProps.Add(DynProperty.getPropertyByName(advancedProperties, "Price"));// Limit                  
+                    priceProps.Add(DynProperty.FindProperty(advancedProperties, "Price"));// Limit                  
                 }
                 else if (instr.OrderTypeIDonChange() == 10073)
                 {
-                    priceProps.Add(DynProperty.getPropertyByName(advancedProperties, "StopPrice"));// Stop
+                    priceProps.Add(DynProperty.FindProperty(advancedProperties, "StopPrice"));// Stop
                 }
                 else if (instr.OrderTypeIDonChange() == 10034)
                 {
-                    priceProps.Add(DynProperty.getPropertyByName(advancedProperties, "Tr. Stop Price"));// TS
+                    priceProps.Add(DynProperty.FindProperty(advancedProperties, "Tr. Stop Price"));// TS
                 }
                 else if (instr.OrderTypeIDonChange() == 10033 || instr.OrderTypeIDonChange() == 10076)
                 {
-                    priceProps.Add(DynProperty.getPropertyByName(advancedProperties, "Price"));// StopLimit or OCO
-                    priceProps.Add(DynProperty.getPropertyByName(advancedProperties, "StopPrice")); // StopLimit or OCO
+                    priceProps.Add(DynProperty.FindProperty(advancedProperties, "Price"));// StopLimit or OCO
+                    priceProps.Add(DynProperty.FindProperty(advancedProperties, "StopPrice")); // StopLimit or OCO
                 }             
                 if (priceProps.Count > 0)
                 {
@@ -650,7 +650,7 @@ namespace OrderEntry2
                 {
                     foreach (DynProperty dynProperty2 in arrayList)
                     {
-                        DynProperty propertyByName = DynProperty.getPropertyByName(savedOrderState.Properties, dynProperty2.Name);
+                        DynProperty propertyByName = DynProperty.FindProperty(savedOrderState.Properties, dynProperty2.Name);
                         if (propertyByName != null)
                         {
                             dynProperty2.Value = propertyByName.Value;

@@ -43,7 +43,7 @@ namespace OrderEntry2
 						OrderType2 trailingType;
 						// The advanced params are built from the current price, so the trailing
 						// type sees the price before this edit.
-						if ((trailingType = AppContext2.AppContext.CurrentUser().Session.OrderTypes.FindOrderType(10034)) != null && OrderTypeAdvancedParams.Properties != null && DynProperty.getPropertyByName(OrderTypeAdvancedParams.Properties, "Tr. Stop Price") != null)
+						if ((trailingType = AppContext2.AppContext.CurrentUser().Session.OrderTypes.FindOrderType(10034)) != null && OrderTypeAdvancedParams.Properties != null && DynProperty.FindProperty(OrderTypeAdvancedParams.Properties, "Tr. Stop Price") != null)
 						{ // если установлен нестандартный расчет отступов, то из поля пересчитаем в отступ.
 							currentPrice = (decimal)trailingType.CalculatePrice(OrderTypeAdvancedParams);
 						}

@@ -2049,8 +2049,8 @@ namespace Panels
             get
             {
                 ArrayList oReturn = base.Properties;
-                DynProperty.removeProp(oReturn, "property.AutoSort");
-                DynProperty.removeProp(oReturn, "sortLocked");
+                DynProperty.RemoveProperty(oReturn, "property.AutoSort");
+                DynProperty.RemoveProperty(oReturn, "sortLocked");
 
                 foreach (VerticalPanelDataProviderItem vppi in accountDynamicProperties.Values)
                 {
@@ -2087,7 +2087,7 @@ namespace Panels
             foreach (VerticalPanelDataProviderItem vppi in new List<VerticalPanelDataProviderItem>(accountDynamicProperties.Values))
             {
                 string columnIdx = vppi.Id;
-                DynProperty val = DynProperty.getPropertyByName(properties, columnIdx);
+                DynProperty val = DynProperty.FindProperty(properties, columnIdx);
                 if (val != null)
                 {
                     accountDynamicProperties[columnIdx] = ObjectSerializer.Deserialize(val.Value.ToString()) as VerticalPanelDataProviderItem;
@@ -2095,7 +2095,7 @@ namespace Panels
             }
 
             #region account linking
-            DynProperty selectedAccountProperty = DynProperty.getPropertyByName(properties, "selectedAccount");
+            DynProperty selectedAccountProperty = DynProperty.FindProperty(properties, "selectedAccount");
             if (selectedAccountProperty != null) //settings saved somewhere
             {
                 // Stored until the next populate, which selects the account once the selector

@@ -1543,7 +1543,7 @@ namespace Panels //NewAccountPerfomance
 		}
 		public override void callBack(ArrayList properties)
 		{
-			DynProperty n = DynProperty.getPropertyByName(properties, "NewTradeSelector.periodSelIndex");
+			DynProperty n = DynProperty.FindProperty(properties, "NewTradeSelector.periodSelIndex");
 
 			if (n != null)
 			{
@@ -1556,7 +1556,7 @@ namespace Panels //NewAccountPerfomance
 				this.periodPresetSelector.ApplyProperties(props);
 			}
 
-			n = DynProperty.getPropertyByName(properties, "userSelector.SelectedUser");
+			n = DynProperty.FindProperty(properties, "userSelector.SelectedUser");
 			if (n != null && n.Value != null)
 			{
 				// Restores accounts straight from the saved string, with the same group expansion

@@ -274,7 +274,7 @@ namespace Panels
                 property.SortIndex = 1;
                 properties.Add(property);
 
-                property = DynProperty.getPropertyByName(properties, "panel.caption.showHideToolbar");
+                property = DynProperty.FindProperty(properties, "panel.caption.showHideToolbar");
                 if (chartView.ActionHost.GetAdvancedChartActionState(ChartAction.Create(ChartActionKind.ShowHideToolbar, ChartActionTarget.Toolbar, true)).IsEnabled)
                     property.SeparatorGroup = separatorFiguresToolBoolbar;
                 else
@@ -403,7 +403,7 @@ namespace Panels
         {
             #region toolbar
 
-            DynProperty property = DynProperty.getPropertyByName(properties, "property.ChartDrawingToolsToolBar");
+            DynProperty property = DynProperty.FindProperty(properties, "property.ChartDrawingToolsToolBar");
             if (property != null && property.Value != null)
             {
                 IsLayoutLocked = (bool)property.Value;
@@ -413,59 +413,59 @@ namespace Panels
             #region order entry
             if (chartControl != null)
             {
-                property = DynProperty.getPropertyByName(properties, "property.chart.showingOE");
+                property = DynProperty.FindProperty(properties, "property.chart.showingOE");
                 if (property != null && property.Value != null)
                 {
                     OrderEntryVisible = (bool)property.Value;
                 }
 
-                property = DynProperty.getPropertyByName(properties, "OE_ShowSLTP");
+                property = DynProperty.FindProperty(properties, "OE_ShowSLTP");
                 if (property != null && property.Value != null)
                 {
                     chartControl.OrderEntryEnabled = (bool)property.Value;
                 }
 
-                property = DynProperty.getPropertyByName(properties, "property.OE_ShowBuyMarketSellMarket");
+                property = DynProperty.FindProperty(properties, "property.OE_ShowBuyMarketSellMarket");
                 if (property != null && property.Value != null)
                 {
                     chartControl.OE_ShowBuyMarketSellMarket = (bool)property.Value;
                 }
 
-                property = DynProperty.getPropertyByName(properties, "property.OE_ShowSellBidBuyASk");
+                property = DynProperty.FindProperty(properties, "property.OE_ShowSellBidBuyASk");
                 if (property != null && property.Value != null)
                 {
                     chartControl.OE_ShowSellBidBuyASk = (bool)property.Value;
                 }
 
-                property = DynProperty.getPropertyByName(properties, "property.OE_AddBidAddAsk");
+                property = DynProperty.FindProperty(properties, "property.OE_AddBidAddAsk");
                 if (property != null && property.Value != null)
                 {
                     chartControl.OE_AddBidAddAsk = (bool)property.Value;
                 }
 
 
-                property = DynProperty.getPropertyByName(properties, "OE_ClosePos");
+                property = DynProperty.FindProperty(properties, "OE_ClosePos");
                 if (property != null && property.Value != null)
                 {
                     chartControl.ShowClosePosition = (bool)property.Value;
                 }
-                property = DynProperty.getPropertyByName(properties, "OE_ReversePos");
+                property = DynProperty.FindProperty(properties, "OE_ReversePos");
                 if (property != null && property.Value != null)
                 {
                     chartControl.ShowReversePosition = (bool)property.Value;
                 }
 
-                property = DynProperty.getPropertyByName(properties, "OE_CancelBids");
+                property = DynProperty.FindProperty(properties, "OE_CancelBids");
                 if (property != null && property.Value != null)
                 {
                     chartControl.ShowCancelBids = (bool)property.Value;
                 }
-                property = DynProperty.getPropertyByName(properties, "OE_CancelAsks");
+                property = DynProperty.FindProperty(properties, "OE_CancelAsks");
                 if (property != null && property.Value != null)
                 {
                     chartControl.ShowCancelAsks = (bool)property.Value;
                 }
-                property = DynProperty.getPropertyByName(properties, "OE_CancelAll");
+                property = DynProperty.FindProperty(properties, "OE_CancelAll");
                 if (property != null && property.Value != null)
                 {
                     chartControl.ShowCancelAll = (bool)property.Value;
@@ -480,12 +480,12 @@ namespace Panels
                 chartView.callBack(properties);
             }
             #region symbol and account
-            property = DynProperty.getPropertyByName(properties, "symbol");
+            property = DynProperty.FindProperty(properties, "symbol");
             if (property != null)
             {
                 pendingSymbol = NumberFormat.DeserializeInstrument(property.Value.ToString());
             }
-            property = DynProperty.getPropertyByName(properties, "account");
+            property = DynProperty.FindProperty(properties, "account");
             if (property != null)
             {
                 pendingAccount = property.Value.ToString();
@@ -493,12 +493,12 @@ namespace Panels
             #endregion
 
             #region tool settings
-            property = DynProperty.getPropertyByName(properties, "ShowToolsPanel");
+            property = DynProperty.FindProperty(properties, "ShowToolsPanel");
             if (property != null)
             {
                 IsLayoutLocked = (bool)property.Value;
             }
-            property = DynProperty.getPropertyByName(properties, "SnapToCandle");
+            property = DynProperty.FindProperty(properties, "SnapToCandle");
             if (property != null)
             {
                 chartView.SetSnapToCandle((bool)property.Value);
@@ -512,7 +512,7 @@ namespace Panels
                 drawingToolStrip.callBack(properties);
             }
             DockStyle style = DockStyle.Left;
-            property = DynProperty.getPropertyByName(properties, "ToolsToolStripDockPosition");
+            property = DynProperty.FindProperty(properties, "ToolsToolStripDockPosition");
             if (property != null && property.Value != null && property.Value is int)
             {
                 style = (DockStyle)property.Value;

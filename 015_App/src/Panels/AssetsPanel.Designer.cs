@@ -559,7 +559,7 @@ namespace Panels
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            var accountProps = DynProperty.getPropertyByName(properties, "accountName");
+            var accountProps = DynProperty.FindProperty(properties, "accountName");
             if (accountProps != null && accountProps.Value is string)
             {
                 savedAccountName = (string)accountProps.Value;

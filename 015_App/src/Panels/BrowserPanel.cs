@@ -182,7 +182,7 @@ public partial class BrowserPanel : ApplicationPanel
     public override void callBack(ArrayList properties)
     {
         ExternalLinkBase externalLink = null;
-        string text = (string)DynProperty.getPropValue(properties, "externalLink");
+        string text = (string)DynProperty.GetValue(properties, "externalLink");
         if (!string.IsNullOrEmpty(text))
         {
             externalLink = ExternalLinkBase.Create(text);
@@ -191,7 +191,7 @@ public partial class BrowserPanel : ApplicationPanel
         // property.
         if (externalLink == null)
         {
-            string text2 = (string)DynProperty.getPropValue(properties, "url");
+            string text2 = (string)DynProperty.GetValue(properties, "url");
             if (!string.IsNullOrEmpty(text2))
             {
                 NavigateTo(text2);

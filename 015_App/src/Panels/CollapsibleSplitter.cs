@@ -244,7 +244,7 @@ namespace Panels
         public void callBack(ArrayList properties)
         {
             // Записываем в localVariable DynProperty со строкой .savedSplitterDistance
-            DynProperty savedSplitterDistance = DynProperty.getPropertyByName(properties, Name + ".savedSplitterDistance");
+            DynProperty savedSplitterDistance = DynProperty.FindProperty(properties, Name + ".savedSplitterDistance");
             // Проверяем не ноль ли DynProperty
             if (savedSplitterDistance != null)
             {
@@ -253,7 +253,7 @@ namespace Panels
             }
 
             // Записываем в localVariable DynProperty со строкой .splitPosition
-            DynProperty splitPosition = DynProperty.getPropertyByName(properties, Name + ".splitPosition");
+            DynProperty splitPosition = DynProperty.FindProperty(properties, Name + ".splitPosition");
 
             // Проверяем не ноль ли DynProperty
             if (splitPosition != null)
@@ -263,7 +263,7 @@ namespace Panels
             }
 
             // Записываем в localVariable DynProperty со строкой .collpasedState
-            DynProperty isCollapsed = DynProperty.getPropertyByName(properties, Name + ".collpasedState");
+            DynProperty isCollapsed = DynProperty.FindProperty(properties, Name + ".collpasedState");
 
             // Проверяем не ноль ли DynProperty
             if (isCollapsed != null)

@@ -129,7 +129,7 @@ namespace Panels
             // populate runs before the saved account is applied. The FilterCombo_OnFilterChanged
             // call below rebuilds the list from the combo and may queue another reload.
             populate();
-            DynProperty prop = DynProperty.getPropertyByName(properties, "account");
+            DynProperty prop = DynProperty.FindProperty(properties, "account");
             if (prop != null && prop.Value!=null && !string.IsNullOrEmpty(prop.Value.ToString()) && !BrandingSettings.IsPortalDesk())
             {   
                 // The saved account seeds the filter only when no filter list exists yet.
@@ -144,7 +144,7 @@ namespace Panels
             try
             {
                 bool show = AppContext.CurrentUser().FunctionAccess.getBooleanConfigValue("TERMINAL_HTML", null);
-                DynProperty agrByCurProp = DynProperty.getPropertyByName(properties, "property.aggregateByCurrency");
+                DynProperty agrByCurProp = DynProperty.FindProperty(properties, "property.aggregateByCurrency");
                 // The per-account split is honoured only when the TERMINAL_HTML setting is on.
                 // Otherwise exposure always falls back to being summed across accounts.
                 if (agrByCurProp?.Value is bool && show)

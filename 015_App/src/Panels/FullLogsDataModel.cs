@@ -762,16 +762,16 @@ namespace Panels
             try
             {
                 DynProperty prop;
-                prop = DynProperty.getPropertyByName(properties, "rowCount");
+                prop = DynProperty.FindProperty(properties, "rowCount");
                 if (prop != null)
                     totalRows = gcUpdateProperties.GetValues().RowCount = int.Parse(prop.Value.ToString());
-                prop = DynProperty.getPropertyByName(properties, "colCount");
+                prop = DynProperty.FindProperty(properties, "colCount");
                 if (prop != null)
                     totalCols = gcUpdateProperties.GetValues().ColCount = int.Parse(prop.Value.ToString());
 
                 RebuildGrid();
 
-                prop = DynProperty.getPropertyByName(properties, "panelsSettings");
+                prop = DynProperty.FindProperty(properties, "panelsSettings");
 
                 if (prop != null)
                 {
@@ -791,7 +791,7 @@ namespace Panels
                     }
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "gridControlSettings");
+                prop = DynProperty.FindProperty(properties, "gridControlSettings");
 
                 if (prop != null && prop.Value != null)
                     panelGridControl1.SetSettings(XmlSerializationHelper.DeserializeFromXML(prop.Value.ToString()) as List<double>);

@@ -750,7 +750,7 @@ namespace Panels
 
             DynProperty dynProperty = null;
 
-            dynProperty = DynProperty.getPropertyByName(properties, "messageFilterText");
+            dynProperty = DynProperty.FindProperty(properties, "messageFilterText");
 
             string textVal;
             if (dynProperty != null)
@@ -764,14 +764,14 @@ namespace Panels
                     addFilterButton_Click(null, null);
                 }
             }
-            dynProperty = DynProperty.getPropertyByName(properties, "useFilterAsExclude");
+            dynProperty = DynProperty.FindProperty(properties, "useFilterAsExclude");
             bool useFilterAsExcludeVal;
             if (dynProperty != null && dynProperty.Value != null && bool.TryParse(dynProperty.Value.ToString(), out useFilterAsExcludeVal))
             {
                 this.useFilterAsExclude = useFilterAsExcludeVal;
             }
 
-            dynProperty = DynProperty.getPropertyByName(properties, "enableLogging");
+            dynProperty = DynProperty.FindProperty(properties, "enableLogging");
             // Value is cast straight to bool. A saved value of another type would throw here. The
             // !loggingEnabled check stops a second subscription.
             if(dynProperty!=null && (bool)dynProperty.Value && !loggingEnabled)

@@ -2646,8 +2646,8 @@ namespace Panels
             get
             {
                 ArrayList properties = base.Properties;
-                DynProperty.removeProp(properties, "property.AutoSort");
-                DynProperty.removeProp(properties, "sortLocked");
+                DynProperty.RemoveProperty(properties, "property.AutoSort");
+                DynProperty.RemoveProperty(properties, "sortLocked");
                 for (int i = 0; i < 3; i++)
                 {
                     string key = GetPeriodKey((DayPeriods)i);
@@ -2685,7 +2685,7 @@ namespace Panels
                 for (int i = 0; i < 3; i++)
                 {
                     string key = GetPeriodKey((DayPeriods)i);
-                    DynProperty property = DynProperty.getPropertyByName(properties, key);
+                    DynProperty property = DynProperty.FindProperty(properties, key);
                     if (property != null)
                     {
                         concreteSectionDay[key] = ItemSerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem;
@@ -2693,7 +2693,7 @@ namespace Panels
                 }
                 for (int i = 0; i < MarginKeysList.Length; i++)
                 {
-                    DynProperty property = DynProperty.getPropertyByName(properties, MarginKeysList[i]);
+                    DynProperty property = DynProperty.FindProperty(properties, MarginKeysList[i]);
                     if (property != null)
                     {
                         concreteSectionRegulations[MarginKeysList[i]] = ItemSerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem;
@@ -2701,7 +2701,7 @@ namespace Panels
                 }
                 for (int i = 0; i < CommissionItem.Fee.Length; i++)
                 {
-                    DynProperty property = DynProperty.getPropertyByName(properties, CommissionItem.Fee[i]);
+                    DynProperty property = DynProperty.FindProperty(properties, CommissionItem.Fee[i]);
                     if (property != null)
                     {
                         concreteSectionFees[CommissionItem.Fee[i]] = ItemSerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem;
@@ -2709,7 +2709,7 @@ namespace Panels
                 }
                 for (int i = 0; i < PriceKeysList.Length; i++)
                 {
-                    DynProperty property = DynProperty.getPropertyByName(properties, PriceKeysList[i]);
+                    DynProperty property = DynProperty.FindProperty(properties, PriceKeysList[i]);
                     if (property != null)
                     {
                         concreteSectionMargin[PriceKeysList[i]] = ItemSerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem;
@@ -2717,7 +2717,7 @@ namespace Panels
                 }
                 for (int i = 0; i < CommissionItem.Rebate.Length; i++)
                 {
-                    DynProperty property = DynProperty.getPropertyByName(properties, CommissionItem.Rebate[i]);
+                    DynProperty property = DynProperty.FindProperty(properties, CommissionItem.Rebate[i]);
                     if (property != null)
                     {
                         concreteSectionRebates[CommissionItem.Rebate[i]] = ItemSerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem;

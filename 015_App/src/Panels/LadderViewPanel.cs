@@ -568,37 +568,37 @@ namespace Panels
             base.callBack(properties);
             // The current value is passed as the fallback, so a missing entry leaves each flag as
             // it is.
-            Toolbar.OE_ShowBuyMarketSellMarket = (bool)DynProperty.getPropValue(properties, "property.OE_ShowBuyMarketSellMarket", Toolbar.OE_ShowBuyMarketSellMarket);
-            Toolbar.OE_ShowSellBidBuyASk = (bool)DynProperty.getPropValue(properties, "property.OE_ShowSellBidBuyASk", Toolbar.OE_ShowSellBidBuyASk);
-            Toolbar.OE_AddBidAddAsk = (bool)DynProperty.getPropValue(properties, "property.OE_AddBidAddAsk", Toolbar.OE_AddBidAddAsk);
-            DynProperty propertyByName = DynProperty.getPropertyByName(properties, "OE_ClosePos");
+            Toolbar.OE_ShowBuyMarketSellMarket = (bool)DynProperty.GetValue(properties, "property.OE_ShowBuyMarketSellMarket", Toolbar.OE_ShowBuyMarketSellMarket);
+            Toolbar.OE_ShowSellBidBuyASk = (bool)DynProperty.GetValue(properties, "property.OE_ShowSellBidBuyASk", Toolbar.OE_ShowSellBidBuyASk);
+            Toolbar.OE_AddBidAddAsk = (bool)DynProperty.GetValue(properties, "property.OE_AddBidAddAsk", Toolbar.OE_AddBidAddAsk);
+            DynProperty propertyByName = DynProperty.FindProperty(properties, "OE_ClosePos");
             // Both a missing property and a null value are skipped. Only a present value is cast
             // to bool.
             if (propertyByName != null && propertyByName.Value != null)
             {
                 Toolbar.ShowClosePosButton = (bool)propertyByName.Value;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "OE_ReversePos");
+            propertyByName = DynProperty.FindProperty(properties, "OE_ReversePos");
             if (propertyByName != null && propertyByName.Value != null)
             {
                 Toolbar.ShowReversePosButton = (bool)propertyByName.Value;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "OE_CancelBids");
+            propertyByName = DynProperty.FindProperty(properties, "OE_CancelBids");
             if (propertyByName != null && propertyByName.Value != null)
             {
                 Toolbar.ShowCancelBidsButton = (bool)propertyByName.Value;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "OE_CancelAsks");
+            propertyByName = DynProperty.FindProperty(properties, "OE_CancelAsks");
             if (propertyByName != null && propertyByName.Value != null)
             {
                 Toolbar.ShowCancelAsksButton = (bool)propertyByName.Value;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "OE_CancelAll");
+            propertyByName = DynProperty.FindProperty(properties, "OE_CancelAll");
             if (propertyByName != null && propertyByName.Value != null)
             {
                 Toolbar.ShowCancelAllButton = (bool)propertyByName.Value;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "ShowOe");
+            propertyByName = DynProperty.FindProperty(properties, "ShowOe");
             // Only a real bool is applied. Setting Checked raises CheckedChanged, which shows or
             // hides the toolbar.
             if (propertyByName != null && propertyByName.Value is bool)

@@ -818,14 +818,14 @@ namespace Panels
         {
             base.callBack(properties);
 
-            DynProperty dynProperty = DynProperty.getPropertyByName(properties, "selectedAccount");
+            DynProperty dynProperty = DynProperty.FindProperty(properties, "selectedAccount");
             if (dynProperty != null)
             {
                 // Only remembered here, because the selector is not yet filled; populate applies
                 // it.
                 selectedAccountBeforeInitialize = dynProperty.Value.ToString();
             }
-            dynProperty = DynProperty.getPropertyByName(properties, "dataItems");
+            dynProperty = DynProperty.FindProperty(properties, "dataItems");
             if (dynProperty != null)
             {
                 List<RowWrapperClass> wrapperRows = (List<RowWrapperClass>)Tester.DeserializeObject(dynProperty.Value.ToString());
@@ -846,7 +846,7 @@ namespace Panels
                 }
             }
 
-            dynProperty = DynProperty.getPropertyByName(properties, "portfolio");
+            dynProperty = DynProperty.FindProperty(properties, "portfolio");
             // Saved positions are loaded only into an empty portfolio, so a second callBack does
             // not add duplicates. Symbols that no longer resolve to an instrument are skipped.
             if (dynProperty != null && portfolioTable.Rows.Count == 0)

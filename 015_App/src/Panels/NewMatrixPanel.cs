@@ -152,7 +152,7 @@ namespace Panels
             // A missing entry, or one whose value is not a bool, leaves the current button state
             // unchanged. When the value is applied, the change handler updates the order-entry
             // area.
-            DynProperty di = DynProperty.getPropertyByName(properties, "ShowOe");
+            DynProperty di = DynProperty.FindProperty(properties, "ShowOe");
             if (di != null)
             {
                 object val = di.Value;

@@ -1202,13 +1202,13 @@ namespace Panels
             try
             {
 
-                DynProperty prop = DynProperty.getPropertyByName(properties, "max rows in table");
+                DynProperty prop = DynProperty.FindProperty(properties, "max rows in table");
                 if (prop != null)
                 {
                     quickTable.maxRows = (int)prop.Value;
                 }
 
-                prop = DynProperty.getPropertyByName(properties, "NewsRoute");
+                prop = DynProperty.FindProperty(properties, "NewsRoute");
                 if (prop != null)
                 {
                     // The saved route is not applied here; it is kept until updateNewsRoutes next

@@ -566,7 +566,7 @@ namespace Panels
 			get
 			{
 				ArrayList arrayList = base.Properties;
-				DynProperty propertyByName = DynProperty.getPropertyByName(arrayList, "property.panel name");
+				DynProperty propertyByName = DynProperty.FindProperty(arrayList, "property.panel name");
 				if (propertyByName != null)
 				{
 					// The rename property is moved into a hidden group while renaming is
@@ -604,17 +604,17 @@ namespace Panels
 			ToolBar.SetSymbolAsync(OptionMasterController.GetUnderlyingInstrument()?.InstrumentDescription);
 			// This reads back the hidden property written by the Properties getter, converting its
 			// text form back into a symbol family.
-			DynProperty propertyByName = DynProperty.getPropertyByName(properties, "MDTopPanel.symbolsLookup.SelectedItems");
+			DynProperty propertyByName = DynProperty.FindProperty(properties, "MDTopPanel.symbolsLookup.SelectedItems");
 			if (propertyByName != null && propertyByName.Value is string)
 			{
 				selectedSymbols = Calendar.NumberFormat.MakeFamilyFromTextValue((string)propertyByName.Value);
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "OptionsTrader.OptionInfoVisible");
+			propertyByName = DynProperty.FindProperty(properties, "OptionsTrader.OptionInfoVisible");
 			if (propertyByName != null && propertyByName.Value is bool)
 			{
 				OptionInfoVisible = (bool)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "OptionTraderPanel.ShowToolBar");
+			propertyByName = DynProperty.FindProperty(properties, "OptionTraderPanel.ShowToolBar");
 			if (propertyByName != null)
 			{
 				ShowToolBar = (bool)propertyByName.Value;

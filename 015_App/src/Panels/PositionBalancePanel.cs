@@ -512,7 +512,7 @@ public partial class PositionBalancePanel : ApplicationPanel
 		try
 		{
 			bool p = AppContext2.AppContext.CurrentUser().FunctionAccess.HasFunction("TERMINAL_HTML", (com.TalnoNor.Trading.cache.Account)null);
-			global::com.TalnoNor.Trading.util.DynProperty propertyByName = global::com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.aggregateBySymbol");
+			global::com.TalnoNor.Trading.util.DynProperty propertyByName = global::com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.aggregateBySymbol");
 			if (propertyByName != null && propertyByName.Value is bool && p)
 			{
 				aggregateBySymbol = (bool)propertyByName.Value;

@@ -532,7 +532,7 @@ namespace Panels
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            DynProperty sources = DynProperty.getPropertyByName(properties, "defaultRssSourcesToCheck");
+            DynProperty sources = DynProperty.FindProperty(properties, "defaultRssSourcesToCheck");
             if (sources != null)
             {
                 // The setter ignores this value until the combo box and the table exist.

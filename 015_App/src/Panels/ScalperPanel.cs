@@ -769,7 +769,7 @@ namespace Panels
             base.callBack(properties);
             scalperKeyboardTrading.callBack(properties);
 
-            DynProperty param = DynProperty.getPropertyByName(properties, "panel.Scalper.ShowToolbar");
+            DynProperty param = DynProperty.FindProperty(properties, "panel.Scalper.ShowToolbar");
             if (param != null)
             {
                 // The value is applied through the ShowToolBar setter so that the toolbar

@@ -521,13 +521,13 @@ namespace Panels
 		public override void callBack(ArrayList properties)
 		{
 			base.callBack(properties);
-			var accProp = DynProperty.getPropertyByName(properties, "account");
+			var accProp = DynProperty.FindProperty(properties, "account");
 			if (accProp != null)
 			{
 				pendingAccount = accProp.Value.ToString();
 			}
 
-			var symProp = DynProperty.getPropertyByName(properties, "symbol");
+			var symProp = DynProperty.FindProperty(properties, "symbol");
 			if (symProp != null)
 			{
 				pendingSymbol = Calendar.NumberFormat.ParseInstrumentDescription(symProp.Value.ToString());

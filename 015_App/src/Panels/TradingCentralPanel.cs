@@ -305,7 +305,7 @@ namespace Panels
 		public override void callBack(ArrayList properties)
 		{
 			base.callBack(properties);
-			DynProperty propertyByName = DynProperty.getPropertyByName(properties, "tradingCentralPanel.Instrument");
+			DynProperty propertyByName = DynProperty.FindProperty(properties, "tradingCentralPanel.Instrument");
 			if (propertyByName != null)
 			{
 				// The "as" cast gives null if the saved value is not an InstrumentDescription.

@@ -196,21 +196,21 @@ namespace Panels
 				// Every value is written back, but a reload happens only if at least one differed.
 				bool somethinhChanged = false;
 
-				DynProperty setProp = DynProperty.getPropertyByName(properties, "panel.tradingCentral.Days");
+				DynProperty setProp = DynProperty.FindProperty(properties, "panel.tradingCentral.Days");
 				if (setProp != null)
 				{
 					somethinhChanged |= activeRequest.GetDays() != (int)setProp.Value;
 					activeRequest.SetDays((int)setProp.Value);
 				}
 
-				setProp = DynProperty.getPropertyByName(properties, "panel.tradingCentral.LastOnly");
+				setProp = DynProperty.FindProperty(properties, "panel.tradingCentral.LastOnly");
 				if (setProp != null)
 				{
 					somethinhChanged |= activeRequest.GetLastOnly() != (bool)setProp.Value;
 					activeRequest.SetLastOnly((bool)setProp.Value);
 				}
 
-				setProp = DynProperty.getPropertyByName(properties, "panel.tradingCentral.Term");
+				setProp = DynProperty.FindProperty(properties, "panel.tradingCentral.Term");
 				if (setProp != null)
 				{
 					// Term is applied only to managers of type TradingCentralManagerEx.

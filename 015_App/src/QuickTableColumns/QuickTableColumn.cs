@@ -199,7 +199,7 @@ namespace QuickTableColumns
         {
             // Colours change only when the dialog returned a "columnColors" entry holding a
             // PairColor; anything else leaves both colours as they were.
-            Charting.DynProperty tmpDynProp = Charting.DynProperty.getPropertyByName(properties, "columnColors");
+            Charting.DynProperty tmpDynProp = Charting.DynProperty.FindProperty(properties, "columnColors");
             if (tmpDynProp != null)
             {
                 com.TalnoNor.Trading.util.PairColor pc;

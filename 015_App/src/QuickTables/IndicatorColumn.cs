@@ -23,7 +23,7 @@ namespace QuickTables
 				// HeaderText is removed from the editable properties because the header is built
 				// from the indicator name and line number.
 				ArrayList properties = base.Properties;
-				DynProperty propertyByName = DynProperty.getPropertyByName(properties, "HeaderText");
+				DynProperty propertyByName = DynProperty.FindProperty(properties, "HeaderText");
 				if (propertyByName != null)
 				{
 					properties.Remove(propertyByName);

@@ -70,25 +70,25 @@ namespace QuickTables
     {
       try
       {
-        DynProperty propertyByName1 = DynProperty.getPropertyByName(properties, "property.autosize");
+        DynProperty propertyByName1 = DynProperty.FindProperty(properties, "property.autosize");
         if (propertyByName1 != null)
           this.AutoSizeColumns = (bool) propertyByName1.Value;
-        DynProperty propertyByName2 = DynProperty.getPropertyByName(properties, "property.AutoSort");
+        DynProperty propertyByName2 = DynProperty.FindProperty(properties, "property.AutoSort");
         // The "property.AutoSort" entry drives ShowHeader, so the key and the effect must stay
         // paired as they are if the saved settings are to keep meaning the same thing.
         if (propertyByName2 != null)
           this.ShowHeader = (bool) propertyByName2.Value;
-        DynProperty propertyByName3 = DynProperty.getPropertyByName(properties, "property.gridShow");
+        DynProperty propertyByName3 = DynProperty.FindProperty(properties, "property.gridShow");
         if (propertyByName3 != null)
           this.GridMode = (GridSizeMode) Convert.ToInt32(propertyByName3.Value);
-        DynProperty propertyByName4 = DynProperty.getPropertyByName(properties, "property.totalShow");
+        DynProperty propertyByName4 = DynProperty.FindProperty(properties, "property.totalShow");
         // Totals stay off whenever AllowTotal is false, even if the setting asks for them.
         if (propertyByName4 != null)
           this.ShowTotals = (bool) propertyByName4.Value && this.AllowTotal;
-        DynProperty propertyByName5 = DynProperty.getPropertyByName(properties, "sortLocked");
+        DynProperty propertyByName5 = DynProperty.FindProperty(properties, "sortLocked");
         if (propertyByName5 != null)
           this.SortLocked = (bool) propertyByName5.Value;
-        DynProperty propertyByName6 = DynProperty.getPropertyByName(properties, "groupsState");
+        DynProperty propertyByName6 = DynProperty.FindProperty(properties, "groupsState");
         if (propertyByName6 != null)
           this.ApplyGroupsState(propertyByName6.Value.ToString());
         this.InvalidateTable();

@@ -288,7 +288,7 @@ namespace QuickTables
                 {
                 values.Add(tableColumns[visibleColumns[p]].HeaderText);
                 var props
-                    = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(tableColumns[visibleColumns[p]].Properties, "property.ContentAlignment");
+                    = com.TalnoNor.Trading.util.DynProperty.FindProperty(tableColumns[visibleColumns[p]].Properties, "property.ContentAlignment");
                 // Columns without a ContentAlignment property export as MiddleCenter.
                 alignment.Add(props != null ? (DataGridViewContentAlignment)props.Value : DataGridViewContentAlignment.MiddleCenter);
                 }

@@ -1106,7 +1106,7 @@ namespace QuickTables
 		public void callBack(ArrayList v)
 		{
 			// метод обнолвения свойств
-			DynProperty prop = DynProperty.getPropertyByName(v, "columnColors");
+			DynProperty prop = DynProperty.FindProperty(v, "columnColors");
 
 			if (prop != null)
 				if (prop.Value is PairColor)
@@ -1115,7 +1115,7 @@ namespace QuickTables
 					this.foreColor = pair.Color1;
 					this.backColor = pair.Color2;
 				}
-			prop = DynProperty.getPropertyByName(v, "property.valueUpColors");
+			prop = DynProperty.FindProperty(v, "property.valueUpColors");
 			if (prop != null)
 				if (prop.Value is PairColor)
 				{
@@ -1123,7 +1123,7 @@ namespace QuickTables
 					this.upForeColor = pair.Color1;
 					this.upBackColor = pair.Color2;
 				}
-			prop = DynProperty.getPropertyByName(v, "property.valueDownColors");
+			prop = DynProperty.FindProperty(v, "property.valueDownColors");
 			if (prop != null)
 				if (prop.Value is PairColor)
 				{
@@ -1132,20 +1132,20 @@ namespace QuickTables
 					this.downBackColor = pair.Color2;
 				}
 
-			prop = DynProperty.getPropertyByName(v, "ColouringMode");
+			prop = DynProperty.FindProperty(v, "ColouringMode");
 			if (prop != null)
 				this.colouringMode = (ColouringModes)(int)prop.Value;
 
 
-			prop = DynProperty.getPropertyByName(v, "ShowTotal");
+			prop = DynProperty.FindProperty(v, "ShowTotal");
 			if (prop != null)
 				_showTotal = (bool)prop.Value;
 
-			prop = DynProperty.getPropertyByName(v, "TotalType");
+			prop = DynProperty.FindProperty(v, "TotalType");
 			if (prop != null)
 				totalType = (ColumnDisplayMode)(int)prop.Value;
 
-			prop = DynProperty.getPropertyByName(v, "TotalText");
+			prop = DynProperty.FindProperty(v, "TotalText");
 			if (prop != null)
 				totalText = (string)prop.Value;
 
@@ -1153,7 +1153,7 @@ namespace QuickTables
 			{
 				// Assigns the field directly, bypassing the columnScript setter, so no runner is
 				// created or disposed here.
-				prop = DynProperty.getPropertyByName(v, "property.columnScript");
+				prop = DynProperty.FindProperty(v, "property.columnScript");
 				if (prop != null)
 					_columnScript = (IColumnScript)prop.Value;
 			}

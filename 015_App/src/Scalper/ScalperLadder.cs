@@ -818,17 +818,17 @@ namespace Scalper {
         }
 
         public void callBack(ArrayList properties) {
-            DynProperty propAutocenter = DynProperty.getPropertyByName(properties, "property.Autocenter");
+            DynProperty propAutocenter = DynProperty.FindProperty(properties, "property.Autocenter");
             if (propAutocenter != null && propAutocenter.Value is bool) {
                 autocenter = (bool) propAutocenter.Value;
             }
 
-            DynProperty propType = DynProperty.getPropertyByName(properties, "property.AutocenterType");
+            DynProperty propType = DynProperty.FindProperty(properties, "property.AutocenterType");
             if (propType != null && propType.Value is int) {
                 autocenterType = (AutocenterMode) (int) propType.Value;
             }
 
-            DynProperty propertyCollapseSpread = DynProperty.getPropertyByName(properties, "Scalper.CollapseSpread");
+            DynProperty propertyCollapseSpread = DynProperty.FindProperty(properties, "Scalper.CollapseSpread");
             if (propertyCollapseSpread != null) {
                 // The value is cast without a type check, unlike the two settings above, so a
                 // non-bool value throws here.

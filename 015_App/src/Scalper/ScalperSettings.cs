@@ -121,7 +121,7 @@ namespace Scalper
         {
             // The font is rebuilt only when the value is an int and differs from the current size,
             // so an unchanged size keeps the existing Font instance.
-            var propertyMainTextFont = DynProperty.getPropertyByName(properties, "property.ScalperGeneralSettings.MainTextFont");
+            var propertyMainTextFont = DynProperty.FindProperty(properties, "property.ScalperGeneralSettings.MainTextFont");
 
             if (propertyMainTextFont != null && propertyMainTextFont.Value is int)
             {
@@ -134,7 +134,7 @@ namespace Scalper
                 }
             }
 
-            var propertyNewOrderRectanglePen = DynProperty.getPropertyByName(properties, "property.Scalper.MouseTraidingRenderer.NewOrderRectanglePen");
+            var propertyNewOrderRectanglePen = DynProperty.FindProperty(properties, "property.Scalper.MouseTraidingRenderer.NewOrderRectanglePen");
 
             if (propertyNewOrderRectanglePen != null)
             {
@@ -152,7 +152,7 @@ namespace Scalper
                 _newOrderPen.Alignment = PenAlignment.Inset;
             }
 
-            var propertyHighColor = DynProperty.getPropertyByName(properties, "Scalper.ScalperGeneralSettings.HighColor");
+            var propertyHighColor = DynProperty.FindProperty(properties, "Scalper.ScalperGeneralSettings.HighColor");
             PairColor propertyHighColorValue = propertyHighColor?.Value as PairColor;
 
             if (propertyHighColorValue != null)
@@ -161,7 +161,7 @@ namespace Scalper
                 HighColor = propertyHighColorValue.Color2; 
             }
 
-            var propertyLowColor = DynProperty.getPropertyByName(properties, "Scalper.ScalperGeneralSettings.LowColor");
+            var propertyLowColor = DynProperty.FindProperty(properties, "Scalper.ScalperGeneralSettings.LowColor");
             PairColor propertyLowColorValue = propertyLowColor?.Value as PairColor;
 
             if (propertyLowColorValue != null)
@@ -170,7 +170,7 @@ namespace Scalper
                 LowColor = propertyLowColorValue.Color2;
             }
 
-            var propertyCancelPopType = DynProperty.getPropertyByName(properties, "property.scalper.setup.comboCancelPopType");
+            var propertyCancelPopType = DynProperty.FindProperty(properties, "property.scalper.setup.comboCancelPopType");
 
             // An int that matches no PopType member is still cast and stored as it is.
             if (propertyCancelPopType?.Value != null && propertyCancelPopType.Value is int)
@@ -178,7 +178,7 @@ namespace Scalper
                 _cancelPopType = (PopType)(int)propertyCancelPopType.Value;
             }
 
-            var propertyReplacePopType = DynProperty.getPropertyByName(properties, "property.scalper.setup.comboReplacePopType");
+            var propertyReplacePopType = DynProperty.FindProperty(properties, "property.scalper.setup.comboReplacePopType");
 
             if (propertyReplacePopType?.Value != null && propertyReplacePopType.Value is int)
             {

@@ -240,7 +240,7 @@ namespace StrategyParamsUi
                     InstrumentDescription instrument = this.symbolsLookup.SelectedInstrument?.InstrumentDescription;
                     ArrayList props = ((InputVariableHelper)this.currentStrategy).Properties;
 
-                    DynProperty procComp = DynProperty.getPropertyByName(props, "Symbol");
+                    DynProperty procComp = DynProperty.FindProperty(props, "Symbol");
                     if (procComp != null)
                     {
                         procComp.Value = instrument;
@@ -253,13 +253,13 @@ namespace StrategyParamsUi
 
                     // The period is parsed back from the displayed name, so combo entries must be
                     // names that ParsePeriod accepts.
-                    procComp = DynProperty.getPropertyByName(props, "Period");
+                    procComp = DynProperty.FindProperty(props, "Period");
                     if (procComp != null)
                     {
                         procComp.Value = TimeFrameHelper.ParsePeriod(((Object)this.periodCombo.SelectedItem).ToString());
                     }
 
-                    procComp = DynProperty.getPropertyByName(props, "Account");
+                    procComp = DynProperty.FindProperty(props, "Account");
                     if (procComp != null)
                     {
                         procComp.Value = this.stratAccountLookup.SelectedItems;
@@ -270,7 +270,7 @@ namespace StrategyParamsUi
                     ArrayList specProps = this.CollectExtraProperties();
                     foreach (DynProperty specProp in specProps)
                     {
-                        procComp = DynProperty.getPropertyByName(props, specProp.Name);
+                        procComp = DynProperty.FindProperty(props, specProp.Name);
                         if (procComp != null)
                         {
                             procComp.Value = specProp.Value;

@@ -477,13 +477,13 @@ namespace AdvancedChart
 			mInternalSettingOn = true;
 			try
 			{
-				DynProperty tradeChartStyle = DynProperty.getPropertyByName(nextConfig, "property.Backgr");
+				DynProperty tradeChartStyle = DynProperty.FindProperty(nextConfig, "property.Backgr");
 				if (tradeChartStyle != null &&
 					tradeChartStyle.Value != null)
 				{
 					BackgroundColor = ColorHelper.Integer2Color((int)tradeChartStyle.Value);
 				}
-				tradeChartStyle = DynProperty.getPropertyByName(nextConfig, "property.Backgr. Image");
+				tradeChartStyle = DynProperty.FindProperty(nextConfig, "property.Backgr. Image");
 				// A null or empty image value clears any background image.
 				if (tradeChartStyle != null && tradeChartStyle.Value != null && tradeChartStyle.Value.ToString() != string.Empty)
 				{
@@ -493,13 +493,13 @@ namespace AdvancedChart
 				{
 					BackgroundImagePath = string.Empty;
 				}
-				tradeChartStyle = DynProperty.getPropertyByName(nextConfig, "relativeScaleType");
+				tradeChartStyle = DynProperty.FindProperty(nextConfig, "relativeScaleType");
 				if (tradeChartStyle != null && tradeChartStyle.Value != null)
 				{
 					relativeScaleSettings.RelativeScaleType =
 						(PriceDisplayMode)Int32.Parse(tradeChartStyle.Value.ToString());
 				}
-				tradeChartStyle = DynProperty.getPropertyByName(nextConfig, "autoYScale");
+				tradeChartStyle = DynProperty.FindProperty(nextConfig, "autoYScale");
 				if (tradeChartStyle != null && tradeChartStyle.Value != null)
 				{
 					ActionProcessor.ProcessAdvancedChartAction(MenuItemFactory.Create(Convert.ToBoolean(Convert.ToInt32(tradeChartStyle.Value)) ? MenuItemKind.AdjustmentYScaleCheck : MenuItemKind.AdjustmentYScaleClear

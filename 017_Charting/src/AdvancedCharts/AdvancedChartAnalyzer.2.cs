@@ -643,22 +643,22 @@ namespace AdvancedCharts
         /// </summary>
         public void callBack(ArrayList properties)
         {
-            DynProperty propertyByName = DynProperty.getPropertyByName(properties, "property.Intrinsic");
+            DynProperty propertyByName = DynProperty.FindProperty(properties, "property.Intrinsic");
             if (propertyByName != null && propertyByName.Value is LineStyle)
             {
                 this.IntrinsicSeries.ColorStyleWidth = (propertyByName.Value as LineStyle);
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "property.TimeLine");
+            propertyByName = DynProperty.FindProperty(properties, "property.TimeLine");
             if (propertyByName != null && propertyByName.Value is LineStyle)
             {
                 this.TimeLineSeries.ColorStyleWidth = (propertyByName.Value as LineStyle);
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "property.ZeroLine");
+            propertyByName = DynProperty.FindProperty(properties, "property.ZeroLine");
             if (propertyByName != null && propertyByName.Value is LineStyle)
             {
                 this.ZeroLineSeries.ColorStyleWidth = (propertyByName.Value as LineStyle);
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "property.UnderlierPrice");
+            propertyByName = DynProperty.FindProperty(properties, "property.UnderlierPrice");
             if (propertyByName != null && propertyByName.Value is LineStyle)
             {
                 this.UnderlierRenderer.LineStyle = (propertyByName.Value as LineStyle);

@@ -40,17 +40,17 @@ namespace ChartTools
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            DynProperty propertyByName = DynProperty.getPropertyByName(properties, "property.chart.WaveB");
+            DynProperty propertyByName = DynProperty.FindProperty(properties, "property.chart.WaveB");
             if (propertyByName != null)
             {
                 waveBRatio = (double)propertyByName.Value;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "property.chart.WaveC");
+            propertyByName = DynProperty.FindProperty(properties, "property.chart.WaveC");
             if (propertyByName != null)
             {
                 waveCRatio = (double)propertyByName.Value;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "chart.drawing.font");
+            propertyByName = DynProperty.FindProperty(properties, "chart.drawing.font");
             if (propertyByName != null)
             {
                 TextFont = (Font)propertyByName.Value;
@@ -58,7 +58,7 @@ namespace ChartTools
             // A label colour pair sets the text colour and the background colour together. The
             // later "billet.backgr" and "chart.drawing.fontColor" entries are applied after it, so
             // when both are present they win.
-            propertyByName = DynProperty.getPropertyByName(properties, "LableColors");
+            propertyByName = DynProperty.FindProperty(properties, "LableColors");
             if (propertyByName != null && propertyByName.Value is PairColor)
             {
                 Color color1 = ((PairColor)propertyByName.Value).Color1;
@@ -66,26 +66,26 @@ namespace ChartTools
                 BilletForeColor = color1;
                 BilletBackColor = color2;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "chart.tools.label.labelLocation");
+            propertyByName = DynProperty.FindProperty(properties, "chart.tools.label.labelLocation");
             // Enum values come back as boxed ints, so they are type-checked before the cast. Other
             // types are ignored.
             if (propertyByName != null && propertyByName.Value is int)
             {
                 labelLocation = (LabelLocation)(int)propertyByName.Value;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "chart.tools.ABCPatern.DataFormat");
+            propertyByName = DynProperty.FindProperty(properties, "chart.tools.ABCPatern.DataFormat");
             if (propertyByName != null && propertyByName.Value is int)
             {
                 dataFormat = (DataFormat)(int)propertyByName.Value;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "billet.backgr");
+            propertyByName = DynProperty.FindProperty(properties, "billet.backgr");
             if (propertyByName != null)
             {
                 // The colour arrives as a packed ARGB int, and the cast assumes that type without
                 // checking it.
                 BilletBackColor = Color.FromArgb((int)propertyByName.Value);
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "chart.drawing.fontColor");
+            propertyByName = DynProperty.FindProperty(properties, "chart.drawing.fontColor");
             if (propertyByName != null)
             {
                 BilletForeColor = Color.FromArgb((int)propertyByName.Value);

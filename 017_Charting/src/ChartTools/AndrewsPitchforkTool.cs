@@ -64,7 +64,7 @@ namespace ChartTools
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            DynProperty propertyByName = DynProperty.getPropertyByName(properties, "property.Ray style");
+            DynProperty propertyByName = DynProperty.FindProperty(properties, "property.Ray style");
             if (propertyByName != null)
             {
                 // The value is accepted either as a LineStyle from the editor or as a raw style

@@ -56,7 +56,7 @@ namespace ChartTools
 		{
 			// The fallback is the nullable field, so an unset angle stays unset when the property
 			// is absent, while a present value is unboxed as double.
-			Angle = (double)DynProperty.getPropValue(prop, "Angle", angle);
+			Angle = (double)DynProperty.GetValue(prop, "Angle", angle);
 			base.callBack(prop);
 		}
 

@@ -117,7 +117,7 @@ namespace ChartTools
             get
             {
                 ArrayList properties = base.Properties;
-                DynProperty propertyByName = DynProperty.getPropertyByName(properties, "Text");
+                DynProperty propertyByName = DynProperty.FindProperty(properties, "Text");
                 if (propertyByName != null)
                 {
                     // The free-text property is moved to the hidden group, because the arrow's
@@ -132,7 +132,7 @@ namespace ChartTools
         public override void callBack(ArrayList prop)
         {
             base.callBack(prop);
-            ArrowCode = (int)DynProperty.getPropValue(prop, "ArrowCode", ArrowCode);
+            ArrowCode = (int)DynProperty.GetValue(prop, "ArrowCode", ArrowCode);
         }
 
         /// <summary>

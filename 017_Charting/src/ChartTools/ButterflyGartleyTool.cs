@@ -165,7 +165,7 @@ namespace ChartTools
             {
                 DynProperty dynProperty = null;
                 ArrayList properties = base.Properties;
-                dynProperty = DynProperty.getPropertyByName(properties, "Line");
+                dynProperty = DynProperty.FindProperty(properties, "Line");
                 if (dynProperty != null)
                 {
                     dynProperty.SortIndex = 6;
@@ -213,7 +213,7 @@ namespace ChartTools
                 {
                     for (int i = 0; i < anchorPoints.Length; i++)
                     {
-                        DynProperty dynProperty2 = DynProperty.getPropertyByName(properties, "Y" + i);
+                        DynProperty dynProperty2 = DynProperty.FindProperty(properties, "Y" + i);
                         if (dynProperty2 != null)
                         {
                             dynProperty2.EnableEditVariant = true;
@@ -247,22 +247,22 @@ namespace ChartTools
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            DynProperty propertyByName = DynProperty.getPropertyByName(properties, "property.chart.butterflyGartley.Area.Up");
+            DynProperty propertyByName = DynProperty.FindProperty(properties, "property.chart.butterflyGartley.Area.Up");
             if (propertyByName != null)
             {
                 AreaUpColor = Color.FromArgb((int)propertyByName.Value);
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "property.chart.butterflyGartley.Area.Down");
+            propertyByName = DynProperty.FindProperty(properties, "property.chart.butterflyGartley.Area.Down");
             if (propertyByName != null)
             {
                 AreaDownColor = Color.FromArgb((int)propertyByName.Value);
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "Font");
+            propertyByName = DynProperty.FindProperty(properties, "Font");
             if (propertyByName != null && propertyByName.Value is Font)
             {
                 TextFont = (Font)propertyByName.Value;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "FibonacciLines");
+            propertyByName = DynProperty.FindProperty(properties, "FibonacciLines");
             if (propertyByName != null && propertyByName.Value is Localization.LineStyle pairInt)
             {
                 fibonacciPen.Color = pairInt.Color;
@@ -270,19 +270,19 @@ namespace ChartTools
                 Utils.SetPenStyle(fibonacciPen, pairInt.Style);
                 fibonacciGroupLikeColor = ((Localization.LineStyle)propertyByName.Value).GroupLikeColor;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "PriceType");
+            propertyByName = DynProperty.FindProperty(properties, "PriceType");
             if (propertyByName != null && propertyByName != null && propertyByName.Value is int)
             {
                 priceType = (PriceType)(int)propertyByName.Value;
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "MinBarCount");
+            propertyByName = DynProperty.FindProperty(properties, "MinBarCount");
             if (propertyByName != null && propertyByName != null && propertyByName.Value is int)
             {
                 minBarCount = (int)propertyByName.Value;
             }
             // Recalculation is flagged on every callback, whether or not any value changed.
             needsRecalculation = true;
-            propertyByName = DynProperty.getPropertyByName(properties, "LableColors");
+            propertyByName = DynProperty.FindProperty(properties, "LableColors");
             if (propertyByName != null && propertyByName.Value is PairColor)
             {
                 Color color1 = ((PairColor)propertyByName.Value).Color1;
@@ -292,12 +292,12 @@ namespace ChartTools
             }
             // A "FontColor" or "billet.backgr" entry overrides the matching half of the label
             // colour pair applied just above.
-            propertyByName = DynProperty.getPropertyByName(properties, "FontColor");
+            propertyByName = DynProperty.FindProperty(properties, "FontColor");
             if (propertyByName != null)
             {
                 BilletForeColor = Color.FromArgb((int)propertyByName.Value);
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "billet.backgr");
+            propertyByName = DynProperty.FindProperty(properties, "billet.backgr");
             if (propertyByName != null)
             {
                 BilletBackColor = Color.FromArgb((int)propertyByName.Value);

@@ -77,7 +77,7 @@ namespace ChartTools
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            DynProperty p = DynProperty.getPropertyByName(properties, "property.chart.tools.back");
+            DynProperty p = DynProperty.FindProperty(properties, "property.chart.tools.back");
             if (p != null)
             {
                 // Values that are not a LineStyle are ignored, which leaves both the colour and

@@ -51,7 +51,7 @@ namespace ChartTools
 				ArrayList arrayList = base.Properties;
 				// The stick-to option is moved to the hidden group, not removed, so lists that
 				// keep hidden entries still carry it.
-				DynProperty propertyByName = DynProperty.getPropertyByName(arrayList, "property.Stick to");
+				DynProperty propertyByName = DynProperty.FindProperty(arrayList, "property.Stick to");
 				
 				if (propertyByName != null)
 				{
@@ -79,9 +79,9 @@ namespace ChartTools
 		{
 			// Values are read back under the same names the Properties getter used, including the
 			// spelling "Corener num"; renaming one side alone loses the edit.
-			CornerCount = (int)DynProperty.getPropValue(prop, "Corener num", CornerCount);
-			XDistance = (int)DynProperty.getPropValue(prop, "XDistance", XDistance);
-			YDistance = (int)DynProperty.getPropValue(prop, "YDistance", YDistance);
+			CornerCount = (int)DynProperty.GetValue(prop, "Corener num", CornerCount);
+			XDistance = (int)DynProperty.GetValue(prop, "XDistance", XDistance);
+			YDistance = (int)DynProperty.GetValue(prop, "YDistance", YDistance);
 			// Own values are applied before the base call, so the base sees the new corner and
 			// offsets.
 			base.callBack(prop);

@@ -49,7 +49,7 @@ namespace ChartTools
                 {
                     for (int i = 0; i < anchorPoints.Length; i++)
                     {
-                        DynProperty dynProperty = DynProperty.getPropertyByName(properties, "Y" + i);
+                        DynProperty dynProperty = DynProperty.FindProperty(properties, "Y" + i);
                         if (dynProperty != null)
                         {
                             dynProperty.EnableEditVariant = true;

@@ -72,13 +72,13 @@ namespace ChartTools
         {
             base.callBack(properties);
 
-            DynProperty p = DynProperty.getPropertyByName(properties, "Show Full Arc");
+            DynProperty p = DynProperty.FindProperty(properties, "Show Full Arc");
             if (p != null)
             {
                 ShowFullArc = (bool)p.Value;
             }
 
-            p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.font");
+            p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.font");
 
             if (p != null)
             {
@@ -86,7 +86,7 @@ namespace ChartTools
             }
 
             // Color1 becomes the label text colour and Color2 the label background.
-            p = DynProperty.getPropertyByName(properties, "LableColors");
+            p = DynProperty.FindProperty(properties, "LableColors");
             if (p != null)
             {
                 if (p.Value is PairColor)
@@ -97,14 +97,14 @@ namespace ChartTools
                 }
             }
 
-            p = DynProperty.getPropertyByName(properties, "chart.tools.label.labelLocation");
+            p = DynProperty.FindProperty(properties, "chart.tools.label.labelLocation");
             // The type check keeps an unexpected value type from changing the label location.
             if (p != null && p.Value is int)
             {
                 this.PricesLocation = (LabelLocation)((int)p.Value);
             }
 
-            p = DynProperty.getPropertyByName(properties, "chart.tools.FibArc.dataFormat");
+            p = DynProperty.FindProperty(properties, "chart.tools.FibArc.dataFormat");
             if (p != null)
             {
                 if (p.Value is int)
@@ -115,13 +115,13 @@ namespace ChartTools
 
             // This runs after "LableColors", so the background colour set here replaces the one
             // taken from the pair.
-            p = DynProperty.getPropertyByName(properties, "billet.backgr");
+            p = DynProperty.FindProperty(properties, "billet.backgr");
             if (p != null)
             {
                 BilletBackColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
 
-            p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.fontcolor");
+            p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
             if (p != null)
             {
                 BilletForeColor = System.Drawing.Color.FromArgb((int)p.Value);

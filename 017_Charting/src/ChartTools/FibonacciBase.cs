@@ -181,7 +181,7 @@ namespace ChartTools
             }
             // Levels are rebuilt only when level entries exist or the IsFibbonacci marker is
             // present. A marker with no levels clears them all.
-            if (list.Count <= 0 && DynProperty.getPropertyByName(properties, "IsFibbonacci") == null)
+            if (list.Count <= 0 && DynProperty.FindProperty(properties, "IsFibbonacci") == null)
             {
                 return;
             }

@@ -58,14 +58,14 @@ namespace ChartTools
         {
             base.callBack(properties);
 
-            DynProperty p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.font");
+            DynProperty p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.font");
 
             if (p != null)
             {
                 LabelFont = (System.Drawing.Font)p.Value;
             }
 
-            p = DynProperty.getPropertyByName(properties, "LableColors");
+            p = DynProperty.FindProperty(properties, "LableColors");
             if (p != null)
             {
                 if (p.Value is PairColor)
@@ -76,14 +76,14 @@ namespace ChartTools
                 }
             }
 
-            p = DynProperty.getPropertyByName(properties, "chart.tools.label.labelLocation");
+            p = DynProperty.FindProperty(properties, "chart.tools.label.labelLocation");
             if (p != null && p.Value is int)
             {
                 this.PricesLocation = (LabelLocation)((int)p.Value);
             }
 
             // The data format uses an ellipse-specific key and enum, unlike the arc's LabelMode.
-            p = DynProperty.getPropertyByName(properties, "chart.tools.FibEllipses.dataFormat");
+            p = DynProperty.FindProperty(properties, "chart.tools.FibEllipses.dataFormat");
             if (p != null)
             {
                 if (p.Value is int)
@@ -93,13 +93,13 @@ namespace ChartTools
             }
 
             // This runs after the colour pair, so this value wins for the background.
-            p = DynProperty.getPropertyByName(properties, "billet.backgr");
+            p = DynProperty.FindProperty(properties, "billet.backgr");
             if (p != null)
             {
                 BilletBackColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
 
-            p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.fontcolor");
+            p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
             if (p != null)
             {
                 BilletForeColor = System.Drawing.Color.FromArgb((int)p.Value);

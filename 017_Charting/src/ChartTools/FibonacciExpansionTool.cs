@@ -82,13 +82,13 @@ namespace ChartTools
         {
             base.callBack(properties);
 
-            DynProperty p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.fontcolor");
+            DynProperty p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
             if (p != null)
             {
                 BilletForeColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
 
-            p = DynProperty.getPropertyByName(properties, "property.Ray style");
+            p = DynProperty.FindProperty(properties, "property.Ray style");
 
             if (p != null)
             {
@@ -101,20 +101,20 @@ namespace ChartTools
 
             RayMode = ChartDrawingTool.ReadRayMode(properties);
 
-            p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.font");
+            p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.font");
 
             if (p != null)
             {
                 LabelFont = (System.Drawing.Font)p.Value;
             }
 
-            p = DynProperty.getPropertyByName(properties, "billet.backgr");
+            p = DynProperty.FindProperty(properties, "billet.backgr");
             if (p != null)
             {
                 BilletBackColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
 
-            p = DynProperty.getPropertyByName(properties, "fib.display.variants");
+            p = DynProperty.FindProperty(properties, "fib.display.variants");
             if (p != null)
             {
                 if (p.Value is int)
@@ -123,7 +123,7 @@ namespace ChartTools
                 }
             }
 
-            p = DynProperty.getPropertyByName(properties, "LableColors");
+            p = DynProperty.FindProperty(properties, "LableColors");
             if (p != null)
             {
                 if (p.Value is PairColor)
@@ -134,14 +134,14 @@ namespace ChartTools
                 }
             }
 
-            p = DynProperty.getPropertyByName(properties, "chart.tools.label.labelLocation");
+            p = DynProperty.FindProperty(properties, "chart.tools.label.labelLocation");
             if (p != null && p.Value is int)
             {
                 this.PricesLocation = (App.Charts.Drawings.LabelLocation)((int)p.Value);
             }
 
             // This repeats the earlier background read, so that it runs after "LableColors".
-            p = DynProperty.getPropertyByName(properties, "billet.backgr");
+            p = DynProperty.FindProperty(properties, "billet.backgr");
             if (p != null)
             {
                 BilletBackColor = System.Drawing.Color.FromArgb((int)p.Value);
@@ -149,7 +149,7 @@ namespace ChartTools
 
             // This re-read after the colour pair keeps the explicit font colour as the final text
             // colour.
-            p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.fontcolor");
+            p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
             if (p != null)
             {
                 BilletForeColor = System.Drawing.Color.FromArgb((int)p.Value);

@@ -55,14 +55,14 @@ namespace ChartTools
         {
             base.callBack(properties);
 
-            DynProperty p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.font");
+            DynProperty p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.font");
 
             if (p != null)
             {
                 LabelFont = (System.Drawing.Font)p.Value;
             }
 
-            p = DynProperty.getPropertyByName(properties, "LableColors");
+            p = DynProperty.FindProperty(properties, "LableColors");
             if (p != null)
             {
                 if (p.Value is PairColor)
@@ -72,7 +72,7 @@ namespace ChartTools
                     BilletBackColor = Second;
                 }
             }
-            p = DynProperty.getPropertyByName(properties, "chart.tools.FibFan.DataFormat");
+            p = DynProperty.FindProperty(properties, "chart.tools.FibFan.DataFormat");
             if (p != null)
             {
                 if (p.Value is int)
@@ -81,12 +81,12 @@ namespace ChartTools
                 }
             }
             // This overrides the foreground colour taken from the pair above.
-            p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.fontcolor");
+            p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
             if (p != null)
             {
                 BilletForeColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
-            p = DynProperty.getPropertyByName(properties, "billet.backgr");
+            p = DynProperty.FindProperty(properties, "billet.backgr");
             if (p != null)
             {
                 BilletBackColor = System.Drawing.Color.FromArgb((int)p.Value);

@@ -58,7 +58,7 @@ namespace ChartTools
         {
             base.callBack(properties);
 
-            DynProperty p = DynProperty.getPropertyByName(properties, "property.Ray style");
+            DynProperty p = DynProperty.FindProperty(properties, "property.Ray style");
 
             if (p != null)
             {
@@ -68,7 +68,7 @@ namespace ChartTools
                     this.StyleRay = (int)p.Value;
             }
 
-            p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.font");
+            p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.font");
 
             if (p != null)
             {
@@ -77,7 +77,7 @@ namespace ChartTools
 
             RayMode = ChartDrawingTool.ReadRayMode(properties);
 
-            p = DynProperty.getPropertyByName(properties, "fib.display.variants");
+            p = DynProperty.FindProperty(properties, "fib.display.variants");
             if (p != null)
             {
                 if (p.Value is int)
@@ -85,7 +85,7 @@ namespace ChartTools
                     this.DataDisplayVariant = (FibVariants)((int)p.Value);
                 }
             }
-            p = DynProperty.getPropertyByName(properties, "LableColors");
+            p = DynProperty.FindProperty(properties, "LableColors");
             if (p != null)
             {
                 if (p.Value is PairColor)
@@ -97,17 +97,17 @@ namespace ChartTools
             }
             // These reads come after "LableColors", so the explicit background and font colours
             // win.
-            p = DynProperty.getPropertyByName(properties, "billet.backgr");
+            p = DynProperty.FindProperty(properties, "billet.backgr");
             if (p != null)
             {
                 BilletBackColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
-            p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.fontcolor");
+            p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
             if (p != null)
             {
                 BilletForeColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
-            p = DynProperty.getPropertyByName(properties, "chart.tools.label.labelLocation");
+            p = DynProperty.FindProperty(properties, "chart.tools.label.labelLocation");
             if (p != null && p.Value is int)
             {
                 this.FiboLabelLocation = (App.Charts.Drawings.LabelLocation)((int)p.Value);

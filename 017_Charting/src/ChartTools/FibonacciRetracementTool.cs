@@ -76,14 +76,14 @@ namespace ChartTools
         {
             base.callBack(properties);
 
-            DynProperty p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.font");
+            DynProperty p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.font");
 
             if (p != null)
             {
                 LabelFont = (System.Drawing.Font)p.Value;
             }
 
-            p = DynProperty.getPropertyByName(properties, "property.Ray style");
+            p = DynProperty.FindProperty(properties, "property.Ray style");
 
             if (p != null)
             {
@@ -95,7 +95,7 @@ namespace ChartTools
 
             RayMode = ChartDrawingTool.ReadRayMode(properties);
 
-            p = DynProperty.getPropertyByName(properties, "fib.display.variants");
+            p = DynProperty.FindProperty(properties, "fib.display.variants");
             if (p != null)
             {
                 if (p.Value is int)
@@ -103,7 +103,7 @@ namespace ChartTools
                     this.DataDisplayVariant = (FibVariants)((int)p.Value);
                 }
             }
-            p = DynProperty.getPropertyByName(properties, "LableColors");
+            p = DynProperty.FindProperty(properties, "LableColors");
             if (p != null)
             {
                 if (p.Value is PairColor)
@@ -113,18 +113,18 @@ namespace ChartTools
                     BilletBackColor = Second;
                 }
             }
-            p = DynProperty.getPropertyByName(properties, "chart.tools.label.labelLocation");
+            p = DynProperty.FindProperty(properties, "chart.tools.label.labelLocation");
             if (p != null && p.Value is int)
             {
                 this.PricesLocation = (App.Charts.Drawings.LabelLocation)((int)p.Value);
             }
             // This runs after "LableColors", so it overrides the pair's background colour.
-            p = DynProperty.getPropertyByName(properties, "chart.tools.fibretr.billet.backgr");
+            p = DynProperty.FindProperty(properties, "chart.tools.fibretr.billet.backgr");
             if (p != null)
             {
                 BilletBackColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
-            p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.fontcolor");
+            p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
             if (p != null)
             {
                 BilletForeColor = System.Drawing.Color.FromArgb((int)p.Value);

@@ -45,14 +45,14 @@ namespace ChartTools
         {
             base.callBack(properties);
 
-            DynProperty p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.font");
+            DynProperty p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.font");
 
             if (p != null)
             {
                 LabelFont = (System.Drawing.Font)p.Value;
             }
 
-            p = DynProperty.getPropertyByName(properties, "LableColors");
+            p = DynProperty.FindProperty(properties, "LableColors");
             if (p != null)
             {
                 if (p.Value is PairColor)
@@ -63,25 +63,25 @@ namespace ChartTools
                 }
             }
 
-            p = DynProperty.getPropertyByName(properties, "chart.tools.label.labelLocation");
+            p = DynProperty.FindProperty(properties, "chart.tools.label.labelLocation");
             if (p != null && p.Value is int)
             {
                 this.PricesLocation = (App.Charts.Drawings.LabelLocation)((int)p.Value);
             }
 
-            p = DynProperty.getPropertyByName(properties, "billet.backgr");
+            p = DynProperty.FindProperty(properties, "billet.backgr");
             if (p != null)
             {
                 BilletBackColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
 
-            p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.fontcolor");
+            p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
             if (p != null)
             {
                 BilletForeColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
 
-            p = DynProperty.getPropertyByName(properties, "chart.tools.FibTga.datatFormat");
+            p = DynProperty.FindProperty(properties, "chart.tools.FibTga.datatFormat");
             if (p != null)
             {
                 if (p.Value is int)

@@ -60,7 +60,7 @@ namespace ChartTools
                 {
                     for (int i = 0; i < ResultPrice.Length; i++)
                     {
-                        p = DynProperty.getPropertyByName(res, "Y" + i.ToString());
+                        p = DynProperty.FindProperty(res, "Y" + i.ToString());
                         if (p != null)
                         {
                             p.EnableEditVariant = true;

@@ -48,14 +48,14 @@ namespace ChartTools
         {
             base.callBack(properties);
 
-            DynProperty p = DynProperty.getPropertyByName(properties, "chart.drawing.font");
+            DynProperty p = DynProperty.FindProperty(properties, "chart.drawing.font");
 
             if (p != null)
             {
                 LabelFont = (System.Drawing.Font)p.Value;
             }
 
-            p = DynProperty.getPropertyByName(properties, "LableColors");
+            p = DynProperty.FindProperty(properties, "LableColors");
             if (p != null)
             {
                 if (p.Value is PairColor)
@@ -66,7 +66,7 @@ namespace ChartTools
                 }
             }
 
-            p = DynProperty.getPropertyByName(properties, "chart.tools.GannFan.DataFormat");
+            p = DynProperty.FindProperty(properties, "chart.tools.GannFan.DataFormat");
             if (p != null)
             {
                 if (p.Value is int)
@@ -76,13 +76,13 @@ namespace ChartTools
             }
 
             // This runs after the colour pair, so it replaces the foreground colour taken from it.
-            p = DynProperty.getPropertyByName(properties, "property.chart.tools.fibretr.fontcolor");
+            p = DynProperty.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
             if (p != null)
             {
                 BilletForeColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
 
-            p = DynProperty.getPropertyByName(properties, "billet.backgr");
+            p = DynProperty.FindProperty(properties, "billet.backgr");
             if (p != null)
             {
                 BilletBackColor = System.Drawing.Color.FromArgb((int)p.Value);

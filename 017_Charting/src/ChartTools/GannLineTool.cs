@@ -57,7 +57,7 @@ namespace ChartTools
             base.callBack(properties);
 
             // The value is cast straight to bool, so this key must always carry a bool.
-            DynProperty p = DynProperty.getPropertyByName(properties, "chart.tools.mirrored");
+            DynProperty p = DynProperty.FindProperty(properties, "chart.tools.mirrored");
             if (p != null)
                 Reflected = (bool)p.Value;
         }

@@ -80,11 +80,11 @@ namespace ChartTools
                 DynProperty p = null;
 				ArrayList al = base.Properties;
 				
-				p=DynProperty.getPropertyByName(al,"FillColor");
+				p=DynProperty.FindProperty(al,"FillColor");
 				if(p!=null)
 					p.PropertyComment=Localizer.GetString("property.chart.ppz.TopArea");
 
-				p=DynProperty.getPropertyByName(al,"PriceResponseTime");
+				p=DynProperty.FindProperty(al,"PriceResponseTime");
 				if(p!=null)
 					p.Group="property.hidden";
 
@@ -102,7 +102,7 @@ namespace ChartTools
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            DynProperty rp = DynProperty.getPropertyByName(properties, "FillTopColor");
+            DynProperty rp = DynProperty.FindProperty(properties, "FillTopColor");
             if (rp != null)
                 FillTopColor = Color.FromArgb((int)rp.Value);
         }

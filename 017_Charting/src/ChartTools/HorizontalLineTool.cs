@@ -51,19 +51,19 @@ namespace ChartTools
         {
             base.callBack(properties);
 
-            DynProperty p = DynProperty.getPropertyByName(properties, "property.HorizontalLine.LeftRay");
+            DynProperty p = DynProperty.FindProperty(properties, "property.HorizontalLine.LeftRay");
 
             if (p != null)
                 LeftRay = (bool)p.Value;
 
-            p = DynProperty.getPropertyByName(properties, "chart.drawing.font");
+            p = DynProperty.FindProperty(properties, "chart.drawing.font");
 
             if (p != null)
             {
                 LabelFont = (System.Drawing.Font)p.Value;
             }
 
-            p = DynProperty.getPropertyByName(properties, "property.Ray style");
+            p = DynProperty.FindProperty(properties, "property.Ray style");
 
             if (p != null)
             {
@@ -74,7 +74,7 @@ namespace ChartTools
                     this.StyleRay = (int)p.Value;
             }
 
-            p = DynProperty.getPropertyByName(properties, "LableColors");
+            p = DynProperty.FindProperty(properties, "LableColors");
             if (p != null)
             {
                 if (p.Value is PairColor)
@@ -85,13 +85,13 @@ namespace ChartTools
                 }
             }
 
-            p = DynProperty.getPropertyByName(properties, "chart.tools.label.labelLocation");
+            p = DynProperty.FindProperty(properties, "chart.tools.label.labelLocation");
             if (p != null && p.Value is int)
             {
                 this.PricesLocation = (App.Charts.Drawings.LabelLocation)((int)p.Value);
             }
 
-            p = DynProperty.getPropertyByName(properties, "property.HorizontalLine.DataFormat");
+            p = DynProperty.FindProperty(properties, "property.HorizontalLine.DataFormat");
             if (p != null)
             {
                 if (p.Value is int)
@@ -100,14 +100,14 @@ namespace ChartTools
                 }
             }
 
-            p = DynProperty.getPropertyByName(properties, "billet.backgr");
+            p = DynProperty.FindProperty(properties, "billet.backgr");
             if (p != null)
             {
                 BilletBackColor = System.Drawing.Color.FromArgb((int)p.Value);
             }
 
             // This runs after the colour pair, so it sets the final text colour.
-            p = DynProperty.getPropertyByName(properties, "chart.drawing.fontColor");
+            p = DynProperty.FindProperty(properties, "chart.drawing.fontColor");
             if (p != null)
             {
                 BilletForeColor = System.Drawing.Color.FromArgb((int)p.Value);

@@ -122,13 +122,13 @@ namespace ChartTools
         {
             base.callBack(properties);
 
-            DynProperty p = DynProperty.getPropertyByName(properties, "Font Color");
+            DynProperty p = DynProperty.FindProperty(properties, "Font Color");
             if (p != null)
             {
                 BilletForeColor = Color.FromArgb((int)p.Value);
             }
 
-            p = DynProperty.getPropertyByName(properties, "Font");
+            p = DynProperty.FindProperty(properties, "Font");
 
             if (p != null)
             {

@@ -59,7 +59,7 @@ namespace ChartTools
 		public override void callBack(ArrayList properties)
 		{
 			base.callBack(properties);
-			DynProperty propertyByName = DynProperty.getPropertyByName(properties, "property.Ray style");
+			DynProperty propertyByName = DynProperty.FindProperty(properties, "property.Ray style");
 			// The ray style can come back either as a style object or as a bare int; both are
 			// handled.
 			if (propertyByName != null)

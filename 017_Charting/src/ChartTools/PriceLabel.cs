@@ -65,18 +65,18 @@ namespace ChartTools
 		public override void callBack(ArrayList properties)
 		{
 			base.callBack(properties);
-			DynProperty propertyByName = DynProperty.getPropertyByName(properties, "property.borderColor");
+			DynProperty propertyByName = DynProperty.FindProperty(properties, "property.borderColor");
 			// Null values are skipped so an empty editor field leaves the current colours alone.
 			if (propertyByName != null && propertyByName.Value != null)
 			{
 				Color = Color.FromArgb((int)propertyByName.Value);
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "Font");
+			propertyByName = DynProperty.FindProperty(properties, "Font");
 			if (propertyByName != null)
 			{
 				font = (Font)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "property.LabelColors");
+			propertyByName = DynProperty.FindProperty(properties, "property.LabelColors");
 			if (propertyByName != null && propertyByName.Value != null)
 			{
 				// Color1 goes to the text fore colour and Color2 to the background, the order the

@@ -151,7 +151,7 @@ namespace ChartTools
 				arrayList.Add(value);
 
 
-				value = DynProperty.getPropertyByName(arrayList, "Line");
+				value = DynProperty.FindProperty(arrayList, "Line");
 				if (value != null)
 				{
 					value.Group = "property.hidden";
@@ -162,7 +162,7 @@ namespace ChartTools
 				{
 					for (int i = 0; i < points.Length; i++)
 					{
-						value = DynProperty.getPropertyByName(arrayList, "Y" + i);
+						value = DynProperty.FindProperty(arrayList, "Y" + i);
 						if (value != null)
 						{
 							value.EnableEditVariant = true;
@@ -185,48 +185,48 @@ namespace ChartTools
 			// The base is applied first, so the values below override whatever the base set on
 			// this tool.
 			base.callBack(properties);
-			DynProperty propertyByName = DynProperty.getPropertyByName(properties, "PPZHeight");
+			DynProperty propertyByName = DynProperty.FindProperty(properties, "PPZHeight");
 			if (propertyByName != null)
 			{
 				zoneHeight = (int)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "PriceResponseTime");
+			propertyByName = DynProperty.FindProperty(properties, "PriceResponseTime");
 			if (propertyByName != null)
 			{
 				priceResponseTime = (int)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "PriceActionValue");
+			propertyByName = DynProperty.FindProperty(properties, "PriceActionValue");
 			if (propertyByName != null)
 			{
 				priceActionValue = (int)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "ControlPoints");
+			propertyByName = DynProperty.FindProperty(properties, "ControlPoints");
 			if (propertyByName != null)
 			{
 				controlPointsCount = (int)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "FractalDimension");
+			propertyByName = DynProperty.FindProperty(properties, "FractalDimension");
 			if (propertyByName != null)
 			{
 				fractalDimension = (int)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "PriceType");
+			propertyByName = DynProperty.FindProperty(properties, "PriceType");
 			if (propertyByName != null)
 			{
 				// Convert is used because the combo may hand back a boxed type other than int.
 				priceType = (ZonePriceType)Convert.ToInt32(propertyByName.Value);
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "FillColor");
+			propertyByName = DynProperty.FindProperty(properties, "FillColor");
 			if (propertyByName != null)
 			{
 				FillColor = Color.FromArgb((int)propertyByName.Value);
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "ShowControlPoints");
+			propertyByName = DynProperty.FindProperty(properties, "ShowControlPoints");
 			if (propertyByName != null)
 			{
 				showControlPoints = (bool)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "LableColors");
+			propertyByName = DynProperty.FindProperty(properties, "LableColors");
 			// Color1 is the fore colour and Color2 the back colour, matching the pair built in
 			// Properties.
 			if (propertyByName != null && propertyByName.Value is PairColor)
@@ -238,7 +238,7 @@ namespace ChartTools
 			}
 			// A billet.backgr entry, when present, is applied after the pair and wins for the back
 			// colour.
-			propertyByName = DynProperty.getPropertyByName(properties, "billet.backgr");
+			propertyByName = DynProperty.FindProperty(properties, "billet.backgr");
 			if (propertyByName != null)
 			{
 				BilletBackColor = Color.FromArgb((int)propertyByName.Value);

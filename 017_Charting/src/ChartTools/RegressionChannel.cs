@@ -149,7 +149,7 @@ namespace ChartTools
 			{
 				DynProperty value = null;
 				ArrayList arrayList = base.Properties;
-				value = DynProperty.getPropertyByName(arrayList, "Line");
+				value = DynProperty.FindProperty(arrayList, "Line");
 				if (value != null)
 				{
 					value.PropertyComment = Localization.Localizer.GetString("property.chart.regression.RegressionLine");
@@ -207,23 +207,23 @@ namespace ChartTools
 		public override void callBack(ArrayList properties)
 		{
 			base.callBack(properties);
-			DynProperty propertyByName = DynProperty.getPropertyByName(properties, "UpperDeviation");
+			DynProperty propertyByName = DynProperty.FindProperty(properties, "UpperDeviation");
 			if (propertyByName != null)
 			{
 				upperDeviation = (int)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "LowerDeviation");
+			propertyByName = DynProperty.FindProperty(properties, "LowerDeviation");
 			if (propertyByName != null)
 			{
 				lowerDeviation = (int)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "PriceType");
+			propertyByName = DynProperty.FindProperty(properties, "PriceType");
 			// Only a boxed int is accepted; any other value type leaves the price type unchanged.
 			if (propertyByName != null && propertyByName.Value is int)
 			{
 				priceType = (PriceType)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "UpLine");
+			propertyByName = DynProperty.FindProperty(properties, "UpLine");
 			if (propertyByName != null)
 			{
 				Localization.LineStyle obj = propertyByName.Value as Localization.LineStyle;
@@ -236,7 +236,7 @@ namespace ChartTools
 					Utils.SetDashStyle(upPen, obj.Style);
 				}
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "DownLine");
+			propertyByName = DynProperty.FindProperty(properties, "DownLine");
 			if (propertyByName != null)
 			{
 				Localization.LineStyle obj = propertyByName.Value as Localization.LineStyle;
@@ -247,12 +247,12 @@ namespace ChartTools
 					Utils.SetDashStyle(downPen, obj.Style);
 				}
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "AreaTop");
+			propertyByName = DynProperty.FindProperty(properties, "AreaTop");
 			if (propertyByName != null)
 			{
 				TopFillColor = Color.FromArgb((int)propertyByName.Value);
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "AreaBottom");
+			propertyByName = DynProperty.FindProperty(properties, "AreaBottom");
 			if (propertyByName != null)
 			{
 				BottomFillColor = Color.FromArgb((int)propertyByName.Value);

@@ -84,14 +84,14 @@ namespace ChartTools
 		public override void callBack(ArrayList properties)
 		{
 			base.callBack(properties);
-			DynProperty propertyByName = DynProperty.getPropertyByName(properties, "property.MarkIcon");
+			DynProperty propertyByName = DynProperty.FindProperty(properties, "property.MarkIcon");
 			if (propertyByName != null)
 			{
 				MarkIcon = Convert.ToInt32(propertyByName.Value);
 			}
 			// A Symbol entry is also read and, when both are present, wins because it is applied
 			// last.
-			propertyByName = DynProperty.getPropertyByName(properties, "Symbol");
+			propertyByName = DynProperty.FindProperty(properties, "Symbol");
 			if (propertyByName != null)
 			{
 				MarkIcon = Convert.ToInt32(propertyByName.Value);

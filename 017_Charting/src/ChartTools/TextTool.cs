@@ -100,17 +100,17 @@ namespace ChartTools
 		{
 			// The base runs first, so font, colour and text edits here take precedence.
 			base.callBack(properties);
-			DynProperty propertyByName = DynProperty.getPropertyByName(properties, "Font");
+			DynProperty propertyByName = DynProperty.FindProperty(properties, "Font");
 			if (propertyByName != null)
 			{
 				font = (Font)propertyByName.Value;
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "Font Color");
+			propertyByName = DynProperty.FindProperty(properties, "Font Color");
 			if (propertyByName != null)
 			{
 				Color = Color.FromArgb((int)propertyByName.Value);
 			}
-			propertyByName = DynProperty.getPropertyByName(properties, "chart.tools.Text");
+			propertyByName = DynProperty.FindProperty(properties, "chart.tools.Text");
 			if (propertyByName != null)
 			{
 				// A null value makes the text null, since it is cast without a check.

@@ -43,7 +43,7 @@ namespace ChartTools
 				if(points!=null)
 				for(int i=0;i<points.Length;i++)
 				{
-					p = DynProperty.getPropertyByName(al,"Y"+i);
+					p = DynProperty.FindProperty(al,"Y"+i);
 					if(p!=null)
 						p.EnableEditVariant = true;
 				}

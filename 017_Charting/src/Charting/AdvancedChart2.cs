@@ -2455,7 +2455,7 @@ namespace Charting
 			bool wasUpdatable = IsHistoryUpdatable;
 			try
 			{
-				DynProperty propertyByName = DynProperty.getPropertyByName(v, "ID");
+				DynProperty propertyByName = DynProperty.FindProperty(v, "ID");
 				long result;
 				// A stored ID is adopted only outside template loading and only when no other
 				// chart holds it. Otherwise the generated ID is kept, so two charts never share an
@@ -2465,12 +2465,12 @@ namespace Charting
 					usedChartIds.Add(result);
 					ChartID = result;
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "property.Backgr");
+				propertyByName = DynProperty.FindProperty(v, "property.Backgr");
 				if (propertyByName != null && propertyByName.Value != null)
 				{
 					BackgroundColor = ColorSerializer.FromInt((int)propertyByName.Value);
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "property.Backgr. Image");
+				propertyByName = DynProperty.FindProperty(v, "property.Backgr. Image");
 				if (propertyByName != null && propertyByName.Value != null && propertyByName.Value.ToString() != string.Empty)
 				{
 					BackgroundImagePath = propertyByName.Value.ToString();
@@ -2479,42 +2479,42 @@ namespace Charting
 				{
 					BackgroundImagePath = string.Empty;
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "relativeScaleType");
+				propertyByName = DynProperty.FindProperty(v, "relativeScaleType");
 				if (propertyByName != null && propertyByName.Value != null)
 				{
 					chartSettings.ScaleMode = (PriceDisplayMode)int.Parse(propertyByName.Value.ToString());
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "relativeCalcType");
+				propertyByName = DynProperty.FindProperty(v, "relativeCalcType");
 				if (propertyByName != null && propertyByName.Value != null)
 				{
 					chartSettings.RelativeCalcType = (RelativeCalculationType)int.Parse(propertyByName.Value.ToString());
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "logBase");
+				propertyByName = DynProperty.FindProperty(v, "logBase");
 				if (propertyByName != null && propertyByName.Value != null)
 				{
 					chartSettings.LogScale.LogBase = (double)propertyByName.Value;
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "autoYScale");
+				propertyByName = DynProperty.FindProperty(v, "autoYScale");
 				if (propertyByName != null && propertyByName.Value != null)
 				{
 					actionProcessor.ProcessAdvancedChartAction(MenuItemFactory.Create(Convert.ToBoolean(Convert.ToInt32(propertyByName.Value)) ? MenuItemKind.AutoScaleOn : MenuItemKind.AutoScaleOff, mainWindow, true), false);
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "xScale");
+				propertyByName = DynProperty.FindProperty(v, "xScale");
 				if (propertyByName != null && propertyByName.Value != null)
 				{
 					mainWindow.BarSpacing = (double)propertyByName.Value;
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "Level2OnChartVisibility");
+				propertyByName = DynProperty.FindProperty(v, "Level2OnChartVisibility");
 				if (propertyByName?.Value != null)
 				{
 					Level2OnChartVisible = (bool)propertyByName.Value;
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "VolumeDotsOnChartVisibility");
+				propertyByName = DynProperty.FindProperty(v, "VolumeDotsOnChartVisibility");
 				if (propertyByName?.Value != null)
 				{
 					VolumeDotsOnChartVisible = (bool)propertyByName.Value;
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "FitHighLow");
+				propertyByName = DynProperty.FindProperty(v, "FitHighLow");
 				if (propertyByName != null && propertyByName.Value != null)
 				{
 					HighLowOverlay highLow = mainWindow.FirstRenderer<HighLowOverlay>();
@@ -2523,22 +2523,22 @@ namespace Charting
 						highLow.UseInAutoscale = (bool)propertyByName.Value;
 					}
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "FitIndicator");
+				propertyByName = DynProperty.FindProperty(v, "FitIndicator");
 				if (propertyByName != null && propertyByName.Value != null)
 				{
 					mainWindow.IndicatorScaleOptions.FitIndicators = (bool)propertyByName.Value;
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "FitOrders");
+				propertyByName = DynProperty.FindProperty(v, "FitOrders");
 				if (propertyByName != null && propertyByName.Value != null)
 				{
 					visualTrading.UseInAutoscale = (bool)propertyByName.Value;
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "FitDrawings");
+				propertyByName = DynProperty.FindProperty(v, "FitDrawings");
 				if (propertyByName != null && propertyByName.Value != null)
 				{
 					mainWindow.DrawingTools.UseInAutoscale = (bool)propertyByName.Value;
 				}
-				propertyByName = DynProperty.getPropertyByName(v, "RecenterChart");
+				propertyByName = DynProperty.FindProperty(v, "RecenterChart");
 				if (propertyByName != null && propertyByName.Value != null)
 				{
 					mainWindow.RecenterOnPrice = (bool)propertyByName.Value;
@@ -2582,13 +2582,13 @@ namespace Charting
 					{
 						if (i >= 1)
 						{
-							propertyByName = DynProperty.getPropertyByName(v, "Windows[" + i + "].Collapsed");
+							propertyByName = DynProperty.FindProperty(v, "Windows[" + i + "].Collapsed");
 							if (propertyByName != null)
 							{
 								layout.Windows[i].Collapsed = (bool)propertyByName.Value;
 							}
 						}
-						propertyByName = DynProperty.getPropertyByName(v, "Windows[" + i + "].HeightKoef");
+						propertyByName = DynProperty.FindProperty(v, "Windows[" + i + "].HeightKoef");
 						if (propertyByName != null)
 						{
 							layout.Windows[i].ChartScale = (double)propertyByName.Value;
@@ -2596,32 +2596,32 @@ namespace Charting
 					}
 					priceGrid.callBack(v);
 					timeScaleSettings.callBack(v);
-					propertyByName = DynProperty.getPropertyByName(v, "property.Volume.UseTicksData");
+					propertyByName = DynProperty.FindProperty(v, "property.Volume.UseTicksData");
 					if (propertyByName != null)
 					{
 						chartSettings.UseTickData = (bool)propertyByName.Value;
 					}
-					propertyByName = DynProperty.getPropertyByName(v, "property.Volume.CustomAmount");
+					propertyByName = DynProperty.FindProperty(v, "property.Volume.CustomAmount");
 					if (propertyByName != null)
 					{
 						chartSettings.CustomVolumeAmount = (double)propertyByName.Value;
 					}
-					propertyByName = DynProperty.getPropertyByName(v, "property.Volume.ResultType");
+					propertyByName = DynProperty.FindProperty(v, "property.Volume.ResultType");
 					if (propertyByName != null)
 					{
 						chartSettings.VolumeResultType = (VolumeMode)propertyByName.Value;
 					}
-					propertyByName = DynProperty.getPropertyByName(v, "property.VolumeProfile.Active");
+					propertyByName = DynProperty.FindProperty(v, "property.VolumeProfile.Active");
 					if (propertyByName != null)
 					{
 						VolumeProfileVisible = (bool)propertyByName.Value;
 					}
-					propertyByName = DynProperty.getPropertyByName(v, "property.VolumeProfile.DockingSelector");
+					propertyByName = DynProperty.FindProperty(v, "property.VolumeProfile.DockingSelector");
 					if (propertyByName != null)
 					{
 						volumeProfileDocking = (DockStyle)(int)propertyByName.Value;
 					}
-					propertyByName = DynProperty.getPropertyByName(v, "property.VolumeProfile.FontColor");
+					propertyByName = DynProperty.FindProperty(v, "property.VolumeProfile.FontColor");
 					if (propertyByName != null)
 					{
 						Color fontColor = (Color)(rightVolumeProfile.FontColor = (fillVolumeProfile.FontColor = Color.FromArgb((int)propertyByName.Value)));
@@ -2693,7 +2693,7 @@ namespace Charting
 				xmlElement2.Attributes.Append(XmlHelper.Document.CreateAttribute("name"));
 				xmlElement2.Attributes["name"].Value = ((Processing.IndicatorProcessor)indicator).GetModuleName();
 				ArrayList properties = plot.Properties;
-				DynProperty dynProperty = DynProperty.getPropertyByName(properties, "property.Win num");
+				DynProperty dynProperty = DynProperty.FindProperty(properties, "property.Win num");
 				if (dynProperty != null)
 				{
 					dynProperty.Value = (int)dynProperty.Value - num;

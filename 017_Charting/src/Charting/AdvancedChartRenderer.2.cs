@@ -2644,99 +2644,99 @@ namespace Charting
 		/// </summary>
 		public override void callBack(ArrayList properties)
 		{
-			DynProperty prList = DynProperty.getPropertyByName(properties, "property.Cluster.ShowValueFilter");
+			DynProperty prList = DynProperty.FindProperty(properties, "property.Cluster.ShowValueFilter");
 			if (prList != null)
 			{
 				chartSettings.ClusterShowValueFilter = (bool)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.Operator");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.Operator");
 			if (prList != null)
 			{
 				chartSettings.ClusterVolumeOperator = (ComparingSymbols)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.FilterValue");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.FilterValue");
 			if (prList != null)
 			{
 				chartSettings.ClusterVolumeFilterValue = (double)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.ShowOnlySimilarDelta");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.ShowOnlySimilarDelta");
 			if (prList != null)
 			{
 				chartSettings.ClusterShowOnlySimilarDelta = (bool)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.HighlightMax");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.HighlightMax");
 			if (prList != null)
 			{
 				highlightMaxValue = (bool)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.HighlightMax.Colors");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.HighlightMax.Colors");
 			if (prList != null)
 			{
 				PairColor pairColor = (PairColor)prList.Value;
 				clusterMaxTextColor.SetColor(pairColor.Color1);
 				clusterMaxBackColor.SetColor(pairColor.Color2);
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.BorderBuySellMaxValue.Colors");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.BorderBuySellMaxValue.Colors");
 			if (prList != null)
 			{
 				PairColor pairColor2 = (PairColor)prList.Value;
 				clusterMaxBorderPen.Color = pairColor2.Color1;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.ClusterUpDownColors");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.ClusterUpDownColors");
 			if (prList != null)
 			{
 				PairColor pairColor3 = (PairColor)prList.Value;
 				clusterUpPen.SetColor(pairColor3.Color1);
 				clusterDownPen.SetColor(pairColor3.Color2);
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.DojiColor");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.DojiColor");
 			if (prList != null)
 			{
 				clusterDojiPen.SetColor(Color.FromArgb((int)prList.Value));
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.FontColor");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.FontColor");
 			if (prList != null)
 			{
 				clusterFontColor.SetColor(Color.FromArgb((int)prList.Value));
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.ColorScheme");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.ColorScheme");
 			if (prList != null)
 			{
 				clusterColorScheme = (ColoringScheme)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.ColorScheme.ByDelta.Colors");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.ColorScheme.ByDelta.Colors");
 			if (prList != null)
 			{
 				PairColor pairColor4 = (PairColor)prList.Value;
 				deltaBuyBrush.Color = pairColor4.Color1;
 				deltaSellBrush.Color = pairColor4.Color2;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.ColorScheme.Color");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.ColorScheme.Color");
 			if (prList != null)
 			{
 				volumeSchemeBrush.Color = (tradesSchemeBrush.Color = Color.FromArgb((int)prList.Value));
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.PriceStep");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.PriceStep");
 			if (prList != null)
 			{
 				chartSettings.ClusterPriceStepType = (PriceStepType)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.CustomStep");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.CustomStep");
 			if (prList != null)
 			{
 				chartSettings.ClusterCustomPriceStep = (double)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.Font");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.Font");
 			if (prList != null)
 			{
 				profileFont = (Font)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.PointOfControl");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.PointOfControl");
 			if (prList != null)
 			{
 				chartSettings.PointOfControl = (IChartSettings.PointOfControlType)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.PointOfControlStyle");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.PointOfControlStyle");
 			if (prList != null)
 			{
 				LineStyle lineProperties = (LineStyle)prList.Value;
@@ -2746,17 +2746,17 @@ namespace Charting
 				pocPen = Utils.setPenDashType(pocPen, lineProperties.DashType);
 				pocPen.Width = lineProperties.Width;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.ValueArea");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.ValueArea");
 			if (prList != null)
 			{
 				chartSettings.ValueArea = (IChartSettings.ValueAreaType)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.ValuePercents");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.ValuePercents");
 			if (prList != null)
 			{
 				chartSettings.ValuePercents = (int)(double)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.ValueAreaStyleVertical");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.ValueAreaStyleVertical");
 			if (prList != null)
 			{
 				LineStyle lineProperties2 = (LineStyle)prList.Value;
@@ -2764,7 +2764,7 @@ namespace Charting
 				vaVerticalPen = Utils.setPenDashType(vaVerticalPen, lineProperties2.DashType);
 				vaVerticalPen.Width = lineProperties2.Width;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.ValueAreaStyleHorisontal");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.ValueAreaStyleHorisontal");
 			if (prList != null)
 			{
 				LineStyle lineProperties3 = (LineStyle)prList.Value;
@@ -2772,17 +2772,17 @@ namespace Charting
 				vaHorizontalPen = Utils.setPenDashType(vaHorizontalPen, lineProperties3.DashType);
 				vaHorizontalPen.Width = lineProperties3.Width;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.ColorScheme.GradientColor");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.ColorScheme.GradientColor");
 			if (prList != null)
 			{
 				vaGradientColor = Color.FromArgb((int)prList.Value);
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.ShowSingles");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.ShowSingles");
 			if (prList != null)
 			{
 				chartSettings.ShowSingles = (bool)prList.Value;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.SinglesStyle");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.SinglesStyle");
 			if (prList != null)
 			{
 				LineStyle lineProperties4 = (LineStyle)prList.Value;
@@ -2790,7 +2790,7 @@ namespace Charting
 				singlesPen = Utils.setPenDashType(singlesPen, lineProperties4.DashType);
 				singlesPen.Width = lineProperties4.Width;
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.ColorScheme");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.ColorScheme");
 			if (prList != null)
 			{
 				chartSettings.ColorScheme = (IChartSettings.ProfileColorScheme)prList.Value;
@@ -2798,17 +2798,17 @@ namespace Charting
 				// because the shape of ColorData depends on the scheme.
 				_advancedChart.DataSeries?.RequestVolumeLoad(true);
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.ColorScheme.Color");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.ColorScheme.Color");
 			if (prList != null)
 			{
 				profileTextBrush.Color = Color.FromArgb((int)prList.Value);
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.ColorScheme.VolumeColor");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.ColorScheme.VolumeColor");
 			if (prList != null)
 			{
 				profileVolumeColor = Color.FromArgb((int)prList.Value);
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.MarketProfile.ColorScheme.PairColor.Color");
+			prList = DynProperty.FindProperty(properties, "property.MarketProfile.ColorScheme.PairColor.Color");
 			if (prList != null)
 			{
 				PairColor pairColor5 = (PairColor)prList.Value;
@@ -2817,7 +2817,7 @@ namespace Charting
 			}
 			// Body colours fall back to theme defaults when absent. They also recolour the dot
 			// pens, so Dot mode follows the body colours.
-			object propValue = DynProperty.getPropValue(properties, "property.bodyColor", new PairColor(ThemeProvider.ThemeManager().Colors.Chart_BarsUpColor, ThemeProvider.ThemeManager().Colors.Chart_BarsDownColor));
+			object propValue = DynProperty.GetValue(properties, "property.bodyColor", new PairColor(ThemeProvider.ThemeManager().Colors.Chart_BarsUpColor, ThemeProvider.ThemeManager().Colors.Chart_BarsDownColor));
 			if (propValue is PairColor)
 			{
 				UpBodyBrush = new SolidBrush(((PairColor)propValue).Color1);
@@ -2825,51 +2825,51 @@ namespace Charting
 				dotUpPen.Color = ((PairColor)propValue).Color1;
 				dotDownPen.Color = ((PairColor)propValue).Color2;
 			}
-			propValue = DynProperty.getPropValue(properties, "property.borderColor", new PairColor(ThemeProvider.ThemeManager().Colors.Chart_BarsUpBorderColor, ThemeProvider.ThemeManager().Colors.Chart_BarsDownBorderColor));
+			propValue = DynProperty.GetValue(properties, "property.borderColor", new PairColor(ThemeProvider.ThemeManager().Colors.Chart_BarsUpBorderColor, ThemeProvider.ThemeManager().Colors.Chart_BarsDownBorderColor));
 			if (propValue is PairColor)
 			{
 				upBorderPen = new Pen(((PairColor)propValue).Color1);
 				downBorderPen = new Pen(((PairColor)propValue).Color2);
 			}
-			propValue = DynProperty.getPropValue(properties, "property.wickColor", new PairColor(ThemeProvider.ThemeManager().Colors.Chart_WickUpBorderColor, ThemeProvider.ThemeManager().Colors.Chart_WickDownBorderColor));
+			propValue = DynProperty.GetValue(properties, "property.wickColor", new PairColor(ThemeProvider.ThemeManager().Colors.Chart_WickUpBorderColor, ThemeProvider.ThemeManager().Colors.Chart_WickDownBorderColor));
 			if (propValue is PairColor)
 			{
 				wickUpPen = new Pen(((PairColor)propValue).Color1);
 				wickDownPen = new Pen(((PairColor)propValue).Color2);
 			}
-			propValue = DynProperty.getPropValue(properties, "property.Doji");
+			propValue = DynProperty.GetValue(properties, "property.Doji");
 			if (propValue is int)
 			{
 				dojiPen.Color = Color.FromArgb((int)propValue);
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.barsHiLowColor");
+			prList = DynProperty.FindProperty(properties, "property.barsHiLowColor");
 			if (prList != null)
 			{
 				linePen = new Pen(Color.FromArgb((int)prList.Value), 2f);
 			}
-			propValue = DynProperty.getPropValue(properties, "property.solidPriceColor", ThemeProvider.ThemeManager().Colors.Chart_SolidPriceColor.ToArgb());
+			propValue = DynProperty.GetValue(properties, "property.solidPriceColor", ThemeProvider.ThemeManager().Colors.Chart_SolidPriceColor.ToArgb());
 			if (propValue is int)
 			{
 				// Goes through the setter, which rebuilds the solid gradient from alpha 127 down
 				// to 0.
 				SolidPriceColor = Color.FromArgb((int)propValue);
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.BidLineColor");
+			prList = DynProperty.FindProperty(properties, "property.BidLineColor");
 			if (prList != null)
 			{
 				bidPen.Color = Color.FromArgb((int)prList.Value);
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.AskLineColor");
+			prList = DynProperty.FindProperty(properties, "property.AskLineColor");
 			if (prList != null)
 			{
 				askPen.Color = Color.FromArgb((int)prList.Value);
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.LastPriceLineColor");
+			prList = DynProperty.FindProperty(properties, "property.LastPriceLineColor");
 			if (prList != null)
 			{
 				lastPricePen.Color = Color.FromArgb((int)prList.Value);
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.HistogramLineColor");
+			prList = DynProperty.FindProperty(properties, "property.HistogramLineColor");
 			if (prList != null)
 			{
 				forestLinePen.Color = Color.FromArgb((int)prList.Value);
@@ -2882,7 +2882,7 @@ namespace Charting
 					Color.FromArgb(230, forestLinePen.Color)
 				};
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.StrongBuy.Colors");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.StrongBuy.Colors");
 			if (prList != null)
 			{
 				PairColor pairColor6 = prList.Value as PairColor;
@@ -2891,7 +2891,7 @@ namespace Charting
 					strongBuyColor.SetColor(pairColor6.Color1);
 				}
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.StrongSell.Colors");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.StrongSell.Colors");
 			if (prList != null)
 			{
 				PairColor pairColor7 = prList.Value as PairColor;
@@ -2900,7 +2900,7 @@ namespace Charting
 					strongSellColor.SetColor(pairColor7.Color1);
 				}
 			}
-			prList = DynProperty.getPropertyByName(properties, "property.Cluster.Neutral.Colors");
+			prList = DynProperty.FindProperty(properties, "property.Cluster.Neutral.Colors");
 			if (prList != null)
 			{
 				PairColor pairColor8 = prList.Value as PairColor;

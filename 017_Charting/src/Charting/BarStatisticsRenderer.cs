@@ -851,43 +851,43 @@ namespace Charting {
         /// </summary>
         public override void callBack(System.Collections.ArrayList v) {
             base.callBack(v);
-            DynProperty prop = DynProperty.getPropertyByName(v, "property.BarStatistics.Visible");
+            DynProperty prop = DynProperty.FindProperty(v, "property.BarStatistics.Visible");
             if (prop != null) {
                 Visible = (bool)prop.Value;
             }
 
-            prop = DynProperty.getPropertyByName(v, "property.BarStatistics.CustomTotalAmount");
+            prop = DynProperty.FindProperty(v, "property.BarStatistics.CustomTotalAmount");
             if (prop != null) {
                 cashSettings.CustomTotalAmount = (double)prop.Value;
             }
 
-            prop = DynProperty.getPropertyByName(v, "property.BarStatistics.CustomBuyAmount");
+            prop = DynProperty.FindProperty(v, "property.BarStatistics.CustomBuyAmount");
             if (prop != null) {
                 cashSettings.CustomBuyAmount = (double)prop.Value;
             }
 
-            prop = DynProperty.getPropertyByName(v, "property.BarStatistics.CustomSellAmount");
+            prop = DynProperty.FindProperty(v, "property.BarStatistics.CustomSellAmount");
             if (prop != null) {
                 cashSettings.CustomSellAmount = (double)prop.Value;
             }
 
-            prop = DynProperty.getPropertyByName(v, "property.BarStatistics.FontColor");
+            prop = DynProperty.FindProperty(v, "property.BarStatistics.FontColor");
             if (prop != null) {
                 ColorFore = Color.FromArgb((int)prop.Value);
             }
-            prop = DynProperty.getPropertyByName(v, "property.BarStatistics.GridColor");
+            prop = DynProperty.FindProperty(v, "property.BarStatistics.GridColor");
             if (prop != null) {
                 ColorGridMain = Color.FromArgb((int)prop.Value);
             }
-            prop = DynProperty.getPropertyByName(v, "property.BarStatistics.HeaderFontColor");
+            prop = DynProperty.FindProperty(v, "property.BarStatistics.HeaderFontColor");
             if (prop != null) {
                 ColorHeadFore = Color.FromArgb((int)prop.Value);
             }
-            prop = DynProperty.getPropertyByName(v, "property.BarStatistics.HeaderGridColor");
+            prop = DynProperty.FindProperty(v, "property.BarStatistics.HeaderGridColor");
             if (prop != null) {
                 ColorHeadGrid = Color.FromArgb((int)prop.Value);
             }
-            prop = DynProperty.getPropertyByName(v, "property.BarStatistics.HeaderGridColor");
+            prop = DynProperty.FindProperty(v, "property.BarStatistics.HeaderGridColor");
             if (prop != null) {
                 ColorHeadGrid = Color.FromArgb((int)prop.Value);
             }
@@ -895,12 +895,12 @@ namespace Charting {
             // the negative color, matching the PairColor built in Properties.
             foreach (VolumeMode mode in Enum.GetValues(typeof(VolumeMode))) {
                 if (mode2Color.ContainsKey(mode)) {
-                    prop = DynProperty.getPropertyByName(v, "property.BarStatistics." + mode.ToString());
+                    prop = DynProperty.FindProperty(v, "property.BarStatistics." + mode.ToString());
                     if (prop != null) {
                         mode2Color[mode].PosColor = ((PairColor)prop.Value).Color1;
                         mode2Color[mode].NegColor = ((PairColor)prop.Value).Color2;
                     }
-                    prop = DynProperty.getPropertyByName(v, "property.BarStatistics." + mode.ToString() + ".Visability");
+                    prop = DynProperty.FindProperty(v, "property.BarStatistics." + mode.ToString() + ".Visability");
                     if (prop != null) {
                         mode2Color[mode].Visible = ((bool)prop.Value);
                     }

@@ -118,9 +118,9 @@ namespace Charting {
         }
 
         public override void callBack(ArrayList properties) {
-            DynProperty prop = DynProperty.getPropertyByName(properties, "broker_infowindow_fx");
+            DynProperty prop = DynProperty.FindProperty(properties, "broker_infowindow_fx");
             if (prop != null) _InfoWindow.X = (Int32)prop.Value;
-            prop = DynProperty.getPropertyByName(properties, "broker_infowindow_fy");
+            prop = DynProperty.FindProperty(properties, "broker_infowindow_fy");
             if (prop != null) _InfoWindow.Y = (Int32)prop.Value;
 
             // Clearing the items after restoring the position forces them to be rebuilt.

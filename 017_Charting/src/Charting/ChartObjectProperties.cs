@@ -159,7 +159,7 @@ namespace Charting {
             }
         }
         public void callBack(ArrayList properties) {
-            DynProperty dynProp1 = DynProperty.getPropertyByName(properties, this.NamePrefix + ".KeepRange");
+            DynProperty dynProp1 = DynProperty.FindProperty(properties, this.NamePrefix + ".KeepRange");
             if (dynProp1 != null && dynProp1.Value is bool) {
                 this.keepRange = (bool)dynProp1.Value;
             }
@@ -170,7 +170,7 @@ namespace Charting {
                 // With an empty group, up to two sticks are loaded by index. Otherwise only the
                 // existing slots are replaced, so the count never changes after the first load.
                 while (i1 < (isEmpty ? 2 : this.sticks.Count)) {
-                    dynProp1 = DynProperty.getPropertyByName(properties,
+                    dynProp1 = DynProperty.FindProperty(properties,
                         this.NamePrefix + ".dateRangeStick_" + i1.ToString());
                     if (dynProp1 != null) {
                         DateRangeStick dateRangeStick =
@@ -381,7 +381,7 @@ namespace Charting {
                 dynProp.SortIndex = 0;
                 arrayList.Add((object)dynProp);
                 ArrayList array = this.rangeGroup.Properties;
-                dynProp = DynProperty.getPropertyByName(array, this.rangeGroup.NamePrefix + ".KeepRange");
+                dynProp = DynProperty.FindProperty(array, this.rangeGroup.NamePrefix + ".KeepRange");
                 if (dynProp != null) {
                     // KeepRange applies only in PriceRange mode. CalculatingPeriod below applies
                     // only in FromPeriod mode.
@@ -479,29 +479,29 @@ namespace Charting {
             }
         }
         public void callBack(ArrayList properties) {
-            DynProperty dynProp = DynProperty.getPropertyByName(properties, "panel.AllPrice.Visible");
+            DynProperty dynProp = DynProperty.FindProperty(properties, "panel.AllPrice.Visible");
             if (dynProp != null) {
                 // These unchecked casts throw if a property holds a value of another type. Only
                 // the int-typed ones are checked first.
                 this.isVisible = (bool)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "panel.AllPrice.PanelPosition");
+            dynProp = DynProperty.FindProperty(properties, "panel.AllPrice.PanelPosition");
             if (dynProp != null && dynProp.Value is int) {
                 this.PanelDock = (DockStyle)(int)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "panel.AllPrice.CalculatingStyle");
+            dynProp = DynProperty.FindProperty(properties, "panel.AllPrice.CalculatingStyle");
             if (dynProp != null && dynProp.Value is int) {
                 this.calcStyle = (PanelCalcStyle)(int)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "panel.AllPrice.HighlightPriceLevels");
+            dynProp = DynProperty.FindProperty(properties, "panel.AllPrice.HighlightPriceLevels");
             if (dynProp != null) {
                 this.highlightLevels = (bool)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "property.AllPrice.CalculatingPeriod");
+            dynProp = DynProperty.FindProperty(properties, "property.AllPrice.CalculatingPeriod");
             if (dynProp != null && dynProp.Value is int) {
                 this.periodType = (DateTimePeriodType)(int)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "property.AllPrice.RangeDate");
+            dynProp = DynProperty.FindProperty(properties, "property.AllPrice.RangeDate");
             if (dynProp != null) {
                 var tuple =
                     dynProp.Value as Tuple<DateTime, DateTime>;
@@ -510,27 +510,27 @@ namespace Charting {
                     this.customTo = tuple.Item2;
                 }
             }
-            dynProp = DynProperty.getPropertyByName(properties, "panel.AllPrice.PriceStep");
+            dynProp = DynProperty.FindProperty(properties, "panel.AllPrice.PriceStep");
             if (dynProp != null && dynProp.Value is int) {
                 this.PriceStep = (PriceStepType)(int)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "panel.AllPrice.CustomStep");
+            dynProp = DynProperty.FindProperty(properties, "panel.AllPrice.CustomStep");
             if (dynProp != null) {
                 this.customStep = (double)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "panel.AllPrice.CustomTotalAmount");
+            dynProp = DynProperty.FindProperty(properties, "panel.AllPrice.CustomTotalAmount");
             if (dynProp != null) {
                 this.totalAmount = (double)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "panel.AllPrice.CustomBuyAmount");
+            dynProp = DynProperty.FindProperty(properties, "panel.AllPrice.CustomBuyAmount");
             if (dynProp != null) {
                 this.buyAmount = (double)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "panel.AllPrice.CustomSellAmount");
+            dynProp = DynProperty.FindProperty(properties, "panel.AllPrice.CustomSellAmount");
             if (dynProp != null) {
                 this.sellAmount = (double)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "property.panel.AllPrice.Style");
+            dynProp = DynProperty.FindProperty(properties, "property.panel.AllPrice.Style");
             if (dynProp != null) {
                 var lineStyle =
                     (LineStyle)dynProp.Value;
@@ -572,17 +572,17 @@ namespace Charting {
 
         public void callBack(ArrayList properties) {
             DynProperty dynProp =
-                DynProperty.getPropertyByName(properties, "chart.timeAndSalesBarAnalysis.Visible");
+                DynProperty.FindProperty(properties, "chart.timeAndSalesBarAnalysis.Visible");
             if (dynProp != null) {
                 this.isVisible = (bool)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "enum.TimeAndSalesMode");
+            dynProp = DynProperty.FindProperty(properties, "enum.TimeAndSalesMode");
             if (dynProp != null) {
                 // The value is unboxed straight to the enum type, unlike the int-checked casts in
                 // AllPricePanelSettings.
                 this.mode = (TimeAndSalesMode)dynProp.Value;
             }
-            dynProp = DynProperty.getPropertyByName(properties, "chart.timeAndSalesBarAnalysis.panelPosition");
+            dynProp = DynProperty.FindProperty(properties, "chart.timeAndSalesBarAnalysis.panelPosition");
             if (dynProp != null) {
                 this.PanelDock = (DockStyle)dynProp.Value;
             }

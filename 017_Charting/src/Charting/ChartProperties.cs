@@ -712,28 +712,28 @@ namespace Charting
 		{
 			bool res = false;
 
-			var prop = DynProperty.getPropertyByName(v, "HistoryType");
+			var prop = DynProperty.FindProperty(v, "HistoryType");
 			if (prop != null && prop.Value is int && ((int)HistoryMode) != (int) prop.Value)
 			{
 				HistoryMode = (HistoryMode) (int) prop.Value;
 				res = true;
 			}
 
-			prop = DynProperty.getPropertyByName(v, "property.showAllSessions");
+			prop = DynProperty.FindProperty(v, "property.showAllSessions");
 			if (prop != null && prop.Value is bool && ShowAllSessions != (bool) prop.Value)
 			{
 				ShowAllSessions = (bool) prop.Value;
 				res = true;
 			}
 
-			prop = DynProperty.getPropertyByName(v, "property.ShowEmptyBars");
+			prop = DynProperty.FindProperty(v, "property.ShowEmptyBars");
 			if (prop != null && prop.Value is bool && ShowEmptyBars != (bool) prop.Value)
 			{
 				ShowEmptyBars = (bool) prop.Value;
 				res = true;
 			}
 
-			prop = DynProperty.getPropertyByName(v, "timeFrameInfo");
+			prop = DynProperty.FindProperty(v, "timeFrameInfo");
 			// A locked timeframe ignores the edited selection; assigning it already re-derives the
 			// selection, so the final refresh is cleared.
 			if (!Utils.IsTimeFrameLocked && prop != null && prop.Value is String)
@@ -750,13 +750,13 @@ namespace Charting
 			int hPeriod = -1;
 			int hKoef = -1;
 
-			prop = DynProperty.getPropertyByName(v, "HistoryPeriod");
+			prop = DynProperty.FindProperty(v, "HistoryPeriod");
 			if (prop != null && prop.Value is int)
 			{
 				hPeriod = (int) prop.Value;
 			}
 
-			prop = DynProperty.getPropertyByName(v, "HistoryKoef");
+			prop = DynProperty.FindProperty(v, "HistoryKoef");
 			if (prop != null && prop.Value is int)
 			{
 				hKoef = (int) prop.Value;
@@ -769,7 +769,7 @@ namespace Charting
 				PeriodDescriptor = new PeriodDesc(hKoef, hPeriod);
 			}
 
-			prop = DynProperty.getPropertyByName(v, "property.gr_type");
+			prop = DynProperty.FindProperty(v, "property.gr_type");
 			if (prop != null && prop.Value is int)
 			{
 				// Drawing type is applied last so it is remembered under the key of the selection

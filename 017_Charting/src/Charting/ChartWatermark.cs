@@ -356,13 +356,13 @@ namespace Charting
         {
             base.callBack(v);
 
-            DynProperty pWCOlor = DynProperty.getPropertyByName(v, "property.WatermarkColor");
+            DynProperty pWCOlor = DynProperty.FindProperty(v, "property.WatermarkColor");
             if (pWCOlor != null && pWCOlor.Value != null)
             {
                 BackColor = ColorSerializer.FromValue((int)pWCOlor.Value);
             }
 
-            pWCOlor = DynProperty.getPropertyByName(v, "property.WatermarkMode");
+            pWCOlor = DynProperty.FindProperty(v, "property.WatermarkMode");
             if (pWCOlor != null && pWCOlor.Value != null)
             {
                 WatermarkMode = (WatermarkMode)(int)pWCOlor.Value;

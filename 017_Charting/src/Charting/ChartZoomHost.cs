@@ -93,13 +93,13 @@ namespace Charting
 
 		public void callBack(ArrayList properties)
         {
-            var propertyByName = DynProperty.getPropertyByName(properties, "property.Intrinsic");
+            var propertyByName = DynProperty.FindProperty(properties, "property.Intrinsic");
             if(propertyByName != null && propertyByName.Value is Localization.LineStyle styleWidth)
             {
                 intrinsicSeries.ColorStyleWidth = styleWidth;
             }
 
-            propertyByName = DynProperty.getPropertyByName(properties, "property.TimeLine");
+            propertyByName = DynProperty.FindProperty(properties, "property.TimeLine");
             // Each property is applied on its own; a missing or wrongly typed value leaves that
             // line unchanged.
             if(propertyByName == null || !(propertyByName.Value is Localization.LineStyle styleWidth2))

@@ -745,7 +745,7 @@ namespace Charting
 
         public override void callBack(ArrayList properties)
         {
-            DynProperty dynProperty = DynProperty.getPropertyByName(properties, "property.HighLightSessionColor");
+            DynProperty dynProperty = DynProperty.FindProperty(properties, "property.HighLightSessionColor");
             if (dynProperty != null)
             {
                 HighlightColor = Color.FromArgb((int)dynProperty.Value);

@@ -379,13 +379,13 @@ namespace Charting
         {
             // Restores the saved position. Values are kept raw here and clamped to the layout when
             // the toolbar is drawn.
-            var dynProperty = DynProperty.getPropertyByName(v, "DrawingToolBar.XCoord");
+            var dynProperty = DynProperty.FindProperty(v, "DrawingToolBar.XCoord");
             if (dynProperty?.Value != null)
 			{
 				dragX = (int) dynProperty.Value;
 			}
 
-			dynProperty = DynProperty.getPropertyByName(v, "DrawingToolBar.YCoord");
+			dynProperty = DynProperty.FindProperty(v, "DrawingToolBar.YCoord");
             if (dynProperty?.Value != null)
 			{
 				dragY = (int) dynProperty.Value;

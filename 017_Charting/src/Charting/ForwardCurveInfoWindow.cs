@@ -148,7 +148,7 @@ namespace Charting
             DynProperty dp = null;
             foreach (KeyValuePair<string, InfoWindowListItem> pair in _itemsContent)
             {
-                dp = DynProperty.getPropertyByName(properties, pair.Key);
+                dp = DynProperty.FindProperty(properties, pair.Key);
                 if (dp != null && dp.Value is bool)
                 {
                     pair.Value.Visible = (bool)dp.Value;

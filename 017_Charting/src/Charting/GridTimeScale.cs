@@ -46,7 +46,7 @@ namespace Charting
        /// </summary>
        public override void callBack(ArrayList props)
             {
-                cf property = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(props, "GridTime");
+                cf property = com.TalnoNor.Trading.util.DynProperty.FindProperty(props, "GridTime");
                 // The grid settings change only when the property exists and holds a line style.
                 if (property != null && property.Value is Localization.LineStyle)
                 {
@@ -57,11 +57,11 @@ namespace Charting
                     GridWidth = value.__nc3b8be9ac60668ca119aaeed;
                 }
                 var time = AxisColor.ToArgb();
-                AxisColor = System.Drawing.Color.FromArgb((int)DynProperty.getPropValue(props, "property.TimeScaleAxisColor", time));
+                AxisColor = System.Drawing.Color.FromArgb((int)DynProperty.GetValue(props, "property.TimeScaleAxisColor", time));
                 var time2 = BackgroundColor.ToArgb();
-                BackgroundColor = System.Drawing.Color.FromArgb((int)DynProperty.getPropValue(props, "property.TimeScaleBackColor", time2));
+                BackgroundColor = System.Drawing.Color.FromArgb((int)DynProperty.GetValue(props, "property.TimeScaleBackColor", time2));
                 var time3 =TextColor.ToArgb();
-                TextColor = System.Drawing.Color.FromArgb((int)DynProperty.getPropValue(props, "property.TimeScaleTextColor", time3));
+                TextColor = System.Drawing.Color.FromArgb((int)DynProperty.GetValue(props, "property.TimeScaleTextColor", time3));
             }        
     }
 }

@@ -666,7 +666,7 @@ namespace Charting {
 		/// unchanged.
 		/// </summary>
 		public override void callBack(ArrayList properties) {
-			DynProperty propertyByName = DynProperty.getPropertyByName(properties, "ShowHighLow");
+			DynProperty propertyByName = DynProperty.FindProperty(properties, "ShowHighLow");
 			if (propertyByName != null && propertyByName.Value is LineStyle) {
 				highLowBrush = new SolidBrush(((LineStyle)propertyByName.Value).Color);
 				highLowLineStyle = ((LineStyle)propertyByName.Value).LineType;
@@ -675,7 +675,7 @@ namespace Charting {
 				Visible = ((LineStyle)propertyByName.Value).Checked;
 			}
             
-			propertyByName = DynProperty.getPropertyByName(properties, "ShowPrevCloseLine");
+			propertyByName = DynProperty.FindProperty(properties, "ShowPrevCloseLine");
 			if (propertyByName != null && propertyByName.Value is LineStyle) {
 				prevCloseBrush = new SolidBrush(((LineStyle)propertyByName.Value).Color);
 				prevCloseLineStyle = ((LineStyle)propertyByName.Value).LineType;
@@ -684,7 +684,7 @@ namespace Charting {
 				ShowPrevCloseLine = ((LineStyle)propertyByName.Value).Checked;
 			}
 
-			propertyByName = DynProperty.getPropertyByName(properties, "ShowSettlementPrice");
+			propertyByName = DynProperty.FindProperty(properties, "ShowSettlementPrice");
 			if (propertyByName != null && propertyByName.Value is LineStyle) {
 				settlementBrush = new SolidBrush(((LineStyle)propertyByName.Value).Color);
 				settlementLineStyle = ((LineStyle)propertyByName.Value).LineType;
@@ -693,7 +693,7 @@ namespace Charting {
 				showSettlement = ((LineStyle)propertyByName.Value).Checked;
 			}
 
-			propertyByName = DynProperty.getPropertyByName(properties, "ShowPrevSettlementPrice");
+			propertyByName = DynProperty.FindProperty(properties, "ShowPrevSettlementPrice");
 			if (propertyByName != null && propertyByName.Value is LineStyle) {
 				prevSettlementBrush = new SolidBrush(((LineStyle)propertyByName.Value).Color);
 				prevSettlementLineStyle = ((LineStyle)propertyByName.Value).LineType;

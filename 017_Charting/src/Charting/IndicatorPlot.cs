@@ -158,12 +158,12 @@ namespace Charting
         {
             if (Windows == null || Windows.Windows == null) return;
 
-            int filterKind = Convert.ToInt32(DynProperty.getPropValue(properties, "property.Win num", 0));
+            int filterKind = Convert.ToInt32(DynProperty.GetValue(properties, "property.Win num", 0));
             // Clamped to the window count, the same upper bound the property editor offers.
             WindowsIndex = Math.Min(filterKind, Windows.Windows.Count);
             for (int i = 0; i < _colors.Length; ++i)
             {
-                _colors[i] = (int)DynProperty.getPropValue(properties, "Color " + i);
+                _colors[i] = (int)DynProperty.GetValue(properties, "Color " + i);
             }
         }
         #endregion

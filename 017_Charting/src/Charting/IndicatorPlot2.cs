@@ -891,10 +891,10 @@ namespace Charting
         /// </summary>
         public override void callBack(ArrayList props)
         {
-            DynProperty prop = DynProperty.getPropertyByName(props, "property.Win num");
+            DynProperty prop = DynProperty.FindProperty(props, "property.Win num");
             if (prop != null)
                 WindowNumber = Convert.ToInt32(prop.Value);
-            prop = DynProperty.getPropertyByName(props, "IsBackground");
+            prop = DynProperty.FindProperty(props, "IsBackground");
             if (prop != null)
                 IsBackground = (bool) prop.Value;
             if (indicatorSeries != null)
@@ -902,7 +902,7 @@ namespace Charting
                 indicatorSeries.callBack(props);
             }
 
-            prop = DynProperty.getPropertyByName(props, "indicator.visible");
+            prop = DynProperty.FindProperty(props, "indicator.visible");
             if (prop != null && prop.Value != null)
                 Visible = (bool) prop.Value;
 

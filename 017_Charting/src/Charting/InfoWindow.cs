@@ -1042,7 +1042,7 @@ namespace Charting
 		{
 			try
 			{
-				DynProperty propertyByName = DynProperty.getPropertyByName(properties, "property.infoWindow_fore_back_color");
+				DynProperty propertyByName = DynProperty.FindProperty(properties, "property.infoWindow_fore_back_color");
 				if (propertyByName != null && propertyByName.Value is PairColor)
 				{
 					PairColor pairColor = (PairColor)propertyByName.Value;
@@ -1050,19 +1050,19 @@ namespace Charting
 					InfoBackColor = pairColor.Color2;
 				}
 
-				propertyByName = DynProperty.getPropertyByName(properties, "infowindow_Docked");
+				propertyByName = DynProperty.FindProperty(properties, "infowindow_Docked");
 				if (propertyByName != null && propertyByName.Value is int)
 				{
 					Docked = (DockState)(int)propertyByName.Value;
 				}
 
-				propertyByName = DynProperty.getPropertyByName(properties, "infowindow_fx");
+				propertyByName = DynProperty.FindProperty(properties, "infowindow_fx");
 				if (propertyByName != null)
 				{
 					bounds.X = (int)propertyByName.Value;
 				}
 
-				propertyByName = DynProperty.getPropertyByName(properties, "infowindow_fy");
+				propertyByName = DynProperty.FindProperty(properties, "infowindow_fy");
 				if (propertyByName != null)
 				{
 					bounds.Y = (int)propertyByName.Value;
@@ -1070,20 +1070,20 @@ namespace Charting
 
 				foreach (KeyValuePair<InfoWindowItemType, InfoWindowItem> item in items)
 				{
-					propertyByName = DynProperty.getPropertyByName(properties, "Is" + item.Key.ToString() + "Visible");
+					propertyByName = DynProperty.FindProperty(properties, "Is" + item.Key.ToString() + "Visible");
 					if (propertyByName != null && propertyByName.Value is bool)
 					{
 						item.Value.IsVisible = (bool)propertyByName.Value;
 					}
 				}
 
-				propertyByName = DynProperty.getPropertyByName(properties, "chart.infoWindow.displayVariants");
+				propertyByName = DynProperty.FindProperty(properties, "chart.infoWindow.displayVariants");
 				if (propertyByName != null && propertyByName.Value is int)
 				{
 					displayVariant = (DisplayVariant)(int)propertyByName.Value;
 				}
 
-				propertyByName = DynProperty.getPropertyByName(properties, "chart.infoWindow.shortMode");
+				propertyByName = DynProperty.FindProperty(properties, "chart.infoWindow.shortMode");
 				if (propertyByName != null && propertyByName.Value is bool)
 				{
 					ShortMode = (bool)propertyByName.Value;

@@ -246,35 +246,35 @@ namespace Charting
             {
                 // Every lookup falls back to the current value, so a key absent from the list
                 // leaves that setting unchanged.
-                RelativeCalcType = (aa.RelativeCalcMode)Convert.ToInt32(DynProperty.getPropValue(properties,
+                RelativeCalcType = (aa.RelativeCalcMode)Convert.ToInt32(DynProperty.GetValue(properties,
                                                                                                   "relativeCalcType",
                                                                                                   (int)_eRelativeCalcType));
 
-                _useCustomYMarkings = (bool)DynProperty.getPropValue(properties,
+                _useCustomYMarkings = (bool)DynProperty.GetValue(properties,
                                                               "property.UseCustomYMarkings",
                                                               _useCustomYMarkings);
 
-                _useCustomXMarkings = (bool)DynProperty.getPropValue(properties,
+                _useCustomXMarkings = (bool)DynProperty.GetValue(properties,
                                                               "UseCustomXMarkings",
                                                               _useCustomXMarkings);
 
-                _YMarkingsCustomUserStep = (double)DynProperty.getPropValue(properties,
+                _YMarkingsCustomUserStep = (double)DynProperty.GetValue(properties,
                                                                      "property.CustomYMarkingValue",
                                                                      _YMarkingsCustomUserStep);
 
-                _XMarkingsCustomUserStep =  (double)DynProperty.getPropValue(properties,
+                _XMarkingsCustomUserStep =  (double)DynProperty.GetValue(properties,
                                                                      "CustomXMarkingValue",
                                                                      _XMarkingsCustomUserStep);
 
                 // A missing entry leaves both highlight fields untouched.
-                DynProperty dynProp = DynProperty.getPropertyByName(properties, "property.HighlightMarkingsStep");
+                DynProperty dynProp = DynProperty.FindProperty(properties, "property.HighlightMarkingsStep");
                 if (dynProp != null)
                 {
                     _useHighlightMarkingsStep = ((HighlightMarkingsConfig)dynProp.Value).Enabled;
                     _userHighlightMarkingsStep = ((HighlightMarkingsConfig)dynProp.Value).Step;
                 }
 
-                dynProp = DynProperty.getPropertyByName(properties, "GridPriceHighLight");
+                dynProp = DynProperty.FindProperty(properties, "GridPriceHighLight");
                 if (dynProp != null && dynProp.Value != null)
                 {
                     ScaleColor = ((LineStyle)dynProp.Value).Color;
@@ -284,12 +284,12 @@ namespace Charting
                     LineWidth = ((LineStyle)dynProp.Value).Width;
                 }
 
-                _YMarkingsCustomUserStep = (double)DynProperty.getPropValue(properties,
+                _YMarkingsCustomUserStep = (double)DynProperty.GetValue(properties,
                                                                           "property.CustomYMarkingValue",
                                                                           _YMarkingsCustomUserStep);
 
                 // Keys and value layouts here must match the ones built in Properties.
-                dynProp = DynProperty.getPropertyByName(properties, "GridPrice");
+                dynProp = DynProperty.FindProperty(properties, "GridPrice");
                 if (dynProp != null && dynProp.Value != null)
                 {
                     GridColor = ((LineStyle)dynProp.Value).Color;
@@ -301,15 +301,15 @@ namespace Charting
                 // ARGB ints from the panel are turned back into colours; the current colour is the
                 // fallback when the key is absent.
                 AxisColor = Color.FromArgb(
-                    (int) DynProperty.getPropValue(properties, "property.PriceScaleAxisColor",
+                    (int) DynProperty.GetValue(properties, "property.PriceScaleAxisColor",
                                                    AxisColor.ToArgb()));
 
                 BackgroundColor = Color.FromArgb(
-                    (int) DynProperty.getPropValue(properties, "property.PriceScaleBackColor",
+                    (int) DynProperty.GetValue(properties, "property.PriceScaleBackColor",
                                                    BackgroundColor.ToArgb()));
 
                 TextColor = Color.FromArgb(
-                    (int) DynProperty.getPropValue(properties, "property.PriceScaleTextColor",
+                    (int) DynProperty.GetValue(properties, "property.PriceScaleTextColor",
                                                    TextColor.ToArgb()));
             }
             catch

@@ -453,14 +453,14 @@ namespace Charting
 		{
 			// Each getPropValue falls back to the current value, so properties missing from the
 			// list stay unchanged.
-			_PriceIndicatorDrawingType = (PriceIndicatorMode)Convert.ToInt32(DynProperty.getPropValue(properties, "property.PriceIndicatorDrawingType", (int)_PriceIndicatorDrawingType));
-			_SpreadType = (SpreadType)Convert.ToInt32(DynProperty.getPropValue(properties, "property.SpreadType", (int)_SpreadType));
-			BidIndicatorColor = ColorHelper.FromArgb((int)DynProperty.getPropValue(properties, "property.lastPrice_BidIndicatorColor", _BidColor.ToArgb()));
-			AskIndicatorColor = ColorHelper.FromArgb((int)DynProperty.getPropValue(properties, "property.lastPrice_AskIndicatorColor", _AskColor.ToArgb()));
-			LastIndicatorColor = ColorHelper.FromArgb((int)DynProperty.getPropValue(properties, "property.lastPrice_LastIndicatorColor", _LastColor.ToArgb()));
+			_PriceIndicatorDrawingType = (PriceIndicatorMode)Convert.ToInt32(DynProperty.GetValue(properties, "property.PriceIndicatorDrawingType", (int)_PriceIndicatorDrawingType));
+			_SpreadType = (SpreadType)Convert.ToInt32(DynProperty.GetValue(properties, "property.SpreadType", (int)_SpreadType));
+			BidIndicatorColor = ColorHelper.FromArgb((int)DynProperty.GetValue(properties, "property.lastPrice_BidIndicatorColor", _BidColor.ToArgb()));
+			AskIndicatorColor = ColorHelper.FromArgb((int)DynProperty.GetValue(properties, "property.lastPrice_AskIndicatorColor", _AskColor.ToArgb()));
+			LastIndicatorColor = ColorHelper.FromArgb((int)DynProperty.GetValue(properties, "property.lastPrice_LastIndicatorColor", _LastColor.ToArgb()));
 			// Unlike the other colours, this one uses Color.FromArgb rather than ColorHelper, so
 			// the 40 alpha kept in the stored value is preserved.
-			SpreadIndicatorColor = Color.FromArgb((int)DynProperty.getPropValue(properties, "property.lastPrice_SpreadIndicatorColor", _SpreadColor.ToArgb()));
+			SpreadIndicatorColor = Color.FromArgb((int)DynProperty.GetValue(properties, "property.lastPrice_SpreadIndicatorColor", _SpreadColor.ToArgb()));
 		}
 
 		#endregion

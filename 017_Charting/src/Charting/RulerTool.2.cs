@@ -295,7 +295,7 @@ namespace Charting
 		public override void callBack(ArrayList v)
 		{
 			base.callBack(v);
-			DynProperty propertyByName = DynProperty.getPropertyByName(v, "property.infoWindow_fore_back_color");
+			DynProperty propertyByName = DynProperty.FindProperty(v, "property.infoWindow_fore_back_color");
 			if (propertyByName != null && propertyByName.Value is PairColor)
 			{
 				PairColor pairColor = (PairColor)propertyByName.Value;

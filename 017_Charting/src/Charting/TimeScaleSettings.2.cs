@@ -274,7 +274,7 @@ namespace Charting
 			try
 			{
 				
-				DynProperty prop = DynProperty.getPropertyByName(properties, "GridTime");
+				DynProperty prop = DynProperty.FindProperty(properties, "GridTime");
 
 				if ((prop != null) && (prop.Value is LineStyle))
 				{
@@ -284,12 +284,12 @@ namespace Charting
 					GridWidth = ((LineStyle) prop.Value).Width;
 				}
 				
-				AxisColor = Color.FromArgb((int) DynProperty.getPropValue(properties, "property.TimeScaleAxisColor", AxisColor.ToArgb()));
-				BackgroundColor = Color.FromArgb((int) DynProperty.getPropValue(properties, "property.TimeScaleBackColor", BackgroundColor.ToArgb()));
-				TextColor = Color.FromArgb((int) DynProperty.getPropValue(properties, "property.TimeScaleTextColor", TextColor.ToArgb()));
+				AxisColor = Color.FromArgb((int) DynProperty.GetValue(properties, "property.TimeScaleAxisColor", AxisColor.ToArgb()));
+				BackgroundColor = Color.FromArgb((int) DynProperty.GetValue(properties, "property.TimeScaleBackColor", BackgroundColor.ToArgb()));
+				TextColor = Color.FromArgb((int) DynProperty.GetValue(properties, "property.TimeScaleTextColor", TextColor.ToArgb()));
 				
 				// Highlight Date lines visibility
-				prop = DynProperty.getPropertyByName(properties, "DaySeparatorsVisibility");
+				prop = DynProperty.FindProperty(properties, "DaySeparatorsVisibility");
 				// The value may be a plain bool (visibility only) or a full LineStyle; both forms
 				// are accepted.
 				if (prop != null && DaySeparatorsVisible)
@@ -298,7 +298,7 @@ namespace Charting
 						showDaySeparators = (bool) prop.Value;
 					if (prop.Value is LineStyle)
 					{
-                        var propWrap = (LineStyle)DynProperty.getPropValue(properties, "DaySeparatorsVisibility");
+                        var propWrap = (LineStyle)DynProperty.GetValue(properties, "DaySeparatorsVisibility");
 						showDaySeparators = propWrap.Checked;
 						daySeparatorPen.Color = propWrap.Color;
 						daySeparatorPen.Width = propWrap.Width;
@@ -307,42 +307,42 @@ namespace Charting
 						DaySeparatorWidth = propWrap.Style;
 					}
 				}
-				prop = DynProperty.getPropertyByName(properties, "WeekSeparatorsVisibility");
+				prop = DynProperty.FindProperty(properties, "WeekSeparatorsVisibility");
 				if (prop != null)
 				{
 					if (prop.Value is bool)
 						showWeekSeparators = (bool) prop.Value;
 					if (prop.Value is LineStyle)
 					{
-                        var propWrap = (LineStyle)DynProperty.getPropValue(properties, "WeekSeparatorsVisibility");
+                        var propWrap = (LineStyle)DynProperty.GetValue(properties, "WeekSeparatorsVisibility");
 						showWeekSeparators = propWrap.Checked;
 						weekSeparatorPen.Color = propWrap.Color;
 						weekSeparatorPen.Width = propWrap.Width;
 						WeekSeparatorWidth = propWrap.Style;
 					}
 				}
-				prop = DynProperty.getPropertyByName(properties, "MonthSeparatorsVisibility");
+				prop = DynProperty.FindProperty(properties, "MonthSeparatorsVisibility");
 				if (prop != null)
 				{
 					if (prop.Value is bool)
 						showMonthSeparators = (bool) prop.Value;
 					if (prop.Value is LineStyle)
 					{
-                        var propWrap = (LineStyle)DynProperty.getPropValue(properties, "MonthSeparatorsVisibility");
+                        var propWrap = (LineStyle)DynProperty.GetValue(properties, "MonthSeparatorsVisibility");
 						showMonthSeparators = propWrap.Checked;
 						monthSeparatorPen.Color = propWrap.Color;
 						monthSeparatorPen.Width = propWrap.Width;
 						MonthSeparatorWidth = propWrap.Style;
 					}
 				}
-				prop = DynProperty.getPropertyByName(properties, "YearSeparatorsVisibility");
+				prop = DynProperty.FindProperty(properties, "YearSeparatorsVisibility");
 				if (prop != null)
 				{
 					if (prop.Value is bool)
 						showYearSeparators = (bool) prop.Value;
 					if (prop.Value is LineStyle)
 					{
-                        var propWrap = (LineStyle)DynProperty.getPropValue(properties, "YearSeparatorsVisibility");
+                        var propWrap = (LineStyle)DynProperty.GetValue(properties, "YearSeparatorsVisibility");
 						showYearSeparators = propWrap.Checked;
 						yearSeparatorPen.Color = propWrap.Color;
 						yearSeparatorPen.Width = propWrap.Width;

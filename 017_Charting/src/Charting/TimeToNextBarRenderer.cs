@@ -127,11 +127,11 @@ namespace Charting
 		public override void callBack(ArrayList properties)
 		{
 			// Missing entries keep the current visibility and colour.
-			Visible = (bool) DynProperty.getPropValue(properties, "property.ShowTimeToNextBar", Visible);
+			Visible = (bool) DynProperty.GetValue(properties, "property.ShowTimeToNextBar", Visible);
 
 			if (timeBrush != null)
 			{
-				timeBrush.Color = Color.FromArgb((int)DynProperty.getPropValue(properties, "property.TimeToNextBarColor", timeBrush.Color.ToArgb()));
+				timeBrush.Color = Color.FromArgb((int)DynProperty.GetValue(properties, "property.TimeToNextBarColor", timeBrush.Color.ToArgb()));
 			}
 		}
 

@@ -175,7 +175,7 @@ namespace Charting
 
 		public override void callBack(System.Collections.ArrayList properties)
 		{
-			com.TalnoNor.Trading.util.DynProperty propertyByName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.TimelinePreview");
+			com.TalnoNor.Trading.util.DynProperty propertyByName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.TimelinePreview");
 			if (propertyByName != null && propertyByName.Value != null)
 			{
 				previewEnabled = (bool)propertyByName.Value;
@@ -571,12 +571,12 @@ namespace Charting
 
 		protected override void AdditionalCallback(System.Collections.ArrayList properties, string prefix)
 		{
-			com.TalnoNor.Trading.util.DynProperty propertyByName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.CalculatingPeriod");
+			com.TalnoNor.Trading.util.DynProperty propertyByName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, prefix + "VolumeProfile.CalculatingPeriod");
 			if (propertyByName != null && propertyByName.Value is int)
 			{
 				calculatingPeriod = (TimePeriods)(int)propertyByName.Value;
 			}
-			propertyByName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.StepValue");
+			propertyByName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, prefix + "VolumeProfile.StepValue");
 			if (propertyByName != null && propertyByName.Value is int)
 			{
 				stepValue = (int)propertyByName.Value;

@@ -567,7 +567,7 @@ namespace Charting
         }
         public override void callBack(ArrayList properties)
         {
-            var property1 = DynProperty.getPropertyByName(properties, "property.trackShowCrossHair");
+            var property1 = DynProperty.FindProperty(properties, "property.trackShowCrossHair");
             if (property1 != null && property1.Value is Localization.LineStyle)
             {
                 // A single LineStyle property drives both lines. Colour, offset, width and
@@ -577,7 +577,7 @@ namespace Charting
                 HorizontalLineWidth = VerticalLineWidth = ((Localization.LineStyle) property1.Value).__nc3b8be9ac60668ca119aaeed;
                 dar = das = ((Localization.LineStyle) property1.Value).__nabff1deabb0287554651b49b;
             }
-            var property2 = DynProperty.getPropertyByName(properties, "property.crossHairFontColor");
+            var property2 = DynProperty.FindProperty(properties, "property.crossHairFontColor");
             if (property2 == null)
                 return;
             // The colour is stored as an ARGB int, which matches the color.ToArgb() written in

@@ -280,13 +280,13 @@ namespace Charting
 			// 0's forceReload flag when a series is attached.
 			var oldValues = lines[0].GetVWAPSettings();
 			
-			DynProperty prop = DynProperty.getPropertyByName(properties, "VWAPRenderer.Visible");
+			DynProperty prop = DynProperty.FindProperty(properties, "VWAPRenderer.Visible");
 			if (null != prop) Visible = (bool)prop.Value;
-			prop = DynProperty.getPropertyByName(properties, "VWAPRenderer.UseTickData");
+			prop = DynProperty.FindProperty(properties, "VWAPRenderer.UseTickData");
 			if (null != prop) useTickData = (bool)prop.Value;
-			prop = DynProperty.getPropertyByName(properties, "VWAPRenderer.IsHistoricalMode");
+			prop = DynProperty.FindProperty(properties, "VWAPRenderer.IsHistoricalMode");
 			if (null != prop) isHistoricalMode = (bool)prop.Value;
-			prop = DynProperty.getPropertyByName(properties, "VWAPRenderer.CalculationPrice");
+			prop = DynProperty.FindProperty(properties, "VWAPRenderer.CalculationPrice");
 			if (null != prop) calculationPrice = (VWAPCalculationPrice)prop.Value;
 
 			LoadTickData();
@@ -751,7 +751,7 @@ namespace Charting
 			    VWAPLineSettings vws = GetVWAPSettings();
 			    bool visibleChanged = false;
 			    string vlCategory = GetPrefix();
-			    var visiblityProp = DynProperty.getPropertyByName(properties, string.Concat(vlCategory, "Visible"));
+			    var visiblityProp = DynProperty.FindProperty(properties, string.Concat(vlCategory, "Visible"));
 			    if (null != visiblityProp) 
 			    { 
 			        bool isVisible = (bool)visiblityProp.Value;
@@ -759,14 +759,14 @@ namespace Charting
 			        visible = isVisible;
 			    }
 				
-			    var vwapCalculationCycleProp = DynProperty.getPropertyByName(properties, string.Concat(vlCategory, "CalculationCycle")); 
+			    var vwapCalculationCycleProp = DynProperty.FindProperty(properties, string.Concat(vlCategory, "CalculationCycle")); 
 			    if (null != vwapCalculationCycleProp) calculationCycle = (VWAPCalculationCycle)vwapCalculationCycleProp.Value;
-			    var intradayCalculationCycleProp = DynProperty.getPropertyByName(properties, string.Concat(vlCategory, "IntradayCycle"));
+			    var intradayCalculationCycleProp = DynProperty.FindProperty(properties, string.Concat(vlCategory, "IntradayCycle"));
 			    if (null != intradayCalculationCycleProp) intradayCycle = (int)intradayCalculationCycleProp.Value;
 			    
-			    var timeIntervalProp = DynProperty.getPropertyByName(properties, string.Concat(vlCategory, "TimeInterval"));
+			    var timeIntervalProp = DynProperty.FindProperty(properties, string.Concat(vlCategory, "TimeInterval"));
 			    if (null != timeIntervalProp) timeInterval = (Interval<TimeSpan>)timeIntervalProp.Value;
-			    var lineSettingsProp = DynProperty.getPropertyByName(properties, string.Concat(vlCategory, "LineSettings"));
+			    var lineSettingsProp = DynProperty.FindProperty(properties, string.Concat(vlCategory, "LineSettings"));
 			    // The style is cloned so later edits to the property object do not reach this
 			    // line's pen.
 			    if (null != lineSettingsProp) lineSettings = ((LineStyle)lineSettingsProp.Value).Clone();

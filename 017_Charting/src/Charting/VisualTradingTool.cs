@@ -1173,19 +1173,19 @@ namespace Charting
         {
             try
             {
-                ShowExecutedEvents = (bool)DynProperty.getPropValue(properties, "property.showEvents", ShowExecutedEvents);
-                showOrders = (bool)DynProperty.getPropValue(properties, "property.showOrders", showOrders) && !Utils.OnlyTrading;
-                showOnLeftSide = (bool)DynProperty.getPropValue(properties, "property.ShowVisualTradingOnLeftSide", showOnLeftSide) && !Utils.OnlyTrading;
-                ShowAlerts = (bool)DynProperty.getPropValue(properties, "property.ShowAlerts", ShowAlerts) && !Utils.OnlyTrading && AlertsLocator.Instance().AlertsEnabled();
-                showPositions = (bool)DynProperty.getPropValue(properties, "property.showPositions", showPositions) && !Utils.OnlyTrading;
+                ShowExecutedEvents = (bool)DynProperty.GetValue(properties, "property.showEvents", ShowExecutedEvents);
+                showOrders = (bool)DynProperty.GetValue(properties, "property.showOrders", showOrders) && !Utils.OnlyTrading;
+                showOnLeftSide = (bool)DynProperty.GetValue(properties, "property.ShowVisualTradingOnLeftSide", showOnLeftSide) && !Utils.OnlyTrading;
+                ShowAlerts = (bool)DynProperty.GetValue(properties, "property.ShowAlerts", ShowAlerts) && !Utils.OnlyTrading && AlertsLocator.Instance().AlertsEnabled();
+                showPositions = (bool)DynProperty.GetValue(properties, "property.showPositions", showPositions) && !Utils.OnlyTrading;
                 // A missing order-entry panel entry leaves the current value unchanged.
-                Boolean? result = (Boolean?)DynProperty.getPropValue(properties, "property.ShowVisualTradingOePanel");
+                Boolean? result = (Boolean?)DynProperty.GetValue(properties, "property.ShowVisualTradingOePanel");
                 if (result.HasValue)
                     showOePanel = result.Value;
 
                 // The width setter rebuilds the pen's dash pattern. Pen width and colour are
                 // assigned after it, on the pen it returned.
-                LineStyle myColor = (LineStyle)DynProperty.getPropValue(properties, "property.PositionSellStyleWidth");
+                LineStyle myColor = (LineStyle)DynProperty.GetValue(properties, "property.PositionSellStyleWidth");
                 if (myColor != null)
                 {
                     PositionSellLineWidth = myColor.LineWidth;
@@ -1193,7 +1193,7 @@ namespace Charting
                     positionSellPen.Color = myColor.Color;
                 }
 
-                myColor = (LineStyle)DynProperty.getPropValue(properties, "PositionBuyStyleWidth");
+                myColor = (LineStyle)DynProperty.GetValue(properties, "PositionBuyStyleWidth");
                 if (myColor != null)
                 {
                     PositionBuyLineWidth = myColor.LineWidth;
@@ -1201,7 +1201,7 @@ namespace Charting
                     positionBuyPen.Color = myColor.Color;
                 }
 
-                myColor = (LineStyle)DynProperty.getPropValue(properties, "property.OrderSellStyleWidth");
+                myColor = (LineStyle)DynProperty.GetValue(properties, "property.OrderSellStyleWidth");
                 if (myColor != null)
                 {
                     OrderSellLineWidth = myColor.LineWidth;
@@ -1209,7 +1209,7 @@ namespace Charting
                     orderSellPen.Color = myColor.Color;
                 }
 
-                myColor = (LineStyle)DynProperty.getPropValue(properties, "property.OrderBuyStyleWidth");
+                myColor = (LineStyle)DynProperty.GetValue(properties, "property.OrderBuyStyleWidth");
                 if (myColor != null)
                 {
                     OrderBuyLineWidth = myColor.LineWidth;

@@ -685,56 +685,56 @@ namespace Charting
         {
             base.callBack(properties);
 
-            DynProperty property = DynProperty.getPropertyByName(properties, "property.showVolume");
+            DynProperty property = DynProperty.FindProperty(properties, "property.showVolume");
             if (property != null) Visible = (bool)property.Value;
 
-            property = DynProperty.getPropertyByName(properties, "property.VolumeBars.Filter.Active");
+            property = DynProperty.FindProperty(properties, "property.VolumeBars.Filter.Active");
             if (property != null)
                 m_isFilterActive = (bool)property.Value;
 
-            property = DynProperty.getPropertyByName(properties, "property.VolumeBars.Filter.Operator");
+            property = DynProperty.FindProperty(properties, "property.VolumeBars.Filter.Operator");
             if (property != null)
                 m_filterOperator = (ComparingSymbols)(int)property.Value;
 
-            property = DynProperty.getPropertyByName(properties, "property.VolumeBars.Filter.Value");
+            property = DynProperty.FindProperty(properties, "property.VolumeBars.Filter.Value");
             if (property != null)
                 m_filterValue = (int)property.Value;
 
-            property = DynProperty.getPropertyByName(properties, "property.VolumeHeightPercent");
+            property = DynProperty.FindProperty(properties, "property.VolumeHeightPercent");
             if (property != null)
                 volumeHeight = (int)property.Value;
 
-            property = DynProperty.getPropertyByName(properties, "property.VolumeFixedColor");
+            property = DynProperty.FindProperty(properties, "property.VolumeFixedColor");
             if (property != null)
                 volumeFixedBrush.Color = Color.FromArgb((int)property.Value);
 
-            property = DynProperty.getPropertyByName(properties, "property.VolumeUpColor");
+            property = DynProperty.FindProperty(properties, "property.VolumeUpColor");
             if (property != null)
-                volumeUpBrush.Color = Color.FromArgb((int)DynProperty.getPropValue(properties, "property.VolumeUpColor", volumeUpBrush.Color.ToArgb()));
+                volumeUpBrush.Color = Color.FromArgb((int)DynProperty.GetValue(properties, "property.VolumeUpColor", volumeUpBrush.Color.ToArgb()));
 
-            property = DynProperty.getPropertyByName(properties, "property.VolumeDownColor");
+            property = DynProperty.FindProperty(properties, "property.VolumeDownColor");
             if (property != null) volumeDownBrush.Color = Color.FromArgb((int)property.Value);
 
-            property = DynProperty.getPropertyByName(properties, "property.VolumeColoringMode");
+            property = DynProperty.FindProperty(properties, "property.VolumeColoringMode");
             if (property != null) m_volumeMode = (VolumeColoringMode)Convert.ToInt32(property.Value);
 
-            property = DynProperty.getPropertyByName(properties, "property.showVolumeMarker");
+            property = DynProperty.FindProperty(properties, "property.showVolumeMarker");
             if (property != null)
                 m_drawVolumeMarker = (bool)property.Value;
 
-            property = DynProperty.getPropertyByName(properties, "property.Volume.FontColor");
+            property = DynProperty.FindProperty(properties, "property.Volume.FontColor");
             if (property != null)
                 VolumeFontColor = Color.FromArgb((int)property.Value);
 
-            property = DynProperty.getPropertyByName(properties, "property.VolumeBars.MovingAverage.Active");
+            property = DynProperty.FindProperty(properties, "property.VolumeBars.MovingAverage.Active");
             if (property != null)
                 m_isMovingAverageActive = (bool)property.Value;
 
-            property = DynProperty.getPropertyByName(properties, "property.VolumeBars.MovingAverage.Period");
+            property = DynProperty.FindProperty(properties, "property.VolumeBars.MovingAverage.Period");
             if (property != null)
                 m_movingAveragePeriod = (int)property.Value;
 
-            property = DynProperty.getPropertyByName(properties, "property.VolumeBars.MovingAverage.Line");
+            property = DynProperty.FindProperty(properties, "property.VolumeBars.MovingAverage.Line");
             if (property != null)
                 MovingAverageLine = (LineStyle)property.Value;
 

@@ -318,13 +318,13 @@ namespace Charting
         {
             base.callBack(v);
 
-            var vMinDisplayedVolume = DynProperty.getPropertyByName(v, "property.VolumeDots.MinDisplayedVolume");
+            var vMinDisplayedVolume = DynProperty.FindProperty(v, "property.VolumeDots.MinDisplayedVolume");
             if (vMinDisplayedVolume != null)
             {
                 minDisplayedVolume = (int)vMinDisplayedVolume.Value;
             }
 
-            var vSellColor = DynProperty.getPropertyByName(v, "property.VolumeDots.SellColor");
+            var vSellColor = DynProperty.FindProperty(v, "property.VolumeDots.SellColor");
             if (vSellColor != null)
             {
                 var tpcSellColor = vSellColor.Value as PairColor;
@@ -336,7 +336,7 @@ namespace Charting
                 }
             }
 
-            var vBuyColor = DynProperty.getPropertyByName(v, "property.VolumeDots.BuyColor");
+            var vBuyColor = DynProperty.FindProperty(v, "property.VolumeDots.BuyColor");
             if (vBuyColor != null)
             {
                 var tpcBuyColor = vBuyColor.Value as PairColor;
@@ -348,7 +348,7 @@ namespace Charting
                 }
             }
 
-            var vScaleFactor = DynProperty.getPropertyByName(v, "property.VolumeDots.ScaleFactor");
+            var vScaleFactor = DynProperty.FindProperty(v, "property.VolumeDots.ScaleFactor");
             // Stored as tenths, so 15 gives a scale of 1.5.
             if (vScaleFactor != null && vScaleFactor.Value != null && int.TryParse(vScaleFactor.Value.ToString(), out int btnScaleFactor))
             {

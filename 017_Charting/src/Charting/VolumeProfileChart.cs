@@ -1383,7 +1383,7 @@ namespace Charting
 				// The range window's own properties are merged in, and its KeepRange entry is
 				// re-sorted into this group.
 				ArrayList list = m_renderer.Window.Properties;
-				prop = DynProperty.getPropertyByName(list, m_renderer.Window.BasePropertyPrefix + ".KeepRange");
+				prop = DynProperty.FindProperty(list, m_renderer.Window.BasePropertyPrefix + ".KeepRange");
 				if (prop != null)
 				{
 					prop.Visible = visible;
@@ -1464,31 +1464,31 @@ namespace Charting
 				bool visible = true;
 				GetPropertiesSettings(ref group, ref separatorGroupSaved, ref prefix, ref visible);
 
-				DynProperty wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.Visible");
+				DynProperty wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.Visible");
 				if (wwRect != null)
 					Visible = (bool)wwRect.Value;
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.Filter.Active");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.Filter.Active");
 				if (wwRect != null)
 					m_filterWas = (bool)wwRect.Value;
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.Filter.Operator");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.Filter.Operator");
 				if (wwRect != null)
 					m_volFilterType = (ComparingSymbols)((int)wwRect.Value);
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.Filter.Value");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.Filter.Value");
 				if (wwRect != null)
 					m_volFilterValue = (double)wwRect.Value;
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.ResultType");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.ResultType");
 				if (wwRect != null)
 					ResultType = (VolumeMode)wwRect.Value;
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.CustomAmount");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.CustomAmount");
 				if (wwRect != null)
 					CustomAmount = (double)wwRect.Value;
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.ShowTotals");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.ShowTotals");
 				if (wwRect != null)
 				{
 					// A disabled ShowTotals entry means the mode does not support totals, so the
@@ -1499,29 +1499,29 @@ namespace Charting
 						m_showTotalValue = false;
 				}
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.PriceStep");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.PriceStep");
 				// Only int values are applied; any other value type leaves the current step type
 				// unchanged.
 				if (wwRect != null && wwRect.Value is int)
 					PriceStep = (PriceStepType)wwRect.Value;
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.CustomStep");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.CustomStep");
 				if (wwRect != null)
 					m_customPriceStep = (double)wwRect.Value;
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.LabelVisibility");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.LabelVisibility");
 				if (wwRect != null)
 					LabelVisibility = (LabelPosition)wwRect.Value;
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.HistogramColor.Positive");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.HistogramColor.Positive");
 				if (wwRect != null)
 					PositiveColor = Color.FromArgb((int)wwRect.Value);
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.HistogramColor.Negative");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.HistogramColor.Negative");
 				if (wwRect != null)
 					NegativeColor = Color.FromArgb((int)wwRect.Value);
 
-				wwRect = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.HistogramColor.MaxValue");
+				wwRect = DynProperty.FindProperty(properties, prefix + "VolumeProfile.HistogramColor.MaxValue");
 				if (wwRect != null)
 					MaxValueColor = Color.FromArgb((int)wwRect.Value);
 
@@ -1542,19 +1542,19 @@ namespace Charting
 
 		protected virtual void AdditionalCallback(ArrayList properties, string prefix)
 		{
-			DynProperty prop = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.Width");
+			DynProperty prop = DynProperty.FindProperty(properties, prefix + "VolumeProfile.Width");
 			if (prop != null)
 				m_volumeProfileWidth = (int)prop.Value;
 
-			prop = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.CalculatingStyle");
+			prop = DynProperty.FindProperty(properties, prefix + "VolumeProfile.CalculatingStyle");
 			if (prop != null && prop.Value is int)
 				CalculatingStyle = (CalculatingStyleValues)prop.Value;
 
-			prop = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.CalculatingPeriod");
+			prop = DynProperty.FindProperty(properties, prefix + "VolumeProfile.CalculatingPeriod");
 			if (prop != null && prop.Value is int)
 				m_drrPredefinedPeriodType = (DateTimePeriodType)((int)prop.Value);
 
-			prop = DynProperty.getPropertyByName(properties, prefix + "VolumeProfile.RangeDate");
+			prop = DynProperty.FindProperty(properties, prefix + "VolumeProfile.RangeDate");
 			if (prop != null && prop.Value is Tuple<DateTime, DateTime> t)
 			{
 				this.m_drrFromDate = t.Item1;

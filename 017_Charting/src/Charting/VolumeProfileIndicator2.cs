@@ -128,25 +128,25 @@ namespace Charting
 
 		public override void callBack(ArrayList properties)
 		{
-			var dynProperty = DynProperty.getPropertyByName(properties, "property.CustomVolumeProfile.Position");
+			var dynProperty = DynProperty.FindProperty(properties, "property.CustomVolumeProfile.Position");
 			if (dynProperty != null)
 			{
 				Docking = (DockStyle) dynProperty.Value;
 			}
 
-			dynProperty = DynProperty.getPropertyByName(properties, "property.CustomVolumeProfile.IsDrawPOCRay");
+			dynProperty = DynProperty.FindProperty(properties, "property.CustomVolumeProfile.IsDrawPOCRay");
 			if (dynProperty != null)
 			{
 				ExtendMaxBar = (bool) dynProperty.Value;
 			}
 
-			dynProperty = DynProperty.getPropertyByName(properties, "property.CustomVolumeProfile.Font");
+			dynProperty = DynProperty.FindProperty(properties, "property.CustomVolumeProfile.Font");
 			if (dynProperty != null)
 			{
 				csd = (Font) dynProperty.Value;
 			}
 
-			dynProperty = DynProperty.getPropertyByName(properties, "property.CustomVolumeProfile.FontColor");
+			dynProperty = DynProperty.FindProperty(properties, "property.CustomVolumeProfile.FontColor");
 			if (dynProperty != null)
 			{
 				FontColor = Color.FromArgb((int) dynProperty.Value);

@@ -238,19 +238,19 @@ namespace OptionsCharts
         /// </summary>
         public override void callBack(ArrayList v)
         {
-            DynProperty item = DynProperty.getPropertyByName(v, "OptionsTraderAnalyzer.ColoringMethod");
+            DynProperty item = DynProperty.FindProperty(v, "OptionsTraderAnalyzer.ColoringMethod");
             if (item != null && item.Value is int)
                 _ColoringMethod = (ColoringMethod)(int)item.Value;
 
-            DynProperty item2 = DynProperty.getPropertyByName(v, "OptionsTraderAnalyzer.HV.CurrentPercents");
+            DynProperty item2 = DynProperty.FindProperty(v, "OptionsTraderAnalyzer.HV.CurrentPercents");
             if (item2 != null && item2.Value is double)
                 PersentsValue = (Double)item2.Value;
 
-            DynProperty item3 = DynProperty.getPropertyByName(v, "OptionsTraderAnalyzer.HV.PriceType");
+            DynProperty item3 = DynProperty.FindProperty(v, "OptionsTraderAnalyzer.HV.PriceType");
             if (item3 != null && item3.Value is int)
                 _PriceType = (HvPriceType)(int)item3.Value;
 
-            DynProperty item4 = DynProperty.getPropertyByName(v, "OptionsTraderAnalyzer.HV.STDColor");
+            DynProperty item4 = DynProperty.FindProperty(v, "OptionsTraderAnalyzer.HV.STDColor");
             if (item4 != null)
             {
                 // The first colour of each pair is the label text colour and the second is the
@@ -260,7 +260,7 @@ namespace OptionsCharts
                 orange.Color = pair.Color2;
             }
             
-            DynProperty item5 = DynProperty.getPropertyByName(v, "OptionsTraderAnalyzer.HV.2xSTDColor");
+            DynProperty item5 = DynProperty.FindProperty(v, "OptionsTraderAnalyzer.HV.2xSTDColor");
             if (item5 != null)
             {
                 PairColor pair1 = (PairColor)item5.Value;

@@ -1860,13 +1860,6 @@ namespace Charting
             return null;
         }
 
-        // The names the panels call these by.
-        public static DynProperty getPropertyByName(ArrayList properties, string name) { return DynProperty.FindProperty(properties, name); }
-        public static DynProperty FindPropertyByName(ArrayList properties, string name) { return DynProperty.FindProperty(properties, name); }
-        public static object getPropValue(ArrayList properties, string name) { return DynProperty.GetValue(properties, name); }
-        public static object getPropValue(ArrayList properties, string name, object defaultValue) { return DynProperty.GetValue(properties, name, defaultValue); }
-        public static void removeProp(ArrayList properties, string name) { DynProperty.RemoveProperty(properties, name); }
-
         /// <summary>
         /// Removes only the first property with the name.
         /// </summary>

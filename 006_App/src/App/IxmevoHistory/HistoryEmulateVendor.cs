@@ -149,7 +149,7 @@ namespace App.IxmevoHistory
                     ArrayList arrayList = ((ParametersRequest)message).getParameters();
 
                     // Параметры
-                prop = DynProperty.getPropertyByName(arrayList, "Modelling shema");
+                prop = DynProperty.FindProperty(arrayList, "Modelling shema");
                 if (prop != null)
                 {
                     if (prop.Value != null)
@@ -160,13 +160,13 @@ namespace App.IxmevoHistory
 
                 // This answers the requester's directory properties by filling in the current
                 // folder. It does not update the folder from the requester.
-                prop = DynProperty.getPropertyByName(arrayList, "offlineDir");
+                prop = DynProperty.FindProperty(arrayList, "offlineDir");
                 if (prop != null)
                 {
                     prop.Value = offlineDirectory;
                 }
 
-                prop = DynProperty.getPropertyByName(arrayList, _propNames[0]);
+                prop = DynProperty.FindProperty(arrayList, _propNames[0]);
                 if (prop != null)
                 {
                     prop.Value = offlineDirectory;

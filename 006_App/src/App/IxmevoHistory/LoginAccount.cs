@@ -258,7 +258,7 @@ namespace App.IxmevoHistory
         /// <param name="props"></param>
         public void callBack(ArrayList props)
         {
-            DynProperty property = DynProperty.getPropertyByName(props,
+            DynProperty property = DynProperty.FindProperty(props,
                 _properties[0]);
             if (property != null)
             {
@@ -270,7 +270,7 @@ namespace App.IxmevoHistory
                 balance = _prev_balance;
             }
 
-            property = DynProperty.getPropertyByName(props,
+            property = DynProperty.FindProperty(props,
                 _properties[1]);
             if (property != null)
             {
@@ -278,14 +278,14 @@ namespace App.IxmevoHistory
                 _marginalSize = Convert.ToDouble(property.Value) / 100.0;
             }
 
-            property = DynProperty.getPropertyByName(props,
+            property = DynProperty.FindProperty(props,
                 _properties[2]);
             if (property != null)
             {
                 _commisionData = (double)property.Value;
             }
 
-            property = DynProperty.getPropertyByName(props,
+            property = DynProperty.FindProperty(props,
                 _properties[3]);
             if (property != null)
             {
@@ -293,23 +293,23 @@ namespace App.IxmevoHistory
             }
 
 
-            property = DynProperty.getPropertyByName(props,
+            property = DynProperty.FindProperty(props,
                 _properties[4]);
             if (property != null)
             {
                 _margincalData = (Int32)property.Value;
             }
 
-            property = DynProperty.getPropertyByName(props,
+            property = DynProperty.FindProperty(props,
                 _properties[5]);
             if (property != null)
             {
                 _leverageData = (Int32)property.Value;
             }
 
-            _multyAssetData = (bool)DynProperty.getPropValue(props, _properties[6], _multyAssetData);
+            _multyAssetData = (bool)DynProperty.GetValue(props, _properties[6], _multyAssetData);
 
-            _balanceData = (Hashtable)DynProperty.getPropValue(props, _properties[7], _balanceData);
+            _balanceData = (Hashtable)DynProperty.GetValue(props, _properties[7], _balanceData);
 
             // Asset balances are rebuilt on every settings update, so any running profit,
             // commission or swap is reset.

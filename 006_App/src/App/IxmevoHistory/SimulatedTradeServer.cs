@@ -1970,17 +1970,17 @@ namespace App.IxmevoHistory
 
         public void callBack(ArrayList props)
         {
-            modellingSchema = (DynProperty.getPropValue(props, "Modelling shema", "") as string);
+            modellingSchema = (DynProperty.GetValue(props, "Modelling shema", "") as string);
 
-            DynProperty prop = DynProperty.getPropertyByName(props, usersPropertyName);
+            DynProperty prop = DynProperty.FindProperty(props, usersPropertyName);
             if (prop != null && prop.Value != null && prop.Value is Hashtable)
                 SessionProperties = (Hashtable)prop.Value;
 
-            prop = DynProperty.getPropertyByName(props, "OrderTriggerMode");
+            prop = DynProperty.FindProperty(props, "OrderTriggerMode");
             if (prop != null && prop.Value != null)
                 triggerMode = (OrderTriggerModeEnum)(int)prop.Value;
 
-            prop = DynProperty.getPropertyByName(props, "CancelDayOrdersTime");
+            prop = DynProperty.FindProperty(props, "CancelDayOrdersTime");
             if (prop != null && prop.Value != null)
             {
                 // The cutoff arrives either as a TimeSpan or as ticks in a double. It is converted
@@ -1992,25 +1992,25 @@ namespace App.IxmevoHistory
                 cancelDayOrdersTime = new TimeSpan(expireTime.Hour, expireTime.Minute, expireTime.Second);
             }
 
-            prop = DynProperty.getPropertyByName(props, "MultiAsset");
+            prop = DynProperty.FindProperty(props, "MultiAsset");
             if (prop != null && prop.Value != null)
                 multiAsset = (bool)prop.Value;
 
-            prop = DynProperty.getPropertyByName(props, "user");
+            prop = DynProperty.FindProperty(props, "user");
             if (prop != null) user = (string)prop.Value;
-            prop = DynProperty.getPropertyByName(props, "role");
+            prop = DynProperty.FindProperty(props, "role");
             if (prop != null) role = (byte)prop.Value;
-            prop = DynProperty.getPropertyByName(props, "pin");
+            prop = DynProperty.FindProperty(props, "pin");
             if (prop != null) pin = (string)prop.Value;
-            prop = DynProperty.getPropertyByName(props, "sessionId");
+            prop = DynProperty.FindProperty(props, "sessionId");
             if (prop != null) sessionId = (string)prop.Value;
-            prop = DynProperty.getPropertyByName(props, "symbols");
+            prop = DynProperty.FindProperty(props, "symbols");
             if (prop != null) symbols = (string[])prop.Value;
-            prop = DynProperty.getPropertyByName(props, "useSSL");
+            prop = DynProperty.FindProperty(props, "useSSL");
             if (prop != null) useSSL = (bool)prop.Value;
-            prop = DynProperty.getPropertyByName(props, "hostName");
+            prop = DynProperty.FindProperty(props, "hostName");
             if (prop != null) hostName = (string)prop.Value;
-            prop = DynProperty.getPropertyByName(props, "timeOut");
+            prop = DynProperty.FindProperty(props, "timeOut");
             if (prop != null) { timeOut = Convert.ToInt32(prop.Value); }
             // The balance thread is started once, on the first settings callback. It stays paused
             // until pauseUpdateBalance is cleared through IBalanceEngine.

@@ -129,7 +129,7 @@ namespace App.Assets
             base.callBack(properties);
             try
             {
-                DynProperty wrappersDP = DynProperty.getPropertyByName(properties,"dataItems");
+                DynProperty wrappersDP = DynProperty.FindProperty(properties,"dataItems");
                 if (wrappersDP != null)
                 {
                     // Saved rows whose id no longer exists are dropped; live rows with no saved

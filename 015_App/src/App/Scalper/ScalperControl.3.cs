@@ -28,12 +28,12 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
     public void callBack(ArrayList properties)
     {
         DynProperty byName = null;
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.BackGrounColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.BackGrounColor");
         if (byName != null && byName.Value is int backgroundArgb)
         {
             GridColor = Color.FromArgb(backgroundArgb);
         }
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.weakGrid");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.weakGrid");
         if (byName != null && byName.Value is Localization.ControlStyle weakGridStyle)
         {
             BidColor = weakGridStyle.Color;
@@ -41,7 +41,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             RowSpacing = weakGridStyle.DashStyle;
             weakGridEnabled = weakGridStyle.Enabled;
         }
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.strongGrid");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.strongGrid");
         if (byName != null && byName.Value is Localization.ControlStyle strongGridStyle)
         {
             AskColor = strongGridStyle.Color;
@@ -49,22 +49,22 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             ColumnSpacing = strongGridStyle.DashStyle;
             strongGridEnabled = strongGridStyle.Enabled;
         }
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.weakGridStep");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.weakGridStep");
         if (byName != null && byName.Value is int weakGridStep)
         {
             ColumnWidth = weakGridStep;
         }
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.strongGridStep");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.strongGridStep");
         if (byName != null && byName.Value is int strongGridStep)
         {
             RowHeight = strongGridStep;
         }
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.Autocenter");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.Autocenter");
         if (byName != null && byName.Value is bool autoCenterValue)
         {
             autoCenter = autoCenterValue;
         }
-        byName = DynProperty.getPropertyByName(properties, "property.AutocenterType");
+        byName = DynProperty.FindProperty(properties, "property.AutocenterType");
 
         if (byName != null && byName.Value is int autoCenterType)
         {
@@ -80,50 +80,50 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             {
                 // The three button groups below default to shown when their key is absent, unlike
                 // the close, reverse and cancel buttons, which keep their current state.
-                orderEntryPanel.OE_ShowBuyMarketSellMarket = (bool)DynProperty.getPropValue(properties, "property.OE_ShowBuyMarketSellMarket", true);
+                orderEntryPanel.OE_ShowBuyMarketSellMarket = (bool)DynProperty.GetValue(properties, "property.OE_ShowBuyMarketSellMarket", true);
             }
 
             if (orderEntryPanel != null)
             {
-                orderEntryPanel.OE_ShowSellBidBuyASk = (bool)DynProperty.getPropValue(properties, "property.OE_ShowSellBidBuyASk", true);
+                orderEntryPanel.OE_ShowSellBidBuyASk = (bool)DynProperty.GetValue(properties, "property.OE_ShowSellBidBuyASk", true);
             }
 
             if (orderEntryPanel != null)
             {
-                orderEntryPanel.OE_AddBidAddAsk = (bool)DynProperty.getPropValue(properties, "property.OE_AddBidAddAsk", true);
+                orderEntryPanel.OE_AddBidAddAsk = (bool)DynProperty.GetValue(properties, "property.OE_AddBidAddAsk", true);
             }
 
             // These keys have no "property." prefix, so they must be saved under exactly these
             // names. A non-bool value throws on the cast.
-            byName = DynProperty.getPropertyByName(properties, "OE_ClosePos");
+            byName = DynProperty.FindProperty(properties, "OE_ClosePos");
 
             if (orderEntryPanel != null && byName != null && byName.Value != null)
             {
                 orderEntryPanel.ShowClosePos = (bool)byName.Value;
             }
 
-            byName = DynProperty.getPropertyByName(properties, "OE_ReversePos");
+            byName = DynProperty.FindProperty(properties, "OE_ReversePos");
 
             if (orderEntryPanel != null && byName != null && byName.Value != null)
             {
                 orderEntryPanel.ShowReversePos = (bool)byName.Value;
             }
 
-            byName = DynProperty.getPropertyByName(properties, "OE_CancelBids");
+            byName = DynProperty.FindProperty(properties, "OE_CancelBids");
 
             if (orderEntryPanel != null && byName != null && byName.Value != null)
             {
                 orderEntryPanel.ShowCancelBids = (bool)byName.Value;
             }
 
-            byName = DynProperty.getPropertyByName(properties, "OE_CancelAsks");
+            byName = DynProperty.FindProperty(properties, "OE_CancelAsks");
 
             if (orderEntryPanel != null && byName != null && byName.Value != null)
             {
                 orderEntryPanel.ShowCancelAsks = (bool)byName.Value;
             }
 
-            byName = DynProperty.getPropertyByName(properties, "OE_CancelAll");
+            byName = DynProperty.FindProperty(properties, "OE_CancelAll");
 
             if (orderEntryPanel != null && byName != null && byName.Value != null)
             {
@@ -134,50 +134,50 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             orderEntryPanel.UpdateControls();
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.scalper.setup.comboCancelPopType");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.scalper.setup.comboCancelPopType");
         if (byName != null && byName.Value is int cancelPopType)
         {
             PrimarySwitcher = (PopType)cancelPopType;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.scalper.setup.comboReplacePopType");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.scalper.setup.comboReplacePopType");
         if (byName != null && byName.Value is int replacePopType)
         {
             SecondarySwitcher = (PopType)replacePopType;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.ScalperProductType");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.ScalperProductType");
         if (byName != null && byName.Value is int)
         {
             productType = (ScalperProductType)byName.Value;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.LimitPosition");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.LimitPosition");
         if (byName != null && byName.Value is string)
         {
             limitPosition = Utils.ParseNumber((string)byName.Value);
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.CancewelroTofterClosePos");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.CancewelroTofterClosePos");
         if (byName != null && byName.Value is bool cancelAfterClose)
         {
             cancelOrdersAfterClosePos = cancelAfterClose;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.CancelOrdersBeforeOpenPos");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.CancelOrdersBeforeOpenPos");
         if (byName != null && byName.Value is bool cancelBeforeOpen)
         {
             cancelOrdersBeforeOpenPos = cancelBeforeOpen;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.SL_Enabled");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.SL_Enabled");
 
         if (byName != null && byName.Value != null)
         {
             IsBidEnabled = (bool)byName.Value;
         }
 
-        byName = DynProperty.getPropertyByName(properties, "property.SL_VALUE");
+        byName = DynProperty.FindProperty(properties, "property.SL_VALUE");
 
         if (byName != null && byName.Value != null)
         {
@@ -186,21 +186,21 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             stopLossValue = byName.Value is double ? Convert.ToDouble(byName.Value) : Convert.ToDouble(((Localization.OffsetValue)byName.Value).GetValue());
         }
 
-        byName = DynProperty.getPropertyByName(properties, "property.TP_Enabled");
+        byName = DynProperty.FindProperty(properties, "property.TP_Enabled");
 
         if (byName != null && byName.Value != null)
         {
             IsAskEnabled = (bool)byName.Value;
         }
 
-        byName = DynProperty.getPropertyByName(properties, "property.TP_VALUE");
+        byName = DynProperty.FindProperty(properties, "property.TP_VALUE");
 
         if (byName != null && byName.Value != null)
         {
             takeProfitValue = byName.Value is double ? Convert.ToDouble(byName.Value) : Convert.ToDouble(((Localization.OffsetValue)byName.Value).GetValue());
         }
 
-        byName = DynProperty.getPropertyByName(properties, "property.TR_ST_Value");
+        byName = DynProperty.FindProperty(properties, "property.TR_ST_Value");
 
         if (byName != null && byName.Value != null)
         {
@@ -211,18 +211,18 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
         // indicator keys further down are numbered from one.
         for (int i = 0; i < quantitySettings.Length; i++)
         {
-            byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.WorkingQty" + i);
+            byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.WorkingQty" + i);
             if (byName != null && byName.Value is string)
             {
                 // Quantities are stored as strings and parsed here; non-string values are ignored.
                 quantitySettings[i].WorkingQty = Utils.ParseNumber((string)byName.Value);
             }
-            byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.IncreaseQty" + i);
+            byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.IncreaseQty" + i);
             if (byName != null && byName.Value is string)
             {
                 quantitySettings[i].IncreaseQty = Utils.ParseNumber((string)byName.Value);
             }
-            byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.DecreaseQty" + i);
+            byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.DecreaseQty" + i);
             if (byName != null && byName.Value is string)
             {
                 quantitySettings[i].DecreaseQty = Utils.ParseNumber((string)byName.Value);
@@ -231,7 +231,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
 
         // The stored value is expected to hold at least four models, in order for slots one to
         // four. A shorter list throws when it is indexed.
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "ScalperTradingModel");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "ScalperTradingModel");
         // When this key is present, the four models are replaced as one unit.
         if (byName != null && byName.Value is List<ScalperTradingModel> list)
         {
@@ -241,7 +241,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             tradingModel4 = list[3];
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.TicksMode");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.TicksMode");
 
         // Any value that does not convert to 1 turns ticks mode off, including a missing value.
         if (byName != null)
@@ -249,14 +249,14 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             tickRenderer.TicksMode = Convert.ToInt32(byName.Value) == 1;
         }
 
-        byName = DynProperty.getPropertyByName(properties, "property.TicksMode.QuoteShift");
+        byName = DynProperty.FindProperty(properties, "property.TicksMode.QuoteShift");
 
         if (byName != null && byName.Value is int quoteShift)
         {
             tickRenderer.QuoteShift = quoteShift;
         }
 
-        byName = DynProperty.getPropertyByName(properties, "property.MinShownSize");
+        byName = DynProperty.FindProperty(properties, "property.MinShownSize");
 
         if (byName != null)
         {
@@ -264,42 +264,42 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             tradesRenderer.MinShownSize = Utils.ParseNumber(byName.Value.ToString());
         }
 
-        byName = DynProperty.getPropertyByName(properties, "property.MonitoredSize");
+        byName = DynProperty.FindProperty(properties, "property.MonitoredSize");
 
         if (byName != null)
         {
             tradesRenderer.MonitoredSize = Utils.ParseNumber(byName.Value.ToString());
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.TradeBidColors");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.TradeBidColors");
         if (byName != null && byName.Value is PairColor tradeBidColors)
         {
             tradesRenderer.BidColor1 = tradeBidColors.Color1;
             tradesRenderer.BidColor2 = tradeBidColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.TradeAskColors");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.TradeAskColors");
         if (byName != null && byName.Value is PairColor tradeAskColors)
         {
             tradesRenderer.AskColor1 = tradeAskColors.Color1;
             tradesRenderer.AskColor2 = tradeAskColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.TradeSpreadColors");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.TradeSpreadColors");
         if (byName != null && byName.Value is PairColor tradeSpreadColors)
         {
             tradesRenderer.SpreadColor1 = tradeSpreadColors.Color1;
             tradesRenderer.SpreadColor2 = tradeSpreadColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.TickBidStyle");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.TickBidStyle");
         if (byName != null && byName.Value is Localization.ControlStyle tickBidStyle)
         {
             tickRenderer.BidColor = tickBidStyle.Color;
             tickRenderer.BidWidth = tickBidStyle.Width;
         }
 
-        byName = DynProperty.getPropertyByName(properties, "property.TickAskStyle");
+        byName = DynProperty.FindProperty(properties, "property.TickAskStyle");
 
         if (byName != null && byName.Value is Localization.ControlStyle tickAskStyle)
         {
@@ -307,7 +307,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             tickRenderer.AskWidth = tickAskStyle.Width;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.Font");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.Font");
         // A new font is only created when the size differs, which avoids replacing the font object
         // on every call with the same settings.
         if (byName != null && byName.Value is int fontSize && fontSize != depthChartRenderer.Font.Size)
@@ -315,13 +315,13 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             depthChartRenderer.Font = new Font(depthChartRenderer.Font.FontFamily, fontSize);
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.TickHeightPixel");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.TickHeightPixel");
         if (byName != null && byName.Value is int tickHeight)
         {
             tickLayout.TickHeightPixel = tickHeight;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.VolumeColoringMode");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.VolumeColoringMode");
         // The mode may be saved as a number or as numeric text; both convert to the same enum
         // value.
         if (byName != null && (byName.Value is int || byName.Value is string))
@@ -329,25 +329,25 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             depthChartRenderer.VolumeColoringMode = (BoundsMode)Convert.ToInt32(byName.Value);
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.CustomMaxVolumeSize");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.CustomMaxVolumeSize");
         if (byName != null && byName.Value is int customMaxVolumeSize)
         {
             depthChartRenderer.CustomMaxVolumeSize = customMaxVolumeSize;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.ShowVerticalGrid");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.ShowVerticalGrid");
         if (byName != null && byName.Value is bool showVerticalGrid)
         {
             depthChartRenderer.ShowVerticalGrid = showVerticalGrid;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.ShowSizeInLots");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.ShowSizeInLots");
         if (byName != null && byName.Value is int lotsMode)
         {
             depthChartRenderer.ShowSizeInLots = (LotsMode)lotsMode;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.RoundSizeWithPrecision");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.RoundSizeWithPrecision");
         if (byName != null && byName.Value is Localization.BoolNumeric roundSize)
         {
             depthChartRenderer.RoundSize = roundSize.Enabled;
@@ -355,99 +355,99 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             depthChartRenderer.RoundPrecision = (int)roundSize.Value;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.HighLightOrders");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.HighLightOrders");
         if (byName != null && byName.Value is Localization.BoolNumeric highlightOrders)
         {
             depthChartRenderer.HighlightOrders = highlightOrders.Enabled;
             depthChartRenderer.HighlightOrdersSize = (int)highlightOrders.Value;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.ShowPricesInSpread");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.ShowPricesInSpread");
         if (byName != null && byName.Value is bool showPricesInSpread)
         {
             depthChartRenderer.ShowPricesInSpread = showPricesInSpread;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.ReverseSizeBar");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.ReverseSizeBar");
         if (byName != null && byName.Value is bool reverseSizeBar)
         {
             depthChartRenderer.ReverseSizeBar = reverseSizeBar;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Visible");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Visible");
         if (byName != null && byName.Value is bool indicatorVisible)
         {
             volumeIndicatorRenderer.Visible = indicatorVisible;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.increaseVolumeIndicatorRenderer.WidthPercent");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.WidthPercent");
         if (byName != null && byName.Value is int indicatorWidthPercent)
         {
             volumeIndicatorRenderer.WidthPercent = indicatorWidthPercent;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Asks");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Asks");
         if (byName != null && byName.Value is int indicatorAskArgb)
         {
             volumeIndicatorRenderer.AskColor = Color.FromArgb(indicatorAskArgb);
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Bids");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Bids");
         if (byName != null && byName.Value is int indicatorBidArgb)
         {
             volumeIndicatorRenderer.BidColor = Color.FromArgb(indicatorBidArgb);
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.increaseVolumeIndicatorRenderer.AskFullSumColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.AskFullSumColor");
         if (byName != null && byName.Value is PairColor askFullSumColors)
         {
             volumeIndicatorRenderer.AskFullSumColor1 = askFullSumColors.Color1;
             volumeIndicatorRenderer.AskFullSumColor2 = askFullSumColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.increaseVolumeIndicatorRenderer.BidFullSumColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.BidFullSumColor");
         if (byName != null && byName.Value is PairColor bidFullSumColors)
         {
             volumeIndicatorRenderer.BidFullSumColor1 = bidFullSumColors.Color1;
             volumeIndicatorRenderer.BidFullSumColor2 = bidFullSumColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.Asks");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.Asks");
         if (byName != null && byName.Value is PairColor askColors)
         {
             depthChartRenderer.AskColor1 = askColors.Color1;
             depthChartRenderer.AskColor2 = askColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.Bids");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.Bids");
         if (byName != null && byName.Value is PairColor bidColors)
         {
             depthChartRenderer.BidColor1 = bidColors.Color1;
             depthChartRenderer.BidColor2 = bidColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.BestAsk");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.BestAsk");
         if (byName != null && byName.Value is PairColor bestAskColors)
         {
             depthChartRenderer.BestAskColor1 = bestAskColors.Color1;
             depthChartRenderer.BestAskColor2 = bestAskColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.BestBid");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.BestBid");
         if (byName != null && byName.Value is PairColor bestBidColors)
         {
             depthChartRenderer.BestBidColor1 = bestBidColors.Color1;
             depthChartRenderer.BestBidColor2 = bestBidColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.Spreads");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.Spreads");
         if (byName != null && byName.Value is PairColor spreadColors)
         {
             depthChartRenderer.SpreadColor1 = spreadColors.Color1;
             depthChartRenderer.SpreadColor2 = spreadColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender");
         if (byName != null && byName.Value is Localization.ControlStyle borderStyle)
         {
             depthChartRenderer.BorderColor = borderStyle.Color;
@@ -455,81 +455,81 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             depthChartRenderer.BorderDashStyle = borderStyle.DashStyle;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.Grid");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.Grid");
         if (byName != null && byName.Value is int gridArgb)
         {
             depthChartRenderer.GridColor = Color.FromArgb(gridArgb);
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.VolumeAskTextColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.VolumeAskTextColor");
         if (byName != null && byName.Value is PairColor volumeAskTextColors)
         {
             depthChartRenderer.VolumeAskTextColor1 = volumeAskTextColors.Color1;
             depthChartRenderer.VolumeAskTextColor2 = volumeAskTextColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.VolumeBidTextColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.VolumeBidTextColor");
         if (byName != null && byName.Value is PairColor volumeBidTextColors)
         {
             depthChartRenderer.VolumeBidTextColor1 = volumeBidTextColors.Color1;
             depthChartRenderer.VolumeBidTextColor2 = volumeBidTextColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.PlusOrderTextColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.PlusOrderTextColor");
         if (byName != null && byName.Value is PairColor plusOrderTextColors)
         {
             depthChartRenderer.PlusOrderTextColor1 = plusOrderTextColors.Color1;
             depthChartRenderer.PlusOrderTextColor2 = plusOrderTextColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.MinusOrderTextColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.MinusOrderTextColor");
         if (byName != null && byName.Value is PairColor minusOrderTextColors)
         {
             depthChartRenderer.MinusOrderTextColor1 = minusOrderTextColors.Color1;
             depthChartRenderer.MinusOrderTextColor2 = minusOrderTextColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.MaxVolumeAskBackgroundColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.MaxVolumeAskBackgroundColor");
         if (byName != null && byName.Value is int maxVolumeAskArgb)
         {
             depthChartRenderer.MaxVolumeAskBackColor = Color.FromArgb(maxVolumeAskArgb);
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "panel.scalper.marketDepthChartRender.MaxVolumeBidBackgroundColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "panel.scalper.marketDepthChartRender.MaxVolumeBidBackgroundColor");
         if (byName != null && byName.Value is int maxVolumeBidArgb)
         {
             depthChartRenderer.MaxVolumeBidBackColor = Color.FromArgb(maxVolumeBidArgb);
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.BuyColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.BuyColor");
         if (byName != null && byName.Value is PairColor buyColors)
         {
             PositionColor = buyColors.Color1;
             LastPriceColor = buyColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.SellColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.SellColor");
         if (byName != null && byName.Value is PairColor sellColors)
         {
             LossColor = sellColors.Color1;
             ProfitColor = sellColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.ProfitColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.ProfitColor");
         if (byName != null && byName.Value is PairColor profitColors)
         {
             StopColor = profitColors.Color1;
             OrderColor = profitColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.LossColor");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.LossColor");
         if (byName != null && byName.Value is PairColor lossColors)
         {
             SpreadColor = lossColors.Color1;
             TargetColor = lossColors.Color2;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.PositionPenStyle");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.PositionPenStyle");
         if (byName != null && byName.Value is Localization.ControlStyle positionPenStyle)
         {
             depthChartRenderer.PositionLineEnabled = positionPenStyle.Enabled;
@@ -537,7 +537,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             depthChartRenderer.PositionLineDashStyle = positionPenStyle.DashStyle;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.OrderPenStyle");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.OrderPenStyle");
         if (byName != null && byName.Value is Localization.ControlStyle orderPenStyle)
         {
             depthChartRenderer.OrderLineEnabled = orderPenStyle.Enabled;
@@ -555,12 +555,12 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
         bool changed = false;
         for (int i = 0; i < impulseIndicators.Length; i++)
         {
-            byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.SymbolEnabled" + (i + 1));
+            byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.SymbolEnabled" + (i + 1));
             if (byName != null && byName.Value is bool)
             {
                 impulseIndicators[i].Enabled = (bool)byName.Value;
             }
-            byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.Symbol" + (i + 1));
+            byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.Symbol" + (i + 1));
             if (byName != null && byName.Value is InstrumentDescription symbolDescription)
             {
                 // The description is resolved against the current user's connection registry, so
@@ -576,7 +576,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
                     changed = true;
                 }
             }
-            byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.BarMaxVolume" + (i + 1));
+            byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.BarMaxVolume" + (i + 1));
             if (byName != null && byName.Value is double)
             {
                 // The comparison runs before the assignment, so it tests the old value against the
@@ -587,7 +587,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             }
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.Mode");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.Mode");
         if (byName != null && byName.Value is int)
         {
             foreach (ImpulseIndicator indicator in impulseIndicators)
@@ -599,7 +599,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             }
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.TimeInterval, s");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.TimeInterval, s");
         if (byName != null && byName.Value is int)
         {
             foreach (ImpulseIndicator indicator in impulseIndicators)
@@ -614,7 +614,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
 
         // Bar height is only a display setting. Unlike mode, interval, symbol and bar volume, it
         // does not feed the changed flag, so altering it keeps the counters.
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.BarHeight, %");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.BarHeight, %");
         if (byName != null && byName.Value is int)
         {
             foreach (ImpulseIndicator indicator in impulseIndicators)
@@ -636,7 +636,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
         }
 
         // The colour settings come after the reset because they do not affect the counted data.
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.BuyBar");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.BuyBar");
         if (byName != null && byName.Value is int)
         {
             foreach (ImpulseIndicator indicator in impulseIndicators)
@@ -645,7 +645,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             }
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.BuyBarOverflow");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.BuyBarOverflow");
         if (byName != null && byName.Value is int)
         {
             foreach (ImpulseIndicator indicator in impulseIndicators)
@@ -654,7 +654,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             }
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.SellBar");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.SellBar");
         if (byName != null && byName.Value is int)
         {
             foreach (ImpulseIndicator indicator in impulseIndicators)
@@ -663,7 +663,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             }
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.SellBarOverflow");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.SellBarOverflow");
         if (byName != null && byName.Value is int)
         {
             foreach (ImpulseIndicator indicator in impulseIndicators)
@@ -674,25 +674,25 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
 
         for (int i = 0; i < overlays.Length; i++)
         {
-            byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.OverlayVisible" + (i + 1));
+            byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.OverlayVisible" + (i + 1));
             if (byName != null && byName.Value is bool)
             {
                 overlays[i].Visible = (bool)byName.Value;
             }
-            byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.OverlaySymbol" + (i + 1));
+            byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.OverlaySymbol" + (i + 1));
             if (byName != null && byName.Value is InstrumentDescription overlayDescription)
             {
                 // Unlike the impulse symbols, the overlay's instrument is set every time, without
                 // a change check.
                 overlays[i].Security = ((Localization.InstrumentRegistry)AppContext2.AppContext.CurrentUser().Connection.GetInstrumentRegistry()).Resolve(overlayDescription);
             }
-            byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.OverlayDataType" + (i + 1));
+            byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.OverlayDataType" + (i + 1));
             // Like the colouring mode, the data type may be saved as a number or as numeric text.
             if (byName != null && (byName.Value is int || byName.Value is string))
             {
                 overlays[i].PriceSource = Convert.ToInt32(byName.Value);
             }
-            byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.OverlayStyle" + (i + 1));
+            byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.OverlayStyle" + (i + 1));
             if (byName != null && byName.Value is Localization.ControlStyle overlayStyle)
             {
                 overlays[i].Color = overlayStyle.Color;
@@ -701,7 +701,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             }
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.OverlayShift");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.OverlayShift");
         if (byName != null && byName.Value is int)
         {
             foreach (ScalperOverlay overlay in overlays)
@@ -710,7 +710,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             }
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.PriceMarkerVisible");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.PriceMarkerVisible");
         if (byName != null && byName.Value is bool)
         {
             foreach (ScalperOverlay overlay in overlays)
@@ -719,7 +719,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             }
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.RightMarginPercent");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.RightMarginPercent");
         if (byName != null && byName.Value is int)
         {
             foreach (ScalperOverlay overlay in overlays)
@@ -728,7 +728,7 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             }
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "symbol");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "symbol");
         if (byName != null)
         {
             // The symbol is parsed from the value's text form. A present key with a null value
@@ -736,14 +736,14 @@ public partial class ScalperControl : System.Windows.Forms.Control, Localization
             currentSymbol = Calendar.NumberFormat.Parse(byName.Value.ToString());
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "MARKET_DEPTH_CHART_WIDTH");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "MARKET_DEPTH_CHART_WIDTH");
         if (byName != null)
         {
             // The cast expects a boxed int. Any other type throws.
             marketDepthChartWidth = (int)byName.Value;
         }
 
-        byName = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "account");
+        byName = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "account");
         if (byName != null)
         {
             accountName = byName.Value.ToString();

@@ -615,7 +615,7 @@ namespace App.Scalper
 				traidingRenderer.callBack(properties);
 			}
 
-			DynProperty propertyByName = DynProperty.getPropertyByName(properties, "property.Scalper.Control.BackColor");
+			DynProperty propertyByName = DynProperty.FindProperty(properties, "property.Scalper.Control.BackColor");
 			if (propertyByName != null && propertyByName.Value is int)
 			{
 				backColor = Color.FromArgb((int)propertyByName.Value);

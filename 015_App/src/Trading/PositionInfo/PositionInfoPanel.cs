@@ -386,22 +386,22 @@ namespace Trading.PositionInfo
         public void callBack(ArrayList properties)
         {
             var dictionary = new Dictionary<string, PairColor>();
-            var propertyByName = DynProperty.getPropertyByName(properties, "property.BuyColor");
+            var propertyByName = DynProperty.FindProperty(properties, "property.BuyColor");
             if (propertyByName != null && propertyByName.Value is PairColor)
             {
                 dictionary.Add(propertyByName.Name, propertyByName.Value as PairColor);
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "property.SellColor");
+            propertyByName = DynProperty.FindProperty(properties, "property.SellColor");
             if (propertyByName != null && propertyByName.Value is PairColor)
             {
                 dictionary.Add(propertyByName.Name, propertyByName.Value as PairColor);
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "property.ProfitColor");
+            propertyByName = DynProperty.FindProperty(properties, "property.ProfitColor");
             if (propertyByName != null && propertyByName.Value is PairColor)
             {
                 dictionary.Add(propertyByName.Name, propertyByName.Value as PairColor);
             }
-            propertyByName = DynProperty.getPropertyByName(properties, "property.LossColor");
+            propertyByName = DynProperty.FindProperty(properties, "property.LossColor");
             if (propertyByName != null && propertyByName.Value is PairColor)
             {
                 dictionary.Add(propertyByName.Name, propertyByName.Value as PairColor);

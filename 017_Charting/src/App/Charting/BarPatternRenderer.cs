@@ -554,27 +554,27 @@ namespace App.Charting
 			try
 			{
 				base.callBack(properties);
-				DynProperty propertyByName = DynProperty.getPropertyByName(properties, "property.BarPattern.Visible");
+				DynProperty propertyByName = DynProperty.FindProperty(properties, "property.BarPattern.Visible");
 				if (propertyByName != null)
 				{
 					Visible = (bool)propertyByName.Value;
 				}
-				propertyByName = DynProperty.getPropertyByName(properties, "property.BarPattern.Correlation");
+				propertyByName = DynProperty.FindProperty(properties, "property.BarPattern.Correlation");
 				if (propertyByName != null)
 				{
 					Correlation = (int)propertyByName.Value;
 				}
-				propertyByName = DynProperty.getPropertyByName(properties, "property.BarPattern.PredictionBars");
+				propertyByName = DynProperty.FindProperty(properties, "property.BarPattern.PredictionBars");
 				if (propertyByName != null)
 				{
 					predictionBars = (int)propertyByName.Value;
 				}
-				propertyByName = DynProperty.getPropertyByName(properties, "property.BarPattern.ExamplesCount");
+				propertyByName = DynProperty.FindProperty(properties, "property.BarPattern.ExamplesCount");
 				if (propertyByName != null)
 				{
 					examplesCount = (int)propertyByName.Value;
 				}
-				propertyByName = DynProperty.getPropertyByName(properties, "property.BarPattern.UpLine");
+				propertyByName = DynProperty.FindProperty(properties, "property.BarPattern.UpLine");
 				if (propertyByName != null)
 				{
 					Localization.LineStyle lineValue = propertyByName.Value as Localization.LineStyle;
@@ -585,7 +585,7 @@ namespace App.Charting
 						com.TalnoNor.Trading.util.Utils.__n226d5675621a7d5a6c8fbc05(upPen, lineValue.__n2324d59275d775ae6f1cb62b);
 					}
 				}
-				propertyByName = DynProperty.getPropertyByName(properties, "property.BarPattern.DownLine");
+				propertyByName = DynProperty.FindProperty(properties, "property.BarPattern.DownLine");
 				if (propertyByName != null)
 				{
 					Localization.LineStyle lineValue2 = propertyByName.Value as Localization.LineStyle;

@@ -752,37 +752,37 @@ namespace App.Charting
         {
             // Each setting is applied only if it is present and has the expected type. Missing
             // entries keep their current values.
-            com.TalnoNor.Trading.util.DynProperty dp = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.tickLevel2.ShowMarketData");
+            com.TalnoNor.Trading.util.DynProperty dp = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.tickLevel2.ShowMarketData");
             if (dp != null && dp.Value is bool)
             {
                 bfk.Level2OnChartVisible = (bool)dp.Value;
             }
 
-            dp = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.tickLevel2.AggergationMode");
+            dp = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.tickLevel2.AggergationMode");
             if (dp != null && dp.Value is int)
             {
                 bff = (AggregationMode)(int)dp.Value;
             }
 
-            dp = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.tickLevel2.AggregationValue");
+            dp = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.tickLevel2.AggregationValue");
             if (dp != null && dp.Value is double)
             {
                 bfh = (double)dp.Value;
             }
 
-            dp = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.tickLevel2.ColoringScheme");
+            dp = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.tickLevel2.ColoringScheme");
             if (dp != null && dp.Value is int)
             {
                 bfg = (ColoringScheme)(int)dp.Value;
             }
 
-            dp = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.tickLevel2.NumberOfLevels");
+            dp = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.tickLevel2.NumberOfLevels");
             if (dp != null && dp.Value is int)
             {
                 bfi = (int)dp.Value;
             }
 
-            dp = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.tickLevel2.LimitOrders");
+            dp = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.tickLevel2.LimitOrders");
             if (dp != null && dp.Value is com.TalnoNor.Trading.util.PairColor)
             {
                 com.TalnoNor.Trading.util.PairColor pm = (com.TalnoNor.Trading.util.PairColor)dp.Value;
@@ -792,7 +792,7 @@ namespace App.Charting
                 bez.Color = pm.Color2;
             }
 
-            dp = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.tickLevel2.NewLimitOrders");
+            dp = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.tickLevel2.NewLimitOrders");
             if (dp != null && dp.Value is com.TalnoNor.Trading.util.PairColor)
             {
                 com.TalnoNor.Trading.util.PairColor pm = (com.TalnoNor.Trading.util.PairColor)dp.Value;
@@ -800,19 +800,19 @@ namespace App.Charting
                 bfb.Color = pm.Color2;
             }
 
-            dp = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.tickLevel2.ShowVolumeMarkers");
+            dp = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.tickLevel2.ShowVolumeMarkers");
             if (dp != null && dp.Value is bool)
             {
                 bfj = (bool)dp.Value;
             }
 
-            dp = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.tickLevel2.Font");
+            dp = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.tickLevel2.Font");
             if (dp != null && dp.Value is System.Drawing.Font)
             {
                 bfd = (System.Drawing.Font)dp.Value;
             }
 
-            dp = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "property.tickLevel2.FontColor");
+            dp = com.TalnoNor.Trading.util.DynProperty.FindProperty(properties, "property.tickLevel2.FontColor");
             if (dp != null && dp.Value is int)
             {
                 // The colour arrives as an ARGB int, the same form ToArgb produces in Properties.

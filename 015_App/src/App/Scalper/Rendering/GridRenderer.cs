@@ -107,14 +107,14 @@ namespace App.Scalper.Rendering
         {
             base.callBack(properties);
 
-            var prop = DynProperty.getPropertyByName(properties, "property.Scalper.LadderViewGridRenderer.GridColor");
+            var prop = DynProperty.FindProperty(properties, "property.Scalper.LadderViewGridRenderer.GridColor");
 
             // The value is ignored unless it is a boxed int, so a property of another type leaves
             // the colour as it is.
             if (prop != null && prop.Value is int)
                 _gridColor = Color.FromArgb((int)prop.Value);
 
-            prop = DynProperty.getPropertyByName(properties, "property.Scalper.LadderViewGridRenderer.GridType");
+            prop = DynProperty.FindProperty(properties, "property.Scalper.LadderViewGridRenderer.GridType");
             if (prop != null && prop.Value is int)
                 _gridType = (GridType)(int)prop.Value;
         }

@@ -74,7 +74,7 @@ namespace App.Scalper.Rendering
         {
             base.callBack(properties);
 
-            var prop = DynProperty.getPropertyByName(properties, "property.Scalper.ScalperHighLowRenderer.Visible");
+            var prop = DynProperty.FindProperty(properties, "property.Scalper.ScalperHighLowRenderer.Visible");
             if (prop != null && prop.Value is bool)
                 _renderToImage = (bool)prop.Value;
         }

@@ -290,7 +290,7 @@ namespace App.Scalper.Rendering
         {
             base.callBack(properties);
 
-            var prop = DynProperty.getPropertyByName(properties, "property.Scalper.ScalperPriceRenderer.BestAskColor");
+            var prop = DynProperty.FindProperty(properties, "property.Scalper.ScalperPriceRenderer.BestAskColor");
             var pair = prop?.Value as PairColor;
             if (pair != null)
             {
@@ -298,7 +298,7 @@ namespace App.Scalper.Rendering
                 _bestAskCellColor = pair.Color2;
             }
 
-            prop = DynProperty.getPropertyByName(properties, "Scalper.ScalperPriceRenderer.BestBidColor");
+            prop = DynProperty.FindProperty(properties, "Scalper.ScalperPriceRenderer.BestBidColor");
             pair = prop?.Value as PairColor;
             if (pair != null)
             {
@@ -308,20 +308,20 @@ namespace App.Scalper.Rendering
 
             // This reads HighLowRenderer's visibility property, so hiding the range bar also hides
             // the H and L marks here.
-            prop = DynProperty.getPropertyByName(properties, "property.Scalper.ScalperHighLowRenderer.Visible");
+            prop = DynProperty.FindProperty(properties, "property.Scalper.ScalperHighLowRenderer.Visible");
             if (prop != null && prop.Value is bool)
                 _highLowVisible = (bool)prop.Value;
 
-            prop = DynProperty.getPropertyByName(properties, "Scalper.ScalperPriceRenderer.SettlementVisible");
+            prop = DynProperty.FindProperty(properties, "Scalper.ScalperPriceRenderer.SettlementVisible");
             // A missing property, or one of another type, leaves the current setting unchanged.
             if (prop?.Value is bool)
                 _settlementVisible = (bool)prop.Value;
 
-            prop = DynProperty.getPropertyByName(properties, "Scalper.ScalperPriceRenderer.PreviousSettlementVisible");
+            prop = DynProperty.FindProperty(properties, "Scalper.ScalperPriceRenderer.PreviousSettlementVisible");
             if (prop?.Value is bool)
                 _prevSettlementVisible = (bool)prop.Value;
 
-            prop = DynProperty.getPropertyByName(properties, "Scalper.ScalperPriceRenderer.SettlementPriceColor");
+            prop = DynProperty.FindProperty(properties, "Scalper.ScalperPriceRenderer.SettlementPriceColor");
             pair = prop?.Value as PairColor;
             if (pair != null)
             {
@@ -329,7 +329,7 @@ namespace App.Scalper.Rendering
                 _settlementPriceCellColor = pair.Color2;
             }
 
-            prop = DynProperty.getPropertyByName(properties, "Scalper.ScalperPriceRenderer.PrevSettlementPriceColor");
+            prop = DynProperty.FindProperty(properties, "Scalper.ScalperPriceRenderer.PrevSettlementPriceColor");
             pair = prop?.Value as PairColor;
             if (pair != null)
             {

@@ -285,35 +285,35 @@ namespace App.Scalper.Rendering
         {
             base.callBack(properties);
 
-            DynProperty dp = DynProperty.getPropertyByName(properties, "property.Scalper.ScalperSizeRenderer.FullCellsBars");
+            DynProperty dp = DynProperty.FindProperty(properties, "property.Scalper.ScalperSizeRenderer.FullCellsBars");
 
             if (dp != null && dp.Value is bool)
             {
                 _fullCellsMode = ((bool)dp.Value) ? FullCellsMode.FullCells : FullCellsMode.SizeBars;
             }
 
-            dp = DynProperty.getPropertyByName(properties, "property.Scalper.ScalperSizeRenderer.Antagonistic");
+            dp = DynProperty.FindProperty(properties, "property.Scalper.ScalperSizeRenderer.Antagonistic");
 
             if (dp != null && dp.Value is bool)
             {
                 _antagonistic = (bool)dp.Value;
             }
 
-            dp = DynProperty.getPropertyByName(properties, "property.Scalper.ScalperSizeRenderer.SizeBarColor");
+            dp = DynProperty.FindProperty(properties, "property.Scalper.ScalperSizeRenderer.SizeBarColor");
 
             if (dp != null && dp.Value is int)
             {
                 _sizebarColor = Color.FromArgb((int)dp.Value);
             }
 
-            dp = DynProperty.getPropertyByName(properties, "property.Scalper.ScalperSizeRenderer.SizeBarType");
+            dp = DynProperty.FindProperty(properties, "property.Scalper.ScalperSizeRenderer.SizeBarType");
 
             if (dp != null && dp.Value is int)
             {
                 _sizebarType = (SizeBarsMode)(int)dp.Value;
             }
 
-            dp = DynProperty.getPropertyByName(properties, "property.Scalper.ScalperSizeRenderer.CustomMaxVolumeSize");
+            dp = DynProperty.FindProperty(properties, "property.Scalper.ScalperSizeRenderer.CustomMaxVolumeSize");
 
             // Unlike the other settings, this value is cast without a type check, so a value that
             // is not an int will throw here.
@@ -323,7 +323,7 @@ namespace App.Scalper.Rendering
             }
 
             // Only Color1 is used. The second colour is disabled in the editor.
-            dp = DynProperty.getPropertyByName(properties, "Scalper.ScalperSizeRenderer.AskSizeBarsFontColor");
+            dp = DynProperty.FindProperty(properties, "Scalper.ScalperSizeRenderer.AskSizeBarsFontColor");
             PairColor pc = dp?.Value as PairColor;
 
             if (pc != null)
@@ -331,7 +331,7 @@ namespace App.Scalper.Rendering
                 _askColor = pc.Color1;
             }
 
-            dp = DynProperty.getPropertyByName(properties, "Scalper.ScalperSizeRenderer.BidSizeBarsFontColor");
+            dp = DynProperty.FindProperty(properties, "Scalper.ScalperSizeRenderer.BidSizeBarsFontColor");
             pc = dp?.Value as PairColor;
 
             if (pc != null)

@@ -213,7 +213,7 @@ namespace App.Trading.Ui {
             propertyArray = propsForfibonacci;
             // Must be read before the rows are built, because InitializeRowTemplates uses it for
             // the cell minimum. Defaults to true when the property is absent.
-            _SettingsChanged = (bool)DynProperty.getPropValue(propsForfibonacci, "EnableNegativeFibonacciValue", true);
+            _SettingsChanged = (bool)DynProperty.GetValue(propsForfibonacci, "EnableNegativeFibonacciValue", true);
             quickTable.RemoveAll();
             foreach (Object obj in propsForfibonacci) {
                 if (obj is DynProperty) {

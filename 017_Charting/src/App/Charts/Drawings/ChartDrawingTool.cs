@@ -913,10 +913,10 @@ namespace App.Charts.Drawings
         /// <param name="properties"></param>
         public virtual void callBack(System.Collections.ArrayList properties)
 		{
-			DynProperty dp = DynProperty.getPropertyByName(properties, "IdNumber");
+			DynProperty dp = DynProperty.FindProperty(properties, "IdNumber");
             if (dp != null)
                 DrawingId = (int)dp.Value;
-            dp = DynProperty.getPropertyByName(properties, "chartID");
+            dp = DynProperty.FindProperty(properties, "chartID");
             if (dp != null)
                 if (dp.Value != null)
                 {
@@ -931,21 +931,21 @@ namespace App.Charts.Drawings
                 }
                 else
                     chartId = null;
-            dp = DynProperty.getPropertyByName(properties, "AllowSynchronize");
+            dp = DynProperty.FindProperty(properties, "AllowSynchronize");
             if (dp != null)
                 allowSynchronize = (bool)dp.Value;
-            dp = DynProperty.getPropertyByName(properties, "ChartObjectTFList");
+            dp = DynProperty.FindProperty(properties, "ChartObjectTFList");
             if (dp != null && dp.Value is TimeFrameList)
                 timeFrameList = (TimeFrameList)dp.Value;
-            dp = DynProperty.getPropertyByName(properties, "ToolType");
+            dp = DynProperty.FindProperty(properties, "ToolType");
             if (dp != null)
                 toolType = (DataCacheToolToolType)dp.Value;
 
-            dp = DynProperty.getPropertyByName(properties, "IsBackground");
+            dp = DynProperty.FindProperty(properties, "IsBackground");
             if (dp != null)
                 isBackground = (bool)dp.Value;
 
-            dp = DynProperty.getPropertyByName(properties, "Line");
+            dp = DynProperty.FindProperty(properties, "Line");
             if (dp != null && dp.Value is Localization.LineStyle)
             {
                 Localization.LineStyle tt = dp.Value as Localization.LineStyle;
@@ -960,31 +960,31 @@ namespace App.Charts.Drawings
             }
 
             // Applied after "chartID". Reading true here discards the chart id restored above.
-            dp = DynProperty.getPropertyByName(properties, "property.IsSyncActive");
+            dp = DynProperty.FindProperty(properties, "property.IsSyncActive");
             if (dp != null && dp.Value is bool)
                 IsSyncActive = (bool)dp.Value;
 
-            dp = DynProperty.getPropertyByName(properties, "property.Stick to");
+            dp = DynProperty.FindProperty(properties, "property.Stick to");
             if (dp != null)
                 StickTo = (int)dp.Value;
 
-            dp = DynProperty.getPropertyByName(properties, "CreationMode");
+            dp = DynProperty.FindProperty(properties, "CreationMode");
             if (dp != null)
                 creationMode = (CreationMode)((int)dp.Value);
 
-            dp = DynProperty.getPropertyByName(properties, "State");
+            dp = DynProperty.FindProperty(properties, "State");
             if (dp != null)
                 state = (DrawingState)((int)dp.Value);
 
             // symbol
-            dp = DynProperty.getPropertyByName(properties, "AssignedSymbol");
+            dp = DynProperty.FindProperty(properties, "AssignedSymbol");
             // Assigning Symbol starts an asynchronous precision refresh. Increment and precision
             // for Y may not be current yet when this method returns.
             if (dp != null)
                 Symbol = ValueFormatter.DeserializeInstrument((string)dp.Value);
 
             // points
-            dp = DynProperty.getPropertyByName(properties, "Points.Length");
+            dp = DynProperty.FindProperty(properties, "Points.Length");
             if (dp != null && dp.Value != null)
             {
                 // Points are reallocated to the saved length, so any extra points a subclass added
@@ -994,11 +994,11 @@ namespace App.Charts.Drawings
 
                 for (int i = 0; i < points.Length - AdditionalPointsCount; i++)
                 {
-                    dp = DynProperty.getPropertyByName(properties, "X" + i);
+                    dp = DynProperty.FindProperty(properties, "X" + i);
                     if (dp != null && dp.Value is System.Double)
                         points[i][0] = (System.Double)dp.Value;
 
-                    dp = DynProperty.getPropertyByName(properties, "Y" + i);
+                    dp = DynProperty.FindProperty(properties, "Y" + i);
                     if (dp != null && dp.Value is System.Double)
                         points[i][1] = (System.Double)dp.Value;
                 }
@@ -1006,11 +1006,11 @@ namespace App.Charts.Drawings
 
             // Restored after "State", so the lock checkbox wins. A stored state other than
             // LOCK_POSITION becomes NORMAL whenever "IsLockLocation" is present.
-            dp = DynProperty.getPropertyByName(properties, "IsLockLocation");
+            dp = DynProperty.FindProperty(properties, "IsLockLocation");
             if (dp != null)
                 state = (bool)dp.Value ? DrawingState.LOCK_POSITION : DrawingState.NORMAL;
 
-            dp = DynProperty.getPropertyByName(properties, "WinNum");
+            dp = DynProperty.FindProperty(properties, "WinNum");
             if (dp != null)
                 windowNumber = (int)dp.Value;
 
@@ -1097,11 +1097,11 @@ namespace App.Charts.Drawings
             bool leftActive = false;
             bool rightActive = false;
 
-            DynProperty dpActive = DynProperty.getPropertyByName(properties, "property.Left ray");
+            DynProperty dpActive = DynProperty.FindProperty(properties, "property.Left ray");
             if (dpActive != null)
                 leftActive = (bool)dpActive.Value;
 
-            dpActive = DynProperty.getPropertyByName(properties, "property.Right ray");
+            dpActive = DynProperty.FindProperty(properties, "property.Right ray");
             if (dpActive != null)
                 rightActive = (bool)dpActive.Value;
 

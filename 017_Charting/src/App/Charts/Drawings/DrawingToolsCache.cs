@@ -213,7 +213,7 @@ namespace App.Charts.Drawings
 
                         // The ToolType property picks the concrete tool class before the remaining
                         // properties are applied through callBack.
-                        var toolType = (DataCacheToolToolType)DynProperty.getPropValue(properties, "ToolType");
+                        var toolType = (DataCacheToolToolType)DynProperty.GetValue(properties, "ToolType");
                         var tool = ChartDrawingTool.Create(toolType);
                         tool.callBack(properties);
 

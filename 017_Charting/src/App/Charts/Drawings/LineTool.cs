@@ -47,7 +47,7 @@ namespace App.Charts.Drawings
         override public void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            DynProperty rayStyleProp = DynProperty.getPropertyByName(properties, "property.Ray style");
+            DynProperty rayStyleProp = DynProperty.FindProperty(properties, "property.Ray style");
             // Ray style may be stored either as a LineStyle or as a plain int; both forms are
             // accepted.
             if (rayStyleProp != null)
@@ -62,13 +62,13 @@ namespace App.Charts.Drawings
                 }
             }
             
-            DynProperty propFont = DynProperty.getPropertyByName(properties, "chart.drawing.font");
+            DynProperty propFont = DynProperty.FindProperty(properties, "chart.drawing.font");
             if (propFont != null)
                 m_font = (Font)propFont.Value;
 
             m_sKey = ChartDrawingTool.ReadRayMode(properties);
 
-            DynProperty propLabelColors = DynProperty.getPropertyByName(properties, "LableColors");
+            DynProperty propLabelColors = DynProperty.FindProperty(properties, "LableColors");
             if (propLabelColors != null && propLabelColors.Value is PairColor)
             {
                 Color color = ((PairColor)propLabelColors.Value).Color1;
@@ -76,25 +76,25 @@ namespace App.Charts.Drawings
                 BilletForeColor = color;
                 BilletBackColor = bgcolor;
             }
-            DynProperty propLabel = DynProperty.getPropertyByName(properties, "chart.tools.label.labelLocation");
+            DynProperty propLabel = DynProperty.FindProperty(properties, "chart.tools.label.labelLocation");
             if (propLabel != null && propLabel.Value is int)
             {
                 m_iLableLocation = (LabelLocation)(int)propLabel.Value;
             }
-            DynProperty propDataProp = DynProperty.getPropertyByName(properties, "chart.tools.Line.dataFormat");
+            DynProperty propDataProp = DynProperty.FindProperty(properties, "chart.tools.Line.dataFormat");
             if (propDataProp != null && propDataProp.Value is int)
             {
                 m_iDataFormat = (LineDataFormat)(int)propDataProp.Value;
             }
             // These two entries are read after LableColors, so when both are present they
             // overwrite the billet colours taken from the pair.
-            DynProperty propLevelLabelMargin = DynProperty.getPropertyByName(properties, "chart.drawing.billet.backgr");
+            DynProperty propLevelLabelMargin = DynProperty.FindProperty(properties, "chart.drawing.billet.backgr");
             if (propLevelLabelMargin != null)
             {
                 // The stored value is an ARGB int; a value of another type throws on the cast.
                 BilletBackColor = Color.FromArgb((int)propLevelLabelMargin.Value);
             }
-            DynProperty propLevelLabelTextColor = DynProperty.getPropertyByName(properties, "chart.drawing.fontColor");
+            DynProperty propLevelLabelTextColor = DynProperty.FindProperty(properties, "chart.drawing.fontColor");
             if (propLevelLabelTextColor != null)
             {
                 BilletForeColor = Color.FromArgb((int)propLevelLabelTextColor.Value);

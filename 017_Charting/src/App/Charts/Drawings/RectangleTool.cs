@@ -35,13 +35,13 @@ namespace App.Charts.Drawings
             // Before the base load, compares incoming coordinates with the current ones; only a
             // change at an index below Length minus MaxPointsCount sets redesignVertexes. With
             // four points and a maximum of two, that means indexes 0 and 1.
-            DynProperty pointsPackProp = DynProperty.getPropertyByName(properties, "Points.Length");
+            DynProperty pointsPackProp = DynProperty.FindProperty(properties, "Points.Length");
             if (pointsPackProp != null && pointsPackProp.Value != null)
             {
                 for (int index = 0; index < m_dataPoints.Length; index++)
                 {
-                    DynProperty propX = DynProperty.getPropertyByName(Properties, "X" + index);
-                    DynProperty propXNew = DynProperty.getPropertyByName(properties, "X" + index);
+                    DynProperty propX = DynProperty.FindProperty(Properties, "X" + index);
+                    DynProperty propXNew = DynProperty.FindProperty(properties, "X" + index);
                     if (propXNew != null && propXNew.Value is double && propX != null && propX.Value is double)
                     {
                         if ((double)propXNew.Value != (double)propX.Value)
@@ -55,8 +55,8 @@ namespace App.Charts.Drawings
                             }
                         }
                     }
-                    DynProperty propY = DynProperty.getPropertyByName(Properties, "Y" + index);
-                    DynProperty propYNew = DynProperty.getPropertyByName(properties, "Y" + index);
+                    DynProperty propY = DynProperty.FindProperty(Properties, "Y" + index);
+                    DynProperty propYNew = DynProperty.FindProperty(properties, "Y" + index);
                     if (propYNew != null && propYNew.Value is double && propY != null && propY.Value is double)
                     {
                         if ((double)propYNew.Value != (double)propY.Value)

@@ -63,14 +63,14 @@ namespace com.TalnoNor.Trading.controls.cache
         /// </summary>
         public override void callBack(ArrayList v)
         {
-            DynProperty hd = DynProperty.getPropertyByName(v, "HeaderColors");
+            DynProperty hd = DynProperty.FindProperty(v, "HeaderColors");
             if (hd != null && hd.Value is PairColor)
             {
                 PairColor pt = (PairColor)hd.Value;
                 this.HeaderForeColor = pt.Color1;
                 this.HeaderBackColor = pt.Color2;
             }
-            hd = DynProperty.getPropertyByName(v, "property.ValueColors");
+            hd = DynProperty.FindProperty(v, "property.ValueColors");
             if (hd != null && hd.Value is PairColor)
             {
                 PairColor pt = (PairColor)hd.Value;

@@ -50,14 +50,14 @@ namespace com.TalnoNor.Trading.controls.panels
         /// </summary>
         public override void callBack(ArrayList v)
         {
-            DynProperty dynPropertyLP = DynProperty.getPropertyByName(v, "property.ImpactColors");
+            DynProperty dynPropertyLP = DynProperty.FindProperty(v, "property.ImpactColors");
             if (dynPropertyLP != null && dynPropertyLP.Value is PairColor)
             {
                 PairColor pairColorLp = (PairColor)dynPropertyLP.Value;
                 ImpactIncrementColor = pairColorLp.Color1;
                 ImpactDecrementColor = pairColorLp.Color2;
             }
-            DynProperty dynPropertyCol = DynProperty.getPropertyByName(v, "property.AfterTradeColors");
+            DynProperty dynPropertyCol = DynProperty.FindProperty(v, "property.AfterTradeColors");
             if (dynPropertyCol != null && dynPropertyCol.Value is PairColor)
             {
                 PairColor pairColorCol = (PairColor)dynPropertyCol.Value;
