@@ -157,7 +157,7 @@ namespace ChartControls
             // Existing rows are cleared first, so loading replaces the table rather than adding to
             // it.
             _tifsTable.ResetRows();
-            PropertyItem prop = PropertyItem.FindProperty(props, "ChartCurrentTF");
+            PropertyItem prop = PropertyItem.Find(props, "ChartCurrentTF");
             if (prop != null)
             {
                 // If present, the chart's current time frame becomes the selector's preselected

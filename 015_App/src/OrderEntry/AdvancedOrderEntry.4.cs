@@ -165,7 +165,7 @@ namespace OrderEntry
                 {
                     foreach (PropertyItem prop in pendingParams)
                     {
-                        var savedProp = PropertyItem.FindProperty(advancedParamSet.AdvancedParams, prop.Name);
+                        var savedProp = PropertyItem.Find(advancedParamSet.AdvancedParams, prop.Name);
                         if (savedProp != null)
                         {
                             prop.SetValue(savedProp.GetValue());
@@ -493,14 +493,14 @@ namespace OrderEntry
                     OrderEntryState.SetTrailingOffset(null);
 
                 // Spread Initialization
-                PropertyItem np = PropertyItem.FindProperty(advancedParamList, "controls.SpreadControl.Spread");
+                PropertyItem np = PropertyItem.Find(advancedParamList, "controls.SpreadControl.Spread");
                 if (np != null)
                 {
                     var type = (ManualSpread.SpreadType)(int)np.GetValue();
                     var measure = default(ManualSpread.SpreadMeasure);
                     double value = 0;
 
-                    np = PropertyItem.FindProperty(advancedParamList, "controls.SpreadControl.SpreadValue");
+                    np = PropertyItem.Find(advancedParamList, "controls.SpreadControl.SpreadValue");
                     // The spread value is read as a value and measure pair; if missing, value
                     // stays 0 with the default measure.
                     if (np != null && np.GetValue() is object[])
@@ -512,7 +512,7 @@ namespace OrderEntry
                 }
 
 
-                np = PropertyItem.FindProperty(advancedParamList, "panel.newOrderEntry.Counterparty");
+                np = PropertyItem.Find(advancedParamList, "panel.newOrderEntry.Counterparty");
                 // A hidden counterparty or broker field is sent as null so the default is filled
                 // in.
                 if (np != null && np.Group != "property.hidden")
@@ -524,7 +524,7 @@ namespace OrderEntry
                     OrderEntryState.SetCounterparty(null);//null для заполнения default counterappty
                 }
 
-                np = PropertyItem.FindProperty(advancedParamList, "panel.newOrderEntry.ReceivedBy");
+                np = PropertyItem.Find(advancedParamList, "panel.newOrderEntry.ReceivedBy");
                 if (np != null && np.Group != "property.hidden")
                 {
                     if (np.GetValue() is int id)
@@ -535,7 +535,7 @@ namespace OrderEntry
                 else
                     OrderEntryState.SetReceivedBy(null);//null для заполнения default broker
 
-                np = PropertyItem.FindProperty(advancedParamList, "controls.Manual.Comment");
+                np = PropertyItem.Find(advancedParamList, "controls.Manual.Comment");
                 if (np?.GetValue() != null)
                     OrderEntryState.SetComment(np.GetValue().ToString());
                 // With no Tif selected, Day is used.

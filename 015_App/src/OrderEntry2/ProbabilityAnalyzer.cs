@@ -362,37 +362,37 @@ namespace OrderEntry2
 		}
         public void callBack(ArrayList properties)
         {
-            var property = PropertyItem.FindProperty(properties, settingsPrefix + "SimulationModel");
+            var property = PropertyItem.Find(properties, settingsPrefix + "SimulationModel");
             if (property != null)
             {
                 simulationModel = (ProbabilitySimulationModel)(int)property.GetValue();
             }
-            property = PropertyItem.FindProperty(properties, settingsPrefix + "SimulationExamples");
+            property = PropertyItem.Find(properties, settingsPrefix + "SimulationExamples");
 			if (property != null)
 			{
 				simulationExamples = (int)property.GetValue();
 			}
-            property = PropertyItem.FindProperty(properties, settingsPrefix + "Scenario");
+            property = PropertyItem.Find(properties, settingsPrefix + "Scenario");
 			if (property != null)
 			{
 				scenario = (ProbabilityScenario)(int)property.GetValue();
 			}
-			property = PropertyItem.FindProperty(properties, settingsPrefix + "Scenario");
+			property = PropertyItem.Find(properties, settingsPrefix + "Scenario");
 			if (property != null)
 			{
 				scenario = (ProbabilityScenario)(int)property.GetValue();
 			}
-			property = PropertyItem.FindProperty(properties, settingsPrefix + "HistoryPeriod");
+			property = PropertyItem.Find(properties, settingsPrefix + "HistoryPeriod");
 			if (property != null)
 			{
 				historyYears = (int)property.GetValue();
 			}
-            property = PropertyItem.FindProperty(properties, settingsPrefix + "CalculationType");
+            property = PropertyItem.Find(properties, settingsPrefix + "CalculationType");
 			if (property != null)
 			{
 				calculationType = (com.TalnoNor.Trading.util.ProbabilityCalculationType)(int)property.GetValue();
 			}
-            property = PropertyItem.FindProperty(properties, settingsPrefix + "Days");
+            property = PropertyItem.Find(properties, settingsPrefix + "Days");
 			if (property != null)
 			{
 				days = (int)property.GetValue();

@@ -600,7 +600,7 @@ namespace QuickTableControls
             {
                 columnNames.Add(tableColumns[visibleColumns[columnIndex]].HeaderText);
 
-                var alignmentProperty = PropertyItem.FindProperty(tableColumns[visibleColumns[columnIndex]].Properties, "property.ContentAlignment");
+                var alignmentProperty = PropertyItem.Find(tableColumns[visibleColumns[columnIndex]].Properties, "property.ContentAlignment");
                 // A column without an alignment property is exported centred.
                 columnAlignments.Add(alignmentProperty != null ? (DataGridViewContentAlignment)alignmentProperty.Value : DataGridViewContentAlignment.MiddleCenter);
             }

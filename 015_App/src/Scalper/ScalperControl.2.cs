@@ -33,7 +33,7 @@ namespace Scalper
             bool isChanged;
             // The colour is stored as a packed ARGB int. A value of any other type, including a
             // boxed long, is skipped.
-            var flag2 = PropertyItem.FindProperty(properties, "property.BackGrounColor");
+            var flag2 = PropertyItem.Find(properties, "property.BackGrounColor");
             if (flag2 != null)
             {
                 object obj3 = flag2.GetValue();
@@ -42,7 +42,7 @@ namespace Scalper
                     this.HighlightColor = Color.FromArgb((int)obj3);
                 }
             }
-            flag2 = PropertyItem.FindProperty(properties, "property.weakGrid");
+            flag2 = PropertyItem.Find(properties, "property.weakGrid");
             if (flag2 != null)
             {
                 // A single PenSettings value feeds four separate members here: grid colour, width,
@@ -56,7 +56,7 @@ namespace Scalper
                     this.weakGridVisible = s.Checked;
                 }
             }
-            flag2 = PropertyItem.FindProperty(properties, "property.strongGrid");
+            flag2 = PropertyItem.Find(properties, "property.strongGrid");
             if (flag2 != null)
             {
                 var bckg = flag2.GetValue();
@@ -68,7 +68,7 @@ namespace Scalper
                     this.strongGridVisible = s.Checked;
                 }
             }
-            flag2 = PropertyItem.FindProperty(properties, "property.weakGridStep");
+            flag2 = PropertyItem.Find(properties, "property.weakGridStep");
             if (flag2 != null)
             {
                 object obj3 = flag2.GetValue();
@@ -77,7 +77,7 @@ namespace Scalper
                     this.RowHeight = (int)obj3;
                 }
             }
-            flag2 = PropertyItem.FindProperty(properties, "property.strongGridStep");
+            flag2 = PropertyItem.Find(properties, "property.strongGridStep");
             if (flag2 != null)
             {
                 object obj3 = flag2.GetValue();
@@ -86,7 +86,7 @@ namespace Scalper
                     this.ColumnWidth = (int)obj3;
                 }
             }
-            flag2 = PropertyItem.FindProperty(properties, "property.Autocenter");
+            flag2 = PropertyItem.Find(properties, "property.Autocenter");
             if (flag2 != null)
             {
                 object obj3 = flag2.GetValue();
@@ -95,7 +95,7 @@ namespace Scalper
                     this.AutoCenter = (bool)obj3;
                 }
             }
-            flag2 = PropertyItem.FindProperty(properties, "property.AutocenterType");
+            flag2 = PropertyItem.Find(properties, "property.AutocenterType");
             if (flag2 != null)
             {
                 object obj3 = flag2.GetValue();
@@ -126,31 +126,31 @@ namespace Scalper
 
                 // These keys have no "property." prefix, unlike most others. A key that is present
                 // but holds null is ignored.
-                flag2 = PropertyItem.FindProperty(properties, "OE_ClosePos");
+                flag2 = PropertyItem.Find(properties, "OE_ClosePos");
                 if (this.tradeDetailsUc != null && flag2 != null && flag2.GetValue() != null)
                 {
                     this.tradeDetailsUc.ClosePosButtonVisible = (bool)flag2.GetValue();
                 }
 
-                flag2 = PropertyItem.FindProperty(properties, "OE_ReversePos");
+                flag2 = PropertyItem.Find(properties, "OE_ReversePos");
                 if (this.tradeDetailsUc != null && flag2 != null && flag2.GetValue() != null)
                 {
                     this.tradeDetailsUc.ReversePosButtonVisible = (bool)flag2.GetValue();
                 }
 
-                flag2 = PropertyItem.FindProperty(properties, "OE_CancelBids");
+                flag2 = PropertyItem.Find(properties, "OE_CancelBids");
                 if (this.tradeDetailsUc != null && flag2 != null && flag2.GetValue() != null)
                 {
                     this.tradeDetailsUc.CancelBidsButtonVisible = (bool)flag2.GetValue();
                 }
 
-                flag2 = PropertyItem.FindProperty(properties, "OE_CancelAsks");
+                flag2 = PropertyItem.Find(properties, "OE_CancelAsks");
                 if (this.tradeDetailsUc != null && flag2 != null && (flag2.GetValue() != null))
                 {
                     this.tradeDetailsUc.CancelAsksButtonVisible = (bool)flag2.GetValue();
                 }
 
-                flag2 = PropertyItem.FindProperty(properties, "OE_CancelAll");
+                flag2 = PropertyItem.Find(properties, "OE_CancelAll");
                 if (this.tradeDetailsUc != null && flag2 != null && (flag2.GetValue() != null))
                 {
                     this.tradeDetailsUc.CancelAllButtonVisible = (bool)flag2.GetValue();
@@ -161,7 +161,7 @@ namespace Scalper
                 this.tradeDetailsUc.UpdateControls();
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.scalper.setup.comboCancelPopType");
+            flag2 = PropertyItem.Find(properties, "property.scalper.setup.comboCancelPopType");
             if (flag2 != null)
             {
                 object obj3 = flag2.GetValue();
@@ -171,7 +171,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.scalper.setup.comboReplacePopType");
+            flag2 = PropertyItem.Find(properties, "property.scalper.setup.comboReplacePopType");
             if (flag2 != null)
             {
                 object obj3 = flag2.GetValue();
@@ -181,7 +181,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.ScalperProductType");
+            flag2 = PropertyItem.Find(properties, "property.ScalperProductType");
             if (flag2 != null)
             {
                 object obj3 = flag2.GetValue();
@@ -190,7 +190,7 @@ namespace Scalper
                     this.ScalperProductType = (ScalperProductType)(int)obj3;
                 }
             }
-            flag2 = PropertyItem.FindProperty(properties, "property.LimitPosition");
+            flag2 = PropertyItem.Find(properties, "property.LimitPosition");
             if (flag2 != null)
             {
                 object obj3 = flag2.GetValue();
@@ -202,7 +202,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.CancewelroTofterClosePos");
+            flag2 = PropertyItem.Find(properties, "property.CancewelroTofterClosePos");
             if (flag2 != null)
             {
                 object obj3 = flag2.GetValue();
@@ -212,7 +212,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.CancelOrdersBeforeOpenPos");
+            flag2 = PropertyItem.Find(properties, "property.CancelOrdersBeforeOpenPos");
             if (flag2 != null)
             {
                 object obj3 = flag2.GetValue();
@@ -224,13 +224,13 @@ namespace Scalper
 
             // The null check guards against a null value only. A non-bool value makes the unboxing
             // cast throw.
-            flag2 = PropertyItem.FindProperty(properties, "property.SL_Enabled");
+            flag2 = PropertyItem.Find(properties, "property.SL_Enabled");
             if (flag2 != null && flag2.GetValue() != null)
             {
                 this.IsStopLossEnabled = (bool)flag2.GetValue();
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.OffsetIn");
+            flag2 = PropertyItem.Find(properties, "property.OffsetIn");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -247,7 +247,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.SL_VALUE");
+            flag2 = PropertyItem.Find(properties, "property.SL_VALUE");
             if (flag2 != null && flag2.GetValue() != null)
             {
                 // The value must be a NumericValue. Any other non-null type throws
@@ -255,7 +255,7 @@ namespace Scalper
                 this.StopLossValue = Convert.ToDouble(((NumericValue)flag2.GetValue()).Ticks);
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.SL_VALUE_PERCENT");
+            flag2 = PropertyItem.Find(properties, "property.SL_VALUE_PERCENT");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -266,19 +266,19 @@ namespace Scalper
                     this.StopLossValuePercent = d;
                 }
             }
-            flag2 = PropertyItem.FindProperty(properties, "property.TP_Enabled");
+            flag2 = PropertyItem.Find(properties, "property.TP_Enabled");
             if (flag2 != null && flag2.GetValue() != null)
             {
                 this.IsTakeProfitEnabled = (bool)flag2.GetValue();
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TP_VALUE");
+            flag2 = PropertyItem.Find(properties, "property.TP_VALUE");
             if (flag2 != null && flag2.GetValue() != null)
             {
                 this.TakeProfitValue = Convert.ToDouble(((NumericValue)flag2.GetValue()).Ticks);
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TP_VALUE_PERCENT");
+            flag2 = PropertyItem.Find(properties, "property.TP_VALUE_PERCENT");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -288,7 +288,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TR_ST_Value");
+            flag2 = PropertyItem.Find(properties, "property.TR_ST_Value");
             if (flag2 != null && flag2.GetValue() != null)
             {
                 this.TrialingStop = Convert.ToDouble(((NumericValue)flag2.GetValue()).Ticks);
@@ -299,7 +299,7 @@ namespace Scalper
             // read.
             for (int i = 0; i < this.quantityModels.Length; i++)
             {
-                flag2 = PropertyItem.FindProperty(properties, "property.WorkingQty" + i);
+                flag2 = PropertyItem.Find(properties, "property.WorkingQty" + i);
                 if (flag2 != null)
                 {
                     var check = flag2.GetValue();
@@ -309,7 +309,7 @@ namespace Scalper
                     }
                 }
 
-                flag2 = PropertyItem.FindProperty(properties, "property.IncreaseQty" + i);
+                flag2 = PropertyItem.Find(properties, "property.IncreaseQty" + i);
                 if (flag2 != null)
                 {
                     var check = flag2.GetValue();
@@ -319,7 +319,7 @@ namespace Scalper
                     }
                 }
 
-                flag2 = PropertyItem.FindProperty(properties, "property.DecreaseQty" + i);
+                flag2 = PropertyItem.Find(properties, "property.DecreaseQty" + i);
                 if (flag2 != null)
                 {
                     var check = flag2.GetValue();
@@ -330,7 +330,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "ScalperTradingModel");
+            flag2 = PropertyItem.Find(properties, "ScalperTradingModel");
             if (flag2 != null)
             {
                 var check1 = flag2.GetValue();
@@ -345,7 +345,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TicksMode");
+            flag2 = PropertyItem.Find(properties, "property.TicksMode");
             if (flag2 != null)
             {
                 // Convert.ToInt32 accepts int, string or bool values. Only 1 turns ticks mode on,
@@ -354,7 +354,7 @@ namespace Scalper
                 this.tickRenderer.ShowQuotes = (Convert.ToInt32(flag2.GetValue()) == 1);
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TicksMode.QuoteShift");
+            flag2 = PropertyItem.Find(properties, "property.TicksMode.QuoteShift");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -364,7 +364,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.MinShownSize");
+            flag2 = PropertyItem.Find(properties, "property.MinShownSize");
             if (flag2 != null)
             {
                 // The value is parsed from its ToString form, so strings and numbers are both
@@ -372,13 +372,13 @@ namespace Scalper
                 this.timeSalesRenderer.TreshertMinOrderSize = Utils.ParseLongHard((flag2.GetValue()).ToString());
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.MonitoredSize");
+            flag2 = PropertyItem.Find(properties, "property.MonitoredSize");
             if (flag2 != null)
             {
                 this.timeSalesRenderer.TreshertMaxOrderSize = Utils.ParseLongHard((flag2.GetValue()).ToString());
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TradeBidColors");
+            flag2 = PropertyItem.Find(properties, "property.TradeBidColors");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -389,7 +389,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TradeAskColors");
+            flag2 = PropertyItem.Find(properties, "property.TradeAskColors");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -400,7 +400,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TradeSpreadColors");
+            flag2 = PropertyItem.Find(properties, "property.TradeSpreadColors");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -411,7 +411,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TickBidStyle");
+            flag2 = PropertyItem.Find(properties, "property.TickBidStyle");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -422,7 +422,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TickAskStyle");
+            flag2 = PropertyItem.Find(properties, "property.TickAskStyle");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -433,7 +433,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.Font");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.Font");
             // The font is rebuilt only when the size actually changes, which avoids creating a new
             // Font object on every callback. The size is compared as a whole number, e.g. a stored
             // 9 against a current 9.0f counts as equal and leaves the font in place.
@@ -442,7 +442,7 @@ namespace Scalper
                 this.scalperRenderer.TextFont = new System.Drawing.Font(this.scalperRenderer.TextFont.FontFamily, (float)(int)flag2.GetValue());
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TickHeightPixel");
+            flag2 = PropertyItem.Find(properties, "property.TickHeightPixel");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -453,7 +453,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.VolumeColoringMode");
+            flag2 = PropertyItem.Find(properties, "property.VolumeColoringMode");
             // The mode may be saved either as an int or as its numeric text; both are converted to
             // an int before being cast to the enum.
             if (flag2 != null && (flag2.GetValue() is int || flag2.GetValue() is string))
@@ -461,7 +461,7 @@ namespace Scalper
                 this.scalperRenderer.VolumeColoring = (VolumeColoringMode)((int)Convert.ToInt32(flag2.GetValue()));
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.CustomMaxVolumeSize");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.CustomMaxVolumeSize");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -471,7 +471,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.ShowVerticalGrid");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.ShowVerticalGrid");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -481,7 +481,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.ShowSizeInLots");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.ShowSizeInLots");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -491,7 +491,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.RoundSizeWithPrecision");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.RoundSizeWithPrecision");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -504,7 +504,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.HighLightOrders");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.HighLightOrders");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -515,7 +515,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.ShowPricesInSpread");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.ShowPricesInSpread");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -525,7 +525,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.CollapseSpread");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.CollapseSpread");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -535,7 +535,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.ReverseSizeBar");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.ReverseSizeBar");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -545,7 +545,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Visible");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Visible");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -555,7 +555,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.WidthPercent");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.WidthPercent");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -565,7 +565,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Asks");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Asks");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -575,7 +575,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Bids");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Bids");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -585,7 +585,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.AskFullSumColor");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.AskFullSumColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -596,7 +596,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.BidFullSumColor");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.BidFullSumColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -607,7 +607,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.Asks");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.Asks");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -618,7 +618,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.Bids");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.Bids");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -629,7 +629,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.BestAsk");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.BestAsk");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -640,7 +640,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.BestBid");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.BestBid");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -651,7 +651,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.Spreads");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.Spreads");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -662,7 +662,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -674,7 +674,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.Grid");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.Grid");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -684,7 +684,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.VolumeAskTextColor");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.VolumeAskTextColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -697,7 +697,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.VolumeBidTextColor");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.VolumeBidTextColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -708,7 +708,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.PlusOrderTextColor");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.PlusOrderTextColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -719,7 +719,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.MinusOrderTextColor");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.MinusOrderTextColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -730,7 +730,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.MaxVolumeAskBackgroundColor");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.MaxVolumeAskBackgroundColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -740,7 +740,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.MaxVolumeBidBackgroundColor");
+            flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.MaxVolumeBidBackgroundColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -750,7 +750,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.BuyColor");
+            flag2 = PropertyItem.Find(properties, "property.BuyColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -763,7 +763,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.SellColor");
+            flag2 = PropertyItem.Find(properties, "property.SellColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -774,7 +774,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.ProfitColor");
+            flag2 = PropertyItem.Find(properties, "property.ProfitColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -785,7 +785,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.LossColor");
+            flag2 = PropertyItem.Find(properties, "property.LossColor");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -796,7 +796,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.PositionPenStyle");
+            flag2 = PropertyItem.Find(properties, "property.PositionPenStyle");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -808,7 +808,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.OrderPenStyle");
+            flag2 = PropertyItem.Find(properties, "property.OrderPenStyle");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -830,7 +830,7 @@ namespace Scalper
             isChanged = false;
             for (int index = 0; index < this.ImpulseIndicators.Length; index++)
             {
-                flag2 = PropertyItem.FindProperty(properties, "property.SymbolEnabled" + (index + 1));
+                flag2 = PropertyItem.Find(properties, "property.SymbolEnabled" + (index + 1));
                 if (flag2 != null)
                 {
                     var check = flag2.GetValue();
@@ -840,7 +840,7 @@ namespace Scalper
                     }
                 }
 
-                flag2 = PropertyItem.FindProperty(properties, "property.Symbol" + (index + 1));
+                flag2 = PropertyItem.Find(properties, "property.Symbol" + (index + 1));
                 if (flag2 != null)
                 {
                     var check = flag2.GetValue();
@@ -857,7 +857,7 @@ namespace Scalper
                     }
                 }
 
-                flag2 = PropertyItem.FindProperty(properties, "property.BarMaxVolume" + (index + 1));
+                flag2 = PropertyItem.Find(properties, "property.BarMaxVolume" + (index + 1));
                 if (flag2 != null)
                 {
                     var check = flag2.GetValue();
@@ -871,7 +871,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.Mode");
+            flag2 = PropertyItem.Find(properties, "property.Mode");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -885,7 +885,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.TimeInterval, s");
+            flag2 = PropertyItem.Find(properties, "property.TimeInterval, s");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -901,7 +901,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.BarHeight, %");
+            flag2 = PropertyItem.Find(properties, "property.BarHeight, %");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -927,7 +927,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.BuyBar");
+            flag2 = PropertyItem.Find(properties, "property.BuyBar");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -940,7 +940,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.BuyBarOverflow");
+            flag2 = PropertyItem.Find(properties, "property.BuyBarOverflow");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -953,7 +953,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.SellBar");
+            flag2 = PropertyItem.Find(properties, "property.SellBar");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -966,7 +966,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.SellBarOverflow");
+            flag2 = PropertyItem.Find(properties, "property.SellBarOverflow");
             if (flag2 != null)
             {
                 var check = flag2.GetValue();
@@ -981,7 +981,7 @@ namespace Scalper
 
             for (int index = 0; index < this.overlayIndicators.Length; index++)
             {
-                flag2 = PropertyItem.FindProperty(properties, "property.OverlayVisible" + (index + 1));
+                flag2 = PropertyItem.Find(properties, "property.OverlayVisible" + (index + 1));
                 if (flag2 != null)
                 {
                     var check = flag2.GetValue();
@@ -991,7 +991,7 @@ namespace Scalper
                     }
                 }
 
-                flag2 = PropertyItem.FindProperty(properties, "property.OverlaySymbol" + (index + 1));
+                flag2 = PropertyItem.Find(properties, "property.OverlaySymbol" + (index + 1));
                 if (flag2 != null)
                 {
                     var check = flag2.GetValue();
@@ -1003,7 +1003,7 @@ namespace Scalper
                 }
 
                 // The data type may be stored as an int or as numeric text.
-                flag2 = PropertyItem.FindProperty(properties, "property.OverlayDataType" + (index + 1));
+                flag2 = PropertyItem.Find(properties, "property.OverlayDataType" + (index + 1));
                 if (flag2 != null)
                 {
                     var tmp = flag2.GetValue();
@@ -1013,7 +1013,7 @@ namespace Scalper
                     }
                 }
 
-                flag2 = PropertyItem.FindProperty(properties, "property.OverlayStyle" + (index + 1));
+                flag2 = PropertyItem.Find(properties, "property.OverlayStyle" + (index + 1));
                 if (flag2 != null)
                 {
                     var tmp = flag2.GetValue();
@@ -1027,7 +1027,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.OverlayShift");
+            flag2 = PropertyItem.Find(properties, "property.OverlayShift");
             if (flag2 != null)
             {
                 var tmp = flag2.GetValue();
@@ -1040,7 +1040,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.PriceMarkerVisible");
+            flag2 = PropertyItem.Find(properties, "property.PriceMarkerVisible");
             if (flag2 != null)
             {
                 var tmp = flag2.GetValue();
@@ -1053,7 +1053,7 @@ namespace Scalper
                 }
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "property.RightMarginPercent");
+            flag2 = PropertyItem.Find(properties, "property.RightMarginPercent");
             if (flag2 != null)
             {
                 var tmp = flag2.GetValue();
@@ -1067,13 +1067,13 @@ namespace Scalper
             }
 
             // This key has no prefix. A present key holding null throws at ToString.
-            flag2 = PropertyItem.FindProperty(properties, "symbol");
+            flag2 = PropertyItem.Find(properties, "symbol");
             if (flag2 != null)
             {
                 symbol = InstrumentFormatter.Parse(flag2.GetValue().ToString());
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "MARKET_DEPTH_CHART_WIDTH");
+            flag2 = PropertyItem.Find(properties, "MARKET_DEPTH_CHART_WIDTH");
             if (flag2 != null)
             {
                 // This is a direct unboxing cast. The value must be a boxed int, or the cast
@@ -1081,7 +1081,7 @@ namespace Scalper
                 this.marketDepthChartWidth = (int)flag2.GetValue();
             }
 
-            flag2 = PropertyItem.FindProperty(properties, "account");
+            flag2 = PropertyItem.Find(properties, "account");
             if (flag2 != null)
             {
                 this.acc = flag2.GetValue().ToString();

@@ -79,8 +79,6 @@ namespace ChartStyles
             return Charting.DynProperty.FindProperty(properties, name) as PropertyItem;
         }
 
-        public static new PropertyItem FindProperty(ArrayList properties, string name) { return Find(properties, name); }
-
         /// <summary>
         /// The value of the setting of the given name in a list of settings, or the given default when the list has
         /// no such setting (the ladder panel reads its button switches back so).

@@ -85,16 +85,16 @@ namespace ChartTools2
         }
         public override void callBack(System.Collections.ArrayList properties)
         {
-			ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.FindProperty(properties, "Points.Length");
+			ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.Find(properties, "Points.Length");
             // A stored point count that differs from the current one marks old settings; X2/Y2 and
             // X3/Y3 are then copied from points 0 and 1 so all four slots get values.
             if (prop != null && ((int)prop.GetValue()) != this.points.Length)
             {
 				prop.SetValue(this.points.Length);
-				double X = (double)ChartStyles.PropertyItem.FindProperty(properties, "X0").GetValue();
-				double Y = (double)ChartStyles.PropertyItem.FindProperty(properties, "Y0").GetValue();
-				double X2 = (double)ChartStyles.PropertyItem.FindProperty(properties, "X1").GetValue();
-				double Y2 = (double)ChartStyles.PropertyItem.FindProperty(properties, "Y1").GetValue();
+				double X = (double)ChartStyles.PropertyItem.Find(properties, "X0").GetValue();
+				double Y = (double)ChartStyles.PropertyItem.Find(properties, "Y0").GetValue();
+				double X2 = (double)ChartStyles.PropertyItem.Find(properties, "X1").GetValue();
+				double Y2 = (double)ChartStyles.PropertyItem.Find(properties, "Y1").GetValue();
 				double x2 = X;
 				double y2 = Y;
 				double x3 = X2;
@@ -134,7 +134,7 @@ namespace ChartTools2
             // value.
             if (!this.needConvertOldRenderer)
             {
-				prop = ChartStyles.PropertyItem.FindProperty(properties, "needConvertOldRenderer");
+				prop = ChartStyles.PropertyItem.Find(properties, "needConvertOldRenderer");
                 if (prop != null)
                 {
                     {

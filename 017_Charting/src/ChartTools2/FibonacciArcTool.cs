@@ -114,20 +114,20 @@ namespace ChartTools2
         {
             base.callBack(properties);
 
-            var prop = ChartStyles.PropertyItem.FindProperty(properties, "Show Full Arc");
+            var prop = ChartStyles.PropertyItem.Find(properties, "Show Full Arc");
             if (prop != null)
             {
                 // A direct cast, so a non-bool value throws instead of being skipped.
                 this.showFullArc = (bool) prop.GetValue();
             }
 
-            prop = ChartStyles.PropertyItem.FindProperty(properties, "property.chart.tools.fibretr.font");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             if (prop != null)
             {
                 this.font = (Font) prop.GetValue();
             }
 
-            prop = ChartStyles.PropertyItem.FindProperty(properties, "LableColors");
+            prop = ChartStyles.PropertyItem.Find(properties, "LableColors");
             if (prop != null)
             {
                 if (prop.GetValue() is global::Charting.ColorPair)
@@ -140,7 +140,7 @@ namespace ChartTools2
                 }
             }
 
-            prop = ChartStyles.PropertyItem.FindProperty(properties, "chart.tools.label.labelLocation");
+            prop = ChartStyles.PropertyItem.Find(properties, "chart.tools.label.labelLocation");
             if (prop != null)
             {
                 if (prop.GetValue() is int)
@@ -149,7 +149,7 @@ namespace ChartTools2
                 }
             }
 
-            prop = ChartStyles.PropertyItem.FindProperty(properties, "chart.tools.FibArc.dataFormat");
+            prop = ChartStyles.PropertyItem.Find(properties, "chart.tools.FibArc.dataFormat");
             if (prop != null)
             {
                 if (prop.GetValue() is int)
@@ -160,13 +160,13 @@ namespace ChartTools2
 
             // Runs after LableColors, so these single integer colours win over the pair when both
             // are present.
-            prop = ChartStyles.PropertyItem.FindProperty(properties, "billet.backgr");
+            prop = ChartStyles.PropertyItem.Find(properties, "billet.backgr");
             if (prop != null)
             {
                 BackColor = Color.FromArgb((int) prop.GetValue());
             }
 
-            prop = ChartStyles.PropertyItem.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (prop != null)
             {
                 ForeColor = Color.FromArgb((int) prop.GetValue());

@@ -89,13 +89,13 @@ namespace ChartTools2
         {
             base.callBack(properties);
 
-            var prop = ChartStyles.PropertyItem.FindProperty(properties, "property.chart.tools.fibretr.font");
+            var prop = ChartStyles.PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             if (prop != null)
             {
                 this.font = (Font) prop.GetValue();
             }
 
-            prop = ChartStyles.PropertyItem.FindProperty(properties, "LableColors");
+            prop = ChartStyles.PropertyItem.Find(properties, "LableColors");
             if (prop != null)
             {
                 if (prop.GetValue() is global::Charting.ColorPair)
@@ -108,7 +108,7 @@ namespace ChartTools2
                 }
             }
 
-            prop = ChartStyles.PropertyItem.FindProperty(properties, "chart.tools.label.labelLocation");
+            prop = ChartStyles.PropertyItem.Find(properties, "chart.tools.label.labelLocation");
             if (prop != null)
             {
                 if (prop.GetValue() is int)
@@ -117,7 +117,7 @@ namespace ChartTools2
                 }
             }
 
-            prop = ChartStyles.PropertyItem.FindProperty(properties, "chart.tools.FibEllipses.dataFormat");
+            prop = ChartStyles.PropertyItem.Find(properties, "chart.tools.FibEllipses.dataFormat");
             if (prop != null)
             {
                 if (prop.GetValue() is int)
@@ -128,13 +128,13 @@ namespace ChartTools2
 
             // Runs after LableColors, so these single integer colours win over the pair when both
             // are present.
-            prop = ChartStyles.PropertyItem.FindProperty(properties, "billet.backgr");
+            prop = ChartStyles.PropertyItem.Find(properties, "billet.backgr");
             if (prop != null)
             {
                 BackColor = Color.FromArgb((int) prop.GetValue());
             }
 
-            prop = ChartStyles.PropertyItem.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (prop != null)
             {
                 ForeColor = Color.FromArgb((int) prop.GetValue());

@@ -174,14 +174,14 @@ namespace Charting {
                 customYMarkingValue = (double)ChartStyles.PropertyItem.GetValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
                 customXMarkingValue = (double)ChartStyles.PropertyItem.GetValue(properties, "CustomXMarkingValue", customXMarkingValue);
 
-                ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.FindProperty(properties, "property.HighlightMarkingsStep");
+                ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.Find(properties, "property.HighlightMarkingsStep");
                 if (prop != null) {
                     // The highlight flag travels in the AllowNoneColor field of the step object.
                     highlightMarkingsEnabled = ((CheckedValue)prop.GetValue()).AllowNoneColor;
                     highlightMarkingsStep = ((CheckedValue)prop.GetValue()).Step;
                 }
 
-                prop = ChartStyles.PropertyItem.FindProperty(properties, "GridPriceHighLight");
+                prop = ChartStyles.PropertyItem.Find(properties, "GridPriceHighLight");
                 if (prop != null && prop.GetValue() != null) {
                     GridLineWidth = ((ChartStyles.LineStyle)prop.GetValue()).Width;
                     GridLineColor = ((ChartStyles.LineStyle)prop.GetValue()).Color;
@@ -190,7 +190,7 @@ namespace Charting {
                     HighlightWidth = ((ChartStyles.LineStyle)prop.GetValue()).Style;
                 }
                 customYMarkingValue = (double)ChartStyles.PropertyItem.GetValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
-                prop = ChartStyles.PropertyItem.FindProperty(properties, "GridPrice");
+                prop = ChartStyles.PropertyItem.Find(properties, "GridPrice");
                 if (prop != null && prop.GetValue() != null) {
                     GridColor = ((ChartStyles.LineStyle)prop.GetValue()).Color;
                     GridLineStyle = ((ChartStyles.LineStyle)prop.GetValue()).Style;

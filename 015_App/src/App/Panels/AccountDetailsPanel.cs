@@ -2301,7 +2301,7 @@ namespace App.Panels {
             foreach (var item in accountDinamicProperties.Values)
             {
                 var key = item.Id;
-                PropertyItem accountC = PropertyItem.FindProperty(properties, key);
+                PropertyItem accountC = PropertyItem.Find(properties, key);
                 if (accountC != null)
                 {
                     VerticalPanelDataProviderItem verticalPanelDataProviderItemData;
@@ -2319,7 +2319,7 @@ namespace App.Panels {
 
                 }
             }
-            PropertyItem accountSelectedGroup = PropertyItem.FindProperty(properties, "selectedAccount");
+            PropertyItem accountSelectedGroup = PropertyItem.Find(properties, "selectedAccount");
             if (accountSelectedGroup != null)
             {
                 // The saved login is applied in populate, after the selector has been filled.

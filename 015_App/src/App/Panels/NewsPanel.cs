@@ -741,14 +741,14 @@ namespace App.Panels
 
 			try
 			{
-				PropertyItem parameterData = PropertyItem.FindProperty(properties, "max rows in table");
+				PropertyItem parameterData = PropertyItem.Find(properties, "max rows in table");
 
 				if (parameterData != null)
 				{
 					PositionStore.MaxRowCount = (int) parameterData.GetValue();
 				}
 
-				parameterData = PropertyItem.FindProperty(properties, "NewsRoute");
+				parameterData = PropertyItem.Find(properties, "NewsRoute");
 
 				if (parameterData != null)
 				{
