@@ -266,8 +266,8 @@ namespace ChartTools2
             var format = volumeRenderer.Window;
             // Screen Y grows downward, so the highest price gives the smaller screen value;
             // minValue comes from tradeMax and maxValue from tradeMin.
-            double minValue = format.Scale.ValueToScreen(volumeRenderer.TransformValue(tradeMax));
-            double maxValue = format.Scale.ValueToScreen(volumeRenderer.TransformValue(tradeMin));
+            double minValue = format.Scale.PriceToValue(volumeRenderer.TransformValue(tradeMax));
+            double maxValue = format.Scale.PriceToValue(volumeRenderer.TransformValue(tradeMin));
 
             double delta = volumeRenderer.GetBarScreenHeight(format.Scale);
 
@@ -276,8 +276,8 @@ namespace ChartTools2
             minValue = (double)((decimal)minValue - (decimal)delta);
             maxValue = (double)((decimal)maxValue + (decimal)delta);
 
-            double minPrice = format.Scale.ScreenToValue(minValue);
-            double maxPrice = format.Scale.ScreenToValue(maxValue);
+            double minPrice = format.Scale.PriceToPixel(minValue);
+            double maxPrice = format.Scale.PriceToPixel(maxValue);
 
             // Points 0 and 3 take the top price and points 1 and 2 the bottom one.
             points[0][1] = maxPrice;

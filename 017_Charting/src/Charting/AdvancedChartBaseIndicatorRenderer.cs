@@ -127,7 +127,7 @@ namespace Charting
                     {
                         val = converter.ConvertBack(val);
                     }
-                    var y = window.Converter.CalcY(val);
+                    var y = window.Converter.PriceToValue(val);
                     if (double.IsNaN(y))
                     {
                         continue;

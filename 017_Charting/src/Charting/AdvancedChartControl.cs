@@ -2431,7 +2431,7 @@ namespace Charting
                     break;
             }
             int num2 = (int)Math.Round(this.MainWindow2.Converter.TimeToPixel((decimal)time, null));
-            int num3 = (int)Math.Round(this.MainWindow2.Converter.GetY(num));
+            int num3 = (int)Math.Round(this.MainWindow2.Converter.PriceToValue(num));
             // Y is clamped into the main window, so a price off screen still maps onto the edge.
             if (num3 < this.MainWindow2.ClientRectangle.Y)
             {

@@ -294,7 +294,7 @@ namespace Charting
 				// Starts left of the bar centre by half the assets' width, so the group sits
 				// roughly centred on the bar.
 				int x = (int)window.Scaler.TimeToPixel(bar.Time, null) + barWidth / 2 - instruments.Count / 2 * columnWidth;
-				int zeroY = (int)window.Scaler.ValueToY(0.0);
+				int zeroY = (int)window.Scaler.PriceToValue(0.0);
 				// Bars too narrow for a 1 px column per asset are skipped entirely.
 				if (columnWidth == 0)
 				{
@@ -306,7 +306,7 @@ namespace Charting
 					// throws.
 					Brush brush = (highlighted ? legendBrushes[instruments[j].Asset] : fadedLegendBrushes[instruments[j].Asset]);
 					double assetReturn = instruments[j].Return;
-					int valueY = (int)window.Scaler.ValueToY(assetReturn);
+					int valueY = (int)window.Scaler.PriceToValue(assetReturn);
 					// Spans from the zero line to the value, so negative returns grow downwards.
 					Rectangle rectangle = new Rectangle(x, Math.Min(zeroY, valueY), columnWidth, Math.Abs(zeroY - valueY));
 					switch (drawingType)

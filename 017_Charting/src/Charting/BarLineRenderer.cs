@@ -62,7 +62,7 @@ namespace Charting
                 var y = Series.GetValue(i, LineIndex);
                 if (y != 0)
                 {
-                    var ix = (float)window.Converter.CalcX(i);
+                    var ix = (float)window.Converter.TimeToPixel(i);
                     float bottomPosition = window.PlotRectangle.Bottom - 1;
                     // Height is scaled so that the largest value reaches _percent of the plot
                     // height; with height 200, percent 20, y equal to half of maxV, the bar rises

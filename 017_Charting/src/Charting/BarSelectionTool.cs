@@ -123,7 +123,7 @@ namespace Charting
                 long time = cashItemSeries.GetTimeExact(index, 0);
                 // The highlight spans the full window height and one bar slot wide, bar space plus
                 // bar width, starting at the bar's time coordinate.
-                Rectangle rectangle = new Rectangle((int)window.FastReverseTimeScale.GetCoordinate(time, null), window.ClientRectangle.Top, iCandleSpace + iCandlewidth, window.ClientRectangle.Height);
+                Rectangle rectangle = new Rectangle((int)window.FastReverseTimeScale.TimeToPixel(time, null), window.ClientRectangle.Top, iCandleSpace + iCandlewidth, window.ClientRectangle.Height);
                 gr.FillRectangle(this.brush, rectangle);
             }
         }

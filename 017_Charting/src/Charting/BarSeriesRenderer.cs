@@ -92,7 +92,7 @@ namespace Charting
                 return;
             }
 
-            var zeroRelativeY = (float)window.Scaler.GetPixelY(0);
+            var zeroRelativeY = (float)window.Scaler.PriceToValue(0);
 
 
             // Column 0 is not drawn, so Length-1 bars share a bar width with a gapPercent gap. For
@@ -115,7 +115,7 @@ namespace Charting
                 for (int j = 1; j < lineSeries.Length; j++)
                 {
                     var value = lineSeries.GetValue(i, j);
-                    var y = (float)window.Scaler.GetPixelY(value);
+                    var y = (float)window.Scaler.PriceToValue(value);
                     var firstY = zeroRelativeY;
                     // For negative values the rectangle runs from the zero line down to the value,
                     // so its height stays positive. A one-pixel shift keeps it off the zero line.

@@ -40,7 +40,7 @@ namespace Charting {
                 return;
             // The zero line is clamped to the plot, so when zero is off-screen the fill runs to
             // the nearest edge.
-            int y = (int)window.Converter.DataToScreenY(0);
+            int y = (int)window.Converter.PriceToValue(0);
             if (y > rect.Bottom) y = rect.Bottom;
             if (y < rect.Top) y = rect.Top;
             if (points.Length == 1) {

@@ -140,7 +140,7 @@ namespace Charting
         {
             double value = Series.GetValue(index, 1);
             double x = window.Scale.TimeToPixel(index);
-            double y = window.Scale.ValueToScreen(value);
+            double y = window.Scale.PriceToValue(value);
             return new PointF((float)x, (float)y);
         }
 

@@ -262,8 +262,8 @@ namespace Charting {
 			if (mouse == Point.Empty) {
 				return cashItemSeries.CashItem.Count - 1;
 			}
-			long pos = (long)window.Scale.XToValue(mouse.X);
-			var i = window.Scale.ValueToIndex(pos);
+			long pos = (long)window.Scale.PixelToTime(mouse.X);
+			var i = window.Scale.TimeToBar(pos);
 			return cashItemSeries.GetIndex((int)i, CompareMode.Exact);
 		}
 

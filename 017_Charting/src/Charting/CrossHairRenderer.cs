@@ -300,7 +300,7 @@ namespace Charting
             if (window == null && chart.WindowManager.TimeScale.Bounds.Contains(chart.MouseLocation))
             {
                 window = chart.WindowManager.Windows[chart.WindowManager.Windows.Count - 1];
-                hoverX = (double)window.Scaler.ScreenToWorldX(chart.MouseLocation.X);
+                hoverX = (double)window.Scaler.PixelToTime(chart.MouseLocation.X);
             }
 
             if (window == null || !Visible)
@@ -362,7 +362,7 @@ namespace Charting
 
                 if (chart.SelectedOverlay != null && chart.SelectedOverlay.LegendArea != null && !chart.SelectedOverlay.LegendArea.Bounds.Contains(_clientMousePoint))
                 {
-                    string overlayValue = FormatPrice(chart.SelectedOverlay.Window, drawParams, chart.SelectedOverlay.Symbol, chart.SelectedOverlay.Window.Scaler.ScreenToWorldY(chart.MouseLocation.Y), (ChartSeries2)chart.SelectedOverlay.Series.Series);
+                    string overlayValue = FormatPrice(chart.SelectedOverlay.Window, drawParams, chart.SelectedOverlay.Symbol, chart.SelectedOverlay.Window.Scaler.PriceToPixel(chart.MouseLocation.Y), (ChartSeries2)chart.SelectedOverlay.Series.Series);
                     // The overlay label sits at X 0 on the left side, at the same height as the
                     // main price label.
                     Rectangle overlayPriceRect = new Rectangle(0,

@@ -57,8 +57,8 @@ namespace Charting
         /// </summary>
         public void UpdateTimeRange()
         {
-            var x1 = (long)Window.Converter.GetCursorTick(Rectangle.X);
-            var x2 = (long)Window.Converter.GetCursorTick(Rectangle.X + Rectangle.Width);
+            var x1 = (long)Window.Converter.PixelToTime(Rectangle.X);
+            var x2 = (long)Window.Converter.PixelToTime(Rectangle.X + Rectangle.Width);
 
             // A negative tick means the edge lies outside the time scale; the old dates and data
             // are kept rather than building a DateTime from it.

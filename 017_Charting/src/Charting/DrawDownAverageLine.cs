@@ -24,7 +24,7 @@ namespace Charting {
             if (!base.Visible || !(this.AverageValue > 0))
                 return;
             gr.SetClip(window.ClientRectangle);
-            float y = (float)window.Converter.DataToScreenY(this.AverageValue);
+            float y = (float)window.Converter.PriceToValue(this.AverageValue);
             gr.DrawLine(this.LinePen, window.ClientRectangle.Left, y, window.ClientRectangle.Right, y);
             // The caption sits 2 px below the line instead of at the top, so it does not collide
             // with the maximal caption.

@@ -26,12 +26,12 @@ namespace Charting {
             if (!base.Visible)
                 return;
             gr.SetClip(window.ClientRectangle);
-            float y = (float)window.Converter.DataToScreenY(this.MaximalValue);
+            float y = (float)window.Converter.PriceToValue(this.MaximalValue);
             gr.DrawLine(this.LinePen, window.ClientRectangle.Left, y, window.ClientRectangle.Right, y);
             // Dots are drawn only where they land inside the client area. Smoothing is toggled per
             // dot and then restored.
             foreach (double value in this.Values) {
-                float x = (float)window.Converter.DataToScreenX((decimal)value, null);
+                float x = (float)window.Converter.TimeToPixel((decimal)value, null);
                 if (window.ClientRectangle.Contains((int)x, (int)y)) {
                     var rect = new RectangleF(x - 3, y - 3, 6, 6);
                     var mode = gr.SmoothingMode;

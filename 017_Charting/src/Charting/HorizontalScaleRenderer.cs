@@ -10,9 +10,9 @@ namespace Charting
     {
         public override bool FindMinMax(out double min, out double max, ChartWindow window)
         {
-            min = Convert.ToDouble(window.Converter.CalcValueX(window.PlotRectangle.Left));
+            min = Convert.ToDouble(window.Converter.PixelToTime(window.PlotRectangle.Left));
             // The right bound stops 10 px short of the plot edge.
-            max = Convert.ToDouble(window.Converter.CalcValueX(window.PlotRectangle.Right - 10));
+            max = Convert.ToDouble(window.Converter.PixelToTime(window.PlotRectangle.Right - 10));
             return true;
         }
 
@@ -115,7 +115,7 @@ namespace Charting
 
         protected virtual double GetPointX(ChartWindow window, double minV, double maxV, double x)
         {
-            return window.Converter.CalcX((decimal)x, null);
+            return window.Converter.TimeToPixel((decimal)x, null);
         }
 
         public HorizontalScaleRenderer(ChartScaleSettings settings)

@@ -210,9 +210,9 @@ namespace Charting
 			switch (dataMode)
 			{
 			case DataMode.Price:
-				bidY = window.PriceScaler.ValueToY(bid);
-				askY = window.PriceScaler.ValueToY(ask);
-				lastY = window.PriceScaler.ValueToY(last);
+				bidY = window.PriceScaler.PriceToValue(bid);
+				askY = window.PriceScaler.PriceToValue(ask);
+				lastY = window.PriceScaler.PriceToValue(last);
 				lastText = instrument.formatPrice(last, true);
 				primaryPrice = (bidIsPrimary ? bid : ask);
 				secondaryPrice = (bidIsPrimary ? ask : bid);
@@ -225,10 +225,10 @@ namespace Charting
 			case DataMode.Percent:
 				bid = series.Transforms.RelativeScale.ToScale(bid);
 				ask = series.Transforms.RelativeScale.ToScale(ask);
-				bidY = window.PriceScaler.ValueToY(bid);
-				askY = window.PriceScaler.ValueToY(ask);
+				bidY = window.PriceScaler.PriceToValue(bid);
+				askY = window.PriceScaler.PriceToValue(ask);
 				last = series.Transforms.RelativeScale.ToScale(last);
-				lastY = window.PriceScaler.ValueToY(last);
+				lastY = window.PriceScaler.PriceToValue(last);
 				// The percent text always uses two decimals, for example 1.2345 is shown as
 				// "1.23%", whatever the instrument's price precision.
 				lastText = last.ToString("N2") + "%";
@@ -240,10 +240,10 @@ namespace Charting
 			case DataMode.Logarithmic:
 				bid = series.Transforms.LogScale.ToScale(bid);
 				ask = series.Transforms.LogScale.ToScale(ask);
-				bidY = window.PriceScaler.ValueToY(bid);
-				askY = window.PriceScaler.ValueToY(ask);
+				bidY = window.PriceScaler.PriceToValue(bid);
+				askY = window.PriceScaler.PriceToValue(ask);
 				last = series.Transforms.LogScale.ToScale(last);
-				lastY = window.PriceScaler.ValueToY(last);
+				lastY = window.PriceScaler.PriceToValue(last);
 				// The log value is turned back with FromScale, so the label shows a real price and
 				// not the log of it.
 				lastText = instrument.formatPrice(series.Transforms.LogScale.FromScale(last), true);

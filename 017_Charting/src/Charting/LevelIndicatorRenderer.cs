@@ -120,7 +120,7 @@ namespace Charting
 			Rectangle clientRectangle = window.ClientRectangle;
 			// Clip reaches right to the price scale's edge, so the scale label can be shown there.
 			gr.SetClip(new Rectangle(clientRectangle.Left, clientRectangle.Top, rectangle.Right - clientRectangle.Left, rectangle.Bottom - clientRectangle.Top));
-			double y = window.Scaler.ValueToY(Level.Value);
+			double y = window.Scaler.PriceToValue(Level.Value);
 			// Falls back to percent format when no formatter is set.
 			string text = LabelFormatter?.Invoke(Level.Value) ?? AssetReturnsRenderer.FormatPercent(Level.Value);
 			if (drawingType == PriceIndicatorDrawingType.ScaleMarkerWithLine)

@@ -56,7 +56,7 @@ namespace Charting
 				if (!double.IsNaN(value))
 				{
 					Rectangle clientRectangle = window.ClientRectangle;
-					int y = (int)window.Scaler.ValueToY(value);
+					int y = (int)window.Scaler.PriceToValue(value);
 					gr.DrawLine(linePen, clientRectangle.X + 1, y, clientRectangle.Right, y);
 					Font font = labelFont;
 					string text = labelText + " " + value.ToString("N2") + "%";

@@ -48,17 +48,17 @@ namespace Charting
                 switch(phantomFrontend)
                 {
                     case ScaleMode.WITHOUT_TRANSFORMATION:
-                        y = (float)ww.PointsConverter.ValueToY(Tool.Points[i][1]);
+                        y = (float)ww.PointsConverter.PriceToValue(Tool.Points[i][1]);
                         break;
 
                     case ScaleMode.FRONTEND_WITH_SUPPRESSION_CALCULATION:
                         if(cashItemSeries?.Transformation != null)
-                            y = (float)ww.PointsConverter.ValueToY(cashItemSeries.Transformation.LogScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
+                            y = (float)ww.PointsConverter.PriceToValue(cashItemSeries.Transformation.LogScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
                         break;
 
                     case ScaleMode.PARSER_WITH_SUPPRESSION_CALCULATION:
                         if (cashItemSeries?.Transformation != null)
-                            y = (float)ww.PointsConverter.ValueToY(cashItemSeries.Transformation.RelativeScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
+                            y = (float)ww.PointsConverter.PriceToValue(cashItemSeries.Transformation.RelativeScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
                         break;
                 }
                 

@@ -227,7 +227,7 @@ namespace Charting
                         markCount++;
                         // py is relative to the scale's bottom edge; adding scaleTop turns it back
                         // into a screen y.
-                        double py = Math.Round(window.CoordinateConverter.GetY(y)) - Rectangle.Bottom;
+                        double py = Math.Round(window.CoordinateConverter.PriceToValue(y)) - Rectangle.Bottom;
                         double sc = scaleTop + py;
                         // Ticks are skipped if they fall inside the caption band (2 pixels of
                         // margin) or below the scale.

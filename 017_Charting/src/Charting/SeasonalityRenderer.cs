@@ -620,9 +620,9 @@ namespace Charting
             int py = 0;
             switch (dataType)
             {
-                case DataMode.Open: py = (int)(window.Scale.ValueToScreen(value)); break;
-                case DataMode.High: py = (int)Math.Round(window.Scale.ValueToScreen(cashItemSeries.SeriesColors.LogScale.SeriesValue(value)), 0); break;
-                case DataMode.Low: py = (int)Math.Round(window.Scale.ValueToScreen(cashItemSeries.SeriesColors.RelativeScale.SeriesValue(value)), 0); break;
+                case DataMode.Open: py = (int)(window.Scale.PriceToValue(value)); break;
+                case DataMode.High: py = (int)Math.Round(window.Scale.PriceToValue(cashItemSeries.SeriesColors.LogScale.SeriesValue(value)), 0); break;
+                case DataMode.Low: py = (int)Math.Round(window.Scale.PriceToValue(cashItemSeries.SeriesColors.RelativeScale.SeriesValue(value)), 0); break;
             }
             // A previous point at screen 0 on either axis counts as none, so a point exactly on
             // the edge starts a new segment.

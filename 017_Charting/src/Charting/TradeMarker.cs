@@ -231,7 +231,7 @@ namespace Charting
 
             // The price is placed on the chart's active scale (none for a linear scale).
             var scaleConverter = window.ToolManager.Chart.Settings?.ActiveConverter;
-            this.arrowTipY = (int)window.PointsConverter.ValueToY(scaleConverter != null ? scaleConverter.ToScale(this.trade.Price) : this.trade.Price);
+            this.arrowTipY = (int)window.PointsConverter.PriceToValue(scaleConverter != null ? scaleConverter.ToScale(this.trade.Price) : this.trade.Price);
 
             int w1, w2;
 
@@ -239,7 +239,7 @@ namespace Charting
 
             this.labelX = this.arrowTipX + w1 / 2 + w2;
 
-            this.labelY = (int)window.PointsConverter.ValueToY(bufRes2);
+            this.labelY = (int)window.PointsConverter.PriceToValue(bufRes2);
 
             // Buy labels sit 10 px below that value's y and sell labels 10 px above; the extra -7
             // on both axes centres the 14 px icon.

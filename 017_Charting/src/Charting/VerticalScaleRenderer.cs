@@ -19,8 +19,8 @@ namespace Charting
             var windowClientRect = window.ClientRectangle;
             // Screen top maps to minVal and bottom to maxVal; the names follow that order, not
             // their size.
-            var minVal = window.Converter.CalcValueY(windowClientRect.Y);
-            var maxVal = window.Converter.CalcValueY(windowClientRect.Bottom);
+            var minVal = window.Converter.PriceToPixel(windowClientRect.Y);
+            var maxVal = window.Converter.PriceToPixel(windowClientRect.Bottom);
 
             // An infinite or NaN end, from a degenerate scale, gives no levels at all.
             if (minVal == double.NegativeInfinity ||
@@ -80,7 +80,7 @@ namespace Charting
 
             foreach (double lev in RangeY(window))
             {
-                var ty = (float)window.Converter.CalcY(lev);
+                var ty = (float)window.Converter.PriceToValue(lev);
                 if (ty > clientRect.Y && ty < clientRect.Y + clientRect.Height)
                 {
                     DrawLines(gr, clientRect, windowClientRect, ty);

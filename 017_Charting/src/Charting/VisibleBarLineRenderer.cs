@@ -46,7 +46,7 @@ namespace Charting
                     var y = Series.GetValue(i, LineIndex);
                     if (y != 0)
                     {
-                        var ix = window.Converter.CalcX(i);
+                        var ix = window.Converter.TimeToPixel(i);
                         float bottomPosition = window.PlotRectangle.Bottom - 1;
                         var topPosition = window.PlotRectangle.Bottom - y / maxV * (window.PlotRectangle.Height * HeightPercent) / 100;
                         gr.DrawLine(pen, (float)ix, bottomPosition, (float)ix, (float)topPosition);

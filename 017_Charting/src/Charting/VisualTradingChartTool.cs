@@ -666,13 +666,13 @@ namespace Charting
                         switch (axisStyle)
                         {
                             case DataMode.Normal:
-                                price = Instrument.roundPrice(window.YAxis.UnConvert(_mouseLocation.Y));
+                                price = Instrument.roundPrice(window.YAxis.PriceToPixel(_mouseLocation.Y));
                                 break;
                             case DataMode.LogLinear:
-                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.LogScale.ConvertBack(window.YAxis.UnConvert(_mouseLocation.Y)));
+                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.LogScale.ConvertBack(window.YAxis.PriceToPixel(_mouseLocation.Y)));
                                 break;
                             case DataMode.LogLog:
-                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.InverseLogScale.ConvertBack(window.YAxis.UnConvert(_mouseLocation.Y)));
+                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.InverseLogScale.ConvertBack(window.YAxis.PriceToPixel(_mouseLocation.Y)));
                                 break;
                         }
 
@@ -1074,7 +1074,7 @@ namespace Charting
                             {
                                 OrderTicket orderOptions = null;
                                 //get calculated price according to the Y position
-                                double price = e.Window.YAxis.UnConvert(e.Y);
+                                double price = e.Window.YAxis.PriceToPixel(e.Y);
                                 //get correct price from selected style
                                 DataMode axisStyle = Chart.Settings != null ? Chart.Settings.ScaleType : DataMode.Normal;
                                 switch (axisStyle)

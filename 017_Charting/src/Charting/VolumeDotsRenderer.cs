@@ -77,8 +77,8 @@ namespace Charting
 				return;
 			}
 			// Screen X values on this axis are DateTime ticks, which gives the visible time span.
-			DateTime from = new DateTime((long)window.DrawingInfo.ConvertScreenXCoordinateToValue(window.ChartArea.Left));
-			DateTime to = new DateTime((long)window.DrawingInfo.ConvertScreenXCoordinateToValue(window.ChartArea.Right));
+			DateTime from = new DateTime((long)window.DrawingInfo.PixelToTime(window.ChartArea.Left));
+			DateTime to = new DateTime((long)window.DrawingInfo.PixelToTime(window.ChartArea.Right));
 			VolumeDot hoveredDot = null;
 			Rectangle hoveredRectangle = Rectangle.Empty;
 			List<VolumeDot> dots = this.calculator.GetDots();
@@ -101,8 +101,8 @@ namespace Charting
 							bool isSingleTick = current.GetTime() == current.GetLastTime();
 							// A dot with a single tick is shifted back by one tick so it is placed
 							// just before its time rather than exactly on it.
-							int x = (int)window.DrawingInfo.ConvertXValueToScreenCoordinate((decimal)(current.GetTime().Ticks - (long)(isSingleTick ? 1 : 0)), null) - halfSize;
-							int y = (int)window.DrawingInfo.ConvertYValueToScreenCoordinate(current.GetPrice()) - halfSize;
+							int x = (int)window.DrawingInfo.TimeToPixel((decimal)(current.GetTime().Ticks - (long)(isSingleTick ? 1 : 0)), null) - halfSize;
+							int y = (int)window.DrawingInfo.PriceToValue(current.GetPrice()) - halfSize;
 							Rectangle rectangle = new Rectangle(x, y, size, size);
 							bool isHovered = rectangle.Contains(this.mouseLocation);
 							this.DrawDot(gr, window, rectangle, current.GetBuyVolume(), current.GetSellVolume(), isHovered);

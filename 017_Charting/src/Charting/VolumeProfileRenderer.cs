@@ -553,8 +553,8 @@ namespace Charting
 			float maxBarWidth = (float)((double)rect.Width * (double)width / 100.0);
 			double rectTop = (double)rect.Top;
 			double rectBottom = (double)rect.Bottom;
-			double minScreenY = window.Scale.ToScreenY(TransformValue(min));
-			double maxScreenY = window.Scale.ToScreenY(TransformValue(max));
+			double minScreenY = window.Scale.PriceToValue(TransformValue(min));
+			double maxScreenY = window.Scale.PriceToValue(TransformValue(max));
 			// Clipping applies only when a custom step differs from the instrument's minimum tick,
 			// because only then can a bar extend past the traded price span.
 			bool clipToRange = priceStep == PriceStepMode.Custom && instrument != null && pipsSize != (double)instrument.MinimumPipsSize(false);
@@ -604,7 +604,7 @@ namespace Charting
 					}
 					float height = (float)Math.Abs(barBottom - barTop);
 					float halfHeight = height / 2f;
-					float centerY = (float)window.Scale.ToScreenY(TransformValue(price));
+					float centerY = (float)window.Scale.PriceToValue(TransformValue(price));
 					if (IsCustomVolumeProfileRenderer && (centerY - halfHeight < rectTop || centerY + halfHeight > rectBottom))
 					{
 						continue;
@@ -624,7 +624,7 @@ namespace Charting
 				}
 				else
 				{
-					float centerY = (float)window.Scale.ToScreenY(TransformValue(price));
+					float centerY = (float)window.Scale.PriceToValue(TransformValue(price));
 					barTop = centerY - halfBarHeight;
 					// A bar that covers the whole window height is skipped, as are custom-renderer
 					// bars that fall partly outside.
@@ -778,8 +778,8 @@ namespace Charting
 		{
 			ChartScale scale = window.Scale;
 			bool plotEnabled = window.IsPlotEnabled;
-			scrY1 = scale.ToScreenY(TransformValue(baseDataPoint + pipsSize / 2.0));
-			scrY2 = scale.ToScreenY(TransformValue(baseDataPoint - pipsSize / 2.0));
+			scrY1 = scale.PriceToValue(TransformValue(baseDataPoint + pipsSize / 2.0));
+			scrY2 = scale.PriceToValue(TransformValue(baseDataPoint - pipsSize / 2.0));
 			// Bars taller than 2 px lose 1 px at each edge, so neighbouring levels keep a visible
 			// gap.
 			if (Math.Abs(scrY2 - scrY1) > 2.0)
@@ -816,8 +816,8 @@ namespace Charting
 		/// </summary>
 		public double GetBarScreenHeight(ChartScale pc)
 		{
-			double stepY = pc.ToScreenY(TransformValue(pipsSize));
-			double height = Math.Abs(Math.Abs(pc.ToScreenY(TransformValue(pipsSize + pipsSize))) - Math.Abs(stepY)) - 2.0;
+			double stepY = pc.PriceToValue(TransformValue(pipsSize));
+			double height = Math.Abs(Math.Abs(pc.PriceToValue(TransformValue(pipsSize + pipsSize))) - Math.Abs(stepY)) - 2.0;
 			if (height < 1.0)
 			{
 				height = 1.0;

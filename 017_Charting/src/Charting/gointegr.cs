@@ -872,9 +872,9 @@ namespace Charting
                 {
                     // Both edges are moved right by half a bar width, so the histogram lines up
                     // with bar centres.
-                    int left = (int)window.PositionToPixels.XPositionToPixels(vp.Period.Ticks, bytesestimator) + dx;
+                    int left = (int)window.PositionToPixels.TimeToPixel(vp.Period.Ticks, bytesestimator) + dx;
                     int top = clientRect.Top;
-                    int right = (int)window.PositionToPixels.XPositionToPixels(vp.to.Ticks, bytesestimator);
+                    int right = (int)window.PositionToPixels.TimeToPixel(vp.to.Ticks, bytesestimator);
                     int bottom = clientRect.Bottom;
 
                     vp.Bounds = new Rectangle(left, top, right - left + dx, bottom - top);

@@ -193,12 +193,12 @@ namespace App.CumulativeCharts
                         return;
 
                     // The result lines start at the close time of the last bar.
-                    int x = (int)window.Scale.GetScreenX((decimal)barData.GetCloseTime(endIndex), null);
+                    int x = (int)window.Scale.TimeToPixel((decimal)barData.GetCloseTime(endIndex), null);
                     // A level is the last pattern value plus or minus the average move, in points
                     // times PointSize. It is then converted to the current display mode. For
                     // example, 1.2000 + 15 × 0.0001 = 1.2015.
-                    int sameUp = (int)window.Scale.GetScreenY(TransformValue(pattern.Last() + sameMove * instrument.PointSize));
-                    int sameLow = (int)window.Scale.GetScreenY(TransformValue(pattern.Last() - wholeMove * instrument.PointSize));
+                    int sameUp = (int)window.Scale.PriceToValue(TransformValue(pattern.Last() + sameMove * instrument.PointSize));
+                    int sameLow = (int)window.Scale.PriceToValue(TransformValue(pattern.Last() - wholeMove * instrument.PointSize));
 
                     // Average moves are rounded up for display, so 14.2 points shows as 15.
                     string sameStr = samePerCent.ToString("N2") + "%    " + Math.Ceiling(sameMove) + Localization2.Translate("chart.barPattern.Pips");

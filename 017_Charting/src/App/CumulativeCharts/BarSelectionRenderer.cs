@@ -157,8 +157,8 @@ namespace App.CumulativeCharts
 
             // The low price is mapped to highY and the high price to lowY. Both are truncated to
             // whole pixels.
-            highY = (int)pc.GetScreenY(lChart);
-            lowY = (int)pc.GetScreenY(hChart);
+            highY = (int)pc.PriceToValue(lChart);
+            lowY = (int)pc.PriceToValue(hChart);
 
             // For cluster charts, the bounds come from the price levels of the first cluster. Half
             // a tick row in pixels is used as a margin.
@@ -171,21 +171,21 @@ namespace App.CumulativeCharts
                     return;
                 }
                 List<double> keys = new List<double>(bar.Clusters[0].Values.Keys);
-                int halfCandleWidth = (int)Math.Round((float)(pc.GetScreenY(bar.Open) - pc.GetScreenY(bar.Open + cashItemSeries.Settings.TickSize)) / 2);
+                int halfCandleWidth = (int)Math.Round((float)(pc.PriceToValue(bar.Open) - pc.PriceToValue(bar.Open + cashItemSeries.Settings.TickSize)) / 2);
 
                 if (keys.Count > 0)
                 {
                     double max = keys.Max();
                     double min = keys.Min();
-                    double newLowY = pc.GetScreenY(max) - halfCandleWidth;
-                    double newHighY = pc.GetScreenY(min) + halfCandleWidth + 1;
+                    double newLowY = pc.PriceToValue(max) - halfCandleWidth;
+                    double newHighY = pc.PriceToValue(min) + halfCandleWidth + 1;
 
                     // A cluster extreme replaces a candle bound only when it lies beyond that
                     // bound by more than the half-row margin.
                     if (newLowY > highY)
-                        highY = (int)pc.GetScreenY(max);
+                        highY = (int)pc.PriceToValue(max);
                     if (newHighY < lowY)
-                        lowY = (int)pc.GetScreenY(min);
+                        lowY = (int)pc.PriceToValue(min);
                 }
             }
         }
@@ -263,7 +263,7 @@ namespace App.CumulativeCharts
             // The rectangle starts 2 px above the top bound and ends 3 px below the bottom one
             // (height y2 - y1 + 5).
             Rectangle HighLowRect = new Rectangle(
-                (int)window.Scale.GetScreenX(barIdx),
+                (int)window.Scale.TimeToPixel(barIdx),
                 y1 - 2,
                 candleWidth + 2 * halfCandleWidth,
                 y2 - y1 + 5);

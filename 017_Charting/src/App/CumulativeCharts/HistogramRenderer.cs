@@ -63,7 +63,7 @@ namespace App.CumulativeCharts
 
             int cndlWidthDiv2 = cndlWidth / 2;
 
-            int zero = (int)window.Scale.ValueToPixel(0);
+            int zero = (int)window.Scale.PriceToValue(0);
 
             // At least 1 px wide, so narrow data still shows.
             if (cndlWidth <= 0) { cndlWidth = 1; }
@@ -93,7 +93,7 @@ namespace App.CumulativeCharts
             double y = Series.GetValue(index, 1);
 
             double resX = window.Scale.TimeToPixel((decimal) x, (ConversionOptions) null);
-            double resY = window.Scale.ValueToPixel(y);
+            double resY = window.Scale.PriceToValue(y);
 
             return new PointF((float)resX, (float)resY);
         }

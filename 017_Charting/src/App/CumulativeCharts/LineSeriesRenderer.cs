@@ -159,7 +159,7 @@ namespace App.CumulativeCharts
             double y = Series.GetValue(index, 1);
 
             double resX = window.Scale.TimeToPixel((decimal) x, (ConversionOptions) null);
-            double resY = window.Scale.ValueToPixel(y);
+            double resY = window.Scale.PriceToValue(y);
 
             return new PointF((float)resX, (float)resY);
 

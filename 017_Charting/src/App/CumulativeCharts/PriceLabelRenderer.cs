@@ -78,7 +78,7 @@ namespace App.CumulativeCharts
 
                     if (_priceFormatFunc != null)
                     {
-                        val = (int)window.Scale.ValueToPixel(valueY);
+                        val = (int)window.Scale.PriceToValue(valueY);
 
                         formatString = _priceFormatFunc(valueY);
                     }
@@ -105,7 +105,7 @@ namespace App.CumulativeCharts
                                 }
                         }
 
-                        val = (int)window.Scale.ValueToPixel(valueY);
+                        val = (int)window.Scale.PriceToValue(valueY);
                     }
                     else
                     {

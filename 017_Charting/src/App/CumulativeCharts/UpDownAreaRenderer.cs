@@ -38,7 +38,7 @@ namespace App.CumulativeCharts
                 List<Point> plost = new List<Point>();
 
                 // Screen Y grows downward, so Y < zero means a positive value (gain).
-                int zero = (int)window.Scale.ValueToPixel(0);
+                int zero = (int)window.Scale.PriceToValue(0);
 
                 bool? above = null;
 
@@ -128,7 +128,7 @@ namespace App.CumulativeCharts
             double y = Series.GetValue(index, 1);
 
             double resX = window.Scale.TimeToPixel((decimal) x, (ConversionOptions) null);
-            double resY = window.Scale.ValueToPixel(y);
+            double resY = window.Scale.PriceToValue(y);
             
             return new PointF((float)resX, (float)resY);
         }

@@ -44,8 +44,8 @@ namespace App.Drawing
                             pt[1] += 1000;
                             break;
                     }
-                    pt[0] = (double)ww.Converter.getScreenX(pt[0]);
-                    pt[1] = (double)ww.Converter.getScreenY(pt[1]);
+                    pt[0] = (double)ww.Converter.PixelToTime(pt[0]);
+                    pt[1] = (double)ww.Converter.PriceToPixel(pt[1]);
                 }
                 else
                 {
@@ -69,8 +69,8 @@ namespace App.Drawing
                             tmp[0] += weight;
                             tmp[1] -= weight * Math.Tan(angle);
                         }
-                        tmp[0] = (double)ww.Converter.getScreenX(tmp[0]);
-                        tmp[1] = (double)ww.Converter.getScreenY(tmp[1]);
+                        tmp[0] = (double)ww.Converter.PixelToTime(tmp[0]);
+                        tmp[1] = (double)ww.Converter.PriceToPixel(tmp[1]);
 
                         // The step is halved until the converted point stops being negative or the
                         // step falls below 1, for example 100, 50, 25 and so on down to 1.

@@ -179,7 +179,7 @@ namespace App.Drawing
 			{
 				ScreenPoints[1][0] = x + 10;
 				ScreenPoints[1][1] = y - 15;
-				Tool.ValuePoints[1][0] = (double)ww.Scale.XToValue(ScreenPoints[1][0]);
+				Tool.ValuePoints[1][0] = (double)ww.Scale.PixelToTime(ScreenPoints[1][0]);
 				Tool.ValuePoints[1][1] = (double)ww.Scale.PriceToPixel(ScreenPoints[1][1]);
 			}
 			Tool.PointCount = 2;

@@ -184,8 +184,8 @@ namespace App.Drawing
 			double[][] points = drawingTool.ClonePoints();
 			int value = (int)volumeProfile.Window.Converter.TimeToPixel((decimal)points[0][0], null);
 			int value2 = (int)volumeProfile.Window.Converter.TimeToPixel((decimal)points[1][0], null);
-			int num = (int)volumeProfile.Window.Converter.ToPixelY(ConvertToScreenY(points[0][1]));
-			int num2 = (int)volumeProfile.Window.Converter.ToPixelY(ConvertToScreenY(points[1][1]));
+			int num = (int)volumeProfile.Window.Converter.PriceToValue(ConvertToScreenY(points[0][1]));
+			int num2 = (int)volumeProfile.Window.Converter.PriceToValue(ConvertToScreenY(points[1][1]));
 			int num3 = Math.Min(value, value2);
 			int num4 = Math.Max(value, value2);
 			int num5 = Math.Min(num, num2);

@@ -67,13 +67,13 @@ namespace App.Drawing {
 				switch (fmt)
 				{
 					case DataMode.irfDefault:
-						y2 = ww.ValueAxis.ToScreen(y2);
+						y2 = ww.ValueAxis.PriceToValue(y2);
 						break;
 					case DataMode.irfTick:
-						y2 = ww.ValueAxis.ToScreen(ww.Chart.Series.PriceScale.LogScale.Transform(y2));
+						y2 = ww.ValueAxis.PriceToValue(ww.Chart.Series.PriceScale.LogScale.Transform(y2));
 						break;
 					case DataMode.irfScale:
-						y2 = ww.ValueAxis.ToScreen(ww.Chart.Series.PriceScale.RelativeScale.Transform(y2));
+						y2 = ww.ValueAxis.PriceToValue(ww.Chart.Series.PriceScale.RelativeScale.Transform(y2));
 						break;
 				}
 

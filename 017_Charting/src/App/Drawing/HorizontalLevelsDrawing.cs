@@ -65,13 +65,13 @@ namespace App.Drawing {
 				switch (fmt)
 				{
 					case DataMode.irfDefault:
-						spid = (int)ww.ValueAxis.ToScreen(tangecs);
+						spid = (int)ww.ValueAxis.PriceToValue(tangecs);
 						break;
 					case DataMode.irfTick:
-						spid = (int)ww.ValueAxis.ToScreen(ww.Chart.Series.PriceScale.LogScale.Transform(tangecs));
+						spid = (int)ww.ValueAxis.PriceToValue(ww.Chart.Series.PriceScale.LogScale.Transform(tangecs));
 						break;
 					case DataMode.irfScale:
-						spid = (int)ww.ValueAxis.ToScreen(ww.Chart.Series.PriceScale.RelativeScale.Transform(tangecs));
+						spid = (int)ww.ValueAxis.PriceToValue(ww.Chart.Series.PriceScale.RelativeScale.Transform(tangecs));
 						break;
 				}
 

@@ -465,7 +465,7 @@ namespace App.Drawing
             double bottomPrice = this.IsLong ? stopPrice : profitPrice;
             int topY = (int)ww.Scaler.PriceToValue(topPrice);
             int openY = (int)ww.Scaler.PriceToValue(openPrice);
-            int endX = (int)ww.Scaler.GetX(timeAxisIndex + barsCount);
+            int endX = (int)ww.Scaler.TimeToPixel(timeAxisIndex + barsCount);
             int bottomY = (int)ww.Scaler.PriceToValue(bottomPrice);
             this.ScreenPoints[1][0] = x;
             this.ScreenPoints[1][1] = bottomY;
@@ -501,17 +501,17 @@ namespace App.Drawing
             this.Tool.Points[1][0] = time;
             this.Tool.Points[1][1] = bottomPrice;
             int endIndex = (int)ww.Scaler.TimeToBar((decimal)time) + 2;
-            double endX = ww.Scaler.GetX(endIndex);
+            double endX = ww.Scaler.TimeToPixel(endIndex);
             double endTime = new DateTime((long)(double)ww.Scaler.PixelToTime((double)endX)).AddSeconds(-1.0).Ticks;
             this.Tool.Points[2][0] = endTime;
             this.Tool.Points[2][1] = openPrice;
             // ResetPoints recomputes every screen point from the stored points, so later drawing
             // matches the corrected data.
-            this.ScreenPoints[0][0] = (int)ww.Scaler.GetX((decimal)this.Tool.Points[0][0], null);
+            this.ScreenPoints[0][0] = (int)ww.Scaler.TimeToPixel((decimal)this.Tool.Points[0][0], null);
             this.ScreenPoints[0][1] = (int)ww.Scaler.PriceToValue(this.Tool.Points[0][1]);
-            this.ScreenPoints[3][0] = (int)ww.Scaler.GetX((decimal)this.Tool.Points[3][0], null);
+            this.ScreenPoints[3][0] = (int)ww.Scaler.TimeToPixel((decimal)this.Tool.Points[3][0], null);
             this.ScreenPoints[3][1] = (int)ww.Scaler.PriceToValue(this.Tool.Points[3][1]);
-            this.ScreenPoints[1][0] = (int)ww.Scaler.GetX((decimal)this.Tool.Points[1][0], null);
+            this.ScreenPoints[1][0] = (int)ww.Scaler.TimeToPixel((decimal)this.Tool.Points[1][0], null);
             this.ScreenPoints[1][1] = (int)ww.Scaler.PriceToValue(this.Tool.Points[1][1]);
             this.ScreenPoints[2][0] = (int)endX;
             this.ScreenPoints[2][1] = (int)ww.Scaler.PriceToValue(this.Tool.Points[2][1]);
@@ -692,13 +692,13 @@ namespace App.Drawing
                 // bars cannot close the trade.
                 if (open == Point.Empty && openPrice >= low && openPrice <= high)
                 {
-                    int openX = Math.Max((int)ww.Scaler.GetX(i) + barOffset, this.ScreenPoints[0][0]);
+                    int openX = Math.Max((int)ww.Scaler.TimeToPixel(i) + barOffset, this.ScreenPoints[0][0]);
                     openX = Math.Min(openX, this.ScreenPoints[2][0]);
                     open = new Point(openX, this.ScreenPoints[0][1]);
                 }
                 if (open != Point.Empty && close == Point.Empty)
                 {
-                    int closeX = Math.Min((int)ww.Scaler.GetX(i) + barOffset, this.ScreenPoints[2][0]);
+                    int closeX = Math.Min((int)ww.Scaler.TimeToPixel(i) + barOffset, this.ScreenPoints[2][0]);
                     closeX = Math.Max(closeX, this.ScreenPoints[0][0]);
                     // When one bar reaches both levels, the stop-loss is checked first and wins.
                     if (stopPrice >= low && stopPrice <= high)

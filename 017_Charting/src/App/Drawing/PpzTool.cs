@@ -29,8 +29,8 @@ namespace App.Drawing
 			double num2 = tool.PriceAction * inst.PointSize;
 			double a = Math.Min(tool.ValuePoints[0][0], tool.ValuePoints[1][0]);
 			double a2 = Math.Max(tool.ValuePoints[0][0], tool.ValuePoints[1][0]);
-			int num3 = (int)Math.Ceiling(ww.Scale.ValueToIndex((decimal)a));
-			int n = (int)Math.Floor(ww.Scale.ValueToIndex((decimal)a2));
+			int num3 = (int)Math.Ceiling(ww.Scale.TimeToBar((decimal)a));
+			int n = (int)Math.Floor(ww.Scale.TimeToBar((decimal)a2));
 			// An odd swing window keeps a centre bar with equal bars on each side; an even value
 			// is lowered by one, so 4 becomes 3.
 			int num4 = ((tool.SwingWindow % 2 != 0) ? tool.SwingWindow : (tool.SwingWindow - 1));
@@ -344,8 +344,8 @@ namespace App.Drawing
 			{
 				if (tool.Zones[i].Points.Count >= tool.MinPoints)
 				{
-					int num = (int)Math.Ceiling(ww.Scale.ValueToIndex((decimal)tool.Zones[i].GetStart()));
-					int num2 = (int)Math.Floor(ww.Scale.ValueToIndex((decimal)tool.Zones[i].GetEnd()));
+					int num = (int)Math.Ceiling(ww.Scale.TimeToBar((decimal)tool.Zones[i].GetStart()));
+					int num2 = (int)Math.Floor(ww.Scale.TimeToBar((decimal)tool.Zones[i].GetEnd()));
 					double gpd = tool.Zones[i].GetAverage();
 					double val = gpd + tool.ZoneHeight * inst.PointSize / 2.0;
 					double val2 = gpd - tool.ZoneHeight * inst.PointSize / 2.0;
@@ -417,8 +417,8 @@ namespace App.Drawing
 					continue;
 				}
 				
-				int num = (int)ww.Scale.ValueToX((decimal)tool.Zones[i].GetStart(), null);
-				int num2 = (int)ww.Scale.ValueToX((decimal)tool.Zones[i].GetEnd(), null);
+				int num = (int)ww.Scale.TimeToPixel((decimal)tool.Zones[i].GetStart(), null);
+				int num2 = (int)ww.Scale.TimeToPixel((decimal)tool.Zones[i].GetEnd(), null);
 				double num3 = tool.Zones[i].GetAverage();
 				int num4 = 0;
 				int num5 = 0;
@@ -471,7 +471,7 @@ namespace App.Drawing
 							break;
 						}
 						
-						gr.FillEllipse(new SolidBrush(tool.Color), (int)ww.Scale.ValueToX((decimal)tool.Zones[i].Points[j].GetBarPosition(), null) - 3, (int)ww.Scale.PriceToValue(num6) - 3, 6, 6);
+						gr.FillEllipse(new SolidBrush(tool.Color), (int)ww.Scale.TimeToPixel((decimal)tool.Zones[i].Points[j].GetBarPosition(), null) - 3, (int)ww.Scale.PriceToValue(num6) - 3, 6, 6);
 					}
 				}
 			}

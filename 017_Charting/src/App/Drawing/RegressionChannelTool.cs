@@ -33,8 +33,8 @@ namespace App.Drawing
 
 			// Ceiling on the start and Floor on the end keep only whole bar indices lying inside
 			// the span, so a partly covered bar at either edge is not sampled.
-			int ind_start = (int)Math.Ceiling(ww.scaler.DataFromPixel((decimal)maxValue));
-			int ind_end = (int)Math.Floor(ww.scaler.DataFromPixel((decimal)minValue));
+			int ind_start = (int)Math.Ceiling(ww.scaler.TimeToBar((decimal)maxValue));
+			int ind_end = (int)Math.Floor(ww.scaler.TimeToBar((decimal)minValue));
 
 			List<double[]> selPoints = new List<double[]>();
 			ChartSeries2 advChartSer = (ChartSeries2)param.SeriesRenderer.Series;
@@ -131,14 +131,14 @@ namespace App.Drawing
 						// with deviation 2 and dif1 1.5 the top border sits 3 units above it.
 						double deviation = sp.slope.getDeviation();
 
-						pp[0] = new Point(screenPoints[0][0], (int)ww.scaler.PixelFromData(toPrice(sp.dataValues[0][1] + deviation * sp.dif1)));
-						pp[1] = new Point(screenPoints[1][0], (int)ww.scaler.PixelFromData(toPrice(sp.dataValues[1][1] + deviation * sp.dif1)));
+						pp[0] = new Point(screenPoints[0][0], (int)ww.scaler.PriceToValue(toPrice(sp.dataValues[0][1] + deviation * sp.dif1)));
+						pp[1] = new Point(screenPoints[1][0], (int)ww.scaler.PriceToValue(toPrice(sp.dataValues[1][1] + deviation * sp.dif1)));
 
-						pp[2] = new Point(screenPoints[0][0], (int)ww.scaler.PixelFromData(toPrice(sp.dataValues[0][1])));
-						pp[3] = new Point(screenPoints[1][0], (int)ww.scaler.PixelFromData(toPrice(sp.dataValues[1][1])));
+						pp[2] = new Point(screenPoints[0][0], (int)ww.scaler.PriceToValue(toPrice(sp.dataValues[0][1])));
+						pp[3] = new Point(screenPoints[1][0], (int)ww.scaler.PriceToValue(toPrice(sp.dataValues[1][1])));
 
-						pp[4] = new Point(screenPoints[0][0], (int)ww.scaler.PixelFromData(toPrice(sp.dataValues[0][1] + deviation * sp.dif2)));
-						pp[5] = new Point(screenPoints[1][0], (int)ww.scaler.PixelFromData(toPrice(sp.dataValues[1][1] + deviation * sp.dif2)));
+						pp[4] = new Point(screenPoints[0][0], (int)ww.scaler.PriceToValue(toPrice(sp.dataValues[0][1] + deviation * sp.dif2)));
+						pp[5] = new Point(screenPoints[1][0], (int)ww.scaler.PriceToValue(toPrice(sp.dataValues[1][1] + deviation * sp.dif2)));
 					}
 
 					gr.DrawLine(dc.BorderPen, pp[2], pp[3]);
