@@ -343,6 +343,8 @@ namespace OrderEntry
 			}
 			UpdateStopLimitTooltip();
 			OrderEntryState.SetOrderTypeId(advancedOrderType.GetOrderTypeId());
+			if (_slTpPanel != null)
+				_slTpPanel.PriceType = advancedOrderType.GetOrderTypeId();
 			PopulateAdvancedControls();
 			UpdateDependentParams(null);
 			PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetAccountLogin(), null, true);

@@ -229,9 +229,9 @@ namespace OrderEntry2
         {
             get
             {
-                Quote1Message quote = instrument.GetLastValidQuote(PriceType);
-                // With no valid quote the order's own price slValue stands in, so callers always
-                // get a number.
+                Quote1Message quote = instrument?.GetLastValidQuote(PriceType);
+                // With no instrument or no valid quote the order's own price slValue stands in, so
+                // callers always get a number.
                 if (quote == null)
                     return (double)slValue;
                 IPosition position = tradeItem as IPosition;
