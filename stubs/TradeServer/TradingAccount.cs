@@ -2,7 +2,8 @@
 // positions. Market orders fill at once at the current quote (buy at the ask, sell at the bid); limit
 // and stop orders fill when the walk crosses their price; stop-limit orders become limit orders when
 // the stop is crossed. A working order keeps the stop loss and take profit it was sent with, and the order
-// it is bound to: of two orders linked one-cancels-other, a fill cancels the other.
+// it is bound to: of two orders linked one-cancels-other, a fill cancels the other. The stop loss and take
+// profit of an opening order are placed as its position's stop and limit orders when it fills.
 // Positions are netted first in, first out against the opposite side.
 using System;
 using System.Collections.Generic;
@@ -257,6 +258,12 @@ namespace TradeServer
                 {
                     positions.Remove(position);
                     Send(ClosePositionMessage(position, time));
+                    // The closed position's stop loss and take profit orders go with it.
+                    foreach (WorkingOrder bound in orders.FindAll(x => x.Closes && x.BoundTo == position.PositionId))
+                    {
+                        orders.Remove(bound);
+                        Send(OrderMessage(bound, StatusCancelled, ExecutionCancelled, 0, 0, time));
+                    }
                 }
                 else
                 {
@@ -269,6 +276,7 @@ namespace TradeServer
                 positions.Add(opened);
                 positionId = opened.PositionId;
                 Send(PositionMessage(opened));
+                PlaceProtection(order, opened);
             }
             // The result is in the quote currency: the account (USD) takes it at the fill's cross price.
             double result = Math.Round(pnl * ToUsd(order.Instrument, price), 2);
@@ -279,6 +287,57 @@ namespace TradeServer
             Send(OrderMessage(order, StatusFilled, ExecutionFilled, order.Amount, price, time));
             Send(TradeMessage(order, tradeId, positionId, price, pnl, time));
             Send(AccountMessage());
+        }
+
+        /// <summary>
+        /// The stop loss and take profit an opening order carried become its position's protection, as a broker
+        /// places them: a stop (the stop loss) and a limit (the take profit) of the other side over the position's
+        /// amount, bound to it, so that a fill of either closes it (and the other goes with it). A leg sent as a
+        /// price (kind 0) is taken as it is, one sent as an offset (kind 1, in price steps) from the open price.
+        /// </summary>
+        private void PlaceProtection(WorkingOrder order, OpenPosition position)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            int away = position.Side == Buy ? 1 : -1;
+            double sl = ProtectionPrice(order, f.SlPrice, f.SlPriceType, position.OpenPrice, -away);
+            double tp = ProtectionPrice(order, f.TpPrice, f.TpPriceType, position.OpenPrice, away);
+            foreach (bool stopLoss in new[] { true, false })
+            {
+                double price = stopLoss ? sl : tp;
+                if (double.IsNaN(price))
+                    continue;
+                WorkingOrder protection = new WorkingOrder
+                {
+                    OrderId = NextId(),
+                    Instrument = position.Instrument,
+                    Side = position.Side == Buy ? Buy + 1 : Buy,
+                    Type = stopLoss ? Stop : Limit,
+                    Amount = position.Amount,
+                    Price = price,
+                    StopPrice = stopLoss ? price : 0,
+                    Validity = order.Validity,
+                    Created = DateTime.UtcNow,
+                    RequestId = order.RequestId,
+                    BoundTo = position.PositionId,
+                    Closes = true
+                };
+                orders.Add(protection);
+                Send(OrderMessage(protection, StatusNew, ExecutionNew, 0, 0, DateTime.UtcNow));
+            }
+        }
+
+        private static double ProtectionPrice(WorkingOrder order, int priceField, int kindField, double openPrice, int sign)
+        {
+            object value;
+            if (!order.Protection.TryGetValue(priceField, out value) || double.IsNaN(Convert.ToDouble(value)))
+                return double.NaN;
+            object kind;
+            int offsetKind = order.Protection.TryGetValue(kindField, out kind) ? Convert.ToInt32(kind) : 0;
+            if (offsetKind == 0)
+                return Convert.ToDouble(value);
+            if (offsetKind == 1)
+                return order.Instrument.Round(openPrice + sign * Convert.ToDouble(value) * order.Instrument.PointSize);
+            return double.NaN;
         }
 
         /// <summary>
@@ -318,6 +377,9 @@ namespace TradeServer
             m.SetString(f.Comment, order.Comment ?? "");
             if (order.BoundTo > 0)
                 m.SetLong(f.BoundToOrderId, order.BoundTo);
+            // An order that closes a position (its stop loss, take profit or close) names it.
+            if (order.Closes)
+                m.SetLong(f.PositionId, order.BoundTo);
             m.SetString(f.Login, Login);
             m.SetDateTime(f.CreatedAt, order.Created);
             m.SetDateTime(f.Timestamp, time);
