@@ -343,6 +343,8 @@ namespace OrderEntry
 			}
 			UpdateStopLimitTooltip();
 			OrderEntryState.SetOrderTypeId(advancedOrderType.OrderTypeId);
+			if (_slTpPanel != null)
+				_slTpPanel.PriceType = advancedOrderType.OrderTypeId;
 			PopulateAdvancedControls();
 			UpdateDependentParams(null);
 			PopulateTifs(OrderEntryState.OrderType, OrderEntryState.Instrument, OrderEntryState.AccountName, null, true);
