@@ -1256,7 +1256,9 @@ namespace BuilderPanels
 
         public void Panel_KeyUp(object sender, KeyEventArgs e)
         {
-            
+            // The builder's keys, as the editor's own key handler hands them (its text area's keys).
+            if (!e.Handled && BuilderManager.Instance != null)
+                e.Handled = BuilderManager.Instance.ProcessShortcut(e.KeyData);
         }
 
         void OnNewBarEncoding(EncodingInfo newEnc)
