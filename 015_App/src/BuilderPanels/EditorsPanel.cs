@@ -497,9 +497,10 @@ namespace BuilderPanels
         }
 
         /// <summary>
-        /// Runs on a pool thread. The UI is touched only through BeginInvoke on the first created
-        /// control found: the editor, then a shared UI control, then the main form. If none exists,
-        /// the loaded module is dropped silently.
+        /// Runs on a pool thread. The UI is touched only through BeginInvoke on the first control found:
+        /// the created editor, then the shared UI control once it has its handle (a workspace is
+        /// restored at login, before the main form is shown), then the created main form. If none
+        /// exists, the loaded module is dropped silently.
         /// </summary>
         void LoadModuleAsynx(object obj)
         {
@@ -520,7 +521,7 @@ namespace BuilderPanels
                     Control control = null;
                     if (editor.Created)
                         control = editor;
-                    else if (Bindings2.ComboBoxHelper.UiThreadControl != null && Bindings2.ComboBoxHelper.UiThreadControl.Created)
+                    else if (Bindings2.ComboBoxHelper.UiThreadControl != null && Bindings2.ComboBoxHelper.UiThreadControl.IsHandleCreated)
                         control = Bindings2.ComboBoxHelper.UiThreadControl;
                     else if (Screens.MainForm.Instance != null && Screens.MainForm.Instance.Created)
                         control = Screens.MainForm.Instance;
@@ -740,7 +741,7 @@ namespace BuilderPanels
                     }
                 }
             }
-            base.XmlSettings = element;
+            base.SetXmlSettings(element);
         }
 
         public override void UpdateTotal()

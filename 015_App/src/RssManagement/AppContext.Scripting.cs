@@ -93,7 +93,7 @@ namespace RssManagement
 
 		public bool IsLoaded
 		{
-			get { return MainWindow != null && MainWindow.IsLoaded; }
+			get { return MainWindow != null && MainWindow.IsInitialized; }
 		}
 
 		public bool IsClosing
