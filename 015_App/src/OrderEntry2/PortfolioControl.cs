@@ -674,7 +674,7 @@ namespace OrderEntry2
 			{
 				// The new portfolio is created and given its destination panel before its row is
 				// added, so it passes the filter in Populate later.
-				Trading.Orders.PortfolioInstrument toAdd = Core2.AppContext.Instance.CacheManager.Portfolios().CreatePortfolio(false);
+				Trading.Orders.PortfolioInstrument toAdd = Core2.AppContext.Instance.CacheManager.Portfolios().CreateInstrument(false);
 				SetMultiInstrumentDestinationPanel(toAdd);
 				PortfolioTableItem newGroup = new PortfolioTableItem(toAdd);
 				portfoliosTable.GetOrCreateRow(newGroup);

@@ -38,7 +38,7 @@ namespace Charting
 		}
 
 		/// <summary>The user's portfolio instruments (the data manager's local store); null before the application starts.</summary>
-		public App.DataSource.InstrumentLocalStore Portfolios() { return this.Manager?.PortfolioLookup as App.DataSource.InstrumentLocalStore; }
+		public App.DataSource.IInstrumentRegistry Portfolios() { return this.Manager?.PortfolioLookup; }
 
 		/// <summary>Handlers of the active connection's account updates (DCache.AccountsUpdated): the withdrawal form refreshes its list.</summary>
 		public void SubscribeAccountUpdated(AccountsEventHandler handler) { var cache = this.DCache; if (cache != null) cache.AccountsUpdated += handler; }

@@ -23,7 +23,7 @@ namespace App.DataSource
         private const int PortfolioRouteId = -10;
 
         private TradingDataManager _dataManager;
-        private InstrumentLocalStore _localStore;
+        private App.Trading.MultiInstruments.PortfolioInstrumentManager _localStore;
 
         public IInstrument FindInstrumentById(string instrId, int routeId)
         {
@@ -47,7 +47,7 @@ namespace App.DataSource
         {
             _dataManager = multiDataCache;
             // The store is given this aggregator as well as the manager.
-            _localStore = new InstrumentLocalStore(_dataManager, this);
+            _localStore = new App.Trading.MultiInstruments.PortfolioInstrumentManager(_dataManager, this);
             Preferences = new InstrumentPreferences(this);
         }
         public Task<IInstrument> GetInstrumentAsync(InstrumentDescription instrumentDescription)
@@ -506,12 +506,13 @@ namespace App.DataSource
         public List<IInstrument> GetInstrumentsForTradable(string tradableID) => FindInstrumentsByTradableId(tradableID) ?? new List<IInstrument>();
 
         /// <summary>
-        /// A portfolio instrument leaves the local store; the connections' instruments are the
-        /// server's and stay.
+        /// A portfolio instrument still in the local store leaves it; the connections' instruments
+        /// are the server's and stay. One the store has already dropped (its Unregister disposes
+        /// it, and the dispose comes here) is not unregistered again.
         /// </summary>
         public void RemoveInstrument(IInstrument instr)
         {
-            if (instr is MultiInstrument portfolio)
+            if (instr is MultiInstrument portfolio && _localStore.FindInstrument(portfolio.DisplayName) == portfolio)
                 _localStore.Unregister(portfolio);
         }
 

@@ -4,16 +4,18 @@ namespace App.Trading.MultiInstruments
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
+    using App.DataSource;
     using global::Trading.Orders;
     using hv;
     using LorbeVik.Cache.Instruments;
+    using OrderTypes;
     
     /// <summary>
     /// Keeps synthetic instruments keyed by display name, raises events when they are registered,
     /// dropped, renamed or change symbols, and converts them to and from SyntheticInstrument lists
     /// for saving.
     /// </summary>
-    public class PortfolioInstrumentManager : IInstrumentListManager
+    public class PortfolioInstrumentManager : IInstrumentRegistry
     {
         #region Fields
 
@@ -38,9 +40,9 @@ namespace App.Trading.MultiInstruments
         public event Action<InstrumentDescription> InstrumentUpdated;
 
         /// <summary>
-        /// Raised after the instruments' cached data has been cleared.
+        /// Raised when the listeners that keep the snapshots are to take them anew.
         /// </summary>
-        public event Action CacheCleared;
+        public event Action RegistryChanged;
 
         /// <summary>
         /// Symbols that are not allowed in instrument names.
@@ -56,11 +58,11 @@ namespace App.Trading.MultiInstruments
         /// </summary>
         /// <param name="multiDataCache">The multiDataCache.</param>
         /// <param name="instruments">The instruments.</param>
-        public PortfolioInstrumentManager(MultiDataCache multiDataCache, MultiInstrumentService instruments)
+        public PortfolioInstrumentManager(MultiDataCache multiDataCache, InstrumentLookupAggregator instruments)
         {
             // Keys are display names. Renaming re-keys the entry, and the name helpers check this
             // dictionary for uniqueness.
-            this.instruments = new Dictionary<string, Portfolio>();
+            this.instruments = new Dictionary<string, MultiInstrument>();
             this.multiDataCache = multiDataCache;
             this.instrumentsResponseCache = instruments;
         }
@@ -92,7 +94,7 @@ namespace App.Trading.MultiInstruments
         /// <param name="mlt">MultyLegInstrument.</param>
         /// <param name="newName">New name.</param>
         /// <returns>Error text, or an empty string.</returns>
-        public async Task<string> RenameInstrumentAsync(Portfolio mlt, string newName)
+        public async Task<string> RenameInstrument(MultiInstrument mlt, string newName)
         {
             // Every outcome returns a string, and only two checks return text: a name already in
             // use and a forbidden symbol. Exceptions are swallowed and also give an empty string,
@@ -115,11 +117,11 @@ namespace App.Trading.MultiInstruments
 
                 // Uniqueness is checked against the instrument service by full description, not
                 // only against this list.
-                var instrumentDescriptor = await instrumentsResponseCache.GetByDescriptionAsync(newInstrumentDescr);
+                var instrumentDescriptor = await instrumentsResponseCache.GetInstrumentAsync(newInstrumentDescr);
                 
                 if (instrumentDescriptor != null)
                 {
-                    return bq.Localizer.Localize("panel.PortfolioInstruments.NameIsUsed");
+                    return global::Charting.Localization2.Translate("panel.PortfolioInstruments.NameIsUsed");
                 }
 
                 if (newName.IndexOfAny(forbiddenNamesSymbols) != -1)
@@ -132,7 +134,7 @@ namespace App.Trading.MultiInstruments
                         symbols.Append("'" + sym + "', ");
                     }
 
-                    return bq.Localizer.Localize("panel.PortfolioInstruments.ForbiddenSymbols") + symbols.ToString().TrimEnd(new char[] { ' ', ',' });
+                    return global::Charting.Localization2.Translate("panel.PortfolioInstruments.ForbiddenSymbols") + symbols.ToString().TrimEnd(new char[] { ' ', ',' });
                 }
 
                 // A name made only of spaces is turned away quietly. This comes after the symbol
@@ -149,14 +151,6 @@ namespace App.Trading.MultiInstruments
                 this.instruments[newName] = mlt;
                 this.instruments.Remove(oldname);
 
-                // Every cross-rate terminal and its synthetic terminal must learn the new pair
-                // name. Otherwise they would keep pointing at the old key.
-                foreach (var mdc in this.multiDataCache.crossRatesTerminals.Values)
-                {
-                    mdc.UpdatePortfolioPairName(oldname, newName);
-                    mdc.instrumentSynthTerminal.UpdatePortfolioPairName(oldname, newName);
-                }
-
                 // The old description is captured before Rename, because the event needs both the
                 // old and the new value.
                 mlt.Rename(newName);
@@ -170,64 +164,32 @@ namespace App.Trading.MultiInstruments
         }
 
         /// <summary>
-        /// Clears the cached data of every instrument.
+        /// Tells the listeners that keep the snapshots to take them anew.
         /// </summary>
-        public void ClearCache()
+        public void Save()
         {
-            try
-            {
-                // ElementAt walks the value collection on each pass. If an instrument's ClearCache
-                // changes the dictionary, enumeration can throw, and the catch below would end the
-                // loop early.
-                for (int i = 0; i < this.instruments.Values.Count; i++)
-                {
-                    this.instruments.Values.ElementAt(i).ClearCache();
-                }
-
-                // Raised only if every instrument cleared without an exception.
-                this.CacheCleared?.Invoke();
-            }
-            catch
-            {
-            }
+            this.RegistryChanged?.Invoke();
         }
 
         /// <summary>
         /// Reloads the application's instrument list.
         /// </summary>
-        public void Reload()
+        public void Load()
         {
             // The global list is enabled only while it is reloaded, then switched off again.
-            hv.AppContext.Instance.DataCache.PortfolioInstruments.IsEnabled = true;
+            hv.AppContext.Instance.DataCache.Portfolios().IsLoaded = true;
 
-            if (hv.AppContext.Instance.DataCache.PortfolioInstruments.PinnedItems != null)
+            if (hv.AppContext.Instance.DataCache.Portfolios().PendingInstruments != null)
             {
-                // Whatever was pinned is pushed through the HiddenItems setter, which builds and
-                // registers instruments. PinnedItems is then nulled so the same items are not
-                // loaded twice.
-                hv.AppContext.Instance.DataCache.PortfolioInstruments.HiddenItems = hv.AppContext.Instance.DataCache.PortfolioInstruments.PinnedItems;
-                hv.AppContext.Instance.DataCache.PortfolioInstruments.PinnedItems = null;
+                // Whatever was pending is pushed through the ActiveInstruments setter, which builds
+                // and registers instruments. PendingInstruments is then nulled so the same items are
+                // not loaded twice.
+                hv.AppContext.Instance.DataCache.Portfolios().ActiveInstruments = hv.AppContext.Instance.DataCache.Portfolios().PendingInstruments;
+                hv.AppContext.Instance.DataCache.Portfolios().PendingInstruments = null;
             }
 
-            hv.AppContext.Instance.DataCache.PortfolioInstruments.ClearCache();
-            hv.AppContext.Instance.DataCache.PortfolioInstruments.IsEnabled = false;
-        }
-
-        /// <summary>
-        /// The get instrument.
-        /// </summary>
-        /// <param name="name">The name.</param>
-        /// <returns>The <see cref="BInstrument"/>.</returns>
-        public BInstrument FindInstrument2(string name)
-        {
-            if (this.instruments.ContainsKey(name))
-            {
-                return this.instruments[name];
-            }
-            else
-            {
-                return null;
-            }
+            hv.AppContext.Instance.DataCache.Portfolios().Save();
+            hv.AppContext.Instance.DataCache.Portfolios().IsLoaded = false;
         }
 
         #endregion
@@ -238,7 +200,7 @@ namespace App.Trading.MultiInstruments
         /// <summary>
         /// The instruments.
         /// </summary>
-        private Dictionary<string, Portfolio> instruments;
+        private Dictionary<string, MultiInstrument> instruments;
 
         /// <summary>
         /// The multi data cache.
@@ -248,12 +210,12 @@ namespace App.Trading.MultiInstruments
         /// <summary>
         /// The instruments response cache.
         /// </summary>
-        private MultiInstrumentService instrumentsResponseCache;
+        private InstrumentLookupAggregator instrumentsResponseCache;
 
         /// <summary>
-        /// The pinned items.
+        /// The pending items.
         /// </summary>
-        private List<SyntheticInstrument> pinnedItems;
+        private List<SyntheticInstrument> pendingInstruments;
 
         /// <summary>
         /// The enabled flag.
@@ -262,20 +224,20 @@ namespace App.Trading.MultiInstruments
 
         #endregion
 
-        public List<SyntheticInstrument> PinnedItems
+        public List<SyntheticInstrument> PendingInstruments
         {
             get
             {
-                return this.pinnedItems;
+                return this.pendingInstruments;
             }
 
             set
             {
-                this.pinnedItems = value;
+                this.pendingInstruments = value;
             }
         }
 
-        public bool IsEnabled
+        public bool IsLoaded
         {
             get
             {
@@ -293,7 +255,7 @@ namespace App.Trading.MultiInstruments
         /// leaves out ones created with isHidden. The setter rebuilds instruments from such a
         /// snapshot.
         /// </summary>
-        public List<SyntheticInstrument> HiddenItems
+        public List<SyntheticInstrument> ActiveInstruments
         {
             get
             {
@@ -314,7 +276,7 @@ namespace App.Trading.MultiInstruments
                         // Each leg records its weight as it is at the moment of the snapshot.
                         for (int i = 0; i < portfolio.Instruments.Count; i++)
                         {
-                            SyntheticLeg mlib = new SyntheticLeg();
+                            SyntheticSymbol mlib = new SyntheticSymbol();
                             mlib.Instrument = portfolio.Instruments[i];
                             mlib.Weight = portfolio.GetWeight(portfolio.Instruments[i]);
                             ibc.Symbols.Add(mlib);
@@ -341,19 +303,19 @@ namespace App.Trading.MultiInstruments
                 {
                     // Operation, Summand and Multiplier from the snapshot are not applied here.
                     // Only the name, destination panel and legs are restored.
-                    Portfolio instrument = new Portfolio(this.multiDataCache, ibc.Name);
+                    MultiInstrument instrument = new MultiInstrument(this.multiDataCache, ibc.Name);
                     instrument.DestinationPanelValueProperty = ibc.DestinationPanel;
                     
-                    foreach (SyntheticLeg leg in ibc.Symbols)
+                    foreach (SyntheticSymbol leg in ibc.Symbols)
                     {
                         // TryAddInstrument may decline a leg. No error is raised, so a restored
                         // instrument can have fewer legs than were saved.
                         instrument.TryAddInstrument(leg.Instrument, leg.Weight);
                     }
 
-                    // RemoveInstrument stores the instrument under its name, replacing any entry
-                    // with that name, and raises InstrumentAdded.
-                    this.RemoveInstrument(instrument);
+                    // Register stores the instrument under its name, replacing any entry with that
+                    // name, and raises InstrumentAdded.
+                    this.Register(instrument);
                 }
             }
         }
@@ -371,7 +333,7 @@ namespace App.Trading.MultiInstruments
         /// SYNTHETIC_HIDDEN0 and so on when hidden. For example, if SYNTHETIC0 and SYNTHETIC1
         /// exist, the result is SYNTHETIC2.
         /// </summary>
-        public Portfolio CreateInstrument(bool isHidden = false)
+        public MultiInstrument CreateInstrument(bool isHidden = false)
         {
             // This is a copy of the keys, so the loop below is not affected by later changes to
             // the dictionary.
@@ -389,17 +351,17 @@ namespace App.Trading.MultiInstruments
                 i++;
             }
 
-            var instrument = new Portfolio(this.multiDataCache, creatingName + i.ToString());
-            // Hidden instruments are kept out of the HiddenItems snapshot and so are not saved.
+            var instrument = new MultiInstrument(this.multiDataCache, creatingName + i.ToString());
+            // Hidden instruments are kept out of the ActiveInstruments snapshot and so are not saved.
             instrument.SkipSymbolRegistration = isHidden;
             instrument.Create();
             // Registers the new instrument and raises InstrumentAdded before it is returned.
-            this.RemoveInstrument(instrument);
+            this.Register(instrument);
 
             return instrument;
         }
 
-        public Portfolio FindInstrument(InstrumentDescription instrDescr)
+        public MultiInstrument FindByDescription(InstrumentDescription instrDescr)
         {
             if (instrDescr == null)
             {
@@ -409,7 +371,7 @@ namespace App.Trading.MultiInstruments
             return this.FindInstrument(instrDescr.InstrumentName);
         }
 
-        public Portfolio FindInstrument(string instrumentName)
+        public MultiInstrument FindInstrument(string instrumentName)
         {
             // Throws if instrumentName is null, because Dictionary does not accept null keys.
             if(this.instruments.ContainsKey(instrumentName) == false)
@@ -420,7 +382,7 @@ namespace App.Trading.MultiInstruments
             return this.instruments[instrumentName];
         }
 
-        public bool ContainsInstrument(InstrumentDescription instrDescr)
+        public bool Contains(InstrumentDescription instrDescr)
         {
             if (instrDescr == null)
             {
@@ -437,17 +399,16 @@ namespace App.Trading.MultiInstruments
             return this.instruments.ContainsKey(instrDescr.InstrumentName);
         }
 
-        public bool ContainsInstrument(string tradableId)
+        public bool ContainsId(string tradableId)
         {
             return this.instruments.ContainsKey(tradableId);
         }
 
         /// <summary>
         /// Inserts or overwrites the entry keyed by DisplayName and subscribes to its symbol
-        /// changes. Calling this twice for the same instance subscribes twice, so InstrumentUpdated
-        /// fires twice.
+        /// changes once, however often the instance registers.
         /// </summary>
-        public void RemoveInstrument(Portfolio instr)
+        public void Register(MultiInstrument instr)
         {
             // instr.DisplayName is read before the null checks below, so a null instr throws here.
             this.instruments[instr.DisplayName] = instr;
@@ -459,6 +420,7 @@ namespace App.Trading.MultiInstruments
 
             if (instr != null)
             {
+                instr.SymbolsChangedEvent -= this.OnSymbolsChanged;
                 instr.SymbolsChangedEvent += this.OnSymbolsChanged;
             }
         }
@@ -472,7 +434,7 @@ namespace App.Trading.MultiInstruments
         /// Drops the entry, raises InstrumentRemoved, unsubscribes and disposes the instance. The
         /// instance cannot be used afterwards.
         /// </summary>
-        public void AddInstrument(Portfolio instr)
+        public void Unregister(MultiInstrument instr)
         {
             // The entry is removed by name, even if that name belongs to a different instance.
             if (this.instruments.ContainsKey(instr.DisplayName))
@@ -494,11 +456,11 @@ namespace App.Trading.MultiInstruments
             instr.Dispose();
         }
 
-        public List<Portfolio> Instruments
+        public List<MultiInstrument> Instruments
         {
             get
             {
-                return new List<Portfolio>(this.instruments.Values);
+                return new List<MultiInstrument>(this.instruments.Values);
             }
         }
     }
