@@ -13,6 +13,7 @@ namespace OrderEntry2
             : base(Core2.AppContext.Instance.GetSettings())
         {
             synchronizer = portfolio;
+            id = (counterId++).ToString();
         }
 
         public GAIB Instrument => instrument;

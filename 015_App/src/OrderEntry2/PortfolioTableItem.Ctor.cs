@@ -15,7 +15,7 @@ namespace OrderEntry2
             : base(Core2.AppContext.Instance.GetSettings())
         {
             section = portfolio;
-            id = portfolio?.TradableId;
+            id = (counterId++).ToString();
         }
 
         public Trading.Orders.PortfolioInstrument Portfolio => section;
