@@ -5,7 +5,7 @@ namespace Scalper
     /// <summary>The tick strip's colours, pens and line widths, its scale, point spacing and on/off switch.</summary>
     public partial class TickRenderer
     {
-        private ScalperScale.PriceScale tickScale;
+        private PriceLadder.PriceLevelCalculator tickScale;
         private bool enabled;
         private int pointSpacing;
         private Color bidColor;
@@ -22,7 +22,7 @@ namespace Scalper
     /// </summary>
     public partial class TimeSalesRenderer
     {
-        private ScalperScale.PriceScale timeSalesScale;
+        private PriceLadder.PriceLevelCalculator timeSalesScale;
         private Color sellBackColor;
         private Color buyBackColor;
         private Color spreadBackColor;

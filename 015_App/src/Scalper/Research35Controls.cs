@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-using ScaleX = ScalperScale.PriceScale;
+using ScaleX = PriceLadder.PriceLevelCalculator;
 using RendererBase = Scalper.PainterBase;
 namespace Scalper
 {
@@ -104,9 +104,9 @@ namespace Scalper
                     QuoteSnapshot item = items[i];
                     // Each point is shifted by half a row so the line runs through the middle of
                     // the price row rather than its top edge.
-                    int bidY = tickScale.PriceToY(item.Bid, rect.Y, height, item.Bid, item.Ask) + tickScale.RowHeight / 2;
+                    int bidY = tickScale.PixelForPrice(item.Bid, rect.Y, height, item.Bid, item.Ask) + tickScale.PixelsPerTick / 2;
                     bidPoints.Add(new Point(x, bidY));
-                    int askY = tickScale.PriceToY(item.Ask, rect.Y, height, item.Bid, item.Ask) + tickScale.RowHeight / 2;
+                    int askY = tickScale.PixelForPrice(item.Ask, rect.Y, height, item.Bid, item.Ask) + tickScale.PixelsPerTick / 2;
                     askPoints.Add(new Point(x, askY));
 
                     x -= pointSpacing;
@@ -249,7 +249,7 @@ namespace Scalper
 
                     // Subtracting size / 2 centres the circle vertically on the middle of the
                     // price row, whatever its diameter.
-                    int y = timeSalesScale.PriceToY(item.Trade.Price, rect.Y, height, bid, ask) + timeSalesScale.RowHeight / 2 - size / 2;
+                    int y = timeSalesScale.PixelForPrice(item.Trade.Price, rect.Y, height, bid, ask) + timeSalesScale.PixelsPerTick / 2 - size / 2;
                     SolidBrush backBrush, textBrush;
 
                     switch (item.Side)

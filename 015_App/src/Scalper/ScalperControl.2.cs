@@ -449,7 +449,7 @@ namespace Scalper
                 if (check is int i)
                 {
                     // The stored int is written to nbTicksPerOrder on the collapse-spread object.
-                    this.scaleSettings.RowHeight = i;
+                    this.scaleSettings.PixelsPerTick = i;
                 }
             }
 
@@ -531,7 +531,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is bool collapsespread)
                 {
-                    this.scaleSettings.CompactSpread = collapsespread;
+                    this.scaleSettings.UseBidAskLimits = collapsespread;
                 }
             }
 

@@ -54,7 +54,7 @@ namespace Scalper
 			quantityLevels = 3;
 			showVolumes = true;
 			showImpulse = true;
-			scaleSettings = new ScalperScale.PriceScale();
+			scaleSettings = new PriceLadder.PriceLevelCalculator();
 			stopOnShow = true;
 			priceHistory = new System.Collections.Generic.Queue<double>();
 			statusMessages = new System.Collections.Generic.List<string>();
@@ -111,9 +111,7 @@ namespace Scalper
 			SetStyle(System.Windows.Forms.ControlStyles.ResizeRedraw, true);
 			SetStyle(System.Windows.Forms.ControlStyles.Selectable, true);
 			DoubleBuffered = true;
-			scaleSettings.SetFontSize(11.5);
-			scaleSettings.FontSizeStep = 0.1;
-			scaleSettings.RowHeight = 12;
+			scaleSettings.PixelsPerTick = 12;
 			// Three quantity presets of 1, 5 and 10. Quantity, BuyQuantity and SellQuantity start
 			// equal in each one.
 			quantityModels = new ScalperModel[3];

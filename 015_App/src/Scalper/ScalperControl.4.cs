@@ -176,7 +176,7 @@ namespace Scalper
                 orderControlSeparatorHeightOffset = 0;
             }
 
-            int headerHeight = (scaleSettings != null) ? scaleSettings.RowHeight : 16;
+            int headerHeight = (scaleSettings != null) ? scaleSettings.PixelsPerTick : 16;
 
             ladderRect.Y = isBookerMode ? headerHeight : 0;
             if (showSidePanel)
@@ -252,7 +252,7 @@ namespace Scalper
 
             // Strips are inset from the top and bottom by this amount, which is why their height
             // subtracts it twice.
-            int indicatorTop = scaleSettings.RowHeight + orderControlSeparatorHeightOffset + 3;
+            int indicatorTop = scaleSettings.PixelsPerTick + orderControlSeparatorHeightOffset + 3;
             if (showSidePanel)
             {
                 indicatorRect0.X = sidePanelRect.X + priceFieldWidth;
@@ -285,14 +285,14 @@ namespace Scalper
         {
             if (instrument == null)
                 return;
-            // Negative delta because scrolling down moves the centre toward lower prices.
-            var cp = scaleSettings.ShiftCenterPrice(scaleSettings.GetCenterPrice(), -deltaTicks, topPrice, bottomPrice, ladderRect.Height);
-            var minDelta = scaleSettings.GetPriceStep(scaleSettings.GetCenterPrice(), Instruments2.PriceDirection.Up);
-            // Keeps the centre at least one tick from zero while keeping its sign, so a small
+            // Negative delta because scrolling down moves the top price toward lower prices.
+            var cp = scaleSettings.GetTargetPrice(scaleSettings.BasePrice, -deltaTicks, bestBid, bestAsk, ladderRect.Height);
+            var minDelta = scaleSettings.NextPrice(scaleSettings.BasePrice, Instruments2.PriceDirection.Up);
+            // Keeps the top price at least one tick from zero while keeping its sign, so a small
             // scroll cannot leave it at or near zero.
             if (Math.Abs(cp) < minDelta)
                 cp = Math.Sign(cp) * minDelta;
-            scaleSettings.SetCenterPrice(cp);
+            scaleSettings.BasePrice = cp;
             panelHost.NeedsRedraw = true;
         }
 
@@ -304,8 +304,8 @@ namespace Scalper
         {
             if (instrument == null)
                 return;
-            var cp = scaleSettings.ShiftCenterPrice(scaleSettings.GetCenterPrice(), deltaTicks, topPrice, bottomPrice, ladderRect.Height);
-            scaleSettings.SetCenterPrice(cp);
+            var cp = scaleSettings.GetTargetPrice(scaleSettings.BasePrice, deltaTicks, bestBid, bestAsk, ladderRect.Height);
+            scaleSettings.BasePrice = cp;
             panelHost.NeedsRedraw = true;
         }
 
@@ -363,7 +363,7 @@ namespace Scalper
                 return;
             dragStarted = false;
 
-            mouseDownCenterPrice = scaleSettings.GetCenterPrice();
+            mouseDownCenterPrice = scaleSettings.BasePrice;
             dragMode = DragMode.None;
 
             var hoverObject = HitTest(e.X, e.Y);
@@ -516,11 +516,11 @@ namespace Scalper
             }
 
             // Rows that fit in the ladder height; the cached items are reused only when their
-            // first price equals the centre price and their count equals this row count, otherwise
+            // first price equals the top price and their count equals this row count, otherwise
             // they are rebuilt.
-            var closest4PriceToCenter = scaleSettings.GetRowCount(ladderRect.Height);
+            var closest4PriceToCenter = scaleSettings.TicksForHeight(ladderRect.Height);
             var needToRecalc = false;
-            if (dataCopy.Count > 0 && dataCopy[0].Price != scaleSettings.GetCenterPrice())
+            if (dataCopy.Count > 0 && dataCopy[0].Price != scaleSettings.BasePrice)
                 needToRecalc = true;
             else if (dataCopy.Count != closest4PriceToCenter)
                 needToRecalc = true;
@@ -546,14 +546,15 @@ namespace Scalper
             // Auto-centering runs only once per request and never while a queued move is still
             // playing out; a zero tick size, centre or top/bottom price would make the tick counts
             // below meaningless.
-            if (scaleSettings.PointSize != 0 && !centeringInProgress && bottomPrice != 0 && topPrice != 0 && scaleSettings.GetCenterPrice() != 0 && needsAutocenter)
+            if (scaleSettings.TickSize != 0 && !centeringInProgress && bottomPrice != 0 && topPrice != 0 && scaleSettings.BasePrice != 0 && needsAutocenter)
             {
-                var linesToBottomLine = (int)instrument.CaclulateTicks(scaleSettings.GetCenterPrice(), (decimal)bottomPrice - (decimal)scaleSettings.GetCenterPrice(), true) * Math.Sign(scaleSettings.GetCenterPrice() - bottomPrice);
-                var linesToTopLine = (int)instrument.CaclulateTicks(topPrice, (decimal)scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice) - (decimal)topPrice, true) * Math.Sign(topPrice - scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice));
+                var centerPrice = scaleSettings.PriceAtPixel(ladderRect.Y + ladderRect.Height / 2, ladderRect.Y, ladderRect.Height, bestBid, bestAsk);
+                var linesToBottomLine = (int)instrument.CaclulateTicks(centerPrice, (decimal)bottomPrice - (decimal)centerPrice, true) * Math.Sign(centerPrice - bottomPrice);
+                var linesToTopLine = (int)instrument.CaclulateTicks(topPrice, (decimal)scaleSettings.PriceAtHeight(ladderRect.Height, topPrice, bottomPrice) - (decimal)topPrice, true) * Math.Sign(topPrice - scaleSettings.PriceAtHeight(ladderRect.Height, topPrice, bottomPrice));
                 if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
-                    linesToTopLine = (int)instrument.CaclulateTicks(bottomPrice, (decimal)scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice) - (decimal)bottomPrice, true) * Math.Sign(bottomPrice - scaleSettings.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice));
+                    linesToTopLine = (int)instrument.CaclulateTicks(bottomPrice, (decimal)scaleSettings.PriceAtHeight(ladderRect.Height, topPrice, bottomPrice) - (decimal)bottomPrice, true) * Math.Sign(bottomPrice - scaleSettings.PriceAtHeight(ladderRect.Height, topPrice, bottomPrice));
                 else if (autocenterType == AutocenterType.Top)
-                    linesToBottomLine = (int)instrument.CaclulateTicks(scaleSettings.GetCenterPrice(), (decimal)topPrice - (decimal)scaleSettings.GetCenterPrice(), true) * Math.Sign(scaleSettings.GetCenterPrice() - topPrice);
+                    linesToBottomLine = (int)instrument.CaclulateTicks(centerPrice, (decimal)topPrice - (decimal)centerPrice, true) * Math.Sign(centerPrice - topPrice);
 
                 var removeTopLines = false;
                 var removeBottomLines = false;
@@ -568,26 +569,26 @@ namespace Scalper
 
                 if ((linesToBottomLine < 3 || removeTopLines))
                 {
-                    var center = scaleSettings.AlignCenterPrice(ladderRect, (topPrice + bottomPrice) / 2);
+                    var center = scaleSettings.RoundPrice((topPrice + bottomPrice) / 2);
                     if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
-                        center = scaleSettings.AlignCenterPrice(ladderRect, bottomPrice);
+                        center = scaleSettings.RoundPrice(bottomPrice);
                     else if (autocenterType == AutocenterType.Top)
-                        center = scaleSettings.AlignCenterPrice(ladderRect, topPrice);
+                        center = scaleSettings.RoundPrice(topPrice);
 
                     // The centre moves in steps of three ticks, one step per painted frame. If it
                     // is more than 50 such steps away, it jumps in one go instead. For example,
                     // with a tick of 0.25 the step is 0.75, so any distance over 37.5 jumps.
-                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.PointSize * 3)) > 50)
+                    if (Math.Abs((decimal)(center - centerPrice) / (decimal)(scaleSettings.TickSize * 3)) > 50)
                         centerQueue.Enqueue(center);
                     else
                     {
                         // Walking upward in decimal avoids adding float steps over and over; the
                         // exact target is added last if the steps do not land on it.
-                        decimal centerUP = (decimal)scaleSettings.GetCenterPrice();
+                        decimal centerUP = (decimal)centerPrice;
                         while (centerUP < (decimal)center)
                         {
                             centerQueue.Enqueue((double)centerUP);
-                            centerUP += (decimal)(scaleSettings.PointSize * 3);
+                            centerUP += (decimal)(scaleSettings.TickSize * 3);
                         }
                         if ((double)centerUP != center)
                             centerQueue.Enqueue(center);
@@ -595,24 +596,24 @@ namespace Scalper
                 }
                 else if (linesToTopLine <= 3 || removeBottomLines)
                 {
-                    var center = scaleSettings.AlignCenterPrice(ladderRect, (topPrice + bottomPrice) / 2);
+                    var center = scaleSettings.RoundPrice((topPrice + bottomPrice) / 2);
                     if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
-                        center = scaleSettings.AlignCenterPrice(ladderRect, bottomPrice);
+                        center = scaleSettings.RoundPrice(bottomPrice);
                     else if (autocenterType == AutocenterType.Top)
-                        center = scaleSettings.AlignCenterPrice(ladderRect, topPrice);
+                        center = scaleSettings.RoundPrice(topPrice);
 
-                    if (Math.Abs((decimal)(center - scaleSettings.GetCenterPrice()) / (decimal)(scaleSettings.PointSize * 3)) > 50)
+                    if (Math.Abs((decimal)(center - centerPrice) / (decimal)(scaleSettings.TickSize * 3)) > 50)
                         centerQueue.Enqueue(center);
                     else
                     {
                         // Walking downward includes the target itself when a step lands on it
                         // exactly, so the trailing enqueue only adds the target when it was
                         // overshot.
-                        decimal centerDown = (decimal)scaleSettings.GetCenterPrice();
+                        decimal centerDown = (decimal)centerPrice;
                         while (centerDown >= (decimal)center)
                         {
                             centerQueue.Enqueue((double)centerDown);
-                            centerDown -= (decimal)(scaleSettings.PointSize * 3);
+                            centerDown -= (decimal)(scaleSettings.TickSize * 3);
                         }
                         if ((double)centerDown != center)
                             centerQueue.Enqueue(center);
@@ -631,9 +632,9 @@ namespace Scalper
 
             if (showSidePanel)
             {
-                overlayIndicators[0].Draw(gr, sidePanelRect, scaleSettings.RowHeight, ladderRect.Height);
-                overlayIndicators[1].Draw(gr, sidePanelRect, scaleSettings.RowHeight, ladderRect.Height);
-                overlayIndicators[2].Draw(gr, sidePanelRect, scaleSettings.RowHeight, ladderRect.Height);
+                overlayIndicators[0].Draw(gr, sidePanelRect, scaleSettings.PixelsPerTick, ladderRect.Height);
+                overlayIndicators[1].Draw(gr, sidePanelRect, scaleSettings.PixelsPerTick, ladderRect.Height);
+                overlayIndicators[2].Draw(gr, sidePanelRect, scaleSettings.PixelsPerTick, ladderRect.Height);
             }
 
             if (showSidePanel)
@@ -669,7 +670,7 @@ namespace Scalper
             if (centerQueue.Count > 0)
             {
                 double dataCenter = centerQueue.Dequeue();
-                scaleSettings.SetCenterPrice(dataCenter);
+                scaleSettings.Recenter(ladderRect, (decimal)dataCenter);
                 panelHost.NeedsRedraw = true;
             }
             else
@@ -683,17 +684,17 @@ namespace Scalper
 
         private void DrawTickGrid(Graphics gr)
         {
-            var rowCount = scaleSettings.GetRowCount(clientHeight);
+            var rowCount = scaleSettings.TicksForHeight(clientHeight);
             int y;
             double price;
             // Grid lines are drawn half a row below each row's top.
-            var stepToTickOffset = (int)Math.Round(scaleSettings.RowHeight / 2d);
+            var stepToTickOffset = (int)Math.Round(scaleSettings.PixelsPerTick / 2d);
             for (int i = 0; i < rowCount; ++i)
             {
-                y = sidePanelRect.Y + ladderRect.Y + i * scaleSettings.RowHeight;
-                price = (double)instrument.CalculatePrice(scaleSettings.GetCenterPrice(), -i, true);
+                y = sidePanelRect.Y + ladderRect.Y + i * scaleSettings.PixelsPerTick;
+                price = (double)instrument.CalculatePrice(scaleSettings.BasePrice, -i, true);
 
-                var ticksize = scaleSettings.GetPriceStep(price, 0);
+                var ticksize = scaleSettings.NextPrice(price, 0);
                 var largeStepInTick = RowHeight * ticksize;
                 var bigStepInTicks = ColumnWidth * ticksize;
 

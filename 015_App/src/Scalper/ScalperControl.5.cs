@@ -331,7 +331,7 @@ namespace Scalper
             List<LadderItem> list = new List<LadderItem>();
             // A zero row height would make the price range meaningless, so an empty ladder is
             // returned.
-            if (this.scaleSettings.RowHeight == 0.0)
+            if (this.scaleSettings.PixelsPerTick == 0.0)
             {
                 return list;
             }
@@ -344,9 +344,9 @@ namespace Scalper
             DepthSide askOrderBook = depth.GetAskBook(this.TradingAccount);
             this.bestBid = ScalperControl.GetBidPrice(this.Instrument, this.TradingAccount);
             this.bestAsk = ScalperControl.GetAskPrice(this.Instrument, this.TradingAccount);
-            this.scaleSettings.SetTopPrice(this.scaleSettings.AdjustTopPrice(this.scaleSettings.GetTopPrice(), 0m, this.bestBid, this.bestAsk, this.ladderRect.Height));
-            double topPrice = this.scaleSettings.GetTopPrice();
-            double bottomPrice = this.scaleSettings.GetBottomPrice(this.ladderRect.Height, this.bestBid, this.bestAsk);
+            this.scaleSettings.BasePrice = this.scaleSettings.GetTargetPrice(this.scaleSettings.BasePrice, 0m, this.bestBid, this.bestAsk, this.ladderRect.Height);
+            double topPrice = this.scaleSettings.BasePrice;
+            double bottomPrice = this.scaleSettings.PriceAtHeight(this.ladderRect.Height, this.bestBid, this.bestAsk);
             double maxSizeBid = 0.0;
             double maxSizeAsk = 0.0;
             double sumBidinRange = 0.0;
@@ -403,7 +403,7 @@ namespace Scalper
             // Cumulative sizes start from the volume that lies between the ladder edge and the
             // first visible level, so totals include unseen nearer levels.
             double cumulativeSize = askStartSize;
-            double price = Math.Max((ask == 0.0) ? (bid + this.scaleSettings.GetPriceStep(bid, PriceDirection.Up)) : ask, bottomPrice);
+            double price = Math.Max((ask == 0.0) ? (bid + this.scaleSettings.NextPrice(bid, PriceDirection.Up)) : ask, bottomPrice);
             // Skips ask entries below the first ladder price so that index points at the first ask
             // the walk can match. The ask list is assumed to be in ascending price order.
             while (index < count && askItems[index] != null && askItems[index].Price < price)
@@ -452,17 +452,17 @@ namespace Scalper
                 {
                     result.Add(askItem);
                 }
-                price += this.scaleSettings.GetPriceStep(price, PriceDirection.Up);
+                price += this.scaleSettings.NextPrice(price, PriceDirection.Up);
             }
             // The ask rows were collected from the lowest price to the highest. Reversing them
             // puts the highest price first, so the list reads top to bottom like the screen.
             result.Reverse();
-            if (!this.scaleSettings.CompactSpread)
+            if (!this.scaleSettings.UseBidAskLimits)
             {
                 int spreadRows = 0;
                 // The spread rows run from one step below the ask down to just above the bid,
                 // capped at the top price. They are flagged as bid-side rows and carry no size.
-                price = Math.Min(this.scaleSettings.GetTopPrice(), ask - this.scaleSettings.GetPriceStep(ask, PriceDirection.Down));
+                price = Math.Min(this.scaleSettings.BasePrice, ask - this.scaleSettings.NextPrice(ask, PriceDirection.Down));
                 while (!double.IsNaN(price) && (double)(decimal)price > bid)
                 {
                     price = (double)(decimal)price;
@@ -474,7 +474,7 @@ namespace Scalper
                     {
                         break;
                     }
-                    price -= this.scaleSettings.GetPriceStep(price, PriceDirection.Down);
+                    price -= this.scaleSettings.NextPrice(price, PriceDirection.Down);
                 }
             }
             index = 0;
@@ -490,7 +490,7 @@ namespace Scalper
             // Bid rows are walked downward from min(bid, top price) until the price falls below
             // the bottom price. Each iteration rounds through decimal for the same reason as the
             // ask walk.
-            for (; !double.IsNaN(price) && (double)(decimal)price >= bottomPrice; price -= this.scaleSettings.GetPriceStep(price, PriceDirection.Down))
+            for (; !double.IsNaN(price) && (double)(decimal)price >= bottomPrice; price -= this.scaleSettings.NextPrice(price, PriceDirection.Down))
             {
                 price = (double)(decimal)price;
                 LadderItem bidItem = null;
@@ -702,9 +702,9 @@ namespace Scalper
 
             // The first nonzero bid centres the ladder on the mid price when no top price has been
             // set yet.
-            if (this.scaleSettings.GetTopPrice() == 0.0 && this.bestBid != 0.0)
+            if (this.scaleSettings.BasePrice == 0.0 && this.bestBid != 0.0)
             {
-                this.scaleSettings.SetTopPrice(this.scaleSettings.GetCenteredTopPrice(this.ladderRect, (this.bestBid + this.bestAsk) / 2.0));
+                this.scaleSettings.BasePrice = this.scaleSettings.GetCenteredPrice(this.ladderRect, (this.bestBid + this.bestAsk) / 2.0);
             }
         }
 

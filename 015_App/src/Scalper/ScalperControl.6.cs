@@ -266,15 +266,13 @@ namespace Scalper
 					// The pixel offset is rounded to whole pips. For example, with a PipHeight of
 					// 4, a move of 10 pixels down gives round(2.5), which is 2 pips under banker's
 					// rounding.
-					int nrOfPipsFromSignal = (int)System.Math.Round(((double)((double)e.Y - m_lastMovementInfo.Y)) / scaleSettings.RowHeight);
+					int nrOfPipsFromSignal = (int)System.Math.Round(((double)((double)e.Y - m_lastMovementInfo.Y)) / scaleSettings.PixelsPerTick);
 
 					double newEntryPrice = (double)instrument.CalculatePrice(m_entryStartDragPrice, nrOfPipsFromSignal, true);
-					double minEntryRate = scaleSettings.GetPriceStep(m_entryStartDragPrice, nrOfPipsFromSignal > 0 ? PriceDirection.Down : PriceDirection.Up);
+					double minEntryRate = scaleSettings.NextPrice(m_entryStartDragPrice, nrOfPipsFromSignal > 0 ? PriceDirection.Down : PriceDirection.Up);
 					// The new entry price is never allowed to fall below the minimum for the drag
 					// direction.
 					if (newEntryPrice < minEntryRate) newEntryPrice = minEntryRate;
-
-					scaleSettings.SetEntryPrice(newEntryPrice);
 				}
 			}
 
@@ -413,7 +411,7 @@ namespace Scalper
 					info.Area == HitTestArea.TPBarLeft)
 				{
 					bool result_succ = true;
-					double interval_price = scaleSettings.YToPrice(info.Y,
+					double interval_price = scaleSettings.PriceAtPixel(info.Y,
 						ladderRect.Y,
 						ladderRect.Height,
 						bid,
@@ -554,7 +552,7 @@ namespace Scalper
 			}
 
 			// The price is computed for every point, even one outside the chart area.
-			info.Price = scaleSettings.YToPrice(y, ladderRect.Y, ladderRect.Height, bid, ask);
+			info.Price = scaleSettings.PriceAtPixel(y, ladderRect.Y, ladderRect.Height, bid, ask);
 			return info;
 		}
 

@@ -411,7 +411,7 @@ namespace Scalper
                 MDFont.PropertyOrder = 0;
                 arrayList1.Add(MDFont);
 
-                var tickHeight = new PropertyItem("property.TickHeightPixel", scaleSettings.RowHeight, 0, list)
+                var tickHeight = new PropertyItem("property.TickHeightPixel", scaleSettings.PixelsPerTick, 0, list)
                 {
                     PropertyOrder = 2,
                     ParentGroup = valuegroup
@@ -495,7 +495,7 @@ namespace Scalper
                     PropertyOrder = 9,
                     ParentGroup = valuegroup
                 });
-                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.CollapseSpread", scaleSettings.CompactSpread, 4, list)
+                arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.CollapseSpread", scaleSettings.UseBidAskLimits, 4, list)
                 {
                     PropertyOrder = 9,
                     ParentGroup = valuegroup

@@ -210,8 +210,9 @@ namespace Scalper
 
 		// Parts
 		// The ladder's price scale, shared with the renderers; the layout and painting pieces call it priceScale.
-		private ScalperScale.PriceScale scaleSettings;
+		private PriceLadder.PriceLevelCalculator scaleSettings;
 		private int centerLevel;
+		private bool centerOnPrice;
 		// The panel's "show cumulative" menu item reads and toggles the cumulative-volume bars as Cumulative.Enabled.
 		public VolumeBarPainter Cumulative => volumeBarPainter;
 		// The orders of the instrument grouped by price: the constructor piece (.3) creates the list, the paint piece (.4)

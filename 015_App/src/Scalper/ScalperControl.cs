@@ -108,13 +108,13 @@ namespace Scalper
 		{
 			get
 			{
-				return scaleSettings.CenterOnPrice;
+				return centerOnPrice;
 			}
 			set
 			{
-				if (scaleSettings.CenterOnPrice != value)
+				if (centerOnPrice != value)
 				{
-					scaleSettings.CenterOnPrice = value;
+					centerOnPrice = value;
 					// Set before UpdatePrices so the next layout pass recentres the ladder.
 					needsRecenter = true;
 					UpdatePrices(instrument);
@@ -281,16 +281,16 @@ namespace Scalper
 		{
 			if (ins == null)
 			{
-				scaleSettings.SetReferencePrice(0);
-				scaleSettings.PointSize = 0;
+				scaleSettings.BasePrice = 0;
+				scaleSettings.TickSize = 0;
 				ask = (bid = 0);
 				return;
 			}
-			scaleSettings.SetInstrument(ins);
-			scaleSettings.PointSize = ins.PointSize;
+			scaleSettings.Instrument = ins;
+			scaleSettings.TickSize = ins.PointSize;
 			if (ins.LastQuote == null)
 			{
-				scaleSettings.SetReferencePrice(0);
+				scaleSettings.BasePrice = 0;
 				ask = (bid = 0);
 				return;
 			}
@@ -300,18 +300,17 @@ namespace Scalper
 			double val2 = instrument.Level1.getAsk(TradingAccount);
 			if (double.IsNaN(val) || double.IsNaN(val2))
 			{
-				scaleSettings.SetReferencePrice(0);
+				scaleSettings.BasePrice = 0;
 				ask = (bid = 0);
 				return;
 			}
 			val = (double)instrument.RoundPriceToNearestPointSize(val);
 			val2 = (double)instrument.RoundPriceToNearestPointSize(val2);
-			scaleSettings.SetReferencePrice(val);
 			bid = val;
 			ask = val2;
 			// Centres on the rounded mid price; with bid 100.25 and ask 100.75 the centre level
 			// gets 100.50, which need not lie on a point step.
-			scaleSettings.CenterAt(centerLevel, (decimal)(bid + ask) / 2m);
+			scaleSettings.Recenter(ladderRect, (decimal)(bid + ask) / 2m);
 		}
 		public com.TalnoNor.Trading.cache.Account TradingAccount
 		{

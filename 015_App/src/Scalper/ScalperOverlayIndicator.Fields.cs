@@ -12,7 +12,7 @@ namespace Scalper
     /// </summary>
     public partial class ScalperOverlayIndicator
     {
-        private ScalperScale.PriceScale scale;
+        private PriceLadder.PriceLevelCalculator scale;
         private double anchorPrice;
         private Trading.Orders.IInstrument instrument;
         // The account whose view of the instrument's day the line takes its last price from (null: the

@@ -117,7 +117,7 @@ namespace Scalper
             showChangeLabel = true;
             pricePoints = new List<PricePoint>();
             maxPoints = 2000;
-            scale = new ScalperScale.PriceScale();
+            scale = new PriceLadder.PriceLevelCalculator();
             pointSpacing = 2;
             pendingCenters = new Queue<double>();
             lastSide = AggressorSide.Unknown;
@@ -161,7 +161,7 @@ namespace Scalper
         {
             try
             {
-                scale.RowHeight = scalperScale_TickHeight;
+                scale.PixelsPerTick = scalperScale_TickHeight;
 
                 if (!drawEnabled)
                     return;
@@ -170,10 +170,10 @@ namespace Scalper
                 gr.SetClip(rect);
                 gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
-                // The centre stays 0 until there is a real rectangle and an anchor price; the
+                // The top price stays 0 until there is a real rectangle and an anchor price; the
                 // first such draw centres the ladder on the anchor.
-                if (scale.GetCenterPrice() == 0 && (!rect.IsEmpty && anchorPrice != 0))
-                    scale.CenterOn(rect, (decimal)anchorPrice);
+                if (scale.BasePrice == 0 && (!rect.IsEmpty && anchorPrice != 0))
+                    scale.Recenter(rect, (decimal)anchorPrice);
 
                 // The line ends 2 px inside the right edge, less a margin of rightMarginPercent of
                 // the width. With 10% of a 300 px rectangle, it ends 32 px from the right edge.
@@ -186,22 +186,23 @@ namespace Scalper
                 // Recentring needs a tick size, a known anchor and an established centre;
                 // recenterDone keeps the queue from being refilled while earlier steps are still
                 // being drawn.
-                if ((scale.PointSize != 0) && !recenterDone && anchorPrice != 0 && scale.GetCenterPrice() != 0)
+                if ((scale.TickSize != 0) && !recenterDone && anchorPrice != 0 && scale.BasePrice != 0)
                 {
-                    var visibleRange = scale.GetVisibleEdgePrice(rect, anchorPrice);
+                    var centerPrice = scale.PriceAtPixel(rect.Y + rect.Height / 2, rect.Y, height, lastBid, lastAsk);
+                    var visibleRange = scale.RoundPrice(anchorPrice);
 
                     // Signed tick distance from the centre down to the anchor; below 3 ticks the
                     // price is near the bottom edge, so the queue is filled with centres stepping
                     // up toward the visible edge price.
-                    var ticksTillBottom = (int)(scale.GetTickCalculator().CaclulateTicks(scale.GetCenterPrice(), (decimal)anchorPrice - (decimal)scale.GetCenterPrice(), false) * (decimal)Math.Sign(scale.GetCenterPrice() - anchorPrice));
+                    var ticksTillBottom = (int)(scale.Instrument.CaclulateTicks(centerPrice, (decimal)anchorPrice - (decimal)centerPrice, false) * (decimal)Math.Sign(centerPrice - anchorPrice));
 
                     if (ticksTillBottom < 3)
                     {
-                        var currentPrice = (decimal)scale.GetCenterPrice();
+                        var currentPrice = (decimal)centerPrice;
                         while (currentPrice < (decimal)visibleRange)
                         {
                             pendingCenters.Enqueue((double)currentPrice);
-                            currentPrice += (decimal)scale.GetPriceStep((double)currentPrice, PriceDirection.Up);
+                            currentPrice += (decimal)scale.NextPrice((double)currentPrice, PriceDirection.Up);
                         }
                     }
                     else
@@ -209,15 +210,15 @@ namespace Scalper
                         // Signed tick distance from the anchor up to the top price; at 3 ticks or
                         // fewer the queue steps the centre down, one tick step at a time, while it
                         // stays at or above the visible edge price.
-                        var ticksTillTop = (int)(scale.GetTickCalculator().CaclulateTicks(anchorPrice,
-                       (decimal)scale.GetTopPrice(rect.Height, lastBid, lastAsk) - (decimal)anchorPrice, false) * (decimal)Math.Sign(anchorPrice - scale.GetTopPrice(rect.Height, lastBid, lastAsk)));
+                        var ticksTillTop = (int)(scale.Instrument.CaclulateTicks(anchorPrice,
+                       (decimal)scale.BasePrice - (decimal)anchorPrice, false) * (decimal)Math.Sign(anchorPrice - scale.BasePrice));
                         if (ticksTillTop <= 3)
                         {
-                            var currentPrice1 = (decimal)scale.GetCenterPrice();
+                            var currentPrice1 = (decimal)centerPrice;
                             while (currentPrice1 >= (decimal)visibleRange)
                             {
                                 pendingCenters.Enqueue((double)currentPrice1);
-                                currentPrice1 -= (decimal)scale.GetPriceStep((double)currentPrice1, PriceDirection.Down);
+                                currentPrice1 -= (decimal)scale.NextPrice((double)currentPrice1, PriceDirection.Down);
                             }
                         }
                     }
@@ -230,7 +231,7 @@ namespace Scalper
                 {
                     var h = 12;
                     var w = (int)Math.Round(gr.MeasureString(changeLabel, labelFont).Width, 0) + 5;
-                    var y = scale.PriceToY(pts[pts.Length - 1].Price, rect.Y, height, lastBid, lastAsk) + scale.RowHeight / 2;
+                    var y = scale.PixelForPrice(pts[pts.Length - 1].Price, rect.Y, height, lastBid, lastAsk) + scale.PixelsPerTick / 2;
                     var tickSizeRect = new Rectangle(r - w, y - h / 2, w, h);
                     gr.FillRectangle(labelBackBrush, tickSizeRect);
                     gr.DrawString(changeLabel, labelFont, labelTextBrush, tickSizeRect, RenderResources.CenterFormat);
@@ -245,8 +246,8 @@ namespace Scalper
                 {
 
                     var p =
-                        scale.PriceToY(pts[i].Price, rect.Y, height, lastBid, lastAsk) +
-                        scale.RowHeight / 2;
+                        scale.PixelForPrice(pts[i].Price, rect.Y, height, lastBid, lastAsk) +
+                        scale.PixelsPerTick / 2;
                     points.Add(new Point(r, p));
                     r -= pointSpacing;
                     if (r < rect.Left)
@@ -264,7 +265,7 @@ namespace Scalper
                 if (pendingCenters.Count > 0)
                 {
                     var d = pendingCenters.Dequeue();
-                    scale.SetCenterPrice(d);
+                    scale.Recenter(rect, (decimal)d);
                     NeedRedraw?.Invoke(this, EventArgs.Empty);
                 }
                 else
@@ -283,26 +284,26 @@ namespace Scalper
             {
                 // With no instrument, PointSize 0 and anchor 0 turn off both recentring and the
                 // initial centring in Draw.
-                scale.SetCenterPrice(0);
-                scale.PointSize = 0;
+                scale.BasePrice = 0;
+                scale.TickSize = 0;
                 anchorPrice = 0;
                 return;
             }
 
 
-            scale.PointSize = ins.PointSize;
-            scale.SetInstrument(ins);
+            scale.TickSize = ins.PointSize;
+            scale.Instrument = ins;
 
             if (ins.LastQuote == null) //if no quote is available reset to zero.
             {
                 // The centre is always reset to 0 so that Draw centres the ladder again on the new
                 // anchor.
-                scale.SetCenterPrice(0);
+                scale.BasePrice = 0;
                 anchorPrice = 0;
                 return;
             }
             else
-                scale.SetCenterPrice(0);//Scalper center
+                scale.BasePrice = 0;//Scalper center
 
             // The source codes are 1 for bid and 1000 for ask; any other value, including the
             // default 4, uses the last trade price.

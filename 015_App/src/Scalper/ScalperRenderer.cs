@@ -40,7 +40,7 @@ namespace Scalper
         /// This scale maps ticks to row Y positions and provides the row height and visible tick
         /// bounds.
         /// </summary>
-        private ScalperScale.PriceScale scale;
+        private PriceLadder.PriceLevelCalculator scale;
         private double sizePercent;
         private bool showSpreadPrices;
         private LotsMode lotsMode;
@@ -660,7 +660,7 @@ namespace Scalper
         /// Pen opacities start at 0 and are not set here. Pens built before they are set use
         /// opacity 0.
         /// </summary>
-        public ScalperRenderer(ScalperScale.PriceScale scale)
+        public ScalperRenderer(PriceLadder.PriceLevelCalculator scale)
         {
             sizePercent = 100;
             showVolumeDelta = true;
@@ -811,7 +811,7 @@ namespace Scalper
 
                 int column4_X = rect.Right - rightMargin;
 
-                var biggestTickValue = scale.GetRowCount(rect.Height);
+                var biggestTickValue = scale.TicksForHeight(rect.Height);
 
                 List<PriceLevelInfo> consideredOrderInfos = new List<PriceLevelInfo>();
                 List<PriceLevelInfo> consideredNonHoveredOrderInfos = new List<PriceLevelInfo>();
@@ -820,12 +820,12 @@ namespace Scalper
 
                 // Orders and levels linked to the hovered order are split off here. They are drawn
                 // last, above the fade, and the rest are drawn first.
-                SplitHighlighted(hitTestInfo, mouseIN, ordersInfo, level2Items, consideredOrderInfos, consideredNonHoveredOrderInfos, consideredLev2Indicies, consideredNonHoveredLev2Indicies, bid, ask, scale.CompactSpread);
+                SplitHighlighted(hitTestInfo, mouseIN, ordersInfo, level2Items, consideredOrderInfos, consideredNonHoveredOrderInfos, consideredLev2Indicies, consideredNonHoveredLev2Indicies, bid, ask, scale.UseBidAskLimits);
 
                 // From this point ordersInfo holds only the non-hovered subset. The full list is
                 // no longer used in this method.
                 ordersInfo = consideredNonHoveredOrderInfos;
-                double lastVisibleTick = scale.GetBottomPrice(rect.Height, bid, ask);
+                double lastVisibleTick = scale.PriceAtHeight(rect.Height, bid, ask);
 
                 for (int i = 0; i < ordersInfo.Count; i++)
                 {
@@ -857,7 +857,7 @@ namespace Scalper
 
                     var curLevelItem = level2Items[curLev2RelatedIndex];
 
-                    int curSerialTickY = scale.PriceToY(curLevelItem.Price, rect.Top, height, bid, ask);
+                    int curSerialTickY = scale.PixelForPrice(curLevelItem.Price, rect.Top, height, bid, ask);
 
                     DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, curLevelItem, bid, ask, curSerialTickY, curLevelItem.Price);
                 }
@@ -893,19 +893,19 @@ namespace Scalper
                     for (int posIndex = 0; posIndex < posesToDraw.Count; posIndex++)
                     {
                         IPosition curPos = posesToDraw[posIndex];
-                        double posTickValue = scale.AlignPrice(((__na7f8801c06be0fead0fb6cf4)curPos).GetPrice());
+                        double posTickValue = scale.RoundPrice(((__na7f8801c06be0fead0fb6cf4)curPos).GetPrice());
 
                         bool onlyOnSpread = true;
 
                         // When the spread is collapsed, positions priced strictly inside the
                         // spread are not drawn. Otherwise every position in the visible range is
                         // drawn.
-                        if (scale.CompactSpread && !double.IsNaN(bid) && !double.IsNaN(ask))
+                        if (scale.UseBidAskLimits && !double.IsNaN(bid) && !double.IsNaN(ask))
                         {
                             onlyOnSpread = posTickValue > ask || posTickValue < bid;
                         }
 
-                        if (posTickValue <= scale.GetTopPrice() && posTickValue >= lastVisibleTick && onlyOnSpread)
+                        if (posTickValue <= scale.BasePrice && posTickValue >= lastVisibleTick && onlyOnSpread)
                         {
                             HighlightFlags drawingOrderInfo;
                             positionDrawingInfosCacheDic.TryGetValue(posTickValue, out drawingOrderInfo);
@@ -919,13 +919,13 @@ namespace Scalper
                                 HighlightFlags currPosDrawingOrderInfo = (((__na7f8801c06be0fead0fb6cf4)curPos).GetSide() == 10000 ? HighlightFlags.Buy : HighlightFlags.Sell) | drawingOrderInfo;
                                 positionDrawingInfosCacheDic[posTickValue] = currPosDrawingOrderInfo;
 
-                                int curSerialTickY = scale.PriceToY(posTickValue, rect.Top, height, bid, ask);
+                                int curSerialTickY = scale.PixelForPrice(posTickValue, rect.Top, height, bid, ask);
 
                                 var drawingRect = new Rectangle(
                                     column1_X,
                                     curSerialTickY + 1,
                                     column3_X - column1_X - 1,
-                                    scale.RowHeight - 2);
+                                    scale.PixelsPerTick - 2);
 
                                 // When several positions are passed in, the marker frame covers
                                 // only the price column instead of both the size and price
@@ -989,8 +989,8 @@ namespace Scalper
                                     {
                                         gr.DrawLine(
                                             boundsPen,
-                                            0, curSerialTickY + scale.RowHeight / 2,
-                                            rect.X, curSerialTickY + scale.RowHeight / 2);
+                                            0, curSerialTickY + scale.PixelsPerTick / 2,
+                                            rect.X, curSerialTickY + scale.PixelsPerTick / 2);
                                     }
                                 }
                             }
@@ -1000,15 +1000,15 @@ namespace Scalper
 
                 // draw FirstOCO order
                 if (ocoFirstOrder != -1 &&
-                    ocoFirstOrder <= scale.GetTopPrice() && ocoFirstOrder >= lastVisibleTick)
+                    ocoFirstOrder <= scale.BasePrice && ocoFirstOrder >= lastVisibleTick)
                 {
-                    int curSerialTickY = scale.PriceToY(ocoFirstOrder, rect.Top, height, bid, ask);
+                    int curSerialTickY = scale.PixelForPrice(ocoFirstOrder, rect.Top, height, bid, ask);
 
                     var backRect = new Rectangle(
                                 column1_X,
                                 curSerialTickY,
                                 column3_X - column1_X,
-                                scale.RowHeight);
+                                scale.PixelsPerTick);
 
                     // This is the hover colour at alpha 70, giving a translucent fill under the
                     // hover outline.
@@ -1022,18 +1022,18 @@ namespace Scalper
                     && (hitTestInfo.Area == ChartMode.AskArea || hitTestInfo.Area == ChartMode.BidArea)
                     && mouseIN && IsMouseTrading
                     && draggingOrders.Count == 0
-                    && hitTestInfo.Price <= scale.GetTopPrice() && hitTestInfo.Price >= lastVisibleTick)
+                    && hitTestInfo.Price <= scale.BasePrice && hitTestInfo.Price >= lastVisibleTick)
                 {
                     // The argument order here is (height, top), while the other row conversions
                     // pass (top, height).
-                    int curSerialTickY = scale.PriceToY(hitTestInfo.Price, height, rect.Top, bid, ask);
+                    int curSerialTickY = scale.PixelForPrice(hitTestInfo.Price, rect.Top, height, bid, ask);
 
                     var penToUse = hoverPen;
                     var maybeChosenOrderInfoRect = new Rectangle(
                                 column1_X,
                                 curSerialTickY,
                                 column3_X - column1_X,
-                                scale.RowHeight);
+                                scale.PixelsPerTick);
 
                     // The row is filled only while a mouse button is held. While the first OCO leg
                     // is pending and the hovered price does not cross it, the fill turns red.
@@ -1099,7 +1099,7 @@ namespace Scalper
                     PriceLevelInfo curOrderInfoToDraw = orderInfosToDraw[i];
 
                     if (curOrderInfoToDraw.Price >= lastVisibleTick &&
-                        curOrderInfoToDraw.Price <= scale.GetTopPrice())
+                        curOrderInfoToDraw.Price <= scale.BasePrice)
                     {
                         DrawOrders(
                             gr,
@@ -1115,14 +1115,14 @@ namespace Scalper
                             ask,
                             lastVisibleTick);
                     }
-                    else if (curOrderInfoToDraw.Price > scale.GetTopPrice())
+                    else if (curOrderInfoToDraw.Price > scale.BasePrice)
                     {
                         // Orders priced above the visible top are stacked downward from the top
                         // tick, one point apart, in sort order. The last order lands on the top
                         // tick itself. Example: with 3 sorted orders and the top tick at 100.00
                         // and a point of 0.01, index 0 goes to 99.98, index 1 to 99.99 and index 2
                         // to 100.00.
-                        double tickToForceDrawing = scale.GetTopPrice() - (orderInfosToDraw.Count - 1 - i) * minTickFromRange;
+                        double tickToForceDrawing = scale.BasePrice - (orderInfosToDraw.Count - 1 - i) * minTickFromRange;
 
                         DrawOrders(
                             gr,
@@ -1139,7 +1139,7 @@ namespace Scalper
                             lastVisibleTick,
                             tickToForceDrawing);
 
-                        int forceDrawOrderTickY = scale.PriceToY(tickToForceDrawing, rect.Y, height, bid, ask);
+                        int forceDrawOrderTickY = scale.PixelForPrice(tickToForceDrawing, rect.Y, height, bid, ask);
 
                         // A placeholder level with zero volume and empty size text is drawn at the
                         // forced row. The placeholder's tick value is the real order price, so the
@@ -1170,7 +1170,7 @@ namespace Scalper
                             lastVisibleTick,
                             tickToForceDrawing);
 
-                        int forceDrawOrderTickY = scale.PriceToY(tickToForceDrawing, rect.Y, height, bid, ask);
+                        int forceDrawOrderTickY = scale.PixelForPrice(tickToForceDrawing, rect.Y, height, bid, ask);
 
                         LadderItem dumyLevelToUse = new LadderItem(curOrderInfoToDraw.Price, 0.0, "", 0.0, 0.0, curOrderInfoToDraw.Side == 10000);
                         DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, dumyLevelToUse, bid, ask, forceDrawOrderTickY, curOrderInfoToDraw.Price);
@@ -1181,7 +1181,7 @@ namespace Scalper
                 {
                     var curLevelItem = level2Items[curLev2RelatedIndex];
 
-                    int curSerialTickY = scale.PriceToY(curLevelItem.Price, rect.Top, height, bid, ask);
+                    int curSerialTickY = scale.PixelForPrice(curLevelItem.Price, rect.Top, height, bid, ask);
 
                     DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, curLevelItem, bid, ask, curSerialTickY, curLevelItem.Price);
                 }
@@ -1212,7 +1212,7 @@ namespace Scalper
             double? forceDrawOnTick = null)
         {
             // Without a forced tick, a level outside [tickBottom, top tick] draws nothing.
-            bool priceInLimits = orderInfo.Price <= scale.GetTopPrice() && orderInfo.Price >= tickBottom;
+            bool priceInLimits = orderInfo.Price <= scale.BasePrice && orderInfo.Price >= tickBottom;
 
             if (priceInLimits == true || forceDrawOnTick != null)
             {
@@ -1220,11 +1220,11 @@ namespace Scalper
 
                 if (forceDrawOnTick == null)
                 {
-                    curSerialTickY = scale.PriceToY(orderInfo.Price, rect.Top, height, bid, ask);
+                    curSerialTickY = scale.PixelForPrice(orderInfo.Price, rect.Top, height, bid, ask);
                 }
                 else
                 {
-                    curSerialTickY = scale.PriceToY((double)forceDrawOnTick, rect.Top, height, bid, ask);
+                    curSerialTickY = scale.PixelForPrice((double)forceDrawOnTick, rect.Top, height, bid, ask);
                 }
 
                 // Create CUSTOM BUY
@@ -1249,7 +1249,7 @@ namespace Scalper
                     column3_X + 1,
                     curSerialTickY,
                     backWidth,
-                    scale.RowHeight);
+                    scale.PixelsPerTick);
                 if (backWidth > 0)
                 {
                     buyRect.Inflate(-1, 0);
@@ -1358,7 +1358,7 @@ namespace Scalper
                     sellRectX,
                     curSerialTickY,
                     backWidth,
-                    scale.RowHeight);
+                    scale.PixelsPerTick);
 
                 if (backWidth > 0)
                 {
@@ -1446,7 +1446,7 @@ namespace Scalper
                 {
                     // The line is drawn at the row's vertical centre. Example: a 15 px row gives 8
                     // px, because 7.5 rounds to even, which is 8.
-                    int tickMidleLineY = (int)(curSerialTickY + Math.Round(scale.RowHeight / 2d));
+                    int tickMidleLineY = (int)(curSerialTickY + Math.Round(scale.PixelsPerTick / 2d));
 
                     Pen midleLineToDraw = null;
 
@@ -1667,10 +1667,10 @@ namespace Scalper
             // rows keep the control's background.
             if (curLevelItem.SizeRatio != 0 || drawSpreadMarker == true)
             {
-                gr.FillRectangle(backgroundBrushToUse, column1_X, curTickY, column3_X - column1_X, scale.RowHeight);
+                gr.FillRectangle(backgroundBrushToUse, column1_X, curTickY, column3_X - column1_X, scale.PixelsPerTick);
             }
 
-            Rectangle rect = new Rectangle(column2_X, curTickY, column3_X - column2_X, scale.RowHeight);
+            Rectangle rect = new Rectangle(column2_X, curTickY, column3_X - column2_X, scale.PixelsPerTick);
             rect.Width = rect.Width - priceMarkerWidth;
 
             string content = null;
@@ -1689,7 +1689,7 @@ namespace Scalper
             Rectangle rect2;
             if (pos != null)
             {
-                var posMarkerRect = new Rectangle(column3_X - priceMarkerWidth, curTickY, priceMarkerWidth, scale.RowHeight);
+                var posMarkerRect = new Rectangle(column3_X - priceMarkerWidth, curTickY, priceMarkerWidth, scale.PixelsPerTick);
 
                 int posMarkerColor = 0;
 
@@ -1741,7 +1741,7 @@ namespace Scalper
                         alignVolumeRight ? column2_X - volumeMarkerWidth : column1_X,
                         curTickY,
                         volumeMarkerWidth,
-                        scale.RowHeight - 1);
+                        scale.PixelsPerTick - 1);
 
                     gr.FillRectangle(vollumeBrushToUse, rect);
                 }
@@ -1759,13 +1759,13 @@ namespace Scalper
                 }
             }
 
-            rect2 = new Rectangle(column1_X + 4, curTickY, column2_X - column1_X - 8, scale.RowHeight);
+            rect2 = new Rectangle(column1_X + 4, curTickY, column2_X - column1_X - 8, scale.PixelsPerTick);
             content = curLevelItem.Text;
 
             gr.DrawString(content, textFont, valueBrushToUse, rect2, textFormat);
             if (ShowGridLines)
             {
-                gr.DrawLine(gridPen, column2_X, curTickY, column2_X, curTickY + scale.RowHeight);
+                gr.DrawLine(gridPen, column2_X, curTickY, column2_X, curTickY + scale.PixelsPerTick);
             }
 
             // The delta badge needs a magnitude strictly above the threshold. With the default 5,
@@ -1783,7 +1783,7 @@ namespace Scalper
                         column1_X - txtSize,
                         curTickY + 1,
                         txtSize,
-                        scale.RowHeight - 1);
+                        scale.PixelsPerTick - 1);
 
                     Brush backBrush = plusOrderBackgroundBrush;
                     Brush textBrush = plusOrderTextBrush;

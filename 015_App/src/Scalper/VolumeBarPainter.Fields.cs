@@ -1,4 +1,4 @@
-using RowScale = ScalperScale.PriceScale;
+using RowScale = PriceLadder.PriceLevelCalculator;
 namespace Scalper
 {
     using System.Drawing;

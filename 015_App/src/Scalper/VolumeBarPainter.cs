@@ -1,4 +1,4 @@
-using RowScale = ScalperScale.PriceScale;
+using RowScale = PriceLadder.PriceLevelCalculator;
 namespace Scalper
 {
     using Instruments2;
@@ -121,14 +121,14 @@ namespace Scalper
 
                 int width = rect.Width;
 
-                int cellsCount = scale.GetRowCount(rect.Height);
+                int cellsCount = scale.TicksForHeight(rect.Height);
                 int rowY = rect.Y;
 
                 int arrLen = level2Items.Length;
 
                 for (int r = 0; r < cellsCount; r++)
                 {
-                    rowY = rect.Y + (r * scale.RowHeight);
+                    rowY = rect.Y + (r * scale.PixelsPerTick);
 
                     // Rows beyond the supplied items stay unpainted; the visible row count can
                     // exceed the data.
@@ -150,7 +150,7 @@ namespace Scalper
                         rect.Right - barw,
                         rowY,
                         barw,
-                        scale.RowHeight);
+                        scale.PixelsPerTick);
                 }
 
                 // Both total bars are scaled against the larger sum, so the larger side always
@@ -158,7 +158,7 @@ namespace Scalper
                 // cast to int gives an undefined width.
                 var maxs = Math.Max(bidFullSum, askFullSum);
 
-                var rowHeight = scale.RowHeight;
+                var rowHeight = scale.PixelsPerTick;
                 var bidFullSumString = Level2QuoteItem.FormatVolume(bidFullSum, mdLotsMode, RoundSizeWithPrecision, RoundSizeWithPrecision_Value, instrument);
                 var askFullSumString = Level2QuoteItem.FormatVolume(askFullSum, mdLotsMode, RoundSizeWithPrecision, RoundSizeWithPrecision_Value, instrument);
 

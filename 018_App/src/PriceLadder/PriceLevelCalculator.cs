@@ -41,19 +41,19 @@ namespace PriceLadder
         /// <summary>
         /// Получение шага цены для следующего уровня.
         /// </summary>
-        public double NextPrice(double price, OrderTypes.RefreshRate moveType = OrderTypes.RefreshRate.None)
+        public double NextPrice(double price, Instruments2.PriceDirection moveType = Instruments2.PriceDirection.None)
         {
-            // Only instruments that implement NumberFormatter have a variable tick; all others use
+            // Only CachedInstrument instruments have a variable tick; all others use
             // the fixed TickSize.
-            var instrument = Instrument as OrderTypes.NumberFormatter;
+            var instrument = Instrument as Trading.Orders.CachedInstrument;
             if (instrument == null) return TickSize;
             var currentPrice = instrument.RoundPriceToNearestPointSize(price);
-            var izCoeff = instrument.GetVariableTick((double)currentPrice);
+            var izCoeff = instrument.FindTick((double)currentPrice);
             // At the upper border of a tick band, the step up is taken from the next band's point
             // size.
-            if (moveType == OrderTypes.RefreshRate.Up && izCoeff.RightBorder == (double)currentPrice) izCoeff = instrument.IncrementTickValue(izCoeff);
+            if (moveType == Instruments2.PriceDirection.Up && izCoeff.RightBorder == (double)currentPrice) izCoeff = instrument.GetNextTick(izCoeff);
             // At the lower border, the step down uses the previous band's point size.
-            if (moveType == OrderTypes.RefreshRate.Down && izCoeff.LeftBorder == (double)currentPrice) izCoeff = instrument.DecrementTickValue(izCoeff);
+            if (moveType == Instruments2.PriceDirection.Down && izCoeff.LeftBorder == (double)currentPrice) izCoeff = instrument.GetPreviousTick(izCoeff);
             return izCoeff.PointSize;
         }
 
@@ -192,7 +192,7 @@ namespace PriceLadder
             {
                 // Stepping one tick at a time follows the variable tick bands instead of
                 // multiplying a single tick size.
-                price += (decimal)NextPrice((double)price, OrderTypes.RefreshRate.Up);
+                price += (decimal)NextPrice((double)price, Instruments2.PriceDirection.Up);
             }
             return (double)price;
         }
