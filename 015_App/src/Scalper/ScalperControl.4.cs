@@ -650,7 +650,7 @@ namespace Scalper
             List<IPosition> positions = null;
             if (isBookerMode && account != null)
                 positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.OpenOrdersCache.GetPositions(instrument, account) ?? new List<IPosition>();
-            scalperRenderer.DrawMarketDepth(gr, ladderRect, instrument, account, topPrice, bottomPrice, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, priceLevels, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, m_movementOrders, headerRect, positions);
+            scalperRenderer.DrawMarketDepth(gr, ladderRect, instrument, account, bestBid, bestAsk, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, priceLevels, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, m_movementOrders, headerRect, positions);
 
             timeSalesRenderer.Draw(gr, sidePanelRect, tradeHistory.ToArray(), topPrice, bottomPrice, instrument, scalperRenderer.TextFont, scalperRenderer.BuyBrush, scalperRenderer.SellBrush, ladderRect.Height);
 

@@ -414,8 +414,8 @@ namespace Scalper
 					double interval_price = scaleSettings.PriceAtPixel(info.Y,
 						ladderRect.Y,
 						ladderRect.Height,
-						bid,
-						ask);
+						bestBid,
+						bestAsk);
 
 					// Over the SL or TP bar, the cursor is green when the price is on the allowed
 					// side of the open price, which is below it for side 10000 and above it
@@ -552,7 +552,7 @@ namespace Scalper
 			}
 
 			// The price is computed for every point, even one outside the chart area.
-			info.Price = scaleSettings.PriceAtPixel(y, ladderRect.Y, ladderRect.Height, bid, ask);
+			info.Price = scaleSettings.PriceAtPixel(y, ladderRect.Y, ladderRect.Height, bestBid, bestAsk);
 			return info;
 		}
 

@@ -212,7 +212,7 @@ namespace Scalper
                                     // The price is recomputed from the pixel Y rather than
                                     // hit.Price. When there is no current position, the click
                                     // places nothing.
-                                    double price = scaleSettings.PriceAtPixel(hit.Y, ladderRect.Y, ladderRect.Height, bid, ask);
+                                    double price = scaleSettings.PriceAtPixel(hit.Y, ladderRect.Y, ladderRect.Height, bestBid, bestAsk);
                                     ModifyPositionAction(position, price, slTrailing, isStrategyMode ? PlacedFrom.TRADINGSYSTEMLIST : PlacedFrom.SCALPER);
                                     return;
                                 }
