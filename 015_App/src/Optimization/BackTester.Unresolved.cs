@@ -149,15 +149,6 @@ namespace Optimization
             }
         }
 
-        partial void ScriptToXml(object what, ref XmlDocument xml)
-        {
-            var cscript = what as CSharpScript;
-            if (cscript != null)
-            {
-                xml = ScriptContext.ToXml(cscript);
-            }
-        }
-
         partial void SetRealTimeTrading(ScriptProcess strategy, ExecutionMode runtimeMode)
         {
             if (runtimeMode == ExecutionMode.Debug)

@@ -1833,7 +1833,11 @@ namespace Optimization
             {
                 return xml;
             }
-            ScriptToXml(what, ref xml);
+            var cscript = what as CSharpScript;
+            if (cscript != null)
+            {
+                xml = ScriptHosting.ScriptHost.ParseGenInfo(cscript);
+            }
             return xml;
         }
         internal ScriptProcess CreateProcess(ScriptModule testMod, bool allowNetProxy)
@@ -1865,7 +1869,7 @@ namespace Optimization
                     strategy = new ScriptInstance();
                     strategy.RuntimeMode = runtimeMode;
                     var isLoadedCS = ScriptProcess.LoadProject(exeFileName, testModule, ref strategy);
-                    if (isLoadedCS == LoadResult.InvalidSource)
+                    if (isLoadedCS == LoadResult.Success)
                     {
                         var xml = this.GetXml(testModule);
                         if (xml != null)
@@ -2978,7 +2982,6 @@ namespace Optimization
         static partial void BeginDelayedQuote(TradingStrategy testUnitStrategy);
         static partial void EndDelayedQuote(TradingStrategy testUnitStrategy);
         partial void RecordDuration(TradingStrategy testUnitStrategy, DateTime initTime);
-        partial void ScriptToXml(object what, ref XmlDocument xml);
         partial void SetRealTimeTrading(ScriptProcess strategy, ExecutionMode runtimeMode);
         partial void ApplyIndicatorSettings();
         partial void PrepareModule(ScriptModule testMod);
