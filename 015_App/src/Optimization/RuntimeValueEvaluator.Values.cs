@@ -147,11 +147,14 @@ namespace Optimization
                         string leftName = shortName.Replace("[]", "");
                         // Fallback when the snapshot has nothing: ask each module for a field of
                         // that name with the same indexes.
-                        FindModuleField(leftName, args, ref rv);
-                        if (rv != null)
+                        foreach (App.Scripting.ProjectModule fData in ((App.Scripting.ScriptModule2)this.currentModule).ReferencedModules)
                         {
-                            realValue = rv;
-                            return GetValueInString(rv);
+                            rv = this.currentProcess.CallExternal(fData.Name, leftName, args);
+                            if (rv != null)
+                            {
+                                realValue = rv;
+                                return GetValueInString(rv);
+                            }
                         }
                     }
                     else
@@ -417,10 +420,5 @@ namespace Optimization
                 return null;
             return ValueUtils.UnquoteString(view);
         }//ParseView(..)
-        /// <summary>
-        /// The fields of the project's modules of that name, at the indexes given
-        /// (RuntimeValueEvaluator.Evaluation.cs): a watch name the snapshot does not hold.
-        /// </summary>
-        partial void FindModuleField(string leftName, object[] args, ref object rv);
     }
 }
