@@ -1,7 +1,8 @@
 // Stand-in for the broker's trading server: one terminal connection. It answers hello (75), logon
 // (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
 // replace (47), logout (56), the history reload subscription (433, no notice follows), the history's
-// last change (437), the dividends of a date range (497), the user's price alerts (484-486) and an account's portfolio statistics (479, also on a
+// last change (437), the dividends of a date range (497), the user's price alerts (484-486), the models of the user's
+// portfolio management system (465 create, 466 list) and an account's portfolio statistics (479, also on a
 // connection without logon), and streams quotes of the subscribed instruments and the cross rates into USD.
 using System;
 using System.Collections.Generic;
@@ -130,6 +131,23 @@ namespace TradeServer
                     if (statistics != null)
                     {
                         Send(statistics);
+                        break;
+                    }
+                    goto default;
+                case 465:
+                    // A new model of the user's portfolio management system.
+                    if (account != null)
+                    {
+                        Send(PortfolioModels.Of(request.GetInt(f.FieldPortfolioSystemId)).Create(request, requestId));
+                        break;
+                    }
+                    goto default;
+                case 466:
+                    // The models of the user's portfolio management system.
+                    if (account != null)
+                    {
+                        foreach (FieldSet model in PortfolioModels.Of(account.UserId).Snapshot(requestId))
+                            Send(model);
                         break;
                     }
                     goto default;
@@ -419,7 +437,7 @@ namespace TradeServer
 
         /// <summary>
         /// The user's portfolio management system (463, created; named by the user's login, as the terminal
-        /// looks it up) and the account in it, in no model yet (464, model -1).
+        /// looks it up), the account in it, in no model yet (464, model -1), and the system's models (467).
         /// </summary>
         private void SendPortfolioSystem()
         {
@@ -437,6 +455,8 @@ namespace TradeServer
             // The account's state in the system: out of any model (1).
             investor.SetInt(f.FieldStatus, 1);
             Send(investor);
+            foreach (FieldSet model in PortfolioModels.Of(account.UserId).Snapshot(-1))
+                Send(model);
         }
 
         /// <summary>

@@ -66,14 +66,14 @@ namespace TalnoNor.Messages
       this.Fields.AddGroup(priceFields);
     }
 
-    public static void ProcessCreatePortfolioModel(MessageProcessor2 processor, Messages3.CreateModelMessage message)
+    public static void ProcessCreatePortfolioModel(MessageProcessor2 processor, global::Connection.CreateModelRequest message)
     {
       CreatePortfolioModelMessage request = new CreatePortfolioModelMessage();
-      request.ModelId = message.__ncc419fc31c693eb7fb507f29();
-      request.Name = message.__nc05c2d9f9a6b95a7fd07a704();
-      request.Description = message.__nd6e24b6e4414bfe23c1e7fa1();
+      request.ModelId = message.SystemId;
+      request.Name = message.Name;
+      request.Description = message.Description;
       request.SetDefaultWeight();
-      processor.OrderCache.SendAndGetSingle<Messages2.CreateModelReply>(request, message);
+      processor.OrderCache.SendAndGetSingle<App.Alerts.PortfolioModelMessage>(request, message);
     }
   }
 }

@@ -193,7 +193,7 @@ namespace App.Trading.Gateway
             // here, from the session and the heartbeat; the history reload id is asked of the server,
             // the alert requests go to it as its alert messages, and a portfolio statistics request
             // goes to this stream's server on a connection of its own; a dividends range request
-            // waits for the server's dividends.
+            // waits for the server's dividends, a new portfolio model request for the created model.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -206,6 +206,8 @@ namespace App.Trading.Gateway
                 TalnoNor.Messages.PortfolioStatisticsRequest.RequestPortfolioStatistics(Settings?.GetAddress(), Settings?.IsUseSsl() == true, statisticsRequest);
             else if (message is global::Connections.HistoryRangeRequest rangeRequest)
                 TalnoNor.Messages.TimeWindowRequest.Process(this, rangeRequest);
+            else if (message is global::Connection.CreateModelRequest createModelRequest)
+                TalnoNor.Messages.CreatePortfolioModelMessage.ProcessCreatePortfolioModel(this, createModelRequest);
             else
                 DispatchRequest(message);
         }
