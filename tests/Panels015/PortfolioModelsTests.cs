@@ -1,0 +1,46 @@
+using System.Linq;
+using App.Runtime;
+using Tests.Connect006;
+using Tests.Core018;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    public class PortfolioModelsTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public PortfolioModelsTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// A new model of the user's portfolio system, sent as the models panel sends it (CreateModelRequest
+        /// through the session's data cache), is answered without an error and listed among the system's
+        /// models; after connecting again it is listed again.
+        /// </summary>
+        [Fact]
+        public void CreatedModelIsListedAndListedAgainAfterReconnecting()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentGroupId.HasValue), "no portfolio system");
+                var request = new Connection.CreateModelRequest(cache.DepthCache.CurrentGroupId.Value, "GrowthFX", "two pairs");
+                cache.SendToVendor(request);
+                Assert.True(request.IsSuccessful(), "the model was not created: " + request.Description);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentModels.Any(x => x.Name == "GrowthFX")), "the new model is not listed");
+
+                TradeApplication.Instance.Connections.DisconnectAll();
+                cache = PositionTests.Connect(server.Address);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentModels.Any(x => x.Name == "GrowthFX")), "the model is not listed after connecting again");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+    }
+}
