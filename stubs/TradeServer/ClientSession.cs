@@ -2,7 +2,7 @@
 // (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
 // replace (47), logout (56), the history reload subscription (433, no notice follows), the history's
 // last change (437), the dividends of a date range (497), the user's price alerts (484-486), the models of the user's
-// portfolio management system (465 create, 466 list) and an account's portfolio statistics (479, also on a
+// portfolio management system (465 create, 466 list) and its metadata (482) and an account's portfolio statistics (479, also on a
 // connection without logon), and streams quotes of the subscribed instruments and the cross rates into USD.
 using System;
 using System.Collections.Generic;
@@ -148,6 +148,14 @@ namespace TradeServer
                     {
                         foreach (FieldSet model in PortfolioModels.Of(account.UserId).Snapshot(requestId))
                             Send(model);
+                        break;
+                    }
+                    goto default;
+                case 482:
+                    // The metadata of the user's portfolio management system (its account groups).
+                    if (account != null)
+                    {
+                        PortfolioModels.Of((int)request.GetLong(f.Id)).Save(request);
                         break;
                     }
                     goto default;
@@ -437,7 +445,8 @@ namespace TradeServer
 
         /// <summary>
         /// The user's portfolio management system (463, created; named by the user's login, as the terminal
-        /// looks it up), the account in it, in no model yet (464, model -1), and the system's models (467).
+        /// looks it up), the account in it, in no model yet (464, model -1), the system's models (467) and its
+        /// metadata (482: the account groups the terminal saved).
         /// </summary>
         private void SendPortfolioSystem()
         {
@@ -457,6 +466,8 @@ namespace TradeServer
             Send(investor);
             foreach (FieldSet model in PortfolioModels.Of(account.UserId).Snapshot(-1))
                 Send(model);
+            foreach (FieldSet item in PortfolioModels.Of(account.UserId).Metadata())
+                Send(item);
         }
 
         /// <summary>

@@ -1,7 +1,9 @@
-// Stand-in for the broker's trading server: the models of a user's portfolio management system. The
-// terminal creates a model (465: the system's id, a name, a description and the instruments' weights,
-// group 74) and asks for the system's models (466); each model comes back as the model message (467),
-// and a logon gets the system's models as they stand. The models are kept while the stand-in runs.
+// Stand-in for the broker's trading server: the models of a user's portfolio management system and the
+// system's metadata. The terminal creates a model (465: the system's id, a name, a description and the
+// instruments' weights, group 74) and asks for the system's models (466); each model comes back as the
+// model message (467). It saves the system's metadata (482: the account groups, by name, as the terminal
+// serializes them). A logon gets the system's models and metadata as they stand. Both are kept while the
+// stand-in runs.
 using System;
 using System.Collections.Generic;
 using FieldModel;
@@ -19,6 +21,7 @@ namespace TradeServer
         private readonly ProtocolFields f = ProtocolFields.Instance;
         private readonly int systemId;
         private readonly Dictionary<int, FieldSet> models = new Dictionary<int, FieldSet>();
+        private readonly Dictionary<string, FieldSet> metadata = new Dictionary<string, FieldSet>();
 
         private PortfolioModels(int systemId)
         {
@@ -56,6 +59,25 @@ namespace TradeServer
                 models[id] = model;
             }
             return Message(id, model, requestId);
+        }
+
+        /// <summary>Keeps the system's metadata of a name (its owner kind, class and data), replacing what it held.</summary>
+        public void Save(FieldSet request)
+        {
+            FieldSet item = new FieldSet();
+            foreach (int field in new[] { f.OwnerType, f.Id, f.Type, f.Key, f.RawBytes })
+                if (request.HasField(field))
+                    item.SetValue(field, request.GetValue(field));
+            item.SetShort(f.MsgType, 482);
+            lock (metadata)
+                metadata[request.GetString(f.Key)] = item;
+        }
+
+        /// <summary>The system's metadata as it stands, for a logon.</summary>
+        public List<FieldSet> Metadata()
+        {
+            lock (metadata)
+                return new List<FieldSet>(metadata.Values);
         }
 
         /// <summary>The system's models as they stand, answering a request (or for a logon, with no request id).</summary>

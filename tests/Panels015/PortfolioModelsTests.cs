@@ -42,5 +42,30 @@ namespace Tests.Panels015
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// A group added to the user's portfolio system (as the PM Accounts panel's add button adds it) is
+        /// saved on the server and listed again after connecting again.
+        /// </summary>
+        [Fact]
+        public void AddedGroupIsListedAgainAfterReconnecting()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentGroup != null), "no portfolio system");
+                string name = cache.DepthCache.CurrentGroup.EventSource.AddNumberedGroup().Name;
+                // The groups are sent on the thread pool (PortfolioCache.RequestAccountGroups), with nothing answering.
+                System.Threading.Thread.Sleep(2000);
+
+                TradeApplication.Instance.Connections.DisconnectAll();
+                cache = PositionTests.Connect(server.Address);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentGroup?.EventSource.GetGroups().Any(x => x.Name == name) == true), "the group is not listed after connecting again");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
     }
 }

@@ -193,7 +193,8 @@ namespace App.Trading.Gateway
             // here, from the session and the heartbeat; the history reload id is asked of the server,
             // the alert requests go to it as its alert messages, and a portfolio statistics request
             // goes to this stream's server on a connection of its own; a dividends range request
-            // waits for the server's dividends, a new portfolio model request for the created model.
+            // waits for the server's dividends, a new portfolio model request for the created model; a
+            // metadata message (the portfolio's account groups) is sent as it is.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -208,6 +209,8 @@ namespace App.Trading.Gateway
                 TalnoNor.Messages.TimeWindowRequest.Process(this, rangeRequest);
             else if (message is global::Connection.CreateModelRequest createModelRequest)
                 TalnoNor.Messages.CreatePortfolioModelMessage.ProcessCreatePortfolioModel(this, createModelRequest);
+            else if (message is global::Connections.OutputEnvelope metadataRequest)
+                TalnoNor.Messages.MetadataControlMessage.HandleMetadataControl(this, metadataRequest);
             else
                 DispatchRequest(message);
         }
@@ -1047,6 +1050,11 @@ namespace App.Trading.Gateway
                 case 464:
                 case 468:
                 case 481:
+                    NotifyListeners(message);
+                    return;
+                // The metadata (the portfolio's account groups) may answer a sent one.
+                case 482:
+                    orderCache.TryDispatch(message);
                     NotifyListeners(message);
                     return;
                 case 467:
