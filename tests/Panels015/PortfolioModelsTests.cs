@@ -30,7 +30,7 @@ namespace Tests.Panels015
                 Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentGroupId.HasValue), "no portfolio system");
                 var request = new Connection.CreateModelRequest(cache.DepthCache.CurrentGroupId.Value, "GrowthFX", "two pairs");
                 cache.SendToVendor(request);
-                Assert.True(request.IsSuccessful(), "the model was not created: " + request.Description);
+                Assert.True(request.IsSuccessful(), "the model was not created: " + request.azpe);
                 Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentModels.Any(x => x.Name == "GrowthFX")), "the new model is not listed");
 
                 TradeApplication.Instance.Connections.DisconnectAll();

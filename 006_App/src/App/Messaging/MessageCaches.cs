@@ -132,12 +132,12 @@ namespace App.Messaging
                     outputVendorMessage.IsLast = false;
                     // The reject reason is narrowed to short before being widened back to int.
                     outputVendorMessage.Sequence = (int)(short)error.GetRejectReason();
-                    outputVendorMessage.Description = error.GetComment();
+                    outputVendorMessage.azpe = error.GetComment();
                 }
                 else
                 {
                     outputVendorMessage.IsLast = false;
-                    outputVendorMessage.Description = "Timout";
+                    outputVendorMessage.azpe = "Timout";
                 }                
             }            
         }
