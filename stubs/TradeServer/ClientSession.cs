@@ -2,7 +2,7 @@
 // (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
 // replace (47), logout (56), the history reload subscription (433, no notice follows), the history's
 // last change (437), the dividends of a date range (497), the user's price alerts (484-486), the models of the user's
-// portfolio management system (465 create, 466 list) and its metadata (482) and an account's portfolio statistics (479, also on a
+// portfolio management system (465 create, 466 list, 468 remove) and its metadata (482) and an account's portfolio statistics (479, also on a
 // connection without logon), and streams quotes of the subscribed instruments and the cross rates into USD.
 using System;
 using System.Collections.Generic;
@@ -148,6 +148,15 @@ namespace TradeServer
                     {
                         foreach (FieldSet model in PortfolioModels.Of(account.UserId).Snapshot(requestId))
                             Send(model);
+                        break;
+                    }
+                    goto default;
+                case 468:
+                    // A model of the user's portfolio management system removed.
+                    FieldSet removed = account == null ? null : PortfolioModels.Of(request.GetInt(f.FieldPortfolioSystemId)).Remove(request.GetInt(f.FieldPortfolioModelId));
+                    if (removed != null)
+                    {
+                        Send(removed);
                         break;
                     }
                     goto default;

@@ -1,9 +1,9 @@
 // Stand-in for the broker's trading server: the models of a user's portfolio management system and the
 // system's metadata. The terminal creates a model (465: the system's id, a name, a description and the
-// instruments' weights, group 74) and asks for the system's models (466); each model comes back as the
-// model message (467). It saves the system's metadata (482: the account groups, by name, as the terminal
-// serializes them). A logon gets the system's models and metadata as they stand. Both are kept while the
-// stand-in runs.
+// instruments' weights, group 74), asks for the system's models (466), each of which comes back as the
+// model message (467), and removes a model (468, answered with the same message). It saves the system's
+// metadata (482: the account groups, by name, as the terminal serializes them). A logon gets the
+// system's models and metadata as they stand. Both are kept while the stand-in runs.
 using System;
 using System.Collections.Generic;
 using FieldModel;
@@ -59,6 +59,20 @@ namespace TradeServer
                 models[id] = model;
             }
             return Message(id, model, requestId);
+        }
+
+        /// <summary>Removes a model: the cancel message naming it, or null when the system has no such model.</summary>
+        public FieldSet Remove(int modelId)
+        {
+            lock (models)
+            {
+                if (!models.Remove(modelId))
+                    return null;
+            }
+            FieldSet m = TradingAccount.Message(468, -1);
+            m.SetInt(f.FieldPortfolioSystemId, systemId);
+            m.SetInt(f.FieldPortfolioModelId, modelId);
+            return m;
         }
 
         /// <summary>Keeps the system's metadata of a name (its owner kind, class and data), replacing what it held.</summary>

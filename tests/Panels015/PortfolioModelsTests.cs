@@ -44,6 +44,30 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A model removed as the models panel removes it (ModelSelectionRequest of the system and the model) is
+        /// no longer listed.
+        /// </summary>
+        [Fact]
+        public void RemovedModelIsNoLongerListed()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentGroupId.HasValue), "no portfolio system");
+                int systemId = cache.DepthCache.CurrentGroupId.Value;
+                cache.SendToVendor(new Connection.CreateModelRequest(systemId, "Removed", string.Empty));
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentModels.Any(x => x.Name == "Removed")), "the new model is not listed");
+
+                cache.SendToVendor(new Connection.ModelSelectionRequest(systemId, cache.DepthCache.CurrentModels.Single(x => x.Name == "Removed").PortfolioId));
+                Assert.True(PositionTests.WaitFor(() => !cache.DepthCache.CurrentModels.Any(x => x.Name == "Removed")), "the removed model is still listed");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A group added to the user's portfolio system (as the PM Accounts panel's add button adds it) is
         /// saved on the server and listed again after connecting again.
         /// </summary>

@@ -44,11 +44,11 @@ namespace TalnoNor.Messages
       this.Code = 468;
     }
 
-    public static void ProcessCancelPortfolioModel(MessageProcessor2 processor, Messages3.CancelModelMessage message)
+    public static void ProcessCancelPortfolioModel(MessageProcessor2 processor, global::Connection.ModelSelectionRequest message)
     {
       CancelPortfolioModelMessage request = new CancelPortfolioModelMessage();
-      request.ModelVersion = message.__n819cead1045a87ce08b327bc();
-      request.PortfolioId = message.__ncc419fc31c693eb7fb507f29();
+      request.ModelVersion = message.ModelId;
+      request.PortfolioId = message.SystemId;
       // Sets RequestId so a reply can be correlated, although this call does not wait for one.
       request.AssignRequestId();
       processor.SendRequest(request);

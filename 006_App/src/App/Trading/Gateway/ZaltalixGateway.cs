@@ -194,7 +194,7 @@ namespace App.Trading.Gateway
             // the alert requests go to it as its alert messages, and a portfolio statistics request
             // goes to this stream's server on a connection of its own; a dividends range request
             // waits for the server's dividends, a new portfolio model request for the created model; a
-            // metadata message (the portfolio's account groups) is sent as it is.
+            // model's removal and a metadata message (the portfolio's account groups) are sent as they are.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -209,6 +209,8 @@ namespace App.Trading.Gateway
                 TalnoNor.Messages.TimeWindowRequest.Process(this, rangeRequest);
             else if (message is global::Connection.CreateModelRequest createModelRequest)
                 TalnoNor.Messages.CreatePortfolioModelMessage.ProcessCreatePortfolioModel(this, createModelRequest);
+            else if (message is global::Connection.ModelSelectionRequest removeModelRequest)
+                TalnoNor.Messages.CancelPortfolioModelMessage.ProcessCancelPortfolioModel(this, removeModelRequest);
             else if (message is global::Connections.OutputEnvelope metadataRequest)
                 TalnoNor.Messages.MetadataControlMessage.HandleMetadataControl(this, metadataRequest);
             else
