@@ -193,7 +193,8 @@ namespace App.Trading.Gateway
             // here, from the session and the heartbeat; the history reload id is asked of the server,
             // the alert requests go to it as its alert messages, and a portfolio statistics request
             // goes to this stream's server on a connection of its own; a dividends range request
-            // waits for the server's dividends.
+            // waits for the server's dividends, a new portfolio model request for the created model; a
+            // model's removal and a metadata message (the portfolio's account groups) are sent as they are.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -206,6 +207,12 @@ namespace App.Trading.Gateway
                 TalnoNor.Messages.PortfolioStatisticsRequest.RequestPortfolioStatistics(Settings?.GetAddress(), Settings?.IsUseSsl() == true, statisticsRequest);
             else if (message is global::Connections.HistoryRangeRequest rangeRequest)
                 TalnoNor.Messages.TimeWindowRequest.Process(this, rangeRequest);
+            else if (message is global::Connection.CreateModelRequest createModelRequest)
+                TalnoNor.Messages.CreatePortfolioModelMessage.ProcessCreatePortfolioModel(this, createModelRequest);
+            else if (message is global::Connection.ModelSelectionRequest removeModelRequest)
+                TalnoNor.Messages.CancelPortfolioModelMessage.ProcessCancelPortfolioModel(this, removeModelRequest);
+            else if (message is global::Connections.OutputEnvelope metadataRequest)
+                TalnoNor.Messages.MetadataControlMessage.HandleMetadataControl(this, metadataRequest);
             else
                 DispatchRequest(message);
         }
@@ -1045,6 +1052,11 @@ namespace App.Trading.Gateway
                 case 464:
                 case 468:
                 case 481:
+                    NotifyListeners(message);
+                    return;
+                // The metadata (the portfolio's account groups) may answer a sent one.
+                case 482:
+                    orderCache.TryDispatch(message);
                     NotifyListeners(message);
                     return;
                 case 467:

@@ -1,0 +1,95 @@
+using System.Linq;
+using App.Runtime;
+using Tests.Connect006;
+using Tests.Core018;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    public class PortfolioModelsTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public PortfolioModelsTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// A new model of the user's portfolio system, sent as the models panel sends it (CreateModelRequest
+        /// through the session's data cache), is answered without an error and listed among the system's
+        /// models; after connecting again it is listed again.
+        /// </summary>
+        [Fact]
+        public void CreatedModelIsListedAndListedAgainAfterReconnecting()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentGroupId.HasValue), "no portfolio system");
+                var request = new Connection.CreateModelRequest(cache.DepthCache.CurrentGroupId.Value, "GrowthFX", "two pairs");
+                cache.SendToVendor(request);
+                Assert.True(request.IsSuccessful(), "the model was not created: " + request.azpe);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentModels.Any(x => x.Name == "GrowthFX")), "the new model is not listed");
+
+                TradeApplication.Instance.Connections.DisconnectAll();
+                cache = PositionTests.Connect(server.Address);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentModels.Any(x => x.Name == "GrowthFX")), "the model is not listed after connecting again");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A model removed as the models panel removes it (ModelSelectionRequest of the system and the model) is
+        /// no longer listed.
+        /// </summary>
+        [Fact]
+        public void RemovedModelIsNoLongerListed()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentGroupId.HasValue), "no portfolio system");
+                int systemId = cache.DepthCache.CurrentGroupId.Value;
+                cache.SendToVendor(new Connection.CreateModelRequest(systemId, "Removed", string.Empty));
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentModels.Any(x => x.Name == "Removed")), "the new model is not listed");
+
+                cache.SendToVendor(new Connection.ModelSelectionRequest(systemId, cache.DepthCache.CurrentModels.Single(x => x.Name == "Removed").PortfolioId));
+                Assert.True(PositionTests.WaitFor(() => !cache.DepthCache.CurrentModels.Any(x => x.Name == "Removed")), "the removed model is still listed");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A group added to the user's portfolio system (as the PM Accounts panel's add button adds it) is
+        /// saved on the server and listed again after connecting again.
+        /// </summary>
+        [Fact]
+        public void AddedGroupIsListedAgainAfterReconnecting()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentGroup != null), "no portfolio system");
+                string name = cache.DepthCache.CurrentGroup.EventSource.AddNumberedGroup().Name;
+                // The groups are sent on the thread pool (PortfolioCache.RequestAccountGroups), with nothing answering.
+                System.Threading.Thread.Sleep(2000);
+
+                TradeApplication.Instance.Connections.DisconnectAll();
+                cache = PositionTests.Connect(server.Address);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentGroup?.EventSource.GetGroups().Any(x => x.Name == name) == true), "the group is not listed after connecting again");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+    }
+}
