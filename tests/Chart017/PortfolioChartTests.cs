@@ -45,7 +45,7 @@ namespace Tests.Chart017
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
-                Assert.True(PositionTests.WaitFor(() => cache.TradeCache.GetLastTrades().Count == 2), "the round trip was not filled");
+                Assert.True(PositionTests.WaitFor(() => cache.TradeCache.Items.Count == 2), "the round trip was not filled");
 
                 // The date formats the panel's period selector takes, as the program's start sets them.
                 ThemeManager.Grids = new CultureProvider(Localization2.GetCulture);

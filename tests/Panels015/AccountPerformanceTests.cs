@@ -48,9 +48,9 @@ namespace Tests.Panels015
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
-                Assert.True(PositionTests.WaitFor(() => cache.TradeCache.GetLastTrades().Count == 1), "the buy was not filled");
+                Assert.True(PositionTests.WaitFor(() => cache.TradeCache.Items.Count == 1), "the buy was not filled");
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
-                Assert.True(PositionTests.WaitFor(() => cache.TradeCache.GetLastTrades().Count == 2), "the sell was not filled");
+                Assert.True(PositionTests.WaitFor(() => cache.TradeCache.Items.Count == 2), "the sell was not filled");
 
                 provider = new AccountPerformance.AccountPerformancePanel(new App.Panels.BacktestContext());
                 provider.Accounts = new System.Collections.Generic.List<Account> { account };

@@ -547,7 +547,7 @@ namespace AccountPerformance
         /// </summary>
         protected void UnsubscribeEvents()
         {
-            ApplicationContext.Instance.Session.DCache.TradeCache.TradeAdded -= TradeMessageHandler;
+            ApplicationContext.Instance.Session.DCache.TradeCache.OrderUpdated -= TradeMessageHandler;
             ApplicationContext.Instance.Session.Manager.AccountOperationInfo -= AccountOperationInfoMessageHandler;
             ApplicationContext.Instance.Session.Manager.AccountOperationReceived -= AccountOperationMessageHandler;
         }
@@ -557,7 +557,7 @@ namespace AccountPerformance
         /// </summary>
         protected void SubscribeEvents()
         {
-            ApplicationContext.Instance.Session.DCache.TradeCache.TradeAdded += TradeMessageHandler;
+            ApplicationContext.Instance.Session.DCache.TradeCache.OrderUpdated += TradeMessageHandler;
             ApplicationContext.Instance.Session.Manager.AccountOperationInfo += AccountOperationInfoMessageHandler;
             ApplicationContext.Instance.Session.Manager.AccountOperationReceived += AccountOperationMessageHandler;
         }

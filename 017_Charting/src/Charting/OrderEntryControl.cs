@@ -162,10 +162,10 @@ namespace Charting
         public virtual ArrayList GetTrades()
         {
             if (!IsReady) return new ArrayList();
-            var feed = Cache?.TradeCache as Trading.Events.PriceFeedSource;
+            var feed = Cache?.TradeCache;
             if (feed == null) return new ArrayList();
             var key = Instrument.InstrumentDescription;
-            return new ArrayList(feed.Trades.Where(t => t != null
+            return new ArrayList(feed.Items.Cast<Trading.Orders.TradeExecution>().Where(t => t != null
                 && t.AccountId == Account.AccountId
                 && (ReferenceEquals(t.Instrument, Instrument) || (t.Instrument != null && Equals(t.Instrument.InstrumentDescription, key)))
                 && FilterTrade(t)).ToList());

@@ -831,7 +831,7 @@ namespace Charting3
                         }
                         else
                         {
-                            Quote3Message lastTrade = MultiPerCach.DataCache.TradeCache.GetLastTrade(instrumentDescription);
+                            Quote3Message lastTrade = MultiPerCach.DataCache.QuoteController.GetLastTrade(instrumentDescription);
                             if (lastTrade != null)
                                 newQuote(lastTrade);
                         }

@@ -1,4 +1,5 @@
 using System.Collections;
+using TradeHistory;
 
 namespace DataSources
 {
@@ -9,10 +10,10 @@ namespace DataSources
         /// </summary>
         ArrayList Items { get; }
 
-        event hv.SessionEventHandler StatusChanged;
+        event Core2.TradeEventHandler OrderUpdated;
 
-        event hv.RouteEventHandler DataChanged;
+        event OrderIdEventHandler OrderCancelled;
 
-        event hv.DataEventHandler Refreshed;
+        event TradeIdEventHandler Refreshed;
     }
 }

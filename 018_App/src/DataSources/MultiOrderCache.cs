@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using com.TalnoNor.Trading.cache;
 using System;
+using TradeHistory;
 
 namespace DataSources
 {
@@ -12,11 +13,11 @@ namespace DataSources
     /// </summary>
     internal class MultiOrderCache : IDataSource
     {
-        public event bcc OrderUpdated;
+        public event Core2.TradeEventHandler OrderUpdated;
 
-        public event bcd OrderCancelled;
+        public event OrderIdEventHandler OrderCancelled;
 
-        public event bce Refreshed;
+        public event TradeIdEventHandler Refreshed;
 
         private MultiDataCache multiDataCache;
 
@@ -30,17 +31,16 @@ namespace DataSources
         /// </summary>
         public void SubscribeToCache(DataCache2 dataCache)
         {
-            dataCache.axlw.StatusChanged += new bcc(this.OnOrderUpdated);
-            // The source's DataChanged event is forwarded as an order cancellation.
-            dataCache.axlw.DataChanged += new bcd(this.OnOrderCancelled);
-            dataCache.axlw.Refreshed += new bce(this.OnRefreshed);
+            dataCache.TradeCache.OrderUpdated += new Core2.TradeEventHandler(this.OnOrderUpdated);
+            dataCache.TradeCache.OrderCancelled += new OrderIdEventHandler(this.OnOrderCancelled);
+            dataCache.TradeCache.Refreshed += new TradeIdEventHandler(this.OnRefreshed);
         }
 
         private void OnOrderUpdated(DataCache2 sender, TradeExecution trade)
         {
             // The handler is copied to a local so a concurrent unsubscribe cannot null it between
             // check and call.
-            bcc obj = this.OrderUpdated;
+            Core2.TradeEventHandler obj = this.OrderUpdated;
             if (obj == null)
             {
                 return;
@@ -50,7 +50,7 @@ namespace DataSources
 
         private void OnOrderCancelled(DataCache2 sender, string orderId)
         {
-            bcd obj = this.OrderCancelled;
+            OrderIdEventHandler obj = this.OrderCancelled;
             if (obj == null)
             {
                 return;
@@ -60,7 +60,7 @@ namespace DataSources
 
         private void OnRefreshed(DataCache2 sender, string tradeId)
         {
-            bce obj = this.Refreshed;
+            TradeIdEventHandler obj = this.Refreshed;
             if (obj == null)
             {
                 return;
@@ -71,16 +71,16 @@ namespace DataSources
         /// <summary>
         /// Builds a fresh merged list on every access, sorted across all connections.
         /// </summary>
-        public ArrayList AllOrders
+        public ArrayList Items
         {
             get
             {
                 ArrayList result = new ArrayList();
-                foreach (DataCache2 DataCache in this.multiDataCache.axoe)
+                foreach (DataCache2 DataCache in this.multiDataCache.DataCaches)
                 {
-                    result.AddRange(DataCache.axlw.Items);
+                    result.AddRange(DataCache.TradeCache.Items);
                 }
-                result.Sort(new bdl());
+                result.Sort(new ExecutionTimeComparer());
                 return result;
             }
         }

@@ -4,6 +4,7 @@ using com.TalnoNor.Trading.util;
 using Trading.Orders;
 using hv;
 using ap;
+using TradeHistory;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -15,15 +16,15 @@ namespace DataSources
     /// </summary>
     internal class OrderCache : IDataSource
     {
-        public event bcc OrderUpdated;
-        public event bcd OrderCancelled;
-        public event bce Refreshed;
+        public event Core2.TradeEventHandler OrderUpdated;
+        public event OrderIdEventHandler OrderCancelled;
+        public event TradeIdEventHandler Refreshed;
 
         protected IndexedHashtable trades = IndexedHashtable.Synchronized(new IndexedHashtable());
-        private hv.DataCache2 dataCache;
+        private DataCache2 dataCache;
         protected object syncRoot = new object();
 
-        public OrderCache(hv.DataCache2 dataCache)
+        public OrderCache(DataCache2 dataCache)
         {
             this.dataCache = dataCache;
         }
@@ -37,7 +38,7 @@ namespace DataSources
         {
             // Update events are raised only while the owning data cache's flag allows it, even
             // with subscribers attached.
-            if (this.OrderUpdated != null && this.dataCache.axmk)
+            if (this.OrderUpdated != null && this.dataCache.IsReady)
             {
                 this.OrderUpdated(this.dataCache, trade);
             }
@@ -47,7 +48,7 @@ namespace DataSources
         {
             // When this global flag is set, incoming trades are dropped entirely and nothing is
             // cached or raised.
-            if (Utils.abfq)
+            if (Utils.IsOptimizing)
             {
                 return;
             }
@@ -58,13 +59,13 @@ namespace DataSources
             }
             // The message is handed to the data cache before the local entry is created or
             // updated.
-            this.dataCache.vcx(message);
+            this.dataCache.UpdateAssetBalance(message);
             if (trade == null)
             {
                 trade = new TradeExecution(this.dataCache, message);
                 // Stored under the execution's own key, which the next lookup by TradeId must
                 // match.
-                this.trades[trade.apun] = trade;
+                this.trades[trade.TradeId] = trade;
                 // Caps the cache: on reaching 1100 entries the oldest 100 by insertion index are
                 // dropped, leaving 1000.
                 if (this.trades.Count >= 1100)
@@ -85,7 +86,7 @@ namespace DataSources
         /// <summary>
         /// Only updates trades already cached; messages for unknown trade ids are ignored.
         /// </summary>
-        public void ProcessOrderMessage(cjw message)
+        public void ProcessOrderMessage(TradeMessage message)
         {
             TradeExecution trade;
             lock (this.syncRoot)
@@ -97,12 +98,12 @@ namespace DataSources
                 return;
             }
             trade.ApplyTradeMessage(message);
-            bce handler = this.Refreshed;
+            TradeIdEventHandler handler = this.Refreshed;
             if (handler == null)
             {
                 return;
             }
-            handler(this.dataCache, trade.Id);
+            handler(this.dataCache, trade.TradeId);
         }
 
         /// <summary>
@@ -128,7 +129,7 @@ namespace DataSources
                 {
                     this.trades.RemoveValue(trade);
                 }
-                bcd handler = this.OrderCancelled;
+                OrderIdEventHandler handler = this.OrderCancelled;
                 if (handler == null)
                 {
                     return;
@@ -141,7 +142,7 @@ namespace DataSources
         /// <summary>
         /// Copies under the lock so callers can enumerate without holding it.
         /// </summary>
-        public ArrayList Snapshot
+        public ArrayList Items
         {
             get
             {

@@ -41,6 +41,8 @@ using RouteProvider = RouteCaches.RouteCache;
 using InstrumentTypeRepository = InstrumentTypeLookup.InstrumentTypeCacheStore;
 using IInstrumentTypeRepository = InstrumentTypeLookup.IInstrumentTypeCache;
 using IRouteProvider = RouteCaches.IRouteLookup;
+using PriceFeedSource = DataSources.OrderCache;
+using IPriceFeedSource = DataSources.IDataSource;
 using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
@@ -272,7 +274,7 @@ namespace TradeHistory
 			allowedHistoryTypeIds.Clear();
 			accountCache.ClearAccountNumbers();
 			orderHistoryCache.ResetOrders();
-			priceFeedSource.Reset();
+			priceFeedSource.ClearOrders();
 			mamGroups.Clear();
 		}
 
@@ -2756,7 +2758,7 @@ namespace TradeHistory
 				HandleAdditionalProperty((DetailMessage)message);
 				break;
 			case 50:
-				priceFeedSource.AddTrade((TradeMessage)message);
+				priceFeedSource.ProcessTrade((TradeMessage)message);
 				break;
 			case 110:
 				ProcessChatGroupMessage((DetailRequestMessage)message);

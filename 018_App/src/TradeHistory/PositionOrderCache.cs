@@ -1,5 +1,5 @@
 using TradeDirection = Trading.Orders.OptionStyleKind;
-using TradeEventCache = Trading.Events.PriceFeedSource;
+using TradeEventCache = DataSources.OrderCache;
 using InstrumentCache2 = App.DataSource.InstrumentCache;
 using OrderDetailsMessage = App.Messages.OrderDetailsMessage;
 using AlertLevel = com.TalnoNor.Trading.cache.AlertLevel;
@@ -71,7 +71,7 @@ namespace TradeHistory
       }
     }
 
-    private IPriceFeedSource TradeSource
+    private DataSources.IDataSource TradeSource
     {
       get
       {
@@ -1377,7 +1377,7 @@ namespace TradeHistory
 
     private void RemoveOrderHistory(string orderId)
     {
-      ((TradeEventCache) this.TradeSource).RemoveTradesByOrder(orderId);
+      ((TradeEventCache) this.TradeSource).RemoveOrders(orderId);
       ((OrderHistoryCache) this.ClosedPositions).RemoveOrdersByNumber(orderId);
     }
 

@@ -154,6 +154,8 @@ namespace TradeHistory
 
     public delegate void OrderIdEventHandler(DataCache2 sender, string orderId);
 
+    public delegate void TradeIdEventHandler(DataCache2 sender, string tradeId);
+
     /// <summary>
     /// Lock AccessSync for the collection; each vector has its own lock as well.
     /// </summary>

@@ -20,7 +20,7 @@ namespace TradeHistory
         private Accounts2.AggregatedCache accountCache;
         private RouteCaches.MultiRouteCache routeProvider;
         private Reports.MultiReportCache reportService;
-        private readonly Trading.Events.PriceFeedSource priceFeedSource;
+        private readonly DataSources.MultiOrderCache priceFeedSource;
         private readonly App.Caching.AggregatedOrderCache orderCache;
         private readonly App.DataSource.InstrumentLookupAggregator instrumentStore;
         private readonly OrderBook orderBook;
@@ -106,7 +106,7 @@ namespace TradeHistory
             this.accountCache = new Accounts2.AggregatedCache(this);
             this.routeProvider = new RouteCaches.MultiRouteCache(this);
             this.reportService = new Reports.MultiReportCache(this);
-            this.priceFeedSource = new Trading.Events.PriceFeedSource(this);
+            this.priceFeedSource = new DataSources.MultiOrderCache(this);
             this.orderCache = new App.Caching.AggregatedOrderCache(this);
             this.instrumentStore = new App.DataSource.InstrumentLookupAggregator(this);
             this.orderBook = new OrderBook(this);
@@ -146,7 +146,7 @@ namespace TradeHistory
             get { return this.reportService; }
         }
 
-        public Trading.Events.IPriceFeedSource QuotesStore
+        public DataSources.IDataSource QuotesStore
         {
             get { return this.priceFeedSource; }
         }
@@ -1543,7 +1543,7 @@ namespace TradeHistory
         internal void WireDataCache(QuoteCache quoteCache, DataCache2 dataCache)
         {
             this.accountCache.SubscribeToCache(dataCache);
-            this.priceFeedSource.AttachTo(dataCache);
+            this.priceFeedSource.SubscribeToCache(dataCache);
             this.orderCache.AttachTo(dataCache);
             this.instrumentStore.SubscribeDataCache(dataCache);
             this.portfolioRelay.Subscribe(dataCache);

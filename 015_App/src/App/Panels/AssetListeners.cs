@@ -11,14 +11,12 @@ namespace App.Panels
 {
     /// <summary>
     /// The change listeners the asset balances panel registers with the session: executed trades
-    /// (the data cache's trade source), changed assets (its AssetChanged) and updated accounts (the
-    /// account store's AccountUpdated). Each handler is wrapped once, so the same handler (an equal
-    /// delegate) takes the wrapper off again.
+    /// (the data cache's trade cache), changed assets (its AssetChanged) and updated accounts (the
+    /// account store's AccountUpdated). Each asset and account handler is wrapped once, so the same
+    /// handler (an equal delegate) takes the wrapper off again.
     /// </summary>
     public static class AssetListeners
     {
-        private static readonly Dictionary<Core2.TradeEventHandler, Action<DataCache2, global::Trading.Orders.TradeExecution>> tradeHandlers =
-            new Dictionary<Core2.TradeEventHandler, Action<DataCache2, global::Trading.Orders.TradeExecution>>();
         private static readonly Dictionary<Core2.AssetEventHandler, TradeHistory.AssetEventHandler> assetHandlers =
             new Dictionary<Core2.AssetEventHandler, TradeHistory.AssetEventHandler>();
         private static readonly Dictionary<AccountManager.AccountUpdatedHandler, AccountEventHandler> accountHandlers =
@@ -39,29 +37,14 @@ namespace App.Panels
             DataCache2 cache = CacheOf(book);
             if (cache?.TradeCache == null || handler == null)
                 return;
-            Action<DataCache2, global::Trading.Orders.TradeExecution> wrapper;
-            lock (tradeHandlers)
-            {
-                if (tradeHandlers.ContainsKey(handler))
-                    return;
-                wrapper = (sender, trade) => handler(sender, trade);
-                tradeHandlers[handler] = wrapper;
-            }
-            cache.TradeCache.TradeAdded += wrapper;
+            cache.TradeCache.OrderUpdated += handler;
         }
 
         public static void RemoveTradeListener(this IOrderBook book, Core2.TradeEventHandler handler)
         {
-            Action<DataCache2, global::Trading.Orders.TradeExecution> wrapper;
-            lock (tradeHandlers)
-            {
-                if (handler == null || !tradeHandlers.TryGetValue(handler, out wrapper))
-                    return;
-                tradeHandlers.Remove(handler);
-            }
             DataCache2 cache = CacheOf(book);
             if (cache?.TradeCache != null)
-                cache.TradeCache.TradeAdded -= wrapper;
+                cache.TradeCache.OrderUpdated -= handler;
         }
 
         /// <summary>Calls the handler for every asset of the session's data cache that is added or changed.</summary>

@@ -353,7 +353,7 @@ namespace App.Panels
             }
             else
             {
-                ArrayList lastTrades = FeatureToggles.FeatureFlags.DCache.TradeCache.GetLastTrades();
+                ArrayList lastTrades = FeatureToggles.FeatureFlags.DCache.TradeCache.Items;
                 List<ITrade> items = new List<ITrade>();
                 for (int i = 0; i < lastTrades.Count; i++)
                 {
@@ -556,26 +556,23 @@ namespace App.Panels
         /// </summary>
         protected override void OnDisconnectFromCore()
         {
-            // A new fill is the data cache's trade source event TradeAdded (TradeCache).
             Core2.AppContext.Instance.FeatureFlags
-                .DCache.TradeCache.TradeAdded -= MultiDataCache_AddNewTradeEvent;
+                .DCache.TradeCache.OrderUpdated -= MultiDataCache_AddNewTradeEvent;
             Core2.AppContext.Instance.FeatureFlags
-                .DCache.TradeCache.RemoveTradeRemovedHandler(RemoveTradesByOrderId);
+                .DCache.TradeCache.OrderCancelled -= RemoveTradesByOrderId;
             Core2.AppContext.Instance.FeatureFlags
-                .DCache.TradeCache.RemoveTradeUpdatedHandler(
-                    MultiDataCache_UpdateNewTradeEvent);
+                .DCache.TradeCache.Refreshed -= MultiDataCache_UpdateNewTradeEvent;
             base.OnDisconnectFromCore();
         }
 
         protected override void OnConnectToCore()
         {
             Core2.AppContext.Instance.FeatureFlags
-                .DCache.TradeCache.TradeAdded += MultiDataCache_AddNewTradeEvent;
+                .DCache.TradeCache.OrderUpdated += MultiDataCache_AddNewTradeEvent;
             Core2.AppContext.Instance.FeatureFlags
-                .DCache.TradeCache.AddTradeRemovedHandler(RemoveTradesByOrderId);
+                .DCache.TradeCache.OrderCancelled += RemoveTradesByOrderId;
             Core2.AppContext.Instance.FeatureFlags
-                .DCache.TradeCache.AddTradeUpdatedHandler(
-                    MultiDataCache_UpdateNewTradeEvent);
+                .DCache.TradeCache.Refreshed += MultiDataCache_UpdateNewTradeEvent;
             base.OnConnectToCore();
         }
 

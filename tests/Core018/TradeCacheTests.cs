@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using System.Linq;
+using com.TalnoNor.Trading.cache;
+using Tests.Connect006;
+using TradeHistory;
+using Trading.Orders;
+using Xunit;
+
+namespace Tests.Core018
+{
+    public class TradeCacheTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public TradeCacheTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// A market order filled by the server is kept as the connection's trade execution of that
+        /// order, and the fill is announced to the trades panels (OrderUpdated) as it comes.
+        /// </summary>
+        [Fact]
+        public void FilledOrderIsKeptAndAnnouncedAsATradeExecution()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                List<TradeExecution> announced = new List<TradeExecution>();
+                cache.TradeCache.OrderUpdated += (sender, trade) => { lock (announced) announced.Add(trade); };
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
+
+                Assert.True(PositionTests.WaitFor(() => cache.TradeCache.Items.Count == 1), "the buy was not filled");
+                TradeExecution fill = (TradeExecution)cache.TradeCache.Items[0];
+                Assert.Equal("1001", fill.TradableId);
+                Assert.Equal(PositionTests.Buy, fill.Operation);
+                lock (announced) Assert.Same(fill, Assert.Single(announced));
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+    }
+}
