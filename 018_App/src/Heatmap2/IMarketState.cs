@@ -1,11 +1,11 @@
 namespace Heatmap2
 {
 	/// <summary>
-	/// Internal to the assembly; exposes only a read-only IsOpen.
+	/// Internal to the assembly; exposes only a read-only IsVisible.
 	/// </summary>
 	internal interface IMarketState
 	{
-		bool IsOpen
+		bool IsVisible
 		{
 			get;
 		}

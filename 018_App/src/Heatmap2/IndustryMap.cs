@@ -10,7 +10,7 @@ namespace Heatmap2
     /// <summary>
     /// Карта внутри сектора, разделенная по подотраслям.
     /// </summary>
-    internal class IndustryMap : HeatmapMap<StockTile>
+    internal class IndustryMap : HeatmapGroup<StockTile>
     {
         /// <summary>
         /// Высота карты.
@@ -49,12 +49,12 @@ namespace Heatmap2
         /// <summary>
         /// Видима ли карта?
         /// </summary>
-        public override bool IsVisible => CheckVisibility();
+        public override bool IsVisible => AnyVisible();
 
         /// <summary>
         /// Количество инструментов на карте?
         /// </summary>
-        public override int ItemCount => GetInstrumentCount();
+        public override int ItemCount => CountVisible();
 
         /// <summary>
         /// Класс карты отрасли.
@@ -68,7 +68,7 @@ namespace Heatmap2
 
             // Each item becomes one tile owned by this map; an empty list gives a map with no
             // tiles.
-            data.ForEach(x => AddChild(new StockTile(this, x)));
+            data.ForEach(x => AddItem(new StockTile(this, x)));
         }
 
         /// <summary>
@@ -86,9 +86,9 @@ namespace Heatmap2
         /// Рассчитать положение инструментов на карте
         /// </summary>
         /// <param name="_heatmapFilterType"></param>
-        public override void LayoutForFilter(LayoutModeC _heatmapFilterType)
+        public override void ApplyHeatmapFilter(LayoutModeC _heatmapFilterType)
         {
-            var innerArea = InnerArea;
+            var innerArea = Area;
             if (_heatmapFilterType != LayoutModeC.Instrument)
             {
                 // Outside the instrument mode the area shrinks by 2 pixels on each side, for
@@ -105,7 +105,7 @@ namespace Heatmap2
             }
             // The tiles are placed only inside ContentBounds, so the header strip is never
             // covered.
-            RecalculateChildrenBounds(ContentBounds);
+            ArrangeItems(ContentBounds);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Heatmap2
     /// <summary>
     /// Карта сектора, разделенная по отраслям.
     /// </summary>
-    internal class SectorMap : HeatmapMap<IndustryMap>
+    internal class SectorMap : HeatmapGroup<IndustryMap>
     {
         /// <summary>
         /// Высота имени для карты сектора
@@ -37,12 +37,12 @@ namespace Heatmap2
         /// <summary>
         /// Тепловая карта
         /// </summary>
-        private readonly HeatmapMapContainer Heatmap;
+        private readonly Heatmap3.HeatmapController Heatmap;
 
         /// <summary>
         /// Класс карты сектора.
         /// </summary>
-        public SectorMap(HeatmapMapContainer parentMapContainer, string sectorName, List<HeatmapItem> data)
+        public SectorMap(Heatmap3.HeatmapController parentMapContainer, string sectorName, List<HeatmapItem> data)
         {
             Heatmap = parentMapContainer;
             SectorName = sectorName;
@@ -51,14 +51,14 @@ namespace Heatmap2
             var enumerator = data.GroupBy(x => x.Industry);
             foreach (var item in enumerator)
             {
-                AddChild(new IndustryMap(this, item.Key, item.ToList()));
+                AddItem(new IndustryMap(this, item.Key, item.ToList()));
             }
         }
 
         /// <summary>
         /// Видима ли карта?
         /// </summary>
-        public override bool IsVisible => CheckVisibility();
+        public override bool IsVisible => AnyVisible();
 
 
         /// <summary>
@@ -66,20 +66,20 @@ namespace Heatmap2
         /// twice.
         /// </summary>
         [JsonIgnore]
-        public override int ItemCount => Children.Sum(x => x.ItemCount);
+        public override int ItemCount => Items.Sum(x => x.ItemCount);
 
         /// <summary>
         /// Рассчитать положение инструментов на карте
         /// </summary>
         /// <param name="_heatmapFilterType"></param>
-        public override void LayoutForFilter(LayoutModeC _heatmapFilterType)
+        public override void ApplyHeatmapFilter(LayoutModeC _heatmapFilterType)
         {
-            var innerArea = InnerArea;
+            var innerArea = Area;
             // Only the sector mode draws a sector header, and in every other mode the industries
             // fill the whole inner area.
             if (_heatmapFilterType != LayoutModeC.Sector)
             {
-                RecalculateChildrenBounds(innerArea);
+                ArrangeItems(innerArea);
             }
             else
             {
@@ -88,10 +88,10 @@ namespace Heatmap2
                 innerArea = new RectangleF(innerArea.X + instrumentSpan, innerArea.Y + instrumentSpan, innerArea.Width - instrumentSpan * 2, innerArea.Height - instrumentSpan * 2);
                 var heatInstrumentArea = new RectangleF(innerArea.X, innerArea.Y + sectorMapHeight, innerArea.Width, innerArea.Height - sectorMapHeight); 
                 HeaderBounds = new RectangleF(innerArea.X, innerArea.Y, innerArea.Width, sectorMapHeight);
-                RecalculateChildrenBounds(heatInstrumentArea);
+                ArrangeItems(heatInstrumentArea);
             }
             // Only visible industries are laid out; hidden ones keep their old bounds.
-            children.Where(y => y.IsVisible).ToList().ForEach(x => x.LayoutForFilter(_heatmapFilterType));
+            items.Where(y => y.IsVisible).ToList().ForEach(x => x.ApplyHeatmapFilter(_heatmapFilterType));
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace Heatmap2
         {
             // All sectors take their colours from the one container, so the scale is shared across
             // the whole heatmap.
-            return Heatmap.Getcolor(intervalDot);
+            return Heatmap.GetChangeColor(intervalDot);
         }
     }
 }

@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace Heatmap2
 {
-    internal class StockTile : IBounds, IHeatInstrument
+    internal class StockTile : IBounds, IMarketState
     {
         /// <summary>
         /// Родительская карта инструментов
@@ -62,7 +62,7 @@ namespace Heatmap2
         /// Видимость инструмента
         /// </summary>
         [JsonProperty("visible")]
-        public bool Visible { get; set; } = true;
+        public bool IsVisible { get; set; } = true;
 
         /// <summary>
         /// Сущность производной суб карты 
@@ -84,9 +84,9 @@ namespace Heatmap2
         }
 
 		[JsonProperty("capitalization")]
-		public decimal Capitalization => HeatmapData.Capitalization;
+		public decimal Scale => HeatmapData.Capitalization;
 
 		[JsonProperty("rectangle")]
-		public RectangleF Bounds { get => rectangle; set => rectangle = value; }
+		public RectangleF Area { get => rectangle; set => rectangle = value; }
 	}
 }

@@ -36,7 +36,7 @@ namespace Heatmap2
             } }
 
         [JsonProperty("capitalization")]
-        public decimal TotalCapitalization { get {
+        public decimal Scale { get {
 
                 // An empty group totals zero.
                 return items.Sum(x => x.Scale);
@@ -44,7 +44,7 @@ namespace Heatmap2
 
         private RectangleF bounds;
         [JsonProperty("rectangle")]
-        public RectangleF Bounds {
+        public RectangleF Area {
             get {
                 return this.bounds;
             }
@@ -63,8 +63,8 @@ namespace Heatmap2
         protected void ArrangeItems(RectangleF rect)
         {
             var layout = new Geometry.TreeMapLayout();
-            // Only open items are passed to the layout.
-            var draw = items.Where(x => x.IsOpen).ToList();
+            // Only visible items are passed to the layout.
+            var draw = items.Where(x => x.IsVisible).ToList();
             layout.Layout(draw, rect);
         }
 
@@ -73,19 +73,19 @@ namespace Heatmap2
             int count = 0;
             foreach (var item in this.Items)
             {
-                if (!item.IsOpen)
+                if (!item.IsVisible)
                 {
                     count++;
                 }
             }
-            // True when at least one item is open; an empty group gives false, since both counts
+            // True when at least one item is visible; an empty group gives false, since both counts
             // are zero.
             return count != Items.Count;
         }
 
         protected int CountVisible()
         {
-            return this.Items.Count(x => x.IsOpen);
+            return this.Items.Count(x => x.IsVisible);
         }
     }
 }

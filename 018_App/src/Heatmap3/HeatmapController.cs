@@ -1,6 +1,7 @@
 using Geometry;
 using Heatmap;
 using Layout2;
+using Heatmap2;
 using MarketViewSettings;
 using ColorIntervals;
 
@@ -81,7 +82,7 @@ namespace Heatmap3
 
 		private void SetVisibilityInSectorMap(SectorMap sectorMap, List<ColorInterval> selectedIntervals)
 		{
-			foreach (IndustryMap industryMap in sectorMap.Children)
+			foreach (IndustryMap industryMap in sectorMap.Items)
 			{
 				SetVisibilityInIndustryMap(industryMap, selectedIntervals);
 			}
@@ -89,7 +90,7 @@ namespace Heatmap3
 
 		private void SetVisibilityInIndustryMap(IndustryMap industryMap, List<ColorInterval> selectedIntervals)
 		{
-			foreach (StockTile equityRectangle in industryMap.Children)
+			foreach (StockTile equityRectangle in industryMap.Items)
 			{
 				var label = equityRectangle.HeatmapData;
 				var changePerWeight = label.RoundedChangePercent;
@@ -105,7 +106,7 @@ namespace Heatmap3
 				{
 					if (changePerWeight >= interval.LeftBorder && changePerWeight <= interval.RightBorder)
 					{
-						equityRectangle.Visible = true;
+						equityRectangle.IsVisible = true;
 						break;
 					}
 				}
@@ -124,7 +125,7 @@ namespace Heatmap3
 
 		private void SetVisibilityInSectorMap(SectorMap sectorMap, bool visible)
 		{
-			foreach (IndustryMap industryMap in sectorMap.Children)
+			foreach (IndustryMap industryMap in sectorMap.Items)
 			{
 				SetVisibilityInIndustryMap(industryMap, visible);
 			}
@@ -132,9 +133,9 @@ namespace Heatmap3
 
 		private void SetVisibilityInIndustryMap(IndustryMap industryMap, bool visible)
 		{
-			foreach (StockTile equityRectangle in industryMap.Children)
+			foreach (StockTile equityRectangle in industryMap.Items)
 			{
-				equityRectangle.Visible = visible;
+				equityRectangle.IsVisible = visible;
 			}
 		}
 
@@ -178,7 +179,7 @@ namespace Heatmap3
 			sectorLayout.Layout(processedSectors, rect);
 
 			// Runs only after the treemap has sized the visible sectors.
-			processedSectors.ForEach(x => x.LayoutForFilter(_mapAreaType));
+			processedSectors.ForEach(x => x.ApplyHeatmapFilter(_mapAreaType));
 		}
 
 		/// <summary>
@@ -349,7 +350,7 @@ namespace Heatmap3
 					return new ValueTuple<HeatmapGroup, HeatmapGroup>(container, null);
 				}
 
-				var industryMap = sectorMap.Children.FirstOrDefault(x => x.HeaderBounds.Contains((PointF) point));
+				var industryMap = sectorMap.Items.FirstOrDefault(x => x.HeaderBounds.Contains((PointF) point));
 
 				if (industryMap != null)
 				{
@@ -357,7 +358,7 @@ namespace Heatmap3
 						_dataList.Where(
 							hmd => hmd.Sector == sectorMap.SectorName && hmd.Industry == industryMap.IndustryName).ToList();
 
-					var second = new HeatmapGroup(LayoutModeC.Benchmarks, secondMarketDataList);
+					var second = new HeatmapGroup(LayoutModeC.Instrument, secondMarketDataList);
 
 					second.Title = industryMap.IndustryName;
 

@@ -1,12 +1,13 @@
 namespace Layout2
 {
     /// <summary>
-    /// Mode0 is the default, 0.
+    /// The level a heatmap group shows: the sectors (the default, 0), one sector's industries, or one
+    /// industry's instruments.
     /// </summary>
     internal enum LayoutModeC : int
     {
-        Mode0 = 0,
-        Mode1 = 1,
-        Mode2 = 2
+        Sector = 0,
+        Industries = 1,
+        Instrument = 2
     }
 }
