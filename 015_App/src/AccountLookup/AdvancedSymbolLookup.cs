@@ -1509,8 +1509,8 @@ namespace AccountLookup
         {
             if (SelectedInstrument != null && !DataProvider.IsAllSelected)
             {
-                instrumentIcon = InstrumentImageProvider.GetInstrumentImage(SelectedInstrument, false, SvgColorType.Normal);
-                instrumentIconAlt = InstrumentImageProvider.GetInstrumentImage(SelectedInstrument, true, SvgColorType.Normal);
+                instrumentIcon = App.Rendering.InstrumentImageCache.GetInstrumentTypeImageFor(SelectedInstrument, false, App.Runtime.ScaleMode.UI);
+                instrumentIconAlt = App.Rendering.InstrumentImageCache.GetInstrumentTypeImageFor(SelectedInstrument, true, App.Runtime.ScaleMode.UI);
             }
             else
             {

@@ -391,7 +391,7 @@ namespace AccountLookup
 								Tag = instr.ForwardBaseInstrument
 							};
 							parentNode.auxiliaryItemImage = quickTreeNode.auxiliaryItemImage;
-							parentNode.FlagImage = InstrumentImageProvider.GetFlagImage(instr.ForwardBaseInstrument.CountryId, StretchStyle.width16);
+							parentNode.FlagImage = App.Rendering.InstrumentImageCache.GetCountryFlag(instr.ForwardBaseInstrument.CountryId, App.Runtime.ScaleMode.UI);
 							parentNode.HasCheckbox = this.showCheckBoxes;
 							parentNode.IsBusy = true;
 							quickTreeNode.Childs.Add(parentNode);
@@ -411,7 +411,7 @@ namespace AccountLookup
 						Tag = instr
 					};
 					strikeNode.auxiliaryItemImage = parentNode.auxiliaryItemImage;
-					strikeNode.FlagImage = InstrumentImageProvider.GetFlagImage(instr.CountryId, StretchStyle.width16);
+					strikeNode.FlagImage = App.Rendering.InstrumentImageCache.GetCountryFlag(instr.CountryId, App.Runtime.ScaleMode.UI);
 					strikeNode.HasCheckbox = this.showCheckBoxes;
 					expDateNode.Childs.Add(strikeNode);
 					this.mergedDicCounts[InstrumentTypeEnum.OPTIONS] += 1;
@@ -463,7 +463,7 @@ namespace AccountLookup
 					{
 						Tag = instrument
 					};
-					instrumentNode.FlagImage = InstrumentImageProvider.GetFlagImage(instrument.CountryId, StretchStyle.width16);
+					instrumentNode.FlagImage = App.Rendering.InstrumentImageCache.GetCountryFlag(instrument.CountryId, App.Runtime.ScaleMode.UI);
 					instrumentNode.HasCheckbox = this.showCheckBoxes;
 					quickTreeNode.Childs.Add(instrumentNode);
 				}
@@ -497,7 +497,7 @@ namespace AccountLookup
 			{
 				return;
 			}
-			Image optionsImage = InstrumentImageProvider.GetIconSmallAsImage(InstrumentTypeEnum.OPTIONS, false, StretchStyle.width16);
+			Image optionsImage = App.Rendering.InstrumentImageCache.GetInstrumentTypeImage(InstrumentTypeEnum.OPTIONS, false, App.Runtime.ScaleMode.UI);
 			foreach (TradeInstrument instr in contracts)
 			{
 				string displayName = instr.DisplayName;
@@ -975,7 +975,7 @@ namespace AccountLookup
 					dicCounts[InstrumentTypeEnum.Null] = 0;
 					dicFiltersCounts[InstrumentTypeEnum.Null] = 0;
 					bool fakeInstrumentIsPresented = false;
-					Image imageFramened = InstrumentImageProvider.GetIconSmallAsImage(InstrumentTypeEnum.OPTIONS, false, StretchStyle.width16);
+					Image imageFramened = App.Rendering.InstrumentImageCache.GetInstrumentTypeImage(InstrumentTypeEnum.OPTIONS, false, App.Runtime.ScaleMode.UI);
 					for (int i = 0; i < populateList.Count; i++)
 					{
 						TradeInstrument tempInstrument = populateList[i];
@@ -1047,7 +1047,7 @@ namespace AccountLookup
 														dictionary[tExch][currentType][groupHeader] = new List<InstrumentTreeNode>();
 													}
 													InstrumentTreeNode quickTreeNode = null;
-													Image imageFramened2 = InstrumentImageProvider.GetIconSmallAsImage(populateList[i], false, StretchStyle.width16);
+													Image imageFramened2 = App.Rendering.InstrumentImageCache.GetInstrumentTypeImageFor(populateList[i], false, App.Runtime.ScaleMode.UI);
 													// Options with a base instrument, and all futures,
 													// are grouped under an underlying node, which is
 													// matched by name within the group. Every other type
@@ -1089,7 +1089,7 @@ namespace AccountLookup
 															quickTreeNode2 = new InstrumentTreeNode(optionBaseName, optionBaseDescription, optTradeExchange);
 															if (baseCountryId != null)
 															{
-																quickTreeNode2.FlagImage = InstrumentImageProvider.GetFlagImage(baseCountryId.Value, StretchStyle.width16);
+																quickTreeNode2.FlagImage = App.Rendering.InstrumentImageCache.GetCountryFlag(baseCountryId.Value, App.Runtime.ScaleMode.UI);
 															}
 															dictionary[tExch][currentType][groupHeader].Add(quickTreeNode2);
 															// An exact match of the filter with an underlying
@@ -1267,7 +1267,7 @@ namespace AccountLookup
 													quickTreeNode.auxiliaryItemImage = imageFramened2;
 													if (quickTreeNode.FlagImage == null)
 													{
-														quickTreeNode.FlagImage = InstrumentImageProvider.GetFlagImage(populateList[i].CountryId, StretchStyle.width16);
+														quickTreeNode.FlagImage = App.Rendering.InstrumentImageCache.GetCountryFlag(populateList[i].CountryId, App.Runtime.ScaleMode.UI);
 													}
 												}
 											}
@@ -1323,7 +1323,7 @@ namespace AccountLookup
 								// filter are omitted.
 								if (!isInstrumentsDefaultsMode || string.IsNullOrEmpty(currentNameFilter) || dictionary["All Exchanges"][instrType].Count != 0)
 								{
-									Image instrFramenedImage = InstrumentImageProvider.GetIconSmallAsImage(instrType, false, StretchStyle.width16);
+									Image instrFramenedImage = App.Rendering.InstrumentImageCache.GetInstrumentTypeImage(instrType, false, App.Runtime.ScaleMode.UI);
 									InstrumentTreeNode typeNode = new InstrumentTreeNode(Utils.GetInstrumentCategory(instrType, false));
 									typeNode.HasCheckbox = showCheckBoxes;
 									typeNode.Tag = "instrument_type" + instrType.ToString();

@@ -191,7 +191,8 @@ namespace AccountMenu {
                     instrRect.Y += 1;
                     instrRect.Width = 28;
 
-                    InstrumentImageProvider.DrawInstrumentType(gr, instrRect, account.PrefferedInstrumentType, null, null);
+                    Image instrumentBadge = App.Rendering.InstrumentImageCache.GetInstrumentTypeImage(account.PrefferedInstrumentType, false, App.Runtime.ScaleMode.UI);
+                    if (instrumentBadge != null) { gr.DrawImage(instrumentBadge, instrRect); }
 
                     contentX = instrRect.Right + 9;
                 } else if (isAddInstrumentTypeOffset) {

@@ -350,7 +350,7 @@ namespace AlertCards
                 // The image is fetched off the UI thread. The logo box is sized 24x24 in
                 // InitializeComponent, and that size is passed so the bitmap fits it. Any failure
                 // leaves the logo as it was.
-                var bmp = await Task.Run(() => InstrumentImageProvider.GetInstrumentImage(Alert.Instrument, logoPictureBox.Size));
+                var bmp = await Task.Run(() => App.Rendering.InstrumentImageCache.GetInstrumentLogoOfSize(Alert.Instrument, logoPictureBox.Size));
 
                 // After the await the continuation may not be on the UI thread, so the image is
                 // assigned through Invoke when needed.

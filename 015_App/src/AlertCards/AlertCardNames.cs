@@ -1,4 +1,3 @@
-using System.Drawing;
 using com.TalnoNor.Trading.Alerts;
 
 namespace AlertCards
@@ -6,8 +5,8 @@ namespace AlertCards
     /// <summary>
     /// The alert card's names: its colours are the theme's card colours (the product and model cards': background,
     /// hovered border, name and description text; the status in the positive / negative data colours), the alert's
-    /// comment is its message text, a stopped alert is a not active one, the instrument's image is its type badge
-    /// drawn to the logo's size, and the card's fonts are the program's font set.
+    /// comment is its message text, a stopped alert is a not active one, and the card's fonts are the program's font
+    /// set.
     /// </summary>
     internal static class AlertCardNames
     {
@@ -21,18 +20,6 @@ namespace AlertCards
         extension(global::AppContext2 context)
         {
             public global::AppHost.FontSet GetFontStyle() => context.GetThemeSettings();
-        }
-
-        extension(Core2.InstrumentImageProvider)
-        {
-            /// <summary>The instrument's type badge drawn to that size (the logo box's).</summary>
-            public static Image GetInstrumentImage(global::Trading.Orders.IInstrument instrument, Size size)
-            {
-                Image badge = Core2.InstrumentImageProvider.GetInstrumentImage(instrument, false, Core2.SvgColorType.Normal);
-                if (badge == null || size.Width <= 0 || size.Height <= 0 || badge.Size == size)
-                    return badge;
-                return new Bitmap(badge, size);
-            }
         }
     }
 }

@@ -150,7 +150,7 @@ namespace AllocationModels
 				{
 					return Charting.Localization2.Translate("general.N_A");
 				}
-				return InstrumentImageProvider.GetCountryName(Instrument.CountryId) ?? string.Empty;
+				return App.Rendering.InstrumentImageCache.GetCountryCode(Instrument.CountryId) ?? string.Empty;
 			case 4:
 				// Called even when Instrument is null (the cash row), so it relies on these
 				// helpers handling null.
@@ -195,7 +195,7 @@ namespace AllocationModels
 				{
 					return string.Empty;
 				}
-				return InstrumentImageProvider.GetCountryName(Instrument.CountryId) ?? string.Empty;
+				return App.Rendering.InstrumentImageCache.GetCountryCode(Instrument.CountryId) ?? string.Empty;
 			case 4:
 				return InstrumentList.GetSector(Instrument) ?? string.Empty;
 			case 5:

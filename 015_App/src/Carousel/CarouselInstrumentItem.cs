@@ -87,8 +87,8 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
         // handle a missing image.
         if (!Type.Equals(InstrumentTypeEnum.UNKNOWN))
         {
-            _image = Core2.InstrumentImageProvider.GetIconSmallAsImage(Type, false, Core2.StretchStyle.width16);
-            _hoverImage = Core2.InstrumentImageProvider.GetIconSmallAsImage(Type, true, Core2.StretchStyle.width16);
+            _image = App.Rendering.InstrumentImageCache.GetInstrumentTypeImage(Type, false, App.Runtime.ScaleMode.UI);
+            _hoverImage = App.Rendering.InstrumentImageCache.GetInstrumentTypeImage(Type, true, App.Runtime.ScaleMode.UI);
         }
     }
 

@@ -5,9 +5,9 @@ using System.Drawing;
 namespace GradationScale
 {
     /// <summary>
-    /// The heatmap's instrument logos: registering the loaded stocks fetches their logos (the chart's LogoLoader: the
+    /// The heatmap's instrument logos: registering the loaded stocks fetches their logos (the instrument image cache: the
     /// logo file is downloaded when missing) ahead of need, in the background; the info strip then asks for a stock's
-    /// logo at its size and gets the one kept (or loads it then). Null when the stock has no logo.
+    /// logo at its size and gets the one kept (or loads it then). A stock with no logo file gets its letter badge.
     /// </summary>
     internal static class UiDispatcher
     {
@@ -24,7 +24,7 @@ namespace GradationScale
                 GetIndexLogo(instrument, DefaultLogoSize);
         }
 
-        /// <summary>The stock's logo at the size (square), kept once loaded; null without a logo.</summary>
+        /// <summary>The stock's logo at the size (square), kept once loaded (the letter badge without a logo file).</summary>
         public static Image GetIndexLogo(InstrumentInfo instrument, int size)
         {
             if (instrument == null || instrument.Instrument == null || instrument.InstrumentDescription == null)
@@ -33,7 +33,7 @@ namespace GradationScale
             Image logo;
             if (logos.TryGetValue(key, out logo))
                 return logo;
-            logo = Charting.LogoLoader.LoadLogo(instrument.Instrument, new Size(size, size));
+            logo = App.Rendering.InstrumentImageCache.GetInstrumentLogoOfSize(instrument.Instrument, new Size(size, size));
             if (logo != null)
                 logos[key] = logo;
             return logo;

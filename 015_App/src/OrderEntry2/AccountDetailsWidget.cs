@@ -360,7 +360,7 @@ namespace OrderEntry2 {
                 var arrowWidth = arrowIcon.Width;
                 // The instrument badge icon, when there is one, replaces the arrow width in the
                 // badge column so the same space is reserved that DrawAccountType uses.
-                var prefIcon = Core2.InstrumentImageProvider.GetIconSmallAsImage(SelectedAccount.PrefferedInstrumentType, false, Core2.StretchStyle.width16);
+                var prefIcon = App.Rendering.InstrumentImageCache.GetInstrumentTypeImage(SelectedAccount.PrefferedInstrumentType, false, App.Runtime.ScaleMode.UI);
                 if (prefIcon != null) { arrowWidth = prefIcon.Width; }
 
                 accountTypeBounds = new Rectangle(Padding.Left, itemsTop, itemLeft + AccountMenu.AccountTypeMenuItem.MeasureAccountTypeWidth(AccountMenu.AccountTypeMenuItem.GetAccountTypeText(SelectedAccount), badgeFont) + 2 + arrowWidth + itemLeft, itemsHeight);
@@ -796,7 +796,8 @@ namespace OrderEntry2 {
             if (SelectedAccount.PrefferedInstrumentType != global::LorbeVik.Cache.Instruments.InstrumentTypeEnum.UNKNOWN) {
                 var instrumentBadgeBackRect = new Rectangle(accTypeRect.Right + 2, accTypeRect.Y + 1, 28, 13);
                 Rectangle instrumentRect = new Rectangle(instrumentBadgeBackRect.X + instrumentBadgeBackRect.Width / 2 - prefIcon.Width / 2, linkIconBounds.Y + linkIconBounds.Height / 2 - prefIcon.Height / 2, prefIcon.Width, prefIcon.Height);
-                Core2.InstrumentImageProvider.DrawInstrumentType(gr, instrumentBadgeBackRect, SelectedAccount.PrefferedInstrumentType, null, null);
+                Image instrumentBadge = App.Rendering.InstrumentImageCache.GetInstrumentTypeImage(SelectedAccount.PrefferedInstrumentType, false, App.Runtime.ScaleMode.UI);
+                if (instrumentBadge != null) { gr.DrawImage(instrumentBadge, instrumentBadgeBackRect); }
                 gr.DrawImageUnscaledAndClipped(prefIcon, instrumentRect);
             } else {
                 Rectangle arrowIconRect = new Rectangle(accTypeRect.Right + 2, linkIconBounds.Y + linkIconBounds.Height / 2 - prefIcon.Height / 2, prefIcon.Width, prefIcon.Height);

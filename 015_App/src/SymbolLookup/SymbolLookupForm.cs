@@ -167,7 +167,7 @@ namespace SymbolLookup
                         string displayName = populateList[i].DisplayName;
                         string description = populateList[i].Description;
                         string exchanges = populateList[i].TradingExchange;
-                        Image flag = InstrumentImageProvider.GetFlagCountry(populateList[i], false, InstrumentImageSize.Small);
+                        Image flag = App.Rendering.InstrumentImageCache.GetCountryFlag(populateList[i].CountryId, App.Runtime.ScaleMode.UI);
                         InstrumentTreeNode item = null;
 
                         // Options with a base instrument are grouped under one root node per base,
@@ -203,7 +203,7 @@ namespace SymbolLookup
                                     parent.BaseName = baseName;
                                     parent.Tag = strikeInstrumet.SourceName;
                                     parent.FlagImage = flag;
-                                    parent.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(basCountryId, InstrumentImageSize.Small);
+                                    parent.CategoryImages = new System.Collections.Generic.List<Image> { App.Rendering.InstrumentImageCache.GetCountryFlag(basCountryId, App.Runtime.ScaleMode.UI) };
                                 }
                                 else
                                 {
@@ -212,7 +212,7 @@ namespace SymbolLookup
                                         baseDescription,
                                         baseExchanges);
                                     parent.FlagImage = flag;
-                                    parent.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(basCountryId, InstrumentImageSize.Small);
+                                    parent.CategoryImages = new System.Collections.Generic.List<Image> { App.Rendering.InstrumentImageCache.GetCountryFlag(basCountryId, App.Runtime.ScaleMode.UI) };
                                 }
                                 instrumentTree.RootNodes.Add(parent);
                             }
@@ -234,7 +234,7 @@ namespace SymbolLookup
                                 {
                                     Tag = strikeInstrumet
                                 };
-                                item.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(strikeInstrumet.CountryId, InstrumentImageSize.Small);
+                                item.CategoryImages = new System.Collections.Generic.List<Image> { App.Rendering.InstrumentImageCache.GetCountryFlag(strikeInstrumet.CountryId, App.Runtime.ScaleMode.UI) };
                                 expParent.Childs.Add(item);
 
                                 // A strike of -1 or 0 together with this Exp2 marker flags a
@@ -259,7 +259,7 @@ namespace SymbolLookup
                                     // add strikeInstrument as a child to the futuresymbol node - the looking code need it in order to choose the right instrument
                                     item = new InstrumentTreeNode(displayName, description, exchanges);
                                     item.FlagImage = flag;
-                                    item.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(basCountryId, InstrumentImageSize.Small);
+                                    item.CategoryImages = new System.Collections.Generic.List<Image> { App.Rendering.InstrumentImageCache.GetCountryFlag(basCountryId, App.Runtime.ScaleMode.UI) };
                                     item.Tag = strikeInstrumet;
                                     parent.Childs.Add(item);
 
@@ -284,7 +284,7 @@ namespace SymbolLookup
                         {
                             item = new InstrumentTreeNode(displayName, description, exchanges);
                             item.FlagImage = flag;
-                            item.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(populateList[i].CountryId, InstrumentImageSize.Small);
+                            item.CategoryImages = new System.Collections.Generic.List<Image> { App.Rendering.InstrumentImageCache.GetCountryFlag(populateList[i].CountryId, App.Runtime.ScaleMode.UI) };
                             item.Tag = populateList[i];
                             instrumentTree.RootNodes.Add(item);
                         }

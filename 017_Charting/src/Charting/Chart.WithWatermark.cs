@@ -315,7 +315,7 @@ namespace Charting
                 return;
 
             if (logoResolver.Update(instrument.LogoAddress, instrument.Description, WatermarkColor.A, window.ClientRectangle))
-                logo = LogoLoader.LoadLogo(instrument, logoResolver.LogoSize);
+                logo = logoResolver.LogoSize.IsEmpty ? null : App.Rendering.InstrumentImageCache.GetInstrumentLogoOfSize(instrument, logoResolver.LogoSize);
 
             if (logo == null)
                 return;

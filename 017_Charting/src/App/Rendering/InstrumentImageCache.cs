@@ -4,6 +4,12 @@ using System.Collections.Generic;
 using System.Drawing;
 using LogoFiles;
 using LorbeVik.Cache.Instruments;
+// The theme's bitmaps kept for drawing on two threads, and the thread a caller draws on.
+using CachedBitmap = App.Runtime.BitmapPair;
+using UiThread = App.Runtime.ScaleMode;
+// The program's context (its theme and fonts) and its image loaders (logo files are SVG).
+using ThemeProvider = global::AppContext2;
+using AppResources = Charting.Localization2;
 
 namespace App.Rendering
 {
@@ -305,9 +311,9 @@ namespace App.Rendering
 
                 if (images.TryGetValue(instrumentType, out lazyImage))
                 {
-                    // The cached entry is handed to the calling UI thread via ThreadQueue rather
-                    // than returned directly.
-                    return (Image)lazyImage.ThreadQueue(callingThread);
+                    // The cached entry gives the calling thread its own bitmap (GetBitmap) rather
+                    // than one shared object.
+                    return (Image)lazyImage.GetBitmap(callingThread);
                 }
 
                 string imagePath = null;
@@ -315,19 +321,19 @@ namespace App.Rendering
 
                 switch (instrumentType)
                 {
-                    case InstrumentTypeEnum.COR:
+                    case InstrumentTypeEnum.CORPORATE:
                         imagePath = "components.instr_type.instr_type_COR.png";
                         imagePathHover = "components.instr_type.instr_type_hover_COR.png";
                         break;
-                    case InstrumentTypeEnum.CUS:
+                    case InstrumentTypeEnum.GENERAL:
                         imagePath = "components.instr_type.instr_type_CUS.png";
                         imagePathHover = "components.instr_type.instr_type_hover_CUS.png";
                         break;
-                    case InstrumentTypeEnum.FU:
+                    case InstrumentTypeEnum.FUTURES:
                         imagePath = "components.instr_type.instr_type_FU.png";
                         imagePathHover = "components.instr_type.instr_type_hover_FU.png";
                         break;
-                    case InstrumentTypeEnum.FW:
+                    case InstrumentTypeEnum.FORWARD:
                         imagePath = "components.instr_type.instr_type_FW.png";
                         imagePathHover = "components.instr_type.instr_type_hover_FW.png";
                         break;
@@ -335,7 +341,7 @@ namespace App.Rendering
                         // Whether SPOT shows the futures icon is read only when the image is first
                         // built. After that the cached image is kept, even if the option changes
                         // later.
-                        if (InstrumentOptions.IsSpotShownAsFutures())
+                        if (CachedInstrument.IsFuturesSpotPanel)
                         {
                             imagePath = "components.instr_type.instr_type_FU.png";
                             imagePathHover = "components.instr_type.instr_type_hover_FU.png";
@@ -346,11 +352,11 @@ namespace App.Rendering
                             imagePathHover = "components.instr_type.instr_type_hover_SPOT.png";
                         }
                         break;
-                    case InstrumentTypeEnum.SPB:
+                    case InstrumentTypeEnum.SPREADBET:
                         imagePath = "components.instr_type.instr_type_SPB.png";
                         imagePathHover = "components.instr_type.instr_type_hover_SPB.png";
                         break;
-                    case InstrumentTypeEnum.BND:
+                    case InstrumentTypeEnum.BOND:
                         imagePath = "components.instr_type.instr_type_BND.png";
                         imagePathHover = "components.instr_type.instr_type_hover_BND.png";
                         break;
@@ -358,19 +364,19 @@ namespace App.Rendering
                         imagePath = "components.instr_type.instr_type_ETF.png";
                         imagePathHover = "components.instr_type.instr_type_hover_ETF.png";
                         break;
-                    case InstrumentTypeEnum.TB:
+                    case InstrumentTypeEnum.TBILL:
                         imagePath = "components.instr_type.instr_type_TB.png";
                         imagePathHover = "components.instr_type.instr_type_hover_TB.png";
                         break;
-                    case InstrumentTypeEnum.OPT:
+                    case InstrumentTypeEnum.OPTIONS:
                         imagePath = "components.instr_type.instr_type_OPT.png";
                         imagePathHover = "components.instr_type.instr_type_hover_OPT.png";
                         break;
-                    case InstrumentTypeEnum.FX:
+                    case InstrumentTypeEnum.FOREX:
                         imagePath = "components.instr_type.instr_type_FX.png";
                         imagePathHover = "components.instr_type.instr_type_hover_FX.png";
                         break;
-                    case InstrumentTypeEnum.CRY:
+                    case InstrumentTypeEnum.CRYPTO_CCY:
                         imagePath = "components.instr_type.instr_type_CRY.png";
                         imagePathHover = "components.instr_type.instr_type_hover_CRY.png";
                         break;
@@ -378,15 +384,15 @@ namespace App.Rendering
                         imagePath = "components.instr_type.instr_type_CFD.png";
                         imagePathHover = "components.instr_type.instr_type_hover_CFD.png";
                         break;
-                    case InstrumentTypeEnum.IND:
+                    case InstrumentTypeEnum.INDICES:
                         imagePath = "components.instr_type.instr_type_IND.png";
                         imagePathHover = "components.instr_type.instr_type_hover_IND.png";
                         break;
-                    case InstrumentTypeEnum.EQ:
+                    case InstrumentTypeEnum.EQUITIES:
                         imagePath = "components.instr_type.instr_type_EQ.png";
                         imagePathHover = "components.instr_type.instr_type_hover_EQ.png";
                         break;
-                    case InstrumentTypeEnum.PFL:
+                    case InstrumentTypeEnum.PORTFOLIO:
                         imagePath = "components.instr_type.instr_type_PFL.png";
                         imagePathHover = "components.instr_type.instr_type_hover_PFL.png";
                         break;
@@ -423,7 +429,7 @@ namespace App.Rendering
             CachedBitmap lazyImage;
             if (countriesDictionary.TryGetValue(countryId, out lazyImage))
             {
-                return (Image)lazyImage.ThreadQueue(callingThread);
+                return (Image)lazyImage.GetBitmap(callingThread);
             }
 
             string countryName;
@@ -433,7 +439,7 @@ namespace App.Rendering
                 // "components.countries.US.png".
                 lazyImage = new CachedBitmap($"components.countries.{countryName}.png");
                 countriesDictionary.TryAdd(countryId, lazyImage);
-                return (Image)lazyImage.ThreadQueue(callingThread);
+                return (Image)lazyImage.GetBitmap(callingThread);
             }
 
             // Unknown ids return null and are not cached.
@@ -452,10 +458,15 @@ namespace App.Rendering
         /// <summary>
         /// Downloads the logo file if it is not on disk yet, then returns its path. If the download
         /// fails, the path still points to a file that does not exist, so callers must cope with
-        /// that.
+        /// that. An instrument with no logo address has no logo file: null.
         /// </summary>
         private static string LogoAddress(Instrument instrument)
         {
+            if (string.IsNullOrEmpty(instrument.LogoAddress))
+            {
+                return null;
+            }
+
             if (!LogoFileHelper.HasLogo(m_logosProvider, instrument))
             {
                 LogoFileHelper.RefreshLogo(m_logosProvider, instrument);
@@ -472,11 +483,11 @@ namespace App.Rendering
         {
             if (size == default(Size))
             {
-                return AppResources.GetBitmapFactory().Invoke(key);
+                return AppResources.SvgBitmapLoader.Invoke(key);
             }
             else
             {
-                return AppResources.GetSizedBitmapFactory().Invoke(key, size);
+                return AppResources.SvgBitmapLoader2.Invoke(key, size);
             }
         }
 
@@ -508,9 +519,9 @@ namespace App.Rendering
 
             var bmp = new Bitmap(minSize, minSize);
             using (var graphics = Graphics.FromImage(bmp))
-            using (Brush fontColor = new SolidBrush(ThemeProvider.GetInstance().Theme.Colors.InstrumentLogoForegroundColor))
-            using (Brush backColor = new SolidBrush(ThemeProvider.GetInstance().Theme.Colors.InstrumentLogoBackgroundColor))
-            using (var font = new Font(ThemeProvider.GetInstance().GetFonts().GetCapitalFontFamily(), minSize / 2, FontStyle.Regular))
+            using (Brush fontColor = new SolidBrush(ThemeProvider.GetInstance().ThemeColors.Colors.InstrumentLogoForegroundColor))
+            using (Brush backColor = new SolidBrush(ThemeProvider.GetInstance().ThemeColors.Colors.InstrumentLogoBackgroundColor))
+            using (var font = new Font(ThemeProvider.GetInstance().GetFonts().DrawingFontFamily, minSize / 2, FontStyle.Regular))
             {
                 Rectangle rect = new Rectangle(0, 0, minSize, minSize);
 
@@ -532,7 +543,7 @@ namespace App.Rendering
         {
             CachedBitmap lazyImage = new CachedBitmap(imagePath);
             images.TryAdd(instrType, lazyImage);
-            return lazyImage.ThreadQueue(callingThread);
+            return lazyImage.GetBitmap(callingThread);
         }
 
         #region Logos support
@@ -554,7 +565,7 @@ namespace App.Rendering
                 CachedBitmap lazyImage;
                 if (logosBitmaps.TryGetValue(instrument.TradableId, out lazyImage))
                 {
-                    return (Image)lazyImage.ThreadQueue(callingThread);
+                    return (Image)lazyImage.GetBitmap(callingThread);
                 }
 
                 string logoImage = LogoAddress(instrument);
@@ -563,7 +574,7 @@ namespace App.Rendering
                 {
                     CachedBitmap img = new CachedBitmap(CreateBitmapImageFromFile(logoImage, new Size()));
                     logosBitmaps.TryAdd(instrument.TradableId, img);
-                    return (Image)img.ThreadQueue(callingThread);
+                    return (Image)img.GetBitmap(callingThread);
                 }
 
                 return null;

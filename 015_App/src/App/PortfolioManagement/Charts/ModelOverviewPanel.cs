@@ -245,7 +245,7 @@ namespace App.PortfolioManagement.Charts
 
             var result = model.GetAllocations()
                 .GroupBy(x => x.Instrument.CountryId)
-                .Select(c => new ChartDataPoint(InstrumentImageProvider.GetCountryName(c.Key) ?? naLabel, c.Sum(x => x.Weight))).ToList();
+                .Select(c => new ChartDataPoint(App.Rendering.InstrumentImageCache.GetCountryCode(c.Key) ?? naLabel, c.Sum(x => x.Weight))).ToList();
             chartData.AddRange(result);
 
             return chartData;
