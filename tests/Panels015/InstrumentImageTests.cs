@@ -80,5 +80,29 @@ namespace Tests.Panels015
             Assert.NotNull(tree.RootNodes[0].FlagImage);
             Assert.Null(tree.RootNodes[1].FlagImage);
         }
+
+        /// <summary>
+        /// An alert card shows its instrument's logo in the logo box: with no logo file, the first letter of the
+        /// instrument's description on a square badge of the box's size.
+        /// </summary>
+        [Fact]
+        public void AlertCardShowsTheInstrumentLogo()
+        {
+            com.TalnoNor.Trading.Alerts.InstrumentAlert alert = new com.TalnoNor.Trading.Alerts.InstrumentAlert(1, null);
+            alert.Instrument = Setup();
+            using (AlertCards.AlertCard card = new AlertCards.AlertCard())
+            {
+                System.Threading.Tasks.Task fill = card.FillByInstrumentAlertAsync(alert);
+                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                while (!fill.IsCompleted && watch.ElapsedMilliseconds < 10000)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+                Image logo = ((PictureBox)typeof(AlertCards.AlertCard).GetField("logoPictureBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(card)).Image;
+                Assert.NotNull(logo);
+                Assert.Equal(new Size(24, 24), logo.Size);
+            }
+        }
     }
 }
