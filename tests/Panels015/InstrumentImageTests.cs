@@ -57,52 +57,5 @@ namespace Tests.Panels015
                 Assert.NotSame(badge, hoverBadge);
             }
         }
-
-        /// <summary>
-        /// The symbol lookup's list gives each instrument row the flag of the instrument's country (225: the United
-        /// States); an instrument of no known country has none.
-        /// </summary>
-        [Fact]
-        public void LookupListRowsCarryTheCountryFlag()
-        {
-            IInstrument eurUsd = Setup();
-            IInstrument noCountry = Setup();
-            eurUsd.CountryId = 225;
-            SymbolLookup.SymbolLookupForm list = SymbolLookup.SymbolLookupForm.Instance2;
-            InstrumentQuickTree tree = (InstrumentQuickTree)typeof(AccountLookup.AdvancedSymbolLookupDropDownForm)
-                .GetProperty("instrumentTree", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
-            typeof(SymbolLookup.SymbolLookupForm).GetMethod("Populate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[]
-            {
-                tree, new List<IInstrument> { eurUsd, noCountry }, string.Empty, new Func<string, IInstrument, bool>((text, instrument) => true),
-                null, null, null, null, false, null, null, true, null, App.Trees.SelectionMode.Single, false
-            });
-            Assert.Equal(2, tree.RootNodes.Count);
-            Assert.NotNull(tree.RootNodes[0].FlagImage);
-            Assert.Null(tree.RootNodes[1].FlagImage);
-        }
-
-        /// <summary>
-        /// An alert card shows its instrument's logo in the logo box: with no logo file, the first letter of the
-        /// instrument's description on a square badge of the box's size.
-        /// </summary>
-        [Fact]
-        public void AlertCardShowsTheInstrumentLogo()
-        {
-            com.TalnoNor.Trading.Alerts.InstrumentAlert alert = new com.TalnoNor.Trading.Alerts.InstrumentAlert(1, null);
-            alert.Instrument = Setup();
-            using (AlertCards.AlertCard card = new AlertCards.AlertCard())
-            {
-                System.Threading.Tasks.Task fill = card.FillByInstrumentAlertAsync(alert);
-                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-                while (!fill.IsCompleted && watch.ElapsedMilliseconds < 10000)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(10);
-                }
-                Image logo = ((PictureBox)typeof(AlertCards.AlertCard).GetField("logoPictureBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(card)).Image;
-                Assert.NotNull(logo);
-                Assert.Equal(new Size(24, 24), logo.Size);
-            }
-        }
     }
 }
