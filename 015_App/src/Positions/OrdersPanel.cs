@@ -12,6 +12,7 @@ using QuickTableControls;
 using RssManagement;
 using TableRow = QuickTableControls.TableRow;
 using ApplicationHost = Charting.UserSession;
+using QuickSltpManagerForm = App.Trading.Ui.QuickSltpManagerForm;
 
 namespace Positions
 {
@@ -62,9 +63,8 @@ namespace Positions
 
         public override void destroy()
         {
-            // Clearing the owner first stops the order action service from calling back into a
-            // panel that is being torn down.
-            OrderActionService.Instance.Owner = null;
+            // The quick SL/TP form is let go of any owner window before the panel is torn down.
+            QuickSltpManagerForm.Instance.Owner = null;
             if (dropDownMenu != null)
             {
                 dropDownMenu.DropDownItems.Clear();

@@ -25,6 +25,7 @@ using Condition2 = OrderTypes.Condition;
 using TotalsCalculator = com.TalnoNor.Trading.cache.TotalsCalculator;
 using ClosePositionMessage = App.Messages.OrderDetailsMessage;
 using PositionMessageCache = TradeHistory.PositionOrderCache;
+using QuickSltpManagerForm = App.Trading.Ui.QuickSltpManagerForm;
 namespace Positions
 {
     [Controls2.ScreenName("PositionsPanel")]
@@ -434,9 +435,8 @@ namespace Positions
         /// </summary>
         public override void destroy()
         {
-            // Clearing the active panel first keeps order actions from reaching a panel being
-            // destroyed.
-            OrderActionService.Instance.Owner = null;
+            // The quick SL/TP form is let go of any owner window before the panel is destroyed.
+            QuickSltpManagerForm.Instance.Owner = null;
 
             if (PositionStore != null)
             {

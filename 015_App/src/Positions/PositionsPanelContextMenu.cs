@@ -22,6 +22,7 @@ using Screens;
 using PositionRow = Accounts.PositionRow;
 using IPositionBase = OrderTypes.PositionBase;
 using AccountFilter = TradeHistory.AccountFilter;
+using QuickSltpManagerForm = App.Trading.Ui.QuickSltpManagerForm;
 
 namespace Positions
 {
@@ -268,7 +269,9 @@ namespace Positions
             // enabled. Otherwise its old entries are cleared, so stale actions do not stay listed.
             if (quickSltpMenuItem.Enabled)
             {
-                OrderActionService.PopulateMenu(quickSltpMenuItem, new OrderActionCallback(ModifyPositions), PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU, list);
+                // With no position selected the SL/TP entries are left out and the remove entries are disabled.
+                bool anySelected = list.Count > 0;
+                QuickSltpManagerForm.PopulateMenu(quickSltpMenuItem, (sl, tp, qty, byGroup, quick, offset, from, focus, usePointSize, pointSize) => ModifyPositions(sl, tp, qty, byGroup, quick, offset, from, focus), anySelected, anySelected, anySelected, PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
             }
             else
             {

@@ -20,6 +20,7 @@ using TradeOrder = OrderTypes.ProtectiveOrder;
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using ActiveTradeManager = Charting.ActiveTradeManager;
+using QuickSltpManagerForm = App.Trading.Ui.QuickSltpManagerForm;
 namespace Positions
 {
 	[Controls2.ScreenName("OrdersPanel")]
@@ -362,8 +363,10 @@ namespace Positions
                     visibleInTableOrders.Add((TradeOrder)porder.CurrentOrder);
             }
 			// A disabled menu has its items cleared, so stale quick SL/TP entries are never shown.
+			// With no order selected the SL/TP entries are left out and the remove entries are disabled.
+			bool anySelected = visibleInTableOrders.Count > 0;
 			if (dropDownMenu.Enabled)
-            	OrderActionService.BuildQuickSlTpMenu(dropDownMenu, new OrderActionCallback(populate), PlacedFrom.ORDERS_PANEL_CONTEXT_MENU, visibleInTableOrders);
+            	QuickSltpManagerForm.PopulateMenu(dropDownMenu, (sl, tp, qty, byGroup, quick, offset, from, focus, usePointSize, pointSize) => populate(sl, tp, qty, byGroup, quick, offset, from, focus), anySelected, anySelected, anySelected, PlacedFrom.ORDERS_PANEL_CONTEXT_MENU);
             else dropDownMenu.DropDownItems.Clear();
         }
         public override void ReInitialize()

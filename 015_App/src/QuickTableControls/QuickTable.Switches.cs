@@ -121,13 +121,14 @@ namespace QuickTableControls
             set { selectionMode = value ? selectionMode | TableSelectionMode.KeepSelection : selectionMode & ~TableSelectionMode.KeepSelection; }
         }
 
-        // More switches of the same kind (the margin info, options, script data, MAM manager, watchlist, alert and
-        // settings screens' tables); nothing of the table reads them.
+        // More switches of the same kind (the margin info, options, script data, MAM manager, watchlist, alert,
+        // quick SL/TP presets and settings screens' tables); nothing of the table reads them.
         public bool AllowCellEdit { get; set; }
         public bool AllowColumnFilter { get; set; }
         public bool AllowEdit { get; set; }
         public bool AllowProperties { get; set; }
         public bool AllowUserToAddRows { get; set; }
+        public bool AllowUserToResizeRows { get; set; }
         public bool AlwaysShowGroupPanel { get; set; }
         public bool ArraySorted { get; set; }
         public bool AutoItemAdding { get; set; }
@@ -175,6 +176,11 @@ namespace QuickTableControls
         public bool StopMouseMove { get; set; }
         public bool TouchScrolling { get; set; }
         public bool UseFastRow { get; set; }
+
+        // The rows' and the alternate rows' cell styles the quick SL/TP presets grid sets; the table draws its rows in
+        // the theme's colours and reads neither.
+        public CellStyle PrimaryStyle { get; set; }
+        public CellStyle SecondaryStyle { get; set; }
 
             /// <summary>The panel's tool strip shown with the table (the returns and groups panels hand it over); held.</summary>
         public System.Windows.Forms.ToolStrip LinkedToolBar { get; set; }

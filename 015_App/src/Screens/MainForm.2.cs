@@ -124,7 +124,7 @@ namespace Screens {
 			// are laid out again after the texts change.
 			ResizeCaptionControls();
 			((PopupFormBase)Controls2.NotificationPopup.Current()).Localize();
-			Positions.OrderActionService.Instance.Localize();
+			App.Trading.Ui.QuickSltpManagerForm.Instance.ApplyLocalizedText();
 			AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>.AccountLookupForm.Instance.Localize();
 			((PopupFormBase)Controls2.ShellServices.Current()).Localize();
 			com.TalnoNor.Trading.util.Utils.ResetCache();

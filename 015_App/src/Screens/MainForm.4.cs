@@ -422,8 +422,8 @@ namespace Screens
 		public override ArrayList Properties
 		{
 			// The settings as loaded and edited, with the favourite symbol lists (the watchlists' symbols) as they are
-			// now, under the name callBack reads them back by, and the restore bounds and state that OnMove and
-			// OnResize keep, which callBack reads back at the next start.
+			// now, under the name callBack reads them back by, the restore bounds and state that OnMove and
+			// OnResize keep, and the quick SL/TP presets, which callBack reads back at the next start.
 			get
 			{
 				ArrayList properties = base.Properties ?? new ArrayList();
@@ -439,6 +439,12 @@ namespace Screens
 				}
 				PropertyItem[] bounds = { new PropertyItem("x", x, 0, "property.hidden"), new PropertyItem("y", y, 0, "property.hidden"), new PropertyItem("w", _mainFormPrewidth, 0, "property.hidden"), new PropertyItem("h", _mainFormPreheight, 0, "property.hidden"), new PropertyItem("property.windowState", (int)WindowState, 0, "property.hidden") };
 				foreach (PropertyItem item in bounds)
+				{
+					properties.Remove(PropertyItem.Find(properties, item.Name));
+					properties.Add(item);
+				}
+				// The quick SL/TP presets (the menu's Customize dialog), which callBack hands back to LoadSettings.
+				foreach (PropertyItem item in App.Trading.Ui.QuickSltpManagerForm.SettingsItems)
 				{
 					properties.Remove(PropertyItem.Find(properties, item.Name));
 					properties.Add(item);

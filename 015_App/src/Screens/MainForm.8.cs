@@ -25,7 +25,7 @@ using LorbeVik.Cache.Instruments;
 using RoundingSetting = Charting.CheckedValue;
 using ExpiryValue = Charting.OrderExpiry;
 using MouseWheelAction = ChartStyles.WheelZoomMode;
-using OrderActionService = Positions.OrderActionService;
+using QuickSltpManagerForm = App.Trading.Ui.QuickSltpManagerForm;
 
 namespace Screens
 {
@@ -616,7 +616,7 @@ namespace Screens
 				{
 				}
 			}
-			OrderActionService.LoadSettings(properties);
+			QuickSltpManagerForm.LoadSettings(properties);
 			PropertyItem obj2 = PropertyItem.Find(properties, "instruments_defaults");
 			if (obj2 != null)
 			{

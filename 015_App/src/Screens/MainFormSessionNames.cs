@@ -141,17 +141,6 @@ namespace Screens
             }
         }
 
-        extension(Positions.OrderActionService service)
-        {
-            /// <summary>
-            /// The quick SL/TP menu service on a language change: its menu reads its texts each time it is built, so
-            /// there is nothing to translate again.
-            /// </summary>
-            public void Localize()
-            {
-            }
-        }
-
         extension(Charting.UserSession session)
         {
             /// <summary>The session's error log (the main window adds the unexpected exceptions it reports).</summary>

@@ -10,6 +10,11 @@ namespace App.Trading.Ui {
     using GridCellEditors;
     using App.Grid;
     using Themes;
+    using GridRow = QuickTableControls.TableRow;
+    using QuickTable = QuickTableControls.QuickTable;
+    using GridItem = ITableItem2.ITableItem;
+    using GridStyles = QuickTableControls;
+    using GridAlignment = AccountSelection.ColumnAlignment;
 
 
     //	QuickSltpManagerForm class
@@ -83,8 +88,8 @@ namespace App.Trading.Ui {
             menu_NoStop.Click += new EventHandler(OnMenuItemClickHandler);
             menu_NoTarget.Click += new EventHandler(OnMenuItemClickHandler);
             menu_Customize.Click += new EventHandler(OnChangeSLTPClickHandler);
-            menu_NoStop.Tag = new SltpMenuTag(new SltpItem(SltpType.RemoveSL, 0), AppPaths.PlacementInfo.PlacedFrom.Menu, false, null);
-            menu_NoTarget.Tag = new SltpMenuTag(new SltpItem(SltpType.RemoveTP, 0), AppPaths.PlacementInfo.PlacedFrom.Menu, false, null);
+            menu_NoStop.Tag = new SltpMenuTag(new SltpItem(SltpType.RemoveSL, 0), PlacedFrom.OTHER, false, null);
+            menu_NoTarget.Tag = new SltpMenuTag(new SltpItem(SltpType.RemoveTP, 0), PlacedFrom.OTHER, false, null);
 
             // Reading Instance here creates the form; ApplyLocalizedText fills SLOrderString and
             // TPOrderString, which the menu text uses.
@@ -101,18 +106,18 @@ namespace App.Trading.Ui {
         private void InitializerSQLListActive()
         {
             chlSltpgridActive = new QuickTable();
-            chlSltpgridActive.AddColumnTemplate(new SltpGridItem(), null);
+            chlSltpgridActive.BindTable(new SltpGridItem(), null);
             chlSltpgridActive.AllowUserToAddRows = true;
             chlSltpgridActive.PrimaryStyle = new GridStyles.CellStyle();
             chlSltpgridActive.SecondaryStyle = new GridStyles.CellStyle();
-            chlSltpgridActive.AllowUserToDeleteRows = false;
-            chlSltpgridActive.AllowUserToResizeColumns = false;
+            chlSltpgridActive.AllowDelete = false;
+            chlSltpgridActive.AllowColumnResize = false;
             chlSltpgridActive.AllowUserToResizeRows = false;
-            chlSltpgridActive.AllowUserToOrderColumns = false;
-            chlSltpgridActive.RowCheckChanged += OnReorderRows;
+            chlSltpgridActive.AllowColumnReorder = false;
+            chlSltpgridActive.AfterEditItem += OnReorderRows;
             GridColumn AdvGridSLColumn = chlSltpgridActive.Columns[0];
             GridColumn AdvGridTPColumn = chlSltpgridActive.Columns[1];
-            System.Windows.Forms.DataGridViewContentAlignment Alignment = DataGridViewContentAlignment.MiddleCenter;
+            GridAlignment Alignment = GridAlignment.Center;
             AdvGridTPColumn.Alignment = Alignment;
             AdvGridSLColumn.Alignment = Alignment;
 
@@ -125,15 +130,15 @@ namespace App.Trading.Ui {
 
         public void ApplyLocalizedText()
         {
-            Text = AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.Title");
-            TPOrderString = AppPaths.Localization.GetString("panel.orders.TP");
-            SLOrderString = AppPaths.Localization.GetString("panel.orders.SL");
-            menu_NoStop.Text = AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.Remove") + " " + SLOrderString;
-            menu_NoTarget.Text = AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.Remove") + " " + TPOrderString;
-            menu_Customize.Text = AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.Customize");
+            Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Title");
+            TPOrderString = Charting.Localization2.Translate("panel.orders.TP");
+            SLOrderString = Charting.Localization2.Translate("panel.orders.SL");
+            menu_NoStop.Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Remove") + " " + SLOrderString;
+            menu_NoTarget.Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Remove") + " " + TPOrderString;
+            menu_Customize.Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Customize");
 
-            btnReset.Text = AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.ResetButton");
-            btnCancel.Text = AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.CancelButton");
+            btnReset.Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.ResetButton");
+            btnCancel.Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.CancelButton");
         }
 
         public override void ThemeChanged()
@@ -145,7 +150,7 @@ namespace App.Trading.Ui {
 
         private void OnResetToDefaultHandler(object sender, EventArgs e)
         {
-            if (MessageBoxHelper.ShowWithFocus(AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.ResetDefault"), AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.Title"), MessageBoxButtons.OKCancel) == DialogResult.OK)
+            if (MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.ResetDefault"), Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Title"), MessageBoxButtons.OKCancel) == DialogResult.OK)
             {
                 // Clearing HotItems alone changes nothing; passing an empty list makes
                 // LoadSettings find no saved property and parse DefaultHotItems.
@@ -182,8 +187,8 @@ namespace App.Trading.Ui {
         static private void OnChangeSLTPClickHandler(object sender, EventArgs e)
         {
             // Stops row-height recalculation while rows are added, then runs it once at the end.
-            Instance.chlSltpgridActive.DontRecalculateRowsSize = true;
-            Instance.chlSltpgridActive.ClearRows();
+            Instance.chlSltpgridActive.IsUpdating = true;
+            Instance.chlSltpgridActive.ResetRows();
 
             SLHotList.Sort(new SltpItemComparer());
             Instance.ActiveList.Clear();
@@ -197,13 +202,13 @@ namespace App.Trading.Ui {
             for (int i = 0; i < middle; i++)
             {
                 SltpGridItem row = new SltpGridItem(Instance.ActiveList[i], Instance.ActiveList[i + middle]);
-                Instance.chlSltpgridActive.AddRow(row);
+                Instance.chlSltpgridActive.GetOrCreateRow(row);
 
                 Instance.ConfigRow(row.Row);
             }
 
-            Instance.chlSltpgridActive.DontRecalculateRowsSize = false;
-            Instance.chlSltpgridActive.RecalculateRowsHeights();
+            Instance.chlSltpgridActive.IsUpdating = false;
+            Instance.chlSltpgridActive.MarkRowsDirty();
             Instance.chlSltpgridActive.Refresh();
 
             Instance.Show();
@@ -246,29 +251,29 @@ namespace App.Trading.Ui {
                     aoToCheck.Value = posToCheck;
                 }
                 if (bbSLTPRow != null)
-                    bbSLTPRow.Row?.UpdateCells(bbSLTPRow);
+                    bbSLTPRow.Row?.RefreshColumns(bbSLTPRow);
             }
-            chlSltpgridActive.RecalculateRowsHeights();
+            chlSltpgridActive.MarkRowsDirty();
         }
 
         /// <summary>
         /// Stores the callback on the form; ChangeSLTP clears it after one use, so the menu has to
         /// be populated again before each show.
         /// </summary>
-        static public void PopulateMenu(ToolStripMenuItem quickSLTPItem, ModifyScreenCallback showModifyScreen, bool removeSLVisible, bool removeTPVisible, bool slTpVisible, AppPaths.PlacementInfo.PlacedFrom ModifyFromScreen, bool usePointSize = false, double? pointSize = null, BrokerModels.OrderRecord orderToChangeSlTp = null)
+        static public void PopulateMenu(ToolStripMenuItem quickSLTPItem, ModifyScreenCallback showModifyScreen, bool removeSLVisible, bool removeTPVisible, bool slTpVisible, PlacedFrom ModifyFromScreen, bool usePointSize = false, double? pointSize = null, OrderTypes.ProtectiveOrder orderToChangeSlTp = null)
         {
             Instance._showModifyScreen = showModifyScreen;
             quickSLTPItem.DropDownItems.Clear();
             quickSLTPItem.DropDownItems.AddRange(GetQuickSLTPMenu(removeSLVisible, removeTPVisible, slTpVisible, ModifyFromScreen, usePointSize, pointSize, orderToChangeSlTp).ToArray());
         }
 
-        static private List<ToolStripItem> GetQuickSLTPMenu(bool removeSLVisible, bool removeTPVisible, bool slTpVisible, AppPaths.PlacementInfo.PlacedFrom ModifyFromScreen, bool usePointSize = false, double? pointSize = null, BrokerModels.OrderRecord orderToChangeSlTp = null)
+        static private List<ToolStripItem> GetQuickSLTPMenu(bool removeSLVisible, bool removeTPVisible, bool slTpVisible, PlacedFrom ModifyFromScreen, bool usePointSize = false, double? pointSize = null, OrderTypes.ProtectiveOrder orderToChangeSlTp = null)
         {
             // Point display is used only when it is asked for and a point size is given; otherwise
             // values are shown as raw ticks.
             var showPoints = usePointSize && pointSize != null;
 
-            string itemText = showPoints ? AppPaths.Localization.GetString("panel.orders.points") : AppPaths.Localization.GetString("panel.orders.ticks");
+            string itemText = showPoints ? Charting.Localization2.Translate("panel.orders.points") : Charting.Localization2.Translate("panel.orders.ticks");
             Func<double, string> translateTo = s => {
                 // The number of decimals follows the point size, so a point size of 0.01 gives
                 // "N2".
@@ -288,13 +293,13 @@ namespace App.Trading.Ui {
                     string showChange = "";
                     if (orderToChangeSlTp != null)
                     {
-                        var stopPrice = orderToChangeSlTp.GetPegPrice();
+                        var stopPrice = orderToChangeSlTp.GetPrice();
                         // The sign of the offset depends on whether GetLeaves() equals 10000; the
                         // TP loop uses the opposite sign, so SL and TP prices land on opposite
                         // sides of the peg price.
-                        var multiplier = orderToChangeSlTp.GetLeaves() == 10000 ? -1m : 1m;
+                        var multiplier = orderToChangeSlTp.GetSide() == 10000 ? -1m : 1m;
 
-                        showChange = orderToChangeSlTp.Orderbook != null ? " / " + orderToChangeSlTp.Orderbook.formatPrice((double)orderToChangeSlTp.Orderbook.CalculatePrice(stopPrice, SLHotList[j].Value * multiplier, true), true) : "";
+                        showChange = orderToChangeSlTp.Instrument != null ? " / " + orderToChangeSlTp.Instrument.formatPrice((double)orderToChangeSlTp.Instrument.CalculatePrice(stopPrice, SLHotList[j].Value * multiplier, true), true) : "";
                     }
 
                     ToolStripMenuItem itemSL = new System.Windows.Forms.ToolStripMenuItem(SLOrderString + " " + translateTo(SLHotList[j].Value * (showPoints ? pointSize.Value : 1)) + " " + itemText + showChange);
@@ -323,10 +328,10 @@ namespace App.Trading.Ui {
                     string showChange = "";
                     if (orderToChangeSlTp != null)
                     {
-                        var stopPrice = orderToChangeSlTp.GetPegPrice();
-                        var multiplier = orderToChangeSlTp.GetLeaves() == 10000 ? 1m : -1m;
+                        var stopPrice = orderToChangeSlTp.GetPrice();
+                        var multiplier = orderToChangeSlTp.GetSide() == 10000 ? 1m : -1m;
 
-                        showChange = orderToChangeSlTp.Orderbook != null ? " / " + orderToChangeSlTp.Orderbook.formatPrice((double)orderToChangeSlTp.Orderbook.CalculatePrice(stopPrice, SLHotList[j].Value * multiplier, true), true) : "";
+                        showChange = orderToChangeSlTp.Instrument != null ? " / " + orderToChangeSlTp.Instrument.formatPrice((double)orderToChangeSlTp.Instrument.CalculatePrice(stopPrice, SLHotList[j].Value * multiplier, true), true) : "";
                     }
 
                     ToolStripMenuItem itemTP = new System.Windows.Forms.ToolStripMenuItem(TPOrderString+ " " + translateTo(SLHotList[j].Value  * (showPoints ? pointSize.Value : 1)) + " " + itemText + showChange);
@@ -353,8 +358,8 @@ namespace App.Trading.Ui {
             SLStyle.DecimalPlaces = 0;
             SLStyle.Increment = 1;
             SLStyle.MinimumValue = 1;
-            row.Cells[0, true].Editor = row.Cells[1, true].Editor = SLStyle;
-            row.Cells[0, true].ReadOnly = row.Cells[1, true].ReadOnly = false;
+            row.Cells[0, true].Style = row.Cells[1, true].Style = SLStyle;
+            row.Cells[0, true].IsEnabled = row.Cells[1, true].IsEnabled = false;
         }
 
         /// <summary>
@@ -442,7 +447,7 @@ namespace App.Trading.Ui {
         /// </summary>
         public static void LoadSettings(ArrayList properties)
         {
-            AppPaths.ConnectionField HotItemsProperty = AppPaths.ConnectionField.Find(properties, HotItemsPropertyName);
+            PropertyItem HotItemsProperty = PropertyItem.Find(properties, HotItemsPropertyName);
             HotItems = (HotItemsProperty != null) ? (HotItemsProperty.GetValue()).ToString() : DefaultHotItems;
 
             SLHotList.Clear();
@@ -503,7 +508,7 @@ namespace App.Trading.Ui {
             this.btnReset.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.btnReset.Name = "ResetButton";
             this.btnReset.Size = new System.Drawing.Size(98, 25);
-            this.btnReset.Style = AdvancedButtonStyle.BlueButton;
+            this.btnReset.Style = AdvancedButtonStyle.Blue;
             this.btnReset.AutoSize = false;
             this.btnReset.TabIndex = 6;
             this.btnReset.Text = "Reset to default";
@@ -516,7 +521,7 @@ namespace App.Trading.Ui {
             this.btnOK.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
             this.btnOK.Name = "OKButton";
             this.btnOK.Size = new System.Drawing.Size(98, 25);
-            this.btnOK.Style = AdvancedButtonStyle.BlueButton;
+            this.btnOK.Style = AdvancedButtonStyle.Blue;
             this.btnOK.AutoSize = false;
             this.btnOK.TabIndex = 6;
             this.btnOK.Text = "OK";
@@ -529,7 +534,7 @@ namespace App.Trading.Ui {
             this.btnCancel.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
             this.btnCancel.Name = "CancelButton";
             this.btnCancel.Size = new System.Drawing.Size(98, 25);
-            this.btnCancel.Style = AdvancedButtonStyle.WhiteButton_DoNotCloseFormOnClick;
+            this.btnCancel.Style = AdvancedButtonStyle.CancelButton;
             this.btnCancel.AutoSize = false;
             this.btnCancel.TabIndex = 6;
             this.btnCancel.Text = "Cancel";
@@ -574,7 +579,7 @@ namespace App.Trading.Ui {
         public bool UsePointSize;
         public double? PointSize;
 
-        public SltpMenuTag(SltpItem inSltpItem, AppPaths.PlacementInfo.PlacedFrom inModifyFromScreen, bool usePointSize = false, double? pointSize = null)
+        public SltpMenuTag(SltpItem inSltpItem, PlacedFrom inModifyFromScreen, bool usePointSize = false, double? pointSize = null)
         {
             SLHotItem = inSltpItem;
             placedFrom = inModifyFromScreen;
