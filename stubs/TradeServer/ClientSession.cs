@@ -89,6 +89,9 @@ namespace TradeServer
                 case 46:
                     account?.Cancel(request.GetLong(f.OrderId), requestId);
                     break;
+                case 478:
+                    account?.Exercise(request, requestId);
+                    break;
                 case 47:
                     account?.Replace(request, requestId);
                     break;
@@ -393,6 +396,8 @@ namespace TradeServer
             m.SetInt(f.FieldInstrumentTypeId, 1);
             m.SetByte(f.TradeMode, 1);
             m.SetInt(f.BaseInstrumentId, underlying.InstrumentId);
+            // Its options may be exercised on any day up to the expiration (American, 1).
+            m.SetByte(f.ExerciseStyle, 1);
             m.SetValue(f.RouteIds, new[] { Market.RouteId });
             m.SetValue(f.TradeRouteIds, new[] { Market.RouteId });
             long contractId = 0;

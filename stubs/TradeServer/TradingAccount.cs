@@ -193,6 +193,55 @@ namespace TradeServer
             }
         }
 
+        /// <summary>
+        /// An option position's exercise (478, status 0): the position (a long option) is exercised at the
+        /// underlying's price, its bid for a call and its ask for a put: it is marked exercised (1) and closed
+        /// at its intrinsic value, the difference from the strike (0 when the option is out of the money), as a
+        /// fill of a market order of the other side bound to it, answering the request. A cancel of the
+        /// exercise (status 1) is refused: an exercise is carried out at once, so none is left pending.
+        /// </summary>
+        public void Exercise(FieldSet request, int requestId)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            long positionId = request.GetLong(f.PositionId);
+            lock (sync)
+            {
+                OpenPosition position = positions.Find(x => x.PositionId == positionId);
+                StandInInstrument underlying = position == null ? null : market.Instruments.Find(x => x.InstrumentId == position.Instrument.UnderlyingId);
+                if (underlying == null || position.Side != Buy)
+                {
+                    Send(Reject(requestId, "Position " + positionId + " is no long option position"));
+                    return;
+                }
+                if (request.GetByte(f.FieldOptionExerciseStatus) != 0)
+                {
+                    Send(Reject(requestId, "No exercise of position " + positionId + " is pending"));
+                    return;
+                }
+                long step = market.StepAt(DateTime.UtcNow);
+                StandInInstrument option = position.Instrument;
+                double price = option.Put ? market.Ask(underlying, step) : market.Bid(underlying, step);
+                double intrinsic = option.Round(Math.Max(0, option.Put ? option.Strike - price : price - option.Strike));
+                position.Exercised = true;
+                Send(PositionMessage(position));
+                WorkingOrder order = new WorkingOrder
+                {
+                    OrderId = NextId(),
+                    Instrument = option,
+                    Side = Buy + 1,
+                    Type = Market,
+                    Amount = position.Amount,
+                    Validity = OrderEntryMessage.ToValidityCode(1),
+                    Created = DateTime.UtcNow,
+                    RequestId = requestId,
+                    BoundTo = positionId,
+                    Closes = true
+                };
+                Send(OrderMessage(order, StatusNew, ExecutionNew, 0, 0, DateTime.UtcNow));
+                Fill(order, intrinsic, market.TimeOf(step));
+            }
+        }
+
         private void OnStepped(DateTime time)
         {
             if (Send == null)
@@ -428,6 +477,9 @@ namespace TradeServer
             m.SetDouble(f.OpenCrossPrice, ToUsd(position.Instrument, position.OpenPrice));
             m.SetDouble(f.Commision, 0);
             m.SetDouble(f.Swap, 0);
+            // An option position's exercise status, a signed byte: none (-1) or exercised (1).
+            if (position.Instrument.UnderlyingId >= 0)
+                m.SetByte(f.FieldOptionExerciseStatus, position.Exercised ? (byte)1 : (byte)0xFF);
             return m;
         }
 
@@ -660,6 +712,7 @@ namespace TradeServer
             public double OpenPrice;
             public DateTime OpenTime;
             public long OrderId;
+            public bool Exercised;
         }
     }
 }

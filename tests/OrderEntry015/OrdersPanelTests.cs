@@ -81,13 +81,12 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
-        /// An open position listed in the positions panel and selected opens its own screen (the modify
-        /// screen, as the panel's details of a position); closed by the handler of the item "Close", it asks its
-        /// confirmation in the close dialog; confirmed, it is closed at market: the position leaves the cache
-        /// and its row the panel.
+        /// An open position listed in the positions panel and selected, closed by the handler of the item
+        /// "Close", asks its confirmation in the close dialog; confirmed, it is closed at market: the position
+        /// leaves the cache and its row the panel.
         /// </summary>
         [Fact]
-        public void SelectedPositionModifiesAndClosesFromTheMenu()
+        public void SelectedPositionClosesFromTheMenu()
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
             ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
@@ -119,10 +118,6 @@ namespace Tests.OrderEntry015
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return grid.Rows.Count == 1; }), "the position is not listed");
 
                 grid.SelectRow((QuickTableControls.TableRow)grid.Rows[0]);
-                Positions.PositionActions.ShowDetails(panel, panel.GetSelectedPositions().Single());
-                dialog = Application.OpenForms.OfType<Screens.ModifyOrderScreen>().SingleOrDefault();
-                Assert.True(dialog != null, "the position's modify screen did not open");
-                dialog.Dispose();
                 // (the handler's own check, which else reports its refusal in a modal message box)
                 Assert.True(TradeAllowance.CheckPositionsClose(panel.GetSelectedPositions().ToArray()).IsAllowed, "the selected position may not be closed");
                 panel.OnClosePositionsMarket(panel, EventArgs.Empty);

@@ -28,7 +28,6 @@ namespace Positions
 		private bool _primaryInstrumentSaved;
 		private static Hashtable _releasedIds;
 		private Dictionary<string, IPosition> _removedEventWaitingGroups = new Dictionary<string, IPosition>();
-		private ToolStripMenuItem abandonMenuItem = new ToolStripMenuItem();
 		private AdvancedButton actionButton1;
 		private AdvancedButton actionButton10;
 		private AdvancedButton actionButton11;
@@ -128,7 +127,6 @@ namespace Positions
 		private TradingInstrument currentInstrument;
 		private ToolStripMenuItem displayTradesMenuItem;
 		private ToolStripMenuItem doubleMenuItem = new ToolStripMenuItem { Tag = string.Empty };
-		private ToolStripMenuItem exerciseMenuItem = new ToolStripMenuItem();
 		private ToolStripMenuItem exerciseOptionMenuItem;
 		private AdvancedButton exportButton = new AdvancedButton();
 		private Panel greySep = new Panel();

@@ -22,6 +22,7 @@ using Screens;
 using PositionRow = Accounts.PositionRow;
 using IPositionBase = OrderTypes.PositionBase;
 using AccountFilter = TradeHistory.AccountFilter;
+using ExerciseRequestType = Connections.ExerciseStatus;
 
 namespace Positions
 {
@@ -88,8 +89,8 @@ namespace Positions
             showToolBarMenuItem.Checked = ShowToolBar;
             showZeroPositionsMenuItem.Checked = ShowZeroPositions;
             showToolBarMenuItem.Available = ToolbarAllowed;
-            abandonMenuItem.Available = CanAbandonPositions(selectedPositions);
-            exerciseMenuItem.Available = CanExercisePositions(selectedPositions);
+            cancelExerciseOptionMenuItem.Available = CanAbandonPositions(selectedPositions);
+            exerciseOptionMenuItem.Available = CanExercisePositions(selectedPositions);
             // An empty selection hides this item. Otherwise every selected position must pass the
             // position filter.
             closeSelectedMenuItem.Available = selectedPositions.Count > 0 && selectedPositions.All((IPosition pos) => AccountFilterEvaluator.EvaluatePosition(pos).IsAllowed);
@@ -317,7 +318,7 @@ namespace Positions
         private void ShowPositionDetailsClick(object sender, EventArgs e)
         {
             IPosition position = GetSelectedPositions().FirstOrDefault();
-            PositionActions.ShowDetails(this, position);
+            ExerciseOptionForm.OpenFor(this, position);
         }
 
         private void CancelExerciseClick(object sender, EventArgs e)
@@ -337,7 +338,7 @@ namespace Positions
                 // does not wait for it to finish.
                 Task.Run(delegate
                 {
-                    PositionActions.SendExerciseRequest(position, ExerciseRequestType.RequestedExercise);
+                    ExerciseOptionForm.SubmitExercise(position, ExerciseRequestType.RequestedExercise);
                 });
             }
         }

@@ -1,4 +1,8 @@
 using Position = OrderTypes.Position2;
+using ClosePositionMessage = App.Messages.OrderDetailsMessage;
+using IClosePositionFields = App.Messages.OrderDetailsMessage;
+using OrderEligibility = Positions.OrderEligibility;
+using ActionsPanelData = Positions.ActionsPanelData;
 
 namespace Screens
 {
@@ -38,7 +42,7 @@ namespace Screens
             this.m_accountChanger = new ExerciseStatusMonitor(position);
             // MainForm outlives this window, so this handler is removed in OnClosed. Otherwise it
             // would keep firing into a closed form.
-            MainForm.Instance.AccountChanged += this.OnAccountChanged;
+            MainForm.Instance.GuiTimerTick6Elapsed += this.OnAccountChanged;
             this.ThemeChanged();
             this.ApplyLocalizedTexts();
         }
@@ -48,7 +52,7 @@ namespace Screens
         /// </summary>
         static ExerciseOptionForm()
         {
-            Core2.AppContext.AppSession().AccountData.EnsureInitialized().BeginListen(new Core2.AccountChangedHandler(TradeDataExerciseStatusReceived));
+            ((TradeHistory.PositionOrderCache)Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache).OptionExerciseChanged += new TradeHistory.PositionEventHandler(TradeDataExerciseStatusReceived);
         }
         /// <summary>
         /// Shows the window modelessly and returns at once. Each call opens a new window, even for
@@ -68,9 +72,9 @@ namespace Screens
         }
         public void ApplyLocalizedTexts()
         {
-            this.Text = Resources.Localizer.GetString("screen.exerciseOption.Header");
-            this.m_exerciseButton.Text = Resources.Localizer.GetString("screen.exerciseOption.Exercise");
-            this.m_cancelButton.Text = Resources.Localizer.GetString("screen.closePosition.cancel");
+            this.Text = Charting.Localization2.Translate("screen.exerciseOption.Header");
+            this.m_exerciseButton.Text = Charting.Localization2.Translate("screen.exerciseOption.Exercise");
+            this.m_cancelButton.Text = Charting.Localization2.Translate("screen.closePosition.cancel");
         }
         /// <summary>
         /// Works on a copied list, so changes to Application.OpenForms during the loop cannot break
@@ -90,7 +94,7 @@ namespace Screens
         protected override void OnClosed(EventArgs e)
         {
             this.m_positionInfoPanel.Paint -= this.PositionInfoPanelOnPaint;
-            MainForm.Instance.AccountChanged -= this.OnAccountChanged;
+            MainForm.Instance.GuiTimerTick6Elapsed -= this.OnAccountChanged;
 
             this.m_accountChanger.Dispose();
             base.OnClosed(e);
@@ -100,8 +104,8 @@ namespace Screens
         {
             // The position is captured before Close, and the request is sent on a thread-pool
             // thread. The window closes without waiting; the outcome arrives later through
-            // HandleExerciseResponse and the static status handler.
-            Task.Run(() => SubmitExercise(this.m_position, Connection.ExerciseRequestStatus.Pending));
+            // OrderActions.DispatchClosedPositionNotice and the static status handler.
+            Task.Run(() => SubmitExercise(this.m_position, Connections.ExerciseStatus.Pending));
             this.Close();
         }
 
@@ -116,9 +120,9 @@ namespace Screens
         private void OnAccountChanged()
         {
             ValidationResult status = this.m_accountChanger.Validate();
-            if (this.m_exerciseButton.Enabled != status.m_isCanFix)
+            if (this.m_exerciseButton.Enabled != status.IsAllowed)
             {
-                this.m_exerciseButton.SetEnabilityByIsAllowed(status.m_isCanFix, status.GetNotCanFixReason());
+                this.m_exerciseButton.SetEnabilityByIsAllowed(status.IsAllowed, status.Message);
                 this.Invalidate();
             }
         }
@@ -144,13 +148,13 @@ namespace Screens
         /// Static and public, and also called off the UI thread, so it must not touch any form
         /// state.
         /// </summary>
-        public static void SubmitExercise(IPosition position, Connection.ExerciseRequestStatus requestStatus)
+        public static void SubmitExercise(IPosition position, Connections.ExerciseStatus requestStatus)
         {
-            ClosePositionMessage message = PositionMessages.ClosePositionFactory.Create(position, PlacedFrom.ExerciseScreen);
+            ClosePositionMessage message = MessageFactories.ClosePositionOrderFactory.Create(position, PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
             IClosePositionFields fields = message;
             // The callback is set before sending, so a fast response still finds its handler.
-            fields.ResponseCallback = new Connection.CloseCallback(OrderEligibility.HandleExerciseResponse);
-            position.GetAccount().GetConnection().SendExerciseRequest(message, requestStatus);
+            fields.Venue = new Connections.ResultCallback(OrderActions.DispatchClosedPositionNotice);
+            position.GetAccount().DataCache.ConnectionManager.SendPositionExercise(message, requestStatus);
         }
         /// <summary>
         /// Receives status changes for every position, not just the one this window shows.
@@ -165,13 +169,13 @@ namespace Screens
                 return;
             }
 
-            // Only the Fixed status produces a notice; all other statuses are ignored.
-            if (position.GetExerciseStatus() == OptionExerciseStatus.Fixed)
+            // Only the Exercised status produces a notice; all other statuses are ignored.
+            if (position.ExerciseStatus == OptionExerciseStatus.Exercised)
             {
-                string header = Resources.Localizer.GetString("screen.exerciseOption.ReceivedStatusHeader");
+                string header = Charting.Localization2.Translate("screen.exerciseOption.ReceivedStatusHeader");
                 OrderEntry2.AdvancedMessageBox.ShowWithFocus(
                     string.Format(
-                        Resources.Localizer.GetString("screen.exerciseOption.ReceivedStatusMessage"),
+                        Charting.Localization2.Translate("screen.exerciseOption.ReceivedStatusMessage"),
                         position.GetId(),
                         position.GetInstrument() is null ? string.Empty : position.GetInstrument().ToString()
                         ),

@@ -227,9 +227,13 @@ namespace Connections {
     /// </summary>
     public delegate void ConnectionMessageHandler(object sender, System.Collections.Hashtable message);
 
+    /// <summary>
+    /// What an option position's exercise request asks: Pending, the exercise; RequestedExercise, the cancel of
+    /// the exercise requested before.
+    /// </summary>
     public enum ExerciseStatus {
-        Phase0 = 0,
-        Phase1 = 1
+        Pending = 0,
+        RequestedExercise = 1
     }
 
     /// <summary>

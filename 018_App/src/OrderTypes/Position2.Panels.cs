@@ -25,8 +25,8 @@ namespace OrderTypes
 		/// <summary>The instrument's numeric security id (its tradable id read as a number; 0 when it is not one).</summary>
 		public long SecurityId() => long.TryParse(Instrument?.TradableId, out long id) ? id : 0;
 
-		/// <summary>The amount can be exercised: a whole number of contracts above 0.</summary>
-		public bool CheckAmount() => Amount > 0 && Amount == Math.Floor(Amount);
+		/// <summary>The amount cannot be exercised: it is not a whole number of contracts above 0.</summary>
+		public bool CheckAmount() => !(Amount > 0 && Amount == Math.Floor(Amount));
 
 		public string FormattedShortName() => global::Trading.Orders.CachedInstrument.FormatName(Instrument?.ShortName);
 

@@ -159,9 +159,10 @@ namespace App.Decoders {
             if (fieldSet.HasField(fields.ProductType)) {
                 position.ProductType = (ProductType)fieldSet.GetByte(fields.ProductType);
             }
+            // The protocol's bytes are signed: the status none (Empty, -1) comes as 0xFF.
             byte? exerciseStatus = fieldSet.GetNullableByte(fields.FieldOptionExerciseStatus);
             position.OptionExerciseStatus = exerciseStatus.HasValue
-                ? (com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus)exerciseStatus.Value
+                ? (com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus)(sbyte)exerciseStatus.Value
                 : (com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus?)null;
             byte? corporateAction = fieldSet.GetNullableByte(fields.FieldCorpActionType);
             position.CorporateActionType = corporateAction.HasValue

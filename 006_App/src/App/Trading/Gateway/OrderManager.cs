@@ -175,6 +175,19 @@ namespace App.Trading.Gateway
         }
 
         /// <summary>
+        /// The exercise of an option position, or the cancel of its exercise (478): the position, its account and
+        /// the request's status.
+        /// </summary>
+        public OrderResult ExercisePosition(global::Connections.PositionStatusMessage message)
+        {
+            PositionExerciseRequest request = new PositionExerciseRequest();
+            request.SetAccountId(AccountId(message.Account));
+            request.SetPositionId(message.PositionId);
+            request.SetExerciseStatus((byte)message.Status);
+            return Send(request, null, null);
+        }
+
+        /// <summary>
         /// The rollback of a position (65): the position, its account and its instrument.
         /// </summary>
         public OrderResult RollbackPosition(DefaultSideOrderMessage message)

@@ -194,7 +194,8 @@ namespace App.Trading.Gateway
             // the alert requests go to it as its alert messages, and a portfolio statistics request
             // goes to this stream's server on a connection of its own; a dividends range request
             // waits for the server's dividends, a new portfolio model request for the created model; a
-            // model's removal and a metadata message (the portfolio's account groups) are sent as they are.
+            // model's removal and a metadata message (the portfolio's account groups) are sent as they are; an
+            // option position's exercise (or its cancel) goes as the order requests go, waiting for the answer.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -213,6 +214,8 @@ namespace App.Trading.Gateway
                 TalnoNor.Messages.CancelPortfolioModelMessage.ProcessCancelPortfolioModel(this, removeModelRequest);
             else if (message is global::Connections.OutputEnvelope metadataRequest)
                 TalnoNor.Messages.MetadataControlMessage.HandleMetadataControl(this, metadataRequest);
+            else if (message is global::Connections.PositionStatusMessage exerciseRequest)
+                exerciseRequest.Details = orderManager.ExercisePosition(exerciseRequest);
             else
                 DispatchRequest(message);
         }

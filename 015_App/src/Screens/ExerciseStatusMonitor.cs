@@ -1,0 +1,29 @@
+using System;
+
+namespace Screens
+{
+	/// <summary>
+	/// Whether the exercise of one option position may be sent now (the program's exercise check,
+	/// TradeAllowance.CheckPositionExercise), asked again on each account change while the exercise
+	/// screen is open.
+	/// </summary>
+	public class ExerciseStatusMonitor : IDisposable
+	{
+		private IPosition m_position;
+
+		public ExerciseStatusMonitor(IPosition position)
+		{
+			this.m_position = position;
+		}
+
+		public ValidationResult Validate()
+		{
+			return TradeHistory.TradeAllowance.CheckPositionExercise(this.m_position, false);
+		}
+
+		public void Dispose()
+		{
+			this.m_position = null;
+		}
+	}
+}
