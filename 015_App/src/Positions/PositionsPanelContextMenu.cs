@@ -23,6 +23,7 @@ using PositionRow = Accounts.PositionRow;
 using IPositionBase = OrderTypes.PositionBase;
 using AccountFilter = TradeHistory.AccountFilter;
 using QuickSltpManagerForm = App.Trading.Ui.QuickSltpManagerForm;
+using ExerciseRequestType = Connections.ExerciseStatus;
 
 namespace Positions
 {
@@ -89,8 +90,8 @@ namespace Positions
             showToolBarMenuItem.Checked = ShowToolBar;
             showZeroPositionsMenuItem.Checked = ShowZeroPositions;
             showToolBarMenuItem.Available = ToolbarAllowed;
-            abandonMenuItem.Available = CanAbandonPositions(selectedPositions);
-            exerciseMenuItem.Available = CanExercisePositions(selectedPositions);
+            cancelExerciseOptionMenuItem.Available = CanAbandonPositions(selectedPositions);
+            exerciseOptionMenuItem.Available = CanExercisePositions(selectedPositions);
             // An empty selection hides this item. Otherwise every selected position must pass the
             // position filter.
             closeSelectedMenuItem.Available = selectedPositions.Count > 0 && selectedPositions.All((IPosition pos) => AccountFilterEvaluator.EvaluatePosition(pos).IsAllowed);
@@ -320,7 +321,7 @@ namespace Positions
         private void ShowPositionDetailsClick(object sender, EventArgs e)
         {
             IPosition position = GetSelectedPositions().FirstOrDefault();
-            PositionActions.ShowDetails(this, position);
+            ExerciseOptionForm.OpenFor(this, position);
         }
 
         private void CancelExerciseClick(object sender, EventArgs e)
@@ -340,7 +341,7 @@ namespace Positions
                 // does not wait for it to finish.
                 Task.Run(delegate
                 {
-                    PositionActions.SendExerciseRequest(position, ExerciseRequestType.RequestedExercise);
+                    ExerciseOptionForm.SubmitExercise(position, ExerciseRequestType.RequestedExercise);
                 });
             }
         }
