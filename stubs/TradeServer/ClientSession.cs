@@ -560,8 +560,8 @@ namespace TradeServer
             "FUNCTION_ACC_PERF",
             // The chart's cluster and market profile styles, built from the trades it streams and its trade history.
             "FUNCTION_CHART_CLUSTER", "FUNCTION_CHART_MARKET_PROFILE",
-            // The chart's volume profile and VWAP, worked out by the chart from the same bars and trades.
-            "FUNCTION_CHART_VOLUME_PROFILE", "FUNCTION_CHART_VWAP",
+            // The chart's volume profile, VWAP and volume dots, worked out by the chart from the same bars and trades.
+            "FUNCTION_CHART_VOLUME_PROFILE", "FUNCTION_CHART_VWAP", "FUNCTION_CHART_VOLUME_DOTS",
             // Price alerts, kept by the server.
             "FUNCTION_ALERTS",
             // The portfolio manager's accounts and models, with the statistics worked out from the account.

@@ -23,7 +23,7 @@ namespace Charting
 				this.isDataSupported = (value == null || (value.Interval.GetLength() == 0 && value.GetLength() == 0));
 				if (this.Visible && this.isDataSupported)
 				{
-					this.calculator.SetData(value);
+					this.calculator.Chart = value;
 				}
 			}
 		}
@@ -43,10 +43,10 @@ namespace Charting
 				// reloads the current bars.
 				if (this.Visible && this.isDataSupported)
 				{
-					this.calculator.SetData(this.barData);
+					this.calculator.Chart = this.barData;
 					return;
 				}
-				this.calculator.SetData(null);
+				this.calculator.Chart = null;
 			}
 		}
 
@@ -61,7 +61,7 @@ namespace Charting
 			this.buyBrush = new SolidBrush(Color.Empty);
 			this.sellBrush = new SolidBrush(Color.Empty);
 			this.chart = advancedChart;
-			this.calculator = new VolumeDotCalculator();
+			this.calculator = new Trading.Orders.VolumeDotsIndicator();
 			// Runs through the property setter so the chart flag starts off and the calculator
 			// holds no data.
 			this.Visible = false;
@@ -72,40 +72,40 @@ namespace Charting
 		{
 			// Nothing is drawn while the calculator is still working, so dots from half-finished
 			// results never appear.
-			if (!this.Visible || this.calculator.IsCalculating || !this.isDataSupported)
+			if (!this.Visible || this.calculator.IsProcessing || !this.isDataSupported)
 			{
 				return;
 			}
 			// Screen X values on this axis are DateTime ticks, which gives the visible time span.
 			DateTime from = new DateTime((long)window.DrawingInfo.PixelToTime(window.ChartArea.Left));
 			DateTime to = new DateTime((long)window.DrawingInfo.PixelToTime(window.ChartArea.Right));
-			VolumeDot hoveredDot = null;
+			Trading.Orders.VolumeBar hoveredDot = null;
 			Rectangle hoveredRectangle = Rectangle.Empty;
-			List<VolumeDot> dots = this.calculator.GetDots();
-			if (this.calculator.GetCurrentDot() != null)
+			List<Trading.Orders.VolumeBar> dots = this.calculator.Bars;
+			if (this.calculator.CurrentBar != null)
 			{
 				// The dot still being built is appended so the latest level shows before it is
 				// complete.
-				dots.Add(this.calculator.GetCurrentDot());
+				dots.Add(this.calculator.CurrentBar);
 			}
-			foreach (VolumeDot current in dots)
+			foreach (Trading.Orders.VolumeBar current in dots)
 			{
-				if (current.GetVolume() >= (double)this.minDisplayedVolume)
+				if (current.TotalVolume >= (double)this.minDisplayedVolume)
 				{
-					if (current.GetTime() >= from && current.GetTime() <= to)
+					if (current.StartTime >= from && current.StartTime <= to)
 					{
-						int size = this.GetDotSize((double)current.GetVolume());
+						int size = this.GetDotSize((double)current.TotalVolume);
 						if (size != 0)
 						{
 							int halfSize = size / 2;
-							bool isSingleTick = current.GetTime() == current.GetLastTime();
+							bool isSingleTick = current.StartTime == current.LastTradeTime;
 							// A dot with a single tick is shifted back by one tick so it is placed
 							// just before its time rather than exactly on it.
-							int x = (int)window.DrawingInfo.TimeToPixel((decimal)(current.GetTime().Ticks - (long)(isSingleTick ? 1 : 0)), null) - halfSize;
-							int y = (int)window.DrawingInfo.PriceToValue(current.GetPrice()) - halfSize;
+							int x = (int)window.DrawingInfo.TimeToPixel((decimal)(current.StartTime.Ticks - (long)(isSingleTick ? 1 : 0)), null) - halfSize;
+							int y = (int)window.DrawingInfo.PriceToValue(current.Vwap) - halfSize;
 							Rectangle rectangle = new Rectangle(x, y, size, size);
 							bool isHovered = rectangle.Contains(this.mouseLocation);
-							this.DrawDot(gr, window, rectangle, current.GetBuyVolume(), current.GetSellVolume(), isHovered);
+							this.DrawDot(gr, window, rectangle, current.BuyVolume, current.SellVolume, isHovered);
 							if (isHovered)
 							{
 								hoveredDot = current;
@@ -120,14 +120,14 @@ namespace Charting
 			if (hoveredDot != null)
 			{
 				this.tooltipRectangle = hoveredRectangle;
-				DateTime dateTime = Utils.minLocal(hoveredDot.GetLastTime().Ticks, AppHost.AppContext.Instance.DateCache.DCache, AppHost.AppContext.Instance.GetSettings().GetTimeZone(), AppHost.AppContext.Instance.GetSettings().GetDaylightSaving());
+				DateTime dateTime = Utils.minLocal(hoveredDot.LastTradeTime.Ticks, AppHost.AppContext.Instance.DateCache.DCache, AppHost.AppContext.Instance.GetSettings().GetTimeZone(), AppHost.AppContext.Instance.GetSettings().GetDaylightSaving());
 				this.tooltipText = string.Format("{0}{1}{2} {3}@{4}", new object[]
 				{
 					dateTime,
 					Environment.NewLine,
 					this.volumeText,
-					hoveredDot.GetVolume(),
-					this.calculator.GetInstrument().formatPrice(hoveredDot.GetPrice(), true)
+					hoveredDot.TotalVolume,
+					this.calculator.Instrument.formatPrice(hoveredDot.Vwap, true)
 				});
 			}
 		}
@@ -157,7 +157,7 @@ namespace Charting
 
 		public override void Dispose()
 		{
-			this.calculator.SetData(null);
+			this.calculator.Chart = null;
 			base.Dispose();
 		}
 
@@ -166,7 +166,7 @@ namespace Charting
 			// Maps volume linearly between the calculator's min and max to 10–100 px before
 			// scaling; for example, min 0, max 200 and volume 100 give ratio 0.5, so 55 px at
 			// scale 1.
-			double ratio = (currentValue - this.calculator.GetMinVolume()) / (this.calculator.GetMaxVolume() - this.calculator.GetMinVolume());
+			double ratio = (currentValue - this.calculator.MinBarVolume) / (this.calculator.MaxBarVolume - this.calculator.MinBarVolume);
 			return (int)((10.0 + 90.0 * ratio) * this.scaleFactor);
 		}
 
@@ -292,6 +292,7 @@ namespace Charting
         #region Fields
 
         protected internal Charting3.ChartHost barData;
+        protected internal Trading.Orders.VolumeDotsIndicator calculator;
         protected internal SolidBrush buyBrush;
         protected internal SolidBrush buyHoverBrush;
         protected internal AdvancedChartControl chart;

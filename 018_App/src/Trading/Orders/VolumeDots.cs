@@ -11,6 +11,19 @@ namespace Trading.Orders
 	using System.Linq;
 	using System.Threading;
 	using System.Threading.Tasks;
+	using ChartSeries = Charting3.ChartHost;
+	using PriceInterval = Charting3.BaseInterval;
+	using TradingInstrument = Trading.Orders.IInstrument;
+	using MarketDataSource = TradeHistory.QuoteCache;
+	using OrderProperty = ChartStyles.PropertyItem;
+	using PropertyEditorKind = ChartStyles.PropertyEditorKind;
+	using IInfoBarSource = Charting.ActionBase;
+	using Localizer = Charting.Localization2;
+	using DataProvider = Trading.Scheduling.IVwapProvider;
+	using VwapPoint = MarketData.VwapPoint;
+	using VwapSettings = MarketData.VwapSettings;
+	using VwapStatus = MarketData.Priority;
+	using VwapUpdate = MarketData.OperationResult;
 	
 	public class VolumeBar
 	{
@@ -219,9 +232,9 @@ namespace Trading.Orders
 				this.chart = null;
 			}
 			this.Reset();
-			// The indicator attaches only to charts whose Period.Kind and ChartKind are both 0.
+			// The indicator attaches only to charts whose Period and ChartDataType are both 0.
 			// For any other chart it stays reset and unsubscribed.
-			if (newChart != null && newChart.Period.Kind == 0 && newChart.ChartKind == 0)
+			if (newChart != null && newChart.Period == 0 && newChart.ChartDataType == 0)
 			{
 				this.chart = newChart;
 				this.Instrument = this.chart.GetInstrument();
@@ -255,12 +268,12 @@ namespace Trading.Orders
 			{
 				return;
 			}
-			MarketDataSource dataSource = this.chart.DataSource;
+			MarketDataSource dataSource = this.chart.Quotes;
 			if (dataSource == null)
 			{
 				return;
 			}
-			dataSource.SubscribeListener(this.chart.Symbol, this, InstrumentEvent.Trades, SubscriptionMode.Default, true);
+			dataSource.SubscribeListener(this.chart.InstrumentDescription, this, InstrumentEvent.Trades, SubscriptionMode.Default);
 		}
 		
 		private void Unsubscribe()
@@ -269,12 +282,12 @@ namespace Trading.Orders
 			{
 				return;
 			}
-			MarketDataSource dataSource = this.chart.DataSource;
+			MarketDataSource dataSource = this.chart.Quotes;
 			if (dataSource == null)
 			{
 				return;
 			}
-			dataSource.UnsubscribeListener(this.chart.Symbol, this, InstrumentEvent.Trades, SubscriptionMode.Default);
+			dataSource.UnsubscribeListener(this.chart.InstrumentDescription, this, InstrumentEvent.Trades, SubscriptionMode.Default);
 		}
 		
 		private void StartLoading()
@@ -304,7 +317,7 @@ namespace Trading.Orders
 				for (int index = 0; index < this.chart.Count; index++)
 				{
 					PriceInterval interval = this.chart.GetInterval(index);
-					double price = (interval.GetData(0) + interval.GetData(1)) / 2.0;
+					double price = (interval.Values[0] + interval.Values[1]) / 2.0;
 					double volume = interval.Volume;
 					bool? isBuy = default(bool?);
 					// In tick-count mode each interval counts as volume 1, and its side is
@@ -316,7 +329,7 @@ namespace Trading.Orders
 						if (index > 0)
 						{
 							PriceInterval previousInterval = this.chart.GetInterval(index - 1);
-							double previousPrice = (previousInterval.GetData(0) + previousInterval.GetData(1)) / 2.0;
+							double previousPrice = (previousInterval.Values[0] + previousInterval.Values[1]) / 2.0;
 							if (price > previousPrice)
 							{
 								isBuy = new bool?(true);
@@ -490,8 +503,8 @@ namespace Trading.Orders
 				int order = 10;
 				OrderProperty property = new OrderProperty("VolumeDots.AggregationSchemes", (int)this.Settings.AggregationScheme, 185, "property.VolumeDots")
 				{
-					Order = order++,
-					Precision = 0,
+					PropertyOrder = order++,
+					DecimalPlaces = 0,
 					Items = new object[]
 					{
 						new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.Translate("property.VolumeDots.AggregationSchemes.None"), 3),
@@ -499,38 +512,38 @@ namespace Trading.Orders
 						new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.Translate("property.VolumeDots.AggregationSchemes.ByVolume"), 1),
 						new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.Translate("property.VolumeDots.AggregationSchemes.ByPrice"), 2)
 					},
-					DependentProperties = new System.Collections.Generic.List<string>
+					LinkedProperties = new System.Collections.Generic.List<string>
 					{
 						"VolumeDots.TimeRange",
 						"VolumeDots.MaxVolume"
 					},
-					EditorKind = PropertyEditorKind.RefreshOnChange
+					RefreshMode = PropertyEditorKind.HideandShowProps
 				};
 				arrayList.Add(property);
 				property = new OrderProperty("VolumeDots.TimeRange", (int)this.Settings.TimeRange.TotalMinutes, 0, "property.VolumeDots")
 				{
-					Minimum = 0.0,
-					Order = order++,
-					VisibleForValues = new int[1],
-					EditorKind = PropertyEditorKind.RefreshOnChange,
+					MinValue = 0.0,
+					PropertyOrder = order++,
+					CompareValue = new int[1],
+					RefreshMode = PropertyEditorKind.HideandShowProps,
 					IsVisible = (this.Settings.AggregationScheme == com.TalnoNor.Trading.cache.CalculationType.ByTime)
 				};
 				arrayList.Add(property);
 				property = new OrderProperty("VolumeDots.MaxVolume", this.Settings.MaxVolume, 0, "property.VolumeDots")
 				{
-					Minimum = 0.0,
-					Order = order++,
-					VisibleForValues = new int[]
+					MinValue = 0.0,
+					PropertyOrder = order++,
+					CompareValue = new int[]
 					{
 						1
 					},
-					EditorKind = PropertyEditorKind.RefreshOnChange,
+					RefreshMode = PropertyEditorKind.HideandShowProps,
 					IsVisible = (this.Settings.AggregationScheme == com.TalnoNor.Trading.cache.CalculationType.ByVolume)
 				};
 				arrayList.Add(property);
 				property = new OrderProperty("property.VolumeDots.IgnoreAuctionTrades", this.Settings.IgnoreAuctionTrades, 4, "property.VolumeDots")
 				{
-					Order = order++,
+					PropertyOrder = order++,
 					Tooltip = Localizer.Translate("property.VolumeDots.IgnoreAuctionTrades.Tooltip")
 				};
 				arrayList.Add(property);
@@ -624,27 +637,27 @@ namespace Trading.Orders
 			{
 				this.seriesList.Add(current);
 			}
-			this.SetStatus(VwapStatus.NotCalculated, "");
+			this.SetStatus(VwapStatus.Low, "");
 			this.pendingQuotes = new System.Collections.Generic.Queue<com.TalnoNor.Trading.message.QuoteMessage>();
 			this.cancellationSource = new System.Threading.CancellationTokenSource();
 		}
 		
 		public VwapPoint GetVwapAt(long ticks)
 		{
-			// Requests past the last received data are clamped to LastDataTime, so the newest
+			// Requests past the last received data are clamped to LastUpdate, so the newest
 			// point is returned.
-			if (ticks > this.dataProvider.LastDataTime.Ticks)
+			if (ticks > this.dataProvider.LastUpdate.Ticks)
 			{
-				ticks = this.dataProvider.LastDataTime.Ticks;
+				ticks = this.dataProvider.LastUpdate.Ticks;
 			}
 			return this.FindSeries(ticks)?.GetPointAt(ticks);
 		}
 		
 		public VwapPoint GetVwapInRange(long leftTimeTicks, long rightTimeTicks)
 		{
-			if (rightTimeTicks > this.dataProvider.LastDataTime.Ticks)
+			if (rightTimeTicks > this.dataProvider.LastUpdate.Ticks)
 			{
-				rightTimeTicks = this.dataProvider.LastDataTime.Ticks;
+				rightTimeTicks = this.dataProvider.LastUpdate.Ticks;
 			}
 			VwapPoint point = this.FindSeries(rightTimeTicks)?.GetPointAt(rightTimeTicks);
 			if (point == null)
@@ -664,9 +677,9 @@ namespace Trading.Orders
 		
 		private void CreateSeries()
 		{
-			bool useCustomPeriod = this.settings.UseCustomPeriod && this.settings.CustomPeriod != null;
-			long leftBorder = VwapSeries.GetLeftBorder(this.settings, useCustomPeriod ? this.settings.CustomPeriod.StartTime : this.dataProvider.LastDataTime, useCustomPeriod);
-			long endTicks = useCustomPeriod ? this.settings.CustomPeriod.EndTime.Ticks : this.dataProvider.LastDataTime.Ticks;
+			bool useCustomPeriod = this.settings.UseVolumeHistory && this.settings.HistorySettings != null;
+			long leftBorder = VwapSeries.GetLeftBorder(this.settings, useCustomPeriod ? this.settings.HistorySettings.From : this.dataProvider.LastUpdate, useCustomPeriod);
+			long endTicks = useCustomPeriod ? this.settings.HistorySettings.To.Ticks : this.dataProvider.LastUpdate.Ticks;
 			while (leftBorder < endTicks)
 			{
 				VwapSeries series = VwapSeries.Create(this.settings.Clone(), this.dataProvider, leftBorder);
@@ -689,19 +702,19 @@ namespace Trading.Orders
 					List<VwapSeries> calculated = new List<VwapSeries>();
 					try
 					{
-						this.SetStatus(VwapStatus.Calculating, "");
+						this.SetStatus(VwapStatus.Normal, "");
 						this.Subscribe();
-						System.DateTime latest = this.dataProvider.LastDataTime;
+						System.DateTime latest = this.dataProvider.LastUpdate;
 						foreach (VwapSeries series in this.seriesList)
 						{
 							// Series are assumed to be ordered by left border, so the first series
 							// starting at or after the latest data ends the loop.
-							if (series.Bounds.LeftTicks >= latest.Ticks)
+							if (series.Bounds.From >= latest.Ticks)
 							{
 								break;
 							}
 							System.Threading.CancellationToken token = this.cancellationSource.Token;
-							List<PriceInterval> intervals = this.dataProvider.LoadIntervals(this.settings, series.Bounds, latest, token);
+							List<PriceInterval> intervals = this.dataProvider.GetVwapQuotes(this.settings, series.Bounds, latest, token);
 							series.Calculate(intervals, latest, token);
 							calculated.Add(series);
 							if (this.cancellationSource.IsCancellationRequested)
@@ -726,7 +739,7 @@ namespace Trading.Orders
 							{
 								message = NoDataMessageKey;
 							}
-							this.SetStatus(VwapStatus.Calculated, message);
+							this.SetStatus(VwapStatus.High, message);
 						}
 					}
 				}
@@ -758,7 +771,7 @@ namespace Trading.Orders
 		
 		public void newQuote(com.TalnoNor.Trading.message.QuoteMessage message)
 		{
-			if (this.status == VwapStatus.Calculating || this.pendingQuotes.Count > 0)
+			if (this.status == VwapStatus.Normal || this.pendingQuotes.Count > 0)
 			{
 				this.pendingQuotes.Enqueue(message);
 				return;
@@ -771,26 +784,26 @@ namespace Trading.Orders
 			VwapPoint point = this.FindSeries(message.cTime.Ticks)?.AddQuote(message);
 			if (point != null)
 			{
-				this.status = VwapStatus.Updated;
+				this.status = VwapStatus.Critical;
 				this.renderer?.UpdateVWAP(new VwapUpdate(this.status, point));
 			}
 		}
 		
 		private void Subscribe()
 		{
-			if (this.settings.DataSource != null)
+			if (this.settings.Instrument != null)
 			{
-				InstrumentEvent bTypeToSubscribe = ((this.settings.CustomPeriod != null) ? this.settings.CustomPeriod.HistoryType : this.settings.DataSource.DefaultChartHistoryType) == 4 ? InstrumentEvent.Trades : InstrumentEvent.HistoricalBidAsk;
-				this.settings.DataSource.SubscribeListener(this, bTypeToSubscribe, SubscriptionMode.Default, true);
+				InstrumentEvent bTypeToSubscribe = ((this.settings.HistorySettings != null) ? this.settings.HistorySettings.Step : this.settings.Instrument.DefaultChartHistoryType) == 4 ? InstrumentEvent.Trades : InstrumentEvent.Quotes;
+				this.settings.Instrument.SubscribeListener(this, bTypeToSubscribe, SubscriptionMode.Default, true);
 			}
 		}
 		
 		private void Unsubscribe()
 		{
-			if (this.settings.DataSource != null)
+			if (this.settings.Instrument != null)
 			{
-				InstrumentEvent bTypeToSubscribe = ((this.settings.CustomPeriod != null) ? this.settings.CustomPeriod.HistoryType : this.settings.DataSource.DefaultChartHistoryType) == 4 ? InstrumentEvent.Trades : InstrumentEvent.HistoricalBidAsk;
-				this.settings.DataSource.UnsubscribeListener(this, bTypeToSubscribe, SubscriptionMode.Default);
+				InstrumentEvent bTypeToSubscribe = ((this.settings.HistorySettings != null) ? this.settings.HistorySettings.Step : this.settings.Instrument.DefaultChartHistoryType) == 4 ? InstrumentEvent.Trades : InstrumentEvent.Quotes;
+				this.settings.Instrument.UnsubscribeListener(this, bTypeToSubscribe, SubscriptionMode.Default);
 			}
 		}
 		
@@ -804,7 +817,7 @@ namespace Trading.Orders
 			}
 			// Queued quotes are applied before status changes to Calculated. Changing status first
 			// would let newQuote process fresh quotes ahead of older queued ones.
-			if (status == VwapStatus.Calculated)
+			if (status == VwapStatus.High)
 			{
 				this.FlushPendingQuotes();
 			}
