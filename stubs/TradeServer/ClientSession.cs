@@ -662,7 +662,7 @@ namespace TradeServer
                     quote.SetDateTime(f.Date, time);
                     Send(quote);
 
-                    // Every fourth step also trades, at the mid.
+                    // Every fourth step also trades, at the mid, bought or sold as the mid moved.
                     if (step % 4 == 0)
                     {
                         FieldSet trade = TradingAccount.Message(103, -1);
@@ -670,6 +670,7 @@ namespace TradeServer
                         trade.SetInt(f.RouteId, Market.RouteId);
                         trade.SetDouble(f.Price, instrument.Round((bid + ask) / 2));
                         trade.SetDouble(f.Volume, 100000);
+                        trade.SetByte(f.Type, market.TradeSide(instrument, step));
                         trade.SetDateTime(f.Date, time);
                         Send(trade);
                     }
@@ -798,6 +799,7 @@ namespace TradeServer
                 {
                     tick.SetDouble(f.Price, instrument.Round((bid + ask) / 2));
                     tick.SetDouble(f.Volume, 100000);
+                    tick.SetByte(f.Type, market.TradeSide(instrument, step));
                 }
                 else
                 {

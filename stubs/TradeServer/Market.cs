@@ -115,6 +115,15 @@ namespace TradeServer
         }
 
         /// <summary>
+        /// The aggressor side of the trade at a step (trades come every fourth step): 0, bought at the
+        /// ask, when the mid rose since the trade before (or stayed); 1, sold at the bid, when it fell.
+        /// </summary>
+        public byte TradeSide(StandInInstrument instrument, long step)
+        {
+            return (byte)(Mid(instrument, step) >= Mid(instrument, step - 4) ? 0 : 1);
+        }
+
+        /// <summary>
         /// Bars of the walk's bid from one time to another, one per period; each bar samples at most
         /// 64 steps of the walk, so long ranges stay cheap.
         /// </summary>

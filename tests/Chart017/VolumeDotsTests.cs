@@ -20,9 +20,10 @@ namespace Tests.Chart017
         }
 
         /// <summary>
-        /// On the tick chart of EUR/USD's trades with the volume dots shown, the trades the dots take
-        /// from the quote cache (sold at the bid, then bought at the ask a minute later) are grouped into
-        /// one dot a minute, drawn at the trades' price in the sell and the buy colour.
+        /// The volume dots shown on a tick chart of EUR/USD (the chart panel's time-frame request)
+        /// go through its ticks; trades they are handed as the quote cache hands them (sold at the
+        /// bid, then bought at the ask a minute later) are grouped into one dot a minute, drawn in the
+        /// sell and the buy colour.
         /// </summary>
         [Fact]
         public void TradesOfATickChartAreDrawnAsVolumeDots()
@@ -36,12 +37,16 @@ namespace Tests.Chart017
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(Pumped(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 ChartHost minuteBars = chart.CurrentSeries.CashItem;
-                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(0, 4));
-                Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != minuteBars && chart.CurrentSeries.Count > 50), "no trades reached the chart");
+                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(0, -1));
+                Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != minuteBars && chart.CurrentSeries.Count > 50), "no ticks reached the chart");
 
+                // The server's own trades stop here, so the dots hold only the trades below.
+                TradeApplication.Instance.Connections.DisconnectAll();
+                DateTime quiet = DateTime.UtcNow.AddSeconds(1);
+                Pumped(() => DateTime.UtcNow > quiet);
                 chart.MarkerRenderer.Visible = true;
                 Trading.Orders.VolumeDotsIndicator dots = chart.MarkerRenderer.calculator;
-                Assert.True(Pumped(() => dots.Chart == chart.CurrentSeries.CashItem && !dots.IsProcessing), "the volume dots did not go through the chart's trades");
+                Assert.True(Pumped(() => dots.Chart == chart.CurrentSeries.CashItem && !dots.IsProcessing), "the volume dots did not go through the chart's ticks");
                 ChartHost trades = chart.CurrentSeries.CashItem;
                 Charting3.BaseInterval last = trades.GetInterval(trades.Count - 1);
                 double price = last.Values[0];
