@@ -565,8 +565,8 @@ namespace TradeServer
             "FUNCTION_ACC_PERF",
             // The chart's cluster and market profile styles, built from the trades it streams and its trade history.
             "FUNCTION_CHART_CLUSTER", "FUNCTION_CHART_MARKET_PROFILE",
-            // The chart's volume profile and VWAP, worked out by the chart from the same bars and trades.
-            "FUNCTION_CHART_VOLUME_PROFILE", "FUNCTION_CHART_VWAP",
+            // The chart's volume profile, VWAP and volume dots, worked out by the chart from the same bars and trades.
+            "FUNCTION_CHART_VOLUME_PROFILE", "FUNCTION_CHART_VWAP", "FUNCTION_CHART_VOLUME_DOTS",
             // Price alerts, kept by the server.
             "FUNCTION_ALERTS",
             // The portfolio manager's accounts and models, with the statistics worked out from the account.
@@ -667,7 +667,7 @@ namespace TradeServer
                     quote.SetDateTime(f.Date, time);
                     Send(quote);
 
-                    // Every fourth step also trades, at the mid.
+                    // Every fourth step also trades, at the mid, bought or sold as the mid moved.
                     if (step % 4 == 0)
                     {
                         FieldSet trade = TradingAccount.Message(103, -1);
@@ -675,6 +675,7 @@ namespace TradeServer
                         trade.SetInt(f.RouteId, Market.RouteId);
                         trade.SetDouble(f.Price, instrument.Round((bid + ask) / 2));
                         trade.SetDouble(f.Volume, 100000);
+                        trade.SetByte(f.Type, market.TradeSide(instrument, step));
                         trade.SetDateTime(f.Date, time);
                         Send(trade);
                     }
@@ -803,6 +804,7 @@ namespace TradeServer
                 {
                     tick.SetDouble(f.Price, instrument.Round((bid + ask) / 2));
                     tick.SetDouble(f.Volume, 100000);
+                    tick.SetByte(f.Type, market.TradeSide(instrument, step));
                 }
                 else
                 {
