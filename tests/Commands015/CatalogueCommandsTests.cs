@@ -381,7 +381,10 @@ namespace Tests.Commands015
             Console.SetOut(output);
             try
             {
-                Optimization.ModuleBuilder.CompileModules(new System.Collections.Generic.List<string> { broken }, work);
+                // On a worker thread, with no synchronization context, as RREB.exe /compile runs it before any window: on the
+                // test's thread the build's steps go through xunit's context, and one still ending when the test returns makes
+                // xunit run the later tests on a pool thread, away from the thread their windows and timers were made on.
+                System.Threading.Tasks.Task.Run(() => Optimization.ModuleBuilder.CompileModules(new System.Collections.Generic.List<string> { broken }, work)).GetAwaiter().GetResult();
             }
             finally
             {
