@@ -170,6 +170,8 @@ namespace Tests.Backtest015
             Action restoreSettings = Tests.ScriptAgent013.AgentRoundTripTests.LogInForAgents(server);
             int[] agentsBefore = Tests.ScriptAgent013.AgentRoundTripTests.RunningAgents();
             bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            // The run leaves the terminal in the optimization mode (the trade caches keep no fills), as the back tester sets it.
+            bool optimizing = com.TalnoNor.Trading.util.Utils.IsOptimizing;
             com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
             System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
             System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
@@ -247,6 +249,7 @@ namespace Tests.Backtest015
                 BuilderManager.Instance.Runner.WalkForward.OptimizationCompleted -= onOptimized;
                 BuilderManager.Instance.Runner.WalkForward.BacktestingCompleted -= onRetested;
                 com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                com.TalnoNor.Trading.util.Utils.IsOptimizing = optimizing;
                 RssManagement.AppContext.Instance.SetActiveItem(null);
                 RssManagement.AppContext.Instance.BuildMode = RssManagement.BuildMode.Default;
                 panel?.Dispose();
