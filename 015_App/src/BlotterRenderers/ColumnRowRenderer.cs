@@ -5,6 +5,10 @@ using Accounts;
 using Core2;
 using Instruments2;
 using TableColumns;
+using ColumnKind = WatchlistColumns.ColumnKind;
+using SearchInstrumentType = Positions.SearchInstrumentType;
+using SymbolEntry = Trading.Orders.SymbolInfoBarItem;
+using SymbolsInfoBarItem = Trading.Orders.SymbolInfoBarGroup;
 
 namespace BlotterRenderers
 {
@@ -22,9 +26,9 @@ namespace BlotterRenderers
 		: base(data)
 		{
 			infoSetts = settings;
-			tableItem = new WatchlistItem(data.Symbol, Core2.AppContext.AppSession().GetSettings());
+			tableItem = new WatchlistItem(data.Instrument, Core2.AppContext.Instance.GetSettings());
 			// The watchlist row is resolved once here and used for all labels afterwards.
-			tableItem.ResolveInstrument(ResolveMode.Full);
+			tableItem.ResolveInstrument(SearchInstrumentType.BY_DESCR);
 		}
 
 		public override void Draw(Graphics gr)
@@ -42,17 +46,17 @@ namespace BlotterRenderers
 			// Sizes were stored in the same order by UpdateSize: name first, then one per selected
 			// column.
 			num2 += itemDataSizes[num++];
-			foreach (int current in infoSetts.SelectedColumns())
+			foreach (int current in infoSetts.AdditionalParams)
 			{
 				string text = tableItem.getColumnLabel(current, out value);
 				num2 += 10;
 				Brush brush;
 				switch ((ColumnKind)current)
 				{
-				case ColumnKind.Volume:
+				case ColumnKind.field_last:
 					brush = valueBrush;
 					break;
-				case ColumnKind.ChangePercent:
+				case ColumnKind.Panel_Watchlist_Change_Pr:
 					// The percent sign is added only when drawing, so measured width excludes it
 					// and the text may exceed its slot.
 					text += "%";
@@ -72,10 +76,10 @@ namespace BlotterRenderers
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			labelBrush = AppContext2.Current2().ThemeColors.Brushes.HeaderTextBrush();
-			valueBrush = AppContext2.Current2().ThemeColors.Brushes.NeutralValueBrush();
-			highlightBrush = AppContext2.Current2().ThemeColors.Brushes.NegativeValueBrush();
-			accountSummaryGreenValueBrush = AppContext2.Current2().ThemeColors.Brushes.PositiveValueBrush();
+			labelBrush = AppContext2.Current2().ThemeColors.Brushes.SymbolNameBrush;
+			valueBrush = AppContext2.Current2().ThemeColors.Brushes.SymbolLastPriceBrush;
+			highlightBrush = AppContext2.Current2().ThemeColors.Brushes.SymbolNegativeChangeBrush;
+			accountSummaryGreenValueBrush = AppContext2.Current2().ThemeColors.Brushes.SymbolPositiveChangeBrush;
 		}
 
 		public override void UpdateSize(Graphics gr)
@@ -84,7 +88,7 @@ namespace BlotterRenderers
 			object value;
 			string text = tableItem.getColumnLabel(0, out value);
 			itemDataSizes.Add((int)gr.MeasureString(text.ToString(), labelFont, fSize, format).Width);
-			foreach (int current in infoSetts.SelectedColumns())
+			foreach (int current in infoSetts.AdditionalParams)
 			{
 				string text2 = tableItem.getColumnLabel(current, out value);
 				itemDataSizes.Add((int)gr.MeasureString(text2.ToString(), secondaryValueFont, fSize, format).Width);

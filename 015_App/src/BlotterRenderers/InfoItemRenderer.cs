@@ -2,8 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using Accounts;
+using AccountInfoBarGroup = Trading.Orders.AccountInfoBarGroup;
+using AccountInfoBarItem = Trading.Orders.AccountInfoBarItem;
 using ClockInfoBarGroup = Trading.Orders.ClockInfoBarGroup;
 using ClockInfoBarItem = Trading.Orders.ClockInfoBarItem;
+using SymbolInfoBarGroup = Trading.Orders.SymbolInfoBarGroup;
+using SymbolInfoBarItem = Trading.Orders.SymbolInfoBarItem;
 using InfoBarItem = Trading.Orders.InfoBarGroup;
 
 namespace BlotterRenderers
@@ -33,42 +38,72 @@ namespace BlotterRenderers
         }
 
         /// <summary>
-        /// The renderer of one settings group: the clock group draws a clock per selected time zone. The
-        /// account and symbol groups have no renderer this build can draw (their renderers are the other
-        /// info bar rendering's, which does not compile), so they give null.
+        /// The renderer of one settings group, laying out one entry renderer per shown entry: the clock group
+        /// a caption and time per selected time zone, the symbol group a symbol with the group's columns per
+        /// symbol, the account group the chosen values of each of its accounts (the default account when it
+        /// names none) in its asset (the account's default asset when it names none).
         /// </summary>
         public static InfoItemRenderer CreateRenderer(InfoBarItem settings)
         {
             if (settings is ClockInfoBarGroup clocks)
             {
-                return new ClockGroupRenderer(clocks);
+                return new GroupRenderer<ClockInfoBarItem>(clocks, clocks.Items.OfType<ClockInfoBarItem>().Where(i => i.Selected)
+                    .Select(i => (DataRenderer<ClockInfoBarItem>)new TimedTextRenderer(i)));
+            }
+            if (settings is SymbolInfoBarGroup symbols)
+            {
+                return new GroupRenderer<SymbolInfoBarItem>(symbols, symbols.Items.OfType<SymbolInfoBarItem>().Where(i => i.Instrument != null)
+                    .Select(i => (DataRenderer<SymbolInfoBarItem>)new ColumnRowRenderer(i, symbols)));
+            }
+            if (settings is AccountInfoBarGroup accounts)
+            {
+                List<AccountInfoBarItem> values = accounts.Items.OfType<AccountInfoBarItem>().ToList();
+                List<string> logins = accounts.Accounts != null && accounts.Accounts.Count > 0
+                    ? accounts.Accounts
+                    : new List<string> { com.TalnoNor.Trading.util.Utils.CurrentAccountLogin };
+                List<AccountRow> rows = new List<AccountRow>();
+                List<DataRenderer<AccountRow>> renderers = new List<DataRenderer<AccountRow>>();
+                foreach (string login in logins)
+                {
+                    com.TalnoNor.Trading.cache.Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccountByLogin(login);
+                    if (account == null || values.Count == 0)
+                    {
+                        continue;
+                    }
+                    com.TalnoNor.Trading.cache.AssetBalance balance = (accounts.Asset != null ? account.GetAssetBalanceByName(accounts.Asset) : null) ?? account.assetBalanceDefault;
+                    AccountRow row = new AccountRow(account, Core2.AppContext.Instance.GetSettings(), balance, balance.Asset);
+                    rows.Add(row);
+                    renderers.Add(new SelectedItemsRenderer(row, values, logins.Count > 1));
+                }
+                return new GroupRenderer<AccountRow>(accounts, renderers, rows);
             }
             return null;
         }
 
-        /// <summary>The clocks of the clock group's selected time zones, side by side, each the info bar's clock.</summary>
-        private sealed class ClockGroupRenderer : InfoItemRenderer
+        /// <summary>The entries of one group side by side, each drawn by its entry renderer.</summary>
+        private sealed class GroupRenderer<TData> : InfoItemRenderer
         {
             private const int Gap = 2;
 
-            private readonly ClockInfoBarGroup group;
+            private readonly InfoBarItem group;
 
-            private readonly List<InfoBarRenderers.ClockRenderer> clocks = new List<InfoBarRenderers.ClockRenderer>();
+            private readonly List<DataRenderer<TData>> entries;
 
-            public ClockGroupRenderer(ClockInfoBarGroup group)
+            /// <summary>What the group made for its entries to show (the account rows), disposed with it.</summary>
+            private readonly IEnumerable<IDisposable> owned;
+
+            public GroupRenderer(InfoBarItem group, IEnumerable<DataRenderer<TData>> entries, IEnumerable<IDisposable> owned = null)
             {
                 this.group = group;
-                foreach (ClockInfoBarItem item in group.Items.OfType<ClockInfoBarItem>().Where(i => i.Selected))
-                {
-                    clocks.Add(new InfoBarRenderers.ClockRenderer(item));
-                }
+                this.entries = entries.ToList();
+                this.owned = owned ?? Enumerable.Empty<IDisposable>();
             }
 
             public override int ItemWidth
             {
                 get
                 {
-                    if (!group.Visible || clocks.Count == 0)
+                    if (!group.Visible || entries.Count == 0)
                     {
                         return 0;
                     }
@@ -79,31 +114,43 @@ namespace BlotterRenderers
 
             public override void Draw(Graphics gr)
             {
-                foreach (InfoBarRenderers.ClockRenderer clock in clocks)
+                foreach (DataRenderer<TData> entry in entries)
                 {
-                    clock.Draw(gr);
+                    entry.Draw(gr);
                 }
             }
 
             public override void ThemeChanged()
             {
-                foreach (InfoBarRenderers.ClockRenderer clock in clocks)
+                foreach (DataRenderer<TData> entry in entries)
                 {
-                    clock.ThemeChanged();
+                    entry.ThemeChanged();
                 }
             }
 
             public override void UpdateSize(Graphics gr)
             {
                 int x = Bounds.X;
-                foreach (InfoBarRenderers.ClockRenderer clock in clocks)
+                foreach (DataRenderer<TData> entry in entries)
                 {
-                    clock.Bounds = new Rectangle(x, Bounds.Y, 0, Bounds.Height);
-                    clock.UpdateSize(gr);
-                    x += clock.Bounds.Width + Gap;
+                    entry.Bounds = new Rectangle(x, Bounds.Y, 0, Bounds.Height);
+                    entry.UpdateSize(gr);
+                    x += entry.Bounds.Width + Gap;
                 }
-                int width = clocks.Count == 0 ? 0 : x - Bounds.X - Gap;
+                int width = entries.Count == 0 ? 0 : x - Bounds.X - Gap;
                 Bounds = new Rectangle(Bounds.X, Bounds.Y, width, Bounds.Height);
+            }
+
+            public override void Dispose()
+            {
+                foreach (DataRenderer<TData> entry in entries)
+                {
+                    (entry as IDisposable)?.Dispose();
+                }
+                foreach (IDisposable item in owned)
+                {
+                    item.Dispose();
+                }
             }
         }
     }

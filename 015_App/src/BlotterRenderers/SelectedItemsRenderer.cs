@@ -4,6 +4,8 @@ using Accounts;
 using App.Panels;
 using Core2;
 using Instruments2;
+using InfoBarEntry = Trading.Orders.InfoBarItem;
+using InfoBarValue = Trading.Orders.AccountInfoBarItem;
 
 namespace BlotterRenderers
 {
@@ -25,7 +27,7 @@ namespace BlotterRenderers
 			List<string> source = AccountDetailsPanel.GetVisibleItemKeys(data, false);
 			foreach (InfoBarValue current in selectedIndexes)
 			{
-				if (source.Contains(current.GetKey()))
+				if (source.Contains(current.HeaderKey))
 				{
 					list.Add(current);
 				}
@@ -58,10 +60,10 @@ namespace BlotterRenderers
 			for (int i = 0; i < itemTags.Count; i++)
 			{
 				InfoBarValue tag = itemTags[i];
-				gr.DrawString(((InfoBarEntry)tag).GetTitle(), labelFont, labelBrush, (float)num, 12f, format);
+				gr.DrawString(((InfoBarEntry)tag).DisplayText, labelFont, labelBrush, (float)num, 12f, format);
 				num += itemDataSizes[num2++];
 				num += 10;
-				gr.DrawString(itemData.GetLabelByHeader(tag.GetKey()), valueFont, valueBrush, (float)num, 11f, format);
+				gr.DrawString(itemData.GetLabelByHeader(tag.HeaderKey), valueFont, valueBrush, (float)num, 11f, format);
 				num += itemDataSizes[num2++];
 				// No separator follows the last pair.
 				if (i < itemTags.Count - 1)
@@ -83,12 +85,12 @@ namespace BlotterRenderers
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			labelBrush = AppContext2.Current2().ThemeColors.Brushes.SummaryLabelBrush();
-			valueBrush = AppContext2.Current2().ThemeColors.Brushes.SummaryValueBrush();
-			highlightBrush = AppContext2.Current2().ThemeColors.Brushes.AccountBrush();
+			labelBrush = AppContext2.Current2().ThemeColors.Brushes.AccountItemLabelBrush;
+			valueBrush = AppContext2.Current2().ThemeColors.Brushes.AccountItemValueBrush;
+			highlightBrush = AppContext2.Current2().ThemeColors.Brushes.AccountNameBrush;
 			// Replaces the base secondary font so the login uses the value font.
-			secondaryValueFont = AppContext2.Current2().Fonts().ValueFont();
-			accountSummaryDelimiterPen = AppContext2.Current2().ThemeColors.Brushes.DelimiterPen();
+			secondaryValueFont = AppContext2.Current2().GetFonts().GetValueFont();
+			accountSummaryDelimiterPen = AppContext2.Current2().ThemeColors.Brushes.AccountItemSeparatorPen;
 			// Width is forced to 1 because the layout adds the pen width to each separator's
 			// space.
 			accountSummaryDelimiterPen.Width = 1f;
@@ -113,10 +115,10 @@ namespace BlotterRenderers
 				// Advances match AppendDelimiter: 10 before the line, and 10 plus pen width after.
 				num += ((i == 0) ? 0 : 10);
 				InfoBarValue tag = itemTags[i];
-				int num2 = (int)gr.MeasureString(((InfoBarEntry)tag).GetTitle(), labelFont, fSize, format).Width;
+				int num2 = (int)gr.MeasureString(((InfoBarEntry)tag).DisplayText, labelFont, fSize, format).Width;
 				itemDataSizes.Add(num2);
 				num += num2 + 10;
-				num2 = (int)gr.MeasureString(itemData.GetLabelByHeader(tag.GetKey()), valueFont, fSize, format).Width;
+				num2 = (int)gr.MeasureString(itemData.GetLabelByHeader(tag.HeaderKey), valueFont, fSize, format).Width;
 				itemDataSizes.Add(num2);
 				num += num2;
 				num += ((i == itemTags.Count - 1) ? 0 : (10 + (int)accountSummaryDelimiterPen.Width));
