@@ -29,6 +29,8 @@ namespace BlotterRenderers
 			tableItem = new WatchlistItem(data.Instrument, Core2.AppContext.Instance.GetSettings());
 			// The watchlist row is resolved once here and used for all labels afterwards.
 			tableItem.ResolveInstrument(SearchInstrumentType.BY_DESCR);
+			// Shown on the bar from the start, so the row takes the instrument's quotes as a shown table row does.
+			tableItem.IsDisplayed = true;
 		}
 
 		public override void Draw(Graphics gr)
