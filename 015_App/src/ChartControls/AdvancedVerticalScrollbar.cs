@@ -50,7 +50,7 @@ namespace ChartControls
         /// <summary>
         /// Ссылка на класс, где хранится информация о свойстве.
         /// </summary>
-        private Resources.PenSettings settings;
+        private ChartStyles.LineStyle settings;
 
         /// <summary>
         /// Null means the default second-column x of 228 is used.
@@ -70,7 +70,7 @@ namespace ChartControls
         /// <summary>
         /// Класс для хранения значения этого контрола.
         /// </summary>
-        public Resources.PenSettings Style
+        public ChartStyles.LineStyle Style
         {
             get => settings;
             set
@@ -103,8 +103,8 @@ namespace ChartControls
         /// <summary>
         /// Конструктор.
         /// </summary>
-        public AdvancedVerticalScrollbar(Resources.PenSettings colorStyleWidth,
-            PropertyItem prop)
+        public AdvancedVerticalScrollbar(ChartStyles.LineStyle colorStyleWidth,
+            AppPaths.ConnectionField prop)
         {
             colorButton = new ColorButton();
 
@@ -117,15 +117,15 @@ namespace ChartControls
             guid = GuidFactory.NewGuid();
             InitializeComponent();
             // An empty or null caption falls back to the localized property name.
-            if (!string.IsNullOrEmpty(prop.GetCaption()))
-                checkBox.Text = prop.GetCaption();
+            if (!string.IsNullOrEmpty(prop.LocalizedName))
+                checkBox.Text = prop.LocalizedName;
             else
                 checkBox.Text =
-                    Resources.Localizer.GetString(prop.GetName());
+                    Charting.Localization2.Translate(prop.Name);
             // The label copies the checkbox caption. That caption is the property's own caption
             // when one is set, and otherwise the localized property name.
             label.Text = checkBox.Text;
-            label.Font = Core2.AppContext2.Current2().GetSettings().GetDefaultFont();
+            label.Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
             label.TextAlign = ContentAlignment.MiddleLeft;
             label.AutoSize = false;
             checkBox.AutoSize = false;
@@ -138,15 +138,15 @@ namespace ChartControls
             {
                 // The shared ComboBoxHelper.Styles is replaced with the styles for this pen's
                 // StyleKind. The list items are taken from its Values.
-                Bindings2.ComboBoxHelper.Styles = Bindings2.ComboBoxHelper.GetStyles(colorStyleWidth.StyleKind);
-                object[] sizes = new object[Bindings2.ComboBoxHelper.Styles.Names.Length];
+                ControlLayout.UiHelper.ChartStyleSettings = ControlLayout.UiHelper.CreateChartStyleSettings(colorStyleWidth.StyleKind);
+                object[] sizes = new object[ControlLayout.UiHelper.ChartStyleSettings.Names.Length];
                 // DropDownList stops the user from typing free text, so SelectedItem is always one
                 // of the added values.
                 StyleComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
                 StyleComboBox.MinDropDownWidth = 148;
-                for (int counter = 0; counter < Bindings2.ComboBoxHelper.Styles.Names.Length; counter++)
-                    sizes[counter] = Bindings2.ComboBoxHelper.Styles.Values[counter];
-                StyleComboBox.DrawItem += Core2.ChartHostRegistry.DrawStyleItem;
+                for (int counter = 0; counter < ControlLayout.UiHelper.ChartStyleSettings.Names.Length; counter++)
+                    sizes[counter] = ControlLayout.UiHelper.ChartStyleSettings.Indices[counter];
+                StyleComboBox.DrawItem += App.Binding.NativeGdi.DrawStyleItem;
                 StyleComboBox.SelectedIndexChanged += ComboBoxSelectedIndexChanged;
                 StyleComboBox.Items.AddRange(sizes);
             }
@@ -157,18 +157,18 @@ namespace ChartControls
                 // are offered. Otherwise the values are sorted with duplicates removed, for
                 // example {5, 1, 5, 3} becomes [1, 3, 5].
                 List<int> listSizes =
-                    prop.AllowedValues == null ||
-                    prop.AllowedValues.Length == 1 &&
-                    prop.AllowedValues[0] is
+                    prop.Items == null ||
+                    prop.Items.Length == 1 &&
+                    prop.Items[0] is
                         Resources.DefaultValuesMarker
                         ? (from n in Enumerable.Range(1, 10) select n).ToList()
-                        : (from n in prop.AllowedValues.Cast<int>()
+                        : (from n in prop.Items.Cast<int>()
                             orderby n
                             select n).Distinct().ToList();
 
                 WidthComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
                 WidthComboBox.MinDropDownWidth = 120;
-                WidthComboBox.DrawItem += TableItems.AdvancedLayoutHelper.DrawWidthItem;
+                WidthComboBox.DrawItem += App.Binding.PropertiesForm.DrawComboItem;
                 WidthComboBox.Items.AddRange(listSizes);
                 // Style is assigned only after both lists are filled, because ApplySettings
                 // selects entries by index and by IndexOf. The style list's SelectedIndexChanged
@@ -187,7 +187,7 @@ namespace ChartControls
 
             if (colorButton.Visible)
             {
-                colorButton.SelectedColorChanged += ColorButtonColorChanged;
+                colorButton.ColorChanged += ColorButtonColorChanged;
             }
 
             Dock = DockStyle.Fill;
@@ -203,7 +203,7 @@ namespace ChartControls
             Controls.Add(StyleComboBox);
             Controls.Add(label);
 
-            if (colorStyleWidth.HasCheckBox)
+            if (colorStyleWidth.ShowCheckBox)
             {
                 Controls.Add(checkBox);
                 // This runs the handler once, so Style.IsEnabled and the enabled state of the
@@ -339,22 +339,22 @@ namespace ChartControls
             {
                 StyleComboBox.Visible = false;
             }
-            else if (settings.DashStyle == 1)
+            else if (settings.Style == 1)
                 StyleComboBox.SelectedIndex = StyleComboBox.Items.IndexOf(3);
             else
-                StyleComboBox.SelectedIndex = StyleComboBox.Items.IndexOf(settings.DashStyle);
+                StyleComboBox.SelectedIndex = StyleComboBox.Items.IndexOf(settings.Style);
 
             if (settings.HideWidth)
                 WidthComboBox.Visible = false;
             else
                 WidthComboBox.SelectedIndex = settings.Width - 1;
-            if (settings.HasCheckBox)
+            if (settings.ShowCheckBox)
             {
-                checkBox.Checked = settings.IsEnabled;
+                checkBox.Checked = settings.Checked;
             }
             // The layout is picked from the combination of visible editors. The first matching
             // branch wins, so the three-editor case is checked before the pairs.
-            if (settings.HasCheckBox)
+            if (settings.ShowCheckBox)
             {
                 if (StyleComboBox.Visible && WidthComboBox.Visible && colorButton.Visible)
                     layout = PenEditorLayout.CheckStyleWidthColor;
@@ -397,7 +397,7 @@ namespace ChartControls
         /// </summary>
         private void CheckBoxCheckedChanged(object sender, EventArgs e)
         {
-            Style.IsEnabled = checkBox.Checked;
+            Style.Checked = checkBox.Checked;
             SetControlsEnabled(checkBox.Checked);
             // ValueChanged is raised only while the checkbox is visible. The enabled state and
             // Style.IsEnabled are updated either way.
@@ -426,7 +426,7 @@ namespace ChartControls
             // key, parsed as an int. Any other item is expected to be the int value itself,
             // because of the cast below.
             foreach (DictionaryEntry x in
-                Resources.PenStyleNames.Table)
+                Charting.ChartToolLabels.ToolStyles)
             {
                 if ((string)x.Value == a.ToString())
                 {
@@ -440,7 +440,7 @@ namespace ChartControls
             if ((AdvancedComboBox)sender == WidthComboBox)
                 Style.Width = (int)a;
             else
-                Style.DashStyle = (int)a;
+                Style.Style = (int)a;
             OnValueChanged();
         }
 

@@ -12,7 +12,7 @@ namespace ChartStyles
     {
         public Color Color { get => lineColor; set => lineColor = value; }
         public int Style { get => dashStyle; set => dashStyle = value; }
-        public int Width { get => base.width; set => base.width = value; }
+        public int Width { get => width; set => width = value; }
 
         /// <summary>
         /// The editor offers a transparency slider for the colour.
@@ -25,14 +25,20 @@ namespace ChartStyles
         public bool fill;
 
         /// <summary>
-        /// The editor lets the dash style be changed.
+        /// The editor hides the dash style (a fill colour has none).
         /// </summary>
-        public bool changeLineDash;
+        public bool HideStyle;
 
         /// <summary>
-        /// The editor lets the width be changed.
+        /// The editor hides the width (a ray's style and a fill colour have none).
         /// </summary>
-        public new bool width;
+        public bool HideWidth;
+
+        /// <summary>
+        /// The editor's style list offers all the chart's line styles (UiHelper.CreateChartStyleSettings(true)), not
+        /// only the dash styles.
+        /// </summary>
+        public bool StyleKind;
 
         /// <summary>
         /// The editor lets the colour be changed.
@@ -87,9 +93,8 @@ namespace ChartStyles
         public float StyleWidth { get { return Width; } set { Width = (int)value; } }
         public bool ShowOuterLines { get; set; }
 
-        /// <summary>The editor hides the colour or the width (a ray's style sets only the dash).</summary>
+        /// <summary>The editor hides the colour (a ray's style sets only the dash).</summary>
         public bool HideColor { get { return !UseColor; } set { UseColor = !value; } }
-        public bool HideWidth { get { return !width; } set { width = !value; } }
         /// <summary>The scalper's pen settings: a pen shown as a child of its group (no check box of its own), and a pen whose switch applies as soon as it changes (held; nothing reads them yet).</summary>
         public bool _convertForeignWhenChild { get; set; }
         public bool _convertForeignOnChange { get; set; }

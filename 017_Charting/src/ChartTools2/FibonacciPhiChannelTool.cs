@@ -64,13 +64,13 @@ namespace ChartTools2
                 properties.Add(new PropertyItem("property.Left ray", RayMode == RayDirection.Left || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 3 });
                 properties.Add(new PropertyItem("property.Right ray", RayMode == RayDirection.Right || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 4 });
 
-                // Only the style and thickness are edited, so the colour is left empty. callBack
+                // Only the style is edited, so the colour is left empty. callBack
                 // keeps only .Style.
                 properties.Add(new PropertyItem("property.Ray style", new LineStyle(Color.Empty,
                     RayStyle, 1)
                 {
-                    changeLineDash = true,
-                    width = true
+                    HideColor = true,
+                    HideWidth = true
                 }, 187, "property.appearance")
                 {
                     PropertyOrder = 5

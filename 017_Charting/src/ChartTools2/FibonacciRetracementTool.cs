@@ -92,13 +92,13 @@ namespace ChartTools2
                 properties.Add(new PropertyItem("property.Left ray", RayMode == RayDirection.Left || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 10 });
                 properties.Add(new PropertyItem("property.Right ray", RayMode == RayDirection.Right || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 11 });
 
-                // The colour is Color.Empty because only the line style and thickness are edited
+                // The colour is Color.Empty because only the line style is edited
                 // here. callBack takes only .Style from it.
                 properties.Add(new PropertyItem("property.Ray style", new LineStyle(Color.Empty,
                     RayStyle, 1)
                 {
-                    changeLineDash = true,
-                    width = true
+                    HideColor = true,
+                    HideWidth = true
                 }, 187, "property.appearance")
                 {
                     PropertyOrder = 12

@@ -72,7 +72,7 @@ namespace ChartTools2 {
                 props.Add(new PropertyItem("property.Left ray", rayType == RayDirection.RayLeft || rayType == RayDirection.Ray, 4, "property.appearance") {PropertyOrder = 2});
                 props.Add(new PropertyItem("property.Right ray", rayType == RayDirection.RayRight || rayType == RayDirection.Ray, 4, "property.appearance") {PropertyOrder = 3});
                 props.Add(new PropertyItem("property.Ray style", new LineStyle(Color.Empty, rayStyle, 1) {
-                    changeLineDash = true, width = true
+                    HideColor = true, HideWidth = true
                 }, 187, "property.appearance") {PropertyOrder = 4});
 
                 props.Add(new PropertyItem("property.chart.tools.fibretr.font", font, 26, "property.appearance") {PropertyOrder = 32});

@@ -44,7 +44,7 @@ using MultiSelectBox = AccountLookup.AccountLookup2;
 using InstrumentSelectorMode = AccountLookup.InstrumentSelectorMode;
 using InstrumentsChangedHandler = AccountLookup.InstrumentsChangedHandler;
 using IInstrumentCache = Charting.IInstrumentProvider;
-using ActionSettings = Charting.PenStyle;
+using ActionSettings = ChartStyles.LineStyle;
 using OrderParamTable = Instruments2.OrderParameters;
 using GridModel = App.Binding.ISettingsTableModel;
 using AccountValue = Screens.AccountListValue;
@@ -517,8 +517,8 @@ namespace App.Binding
 				break;
 			}
 			case 187:
-				control = new ActionHost((ActionSettings)obj, prop);
-				((ActionHost)control).ValueChanged += new EventHandler(HandleAtggChanged);
+				control = new ChartControls.AdvancedVerticalScrollbar((ActionSettings)obj, prop);
+				((ChartControls.AdvancedVerticalScrollbar)control).ValueChanged += new EventHandler(HandleAtggChanged);
 				break;
 			case 193:
 				control = new AijlEditor(prop);

@@ -33,7 +33,6 @@ using MultiSelectBox = AccountLookup.AccountLookup2;
 using InstrumentSelectorMode = AccountLookup.InstrumentSelectorMode;
 using InstrumentsChangedHandler = AccountLookup.InstrumentsChangedHandler;
 using IInstrumentCache = Charting.IInstrumentProvider;
-using ActionHost = bj.ActionHost;
 using ColorEditor2 = OrderEntry2.ColorButton;
 using DrawItemHelper = AdvancedControls.CustomDrawEventArgs;
 
@@ -945,13 +944,13 @@ namespace App.Binding
 
         private static void HandleAtggChanged(object sender, EventArgs e)
         {
-            ActionHost control = sender as ActionHost;
+            ChartControls.AdvancedVerticalScrollbar control = sender as ChartControls.AdvancedVerticalScrollbar;
             if (control == null || !(control.Tag is BindingRelation))
             {
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.ActionValue);
+            relation.Field.SetValue(control.Style);
             RaiseRelation(relation);
         }
 

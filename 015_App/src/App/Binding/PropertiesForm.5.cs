@@ -177,7 +177,7 @@ namespace App.Binding {
                             int val2 = settings.OffsetY == null || settings.LabelPosition == ControlLayout.LayoutMode.Aligned
                                 ? settings.GetValueX(num, 0)
                                 : settings.OffsetY.Value;
-                            ((bj.ActionHost)c).LabelOffset = val2 - 2;
+                            ((ChartControls.AdvancedVerticalScrollbar)c).Offset = val2 - 2;
                             scrollablePanel.GetControls().Add(c);
                         }
                         else if (tDefinit.TypeCode == 188) {
