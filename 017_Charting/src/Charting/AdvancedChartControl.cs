@@ -638,7 +638,7 @@ namespace Charting
             // through the ChartID setter's walk over ChartToolManager instances.
             this.SignalRenderer = new ChartToolManager(this.ChartID, 0, this, this.AppContext, placementHandler);
             this.MainWindow2 = new ChartWindow(priceScale, this.SignalRenderer, secondPriceScale);
-            this.MainWindow2.Converter = new IPeriodLimited(this.MainWindow2, null);
+            this.MainWindow2.Converter = new CoordinateConverter(this.MainWindow2, null);
             priceScale.Window = this.MainWindow2;
             secondPriceScale.Window = this.MainWindow2;
             this.TrackCursorRenderer = new DrawingToolBar(this);
@@ -753,7 +753,7 @@ namespace Charting
             ChartWindow window = new ChartWindow(priceScale, toolsLayer, secondPriceScale);
             // The converter is bound to the current main series. ApplyCashItem replaces it when a
             // new series arrives.
-            window.Converter = new IPeriodLimited(window, this.CurrentSeriesRenderer.Series as ChartSeries2);
+            window.Converter = new CoordinateConverter(window, this.CurrentSeriesRenderer.Series as ChartSeries2);
             window.Container = this.WindowsContainer;
             // The handler goes in at index 1, right after what the ChartWindow constructor put
             // first, so placement is handled before the window's own renderers.
@@ -1673,7 +1673,7 @@ namespace Charting
             this.FillVolumeProfile.Series = newSeries;
             this.VolumeRenderer.CashSeries = newSeries;
             this.MiniChartRenderer.PreviewRenderer.Series = previewSeries;
-            this.MiniChartRenderer.PreviewWindow.Converter = new IPeriodLimited(this.MiniChartRenderer.PreviewWindow, previewSeries);
+            this.MiniChartRenderer.PreviewWindow.Converter = new CoordinateConverter(this.MiniChartRenderer.PreviewWindow, previewSeries);
             this.TimeLabelRenderer.Series = newSeries;
             // newCashItem is dereferenced here without a null check, even though the load path can
             // pass null.
@@ -1686,7 +1686,7 @@ namespace Charting
             // old series.
             foreach (ChartWindow window in this.WindowsContainer.Windows2)
             {
-                window.Converter = new IPeriodLimited(window, newSeries);
+                window.Converter = new CoordinateConverter(window, newSeries);
                 BarStatisticsIndicator statistics = window.FindRendererOfType<BarStatisticsIndicator>();
                 if (statistics != null)
                 {
@@ -2836,7 +2836,7 @@ namespace Charting
                 int numOfDecimalsToRoundTo = 2;
                 double stepSize = 0.01;
                 // The custom amount's decimals and step follow the instrument's volume precision.
-                PointerDrawer.GetVolumePrecision(this.CurrentAccount, this.CurrentInstrument, out numOfDecimalsToRoundTo, out stepSize, Utils.DefaultVolumeStep);
+                ChartDrawingUtils.GetPrecisionAndIncrement(this.CurrentInstrument, out numOfDecimalsToRoundTo, out stepSize, Utils.DefaultVolumeStep);
                 item = new PropertyItem("property.Volume.UseTicksData", this.ScaleSettings.UseTicksData, 4, AppHost.AppContext.Instance.Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
                 item.LinkedProperties = new List<string>
                 {

@@ -1537,7 +1537,7 @@ namespace Charting
 
             // schemeBrush is one shared instance recoloured on every call, so the result is only
             // valid until the next call.
-            this.schemeBrush.SetColor(PointerDrawer.GetClusterColorByPower(maxVol, buyVol, delta, backColor, 51));
+            this.schemeBrush.SetColor(ChartDrawingUtils.ColorWithScaledAlpha(maxVol, buyVol, delta, backColor, 51));
 
             return this.schemeBrush;
         }
@@ -2236,7 +2236,7 @@ namespace Charting
                     int scale = 2;
                     double step = 0.01;
 
-                    PointerDrawer.GetVolumePrecision(this.advancedChart.CurrentAccount, this.advancedChart.CurrentInstrument, out scale, out step, Utils.SimpleChart);
+                    ChartDrawingUtils.GetPrecisionAndIncrement(this.advancedChart.CurrentInstrument, out scale, out step, Utils.SimpleChart);
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.FilterValue", this.settings.FilterValue, 1, type);
                     obj.CategoryType = 3;

@@ -2,7 +2,7 @@ namespace Charting
 {
     public partial class CoordinateConverter : ICoordinateMapper
     {
-        public CoordinateConverter(ChartWindow ww, CashItemSeries series)
+        public CoordinateConverter(ChartWindow ww, ChartSeries2 series)
         {
             window = ww;
             this.series = series;
@@ -20,7 +20,7 @@ namespace Charting
 
             var rectangle = window.ChartArea;
             double lastBarX = window.LastVisibleBar - (rectangle.X + rectangle.Width - x) / window.BarWidth + 1;
-            return series.GetTimeAt(lastBarX);
+            return series.IndexToTime(lastBarX);
         }
 
         /// <summary>
@@ -30,9 +30,9 @@ namespace Charting
         /// </summary>
         public double PriceToPixel(double y)
         {
-            if (window.PriceScale == 0)
+            if (window.YScale == 0)
                 return 0;
-            return (window.IsInverted ? window.ChartArea.Top + y : window.ChartArea.Bottom - y) / window.PriceScale + window.MinPrice;
+            return (window.IsInverted ? window.ChartArea.Top + y : window.ChartArea.Bottom - y) / window.YScale + window.MinPrice;
         }
 
         public double TimeToPixel(decimal timeX, RenderSettings settings = null)
@@ -40,7 +40,7 @@ namespace Charting
             if (series == null)
                 return 0;
 
-            var barIndex = series.GetBarIndex(timeX, settings);
+            var barIndex = series.TimeToIndex(timeX, settings);
             var rectangle = window.ChartArea;
             // Bar LastVisibleBar ends at the right edge of the chart area, so the returned x is
             // the left edge of the bar's slot.
@@ -49,15 +49,14 @@ namespace Charting
 
         /// <summary>
         /// Inverse of PriceToPixel: price to y pixel. Example: Bottom 400, MinPrice 100, scale 2,
-        /// price 150 gives 300.
+        /// price 150 gives 300. A window without a range yet (scale 0, such as a new indicator pane
+        /// in its first frame) puts every price on its bottom edge, inside the window.
         /// </summary>
         public double PriceToValue(double priceY)
         {
-            if (window.PriceScale == 0)
-                return 0;
             return window.IsInverted
-                  ? window.ChartArea.Top + (priceY - window.MinPrice) * window.PriceScale
-                  : window.ChartArea.Bottom - (priceY - window.MinPrice) * window.PriceScale;
+                  ? window.ChartArea.Top + (priceY - window.MinPrice) * window.YScale
+                  : window.ChartArea.Bottom - (priceY - window.MinPrice) * window.YScale;
         }
 
         /// <summary>
@@ -65,17 +64,17 @@ namespace Charting
         /// </summary>
         public double PriceToPercent(double priceY, int bottom, int top)
         {
-            if (window.PriceScale == 0)
+            if (window.YScale == 0)
                 return 0;
 
             return window.IsInverted
-                   ? top + (priceY - window.MinPrice) * window.PriceScale
-                   : bottom - (priceY - window.MinPrice) * window.PriceScale;
+                   ? top + (priceY - window.MinPrice) * window.YScale
+                   : bottom - (priceY - window.MinPrice) * window.YScale;
         }
 
         public double TimeToBar(decimal timeX)
         {
-            return series.GetBarIndex(timeX, null);
+            return series.TimeToIndex(timeX, null);
         }
 
         public double BarIndexToPixel(int barIndex)
@@ -87,6 +86,7 @@ namespace Charting
         #region Fields
 
         protected internal ChartWindow window;
+        protected internal ChartSeries2 series;
 
         #endregion
     }

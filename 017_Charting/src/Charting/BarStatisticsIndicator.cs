@@ -540,12 +540,12 @@ namespace Charting
                 case VolumeMode.deltaPercent:
                     value = info == null ? 0 : info.DeltaPercent;
                     break;
-                // The custom amount is passed through PointerDrawer.ConvertAmount before the
+                // The custom amount is passed through ChartDrawingUtils.ConvertLotsValue before the
                 // percentage is taken. The boundary pass in DetermineBoundaries passes the raw
                 // setting instead, so the two can be on different scales.
-                case VolumeMode.customTotalVolumePercent: value = (info == null) ? 0 : info.PercentAbove(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomTotalAmount, false)); break;
-                case VolumeMode.customBuytVolumePercent: value = (info == null) ? 0 : info.BuyPercentAbove(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomBuyAmount, false)); break;
-                case VolumeMode.customSellVolumePercent: value = (info == null) ? 0 : info.SellPercentAbove(PointerDrawer.ConvertAmount(tableSettings, ActiveSeries.Settings.CustomSellAmount, false)); break;
+                case VolumeMode.customTotalVolumePercent: value = (info == null) ? 0 : info.PercentAbove(ChartDrawingUtils.ConvertLotsValue(tableSettings, ActiveSeries.Settings.CustomTotalAmount, false)); break;
+                case VolumeMode.customBuytVolumePercent: value = (info == null) ? 0 : info.BuyPercentAbove(ChartDrawingUtils.ConvertLotsValue(tableSettings, ActiveSeries.Settings.CustomBuyAmount, false)); break;
+                case VolumeMode.customSellVolumePercent: value = (info == null) ? 0 : info.SellPercentAbove(ChartDrawingUtils.ConvertLotsValue(tableSettings, ActiveSeries.Settings.CustomSellAmount, false)); break;
             }
 
             arb.Str = FormatVolume(value, mode, gr, cellWidth);
@@ -790,7 +790,7 @@ namespace Charting
 
                 int decimals = 2;
                 double increment = 0.01;
-                PointerDrawer.GetPrecision(cashSettings.Instrument, tableSettings, out decimals, out increment, Utils.DefaultPrecision);
+                ChartDrawingUtils.GetPrecisionAndIncrement(tableSettings ?? cashSettings.Instrument, out decimals, out increment, Utils.DefaultPrecision);
 
 
                 var visibleProp = new ChartStyles.PropertyItem("property.BarStatistics.Visible", Visible, 4, CatName) { PropertyOrder = 0 };

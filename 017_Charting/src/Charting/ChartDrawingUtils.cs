@@ -7,6 +7,9 @@ using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
 using __n3008c09e64ffbb286ccb09ac;
 using __nace610bb5dc23c8bbc321a66;
+using qt = ChartTools.DrawingTool;
+using LotLimits = Trading.Orders.LotLimits;
+using MarketContext = TradeHistory.TradeApplication;
 
 namespace Charting
 {
@@ -37,15 +40,15 @@ namespace Charting
         {
             // The first panel falls back to the second when it is null; one of the two must be
             // non-null or the next reads fail.
-            ChartPanel wd = window.fey;
+            PriceScaleRenderer2 wd = window.PriceScale;
 
             if (wd == null)
-                wd = window.fez;
+                wd = window.LeftPriceScale;
 
             if (f == null)
-                f = wd.dko.dke;
+                f = wd.Settings.Font;
 
-            int headerPanelHeight = wd.dkv.Height;
+            int headerPanelHeight = wd.CaptionBand.Height;
 
             int lineHeight = f.Height;
 
@@ -61,7 +64,7 @@ namespace Charting
             int HLineHeight = lineHeight / 2;
 
             // An explicit yLocation overrides the scale conversion; -1 means none was given.
-            int LocationY = yLocation != -1 ? yLocation : (int)window.ffb.__n9dd91b6912be1d1c806036ce(yScaleValue);
+            int LocationY = yLocation != -1 ? yLocation : (int)window.Converter.PriceToValue(yScaleValue);
 
             Rectangle wr = wd.Rectangle;
 
@@ -134,12 +137,12 @@ namespace Charting
             // Text needs the fill brush, because its colour comes from the fill colour.
             if (br != null && !String.IsNullOrEmpty(text))
             {
-                Brush textBrush = new SolidBrush(Utils.__nbc48cd6b2e8c8942ac955dce(br.Color, true));
+                Brush textBrush = new SolidBrush(Utils.ToGrayscale(br.Color, true));
 
                 if (sf == null)
-                    sf = __nab77d8ebc33987a95c06b1b8.__n2bcece4afc4fcba0f4f9a764.__n98cdd5eea5dc863d04d7f9dd;
+                    sf = Rendering.StringFormats.Centered;
 
-                if (!__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__n4743aa14774120655797f80f())
+                if (!Localization.Localizer.IsDefaultLanguage())
                     rect.Y -= 1;
 
                 gr.DrawString(
@@ -181,7 +184,7 @@ namespace Charting
             int correctionForY = 0;
             bool? moveLeft = null;
 
-            switch (out_DataCacheTool.gab)
+            switch (out_DataCacheTool.ToolType)
             {
                 case DataCacheToolToolType.Rectangle:
                 case DataCacheToolToolType.Triangle:
@@ -222,36 +225,36 @@ namespace Charting
                     break;
                 case DataCacheToolToolType.VerticalLine:
                 case DataCacheToolToolType.FibonacciTimeZone:
-                    int x = (int)Math.Round(ww.ffb.__na1ffb417eb7ea10b696e3aaf((decimal)out_DataCacheTool.fzc[0][0]));
+                    int x = (int)Math.Round(ww.Converter.TimeToBar((decimal)out_DataCacheTool.Points[0][0]));
 
-                    // The pixel x of the first point picks the direction: right while it is left
-                    // of the window extent, otherwise left if x is above 0. If neither holds, no
-                    // horizontal move is made.
-                    if (x + 1 < ww.fef)
+                    // The bar of the first point picks the direction: right while it is left of
+                    // the window's last bar, otherwise left if it is past bar 0. If neither holds,
+                    // no horizontal move is made.
+                    if (x + 1 < ww.LastBar)
                         moveLeft = true;
                     else if (x > 0)
                         moveLeft = false;
                     break;
             }
 
-            for (int i = 0; i < out_DataCacheTool.fzc.Length; i++)
+            for (int i = 0; i < out_DataCacheTool.Points.Length; i++)
             {
                 if (moveLeft != null)
                 {
                     // Each point goes through screen coordinates and back, so the shift is in
                     // pixels, not in time or price units.
-                    double x_curd = ww.ffb.__n0a1364d157db9006df7e3eb3((decimal)out_DataCacheTool.fzc[i][0], null);
-                    x_curd += (moveLeft.Value) ? ww.feh : -ww.feh;
+                    double x_curd = ww.Converter.TimeToPixel((decimal)out_DataCacheTool.Points[i][0], null);
+                    x_curd += (moveLeft.Value) ? ww.BarWidth : -ww.BarWidth;
 
-                    out_DataCacheTool.fzc[i][0] = (double)ww.ffb.__ncae4bed14142537e6ae4f32f(x_curd);
+                    out_DataCacheTool.Points[i][0] = (double)ww.Converter.PixelToTime(x_curd);
                 }
 
                 // Y is converted to pixels, shifted by the correction, and converted back to
                 // price; a correction of 0 leaves the price as it was.
-                double y_crd = ww.ffb.__n9dd91b6912be1d1c806036ce(out_DataCacheTool.fzc[i][1]);
-                double y_calc = ww.ffb.__ne89285f0cfcbfa7dee87081b(y_crd + correctionForY);
+                double y_crd = ww.Converter.PriceToValue(out_DataCacheTool.Points[i][1]);
+                double y_calc = ww.Converter.PriceToPixel(y_crd + correctionForY);
 
-                out_DataCacheTool.fzc[i][1] = y_calc;
+                out_DataCacheTool.Points[i][1] = y_calc;
             }
         }
 
@@ -321,16 +324,16 @@ namespace Charting
                 return;
             }
 
-            prec = __n29dbbf1d4168615eb342542f.__nc4528914d82a67dda3dc18a4(inst, true, productType);
+            prec = LotLimits.GetRoundedLotAmount(inst, true, productType);
 
-            var lotSettings = MarketContext.__ncd865580ab3b00c93068d711().__n8bcef8ae2f3158f43c5dc967().__n365b0fae023be582c67419ce().__n575e8aeb92cfe27f8a216116(inst);
+            var lotSettings = MarketContext.Instance.Session.AlertSettings.GetInstrumentSettings(inst);
 
             // With no lot settings, the increment comes from the instrument's quantity increment,
             // or 1 if it has no type settings. Otherwise it is the lot-settings value multiplied
             // by LotStep.
             inc = lotSettings == null
-                ? __n29dbbf1d4168615eb342542f.__n57b5d330cd18fe622c59ca6d(inst) * (double)(inst.getInstrumentTypeSttings() != null ? inst.getInstrumentTypeSttings().QtyInc : decimal.One)
-                : (double)((decimal)lotSettings.__nc3d25557c8da5ed5c151b859() * inst.LotStep);
+                ? LotLimits.GetLotStepDouble(inst, productType) * (double)(inst.getInstrumentTypeSettings() != null ? inst.getInstrumentTypeSettings().QtyInc : decimal.One)
+                : (double)((decimal)lotSettings.UserQuantityCoef * inst.LotStep);
         }
         #endregion
     }

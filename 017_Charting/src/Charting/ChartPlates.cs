@@ -718,7 +718,7 @@ namespace Charting {
 				if (zoomStart.IsEmpty || zoomEnd.IsEmpty) {
 					return Rectangle.Empty;
 				}
-				return PointerDrawer.Normalize(new Rectangle(zoomStart.X, zoomStart.Y, zoomEnd.X - zoomStart.X, zoomEnd.Y - zoomStart.Y));
+				return ChartDrawingUtils.NormalizeRect(new Rectangle(zoomStart.X, zoomStart.Y, zoomEnd.X - zoomStart.X, zoomEnd.Y - zoomStart.Y));
 			}
 		}
 

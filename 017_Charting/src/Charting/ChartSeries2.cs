@@ -1801,7 +1801,7 @@ namespace Charting
         private bool CompareProfileCaptionValueWithSettings(Instrument instrument, double sum)
         {
             ComparingSymbols comparingSymbol = Settings.SumProfileCaptionComparingSymbol;
-            double value = PointerDrawer.ConvertAmount(instrument, Settings.SumProfileCaptionValue, false);
+            double value = ChartDrawingUtils.ConvertLotsValue(instrument, Settings.SumProfileCaptionValue, false);
             return Utils.IsValueIsDesiredByComparingSymbols(sum, value, comparingSymbol, -1);
         }
         public double GetVolumeByMode(int index)

@@ -334,8 +334,8 @@ namespace Charting
             par.Pointers.Sort(new PointerComparer());
             foreach (var arrowData in par.Pointers)
             {
-                PointerDrawer.Draw(gr, this, arrowData.Price, arrowData.Text, arrowData.BackColor, arrowData.TextColor, arrowData.BorderColor, arrowData.IsLeftSide,
-                    arrowData.Converter);
+                ChartDrawingUtils.DrawPriceLabel(gr, this, arrowData.Converter != null ? arrowData.Converter.ToScale(arrowData.Price) : arrowData.Price, new SolidBrush(arrowData.BackColor), arrowData.Text,
+                    null, new Pen(arrowData.BorderColor));
             }
             par.Pointers.Clear();
         }

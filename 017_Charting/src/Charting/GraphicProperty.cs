@@ -2,7 +2,7 @@ using com.TalnoNor.Trading.AdvancedChartNamespace;
 using System;
 using System.Drawing;
 using LorbeVik.Cache.Instruments;
-using SeriesPanel = Charting.IPeriodLimited;
+using SeriesPanel = Charting.CoordinateConverter;
 // The overlay's scale is a price scale of its own instrument; its series settings are the chart's
 // series settings (CashItemSettings) made from the chart's model.
 using DataSourceKind = Charting.WindowType;

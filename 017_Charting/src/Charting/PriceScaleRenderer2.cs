@@ -52,6 +52,8 @@ namespace Charting
         private bool hasError;
 
         private Rectangle scaleRect;
+        /// <summary>The top band of the scale (the Auto/Manual caption and its switch).</summary>
+        public Rectangle CaptionBand => scaleRect;
         private Rectangle buttonRect;
         private Rectangle switchRect;
         private bool switchHovered;

@@ -173,7 +173,7 @@ namespace Charting
 
             /// <summary>
             /// The product type the chart's quantities are counted in (AccountMetrics,
-            /// PointerDrawer): the general one.
+            /// ChartDrawingUtils): the general one.
             /// </summary>
             public static ProductType DefaultRounding => ProductType.General;
             public static ProductType DefaultVolumeStep => ProductType.General;

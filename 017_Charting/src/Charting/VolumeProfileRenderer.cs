@@ -943,11 +943,11 @@ namespace Charting
 			case VolumeMode.averageSizeSell:
 				return info.AverageSellSize;
 			case VolumeMode.customVolume:
-				return info.GetCustomVolume(PointerDrawer.ConvertAmount(instr, customAmount, false));
+				return info.GetCustomVolume(ChartDrawingUtils.ConvertLotsValue(instr, customAmount, false));
 			case VolumeMode.customVolumeBuy:
-				return info.GetCustomBuyVolume(PointerDrawer.ConvertAmount(instr, customAmount, false));
+				return info.GetCustomBuyVolume(ChartDrawingUtils.ConvertLotsValue(instr, customAmount, false));
 			case VolumeMode.customVolumeSell:
-				return info.GetCustomSellVolume(PointerDrawer.ConvertAmount(instr, customAmount, false));
+				return info.GetCustomSellVolume(ChartDrawingUtils.ConvertLotsValue(instr, customAmount, false));
 			case VolumeMode.trades:
 				return info.Trades;
 			case VolumeMode.customVolumeAverage:
@@ -1208,7 +1208,7 @@ namespace Charting
 				double minimalNonZeroAmountFraction = 0.01;
 				if (chart != null)
 				{
-					PointerDrawer.GetVolumePrecision(chart.CurrentAccount, chart.CurrentInstrument, out decimalsCount, out minimalNonZeroAmountFraction, Utils.NumberFormat);
+					ChartDrawingUtils.GetPrecisionAndIncrement(chart.CurrentInstrument, out decimalsCount, out minimalNonZeroAmountFraction, Utils.NumberFormat);
 				}
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.CustomAmount", customAmount, 1, group);
 				item.IsVisible = visible;

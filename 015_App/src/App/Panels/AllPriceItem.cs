@@ -9,7 +9,7 @@ using com.TalnoNor.Trading.util;
 using PriceLevelInfo = Charting3.VolumeStatistics;
 using VolumeHistoryMode = Charting3.VolumeHistoryMode;
 // The big-trade sizes are entered in lots and compared in units (the chart's amount conversion).
-using VolumeUnits = Charting.PointerDrawer;
+using VolumeUnits = Charting.ChartDrawingUtils;
 
 namespace App.Panels
 {
@@ -146,11 +146,11 @@ namespace App.Panels
                 case 9:
                     return ConvertVolume(this.info.AverageSize);
                 case 10:
-                    return this.info.PercentAbove(VolumeUnits.ConvertAmount(this.symbolInfo, this.rangeFrom, false));
+                    return this.info.PercentAbove(VolumeUnits.ConvertLotsValue(this.symbolInfo, this.rangeFrom, false));
                 case 11:
-                    return this.info.SellPercentAbove(VolumeUnits.ConvertAmount(this.symbolInfo, this.rangeTo, false));
+                    return this.info.SellPercentAbove(VolumeUnits.ConvertLotsValue(this.symbolInfo, this.rangeTo, false));
                 case 12:
-                    return this.info.BuyPercentAbove(VolumeUnits.ConvertAmount(this.symbolInfo, this.sessionFilter, false));
+                    return this.info.BuyPercentAbove(VolumeUnits.ConvertLotsValue(this.symbolInfo, this.sessionFilter, false));
                 case 13:
                     return this.info.OpenInterestSum;
                 // Unknown columns yield 0.0 rather than throwing.

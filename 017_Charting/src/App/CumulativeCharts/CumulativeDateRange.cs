@@ -89,7 +89,7 @@ namespace App.CumulativeCharts
             double from = (double) ww.Scale.PixelToTime(ww.ClientRectangle.Left + sw);
             double to = (double) ww.Scale.PixelToTime(ww.ClientRectangle.Right - sw);
 
-            SetRange(from, to, ww.Scale as IPeriodLimited);
+            SetRange(from, to, ww.Scale as CoordinateConverter);
         }
 
         public void ApplyDefaultRangeIfUnset()
@@ -101,7 +101,7 @@ namespace App.CumulativeCharts
             }
         }
 
-        public override void SetRange(double from, double to, IPeriodLimited pc = null)
+        public override void SetRange(double from, double to, CoordinateConverter pc = null)
         {
             // Skip when nothing changed so that listeners do not get a duplicate RangeChanged.
             if (from == RangeData.Sticks[0].Data && to == RangeData.Sticks[1].Data) return;
@@ -196,13 +196,13 @@ namespace App.CumulativeCharts
         }
         #endregion
 
-        protected override bool CheckPeriodLenth(IPeriodLimited pc)
+        protected override bool CheckPeriodLenth(CoordinateConverter pc)
         {
             // Returns false unless both minimums are set and a period source is given.
             if (_minPeriodLenth != -1 && _minPeriodBars != -1 && pc != null)
             {
-                int fromBar = (int) pc.Number((decimal) RangeData.Sticks[0].Data);
-                int toBar = (int) pc.Number((decimal) RangeData.Sticks[1].Data);
+                int fromBar = (int) pc.TimeToBar((decimal) RangeData.Sticks[0].Data);
+                int toBar = (int) pc.TimeToBar((decimal) RangeData.Sticks[1].Data);
                 // plen is the series period measured in unit periods; it is 0 for a series with no
                 // period, and the bar count is compared instead.
                 long plen = prChart.CurrentSeries.CashItem.GetPeriod();

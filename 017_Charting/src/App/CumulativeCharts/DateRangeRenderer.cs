@@ -62,7 +62,7 @@ namespace App.CumulativeCharts {
         protected const int SPACE_PART = 10;
 
         /// <summary>Sets the range between two times (ticks), checked against the window's bars when pc is given.</summary>
-        public virtual void SetRange(double from, double to, IPeriodLimited pc = null)
+        public virtual void SetRange(double from, double to, CoordinateConverter pc = null)
         {
             InitializeDateRange();
             SetData(0, Math.Min(from, to));
@@ -98,7 +98,7 @@ namespace App.CumulativeCharts {
         }
 
         /// <summary>Whether the range between the sticks is long enough to keep (any length by default).</summary>
-        protected virtual bool CheckPeriodLenth(IPeriodLimited pc)
+        protected virtual bool CheckPeriodLenth(CoordinateConverter pc)
         {
             return false;
         }
@@ -253,7 +253,7 @@ namespace App.CumulativeCharts {
 
                     // If the new date breaks the period limit, the previous value is put back, so
                     // the marker stays where it was instead of moving.
-                    if (CheckPeriodLenth(e.Window.PointsConverter as IPeriodLimited))
+                    if (CheckPeriodLenth(e.Window.PointsConverter as CoordinateConverter))
                         SetData(draggedIndex, input);
 
                     // Single-marker mode keeps both entries at the same date so either index can

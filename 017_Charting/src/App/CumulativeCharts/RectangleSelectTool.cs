@@ -1,9 +1,6 @@
 using System.Windows.Forms;
 using System.Drawing;
 using Charting;
-// The rubber band's rectangle is normalized by the chart's drawing helper (PointerDrawer.Normalize, the same
-// rectangle with a positive width and height).
-using ChartDrawingUtils = Charting.PointerDrawer;
 
 namespace App.CumulativeCharts
 {
@@ -36,7 +33,7 @@ namespace App.CumulativeCharts
             {
                 // _bordRect stores a start point and a signed size, so it is normalized before hit
                 // testing.
-                _zoomer.Tools.SelectToolsInRect(ChartDrawingUtils.Normalize(_bordRect));
+                _zoomer.Tools.SelectToolsInRect(ChartDrawingUtils.NormalizeRect(_bordRect));
             }
         }
 
@@ -96,7 +93,7 @@ namespace App.CumulativeCharts
                 // The rubber band is clipped to the window where the drag began.
                 gr.SetClip(_zoomer.ClientRectangle);
 
-                Rectangle r = ChartDrawingUtils.Normalize(_bordRect);
+                Rectangle r = ChartDrawingUtils.NormalizeRect(_bordRect);
 
                 gr.DrawRectangle(_borderPen, r);
                 gr.FillRectangle(_borderFill, r);
