@@ -20,7 +20,8 @@ namespace Tests.Chart017
         }
 
         /// <summary>
-        /// The volume dots shown on a tick chart of EUR/USD (the chart panel's time-frame request)
+        /// The volume dots of a tick chart of EUR/USD, turned on by the time frame the time-frame
+        /// editor applies with its volume dots box checked (the chart panel's time-frame request),
         /// go through its ticks; trades they are handed as the quote cache hands them (sold at the
         /// bid, then bought at the ask a minute later) are grouped into one dot a minute, drawn in the
         /// sell and the buy colour.
@@ -37,28 +38,28 @@ namespace Tests.Chart017
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(Pumped(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 ChartHost minuteBars = chart.CurrentSeries.CashItem;
-                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(0, -1));
+                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(0, -1) { IsVolumeDotsVisible = true });
                 Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != minuteBars && chart.CurrentSeries.Count > 50), "no ticks reached the chart");
+                Assert.True(chart.MarkerRenderer.Visible, "the time frame did not turn the volume dots on");
 
-                // The server's own trades stop here, so the dots hold only the trades below.
+                // The server's own trades stop here; the trades below start a minute after the dot
+                // its trades built so far.
                 TradeApplication.Instance.Connections.DisconnectAll();
                 DateTime quiet = DateTime.UtcNow.AddSeconds(1);
                 Pumped(() => DateTime.UtcNow > quiet);
-                chart.MarkerRenderer.Visible = true;
                 Trading.Orders.VolumeDotsIndicator dots = chart.MarkerRenderer.calculator;
                 Assert.True(Pumped(() => dots.Chart == chart.CurrentSeries.CashItem && !dots.IsProcessing), "the volume dots did not go through the chart's ticks");
                 ChartHost trades = chart.CurrentSeries.CashItem;
                 Charting3.BaseInterval last = trades.GetInterval(trades.Count - 1);
                 double price = last.Values[0];
-                DateTime time = last.RightTime;
+                DateTime time = dots.CurrentBar == null ? last.RightTime : dots.CurrentBar.StartTime.AddSeconds(61);
                 dots.newQuote(new Quote3Message { Type = com.TalnoNor.Trading.message.QuoteMessage.QUOTE_TRADES, cTime = time, Price = price, Size = 300, LType = Quote3Message.AgressorFlagType.Bid });
                 dots.newQuote(new Quote3Message { Type = com.TalnoNor.Trading.message.QuoteMessage.QUOTE_TRADES, cTime = time.AddSeconds(61), Price = price, Size = 100, LType = Quote3Message.AgressorFlagType.Ask });
                 dots.newQuote(new Quote3Message { Type = com.TalnoNor.Trading.message.QuoteMessage.QUOTE_TRADES, cTime = time.AddSeconds(62), Price = price, Size = 100, LType = Quote3Message.AgressorFlagType.Ask });
 
                 // Trades that come while the history is gone through wait for it.
                 Assert.True(Pumped(() => !dots.IsProcessing && dots.CurrentBar != null && dots.CurrentBar.BuyVolume == 200), "the trades were not taken");
-                Assert.Single(dots.Bars);
-                Assert.Equal(300, dots.Bars[0].SellVolume);
+                Assert.Equal(300, dots.Bars[dots.Bars.Count - 1].SellVolume);
                 Assert.Equal(200, dots.CurrentBar.BuyVolume);
                 System.Collections.Generic.Dictionary<int, int> colours = ChartTests.Paint(chart);
                 Assert.True(ChartTests.Count(colours, chart.MarkerRenderer.sellBrush.Color) > 50, "no sell dot on the chart");

@@ -2506,7 +2506,7 @@ namespace Charting
                     return;
                 // Only a timeframe change falls through to the code after the switch; every other
                 // key returns.
-                case ChartPropertyKey.TimeFrame:
+                case ChartPropertyKey.Selection:
                     break;
                 default:
                     return;

@@ -15,7 +15,6 @@ namespace Charting
         SeriesKind = 7,
         StartDate = 8,
         Instrument = 9,
-        TimeFrame = 10,
         Interval = 11,
         HistoryMode = 12,
         ShowEmptyBars = 13,

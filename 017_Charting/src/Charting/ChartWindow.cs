@@ -551,7 +551,7 @@ namespace Charting
         public void ApplyZoomMode(Charting3.TimeFrameInfo tfi, Font font)
         {
             ZoomMode zoomMode = ZoomMode.scsUseCommon;
-            if (tfi != null && tfi.GetKind() == SelectionKind.TimeTick)
+            if (tfi != null && tfi.GetKind() == SelectionKind.Cluster)
             {
                 zoomMode = ZoomMode.scsUseTickChart;
             }
