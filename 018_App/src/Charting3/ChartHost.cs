@@ -267,7 +267,7 @@ namespace Charting3
 
         /// <summary>
         /// A column of bar index as the bar records hold them: 0 the open time, then the values
-        /// (open, close, high, low; bid and ask for quote bars), then the volume.
+        /// (open, close, high, low; bid and ask for quote bars), then the volume; 7 the close time.
         /// </summary>
         public virtual double this[int index, int column]
         {
@@ -276,6 +276,8 @@ namespace Charting3
                 var bar = bars[index];
                 if (column == 0)
                     return bar.LeftTicks;
+                if (column == 7)
+                    return bar.RightTicks;
                 if (column <= bar.Values.Length)
                     return bar.Values[column - 1];
                 return bar.Volume;
