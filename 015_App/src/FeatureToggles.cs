@@ -56,11 +56,10 @@ public class FeatureToggles : global::FeatureFlags
 	public static bool IsActive() { return false; }
 
 	/// <summary>
-	/// Hashed, declared as the info bar calls it (InfoBarStrip.IsReadOnly: the strip is read-only for a user who is not
-	/// a users admin unless this is on). Read as the terminal's settings being editable: on unless the terminal runs
-	/// read-only (Utils.IsReadOnlyMode) - the plainest switch that makes a strip read-only; said so in the log.
+	/// Hashed, declared as the info bar calls it (InfoBarStrip.IsReadOnly: the strip applies its groups for a user who
+	/// is not a users admin unless this is on): no such switch is set in this terminal, so the bar shows its groups.
 	/// </summary>
-	public static bool __ndcc266145057cb3df7889251() { return !com.TalnoNor.Trading.util.Utils.IsReadOnlyMode; }
+	public static bool __ndcc266145057cb3df7889251() { return false; }
 
 	/// <summary>
 	/// A terminal restricted to one account and one workspace (no account pickers, no adding to the workspace): off.

@@ -449,6 +449,20 @@ namespace Screens
 					properties.Remove(PropertyItem.Find(properties, item.Name));
 					properties.Add(item);
 				}
+				// The info bar: whether it is shown (the settings form offers it; callBack reads it back into
+				// AdminPanelVisible) and its groups as they are now, which callBack hands back to the bar. The
+				// groups' earlier entries go first, so an entry the bar no longer writes is not restored.
+				if (infoBar != null)
+				{
+					for (int i = properties.Count - 1; i >= 0; i--)
+					{
+						if ((properties[i] as Charting.DynProperty)?.Name?.StartsWith("InfoBarSettings.") == true)
+							properties.RemoveAt(i);
+					}
+					properties.AddRange(infoBar.Properties);
+				}
+				properties.Remove(PropertyItem.Find(properties, "ribbon.enviroment.showInfoToolbar"));
+				properties.Add(new PropertyItem("ribbon.enviroment.showInfoToolbar", AdminPanelVisible, 4, "property.General"));
 				return properties;
 			}
 			set

@@ -72,10 +72,11 @@ namespace Screens
 		}
 		public void UpdateAdminPanelVisibility()
 		{
-			// The stored flag is ANDed with the account permission, so once the user-admin
-			// function is disabled the flag stays false even after the permission returns, until
-			// the property is set again.
-			adminPanelVisible = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN") && adminPanelVisible;
+			// The info bar is for users without the user-admin function (as InfoBarStrip.IsReadOnly
+			// applies its groups only for them). The stored flag is ANDed with that, so once the
+			// function is granted the flag stays false even after it is taken away, until the
+			// property is set again.
+			adminPanelVisible = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN") && adminPanelVisible;
 			if (infoBar != null)
 			{
 				infoBar.Visible = adminPanelVisible;

@@ -240,7 +240,7 @@ namespace Screens
                 propertyList = Properties;
                 for (int i = 0; i < propertyList.Count; i++)
                 {
-                    PropertyItem property = propertyList[i] as PropertyItem;
+                    Charting.DynProperty property = propertyList[i] as Charting.DynProperty;
                     if (property != null)
                     {
                         propsNode.AppendChild(Resources.SettingsXml.XmlDocumentProvider.ImportNode(property.ToXmlNode(), true));
