@@ -80,6 +80,9 @@ namespace Screens
 			if (infoBar != null)
 			{
 				infoBar.Visible = adminPanelVisible;
+				// Mono lays the container's panels out again only when asked: without this the content
+				// panel keeps the top panel's old height and covers a bar shown while running.
+				toolStripContainer.PerformLayout();
 			}
 			RefreshPanelBounds();
 		}
