@@ -64,7 +64,7 @@ namespace ScriptAgent.Core {
             DateTime c = Utils.ServerTime;
             // While a backtest is active and reporting, activity is refreshed every tick, so a
             // long run never hits the inactivity exit.
-            if (Builder.BuilderManager.Instance != null && Builder.BuilderManager.Instance.Runner.IsRunning && !string.IsNullOrEmpty(activeBacktestId)) {
+            if (Builder.BuilderManager.Instance != null && Builder.BuilderManager.Instance.Runner != null && Builder.BuilderManager.Instance.Runner.IsRunning && !string.IsNullOrEmpty(activeBacktestId)) {
                 lastActivityTicks = c.Ticks;
                 BackTestingResultInfo h = null;
                 // Progress is stored on the result so GET_BACKTESTING_RESULT can return it while
