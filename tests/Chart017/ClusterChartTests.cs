@@ -65,7 +65,8 @@ namespace Tests.Chart017
 
         /// <summary>
         /// The market profile style on the chart of EUR/USD at the stand-in (hour profiles built
-        /// from five-minute periods) draws the chart's bars, back to its first, with their profiles.
+        /// from five-minute periods) draws the chart's bars, back to its first, with their profiles,
+        /// and zooms in steps that fit a bar's letters.
         /// </summary>
         [Fact]
         public void MarketProfileStyleDrawsTheBarsProfiles()
@@ -84,6 +85,11 @@ namespace Tests.Chart017
                 chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(60, -1, profile, null, false));
                 Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars), "the market profile style was not taken");
                 Assert.Equal(AdvancedChartDrawingType.Profile, chart.MainPriceRenderer.dhv);
+                // It zooms in steps from the width of a bar's row of twelve letters (an hour of five-minute periods).
+                Assert.Equal(ZoomMode.scsUseIntervalMsChart, chart.MainWindow.ZoomState);
+                using (var bmp = new System.Drawing.Bitmap(1, 1))
+                using (var gr = System.Drawing.Graphics.FromImage(bmp))
+                    Assert.Equal((int)Math.Ceiling(gr.MeasureString("ABCDEFGHIJKL>", chart.MainPriceRenderer.LabelFont).Width), chart.MainWindow.ZoomSteps[0]);
                 Assert.True(Pumped(() =>
                 {
                     ChartTests.Paint(chart);

@@ -555,7 +555,7 @@ namespace Charting
             {
                 zoomMode = ZoomMode.scsUseTickChart;
             }
-            else if (tfi != null && tfi.GetKind() == SelectionKind.MarketProfile)
+            else if (tfi != null && tfi.GetKind() == SelectionKind.Profile)
             {
                 zoomMode = ZoomMode.scsUseIntervalMsChart;
             }
@@ -572,9 +572,14 @@ namespace Charting
                 {
                     if (tfi != null)
                     {
-                        // One market-profile row: a letter for each period of the profile's
-                        // session (up to 26) and the marker.
-                        int countOfUnitsInOneTickBar = 26;
+                        // One market-profile row: a letter for each of the profile's periods in a bar
+                        // and the marker. For a non-positive bar count with no bars per period the
+                        // negated count is used; otherwise bars are rounded up per period, e.g. 10 over
+                        // 3 gives 4.
+                        Charting3.ProfileAnalysis profile = (Charting3.ProfileAnalysis)tfi.Mode;
+                        int barsInInterval = tfi.Period;
+                        int barsInTimeFrame = Charting3.TimeFrameInfo.GetFilterSeconds(profile.BuildFromPeriod, profile.BuildFromPeriodValue) / 60;
+                        int countOfUnitsInOneTickBar = barsInInterval < 0 && barsInTimeFrame == 0 ? -barsInInterval : (int)Math.Ceiling((double)barsInInterval / barsInTimeFrame);
                         StringBuilder sb = new System.Text.StringBuilder();
                         for (int i = 0; i < countOfUnitsInOneTickBar; i++)
                         {
