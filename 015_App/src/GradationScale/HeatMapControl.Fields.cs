@@ -12,6 +12,6 @@ namespace GradationScale
         private ColorScale _colorScale;
         private HeatmapBottomControl _bottomControl;
         private HeatmapAreaControl _areaControl;
-        private SymbolMapItem _selectedItem;
+        private Heatmap2.StockTile _selectedItem;
     }
 }

@@ -17,8 +17,8 @@ namespace GradationScale
     [ScreenName("HeatMapControl")]
     internal partial class HeatMapControl : Control, ILocalizable, IThemeAware, CellBase
     {
-        public event Action<List<FilterContainer>> AreaClicked;
-        public event Action<SymbolMapItem> SymbolClicked;
+        public event Action<List<Heatmap.HeatmapGroup>> AreaClicked;
+        public event Action<Heatmap2.StockTile> SymbolClicked;
         /// <see cref="CellBase.Guid"/>
         public string Guid => _guid;
 
@@ -33,7 +33,7 @@ namespace GradationScale
             _bottomControl = new HeatmapBottomControl(_colorScale, settings.ViewSettings);
             _bottomControl.SizeChanged += OnBottomSizeChanged;
             
-            _areaControl = new HeatmapAreaControl(new MapRenderer(_colorScale, settings.ViewSettings), settings);
+            _areaControl = new HeatmapAreaControl(new Heatmap3.HeatmapController(new ColorIntervals.ColorIntervalCollection(), settings.ViewSettings), settings);
             _areaControl.Click += OnAreaClick;
             _areaControl.MouseMove += OnAreaMouseMove;
             _areaControl.MouseLeave += OnAreaMouseLeave;
@@ -41,7 +41,7 @@ namespace GradationScale
             // Queued to run after construction; no item is selected yet at this point, so the
             // scale gets null data.
             // Posted through the program's UI-thread control (the main form), as the other panels post.
-            Bindings2.ComboBoxHelper.UiThreadControl?.BeginInvoke(new Action(() => _bottomControl.UpdateHeatmapData(_selectedItem?.GetHeatmapData())));
+            Bindings2.ComboBoxHelper.UiThreadControl?.BeginInvoke(new Action(() => _bottomControl.UpdateHeatmapData(GetSelectedData())));
             Controls.Add(_areaControl);
             Controls.Add(_bottomControl);
             
@@ -87,7 +87,7 @@ namespace GradationScale
         {
             var item = _areaControl.HitTest(e.Location);
             
-            SelectItem(item as SymbolMapItem);
+            SelectItem(item as Heatmap2.StockTile);
         }
 
         private void OnAreaClick(object sender, EventArgs e)
@@ -95,26 +95,26 @@ namespace GradationScale
             if (e is MouseEventArgs args)
             {
                 // A click on a symbol raises SymbolClicked and then still goes on to report the
-                // areas under the same point.
-                if (_areaControl.HitTest(args.Location) is SymbolMapItem clickedSymbolMapItem)
+                // areas whose header is under the same point.
+                if (_areaControl.HitTest(args.Location) is Heatmap2.StockTile clickedSymbolMapItem)
                 {
                     SymbolClicked?.Invoke(clickedSymbolMapItem);
                 }
 
-                // The first area is the outer area at the point and the second is the sub-area;
-                // the second may be null when the point lies in no sub-area.
-                var (firstAreaClicked, secondAreaClicked) = _areaControl.MapContainer.GetAreasAt(args.Location);
+                // A header at the point gives its sector and, for an industry's header, that industry;
+                // the second is null on a sector's header, both are null off the headers.
+                var (firstAreaClicked, secondAreaClicked) = _areaControl.MapContainer.HitTest(args.Location);
                 
                 if (firstAreaClicked == null)
                 {
                     return;
                 }
                 
-                List<FilterContainer> containret = new List<FilterContainer>();
+                List<Heatmap.HeatmapGroup> containret = new List<Heatmap.HeatmapGroup>();
 
-                // In SubAreasOnly mode the outer area is left out, so the list can be empty when
-                // no sub-area was hit and AreaClicked is still raised with it.
-                if (_areaControl.FilterMode != AreaFilterMode.SubAreasOnly)
+                // At a sector's industries (the sector already shown) the outer area is left out, so
+                // the list can be empty when no sub-area was hit and AreaClicked is still raised with it.
+                if (_areaControl.FilterMode != Layout2.LayoutModeC.Industries)
                 {
                     containret.Add(firstAreaClicked);
                 }
@@ -128,12 +128,12 @@ namespace GradationScale
             }
         }
 
-        public SymbolMapItem GetSelectedItem()
+        public Heatmap2.StockTile GetSelectedItem()
         {
             return _selectedItem;
         }
 
-        public void SetFilter(FilterContainer filterContainer)
+        public void SetFilter(Heatmap.HeatmapGroup filterContainer)
         {
             _areaControl.ApplyFilter(filterContainer);
             UpdateData();
@@ -175,10 +175,16 @@ namespace GradationScale
         private void UpdateData()
         {
             _areaControl.GetDimensions();
-            _bottomControl.SetHeatmapData(_selectedItem?.GetHeatmapData());
+            _bottomControl.SetHeatmapData(GetSelectedData());
+        }
+
+        /// <summary>The hovered tile's stock as the info strip shows it (null without one).</summary>
+        private HeatmapData GetSelectedData()
+        {
+            return _selectedItem == null ? null : new HeatmapData(_selectedItem.HeatmapData);
         }
         
-        private void SelectItem(SymbolMapItem symbolMapItem)
+        private void SelectItem(Heatmap2.StockTile symbolMapItem)
         {
             // Mouse moves over the same tile would otherwise push the same data to the scale again
             // on every move.
@@ -189,7 +195,7 @@ namespace GradationScale
             
             _selectedItem = symbolMapItem;
             
-            _bottomControl.SetHeatmapData(_selectedItem?.GetHeatmapData());
+            _bottomControl.SetHeatmapData(GetSelectedData());
         }
 
         public void Localize()

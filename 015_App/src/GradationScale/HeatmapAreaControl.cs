@@ -14,7 +14,7 @@ namespace GradationScale
     {
         #region Fields
         private string identifier;
-        private __nb55de7d91e5a9861e34f6897.MapRenderer mapContainer;
+        private Heatmap3.HeatmapController mapContainer;
         private Core2.ChartPanelHost hostSurface;
         private List<HeatmapMessages.awn> sectorAreas;
         private List<HeatmapMessages.awl> subsectorAreas;
@@ -24,17 +24,17 @@ namespace GradationScale
         private int width;
         private int height;
         private Point cursorLocation;
-        private AreaFilterMode filterMode;
+        private Layout2.LayoutModeC filterMode;
         private System.ComponentModel.IContainer components;
         #endregion
 
         #region Propertis
         public string Guid { get { return identifier; } }
-        public __nb55de7d91e5a9861e34f6897.MapRenderer MapContainer { get { return mapContainer; } }
-        public AreaFilterMode FilterMode { get => filterMode; set => filterMode = value; }
+        public Heatmap3.HeatmapController MapContainer { get { return mapContainer; } }
+        public Layout2.LayoutModeC FilterMode { get => filterMode; set => filterMode = value; }
         #endregion
         #region Constructors
-        public HeatmapAreaControl(__nb55de7d91e5a9861e34f6897.MapRenderer mapContainer, Heatmap2.HeatmapSettingsHolder settings)
+        public HeatmapAreaControl(Heatmap3.HeatmapController mapContainer, Heatmap2.HeatmapSettingsHolder settings)
         {
             identifier = GuidFactory.NewGuid();
             sectorAreas = new List<HeatmapMessages.awn>();
@@ -122,7 +122,7 @@ namespace GradationScale
             }
             // FilteredOut is shown only when at least one sector exists and none of them passes
             // the check. An empty sector list gives None.
-            if (mapContainer.__n97a6b1d9c2544dfdc41aedcc().Count > 0 && mapContainer.__n97a6b1d9c2544dfdc41aedcc().All(sm => !sm.Visible))
+            if (mapContainer.Sectors.Count > 0 && mapContainer.Sectors.All(sm => !sm.IsVisible))
             {
                 SetInfoState(EmptyStateKind.FilteredOut);
             }
@@ -131,17 +131,17 @@ namespace GradationScale
                 SetInfoState(EmptyStateKind.None);
             }
             // The state is set before the map is laid out against the current client rectangle.
-            mapContainer.__n94eb6d196da4ecda5a677e24(ClientRectangle);
+            mapContainer.LayoutTiles(ClientRectangle);
             hostSurface.NeedsRedraw = true;
         }
 
-        public void ApplyFilter(__n51fc75d751b1dd0d75256dcb.FilterContainer filterContainer)
+        public void ApplyFilter(Heatmap.HeatmapGroup filterContainer)
         {
             // The filter goes to the map before the mode is read back from it. The area lists are
             // cleared before they are rebuilt, because the build methods only append and would
             // otherwise duplicate every area.
-            mapContainer.__nb87ced2a7b8b97363fd38530(filterContainer);
-            FilterMode = filterContainer.__n26e91b97e71700f55ce47aee();
+            mapContainer.LoadFilter(filterContainer);
+            FilterMode = filterContainer.Kind;
             InitializeVisualElements();
             InitializeSources();
             UpdateLocations();
@@ -191,9 +191,9 @@ namespace GradationScale
                 gr.Clear(Core2.AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor);
                 gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                 // && binds tighter than ||, so the overlay is drawn when an empty state is set, or
-                // when the mode is Sectors and no sector area was built. Any other mode with empty
+                // when the level is the sectors' and no sector area was built. Any other mode with empty
                 // lists still takes the normal path and draws only the background.
-                bool hasInfo = overlay.EmptyState != EmptyStateKind.None || FilterMode == AreaFilterMode.Sectors 
+                bool hasInfo = overlay.EmptyState != EmptyStateKind.None || FilterMode == Layout2.LayoutModeC.Sector 
                     && sectorAreas.Count == 0;
                 if (hasInfo)
                 {
@@ -261,17 +261,17 @@ namespace GradationScale
         }
 
         /// <summary>
-        /// Children are visited only when their parent passes the check. Sector areas exist only in
-        /// Sectors mode, and sub-sector areas in every mode except Industries. Symbol areas are
-        /// built for every passing item.
+        /// Children are visited only when their parent passes the check. Sector areas exist only at
+        /// the sectors' level, and industry areas at every level but one industry's stocks (where the
+        /// map lays out no industry header). Symbol areas are built for every passing item.
         /// </summary>
         private void InitializeSources()
         {
-            foreach (var sector in mapContainer.__n97a6b1d9c2544dfdc41aedcc())
+            foreach (var sector in mapContainer.Sectors)
             {
-                if (sector.Visible)
+                if (sector.IsVisible)
                 {
-                    if (FilterMode == AreaFilterMode.Sectors)
+                    if (FilterMode == Layout2.LayoutModeC.Sector)
                     {
                         sectorAreas.Add(new HeatmapMessages.awn(sector, settings.ViewSettings));
                     }
@@ -280,13 +280,13 @@ namespace GradationScale
             }
         }
 
-        private void CreateInsustries(__nb55de7d91e5a9861e34f6897.__ne3bd1f3aae50c271ec092a03 sectorMap)
+        private void CreateInsustries(Heatmap2.SectorMap sectorMap)
         {
-            foreach (var industry in sectorMap.__n9fa38136a7a5e1a5795909be())
+            foreach (var industry in sectorMap.Items)
             {
-                if (industry.Visible)
+                if (industry.IsVisible)
                 {
-                    if (FilterMode != AreaFilterMode.Industries)
+                    if (FilterMode != Layout2.LayoutModeC.Instrument)
                     {
                         subsectorAreas.Add(new HeatmapMessages.awl(industry, settings.ViewSettings));
                     }
@@ -295,11 +295,11 @@ namespace GradationScale
             }
         }
 
-        private void CreateCompanies(__nb55de7d91e5a9861e34f6897.__n356b793c37cd75b8ae88cbe0 industryMap)
+        private void CreateCompanies(Heatmap2.IndustryMap industryMap)
         {
-            foreach (var company in industryMap.__n9fa38136a7a5e1a5795909be())
+            foreach (var company in industryMap.Items)
             {
-                if (company.Visible)
+                if (company.IsVisible)
                 {
                     industryAreas.Add(new HeatmapMessages.awo(company, settings.ViewSettings));
                 }
@@ -311,19 +311,19 @@ namespace GradationScale
         /// its sector. Returns null when no passing sector contains it. At each level, the first
         /// match in enumeration order wins.
         /// </summary>
-        internal __nbd344a21d3dfc49231e159de.MapHitResult HitTest(Point location)
+        internal Heatmap2.IMarketState HitTest(Point location)
         {
-            var sector = mapContainer.__n97a6b1d9c2544dfdc41aedcc().FirstOrDefault(x => x.Visible && x.Bounds.Contains(location));
+            var sector = mapContainer.Sectors.FirstOrDefault(x => x.IsVisible && x.Area.Contains(location));
             if (sector == null)
             {
                 return null;
             }
-            var industry = sector.__n9fa38136a7a5e1a5795909be().FirstOrDefault(x => x.Visible && x.Bounds.Contains(location));
+            var industry = sector.Items.FirstOrDefault(x => x.IsVisible && x.Area.Contains(location));
             if (industry == null)
             {
                 return sector;
             }
-            var company = industry.__n9fa38136a7a5e1a5795909be().FirstOrDefault(x => x.Visible && x.Bounds.Contains(location));
+            var company = industry.Items.FirstOrDefault(x => x.IsVisible && x.Area.Contains(location));
             if (company == null)
             {
                 return industry;
@@ -343,9 +343,8 @@ namespace GradationScale
         /// </summary>
         public bool TryReload()
         {
-            if (mapContainer.__nec87966df5c4f81020105f9b())
+            if (mapContainer.ConsumeChanges())
             {
-                mapContainer.__n18969925962584527886ccc3();
                 UpdateLocations();
                 hostSurface.ThemeChanged();
                 InitializeVisualElements();
@@ -358,12 +357,12 @@ namespace GradationScale
 
         public (int, int) GetDimensions()
         {
-            return mapContainer.__n6872e2bfff7b4d4ab526fc71();
+            return mapContainer.GetCounts();
         }
 
         public void ResetData()
         {
-            mapContainer.__n1528cc166cfe8e9054b9eab1();
+            mapContainer.Reset();
         }
 
         private void InitializeVisualElements()

@@ -38,7 +38,7 @@ namespace GradationScale
         /// <summary>
         /// Subscriptions pass straight through to the heatmap's SymbolClicked event.
         /// </summary>
-        public event Action<SymbolMapItem> FilterChanged
+        public event Action<Heatmap2.StockTile> FilterChanged
         {
             add
             {
@@ -60,14 +60,14 @@ namespace GradationScale
             this.navigation.Height = 28;
             this.navigation.NodeSelected += new Action<object>(this.OnNodeSelected);
             this.heatMap = new HeatMapControl(settings);
-            this.heatMap.AreaClicked += new Action<List<FilterContainer>>(this.OnAreaClicked);
+            this.heatMap.AreaClicked += new Action<List<Heatmap.HeatmapGroup>>(this.OnAreaClicked);
             // The fill-docked heatmap is added before the top-docked navigation so the navigation
             // bar keeps its 28 pixels at the top.
             this.Controls.Add(this.heatMap);
             this.Controls.Add(this.navigation);
         }
 
-        private void OnAreaClicked(List<FilterContainer> areasInfo)
+        private void OnAreaClicked(List<Heatmap.HeatmapGroup> areasInfo)
         {
             this.navigation.SetPath(areasInfo.Cast<object>().ToList<object>());
         }
@@ -106,8 +106,8 @@ namespace GradationScale
                     currentData.Select<HeatmapData, InstrumentInfo>(d => d.GetInstrument()).ToList<InstrumentInfo>()
                     ));
                 NavigationControl navigationControl = this.navigation;
-                FilterContainer rootFilter = new FilterContainer(FilterKind.All, currentData.ToList<HeatmapData>());
-                rootFilter.SetName("All");
+                Heatmap.HeatmapGroup rootFilter = new Heatmap.HeatmapGroup(Layout2.LayoutModeC.Sector, currentData.Select(d => d.Item).ToList());
+                rootFilter.Title = "All";
                 // The root filter holds every loaded item; setting it raises NodeSelected, which
                 // applies it to the heatmap.
                 navigationControl.SetRootItem(rootFilter);
@@ -133,7 +133,7 @@ namespace GradationScale
             this.heatMap.RefreshColors();
         }
         
-        public SymbolMapItem GetSelectedArea()
+        public Heatmap2.StockTile GetSelectedArea()
         {
             return this.heatMap.GetSelectedItem();
         }
@@ -151,7 +151,7 @@ namespace GradationScale
 
         private void OnNodeSelected(object filterContainer)
         {
-            this.heatMap.SetFilter(filterContainer as FilterContainer);
+            this.heatMap.SetFilter(filterContainer as Heatmap.HeatmapGroup);
         }
     }
 }

@@ -4,19 +4,18 @@ using GradationScale;
 namespace HeatmapMessages
 {
     /// <summary>
-    /// Paints a stock's tile on the heatmap (named by its hashed name, as the area control calls it): the tile in the
-    /// colour of its change, greyed when its scale cell is switched off (Draw), then its symbol and change in percent
-    /// when the tile is large enough, and its outline under the mouse (adba).
+    /// Paints a stock's tile on the heatmap (Heatmap2.StockTile): the tile in the colour the map gives its change
+    /// (Draw), then its symbol and change in percent when the tile is large enough, and its outline under the mouse (adba).
     /// </summary>
     internal class awo : HeatmapPainterBase
     {
         private static readonly Font SymbolFont = new Font(FontFamily.GenericSansSerif, 8f, FontStyle.Bold);
         private static readonly Font ValueFont = new Font(FontFamily.GenericSansSerif, 7.5f);
-        private readonly SymbolMapItem tile;
+        private readonly Heatmap2.StockTile tile;
         private readonly Heatmap2.HeatmapSettings settings;
         private Color fontColor;
 
-        public awo(SymbolMapItem tile, Heatmap2.HeatmapSettings settings)
+        public awo(Heatmap2.StockTile tile, Heatmap2.HeatmapSettings settings)
         {
             this.tile = tile;
             this.settings = settings;
@@ -30,22 +29,21 @@ namespace HeatmapMessages
 
         public override void Draw(Graphics gr, Point mousePoint)
         {
-            Rectangle bounds = tile.Bounds;
+            RectangleF bounds = tile.Area;
             if (bounds.Width <= 0 || bounds.Height <= 0)
                 return;
-            Color fill = tile.Dimmed ? Color.FromArgb(tile.Color.A, 128, 128, 128) : tile.Color;
-            using (var brush = new SolidBrush(fill))
+            using (var brush = new SolidBrush(tile.GetColor()))
                 gr.FillRectangle(brush, bounds);
             using (var pen = new Pen(Color.FromArgb(60, Color.Black)))
-                gr.DrawRectangle(pen, bounds);
+                gr.DrawRectangle(pen, bounds.X, bounds.Y, bounds.Width, bounds.Height);
         }
 
         public void adba(Graphics gr, Point mousePoint)
         {
-            Rectangle bounds = tile.Bounds;
+            RectangleF bounds = tile.Area;
             if (bounds.Width <= 0 || bounds.Height <= 0)
                 return;
-            Heatmap.HeatmapItem item = tile.GetHeatmapData().Item;
+            Heatmap.HeatmapItem item = tile.HeatmapData;
             string symbol = item.Symbol ?? string.Empty;
             SizeF symbolSize = gr.MeasureString(symbol, SymbolFont);
             if (symbolSize.Width + 4 <= bounds.Width && symbolSize.Height + 4 <= bounds.Height)

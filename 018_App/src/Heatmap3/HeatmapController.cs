@@ -2,7 +2,6 @@ using Geometry;
 using Heatmap;
 using Layout2;
 using Heatmap2;
-using MarketViewSettings;
 using ColorIntervals;
 
 using System;
@@ -22,7 +21,7 @@ namespace Heatmap3
 		private readonly List<SectorMap> _labelMaps = new List<SectorMap>();
 		private readonly ColorIntervalCollection _intervalManager;
 		private List<HeatmapItem> _dataList;
-		private readonly ISymbolViewSettings _mapHydraSettings;
+		private readonly Heatmap2.HeatmapSettings _mapHydraSettings;
 		private bool _isDisposed;
 		private LayoutModeC _mapAreaType;
 
@@ -42,7 +41,7 @@ namespace Heatmap3
 
 		#region cstor
 
-		public HeatmapController(ColorIntervalCollection intervalManager, ISymbolViewSettings settings)
+		public HeatmapController(ColorIntervalCollection intervalManager, Heatmap2.HeatmapSettings settings)
 		{
 			_mapHydraSettings = settings;
 			_intervalManager = intervalManager;
@@ -271,8 +270,8 @@ namespace Heatmap3
 
 		private Color GetNeutralColor()
 		{
-			var start = _mapHydraSettings.SymbolDecreaseColor;
-			var end = _mapHydraSettings.SymbolIncreaseColor;
+			var start = _mapHydraSettings.MinColor;
+			var end = _mapHydraSettings.MaxColor;
 
 			// Per-channel midpoint using integer division. For example, (255,0,0) and (0,255,0)
 			// give (127,127,0).

@@ -107,10 +107,10 @@ namespace App.Panels
         }
 
         private void _heatmap_InstrumentSelected(
-           SymbolMapItem symbolMapItem)
+           Heatmap2.StockTile symbolMapItem)
         {
             // Sends the clicked instrument to the panels linked to this one.
-            SymbolLinking_Out(symbolMapItem.InstrumentData().GetInstrument().InstrumentDescription);
+            SymbolLinking_Out(symbolMapItem.HeatmapData.Instrument.InstrumentDescription);
         }
 
 
@@ -517,7 +517,7 @@ namespace App.Panels
         private void watchListMenuClick(object sender, EventArgs e)
         {
             var container = _heatmap.GetSelectedArea();
-            var instDescr = container?.InstrumentData().GetInstrument().InstrumentDescription;
+            var instDescr = container?.HeatmapData.Instrument.InstrumentDescription;
             if (instDescr is null) return;
             var item = sender as ToolStripMenuItem;
             if (item == null) return;
@@ -544,7 +544,7 @@ namespace App.Panels
             if (item == null)
                 return;
 
-            var cacheInstrument = _heatmap.GetSelectedArea()?.InstrumentData().GetInstrument();
+            var cacheInstrument = _heatmap.GetSelectedArea()?.HeatmapData.Instrument;
             InstrumentDescription instDescr = cacheInstrument?.InstrumentDescription;
             ApplicationPanelBase window = null;
             string tag = item.Tag as string;
