@@ -8,9 +8,8 @@ namespace GradationScale
     /// <summary>
     /// The heatmap's colour scale: seven cells for changes of -3 .. +3 percent (times the
     /// multiplier the scale's combo box sets), coloured from the minimum colour through the
-    /// middle colour (no change) to the maximum colour. A tile takes the colour of the cell its
-    /// change falls in; the cells the user switches off are reported through IntervalsChanged
-    /// (SetIntervalOff), so the map can grey their tiles out.
+    /// middle colour (no change) to the maximum colour, shown under the map; the cells the user
+    /// switches off are reported through IntervalsChanged (SetIntervalOff).
     /// </summary>
     public class ColorScale : IEnumerable<ColorScaleInterval>
     {
@@ -62,19 +61,10 @@ namespace GradationScale
             }
         }
 
-        /// <summary>Applies the cells' on/off state: tells the listeners (the map) to redraw.</summary>
+        /// <summary>Applies the cells' on/off state: tells the listeners.</summary>
         public void SetIntervalOff()
         {
             IntervalsChanged?.Invoke();
-        }
-
-        /// <summary>The cell a change (percent) falls in, null when there is none.</summary>
-        public ColorScaleInterval Find(double change)
-        {
-            foreach (ColorScaleInterval interval in intervals)
-                if (interval.Contains(change))
-                    return interval;
-            return null;
         }
 
         private Color ColorOf(int step)

@@ -32,11 +32,5 @@ namespace GradationScale
         public bool IsOn() { return on; }
 
         public void Change(bool isOn) { on = isOn; }
-
-        /// <summary>The change falls in the cell's range (the outer cells take everything beyond them).</summary>
-        public bool Contains(double change)
-        {
-            return change >= From && change < To;
-        }
     }
 }
