@@ -20,7 +20,8 @@ namespace Tests.Panels015
         /// <summary>
         /// The heatmap panel's map, given the stocks of a list as the panel gives them, lays them out as a sector, its
         /// industry and a tile for each stock, each tile's area in proportion to its market capitalization; the mouse
-        /// finds the tile under it, and a click on the sector's header narrows the map to that sector.
+        /// selects the tile under it (the one the info strip shows), and a click on the sector's header narrows the map
+        /// to that sector.
         /// </summary>
         [Fact]
         public void MapLaysOutTheStocksByCapitalization()
@@ -42,13 +43,14 @@ namespace Tests.Panels015
                     Heatmap2.StockTile[] tiles = Assert.Single(sector.Items).Items.OrderBy(t => t.Scale).ToArray();
                     float[] areas = tiles.Select(t => t.Area.Width * t.Area.Height).ToArray();
                     Assert.True(areas[0] > 0 && areas[0] < areas[1] && areas[1] < areas[2]);
-                    Assert.Same(tiles[2], area.HitTest(Point.Round(tiles[2].Area.Location + new SizeF(3, 3))));
+                    Point inTile = Point.Round(tiles[2].Area.Location + new SizeF(3, 3));
+                    Raise(area, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, inTile.X, inTile.Y, 0));
+                    Assert.Same(tiles[2], map.GetSelectedItem());
 
                     List<Heatmap.HeatmapGroup> clicked = null;
                     map.AreaClicked += groups => clicked = groups;
                     Point header = Point.Round(sector.HeaderBounds.Location + new SizeF(3, 3));
-                    typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .Invoke(area, new object[] { new MouseEventArgs(MouseButtons.Left, 1, header.X, header.Y, 0) });
+                    Raise(area, "OnClick", new MouseEventArgs(MouseButtons.Left, 1, header.X, header.Y, 0));
                     Heatmap.HeatmapGroup narrowed = Assert.Single(clicked);
                     Assert.Equal(Layout2.LayoutModeC.Industries, narrowed.Kind);
                     Assert.Equal(3, narrowed.Items.Count);
@@ -60,6 +62,12 @@ namespace Tests.Panels015
                     instrument.MarketCap = 0;
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
+        }
+
+        private static void Raise(Control control, string handler, MouseEventArgs args)
+        {
+            typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { handler == "OnClick" ? typeof(System.EventArgs) : typeof(MouseEventArgs) }, null)
+                .Invoke(control, new object[] { args });
         }
     }
 }
