@@ -11,7 +11,8 @@ using Xunit;
 namespace Tests.Backtest015
 {
     /// <summary>
-    /// Steps of a back test's set-up: the test window's main chart, and the history of a large range.
+    /// Steps of a back test: the test window's main chart, the history of a large range, and the quotes replayed
+    /// during an order's latency.
     /// </summary>
     public class BackTesterStepsTests : IClassFixture<StandInServer>
     {
@@ -101,5 +102,86 @@ namespace Tests.Backtest015
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// A tick test with latency: the quotes replayed while an order the strategy sends waits out the latency
+        /// reach its chart, but its calculation on a quote does not run for them inside the one that sent the order.
+        /// </summary>
+        [Fact]
+        public void QuotesReplayedDuringAnOrdersLatencyDoNotRunTheStrategyAgain()
+        {
+            string strategyFile = BackTesterTests.CompileStrategy("LatencyOrder", LatencyOrderSource);
+            Tests.Core018.PositionTests.Connect(server.Address);
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            try
+            {
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                BackTester tester = BuilderManager.Instance.Tester;
+                Assert.True(tester.ConnectTester(), tester.pendingMessage);
+                var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
+                Assert.True(module.Load(strategyFile));
+                BackTestSettings item = new BackTestSettings(null);
+                DateTime now = DateTime.UtcNow;
+                item.ApplyProperties(null, new ArrayList
+                {
+                    new ChartStyles.PropertyItem("Range", (int)RangeType.Custom, 3, "property.General"),
+                    new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddMinutes(-20), now), 3, "property.General"),
+                    new ChartStyles.PropertyItem("TFInfo", new Parties.TimeFrame(0, 0), 0, "property.General"),
+                    new ChartStyles.PropertyItem("Latency", 60000, 0, "property.General")
+                });
+                Assert.True(tester.RunTest(item, module), tester.pendingMessage);
+
+                object script = item.TestedStrategy.Script;
+                Assert.Equal(1, item.TestedStrategy.TradeMessages.Count);
+                Assert.Equal(0, (int)script.GetType().GetField("Nested").GetValue(script));
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        // Buys 2 at market at its twentieth call; counts its calculations on a quote run inside that one.
+        private const string LatencyOrderSource = @"
+using App.Messages;
+using Runtime.Script;
+using ScriptRuntime.Script;
+using TradeHistory;
+
+public class LatencyOrder : NETStrategy
+{
+    public int Nested;
+    private int quotes, depth;
+
+    public void Init()
+    {
+    }
+
+    public void Update(TickStatus status)
+    {
+        if (depth > 0 && status == TickStatus.IsQuote)
+            Nested++;
+        if (++quotes != 20)
+            return;
+        depth++;
+        DataCache2 cache = ScriptCache.DataCache;
+        OrderRequestMessage order = new OrderRequestMessage();
+        order.Instrument = ScriptCache.Indicator.InstrumentDescription;
+        order.Account = cache.GetCurrentUser().Account;
+        order.DisplayQuantity = 10000;
+        order.Priority = 10031;
+        order.Price = 2;
+        order.StopPrice = 0;
+        order.LimitPrice = 0;
+        order.TimeInForce = 10008;
+        cache.ConnectionManager.PlaceOrder(order);
+        depth--;
+    }
+}
+";
     }
 }

@@ -82,9 +82,8 @@ namespace Optimization
     using Localization = global::Localization.Localizer;
     /// <summary>
     /// Steps of a back test that rest on parts of the terminal not in this build: the connection's
-    /// tester mode and settings, the price type, the script cache's optimization and
-    /// delayed-quote flags, the run's duration, the script loading brackets and indicator settings
-    /// store.
+    /// tester mode and settings, the price type, the script cache's optimization flag, the run's
+    /// duration, the script loading brackets and indicator settings store.
     /// </summary>
     internal partial class BackTester
     {
@@ -119,24 +118,6 @@ namespace Optimization
             if (curScript != null)
             {
                 curScript.ScriptCache.IsOptimization = isOptimize;
-            }
-        }
-
-        static partial void BeginDelayedQuote(TradingStrategy testUnitStrategy)
-        {
-            if (testUnitStrategy != null)
-            {
-                // The delayed-quote flag is raised only for the duration of these cache
-                // writes and is dropped before the next pack.
-                testUnitStrategy.SetDelayedQuote(true);
-            }
-        }
-
-        static partial void EndDelayedQuote(TradingStrategy testUnitStrategy)
-        {
-            if (testUnitStrategy != null)
-            {
-                testUnitStrategy.SetDelayedQuote(false);
             }
         }
 

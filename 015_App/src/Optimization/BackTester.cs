@@ -1359,7 +1359,12 @@ namespace Optimization
                             netSc.ScriptCache.UpdateSpreads(q1m);
                         }
                     }
-                    BeginDelayedQuote(testUnitStrategy);
+                    if (testUnitStrategy != null)
+                    {
+                        // The delayed-quote flag is raised only for the duration of these cache
+                        // writes and is dropped before the next pack.
+                        testUnitStrategy.IsDeferredCalc = true;
+                    }
                     // Quotes flagged Send are not written to the offline cache. The main loop
                     // keeps the same rule.
                     if (!q1m.quoteAdditionalInfo.Send)
@@ -1370,7 +1375,10 @@ namespace Optimization
                     {
                         OfflineQuoteCache.ProcessQuote(q3m);
                     }
-                    EndDelayedQuote(testUnitStrategy);
+                    if (testUnitStrategy != null)
+                    {
+                        testUnitStrategy.IsDeferredCalc = false;
+                    }
                     cacheMessage = null;
                 }
                 while (true);
@@ -2971,7 +2979,7 @@ namespace Optimization
         partial void StartOptimization(object algorithm, CashItemWindow testData, StrategyItem item, bool isSaveResult, ref bool isOk);
         /// <summary>
         /// Steps of the run that rest on parts of the terminal not in this build
-        /// (BackTester.Unresolved.cs): the connection's tester mode and settings, the price type, the script cache's optimization and delayed-quote flags, the run's duration,
+        /// (BackTester.Unresolved.cs): the connection's tester mode and settings, the price type, the script cache's optimization flag, the run's duration,
         /// the script loading brackets and settings store. Without that part the run goes on without them.
         /// </summary>
         partial void SetTesterConnectionMode();
@@ -2979,8 +2987,6 @@ namespace Optimization
         partial void CopyPriceType(CashItem lastTestedInstrument);
         partial void SetRequestOptions(ConnectMessage settings, TradingStrategy testUnitStrategy, bool isOptimize);
         partial void SetScriptOptimization(TradingStrategy testUnitStrategy, bool isOptimize);
-        static partial void BeginDelayedQuote(TradingStrategy testUnitStrategy);
-        static partial void EndDelayedQuote(TradingStrategy testUnitStrategy);
         partial void RecordDuration(TradingStrategy testUnitStrategy, DateTime initTime);
         partial void SetRealTimeTrading(ScriptProcess strategy, ExecutionMode runtimeMode);
         partial void ApplyIndicatorSettings();
