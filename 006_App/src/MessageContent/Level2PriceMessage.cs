@@ -3,9 +3,17 @@ using System.Linq;
 using Creators;
 using Fields;
 using Quotes;
-using Terminal;
 using LorbeVik.Cache.Instruments;
 using VisualTrace;
+using App.Decoders;
+using FieldModel;
+using MessageBase = Reports.ReportBase;
+using Message = MessageLog.LogMessage;
+using TextType = MessageLog.ContentKind;
+using MessageField = FieldModel.ProtocolFields;
+using CreatorContext = App.Decoders.ClientContext;
+using Quote2Creator = App.Decoders.Quote2Decoder;
+using InstrumentQuoteSet = Charting3.SpreadBook;
 namespace MessageContent
 {
 /// <summary>
@@ -25,7 +33,7 @@ public override bool DisplayAdditionalButton => true;
 
 public override string AdditionalButtionText => "L2P";
 
-public override TextType ContentType { get; } = TextType.QUOTE;
+public override TextType ContentType { get; } = TextType.Level2;
 
 public override object GetContent(List<Message> inputList)
 {
@@ -33,22 +41,22 @@ var inputBuilder = inputList.Cast<Level2PriceMessage>().ToList();
 var fields = MessageField.Instance;
 var context = new CreatorContext(null);
 var quote2Prov = new Quote2Creator(context);
-var quote1Prov = new Quote1Creator(context);
+var quote1Prov = new Level2Decoder(context);
 var instrumentSet = new Dictionary<InstrumentDescription, InstrumentQuoteSet>();
 foreach (var inputMessage in inputBuilder)
 {
-var fieldSet = inputMessage.fieldSet;
+var fieldSet = inputMessage.Fields;
 com.TalnoNor.Trading.message.Quote2Message message;
-// Code 102 goes through the Quote2 creator and every other code through the Quote1 creator; only
-// the first processed message is used.
-if (fieldSet.GetFieldValue(fields.MSG_CODE) == 102)
-message = quote2Prov.ProcessMessages(fieldSet)[0] as com.TalnoNor.Trading.message.Quote2Message;
+// Code 102 goes through the Quote2 creator and every other code through the aggregated depth
+// decoder; only the first processed message is used.
+if (fieldSet.GetShort(fields.MsgType) == 102)
+message = quote2Prov.ConvertFields(fieldSet)[0] as com.TalnoNor.Trading.message.Quote2Message;
 else
-message = quote1Prov.ProcessMessages(fieldSet)[0] as com.TalnoNor.Trading.message.Quote2Message;
+message = quote1Prov.ConvertFields(fieldSet)[0] as com.TalnoNor.Trading.message.Quote2Message;
 
 // The lookup uses the shared terminal instrument cache, so it needs the terminal context to be set
 // up first.
-var instrument = TerminalContext.GetInstance().CacheGate.GetInstrumentCache().GetInstrumentByTradableIdRouteId(message.TradableId, message.QuoteRouteId);
+var instrument = global::Trading.Core.AppContext.Instance.Business.GetInstrumentCache().GetInstrumentByTradableIdRouteId(message.TradableId, message.QuoteRouteId);
 // Quotes for instruments missing from the cache are dropped.
 if (instrument != null)
 {

@@ -5,6 +5,13 @@ using Creators;
 using Fields;
 using TradingMessages;
 using VisualTrace;
+using FieldModel;
+using App.Decoders;
+using MessageBase = Reports.ReportBase;
+using Message = MessageLog.LogMessage;
+using TextType = MessageLog.ContentKind;
+using OrderReportCreator = App.Decoders.ContractDecoder;
+using OrderReportMessage = App.Alerts.TextFlagMessage;
 namespace MessageContent
 {
 /// <summary>
@@ -20,7 +27,7 @@ public override bool DisplayAdditionalButton => true;
 
 public override string AdditionalButtionText => "XML";
 
-public override TextType ContentType => TextType.TEXT;
+public override TextType ContentType => TextType.Table;
 
 public override object GetContent(System.Collections.Generic.List<Message> inputList)
 {
@@ -29,7 +36,7 @@ public override object GetContent(System.Collections.Generic.List<Message> input
 var messages = inputList.Cast<XmlMessage>().ToList();
 var creator = new OrderReportCreator();
 var reports = new List<OrderReportMessage>();
-messages.ForEach(x => reports.AddRange(creator.ProcessMessages(x.fieldSet).Cast<OrderReportMessage>().ToList()));
+messages.ForEach(x => reports.AddRange(creator.ConvertFields(x.Fields).Cast<OrderReportMessage>().ToList()));
 return XmlReportSerializer.Serialize(reports);
 }
 }

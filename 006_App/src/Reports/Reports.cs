@@ -18,6 +18,7 @@ using Export;
 using App.Decoders;
 using App.Messaging;
 using com.TalnoNor.Trading.message.controller;
+using MessageContent;
 
 
 
@@ -46,7 +47,7 @@ namespace Reports
 
         /// <summary>
         /// Maps a protocol message code to its report type; unknown codes become a GenericReport.
-        /// Codes 111 and 102 both produce an OrderReport.
+        /// Codes 111 and 102 both produce a Level2PriceMessage.
         /// </summary>
         public static ReportBase CreateFromCode(int msgCode, FieldSet fieldSet, long msgId)
         {
@@ -54,16 +55,16 @@ namespace Reports
             switch (msgCode)
             {
                 case 72:
-                    return new SnapshotReport(msgCode, fieldSet, msgId);
+                    return new XmlMessage(msgCode, fieldSet, msgId);
                 case 473:
                     return new TableReport(msgCode, fieldSet, msgId);
                 case 482:
                     return new TextReport(msgCode, fieldSet, msgId);
                 case 71:
-                    return new StatusReport(msgCode, fieldSet, msgId);
+                    return new SubscriptionMessage(msgCode, fieldSet, msgId);
                 case 111:
                 case 102:
-                    return new OrderReport(fieldSet, msgId);
+                    return new Level2PriceMessage(fieldSet, msgId);
                 case 432:
                     return new MessageReport(fieldSet, msgId);
 				 case 404:
