@@ -305,7 +305,7 @@ namespace Scalper
                     var check = flag2.GetValue();
                     if (check is string s)
                     {
-                        this.quantityModels[i].lotQty = Utils.ParseLongHard((string)s);
+                        this.quantityModels[i].Quantity = Utils.ParseNumber((string)s);
                     }
                 }
 
@@ -315,7 +315,7 @@ namespace Scalper
                     var check = flag2.GetValue();
                     if (check is string s)
                     {
-                        this.quantityModels[i].lotQtyPlusStep = Utils.ParseLongHard(s);
+                        this.quantityModels[i].IncreaseQty = Utils.ParseNumber(s);
                     }
                 }
 
@@ -325,7 +325,7 @@ namespace Scalper
                     var check = flag2.GetValue();
                     if (check is string s)
                     {
-                        this.quantityModels[i].lotQtyMinusStep = Utils.ParseLongHard(s);
+                        this.quantityModels[i].DecreaseQty = Utils.ParseNumber(s);
                     }
                 }
             }

@@ -4,8 +4,7 @@ namespace Scalper
 {
 	/// <summary>
 	/// The parts of the ladder's layout the pieces name besides those ScalperControl.State holds: the side
-	/// panels of the other layouts (control strip, details panel: not created in this layout, the pieces skip
-	/// them when null), the order panel and order buttons that follow the traded instrument and account, the
+	/// panel of the other layouts (control strip: not created in this layout, the pieces skip it when null), the order panel and order buttons that follow the traded instrument and account, the
 	/// trader buttons strip over the ladder's foot, the strategy order settings (strategy mode is never switched
 	/// on here), the per-instrument lists the instrument switch clears, and the painters and flags the pieces
 	/// reach under other names.
@@ -13,7 +12,6 @@ namespace Scalper
 	partial class ScalperControl
 	{
 		private ScalperSidePanel controlPanel;
-		private ScalperSidePanel detailsPanel;
 		// The instrument and account the order panel works on (the Instrument and TradingAccount setters keep them in step).
 		private readonly ScalperSidePanel orderPanel = new ScalperSidePanel();
 		// The order and quick-order buttons of the other layouts: none in this one.

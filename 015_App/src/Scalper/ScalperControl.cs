@@ -264,9 +264,9 @@ namespace Scalper
 				orderMarkers.Clear();
 				cooldownOrders.Clear();
 				selectedLevels.Clear();
-				if (detailsPanel != null)
+				if (tradeDetailsUc != null)
 				{
-					detailsPanel.SetInstrument(instrument);
+					tradeDetailsUc.SetSymbol(instrument);
 				}
 				Cumulative.SetInstrument(instrument);
 				priceLadder.NeedsRebuild = true;
@@ -333,9 +333,9 @@ namespace Scalper
 				{
 					quickButtons[j].Account = account;
 				}
-				if (detailsPanel != null)
+				if (tradeDetailsUc != null)
 				{
-					detailsPanel.SetAccount(account);
+					tradeDetailsUc.SetAccount(account);
 				}
 				UpdatePrices(instrument);
 				panelHost.NeedsRedraw = true;

@@ -17,24 +17,6 @@ namespace Scalper
 
         public double DecreaseQty { get; set; } = 1.0;
 
-        public long lotQty
-        {
-            get { return (long)Quantity; }
-            set { Quantity = value; }
-        }
-
-        public long lotQtyPlusStep
-        {
-            get { return (long)IncreaseQty; }
-            set { IncreaseQty = value; }
-        }
-
-        public long lotQtyMinusStep
-        {
-            get { return (long)DecreaseQty; }
-            set { DecreaseQty = value; }
-        }
-
         /// <summary>The quantity as the preset cell shows it: in units, given the units per lot (1 for shares).</summary>
         public string GetDisplayText(int lotSize)
         {

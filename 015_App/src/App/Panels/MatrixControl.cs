@@ -5,8 +5,8 @@ namespace App.Panels
 {
     /// <summary>
     /// The matrix panel's body as its code reads it: the scalper panel's ladder (its instrument and account are the
-    /// panel's), with the order entry pane the matrix hosts beside it (the depth panel's order entry, as the level-2
-    /// panel hosts it).
+    /// panel's), with the order entry pane the matrix hosts beside it (the ladder's Buy/Sell pane, which the ladder
+    /// hands its instrument and account).
     /// </summary>
     public class MatrixControl
     {
@@ -21,15 +21,12 @@ namespace App.Panels
         /// <summary>The entry pane is hosted by the panel (not inside the matrix).</summary>
         public bool UseExternalEntryPanel { get; set; }
 
-        /// <summary>The matrix's order entry pane, made on first use (docked at the bottom, as the depth panel docks it).</summary>
+        /// <summary>The matrix's order entry pane, the ladder's own side panel, built on first use.</summary>
         public Control getMatrixEntryPanel()
         {
             if (entryPanel == null)
             {
-                entryPanel = new OrderEntry.StandardMarketDepthOrderEntryPanel(Core2.AppContext.Instance.AccountData, Core2.AppContext.Instance.GetSettings())
-                {
-                    Dock = DockStyle.Bottom
-                };
+                entryPanel = owner.scalperControl.BuildPanel();
             }
             return entryPanel;
         }

@@ -30,7 +30,7 @@ namespace App.Panels
         private bool linkSymbolEnabled;
         private bool linkingEnabled;
         private List<ActionInfo> hotKeysActions;
-        private ScalperControl scalperControl;
+        internal ScalperControl scalperControl;
         private AdvancedButton dynamicCompression;
         private AdvancedButton autoCenter;
         private AdvancedButton autoTrading;
