@@ -28,28 +28,14 @@ namespace Tests.Panels015
         [Fact]
         public void MatrixClickPlacesAndCancelsALimitOrder()
         {
-            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
-            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
-            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
-            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
-            AdvancedForm.myDesignMode = false;
             App.Panels.MatrixPanel panel = null;
             bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
             try
             {
-                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
-                _ = Screens.MainForm.Instance.Handle;
-                panel = new App.Panels.MatrixPanel(Core2.AppContext.Instance) { Size = new Size(500, 1400) };
-                panel.Show();
-                _ = panel.Handle;
-                Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
-                ladder.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
-                // The account is handed on once the symbol is quoted.
-                Assert.True(PositionTests.WaitFor(() => ladder.Instrument.LastQuote != null), "the symbol has no quote");
-                panel.populate();
-                panel.UpdateTotal();
+                panel = OpenMatrix(cache);
+                Scalper.ScalperControl ladder = panel.scalperControl;
                 // The position limit set in the matrix's settings, and its toolbar's mouse trading button.
                 ladder.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("property.LimitPosition", "10", 3, null) });
                 typeof(App.Panels.ScalperPanel).GetMethod("mouseTrading_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
@@ -86,6 +72,59 @@ namespace Tests.Panels015
                 panel?.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
+        }
+
+        /// <summary>
+        /// The matrix's Buy/Sell pane (the ladder's side panel) takes the ladder's symbol and account, and its buy market
+        /// button sends a filled order; the quantity the pane sets on the ladder (0.01 lots) comes back from the saved settings.
+        /// </summary>
+        [Fact]
+        public void MatrixPaneTradesTheLaddersSymbolAndAccount()
+        {
+            App.Panels.MatrixPanel panel = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                panel = OpenMatrix(cache);
+                var pane = (OrderEntry.NewStyleOrderEntryPanel2)typeof(Scalper.ScalperControl).GetField("tradeDetailsUc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel.scalperControl);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return pane.SelectedSymbol == panel.scalperControl.Instrument; }), "the pane has no symbol");
+                Assert.Same(panel.scalperControl.TradingAccount, pane.SelectedAccount);
+                typeof(OrderEntry.NewStyleOrderEntryPanel).GetMethod("OnBuyMarketClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pane, new object[] { null, System.EventArgs.Empty });
+                Assert.True(PositionTests.WaitFor(() => cache.OpenOrdersCache.Positions.Count == 1), "the pane placed no order");
+
+                var restored = new App.Panels.MatrixPanel(Core2.AppContext.Instance);
+                restored.callBack(panel.Properties);
+                Assert.Equal("0.01", ChartStyles.PropertyItem.Find(restored.Properties, "property.WorkingQty0").GetValue());
+                restored.Dispose();
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>The matrix on the EUR/USD ladder of the connected demo account, orders sent without confirmation.</summary>
+        private static App.Panels.MatrixPanel OpenMatrix(DataCache2 cache)
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+            _ = Screens.MainForm.Instance.Handle;
+            var panel = new App.Panels.MatrixPanel(Core2.AppContext.Instance) { Size = new Size(500, 1400) };
+            panel.Show();
+            _ = panel.Handle;
+            panel.scalperControl.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+            // The account is handed on once the symbol is quoted.
+            Assert.True(PositionTests.WaitFor(() => panel.scalperControl.Instrument.LastQuote != null), "the symbol has no quote");
+            panel.populate();
+            panel.UpdateTotal();
+            return panel;
         }
     }
 }
