@@ -31,11 +31,11 @@ namespace AccountPerformanceUi
         private Panel radioButtonsPanel;
         private Panel topPanel;
         private Panel chartSelectorPanel;
-        private SeriesSource totalChartSource;
+        private SeriesCollection totalChartSource;
         private CumulativeChartView totalChart;
-        private SeriesSource periodChartSource;
+        private SeriesCollection periodChartSource;
         private PeriodBarChartView periodChart;
-        private SeriesSource valueChartSource;
+        private SeriesCollection valueChartSource;
         private DrawdownChartView valueChart;
         private InstrumentSeriesSource instrumentChartSource;
         private InstrumentCountSource instrumentChartData;

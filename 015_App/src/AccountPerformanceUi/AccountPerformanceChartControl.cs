@@ -19,6 +19,9 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using NumberFormats = ChartStyles.NumberFormats;
 using ChartPanel = ChartViews.ChartViewBase;
+using ChartDataPoint = Charting.Series;
+using SeriesSource = Charting.SeriesCollection;
+using IChartDataSource = Charting.ILevelSeries;
 using CONTRIBUTION_TYPE = com.TalnoNor.Trading.util.AccountPerformanceRowsType;
 
 namespace AccountPerformanceUi
@@ -588,7 +591,7 @@ namespace AccountPerformanceUi
             }
 
             var newlyData1 = new AxisSeries();
-            ((ChartDataPoint)newlyData1).GetXValues().AddRange(xdataCumulativePnL);
+            ((ChartDataPoint)newlyData1).Values.AddRange(xdataCumulativePnL);
             newlyData1.Labels.AddRange(strXDataCumulativePnL);
 
             // The series order is significant to the chart: axis, balance, volume, time labels,
@@ -601,12 +604,12 @@ namespace AccountPerformanceUi
             };
 
             var newlyData2 = new AxisSeries();
-            ((ChartDataPoint)newlyData2).GetXValues().AddRange(xdataCumulativePnL);
+            ((ChartDataPoint)newlyData2).Values.AddRange(xdataCumulativePnL);
             newlyData2.Labels.AddRange(tradeTimeCumulativePnLData);
             cumulativePnLDataForDisplay.Add(newlyData2);
 
             var newlyData3 = new AxisSeries();
-            ((ChartDataPoint)newlyData3).GetXValues().AddRange(xdataCumulativePnL);
+            ((ChartDataPoint)newlyData3).Values.AddRange(xdataCumulativePnL);
             newlyData3.Labels.AddRange(tradeMessageList_cumulativePnL);
             cumulativePnLDataForDisplay.Add(newlyData3);
 
@@ -795,7 +798,7 @@ namespace AccountPerformanceUi
             dataProvider.samples = CalculateDrawdownStats(drawdownsData, balanceData, xdataDrawdowns);
 
             var newlyData1 = new AxisSeries();
-            ((ChartDataPoint)newlyData1).GetXValues().AddRange(xdataDrawdowns);
+            ((ChartDataPoint)newlyData1).Values.AddRange(xdataDrawdowns);
             newlyData1.Labels.AddRange(strXDataDrawdowns);
 
             var drawdownsDataForDisplay = new List<ChartDataPoint>()
@@ -806,7 +809,7 @@ namespace AccountPerformanceUi
             };
 
             var newlyData2 = new AxisSeries();
-            ((ChartDataPoint)newlyData2).GetXValues().AddRange(xdataDrawdowns);
+            ((ChartDataPoint)newlyData2).Values.AddRange(xdataDrawdowns);
             newlyData2.Labels.AddRange(tradeTimeData);
             drawdownsDataForDisplay.Add(newlyData2);
 
@@ -1158,7 +1161,7 @@ namespace AccountPerformanceUi
                 }
 
                 var axisData = new AxisSeries();
-                ((ChartDataPoint)axisData).GetXValues().AddRange(xdataPeriods);
+                ((ChartDataPoint)axisData).Values.AddRange(xdataPeriods);
 
                 for (int i = 0; i < periodsDivision; i++)
                 {
@@ -1338,7 +1341,7 @@ namespace AccountPerformanceUi
             }
 
             var gd = new InstrumentAxisSeries();
-            ((ChartDataPoint)gd).GetXValues().AddRange(xdataTradesPopulation);
+            ((ChartDataPoint)gd).Values.AddRange(xdataTradesPopulation);
             gd.Labels.AddRange(strXDataTradesPopulation);
 
             var tradesPopulationDataForDisplay = new List<InstrumentDataPoint>() {
@@ -1348,7 +1351,7 @@ namespace AccountPerformanceUi
             };
 
             var timeData = new InstrumentAxisSeries();
-            ((ChartDataPoint)timeData).GetXValues().AddRange(xdataTradesPopulation);
+            ((ChartDataPoint)timeData).Values.AddRange(xdataTradesPopulation);
             timeData.Labels.AddRange(tradeTimeCumulativePnLData);
             tradesPopulationDataForDisplay.Add(timeData);
 

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 namespace ChartData
 {
     /// <summary>
-    /// The axis series of a performance chart view: the x values (GetXValues) and a text for each
+    /// The axis series of a performance chart view: the x values (Values) and a text for each
     /// (the axis labels, the tooltip times or the trade messages of the points).
     /// </summary>
-    public class AxisSeries : ChartDataPoint
+    public class AxisSeries : Charting.Series
     {
         private readonly List<string> labels = new List<string>();
 
@@ -15,7 +15,7 @@ namespace ChartData
             get { return labels; }
         }
 
-        public override void CopyDataFrom(ChartDataPoint other)
+        public override void CopyDataFrom(Charting.Series other)
         {
             base.CopyDataFrom(other);
             AxisSeries axis = other as AxisSeries;

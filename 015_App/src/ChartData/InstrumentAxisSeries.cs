@@ -12,7 +12,7 @@ namespace ChartData
             get { return labels; }
         }
 
-        public override void CopyDataFrom(ChartDataPoint other)
+        public override void CopyDataFrom(Charting.Series other)
         {
             base.CopyDataFrom(other);
             InstrumentAxisSeries axis = other as InstrumentAxisSeries;

@@ -4,7 +4,7 @@ using System.Drawing;
 namespace ChartData
 {
     /// <summary>A series of the per-instrument trades chart (the trades of the selected slice).</summary>
-    public class InstrumentDataPoint : ChartDataPoint
+    public class InstrumentDataPoint : Charting.Series
     {
         public InstrumentDataPoint()
         {

@@ -4,12 +4,14 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using ChartData;
+using Charting;
 
 namespace ChartViews
 {
     /// <summary>
-    /// Stand-in for the chart-view library of the account performance charts (their renderer is not
-    /// part of this source): a plain view that draws the series it is given (the axis series first,
+    /// Written in place of the first commit's performance charts (017 AdvancedCharts: CumulativePlChart,
+    /// DrawDownChart, AdvancedColumnZeroCenterChart, TradePopulationChart), not joined yet (the README
+    /// says why): a plain view that draws the series it is given (the axis series first,
     /// then the value series in their colours) as lines or bars over the view, with the captions of
     /// its two axes, and offers the time scale (trades, hours, days, months) on its context menu.
     /// </summary>
@@ -27,7 +29,7 @@ namespace ChartViews
         }
 
         /// <summary>The series the view draws (the axis series first).</summary>
-        protected abstract IList<ChartDataPoint> Series { get; }
+        protected abstract IList<Series> Series { get; }
 
         /// <summary>The values are drawn as bars (else as lines).</summary>
         protected virtual bool DrawBars
@@ -46,8 +48,8 @@ namespace ChartViews
         {
             get
             {
-                IList<ChartDataPoint> series = Series;
-                return series.Count > 0 && series[0].GetXValues().Count > 0;
+                IList<Series> series = Series;
+                return series.Count > 0 && series[0].Values.Count > 0;
             }
         }
 
@@ -104,7 +106,7 @@ namespace ChartViews
             area.Height -= Font.Height + 4;
             try
             {
-                IList<ChartDataPoint> series = Series;
+                IList<Series> series = Series;
                 if (area.Width > 0 && area.Height > 0 && series.Count > 1)
                     DrawSeries(gr, area, series);
                 using (Brush text = new SolidBrush(ForeColor))
@@ -132,11 +134,11 @@ namespace ChartViews
         {
         }
 
-        private void DrawSeries(Graphics gr, Rectangle area, IList<ChartDataPoint> series)
+        private void DrawSeries(Graphics gr, Rectangle area, IList<Series> series)
         {
             // The value series are the ones with a colour; the axis series and the text series
             // (times, trade messages) carry none.
-            List<ChartDataPoint> lines = series.Where(s => s.Color != Color.Empty && s.Values.Count > 0).Take(ValueSeriesCount).ToList();
+            List<Series> lines = series.Where(s => s.Color != Color.Empty && s.Values.Count > 0).Take(ValueSeriesCount).ToList();
             if (lines.Count == 0)
                 return;
             // Bars stand on the zero line; a line (a balance) is scaled to its own range.
@@ -156,7 +158,7 @@ namespace ChartViews
             if (min <= 0d && max >= 0d)
                 using (Pen axis = new Pen(Color.FromArgb(96, ForeColor)))
                     gr.DrawLine(axis, area.Left, y(0d), area.Right, y(0d));
-            foreach (ChartDataPoint line in lines)
+            foreach (Series line in lines)
             {
                 using (Pen pen = new Pen(line.Color, 1.5f))
                 using (Brush brush = new SolidBrush(line.Color))

@@ -1,23 +1,24 @@
 using System.Collections.Generic;
 using ChartData;
+using Charting;
 
 namespace ChartViews
 {
     /// <summary>The cumulative P/L (or return) line of the performance charts, over trades or time.</summary>
     public class CumulativeChartView : ChartViewBase
     {
-        private readonly SeriesSource source;
+        private readonly SeriesCollection source;
         private string valueFormat = "0.00";
         private string valueTitle = string.Empty;
 
-        public CumulativeChartView(SeriesSource source)
+        public CumulativeChartView(SeriesCollection source)
         {
             this.source = source;
         }
 
-        protected override IList<ChartDataPoint> Series
+        protected override IList<Series> Series
         {
-            get { return source.GetSeries(); }
+            get { return source.Series; }
         }
 
         /// <summary>The number format of the values (money, or "#0.00 %" for returns).</summary>
@@ -36,7 +37,7 @@ namespace ChartViews
 
         protected override void DrawExtra(System.Drawing.Graphics gr, System.Drawing.Rectangle area)
         {
-            IList<ChartDataPoint> series = Series;
+            IList<Series> series = Series;
             if (series.Count < 2 || series[1].Values.Count == 0)
                 return;
             double last = series[1].Values[series[1].Values.Count - 1];

@@ -1,26 +1,27 @@
 using System.Collections.Generic;
 using System.Drawing;
 using ChartData;
+using Charting;
 
 namespace ChartViews
 {
     /// <summary>The drawdowns line of the performance charts, with the largest and the average drawdown.</summary>
     public class DrawdownChartView : ChartViewBase
     {
-        private readonly SeriesSource source;
+        private readonly SeriesCollection source;
         private double maxDrawdown;
         private double maxDrawdownPercent;
         private double averageDrawdown;
         private double averageDrawdownPercent;
 
-        public DrawdownChartView(SeriesSource source)
+        public DrawdownChartView(SeriesCollection source)
         {
             this.source = source;
         }
 
-        protected override IList<ChartDataPoint> Series
+        protected override IList<Series> Series
         {
-            get { return source.GetSeries(); }
+            get { return source.Series; }
         }
 
         /// <summary>The largest drawdown and its percentage (the selection is the instruments shown).</summary>

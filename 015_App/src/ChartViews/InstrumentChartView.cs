@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using ChartData;
+using Charting;
 
 namespace ChartViews
 {
@@ -33,9 +34,9 @@ namespace ChartViews
             set { Renderer.NeedsRedraw = value; }
         }
 
-        protected override IList<ChartDataPoint> Series
+        protected override IList<Series> Series
         {
-            get { return source.GetSeries().Cast<ChartDataPoint>().ToList(); }
+            get { return source.GetSeries().Cast<Series>().ToList(); }
         }
 
         public void AddSelectionChangedHandler(Action<int> handler)
@@ -65,17 +66,17 @@ namespace ChartViews
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics gr = e.Graphics;
-            List<ChartDataPoint> slices = counts.GetSeries();
-            double total = slices.Sum(s => s.Value);
+            List<Series> slices = counts.Series;
+            double total = slices.Sum(s => s.Values[0]);
             using (Brush text = new SolidBrush(ForeColor))
             using (Brush bar = new SolidBrush(Color.FromArgb(96, SystemColors.Highlight)))
             using (Brush selected = new SolidBrush(SystemColors.Highlight))
             {
                 for (int i = 0; i < slices.Count; i++)
                 {
-                    float width = total > 0 ? (float)(slices[i].Value / total * (SliceWidth - 16)) : 0f;
+                    float width = total > 0 ? (float)(slices[i].Values[0] / total * (SliceWidth - 16)) : 0f;
                     gr.FillRectangle(i == selectedIndex ? selected : bar, 8, 8 + i * SliceHeight, Math.Max(1f, width), SliceHeight - 4);
-                    gr.DrawString(slices[i].Name + " (" + slices[i].Value + ")", Font, text, 10, 8 + i * SliceHeight);
+                    gr.DrawString(slices[i].Name + " (" + slices[i].Values[0] + ")", Font, text, 10, 8 + i * SliceHeight);
                 }
             }
             // The line of the selected instrument's trades is drawn beside the slices.

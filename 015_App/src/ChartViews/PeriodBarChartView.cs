@@ -1,21 +1,22 @@
 using System.Collections.Generic;
 using ChartData;
+using Charting;
 
 namespace ChartViews
 {
     /// <summary>The aggregate P/L bars of the performance charts (gross and net per hour, weekday or month).</summary>
     public class PeriodBarChartView : ChartViewBase
     {
-        private readonly SeriesSource source;
+        private readonly SeriesCollection source;
 
-        public PeriodBarChartView(SeriesSource source)
+        public PeriodBarChartView(SeriesCollection source)
         {
             this.source = source;
         }
 
-        protected override IList<ChartDataPoint> Series
+        protected override IList<Series> Series
         {
-            get { return source.GetSeries(); }
+            get { return source.Series; }
         }
 
         protected override bool DrawBars

@@ -70,6 +70,18 @@ namespace Charting
             this.values.AddRange(values);
         }
 
+        /// <summary>
+        /// Takes over the other series' name, colour and values (a partial refresh keeps its series
+        /// objects and copies the new data into them).
+        /// </summary>
+        public virtual void CopyDataFrom(Series serie)
+        {
+            name = serie.name;
+            color = serie.color;
+            values.Clear();
+            values.AddRange(serie.values);
+        }
+
         public virtual void AppendMissingValues(Series serie)
         {
             // Copies only the tail of the given series beyond this series' current length. The

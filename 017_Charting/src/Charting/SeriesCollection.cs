@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using Charting.Formatting;
 
 namespace Charting
 {
@@ -8,7 +7,7 @@ namespace Charting
     /// Holds the indicator series by level. Level is the position in the list, and index is the
     /// position within one series.
     /// </summary>
-    public class SeriesCollection : DataSeries, IValueSeries, ILevelPresenter, ILevelSeries
+    public class SeriesCollection : DataSeries, IValueSeries, ILevelPresenter, ILevelSeries, ISeriesHolder
     {
         // Series representation inside the indicators
         private List<Series> seriesList;
@@ -19,6 +18,11 @@ namespace Charting
         public List<Series> Series
         {
             get { return seriesList; }
+        }
+
+        List<Series> ISeriesHolder.GetSeries()
+        {
+            return seriesList;
         }
 
         public Series this[int level]

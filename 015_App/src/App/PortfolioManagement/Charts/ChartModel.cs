@@ -9,9 +9,9 @@ namespace App.PortfolioManagement.Charts
     /// </summary>
     public class ChartModel
     {
-        private readonly List<ChartDataPoint> series = new List<ChartDataPoint>();
+        private readonly List<global::Charting.Series> series = new List<global::Charting.Series>();
 
-        public List<ChartDataPoint> GetSeries()
+        public List<global::Charting.Series> GetSeries()
         {
             return series;
         }

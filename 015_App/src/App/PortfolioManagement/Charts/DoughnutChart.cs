@@ -66,11 +66,11 @@ namespace App.PortfolioManagement.Charts
         }
 
         /// <summary>The slices with a positive value, their colours and their start and sweep angles.</summary>
-        private List<Tuple<ChartDataPoint, Color, float, float>> Slices()
+        private List<Tuple<global::Charting.Series, Color, float, float>> Slices()
         {
-            var result = new List<Tuple<ChartDataPoint, Color, float, float>>();
-            List<ChartDataPoint> points = model.GetSeries().Where(p => p != null && p.Value > 0d).ToList();
-            double total = points.Sum(p => p.Value);
+            var result = new List<Tuple<global::Charting.Series, Color, float, float>>();
+            List<global::Charting.Series> points = model.GetSeries().Where(p => p != null && p.Values[0] > 0d).ToList();
+            double total = points.Sum(p => p.Values[0]);
             if (total <= 0d)
             {
                 return result;
@@ -78,9 +78,9 @@ namespace App.PortfolioManagement.Charts
             float start = -90f;
             for (int i = 0; i < points.Count; i++)
             {
-                ChartDataPoint point = points[i];
-                float sweep = (float)(point.Value / total * 360d);
-                Color color = point.Color.IsEmpty && palette.Length > 0 ? palette[i % palette.Length] : point.Color;
+                global::Charting.Series point = points[i];
+                float sweep = (float)(point.Values[0] / total * 360d);
+                Color color = palette.Length > 0 ? palette[i % palette.Length] : point.Color;
                 result.Add(Tuple.Create(point, color, start, sweep));
                 start += sweep;
             }

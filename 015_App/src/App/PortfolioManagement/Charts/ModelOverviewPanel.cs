@@ -11,6 +11,7 @@ using Resources;
 using LorbeVik.Cache.Instruments;
 using InstrumentList = Trading.CustomLists.CustomList;
 using GroupAccount = global::App.Portfolio.PortfolioSnapshot;
+using ChartDataPoint = Charting.Series;
 
 namespace App.PortfolioManagement.Charts
 {
