@@ -42,7 +42,7 @@ namespace OrderEntry2
         /// <summary>
         /// The entry the cell holds; null for an empty slot.
         /// </summary>
-        public DetailQuote Quote => detailQuote;
+        public DetailQuote Quote { get => detailQuote; set => detailQuote = value; }
         public DetailQuoteCell(DetailQuote detailQuoteInfo)
         {
             detailQuote = detailQuoteInfo;

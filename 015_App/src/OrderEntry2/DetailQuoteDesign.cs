@@ -734,7 +734,7 @@ namespace OrderEntry2
 		private void OnCustomizeClick(object sender, EventArgs e)
 		{
 			previousColumnCount = GetVisibleColumnCount();
-			List<DetailQuoteCell> list = Screens.DetailQuoteCustomizer.Customize(items, GetVisibleRowCount(), GetVisibleColumnCount(), maxColumns, maxRows, 1);
+			List<DetailQuoteCell> list = App.ConnectionSetup.DetailQuoteEditForm.ShowQuoteEditor(items, GetVisibleRowCount(), GetVisibleColumnCount(), maxColumns, maxRows, 1);
 			if (list != null)
 			{
 				lock (syncLock)

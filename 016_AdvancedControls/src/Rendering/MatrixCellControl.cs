@@ -7,6 +7,7 @@ using AdvancedControls;
 using App.Runtime;
 using App.Shared;
 using Drawing;
+using MatrixControls;
 
 namespace Rendering
 {
@@ -26,7 +27,7 @@ namespace Rendering
         /// <summary>
         /// Набор ячеек.
         /// </summary>
-        private MatrixModel matrix;
+        private MatrixBase matrix;
 
         /// <summary>
         /// Список значений положений разделительных линий.
@@ -270,7 +271,7 @@ namespace Rendering
         /// <summary>
         /// Набор ячеек панели.
         /// </summary>
-        public MatrixModel Matrix
+        public MatrixBase Matrix
         {
             get
             {
@@ -308,14 +309,14 @@ namespace Rendering
         /// <summary>
         /// Событие, возникающее при нажатии на ячейку панели матриц.
         /// </summary>
-        public event Action<IPaintable> ItemClicked;
+        public event Action<MatrixCell> ItemClicked;
 
         #endregion
 
         /// <summary>
         /// Создает экземпляр класса MatrixCellControl.
         /// </summary>
-        public MatrixCellControl(MatrixModel MatrixCells)
+        public MatrixCellControl(MatrixBase MatrixCells)
         {
             // The identifier is set once; the field is readonly and the property exposes no
             // setter.
@@ -401,13 +402,13 @@ namespace Rendering
                 {
                     if (hasPosition)
                     {
-                        e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.TB_04_Windows_Border_SeparatorLine, 0, yPosition, Width, yPosition);
+                        e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.WindowSeparatorTopPen, 0, yPosition, Width, yPosition);
                         e.Graphics.DrawLine(separatorPen, 0, yPosition + 1, Width, yPosition + 1);
                     }
                 }
                 for (int j = 0; j < columnCount; j++)
                 {
-                    IPaintable cell = Matrix[i, j];
+                    MatrixCell cell = Matrix[i, j];
                     if (cell != null)
                     {
                         Rectangle cellBounds = Matrix.GetCellBounds(i, j);
@@ -415,7 +416,7 @@ namespace Rendering
                         {
                             // In delete mode a hovered inactive cell is drawn unhighlighted, and
                             // the deletion image is overlaid on it further down.
-                            if (!isDeleteMode || !Matrix[hoverRow, hoverColumn].IsActive)
+                            if (!isDeleteMode || !Matrix[hoverRow, hoverColumn].IsEmpty)
                             {
                                 cell.Draw(e.Graphics, cellBounds, isHovered, isMousePressed, IsEditMode);
                                 continue;
@@ -430,9 +431,9 @@ namespace Rendering
                 // The bottom panel starts 79 px above the bottom. A two-pixel separator is drawn,
                 // then a background 65 px high.
                 int panelTop = Height - 79;
-                e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.TB_04_Windows_Border_SeparatorLine, 0, panelTop, Width, panelTop);
+                e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.WindowSeparatorTopPen, 0, panelTop, Width, panelTop);
                 e.Graphics.DrawLine(separatorPen, 0, panelTop + 1, Width, panelTop + 1);
-                e.Graphics.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.EL_07_Window_Background_Popup_MatrixCellControlBackground, 0, panelTop + 2, Width, 65);
+                e.Graphics.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.WindowConfirmAreaBackgroundBrush, 0, panelTop + 2, Width, 65);
                 if (isDeleteMode || hoverState == MenuAlignment.Basket)
                 {
                     e.Graphics.FillRectangle(basketHoverBrush, basketBounds);
@@ -453,7 +454,7 @@ namespace Rendering
                         e.Graphics.DrawImageUnscaled(basketBounds.Contains(mouseLocation.X + offset, mouseLocation.Y) ? deletionImage : (hoverRow != -1 ? selectionImage : disabledDropImage), destRect);
                     }
                 }
-                if (isDeleteMode && isHovered && !Matrix[hoverRow, hoverColumn].IsActive)
+                if (isDeleteMode && isHovered && !Matrix[hoverRow, hoverColumn].IsEmpty)
                 {
                     Rectangle hoverBounds = Matrix.GetCellBounds(hoverRow, hoverColumn);
                     e.Graphics.DrawImageUnscaled(deletionImage, hoverBounds.X + offset, hoverBounds.Y);
@@ -531,7 +532,7 @@ namespace Rendering
                 // pressed position, so it can't be moved or swapped.
                 if (IsEditMode && Matrix.FindCell(location.X, location.Y, out pressedRow, out pressedColumn))
                 {
-                    if (!Matrix[pressedRow, pressedColumn].IsActive)
+                    if (!Matrix[pressedRow, pressedColumn].IsEmpty)
                     {
                         mouseDownLocation = location;
                         pressedCellBounds = Matrix.GetCellBounds(pressedRow, pressedColumn);
@@ -557,7 +558,7 @@ namespace Rendering
             // buttons, then a cell. Only the first match acts.
             if (separatorRow != -1)
             {
-                Matrix.ToggleSeparator(separatorRow, null);
+                Matrix.ToggleSeparator(separatorRow);
             }
             else if (basketBounds.Contains(mouseLocation.X + offset, mouseLocation.Y))
             {
@@ -593,7 +594,7 @@ namespace Rendering
                 {
                     try
                     {
-                        IPaintable value = Matrix[hoverRow, hoverColumn];
+                        MatrixCell value = Matrix[hoverRow, hoverColumn];
                         Matrix[hoverRow, hoverColumn] = Matrix[pressedRow, pressedColumn];
                         Matrix[pressedRow, pressedColumn] = value;
                         Matrix.UpdateCells();
@@ -604,7 +605,7 @@ namespace Rendering
                 }
                 else if (hoverRow != -1)
                 {
-                    IPaintable cell = Matrix[hoverRow, hoverColumn];
+                    MatrixCell cell = Matrix[hoverRow, hoverColumn];
                     if (IsEditMode)
                     {
                         if (!isDeleteMode)
@@ -617,7 +618,7 @@ namespace Rendering
                             Matrix.UpdateCells();
                         }
                     }
-                    else if (!cell.IsActive)
+                    else if (!cell.IsEmpty)
                     {
                         ItemClicked.Invoke(cell);
                     }
@@ -638,14 +639,14 @@ namespace Rendering
             // found stops the outer loop as soon as the first inactive cell is seen. An empty
             // matrix leaves Apply disabled. A null cell would throw.
             bool found = false;
-            IPaintable[,] cells = Matrix.Cells;
+            MatrixCell[,] cells = Matrix.Cells;
             int lastRow = cells.GetUpperBound(0);
             int lastColumn = cells.GetUpperBound(1);
             for (int i = cells.GetLowerBound(0); i <= lastRow && !found; i++)
             {
                 for (int k = cells.GetLowerBound(1); k <= lastColumn; k++)
                 {
-                    if (!cells[i, k].IsActive)
+                    if (!cells[i, k].IsEmpty)
                     {
                         found = true;
                         break;
@@ -713,7 +714,7 @@ namespace Rendering
             {
                 case MenuAlignment.Cell:
                     // The tooltip for a cell is the cell's key.
-                    ToolTipForm.Instance.ShowTip(this, Matrix[hoverRow, hoverColumn].GetKey(), true, false);
+                    ToolTipForm.Instance.ShowTip(this, Matrix[hoverRow, hoverColumn].GetToolTipText(), true, false);
                     break;
                 case MenuAlignment.Separator:
                     ToolTipForm.Instance.ShowTip(this, separatorToolTip, true, false);
@@ -807,7 +808,7 @@ namespace Rendering
             cancelHoverForeBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_CancelButton_ForegroundHoverColor);
             cellsBackgroundBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.MatrixCellControl_BackgroundColor);
             separatorPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.MatrixCellControl_SeparatorBottomColor);
-            Matrix.Reset();
+            Matrix.InitializeGraphics();
         }
 
         #endregion

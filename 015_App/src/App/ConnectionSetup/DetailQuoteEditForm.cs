@@ -1,7 +1,9 @@
 using App.Trading.Ui;
 using AppPaths;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using MatrixGrid;
+using MatrixControls;
+using OrderEntry2;
+using Rendering;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -18,7 +20,7 @@ namespace App.ConnectionSetup
 
 		#region methods
 
-		public DetailQuoteEditForm(List<QuoteItem> listItemSource, int rowsCount, int columnCount, int MaxColumn, int MaxRows, int MinRows)
+		public DetailQuoteEditForm(List<DetailQuoteCell> listItemSource, int rowsCount, int columnCount, int MaxColumn, int MaxRows, int MinRows)
 			: base()
 		{
 			//
@@ -36,13 +38,13 @@ namespace App.ConnectionSetup
 			_matrixWrap.MaxRows = MaxRows;
 			_matrixWrap.MinRows = MinRows;
 
-			MatrixGridView matrixControl = new MatrixGridView(_matrixWrap)
+			MatrixCellControl matrixControl = new MatrixCellControl(_matrixWrap)
 			{
 				Dock = DockStyle.None,
 				Location = new Point(0, 0),
 			};
 
-			matrixControl.SetItemEditor(EditMatrixItem);
+			matrixControl.ItemClicked += EditMatrixItem;
 
 			matrixControl.SizeChanged += OnMatrixSizeChanged;
 
@@ -50,17 +52,17 @@ namespace App.ConnectionSetup
 
 			// Marks each row's max-X state in the view once the size limits above are set, because
 			// GetMaxX depends on them.
-			for (int i = 0; i < _matrixWrap.GetMatrix().GetLength(0); i++)
+			for (int i = 0; i < _matrixWrap.Cells.GetLength(0); i++)
 			{
 				int maxColumnValue;
 				bool res = _matrixWrap.GetMaxX(i, out maxColumnValue);
 
-				matrixControl.GetViewModel().SetRowMaxXControl(i, res);
+				matrixControl.Matrix.SetRowMaxXControl(i, res);
 			}
 
 			StartPosition = FormStartPosition.CenterParent;
 
-			matrixControl.SetMatrixFocus(true);
+			matrixControl.IsEditMode = true;
 
 			ThemeChanged();
 			UpdateTitle();
@@ -69,23 +71,22 @@ namespace App.ConnectionSetup
 		/// <summary>
 		/// Main method. Initialize component list, initialize matrix by list.
 		/// </summary>
-		private void InitializeMatrix(List<QuoteItem> listItemSource, int rowsCount, int columnCount)
+		private void InitializeMatrix(List<DetailQuoteCell> listItemSource, int rowsCount, int columnCount)
 		{
 			// Only items that are visible and have a name are placed; the rest stay in
 			// _itemSources so they can be offered again through GetAvailableItems.
 			_itemSources = SortItems(listItemSource);
 
 
-			_matrixWrap = new QuoteMatrix(new GridCell[rowsCount, columnCount]);
+			_matrixWrap = new DetailQuoteMatrix(new MatrixCell[rowsCount, columnCount]);
 
-			foreach (QuoteItem component in _itemSources)
+			foreach (DetailQuoteCell component in _itemSources)
 			{
-				if (component.ItemSource.IsVisible && !String.IsNullOrEmpty(component.ItemSource.Name))
+				if (component.Quote.Visible && !String.IsNullOrEmpty(component.Quote.Key))
 				{
 					// A clone goes into the grid, so edits made in the dialog do not touch the
 					// caller's items until ApplyMatrixPositions writes positions back.
-					_matrixWrap.SetMatrixItem(component.ItemSource.Row, component.ItemSource.Column,
-						new QuoteItem(component.ItemSource.Clone()));
+					_matrixWrap[component.Quote.Row, component.Quote.Column] = new DetailQuoteCell(component.Quote.Copy());
 				}
 			}
 
@@ -95,9 +96,9 @@ namespace App.ConnectionSetup
 				{
 					// Every empty cell gets a placeholder item, so later code can always cast and
 					// call members on a cell.
-					if (_matrixWrap.GetMatrix()[i, j] == null)
+					if (_matrixWrap.Cells[i, j] == null)
 					{
-						_matrixWrap.GetMatrix()[i, j] = new QuoteItem(null);
+						_matrixWrap.Cells[i, j] = new DetailQuoteCell(null);
 					}
 				}
 			}
@@ -116,30 +117,30 @@ namespace App.ConnectionSetup
 		/// <summary>
 		/// This method help change item. For create parameters matrix.
 		/// </summary>
-		private void EditMatrixItem(GridCell obj)
+		private void EditMatrixItem(MatrixCell obj)
 		{
-			List<QuoteItem> items = GetAvailableItems();
+			List<DetailQuoteCell> items = GetAvailableItems();
 
-			ItemDetailsEditor.IItemSourceCreator(
+			Screens.DetailQuotePopupScreen.Show(
 				created =>
 				{
 					if (created != null)
 					{
-						((QuoteItem)obj).ItemSource = created;
+						((DetailQuoteCell)obj).Quote = created;
 						// Recompute limits and push the model back to the view, because the new
 						// item can change a row's maximum width.
 						_matrixWrap.InitMaxValues();
-						_matrixWrap.SetModelBack();
+						_matrixWrap.UpdateCells();
 					}
 				},
-				((QuoteItem)obj).ItemSource,
+				((DetailQuoteCell)obj).Quote,
 				items);
 		}
 
 		/// <summary>
 		/// This method show dialog and save changes in list when it is confirmed.
 		/// </summary>
-		public static List<QuoteItem> ShowQuoteEditor(List<QuoteItem> listItemSource, int rowsCount, int columnCount, int MaxColumn, int MaxRows, int MinRows)
+		public static List<DetailQuoteCell> ShowQuoteEditor(List<DetailQuoteCell> listItemSource, int rowsCount, int columnCount, int MaxColumn, int MaxRows, int MinRows)
 		{
 			using (DetailQuoteEditForm screen = new DetailQuoteEditForm(listItemSource, rowsCount, columnCount, MaxColumn, MaxRows, MinRows))
 			{
@@ -157,22 +158,22 @@ namespace App.ConnectionSetup
 		/// <summary>
 		/// This method sort items by column and row.
 		/// </summary>
-		private List<QuoteItem> SortItems(List<QuoteItem> listItemSource)
+		private List<DetailQuoteCell> SortItems(List<DetailQuoteCell> listItemSource)
 		{
 			return listItemSource
-				.ToArray().ToList().OrderBy(x => x.ItemSource.Column).ThenBy(y => y.ItemSource.Row).ToList();
+				.ToArray().ToList().OrderBy(x => x.Quote.Column).ThenBy(y => y.Quote.Row).ToList();
 		}
 
 		/// <summary>
-		/// This method change indexes in QuoteItem. Scan all items in matrix and find it item in component array.
+		/// This method change indexes in DetailQuote. Scan all items in matrix and find it item in component array.
 		/// </summary>
 		private void ApplyMatrixPositions()
 		{
 			// Everything is hidden first, and only fields still found in the grid are turned
 			// visible again below.
-			foreach (QuoteItem x in _itemSources)
+			foreach (DetailQuoteCell x in _itemSources)
 			{
-				x.ItemSource.IsVisible = false;
+				x.Quote.Visible = false;
 			}
 
 			int rowIndex = 0;
@@ -180,40 +181,31 @@ namespace App.ConnectionSetup
 
 	
 
-			for (int i = 0; i < _matrixWrap.GetMatrix().GetLength(0); i++)
+			for (int i = 0; i < _matrixWrap.Cells.GetLength(0); i++)
 			{
-				for (int j = 0; j < _matrixWrap.GetMatrix().GetLength(1); j++)
+				for (int j = 0; j < _matrixWrap.Cells.GetLength(1); j++)
 				{
-					// Cells never set by the matrix stay null and are skipped, but cells
-					// InitializeMatrix filled with QuoteItem(null) are read here as well.
-					QuoteItem itemSource = (QuoteItem)_matrixWrap.GetMatrix()[i, j];
+					// Empty slots name no field and are skipped, so the fields of a row close up
+					// to its left.
+					DetailQuoteCell itemSource = (DetailQuoteCell)_matrixWrap.Cells[i, j];
 
-					if (itemSource != null)
+					if (!itemSource.IsEmpty)
 					{
-						// A space or line cell takes up a column position without naming a field,
-						// so the fields after it keep their gap.
-						if (itemSource.IsSpaceOrLine == true)
+						// Fields are matched by key, so two entries that share a key both
+						// resolve to the first one in the list.
+						DetailQuoteCell element = _itemSources.FirstOrDefault(x => x.Quote.Key == itemSource.Quote.Key);
+						if (element != null)
 						{
+							element.Quote.Row = rowIndex;
+							element.Quote.Column = columnIndex;
+							element.Quote.Visible = true;
 							columnIndex++;
-						}
-						else
-						{
-							// Fields are matched by name, so two sources that share a Name both
-							// resolve to the first one in the list.
-							QuoteItem element = _itemSources.FirstOrDefault(x => x.ItemSource.Name == itemSource.ItemSource.Name);
-							if (element != null)
-							{
-								element.ItemSource.Row = rowIndex;
-								element.ItemSource.Column = columnIndex;
-								element.ItemSource.IsVisible = true;
-								columnIndex++;
-							}
 						}
 					}
 
 				}
 
-				// Rows that ended with no field and no space are dropped from the numbering, so a
+				// Rows that ended with no field are dropped from the numbering, so a
 				// layout with an empty middle row closes up; fields on grid rows 0 and 2 end up on
 				// rows 0 and 1.
 				if (columnIndex != 0)
@@ -229,29 +221,29 @@ namespace App.ConnectionSetup
 			_itemSources = SortItems(_itemSources);
 		}
 
-		private List<QuoteItem> GetAvailableItems()
+		private List<DetailQuoteCell> GetAvailableItems()
 		{
-			List<QuoteItem> res = new List<QuoteItem>();
+			List<DetailQuoteCell> res = new List<DetailQuoteCell>();
 
 			List<string> containsMatrix = new List<string>();
 
-			for (int i = 0; i < _matrixWrap.GetMatrix().GetLength(0); i++)
+			for (int i = 0; i < _matrixWrap.Cells.GetLength(0); i++)
 			{
-				for (int j = 0; j < _matrixWrap.GetMatrix().GetLength(1); j++)
+				for (int j = 0; j < _matrixWrap.Cells.GetLength(1); j++)
 				{
-					if (!_matrixWrap.GetMatrixItem(i, j).IsEmpty())
+					if (!_matrixWrap[i, j].IsEmpty)
 					{
-						containsMatrix.Add(((QuoteItem)_matrixWrap.GetMatrixItem(i, j))
-							.ItemSource.Name);
+						containsMatrix.Add(((DetailQuoteCell)_matrixWrap[i, j])
+							.Quote.Key);
 					}
 				}
 			}
 
-			foreach (QuoteItem component in _itemSources)
+			foreach (DetailQuoteCell component in _itemSources)
 			{
 				// The editor offers only named items that can be created new and are not already
 				// placed somewhere in the grid.
-				if (!containsMatrix.Contains(component.ItemSource.Name) && !String.IsNullOrEmpty(component.ItemSource.Name) && component.ItemSource.IsCreateNew)
+				if (!containsMatrix.Contains(component.Quote.Key) && !String.IsNullOrEmpty(component.Quote.Key) && component.Quote.Allowed)
 				{
 					res.Add(component);
 				}
@@ -261,7 +253,7 @@ namespace App.ConnectionSetup
 
 		public void UpdateTitle()
 		{
-			this.Text = LanguageManager.GetString("screen.detailQuoteEdit.Title");
+			this.Text = LanguageManager.GetString("screen.detailQuoteEdit.Title", null);
 		}
 
 		protected override void Dispose(bool disposing)
