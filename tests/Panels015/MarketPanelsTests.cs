@@ -197,6 +197,54 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The market depth's quote bar, customized in its layout editor (open moved to the free slot at the end of
+        /// the second row, high taken out, Apply): the bar shows the new layout, the row the removed cell leaves
+        /// closes up, and a bar given the saved settings shows the same layout.
+        /// </summary>
+        [Fact]
+        public void MarketDepthQuoteLayoutEditedInItsEditorIsKept()
+        {
+            Initialize();
+            _ = Screens.MainForm.Instance.Handle;
+            var topPanel = new OrderEntry2.TopPanel(false, -1, -1);
+            var restored = new OrderEntry2.TopPanel(false, -1, -1);
+            var timer = new Timer { Interval = 100 };
+            try
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    App.ConnectionSetup.DetailQuoteEditForm editor = Application.OpenForms.OfType<App.ConnectionSetup.DetailQuoteEditForm>().FirstOrDefault();
+                    if (editor == null)
+                        return;
+                    timer.Stop();
+                    MatrixControls.MatrixBase matrix = editor.Controls.OfType<Rendering.MatrixCellControl>().Single().Matrix;
+                    matrix[1, 3] = matrix[0, 0];
+                    matrix[0, 0] = matrix.CreateEmptyCell();
+                    matrix[0, 1] = matrix.CreateEmptyCell();
+                    matrix.UpdateCells();
+                    editor.DialogResult = DialogResult.Yes;
+                };
+                timer.Start();
+                Descendants(topPanel).OfType<OrderEntry2.DetailQuoteDesign>().Single().ContextMenuStrip.Items[0].PerformClick();
+
+                string[] Layout(OrderEntry2.TopPanel panel) => panel.XmlSettings.ChildNodes.Cast<XmlElement>().Where(e => e.GetAttribute("visible") == "True")
+                    .Select(e => e.GetAttribute("name") + " " + e.GetAttribute("row") + "," + e.GetAttribute("column")).OrderBy(x => x).ToArray();
+                string[] expected = { "panel.detail.changePr 1,1", "panel.detail.last 1,0", "panel.detail.low 0,0", "panel.detail.open 1,3", "panel.detail.volume 1,2" };
+                Assert.Equal(expected, Layout(topPanel));
+                restored.XmlSettings = topPanel.XmlSettings;
+                Assert.Equal(expected, Layout(restored));
+            }
+            finally
+            {
+                timer.Dispose();
+                topPanel.ReleaseResources();
+                topPanel.Dispose();
+                restored.ReleaseResources();
+                restored.Dispose();
+            }
+        }
+
         private static IEnumerable<Control> Descendants(Control control)
         {
             foreach (Control child in control.Controls)

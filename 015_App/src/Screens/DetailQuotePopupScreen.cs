@@ -134,6 +134,8 @@ namespace Screens
                 DetailQuoteSelected = null;
             }
             base.HideForm(detailQuoteDrawItem);
+            // Hiding does not end the modal loop on every runtime; a dialog result does.
+            DialogResult = DialogResult.OK;
         }
 
 
