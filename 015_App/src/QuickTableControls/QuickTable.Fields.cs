@@ -139,7 +139,6 @@ namespace QuickTableControls
         private bool isCheckingRowAlerts;
         private bool isBatchUpdating;
         private Color hoverBackColor;
-        private bool headerVisible;
         private Color headerTextColor;
         private Color headerForeColor;
         public Color headerBackColor;

@@ -199,11 +199,11 @@ namespace QuickTableControls
 		{
 			get
 			{
-				return headerVisible;
+				return showHeader;
 			}
 			set
 			{
-				headerVisible = value;
+				showHeader = value;
 			}
 		}
 
@@ -726,7 +726,7 @@ namespace QuickTableControls
 			anchorColumnIndex = -1;
 			allowSorting = true;
 			selectedItemIds = new List<string>();
-			headerVisible = true;
+			showHeader = true;
 			columns = new List<QuickTableColumn>();
 			displayOrderColumns = new List<QuickTableColumn>();
 			allowColumnResizing = true;
