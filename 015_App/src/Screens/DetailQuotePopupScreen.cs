@@ -113,14 +113,14 @@ namespace Screens
                 // held by the row.
                 selectedDetailQuoteDrawItem = new DetailQuoteCell(
                     new DetailQuote(
-                        dd.Data.DrawItem.Type,
-                        dd.Data.DrawItem.Value1,
-                        dd.Data.DrawItem.Value2,
-                        dd.Data.DrawItem.Length1,
-                        dd.Data.DrawItem.Length2));
+                        dd.Data.Quote.Key,
+                        dd.Data.Quote.Text,
+                        dd.Data.Quote.Value,
+                        dd.Data.Quote.Row,
+                        dd.Data.Quote.Column));
 
             }
-            HideForm(selectedDetailQuoteDrawItem?.DrawItem);
+            HideForm(selectedDetailQuoteDrawItem?.Quote);
         }
 
         public override void HideForm(object detailQuoteDrawItem = null)
@@ -278,7 +278,7 @@ namespace Screens
                 _globalIdCounter++;
                 this.itemId = _globalIdCounter.ToString();
                 Data = item;
-                this.tableValue = item.DrawItem.Type;
+                this.tableValue = item.Quote.Key;
             }
 
             public int ColumnCount()

@@ -3,8 +3,7 @@ using System.Runtime.CompilerServices;
 namespace Screens
 {
     /// <summary>
-    /// Names the detail quote pop-up uses: the session's settings its rows take, a cell's entry (the quote it
-    /// draws), and the table's "take the focus on a click" choice.
+    /// Names the detail quote pop-up uses: the table's "take the focus on a click" choice.
     /// </summary>
     internal static class DetailQuotePopupScreenNames
     {
@@ -15,30 +14,6 @@ namespace Screens
 
         private static readonly ConditionalWeakTable<QuickTableControls.QuickTable, FocusChoice> focusChoices =
             new ConditionalWeakTable<QuickTableControls.QuickTable, FocusChoice>();
-
-        extension(OrderEntry2.DetailQuoteCell cell)
-        {
-            /// <summary>The detail quote the cell draws (= Quote; null for an empty slot).</summary>
-            public OrderEntry2.DetailQuote DrawItem => cell.Quote;
-        }
-
-        extension(OrderEntry2.DetailQuote quote)
-        {
-            /// <summary>The entry's localization key (= Key; the pop-up's row label).</summary>
-            public string Type => quote.Key;
-
-            /// <summary>The caption shown (= Text).</summary>
-            public string Value1 => quote.Text;
-
-            /// <summary>The value shown (= Value).</summary>
-            public string Value2 => quote.Value;
-
-            /// <summary>The entry's row in the grid (= Row).</summary>
-            public int Length1 => quote.Row;
-
-            /// <summary>The entry's column in the grid (= Column).</summary>
-            public int Length2 => quote.Column;
-        }
 
         extension(QuickTableControls.QuickTable table)
         {
