@@ -93,8 +93,11 @@ namespace Tests.Chart017
         }
 
         /// <summary>
-        /// The VWAP shown on the EUR/USD chart is calculated and drawn again after a switch to 15-minute bars
-        /// (the panel's reset-time-frame request, whose history load reloads the VWAP lines).
+        /// The VWAP action (chart menu command through the action processor) on the EUR/USD chart shows
+        /// the volume-weighted average price of the line's cycle (set to two days, so the cycle holds the
+        /// chart's bars at any time of day), calculated from the connection's history; it is calculated
+        /// and drawn again after a switch to 15-minute bars (the panel's reset-time-frame request, whose
+        /// history load reloads the VWAP lines); the action again hides it.
         /// </summary>
         [Fact]
         public void VwapIsDrawnAgainAfterATimeFrameSwitch()
@@ -108,14 +111,19 @@ namespace Tests.Chart017
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
+                chart.Vwap.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("VWAPLineRenderer_1.CustomCycle", 2, 0, "property.VWAP") });
                 Assert.True(WaitFor(() => !chart.Vwap.HasPendingUpdate));
+                Color line = AppHost.AppContext2.Current().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
+                Assert.True(ChartTests.Count(ChartTests.Paint(chart), line) > 100);
                 ChartHost minuteBars = chart.CurrentSeries.CashItem;
 
                 chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(15, -1));
                 Assert.True(WaitFor(() => !chart.IsLoading && chart.CurrentSeries.CashItem != minuteBars && chart.CurrentSeries.Count > 10), "no 15-minute bars reached the chart");
                 Assert.True(WaitFor(() => !chart.Vwap.HasPendingUpdate), "the VWAP stays calculating");
-                Color line = AppHost.AppContext2.Current().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
                 Assert.True(ChartTests.Count(ChartTests.Paint(chart), line) > 100);
+
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
+                Assert.Equal(0, ChartTests.Count(ChartTests.Paint(chart), line));
             }
             finally
             {

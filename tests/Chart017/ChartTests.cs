@@ -223,44 +223,6 @@ namespace Tests.Chart017
         }
 
         /// <summary>
-        /// The VWAP action (chart menu command through the action processor) on a chart of an
-        /// instrument shows the volume-weighted average price: once its values are calculated the
-        /// line is drawn in the theme's first VWAP colour; hiding it removes the line.
-        /// </summary>
-        [Fact]
-        public void VwapActionDrawsTheAveragePriceLine()
-        {
-            // The VWAP answer comes through the chart's message queue, pumped here as the UI
-            // thread's loop pumps it.
-            AdvancedChartControl chart = OpenChart(out Form form);
-            try
-            {
-                chart.ApplyCashItem(Bars(60, 0.5));
-                chart.ViewSettings.Instrument = EurUsd();
-                Color line = AppHost.AppContext2.Current().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
-                Assert.Equal(0, Count(Paint(chart), line));
-
-                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
-                Assert.True(chart.Vwap.Visible);
-                DateTime deadline = DateTime.UtcNow.AddSeconds(20);
-                while (chart.Vwap.HasPendingUpdate && DateTime.UtcNow < deadline)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
-                }
-                Assert.False(chart.Vwap.HasPendingUpdate);
-                Assert.True(Count(Paint(chart), line) > 100);
-
-                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
-                Assert.Equal(0, Count(Paint(chart), line));
-            }
-            finally
-            {
-                form.Close();
-            }
-        }
-
-        /// <summary>
         /// A trend line drawn as the user draws it: the drawing tools' line command (the chart's
         /// action processor) and two clicks on the chart of an instrument. The line is stored with
         /// the times and prices under the clicks (the later click right and lower) and drawn in

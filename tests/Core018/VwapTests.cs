@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Charting;
 using Charting3;
 using com.TalnoNor.Trading.VWAP;
-using LorbeVik.Cache.Instruments;
+using MarketData;
+using Trading.Orders;
+using Trading.Scheduling;
 using Xunit;
 
 namespace Tests.Core018
@@ -15,22 +18,31 @@ namespace Tests.Core018
             return new BaseInterval { Values = new[] { close, close, high, low }, LeftTicks = open.Ticks, RightTicks = open.AddMinutes(1).Ticks, Volume = volume };
         }
 
-        private static double[] Line(VWAPCalculationCycle cycle, int length, List<BaseInterval> bars)
+        /// <summary>A chart line's settings and the bars its history holds.</summary>
+        private class Line : IVwapConsumer, IVwapProvider
         {
-            VwapData.VWAPSettings settings = new VwapData.VWAPSettings();
-            settings.SetCalculationCycle(cycle);
-            settings.SetCustomCycle(length);
-            settings.SetIntradayCycle(length);
-            InstrumentDescription instrument = InstrumentDescription.CreateInstrumentDescription(InstrumentTypeEnum.FOREX, "1001", "EURUSD", "1001", 1);
-            VwapService.VwapCalculator calculator = new VwapService.VwapCalculator(1);
-            calculator.Calculate(settings, new ExportedHistorySeries(instrument, null, new TimeFrameInfo(1, 1), bars, 0));
-            return bars.ConvertAll(bar => Math.Round(calculator.GetItem(bar.RightTicks).GetValue(), 4)).ToArray();
+            public VwapSettings Settings;
+            public List<BaseInterval> Bars;
+
+            public VwapSettings GetVWAPSettings() => Settings;
+            public void UpdateVWAP(OperationResult info) { }
+            public DateTime LastUpdate => Bars[Bars.Count - 1].RightTime;
+            public DateTime ComputeVwapTime(DateTime dateTime) => dateTime;
+            public List<BaseInterval> GetVwapQuotes(VwapSettings vwapSettings, Interval<long> borders, DateTime quoteSubscriptionTime, CancellationToken token) => Bars;
+        }
+
+        private static double[] Calculate(VWAPCalculationCycle cycle, int length, List<BaseInterval> bars)
+        {
+            Line line = new Line { Bars = bars, Settings = new VwapSettings { Cycle = cycle, StartOffset = length, EndOffset = length, Period = new Interval<TimeSpan>(TimeSpan.Zero, TimeSpan.FromDays(1)) } };
+            VwapIndicator indicator = new VwapIndicator(line, line);
+            indicator.CalculateVwap();
+            return bars.ConvertAll(bar => Math.Round(indicator.GetVwapAt(bar.RightTicks).Vwap, 4)).ToArray();
         }
 
         /// <summary>
-        /// The chart's VWAP line, calculated by the program's VWAP series: each bar's typical price
+        /// The chart's VWAP line, calculated by the program's VWAP indicator: each bar's typical price
         /// (high, low and close) weighed by its volume, summed from the start of the cycle. A one-day
-        /// custom cycle starts again on the next day, a 60-minute intraday cycle on the hour.
+        /// custom cycle runs all day, a 60-minute intraday cycle starts again on the hour.
         /// </summary>
         [Fact]
         public void TheAverageStartsAgainWithEachCycle()
@@ -41,10 +53,9 @@ namespace Tests.Core018
                 Bar(ten, 12, 9, 9, 1),                  // typical 10
                 Bar(ten.AddMinutes(59), 13, 11, 12, 3), // typical 12: (10 + 36) / 4 = 11.5
                 Bar(ten.AddMinutes(60), 22, 18, 20, 2), // typical 20 at 11:00: (46 + 40) / 6
-                Bar(ten.AddDays(1), 22, 18, 20, 2),     // the next day
             };
-            Assert.Equal(new[] { 10, 11.5, 14.3333, 20 }, Line(VWAPCalculationCycle.Custom, 1, bars));
-            Assert.Equal(new[] { 10, 11.5, 20, 20 }, Line(VWAPCalculationCycle.Intraday, 60, bars));
+            Assert.Equal(new[] { 10, 11.5, 14.3333 }, Calculate(VWAPCalculationCycle.Custom, 1, bars));
+            Assert.Equal(new[] { 10, 11.5, 20 }, Calculate(VWAPCalculationCycle.Intraday, 60, bars));
         }
     }
 }

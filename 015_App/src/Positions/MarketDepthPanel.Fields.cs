@@ -71,7 +71,7 @@ public partial class MarketDepthPanel
     private string vwapCalculatingText;
     private string vwapWaitingText;
     private Interval<TimeSpan> vwapInterval;
-    private Instruments2.VwapSubscription vwapSubscription;
+    private Trading.Orders.VwapIndicator vwapSubscription;
 
     private List<double> workingQuantities;
 

@@ -34,7 +34,7 @@ using EditorKind = ChartStyles.PropertyEditorKind;
 using static App.Tables.DepthGridNames;
 
 [Controls2.ScreenName("MarketDepthPanel")]
-public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapContracts.IVwapConsumer, IDisposable
+public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading.Scheduling.IVwapConsumer, IDisposable
 {
     public Level2Panel DepthView
     {
@@ -2841,19 +2841,17 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     }
 
     /// <summary>
-    /// Only interval, instrument and account vary. callBack compares two of these snapshots to
+    /// Only interval and instrument vary. callBack compares two of these snapshots to
     /// decide whether to restart.
     /// </summary>
-    public VwapData.VwapSettings GetVWAPSettings()
+    public MarketData.VwapSettings GetVWAPSettings()
 	{
-        VwapData.VwapSettings instance = new();
-        instance.SetCycle(default(com.TalnoNor.Trading.VWAP.VWAPCalculationCycle));
-        instance.SetPeriod(1);
-        instance.SetUseSession(false);
-        instance.SetInterval(vwapInterval);
-        instance.SetRealtime(true);
-        instance.SetInstrument(instrument);
-        instance.SetAccount(GetAccount());
+        MarketData.VwapSettings instance = new();
+        instance.Cycle = default(com.TalnoNor.Trading.VWAP.VWAPCalculationCycle);
+        instance.EndOffset = 1;
+        instance.UseVolumeHistory = false;
+        instance.Period = vwapInterval;
+        instance.Instrument = instrument;
         return instance;
     }
 
@@ -2862,7 +2860,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     /// current server time. Updated uses the pushed point. A missing point or instrument shows
     /// "N/A".
     /// </summary>
-    public void UpdateVWAP(VwapData.VwapResult info)
+    public void UpdateVWAP(MarketData.OperationResult info)
 	{
 		if (info == null || vwapCell == null)
 		{
@@ -2870,21 +2868,21 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 		}
 		bool flag = false;
 
-        switch (info.GetState())
+        switch (info.Status)
 		{
-			case VwapData.VwapState.Waiting:
+			case MarketData.Priority.Low:
 				vwapCell.Quote.Text = vwapWaitingText;
 				flag = true;
 				break;
-            case VwapData.VwapState.Calculating:
+            case MarketData.Priority.Normal:
                 vwapCell.Quote.Text = vwapCalculatingText;
 				flag = true;
 				break;
-			case VwapData.VwapState.Ready:
-                var point = vwapSubscription.GetValue(Utils.ServerTime.Ticks);
+			case MarketData.Priority.High:
+                var point = vwapSubscription.GetVwapAt(Utils.ServerTime.Ticks);
                 if (point != null && instrument != null)
                 {
-                    string str = instrument.formatPrice(point.GetPrice(), true);
+                    string str = instrument.formatPrice(point.Vwap, true);
                     vwapCell.Quote.Text = str;
                 }
                 else
@@ -2893,10 +2891,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 }
                 flag = true;
 				break;
-			case VwapData.VwapState.Updated:
-				if (info.GetPoint() != null && instrument != null)
+			case MarketData.Priority.Critical:
+				if (info.Data != null && instrument != null)
 				{
-					string str = instrument.formatPrice(info.GetPoint().GetPrice(), true);
+					string str = instrument.formatPrice(info.Data.Vwap, true);
 					vwapCell.Quote.Text = str;
 				}
                 else
@@ -2932,7 +2930,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
     private void StartVwap()
 	{
-        vwapSubscription = Instruments2.VwapService.Current2().Subscribe(this);
+        vwapSubscription = Trading.Orders.VwapManager.Instance.CreateCalculator(this);
 	}
 
     /// <summary>
@@ -2945,7 +2943,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 		{
 			return;
 		}
-        Instruments2.VwapService.Current2().Unsubscribe(vwapSubscription.GetId());
+        Trading.Orders.VwapManager.Instance.RemoveCalculator(vwapSubscription.Phase);
         vwapSubscription = null;
     }
 

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
+using VwapPoint = MarketData.VwapPoint;
 
 namespace Charting
 {
@@ -290,10 +291,10 @@ namespace Charting
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            // Line 0 stands in for the shared settings, because it reads the parent's instrument,
-            // historical mode and account. Comparing its settings before and after tells every
+            // Line 0 stands in for the shared settings, because it reads the parent's instrument
+            // and historical mode. Comparing its settings before and after tells every
             // line whether the parent changed.
-            VwapData.VWAPSettings oldSettings = lines[0].GetVWAPSettings();
+            MarketData.VwapSettings oldSettings = lines[0].GetVWAPSettings();
             ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, "VWAPRenderer.Visible");
             if (property != null)
             {
@@ -315,7 +316,7 @@ namespace Charting
                 }
             }
             CheckInstrument();
-            VwapData.VWAPSettings newSettings = lines[0].GetVWAPSettings();
+            MarketData.VwapSettings newSettings = lines[0].GetVWAPSettings();
             // Parent visibility is already applied above. The lines then refresh once more if the
             // parent settings changed.
             bool parentSettingsChanged = !oldSettings.Equals(newSettings);
@@ -366,7 +367,7 @@ namespace Charting
             string priceToShow = "---";
             if (series != null && instrument != null)
             {
-                VwapData.VWAPDataItem item;
+                VwapPoint item;
                 // An index equal to the series count means the position after the last bar, which
                 // shows the live value.
                 if (barIndex == series.Count)
@@ -380,7 +381,7 @@ namespace Charting
                 }
                 if (item != null)
                 {
-                    priceToShow = instrument.formatPrice(item.GetValue(), true);
+                    priceToShow = instrument.formatPrice(item.Vwap, true);
                 }
             }
             return $"{cycleType}: {priceToShow}";
@@ -459,7 +460,7 @@ namespace Charting
             }
         }
 
-        private partial class VwapLineRenderer : IDisposable, VwapService.IVwapConsumer
+        private partial class VwapLineRenderer : Trading.Scheduling.IVwapConsumer, IDisposable
         {
             #region Args
 
@@ -506,7 +507,7 @@ namespace Charting
                 }
             }
 
-            public VwapData.VWAPDataItem LatestValue
+            public VwapPoint LatestValue
             {
                 get
                 {
@@ -520,16 +521,10 @@ namespace Charting
 
             #endregion
 
-            /// <summary>The bars the line is calculated on (the chart's series).</summary>
-            public Charting3.ChartHost VwapBars => owner.ChartSeries?.CashItem;
-
-            /// <summary>The chart the line is drawn on.</summary>
-            public System.Windows.Forms.Control VwapChart => owner.chart;
-
             /// <summary>The line's calculator and the live point waiting to be stored.</summary>
-            private VwapService.VwapCalculator calculator;
-            private VwapData.VWAPDataItem pendingItem;
-            private VwapData.VWAPDataItem latestValue;
+            private Trading.Orders.VwapIndicator calculator;
+            private VwapPoint pendingItem;
+            private VwapPoint latestValue;
 
             #region Init
 
@@ -546,7 +541,7 @@ namespace Charting
                 intradayCycle = 1;
                 CustomCycleLength = GetDefaultCycleLength(lineNumber);
                 Appearance = new ChartStyles.LineStyle(Color.Blue, 0, 3);
-                items = new Dictionary<long, VwapData.VWAPDataItem>();
+                items = new Dictionary<long, VwapPoint>();
             }
 
             private int GetDefaultCycleLength(int lineNumber)
@@ -577,15 +572,15 @@ namespace Charting
                 for (int i = 0; i < series.Bars.Count; i++)
                 {
                     BarInfo part = series.Bars[i];
-                    if (items.TryGetValue(part.OpenTime, out VwapData.VWAPDataItem item) && item.GetValue() != 0.0)
+                    if (items.TryGetValue(part.OpenTime, out VwapPoint item) && item.Vwap != 0.0)
                     {
                         Point newPoint = default(Point);
                         newPoint.X = (int)window.Scaler.TimeToPixel((decimal)part.Time, null) + indentBetweenCandles + candleWidth / 2;
-                        newPoint.Y = (int)window.Scaler.PriceToValue(owner.ConvertValue(item.GetValue()));
-                        // A new cycle start closes the current polyline. A finished polyline is
+                        newPoint.Y = (int)window.Scaler.PriceToValue(owner.ConvertValue(item.Vwap));
+                        // A new cycle start (a point's Volume holds it) closes the current polyline. A finished polyline is
                         // kept only if it has at least two points, except for a one-minute
                         // intraday cycle, where single points are kept too.
-                        if (lastCycleOn != item.GetCycleStart())
+                        if (lastCycleOn != item.Volume)
                         {
                             if (currentPolyline != null)
                             {
@@ -595,7 +590,7 @@ namespace Charting
                                 }
                             }
                             currentPolyline = new List<Point>();
-                            lastCycleOn = item.GetCycleStart();
+                            lastCycleOn = item.Volume;
                         }
                         // A point joins the polyline of its own cycle, so a line breaks wherever
                         // the cycle start changes between bars.
@@ -608,13 +603,13 @@ namespace Charting
                     {
                         if (currentPolyline != null && currentPolyline.Count > 0)
                         {
-                            if (LatestValue != null && LatestValue.GetValue() != 0.0 && lastCycleOn == LatestValue.GetCycleStart())
+                            if (LatestValue != null && LatestValue.Vwap != 0.0 && lastCycleOn == LatestValue.Volume)
                             {
                                 Point newPoint = default(Point);
                                 // The live point is placed at latestTime. This is the open time of
                                 // the last update, which can lie past the last drawn bar.
                                 newPoint.X = (int)window.Scaler.TimeToPixel((decimal)latestTime, null) + indentBetweenCandles + candleWidth / 2;
-                                newPoint.Y = (int)window.Scaler.PriceToValue(owner.ConvertValue(LatestValue.GetValue()));
+                                newPoint.Y = (int)window.Scaler.PriceToValue(owner.ConvertValue(LatestValue.Vwap));
                                 currentPolyline.Add(newPoint);
                             }
                             polylines.Add(currentPolyline);
@@ -661,7 +656,7 @@ namespace Charting
                 // the transformed position.
                 if (LatestValue != null && owner.instrument != null)
                 {
-                    double labelPrice = owner.instrument.RoundFloatPrice(LatestValue.GetValue());
+                    double labelPrice = owner.instrument.RoundFloatPrice(LatestValue.Vwap);
                     string newPriceString = owner.instrument.formatPrice(labelPrice, true);
                     labelPrice = owner.ConvertValue(labelPrice);
                     // A new brush is created here because the label list holds its own copy. The
@@ -683,7 +678,7 @@ namespace Charting
                 if (!isVisible || isLoading)
                     return ChartStyles.ValueRange<double>.Empty();
                 ApplyPendingItem();
-                IEnumerable<double> values = items.Where(i => i.Value.GetValue() != 0.0 && windowInterval.Contains(i.Key)).Select(i => i.Value.GetValue());
+                IEnumerable<double> values = items.Where(i => i.Value.Vwap != 0.0 && windowInterval.Contains(i.Key)).Select(i => i.Value.Vwap);
                 if (values.Count() == 0)
                 {
                     return ChartStyles.ValueRange<double>.Empty();
@@ -694,11 +689,11 @@ namespace Charting
             /// <summary>
             /// A stored zero means no value, so it returns null just like a missing key.
             /// </summary>
-            public VwapData.VWAPDataItem GetValueAt(long ticks)
+            public VwapPoint GetValueAt(long ticks)
             {
-                if (items.TryGetValue(ticks, out VwapData.VWAPDataItem value))
+                if (items.TryGetValue(ticks, out VwapPoint value))
                 {
-                    if (value.GetValue() != 0.0)
+                    if (value.Vwap != 0.0)
                     {
                         return value;
                     }
@@ -750,7 +745,7 @@ namespace Charting
                     return;
                 // A live bar is looked up by its close time but stored by its open time, the same
                 // key DrawLine reads through bar OpenTime.
-                VwapData.VWAPDataItem data = calculator.GetItem(bi.RightTicks);
+                VwapPoint data = calculator.GetVwapAt(bi.RightTicks);
                 if (data != null)
                 {
                     // Dictionary.Add throws on a duplicate key. It relies on each open time
@@ -788,17 +783,17 @@ namespace Charting
                         if (interval != null)
                         {
                             long time = interval.RightTicks;
-                            VwapData.VWAPDataItem item;
+                            VwapPoint item;
                             // On daily or longer bars (1440 minutes and up) the calculator is
                             // asked for the whole open-to-close span. On shorter bars it is asked
                             // for the close time alone.
                             if (series.CashItem.Selection.GetMinutes() >= 1440)
                             {
-                                item = calculator.GetItem(interval.LeftTicks, time);
+                                item = calculator.GetVwapInRange(interval.LeftTicks, time);
                             }
                             else
                             {
-                                item = calculator.GetItem(time);
+                                item = calculator.GetVwapAt(time);
                             }
                             if (item != null)
                             {
@@ -810,8 +805,8 @@ namespace Charting
             }
 
             /// <summary>
-            /// A pending live item replaces the last stored value when both share an interval time.
-            /// Otherwise it is stored under its own interval time as a new key. Nothing is applied
+            /// A pending live item replaces the last stored value when it is not older than that
+            /// bar's time. Otherwise it is stored under its own time as a new key. Nothing is applied
             /// while items is empty, so the item waits for LoadValues.
             /// </summary>
             private void ApplyPendingItem()
@@ -820,14 +815,14 @@ namespace Charting
                 {
                     // Last() follows the insertion order of the dictionary. LoadValues adds keys
                     // in bar order, so this is the latest bar only while nothing has been removed.
-                    KeyValuePair<long, VwapData.VWAPDataItem> last = items.Last();
-                    if (pendingItem.GetIntervalTime() == last.Value.GetIntervalTime())
+                    KeyValuePair<long, VwapPoint> last = items.Last();
+                    if (pendingItem.Ticks >= last.Key)
                     {
                         items[last.Key] = pendingItem;
                     }
                     else
                     {
-                        items[pendingItem.GetIntervalTime()] = pendingItem;
+                        items[pendingItem.Ticks] = pendingItem;
                     }
                     pendingItem = null;
                 }
@@ -837,72 +832,70 @@ namespace Charting
             /// These settings are also compared with Equals to decide whether a line must reload.
             /// Any field added here changes that decision.
             /// </summary>
-            public VwapData.VWAPSettings GetVWAPSettings()
+            public MarketData.VwapSettings GetVWAPSettings()
             {
-                VwapData.VWAPSettings vwapSettings = new VwapData.VWAPSettings();
-                vwapSettings.SetCalculationCycle(calculationCycle);
-                vwapSettings.SetInstrument(owner.instrument);
-                vwapSettings.SetIntradayCycle(intradayCycle);
-                vwapSettings.SetCustomCycle(CustomCycleLength);
-                vwapSettings.SetHistoricalMode(owner.isHistoricalMode);
-                vwapSettings.SetTimeInterval(timeInterval);
-                vwapSettings.SetFromChart(true);
-                vwapSettings.SetAccount(owner.chart.CurrentAccount);
+                MarketData.VwapSettings vwapSettings = new MarketData.VwapSettings();
+                vwapSettings.Cycle = calculationCycle;
+                vwapSettings.Instrument = owner.instrument;
+                vwapSettings.StartOffset = intradayCycle;
+                vwapSettings.EndOffset = CustomCycleLength;
+                vwapSettings.UseVolumeHistory = owner.isHistoricalMode;
+                vwapSettings.Period = new Interval<TimeSpan>(timeInterval.Min, timeInterval.Max);
                 ChartSeries2 series = owner.ChartSeries;
                 if (series != null)
                 {
                     if (series.CashItem != null)
                     {
-                        vwapSettings.SetRange(new VwapData.IntervalByTime(new DateTime(series.FirstBarTime), new DateTime(series.BarsTime)));
-                        vwapSettings.GetRequestInfo().SetDataSource(series.CashItem.DataSource);
+                        vwapSettings.HistorySettings = new MarketData.DateRange(new DateTime(series.FirstBarTime), new DateTime(series.BarsTime));
+                        vwapSettings.HistorySettings.Step = series.CashItem.DataSource;
                         // The flag is cleared right after it is read, so only the first settings
                         // built after Refresh(true) ask for a reload.
-                        vwapSettings.GetRequestInfo().SetForceReload(reloadRequested);
+                        vwapSettings.HistorySettings.IsActive = reloadRequested;
                         reloadRequested = false;
                     }
                 }
                 return vwapSettings;
             }
 
-            public void UpdateVWAP(VwapData.VWAPResponceInfo info)
+            public void UpdateVWAP(MarketData.OperationResult info)
             {
                 if (info == null)
                 {
                     return;
                 }
-                switch (info.GetResponceType())
+                switch (info.Status)
                 {
                     // A full response rebuilds items from the calculator and takes the newest
                     // stored value as the live one. Loading ends even when an error key comes
                     // back, so drawing starts again with whatever data exists.
-                    case VwapData.VWAPResponceType.LastRequestedData:
+                    case MarketData.Priority.High:
                         {
                             LoadValues();
                             if (items.Count > 0)
                             {
-                                KeyValuePair<long, VwapData.VWAPDataItem> last = items.Last();
+                                KeyValuePair<long, VwapPoint> last = items.Last();
                                 LatestValue = last.Value;
                                 latestTime = last.Key;
                             }
-                            if (!string.IsNullOrEmpty(info.GetErrorKey()))
+                            if (!string.IsNullOrEmpty(info.Message))
                             {
-                                owner.StatusText = Localization2.Translate(info.GetErrorKey());
+                                owner.StatusText = Localization2.Translate(info.Message);
                             }
                             isLoading = false;
                         }
                         break;
-                    case VwapData.VWAPResponceType.UpdateLastData:
-                        if (info.GetDataItem() != null)
+                    case MarketData.Priority.Critical:
+                        if (info.Data != null)
                         {
                             // The first live update reloads all values, because before it no
                             // calculator data may have been cached. Later updates only patch the
                             // last point.
                             bool isFirst = LatestValue == null;
-                            LatestValue = info.GetDataItem();
-                            latestTime = info.GetDataItem().GetOpenTime();
+                            LatestValue = info.Data;
+                            latestTime = info.Data.Ticks;
                             // The item is kept as pending as well as latest, so GetRange can still
                             // apply it if the patch below finds no items.
-                            pendingItem = info.GetDataItem();
+                            pendingItem = info.Data;
                             if (isFirst)
                             {
                                 LoadValues();
@@ -1000,7 +993,7 @@ namespace Charting
                 // The settings are taken before and after the properties are applied. Any
                 // difference, a visibility change or a change in the parent triggers a full
                 // Refresh.
-                VwapData.VWAPSettings oldSettings = GetVWAPSettings();
+                MarketData.VwapSettings oldSettings = GetVWAPSettings();
                 bool needsUpdate = false;
                 string prefix = GetPropertyPrefix();
                 ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, $"{prefix}Visible");
@@ -1043,7 +1036,7 @@ namespace Charting
                 {
                     Appearance = ((ChartStyles.LineStyle)property.Value).Clone();
                 }
-                VwapData.VWAPSettings newSettings = GetVWAPSettings();
+                MarketData.VwapSettings newSettings = GetVWAPSettings();
                 bool anySettingsChanged = !oldSettings.Equals(newSettings);
                 if (anySettingsChanged || needsUpdate || parentChanged)
                 {
@@ -1057,7 +1050,7 @@ namespace Charting
 
             private void Subscribe()
             {
-                calculator = VwapService.VwapManager.GetInstance().Subscribe(this);
+                calculator = Trading.Orders.VwapManager.Instance.CreateCalculator(this);
             }
 
             /// <summary>
@@ -1068,7 +1061,7 @@ namespace Charting
             {
                 if (calculator != null)
                 {
-                    VwapService.VwapManager.GetInstance().Unsubscribe(calculator.GetId());
+                    Trading.Orders.VwapManager.Instance.RemoveCalculator(calculator.Phase);
                     calculator = null;
                 }
                 isLoading = false;
@@ -1141,7 +1134,7 @@ namespace Charting
         protected internal int intradayCycle;
         protected internal bool isLoading;
         protected internal bool isVisible;
-        protected internal Dictionary<long, VwapData.VWAPDataItem> items;
+        protected internal Dictionary<long, VwapPoint> items;
         protected internal long latestTime;
         protected internal ChartStyles.LineStyle lineStyle;
         protected internal int number;

@@ -1,15 +1,15 @@
 namespace MarketData
 {
-    internal class HistoryRequestBuilder : VwapServices.VwapHistorySource
+    internal class HistoryRequestBuilder : Trading.Scheduling.IVwapProvider
     {
-        public System.DateTime CurrentTime => com.TalnoNor.Trading.util.Utils.ServerTime;
+        public System.DateTime LastUpdate => com.TalnoNor.Trading.util.Utils.ServerTime;
 
-        public System.DateTime ResolveTradingDay(System.DateTime dateTime)
+        public System.DateTime ComputeVwapTime(System.DateTime dateTime)
         {
-            return TradeHistory.TradeApplication.Instance.Session.GetTradingDay(dateTime, TradeHistory.TradeApplication.Instance.TradeManager.DCache, true);
+            return TradeHistory.TradeApplication.Instance.Session.ToUtcTime(dateTime, TradeHistory.TradeApplication.Instance.TradeManager.DCache, true);
         }
 
-        public System.Collections.Generic.List<Charting3.BaseInterval> GetHistoryInChunks(VwapSettings vwapSettings, Charting.Interval<long> borders, System.DateTime quoteSubscriptionTime, System.Threading.CancellationToken token)
+        public System.Collections.Generic.List<Charting3.BaseInterval> GetVwapQuotes(VwapSettings vwapSettings, Charting.Interval<long> borders, System.DateTime quoteSubscriptionTime, System.Threading.CancellationToken token)
         {
             long leftBorder = borders.From;
 

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using AppContext = hv.AppContext;
+using ChartRenderer = Trading.Scheduling.IVwapConsumer;
 
 namespace App.Caching
 {

@@ -3,13 +3,16 @@ using System.Linq;
 using bm;
 using cr;
 using ho;
+using ChartRenderer = Trading.Scheduling.IVwapConsumer;
+using DataProvider = Trading.Scheduling.IVwapProvider;
+using DefaultDataProvider = MarketData.HistoryRequestBuilder;
 
 namespace Trading.Orders
 {
     /// <summary>
     /// Singleton that queues indicators for background calculation, keyed by a small integer id.
     /// </summary>
-    internal class VwapManager : AsyncBufferedProcessor<VwapIndicator>
+    internal class VwapManager : Utilities.EventQueue<VwapIndicator>
     {
         private static VwapManager instance;
         private readonly ConcurrentDictionary<int, VwapIndicator> calculators;

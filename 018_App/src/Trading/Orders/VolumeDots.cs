@@ -20,6 +20,7 @@ namespace Trading.Orders
 	using IInfoBarSource = Charting.ActionBase;
 	using Localizer = Charting.Localization2;
 	using DataProvider = Trading.Scheduling.IVwapProvider;
+	using ChartRenderer = Trading.Scheduling.IVwapConsumer;
 	using VwapPoint = MarketData.VwapPoint;
 	using VwapSettings = MarketData.VwapSettings;
 	using VwapStatus = MarketData.Priority;
