@@ -300,7 +300,7 @@ namespace Tests.Chart017
         /// the application set up, its connection list from the settings' connection node, the active
         /// one connected; waits until the session's data is loaded.
         /// </summary>
-        private void Connect()
+        internal void Connect()
         {
             LoadVendors();
             if (TradeApplication.Instance == null)

@@ -75,9 +75,53 @@ namespace Tests.Panels015
             Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
         }
 
-        private static IEnumerable<System.Windows.Forms.Control> Descendants(System.Windows.Forms.Control control)
+        internal static IEnumerable<System.Windows.Forms.Control> Descendants(System.Windows.Forms.Control control)
         {
             return control.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+    }
+
+    public class MarketDepthVwapTests : IClassFixture<Tests.Connect006.StandInServer>
+    {
+        private readonly Tests.Connect006.StandInServer server;
+
+        public MarketDepthVwapTests(Tests.Connect006.StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>The depth panel's VWAP cell, switched on in its quote box (as its customizer does) on EUR/USD of a
+        /// session with the stand-in, shows the day's volume-weighted average price, calculated from the connection's
+        /// history and the live quotes.</summary>
+        [Fact]
+        public void VwapCellShowsTheAveragePriceOfTheDay()
+        {
+            new Tests.Chart017.ChartHistoryTests(server).Connect();
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            _ = Screens.MainForm.Instance.Handle;
+            using (var panel = new Positions.MarketDepthPanel(Core2.AppContext.Instance))
+            {
+                OrderEntry2.DetailQuoteDesign quotes = MarketDepthTests.Descendants(panel).OfType<OrderEntry2.DetailQuoteDesign>().First();
+                OrderEntry2.DetailQuoteCell cell = quotes.FindItem("VWAP+");
+                cell.Quote.Visible = true;
+                typeof(OrderEntry2.DetailQuoteDesign).GetMethod("RaiseItemsUpdated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(quotes, null);
+                // The instrument as the header's symbol box hands it on.
+                typeof(Positions.MarketDepthPanel).GetMethod("OnSymbolChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(panel, new object[] { TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD") });
+
+                System.DateTime deadline = System.DateTime.UtcNow.AddSeconds(20);
+                double vwap;
+                while (!double.TryParse(cell.Quote.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out vwap) && System.DateTime.UtcNow < deadline)
+                {
+                    System.Windows.Forms.Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                Assert.True(vwap > 0.5 && vwap < 2, cell.Quote.Text);
+            }
+            TradeApplication.Instance.Connections.DisconnectAll();
         }
     }
 }
