@@ -24,8 +24,10 @@ namespace Tests.Core018
             public VwapSettings Settings;
             public List<BaseInterval> Bars;
 
+            public OperationResult Update;
+
             public VwapSettings GetVWAPSettings() => Settings;
-            public void UpdateVWAP(OperationResult info) { }
+            public void UpdateVWAP(OperationResult info) { Update = info; }
             public DateTime LastUpdate => Bars[Bars.Count - 1].RightTime;
             public DateTime ComputeVwapTime(DateTime dateTime) => dateTime;
             public List<BaseInterval> GetVwapQuotes(VwapSettings vwapSettings, Interval<long> borders, DateTime quoteSubscriptionTime, CancellationToken token) => Bars;
@@ -37,6 +39,26 @@ namespace Tests.Core018
             VwapIndicator indicator = new VwapIndicator(line, line);
             indicator.CalculateVwap();
             return bars.ConvertAll(bar => Math.Round(indicator.GetVwapAt(bar.RightTicks).Vwap, 4)).ToArray();
+        }
+
+        /// <summary>
+        /// A live bid after the history (within the last bar's minute, on a one-day line of the bid history)
+        /// continues the average with the price of the bar it updates: (high 22 + low 18 + close 20) / 3 = 20
+        /// weighs one, so (86 + 20) / 7.
+        /// </summary>
+        [Fact]
+        public void ALiveQuoteContinuesTheAverage()
+        {
+            DateTime ten = new DateTime(2026, 12, 1, 10, 0, 0);
+            List<BaseInterval> bars = new List<BaseInterval> { Bar(ten, 12, 9, 9, 1), Bar(ten.AddMinutes(59), 13, 11, 12, 3), Bar(ten.AddMinutes(60), 22, 18, 20, 2) };
+            Line line = new Line { Bars = bars, Settings = new VwapSettings { Cycle = VWAPCalculationCycle.Custom, EndOffset = 1, Period = new Interval<TimeSpan>(TimeSpan.Zero, TimeSpan.FromDays(1)), HistorySettings = new MarketData.DateRange(ten, ten.AddMinutes(61)) { Step = 1 } } };
+            VwapIndicator indicator = new VwapIndicator(line, line);
+            indicator.CalculateVwap();
+
+            indicator.newQuote(new com.TalnoNor.Trading.message.Quote1Message { Bid = 20, Ask = 20.1, cTime = ten.AddMinutes(60.5) });
+
+            Assert.Equal(MarketData.Priority.Critical, line.Update.Status);
+            Assert.Equal(15.1429, Math.Round(line.Update.Data.Vwap, 4));
         }
 
         /// <summary>

@@ -202,7 +202,7 @@ namespace Trading.Orders
             if(!Settings.UseVolumeHistory && historyIntervals != null && historyIntervals.Count > 0)
             {
                 var lastBar = historyIntervals.Last();
-                currentBar = new BasicPriceInterval(lastBar);
+                currentBar = new BasicPriceInterval(lastBar) { Values = (double[])lastBar.Values.Clone() };
             }
 
             // Times outside the series are clamped to its right border before looking up the
