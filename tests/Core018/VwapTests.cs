@@ -18,12 +18,11 @@ namespace Tests.Core018
             return new BaseInterval { Values = new[] { close, close, high, low }, LeftTicks = open.Ticks, RightTicks = open.AddMinutes(1).Ticks, Volume = volume };
         }
 
-        /// <summary>A chart line's settings and the bars its history holds.</summary>
+        /// <summary>A chart line's settings, the bars its history holds and the last update it took.</summary>
         private class Line : IVwapConsumer, IVwapProvider
         {
             public VwapSettings Settings;
             public List<BaseInterval> Bars;
-
             public OperationResult Update;
 
             public VwapSettings GetVWAPSettings() => Settings;
