@@ -108,7 +108,8 @@ namespace Tests.Commands015
         /// <summary>
         /// A saved workspace naming the builder's panels loads them through the panel factory, which has the builder
         /// make them (their constructors are the builder's own); a back tester loaded with no item under test
-        /// re-initialises at the session start without failing.
+        /// re-initialises at the session start without failing, and the performance report takes its saved account
+        /// selection (its data is the builder's run, not an account's) without failing.
         /// </summary>
         [Fact]
         public void WorkspaceLoadsTheBuildersPanels()
@@ -121,6 +122,8 @@ namespace Tests.Commands015
                 var tester = Assert.IsType<BuilderPanels.BuilderBackTesterPanel>(factory.CreatePanel("BUILDERBACKTESTERPANEL"));
                 Assert.Null(tester.testItem);
                 tester.ReInitialize();
+                var report = Assert.IsType<BuilderPanels.PerformancePanel>(factory.CreatePanel("BUILDERPERFORMANCEPANEL"));
+                report.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("userSelector.SelectedUser", Core2.AppContext.Instance.AccountData.GetCurrentUser().Account.AccountId, 3, "property.hidden") });
             });
         }
 

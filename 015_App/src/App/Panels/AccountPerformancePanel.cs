@@ -1259,7 +1259,8 @@ namespace App.Panels
             for (int i = 0; i < accounts.Length; i++)
             {
                 // The list is recreated when it is null. The provider setter keeps it, and the
-                // next getter call returns that same list.
+                // next getter call returns that same list; a panel whose data is not the account
+                // provider (the builder's performance report) keeps no list and no selection.
                 if (SelectedAccounts == null)
                 {
                     SelectedAccounts = new List<Account>();
@@ -1268,7 +1269,7 @@ namespace App.Panels
 
                 if (account != null)
                 {
-                    SelectedAccounts.Add(account);
+                    SelectedAccounts?.Add(account);
                 }
             }
         }
