@@ -18,4 +18,6 @@ public interface ChartControl
     GridSettings timeScaleRendererSettings { get; }
     /// <summary>The area of the time scale.</summary>
     Rectangle TimeScaleRect { get; }
+    /// <summary>Moves the view so that its last bar is newI1 (kept within the series); true when it moved.</summary>
+    bool CheckAndSeti1(double newI1, bool allowChangeBarsToRight = false, ChartWindow window = null, ChartSeries series = null, bool allowAddNewBars = false, bool isScrolling = false);
 }

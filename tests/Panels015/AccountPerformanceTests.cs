@@ -65,12 +65,13 @@ namespace Tests.Panels015
                 AccountPerformanceChartControl control = new AccountPerformanceChartControl(Core2.AppContext.Instance);
                 control.Dock = DockStyle.Fill;
                 form.Controls.Add(control);
+                control.ThemeChanged();
                 form.Show();
                 Application.DoEvents();
                 control.UpdateData3(provider);
                 Application.DoEvents();
 
-                AssertLineOverTheHeight(Find<CumulativeChartView>(control));
+                AssertLineOverTheHeight(Find<AdvancedCharts.CumulativePlChart>(control));
             }
             finally
             {
@@ -114,7 +115,7 @@ namespace Tests.Panels015
                 panel.CurrentPerformItems = result;
                 Application.DoEvents();
 
-                AssertLineOverTheHeight(Find<CumulativeChartView>(panel));
+                AssertLineOverTheHeight(Find<AdvancedCharts.CumulativePlChart>(panel));
             }
             finally
             {
@@ -128,13 +129,12 @@ namespace Tests.Panels015
         }
 
         /// <summary>The chart's balance line is drawn in its colour in the top and the bottom quarter of the view.</summary>
-        private static void AssertLineOverTheHeight(CumulativeChartView chart)
+        private static void AssertLineOverTheHeight(AdvancedCharts.CumulativePlChart chart)
         {
             Color line = Core2.AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor;
             int top = 0, bottom = 0;
-            using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
+            using (Bitmap bitmap = chart.ToBitmap(chart.Size))
             {
-                chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
                 for (int x = 0; x < bitmap.Width; x++)
                     for (int y = 0; y < bitmap.Height; y++)
                         if (bitmap.GetPixel(x, y).ToArgb() == line.ToArgb())

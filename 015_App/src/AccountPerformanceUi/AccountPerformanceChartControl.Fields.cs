@@ -32,11 +32,11 @@ namespace AccountPerformanceUi
         private Panel topPanel;
         private Panel chartSelectorPanel;
         private SeriesCollection totalChartSource;
-        private CumulativeChartView totalChart;
+        private AdvancedCharts.CumulativePlChart totalChart;
         private SeriesCollection periodChartSource;
         private PeriodBarChartView periodChart;
         private SeriesCollection valueChartSource;
-        private DrawdownChartView valueChart;
+        private AdvancedCharts.DrawDownChart valueChart;
         private InstrumentSeriesSource instrumentChartSource;
         private InstrumentCountSource instrumentChartData;
         private InstrumentChartView instrumentChart;

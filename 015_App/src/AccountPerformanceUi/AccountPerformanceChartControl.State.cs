@@ -44,7 +44,7 @@ namespace AccountPerformanceUi
 
         private string symbolFormat;
 
-        // The drawdown values the drawdown chart marks (its SetMaxDrawdown).
+        // The drawdown values the drawdown chart marks (its UpdateDrawDownPoints).
         private double[] selectedInstrumentNames;
 
         private IDisposable disposables;

@@ -8,6 +8,7 @@ using Bindings2;
 using Charting;
 using ChartData;
 using ChartViews;
+using AdvancedCharts;
 using Controls2;
 using Core2;
 using Infrastructure;
@@ -55,9 +56,9 @@ namespace AccountPerformanceUi
         private void init_charts()
         {
             totalChartSource = new SeriesSource();
-            totalChart = new CumulativeChartView(totalChartSource);
+            totalChart = new CumulativePlChart(totalChartSource);
             totalChart.Dock = DockStyle.Fill;
-            totalChart.AddScaleTypeChangedHandler(new Action<YAxeScaleType>(cumulativePnLChartEngine_PnLChart_YScaleChange));
+            totalChart.HorizontalScaleTypeChanged += scale => cumulativePnLChartEngine_PnLChart_YScaleChange((YAxeScaleType)scale);
             chartPanel.Controls.Add(totalChart);
 
             periodChartSource = new SeriesSource();
@@ -67,7 +68,7 @@ namespace AccountPerformanceUi
             chartPanel.Controls.Add(periodChart);
 
             valueChartSource = new SeriesSource();
-            valueChart = new DrawdownChartView(valueChartSource);
+            valueChart = new DrawDownChart(valueChartSource);
             valueChart.Dock = DockStyle.Fill;
             chartPanel.Controls.Add(valueChart);
 
@@ -123,7 +124,7 @@ namespace AccountPerformanceUi
             if (totalChart != null)
             {
                 ((ISeriesHolder)totalChartSource).GetSeries().Clear();
-                ((ChartHost)totalChart).Renderer.NeedsRedraw = true;
+                totalChart.RenderTimer.NeedRedraw = true;
             }
             if (instrumentChart != null)
             {
@@ -135,7 +136,7 @@ namespace AccountPerformanceUi
             if (valueChart != null)
             {
                 ((ISeriesHolder)valueChartSource).GetSeries().Clear();
-                ((ChartHost)valueChart).Renderer.NeedsRedraw = true;
+                valueChart.RenderTimer.NeedRedraw = true;
             }
 
             // The control is repainted synchronously after the series are cleared.
@@ -223,36 +224,36 @@ namespace AccountPerformanceUi
                     }
 
                     totalChart.SetValueFormat((int)valueMode == 0 ? NumberFormats.GetFormat(2, "") : "#0.00 %");
-                    totalChart.SetValueTitle((int)valueMode == 0 ? Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Cumulative P/L") : Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Return=Return"));
+                    totalChart.Title = (int)valueMode == 0 ? Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Cumulative P/L") : Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Return=Return");
 
                     switch (scaleType)
                     {
                         case YAxeScaleType.TRADES:
-                            ((ChartPanel)totalChart).SetValuesCaption(showTradesLabel ? Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Trades") : Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Operations"));
+                            totalChart.BottomScaleText = showTradesLabel ? Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Trades") : Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Operations");
                             break;
                         case YAxeScaleType.HOUR:
-                            ((ChartPanel)totalChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Hours"));
+                            totalChart.BottomScaleText = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Hours");
                             break;
                         case YAxeScaleType.DAY:
-                            ((ChartPanel)totalChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Days"));
+                            totalChart.BottomScaleText = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Days");
                             break;
                         case YAxeScaleType.MONTH:
-                            ((ChartPanel)totalChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Months"));
+                            totalChart.BottomScaleText = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Months");
                             break;
                         default:
                             break;
                     }
 
-                    ((ChartPanel)totalChart).SetGraphValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.PnL"));
+                    totalChart.LeftScaleText = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.PnL");
 
                     // Point spacing is recomputed after the data changes, because it depends on
                     // the series count.
                     _updateCumulativePnLValuesDistance();
 
-                    ((ChartHost)totalChart).Renderer.NeedsRedraw = true;
-                    ((ChartHost)totalChart).Renderer.AfterTransitionCallback = () =>
+                    totalChart.RenderTimer.NeedRedraw = true;
+                    totalChart.RenderTimer.AfterRefresh = () =>
                     {
-                        ((ChartHost)totalChart).Renderer.NeedsRedraw = true;
+                        totalChart.RenderTimer.NeedRedraw = true;
                     };
                 }
             }
@@ -622,7 +623,7 @@ namespace AccountPerformanceUi
             // points gives 20 px per point. A count of zero is guarded against.
             if (totalChart != null && ((IChartDataSource)totalChartSource).Count != 0)
             {
-                ((ChartPanel)totalChart).SetValuesDistance(((ChartPanel)totalChart).MainWindow.ClientSize.Width / ((IChartDataSource)totalChartSource).Count);
+                totalChart.BarIndex = totalChart.MainWindow.ClientRectangle.Width / ((IChartDataSource)totalChartSource).Count;
             }
         }
 
@@ -682,22 +683,22 @@ namespace AccountPerformanceUi
                 // CalculateDrawdownStats.
                 if (dataProvider.samples != null)
                 {
-                    valueChart.SetMaxDrawdown(selectedInstrumentNames, dataProvider.samples[0], dataProvider.samples[1]);
-                    valueChart.SetAverageDrawdown(dataProvider.samples[2], dataProvider.samples[3]);
+                    valueChart.UpdateDrawDownPoints(selectedInstrumentNames, dataProvider.samples[0], dataProvider.samples[1]);
+                    valueChart.UpdateDrawDownValue(dataProvider.samples[2], dataProvider.samples[3]);
                 }
 
-                if (((ChartHost)valueChart).HasCorrectData)
+                if (valueChart.HasCorrectData)
                 {
-                    ((ChartPanel)valueChart).SetValuesDistance(((ChartPanel)valueChart).MainWindow.ClientSize.Width / ((IChartDataSource)valueChartSource).Count);
+                    valueChart.BarIndex = valueChart.MainWindow.ClientRectangle.Width / ((IChartDataSource)valueChartSource).Count;
                 }
 
-                ((ChartPanel)valueChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Trades"));
-                ((ChartPanel)valueChart).SetGraphValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Value"));
+                valueChart.BottomScaleText = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Trades");
+                valueChart.LeftScaleText = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Value");
 
-                ((ChartHost)valueChart).Renderer.NeedsRedraw = true;
-                ((ChartHost)valueChart).Renderer.AfterTransitionCallback = () =>
+                valueChart.RenderTimer.NeedRedraw = true;
+                valueChart.RenderTimer.AfterRefresh = () =>
                 {
-                    ((ChartHost)valueChart).Renderer.NeedsRedraw = true;
+                    valueChart.RenderTimer.NeedRedraw = true;
                 };
             }
         }
@@ -1559,13 +1560,13 @@ namespace AccountPerformanceUi
 
             if (totalChart != null)
             {
-                ((ChartHost)totalChart).ThemeChanged();
-                ((ChartHost)totalChart).RegisterGeometry();
+                totalChart.ThemeChanged();
+                totalChart.LayoutWindowsContainers();
             }
             if (valueChart != null)
             {
-                ((ChartHost)valueChart).ThemeChanged();
-                ((ChartHost)valueChart).RegisterGeometry();
+                valueChart.ThemeChanged();
+                valueChart.LayoutWindowsContainers();
             }
             if (periodChart != null)
             {
@@ -1583,7 +1584,7 @@ namespace AccountPerformanceUi
         {
             if (totalChart != null)
             {
-                ((ChartHost)totalChart).Localize();
+                totalChart.Localize();
             }
             if (periodChart != null)
             {

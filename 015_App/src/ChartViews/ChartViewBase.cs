@@ -9,8 +9,8 @@ using Charting;
 namespace ChartViews
 {
     /// <summary>
-    /// Written in place of the first commit's performance charts (017 AdvancedCharts: CumulativePlChart,
-    /// DrawDownChart, AdvancedColumnZeroCenterChart, TradePopulationChart), not joined yet (the README
+    /// Written in place of the first commit's performance bars and pie (017 AdvancedCharts:
+    /// AdvancedColumnZeroCenterChart, TradePopulationChart), not joined yet (the README
     /// says why): a plain view that draws the series it is given (the axis series first,
     /// then the value series in their colours) as lines or bars over the view, with the captions of
     /// its two axes, and offers the time scale (trades, hours, days, months) on its context menu.
@@ -115,7 +115,6 @@ namespace ChartViews
                     SizeF size = gr.MeasureString(valuesCaption, Font);
                     gr.DrawString(valuesCaption, Font, text, bounds.Right - size.Width - 8, bounds.Bottom - Font.Height - 2);
                 }
-                DrawExtra(gr, area);
             }
             finally
             {
@@ -127,11 +126,6 @@ namespace ChartViews
         protected virtual Rectangle PlotBounds
         {
             get { return ClientRectangle; }
-        }
-
-        /// <summary>What a view draws besides the series (the drawdown view's figures).</summary>
-        protected virtual void DrawExtra(Graphics gr, Rectangle area)
-        {
         }
 
         private void DrawSeries(Graphics gr, Rectangle area, IList<Series> series)

@@ -33,20 +33,19 @@ public partial class CumulativePlChart : AdvancedSeriesChart
 	{
 		// Reserves room on the right equal to the zoom buttons' width so the newest points are not
 		// drawn under them.
-		advChart.RightPadding = advancedChartContainer.SeriesZoomButtons.ButtonsWidth;
+		mainWindow.RightPadding = windowsContainer.ZoomButtons.ButtonsWidth;
 		// Redraw requests go through this invoker. While one is pending, DrawNoData draws nothing,
 		// so the empty-state text does not flash between range changes.
 		timeRangeDebouncer = new UiHelpers.DelayedInvoker(this, MarkChartDirty);
-		advChart.Optimized = true;
-		advancedChartContainer.SeriesScrollBar.Visible = (advancedChartContainer.SeriesZoomButtons.Visible = true);
-		advWindow.UseInAutoscale = false;
+		windowsContainer.ScrollBar.Visible = (windowsContainer.ZoomButtons.Visible = true);
+		autoscaleRenderer.UseInAutoscale = false;
 		// Price labels and crosshair share one two-decimal currency format. SetValueFormat keeps
 		// them in step afterwards.
-		crosshair.YFormat = (scaleSettings.YLabelFormat = ChartStyles.StringFormatTool.Currency(2, ""));
-		crosshair.XFormat = ChartStyles.StringFormatTool.Currency(0, "");
+		crosshair.YFormat = (rendererSettings.YLabelFormat = ChartStyles.NumberFormats.GetFormat(2, ""));
+		crosshair.XFormat = ChartStyles.NumberFormats.GetFormat(0, "");
 		MainWindow.CellSizeWidth = 4.0;
-		xScaleRenderer.Size = new Size(xScaleRenderer.Size.Width, 18);
-		advancedChartContainer.LayoutWindows();
+		timeRenderer.Size = new Size(timeRenderer.Size.Width, 18);
+		windowsContainer.LayoutWindows();
 		AssignSeries(series);
 		Localize();
 	}
@@ -55,9 +54,9 @@ public partial class CumulativePlChart : AdvancedSeriesChart
 	{
 		scaleButtons = new GroupingButtons(true);
 		scaleButtons.ScaleTypeChanged += ScaleButtons_ScaleTypeChanged;
-		advChart.Renderers.Add(new VisibleBarLineRenderer(2));
-		advChart.Renderers.Add(new BiColorLineSeries(1));
-		advChart.Renderers.Add(scaleButtons);
+		mainWindow.Renderers.Add(new VisibleBarLineRenderer(2));
+		mainWindow.Renderers.Add(new BiColorLineSeries(1));
+		mainWindow.Renderers.Add(scaleButtons);
 	}
 
 	private void ScaleButtons_ScaleTypeChanged(object sender, ScaleType scaleType)
@@ -92,29 +91,30 @@ public partial class CumulativePlChart : AdvancedSeriesChart
 		BottomBrushColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CumulativePlChartBackColor;
 		// Theme colours can arrive before scale settings exist, so those are applied only once
 		// they do.
-		if (scaleSettings != null)
+		if (rendererSettings != null)
 		{
-			scaleSettings.GridColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CumulativePlChartGridColor;
-			scaleSettings.PriceScaleBackColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CumulativePlChartScaleBackColor;
-			scaleSettings.PriceScaleTextColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
+			rendererSettings.GridColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CumulativePlChartGridColor;
+			rendererSettings.PriceScaleBackColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CumulativePlChartScaleBackColor;
+			rendererSettings.PriceScaleTextColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
 		}
 	}
 
 	public void SetValueFormat(string format)
 	{
-		crosshair.YFormat = (scaleSettings.YLabelFormat = format);
+		crosshair.YFormat = (rendererSettings.YLabelFormat = format);
 	}
 
 	public override void Localize()
 	{
 		base.Localize();
-		lblNoData = ChartStyles.Localizer.GetString("chart.NoData");
+		lblNoData = Charting.Localization2.Translate("chart.NoData");
 	}
 
         #region Fields
 
         protected internal string lblNoData;
         protected internal GroupingButtons scaleButtons;
+        protected internal UiHelpers.DelayedInvoker timeRangeDebouncer;
 
         #endregion
     }

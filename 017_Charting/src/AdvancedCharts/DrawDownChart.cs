@@ -7,10 +7,7 @@ namespace AdvancedCharts
 	{
 		public DrawDownChart(ChartSeries series) : base(series)
 		{
-			// No empty bars are kept to the right of the last point; 35.0 is the offset limit.
-			advChart.offsetNumberBarsFromRight = 0;
-			advChart.maxBarOffset = 35.0;
-			Title = ChartStyles.Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Drawdown");
+			Title = Charting.Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Drawdown");
 			if (crosshair is PerformanceCrosshair performanceCrosshair)
 				performanceCrosshair.ShowTime = false;
 		}
@@ -21,12 +18,12 @@ namespace AdvancedCharts
 		/// </summary>
 		protected override void InitDrawingRenderers()
 		{
-			advChart.Renderers.Add(new VisibleBarLineRenderer(2));
-			advChart.Renderers.Add(new GradientAreaSeries(1));
+			mainWindow.Renderers.Add(new VisibleBarLineRenderer(2));
+			mainWindow.Renderers.Add(new GradientAreaSeries(1));
 			maximalLine = new DrawDownMaximalLine();
 			averageLine = new DrawDownAverageLine();
-			advChart.Renderers.Add(maximalLine);
-			advChart.Renderers.Add(averageLine);
+			mainWindow.Renderers.Add(maximalLine);
+			mainWindow.Renderers.Add(averageLine);
 		}
 
 		/// <summary>

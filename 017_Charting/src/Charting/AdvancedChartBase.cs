@@ -847,6 +847,7 @@ namespace Charting
         /// Draws the chart off screen and keeps the picture OnPaint shows.
         /// </summary>
         protected Assets.ChartEngine applicationClient;
+        protected internal Assets.ChartEngine RenderTimer => applicationClient;
         protected In.ContextMenu contextMenu;
         protected ContextMenuStrip GenericContextMenu;
         protected string Guid_;

@@ -5340,7 +5340,6 @@ namespace Charting
         protected internal CashItem CurrentCashItemRef;
         protected internal CashItemSource CashItemState;
         protected internal ChartWatch ChartActions;
-        protected internal Assets.ChartEngine RenderTimer => applicationClient;
 
         protected internal AdvancedChartRenderer CurrentSeriesRenderer;
         protected internal AdvancedChartRenderer Renderer => CurrentSeriesRenderer;

@@ -7,6 +7,12 @@ using System.Windows.Forms;
 using TooltipTypes;
 using AppHost;
 using com.TalnoNor.Trading.controls;
+using TypeName = AdvancedControls.ComponentNameAttribute;
+using PriceSeries = Charting.ChartSeries;
+using PointsConverter = Charting.ICoordinateMapper;
+using ChartPointsConverter = Charting.SeriesPointsConverter;
+using PriceConverter = Charting.IdentityCoordinateConverter;
+using CursorState = Charting.DragState;
 
 
 namespace Charting
@@ -113,7 +119,12 @@ namespace Charting
 		{
 			this.chartSeries = serie;
 
-			foreach (ChartIndicatorBase renderer in this.windowsContainer.Renderers)
+			foreach (ChartIndicatorBase renderer in this.windowsContainer.SharedRenderers)
+			{
+				this.AssignSeries(renderer, serie);
+			}
+
+			foreach (ChartIndicatorBase renderer in this.mainWindow.Renderers)
 			{
 				this.AssignSeries(renderer, serie);
 			}
@@ -123,7 +134,7 @@ namespace Charting
 				this.AssignSeries(renderer, serie);
 			}
 
-			foreach (ChartIndicatorBase renderer in this.mainWindow.OverlayElements)
+			foreach (ChartIndicatorBase renderer in this.mainWindow.PriceRenderers)
 			{
 				this.AssignSeries(renderer, serie);
 			}
@@ -148,7 +159,7 @@ namespace Charting
 		//constructor
 		protected AdvancedSeriesChart(ChartSeries series)
 		{
-            this.bottomBrush = new SolidBrush(AppContext2.GetCurrent().AppTheme.Colors.Chart_SolidPriceColor);
+            this.bottomBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_SolidPriceColor);
 
 			// Windows must exist first, because the points converter and the renderers below are
 			// attached to mainWindow.
@@ -171,9 +182,9 @@ namespace Charting
 
 			this.priceRenderer.Owner = this.ScalerFactory(series);
 
-			this.windowsContainer.Renderers.Add(this.autoscaleRenderer);
-			this.windowsContainer.Renderers.Add(this.timeRenderer);
-			this.windowsContainer.Renderers.Add(this.priceRenderer);
+			this.windowsContainer.SharedRenderers.Add(this.autoscaleRenderer);
+			this.windowsContainer.SharedRenderers.Add(this.timeRenderer);
+			this.windowsContainer.SharedRenderers.Add(this.priceRenderer);
 
 			this.InitDrawingRenderers();
 
@@ -203,8 +214,8 @@ namespace Charting
 		protected virtual void InitWindows()
 		{
 			this.windowsContainer = new SidebarChartWindowManager();
-			this.windowsContainer.Bounds = new Rectangle(0, 0, 100, 100);
-			this.WindowContainers.Add(this.windowsContainer);
+			this.windowsContainer.LayoutRect = new Rectangle(0, 0, 100, 100);
+			this.windowsContainers.Add(this.windowsContainer);
 
 			// Both arguments are null, so the window starts without its own price scale or tool
 			// manager.
@@ -213,22 +224,19 @@ namespace Charting
 
 			this.mainWindow.PointsConverter = new PriceConverter();
 
-			this.windowsContainer.ActiveWindow = this.mainWindow;
+			this.windowsContainer.MainWindow = this.mainWindow;
 			this.windowsContainer.Windows.Add(this.mainWindow);
 
 			this.chartHandler = new ChartInputHandler(this);
 			this.windowsContainer.ZoomButtons = new ZoomButtonsRenderer(this.chartHandler);
-			this.windowsContainer.ZoomButtons.DragDirection = ChartDragDirection.Horizontal;
 			this.windowsContainer.ZoomButtons.Visible = true;
 			this.windowsContainer.ZoomButtons.ShowArrows = false;
-			this.windowsContainer.ZoomButtons.IsOverlay = true;
 
 			this.windowsContainer.ScrollBar = this.AdvancedChartScrollerRendererFactory(this);
 			this.windowsContainer.ScrollBar.Visible = true;
-			this.windowsContainer.ScrollBar.AutoSize = true;
 
-			this.windowsContainer.Renderers.Add(this.windowsContainer.ScrollBar);
-			this.windowsContainer.Renderers.Add(this.windowsContainer.ZoomButtons);
+			this.windowsContainer.SharedRenderers.Add(this.windowsContainer.ScrollBar);
+			this.windowsContainer.SharedRenderers.Add(this.windowsContainer.ZoomButtons);
 
 			// Layout runs after the scroll bar and zoom buttons are added, so their space is taken
 			// into account.
@@ -237,7 +245,7 @@ namespace Charting
 
 			this.crosshair = this.AdvancedCrosshairFactory();
 
-			this.mainWindow.OverlayElements.Add(this.crosshair);
+			this.mainWindow.PriceRenderers.Add(this.crosshair);
 
 		}
 
@@ -296,10 +304,10 @@ namespace Charting
 
 			// A scroll-deferred index is applied here, once per paint, and then cleared so it is
 			// used only once.
-			if (this.mainWindow.PendingLastVisibleIndex.HasValue)
+			if (this.mainWindow.PendingLastBar.HasValue)
 			{
-				this.mainWindow.LastVisibleIndex = this.mainWindow.PendingLastVisibleIndex.Value;
-				this.mainWindow.PendingLastVisibleIndex = null;
+				this.mainWindow.LastVisibleIndex = this.mainWindow.PendingLastBar.Value;
+				this.mainWindow.PendingLastBar = null;
 			}
 
 			base.DrawBitmap(gr);
@@ -311,7 +319,7 @@ namespace Charting
 
 			try
 			{
-				this.bottomBrush.Color = AppContext2.GetCurrent().AppTheme.Colors.Chart_SolidPriceColor;
+				this.bottomBrush.Color = AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_SolidPriceColor;
 			}
 			catch
 			{ }
@@ -324,8 +332,8 @@ namespace Charting
 
 		public override void LayoutWindowsContainers()
 		{
-			this.windowsContainer.Bounds.Width = this.ChartWidth;
-			this.windowsContainer.Bounds.Height = this.ChartHeight;
+			this.windowsContainer.LayoutRect.Width = this.chartWidth;
+			this.windowsContainer.LayoutRect.Height = this.chartHeight;
 
 			base.LayoutWindowsContainers();
 		}
@@ -377,11 +385,11 @@ namespace Charting
 			if (this.mainWindow.LastVisibleIndex != newI1)
 			{
 				// Records whether the view now ends on the newest bar.
-				this.mainWindow.IsAtLastBar = newI1 == sr.Count - 1;
+				this.mainWindow.StickToEnd = newI1 == sr.Count - 1;
 
 				if (isScrolling)
 				{
-					this.mainWindow.PendingLastVisibleIndex = (int)newI1;
+					this.mainWindow.PendingLastBar = (int)newI1;
 				}
 				else
 				{
@@ -485,8 +493,6 @@ namespace Charting
 						// Captures the view state at press time; movement is always measured
 						// against these values, not against the previous mouse move.
 						this.dragStartIndex = this.mainWindow.LastVisibleIndex;
-						this.dragStartOffsetX = window.OffsetX;
-						this.dragStartOffsetY = window.OffsetY;
 						this.dragState = CursorState.Dragging;
 						res = true;
 					}
@@ -504,7 +510,7 @@ namespace Charting
 
 			// Any button release ends dragging, and the chart is repainted.
 			this.dragState = CursorState.None;
-			this.RenderState.Invalidated = true;
+			this.MarkChartDirty();
 
 			return res;
 		}
@@ -514,7 +520,7 @@ namespace Charting
         protected internal CountSpacingScaler autoscaleRenderer;
         protected internal SolidBrush bottomBrush;
         protected internal ChartTextLabel bottomScale;
-        protected internal ChartActionProcessor chartHandler;
+        protected internal ChartInputHandler chartHandler;
         protected internal ChartSeries chartSeries;
         protected internal PriceScaleMarker crosshair;
         protected internal Point dragStartPoint;
@@ -525,6 +531,8 @@ namespace Charting
         protected internal ChartScaleSettings rendererSettings;
         protected internal HorizontalScaleRenderer timeRenderer;
         protected internal SidebarChartWindowManager windowsContainer;
+        protected internal CursorState dragState;
+        protected internal int dragStartIndex;
 
         #endregion
     }

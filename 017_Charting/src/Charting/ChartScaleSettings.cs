@@ -127,7 +127,7 @@ namespace Charting
 
         #region Fields the code above uses
 
-        public string YLabelFormat { get; set; }
+        public string YLabelFormat { get { return axisFormatTwo; } set { axisFormatTwo = value; } }
 
         #endregion
 

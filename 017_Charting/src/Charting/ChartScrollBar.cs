@@ -29,17 +29,17 @@ namespace Charting {
         /// </summary>
         private double PixelsPerBar {
             get {
-                if (Series == null || Series.Count == 0 || chart.MainWindow.VisibleBarCount > Series.Count + chart.BarsToRightBars) {
+                if (Series == null || Series.Count == 0 || chart.MainWindow.VisibleBarCount > Series.Count + chart.BarsToRight) {
                     return 1;
                 }
-                return (trackRect.Width - 1)/((double)Series.Count + chart.BarsToRightBars);
+                return (trackRect.Width - 1)/((double)Series.Count + chart.BarsToRight);
             }
         }
 
         public ChartScrollBar(global::ChartControl chart) {
             drawEnabled = true;
             mouseEnabled = true;
-            this.chart = chart as AdvancedChartControl;
+            this.chart = chart;
         }
 
         public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null) {
@@ -136,7 +136,7 @@ namespace Charting {
             }
             // A wheel notch of 120 scrolls about 1/30 of the scrollable bars, and at least one.
             // Partial notches that round to 0 still move by +1, even when the delta is negative.
-            int shift = (int)((Series.Count + chart.BarsToRightBars - chart.MainWindow.VisibleBarCount)/30d);
+            int shift = (int)((Series.Count + chart.BarsToRight - chart.MainWindow.VisibleBarCount)/30d);
             int sh = (shift != 0 ? shift : 1)*delta/120;
             if (sh == 0) {
                 sh = 1;
@@ -249,7 +249,7 @@ namespace Charting {
 
         #region Fields
 
-        protected internal AdvancedChartControl chart;
+        protected internal global::ChartControl chart;
         /// <summary>Whether the thumb is being dragged.</summary>
         protected internal DragState2 dragState;
         /// <summary>Whether the mouse is over the track (the thumb is drawn highlighted).</summary>

@@ -18,6 +18,12 @@ namespace Charting
         public float rightBarsWidth => (float)BarSpacing;
         /// <summary>The left edge of the window's view.</summary>
         public int ViewLeft => ClientRectangle.Left;
+        /// <summary>The room above the window's plot (its header), in pixels.</summary>
+        public int TopOffset { get { return topOffset; } set { topOffset = value; } }
+        /// <summary>Elements docked at the window's edges (scale captions): they take their strip off the plot and are drawn there.</summary>
+        public List<ChartIndicatorBase> DockedElements => dockedElements;
+        /// <summary>The room kept right of the plot, in pixels (the price axis' width on a price chart).</summary>
+        public int RightPadding { get { return rightOffset; } set { rightOffset = value; } }
 
         private bool needsRescale;
 

@@ -309,6 +309,9 @@ namespace Charting
                 catch (Exception) { /* ignore all errors */ }
             }
 
+            foreach (ChartIndicatorBase element in this.dockedElements)
+                element.Draw(gr, this, windowsContainer, advParams);
+
             DrawParams layoutInfo = advParams as DrawParams;
 
             // then, render all collected pointers

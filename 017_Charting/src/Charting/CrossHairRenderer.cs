@@ -46,7 +46,7 @@ namespace Charting
         private Color horizontalLineColor;
         private bool _drawHorizontalLine;
         private bool _drawVerticalLine;
-        private ChartControl parentChart;
+        protected ChartControl parentChart;
         private Point _clientMousePoint;
         public Func<double, string> priceFormatter;
 

@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using FormattableSeries = Charting.ILevelPresenter;
+using ChartPointsConverter = Charting.SeriesPointsConverter;
 
 namespace Charting {
     public partial class PerformanceCrosshair : PriceScaleMarker {
@@ -29,7 +31,7 @@ namespace Charting {
             this.DashPen.DashStyle = DashStyle.Dash;
             this.PointBrush = new SolidBrush(Color.Red);
             this.HaloBrush = new SolidBrush(Color.FromArgb(60, Color.White));
-            this.ReturnLabel = ChartStyles.Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Return");
+            this.ReturnLabel = Charting.Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Return");
         }
         //***********************************************
         //***********************************************
@@ -42,7 +44,7 @@ namespace Charting {
                     case 4: return se.Formatter.FormatValue(index, value);
                 }
             }
-            return value.ToString(index == 0 ? IndexFormat : ValueFormat);
+            return value.ToString(index == 0 ? xValueFormat : yValueFormat);
         }
         /// <summary>
         /// Advanced mode draws a rounded tooltip with a pointer above the hovered point. It holds
@@ -67,11 +69,11 @@ namespace Charting {
             // empty slots times XScale. For example, 100 visible and 80 bars at XScale 5 gives
             // 100. The shift is clamped at zero.
             if (window.Converter is ChartPointsConverter) {
-                deltaX = (window.VisibleBarCount - window.BarCount) * window.XScale;
+                deltaX = (window.VisibleBarCount - s.Count) * window.XScale;
                 if (deltaX < 0)
                     deltaX = 0;
             }
-            int x = this.CursorPoint.X + (int)deltaX, y = this.CursorPoint.Y;
+            int x = this.cursorLocation.X + (int)deltaX, y = this.cursorLocation.Y;
             if (!r.Contains(x, y))
                 return;
             Rectangle r1 = r;
@@ -79,15 +81,15 @@ namespace Charting {
             // slightly past the plot area.
             r1.Width += 12;
             gr.SetClip(r1);
-            window.Converter.ScreenToDataX(x);
-            int index = (int)Math.Round(window.Converter.DataXToIndex(window.Converter.ScreenToDataX(x)));
+            window.Converter.PixelToTime(x);
+            int index = (int)Math.Round(window.Converter.TimeToBar(window.Converter.PixelToTime(x)));
             if (index < 0)
                 return;
             double value = this.Series.GetValue(index, 1);
             double volume = this.Series.GetValue(index, 2);
-            int y1 = (int)window.Converter.DataToScreenY(value);
-            int x1 = (int)window.Converter.DataToScreenX(index);
-            int y2 = (int)window.Converter.DataToScreenY(0);
+            int y1 = (int)window.Converter.PriceToValue(value);
+            int x1 = (int)window.Converter.BarIndexToPixel(index);
+            int y2 = (int)window.Converter.PriceToValue(0);
             // The tooltip shows only while the cursor lies between the point and the zero line.
             // Below both counts only when ReverseSideLabels is set.
             if ((y < y1 && y < y2) || (this.ReverseSideLabels && y > y1 && y > y2))
@@ -95,7 +97,7 @@ namespace Charting {
             string time = this.FormatLabel(3, this.Series.GetValue(index, 3));
             string s1 = this.FormatLabel(1, value);
             // The lots suffix follows the global settings at draw time, not the series data.
-            string s2 = volume.ToString() + (AppHost.AppContext.CurrentContext().GetSettings().UseLots() ? " lots" : "");
+            string s2 = volume.ToString() + (AppHost.AppContext.Instance.GetSettings().IsQuantityInLots ? " lots" : "");
             float slabelSize = gr.MeasureString(this.ReturnLabel, this.LabelFont).Width;
             // Column 4, when present, holds symbols separated by ';'. An empty result leaves the
             // list empty.
@@ -204,7 +206,7 @@ namespace Charting {
             rect.X += (int)slabelSize + 5; gr.DrawString(s1, this.LabelFont, value >= 0 ? this.PositiveBrush : this.NegativeBrush, rect, this.TopLeftFormat);
             rect.X -= (int)slabelSize + 5;
             if (volume > 0 && symbols.Length == 0) {
-                gr.DrawString(ChartStyles.Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Volume"), this.LabelFont, this.LabelBrush, rect, this.MiddleLeftFormat);
+                gr.DrawString(Charting.Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), this.LabelFont, this.LabelBrush, rect, this.MiddleLeftFormat);
             }
             rect.X += (int)slabelSize + 5;
             if (volume > 0 && symbols.Length == 0) {
@@ -280,6 +282,7 @@ namespace Charting {
         public bool ShowTime { get; set; }
         public string Title { get; set; }
         public StringFormat TopLeftFormat { get; set; }
+        public CrosshairMode Mode { get; set; }
         public Font ValueFont { get; set; }
 
         #endregion

@@ -3,6 +3,8 @@ namespace Charting
     using System;
     using System.Drawing;
     using System.Windows.Forms;
+    using FormattableSeries = Charting.ILevelPresenter;
+    using ChartPointsConverter = Charting.SeriesPointsConverter;
 
     /// <summary>
     /// Отображает подпись у текущей цены курсора(левый блок)
@@ -48,7 +50,7 @@ namespace Charting
             // A direct cast, so advParams must be null or a DrawParams. Any other type throws
             // here, while null just leaves the instrument null.
             DrawParams drawParams = (DrawParams)advParams;
-            TradingModel.Instrument instrument = drawParams?.Instrument;
+            Trading.Orders.IInstrument instrument = drawParams?.Instrument;
             var windowPlot = window.ClientRectangle;
             // The left indent is added back into the plot so that a cursor over the indent still
             // counts as inside the window.
@@ -76,7 +78,7 @@ namespace Charting
                 if (Xdif_pixel < 0)
                     Xdif_pixel = 0;
             }
-            double dataX = window.Scaler.GetDataX(x_cursor + (int)Xdif_pixel);
+            double dataX = (double)window.Scaler.PixelToTime(x_cursor + (int)Xdif_pixel);
             var text = this.FormatAxisValue(0, this.roundValues ? System.Math.Round(dataX) : dataX).Trim();
             if (!string.IsNullOrEmpty(text))
             {
@@ -84,7 +86,7 @@ namespace Charting
             }
 
             // Y-rectangle
-            var cursorHeight = RendererSettings.priceScaleRendererSettings.LabelFont.Height;
+            var cursorHeight = parentChart.priceScaleRendererSettings.Font.Height;
 
             // The label box is two pixels taller than the font and centred on the cursor Y. When
             // docked left it fills the space left of the plot; otherwise it runs from the plot's
@@ -92,7 +94,7 @@ namespace Charting
             var cursorRect = dock == DockStyle.Left ?
                 new Rectangle(0, y_cursor - cursorHeight / 2 - 1, windowPlot.X - 1, cursorHeight + 2) :
                 new Rectangle(windowPlot.X + windowPlot.Width, y_cursor - cursorHeight / 2 - 1, windowsContainer.Bounds.Width - windowPlot.Right, cursorHeight + 2);
-            var y_value = window.Scaler.GetDataY(y_cursor);
+            var y_value = window.Scaler.PriceToPixel(y_cursor);
             var text2 = this.GetFormattedY(1, y_value, instrument);
             if (!string.IsNullOrEmpty(text2))
             {
@@ -105,7 +107,7 @@ namespace Charting
                 // The secondary-scale label always goes in the left margin, whatever the dock
                 // setting.
                 cursorRect = new Rectangle(0, y_cursor - cursorHeight / 2 - 1, windowPlot.X - 1, cursorHeight + 2);
-                var y_value2 = secondaryScaler.GetDataY(y_cursor);
+                var y_value2 = secondaryScaler.PriceToPixel(y_cursor);
                 var text3 = this.GetFormattedY(2, y_value2, instrument);
                 if (!string.IsNullOrEmpty(text3))
                 {
@@ -132,7 +134,7 @@ namespace Charting
         /// </summary>
         /// <param name="dataX">значение цены</param>
         /// <param name="instrument">Инструмент</param>
-        protected virtual string GetFormattedY(int index, double dataX, TradingModel.Instrument instrument)
+        protected virtual string GetFormattedY(int index, double dataX, Trading.Orders.IInstrument instrument)
         {
             return this.FormatAxisValue(index, this.roundValues ? System.Math.Round(dataX) : dataX).Trim();
         }
@@ -149,6 +151,8 @@ namespace Charting
         #region Fields the code above uses
 
         protected internal string xValueFormat;
+        protected internal string secondaryValueFormat;
+        protected internal ICoordinateMapper secondaryScaler;
 
         #endregion
 
@@ -157,8 +161,8 @@ namespace Charting
         protected internal bool ignoreMouseX;
         protected internal bool ignoreMouseY;
         public DockStyle LabelDocking { get; set; }
-        public string XFormat { get; set; }
-        public string YFormat { get; set; }
+        public string XFormat { get { return xValueFormat; } set { xValueFormat = value; } }
+        public string YFormat { get { return yValueFormat; } set { yValueFormat = value; } }
 
         #endregion
     }

@@ -16,15 +16,15 @@ namespace Charting
             // The bottom strip is reserved only when both sidebar controls are visible.
             if (sidebarScrollBar.Visible && sidebarScaleButton.Visible)
             {
-                sidebarScrollBar.mgrRectangle.X = 0;
-                sidebarScrollBar.mgrRectangle.Y = bounds.Height - ChartScrollBar.DefaultHeight;
-                sidebarScrollBar.mgrRectangle.Width = bounds.Width - 48-2;
-                sidebarScrollBar.mgrRectangle.Height = ChartScrollBar.DefaultHeight;
+                sidebarScrollBar.bounds.X = 0;
+                sidebarScrollBar.bounds.Y = bounds.Height - ChartScrollBar.DefaultHeight;
+                sidebarScrollBar.bounds.Width = bounds.Width - 48-2;
+                sidebarScrollBar.bounds.Height = ChartScrollBar.DefaultHeight;
 
-                sidebarScaleButton.mgrRectangle.X = bounds.Width - wXPix-5;
-                sidebarScaleButton.mgrRectangle.Y = bounds.Height - 48-2;
-                sidebarScaleButton.mgrRectangle.Width = wXPix;
-                sidebarScaleButton.mgrRectangle.Height = 24;
+                sidebarScaleButton.ButtonsRegion.X = bounds.Width - wXPix-5;
+                sidebarScaleButton.ButtonsRegion.Y = bounds.Height - 48-2;
+                sidebarScaleButton.ButtonsRegion.Width = wXPix;
+                sidebarScaleButton.ButtonsRegion.Height = 24;
                 
                 // Windows lose 24 pixels at the bottom for the scroll bar strip.
                 tgtRect = new Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height-24);
@@ -32,5 +32,14 @@ namespace Charting
             LayoutWindows(tgtRect);
         }
 
+        #region Fields the code above uses
+
+        protected internal ChartScrollBar sidebarScrollBar;
+        protected internal ZoomButtonsRenderer sidebarScaleButton;
+
+        public ChartScrollBar ScrollBar { get { return sidebarScrollBar; } set { sidebarScrollBar = value; } }
+        public ZoomButtonsRenderer ZoomButtons { get { return sidebarScaleButton; } set { sidebarScaleButton = value; } }
+
+        #endregion
     }
 }

@@ -12,7 +12,7 @@ namespace Charting
 {
 	public class ZoomButtonsRenderer : ChartIndicatorBase
 	{
-		private ChartActionProcessor _chartActionProcessor;
+		private IAdvancedChartActions _chartActionProcessor;
 		private ChartDragDirection _mouseOnButton;
 		private bool _centeredZoomEnabled;
 
@@ -44,7 +44,7 @@ namespace Charting
 			}
 		}
 		
-		public ZoomButtonsRenderer(ChartActionProcessor chartActionProcessor)
+		public ZoomButtonsRenderer(IAdvancedChartActions chartActionProcessor)
 		{
 			Buttons = ChartDragDirection.All;
 			_centeredZoomEnabled = true;

@@ -1,0 +1,13 @@
+namespace Charting
+{
+    /// <summary>
+    /// How the performance crosshair shows the point under the cursor: not at all, as the price
+    /// marker's lines and labels, or as a tooltip over the point (the middle button cycles them).
+    /// </summary>
+    public enum CrosshairMode
+    {
+        Hidden,
+        Classic,
+        Advanced
+    }
+}
