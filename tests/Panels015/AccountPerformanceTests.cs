@@ -84,10 +84,10 @@ namespace Tests.Panels015
         /// <summary>
         /// The builder's performance panel, where a back test's result is shown: the result handed to it
         /// (CurrentPerformItems, as the back tester's panel hands it) is drawn on its chart tab as the
-        /// cumulative P/L of the result's trades.
+        /// cumulative P/L of the result's trades, and as their drawdown (from the top to the loss after it).
         /// </summary>
         [Fact]
-        public void BacktestResultDrawsItsCumulativePnLInTheBuilderPerformancePanel()
+        public void BacktestResultDrawsItsCumulativePnLAndDrawdownInTheBuilderPerformancePanel()
         {
             PositionTests.Connect(server.Address);
             // The control the panels send their UI work to (the main window, in the program): one of this thread.
@@ -116,6 +116,7 @@ namespace Tests.Panels015
                 Application.DoEvents();
 
                 AssertLineOverTheHeight(Find<AdvancedCharts.CumulativePlChart>(panel));
+                AssertLineOverTheHeight(Find<AdvancedCharts.DrawDownChart>(panel));
             }
             finally
             {
@@ -133,7 +134,7 @@ namespace Tests.Panels015
         {
             Color line = Core2.AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor;
             int top = 0, bottom = 0;
-            using (Bitmap bitmap = chart.ToBitmap(chart.Size))
+            using (Bitmap bitmap = chart.ToBitmap(new Size(600, 300)))
             {
                 for (int x = 0; x < bitmap.Width; x++)
                     for (int y = 0; y < bitmap.Height; y++)

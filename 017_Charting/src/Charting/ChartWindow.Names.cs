@@ -22,8 +22,8 @@ namespace Charting
         public int TopOffset { get { return topOffset; } set { topOffset = value; } }
         /// <summary>Elements docked at the window's edges (scale captions): they take their strip off the plot and are drawn there.</summary>
         public List<ChartIndicatorBase> DockedElements => dockedElements;
-        /// <summary>The room kept right of the plot, in pixels (the price axis' width on a price chart).</summary>
-        public int RightPadding { get { return rightOffset; } set { rightOffset = value; } }
+        /// <summary>The room kept right of the plot when the window is laid out without a price axis, in pixels.</summary>
+        public int RightPadding { get { return lastPriceAxisWidth; } set { lastPriceAxisWidth = value; } }
 
         private bool needsRescale;
 

@@ -452,9 +452,9 @@ namespace Charting
             var area = DockingLayoutManager.ReserveDockedZone(innerRect, this.dockedElements);
 
             // Each dock size is how far the reserved area edge moved in from the full client edge.
-            dockTop += innerRect.Top - area.Top;
+            dockTop += area.Top - innerRect.Top;
             dockBottom += innerRect.Bottom - area.Bottom;
-            dockLeft += innerRect.Left - area.Left;
+            dockLeft += area.Left - innerRect.Left;
             dockRight += innerRect.Right - area.Right;
         }
 

@@ -85,6 +85,7 @@ namespace Charting
         private void LayoutSingular(ChartWindow window, Rectangle layoutZone)
         {
             window.Bounds = layoutZone;
+            window.OnLayout();
             foreach(ChartIndicatorBase renderer in window.Renderers)
             {
                 if(renderer is IChartElement dockableRenderer)
