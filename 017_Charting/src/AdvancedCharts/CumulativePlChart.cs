@@ -33,11 +33,11 @@ public partial class CumulativePlChart : AdvancedSeriesChart
 	{
 		// Reserves room on the right equal to the zoom buttons' width so the newest points are not
 		// drawn under them.
-		mainWindow.RightPadding = windowsContainer.ZoomButtons.ButtonsWidth;
+		mainWindow.lastPriceAxisWidth = windowsContainer.sidebarScaleButton.ButtonsWidth;
 		// Redraw requests go through this invoker. While one is pending, DrawNoData draws nothing,
 		// so the empty-state text does not flash between range changes.
 		timeRangeDebouncer = new UiHelpers.DelayedInvoker(this, MarkChartDirty);
-		windowsContainer.ScrollBar.Visible = (windowsContainer.ZoomButtons.Visible = true);
+		windowsContainer.sidebarScrollBar.Visible = (windowsContainer.sidebarScaleButton.Visible = true);
 		autoscaleRenderer.UseInAutoscale = false;
 		// Price labels and crosshair share one two-decimal currency format. SetValueFormat keeps
 		// them in step afterwards.

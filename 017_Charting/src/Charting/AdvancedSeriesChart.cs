@@ -129,7 +129,7 @@ namespace Charting
 				this.AssignSeries(renderer, serie);
 			}
 
-			foreach (ChartIndicatorBase renderer in this.mainWindow.DockedElements)
+			foreach (ChartIndicatorBase renderer in this.mainWindow.dockedElements)
 			{
 				this.AssignSeries(renderer, serie);
 			}
@@ -202,8 +202,8 @@ namespace Charting
 			this.leftScale.IsSelectable = false;
 
 
-			this.mainWindow.DockedElements.Add(this.leftScale);
-			this.mainWindow.DockedElements.Add(this.bottomScale);
+			this.mainWindow.dockedElements.Add(this.leftScale);
+			this.mainWindow.dockedElements.Add(this.bottomScale);
 
 
 			// Assigned last so the scale labels and drawing renderers added above also receive the
@@ -220,7 +220,7 @@ namespace Charting
 			// Both arguments are null, so the window starts without its own price scale or tool
 			// manager.
 			this.mainWindow = this.AdvancedChartWindowFactory(null, null);
-			this.mainWindow.TopOffset = 0;
+			this.mainWindow.topOffset = 0;
 
 			this.mainWindow.PointsConverter = new PriceConverter();
 
@@ -228,15 +228,15 @@ namespace Charting
 			this.windowsContainer.Windows.Add(this.mainWindow);
 
 			this.chartHandler = new ChartInputHandler(this);
-			this.windowsContainer.ZoomButtons = new ZoomButtonsRenderer(this.chartHandler);
-			this.windowsContainer.ZoomButtons.Visible = true;
-			this.windowsContainer.ZoomButtons.ShowArrows = false;
+			this.windowsContainer.sidebarScaleButton = new ZoomButtonsRenderer(this.chartHandler);
+			this.windowsContainer.sidebarScaleButton.Visible = true;
+			this.windowsContainer.sidebarScaleButton.ShowArrows = false;
 
-			this.windowsContainer.ScrollBar = this.AdvancedChartScrollerRendererFactory(this);
-			this.windowsContainer.ScrollBar.Visible = true;
+			this.windowsContainer.sidebarScrollBar = this.AdvancedChartScrollerRendererFactory(this);
+			this.windowsContainer.sidebarScrollBar.Visible = true;
 
-			this.windowsContainer.SharedRenderers.Add(this.windowsContainer.ScrollBar);
-			this.windowsContainer.SharedRenderers.Add(this.windowsContainer.ZoomButtons);
+			this.windowsContainer.SharedRenderers.Add(this.windowsContainer.sidebarScrollBar);
+			this.windowsContainer.SharedRenderers.Add(this.windowsContainer.sidebarScaleButton);
 
 			// Layout runs after the scroll bar and zoom buttons are added, so their space is taken
 			// into account.

@@ -18,12 +18,6 @@ namespace Charting
         public float rightBarsWidth => (float)BarSpacing;
         /// <summary>The left edge of the window's view.</summary>
         public int ViewLeft => ClientRectangle.Left;
-        /// <summary>The room above the window's plot (its header), in pixels.</summary>
-        public int TopOffset { get { return topOffset; } set { topOffset = value; } }
-        /// <summary>Elements docked at the window's edges (scale captions): they take their strip off the plot and are drawn there.</summary>
-        public List<ChartIndicatorBase> DockedElements => dockedElements;
-        /// <summary>The room kept right of the plot when the window is laid out without a price axis, in pixels.</summary>
-        public int RightPadding { get { return lastPriceAxisWidth; } set { lastPriceAxisWidth = value; } }
 
         private bool needsRescale;
 

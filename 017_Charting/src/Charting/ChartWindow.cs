@@ -839,7 +839,7 @@ namespace Charting
         protected int headerHeight;
 
         protected int leftOffset;
-        protected int topOffset;
+        protected internal int topOffset;
         protected int rightOffset;
         protected int bottomOffset;
         protected int dockLeft;
@@ -873,7 +873,7 @@ namespace Charting
         protected RenderCache renderCache;
         protected List<ChartIndicatorBase> primaryRenderers;
         protected List<ChartIndicatorBase> renderers;
-        protected List<ChartIndicatorBase> dockedElements;
+        protected internal List<ChartIndicatorBase> dockedElements;
         protected bool autoscaleEnabled;
         protected bool autoscaleRequested;
         protected bool allowScroll;
@@ -892,7 +892,7 @@ namespace Charting
         /// The window manager that holds this window.
         /// </summary>
         protected internal ChartWindowManager layout;
-        protected int lastPriceAxisWidth;
+        protected internal int lastPriceAxisWidth;
         protected ZoomMode currentZoomMode;
 
         /// <summary>

@@ -37,9 +37,6 @@ namespace Charting
         protected internal ChartScrollBar sidebarScrollBar;
         protected internal ZoomButtonsRenderer sidebarScaleButton;
 
-        public ChartScrollBar ScrollBar { get { return sidebarScrollBar; } set { sidebarScrollBar = value; } }
-        public ZoomButtonsRenderer ZoomButtons { get { return sidebarScaleButton; } set { sidebarScaleButton = value; } }
-
         #endregion
     }
 }
