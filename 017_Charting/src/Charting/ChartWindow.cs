@@ -309,6 +309,9 @@ namespace Charting
                 catch (Exception) { /* ignore all errors */ }
             }
 
+            foreach (ChartIndicatorBase element in this.dockedElements)
+                element.Draw(gr, this, windowsContainer, advParams);
+
             DrawParams layoutInfo = advParams as DrawParams;
 
             // then, render all collected pointers
@@ -449,9 +452,9 @@ namespace Charting
             var area = DockingLayoutManager.ReserveDockedZone(innerRect, this.dockedElements);
 
             // Each dock size is how far the reserved area edge moved in from the full client edge.
-            dockTop += innerRect.Top - area.Top;
+            dockTop += area.Top - innerRect.Top;
             dockBottom += innerRect.Bottom - area.Bottom;
-            dockLeft += innerRect.Left - area.Left;
+            dockLeft += area.Left - innerRect.Left;
             dockRight += innerRect.Right - area.Right;
         }
 
@@ -836,7 +839,7 @@ namespace Charting
         protected int headerHeight;
 
         protected int leftOffset;
-        protected int topOffset;
+        protected internal int topOffset;
         protected int rightOffset;
         protected int bottomOffset;
         protected int dockLeft;
@@ -870,7 +873,7 @@ namespace Charting
         protected RenderCache renderCache;
         protected List<ChartIndicatorBase> primaryRenderers;
         protected List<ChartIndicatorBase> renderers;
-        protected List<ChartIndicatorBase> dockedElements;
+        protected internal List<ChartIndicatorBase> dockedElements;
         protected bool autoscaleEnabled;
         protected bool autoscaleRequested;
         protected bool allowScroll;
@@ -889,7 +892,7 @@ namespace Charting
         /// The window manager that holds this window.
         /// </summary>
         protected internal ChartWindowManager layout;
-        protected int lastPriceAxisWidth;
+        protected internal int lastPriceAxisWidth;
         protected ZoomMode currentZoomMode;
 
         /// <summary>
