@@ -90,9 +90,10 @@ namespace Tests.Panels015
             this.server = server;
         }
 
-        /// <summary>The depth panel's VWAP cell, switched on in its quote box (as its customizer does) on EUR/USD of a
-        /// session with the stand-in, shows the day's volume-weighted average price, calculated from the connection's
-        /// history and the live quotes.</summary>
+        /// <summary>The depth panel's VWAP cell, switched on in its quote box on EUR/USD of a session with the stand-in,
+        /// shows the day's volume-weighted average price as its value, calculated from the connection's history and the
+        /// live quotes; a layout that hands the quote box new cells (a loaded workspace, settings applied to the panel)
+        /// starts it at once.</summary>
         [Fact]
         public void VwapCellShowsTheAveragePriceOfTheDay()
         {
@@ -106,20 +107,21 @@ namespace Tests.Panels015
             using (var panel = new Positions.MarketDepthPanel(Core2.AppContext.Instance))
             {
                 OrderEntry2.DetailQuoteDesign quotes = MarketDepthTests.Descendants(panel).OfType<OrderEntry2.DetailQuoteDesign>().First();
-                OrderEntry2.DetailQuoteCell cell = quotes.FindItem("VWAP+");
-                cell.Quote.Visible = true;
-                typeof(OrderEntry2.DetailQuoteDesign).GetMethod("RaiseItemsUpdated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(quotes, null);
                 // The instrument as the header's symbol box hands it on.
                 typeof(Positions.MarketDepthPanel).GetMethod("OnSymbolChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(panel, new object[] { TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD") });
+                System.Xml.XmlElement layout = quotes.XmlSettings;
+                ((System.Xml.XmlElement)layout.SelectSingleNode("item[@name='VWAP+']")).SetAttribute("visible", "True");
+                quotes.XmlSettings = layout;
+                OrderEntry2.DetailQuote cell = quotes.FindItem("VWAP+").Quote;
 
                 System.DateTime deadline = System.DateTime.UtcNow.AddSeconds(20);
                 double vwap;
-                while (!double.TryParse(cell.Quote.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out vwap) && System.DateTime.UtcNow < deadline)
+                while (!double.TryParse(cell.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out vwap) && System.DateTime.UtcNow < deadline)
                 {
                     System.Windows.Forms.Application.DoEvents();
                     System.Threading.Thread.Sleep(50);
                 }
-                Assert.True(vwap > 0.5 && vwap < 2, cell.Quote.Text);
+                Assert.True(vwap > 0.5 && vwap < 2, cell.Value);
             }
             TradeApplication.Instance.Connections.DisconnectAll();
         }

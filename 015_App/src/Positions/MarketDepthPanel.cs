@@ -2834,6 +2834,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
         if (vwapCellVisible != vwapItem.Quote.Visible) 
         {
+            vwapCell = vwapItem;
             RestartVwap();
         }
         
@@ -2871,11 +2872,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         switch (info.Status)
 		{
 			case MarketData.Priority.Low:
-				vwapCell.Quote.Text = vwapWaitingText;
+				vwapCell.Quote.Value = vwapWaitingText;
 				flag = true;
 				break;
             case MarketData.Priority.Normal:
-                vwapCell.Quote.Text = vwapCalculatingText;
+                vwapCell.Quote.Value = vwapCalculatingText;
 				flag = true;
 				break;
 			case MarketData.Priority.High:
@@ -2883,11 +2884,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                 if (point != null && instrument != null)
                 {
                     string str = instrument.formatPrice(point.Vwap, true);
-                    vwapCell.Quote.Text = str;
+                    vwapCell.Quote.Value = str;
                 }
                 else
                 {
-                    vwapCell.Quote.Text = "N/A";
+                    vwapCell.Quote.Value = "N/A";
                 }
                 flag = true;
 				break;
@@ -2895,11 +2896,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 				if (info.Data != null && instrument != null)
 				{
 					string str = instrument.formatPrice(info.Data.Vwap, true);
-					vwapCell.Quote.Text = str;
+					vwapCell.Quote.Value = str;
 				}
                 else
                 {
-                    vwapCell.Quote.Text = "N/A";
+                    vwapCell.Quote.Value = "N/A";
                 }
                 flag = true;
 				break;
