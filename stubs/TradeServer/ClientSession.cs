@@ -92,6 +92,9 @@ namespace TradeServer
                 case 478:
                     account?.Exercise(request, requestId);
                     break;
+                case 76:
+                    account?.Operate(request);
+                    break;
                 case 47:
                     account?.Replace(request, requestId);
                     break;
@@ -597,8 +600,9 @@ namespace TradeServer
             "FUNCTION_HEATMAP",
             // The dividends calendar of the equities it sends.
             "FUNCTION_DIVIDENDS",
-            // The account's operations (its deposit and withdrawal requests) and the products it offers (none).
-            "FUNCTION_FUNDING", "FUNCTION_PRODUCTS"
+            // The account's operations (its deposit and withdrawal requests) and the products it offers (none);
+            // a reserved withdrawal, taken from the balance at once.
+            "FUNCTION_FUNDING", "FUNCTION_PRODUCTS", "FUNCTION_RESERVER_WITHDRAWAL"
         };
 
         /// <summary>

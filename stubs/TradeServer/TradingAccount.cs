@@ -142,6 +142,19 @@ namespace TradeServer
         }
 
         /// <summary>
+        /// An account operation (76, the terminal's reserved withdrawal): its amount (negative for a withdrawal)
+        /// goes to the balance at once, and the account's message carries the new balance.
+        /// </summary>
+        public void Operate(FieldSet request)
+        {
+            lock (sync)
+            {
+                Balance += request.GetDouble(ProtocolFields.Instance.Amount);
+                Send(AccountMessage());
+            }
+        }
+
+        /// <summary>
         /// A cancel (46): the order leaves the book, or is rejected when it is no longer there.
         /// </summary>
         public void Cancel(long orderId, int requestId)

@@ -1037,6 +1037,28 @@ namespace TalnoNor.Messages
             SetField(fieldIds.Comment, comment);
         }
 
+        /// <summary>
+        /// A reserved withdrawal of the withdrawal window as this account operation request: its account, kind, amount
+        /// (negative) and note, and the asset when it names one; sent with no wait, as the server answers it with the
+        /// account's new balance.
+        /// </summary>
+        public static void SendOperation(MessageProcessor2 processor, global::Connection.ReserveWithdrawOperation operation)
+        {
+            var msg = new OrderPlacementMessage();
+            int.TryParse(operation.AccountId, out int accountId);
+            msg.SetAccountId(accountId);
+            msg.SetCounterId(-1L);
+            msg.SetAmount((double)operation.TransferAmount);
+            msg.SetComment(operation.Notes ?? "");
+            msg.SetOperationType(operation.OperationTypeId, processor.Session.ProtocolVersion);
+            msg.SetField(processor.Session.FieldIds.RequestId, (int)msg.ReadRequestId());
+            if (operation.AssetID != -1)
+            {
+                msg.SetAssetId(operation.AssetID);
+            }
+            processor.SendRequest(msg);
+        }
+
     }
 
     internal partial class CrossOrderMessage : TradeMessageBase

@@ -195,7 +195,8 @@ namespace App.Trading.Gateway
             // goes to this stream's server on a connection of its own; a dividends range request
             // waits for the server's dividends, a new portfolio model request for the created model; a
             // model's removal and a metadata message (the portfolio's account groups) are sent as they are; an
-            // option position's exercise (or its cancel) goes as the order requests go, waiting for the answer.
+            // option position's exercise (or its cancel) goes as the order requests go, waiting for the answer; a
+            // reserved withdrawal goes as the server's account operation request.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -216,6 +217,8 @@ namespace App.Trading.Gateway
                 TalnoNor.Messages.MetadataControlMessage.HandleMetadataControl(this, metadataRequest);
             else if (message is global::Connections.PositionStatusMessage exerciseRequest)
                 exerciseRequest.Details = orderManager.ExercisePosition(exerciseRequest);
+            else if (message is global::Connection.ReserveWithdrawOperation withdrawal)
+                TalnoNor.Messages.OrderPlacementMessage.SendOperation(this, withdrawal);
             else
                 DispatchRequest(message);
         }
