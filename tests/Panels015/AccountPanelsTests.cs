@@ -114,10 +114,10 @@ namespace Tests.Panels015
 
         /// <summary>
         /// The account widget's withdrawal (ACCOUNT_WITHDRAWAL, through the program's action registry) opens its form for
-        /// the account, whose commission plan the server sends.
+        /// the account, whose commission plan the server sends; its Withdraw of 250 takes them from the account's balance.
         /// </summary>
         [Fact]
-        public void WithdrawalOpens()
+        public void WithdrawalTakesTheAmountFromTheBalance()
         {
             try
             {
@@ -127,6 +127,14 @@ namespace Tests.Panels015
                 new AccountLookup.ActionRegistry(null).Execute("ACCOUNT_WITHDRAWAL", account);
                 Screens.WithdrawalOperationForm form = Application.OpenForms.OfType<Screens.WithdrawalOperationForm>().SingleOrDefault();
                 Assert.NotNull(form);
+                double before = account.Balance;
+                Control Field(string name) => (Control)typeof(Screens.WithdrawalOperationForm).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
+                // The form takes no Withdraw in the first ten seconds after it opens.
+                System.Threading.Thread.Sleep(TimeSpan.FromTicks(2 * com.TalnoNor.Trading.util.Utils.FIVE_SECONDS));
+                ((AdvancedControls.NumericControl)Field("withdrawalNumeric")).Value = 250;
+                Application.DoEvents();
+                ((AdvancedButton)Field("executeButton")).PerformClick();
+                Assert.True(PositionTests.WaitFor(() => account.Balance == before - 250), "the balance is " + account.Balance);
                 form.Close();
             }
             finally
