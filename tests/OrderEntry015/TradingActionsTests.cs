@@ -94,7 +94,8 @@ namespace Tests.OrderEntry015
         /// <summary>
         /// The results of an instrument quoted in another currency than the account's are converted at the server's
         /// cross rates: the session's cross rate of USD/JPY's quote currency (JPY) into the account's (USD) is the inverse
-        /// of its price, not 1.
+        /// of its price, not 1, and a bought lot's result in the account's currency (the account's balance is in USD) is
+        /// a few dollars, not the yen value of the lot.
         /// </summary>
         [Fact]
         public void YenResultsAreConvertedAtTheCrossRate()
@@ -105,6 +106,15 @@ namespace Tests.OrderEntry015
                 Trading.Orders.IInstrument usdJpy = cache.Instruments.GetInstrumentByTradableIdRouteId("1003", 1);
                 Assert.True(PositionTests.WaitFor(() => cache.crossRatesCache.GetCrossPrice(usdJpy) < 0.1), "no cross rate for JPY");
                 Assert.InRange(cache.crossRatesCache.GetCrossPrice(usdJpy), 1 / 200.0, 1 / 100.0);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Assert.Equal("USD", account.Currency);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, usdJpy, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
+                positions.Positions2[0].ResetCalculation();
+                Assert.InRange(positions.Positions2[0].GetProfit(true), -100, 100);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, usdJpy, PositionTests.Sell, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the position stayed");
             }
             finally
             {

@@ -84,7 +84,7 @@ namespace Trading.Orders
 			decimal openCrossPrice = inputParams.OpenCrossPrice;
 			// This call reads account.DataCache and instrument without null checks, so a non-null
 			// account needs both present.
-			decimal accountCrossPrice = ((account != null) ? ((decimal)account.DataCache.CrossPrices.GetCrossPrice(instrument.CrossRateKey.Exp2, account.Currency)) : decimal.One);
+			decimal accountCrossPrice = ((account != null) ? ((decimal)account.DataCache.CrossPrices.GetCrossPrice(account.Currency, side, instrument.CrossRateForPositionsType, instrument.CrossRateKey)) : decimal.One);
 			decimal closeCrossPrice = ((instrument != null) ? ((decimal)(instrument.DataCache?.CrossPrices.GetCrossPrice(instrument) ?? 1.0)) : decimal.One);
 			decimal contractValue = (decimal)OrderTypes.Position2.GetContractFactor(instrument);
 			decimal amount = inputParams.Amount;

@@ -171,11 +171,12 @@ namespace com.TalnoNor.Trading.cache
         public bool LockedBySomebody => !string.IsNullOrEmpty(LockedBy);
 
         /// <summary>
-        /// The account currency. Accounts of a currency pair override it.
+        /// The account currency: the one its message names, or else the asset of its default balance (the account
+        /// message names none). Accounts of a currency pair override it.
         /// </summary>
         public virtual string Currency
         {
-            get { return currency; }
+            get { return currency.Length > 0 || assetBalanceDefaultValue?.Asset == null ? currency : assetBalanceDefaultValue.Asset.Name; }
             set { currency = value ?? string.Empty; }
         }
 
