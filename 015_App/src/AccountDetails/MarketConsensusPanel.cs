@@ -371,7 +371,7 @@ namespace AccountDetails
             PanelContextMenu dataGridView_CheckTemplateContextMenu = ((table != LongTable) ? ShortContextMenu : LongContextMenu);
             // Menu actions are enabled only while a row with data is selected in the clicked
             // table.
-            ActionResult result = ((table.SelectedGridRows.FirstOrDefault()?.Item != null) ? ActionResult.CreateAllowed() : ActionResult.NotAllowed(IsAllowedResponceReason.NotAllowedNoInstrumentSelected));
+            ActionResult result = ((table.SelectedGridRows.FirstOrDefault()?.Item != null) ? ActionResult.CreateAllowed() : ActionResult.Create(IsAllowedResponceReason.NotAllowedNoInstrumentSelected));
             MenuItemHelper.ApplyCheck(NewOrderMenuItem, result);
             MenuItemHelper.ApplyCheck(AdvancedChartMenuItem, result);
             dataGridView_CheckTemplateContextMenu.Items.AddRange(new ToolStripItem[2]

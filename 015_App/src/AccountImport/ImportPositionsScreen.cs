@@ -519,7 +519,7 @@ namespace AccountImport
                 orderBuilder.SetComment(importedPosition.Comment);
                 if (orderBuilder.Validate(AppContext.Instance.GetSession(), true))
                 {
-                    return orderBuilder.Send((object)true, false, (object)null);
+                    return orderBuilder.Submit((object)true, false, (object)null);
                 }
             }
             catch (Exception ex)

@@ -181,7 +181,7 @@ namespace Accounts
             // Cash orders are checked against the asset's MinChange using the cash amount. Other
             // orders are checked against the account and instrument quantity step using the
             // quantity.
-            return PriceFormatter.CheckQuantityStep(cash ? (decimal)asset.MinChange :
+            return PriceFormatter.ValidateQuantity(cash ? (decimal)asset.MinChange :
                                                                                    PriceFormatter.GetLotStep(item.GetAccount(), item.GetInstrument(), item.ProductType),
                                                                                    cash ? item.GetCash().Value : item.GetQuantity(), cash);
         }
@@ -508,7 +508,7 @@ namespace Accounts
                         var modeView = PriceCalculator.GetSlMode(_basketOrder.GetInstrument(),
                                                                                                                     _basketOrder.StopsSettings) ??
                                         PriceCalculator.GetDefaultMode(_basketOrder.GetInstrument());
-                        return PriceCalculator.ConvertOffset(
+                        return PriceCalculator.ExpandValue(
                             _basketOrder.GetSlOffset(), _basketOrder.GetInstrument(), modeView);
                     }
                     else
@@ -520,7 +520,7 @@ namespace Accounts
                         var modeView = PriceCalculator.GetSlMode(_basketOrder.GetInstrument(),
                                                                                                                     _basketOrder.StopsSettings) ??
                                         PriceCalculator.GetDefaultMode(_basketOrder.GetInstrument());
-                        return PriceCalculator.ConvertOffset(
+                        return PriceCalculator.ExpandValue(
                             _basketOrder.GetSlLimitOffset(), _basketOrder.GetInstrument(), modeView);
                     }
                     else
@@ -531,7 +531,7 @@ namespace Accounts
                         var modeView = PriceCalculator.GetTpMode(_basketOrder.GetInstrument(),
                                                                                                                     _basketOrder.StopsSettings) ??
                                         PriceCalculator.GetDefaultMode(_basketOrder.GetInstrument());
-                        return PriceCalculator.ConvertOffset(
+                        return PriceCalculator.ExpandValue(
                             _basketOrder.GetTpOffset(), _basketOrder.GetInstrument(), modeView);
                     }
                     else
@@ -711,7 +711,7 @@ namespace Accounts
                         var ModeView = (PriceCalculator.GetSlMode(_basketOrder.GetInstrument(),
                                                                                                                     _basketOrder.StopsSettings)
                                         ?? PriceCalculator.GetDefaultMode(_basketOrder.GetInstrument()));
-                        return PriceCalculator.FormatOffset(priceVal, _basketOrder.GetInstrument(), ModeView) + " " +
+                        return PriceCalculator.FormatValue(priceVal, _basketOrder.GetInstrument(), ModeView) + " " +
                             PriceCalculator.GetOffsetModeSuffix(ModeView);
                     }
                     return string.Empty;
@@ -724,7 +724,7 @@ namespace Accounts
                         var ModeView = (PriceCalculator.GetTpMode(_basketOrder.GetInstrument(),
                                                                                                                     _basketOrder.StopsSettings)
                                         ?? PriceCalculator.GetDefaultMode(_basketOrder.GetInstrument()));
-                        return PriceCalculator.FormatOffset(priceVal, _basketOrder.GetInstrument(), ModeView) + " " +
+                        return PriceCalculator.FormatValue(priceVal, _basketOrder.GetInstrument(), ModeView) + " " +
                             PriceCalculator.GetOffsetModeSuffix(ModeView);
                     }
                     return string.Empty;

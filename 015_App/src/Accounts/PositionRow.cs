@@ -330,7 +330,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return position.GetSideText(false,true,sessionSettings?.Client);
+					return position.GetDescription(false,true,sessionSettings?.Client);
 				}
 				case 8:
 				{

@@ -453,7 +453,7 @@ namespace Accounts
                     // instrument formatting.
                     if (((DataCacheBusinessObject)trade).FDataCache != null)
                     {
-                        return PriceFormatter.FormatAmount(trade.Instrument, amountOfCont, SessionSettings.IsQuantityInLots, trade.ProductType);
+                        return PriceFormatter.FormatVolume(trade.Instrument, amountOfCont, SessionSettings.IsQuantityInLots, trade.ProductType);
                     }
                     return amountOfCont.ToString();
 

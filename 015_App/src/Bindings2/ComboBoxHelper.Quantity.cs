@@ -19,9 +19,9 @@ namespace Bindings2
             }
             bool inLots = settings == null || settings.IsQuantityInLots;
             double factor = inLots ? 1.0 : instrument.LotSize;
-            numeric.DecimalPlaces = Math.Max(0, Math.Min(99, Trading.Orders.LotLimits.GetQuantityDecimals(instrument, inLots, ProductType.General, account)));
-            decimal minimum = ToDecimal(Trading.Orders.LotLimits.GetMinAmount(instrument, account, ProductType.General) * factor);
-            decimal maximum = ToDecimal(Trading.Orders.LotLimits.GetMaxAmount(instrument, account, ProductType.General) * factor);
+            numeric.DecimalPlaces = Math.Max(0, Math.Min(99, Trading.Orders.LotLimits.GetRoundedLotAmount(instrument, inLots, ProductType.General, account)));
+            decimal minimum = ToDecimal(Trading.Orders.LotLimits.GetMinOrderLots(instrument, account, ProductType.General) * factor);
+            decimal maximum = ToDecimal(Trading.Orders.LotLimits.GetMaxOrderLots(instrument, account, ProductType.General) * factor);
             if (maximum < minimum)
             {
                 maximum = minimum;

@@ -270,7 +270,7 @@ namespace BuilderPanels
             Chart.Options.UseSelectedInstrument = false;
 
             if (performItems != null && !suppressReload)
-                Chart.Reload(false, false, false);
+                Chart.ReloadChart(false, false, false);
 
             RepopulateTools();
 
@@ -925,7 +925,7 @@ namespace BuilderPanels
                 selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription((TrCCI.InstrumentDescription)(symbolComboBox.SelectedItem as TcTr.util.Utils.ComboItem).value);
                 Chart.Options.UseSelectedInstrument = true;
                 Chart.ViewSettings.SetInstrument(selectedInstrument);
-                Chart.Reload(false, false, false);
+                Chart.ReloadChart(false, false, false);
             }
         }
         private void OnChartRefreshTick(object sender, EventArgs e)

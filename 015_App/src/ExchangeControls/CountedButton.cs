@@ -70,7 +70,7 @@ namespace ExchangeControls
       this.Height = 24;
       this.item = item;
       this.unreadBrush = BrushFactory.CreateSolidBrush(item.tagStoryUnread);
-      this.unreadPen = BrushFactory.getPen(item.tagStoryUnread);
+      this.unreadPen = BrushFactory.CreatePen(item.tagStoryUnread);
       // The width is set once here from the initial font and label; the theme brushes must exist
       // before the first paint, hence the final call.
       this.updateButtonSize();

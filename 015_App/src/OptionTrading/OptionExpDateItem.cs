@@ -443,7 +443,7 @@ namespace OptionTrading
 					return num.ToString();
 				}
 				ProductType productType = (this.akin == null || num == 0.0) ? InstrumentFormatter.GetDefaultProductType(this.instrument, null) : this.akin.ProductType;
-				return PriceFormatter.__ne993a624a5a629bd167f922b(this.instrument, num, SessionSettings.IsQuantityInLots, productType);
+				return PriceFormatter.FormatVolume(this.instrument, num, SessionSettings.IsQuantityInLots, productType);
 			}
 			case 4:
 				return this.FormatGreek(num);

@@ -547,7 +547,7 @@ namespace OrderEntry
                 // For AON orders the price entered on the form is replaced by the current quote
                 // price for the operation side.
                 if (OrderEntryState.OrderType == AonOrderType)
-                    OrderEntryState.SetPrice(OrderBuilder.GetPrice(OrderEntryState.Instrument,
+                    OrderEntryState.SetPrice(OrderBuilder.GetSpreadPrice(OrderEntryState.Instrument,
                         Operation,
                         SelectedAccount,
                         QuoteValid.ASK_BID_SIZE));

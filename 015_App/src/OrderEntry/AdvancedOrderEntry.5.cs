@@ -102,9 +102,9 @@ namespace OrderEntry
                 noQuote = spread == 0;
 
 
-                decimal min = (decimal)PriceFormatter.GetMinAmount(Instrument, account, productType);
-                decimal max = (decimal)PriceFormatter.GetMaxAmount(Instrument, account, productType);
-                int decimalPlace = PriceFormatter.GetQuantityDecimals(Instrument, IsAccountTradable, productType, account);
+                decimal min = (decimal)PriceFormatter.GetMinOrderLots(Instrument, account, productType);
+                decimal max = (decimal)PriceFormatter.GetMaxOrderLots(Instrument, account, productType);
+                int decimalPlace = PriceFormatter.GetRoundedLotAmount(Instrument, IsAccountTradable, productType, account);
 
                 double price = (double)min;
 
@@ -121,7 +121,7 @@ namespace OrderEntry
                 // account/product increment from the line above. Without them, that value is
                 // replaced by the constant increment times the type settings' QtyInc, or times 1
                 // when the type settings are null.
-                qtyInc = instrumentLimits == null ? (decimal)PriceFormatter.getQuantityConstIncrement(Instrument, productType, SelectedAccount) * (Instrument.getInstrumentTypeSettings() != null ? Instrument.getInstrumentTypeSettings().QtyInc : 1) : (decimal)instrumentLimits.UserQuantityCoef * qtyInc;
+                qtyInc = instrumentLimits == null ? (decimal)PriceFormatter.GetLotStepDouble(Instrument, productType, SelectedAccount) * (Instrument.getInstrumentTypeSettings() != null ? Instrument.getInstrumentTypeSettings().QtyInc : 1) : (decimal)instrumentLimits.UserQuantityCoef * qtyInc;
 
                 // Rounding to the quantity increment can land below the minimum, so the result is
                 // clamped back to min right after.

@@ -552,7 +552,7 @@ namespace OrderEntry
                     CancelRequestObject.IsCancelled = false;
                     // A refused order is checked against the instrument's pre-trade price limits
                     // (only limit orders, type 10030, as PretradeRiskGuard does).
-                    if (OrderEntryState.PlaceOrder(null, true, GetParentForm()))
+                    if (OrderEntryState.Submit(null, true, GetParentForm()))
                     {
                         OnSubmitOrderSuccess?.Invoke();
                     }

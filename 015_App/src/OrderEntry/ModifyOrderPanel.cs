@@ -942,7 +942,7 @@ namespace OrderEntry
 			// Without a route the raw number is returned unformatted.
 			if (orderPosition != null && orderPosition.GetRoute() != null)
 			{
-				return PriceFormatter.FormatQuantity(orderPosition.InstrumentRoute, quantity, settings.IsQuantityInLots, orderPosition.ProductType);
+				return PriceFormatter.FormatVolume(orderPosition.InstrumentRoute, quantity, settings.IsQuantityInLots, orderPosition.ProductType);
 			}
 			
 			return quantity.ToString();
@@ -1099,7 +1099,7 @@ namespace OrderEntry
 				// them.
 				if (offset != 0)
 				{
-					OrderSide slMode = PriceCalculator.ToOffsetKind(modeSL);
+					OrderSide slMode = PriceCalculator.ToOffsetType(modeSL);
 					
 					// For positions the offset is turned into an absolute price from the position
 					// price; for orders the offset itself is stored with its offset mode.
@@ -1130,7 +1130,7 @@ namespace OrderEntry
 				// a price for positions, the raw offset for orders.
 				if (offset != 0)
 				{
-					OrderSide tpMode = PriceCalculator.ToOffsetKind(PriceCalculator.GetTpMode(instrument, currentSlTp)
+					OrderSide tpMode = PriceCalculator.ToOffsetType(PriceCalculator.GetTpMode(instrument, currentSlTp)
 						.GetValueOrDefault(PriceCalculator.GetDefaultMode(instrument)));
 					double tp = isPosition ? PriceCalculator.CalculatePositionSlTp(instrument, isBuy, false, orderPosPrice, offset, tpMode) : offset;
 					

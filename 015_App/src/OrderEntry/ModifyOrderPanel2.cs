@@ -218,15 +218,15 @@ namespace OrderEntry
 
             var offsetMode = Core2.AppContext.Instance.GetSettings();
             int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
-            decimal minAmount = (decimal)PriceFormatter.GetMinLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
-            decimal disclosedMinAmount = (decimal)PriceFormatter.GetMinLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
-            decimal maxAmount = (decimal)PriceFormatter.GetMaxLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
-            decimal disclosedMaxAmount = (decimal)PriceFormatter.GetMaxLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
+            decimal minAmount = (decimal)PriceFormatter.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
+            decimal disclosedMinAmount = (decimal)PriceFormatter.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
+            decimal maxAmount = (decimal)PriceFormatter.GetMaxOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
+            decimal disclosedMaxAmount = (decimal)PriceFormatter.GetMaxOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
             // This captures the instrument's minimum lot before the line below can raise
             // minAmount, and before any scaling to units.
             decimal minAmountInLots = minAmount;
             decimal stepAmount = (decimal)PriceFormatter.GetLotStep(_modifyOrder.GetAccount(), _modifyOrder.Symbol, _modifyOrder.Product);
-            int digits = PriceFormatter.GetQuantityDigits(_modifyOrder.Symbol, offsetMode.IsQuantityInLots, _modifyOrder.Product, _modifyOrder.GetAccount());
+            int digits = PriceFormatter.GetRoundedLotAmount(_modifyOrder.Symbol, offsetMode.IsQuantityInLots, _modifyOrder.Product, _modifyOrder.GetAccount());
 
             // The minimum quantity is never below the quantity already filled on the order. For
             // example, with a minimum lot of 1 and 3 filled, the minimum is 3.

@@ -483,7 +483,7 @@ namespace OrderEntry
             if (instrument != null)
             {
                 decimal minimalQuantity = (decimal) Utils.ToValidDouble(
-                    PriceFormatter.GetMinimalQuantity(instrument, SelectedAccount,
+                    PriceFormatter.GetMinOrderLots(instrument, SelectedAccount,
                         OrderEntryState.ProductType), 0);
                 // A minimal quantity of zero or less, including one that could not be parsed,
                 // leaves the current minimum unchanged. In unit mode the lot minimum is multiplied

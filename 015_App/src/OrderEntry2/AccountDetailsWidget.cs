@@ -1085,20 +1085,20 @@ namespace OrderEntry2 {
             // fills.
             var alpha = 255 * 24 / 100;
             demoBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_DemoColor));
-            demoPen = BrushFactory.ToPen(colors.AccountDetailsWidget_DemoColor);
+            demoPen = BrushFactory.CreatePen(colors.AccountDetailsWidget_DemoColor);
             liveBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_LiveColor));
-            livePen = BrushFactory.ToPen(colors.AccountDetailsWidget_LiveColor);
+            livePen = BrushFactory.CreatePen(colors.AccountDetailsWidget_LiveColor);
             contestBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_ContestColor));
-            contestPen = BrushFactory.ToPen(colors.AccountDetailsWidget_ContestColor);
+            contestPen = BrushFactory.CreatePen(colors.AccountDetailsWidget_ContestColor);
             challengeBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_ChallengeColor));
-            challengePen = BrushFactory.ToPen(colors.AccountDetailsWidget_ChallengeColor);
+            challengePen = BrushFactory.CreatePen(colors.AccountDetailsWidget_ChallengeColor);
             fundedBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_FundedColor));
-            fundedPen = BrushFactory.ToPen(colors.AccountDetailsWidget_FundedColor);
+            fundedPen = BrushFactory.CreatePen(colors.AccountDetailsWidget_FundedColor);
             foregroundBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_ForegroundColor);
             accountTypeTextBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_AccountTypeForegroundColor);
             accountBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_AccountForegroundColor);
-            borderPen = BrushFactory.ToPen(colors.Window_DarkBorderColor);
-            activeBorderPen = BrushFactory.ToPen(colors.Window_ActiveBorderColor);
+            borderPen = BrushFactory.CreatePen(colors.Window_DarkBorderColor);
+            activeBorderPen = BrushFactory.CreatePen(colors.Window_ActiveBorderColor);
             defaultRowBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_SelectedItem_DefaultRow_ForegroundColor);
             selectedRowBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_SelectedItem_SelectedRow_ForegroundColor);
 

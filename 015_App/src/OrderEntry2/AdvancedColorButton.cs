@@ -45,9 +45,9 @@ namespace OrderEntry2
         public static void LoadThemeResources()
         {
             var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
-            hoverBorderPen = BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderHoverColor);
-            defaultBorderPen = BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderDefaultColor);
-            disableBorderPen = BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderDisabledColor);
+            hoverBorderPen = BrushFactory.CreatePen(colors.ColorAdvancedSelector_BorderHoverColor);
+            defaultBorderPen = BrushFactory.CreatePen(colors.ColorAdvancedSelector_BorderDefaultColor);
+            disableBorderPen = BrushFactory.CreatePen(colors.ColorAdvancedSelector_BorderDisabledColor);
             disableBrush = BrushFactory.CreateSolidBrush(colors.ColorAdvancedSelector_DisabledColor);
             noColor = new Core2.ImageResource("components.ColorPicker.49x20_emptyColor.png");
         }

@@ -116,8 +116,8 @@ namespace OrderEntry2 {
       hoveredTextBrush       = BrushFactory.CreateSolidBrush(colors.DataSourceOeHoveredTextColor);
       disabledTextBrush      = BrushFactory.CreateSolidBrush(colors.DataSourceOeDisabledTextColor);
       defaultTextBrush       = BrushFactory.CreateSolidBrush(colors.DataSourceOeDefaultTextColor);
-      hoveredBorderPen       = BrushFactory.ToPen(colors.DataSourceOeHoveredBorderPenColor);
-      defaultBorderPen       = BrushFactory.ToPen(colors.DataSourceOeDefaultBorderPenColor);
+      hoveredBorderPen       = BrushFactory.CreatePen(colors.DataSourceOeHoveredBorderPenColor);
+      defaultBorderPen       = BrushFactory.CreatePen(colors.DataSourceOeDefaultBorderPenColor);
       separatorBrush         = theme.Brushes.GetSeparatorBrush();
 
       collapseImage = theme.GetBitmap("components.DataSource.9x5_oe_arrow_collapse_default.png", false);

@@ -171,7 +171,7 @@ namespace OrderEntry2
 
             linkButton.ApplyStyles(avancedButtonStyle);
             // The border is drawn in the background colour, so it blends into the button.
-            linkButton.CustomBorderPen = BrushFactory.ToPen(backgroundColor);
+            linkButton.CustomBorderPen = BrushFactory.CreatePen(backgroundColor);
         }
 
         public void Localize()

@@ -310,7 +310,7 @@ namespace OrderEntry2
 
 				// accountsChanged makes the next RecalculateMargin also recompute the currency
 				// columns.
-				accountGroup.UpdateEverything(true);
+				accountGroup.Recalculate(true);
 				accountsChanged = true;
 			}
 			catch(Exception ex)
@@ -762,7 +762,7 @@ namespace OrderEntry2
 					tableView.RequestRepaint();
 				}
 
-				accountGroup.UpdateEverything(true);
+				accountGroup.Recalculate(true);
 				if(index == 0)
 				{
 					// Only a checkbox change alters which accounts are in the group. A quantity

@@ -72,7 +72,7 @@ namespace OrderEntry2
                             // SelectedMamGroup is assigned. A null group skips the first two and
                             // just clears the panel's selection.
                             this.orderEntry.SelectMamGroup(this.selectedGroup);
-                            this.selectedGroup.UpdateState();
+                            this.selectedGroup.Recalculate();
                         }
                         this.orderEntry.SelectedMamGroup = this.selectedGroup;
                     }
@@ -1542,7 +1542,7 @@ namespace OrderEntry2
         {
             if (this.SelectedGroup != null)
             {
-                this.SelectedGroup.RefreshMargin();
+                this.SelectedGroup.Recalculate();
                 this.selectedGroup.NotifyChanged();
             }
         }

@@ -164,12 +164,12 @@ namespace OrderEntry2
 				bool flag = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
 				Instrument instrument = ((IRiskPosition)RiskPosition).GetInstrument();
 				int num = PriceFormatter.GetLotSize(instrument);
-				decimal num2 = (decimal)PriceFormatter.GetQuantityStep(instrument, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
+				decimal num2 = (decimal)PriceFormatter.GetLotStepDouble(instrument, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
 				decimal num3 = PriceFormatter.GetLargeQuantityStep(instrument, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
 				// Free quantity is the position quantity minus the locked part, floored at zero. A
 				// missing locked value counts as zero. For example, 10 minus 4 locked gives 6.
 				decimal num4 = global::System.Math.Max((decimal)((IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault(), decimal.Zero);
-				int num5 = PriceFormatter.GetQuantityPrecision(instrument, flag, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
+				int num5 = PriceFormatter.GetRoundedLotAmount(instrument, flag, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
 				// Settings in units: step, large step and free quantity are multiplied by the lot
 				// size. For example, a step of 1 lot with a lot size of 50 becomes 50.
 				if (!flag)
@@ -194,7 +194,7 @@ namespace OrderEntry2
 			if (RiskPosition != null)
 			{
 				int num = PriceFormatter.GetLotSize(((IRiskPosition)RiskPosition).GetInstrument());
-				double num2 = PriceFormatter.GetMinQuantity(((IRiskPosition)RiskPosition).GetInstrument(), ((IRiskPosition)RiskPosition).GetAccount(), ((IRiskPosition)RiskPosition).ProductType);
+				double num2 = PriceFormatter.GetMinOrderLots(((IRiskPosition)RiskPosition).GetInstrument(), ((IRiskPosition)RiskPosition).GetAccount(), ((IRiskPosition)RiskPosition).ProductType);
 				// Unlike in UpdateQuantityLimits, this value is not floored at zero, so a zero or
 				// negative free quantity reaches the "nothing available" message.
 				decimal num3 = (decimal)((IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault();

@@ -258,7 +258,7 @@ namespace OrderEntry2
                     // When quantities are shown in units, the spin step is the instrument's
                     // quantity step times LotSize. Example: step 1 and LotSize 100 give an
                     // increment of 100.
-                    style.Increment = (decimal)PriceFormatter.GetQuantityStep(inst, Utils.DefaultProductType, null) * (decimal)(!AppContext.Instance.GetSettings().IsQuantityInLots ? inst.LotSize : 1);
+                    style.Increment = (decimal)PriceFormatter.GetLotStepDouble(inst, Utils.DefaultProductType, null) * (decimal)(!AppContext.Instance.GetSettings().IsQuantityInLots ? inst.LotSize : 1);
                 }
                 else
                 {

@@ -126,7 +126,7 @@ namespace OrderEntry2
         {
             var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
             AA_BackColor1 = BrushFactory.CreateSolidBrush(colors.TimerRefresh_BackgroundColor_Default);
-            BB_BackgroundPen = BrushFactory.ToPen(colors.TimerRefresh_BorderColor);
+            BB_BackgroundPen = BrushFactory.CreatePen(colors.TimerRefresh_BorderColor);
             DD_FillPieColor = BrushFactory.CreateSolidBrush(colors.TimerRefresh_FillPieColor_Default);
             AA_BackColor2 = BrushFactory.CreateSolidBrush(colors.TimerRefresh_BackgroundColor_Hover);
             CC_FillPieColor = BrushFactory.CreateSolidBrush(colors.TimerRefresh_FillPieColor_Hover);

@@ -44,8 +44,8 @@ namespace OrderEntry2
 		{
 			if (instrument == null)
 				return;
-			MinAllowed = (decimal)PriceFormatter.GetMinAmount(instrument, SelectedAccount, ProductKind);
-			MaxAllowed = (decimal)PriceFormatter.GetMaxAmount(instrument, SelectedAccount, ProductKind);
+			MinAllowed = (decimal)PriceFormatter.GetMinOrderLots(instrument, SelectedAccount, ProductKind);
+			MaxAllowed = (decimal)PriceFormatter.GetMaxOrderLots(instrument, SelectedAccount, ProductKind);
 			if (Quantity == 0 && currentQuantity > 0)
 				Quantity = currentQuantity;
 		}
@@ -78,7 +78,7 @@ namespace OrderEntry2
 		public void UpdateMaxQuantity()
 		{
 			if (SelectedInstrument != null)
-				MaxAllowed = (decimal)PriceFormatter.GetMaxAmount(SelectedInstrument, SelectedAccount, ProductKind);
+				MaxAllowed = (decimal)PriceFormatter.GetMaxOrderLots(SelectedInstrument, SelectedAccount, ProductKind);
 		}
 	}
 }

@@ -996,7 +996,7 @@ namespace Positions
                     this.kfo = this.kev.RangePicker.Value;
                     // The picked date is converted by the session service before the session open
                     // time is applied to it.
-                    this.kfo = Core2.AppContext.Instance.GetSettings().__n7cad954dcbc1751a5356b189(this.kfo, Core2.AppContext.Instance.AccountData.DCache, false);
+                    this.kfo = Core2.AppContext.Instance.GetSettings().ToServerTime(this.kfo, Core2.AppContext.Instance.AccountData.DCache, false);
                     this.kfn = this.GetRangeEnd(this.kev.RangePicker.ToValue);
                     global::System.TimeSpan timeOfDay = AggressorBalancePanel.GetSessionStart(this.kfk).TimeOfDay;
                     this.kfo = new global::System.DateTime(this.kfo.Year, this.kfo.Month, this.kfo.Day, timeOfDay.Hours, timeOfDay.Minutes, timeOfDay.Seconds);

@@ -60,7 +60,7 @@ namespace Positions
 				result = new Connections.OrderResult("the order is not valid", null, false);
 			else
 			{
-				bool sent = order.Send(false, false, null);
+				bool sent = order.Submit(false, false, null);
 				result = new Connections.OrderResult(sent ? string.Empty : "not sent", null, sent);
 			}
 			order?.Callback?.Invoke(result);

@@ -66,7 +66,7 @@ namespace Positions
         {
             // The control is resized only when the presenter reports that the click changed its
             // state.
-            if (presenter.ProcessClick(true))
+            if (presenter.TryToggle(true))
                 UpdateSize();
         }
 

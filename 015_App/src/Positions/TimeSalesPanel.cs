@@ -579,8 +579,8 @@ namespace Positions
                 com.TalnoNor.Trading.cache.Account account = session.AccountData?.GetCurrentUser()?.Account;
                 // The bounds are converted back through session settings into tick counts. Later
                 // these ticks are compared directly with each tick's time field.
-                long dt12 = session.GetSettings().__n7cad954dcbc1751a5356b189(dt1_, session.AccountData.DCache, false).Ticks;
-                long dt22 = session.GetSettings().__n7cad954dcbc1751a5356b189(dt2_, session.AccountData.DCache, false).Ticks;
+                long dt12 = session.GetSettings().ToServerTime(dt1_, session.AccountData.DCache, false).Ticks;
+                long dt22 = session.GetSettings().ToServerTime(dt2_, session.AccountData.DCache, false).Ticks;
 
                 var data = new __na3352957f0d2c28d331a7c23();
                 data.InstrumentsAccount = account != null ? account.AccountId : "";
@@ -1886,8 +1886,8 @@ namespace Positions
                         else
                         {
                             //трактуем объемы как штуки и переводим их в реальный объем
-                            string bidQty_ = PriceFormatter.__ne993a624a5a629bd167f922b(subscribedInstrument, bidQty / subscribedInstrument.LotSize, account, Utils.__n8ec8bb1b7a871e549e80d81c);
-                            string askQty_ = PriceFormatter.__ne993a624a5a629bd167f922b(subscribedInstrument, askQty / subscribedInstrument.LotSize, account, Utils.__n8ec8bb1b7a871e549e80d81c);
+                            string bidQty_ = PriceFormatter.FormatVolume(subscribedInstrument, bidQty / subscribedInstrument.LotSize, account, Utils.__n8ec8bb1b7a871e549e80d81c);
+                            string askQty_ = PriceFormatter.FormatVolume(subscribedInstrument, askQty / subscribedInstrument.LotSize, account, Utils.__n8ec8bb1b7a871e549e80d81c);
                             venue = bidQty_ + " x " + askQty_;
                         }
                     }
@@ -1899,7 +1899,7 @@ namespace Positions
                         }
                         else
                         {
-                            venue = PriceFormatter.__ne993a624a5a629bd167f922b(subscribedInstrument, bidQty, account, Utils.__n8ec8bb1b7a871e549e80d81c) + "x" + PriceFormatter.__ne993a624a5a629bd167f922b(subscribedInstrument, askQty, account, Utils.__n8ec8bb1b7a871e549e80d81c);
+                            venue = PriceFormatter.FormatVolume(subscribedInstrument, bidQty, account, Utils.__n8ec8bb1b7a871e549e80d81c) + "x" + PriceFormatter.FormatVolume(subscribedInstrument, askQty, account, Utils.__n8ec8bb1b7a871e549e80d81c);
                         }
                     }
 

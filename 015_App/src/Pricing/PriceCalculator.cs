@@ -156,11 +156,8 @@ namespace Pricing
             return mode.Value == OffsetModeView.Percent ? OrderSide.Percent : OrderSide.Offset;
         }
 
-        public static OrderSide ToOffsetKind(OffsetModeView mode) => ToOffsetType(mode);
 
-        public static OrderSide ToActivationMode(OffsetModeView mode) => ToOffsetType(mode);
 
-        public static OrderSide ToStopMode(OffsetModeView mode) => ToOffsetType(mode);
 
         /// <summary>A held value as shown in <paramref name="mode"/>: ticks as points are the price distance; the rest as held.</summary>
         public static double ExpandValue(double value, IInstrument instrument, OffsetModeView? mode)
@@ -178,9 +175,7 @@ namespace Pricing
             return value;
         }
 
-        public static double ConvertOffset(double ticks, IInstrument instrument, OffsetModeView mode) => ExpandValue(ticks, instrument, mode);
 
-        public static double ToOffsetValue(double value, IInstrument instrument, OffsetModeView mode) => CollapseValue(value, instrument, mode);
 
         /// <summary>The text of a shown value: a price or points as the instrument writes prices, ticks as a number, a percent with two decimals.</summary>
         public static string FormatValue(double value, IInstrument instrument, OffsetModeView? mode)
@@ -196,7 +191,6 @@ namespace Pricing
             return value.ToString("0.###", CultureInfo.CurrentCulture);
         }
 
-        public static string FormatOffset(double value, IInstrument instrument, OffsetModeView mode) => FormatValue(value, instrument, mode);
 
         /// <summary>
         /// A held value's text as shown in <paramref name="mode"/> (the basket grid's offset and price

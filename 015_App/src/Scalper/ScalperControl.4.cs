@@ -359,7 +359,7 @@ namespace Scalper
             // during a drag.
             Capture = true;
 
-            if (infoPresenter.HandleClick(true))
+            if (infoPresenter.TryToggle(true))
                 return;
             dragStarted = false;
 

@@ -71,8 +71,8 @@ namespace Scalper
             // Note that the type is read from the session's selected instrument and not from
             // currentInstrument.
             int step = Core2.AppContext.Instance.SelectedInstrument.IsShares() ? 1 : this.instrument.LotSize;
-            double bestbid = PriceFormatter.GetMinLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
-            double bestask = PriceFormatter.GetMaxLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
+            double bestbid = PriceFormatter.GetMinOrderLots(this.Instrument, this.TradingAccount, this.SelectedProductType);
+            double bestask = PriceFormatter.GetMaxOrderLots(this.Instrument, this.TradingAccount, this.SelectedProductType);
             decimal tickSize = PriceFormatter.GetLotStep(this.TradingAccount, this.Instrument, this.SelectedProductType);
 
             ThemeManager.DrawShadowedText(this.quantityModels[0].GetDisplayText(step), this.regularFont, gr, bidPen, countPen, this.quantityRect1, RenderResources.DefaultFormat, ImageAlignment.Default);
@@ -139,11 +139,11 @@ namespace Scalper
                     // In Ticks mode the tick offset field is used, and in any other mode the price
                     // offset. Both go through ConvertOffset into the mode's unit before they are
                     // formatted.
-                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.StopLossMode == OffsetModeView.Ticks ? this.slTicksOffset : this.slPointsOffset, this.Instrument, this.StopLossMode), this.Instrument, this.StopLossMode), this.regularFont, gr, bidPen, countPen, this.stopLossRect, RenderResources.DefaultFormat, ImageAlignment.Default);
+                    ThemeManager.DrawShadowedText(PriceCalculator.FormatValue(PriceCalculator.ExpandValue(this.StopLossMode == OffsetModeView.Ticks ? this.slTicksOffset : this.slPointsOffset, this.Instrument, this.StopLossMode), this.Instrument, this.StopLossMode), this.regularFont, gr, bidPen, countPen, this.stopLossRect, RenderResources.DefaultFormat, ImageAlignment.Default);
                 }
                 if (showTakeProfit)
                 {
-                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.TakeProfitMode == OffsetModeView.Ticks ? this.tpTicksOffset : this.tpPointsOffset, this.Instrument, this.TakeProfitMode), this.Instrument, this.TakeProfitMode), this.regularFont, gr, bidPen, countPen, this.takeProfitRect, RenderResources.DefaultFormat, ImageAlignment.Default);
+                    ThemeManager.DrawShadowedText(PriceCalculator.FormatValue(PriceCalculator.ExpandValue(this.TakeProfitMode == OffsetModeView.Ticks ? this.tpTicksOffset : this.tpPointsOffset, this.Instrument, this.TakeProfitMode), this.Instrument, this.TakeProfitMode), this.regularFont, gr, bidPen, countPen, this.takeProfitRect, RenderResources.DefaultFormat, ImageAlignment.Default);
                 }
             }
 

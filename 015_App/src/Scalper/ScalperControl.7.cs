@@ -404,7 +404,7 @@ namespace Scalper
                     // clicked price is ignored.
                     if (orderEntryBase.OrderType == 10031)
                     {
-                        orderEntryBase.SetPrice(OrderBuilder.GetMarketPrice(orderEntryBase.Instrument, orderEntryBase.Side, account, QuoteValid.ValidForMarket));
+                        orderEntryBase.SetPrice(OrderBuilder.GetSpreadPrice(orderEntryBase.Instrument, orderEntryBase.Side, account, QuoteValid.ValidForMarket));
                         orderEntryBase.SetStopPrice(double.NaN);
                     }
                     else if (OrderExecutionHelper.IsLimitOrderType(orderType))
@@ -467,7 +467,7 @@ namespace Scalper
                         {
                             orderEntryBase.SetPlacedFrom(PlacedFrom.SCALPER);
                         }
-                        result2 = orderEntryBase.Send(withoutConfirm, true, null);
+                        result2 = orderEntryBase.Submit(withoutConfirm, true, null);
                         orderEntryBase.SetPlacedFrom(PlacedFrom.OTHER);
                     }
                     else

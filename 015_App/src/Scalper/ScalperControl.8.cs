@@ -58,8 +58,8 @@ namespace Scalper
                 // cancel, move) skip it, but they still go through the position-limit check below.
                 if (newAmount != 0)
                 {
-                    double buyMaxLots = PriceFormatter.GetMinLot(Instrument, TradingAccount, SelectedProductType);
-                    double sellMaxLots = PriceFormatter.GetMaxLot(Instrument, TradingAccount, SelectedProductType);
+                    double buyMaxLots = PriceFormatter.GetMinOrderLots(Instrument, TradingAccount, SelectedProductType);
+                    double sellMaxLots = PriceFormatter.GetMaxOrderLots(Instrument, TradingAccount, SelectedProductType);
                     decimal lotStep = PriceFormatter.GetLotStep(TradingAccount, Instrument, SelectedProductType);
 
                     // A non-empty string from ValidateLots means refusal. It is shown as raw text,

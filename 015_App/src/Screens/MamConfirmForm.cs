@@ -70,13 +70,13 @@ namespace Screens
                     decimal max = 1000000000.0m;
                     decimal min = 0m;
                     decimal inc = 1.0m;
-                    int decimals = PriceFormatter.GetQuantityDecimals(mamGroup.Instrument, Core2.AppContext.Instance.GetSession().IsEnabled, mamGroup.Product, null);
+                    int decimals = PriceFormatter.GetRoundedLotAmount(mamGroup.Instrument, Core2.AppContext.Instance.GetSession().IsEnabled, mamGroup.Product, null);
 
                     if (Core2.AppContext.Instance.GetSession().IsEnabled)
                     {
                         min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.Instrument, null, mamGroup.Product);
                         max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.Instrument, null, mamGroup.Product);
-                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.Instrument, mamGroup.Product, null);
+                        inc = (decimal)PriceFormatter.GetLotStepDouble(mamGroup.Instrument, mamGroup.Product, null);
                     }
                     else
                     {
@@ -86,7 +86,7 @@ namespace Screens
                         // lots.
                         min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.Instrument, null, mamGroup.Product) * (decimal)mamGroup.Instrument.LotSize;
                         max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.Instrument, null, mamGroup.Product) * (decimal)mamGroup.Instrument.LotSize;
-                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.Instrument, mamGroup.Product, null) * (decimal)mamGroup.Instrument.LotSize;
+                        inc = (decimal)PriceFormatter.GetLotStepDouble(mamGroup.Instrument, mamGroup.Product, null) * (decimal)mamGroup.Instrument.LotSize;
                     }
                     // Maximum is set before Minimum. This keeps Minimum from ever being above
                     // Maximum while the range changes.

@@ -255,7 +255,7 @@ namespace Screens
                 if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots && !bRTTradeNotificationBodyCase 
                     && reportMessage.Instrument != null)
                 {
-                    amount = PriceFormatter.FormatAmount(reportMessage.Instrument, Utils.ParseNumber(amount) * reportMessage.Instrument.LotSize, false, productType); // (the quantity text in units; the amount is the notice's number text)
+                    amount = PriceFormatter.FormatVolume(reportMessage.Instrument, Utils.ParseNumber(amount) * reportMessage.Instrument.LotSize, false, productType); // (the quantity text in units; the amount is the notice's number text)
                 }
 
                 // A plain stop order shows its stop price after "@", while a stop-limit order

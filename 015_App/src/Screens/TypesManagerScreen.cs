@@ -176,7 +176,7 @@ namespace Screens {
                 instance.Activate();
             } else {
                 if (!SettingsAudit.CanEditTypesSettings()) {
-                    AdvancedMessageBox.ShowErrorDialog(ValidationResult.Denied(IsAllowedResponceReason.NoPermission).Message, null);
+                    AdvancedMessageBox.ShowErrorDialog(ValidationResult.Create(IsAllowedResponceReason.NoPermission).Message, null);
                     return;
                 }
 
@@ -616,7 +616,7 @@ namespace Screens {
             var accessResult = ValidationResult.CreateAllowed();
 
             if (!SettingsAudit.CanEditTypesSettings()) {
-                accessResult = ValidationResult.Denied(IsAllowedResponceReason.NoPermission);
+                accessResult = ValidationResult.Create(IsAllowedResponceReason.NoPermission);
             }
 
             this.btnOk.SetEnabilityByIsAllowed(accessResult.IsAllowed, accessResult.Message);

@@ -72,7 +72,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			if (OrderPlacer.Validate(session.GetSettings(), true))
 			{
 				OrderPlacer.SetPlacedFrom(PlacedFrom.TABLE_ALERT);
-				OrderPlacer.Send(null, false, null);
+				OrderPlacer.Submit(null, false, null);
 			}
 		}
 		catch (Exception)

@@ -821,8 +821,8 @@ namespace TradingIdeas2
     {
       backgroundColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_BackgroundColor;
       notSeenBackgroundColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_NotSeenBackgroundColor;
-      defaultBorderPen = BrushFactory.GetPen(AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_DefaultBorderColor);
-      hoverBorderPen = BrushFactory.GetPen(AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_HoverBorderColor);
+      defaultBorderPen = BrushFactory.CreatePen(AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_DefaultBorderColor);
+      hoverBorderPen = BrushFactory.CreatePen(AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_HoverBorderColor);
       attachmentForeColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_AttachmentForeColor;
       attachmentExtHoverForeColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_AttachmentExtHoverForeColor;
       attachmentExtDefaultForeColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_AttachmentExtDefaultForeColor;

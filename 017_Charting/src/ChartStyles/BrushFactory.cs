@@ -19,9 +19,5 @@ namespace ChartStyles
             return new Pen(color, width);
         }
 
-        public static Pen ToPen(Color color) { return CreatePen(color); }
-        public static Pen GetPen(Color color) { return CreatePen(color); }
-        public static Pen getPen(Color color) { return CreatePen(color); }
-        public static Pen __n60f7f40d3deb6c735073f2e5(Color color) { return CreatePen(color); }
     }
 }

@@ -137,8 +137,6 @@ namespace ChartStyles
         public void SetTooltip(string text) { Tooltip = text; }
         /// <summary>The item's XML (an element; null for an item that is not serialized).</summary>
         public XmlElement ToXmlElement() { return ToXmlNode() as XmlElement; }
-        /// <summary>Takes the named item out of the list (= RemoveProperty).</summary>
-        public static void ClearProperty(ArrayList properties, string name) { RemoveProperty(properties, name); }
 
         #endregion
 

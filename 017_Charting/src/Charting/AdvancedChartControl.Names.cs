@@ -76,8 +76,6 @@ namespace Charting
         /// </summary>
         public AdvancedChartControl Chart => this;
         public DataBoxWindow DataBox => this.ChartSession;
-        public void Reload(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
-        public void RefreshCurrentChart(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
 #endregion
 #region tools
         public DrawingBehavior ToolBehavior => this.SyncDrawingsMode;

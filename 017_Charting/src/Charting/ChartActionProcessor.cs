@@ -803,7 +803,7 @@ if (chart != null) {
 // The command reports a change whether or not a reload starts. A click while this link group's
 // chain is still running is dropped.
 if (disableRefreshAllCharts || string.IsNullOrEmpty(chart.LinkKey)) {
-chart.Reload(true, false, false);
+chart.ReloadChart(true, false, false);
 }
 else if (!refreshingKeys.Contains(chart.LinkKey)) {
 RefreshLinkedCharts();
@@ -1091,11 +1091,11 @@ return;
 }
 try {
 // This processor's own chart first, then every chart of the same link group in the open forms.
-chart.Reload(true, false, false);
+chart.ReloadChart(true, false, false);
 foreach (Form form in Application.OpenForms.OfType<Form>().ToList()) {
 foreach (AdvancedChartControl other in FindCharts(form)) {
 if (other != chart && other.LinkKey == activeLinkKey) {
-other.Reload(true, false, false);
+other.ReloadChart(true, false, false);
 }
 }
 }

@@ -84,7 +84,7 @@ namespace Charting
                         return this.periodStart;
                 }
                 // The bound is built in zone time and then converted back out of the DCache zone.
-                return AppHost.AppContext.Instance.GetSettings().ConvertFromZone(result, AppHost.AppContext.Instance.DateCache.DCache, false);
+                return AppHost.AppContext.Instance.GetSettings().ToServerTime(result, AppHost.AppContext.Instance.DateCache.DCache, false);
             }
             // The setter writes to one of two field pairs chosen by calculatingStyle. Switching
             // the style afterwards exposes the other pair, so set the style before the bounds.
@@ -147,7 +147,7 @@ namespace Charting
                     case DateTimePeriodType.Custom:
                         return this.periodEnd;
                 }
-                return AppHost.AppContext.Instance.GetSettings().ConvertFromZone(dateTime, AppHost.AppContext.Instance.DateCache.DCache, false);
+                return AppHost.AppContext.Instance.GetSettings().ToServerTime(dateTime, AppHost.AppContext.Instance.DateCache.DCache, false);
             }
             set
             {

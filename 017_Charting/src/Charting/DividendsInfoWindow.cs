@@ -152,8 +152,8 @@ namespace Charting
         {
             base.ThemeChanged();
             ThemeColors colors = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors;
-            bju = ChartStyles.BrushFactory.__n60f7f40d3deb6c735073f2e5(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
-            bjv = ChartStyles.BrushFactory.__n60f7f40d3deb6c735073f2e5(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
+            bju = ChartStyles.BrushFactory.CreatePen(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
+            bjv = ChartStyles.BrushFactory.CreatePen(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
             bjv.DashStyle = DashStyle.Dash;
             bjs = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
             bjt = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_DividendsIconHover);

@@ -19,9 +19,6 @@ namespace Charting
 
         public bool IsExpanded() { return !IsCollapsed; }
 
-        /// <summary>A click toggles the box (TryToggle).</summary>
-        public bool ProcessClick(bool useValidation) { return TryToggle(useValidation); }
-        public bool HandleClick(bool useValidation) { return TryToggle(useValidation); }
 
         /// <summary>The action runs when the box needs redrawing (NeedUpdate).</summary>
         public void SetInvalidateCallback(System.Action callback) { NeedUpdate += callback; }

@@ -165,7 +165,6 @@ namespace Charting
                 }
             }
 
-            public static bool IsCorrectValue(double value, double reference, ComparingSymbols symbol, double lotSize) { return IsValueIsDesiredByComparingSymbols(value, reference, symbol, lotSize); }
 
             #endregion
 

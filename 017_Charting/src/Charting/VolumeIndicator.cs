@@ -231,7 +231,7 @@ namespace Charting
                             // In plain volume mode the filter compares magnitudes. In delta-style
                             // modes the signed value is compared, so negative deltas can pass or
                             // fail differently.
-                            if (!Utils.IsCorrectValue(cashSettings.RawVolumeColoringMode == VolumeMode.TotalVolume ? tick : nextGraphVolume,
+                            if (!Utils.IsValueIsDesiredByComparingSymbols(cashSettings.RawVolumeColoringMode == VolumeMode.TotalVolume ? tick : nextGraphVolume,
                                 this.filterValue, filterOperator, instrument != null ? instrument.LotSize : -1))
                                 continue;
                         }

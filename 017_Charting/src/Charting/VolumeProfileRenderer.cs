@@ -655,7 +655,7 @@ namespace Charting
 					// negative delta can fail a "greater than" filter.
 					double filteredValue = (volumeMode == VolumeMode.ticks) ? Math.Abs(value) : value;
 					int lotSize = (chart != null && chart.CurrentInstrument != null) ? chart.CurrentInstrument.LotSize : (-1);
-					if (!Utils.IsCorrectValue(filteredValue, filterValue, filterOperator, lotSize))
+					if (!Utils.IsValueIsDesiredByComparingSymbols(filteredValue, filterValue, filterOperator, lotSize))
 					{
 						continue;
 					}

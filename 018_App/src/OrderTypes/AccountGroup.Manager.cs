@@ -53,10 +53,7 @@ namespace OrderTypes
 
         public int IncorrectAccountCount => Accounts.Count(a => a != null && a.IsActive && a.HasError);
 
-        public void UpdateState() => Recalculate();
 
-        public void RefreshMargin() => Recalculate();
 
-        public void UpdateEverything(bool needRecalculate) => Recalculate(needRecalculate);
     }
 }

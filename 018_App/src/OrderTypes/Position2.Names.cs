@@ -14,8 +14,6 @@ namespace OrderTypes
 		/// <summary>The instrument's lot size; 1 without an instrument or a lot size.</summary>
 		public static int GetLotSize(Trading.Orders.IInstrument instrument) => instrument == null || instrument.LotSize <= 0 ? 1 : instrument.LotSize;
 
-		/// <summary>The side word (buy/sell, or long/short), with the option's expiry and strike when asked (= GetDescription).</summary>
-		public string GetSideText(bool showExpStrike, bool isPositionShortLongWords, ClientSettings sett) => GetDescription(showExpStrike, isPositionShortLongWords, sett);
 
 		/// <summary>The order that opened the position (OpenOrderId) while the book still holds it; null once it is gone.</summary>
 		public ProtectiveOrder GetOrder() => string.IsNullOrEmpty(OpenOrderId) ? null : DataCache?.OpenOrdersCache?.GetOrderById(OpenOrderId);

@@ -144,13 +144,10 @@ namespace TradeHistory
 			ClientSettings client = this.Client;
 			return client != null ? client.ToUtcTime(time, dc, checkTimeForDayHighLight) : time.ToUniversalTime();
 		}
-		public DateTime ConvertLocalToUtc(DateTime time, DataCache2 dc) { return this.ToServerTime(time, dc); }
 		/// <summary>A server (UTC) time as the user sees it for that account's connection (an order's expiry in the ladder).</summary>
 		public DateTime ConvertToAccountTime(DateTime utc, Account account) { return this.ToLocalTime(utc, account?.DataCache); }
 		// Hashed names the 015 panels call these by (the lots switch; a user time to UTC with the flag).
 		public bool __n2e956e9cfed586ad4f1a10a1() { return this.IsQuantityInLots; }
-		public DateTime __n7cad954dcbc1751a5356b189(DateTime time, DataCache2 dc, bool checkTimeForDayHighLight) { return this.ToServerTime(time, dc, checkTimeForDayHighLight); }
-		public DateTime ConvertFromZone(DateTime time, DataCache2 dc, bool checkTimeForDayHighLight) { return this.ToServerTime(time, dc, checkTimeForDayHighLight); }
 
 		/// <summary>
 		/// Milliseconds since 1970-01-01 UTC as the user sees them.

@@ -9,8 +9,6 @@ namespace TradeHistory
     /// </summary>
     public partial class TradeAccessResult
     {
-        public static TradeAccessResult NotAllowed(IsAllowedResponceReason reason) => Create(reason);
-        public static TradeAccessResult Denied(IsAllowedResponceReason reason) => Create(reason);
         public bool IsRestricted => !IsAllowed;
 
     }

@@ -1358,7 +1358,7 @@ namespace App.AutoTrading
 			// The strategy is bound and the chart reloaded even when its instrument cannot be
 			// found.
 			backtesterPanel.CurrentPerformItems = strat;
-			backtesterPanel.Chart.Reload(false, false, false);
+			backtesterPanel.Chart.ReloadChart(false, false, false);
 		}
 
 		private void OnClearStatsClick(object sender, EventArgs e)

@@ -143,7 +143,7 @@ namespace App.MutualClosing
                     return ((Position)Position).PositionId;
 
                 case ColumnIdx.Side:
-                    return ((Position)Position).GetSideText(false, true, null);
+                    return ((Position)Position).GetDescription(false, true, null);
 
                 // When lots are off, quantity is converted to units with the instrument's lot
                 // size, e.g. 2 lots with a lot size of 1000 give 2000 units.
@@ -180,7 +180,7 @@ namespace App.MutualClosing
                 // The (double) unboxing requires getValue to return a boxed double for the
                 // quantity column.
                 if (position != null)
-                    return PriceFormatter.FormatQuantity(((Position)position).Instrument, (double)o, SessionSettings.IsQuantityInLots, ((Position)position).QuantityFormat);
+                    return PriceFormatter.FormatVolume(((Position)position).Instrument, (double)o, SessionSettings.IsQuantityInLots, ((Position)position).QuantityFormat);
                 else if (SessionSettings.IsQuantityInLots)
                     return ((double)o).ToString();
                 else

@@ -2267,8 +2267,8 @@ namespace App.Panels {
             get
             {
                 ArrayList props = base.Properties;
-                PropertyItem.ClearProperty(props, "property.AutoSort");
-                PropertyItem.ClearProperty(props, "sortLocked");
+                PropertyItem.RemoveProperty(props, "property.AutoSort");
+                PropertyItem.RemoveProperty(props, "sortLocked");
                 foreach (var item in accountDinamicProperties.Values)
                 {
                     // Each dynamic field's display settings are saved as a hidden complex property

@@ -680,8 +680,8 @@ namespace App.Panels
                     {
                         var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
 
-                        var lot = (decimal) PriceFormatter.GetLotMin(item.Order.GetInstrument(), account, item.Order.ProductType);
-                        var size = (decimal) PriceFormatter.GetLotMax(item.Order.GetInstrument(), account, item.Order.ProductType);
+                        var lot = (decimal) PriceFormatter.GetMinOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
+                        var size = (decimal) PriceFormatter.GetMaxOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
                         var amountLot = (decimal) item.Order.GetBaseQuantity() * sumAmount;
 
                         // Each quantity is clamped to [min lot, max lot] and then rounded to the
@@ -746,7 +746,7 @@ namespace App.Panels
                     var instrument = item.Order.GetInstrument();
                     var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
 
-                    var lot = (decimal) PriceFormatter.GetLotMin(instrument, account, item.Order.ProductType);
+                    var lot = (decimal) PriceFormatter.GetMinOrderLots(instrument, account, item.Order.ProductType);
                     var step = (decimal) PriceFormatter.GetLotStepDouble(instrument, item.Order.ProductType, account);
                     lot *= (decimal) instrument.LotSize;
                     step *= (decimal) instrument.LotSize;
@@ -2126,11 +2126,11 @@ namespace App.Panels
                                 if (order.GetInstrument() != null)
                                 {
                                     var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
-                                    style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
+                                    style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                     var orderAccount = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(order.GetAccountName());
-                                    var instrumentLot = (decimal) PriceFormatter.GetLotMin(order.GetInstrument(), orderAccount, order.ProductType);
-                                    var instrumentSize = (decimal) PriceFormatter.GetLotMax(order.GetInstrument(), orderAccount, order.ProductType);
+                                    var instrumentLot = (decimal) PriceFormatter.GetMinOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
+                                    var instrumentSize = (decimal) PriceFormatter.GetMaxOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
                                     {
                                         instrumentLot *= (decimal) order.GetInstrument().LotSize;
@@ -2338,7 +2338,7 @@ namespace App.Panels
                             if (order.GetInstrument() != null)
                             {
                                 var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
-                                style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
+                                style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                 style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                 // The max-quantity limits run from 10% of the quantity, rounded up
                                 // to the step, to the full quantity. For example, quantity 25 with
@@ -3181,8 +3181,8 @@ namespace App.Panels
                             order.StopsSettings.SlLimitValue = order.IsTrailingStop() ? double.NaN : order.GetDefaultSlLimitOffset();
                             var defaultMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
                             var offsetMode = PriceCalculator.GetSlMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
-                            order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToStopMode(offsetMode);
-                            order.StopsSettings.SlValue = PriceCalculator.ToOffsetValue(stopLossOffset, order.GetInstrument(), offsetMode);
+                            order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToOffsetType(offsetMode);
+                            order.StopsSettings.SlValue = PriceCalculator.CollapseValue(stopLossOffset, order.GetInstrument(), offsetMode);
                             if (Utils.IsStopLimitEnabled() && order.StopsSettings.IsStopLimit() && !order.IsTrailingStop())
                             {
                                 order.StopsSettings.SlLimitValue = Utils.DefaultStopLimitOffset;
@@ -3207,10 +3207,10 @@ namespace App.Panels
                         var stopLimitOffset = (double) value;
                         var defaultStopMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
                         var stopOffsetMode = PriceCalculator.GetSlMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultStopMode);
-                        order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToStopMode(stopOffsetMode);
+                        order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToOffsetType(stopOffsetMode);
                         order.StopsSettings.SlLimitValue = order.IsTrailingStop()
                                                                  ? double.NaN
-                                                                 : PriceCalculator.ToOffsetValue(stopLimitOffset, order.GetInstrument(), stopOffsetMode);
+                                                                 : PriceCalculator.CollapseValue(stopLimitOffset, order.GetInstrument(), stopOffsetMode);
                         UpdateGridViewRow(30, basketItem.Row);
                         UpdateGridViewRow(32, basketItem.Row);
                         UpdateGridViewRow(38, basketItem.Row);
@@ -3223,8 +3223,8 @@ namespace App.Panels
                         {
                             var defaultMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
                             var offsetMode = PriceCalculator.GetTpMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
-                            order.StopsSettings.TpMode = PriceCalculator.ToStopMode(offsetMode);
-                            order.StopsSettings.TpValue = PriceCalculator.ToOffsetValue(takeProfitOffset, order.GetInstrument(), offsetMode);
+                            order.StopsSettings.TpMode = PriceCalculator.ToOffsetType(offsetMode);
+                            order.StopsSettings.TpValue = PriceCalculator.CollapseValue(takeProfitOffset, order.GetInstrument(), offsetMode);
                         }
                         else
                         {

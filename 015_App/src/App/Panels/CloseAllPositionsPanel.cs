@@ -128,7 +128,7 @@ namespace App.Panels
                         // The item is never null at this point, so the formatter branch is always
                         // the one taken.
                         return item != null
-                                   ? PriceFormatter.FormatQuantity(
+                                   ? PriceFormatter.FormatVolume(
                                        item.Instrument, (double)_, SessionSettings.IsQuantityInLots,
                                        item.ProductType)
                                    : (SessionSettings.IsQuantityInLots

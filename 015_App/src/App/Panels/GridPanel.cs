@@ -127,7 +127,7 @@ namespace App.Panels
             // UpdateTotal enables it again.
             foreach (AdvancedChartPanel2 title in panels.OfType<AdvancedChartPanel2>())
             {
-                title.chartControl.RefreshCurrentChart(true, false, false);
+                title.chartControl.ReloadChart(true, false, false);
             }
             m_refreshButton.Enabled = false;
         }

@@ -275,7 +275,7 @@ namespace App.Panels
                 }
                 else if (key == _MAX_LOT)
                 {
-                    var maxQty = PriceFormatter.GetMaxOrderQty(instrument, account, productType);
+                    var maxQty = PriceFormatter.GetMaxOrderLots(instrument, account, productType);
                     return maxQty.ToString();
                 }
                 else if (key == KeyMaxPositionQty)

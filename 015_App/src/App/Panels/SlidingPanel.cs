@@ -86,7 +86,7 @@ namespace App.Panels
 
         private static void OnAppThemeChanged()
         {
-            borderPen = BrushFactory.__n60f7f40d3deb6c735073f2e5(AppContext2.Current2().ThemeColors.Colors.SidebarControl_Selected_Border);
+            borderPen = BrushFactory.CreatePen(AppContext2.Current2().ThemeColors.Colors.SidebarControl_Selected_Border);
         }
         #endregion
 

@@ -105,8 +105,8 @@ namespace App.Products
             bkg_color_hover = BrushFactory.CreateSolidBrush(colors.ProductsCategoryBackgroundHoverColor);
             text_color_collapsed = BrushFactory.CreateSolidBrush(colors.ProductsCategoryForegroundCollapsedColor);
             text_color_expanded = BrushFactory.CreateSolidBrush(colors.ProductsCategoryForegroundExpandedColor);
-            border_color_default = BrushFactory.ToPen(colors.ProductsCategoryBorderDefaultColor);
-            border_color_hover = BrushFactory.ToPen(colors.ProductsCategoryBorderHoverColor);
+            border_color_default = BrushFactory.CreatePen(colors.ProductsCategoryBorderDefaultColor);
+            border_color_hover = BrushFactory.CreatePen(colors.ProductsCategoryBorderHoverColor);
         }
 
         protected override void OnClick(EventArgs e)

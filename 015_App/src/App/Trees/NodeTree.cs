@@ -1901,7 +1901,7 @@ namespace App.Trees
       ExpandedSelectedBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Expanded_ForegroundSelectedDefaultColor);
       ExpandedSelectedHoverBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Expanded_ForegroundSelectedHoverColor);
 
-      DragDropLinePen = BrushFactory.ToPen(c.QuickTree_Node_DragDropLineColor);
+      DragDropLinePen = BrushFactory.CreatePen(c.QuickTree_Node_DragDropLineColor);
 
       arrowRightIcon = theme.GetBitmap("components.select.icon_arrow_right_default.png", App.Runtime.ScaleMode.Scaled);
       arrowRightHoverIcon = theme.GetBitmap("components.select.icon_arrow_right_hover.png", App.Runtime.ScaleMode.Scaled);

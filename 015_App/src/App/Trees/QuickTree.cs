@@ -2294,8 +2294,8 @@ namespace App.Trees
             EditListSmallFore_Default_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_DescriptionCollapseExpandDefaultForegroundColor);
             SearchMatchBrush = BrushFactory.CreateSolidBrush(m.QuickTree_Node_SearchMatchForegroundColor);
 
-            SelectedBorderPen = BrushFactory.ToPen(m.QuickTree_Node_BorderSelectedColor);
-            DragLinePen = BrushFactory.ToPen(m.QuickTree_Node_DragDropLineColor);
+            SelectedBorderPen = BrushFactory.CreatePen(m.QuickTree_Node_BorderSelectedColor);
+            DragLinePen = BrushFactory.CreatePen(m.QuickTree_Node_DragDropLineColor);
 
             // preload icons
             imgArrowRight16 = theme.GetBitmap("components.select.icon_arrow_right_default.png", ImageScale.Normal);

@@ -236,9 +236,6 @@ namespace Trading.Orders
         public bool Validate(ClientSettings settings, bool priceRequired) => Prepare(settings, priceRequired);
         public bool Validate(SessionSettings settings, bool priceRequired) => PrepareRequest(settings, priceRequired);
 
-        /// <summary>Sends the order (after the ticket's account checks and confirmation).</summary>
-        public bool Send(object oneClickTrading, bool isAsyncSubmit, object owner) => Submit(oneClickTrading, isAsyncSubmit, owner);
-        public bool PlaceOrder(object oneClickTrading, bool isAsyncSubmit, object owner) => Submit(oneClickTrading, isAsyncSubmit, owner);
 
         /// <summary>The order as an order request, for a caller that places it itself.</summary>
         private OrderEntry2.SltpMode? sltpMode;
@@ -270,9 +267,6 @@ namespace Trading.Orders
 
         // ---- prices and validities of an instrument ----
 
-        /// <summary>The price a market order of that side gets now (ask for buys, bid for sells, with the account's spread); NaN without a quote.</summary>
-        public static double GetMarketPrice(IInstrument instrument, int side, Account account, QuoteValid quoteValid) => GetSpreadPrice(instrument, side, account, quoteValid);
-        public static double GetPrice(IInstrument instrument, int side, Account account, QuoteValid quoteValid) => GetSpreadPrice(instrument, side, account, quoteValid);
 
         private static global::OrderTypes.SpreadSettings ToSpreadSettings(ManualSpread spread)
         {

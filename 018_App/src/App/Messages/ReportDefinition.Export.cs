@@ -13,7 +13,6 @@ namespace App.Messages
 
         public void AddParam(string paramXml) { Filter = (Filter ?? string.Empty) + paramXml; }
 
-        public void Timeout(int milliseconds) { SetExpirationTime(milliseconds); }
 
         public ReportHeaderParams ClientParams
         {

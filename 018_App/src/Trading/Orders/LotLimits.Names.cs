@@ -8,30 +8,10 @@ namespace Trading.Orders
     /// </summary>
     public static partial class LotLimits
     {
-        /// <summary>The smallest order in lots (= GetMinOrderLots).</summary>
-        public static double GetMinLot(GAIB symbol, Account account, ProductType productType) { return GetMinOrderLots(symbol, account, productType); }
-        public static double GetMinAmount(GAIB symbol, Account account, ProductType productType) { return GetMinOrderLots(symbol, account, productType); }
-        public static double GetLotMin(GAIB symbol, Account account, ProductType productType) { return GetMinOrderLots(symbol, account, productType); }
-        public static double GetMinQuantity(GAIB symbol, Account account, ProductType productType) { return GetMinOrderLots(symbol, account, productType); }
-        public static double GetMinimalQuantity(GAIB symbol, Account account, ProductType productType) { return GetMinOrderLots(symbol, account, productType); }
 
-        /// <summary>The largest order in lots (= GetMaxOrderLots; int.MaxValue when nothing caps it).</summary>
-        public static double GetMaxLot(GAIB symbol, Account account, ProductType productType) { return GetMaxOrderLots(symbol, account, productType); }
-        public static double GetMaxAmount(GAIB symbol, Account account, ProductType productType) { return GetMaxOrderLots(symbol, account, productType); }
-        public static double GetLotMax(GAIB symbol, Account account, ProductType productType) { return GetMaxOrderLots(symbol, account, productType); }
-        public static double GetMaxOrderQty(GAIB symbol, Account account, ProductType productType) { return GetMaxOrderLots(symbol, account, productType); }
 
-        /// <summary>The decimals a quantity is shown with (= GetRoundedLotAmount).</summary>
-        public static int GetQuantityDigits(GAIB ins, bool showLots, ProductType productType, Account account) { return GetRoundedLotAmount(ins, showLots, productType, account); }
-        public static int GetQuantityDecimals(GAIB ins, bool showLots, ProductType productType, Account account) { return GetRoundedLotAmount(ins, showLots, productType, account); }
-        public static int GetQuantityPrecision(GAIB ins, bool showLots, ProductType productType, Account account) { return GetRoundedLotAmount(ins, showLots, productType, account); }
 
-        /// <summary>The lot step (= GetLotStepDouble / GetLotStep).</summary>
-        public static double GetQuantityStep(GAIB ins, ProductType productType, Account account) { return GetLotStepDouble(ins, productType, account); }
 
-        /// <summary>A quantity as shown (= FormatVolume).</summary>
-        public static string FormatQuantity(GAIB instr, double volume, bool showLots, ProductType productType) { return FormatVolume(instr, volume, showLots, productType); }
-        public static string FormatAmount(GAIB instr, double volume, bool showLots, ProductType productType) { return FormatVolume(instr, volume, showLots, productType); }
 
         /// <summary>
         /// The large step of a quantity box (its page step). No larger step is kept apart from the lot step, so it
@@ -41,13 +21,8 @@ namespace Trading.Orders
 
         /// <summary>The position strip's quantity text: the given text for an unset (NaN) quantity, else FormatVolume.</summary>
         public static string manipulateQty(GAIB instr, double qty, bool showLots, string unsetText) { return double.IsNaN(qty) ? unsetText : FormatVolume(instr, qty, showLots); }
-        public static string __ne993a624a5a629bd167f922b(GAIB instr, double volume, bool showLots, ProductType productType) { return FormatVolume(instr, volume, showLots, productType); }
 
-        /// <summary>The step check of a quantity or cash amount (= ValidateQuantity) and its message for quantities.</summary>
-        public static string CheckQuantityStep(decimal minChange, double quantity, bool isQtyInCash) { return ValidateQuantity(minChange, quantity, isQtyInCash); }
 
-        /// <summary>The order entry's constant quantity step of the instrument (= GetLotStepDouble).</summary>
-        public static double getQuantityConstIncrement(GAIB instrument, ProductType productType, Account account) { return GetLotStepDouble(instrument, productType, account); }
 
         /// <summary>
         /// The order type takes a quantity given as a cash amount, and so may be sent with an on-the-fly

@@ -440,7 +440,7 @@ namespace App.Trading.Protective
             // unless settings show quantity in lots. Example: amount 12 345 with lot size 1000
             // gives 12.345 lots, 12.35 at precision 2, returned as 12 350 units.
             double num2 = num / CurrentOrder.LotSize;
-            int directParameter = PriceFormatter.GetQuantityPrecision(CurrentOrder, true, Product, Account);
+            int directParameter = PriceFormatter.GetRoundedLotAmount(CurrentOrder, true, Product, Account);
             double result = Utils.Round(num2, directParameter);
             if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
             {

@@ -173,7 +173,7 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The quantity the ladder starts an order of the instrument with: its smallest lot for the account.</summary>
         public static double GetProperAmount(Account account, IInstrument instrument)
         {
-            return LotLimits.GetMinLot(instrument, account, ProductType.General);
+            return LotLimits.GetMinOrderLots(instrument, account, ProductType.General);
         }
 
         /// <summary>The colour at amount / (amount + total) of its own alpha (the ladder's fading volume bars).</summary>
