@@ -14,13 +14,8 @@ public class FeatureFlags
 
 	public static UserSession FunctionAccess { get { return UserSession.Current; } }
 
-	public static bool HasFunction(string name) { return UserSession.Current.IsFunctionAllowed(name); }
-	public static bool HasFunction(string name, Account account) { return UserSession.Current.IsFunctionAllowed(name, account); }
-	public static bool IsFunctionEnabled(string name, Account account) { return UserSession.Current.IsFunctionAllowed(name, account); }
+	public static bool IsFunctionAllowed(string name) { return UserSession.Current.IsFunctionAllowed(name); }
 	public static bool IsFunctionAllowed(string name, Account account) { return UserSession.Current.IsFunctionAllowed(name, account); }
-	public static bool IsAllowed(string name, Account account) { return UserSession.Current.IsFunctionAllowed(name, account); }
-	public static bool IsEnabled(string name, Account account) { return UserSession.Current.IsFunctionAllowed(name, account); }
-	public static bool IsEnabled(string name) { return UserSession.Current.IsFunctionAllowed(name); }
 
 	public static bool IsConnected { get { return UserSession.Current.IsConnected; } }
 	public static bool IsSingleAccount { get { return UserSession.Current.IsSingleAccount; } }

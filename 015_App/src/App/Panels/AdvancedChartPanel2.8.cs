@@ -87,11 +87,11 @@ namespace App.Panels
 				}
 				// Each indicator follows the same rule: hide it when its flag is off or the
 				// instrument is an index. A missing indicator is skipped.
-				if (chartControl.BarPattern != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
+				if (chartControl.BarPattern != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
 				{
 					((ChartElement)chartControl.BarPattern).Visible = false;
 				}
-				if (!FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_PROFILE") || featuresUnavailable)
+				if (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") || featuresUnavailable)
 				{
 					if (chartControl.PeriodVolumeProfile != null)
 					{
@@ -106,29 +106,29 @@ namespace App.Panels
 						((ChartElement)chartControl.VisibleVolumeProfile).Visible = false;
 					}
 				}
-				if (chartControl.GetBarStatisticIndicator() != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
+				if (chartControl.GetBarStatisticIndicator() != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
 				{
 					((ChartElement)chartControl.GetBarStatisticIndicator()).Visible = false;
 				}
-				if (chartControl.Seasonality != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
+				if (chartControl.Seasonality != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
 				{
 					((ChartElement)chartControl.Seasonality).Visible = false;
 				}
 				// These two entries are marked as not allowed instead of hidden. ApplyCashUpdate
 				// reads priceStatisticItem.Allowed.
-				if (priceStatisticItem != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_PRICE_STATISTIC") || featuresUnavailable))
+				if (priceStatisticItem != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC") || featuresUnavailable))
 				{
 					priceStatisticItem.Allowed = false;
 				}
-				if (timeAndSalesItem != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_TIME_AND_SALES") || featuresUnavailable))
+				if (timeAndSalesItem != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES") || featuresUnavailable))
 				{
 					timeAndSalesItem.Allowed = false;
 				}
-				if (chartControl.Vwap != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VWAP") || featuresUnavailable))
+				if (chartControl.Vwap != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VWAP") || featuresUnavailable))
 				{
 					((ChartElement)chartControl.Vwap).Visible = false;
 				}
-				if (chartControl.VolumeDotsIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
+				if (chartControl.VolumeDotsIndicator != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
 				{
 					((ChartElement)chartControl.VolumeDotsIndicator).Visible = false;
 				}
