@@ -20,10 +20,6 @@ namespace TradeCluster
                     || address.StartsWith(PlainScheme, StringComparison.OrdinalIgnoreCase));
         }
 
-        public static bool IsRoutedAddress(string address)
-        {
-            return HasRoute(address);
-        }
 
         /// <summary>
         /// The host and port of a routed address; any other address as it is.

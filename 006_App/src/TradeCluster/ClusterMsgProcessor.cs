@@ -241,7 +241,7 @@ namespace TradeCluster
 							m_address = address,
 							m_useSsl = this._savedParameters.IsSsl,
 							m_connectAddressList = list,
-							m_isRoutedAddress = ClusterAddress.IsRoutedAddress(address)
+							m_isRoutedAddress = ClusterAddress.HasRoute(address)
 						};
 						this.m_noConvertConnection = loginResponse.IsAuthenticated;
 					}

@@ -84,11 +84,6 @@ namespace AccountLookup
             SelectedInstrument = instruments[index];
         }
 
-        /// <summary>ResetLookup: clears the typed text and shows the given instrument (or all).</summary>
-        public void ResetInstrument(TradableInstrument lastSymbol, bool selectAll)
-        {
-            ResetLookup(lastSymbol, selectAll);
-        }
 
         /// <summary>ResetLookup under the order entry's name: shows the given instrument.</summary>
         public void SetSymbol(TradableInstrument symbol, bool selectAll)

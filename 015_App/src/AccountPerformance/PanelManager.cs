@@ -485,7 +485,7 @@ typeof(TradeItem)
 		public OrderHistoryPanel CreateOrderHistoryPanel(bool populate, bool show)
 		{
 			OrderHistoryPanel b = new OrderHistoryPanel(ApplicationContext.Instance);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -503,7 +503,7 @@ typeof(TradeItem)
 		public App.AutoTrading.AutoTradingPanel CreateAutoTradingPanel(bool populate, bool show)
 		{
 			App.AutoTrading.AutoTradingPanel b = new App.AutoTrading.AutoTradingPanel(ApplicationContext.Instance);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -515,7 +515,7 @@ typeof(TradeItem)
 		public AssetsPanel CreateAssetsPanel(bool populate, bool show)
 		{
 			AssetsPanel b = new AssetsPanel(ApplicationContext.Instance);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -535,7 +535,7 @@ typeof(TradeItem)
 			// lowered again before the panel is returned. The same bracket is used by the creators
 			// below, and populate runs inside it.
 			g.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(g, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(g, show, false);
 			g.SetPanelMode(null);
 			g.isLimitedToAccount_security = false;
 			return g;
@@ -545,7 +545,7 @@ typeof(TradeItem)
 		{
 			ExpositionPanel b = new ExpositionPanel(ApplicationContext.Instance);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -559,7 +559,7 @@ typeof(TradeItem)
 		{
 			TradePanel b = new InstrumentDetailsPanel(ApplicationContext.Instance, false);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -573,7 +573,7 @@ typeof(TradeItem)
 		{
 			AccountBalanceTraderPanel b = new AccountBalanceTraderPanel(ApplicationContext.Instance);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			if (populate)
 			{
 				b.populate();
@@ -592,7 +592,7 @@ typeof(TradeItem)
 		public virtual LazyNewsStories CreateNewsPanel(bool populate, bool show, bool blotterPartPanel = false)
 		{
 			LazyNewsStories b = new LazyNewsStories(app);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, blotterPartPanel);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, blotterPartPanel);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -604,7 +604,7 @@ typeof(TradeItem)
 		public virtual TradesPanel CreateTradesPanel(bool populate, bool show)
 		{
 			TradesPanel b = new TradesPanel(app, false, false, false, false, false);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -622,7 +622,7 @@ typeof(TradeItem)
 		public virtual EconomicCalendarPanel CreateEconomicCalendarPanel(bool populate, bool show)
 		{
 			EconomicCalendarPanel c = new EconomicCalendarPanel(app);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(c, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(c, show, false);
 			c.SetPanelMode(null);
 			if (populate)
 			{
@@ -635,7 +635,7 @@ typeof(TradeItem)
 		{
 			BasketPanel b = new BasketPanel(app);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			if (populate)
 			{
 				b.populate();
@@ -651,7 +651,7 @@ typeof(TradeItem)
 			// A custom size is set before the panel is added. The bounds are applied after
 			// populate so the 1024x768 size takes effect once the panel is in the workspace.
 			b.SetInitialSize(1024, 768);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			if (populate)
 			{
 				b.populate();
@@ -663,7 +663,7 @@ typeof(TradeItem)
 		internal virtual MarketDepthPanel CreateLevel2Panel(bool populate, bool show)
 		{
 			MarketDepthPanel b = new MarketDepthPanel(app);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -685,7 +685,7 @@ typeof(TradeItem)
 			TradePanel p = FindPanel(app, name);
 			if (p != null)
 			{
-				WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+				WorkspaceManager.Instance.ActiveWorkspace.AddPanel(p, show, false);
 				if (name != (LorbeVik.Cache.Instruments.InstrumentDescription)null)
 				{
 					p.SymbolLinking_In(name, null);
@@ -737,7 +737,7 @@ typeof(TradeItem)
 			{
 				p.populate();
 			}
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(p, show, false);
 			return p;
 		}
 
@@ -1102,7 +1102,7 @@ typeof(TradeItem)
 		public PortfolioInstrumentPanel CreatePortfolioPanel(bool populate, bool show)
 		{
 			PortfolioInstrumentPanel b = new PortfolioInstrumentPanel(app);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1161,7 +1161,7 @@ typeof(TradeItem)
 			if (p == null)
 			{
 				p = new MarketMakerController(app);
-				WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+				WorkspaceManager.Instance.ActiveWorkspace.AddPanel(p, show, false);
 				p.SetPanelMode(null);
 				if (populate)
 				{
@@ -1211,7 +1211,7 @@ typeof(TradeItem)
 			{
 				panel = new InformerPanel(app, isSatelite);
 				panel.ignoreDefaultLayout = ignoreDefLayout;
-				WorkspaceManager.Instance.ActiveWorkspace.addControl(panel, show, false); panel.SetPanelMode(null);
+				WorkspaceManager.Instance.ActiveWorkspace.AddPanel(panel, show, false); panel.SetPanelMode(null);
 				if (populate)
 				{
 					panel.populate();
@@ -1235,7 +1235,7 @@ typeof(TradeItem)
 		public TradePanel CreateEventsPanel(bool populate, bool show)
 		{
 			EventsPanel b = new EventsPanel(ApplicationContext.Instance);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1253,7 +1253,7 @@ typeof(TradeItem)
 		public TradePanel CreateReportsPanel(bool populate, bool show)
 		{
 			ReportsPanel b = new ReportsPanel(app);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1271,7 +1271,7 @@ typeof(TradeItem)
 		public TradePanel CreateScalperPanel(bool populate, bool show)
 		{
 			ScalpPanel b = new ScalpPanel(app);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1289,7 +1289,7 @@ typeof(TradeItem)
 		public TradePanel CreateGridPanel(bool populate, bool show)
 		{
 			PanelGroup b = new PanelGroup(app);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1307,7 +1307,7 @@ typeof(TradeItem)
 		public TradePanel CreateChartPanel(bool populate, bool show)
 		{
 			ChartPanel c = new ChartPanel(app, false, PanelKind.Default);
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(c, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(c, show, false);
 			c.SetPanelMode(null);
 			if (populate)
 			{
@@ -1320,7 +1320,7 @@ typeof(TradeItem)
 		{
 			TradePanel b = new UsersPanel(ApplicationContext.Instance);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1334,7 +1334,7 @@ typeof(TradeItem)
 		{
 			TradePanel b = new UsersPanel(ApplicationContext.Instance);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1348,7 +1348,7 @@ typeof(TradeItem)
 		{
 			TradePanel b = new AccountOperationPanel(ApplicationContext.Instance);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1362,7 +1362,7 @@ typeof(TradeItem)
 		{
 			PositionsPanel b = new PositionsPanel(ApplicationContext.Instance, false);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, blotterPartPanel);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, blotterPartPanel);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1382,7 +1382,7 @@ typeof(TradeItem)
 		{
 			OptionTradersPanel b = new OptionTradersPanel(app);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1396,7 +1396,7 @@ typeof(TradeItem)
 		{
 			OrdersPanel b = new OrdersPanel(app);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, blotterPartPanel);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, blotterPartPanel);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1410,7 +1410,7 @@ typeof(TradeItem)
 		{
 			NewTradesPanel b = new NewTradesPanel(app);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, blotterPartPanel);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, blotterPartPanel);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1424,7 +1424,7 @@ typeof(TradeItem)
 		{
 			NewTradePerformancePanel b = new NewTradePerformancePanel(app);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1444,14 +1444,14 @@ typeof(TradeItem)
 			{
 				if (WebContainer.ContainerInst != null && WebContainer.ContainerInst.MainPanel != null)
 				{
-					WebContainer.ContainerInst.MainPanel.addControl(panel, show, false);
+					WebContainer.ContainerInst.MainPanel.AddPanel(panel, show, false);
 				}
 			}
 			else
 			{
 				if (WorkspaceManager.Instance.ActiveWorkspace != null)
 				{
-					WorkspaceManager.Instance.ActiveWorkspace.addControl(panel, show, false);
+					WorkspaceManager.Instance.ActiveWorkspace.AddPanel(panel, show, false);
 				}
 			}
 			if (populate)
@@ -1466,7 +1466,7 @@ typeof(TradeItem)
 		{
 			TradePanel p = new MatrixControlV2(app);
 			p.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(p, show, false);
 			p.SetPanelMode(null);
 			if (populate)
 			{
@@ -1481,7 +1481,7 @@ typeof(TradeItem)
 		{
 			TradePanel p = new TerPanelLadder(app);
 			p.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(p, show, false);
 			p.SetPanelMode(null);
 			if (populate)
 			{
@@ -1535,7 +1535,7 @@ typeof(TradeItem)
 
 			ExternalComponentPanel panel = new ExternalComponentPanel(app, content);
 
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(panel, showPanel, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(panel, showPanel, false);
 			if (populate)
 			{
 				panel.populate();
@@ -1624,7 +1624,7 @@ typeof(TradeItem)
 		{
 			AggressorBalancePanel b = new AggressorBalancePanel(ApplicationContext.Instance, false);
 			b.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
 			{
@@ -1642,7 +1642,7 @@ typeof(TradeItem)
 				throw new ArgumentException("addStandartPanel::Can't creat panel");
 
 			p.isLimitedToAccount_security = true;
-			WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(p, show, false);
 			p.SetPanelMode(null);
 			if (populate)
 			{

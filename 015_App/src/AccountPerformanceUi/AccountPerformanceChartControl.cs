@@ -87,7 +87,7 @@ namespace AccountPerformanceUi
             combos.Add(new Utils.ComboItem(Localization2.Translate("panel.AccountPerformance.PanelHeader.Drawdowns"), ChartKind.Drawdowns));
 
             chartSelector.Items.AddRange(combos);
-            ComboBoxHelper.SetSelectedValue(chartSelector, ChartKind.CumulativePnL);
+            ComboBoxHelper.SelectValue(chartSelector, ChartKind.CumulativePnL);
         }
 
         public void UpdateData3(global::AccountPerformance.DataSeriesBase dataProvider, bool fullRefresh = true)

@@ -139,10 +139,6 @@ namespace Bindings2
             return true;
         }
 
-        public static void SetSelectedValue(object combo, object value)
-        {
-            SelectValue(combo, value);
-        }
 
         public static void SetValue(object combo, object value)
         {

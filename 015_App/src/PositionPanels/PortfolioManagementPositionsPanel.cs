@@ -178,7 +178,7 @@ namespace PositionPanels
 
 			needsRecalculate = false;
 
-			positionsTable.UpdateRows(false);
+			positionsTable.UpdateAllItems(false);
 		}
 
 		public override void ResetToDefaults()

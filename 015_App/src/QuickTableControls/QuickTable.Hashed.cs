@@ -54,11 +54,6 @@ namespace QuickTableControls
         /// </summary>
         public bool simpleColoring { get; set; }
 
-        /// <summary>The portfolio positions panel's name for UpdateAllItems (the rows take their items' new values).</summary>
-        public void UpdateRows(bool fullUpdate)
-        {
-            UpdateAllItems(fullUpdate);
-        }
 
         /// <summary>
         /// Which columns the user may resize by dragging: all (None), or only the inner ones

@@ -162,10 +162,5 @@ namespace QuickTableControls
             LoadXml(element);
         }
 
-        /// <summary>After a default layout: the layout's columns are shown.</summary>
-        public void LoadDefaultVisibility()
-        {
-            RefreshColumns();
-        }
     }
 }

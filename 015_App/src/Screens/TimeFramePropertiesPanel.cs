@@ -112,11 +112,11 @@ namespace Screens
             mpBasedOnValueNumeric.ValueChanged += RaiseValidStateChanged;
             mpBuildFromValueNumeric.ValueChanged += RaiseValidStateChanged;
             // These selections need the combos filled, so FillVolumeModeItems must run first.
-            Bindings2.ComboBoxHelper.SetSelectedValue(clusterPar1ComboBox, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
-            Bindings2.ComboBoxHelper.SetSelectedValue(clusterPar2ComboBox, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
-            Bindings2.ComboBoxHelper.SetSelectedValue(clusterDataTypeComboBox, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
-            Bindings2.ComboBoxHelper.SetSelectedValue(mpBuildFromComboBox, com.TalnoNor.Trading.cash.TimePeriods.Minute);
-            Bindings2.ComboBoxHelper.SetSelectedValue(mpBasedOnComboBox, com.TalnoNor.Trading.cash.TimePeriods.Minute);
+            Bindings2.ComboBoxHelper.SelectValue(clusterPar1ComboBox, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
+            Bindings2.ComboBoxHelper.SelectValue(clusterPar2ComboBox, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
+            Bindings2.ComboBoxHelper.SelectValue(clusterDataTypeComboBox, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
+            Bindings2.ComboBoxHelper.SelectValue(mpBuildFromComboBox, com.TalnoNor.Trading.cash.TimePeriods.Minute);
+            Bindings2.ComboBoxHelper.SelectValue(mpBasedOnComboBox, com.TalnoNor.Trading.cash.TimePeriods.Minute);
             // Applied last so the defaults override the Minute selections made just above for the
             // market profile combos.
             ApplyDefaultValues();
@@ -493,7 +493,7 @@ namespace Screens
             // Both branches give 1, so the renko count default is always 1.
             renkoValueNumeric.Value = ((!flag) ? 1 : 1);
             renkoReversalNumeric.Value = 10m;
-            Bindings2.ComboBoxHelper.SetSelectedValue(renkoStyleComboBox, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
+            Bindings2.ComboBoxHelper.SelectValue(renkoStyleComboBox, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
             renkoExtensionNumeric.Value = 50m;
             renkoNewExtensionNumeric.Value = 50m;
             showWicksCheckBox.Checked = false;
@@ -508,7 +508,7 @@ namespace Screens
             pnfBoxNumeric.Value = 5m;
             // The point-and-figure style combo holds PNFStyle items but is given a RenkoStyle
             // value, so the match relies on how SetSelectedValue compares them.
-            Bindings2.ComboBoxHelper.SetSelectedValue(pnfStyleComboBox, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
+            Bindings2.ComboBoxHelper.SelectValue(pnfStyleComboBox, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
             lineBreakBuildFromComboBox.SelectedIndex = 2;
             lineBreakValueNumeric.Value = 1m;
             lineBreakLinesNumeric.Value = 3m;

@@ -28,11 +28,6 @@ namespace Session
 			return this.Client?.AlertSettings;
 		}
 
-		/// <summary>A time as the user sees it (in the user's time zone), in UTC as the data keeps it (ToServerTime).</summary>
-		public System.DateTime FromDisplayToData(System.DateTime time, TradeHistory.DataCache2 dc, bool checkTimeForDayHighLight)
-		{
-			return ToServerTime(time, dc, checkTimeForDayHighLight);
-		}
 
 		/// <summary>
 		/// Stores a favourites list (the basket and symbol lists) of the given kind under its name, with the names

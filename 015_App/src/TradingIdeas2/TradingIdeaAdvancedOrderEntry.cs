@@ -75,7 +75,7 @@ namespace TradingIdeas2
                     // Events are suppressed while reverting, otherwise setting the combo would
                     // re-enter this handler and ask again.
                     productTypeEventsEnabled = false;
-                    ComboBoxHelper.SetSelectedValue(productTypeComboBox, previousProductType);
+                    ComboBoxHelper.SelectValue(productTypeComboBox, previousProductType);
                     productTypeEventsEnabled = true;
                 }
                 else
@@ -329,7 +329,7 @@ namespace TradingIdeas2
             {
                 decimal signedTakeProfit = (decimal)TradingIdea.TakeProfitPrice * ((side != 10000) ? -1m : 1m);
                 decimal tpOffset = (orderType != 10076) ? Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, signedTakeProfit, new bool?(false), true) : ((decimal)TradingIdea.TakeProfitPrice);
-                tpPrice = (double)Utils.TakeProfitOffsetToPrice(orderType, side == 10000, true, tpOffset, instrument, account, price, stopPrice, null);
+                tpPrice = (double)Utils.GetTakeProfitValue(orderType, side == 10000, true, tpOffset, instrument, account, price, stopPrice, null);
                 resultTpOffsetType = OrderSide.PRICE;
             }
             else
@@ -416,7 +416,7 @@ namespace TradingIdeas2
                 // trailing branch.
                 int direction = (side == 10000) ? -1 : 1;
                 decimal slOffset = Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, (decimal)stopLoss * direction, new bool?(true), true);
-                slPrice = (double)Utils.StopLossOffsetToPrice(orderType, side == 10000, true, slOffset, instrument, account, price, stopPrice, null);
+                slPrice = (double)Utils.GetStopLossValue(orderType, side == 10000, true, slOffset, instrument, account, price, stopPrice, null);
                 if (!double.IsNaN(slLimitPrice))
                 {
                     // The limit offset is measured from the converted stop price, not from the
@@ -426,7 +426,7 @@ namespace TradingIdeas2
                     {
                         limitOffset = -limitOffset;
                     }
-                    slLimitPrice = (double)Utils.StopLossOffsetToPrice(orderType, side == 10000, true, limitOffset, instrument, account, (decimal)slPrice, stopPrice, null);
+                    slLimitPrice = (double)Utils.GetStopLossValue(orderType, side == 10000, true, limitOffset, instrument, account, (decimal)slPrice, stopPrice, null);
                 }
                 OrderSide absoluteSlType = OrderSide.PRICE;
                 return new SlTpHolder

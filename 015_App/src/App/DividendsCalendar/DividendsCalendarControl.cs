@@ -121,7 +121,7 @@ namespace App.DividendsCalendar
 			}
 			set
 			{
-				ComboBoxHelper.SetSelectedValue(dayTypeComboBox, value);
+				ComboBoxHelper.SelectValue(dayTypeComboBox, value);
 			}
 		}
 

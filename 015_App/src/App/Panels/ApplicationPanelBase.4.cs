@@ -177,7 +177,7 @@ namespace App.Panels
 				accountLinkFilter.RefreshAlerts();
 				accountLinkFilter.Invalidate();
 				accountLinkFilter.SortRows();
-				accountLinkFilter.LoadDefaultVisibility();
+				accountLinkFilter.RefreshColumns();
 			}
 		}
         static ApplicationPanelBase()

@@ -61,7 +61,7 @@ namespace App.Panels
 			// (400,200).
 			panel.Location = new Point(form.Location.X + (form.Width - panel.Width) / 2, form.Location.Y + (form.Height - panel.Height) / 2);
 			Application2.Instance.IsLayoutSuspended = false;
-			Application2.Instance.ActiveWorkspace.mmb(panel, false, false);
+			Application2.Instance.ActiveWorkspace.AddPanel(panel, false, false);
 			bool showAsDialog = false;
 			AdvancedSymbolLookup symbolLookup = parent as AdvancedSymbolLookup;
 			if (symbolLookup != null)

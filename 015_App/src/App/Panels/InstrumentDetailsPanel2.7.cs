@@ -276,7 +276,7 @@ namespace App.Panels
                     return;
                 }
                 this.instrumentsLookup.SetInstrumentTypeFilter(AvailableInstrumentTypes);
-                this.instrumentsLookup.ResetInstrument(null, false);
+                this.instrumentsLookup.ResetLookup(null, false);
             }
             catch (Exception ex)
             {
@@ -538,7 +538,7 @@ namespace App.Panels
                     // text does not override it.
                     if (this.instrumentsLookup.IsEditing && this.FeatureToggles != null && FeatureToggles.FeatureFlags != null)
                     {
-                        this.instrumentsLookup.ResetInstrument(null, false);
+                        this.instrumentsLookup.ResetLookup(null, false);
                     }
 
                     if (instrument != null)

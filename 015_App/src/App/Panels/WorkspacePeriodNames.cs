@@ -21,7 +21,7 @@ namespace App.Panels
     {
         public static void ShowForm(this TalnoNor.Workspaces.WorkspaceManager manager, ApplicationPanelBase panel, bool show, bool blotterPartPanel)
         {
-            manager.ActiveWorkspace?.ShowPanel(panel, show, blotterPartPanel);
+            manager.ActiveWorkspace?.AddPanel(panel, show, blotterPartPanel);
         }
     }
 }

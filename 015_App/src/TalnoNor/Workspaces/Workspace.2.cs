@@ -45,13 +45,6 @@ namespace TalnoNor.Workspaces
             get { return isLoading; }
         }
 
-        /// <summary>
-        /// A panel made outside the workspace (a plug-in panel reloaded) joins it.
-        /// </summary>
-        public void RegisterForm(TradePanel panel, bool show, bool blotterPartPanel)
-        {
-            AddPanel(panel, show, blotterPartPanel);
-        }
 
         /// <summary>
         /// A panel whose dock state changed (e.g. it went into auto-hide) is laid out again in the
@@ -75,18 +68,7 @@ namespace TalnoNor.Workspaces
             }
         }
 
-        /// <summary>
-        /// AddPanel under the names the panel factory and the quick tree view form call it by.
-        /// </summary>
-        public void addControl(TradePanel panel, bool show, bool blotterPartPanel)
-        {
-            AddPanel(panel, show, blotterPartPanel);
-        }
 
-        public void ShowPanel(TradePanel panel, bool show, bool blotterPartPanel)
-        {
-            AddPanel(panel, show, blotterPartPanel);
-        }
 
         /// <summary>
         /// A panel of the workspace shows a trade grid.

@@ -293,7 +293,7 @@ namespace Trading.Plugins
             var newComponent = GetComponent(formName);
             panel = new ExternalComponentPanel(ApplicationContext.Instance, newComponent);
             panel.populate();
-            WorkspaceManager.Instance.ActiveWorkspace.RegisterForm(panel, true, false);
+            WorkspaceManager.Instance.ActiveWorkspace.AddPanel(panel, true, false);
 
             panel.HasLocation = true;
             if (formHasLocation)

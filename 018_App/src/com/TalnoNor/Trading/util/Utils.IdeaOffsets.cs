@@ -14,14 +14,6 @@ namespace com.TalnoNor.Trading.util
             return GetRealOffset(isSl ?? true, value, instrument, account, orderType, side, (double)price, (double)stopPrice, returnWholeTicksForForex);
         }
 
-        public static decimal StopLossOffsetToPrice(int orderType, bool isBuy, bool inOffset, decimal value, IInstrument instrument, Account account, decimal price, decimal stopPrice, ArrayList advancedParams)
-        {
-            return GetStopLossValue(orderType, isBuy, inOffset, value, instrument, account, price, stopPrice, advancedParams);
-        }
 
-        public static decimal TakeProfitOffsetToPrice(int orderType, bool isBuy, bool inOffset, decimal value, IInstrument instrument, Account account, decimal price, decimal stopPrice, ArrayList advancedParams)
-        {
-            return GetTakeProfitValue(orderType, isBuy, inOffset, value, instrument, account, price, stopPrice, advancedParams);
-        }
     }
 }
