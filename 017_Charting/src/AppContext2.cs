@@ -1,7 +1,7 @@
 using App.Runtime;
 
 /// <summary>
-/// The user-interface context as the panels and charts reach it (AppContext2.Current2()...): the
+/// The user-interface context as the panels and charts reach it (AppContext2.Instance...): the
 /// active theme (its colours, brushes and images) and the theme's fonts, kept by 016's ThemeManager.
 /// The callers also use the name as a prefix of the application context (AppContext2.AppContext),
 /// of the session settings and of the theme manager: the nested classes are those.
@@ -17,15 +17,6 @@ public partial class AppContext2
 	#region the instance
 
 	public static AppContext2 Instance { get { return AppContext2.instance; } }
-	public static AppContext2 Current { get { return AppContext2.instance; } }
-
-	public static AppContext2 Current2() { return AppContext2.instance; }
-	public static AppContext2 GetInstance() { return AppContext2.instance; }
-	public static AppContext2 getInstance() { return AppContext2.instance; }
-	public static AppContext2 GetCurrent() { return AppContext2.instance; }
-	public static AppContext2 GetUiContext() { return AppContext2.instance; }
-	public static AppContext2 GetDefault() { return AppContext2.instance; }
-	public static AppContext2 __n1726a305706235c2965a0b20() { return AppContext2.instance; }
 
 	#endregion
 

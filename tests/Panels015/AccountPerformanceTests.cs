@@ -130,7 +130,7 @@ namespace Tests.Panels015
         /// <summary>The chart's balance line is drawn in its colour in the top and the bottom quarter of the view.</summary>
         private static void AssertLineOverTheHeight(CumulativeChartView chart)
         {
-            Color line = Core2.AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor;
+            Color line = Core2.AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor;
             int top = 0, bottom = 0;
             using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
             {

@@ -43,8 +43,8 @@ namespace Tests.Panels015
             VolatilitySmilePanel smile = new VolatilitySmilePanel(trader) { Size = new Size(600, 300) };
             try
             {
-                Color call = Core2.AppContext2.Current2().ThemeColors.Colors.QuickTable_Side_BuyColor;
-                Color put = Core2.AppContext2.Current2().ThemeColors.Colors.QuickTable_Side_SellColor;
+                Color call = Core2.AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_BuyColor;
+                Color put = Core2.AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_SellColor;
                 Assert.True(ChartScriptTests.WaitFor(() =>
                 {
                     smile.Recalculate();

@@ -557,19 +557,19 @@ namespace AccountLookup
 
         public void LoadThemeResources()
         {
-            var theme = AppContext2.Current2().ThemeColors;
+            var theme = AppContext2.Instance.ThemeColors;
             var colors = theme.Colors;
 
             delayIcon = theme.GetBitmap("common_icons.IndicatorDelays.png", false);
             dropDownIcon = theme.GetBitmap("components.lookup.combobox_split_button_default.png", false);
-            borderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderPen;
-            hoverPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderHoverPen;
-            activePen = AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
-            disabledPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderDisabledPen;
-            backgroundBrush = AppContext2.Current2().ThemeColors.Brushes.InputAlternativeBackgroundBrush;
-            hoverBrush = AppContext2.Current2().ThemeColors.Brushes.InputAlternativeBackgroundHoverBrush;
-            activeBrush = AppContext2.Current2().ThemeColors.Brushes.InputAlternativeBackgroundActiveBrush;
-            disabledBrush = AppContext2.Current2().ThemeColors.Brushes.InputAlternativeBackgroundDisabledBrush;
+            borderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderPen;
+            hoverPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderHoverPen;
+            activePen = AppContext2.Instance.ThemeColors.Brushes.InputBorderActivePen;
+            disabledPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderDisabledPen;
+            backgroundBrush = AppContext2.Instance.ThemeColors.Brushes.InputAlternativeBackgroundBrush;
+            hoverBrush = AppContext2.Instance.ThemeColors.Brushes.InputAlternativeBackgroundHoverBrush;
+            activeBrush = AppContext2.Instance.ThemeColors.Brushes.InputAlternativeBackgroundActiveBrush;
+            disabledBrush = AppContext2.Instance.ThemeColors.Brushes.InputAlternativeBackgroundDisabledBrush;
             countTextBrush = BrushFactory.CreateSolidBrush(colors.AdvancedCombobox_ForegroundDisabledColor);
             nonFixedDelayIcon = theme.GetBitmap("components.lookup.12x14_icon _non_fixed_ list_delay.png", false);
             menuIconNormal = theme.GetBitmap("b_toolbar.toolStripMenuIcons.select_symbol_regular.png", false);
@@ -581,7 +581,7 @@ namespace AccountLookup
 
         public void Localize()
         {
-            textBox.Font = AppContext2.Current2().GetFonts().DefaultFont;
+            textBox.Font = AppContext2.Instance.GetFonts().DefaultFont;
             descriptionText = Charting.Localization2.Translate("AdvancedSymbolLookUpNew.SymbolInfo.descr");
             syntheticText = Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic");
             tooltipText = Charting.Localization2.Translate("panel.newOrderEntry.symbolsLookup.ToolTip");
@@ -1198,23 +1198,23 @@ namespace AccountLookup
         /// </summary>
         public void ApplyColors()
         {
-            var backColor = AppContext2.Current2().ThemeColors.Colors.TextBox_BackGround_Color;
-            var foreColor = AppContext2.Current2().ThemeColors.Colors.TextBox_ForeGround_Color;
+            var backColor = AppContext2.Instance.ThemeColors.Colors.TextBox_BackGround_Color;
+            var foreColor = AppContext2.Instance.ThemeColors.Colors.TextBox_ForeGround_Color;
 
             if (!Enabled)
             {
-                backColor = AppContext2.Current2().ThemeColors.Colors.TextBox_BackGround_Disabled_Color;
-                foreColor = AppContext2.Current2().ThemeColors.Colors.TextBox_ForeGround_Disabled_Color;
+                backColor = AppContext2.Instance.ThemeColors.Colors.TextBox_BackGround_Disabled_Color;
+                foreColor = AppContext2.Instance.ThemeColors.Colors.TextBox_ForeGround_Disabled_Color;
             }
             else if (isFocused)
             {
-                backColor = AppContext2.Current2().ThemeColors.Colors.TextBox_BackGround_Active_Color;
-                foreColor = AppContext2.Current2().ThemeColors.Colors.TextBox_ForeGround_Active_Color;
+                backColor = AppContext2.Instance.ThemeColors.Colors.TextBox_BackGround_Active_Color;
+                foreColor = AppContext2.Instance.ThemeColors.Colors.TextBox_ForeGround_Active_Color;
             }
             else if (isMouseHovered)
             {
-                backColor = AppContext2.Current2().ThemeColors.Colors.TextBox_BackGround_Hover_Color;
-                foreColor = AppContext2.Current2().ThemeColors.Colors.TextBox_ForeGround_Hover_Color;
+                backColor = AppContext2.Instance.ThemeColors.Colors.TextBox_BackGround_Hover_Color;
+                foreColor = AppContext2.Instance.ThemeColors.Colors.TextBox_ForeGround_Hover_Color;
             }
 
             textBox.BackColor = backColor;
@@ -1702,7 +1702,7 @@ namespace AccountLookup
                     using (var graphics = CreateGraphics())
                     {
                         var instrumentTypeIco = IconArea;
-                        var size = graphics.MeasureString(InfoTooltipText, AppContext2.Current2().GetFonts().DefaultFont);
+                        var size = graphics.MeasureString(InfoTooltipText, AppContext2.Instance.GetFonts().DefaultFont);
 
                         // The tooltip area begins 44 pixels left of the icon and 2 above it, sized
                         // to the measured info text.

@@ -26,7 +26,7 @@ namespace AccountLookup
 			this.treePanel.Controls.Add(this.quickTree);
 			// The loading picture the tree shows while the instruments load (IsLoading), centred by OnResize.
 			PictureBox loadingPicture = new PictureBox();
-			loadingPicture.Image = AppContext2.Current2().ThemeColors.GetBitmap("h_chart.loadingHistory.gif", false);
+			loadingPicture.Image = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.loadingHistory.gif", false);
 			loadingPicture.Visible = false;
 			loadingPicture.Size = loadingPicture.Image.Size;
 			loadingPicture.BackColor = System.Drawing.Color.Transparent;

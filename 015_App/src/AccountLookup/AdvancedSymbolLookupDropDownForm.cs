@@ -2071,7 +2071,7 @@ namespace AccountLookup
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			com.TalnoNor.Trading.Theme theme = AppContext2.Current2().ThemeColors;
+			com.TalnoNor.Trading.Theme theme = AppContext2.Instance.ThemeColors;
 			com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
 			if (this.quickTree != null)
 			{

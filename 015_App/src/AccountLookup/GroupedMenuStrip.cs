@@ -201,9 +201,9 @@ namespace AccountLookup
             if (Renderer is Resources.IThemeable)
                 ((Resources.IThemeable)Renderer).ThemeChanged();
 
-            Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
-            BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.AdvancedMenuStrip_BackColor;
-            dotBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.MenuStripDotColor);
+            Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedMenuStrip_BackColor;
+            dotBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.MenuStripDotColor);
         }
 
         public void Localize()

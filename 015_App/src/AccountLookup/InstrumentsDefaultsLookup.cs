@@ -76,7 +76,7 @@ namespace AccountLookup
             instrumentsByName = new Dictionary<string, GAIB>();
 
             loadingPicture = new AdvancedPictureBox();
-            loadingPicture.Image = AppContext2.Current2().ThemeColors.GetBitmap("h_chart.loadingHistory.gif", false);
+            loadingPicture.Image = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.loadingHistory.gif", false);
             loadingPicture.Visible = false;
             loadingPicture.Size = loadingPicture.Image.Size;
             loadingPicture.BackColor = Color.Transparent;
@@ -152,8 +152,8 @@ namespace AccountLookup
 
             node.ftd = new NodeImageSet
             {
-                Image = AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
-                HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                Image = AppContext2.Instance.ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
                 Click = DeleteNode,
             };
 
@@ -528,7 +528,7 @@ namespace AccountLookup
         {
             if (btnAddInstrument != null)
             {
-                btnAddInstrument.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
+                btnAddInstrument.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
                 btnAddInstrument.ImageAlign = ContentAlignment.MiddleCenter;
             }
 

@@ -99,7 +99,7 @@ namespace AccountLookup
 
             if (advancedButton != null)
             {
-                Theme theme = AppContext2.Current2().ThemeColors;
+                Theme theme = AppContext2.Instance.ThemeColors;
                 ButtonStyle2 styleActive = ButtonStyle2.FromStyle(AdvancedButtonStyle.NumericButton);
 
                 Bitmap imageNormal = theme.GetBitmap("common_icons.icon_refresh.png", false);

@@ -60,12 +60,12 @@ namespace AccountMenu {
             };
             // Brushes are rebuilt on every theme load so open menus pick up the new colours; the
             // direct call fills them before first use.
-            AppContext2.Current2().AddThemeChangedHandler(new App.Runtime.RefreshCallback(ApplyThemeColors));
+            AppContext2.Instance.AddThemeChangedHandler(new App.Runtime.RefreshCallback(ApplyThemeColors));
             ApplyThemeColors();
         }
        
         public static void ApplyThemeColors() {
-            ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+            ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
             demoBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_DemoColor);
             liveBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_LiveColor);
             contestBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_ContestColor);
@@ -155,7 +155,7 @@ namespace AccountMenu {
 
             // The badge is 13 px high and centred on the row: for a row at Y 0 and height 25, its
             // top is at 12 - 6 = 6.
-            var accountTypeRect = new Rectangle(leftPadding, (bounds.Y + bounds.Height / 2) - 6, MeasureAccountTypeWidth(accountType, AppContext2.Current2().GetFonts().GetMenuItemFont()), 13);
+            var accountTypeRect = new Rectangle(leftPadding, (bounds.Y + bounds.Height / 2) - 6, MeasureAccountTypeWidth(accountType, AppContext2.Instance.GetFonts().GetMenuItemFont()), 13);
 
             // Passing the widest badge width lines up the icon and name across all rows; zero uses
             // this badge's own width.
@@ -173,7 +173,7 @@ namespace AccountMenu {
             // text height.
             accountTypeRect.Y -= 1;
 
-            var miniFont = AppContext2.Current2().GetFonts().GetMenuItemFont();
+            var miniFont = AppContext2.Instance.GetFonts().GetMenuItemFont();
             var height = TextMetrics.GetTopOffset(miniFont, accountType);
 
             var td = new Rectangle(accountTypeRect.X, accountTypeRect.Y + height, accountTypeRect.Width, accountTypeRect.Height);
@@ -229,7 +229,7 @@ namespace AccountMenu {
             int maxTypeWidth = 0;
 
             foreach (var acc in accounts) {
-                int width = MeasureAccountTypeWidth(GetAccountTypeText(acc), AppContext2.Current2().GetFonts().GetMenuItemFont());
+                int width = MeasureAccountTypeWidth(GetAccountTypeText(acc), AppContext2.Instance.GetFonts().GetMenuItemFont());
 
                 maxTypeWidth = Math.Max(maxTypeWidth, width);
             }

@@ -673,7 +673,7 @@ namespace AccountPerformanceUi
         }
         public void ThemeChanged()
         {
-            var themeColors = AppContext2.Current2().ThemeColors.Colors;
+            var themeColors = AppContext2.Instance.ThemeColors.Colors;
             ratioBrush = BrushFactory.CreateSolidBrush(themeColors.AccountPerformance_Table_BluePositiveColor);
             negativeBrush = BrushFactory.CreateSolidBrush(themeColors.AccountPerformance_Table_LossColor);
             positiveBrush = BrushFactory.CreateSolidBrush(themeColors.AccountPerformance_Table_WinColor);

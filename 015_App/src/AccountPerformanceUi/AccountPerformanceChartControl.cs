@@ -596,8 +596,8 @@ namespace AccountPerformanceUi
             var cumulativePnLDataForDisplay = new List<ChartDataPoint>()
             {
                 newlyData1,
-                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
-                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Instance.ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
             };
 
             var newlyData2 = new AxisSeries();
@@ -801,8 +801,8 @@ namespace AccountPerformanceUi
             var drawdownsDataForDisplay = new List<ChartDataPoint>()
             {
                 newlyData1,
-                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Downs"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, drawdownsData),
-                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeData)
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Downs"), AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor, drawdownsData),
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Instance.ThemeColors.Colors.Chart_VolumeFixedColor, volumeData)
             };
 
             var newlyData2 = new AxisSeries();
@@ -1186,10 +1186,10 @@ namespace AccountPerformanceUi
                 return new List<ChartDataPoint>()
                 {
                     axisData,
-                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossPositive, grossData),
-                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartNetPositive, netData),
-                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossNegative, grossNegativeData),
-                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartNetNegative, netNegativeData)
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Instance.ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossPositive, grossData),
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Instance.ThemeColors.Colors.AccountPerformance_AgregatePlChartNetPositive, netData),
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Instance.ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossNegative, grossNegativeData),
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Instance.ThemeColors.Colors.AccountPerformance_AgregatePlChartNetNegative, netNegativeData)
                 };
             }
 
@@ -1343,8 +1343,8 @@ namespace AccountPerformanceUi
 
             var tradesPopulationDataForDisplay = new List<InstrumentDataPoint>() {
                 gd,
-                new InstrumentDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
-                new InstrumentDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
+                new InstrumentDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
+                new InstrumentDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Instance.ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
             };
 
             var timeData = new InstrumentAxisSeries();
@@ -1552,7 +1552,7 @@ namespace AccountPerformanceUi
 
         public void ThemeChanged()
         {
-            chartPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Chart_BackgroundColor;
+            chartPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Chart_BackgroundColor;
 
             if (totalChart != null)
             {

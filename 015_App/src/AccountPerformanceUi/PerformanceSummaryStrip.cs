@@ -30,7 +30,7 @@ namespace AccountPerformanceUi
 
         public void ApplyTheme()
         {
-            var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
+            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
             positiveColor = colors.AccountPerformance_Table_WinColor;
             negativeColor = colors.AccountPerformance_Table_LossColor;
             Invalidate();

@@ -84,7 +84,7 @@ namespace AccountSelection
                             {
                                 num3 = 20;
                             }
-                            e.Graphics.DrawString(emptySpaceHint, Font, AppContext2.Current2().ThemeColors.Brushes.SearchControlForegroundInfoTextBrush, new Rectangle(num3, clientRectangle3.Height / 2 + clientRectangle3.Top, clientRectangle3.Width - 20, 200));
+                            e.Graphics.DrawString(emptySpaceHint, Font, AppContext2.Instance.ThemeColors.Brushes.SearchControlForegroundInfoTextBrush, new Rectangle(num3, clientRectangle3.Height / 2 + clientRectangle3.Top, clientRectangle3.Width - 20, 200));
                             e.Graphics.DrawImage(infoIcon, num3 - 35, clientRectangle3.Height / 2 - 10 + clientRectangle3.Top, 32, 32);
                         }
                     }
@@ -99,7 +99,7 @@ namespace AccountSelection
                         {
                             num5 = 20;
                         }
-                        e.Graphics.DrawString(emptySpaceHint, Font, AppContext2.Current2().ThemeColors.Brushes.SearchControlForegroundInfoTextBrush, new Rectangle(num5, clientRectangle4.Height / 2 + clientRectangle4.Top, clientRectangle4.Width - 20, 200));
+                        e.Graphics.DrawString(emptySpaceHint, Font, AppContext2.Instance.ThemeColors.Brushes.SearchControlForegroundInfoTextBrush, new Rectangle(num5, clientRectangle4.Height / 2 + clientRectangle4.Top, clientRectangle4.Width - 20, 200));
                         e.Graphics.DrawImage(infoIcon, num5 - 35, clientRectangle4.Height / 2 - 10 + clientRectangle4.Top, 32, 32);
                     }
                 }
@@ -809,19 +809,19 @@ namespace AccountSelection
             this.graphPen = new Pen(Color.FromArgb(40, 40, 40));
             this.DoubleBuffered = true;
             base.ShowCellToolTips = true;
-            this.Font = AppContext2.Current2().GetFonts().GetTableFont();
+            this.Font = AppContext2.Instance.GetFonts().GetTableFont();
             this.centerFormat = new StringFormat();
             this.centerFormat.Alignment = StringAlignment.Center;
             this.centerFormat.LineAlignment = StringAlignment.Center;
             this.centerFormat.FormatFlags = StringFormatFlags.NoWrap;
-            this.editHoverPen = new Pen(AppContext2.Current2().ThemeColors.Colors.LinkColor);
+            this.editHoverPen = new Pen(AppContext2.Instance.ThemeColors.Colors.LinkColor);
             this.editHoverPen.DashStyle = DashStyle.Dash;
             this.headerFormat = new StringFormat();
             this.headerFormat.Alignment = StringAlignment.Center;
             this.headerFormat.LineAlignment = StringAlignment.Center;
             this.headerFormat.Trimming = StringTrimming.EllipsisCharacter;
             this.headerFormat.FormatFlags = StringFormatFlags.NoWrap;
-            this.infoIcon = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", false);
+            this.infoIcon = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", false);
             this.emptySpaceHint = Charting.Localization2.Translate("panel.clickEmptyToAdd");
             this.treeLinePen.DashStyle = DashStyle.Dot;
             this.treeLinePen.DashOffset = 1f;
@@ -838,21 +838,21 @@ namespace AccountSelection
 
         public void ApplyThemeColors()
         {
-            base.BackgroundColor = AppContext2.Current2().ThemeColors.Colors.TableBackcolor;
-            base.GridColor = AppContext2.Current2().ThemeColors.Colors.TableGridColor;
-            base.DefaultCellStyle.ForeColor = AppContext2.Current2().ThemeColors.Colors.TableForeColor;
-            base.DefaultCellStyle.BackColor = AppContext2.Current2().ThemeColors.Colors.TableAlternativeBackgroundColor;
-            base.AlternatingRowsDefaultCellStyle.BackColor = AppContext2.Current2().ThemeColors.Colors.TableAlternativeRowBackColor;
-            this.Font = AppContext2.Current2().GetFonts().GetTableFont();
-            base.DefaultCellStyle.SelectionBackColor = AppContext2.Current2().ThemeColors.Colors.TableSelectionBackColor;
-            base.DefaultCellStyle.SelectionForeColor = AppContext2.Current2().ThemeColors.Colors.TableSelectionForeColor;
-            this.ValueDownBackColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownBackColor;
-            this.ValueUpBackColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpBackColor;
-            this.ValueDownForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
-            this.ValueUpForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
-            base.ColumnHeadersDefaultCellStyle.BackColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderBackColor;
-            base.ColumnHeadersDefaultCellStyle.ForeColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderForeColor;
-            this.infoIcon = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", false);
+            base.BackgroundColor = AppContext2.Instance.ThemeColors.Colors.TableBackcolor;
+            base.GridColor = AppContext2.Instance.ThemeColors.Colors.TableGridColor;
+            base.DefaultCellStyle.ForeColor = AppContext2.Instance.ThemeColors.Colors.TableForeColor;
+            base.DefaultCellStyle.BackColor = AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor;
+            base.AlternatingRowsDefaultCellStyle.BackColor = AppContext2.Instance.ThemeColors.Colors.TableAlternativeRowBackColor;
+            this.Font = AppContext2.Instance.GetFonts().GetTableFont();
+            base.DefaultCellStyle.SelectionBackColor = AppContext2.Instance.ThemeColors.Colors.TableSelectionBackColor;
+            base.DefaultCellStyle.SelectionForeColor = AppContext2.Instance.ThemeColors.Colors.TableSelectionForeColor;
+            this.ValueDownBackColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownBackColor;
+            this.ValueUpBackColor = AppContext2.Instance.ThemeColors.Colors.TableValueUpBackColor;
+            this.ValueDownForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
+            this.ValueUpForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
+            base.ColumnHeadersDefaultCellStyle.BackColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderBackColor;
+            base.ColumnHeadersDefaultCellStyle.ForeColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderForeColor;
+            this.infoIcon = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", false);
         }
 
         public bool HasVisibleColumns
@@ -1358,7 +1358,7 @@ namespace AccountSelection
                 e.Graphics.DrawString(text, this.Font, Brushes.Black, (float)e.MarginBounds.Left, (float)num);
                 num += (int)sizeF.Height + 5;
             }
-            Bitmap bitmap = AppContext2.Current2().ThemeColors.GetBitmap("a_header.brokerinfo.png", false);
+            Bitmap bitmap = AppContext2.Instance.ThemeColors.GetBitmap("a_header.brokerinfo.png", false);
             if (bitmap != null)
             {
                 e.Graphics.DrawImageUnscaled(bitmap, e.MarginBounds.Left, num);
@@ -3314,12 +3314,12 @@ namespace AccountSelection
                                             cellBounds.Width = num9 - 1;
                                             if (!base.SelectedRows.Contains(base.Rows[e.RowIndex]))
                                             {
-                                                e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.DataBarBackBrush, cellBounds);
+                                                e.Graphics.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.DataBarBackBrush, cellBounds);
                                             }
                                             if (column.DisplayMode == ViewMode.text_value)
                                             {
                                                 string text = cellInfo.Text;
-                                                this.DrawOutlinedText(e.Graphics, text, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.DataBarText2Brush, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
+                                                this.DrawOutlinedText(e.Graphics, text, e.CellStyle.Font, AppContext2.Instance.ThemeColors.Brushes.DataBarText2Brush, AppContext2.Instance.ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
                                             }
                                         }
                                         else
@@ -3345,7 +3345,7 @@ namespace AccountSelection
                                             }
                                             if (!base.SelectedRows.Contains(base.Rows[e.RowIndex]))
                                             {
-                                                e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.DataBarBackBrush, cellBounds);
+                                                e.Graphics.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.DataBarBackBrush, cellBounds);
                                             }
                                             bool flag2 = false;
                                             string text2 = null;
@@ -3365,7 +3365,7 @@ namespace AccountSelection
                                             }
                                             if (column.DisplayMode == ViewMode.text_value && !flag2)
                                             {
-                                                this.DrawOutlinedText(e.Graphics, text2, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.DataBarText2Brush, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
+                                                this.DrawOutlinedText(e.Graphics, text2, e.CellStyle.Font, AppContext2.Instance.ThemeColors.Brushes.DataBarText2Brush, AppContext2.Instance.ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
                                             }
                                         }
                                     }
@@ -3391,12 +3391,12 @@ namespace AccountSelection
                                         }
                                         if (!base.SelectedRows.Contains(base.Rows[e.RowIndex]))
                                         {
-                                            e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.DataBarBackBrush, cellBounds);
+                                            e.Graphics.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.DataBarBackBrush, cellBounds);
                                         }
                                         if (column.DisplayMode == ViewMode.text_value)
                                         {
                                             string text3 = cellInfo.Text;
-                                            this.DrawOutlinedText(e.Graphics, text3, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.DataBarText2Brush, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
+                                            this.DrawOutlinedText(e.Graphics, text3, e.CellStyle.Font, AppContext2.Instance.ThemeColors.Brushes.DataBarText2Brush, AppContext2.Instance.ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
                                         }
                                     }
                                     else
@@ -3427,11 +3427,11 @@ namespace AccountSelection
                                         {
                                             cellBounds.Width = 1;
                                         }
-                                        e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.DataBarBackBrush, cellBounds);
+                                        e.Graphics.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.DataBarBackBrush, cellBounds);
                                         if (column.DisplayMode == ViewMode.text_value)
                                         {
                                             string text4 = cellInfo.Text;
-                                            this.DrawOutlinedText(e.Graphics, text4, e.CellStyle.Font, AppContext2.Current2().ThemeColors.Brushes.DataBarText2Brush, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
+                                            this.DrawOutlinedText(e.Graphics, text4, e.CellStyle.Font, AppContext2.Instance.ThemeColors.Brushes.DataBarText2Brush, AppContext2.Instance.ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, this.centerFormat);
                                         }
                                     }
                                     e.Handled = true;
@@ -3456,14 +3456,14 @@ namespace AccountSelection
                         // text is shown.
                         if (column.GraphicCapacity == 0 || ((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).History.Count == 1)
                         {
-                            e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, column.GraphFormat);
+                            e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Instance.ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, column.GraphFormat);
                             e.Handled = true;
                             return;
                         }
                         SolidBrush brush;
                         if (column.ColouringMode == ColouringModes.None || ((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).BackColor == base.Rows[e.RowIndex].DefaultCellStyle.BackColor)
                         {
-                            brush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
+                            brush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
                         }
                         else
                         {
@@ -3478,7 +3478,7 @@ namespace AccountSelection
                             e.Graphics.DrawLine(this.graphPen, (float)e.CellBounds.X, (float)(e.CellBounds.Y + e.CellBounds.Height / 2), (float)e.CellBounds.X + (float)num14, (float)(e.CellBounds.Y + e.CellBounds.Height / 2));
                             e.Graphics.DrawLine(this.graphPen, (float)e.CellBounds.X + (float)num14, (float)(e.CellBounds.Y + e.CellBounds.Height / 2), (float)e.CellBounds.X + (float)num14, (float)e.CellBounds.Bottom - 1f);
                             e.Graphics.DrawArc(new Pen(Color.FromArgb(68, 68, 68)), (float)e.CellBounds.X + (float)num14, (float)(e.CellBounds.Y + e.CellBounds.Height / 2), 2f, 2f, 0f, 360f);
-                            e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, column.GraphFormat);
+                            e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Instance.ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, column.GraphFormat);
                             e.Handled = true;
                             return;
                         }
@@ -3507,7 +3507,7 @@ namespace AccountSelection
                         points[points.Length - 1] = points[points.Length - 3];
                         e.Graphics.DrawLines(this.graphPen, points);
                         e.Graphics.DrawArc(new Pen(Color.FromArgb(68, 68, 68)), points[points.Length - 1].X, points[points.Length - 1].Y, 2f, 2f, 0f, 360f);
-                        e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Current2().ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, column.GraphFormat);
+                        e.Graphics.DrawString(((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).Text, column.GraphFont, AppContext2.Instance.ThemeColors.Brushes.DataBarText1Brush, e.CellBounds, column.GraphFormat);
                         e.Handled = true;
                         return;
                     }

@@ -216,19 +216,19 @@ namespace AlertActions
             row.Cells[4, true].Style = new CellStyle();
             row.Cells[4, true].Style.Kind = 174;
             row.Cells[4, true].IsEnabled = false;
-            row.Cells[4, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_edit_default.png");
-            row.Cells[4, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_edit_hover.png");
+            row.Cells[4, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_edit_default.png");
+            row.Cells[4, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_edit_hover.png");
 
             row.Cells[5, true].Style = new CellStyle();
             row.Cells[5, true].Style.Kind = 174;
             row.Cells[5, true].IsEnabled = false;
-            row.Cells[5, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png");
-            row.Cells[5, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png");
+            row.Cells[5, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png");
+            row.Cells[5, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png");
         }
         public void ThemeChanged()
         {
-            this.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            addButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_add.png");
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            addButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png");
             actionGrid.ThemeChanged();
             // Rows made before a theme change keep their old bitmaps, so the Edit and Remove icons
             // are loaded again for every bound row.
@@ -236,10 +236,10 @@ namespace AlertActions
             {
                 if (row.BoundItem != null)
                 {
-                    row.Cells[4, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_edit_default.png");
-                    row.Cells[4, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_edit_hover.png");
-                    row.Cells[5, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png");
-                    row.Cells[5, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png");
+                    row.Cells[4, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_edit_default.png");
+                    row.Cells[4, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_edit_hover.png");
+                    row.Cells[5, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png");
+                    row.Cells[5, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png");
                 }
             }
 		}

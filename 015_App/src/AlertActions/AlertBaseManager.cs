@@ -239,12 +239,12 @@ namespace AlertActions
         /// </summary>
         public void ThemeChanged()
 		{
-			this.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+			this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 			
             alertsTable.ThemeChanged();
-			butAddAlert.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
-            image_Default = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-            image_Hover = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+			butAddAlert.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
+            image_Default = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+            image_Hover = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 
 			// Rows already shown keep old images unless they are reset here, since SetRowParams
 			// only runs on row creation.

@@ -253,8 +253,8 @@ namespace QuickTableControls
 				row.Cells[4, true].Style = new CellStyle();
 				row.Cells[4, true].Style.Kind = 174;
 				row.Cells[4, true].IsEnabled = false;
-				row.Cells[4, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-				row.Cells[4, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+				row.Cells[4, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+				row.Cells[4, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 			}
 		}
 
@@ -304,7 +304,7 @@ namespace QuickTableControls
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			HeaderBackColor = AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor;
+			HeaderBackColor = AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor;
 		}
 
 		protected override void Dispose(bool disposing)

@@ -170,13 +170,13 @@ namespace AlertCards
 
         public void ThemeChanged()
 		{
-            var ft = AppContext2.Current2().GetFontStyle();
+            var ft = AppContext2.Instance.GetFontStyle();
             symbolLabel.Font = ft.GetLabelFont();
             descriptionLabel.Font = ft.GetSmallFont();
             commentLabel.Font = ft.GetLabelFont();
             statusLabel.Font = ft.GetLabelFont();
 
-            var theme = AppContext2.Current2().ThemeColors;
+            var theme = AppContext2.Instance.ThemeColors;
             var cols = theme.Colors;
 
             symbolLabel.CustomForeColor  = cols.ModelCard_ModelNameForegroudColor;
@@ -248,7 +248,7 @@ namespace AlertCards
             using (var graphicsPath = AppHost.AppContext2.CreateRoundedPath(new Rectangle(1, 1, Width - 2, Height - 2), Radius - 5, RoundAngles.All, false))
             {
                 using (var pen = new Pen(
-                    AppContext2.Current2().ThemeColors.Colors.ProductCardBorderHoverColor, 1))
+                    AppContext2.Instance.ThemeColors.Colors.ProductCardBorderHoverColor, 1))
                 {
                     pen.Alignment = PenAlignment.Inset;
                     e.Graphics.DrawPath(pen, graphicsPath);
@@ -280,7 +280,7 @@ namespace AlertCards
             if (Alert == null)
                 return;
 
-            var scheme = AppContext2.Current2().ThemeColors.Colors;
+            var scheme = AppContext2.Instance.ThemeColors.Colors;
             statusLabel.CustomForeColor =
                 Alert.State == AlertState.Active ? 
                     scheme.AccountPerformance_AdvancedCroshHairDataPositiveColor : 

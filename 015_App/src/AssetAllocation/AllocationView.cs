@@ -183,7 +183,7 @@ namespace AssetAllocation
 		{
 			if (addAssetButton != null)
 			{
-				addAssetButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
+				addAssetButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
 			}
 			allocationTable?.ThemeChanged();
 			// Cells in column 7 without a style belong to rows with no remove button, the cash and
@@ -195,8 +195,8 @@ namespace AssetAllocation
 				{
 					if (row.Cells[7, true].Style != null)
 					{
-						row.Cells[7, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-						row.Cells[7, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+						row.Cells[7, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+						row.Cells[7, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 					}
 				}
 			}
@@ -365,8 +365,8 @@ namespace AssetAllocation
 					{
 						style = new CellStyle();
 						style.Kind = 174;
-						style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-						style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+						style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+						style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 						row.Cells[i, true].IsEnabled = false;
 						row.Cells[i, true].Style = style;
 					}

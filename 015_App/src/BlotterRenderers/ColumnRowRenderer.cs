@@ -78,10 +78,10 @@ namespace BlotterRenderers
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			labelBrush = AppContext2.Current2().ThemeColors.Brushes.SymbolNameBrush;
-			valueBrush = AppContext2.Current2().ThemeColors.Brushes.SymbolLastPriceBrush;
-			highlightBrush = AppContext2.Current2().ThemeColors.Brushes.SymbolNegativeChangeBrush;
-			accountSummaryGreenValueBrush = AppContext2.Current2().ThemeColors.Brushes.SymbolPositiveChangeBrush;
+			labelBrush = AppContext2.Instance.ThemeColors.Brushes.SymbolNameBrush;
+			valueBrush = AppContext2.Instance.ThemeColors.Brushes.SymbolLastPriceBrush;
+			highlightBrush = AppContext2.Instance.ThemeColors.Brushes.SymbolNegativeChangeBrush;
+			accountSummaryGreenValueBrush = AppContext2.Instance.ThemeColors.Brushes.SymbolPositiveChangeBrush;
 		}
 
 		public override void UpdateSize(Graphics gr)

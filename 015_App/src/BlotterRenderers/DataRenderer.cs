@@ -64,9 +64,9 @@ namespace BlotterRenderers
 
 		public virtual void ThemeChanged()
 		{
-			labelFont = AppContext2.Current2().GetFonts().DetailsLabelFont();
-			valueFont = AppContext2.Current2().GetFonts().GetValueFont();
-			secondaryValueFont = AppContext2.Current2().GetFonts().GetSmallFont();
+			labelFont = AppContext2.Instance.GetFonts().DetailsLabelFont();
+			valueFont = AppContext2.Instance.GetFonts().GetValueFont();
+			secondaryValueFont = AppContext2.Instance.GetFonts().GetSmallFont();
 		}
 
 		public virtual void UpdateSize(Graphics gr)

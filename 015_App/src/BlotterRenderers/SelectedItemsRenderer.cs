@@ -85,12 +85,12 @@ namespace BlotterRenderers
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			labelBrush = AppContext2.Current2().ThemeColors.Brushes.AccountItemLabelBrush;
-			valueBrush = AppContext2.Current2().ThemeColors.Brushes.AccountItemValueBrush;
-			highlightBrush = AppContext2.Current2().ThemeColors.Brushes.AccountNameBrush;
+			labelBrush = AppContext2.Instance.ThemeColors.Brushes.AccountItemLabelBrush;
+			valueBrush = AppContext2.Instance.ThemeColors.Brushes.AccountItemValueBrush;
+			highlightBrush = AppContext2.Instance.ThemeColors.Brushes.AccountNameBrush;
 			// Replaces the base secondary font so the login uses the value font.
-			secondaryValueFont = AppContext2.Current2().GetFonts().GetValueFont();
-			accountSummaryDelimiterPen = AppContext2.Current2().ThemeColors.Brushes.AccountItemSeparatorPen;
+			secondaryValueFont = AppContext2.Instance.GetFonts().GetValueFont();
+			accountSummaryDelimiterPen = AppContext2.Instance.ThemeColors.Brushes.AccountItemSeparatorPen;
 			// Width is forced to 1 because the layout adds the pen width to each separator's
 			// space.
 			accountSummaryDelimiterPen.Width = 1f;

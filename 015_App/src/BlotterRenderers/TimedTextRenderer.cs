@@ -33,9 +33,9 @@ namespace BlotterRenderers
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			labelBrush = AppContext2.Current2().ThemeColors.Brushes.ClockTownLabelBrush;
-			valueBrush = AppContext2.Current2().ThemeColors.Brushes.ClockTimeLabelBrush;
-			highlightBrush = AppContext2.Current2().ThemeColors.Brushes.ClockUtcLabelBrush;
+			labelBrush = AppContext2.Instance.ThemeColors.Brushes.ClockTownLabelBrush;
+			valueBrush = AppContext2.Instance.ThemeColors.Brushes.ClockTimeLabelBrush;
+			highlightBrush = AppContext2.Instance.ThemeColors.Brushes.ClockUtcLabelBrush;
 		}
 
 		public override void UpdateSize(Graphics gr)

@@ -213,11 +213,11 @@ namespace BlotterTabs
 		{
 			if (tabStrip != null)
 			{
-				tabStrip.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+				tabStrip.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 			}
 			if (tabContainerPanel != null)
 			{
-				tabContainerPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+				tabContainerPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 			}
 		}
 

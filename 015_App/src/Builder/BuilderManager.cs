@@ -777,7 +777,7 @@ namespace Builder
 			{
 				if (RssManagement.AppContext.Instance != null)
 					NotificationPopup.ShowNotification("Compile succeeded",
-						Core2.AppContext2.Current2().ThemeColors.GetBitmap("o_notification.48x48_icon_succeeded.png", false),
+						Core2.AppContext2.Instance.ThemeColors.GetBitmap("o_notification.48x48_icon_succeeded.png", false),
 						RssManagement.AppContext.MainWindow);
 				SetStatusText("Compiling finished sucessfully.");
 			}
@@ -790,7 +790,7 @@ namespace Builder
 					" script(s) were not compiled!";
 				if (RssManagement.AppContext.Instance != null)
 					NotificationPopup.ShowNotification(message,
-						Core2.AppContext2.Current2().ThemeColors.GetBitmap("o_notification.48x48_icon_failed.png", false),
+						Core2.AppContext2.Instance.ThemeColors.GetBitmap("o_notification.48x48_icon_failed.png", false),
 						RssManagement.AppContext.MainWindow);
 			}
 		}

@@ -581,7 +581,7 @@ namespace BuilderPanels
 			else
 			{
 				row.DefaultCellStyle.ForeColor = valueChanged && updateColor ?
-					System.Drawing.Color.Red : Core2.AppContext2.Current2().ThemeColors.Colors.ContentColor;
+					System.Drawing.Color.Red : Core2.AppContext2.Instance.ThemeColors.Colors.ContentColor;
 			}
 		}
 

@@ -438,7 +438,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_HighLightBackColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_HighLightBackColor;
             }
         }
 
@@ -446,7 +446,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_HighLightForeColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_HighLightForeColor;
             }
         }
 
@@ -454,7 +454,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_StoplineBackColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_StoplineBackColor;
             }
         }
 
@@ -462,7 +462,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_StoplineForeColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_StoplineForeColor;
             }
         }
 
@@ -470,7 +470,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_BreakpointBackColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_BreakpointBackColor;
             }
         }
 
@@ -478,7 +478,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_BreakpointForeColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_BreakpointForeColor;
             }
         }
 
@@ -2047,26 +2047,26 @@ namespace BuilderPanels
         public void ThemeChanged()
         {
             // DOCKING PANEL
-            toolBarPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            toolBarPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 
-            commentButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_commit.png", false);
-            uncommentButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_uncommit.png", false);
-            findButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_search.png", false);
-            replaceButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_replace.png", false);
-            undoButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_undo.png", false);
-            redoButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_redo.png", false);
+            commentButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_commit.png", false);
+            uncommentButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_uncommit.png", false);
+            findButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_search.png", false);
+            replaceButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_replace.png", false);
+            undoButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_undo.png", false);
+            redoButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_redo.png", false);
 
-            navigateBackButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_arrow_left.png", false);
-            navigateForwardButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_arrow_right.png", false);
+            navigateBackButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_arrow_left.png", false);
+            navigateForwardButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_arrow_right.png", false);
 
-            logButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_log.png", false);
+            logButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_log.png", false);
 
             for (int io = 0; io < separators.Count; io++)
             {
                 SeparatorLine vControl = separators[io];
 
-                vControl.Borders.SetTopColor(AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
-                vControl.Borders.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
+                vControl.Borders.SetTopColor(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
+                vControl.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
             }
 
             if (textEditor != null)
@@ -2094,11 +2094,11 @@ namespace BuilderPanels
 
                 textEditor.ApplyTheme(vSyntaxInfo != null ? vSyntaxInfo.HighlightingName : "VS-C#");
 
-                textEditor.ThemeChange(AdapterUtils.convertHTMLToColor(AppContext2.Current2().ThemeColors.Colors.scrollbackgroundColor),
-                AdapterUtils.convertHTMLToColor(AppContext2.Current2().ThemeColors.Colors.scrollThumbColor),
-                AdapterUtils.convertHTMLToColor(AppContext2.Current2().ThemeColors.Colors.scrollThumbHoverColor));
+                textEditor.ThemeChange(AdapterUtils.convertHTMLToColor(AppContext2.Instance.ThemeColors.Colors.scrollbackgroundColor),
+                AdapterUtils.convertHTMLToColor(AppContext2.Instance.ThemeColors.Colors.scrollThumbColor),
+                AdapterUtils.convertHTMLToColor(AppContext2.Instance.ThemeColors.Colors.scrollThumbHoverColor));
 
-                navBar.ApplyTheme(AppContext2.Current2().GetTheme().ToString());
+                navBar.ApplyTheme(AppContext2.Instance.GetTheme().ToString());
             }
         }
 

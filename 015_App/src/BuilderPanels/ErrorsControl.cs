@@ -105,12 +105,12 @@ namespace BuilderPanels
             if (grid != null)
             {
                 grid.ThemeChanged();
-                grid.AlternateRowBackColor = grid.HeaderBackColor = AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor;
+                grid.AlternateRowBackColor = grid.HeaderBackColor = AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor;
             }
             // The icons are fetched again on every theme change. Rows that already exist keep the
             // bitmap they were given until the next compile.
-            warningIcon = AppContext2.Current2().ThemeColors.GetBitmap("j_velnonix.notification_icon_12x12.png", false);
-            infoIcon = AppContext2.Current2().ThemeColors.GetBitmap("j_velnonix.notification_info_icon_14x14.png", false);
+            warningIcon = AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.notification_icon_12x12.png", false);
+            infoIcon = AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.notification_info_icon_14x14.png", false);
         }
 
         #endregion

@@ -80,14 +80,14 @@ namespace BuilderPanels
 
 		public override void ThemeChanged()
 		{
-			documentImage = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_file_document.png", false);
-			textImage = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_file_text.png", false);
-			settingsImage = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_file_settings.png", false);
-			scriptImage = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_file_script.png", false);
+			documentImage = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_file_document.png", false);
+			textImage = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_file_text.png", false);
+			settingsImage = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_file_settings.png", false);
+			scriptImage = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_file_script.png", false);
 			base.ThemeChanged();
 			if (treeView != null)
 			{
-				treeView.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+				treeView.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 				treeView.ThemeChanged();
 				// Forces the next periodic tick to rebuild so nodes pick up the new theme images.
 				refreshCounter = 16;

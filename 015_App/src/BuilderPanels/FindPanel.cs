@@ -127,9 +127,9 @@ namespace BuilderPanels
 			// The two lines drawn at r.Y and r.Y + 1 give the separator edge.
 			Rectangle r = new Rectangle(e.ClipRectangle.Left, buttonPanel.Top, e.ClipRectangle.Width, buttonPanel.Height+5);
 			
-			e.Graphics.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowConfirmAreaBackgroundBrush, r);
-			e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorConfirmTopPen, 0, r.Y, r.Width, r.Y);
-			e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorConfirmBottomPen, 0, r.Y + 1, r.Width, r.Y + 1);
+			e.Graphics.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.WindowConfirmAreaBackgroundBrush, r);
+			e.Graphics.DrawLine(AppContext2.Instance.ThemeColors.Brushes.WindowSeparatorConfirmTopPen, 0, r.Y, r.Width, r.Y);
+			e.Graphics.DrawLine(AppContext2.Instance.ThemeColors.Brushes.WindowSeparatorConfirmBottomPen, 0, r.Y + 1, r.Width, r.Y + 1);
 		}
 		
 		private void TabStrip_SelectedTabChanged(TabChangedEventArgs ev)
@@ -151,32 +151,32 @@ namespace BuilderPanels
 			base.ThemeChanged();
 			
 			if (this.findLabel == null) return;
-			this.topSeparatorPanel.Borders.BottomColor = this.replaceSeparatorPanel.Borders.BottomColor = this.bottomSeparatorPanel.Borders.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
+			this.topSeparatorPanel.Borders.BottomColor = this.replaceSeparatorPanel.Borders.BottomColor = this.bottomSeparatorPanel.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
 			Color topColor;
-			this.bottomSeparatorPanel.Borders.SetTopColor(topColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
+			this.bottomSeparatorPanel.Borders.SetTopColor(topColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
 			this.replaceSeparatorPanel.Borders.SetTopColor(topColor);
 			this.topSeparatorPanel.Borders.SetTopColor(topColor);
 			buttonPanel.BackColor = Color.Transparent;
-			buttonPanel.Borders.SetTopColor(AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmTopColor);
-			buttonPanel.Borders.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+			buttonPanel.Borders.SetTopColor(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor);
+			buttonPanel.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 			tabStrip.ThemeChanged();
-			tabStrip.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-			this.mainBorderedPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-			this.findLabel.ForeColor = this.lookInLabel.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			this.findWhatPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-			this.findComboBox.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			this.replaceLabel.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			this.replacePanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-			this.replaceComboBox.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			this.lookInPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-			this.lookInPanel.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			this.lookInComboBox.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			this.lookInLabel.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			this.searchUpCheckBox.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			this.wholeWordCheckBox.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			this.matchCaseCheckBox.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			this.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-			this.optionsGroupBox.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+			tabStrip.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			this.mainBorderedPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			this.findLabel.ForeColor = this.lookInLabel.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			this.findWhatPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			this.findComboBox.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			this.replaceLabel.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			this.replacePanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			this.replaceComboBox.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			this.lookInPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			this.lookInPanel.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			this.lookInComboBox.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			this.lookInLabel.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			this.searchUpCheckBox.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			this.wholeWordCheckBox.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			this.matchCaseCheckBox.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			this.optionsGroupBox.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 		}
 		
 		protected override void OnShown(System.EventArgs e)

@@ -534,7 +534,7 @@ namespace BuilderPanels
                 alternateRow = !alternateRow;
             }
 
-            row.BackColor = (alternateRow ? Color.Empty : Core2.AppContext2.Current2().ThemeColors.Colors.TableAlternativeRowBackColor);
+            row.BackColor = (alternateRow ? Color.Empty : Core2.AppContext2.Instance.ThemeColors.Colors.TableAlternativeRowBackColor);
             walkForwardTable.RequestRepaint();
         }
 
@@ -771,7 +771,7 @@ namespace BuilderPanels
             try
             {
                 walkForwardTable.SortRowsAsync(null);
-                Color tableAlternativeRowBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableAlternativeRowBackColor;
+                Color tableAlternativeRowBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableAlternativeRowBackColor;
                 for (int i = 0; i < walkForwardTable.Rows.Count; i++)
                 {
                     TableRow row = walkForwardTable.Rows[i];
@@ -968,9 +968,9 @@ namespace BuilderPanels
 
         public void ThemeChanged()
         {
-            removeImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-            removeHoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
-            chartTopPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            removeImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+            removeHoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+            chartTopPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             if (variablesTable != null)
             {
                 variablesTable.ThemeChanged();

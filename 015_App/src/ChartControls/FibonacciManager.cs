@@ -251,8 +251,8 @@ namespace ChartControls
             tColumn = new CellStyle();
             // Column 2 is a button cell; clicking it removes the row through OnButtonClicked.
             tColumn.Kind = 174;
-            tColumn.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-            tColumn.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+            tColumn.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+            tColumn.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
             row.Cells[2, true].Style = tColumn;
             row.Cells[2, true].IsEnabled = false;
             #endregion
@@ -362,7 +362,7 @@ namespace ChartControls
         public void ThemeChanged()
         {
             quickTable.ThemeChanged();
-            addNewLevelButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
+            addNewLevelButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
         }
 
         public void Localize()

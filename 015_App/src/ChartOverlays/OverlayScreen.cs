@@ -58,13 +58,13 @@ namespace ChartOverlays
 
             Icon = Localizer.GetIcon("resources.Panels.chartPanel.ico");
 
-            barsBodyColor.Value = (new ColorPair(AppContext2.Current2().ThemeColors.Colors.Chart_BarsUpColor, AppContext2.Current2().ThemeColors.Colors.Chart_BarsDownColor));
-            barsBorderColor.Value = (new ColorPair(AppContext2.Current2().ThemeColors.Colors.Chart_BarsUpBorderColor, AppContext2.Current2().ThemeColors.Colors.Chart_BarsDownBorderColor));
-            wickColor.Value = (new ColorPair(AppContext2.Current2().ThemeColors.Colors.Chart_WickUpBorderColor, AppContext2.Current2().ThemeColors.Colors.Chart_WickDownBorderColor));
-            barsHiLowColor.SelectedColor = AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor;
-            solidPriceColor.SelectedColor = AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor;
-            dojiColor.SelectedColor = AppContext2.Current2().ThemeColors.Colors.Chart_BarsHiLowColor;
-            histogramLineColor.SelectedColor = AppContext2.Current2().ThemeColors.Colors.Chart_BarsForestColor;
+            barsBodyColor.Value = (new ColorPair(AppContext2.Instance.ThemeColors.Colors.Chart_BarsUpColor, AppContext2.Instance.ThemeColors.Colors.Chart_BarsDownColor));
+            barsBorderColor.Value = (new ColorPair(AppContext2.Instance.ThemeColors.Colors.Chart_BarsUpBorderColor, AppContext2.Instance.ThemeColors.Colors.Chart_BarsDownBorderColor));
+            wickColor.Value = (new ColorPair(AppContext2.Instance.ThemeColors.Colors.Chart_WickUpBorderColor, AppContext2.Instance.ThemeColors.Colors.Chart_WickDownBorderColor));
+            barsHiLowColor.SelectedColor = AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor;
+            solidPriceColor.SelectedColor = AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor;
+            dojiColor.SelectedColor = AppContext2.Instance.ThemeColors.Colors.Chart_BarsHiLowColor;
+            histogramLineColor.SelectedColor = AppContext2.Instance.ThemeColors.Colors.Chart_BarsForestColor;
 
             LoadSourceTypes(cw);
 

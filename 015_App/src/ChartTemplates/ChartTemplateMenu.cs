@@ -268,7 +268,7 @@ namespace ChartTemplates
             var removeTemplateTooltip = Charting.Localization2.Translate("chart.TemplateList.RemoveTemplate.Tooltip");
 
             createTemplateItem.Text = Charting.Localization2.Translate("chart.TemplateList.CreateTemplate");
-            createTemplateItem.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.icon_create_template.png", false);
+            createTemplateItem.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.icon_create_template.png", false);
             createTemplateItem.ToolTipText = Charting.Localization2.Translate("chart.TemplateList.CreateTemplate.Tooltip");
             foreach (TemplateDescription templateDescription in TemplateStore.Instance.Templates)
             {

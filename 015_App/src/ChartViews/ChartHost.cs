@@ -30,7 +30,7 @@ namespace ChartViews
             if (Parent != null)
             {
                 BackColor = Parent.BackColor;
-                ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
+                ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
             }
             Renderer.NeedsRedraw = true;
         }

@@ -25,7 +25,7 @@ namespace Core2
         /// <summary>The active theme's bitmap for the calling thread (OrderEntry2/AdvancedColorButton.cs).</summary>
         public Image GetImage(App.Runtime.ScaleMode thread)
         {
-            return AppContext2.Current2().ThemeColors.GetBitmap(path, thread);
+            return AppContext2.Instance.ThemeColors.GetBitmap(path, thread);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Docking2
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            var brushes = AppContext2.Current2().ThemeColors.Brushes;
+            var brushes = AppContext2.Instance.ThemeColors.Brushes;
             e.Graphics.FillRectangle(brushes.DockedTabBrush, ClientRectangle);
             LayoutTabs();
             foreach (Tab tab in Tabs)

@@ -159,7 +159,7 @@ namespace ExchangeControls
     /// </summary>
     public void ThemeChanged()
     {
-      com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+      com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
       this.defaultForeBrush = BrushFactory.CreateSolidBrush(colors.NotificationCarouselItem_Default_ForegroundColor);
       this.selectedForeBrush = BrushFactory.CreateSolidBrush(colors.NotificationCarouselItem_Selected_ForegroundColor);
       this.selectedBackBrush = BrushFactory.CreateSolidBrush(colors.NotificationCarouselItem_Selected_BackgroundColor);

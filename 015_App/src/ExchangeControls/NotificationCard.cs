@@ -152,7 +152,7 @@ namespace ExchangeControls
 
         public void ThemeChanged()
         {
-            var colors = AppContext2.Current2().ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             unreadTextBrush = BrushFactory.CreateSolidBrush(colors.NotificationCard_TextUnreaded_ForegroundColor);
             readTextBrush = BrushFactory.CreateSolidBrush(colors.NotificationCard_TextReaded_ForegroundColor);
             titleBrush = BrushFactory.CreateSolidBrush(colors.NotificationCard_TextTitle_ForegroundColor);
@@ -160,14 +160,14 @@ namespace ExchangeControls
             separatorPen = BrushFactory.CreatePen(colors.NotificationCard_BorderColor, 1f);
             selectedPen = BrushFactory.CreatePen(colors.NotificationCard_SelectedBorderColor, 1f);
             hoveredPen = BrushFactory.CreatePen(colors.NotificationCard_HoveredBorderColor, 1f);
-            arrowRightImage = AppContext2.Current2().ThemeColors.GetBitmap("notifications.icon_arrow_right_hover.png");
-            arrowLeftImage = AppContext2.Current2().ThemeColors.GetBitmap("notifications.icon_arrow_left_hover.png");
+            arrowRightImage = AppContext2.Instance.ThemeColors.GetBitmap("notifications.icon_arrow_right_hover.png");
+            arrowLeftImage = AppContext2.Instance.ThemeColors.GetBitmap("notifications.icon_arrow_left_hover.png");
         }
 
         public void Localize()
         {
-            titleFont = AppContext2.Current2().GetFonts().NotificationPTitle();
-            mainFont = AppContext2.Current2().GetFonts().NotificationPMain();
+            titleFont = AppContext2.Instance.GetFonts().NotificationPTitle();
+            mainFont = AppContext2.Instance.GetFonts().NotificationPMain();
         }
 
         /// <summary>

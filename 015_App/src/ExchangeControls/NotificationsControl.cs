@@ -153,7 +153,7 @@ namespace ExchangeControls
 
         public void ThemeChanged()
         {
-            var colors = AppContext2.Current2().ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             BackColor = listPanel.BackColor = productStrip.BackColor = cardsPanel.BackColor = messageView.BackColor = colors.AlertsManagerPanel_BackColor;
             ForeColor = messageView.ForeColor = colors.AdvancedTabStrip_ForeColor;
             Font = messageView.Font = App.Runtime.ThemeManager.Instance.ThemeState.DefaultFont;
@@ -177,7 +177,7 @@ namespace ExchangeControls
             }
         }
 
-        private static Color UnreadColor => AppContext2.Current2().ThemeColors.Colors.NotificationCard_DateTimeUnreaded_ForegroundColor;
+        private static Color UnreadColor => AppContext2.Instance.ThemeColors.Colors.NotificationCard_DateTimeUnreaded_ForegroundColor;
 
         private void AddProduct(NotificationInfo info)
         {

@@ -183,7 +183,7 @@ namespace GradationScale
                 var verticalGradientRect = new Rectangle(intervalRect.X, intervalRect.Y, intervalRect.Width, intervalRect.Height / 2);
                 var horisontalGradientRect = new Rectangle(intervalRect.X, intervalRect.Y, intervalRect.Width / 3, intervalRect.Height);
 
-                var baseClr = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+                var baseClr = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
                 var highlightColor = Color.FromArgb(100, baseClr);
                 using (var brush = new LinearGradientBrush(verticalGradientRect, highlightColor, Color.Transparent, LinearGradientMode.Vertical))
                 {
@@ -272,7 +272,7 @@ namespace GradationScale
         public void RefreshStyle()
         {
             buffer.ThemeChanged();
-            textFont = AppContext2.Current2().GetFonts().GetFont();
+            textFont = AppContext2.Instance.GetFonts().GetFont();
             textBrush = new SolidBrush(settings.SymbolLevelFontColor);
             buffer.Invalidate = true;
         }
@@ -287,7 +287,7 @@ namespace GradationScale
         {
             // The inactive color is read before RefreshStyle so that the repaint it requests
             // already uses the new theme.
-            intervalInactiveColor = AppContext2.Current2().ThemeColors.Colors.HeatmapGradationScale_IntervalInactiveColor;
+            intervalInactiveColor = AppContext2.Instance.ThemeColors.Colors.HeatmapGradationScale_IntervalInactiveColor;
             RefreshStyle();
         }
 

@@ -39,7 +39,7 @@ namespace GradationScale
         
         public void ThemeChanged()
         {
-            this.BackColor = AppContext2.Current2().ThemeColors.Colors.NavigationControl_BackColor;
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.NavigationControl_BackColor;
         }
         
         public void SetRootItem(object data)

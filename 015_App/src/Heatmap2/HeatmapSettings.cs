@@ -364,14 +364,14 @@ namespace Heatmap2
     /// </summary>
     public void ThemeChanged()
     {
-      this.SectorLevelBackgroundColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSectorLevelBackgroundColor;
-      this.SectorLevelFontColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSectorLevelFontColor;
-      this.IndustryLevelBackgroundColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelIndustryLevelBackgroundColor;
-      this.IndustryLevelFontColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelIndustryLevelFontColor;
-      this.SymbolLevelFontColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSymbolLevelFontColor;
-      this.MinColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSymbolDecreaseColor;
-      this.MidColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSymbolMidColor;
-      this.MaxColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSymbolIncreaseColor;
+      this.SectorLevelBackgroundColor = AppContext2.Instance.ThemeColors.Colors.HeatmapPanelSectorLevelBackgroundColor;
+      this.SectorLevelFontColor = AppContext2.Instance.ThemeColors.Colors.HeatmapPanelSectorLevelFontColor;
+      this.IndustryLevelBackgroundColor = AppContext2.Instance.ThemeColors.Colors.HeatmapPanelIndustryLevelBackgroundColor;
+      this.IndustryLevelFontColor = AppContext2.Instance.ThemeColors.Colors.HeatmapPanelIndustryLevelFontColor;
+      this.SymbolLevelFontColor = AppContext2.Instance.ThemeColors.Colors.HeatmapPanelSymbolLevelFontColor;
+      this.MinColor = AppContext2.Instance.ThemeColors.Colors.HeatmapPanelSymbolDecreaseColor;
+      this.MidColor = AppContext2.Instance.ThemeColors.Colors.HeatmapPanelSymbolMidColor;
+      this.MaxColor = AppContext2.Instance.ThemeColors.Colors.HeatmapPanelSymbolIncreaseColor;
     }
   }
 }

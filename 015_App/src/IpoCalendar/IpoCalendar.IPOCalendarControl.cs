@@ -379,8 +379,8 @@ namespace IpoCalendar
             {
                 if (i == columnIndex)
                 {
-                    _weekQuickTable.tableColumns[i].BackColor = AppContext2.Current2().ThemeColors.Colors.TableTotalForeColor;
-                    _weekQuickTable.tableColumns[i].SeparatorColor = AppContext2.Current2().ThemeColors.Colors.TableSelectionBackColor;
+                    _weekQuickTable.tableColumns[i].BackColor = AppContext2.Instance.ThemeColors.Colors.TableTotalForeColor;
+                    _weekQuickTable.tableColumns[i].SeparatorColor = AppContext2.Instance.ThemeColors.Colors.TableSelectionBackColor;
                 }
                 else
                 {
@@ -542,14 +542,14 @@ namespace IpoCalendar
         public void ThemeChanged()
         {
             // Brushes are recreated on each theme change, and the previous ones are not disposed.
-            _ipoInfoTooltipBackBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.IPOCalendarPanel_InfoWindowBackgroundColor);
-            _ipoInfoTooltipHeadBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.TableHeaderForeColor);
-            _ipoInfoTooltipTextBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.TableForeColor);
+            _ipoInfoTooltipBackBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.IPOCalendarPanel_InfoWindowBackgroundColor);
+            _ipoInfoTooltipHeadBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TableHeaderForeColor);
+            _ipoInfoTooltipTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TableForeColor);
 
-            tabStripPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.AppWindow_BackgroundColor;
+            tabStripPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.AppWindow_BackgroundColor;
 
             _calendarTypeTabStrip.ThemeChanged();
-            _calendarTypeTabStrip.TabItemsBackgroundColor = AppContext2.Current2().ThemeColors.Colors.AppWindow_BackgroundColor;
+            _calendarTypeTabStrip.TabItemsBackgroundColor = AppContext2.Instance.ThemeColors.Colors.AppWindow_BackgroundColor;
 
             _monthCalendar.ThemeChanged();
 
@@ -561,7 +561,7 @@ namespace IpoCalendar
 
         public void Localize()
         {
-            _ipoTextFont = AppContext2.Current2().GetFonts().GetFont();
+            _ipoTextFont = AppContext2.Instance.GetFonts().GetFont();
             _placeholderMessage = Charting.Localization2.Translate("general.WaitingForData");
             _noResultsMessage = Charting.Localization2.Translate("general.NoResultsForSearchCriteria");
 

@@ -46,8 +46,8 @@ namespace LiveStreams
 
         private static void InitializeLiveRelatedBitmaps()
         {
-            _streamLiveBitmap = AppContext2.Current2().ThemeColors.GetBitmap("livestreams.liveStream_active.png", false);
-            _streamWillBeLiveBitmap = AppContext2.Current2().ThemeColors.GetBitmap("livestreams.liveStream_upcoming.png", false);
+            _streamLiveBitmap = AppContext2.Instance.ThemeColors.GetBitmap("livestreams.liveStream_active.png", false);
+            _streamWillBeLiveBitmap = AppContext2.Instance.ThemeColors.GetBitmap("livestreams.liveStream_upcoming.png", false);
         }
         internal static void LoadLiveNowText()
         {
@@ -57,7 +57,7 @@ namespace LiveStreams
         {
             // The handler is registered before the first load, so the bitmaps follow later
             // resource changes too.
-            AppContext2.Current2().AddThemeChangedHandler(new App.Runtime.RefreshCallback(InitializeLiveRelatedBitmaps));
+            AppContext2.Instance.AddThemeChangedHandler(new App.Runtime.RefreshCallback(InitializeLiveRelatedBitmaps));
             InitializeLiveRelatedBitmaps();
         }
 
@@ -101,7 +101,7 @@ namespace LiveStreams
         protected override void OnMouseEnter(EventArgs e)
         {
             base.OnMouseEnter(e);
-            _mainPanel.SetBorders(AppContext2.Current2().ThemeColors.Colors.Window_BorderFocused, Color.Empty);
+            _mainPanel.SetBorders(AppContext2.Instance.ThemeColors.Colors.Window_BorderFocused, Color.Empty);
             // The argument true also repaints the child controls, so the border change shows over
             // them.
             Invalidate(true);
@@ -127,11 +127,11 @@ namespace LiveStreams
         }
         public void ThemeChanged()
         {
-            var tradingFontsManager = AppContext2.Current2().GetFonts();
+            var tradingFontsManager = AppContext2.Instance.GetFonts();
             _startTimeLabel.Font = tradingFontsManager.StreamStartTimeFont();
             _titleLabel.Font = tradingFontsManager.StreamTitleFont();
             _channelNameLabel.Font = tradingFontsManager.StreamStartTimeFont();
-            var themeColors = AppContext2.Current2().ThemeColors.Colors;
+            var themeColors = AppContext2.Instance.ThemeColors.Colors;
             _startTimeLabel.CustomForeColor = themeColors.LiveStream_StartTimeForegroundColor;
             _titleLabel.CustomForeColor = themeColors.LiveStream_TitleForegroundColor;
             _channelNameLabel.CustomForeColor = themeColors.LiveStream_ChannelNameForegroundColor;

@@ -420,7 +420,7 @@ namespace LiveStreams
         {
             base.ThemeChanged();
 
-            var theme = AppContext2.Current2().ThemeColors;
+            var theme = AppContext2.Instance.ThemeColors;
             var colors = theme.Colors;
 
             mainPanel.SetBorderColor(colors.Window_BorderFocused, Color.Empty);
@@ -436,9 +436,9 @@ namespace LiveStreams
             base.Localize();
 
             loadingDataLabel.Text = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.LoadingData");
-            loadingDataLabel.Font = AppContext2.Current2().GetFonts().GetSemiboldFont();
+            loadingDataLabel.Font = AppContext2.Instance.GetFonts().GetSemiboldFont();
             noDataPictureBox.Text = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.NoData");
-            noDataPictureBox.Font = AppContext2.Current2().GetFonts().GetSemiboldFont();
+            noDataPictureBox.Font = AppContext2.Instance.GetFonts().GetSemiboldFont();
 
             LiveStreamCard.LoadLiveNowText();
         }

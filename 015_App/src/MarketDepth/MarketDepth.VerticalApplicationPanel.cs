@@ -35,7 +35,7 @@ namespace MarketDepth
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            var themeColors = Core2.AppContext2.Current2().ThemeColors.Colors;
+            var themeColors = Core2.AppContext2.Instance.ThemeColors.Colors;
             if (this.ActiveTable != null)
             {
                 this.ActiveTable.tableColumns[0].ForeColor = themeColors.TableVerticalNameForegroundColor;

@@ -57,7 +57,7 @@ namespace OptimizerCharts
 
         public void ThemeChanged()
         {
-            var colors = Core2.AppContext2.Current2()?.ThemeColors?.Colors;
+            var colors = Core2.AppContext2.Instance?.ThemeColors?.Colors;
             if (colors != null)
             {
                 BackColor = colors.Window_BackgroundColor;

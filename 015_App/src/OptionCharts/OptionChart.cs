@@ -224,7 +224,7 @@ namespace OptionCharts
 		/// <summary>The main and asset lines take the theme's analyzer P/L colours (where the theme has them).</summary>
 		public override void ThemeChanged()
 		{
-			var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
+			var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
 			if (!colors.OptionMasterAnalyzerPnLColor.IsEmpty)
 			{
 				plot.ColorStyleWidth = new PenSettings(colors.OptionMasterAnalyzerPnLColor, plot.ColorStyleWidth.Style, plot.ColorStyleWidth.Width);

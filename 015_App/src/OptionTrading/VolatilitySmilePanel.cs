@@ -121,7 +121,7 @@ namespace OptionTrading
 
 		public void ApplyTheme()
 		{
-			var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
+			var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
 			BackColor = colors.Window_BackgroundColor;
 			ForeColor = colors.AdvancedTabStrip_ForeColor;
 			callColor = colors.QuickTable_Side_BuyColor;

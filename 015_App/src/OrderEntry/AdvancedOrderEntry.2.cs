@@ -94,7 +94,7 @@ namespace OrderEntry
             // Silent mode is set before the quantity style and other inputs are wired, which keeps
             // setup from raising order-state notifications.
             this.OrderEntryState.SetSilentMode(true);
-            this.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
+            this.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
             this.UpdateQuantityStyle(DefaultValueUpdate.None, false);
             this.lotsInput.IsQuantityEnabled = true;
             this.lotsInput.IsCalculatorEnabled = false;

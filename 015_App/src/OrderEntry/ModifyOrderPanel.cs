@@ -237,11 +237,11 @@ namespace OrderEntry
 
 			if (orderPosition.GetSide() == 10000)
 			{
-				orderTypeLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.BuyColor;
+				orderTypeLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.BuyColor;
 			}
 			else if (orderPosition.GetSide() == 10001)
 			{
-				orderTypeLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.SellColor;
+				orderTypeLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.SellColor;
 			}
 			
 			leverageLabel.Text = (orderPosition.GetLeverage().HasValue)?
@@ -323,11 +323,11 @@ namespace OrderEntry
 			// colour rule.
 			if ((orderPosition is IPosition ? orderPosition.GetSide() == 10000 ? 10001 : 10000 : orderPosition.GetSide()) == 10001)
 			{
-				marketPriceValue.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.BuyColor;
+				marketPriceValue.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.BuyColor;
 			}
 			else
 			{
-				marketPriceValue.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.SellColor;
+				marketPriceValue.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.SellColor;
 			}
 		}
 		
@@ -973,46 +973,46 @@ namespace OrderEntry
 		
 		public virtual void ThemeChanged()
 		{			
-			BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+			BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 			
-			marketPriceValue.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			orderNumberValue.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			orderNumberValue.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			orderAmountValue.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			orderAmountValue.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			productTypeLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			productTypeLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
+			marketPriceValue.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			orderNumberValue.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			orderNumberValue.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			orderAmountValue.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			orderAmountValue.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			productTypeLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			productTypeLabel.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
 			
-			productTypeLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			productTypeLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+			productTypeLabelLbl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			productTypeLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
 			
 			if (orderPosition != null)
 			{
 				if (orderPosition.GetSide() == 10000)
 				{
-					orderTypeLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.BuyColor;
+					orderTypeLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.BuyColor;
 				}
 				else if (orderPosition.GetSide() == 10001)
 				{
-					orderTypeLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.SellColor;
+					orderTypeLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.SellColor;
 				}
 			}
 			
-			orderTypeLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			instrumentLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			instrumentLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			routeNameLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			routeNameLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			orderNumberValue.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			orderNumberLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			instrumentLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			instrumentLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			routeNameLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			routeNameLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			orderTypeLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			orderTypeLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			leverageLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			leverageLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+			orderTypeLabel.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			instrumentLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			instrumentLabel.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			routeNameLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			routeNameLabel.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			orderNumberValue.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			orderNumberLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			instrumentLabelLbl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			instrumentLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			routeNameLabelLbl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			routeNameLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			orderTypeLabelLbl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			orderTypeLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			leverageLabelLbl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			leverageLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
 			
 			if (_slTpPanel != null)
 			{
@@ -1028,7 +1028,7 @@ namespace OrderEntry
 			if(careCommentTextBox.Text.Length == 0)
 			{
 				careCommentTextBox.SetTextBoxState(AdvancedTextBoxState.Error, null, false);
-				ErrorTipManager.SetError(careCommentTextBox, AppContext2.Current2().GetString("screen.error.title"), Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
+				ErrorTipManager.SetError(careCommentTextBox, AppContext2.Instance.GetString("screen.error.title"), Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
 			}
 			else
 			{

@@ -478,19 +478,19 @@ namespace OrderEntry
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            mainGroupBox.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            mainGroupBox.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 
             lotsInput.ThemeChanged();
             disclosedQtyNumeric.ThemeChanged();
 
-            orderTypeValueLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-            orderTypeValueLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-            orderTypeLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            orderTypeValueLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            overnightPictureBox.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+            orderTypeValueLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+            orderTypeValueLabel.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+            orderTypeLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            orderTypeValueLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            overnightPictureBox.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
 
-            overnightPictureBox.Image = (Image)AppContext2.Current2().ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", false);
-            setMarketPriceButton.Image = (Image)AppContext2.Current2().ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
+            overnightPictureBox.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", false);
+            setMarketPriceButton.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
 
             if (advancedControlsPanel != null)
             {
@@ -606,7 +606,7 @@ namespace OrderEntry
             // price, otherwise below the order number.
             int drawTo = (Position.GetTriggerPrice().HasValue ? orderNumberValue.Bottom : orderNumberValue.Bottom) + 7;
             int drawFrom = Width;
-            g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowInfoAreaBrush, 0, 0, drawFrom, drawTo);
+            g.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.WindowInfoAreaBrush, 0, 0, drawFrom, drawTo);
         }
 
         private void LotsInput_ValueChanged(object sender, EventArgs e)

@@ -271,19 +271,19 @@ namespace OrderEntry
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            var color = AppContext2.Current2().ThemeColors.Colors;
+            var color = AppContext2.Instance.ThemeColors.Colors;
             this.mainGroupBox.BackColor = color.Window_BackgroundColor;
             this.openPrice.CustomForeColor = color.ContentColor;
             this.created.CustomForeColor = color.ContentColor;
 
-            this.commentLabelPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.valuePanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.slLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.sl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.openPriceLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.openPrice.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.createdLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.created.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+            this.commentLabelPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.valuePanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.slLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.sl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.openPriceLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.openPrice.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.createdLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.created.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
             if (advancedControlsPanel != null)
             {
                 // Only child controls that implement ISLTPPanel are re-themed here; other children
@@ -449,7 +449,7 @@ namespace OrderEntry
             // label must stay the lowest row.
             int height = createdLabel.Bottom + 7;
             int width = this.Width;
-            g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.txtBrush(), 0, 0, width, height);
+            g.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.txtBrush(), 0, 0, width, height);
         }
     }
 }

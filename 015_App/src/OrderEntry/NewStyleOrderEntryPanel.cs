@@ -1280,7 +1280,7 @@ namespace OrderEntry
          cancelBidsButton.TabStop = false;
          this.Controls.Add(cancelBidsButton);
 
-         closePositionsButton.Font = reversePositionsButton.Font = cancelAllButton.Font = cancelAsksButton.Font = cancelBidsButton.Font = AppContext2.Current2().GetFonts().GetRegularFont();
+         closePositionsButton.Font = reversePositionsButton.Font = cancelAllButton.Font = cancelAsksButton.Font = cancelBidsButton.Font = AppContext2.Instance.GetFonts().GetRegularFont();
       }
       
       public override void Reinitilize()

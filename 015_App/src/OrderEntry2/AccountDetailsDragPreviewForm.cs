@@ -59,10 +59,10 @@ namespace OrderEntry2
 
 		public void ThemeChanged()
 		{
-			CurrentFont = AppContext2.Current2().GetFonts().GetDefaultFont();
-			BackColor = AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidgetDragWindow_BackgroundColor;
-			borderColor = AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidgetDragWindow_BorderColor;
-			ForeColor = AppContext2.Current2().ThemeColors.Colors.TextBox_ForeGround_Color;
+			CurrentFont = AppContext2.Instance.GetFonts().GetDefaultFont();
+			BackColor = AppContext2.Instance.ThemeColors.Colors.AccountDetailsWidgetDragWindow_BackgroundColor;
+			borderColor = AppContext2.Instance.ThemeColors.Colors.AccountDetailsWidgetDragWindow_BorderColor;
+			ForeColor = AppContext2.Instance.ThemeColors.Colors.TextBox_ForeGround_Color;
 			Invalidate();
 		}
 

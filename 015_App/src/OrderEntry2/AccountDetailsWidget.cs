@@ -826,7 +826,7 @@ namespace OrderEntry2 {
                 return;
             }
 
-            var font = Core2.AppContext2.Current2().GetFonts().GetCompactFont();
+            var font = Core2.AppContext2.Instance.GetFonts().GetCompactFont();
             {
                 var brush = accountBrush; {
                     gr.DrawString(text, font, brush, tileValueRect, compactFormat);
@@ -1079,7 +1079,7 @@ namespace OrderEntry2 {
         #region ThemeManager/Language
 
         public void ThemeChanged() {
-            var theme = Core2.AppContext2.Current2().ThemeColors;
+            var theme = Core2.AppContext2.Instance.ThemeColors;
             var colors = theme.Colors;
             // 255 * 24 / 100 = 61 in integer math, which is about 24% opacity for the account type
             // fills.
@@ -1119,8 +1119,8 @@ namespace OrderEntry2 {
         }
 
         public void Localize() {
-            Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
-            badgeFont = Core2.AppContext2.Current2().GetFonts().GetBadgeFont();
+            Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+            badgeFont = Core2.AppContext2.Instance.GetFonts().GetBadgeFont();
             headerText = Charting.Localization2.Translate("accountDetailsWidget.DropdownButton").ToUpperInvariant();
             panel?.Localize();
             leftItem?.Localize();

@@ -38,20 +38,20 @@ namespace OrderEntry2
         {
             // The System.Drawing font is turned into WPF label properties. Only size, family name
             // and bold are carried over, so italic and underline are dropped.
-            CurrentFont = AppContext2.Current2().GetFonts().GetDefaultFont();
+            CurrentFont = AppContext2.Instance.GetFonts().GetDefaultFont();
             descriptionLabel.FontSize = CurrentFont.Size;
             descriptionLabel.FontFamily = new System.Windows.Media.FontFamily(CurrentFont.FontFamily.Name);
             descriptionLabel.FontWeight = CurrentFont.Bold ? FontWeights.Bold : FontWeights.Regular;
 
-            var descriptionWindowBackroundColor = global::Drawing.ColorExtensions.ToMediaColor(AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidgetDragWindow_BackgroundColor);
+            var descriptionWindowBackroundColor = global::Drawing.ColorExtensions.ToMediaColor(AppContext2.Instance.ThemeColors.Colors.AccountDetailsWidgetDragWindow_BackgroundColor);
 
-            var descriptionWindowBorderColor = global::Drawing.ColorExtensions.ToMediaColor(AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidgetDragWindow_BorderColor);
+            var descriptionWindowBorderColor = global::Drawing.ColorExtensions.ToMediaColor(AppContext2.Instance.ThemeColors.Colors.AccountDetailsWidgetDragWindow_BorderColor);
             this.Background = new SolidColorBrush(descriptionWindowBackroundColor);
             frameBorder.BorderBrush = new SolidColorBrush(descriptionWindowBorderColor);
 
             // This mutates the shared brush created in the constructor, so the label's Foreground
             // reference stays the same.
-            foregroundBrush.Color = global::Drawing.ColorExtensions.ToMediaColor(AppContext2.Current2().ThemeColors.Colors.TextBox_ForeGround_Color);
+            foregroundBrush.Color = global::Drawing.ColorExtensions.ToMediaColor(AppContext2.Instance.ThemeColors.Colors.TextBox_ForeGround_Color);
         }
 
 

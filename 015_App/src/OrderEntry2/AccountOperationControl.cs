@@ -155,10 +155,10 @@ namespace OrderEntry2
             if (this.table != null) {
                 this.table.ThemeChanged();
             }
-            this.approveImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_apply_default.png", false);
-            this.approveHoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_apply_hover.png", false);
-            this.declineImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-            this.declineHoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+            this.approveImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_apply_default.png", false);
+            this.approveHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_apply_hover.png", false);
+            this.declineImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+            this.declineHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
         }
 
         /// <summary>

@@ -50,25 +50,25 @@ namespace OrderEntry2
                 switch (value)
                 {
                     case AdvancedMessageBoxIcon.Question:
-                        _informationImagePictureBox.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_question.png", false);
+                        _informationImagePictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_question.png", false);
                         break;
                     case AdvancedMessageBoxIcon.Warning:
-                        _informationImagePictureBox.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
+                        _informationImagePictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
                         break;
                     case AdvancedMessageBoxIcon.Error:
-                        _informationImagePictureBox.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_error.png", false);
+                        _informationImagePictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_error.png", false);
                         break;
                     case AdvancedMessageBoxIcon.AlertLow:
-                        _informationImagePictureBox.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.icon_alert_low.png", false);
+                        _informationImagePictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.icon_alert_low.png", false);
                         break;
                     case AdvancedMessageBoxIcon.AlertMedium:
-                        _informationImagePictureBox.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.icon_alert_medium.png", false);
+                        _informationImagePictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.icon_alert_medium.png", false);
                         break;
                     case AdvancedMessageBoxIcon.AlertHigh:
-                        _informationImagePictureBox.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.icon_alert_high.png", false);
+                        _informationImagePictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.icon_alert_high.png", false);
                         break;
                     default:
-                        _informationImagePictureBox.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", BitmapOption.None);
+                        _informationImagePictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", BitmapOption.None);
                         break;
                 }
 
@@ -360,18 +360,18 @@ namespace OrderEntry2
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            _additionalWarningLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
-            _additionalErrorLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
-            _additionalErrorsPictureBox.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
-            BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            _textLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-            _textLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
+            _additionalWarningLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
+            _additionalErrorLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
+            _additionalErrorsPictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            _textLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+            _textLabel.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
             _bottomPanel.BackColor = _informationPanel.BackColor = Color.Transparent;
-            _textLabel.Font = AppContext2.Current2().GetFonts().GetContentFont();
-            _linkLabel.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-            _linkLabel.LinkColor = AppContext2.Current2().ThemeColors.Colors.LinkColor;
+            _textLabel.Font = AppContext2.Instance.GetFonts().GetContentFont();
+            _linkLabel.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+            _linkLabel.LinkColor = AppContext2.Instance.ThemeColors.Colors.LinkColor;
 
-            _linkLabel.Font = AppContext2.Current2().GetFonts().GetContentFont();
+            _linkLabel.Font = AppContext2.Instance.GetFonts().GetContentFont();
             _linkLabel.ResetActiveLinkColor();
         }
 

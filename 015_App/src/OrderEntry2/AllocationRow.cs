@@ -261,7 +261,7 @@ namespace OrderEntry2
 			// Brushes are created once here and again on every ThemeChanged, replacing the static
 			// instances.
 			CreateBrushes();
-			entitlementProductTitleBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.StatusBar_EntitlementProduct_DealTicket_NormalTitleBrush);
+			entitlementProductTitleBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.StatusBar_EntitlementProduct_DealTicket_NormalTitleBrush);
 			// Viewer mode uses a shorter bar with less padding: 21 px high with padding 1, instead
 			// of 32 and 10.
 			panelHeight = Utils.IsLiteMode ? 21 : 32;
@@ -360,7 +360,7 @@ namespace OrderEntry2
 			ContextMenuStrip.Renderer = MenuRenderer.Current2();
 			ContextMenuStrip.Opening += m_contextMenuStrip_Opening;
 			
-			Font = new Font(AppContext2.Current2().GetFonts().GetDefaultFont().FontFamily, 12f, GraphicsUnit.Pixel);
+			Font = new Font(AppContext2.Instance.GetFonts().GetDefaultFont().FontFamily, 12f, GraphicsUnit.Pixel);
 
 			Guid = GuidFactory.NewGuid();
 
@@ -391,7 +391,7 @@ namespace OrderEntry2
 				panels.Add(tradingIdeasPanel);
 				refreshablePanels.Add(tradingIdeasPanel);
 			}
-			AppContext2.Current2().GetTimer().Tick += NewStatusBar_Tick;
+			AppContext2.Instance.GetTimer().Tick += NewStatusBar_Tick;
 
 
 			RefreshPanelTexts();
@@ -436,7 +436,7 @@ namespace OrderEntry2
 		}
 		private static void CreateBrushes()
 		{
-			var colors = AppContext2.Current2().ThemeColors.Colors;
+			var colors = AppContext2.Instance.ThemeColors.Colors;
 			defaultTextBrush = new SolidBrush(colors.StatusBar_DefaultTextColor);
 			defaultTextHoverBrush = new SolidBrush(colors.StatusBar_DefaultTextHoverColor);
 			backgroundBrush = colors.AppWindow_BackgroundColorBrush; // the window background, as the other status bar takes it
@@ -480,7 +480,7 @@ namespace OrderEntry2
 					//draw separator
 					if (isDrawSeparator)
 					{
-						e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.ToolStripSeparatorPen, x, 0, x, panelHeight);
+						e.Graphics.DrawLine(AppContext2.Instance.ThemeColors.Brushes.ToolStripSeparatorPen, x, 0, x, panelHeight);
 						x--;
 						totalWidth += 2;
 					}

@@ -137,7 +137,7 @@ namespace OrderEntry2
                 Dock = DockStyle.Top
             };
             base.Controls.Add(parameterPanel);
-            Font font = AppContext2.Current2().GetFonts().GetDefaultFont();
+            Font font = AppContext2.Instance.GetFonts().GetDefaultFont();
             int num = 22;
             foreach (KeyValuePair<T, string> confirmationParamsList2 in confirmationParamsList)
             {
@@ -182,7 +182,7 @@ namespace OrderEntry2
         private void AddCommissionInfo(string commissionInfo)
         {
             AdvancedLabel advancedLabel = new AdvancedLabel();
-            ((Control)advancedLabel).Font = AppContext2.Current2().GetFonts().GetDefaultFont();
+            ((Control)advancedLabel).Font = AppContext2.Instance.GetFonts().GetDefaultFont();
             ((Control)advancedLabel).Name = "commissionInfoLabel";
             ((Control)advancedLabel).AutoSize = false;
             advancedLabel.TextAlign = ContentAlignment.MiddleLeft;
@@ -201,7 +201,7 @@ namespace OrderEntry2
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+            com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
             if (captionPanel != null)
             {
                 // Empty colours are passed for the caption panel.
@@ -474,7 +474,7 @@ namespace OrderEntry2
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
             NormalImage = theme.GetBitmap("a_header.account_details_widget_alerts_default.png", false);
             CheckedImage = theme.GetBitmap("a_header.account_details_widget_alerts_hover.png", false);
@@ -502,7 +502,7 @@ namespace OrderEntry2
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             NormalImage = theme.GetBitmap("b_toolbar.icons.94_24x24_help_default.png", false);
             CheckedImage = theme.GetBitmap("b_toolbar.icons.94_24x24_help_hover.png", false);
         }
@@ -649,7 +649,7 @@ namespace OrderEntry2
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             // While the stream is active, the normal and checked states use the same image, so
             // hover shows no change.
             NormalImage = (IsLiveStreamActive ? theme.GetBitmap("a_header.account_details_widget_liveStream_active.png", false) : theme.GetBitmap("a_header.account_details_widget_liveStream_default.png", false));
@@ -675,7 +675,7 @@ namespace OrderEntry2
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             NormalImage = theme.GetBitmap("b_toolbar.icons.login_default_large.png", false);
             CheckedImage = theme.GetBitmap("b_toolbar.icons.login_hover_large.png", false);
         }
@@ -699,7 +699,7 @@ namespace OrderEntry2
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             NormalImage = theme.GetBitmap("b_toolbar.icons.logout_default_large.png", false);
             CheckedImage = theme.GetBitmap("b_toolbar.icons.logout_hover_large.png", false);
         }

@@ -107,23 +107,23 @@ namespace OrderEntry2
 		static ConnectionStatusBox()
 		{
 			LoadImages();
-			Core2.AppContext2.Current2().AddThemeChangedHandler(new Action(LoadImages));
+			Core2.AppContext2.Instance.AddThemeChangedHandler(new Action(LoadImages));
 		}
 
 		private static void LoadImages()
 		{
-			connectedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.ConnectionStatus.connected.gif");
-			reconnectingImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.ConnectionStatus.reconnection.gif");
-			disconnectedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.ConnectionStatus.disconnected.png");
+			connectedImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.ConnectionStatus.connected.gif");
+			reconnectingImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.ConnectionStatus.reconnection.gif");
+			disconnectedImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.ConnectionStatus.disconnected.png");
 		}
 
 		public void ThemeChanged()
 		{
-			Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
-			connectedBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.ConnectionStatusConnectedBrush;
-			disconnectedBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.ConnectionStatusDisconnectedBrush;
-			reconnectingBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.ConnectionStatusReconnectingBrush;
-			pingBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.TextBoxForegroundBrush;
+			Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+			connectedBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.ConnectionStatusConnectedBrush;
+			disconnectedBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.ConnectionStatusDisconnectedBrush;
+			reconnectingBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.ConnectionStatusReconnectingBrush;
+			pingBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.TextBoxForegroundBrush;
 			UpdateImage();
 		}
 
@@ -279,7 +279,7 @@ namespace OrderEntry2
 				connection.Connected -= UpdateState;
 				connection.Disconnected -= UpdateState;
 			}
-			var obj = Core2.AppContext2.Current2();
+			var obj = Core2.AppContext2.Instance;
 			// This removes the static LoadImages handler that the static constructor registered
 			// once, so disposing any one instance removes it for all instances.
 			obj.RemoveThemeChangedHandler(new Action(LoadImages));

@@ -105,25 +105,25 @@ namespace OrderEntry2
         /// </summary>
         public void InitializeGraphics()
         {
-            cellFont = Core2.AppContext2.Current2().GetFonts()
+            cellFont = Core2.AppContext2.Instance.GetFonts()
                 .GetMatrixFont();
-            foregroundBrush = new SolidBrush(Core2.AppContext2.Current2()
+            foregroundBrush = new SolidBrush(Core2.AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_ForegroundColor);
 
-            defaultBackgroundBrush = new SolidBrush(Core2.AppContext2.Current2()
+            defaultBackgroundBrush = new SolidBrush(Core2.AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_DefaultBackgroundColor);
-            hoverBackgroundBrush = new SolidBrush(Core2.AppContext2.Current2()
+            hoverBackgroundBrush = new SolidBrush(Core2.AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_HoverBackgroundColor);
-            pressedBackgroundBrush = new SolidBrush(Core2.AppContext2.Current2()
+            pressedBackgroundBrush = new SolidBrush(Core2.AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_PressedBackgroundColor);
-            borderPen = new Pen(Core2.AppContext2.Current2()
+            borderPen = new Pen(Core2.AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_DefaultBorderColor);
 
-            addNewBackgroundBrush = new SolidBrush(Core2.AppContext2.Current2()
+            addNewBackgroundBrush = new SolidBrush(Core2.AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_AddNew_DefaultBackground);
-            addNewDefaultBorderPen = new Pen(Core2.AppContext2.Current2()
+            addNewDefaultBorderPen = new Pen(Core2.AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_AddNew_DefaultBorderColor);
-            addNewHoverBorderPen = new Pen(Core2.AppContext2.Current2()
+            addNewHoverBorderPen = new Pen(Core2.AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_AddNew_HoverBorderColor);
         }
 

@@ -158,7 +158,7 @@ namespace OrderEntry2
             }
             else
             {
-                var button = new ToolStripButton(AppContext2.Current2().ThemeColors.GetBitmap(topButton.NormalImagePath, false))
+                var button = new ToolStripButton(AppContext2.Instance.ThemeColors.GetBitmap(topButton.NormalImagePath, false))
                              {
                                  DisplayStyle = ToolStripItemDisplayStyle.Image
                                  , Tag = topButton

@@ -81,14 +81,14 @@ namespace OrderEntry2
             // The widest text seen since ShowFor sets the popup width, so the width can grow while
             // open but never shrinks until the next ShowFor.
             var text = Localization2.Translate(item.TooltipKey);
-            var textSize = gr.MeasureString(text, AppContext2.Current2().GetFonts().GetDefaultFont());
+            var textSize = gr.MeasureString(text, AppContext2.Instance.GetFonts().GetDefaultFont());
             if (textSize.Width > maxTextWidth)
             {
                 maxTextWidth = (int) textSize.Width;
             }
             
             var brush = currentActive ? hoverForegroundBrush : defaultForegroundBrush;
-            gr.DrawString(text, AppContext2.Current2().GetFonts().GetDefaultFont(), brush, new Point(45, currentCoord + 7));
+            gr.DrawString(text, AppContext2.Instance.GetFonts().GetDefaultFont(), brush, new Point(45, currentCoord + 7));
 
             return currentCoord + 30;
         }
@@ -99,7 +99,7 @@ namespace OrderEntry2
             // the size chosen below.
             Region = new Region(ClientRectangle);
 
-            using (var bgBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.DrawingToolsToolBar_DefaultBackgroundColor))
+            using (var bgBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DrawingToolsToolBar_DefaultBackgroundColor))
             {
                 e.Graphics.FillRectangle(bgBrush, ClientRectangle);
             }
@@ -218,9 +218,9 @@ namespace OrderEntry2
             base.ThemeChanged();
             // New brushes are made on each theme change to pick up the theme colours; the earlier
             // brushes are not disposed.
-            hoverBackgroundBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.DrawingToolsToolBar_HoverBackgroundColor);
-            defaultForegroundBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.DrawingToolsToolBar_DefaultForegroundColor);
-            hoverForegroundBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.DrawingToolsToolBar_HoverForegroundColor);
+            hoverBackgroundBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DrawingToolsToolBar_HoverBackgroundColor);
+            defaultForegroundBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DrawingToolsToolBar_DefaultForegroundColor);
+            hoverForegroundBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DrawingToolsToolBar_HoverForegroundColor);
         }
 
         public override int MouseHookProc(int nCode, IntPtr wParam, nint lParam)
@@ -410,18 +410,18 @@ namespace OrderEntry2
 
             if (NormalImagePath != null)
             {
-                NormalImage = AppContext2.Current2().ThemeColors.GetBitmap(NormalImagePath, false);
+                NormalImage = AppContext2.Instance.ThemeColors.GetBitmap(NormalImagePath, false);
             }
 
             if (HoverImagePath != null)
             {
-                HoverImage = AppContext2.Current2().ThemeColors.GetBitmap(HoverImagePath, false);
+                HoverImage = AppContext2.Instance.ThemeColors.GetBitmap(HoverImagePath, false);
             }
 
             if (CheckedImagePath != null)
             {
                 // A checked image that cannot be loaded falls back to the hover image.
-                CheckedImage = AppContext2.Current2().ThemeColors.GetBitmap(CheckedImagePath, false) ?? HoverImage;
+                CheckedImage = AppContext2.Instance.ThemeColors.GetBitmap(CheckedImagePath, false) ?? HoverImage;
             }
         }
     }

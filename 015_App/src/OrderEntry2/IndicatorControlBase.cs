@@ -146,7 +146,7 @@ namespace OrderEntry2
 
         public void ThemeChanged()
         {
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
 
             // Checked pressed and disabled states reuse the plain checked image. Only hover has
             // its own checked image.
@@ -542,7 +542,7 @@ namespace OrderEntry2
 
         public virtual void ThemeChanged()
         {
-            com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+            com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
 
             NormalBrush = BrushFactory.CreateSolidBrush(colors.AppWindow_BackgroundColor);
             CheckedBrush = BrushFactory.CreateSolidBrush(colors.SlidingPanel_BackgroundColor);
@@ -650,7 +650,7 @@ namespace OrderEntry2
             gr.FillEllipse(BadgeBackground, rectangle);
             string s = ((num > 99) ? "99+" : num.ToString());
             // Single digits use one font, and two or more digits use the other.
-            Font font = ((num < 10) ? AppContext2.Current2().GetFonts().Strip_SensorText_2 : AppContext2.Current2().GetFonts().Strip_SensorText_3);
+            Font font = ((num < 10) ? AppContext2.Instance.GetFonts().Strip_SensorText_2 : AppContext2.Instance.GetFonts().Strip_SensorText_3);
             gr.DrawString(s, font, BadgeForeground, rect, StyledButtonBase.textFormat);
         }
     }

@@ -241,7 +241,7 @@ namespace OrderEntry2
         {
             get
             {
-                return AppContext2.Current2().GetThemeSettings().GetLabelFont();
+                return AppContext2.Instance.GetThemeSettings().GetLabelFont();
             }
         }
 
@@ -341,32 +341,32 @@ namespace OrderEntry2
 
             if (_labelType == LabelType.Text)
             {
-                Brush br = AppContext2.Current2().ThemeColors.Brushes.TextBoxBackgroundBrush;
-                Pen pen = AppContext2.Current2().ThemeColors.Brushes.InputBorderPen;
+                Brush br = AppContext2.Instance.ThemeColors.Brushes.TextBoxBackgroundBrush;
+                Pen pen = AppContext2.Instance.ThemeColors.Brushes.InputBorderPen;
                 if (img == AdvancedTextBox.disabledStateImage)
                 {
-                    br = AppContext2.Current2().ThemeColors.Brushes.TextBoxBackgroundDisabledBrush;
-                    pen = AppContext2.Current2().ThemeColors.Brushes.InputBorderDisabledPen;
+                    br = AppContext2.Instance.ThemeColors.Brushes.TextBoxBackgroundDisabledBrush;
+                    pen = AppContext2.Instance.ThemeColors.Brushes.InputBorderDisabledPen;
                 }
                 else if (img == AdvancedTextBox.editingStateImage)
                 {
-                    br = AppContext2.Current2().ThemeColors.Brushes.TextBoxBackgroundActiveBrush;
-                    pen = AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
+                    br = AppContext2.Instance.ThemeColors.Brushes.TextBoxBackgroundActiveBrush;
+                    pen = AppContext2.Instance.ThemeColors.Brushes.InputBorderActivePen;
                 }
                 else if (img == AdvancedTextBox.hoverStateImage)
                 {
-                    br = AppContext2.Current2().ThemeColors.Brushes.TextBoxBackgroundHoverBrush;
-                    pen = AppContext2.Current2().ThemeColors.Brushes.InputBorderHoverPen;
+                    br = AppContext2.Instance.ThemeColors.Brushes.TextBoxBackgroundHoverBrush;
+                    pen = AppContext2.Instance.ThemeColors.Brushes.InputBorderHoverPen;
                 }
                 else if (img == AdvancedTextBox.errorStateImage)
                 {
-                    br = AppContext2.Current2().ThemeColors.Brushes.TextBoxBackgroundActiveBrush;
-                    pen = AppContext2.Current2().ThemeColors.Brushes.InputBorderErrorPen;
+                    br = AppContext2.Instance.ThemeColors.Brushes.TextBoxBackgroundActiveBrush;
+                    pen = AppContext2.Instance.ThemeColors.Brushes.InputBorderErrorPen;
                 }
 
                 // Shrinking by the pen width keeps the right and bottom stroke inside the overlay.
                 AppHost.AppContext2.DrawButtonRect(e.Graphics, br, pen, new Rectangle(rect.X, rect.Y, rect.Width - (int)pen.Width, rect.Height - (int)pen.Width), (Image)null, AdvancedButtonGroupLocation.Single, true, 7);
-                SolidBrush brush = (_customLabelBrush != null) ? _customLabelBrush : AppContext2.Current2().ThemeColors.Brushes.TextBoxForegroundBrush;
+                SolidBrush brush = (_customLabelBrush != null) ? _customLabelBrush : AppContext2.Instance.ThemeColors.Brushes.TextBoxForegroundBrush;
                 e.Graphics.DrawString(LabelText, this.LabelFont, brush, 3 + this._textOffset, this._labeledControl.TopTextOffset);
                 if (_border)
                 {

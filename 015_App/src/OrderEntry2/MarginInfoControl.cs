@@ -186,7 +186,7 @@ namespace OrderEntry2
 
 		public void ThemeChanged()
 		{
-			com.TalnoNor.Trading.ThemeColors themeColors = AppContext2.Current2().ThemeColors.Colors;
+			com.TalnoNor.Trading.ThemeColors themeColors = AppContext2.Instance.ThemeColors.Colors;
 			if (this.table != null)
 			{
 				this.table.ThemeChanged();
@@ -197,7 +197,7 @@ namespace OrderEntry2
 				this.upBrush = BrushFactory.CreateSolidBrush(themeColors.TableValueUpForeColor);
 				this.downBrush = BrushFactory.CreateSolidBrush(themeColors.TableValueDownForeColor);
 			}
-			this.noDataPictureBoxWithText.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", false);
+			this.noDataPictureBoxWithText.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", false);
 			this.noDataPictureBoxWithText.ForeColor = themeColors.LabelForeColor;
 			InfoBlockCellRenderer infoBlockCellRenderer = this.cellRenderer;
 			if (infoBlockCellRenderer == null)
@@ -211,7 +211,7 @@ namespace OrderEntry2
 		{
 			ToolTipManager.Current().SetToolTip(this.refreshButton, Charting.Localization2.Translate("panel.newOrderEntry.RefreshMarginReq"), false, false);
 			this.noDataPictureBoxWithText.Text = Charting.Localization2.Translate("MarginInfoControl.NotAllowedForSynth");
-			this.noDataPictureBoxWithText.Font = AppContext2.Current2().GetFonts().Font15;
+			this.noDataPictureBoxWithText.Font = AppContext2.Instance.GetFonts().Font15;
 		}
 
 		public void UpdateMarginData(MarginParameters marginParameters, AssetBalance assBal, AssetBalance feeAssBal)

@@ -47,7 +47,7 @@ namespace OrderEntry2
             var trueRadioButton = new AdvancedRadioButton
             {
                 Text = trueStr,
-                ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor,
+                ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor,
                 Cursor = Cursors.Hand,
                 AutoSize = false,
                 Height = 20,
@@ -70,7 +70,7 @@ namespace OrderEntry2
             var falseRadioButton = new AdvancedRadioButton
             {
                 Text = falseStr,
-                ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor,
+                ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor,
                 Cursor = Cursors.Hand,
                 AutoSize = false,
                 Height = 20,
@@ -103,7 +103,7 @@ namespace OrderEntry2
                 var radioButton = new AdvancedRadioButton
                 {
                     Text = Localizer.HasKey($"property.{variants[i]}") ? Charting.Localization2.Translate($"property.{variants[i]}") : Charting.Localization2.Translate($"{variants[i]}"),
-                    ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor,
+                    ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor,
                     Cursor = Cursors.Hand,
                     AutoSize = false,
                     Width = Width,

@@ -79,7 +79,7 @@ namespace OrderEntry2
             // SelectedIndexChanged. Because OnPeriodChanged is subscribed only after this line,
             // construction does not trigger a reload.
             IsFutureMode = isFutureMode;
-            periodComboBox.Font = (RangePicker.Font = AppContext2.Current2().GetFonts().GetDefaultFont());
+            periodComboBox.Font = (RangePicker.Font = AppContext2.Instance.GetFonts().GetDefaultFont());
             periodComboBox.SelectedIndexChanged += OnPeriodChanged;
             RangePicker.Format = DateTimePickerFormat.Custom;
             RangePicker.CustomFormat = Utils.getDateTimeFormat();
@@ -122,7 +122,7 @@ namespace OrderEntry2
         static NewTradeSelector()
         {
             LoadBitmaps();
-            AppContext2.Current2().AddThemeChangedHandler(new ThemeChangedHandler(LoadBitmaps), true);
+            AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadBitmaps), true);
         }
 
         public void ThemeChanged()
@@ -136,17 +136,17 @@ namespace OrderEntry2
                 buttonStyle.SetCheckedImages(actionsBitmap, actionsBitmap, actionsBitmap, actionsBitmap);
                 actionButton.ApplyStyles(buttonStyle);
             }
-            BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            mainPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            rangePanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            mainPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            rangePanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             RangePicker.ThemeChanged();
         }
 
         [SuppressMessage("IDisposableAnalyzers.Correctness", "IDISP017:Prefer using.", Justification = "<Pending>")]
         public static void LoadBitmaps()
         {
-            actionsBitmap = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_new_trade_selector_actions.png", false);
-            actionsHoveredBitmap = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_new_trade_selector_actions_hovered.png", false);
+            actionsBitmap = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_new_trade_selector_actions.png", false);
+            actionsHoveredBitmap = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_new_trade_selector_actions_hovered.png", false);
         }
 
         public void AttachToHost(Control control)

@@ -329,7 +329,7 @@ namespace OrderEntry2
 			aisg = 5;
 			aish = true;
 			InitializeComponent();
-			TextFont = AppContext2.Current2().GetFonts().GetNumericFont();
+			TextFont = AppContext2.Instance.GetFonts().GetNumericFont();
 			DoubleBuffered = true;
 			((NumericUpDown)aiso).ValueChanged += OnNumericValueChanged;
 			aiso.StateChanged += Numeric_StateChanged;
@@ -398,7 +398,7 @@ namespace OrderEntry2
 		static NumericComboCtrl()
 		{
 			LoadBrushes();
-			AppContext2.Current2().AddThemeChangedHandler(new Action(LoadBrushes), true);
+			AppContext2.Instance.AddThemeChangedHandler(new Action(LoadBrushes), true);
 		}
 
 		/// <summary>
@@ -710,23 +710,23 @@ namespace OrderEntry2
 		public virtual void ThemeChanged()
 		{
 			aiso.ThemeChanged();
-			ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+			ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
 			ButtonStyle2 obj = ButtonStyle2.FromStyle(AdvancedButtonStyle.NumericButton);
 			obj.SetBackgroundColor(colors.Button_NumericButton_BackgroundDefaultColor, colors.Button_NumericComboCtrl_BackgroundHoverColor, colors.Button_NumericButton_BackgroundPressedColor, colors.Button_NumericButton_BackgroundDisabledColor);
-			Bitmap defaultState = AppContext2.Current2().ThemeColors.GetBitmap("components.select.numericbutton_standard_default.png");
-			Bitmap disabled = AppContext2.Current2().ThemeColors.GetBitmap("components.select.numericbutton_standard_disabled.png");
-			Bitmap mouseHover = AppContext2.Current2().ThemeColors.GetBitmap("components.select.numericbutton_standard_checked.png");
+			Bitmap defaultState = AppContext2.Instance.ThemeColors.GetBitmap("components.select.numericbutton_standard_default.png");
+			Bitmap disabled = AppContext2.Instance.ThemeColors.GetBitmap("components.select.numericbutton_standard_disabled.png");
+			Bitmap mouseHover = AppContext2.Instance.ThemeColors.GetBitmap("components.select.numericbutton_standard_checked.png");
 			obj.SetDefaultImages(defaultState, mouseHover, mouseHover, disabled);
 			aisq.ApplyStyles(obj);
 		}
 
 		public static void LoadBrushes()
 		{
-			DisabledBorderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderDisabledPen;
-			FocusedBorderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
-			ErrorBorderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderErrorPen;
-			HoverBorderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderHoverPen;
-			DefaultBorderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderPen;
+			DisabledBorderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderDisabledPen;
+			FocusedBorderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderActivePen;
+			ErrorBorderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderErrorPen;
+			HoverBorderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderHoverPen;
+			DefaultBorderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderPen;
 		}
 
 		protected override void Dispose(bool disposing)

@@ -100,10 +100,10 @@ namespace OrderEntry2
             for (int i = 0; i < gridChain.tableColumns.Count; i++)
                 gridChain.tableColumns[i].ColouringMode = ColouringModes.Previous;
             gridChain.tableColumns[3].ColouringMode = ColouringModes.Signed;
-            gridChain.tableColumns[3].BackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
-            gridChain.tableColumns[3].ForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
-            gridChain.tableColumns[3].ValueDownBackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
-            gridChain.tableColumns[3].ValueDownForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
+            gridChain.tableColumns[3].BackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
+            gridChain.tableColumns[3].ForeColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
+            gridChain.tableColumns[3].ValueDownBackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
+            gridChain.tableColumns[3].ValueDownForeColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
 
             ApplyColumnOrder();
 
@@ -609,10 +609,10 @@ namespace OrderEntry2
                 // column.
                 if (gridChain.tableColumns.Count > 3)
                 {
-                    gridChain.tableColumns[3].BackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
-                    gridChain.tableColumns[3].ForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
-                    gridChain.tableColumns[3].ValueDownBackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
-                    gridChain.tableColumns[3].ValueDownForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
+                    gridChain.tableColumns[3].BackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
+                    gridChain.tableColumns[3].ForeColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
+                    gridChain.tableColumns[3].ValueDownBackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
+                    gridChain.tableColumns[3].ValueDownForeColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
                 }
                 gridChain.ColorColumns();
             }

@@ -467,7 +467,7 @@ namespace OrderEntry2
         {
             // The control takes the style's tooltip font. Child labels pick it up unless they set
             // their own font.
-            Font = AppContext2.Current2().GetFonts()
+            Font = AppContext2.Instance.GetFonts()
             .GetTooltipFont();
 
             // These texts replace the placeholder texts set in InitializeComponent.
@@ -501,7 +501,7 @@ namespace OrderEntry2
         {
             // All colours come from the current theme, so this has to run again after each theme
             // switch.
-            var c = AppContext2.Current2().ThemeColors.Colors;
+            var c = AppContext2.Instance.ThemeColors.Colors;
             BackColor = c.OptionMaster_InfoPanel_BackgroundColor;
 
             portfolioDescLbl.CustomForeColor = analyzedDescLbl.CustomForeColor = greeksDescLbl.CustomForeColor = c.TableVerticalNameForegroundColor;

@@ -34,11 +34,11 @@ namespace OrderEntry2 {
             dragDropGuid = GuidFactory.NewGuid();
             InitializeComponent();
             AutoScaleMode = AutoScaleMode.None;
-            linkLabel1.Font = AppContext2.Current2().__nfaa755ef422f60b294179d41().GetDefaultFont();
-            linkLabel1.LinkColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-            linkLabel1.ActiveLinkColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-            linkLabel1.DisabledLinkColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-            BackColor = AppContext2.Current2().ThemeColors.Colors.TableAlternativeBackgroundColor;
+            linkLabel1.Font = AppContext2.Instance.__nfaa755ef422f60b294179d41().GetDefaultFont();
+            linkLabel1.LinkColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+            linkLabel1.ActiveLinkColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+            linkLabel1.DisabledLinkColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor;
             linkLabel1.BackColor = Color.Transparent;
             linkLabel1.Location = new Point(0, linkLabel1.Location.Y);
             linkLabel1.Width += 18;
@@ -77,10 +77,10 @@ namespace OrderEntry2 {
         /// </summary>
         public void ThemeChanged()
         {
-            linkLabel1.LinkColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-            linkLabel1.ActiveLinkColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-            linkLabel1.DisabledLinkColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-            BackColor = AppContext2.Current2().ThemeColors.Colors.TableAlternativeBackgroundColor;
+            linkLabel1.LinkColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+            linkLabel1.ActiveLinkColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+            linkLabel1.DisabledLinkColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor;
             linkLabel1.BackColor = Color.Transparent;
         }
 
@@ -129,12 +129,12 @@ namespace OrderEntry2 {
                     selected = value;
                     if (selected)
                     {
-                        linkLabel1.LinkColor = AppContext2.Current2().ThemeColors.Colors.LinkColor;
-                        linkLabel1.BackColor = AppContext2.Current2().ThemeColors.Colors.TableAlternativeRowBackColor;
+                        linkLabel1.LinkColor = AppContext2.Instance.ThemeColors.Colors.LinkColor;
+                        linkLabel1.BackColor = AppContext2.Instance.ThemeColors.Colors.TableAlternativeRowBackColor;
                     }
                     else
                     {
-                        linkLabel1.LinkColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
+                        linkLabel1.LinkColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
                         linkLabel1.BackColor = Color.Empty;
                     }
                     Invalidate();
@@ -171,7 +171,7 @@ namespace OrderEntry2 {
                 {
                     linkLabel1.Links[0].Enabled = false;
                     linkLabel1.Cursor = Cursors.Default;
-                    linkLabel1.DisabledLinkColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
+                    linkLabel1.DisabledLinkColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
                     linkLabel1.Cursor = Cursors.Default;
                     linkLabel1.LinkBehavior = LinkBehavior.NeverUnderline;
                     Cursor = Cursors.Default;

@@ -244,7 +244,7 @@ namespace OrderEntry2
         {
             if (timeFrameButton != null)
             {
-                timeFrameButton.Font = Core2.AppContext2.Current2().GetFonts().GetRegularFont();
+                timeFrameButton.Font = Core2.AppContext2.Instance.GetFonts().GetRegularFont();
             }
         }
 

@@ -49,8 +49,8 @@ namespace OrderEntry3
 
         public void ThemeChanged()
         {
-            Theme theme = AppContext2.Current2().ThemeColors; com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
-            Color colorBackground = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+            Theme theme = AppContext2.Instance.ThemeColors; com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
+            Color colorBackground = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
             BackColor = colorBackground;
             delayedDataLabel.BackColor = colorBackground;
             // The notice uses one image for all states because it is disabled and never shows

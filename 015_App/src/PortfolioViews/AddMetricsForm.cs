@@ -66,8 +66,8 @@ namespace PortfolioViews
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            cardsPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.AddMetricsScreen_BackColor;
-            scrollablePanel.SetBackgroundColor(AppContext2.Current2().ThemeColors.Colors.AddMetricsScreen_BackColor);
+            cardsPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.AddMetricsScreen_BackColor;
+            scrollablePanel.SetBackgroundColor(AppContext2.Instance.ThemeColors.Colors.AddMetricsScreen_BackColor);
         }
         protected override void OnSizeChanged(EventArgs e)
         {

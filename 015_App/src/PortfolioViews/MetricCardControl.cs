@@ -93,7 +93,7 @@ namespace PortfolioViews
         {
             if (Hovered)
             {
-                backgroundPanel.SetBorderColors(AppContext2.Current2().ThemeColors.Colors.MetricCard_BorderHoverColor, Color.Empty);
+                backgroundPanel.SetBorderColors(AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderHoverColor, Color.Empty);
                 backgroundPanel.Invalidate();
                 base.OnMouseEnter(e);
             }
@@ -102,22 +102,22 @@ namespace PortfolioViews
         {
             if (!Hovered)
             {
-                backgroundPanel.SetBorderColors(AppContext2.Current2().ThemeColors.Colors.MetricCard_BorderDefaultColor, Color.Empty);
+                backgroundPanel.SetBorderColors(AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderDefaultColor, Color.Empty);
                 backgroundPanel.Invalidate();
                 base.OnMouseLeave(e);
             }
         }
         public void ThemeChanged()
         {
-            BackColor = AppContext2.Current2().ThemeColors.Colors.MetricCard_BackgroundColor;
-            backgroundPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.MetricCard_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.MetricCard_BackgroundColor;
+            backgroundPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.MetricCard_BackgroundColor;
             // The border colour is chosen from the current hover state, so a theme change keeps a
             // hovered card highlighted.
-            Color borderColor = (Hovered ? AppContext2.Current2().ThemeColors.Colors.MetricCard_BorderHoverColor : AppContext2.Current2().ThemeColors.Colors.MetricCard_BorderDefaultColor);
+            Color borderColor = (Hovered ? AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderHoverColor : AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderDefaultColor);
             backgroundPanel.SetBorderColors(borderColor, Color.Empty);
-            headerPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.MetricCard_NameBackgroundColor;
-            Bitmap bitmap = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
-            SolidBrush brush_FontSizeGrade = AppContext2.Current2().ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush;
+            headerPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.MetricCard_NameBackgroundColor;
+            Bitmap bitmap = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
+            SolidBrush brush_FontSizeGrade = AppContext2.Instance.ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush;
             removeButton.ApplyCustomBackgroundStyle(null, brush_FontSizeGrade, null, brush_FontSizeGrade, brush_FontSizeGrade);
             removeButton.ApplyImages(bitmap, bitmap, bitmap, bitmap, bitmap, bitmap, false);
         }

@@ -152,7 +152,7 @@ namespace PositionInfo
 			this.talnoNor_Markets_Form.ThemeChanged();
 			// This field is static, so one cursor is shared by every FooterPanel and is replaced
 			// by whichever panel last handled a theme change.
-			FooterPanel._handCursor = AppContext2.Current2().ThemeColors.GetCursor(AppContext2.Current2().ThemeColors.Chart_BilletHoverCursor);
+			FooterPanel._handCursor = AppContext2.Instance.ThemeColors.GetCursor(AppContext2.Instance.ThemeColors.Chart_BilletHoverCursor);
 			this.synchronizer.NeedsRedraw = true;
 		}
 

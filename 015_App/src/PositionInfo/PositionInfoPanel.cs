@@ -199,7 +199,7 @@ namespace PositionInfo
         {
             // A new brush is created on each theme change, so the grid picks up the current theme
             // colour.
-            gridBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.Scalper_Info_GridColor);
+            gridBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_Info_GridColor);
             foreach (PositionInfoItem item in items)
             {
                 // Items reload their own theme resources after the grid brush is set.

@@ -782,21 +782,21 @@ namespace Positions
       }
       if (this.orderEntryButton != null)
       {
-        this.orderEntryButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.menu.action_button_oe.png", false);
+        this.orderEntryButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.menu.action_button_oe.png", false);
       }
       if (this.withdrawalButton != null)
       {
-        this.withdrawalButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.menu.action_button_withdrawal.png", false);
+        this.withdrawalButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.menu.action_button_withdrawal.png", false);
       }
       if (this.transferButton != null)
       {
-        this.transferButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.menu.action_button_transfer.png", false);
+        this.transferButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.menu.action_button_transfer.png", false);
       }
       if (this.reportsButton != null)
       {
-        this.reportsButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.menu.action_button_reports.png", false);
+        this.reportsButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.menu.action_button_reports.png", false);
       }
-      this.filterActiveImage = AppContext2.Current2().ThemeColors.GetBitmap("components.tables.16x16_icon_filter.png", false);
+      this.filterActiveImage = AppContext2.Instance.ThemeColors.GetBitmap("components.tables.16x16_icon_filter.png", false);
       if (this.phoneDealCheckControl != null)
       {
         this.phoneDealCheckControl.ThemeChanged();

@@ -721,7 +721,7 @@ namespace Positions
                 BlackBackBrush = ThemeBrushFactory.FromColor(Color.Black);
                 BlackForeBrush = ThemeBrushFactory.FromColor(Color.Black);
 
-                var defaultFont = AppContext2.Current2().GetFonts().GetDefaultFont();
+                var defaultFont = AppContext2.Instance.GetFonts().GetDefaultFont();
                 bidsTable.Font = defaultFont;
                 asksTable.Font = defaultFont;
                 topPanel.HeaderFont = new Font(defaultFont.Name, defaultFont.Size - .75f, defaultFont.Style, defaultFont.Unit);
@@ -1698,7 +1698,7 @@ namespace Positions
 
                 ApplyDefaultTableParamaeters();
 
-                var colors = AppContext2.Current2().ThemeColors.Colors;
+                var colors = AppContext2.Instance.ThemeColors.Colors;
 
                 FocusedItemColor = colors.MarketDepth_focused_item_color;
 

@@ -315,7 +315,7 @@ namespace Positions
             // The search control must be created before its properties are set and before it is
             // placed inside greySep.
             InitializeSearchControl(null, null);
-            this.greySep.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            this.greySep.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             this.searchPanel.Dock = DockStyle.Fill;
             searchPanel.Padding = new Padding(0, 2, 0, 0);
             this.searchPanel.textHeight = 8;

@@ -409,7 +409,7 @@ namespace Positions
         {
             base.ThemeChanged();
 
-            var theme = AppContext2.Current2().ThemeColors;
+            var theme = AppContext2.Instance.ThemeColors;
 
             if (PositionStore != null)
             {

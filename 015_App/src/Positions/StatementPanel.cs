@@ -160,7 +160,7 @@ namespace Positions
             _waitingControler?.ThemeChanged();
             if (_btnRefresh != null)
             {
-                Theme th = AppContext2.Current2().ThemeColors;
+                Theme th = AppContext2.Instance.ThemeColors;
                 ButtonStyle2 _btnRefreshStyleSettings = ButtonStyle2.CreateStyleSettingsForStyle(AdvancedButtonStyle.Image);
                 Bitmap bmpNormal = th.GetBitmap("common_icons.icon_refresh.png", false);
                 Bitmap bmpDisabled = th.GetBitmap("common_icons.icon_refresh_disabled.png", false);

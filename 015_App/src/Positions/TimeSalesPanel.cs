@@ -229,7 +229,7 @@ namespace Positions
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            var colors = AppContext2.Current2().ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             cMIDLO = colors.TS_cMIDLO;
             cBIDLO = colors.TS_cBIDLO;
             cBID = colors.TS_cBID;

@@ -408,7 +408,7 @@ namespace Positions
 
         private void SetContentDecorator(TableRow row)
         {
-            var resource = AppContext2.Current2().ThemeColors;
+            var resource = AppContext2.Instance.ThemeColors;
             // Group rows have no button cells, so they get no images. ThemeChanged calls this
             // again for every row to reload the images from the current theme.
             if (row != null && !(row is GroupRow))

@@ -20,7 +20,7 @@ namespace Preferences
         {
             XmlDocument document = new XmlDocument();
             XmlElement element = document.CreateElement("DisplayPreferences");
-            element.SetAttribute("theme", ((int)Core2.AppContext2.Current2().GetTheme()).ToString());
+            element.SetAttribute("theme", ((int)Core2.AppContext2.Instance.GetTheme()).ToString());
             element.SetAttribute("language", Resources.Localizer.GetCurrentLanguage() ?? string.Empty);
             return element;
         }

@@ -99,8 +99,8 @@ namespace ProjectWizard
             this.rbCustomColumn.BackColor=Color.Empty;
             // The icons are reloaded on every theme change, and all three info boxes are reset to
             // the default image. Any hovered icon loses its hover image until the next MouseEnter.
-            this.infoIconDefault = AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", BitmapKind.Default);
-            this.infoIconHover = AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", BitmapKind.Default);
+            this.infoIconDefault = AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", BitmapKind.Default);
+            this.infoIconHover = AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", BitmapKind.Default);
             // The images are assigned from right to left in one chain, so all three boxes share
             // the same Bitmap instance.
             this.customColumnPictureBox.Image = this.indicatorPictureBox.Image =  this.tradingSystemPictureBox.Image=this.infoIconDefault;

@@ -51,8 +51,8 @@ namespace ProjectWizard
             // A null sender applies the saved show/hide state without toggling it, so the layout
             // matches the state the window last had.
             __helpLink_LinkClicked(null, null);
-            Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            okButton.Font = AppContext2.Current2().GetFonts().GetCaptionFont();
+            Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            okButton.Font = AppContext2.Instance.GetFonts().GetCaptionFont();
         }
 
         protected override bool ShowWithoutActivation
@@ -81,17 +81,17 @@ namespace ProjectWizard
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             __table.ThemeChanged();
-            captionImageNegative.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", BitmapKind.Default);
-            panel1.Separator.SetColor1(AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
-            panel1.Separator.Color2 = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
+            captionImageNegative.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", BitmapKind.Default);
+            panel1.Separator.SetColor1(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
+            panel1.Separator.Color2 = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
 
-            panel2.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
-            panel2.Separator.SetColor1(AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmTopColor);
-            panel2.Separator.Color2 = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+            panel2.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
+            panel2.Separator.SetColor1(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor);
+            panel2.Separator.Color2 = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 
-            advancedLink1.LinkColor = AppContext2.Current2().ThemeColors.Colors.LinkColor;
+            advancedLink1.LinkColor = AppContext2.Instance.ThemeColors.Colors.LinkColor;
             advancedLink1.ResetActiveLinkColor();
         }
 

@@ -825,9 +825,9 @@ namespace QuickTableControls
 			ChartPanelHost.Register(tableView);
 			// These three colours are set through their properties so that the matching brushes
 			// get created too.
-			SelectionForeColor = AppContext2.Current2().ThemeColors.Colors.TableSelectionForeColor;
-			SelectionBackColor = AppContext2.Current2().ThemeColors.Colors.TableSelectionBackColor;
-			DisabledForeColor = AppContext2.Current2().ThemeColors.Colors.TableDisabledForeColor;
+			SelectionForeColor = AppContext2.Instance.ThemeColors.Colors.TableSelectionForeColor;
+			SelectionBackColor = AppContext2.Instance.ThemeColors.Colors.TableSelectionBackColor;
+			DisabledForeColor = AppContext2.Instance.ThemeColors.Colors.TableDisabledForeColor;
 			ContextMenuStrip = new ChartActionToolStrip();
 			InitFilterTrigger();
 			InitSearchTrigger();
@@ -867,7 +867,7 @@ namespace QuickTableControls
 		static QuickTable()
 		{
 			LoadThemeResources();
-			AppContext2.Current2().AddThemeChangedHandler(new AppHost.ThemeChangedHandler(LoadThemeResources));
+			AppContext2.Instance.AddThemeChangedHandler(new AppHost.ThemeChangedHandler(LoadThemeResources));
 		}
 
 		public void ShowTooltip(string newToolTip, Rectangle tooltipArea = default(Rectangle), TooltipDirection2 direction = TooltipDirection2.Below)

@@ -72,13 +72,13 @@ namespace RecoveryWizard
 
 		public void ThemeChanged()
 		{
-			ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+			ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
 			this.BackColor = colors.Window_BackgroundColor;
 			this.loginLabel.CustomForeColor = colors.LabelForeColor;
 			this.loginLabel.CustomShadowColor = colors.LabelShadowColor;
 			this.emailLabel.CustomForeColor = colors.LabelForeColor;
 			this.emailLabel.CustomShadowColor = colors.LabelShadowColor;
-			ThemeFonts fonts = AppContext2.Current2().GetFonts();
+			ThemeFonts fonts = AppContext2.Instance.GetFonts();
 			this.loginLabel.Font = this.emailLabel.Font = fonts.RegularBoldText();
 		}
 

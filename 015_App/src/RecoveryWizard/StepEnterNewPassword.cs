@@ -53,13 +53,13 @@ namespace RecoveryWizard
 
 		public void ThemeChanged()
 		{
-			ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+			ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
 			this.BackColor = colors.Window_BackgroundColor;
 			this.newPasswordLabel.CustomForeColor = colors.LabelForeColor;
 			this.newPasswordLabel.CustomShadowColor = colors.LabelShadowColor;
 			this.confirmNewPasswordLabel.CustomForeColor = colors.LabelForeColor;
 			this.confirmNewPasswordLabel.CustomShadowColor = colors.LabelShadowColor;
-			ThemeFonts fonts = AppContext2.Current2().GetFonts();
+			ThemeFonts fonts = AppContext2.Instance.GetFonts();
 			this.newPasswordLabel.Font = this.confirmNewPasswordLabel.Font = fonts.RegularBoldText();
 		}
 

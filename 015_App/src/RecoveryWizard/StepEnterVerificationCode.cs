@@ -62,12 +62,12 @@ namespace RecoveryWizard
 
 		public void ThemeChanged()
 		{
-			ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+			ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
 			this.BackColor = colors.Window_BackgroundColor;
 			this.verificationCodeLabel.CustomForeColor = colors.LabelForeColor;
 			this.verificationCodeLabel.CustomShadowColor = colors.LabelShadowColor;
 			this.hintLabel.CustomForeColor = colors.Step_RecoveryPass_EnterVerificationCode_Hint_ForeColor;
-			ThemeFonts fonts = AppContext2.Current2().GetFonts();
+			ThemeFonts fonts = AppContext2.Instance.GetFonts();
 			this.hintLabel.Font = fonts.SmallRegularText();
 			this.verificationCodeLabel.Font = fonts.RegularBoldText();
 		}

@@ -213,7 +213,7 @@ namespace RssManagement
 
         public void ThemeChanged()
         {
-            var th = AppContext2.Current2().ThemeColors;
+            var th = AppContext2.Instance.ThemeColors;
 
             var style = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
             // Note that the plain bitmap is loaded from the hovered file name and the other way

@@ -84,16 +84,16 @@ namespace RssManagement
 
         public void ThemeChanged()
         {
-            var bitmap = AppContext2.Current2().ThemeColors.GetBitmap("e_app_background.gridBg_51x51.png", false);
+            var bitmap = AppContext2.Instance.ThemeColors.GetBitmap("e_app_background.gridBg_51x51.png", false);
             dockManager.BackgroundImage = bitmap;
-            BackColor = AppContext2.Current2().ThemeColors.Colors.App_WorkspaceForm_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.App_WorkspaceForm_BackgroundColor;
 
             dockManager.Theme.Tabs.States.Hot.TextColor = Color.FromArgb(85, 85, 85);
             dockManager.Theme.Tabs.States.Selected.TextColor = Color.FromArgb(80, 183, 195);
 
-            dockManager.Theme.Group.Focused.EndColor = AppContext2.Current2().ThemeColors.Colors.App_BackgroundColor;
+            dockManager.Theme.Group.Focused.EndColor = AppContext2.Instance.ThemeColors.Colors.App_BackgroundColor;
 
-            dockManager.Theme.Group.Focused.StartColor = AppContext2.Current2().ThemeColors.Colors.App_BackgroundColor;
+            dockManager.Theme.Group.Focused.StartColor = AppContext2.Instance.ThemeColors.Colors.App_BackgroundColor;
         }
 
         /// <summary>

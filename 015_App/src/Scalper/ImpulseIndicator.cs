@@ -95,15 +95,15 @@ namespace Scalper
 
         public void ThemeChanged()
         {
-            this.buyBarColor = AppContext2.Current2().ThemeColors.Colors.Scalper_ImpulceIndicator_BuyBarColor;
-            this.sellBarColor = AppContext2.Current2().ThemeColors.Colors.Scalper_ImpulceIndicator_SellBarColor;
-            this.buyOverflowColor = AppContext2.Current2().ThemeColors.Colors.Scalper_ImpulceIndicator_BuyBarOverflowColor;
-            this.sellOverflowColor = AppContext2.Current2().ThemeColors.Colors.Scalper_ImpulceIndicator_SellBarOverflowColor;
-            this.buyBarBrush = AppContext2.Current2().ThemeColors.Brushes.ScalperImpulseBuyBarBrush;
-            this.sellBarBrush = AppContext2.Current2().ThemeColors.Brushes.ScalperImpulseSellBarBrush;
-            this.buyOverflowBrush = AppContext2.Current2().ThemeColors.Brushes.ScalperImpulseBuyBarOverflowBrush;
-            this.sellOverflowBrush = AppContext2.Current2().ThemeColors.Brushes.ScalperImpulseSellBarOverflowBrush;
-            this.borderPen = new Pen(AppContext2.Current2().ThemeColors.Colors.Scalper_ImpulceIndicator_BorderPenColor);
+            this.buyBarColor = AppContext2.Instance.ThemeColors.Colors.Scalper_ImpulceIndicator_BuyBarColor;
+            this.sellBarColor = AppContext2.Instance.ThemeColors.Colors.Scalper_ImpulceIndicator_SellBarColor;
+            this.buyOverflowColor = AppContext2.Instance.ThemeColors.Colors.Scalper_ImpulceIndicator_BuyBarOverflowColor;
+            this.sellOverflowColor = AppContext2.Instance.ThemeColors.Colors.Scalper_ImpulceIndicator_SellBarOverflowColor;
+            this.buyBarBrush = AppContext2.Instance.ThemeColors.Brushes.ScalperImpulseBuyBarBrush;
+            this.sellBarBrush = AppContext2.Instance.ThemeColors.Brushes.ScalperImpulseSellBarBrush;
+            this.buyOverflowBrush = AppContext2.Instance.ThemeColors.Brushes.ScalperImpulseBuyBarOverflowBrush;
+            this.sellOverflowBrush = AppContext2.Instance.ThemeColors.Brushes.ScalperImpulseSellBarOverflowBrush;
+            this.borderPen = new Pen(AppContext2.Instance.ThemeColors.Colors.Scalper_ImpulceIndicator_BorderPenColor);
         }
 
         private void SubscribeQuotes()

@@ -39,7 +39,7 @@ namespace Scalper
             Brush bidPen = valueTextBrush;
             Brush askPen = priceTextBrush;
             Brush countPen = null;
-            Brush infoPen = AppContext2.Current2().ThemeColors.Brushes.SellBrush;
+            Brush infoPen = AppContext2.Instance.ThemeColors.Brushes.SellBrush;
 
             if (selectedQuantityIndex == 0)
             {
@@ -118,7 +118,7 @@ namespace Scalper
                 {
                     if (IsStopLossEnabled)
                     {
-                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.SellBrush, this.stopLossRect);
+                        gr.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.SellBrush, this.stopLossRect);
                     }
                     this.stopLossRect.Inflate(-3, 0);
                     ThemeManager.DrawShadowedText(this.stopLossText, this.regularFont, gr, askPen, countPen, this.stopLossRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
@@ -128,7 +128,7 @@ namespace Scalper
                 {
                     if (IsTakeProfitEnabled)
                     {
-                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.SellBrush, this.takeProfitRect);
+                        gr.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.SellBrush, this.takeProfitRect);
                     }
                     this.takeProfitRect.Inflate(-3, 0);
                     ThemeManager.DrawShadowedText(this.takeProfitText, this.regularFont, gr, askPen, countPen, this.takeProfitRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
@@ -267,7 +267,7 @@ namespace Scalper
             gr.DrawRectangle(Pens.Red, rectangle);
             if (showTooltip)
             {
-                Font font = AppContext2.Current2().GetFonts().GetSmallFont();
+                Font font = AppContext2.Instance.GetFonts().GetSmallFont();
                 int bubbleWidth = 150;
                 // The bubble is a fixed 150 pixels wide. Its height is the wrapped text height
                 // plus 30 pixels of padding plus a 20-pixel title, and it sits 7 pixels above the

@@ -373,9 +373,9 @@ namespace Scalper
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.trailingImage = AppContext2.Current2().ThemeColors.GetBitmap("p_visual_trading.superDomTrStop_14x14.png", false);
-            this.trailingBuyBrush = AppContext2.Current2().ThemeColors.Brushes.ChartVisualTradingTrailingBuyBackBrush;
-            this.trailingSellBrush = AppContext2.Current2().ThemeColors.Brushes.ChartVisualTradingTrailingSellBackBrush;
+            this.trailingImage = AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.superDomTrStop_14x14.png", false);
+            this.trailingBuyBrush = AppContext2.Instance.ThemeColors.Brushes.ChartVisualTradingTrailingBuyBackBrush;
+            this.trailingSellBrush = AppContext2.Instance.ThemeColors.Brushes.ChartVisualTradingTrailingSellBackBrush;
         }
 
         public override bool StillHover(Point location, Rectangle cellRect)

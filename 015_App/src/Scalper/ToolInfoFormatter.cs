@@ -16,7 +16,7 @@ namespace Scalper
 		/// </summary>
 		public static Brush PopupLabelBackground
 		{
-			get { return AppContext2.Current2().ThemeColors.Brushes.ChartVisualTradingGrayBackDefaultBrush; }
+			get { return AppContext2.Instance.ThemeColors.Brushes.ChartVisualTradingGrayBackDefaultBrush; }
 		}
 	}
 }

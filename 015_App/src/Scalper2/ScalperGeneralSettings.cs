@@ -71,8 +71,8 @@ namespace Scalper2
         /// </summary>
         public void ThemeChanged()
         {
-            textFont = AppContext2.Current2().GetFonts().GetDefaultFont();
-            var colors = AppContext2.Current2().ThemeColors.Colors;
+            textFont = AppContext2.Instance.GetFonts().GetDefaultFont();
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             newOrderPen = new Pen(colors.ScalperGeneralSettingNewOrderPenColor, 2f);
             // Inset keeps the 2-pixel outline inside the order rectangle, so it does not bleed
             // into neighbouring rows; callBack sets it again after swapping the pen.

@@ -324,7 +324,7 @@ namespace ScalperElements
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            customCursor = AppContext2.Current2().ThemeColors.GetCursor(AppContext2.Current2().ThemeColors.Chart_BilletHoverCursor);
+            customCursor = AppContext2.Instance.ThemeColors.GetCursor(AppContext2.Instance.ThemeColors.Chart_BilletHoverCursor);
             positionInfo?.ThemeChanged();
         }
 

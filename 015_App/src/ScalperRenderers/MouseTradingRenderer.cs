@@ -661,17 +661,17 @@ namespace ScalperRenderers
         {
             base.ThemeChanged();
 
-            BackgroundColor = rendType == MouseTraidingRendererType.Buy ? AppContext2.Current2().ThemeColors.Colors.ScalperMouseTradingBuyBackColor : AppContext2.Current2().ThemeColors.Colors.ScalperMouseTradingSellBackColor;
+            BackgroundColor = rendType == MouseTraidingRendererType.Buy ? AppContext2.Instance.ThemeColors.Colors.ScalperMouseTradingBuyBackColor : AppContext2.Instance.ThemeColors.Colors.ScalperMouseTradingSellBackColor;
             dragCursor = Assets.ImageCache.yh( "p_visual_trading.cursor-move.png", 0, 0 );
             activeDraggingCursor = Assets.ImageCache.yh( "p_visual_trading.cursor-move-active.png", 0, 0 );
-            noHoverCursor = AppContext2.Current2().ThemeColors.GetCursor( AppContext2.Current2().ThemeColors.Chart_BilletHoverCursor );
+            noHoverCursor = AppContext2.Instance.ThemeColors.GetCursor( AppContext2.Instance.ThemeColors.Chart_BilletHoverCursor );
 
             foreach( BaseTradingTool baseTool in toolsCollection.Values )
                 baseTool.ThemeChanged();
 
-            font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            visualTradingMessageBrush = rendType == MouseTraidingRendererType.Buy ? BrushFactory.CreateSolidBrush( AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_buyBackgroundActiveColor ) :
-                BrushFactory.CreateSolidBrush( AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_sellBackgroundActiveColor );
+            font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            visualTradingMessageBrush = rendType == MouseTraidingRendererType.Buy ? BrushFactory.CreateSolidBrush( AppContext2.Instance.ThemeColors.Colors.ChartVisualTrading_buyBackgroundActiveColor ) :
+                BrushFactory.CreateSolidBrush( AppContext2.Instance.ThemeColors.Colors.ChartVisualTrading_sellBackgroundActiveColor );
         }
 
         public void ReloadTools()

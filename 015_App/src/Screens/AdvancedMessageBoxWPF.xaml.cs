@@ -76,7 +76,7 @@ namespace Screens
 
 		public void ThemeChanged()
 		{
-			var theme = AppContext2.Current2().ThemeColors;
+			var theme = AppContext2.Instance.ThemeColors;
 
 			// register a re-skinnable set of resources with this window
 			this.Resources.MergedDictionaries.Add(ThemeResources.GetCollectionColorFromTheme(theme));

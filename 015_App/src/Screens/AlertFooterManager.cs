@@ -56,8 +56,8 @@ namespace Screens
 
 		public void UpdateTheme()
 		{
-			BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-			caption.ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.LabelForeColor;
+			BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			caption.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.LabelForeColor;
 		}
 
 		private void Localize()

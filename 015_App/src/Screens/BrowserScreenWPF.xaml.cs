@@ -90,7 +90,7 @@ namespace Screens
 
         public void ThemeChanged()
         {
-            Theme themeManager = AppContext2.Current2().ThemeColors;
+            Theme themeManager = AppContext2.Instance.ThemeColors;
             this.Resources.MergedDictionaries.Add(ThemeResources.GetCollectionColorFromTheme(themeManager));
         }
 

@@ -178,7 +178,7 @@ namespace Screens
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			this.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+			this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 			AdvancedTextBox obj = (AdvancedTextBox)confirmPasswordTextBox;
 			if (obj != null)
 			{

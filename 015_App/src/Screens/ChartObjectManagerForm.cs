@@ -546,16 +546,16 @@ namespace Screens {
 
 		public override void ThemeChanged() {
 			base.ThemeChanged ();
-			this.bottomPanel.Separator.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
-			this.bottomPanel.Separator.SetTopColor(AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmTopColor);
-			this.bottomPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
+			this.bottomPanel.Separator.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+			this.bottomPanel.Separator.SetTopColor(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor);
+			this.bottomPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
 
-			this.settingsDefaultIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_settings_default.png", false);
-			this.settingsHoverIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_settings_hover.png", false);
-			this.viewDefaultIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_view_default.png", false);
-			this.viewHoverIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_view_hover.png", false);
-			this.removeDefaultIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-			this.removeHoverIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+			this.settingsDefaultIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_settings_default.png", false);
+			this.settingsHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_settings_hover.png", false);
+			this.viewDefaultIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_view_default.png", false);
+			this.viewHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_view_hover.png", false);
+			this.removeDefaultIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+			this.removeHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 			this.objectTable.ThemeChanged();
 			foreach(TableRow row in this.objectTable.Rows){
 				row.Cells[3,true].Style.Image = viewDefaultIcon;
@@ -565,7 +565,7 @@ namespace Screens {
 				row.Cells[5,true].Style.Image = removeDefaultIcon;
 				row.Cells[5,true].Style.HoverImage = removeHoverIcon;
 			}
-			this.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+			this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 			this.Refresh();
 		}
 

@@ -298,7 +298,7 @@ namespace Screens
             // the next line.
             var controls = new[] {chooseCenterLabel, welcomeRightLabel, welcomeLeftLabel};
 
-            var controlsFont = chooseLeftLabel.Font = chooseRightLabel.Font = AppContext2.Current2().GetFonts().GetTitleFont();
+            var controlsFont = chooseLeftLabel.Font = chooseRightLabel.Font = AppContext2.Instance.GetFonts().GetTitleFont();
             foreach (var textControl in controls)
             {
                 textControl.Font = controlsFont;
@@ -309,35 +309,35 @@ namespace Screens
             // texts.
             var reversed = Localizer.IsReversedWordOrder();
             var teal = Color.FromArgb(63, 167, 222);
-            var grey = AppContext2.Current2().ThemeColors.Colors.TextBox_ForeGround_Color;
+            var grey = AppContext2.Instance.ThemeColors.Colors.TextBox_ForeGround_Color;
             welcomeLeftLabel.CustomForeColor = reversed ? teal : grey; //"To"
             welcomeRightLabel.CustomForeColor = reversed ? grey : teal; // EvoCode!
             chooseLeftLabel.CustomForeColor = chooseRightLabel.CustomForeColor = grey;
             chooseCenterLabel.CustomForeColor = teal;
             // Images are reloaded for the current theme and replace entries by key, so a repeated
             // theme change keeps one entry per button rather than adding new ones.
-            defaultImages[createModuleButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.create_module_default.png", false);
-            defaultImages[loadModuleButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.import_module_default.png", false);
-            defaultImages[createStrategyButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.strategy_default.png", false);
-            defaultImages[createIndicatorButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.indicator_default.png", false);
+            defaultImages[createModuleButton] = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.create_module_default.png", false);
+            defaultImages[loadModuleButton] = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.import_module_default.png", false);
+            defaultImages[createStrategyButton] = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.strategy_default.png", false);
+            defaultImages[createIndicatorButton] = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.indicator_default.png", false);
             // The custom column images alone are scaled to 31 × 26 before use, both default and
             // hover, so the two states keep the same size.
-            defaultImages[createCustomColumnButton] = ImageScaler.ResizeImage(AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.custom_column_default.png", false), 31, 26);
-            defaultImages[backStepButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.back_step_default.png", false);
+            defaultImages[createCustomColumnButton] = ImageScaler.ResizeImage(AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.custom_column_default.png", false), 31, 26);
+            defaultImages[backStepButton] = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.back_step_default.png", false);
 
-            hoverImages[createModuleButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.create_module_hover.png", false);
-            hoverImages[loadModuleButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.import_module_hover.png", false);
-            hoverImages[createStrategyButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.strategy_hover.png", false);
-            hoverImages[createIndicatorButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.indicator_hover.png", false);
-            hoverImages[createCustomColumnButton] = ImageScaler.ResizeImage(AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.custom_column_hover.png", false), 31, 26);
-            hoverImages[backStepButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.back_step_hover.png", false);
+            hoverImages[createModuleButton] = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.create_module_hover.png", false);
+            hoverImages[loadModuleButton] = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.import_module_hover.png", false);
+            hoverImages[createStrategyButton] = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.strategy_hover.png", false);
+            hoverImages[createIndicatorButton] = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.indicator_hover.png", false);
+            hoverImages[createCustomColumnButton] = ImageScaler.ResizeImage(AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.custom_column_hover.png", false), 31, 26);
+            hoverImages[backStepButton] = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.welcomeScreen.back_step_hover.png", false);
             // Resets every button to its default image, the resting grey and the button font,
             // which also undoes a hover state that was active when the theme changed.
             foreach (var kvp in defaultImages)
             {
                 kvp.Key.Image = kvp.Value;
                 kvp.Key.ForeColor = Color.FromArgb(156, 157, 160);
-                kvp.Key.Font = AppContext2.Current2().GetFonts().GetButtonFont();
+                kvp.Key.Font = AppContext2.Instance.GetFonts().GetButtonFont();
             }
         }
 

@@ -133,7 +133,7 @@ namespace Screens
         {
             base.ThemeChanged();
 
-            BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 
             foreach(NumericInput nm in controlPanel.Controls.OfType<NumericInput>())
             {
@@ -141,7 +141,7 @@ namespace Screens
             }
 
             // Labels use the theme label color at 30% opacity, which is an alpha of 76.
-            Color labelColor = Color.FromArgb((int)(255D * 0.3D), AppContext2.Current2().ThemeColors.Colors.LabelForeColor);
+            Color labelColor = Color.FromArgb((int)(255D * 0.3D), AppContext2.Instance.ThemeColors.Colors.LabelForeColor);
 
             foreach (AdvancedLabel lb in controlPanel.Controls.OfType<AdvancedLabel>())
             {
@@ -150,10 +150,10 @@ namespace Screens
 
             fairValueLabel.CustomForeColor = overUnderLabel.CustomForeColor = labelColor;
             fairValueResultlabel.ForeColor = overUnderResultlabel.ForeColor = Color.White;
-            fairValueResultlabel.BackColor = overUnderResultlabel.BackColor = AppContext2.Current2().ThemeColors.Colors.TextBox_BackGround_Color;
+            fairValueResultlabel.BackColor = overUnderResultlabel.BackColor = AppContext2.Instance.ThemeColors.Colors.TextBox_BackGround_Color;
 
-            resultBorderPanel.TopBorder.Color = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor;
-            resultBorderPanel.BottomBorder.Color = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
+            resultBorderPanel.TopBorder.Color = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
+            resultBorderPanel.BottomBorder.Color = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
         }
 
         /// <summary>Sets all new texts for labels and buttons in the screen</summary>

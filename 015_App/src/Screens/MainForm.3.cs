@@ -531,7 +531,7 @@ namespace Screens
             var statusBar = (CaptionStatusBar)sender;
             // Draws a one-pixel border along the bottom row of the caption bar, at y equal to
             // Height minus 1.
-            e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.WindowBorderDefaultPen, 0, statusBar.Height - 1, statusBar.Width - 1, statusBar.Height - 1);
+            e.Graphics.DrawLine(AppContext2.Instance.ThemeColors.Brushes.WindowBorderDefaultPen, 0, statusBar.Height - 1, statusBar.Width - 1, statusBar.Height - 1);
         }
 
         /// <summary>

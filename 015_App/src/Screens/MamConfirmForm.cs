@@ -44,8 +44,8 @@ namespace Screens
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Sizable;
             this.MinimumSize = new Size( 400, 300 );
             this.Size        = new Size(800, 350);
-            panelTop.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            panelCenter.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            panelTop.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            panelCenter.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             panelBottom.BackColor = Color.Transparent;
 
             advAccDetHolder = new MamAccountManagerPanel(null);
@@ -163,7 +163,7 @@ namespace Screens
         {
             base.ThemeChanged();
 
-            pictureBox1.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
+            pictureBox1.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
 
             if (numQuantity != null)
             {

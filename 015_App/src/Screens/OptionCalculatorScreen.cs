@@ -192,18 +192,18 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+            com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
             calculationTypeLabel.CustomForeColor = colors.OptionCalculator_CalculationTypeForeColor;
-            calculationTypeLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            daysTillExpirationLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            impliedVolatilityLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            inputHeaderLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            interestRateLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            optionPriceLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            outputHeaderLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            strikePriceLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            underlyingPriceLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            resultsTable.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
+            calculationTypeLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            daysTillExpirationLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            impliedVolatilityLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            inputHeaderLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            interestRateLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            optionPriceLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            outputHeaderLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            strikePriceLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            underlyingPriceLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            resultsTable.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
             daysTillExpirationNumeric.ThemeChanged();
             impliedVolatilityNumeric.ThemeChanged();
             interestRateNumeric.ThemeChanged();

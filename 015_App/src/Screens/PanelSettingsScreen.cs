@@ -352,8 +352,8 @@ namespace Screens
 			if (row.Cells[1, true].Text.Trim() == string.Empty)
 			{
 				int offset = 9;
-				gr.DrawLine(AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorTopPen, row.Bounds.Left, row.Bounds.Top + offset, row.Bounds.Right, row.Bounds.Top + offset);
-				gr.DrawLine(AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorBottomPen, row.Bounds.Left, row.Bounds.Top + offset + 1, row.Bounds.Right, row.Bounds.Top + offset + 1);
+				gr.DrawLine(AppContext2.Instance.ThemeColors.Brushes.WindowSeparatorTopPen, row.Bounds.Left, row.Bounds.Top + offset, row.Bounds.Right, row.Bounds.Top + offset);
+				gr.DrawLine(AppContext2.Instance.ThemeColors.Brushes.WindowSeparatorBottomPen, row.Bounds.Left, row.Bounds.Top + offset + 1, row.Bounds.Right, row.Bounds.Top + offset + 1);
 			}
 		}
 
@@ -1508,8 +1508,8 @@ namespace Screens
 				row.Cells[4, true].Style = new CellStyle();
 				row.Cells[4, true].Style.Kind = 174;
 				row.Cells[4, true].IsEnabled = false;
-				row.Cells[4, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-				row.Cells[4, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+				row.Cells[4, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+				row.Cells[4, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 			}
 		}
 		void OnSelectedTabChanged(TabChangedEventArgs ev)
@@ -1683,7 +1683,7 @@ namespace Screens
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+			com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
 			columnsLeftPanel.RightBorder.SetColor(colors.TableSettingsCategoriesBorderColor);
 			coloringLeftPanel.RightBorder.SetColor(colors.TableSettingsCategoriesBorderColor);
 			coloringFillBottomPanel.TopBorder.SetColor(colors.TableSettingsCategoriesBorderColor);
@@ -1697,7 +1697,7 @@ namespace Screens
 			App.Runtime.ThemeManager.ApplyThemeRecursive(categoryScrollablePanel);
 			App.Runtime.ThemeManager.ApplyThemeRecursive(coloringPanel);
 			tabStrip.ThemeChanged();
-			addCustomColumnButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
+			addCustomColumnButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
 			if (alertsTable != null) alertsTable.ThemeChanged();
 			if (alertActionsTable != null) alertActionsTable.ThemeChanged();
 			if (alertFooter != null) alertFooter.UpdateTheme();
@@ -1708,9 +1708,9 @@ namespace Screens
 			if (columnsGrid != null)
 			{
 				columnsGrid.ThemeChanged();
-				columnsGrid.BorderColor = AppContext2.Current2().ThemeColors.Colors.TableAlternativeBackgroundColor;
-				columnsGrid.HeaderBackColor = AppContext2.Current2().ThemeColors.Colors.TableAlternativeBackgroundColor;
-				columnsGrid.SeparatorColor = AppContext2.Current2().ThemeColors.Colors.TableSettingsCategoriesBorderColor;
+				columnsGrid.BorderColor = AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor;
+				columnsGrid.HeaderBackColor = AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor;
+				columnsGrid.SeparatorColor = AppContext2.Instance.ThemeColors.Colors.TableSettingsCategoriesBorderColor;
 				foreach (TableRow row in columnsGrid.Rows)
 				{
 					StyleColumnRow(row);
@@ -1719,12 +1719,12 @@ namespace Screens
 			if (propertyGrid != null)
 			{
 				propertyGrid.ThemeChanged();
-				propertyGrid.BorderColor = AppContext2.Current2().ThemeColors.Colors.TableSettingsCategoriesColor;
-				propertyGrid.HeaderBackColor = AppContext2.Current2().ThemeColors.Colors.TableSettingsCategoriesColor;
-				propertyGrid.SeparatorColor = AppContext2.Current2().ThemeColors.Colors.TableSettingsCategoriesBorderColor;
-				propertyGrid.AlternateRowBackColor = AppContext2.Current2().ThemeColors.Colors.TableSettingsCategoriesColor;
-				propertyGrid.SelectionBackColor = AppContext2.Current2().ThemeColors.Colors.TableSettingsSelectedCategoriesColor;
-				propertyGrid.HeaderForeColor = AppContext2.Current2().ThemeColors.Colors.TableSettingsCategoriesBackgroundHoverColor;
+				propertyGrid.BorderColor = AppContext2.Instance.ThemeColors.Colors.TableSettingsCategoriesColor;
+				propertyGrid.HeaderBackColor = AppContext2.Instance.ThemeColors.Colors.TableSettingsCategoriesColor;
+				propertyGrid.SeparatorColor = AppContext2.Instance.ThemeColors.Colors.TableSettingsCategoriesBorderColor;
+				propertyGrid.AlternateRowBackColor = AppContext2.Instance.ThemeColors.Colors.TableSettingsCategoriesColor;
+				propertyGrid.SelectionBackColor = AppContext2.Instance.ThemeColors.Colors.TableSettingsSelectedCategoriesColor;
+				propertyGrid.HeaderForeColor = AppContext2.Instance.ThemeColors.Colors.TableSettingsCategoriesBackgroundHoverColor;
 			}
 		}
 		void OnPropertyChanged(PropertyItem prop)

@@ -53,7 +53,7 @@ namespace Screens
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			browseButton.Image = (Image)AppContext2.Current2().ThemeColors.GetBitmap("j_velnonix.16x16_icon_browse.png", false);
+			browseButton.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.16x16_icon_browse.png", false);
 		}
 
 		public void Localize()
@@ -186,7 +186,7 @@ namespace Screens
 					if (!importer.TryUpdateItemValue(rowItem.ItemData, columnIndex, item.Value).IsChanged)
 					{
 						rowItem.SetOverride(columnIndex, item.Value);
-						row.Cells[columnIndex, true].FillColor = AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+						row.Cells[columnIndex, true].FillColor = AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
 					}
 					row.Cells[columnIndex, true].IsTemporaryValue = false;
 					row.Cells[columnIndex, true].TemporaryValueStyle = new CellStyle
@@ -257,7 +257,7 @@ namespace Screens
 				// A rejected edit keeps the typed text as an override, so the cell shows what the
 				// user entered rather than the old item value.
 				importItem.SetOverride(index, value.ToString());
-				row.Cells[index, true].FillColor = AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+				row.Cells[index, true].FillColor = AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
 				AdvancedMessageBox.ShowErrorOnUiThread(string.IsNullOrEmpty(result.ErrMessage) ? $"Incorrect value {value} for {quickTable.tableColumns[index].HeaderText}" : result.ErrMessage, null);
 			}
 			row.RefreshColumns(item);

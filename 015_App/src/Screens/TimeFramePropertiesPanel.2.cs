@@ -279,14 +279,14 @@ namespace Screens
         /// </summary>
         public void ApplyTheme()
         {
-            BackColor = AppContext2.Current2().ThemeColors.Colors.TFInfoPopupForm_BackColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.TFInfoPopupForm_BackColor;
 
-            panel_content.BackColor = AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor;
+            panel_content.BackColor = AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor;
             // Every registered settings page, visible or not, gets the content colour, so
             // switching pages after a theme change shows no stale background.
             foreach (AdvancedStyledPanel item in panelsByKey.Values)
             {
-                item.BackColor = AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor;
+                item.BackColor = AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor;
             }
 
             // The numeric and text inputs are told about the change one by one; an input added to

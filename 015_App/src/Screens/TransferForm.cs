@@ -120,17 +120,17 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            this.OperationTextLabel.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
+            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            this.OperationTextLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
             this.TransferFeeValueLabel.CustomForeColor = this.RequiredAmountValueLabel.CustomForeColor
                                                         = this.TransferRateValueLabel.CustomForeColor
                                                                   = this.AvailableValueLabel.CustomForeColor
                                                                             = this.ResultAmountValueLabel.CustomForeColor
-                                                                                      = Core2.AppContext2.Current2().ThemeColors.Colors.ContentColor;
+                                                                                      = Core2.AppContext2.Instance.ThemeColors.Colors.ContentColor;
 
-            this.ButtonPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
-            this.ButtonPanel.Borders.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmTopColor);
-            this.ButtonPanel.Borders.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+            this.ButtonPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
+            this.ButtonPanel.Borders.SetTopColor(Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor);
+            this.ButtonPanel.Borders.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 
             this.amountNumeric.ThemeChanged();
             this.fromAccountBox?.ThemeChanged();

@@ -40,11 +40,11 @@ namespace Screens
         {
             base.ThemeChanged();
             // Base theming runs first so the colours and fonts set here are not overwritten by it.
-            BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            backgroundBrush = AppContext2.Current2().ThemeColors.Brushes.WindowBackgroundBrush;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            backgroundBrush = AppContext2.Instance.ThemeColors.Brushes.WindowBackgroundBrush;
 
-            progressTitleLabel.Font = AppContext2.Current2().GetFonts().GetRegularFont();
-            titleLabel.Font = AppContext2.Current2().GetFonts().GetTitleFont();
+            progressTitleLabel.Font = AppContext2.Instance.GetFonts().GetRegularFont();
+            titleLabel.Font = AppContext2.Instance.GetFonts().GetTitleFont();
         }
 
         internal static UpdaterForm Create()

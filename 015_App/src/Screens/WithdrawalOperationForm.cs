@@ -171,13 +171,13 @@ namespace Screens
         {
 
             base.ThemeChanged();
-            marginLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-            BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            buttonsPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
-            buttonsPanel.Borders.TopColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmTopColor;
-            buttonsPanel.Borders.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+            marginLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            buttonsPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
+            buttonsPanel.Borders.TopColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor;
+            buttonsPanel.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 
-            errorTextLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
+            errorTextLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
 
             avaliableNumeric.ThemeChanged();
             withdrawalNumeric.ThemeChanged();

@@ -42,7 +42,7 @@ namespace Screens
             removeColumn = new InteractiveColumn("common_icons.16x16_remove_table_row_default.png", "common_icons.16x16_remove_table_row_hover.png");
             removeColumn.Clicked += OnRemoveRowClicked;
             removeColumn.IsAlwaysVisible = true;
-            removeColumn.HoverBackColor = AppContext2.Current2().ThemeColors.Colors.DropdownMenu_ActiveItemBackColor;
+            removeColumn.HoverBackColor = AppContext2.Instance.ThemeColors.Colors.DropdownMenu_ActiveItemBackColor;
             // The delete icon is drawn inside the single name column rather than as a column of
             // its own.
             table.tableColumns[0].AdditionalAction = removeColumn;

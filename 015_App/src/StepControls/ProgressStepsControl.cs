@@ -146,7 +146,7 @@ namespace StepControls
         private void DrawStepLabel(Graphics graphics, ProgressStep step, int index, int stepWidth, int stepCount)
         {
             // Five extra pixels so the measured text is not clipped in its rectangle.
-            int textWidth = TextRenderer.MeasureText(step.GetStepName(), AppContext2.Current2().GetFonts().GetTutorialFont()).Width + 5;
+            int textWidth = TextRenderer.MeasureText(step.GetStepName(), AppContext2.Instance.GetFonts().GetTutorialFont()).Width + 5;
             Rectangle labelRect;
             StringFormat stringFormat = new StringFormat
             {
@@ -187,13 +187,13 @@ namespace StepControls
             }
             using (SolidBrush textBrush = new SolidBrush(textForeColor))
             {
-                graphics.DrawString(step.GetStepName(), AppContext2.Current2().GetFonts().GetTutorialFont(), textBrush, labelRect, stringFormat);
+                graphics.DrawString(step.GetStepName(), AppContext2.Instance.GetFonts().GetTutorialFont(), textBrush, labelRect, stringFormat);
             }
         }
 
         public void ThemeChanged()
         {
-            com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+            com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
             this.pastStepColor = colors.StepControl_PastStepColor;
             this.futureStepColor = colors.StepControl_FutureStepColor;
         }

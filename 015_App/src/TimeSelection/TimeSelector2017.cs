@@ -503,22 +503,22 @@ namespace TimeSelection
 
 		public virtual void ThemeChanged()
 		{
-			backgroundBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
-			scaleBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelector_Scale_BackColor);
-			regionBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorScaleRegionColor);
-			regionDisabledBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorScaleRegionDisabledColor);
-			regionHoverBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorScaleRegionHoverColor);
-			billetBackBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TextBox_BackGround_Color);
-			billetHoverBackBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorBilletBackColorHover);
+			backgroundBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
+			scaleBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelector_Scale_BackColor);
+			regionBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionColor);
+			regionDisabledBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionDisabledColor);
+			regionHoverBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionHoverColor);
+			billetBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TextBox_BackGround_Color);
+			billetHoverBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorBilletBackColorHover);
 			cutPen = new Pen(scaleBrush.Color);
 			billetPen = new Pen(regionBrush.Color);
 			billetDisabledPen = new Pen(regionDisabledBrush.Color);
 			billetHoverPen = new Pen(regionHoverBrush.Color);
-			billetFont = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
-			fontBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorFontColor);
-			fontDisabledBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorFontColorDisabled);
-			hoverCursor = Assets.ImageCache.yh(Core2.AppContext2.Current2().ThemeColors.TimeSelectorHoverCursor, 0, 0);
-			grabCursor = Assets.ImageCache.yh(Core2.AppContext2.Current2().ThemeColors.Chart_GrabCursor_TwoWay_Path, 0, 0);
+			billetFont = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+			fontBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorFontColor);
+			fontDisabledBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorFontColorDisabled);
+			hoverCursor = Assets.ImageCache.yh(Core2.AppContext2.Instance.ThemeColors.TimeSelectorHoverCursor, 0, 0);
+			grabCursor = Assets.ImageCache.yh(Core2.AppContext2.Instance.ThemeColors.Chart_GrabCursor_TwoWay_Path, 0, 0);
 		}
 
 		public void Localize()

@@ -177,8 +177,8 @@ namespace TradingIdeas2
             var gradientEndPoint = new Point(middleOfTheControl, Height);
             var rectToFill = new Rectangle(0, 0, Width, Height);
             using(var brush = new LinearGradientBrush(gradientStartPoint, gradientEndPoint,
-                Color.FromArgb(0, AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor),
-                Color.FromArgb(255, AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor)))
+                Color.FromArgb(0, AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor),
+                Color.FromArgb(255, AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor)))
             {
                 gr.PixelOffsetMode = PixelOffsetMode.Half;
                 gr.FillRectangle(brush, rectToFill);
@@ -324,20 +324,20 @@ namespace TradingIdeas2
         {
             _frameDrawingHelper.ThemeChanged();
             // Assigning through the property also rebuilds the link brush.
-            _linkColor = AppContext2.Current2().ThemeColors.Colors.LinkColor;
-            BackColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_BackgroundColor;
+            _linkColor = AppContext2.Instance.ThemeColors.Colors.LinkColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_BackgroundColor;
 
-            _plusImageOpen = AppContext2.Current2().ThemeColors.GetBitmap(@"v_trading_ideas.show_comment_down_default.png", false);
-            _plusImageOpenOver = AppContext2.Current2().ThemeColors.GetBitmap(@"v_trading_ideas.show_comment_down_hover.png", false);
-            _minusImageOpen = AppContext2.Current2().ThemeColors.GetBitmap(@"v_trading_ideas.show_comment_up_default.png", false);
-            _minusImageOpenOver = AppContext2.Current2().ThemeColors.GetBitmap(@"v_trading_ideas.show_comment_up_hover.png", false);
+            _plusImageOpen = AppContext2.Instance.ThemeColors.GetBitmap(@"v_trading_ideas.show_comment_down_default.png", false);
+            _plusImageOpenOver = AppContext2.Instance.ThemeColors.GetBitmap(@"v_trading_ideas.show_comment_down_hover.png", false);
+            _minusImageOpen = AppContext2.Instance.ThemeColors.GetBitmap(@"v_trading_ideas.show_comment_up_default.png", false);
+            _minusImageOpenOver = AppContext2.Instance.ThemeColors.GetBitmap(@"v_trading_ideas.show_comment_up_hover.png", false);
 
-            _textBrush = BrushFactory.CreateSolidBrush(AppContext2.Current2().ThemeColors.Colors.TradingIdeas_Comment_TextColor);
+            _textBrush = BrushFactory.CreateSolidBrush(AppContext2.Instance.ThemeColors.Colors.TradingIdeas_Comment_TextColor);
 
             _frameDrawingHelper.NeedsRedraw = true;
             // The font is set last. Its change can trigger layout and resize handling, which then
             // sees the new colours and images.
-            Font = AppContext2.Current2().GetFonts().GetRegularFontS2();
+            Font = AppContext2.Instance.GetFonts().GetRegularFontS2();
         }
 
         protected override void Dispose(bool disposing)

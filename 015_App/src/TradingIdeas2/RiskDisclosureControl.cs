@@ -135,10 +135,10 @@ namespace TradingIdeas2
         public void ThemeChanged()
         {
             if (agreeButton != null)
-                agreeButton.Font = AppContext2.Current2().GetFonts().AlertsManagerButton_RegularFont();
+                agreeButton.Font = AppContext2.Instance.GetFonts().AlertsManagerButton_RegularFont();
 
             if (panel != null)
-                panel.SetBackColor(AppContext2.Current2().ThemeColors.Colors.AlertsManagerPanel_BackColor);
+                panel.SetBackColor(AppContext2.Instance.ThemeColors.Colors.AlertsManagerPanel_BackColor);
         }
 
         public void Localize()

@@ -252,7 +252,7 @@ namespace TradingIdeas2
     
     static TradingIdeaControl()
     {
-      AppContext2.Current2().AddThemeChangedHandler(new ThemeChangedHandler(LoadThemeColors));
+      AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadThemeColors));
       LoadThemeColors();
     }
     
@@ -590,8 +590,8 @@ namespace TradingIdeas2
     private void UpdateSideIndicator()
     {
       bool flag = ((Idea != null) && (Idea.Side != 10000));
-      labelSymbol.CustomForeColor = (flag ? AppContext2.Current2().ThemeColors.Colors.TradingIdeas_SellIconColor : AppContext2.Current2().ThemeColors.Colors.TradingIdeas_BuyIconColor);
-      buySellPictureBox.Image = (flag ? AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.symbol_sell.png", false) : AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.symbol_buy.png", false));
+      labelSymbol.CustomForeColor = (flag ? AppContext2.Instance.ThemeColors.Colors.TradingIdeas_SellIconColor : AppContext2.Instance.ThemeColors.Colors.TradingIdeas_BuyIconColor);
+      buySellPictureBox.Image = (flag ? AppContext2.Instance.ThemeColors.GetBitmap("v_trading_ideas.symbol_sell.png", false) : AppContext2.Instance.ThemeColors.GetBitmap("v_trading_ideas.symbol_buy.png", false));
     }
     
     public void UpdateControls()
@@ -600,15 +600,15 @@ namespace TradingIdeas2
       {
         if (((Idea != null) && Idea.IsUnread))
         {
-          labelComment.Font = labelCompanyName.Font = labelSymbol.Font = AppContext2.Current2().GetFonts().UnreadFont();
-          labelLifeTime.Font = AppContext2.Current2().GetFonts().LifeTimeFont();
-          labelName.Font = labelTitle.Font = AppContext2.Current2().GetFonts().UnreadTitleFont();
+          labelComment.Font = labelCompanyName.Font = labelSymbol.Font = AppContext2.Instance.GetFonts().UnreadFont();
+          labelLifeTime.Font = AppContext2.Instance.GetFonts().LifeTimeFont();
+          labelName.Font = labelTitle.Font = AppContext2.Instance.GetFonts().UnreadTitleFont();
         }
         else
         {
-          labelComment.Font = labelCompanyName.Font = labelSymbol.Font = AppContext2.Current2().GetFonts().RegularFont();
-          labelName.Font = labelTitle.Font = AppContext2.Current2().GetFonts().RegularTitleFont();
-          labelLifeTime.Font = AppContext2.Current2().GetFonts().LifeTimeFont();
+          labelComment.Font = labelCompanyName.Font = labelSymbol.Font = AppContext2.Instance.GetFonts().RegularFont();
+          labelName.Font = labelTitle.Font = AppContext2.Instance.GetFonts().RegularTitleFont();
+          labelLifeTime.Font = AppContext2.Instance.GetFonts().LifeTimeFont();
         }
 
         Control obj = (parentInsideControl as Control);
@@ -770,47 +770,47 @@ namespace TradingIdeas2
     
     private void OnCollapsePanelMouseLeave(object sender, EventArgs e)
     {
-      collapsePanel.BackColor = AppContext2.Current2().ThemeColors.Colors.RiskDetailsPanelBackgroundDefaultColor;
+      collapsePanel.BackColor = AppContext2.Instance.ThemeColors.Colors.RiskDetailsPanelBackgroundDefaultColor;
     }
     
     private void OnCollapsePanelMouseEnter(object sender, EventArgs e)
     {
-      collapsePanel.BackColor = AppContext2.Current2().ThemeColors.Colors.RiskDetailsPanelBackgroundHoverColor;
+      collapsePanel.BackColor = AppContext2.Instance.ThemeColors.Colors.RiskDetailsPanelBackgroundHoverColor;
     }
     
     public void ThemeChanged()
     {
       LoadThemeColors();
-      labelTitle.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_TitleForeColor;
-      labelName.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_NameForeColor;
-      labelCompanyName.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_CompanyForeColor;
-      labelComment.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_Comment_TextColor;
+      labelTitle.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_TitleForeColor;
+      labelName.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_NameForeColor;
+      labelCompanyName.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_CompanyForeColor;
+      labelComment.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_Comment_TextColor;
       UpdateSideIndicator();
-      collapsePanel.BackColor = AppContext2.Current2().ThemeColors.Colors.RiskDetailsPanelBackgroundDefaultColor;
-      collapsePanel.BackgroundImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.icon_arrow_up_default.png", false);
+      collapsePanel.BackColor = AppContext2.Instance.ThemeColors.Colors.RiskDetailsPanelBackgroundDefaultColor;
+      collapsePanel.BackgroundImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.icon_arrow_up_default.png", false);
       this.BackColor = GetBackgroundColor();
-      labelLifeTime.BackgroundBrush = AppContext2.Current2().ThemeColors.Brushes.ProgressBarBackgroundBrush;
-      labelLifeTime.ProgressBrush = AppContext2.Current2().ThemeColors.Brushes.ProgressBarFillBrush;
-      labelLifeTime.ForegroundBrush = AppContext2.Current2().ThemeColors.Brushes.TradingIdeaLifeTimeForeBrush;
+      labelLifeTime.BackgroundBrush = AppContext2.Instance.ThemeColors.Brushes.ProgressBarBackgroundBrush;
+      labelLifeTime.ProgressBrush = AppContext2.Instance.ThemeColors.Brushes.ProgressBarFillBrush;
+      labelLifeTime.ForegroundBrush = AppContext2.Instance.ThemeColors.Brushes.TradingIdeaLifeTimeForeBrush;
       chartControl?.ThemeChanged();
       commentControl?.ThemeChanged();
       orderEntry?.ThemeChanged();
       if (fileAttachment != null)
       {
         bool flag = string.Equals(System.IO.Path.GetExtension(Idea.StrategyDescription), ".pdf", StringComparison.OrdinalIgnoreCase);
-        Bitmap normalImage = (flag ? AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.pdf_icon_default.png", false) : AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.jpeg_icon_default.png", false));
-        Bitmap hoverImage = (flag ? AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.pdf_icon_hover.png", false) : AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.jpeg_icon_hover.png", false));
+        Bitmap normalImage = (flag ? AppContext2.Instance.ThemeColors.GetBitmap("v_trading_ideas.pdf_icon_default.png", false) : AppContext2.Instance.ThemeColors.GetBitmap("v_trading_ideas.jpeg_icon_default.png", false));
+        Bitmap hoverImage = (flag ? AppContext2.Instance.ThemeColors.GetBitmap("v_trading_ideas.pdf_icon_hover.png", false) : AppContext2.Instance.ThemeColors.GetBitmap("v_trading_ideas.jpeg_icon_hover.png", false));
         fileAttachment.SetImages(normalImage, hoverImage);
-        fileAttachment.Font = AppContext2.Current2().GetFonts().AttachmentFont();
+        fileAttachment.Font = AppContext2.Instance.GetFonts().AttachmentFont();
         fileAttachment.TitleForeColor = attachmentForeColor;
         fileAttachment.SetForeColors(attachmentExtDefaultForeColor, attachmentExtHoverForeColor);
       }
       if ((screenAttachment != null))
       {
-        Bitmap normalImage2 = AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.jpeg_icon_default.png", false);
-        Bitmap hoverImage2 = AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.jpeg_icon_hover.png", false);
+        Bitmap normalImage2 = AppContext2.Instance.ThemeColors.GetBitmap("v_trading_ideas.jpeg_icon_default.png", false);
+        Bitmap hoverImage2 = AppContext2.Instance.ThemeColors.GetBitmap("v_trading_ideas.jpeg_icon_hover.png", false);
         screenAttachment.SetImages(normalImage2, hoverImage2);
-        screenAttachment.Font = AppContext2.Current2().GetFonts().AttachmentFont();
+        screenAttachment.Font = AppContext2.Instance.GetFonts().AttachmentFont();
         screenAttachment.TitleForeColor = attachmentForeColor;
         screenAttachment.SetForeColors(attachmentExtDefaultForeColor, attachmentExtHoverForeColor);
       }
@@ -819,13 +819,13 @@ namespace TradingIdeas2
     
     private static void LoadThemeColors()
     {
-      backgroundColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_BackgroundColor;
-      notSeenBackgroundColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_NotSeenBackgroundColor;
-      defaultBorderPen = BrushFactory.CreatePen(AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_DefaultBorderColor);
-      hoverBorderPen = BrushFactory.CreatePen(AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_HoverBorderColor);
-      attachmentForeColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_AttachmentForeColor;
-      attachmentExtHoverForeColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_AttachmentExtHoverForeColor;
-      attachmentExtDefaultForeColor = AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_AttachmentExtDefaultForeColor;
+      backgroundColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_BackgroundColor;
+      notSeenBackgroundColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_NotSeenBackgroundColor;
+      defaultBorderPen = BrushFactory.CreatePen(AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_DefaultBorderColor);
+      hoverBorderPen = BrushFactory.CreatePen(AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_HoverBorderColor);
+      attachmentForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_AttachmentForeColor;
+      attachmentExtHoverForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_AttachmentExtHoverForeColor;
+      attachmentExtDefaultForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_AttachmentExtDefaultForeColor;
     }
     
     public void Localize()

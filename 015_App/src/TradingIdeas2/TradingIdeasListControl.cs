@@ -433,22 +433,22 @@ namespace TradingIdeas2
         public void ThemeChanged()
         {
             BackColor = isAnalyst
-                ? AppContext2.Current2().ThemeColors.Colors.TradingIdeasListControl_BackColor
-                : AppContext2.Current2().ThemeColors.Colors.TradingIdeas_ClientBackColor;
+                ? AppContext2.Instance.ThemeColors.Colors.TradingIdeasListControl_BackColor
+                : AppContext2.Instance.ThemeColors.Colors.TradingIdeas_ClientBackColor;
 
             if (mainPanel != null)
                 mainPanel.SetBackColor(isAnalyst
-                ? AppContext2.Current2().ThemeColors.Colors.TradingIdeasListControl_MainPanel_BackColor
-                : AppContext2.Current2().ThemeColors.Colors.TradingIdeas_ClientBackColor);
+                ? AppContext2.Instance.ThemeColors.Colors.TradingIdeasListControl_MainPanel_BackColor
+                : AppContext2.Instance.ThemeColors.Colors.TradingIdeas_ClientBackColor);
 
             if (carousel != null)
             {
                 carousel.BackColor = isAnalyst
-                    ? AppContext2.Current2().ThemeColors.Colors.TradingIdeasCarouselBackColor_Analyst
-                    : AppContext2.Current2().ThemeColors.Colors.TradingIdeasCarouselBackColor_Client;
-                carousel.SelectedPen = AppContext2.Current2().ThemeColors.Brushes.TradingIdeasCarouselHoveredForePen;
-                carousel.UnselectedPen = AppContext2.Current2().ThemeColors.Brushes.TradingIdeasCarouselDefaultForePen;
-                carousel.Font = AppContext2.Current2().GetFonts().RichTextBoxRegularFont();
+                    ? AppContext2.Instance.ThemeColors.Colors.TradingIdeasCarouselBackColor_Analyst
+                    : AppContext2.Instance.ThemeColors.Colors.TradingIdeasCarouselBackColor_Client;
+                carousel.SelectedPen = AppContext2.Instance.ThemeColors.Brushes.TradingIdeasCarouselHoveredForePen;
+                carousel.UnselectedPen = AppContext2.Instance.ThemeColors.Brushes.TradingIdeasCarouselDefaultForePen;
+                carousel.Font = AppContext2.Instance.GetFonts().RichTextBoxRegularFont();
             }
 
             foreach (T control in items)

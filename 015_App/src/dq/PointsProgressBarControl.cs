@@ -150,16 +150,16 @@ namespace dq
 
         public void ThemeChanged()
         {
-            BackColor = AppContext2.Current2().ThemeColors.Colors.EntitlementProgressBarControl_BackColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.EntitlementProgressBarControl_BackColor;
             if (_viewPointProgressBarControl != null)
             {
-                _viewPointProgressBarControl.PointMarkerPen = _viewPointProgressBarControl.AfterPointMarkerPen = AppContext2.Current2().ThemeColors.Brushes.TransparentBrushGreen0;
-                _viewPointProgressBarControl.BackColor = AppContext2.Current2().ThemeColors.Colors.EntitlementProgressBarControl_ProgressControl_BackColor;
-                _viewPointProgressBarControl.LineFrontPen = _viewPointProgressBarControl.LineAfterPen = AppContext2.Current2().ThemeColors.Brushes.EntitlementProgressBarFilledPen;
-                _viewPointProgressBarControl.PointPen = AppContext2.Current2().ThemeColors.Brushes.TextColorGrey4;
-                _viewPointProgressBarControl.CurrentPointMarkerPen = _viewPointProgressBarControl.AfterPointPen = AppContext2.Current2().ThemeColors.Brushes.EntitlementProgressBarUnselectedBorderPen;
+                _viewPointProgressBarControl.PointMarkerPen = _viewPointProgressBarControl.AfterPointMarkerPen = AppContext2.Instance.ThemeColors.Brushes.TransparentBrushGreen0;
+                _viewPointProgressBarControl.BackColor = AppContext2.Instance.ThemeColors.Colors.EntitlementProgressBarControl_ProgressControl_BackColor;
+                _viewPointProgressBarControl.LineFrontPen = _viewPointProgressBarControl.LineAfterPen = AppContext2.Instance.ThemeColors.Brushes.EntitlementProgressBarFilledPen;
+                _viewPointProgressBarControl.PointPen = AppContext2.Instance.ThemeColors.Brushes.TextColorGrey4;
+                _viewPointProgressBarControl.CurrentPointMarkerPen = _viewPointProgressBarControl.AfterPointPen = AppContext2.Instance.ThemeColors.Brushes.EntitlementProgressBarUnselectedBorderPen;
             }
-            Bitmap button_bitmap = AppContext2.Current2().ThemeColors.GetBitmap("entitlementSystem.EntitlementProgressBarControl.back_button_arrow.png", false);
+            Bitmap button_bitmap = AppContext2.Instance.ThemeColors.GetBitmap("entitlementSystem.EntitlementProgressBarControl.back_button_arrow.png", false);
             _backButtonControl.Image = button_bitmap;
             UpdateNextButtonControl();
         }
@@ -175,8 +175,8 @@ namespace dq
 
             _nextButtonControl.Text = new_value;
             Bitmap button_bitmap = last ?
-                AppContext2.Current2().ThemeColors.GetBitmap("entitlementSystem.EntitlementProgressBarControl.done_button_koma.png", false) :
-                AppContext2.Current2().ThemeColors.GetBitmap("entitlementSystem.EntitlementProgressBarControl.next_button_arrow.png", false);
+                AppContext2.Instance.ThemeColors.GetBitmap("entitlementSystem.EntitlementProgressBarControl.done_button_koma.png", false) :
+                AppContext2.Instance.ThemeColors.GetBitmap("entitlementSystem.EntitlementProgressBarControl.next_button_arrow.png", false);
             _nextButtonControl.Image = button_bitmap;
         }
 

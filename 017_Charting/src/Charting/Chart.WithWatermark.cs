@@ -419,7 +419,7 @@ namespace Charting
             base.ThemeChanged();
             // A theme change overwrites any colour the user chose with the theme's watermark
             // colour.
-            WatermarkColor = AppContext2.GetInstance().ThemeColors.Colors.Chart_Watermark_ForegroundColor;
+            WatermarkColor = AppContext2.Instance.ThemeColors.Colors.Chart_Watermark_ForegroundColor;
         }
 
         /// <summary>

@@ -413,7 +413,7 @@ namespace App.Alerts
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            var colors = AppContext2.Current2().ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             topPanel.BackColor = colors.DetailQuoteDesign_BackColor;
             upColor = colors.TableValueUpForeColor;
             downColor = colors.TableValueDownForeColor;
@@ -435,7 +435,7 @@ namespace App.Alerts
 
         public void LocalizeTexts(bool isEdit)
         {
-            Font captionFont = AppContext2.Current2().GetFonts().GetCaptionFont();
+            Font captionFont = AppContext2.Instance.GetFonts().GetCaptionFont();
 
             volumeLabelControl.SetCaptionFont(captionFont);
             changeLabelControl.SetCaptionFont(captionFont);
@@ -443,7 +443,7 @@ namespace App.Alerts
             askLabelControl.SetCaptionFont(captionFont);
             bidLabelControl.SetCaptionFont(captionFont);
 
-            Font largeFont = AppContext2.Current2().GetFonts().GetLargeFont();
+            Font largeFont = AppContext2.Instance.GetFonts().GetLargeFont();
 
             volumeLabelControl.SetValueFont(largeFont);
             changeLabelControl.SetValueFont(largeFont);
@@ -513,7 +513,7 @@ namespace App.Alerts
         /// </summary>
         private void ApplyImportanceStyle()
         {
-            var colors = AppContext2.Current2().ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             AlertImportance importance = ((PropertyBag)alert.Settings).GetImportance();
 
             applyButton.ApplyCustomBackgroundStyle(importance switch
@@ -1203,11 +1203,11 @@ namespace App.Alerts
 
             List<Font> fonts = new()
             {
-                AppContext2.Current2().GetFonts().GetLargeFont(),
-                AppContext2.Current2().GetFonts().GetMediumFont(),
-                AppContext2.Current2().GetFonts().GetRegularFont(),
-                AppContext2.Current2().GetFonts().GetSmallFont(),
-                AppContext2.Current2().GetFonts().GetSmallestFont()
+                AppContext2.Instance.GetFonts().GetLargeFont(),
+                AppContext2.Instance.GetFonts().GetMediumFont(),
+                AppContext2.Instance.GetFonts().GetRegularFont(),
+                AppContext2.Instance.GetFonts().GetSmallFont(),
+                AppContext2.Instance.GetFonts().GetSmallestFont()
             };
 
             bool isDefaultFontValid = true;
@@ -1248,7 +1248,7 @@ namespace App.Alerts
                 }
             }
 
-            newFont ??= AppContext2.Current2().GetFonts().GetSmallestFont();
+            newFont ??= AppContext2.Instance.GetFonts().GetSmallestFont();
 
             foreach (InfoLabel2 control in controls)
             {

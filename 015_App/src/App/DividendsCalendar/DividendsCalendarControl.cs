@@ -270,8 +270,8 @@ namespace App.DividendsCalendar
 			{
 				if (num == columnIndex)
 				{
-					weekTable.tableColumns[num].BackColor = AppContext2.Current2().ThemeColors.Colors.TableTotalForeColor;
-					weekTable.tableColumns[num].SeparatorColor = AppContext2.Current2().ThemeColors.Colors.TableSelectionBackColor;
+					weekTable.tableColumns[num].BackColor = AppContext2.Instance.ThemeColors.Colors.TableTotalForeColor;
+					weekTable.tableColumns[num].SeparatorColor = AppContext2.Instance.ThemeColors.Colors.TableSelectionBackColor;
 				}
 				else
 				{

@@ -103,7 +103,7 @@ namespace App.LiveStreams
 		{
 			base.ThemeChanged();
 
-			com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+			com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
 
 			mainPanel?.SetBorderColor(colors.Window_BorderFocused, Color.Empty);
 
@@ -128,7 +128,7 @@ namespace App.LiveStreams
 			if (loadingDataLabel != null)
 			{
 				loadingDataLabel.Text = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.LoadingData");
-				loadingDataLabel.Font = AppContext2.Current2().GetFonts().Font9Bold;
+				loadingDataLabel.Font = AppContext2.Instance.GetFonts().Font9Bold;
 			}
 
 			if (noDataLabel != null)

@@ -1967,7 +1967,7 @@ namespace App.Panels {
                 return;
             }
 
-            PositionStore.Font = AppContext2.Current2().GetFonts().GetCommonFont();
+            PositionStore.Font = AppContext2.Instance.GetFonts().GetCommonFont();
 
             if (selectAccount != null)
             {
@@ -2155,7 +2155,7 @@ namespace App.Panels {
                 panelLink.ThemeChanged();
             }
 
-            var theme = AppContext2.Current2().ThemeColors;
+            var theme = AppContext2.Instance.ThemeColors;
 
             if (accountInfoBar != null)
             {

@@ -362,7 +362,7 @@ namespace App.Panels
                 html.Append(title + "</title>  ");
                 html.Append(ReportPanel.BuildHtmlStyles());
                 html.Append("<style type=\"text/css\">.panel{float: center;width: 50%;margin: 2px;}.panel-frame{    border:1px solid rgb(102,102,102);}.panel-header{    height:8px;    border-radius: 4px 4px 0px 0px;    border-top:1px solid rgb(102,102,102);    border-bottom:1px solid rgb(17,17,17);    border-left:1px solid rgb(102,102,102);    border-right:1px solid rgb(102,102,102);}.property-lower-div{    height:8px;    border-top:1px solid rgb(102,102,102);    border-bottom:1px solid rgb(17,17,17);}.property-upper-div{    height:8px;    border-bottom:1px solid rgb(102,102,102);    border-top:1px solid rgb(17,17,17);}.width912{float: left; width:912px;}.panel-title{    padding-left: 4px;    height:20px;    border-bottom:1px solid rgb(34,34,34);    color:rgb(98,183,255);    font-size:11px;    line-height: 20px;}.panel-content{    margin: 4px} .property-row{border-top:1px solid rgb(28,28,28);border-bottom:1px solid rgb(63,63,63);padding: 4px;font-size:12px;color:rgb(153,153,153);}.window-small{float: left; width:454px;}</style>");
-                html.Append("</head> <body style='background-color: " + ColorTranslator.ToHtml(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor) + ";'>");
+                html.Append("</head> <body style='background-color: " + ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor) + ";'>");
                 html.Append("<table style='border: 0px currentColor; background-color: transparent;' class='table'  width='100%'>");
                 html.Append("<tr  align='center'  >");
                 html.Append("<td style='width: 50%;' >");
@@ -1037,7 +1037,7 @@ namespace App.Panels
         {
             base.ThemeChanged();
 
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
 
             if (this.accountPerfomanceControl != null)

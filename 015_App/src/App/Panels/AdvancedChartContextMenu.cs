@@ -326,7 +326,7 @@ namespace App.Panels
                             // name, the item keeps whatever image it already had.
                             if (!string.IsNullOrEmpty(state.ImageName))
                             {
-                                menuItem.Image = AppContext2.Current2().ThemeColors.GetBitmap(state.ImageName, false);
+                                menuItem.Image = AppContext2.Instance.ThemeColors.GetBitmap(state.ImageName, false);
                             }
                             // Submenus are refreshed with the same chart, so nested items such as
                             // tool groups get their state in the same pass.

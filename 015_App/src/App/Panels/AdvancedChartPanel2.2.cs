@@ -412,7 +412,7 @@ namespace App.Panels
             // The text starts after the 20 pixel icon slot plus the left offset, the same space
             // set aside in ContentWidthOffset.
             rect.X += 20 + cbx.LeftOffset;
-            var font = AppContext2.Current2().GetFonts().GetBoldMiddle();
+            var font = AppContext2.Instance.GetFonts().GetBoldMiddle();
             rect.Y += (rect.Height - font.Height) / 2;
             // The first status item shows only its icon and no text.
             if (!eApt.IsEditArea)

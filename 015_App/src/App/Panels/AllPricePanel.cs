@@ -377,7 +377,7 @@ namespace App.Panels
         private void CreateMenu()
         {
             addLineMenuItem = new ToolStripMenuItem(Localization2.Translate("panel.AllPrice.AddLine"));
-            addLineMenuItem.Image = (Image)AppContext2.Current2().ThemeColors.GetBitmap("h_chart.tools.16x16_icon_horizontal_default.png", false);
+            addLineMenuItem.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("h_chart.tools.16x16_icon_horizontal_default.png", false);
             addLineMenuItem.Click += new EventHandler(this.AddLineMenuItem_Click);
             PopupMenu.Items.Add(addLineMenuItem);
             BuildPopupMenu(true);
@@ -475,7 +475,7 @@ namespace App.Panels
             base.ThemeChanged();
             if (addLineMenuItem != null)
             {
-                addLineMenuItem.Image = (Image)AppContext2.Current2().ThemeColors.GetBitmap("h_chart.tools.16x16_icon_horizontal_default.png", false);
+                addLineMenuItem.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("h_chart.tools.16x16_icon_horizontal_default.png", false);
             }
         }
 

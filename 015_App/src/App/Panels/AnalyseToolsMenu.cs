@@ -304,8 +304,8 @@ namespace App.Panels
             // Items are refreshed with the icons loaded so far. The newly loaded bitmaps are
             // picked up on the next refresh.
             RefreshItems();
-            normalIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.12x12_error_yellow.png", false);
-            warningIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_attention_reset.png", false);
+            normalIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.12x12_error_yellow.png", false);
+            warningIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_attention_reset.png", false);
         }
 
         public void Localize()

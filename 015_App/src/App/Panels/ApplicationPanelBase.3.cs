@@ -487,11 +487,11 @@ namespace App.Panels
 
 		public virtual void ThemeChanged()
 		{
-            Font = AppContext2.Current2().GetFonts().DefaultFont;
-            HeaderFont = AppContext2.Current2().GetFonts().CaptionFont;
-            popupMenu.Font = AppContext2.Current2().GetFonts().DefaultFont;
-            BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            SetCustomColor(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
+            Font = AppContext2.Instance.GetFonts().DefaultFont;
+            HeaderFont = AppContext2.Instance.GetFonts().CaptionFont;
+            popupMenu.Font = AppContext2.Instance.GetFonts().DefaultFont;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            SetCustomColor(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
 
             if (PanelWindow != null && PanelWindow.panelTabsHolder is TabbedPanelROTabs)
             {
@@ -508,47 +508,47 @@ namespace App.Panels
 		/// </summary>
 		public static void LoadThemeResources()
 		{
-			HH = AppContext2.Current2().ThemeColors.Brushes.DockedActiveTabBrush;
-			HH1 = AppContext2.Current2().ThemeColors.Brushes.WindowBackgroundBrush;
-			LN = AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorTopPen.Brush;
-			CloseImage = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
-			CloseHover = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_close_hover.png", false);
-			CloseInTray = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
-			CloseHoverInTray = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_close_hover.png", false);
-			Minimize = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_minimize_default.png", false);
-			MinimizeHover = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_minimize_hover.png", false);
-			Maximize = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_maximaze_default.png", false);
-			MaximizeHover = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_maximaze_hover.png", false);
-			FullScreen = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_fullscreen_default.png", false);
-			FullScreenHover = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_fullscreen_hover.png", false);
-			ExitFullScreen = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_exit_fullscreen_default.png", false);
-			ExitFullScreenHover = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_exit_fullscreen_hover.png", false);
-			Pin = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_win_default.png", false);
-			PinHover = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_win_hover.png", false);
-			ActionsButton = AppContext2.Current2().ThemeColors.GetBitmap(Utils.IsHelpHeaderMode ? "components.window_header.help_default.png" : "components.window_header.16_16_actions_default.png", false);
-			ActionsButtonHover = AppContext2.Current2().ThemeColors.GetBitmap(Utils.IsHelpHeaderMode ? "components.window_header.help_default.png" : "components.window_header.16_16_actions_hover.png", false);
-			defaultLinkImage = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_link_default.png", false);
-			emptyLinkImage = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.link_menuItem_default.png", false);
-			LinkMenuButtonHover = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_link_hover.png", false);
+			HH = AppContext2.Instance.ThemeColors.Brushes.DockedActiveTabBrush;
+			HH1 = AppContext2.Instance.ThemeColors.Brushes.WindowBackgroundBrush;
+			LN = AppContext2.Instance.ThemeColors.Brushes.WindowSeparatorTopPen.Brush;
+			CloseImage = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
+			CloseHover = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_close_hover.png", false);
+			CloseInTray = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
+			CloseHoverInTray = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_close_hover.png", false);
+			Minimize = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_minimize_default.png", false);
+			MinimizeHover = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_minimize_hover.png", false);
+			Maximize = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_maximaze_default.png", false);
+			MaximizeHover = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_maximaze_hover.png", false);
+			FullScreen = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_fullscreen_default.png", false);
+			FullScreenHover = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_fullscreen_hover.png", false);
+			ExitFullScreen = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_exit_fullscreen_default.png", false);
+			ExitFullScreenHover = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_exit_fullscreen_hover.png", false);
+			Pin = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_win_default.png", false);
+			PinHover = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_win_hover.png", false);
+			ActionsButton = AppContext2.Instance.ThemeColors.GetBitmap(Utils.IsHelpHeaderMode ? "components.window_header.help_default.png" : "components.window_header.16_16_actions_default.png", false);
+			ActionsButtonHover = AppContext2.Instance.ThemeColors.GetBitmap(Utils.IsHelpHeaderMode ? "components.window_header.help_default.png" : "components.window_header.16_16_actions_hover.png", false);
+			defaultLinkImage = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_link_default.png", false);
+			emptyLinkImage = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.link_menuItem_default.png", false);
+			LinkMenuButtonHover = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_link_hover.png", false);
 
 			//selected account icon
-			AccountMenuDefault = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.account_checked.png", false);
-			AccountMenu_0 = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.account_default.png", false);
-			AccountColor = BrushFactory.CreateSolidBrush(AppContext2.Current2().ThemeColors.Colors.Button_Toolbar_BackgroundHoverColor);
+			AccountMenuDefault = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.account_checked.png", false);
+			AccountMenu_0 = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.account_default.png", false);
+			AccountColor = BrushFactory.CreateSolidBrush(AppContext2.Instance.ThemeColors.Colors.Button_Toolbar_BackgroundHoverColor);
 
-			redLinkImage = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_red_reg.png", false);
-			orangeLinkImage = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_orange_reg.png", false);
-			yellowLinkImage = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_yellow_reg.png", false);
-			greenLinkImage = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_green_reg.png", false);
-			blueLinkImage = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_blue_reg.png", false);
-			purpleLinkImage = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_purple_reg.png", false);
+			redLinkImage = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_red_reg.png", false);
+			orangeLinkImage = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_orange_reg.png", false);
+			yellowLinkImage = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_yellow_reg.png", false);
+			greenLinkImage = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_green_reg.png", false);
+			blueLinkImage = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_blue_reg.png", false);
+			purpleLinkImage = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_purple_reg.png", false);
 
-			LinkMenuHover_0 = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_red_hover.png", false);
-			LinkMenuHover_1 = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_orange_hover.png", false);
-			LinkMenuHover_2 = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_yellow_hover.png", false);
-			LinkMenuHover_3 = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_green_hover.png", false);
-			LinkMenuHover_4 = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_blue_hover.png", false);
-			LinkMenuHover_5 = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_purple_hover.png", false);
+			LinkMenuHover_0 = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_red_hover.png", false);
+			LinkMenuHover_1 = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_orange_hover.png", false);
+			LinkMenuHover_2 = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_yellow_hover.png", false);
+			LinkMenuHover_3 = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_green_hover.png", false);
+			LinkMenuHover_4 = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_blue_hover.png", false);
+			LinkMenuHover_5 = AppContext2.Instance.ThemeColors.GetBitmap("components.link_menu.16_16_purple_hover.png", false);
 
 			// The link menu images are reapplied so an open link menu picks up the new images.
 			ApplyLinkMenuImages(activeMenu);

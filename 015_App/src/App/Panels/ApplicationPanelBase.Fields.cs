@@ -161,7 +161,7 @@ namespace App.Panels
 
         /// <summary>The workspace manager that docks the panel (its Layout is the active workspace).</summary>
         public Application2 Manager { get { return Application2.Instance; } }
-        private static Brush pressedButtonBrush { get { return Core2.AppContext2.Current2().ThemeColors.Brushes.WindowHeaderButtonHoverBackBrush; } }
+        private static Brush pressedButtonBrush { get { return Core2.AppContext2.Instance.ThemeColors.Brushes.WindowHeaderButtonHoverBackBrush; } }
         private ToolStripMenuItem lockMenuItem;
         protected ToolStripMenuItem findMenuItem;
         private App.Panels.HeaderButton CurrentHitArea;
@@ -442,7 +442,7 @@ namespace App.Panels
         private Image defaultLinkPressedImage;
         private SolidBrush customColor;
         private static Image closePressedImage { get { return CloseHover; } }
-        private static Brush closePressedBrush { get { return Core2.AppContext2.Current2().ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush; } }
+        private static Brush closePressedBrush { get { return Core2.AppContext2.Instance.ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush; } }
         private static Image closeLinkPressedImage { get { return CloseHoverInTray; } }
         private static Image closeLinkImage { get { return CloseInTray; } }
         // The header buttons' pictures and brushes are read under these names; LoadThemeResources loads them

@@ -125,12 +125,12 @@ namespace App.Panels
 					// the right and bottom edges inside the client area.
 					border.Width--;
 					border.Height--;
-					graphics.DrawRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowBorderDefaultPen, border);
+					graphics.DrawRectangle(AppContext2.Instance.ThemeColors.Brushes.WindowBorderDefaultPen, border);
 				}
 			}
 			if (!IsLinkingEnabled && !isFloating && !isBorderHidden && HostPanel != null && HostPanel.DrawsBorderFor(this))
 			{
-				Pen pen = AppContext2.Current2().ThemeColors.Brushes.WindowBorderDefaultPen;
+				Pen pen = AppContext2.Instance.ThemeColors.Brushes.WindowBorderDefaultPen;
 				var frame = new Rectangle(0, 0, Width - 1, Height - 1);
 				if (DockHandler.DockPanel.DocumentTabStripLocation == default)
 				{
@@ -558,8 +558,8 @@ namespace App.Panels
 			if (textRectangle.Width != 0)
 			{
 				using var brush = BrushFactory.CreateSolidBrush(active
-					? AppContext2.Current2().ThemeColors.Colors.ApplicationPanelNew_ActiveHeaderTextColor
-					: AppContext2.Current2().ThemeColors.Colors.ApplcationPanelNew_HeaderTextColor);
+					? AppContext2.Instance.ThemeColors.Colors.ApplicationPanelNew_ActiveHeaderTextColor
+					: AppContext2.Instance.ThemeColors.Colors.ApplcationPanelNew_HeaderTextColor);
 				ComboBoxHelper.DrawString(gr, text, app.HeaderFont, brush, textRectangle, TextFormat);
 			}
 			x1 += textWidth;

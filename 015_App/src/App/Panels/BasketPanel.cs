@@ -162,7 +162,7 @@ namespace App.Panels
 
             if (_tradeList2 != null)
             {
-                Theme theme = AppContext2.Current2().ThemeColors;
+                Theme theme = AppContext2.Instance.ThemeColors;
                 foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
                     // Columns 13 and 25 are the Place and Remove button columns; their icons are
@@ -1462,7 +1462,7 @@ namespace App.Panels
 
         private void SetCellError(QuickTableControls.TableRow row, int columnIndex, string errorText)
         {
-            row.Cells[columnIndex, true].backBrush = (SolidBrush)AppContext2.Current2().ThemeColors.Brushes.ErrorBackBrush();
+            row.Cells[columnIndex, true].backBrush = (SolidBrush)AppContext2.Instance.ThemeColors.Brushes.ErrorBackBrush();
             row.Cells[columnIndex, true].TooltipText = errorText;
         }
 
@@ -2180,8 +2180,8 @@ namespace App.Panels
                             style = new CellStyle
                                     {
                                         Format = 174,
-                                        Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_place_default.png", App.Runtime.ScaleMode.Default),
-                                        HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", App.Runtime.ScaleMode.Default)
+                                        Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_place_default.png", App.Runtime.ScaleMode.Default),
+                                        HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", App.Runtime.ScaleMode.Default)
                                     };
                             var orderAllowed = false;
                             account = _app.FeatureFlags.Accounts.GetByName(order.GetAccountName());
@@ -2323,8 +2323,8 @@ namespace App.Panels
                             style = new CellStyle
                                     {
                                         Format = 174,
-                                        Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
-                                        HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
+                                        Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
+                                        HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
                                     };
                             enabled = true;
                             break;
@@ -2507,12 +2507,12 @@ namespace App.Panels
             switch (side)
             {
                 case 10000:
-                    row.Cells[3, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
+                    row.Cells[3, true].HighlightColor = AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
                     break;
 
                 case 10001:
                 case 10002:
-                    row.Cells[3, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
+                    row.Cells[3, true].HighlightColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
                     break;
 
                 default:

@@ -84,7 +84,7 @@ namespace App.Panels
 
         private static Image LoadImage(string name)
         {
-            return string.IsNullOrEmpty(name) ? null : AppContext2.Current2().ThemeColors.GetBitmap(name, false);
+            return string.IsNullOrEmpty(name) ? null : AppContext2.Instance.ThemeColors.GetBitmap(name, false);
         }
 
         /// <summary>Handler of a click on the item's image (its left icon).</summary>

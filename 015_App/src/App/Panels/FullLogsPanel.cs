@@ -68,11 +68,11 @@ namespace App.Panels
 			if (this.symbolFilterBox != null)
 				this.symbolFilterBox.LoadThemeResources();
 			this.addFilterButton.ApplyImages(
-				AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
-				AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_plus_hover.png", false),
-				AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
-				AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_plus_hover.png", false),
-				AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
+				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
+				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_hover.png", false),
+				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
+				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_hover.png", false),
+				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
 				null,
 				false);
 		}
@@ -215,7 +215,7 @@ namespace App.Panels
 			var info = new AdvancedButton();
 			info.Location = new Point(leftPos, 1);
 			info.Size = new Size(24, 23);
-			info.ThemeImage = AppContext2.Current2().ThemeColors.GetBitmap("f_statusbar.talnonor_info.png", false);
+			info.ThemeImage = AppContext2.Instance.ThemeColors.GetBitmap("f_statusbar.talnonor_info.png", false);
 			info.Click += infoButton_Click;
 			toolbarPanel.Controls.Add(info);
 

@@ -860,40 +860,40 @@ namespace App.Panels
             if (tableControlGainers != null)
             {
                 tableControlGainers.ThemeChanged();
-                tableControlGainers.tableColumns[0].BackColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
+                tableControlGainers.tableColumns[0].BackColor = AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
             }
 
             if (tableControlLosers != null)
             {
                 tableControlLosers.ThemeChanged();
-                tableControlLosers.tableColumns[0].BackColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
+                tableControlLosers.tableColumns[0].BackColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
             }
 
             if (panelGainersTop != null)
             {
-                panelGainersTop.BorderColor = AppContext2.Current2().ThemeColors.Colors.GainersLosersPanel_PanelBorderColor;
+                panelGainersTop.BorderColor = AppContext2.Instance.ThemeColors.Colors.GainersLosersPanel_PanelBorderColor;
             }
 
             if (gainersLabel != null)
             {
-                gainersLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderForeColor;
-                gainersLabel.CustomBackColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderBackColor;
+                gainersLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderForeColor;
+                gainersLabel.CustomBackColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderBackColor;
             }
 
             if (panelLosersTop != null)
             {
-                panelLosersTop.BorderColor = AppContext2.Current2().ThemeColors.Colors.GainersLosersPanel_PanelBorderColor;
+                panelLosersTop.BorderColor = AppContext2.Instance.ThemeColors.Colors.GainersLosersPanel_PanelBorderColor;
             }
 
             if (losersLabel != null)
             {
-                losersLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderForeColor;
-                losersLabel.CustomBackColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderBackColor;
+                losersLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderForeColor;
+                losersLabel.CustomBackColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderBackColor;
             }
 
             if (panelGainersHolder != null)
             {
-                this.panelGainersHolder.Separator.SetColor(AppContext2.Current2().ThemeColors.Colors.GainersLosersPanel_PanelSeparatorColor);
+                this.panelGainersHolder.Separator.SetColor(AppContext2.Instance.ThemeColors.Colors.GainersLosersPanel_PanelSeparatorColor);
             }
         }
 

@@ -120,7 +120,7 @@ namespace App.Panels
 
         public void ThemeChanged()
         {
-            BackColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
             Invalidate();
         }
 

@@ -395,9 +395,9 @@ namespace App.Panels
 		public override void ThemeChanged()
 		{
 			if(m_loadingLabel != null)
-				m_loadingLabel.Font = AppContext2.Current2().GetFonts().GetFont();
+				m_loadingLabel.Font = AppContext2.Instance.GetFonts().GetFont();
 			base.ThemeChanged();
-			Theme theme = AppContext2.Current2().ThemeColors;
+			Theme theme = AppContext2.Instance.ThemeColors;
 
 			if(m_certainButton != null)
 			{

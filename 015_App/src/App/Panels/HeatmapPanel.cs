@@ -139,7 +139,7 @@ namespace App.Panels
             _toolbarTabStrip?.ReselectTab();
             if (_toolbarPanel != null)
                 _toolbarPanel.BackColor = 
-                    AppContext2.Current2().ThemeColors.Colors.HeatmapPanel_ToolbarPanel_BackColor;
+                    AppContext2.Instance.ThemeColors.Colors.HeatmapPanel_ToolbarPanel_BackColor;
         }
 
         internal override void UpdatePadding()

@@ -608,37 +608,37 @@ namespace App.Panels
             base.ThemeChanged();
             if (highLabelPanel != null)
             {
-                highLabelPanel.BorderColor = AppContext2.Current2().ThemeColors.Colors.HighLowListPanel_PanelBorderColor;
+                highLabelPanel.BorderColor = AppContext2.Instance.ThemeColors.Colors.HighLowListPanel_PanelBorderColor;
             }
             if (lowLabelPanel != null)
             {
-                lowLabelPanel.BorderColor = AppContext2.Current2().ThemeColors.Colors.HighLowListPanel_PanelBorderColor;
+                lowLabelPanel.BorderColor = AppContext2.Instance.ThemeColors.Colors.HighLowListPanel_PanelBorderColor;
             }
             if (highLabel != null)
             {
-                highLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderForeColor;
-                highLabel.CustomBackColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderBackColor;
+                highLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderForeColor;
+                highLabel.CustomBackColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderBackColor;
             }
             if (lowLabel != null)
             {
-                lowLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderForeColor;
-                lowLabel.CustomBackColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderBackColor;
+                lowLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderForeColor;
+                lowLabel.CustomBackColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderBackColor;
             }
             if (tableHigh?.RowFilter != null)
             {
                 tableHigh.ThemeChanged();
                 // Column 3 takes the up color in the high table and the down color in the low
                 // table. This assumes each table has at least four columns once it is bound.
-                tableHigh.tableColumns[3].ForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
+                tableHigh.tableColumns[3].ForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
             }
             if (tableLow?.RowFilter != null)
             {
                 tableLow.ThemeChanged();
-                tableLow.tableColumns[3].ForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
+                tableLow.tableColumns[3].ForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
             }
             if (leftPanel != null)
             {
-                leftPanel.Separator.SetBackColor(AppContext2.Current2().ThemeColors.Colors.HighLowListPanel_PanelSeparatorColor);
+                leftPanel.Separator.SetBackColor(AppContext2.Instance.ThemeColors.Colors.HighLowListPanel_PanelSeparatorColor);
             }
             symbolLookup?.LoadThemeResources();
         }

@@ -77,7 +77,7 @@ namespace App.Panels
         static LadderViewPanel()
         {
             ApplicationPanelBase.LoadThemeResources();
-            Core2.AppContext2.Current2().AddThemeChangedListener(ApplicationPanelBase.LoadThemeResources, true);
+            Core2.AppContext2.Instance.AddThemeChangedListener(ApplicationPanelBase.LoadThemeResources, true);
         }
 
         public LadderViewPanel(Core2.AppContext app)
@@ -295,7 +295,7 @@ namespace App.Panels
 
             advancedOrderEntryPanel?.ThemeChanged();
 
-            var theme = Core2.AppContext2.Current2().ThemeColors;
+            var theme = Core2.AppContext2.Instance.ThemeColors;
 
             if (compressSpreadButton != null)
             {
@@ -325,8 +325,8 @@ namespace App.Panels
                 advancedButtonStyle.SetCheckedImages(checkedImage, checkedImage, checkedImage, checkedImage);
 
                 buttonOrderEntry.ApplyStyles(advancedButtonStyle);
-                buttonOrderEntry.SetToolStripItemImages(Core2.AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_regular.png", false),
-                     Core2.AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_hover.png", false));
+                buttonOrderEntry.SetToolStripItemImages(Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_regular.png", false),
+                     Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_hover.png", false));
             }
         }
 

@@ -143,7 +143,7 @@ namespace App.Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             ThemeColors cs = theme.Colors;
             if (noDataPicture != null) noDataPicture.Image = Utils.SetImageOpacity((Image)theme.GetBitmap("common_icons.notification.png"), 0.38F);
             BackColor = cs.AlertsManagerPanel_BackColor;

@@ -29,7 +29,7 @@ namespace App.Panels
 
         public void ThemeChanged()
         {
-            var colors = AppContext2.Current2()?.ThemeColors?.Colors;
+            var colors = AppContext2.Instance?.ThemeColors?.Colors;
             if (colors == null)
                 return;
             BackColor = colors.Window_BackgroundColor;

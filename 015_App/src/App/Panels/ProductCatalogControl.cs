@@ -117,13 +117,13 @@ namespace App.Panels
         public void ThemeChanged()
         {
             Color backColor;
-            scrollablePanel.__na2947e4386b7e5b26af900c4(backColor = AppContext2.Current2().ThemeColors.Colors.ProductsCatalougeBackgroundColor);
+            scrollablePanel.__na2947e4386b7e5b26af900c4(backColor = AppContext2.Instance.ThemeColors.Colors.ProductsCatalougeBackgroundColor);
             BackColor = backColor;
-            topPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.ProductsCatalougeHeaderBackgroundColor;
-            topPanel.BottomSeparator.__nfc1d8b21400e86e10f31e64b = AppContext2.Current2().ThemeColors.Colors.ProductsCatalougeBackgroundColor;
+            topPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.ProductsCatalougeHeaderBackgroundColor;
+            topPanel.BottomSeparator.__nfc1d8b21400e86e10f31e64b = AppContext2.Instance.ThemeColors.Colors.ProductsCatalougeBackgroundColor;
 
-            infoIcon = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png");
-            textBrush = new System.Drawing.SolidBrush(AppContext2.Current2().ThemeColors.Colors.TableForeColor);
+            infoIcon = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png");
+            textBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.TableForeColor);
 
             foreach (var themeableControl in scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<Resources.IThemeable>())
             {
@@ -134,7 +134,7 @@ namespace App.Panels
         public void Localize()
         {
             emptyText = Charting.Localization2.Translate("panel.Products.EmptyCatalougePlaceholder");
-            emptyFont = AppContext2.Current2().__nfaa755ef422f60b294179d41().GetLabelFont();
+            emptyFont = AppContext2.Instance.__nfaa755ef422f60b294179d41().GetLabelFont();
 
             for (int i = 0; i < filterComboBox.Items.Count; i++)
             {

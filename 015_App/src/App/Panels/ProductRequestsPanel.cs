@@ -164,8 +164,8 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 			{
 				style = new CellStyle();
 				style.Kind = 174;
-				style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-				style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+				style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+				style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 				// The remove button is enabled only on the row matching the product's current
 				// pending request, by status and exact request time; older pending rows stay
 				// disabled.
@@ -186,18 +186,18 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 		{
 			if (productRequestItem.Status == EntitlementProductRequestType.Subscribe)
 			{
-				row.Cells[1, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemSubscribeForegroundColor;
+				row.Cells[1, true].HighlightColor = AppContext2.Instance.ThemeColors.Colors.ProductHistoryItemSubscribeForegroundColor;
 			}
 			switch (productRequestItem.Type)
 			{
 			case RequestStatus.Approved:
-				row.Cells[2, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemApprovedForegroundColor;
+				row.Cells[2, true].HighlightColor = AppContext2.Instance.ThemeColors.Colors.ProductHistoryItemApprovedForegroundColor;
 				break;
 			case RequestStatus.Rejected:
-				row.Cells[2, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemRejectedForegroundColor;
+				row.Cells[2, true].HighlightColor = AppContext2.Instance.ThemeColors.Colors.ProductHistoryItemRejectedForegroundColor;
 				break;
 			case RequestStatus.Cancelled:
-				row.Cells[2, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.ProductHistoryItemCancelledForegroundColor;
+				row.Cells[2, true].HighlightColor = AppContext2.Instance.ThemeColors.Colors.ProductHistoryItemCancelledForegroundColor;
 				break;
 			}
 		}

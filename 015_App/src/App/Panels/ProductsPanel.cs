@@ -136,7 +136,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 		if (tabHost != null)
 		{
 			tabHost.ThemeChanged();
-			tabHost.TabStrip.Font = AppContext2.Current2().GetFonts().GetTabFont();
+			tabHost.TabStrip.Font = AppContext2.Instance.GetFonts().GetTabFont();
 		}
 		subscriptionsPanel?.ThemeChanged();
 		requestsPanel?.ThemeChanged();

@@ -502,16 +502,16 @@ namespace App.Panels
 		{
 			// The CSS is rebuilt from the current theme colours on every call, and the result is
 			// also kept in the static field reportCss.
-			reportCss = "<style type=\"text/css\">    body{   font-family:Tahoma, Verdana;   font-size:11px;}    .table{\tfont-size: 11px;\tfont-weight: normal;\tcolor: " + ColorTranslator.ToHtml(AppContext2.Current2().ThemeColors.Colors.ContentColor) +
-				";\tbackground-color: " + ColorTranslator.ToHtml(AppContext2.Current2().ThemeColors.Colors.TableAlternativeBackgroundColor) +
-				";\tborder-spacing: 1px;   border-collapse: collapse;   border:1px solid #232323;}   .headerRow{\tfont-size: 11px;\tfont-weight: bold;\tcolor: " + ColorTranslator.ToHtml(AppContext2.Current2().ThemeColors.Colors.TableHeaderForeColor) +
-				";\tbackground-color: " + ColorTranslator.ToHtml(AppContext2.Current2().ThemeColors.Colors.TableHeaderBackColor) +
+			reportCss = "<style type=\"text/css\">    body{   font-family:Tahoma, Verdana;   font-size:11px;}    .table{\tfont-size: 11px;\tfont-weight: normal;\tcolor: " + ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.ContentColor) +
+				";\tbackground-color: " + ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor) +
+				";\tborder-spacing: 1px;   border-collapse: collapse;   border:1px solid #232323;}   .headerRow{\tfont-size: 11px;\tfont-weight: bold;\tcolor: " + ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.TableHeaderForeColor) +
+				";\tbackground-color: " + ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.TableHeaderBackColor) +
 				";\t}.tableCaption\t{\tfont-size: 11px;\tfont-weight: bold;\t\tpadding-top: 5px;\t\tpadding-left: 0px;\t\tpadding-right: 7px;\t\tpadding-bottom: 5px;\t\ttext-align:left;\t\tborder:0px solid #232323;               border-spacing: 0px;\t}" +
 				"          .header_cell{\tpadding-top: 3px;\tpadding-left: 7px;\tpadding-right: 7px;\tpadding-bottom: 3px;\ttext-align:center;   border:1px solid #232323;}" +
 				"             .string_cell{\tpadding-top: 3px;\tpadding-left: 3px;\tpadding-right: 3px;\tpadding-bottom: 3px;\ttext-align:left;   border:1px solid #232323;}" +
 				"       .comment_cell{\tpadding-top: 3px;\tpadding-left: 0px;\tpadding-right: 3px;\tpadding-bottom: 3px;\ttext-align:left;   border:0px solid #232323;}" +
 				"       .int_cell{\tpadding-top: 3px;\tpadding-left: 3px;\tpadding-right: 3px;\tpadding-bottom: 3px;\ttext-align:right;   border:1px solid #232323;}" +
-				"      .alternateRow{\tbackground-color: " + ColorTranslator.ToHtml(AppContext2.Current2().ThemeColors.Colors.TableAlternativeRowBackColor) + ";}           </style>";
+				"      .alternateRow{\tbackground-color: " + ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.TableAlternativeRowBackColor) + ";}           </style>";
 			return reportCss;
 		}
 		private static string GetReportHeader(ReportGenerationParams param, int countRecords)
@@ -520,7 +520,7 @@ namespace App.Panels
 
 			// The broker info image is used first, with the login branding image as a fallback.
 			// With neither available, the logo cell holds a non-breaking space.
-			var brokerInfoImg = AppContext2.Current2().ThemeColors.GetBitmap("a_header.brokerinfo.png", false) ?? AppContext2.Current2().ThemeColors.GetBitmap("g_login.login_branding.png", false);
+			var brokerInfoImg = AppContext2.Instance.ThemeColors.GetBitmap("a_header.brokerinfo.png", false) ?? AppContext2.Instance.ThemeColors.GetBitmap("g_login.login_branding.png", false);
 
 			if (brokerInfoImg != null)
 			{
@@ -692,15 +692,15 @@ namespace App.Panels
 	            scrollbar-3dlight-color:#5A5A5A; 
 	            scrollbar-arrow-color:#949494;
 	            scrollbar-highlight-color: #5A5A5A;
-                scrollbar-face-color: " + System.Drawing.ColorTranslator.ToHtml(AppContext2.Current2().ThemeColors.Colors.TableBackcolor) + @";
+                scrollbar-face-color: " + System.Drawing.ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.TableBackcolor) + @";
 	            scrollbar-shadow-color:#5A5A5A;
 	            scrollbar-darkshadow-color:#5A5A5A;
-	            scrollbar-track-color: " + System.Drawing.ColorTranslator.ToHtml(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor) + @";
+	            scrollbar-track-color: " + System.Drawing.ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor) + @";
                     }  ";
 			sb.Append(customScrollBars);
 
 			sb.Append("</style>");
-			sb.Append("</head> <body style='background-color: " + System.Drawing.ColorTranslator.ToHtml(AppContext2.Current2().ThemeColors.Colors.TextBox_BackGround_Color) + ";'>");
+			sb.Append("</head> <body style='background-color: " + System.Drawing.ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.TextBox_BackGround_Color) + ";'>");
 
 			if (withReportHeader)
 			{

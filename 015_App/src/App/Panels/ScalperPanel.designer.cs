@@ -70,7 +70,7 @@ namespace App.Panels
 		static ScalperPanel()
 		{
 			LoadIcons3();
-			AppContext2.Current2().RegisterPalette(new Action(LoadIcons3), true); // reloads the icons on a theme switch, before the other handlers
+			AppContext2.Instance.RegisterPalette(new Action(LoadIcons3), true); // reloads the icons on a theme switch, before the other handlers
 		}
 
         protected override Rectangle CorrectDefaultDetachSize(Rectangle r)
@@ -137,7 +137,7 @@ namespace App.Panels
             base.ThemeChanged();
 
             if (scalperControl != null) scalperControl.ThemeChanged();
-            var skin = AppContext2.Current2().ThemeColors;
+            var skin = AppContext2.Instance.ThemeColors;
 
 			if (dynamicCompression != null)
 			{
@@ -200,28 +200,28 @@ namespace App.Panels
 
         public static void LoadIcons3()
         {
-            adMoreDefault = AppContext2.Current2().ThemeColors.GetBitmap( "common_icons.16x16_icon_actions.png" );
-            adMoreEnabled = AppContext2.Current2().ThemeColors.GetBitmap( "common_icons.16x16_icon_actions_checked.png" );
-            adMoreHover = AppContext2.Current2().ThemeColors.GetBitmap( "common_icons.16x16_icon_actions_hover.png" );
+            adMoreDefault = AppContext2.Instance.ThemeColors.GetBitmap( "common_icons.16x16_icon_actions.png" );
+            adMoreEnabled = AppContext2.Instance.ThemeColors.GetBitmap( "common_icons.16x16_icon_actions_checked.png" );
+            adMoreHover = AppContext2.Instance.ThemeColors.GetBitmap( "common_icons.16x16_icon_actions_hover.png" );
 
-            adsettingsDefault = AppContext2.Current2().ThemeColors.GetBitmap( "common_icons.icon_settings_default.png" );
-            adsettingsEnabled = AppContext2.Current2().ThemeColors.GetBitmap( "common_icons.icon_settings_checked.png" );
-            adsettingsHover = AppContext2.Current2().ThemeColors.GetBitmap( "common_icons.icon_settings_hover.png" );
+            adsettingsDefault = AppContext2.Instance.ThemeColors.GetBitmap( "common_icons.icon_settings_default.png" );
+            adsettingsEnabled = AppContext2.Instance.ThemeColors.GetBitmap( "common_icons.icon_settings_checked.png" );
+            adsettingsHover = AppContext2.Instance.ThemeColors.GetBitmap( "common_icons.icon_settings_hover.png" );
 
-            aktEnabled = AppContext2.Current2().ThemeColors.GetBitmap( "p_visual_trading.scalper_keyboard_trading_toggle_16x16.png" );
-            aktDefault = AppContext2.Current2().ThemeColors.GetBitmap( "p_visual_trading.scalper_keyboard_trading_default_16x16.png" );
-            aktHover = AppContext2.Current2().ThemeColors.GetBitmap( "p_visual_trading.scalper_keyboard_trading_hover_16x16.png" );
-            aktDisabled = AppContext2.Current2().ThemeColors.GetBitmap("p_visual_trading.scalper_keyboard_trading_disabled_16x16.png");
+            aktEnabled = AppContext2.Instance.ThemeColors.GetBitmap( "p_visual_trading.scalper_keyboard_trading_toggle_16x16.png" );
+            aktDefault = AppContext2.Instance.ThemeColors.GetBitmap( "p_visual_trading.scalper_keyboard_trading_default_16x16.png" );
+            aktHover = AppContext2.Instance.ThemeColors.GetBitmap( "p_visual_trading.scalper_keyboard_trading_hover_16x16.png" );
+            aktDisabled = AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.scalper_keyboard_trading_disabled_16x16.png");
 
-            atcHide = AppContext2.Current2().ThemeColors.GetBitmap( "p_visual_trading.scalper_autoscale_toggle_16x16.png" );
-            atcShow = AppContext2.Current2().ThemeColors.GetBitmap( "p_visual_trading.scalper_autoscale_default_16x16.png" );
-            atcShowHover = AppContext2.Current2().ThemeColors.GetBitmap( "p_visual_trading.scalper_autoscale_hover_16x16.png" );
-            atcShowDisabled = AppContext2.Current2().ThemeColors.GetBitmap( "p_visual_trading.scalper_autoscale_disabled_16x16.png" );
+            atcHide = AppContext2.Instance.ThemeColors.GetBitmap( "p_visual_trading.scalper_autoscale_toggle_16x16.png" );
+            atcShow = AppContext2.Instance.ThemeColors.GetBitmap( "p_visual_trading.scalper_autoscale_default_16x16.png" );
+            atcShowHover = AppContext2.Instance.ThemeColors.GetBitmap( "p_visual_trading.scalper_autoscale_hover_16x16.png" );
+            atcShowDisabled = AppContext2.Instance.ThemeColors.GetBitmap( "p_visual_trading.scalper_autoscale_disabled_16x16.png" );
 
-            adcnHide = AppContext2.Current2().ThemeColors.GetBitmap( "p_visual_trading.scalper_spread_colapse_toggle.png" );
-            adcnShow = AppContext2.Current2().ThemeColors.GetBitmap( "p_visual_trading.scalper_spread_colapse_default.png" );
-            adcnShowHover = AppContext2.Current2().ThemeColors.GetBitmap( "p_visual_trading.scalper_spread_colapse_hover.png" );
-            adcnShowDisabled = AppContext2.Current2().ThemeColors.GetBitmap( "p_visual_trading.scalper_spread_colapse_disabled.png" );
+            adcnHide = AppContext2.Instance.ThemeColors.GetBitmap( "p_visual_trading.scalper_spread_colapse_toggle.png" );
+            adcnShow = AppContext2.Instance.ThemeColors.GetBitmap( "p_visual_trading.scalper_spread_colapse_default.png" );
+            adcnShowHover = AppContext2.Instance.ThemeColors.GetBitmap( "p_visual_trading.scalper_spread_colapse_hover.png" );
+            adcnShowDisabled = AppContext2.Instance.ThemeColors.GetBitmap( "p_visual_trading.scalper_spread_colapse_disabled.png" );
 		}
 		#region properties
 

@@ -91,7 +91,7 @@ namespace App.Panels
 		/// </summary>
 		static ScalperPanelBase()
 		{
-			AppContext2.Current2().RegisterPalette(new AppHost.__n3641184fedf08ab9ef04ae51(ApplicationPanelBase.LoadThemeResources), true);
+			AppContext2.Instance.RegisterPalette(new AppHost.__n3641184fedf08ab9ef04ae51(ApplicationPanelBase.LoadThemeResources), true);
 		}
 
 		/// <summary>
@@ -171,7 +171,7 @@ namespace App.Panels
 			{
 				symbolLookup.LoadThemeResources();
 			}
-			Theme theme = AppContext2.Current2().ThemeColors;
+			Theme theme = AppContext2.Instance.ThemeColors;
 			if (this.xfw != null)
 			{
 				AdvancedButton advancedButton = this.xfw;

@@ -103,7 +103,7 @@ namespace App.Panels
 
             importButton.Visible = !Localizer.IsHidden("screen.lookup.scripts.Import");
             StartPosition = FormStartPosition.CenterScreen;
-            Font = AppContext2.Current2().GetFonts().GetRegularFont();
+            Font = AppContext2.Instance.GetFonts().GetRegularFont();
             Icon = Localizer.GetIcon("resources.Panels.scriptsLookupPanel.ico");
 
             LoadModulesList();
@@ -501,7 +501,7 @@ namespace App.Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            Theme curTheme = AppContext2.Current2().ThemeColors;
+            Theme curTheme = AppContext2.Instance.ThemeColors;
             com.TalnoNor.Trading.ThemeColors cols = curTheme.Colors;
 
             // Set colors
@@ -1270,7 +1270,7 @@ namespace App.Panels
                                     // existing folder is re-keyed from each later script placed in
                                     // it (see the loop above).
                                     subFolderNode.Key = sys.ToLower();
-                                    subFolderNode.Font = AppContext2.Current2().GetFonts().GetBoldFont();
+                                    subFolderNode.Font = AppContext2.Instance.GetFonts().GetBoldFont();
                                     subFolderNode.IsFolder = true;
                                     if (script.IsBuiltIn)
                                     {

@@ -93,14 +93,14 @@ namespace App.Panels
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			namePanel.BackColor = AppContext2.Current2().ThemeColors.Colors.SignScreen_NamePanelBackgroundColor;
-			nameLabel.ForeColor = AppContext2.Current2().ThemeColors.Colors.SignScreen_NameLabelForegroundColor;
+			namePanel.BackColor = AppContext2.Instance.ThemeColors.Colors.SignScreen_NamePanelBackgroundColor;
+			nameLabel.ForeColor = AppContext2.Instance.ThemeColors.Colors.SignScreen_NameLabelForegroundColor;
 			documentPager.ThemeChanged();
 		}
 
 		public void Localize()
 		{
-			nameLabel.Font = AppContext2.Current2().GetFonts().GetLabelFontBold();
+			nameLabel.Font = AppContext2.Instance.GetFonts().GetLabelFontBold();
 			baseTitle = Charting.Localization2.Translate("screen.SignDocuments");
 			documentPager.Localize();
 		}
@@ -132,8 +132,8 @@ namespace App.Panels
 		/// </summary>
 		private async void OnWebBrowser_NavigationCompleted(object sender, CoreWebView2NavigationCompletedEventArgs e)
 		{
-			webViewHost.BackgroundColor = AppContext2.Current2().ThemeColors.Colors.SignScreen_WebBrowserBackgroundColor;
-			webViewHost.ForegroundColor = AppContext2.Current2().ThemeColors.Colors.SignScreen_WebBrowserForegroundColor;
+			webViewHost.BackgroundColor = AppContext2.Instance.ThemeColors.Colors.SignScreen_WebBrowserBackgroundColor;
+			webViewHost.ForegroundColor = AppContext2.Instance.ThemeColors.Colors.SignScreen_WebBrowserForegroundColor;
 			await webViewHost.SetThemeAsync();
 		}
 

@@ -80,13 +80,13 @@ namespace App.Panels
         /// </summary>
         static SlidingPanel()
         {
-            AppContext2.Current2().RegisterPalette(OnAppThemeChanged);
+            AppContext2.Instance.RegisterPalette(OnAppThemeChanged);
             OnAppThemeChanged();
         }
 
         private static void OnAppThemeChanged()
         {
-            borderPen = BrushFactory.CreatePen(AppContext2.Current2().ThemeColors.Colors.SidebarControl_Selected_Border);
+            borderPen = BrushFactory.CreatePen(AppContext2.Instance.ThemeColors.Colors.SidebarControl_Selected_Border);
         }
         #endregion
 
@@ -250,7 +250,7 @@ namespace App.Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            var activeTheme = AppContext2.Current2().ThemeColors;
+            var activeTheme = AppContext2.Instance.ThemeColors;
             var themeColors = activeTheme.Colors;
 
             if (noDataPanel != null)
@@ -271,7 +271,7 @@ namespace App.Panels
 
             if (noDataPictureBox != null)
             {
-                noDataPictureBox.Font = AppContext2.Current2().__nfaa755ef422f60b294179d41().GetLabelFont();
+                noDataPictureBox.Font = AppContext2.Instance.__nfaa755ef422f60b294179d41().GetLabelFont();
                 noDataPictureBox.Text = "No data";
             }
         }

@@ -233,12 +233,12 @@ namespace App.Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            _textFont = AppContext2.Current2().GetFonts().GetDefaultFont();
-            _resistancePen.Color = _resistanceFontBrush.Color = AppContext2.Current2().ThemeColors.Colors.TradingCentral_ResistanceColor;
-            _supportPen.Color = _supportFontBrush.Color = AppContext2.Current2().ThemeColors.Colors.TradingCentral_SupportColor;
-            _pivotPen.Color = _pivotFontBrush.Color = AppContext2.Current2().ThemeColors.Colors.TradingCentral_PivotColor;
-            _textFontBrush.Color = AppContext2.Current2().ThemeColors.Colors.TradingCentral_PlateBackgroundColor;
-            _textBackgroundColor = AppContext2.Current2().ThemeColors.Colors.TradingCentral_PlateForegroundColor;
+            _textFont = AppContext2.Instance.GetFonts().GetDefaultFont();
+            _resistancePen.Color = _resistanceFontBrush.Color = AppContext2.Instance.ThemeColors.Colors.TradingCentral_ResistanceColor;
+            _supportPen.Color = _supportFontBrush.Color = AppContext2.Instance.ThemeColors.Colors.TradingCentral_SupportColor;
+            _pivotPen.Color = _pivotFontBrush.Color = AppContext2.Instance.ThemeColors.Colors.TradingCentral_PivotColor;
+            _textFontBrush.Color = AppContext2.Instance.ThemeColors.Colors.TradingCentral_PlateBackgroundColor;
+            _textBackgroundColor = AppContext2.Instance.ThemeColors.Colors.TradingCentral_PlateForegroundColor;
 
         }
         #endregion

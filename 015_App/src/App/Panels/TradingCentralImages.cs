@@ -20,7 +20,7 @@ namespace App.Panels
                 {
                     if (!images.TryGetValue(kind, out Image image))
                     {
-                        image = AppContext2.Current2()?.ThemeColors?.GetBitmap("external_trading_tools.trading_central_logo_default.png", false) ?? new Bitmap(1, 1);
+                        image = AppContext2.Instance?.ThemeColors?.GetBitmap("external_trading_tools.trading_central_logo_default.png", false) ?? new Bitmap(1, 1);
                         images[kind] = image;
                     }
                     return image;

@@ -173,7 +173,7 @@ namespace App.Panels
 
         public void ThemeChanged()
         {
-            contentPanel.SetBackgroundColor(AppContext2.Current2().ThemeColors.Colors.TableAlternativeBackgroundColor);
+            contentPanel.SetBackgroundColor(AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor);
             comboBox?.ThemeChanged();
 
             foreach (var labels in labelsByDate)
@@ -191,13 +191,13 @@ namespace App.Panels
 
         private void ApplyLabelTheme(InfoLabel2 label)
         {
-            label.HollowForeColor = AppContext2.Current2().GetTheme().GetAccentColor();
-            label.SetAccentColor(AppContext2.Current2().GetTheme().GetAccentColor());
-            label.ValueForeColor = AppContext2.Current2().ThemeColors.Colors.TableTotalForeColor;
+            label.HollowForeColor = AppContext2.Instance.GetTheme().GetAccentColor();
+            label.SetAccentColor(AppContext2.Instance.GetTheme().GetAccentColor());
+            label.ValueForeColor = AppContext2.Instance.ThemeColors.Colors.TableTotalForeColor;
             // Resets to white on every theme change, which also replaces any colour a label got
             // from its parameters.
             label.AssetClassColor = System.Drawing.Color.White;
-            label.SetSeparatorBrush(AppContext2.Current2().ThemeColors.Brushes.GetSeparatorBrush());
+            label.SetSeparatorBrush(AppContext2.Instance.ThemeColors.Brushes.GetSeparatorBrush());
         }
 
         private void comboBox_SelectedIndexChanged(object sender, EventArgs e)

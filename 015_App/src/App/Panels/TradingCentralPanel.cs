@@ -147,7 +147,7 @@ namespace App.Panels
             candlestickInfoControl?.ThemeChanged();
             placeholderPanel?.ThemeChanged();
 
-            pictureBox.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
+            pictureBox.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
 
             splitter?.ThemeChanged();
         }

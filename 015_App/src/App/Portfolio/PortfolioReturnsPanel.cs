@@ -238,13 +238,13 @@ namespace App.Portfolio {
             rangeSelector?.ThemeChanged();
             splitter?.ThemeChanged();
             if (returnDetailsButton != null) {
-                returnDetailsButton.ThemeImage = AppContext2.Current2().ThemeColors.GetBitmap("portfolio_management.returns.return_details_button_default.png", false);
-                returnDetailsButton.ThemeImageCheked = AppContext2.Current2().ThemeColors.GetBitmap("portfolio_management.returns.return_details_button_clicked.png", false);
+                returnDetailsButton.ThemeImage = AppContext2.Instance.ThemeColors.GetBitmap("portfolio_management.returns.return_details_button_default.png", false);
+                returnDetailsButton.ThemeImageCheked = AppContext2.Instance.ThemeColors.GetBitmap("portfolio_management.returns.return_details_button_clicked.png", false);
             }
 
             // The warning image is reloaded on every theme change, so the popup always shows the
             // current theme's icon.
-            assetsWarningImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.12x12_error_yellow.png", false);
+            assetsWarningImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.12x12_error_yellow.png", false);
         }
 
         public override void Localize() {

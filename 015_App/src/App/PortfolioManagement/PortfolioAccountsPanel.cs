@@ -233,7 +233,7 @@ namespace App.PortfolioManagement
         
         private void SetupRowColors(TableRow row)
         {
-            row.Cells[27, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
+            row.Cells[27, true].HighlightColor = AppContext2.Instance.ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
         }
 
         public override bool ShowToolBar
@@ -257,7 +257,7 @@ namespace App.PortfolioManagement
             {
                 // Toolbar and row images come from the theme, so they are reloaded on every theme
                 // change.
-                addButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
+                addButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
             }
             if (ActiveTable != null)
             {
@@ -266,8 +266,8 @@ namespace App.PortfolioManagement
                     // Rows keep their own style for column 112 (see ApplyRowColumns), so the theme
                     // default does not reach it. The images must be set per row.
                     CellStyle style = item.Cells[112, true].Style;
-                    style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                    style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                    style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                    style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                     SetupRowColors(item);
                 }
             }

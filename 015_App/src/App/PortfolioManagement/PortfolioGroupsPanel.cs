@@ -387,8 +387,8 @@ namespace App.PortfolioManagement
                         col = new CellStyle
                         {
                             Kind = 174,
-                            Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
-                            HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
+                            Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
+                            HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
                         };
                         break;
                 }
@@ -425,8 +425,8 @@ namespace App.PortfolioManagement
             var col = new CellStyle
             {
                 Kind = 174,
-                Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_attention_default.png", false),
-                HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_attention_hover.png", false)
+                Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_attention_default.png", false),
+                HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_attention_hover.png", false)
             };
 
             row.Cells[0, true].IsEnabled = false;
@@ -467,10 +467,10 @@ namespace App.PortfolioManagement
             
             // The null checks matter because the base constructor may call ThemeChanged before
             // these buttons are created.
-            if (AddButton != null) AddButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
-            if (GenerateOrdersButton != null) GenerateOrdersButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("portfolio_management.groups.16x16_generate_orders.png", false);
-            if (RebalanceButton != null) RebalanceButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("portfolio_management.groups.16x16_rebalance.png", false);
-            if (ReportButton != null) ReportButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("portfolio_management.groups.16x16_reports.png", false);
+            if (AddButton != null) AddButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
+            if (GenerateOrdersButton != null) GenerateOrdersButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("portfolio_management.groups.16x16_generate_orders.png", false);
+            if (RebalanceButton != null) RebalanceButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("portfolio_management.groups.16x16_rebalance.png", false);
+            if (ReportButton != null) ReportButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("portfolio_management.groups.16x16_reports.png", false);
 
             if (PositionStore != null)
             {
@@ -478,8 +478,8 @@ namespace App.PortfolioManagement
                 {
                     // This assumes every row already has a column 3 style from InitTableRow,
                     // otherwise QuickCol is null here.
-                    row.Cells[3, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                    row.Cells[3, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                    row.Cells[3, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                    row.Cells[3, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                 }
             }
         }

@@ -97,7 +97,7 @@ namespace App.Products
         /// </summary>
         public void ThemeChanged()
         {
-            var theme = AppContext2.Current2().ThemeColors;
+            var theme = AppContext2.Instance.ThemeColors;
             img_closed_category = theme.GetBitmap("components.tables.16x16_icon_group_closed.png", BitmapScale.Normal);
             img_open_category = theme.GetBitmap("components.tables.16x16_icon_group_open.png", BitmapScale.Normal);
             var colors = theme.Colors;

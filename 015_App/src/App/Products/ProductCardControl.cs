@@ -76,8 +76,8 @@ namespace App.Products
         /// </summary>
         public void Localize()
         {
-            nameLabel.Font = AppContext2.Current2().GetFonts().ProductNameFont();
-            priceLabel.Font = AppContext2.Current2().GetFonts().ProductPriceFont();
+            nameLabel.Font = AppContext2.Instance.GetFonts().ProductNameFont();
+            priceLabel.Font = AppContext2.Instance.GetFonts().ProductPriceFont();
             subscribeLabel = Charting.Localization2.Translate("AdditionalProperty.Subscribe");
             subscribedLabel = Charting.Localization2.Translate("AdditionalProperty.Subscribed");
             unsubscribeLabel = Charting.Localization2.Translate("AdditionalProperty.Unsubscribe");
@@ -92,7 +92,7 @@ namespace App.Products
         /// </summary>
         public void ThemeChanged()
         {
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             ThemeColors colors = theme.Colors;
             nameLabel.CustomForeColor = colors.ProductCardDescriptionForegroundColor;
             priceLabel.CustomForeColor = colors.ProductCardPriceDescriptionForegroundColor;
@@ -200,7 +200,7 @@ namespace App.Products
         private void UpdateShadowImages()
         {
             List<Image> _shadowImages;
-            if (AppContext2.Current2().GetTheme() != ThemeCode.Dark || !vectorImagedSuccessfully)
+            if (AppContext2.Instance.GetTheme() != ThemeCode.Dark || !vectorImagedSuccessfully)
             {
                 _shadowImages = null;
             }
@@ -226,7 +226,7 @@ namespace App.Products
         /// </summary>
         private void UpdateProductPriceBrush()
         {
-            var colors = AppContext2.Current2().ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             ButtonStyle @default, hover, pressed;
             if (requestExistsAndCancellable)
             {

@@ -124,7 +124,7 @@ namespace App.StrategyParams
             tabAddStrat.AttachedControl = strategyParamsPanel;
             tabStrip.TabItems.Add(tabAddStrat);
             tabStrip.SelectedTabItem = tabAddStrat;
-            this.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             this.StartPosition = FormStartPosition.CenterScreen;
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
@@ -133,8 +133,8 @@ namespace App.StrategyParams
             instrumentsLookup.SetInstrumentTypeFilter(InstrumentSortType.All);
             instrumentsLookup.ResetLookup(null, false);
 
-            strategyParams.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            scrollablePanelNew2.SetBackColor(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
+            strategyParams.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            scrollablePanelNew2.SetBackColor(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
             strategyParamsPanel.Dock = DockStyle.Fill;
             periodCombo.Items.AddRange(TimeFrameHelper.GetPeriodStrings());
             // These two time frames are taken out of the period list, so they cannot be chosen
@@ -238,7 +238,7 @@ namespace App.StrategyParams
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             instrumentsLookup.LoadThemeResources();
             strategyLookup.ThemeChanged();
         }

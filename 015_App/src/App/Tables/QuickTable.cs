@@ -358,9 +358,9 @@ namespace App.Tables
 
         public void ThemeChanged()
         {
-            _headerCellBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.TableHeaderBackColor);
-            _headerCellTextBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.TableHeaderForeColor);
-            _columnResizeSelectedPen = new Pen(AppContext2.Current2().ThemeColors.Colors.QuickTable_ColumnResizeActiveColor)
+            _headerCellBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TableHeaderBackColor);
+            _headerCellTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TableHeaderForeColor);
+            _columnResizeSelectedPen = new Pen(AppContext2.Instance.ThemeColors.Colors.QuickTable_ColumnResizeActiveColor)
             {
                 Width = 2,
                 DashStyle = System.Drawing.Drawing2D.DashStyle.Dash,
@@ -370,7 +370,7 @@ namespace App.Tables
                 Width = 1,
                 DashStyle = System.Drawing.Drawing2D.DashStyle.Dash,
             };
-            _columnSelectionPen = new Pen(AppContext2.Current2().ThemeColors.Colors.QuickTable_ColumnResizeActiveColor)
+            _columnSelectionPen = new Pen(AppContext2.Instance.ThemeColors.Colors.QuickTable_ColumnResizeActiveColor)
             {
                 Width = 1,
                 DashStyle = System.Drawing.Drawing2D.DashStyle.Dash,

@@ -203,7 +203,7 @@ namespace App.Trees
         int centerX = (Width - (int)gr.MeasureString(emptyText, Font).Width - 42) / 2;
         if (centerX > 0)
         {
-          gr.DrawImageUnscaled(AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", App.Runtime.ScaleMode.Scaled), centerX, ClientRectangle.Height / 2 - 16);
+          gr.DrawImageUnscaled(AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", App.Runtime.ScaleMode.Scaled), centerX, ClientRectangle.Height / 2 - 16);
           gr.DrawString(emptyText, Font, Brushes.White, centerX + 42, ClientRectangle.Height / 2 - Font.Height / 2);
         }
         else
@@ -1881,7 +1881,7 @@ namespace App.Trees
     /// </summary>
     public void ThemeChanged()
     {
-      var theme = AppContext2.Current2().ThemeColors;
+      var theme = AppContext2.Instance.ThemeColors;
       var c = theme.Colors;
 
       BackgroundBrush = BrushFactory.CreateSolidBrush(c.QuickTree_BackgroundColor);
@@ -1917,7 +1917,7 @@ namespace App.Trees
 
     public virtual void Localize()
     {
-      Font = AppContext2.Current2().GetFonts().DefaultFont;
+      Font = AppContext2.Instance.GetFonts().DefaultFont;
 
       // Text never wraps. The direction follows the current language.
       textFormat.FormatFlags = Localizer.IsRightToLeft() ? StringFormatFlags.NoWrap | StringFormatFlags.DirectionRightToLeft : StringFormatFlags.NoWrap;

@@ -497,11 +497,11 @@ namespace App.Trees
                 int emptyTreeMessageOffsetX = (this.Width - (int)gr.MeasureString(localizedEmptyTreeMessage, Font).Width - 42) / 2;
                 if (emptyTreeMessageOffsetX > 0)
                 {
-                    gr.DrawImageUnscaled(AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", ImageScale.Normal), emptyTreeMessageOffsetX, ClientRectangle.Height / 2 - 16);
-                    gr.DrawString(localizedEmptyTreeMessage, Font, AppContext2.Current2().ThemeColors.Brushes.LabelForeBrush, emptyTreeMessageOffsetX + 42, ClientRectangle.Height / 2 - Font.Height / 2);
+                    gr.DrawImageUnscaled(AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", ImageScale.Normal), emptyTreeMessageOffsetX, ClientRectangle.Height / 2 - 16);
+                    gr.DrawString(localizedEmptyTreeMessage, Font, AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush, emptyTreeMessageOffsetX + 42, ClientRectangle.Height / 2 - Font.Height / 2);
                     return;
                 }
-                gr.DrawString(localizedEmptyTreeMessage, Font, AppContext2.Current2().ThemeColors.Brushes.LabelForeBrush, ClientRectangle, RenderResources.DefaultStringFormat);
+                gr.DrawString(localizedEmptyTreeMessage, Font, AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush, ClientRectangle, RenderResources.DefaultStringFormat);
 
                 return;
             }
@@ -770,7 +770,7 @@ namespace App.Trees
                 Rectangle imageRect = Runtime.ThemeManager.CenterImageRect(node.r_expandCollapseImageButtonArea, node.StatusImage.Size);
                 // Only in the dark theme is a shadow image drawn 1 px up and left behind the
                 // status icon.
-                if (AppContext2.Current2().GetTheme() == ThemeCode.Dark)
+                if (AppContext2.Instance.GetTheme() == ThemeCode.Dark)
                     gr.DrawImageUnscaled(InstrumentTreeNode.StatusImageShadow, imageRect.Location.X - 1, imageRect.Location.Y - 1);
                 gr.DrawImageUnscaledAndClipped(node.StatusImage, imageRect);
             }
@@ -2252,7 +2252,7 @@ namespace App.Trees
 
         public void ThemeChanged()
         {
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
 
             ThemeColors m = theme.Colors;
             BackgroundBrush = BrushFactory.CreateSolidBrush(m.QuickTree_BackgroundColor);
@@ -2314,8 +2314,8 @@ namespace App.Trees
 
         public void Localize()
         {
-            Font = AppContext2.Current2().StyleGuide().TreeFont();
-            descriptionFont = AppContext2.Current2().StyleGuide().TreeDescriptionFont();
+            Font = AppContext2.Instance.StyleGuide().TreeFont();
+            descriptionFont = AppContext2.Instance.StyleGuide().TreeDescriptionFont();
 
             // Right-to-left languages flip both text formats. NoWrap always keeps titles on one
             // line, trimmed with an ellipsis.

@@ -29,7 +29,7 @@ namespace App.Windows
 
 			this.SetStyle(ControlStyles.ResizeRedraw, true);
 
-			this.Font = AppContext2.Current2().GetFonts().FormFont;
+			this.Font = AppContext2.Instance.GetFonts().FormFont;
 
             // The restore location X depends on whether the explorer view is visible: 20 when
             // visible, 34 otherwise. The program has no explorer view (nothing declares its
@@ -61,8 +61,8 @@ namespace App.Windows
 			int p = 1;
 			
 			// Draws the 1-pixel left and right borders, matching Padding(1, 0, 1, 0).
-			g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowBorderDefaultPen.Brush, 0, 0, p, Height);
-			g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowBorderDefaultPen.Brush, Width - p, 0, p, Height);
+			g.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.WindowBorderDefaultPen.Brush, 0, 0, p, Height);
+			g.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.WindowBorderDefaultPen.Brush, Width - p, 0, p, Height);
 		}
 
         protected void StartNonClientDrag(System.Windows.Forms.MouseEventArgs e, HitTestArea code)
@@ -181,14 +181,14 @@ namespace App.Windows
                 if (oldWindowState == FormWindowState.Maximized)
                 {
                     buttonMaximizeRestore.Tooltip = Charting.Localization2.Translate("general.DotNetBar.Restore");
-                    Bitmap b = AppContext2.Current2().ThemeColors.GetBitmap("a_header.win_ctrls_win_default.png", false);
-                    buttonMaximizeRestore.ApplyImages(b, AppContext2.Current2().ThemeColors.GetBitmap("a_header.win_ctrls_win_hover.png", false), b, b, null, null, false);
+                    Bitmap b = AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_win_default.png", false);
+                    buttonMaximizeRestore.ApplyImages(b, AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_win_hover.png", false), b, b, null, null, false);
                 }
                 else
                 {
-                    Bitmap b = AppContext2.Current2().ThemeColors.GetBitmap("a_header.win_ctrls_full_default.png", false);
+                    Bitmap b = AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_full_default.png", false);
                     buttonMaximizeRestore.Tooltip = Charting.Localization2.Translate("general.DotNetBar.Maximize");
-                    buttonMaximizeRestore.ApplyImages(b, AppContext2.Current2().ThemeColors.GetBitmap("a_header.win_ctrls_full_hover.png", false), b, b, null, null, false);
+                    buttonMaximizeRestore.ApplyImages(b, AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_full_hover.png", false), b, b, null, null, false);
                 }
             }
 

@@ -53,7 +53,7 @@ namespace Builder.Panels
 			functionsTree.IsDrawingSuspended = false;
 			functionsTree.TabIndex = 1;
 			childTree.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			childTree.BackgroundBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.NewDictionaryPanel_ContentTree_BackColor);
+			childTree.BackgroundBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.NewDictionaryPanel_ContentTree_BackColor);
 			childTree.Location = new Point(0, 0);
 			childTree.Visible = false;
 			childTree.Name = "functionsTree";

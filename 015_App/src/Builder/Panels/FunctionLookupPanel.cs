@@ -290,14 +290,14 @@ namespace Builder.Panels
 			}
 			if (descriptionPanel != null)
 			{
-				descriptionPanel.SetBackgroundColor(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
+				descriptionPanel.SetBackgroundColor(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
 			}
 			UpdateDescriptionPanel(scrollToStart: false);
 		}
 
 		private void UpdateHighlightTheme()
 		{
-			Theme currentTheme = AppContext2.Current2().ThemeColors;
+			Theme currentTheme = AppContext2.Instance.ThemeColors;
 			UpdateHighlightThemeItem(highlightConfig, "Keyword", currentTheme.Colors.AlgoNewDictionary_SyntaxHighlight_Keyword);
 			UpdateHighlightThemeItem(highlightConfig, "Namespace", currentTheme.Colors.AlgoNewDictionary_SyntaxHighlight_Namespace);
 			UpdateHighlightThemeItem(highlightConfig, "MethodParameter", currentTheme.Colors.AlgoNewDictionary_SyntaxHighlight_MethodParameter);

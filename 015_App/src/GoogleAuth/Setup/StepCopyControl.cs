@@ -94,7 +94,7 @@ namespace GoogleAuth.Setup
         {
             // Dark theme paints the QR modules white, light theme paints them black, so the code
             // contrasts with the background in either theme.
-            Color adjustColor = AppContext2.Current2().GetTheme() == ThemeCode.Dark ?
+            Color adjustColor = AppContext2.Instance.GetTheme() == ThemeCode.Dark ?
                 Color.FromArgb(255, 255, 255, 255) : Color.FromArgb(255, 0, 0, 0);
             bool hasBlack = false;
             for (int y = 0; y < originalImg.Height; y++)
@@ -169,7 +169,7 @@ namespace GoogleAuth.Setup
 
         public void Localize()
         {
-            AppContext2 context = AppContext2.Current2();
+            AppContext2 context = AppContext2.Instance;
             keyLabel.Font = context.GetFonts().GetHeaderFont();
             stepInstructionLabel.Font = context.GetFonts().GetHeaderFont();
             showPasswordOffTooltip = Charting.Localization2.Translate("AdvancedPasswordBoxWPF.showPasswordOff.ToolTip");
@@ -179,7 +179,7 @@ namespace GoogleAuth.Setup
 
         public void ThemeChanged()
         {
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             keyPanel.BackColor = theme.Colors.Step_GoogleAuth_Copy_Key_BackColor;
             showPasswordOnDefault = theme.GetBitmap("components.passwordbox.show_password_on_default.png", false);
             showPasswordOnHovered = theme.GetBitmap("components.passwordbox.show_password_on_hovered.png", false);

@@ -25,7 +25,7 @@ namespace GoogleAuth.Setup
 
         public void Localize()
         {
-            downloadInstructionLabel.Font = AppContext2.Current2().GetFonts().GetHeaderFont();
+            downloadInstructionLabel.Font = AppContext2.Instance.GetFonts().GetHeaderFont();
             downloadInstructionLabel.Text = Charting.Localization2.Translate("GoogleAuth.ConfigureVerificationScreen.Step.Download.Text");
         }
 

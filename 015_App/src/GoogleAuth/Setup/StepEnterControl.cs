@@ -61,7 +61,7 @@ namespace GoogleAuth.Setup
 
         public void Localize()
         {
-            AppContext2 context = AppContext2.Current2();
+            AppContext2 context = AppContext2.Instance;
             passwordBoxLabel.Font = context.GetFonts().GetHeaderFont();
             passwordBoxErrorLabel.Font = context.GetFonts().GetErrorFont();
             stepInstructionLabel.Font = context.GetFonts().GetHeaderFont();
@@ -72,7 +72,7 @@ namespace GoogleAuth.Setup
 
         public void ThemeChanged()
         {
-            passwordBoxErrorLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.Step_GoogleAuth_Enter_ErrorLabel_ForeColor;
+            passwordBoxErrorLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.Step_GoogleAuth_Enter_ErrorLabel_ForeColor;
         }
 
         protected override void Dispose(bool disposing)

@@ -50,7 +50,7 @@ namespace App.Rendering
                 if (cacheCursor.TryGetValue(resourceNamespace + name, out myCursor))
                     return myCursor;
 
-                Bitmap myBitmap = ThemeProvider.GetInstance().ThemeColors.GetBitmap(name, false);
+                Bitmap myBitmap = ThemeProvider.Instance.ThemeColors.GetBitmap(name, false);
 
                 if (myBitmap == null)
                 {
@@ -147,9 +147,9 @@ namespace App.Rendering
 
                 Rectangle rect = e.Bounds;
                 // The pen is disposed at the end only on the normal path; an exception skips that.
-                Pen myPen = new Pen(ThemeProvider.GetInstance().ThemeColors.Colors.ContentColor);
+                Pen myPen = new Pen(ThemeProvider.Instance.ThemeColors.Colors.ContentColor);
                 if (!((AdvancedComboBox)sender).Enabled)
-                    myPen.Color = ThemeProvider.GetInstance().ThemeColors.Colors.AdvancedCombobox_ForegroundDisabledColor;
+                    myPen.Color = ThemeProvider.Instance.ThemeColors.Colors.AdvancedCombobox_ForegroundDisabledColor;
                 myPen.Width = 2;
                 StringFormat stringFormat = new StringFormat();
                 stringFormat.Alignment = StringAlignment.Near;

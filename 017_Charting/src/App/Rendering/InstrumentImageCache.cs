@@ -519,9 +519,9 @@ namespace App.Rendering
 
             var bmp = new Bitmap(minSize, minSize);
             using (var graphics = Graphics.FromImage(bmp))
-            using (Brush fontColor = new SolidBrush(ThemeProvider.GetInstance().ThemeColors.Colors.InstrumentLogoForegroundColor))
-            using (Brush backColor = new SolidBrush(ThemeProvider.GetInstance().ThemeColors.Colors.InstrumentLogoBackgroundColor))
-            using (var font = new Font(ThemeProvider.GetInstance().GetFonts().DrawingFontFamily, minSize / 2, FontStyle.Regular))
+            using (Brush fontColor = new SolidBrush(ThemeProvider.Instance.ThemeColors.Colors.InstrumentLogoForegroundColor))
+            using (Brush backColor = new SolidBrush(ThemeProvider.Instance.ThemeColors.Colors.InstrumentLogoBackgroundColor))
+            using (var font = new Font(ThemeProvider.Instance.GetFonts().DrawingFontFamily, minSize / 2, FontStyle.Regular))
             {
                 Rectangle rect = new Rectangle(0, 0, minSize, minSize);
 

@@ -46,7 +46,7 @@ namespace App.PortfolioManagement.Charts
 
         public void ThemeChanged()
         {
-            var colors = AppContext2.Current2().ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             ForeColor = colors.AdvancedTabStrip_ForeColor;
             palette = new[]
             {

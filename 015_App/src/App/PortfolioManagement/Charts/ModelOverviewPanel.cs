@@ -82,7 +82,7 @@ namespace App.PortfolioManagement.Charts
 
             // Panel and chart clear colour share one theme colour so the doughnut has no visible
             // box around it.
-            this.BackColor = chartHost.BackColor = AppContext2.Current2().ThemeColors.Colors.ModelCardList_BackgroundColor;
+            this.BackColor = chartHost.BackColor = AppContext2.Instance.ThemeColors.Colors.ModelCardList_BackgroundColor;
             chartHost.Invalidate();
         }
     }
@@ -170,7 +170,7 @@ namespace App.PortfolioManagement.Charts
 
         public void ThemeChanged()
         {
-            BackColor = AppContext2.Current2().ThemeColors.Colors.ModelCardList_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.ModelCardList_BackgroundColor;
             instrumentChart.ThemeChanged();
             instrumentTypeChart.ThemeChanged();
             countryChart.ThemeChanged();

@@ -63,7 +63,7 @@ namespace App.Trading.Protective
 
         public void ThemeChanged()
         {
-            var colors = AppContext2.Current2().ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             BackColor = colors.Window_BackgroundColor;
             ForeColor = colors.AdvancedTabStrip_ForeColor;
             headerColor = colors.TableHeaderBackColor;

@@ -86,7 +86,7 @@ namespace com.TalnoNor.Trading.controls.screen
         public void ThemeChanged()
         {
             Theme uiStyle;
-            uiStyle = AppContext2.Current2().ThemeColors;
+            uiStyle = AppContext2.Instance.ThemeColors;
             // Each call appends another dictionary. Later merged dictionaries take precedence in
             // resource lookup, so the newest theme wins.
             Resources.MergedDictionaries.Add(ThemeResources.GetCollectionColorFromTheme(uiStyle));
@@ -94,12 +94,12 @@ namespace com.TalnoNor.Trading.controls.screen
 
         public void Localize()
         {
-            FontFamily = AppContext2.Current2().GetFonts().MediaFontFamily;
+            FontFamily = AppContext2.Instance.GetFonts().MediaFontFamily;
             // When this key is enabled, the logo and all label texts are left unset.
             if (Localizer.IsHidden("AboutScr.PanelBody"))
                 return;
 
-            LogoImage = ThemeResources.GetBitmapSource(AppContext2.Current2().ThemeColors.GetBitmap(
+            LogoImage = ThemeResources.GetBitmapSource(AppContext2.Instance.ThemeColors.GetBitmap(
                 "g_login.login_branding.png", false));
 
             string GetLabelText(string key, string value)

@@ -61,7 +61,7 @@ namespace com.TalnoNor.Trading.controls.screen
 
         public void ThemeChanged()
         {
-            Theme themeManager = AppContext2.Current2().ThemeColors;
+            Theme themeManager = AppContext2.Instance.ThemeColors;
             this.Resources.MergedDictionaries.Add(ThemeResources.GetCollectionColorFromTheme(themeManager));
             LogoImage.Source = ThemeResources.GetBitmapSource(themeManager.GetBitmap("g_login.login_branding.png", false));
         }
@@ -124,7 +124,7 @@ namespace com.TalnoNor.Trading.controls.screen
                 // labels.
                 var brokerInfoParts = brokerInfo.Split(';');
 
-                var fontColor = ThemeResources.ToWpfColor(AppContext2.Current2().ThemeColors.Colors.BrokerInfoLabelForegroundColor);
+                var fontColor = ThemeResources.ToWpfColor(AppContext2.Instance.ThemeColors.Colors.BrokerInfoLabelForegroundColor);
 
                 foreach (var brokerInfoPart in brokerInfoParts)
                 {
@@ -134,7 +134,7 @@ namespace com.TalnoNor.Trading.controls.screen
                         Foreground = new SolidColorBrush(fontColor),
                         HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                         VerticalContentAlignment = System.Windows.VerticalAlignment.Center,
-                        FontFamily = AppContext2.Current2().GetFonts().MediaFontFamily,
+                        FontFamily = AppContext2.Instance.GetFonts().MediaFontFamily,
                         FontSize = 12,
                         FontWeight = System.Windows.FontWeights.Bold
                     };

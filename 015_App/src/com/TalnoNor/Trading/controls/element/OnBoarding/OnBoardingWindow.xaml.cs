@@ -325,9 +325,9 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
                     // path is the fallback if no variant exists. For example, "step.png" becomes
                     // "step.Validity.png", without its folder.
                     if (!Localizer.GetBoolean("AdditionalProperty.ChangeValidityToTIF"))
-                        bitmap = AppContext2.Current2().ThemeColors.GetBitmap(Items[index].Path(), false);
+                        bitmap = AppContext2.Instance.ThemeColors.GetBitmap(Items[index].Path(), false);
                     else
-                        bitmap = AppContext2.Current2().ThemeColors.GetBitmap($"{imageName}.Validity{extension}", false) ?? AppContext2.Current2().ThemeColors.GetBitmap(Items[index].Path(), false);
+                        bitmap = AppContext2.Instance.ThemeColors.GetBitmap($"{imageName}.Validity{extension}", false) ?? AppContext2.Instance.ThemeColors.GetBitmap(Items[index].Path(), false);
 
                     BitmapSource source = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
 
@@ -382,7 +382,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
             // right edge, so it follows the letterboxing.
             CloseButton.Margin = new Thickness(0, 51 + (PictureCanvas.ActualHeight - actualMaxImageHeight) / 2, (PictureCanvas.ActualWidth - actualMaxImageWidth) / 2 + 1, 0);
 
-            Brush color = item.IsUnderlined() ? AppContext2.Current2().ThemeColors.Brushes.OnBoardingHeaderBrush : AppContext2.Current2().ThemeColors.Brushes.OnBoardingTextBrush;
+            Brush color = item.IsUnderlined() ? AppContext2.Instance.ThemeColors.Brushes.OnBoardingHeaderBrush : AppContext2.Instance.ThemeColors.Brushes.OnBoardingTextBrush;
             string text = Charting.Localization2.Translate(item.LocalizationKey());
 
             double canvasLeft = 0f;
@@ -410,7 +410,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
 
             if (item.IsUnderlined())
             {
-                Brush underLineColor = AppContext2.Current2().ThemeColors.Brushes.OnBoardingTextBrush;
+                Brush underLineColor = AppContext2.Instance.ThemeColors.Brushes.OnBoardingTextBrush;
                 Label label = new Label
                 {
                     Height = (K + 0.02 / K) * item.FontHeight(),
@@ -485,19 +485,19 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
         }
         public void ThemeChanged()
         {
-            OnBoardingButtonTextDefaultBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingButtonTextDefaultBrush;
-            OnBoardingBackDefaultBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingBackDefaultBrush;
-            OnBoardingButtonBackHoverBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingButtonBackHoverBrush;
-            OnBoardingCloseButtonBackHoverBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingCloseButtonBackHoverBrush;
-            OnBoardingStartButtonHovertBrush = AppContext2.Current2().ThemeColors.Brushes.OnBoardingStartButtonHoverBrush;
-            TextFontFamily = AppContext2.Current2().FontsManager().MainFontFamily;
+            OnBoardingButtonTextDefaultBrush = AppContext2.Instance.ThemeColors.Brushes.OnBoardingButtonTextDefaultBrush;
+            OnBoardingBackDefaultBrush = AppContext2.Instance.ThemeColors.Brushes.OnBoardingBackDefaultBrush;
+            OnBoardingButtonBackHoverBrush = AppContext2.Instance.ThemeColors.Brushes.OnBoardingButtonBackHoverBrush;
+            OnBoardingCloseButtonBackHoverBrush = AppContext2.Instance.ThemeColors.Brushes.OnBoardingCloseButtonBackHoverBrush;
+            OnBoardingStartButtonHovertBrush = AppContext2.Instance.ThemeColors.Brushes.OnBoardingStartButtonHoverBrush;
+            TextFontFamily = AppContext2.Instance.FontsManager().MainFontFamily;
         }
 
         private void AddLastPage()
         {
             // Never null here, because SetPicture calls this only when the list has items.
             OnBoardingItem item = Items.LastOrDefault();
-            System.Drawing.Bitmap bitMap = AppContext2.Current2().ThemeColors.GetBitmap(item.Path(), false);
+            System.Drawing.Bitmap bitMap = AppContext2.Instance.ThemeColors.GetBitmap(item.Path(), false);
 
             // The closing page is scaled by height only.
             double actualMaxImageHeight = PictureCanvas.ActualHeight / MAXHEIGHT;
@@ -520,7 +520,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
             Label label = new Label
             {
                 Height = actualMaxImageHeight * text.FontHeight(),
-                Foreground = AppContext2.Current2().ThemeColors.Brushes.OnBoardingHeaderBrush,
+                Foreground = AppContext2.Instance.ThemeColors.Brushes.OnBoardingHeaderBrush,
                 FontSize = actualMaxImageHeight * text.FontSize(),
                 FontWeight = FontWeight.FromOpenTypeWeight(FONT_WEIGHT),
                 FontFamily = TextFontFamily,
