@@ -114,7 +114,7 @@ namespace Tests.Chart017
                 chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(15, -1));
                 Assert.True(WaitFor(() => !chart.IsLoading && chart.CurrentSeries.CashItem != minuteBars && chart.CurrentSeries.Count > 10), "no 15-minute bars reached the chart");
                 Assert.True(WaitFor(() => !chart.Vwap.HasPendingUpdate), "the VWAP stays calculating");
-                Color line = AppHost.AppContext2.Current().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
+                Color line = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
                 Assert.True(ChartTests.Count(ChartTests.Paint(chart), line) > 100);
             }
             finally

@@ -204,7 +204,7 @@ namespace Tests.Chart017
             AdvancedChartControl chart = OpenChart(out Form form);
             try
             {
-                ThemeColors theme = AppHost.AppContext2.Current().AppTheme.Colors;
+                ThemeColors theme = AppHost.AppContext2.GetInstance().AppTheme.Colors;
                 Func<Dictionary<int, int>, int> volume = colours => Count(colours, theme.Chart_VolumeUpColor) + Count(colours, theme.Chart_VolumeDownColor) + Count(colours, theme.Chart_VolumeFixedColor);
                 chart.ApplyCashItem(Bars(60, 0.5));
                 Assert.Equal(0, volume(Paint(chart)));
@@ -237,7 +237,7 @@ namespace Tests.Chart017
             {
                 chart.ApplyCashItem(Bars(60, 0.5));
                 chart.ViewSettings.Instrument = EurUsd();
-                Color line = AppHost.AppContext2.Current().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
+                Color line = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
                 Assert.Equal(0, Count(Paint(chart), line));
 
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));

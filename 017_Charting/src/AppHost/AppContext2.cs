@@ -25,14 +25,6 @@ namespace AppHost
         #region The instance
 
         public static AppContext2 GetInstance() { return instance; }
-        public static AppContext2 getInstance() { return instance; }
-        public static AppContext2 GetCurrent() { return instance; }
-        public static AppContext2 Current() { return instance; }
-        public static AppContext2 Instance() { return instance; }
-        public static AppContext2 GetUiContext() { return instance; }
-        public static AppContext2 GetDefault() { return instance; }
-        public static AppContext2 GetSettings() { return instance; }
-        public static AppContext2 __n1726a305706235c2965a0b20() { return instance; }
 
         /// <summary>
         /// The instance as a static member (AppContext2.ThemeManager.AppTheme).

@@ -101,10 +101,10 @@ namespace ChartTools2
         public ElliottTool(DataCacheToolToolType toolType)
         {
             gdp = toolType;
-            TextFont = new Font(AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__ndc8c91e615d59441d478f8bf(),
+            TextFont = new Font(AppContext2.GetInstance().__nfaa755ef422f60b294179d41().__ndc8c91e615d59441d478f8bf(),
                     FontStyle.Regular);
-            LabelForeColor = AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_BilletForeColor;
-            LabelBackColor = AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_BilletBackColor;
+            LabelForeColor = AppContext2.GetInstance().AppTheme.Colors.Chart_BilletForeColor;
+            LabelBackColor = AppContext2.GetInstance().AppTheme.Colors.Chart_BilletBackColor;
 
             // Impulse, triangle and triple combo patterns take 6 points; correction and double
             // combo patterns take 4. Any other type allocates nothing here.

@@ -462,10 +462,10 @@ namespace Charting
         protected internal bool dcd => gridVisible;
         protected internal Font dck => labelFont;
         /// <summary>The time scale's background, axis line, label brush and grid pen (theme colours).</summary>
-        public System.Drawing.SolidBrush dch => new System.Drawing.SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_TimeScaleBackColor);
-        public System.Drawing.Pen dcf => new System.Drawing.Pen(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_TimeScaleAxisColor);
-        public System.Drawing.SolidBrush dcj => new System.Drawing.SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_TimeScaleTextColor);
-        public System.Drawing.Pen dcb => new System.Drawing.Pen(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_GridTimeColor);
+        public System.Drawing.SolidBrush dch => new System.Drawing.SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScaleBackColor);
+        public System.Drawing.Pen dcf => new System.Drawing.Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScaleAxisColor);
+        public System.Drawing.SolidBrush dcj => new System.Drawing.SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScaleTextColor);
+        public System.Drawing.Pen dcb => new System.Drawing.Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridTimeColor);
 
         /// <summary>The day, week, month and year separators drawn on the time scale (dst, dss, dsq, dsr).</summary>
         public bool ShowDaySeparator { get => dst; set => dst = value; }

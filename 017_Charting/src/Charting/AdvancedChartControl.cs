@@ -593,13 +593,13 @@ namespace Charting
                 {
                     renderer.ThemeChanged();
                 }
-                Theme theme = AppHost.AppContext2.Current().AppTheme;
+                Theme theme = AppHost.AppContext2.GetInstance().AppTheme;
                 ThemeColors colors = theme.Colors;
 
                 // A new Font is created on every theme change. The previous one is not disposed
                 // here.
-                this.SmallFont = new Font(AppHost.AppContext2.Current().GetFonts().GetSmallFont(), FontStyle.Regular);
-                this.DefaultFont = new Font(AppHost.AppContext2.Current().GetFonts().GetDefaultFont(), FontStyle.Regular);
+                this.SmallFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetSmallFont(), FontStyle.Regular);
+                this.DefaultFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont(), FontStyle.Regular);
                 this.OverlayBackBrush = theme.Brushes.ChartLoadIndicatorBrush;
                 this.LoadingForeColor = colors.Chart_LoadIndicatorForeColor;
                 this.ChartBackgroundColor = colors.Chart_BackgroundColor;
@@ -981,7 +981,7 @@ namespace Charting
                 {
                     return;
                 }
-                gr.Clear(AppHost.AppContext2.Current().AppTheme.Colors.Window_BackgroundColor);
+                gr.Clear(AppHost.AppContext2.GetInstance().AppTheme.Colors.Window_BackgroundColor);
                 if (this.BackgroundTexture != null)
                 {
                     gr.FillRectangle(this.BackgroundTexture, this.Bounds);
@@ -1070,15 +1070,15 @@ namespace Charting
                 {
                     for (int l = 0; l < NativeGdi.DebugMessages.Count; l++)
                     {
-                        gr.DrawString(NativeGdi.DebugMessages[l], AppHost.AppContext2.Current().GetFonts().GetDebugFont(), Brushes.Red, 20f, (float)(40 + l * 20));
+                        gr.DrawString(NativeGdi.DebugMessages[l], AppHost.AppContext2.GetInstance().GetFonts().GetDebugFont(), Brushes.Red, 20f, (float)(40 + l * 20));
                     }
                 }
                 if (!string.IsNullOrEmpty(this.DropMessage))
                 {
-                    SizeF sizeF = gr.MeasureString(this.DropMessage, AppHost.AppContext2.Current().GetFonts().GetDefaultFont());
+                    SizeF sizeF = gr.MeasureString(this.DropMessage, AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont());
                     Rectangle rectangle = new Rectangle(this.DropPoint.X + 15, this.DropPoint.Y, (int)sizeF.Width + 3, 21);
                     AppHost.AppContext2.DrawButtonBackground(gr, this.DragOverImage, rectangle, AdvancedButtonGroupLocation.Single, true);
-                    gr.DrawString(this.DropMessage, AppHost.AppContext2.Current().GetFonts().GetDefaultFont(), AppHost.AppContext2.Current().AppTheme.Brushes.ContentTextBrush, rectangle, StringFormats.CenterCenter);
+                    gr.DrawString(this.DropMessage, AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont(), AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush, rectangle, StringFormats.CenterCenter);
                 }
             }
             catch
@@ -3463,7 +3463,7 @@ namespace Charting
                             bool visible = xmlNode.Attributes["ShowOnChart"] == null || bool.Parse(xmlNode.Attributes["ShowOnChart"].Value);
                             bool showMarker = xmlNode.Attributes["ShowMarker"] == null || bool.Parse(xmlNode.Attributes["ShowMarker"].Value);
                             bool separateScale = xmlNode.Attributes["SeparateScale"] == null || bool.Parse(xmlNode.Attributes["SeparateScale"].Value);
-                            Color markerColor = (xmlNode.Attributes["MarkerColor"] != null) ? Color.FromArgb(int.Parse(xmlNode.Attributes["MarkerColor"].Value)) : AppHost.AppContext2.Current().AppTheme.Colors.Chart_SolidPriceColor;
+                            Color markerColor = (xmlNode.Attributes["MarkerColor"] != null) ? Color.FromArgb(int.Parse(xmlNode.Attributes["MarkerColor"].Value)) : AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor;
                             // false delays loading until all overlays are added; OnHistoryLoaded
                             // then loads them together.
                             InstrumentChartController overlay = this.AddOverlay(instrDescr, false, drawingType, historyType);

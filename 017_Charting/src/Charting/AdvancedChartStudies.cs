@@ -83,19 +83,19 @@ namespace Charting
         /// </summary>
         static PlateBase()
         {
-            DefaultBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_DefaultPlateColor);
-            HoverBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_HoverPlateColor);
-            SelectedBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectedPlateColor);
-            TextBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Button_Standard_ForegroundDefaultColor);
-            SelectedPen = new Pen(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectedPlateColor);
-            SelectionHoverPen = new Pen(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectionHoverPlateColor);
+            DefaultBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DefaultPlateColor);
+            HoverBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_HoverPlateColor);
+            SelectedBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectedPlateColor);
+            TextBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Button_Standard_ForegroundDefaultColor);
+            SelectedPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectedPlateColor);
+            SelectionHoverPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectionHoverPlateColor);
             TextFormat = (StringFormat)Localization.TextFormats.LeftCenter.Clone();
             TextFormat.Trimming = StringTrimming.EllipsisCharacter;
             TextFormat.FormatFlags = StringFormatFlags.NoWrap;
             // Loads the fonts and images for the current scheme at once, then follows later scheme
             // changes.
             OnTQSchemeChanged();
-            AppHost.AppContext2.GetUiContext().AddThemeChangeListener(OnTQSchemeChanged);
+            AppHost.AppContext2.GetInstance().AddThemeChangeListener(OnTQSchemeChanged);
         }
 
         /// <summary>
@@ -104,20 +104,20 @@ namespace Charting
         /// </summary>
         private static void OnTQSchemeChanged()
         {
-            TextFont = AppHost.AppContext2.GetUiContext().Fonts().GetDefaultFont();
-            CloseImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_default.png", false);
-            CloseHoverImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_hover.png", false);
-            EditImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_default.png", false);
-            EditHoverImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_hover.png", false);
-            HiddenImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_default.png", false);
-            HiddenHoverImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_hover.png", false);
+            TextFont = AppHost.AppContext2.GetInstance().Fonts().GetDefaultFont();
+            CloseImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_default.png", false);
+            CloseHoverImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_hover.png", false);
+            EditImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_default.png", false);
+            EditHoverImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_hover.png", false);
+            HiddenImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_default.png", false);
+            HiddenHoverImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_hover.png", false);
 
-            HoverBrush.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_HoverPlateColor;
-            SelectedBrush.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectedPlateColor;
-            TextBrush.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Button_Standard_ForegroundDefaultColor;
-            SelectedPen.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectedPlateColor;
-            SelectionHoverPen.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectionHoverPlateColor;
-            DefaultBrush.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_DefaultPlateColor;
+            HoverBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_HoverPlateColor;
+            SelectedBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectedPlateColor;
+            TextBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Button_Standard_ForegroundDefaultColor;
+            SelectedPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectedPlateColor;
+            SelectionHoverPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectionHoverPlateColor;
+            DefaultBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DefaultPlateColor;
         }
 
         #endregion

@@ -424,12 +424,12 @@ namespace Charting
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			font = AppContext2.Instance().Fonts().TableFont();
-			PositiveColor = AppContext2.Instance().AppTheme.Colors.TableValueUpForeColor;
-			NegativeColor = AppContext2.Instance().AppTheme.Colors.TableValueDownForeColor;
-			GridColor = AppContext2.Instance().AppTheme.Colors.TableGridColor;
-			HeaderFontColor = AppContext2.Instance().AppTheme.Colors.TableHeaderForeColor;
-			HeaderGridColor = AppContext2.Instance().AppTheme.Colors.TableGridColor;
+			font = AppContext2.GetInstance().Fonts().TableFont();
+			PositiveColor = AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor;
+			NegativeColor = AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor;
+			GridColor = AppContext2.GetInstance().AppTheme.Colors.TableGridColor;
+			HeaderFontColor = AppContext2.GetInstance().AppTheme.Colors.TableHeaderForeColor;
+			HeaderGridColor = AppContext2.GetInstance().AppTheme.Colors.TableGridColor;
 		}
 
 		public override void Localize()

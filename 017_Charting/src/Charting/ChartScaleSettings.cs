@@ -11,10 +11,10 @@ namespace Charting
         private string axisFormatOne = ChartStyles.NumberFormats.GetFormat(4, "");
         private string axisFormatTwo = ChartStyles.NumberFormats.GetFormat(4, "");
         private string axisFormatFour = ChartStyles.NumberFormats.GetFormat(4, "");
-        private Color gridPenColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_GridPriceColor;
+        private Color gridPenColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;
         private int gridPenWidth = 1;
-        internal Pen gridPen = Utils.ConfigurePen(new Pen(AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_GridPriceColor), 1);
-        internal Font labelFont = new Font(AppHost.AppContext2.GetDefault().GetFontResource().GetMonospacedFont(), FontStyle.Regular);
+        internal Pen gridPen = Utils.ConfigurePen(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor), 1);
+        internal Font labelFont = new Font(AppHost.AppContext2.GetInstance().GetFontResource().GetMonospacedFont(), FontStyle.Regular);
 
         #endregion
 
@@ -82,15 +82,15 @@ namespace Charting
             // Base colours are refreshed first; the scale colours below then override them with
             // the chart theme.
             base.ThemeChanged();
-            PriceScaleAxisColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_PriceScaleAxisColor;
-            PriceScaleBackColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_BackgroundColor;
-            PriceScaleTextColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.TableForeColor;
+            PriceScaleAxisColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_PriceScaleAxisColor;
+            PriceScaleBackColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BackgroundColor;
+            PriceScaleTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableForeColor;
            
-            GridColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_GridPriceColor;
-			GridLineColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_GridPriceColor;            
+            GridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;
+			GridLineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;            
             // A new Font is created on each theme change and the previous one is not disposed
             // here.
-            labelFont = new Font(AppHost.AppContext2.GetDefault().GetFontResource().GetMonospacedFont(), FontStyle.Regular);
+            labelFont = new Font(AppHost.AppContext2.GetInstance().GetFontResource().GetMonospacedFont(), FontStyle.Regular);
         }
 
         #region GridSettings override

@@ -227,9 +227,9 @@ namespace Charting
             base.ThemeChanged();
             // Loading-label resources are refreshed only here, so ThemeChanged must run before the
             // first draw while loading.
-            _loadingFont = new Font(AppHost.AppContext2.GetCurrent().GetFonts().GetSmallFont(), FontStyle.Regular);
-            _loadingBrush = AppHost.AppContext2.GetCurrent().AppTheme.Brushes.ChartLoadIndicatorBrush;
-            _loadingTextColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_LoadIndicatorForeColor;
+            _loadingFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetSmallFont(), FontStyle.Regular);
+            _loadingBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartLoadIndicatorBrush;
+            _loadingTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_LoadIndicatorForeColor;
         }
 
         public override void Localize()

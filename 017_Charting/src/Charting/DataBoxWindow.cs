@@ -143,7 +143,7 @@ namespace Charting
 
             chartWindow = window;
 
-            Font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().GetValueFont();
+            Font = AppHost.AppContext2.GetInstance().__nfaa755ef422f60b294179d41().GetValueFont();
             sFormat = new StringFormat(StringFormatFlags.NoWrap);
             sFormat.Trimming = StringTrimming.EllipsisCharacter;
 
@@ -177,7 +177,7 @@ namespace Charting
 
             LoadIcons();
             // LoadIcons is registered again so the icons and cursors follow a theme change.
-            AppHost.AppContext2.__n1726a305706235c2965a0b20().__n4c12a0aeaf298c198a002a0f(new AppHost.__n3641184fedf08ab9ef04ae51(LoadIcons), true);
+            AppHost.AppContext2.GetInstance().__n4c12a0aeaf298c198a002a0f(new AppHost.__n3641184fedf08ab9ef04ae51(LoadIcons), true);
         }
         #endregion
 
@@ -1028,21 +1028,21 @@ namespace Charting
 
         public override void ThemeChanged()
         {
-            BackColor = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowBackColor;
-            ValueForeColor = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowForeColor;
-            KeyForeColor = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowForeColor;
-            NegativeValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.TableValueDownForeColor);
-            PositiveValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.TableValueUpForeColor);
+            BackColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_InfoWindowBackColor;
+            ValueForeColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_InfoWindowForeColor;
+            KeyForeColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_InfoWindowForeColor;
+            NegativeValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor);
+            PositiveValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor);
         }
 
         public static void LoadIcons()
         {
-            closeDefaultBitmap = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.GetBitmap("h_chart.infowindow.16x16_icon_close.png", false);
-            minimizeDefaultBitmap = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.GetBitmap("h_chart.infowindow.16x16_icon_minimize_default.png", false);
-            maximizeDefaultBitmap = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.GetBitmap("h_chart.infowindow.16x16_icon_maximize_default.png", false);
+            closeDefaultBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.infowindow.16x16_icon_close.png", false);
+            minimizeDefaultBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.infowindow.16x16_icon_minimize_default.png", false);
+            maximizeDefaultBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.infowindow.16x16_icon_maximize_default.png", false);
 
-            hoverCursor = Assets.ImageCache.yh(AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Chart_HoverCursor, 0, 0);
-            grabCursor = Assets.ImageCache.yh(AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
+            hoverCursor = Assets.ImageCache.yh(AppHost.AppContext2.GetInstance().AppTheme.Chart_HoverCursor, 0, 0);
+            grabCursor = Assets.ImageCache.yh(AppHost.AppContext2.GetInstance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
         }
 
         /// <include file='doc\TAInfoWindow.uex' path='docs/doc[@for="TAInfoWindow.GetContextMenu$1"]/*' />

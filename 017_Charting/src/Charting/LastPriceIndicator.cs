@@ -40,15 +40,15 @@ namespace Charting
 
 		private SpreadType spreadType = SpreadType.None;
 
-		private Color bidColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.BuyColor;
+		private Color bidColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor;
 
-		private Color askColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.SellColor;
+		private Color askColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor;
 
-		private Color lastColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor;
+		private Color lastColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor;
 
-		private Color spreadColor = Color.FromArgb(40, AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor);
+		private Color spreadColor = Color.FromArgb(40, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor);
 
-		private Font labelFont = new Font(AppHost.AppContext2.GetCurrent().GetFontSettings().GetChartFont(), FontStyle.Regular);
+		private Font labelFont = new Font(AppHost.AppContext2.GetInstance().GetFontSettings().GetChartFont(), FontStyle.Regular);
 
 		public Color BidIndicatorColor
 		{
@@ -128,14 +128,14 @@ namespace Charting
 		/// </summary>
 		public override void ThemeChanged()
 		{
-			this.spreadBrush = new SolidBrush(Color.FromArgb(40, AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor));
-			this.spreadAreaBrush = AppHost.AppContext2.GetCurrent().AppTheme.Brushes.ChartSpreadIncorrectBackBrush;
-			this.askPen = new Pen(AppHost.AppContext2.GetCurrent().AppTheme.Colors.SellColor);
-			this.bidPen = new Pen(AppHost.AppContext2.GetCurrent().AppTheme.Colors.BuyColor);
-			this.lastPen = new Pen(AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor);
-			this.askBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.SellColor);
-			this.bidBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.BuyColor);
-			this.lastBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor);
+			this.spreadBrush = new SolidBrush(Color.FromArgb(40, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor));
+			this.spreadAreaBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartSpreadIncorrectBackBrush;
+			this.askPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor);
+			this.bidPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor);
+			this.lastPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor);
+			this.askBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor);
+			this.bidBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor);
+			this.lastBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor);
 		}
 
 		public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)

@@ -54,11 +54,11 @@ namespace Charting
         #region [.overrides.]
         public override void ThemeChanged()
         {
-            this.fontBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_TradePopulationLegendFontColor);
-            this.backgroundBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_BackgroundColor);
-            this.selectedFontBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_TradePopulationLegendSelectedFontColor);
-            this.regularFont = AppHost.AppContext2.GetCurrent().GetFonts().GetRegularFont();
-            this.selectedFont = AppHost.AppContext2.GetCurrent().GetFonts().GetBoldFont();
+            this.fontBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_TradePopulationLegendFontColor);
+            this.backgroundBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BackgroundColor);
+            this.selectedFontBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_TradePopulationLegendSelectedFontColor);
+            this.regularFont = AppHost.AppContext2.GetInstance().GetFonts().GetRegularFont();
+            this.selectedFont = AppHost.AppContext2.GetInstance().GetFonts().GetBoldFont();
         }
 
         public void SetSelectedIndex(int index)

@@ -78,10 +78,10 @@ namespace Charting
 
 		public override void ThemeChanged()
 		{
-			linePen = new Pen(AppContext2.Instance().AppTheme.Colors.DrawdownsMaxValueColor);
-			labelBrush = new SolidBrush(AppContext2.Instance().AppTheme.Colors.DrawdownsMaxValueColor);
+			linePen = new Pen(AppContext2.GetInstance().AppTheme.Colors.DrawdownsMaxValueColor);
+			labelBrush = new SolidBrush(AppContext2.GetInstance().AppTheme.Colors.DrawdownsMaxValueColor);
 			// ThemeChanged builds new objects each time; Dispose only frees the latest set.
-			labelFont = new Font(AppContext2.Instance().Fonts().ChartFont(), FontStyle.Bold);
+			labelFont = new Font(AppContext2.GetInstance().Fonts().ChartFont(), FontStyle.Bold);
 		}
 
 		public override void Dispose()

@@ -1654,18 +1654,18 @@ namespace Charting
         #region Fields the code above uses
 
         protected internal Rectangle arrowRect;
-        public Pen BuySeparatorPen => AppHost.AppContext2.GetUiContext().AppTheme.Brushes.ChartVisualTradingBuySeparatorPen;
+        public Pen BuySeparatorPen => AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartVisualTradingBuySeparatorPen;
         public Image CloseOrderImage => closeIcon;
         protected internal Rectangle closeOrderImageRect;
         protected internal AdvancedButtonGroupLocation closeOrderRect;
         protected internal Rectangle leverageRect;
         public SolidBrush MovingPriceBrush => MovingLabelBrush;
-        public static Pen NeutralSeparatorPen => AppHost.AppContext2.GetUiContext().AppTheme.Brushes.ChartVisualTradingGraySeparatorPen;
+        public static Pen NeutralSeparatorPen => AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartVisualTradingGraySeparatorPen;
         public static Image OvernightImage => overnightButtonImage;
         protected internal Rectangle overnightRect;
         protected internal Rectangle qtyRect;
         public Cursor QuantityCursor => Cursors.Hand;
-        public Pen SellSeparatorPen => AppHost.AppContext2.GetUiContext().AppTheme.Brushes.ChartVisualTradingSellSeparatorPen;
+        public Pen SellSeparatorPen => AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartVisualTradingSellSeparatorPen;
         public Pen TailPen => LightGrayPen;
         protected internal Rectangle typeRect;
 

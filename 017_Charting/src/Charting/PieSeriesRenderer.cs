@@ -131,17 +131,17 @@ namespace Charting
             this.markerBrush = new SolidBrush(Color.Empty);
             this.slicePaths = new List<GraphicsPath>();
             this.hoveredIndex = -1;
-            this.collapsedBackBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CollapsedPanelBackColor);
+            this.collapsedBackBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CollapsedPanelBackColor);
             ThemeChanged();
         }
         #endregion [.constructor's.]
 
         public override void ThemeChanged()
         {
-            this.contentBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.ContentColor);
+            this.contentBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.ContentColor);
             this.contentPen = new Pen(contentBrush);
-            this.collapsedBackBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CollapsedPanelBackColor);
-            this.tooltipBackgroundBrush = AppHost.AppContext2.GetCurrent().AppTheme.Brushes.ContentBrush;
+            this.collapsedBackBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CollapsedPanelBackColor);
+            this.tooltipBackgroundBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentBrush;
         }
         #region [.implement class IWindowablePlugin.]
         #region [.implement override class DockableChartElement method's.]
@@ -161,7 +161,7 @@ namespace Charting
             }
 
             gr.SmoothingMode = SmoothingMode.AntiAlias;
-            Font labelFont = AppHost.AppContext2.GetCurrent().GetFonts().GetRegularFont();
+            Font labelFont = AppHost.AppContext2.GetInstance().GetFonts().GetRegularFont();
 
             //display rect
             int radius = this.PieDiameter;

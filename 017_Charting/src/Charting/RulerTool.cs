@@ -25,7 +25,7 @@ namespace Charting
                 //if we have just a big release mouse up, we don't want to display anything
                 if (Math.Abs(czt.X - czu.X) > 5 || Math.Abs(czt.Y - czu.Y) > 5)
                 {
-                    Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().GetLabelFont();
+                    Font font = AppHost.AppContext2.GetInstance().__nfaa755ef422f60b294179d41().GetLabelFont();
                     ChartSeries2 series = drawParams.SeriesRenderer.Series as ChartSeries2;
                     if (ww.ClientRectangle.Contains(czt))
                         if (ww.ClientRectangle.Contains(czu) && series != null)
@@ -353,12 +353,12 @@ namespace Charting
 
         public override void ThemeChanged()
         {
-            czp = new SolidBrush(AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowBackColor);
+            czp = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_InfoWindowBackColor);
             // czq is assigned twice, and the theme brush on the next line is the value that
             // remains.
-            czq = czo = new SolidBrush(AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowForeColor);
-            czq = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Brushes.ChartToolsDefaultBrush;
-            czr = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Brushes.ChartToolsDefaultPen;
+            czq = czo = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_InfoWindowForeColor);
+            czq = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartToolsDefaultBrush;
+            czr = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartToolsDefaultPen;
         }
 
         #region Fields

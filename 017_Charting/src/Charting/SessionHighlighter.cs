@@ -22,8 +22,8 @@ namespace Charting
         /// </summary>
         public SessionHighlighter()
         {
-            this.lineBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.HighLightSessionColor);
-            this.lineColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.HighLightSessionColor;
+            this.lineBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.HighLightSessionColor);
+            this.lineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.HighLightSessionColor;
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace Charting
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.HighlightColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.HighLightSessionColor;
+            this.HighlightColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.HighLightSessionColor;
         }
 
         /// <summary>

@@ -1091,7 +1091,7 @@ namespace Charting
         protected internal Font fva => LabelFont;
         protected internal Image fvh => overnightButtonImage;
         protected internal Image fvi => closeIcon;
-        protected internal Image fvk => AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
+        protected internal Image fvk => AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
         protected internal Brush fuy => BuyPriceBrush;
         protected internal Brush fuz => SellPriceBrush;
         protected internal Brush fvp => SellBackground;

@@ -145,7 +145,7 @@ namespace Charting
             {
                 Rectangle r = new Rectangle(this.labelX - 13, this.labelY - 13, 38, 38);
 
-                gr.DrawEllipse(new Pen(AppContext2.GetCurrent().AppTheme.Colors.Chart_ToolsSelectionColor), r);
+                gr.DrawEllipse(new Pen(AppContext2.GetInstance().AppTheme.Colors.Chart_ToolsSelectionColor), r);
             }
 
             // A small triangle pointing right, with its tip at the trade's time and price.

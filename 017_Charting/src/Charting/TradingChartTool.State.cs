@@ -130,7 +130,7 @@ namespace Charting
         /// </summary>
         private static void InitializeLineResources()
         {
-            var theme = AppHost.AppContext2.GetUiContext().AppTheme;
+            var theme = AppHost.AppContext2.GetInstance().AppTheme;
             var colors = theme.Colors;
             var brushes = theme.Brushes;
 

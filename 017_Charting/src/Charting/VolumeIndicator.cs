@@ -561,15 +561,15 @@ namespace Charting
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            ThemeColors currentThemeColors = AppHost.AppContext2.GetSettings().AppTheme.Colors;
+            ThemeColors currentThemeColors = AppHost.AppContext2.GetInstance().AppTheme.Colors;
             // New brushes are created for the current theme colours. callBack later edits the
             // colours of these same brush objects.
             fixedColorBrush = ChartStyles.BrushFactory.CreateSolidBrush(currentThemeColors.Chart_VolumeFixedColor);
             upBrush = ChartStyles.BrushFactory.CreateSolidBrush(currentThemeColors.Chart_VolumeUpColor);
             downBrush = ChartStyles.BrushFactory.CreateSolidBrush(currentThemeColors.Chart_VolumeDownColor);
             textColor = currentThemeColors.Chart_VolumeBarFontColor;
-            textFont = AppHost.AppContext2.GetSettings().GetFonts().GetChartVolumeBarFont();
-            movingAverageLine = new ChartStyles.LineStyle(AppHost.AppContext2.GetSettings().AppTheme.Colors.Chart_VolumeBars_MovingAverageColor, 0, 1);
+            textFont = AppHost.AppContext2.GetInstance().GetFonts().GetChartVolumeBarFont();
+            movingAverageLine = new ChartStyles.LineStyle(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeBars_MovingAverageColor, 0, 1);
         }
 
         public override ArrayList Properties

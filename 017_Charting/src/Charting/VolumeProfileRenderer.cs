@@ -1559,14 +1559,14 @@ namespace Charting
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			FontColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_VolumeBarFontColor;
-			MaxValueColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_VolumeProfileMaxValueColor;
-			NegativeColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_VolumeProfileNegativeValueColor;
-			PositiveColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_VolumeProfilePositiveValueColor;
-			font = AppHost.AppContext2.Current().GetFonts().GetChartFont();
+			FontColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeBarFontColor;
+			MaxValueColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeProfileMaxValueColor;
+			NegativeColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeProfileNegativeValueColor;
+			PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeProfilePositiveValueColor;
+			font = AppHost.AppContext2.GetInstance().GetFonts().GetChartFont();
 			if (dateRangeRenderer != null)
 			{
-				dateRangeRenderer.RangeSeries.Color = ((Docking == DockStyle.Right) ? AppHost.AppContext2.Current().AppTheme.Colors.Chart_RightVolumeProfileDateRangeColor : AppHost.AppContext2.Current().AppTheme.Colors.Chart_LeftVolumeProfileDateRangeColor);
+				dateRangeRenderer.RangeSeries.Color = ((Docking == DockStyle.Right) ? AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_RightVolumeProfileDateRangeColor : AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_LeftVolumeProfileDateRangeColor);
 			}
 		}
 		public override void Localize()

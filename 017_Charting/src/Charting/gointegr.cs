@@ -341,9 +341,9 @@ namespace Charting
         {
             InfoItem.ThemeChanged();
 
-            timelineFont = AppHost.AppContext2.Current().ActiveLayout().GetFont();
-            tooltipTextBrush = AppHost.AppContext2.Current().AppTheme.Brushes.TooltipForeBrush;
-            tooltipBorderPen = AppHost.AppContext2.Current().AppTheme.Brushes.WindowActiveBorderPen;
+            timelineFont = AppHost.AppContext2.GetInstance().ActiveLayout().GetFont();
+            tooltipTextBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.TooltipForeBrush;
+            tooltipBorderPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.WindowActiveBorderPen;
             infoItemBounds.Height = timelineFont.Height;
             // The preview uses a fixed 4 pt info font so its cluster text stays tiny. callBack
             // sets it again after settings are applied.

@@ -192,7 +192,7 @@ namespace App.CumulativeCharts
 
         protected override Font ScaleFont()
         {
-            return AppHost.AppContext2.GetUiContext().Fonts().GetDefaultFont();
+            return AppHost.AppContext2.GetInstance().Fonts().GetDefaultFont();
         }
         #endregion
 

@@ -94,7 +94,7 @@ namespace App.CumulativeCharts {
         /// <summary>The font of the sticks' labels.</summary>
         protected virtual Font ScaleFont()
         {
-            return labelFont ?? AppHost.AppContext2.GetUiContext().Fonts().GetDefaultFont();
+            return labelFont ?? AppHost.AppContext2.GetInstance().Fonts().GetDefaultFont();
         }
 
         /// <summary>Whether the range between the sticks is long enough to keep (any length by default).</summary>
@@ -149,9 +149,9 @@ namespace App.CumulativeCharts {
                 gr.DrawLine(rangeSettings.pen, sx, stick.CollapserRect.Bottom, sx, areaRect.Bottom);
                 gr.DrawLine(new Pen(fillColor, 7), sx, stick.CollapserRect.Bottom, sx, areaRect.Bottom);
 
-                AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, collapserRect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
+                AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, collapserRect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
 
-                AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, stick.CollapserRect, 2, "...", rangeSettings.Color, rangeSettings.Color, AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
+                AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, stick.CollapserRect, 2, "...", rangeSettings.Color, rangeSettings.Color, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
 
                 if (stick.Side == StickSide.Stop)
                 {
@@ -198,7 +198,7 @@ namespace App.CumulativeCharts {
                 if (rect.Left > areaRect.Left && rect.Right < areaRect.Right)
                 {
 
-                    AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, rect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
+                    AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, rect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
 
                     rect.Y++;
                     gr.DrawString(str, labelFont, new SolidBrush(Color.White), rect, global::Localization.TextFormats.CenterCenter);
@@ -395,9 +395,9 @@ namespace App.CumulativeCharts {
         {
             base.ThemeChanged();
             // labelFont is assigned twice; the second assignment is the one that stays.
-            labelFont = AppHost.AppContext2.GetUiContext().Fonts().GetDefaultFont();
-            selectionPen.Color = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_ToolsSelectionColor;
-            labelFont = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().GetLabelFont();
+            labelFont = AppHost.AppContext2.GetInstance().Fonts().GetDefaultFont();
+            selectionPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ToolsSelectionColor;
+            labelFont = AppHost.AppContext2.GetInstance().__nfaa755ef422f60b294179d41().GetLabelFont();
         }
         /// <summary>
         /// Arrow images are static and shared by all instances; registering LoadThemeImages keeps
@@ -406,12 +406,12 @@ namespace App.CumulativeCharts {
         static DateRangeRenderer()
         {
             LoadThemeImages();
-            AppHost.AppContext2.__n1726a305706235c2965a0b20().__n4c12a0aeaf298c198a002a0f(new AppHost.__n3641184fedf08ab9ef04ae51(LoadThemeImages));
+            AppHost.AppContext2.GetInstance().__n4c12a0aeaf298c198a002a0f(new AppHost.__n3641184fedf08ab9ef04ae51(LoadThemeImages));
         }
         static void LoadThemeImages()
         {
-            leftArrowImage = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.GetBitmap("h_chart.advanced_chart.7x7_date_range_arrow_left.png", false);
-            rightArrowImage = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.GetBitmap("h_chart.advanced_chart.7x7_date_range_arrow_right.png", false);
+            leftArrowImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.7x7_date_range_arrow_left.png", false);
+            rightArrowImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.7x7_date_range_arrow_right.png", false);
         }
     }
 }
