@@ -461,10 +461,10 @@ namespace Tests.Chart017
             try
             {
                 ChartStyles.PropertyItem saved = ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair");
-                ((ChartStyles.LineStyle)saved.GetValue()).Set(new ChartStyles.LineStyle(Color.Orange, 2, 3) { Checked = true });
+                ((ChartStyles.LineStyle)saved.Value).Set(new ChartStyles.LineStyle(Color.Orange, 2, 3) { Checked = true });
                 chart.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem(saved.ToXmlNode()) });
 
-                ChartStyles.LineStyle restored = (ChartStyles.LineStyle)ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair").GetValue();
+                ChartStyles.LineStyle restored = (ChartStyles.LineStyle)ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair").Value;
                 Assert.Equal(Color.Orange.ToArgb(), restored.Color.ToArgb());
                 Assert.Equal(3, restored.Width);
             }
@@ -489,7 +489,7 @@ namespace Tests.Chart017
                 saved.Value = range;
                 chart.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem(saved.ToXmlNode()) });
 
-                Assert.Equal(range, ChartStyles.PropertyItem.Find(chart.Properties, "LeftVolumeProfile.RangeDate").GetValue());
+                Assert.Equal(range, ChartStyles.PropertyItem.Find(chart.Properties, "LeftVolumeProfile.RangeDate").Value);
             }
             finally
             {

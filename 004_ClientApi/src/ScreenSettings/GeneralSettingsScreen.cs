@@ -56,7 +56,7 @@ namespace ScreenSettings
                 Name = item.Name,
                 Caption = field?.LocalizedName,
                 Group = field?.Group,
-                Value = Convert.ToString(item.GetValue(), System.Globalization.CultureInfo.InvariantCulture)
+                Value = Convert.ToString(item.Value, System.Globalization.CultureInfo.InvariantCulture)
             };
         }
 
@@ -77,7 +77,7 @@ namespace ScreenSettings
                     result = "Setting " + name + " not found";
                     return;
                 }
-                object current = item.GetValue();
+                object current = item.Value;
                 try
                 {
                     object value;

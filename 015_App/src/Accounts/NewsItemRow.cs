@@ -186,30 +186,30 @@ namespace Accounts
                 case 0:
                     // The received time is converted with the logged-in account's data cache when
                     // one exists, otherwise with the record's own cache.
-                    return SessionSettings.GetConvertedTimeString(this.Source.GetDate(), Core2.AppContext.Instance.AccountData != null ? Core2.AppContext.Instance.AccountData.DCache : this.Source.FDataCache);
+                    return SessionSettings.GetConvertedTimeString(this.Source.Time, Core2.AppContext.Instance.AccountData != null ? Core2.AppContext.Instance.AccountData.DCache : this.Source.FDataCache);
                 case 1:
-                    return this.Source.GetSource();
+                    return this.Source.Source;
                 case 2:
-                    if (string.IsNullOrEmpty(this.Source.GetTitle()))
+                    if (string.IsNullOrEmpty(this.Source.Title))
                     {
                         return "";
                     }
-                    if (this.Source.GetTitle().StartsWith("<![CDATA["))
+                    if (this.Source.Title.StartsWith("<![CDATA["))
                     {
                         // For the subject, both ']' and '>' are trimmed from the end. For example,
                         // "<![CDATA[Fed hikes]]>" becomes "Fed hikes", with any line breaks
                         // removed.
-                        return this.Source.GetTitle().Remove(0, "<![CDATA[".Length).TrimEnd(new char[]
+                        return this.Source.Title.Remove(0, "<![CDATA[".Length).TrimEnd(new char[]
 				{
 					']',
 					'>'
 				}).Replace("\n", "");
                     }
-                    return this.Source.GetTitle().Replace("\n", "");
+                    return this.Source.Title.Replace("\n", "");
                 case 3:
-                    if (!string.IsNullOrEmpty(this.Source.GetText()))
+                    if (!string.IsNullOrEmpty(this.Source.Body))
                     {
-                        string text = this.Source.GetText();
+                        string text = this.Source.Body;
                         // The bare "![CDATA[" prefix is checked before the "<![CDATA[" form, and
                         // either one is stripped. Only trailing ']' characters are trimmed here,
                         // so a closing '>' stays in the content text.
@@ -238,13 +238,13 @@ namespace Accounts
                     }
                     return "";
                 case 4:
-                    return this.Source.GetCategory();
+                    return this.Source.Category;
                 case 5:
                     return this.Source.GetSymbol();
                 case 6:
-                    return this.Source.GetLevel();
+                    return this.Source.Impact;
                 case 7:
-                    return this.Source.GetUrl();
+                    return this.Source.Url;
                 default:
                     // Any index past 7 that has no extra value ends here with an exception.
                     throw new System.ArgumentException("Illegal column number for News: " + column);

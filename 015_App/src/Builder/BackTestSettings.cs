@@ -1216,45 +1216,45 @@ namespace Builder
 						prop = PropertyItem.Find(properties, varName);
 						if (prop != null)
 						{
-							if (varInput.DataType == ScriptDataTypes.Int && prop.GetValue() is double)
+							if (varInput.DataType == ScriptDataTypes.Int && prop.Value is double)
 							{
 								// The numeric editor returns a double, so it is truncated to int
 								// for integer inputs.
-								varInput.SetValue((int)(double)prop.GetValue());
+								varInput.SetValue((int)(double)prop.Value);
 							}
 							else if (prop.GetDataType() == 27 && varInput.ChoiceValues != null && varInput.ChoiceValues.Count > 0)
 							{
-								var index = varInput.ChoiceKeys.IndexOf(prop.GetValue());
+								var index = varInput.ChoiceKeys.IndexOf(prop.Value);
 								index = index == -1 ? 0 : index;
 
 								varInput.SetValue(varInput.ChoiceValues[index]);
 							}
 							else if (prop.GetDataType() == 55)
 							{
-								if (prop.GetValue() == null)
+								if (prop.Value == null)
 								{
 									varInput.SetValue(null);
 								}
 								else
 								{
-									GAIB instrumentValue = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(prop.GetValue() as InstrumentDescription);
+									GAIB instrumentValue = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(prop.Value as InstrumentDescription);
 									varInput.SetValue(PropertyHelper.GetValueByType(prop.GetDataType(), instrumentValue));
 								}
 							}
 							else if (prop.GetDataType() == 8)
 							{
-								if (prop.GetValue() is double)
+								if (prop.Value is double)
 								{
-									varInput.SetValue(new TimeSpan((long)(double)prop.GetValue()));
+									varInput.SetValue(new TimeSpan((long)(double)prop.Value));
 								}
 								else
 								{
-									varInput.SetValue(prop.GetValue());
+									varInput.SetValue(prop.Value);
 								}
 							}
 							else
 							{
-								varInput.SetValue(prop.GetValue());
+								varInput.SetValue(prop.Value);
 							}
 						}
 					}
@@ -1265,9 +1265,9 @@ namespace Builder
 				{
 					prop = PropertyItem.Find(properties, "inputVarOptimizationsSettinsgs");
 
-					if (prop != null && prop.GetValue() != null)
+					if (prop != null && prop.Value != null)
 					{
-						inputVarSettings = ObjectSerializer.Deserialize((prop.GetValue()).ToString()) as List<InputVarDescriptorOptimizatorSettings>;
+						inputVarSettings = ObjectSerializer.Deserialize((prop.Value).ToString()) as List<InputVarDescriptorOptimizatorSettings>;
 					}
 
 				}
@@ -1280,9 +1280,9 @@ namespace Builder
 				{
 					prop = PropertyItem.Find(properties, "constrations");
 
-					if (prop != null && prop.GetValue() != null)
+					if (prop != null && prop.Value != null)
 					{
-						constrations = ObjectSerializer.Deserialize((prop.GetValue()).ToString()) as List<ValueConstration>;
+						constrations = ObjectSerializer.Deserialize((prop.Value).ToString()) as List<ValueConstration>;
 					}
 				}
 				catch (Exception x)
@@ -1304,13 +1304,13 @@ namespace Builder
 				prop = PropertyItem.Find(properties, "Symbol");
 				if (prop != null)
 				{
-					if (prop.GetValue() == null)
+					if (prop.Value == null)
 					{
 						Instrument = null;
 					}
 					else
 					{
-						Instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(prop.GetValue() as InstrumentDescription);
+						Instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(prop.Value as InstrumentDescription);
 					}
 
 					// An unknown or empty symbol falls back to the default instrument instead of
@@ -1323,11 +1323,11 @@ namespace Builder
 				}
 
 				prop = PropertyItem.Find(properties, "Range");
-				if (prop != null && prop.GetValue() != null)
+				if (prop != null && prop.Value != null)
 				{
 					try
 					{
-						rangeType = (RangeType)Convert.ToInt32(prop.GetValue());
+						rangeType = (RangeType)Convert.ToInt32(prop.Value);
 
 						// Preset ranges always end today at 23:59:59 and reach back RangeToDays
 						// days. For example, TenDay ends on the 20th at 23:59:59 and starts on the
@@ -1347,7 +1347,7 @@ namespace Builder
 				if (rangeType == RangeType.Custom)
 				{
 					prop = PropertyItem.Find(properties, "RangeTime");
-					Tuple<DateTime, DateTime> tup = prop != null ? prop.GetValue() as Tuple<DateTime, DateTime> : null;
+					Tuple<DateTime, DateTime> tup = prop != null ? prop.Value as Tuple<DateTime, DateTime> : null;
 					if (tup != null)
 					{
 						var dt = tup.Item1;
@@ -1360,11 +1360,11 @@ namespace Builder
 				}
 
 				prop = PropertyItem.Find(properties, "Modelling shema");
-				if (prop != null && prop.GetValue() != null)
+				if (prop != null && prop.Value != null)
 				{
 					try
 					{
-						modellingScheme = BuilderSettings.ParsePeriod(prop.GetValue().ToString());
+						modellingScheme = BuilderSettings.ParsePeriod(prop.Value.ToString());
 					}
 					catch (Exception)
 					{
@@ -1372,27 +1372,27 @@ namespace Builder
 				}
 
 				prop = PropertyItem.Find(properties, "Balance, USD");
-				if (prop != null && prop.GetValue() is double)
+				if (prop != null && prop.Value is double)
 				{
-					balance = (double)prop.GetValue();
+					balance = (double)prop.Value;
 				}
 				prop = PropertyItem.Find(properties, "Maximum loss level, %");
-				if (prop != null && prop.GetValue() != null)
+				if (prop != null && prop.Value != null)
 				{
-					maxLossLevel = Convert.ToInt32(prop.GetValue());
+					maxLossLevel = Convert.ToInt32(prop.Value);
 				}
 
 				prop = PropertyItem.Find(properties, "Latency");
 				if (prop != null)
 				{
 					// Latency is entered in whole milliseconds, for example 250 becomes 0.25 s.
-					latency = new TimeSpan(0, 0, 0, 0, (int)prop.GetValue());
+					latency = new TimeSpan(0, 0, 0, 0, (int)prop.Value);
 				}
 
 				prop = PropertyItem.Find(properties, "SessionTimeInterval");
 				if (prop != null)
 				{
-					Tuple<bool, Interval<TimeSpan>> SessionTimeInterval = prop.GetValue() as Tuple<bool, Interval<TimeSpan>>;
+					Tuple<bool, Interval<TimeSpan>> SessionTimeInterval = prop.Value as Tuple<bool, Interval<TimeSpan>>;
 
 					if (SessionTimeInterval != null)
 					{
@@ -1402,17 +1402,17 @@ namespace Builder
 				}
 
 				prop = PropertyItem.Find(properties, "OrderTriggerMode");
-				if (prop != null && prop.GetValue() != null)
+				if (prop != null && prop.Value != null)
 				{
-					orderTriggerMode = (OrderTriggerMode)Convert.ToInt32(prop.GetValue());
+					orderTriggerMode = (OrderTriggerMode)Convert.ToInt32(prop.Value);
 				}
 
 				prop = PropertyItem.Find(properties, "CancelDayOrdersTime");
-				if (prop != null && prop.GetValue() != null)
+				if (prop != null && prop.Value != null)
 				{
 					// The grid may return either a TimeSpan or a double holding ticks, the same
 					// form written by GetModelProperties.
-					TimeSpan localT = (prop.GetValue() is TimeSpan ? (TimeSpan)prop.GetValue() : new TimeSpan((long)(double)prop.GetValue()));
+					TimeSpan localT = (prop.Value is TimeSpan ? (TimeSpan)prop.Value : new TimeSpan((long)(double)prop.Value));
 					DateTime tmpDT = Utils.GetLocalNow();
 					// The user's time back to server terms (SessionSettings.ToServerTime, with the
 					// written clock's ConvertToLocal(..., false) flag as its third argument).
@@ -1427,7 +1427,7 @@ namespace Builder
 				{
 					try
 					{
-						optimizationAlgorithm = (OptimizationAlgorithm)Convert.ToInt32(prop.GetValue());
+						optimizationAlgorithm = (OptimizationAlgorithm)Convert.ToInt32(prop.Value);
 					}
 					catch (Exception)
 					{
@@ -1435,12 +1435,12 @@ namespace Builder
 				}
 
 				prop = PropertyItem.Find(properties, "OptTargetList");
-				if (prop != null && prop.GetValue() is string && !String.IsNullOrEmpty(prop.GetValue() as String))
+				if (prop != null && prop.Value is string && !String.IsNullOrEmpty(prop.Value as String))
 				{
 					try
 					{
 						List<OptTarget> newOptimizeFields = new List<OptTarget>();
-						string[] configStrings = ((string)prop.GetValue()).Split('|');
+						string[] configStrings = ((string)prop.Value).Split('|');
 						foreach (string config in configStrings)
 						{
 							string[] fieldConfigStrings = config.Split(';');
@@ -1476,27 +1476,27 @@ namespace Builder
 				{
 					try
 					{
-						cycleLimit = int.Parse(prop.GetValue().ToString());
+						cycleLimit = int.Parse(prop.Value.ToString());
 					}
 					catch { }
 				}
 
 				prop = PropertyItem.Find(properties, "Use gradient");
-				if (prop != null && prop.GetValue() is bool)
+				if (prop != null && prop.Value is bool)
 				{
-					useGradient = (bool)prop.GetValue();
+					useGradient = (bool)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "Use elitism");
-				if (prop != null && prop.GetValue() is bool)
+				if (prop != null && prop.Value is bool)
 				{
-					useElitism = (bool)prop.GetValue();
+					useElitism = (bool)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "Use sharing");
-				if (prop != null && prop.GetValue() is bool)
+				if (prop != null && prop.Value is bool)
 				{
-					useSharing = (bool)prop.GetValue();
+					useSharing = (bool)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "Optimize");
@@ -1504,69 +1504,69 @@ namespace Builder
 				{
 					try
 					{
-						optimizeDirection = (OptimizeDirection)Convert.ToInt32(prop.GetValue());
+						optimizeDirection = (OptimizeDirection)Convert.ToInt32(prop.Value);
 					}
 					catch { }
 				}
 
 				prop = PropertyItem.Find(properties, "Crossover probability");
-				if (prop != null && prop.GetValue() is double)
+				if (prop != null && prop.Value is double)
 				{
-					crossoverProbability = (double)prop.GetValue();
+					crossoverProbability = (double)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "Chromosomes count");
-				if (prop != null && prop.GetValue() != null)
+				if (prop != null && prop.Value != null)
 				{
-					chromosomesCount = Convert.ToInt32(prop.GetValue());
+					chromosomesCount = Convert.ToInt32(prop.Value);
 				}
 
 				prop = PropertyItem.Find(properties, "Mutation probability");
-				if (prop != null && prop.GetValue() is double)
+				if (prop != null && prop.Value is double)
 				{
-					mutationProbability = (double)prop.GetValue();
+					mutationProbability = (double)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "Local gravity factor");
-				if (prop != null && prop.GetValue() is double)
+				if (prop != null && prop.Value is double)
 				{
-					localGravityFactor = (double)prop.GetValue();
+					localGravityFactor = (double)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "Part to move");
-				if (prop != null && prop.GetValue() is double)
+				if (prop != null && prop.Value is double)
 				{
-					partToMove = (double)prop.GetValue();
+					partToMove = (double)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "Particles count");
-				if (prop != null && prop.GetValue() is int)
+				if (prop != null && prop.Value is int)
 				{
-					particlesCount = (int)prop.GetValue();
+					particlesCount = (int)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "Maximal velocity");
-				if (prop != null && prop.GetValue() is double)
+				if (prop != null && prop.Value is double)
 				{
-					maxVelocity = (double)prop.GetValue();
+					maxVelocity = (double)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "Inertia");
-				if (prop != null && prop.GetValue() is double)
+				if (prop != null && prop.Value is double)
 				{
-					inertia = (double)prop.GetValue();
+					inertia = (double)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "Global gravity factor");
-				if (prop != null && prop.GetValue() is double)
+				if (prop != null && prop.Value is double)
 				{
-					globalGravityFactor = (double)prop.GetValue();
+					globalGravityFactor = (double)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "LastJalvarexMode");
 				if (prop != null)
 				{
-					lastMode = (BuildMode)int.Parse(prop.GetValue().ToString());
+					lastMode = (BuildMode)int.Parse(prop.Value.ToString());
 				}
 
 				prop = PropertyItem.Find(properties, "Additional Data");
@@ -1575,7 +1575,7 @@ namespace Builder
 					additionalInstruments.Clear();
 					// The grid's list replaces the field outright. Entries without an instrument
 					// are then removed, with i-- so the next item is not skipped.
-					additionalInstruments = (List<ScripItemBackTestingData>)prop.GetValue();
+					additionalInstruments = (List<ScripItemBackTestingData>)prop.Value;
 					for (int i = 0; i < additionalInstruments.Count; i++)
 					{
 						if (additionalInstruments[i].instrument == null)
@@ -1589,26 +1589,26 @@ namespace Builder
 				prop = PropertyItem.Find(properties, "ISPeriod");
 				if (prop != null)
 				{
-					isPeriod = new TimeSpan((int)prop.GetValue(), 0, 0, 0);
+					isPeriod = new TimeSpan((int)prop.Value, 0, 0, 0);
 				}
 
 				prop = PropertyItem.Find(properties, "OSPeriod");
 				if (prop != null)
 				{
-					osPeriod = new TimeSpan((int)prop.GetValue(), 0, 0, 0);
+					osPeriod = new TimeSpan((int)prop.Value, 0, 0, 0);
 				}
 
 				prop = PropertyItem.Find(properties, "TFInfo");
-				if (prop != null && prop.GetValue() is TimeFrame)
+				if (prop != null && prop.Value is TimeFrame)
 				{
 					needRefresh = true;
-					timeFrame = (TimeFrame)prop.GetValue();
+					timeFrame = (TimeFrame)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "MultiAsset");
-				if (prop != null && prop.GetValue() is Boolean && multiAsset != (Boolean)prop.GetValue())
+				if (prop != null && prop.Value is Boolean && multiAsset != (Boolean)prop.Value)
 				{
-					multiAsset = (Boolean)prop.GetValue();
+					multiAsset = (Boolean)prop.Value;
 					RssManagement.AppContext expertAdvisorsMain = RssManagement.AppContext.Instance;
 					if (expertAdvisorsMain != null)
 					{
@@ -1625,13 +1625,13 @@ namespace Builder
 				if (prop != null)
 				{
 					balances.Clear();
-					balances = (Hashtable)prop.GetValue();
+					balances = (Hashtable)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "isOptimize");
 				if (prop != null)
 				{
-					isOptimize = (bool)prop.GetValue();
+					isOptimize = (bool)prop.Value;
 				}
 
 				prop = PropertyItem.Find(properties, "optimizeParameters");
@@ -1640,7 +1640,7 @@ namespace Builder
 					List<OptimizerItem> optParams = new List<OptimizerItem>();
 					try
 					{
-						var str = prop.GetValue() as string;
+						var str = prop.Value as string;
 						if (str != null)
 						{
 							var xmlDoc = new XmlDocument();
@@ -1670,7 +1670,7 @@ namespace Builder
 				prop = PropertyItem.Find(properties, "elementsCount");
 				if (prop != null)
 				{
-					ElementCount = (int)prop.GetValue();
+					ElementCount = (int)prop.Value;
 				}
 				if (BuilderManager.Instance != null)
 				{
@@ -1695,7 +1695,7 @@ namespace Builder
 			{
 				object[] ci = null;
 
-				InstrumentDescription instrumentDescription = mainProp.GetValue() as InstrumentDescription;
+				InstrumentDescription instrumentDescription = mainProp.Value as InstrumentDescription;
 				if (instrumentDescription != null)
 				{
 					GAIB gaibs = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(instrumentDescription);

@@ -1339,32 +1339,32 @@ namespace Builder
 				PropertyItem baProperty = PropertyItem.Find(result, abModule.Name + ":Version");
 				if (baProperty != null)
 				{
-					abModuleProject.Version = baProperty.GetValue().ToString();
+					abModuleProject.Version = baProperty.Value.ToString();
 					headerSaved = true;
 				}
 				baProperty = PropertyItem.Find(result, abModule.Name + ":Copyright");
 				if (baProperty != null)
 				{
-					abModuleProject.Copyright = baProperty.GetValue().ToString();
+					abModuleProject.Copyright = baProperty.Value.ToString();
 					headerSaved = true;
 				}
                 
                 baProperty = PropertyItem.Find(result, abModule.Name + ":Company");
 				if (baProperty != null)
 				{
-					abModuleProject.Company = baProperty.GetValue().ToString();
+					abModuleProject.Company = baProperty.Value.ToString();
 					headerSaved = true;
 				}
 				baProperty = PropertyItem.Find(result, abModule.Name + ":Comments");
 				if (baProperty != null)
 				{
-					abModuleProject.Comments = baProperty.GetValue().ToString();
+					abModuleProject.Comments = baProperty.Value.ToString();
 					headerSaved = true;
 				}
 				baProperty = PropertyItem.Find(result, abModule.Name + ":Author");
 				if (baProperty != null)
 				{
-					abModuleProject.Author = baProperty.GetValue().ToString();
+					abModuleProject.Author = baProperty.Value.ToString();
 					headerSaved = true;
 				}
 				// Name is applied last because every lookup key starts with the module name.
@@ -1372,7 +1372,7 @@ namespace Builder
 				baProperty = PropertyItem.Find(result, abModule.Name + ":Name");
 				if (baProperty != null)
 				{
-					abModuleProject.Name = baProperty.GetValue().ToString();
+					abModuleProject.Name = baProperty.Value.ToString();
 					headerSaved = true;
 				}
 				return headerSaved;

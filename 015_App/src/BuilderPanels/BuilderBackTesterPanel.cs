@@ -1011,7 +1011,7 @@ namespace BuilderPanels
                                 for (int iP = 0; iP < argums.Length; iP++)
                                 {
                                     PropertyItem rdr = new PropertyItem(parms[iP]);
-                                    argums[iP] = rdr.GetValue();
+                                    argums[iP] = rdr.Value;
                                 }
                                 ind = Indicators.IndicatorBase.Create(nam, argums);
                             }

@@ -116,7 +116,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
             {
                 // The empty hint shows only for a DEMO connection with no rows; other position
                 // types never show it.
-                ShowEmptyText = com.TalnoNor.Trading.util.Utils.IsDemo() && PositionStore.Rows.Count == 0; // a demo connection: the program's demo mode
+                ShowEmptyText = com.TalnoNor.Trading.util.Utils.IsDemoMode && PositionStore.Rows.Count == 0; // a demo connection: the program's demo mode
             }
         }
     }

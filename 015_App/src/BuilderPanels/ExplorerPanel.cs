@@ -516,7 +516,7 @@ namespace BuilderPanels
 			PropertyItem propertyItem = PropertyItem.Find(properties, "WorkingDirectory");
 			if (propertyItem != null)
 			{
-				string text = propertyItem.GetValue().ToString();
+				string text = propertyItem.Value.ToString();
 				if (Directory.Exists(text))
 				{
 					workingDirectory = text;

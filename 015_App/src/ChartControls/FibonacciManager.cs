@@ -204,7 +204,7 @@ namespace ChartControls
                     PropertyItem Properties = o as PropertyItem;
                     if (Properties.Group == "property.Fibonacci")
                     {
-                        FibonacciOptions tValue = Properties.GetValue() as FibonacciOptions;
+                        FibonacciOptions tValue = Properties.Value as FibonacciOptions;
                         if (tValue != null)
                         {
                             // Unlike adding a level, a name that does not parse here throws out of

@@ -112,8 +112,8 @@ namespace ChartControls {
 			// selection is what assigns CurrentModel. The combo box code further down reads
 			// CurrentModel.
 			modeTabs.SelectedTabChanged += modeTabs_SelectedTabChanged;
-			if(prop != null && prop.GetValue() is List<ScalperTradingModel>) {
-				models = prop.GetValue() as List<ScalperTradingModel>;
+			if(prop != null && prop.Value is List<ScalperTradingModel>) {
+				models = prop.Value as List<ScalperTradingModel>;
 				modeTabs.TabItems.Clear();
 				foreach(ScalperTradingModel t in models) {
 					var tabItem = new AdvancedTabItem(Resources.Localizer.HasKey("property." + t.Name) ? Charting.Localization2.Translate("property." + t.Name) : Charting.Localization2.Translate(t.Name));

@@ -73,7 +73,7 @@ namespace ChartControls {
 
             cbTIF.Items.AddRange(items);
 
-            expiry = (ExpiryValue)prop.GetValue();
+            expiry = (ExpiryValue)prop.Value;
             // A stored value no longer allowed by any route is kept visible as an extra item with
             // value -1 rather than silently replaced by another choice.
             if (!setValue(cbTIF, expiry.timeInForce))

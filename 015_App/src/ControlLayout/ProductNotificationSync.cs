@@ -54,7 +54,7 @@ namespace ControlLayout
             {
                 // A product is synced only if a field with its name holds a value that differs
                 // from its current state. The task is started and not awaited.
-                if (dynProperties.Any((p) => p.Name == product.GetName() && (bool)p.GetValue() != product.IsEnabled()))
+                if (dynProperties.Any((p) => p.Name == product.GetName() && (bool)p.Value != product.IsEnabled()))
                 {
                     SyncProductAsync(product);
                 }
@@ -78,7 +78,7 @@ namespace ControlLayout
 
         public static bool ResolveDynamicProperty(AppPaths.ConnectionField dynProperty)
         {
-            var value = (bool)dynProperty.GetValue();
+            var value = (bool)dynProperty.Value;
             var product = dynProperty.RelatedObject as Products.ProductInfo;
             if (value && !product.IsEnabled())
             {

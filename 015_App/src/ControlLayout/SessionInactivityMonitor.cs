@@ -229,9 +229,9 @@ namespace ControlLayout
                 var inactivityProperty = PropertyItem.Find(properties, "property.general.DisableInactivityPeriod");
                 // Only a bool value is applied; a missing or differently typed value leaves the
                 // current state.
-                if (inactivityProperty != null && inactivityProperty.GetValue() is bool)
+                if (inactivityProperty != null && inactivityProperty.Value is bool)
                 {
-                    SetDisabled((bool)inactivityProperty.GetValue());
+                    SetDisabled((bool)inactivityProperty.Value);
                 }
             }
         }
@@ -266,7 +266,7 @@ namespace ControlLayout
         
         private static bool OnDisablePropertyChanging(PropertyItem mainProperty, PropertyItem assignedProperty)
         {
-            var isChecked = (bool)mainProperty.GetValue();
+            var isChecked = (bool)mainProperty.Value;
 
             // First activation
             if (!mainProperty.Enabled)

@@ -602,7 +602,7 @@ namespace IpoCalendar
             var filterProperty = PropertyItem.Find(properties, "ExchangeFilter");
             if (filterProperty != null)
             {
-                if (filterProperty.GetValue() is string value)
+                if (filterProperty.Value is string value)
                 {
                     // Only the list is restored here. Checkbox states are applied the next time
                     // setExchangeQuickTableList runs.

@@ -22,16 +22,5 @@ namespace MarketData
         public double TotalVolume = double.NaN;
         public DateTime Time;
 
-        public double LastPrice() { return Last; }
-        public double BidPrice() { return Bid; }
-        public double AskPrice() { return Ask; }
-        public double LastSize() { return LastQty; }
-        public double BidSize() { return BidQty; }
-        public double AskSize() { return AskQty; }
-        public double ClosePrice() { return Close; }
-        public double HighPrice() { return High; }
-        public double LowPrice() { return Low; }
-        public double Volume() { return TotalVolume; }
-        public DateTime QuoteTime() { return Time; }
     }
 }

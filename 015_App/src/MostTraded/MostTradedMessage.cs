@@ -15,6 +15,5 @@ namespace MostTraded
 
         public List<MostTradedData> GetItems() => items;
 
-        public int? GetTop() => Top;
     }
 }

@@ -427,48 +427,48 @@ namespace Optimization
                     case "builder.LastProject":
                         // Each value is cast to the type it was published with in Properties; a
                         // changed type in stored data throws InvalidCastException here.
-                        lastProject = (String)p.GetValue();
+                        lastProject = (String)p.Value;
                         break;
 
                     case "builder.LastFolder":
-                        lastFolder = (String)p.GetValue();
+                        lastFolder = (String)p.Value;
                         break;
 
                     case "property.builder.UseFolding":
-                        UseFolding = (bool)p.GetValue();
+                        UseFolding = (bool)p.Value;
                         break;
 
                     case "builder.AddScriptDataToWatch":
-                        addScriptDataToWatch = (bool)p.GetValue();
+                        addScriptDataToWatch = (bool)p.Value;
                         break;
 
                     case "builder.FavoriteFunctions":
                         // ToString is used instead of a cast, so this entry accepts any non-null
                         // value but throws on null.
-                        favoriteFunctions = p.GetValue().ToString();
+                        favoriteFunctions = p.Value.ToString();
                         break;
 
                     case "builder.LastAuthor":
-                        CreateProjectForm.Author = (String)p.GetValue();
+                        CreateProjectForm.Author = (String)p.Value;
                         break;
 
                     case "builder.LastComment":
-                        CreateProjectForm.Comments = (String)p.GetValue();
+                        CreateProjectForm.Comments = (String)p.Value;
                         break;
 
                     case "builder.LastCompany":
-                        CreateProjectForm.Company = (String)p.GetValue();
+                        CreateProjectForm.Company = (String)p.Value;
                         break;
 
                     case "builder.LastCopyright":
-                        CreateProjectForm.Copyright = (String)p.GetValue();
+                        CreateProjectForm.Copyright = (String)p.Value;
                         break;
                     case "builder.StopOnException":
-                        stopOnException = (bool)p.GetValue();
+                        stopOnException = (bool)p.Value;
                         break;
 
                     case "property.builder.ViewLog":
-                        Indicators.CustomColumnFactory.IsLogEnabled = (bool)p.GetValue();
+                        Indicators.CustomColumnFactory.IsLogEnabled = (bool)p.Value;
                         break;
                 }
             }
@@ -520,23 +520,23 @@ namespace Optimization
                         // Company is shown in the editor but has no case here, so edits to it are
                         // never written back.
                         case "Name":
-                            setInfo.Name = (string)v.GetValue();
+                            setInfo.Name = (string)v.Value;
                             break;
 
                         case "Version":
-                            setInfo.Version = (string)v.GetValue();
+                            setInfo.Version = (string)v.Value;
                             break;
 
                         case "property.Author":
-                            setInfo.Author = (string)v.GetValue();
+                            setInfo.Author = (string)v.Value;
                             break;
 
                         case "Comments":
-                            setInfo.Comments = (string)v.GetValue();
+                            setInfo.Comments = (string)v.Value;
                             break;
 
                         case "Copyright":
-                            setInfo.Copyright = (string)v.GetValue();
+                            setInfo.Copyright = (string)v.Value;
                             break;
                     }
                 }

@@ -209,14 +209,14 @@ namespace OptionCharts
 		public void callBack(ArrayList properties)
 		{
 			PropertyItem item = PropertyItem.Find(properties, "OptionChart.Plot");
-			if (item != null && item.GetValue() is PenSettings)
+			if (item != null && item.Value is PenSettings)
 			{
-				plot.ColorStyleWidth = (PenSettings)item.GetValue();
+				plot.ColorStyleWidth = (PenSettings)item.Value;
 			}
 			item = PropertyItem.Find(properties, "OptionChart.AssetPlot");
-			if (item != null && item.GetValue() is PenSettings)
+			if (item != null && item.Value is PenSettings)
 			{
-				assetPlot.ColorStyleWidth = (PenSettings)item.GetValue();
+				assetPlot.ColorStyleWidth = (PenSettings)item.Value;
 			}
 			RedrawState.NeedFullRedraw = true;
 		}

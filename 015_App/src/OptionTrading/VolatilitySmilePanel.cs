@@ -84,12 +84,12 @@ namespace OptionTrading
 				return;
 			}
 			PropertyItem item = PropertyItem.Find(properties, ShowCallsKey);
-			if (item != null && item.GetValue() is bool calls)
+			if (item != null && item.Value is bool calls)
 			{
 				showCalls = calls;
 			}
 			item = PropertyItem.Find(properties, ShowPutsKey);
-			if (item != null && item.GetValue() is bool puts)
+			if (item != null && item.Value is bool puts)
 			{
 				showPuts = puts;
 			}

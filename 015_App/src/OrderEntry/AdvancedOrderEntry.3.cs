@@ -333,11 +333,11 @@ namespace OrderEntry
             switch (prop.Name)
             {
                 case "Price":
-                    if (prop.GetValue() is double priceProp)
+                    if (prop.Value is double priceProp)
                         ReceivedQuantity = (decimal)priceProp;
                     break;
                 case "StopPrice":
-                    if (prop.GetValue() is double stopProp)
+                    if (prop.Value is double stopProp)
                         ReceivedPrice = (decimal)stopProp;
                     break;
                 case "Tr. Stop Price":
@@ -351,7 +351,7 @@ namespace OrderEntry
                     }
 
                     // Casts directly, so a value that is not a double throws here.
-                    ReceivedQuantity = (decimal)(double)prop.GetValue();
+                    ReceivedQuantity = (decimal)(double)prop.Value;
                     break;
                 case "controls.Manual.Commission":
                     if (marginInfoControl != null)

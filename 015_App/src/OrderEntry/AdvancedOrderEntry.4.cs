@@ -168,7 +168,7 @@ namespace OrderEntry
                         var savedProp = PropertyItem.Find(advancedParamSet.AdvancedParams, prop.Name);
                         if (savedProp != null)
                         {
-                            prop.SetValue(savedProp.GetValue());
+                            prop.SetValue(savedProp.Value);
                             prop.CustomState = savedProp.CustomState;
                             prop.CustomData = savedProp.CustomData;
                         }
@@ -496,17 +496,17 @@ namespace OrderEntry
                 PropertyItem np = PropertyItem.Find(advancedParamList, "controls.SpreadControl.Spread");
                 if (np != null)
                 {
-                    var type = (ManualSpread.SpreadType)(int)np.GetValue();
+                    var type = (ManualSpread.SpreadType)(int)np.Value;
                     var measure = default(ManualSpread.SpreadMeasure);
                     double value = 0;
 
                     np = PropertyItem.Find(advancedParamList, "controls.SpreadControl.SpreadValue");
                     // The spread value is read as a value and measure pair; if missing, value
                     // stays 0 with the default measure.
-                    if (np != null && np.GetValue() is object[])
+                    if (np != null && np.Value is object[])
                     {
-                        value = (double)((object[])np.GetValue())[0];
-                        measure = (ManualSpread.SpreadMeasure)(int)((object[])np.GetValue())[1];
+                        value = (double)((object[])np.Value)[0];
+                        measure = (ManualSpread.SpreadMeasure)(int)((object[])np.Value)[1];
                     }
                     OrderEntryState.SetSpread(new ManualSpread(type, measure, value));
                 }
@@ -517,7 +517,7 @@ namespace OrderEntry
                 // in.
                 if (np != null && np.Group != "property.hidden")
                 {
-                    OrderEntryState.SetCounterparty(np.GetValue()?.ToString());
+                    OrderEntryState.SetCounterparty(np.Value?.ToString());
                 }
                 else
                 {
@@ -527,7 +527,7 @@ namespace OrderEntry
                 np = PropertyItem.Find(advancedParamList, "panel.newOrderEntry.ReceivedBy");
                 if (np != null && np.Group != "property.hidden")
                 {
-                    if (np.GetValue() is int id)
+                    if (np.Value is int id)
                         OrderEntryState.SetReceivedBy(id);
                     else
                         OrderEntryState.SetReceivedBy(null);//null для заполнения default broker
@@ -536,8 +536,8 @@ namespace OrderEntry
                     OrderEntryState.SetReceivedBy(null);//null для заполнения default broker
 
                 np = PropertyItem.Find(advancedParamList, "controls.Manual.Comment");
-                if (np?.GetValue() != null)
-                    OrderEntryState.SetComment(np.GetValue().ToString());
+                if (np?.Value != null)
+                    OrderEntryState.SetComment(np.Value.ToString());
                 // With no Tif selected, Day is used.
                 Duration = tiffButtonList.SelectedItem != null ? (int)((Utils.ComboItem)tiffButtonList.SelectedItem).value : TifDay;
 

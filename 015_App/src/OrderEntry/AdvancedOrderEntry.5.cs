@@ -242,7 +242,7 @@ namespace OrderEntry
                 var prop = PropertyItem.Find(advancedParamList, "panel.newOrderEntry.Counterparty");
                 if (prop != null)
                 {
-                    isAllowedResponce = AccountFilterEvaluator.CheckCounterparty(prop.GetValue()?.ToString(), prop.IsRequired);
+                    isAllowedResponce = AccountFilterEvaluator.CheckCounterparty(prop.Value?.ToString(), prop.IsRequired);
                 }
             }
 
@@ -355,7 +355,7 @@ namespace OrderEntry
                 {
                     // The model value is set first and the matching editor is then synced to it; a
                     // property with no editor gets only the model value.
-                    actualProp.SetValue(storedProp.GetValue());
+                    actualProp.SetValue(storedProp.Value);
                     AdvancedLayoutHelper.SetMainControlValue(actualProp, FindControlForParam(actualProp));
                 }
             }

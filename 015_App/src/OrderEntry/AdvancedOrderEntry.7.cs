@@ -67,9 +67,9 @@ namespace OrderEntry
 			try
 			{
 				PropertyItem tmp = PropertyItem.Find(properties, "Account");
-				if ((tmp != null) && ((tmp.GetValue() is string) && (AccountList != null)))
+				if ((tmp != null) && ((tmp.Value is string) && (AccountList != null)))
 				{
-					string    value = (string)tmp.GetValue();
+					string    value = (string)tmp.Value;
 					com.TalnoNor.Trading.cache.Account account = commandCache.GetAccountCache().FindAccount(value);
 					if (account != null)
 					{
@@ -79,17 +79,17 @@ namespace OrderEntry
 				if (vwapPanel != null)
 				{
 					tmp = PropertyItem.Find(properties, "vwapPanelVisible");
-					if ((tmp != null) && (tmp.GetValue() is bool))
+					if ((tmp != null) && (tmp.Value is bool))
 					{
-						vwapPanel.ToggleVisible = (bool)tmp.GetValue();
+						vwapPanel.ToggleVisible = (bool)tmp.Value;
 					}
 				}
 				tmp = PropertyItem.Find(properties, "Symbol");
-				if ((tmp != null) && ((tmp.GetValue() != null) && (symbolSelector != null)))
+				if ((tmp != null) && ((tmp.Value != null) && (symbolSelector != null)))
 				{
 					// The symbol is only stored here; Populate applies it to the selector once
 					// the data has loaded.
-					restoredSymbol = InstrumentFormatter.Parse(tmp.GetValue().ToString());
+					restoredSymbol = InstrumentFormatter.Parse(tmp.Value.ToString());
 				}
 				if (properties != null)
 					lotsInput.SetProperties(properties);

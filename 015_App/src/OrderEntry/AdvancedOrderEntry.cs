@@ -462,7 +462,7 @@ namespace OrderEntry
 
                     if (receivedBy != null)
                     {
-                        if (receivedBy.GetValue() is int receivedByValue)
+                        if (receivedBy.Value is int receivedByValue)
                         {
                             return (ReceivedByKind)receivedByValue;
                         }

@@ -153,7 +153,7 @@ namespace OrderEntry
 				PropertyItem receivedByField = PropertyItem.Find(data.AdvancedParameters, "panel.newOrderEntry.ReceivedBy");
 				if (receivedByField != null)
 				{
-					object res = receivedByField.GetValue();
+					object res = receivedByField.Value;
 					if (res is int)
 					{
 						var receivedby = (int)res;

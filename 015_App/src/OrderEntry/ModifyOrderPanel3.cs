@@ -112,7 +112,7 @@ namespace OrderEntry
                     PropertyItem receivedByParam = PropertyItem.Find(advancedParamList, "panel.newOrderEntry.ReceivedBy");
                     if (receivedByParam != null && receivedByParam.CanUse)
                     {
-                        var receivedBy = receivedByParam.GetValue();
+                        var receivedBy = receivedByParam.Value;
                         // Only an int value is taken as the received-by code. Any other value, or
                         // an unusable parameter, falls back to 8.
                         if (receivedBy is int)

@@ -427,7 +427,7 @@ namespace OrderEntry2
                                     // A saved tool is only restored when it parses as a tool type
                                     // and is still one of the group's children; other values are
                                     // ignored.
-                                    if (Enum.TryParse(((object) property.GetValue()).ToString(), out toolType))
+                                    if (Enum.TryParse(((object) property.Value).ToString(), out toolType))
                                     {
                                         var toolButton = toolbarButton.Items.Any(db => db.Action.Param as DataCacheToolToolType? == toolType);
                                         if (toolButton)

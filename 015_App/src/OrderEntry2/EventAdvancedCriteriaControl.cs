@@ -162,19 +162,19 @@ namespace OrderEntry2
             // Each assignment that changes a checkbox raises CriteriaChanged, so one load can
             // raise it up to four times.
             if (p != null)
-                exceptionCB.Checked = (bool)p.GetValue();
+                exceptionCB.Checked = (bool)p.Value;
 
             p = PropertyItem.Find(properties, "System");
             if (p != null)
-                systemCB.Checked = (bool)p.GetValue();
+                systemCB.Checked = (bool)p.Value;
 
             p = PropertyItem.Find(properties, "Trading");
             if (p != null)
-                tradingCB.Checked = (bool)p.GetValue();
+                tradingCB.Checked = (bool)p.Value;
 
             p = PropertyItem.Find(properties, "Updater");
             if (p != null)
-                updaterCB.Checked = (bool)p.GetValue();
+                updaterCB.Checked = (bool)p.Value;
         }
 
         private void EventAdvancedCriteriaControl_Load(object sender, EventArgs e)

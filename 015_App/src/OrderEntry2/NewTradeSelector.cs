@@ -194,7 +194,7 @@ namespace OrderEntry2
                 PropertyItem propertyItem = PropertyItem.Find(properties, "Exception");
                 if (propertyItem != null)
                 {
-                    toolStripMenuItem.Checked = (bool)propertyItem.GetValue();
+                    toolStripMenuItem.Checked = (bool)propertyItem.Value;
                 }
                 toolStripMenuItem = new ToolStripMenuItem();
                 toolStripMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate.System");
@@ -205,7 +205,7 @@ namespace OrderEntry2
                 propertyItem = PropertyItem.Find(properties, "System");
                 if (propertyItem != null)
                 {
-                    toolStripMenuItem.Checked = (bool)propertyItem.GetValue();
+                    toolStripMenuItem.Checked = (bool)propertyItem.Value;
                 }
                 toolStripMenuItem = new ToolStripMenuItem();
                 toolStripMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate.Trading");
@@ -219,7 +219,7 @@ namespace OrderEntry2
                 propertyItem = PropertyItem.Find(properties, "Trading");
                 if (propertyItem != null)
                 {
-                    toolStripMenuItem.Checked = (bool)propertyItem.GetValue();
+                    toolStripMenuItem.Checked = (bool)propertyItem.Value;
                 }
                 toolStripMenuItem = new ToolStripMenuItem();
                 toolStripMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate.Updater");
@@ -230,7 +230,7 @@ namespace OrderEntry2
                 propertyItem = PropertyItem.Find(properties, "Updater");
                 if (propertyItem != null)
                 {
-                    toolStripMenuItem.Checked = (bool)propertyItem.GetValue();
+                    toolStripMenuItem.Checked = (bool)propertyItem.Value;
                 }
                 // A change of criteria in the host triggers the same reload as a period change.
                 criteriaControl.CriteriaChanged += OnPeriodChanged;
@@ -325,7 +325,7 @@ namespace OrderEntry2
                 PropertyItem propertyItem = PropertyItem.Find(properties, "NewTradeSelector.periodSelIndex");
                 if (propertyItem != null)
                 {
-                    int num = (int)propertyItem.GetValue();
+                    int num = (int)propertyItem.Value;
                     // An index out of range, for example from a list saved in the other mode, is
                     // ignored and the current selection is kept.
                     if (num >= 0 && num < periodComboBox.Items.Count)
@@ -339,7 +339,7 @@ namespace OrderEntry2
                     {
                         propertyItem = PropertyItem.Find(properties, item.Name);
                         // Only bool values are applied. Anything else leaves the item as it is.
-                        if (propertyItem != null && propertyItem.GetValue() is bool value)
+                        if (propertyItem != null && propertyItem.Value is bool value)
                         {
                             item.Checked = value;
                         }

@@ -963,30 +963,30 @@ namespace OrderEntry2
 
             PropertyItem chartTypeComboProp =
                             PropertyItem.Find(v, "chartTypeCombo");
-            if (chartTypeComboProp != null && chartTypeComboProp.GetValue() is int)
+            if (chartTypeComboProp != null && chartTypeComboProp.Value is int)
             {
-                ComboBoxHelper.SelectValue(chartTypeCombo, (ChartTypeModel)(int)chartTypeComboProp.GetValue());
+                ComboBoxHelper.SelectValue(chartTypeCombo, (ChartTypeModel)(int)chartTypeComboProp.Value);
             }
 
             PropertyItem linesComboProp =
                             PropertyItem.Find(v, "linesCombo");
-            if (linesComboProp != null && linesComboProp.GetValue() is int)
+            if (linesComboProp != null && linesComboProp.Value is int)
             {
-                ComboBoxHelper.SelectValue(linesCombo, (LinesModel)(int)linesComboProp.GetValue());
+                ComboBoxHelper.SelectValue(linesCombo, (LinesModel)(int)linesComboProp.Value);
             }
 
             PropertyItem volatilityChangeNumericProp =
                             PropertyItem.Find(v, "volatilityChangeNumeric");
-            if (volatilityChangeNumericProp != null && volatilityChangeNumericProp.GetValue() is double)
+            if (volatilityChangeNumericProp != null && volatilityChangeNumericProp.Value is double)
             {
-                volatilityChangeNumeric.SetValue((decimal)(double)volatilityChangeNumericProp.GetValue());
+                volatilityChangeNumeric.SetValue((decimal)(double)volatilityChangeNumericProp.Value);
             }
 
             PropertyItem probabilityTypeProp =
                 PropertyItem.Find(v, "cbox_ProbabilityCalculationType");
-            if (probabilityTypeProp != null && probabilityTypeProp.GetValue() is int)
+            if (probabilityTypeProp != null && probabilityTypeProp.Value is int)
             {
-                cbox_ProbabilityCalculationType.SelectedIndex = (int)probabilityTypeProp.GetValue();
+                cbox_ProbabilityCalculationType.SelectedIndex = (int)probabilityTypeProp.Value;
             }
 
             for (int i = 0; i < 5; i++)
@@ -999,9 +999,9 @@ namespace OrderEntry2
 
                     PropertyItem newproplp =
                         PropertyItem.Find(v, "AnalizerLineProps_" + i);
-                    if (newproplp != null && newproplp.GetValue() is PenSettings)
+                    if (newproplp != null && newproplp.Value is PenSettings)
                     {
-                        var colorStyleWidth = (PenSettings)newproplp.GetValue();
+                        var colorStyleWidth = (PenSettings)newproplp.Value;
                         lineProps.LineWidth = colorStyleWidth.StrokeWidth;
                         lineProps.IsVisible = colorStyleWidth.Style == 0;
                         lineProps.LineColor = colorStyleWidth.Color;

@@ -365,37 +365,37 @@ namespace OrderEntry2
             var property = PropertyItem.Find(properties, settingsPrefix + "SimulationModel");
             if (property != null)
             {
-                simulationModel = (ProbabilitySimulationModel)(int)property.GetValue();
+                simulationModel = (ProbabilitySimulationModel)(int)property.Value;
             }
             property = PropertyItem.Find(properties, settingsPrefix + "SimulationExamples");
 			if (property != null)
 			{
-				simulationExamples = (int)property.GetValue();
+				simulationExamples = (int)property.Value;
 			}
             property = PropertyItem.Find(properties, settingsPrefix + "Scenario");
 			if (property != null)
 			{
-				scenario = (ProbabilityScenario)(int)property.GetValue();
+				scenario = (ProbabilityScenario)(int)property.Value;
 			}
 			property = PropertyItem.Find(properties, settingsPrefix + "Scenario");
 			if (property != null)
 			{
-				scenario = (ProbabilityScenario)(int)property.GetValue();
+				scenario = (ProbabilityScenario)(int)property.Value;
 			}
 			property = PropertyItem.Find(properties, settingsPrefix + "HistoryPeriod");
 			if (property != null)
 			{
-				historyYears = (int)property.GetValue();
+				historyYears = (int)property.Value;
 			}
             property = PropertyItem.Find(properties, settingsPrefix + "CalculationType");
 			if (property != null)
 			{
-				calculationType = (com.TalnoNor.Trading.util.ProbabilityCalculationType)(int)property.GetValue();
+				calculationType = (com.TalnoNor.Trading.util.ProbabilityCalculationType)(int)property.Value;
 			}
             property = PropertyItem.Find(properties, settingsPrefix + "Days");
 			if (property != null)
 			{
-				days = (int)property.GetValue();
+				days = (int)property.Value;
 			}
 		}
 	}

@@ -282,7 +282,7 @@ namespace OrderEntry2
                     // The list is cleared before parsing, so a bad saved value can leave it empty
                     // or partly filled rather than at the defaults.
                     timeFrames.Clear();
-                    var tfInfoList = SettingsSerializer.Deserialize<List<String>>(l.GetValue().ToString());
+                    var tfInfoList = SettingsSerializer.Deserialize<List<String>>(l.Value.ToString());
                     if (tfInfoList != null)
                     {
                         for (int i = 0; i < tfInfoList.Count; i++)

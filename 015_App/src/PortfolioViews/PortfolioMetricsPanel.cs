@@ -195,7 +195,7 @@ namespace PortfolioViews
             PropertyItem propertyModel = PropertyItem.Find(properties, "DefaultMetrics");
             if (propertyModel != null)
             {
-                if (propertyModel.GetValue() is string jsonString)
+                if (propertyModel.Value is string jsonString)
                 {
                     try
                     {

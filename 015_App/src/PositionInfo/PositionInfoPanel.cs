@@ -422,24 +422,24 @@ namespace PositionInfo
             // callBack. The panel-level colours therefore override anything an item set.
             Dictionary<string, ColorPair> colors = new Dictionary<string, ColorPair>();
             PropertyItem property = PropertyItem.Find(properties, "property.BuyColor");
-            if (property != null && property.GetValue() is ColorPair)
+            if (property != null && property.Value is ColorPair)
             {
-                colors.Add(property.Name, property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.Value as ColorPair);
             }
             property = PropertyItem.Find(properties, "property.SellColor");
-            if (property != null && property.GetValue() is ColorPair)
+            if (property != null && property.Value is ColorPair)
             {
-                colors.Add(property.Name, property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.Value as ColorPair);
             }
             property = PropertyItem.Find(properties, "property.ProfitColor");
-            if (property != null && property.GetValue() is ColorPair)
+            if (property != null && property.Value is ColorPair)
             {
-                colors.Add(property.Name, property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.Value as ColorPair);
             }
             property = PropertyItem.Find(properties, "property.LossColor");
-            if (property != null && property.GetValue() is ColorPair)
+            if (property != null && property.Value is ColorPair)
             {
-                colors.Add(property.Name, property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.Value as ColorPair);
             }
             foreach (PositionInfoItem item in items)
             {

@@ -490,58 +490,58 @@ namespace Positions
 		{
 			base.CallbackColorProperties(properties);
 			PropertyItem property = PropertyItem.Find(properties, "property.MarginCallColor");
-			if (property != null && property.GetValue() is ColorPair)
+			if (property != null && property.Value is ColorPair)
 			{
-				ColorPair colors = (ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.Value;
 				eventColoring.MarginCallForeColor = colors.FirstColor;
 				eventColoring.MarginCallBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "property.RefusedColor");
-			if (property != null && property.GetValue() is ColorPair)
+			if (property != null && property.Value is ColorPair)
 			{
-				ColorPair colors = (ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.Value;
 				eventColoring.RefusedForeColor = colors.FirstColor;
 				eventColoring.RefusedBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "FilledColor");
-			if (property != null && property.GetValue() is ColorPair)
+			if (property != null && property.Value is ColorPair)
 			{
-				ColorPair colors = (ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.Value;
 				eventColoring.FilledForeColor = colors.FirstColor;
 				eventColoring.FilledBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "RiskWarning");
-			if (property != null && property.GetValue() is ColorPair)
+			if (property != null && property.Value is ColorPair)
 			{
-				ColorPair colors = (ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.Value;
 				eventColoring.RiskWarningForeColor = colors.FirstColor;
 				eventColoring.RiskWarningBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "property.ModifyColor");
-			if (property != null && property.GetValue() is ColorPair)
+			if (property != null && property.Value is ColorPair)
 			{
-				ColorPair colors = (ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.Value;
 				eventColoring.ModifyForeColor = colors.FirstColor;
 				eventColoring.ModifyBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "property.CreateColor");
-			if (property != null && property.GetValue() is ColorPair)
+			if (property != null && property.Value is ColorPair)
 			{
-				ColorPair colors = (ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.Value;
 				eventColoring.CreateForeColor = colors.FirstColor;
 				eventColoring.CreateBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "property.RemoveColor");
-			if (property != null && property.GetValue() is ColorPair)
+			if (property != null && property.Value is ColorPair)
 			{
-				ColorPair colors = (ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.Value;
 				eventColoring.RemoveForeColor = colors.FirstColor;
 				eventColoring.RemoveBackColor = colors.SecondColor;
 			}
 			property = PropertyItem.Find(properties, "property.RequestColor");
-			if (property != null && property.GetValue() is ColorPair)
+			if (property != null && property.Value is ColorPair)
 			{
-				ColorPair colors = (ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.Value;
 				eventColoring.RequestForeColor = colors.FirstColor;
 				eventColoring.RequestBackColor = colors.SecondColor;
 			}

@@ -1273,7 +1273,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         {
             #region Background
             var bgColorProperties = PropertyItem.Find(properties, "property.backgroundColors");
-            if (bgColorProperties != null && bgColorProperties.GetValue() is ColorPair cc)
+            if (bgColorProperties != null && bgColorProperties.Value is ColorPair cc)
             {
                 level2Panel.TableBackColor = cc.SecondColor;
             }
@@ -1281,7 +1281,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
             #region Grid
             var gridColorProperties = PropertyItem.Find(properties, "property.gridColors");
-            if (gridColorProperties != null && gridColorProperties.GetValue() is ColorPair cc1)
+            if (gridColorProperties != null && gridColorProperties.Value is ColorPair cc1)
             {
                 level2Panel.FocusedItemForeColor = cc1.SecondColor;
             }
@@ -1290,7 +1290,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 "property.quotes.tair_color1");
             // The legacy single tier color takes precedence. The per-side keys are read only when
             // it is absent.
-            if (oldBackColorProps != null && oldBackColorProps.GetValue() is ColorPair cc2)
+            if (oldBackColorProps != null && oldBackColorProps.Value is ColorPair cc2)
             {
                 level2Panel.BidLayer0ForeBrush.SetColor(cc2.FirstColor);
                 level2Panel.BidLayer0BackBrush.SetColor(cc2.SecondColor);
@@ -1300,7 +1300,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAltBackColorProps = PropertyItem.Find(
                     properties,
                     "property.quotes.tair_color2");
-                if (oldAltBackColorProps != null && oldAltBackColorProps.GetValue() is ColorPair cc3)
+                if (oldAltBackColorProps != null && oldAltBackColorProps.Value is ColorPair cc3)
                 {
                     level2Panel.BidLayer1ForeBrush.SetColor(cc3.FirstColor);
                     level2Panel.BidLayer1BackBrush.SetColor(cc3.SecondColor);
@@ -1311,7 +1311,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAlt2BackColorProps = PropertyItem.Find(
                     properties,
                     "property.quotes.tair_color3");
-                if (oldAlt2BackColorProps != null && oldAlt2BackColorProps.GetValue() is ColorPair cc4)
+                if (oldAlt2BackColorProps != null && oldAlt2BackColorProps.Value is ColorPair cc4)
                 {
                     level2Panel.BidLayer2ForeBrush.SetColor(cc4.FirstColor);
                     level2Panel.BidLayer2BackBrush.SetColor(cc4.SecondColor);
@@ -1322,7 +1322,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAlt3BackColorProps = PropertyItem.Find(
                     properties,
                     "property.quotes.tair_color4");
-                if (oldAlt3BackColorProps != null && oldAlt3BackColorProps.GetValue() is ColorPair cc5)
+                if (oldAlt3BackColorProps != null && oldAlt3BackColorProps.Value is ColorPair cc5)
                 {
                     level2Panel.BidLayer3ForeBrush.SetColor(cc5.FirstColor);
                     level2Panel.BidLayer3BackBrush.SetColor(cc5.SecondColor);
@@ -1333,7 +1333,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAlt4BackColorProps = PropertyItem.Find(
                     properties,
                     "property.quotes.tair_color5");
-                if (oldAlt4BackColorProps != null && oldAlt4BackColorProps.GetValue() is ColorPair cc6)
+                if (oldAlt4BackColorProps != null && oldAlt4BackColorProps.Value is ColorPair cc6)
                 {
                     level2Panel.BidLayer4ForeBrush.SetColor(cc6.FirstColor);
                     level2Panel.BidLayer4BackBrush.SetColor(cc6.SecondColor);
@@ -1347,7 +1347,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldBackColorPropsBids = PropertyItem.Find(
                     properties,
                     "quotes.tair_color1_bids");
-                if (oldBackColorPropsBids != null && oldBackColorPropsBids.GetValue() is ColorPair cc2bids)
+                if (oldBackColorPropsBids != null && oldBackColorPropsBids.Value is ColorPair cc2bids)
                 {
                     level2Panel.BidLayer0ForeBrush.SetColor(cc2bids.FirstColor);
                     level2Panel.BidLayer0BackBrush.SetColor(cc2bids.SecondColor);
@@ -1357,7 +1357,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     var backColorProps = PropertyItem.Find(
                         properties,
                         "property.quotes.tair_color1");
-                    if (backColorProps != null && backColorProps.GetValue() is ColorPair cc2bidsFallback)
+                    if (backColorProps != null && backColorProps.Value is ColorPair cc2bidsFallback)
                     {
                         level2Panel.BidLayer0ForeBrush.SetColor(cc2bidsFallback.FirstColor);
                         level2Panel.BidLayer0BackBrush.SetColor(cc2bidsFallback.SecondColor);
@@ -1369,7 +1369,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAltBackColorPropsBids = PropertyItem.Find(
                     properties,
                     "quotes.tair_color2_bids");
-                if (oldAltBackColorPropsBids != null && oldAltBackColorPropsBids.GetValue() is ColorPair cc3bids)
+                if (oldAltBackColorPropsBids != null && oldAltBackColorPropsBids.Value is ColorPair cc3bids)
                 {
                     level2Panel.BidLayer1ForeBrush.SetColor(cc3bids.FirstColor);
                     level2Panel.BidLayer1BackBrush.SetColor(cc3bids.SecondColor);
@@ -1378,7 +1378,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAlt2BackColorPropsBids = PropertyItem.Find(
                     properties,
                     "quotes.tair_color3_bids");
-                if (oldAlt2BackColorPropsBids != null && oldAlt2BackColorPropsBids.GetValue() is ColorPair cc4bids)
+                if (oldAlt2BackColorPropsBids != null && oldAlt2BackColorPropsBids.Value is ColorPair cc4bids)
                 {
                     level2Panel.BidLayer2ForeBrush.SetColor(cc4bids.FirstColor);
                     level2Panel.BidLayer2BackBrush.SetColor(cc4bids.SecondColor);
@@ -1387,7 +1387,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAlt3BackColorPropsBids = PropertyItem.Find(
                     properties,
                     "quotes.tair_color4_bids");
-                if (oldAlt3BackColorPropsBids != null && oldAlt3BackColorPropsBids.GetValue() is ColorPair cc5bids)
+                if (oldAlt3BackColorPropsBids != null && oldAlt3BackColorPropsBids.Value is ColorPair cc5bids)
                 {
                     level2Panel.BidLayer3ForeBrush.SetColor(cc5bids.FirstColor);
                     level2Panel.BidLayer3BackBrush.SetColor(cc5bids.SecondColor);
@@ -1396,7 +1396,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAlt4BackColorPropsBids = PropertyItem.Find(
                     properties,
                     "quotes.tair_color5_bids");
-                if (oldAlt4BackColorPropsBids != null && oldAlt4BackColorPropsBids.GetValue() is ColorPair cc6bids)
+                if (oldAlt4BackColorPropsBids != null && oldAlt4BackColorPropsBids.Value is ColorPair cc6bids)
                 {
                     level2Panel.BidLayer4ForeBrush.SetColor(cc6bids.FirstColor);
                     level2Panel.BidLayer4BackBrush.SetColor(cc6bids.SecondColor);
@@ -1405,7 +1405,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldBackColorPropsOffers = PropertyItem.Find(
                     properties,
                     "quotes.tair_color1_offers");
-                if (oldBackColorPropsOffers != null && oldBackColorPropsOffers.GetValue() is ColorPair cc2offers)
+                if (oldBackColorPropsOffers != null && oldBackColorPropsOffers.Value is ColorPair cc2offers)
                 {
                     level2Panel.AskLayer0ForeBrush.SetColor(cc2offers.FirstColor);
                     level2Panel.AskLayer0BackBrush.SetColor(cc2offers.SecondColor);
@@ -1414,7 +1414,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAltBackColorPropsOffers = PropertyItem.Find(
                     properties,
                     "quotes.tair_color2_offers");
-                if (oldAltBackColorPropsOffers != null && oldAltBackColorPropsOffers.GetValue() is ColorPair cc3offers)
+                if (oldAltBackColorPropsOffers != null && oldAltBackColorPropsOffers.Value is ColorPair cc3offers)
                 {
                     level2Panel.AskLayer1ForeBrush.SetColor(cc3offers.FirstColor);
                     level2Panel.AskLayer1BackBrush.SetColor(cc3offers.SecondColor);
@@ -1423,7 +1423,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAlt2BackColorPropsOffers = PropertyItem.Find(
                     properties,
                     "quotes.tair_color3_offers");
-                if (oldAlt2BackColorPropsOffers != null && oldAlt2BackColorPropsOffers.GetValue() is ColorPair cc4offers)
+                if (oldAlt2BackColorPropsOffers != null && oldAlt2BackColorPropsOffers.Value is ColorPair cc4offers)
                 {
                     level2Panel.AskLayer2ForeBrush.SetColor(cc4offers.FirstColor);
                     level2Panel.AskLayer2BackBrush.SetColor(cc4offers.SecondColor);
@@ -1432,7 +1432,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAlt3BackColorPropsOffers = PropertyItem.Find(
                     properties,
                     "quotes.tair_color4_offers");
-                if (oldAlt3BackColorPropsOffers != null && oldAlt3BackColorPropsOffers.GetValue() is ColorPair cc5offers)
+                if (oldAlt3BackColorPropsOffers != null && oldAlt3BackColorPropsOffers.Value is ColorPair cc5offers)
                 {
                     level2Panel.AskLayer3ForeBrush.SetColor(cc5offers.FirstColor);
                     level2Panel.AskLayer3BackBrush.SetColor(cc5offers.SecondColor);
@@ -1441,7 +1441,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 var oldAlt4BackColorPropsOffers = PropertyItem.Find(
                     properties,
                     "quotes.tair_color5_offers");
-                if (oldAlt4BackColorPropsOffers != null && oldAlt4BackColorPropsOffers.GetValue() is ColorPair cc6offers)
+                if (oldAlt4BackColorPropsOffers != null && oldAlt4BackColorPropsOffers.Value is ColorPair cc6offers)
                 {
                     level2Panel.AskLayer4ForeBrush.SetColor(cc6offers.FirstColor);
                     level2Panel.AskLayer4BackBrush.SetColor(cc6offers.SecondColor);
@@ -1449,7 +1449,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             }
 
             var tmp = PropertyItem.Find(properties, "property.quotes.monitor_color1");
-            if (tmp != null && tmp.GetValue() is ColorPair a)
+            if (tmp != null && tmp.Value is ColorPair a)
             {
                 level2Panel.BlackBackBrush.SetColor(a.FirstColor);
                 level2Panel.NeutralBackBrush.SetColor(a.SecondColor);
@@ -1457,21 +1457,21 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
 
             tmp = PropertyItem.Find(properties, "property.quotes.monitor_color2");
-            if (tmp != null && tmp.GetValue() is ColorPair b)
+            if (tmp != null && tmp.Value is ColorPair b)
             {
                 level2Panel.BlackForeBrush.SetColor(b.FirstColor);
                 level2Panel.RedBackBrush.SetColor(b.SecondColor);
             }
 
             tmp = PropertyItem.Find(properties, "quotes.LimitOrderColor");
-            if (tmp != null && tmp.GetValue() is ColorPair d)
+            if (tmp != null && tmp.Value is ColorPair d)
             {
                 level2Panel.BidOrderForeBrush.SetColor(d.FirstColor);
                 level2Panel.BidOrderBackBrush.SetColor(d.SecondColor);
             }
 
             tmp = PropertyItem.Find(properties, "quotes.StopOrderColor");
-            if (tmp != null && tmp.GetValue() is ColorPair e)
+            if (tmp != null && tmp.Value is ColorPair e)
             {
                 level2Panel.AskOrderForeBrush.SetColor(e.FirstColor);
                 level2Panel.AskOrderBackBrush.SetColor(e.SecondColor);
@@ -1479,13 +1479,13 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             
             
             tmp = PropertyItem.Find(properties, "property.Selection");
-            if (tmp != null && tmp.GetValue() is ColorPair futureColor)
+            if (tmp != null && tmp.Value is ColorPair futureColor)
             {
                 level2Panel.FocusedItemColor = futureColor.SecondColor;
             }
             
             tmp = PropertyItem.Find(properties, "property.quotes.MostSaturatedAskColor");
-            if (tmp != null && tmp.GetValue() is ColorPair c)
+            if (tmp != null && tmp.Value is ColorPair c)
             {
                 // Back takes the pair's fore color and fore takes its back color. This mirrors the
                 // getter, which builds the pair as (back, fore), so the values round-trip.
@@ -1494,14 +1494,14 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             }
 
             tmp = PropertyItem.Find(properties, "property.quotes.MostSaturatedBidColor");
-            if (tmp != null && tmp.GetValue() is ColorPair bidSaturated)
+            if (tmp != null && tmp.Value is ColorPair bidSaturated)
             {
                 level2Panel.MostSaturatedBidBackBrush.SetColor(bidSaturated.FirstColor);
                 level2Panel.MostSaturatedBidForeBrush.SetColor(bidSaturated.SecondColor);
             }
 
             tmp = PropertyItem.Find(properties, "property.quotes.highlightColor");
-            if (tmp != null && tmp.GetValue() is ColorPair highlight)
+            if (tmp != null && tmp.Value is ColorPair highlight)
             {
                 // Same swapped order as in the getter's highlight pair, so the values round-trip.
                 level2Panel.NewOrderBackColor.SetColor(highlight.FirstColor);
@@ -1509,14 +1509,14 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             }
 
             tmp = PropertyItem.Find(properties, "quotes.SizeHistogramAskColor");
-            if (tmp != null && tmp.GetValue() is ColorPair histogramAsk)
+            if (tmp != null && tmp.Value is ColorPair histogramAsk)
             {
                 level2Panel.MostSaturatedAskForeColor.SetColor(histogramAsk.FirstColor);
                 level2Panel.MostSaturatedAskBackColor.SetColor(histogramAsk.SecondColor);
             }
 
             tmp = PropertyItem.Find(properties, "quotes.SizeHistogramBidColor");
-            if (tmp != null && tmp.GetValue() is ColorPair histogramBid)
+            if (tmp != null && tmp.Value is ColorPair histogramBid)
             {
                 level2Panel.MostSaturatedBidForeColor.SetColor(histogramBid.FirstColor);
                 level2Panel.MostSaturatedBidBackColor.SetColor(histogramBid.SecondColor);
@@ -2141,7 +2141,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             {
                 var tmpProperty = PropertyItem.Find(properties, "symbol");
 
-                if (tmpProperty != null && tmpProperty.GetValue() is string str)
+                if (tmpProperty != null && tmpProperty.Value is string str)
                 {
                     newInstrument = InstrumentFormatter.ParseDescription(
                         str);
@@ -2149,7 +2149,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                         level2Panel.HeaderBar.InstrumentDescription = newInstrument;
                 }
                 tmpProperty = PropertyItem.Find(properties, "account");
-                if (tmpProperty != null && tmpProperty.GetValue() is string acc)
+                if (tmpProperty != null && tmpProperty.Value is string acc)
                 {
                     if (acc.Length > 0)
                         level2Panel.HeaderBar.AccountName = acc;
@@ -2175,8 +2175,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 	"property.RoundedLotsPrecision");
                 if (prop != null)
                 {
-                    RoundLots = ((RoundingSetting)prop.GetValue()).IsChecked;
-                    LotsPrecision = (int)((RoundingSetting)prop.GetValue()).Amount; // the precision value of "property.RoundedLotsPrecision"
+                    RoundLots = ((RoundingSetting)prop.Value).IsChecked;
+                    LotsPrecision = (int)((RoundingSetting)prop.Value).Amount; // the precision value of "property.RoundedLotsPrecision"
                 }
 
                 PropertyItem fontProp = null;
@@ -2185,16 +2185,16 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     fontProp = PropertyItem.Find(properties, "Font");
                     if (fontProp != null)
                     {
-                        level2Panel.TableFont = (System.Drawing.Font)fontProp.GetValue();
+                        level2Panel.TableFont = (System.Drawing.Font)fontProp.Value;
                     }
 
                     fontProp = PropertyItem.Find(properties, "property.gridShow");
                     if (fontProp != null)
                     {
                         int tmpVal = (int)DepthView.TableMode;
-                        if (fontProp.GetValue() is int v)
+                        if (fontProp.Value is int v)
                             tmpVal = v;
-                        else if (fontProp.GetValue() is string str)
+                        else if (fontProp.Value is string str)
                         {
                             tmpVal = int.Parse(str);
                         }
@@ -2205,7 +2205,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     fontProp = PropertyItem.Find(properties, "property.autosize");
                     if (fontProp != null)
                     {
-                        level2Panel.AutoSize = (bool)fontProp.GetValue();
+                        level2Panel.AutoSize = (bool)fontProp.Value;
                     }
                 }
             }
@@ -2220,7 +2220,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 p = PropertyItem.Find(properties, "koefRightPanelWidth");
                 if (p != null)
                 {
-                    rightPanelWidthRatio = (double)p.GetValue();
+                    rightPanelWidthRatio = (double)p.Value;
                 }
             }
             catch
@@ -2236,11 +2236,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 if (p != null)
                 {
                     int value = -1;
-                    if (p.GetValue() is int result)
+                    if (p.Value is int result)
                     {
                         value = result;
                     }
-                    else if (p.GetValue() is string strIndex)
+                    else if (p.Value is string strIndex)
                     {
                         if (int.TryParse(strIndex, out result))
                         {
@@ -2261,7 +2261,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     properties, "property.MarketDepth.ColoringMethod");
                 if (p != null)
                 {
-                    DepthMode tmpcpt = (DepthMode)Convert.ToInt32(p.GetValue());
+                    DepthMode tmpcpt = (DepthMode)Convert.ToInt32(p.Value);
                     // Condition-based modes are refused when source coloring is unavailable and
                     // fall back to ByPriceLevel. When instrument is still null, availability is
                     // checked against the instrument parsed from the "symbol" property above.
@@ -2297,7 +2297,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 if (p != null)
                 {
                     level2Panel.FixedVolume = Utils.ParseNumber(
-                        (p.GetValue()).ToString());
+                        (p.Value).ToString());
                 }
 
                 // Serialized conditions load first. The editor-list properties further down are
@@ -2309,7 +2309,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     {
                         try
                         {
-                            var d = SettingsSerialization.SettingsSerializer.Deserialize<List<Condition<double>>>((p.GetValue()).ToString());
+                            var d = SettingsSerialization.SettingsSerializer.Deserialize<List<Condition<double>>>((p.Value).ToString());
                             if (d != null)
                             {
                                 List<Condition<double>> newConditions = [];
@@ -2330,7 +2330,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     {
                         try
                         {
-                            var d = SettingsSerialization.SettingsSerializer.Deserialize<List<Condition<string>>>((p.GetValue()).ToString());
+                            var d = SettingsSerialization.SettingsSerializer.Deserialize<List<Condition<string>>>((p.Value).ToString());
                             if (d != null)
                             {
                                 sourceConditionList = [];
@@ -2347,7 +2347,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 p = PropertyItem.Find(properties, "property.MarketDepth.VolumeCondition");
                 if (p != null)
                 {
-                    var cl = p.GetValue() as AccountSelection.VolumeConditionsList;
+                    var cl = p.Value as AccountSelection.VolumeConditionsList;
                     if (cl != null)
                     {
                         List<Condition<double>> newConditions = [];
@@ -2358,7 +2358,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 p = PropertyItem.Find(properties, "property.MarketDepth.SourceCondition");
                 if (p != null)
                 {
-                    var cl = p.GetValue() as AccountSelection.SourceConditionsList;
+                    var cl = p.Value as AccountSelection.SourceConditionsList;
                     if (cl != null)
                     {
                         sourceConditionList = [];
@@ -2373,13 +2373,13 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     p = PropertyItem.Find(properties, "property.MarketDepth.VolumeCondition.ColorWholeRow");
                     if (p != null)
                     {
-                        volumeConditionWholeRow = (bool)p.GetValue();
+                        volumeConditionWholeRow = (bool)p.Value;
                     }
 
                     p = PropertyItem.Find(properties, "property.MarketDepth.SourceCondition.ColorWholeRow");
                     if (p != null)
                     {
-                        sourceConditionWholeRow = (bool)p.GetValue();
+                        sourceConditionWholeRow = (bool)p.Value;
                     }
                 }
             }
@@ -2393,7 +2393,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 PropertyItem scrollProp = PropertyItem.Find(properties, "VertScrollShow");
                 if (scrollProp != null)
                 {
-                    VertScrollVisible = (bool)scrollProp.GetValue();
+                    VertScrollVisible = (bool)scrollProp.Value;
                 }
             }
             catch
@@ -2406,7 +2406,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 PropertyItem visiblePriceProp = PropertyItem.Find(properties, "IsVisibleQuotes");
                 if (visiblePriceProp != null)
                 {
-                    QuotesVisible = (bool)visiblePriceProp.GetValue();
+                    QuotesVisible = (bool)visiblePriceProp.Value;
                 }
             }
             catch
@@ -2419,7 +2419,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 PropertyItem p = PropertyItem.Find(properties, "property.marketDepth.highlightNewOrder");
                 if (p != null)
                 {
-                    level2Panel.ShowTimeHighlight = (bool)p.GetValue();
+                    level2Panel.ShowTimeHighlight = (bool)p.Value;
                 }
             }
             catch
@@ -2431,7 +2431,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             {
                 PropertyItem p = PropertyItem.Find(
                     properties, "property.MD.ShowOwnOrders");
-                if (p != null && p.GetValue() is bool b)
+                if (p != null && p.Value is bool b)
                 {
                     level2Panel.IsRefreshPending = b;
                 }
@@ -2447,7 +2447,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             PropertyItem p2 = PropertyItem.Find(properties, "property.MirrorShow");
             if (p2 != null && level2Panel != null)
             {
-                level2Panel.IsRightAlignedAsks = (bool)p2.GetValue();
+                level2Panel.IsRightAlignedAsks = (bool)p2.Value;
             }
 
             // Only as many WorkingQtyN entries as workingQuantities already holds are read. Extra
@@ -2455,9 +2455,9 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             for (int i = 0; i < workingQuantities.Count; i++)
             {
                 p2 = PropertyItem.Find(properties, "property.WorkingQty" + i.ToString());
-                if (p2 != null && p2.GetValue() != null)
+                if (p2 != null && p2.Value != null)
                 {
-                    workingQuantities[i] = Utils.ParseNumber((string)p2.GetValue());
+                    workingQuantities[i] = Utils.ParseNumber((string)p2.Value);
                 }
 
             }
@@ -2467,7 +2467,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p2 = PropertyItem.Find(properties, "property.MD.VWAP.TimeInterval");
             if (p2 != null)
             {
-                vwapInterval = (Charting.Interval<TimeSpan>)p2.GetValue();
+                vwapInterval = (Charting.Interval<TimeSpan>)p2.Value;
             }
 
             var currentVWAPSettings = GetVWAPSettings();
@@ -2480,7 +2480,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p2 = PropertyItem.Find(properties, "property.MD.AutoSubOrderPrice");
             if (p2 != null)
             {
-                level2Panel.IsSymbolPriceClickEnabled = (bool)p2.GetValue();
+                level2Panel.IsSymbolPriceClickEnabled = (bool)p2.Value;
             }
             tabOrderManager.LoadTabProperties(properties);
         }
@@ -2502,7 +2502,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             PropertyItem? p2 = PropertyItem.Find(properties, "property.MirrorShow");
             if (p2 != null && level2Panel != null)
             {
-                level2Panel.IsRightAlignedAsks = (bool)p2.GetValue();
+                level2Panel.IsRightAlignedAsks = (bool)p2.Value;
             }
         }
         catch

@@ -160,57 +160,57 @@ namespace Positions
 				PropertyItem property = PropertyItem.Find(properties, "CancelAllButtonMI");
 				if (property != null)
 				{
-					menuItem1.Checked = (bool)property.GetValue();
+					menuItem1.Checked = (bool)property.Value;
 				}
 				property = PropertyItem.Find(properties, "CancelBuyButtonMI");
 				if (property != null)
 				{
-					menuItem2.Checked = (bool)property.GetValue();
+					menuItem2.Checked = (bool)property.Value;
 				}
 				property = PropertyItem.Find(properties, "CancelSellButtonMI");
 				if (property != null)
 				{
-					menuItem3.Checked = (bool)property.GetValue();
+					menuItem3.Checked = (bool)property.Value;
 				}
 				property = PropertyItem.Find(properties, "CancelStopsButtonMI");
 				if (property != null)
 				{
-					menuItem4.Checked = (bool)property.GetValue();
+					menuItem4.Checked = (bool)property.Value;
 				}
 				property = PropertyItem.Find(properties, "CancelLimitsButtonMI");
 				if (property != null)
 				{
-					menuItem5.Checked = (bool)property.GetValue();
+					menuItem5.Checked = (bool)property.Value;
 				}
 				property = PropertyItem.Find(properties, "CancelDayButtonMI");
 				if (property != null)
 				{
-					menuItem6.Checked = (bool)property.GetValue();
+					menuItem6.Checked = (bool)property.Value;
 				}
 				property = PropertyItem.Find(properties, "CancelGTCButtonMI");
 				if (property != null)
 				{
-					menuItem7.Checked = (bool)property.GetValue();
+					menuItem7.Checked = (bool)property.Value;
 				}
 				property = PropertyItem.Find(properties, "CancelSelectedButtonMI");
 				if (property != null)
 				{
-					menuItem8.Checked = (bool)property.GetValue();
+					menuItem8.Checked = (bool)property.Value;
 				}
 				property = PropertyItem.Find(properties, "CancelByInstrumentButtonMI");
 				if (property != null)
 				{
-					menuItem9.Checked = (bool)property.GetValue();
+					menuItem9.Checked = (bool)property.Value;
 				}
 				property = PropertyItem.Find(properties, "ModifyOrderButtonMI");
 				if (property != null)
 				{
-					menuItem10.Checked = (bool)property.GetValue();
+					menuItem10.Checked = (bool)property.Value;
 				}
 				property = PropertyItem.Find(properties, "AsMarketButtonMI");
 				if (property != null)
 				{
-					menuItem11.Checked = (bool)property.GetValue();
+					menuItem11.Checked = (bool)property.Value;
 				}
 			}
 			catch

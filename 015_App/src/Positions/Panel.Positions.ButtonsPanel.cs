@@ -65,72 +65,72 @@ namespace Positions
                 PropertyItem property = PropertyItem.Find(properties, "panel.positions.properties.DisplayTrades");
                 if (property != null)
                 {
-                    ShowZeroPositions = (bool)property.GetValue();
+                    ShowZeroPositions = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "CloseAllButtonMI");
                 if (property != null)
                 {
-                    closeAllButtonMI.Checked = (bool)property.GetValue();
+                    closeAllButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "CLXAllButtonMI");
                 if (property != null)
                 {
-                    closeCLXAllButtonMI.Checked = (bool)property.GetValue();
+                    closeCLXAllButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "ReverseAllButtonMI");
                 if (property != null)
                 {
-                    reverseAllButtonMI.Checked = (bool)property.GetValue();
+                    reverseAllButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "CloseNegativeButtonMI");
                 if (property != null)
                 {
-                    closeNegativeButtonMI.Checked = (bool)property.GetValue();
+                    closeNegativeButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "ClosePositiveButtonMI");
                 if (property != null)
                 {
-                    closePositiveButtonMI.Checked = (bool)property.GetValue();
+                    closePositiveButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "CloseLongButtonMI");
                 if (property != null)
                 {
-                    closeLongButtonMI.Checked = (bool)property.GetValue();
+                    closeLongButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "CloseShortButtonMI");
                 if (property != null)
                 {
-                    closeShortButtonMI.Checked = (bool)property.GetValue();
+                    closeShortButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "CloseForInstrumentButtonMI");
                 if (property != null)
                 {
-                    closeForInstrumentButtonMI.Checked = (bool)property.GetValue();
+                    closeForInstrumentButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "CloseSelectedButtonMI");
                 if (property != null)
                 {
-                    closeSelectedButtonMI.Checked = (bool)property.GetValue();
+                    closeSelectedButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "ReverseForInstrumentButtonMI");
                 if (property != null)
                 {
-                    reverseForInstrumentButtonMI.Checked = (bool)property.GetValue();
+                    reverseForInstrumentButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "ReverseSelectedButtonMI");
                 if (property != null)
                 {
-                    reverseSelectedButtonMI.Checked = (bool)property.GetValue();
+                    reverseSelectedButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "CLXForInstrumentButtonMI");
                 if (property != null)
                 {
-                    closeCLXForInstrumentButtonMI.Checked = (bool)property.GetValue();
+                    closeCLXForInstrumentButtonMI.Checked = (bool)property.Value;
                 }
                 property = PropertyItem.Find(properties, "BreakevenButtonMI");
                 if (property != null)
                 {
-                    breakevenButtonMI.Checked = (bool)property.GetValue();
+                    breakevenButtonMI.Checked = (bool)property.Value;
                 }
             }
             catch { }

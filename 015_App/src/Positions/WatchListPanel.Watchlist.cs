@@ -950,17 +950,17 @@ namespace Positions
             if ((temp = PropertyItem.Find(properties, "SelectedNameList")) != null)
             {
                 // An empty saved name leaves the current list selection unchanged.
-                if (!string.IsNullOrEmpty(temp.GetValue().ToString()))
-                    _watchlistListCtrl.SelectedListName = temp.GetValue().ToString();
+                if (!string.IsNullOrEmpty(temp.Value.ToString()))
+                    _watchlistListCtrl.SelectedListName = temp.Value.ToString();
             }
             if ((temp = PropertyItem.Find(properties, "symbols")) != null)
             {
                 // A null result means the value is not in the serialized item format, so it is
                 // parsed as a plain symbol list, and those items carry no comments.
-                List<InstrumentItem> restoredInstrumentItems = InstrumentItem.DeserializeInstrumentItemsList(temp.GetValue().ToString());
+                List<InstrumentItem> restoredInstrumentItems = InstrumentItem.DeserializeInstrumentItemsList(temp.Value.ToString());
                 if (restoredInstrumentItems == null)
                 {
-                    restoredInstrumentItems = InstrumentFormatter.ParseSymbolList(temp.GetValue().ToString()).Select(x => new InstrumentItem(x)).ToList();
+                    restoredInstrumentItems = InstrumentFormatter.ParseSymbolList(temp.Value.ToString()).Select(x => new InstrumentItem(x)).ToList();
                 }
 
                 // Restored items are kept only if they have no expiry or expire after the day

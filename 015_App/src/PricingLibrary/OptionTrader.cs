@@ -341,18 +341,18 @@ namespace PricingLibrary
 			}
 			PropertyItem item = PropertyItem.Find(properties, PriceSourceKey);
 			PriceSource source;
-			if (item != null && Enum.TryParse(Convert.ToString(item.GetValue()), out source))
+			if (item != null && Enum.TryParse(Convert.ToString(item.Value), out source))
 			{
 				PriceSource = source;
 			}
 			item = PropertyItem.Find(properties, RiskFreeRateKey);
 			double rate;
-			if (item != null && double.TryParse(Convert.ToString(item.GetValue()), NumberStyles.Float, CultureInfo.InvariantCulture, out rate))
+			if (item != null && double.TryParse(Convert.ToString(item.Value), NumberStyles.Float, CultureInfo.InvariantCulture, out rate))
 			{
 				RiskFreeRate = rate;
 			}
 			item = PropertyItem.Find(properties, ShowLotsKey);
-			if (item != null && item.GetValue() is bool lots)
+			if (item != null && item.Value is bool lots)
 			{
 				ShowLots = lots;
 			}

@@ -266,14 +266,14 @@ namespace QuickTableControls
 
                 if (prop != null)
                 {
-                    IsInteractive = (bool)prop.GetValue();
+                    IsInteractive = (bool)prop.Value;
                 }
 
                 prop = PropertyItem.Find(properties, "property.AutoSort");
 
                 if (prop != null)
                 {
-                    autoSort = (bool)prop.GetValue();
+                    autoSort = (bool)prop.Value;
                 }
 
                 prop = PropertyItem.Find(properties, "property.gridShow");
@@ -282,7 +282,7 @@ namespace QuickTableControls
                 {
                     // Convert.ToInt32 accepts the stored value whether it comes back as a number
                     // or as numeric text, before the cast to the enum.
-                    CellBorder = (CellBorderStyle2)Convert.ToInt32(prop.GetValue());
+                    CellBorder = (CellBorderStyle2)Convert.ToInt32(prop.Value);
                 }
 
                 prop = PropertyItem.Find(properties, "property.totalShow");
@@ -290,28 +290,28 @@ namespace QuickTableControls
                 if (prop != null)
                 {
                     // The saved flag only takes effect when AllowTotal is also set.
-                    AllowReorder = (bool)prop.GetValue() && AllowTotal;
+                    AllowReorder = (bool)prop.Value && AllowTotal;
                 }
 
                 prop = PropertyItem.Find(properties, "Font");
 
                 if (prop != null)
                 {
-                    Font = (Font)prop.GetValue();
+                    Font = (Font)prop.Value;
                 }
 
                 prop = PropertyItem.Find(properties, "sortLocked");
 
                 if (prop != null)
                 {
-                    sortLocked = (bool)prop.GetValue();
+                    sortLocked = (bool)prop.Value;
                 }
 
                 prop = PropertyItem.Find(properties, "groupsState");
 
                 if (prop != null)
                 {
-                    RestoreGroupsState(prop.GetValue().ToString());
+                    RestoreGroupsState(prop.Value.ToString());
                 }
 
                 this.CollectUpdateColumns();

@@ -1218,32 +1218,32 @@ namespace QuickTableControls {
             // offer it.
             if (firstCol != null && IsFormulaColumn)
             {
-                HeaderText = (String)firstCol.GetValue();
+                HeaderText = (String)firstCol.Value;
             }
 
             firstCol = PropertyItem.Find(properties, "columnColors");
 
-            if (firstCol != null && firstCol.GetValue() is ColorPair)
+            if (firstCol != null && firstCol.Value is ColorPair)
             {
-                ColorPair colorPair = (ColorPair)firstCol.GetValue();
+                ColorPair colorPair = (ColorPair)firstCol.Value;
                 BackColor = colorPair.SecondColor;
                 ForeColor = colorPair.FirstColor;
 
             }
             firstCol = PropertyItem.Find(properties, "property.valueUpColors");
 
-            if (firstCol != null && firstCol.GetValue() is ColorPair)
+            if (firstCol != null && firstCol.Value is ColorPair)
             {
-                ColorPair colorPair = (ColorPair)firstCol.GetValue();
+                ColorPair colorPair = (ColorPair)firstCol.Value;
                 ValueUpBackColor = colorPair.SecondColor;
                 ValueUpForeColor = colorPair.FirstColor;
             }
 
             firstCol = PropertyItem.Find(properties, "property.valueDownColors");
 
-            if (firstCol != null && firstCol.GetValue() is ColorPair)
+            if (firstCol != null && firstCol.Value is ColorPair)
             {
-                ColorPair colorPair = (ColorPair)firstCol.GetValue();
+                ColorPair colorPair = (ColorPair)firstCol.Value;
                 ValueDownBackColor = colorPair.SecondColor;
                 ValueDownForeColor = colorPair.FirstColor;
             }
@@ -1251,32 +1251,32 @@ namespace QuickTableControls {
             firstCol = PropertyItem.Find(properties, "ColouringMode");
             if (firstCol != null)
             {
-                this.ColouringMode = (ColouringModes)(Int32)firstCol.GetValue();
+                this.ColouringMode = (ColouringModes)(Int32)firstCol.Value;
             }
 
             firstCol = PropertyItem.Find(properties, "ShowTotal");
             if (firstCol != null)
             {
-                this.showTotal = (Boolean)firstCol.GetValue();
+                this.showTotal = (Boolean)firstCol.Value;
             }
 
             firstCol = PropertyItem.Find(properties, "TotalType");
             if (firstCol != null)
             {
-                this.TotalType = (TotalAggregation)(Int32)firstCol.GetValue();
+                this.TotalType = (TotalAggregation)(Int32)firstCol.Value;
             }
 
             firstCol = PropertyItem.Find(properties, "TotalText");
             if (firstCol != null)
             {
-                TotalText = (String)firstCol.GetValue();
+                TotalText = (String)firstCol.Value;
             }
 
             firstCol = PropertyItem.Find(properties, "panel.FilledOrders.Price.Property.Aggregated");
             if (firstCol != null)
             {
                 // The aggregated price can be true only when the column shows aggregation.
-                this.AggregatedPrice = (Boolean)firstCol.GetValue() && this.ShowAggregated;
+                this.AggregatedPrice = (Boolean)firstCol.Value && this.ShowAggregated;
             }
 
             if (IsFormulaColumn)
@@ -1286,7 +1286,7 @@ namespace QuickTableControls {
                 {
                     // This assigns the field directly, so the setter does not run and the script
                     // instance is not recreated here.
-                    columnScript = firstCol.GetValue() as IColumnScript;
+                    columnScript = firstCol.Value as IColumnScript;
                 }
             }
         }

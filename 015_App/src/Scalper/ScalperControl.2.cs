@@ -36,7 +36,7 @@ namespace Scalper
             var flag2 = PropertyItem.Find(properties, "property.BackGrounColor");
             if (flag2 != null)
             {
-                object obj3 = flag2.GetValue();
+                object obj3 = flag2.Value;
                 if (obj3 is int)
                 {
                     this.HighlightColor = Color.FromArgb((int)obj3);
@@ -47,7 +47,7 @@ namespace Scalper
             {
                 // A single PenSettings value feeds four separate members here: grid colour, width,
                 // dash style and visibility.
-                var bckg = flag2.GetValue();
+                var bckg = flag2.Value;
                 if (bckg is PenSettings s)
                 {
                     this.GridColor = s.Color;
@@ -59,7 +59,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.strongGrid");
             if (flag2 != null)
             {
-                var bckg = flag2.GetValue();
+                var bckg = flag2.Value;
                 if (bckg is PenSettings s)
                 {
                     this.TextColor = s.Color;
@@ -71,7 +71,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.weakGridStep");
             if (flag2 != null)
             {
-                object obj3 = flag2.GetValue();
+                object obj3 = flag2.Value;
                 if (obj3 is int)
                 {
                     this.RowHeight = (int)obj3;
@@ -80,7 +80,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.strongGridStep");
             if (flag2 != null)
             {
-                object obj3 = flag2.GetValue();
+                object obj3 = flag2.Value;
                 if (obj3 is int)
                 {
                     this.ColumnWidth = (int)obj3;
@@ -89,7 +89,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.Autocenter");
             if (flag2 != null)
             {
-                object obj3 = flag2.GetValue();
+                object obj3 = flag2.Value;
                 if (obj3 is bool)
                 {
                     this.AutoCenter = (bool)obj3;
@@ -98,7 +98,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.AutocenterType");
             if (flag2 != null)
             {
-                object obj3 = flag2.GetValue();
+                object obj3 = flag2.Value;
                 if (obj3 is int)
                 {
                     this.AutocenterType = (AutocenterType)(int)obj3;
@@ -127,33 +127,33 @@ namespace Scalper
                 // These keys have no "property." prefix, unlike most others. A key that is present
                 // but holds null is ignored.
                 flag2 = PropertyItem.Find(properties, "OE_ClosePos");
-                if (this.tradeDetailsUc != null && flag2 != null && flag2.GetValue() != null)
+                if (this.tradeDetailsUc != null && flag2 != null && flag2.Value != null)
                 {
-                    this.tradeDetailsUc.ClosePosButtonVisible = (bool)flag2.GetValue();
+                    this.tradeDetailsUc.ClosePosButtonVisible = (bool)flag2.Value;
                 }
 
                 flag2 = PropertyItem.Find(properties, "OE_ReversePos");
-                if (this.tradeDetailsUc != null && flag2 != null && flag2.GetValue() != null)
+                if (this.tradeDetailsUc != null && flag2 != null && flag2.Value != null)
                 {
-                    this.tradeDetailsUc.ReversePosButtonVisible = (bool)flag2.GetValue();
+                    this.tradeDetailsUc.ReversePosButtonVisible = (bool)flag2.Value;
                 }
 
                 flag2 = PropertyItem.Find(properties, "OE_CancelBids");
-                if (this.tradeDetailsUc != null && flag2 != null && flag2.GetValue() != null)
+                if (this.tradeDetailsUc != null && flag2 != null && flag2.Value != null)
                 {
-                    this.tradeDetailsUc.CancelBidsButtonVisible = (bool)flag2.GetValue();
+                    this.tradeDetailsUc.CancelBidsButtonVisible = (bool)flag2.Value;
                 }
 
                 flag2 = PropertyItem.Find(properties, "OE_CancelAsks");
-                if (this.tradeDetailsUc != null && flag2 != null && (flag2.GetValue() != null))
+                if (this.tradeDetailsUc != null && flag2 != null && (flag2.Value != null))
                 {
-                    this.tradeDetailsUc.CancelAsksButtonVisible = (bool)flag2.GetValue();
+                    this.tradeDetailsUc.CancelAsksButtonVisible = (bool)flag2.Value;
                 }
 
                 flag2 = PropertyItem.Find(properties, "OE_CancelAll");
-                if (this.tradeDetailsUc != null && flag2 != null && (flag2.GetValue() != null))
+                if (this.tradeDetailsUc != null && flag2 != null && (flag2.Value != null))
                 {
-                    this.tradeDetailsUc.CancelAllButtonVisible = (bool)flag2.GetValue();
+                    this.tradeDetailsUc.CancelAllButtonVisible = (bool)flag2.Value;
                 }
 
                 // Runs after all the flags are assigned, so the menu refreshes once with the
@@ -164,7 +164,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.scalper.setup.comboCancelPopType");
             if (flag2 != null)
             {
-                object obj3 = flag2.GetValue();
+                object obj3 = flag2.Value;
                 if (obj3 is int)
                 {
                     this.PrimarySwitcher = (PopUpType)(int)obj3;
@@ -174,7 +174,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.scalper.setup.comboReplacePopType");
             if (flag2 != null)
             {
-                object obj3 = flag2.GetValue();
+                object obj3 = flag2.Value;
                 if (obj3 is int)
                 {
                     this.SecondarySwitcher = (PopUpType)(int)obj3;
@@ -184,7 +184,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.ScalperProductType");
             if (flag2 != null)
             {
-                object obj3 = flag2.GetValue();
+                object obj3 = flag2.Value;
                 if (obj3 is int)
                 {
                     this.ScalperProductType = (ScalperProductType)(int)obj3;
@@ -193,7 +193,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.LimitPosition");
             if (flag2 != null)
             {
-                object obj3 = flag2.GetValue();
+                object obj3 = flag2.Value;
                 if (obj3 is string)
                 {
                     // The quantity is stored as text and parsed with ParseLongHard. Values that
@@ -205,7 +205,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.CancewelroTofterClosePos");
             if (flag2 != null)
             {
-                object obj3 = flag2.GetValue();
+                object obj3 = flag2.Value;
                 if (obj3 is bool)
                 {
                     this.CancewelroTofterClosing = (bool)obj3;
@@ -215,7 +215,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.CancelOrdersBeforeOpenPos");
             if (flag2 != null)
             {
-                object obj3 = flag2.GetValue();
+                object obj3 = flag2.Value;
                 if (obj3 is bool)
                 {
                     this.CancelOrderBeforeOpening = (bool)obj3;
@@ -225,15 +225,15 @@ namespace Scalper
             // The null check guards against a null value only. A non-bool value makes the unboxing
             // cast throw.
             flag2 = PropertyItem.Find(properties, "property.SL_Enabled");
-            if (flag2 != null && flag2.GetValue() != null)
+            if (flag2 != null && flag2.Value != null)
             {
-                this.IsStopLossEnabled = (bool)flag2.GetValue();
+                this.IsStopLossEnabled = (bool)flag2.Value;
             }
 
             flag2 = PropertyItem.Find(properties, "property.OffsetIn");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 // The same offset mode is written to both stop-loss and take-profit.
                 if (check is int i)
                 {
@@ -248,17 +248,17 @@ namespace Scalper
             }
 
             flag2 = PropertyItem.Find(properties, "property.SL_VALUE");
-            if (flag2 != null && flag2.GetValue() != null)
+            if (flag2 != null && flag2.Value != null)
             {
                 // The value must be a NumericValue. Any other non-null type throws
                 // InvalidCastException at this cast.
-                this.StopLossValue = Convert.ToDouble(((NumericValue)flag2.GetValue()).Ticks);
+                this.StopLossValue = Convert.ToDouble(((NumericValue)flag2.Value).Ticks);
             }
 
             flag2 = PropertyItem.Find(properties, "property.SL_VALUE_PERCENT");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 // The percentage is accepted only as a boxed double. An int stored here is
                 // ignored.
                 if (check is double d)
@@ -267,21 +267,21 @@ namespace Scalper
                 }
             }
             flag2 = PropertyItem.Find(properties, "property.TP_Enabled");
-            if (flag2 != null && flag2.GetValue() != null)
+            if (flag2 != null && flag2.Value != null)
             {
-                this.IsTakeProfitEnabled = (bool)flag2.GetValue();
+                this.IsTakeProfitEnabled = (bool)flag2.Value;
             }
 
             flag2 = PropertyItem.Find(properties, "property.TP_VALUE");
-            if (flag2 != null && flag2.GetValue() != null)
+            if (flag2 != null && flag2.Value != null)
             {
-                this.TakeProfitValue = Convert.ToDouble(((NumericValue)flag2.GetValue()).Ticks);
+                this.TakeProfitValue = Convert.ToDouble(((NumericValue)flag2.Value).Ticks);
             }
 
             flag2 = PropertyItem.Find(properties, "property.TP_VALUE_PERCENT");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is double d)
                 {
                     this.TakeProfitValuePercent = d;
@@ -289,9 +289,9 @@ namespace Scalper
             }
 
             flag2 = PropertyItem.Find(properties, "property.TR_ST_Value");
-            if (flag2 != null && flag2.GetValue() != null)
+            if (flag2 != null && flag2.Value != null)
             {
-                this.TrialingStop = Convert.ToDouble(((NumericValue)flag2.GetValue()).Ticks);
+                this.TrialingStop = Convert.ToDouble(((NumericValue)flag2.Value).Ticks);
             }
 
             // Key suffixes start at 0 here, e.g. "property.WorkingQty0". The bar and overlay
@@ -302,7 +302,7 @@ namespace Scalper
                 flag2 = PropertyItem.Find(properties, "property.WorkingQty" + i);
                 if (flag2 != null)
                 {
-                    var check = flag2.GetValue();
+                    var check = flag2.Value;
                     if (check is string s)
                     {
                         this.quantityModels[i].lotQty = Utils.ParseLongHard((string)s);
@@ -312,7 +312,7 @@ namespace Scalper
                 flag2 = PropertyItem.Find(properties, "property.IncreaseQty" + i);
                 if (flag2 != null)
                 {
-                    var check = flag2.GetValue();
+                    var check = flag2.Value;
                     if (check is string s)
                     {
                         this.quantityModels[i].lotQtyPlusStep = Utils.ParseLongHard(s);
@@ -322,7 +322,7 @@ namespace Scalper
                 flag2 = PropertyItem.Find(properties, "property.DecreaseQty" + i);
                 if (flag2 != null)
                 {
-                    var check = flag2.GetValue();
+                    var check = flag2.Value;
                     if (check is string s)
                     {
                         this.quantityModels[i].lotQtyMinusStep = Utils.ParseLongHard(s);
@@ -333,7 +333,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "ScalperTradingModel");
             if (flag2 != null)
             {
-                var check1 = flag2.GetValue();
+                var check1 = flag2.Value;
                 // The list must hold at least four models in a fixed order: primary 1, primary 2,
                 // alternate 1, alternate 2. A shorter list throws ArgumentOutOfRangeException.
                 if (check1 is List<ScalperTradingModel> smm)
@@ -351,13 +351,13 @@ namespace Scalper
                 // Convert.ToInt32 accepts int, string or bool values. Only 1 turns ticks mode on,
                 // and any other number turns it off. A null value converts to 0, which also turns
                 // it off.
-                this.tickRenderer.ShowQuotes = (Convert.ToInt32(flag2.GetValue()) == 1);
+                this.tickRenderer.ShowQuotes = (Convert.ToInt32(flag2.Value) == 1);
             }
 
             flag2 = PropertyItem.Find(properties, "property.TicksMode.QuoteShift");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int i)
                 {
                     this.tickRenderer.QuoteShift = i;
@@ -369,19 +369,19 @@ namespace Scalper
             {
                 // The value is parsed from its ToString form, so strings and numbers are both
                 // accepted. A null value throws here.
-                this.timeSalesRenderer.TreshertMinOrderSize = Utils.ParseLongHard((flag2.GetValue()).ToString());
+                this.timeSalesRenderer.TreshertMinOrderSize = Utils.ParseLongHard((flag2.Value).ToString());
             }
 
             flag2 = PropertyItem.Find(properties, "property.MonitoredSize");
             if (flag2 != null)
             {
-                this.timeSalesRenderer.TreshertMaxOrderSize = Utils.ParseLongHard((flag2.GetValue()).ToString());
+                this.timeSalesRenderer.TreshertMaxOrderSize = Utils.ParseLongHard((flag2.Value).ToString());
             }
 
             flag2 = PropertyItem.Find(properties, "property.TradeBidColors");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.timeSalesRenderer.BuyBackColor = c.FirstColor;
@@ -392,7 +392,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.TradeAskColors");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.timeSalesRenderer.SellBackColor = c.FirstColor;
@@ -403,7 +403,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.TradeSpreadColors");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.timeSalesRenderer.SpreadBackColor = c.FirstColor;
@@ -414,7 +414,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.TickBidStyle");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is PenSettings p)
                 {
                     this.tickRenderer.BidColor = p.Color;
@@ -425,7 +425,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.TickAskStyle");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is PenSettings p)
                 {
                     this.tickRenderer.AskColor = p.Color;
@@ -437,15 +437,15 @@ namespace Scalper
             // The font is rebuilt only when the size actually changes, which avoids creating a new
             // Font object on every callback. The size is compared as a whole number, e.g. a stored
             // 9 against a current 9.0f counts as equal and leaves the font in place.
-            if (flag2 != null && flag2.GetValue() is int && (int)flag2.GetValue() != this.scalperRenderer.TextFont.Size)
+            if (flag2 != null && flag2.Value is int && (int)flag2.Value != this.scalperRenderer.TextFont.Size)
             {
-                this.scalperRenderer.TextFont = new System.Drawing.Font(this.scalperRenderer.TextFont.FontFamily, (float)(int)flag2.GetValue());
+                this.scalperRenderer.TextFont = new System.Drawing.Font(this.scalperRenderer.TextFont.FontFamily, (float)(int)flag2.Value);
             }
 
             flag2 = PropertyItem.Find(properties, "property.TickHeightPixel");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int i)
                 {
                     // The stored int is written to nbTicksPerOrder on the collapse-spread object.
@@ -456,15 +456,15 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.VolumeColoringMode");
             // The mode may be saved either as an int or as its numeric text; both are converted to
             // an int before being cast to the enum.
-            if (flag2 != null && (flag2.GetValue() is int || flag2.GetValue() is string))
+            if (flag2 != null && (flag2.Value is int || flag2.Value is string))
             {
-                this.scalperRenderer.VolumeColoring = (VolumeColoringMode)((int)Convert.ToInt32(flag2.GetValue()));
+                this.scalperRenderer.VolumeColoring = (VolumeColoringMode)((int)Convert.ToInt32(flag2.Value));
             }
 
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.CustomMaxVolumeSize");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int i)
                 {
                     this.scalperRenderer.CustomMaxVolumeSize = i;
@@ -474,7 +474,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.ShowVerticalGrid");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is bool b)
                 {
                     this.scalperRenderer.ShowGridLines = b;
@@ -484,7 +484,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.ShowSizeInLots");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int i)
                 {
                     this.scalperRenderer.SizeUnit = (Positions.LotsMode)i;
@@ -494,7 +494,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.RoundSizeWithPrecision");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 // RoundingSetting carries both an on/off switch and a numeric value. Its value is
                 // truncated to an int for the digit count.
                 if (check is RoundingSetting v)
@@ -507,7 +507,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.HighLightOrders");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is RoundingSetting v)
                 {
                     this.scalperRenderer.HighlightOrders = v.IsChecked;
@@ -518,7 +518,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.ShowPricesInSpread");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is bool b)
                 {
                     this.scalperRenderer.PricesInSpread = b;
@@ -528,7 +528,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.CollapseSpread");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is bool collapsespread)
                 {
                     this.scaleSettings.UseBidAskLimits = collapsespread;
@@ -538,7 +538,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.ReverseSizeBar");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is bool b)
                 {
                     this.scalperRenderer.ReverseSizeBar = b;
@@ -548,7 +548,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Visible");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is bool b)
                 {
                     this.Cumulative.Visible = b;
@@ -558,7 +558,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.WidthPercent");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int i)
                 {
                     this.Cumulative.WidthPercent = i;
@@ -568,7 +568,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Asks");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int argb)
                 {
                     this.Cumulative.BidBackgroundColor = Color.FromArgb((int)argb);
@@ -578,7 +578,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Bids");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int argb)
                 {
                     this.Cumulative.AskBackgroundColor = Color.FromArgb((int)argb);
@@ -588,7 +588,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.AskFullSumColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.Cumulative.BidFullSumColor = c.FirstColor;
@@ -599,7 +599,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.increaseVolumeIndicatorRenderer.BidFullSumColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.Cumulative.AskFullSumColor = c.FirstColor;
@@ -610,7 +610,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.Asks");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.scalperRenderer.AskBackgroundColor = c.FirstColor;
@@ -621,7 +621,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.Bids");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.scalperRenderer.BidBackgroundColor = c.FirstColor;
@@ -632,7 +632,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.BestAsk");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.scalperRenderer.BestAskBackgroundColor = c.FirstColor;
@@ -643,7 +643,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.BestBid");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.scalperRenderer.BestBidBackgroundColor = c.FirstColor;
@@ -654,7 +654,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.Spreads");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.scalperRenderer.SpreadBackgroundColor = c.FirstColor;
@@ -665,7 +665,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is PenSettings p)
                 {
                     this.scalperRenderer.HoverPenColor = p.Color;
@@ -677,7 +677,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.Grid");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int icolor)
                 {
                     this.scalperRenderer.GridColor = System.Drawing.Color.FromArgb((int)icolor);
@@ -687,7 +687,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.VolumeAskTextColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     // The background and foreground of this pair are assigned to the FORE and BACK
@@ -700,7 +700,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.VolumeBidTextColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.scalperRenderer.VolumeBidTextColor = c.FirstColor;
@@ -711,7 +711,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.PlusOrderTextColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.scalperRenderer.PlusOrderBackgroundColor = c.FirstColor;
@@ -722,7 +722,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.MinusOrderTextColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.scalperRenderer.MinusOrderBackgroundColor = c.FirstColor;
@@ -733,7 +733,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.MaxVolumeAskBackgroundColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int icolor)
                 {
                     this.scalperRenderer.MaxVolumeAskBackgroundColor = Color.FromArgb((int)icolor);
@@ -743,7 +743,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "panel.scalper.marketDepthChartRender.MaxVolumeBidBackgroundColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int icolor)
                 {
                     this.scalperRenderer.MaxVolumeBidBackgroundColor = Color.FromArgb((int)icolor);
@@ -753,7 +753,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.BuyColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     // Each ColorPair feeds two independent colours, taken from its background and
@@ -766,7 +766,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.SellColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.PositionColor = c.FirstColor;
@@ -777,7 +777,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.ProfitColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.SellOrderColor = c.FirstColor;
@@ -788,7 +788,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.LossColor");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is ColorPair c)
                 {
                     this.TargetColor = c.FirstColor;
@@ -799,7 +799,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.PositionPenStyle");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is PenSettings p)
                 {
                     this.scalperRenderer.PositionLineVisible = p.Checked;
@@ -811,7 +811,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.OrderPenStyle");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is PenSettings p)
                 {
                     this.scalperRenderer.OrderLineVisible = p.Checked;
@@ -833,7 +833,7 @@ namespace Scalper
                 flag2 = PropertyItem.Find(properties, "property.SymbolEnabled" + (index + 1));
                 if (flag2 != null)
                 {
-                    var check = flag2.GetValue();
+                    var check = flag2.Value;
                     if (check is bool)
                     {
                         this.ImpulseIndicators[index].Enabled = (bool)check;
@@ -843,7 +843,7 @@ namespace Scalper
                 flag2 = PropertyItem.Find(properties, "property.Symbol" + (index + 1));
                 if (flag2 != null)
                 {
-                    var check = flag2.GetValue();
+                    var check = flag2.Value;
                     if (check is InstrumentDescription desc)
                     {
                         // The instrument is resolved through the session's instrument cache. Only
@@ -860,7 +860,7 @@ namespace Scalper
                 flag2 = PropertyItem.Find(properties, "property.BarMaxVolume" + (index + 1));
                 if (flag2 != null)
                 {
-                    var check = flag2.GetValue();
+                    var check = flag2.Value;
                     if (check is double)
                     {
                         // Computed before the assignment, so the comparison is against the
@@ -874,7 +874,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.Mode");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int)
                 {
                     foreach (ImpulseIndicator panel in this.ImpulseIndicators)
@@ -888,7 +888,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.TimeInterval, s");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int)
                 {
                     foreach (ImpulseIndicator panel in this.ImpulseIndicators)
@@ -904,7 +904,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.BarHeight, %");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int)
                 {
                     // Bar height does not set isChanged, so changing it alone never triggers a
@@ -930,7 +930,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.BuyBar");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int)
                 {
                     foreach (ImpulseIndicator panel in this.ImpulseIndicators)
@@ -943,7 +943,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.BuyBarOverflow");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int)
                 {
                     foreach (ImpulseIndicator panel in this.ImpulseIndicators)
@@ -956,7 +956,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.SellBar");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int)
                 {
                     foreach (ImpulseIndicator panel in this.ImpulseIndicators)
@@ -969,7 +969,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.SellBarOverflow");
             if (flag2 != null)
             {
-                var check = flag2.GetValue();
+                var check = flag2.Value;
                 if (check is int)
                 {
                     foreach (ImpulseIndicator panel in this.ImpulseIndicators)
@@ -984,7 +984,7 @@ namespace Scalper
                 flag2 = PropertyItem.Find(properties, "property.OverlayVisible" + (index + 1));
                 if (flag2 != null)
                 {
-                    var check = flag2.GetValue();
+                    var check = flag2.Value;
                     if (check is bool)
                     {
                         this.overlayIndicators[index].Visible = (bool)check;
@@ -994,7 +994,7 @@ namespace Scalper
                 flag2 = PropertyItem.Find(properties, "property.OverlaySymbol" + (index + 1));
                 if (flag2 != null)
                 {
-                    var check = flag2.GetValue();
+                    var check = flag2.Value;
                     if (check is InstrumentDescription desc)
                     {
                         var tmp = (InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache();
@@ -1006,7 +1006,7 @@ namespace Scalper
                 flag2 = PropertyItem.Find(properties, "property.OverlayDataType" + (index + 1));
                 if (flag2 != null)
                 {
-                    var tmp = flag2.GetValue();
+                    var tmp = flag2.Value;
                     if (tmp is int || tmp is string)
                     {
                         this.overlayIndicators[index].PriceSource = Convert.ToInt32(tmp);
@@ -1016,7 +1016,7 @@ namespace Scalper
                 flag2 = PropertyItem.Find(properties, "property.OverlayStyle" + (index + 1));
                 if (flag2 != null)
                 {
-                    var tmp = flag2.GetValue();
+                    var tmp = flag2.Value;
 
                     if (tmp is PenSettings style1)
                     {
@@ -1030,7 +1030,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.OverlayShift");
             if (flag2 != null)
             {
-                var tmp = flag2.GetValue();
+                var tmp = flag2.Value;
                 if (tmp is int intVal)
                 {
                     foreach (ScalperOverlayIndicator panel in this.overlayIndicators)
@@ -1043,7 +1043,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.PriceMarkerVisible");
             if (flag2 != null)
             {
-                var tmp = flag2.GetValue();
+                var tmp = flag2.Value;
                 if (tmp is bool boolval)
                 {
                     foreach (ScalperOverlayIndicator panel in this.overlayIndicators)
@@ -1056,7 +1056,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.RightMarginPercent");
             if (flag2 != null)
             {
-                var tmp = flag2.GetValue();
+                var tmp = flag2.Value;
                 if (tmp is int intval)
                 {
                     foreach (ScalperOverlayIndicator panel in this.overlayIndicators)
@@ -1070,7 +1070,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "symbol");
             if (flag2 != null)
             {
-                symbol = InstrumentFormatter.Parse(flag2.GetValue().ToString());
+                symbol = InstrumentFormatter.Parse(flag2.Value.ToString());
             }
 
             flag2 = PropertyItem.Find(properties, "MARKET_DEPTH_CHART_WIDTH");
@@ -1078,13 +1078,13 @@ namespace Scalper
             {
                 // This is a direct unboxing cast. The value must be a boxed int, or the cast
                 // throws.
-                this.marketDepthChartWidth = (int)flag2.GetValue();
+                this.marketDepthChartWidth = (int)flag2.Value;
             }
 
             flag2 = PropertyItem.Find(properties, "account");
             if (flag2 != null)
             {
-                this.acc = flag2.GetValue().ToString();
+                this.acc = flag2.Value.ToString();
             }
 
             // These run last, so colours, layout and drawing reflect every value applied above.

@@ -604,8 +604,8 @@ namespace Scalper
 				renderer.callBack(properties);
 			// Устанавливаем цвет фона
 			PropertyItem sp = PropertyItem.Find(properties, "property.Scalper.Control.BackColor");
-			if (sp != null && (sp.GetValue() is int))
-				ScalperBackColor = Color.FromArgb((int)sp.GetValue());
+			if (sp != null && (sp.Value is int))
+				ScalperBackColor = Color.FromArgb((int)sp.Value);
 			LayoutRenderers();
 			MarkDirty();
 			IsNeedCalculateInterestLevel = true;

@@ -50,7 +50,7 @@ namespace Scalper2
         {
             get
             {
-                bool b = !Utils.__n67a09f0df0ea8cd2a7085223();
+                bool b = !Utils.IsDemoMode;
                 // Trading is enabled only if the flag is set, the Utils check passes, any given
                 // account is allowed FUNCTION_TRADING, and the instrument is not a NAMB.
                 if (amho != null)

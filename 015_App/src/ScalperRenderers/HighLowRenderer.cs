@@ -144,9 +144,9 @@ namespace ScalperRenderers
 			base.callBack(properties);
 			PropertyItem property = PropertyItem.Find(properties, "property.Scalper.ScalperHighLowRenderer.Visible");
 			// Only a bool value changes visibility; anything else leaves it as it was.
-			if (property != null && property.GetValue() is bool)
+			if (property != null && property.Value is bool)
 			{
-				this.Visible = (bool)property.GetValue();
+				this.Visible = (bool)property.Value;
 			}
 		}
 	}

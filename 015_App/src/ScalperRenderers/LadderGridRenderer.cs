@@ -88,18 +88,18 @@ namespace ScalperRenderers
 			if (p != null)
 			{
 				// Values of another type are ignored and the current colour kept.
-				if (p.GetValue () is int)
+				if (p.Value is int)
 				{
-					GridColor = global::System.Drawing.Color.FromArgb ((int)p.GetValue ());;
+					GridColor = global::System.Drawing.Color.FromArgb ((int)p.Value);;
 				}
 			}
 			
 			p = PropertyItem.Find (properties, "property.Scalper.LadderViewGridRenderer.GridType");
 			if (p != null)
 			{
-				if (p.GetValue () is int)
+				if (p.Value is int)
 				{
-					gridType = (GridDrawType)p.GetValue ();;
+					gridType = (GridDrawType)p.Value;;
 				}
 			}
 		}

@@ -320,14 +320,14 @@ namespace ScalperRenderers
 		{
 			base.callBack(properties);
 			PropertyItem item = PropertyItem.Find(properties, "property.Scalper.ScalperPriceRenderer.BestAskColor");
-			ColorPair pair = item?.GetValue() as ColorPair;
+			ColorPair pair = item?.Value as ColorPair;
 			if (pair != null)
 			{
 				BestAskFontColor = pair.FirstColor;
 				BestAskCellColor = pair.SecondColor;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.BestBidColor");
-			pair = item?.GetValue() as ColorPair;
+			pair = item?.Value as ColorPair;
 			if (pair != null)
 			{
 				BestBidFontColor = pair.FirstColor;
@@ -336,29 +336,29 @@ namespace ScalperRenderers
 			// High/low visibility is read from a key under the high-low renderer, so it follows
 			// that column's visibility option.
 			item = PropertyItem.Find(properties, "property.Scalper.ScalperHighLowRenderer.Visible");
-			if (item?.GetValue() is bool)
+			if (item?.Value is bool)
 			{
-				showHighLow = (bool)item.GetValue();
+				showHighLow = (bool)item.Value;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.SettlementVisible");
-			if (item?.GetValue() is bool)
+			if (item?.Value is bool)
 			{
-				showSettlement = (bool)item.GetValue();
+				showSettlement = (bool)item.Value;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.PreviousSettlementVisible");
-			if (item?.GetValue() is bool)
+			if (item?.Value is bool)
 			{
-				showPrevSettlement = (bool)item.GetValue();
+				showPrevSettlement = (bool)item.Value;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.SettlementPriceColor");
-			pair = item?.GetValue() as ColorPair;
+			pair = item?.Value as ColorPair;
 			if (pair != null)
 			{
 				SettlementFontColor = pair.FirstColor;
 				SettlementCellColor = pair.SecondColor;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.PrevSettlementPriceColor");
-			pair = item?.GetValue() as ColorPair;
+			pair = item?.Value as ColorPair;
 			if (pair != null)
 			{
 				PrevSettlementFontColor = pair.FirstColor;

@@ -259,42 +259,42 @@ namespace ScalperRenderers
 		{
 			base.callBack(properties);
 			PropertyItem item = PropertyItem.Find(properties, "property.Scalper.ScalperSizeRenderer.FullCellsBars");
-			if (item?.GetValue() is bool)
+			if (item?.Value is bool)
 			{
-				fillMode = (((bool)item.GetValue()) ? CellFillMode.FullCells : CellFillMode.Bars);
+				fillMode = (((bool)item.Value) ? CellFillMode.FullCells : CellFillMode.Bars);
 			}
 			item = PropertyItem.Find(properties, "property.Scalper.ScalperSizeRenderer.Antagonistic");
-			if (item?.GetValue() is bool)
+			if (item?.Value is bool)
 			{
-				antagonistic = (bool)item.GetValue();
+				antagonistic = (bool)item.Value;
 			}
 			// This key is not among the items in Properties, so the bar colour changes here only
 			// if another source supplies it.
 			item = PropertyItem.Find(properties, "property.Scalper.ScalperSizeRenderer.SizeBarColor");
-			if (item?.GetValue() is int)
+			if (item?.Value is int)
 			{
-				SizeBarColor = Color.FromArgb((int)item.GetValue());
+				SizeBarColor = Color.FromArgb((int)item.Value);
 			}
 			item = PropertyItem.Find(properties, "property.Scalper.ScalperSizeRenderer.SizeBarType");
-			if (item?.GetValue() is int)
+			if (item?.Value is int)
 			{
-				sizeBarType = (SizeBarType)(int)item.GetValue();
+				sizeBarType = (SizeBarType)(int)item.Value;
 			}
 			item = PropertyItem.Find(properties, "property.Scalper.ScalperSizeRenderer.CustomMaxVolumeSize");
 			if (item != null)
 			{
 				// Unlike the other items, this value is cast without a type check, so it must hold
 				// an int.
-				customMaxVolume = (int)item.GetValue();
+				customMaxVolume = (int)item.Value;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperSizeRenderer.AskSizeBarsFontColor");
-			ColorPair pair = item?.GetValue() as ColorPair;
+			ColorPair pair = item?.Value as ColorPair;
 			if (pair != null)
 			{
 				AskFontColor = pair.FirstColor;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperSizeRenderer.BidSizeBarsFontColor");
-			pair = item?.GetValue() as ColorPair;
+			pair = item?.Value as ColorPair;
 			if (pair != null)
 			{
 				BidFontColor = pair.FirstColor;

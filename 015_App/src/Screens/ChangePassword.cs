@@ -73,7 +73,7 @@ namespace Screens
 			PropertyItem passwordItem = PropertyItem.Find(pTable, "password");
 			if (passwordItem != null)
 			{
-				passwordOnPropFile = (string)passwordItem.GetValue();
+				passwordOnPropFile = (string)passwordItem.Value;
 			}
 			if (tbxOldpw.Text != passwordOnPropFile)
 			{

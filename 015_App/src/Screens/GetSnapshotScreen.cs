@@ -709,19 +709,19 @@ namespace Screens
             }
             else
             {
-                this.lblLastPrice.Text = (this.FormatPrice(msg.LastPrice()));
-                this.lblBidPrice.Text = (this.FormatPrice(msg.BidPrice()));
-                this.lblAskPrice.Text = (this.FormatPrice(msg.AskPrice()));
-                this.lblLastSize.Text = (this.FormatSize(msg.LastSize()));
-                this.lblBidSize.Text = (this.FormatSize(msg.BidSize()));
-                this.lblAskSize.Text = (this.FormatSize(msg.AskSize()));
+                this.lblLastPrice.Text = (this.FormatPrice(msg.Last));
+                this.lblBidPrice.Text = (this.FormatPrice(msg.Bid));
+                this.lblAskPrice.Text = (this.FormatPrice(msg.Ask));
+                this.lblLastSize.Text = (this.FormatSize(msg.LastQty));
+                this.lblBidSize.Text = (this.FormatSize(msg.BidQty));
+                this.lblAskSize.Text = (this.FormatSize(msg.AskQty));
                 // The subtraction is done in decimal to avoid binary rounding in the shown
                 // difference. For example, 1808.71 - 1804.67 gives exactly 4.04. A NaN price would
                 // throw when cast to decimal, which is why both prices are checked first.
-                double num = !double.IsNaN(msg.LastPrice()) && !double.IsNaN(msg.ClosePrice()) ? (double)((decimal)msg.LastPrice() - (decimal)msg.ClosePrice()) : double.NaN;
+                double num = !double.IsNaN(msg.Last) && !double.IsNaN(msg.Close) ? (double)((decimal)msg.Last - (decimal)msg.Close) : double.NaN;
                 // A close of 0 would divide by zero, so it gives NaN, which is shown as N/A. For
                 // example, 4.04 / 1804.67 * 100 is about 0.22.
-                double num1 = !double.IsNaN(num) && !double.IsNaN(msg.ClosePrice()) && msg.ClosePrice() != 0 ? (double)((decimal)num / (decimal)msg.ClosePrice() * new decimal(100)) : double.NaN;
+                double num1 = !double.IsNaN(num) && !double.IsNaN(msg.Close) && msg.Close != 0 ? (double)((decimal)num / (decimal)msg.Close * new decimal(100)) : double.NaN;
                 if (double.IsNaN(num) || num == 0)
                 {
                     this.lblChangeValue.CustomForeColor = this.neutralColor;
@@ -748,12 +748,12 @@ namespace Screens
                 }
                 this.lblChangeValue.Text = (this.FormatPrice(num));
                 this.lblChangePercentValue.Text = (!double.IsNaN(num1) ? num1.ToString("F2") : this.notAvailableText);
-                this.lblTodayHighValue.Text = (this.FormatPrice(msg.HighPrice()));
-                this.lblTodayLowValue.Text = (this.FormatPrice(msg.LowPrice()));
-                this.lblTodayVolumeValue.Text = (this.FormatVolume(msg.Volume()));
+                this.lblTodayHighValue.Text = (this.FormatPrice(msg.High));
+                this.lblTodayLowValue.Text = (this.FormatPrice(msg.Low));
+                this.lblTodayVolumeValue.Text = (this.FormatVolume(msg.TotalVolume));
                 // The quote time is drawn in the caption by OnPaintBackground, so Invalidate is
                 // needed to repaint it.
-                this.snapshotTime = msg.QuoteTime();
+                this.snapshotTime = msg.Time;
                 base.Invalidate();
             }
         }

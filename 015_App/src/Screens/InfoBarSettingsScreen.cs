@@ -527,7 +527,7 @@ namespace Screens
             if (currentInfoBarDataType != null)
             {
                 InfoBarDataType infoBarDataType;
-                object valueInfoBarDataType = currentInfoBarDataType.GetValue();
+                object valueInfoBarDataType = currentInfoBarDataType.Value;
                 if (valueInfoBarDataType is InfoBarDataType)
                 {
                     infoBarDataType = (InfoBarDataType)valueInfoBarDataType;
@@ -670,12 +670,12 @@ namespace Screens
                     {
                         // Every type-4 property that is true counts as a selected column. Its
                         // Index is the column number set in GetProperties.
-                        if (property.TypeCode == 4 && (bool)property.GetValue())
+                        if (property.TypeCode == 4 && (bool)property.Value)
                             columns.Add(property.PropertyOrder);
                     }
 
                     PropertyItem symbolsProperty = PropertyItem.Find(properties, "Symbols");
-                    if (symbolsProperty != null && symbolsProperty.GetValue() is List<InstrumentDescription> currentInstrumentDescriptions)
+                    if (symbolsProperty != null && symbolsProperty.Value is List<InstrumentDescription> currentInstrumentDescriptions)
                         symbolTitleList.AddRange(currentInstrumentDescriptions);
 
 
@@ -695,7 +695,7 @@ namespace Screens
 
                         foreach (PropertyItem property in properties)
                         {
-                            if (property.TypeCode == 4 && (bool)property.GetValue())
+                            if (property.TypeCode == 4 && (bool)property.Value)
                                 accountsItem.AddItem(new InfoBarValue(-1, property.Name));
                         }
 
@@ -706,7 +706,7 @@ namespace Screens
                             PropertyItem accountProperty = PropertyItem.Find(properties, "Account");
                             if (accountProperty != null)
                             {
-                                if (accountProperty.GetValue() is AccountListValue accountsConfig)
+                                if (accountProperty.Value is AccountListValue accountsConfig)
                                 {
                                     accountsItem.SetAccounts(accountsConfig.Accounts.Select(a => a.AccountLogin).ToList());
                                     accountsItem.SetAggregate(accountsConfig.Aggregate);

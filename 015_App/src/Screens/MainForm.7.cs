@@ -246,10 +246,10 @@ namespace Screens {
 
         private async Task LoadStaticPropertiesAsync(System.Collections.ArrayList properties) {
             PropertyItem colorScheme = PropertyItem.Find(properties, "property.colorScheme");
-            if (colorScheme == null || colorScheme.GetValue() == null) {
+            if (colorScheme == null || colorScheme.Value == null) {
                 return;
             }
-            com.TalnoNor.Trading.ThemeCode theme = (com.TalnoNor.Trading.ThemeCode)Convert.ToInt32(colorScheme.GetValue());
+            com.TalnoNor.Trading.ThemeCode theme = (com.TalnoNor.Trading.ThemeCode)Convert.ToInt32(colorScheme.Value);
             // A saved scheme equal to the current theme does nothing, which avoids a needless
             // layout save.
             if (theme == Core2.AppContext2.Instance.GetTheme()) {

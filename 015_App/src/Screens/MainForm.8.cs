@@ -63,17 +63,17 @@ namespace Screens
 						PropertyItem g = PropertyItem.Find(properties, "property.errorSendingDelay");
 						if (g != null)
 						{
-							ConsoleForm.errorSendingMaxDelay = (int)g.GetValue();
+							ConsoleForm.errorSendingMaxDelay = (int)g.Value;
 						}
 						PropertyItem h = PropertyItem.Find(properties, "LoggingMode");
 						if (h != null)
 						{
-							Utils.isLoggingMode = (bool)h.GetValue();
+							Utils.isLoggingMode = (bool)h.Value;
 						}
 						h = PropertyItem.Find(properties, "LogMessageFilter");
 						if (h != null)
 						{
-							string text = (string)h.GetValue();
+							string text = (string)h.Value;
 							if (!string.IsNullOrEmpty(text))
 							{
 								// The filter is a comma list of MessageType numbers, for example
@@ -104,40 +104,40 @@ namespace Screens
 					{
 						// Each threshold setting carries both an on/off flag and a limit, and a
 						// present key always sets both together.
-						Utils.warnIfTodayVolumeExeed = ((RoundingSetting)i.GetValue()).IsChecked;
-						Utils.todayVolumeExceed = ((RoundingSetting)i.GetValue()).Amount;
+						Utils.warnIfTodayVolumeExeed = ((RoundingSetting)i.Value).IsChecked;
+						Utils.todayVolumeExceed = ((RoundingSetting)i.Value).Amount;
 					}
 					i = PropertyItem.Find(properties, "general.WarnIfOrderQtyExceed");
 					if (i != null)
 					{
-						Utils.warnIfOrderQtyExceed = ((RoundingSetting)i.GetValue()).IsChecked;
-						Utils.orderQtyExceed = ((RoundingSetting)i.GetValue()).Amount;
+						Utils.warnIfOrderQtyExceed = ((RoundingSetting)i.Value).IsChecked;
+						Utils.orderQtyExceed = ((RoundingSetting)i.Value).Amount;
 					}
 					i = PropertyItem.Find(properties, "general.WarnIfOrderCapitalExceed");
 					if (i != null)
 					{
-						Utils.warnIfOrderCapitalExceed = ((RoundingSetting)i.GetValue()).IsChecked;
-						Utils.orderCapitalExceed = ((RoundingSetting)i.GetValue()).Amount;
+						Utils.warnIfOrderCapitalExceed = ((RoundingSetting)i.Value).IsChecked;
+						Utils.orderCapitalExceed = ((RoundingSetting)i.Value).Amount;
 					}
 					i = PropertyItem.Find(properties, "general.WarnIfTodayGrossLess");
 					if (i != null)
 					{
-						Utils.warnIfTodayGrossLess = ((RoundingSetting)i.GetValue()).IsChecked;
-						Utils.todayGrossLess = ((RoundingSetting)i.GetValue()).Amount;
+						Utils.warnIfTodayGrossLess = ((RoundingSetting)i.Value).IsChecked;
+						Utils.todayGrossLess = ((RoundingSetting)i.Value).Amount;
 					}
 					i = PropertyItem.Find(properties, "general.WarnIfAvailibleFundsLess");
 					if (i != null)
 					{
-						Utils.warnIfAvailibleFundsLess = ((RoundingSetting)i.GetValue()).IsChecked;
-						Utils.availibleFundsLess = ((RoundingSetting)i.GetValue()).Amount;
+						Utils.warnIfAvailibleFundsLess = ((RoundingSetting)i.Value).IsChecked;
+						Utils.availibleFundsLess = ((RoundingSetting)i.Value).Amount;
 					}
 					i = PropertyItem.Find(properties, "property.general.WarnIfManualPriceDifferFromMarketPrice");
 					if (i != null)
 					{
-						Utils.warnIfManualPriceDifferFromMarketPrice = ((RoundingSetting)i.GetValue()).IsChecked;
+						Utils.warnIfManualPriceDifferFromMarketPrice = ((RoundingSetting)i.Value).IsChecked;
 						// The limit is widened to double because permissibleManualPriceDeviation
 						// is a double.
-						Utils.permissibleManualPriceDeviation = (double)((RoundingSetting)i.GetValue()).Amount;
+						Utils.permissibleManualPriceDeviation = (double)((RoundingSetting)i.Value).Amount;
 					}
 					OrderTicketSettings.Load(properties);
 					Utils.overnightMargin_Notification = (bool)PropertyItem.GetValue(properties, "general.OvernightMarginNotificationMessage", Utils.overnightMargin_Notification);
@@ -145,14 +145,14 @@ namespace Screens
 					Utils.isShowConfirms = (bool)PropertyItem.GetValue(properties, "property.general.showConfirms", Utils.isShowConfirms);
 					session.GetSession().SetLotsVisible((bool)PropertyItem.GetValue(properties, "property.general.showLotsFX", session.GetSession().IsEnabled));
 					i = PropertyItem.Find(properties, "property.general.defaultSymbol");
-					if (i != null && i.GetValue() is InstrumentDescription)
+					if (i != null && i.Value is InstrumentDescription)
 					{
-						InstrumentDescription.DefaultInstrumentDescription = (InstrumentDescription)i.GetValue();
+						InstrumentDescription.DefaultInstrumentDescription = (InstrumentDescription)i.Value;
 					}
 					i = PropertyItem.Find(properties, "panel.OrderEntry.PositionSizeCalculator.Info");
 					if (i != null)
 					{
-						object value = i.GetValue();
+						object value = i.Value;
 						if (value is bool)
 						{
 							PositionSizeCalculator.positionSizeInfoShown = (bool)value;
@@ -174,7 +174,7 @@ namespace Screens
 					session.GetSession().ChangeTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", session.GetSession().TimeZoneId));
 					ScriptConsoleVersionForm.lastPath = (string)PropertyItem.GetValue(properties, "ScriptConsoleVersion.lastPath");
 					i = PropertyItem.Find(properties, "property.general.favoriteSymbols");
-					session.GetSession().SetFavoriteSymbols((i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.GetSession().Favorites);
+					session.GetSession().SetFavoriteSymbols((i?.Value != null) ? FavoritesList.Deserialize(i.Value.ToString()) : session.GetSession().Favorites);
 					session.GetSession().SetFavoriteUsers((string)PropertyItem.GetValue(properties, "property.general.favoriteUsers", session.GetSession().GetFavoriteUsers()));
 					session.GetSession().SetFavoriteScripts((string)PropertyItem.GetValue(properties, "property.general.favoriteScripts", session.GetSession().GetFavoriteScripts()));
 					Utils.OERiskDefaultValues = (string)PropertyItem.GetValue(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
@@ -184,7 +184,7 @@ namespace Screens
 					i = PropertyItem.Find(properties, "SLTPMappingMigrated");
 					if (i != null)
 					{
-						object value2 = i.GetValue();
+						object value2 = i.Value;
 						if (value2 is bool)
 						{
 							bool sLTPMappingMigrated = (bool)value2;
@@ -285,22 +285,22 @@ namespace Screens
 					// is called only when the saved language differs from the current one.
 					bool canChangeLanguage = !isWOS || (isWOS && !Utils.isWOSOnline());
 					i = PropertyItem.Find(properties, "Language");
-					if (canChangeLanguage && i != null && i.GetValue() != null && Localizer.CurrentLanguage != i.GetValue().ToString())
+					if (canChangeLanguage && i != null && i.Value != null && Localizer.CurrentLanguage != i.Value.ToString())
 					{
-						ApplyLanguage(i.GetValue().ToString());
+						ApplyLanguage(i.Value.ToString());
 					}
 					i = PropertyItem.Find(properties, "property.general.favoriteInstruments");
-					session.GetSession().Favorites = (i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.GetSession().Favorites; // (the client settings' favourites list)
+					session.GetSession().Favorites = (i?.Value != null) ? FavoritesList.Deserialize(i.Value.ToString()) : session.GetSession().Favorites; // (the client settings' favourites list)
 					i = PropertyItem.Find(properties, "ribbon.enviroment.showToolbar");
-					if (i != null && i.GetValue() is bool)
+					if (i != null && i.Value is bool)
 					{
 						// Any saved boolean hides the main toolbar, whatever its value.
 						ToolbarVisible = false;
 					}
 					i = PropertyItem.Find(properties, "ribbon.enviroment.showInfoToolbar");
-					if (i != null && i.GetValue() is bool)
+					if (i != null && i.Value is bool)
 					{
-						AdminPanelVisible = (bool)i.GetValue();
+						AdminPanelVisible = (bool)i.Value;
 					}
 					ControlLayout.SessionInactivityMonitor.ApplyInactivityProperties(properties);
 					// The lock is toggled through the action dispatcher, not set directly, and
@@ -312,18 +312,18 @@ namespace Screens
 					}
 					_ = (string)PropertyItem.GetValue(properties, "style");
 					i = PropertyItem.Find(properties, "AccountLinkingEnabled");
-					if (i != null && (bool)i.GetValue())
+					if (i != null && (bool)i.Value)
 					{
 						AccountDetailsPanel.IsAccountLinking = true;
 					}
 					i = PropertyItem.Find(properties, "AutoAllocateAccountsMode");
 					if (i != null)
 					{
-						kgoB.MultiAccount.SetAutoAllocateMode((kgoB.AccountsAutoAllocationMode)i.GetValue());
+						kgoB.MultiAccount.SetAutoAllocateMode((kgoB.AccountsAutoAllocationMode)i.Value);
 					}
 					i = PropertyItem.Find(properties, "_defaultInstrumentDescriptions");
 					object value4;
-					if ((value4 = i?.GetValue()) is InstrumentDescription)
+					if ((value4 = i?.Value) is InstrumentDescription)
 					{
 						InstrumentDescription instrumentDescription = (InstrumentDescription)value4;
 						ChartDefaults.DefaultInstrument = instrumentDescription;
@@ -337,7 +337,7 @@ namespace Screens
 					}
 					i = PropertyItem.Find(properties, "_defaultTimeFrame");
 					object obj;
-					if ((obj = i?.GetValue()) != null && obj is Parties.TimeFrame)
+					if ((obj = i?.Value) != null && obj is Parties.TimeFrame)
 					{
 						Parties.TimeFrame timeframe = (Parties.TimeFrame)obj;
 						ChartDefaults.DefaultTimeFrame = timeframe;
@@ -468,7 +468,7 @@ namespace Screens
 				{
 					if (item.TypeCode == 29) // (the item's type code, the kind its constructor is given)
 					{
-						Utils.customProperties.Add(new NamedValue(item.Name, item.GetValue()?.ToString() ?? ""));
+						Utils.customProperties.Add(new NamedValue(item.Name, item.Value?.ToString() ?? ""));
 					}
 				}
 				try
@@ -484,12 +484,12 @@ namespace Screens
 					{
 						// The setting is stored as a percentage and becomes a fraction, for
 						// example 35 becomes 0.35f.
-						Utils.backSymblsOpacity = Convert.ToInt32(properties2.GetValue()) / 100f;
+						Utils.backSymblsOpacity = Convert.ToInt32(properties2.Value) / 100f;
 					}
 					properties2 = PropertyItem.Find(properties, "chartMouseWheelAction");
 					if (properties2 != null)
 					{
-						Utils.chartMouseWheelAction = (MouseWheelAction)Convert.ToInt32(properties2.GetValue());
+						Utils.chartMouseWheelAction = (MouseWheelAction)Convert.ToInt32(properties2.Value);
 					}
 				}
 				catch
@@ -536,7 +536,7 @@ namespace Screens
 			PropertyItem properties3 = PropertyItem.Find(properties, "toolStrip.Parent.Dock");
 			if (properties3 != null && toolStrip != null && toolStrip.Parent != null)
 			{
-				if (properties3.GetValue().ToString() == "Right" && toolStripContainer.RightToolStripPanel != null)
+				if (properties3.Value.ToString() == "Right" && toolStripContainer.RightToolStripPanel != null)
 				{
 					if (toolStrip.Parent != toolStripContainer.RightToolStripPanel)
 					{
@@ -544,7 +544,7 @@ namespace Screens
 						toolStripContainer.RightToolStripPanel.Controls.Add(toolStrip);
 					}
 				}
-				else if (properties3.GetValue().ToString() == "Left" && toolStripContainer.LeftToolStripPanel != null)
+				else if (properties3.Value.ToString() == "Left" && toolStripContainer.LeftToolStripPanel != null)
 				{
 					if (toolStrip.Parent != toolStripContainer.LeftToolStripPanel)
 					{
@@ -552,7 +552,7 @@ namespace Screens
 						toolStripContainer.LeftToolStripPanel.Controls.Add(toolStrip);
 					}
 				}
-				else if (properties3.GetValue().ToString() == "Bottom" && toolStripContainer.BottomToolStripPanel != null && toolStrip.Parent != toolStripContainer.BottomToolStripPanel)
+				else if (properties3.Value.ToString() == "Bottom" && toolStripContainer.BottomToolStripPanel != null && toolStrip.Parent != toolStripContainer.BottomToolStripPanel)
 				{
 					toolStrip.Parent.Controls.Remove(toolStrip);
 					toolStripContainer.BottomToolStripPanel.Controls.Add(toolStrip);
@@ -564,7 +564,7 @@ namespace Screens
 			{
 				// The saved value is a DockStyle stored as an int. Anything other than Top puts
 				// the strip in the bottom panel.
-				DockStyle dockStyle = (DockStyle)(int)properties4.GetValue();
+				DockStyle dockStyle = (DockStyle)(int)properties4.Value;
 				if (infoBar.Parent.Dock != dockStyle)
 				{
 					infoBar.Parent.Controls.Remove(infoBar);
@@ -588,25 +588,25 @@ namespace Screens
 				}
 			}
 			properties3 = PropertyItem.Find(properties, "ColorDialog_UserColors");
-			if (properties3 != null && properties3.GetValue() is string)
+			if (properties3 != null && properties3.Value is string)
 			{
 				try
 				{
-					ColorDialogSettings.Instance().LoadUserColors(properties3.GetValue().ToString());
+					ColorDialogSettings.Instance().LoadUserColors(properties3.Value.ToString());
 				}
 				catch
 				{
 				}
 			}
 			properties3 = PropertyItem.Find(properties, "SelectedTimeZones");
-			if (properties3 != null && properties3.GetValue() is string)
+			if (properties3 != null && properties3.Value is string)
 			{
 				try
 				{
 					Core2.AppContext.Instance.GetSession().TimeZoneIds.Clear();
 					// The selection is replaced only when the key holds a string, with entries
 					// separated by ';'. For example, "UTC;;Tokyo" gives two ids.
-					string[] array2 = properties3.GetValue().ToString().Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+					string[] array2 = properties3.Value.ToString().Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 					foreach (string item2 in array2)
 					{
 						Core2.AppContext.Instance.GetSession().TimeZoneIds.Add(item2);
@@ -620,12 +620,12 @@ namespace Screens
 			PropertyItem obj2 = PropertyItem.Find(properties, "instruments_defaults");
 			if (obj2 != null)
 			{
-				Core2.AppContext.Instance.GetSession().AlertSettings.Load(obj2.GetValue() as string, migrateTriggers);
+				Core2.AppContext.Instance.GetSession().AlertSettings.Load(obj2.Value as string, migrateTriggers);
 			}
 			obj2 = PropertyItem.Find(properties, "rss_sources");
 			if (obj2 != null)
 			{
-				Core2.AppContext.Instance.GetSession().RssSources().Load(obj2.GetValue() as string);
+				Core2.AppContext.Instance.GetSession().RssSources().Load(obj2.Value as string);
 			}
 			if (!Utils.isWebTerminal)
 			{
@@ -636,28 +636,28 @@ namespace Screens
 			{
 				// These are unboxed straight to int, and any other stored type throws out of this
 				// method, since this part has no try.
-				RssManagement.RssUpdater.updateInterval = (int)obj2.GetValue();
+				RssManagement.RssUpdater.updateInterval = (int)obj2.Value;
 			}
 			obj2 = PropertyItem.Find(properties, "PingTimeOut");
 			if (obj2 != null)
 			{
-				Connections.PingMonitor.PingInterval = (int)obj2.GetValue();
+				Connections.PingMonitor.PingInterval = (int)obj2.Value;
 			}
 			obj2 = PropertyItem.Find(properties, "PingPeriod");
 			if (obj2 != null)
 			{
-				Connections.PingMonitor.PingPeriod = (int)obj2.GetValue();
+				Connections.PingMonitor.PingPeriod = (int)obj2.Value;
 			}
 			obj2 = PropertyItem.Find(properties, "ShowLanguageSelectorOnLoginScreenProgramIni");
 			if (obj2 != null)
 			{
-				Utils.showLanguageSelectorOnLogin = (bool)obj2.GetValue();
+				Utils.showLanguageSelectorOnLogin = (bool)obj2.Value;
 			}
 			Utils.hideTradingIdeasPopup = (bool)PropertyItem.GetValue(properties, "hideTradingIdeasPopup", Utils.hideTradingIdeasPopup);
 			obj2 = PropertyItem.Find(properties, "AppInstallId");
 			if (obj2 != null)
 			{
-				SettingsSnapshot.SetAppInstallId((string)obj2.GetValue());
+				SettingsSnapshot.SetAppInstallId((string)obj2.Value);
 			}
 			if (!Utils.isWebTerminal)
 			{

@@ -170,7 +170,7 @@ namespace TableAlerts {
 			base.callBack(v);
 			PropertyItem g = PropertyItem.Find(v,"orderID");
 			if (g != null) {
-                this.orderIds = g.GetValue().ToString();
+                this.orderIds = g.Value.ToString();
 			}
 		}
 	}

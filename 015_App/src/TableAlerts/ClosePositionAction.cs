@@ -205,7 +205,7 @@ namespace TableAlerts {
 			PropertyItem g = PropertyItem.Find(v,"positionID");
 			if (g != null) {
 			   // A null editor value keeps the previous IDs and does not clear them.
-			   if(g.GetValue() != null) positionIds = g.GetValue().ToString();
+			   if(g.Value != null) positionIds = g.Value.ToString();
 			}
 		}
 	}

@@ -95,7 +95,7 @@ namespace TableItems
 		{
 			if (property == null || editor == null)
 				return;
-			object value = property.GetValue();
+			object value = property.Value;
 			if (editor is CheckBox check)
 			{
 				check.Checked = value is bool b && b;
@@ -120,7 +120,7 @@ namespace TableItems
 
 		private static Control CreateEditor(PropertyItem property, bool readOnly, Action rebuild, Action<PropertyItem> onChanged)
 		{
-			object value = property.GetValue();
+			object value = property.Value;
 			Action changed = () =>
 			{
 				onChanged?.Invoke(property);

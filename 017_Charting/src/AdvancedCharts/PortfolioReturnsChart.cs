@@ -624,7 +624,7 @@ namespace AdvancedCharts
 			PropertyItem propertyItem = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.FitMinMax");
 			if (propertyItem != null)
 			{
-				object value = propertyItem.GetValue();
+				object value = propertyItem.Value;
 				if (value is bool)
 				{
 					bool useInAutoscale = (bool)value;
@@ -634,7 +634,7 @@ namespace AdvancedCharts
 			propertyItem = PropertyItem.Find(v, "zoomValue");
 			if (propertyItem != null)
 			{
-				object value2 = propertyItem.GetValue();
+				object value2 = propertyItem.Value;
 				if (value2 is int)
 				{
 					int zoomLevel = (int)value2;

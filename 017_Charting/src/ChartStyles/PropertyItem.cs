@@ -86,7 +86,7 @@ namespace ChartStyles
         public static object PropVal(ArrayList properties, string name, object defaultValue)
         {
             PropertyItem item = Find(properties, name);
-            return item != null ? item.GetValue() : defaultValue;
+            return item != null ? item.Value : defaultValue;
         }
         public static object __nc7521206daa5857b3335b446(ArrayList properties, string name, object defaultValue = null) { return GetValue(properties, name, defaultValue); }
 
@@ -108,13 +108,10 @@ namespace ChartStyles
 
         #region The setting's value, name and texts
 
-        public object GetValue() { return Value; }
-        public object getPropValue() { return Value; }
         public void SetValue(object value) { Value = value; }
         /// <summary>An offset setting's value (a Resources.NumericValue: ticks shown in the offset mode's unit).</summary>
         public void SetNumericValue(Resources.NumericValue value) { Value = value; }
 
-        public string GetKey() { return Name; }
         /// <summary>Read: the setting's name; set: the separator (sub-group title) it is shown under.</summary>
         public string GroupName { get { return Name; } set { ParentGroup = value; } }
         public void SetName(string name) { Name = name; }

@@ -711,18 +711,18 @@ namespace ChartTools
             ToolProperty property = (ToolProperty)ToolProperty.Find(properties, "IdNumber");
             if (property != null)
             {
-                IdNumber = (int)property.GetValue();
+                IdNumber = (int)property.Value;
             }
 
             property = (ToolProperty)ToolProperty.Find(properties, "chartID");
             if (property != null)
             {
-                if (property.GetValue() != null)
+                if (property.Value != null)
                 {
                     long chartId;
                     // A value that cannot be parsed as a long clears the binding instead of
                     // keeping the old chart.
-                    if (long.TryParse(property.GetValue().ToString(), out chartId))
+                    if (long.TryParse(property.Value.ToString(), out chartId))
                     {
                         this.ChartId = chartId;
                     }
@@ -741,13 +741,13 @@ namespace ChartTools
             property = (ToolProperty)ToolProperty.Find(properties, "AllowSynchronize");
             if (property != null)
             {
-                this.allowSynchronize = (bool)property.GetValue();
+                this.allowSynchronize = (bool)property.Value;
             }
 
             property = (ToolProperty)ToolProperty.Find(properties, "ChartObjectTFList");
-            if (property != null && property.GetValue() is TimeframeList)
+            if (property != null && property.Value is TimeframeList)
             {
-                visibilityList = (TimeframeList)property.GetValue();
+                visibilityList = (TimeframeList)property.Value;
             }
 
             //The type of drawing
@@ -756,23 +756,23 @@ namespace ChartTools
             {
                 // The saved integer is cast straight to the enum, with no check that the value is
                 // defined.
-                toolType = (DataCacheToolToolType)property.GetValue();
+                toolType = (DataCacheToolToolType)property.Value;
             }
 
             //Background color filled
             property = (ToolProperty)ToolProperty.Find(properties, "IsBackground");
             if (property != null)
             {
-                isBackgroundFilled = (bool)property.GetValue();
+                isBackgroundFilled = (bool)property.Value;
             }
 
             //Drawings Color, appearance,
             property = (ToolProperty)ToolProperty.Find(properties, "Line");
             if (property != null)
             {
-                if (property.GetValue() is LineStyle)
+                if (property.Value is LineStyle)
                 {
-                    LineStyle e = property.GetValue() as LineStyle;
+                    LineStyle e = property.Value as LineStyle;
                     this.Color = e.Color;
 
                     // Line style 1 coming from the panel is stored as 3. Every other style id is
@@ -790,55 +790,55 @@ namespace ChartTools
 
             //Menu for synchronizing window.
             property = (ToolProperty)ToolProperty.Find(properties, "property.IsSyncActive");
-            if (property != null && property.GetValue() is bool)
+            if (property != null && property.Value is bool)
             {
-                this.IsSyncActive = (bool)property.GetValue();
+                this.IsSyncActive = (bool)property.Value;
             }
 
             //Menu - Tighten up to.
             property = (ToolProperty)ToolProperty.Find(properties, "property.Stick to");
             if (property != null)
             {
-                StickTo = (int)property.GetValue();
+                StickTo = (int)property.Value;
             }
 
             property = (ToolProperty)ToolProperty.Find(properties, "CreationMode");
             if (property != null)
             {
-                this.creationMode = (CreationMode)((int)property.GetValue());
+                this.creationMode = (CreationMode)((int)property.Value);
             }
 
             property = (ToolProperty)ToolProperty.Find(properties, "State");
             if (property != null)
             {
-                this.state = (DrawingState)((int)property.GetValue());
+                this.state = (DrawingState)((int)property.Value);
             }
 
             property = (ToolProperty)ToolProperty.Find(properties, "AssignedSymbol");
             if (property != null)
             {
-                this.symbol = InstrumentComparer.Deserialize((string)property.GetValue());
+                this.symbol = InstrumentComparer.Deserialize((string)property.Value);
             }
 
             // Allocates a new array of the saved length, so every old point is discarded. Only
             // base points are read back from X<i>/Y<i>. Additional points, and any coordinate
             // whose property is missing or not a double, stay at 0.
             property = (ToolProperty)ToolProperty.Find(properties, "Points.Length");
-            if (property != null && property.GetValue() != null)
+            if (property != null && property.Value != null)
             {
-                this.AllocatePoints((int)property.GetValue());
+                this.AllocatePoints((int)property.Value);
                 for (int i = 0; i < this.points.Length - AdditionalPointsCount; i++)
                 {
                     property = (ToolProperty)ToolProperty.Find(properties, "X" + i.ToString());
-                    if (property != null && property.GetValue() is double)
+                    if (property != null && property.Value is double)
                     {
-                        points[i][0] = (double)property.GetValue();
+                        points[i][0] = (double)property.Value;
                     }
 
                     property = (ToolProperty)ToolProperty.Find(properties, "Y" + i.ToString());
-                    if (property != null && property.GetValue() is double)
+                    if (property != null && property.Value is double)
                     {
-                        points[i][1] = (double)property.GetValue();
+                        points[i][1] = (double)property.Value;
                     }
                 }
             }
@@ -848,13 +848,13 @@ namespace ChartTools
             property = (ToolProperty)ToolProperty.Find(properties, "IsLockLocation");
             if (property != null)
             {
-                this.state = ((bool)property.GetValue() == true ? DrawingState.LockedLocation : DrawingState.UnlockedLocation);
+                this.state = ((bool)property.Value == true ? DrawingState.LockedLocation : DrawingState.UnlockedLocation);
             }
 
             property = (ToolProperty)ToolProperty.Find(properties, "WinNum");
             if (property != null)
             {
-                windowNumber = (int)property.GetValue();
+                windowNumber = (int)property.Value;
             }
 
             OnPropertiesApplied(properties);
@@ -940,13 +940,13 @@ namespace ChartTools
             ToolProperty prop = (ToolProperty)ToolProperty.Find(properties, "property.Left ray");
             if (prop != null)
             {
-                ls = (bool)prop.GetValue();
+                ls = (bool)prop.Value;
             }
 
             prop = (ToolProperty)ToolProperty.Find(properties, "property.Right ray");
             if (prop != null)
             {
-                rs = (bool)prop.GetValue();
+                rs = (bool)prop.Value;
             }
 
             if (ls && rs)

@@ -68,47 +68,47 @@ namespace ChartTools2 {
 			var prop = PropertyItem.Find(properties, "property.chart.WaveB");
 			if (prop != null) {
 				// This cast assumes the editor returns a double. Any other boxed type throws.
-				this.waveB = (double)prop.GetValue();
+				this.waveB = (double)prop.Value;
 			}
 
 			prop = PropertyItem.Find(properties, "property.chart.WaveC");
 			if (prop != null) {
-				this.waveC = (double)prop.GetValue();
+				this.waveC = (double)prop.Value;
 			}
 
 			prop = PropertyItem.Find(properties, "chart.drawing.font");
 			if (prop != null) {
-				font = (System.Drawing.Font)prop.GetValue();
+				font = (System.Drawing.Font)prop.Value;
 			}
 
 			prop = PropertyItem.Find(properties, "LableColors");
-			if (prop != null && prop.GetValue() is ColorPair) {
-				var borderColor = ((ColorPair)prop.GetValue()).FirstColor;
-				var innerColor = ((ColorPair)prop.GetValue()).SecondColor;
+			if (prop != null && prop.Value is ColorPair) {
+				var borderColor = ((ColorPair)prop.Value).FirstColor;
+				var innerColor = ((ColorPair)prop.Value).SecondColor;
 				this.ForeColor = borderColor;
 				this.BackColor = innerColor;
 			}
 
 			prop = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
-			if (prop != null && prop.GetValue() is int) {
-				labelLocation = (ChartTools.LabelLocation)((int)prop.GetValue());
+			if (prop != null && prop.Value is int) {
+				labelLocation = (ChartTools.LabelLocation)((int)prop.Value);
 			}
 
 			prop = PropertyItem.Find(properties, "chart.tools.ABCPatern.DataFormat");
-			if (prop != null && prop.GetValue() is int) {
-				dataFormat = (DataFormat)((int)prop.GetValue());
+			if (prop != null && prop.Value is int) {
+				dataFormat = (DataFormat)((int)prop.Value);
 			}
 
 			// "billet.backgr" and "chart.drawing.fontColor" are read last, so when present they
 			// override the colors taken from the ColorPair.
 			prop = PropertyItem.Find(properties, "billet.backgr");
 			if (prop != null) {
-				int intcol = (int)prop.GetValue();
+				int intcol = (int)prop.Value;
 				this.BackColor = Color.FromArgb(intcol);
 			}
 			prop = PropertyItem.Find(properties, "chart.drawing.fontColor");
 			if (prop != null) {
-				int intcol = (int)prop.GetValue();
+				int intcol = (int)prop.Value;
 				this.ForeColor = Color.FromArgb(intcol);
 			}
 		}

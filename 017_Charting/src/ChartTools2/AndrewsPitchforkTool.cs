@@ -57,11 +57,11 @@ namespace ChartTools2 {
 			if (prop != null) {
 				// The ray style may come back as a LineStyle or as a plain int. Both forms set
 				// StyleRay.
-				if (prop.GetValue() is LineStyle) {
-					StyleRay = (int)(((LineStyle)prop.GetValue()).Style);
+				if (prop.Value is LineStyle) {
+					StyleRay = (int)(((LineStyle)prop.Value).Style);
 				}
-				if (prop.GetValue() is int) {
-					StyleRay = (int)prop.GetValue();
+				if (prop.Value is int) {
+					StyleRay = (int)prop.Value;
 				}
 			}
 		}

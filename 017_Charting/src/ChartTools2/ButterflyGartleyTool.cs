@@ -248,41 +248,41 @@ namespace ChartTools2
 
             var prop = PropertyItem.Find(properties, "property.chart.butterflyGartley.Area.Up");
             if (prop != null)
-                TopAreaColor = System.Drawing.Color.FromArgb(((int)prop.GetValue()));
+                TopAreaColor = System.Drawing.Color.FromArgb(((int)prop.Value));
 
             prop = PropertyItem.Find(properties, "property.chart.butterflyGartley.Area.Down");
             if (prop != null)
-                BottomAreaColor = System.Drawing.Color.FromArgb(((int)prop.GetValue()));
+                BottomAreaColor = System.Drawing.Color.FromArgb(((int)prop.Value));
 
             prop = PropertyItem.Find(properties, "Font");
-            if (prop != null && prop.GetValue() is Font)
-                Font = (Font)prop.GetValue();
+            if (prop != null && prop.Value is Font)
+                Font = (Font)prop.Value;
 
             prop = PropertyItem.Find(properties, "FibonacciLines");
-            if (prop != null && prop.GetValue() is LineStyle)
+            if (prop != null && prop.Value is LineStyle)
             {
-                var ch = prop.GetValue() as LineStyle;
+                var ch = prop.Value as LineStyle;
                 fibloColor.Color = ch.Color;
                 fibloColor.Width = (float)ch.Width;
                 Utils.ApplyLineStyle(fibloColor, ch.Style);
                 // ShowOuterLines is kept as the inside-cloud flag.
-                fibloInsideCloud = ((LineStyle)prop.GetValue()).ShowOuterLines;
+                fibloInsideCloud = ((LineStyle)prop.Value).ShowOuterLines;
             }
 
             prop = PropertyItem.Find(properties, "PriceType");
-            if (prop != null && prop != null && prop.GetValue() is int)
-                priceType = (PatternType)prop.GetValue();
+            if (prop != null && prop != null && prop.Value is int)
+                priceType = (PatternType)prop.Value;
             prop = PropertyItem.Find(properties, "MinBarCount");
-            if (prop != null && prop != null && prop.GetValue() is int)
-                minBarCount = ((int)prop.GetValue());
+            if (prop != null && prop != null && prop.Value is int)
+                minBarCount = ((int)prop.Value);
             // Marks the tool as configured once any property set has been applied.
             created = true;
 
             prop = PropertyItem.Find(properties, "LableColors");
-            if ((prop != null) && ((prop.GetValue()) is ColorPair))
+            if ((prop != null) && ((prop.Value) is ColorPair))
             {
-                Color foreColor = ((ColorPair)prop.GetValue()).FirstColor;
-                Color backColor = ((ColorPair)prop.GetValue()).SecondColor;
+                Color foreColor = ((ColorPair)prop.Value).FirstColor;
+                Color backColor = ((ColorPair)prop.Value).SecondColor;
                 ForeColor = foreColor;
                 BackColor = backColor;
             }
@@ -292,13 +292,13 @@ namespace ChartTools2
             prop = PropertyItem.Find(properties, "FontColor");
             if (prop != null)
             {
-                ForeColor = System.Drawing.Color.FromArgb(((int)prop.GetValue()));
+                ForeColor = System.Drawing.Color.FromArgb(((int)prop.Value));
             }
 
             prop = PropertyItem.Find(properties, "billet.backgr");
             if (prop != null)
             {
-                BackColor = System.Drawing.Color.FromArgb(((int)prop.GetValue()));
+                BackColor = System.Drawing.Color.FromArgb(((int)prop.Value));
             }
             // Copies the border's dash settings so the selection outline matches it.
             SelectionPen.DashStyle = BorderPen.DashStyle;

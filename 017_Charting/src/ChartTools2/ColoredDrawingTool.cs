@@ -71,11 +71,11 @@ namespace ChartTools2 {
             base.callBack(properties);
 
             PropertyItem backProp = PropertyItem.Find(properties, "property.chart.tools.back");
-            if (backProp != null && backProp.GetValue() is LineStyle) {
-                LineStyle borderclr = backProp.GetValue() as LineStyle;
+            if (backProp != null && backProp.Value is LineStyle) {
+                LineStyle borderclr = backProp.Value as LineStyle;
                 // The colour is assigned through FillColor so the brush is rebuilt along with it.
                 FillColor = borderclr.Color;
-                fillEnabled = ((LineStyle)backProp.GetValue()).fill;
+                fillEnabled = ((LineStyle)backProp.Value).fill;
             }
         }
 

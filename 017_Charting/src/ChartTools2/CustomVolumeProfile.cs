@@ -88,13 +88,13 @@ namespace ChartTools2
 			ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.Find(properties, "Points.Length");
             // A stored point count that differs from the current one marks old settings; X2/Y2 and
             // X3/Y3 are then copied from points 0 and 1 so all four slots get values.
-            if (prop != null && ((int)prop.GetValue()) != this.points.Length)
+            if (prop != null && ((int)prop.Value) != this.points.Length)
             {
 				prop.SetValue(this.points.Length);
-				double X = (double)ChartStyles.PropertyItem.Find(properties, "X0").GetValue();
-				double Y = (double)ChartStyles.PropertyItem.Find(properties, "Y0").GetValue();
-				double X2 = (double)ChartStyles.PropertyItem.Find(properties, "X1").GetValue();
-				double Y2 = (double)ChartStyles.PropertyItem.Find(properties, "Y1").GetValue();
+				double X = (double)ChartStyles.PropertyItem.Find(properties, "X0").Value;
+				double Y = (double)ChartStyles.PropertyItem.Find(properties, "Y0").Value;
+				double X2 = (double)ChartStyles.PropertyItem.Find(properties, "X1").Value;
+				double Y2 = (double)ChartStyles.PropertyItem.Find(properties, "Y1").Value;
 				double x2 = X;
 				double y2 = Y;
 				double x3 = X2;
@@ -139,7 +139,7 @@ namespace ChartTools2
                 {
                     {
 						// Anything that is not a bool, including null, reads as false.
-						bool convert = ((object)prop.GetValue() is bool ? ((bool?)prop.GetValue()) : null).GetValueOrDefault();
+						bool convert = ((object)prop.Value is bool ? ((bool?)prop.Value) : null).GetValueOrDefault();
 						this.needConvertOldRenderer = convert;
                     }
                 }

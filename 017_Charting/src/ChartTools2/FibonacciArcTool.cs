@@ -118,21 +118,21 @@ namespace ChartTools2
             if (prop != null)
             {
                 // A direct cast, so a non-bool value throws instead of being skipped.
-                this.showFullArc = (bool) prop.GetValue();
+                this.showFullArc = (bool) prop.Value;
             }
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             if (prop != null)
             {
-                this.font = (Font) prop.GetValue();
+                this.font = (Font) prop.Value;
             }
 
             prop = ChartStyles.PropertyItem.Find(properties, "LableColors");
             if (prop != null)
             {
-                if (prop.GetValue() is global::Charting.ColorPair)
+                if (prop.Value is global::Charting.ColorPair)
                 {
-                    var boxf = (global::Charting.ColorPair) prop.GetValue();
+                    var boxf = (global::Charting.ColorPair) prop.Value;
                     var dFormat = boxf.FirstColor;
                     var background = boxf.SecondColor;
                     this.ForeColor = dFormat;
@@ -143,18 +143,18 @@ namespace ChartTools2
             prop = ChartStyles.PropertyItem.Find(properties, "chart.tools.label.labelLocation");
             if (prop != null)
             {
-                if (prop.GetValue() is int)
+                if (prop.Value is int)
                 {
-                    this.labelAlignment = (LabelAlignment) ((int) prop.GetValue());
+                    this.labelAlignment = (LabelAlignment) ((int) prop.Value);
                 }
             }
 
             prop = ChartStyles.PropertyItem.Find(properties, "chart.tools.FibArc.dataFormat");
             if (prop != null)
             {
-                if (prop.GetValue() is int)
+                if (prop.Value is int)
                 {
-                    this.labelDataFormat = (FibArcDataFormat) ((int) prop.GetValue());
+                    this.labelDataFormat = (FibArcDataFormat) ((int) prop.Value);
                 }
             }
 
@@ -163,13 +163,13 @@ namespace ChartTools2
             prop = ChartStyles.PropertyItem.Find(properties, "billet.backgr");
             if (prop != null)
             {
-                BackColor = Color.FromArgb((int) prop.GetValue());
+                BackColor = Color.FromArgb((int) prop.Value);
             }
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (prop != null)
             {
-                ForeColor = Color.FromArgb((int) prop.GetValue());
+                ForeColor = Color.FromArgb((int) prop.Value);
             }
         }
 

@@ -92,15 +92,15 @@ namespace ChartTools2
             var prop = ChartStyles.PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             if (prop != null)
             {
-                this.font = (Font) prop.GetValue();
+                this.font = (Font) prop.Value;
             }
 
             prop = ChartStyles.PropertyItem.Find(properties, "LableColors");
             if (prop != null)
             {
-                if (prop.GetValue() is global::Charting.ColorPair)
+                if (prop.Value is global::Charting.ColorPair)
                 {
-                    var boxf = (global::Charting.ColorPair) prop.GetValue();
+                    var boxf = (global::Charting.ColorPair) prop.Value;
                     var dFormat = boxf.FirstColor;
                     var background = boxf.SecondColor;
                     this.ForeColor = dFormat;
@@ -111,18 +111,18 @@ namespace ChartTools2
             prop = ChartStyles.PropertyItem.Find(properties, "chart.tools.label.labelLocation");
             if (prop != null)
             {
-                if (prop.GetValue() is int)
+                if (prop.Value is int)
                 {
-                    this.labelAlignment = (LabelAlignment) ((int) prop.GetValue());
+                    this.labelAlignment = (LabelAlignment) ((int) prop.Value);
                 }
             }
 
             prop = ChartStyles.PropertyItem.Find(properties, "chart.tools.FibEllipses.dataFormat");
             if (prop != null)
             {
-                if (prop.GetValue() is int)
+                if (prop.Value is int)
                 {
-                    this.labelDataFormat = (FibEllipseDataFormat) ((int) prop.GetValue());
+                    this.labelDataFormat = (FibEllipseDataFormat) ((int) prop.Value);
                 }
             }
 
@@ -131,13 +131,13 @@ namespace ChartTools2
             prop = ChartStyles.PropertyItem.Find(properties, "billet.backgr");
             if (prop != null)
             {
-                BackColor = Color.FromArgb((int) prop.GetValue());
+                BackColor = Color.FromArgb((int) prop.Value);
             }
 
             prop = ChartStyles.PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (prop != null)
             {
-                ForeColor = Color.FromArgb((int) prop.GetValue());
+                ForeColor = Color.FromArgb((int) prop.Value);
             }
         }
 

@@ -125,46 +125,46 @@ namespace ChartTools2 {
 
             PropertyItem propertyBase = PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             if (propertyBase != null)
-                font = (Font)propertyBase.GetValue();
+                font = (Font)propertyBase.Value;
 
             propertyBase = PropertyItem.Find(properties, "property.Ray style");
             if (propertyBase != null) {
                 // The ray style value may come back as a LineStyle or as a bare int, so both forms
                 // are accepted.
-                if (propertyBase.GetValue() is LineStyle)
-                    StyleRay = ((LineStyle)propertyBase.GetValue()).dashStyle;
-                if (propertyBase.GetValue() is int)
-                    StyleRay = (int)propertyBase.GetValue();
+                if (propertyBase.Value is LineStyle)
+                    StyleRay = ((LineStyle)propertyBase.Value).dashStyle;
+                if (propertyBase.Value is int)
+                    StyleRay = (int)propertyBase.Value;
             }
 
             // The ray mode is read from both ray checkboxes together, not from any single item.
             rayType = DrawingTool.ParseRayMode(properties);
 
             propertyBase = PropertyItem.Find(properties, "fib.display.variants");
-            if (propertyBase != null && propertyBase.GetValue() is int)
-                fiboDisplayVariants = (LabelMode)(int)propertyBase.GetValue();
+            if (propertyBase != null && propertyBase.Value is int)
+                fiboDisplayVariants = (LabelMode)(int)propertyBase.Value;
 
             propertyBase = PropertyItem.Find(properties, "LableColors");
-            if (propertyBase != null && propertyBase.GetValue() is ColorPair) {
-                Color fCLR = ((ColorPair)propertyBase.GetValue()).FirstColor;
-                Color bCLR = ((ColorPair)propertyBase.GetValue()).SecondColor;
+            if (propertyBase != null && propertyBase.Value is ColorPair) {
+                Color fCLR = ((ColorPair)propertyBase.Value).FirstColor;
+                Color bCLR = ((ColorPair)propertyBase.Value).SecondColor;
                 ForeColor = fCLR;
                 BackColor = bCLR;
             }
 
             propertyBase = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
-            if (propertyBase != null && propertyBase.GetValue() is int)
-                labelLocations = (LabelLocation)(int)propertyBase.GetValue();
+            if (propertyBase != null && propertyBase.Value is int)
+                labelLocations = (LabelLocation)(int)propertyBase.Value;
 
             // Fixed colour keys are applied after the colour pair, so when both are present they
             // override it.
             propertyBase = PropertyItem.Find(properties, "chart.tools.fibretr.billet.backgr");
             if (propertyBase != null)
-                BackColor = Color.FromArgb((int)propertyBase.GetValue());
+                BackColor = Color.FromArgb((int)propertyBase.Value);
 
             propertyBase = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (propertyBase != null)
-                ForeColor = Color.FromArgb((int)propertyBase.GetValue());
+                ForeColor = Color.FromArgb((int)propertyBase.Value);
         }
 
 

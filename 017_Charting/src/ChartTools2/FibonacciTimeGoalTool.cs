@@ -94,37 +94,37 @@ namespace ChartTools2 {
             base.callBack(properties);
             PropertyItem propertyBase = PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             if (propertyBase != null)
-                font = (Font)propertyBase.GetValue();
+                font = (Font)propertyBase.Value;
 
             propertyBase = PropertyItem.Find(properties, "LableColors");
             // The pair is applied before the separate colour keys below, so those keys win when
             // they are present.
-            if (propertyBase != null && propertyBase.GetValue() is ColorPair) {
-                Color fCLR = ((ColorPair)propertyBase.GetValue()).FirstColor;
-                Color bCLR = ((ColorPair)propertyBase.GetValue()).SecondColor;
+            if (propertyBase != null && propertyBase.Value is ColorPair) {
+                Color fCLR = ((ColorPair)propertyBase.Value).FirstColor;
+                Color bCLR = ((ColorPair)propertyBase.Value).SecondColor;
                 ForeColor = fCLR;
                 BackColor = bCLR;
             }
 
             propertyBase = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
-            if (propertyBase != null && propertyBase.GetValue() is int)
-                labelLocations = (LabelLocation)(int)propertyBase.GetValue();
+            if (propertyBase != null && propertyBase.Value is int)
+                labelLocations = (LabelLocation)(int)propertyBase.Value;
 
             // This tool reads the key "billet.backgr", while the retracement tool reads
             // "chart.tools.fibretr.billet.backgr".
             propertyBase = PropertyItem.Find(properties, "billet.backgr");
             if (propertyBase != null)
-                BackColor = Color.FromArgb((int)propertyBase.GetValue());
+                BackColor = Color.FromArgb((int)propertyBase.Value);
 
             propertyBase = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (propertyBase != null)
-                ForeColor = Color.FromArgb((int)propertyBase.GetValue());
+                ForeColor = Color.FromArgb((int)propertyBase.Value);
 
             // The format is read last, but only the stored value changes here. The linked enabling
             // is rebuilt the next time Properties is read.
             propertyBase = PropertyItem.Find(properties, "chart.tools.FibTga.datatFormat");
-            if (propertyBase != null && propertyBase.GetValue() is int)
-                dataTgaFormat = (FibArcDataFormat)(int)propertyBase.GetValue();
+            if (propertyBase != null && propertyBase.Value is int)
+                dataTgaFormat = (FibArcDataFormat)(int)propertyBase.Value;
 
         }
 

@@ -161,13 +161,13 @@ namespace ChartTools2
                 for (int i = 0; i < levelsProperties.Count; i++)
                 {
 
-                    if (levelsProperties[i].GetValue() != null && levelsProperties[i].GetValue() is FibonacciLevel)
+                    if (levelsProperties[i].Value != null && levelsProperties[i].Value is FibonacciLevel)
                     {
-                        Levels[i] = levelsProperties[i].GetValue() as FibonacciLevel;
+                        Levels[i] = levelsProperties[i].Value as FibonacciLevel;
                     }
-                    else if (levelsProperties[i].GetValue() != null && levelsProperties[i].GetValue() is double)
+                    else if (levelsProperties[i].Value != null && levelsProperties[i].Value is double)
                     {
-                        Levels[i] = new FibonacciLevel((double)levelsProperties[i].GetValue());
+                        Levels[i] = new FibonacciLevel((double)levelsProperties[i].Value);
                     }
                 }
             }

@@ -71,29 +71,29 @@ namespace ChartTools2 {
             base.callBack(properties);
             PropertyItem propertyBase = PropertyItem.Find(properties, "chart.drawing.font");
             if (propertyBase != null)
-                font = (Font)propertyBase.GetValue();
+                font = (Font)propertyBase.Value;
 
             // The colour pair is read first. The separate fontcolor and billet keys below override
             // it when present.
             propertyBase = PropertyItem.Find(properties, "LableColors");
-            if (propertyBase != null && propertyBase.GetValue() is ColorPair) {
-                Color fCLR = ((ColorPair)propertyBase.GetValue()).FirstColor;
-                Color bCLR = ((ColorPair)propertyBase.GetValue()).SecondColor;
+            if (propertyBase != null && propertyBase.Value is ColorPair) {
+                Color fCLR = ((ColorPair)propertyBase.Value).FirstColor;
+                Color bCLR = ((ColorPair)propertyBase.Value).SecondColor;
                 ForeColor = fCLR;
                 BackColor = bCLR;
             }
 
             propertyBase = PropertyItem.Find(properties, "chart.tools.GannFan.DataFormat");
-            if (propertyBase != null && propertyBase.GetValue() is int)
-                dataMode = (GannFanDataFormat)(int)propertyBase.GetValue();
+            if (propertyBase != null && propertyBase.Value is int)
+                dataMode = (GannFanDataFormat)(int)propertyBase.Value;
 
             propertyBase = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (propertyBase != null)
-                ForeColor = Color.FromArgb((int)propertyBase.GetValue());
+                ForeColor = Color.FromArgb((int)propertyBase.Value);
 
             propertyBase = PropertyItem.Find(properties, "billet.backgr");
             if (propertyBase != null)
-                BackColor = Color.FromArgb((int)propertyBase.GetValue());
+                BackColor = Color.FromArgb((int)propertyBase.Value);
         }
 
 

@@ -51,7 +51,7 @@ namespace ChartTools2 {
             PropertyItem propertyBase = PropertyItem.Find(properties, "chart.tools.mirrored");
             if (propertyBase != null) {
                 // The direct cast throws if this item ever returns a value that is not a bool.
-                mirrored = (bool)propertyBase.GetValue();
+                mirrored = (bool)propertyBase.Value;
             }
         }
 

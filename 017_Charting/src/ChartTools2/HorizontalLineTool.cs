@@ -112,13 +112,13 @@ namespace ChartTools2
             PropertyItem prop = PropertyItem.Find(properties, "property.HorizontalLine.LeftRay");
             if (prop != null)
             {
-                leftRay = (bool)prop.GetValue();
+                leftRay = (bool)prop.Value;
             }
 
             prop = PropertyItem.Find(properties, "chart.drawing.font");
             if (prop != null)
             {
-                Font = (Font)prop.GetValue();
+                Font = (Font)prop.Value;
             }
 
             prop = PropertyItem.Find(properties, "property.Ray style");
@@ -126,36 +126,36 @@ namespace ChartTools2
             {
                 // The ray style may come back as a LineStyle or as a plain int; both forms are
                 // accepted.
-                if (prop.GetValue() is LineStyle)
+                if (prop.Value is LineStyle)
                 {
-                    StyleRay = ((LineStyle)prop.GetValue()).Style;
+                    StyleRay = ((LineStyle)prop.Value).Style;
                 }
 
-                if (prop.GetValue() is int)
+                if (prop.Value is int)
                 {
-                    StyleRay = (int)prop.GetValue();
+                    StyleRay = (int)prop.Value;
                 }
             }
 
             prop = PropertyItem.Find(properties, "LableColors");
-            if (prop != null && prop.GetValue() is ColorPair)
+            if (prop != null && prop.Value is ColorPair)
             {
-                Color font = ((ColorPair)prop.GetValue()).FirstColor;
-                Color back = ((ColorPair)prop.GetValue()).SecondColor;
+                Color font = ((ColorPair)prop.Value).FirstColor;
+                Color back = ((ColorPair)prop.Value).SecondColor;
                 ForeColor = font;
                 BackColor = back;
             }
 
             prop = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
-            if (prop != null && prop.GetValue() is int)
+            if (prop != null && prop.Value is int)
             {
-                labelLocation = (LabelLocation)(int)prop.GetValue();
+                labelLocation = (LabelLocation)(int)prop.Value;
             }
 
             prop = PropertyItem.Find(properties, "property.HorizontalLine.DataFormat");
-            if (prop != null && prop.GetValue() is int)
+            if (prop != null && prop.Value is int)
             {
-                dataFormat = (HorizontalLineDataFormat)(int)prop.GetValue();
+                dataFormat = (HorizontalLineDataFormat)(int)prop.Value;
             }
 
             // "billet.backgr" and "chart.drawing.fontColor" are read after "LableColors", so when
@@ -163,13 +163,13 @@ namespace ChartTools2
             prop = PropertyItem.Find(properties, "billet.backgr");
             if (prop != null)
             {
-                BackColor = Color.FromArgb((int)prop.GetValue());
+                BackColor = Color.FromArgb((int)prop.Value);
             }
 
             prop = PropertyItem.Find(properties, "chart.drawing.fontColor");
             if (prop != null)
             {
-                ForeColor = Color.FromArgb((int)prop.GetValue());
+                ForeColor = Color.FromArgb((int)prop.Value);
             }
         }
 

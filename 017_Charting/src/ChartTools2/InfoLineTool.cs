@@ -109,13 +109,13 @@ namespace ChartTools2
             PropertyItem val = PropertyItem.Find(properties, "Font Color");
             if (val != null)
             {
-                ForeColor = Color.FromArgb((int)val.GetValue());
+                ForeColor = Color.FromArgb((int)val.Value);
             }
 
             val = PropertyItem.Find(properties, "Font");
             if (val != null)
             {
-                Font = (Font)val.GetValue();
+                Font = (Font)val.Value;
             }
         }
 

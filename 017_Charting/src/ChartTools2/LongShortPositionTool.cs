@@ -209,8 +209,8 @@ namespace ChartTools2 {
 			var calcByProp = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.CalculateBy");
 			// The mode may arrive as an int or as a string. Any other value, or no entry at all,
 			// resets the mode to AvailableFunds.
-			if (calcByProp != null && (calcByProp.GetValue() is int || calcByProp.GetValue() is string)) {
-				positionCalculator.SetCalculateBy((PositionCalculator.CalculateBy)Convert.ToInt32(calcByProp.GetValue()));
+			if (calcByProp != null && (calcByProp.Value is int || calcByProp.Value is string)) {
+				positionCalculator.SetCalculateBy((PositionCalculator.CalculateBy)Convert.ToInt32(calcByProp.Value));
 			}
 			else {
 				positionCalculator.SetCalculateBy(PositionCalculator.CalculateBy.AvailableFunds);
@@ -218,7 +218,7 @@ namespace ChartTools2 {
 
 			var numOfLotsCtx = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.Qty");
 			if (numOfLotsCtx != null) {
-				var numOfLots = numOfLotsCtx.GetValue();
+				var numOfLots = numOfLotsCtx.Value;
 				// Only a double is applied. Any other value type leaves the current quantity in
 				// place.
 				if (numOfLots is double) {
@@ -229,7 +229,7 @@ namespace ChartTools2 {
 
 			var planLossCtx = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.RiskValue");
 			if (planLossCtx != null) {
-				var planLoss = planLossCtx.GetValue();
+				var planLoss = planLossCtx.Value;
 				if (planLoss is double) {
 					var planLossD = (double)planLoss;
 					positionCalculator.SetRiskValue(planLossD);
@@ -238,7 +238,7 @@ namespace ChartTools2 {
 
 			var tpBackgroundCtx = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.TPBackground");
 			if (tpBackgroundCtx != null) {
-				var value = tpBackgroundCtx.GetValue();
+				var value = tpBackgroundCtx.Value;
 				if (value is int) {
 					int col = (int)value;
 					TakeProfitBrush = GraphicsCache.GetBrush(Color.FromArgb(col));
@@ -250,7 +250,7 @@ namespace ChartTools2 {
 
 			var SLBackgroundCtx = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.SLBackground");
 			if (SLBackgroundCtx != null) {
-				var value = SLBackgroundCtx.GetValue();
+				var value = SLBackgroundCtx.Value;
 				if (value is int) {
 					int col = (int)value;
 					StopLossBrush = GraphicsCache.GetBrush(Color.FromArgb(col));
@@ -261,7 +261,7 @@ namespace ChartTools2 {
 
 			var prop = PropertyItem.Find(properties, "chart.drawing.font");
 			if (prop != null) {
-				var f = prop.GetValue() as Font;
+				var f = prop.Value as Font;
 				if (f != null) {
 					this.font = f;
 				}
@@ -269,7 +269,7 @@ namespace ChartTools2 {
 
 			prop = PropertyItem.Find(properties, "chart.tools.labelcolors");
 			if (prop != null) {
-				var lable = prop.GetValue();
+				var lable = prop.Value;
 				if (lable is int) {
 					int col = (int)lable;
 					ForeColor = Color.FromArgb(col);
@@ -278,7 +278,7 @@ namespace ChartTools2 {
 
 			var showPlaceOrderButtonProp = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.ShowPlaceOrderButton");
 			if (showPlaceOrderButtonProp != null) {
-				var value = showPlaceOrderButtonProp.GetValue();
+				var value = showPlaceOrderButtonProp.Value;
 				if (value is bool) {
 					var show = (bool)value;
 					ShowPlaceOrderButton = show;
@@ -287,7 +287,7 @@ namespace ChartTools2 {
 
 			var showPricesOnPriceScaleProp = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.ShowPricesOnPriceScale");
 			if (showPricesOnPriceScaleProp != null) {
-				var value = showPricesOnPriceScaleProp.GetValue();
+				var value = showPricesOnPriceScaleProp.Value;
 				if (value is bool) {
 					var show = (bool)value;
 					ShowPricesOnPriceScale = show;

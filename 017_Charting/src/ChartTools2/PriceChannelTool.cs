@@ -56,14 +56,14 @@ namespace ChartTools2
             var prop = PropertyItem.Find(properties, "property.Ray style");
             if (prop != null)
             {
-                if (prop.GetValue() is LineStyle)
+                if (prop.Value is LineStyle)
                 {
-                    StyleRay = ((LineStyle) prop.GetValue()).Style;
+                    StyleRay = ((LineStyle) prop.Value).Style;
                 }
 
-                if (prop.GetValue() is int)
+                if (prop.Value is int)
                 {
-                    StyleRay = (int) prop.GetValue();
+                    StyleRay = (int) prop.Value;
                 }
             }
 

@@ -190,59 +190,59 @@ namespace ChartTools2
             PropertyItem prop = PropertyItem.Find(properties, "PPZHeight");
             if (prop != null)
             {
-                pHeightZone = (int) prop.GetValue();
+                pHeightZone = (int) prop.Value;
             }
 
             prop = PropertyItem.Find(properties, "PriceResponseTime");
             if (prop != null)
             {
-                pResponseTime = (int) prop.GetValue();
+                pResponseTime = (int) prop.Value;
             }
 
             prop = PropertyItem.Find(properties, "PriceActionValue");
             if (prop != null)
             {
-                pActionValue = (int) prop.GetValue();
+                pActionValue = (int) prop.Value;
             }
 
             prop = PropertyItem.Find(properties, "ControlPoints");
             if (prop != null)
             {
-                pControlPoints = (int) prop.GetValue();
+                pControlPoints = (int) prop.Value;
             }
 
             prop = PropertyItem.Find(properties, "FractalDimension");
             if (prop != null)
             {
-                pFractalDimension = (int) prop.GetValue();
+                pFractalDimension = (int) prop.Value;
             }
 
             prop = PropertyItem.Find(properties, "PriceType");
             if (prop != null)
             {
                 // Convert.ToInt32 accepts the combo value whatever numeric type it comes back as.
-                pType = (ZonePriceType) Convert.ToInt32(prop.GetValue());
+                pType = (ZonePriceType) Convert.ToInt32(prop.Value);
             }
 
             prop = PropertyItem.Find(properties, "FillColor");
             if (prop != null)
             {
-                FillColor = Color.FromArgb((int) prop.GetValue());
+                FillColor = Color.FromArgb((int) prop.Value);
             }
 
             prop = PropertyItem.Find(properties, "ShowControlPoints");
             if (prop != null)
             {
-                this.showControlPointsWidgets = (bool) prop.GetValue();
+                this.showControlPointsWidgets = (bool) prop.Value;
             }
 
             prop = PropertyItem.Find(properties, "LableColors");
             if (prop != null)
             {
-                if (prop.GetValue() is ColorPair)
+                if (prop.Value is ColorPair)
                 {
-                    Color back = ((ColorPair) prop.GetValue()).SecondColor;
-                    Color font = ((ColorPair) prop.GetValue()).FirstColor;
+                    Color back = ((ColorPair) prop.Value).SecondColor;
+                    Color font = ((ColorPair) prop.Value).FirstColor;
 
                     ForeColor = font;
                     BackColor = back;
@@ -253,7 +253,7 @@ namespace ChartTools2
             prop = PropertyItem.Find(properties, "billet.backgr");
             if (prop != null)
             {
-                this.BackColor = Color.FromArgb((int) prop.GetValue());
+                this.BackColor = Color.FromArgb((int) prop.Value);
             }
 
             // Any applied edit marks the zone ready, which also stops auto-resize.

@@ -2929,106 +2929,106 @@ namespace Charting
                 // The saved id is adopted only outside template loading and only when no other
                 // chart holds it. Otherwise the generated id stays, so a copied layout does not
                 // share an id.
-                if (!Utils.IsTemplateLoading && item != null && long.TryParse(item.GetValue().ToString(), out id) && !UsedChartIds.Contains(id))
+                if (!Utils.IsTemplateLoading && item != null && long.TryParse(item.Value.ToString(), out id) && !UsedChartIds.Contains(id))
                 {
                     UsedChartIds.Add(id);
                     this.ChartID = id;
                 }
                 item = PropertyItem.Find(v, "property.Backgr");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
-                    this.ChartBackgroundColor = Color.FromArgb((int)item.GetValue());
+                    this.ChartBackgroundColor = Color.FromArgb((int)item.Value);
                 }
                 item = PropertyItem.Find(v, "property.Backgr. Image");
-                if (item != null && item.GetValue() != null && item.GetValue().ToString() != string.Empty)
+                if (item != null && item.Value != null && item.Value.ToString() != string.Empty)
                 {
-                    this.BackgroundImagePath = item.GetValue().ToString();
+                    this.BackgroundImagePath = item.Value.ToString();
                 }
                 else
                 {
                     this.BackgroundImagePath = string.Empty;
                 }
                 item = PropertyItem.Find(v, "relativeScaleType");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
-                    this.ScaleSettings.ScaleType = (DataMode)int.Parse(item.GetValue().ToString());
+                    this.ScaleSettings.ScaleType = (DataMode)int.Parse(item.Value.ToString());
                 }
                 item = PropertyItem.Find(v, "property.ScaleType.IsInverted");
                 if (item != null)
                 {
-                    object value = item.GetValue();
+                    object value = item.Value;
                     if (value is bool)
                     {
                         this.MainWindow2.IsPlotEnabled = (bool)value;
                     }
                 }
                 item = PropertyItem.Find(v, "relativeCalcType");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
-                    this.ScaleSettings.RelativeCalculation = (RelativeCalcType)int.Parse(item.GetValue().ToString());
+                    this.ScaleSettings.RelativeCalculation = (RelativeCalcType)int.Parse(item.Value.ToString());
                 }
                 item = PropertyItem.Find(v, "logBase");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
                     // These direct casts throw if the stored type differs. The outer try logs the
                     // error and skips everything after it, including the model callback.
-                    this.ScaleSettings.LogScale.LogBase = (double)item.GetValue();
+                    this.ScaleSettings.LogScale.LogBase = (double)item.Value;
                 }
                 item = PropertyItem.Find(v, "autoYScale");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
                     // Autoscale goes through the action processor rather than a direct set, so the
                     // side effects of the menu action also run.
-                    this.ActionProcessorField.ProcessAdvancedChartAction(ContextMenuFactory.CreateActionMessage(Convert.ToBoolean(Convert.ToInt32(item.GetValue())) ? MenuAction.AutoScaleOn : MenuAction.AutoScaleOff, this.MainWindow2, true), false);
+                    this.ActionProcessorField.ProcessAdvancedChartAction(ContextMenuFactory.CreateActionMessage(Convert.ToBoolean(Convert.ToInt32(item.Value)) ? MenuAction.AutoScaleOn : MenuAction.AutoScaleOff, this.MainWindow2, true), false);
                 }
                 item = PropertyItem.Find(v, "xScale");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
-                    this.MainWindow2.BarWidth = (double)item.GetValue();
+                    this.MainWindow2.BarWidth = (double)item.Value;
                 }
                 item = PropertyItem.Find(v, "Level2OnChartVisibility");
-                if (item?.GetValue() != null)
+                if (item?.Value != null)
                 {
-                    this.Level2Visible = (bool)item.GetValue();
+                    this.Level2Visible = (bool)item.Value;
                 }
                 item = PropertyItem.Find(v, "VolumeDotsOnChartVisibility");
-                if (item?.GetValue() != null)
+                if (item?.Value != null)
                 {
-                    this.VolumeDotsVisible = (bool)item.GetValue();
+                    this.VolumeDotsVisible = (bool)item.Value;
                 }
                 item = PropertyItem.Find(v, "FitHighLow");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
                     HighLowOverlay highLow = this.MainWindow2.FindRendererOfType<HighLowOverlay>();
                     if (highLow != null)
                     {
-                        highLow.UseInAutoscale = (bool)item.GetValue();
+                        highLow.UseInAutoscale = (bool)item.Value;
                     }
                 }
                 item = PropertyItem.Find(v, "FitIndicator");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
-                    this.MainWindow2.AutoscaleOptions.FitIndicators = (bool)item.GetValue();
+                    this.MainWindow2.AutoscaleOptions.FitIndicators = (bool)item.Value;
                 }
                 item = PropertyItem.Find(v, "FitOrders");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
-                    this.OrdersRenderer.AutoscalePositions = (bool)item.GetValue();
+                    this.OrdersRenderer.AutoscalePositions = (bool)item.Value;
                 }
                 item = PropertyItem.Find(v, "FitDrawings");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
-                    this.MainWindow2.Tools.UseInAutoscale = (bool)item.GetValue();
+                    this.MainWindow2.Tools.UseInAutoscale = (bool)item.Value;
                 }
                 item = PropertyItem.Find(v, "FitAlerts");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
-                    this.OrdersRenderer.AutoscaleOrders = (bool)item.GetValue();
+                    this.OrdersRenderer.AutoscaleOrders = (bool)item.Value;
                 }
                 item = PropertyItem.Find(v, "RecenterChart");
-                if (item != null && item.GetValue() != null)
+                if (item != null && item.Value != null)
                 {
-                    this.MainWindow2.Recenter = (bool)item.GetValue();
+                    this.MainWindow2.Recenter = (bool)item.Value;
                 }
                 try
                 {
@@ -3076,13 +3076,13 @@ namespace Charting
                             item = PropertyItem.Find(v, "Windows[" + i.ToString() + "].Collapsed");
                             if (item != null)
                             {
-                                this.WindowsContainer.Windows2[i].Collapsed = (bool)item.GetValue();
+                                this.WindowsContainer.Windows2[i].Collapsed = (bool)item.Value;
                             }
                         }
                         item = PropertyItem.Find(v, "Windows[" + i.ToString() + "].HeightKoef");
                         if (item != null)
                         {
-                            this.WindowsContainer.Windows2[i].PaddingPercent = (double)item.GetValue();
+                            this.WindowsContainer.Windows2[i].PaddingPercent = (double)item.Value;
                         }
                     }
                     this.PriceScaleSettings.callBack(v);
@@ -3090,34 +3090,34 @@ namespace Charting
                     item = PropertyItem.Find(v, "property.Volume.UseTicksData");
                     if (item != null)
                     {
-                        this.ScaleSettings.UseTicksData = (bool)item.GetValue();
+                        this.ScaleSettings.UseTicksData = (bool)item.Value;
                     }
                     item = PropertyItem.Find(v, "property.Volume.CustomAmount");
                     if (item != null)
                     {
-                        this.ScaleSettings.CustomVolumeAmount = (double)item.GetValue();
+                        this.ScaleSettings.CustomVolumeAmount = (double)item.Value;
                     }
                     item = PropertyItem.Find(v, "property.Volume.ResultType");
                     if (item != null)
                     {
-                        this.ScaleSettings.VolumeMode = (VolumeMode)item.GetValue();
+                        this.ScaleSettings.VolumeMode = (VolumeMode)item.Value;
                     }
                     item = PropertyItem.Find(v, "property.VolumeProfile.Active");
                     if (item != null)
                     {
-                        this.VolumeProfileActive = (bool)item.GetValue();
+                        this.VolumeProfileActive = (bool)item.Value;
                     }
                     item = PropertyItem.Find(v, "property.VolumeProfile.DockingSelector");
                     if (item != null)
                     {
-                        this.VolumeProfileDocking = (DockStyle)((int)item.GetValue());
+                        this.VolumeProfileDocking = (DockStyle)((int)item.Value);
                     }
                     item = PropertyItem.Find(v, "property.VolumeProfile.FontColor");
                     if (item != null)
                     {
                         VolumeProfileRenderer leftProfile = this.LeftVolumeProfile;
                         Color fontColor;
-                        this.RightVolumeProfile.FontColor = (fontColor = this.FillVolumeProfile.FontColor = Color.FromArgb((int)item.GetValue()));
+                        this.RightVolumeProfile.FontColor = (fontColor = this.FillVolumeProfile.FontColor = Color.FromArgb((int)item.Value));
                         leftProfile.FontColor = fontColor;
                     }
                 }
@@ -3198,7 +3198,7 @@ namespace Charting
                         // before this one. For example, window 3 after one skipped renderer is
                         // saved as 2. This changes the plate's live Properties list, as far as
                         // that list is the plate's own.
-                        item.SetValue((int)item.GetValue() - skipped);
+                        item.SetValue((int)item.Value - skipped);
                     }
                     node.AppendChild(AppendProperties(xmlElement, properties));
                 }
@@ -3383,13 +3383,13 @@ namespace Charting
             for (int i = 0; i < xml.ChildNodes.Count; i++)
             {
                 PropertyItem item = new ToolProperty(xml.ChildNodes[i]);
-                if (item.Name == "property.Win num" && item.GetValue() != null)
+                if (item.Name == "property.Win num" && item.Value != null)
                 {
-                    windowNumber = Convert.ToInt32(item.GetValue());
+                    windowNumber = Convert.ToInt32(item.Value);
                 }
-                else if (item.Name == "ToolType" && item.GetValue() != null)
+                else if (item.Name == "ToolType" && item.Value != null)
                 {
-                    toolType = Convert.ToInt32(item.GetValue());
+                    toolType = Convert.ToInt32(item.Value);
                 }
                 arrayList.Add(item);
             }

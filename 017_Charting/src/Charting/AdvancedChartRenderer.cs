@@ -2601,37 +2601,37 @@ namespace Charting
             ChartStyles.PropertyItem obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ShowValueFilter");
             if (obj != null)
             {
-                this.settings.ShowValueFilter = (bool)obj.GetValue();
+                this.settings.ShowValueFilter = (bool)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.Operator");
             if (obj != null)
             {
-                this.settings.FilterOperator = (ComparingSymbols)obj.GetValue();
+                this.settings.FilterOperator = (ComparingSymbols)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.FilterValue");
             if (obj != null)
             {
-                this.settings.FilterValue = (double)obj.GetValue();
+                this.settings.FilterValue = (double)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ShowOnlySimilarDelta");
             if (obj != null)
             {
-                this.settings.ShowOnlySimilarDelta = (bool)obj.GetValue();
+                this.settings.ShowOnlySimilarDelta = (bool)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.HighlightMax");
             if (obj != null)
             {
-                this.highlightMax = (bool)obj.GetValue();
+                this.highlightMax = (bool)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.HighlightMax.Colors");
             if (obj != null)
             {
-                var selector1 = (global::Charting.ColorPair)obj.GetValue();
+                var selector1 = (global::Charting.ColorPair)obj.Value;
                 this.maxTextBrush.SetColor(selector1.FirstColor);
                 this.maxBackBrush.SetColor(selector1.SecondColor);
             }
@@ -2639,14 +2639,14 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.BorderBuySellMaxValue.Colors");
             if (obj != null)
             {
-                var selector1 = (global::Charting.ColorPair)obj.GetValue();
+                var selector1 = (global::Charting.ColorPair)obj.Value;
                 this.maxDeltaBorderPen.Color = selector1.FirstColor;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ClusterUpDownColors");
             if (obj != null)
             {
-                var selector = (global::Charting.ColorPair)obj.GetValue();
+                var selector = (global::Charting.ColorPair)obj.Value;
                 clusterUpPen.SetColor(selector.FirstColor);
                 clusterDownPen.SetColor(selector.SecondColor);
             }
@@ -2654,27 +2654,27 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.DojiColor");
             if (obj != null)
             {
-                int clr = (int)(obj.GetValue());
+                int clr = (int)(obj.Value);
                 clusterDojiPen.SetColor(System.Drawing.Color.FromArgb(clr));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.FontColor");
             if (obj != null)
             {
-                int clrInt = (int)obj.GetValue();
+                int clrInt = (int)obj.Value;
                 clusterFontBrush.SetColor(System.Drawing.Color.FromArgb(clrInt));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ColorScheme");
             if (obj != null)
             {
-                this.colorScheme = ((ClusterColorScheme)obj.GetValue());
+                this.colorScheme = ((ClusterColorScheme)obj.Value);
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ColorScheme.ByDelta.Colors");
             if (obj != null)
             {
-                var delta = (global::Charting.ColorPair)obj.GetValue();
+                var delta = (global::Charting.ColorPair)obj.Value;
                 deltaBuyBrush.Color = delta.FirstColor;
                 deltaSellBrush.Color = delta.SecondColor;
             }
@@ -2682,38 +2682,38 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ColorScheme.Color");
             if (obj != null)
             {
-                volumeSchemeBrush.Color = tradesSchemeBrush.Color = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                volumeSchemeBrush.Color = tradesSchemeBrush.Color = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.PriceStep");
             if (obj != null)
             {
-                this.settings.StepMode = (PriceStepMode)obj.GetValue();
+                this.settings.StepMode = (PriceStepMode)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.CustomStep");
             if (obj != null)
             {
-                this.settings.CustomStep = (double)obj.GetValue();
+                this.settings.CustomStep = (double)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.Font");
             if (obj != null)
             {
-                System.Drawing.Font f = (System.Drawing.Font)obj.GetValue();
+                System.Drawing.Font f = (System.Drawing.Font)obj.Value;
                 this.profileFont = f;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.PointOfControl");
             if (obj != null)
             {
-                this.settings.PointOfControl = ((CashSettings.PointOfControlType)(obj.GetValue()));
+                this.settings.PointOfControl = ((CashSettings.PointOfControlType)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.PointOfControlStyle");
             if (obj != null)
             {
-                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
+                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
                 pocPen.Color = x.Color;
                 // ApplyDashStyle's result replaces the field. The colour is set before the call
                 // and the width after it, so both end up on the pen that is kept.
@@ -2723,18 +2723,18 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValueArea");
             if (obj != null)
             {
-                this.settings.ValueArea = ((CashSettings.ValueAreaType)(obj.GetValue()));
+                this.settings.ValueArea = ((CashSettings.ValueAreaType)(obj.Value));
             }
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValuePercents");
             if (obj != null)
             {
-                this.settings.ValuePercent = (int)((double)obj.GetValue());
+                this.settings.ValuePercent = (int)((double)obj.Value);
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValueAreaStyleVertical");
             if (obj != null)
             {
-                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
+                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
                 valueAreaVerticalPen.Color = x.Color;
                 valueAreaVerticalPen = Utils.ApplyLineStyle(valueAreaVerticalPen, x.Style);
                 valueAreaVerticalPen.Width = (float)x.Width;
@@ -2743,7 +2743,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValueAreaStyleHorisontal");
             if (obj != null)
             {
-                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
+                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
                 valueAreaHorizontalPen.Color = x.Color;
                 valueAreaHorizontalPen = Utils.ApplyLineStyle(valueAreaHorizontalPen, x.Style);
                 valueAreaHorizontalPen.Width = (float)x.Width;
@@ -2752,19 +2752,19 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme.GradientColor");
             if (obj != null)
             {
-                valueAreaGradientColor = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                valueAreaGradientColor = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ShowSingles");
             if (obj != null)
             {
-                this.settings.ShowSingles = ((bool)(obj.GetValue()));
+                this.settings.ShowSingles = ((bool)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.SinglesStyle");
             if (obj != null)
             {
-                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
+                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
                 singlesPen.Color = x.Color;
                 singlesPen = Utils.ApplyLineStyle(singlesPen, x.Style);
                 singlesPen.Width = (float)x.Width;
@@ -2773,7 +2773,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme");
             if (obj != null)
             {
-                this.settings.ColoringType = ((CashSettings.ProfileColoringType)obj.GetValue());
+                this.settings.ColoringType = ((CashSettings.ProfileColoringType)obj.Value);
                 // A new colouring type changes the kind of ColorData the profile needs, so the
                 // series is asked to reload.
                 advancedChart.CurrentSeries?.ReloadIfNeeded(true);
@@ -2782,19 +2782,19 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme.Color");
             if (obj != null)
             {
-                profileBrush.Color = System.Drawing.Color.FromArgb(((int)(obj.GetValue())));
+                profileBrush.Color = System.Drawing.Color.FromArgb(((int)(obj.Value)));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme.VolumeColor");
             if (obj != null)
             {
-                profileVolumeColor = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                profileVolumeColor = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme.PairColor.Color");
             if (obj != null)
             {
-                var friendlyPair = (global::Charting.ColorPair)obj.GetValue();
+                var friendlyPair = (global::Charting.ColorPair)obj.Value;
                 positiveBrush.Color = friendlyPair.FirstColor;
                 negativeBrush.Color = friendlyPair.SecondColor;
             }
@@ -2835,7 +2835,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.barsHiLowColor");
             if (obj != null)
             {
-                linePen = new System.Drawing.Pen(System.Drawing.Color.FromArgb((int)(obj.GetValue())), 2);
+                linePen = new System.Drawing.Pen(System.Drawing.Color.FromArgb((int)(obj.Value)), 2);
             }
 
             resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.solidPriceColor", AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor.ToArgb());
@@ -2849,25 +2849,25 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.BidLineColor");
             if (obj != null)
             {
-                bidLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                bidLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.AskLineColor");
             if (obj != null)
             {
-                askLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                askLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.LastPriceLineColor");
             if (obj != null)
             {
-                lastPriceLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                lastPriceLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.HistogramLineColor");
             if (obj != null)
             {
-                histogramLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                histogramLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.Value));
                 // The histogram colour also drives the forest gradient, at alpha 230 at the ends
                 // and 90 in the middle.
                 forestBlend.Colors = new System.Drawing.Color[] { System.Drawing.Color.FromArgb(230, histogramLinePen.Color), System.Drawing.Color.FromArgb(90, histogramLinePen.Color), System.Drawing.Color.FromArgb(230, histogramLinePen.Color) };
@@ -2876,7 +2876,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.StrongBuy.Colors");
             if (obj != null)
             {
-                var selector2 = obj.GetValue() as global::Charting.ColorPair;
+                var selector2 = obj.Value as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
                     this.strongBuyBrush.SetColor(selector2.FirstColor);
@@ -2886,7 +2886,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.StrongSell.Colors");
             if (obj != null)
             {
-                var selector2 = obj.GetValue() as global::Charting.ColorPair;
+                var selector2 = obj.Value as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
                     this.strongSellBrush.SetColor(selector2.FirstColor);
@@ -2896,7 +2896,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.Neutral.Colors");
             if (obj != null)
             {
-                var selector2 = obj.GetValue() as global::Charting.ColorPair;
+                var selector2 = obj.Value as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
                     this.neutralBrush.SetColor(selector2.FirstColor);

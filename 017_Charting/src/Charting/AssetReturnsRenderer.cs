@@ -442,33 +442,33 @@ namespace Charting
 		{
 			base.callBack(v);
 			PropertyItem item = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.AssetReturnsVisible");
-			if (item != null && item.GetValue() is bool flag)
+			if (item != null && item.Value is bool flag)
 			{
 				AssetReturnsVisible = flag;
 			}
 			item = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.GridColor");
-			if (item != null && item.GetValue() is int argb)
+			if (item != null && item.Value is int argb)
 			{
 				GridColor = Color.FromArgb(argb);
 			}
 			item = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.HeaderFontColor");
-			if (item != null && item.GetValue() is int argb2)
+			if (item != null && item.Value is int argb2)
 			{
 				HeaderFontColor = Color.FromArgb(argb2);
 			}
 			item = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.HeaderGridColor");
-			if (item != null && item.GetValue() is int argb3)
+			if (item != null && item.Value is int argb3)
 			{
 				HeaderGridColor = Color.FromArgb(argb3);
 			}
 			item = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor");
-			if (item?.GetValue() is ColorPair colorPair)
+			if (item?.Value is ColorPair colorPair)
 			{
 				PositiveColor = colorPair.FirstColor;
 				NegativeColor = colorPair.SecondColor;
 			}
 			item = PropertyItem.Find(v, "AssetRetursDrawingType");
-			if (item != null && item.GetValue() is int value)
+			if (item != null && item.Value is int value)
 			{
 				// Stored without a range check; a value other than Forest or Dot draws nothing.
 				drawingType = (AdvancedChartDrawingType)value;

@@ -392,9 +392,9 @@ namespace Charting
             base.callBack(v);
 
             var proclr = PropertyItem.Find(v, "property.WatermarkColor");
-            if (proclr != null && proclr.GetValue() != null)
+            if (proclr != null && proclr.Value != null)
             {
-                WatermarkColor = Color.FromArgb((int) proclr.GetValue());
+                WatermarkColor = Color.FromArgb((int) proclr.Value);
             }
             var procVis = PropertyItem.Find(v, "property.WatermarkMode");
 
@@ -402,9 +402,9 @@ namespace Charting
 
             //Convert mode to Symbol if it's logo but logo can't be displayed;
 
-            if (procVis != null && procVis.GetValue() != null)
+            if (procVis != null && procVis.Value != null)
             {
-                WatermarkMode curVis = (WatermarkMode) (int) procVis.GetValue();
+                WatermarkMode curVis = (WatermarkMode) (int) procVis.Value;
 
                 // A stored logo mode falls back to Symbol when logos are disabled, so the mode
                 // never refers to an option the combo box does not list.

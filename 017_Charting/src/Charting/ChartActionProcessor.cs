@@ -1289,11 +1289,11 @@ if (selectedTools.Count > 0)
 {
 // Only the first selected tool's property sets the payload and the visibility.
 PropertyItem tfi = PropertyItem.Find(selectedTools[0].Properties, "Color");
-if (tfi != null && tfi.GetValue() != null)
+if (tfi != null && tfi.Value != null)
 {
 advancedChartActionState.IsVisible = true;
 // The property holds the colour as an ARGB int.
-advancedChartActionState.Payload = Color.FromArgb((int)tfi.GetValue());
+advancedChartActionState.Payload = Color.FromArgb((int)tfi.Value);
 }
 }
 }
@@ -1305,10 +1305,10 @@ List<DrawingTool> selectedTools = chart.SelectedDrawingTools;
 if (selectedTools.Count > 0)
 {
 PropertyItem tfi = PropertyItem.Find(selectedTools[0].Properties, "Width");
-if (tfi != null && tfi.GetValue() != null)
+if (tfi != null && tfi.Value != null)
 {
 advancedChartActionState.IsVisible = true;
-advancedChartActionState.Payload = (int)tfi.GetValue();
+advancedChartActionState.Payload = (int)tfi.Value;
 }
 }
 }

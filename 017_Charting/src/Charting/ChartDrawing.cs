@@ -1037,7 +1037,7 @@ namespace Charting
             var property = ChartStyles.PropertyItem.Find(v, "property.IsSyncActive");
             // The chart id is touched only when sync is already on for the tool and the new value
             // turns it off.
-            if (property != null && property.GetValue() is bool synhValue && drawingTool.IsSyncActive)
+            if (property != null && property.Value is bool synhValue && drawingTool.IsSyncActive)
             {
                 //in case if tool is not creating right now - it has chartID property - we do not have to change it
                 //in case if sync of tool is ON - chartid does not change

@@ -578,27 +578,27 @@ namespace Charting
       // The flag records whether a change calls for a final re-run of the selection setter.
       bool flag = false;
       PropertyItem descriptor1 = PropertyItem.Find(v, "HistoryType");
-      if (descriptor1 != null && descriptor1.GetValue() is int && (int) this.HistoryMode != (int) descriptor1.GetValue())
+      if (descriptor1 != null && descriptor1.Value is int && (int) this.HistoryMode != (int) descriptor1.Value)
       {
-        this.HistoryMode = (ChartSeriesKind) (int) descriptor1.GetValue();
+        this.HistoryMode = (ChartSeriesKind) (int) descriptor1.Value;
         flag = true;
       }
       PropertyItem descriptor2 = PropertyItem.Find(v, "property.showAllSessions");
-      if (descriptor2 != null && descriptor2.GetValue() is bool && this.ShowAllSessions != (bool) descriptor2.GetValue())
+      if (descriptor2 != null && descriptor2.Value is bool && this.ShowAllSessions != (bool) descriptor2.Value)
       {
-        this.ShowAllSessions = (bool) descriptor2.GetValue();
+        this.ShowAllSessions = (bool) descriptor2.Value;
         flag = true;
       }
       PropertyItem descriptor3 = PropertyItem.Find(v, "property.ShowEmptyBars");
-      if (descriptor3 != null && descriptor3.GetValue() is bool && this.ShowEmptyBars != (bool) descriptor3.GetValue())
+      if (descriptor3 != null && descriptor3.Value is bool && this.ShowEmptyBars != (bool) descriptor3.Value)
       {
-        this.ShowEmptyBars = (bool) descriptor3.GetValue();
+        this.ShowEmptyBars = (bool) descriptor3.Value;
         flag = true;
       }
       PropertyItem descriptor4 = PropertyItem.Find(v, "timeFrameInfo");
-      if (!Utils.IgnoreTimeFrameInfo && descriptor4 != null && descriptor4.GetValue() is string)
+      if (!Utils.IgnoreTimeFrameInfo && descriptor4 != null && descriptor4.Value is string)
       {
-        ChartSelection descriptor5 = ChartSelection.FromXmlString((string) descriptor4.GetValue());
+        ChartSelection descriptor5 = ChartSelection.FromXmlString((string) descriptor4.Value);
         SpreadPlan spreadPlan = this.account != null ? this.account.SpreadPlan : (SpreadPlan) null;
         this.CurrentSelection = descriptor5.CloneWith(descriptor5.HistoryType, spreadPlan, !this.showAllSessions);
         // Parsing timeFrameInfo already goes through the selection setter, so the extra re-run at
@@ -608,16 +608,16 @@ namespace Charting
       int newPeriod = -1;
       int newK = -1;
       PropertyItem descriptor5_1 = PropertyItem.Find(v, "HistoryPeriod");
-      if (descriptor5_1 != null && descriptor5_1.GetValue() is int)
-        newPeriod = (int) descriptor5_1.GetValue();
+      if (descriptor5_1 != null && descriptor5_1.Value is int)
+        newPeriod = (int) descriptor5_1.Value;
       PropertyItem descriptor5_2 = PropertyItem.Find(v, "HistoryKoef");
-      if (descriptor5_2 != null && descriptor5_2.GetValue() is int)
-        newK = (int) descriptor5_2.GetValue();
+      if (descriptor5_2 != null && descriptor5_2.Value is int)
+        newK = (int) descriptor5_2.Value;
       if (newPeriod >= 0 && newK >= 0)
         this.CurrentInterval = new ChartScale(newK, newPeriod);
       PropertyItem descriptor6 = PropertyItem.Find(v, "property.gr_type");
-      if (descriptor6 != null && descriptor6.GetValue() is int)
-        this.DrawingType = (AdvancedChartDrawingType) (int) descriptor6.GetValue();
+      if (descriptor6 != null && descriptor6.Value is int)
+        this.DrawingType = (AdvancedChartDrawingType) (int) descriptor6.Value;
       // The self-assignment re-runs the consistency checks after the history mode or session flag
       // has changed.
       if (!flag)

@@ -401,34 +401,34 @@ namespace Charting
             PropertyItem item = PropertyItem.Find(properties, "panel.AllPrice.Visible");
             if (item != null)
             {
-                this.visible = (bool)item.GetValue();
+                this.visible = (bool)item.Value;
             }
             item = PropertyItem.Find(properties, "panel.AllPrice.PanelPosition");
-            if (item != null && item.GetValue() is int)
+            if (item != null && item.Value is int)
             {
-                this.PanelPosition = (DockStyle)((int)item.GetValue());
+                this.PanelPosition = (DockStyle)((int)item.Value);
             }
             item = PropertyItem.Find(properties, "panel.AllPrice.CalculatingStyle");
-            if (item != null && item.GetValue() is int)
+            if (item != null && item.Value is int)
             {
                 // calculatingStyle is assigned before the range is applied at the end, so
                 // RangeStart and RangeEnd go to the fields of the newly chosen style.
-                this.calculatingStyle = (CalculatingStyle)((int)item.GetValue());
+                this.calculatingStyle = (CalculatingStyle)((int)item.Value);
             }
             item = PropertyItem.Find(properties, "panel.AllPrice.HighlightPriceLevels");
             if (item != null)
             {
-                this.highlightPriceLevels = (bool)item.GetValue();
+                this.highlightPriceLevels = (bool)item.Value;
             }
             item = PropertyItem.Find(properties, "property.AllPrice.CalculatingPeriod");
-            if (item != null && item.GetValue() is int)
+            if (item != null && item.Value is int)
             {
-                this.calculatingPeriod = (DateTimePeriodType)((int)item.GetValue());
+                this.calculatingPeriod = (DateTimePeriodType)((int)item.Value);
             }
             item = PropertyItem.Find(properties, "property.AllPrice.RangeDate");
             if (item != null)
             {
-                Tuple<DateTime, DateTime> tuple = item.GetValue() as Tuple<DateTime, DateTime>;
+                Tuple<DateTime, DateTime> tuple = item.Value as Tuple<DateTime, DateTime>;
                 if (tuple != null)
                 {
                     this.periodStart = tuple.Item1;
@@ -436,36 +436,36 @@ namespace Charting
                 }
             }
             item = PropertyItem.Find(properties, "panel.AllPrice.PriceStep");
-            if (item != null && item.GetValue() is int)
+            if (item != null && item.Value is int)
             {
                 // Set through the property, whose setter skips the write when the value is
                 // unchanged.
-                this.PriceStep = (PriceStepMode)((int)item.GetValue());
+                this.PriceStep = (PriceStepMode)((int)item.Value);
             }
             item = PropertyItem.Find(properties, "panel.AllPrice.CustomStep");
             if (item != null)
             {
-                this.customStep = (double)item.GetValue();
+                this.customStep = (double)item.Value;
             }
             item = PropertyItem.Find(properties, "panel.AllPrice.CustomTotalAmount");
             if (item != null)
             {
-                this.customTotalAmount = (double)item.GetValue();
+                this.customTotalAmount = (double)item.Value;
             }
             item = PropertyItem.Find(properties, "panel.AllPrice.CustomBuyAmount");
             if (item != null)
             {
-                this.customBuyAmount = (double)item.GetValue();
+                this.customBuyAmount = (double)item.Value;
             }
             item = PropertyItem.Find(properties, "panel.AllPrice.CustomSellAmount");
             if (item != null)
             {
-                this.customSellAmount = (double)item.GetValue();
+                this.customSellAmount = (double)item.Value;
             }
             item = PropertyItem.Find(properties, "property.panel.AllPrice.Style");
             if (item != null)
             {
-                LineStyle lineStyle = (LineStyle)item.GetValue();
+                LineStyle lineStyle = (LineStyle)item.Value;
                 this.style.Color = lineStyle.Color;
                 this.style.Style = lineStyle.Style;
                 this.style.Width = lineStyle.Width;
@@ -616,17 +616,17 @@ namespace Charting
             PropertyItem item = PropertyItem.Find(properties, "chart.timeAndSalesBarAnalysis.Visible");
             if (item != null)
             {
-                this.visible = (bool)item.GetValue();
+                this.visible = (bool)item.Value;
             }
             item = PropertyItem.Find(properties, "enum.TimeAndSalesMode");
             if (item != null)
             {
-                this.mode = (TimeAndSalesMode)item.GetValue();
+                this.mode = (TimeAndSalesMode)item.Value;
             }
             item = PropertyItem.Find(properties, "chart.timeAndSalesBarAnalysis.panelPosition");
             if (item != null)
             {
-                this.PanelPosition = (DockStyle)item.GetValue();
+                this.PanelPosition = (DockStyle)item.Value;
             }
             if (this.dateRange != null)
             {

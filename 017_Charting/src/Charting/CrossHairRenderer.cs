@@ -525,14 +525,14 @@ namespace Charting
         public override void callBack(ArrayList properties)
         {
             ChartStyles.PropertyItem item = ChartStyles.PropertyItem.Find(properties, "property.trackShowCrossHair");
-            if (item != null && item.GetValue() is ChartStyles.LineStyle)
+            if (item != null && item.Value is ChartStyles.LineStyle)
             {
                 // One line style from the dialog is applied to both the vertical and horizontal
                 // settings.
-                VerticalLineColor = HorizontalLineColor = ((ChartStyles.LineStyle)item.GetValue()).Color;
-                VerticalLineStyle = HorizontalLineStyle = ((ChartStyles.LineStyle)item.GetValue()).Style;
-                VerticalLineWidth = HorizontalLineWidth = ((ChartStyles.LineStyle)item.GetValue()).Width;
-                _drawHorizontalLine = _drawVerticalLine = ((ChartStyles.LineStyle)item.GetValue()).Checked;
+                VerticalLineColor = HorizontalLineColor = ((ChartStyles.LineStyle)item.Value).Color;
+                VerticalLineStyle = HorizontalLineStyle = ((ChartStyles.LineStyle)item.Value).Style;
+                VerticalLineWidth = HorizontalLineWidth = ((ChartStyles.LineStyle)item.Value).Width;
+                _drawHorizontalLine = _drawVerticalLine = ((ChartStyles.LineStyle)item.Value).Checked;
             }
 
             item = ChartStyles.PropertyItem.Find(properties, "property.crossHairFontColor");
@@ -540,7 +540,7 @@ namespace Charting
             {
                 // The font colour is stored as an ARGB int and gets a new brush here, not one from
                 // BrushCache.
-                Color fontColor = Color.FromArgb((int)item.GetValue());
+                Color fontColor = Color.FromArgb((int)item.Value);
                 timeFontBrush = new SolidBrush(fontColor);
                 priceFontBrush = new SolidBrush(fontColor);
             }

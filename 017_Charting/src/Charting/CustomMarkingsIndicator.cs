@@ -177,25 +177,25 @@ namespace Charting {
                 ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.Find(properties, "property.HighlightMarkingsStep");
                 if (prop != null) {
                     // The highlight flag travels in the AllowNoneColor field of the step object.
-                    highlightMarkingsEnabled = ((CheckedValue)prop.GetValue()).AllowNoneColor;
-                    highlightMarkingsStep = ((CheckedValue)prop.GetValue()).Step;
+                    highlightMarkingsEnabled = ((CheckedValue)prop.Value).AllowNoneColor;
+                    highlightMarkingsStep = ((CheckedValue)prop.Value).Step;
                 }
 
                 prop = ChartStyles.PropertyItem.Find(properties, "GridPriceHighLight");
-                if (prop != null && prop.GetValue() != null) {
-                    GridLineWidth = ((ChartStyles.LineStyle)prop.GetValue()).Width;
-                    GridLineColor = ((ChartStyles.LineStyle)prop.GetValue()).Color;
+                if (prop != null && prop.Value != null) {
+                    GridLineWidth = ((ChartStyles.LineStyle)prop.Value).Width;
+                    GridLineColor = ((ChartStyles.LineStyle)prop.Value).Color;
                     // Style carries the highlight width, matching how Properties builds the item,
                     // and the setter also updates scaleFormat.
-                    HighlightWidth = ((ChartStyles.LineStyle)prop.GetValue()).Style;
+                    HighlightWidth = ((ChartStyles.LineStyle)prop.Value).Style;
                 }
                 customYMarkingValue = (double)ChartStyles.PropertyItem.GetValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
                 prop = ChartStyles.PropertyItem.Find(properties, "GridPrice");
-                if (prop != null && prop.GetValue() != null) {
-                    GridColor = ((ChartStyles.LineStyle)prop.GetValue()).Color;
-                    GridLineStyle = ((ChartStyles.LineStyle)prop.GetValue()).Style;
-                    gridAllowNoneColor = ((ChartStyles.LineStyle)prop.GetValue()).AllowNoneColor;
-                    GridWidth = ((ChartStyles.LineStyle)prop.GetValue()).Width;
+                if (prop != null && prop.Value != null) {
+                    GridColor = ((ChartStyles.LineStyle)prop.Value).Color;
+                    GridLineStyle = ((ChartStyles.LineStyle)prop.Value).Style;
+                    gridAllowNoneColor = ((ChartStyles.LineStyle)prop.Value).AllowNoneColor;
+                    GridWidth = ((ChartStyles.LineStyle)prop.Value).Width;
                 }
 
                 // Colours travel as ARGB ints, so they are unboxed as int and rebuilt here.

@@ -171,25 +171,25 @@ namespace Charting
             PropertyItem p = PropertyItem.Find(properties, "property.CustomVolumeProfile.Position");
             if (p != null)
             {
-                Docking = (DockStyle)p.GetValue();
+                Docking = (DockStyle)p.Value;
             }
 
             p = PropertyItem.Find(properties, "property.CustomVolumeProfile.IsDrawPOCRay");
             if (p != null)
             {
-                UseCustomBars = (bool)p.GetValue();
+                UseCustomBars = (bool)p.Value;
             }
 
             p = PropertyItem.Find(properties, "property.CustomVolumeProfile.Font");
             if (p != null)
             {
-                _fontCache = (Font)p.GetValue();
+                _fontCache = (Font)p.Value;
             }
 
             p = PropertyItem.Find(properties, "property.CustomVolumeProfile.FontColor");
             if (p != null)
             {
-                FontColor = Color.FromArgb((int)p.GetValue());
+                FontColor = Color.FromArgb((int)p.Value);
             }
 
             // Derived settings are applied before the base so the base callback sees the new

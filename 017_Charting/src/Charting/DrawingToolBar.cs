@@ -461,15 +461,15 @@ namespace Charting
         public override void callBack(ArrayList v)
         {
             PropertyItem p = PropertyItem.Find(v, "DrawingToolBar.XCoord");
-            if (p?.GetValue() != null)
+            if (p?.Value != null)
             {
-                _currentMenuButtonX = (int)p.GetValue();
+                _currentMenuButtonX = (int)p.Value;
             }
 
             p = PropertyItem.Find(v, "DrawingToolBar.YCoord");
-            if (p?.GetValue() != null)
+            if (p?.Value != null)
             {
-                _currentMenuButtonY = (int)p.GetValue();
+                _currentMenuButtonY = (int)p.Value;
             }
         }
 

@@ -807,49 +807,49 @@ namespace Charting {
             // Each section applies only when its item exists and holds a LineStyle. Otherwise the
             // current style is kept.
             PropertyItem property = PropertyItem.Find(properties, "ShowHighLow");
-            if (property != null && property.GetValue() is LineStyle) {
-                this.highLowBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
-                this.highLowDashStyle = ((LineStyle)property.GetValue()).Style;
-                this.highLowLineWidth = ((LineStyle)property.GetValue()).Width;
+            if (property != null && property.Value is LineStyle) {
+                this.highLowBrush = new SolidBrush(((LineStyle)property.Value).Color);
+                this.highLowDashStyle = ((LineStyle)property.Value).Style;
+                this.highLowLineWidth = ((LineStyle)property.Value).Width;
                 // The pen is rebuilt from colour, width and dash code, so the width chosen here
                 // applies to the drawn line.
-                this.highLowPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.GetValue()).Color, this.highLowLineWidth), this.highLowDashStyle);
-                this.Visible = ((LineStyle)property.GetValue()).Checked;
+                this.highLowPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).Color, this.highLowLineWidth), this.highLowDashStyle);
+                this.Visible = ((LineStyle)property.Value).Checked;
             }
             #endregion
 
             #region 昨收
             property = PropertyItem.Find(properties, "ShowPrevCloseLine");
-            if (property != null && property.GetValue() is LineStyle) {
-                this.prevCloseBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
-                this.prevCloseDashStyle = ((LineStyle)property.GetValue()).Style;
-                this.prevCloseLineWidth = ((LineStyle)property.GetValue()).Width;
-                this.prevClosePen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.GetValue()).Color, this.prevCloseLineWidth), this.prevCloseDashStyle);
-                this.ShowPrevCloseLine = ((LineStyle)property.GetValue()).Checked;
+            if (property != null && property.Value is LineStyle) {
+                this.prevCloseBrush = new SolidBrush(((LineStyle)property.Value).Color);
+                this.prevCloseDashStyle = ((LineStyle)property.Value).Style;
+                this.prevCloseLineWidth = ((LineStyle)property.Value).Width;
+                this.prevClosePen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).Color, this.prevCloseLineWidth), this.prevCloseDashStyle);
+                this.ShowPrevCloseLine = ((LineStyle)property.Value).Checked;
             }
             #endregion
 
             #region 结算价
             property = PropertyItem.Find(properties, "ShowSettlementPrice");
-            if (property != null && property.GetValue() is LineStyle) {
-                this.settlementBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
-                this.settlementDashStyle = ((LineStyle)property.GetValue()).Style;
-                this.settlementLineWidth = ((LineStyle)property.GetValue()).Width;
-                this.settlementPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.GetValue()).Color, this.settlementLineWidth), this.settlementDashStyle);
+            if (property != null && property.Value is LineStyle) {
+                this.settlementBrush = new SolidBrush(((LineStyle)property.Value).Color);
+                this.settlementDashStyle = ((LineStyle)property.Value).Style;
+                this.settlementLineWidth = ((LineStyle)property.Value).Width;
+                this.settlementPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).Color, this.settlementLineWidth), this.settlementDashStyle);
                 // The field is written directly, so the setting is stored even while there is no
                 // chart data.
-                this.showSettlementPrice = ((LineStyle)property.GetValue()).Checked;
+                this.showSettlementPrice = ((LineStyle)property.Value).Checked;
             }
             #endregion
 
             #region 昨结价
             property = PropertyItem.Find(properties, "ShowPrevSettlementPrice");
-            if (property != null && property.GetValue() is LineStyle) {
-                this.prevSettlementBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
-                this.prevSettlementDashStyle = ((LineStyle)property.GetValue()).Style;
-                this.prevSettlementLineWidth = ((LineStyle)property.GetValue()).Width;
-                this.prevSettlementPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.GetValue()).Color, this.prevSettlementLineWidth), this.prevSettlementDashStyle);
-                this.showPrevSettlementPrice = ((LineStyle)property.GetValue()).Checked;
+            if (property != null && property.Value is LineStyle) {
+                this.prevSettlementBrush = new SolidBrush(((LineStyle)property.Value).Color);
+                this.prevSettlementDashStyle = ((LineStyle)property.Value).Style;
+                this.prevSettlementLineWidth = ((LineStyle)property.Value).Width;
+                this.prevSettlementPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).Color, this.prevSettlementLineWidth), this.prevSettlementDashStyle);
+                this.showPrevSettlementPrice = ((LineStyle)property.Value).Checked;
             }
             #endregion
         }

@@ -142,12 +142,12 @@ namespace Charting
 		{
 			base.callBack(v);
 			PropertyItem propertyItem = PropertyItem.Find(v, styleKey);
-			if (propertyItem != null && propertyItem.GetValue() is int style)
+			if (propertyItem != null && propertyItem.Value is int style)
 			{
 				drawingType = (PriceIndicatorDrawingType)style;
 			}
 			propertyItem = PropertyItem.Find(v, colorKey);
-			if (propertyItem != null && propertyItem.GetValue() is int argb)
+			if (propertyItem != null && propertyItem.Value is int argb)
 			{
 				IndicatorColor = Color.FromArgb(argb);
 			}

@@ -163,7 +163,7 @@ namespace Charting
             {
                 // The stored value is the Argb integer written in Properties, so the colour
                 // round-trips.
-                this.HighlightColor = Color.FromArgb((int)itemProp.GetValue());
+                this.HighlightColor = Color.FromArgb((int)itemProp.Value);
             }
         }
     }

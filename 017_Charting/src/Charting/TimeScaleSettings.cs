@@ -54,12 +54,12 @@ namespace Charting
         {
             //GridTime
             PropertyItem prop = PropertyItem.Find(props, "GridTime");
-            if (prop != null && prop.GetValue() is LineStyle)
+            if (prop != null && prop.Value is LineStyle)
             {
-                GridColor = ((LineStyle)prop.GetValue()).Color;
-                GridLineStyle = ((LineStyle)prop.GetValue()).Style;
-                gridTimeVisible = ((LineStyle)prop.GetValue()).Visible;
-                GridWidth = ((LineStyle)prop.GetValue()).Width;
+                GridColor = ((LineStyle)prop.Value).Color;
+                GridLineStyle = ((LineStyle)prop.Value).Style;
+                gridTimeVisible = ((LineStyle)prop.Value).Visible;
+                GridWidth = ((LineStyle)prop.Value).Width;
             }
 
             // Keys must match those used in Properties; if a key is absent, the current colour is

@@ -244,13 +244,13 @@ namespace Charting
 			ChartStyles.PropertyItem editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.MinDisplayedVolume");
 			if (editorItem != null)
 			{
-				this.minDisplayedVolume = (int)editorItem.GetValue();
+				this.minDisplayedVolume = (int)editorItem.Value;
 			}
 			editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.SellColor");
 			global::Charting.ColorPair colorPair;
 			if (editorItem != null)
 			{
-				colorPair = (editorItem.GetValue() as global::Charting.ColorPair);
+				colorPair = (editorItem.Value as global::Charting.ColorPair);
 				if (colorPair != null)
 				{
 					this.sellBrush.Color = colorPair.FirstColor;
@@ -260,7 +260,7 @@ namespace Charting
 			editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.BuyColor");
 			if (editorItem != null)
 			{
-				colorPair = (editorItem.GetValue() as global::Charting.ColorPair);
+				colorPair = (editorItem.Value as global::Charting.ColorPair);
 				if (colorPair != null)
 				{
 					this.buyBrush.Color = colorPair.FirstColor;
@@ -269,7 +269,7 @@ namespace Charting
 			}
 			editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.ScaleFactor");
 			int scale;
-			if (editorItem != null && editorItem.GetValue() != null && int.TryParse(editorItem.GetValue().ToString(), out scale))
+			if (editorItem != null && editorItem.Value != null && int.TryParse(editorItem.Value.ToString(), out scale))
 			{
 				// Converts the edited integer back; for example, 15 becomes 1.5.
 				this.scaleFactor = (float)scale / 10f;

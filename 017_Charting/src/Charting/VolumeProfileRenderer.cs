@@ -1404,32 +1404,32 @@ namespace Charting
 				ChartStyles.PropertyItem item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.Visible");
 				if (item != null)
 				{
-					Visible = (bool)item.GetValue();
+					Visible = (bool)item.Value;
 				}
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.Filter.Active");
 				if (item != null)
 				{
-					filterActive = (bool)item.GetValue();
+					filterActive = (bool)item.Value;
 				}
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.Filter.Operator");
 				if (item != null)
 				{
-					filterOperator = (ComparingSymbols)(int)item.GetValue();
+					filterOperator = (ComparingSymbols)(int)item.Value;
 				}
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.Filter.Value");
 				if (item != null)
 				{
-					filterValue = (double)item.GetValue();
+					filterValue = (double)item.Value;
 				}
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.ResultType");
 				if (item != null)
 				{
-					volumeMode = (VolumeMode)(int)item.GetValue();
+					volumeMode = (VolumeMode)(int)item.Value;
 				}
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.CustomAmount");
 				if (item != null)
 				{
-					customAmount = (double)item.GetValue();
+					customAmount = (double)item.Value;
 				}
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.ShowTotals");
 				if (item != null)
@@ -1437,7 +1437,7 @@ namespace Charting
 					// A disabled totals item always turns totals off, whatever value it holds.
 					if (item.Enabled)
 					{
-						showTotals = (bool)item.GetValue();
+						showTotals = (bool)item.Value;
 					}
 					else
 					{
@@ -1447,34 +1447,34 @@ namespace Charting
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.PriceStep");
 				// The is-int check skips items whose value is missing or of another type, where
 				// the cast would throw.
-				if (item != null && item.GetValue() is int)
+				if (item != null && item.Value is int)
 				{
-					PriceStep = (PriceStepMode)item.GetValue();
+					PriceStep = (PriceStepMode)item.Value;
 				}
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.CustomStep");
 				if (item != null)
 				{
-					customStep = (double)item.GetValue();
+					customStep = (double)item.Value;
 				}
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.LabelVisibility");
 				if (item != null)
 				{
-					labelVisibility = (LabelVisibilityMode)item.GetValue();
+					labelVisibility = (LabelVisibilityMode)item.Value;
 				}
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.HistogramColor.Positive");
 				if (item != null)
 				{
-					PositiveColor = Color.FromArgb((int)item.GetValue());
+					PositiveColor = Color.FromArgb((int)item.Value);
 				}
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.HistogramColor.Negative");
 				if (item != null)
 				{
-					NegativeColor = Color.FromArgb((int)item.GetValue());
+					NegativeColor = Color.FromArgb((int)item.Value);
 				}
 				item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.HistogramColor.MaxValue");
 				if (item != null)
 				{
-					MaxValueColor = Color.FromArgb((int)item.GetValue());
+					MaxValueColor = Color.FromArgb((int)item.Value);
 				}
 				AdditionalCallback(properties, prefix);
 				// Runs after PriceStep and CustomStep are read, so the new step size applies to
@@ -1496,20 +1496,20 @@ namespace Charting
 			ChartStyles.PropertyItem item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.Width");
 			if (item != null)
 			{
-				width = (int)item.GetValue();
+				width = (int)item.Value;
 			}
 			item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.CalculatingStyle");
-			if (item != null && item.GetValue() is int)
+			if (item != null && item.Value is int)
 			{
-				calculatingStyle = (ChartStyles.VolumeProfileCalculatingStyle)item.GetValue();
+				calculatingStyle = (ChartStyles.VolumeProfileCalculatingStyle)item.Value;
 			}
 			item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.CalculatingPeriod");
-			if (item != null && item.GetValue() is int)
+			if (item != null && item.Value is int)
 			{
-				calculatingPeriod = (ChartStyles.DateTimePeriodType)(int)item.GetValue();
+				calculatingPeriod = (ChartStyles.DateTimePeriodType)(int)item.Value;
 			}
 			item = ChartStyles.PropertyItem.Find(properties, prefix + "VolumeProfile.RangeDate");
-			if (item != null && item.GetValue() is Tuple<DateTime, DateTime> tuple)
+			if (item != null && item.Value is Tuple<DateTime, DateTime> tuple)
 			{
 				startDate = tuple.Item1;
 				endDate = tuple.Item2;

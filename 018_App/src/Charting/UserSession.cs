@@ -60,7 +60,6 @@ namespace Charting
 			}
 		}
 
-		public DataCache2 GetTradingData() { return this.DCache; }
 
 		/// <summary>
 		/// The data cache of one connection (vendor) of the user.

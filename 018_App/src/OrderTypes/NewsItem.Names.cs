@@ -9,15 +9,11 @@ namespace OrderTypes
     /// </summary>
     public partial class NewsItem
     {
-        public int GetNewsId() => NewsId;
 
         public int GetRouteId() => RouteId ?? -1;
 
-        public DateTime GetDate() => Time;
 
-        public string GetUrl() => Url;
 
-        public string GetText() => Body;
 
         public void SetText(string text) => Body = text;
 
@@ -25,13 +21,9 @@ namespace OrderTypes
         // priority, link; the message carries no symbol) and the repaint when the entry changes (Apply).
         public event EventHandler Updated;
 
-        public string GetSource() => Source;
 
-        public string GetTitle() => Title;
 
-        public string GetCategory() => Category;
 
-        public int GetLevel() => Impact;
 
         public string GetSymbol() => null;
 

@@ -66,7 +66,6 @@ namespace TradeHistory
 				this.quantityInLots = value;
 			}
 		}
-		public bool GetShowLots() { return this.IsQuantityInLots; }
 		public bool AmountInUnit() { return !this.IsQuantityInLots; }
 
 		/// <summary>
@@ -147,7 +146,6 @@ namespace TradeHistory
 		/// <summary>A server (UTC) time as the user sees it for that account's connection (an order's expiry in the ladder).</summary>
 		public DateTime ConvertToAccountTime(DateTime utc, Account account) { return this.ToLocalTime(utc, account?.DataCache); }
 		// Hashed names the 015 panels call these by (the lots switch; a user time to UTC with the flag).
-		public bool __n2e956e9cfed586ad4f1a10a1() { return this.IsQuantityInLots; }
 
 		/// <summary>
 		/// Milliseconds since 1970-01-01 UTC as the user sees them.

@@ -13,6 +13,5 @@ namespace App.Messages2
 
         public string __na480fd7ca8c5d5f1662df5da() { return Text; }
 
-        public bool isOk() { return IsComplete; }
     }
 }

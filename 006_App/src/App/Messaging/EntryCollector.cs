@@ -46,7 +46,7 @@ namespace App.Messaging
             {
                 return true;
             }
-            return item.isOk();
+            return item.IsComplete;
         }
 
         internal bool WaitForCompletion

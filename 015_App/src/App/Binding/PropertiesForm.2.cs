@@ -34,7 +34,7 @@ namespace App.Binding
 						control = ((App.Trading.Ui.NumericContainer)control).InnerControl;
 					}
 					AdvancedNumeric advancedNumeric = control is App.Trading.Ui.NumericEditor ? ((App.Trading.Ui.NumericEditor)control).Numeric : (control is Forms2.NumericWrapper ? ((Forms2.NumericWrapper)control).Numeric : (AdvancedNumeric)control);
-					AdvancedNumeric.SetNumericValue(advancedNumeric, Convert.ToDouble(prop.GetValue()));
+					AdvancedNumeric.SetNumericValue(advancedNumeric, Convert.ToDouble(prop.Value));
 					if (prop.TypeCode == AppPaths.FieldType.Numeric && prop.ArgAsObject != null)
 					{
 						// The trading mode is only ever switched on from Options[0], never turned
@@ -60,7 +60,7 @@ namespace App.Binding
 			case AppPaths.FieldType.DecimalNumeric:
 				try
 				{
-					AdvancedNumeric.SetNumericValue(((Forms2.NumericWrapper)control).Numeric, ((DecimalValue)prop.GetValue()).ToDecimal());
+					AdvancedNumeric.SetNumericValue(((Forms2.NumericWrapper)control).Numeric, ((DecimalValue)prop.Value).ToDecimal());
 				}
 				catch (Exception ex2)
 				{
@@ -73,7 +73,7 @@ namespace App.Binding
 				{
 					// The value is a pair: index 0 is the number and index 1 is the menu tag value
 					// to select. Shorter arrays are ignored.
-					object[] array = prop.GetValue() as object[];
+					object[] array = prop.Value as object[];
 					if (array != null && array.Length > 1)
 					{
 						Forms2.MenuControl menuControl = control as Forms2.MenuControl;
@@ -104,7 +104,7 @@ namespace App.Binding
 				{
 					AdvancedDateTimePicker obj = (AdvancedDateTimePicker)control;
 					// The saved value holds the tick count as a double and is cast back to ticks.
-					DateTime dateTime = new DateTime((long)(double)prop.GetValue());
+					DateTime dateTime = new DateTime((long)(double)prop.Value);
 					var timeService = global::TerminalCore.ApplicationContext.Instance.GetSettings();
 					obj.Value = timeService.ToLocalTime(dateTime, global::TerminalCore.ApplicationContext.Instance.Settings.DCache);
 				}
@@ -118,7 +118,7 @@ namespace App.Binding
 				{
 					AdvancedComboBox advancedComboBox = control as AdvancedComboBox;
 					// When the saved index cannot be selected, the first entry is used.
-					if (advancedComboBox != null && !ControlLayout.UiHelper.SelectComboItem(advancedComboBox, (int)prop.GetValue()))
+					if (advancedComboBox != null && !ControlLayout.UiHelper.SelectComboItem(advancedComboBox, (int)prop.Value))
 					{
 						advancedComboBox.SelectedIndex = 0;
 					}
@@ -136,7 +136,7 @@ namespace App.Binding
 				// caller.
 				Actions.ToggleHost toggleHost = control as Actions.ToggleHost;
 				AdvancedNumeric headingUpDnCounter = (((Actions.ToggleHost)control).ValueControl as Forms2.NumericWrapper).Numeric;
-				doubleValue = prop.GetValue() as BrokerModels.DoubleValue;
+				doubleValue = prop.Value as BrokerModels.DoubleValue;
 				headingUpDnCounter.TradingNumeric = true;
 				AdvancedNumeric.SetNumericValue(headingUpDnCounter, doubleValue.GetValue());
 				toggleHost.ToggleButton.Text = doubleValue.GetText();

@@ -66,7 +66,7 @@ namespace App.Binding
 		public static Control CreateControl(ConnectionField prop, ArrayList properties, UpdateRelationHandler updateRelationFunc, Action<ConnectionField> valueChangedFunc)
 		{
 			Control control = null;
-			object obj = prop.GetValue();
+			object obj = prop.Value;
 			object[] array = prop.GetParams();
 			// Set by the instrument cases when nothing could be resolved. It is read only after
 			// the shared setup at the end, so that HandleInstrumentsChanged sees a control that
@@ -138,7 +138,7 @@ namespace App.Binding
 				// default. The editor is still returned.
 				try
 				{
-					AdvancedNumeric.SetNumericValue(numericHost.NumericBox, Convert.ToDecimal(prop.GetValue()));
+					AdvancedNumeric.SetNumericValue(numericHost.NumericBox, Convert.ToDecimal(prop.Value));
 				}
 				catch (Exception ex)
 				{
@@ -178,7 +178,7 @@ namespace App.Binding
 					// clicked.
 					toggleHost.ToggleButton.CheckedChanged += delegate(object sender, EventArgs e)
 					{
-						(prop.GetValue() as DoubleValue).SetFreeUnitState((sender as AdvancedButton).Checked);
+						(prop.Value as DoubleValue).SetFreeUnitState((sender as AdvancedButton).Checked);
 					};
 					control = toggleHost;
 				}
@@ -252,7 +252,7 @@ namespace App.Binding
 				// The value must be a DecimalValue, or the cast throws. Its increment is also the
 				// minimum and the default rounding step, so zero cannot be entered. A positive
 				// RoundTo overrides that rounding step.
-				DecimalValue decimalValue = (DecimalValue)prop.GetValue();
+				DecimalValue decimalValue = (DecimalValue)prop.Value;
 				advancedNumeric.Minimum = decimalValue.GetIncrement();
 				advancedNumeric.Maximum = new decimal(100000000);
 				advancedNumeric.DecimalPlaces = decimalValue.DecimalPlaces;
@@ -278,7 +278,7 @@ namespace App.Binding
 					Maximum = prop.MaxValue,
 					DecimalPlaces = prop.DecimalPlaces,
 					Increment = prop.Increment,
-					Values = (prop.GetValue() as object[])
+					Values = (prop.Value as object[])
 				};
 				((RangeSlider)control).ValueChanged += new EventHandler(HandleBanValueChanged);
 				break;
@@ -315,25 +315,25 @@ namespace App.Binding
 				advancedNumeric2.Font = control.Font = ThemeManager.GetInstance().GetFonts().GetControlFont();
 				// Convert.ToInt32 rounds a fractional value half-to-even. For example, 2.5 becomes
 				// 2.
-				AdvancedNumeric.SetNumericValue(advancedNumeric2, Convert.ToInt32(prop.GetValue()));
+				AdvancedNumeric.SetNumericValue(advancedNumeric2, Convert.ToInt32(prop.Value));
 				advancedNumeric2.ValueChanged += new EventHandler(HandleNumericValueChanged);
 				break;
 			}
 			case 65:
 				control = new AdvancedLabel();
-				control.Text = (string)prop.GetValue();
+				control.Text = (string)prop.Value;
 				control.Height = 60;
 				((AdvancedLabel)control).CustomForeColor = ThemeManager.GetInstance().ThemeBrushes.Colors.LabelCustomForeColor;
 				break;
 			case 2:
 				control = new ColorEditor();
-				((ColorEditor)control).SelectedColor = Color.FromArgb((int)prop.GetValue());
+				((ColorEditor)control).SelectedColor = Color.FromArgb((int)prop.Value);
 				((ColorEditor)control).ColorChanged += new EventHandler(HandleColorChanged);
 				break;
 			case 4:
 			case 53:
 				control = new CheckBoxHost();
-				((CheckBox)control).Checked = (bool)prop.GetValue();
+				((CheckBox)control).Checked = (bool)prop.Value;
 				((CheckBox)control).AutoSize = true;
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
 				((CheckBox)control).CheckedChanged += new EventHandler(HandleCheckBoxChanged);
@@ -379,7 +379,7 @@ namespace App.Binding
 				// stored as a double and is converted to local time through the time service.
 				if (((AdvancedDateTimePicker)control).DateTimePickerType == DateTimePickerType.DateFromTo)
 				{
-					Tuple<DateTime, DateTime> tuple = prop.GetValue() as Tuple<DateTime, DateTime>;
+					Tuple<DateTime, DateTime> tuple = prop.Value as Tuple<DateTime, DateTime>;
 					if (tuple != null)
 					{
 						((AdvancedDateTimePicker)control).Value = tuple.Item1;
@@ -389,7 +389,7 @@ namespace App.Binding
 				}
 				else
 				{
-					((AdvancedDateTimePicker)control).Value = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.GetSettings().ToLocalTime(new DateTime((long)((double)prop.GetValue())), __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.Cache.DCache);
+					((AdvancedDateTimePicker)control).Value = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.GetSettings().ToLocalTime(new DateTime((long)((double)prop.Value)), __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.Cache.DCache);
 				}
 				control.Font = ThemeManager.GetInstance().GetFonts().GetControlFont();
 				((AdvancedDateTimePicker)control).ValueChanged += new EventHandler(HandleDateRangeChanged);
@@ -451,7 +451,7 @@ namespace App.Binding
 						array[j] = (string)LookupTable.Entries[j.ToString() ?? ""];
 					}
 					Hashtable entries = LookupTable.Entries;
-					int num2 = (int)prop.GetValue();
+					int num2 = (int)prop.Value;
 					obj = entries[num2.ToString() ?? ""];
 				}
 				// Each item is wrapped in an ItemValueHolder. The selection is whichever wrapper's
@@ -462,7 +462,7 @@ namespace App.Binding
 					for (int k = 0; k < array.Length; k++)
 					{
 						ItemValueHolder itemValueHolder = new ItemValueHolder(array[k]);
-						if (array[k].ToString() == prop.GetValue().ToString())
+						if (array[k].ToString() == prop.Value.ToString())
 						{
 							obj = itemValueHolder;
 						}
@@ -496,7 +496,7 @@ namespace App.Binding
 				// is added and SelectedItem is set to null afterwards.
 				if (prop.TypeCode == 6)
 				{
-					ComboBoxFiller.Fill(control as AdvancedComboBox, prop.GetValue());
+					ComboBoxFiller.Fill(control as AdvancedComboBox, prop.Value);
 					obj = null;
 				}
 				if (array != null)
@@ -508,7 +508,7 @@ namespace App.Binding
 				// held in obj.
 				if (obj != null && !((ArrayList)((AdvancedComboBox)control).Items).Contains(obj))
 				{
-					((ArrayList)((AdvancedComboBox)control).Items).Add(prop.GetValue());
+					((ArrayList)((AdvancedComboBox)control).Items).Add(prop.Value);
 				}
 				((AdvancedComboBox)control).SelectedItem = obj;
 				((AdvancedComboBox)control).SelectedValueChanged += new EventHandler(HandleComboValueConverted);
@@ -552,14 +552,14 @@ namespace App.Binding
 			case 128:
 				control = new ObjectEditor();
 				((ObjectEditor)control).SetVariants(array);
-				((ObjectEditor)control).SelectedVariants = prop.GetValue().ToString();
+				((ObjectEditor)control).SelectedVariants = prop.Value.ToString();
 				((ObjectEditor)control).VariantsChanged += new EventHandler(HandleObjectValueChanged);
 				break;
 			case 60:
 				control = new ColorTextBox();
 				((ColorTextBox)control).OnText = Charting.Localization2.Translate((string)prop.GetParams()[0]);
 				((ColorTextBox)control).OffText = Charting.Localization2.Translate((string)prop.GetParams()[1]);
-				((ColorTextBox)control).Checked = (bool)prop.GetValue();
+				((ColorTextBox)control).Checked = (bool)prop.Value;
 				((ColorTextBox)control).CheckedChanged += new EventHandler(HandleOpValueChanged);
 				control.Margin = new Padding(0, 3, 3, 3);
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
@@ -573,16 +573,16 @@ namespace App.Binding
 				FileBrowser fileBrowser = null;
 				if (prop.TypeCode == 56)
 				{
-					fileBrowser = new FileBrowser(prop.Name, prop.GetValue().ToString(), prop.Filter);
+					fileBrowser = new FileBrowser(prop.Name, prop.Value.ToString(), prop.Filter);
 				}
 				else
 				{
-					fileBrowser = new FileBrowser(prop.GetValue().ToString(), prop.Filter);
+					fileBrowser = new FileBrowser(prop.Value.ToString(), prop.Filter);
 				}
 				fileBrowser.InitialFolder = prop.FileFolder;
-				if (prop.GetValue() != null)
+				if (prop.Value != null)
 				{
-					fileBrowser.Path = prop.GetValue().ToString();
+					fileBrowser.Path = prop.Value.ToString();
 				}
 				if (prop.TypeCode == 17)
 				{
@@ -612,7 +612,7 @@ namespace App.Binding
 			}
 			case 183:
 				control = new AtgoEditor();
-				((AtgoEditor)control).Value = (AtgoValue)prop.GetValue();
+				((AtgoEditor)control).Value = (AtgoValue)prop.Value;
 				((AtgoEditor)control).Hint = prop.InfoText;
 				((AtgoEditor)control).ColorsChanged += new EventHandler(HandleAtgoChanged);
 				break;
@@ -633,14 +633,14 @@ namespace App.Binding
 				{
 					control = new OqEditor(false);
 				}
-				((OqEditor)control).SelectedFont = (Font)prop.GetValue();
+				((OqEditor)control).SelectedFont = (Font)prop.Value;
 				((OqEditor)control).FontValueChanged += new EventHandler(HandleOqValueChanged);
 				break;
 			case 61:
 			{
 				CellInfoTextBox cellInfoTextBox = new CellInfoTextBox();
 				control = cellInfoTextBox;
-				control.Text = prop.GetValue().ToString();
+				control.Text = prop.Value.ToString();
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
 				cellInfoTextBox.TextChanged += new EventHandler(HandleEditTextChanged);
 				break;
@@ -649,9 +649,9 @@ namespace App.Binding
 			{
 				control = new InstrumentPicker(null, InstrumentSelectorMode.Settings);
 				Instrument instrument = null;
-				if (prop.GetValue() != null)
+				if (prop.Value != null)
 				{
-					InstrumentDescription description = prop.GetValue() as InstrumentDescription;
+					InstrumentDescription description = prop.Value as InstrumentDescription;
 					instrument = ((IInstrumentCache)__nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.Cache.GetInstrumentCache()).FindInstrument(description);
 				}
 				flag = instrument == null;
@@ -667,7 +667,7 @@ namespace App.Binding
 				};
 				instrumentPicker.SelectInstrument(null, false);
 				List<Instrument> instruments = new List<Instrument>();
-				List<InstrumentDescription> descriptions = prop.GetValue() as List<InstrumentDescription>;
+				List<InstrumentDescription> descriptions = prop.Value as List<InstrumentDescription>;
 				if (descriptions != null)
 				{
 					foreach (InstrumentDescription description in descriptions)
@@ -696,11 +696,11 @@ namespace App.Binding
 					AllowEmptySelection = prop.AllowNone
 				};
 				Account account = null;
-				string accountId = prop.GetValue() as string;
+				string accountId = prop.Value as string;
 				DataCache cache = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.Cache.DCache; // (the session's data cache, as :374 reads it)
 				if (!string.IsNullOrEmpty(accountId))
 				{
-					account = cache.AccountCache.FindAccount(prop.GetValue().ToString());
+					account = cache.AccountCache.FindAccount(prop.Value.ToString());
 				}
 				multiSelectBox.Fill(cache.AccountCache.GetAccountList(true, true, false), false, account);
 				multiSelectBox.StandardSelectedItemsChanged += new EventHandler(HandleSelectionChanged);
@@ -714,7 +714,7 @@ namespace App.Binding
 				valueControl.AllowNone = prop.AllowNone;
 				valueControl.ToolTipText = prop.InfoText;
 				Account account = null;
-				AccountValue accountValue = prop.GetValue() as AccountValue;
+				AccountValue accountValue = prop.Value as AccountValue;
 				if (!string.IsNullOrEmpty(accountValue.AccountId))
 				{
 					account = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.Cache.GetAccounts().FindAccount(accountValue.AccountId);
@@ -730,7 +730,7 @@ namespace App.Binding
 			}
 			case 189:
 				control = new DateHost(prop.DateOptions);
-				((DateHost)control).Schedule = (prop.GetValue() as DateSchedule);
+				((DateHost)control).Schedule = (prop.Value as DateSchedule);
 				((DateHost)control).ValueChanged += new EventHandler(HandleBooleanEditorChanged);
 				break;
 			case 171:
@@ -848,12 +848,12 @@ namespace App.Binding
 				((BoolEditor)control).Minimum = (int)prop.MinValue;
 				((BoolEditor)control).Maximum = (int)prop.MaxValue;
 				((BoolEditor)control).ValueChanged += new EventHandler(HandleBoolEditorChanged);
-				((BoolEditor)control).Value = (int)prop.GetValue();
+				((BoolEditor)control).Value = (int)prop.Value;
 				// The editor may clamp the value to Minimum to Maximum. The clamped value is
 				// written back so the setting matches what is shown. The ValueChanged handler is
 				// attached before the value is set.
 				int value = ((BoolEditor)control).Value;
-				if ((int)prop.GetValue() != value)
+				if ((int)prop.Value != value)
 				{
 					prop.SetValue(value);
 				}
@@ -862,9 +862,9 @@ namespace App.Binding
 			case 181:
 				control = new OptionalEditor();
 				((OptionalEditor)control).ValueChanged += new EventHandler(HandleOptionalValueChanged);
-				if (prop.GetValue() is string)
+				if (prop.Value is string)
 				{
-					((OptionalEditor)control).Value = (string)prop.GetValue();
+					((OptionalEditor)control).Value = (string)prop.Value;
 				}
 				break;
 			case 201:
@@ -887,16 +887,16 @@ namespace App.Binding
 			}
 			case 202:
 				control = new AdvancedButton();
-				if (obj != null && prop.GetValue() is ButtonAction)
+				if (obj != null && prop.Value is ButtonAction)
 				{
-					ButtonAction buttonAction = (ButtonAction)prop.GetValue();
+					ButtonAction buttonAction = (ButtonAction)prop.Value;
 					control.Text = buttonAction.text;
 					control.Click += buttonAction.clickHandler;
 				}
 				break;
 			case 211:
 			{
-				GridControl gridControl = new GridControl(prop.GetValue() as GridModel);
+				GridControl gridControl = new GridControl(prop.Value as GridModel);
 				gridControl.ItemActivated += new Action<object, GridItem>(HandleItemActivated);
 				gridControl.ItemIndexChanged += new Action<object, GridItem, int>(HandleItemIndexChanged);
 				gridControl.ItemValueEdited += new QuickTable.AfterEditHandler(HandleItemValueEdited);
@@ -906,9 +906,9 @@ namespace App.Binding
 			case 212:
 			{
 				ItemEditor itemEditor = null;
-				if (prop.GetValue() is ValueRange<TimeSpan>)
+				if (prop.Value is ValueRange<TimeSpan>)
 				{
-					itemEditor = new ItemEditor((ValueRange<TimeSpan>)prop.GetValue());
+					itemEditor = new ItemEditor((ValueRange<TimeSpan>)prop.Value);
 				}
 				else
 				{
@@ -920,7 +920,7 @@ namespace App.Binding
 			}
 			case 216:
 			{
-				Tuple<bool, ValueRange<TimeSpan>> rangeValue = prop.GetValue() as Tuple<bool, ValueRange<TimeSpan>>;
+				Tuple<bool, ValueRange<TimeSpan>> rangeValue = prop.Value as Tuple<bool, ValueRange<TimeSpan>>;
 				RangeEditor rangeEditor;
 				if (rangeValue != null)
 				{
@@ -940,7 +940,7 @@ namespace App.Binding
 			case 213:
 			{
 				DateRangeEditor dateRangeEditor = new DateRangeEditor();
-				DateRangeValue dateRangeValue = (DateRangeValue)prop.GetValue();
+				DateRangeValue dateRangeValue = (DateRangeValue)prop.Value;
 				dateRangeEditor.Start = dateRangeValue.StartDate;
 				dateRangeEditor.End = dateRangeValue.EndDate;
 				dateRangeEditor.Kind = dateRangeValue.Kind;
@@ -974,7 +974,7 @@ namespace App.Binding
 			{
 				ImageEditor imageEditor = new ImageEditor
 				{
-					TimeFrame = (TimeFrameInfo)prop.GetValue()
+					TimeFrame = (TimeFrameInfo)prop.Value
 				};
 				if (prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
 				{
@@ -998,7 +998,7 @@ namespace App.Binding
 					Image = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("j_velnonix.additinal_instrument_list_default.png", false),
 					ImageCheked = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("j_velnonix.additinal_instrument_list_checked.png", false),
 					AutoCheckOnClick = true,
-					Tag = prop.GetValue()
+					Tag = prop.Value
 				};
 				advancedButton.Click += new EventHandler(OpenBackTestingDialog);
 				control = advancedButton;
@@ -1006,7 +1006,7 @@ namespace App.Binding
 			}
 			case 218:
 			{
-				OptionControl optionControl = new OptionControl((int)prop.MinValue, (int)prop.MaxValue, (int)prop.GetValue())
+				OptionControl optionControl = new OptionControl((int)prop.MinValue, (int)prop.MaxValue, (int)prop.Value)
 				{
 					SmallStep = 1u,
 					LargeStep = 1u
@@ -1020,7 +1020,7 @@ namespace App.Binding
 				CheckedItemsEditor checkedItemsEditor = new CheckedItemsEditor(null, null, null);
 				checkedItemsEditor.Height = 25;
 				checkedItemsEditor.BackColor = Color.Gray;
-				CheckedItemsValue checkedItemsValue = prop.GetValue() as CheckedItemsValue;
+				CheckedItemsValue checkedItemsValue = prop.Value as CheckedItemsValue;
 				if (checkedItemsValue != null)
 				{
 					checkedItemsEditor.AllItems = checkedItemsValue.GetItems();
@@ -1047,7 +1047,7 @@ namespace App.Binding
 				{
 					((ArrayList)timeZoneCombo.Items).Add(new Utils.ComboItem(Utils.GetTimeZoneDisplayName(timeZone, null), timeZone));
 				}
-				UiHelper.SelectComboItem(timeZoneCombo, prop.GetValue());
+				UiHelper.SelectComboItem(timeZoneCombo, prop.Value);
 				timeZoneCombo.SelectedValueChanged += new EventHandler(HandleComboValueConverted);
 				control = timeZoneCombo;
 				break;
@@ -1059,7 +1059,7 @@ namespace App.Binding
 					Font = ThemeManager.GetInstance().GetFonts().GetControlFont(),
 					Text = prop.Name
 				};
-				labeledTextHost.SetValue((string)prop.GetValue());
+				labeledTextHost.SetValue((string)prop.Value);
 				control = labeledTextHost;
 				break;
 			}
@@ -1119,9 +1119,9 @@ namespace App.Binding
 				string text = null;
 				// The current menu item is picked only when the value is a two-element array; its
 				// first element is the key. For any other value text stays null.
-				if (prop.GetValue() != null && prop.GetValue() is object[])
+				if (prop.Value != null && prop.Value is object[])
 				{
-					object[] array4 = (object[])prop.GetValue();
+					object[] array4 = (object[])prop.Value;
 					if (array4.Length == 2)
 					{
 						text = array4[0].ToString();

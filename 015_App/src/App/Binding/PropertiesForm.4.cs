@@ -134,7 +134,7 @@ namespace App.Binding
             {
                 // The dialog opens only when the field holds a backtesting list. It edits a copy,
                 // so a Cancel leaves the field untouched.
-                var oldValues = relation.Field.GetValue() as List<ScripItemBackTestingData>;
+                var oldValues = relation.Field.Value as List<ScripItemBackTestingData>;
                 if (oldValues != null)
                 {
                     using (var f = new ScriptDataEditForm(oldValues.ToArray()))
@@ -380,7 +380,7 @@ namespace App.Binding
                 {
                     // The checked items are written into the existing CheckedItemsData object. If
                     // the field holds anything else, nothing is stored and nothing is raised.
-                    CheckedItemsData checkedItemsData = relation.Field.GetValue() as CheckedItemsData;
+                    CheckedItemsData checkedItemsData = relation.Field.Value as CheckedItemsData;
                     if (checkedItemsData != null)
                     {
                         checkedItemsData.SetItems(ebc.CheckedItems);
@@ -600,7 +600,7 @@ namespace App.Binding
             else if (field.TypeCode == 210)
             {
 
-                ((DecimalValue)field.GetValue()).SetDecimal(Convert.ToDecimal(control.Value));
+                ((DecimalValue)field.Value).SetDecimal(Convert.ToDecimal(control.Value));
 
             }
             else if (field.TypeCode == 203)
@@ -645,7 +645,7 @@ namespace App.Binding
             }
             else if (field.TypeCode == 223)
             {
-                (field.GetValue() as DoubleValue).SetValue((Double)control.Value);
+                (field.Value as DoubleValue).SetValue((Double)control.Value);
 
             }
 
@@ -843,7 +843,7 @@ namespace App.Binding
             ((BindingRelation)control.Tag).Field.SetValue(control.Checked);
             RaiseRelation((BindingRelation)control.Tag);
             ///Justify State As Relation State
-            var relationstate = ((BindingRelation)control.Tag).Field.GetValue();
+            var relationstate = ((BindingRelation)control.Tag).Field.Value;
             if (relationstate is bool)
             {
                 bool relstate = (bool)relationstate;
@@ -914,7 +914,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.PropertyItem.GetValue());
+            relation.Field.SetValue(control.PropertyItem.Value);
             RaiseRelation(relation);
         }
 

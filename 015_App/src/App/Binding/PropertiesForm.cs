@@ -217,7 +217,7 @@ namespace App.Binding
                 if (uiProperty != null)
                 {
                     field.Enabled = enabled;
-                    object obj = field.GetValue();
+                    object obj = field.Value;
                     field.SetValue(uiProperty.GetValue());
                     uiProperty.SetValue(obj);
                 }
@@ -663,9 +663,9 @@ namespace App.Binding
                 var passwordField = ConnectionField.Find(arrayList2, "property.encrypted-smtpassword");
                 // Defaults may hold the SMTP password with the "#enc#" prefix. It is decrypted
                 // before merging because the form holds the plain value, as set in ShowSettings.
-                if ((passwordField != null) && (passwordField.GetValue() != null) && (passwordField.GetValue().ToString().StartsWith("#enc#")))
+                if ((passwordField != null) && (passwordField.Value != null) && (passwordField.Value.ToString().StartsWith("#enc#")))
                 {
-                    var valueToDecrypt = (passwordField.GetValue().ToString().Substring("#enc#".Length));
+                    var valueToDecrypt = (passwordField.Value.ToString().Substring("#enc#".Length));
                     passwordField.SetValue(com.TalnoNor.Trading.util.Utils.DecryptString(valueToDecrypt));
                 }
 
@@ -840,7 +840,7 @@ namespace App.Binding
                         // overwritten, and fields with no match keep their value.
                         if (field2 != null && field.Name == field2.Name && field.TypeCode == field2.TypeCode && field.Group == field2.Group && field.TypeCode != 202)
                         {
-                            field.SetValue(field2.GetValue());
+                            field.SetValue(field2.Value);
                             break;
                         }
                     }

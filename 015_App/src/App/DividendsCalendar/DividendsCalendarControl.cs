@@ -518,7 +518,7 @@ namespace App.DividendsCalendar
 		public void LoadCustomProperties(ArrayList properties)
 		{
 			PropertyItem property = PropertyItem.Find(properties, "ExchangeFilter");
-			if (property != null && property.GetValue() is string text)
+			if (property != null && property.Value is string text)
 			{
 				// The restored list is only read when exchanges are loaded, where it decides which
 				// rows start checked.

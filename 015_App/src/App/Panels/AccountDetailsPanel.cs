@@ -2309,11 +2309,11 @@ namespace App.Panels {
                     // forms are applied onto the existing item.
                     if (accountC.TypeCode == ComplexPropertyType)
                     {
-                        verticalPanelDataProviderItemData = new VerticalPanelDataProviderItem((ArrayList)accountC.GetValue());
+                        verticalPanelDataProviderItemData = new VerticalPanelDataProviderItem((ArrayList)accountC.Value);
                     }
                     else
                     {
-                        verticalPanelDataProviderItemData = PropertySerializer.Deserialize(accountC.GetValue().ToString()) as VerticalPanelDataProviderItem;
+                        verticalPanelDataProviderItemData = PropertySerializer.Deserialize(accountC.Value.ToString()) as VerticalPanelDataProviderItem;
                     }
                     accountDinamicProperties[key].Apply(verticalPanelDataProviderItemData);
 
@@ -2323,7 +2323,7 @@ namespace App.Panels {
             if (accountSelectedGroup != null)
             {
                 // The saved login is applied in populate, after the selector has been filled.
-                mAccountLoginSelected = accountSelectedGroup.GetValue().ToString();
+                mAccountLoginSelected = accountSelectedGroup.Value.ToString();
             }
         }
 

@@ -1225,14 +1225,14 @@ namespace App.Panels
             if (period != null)
             {
                 ArrayList properties2 = new ArrayList();
-                properties2.Add(new PropertyItem(period.Name, Convert.ToInt32(period.GetValue()), 0, "property.hidden"));
+                properties2.Add(new PropertyItem(period.Name, Convert.ToInt32(period.Value), 0, "property.hidden"));
                 tradeSelectornew.ApplyProperties(properties2);
             }
 
             PropertyItem selectedAccount = PropertyItem.Find(properties, "userSelector.SelectedUser");
-            if (selectedAccount != null && selectedAccount.GetValue() != null)
+            if (selectedAccount != null && selectedAccount.Value != null)
             {
-                SetSelectedAccount(selectedAccount.GetValue().ToString());
+                SetSelectedAccount(selectedAccount.Value.ToString());
             }
 
             base.callBack(properties);

@@ -574,73 +574,73 @@ namespace App.Panels
 
             // A missing key or null value leaves the current setting unchanged; the order-entry
             // keys below follow the same rule.
-            if (property != null && property.GetValue() != null)
+            if (property != null && property.Value != null)
             {
-                IsRefreshEnabled = (bool)property.GetValue();
+                IsRefreshEnabled = (bool)property.Value;
             }
 
             if (_orderEntry != null)
             {
                 property = PropertyItem.Find(properties, "property.chart.showingOE");
-                if (property != null && property.GetValue() != null)
+                if (property != null && property.Value != null)
                 {
                     // ShowOrderEntry goes through the permission check, so a saved true can still
                     // come back as hidden.
-                    ShowOrderEntry = (bool)property.GetValue();
+                    ShowOrderEntry = (bool)property.Value;
                 }
 
                 property = PropertyItem.Find(properties, "OE_ShowSLTP");
-                if (property != null && property.GetValue() != null)
+                if (property != null && property.Value != null)
                 {
-                    _orderEntry.IsCareModeEnabled = (bool)property.GetValue();
+                    _orderEntry.IsCareModeEnabled = (bool)property.Value;
                 }
 
                 property = PropertyItem.Find(properties, "property.OE_ShowBuyMarketSellMarket");
-                if (property != null && property.GetValue() != null)
+                if (property != null && property.Value != null)
                 {
-                    _orderEntry.IsAdvancedCommentVisible = (bool)property.GetValue();
+                    _orderEntry.IsAdvancedCommentVisible = (bool)property.Value;
                 }
 
                 property = PropertyItem.Find(properties, "property.OE_ShowSellBidBuyASk");
-                if (property != null && property.GetValue() != null)
+                if (property != null && property.Value != null)
                 {
-                    _orderEntry.IsLimitButtonVisible = (bool)property.GetValue();
+                    _orderEntry.IsLimitButtonVisible = (bool)property.Value;
                 }
 
                 property = PropertyItem.Find(properties, "property.OE_AddBidAddAsk");
-                if (property != null && property.GetValue() != null)
+                if (property != null && property.Value != null)
                 {
-                    _orderEntry.IsMarketButtonVisible = (bool)property.GetValue();
+                    _orderEntry.IsMarketButtonVisible = (bool)property.Value;
                 }
 
                 property = PropertyItem.Find(properties, "OE_ClosePos");
-                if (property != null && property.GetValue() != null)
+                if (property != null && property.Value != null)
                 {
-                    _orderEntry.ClosePosButtonVisible = (bool)property.GetValue();
+                    _orderEntry.ClosePosButtonVisible = (bool)property.Value;
                 }
 
                 property = PropertyItem.Find(properties, "OE_ReversePos");
-                if (property != null && property.GetValue() != null)
+                if (property != null && property.Value != null)
                 {
-                    _orderEntry.ReversePosButtonVisible = (bool)property.GetValue();
+                    _orderEntry.ReversePosButtonVisible = (bool)property.Value;
                 }
 
                 property = PropertyItem.Find(properties, "OE_CancelBids");
-                if (property != null && property.GetValue() != null)
+                if (property != null && property.Value != null)
                 {
-                    _orderEntry.CancelBidsButtonVisible = (bool)property.GetValue();
+                    _orderEntry.CancelBidsButtonVisible = (bool)property.Value;
                 }
 
                 property = PropertyItem.Find(properties, "OE_CancelAsks");
-                if (property != null && property.GetValue() != null)
+                if (property != null && property.Value != null)
                 {
-                    _orderEntry.CancelAsksButtonVisible = (bool)property.GetValue();
+                    _orderEntry.CancelAsksButtonVisible = (bool)property.Value;
                 }
 
                 property = PropertyItem.Find(properties, "OE_CancelAll");
-                if (property != null && property.GetValue() != null)
+                if (property != null && property.Value != null)
                 {
-                    _orderEntry.CancelAllButtonVisible = (bool)property.GetValue();
+                    _orderEntry.CancelAllButtonVisible = (bool)property.Value;
                 }
 
                 // After the side panel's buttons are set, its width is reset so the layout fits
@@ -660,7 +660,7 @@ namespace App.Panels
             {
                 // The saved symbol is only parked here, not applied, so the chart can pick it up
                 // later once it is ready to take a symbol.
-                _wastakenInstrumentId = InstrumentFormatter.Deserialize(property.GetValue().ToString());
+                _wastakenInstrumentId = InstrumentFormatter.Deserialize(property.Value.ToString());
             }
 
             property = PropertyItem.Find(properties, "account");
@@ -668,19 +668,19 @@ namespace App.Panels
             {
                 // The account is kept as a login string; the matching Account object is looked up
                 // later, not while settings are read back.
-                _pendingAccountLogin = property.GetValue().ToString();
+                _pendingAccountLogin = property.Value.ToString();
             }
 
             property = PropertyItem.Find(properties, "ShowToolsPanel");
             if (property != null)
             {
-                IsRefreshEnabled = (bool)property.GetValue();
+                IsRefreshEnabled = (bool)property.Value;
             }
 
             property = PropertyItem.Find(properties, "SnapToCandle");
             if (property != null)
             {
-                chartControl.SetSnapToCandle((bool)property.GetValue());
+                chartControl.SetSnapToCandle((bool)property.Value);
             }
 
             _primaryToolbar.callBack(properties);
@@ -692,9 +692,9 @@ namespace App.Panels
             property = PropertyItem.Find(properties, "ToolsToolStripDockPosition");
             // The dock side is applied only when stored as an int; otherwise the strip stays where
             // it is.
-            if (property != null && property.GetValue() != null && property.GetValue() is int)
+            if (property != null && property.Value != null && property.Value is int)
             {
-                dockStyle = (DockStyle)property.GetValue();
+                dockStyle = (DockStyle)property.Value;
                 SetToolStripDock(dockStyle);
             }
 

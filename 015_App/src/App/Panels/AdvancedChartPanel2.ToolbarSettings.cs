@@ -45,7 +45,7 @@ namespace App.Panels
             public void callBack(ArrayList properties)
             {
                 PropertyItem property = PropertyItem.Find(properties, key);
-                if (property != null && property.GetValue() is bool shown)
+                if (property != null && property.Value is bool shown)
                     write(shown);
             }
         }

@@ -80,13 +80,13 @@ namespace App.Panels
 
         private static bool Read(ArrayList properties, string name, bool current)
         {
-            object value = PropertyItem.Find(properties, Group + name)?.GetValue();
+            object value = PropertyItem.Find(properties, Group + name)?.Value;
             return value is bool b ? b : current;
         }
 
         private static double ReadNumber(ArrayList properties, string name, double current)
         {
-            object value = PropertyItem.Find(properties, Group + name)?.GetValue();
+            object value = PropertyItem.Find(properties, Group + name)?.Value;
             try { return value != null ? Convert.ToDouble(value) : current; }
             catch (FormatException) { return current; }
             catch (InvalidCastException) { return current; }

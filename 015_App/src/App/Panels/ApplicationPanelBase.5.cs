@@ -992,9 +992,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 var property = PropertyItem.Find(properties, "property.rowColors");
                 if (property != null)
                 {
-                    if (property.GetValue() is ColorPair)
+                    if (property.Value is ColorPair)
                     {
-                        var color = (ColorPair)property.GetValue();
+                        var color = (ColorPair)property.Value;
                         accountLinkFilter.GroupHeaderBackColor = color.FirstColor;
                         accountLinkFilter.AlternateRowBackColor = color.SecondColor;
                     }
@@ -1003,9 +1003,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 property = PropertyItem.Find(properties, "property.selectedRowColors");
                 if (property != null)
                 {
-                    if (property.GetValue() is ColorPair)
+                    if (property.Value is ColorPair)
                     {
-                        var color = (ColorPair)property.GetValue();
+                        var color = (ColorPair)property.Value;
                         accountLinkFilter.SelectionForeColor = color.FirstColor;
                         accountLinkFilter.SelectionBackColor = color.SecondColor;
                     }
@@ -1014,9 +1014,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 property = PropertyItem.Find(properties, "property.headerColors");
                 if (property != null)
                 {
-                    if (property.GetValue() is ColorPair)
+                    if (property.Value is ColorPair)
                     {
-                        var color = (ColorPair)property.GetValue();
+                        var color = (ColorPair)property.Value;
                         accountLinkFilter.ColorLabelColor = color.FirstColor;
                         accountLinkFilter.SelectedRowBackColor = color.SecondColor;
                     }
@@ -1025,9 +1025,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 property = PropertyItem.Find(properties, "property.totalColors");
                 if (property != null)
                 {
-                    if (property.GetValue() is ColorPair)
+                    if (property.Value is ColorPair)
                     {
-                        var color = (ColorPair)property.GetValue();
+                        var color = (ColorPair)property.Value;
                         accountLinkFilter.GroupBackColor = color.FirstColor;
                         accountLinkFilter.HoverTextColor = color.SecondColor;
                     }
@@ -1036,9 +1036,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 property = PropertyItem.Find(properties, "property.gridColors");
                 if (property != null)
                 {
-                    if (property.GetValue() is ColorPair)
+                    if (property.Value is ColorPair)
                     {
-                        var color = (ColorPair)property.GetValue();
+                        var color = (ColorPair)property.Value;
                         accountLinkFilter.BorderColor = color.SecondColor;
                     }
                 }
@@ -1046,9 +1046,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 property = PropertyItem.Find(properties, "property.backgroundColors");
                 if (property != null)
                 {
-                    if (property.GetValue() is ColorPair)
+                    if (property.Value is ColorPair)
                     {
-                        var color = (ColorPair)property.GetValue();
+                        var color = (ColorPair)property.Value;
                         accountLinkFilter.HeaderBackColor = color.SecondColor;
                     }
                 }
@@ -1056,10 +1056,10 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 property = PropertyItem.Find(properties, "property.alternativeBackColors");
                 if (property != null)
                 {
-                    if (property.GetValue() is ColorPair)
+                    if (property.Value is ColorPair)
                     {
-                        var backColor = ((ColorPair)property.GetValue()).SecondColor;
-                        var foreColor = ((ColorPair)property.GetValue()).FirstColor;
+                        var backColor = ((ColorPair)property.Value).SecondColor;
+                        var foreColor = ((ColorPair)property.Value).FirstColor;
                         accountLinkFilter.FooterBackColor = backColor;
                         // An empty fore colour clears TotalRowBackColor only if the property
                         // carries the allowEmptyForeC tag. Otherwise the existing colour is kept.
@@ -1081,7 +1081,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 property = PropertyItem.Find(properties, "parentRowColors");
                 if (property != null)
                 {
-                    var parentRowColors = property.GetValue() as ColorPair;
+                    var parentRowColors = property.Value as ColorPair;
                     if (parentRowColors != null)
                     {
                         accountLinkFilter.HoverBackColor = parentRowColors.SecondColor;

@@ -32,7 +32,7 @@ namespace App.Panels {
         // The loop bound is legacyItems.Count, yet the items come from propertiesPanel, so
         // propertiesPanel must have at least that many items.
         var p = (PropertyItem)propertiesPanel[i];
-        if (p.GetValue() == "property.hidden" && !allowHidden)
+        if (p.Value == "property.hidden" && !allowHidden)
           continue;
 
         if (isTemplate && DefaultColumnNames.Contains(p.ParentGroup))

@@ -899,9 +899,9 @@ namespace App.Panels
 
             var accountNameProperty =
                 PropertyItem.Find(properties, "accountName");
-            if (accountNameProperty?.GetValue() is string)
+            if (accountNameProperty?.Value is string)
             {
-                _accountNames = (string)accountNameProperty.GetValue();
+                _accountNames = (string)accountNameProperty.Value;
                 UpdateAccountFromSetting();
             }
         }

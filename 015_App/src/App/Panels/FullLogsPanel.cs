@@ -777,7 +777,7 @@ namespace App.Panels
 			val = PropertyItem.Find(properties, "messageFilterText");
 			if (val != null)
 			{
-				var messageFilterText = val.GetValue().ToString();
+				var messageFilterText = val.Value.ToString();
 				if (!string.IsNullOrEmpty(messageFilterText))
 				{
 					this.messageFilterTextBox.Text = messageFilterText;
@@ -789,14 +789,14 @@ namespace App.Panels
 
 			val = PropertyItem.Find(properties, "useFilterAsExclude");
 			bool messageFilterAsExluded;
-			if (val != null && val.GetValue() != null && bool.TryParse(val.GetValue().ToString(), out messageFilterAsExluded))
+			if (val != null && val.Value != null && bool.TryParse(val.Value.ToString(), out messageFilterAsExluded))
 			{
 				this.useFilterAsExclude = messageFilterAsExluded;
 			}
 
 			val = PropertyItem.Find(properties, "enableLogging");
 			// Restoring a saved "logging on" state starts logging as the button does.
-			if (val != null && (bool)val.GetValue() && !this.loggingEnabled)
+			if (val != null && (bool)val.Value && !this.loggingEnabled)
 			{
 				this.logToggleButton_Click(null, null);
 			}

@@ -509,13 +509,13 @@ namespace App.Panels
                 PropertyItem item2 = PropertyItem.Find(properties, "property.MaxRowsTable");
                 if (item2 != null)
                 {
-                    activeTable.MaxRowCount = (int)item2.GetValue();
+                    activeTable.MaxRowCount = (int)item2.Value;
                 }
             }
             PropertyItem item3 = PropertyItem.Find(properties, "SelectedExchanges");
             if (item3 != null)
             {
-                string str = item3.GetValue() as string;
+                string str = item3.Value as string;
                 if (str != null)
                 {
                     // Only staged here; it takes effect on the next populate or on an incoming

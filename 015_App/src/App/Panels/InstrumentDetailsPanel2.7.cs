@@ -612,7 +612,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, key);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         this.dayPeriodItems[key].Apply(dataProviderItem);
                     }
                 }
@@ -621,7 +621,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, this.instrumentKeys[index]);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         this.instrumentItems[this.instrumentKeys[index]].Apply(dataProviderItem);
                     }
                 }
@@ -630,7 +630,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, CommissionItem.Fee[index]);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         this.feeItems[CommissionItem.Fee[index]].Apply(dataProviderItem);
                     }
                 }
@@ -640,7 +640,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, this.marginKeys[index]);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         this.marginItems[this.marginKeys[index]].Apply(dataProviderItem);
                     }
                 }
@@ -650,7 +650,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, this.limitKeys[index]);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem2 = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem2 = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         VerticalPanelDataProviderItem dataProviderItem;
                         // Limit keys may have no matching item, so TryGetValue is used here,
                         // unlike the other groups.
@@ -664,7 +664,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, CommissionItem.Rebate[index]);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         this.rebateItems[CommissionItem.Rebate[index]].Apply(dataProviderItem);
                     }
                 }

@@ -685,25 +685,25 @@ namespace App.Panels
 
             PropertyItem p = PropertyItem.Find(properties, "OE_ClosePos");
             // A missing property or a null value leaves the flag unchanged.
-            if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.ClosePosButtonVisible = (bool)p.GetValue();
+            if (p != null && p.Value != null)
+                advancedOrderEntryPanel.ClosePosButtonVisible = (bool)p.Value;
             p = PropertyItem.Find(properties, "OE_ReversePos");
-            if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.ReversePosButtonVisible = (bool)p.GetValue();
+            if (p != null && p.Value != null)
+                advancedOrderEntryPanel.ReversePosButtonVisible = (bool)p.Value;
             p = PropertyItem.Find(properties, "OE_CancelBids");
-            if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.CancelBidsButtonVisible = (bool)p.GetValue();
+            if (p != null && p.Value != null)
+                advancedOrderEntryPanel.CancelBidsButtonVisible = (bool)p.Value;
             p = PropertyItem.Find(properties, "OE_CancelAsks");
-            if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.CancelAsksButtonVisible = (bool)p.GetValue();
+            if (p != null && p.Value != null)
+                advancedOrderEntryPanel.CancelAsksButtonVisible = (bool)p.Value;
             p = PropertyItem.Find(properties, "OE_CancelAll");
-            if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.CancelAllButtonVisible = (bool)p.GetValue();
+            if (p != null && p.Value != null)
+                advancedOrderEntryPanel.CancelAllButtonVisible = (bool)p.Value;
 
             p = PropertyItem.Find(properties, "ShowOe");
             if (p != null)
             {
-                object show = p.GetValue();
+                object show = p.Value;
                 // Applied only when the stored value really is a bool; any other type is ignored
                 // instead of failing the cast.
                 if (show is bool)

@@ -163,7 +163,7 @@ namespace App.Panels
             if (obj != null)
             {
                 bool val;
-                object value = obj.GetValue();
+                object value = obj.Value;
                 // Only a boolean restores the toggle; a missing key or a value of any other type
                 // leaves the current state as it is.
                 if (value is bool)

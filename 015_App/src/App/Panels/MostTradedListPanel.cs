@@ -229,7 +229,7 @@ namespace App.Panels
             PropertyItem pr = PropertyItem.Find(properties, "SelectedExchangesState");
             if (pr != null)
             {
-                var serializedExchangesState = pr.GetValue() as string;
+                var serializedExchangesState = pr.Value as string;
                 if (serializedExchangesState != null)
                 {
                     // If deserialization returns null, later TryGetValue calls would fail. The
@@ -241,7 +241,7 @@ namespace App.Panels
             pr = PropertyItem.Find(properties, "SelectedAlgorithm");
             if (pr != null)
             {
-                var serializedAlgorithm = pr.GetValue() as string;
+                var serializedAlgorithm = pr.Value as string;
                 long selectedAlgorithm;
                 if (serializedAlgorithm != null && long.TryParse(serializedAlgorithm, out selectedAlgorithm))
                 {
@@ -342,7 +342,7 @@ namespace App.Panels
             // Replaced rather than mutated, so GetTop enumerations on other threads see either the
             // old list or the new one.
             _orderList = newOrderList;
-            _lastTopOrders = message.GetTop();
+            _lastTopOrders = message.Top;
 
             PopulateExchangeList(newExchanges);
             ApplyMostTradedData();

@@ -213,13 +213,13 @@ namespace App.Panels
 			{
 				// Both ends of the range are inclusive. The constructor sets MinValue and MaxValue
 				// so that nothing is excluded before a range is chosen.
-				if (news.GetDate() < filterStartDate || news.GetDate() > filterEndDate)
+				if (news.Time < filterStartDate || news.Time > filterEndDate)
 				{
 					return;
 				}
 			}
 
-			GridRow row = PositionStore.FindRow(news.GetNewsId().ToString());
+			GridRow row = PositionStore.FindRow(news.NewsId.ToString());
 			NewsItemRow item;
 
 			// A story already in the table is only refreshed, which keeps reloads and live pushes
@@ -665,11 +665,11 @@ namespace App.Panels
 			{
 				// Stories without text ask the vendor for a summary and cache it in the record. If
 				// that fails, the story still opens.
-				if (string.IsNullOrEmpty(item.GetText()))
+				if (string.IsNullOrEmpty(item.Body))
 				{
 					GetNewsSummaryMessage summaryMessage = new GetNewsSummaryMessage();
 
-					summaryMessage.SetNewsId(item.GetNewsId());
+					summaryMessage.SetNewsId(item.NewsId);
 
 					item.DataCache?.VendorStream?.SendMessageToVendor(summaryMessage);
 
@@ -692,13 +692,13 @@ namespace App.Panels
 
 			// A well-formed URL takes precedence. Otherwise the text, or the headline when there
 			// is no text, is opened.
-			if (!string.IsNullOrEmpty(item.GetUrl()) && Uri.IsWellFormedUriString(item.GetUrl(), UriKind.RelativeOrAbsolute))
+			if (!string.IsNullOrEmpty(item.Url) && Uri.IsWellFormedUriString(item.Url, UriKind.RelativeOrAbsolute))
 			{
-				filePath = NormalizeUrl(item.GetUrl());
+				filePath = NormalizeUrl(item.Url);
 			}
 			else
 			{
-				filePath = string.IsNullOrEmpty(item.GetText()) ? item.GetTitle().Trim() : item.GetText().Trim();
+				filePath = string.IsNullOrEmpty(item.Body) ? item.Title.Trim() : item.Body.Trim();
 			}
 
 			filePath = Utils.DecodeFilePath(filePath);
@@ -745,14 +745,14 @@ namespace App.Panels
 
 				if (parameterData != null)
 				{
-					PositionStore.MaxRowCount = (int) parameterData.GetValue();
+					PositionStore.MaxRowCount = (int) parameterData.Value;
 				}
 
 				parameterData = PropertyItem.Find(properties, "NewsRoute");
 
 				if (parameterData != null)
 				{
-					object obj = parameterData.GetValue();
+					object obj = parameterData.Value;
 
 					if (obj is int newRouteId)
 					{

@@ -784,19 +784,19 @@ namespace App.Panels
 				topPanel.SetInstrumentAsync( optionTrader.GetUnderlying()?.InstrumentDescription );
 			}
 			PropertyItem similarProperty = PropertyItem.Find( properties, "MDTopPanel.symbolsLookup.SelectedItems" );
-			if ( similarProperty != null && similarProperty.GetValue() is string text )
+			if ( similarProperty != null && similarProperty.Value is string text )
 			{
 				instrumentDescription = InstrumentFormatter.ParseDescription( text );
 			}
 			similarProperty = PropertyItem.Find( properties, "OptionsTrader.OptionInfoVisible" );
-			if ( similarProperty != null && similarProperty.GetValue() is bool )
+			if ( similarProperty != null && similarProperty.Value is bool )
 			{
-				OptionInfoVisible = (bool)similarProperty.GetValue();
+				OptionInfoVisible = (bool)similarProperty.Value;
 			}
 			similarProperty = PropertyItem.Find( properties, "OptionTraderPanel.ShowToolBar" );
 			if ( similarProperty != null )
 			{
-				ShowToolBar = (bool)similarProperty.GetValue();
+				ShowToolBar = (bool)similarProperty.Value;
 			}
 			analyzerControl.callBack( properties );
 			volatilitySmilePanel.ApplyProperties( properties );

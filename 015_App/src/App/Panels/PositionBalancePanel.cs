@@ -568,9 +568,9 @@ namespace App.Panels
 
         // The aggregate option is read only when TERMINAL_HTML applies; otherwise aggregation is
         // turned back on to by-symbol.
-        if (AggregateBySymbol_Property != null && AggregateBySymbol_Property.GetValue() is bool && TERMINAL_HTML)
+        if (AggregateBySymbol_Property != null && AggregateBySymbol_Property.Value is bool && TERMINAL_HTML)
         {
-          aggregateBySymbol = (bool)AggregateBySymbol_Property.GetValue();
+          aggregateBySymbol = (bool)AggregateBySymbol_Property.Value;
           // Changing aggregation changes every BalanceKey, so rows are rebuilt, but only once the
           // first load has finished.
           if (isLoaded)

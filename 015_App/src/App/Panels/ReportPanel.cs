@@ -214,7 +214,7 @@ namespace App.Panels
 				// When the report reports a status, the server's error text replaces the "no data"
 				// message through FinishHTMLVizualization.
 				if (report != null && report.Status())
-					FinishHTMLVizualization("", report.ErrorString());
+					FinishHTMLVizualization("", report.ErrorText);
 				return;
 			}
 

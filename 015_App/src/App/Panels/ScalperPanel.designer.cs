@@ -775,7 +775,7 @@ namespace App.Panels
 			PropertyItem showToolbarItem = PropertyItem.Find(properties, "panel.Scalper.ShowToolbar");
 			if (showToolbarItem != null)
 			{
-				ShowToolBar = (bool)showToolbarItem.GetValue();
+				ShowToolBar = (bool)showToolbarItem.Value;
 			}
 			UpdatePanelSkin();
 		}

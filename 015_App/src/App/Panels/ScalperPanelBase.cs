@@ -307,7 +307,7 @@ namespace App.Panels
 			// Mouse trading starts enabled only when the Utils check returns false. A chosen
 			// account must also allow FUNCTION_TRADING, and a missing permission cache counts as
 			// not allowed.
-			bool flag = !Utils.__n67a09f0df0ea8cd2a7085223();
+			bool flag = !Utils.IsDemoMode;
 			Account account = this.xft.SelectedItem as Account;
 			if (account != null)
 			{

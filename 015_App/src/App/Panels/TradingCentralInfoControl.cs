@@ -347,7 +347,7 @@ namespace App.Panels
             PropertyItem prop = PropertyItem.Find(properties, "tradingCentralPanel.Instrument");
             if (prop != null)
             {
-                tradingCentralPanel.Instrument = prop.GetValue() as LorbeVik.Cache.Instruments.InstrumentDescription;
+                tradingCentralPanel.Instrument = prop.Value as LorbeVik.Cache.Instruments.InstrumentDescription;
             }
         }
 

@@ -238,21 +238,21 @@ namespace App.Panels
 
                 if ((property = PropertyItem.Find(properties, "panel.tradingCentral.Days")) != null)
                 {
-                    send |= currentRequest.Days != (Int32)property.GetValue();
-                    currentRequest.SetDays((Int32)property.GetValue());
+                    send |= currentRequest.Days != (Int32)property.Value;
+                    currentRequest.SetDays((Int32)property.Value);
                 }
 
                 if ((property = PropertyItem.Find(properties, "panel.tradingCentral.LastOnly")) != null)
                 {
-                    send |= currentRequest.LastOnly != (Boolean)property.GetValue();
-                    currentRequest.SetLastOnly((Boolean)property.GetValue());
+                    send |= currentRequest.LastOnly != (Boolean)property.Value;
+                    currentRequest.SetLastOnly((Boolean)property.Value);
                 }
 
                 if ((property = PropertyItem.Find(properties, "panel.tradingCentral.Term")) != null)
                     if (currentRequest is TermReportRequest tc)
                     {
-                        send |= tc.Term != (Term)property.GetValue();
-                        tc.SetTerm((Term)property.GetValue());
+                        send |= tc.Term != (Term)property.Value;
+                        tc.SetTerm((Term)property.Value);
                     }
 
                 if (send)

@@ -365,12 +365,12 @@ namespace App.Portfolio {
             var assetVisiblePoperty = PropertyItem.Find(properties, "assetReturnsStatisticsVisible");
             // A value is applied only when the property exists and holds a bool. Missing or
             // mistyped entries leave the current state unchanged.
-            if (assetVisiblePoperty != null && assetVisiblePoperty.GetValue() is bool assetVisible) {
+            if (assetVisiblePoperty != null && assetVisiblePoperty.Value is bool assetVisible) {
                 assetReturnsStatistics.Checked = assetVisible;
             }
 
             var pfVisiblePoperty = PropertyItem.Find(properties, "portfolioReturnsStatisticsVisible");
-            if (pfVisiblePoperty != null && pfVisiblePoperty.GetValue() is bool pfVisible) {
+            if (pfVisiblePoperty != null && pfVisiblePoperty.Value is bool pfVisible) {
                 portfolioReturnsStatistics.Checked = pfVisible;
             }
         }

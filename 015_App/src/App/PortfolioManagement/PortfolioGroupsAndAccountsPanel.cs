@@ -186,7 +186,7 @@ namespace App.PortfolioManagement
         {
             base.callBack(properties);
                 int row0Height;
-                var row0Obj = PropertyItem.Find(properties, "PortfolioGroupsAndAccounts")?.GetValue();
+                var row0Obj = PropertyItem.Find(properties, "PortfolioGroupsAndAccounts")?.Value;
 
                 if (row0Obj is int)
                 {

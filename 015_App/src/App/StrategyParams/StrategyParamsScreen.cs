@@ -309,7 +309,7 @@ namespace App.StrategyParams
                         account = PropertyItem.Find(props, prop.Name);
                         if (account != null)
                         {
-                            account.SetValue(prop.GetValue());
+                            account.SetValue(prop.Value);
                         }
                     }
 

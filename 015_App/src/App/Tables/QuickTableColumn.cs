@@ -89,7 +89,7 @@ namespace App.Tables {
         public void callBack(System.Collections.ArrayList properties) {
             var item = PropertyItem.Find(properties, "columnColors");
             if (item != null) {
-                var value = item.GetValue();
+                var value = item.Value;
                 // Colours are applied only when the edited value is a ColorPair; any other value
                 // is ignored.
                 if (value is ColorPair) {

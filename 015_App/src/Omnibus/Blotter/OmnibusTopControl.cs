@@ -201,9 +201,9 @@ Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel.TopPanel.R
 
             // Only a string value is applied. A login the cache does not know leaves the current
             // selection as it is.
-            if (_comboBoxShowAllData != null && _comboBoxShowAllData.GetValue() is string && usersLookup != null){
+            if (_comboBoxShowAllData != null && _comboBoxShowAllData.Value is string && usersLookup != null){
                 string lookupResult = (string) _comboBoxShowAllData.
-GetValue();
+Value;
                 var account = _appLink.AccountData.DCache.FindAccount(lookupResult);
                 if (account != null){
                     usersLookup.SelectedItems = account.ToList();

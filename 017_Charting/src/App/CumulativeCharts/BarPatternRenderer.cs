@@ -548,24 +548,24 @@ namespace App.CumulativeCharts
 
                 ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.Visible");
                 if (property != null)
-                    Visible = (bool)property.GetValue();
+                    Visible = (bool)property.Value;
 
                 property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.Correlation");
                 if (property != null)
-                    Correlation = (int)property.GetValue();
+                    Correlation = (int)property.Value;
 
                 property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.PredictionBars");
                 if (property != null)
-                    predictionBars = (int)property.GetValue();
+                    predictionBars = (int)property.Value;
 
                 property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.ExamplesCount");
                 if (property != null)
-                    examplesCount = (int)property.GetValue();
+                    examplesCount = (int)property.Value;
 
                 property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.UpLine");
                 if (property != null)
                 {
-                    ChartStyles.LineStyle value = property.GetValue() as ChartStyles.LineStyle;
+                    ChartStyles.LineStyle value = property.Value as ChartStyles.LineStyle;
                     if (value != null)
                     {
                         UpColor = value.Color;
@@ -577,7 +577,7 @@ namespace App.CumulativeCharts
                 property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.DownLine");
                 if (property != null)
                 {
-                    ChartStyles.LineStyle value = property.GetValue() as ChartStyles.LineStyle;
+                    ChartStyles.LineStyle value = property.Value as ChartStyles.LineStyle;
                     if (value != null)
                     {
                         DownColor = value.Color;

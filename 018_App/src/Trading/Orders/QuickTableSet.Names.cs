@@ -12,7 +12,6 @@ namespace Trading.Orders
         /// <summary>The report came back with an error (ErrorText).</summary>
         public bool Status() => !string.IsNullOrEmpty(ErrorText);
 
-        public string ErrorString() => ErrorText;
     }
 
     public partial class QuickTable

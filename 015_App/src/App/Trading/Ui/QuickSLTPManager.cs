@@ -448,7 +448,7 @@ namespace App.Trading.Ui {
         public static void LoadSettings(ArrayList properties)
         {
             PropertyItem HotItemsProperty = PropertyItem.Find(properties, HotItemsPropertyName);
-            HotItems = (HotItemsProperty != null) ? (HotItemsProperty.GetValue()).ToString() : DefaultHotItems;
+            HotItems = (HotItemsProperty != null) ? (HotItemsProperty.Value).ToString() : DefaultHotItems;
 
             SLHotList.Clear();
 

@@ -63,10 +63,7 @@ namespace com.TalnoNor.Trading.util
         /// <summary>A date in the user's date format.</summary>
         public static string FormatDate(DateTime value) { return value.ToString(Utils.getDateFormat()); }
 
-        /// <summary>A demo session (IsDemoMode): the ladder keeps trading off in one.</summary>
-        public static bool IsDemo() { return IsDemoMode; }
 
-        public static bool __n67a09f0df0ea8cd2a7085223() { return IsDemoMode; }
 
         /// <summary>
         /// A date picker's upper bound kept within what a picker accepts (DateTimePicker.MaximumDateTime;

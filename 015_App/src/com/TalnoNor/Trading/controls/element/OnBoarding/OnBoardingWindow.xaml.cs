@@ -43,7 +43,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
 
                 // Only the first entry is read. A value that is not a bool leaves IsShown
                 // unchanged.
-                Object prop = ((PropertyItem)value[0]).GetValue();
+                Object prop = ((PropertyItem)value[0]).Value;
                 if (prop is bool)
                 {
                     dummyBool = (bool)prop;
