@@ -213,7 +213,7 @@ namespace Accounts
                         {
                             return trade.InstrumentName;
                         }
-                        return trade.TradableID;
+                        return trade.TradableId;
                     }
                 case COL_ACCOUNT:
                     // Resolved through the trade's own data cache. The cell is empty when there is

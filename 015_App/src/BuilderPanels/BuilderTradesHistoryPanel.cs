@@ -228,7 +228,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         }
 
         // Matching is by tradable id against the chart's current instrument.
-        return chart.Instrument.TradableId == mev.Trade.TradableID;
+        return chart.Instrument.TradableId == mev.Trade.TradableId;
     }
 
     private void OnViewOnChartClick(object sender, System.EventArgs e)
@@ -260,7 +260,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
                     // 0 is the main instrument and index i+1 is OtherInstruments[i], matched by
                     // instrument description. A failed switch is swallowed and the jump still
                     // runs.
-                    if (cw.CurrentInstrument.TradableId != mev.Trade.TradableID)
+                    if (cw.CurrentInstrument.TradableId != mev.Trade.TradableId)
                     {
                         try
                         {

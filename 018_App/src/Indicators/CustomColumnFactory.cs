@@ -1454,7 +1454,7 @@ namespace Indicators
 			Series[0] = new EmptySeries(0, FirstBar, LastBar);
 			InitLines();
 			LineColors[0] = System.Drawing.Color.White.ToArgb();
-			LineVisible[0] = false;
+			ShowLines[0] = false;
 			TradeApplication app = TradeApplication.Instance;
 			if (app != null && app.Session != null)
 			{

@@ -155,8 +155,6 @@ namespace Indicators
             if (index >= 0 && index < lineWidths.Length)
                 lineWidths[index] = width;
         }
-        internal bool[] akbu => ShowLines;
-        internal ICSharpScript akaw => Script;
 
         private string shortName;
 
@@ -687,8 +685,6 @@ namespace Indicators
         /// The lines' vectors, settable by number.
         /// </summary>
         protected IVectorCollection Series => this;
-
-        protected bool[] LineVisible => ShowLines;
 
         /// <summary>
         /// Sizes the line settings to the number of lines, keeping those set.

@@ -90,7 +90,7 @@ namespace TradeHistory
                     obj = ProjectRegistry.GetXmlValue(xmlDoc, "line" + i.ToString() + ".Visible", true);
                     if (obj != null)
                     {
-                        scriptIndicator.akbu[i - 1] = bool.Parse((string)obj);
+                        scriptIndicator.ShowLines[i - 1] = bool.Parse((string)obj);
                     }
                 }
                 obj = ProjectRegistry.GetXmlValue(xmlDoc, "separateWindow", true);
@@ -103,7 +103,7 @@ namespace TradeHistory
             // is still returned with the settings applied above.
             try
             {
-                CSharpIndicator csharpIndicator = scriptIndicator.akaw as CSharpIndicator;
+                CSharpIndicator csharpIndicator = scriptIndicator.Script as CSharpIndicator;
                 if (csharpIndicator != null)
                 {
                     csharpIndicator.PopulateLevels(scriptIndicator);

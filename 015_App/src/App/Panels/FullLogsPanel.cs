@@ -718,7 +718,7 @@ namespace App.Panels
 					// entry with count 1 and its size, and later ones add to it. For example,
 					// three incoming messages of 100, 40 and 60 bytes give a count of 3 and a
 					// total of 200.
-					if (this.statisticsEnabled && msg.Direction == FulLogMessageDirection.Input)
+					if (this.statisticsEnabled && msg.Side == FulLogMessageDirection.Input)
 					{
 						MessageStatistics entry = null;
 						// The lookup and the insert are two separate steps, and the counters are

@@ -11,8 +11,6 @@ namespace App.Content2
         /// <summary>The record's id as text (= Id), by which the panel pairs an uncompressed message with the records after it.</summary>
         public string ID => Id.ToString();
 
-        public FulLogMessageDirection Direction => Side;
-
         /// <summary>When the panel received the record, as it shows the time; set by the panel.</summary>
         public string MessageReceiveTimeString;
 

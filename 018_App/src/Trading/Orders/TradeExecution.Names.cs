@@ -9,7 +9,5 @@ namespace Trading.Orders
     /// </summary>
     public partial class TradeExecution
     {
-        /// <summary>The builder trades panel's name of TradableId.</summary>
-        public string TradableID => TradableId;
     }
 }
