@@ -123,10 +123,10 @@ namespace AccountPerformance
                 basketManager.SetConvertedPrice(null);
             // Placement source is set, and the order placed, only after validation against the
             // current session passes.
-            if (basketManager.Validate(tradeApp.GetSession(), true))
+            if (basketManager.Prepare(tradeApp.GetSession(), true))
             {
                 basketManager.SetPlacedFrom(placedFrom);
-                return basketManager.PlaceOrder(oneClickTrading, true, null);
+                return basketManager.Submit(oneClickTrading, true, null);
             }
             return false;
         }
@@ -150,7 +150,7 @@ namespace AccountPerformance
             if (basketOrder == null)
                 return null;
             Instrument instrument = basketOrder.Instrument
-                ?? ((IInstrumentCache)ApplicationContext.Instance.DataManager.GetInstrumentCache()).GetInstrument(basketOrder.Description);
+                ?? ((IInstrumentCache)ApplicationContext.Instance.DataManager.Instruments).GetInstrument(basketOrder.Description);
             // When the session does not count in units, quantity is in lots: 3 lots with a LotSize
             // of 50 sends 150. For price type 10034 the first price is the raw number, otherwise
             // the instrument's formatted price.

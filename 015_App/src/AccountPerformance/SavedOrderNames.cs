@@ -127,9 +127,7 @@ namespace AccountPerformance
 
         public static void SetConfirmationEnabled(this OrderTicket ticket, bool enabled) { ticket.ConfirmAlways = enabled; }
         public static void SetConvertedPrice(this OrderTicket ticket, double? price) { ticket.TrailingStopPrice = price; }
-        public static bool Validate(this OrderTicket ticket, ClientSettings settings, bool priceRequired) { return ticket.Prepare(settings, priceRequired); }
         public static void SetPlacedFrom(this OrderTicket ticket, Charting.ActiveTradeManager.PlacedFrom placedFrom) { ticket.Origin = placedFrom; }
-        public static bool PlaceOrder(this OrderTicket ticket, object oneClickTrading, bool isAsyncSubmit, object owner) { return ticket.Submit(oneClickTrading, isAsyncSubmit, owner); }
 
         extension(Utils)
         {
@@ -147,7 +145,6 @@ namespace AccountPerformance
             public TradingDataManager DataManager => context.Baskets;
         }
 
-        public static App.DataSource.InstrumentLookupAggregator GetInstrumentCache(this TradingDataManager manager) { return manager.Instruments; }
         public static ClientSettings GetTradingSession(this TradingDataManager manager) { return TradeApplication.Instance?.Session; }
     }
 }

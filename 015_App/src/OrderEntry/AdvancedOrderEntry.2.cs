@@ -456,7 +456,7 @@ namespace OrderEntry
                     {
                         // In cash-quantity mode, order types that PriceFormatter reports as not
                         // supporting cash are dropped before the availability check.
-                        bool flag3 = isCashTrading && !PriceFormatter.SupportsCash(keyValuePair.Value.GetId());
+                        bool flag3 = isCashTrading && !PriceFormatter.SupportsCash(keyValuePair.Value.OrderTypeId);
                         if (!flag3)
                         {
                             OrderValidationContext context = new OrderValidationContext
@@ -471,7 +471,7 @@ namespace OrderEntry
                             bool flag4 = keyValuePair.Value.IsAvailable(state);
                             if (flag4)
                             {
-                                list.Add(keyValuePair.Value.GetId());
+                                list.Add(keyValuePair.Value.OrderTypeId);
                             }
                         }
                     }

@@ -203,7 +203,7 @@ namespace OrderEntry
             var alowedOrderTypes = GetAvailableOrderTypeIds(SelectedAccount, SelectedSymbol, IsProtectedOrdersMode, isModifyMode, OrderEntryPanelType, IsPositionOpen);
 
             OrderParams stopParamsDefault = null;
-            foreach (var kvp in typesManager.GetAll().Where(kvp => alowedOrderTypes.Contains(kvp.Value.GetOrderType())))
+            foreach (var kvp in typesManager.GetAll().Where(kvp => alowedOrderTypes.Contains(kvp.Value.OrderTypeId)))
             {
                 orderTypeComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(kvp.Key), kvp.Value));
                 if (kvp.Value.OrderTypeId == Utils.DefaultStopOrderKey)
@@ -214,7 +214,7 @@ namespace OrderEntry
 
             // When a stop-limit was shown as a stop, the stop-limit entry is looked up again, so
             // the original type is reselected after the list is rebuilt.
-            var typeToSelect = advancedOrderType?.GetOrderType() == OrderTypeStop && stopLimitReplacedByStop 
+            var typeToSelect = advancedOrderType?.OrderTypeId == OrderTypeStop && stopLimitReplacedByStop 
                 ? FindOrderTypeItem(OrderTypeStopLimit) 
                 : advancedOrderType;
             // Index 0 is selected only when neither the earlier type nor the default stop type can
@@ -253,7 +253,7 @@ namespace OrderEntry
             OrderExtension stopLimitInsteadStopParams = null;
             if (Utils.useStopLimitInsteadStop)
             {
-                switch (advancedOrderType.GetOrderType())
+                switch (advancedOrderType.OrderTypeId)
                 {
                     case OrderTypeStopLimit:
                         stopLimitReplacedByStop = true;
@@ -286,7 +286,7 @@ namespace OrderEntry
         {
             foreach (var item in orderTypeComboBox.Items)
             {
-                if (item is Utils.ComboItem comboItem && comboItem.value is OrderParams typeParams && typeParams.GetOrderType() == orderType)
+                if (item is Utils.ComboItem comboItem && comboItem.value is OrderParams typeParams && typeParams.OrderTypeId == orderType)
                 {
                     return typeParams;
                 }

@@ -88,7 +88,7 @@ namespace OrderEntry
                 // When the order type is unknown or cannot run for this instrument, account and
                 // destination, the combo is left empty; the finally block still runs and appends
                 // the expiry dates.
-                if (ot == null || !ot.CanRun(new OrderValidationContext { Request = instrument, Account = SelectedAccount, Destination = _destination })) return;
+                if (ot == null || !ot.IsAvailable(new OrderValidationContext { Request = instrument, Account = SelectedAccount, Destination = _destination })) return;
 
                 // Добавляем
                 for (int z = 0; z < AppTitles.TifOrder.Length; z++)
@@ -154,7 +154,7 @@ namespace OrderEntry
                     PropertyItem pendingProp = sQAUB.CloneAdvancedParam(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, aProperty);
                     if (layoutSettings.ShowBanner)
                     {
-                        pendingProp.Descriptor = GetParamDescriptor(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, sQAUB.GetOrderType());
+                        pendingProp.Descriptor = GetParamDescriptor(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, sQAUB.OrderTypeId);
                     }
                     pendingParams.Add(pendingProp);
                 }
@@ -199,7 +199,7 @@ namespace OrderEntry
                 _slTpPanel.OrderList = advancedParamList;
 
             if (sQAUB != null)
-                RefreshPropertyValues(sQAUB.GetOrderType(), advancedParamList);
+                RefreshPropertyValues(sQAUB.OrderTypeId, advancedParamList);
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace OrderEntry
         protected bool MatchesSavedParams(OrderValidationContext savedParams, OrderParams selectedOrderType)
         {
             return savedParams != null
-                && savedParams.OrderTypeId == selectedOrderType.GetOrderType()
+                && savedParams.OrderTypeId == selectedOrderType.OrderTypeId
                 && savedParams.Request != null && savedParams.Request.Description == OrderEntryState.Instrument.Description
                 && savedParams.Account != null && savedParams.Account.AccountLogin == OrderEntryState.AccountName;
         }
@@ -485,7 +485,7 @@ namespace OrderEntry
 
                 // Trailing offset is set only for trailing stop orders and cleared otherwise, so a
                 // previous order's offset cannot leak.
-                if (advancedOrderType.GetOrderType() == TrailingStopOrderType)
+                if (advancedOrderType.OrderTypeId == TrailingStopOrderType)
                 {
                     OrderEntryState.SetTrailingOffset((double?)Utils.TicksFromRoundedOffset(instrument, SelectedAccount, Operation, (decimal)OrderEntryState.Price, true));
                 }
@@ -542,7 +542,7 @@ namespace OrderEntry
                 Duration = tiffButtonList.SelectedItem != null ? (int)((Utils.ComboItem)tiffButtonList.SelectedItem).value : TifDay;
 
                 if (advancedOrderType != null)
-                    OrderEntryState.SetOrderType(advancedOrderType.GetOrderType());
+                    OrderEntryState.SetOrderType(advancedOrderType.OrderTypeId);
 
                 // For AON orders the price entered on the form is replaced by the current quote
                 // price for the operation side.

@@ -183,11 +183,11 @@ namespace OrderEntry
 						OrderParams ordertype = null;
 						// Looks up by display name first; if that fails, scans the registry by
 						// numeric type and keeps the last entry with a matching type.
-						if (!Core2.AppContext.Instance.AccountData.OrderTypes.GetOrderTypes().TryGetValue(orderName, out ordertype))
+						if (!Core2.AppContext.Instance.AccountData.OrderTypes.GetAll().TryGetValue(orderName, out ordertype))
 						{
-							foreach (var orderTypeEntry in Core2.AppContext.Instance.AccountData.OrderTypes.GetOrderTypes())
+							foreach (var orderTypeEntry in Core2.AppContext.Instance.AccountData.OrderTypes.GetAll())
 							{
-								if (orderTypeEntry.Value.GetOrderType() == typ)
+								if (orderTypeEntry.Value.OrderTypeId == typ)
 									ordertype = orderTypeEntry.Value;
 							}
 						}
@@ -196,7 +196,7 @@ namespace OrderEntry
 					}
 
 					if (advancedOrderType != null)
-						OrderEntryState.SetOrderType(advancedOrderType.GetOrderType());
+						OrderEntryState.SetOrderType(advancedOrderType.OrderTypeId);
 				}
 				catch { }
 
@@ -339,7 +339,7 @@ namespace OrderEntry
 			get
 			{
 				if (advancedOrderType == null) return isOnflyCurrencyExchange;
-				return PriceFormatter.SupportsCash(advancedOrderType.GetOrderType()) && isOnflyCurrencyExchange;
+				return PriceFormatter.SupportsCash(advancedOrderType.OrderTypeId) && isOnflyCurrencyExchange;
 			}
 			protected set
 			{
@@ -426,7 +426,7 @@ namespace OrderEntry
 				{
 					// Selects the last matching type found, but a null-valued item stops the scan
 					// and is selected as soon as it is reached.
-					if ((cbi.value as OrderParams).GetOrderType() == OrderType)
+					if ((cbi.value as OrderParams).OrderTypeId == OrderType)
 						orderTypeComboBox.SelectedIndex = i;
 				}
 				else if (cbi != null && cbi.value == null)
@@ -509,7 +509,7 @@ namespace OrderEntry
 
 			// Type 10070 skips every other check; only the optional cross rate is validated, and
 			// only when it is enabled.
-			if (advocType.GetOrderType() == 10070)
+			if (advocType.OrderTypeId == 10070)
 			{
 				var advControlCrossBuying = FindControlForParam(
 					PropertyItem.Find(advancedParamList, "AdditionalProperty.crossrate"));
@@ -555,13 +555,13 @@ namespace OrderEntry
 
 				// Which price fields are checked depends on the order type; types with no price
 				// field pass this step. Limit and Care orders (the limit types) check Price.
-				if (global::OrderTypes.OrderStatusMapper.IsLimitOrderType(advocType.GetOrderType()))
+				if (global::OrderTypes.OrderStatusMapper.IsLimitOrderType(advocType.OrderTypeId))
 					prcLs.Add(PropertyItem.Find(advancedParamList, "Price"));
-				else if (advocType.GetOrderType() == 10073)
+				else if (advocType.OrderTypeId == 10073)
 					prcLs.Add(PropertyItem.Find(advancedParamList, "StopPrice"));
-				else if (advocType.GetOrderType() == 10034)
+				else if (advocType.OrderTypeId == 10034)
 					prcLs.Add(PropertyItem.Find(advancedParamList, "Tr. Stop Price"));
-				else if ((advocType.GetOrderType() == 10033) || (advocType.GetOrderType() == 10076))
+				else if ((advocType.OrderTypeId == 10033) || (advocType.OrderTypeId == 10076))
 				{
 					prcLs.Add(PropertyItem.Find(advancedParamList, "Price"));
 					prcLs.Add(PropertyItem.Find(advancedParamList, "StopPrice"));

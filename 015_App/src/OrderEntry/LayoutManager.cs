@@ -376,7 +376,7 @@ namespace OrderEntry
 
                 // Entries come from the watcher, so the list reflects the folder for the theme
                 // active when Instance was last read.
-                foreach (string file in directoryWatcher.GetFiles())
+                foreach (string file in directoryWatcher.GetFilePaths())
                 {
                     string name = Path.GetFileNameWithoutExtension(file);
                     var info = new LayoutEntry(name, file);

@@ -797,7 +797,7 @@ namespace OrderEntry
       public static void AddTifItems(List<Utils.ComboItem> tiffList, Instrument instrument, Account account, int orderType)
       {
          OrderParams orderParams = AppContext.Instance.AccountData.OrderTypes.GetOrderParams(orderType);
-         if (orderParams == null || !orderParams.IsAllowed(new OrderValidationContext() { Request = instrument, Account = account }))
+         if (orderParams == null || !orderParams.IsAvailable(new OrderValidationContext() { Request = instrument, Account = account }))
             return;
 
          for (int tifPos = 0; tifPos < AppTitles.TifTypes.Length; tifPos++)
@@ -1301,7 +1301,7 @@ namespace OrderEntry
          if (orderParams == null)
             return false;
 
-         return orderParams.IsAllowed(new OrderValidationContext()
+         return orderParams.IsAvailable(new OrderValidationContext()
          {
             Request = SelectedSymbol,
             Account = SelectedAccount,
@@ -1315,7 +1315,7 @@ namespace OrderEntry
          if (orderParams == null)
             return false;
 
-         return orderParams.IsAllowed(new OrderValidationContext()
+         return orderParams.IsAvailable(new OrderValidationContext()
          {
             Request = SelectedSymbol,
             Account = SelectedAccount

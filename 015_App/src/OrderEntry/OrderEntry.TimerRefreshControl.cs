@@ -83,7 +83,7 @@ namespace OrderEntry
 
         static TimerRefreshControl()
         {
-            ThemeManager.Current2().ThemeChanged(new ThemeChangedHandler(OnThemeChanged));
+            ThemeManager.Current2().AddThemeChangedHandler(new ThemeChangedHandler(OnThemeChanged));
             OnThemeChanged();
         }
 

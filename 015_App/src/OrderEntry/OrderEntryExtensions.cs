@@ -36,9 +36,6 @@ namespace OrderEntry
 		/// <summary>The connection's trading requests (closing positions, cancelling orders) as the chart's order entry sends them.</summary>
 		public static TradingGateway GetTradingGateway(this TradeHistory.DataCache2 cache) => new TradingGateway(cache);
 
-		/// <summary>The connection's order gateway (the market-depth entry's name of GetOrderService).</summary>
-		public static Indicators.OrderExecutor GetOrderGateway(this TradeHistory.DataCache2 cache) => cache.ConnectionManager;
-
 		/// <summary>The connection's order service: its order executor.</summary>
 		public static Indicators.OrderExecutor GetOrderService(this TradeHistory.DataCache2 cache)
 		{

@@ -11,9 +11,6 @@ namespace OrderEntry
     /// </summary>
     public static class OrderTypeNames
     {
-        public static int GetOrderType(this OrderTypeBase orderType) => orderType.OrderTypeId;
-
-        public static int GetId(this OrderTypeBase orderType) => orderType.OrderTypeId;
 
         extension(OrderTypeBase orderType)
         {
@@ -22,12 +19,8 @@ namespace OrderEntry
             public System.Collections.ArrayList ParamList => orderType.Properties;
         }
 
-        public static System.Collections.Generic.Dictionary<string, OrderTypeBase> GetOrderTypes(this OrderTypeCollection orderTypes) => orderTypes.GetAll();
-
         // Whether the order type may run for the context's instrument (its route allows the type;
         // with the session check, the instrument's session too): IsAvailable under the entries' names.
-        public static bool IsAllowed(this OrderTypeBase orderType, OrderValidationContext context) => orderType.IsAvailable(context);
-        public static bool CanRun(this OrderTypeBase orderType, OrderValidationContext context) => orderType.IsAvailable(context);
 
         /// <summary>Enables the type's price fields as the order may be modified (ApplyPermissions).</summary>
         public static void Populate(this OrderTypeBase orderType, PositionBase order, OrderValidationContext context) => orderType.ApplyPermissions(order, context);

@@ -180,7 +180,7 @@ namespace OrderEntry
                 OrderParams orderType = advancedOrderType;
                 if (orderType != null)
                 {
-                    placeFormId = orderType.GetId();
+                    placeFormId = orderType.OrderTypeId;
                 }
 
                 // Even when the base check allows trading, the account filter for the selected
@@ -520,7 +520,7 @@ namespace OrderEntry
             // account has the function that turns these static controls off.
             if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_DISABLE_STATIC_MD_CONTROLS", null))
             {
-                switch (orderType.GetId())
+                switch (orderType.OrderTypeId)
                 {
                     case 10031:
                         populateTrailLimitProps(actualProps, advancedParams);
@@ -547,7 +547,7 @@ namespace OrderEntry
 
             if (orderType != null)
             {
-                RefreshPropertyValues(orderType.GetId(), advancedParamList);
+                RefreshPropertyValues(orderType.OrderTypeId, advancedParamList);
             }
 
             if (advancedParamsView != null)
@@ -634,7 +634,7 @@ namespace OrderEntry
                 return;
             }
 
-            int currentTypeID = advancedOrderType?.GetId() ?? 0;
+            int currentTypeID = advancedOrderType?.OrderTypeId ?? 0;
 
             foreach (PropertyItem param in advancedParamList)
             {
@@ -757,7 +757,7 @@ namespace OrderEntry
                         return;
                     }
 
-                    var gateway = dataCache.GetOrderGateway();
+                    var gateway = dataCache.ConnectionManager;
                     if (gateway == null)
                     {
                         return;

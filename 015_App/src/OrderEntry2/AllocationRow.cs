@@ -643,7 +643,7 @@ namespace OrderEntry2
 			}
 
 			var journal = Core2.AppContext.Instance?.AccountData?.GetEventJournal();
-			journal?.AddMessage(new AlertMessage(ActiveTradeManager.GetProductName(), orderRejectTooltip.GetHeader(), orderRejectTooltip.GetText(), EventKind.Trading, false)
+			journal?.AddEntry(new AlertMessage(ActiveTradeManager.GetProductName(), orderRejectTooltip.GetHeader(), orderRejectTooltip.GetText(), EventKind.Trading, false)
 			{
 				Status = EventStatus.Error,
 			});
@@ -660,7 +660,7 @@ namespace OrderEntry2
 			var session = Core2.AppContext.Instance;
 			if (session?.AccountData?.GetEventJournal() != null)
 			{
-				session.AccountData.GetEventJournal().AddMessage(
+				session.AccountData.GetEventJournal().AddEntry(
 					new AlertMessage(ActiveTradeManager.GetProductName(), "panel.tooltiper.System", localizeKey, EventKind.System, false));
 			}
 		}

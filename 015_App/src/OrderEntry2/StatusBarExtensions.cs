@@ -6,9 +6,5 @@ namespace OrderEntry2
 		/// <summary>The session's event journal (its event log).</summary>
 		public static OrderTypes.EventLogger GetEventJournal(this Charting.UserSession session) => session?.GetEventLog();
 
-		public static void AddMessage(this OrderTypes.EventLogger journal, OrderTypes.LogEntry entry)
-		{
-			journal.AddEntry(entry);
-		}
 	}
 }

@@ -47,31 +47,10 @@ namespace Screens
 			return true;
 		}
 
-		/// <summary>The group's entries (its Items), in their order.</summary>
-		public static List<InfoBarEntry> GetEntries(this InfoBarGroup group)
-		{
-			return group.Items;
-		}
-
 		public static void SetAccounts(this AccountInfoBarGroup group, List<string> accounts)
 		{
 			group.Accounts = accounts;
 		}
 
-		/// <summary>The extra columns (the watch list's column numbers) shown beside each symbol.</summary>
-		public static List<int> GetColumns(this SymbolInfoBarGroup group)
-		{
-			return group.AdditionalParams;
-		}
-
-		public static void SetColumns(this SymbolInfoBarGroup group, List<int> columns)
-		{
-			group.SetAdditionalParams(columns);
-		}
-
-		public static void SetSymbols(this SymbolInfoBarGroup group, List<InstrumentDescription> symbols)
-		{
-			group.SetInstruments(symbols);
-		}
 	}
 }

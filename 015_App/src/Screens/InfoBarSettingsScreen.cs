@@ -218,7 +218,7 @@ namespace Screens
 
             InfoBarItem infoBarFeatureSymbol = infoBarSettings[InfoBarDataType.InstrumentFeatures];
 
-            foreach (InfoBarOption option in infoBarFeatureSymbol.GetEntries().OfType<InfoBarOption>())
+            foreach (InfoBarOption option in infoBarFeatureSymbol.Items.OfType<InfoBarOption>())
             {
                 ToolStripMenuItem tsmiInstrumentFeature = new ToolStripMenuItem();
                 tsmiInstrumentFeature.Text = option.DisplayText;
@@ -260,7 +260,7 @@ namespace Screens
                     tagNode.IsChecked = ig.Visible;
                     InitializeListViewItem(tagNode);
 
-                    foreach (InfoBarEntry ifTitle in ig.GetEntries())
+                    foreach (InfoBarEntry ifTitle in ig.Items)
                     {
                         if (!string.IsNullOrEmpty(ifTitle.DisplayText))
                         {
@@ -573,7 +573,7 @@ namespace Screens
                     accountInfoBarProperty.SetDisplayName(Charting.Localization2.Translate("property.routing.account"));
                     properties.Add(accountInfoBarProperty);
 
-                    List<string> accountsInfoBarView = accountInfoBar.GetEntries().Select(d => ((InfoBarValue)d).HeaderKey).ToList();
+                    List<string> accountsInfoBarView = accountInfoBar.Items.Select(d => ((InfoBarValue)d).HeaderKey).ToList();
                     var groupedAccounts = new Dictionary<string, List<AccountFieldInfo>>();
 
                     foreach (Account acc in Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccounts())
@@ -619,7 +619,7 @@ namespace Screens
                 case InfoBarDataType.Symbols:
                     SymbolsInfoBarItem symbolsInfoBar = (SymbolsInfoBarItem)currentInfoBar;
                     List<InstrumentDescription> instruments = new List<InstrumentDescription>();
-                    foreach (SymbolEntry symbolEntry in symbolsInfoBar.GetEntries().OfType<SymbolEntry>())
+                    foreach (SymbolEntry symbolEntry in symbolsInfoBar.Items.OfType<SymbolEntry>())
                         instruments.Add(symbolEntry.Instrument);
 
                     // Index -1 sorts the symbol list ahead of the column check boxes, which use
@@ -642,7 +642,7 @@ namespace Screens
                             {
                                 // Index holds the column number, and ChangeInfoBarFieldData saves
                                 // it as the column id when the box is checked.
-                                PropertyItem columnProperty = new PropertyItem(watchlistItem.GetColumnParams(column).HeaderKey, symbolsInfoBar.GetColumns().Contains(column), 4, "property.appearance")
+                                PropertyItem columnProperty = new PropertyItem(watchlistItem.GetColumnParams(column).HeaderKey, symbolsInfoBar.AdditionalParams.Contains(column), 4, "property.appearance")
                                 {
                                     PropertyOrder = column
                                 };
@@ -680,8 +680,8 @@ namespace Screens
 
 
                     // Symbols and columns are replaced as a whole. An empty selection clears them.
-                    symbolsItem.SetSymbols(symbolTitleList);
-                    symbolsItem.SetColumns(columns);
+                    symbolsItem.SetInstruments(symbolTitleList);
+                    symbolsItem.SetAdditionalParams(columns);
                     break;
                 case InfoBarDataType.Account:
                     AccountInfoBarItem accountsItem = (AccountInfoBarItem)infoBarSettings[InfoBarDataType.Account];
@@ -691,7 +691,7 @@ namespace Screens
                         // Entries are cleared and rebuilt from the checked fields, so their order
                         // follows the property list. New entries get -1 as the first InfoBarValue
                         // argument.
-                        accountsItem.GetEntries().Clear();
+                        accountsItem.Items.Clear();
 
                         foreach (PropertyItem property in properties)
                         {

@@ -31,7 +31,7 @@ namespace Screens
                     case "tick":
                         // Tick frames store their tick count as a negative range, e.g. a count of
                         // 50 becomes -50.
-                        int p = -(int)tickValueNumeric.getValue();
+                        int p = -(int)tickValueNumeric.GetValue();
                         // A count of 1 is stored as 0 rather than -1, so a saved 0 means one-tick
                         // bars; the setter turns 0 back into 1.
                         p = p == -1 ? 0 : p;
@@ -43,25 +43,25 @@ namespace Screens
                         tf.IsVolumeDotsVisible = volumeDotsCheckBox.Visible && volumeDotsCheckBox.Checked;
                         break;
                     case "time":
-                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)timeBuildFromComboBox.SelectedItem).value, (int)timeValueNumeric.getValue()), -1, IChartData.CreateMode(ChartDataType.TICK_CHART, -1, ""), null, false);
+                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)timeBuildFromComboBox.SelectedItem).value, (int)timeValueNumeric.GetValue()), -1, IChartData.CreateMode(ChartDataType.TICK_CHART, -1, ""), null, false);
                         break;
                     case "priceRange":
                         // Price range frames are marked by the fixed range 2011; the setter checks
                         // for this same value to restore the price range controls, so both sides
                         // must change together.
-                        tf = new TimeFrame(2011, -1, new PriceRangeData("") { RangeSize = (int)rangeValueNumeric.getValue() }, null, false);
+                        tf = new TimeFrame(2011, -1, new PriceRangeData("") { RangeSize = (int)rangeValueNumeric.GetValue() }, null, false);
                         break;
                     case "renkoNew":
                         RenkoStyle rstyle = (RenkoStyle)((ComboItem)renkoStyleComboBox.SelectedItem).value;
-                        int upBarsColor = (int)renkoReversalNumeric.getValue();
-                        int downBarsColor = (int)renkoExtensionNumeric.getValue();
-                        int noChangesBarsColor = (int)renkoNewExtensionNumeric.getValue();
+                        int upBarsColor = (int)renkoReversalNumeric.GetValue();
+                        int downBarsColor = (int)renkoExtensionNumeric.GetValue();
+                        int noChangesBarsColor = (int)renkoNewExtensionNumeric.GetValue();
                         bool hideNoChangebars = showWicksCheckBox.Checked;
                         bool showPercent = buildCurrentBarCheckBox.Checked;
                         bool renkoNew_OnlyShow50 = newBoxOnBreakCheckBox.Checked;
 
                         TimePeriods mod = (TimePeriods)((ComboItem)renkoBuildFromComboBox.SelectedItem).value;
-                        int mod_InMinutesMultiplier = (int)renkoValueNumeric.getValue();
+                        int mod_InMinutesMultiplier = (int)renkoValueNumeric.GetValue();
 
                         // Without wicks on a one-tick base, the current bar is always built
                         // whatever the check box says.
@@ -75,26 +75,26 @@ namespace Screens
                         tf = new TimeFrame(TimeFrame.GetPeriodMinutes(mod, mod_InMinutesMultiplier), -1, renkoDaataType, null, false);
                         break;
                     case "kagi":
-                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)kagiBuildFromComboBox.SelectedItem).value, (int)kagiValueNumeric.getValue()), -1,
-                            new KagiData((int)kagiReversalNumeric.getValue()), null, false);
+                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)kagiBuildFromComboBox.SelectedItem).value, (int)kagiValueNumeric.GetValue()), -1,
+                            new KagiData((int)kagiReversalNumeric.GetValue()), null, false);
                         break;
                     case "pnf":
-                        int range = (int)pnfBoxNumeric.getValue();
+                        int range = (int)pnfBoxNumeric.GetValue();
                         PNFStyle style = (PNFStyle)((ComboItem)pnfStyleComboBox.SelectedItem).value;
-                        int reversal = (int)pnfReversalNumeric.getValue();
+                        int reversal = (int)pnfReversalNumeric.GetValue();
                         PointAndFigureData pnfType = new PointAndFigureData(range, style, reversal);
                         tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)pnfBuildFromComboBox.SelectedItem).value,
-                            (int)pnfValueNumeric.getValue()), -1, pnfType, null, false);
+                            (int)pnfValueNumeric.GetValue()), -1, pnfType, null, false);
                         break;
                     case "lineBreak":
-                        LineBreakData lineBreakType = new LineBreakData((int)lineBreakLinesNumeric.getValue());
+                        LineBreakData lineBreakType = new LineBreakData((int)lineBreakLinesNumeric.GetValue());
                         tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)lineBreakBuildFromComboBox.SelectedItem).value,
-                            (int)lineBreakValueNumeric.getValue()), -1, lineBreakType, null, false);
+                            (int)lineBreakValueNumeric.GetValue()), -1, lineBreakType, null, false);
                         break;
                     case "volume":
                         // Volume frames carry the volume size directly as the range, not a
                         // modfactor.
-                        tf = new TimeFrame((int)volumeValueNumeric.getValue(), -1, IChartData.CreateMode(ChartDataType.TICK_CHART, -1, ""), null, false);
+                        tf = new TimeFrame((int)volumeValueNumeric.GetValue(), -1, IChartData.CreateMode(ChartDataType.TICK_CHART, -1, ""), null, false);
                         break;
                     case "cluster":
                         VolumeMode vm = (VolumeMode)((ComboItem)clusterDataTypeComboBox.SelectedItem).value;
@@ -130,20 +130,20 @@ namespace Screens
                             case VolumeMode.VolumeImbalance:
                                 // Imbalance always uses delta and bid/ask as sub-modes, plus the
                                 // range and percent values.
-                                volumeChartDataType = new ClusterData(vm, clusterTypes, new List<VolumeMode>() { VolumeMode.Delta, VolumeMode.BuySell }, (int)setPercentageNumeric.getValue(), (int)minDifferenceNumeric.getValue());
+                                volumeChartDataType = new ClusterData(vm, clusterTypes, new List<VolumeMode>() { VolumeMode.Delta, VolumeMode.BuySell }, (int)setPercentageNumeric.GetValue(), (int)minDifferenceNumeric.GetValue());
                                 break;
                             default:
                                 volumeChartDataType = new ClusterData(vm, clusterTypes);
                                 break;
                         }
                         tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)clusterBuildFromComboBox.SelectedItem).value,
-                            (int)clusterValueNumeric.getValue()), -1, volumeChartDataType, null, false);
+                            (int)clusterValueNumeric.GetValue()), -1, volumeChartDataType, null, false);
                         break;
                     case "marketProfile":
                         TimePeriods modmp = (TimePeriods)((ComboItem)mpBuildFromComboBox.SelectedItem).value;
-                        int modmpm = (int)mpBuildFromValueNumeric.getValue();
+                        int modmpm = (int)mpBuildFromValueNumeric.GetValue();
                         TimePeriods modvp = (TimePeriods)((ComboItem)mpBasedOnComboBox.SelectedItem).value;
-                        int modvpm = (int)mpBasedOnValueNumeric.getValue();
+                        int modvpm = (int)mpBasedOnValueNumeric.GetValue();
                         // The volume profile period and multiplier go inside the data; the frame's
                         // own modfactor comes from the market profile controls.
                         MarketProfileData mpType = new MarketProfileData(modvp, modvpm);
@@ -151,12 +151,12 @@ namespace Screens
                         break;
                     case "HeikenAshi":
                         tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)timeHeikenAshiComboBox.SelectedItem).value,
-                            (int)timeHeikenAshiNumeric.getValue()), -1, ChartDataType.HEKIN_ASHI, null, null);
+                            (int)timeHeikenAshiNumeric.GetValue()), -1, ChartDataType.HEKIN_ASHI, null, null);
                         break;
                     case "VolumeRange":
                         // The bar size is read as an int and then widened to decimal, so
                         // fractional sizes cannot be entered here.
-                        tf = new TimeFrame(0, -1, new VolumeRangeData((decimal)(int)volumeRangeValueNumeric.getValue()), null, false);
+                        tf = new TimeFrame(0, -1, new VolumeRangeData((decimal)(int)volumeRangeValueNumeric.GetValue()), null, false);
                         break;
                     default:
                         break;
@@ -193,7 +193,7 @@ namespace Screens
                                 ComboBoxHelper.setComboBox(clusterBuildFromComboBox, mod);
                                 // The stored range is turned back into a multiplier for the given
                                 // period.
-                                clusterValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
+                                clusterValueNumeric.SetValue(TimeFrame.GetPeriodCount(value.Period, mod));
 
                                 ClusterData vc = value.ChartData as ClusterData;
                                 if (vc != null)
@@ -211,8 +211,8 @@ namespace Screens
                                     {
                                         // Values missing from older settings fall back to 150 and
                                         // 30.
-                                        setPercentageNumeric.setValue(vc.Range ?? 150);
-                                        minDifferenceNumeric.setValue(vc.MinDifference ?? 30);
+                                        setPercentageNumeric.SetValue(vc.Range ?? 150);
+                                        minDifferenceNumeric.SetValue(vc.MinDifference ?? 30);
                                     }
                                 }
 
@@ -224,48 +224,48 @@ namespace Screens
                             else if (value.GetCompareType() == SeriesKind.MarketProfile)
                             {
                                 ComboBoxHelper.setComboBox(mpBuildFromComboBox, mod);
-                                mpBuildFromValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
+                                mpBuildFromValueNumeric.SetValue(TimeFrame.GetPeriodCount(value.Period, mod));
 
                                 MarketProfileData md = value.ChartData as MarketProfileData;
                                 if (md != null)
                                 {
                                     ComboBoxHelper.setComboBox(mpBasedOnComboBox, md.BuildFromPeriod);
-                                    mpBasedOnValueNumeric.setValue(md.BuildFromPeriodValue);
+                                    mpBasedOnValueNumeric.SetValue(md.BuildFromPeriodValue);
                                 }
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "marketProfile");
                             }
                             else if (value.Period <= 0)
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "tick");
-                                tickValueNumeric.setValue(value.Period == 0 ? 1 : -value.Period);
+                                tickValueNumeric.SetValue(value.Period == 0 ? 1 : -value.Period);
                             }
                             else if (value.Period == 2011)
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "priceRange");
-                                rangeValueNumeric.setValue(((PriceRangeData)value.ChartData).RangeSize);
+                                rangeValueNumeric.SetValue(((PriceRangeData)value.ChartData).RangeSize);
                             }
                             else
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "time");
                                 ComboBoxHelper.setComboBox(timeBuildFromComboBox, mod);
-                                timeValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
+                                timeValueNumeric.SetValue(TimeFrame.GetPeriodCount(value.Period, mod));
                             }
                             break;
                         case ChartDataType.HEKIN_ASHI:
                             ComboBoxHelper.setComboBox(chartTypeCombo, "HeikenAshi");
                             ComboBoxHelper.setComboBox(timeHeikenAshiComboBox, mod);
-                            timeHeikenAshiNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
+                            timeHeikenAshiNumeric.SetValue(TimeFrame.GetPeriodCount(value.Period, mod));
                             break;
                         case ChartDataType.RENKO_CHART:
                             ComboBoxHelper.setComboBox(renkoBuildFromComboBox, mod);
-                            renkoValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
+                            renkoValueNumeric.SetValue(TimeFrame.GetPeriodCount(value.Period, mod));
                             // Renko settings are rebuilt by parsing the frame's stored data
                             // string.
                             RenkoData renkoSettins = new RenkoData(value.AdditionalKey);
-                            renkoReversalNumeric.setValue(renkoSettins.BrickSize);
+                            renkoReversalNumeric.SetValue(renkoSettins.BrickSize);
                             ComboBoxHelper.setComboBox(renkoStyleComboBox, renkoSettins.Style);
-                            renkoExtensionNumeric.setValue(renkoSettins.Extension);
-                            renkoNewExtensionNumeric.setValue(renkoSettins.Inversion);
+                            renkoExtensionNumeric.SetValue(renkoSettins.Extension);
+                            renkoNewExtensionNumeric.SetValue(renkoSettins.Inversion);
 
                             showWicksCheckBox.Checked = renkoSettins.ShowWicks;
                             buildCurrentBarCheckBox.Checked = renkoSettins.BuildCurrentBar;
@@ -275,31 +275,31 @@ namespace Screens
                             break;
                         case ChartDataType.KAGI_CHART:
                             ComboBoxHelper.setComboBox(kagiBuildFromComboBox, mod);
-                            kagiValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
+                            kagiValueNumeric.SetValue(TimeFrame.GetPeriodCount(value.Period, mod));
                             // The stored data is a '$'-separated string whose first field is the
                             // kagi range.
-                            kagiReversalNumeric.setValue(Convert.ToInt32(value.AdditionalKey.Split('$')[0]));
+                            kagiReversalNumeric.SetValue(Convert.ToInt32(value.AdditionalKey.Split('$')[0]));
                             ComboBoxHelper.setComboBox(chartTypeCombo, "kagi");
                             break;
                         case ChartDataType.LINE_BREAK:
                             ComboBoxHelper.setComboBox(lineBreakBuildFromComboBox, mod);
-                            lineBreakValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
-                            lineBreakLinesNumeric.setValue(((LineBreakData)value.ChartData).LineCount);
+                            lineBreakValueNumeric.SetValue(TimeFrame.GetPeriodCount(value.Period, mod));
+                            lineBreakLinesNumeric.SetValue(((LineBreakData)value.ChartData).LineCount);
                             ComboBoxHelper.setComboBox(chartTypeCombo, "lineBreak");
                             break;
                         case ChartDataType.PNF:
                             ComboBoxHelper.setComboBox(pnfBuildFromComboBox, mod);
-                            pnfValueNumeric.setValue(TimeFrame.GetPeriodCount(value.Period, mod));
+                            pnfValueNumeric.SetValue(TimeFrame.GetPeriodCount(value.Period, mod));
                             // Point and figure fields are range, style and reversal, at positions
                             // 0, 1 and 2.
-                            pnfReversalNumeric.setValue(Convert.ToInt32(value.AdditionalKey.Split('$')[2]));
-                            pnfBoxNumeric.setValue(Convert.ToInt32(value.AdditionalKey.Split('$')[0]));
+                            pnfReversalNumeric.SetValue(Convert.ToInt32(value.AdditionalKey.Split('$')[2]));
+                            pnfBoxNumeric.SetValue(Convert.ToInt32(value.AdditionalKey.Split('$')[0]));
                             ComboBoxHelper.setComboBox(pnfStyleComboBox, (RenkoStyle)Convert.ToInt32(value.AdditionalKey.Split('$')[1]));
                             ComboBoxHelper.setComboBox(chartTypeCombo, "pnf");
                             break;
                         case ChartDataType.VOLUME_RANGE:
                             ComboBoxHelper.setComboBox(chartTypeCombo, "VolumeRange");
-                            volumeRangeValueNumeric.setValue(((VolumeRangeData)value.ChartData).Volume);
+                            volumeRangeValueNumeric.SetValue(((VolumeRangeData)value.ChartData).Volume);
                             break;
                         default:
                             // Unknown data types fall back to the time chart type, leaving its
@@ -331,13 +331,13 @@ namespace Screens
         private void UpdateOrderFlowVisibility()
         {
             // Shown only for one-tick charts when the account has the order flow function.
-            level2SurfaceCheckBox.Visible = tickValueNumeric.getValue() == 1 && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_ORDER_FLOW_SURFACE");
+            level2SurfaceCheckBox.Visible = tickValueNumeric.GetValue() == 1 && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_ORDER_FLOW_SURFACE");
         }
 
         private void UpdateVolumeDotsVisibility()
         {
             // Shown only for one-tick charts when the account has the volume dots function.
-            volumeDotsCheckBox.Visible = tickValueNumeric.getValue() == 1 && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS");
+            volumeDotsCheckBox.Visible = tickValueNumeric.GetValue() == 1 && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS");
         }
 
         private void HandleChartTypeChanged(object sender, EventArgs e)
@@ -396,12 +396,12 @@ namespace Screens
             if ((TimePeriods)((ComboItem)timeHeikenAshiComboBox.SelectedItem).value == TimePeriods.Tick)
             {
                 timeHeikenAshiNumeric.SetMinimum(2);
-                timeHeikenAshiNumeric.setValue(2);
+                timeHeikenAshiNumeric.SetValue(2);
             }
             else
             {
                 timeHeikenAshiNumeric.SetMinimum(1);
-                timeHeikenAshiNumeric.setValue(1);
+                timeHeikenAshiNumeric.SetValue(1);
             }
         }
     }

@@ -202,7 +202,7 @@ namespace App.Messaging
                 return;
 
             HistoryParams historyParams = getHistoryReloadIdMsg.GetHistoryParams();
-            long orderID = getHistoryReloadIdMsg.GetOrderId();
+            long orderID = getHistoryReloadIdMsg.OrderId;
 
             TradeRecord hstInfo = convertHistoryParams(new HistoryParams(historyParams));
 

@@ -15,11 +15,6 @@ namespace App.Messaging
             return new HistoryParams(message.Side);
         }
 
-        public static long GetOrderId(this TradeMessage2 message)
-        {
-            return message.OrderId;
-        }
-
         public static void SetGetHistoryIDMsg(this TradeMessage2 message, ReloadHistoryId answer)
         {
             message.Fill = answer;

@@ -41,7 +41,7 @@ namespace App.Messaging
             // Every result is stored before the isOk check, so Results also holds the unfinished
             // ones.
             this.Results.Add(item);
-            return item.isOk();
+            return item.IsComplete;
         }
 
         internal List<FinalizableMessage> Results

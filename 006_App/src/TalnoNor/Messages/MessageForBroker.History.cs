@@ -161,7 +161,7 @@ namespace TalnoNor.Messages
 
                 // Bars that fail IsValid are dropped unless addInvalidBars is set, so the returned
                 // list can be shorter than the tick group.
-                if (bar.IsValid() || addInvalidBars)
+                if (bar.IsValidBar || addInvalidBars)
                 {
                     bars.Add(bar);
                 }

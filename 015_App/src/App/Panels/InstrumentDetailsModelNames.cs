@@ -206,9 +206,6 @@ namespace App.Panels
 		public static MarkupRow GetCustodialCommisionPlanRow(this PlanRateCache cache, long planId, IInstrument instrument) =>
 			cache.GetPlan(planId, instrument);
 
-		/// <summary>The custodial rate's text: the rate and its kind.</summary>
-		public static string GetDescription(this MarkupRow row) => row.DisplayText;
-
 		/// <summary>
 		/// The trading session status of that id: the status id and the exchange session name come
 		/// together with the instrument (its strike settings), so the name is the one an instrument
@@ -237,10 +234,5 @@ namespace App.Panels
 				return ((AdditionalInfoItem)item).Value?.ToString();
 			return null;
 		}
-	}
-
-	/// <summary>The fee tiers' locale under the panel's Localizer (Resources.Localizer) too.</summary>
-	internal static class InstrumentDetailsLocalizerNames
-	{
 	}
 }

@@ -486,7 +486,7 @@ namespace App.Panels
                 if (key == _CUSTODIAL_FEE)
                 {
                     var ap = ((CachedInstrument)instrument).DataCache.DialogCache.GetPlan(account.CustodialPlanId, instrument);
-                    return ap?.GetDescription();
+                    return ap?.DisplayText;
                 }
                 if (key == _SHORT_POSITION_INTEREST)
                     return instrument.ShortPositionInterest.Value.ToString("N2") + "%";
