@@ -267,9 +267,9 @@ namespace Tests.Commands015
                             Assert.Same(result, report.CurrentPerformItems);
                             Assert.Same(result, RssManagement.AppContext.Instance.BackTesterPanel.CurrentPerformItems);
                             Assert.Same(result, trades.CurrentPerformItems);
-                            for (int i = 0; i < 100 && trades.ActiveTable.Rows.Count < 2; i++)
+                            for (int i = 0; i < 100 && trades.PositionStore.Rows.Count < 2; i++)
                                 System.Threading.Thread.Sleep(50);
-                            Assert.Equal(2, trades.ActiveTable.Rows.Count);
+                            Assert.Equal(2, trades.PositionStore.Rows.Count);
                         }
                     }
                     finally

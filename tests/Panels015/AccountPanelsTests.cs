@@ -91,7 +91,7 @@ namespace Tests.Panels015
                 {
                     Application.DoEvents();
                     Tick(panel);
-                    row = panel.QuickTable.Rows.ToArray().Select(r => r.Cells.Select(cell => cell.Text).ToArray()).FirstOrDefault(cells => cells.Contains("XYZ"));
+                    row = panel.PositionStore.Rows.ToArray().Select(r => r.Cells.Select(cell => cell.Text).ToArray()).FirstOrDefault(cells => cells.Contains("XYZ"));
                     return row != null && row[12] == "2";
                 }), "the panel lists no XYZ holding: " + string.Join("|", row ?? new string[0]));
                 Assert.Equal(new[] { "0", "2" }, new[] { row[4], row[7] });
@@ -101,7 +101,7 @@ namespace Tests.Panels015
                 {
                     Application.DoEvents();
                     Tick(panel);
-                    row = panel.QuickTable.Rows.ToArray().Select(r => r.Cells.Select(cell => cell.Text).ToArray()).FirstOrDefault(cells => cells.Contains("XYZ"));
+                    row = panel.PositionStore.Rows.ToArray().Select(r => r.Cells.Select(cell => cell.Text).ToArray()).FirstOrDefault(cells => cells.Contains("XYZ"));
                     return row != null && row[12] == "0";
                 }), "the panel keeps the old holding: " + string.Join("|", row ?? new string[0]));
             }
@@ -205,7 +205,7 @@ namespace Tests.Panels015
             using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(screen))
             {
                 typeof(Control).GetMethod("OnPaint", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(panel.QuickTable, new object[] { new PaintEventArgs(graphics, new System.Drawing.Rectangle(0, 0, 800, 300)) });
+                    .Invoke(panel.PositionStore, new object[] { new PaintEventArgs(graphics, new System.Drawing.Rectangle(0, 0, 800, 300)) });
             }
             panel.RecalculateTotal();
             panel.UpdateTotal();
@@ -219,7 +219,7 @@ namespace Tests.Panels015
 
         private static string[] Texts(App.Panels.ApplicationPanelBase panel)
         {
-            return panel.QuickTable.Rows.ToArray().SelectMany(row => row.Cells.Select(cell => cell.Text)).ToArray();
+            return panel.PositionStore.Rows.ToArray().SelectMany(row => row.Cells.Select(cell => cell.Text)).ToArray();
         }
     }
 }

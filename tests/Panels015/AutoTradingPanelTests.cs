@@ -36,15 +36,15 @@ namespace Tests.Panels015
             var strategy = new Indicators.CustomColumnFactory();
             try
             {
-                Assert.Equal(0, panel.ActiveTable.Rows.Count);
+                Assert.Equal(0, panel.PositionStore.Rows.Count);
                 manager.ChangeStrategy(strategy, ItemAction.Add, ChangeType.All);
-                Assert.Single(panel.ActiveTable.Rows);
-                Assert.Same(strategy, ((App.Panels.AutoTradingItem)panel.ActiveTable.Rows[0].Item).Strategy);
+                Assert.Single(panel.PositionStore.Rows);
+                Assert.Same(strategy, ((App.Panels.AutoTradingItem)panel.PositionStore.Rows[0].Item).Strategy);
                 Assert.Same(strategy, panel.CurrentStrategy);
 
                 manager.skipRemoveConfirm = true;
                 manager.ChangeStrategy(strategy, ItemAction.Remove, ChangeType.All);
-                Assert.Empty(panel.ActiveTable.Rows);
+                Assert.Empty(panel.PositionStore.Rows);
             }
             finally
             {

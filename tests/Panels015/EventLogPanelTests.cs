@@ -52,12 +52,12 @@ namespace Tests.Panels015
                 panel = new Positions.EventLogPanel(Trading.Core.AppContext.Instance);
                 panel.SetPanelMode(null);
                 panel.populate();
-                int before = panel.QuickTable.Rows.Count;
+                int before = panel.PositionStore.Rows.Count;
                 DateTime start = DateTime.Now.AddSeconds(-1);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return panel.QuickTable.Rows.Count > before; }), "the order's reports are not listed");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return panel.PositionStore.Rows.Count > before; }), "the order's reports are not listed");
                 // The fill of the order that opened the position is no close; the close of the position is.
                 Position2 position = null;
                 Assert.True(PositionTests.WaitFor(() => (position = ((PositionOrderCache)cache.OpenOrdersCache).Positions2.FirstOrDefault()) != null), "the fill made no position");
@@ -127,7 +127,7 @@ namespace Tests.Panels015
                 System.Threading.Tasks.Task.WaitAll(System.Threading.Tasks.Task.Run(() => load.Invoke(panel, new object[] { range, System.Threading.CancellationToken.None })),
                     System.Threading.Tasks.Task.Run(() => load.Invoke(panel, new object[] { range, System.Threading.CancellationToken.None })));
                 Application.DoEvents();
-                Assert.Equal(1, panel.QuickTable.Rows.ToArray().Count(row => row.Cells.Any(cell => cell.Text != null && cell.Text.Contains(action))));
+                Assert.Equal(1, panel.PositionStore.Rows.ToArray().Count(row => row.Cells.Any(cell => cell.Text != null && cell.Text.Contains(action))));
             }
             finally
             {
@@ -139,7 +139,7 @@ namespace Tests.Panels015
         /// <summary>The texts of the panel's rows since the start (of one order's, given its number).</summary>
         private static string[] Reports(App.Panels.ApplicationPanelBase panel, DateTime start, string orderNumber)
         {
-            return panel.QuickTable.Rows.ToArray()
+            return panel.PositionStore.Rows.ToArray()
                 .Where(row => row.Cells.Any(cell => DateTime.TryParseExact(cell.Text, "MM/dd/yyyy HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime time) && time >= start))
                 .Where(row => orderNumber == null || row.Cells.Any(cell => cell.Text != null && cell.Text.Contains("Order number:" + orderNumber + ";")))
                 .SelectMany(row => row.Cells.Select(cell => cell.Text)).ToArray();

@@ -56,7 +56,7 @@ namespace Tests.Panels015
                 Assert.True(PositionTests.WaitFor(() =>
                 {
                     Application.DoEvents();
-                    if (buy.Account != null && buy.RenderArea.Height > 100 && ladder.ScalperParam.GetPriceByPixel(buy.RenderArea.Y, buy.RenderArea.Bottom - 30) > 1)
+                    if (buy.Account != null && buy.Bounds.Height > 100 && ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, buy.Bounds.Bottom - 30) > 1)
                         return true;
                     // The rows around the market as the ladder lays them out again on a new symbol.
                     ladder.ResetScalper();
@@ -72,8 +72,8 @@ namespace Tests.Panels015
                 MethodInfo click = typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
                 MethodInfo up = typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance);
                 // The buy column's lowest row.
-                MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, buy.RenderArea.X + 20, buy.RenderArea.Bottom - 30, 0);
-                double row = ladder.ScalperParam.GetPriceByPixel(buy.RenderArea.Y, press.Y);
+                MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.X + 20, buy.Bounds.Bottom - 30, 0);
+                double row = ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, press.Y);
                 down.Invoke(ladder, new object[] { press });
                 click.Invoke(ladder, new object[] { press });
                 up.Invoke(ladder, new object[] { press });
@@ -83,7 +83,7 @@ namespace Tests.Panels015
                 Assert.Equal(row, orders.Orders[0].Price, 5);
 
                 // The order's close button, shown while the pointer rests on the order's row.
-                MouseEventArgs close = new MouseEventArgs(MouseButtons.Left, 1, buy.RenderArea.Right - 7, press.Y, 0);
+                MouseEventArgs close = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.Right - 7, press.Y, 0);
                 typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.None, 0, close.X, close.Y, 0) });
                 down.Invoke(ladder, new object[] { close });
                 click.Invoke(ladder, new object[] { close });

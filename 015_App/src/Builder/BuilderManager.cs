@@ -2133,21 +2133,21 @@ namespace Builder
 		{
 			// Each row item becomes a table item. Headers come from the grid when one exists,
 			// otherwise from the table columns.
-			List<TableRow> columnStyles = app.QuickTable.Rows;
+			List<TableRow> columnStyles = app.PositionStore.Rows;
 			ITableItem[] colParams = new ITableItem[columnStyles.Count];
 			for (int i = 0; i < columnStyles.Count; i++)
 				colParams[i] = columnStyles[i].Item;
 			string[] headers;
-			if (app.QuickTable.Data != null)
+			if (app.PositionStore.Data != null)
 			{
-				GridItem cols = app.QuickTable.Data;
+				GridItem cols = app.PositionStore.Data;
 				headers = new string[cols.ColumnCount()];
 				for (int i = 0; i < headers.Length; i++)
 					headers[i] = cols.GetColumnParams(i).HeaderKey;
 			}
 			else
 			{
-				List<QuickTableColumn> cols = app.QuickTable.tableColumns;
+				List<QuickTableColumn> cols = app.PositionStore.tableColumns;
 				headers = new string[cols.Count];
 				for (int i = 0; i < headers.Length; i++)
 					headers[i] = cols[i].HeaderText;
@@ -2167,7 +2167,7 @@ namespace Builder
 					for (int i = 0; i < wrk.PanelList.Count; i++)
 					{
 						ApplicationPanelBase panel = wrk.PanelList[i] as ApplicationPanelBase;
-						if (panel != null && panel.QuickTable != null)
+						if (panel != null && panel.PositionStore != null)
 							result.Add(CreateNamedTable(panel));
 					}
 				}
@@ -2193,7 +2193,7 @@ namespace Builder
 						ApplicationPanelBase panel = wrk.PanelList[i] as ApplicationPanelBase;
 						// Names are compared with the trimmed panel header, the same value
 						// CreateNamedTable uses as the table name.
-						if (panel != null && panel.QuickTable != null && panel.PanelHeader.Trim() == name)
+						if (panel != null && panel.PositionStore != null && panel.PanelHeader.Trim() == name)
 							result.Add(CreateNamedTable(panel));
 					}
 				}
@@ -2218,7 +2218,7 @@ namespace Builder
 					{
 						ApplicationPanelBase panel = wrk.PanelList[i] as ApplicationPanelBase;
 						// The type is matched against the panel's ToString value.
-						if (panel != null && panel.QuickTable != null && panel.ToString() == type)
+						if (panel != null && panel.PositionStore != null && panel.ToString() == type)
 							result.Add(CreateNamedTable(panel));
 					}
 				}

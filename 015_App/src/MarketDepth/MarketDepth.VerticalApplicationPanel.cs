@@ -36,10 +36,10 @@ namespace MarketDepth
         {
             base.ThemeChanged();
             var themeColors = Core2.AppContext2.Instance.ThemeColors.Colors;
-            if (this.ActiveTable != null)
+            if (this.PositionStore != null)
             {
-                this.ActiveTable.tableColumns[0].ForeColor = themeColors.TableVerticalNameForegroundColor;
-                this.ActiveTable.tableColumns[1].ForeColor = themeColors.TableVerticalValueForegroundColor;
+                this.PositionStore.tableColumns[0].ForeColor = themeColors.TableVerticalNameForegroundColor;
+                this.PositionStore.tableColumns[1].ForeColor = themeColors.TableVerticalValueForegroundColor;
             }
         }
         public override void Localize()
@@ -52,8 +52,8 @@ namespace MarketDepth
             base.RecalculateTotal();
             if (this.anyj != null)
                 this.anyj.RefreshItemValues();
-            if (this.ActiveTable != null)
-                this.ActiveTable.qtm(false);
+            if (this.PositionStore != null)
+                this.PositionStore.qtm(false);
         }
         /// <summary>
         /// The saved settings append one hidden "dataItems" entry holding each row's own property
@@ -119,18 +119,18 @@ namespace MarketDepth
         {
             // The table and data provider may not exist yet, for example when Localize runs before
             // initialisation, so populating quietly does nothing.
-            if (ActiveTable == null || anyj == null) return;
+            if (PositionStore == null || anyj == null) return;
             anyj.Account = this.GetAccount();
             anyj.AssetBalance = this.GetAssetBalance();
             this.anyj.LoadVisibleItems(anyj, anyk);
-            this.ActiveTable.BeginUpdate();
+            this.PositionStore.BeginUpdate();
             // avul stays true for the whole refill and is reset only after the last row is added
             // and qtr has run.
-            this.ActiveTable.IsUpdating = true;
-            this.ActiveTable.ResetRows();
+            this.PositionStore.IsUpdating = true;
+            this.PositionStore.ResetRows();
             for (int i = 0; i < this.anyj.VisibleItems.Count; i++)
             {
-                TableRow row = this.ActiveTable.GetOrCreateRow(this.anyj.VisibleItems[i]);
+                TableRow row = this.PositionStore.GetOrCreateRow(this.anyj.VisibleItems[i]);
                 // Color.Empty means no custom colour, so the cell gets a null brush rather than a
                 // transparent one.
                 row.Cells[0, true].FillColor = this.anyj.VisibleItems[i].BackColors[0];
@@ -145,9 +145,9 @@ namespace MarketDepth
                 //Добавляет в ячейку значений контрол редактора.
                 AttachEditor(row, anyj.VisibleItems[i].ControlType);
             }
-            this.ActiveTable.avvv = 2;
-            this.ActiveTable.EndUpdate(null);
-            this.ActiveTable.IsUpdating = false;
+            this.PositionStore.avvv = 2;
+            this.PositionStore.EndUpdate(null);
+            this.PositionStore.IsUpdating = false;
             // Raised only after the table has been fully rebuilt, never when populating returned
             // early.
             if (PopulateTableCompleted != null)

@@ -172,28 +172,28 @@ namespace OrderEntry2 {
             // Column widths restored by SerializedState are held until the panel exists, applied
             // once here, and then cleared so a later rebuild keeps the user's live widths.
             if (nameColumnWidth != null) {
-                panel.ActiveTable.tableColumns[0].Width = (int)nameColumnWidth.Value;
+                panel.PositionStore.tableColumns[0].Width = (int)nameColumnWidth.Value;
                 nameColumnWidth = null;
             }
             if (valueColumnWidth != null) {
-                panel.ActiveTable.tableColumns[1].Width = (int)valueColumnWidth.Value;
+                panel.PositionStore.tableColumns[1].Width = (int)valueColumnWidth.Value;
                 valueColumnWidth = null;
             }
             UpdateWidgetItems();
             Application2.Instance.IsLoading = false;
-            panel.ActiveTable.IsDragSource = true;
+            panel.PositionStore.IsDragSource = true;
             panel.Deactivate += OnPanelDeactivate;
             panel.MouseLeave += OnPopupMouseLeave;
             panel.PopulateTableCompleted += UpdateWidgetItems;
-            panel.ActiveTable.DragDropStarted += OnDragDropStarted;
-            panel.ActiveTable.DragDropEnded += OnDragDropEnded;
-            panel.ActiveTable.DrawCell += OnDrawCell;
-            panel.ActiveTable.SpacingWidth += 4;
-            panel.ActiveTable.GiveFeedback += OnGiveFeedback;
+            panel.PositionStore.DragDropStarted += OnDragDropStarted;
+            panel.PositionStore.DragDropEnded += OnDragDropEnded;
+            panel.PositionStore.DrawCell += OnDrawCell;
+            panel.PositionStore.SpacingWidth += 4;
+            panel.PositionStore.GiveFeedback += OnGiveFeedback;
             // The same renderer instance serves as both the table's layout state provider and the
             // widget's text measurer, so both display values the same way.
             renderer = new AccountDetailsRenderer(panel);
-            panel.ActiveTable.LayoutStateProvider = renderer;
+            panel.PositionStore.LayoutStateProvider = renderer;
         }
 
         private void CreateMenu() {
@@ -988,7 +988,7 @@ namespace OrderEntry2 {
         }
 
         private MarketDepth.AccountDetailRow GetSelectedRow() {
-            return panel.ActiveTable.SelectedRows.OfType<MarketDepth.AccountDetailRow>().FirstOrDefault();
+            return panel.PositionStore.SelectedRows.OfType<MarketDepth.AccountDetailRow>().FirstOrDefault();
         }
 
         /// <summary>
@@ -1036,7 +1036,7 @@ namespace OrderEntry2 {
                 AddAttribute("centerWidgetRowKey", centerItem?.DescriptionKey, widgetIds);
                 AddAttribute("rightWidgetRowKey", rightItem?.DescriptionKey, widgetIds);
                 AddAttribute("account", SelectedAccount?.AccountId, widgetIds);
-                var tableColumns = panel?.ActiveTable?.tableColumns;
+                var tableColumns = panel?.PositionStore?.tableColumns;
                 var nameCol = tableColumns?[0];
                 var valueCol = tableColumns?[1];
                 AddAttribute("nameColumnWidth", nameCol?.Width.ToString(), widgetIds);

@@ -639,7 +639,7 @@ namespace OrderEntry2
 			MamAccountItem gridSelectedAccount = tableView.CurrentItem as MamAccountItem;
 
 			List<MamAccountItem> visibleMamAccounts = tableView.Rows
-				.Where(row => row.IsVisible)
+				.Where(row => row.Visible)
 				.Select(row => row.Item as MamAccountItem)
 				.Where(item => item?.AccountItem.Enabled == true)
 				.ToList();

@@ -1079,7 +1079,7 @@ namespace OrderEntry2
             }
             if (this.parentPanel != null)
             {
-                this.parentPanel.ActiveTable = this.activeTable;
+                this.parentPanel.PositionStore = this.activeTable;
             }
         }
 

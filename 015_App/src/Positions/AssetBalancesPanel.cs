@@ -706,7 +706,7 @@ namespace Positions
       // live collection.
       IEnumerable<TableRow> visibleBusinessObjects = this.PositionStore.Rows
         .ToList()
-        .Where(row => row.IsVisible);
+        .Where(row => row.Visible);
       List<AccountRow> updateList = new List<AccountRow>();
 
       foreach (TableRow row in visibleBusinessObjects)

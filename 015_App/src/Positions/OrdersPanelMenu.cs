@@ -641,7 +641,7 @@ namespace Positions
             foreach (TableRow row in PositionStore.Rows)
             {
                 OrderTableModel model = row.Item as OrderTableModel;
-                if (row.IsVisible && model != null && model.CurrentOrder != null)
+                if (row.Visible && model != null && model.CurrentOrder != null)
                 {
                     orders.Add(model.CurrentOrder);
                 }

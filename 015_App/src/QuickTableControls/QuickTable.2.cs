@@ -423,7 +423,7 @@ namespace QuickTableControls
                     groupRow = (GroupRow)rows[i];
                 }
 
-                if (rows[i].IsVisible && rows[i].PassesFilter)
+                if (rows[i].Visible && rows[i].PassesFilter)
                 {
                     visibleCount++;
                 }
@@ -528,7 +528,7 @@ namespace QuickTableControls
                     TableRow value = null;
                     // Selection is stored by ItemId, so ids whose rows are gone after a reset or
                     // hidden are skipped here.
-                    if (rowsByItemId.TryGetValue(selectedItemIds[i], out value) && value.IsVisible)
+                    if (rowsByItemId.TryGetValue(selectedItemIds[i], out value) && value.Visible)
                     {
                         arrayList.Add(value.Item);
                     }
@@ -546,7 +546,7 @@ namespace QuickTableControls
                 for (int i = 0; i < selectedItemIds.Count; i++)
                 {
                     TableRow value = null;
-                    if (rowsByItemId.TryGetValue(selectedItemIds[i], out value) && value.IsVisible)
+                    if (rowsByItemId.TryGetValue(selectedItemIds[i], out value) && value.Visible)
                     {
                         list.Add(value);
                     }

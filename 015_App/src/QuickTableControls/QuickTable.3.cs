@@ -90,7 +90,7 @@ namespace QuickTableControls
 						{
 							// In LimitedFiltered mode, a new row that fails the filter is dropped
 							// and never registered, so the method returns null.
-							if (!row.IsVisible && mode == QuickTableMode.LimitedFiltered)
+							if (!row.Visible && mode == QuickTableMode.LimitedFiltered)
 							{
 								return null;
 							}
@@ -109,7 +109,7 @@ namespace QuickTableControls
 							}
 							// A hidden row at the edge where rows are added is evicted first, so
 							// filtered-out rows do not count against the cap.
-							if (edgeRow != null && !edgeRow.IsVisible)
+							if (edgeRow != null && !edgeRow.Visible)
 							{
 								rowsByItemId.Remove(edgeRow.Item.ItemId);
 								rows.Remove(edgeRow);
@@ -475,7 +475,7 @@ namespace QuickTableControls
 			{
 				for (int i = 0; i < Rows.Count; i++)
 				{
-					if (Rows[i].Item != null && Rows[i].IsVisible && Rows[i].IsMatch)
+					if (Rows[i].Item != null && Rows[i].Visible && Rows[i].IsMatch)
 					{
 						matchPosition++;
 						if (i > currentIndex)
@@ -490,7 +490,7 @@ namespace QuickTableControls
 			{
 				for (int i = Rows.Count - 1; i >= 0; i--)
 				{
-					if (Rows[i].Item != null && Rows[i].IsVisible && Rows[i].IsMatch)
+					if (Rows[i].Item != null && Rows[i].Visible && Rows[i].IsMatch)
 					{
 						matchPosition--;
 						if (i < currentIndex)
@@ -618,7 +618,7 @@ namespace QuickTableControls
 				for (int i = 0; i < rows.Count; i++)
 				{
 					TableRow row = rows[i];
-					if (row.ParentExpanded && row.IsVisible && row.IsMatch)
+					if (row.ParentExpanded && row.Visible && row.IsMatch)
 					{
 						if (shownCount == scrollOffset)
 						{

@@ -302,7 +302,7 @@ namespace QuickTableControls
                     // Rows that are invisible, filtered out, collapsed under a parent, or ordinary
                     // rows with no item take no vertical space. Their width is set to 0 so hit
                     // tests miss them.
-                    if (!row.IsVisible || !row.MatchesFilter || ((row.Item == null && groupRow == null) || !row.ParentExpanded))
+                    if (!row.Visible || !row.MatchesFilter || ((row.Item == null && groupRow == null) || !row.ParentExpanded))
                     {
                         row.Bounds.Width = 0;
                         row.IsShown = false;

@@ -88,7 +88,7 @@ namespace QuickTableControls
 
             for (int i = 0; i < this.rows.Count; i++)
             {
-                if (this.rows[i].IsVisible && !(this.rows[i] is GroupRow))
+                if (this.rows[i].Visible && !(this.rows[i] is GroupRow))
                 {
                     // columns and tableColumns are indexed with the same j, so the two lists must
                     // stay parallel and the same length.
@@ -339,9 +339,9 @@ namespace QuickTableControls
             {
                 // The table is made active before the panel is shown, so the settings screen works
                 // on this table.
-                if (this.ParentApplicationPanelNew.ActiveTable != this)
+                if (this.ParentApplicationPanelNew.PositionStore != this)
                 {
-                    this.ParentApplicationPanelNew.ActiveTable = this;
+                    this.ParentApplicationPanelNew.PositionStore = this;
                 }
 
                 PanelSettingsScreen.Show(this.ParentApplicationPanelNew, ColumnsManagerMode.AlertsActive);
@@ -511,7 +511,7 @@ namespace QuickTableControls
                                 toRemove.Add(row);
                         }
 
-                        row.IsVisible = match;
+                        row.Visible = match;
                     }
 
                     // The removal happens after the enumeration, because changing rowsByItemId
@@ -687,7 +687,7 @@ namespace QuickTableControls
                     // skipped too.
                     if (!row.HasData) continue;
 
-                    if (skipNotVisibleRows && !row.IsVisible) continue;
+                    if (skipNotVisibleRows && !row.Visible) continue;
 
                     foreach (var col in caledColumns)
                     {

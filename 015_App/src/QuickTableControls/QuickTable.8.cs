@@ -51,7 +51,7 @@ namespace QuickTableControls
 								TableRow row = this.rows[k];
 								if (row is GroupRow)
 									continue;
-								else if (!row.IsVisible)
+								else if (!row.Visible)
 									continue;
 								else if ((int)graphics.MeasureString(row.Cells[i, true].Text, column.CellFont ?? this.Font).Width + 20 > o2)
 									o2 = (int)graphics.MeasureString(row.Cells[i, true].Text, column.CellFont ?? this.Font).Width + 20;
@@ -658,7 +658,7 @@ namespace QuickTableControls
 		{
 			if (row is GroupRow)
 				return false;
-			else if (!row.IsVisible)
+			else if (!row.Visible)
 				return false;
 			else if (this.checkedOnly && (row.Item != null) && ((Accounts.TableItemBase) (object)row.Item).CheckedState != System.Windows.Forms.CheckState.Checked)
 				return false;

@@ -134,7 +134,7 @@ namespace QuickTableControls
                     switch (kind)
                     {
                         case ColumnSearchMode.All:
-                            if (row.ParentExpanded && row.IsVisible && row.IsMatch)
+                            if (row.ParentExpanded && row.Visible && row.IsMatch)
                                 count++;
                             break;
                         case ColumnSearchMode.Items:
@@ -142,11 +142,11 @@ namespace QuickTableControls
                                 count++;
                             break;
                         case ColumnSearchMode.Visible:
-                            if (isItem && row.IsVisible)
+                            if (isItem && row.Visible)
                                 count++;
                             break;
                         case ColumnSearchMode.Matches:
-                            if (isItem && row.IsVisible && row.IsMatch)
+                            if (isItem && row.Visible && row.IsMatch)
                                 count++;
                             break;
                         case ColumnSearchMode.Selected:

@@ -22,7 +22,7 @@ namespace QuickTableControls
             var result = new List<TableRow>();
             foreach (TableRow row in Rows)
             {
-                if (row.IsVisible)
+                if (row.Visible)
                     result.Add(row);
             }
             return result;
@@ -37,7 +37,7 @@ namespace QuickTableControls
                 foreach (string id in selectedItemIds)
                 {
                     TableRow row;
-                    if (rowsByItemId.TryGetValue(id, out row) && row.IsVisible)
+                    if (rowsByItemId.TryGetValue(id, out row) && row.Visible)
                         result.Add(row);
                 }
                 return result;

@@ -609,7 +609,7 @@ namespace QuickTableControls
             List<TableRow> copiedRows = Rows;
             object tag;
             for (int rowIndex = 0; rowIndex < copiedRows.Count; rowIndex++)
-                if ((copiedRows[rowIndex].Item != null) && copiedRows[rowIndex].MatchesFilter && copiedRows[rowIndex].IsVisible)
+                if ((copiedRows[rowIndex].Item != null) && copiedRows[rowIndex].MatchesFilter && copiedRows[rowIndex].Visible)
                 { //Всегда игнорим строки с группировкой (если они были) и все HiddenRow, только те строки которые реально on screen
                     List<string> newResultRow = new List<string>();
                     for (int columnIndex = 0; columnIndex < visibleColumns.Count; columnIndex++)

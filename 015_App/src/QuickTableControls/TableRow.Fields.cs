@@ -115,13 +115,6 @@ namespace QuickTableControls
             set { _isVisible = value; }
         }
 
-        /// <summary>The alerts allow the row and it matches the filters.</summary>
-        public bool IsVisible
-        {
-            get { return _filterState; }
-            set { _filterState = value; }
-        }
-
         public bool Visible
         {
             get { return _filterState; }

@@ -101,16 +101,16 @@ namespace ScalperElements
 
         public bool IsHeaderVisible
         {
-            get => highLowRenderer.IsVisible;
+            get => highLowRenderer.Visible;
             internal set
             {
                 // Early return avoids a relayout when nothing changed; otherwise the header row
                 // height changes every area below it.
-                if (highLowRenderer.IsVisible == value)
+                if (highLowRenderer.Visible == value)
                 {
                     return;
                 }
-                highLowRenderer.IsVisible = value;
+                highLowRenderer.Visible = value;
                 priceRenderer.IsHeaderVisible = value;
                 LayoutRenderers();
                 MarkDirty();
@@ -244,11 +244,11 @@ namespace ScalperElements
         protected override void LayoutRenderers()
         {
             base.LayoutRenderers();
-            highLowRenderer.RenderArea = new Rectangle(ClientRectangle.Left, ClientRectangle.Top, ClientRectangle.Width, highLowRenderer.IsVisible ? highLowRenderer.RowHeight : 0);
+            highLowRenderer.Bounds = new Rectangle(ClientRectangle.Left, ClientRectangle.Top, ClientRectangle.Width, highLowRenderer.Visible ? highLowRenderer.RowHeight : 0);
             positionInfo.RenderArea = new Rectangle(ClientRectangle.Left, ClientRectangle.Bottom - 30, ClientRectangle.Width + 1, 30);
-            headerRenderer.RenderArea = new Rectangle(ClientRectangle.Left, highLowRenderer.RenderArea.Bottom, ClientRectangle.Width, 19);
-            gridRenderer.RenderArea = new Rectangle(ClientRectangle.Left, headerRenderer.RenderArea.Bottom, ClientRectangle.Width, positionInfo.RenderArea.Top - headerRenderer.RenderArea.Bottom);
-            newOrderRenderer.RenderArea = new Rectangle(ClientRectangle.X, ClientRectangle.Y, ClientRectangle.Width, ClientRectangle.Height - positionInfo.RenderArea.Height);
+            headerRenderer.Bounds = new Rectangle(ClientRectangle.Left, highLowRenderer.Bounds.Bottom, ClientRectangle.Width, 19);
+            gridRenderer.Bounds = new Rectangle(ClientRectangle.Left, headerRenderer.Bounds.Bottom, ClientRectangle.Width, positionInfo.RenderArea.Top - headerRenderer.Bounds.Bottom);
+            newOrderRenderer.Bounds = new Rectangle(ClientRectangle.X, ClientRectangle.Y, ClientRectangle.Width, ClientRectangle.Height - positionInfo.RenderArea.Height);
             // Columns are equalized once only, so later relayouts keep user-resized or restored
             // widths.
             if (!mouseTraidingRenderersWidthsAssigned)
@@ -265,13 +265,13 @@ namespace ScalperElements
                 int width = i != columnRenderers.Count - 1 ?
                     (int)(column.SpaceCoefficient * ClientRectangle.Width) :
                     ClientRectangle.Width - x;
-                column.RenderArea = new Rectangle(ClientRectangle.Left + x, headerRenderer.RenderArea.Bottom, width, positionInfo.RenderArea.Top - headerRenderer.RenderArea.Bottom);
+                column.Bounds = new Rectangle(ClientRectangle.Left + x, headerRenderer.Bounds.Bottom, width, positionInfo.RenderArea.Top - headerRenderer.Bounds.Bottom);
                 x += width;
             }
 
             // The model's viewport follows the price column height, which is the grid height.
-            ScalperParam.ViewportHeight = priceRenderer.RenderArea.Height;
-            overlayRenderer.RenderArea = ClientRectangle;
+            ScalperParam.ViewportHeight = priceRenderer.Bounds.Height;
+            overlayRenderer.Bounds = ClientRectangle;
         }
 
         /// <summary>
@@ -293,7 +293,7 @@ namespace ScalperElements
         private void ResizeRendererWidth(ColumnRenderer renderer, int newWidth)
         {
             // Minimum is 20 px, or the current width if that is already narrower.
-            int minWidth = Math.Min(20, renderer.RenderArea.Width);
+            int minWidth = Math.Min(20, renderer.Bounds.Width);
             newWidth = Math.Max(newWidth, minWidth);
             double coeff = (double)newWidth / ClientRectangle.Width;
             int idx = columnRenderers.IndexOf(renderer) + 1;
@@ -381,8 +381,8 @@ namespace ScalperElements
             }
             // Auto scroll is effectively disabled over the trading columns and runs with delay 5
             // elsewhere.
-            autoScrollDelay = buyMouseTraidingRenderer.RenderArea.Contains(e.Location) ||
-                              sellMouseTraidingRenderer.RenderArea.Contains(e.Location) ? int.MaxValue : 5;
+            autoScrollDelay = buyMouseTraidingRenderer.Bounds.Contains(e.Location) ||
+                              sellMouseTraidingRenderer.Bounds.Contains(e.Location) ? int.MaxValue : 5;
             if (ScalperParam != null)
             {
                 // Keeps the screen bounds current for the cursor clip used while columns are

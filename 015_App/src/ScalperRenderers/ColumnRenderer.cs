@@ -45,7 +45,7 @@ namespace ScalperRenderers
         /// </summary>
         public override bool ProcessMouseMove(MouseEventArgs e)
         {
-            if (!RenderArea.Contains(e.Location) && !IsResizing)
+            if (!Bounds.Contains(e.Location) && !IsResizing)
             {
                 return base.ProcessMouseMove(e);
             }
@@ -57,9 +57,9 @@ namespace ScalperRenderers
 
             // The pointer is clamped so it never falls left of the column's left edge.
             int x = e.X;
-            if (e.X < RenderArea.Left)
+            if (e.X < Bounds.Left)
             {
-                x = RenderArea.Left;
+                x = Bounds.Left;
             }
 
             // The clamped x coordinate is passed on as the requested width.
@@ -81,7 +81,7 @@ namespace ScalperRenderers
 
         public override bool ProcessMouseWheel(MouseEventArgs e)
         {
-            if (!RenderArea.Contains(e.Location))
+            if (!Bounds.Contains(e.Location))
             {
                 return base.ProcessMouseWheel(e);
             }
@@ -110,7 +110,7 @@ namespace ScalperRenderers
         /// </summary>
         public bool IsNearRightEdge(int x)
         {
-            return RenderArea.Right - 3 <= x && !(RenderArea.Right + 3 < x);
+            return Bounds.Right - 3 <= x && !(Bounds.Right + 3 < x);
         }
 
         public void RaiseResized(ResizeEventArgs args)

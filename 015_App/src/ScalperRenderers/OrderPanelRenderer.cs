@@ -31,7 +31,7 @@ namespace ScalperRenderers
         public override void Draw(Graphics gr)
         {
             base.Draw(gr);
-            Rectangle screenRect = RenderArea;
+            Rectangle screenRect = Bounds;
             var sendOrderButtonsRectangle = new Rectangle(0, screenRect.Height - buttonsHeight, buttonsWidth, buttonsHeight);
             var myOrderPositionButtonRectangle = new Rectangle(0, screenRect.Height - myOrderPositionButtonHeight, myOrderPositionButtonWidth, myOrderPositionButtonHeight);
             this.placeOrderRenderer.SetRectangles(sendOrderButtonsRectangle, myOrderPositionButtonRectangle);

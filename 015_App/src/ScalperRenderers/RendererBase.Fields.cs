@@ -13,12 +13,6 @@ namespace ScalperRenderers
 		private SolidBrush backgroundBrush;
 		private bool visible;
 
-		public virtual Rectangle RenderArea
-		{
-			get { return bounds; }
-			set { bounds = value; }
-		}
-
 		public Rectangle Bounds
 		{
 			get { return bounds; }
@@ -34,10 +28,5 @@ namespace ScalperRenderers
 			set { visible = value; }
 		}
 
-		public bool IsVisible
-		{
-			get { return visible; }
-			set { visible = value; }
-		}
 	}
 }

@@ -727,22 +727,22 @@ namespace App.AutoTrading
 
 			// Each table's refresh flag is cleared before RefreshData runs, so a change that
 			// arrives during the refresh sets the flag again for the next pass.
-			if (tradeHistoryPanel != null && tradeHistoryPanel.ActiveTable.RefreshPending)
+			if (tradeHistoryPanel != null && tradeHistoryPanel.PositionStore.RefreshPending)
 			{
-				tradeHistoryPanel.ActiveTable.RefreshPending = false;
-				tradeHistoryPanel.ActiveTable.RefreshData();
+				tradeHistoryPanel.PositionStore.RefreshPending = false;
+				tradeHistoryPanel.PositionStore.RefreshData();
 			}
 
-			if (orderBookPanel != null && orderBookPanel.ActiveTable.RefreshPending)
+			if (orderBookPanel != null && orderBookPanel.PositionStore.RefreshPending)
 			{
-				orderBookPanel.ActiveTable.RefreshPending = false;
-				orderBookPanel.ActiveTable.RefreshData();
+				orderBookPanel.PositionStore.RefreshPending = false;
+				orderBookPanel.PositionStore.RefreshData();
 			}
 
-			if (logPanel != null && logPanel.ActiveTable.RefreshPending)
+			if (logPanel != null && logPanel.PositionStore.RefreshPending)
 			{
-				logPanel.ActiveTable.RefreshPending = false;
-				logPanel.ActiveTable.RefreshData();
+				logPanel.PositionStore.RefreshPending = false;
+				logPanel.PositionStore.RefreshData();
 			}
 
 			UpdateTabTitles();
@@ -769,11 +769,11 @@ namespace App.AutoTrading
 				for (int i = 0; i < subPanels.Count; i++)
 					subPanels[i].RecalculateTotal();
 
-				if (positionsPanel != null && positionsPanel.ActiveTable != null)
-					positionsPanel.ActiveTable.RecalculateTotal();
+				if (positionsPanel != null && positionsPanel.PositionStore != null)
+					positionsPanel.PositionStore.RecalculateTotal();
 
-				if (ordersPanel != null && ordersPanel.ActiveTable != null)
-					ordersPanel.ActiveTable.RecalculateTotal();
+				if (ordersPanel != null && ordersPanel.PositionStore != null)
+					ordersPanel.PositionStore.RecalculateTotal();
 
 				if (strategiesTable != null)
 					strategiesTable.ApplyLink();
@@ -862,7 +862,7 @@ namespace App.AutoTrading
 			strategiesTable.ApplyLink();
 			strategiesTable.Dock = DockStyle.Fill;
 			strategiesTable.SendToBack();
-			ActiveTable = strategiesTable;
+			PositionStore = strategiesTable;
 
 			editMenuItem.Click += new EventHandler(OnEditClick);
 			updateMenuItem.Click += new EventHandler(OnUpdateClick);
@@ -1776,11 +1776,11 @@ namespace App.AutoTrading
 			{
 				// The tab positions 0 to 4 are fixed to positions, trades, orders, order book and
 				// logs. Any failure here is ignored so that the periodic refresh keeps going.
-				layout.BottomTabs.TabItems[0].Text = Localization2.Translate("panel.positions") + positionsPanel.ActiveTable.CountText;
-				layout.BottomTabs.TabItems[1].Text = Localization2.Translate("Panels.BackTester.tradesTabItem") + tradeHistoryPanel.ActiveTable.CountText;
-				layout.BottomTabs.TabItems[2].Text = Localization2.Translate("panel.orders") + ordersPanel.ActiveTable.CountText;
-				layout.BottomTabs.TabItems[3].Text = Localization2.Translate("Panels.BackTester.ordersTabItem") + orderBookPanel.ActiveTable.CountText;
-				layout.BottomTabs.TabItems[4].Text = Localization2.Translate("Panels.BackTester.logsTabItem") + logPanel.ActiveTable.CountText;
+				layout.BottomTabs.TabItems[0].Text = Localization2.Translate("panel.positions") + positionsPanel.PositionStore.CountText;
+				layout.BottomTabs.TabItems[1].Text = Localization2.Translate("Panels.BackTester.tradesTabItem") + tradeHistoryPanel.PositionStore.CountText;
+				layout.BottomTabs.TabItems[2].Text = Localization2.Translate("panel.orders") + ordersPanel.PositionStore.CountText;
+				layout.BottomTabs.TabItems[3].Text = Localization2.Translate("Panels.BackTester.ordersTabItem") + orderBookPanel.PositionStore.CountText;
+				layout.BottomTabs.TabItems[4].Text = Localization2.Translate("Panels.BackTester.logsTabItem") + logPanel.PositionStore.CountText;
 				layout.BottomTabs.Refresh();
 			}
 			catch

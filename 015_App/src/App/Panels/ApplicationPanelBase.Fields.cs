@@ -41,25 +41,6 @@ namespace App.Panels
         /// <summary>The panel's table, when it shows one.</summary>
         protected internal QuickTable PositionStore;
 
-        /// <summary>The panel's table (the script IDE's panels name it so).</summary>
-        public QuickTable QuickTable
-        {
-            get { return PositionStore; }
-        }
-
-        /// <summary>The panel's table (the option trader reaches its embedded panels' tables so).</summary>
-        public QuickTable Store
-        {
-            get { return PositionStore; }
-        }
-
-        /// <summary>The panel's table (the option and portfolio panels name it so).</summary>
-        protected internal QuickTable tableTrades
-        {
-            get { return PositionStore; }
-            set { PositionStore = value; }
-        }
-
         /// <summary>How a panel shows its items: as its table, as a grid of cards, as a blotter ...</summary>
         public enum PanelViewMode
         {
@@ -77,12 +58,6 @@ namespace App.Panels
         {
             get { return viewMode; }
             set { viewMode = value; }
-        }
-
-        public QuickTable ActiveTable
-        {
-            get { return PositionStore; }
-            set { PositionStore = value; }
         }
 
         /// <summary>The bar above the panel's content that holds its link control (none by default).</summary>

@@ -80,7 +80,7 @@ namespace App.Panels
             base.ApplyPropertiesCompleted();
             // _lTbl is only borrowed temporarily for the column manager, so it is cleared once
             // properties have been applied.
-            ActiveTable = null;
+            PositionStore = null;
         }
 
         public override void ThemeChanged()
@@ -131,7 +131,7 @@ namespace App.Panels
         {
             // The base column manager works on _lTbl, so the requesting table is assigned before
             // the manager is opened.
-            ActiveTable = setupTable;
+            PositionStore = setupTable;
             clickColumnManager(this, EventArgs.Empty);
         }
 

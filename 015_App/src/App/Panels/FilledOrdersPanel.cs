@@ -735,7 +735,7 @@ namespace App.Panels
             Asset currentCurrency = null;
             Accounts.TradeRow total = this.PositionStore.Data as Accounts.TradeRow;
             var visibleItems =
-                this.PositionStore.Rows.ToList().Where(row => row.IsVisible)
+                this.PositionStore.Rows.ToList().Where(row => row.Visible)
                     .ToList();
             List<Accounts.TradeRow> filledOrderItems = new List<Accounts.TradeRow>();
             foreach (QuickTableControls.TableRow r in visibleItems)

@@ -79,7 +79,7 @@ namespace App.Panels
         public override void ApplyPropertiesCompleted()
         {
             base.ApplyPropertiesCompleted();
-            ActiveTable = null;
+            PositionStore = null;
         }
 
         /// <summary>
@@ -145,14 +145,14 @@ namespace App.Panels
         public override void clickColumnManager(object sender, System.EventArgs e)
         {
             if (sender is QuickTable table)
-                this.ActiveTable = table;
+                this.PositionStore = table;
 
             base.clickColumnManager(sender, e);
         }
 
         private void onInstrumentTableSettingsTriggered(QuickTable table)
         {
-            this.ActiveTable = table;
+            this.PositionStore = table;
             clickColumnManager(this, EventArgs.Empty);
         }
 

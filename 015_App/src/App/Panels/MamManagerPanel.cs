@@ -224,9 +224,9 @@ namespace App.Panels
         {
             // The allocation grid is bound lazily on first request so the base column logic has a
             // table to work with.
-            if (ActiveTable == null)
+            if (PositionStore == null)
             {
-                ActiveTable = managerControl.Grid;
+                PositionStore = managerControl.Grid;
             }
             return base.GetColumns();
         }

@@ -92,17 +92,17 @@ namespace App.Panels
         public override void jbInit()
         {
             this.SuspendLayout();
-            ActiveTable = new QuickTable();
+            PositionStore = new QuickTable();
             // The table binds against a template item built with null arguments. This template
             // serves only to describe columns, never as a data row.
-            ActiveTable.BindTable(new MostTradedItem(null, null), this);
-            ActiveTable.Dock = DockStyle.Fill;
-            ActiveTable.DisplayMode = TableSelectionMode.Grouped;
-            ActiveTable.PopupMenu = PopupMenu;
+            PositionStore.BindTable(new MostTradedItem(null, null), this);
+            PositionStore.Dock = DockStyle.Fill;
+            PositionStore.DisplayMode = TableSelectionMode.Grouped;
+            PositionStore.PopupMenu = PopupMenu;
             // Column 1 is sorted by default.
-            ActiveTable.SortColumnIndex = 1;
-            ActiveTable.AutoItemAdding = false;
-            this.Controls.Add(ActiveTable);
+            PositionStore.SortColumnIndex = 1;
+            PositionStore.AutoItemAdding = false;
+            this.Controls.Add(PositionStore);
             this.toolbarPanel = new ToolbarPanel();
             this.algorithmComboBox = new AdvancedComboBox();
             this.exchangesCombobox = new MultiCheckBoxSelector(null, null, null);
@@ -154,9 +154,9 @@ namespace App.Panels
 
         public override GAIB getInstrument()
         {
-            if (this.ActiveTable.SelectedRows.Count == 0) return null;
+            if (this.PositionStore.SelectedRows.Count == 0) return null;
 
-            var book = this.ActiveTable.SelectedRows[0] as MostTradedItem;
+            var book = this.PositionStore.SelectedRows[0] as MostTradedItem;
             if (book != null)
             {
                 // The instrument is looked up by tradable id and route id together, because the
@@ -175,8 +175,8 @@ namespace App.Panels
         public override void Localize()
         {
             base.Localize();
-            if (this.ActiveTable != null)
-                this.ActiveTable.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
+            if (this.PositionStore != null)
+                this.PositionStore.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
             if (exchangesCombobox != null)
             {
                 exchangesCombobox.AllItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
@@ -250,7 +250,7 @@ namespace App.Panels
             }
             // Restoring only sets fields. The combo box picks up _lastAlgorithm on the next
             // populate.
-            ActiveTable.RequestRepaint();
+            PositionStore.RequestRepaint();
         }
 
         private void InitializeToolbarElements()
@@ -434,14 +434,14 @@ namespace App.Panels
             // Selection, scroll, and group expansion are captured before ResetRows clears the
             // table, and restored after the rebuild.
             var symbol = GetSelectedSymbol();
-            var scroll = ActiveTable.GetBorderWidth();
+            var scroll = PositionStore.GetBorderWidth();
             var expandCollapseState = GetExpandCollapseState();
             var selectedExchanges = GetSelectedExchanges();
 
-            ActiveTable.ResetRows();
+            PositionStore.ResetRows();
             foreach (var item in GetTop(_lastTopOrders, selectedExchanges))
             {
-                ActiveTable.GetOrCreateRow(new MostTradedItem(Core.GetSettings(), item));
+                PositionStore.GetOrCreateRow(new MostTradedItem(Core.GetSettings(), item));
             }
 
             ApplyExpandCollapseState(expandCollapseState, symbol, scroll);
@@ -480,9 +480,9 @@ namespace App.Panels
 
         private String GetSelectedSymbol()
         {
-            if (this.ActiveTable.SelectedTableRows.Count > 0)
+            if (this.PositionStore.SelectedTableRows.Count > 0)
             {
-                var book = this.ActiveTable.SelectedTableRows[0].Item as MostTradedItem;
+                var book = this.PositionStore.SelectedTableRows[0].Item as MostTradedItem;
                 return book?.Data.GetSymbol();
             }
             return null;
@@ -491,9 +491,9 @@ namespace App.Panels
         private Dictionary<string, bool> GetExpandCollapseState()
         {
             var state = new Dictionary<string, bool>();
-            for (int i = 0; i < this.ActiveTable.Rows.Count; i++)
+            for (int i = 0; i < this.PositionStore.Rows.Count; i++)
             {
-                var item = this.ActiveTable.Rows[i] as GroupRow;
+                var item = this.PositionStore.Rows[i] as GroupRow;
                 if (item != null)
                 {
                     // Group keys are taken to be unique. A repeated key would make Add throw.
@@ -514,28 +514,28 @@ namespace App.Panels
         {
             // Rows must be grouped, sorted, and processed before expansion and selection can find
             // them.
-            this.ActiveTable.RebuildGroups(null);
-            this.ActiveTable.SortRowsAsync(null);
-            this.ActiveTable.ProcessUpdates();
+            this.PositionStore.RebuildGroups(null);
+            this.PositionStore.SortRowsAsync(null);
+            this.PositionStore.ProcessUpdates();
             ApplyExpandCollapseState(expandCollapseState);
             SetSelectedItemBySymbol(instrumentName);
-            this.ActiveTable.ScrollToPosition(lastScrollPosition);
-            this.ActiveTable.RequestRepaint();
+            this.PositionStore.ScrollToPosition(lastScrollPosition);
+            this.PositionStore.RequestRepaint();
         }
 
         private void ApplyExpandCollapseState(Dictionary<string, bool> expandCollapseState)
         {
             if (expandCollapseState == null || expandCollapseState.Count == 0) return;
-            for (int i = 0; i < this.ActiveTable.Rows.Count; i++)
+            for (int i = 0; i < this.PositionStore.Rows.Count; i++)
             {
-                var row = this.ActiveTable.Rows[i] as GroupRow;
+                var row = this.PositionStore.Rows[i] as GroupRow;
                 bool expand;
                 if (row != null && expandCollapseState.TryGetValue(row.Key, out expand))
                 {
                     if (expand)
-                        this.ActiveTable.Rows[i].Expand();
+                        this.PositionStore.Rows[i].Expand();
                     else
-                        this.ActiveTable.Rows[i].Collapse();
+                        this.PositionStore.Rows[i].Collapse();
                 }
             }
         }
@@ -543,14 +543,14 @@ namespace App.Panels
         private void SetSelectedItemBySymbol(string instrumentName)
         {
             if (instrumentName == null) return;
-            foreach (TableRow item in this.ActiveTable.Rows)
+            foreach (TableRow item in this.PositionStore.Rows)
             {
                 var con = item.Item as MostTradedItem;
                 // Only visible rows are selected, so a match inside a collapsed group is skipped.
                 // The first visible match wins.
-                if (con != null && instrumentName.Equals(con.Data.GetSymbol()) && item.IsVisible)
+                if (con != null && instrumentName.Equals(con.Data.GetSymbol()) && item.Visible)
                 {
-                    this.ActiveTable.SelectItem(item);
+                    this.PositionStore.SelectItem(item);
                     return;
                 }
             }
@@ -579,7 +579,7 @@ namespace App.Panels
             // for the old rule would stay registered.
             UnregisterChangeListenerAlgorithm();
 
-            this.ActiveTable.ResetRows();
+            this.PositionStore.ResetRows();
             if (algorithmComboBox.SelectedIndex != -1)
             {
                 _lastAlgorithm = ComboBoxHelper.GetSelectedValue<long>(algorithmComboBox);

@@ -60,11 +60,11 @@ namespace App.Panels
             }
             // Set once here, unlike the positions panel, which reassigns its footer callback on
             // every populate.
-            tableTrades.TotalFormatter = CellValueCallback;
-            tableTrades.AllowReorder = true;
+            PositionStore.TotalFormatter = CellValueCallback;
+            PositionStore.AllowReorder = true;
 
             // Column 6 is one of the two footer columns CellValueCallback totals.
-            tableTrades.tableColumns[6].IsUsingAddedColor = true;
+            PositionStore.tableColumns[6].IsUsingAddedColor = true;
         }
         public override void destroy()
         {
@@ -167,12 +167,12 @@ namespace App.Panels
                 return false;
             double total = 0;
             int precCount = 0;
-            for (var i = 0; i < tableTrades.Rows.Count; i++)
+            for (var i = 0; i < PositionStore.Rows.Count; i++)
             {
-                if (tableTrades.Rows[i] is GroupRow)
+                if (PositionStore.Rows[i] is GroupRow)
                     continue;
 
-                OrderTableModel rowOrder = tableTrades.Rows[i].rowBase as OrderTableModel;
+                OrderTableModel rowOrder = PositionStore.Rows[i].rowBase as OrderTableModel;
                 if (rowOrder.GetCurrentInstrument() == _optionTrader.GetCurrentInstrument())
                     continue;
 
@@ -194,7 +194,7 @@ namespace App.Panels
                     // notional, e.g. 12.6 -> 13.
                     total += OptionTraderPanel.SignedNotional(
                         Utils.Round(price, 0),
-                        (double)tableTrades.Rows[i].Cells[5, true].Value,
+                        (double)PositionStore.Rows[i].Cells[5, true].Value,
                         ((TradeItem)rowOrder.CurrentOrder).Operation);
 
                     precCount = Math.Max(((TradeItem)rowOrder.CurrentOrder).UnderlyingInstrumentInfo.getPrecision(), precCount);
@@ -211,15 +211,15 @@ namespace App.Panels
             base.ResetToDefaults();
             // Column 29 is hidden on top of the base defaults before the visibility, order and
             // menu are rebuilt.
-            tableTrades.tableColumns[29].Hidden = true;
+            PositionStore.tableColumns[29].Hidden = true;
 
             UpdateHiddenColumns();
             SetColumnDisplayOrder();
 
-            tableTrades.CollectUpdateColumns();
-            tableTrades.SortColumns();
-            tableTrades.RebuildColumnMenu();
-            tableTrades.RequestRepaint();
+            PositionStore.CollectUpdateColumns();
+            PositionStore.SortColumns();
+            PositionStore.RebuildColumnMenu();
+            PositionStore.RequestRepaint();
         }
         #endregion
     }

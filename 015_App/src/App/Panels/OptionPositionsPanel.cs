@@ -58,11 +58,11 @@ namespace App.Panels
             {
                 mi.Visible = false;
             }
-            tableTrades.AllowReorder = true;
+            PositionStore.AllowReorder = true;
 
             // Column 3 is the notional column whose footer total CellValueCallback recomputes row
             // by row.
-            tableTrades.tableColumns[3].IsUsingAddedColor = true;
+            PositionStore.tableColumns[3].IsUsingAddedColor = true;
         }
         public override void destroy()
         {
@@ -107,7 +107,7 @@ namespace App.Panels
             {
                 // Redraws every row on the changed paper's underlying, not only that paper's own
                 // row.
-                foreach (TableRow row in tableTrades.Rows)
+                foreach (TableRow row in PositionStore.Rows)
                 {
                     PositionRow trp = row.rowBase as PositionRow;
                     if (trp != null)
@@ -122,7 +122,7 @@ namespace App.Panels
         {
             base.populate();
             // Reassigned on every populate so the footer keeps using this panel's totals.
-            tableTrades.TotalFormatter = CellValueCallback;
+            PositionStore.TotalFormatter = CellValueCallback;
         }
         protected override void OnPopulateFinished()
         {
@@ -214,18 +214,18 @@ namespace App.Panels
             // e.g. 2 and 4 -> four decimals.
             double total = 0;
             int precCount = 0;
-            for (var i = 0; i < tableTrades.Rows.Count; i++)
+            for (var i = 0; i < PositionStore.Rows.Count; i++)
             {
-                if (tableTrades.Rows[i] is GroupRow)
+                if (PositionStore.Rows[i] is GroupRow)
                     continue;
 
-                PositionRow rowPosition = tableTrades.Rows[i].rowBase as PositionRow;
+                PositionRow rowPosition = PositionStore.Rows[i].rowBase as PositionRow;
                 if (rowPosition.GetCurrentInstrument() == _optionTrader.GetCurrentInstrument())
                     continue;
 
                 total += OptionTraderPanel.SignedNotional(
                     ((TradeItem)rowPosition.Position).Transfer,
-                    (double)tableTrades.Rows[i].Cells[2, true].Value,
+                    (double)PositionStore.Rows[i].Cells[2, true].Value,
                     ((TradeItem)rowPosition.Position).Operation);
 
                 precCount = Math.Max(((TradeItem)rowPosition.Position).UnderlyingInstrumentInfo.getPrecision(), precCount);
@@ -244,10 +244,10 @@ namespace App.Panels
         /// </summary>
         private void RefreshTableOptions()
         {
-            if (tableTrades == null)
+            if (PositionStore == null)
                 return;
 
-            foreach (TableRow row in tableTrades.Rows)
+            foreach (TableRow row in PositionStore.Rows)
             {
                 PositionRow rowPosition = row.rowBase as PositionRow;
                 if (rowPosition == null)
@@ -256,23 +256,23 @@ namespace App.Panels
                 rowPosition.optionTrader = _optionTrader;
             }
 
-            var column23 = tableTrades.tableColumns[37];
-            var column24 = tableTrades.tableColumns[38];
-            var column25 = tableTrades.tableColumns[39];
-            var column26 = tableTrades.tableColumns[40];
-            var column27 = tableTrades.tableColumns[41];
+            var column23 = PositionStore.tableColumns[37];
+            var column24 = PositionStore.tableColumns[38];
+            var column25 = PositionStore.tableColumns[39];
+            var column26 = PositionStore.tableColumns[40];
+            var column27 = PositionStore.tableColumns[41];
 
-            tableTrades.tableColumns[42].Hidden =
+            PositionStore.tableColumns[42].Hidden =
             column27.Hidden =
             column26.Hidden =
             column25.Hidden =
             column24.Hidden =
             column23.Hidden = false;
 
-            tableTrades.CollectUpdateColumns();
-            tableTrades.SortColumns();
-            tableTrades.RebuildColumnMenu();
-            tableTrades.UpdateAllItems(true);
+            PositionStore.CollectUpdateColumns();
+            PositionStore.SortColumns();
+            PositionStore.RebuildColumnMenu();
+            PositionStore.UpdateAllItems(true);
         }
         public override void ResetToDefaults()
         {
@@ -282,7 +282,7 @@ namespace App.Panels
 
             // Column 25 is hidden after the base defaults are applied. RefreshTableOptions runs
             // last so that columns 37–42 end up visible whatever the defaults set.
-            tableTrades.tableColumns[25].Hidden = true;
+            PositionStore.tableColumns[25].Hidden = true;
 
             RefreshTableOptions();
         }

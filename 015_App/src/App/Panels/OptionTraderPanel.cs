@@ -180,13 +180,13 @@ namespace App.Panels
 			positionsPanel.ShowToolBar = false;
 			// Column 25 of the positions table and column 29 of the orders table are hidden inside
 			// this panel.
-			positionsPanel.Store.tableColumns[ 25 ].Hidden = true;
+			positionsPanel.PositionStore.tableColumns[ 25 ].Hidden = true;
 			positionsPanel.BringToFront();
 			positionsPanel.Dock = DockStyle.Fill;
 			positionsPanel.FillParent = true;
 			ordersPanel = (OptionOrdersPanel)EmbedPanel( "OPTION_ORDERSPANEL", new OptionOrdersPanel( optionTrader ) );
 			ordersPanel.ShowToolBar = false;
-			ordersPanel.Store.tableColumns[ 29 ].Hidden = true;
+			ordersPanel.PositionStore.tableColumns[ 29 ].Hidden = true;
 			ordersPanel.BringToFront();
 			ordersPanel.Dock = DockStyle.Fill;
 			ordersPanel.FillParent = true;
@@ -645,9 +645,9 @@ namespace App.Panels
 		public override void UpdateItemsAsync()
 		{
 			base.UpdateItemsAsync();
-			positionsPanel?.Store?.ApplyLink();
-			ordersPanel?.Store?.ApplyLink();
-			testOnPaperPanel?.Store?.ApplyLink();
+			positionsPanel?.PositionStore?.ApplyLink();
+			ordersPanel?.PositionStore?.ApplyLink();
+			testOnPaperPanel?.PositionStore?.ApplyLink();
 			chainTable?.UpdateItemsAsync();
 		}
 

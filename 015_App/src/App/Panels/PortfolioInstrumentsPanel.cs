@@ -67,7 +67,7 @@ namespace App.Panels
             portfolioInstrumentsControl.SelectionChanged += PortfolioInstrumentsControl_TitleChanged;
             // Points the base table field at the control's table so the base search and table
             // logic act on it.
-            tableTrades = portfolioInstrumentsControl.InstrumentTable;
+            PositionStore = portfolioInstrumentsControl.InstrumentTable;
             this.Controls.Add(portfolioInstrumentsControl);
 
             ProcessHotkeysMenu();

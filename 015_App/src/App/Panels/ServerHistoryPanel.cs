@@ -43,14 +43,14 @@ namespace App.Panels
 				// An empty list still binds the bar model so the table has columns.
 				gridItem = new BarTableModel();
 			}
-			ActiveTable = new QuickTable();
-			ActiveTable.BindTable(gridItem, this);
-			ActiveTable.Dock = DockStyle.Fill;
-			ActiveTable.qjw = true;
-			ActiveTable.qdv = true;
-			ActiveTable.qkx = true;
-			ActiveTable.AmountText = SetAmountText;
-			base.Controls.Add(ActiveTable);
+			PositionStore = new QuickTable();
+			PositionStore.BindTable(gridItem, this);
+			PositionStore.Dock = DockStyle.Fill;
+			PositionStore.qjw = true;
+			PositionStore.qdv = true;
+			PositionStore.qkx = true;
+			PositionStore.AmountText = SetAmountText;
+			base.Controls.Add(PositionStore);
 		}
 
 		public override string PanelHeader
@@ -72,7 +72,7 @@ namespace App.Panels
 			foreach (__na8d1d99ed35773c2630e31ed item in wvo)
 			{
 				TableRow row = null;
-				row = ((wvp != 0 || wvq != 1) ? ((wvp == 0 && wvq == 4) ? ActiveTable.GetOrCreateRow(new TradeTableModel(((__ne2386634ce9636175c3de947)item).__n8d99553c35f99cfb06e65008())) : ActiveTable.GetOrCreateRow(new BarTableModel(((__nd582eec1157d2bfd0270a6e9)item).__n49041ef8c8df9083ba525949()))) : ActiveTable.GetOrCreateRow(new QuoteTableModel(((__nc249e333fc123a0a591e68ac)item).__n9ae0d3bf9d0ffffcc3c63aa3())));
+				row = ((wvp != 0 || wvq != 1) ? ((wvp == 0 && wvq == 4) ? PositionStore.GetOrCreateRow(new TradeTableModel(((__ne2386634ce9636175c3de947)item).__n8d99553c35f99cfb06e65008())) : PositionStore.GetOrCreateRow(new BarTableModel(((__nd582eec1157d2bfd0270a6e9)item).__n49041ef8c8df9083ba525949()))) : PositionStore.GetOrCreateRow(new QuoteTableModel(((__nc249e333fc123a0a591e68ac)item).__n9ae0d3bf9d0ffffcc3c63aa3())));
 				// Rows whose items are not valid stay in the table but are marked red.
 				if (!item.IsValid && row != null)
 				{

@@ -13,13 +13,13 @@ namespace App.Panels
 		public ViewBinaryDataPanel(Core2.AppContext app)
 			: base(app)
 		{
-			ActiveTable = new QuickTable();
-			ActiveTable.BindTable(new QuoteTableModel(), this);
-			ActiveTable.Dock = DockStyle.Fill;
-			ActiveTable.qjw = true;
-			ActiveTable.qdv = true;
-			ActiveTable.qkx = true;
-			base.Controls.Add(ActiveTable);
+			PositionStore = new QuickTable();
+			PositionStore.BindTable(new QuoteTableModel(), this);
+			PositionStore.Dock = DockStyle.Fill;
+			PositionStore.qjw = true;
+			PositionStore.qdv = true;
+			PositionStore.qkx = true;
+			base.Controls.Add(PositionStore);
 			ShowToolBar = true;
 			Panel panel = new Panel
 			{
@@ -96,15 +96,15 @@ namespace App.Panels
 			{
 				// Binding a new model first clears the table of the previous request's rows and
 				// sets its columns.
-				ActiveTable.BindTable(new QuoteTableModel(), this);
+				PositionStore.BindTable(new QuoteTableModel(), this);
 			}
 			else if (period == 0 && historyType == 4)
 			{
-				ActiveTable.BindTable(new TradeTableModel(), this);
+				PositionStore.BindTable(new TradeTableModel(), this);
 			}
 			else
 			{
-				ActiveTable.BindTable(new BarTableModel(), this);
+				PositionStore.BindTable(new BarTableModel(), this);
 			}
 			Parties.__na3352957f0d2c28d331a7c23 request = new Parties.__na3352957f0d2c28d331a7c23();
 			request.SetInstrument(instrument);
@@ -118,20 +118,20 @@ namespace App.Panels
 				// wrong type throws InvalidCastException.
 				if (period == 0 && historyType == 1)
 				{
-					ActiveTable.GetOrCreateRow(new QuoteTableModel(((Parties.__nc249e333fc123a0a591e68ac)item).__n9ae0d3bf9d0ffffcc3c63aa3()));
+					PositionStore.GetOrCreateRow(new QuoteTableModel(((Parties.__nc249e333fc123a0a591e68ac)item).__n9ae0d3bf9d0ffffcc3c63aa3()));
 				}
 				else if (period == 0 && historyType == 4)
 				{
-					ActiveTable.GetOrCreateRow(new TradeTableModel(((Parties.__ne2386634ce9636175c3de947)item).__n8d99553c35f99cfb06e65008()));
+					PositionStore.GetOrCreateRow(new TradeTableModel(((Parties.__ne2386634ce9636175c3de947)item).__n8d99553c35f99cfb06e65008()));
 				}
 				else
 				{
-					ActiveTable.GetOrCreateRow(new BarTableModel(((Parties.__nd582eec1157d2bfd0270a6e9)item).__n49041ef8c8df9083ba525949()));
+					PositionStore.GetOrCreateRow(new BarTableModel(((Parties.__nd582eec1157d2bfd0270a6e9)item).__n49041ef8c8df9083ba525949()));
 				}
 			}
 			string periodName = GetPeriodName(period);
 			string historyTypeName = GetHistoryTypeName(period, historyType);
-			wvj.Text = "Symbol: " + instrument.DisplayName + "; Period: " + periodName + "; History type: " + historyTypeName + "; " + $"Range: {wvi.Value} - {wvi.ToValue}; " + $"Count: {ActiveTable.RowCount};  ";
+			wvj.Text = "Symbol: " + instrument.DisplayName + "; Period: " + periodName + "; History type: " + historyTypeName + "; " + $"Range: {wvi.Value} - {wvi.ToValue}; " + $"Count: {PositionStore.RowCount};  ";
 		}
 
 		private void OnPeriodChanged(object sender, EventArgs e)

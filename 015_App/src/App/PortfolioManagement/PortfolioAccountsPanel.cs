@@ -56,16 +56,16 @@ namespace App.PortfolioManagement
             showExportButton = false;
             Width = 300;
             // The panel's table (the base creates none), filling the panel under the tool bar added below.
-            ActiveTable = new QuickTable { Dock = DockStyle.Fill };
-            Controls.Add(ActiveTable);
-            ActiveTable.BindTable(new AccountRow(), this);
+            PositionStore = new QuickTable { Dock = DockStyle.Fill };
+            Controls.Add(PositionStore);
+            PositionStore.BindTable(new AccountRow(), this);
             // Column 112 is the remove column. Marking it as a button column routes clicks to
             // AfterButtonItem instead of the cell editor.
-            ActiveTable.tableColumns[112].IsButtonColumn = true;
-            ActiveTable.AfterButtonItem += OnAfterViewCellValueChange;
-            ActiveTable.AfterEditItem += OnViewCellValueChange;
-            ActiveTable.KeyDown += OnKeyDown;
-            ActiveTable.SelectionChanged += OnSelectionChanged;
+            PositionStore.tableColumns[112].IsButtonColumn = true;
+            PositionStore.AfterButtonItem += OnAfterViewCellValueChange;
+            PositionStore.AfterEditItem += OnViewCellValueChange;
+            PositionStore.KeyDown += OnKeyDown;
+            PositionStore.SelectionChanged += OnSelectionChanged;
             InitializeColumns();
             SuspendLayout();
             toolBarPanel = new Panel();
@@ -107,15 +107,15 @@ namespace App.PortfolioManagement
         /// </summary>
         private void SelectRow(PmAccount obj)
         {
-            if (ActiveTable.Rows.Count == 0 || obj == null)
+            if (PositionStore.Rows.Count == 0 || obj == null)
             {
                 return;
             }
 
-            TableRow rowById = ActiveTable.Rows.FirstOrDefault(r =>
+            TableRow rowById = PositionStore.Rows.FirstOrDefault(r =>
                 ((AccountRow)r.Item).PortfolioAccount.AccountId == obj.AccountId);
                 
-            ActiveTable.SelectItem(rowById);
+            PositionStore.SelectItem(rowById);
         }
 
         /// <summary>
@@ -123,14 +123,14 @@ namespace App.PortfolioManagement
         /// </summary>
         internal PmAccount GetSelectedAccount()
         {
-            return (ActiveTable.SelectedTableRows.FirstOrDefault()?.Item as AccountRow)?.PortfolioAccount;
+            return (PositionStore.SelectedTableRows.FirstOrDefault()?.Item as AccountRow)?.PortfolioAccount;
         }
 
         private void OnSelectionChanged(object sender, EventArgs e)
         {
-            if (ActiveTable.SelectedRows.Count > 0)
+            if (PositionStore.SelectedRows.Count > 0)
             {
-                AccountSelected?.Invoke(((AccountRow)ActiveTable.SelectedRows[0]).Account);
+                AccountSelected?.Invoke(((AccountRow)PositionStore.SelectedRows[0]).Account);
                 return;
             }
 
@@ -146,7 +146,7 @@ namespace App.PortfolioManagement
             
             // The list is copied with ToList first, because each removal changes the table's rows
             // during the loop.
-            foreach (AccountRow r in ActiveTable.SelectedRows.Cast<AccountRow>().Where(x=>x!=null).ToList())
+            foreach (AccountRow r in PositionStore.SelectedRows.Cast<AccountRow>().Where(x=>x!=null).ToList())
             {
                 // Delete takes the same path as clicking the remove button in column 112.
                 OnAfterViewCellValueChange(r, 112);                
@@ -166,7 +166,7 @@ namespace App.PortfolioManagement
         {
             currentGroup = group;
             addButton.Enabled = currentGroup != null;
-            ActiveTable.ResetRows();
+            PositionStore.ResetRows();
             if (currentGroup != null)
             {
                 PopulateAccounts(currentGroup.GetPmAccounts());
@@ -205,10 +205,10 @@ namespace App.PortfolioManagement
         /// </summary>
         private void PopulateAccounts(List<PmAccount> pmAccounts)
         {
-            ActiveTable.SaveGroupExpansion();
+            PositionStore.SaveGroupExpansion();
             // Live updating stays on while the batch is added, and the repaint is requested only
             // once it is turned off.
-            ActiveTable.IsLiveUpdating = true;
+            PositionStore.IsLiveUpdating = true;
             foreach (PmAccount r in pmAccounts)
             {
                 // Accounts with no resolved Account object are skipped, because a row needs its
@@ -217,16 +217,16 @@ namespace App.PortfolioManagement
                 {
                     AccountRow accountRow = new AccountRow(r.Account, session?.GetSettings(), r.Account.assetBalanceDefault,
                         r.Account.assetBalanceDefault.Asset) { PortfolioAccount = r };
-                    TableRow row = ActiveTable.GetOrCreateRow(accountRow);
+                    TableRow row = PositionStore.GetOrCreateRow(accountRow);
                     SetupRowColors(row);
-                    AccountRow.ApplyRowColumns(ActiveTable, row);
+                    AccountRow.ApplyRowColumns(PositionStore, row);
                 }
             }
             // Groups are rebuilt after all rows exist. The expansion state saved above is the
             // state those groups are restored from.
-            ActiveTable.RebuildGroups(null);
-            ActiveTable.IsLiveUpdating = false;
-            ActiveTable.RequestRepaint();
+            PositionStore.RebuildGroups(null);
+            PositionStore.IsLiveUpdating = false;
+            PositionStore.RequestRepaint();
             // This event is raised even when pmAccounts is empty.
             ActiveAccountsChanged?.Invoke();
         }
@@ -259,9 +259,9 @@ namespace App.PortfolioManagement
                 // change.
                 addButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
             }
-            if (ActiveTable != null)
+            if (PositionStore != null)
             {
-                foreach (TableRow item in ActiveTable.Rows)
+                foreach (TableRow item in PositionStore.Rows)
                 {
                     // Rows keep their own style for column 112 (see ApplyRowColumns), so the theme
                     // default does not reach it. The images must be set per row.
@@ -288,11 +288,11 @@ namespace App.PortfolioManagement
                 session.AccountData.GetFreeAccounts().RemoveAccountUnassignedHandler(OnAccountUnassigned);
             }
 
-            if (ActiveTable != null)
+            if (PositionStore != null)
             {
-                ActiveTable.AfterButtonItem -= OnAfterViewCellValueChange;
-                ActiveTable.AfterEditItem -= OnViewCellValueChange;
-                ActiveTable.SelectionChanged -= OnSelectionChanged;
+                PositionStore.AfterButtonItem -= OnAfterViewCellValueChange;
+                PositionStore.AfterEditItem -= OnViewCellValueChange;
+                PositionStore.SelectionChanged -= OnSelectionChanged;
             }
             base.destroy();
         }
@@ -311,7 +311,7 @@ namespace App.PortfolioManagement
         private void InitializeColumns()
         {
             var newColumnOrder = new[] {111, 1, 27, 2, 112};
-            for (int i = 0; i < ActiveTable.tableColumns.Count; i++)
+            for (int i = 0; i < PositionStore.tableColumns.Count; i++)
             {
                 if (newColumnOrder.Contains(i))
                 {
@@ -319,18 +319,18 @@ namespace App.PortfolioManagement
                     // if they start hidden.
                     if (i == 111 || i == 112)
                     {
-                        ActiveTable.tableColumns[i].Hidden = false;
+                        PositionStore.tableColumns[i].Hidden = false;
                     }
-                    ActiveTable.tableColumns[i].DisplayIndex = Array.FindIndex(newColumnOrder, w => w == i);
-                    ActiveTable.tableColumns[i].Visible = true;
+                    PositionStore.tableColumns[i].DisplayIndex = Array.FindIndex(newColumnOrder, w => w == i);
+                    PositionStore.tableColumns[i].Visible = true;
                 }
                 else
                 {
-                    ActiveTable.tableColumns[i].Visible = false;
+                    PositionStore.tableColumns[i].Visible = false;
                 }
             }
-            ActiveTable.CollectUpdateColumns();
-            ActiveTable.SortColumns();
+            PositionStore.CollectUpdateColumns();
+            PositionStore.SortColumns();
         }
 
         /// <summary>
@@ -354,7 +354,7 @@ namespace App.PortfolioManagement
             {
                 if (currentGroup.RemoveAccount(pmAccount))
                 {
-                    ActiveTable.RemoveRow(accountItem.ItemId);
+                    PositionStore.RemoveRow(accountItem.ItemId);
                     ActiveAccountsChanged?.Invoke();
                 }
             }
@@ -375,7 +375,7 @@ namespace App.PortfolioManagement
                 ActiveAccountsChanged?.Invoke();
             }
             accountItem.Row.RefreshColumns(accountItem);
-            ActiveTable.RequestRepaint();
+            PositionStore.RequestRepaint();
         }
 
         /// <summary>
@@ -404,7 +404,7 @@ namespace App.PortfolioManagement
         /// </summary>
         private void OnAccountUnassigned(int modelId, string accountId)
         {
-            foreach (var row in ActiveTable.Rows)
+            foreach (var row in PositionStore.Rows)
             {
                 var accountItem = (row?.Item as AccountRow);
                 PmAccount pmAccount = accountItem?.PortfolioAccount;

@@ -47,7 +47,7 @@ application.AccountData);
 
                 accountsDataGridPanel
 .CommandHandler = parentPanel.CommandHandler;
-                parentPanel.ActiveTable = accountsDataGridPanel;
+                parentPanel.PositionStore = accountsDataGridPanel;
             }
         }
 
