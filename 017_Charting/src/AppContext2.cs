@@ -41,14 +41,11 @@ public partial class AppContext2
 	/// </summary>
 	public void AddThemeChangedHandler(System.Delegate handler) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler); }
 	public void RemoveThemeChangedHandler(System.Delegate handler) { global::App.Runtime.ThemeManager.Instance.RemoveThemeChangedHandler(handler); }
-	public void AddThemeChangedListener(System.Delegate handler, bool baseType) { this.RegisterPalette(handler, baseType); }
-	public void SubscribeThemeChanged(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
 	/// <summary>A panel's icon loader, run again on every theme change (the instrument details panel registers its icons so).</summary>
 	public void AddStockerBack(System.Action loader) { this.AddThemeChangedHandler((System.Delegate)loader); }
 	public void AddThemeChangedHandler(RefreshCallback handler) { this.AddThemeChangedHandler((System.Delegate)handler); }
 	public void RemoveThemeChangedHandler(RefreshCallback handler) { this.RemoveThemeChangedHandler((System.Delegate)handler); }
 	public void RegisterPalette(System.Delegate handler, bool baseType = false) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler, baseType); }
-	public void AddThemeChangedHandler(System.Delegate handler, bool baseType) { this.RegisterPalette(handler, baseType); }
 
 	#endregion
 

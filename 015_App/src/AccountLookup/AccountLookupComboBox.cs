@@ -462,7 +462,7 @@ namespace AccountLookup
             static AccountLookupForm()
             {
                 LoadIcons();
-                Core2.AppContext2.Instance.SubscribeThemeChanged(LoadIcons);
+                Core2.AppContext2.Instance.AddThemeChangedHandler(LoadIcons);
             }
             public AccountLookupForm()
             {

@@ -122,7 +122,7 @@ namespace OrderEntry2
         static NewTradeSelector()
         {
             LoadBitmaps();
-            AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadBitmaps), true);
+            AppContext2.Instance.RegisterPalette(new ThemeChangedHandler(LoadBitmaps), true);
         }
 
         public void ThemeChanged()

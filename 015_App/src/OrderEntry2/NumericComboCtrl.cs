@@ -398,7 +398,7 @@ namespace OrderEntry2
 		static NumericComboCtrl()
 		{
 			LoadBrushes();
-			AppContext2.Instance.AddThemeChangedHandler(new Action(LoadBrushes), true);
+			AppContext2.Instance.RegisterPalette(new Action(LoadBrushes), true);
 		}
 
 		/// <summary>

@@ -77,7 +77,7 @@ namespace App.Panels
         static LadderViewPanel()
         {
             ApplicationPanelBase.LoadThemeResources();
-            Core2.AppContext2.Instance.AddThemeChangedListener(ApplicationPanelBase.LoadThemeResources, true);
+            Core2.AppContext2.Instance.RegisterPalette(ApplicationPanelBase.LoadThemeResources, true);
         }
 
         public LadderViewPanel(Core2.AppContext app)
