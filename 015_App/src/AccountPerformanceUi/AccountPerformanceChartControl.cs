@@ -1396,7 +1396,7 @@ namespace AccountPerformanceUi
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 

@@ -71,7 +71,7 @@ namespace AccountSelection
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 

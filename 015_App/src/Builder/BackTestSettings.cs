@@ -335,7 +335,7 @@ namespace Builder
 			}
 			catch (Exception x)
 			{
-				Utils.CatchException(x);
+				Utils.LogException(x);
 				return null;
 			}
 		}
@@ -361,7 +361,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.CatchException(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -477,7 +477,7 @@ namespace Builder
 			}
 			catch (Exception x)
 			{
-				Utils.CatchException(x);
+				Utils.LogException(x);
 			}
 		}
 
@@ -602,7 +602,7 @@ namespace Builder
 			}
 			catch (Exception x)
 			{
-				Utils.CatchException(x);
+				Utils.LogException(x);
 			}
 		}
 
@@ -623,7 +623,7 @@ namespace Builder
 				return list.ToArray();
 			}
 			catch (Exception x) {
-				Utils.CatchException(x);
+				Utils.LogException(x);
 				return null;
 			}
 		}
@@ -666,7 +666,7 @@ namespace Builder
 			}
 			return ret;
 			}catch(Exception x){
-				Utils.CatchException(x);
+				Utils.LogException(x);
 				return null;
 			}
 		}
@@ -1185,7 +1185,7 @@ namespace Builder
 					}
 				}
 			}
-			catch (Exception x) { Utils.CatchException(x); }
+			catch (Exception x) { Utils.LogException(x); }
 			return list;
 		}
 
@@ -1273,7 +1273,7 @@ namespace Builder
 				}
 				catch(Exception x)
 				{
-					Utils.CatchException(x);
+					Utils.LogException(x);
 				}
 
 				try
@@ -1287,7 +1287,7 @@ namespace Builder
 				}
 				catch (Exception x)
 				{
-					Utils.CatchException(x);
+					Utils.LogException(x);
 				}
 
 				// The project is saved only when loading the module properties reports a change
@@ -1685,7 +1685,7 @@ namespace Builder
 			}
 			catch (Exception x)
 			{
-				Utils.CatchException(x);
+				Utils.LogException(x);
 			}
 		}
 

@@ -391,7 +391,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -712,7 +712,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -767,7 +767,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -1379,7 +1379,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 				return false;
 			}
 		}
@@ -1424,7 +1424,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 			return result;
 		}
@@ -1663,7 +1663,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -2174,7 +2174,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 
 			return result;
@@ -2200,7 +2200,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 
 			return result;
@@ -2225,7 +2225,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 
 			return result;

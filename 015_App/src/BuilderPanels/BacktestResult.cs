@@ -803,7 +803,7 @@ public partial class BacktestResult : IPerformItems
                 }
                 catch (Exception ex)
                 {
-                    Utils.HandleException(ex);
+                    Utils.LogException(ex);
                 }
             }
         }
@@ -852,7 +852,7 @@ public partial class BacktestResult : IPerformItems
             }
             catch (Exception ex)
             {
-                Utils.HandleException(ex);
+                Utils.LogException(ex);
             }
         }
     }
@@ -883,7 +883,7 @@ public partial class BacktestResult : IPerformItems
             }
             catch (Exception ex)
             {
-                Utils.HandleException(ex);
+                Utils.LogException(ex);
                 result = null;
             }
             return result;

@@ -492,7 +492,7 @@ namespace BuilderPanels
             }
             catch (Exception ex)
             {
-                Utils.ExceptionLog(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -661,7 +661,7 @@ namespace BuilderPanels
                     }
                     catch (Exception ex)
                     {
-                        Utils.ExceptionLog(ex);
+                        Utils.LogException(ex);
                     }
                 }
             }
@@ -737,7 +737,7 @@ namespace BuilderPanels
                     }
                     catch (Exception ex)
                     {
-                        Utils.ExceptionLog(ex);
+                        Utils.LogException(ex);
                     }
                 }
             }
@@ -1289,7 +1289,7 @@ namespace BuilderPanels
             }
             catch (Exception ex)
             {
-                Utils.ExceptionLog(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1350,7 +1350,7 @@ namespace BuilderPanels
             }
             catch (Exception e)
             {
-                Utils.ExceptionLog(e);
+                Utils.LogException(e);
             }
         }
 
@@ -1391,7 +1391,7 @@ namespace BuilderPanels
                     }
                     catch (Exception ex)
                     {
-                        Utils.ExceptionLog(ex);
+                        Utils.LogException(ex);
                     }
                 }
             }

@@ -134,7 +134,7 @@ namespace DebugVisualization
             }
             catch (Exception ex)
             {
-                Utils.HandleException(ex);
+                Utils.LogException(ex);
             }
 
             return list;

@@ -100,7 +100,7 @@ namespace DebugVisualization
 			}
 			catch (Exception ex)
 			{
-				Utils.HandleException(ex);
+				Utils.LogException(ex);
 			}
 		}
 

@@ -124,7 +124,7 @@ namespace MarketDepth
 			}
 			catch (Exception exception)
 			{
-				Utils.__n944d55e0c60248ead0057754(exception);
+				Utils.Log(exception);
 				return "";
 			}
 		}

@@ -103,7 +103,7 @@ namespace MarketDepth
                         return "";
                 }
             }
-            catch (Exception ex) { Utils.__n944d55e0c60248ead0057754(ex); return ""; }
+            catch (Exception ex) { Utils.Log(ex); return ""; }
         }
         public override string GetGroupWeight(int i)
         {

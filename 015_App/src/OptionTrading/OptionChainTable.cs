@@ -267,7 +267,7 @@ namespace OptionTrading
                 }
                 catch (Exception ex)
                 {
-                    Utils.__n944d55e0c60248ead0057754(ex);
+                    Utils.Log(ex);
                 }
 
                 savedTableXml = null;

@@ -298,7 +298,7 @@ namespace OrderEntry
             {
                 // Errors are logged asynchronously and not rethrown, so a failed refresh leaves
                 // the form in its previous state.
-                Utils.ErrorAsync($"OrderEntryBase::UpdateInterface() error: {ex.Message}");
+                Utils.LogError($"OrderEntryBase::UpdateInterface() error: {ex.Message}");
             }
         }
 
@@ -567,7 +567,7 @@ namespace OrderEntry
             {
                 // Any failure is logged and swallowed, so OrderEntryState may be left partly
                 // filled.
-                Utils.ErrorAsync(exh);
+                Utils.LogError(exh);
             }
         }
 

@@ -218,7 +218,7 @@ namespace OrderEntry
          }
          catch (Exception ex)
          {
-            Utils.ExceptionLog(ex, "NewStyleOrderEntryPanel::ReverseAllPositions");
+            Utils.LogException(ex, "NewStyleOrderEntryPanel::ReverseAllPositions");
          }
       }
 

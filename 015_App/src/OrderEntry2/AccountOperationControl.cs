@@ -193,7 +193,7 @@ namespace OrderEntry2
                 this.UpdateRowEditors(iItem);
                 this.table.ProcessUpdates();
             } catch (Exception exc) {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
         }
 
@@ -212,7 +212,7 @@ namespace OrderEntry2
                     this.UpdateRowEditors(iItem);
                 }
             } catch (Exception exc) {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
         }
 
@@ -254,7 +254,7 @@ namespace OrderEntry2
                         break;
                 }
             } catch (Exception exc) {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             } finally {
                 // The row is refreshed even when the edit threw an exception, so the cells show
                 // the stored values rather than whatever the user typed.
@@ -314,7 +314,7 @@ namespace OrderEntry2
                 }
                 this.ShowRequestResult(vReq);
             } catch (Exception e) {
-                Utils.HandleException(e);
+                Utils.LogException(e);
             }
         }
 
@@ -342,7 +342,7 @@ namespace OrderEntry2
                     AdvancedMessageBox.ShowWithFocus(Utils.FormatServerMessage(s), "Request operation", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", MessageBoxOptions.None);
                 }
             } catch (Exception e) {
-                Utils.HandleException(e);
+                Utils.LogException(e);
             }
         }
 
@@ -422,7 +422,7 @@ namespace OrderEntry2
                     }
                 }
             } catch (Exception e) {
-                Utils.HandleException(e);
+                Utils.LogException(e);
             }
         }
 

@@ -192,7 +192,7 @@ namespace OrderEntry2
                         return "";
                 }
             } catch (Exception e) {
-                Utils.HandleException(e);
+                Utils.LogException(e);
                 return "";
             }
         }

@@ -195,7 +195,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex)
 			{
-				Utils.__n944d55e0c60248ead0057754(ex, "BasketOrderListCtrl::click(object sender, EventArgs e)");
+				Utils.Log(ex, "BasketOrderListCtrl::click(object sender, EventArgs e)");
 			}
 		}
 
@@ -207,7 +207,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex)
 			{
-				Utils.__n944d55e0c60248ead0057754(ex, "BasketOrderListCtrl::Populate");
+				Utils.Log(ex, "BasketOrderListCtrl::Populate");
 			}
 		}
 		protected void PopulateDropDown(List<ChartActionMenuItem> listNames)
@@ -332,7 +332,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex1)
 			{
-				Utils.__n944d55e0c60248ead0057754(ex1, "BasketOrderListCtrl::rename(object sender, EventArgs e)");
+				Utils.Log(ex1, "BasketOrderListCtrl::rename(object sender, EventArgs e)");
 			}
 		}
 
@@ -370,7 +370,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex1)
 			{
-				Utils.__n944d55e0c60248ead0057754(ex1, "BasketOrderListCtrl::remove(object sender, EventArgs e)");
+				Utils.Log(ex1, "BasketOrderListCtrl::remove(object sender, EventArgs e)");
 			}
 		}
 
@@ -382,7 +382,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex1)
 			{
-				Utils.__n944d55e0c60248ead0057754(ex1, "BasketOrderListCtrl::AddNewBasketList(object sender, EventArgs e)");
+				Utils.Log(ex1, "BasketOrderListCtrl::AddNewBasketList(object sender, EventArgs e)");
 			}
 		}
 

@@ -315,7 +315,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 
 			// This runs even after an exception, so the next recalculation still recomputes margin
@@ -344,7 +344,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 
 			needsRefresh  = true;
@@ -376,7 +376,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -428,7 +428,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -624,7 +624,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -709,7 +709,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -751,7 +751,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 			finally
 			{
@@ -895,7 +895,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -921,7 +921,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 		#endregion

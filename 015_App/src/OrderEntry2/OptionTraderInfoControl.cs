@@ -376,7 +376,7 @@ namespace OrderEntry2
             catch (Exception ex)
             {
                 // Errors are only queued to the log, and the labels keep their previous values.
-                Utils.Enqueue("OptionTraderInfoControl", "OptionTraderInfoControl::paperPositionCache_OnPaperPositionsRepopulate::"
+                Utils.LogError("OptionTraderInfoControl", "OptionTraderInfoControl::paperPositionCache_OnPaperPositionsRepopulate::"
                                                           + ex.Message);
             }
         }

@@ -110,7 +110,7 @@ namespace OrderEntry2
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex, "BasketPanel::getNameForList");
+                Utils.Log(ex, "BasketPanel::getNameForList");
                 return "";
             }
         }
@@ -192,7 +192,7 @@ namespace OrderEntry2
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex, "BasketPanel::basketListCtrl_SaveListEvent");
+                Utils.Log(ex, "BasketPanel::basketListCtrl_SaveListEvent");
             }
         }
 
@@ -204,7 +204,7 @@ namespace OrderEntry2
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex, "BasketPanel::basketListCtrl_RemoveListEvent");
+                Utils.Log(ex, "BasketPanel::basketListCtrl_RemoveListEvent");
             }
         }
     }

@@ -1095,7 +1095,7 @@ namespace Positions
             }
             catch (global::System.Exception ex)
             {
-                com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ex.Message, new object[0]);
+                com.TalnoNor.Trading.util.Utils.Log(ex.Message, new object[0]);
             }
         }
 
@@ -2084,7 +2084,7 @@ namespace Positions
                     // still processed, so the totals may be incomplete for that day.
                     if (trades.Count >= 400000)
                     {
-                        com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754("History Limit Reached", new object[0]);
+                        com.TalnoNor.Trading.util.Utils.Log("History Limit Reached", new object[0]);
                     }
                     foreach (Parties.__na8d1d99ed35773c2630e31ed trade in trades)
                     {

@@ -277,7 +277,7 @@ namespace Positions
 			}
 			catch (Exception ex)
 			{
-				Utils.ProcessException(ex);
+				Utils.LogException(ex);
 			}
 		}
 		private void RefreshRow(IPosition position)

@@ -862,7 +862,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
         }
 
@@ -1048,7 +1048,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
         }
         #endregion
@@ -1485,7 +1485,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
         }
 
@@ -1513,7 +1513,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
         }
 
@@ -2135,7 +2135,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex, "TradesPanel::callBack");
+                Utils.Log(ex, "TradesPanel::callBack");
             }
         }
 

@@ -1067,7 +1067,7 @@ namespace QuickTableControls {
 			}
 			catch (Exception ex)
 			{
-				Utils.HandleException(ex);
+				Utils.LogException(ex);
 			}
 		}
 		void InitializeRowCells(TableRow row, List<QuickTableColumn> customColumns)

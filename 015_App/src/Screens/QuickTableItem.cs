@@ -149,7 +149,7 @@ namespace Screens
             }
             catch (System.Exception ex)
             {
-                com.TalnoNor.Trading.util.Utils.ProcessException(ex);
+                com.TalnoNor.Trading.util.Utils.LogException(ex);
                 return "";
             }
         }

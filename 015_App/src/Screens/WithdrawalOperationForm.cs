@@ -514,7 +514,7 @@ namespace Screens
             }
             catch (Exception exc)
             {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
             recursion = oldRecursion;
         }
@@ -637,7 +637,7 @@ namespace Screens
             }
             catch (Exception exc)
             {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
             // Unlike the reverse handler, this always clears the guard, so a caller that set
             // recursion beforehand does not keep it set past this call.
@@ -725,7 +725,7 @@ namespace Screens
             }
             catch (Exception exc)
             {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
 
             }
         }
@@ -747,7 +747,7 @@ namespace Screens
             }
             catch (Exception exc)
             {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
         }
         public void OnOperationResponse(object obj)
@@ -800,7 +800,7 @@ namespace Screens
             }
             catch (Exception exc)
             {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
         }
 

@@ -242,7 +242,7 @@ namespace Strategies
             catch (Exception e)
             {
                 // Reported only; ErrorMessage is left as it was before the exception.
-                com.TalnoNor.Trading.util.Utils.__n93ab36ab64f21d2f8564a0ae(e);
+                com.TalnoNor.Trading.util.Utils.Log(e);
                 return false;
             }
         }

@@ -304,7 +304,7 @@ namespace SymbolLookup
             }
             catch (Exception ee)
             {
-                Utils.ReportException(ee, "Error populating symbol lookup:");
+                Utils.LogException(ee, "Error populating symbol lookup:");
             }
             finally
             {

@@ -75,7 +75,7 @@ public partial class TableAlert : OrderTypes.Alert
 			this.Enabled2 = false;
 			string text = "Error occured during alert execution: \"" + this.Name + "\". Alert was removed.";
 			OrderEntry2.AdvancedMessageBox.ShowErrorDialog(text, null);
-			com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(arg, text);
+			com.TalnoNor.Trading.util.Utils.Log(arg, text);
 		}
 		return result;
 	}

@@ -1263,7 +1263,7 @@ namespace ChartTools
 
                     // Any failure is logged and the element built so far is returned, so a
                     // template can end up incomplete rather than missing.
-                    Utils.ExceptionLog(e);
+                    Utils.LogException(e);
                 }
 
                 return returnValue;
@@ -1297,7 +1297,7 @@ namespace ChartTools
                 catch (Exception e)
                 {
 
-                    Utils.ExceptionLog(e);
+                    Utils.LogException(e);
                 }
             }
         }
@@ -1348,7 +1348,7 @@ namespace ChartTools
             catch (Exception e)
             {
 
-                Utils.ExceptionLog(e);
+                Utils.LogException(e);
             }
         }
 
@@ -1379,7 +1379,7 @@ namespace ChartTools
             catch (Exception e)
             {
 
-                Utils.ExceptionLog(e);
+                Utils.LogException(e);
             }
         }
 
@@ -1411,7 +1411,7 @@ namespace ChartTools
             catch (Exception e)
             {
 
-                Utils.ExceptionLog(e);
+                Utils.LogException(e);
             }
 
             // Returned only when something above threw an exception. Callers must handle null.

@@ -220,7 +220,7 @@ namespace ChartTools
 						catch (Exception exception)
 						{
 							toolElement = null;
-							Utils.__n944d55e0c60248ead0057754(exception);
+							Utils.Log(exception);
 						}
 						if (toolElement != null)
 						{

@@ -112,7 +112,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -303,7 +303,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -322,7 +322,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -345,7 +345,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -360,7 +360,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -385,7 +385,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -402,7 +402,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -428,7 +428,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -443,7 +443,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 

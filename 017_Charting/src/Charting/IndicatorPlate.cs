@@ -901,7 +901,7 @@ namespace Charting {
                     }
                 }
                 catch (Exception ex) {
-                    com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ex);
+                    com.TalnoNor.Trading.util.Utils.Log(ex);
                 }
                 return tmp;
             }
@@ -922,7 +922,7 @@ namespace Charting {
                     callBack(tmp);
                 }
                 catch (Exception ex) {
-                    com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ex);
+                    com.TalnoNor.Trading.util.Utils.Log(ex);
                 }
             }
         }
@@ -958,7 +958,7 @@ namespace Charting {
                 }
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ec);
+                com.TalnoNor.Trading.util.Utils.Log(ec);
             }
         }
 
@@ -982,7 +982,7 @@ namespace Charting {
                 }
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ec);
+                com.TalnoNor.Trading.util.Utils.Log(ec);
             }
         }
 
@@ -991,7 +991,7 @@ namespace Charting {
                 return indicatorModule.__nf663719903131b4e61704b9e();
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ec);
+                com.TalnoNor.Trading.util.Utils.Log(ec);
             }
             return null;
         }

@@ -265,7 +265,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
             return false;
         }
@@ -284,7 +284,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
             return false;
         }
@@ -304,7 +304,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
             finally
             {

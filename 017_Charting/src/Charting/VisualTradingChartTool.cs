@@ -995,7 +995,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.HandleException(ex);
+                Utils.LogException(ex);
             }
             return false;
         }
@@ -1033,7 +1033,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.HandleException(ex);
+                Utils.LogException(ex);
             }
 
             return false;
@@ -1197,7 +1197,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.HandleException(ex);
+                Utils.LogException(ex);
                 // A failed click also drops any pending first click.
                 ResetQuickTrading();
             }

@@ -494,7 +494,7 @@ namespace Accounts2
             catch (Exception)
             {
                 var res = new List<Account>();
-                Utils.aaqm("DAccounts::getAccountsCopy", "Can't get accounts from datacache", QuoteField2.Error);
+                Utils.Log("DAccounts::getAccountsCopy", "Can't get accounts from datacache", QuoteField2.Error);
                 return res;
             }
         }

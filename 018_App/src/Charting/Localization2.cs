@@ -212,7 +212,7 @@ namespace Charting
 			catch (Exception exception)
 			{
 				// Failures are only logged so that the static constructor still completes.
-				com.TalnoNor.Trading.util.Utils.aaqm(exception);
+				com.TalnoNor.Trading.util.Utils.Log(exception);
 			}
 		}
 
@@ -485,7 +485,7 @@ namespace Charting
 			}
 			catch
 			{
-				com.TalnoNor.Trading.util.Utils.aaqm("Language wasn't determined", new object[0]);
+				com.TalnoNor.Trading.util.Utils.Log("Language wasn't determined", new object[0]);
 			}
 			CultureInfo currentCulture = CultureInfo.CurrentCulture;
 			CultureInfo result2;
@@ -904,7 +904,7 @@ namespace Charting
 			}
 			catch (Exception exception)
 			{
-				com.TalnoNor.Trading.util.Utils.aaqm(exception, "Exception occured while trying to load locale from manifest.");
+				com.TalnoNor.Trading.util.Utils.Log(exception, "Exception occured while trying to load locale from manifest.");
 			}
 			// Entries from the language file are applied last, so they override the built-in
 			// properties.
@@ -933,7 +933,7 @@ namespace Charting
 			}
 			catch (Exception exception)
 			{
-				com.TalnoNor.Trading.util.Utils.aaqm(exception);
+				com.TalnoNor.Trading.util.Utils.Log(exception);
 			}
 		}
 
@@ -965,7 +965,7 @@ namespace Charting
 			}
 			catch (Exception exception)
 			{
-				com.TalnoNor.Trading.util.Utils.aaqm(exception);
+				com.TalnoNor.Trading.util.Utils.Log(exception);
 			}
 		}
 
@@ -997,7 +997,7 @@ namespace Charting
 			}
 			catch (Exception exception)
 			{
-				com.TalnoNor.Trading.util.Utils.aaqm(exception);
+				com.TalnoNor.Trading.util.Utils.Log(exception);
 				return false;
 			}
 			return true;
@@ -1011,13 +1011,13 @@ namespace Charting
 				{
 					if (!current.VerifyHash())
 					{
-						com.TalnoNor.Trading.util.Utils.aaqm("Invalid hash for language file " + current.FilePath, new object[0]);
+						com.TalnoNor.Trading.util.Utils.Log("Invalid hash for language file " + current.FilePath, new object[0]);
 						return false;
 					}
 				}
 				catch (Exception exception)
 				{
-					com.TalnoNor.Trading.util.Utils.aaqm(exception);
+					com.TalnoNor.Trading.util.Utils.Log(exception);
 					return false;
 				}
 			}

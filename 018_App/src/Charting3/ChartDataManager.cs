@@ -126,7 +126,7 @@ namespace Charting3
             }
             catch (Exception exc)
             {
-                Utils.aaqm(exc);
+                Utils.Log(exc);
             }
         }
 

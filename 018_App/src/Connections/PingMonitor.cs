@@ -116,7 +116,7 @@ namespace Connections
                 {
                     try
                     {
-                        Utils.LogComp("Disconnect by ping at " + endPoint);
+                        Utils.Log("Disconnect by ping at " + endPoint);
                     }
                     catch { }
                     // Monitoring stops before the event fires, so handlers see a stopped timer and

@@ -327,11 +327,11 @@ namespace Connections {
                     MessageBoxes.ShowMessage(ex.GetType().ToString() + "\n" + ex.Message, null);
                     StatusMessage = ex.Message;
                     currentState = stateBeforeConnect;
-                    Utils.ReportError(ex, "Error during connection");
+                    Utils.LogError(ex, "Error during connection");
                     return DisconnectedStatus;
                 }
             } catch (Exception ex) {
-                Utils.ReportError(ex, "Error during connection");
+                Utils.LogError(ex, "Error during connection");
                 return DisconnectedStatus;
             }
         }
@@ -370,7 +370,7 @@ namespace Connections {
                 Rules rules = RulesFactory(this);
                 if (rules != null) { VendorConnectionObject.InitRules(rules); }
             } catch (Exception ex) {
-                Utils.ReportError(ex, "InitRules");
+                Utils.LogError(ex, "InitRules");
             }
         }
 
@@ -658,7 +658,7 @@ namespace Connections {
                     node.Attributes["name"].Value = Name;
                     node.AppendChild(XmlProperties);
                 } catch (Exception ex) {
-                    Utils.ReportError(ex);
+                    Utils.LogError(ex);
                 }
                 return node;
             }
@@ -700,7 +700,7 @@ namespace Connections {
                 }
                 AppContext.SaveSettings(vsettings, null);
             } catch (Exception ex) {
-                Utils.ReportError("SaveConnectionSettings::initialize() error. Can not replace program.ini. " + ex.Message);
+                Utils.LogError("SaveConnectionSettings::initialize() error. Can not replace program.ini. " + ex.Message);
             }
         }
 

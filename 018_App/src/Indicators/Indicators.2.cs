@@ -1009,7 +1009,7 @@ namespace Indicators {
 				if ( strat != null ) {
 					strat.PrintMessage( message, true );
 					if ( !com.TalnoNor.Trading.util.Utils.IsScaled ) {
-						com.TalnoNor.Trading.util.Utils.LogMessage( strat.Name, message, OrderTypes.QuoteField2.Alert, Trading.Orders.QuoteField.None, true );
+						com.TalnoNor.Trading.util.Utils.Log( strat.Name, message, OrderTypes.QuoteField2.Alert, Trading.Orders.QuoteField.None, true );
 					}
 				} else if ( app != null && app.TradeManager != null ) {
 					app.TradeManager.SendSystemMessage( null, "\"" + sender.Name + "\"", message );
@@ -1065,12 +1065,12 @@ namespace Indicators {
 			if ( sender.CurrentMode == ProjectModel.WatchKind.Live ) {
 				string name = sender.Name;
 				if ( strat == null ) {
-					com.TalnoNor.Trading.util.Utils.LogMessage( name, message, OrderTypes.QuoteField2.Print );
+					com.TalnoNor.Trading.util.Utils.Log( name, message, OrderTypes.QuoteField2.Print );
 					return;
 				}
 				strat.PrintMessage( message, false );
 				if ( !com.TalnoNor.Trading.util.Utils.IsScaled ) {
-					com.TalnoNor.Trading.util.Utils.LogMessage( name, message, OrderTypes.QuoteField2.Print, Trading.Orders.QuoteField.None, true );
+					com.TalnoNor.Trading.util.Utils.Log( name, message, OrderTypes.QuoteField2.Print, Trading.Orders.QuoteField.None, true );
 					return;
 				}
 			} else if ( sender.CurrentMode == ProjectModel.WatchKind.Debug ) {

@@ -28,7 +28,7 @@ namespace Indicators
             }
             catch (Exception exc)
             {
-                Utils.aaqm(exc);
+                Utils.Log(exc);
             }
         }
 
@@ -56,7 +56,7 @@ namespace Indicators
             }
             catch (Exception exc)
             {
-                Utils.aaqm(exc);
+                Utils.Log(exc);
             }
         }
 

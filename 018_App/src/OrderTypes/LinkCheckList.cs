@@ -41,7 +41,7 @@ namespace OrderTypes
 					result.Add(item.Clone());
 				}
 			} catch(Exception ex) {
-				com.TalnoNor.Trading.util.Utils.aaqm(ex);
+				com.TalnoNor.Trading.util.Utils.Log(ex);
 			}
 
 			return result;

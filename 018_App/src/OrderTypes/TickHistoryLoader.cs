@@ -158,7 +158,7 @@ namespace OrderTypes
 					{
 						str2 = baseRequest.Instrument.DisplayName;
 					}
-					com.TalnoNor.Trading.util.Utils.LogMessage(str + str2 + " from " + request.StartTime.ToString("dd.MM.yyyy H:mm:ss.fffffff") + " to " + request.StartTime.ToString("dd.MM.yyyy H:mm:ss.fffffff"), Array.Empty<object>());
+					com.TalnoNor.Trading.util.Utils.Log(str + str2 + " from " + request.StartTime.ToString("dd.MM.yyyy H:mm:ss.fffffff") + " to " + request.StartTime.ToString("dd.MM.yyyy H:mm:ss.fffffff"), Array.Empty<object>());
 				}
 				// Requests are dropped silently when there is no connection at that moment.
 				TradeHistory.TradeApplication.Instance.FirstConnection?.GetHistory2(request);

@@ -144,7 +144,7 @@ namespace com.TalnoNor.Trading.cache
             }
             catch (Exception e)
             {
-                Utils.aaqm("ExecutionUser", $"Can't parse json {json} ::{e.Message}", QuoteField2.Logic);
+                Utils.Log("ExecutionUser", $"Can't parse json {json} ::{e.Message}", QuoteField2.Logic);
                 return new List<ExecutionUser>();
             }
         }

@@ -260,7 +260,7 @@ namespace Reports
                     }
                     catch (Exception exception)
                     {
-                        Utils.abfs(exception, "BeginGetHistoryNewTrades::Get Report");
+                        Utils.Log(exception, "BeginGetHistoryNewTrades::Get Report");
                     }
                     if (reportTable == null)
                     {
@@ -417,7 +417,7 @@ namespace Reports
             }
             catch (Exception exception2)
             {
-                Utils.abfs(exception2, "BeginGetHistoryNewTrades::Global");
+                Utils.Log(exception2, "BeginGetHistoryNewTrades::Global");
                 return false;
             }
         }
@@ -472,7 +472,7 @@ namespace Reports
                         // result.
                         if (!(exception is ThreadAbortException))
                         {
-                            Utils.abfs(exception, "BeginGetOrderBookFromReport");
+                            Utils.Log(exception, "BeginGetOrderBookFromReport");
                         }
                     }
 
@@ -642,7 +642,7 @@ namespace Reports
             {
                 if (!(exception2 is ThreadAbortException))
                 {
-                    Utils.abfs(exception2, "BeginGetOrderHistoryFromReport::Global");
+                    Utils.Log(exception2, "BeginGetOrderHistoryFromReport::Global");
                 }
                 return false;
             }
@@ -743,7 +743,7 @@ namespace Reports
             }
             catch (Exception exception)
             {
-                Utils.abfs(exception, "GetOmnibusAccountsStatisticsReport");
+                Utils.Log(exception, "GetOmnibusAccountsStatisticsReport");
             }
             return dictR;
         }
@@ -812,7 +812,7 @@ namespace Reports
             }
             catch (Exception exception)
             {
-                Utils.abfs(exception, "GetOmnibusAccountsStatisticsReport");
+                Utils.Log(exception, "GetOmnibusAccountsStatisticsReport");
             }
             return dictR;
         }

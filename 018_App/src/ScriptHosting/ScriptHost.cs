@@ -616,7 +616,7 @@ namespace ScriptHosting
                 catch (Exception ex3)
                 {
                     // A rejected member is logged and skipped, and the rest are still collected.
-                    Utils.aaqm("TradeAPI", "Can't parse parameter " + ex3.Message, (QuoteField2)2);
+                    Utils.Log("TradeAPI", "Can't parse parameter " + ex3.Message, (QuoteField2)2);
                 }
             }
             return list;

@@ -253,7 +253,7 @@ namespace TradeHistory
 				string rulesPath = AppConfig.RulesFilePath;
 				if (!File.Exists(rulesPath))
 				{
-					Utils.aaqm("Fail loading branding - branddef folder or rules.xml does not exist.", new object[0]);
+					Utils.Log("Fail loading branding - branddef folder or rules.xml does not exist.", new object[0]);
 					return false;
 				}
 				try
@@ -271,7 +271,7 @@ namespace TradeHistory
 				}
 				catch
 				{
-					Utils.aaqm("Can't read rules.xml", new object[0]);
+					Utils.Log("Can't read rules.xml", new object[0]);
 					return false;
 				}
 				string brandFolder = AppConfig.AppBrandDefFolder;
@@ -311,7 +311,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.aaqm(ex);
+				Utils.Log(ex);
 				return false;
 			}
 			string brandCachePath = BrandingManager.GetBrandCachePath();
@@ -397,7 +397,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.aaqm("Can't load branding image from file " + filePath + ". Error: " + ex.Message, new object[0]);
+				Utils.Log("Can't load branding image from file " + filePath + ". Error: " + ex.Message, new object[0]);
 				result = null;
 			}
 			return result;
@@ -440,7 +440,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.aaqm("CopyIniFile:: Can not copy ini file. " + ex.Message, new object[0]);
+				Utils.Log("CopyIniFile:: Can not copy ini file. " + ex.Message, new object[0]);
 			}
 		}
 
@@ -463,21 +463,21 @@ namespace TradeHistory
 				string fileName = Path.GetFileName(files[i]);
 				if (!File.Exists(Path.Combine(AppConfig.AppBrandDefFolder, fileName)))
 				{
-					Utils.aaqm("Can't find language file " + fileName, new object[0]);
+					Utils.Log("Can't find language file " + fileName, new object[0]);
 					return false;
 				}
 				string hash = (i < hashes.Length) ? hashes[i] : "";
 				string baseName = Path.GetFileNameWithoutExtension(files[i]);
 				if (baseName == null || baseName.IndexOf('_') == -1)
 				{
-					Utils.aaqm("Language file name " + baseName + " is Empty or without _", new object[0]);
+					Utils.Log("Language file name " + baseName + " is Empty or without _", new object[0]);
 					return false;
 				}
 				string languageCode = baseName.Substring(0, baseName.IndexOf('_'));
 				string languageName = baseName.Substring(baseName.IndexOf('_') + 1);
 				if (languageCode == null || languageName == null)
 				{
-					Utils.aaqm("Can't parse language file name " + fileName, new object[0]);
+					Utils.Log("Can't parse language file name " + fileName, new object[0]);
 					return false;
 				}
 				Localization2.RegisterLanguage(new LanguageFile(languageName, languageCode, Path.Combine(AppConfig.AppBrandDefFolder, fileName), hash));
@@ -502,7 +502,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.aaqm("Brending::ReplaceProgramIni", new object[]
+				Utils.Log("Brending::ReplaceProgramIni", new object[]
 				{
 					ex
 				});
@@ -651,7 +651,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.aaqm(ex);
+				Utils.Log(ex);
 			}
 		}
 
@@ -671,7 +671,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.aaqm("Can't load brading rules. Reason: " + ex.Message, new object[0]);
+				Utils.Log("Can't load brading rules. Reason: " + ex.Message, new object[0]);
 			}
 			try
 			{
@@ -722,12 +722,12 @@ namespace TradeHistory
 						}
 						else
 						{
-							Utils.aaqm("Brending::BRANDING_UPDATE_CONNECTION_SETTINGS::Can't download file with connections from server", new object[0]);
+							Utils.Log("Brending::BRANDING_UPDATE_CONNECTION_SETTINGS::Can't download file with connections from server", new object[0]);
 						}
 					}
 					catch (Exception ex2)
 					{
-						Utils.aaqm("Brending::BRANDING_UPDATE_CONNECTION_SETTINGS::Can't update connections::Exception::" + ex2.Message, new object[0]);
+						Utils.Log("Brending::BRANDING_UPDATE_CONNECTION_SETTINGS::Can't update connections::Exception::" + ex2.Message, new object[0]);
 					}
 				}
 			}
@@ -829,7 +829,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.aaqm(ex);
+				Utils.Log(ex);
 			}
 		}
 
@@ -848,7 +848,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.aaqm(ex);
+				Utils.Log(ex);
 			}
 		}
 

@@ -56,7 +56,7 @@ namespace TradeHistory
             }
             catch (Exception e)
             {
-                Utils.log("DataBase Error", new object[]{@"SQLiteDbProvider::Connect::" + e.Message + " DataBaseName: " + databaseName + "AssemblyLocation: " + typeof(SQLiteConnection).Assembly.Location});
+                Utils.Log("DataBase Error", new object[]{@"SQLiteDbProvider::Connect::" + e.Message + " DataBaseName: " + databaseName + "AssemblyLocation: " + typeof(SQLiteConnection).Assembly.Location});
                 throw e;
             }
         }
@@ -179,7 +179,7 @@ namespace TradeHistory
                                 {
                                     // A failed ALTER is logged and the remaining columns are still
                                     // tried.
-                                    Utils.log(e, "Can't update SQLIte table");
+                                    Utils.Log(e, "Can't update SQLIte table");
                                 }
                             }
                         }
@@ -348,7 +348,7 @@ namespace TradeHistory
             }
             catch (Exception ex)
             {
-                Utils.log("DbProvider::UpdateHistoryReloadId", new object[] { "Exception: " + ex.Message });
+                Utils.Log("DbProvider::UpdateHistoryReloadId", new object[] { "Exception: " + ex.Message });
             }
 
         }

@@ -49,7 +49,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.aaqm(ex);
+				Utils.Log(ex);
 				return false;
 			}
 		}
@@ -76,7 +76,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.aaqm(ex);
+				Utils.Log(ex);
 				return false;
 			}
 		}
@@ -143,7 +143,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.aaqm(ex);
+				Utils.Log(ex);
 			}
 			base.Clear ();
 		}

@@ -72,7 +72,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.storeException(ex);
+				Utils.LogException(ex);
 			}
 		}
 	}

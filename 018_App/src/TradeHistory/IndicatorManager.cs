@@ -111,7 +111,7 @@ namespace TradeHistory
             }
             catch (System.Exception ex)
             {
-                Utils.aaqm(ex);
+                Utils.Log(ex);
             }
             return scriptIndicator;
         }
@@ -529,7 +529,7 @@ namespace TradeHistory
             }
             catch (System.Exception ex)
             {
-                Utils.aaqm(ex, "IndicatorManager::InitObserver()");
+                Utils.Log(ex, "IndicatorManager::InitObserver()");
             }
         }
 

@@ -84,7 +84,7 @@ namespace TradeHistory
 
                     // Only an unknown name is reported; too few args or a different first switch
                     // return false without a message.
-                    Utils.aaqm("Connecting by command line failed: connection "
+                    Utils.Log("Connecting by command line failed: connection "
                         + connectionName + " not found!");
                 }
 

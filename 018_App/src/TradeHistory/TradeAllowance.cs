@@ -378,7 +378,7 @@ namespace TradeHistory
             }
             catch (Exception exp)
             {
-                Utils.LogEx(exp);
+                Utils.LogException(exp);
                 return TradeAccessResult.Create(IsAllowedResponceReason.Unknown);
             }
             return TradeAccessResult.CreateAllowed();
@@ -1568,7 +1568,7 @@ namespace TradeHistory
             }
             catch (Exception exp)
             {
-                Utils.LogEx(exp);
+                Utils.LogException(exp);
             }
 
             return true;

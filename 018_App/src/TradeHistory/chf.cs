@@ -280,7 +280,7 @@ namespace TradeHistory
 			}
 			catch (Exception e)
 			{
-				Utils.aaqm(e);
+				Utils.Log(e);
 			}
 		}
 
@@ -738,7 +738,7 @@ namespace com.TalnoNor.Trading
 				}
 				catch (Exception ex)
 				{
-					Utils.aaqm(ex, "AllowedReport::ParseParams");
+					Utils.Log(ex, "AllowedReport::ParseParams");
 				}
 				// Moves the first account or user lookup parameter to index 0. The order of all
 				// other parameters stays the same.

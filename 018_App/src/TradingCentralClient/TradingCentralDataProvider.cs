@@ -83,11 +83,11 @@ namespace TradingCentralClient
                     // the exception.
                     if (ErrorMessage(response, out message))
                     {
-                        com.TalnoNor.Trading.util.Utils.aaqm(message, OrderTypes.QuoteField2.Mistake);
+                        com.TalnoNor.Trading.util.Utils.Log(message, OrderTypes.QuoteField2.Mistake);
                     }
                     else
                     {
-                        com.TalnoNor.Trading.util.Utils.aaqm(e, "TradingCentralDataProvider::GetDataFromRequest");
+                        com.TalnoNor.Trading.util.Utils.Log(e, "TradingCentralDataProvider::GetDataFromRequest");
                     }
                 }
             }

@@ -568,7 +568,7 @@ namespace TradingIdeas
             var strategy = GetStrategy(msg.AccountId);
             if (strategy == null)
             {
-                Utils.abmf(string.Format("Unknown trading strategy. ID: {0}", msg.AccountId));
+                Utils.Log(string.Format("Unknown trading strategy. ID: {0}", msg.AccountId));
                 return;
             }
 
@@ -619,7 +619,7 @@ namespace TradingIdeas
 
             if (strategy == null)
             {
-                Utils.abmf(string.Format("Unknown trading strategy. ID: {0}", msg.session));
+                Utils.Log(string.Format("Unknown trading strategy. ID: {0}", msg.session));
                 return;
             }
 

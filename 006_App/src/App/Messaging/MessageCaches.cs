@@ -221,7 +221,7 @@ namespace App.Messaging
             }
             catch (Exception ex)
             {
-                Utils.__n93ab36ab64f21d2f8564a0ae(ex);
+                Utils.Log(ex);
             }
 
             return false;

@@ -295,7 +295,7 @@ namespace App.Messaging
             {
                 // A parse error is logged rather than thrown, and the report is still requested
                 // with the parameters gathered so far.
-                Utils.__n93ab36ab64f21d2f8564a0ae(e);
+                Utils.Log(e);
             }
 
             return parameters;

@@ -513,7 +513,7 @@ namespace TalnoNor.Messages
 
             if (!string.IsNullOrEmpty(url)) { return url; }
 
-            Utils.__n93ab36ab64f21d2f8564a0ae("Node ID='{0}' hasn't any URL for '{1}' mode ", GetNodeId(), useSSL ? "Secure" : "Non-secure");
+            Utils.Log("Node ID='{0}' hasn't any URL for '{1}' mode ", GetNodeId(), useSSL ? "Secure" : "Non-secure");
 
             return null;
         }

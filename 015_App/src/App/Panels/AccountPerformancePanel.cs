@@ -323,7 +323,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.OnException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -618,7 +618,7 @@ namespace App.Panels
             catch (Exception ex)
             {
                 success = false;
-                Utils.OnException(ex);
+                Utils.LogException(ex);
             }
             finally
             {
@@ -792,7 +792,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.OnException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1126,7 +1126,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.OnException(ex);
+                Utils.LogException(ex);
             }
         }
 

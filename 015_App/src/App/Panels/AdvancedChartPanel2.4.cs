@@ -77,7 +77,7 @@ namespace App.Panels{
 					allPricePanel.PricesSelectionChanged-=SetPriceSeries;allPricePanel.PricesAccepted-=AddPriceMarkers;allPricePanel.DataLoadFinished-=OnChartRefreshRequested;allPricePanel.LoadingStateChanged-=OnChartAutoScaleChanged;
 					allPricePanel.destroy();allPricePanel.Dispose();allPricePanel=null;
 				}
-			}catch(Exception ex){Utils.HandleException(ex);
+			}catch(Exception ex){Utils.LogException(ex);
 			}
 			if(timeSalesPanel!=null){timeSalesPanel.DataLoadFinished-=OnChartRefreshRequested;timeSalesPanel.LoadingStateChanged-=OnChartAutoScaleChanged;
 				timeSalesPanel.destroy();timeSalesPanel.Dispose();timeSalesPanel=null;

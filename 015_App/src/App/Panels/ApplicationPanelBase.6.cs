@@ -288,7 +288,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.Error(ex);
+                Utils.LogError(ex);
             }
         }
 
@@ -301,7 +301,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.Error(ex);
+                Utils.LogError(ex);
             }
         }
 
@@ -434,7 +434,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.Error("Error \"{0}\" during AppPanelNew:destroy() ", new System.Object[] { ex.Message });
+                Utils.LogError("Error \"{0}\" during AppPanelNew:destroy() ", new System.Object[] { ex.Message });
             }
 
             this.DisposePopupMenu();
@@ -556,7 +556,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.Error(ex);
+                Utils.LogError(ex);
             }
         }
 
@@ -603,8 +603,8 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.Error(ex);
-                Utils.Error("ApplicationPanelNew", new System.Object[] { "Can't invoke account lookup in panel " + this.ToString() + ". AppVersion: " + Utils.GetAppVersion() + " StackTrace: " + Environment.StackTrace, RssManagement.EventCategory.Warning });
+                Utils.LogError(ex);
+                Utils.LogError("ApplicationPanelNew", new System.Object[] { "Can't invoke account lookup in panel " + this.ToString() + ". AppVersion: " + Utils.GetAppVersion() + " StackTrace: " + Environment.StackTrace, RssManagement.EventCategory.Warning });
             }
         }
 
@@ -657,7 +657,7 @@ namespace App.Panels
             }
             catch (Exception e)
             {
-                Utils.Error(e);
+                Utils.LogError(e);
             }
         }
 
@@ -792,7 +792,7 @@ namespace App.Panels
             }
             catch (Exception)
             {
-                Utils.Error("Error: loading default template of layout", Array.Empty<object>());
+                Utils.LogError("Error: loading default template of layout", Array.Empty<object>());
             }
         }
 

@@ -399,7 +399,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex, "BasketPanel::basketListCtrl_SelectedNameListChangedEvent");
+                Utils.LogException(ex, "BasketPanel::basketListCtrl_SelectedNameListChangedEvent");
             }
         }
 
@@ -611,7 +611,7 @@ namespace App.Panels
             }
             catch (Exception exc)
             {
-                Utils.ProcessException(exc);
+                Utils.LogException(exc);
             }
         }
 
@@ -785,7 +785,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -814,7 +814,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -896,7 +896,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex, "BasketPanel::OnCrateBasketOrder");
+                Utils.LogException(ex, "BasketPanel::OnCrateBasketOrder");
             }
         }
 
@@ -1023,7 +1023,7 @@ namespace App.Panels
                 }
                 catch (Exception ex)
                 {
-                    Utils.ProcessException(ex, "BasketPanel::XmlSettings(get)");
+                    Utils.LogException(ex, "BasketPanel::XmlSettings(get)");
                 }
 
                 return base.XmlSettings;
@@ -1075,7 +1075,7 @@ namespace App.Panels
                 }
                 catch (Exception ex)
                 {
-                    Utils.ProcessException(ex, "BasketPanel::XmlSettings(set)");
+                    Utils.LogException(ex, "BasketPanel::XmlSettings(set)");
                 }
             }
         }
@@ -1182,7 +1182,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex, "BasketPanel::populate");
+                Utils.LogException(ex, "BasketPanel::populate");
             }
             finally
             {
@@ -1245,7 +1245,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1636,7 +1636,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex, "BasketPanel::UpdateGraphics");
+                Utils.LogException(ex, "BasketPanel::UpdateGraphics");
             }
         }
 
@@ -1707,7 +1707,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1872,7 +1872,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -2062,7 +2062,7 @@ namespace App.Panels
                             }
                             catch (Exception ex)
                             {
-                                Utils.ProcessException(ex);
+                                Utils.LogException(ex);
                             }
 
                             break;
@@ -2488,7 +2488,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
 
             // Runs even after a failure above so the side colour always stays current.
@@ -2541,7 +2541,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -2624,7 +2624,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -2688,7 +2688,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
                 return false;
             }
         }
@@ -2879,7 +2879,7 @@ namespace App.Panels
                         }
                         catch (Exception ex)
                         {
-                            Utils.ProcessException(ex);
+                            Utils.LogException(ex);
                         }
 
                         break;
@@ -3260,7 +3260,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
             finally
             {
@@ -3329,7 +3329,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 

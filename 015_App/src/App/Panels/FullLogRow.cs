@@ -108,7 +108,7 @@ namespace App.Panels
 			{
 				// Any failure while reading a field is logged and shown as an empty cell, so one
 				// bad entry cannot break table painting.
-				com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ex);
+				com.TalnoNor.Trading.util.Utils.Log(ex);
 				return "";
 			}
 		}

@@ -421,7 +421,7 @@ namespace App.Panels
             }
             catch (Exception exc)
             {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
         }
 

@@ -113,7 +113,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
         }
 

@@ -192,7 +192,7 @@ namespace App.Panels
       }
       catch (Exception exc5)
       {
-        Utils.HandleException(exc5);
+        Utils.LogException(exc5);
       }
     }
 
@@ -284,7 +284,7 @@ namespace App.Panels
       }
       catch (Exception exc)
       {
-        Utils.HandleException(exc);
+        Utils.LogException(exc);
       }
     }
 
@@ -325,7 +325,7 @@ namespace App.Panels
       }
       catch (Exception e)
       {
-        Utils.HandleException(e);
+        Utils.LogException(e);
         return new List<InstrumentDescription>();
       }
     }
@@ -356,7 +356,7 @@ namespace App.Panels
       }
       catch (Exception exc)
       {
-        Utils.HandleException(exc);
+        Utils.LogException(exc);
       }
     }
 
@@ -420,7 +420,7 @@ namespace App.Panels
       }
       catch (Exception exc)
       {
-        Utils.HandleException(exc);
+        Utils.LogException(exc);
       }
     }
 
@@ -549,7 +549,7 @@ namespace App.Panels
         }
         catch (Exception exc)
         {
-          Utils.HandleException(exc);
+          Utils.LogException(exc);
           return null;
         }
       }
@@ -706,7 +706,7 @@ namespace App.Panels
         }
         catch (Exception ex)
         {
-          Utils.HandleException(ex, "PositionBalancePanel::Populate");
+          Utils.LogException(ex, "PositionBalancePanel::Populate");
         }
       }));
     }
@@ -836,7 +836,7 @@ namespace App.Panels
         }
         catch (Exception exc)
         {
-          Utils.HandleException(exc);
+          Utils.LogException(exc);
           return null;
         }
       }
@@ -865,7 +865,7 @@ namespace App.Panels
         }
         catch (Exception exc)
         {
-          Utils.HandleException(exc);
+          Utils.LogException(exc);
         }
       }
     }
@@ -878,7 +878,7 @@ namespace App.Panels
       }
       catch (Exception ex)
       {
-        Utils.HandleException(ex, "PositionBalancePanel::Populate");
+        Utils.LogException(ex, "PositionBalancePanel::Populate");
       }
     }
   }

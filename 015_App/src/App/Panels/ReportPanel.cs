@@ -426,7 +426,7 @@ namespace App.Panels
 			}
 			catch (Exception ex)
 			{
-				Utils.WriteLine("ReportPanel::VizualizeExcelReport() error: " + ex.Message);
+				Utils.Log("ReportPanel::VizualizeExcelReport() error: " + ex.Message);
 				result = false;
 			}
 			finally
@@ -1025,7 +1025,7 @@ namespace App.Panels
 				// Failures before the write is queued are reported through the HTML finisher.
 				// "ERROR" gives the PDF error text, and "OK" reports a finished status.
 				FinishHTMLVizualization(result);
-				Utils.WriteLine("ReportPanel::VizualizeCSVReport() error: " + ex.Message);
+				Utils.Log("ReportPanel::VizualizeCSVReport() error: " + ex.Message);
 			}
 			return fileName;
 		}

@@ -213,7 +213,7 @@ namespace App.Panels
 			}
 			catch (System.Exception ex)
 			{
-				Utils.__n944d55e0c60248ead0057754(ex, "RssPanel::quickTable_CellClicked");
+				Utils.Log(ex, "RssPanel::quickTable_CellClicked");
 			}
 		}
 
@@ -351,7 +351,7 @@ namespace App.Panels
 			}
 			catch (Exception ex)
 			{
-				Utils.__n944d55e0c60248ead0057754(ex);
+				Utils.Log(ex);
 			}
 
 		}
@@ -433,7 +433,7 @@ namespace App.Panels
 			}
 			catch (Exception ex)
 			{
-				Utils.__n944d55e0c60248ead0057754(ex);
+				Utils.Log(ex);
 			}
 			finally
 			{

@@ -699,7 +699,7 @@ namespace App.Panels
 			}
 			catch (Exception ex)
 			{
-				Utils.ExceptionLog(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -723,7 +723,7 @@ namespace App.Panels
 			}
 			catch (Exception ex)
 			{
-				Utils.ExceptionLog(ex);
+				Utils.LogException(ex);
 			}
 		}
 

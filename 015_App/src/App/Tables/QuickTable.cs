@@ -286,7 +286,7 @@ namespace App.Tables
             }
             catch (Exception e)
             {
-                Utils.ProcessException(e);
+                Utils.LogException(e);
             }
         }
 
@@ -1693,7 +1693,7 @@ namespace App.Tables
             }
             catch (Exception e)
             {
-                Utils.ProcessException(e, "An error occured during synhronizing with excel. Synhronization will be removed");
+                Utils.LogException(e, "An error occured during synhronizing with excel. Synhronization will be removed");
 
                 if (SynhrExcelExporter != null)
                 {

@@ -182,7 +182,7 @@ namespace TalnoNor.Workspaces
                     // from the list during the call.
                     if (i < panels.Count)
 					{
-						Utils.ErrorLog("Error wrk.RecalculateTotal. Panel " + panels[i].ToString() + " Error " + e.Message);
+						Utils.LogError("Error wrk.RecalculateTotal. Panel " + panels[i].ToString() + " Error " + e.Message);
 					}
 				}
 			}
@@ -198,7 +198,7 @@ namespace TalnoNor.Workspaces
                 }
 				catch (Exception e)
 				{
-					Utils.ErrorLog("Error wrk.UpdateTotal. Panel " + panels[i].ToString() + " Error " + e.Message);
+					Utils.LogError("Error wrk.UpdateTotal. Panel " + panels[i].ToString() + " Error " + e.Message);
 				}
 			}
 		}
@@ -227,7 +227,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.ErrorLog("Error UpdateItems. Panel " + panels[i].ToString() + " Error " + e.Message);
+					Utils.LogError("Error UpdateItems. Panel " + panels[i].ToString() + " Error " + e.Message);
 				}
 			}
 		}
@@ -242,7 +242,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.ErrorLog("Error UpdateItems. Panel " + panels[i].ToString() + " Error " + e.Message);
+					Utils.LogError("Error UpdateItems. Panel " + panels[i].ToString() + " Error " + e.Message);
 				}
 			}
 		}
@@ -257,7 +257,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.ErrorLog("Error UpdateGraphics. Panel " + panels[i].ToString() + " Error " + e.Message);
+					Utils.LogError("Error UpdateGraphics. Panel " + panels[i].ToString() + " Error " + e.Message);
 				}
 			}
 		}
@@ -272,7 +272,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.ErrorLog("Error UpdateItemsAsync. Panel " + panels[i].ToString() + " Error " + e.Message);
+					Utils.LogError("Error UpdateItemsAsync. Panel " + panels[i].ToString() + " Error " + e.Message);
 				}
 			}
 		}
@@ -931,7 +931,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception ex)
 				{
-					Utils.ErrorLog(ex.Message);
+					Utils.LogError(ex.Message);
 				}
 			}
 		}
@@ -1020,7 +1020,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.ErrorLog("TradePanel populate all panels. Error " + e.Message);
+					Utils.LogError("TradePanel populate all panels. Error " + e.Message);
 				}
 			}
 			// (The original made one more hashed call here, declared nowhere, after all panels were
@@ -1038,7 +1038,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.ErrorLog("Set panels view mode. Error " + e.Message);
+					Utils.LogError("Set panels view mode. Error " + e.Message);
 				}
 			}
 		}
@@ -1147,7 +1147,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.ErrorLog("WorkSpace::Rename( Name: {1}  OldFile: {2} NewFile: {3} ) -> failed. Reason {0}", ex.Message, name, filePath, newName);
+				Utils.LogError("WorkSpace::Rename( Name: {1}  OldFile: {2} NewFile: {3} ) -> failed. Reason {0}", ex.Message, name, filePath, newName);
 			}
 		}
 
@@ -1218,7 +1218,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.ErrorLog("WorkSpace::Load( Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
+				Utils.LogError("WorkSpace::Load( Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
 				return false;
 			}
 		}
@@ -1252,7 +1252,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.ErrorLog("WorkSpace::ApplyLoad(Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
+				Utils.LogError("WorkSpace::ApplyLoad(Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
 				return false;
 			}
 		}
@@ -1268,7 +1268,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.ErrorLog("WorkSpace::ApplyLoad error. Reason {0}", ex.Message);
+				Utils.LogError("WorkSpace::ApplyLoad error. Reason {0}", ex.Message);
 				return false;
 			}
 		}
@@ -1289,7 +1289,7 @@ namespace TalnoNor.Workspaces
 			catch (Exception ex)
 			{
 				xmlDocument = null;
-				Utils.ErrorLog("WorkSpace::Load(File: {1} ) -> failed. Reason {0}", ex.Message, filePath);
+				Utils.LogError("WorkSpace::Load(File: {1} ) -> failed. Reason {0}", ex.Message, filePath);
 			}
 			string backupFilePath = GetBackupFilePath(this.filePath);
 			if (xmlDocument == null && filePath == backupFilePath)
@@ -1505,7 +1505,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.ErrorLog("WorkSpace::Save( Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
+				Utils.LogError("WorkSpace::Save( Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
 				return null;
 			}
 		}
@@ -1553,7 +1553,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.ErrorLog(ex, "Workspace.SaveBackUp::");
+				Utils.LogError(ex, "Workspace.SaveBackUp::");
 			}
 		}
 

@@ -121,7 +121,7 @@ namespace TalnoNor.Workspaces
                 }
                 catch (Exception ex)
                 {
-                    Utils.ErrorLog(ex);
+                    Utils.LogError(ex);
                 }
             }
         }
@@ -214,7 +214,7 @@ namespace TalnoNor.Workspaces
                 }
                 catch (Exception ex)
                 {
-                    Utils.ErrorLog("WorkSpaceMgr::callBack() Reading filenames Exception {0} ", ex.Message);
+                    Utils.LogError("WorkSpaceMgr::callBack() Reading filenames Exception {0} ", ex.Message);
                 }
                 finally
                 {
@@ -232,7 +232,7 @@ namespace TalnoNor.Workspaces
                 }
                 catch (Exception ex)
                 {
-                    Utils.ErrorLog("WorkSpaceMgr::callBack() Reading selectedWS Exception {0} ", ex.Message);
+                    Utils.LogError("WorkSpaceMgr::callBack() Reading selectedWS Exception {0} ", ex.Message);
                 }
             }
         }
@@ -320,7 +320,7 @@ namespace TalnoNor.Workspaces
                 }
                 catch (Exception ex)
                 {
-                    Utils.ErrorLog("TradePanel populate all panels. Error " + ex.Message);
+                    Utils.LogError("TradePanel populate all panels. Error " + ex.Message);
                 }
             }
 
@@ -482,7 +482,7 @@ namespace TalnoNor.Workspaces
             }
             catch (Exception ex)
             {
-                Utils.ErrorLog(ex);
+                Utils.LogError(ex);
             }
         }
 
@@ -683,7 +683,7 @@ namespace TalnoNor.Workspaces
             }
             catch (Exception ex)
             {
-                Utils.ErrorLog("WorkSpace::DeleteWorkspace( File: {1} ) -> failed. Reason {0}", ex.Message, workspaceFileName);
+                Utils.LogError("WorkSpace::DeleteWorkspace( File: {1} ) -> failed. Reason {0}", ex.Message, workspaceFileName);
             }
         }
 
@@ -725,7 +725,7 @@ namespace TalnoNor.Workspaces
             }
             catch (Exception ex)
             {
-                Utils.ErrorLog(ex);
+                Utils.LogError(ex);
             }
         }
 
@@ -769,7 +769,7 @@ namespace TalnoNor.Workspaces
             }
             catch (Exception ex)
             {
-                Utils.ErrorLog(ex, "LoadWorkSpace");
+                Utils.LogError(ex, "LoadWorkSpace");
             }
         }
 
@@ -805,11 +805,11 @@ namespace TalnoNor.Workspaces
             {
                 string targetLocation = Path.Combine(LanguageManager.GetDefaultWorkspacePath(), defaultWrkName);
                 string destLocation = Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, defaultWrkName);
-                Utils.ErrorLog(fnex, "targetLocation = " + targetLocation + "/ destLocation = " + destLocation);
+                Utils.LogError(fnex, "targetLocation = " + targetLocation + "/ destLocation = " + destLocation);
             }
             catch (Exception ex)
             {
-                Utils.ErrorLog(ex);
+                Utils.LogError(ex);
             }
         }
 
@@ -858,7 +858,7 @@ namespace TalnoNor.Workspaces
                 }
                 catch (Exception ex)
                 {
-                    Utils.ErrorLog(ex);
+                    Utils.LogError(ex);
                 }
             }
         }
@@ -997,7 +997,7 @@ namespace TalnoNor.Workspaces
                 }
                 catch (Exception ex)
                 {
-                    Utils.ErrorLog("WorkSpaceMgr::UpdateWorspaceNameProperty() Loading xml Exception {0} ", ex.Message);
+                    Utils.LogError("WorkSpaceMgr::UpdateWorspaceNameProperty() Loading xml Exception {0} ", ex.Message);
                 }
             }
         }

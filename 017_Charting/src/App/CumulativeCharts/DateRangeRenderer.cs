@@ -205,7 +205,7 @@ namespace App.CumulativeCharts {
                 }
                 gr.ResetClip();
             }
-            catch (Exception e) { com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(e, "AdvancedChartRangeRenderer::DrawLine"); }
+            catch (Exception e) { com.TalnoNor.Trading.util.Utils.Log(e, "AdvancedChartRangeRenderer::DrawLine"); }
         }
 
         public override bool ProcessMouseDown(ChartHitMouseEventArgs e)

@@ -118,7 +118,7 @@ namespace App.CumulativeCharts
             }
             catch (Exception e)
             {
-                Utils.ExceptionLog(e);
+                Utils.LogException(e);
             }
         }
 

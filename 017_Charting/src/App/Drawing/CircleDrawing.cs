@@ -36,7 +36,7 @@ namespace App.Drawing
             }
             catch (Exception ex)
             {
-                Utils.logException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -91,7 +91,7 @@ namespace App.Drawing
             }
             catch (Exception ex)
             {
-                Utils.logException(ex);
+                Utils.LogException(ex);
             }
         }
 

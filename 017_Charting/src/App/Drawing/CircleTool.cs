@@ -127,7 +127,7 @@ namespace App.Drawing
             {
                 // Any failure is passed to the shared handler so a bad drawing does not stop the
                 // whole chart from painting.
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
 
         }
@@ -173,7 +173,7 @@ namespace App.Drawing
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
 
         }

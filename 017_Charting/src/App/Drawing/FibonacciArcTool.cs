@@ -251,7 +251,7 @@ namespace App.Drawing
 
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
 
 

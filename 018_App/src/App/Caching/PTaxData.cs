@@ -68,7 +68,7 @@ namespace App.Caching
             }
             catch (Exception e)
             {
-                Utils.abmf("PTAXData::AddPointItem " + e.Message + " -- Key: " + key + " Value: " + value);
+                Utils.Log("PTAXData::AddPointItem " + e.Message + " -- Key: " + key + " Value: " + value);
             }
         }
 

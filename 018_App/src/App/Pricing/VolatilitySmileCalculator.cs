@@ -496,7 +496,7 @@ namespace App.Pricing
             }
             catch (Exception ex)
             {
-                com.TalnoNor.Trading.util.Utils.aaqm(ex);
+                com.TalnoNor.Trading.util.Utils.Log(ex);
             }
 
             return items;

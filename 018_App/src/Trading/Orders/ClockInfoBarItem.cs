@@ -97,7 +97,7 @@ namespace Trading.Orders
 			catch(Exception e)
 			{
 				// Errors are logged and the previous display values stay.
-				Utils.abmf(string.Format("ClockInfoBarItemData::Update::DateTimeNow {0}::TimeZone {1}::{2}", Utils.ServerTime, TimeZone, e.Message));
+				Utils.Log(string.Format("ClockInfoBarItemData::Update::DateTimeNow {0}::TimeZone {1}::{2}", Utils.ServerTime, TimeZone, e.Message));
 			}
 		}
 	}

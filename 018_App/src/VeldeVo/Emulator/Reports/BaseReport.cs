@@ -126,7 +126,7 @@ namespace VeldeVo.Emulator.Reports
             }
             catch (Exception ex)
             {
-                Utils.ShowExceptionMessage(ex);
+                Utils.ShowError(ex);
                 return null;
             }
         }

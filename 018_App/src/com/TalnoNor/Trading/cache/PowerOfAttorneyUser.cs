@@ -28,7 +28,7 @@ namespace com.TalnoNor.Trading.cache
             }
             catch (Exception ex)
             {
-                Utils.aaqm("PowerOfAttorneyUser", "Can't parse json " + json + " ::" + ex.Message);
+                Utils.Log("PowerOfAttorneyUser", "Can't parse json " + json + " ::" + ex.Message);
             }
 
             return new List<PowerOfAttorneyUser>();

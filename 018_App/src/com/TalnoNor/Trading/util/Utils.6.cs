@@ -180,29 +180,6 @@ namespace com.TalnoNor.Trading.util
 
         #region the same log under the callers' other names
 
-        public static void aaqm(Exception e) { Utils.LogException(e, null); }
-        public static void aaqm(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void aaqm(string text) { Utils.Log(text); }
-        public static void aaqm(string format, params object[] args) { Utils.Log(format, args); }
-        public static void aaqm(string source, string message, QuoteField2 type = default(QuoteField2), QuoteField src = default(QuoteField), bool show = false) { Utils.Log(source, message, type, src, show); }
-
-        public static void __n93ab36ab64f21d2f8564a0ae(Exception e) { Utils.LogException(e, null); }
-        public static void __n93ab36ab64f21d2f8564a0ae(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void __n93ab36ab64f21d2f8564a0ae(string text) { Utils.Log(text); }
-        public static void __n93ab36ab64f21d2f8564a0ae(string format, params object[] args) { Utils.Log(format, args); }
-        public static void __n93ab36ab64f21d2f8564a0ae(string source, string message, QuoteField2 type = default(QuoteField2), QuoteField src = default(QuoteField), bool show = false) { Utils.Log(source, message, type, src, show); }
-
-        public static void __n944d55e0c60248ead0057754(Exception e) { Utils.LogException(e, null); }
-        public static void __n944d55e0c60248ead0057754(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void __n944d55e0c60248ead0057754(string text) { Utils.Log(text); }
-        public static void __n944d55e0c60248ead0057754(string format, params object[] args) { Utils.Log(format, args); }
-
-        public static void abmf(Exception e) { Utils.LogException(e, null); }
-        public static void abmf(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void abmf(string text) { Utils.Log(text); }
-        public static void abfs(Exception e) { Utils.LogException(e, null); }
-        public static void abfs(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void abfs(string text) { Utils.Log(text); }
         public static void Trace_Log(string source, object message, QuoteField2 type) { Utils.Log(source, Convert.ToString(message), type); }
 
         public static void LogError(Exception e) { Utils.LogException(e, null); }
@@ -211,50 +188,9 @@ namespace com.TalnoNor.Trading.util
         public static void LogError(string format, params object[] args) { Utils.WriteLogLine("ERROR", Utils.Format(format, args)); }
         public static void LogError(string source, string message) { Utils.WriteLogLine("ERROR", source + ": " + message); }
         public static void LogError(string source, string message, cr.LogLevel level) { Utils.LogDebug(source + ": " + message, level); }
-        public static void Enqueue(string source, string message) { Utils.LogError(source, message); }
 
-        public static void ProcessException(Exception e) { Utils.LogException(e, null); }
-        public static void ProcessException(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void HandleException(Exception e) { Utils.LogException(e, null); }
-        public static void HandleException(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void ExceptionLog(Exception e) { Utils.LogException(e, null); }
-        public static void ExceptionLog(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void ErrorLog(Exception e) { Utils.LogException(e, null); }
-        public static void ErrorLog(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void ErrorLog(string text) { Utils.LogError(text); }
-        public static void ErrorLog(string format, params object[] args) { Utils.LogError(format, args); }
-        public static void ErrorLog(string source, string message) { Utils.LogError(source, message); }
-        public static void logException(Exception e) { Utils.LogException(e, null); }
-        public static void logException(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void ReportException(Exception e) { Utils.LogException(e, null); }
-        public static void ReportException(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void CatchException(Exception e) { Utils.LogException(e, null); }
-        public static void handleEx(Exception e) { Utils.LogException(e, null); }
-        public static void UniversalExceptionHandler(Exception e) { Utils.LogException(e, null); }
-        public static void WriteSystemLog(Exception e) { Utils.LogException(e, null); }
-        public static void LogEx(Exception e) { Utils.LogException(e, null); }
-        public static void storeException(Exception e) { Utils.LogException(e, null); }
         public static void HandleUnhandledExceptions(Exception e) { Utils.LogException(e, "unhandled"); }
-        public static void Error(Exception e) { Utils.LogException(e, null); }
-        public static void Error(string format, params object[] args) { Utils.LogError(format, args); }
-        public static void log(Exception e) { Utils.LogException(e, null); }
-        public static void log(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void log(string format, params object[] args) { Utils.Log(format, args); }
-        public static void putLogContent(Exception e) { Utils.LogException(e, null); }
-        public static void putLogContent(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void putLogContent(string text) { Utils.Log(text); }
-        public static void putLogContent(string source, string message) { Utils.Log(source, message); }
-        public static void LogComp(string text) { Utils.Log(text); }
-        public static void LogMessage(string format, params object[] args) { Utils.Log(format, args); }
-        public static void LogMessage(string source, string message, QuoteField2 type = default(QuoteField2), QuoteField src = default(QuoteField), bool show = false) { Utils.Log(source, message, type, src, show); }
         public static void ShowNotification(string source, string message, QuoteField2 type = default(QuoteField2), QuoteField src = default(QuoteField), bool show = false) { Utils.Log(source, message, type, src, show); }
-        public static void ReportError(Exception e) { Utils.LogException(e, null); }
-        public static void ReportError(Exception e, string comment) { Utils.LogException(e, comment); }
-        public static void ReportError(string text) { Utils.LogError(text); }
-        public static void OnException(Exception e) { Utils.LogException(e, null); }
-        public static void ErrorAsync(Exception e) { Utils.LogException(e, null); }
-        public static void ErrorAsync(string text) { Utils.LogError(text); }
-        public static void WriteLine(string text) { Utils.Log(text); }
         public static void Dump(string text) { Utils.DebugPrint(text); }
 
         /// <summary>
@@ -321,11 +257,6 @@ namespace com.TalnoNor.Trading.util
             Utils.LogException(e, comment);
         }
 
-        public static void Show(Exception e) { Utils.ShowException(e); }
-        public static void Show(string text) { Utils.ShowError(text); }
-        public static void ShowExceptionMessage(Exception e) { Utils.ShowException(e); }
-        public static void ShowExceptionMessage(string text) { Utils.ShowError(text); }
-
         /// <summary>
         /// An error text (a key or a server's answer) shown to the user in a message box, and logged.
         /// </summary>
@@ -339,8 +270,6 @@ namespace com.TalnoNor.Trading.util
         {
             Utils.ShowException(e);
         }
-
-        public static void ShowErrorMessageBox(Exception e) { Utils.ShowException(e); }
 
         /// <summary>The orders panels' box for a server answer that reports an error (= ShowError; the caption is not shown apart).</summary>
         public static void ShowMessageBox(string text) { Utils.ShowError(text); }

@@ -387,7 +387,7 @@ namespace com.TalnoNor.Trading.controls.element
                 }
                 catch (Exception ex)
                 {
-                    Utils.HandleException(ex);
+                    Utils.LogException(ex);
                     return null;
                 }
             }
