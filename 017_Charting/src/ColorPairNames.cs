@@ -18,12 +18,7 @@ public static class ColorPairNames
     #region captions and flags
 
     public static void SetText(this Charting.ColorPair p, string text) { p.Title = text; }
-    public static void SetFirstText(this Charting.ColorPair p, string text) { p.Title = text; }
-    public static void SetFirstLabel(this Charting.ColorPair p, string text) { p.Title = text; }
-    public static void SetPositiveDescription(this Charting.ColorPair p, string text) { p.Title = text; }
     public static void SetSecondText(this Charting.ColorPair p, string text) { p.Subtitle = text; }
-    public static void SetSecondLabel(this Charting.ColorPair p, string text) { p.Subtitle = text; }
-    public static void SetNegativeDescription(this Charting.ColorPair p, string text) { p.Subtitle = text; }
     public static void SetEnabled(this Charting.ColorPair p, bool enabled) { p.IsEnabled = enabled; }
 
     /// <summary>

@@ -40,8 +40,8 @@ namespace AccountImport
         private void InitOrderBuilder()
         {
             orderBuilder = new OrderBuilder(AppContext.Instance.AccountData);
-            orderBuilder.AddAccountGroupValidator(new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder));
-            orderBuilder.AddOrderValidator(new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog));
+            orderBuilder.SetGroupCheck(new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder));
+            orderBuilder.SetOrderFilter(new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog));
         }
         public ImportPositionsScreen()
         {
@@ -503,7 +503,7 @@ namespace AccountImport
                 orderBuilder.SetInstrument(instrumentInfo);
                 orderBuilder.SetSide(importedPosition.PositionType);
                 orderBuilder.SetQuantity(quantity);
-                orderBuilder.SetTransactionType(10070);
+                orderBuilder.SetOrderType(10070);
                 // The builder takes the open time as UTC ticks, so a parsed local time is
                 // converted first.
                 orderBuilder.SetOpenTime(importedPosition.OpenTime.ToUniversalTime().Ticks); // Open time
@@ -513,7 +513,7 @@ namespace AccountImport
                 orderBuilder.SetAdvancedParams(importedPosition.ExtraParameters);
                 orderBuilder.SetPrice(importedPosition.OpenPrice);
                 // NaN marks that there is no trigger price for this position.
-                orderBuilder.SetTriggerPrice(Double.NaN);
+                orderBuilder.SetStopPrice(Double.NaN);
                 orderBuilder.SetCounterparty(importedPosition.CounterpartyName);
                 orderBuilder.SetSpread(importedPosition.ManualSpreadPlan);
                 orderBuilder.SetComment(importedPosition.Comment);
@@ -538,7 +538,7 @@ namespace AccountImport
         {
             if (orderBuilder != null)
             {
-                orderBuilder.RemoveAccountGroupValidator(new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder));
+                orderBuilder.RemoveGroupValidator(new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder));
                 orderBuilder.RemoveOrderValidator(new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog));
             }
         }

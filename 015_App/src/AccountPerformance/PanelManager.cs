@@ -307,7 +307,7 @@ typeof(TradeItem)
 					var optParams = new OrderParamTable();
 					optParams.SetQuantity(options.Quantity);
 					optParams.SetProductType(options.Product);
-					optParams.SetAmount(options.Amount);
+					optParams.SetQuantity(options.Amount);
 					addOnChart.ApplyParams(optParams);
 				}
 			}

@@ -305,8 +305,8 @@ namespace AccountPerformance
             try
             {
                 basketOrder.SetAccount(param.GetAccount().AccountLogin);
-                if (param.GetInstrumentDescription() != null)
-                    basketOrder.SetInstrument(param.GetInstrumentDescription());
+                if (param.GetInstrument() != null)
+                    basketOrder.SetInstrument(param.GetInstrument());
                 if (param.GetSide().HasValue)
                     basketOrder.SetSide(param.GetSide().Value);
                 // A custom price type takes precedence over the plain one.
@@ -360,7 +360,7 @@ namespace AccountPerformance
                 parameters.SetInstrumentDescription(basketOrder.Instrument?.InstrumentDescription);
                 parameters.SetSide(basketOrder.Operation);
                 parameters.SetPriceType(basketOrder.OrderType);
-                parameters.SetTif(basketOrder.GetOrderType());
+                parameters.SetTimeInForce(basketOrder.GetOrderType());
                 parameters.SetQuantity(basketOrder.Quantity);
                 parameters.SetTriggerPrice(basketOrder.GetTriggerPrice());
                 parameters.SetPrice(basketOrder.Price);

@@ -68,7 +68,7 @@ namespace AccountSelection
             accountSelector.Location = new Point(0, 0);
             accountSelector.Size = accountSelector.MinimumSize = new Size(200, 25);
             Controls.Add(accountSelector);
-            TooltipTypes.ToolTipR.GetInstance().SetToolTip(accountSelector, Charting.Localization2.Translate("screen.reportSelector.UserAndGroupLookup.usersLookup.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(accountSelector, Charting.Localization2.Translate("screen.reportSelector.UserAndGroupLookup.usersLookup.ToolTip"), false, false);
 
             InitializeGroupControls();
         }

@@ -83,7 +83,7 @@ namespace AccountSelection
 			addIndicatorItem.Text = Charting.Localization2.Translate("property.hotkeyManager.addInd");
 			quickAddIndicatorItem.Text = Charting.Localization2.Translate("property.hotkeyManager.quickAddInd");
 			resetButton.Text = Charting.Localization2.Translate("property.hotkeyManager.butSetToDefault");
-			ToolTipManager.Current().SetToolTip(resetButton, Charting.Localization2.Translate("property.hotkeyManager.butSetToDefault.ToolTip"), false, false);
+			ToolTipManager.Instance().SetToolTip(resetButton, Charting.Localization2.Translate("property.hotkeyManager.butSetToDefault.ToolTip"), false, false);
 			resetButton.Visible = false;
 		}
 

@@ -85,7 +85,7 @@ namespace AccountSelection
             // Group controls start disabled; only the UseGroupFilter setter enables them.
             comboBox.Enabled = false;
             this.Controls.Add(comboBox);
-            TooltipTypes.ToolTipR.GetInstance().SetToolTip(comboBox, Charting.Localization2.Translate("screen.reportSelector.UserAndGroupLookup.byGroupCombobox.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(comboBox, Charting.Localization2.Translate("screen.reportSelector.UserAndGroupLookup.byGroupCombobox.ToolTip"), false, false);
 
 
             summary = new AdvancedCheckBox();

@@ -65,7 +65,7 @@ namespace AccountSelection
             userSelector.Location = new Point(0, 0);
             userSelector.Size = userSelector.MinimumSize = new Size(200, 25);
             Controls.Add(userSelector);
-            TooltipTypes.ToolTipR.GetInstance().SetToolTip(userSelector, Charting.Localization2.Translate("screen.reportSelector.UserAndGroupLookup.usersLookup.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(userSelector, Charting.Localization2.Translate("screen.reportSelector.UserAndGroupLookup.usersLookup.ToolTip"), false, false);
             // Must run after the lookup is added so the group combo and summary checkbox sit below
             // it at y=51.
             InitializeGroupControls();

@@ -126,7 +126,7 @@ namespace AccountSelection
         {
             if (usersLookup != null)
             {
-                TooltipTypes.ToolTipR.GetInstance().SetToolTip(usersLookup, Charting.Localization2.Translate("usersLookup.Tooltip.Text"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(usersLookup, Charting.Localization2.Translate("usersLookup.Tooltip.Text"), false, false);
                 usersLookup.Localize();
             }
         }

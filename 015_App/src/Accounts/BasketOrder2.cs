@@ -162,7 +162,6 @@ namespace Accounts
         #region Side, type, quantity
 
         public int GetSide() => _side;
-        public int GetOperation() => _side;
 
         public void SetSide(int side)
         {
@@ -240,7 +239,6 @@ namespace Accounts
 
         /// <summary>The amount of cash the order is sized by (null: sized by quantity).</summary>
         public double? GetCash() => _cash;
-        public double? GetCashAmount() => _cash;
 
         public void SetFee(double cash)
         {
@@ -353,7 +351,6 @@ namespace Accounts
         }
 
         public DateTime GetExpireTime() => _expireTime;
-        public DateTime GetExpirationDate() => _expireTime;
 
         public void SetExpireTime(DateTime time)
         {
@@ -376,7 +373,6 @@ namespace Accounts
         #region SL / TP
 
         public bool IsTrailingStop() => _trailingStop;
-        public bool GetTrailingStop() => _trailingStop;
 
         public void SetTrailingStop(bool value)
         {

@@ -148,7 +148,7 @@ namespace Accounts
                 var ticket = new OrderValidator();
                 ticket.SetInstrument(basketOrder.GetInstrument());
                 ticket.SetAccount(basketOrder.GetAccount());
-                ticket.SetOperation(basketOrder.GetOperation());
+                ticket.SetOperation(basketOrder.GetSide());
                 ticket.SetOrderType(basketOrder.GetOrderType());
                 ticket.SetIsBasketOrder(true);
                 ticket.SetSlTpSettings(basketOrder.StopsSettings);
@@ -344,7 +344,7 @@ namespace Accounts
                         return InstrumentInfo;
                     }
                 case 3:
-                    return Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetOperation());
+                    return Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetSide());
                 case 4:
                     return _basketOrder.GetRatio();
                 case 5:
@@ -394,9 +394,9 @@ namespace Accounts
                         // TIF 11003 appends only the short date. TIF 11005 appends the full date
                         // and time text.
                         if (tif == 11003)
-                            date = " " + _basketOrder.GetExpirationDate().ToShortDateString();
+                            date = " " + _basketOrder.GetExpireTime().ToShortDateString();
                         else if (tif == 11005)
-                            date = string.Format(" {0}", _basketOrder.GetExpirationDate());
+                            date = string.Format(" {0}", _basketOrder.GetExpireTime());
 
                         return Charting.Localization2.Translate("property." + Charting.ActiveTradeManager.GetTifName(_basketOrder.GetTif())) + date;
                     }
@@ -409,7 +409,7 @@ namespace Accounts
                 case 15:
                     return 0d;
                 case 16:
-                    return _basketOrder.GetTrailingStop();
+                    return _basketOrder.IsTrailingStop();
                 case 17:
                     {
                         // For order type 10034 the price column holds an offset. In point mode it
@@ -597,11 +597,11 @@ namespace Accounts
                 case 25:
                     return string.Empty;
                 case 3:
-                    var operText = Charting.Localization2.Translate("general.trading." + Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetOperation()));
+                    var operText = Charting.Localization2.Translate("general.trading." + Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetSide()));
                     // For the operation column the sort value is replaced with the localized text,
                     // so sorting follows what is displayed.
                     value = operText;
-                    return Charting.Localization2.Translate("general.trading." + Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetOperation()));
+                    return Charting.Localization2.Translate("general.trading." + Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetSide()));
 
                 case 22:
                     {

@@ -1026,7 +1026,7 @@ namespace Accounts
             // restricted. Column 41 is not covered by this rule.
             if (i == 43 || i == 44 || i == 49 || i == 50)
             {
-                result.Hidden = Core2.AppContext.Instance.AccountData.IsFeatureRestricted("PROTECTIVE_ORDERS");
+                result.Hidden = Core2.AppContext.Instance.AccountData.IsRestricted("PROTECTIVE_ORDERS");
             }
 
             if (i == 52)

@@ -90,7 +90,7 @@ namespace Accounts
 			{
 				// Read on every call, so prices and day values follow the account that is current
 				// at the time, not the one at resolve.
-				return Core2.AppContext.Instance.AccountData.GetActionGate().GetCurrentAccount();
+				return Core2.AppContext.Instance.AccountData.GetAccountSelection().GetCurrentAccount();
 			}
 		}
 

@@ -131,7 +131,7 @@ namespace BlotterRenderers
                         foreach (var text in accountItem.Accounts)
                         {
                             var account = Core2.AppContext.Instance.AccountData
-                                .GetAccountCache().lQwB(text);
+                                .GetAccountCache().GetAccountByLogin(text);
                             if (text != null || com.TalnoNor.Trading.cache.Account.IsAllLookupAccount(account))
                                 list.Add(account);
                         }

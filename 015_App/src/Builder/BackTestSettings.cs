@@ -843,10 +843,10 @@ namespace Builder
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Balance"));
 				prop.Description = Localization2.Translate("builder.panel.properties.Balance.Info");
 				prop.PropertyOrder = 130;
-				prop.SetMin(1);
-				prop.SetMax(999999999999);
-				prop.SetPrecision(2);
-				prop.SetStep(0.01);
+				prop.SetMinimum(1);
+				prop.SetMaximum(999999999999);
+				prop.SetDecimalPlaces(2);
+				prop.SetIncrement(0.01);
 				// Balance and Balances are mutually exclusive: single-asset mode uses Balance and
 				// multi-asset mode uses the per-asset table.
 				prop.Enable = !multiAsset;
@@ -869,8 +869,8 @@ namespace Builder
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Latency"));
 				prop.Description = Localization2.Translate("builder.panel.properties.Latency.Info");
 				prop.PropertyOrder = 160;
-				prop.SetMin(0);
-				prop.SetMax(999999999);
+				prop.SetMinimum(0);
+				prop.SetMaximum(999999999);
 				list.Add(prop);
 
 				prop = new PropertyItem("SessionTimeInterval", new Tuple<bool, Interval<TimeSpan>>(onlyMainSession, sessionTimeInterval), 216, "property.General");
@@ -990,7 +990,7 @@ namespace Builder
 					{
 						prop = new PropertyItem("CycleLimit", cycleLimit, 0, "property.General");
 						prop.SetDisplayName(Localization2.Translate("builder.panel.properties.CycleLimit"));
-						prop.SetMin(1);
+						prop.SetMinimum(1);
 						prop.PropertyOrder = 320;
 						list.Add(prop);
 					}
@@ -1021,13 +1021,13 @@ namespace Builder
 						else if (prop.Name == "Crossover probability" ||
 							prop.Name == "Mutation probability" || prop.Name == "Part to move")
 						{
-							prop.SetMin(0);
-							prop.SetMax(1);
+							prop.SetMinimum(0);
+							prop.SetMaximum(1);
 						}
 						else if (prop.Name == "Chromosomes count" || prop.Name == "Particles count")
 						{
-							prop.SetMin(1);
-							prop.SetMax(10000);
+							prop.SetMinimum(1);
+							prop.SetMaximum(10000);
 						}
 					}
 
@@ -1161,16 +1161,16 @@ namespace Builder
 
 							prop = new PropertyItem("ISPeriod", (int)isPeriod.TotalDays, 0, "property.General");
 							prop.SetDisplayName(Localization2.Translate("builder.panel.properties.IS period (days)"));
-							prop.SetMin(1);
-							prop.SetMax(1000);
+							prop.SetMinimum(1);
+							prop.SetMaximum(1000);
 							prop.PropertyOrder = 340;
 							prop.SetCategory("1.Data range");
 							ISkoPro.Add(prop);
 
 							prop = new PropertyItem("OSPeriod", (int)osPeriod.TotalDays, 0, "property.General");
 							prop.SetDisplayName(Localization2.Translate("builder.panel.properties.OS period (days)"));
-							prop.SetMin(1);
-							prop.SetMax(1000);
+							prop.SetMinimum(1);
+							prop.SetMaximum(1000);
 							prop.PropertyOrder = 350;
 							prop.SetCategory("1.Data range");
 							ISkoPro.Add(prop);

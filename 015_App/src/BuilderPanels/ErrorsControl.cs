@@ -270,18 +270,18 @@ namespace BuilderPanels
 
                 // The tooltip is re-shown only when the text changes, so it doesn't restart on
                 // every mouse move over the same row.
-                if (ToolTipManager.GetInstance().GetToolTip(grid) != text)
+                if (ToolTipManager.Instance().GetToolTip(grid) != text)
                 {
                     // Shown at once below the grid (the program's tooltip; the written ToolTipData's
                     // 40 s duration, 400 px width and bottom-left direction have no counterpart
                     // there, so the tooltip keeps its own timing and width and opens below).
-                    ToolTipManager.GetInstance().SetTooltip(grid, text, AdvancedControls.TooltipPlacement.Bottom, default(Rectangle), true);
+                    ToolTipManager.Instance().SetTooltip(grid, text, AdvancedControls.TooltipPlacement.Bottom, default(Rectangle), true);
                 }
             }
             else
             {
                 // An empty text hides the tooltip when the pointer leaves the rows.
-                ToolTipManager.GetInstance().SetToolTip(grid, "", false, false);
+                ToolTipManager.Instance().SetToolTip(grid, "", false, false);
             }
         }
         HitTestInfo2 hitInfo;

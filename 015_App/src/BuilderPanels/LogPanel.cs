@@ -268,7 +268,7 @@ namespace BuilderPanels
                 pendingAlerts.Clear();
 			}
 			catch (Exception exc) {
-				Utils.FireCaughtException(exc);
+				Utils.LogException(exc);
 			}
             // Runs even if clearing the source threw, so the table is always emptied.
             if (PositionStore != null)

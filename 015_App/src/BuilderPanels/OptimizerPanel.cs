@@ -1059,10 +1059,10 @@ namespace BuilderPanels
             tableTab.Text = Charting.Localization2.Translate("Panels.BackTester.table");
             chartTab.Text = Charting.Localization2.Translate("Panels.BackTester.chart");
             addButton.Tooltip = Charting.Localization2.Translate("Panels.BackTester.addLimit.ToolTip");
-            ToolTipManager.Current().SetToolTip(typeGraphComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbTypeGraph.ToolTip"), false, false);
-            ToolTipManager.Current().SetToolTip(xFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
-            ToolTipManager.Current().SetToolTip(yFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
-            ToolTipManager.Current().SetToolTip(optimIndexComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbOptimIndex.ToolTip"), false, false);
+            ToolTipManager.Instance().SetToolTip(typeGraphComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbTypeGraph.ToolTip"), false, false);
+            ToolTipManager.Instance().SetToolTip(xFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
+            ToolTipManager.Instance().SetToolTip(yFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
+            ToolTipManager.Instance().SetToolTip(optimIndexComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbOptimIndex.ToolTip"), false, false);
             if (chart != null)
             {
                 chart.NoDataText = Charting.Localization2.Translate("Chart.No data to display!");

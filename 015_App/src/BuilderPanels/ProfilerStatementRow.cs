@@ -74,7 +74,7 @@ namespace BuilderPanels
             }
             catch (Exception exc)
             {
-                Utils.FireCaughtException(exc);
+                Utils.LogException(exc);
                 return "";
             }
         }

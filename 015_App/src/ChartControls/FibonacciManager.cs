@@ -133,7 +133,7 @@ namespace ChartControls
             foreach (TableRow row in quickTable.Rows)
             {
                 PropertyItem Properties = new PropertyItem();
-                Properties.SetGroup("property.Fibonacci");
+                Properties.SetCategory("property.Fibonacci");
                 FibonacciTableItem item = (FibonacciTableItem)row.Item;
                 // The level key becomes the property name, which LoadFibonacciProperties parses
                 // back into the level number.

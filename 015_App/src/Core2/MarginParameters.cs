@@ -35,12 +35,7 @@ namespace Core2
 
         public void SetAccount(Account value) { account = value; }
 
-        public void SetSymbol(Instrument value) { instrument = value; }
-
         public void SetInstrument(Instrument value) { instrument = value; }
-
-        /// <summary>The side: 10000 buy, 10001 sell.</summary>
-        public void SetOperation(int value) { side = value; }
 
         public void SetSide(int value) { side = value; }
 

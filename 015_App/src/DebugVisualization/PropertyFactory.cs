@@ -32,8 +32,8 @@ namespace DebugVisualization
             else if (val is Double || val is Decimal)
             {
                 p = new ConnectionField(k, val, 1, "property.General");
-                p.SetStep(0.01);
-                p.SetPrecision(2);
+                p.SetIncrement(0.01);
+                p.SetDecimalPlaces(2);
             }
             else if (val is string)
             {

@@ -657,7 +657,7 @@ namespace MarketConsensus
 				// multiplies it back. The number of decimals comes from GetPriceScale of the same
 				// value. This formatting must stay the same as in GetToolTipPrams and
 				// GetPercentBounds so that hit areas match the drawn text.
-				string text = (percentage / 100.0).ToString(string.Format("P{0}", com.TalnoNor.Trading.util.Utils.GetPriceScale((decimal)percentage)));
+				string text = (percentage / 100.0).ToString(string.Format("P{0}", com.TalnoNor.Trading.util.Utils.GetDecimalPlaces((decimal)percentage)));
 				int num2 = (int)gr.MeasureString(text, ev.Font).Width + 1;
 				// The percentage text is right-aligned. The extra 18 px on the right leaves room
 				// for the 16 px expert-choice icon and its 4 px margin.
@@ -696,7 +696,7 @@ namespace MarketConsensus
 				// Column 0 always yields a double from getValue. It is NaN when the row has no
 				// data.
 				double num = (double)row.Cells[0, true].Value;
-				string arg = (num / 100.0).ToString(string.Format("P{0}", com.TalnoNor.Trading.util.Utils.GetPriceScale((decimal)num)));
+				string arg = (num / 100.0).ToString(string.Format("P{0}", com.TalnoNor.Trading.util.Utils.GetDecimalPlaces((decimal)num)));
 				result = new MyCustomToolTip.ToolTipParams(string.Format(isLong ? percentLongTooltip : percentShortTooltip, arg), PanelNameAttribute.TooltipColor.NotifyLineColor, GetPercentBounds(row));
 			}
 			return result;
@@ -740,7 +740,7 @@ namespace MarketConsensus
 			// wide as the measured text plus one pixel, anchored to the right edge.
 			bounds.Inflate(-row.Table.SpacingWidth, 0);
 			double percentage = ((MarketConsensusTableItem)row.Item).marketConsensusData.Percent;
-			int width = System.Windows.Forms.TextRenderer.MeasureText((percentage / 100.0).ToString(string.Format("P{0}", com.TalnoNor.Trading.util.Utils.GetPriceScale((decimal)percentage))), row.Table.Font).Width + 1;
+			int width = System.Windows.Forms.TextRenderer.MeasureText((percentage / 100.0).ToString(string.Format("P{0}", com.TalnoNor.Trading.util.Utils.GetDecimalPlaces((decimal)percentage))), row.Table.Font).Width + 1;
 			return new Rectangle(bounds.Right - width, bounds.Top, width, bounds.Height);
 		}
 

@@ -51,14 +51,10 @@ namespace Exchange2
         /// <summary>The instrument's short name (its symbol), the text of the week table's cell.</summary>
         public string GetInstrumentShort() => symbol;
 
-        public string GetExchangeName() => exchangeName;
-
         /// <summary>The exchange the week table's exchange filter tests (the same name the rows' filter tests).</summary>
         public string GetExchange() => exchangeName;
 
         public string GetCurrency() => currency;
-
-        public DateTime GetListingDate() => listingDate;
 
         /// <summary>The day the offering falls on in the calendar (its listing date).</summary>
         public DateTime GetDate() => listingDate;

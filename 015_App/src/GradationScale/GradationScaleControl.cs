@@ -280,7 +280,7 @@ namespace GradationScale
         public void Localize()
         {
             // The combo's tooltip text in the current language (the program's tooltips).
-            TooltipTypes.ToolTipR.GetInstance().AddTooltip(multiplierCombobox, Charting.Localization2.Translate("panel.Heatmap.GradationScale.Multiplier.Tooltip"));
+            TooltipTypes.ToolTipR.Instance().AddTooltip(multiplierCombobox, Charting.Localization2.Translate("panel.Heatmap.GradationScale.Multiplier.Tooltip"));
         }
 
         public void ThemeChanged()

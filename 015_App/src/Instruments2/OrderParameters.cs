@@ -49,7 +49,6 @@ namespace Instruments2
         public void SetInstrument(InstrumentDescription value) { instrument = value; }
         public void SetInstrumentDescription(InstrumentDescription value) { instrument = value; }
         public InstrumentDescription GetInstrument() => instrument;
-        public InstrumentDescription GetInstrumentDescription() => instrument;
 
         /// <summary>The side: 10000 buy, 10001 sell.</summary>
         public void SetSide(int value) { side = value; }
@@ -58,7 +57,6 @@ namespace Instruments2
         public int? GetOperation() => side;
 
         public void SetQuantity(double? value) { quantity = value; }
-        public void SetAmount(double? value) { quantity = value; }
         public double? GetQuantity() => quantity;
 
         public double? GetLots() => lots;
@@ -79,11 +77,7 @@ namespace Instruments2
 
         /// <summary>The validity (time in force) code.</summary>
         public void SetTimeInForce(int? value) { timeInForce = value; }
-        public void SetTif(int? value) { timeInForce = value; }
-        public void SetOrderDuration(int? value) { timeInForce = value; }
-        public void SetDuration(int? value) { timeInForce = value; }
         public int? GetTif() => timeInForce;
-        public int? GetValidity() => timeInForce;
 
         /// <summary>The kind of expiry the validity combo shows (11003/11005 take an explicit time).</summary>
         public int? GetExpireType() => expireType;
@@ -97,8 +91,6 @@ namespace Instruments2
         public ProductType? GetProductType() => productType;
 
         public void SetSlTp(SlTpHolder value) { slTp = value; }
-        public void SetSlTpHolder(SlTpHolder value) { slTp = value; }
-        public SlTpHolder GetSlTp() => slTp;
         public SlTpHolder GetSlTpHolder() => slTp;
         /// <summary>The SL/TP attached to the order, as the order entry applies it to its SL/TP control.</summary>
         public SlTpHolder GetAdditionalProperties() => slTp;
@@ -118,12 +110,8 @@ namespace Instruments2
         private string description;
         public string GetDescription() => description;
 
-        /// <summary>The quantity under the name the order summary reads it by.</summary>
-        public double? GetVolume() => quantity;
-
         /// <summary>The side (10000 buy, 10001 sell) under the name the order summary reads it by.</summary>
         public int? GetPlacement() => side;
-
 
         public void SetSourceId(int? value) { sourceId = value; }
 

@@ -165,7 +165,7 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
                 return IpoInfo.GetName();
             }
             case 2: {
-                return IpoInfo.GetListingDate();
+                return IpoInfo.GetDate();
             }
             case 3: {
                 return IpoInfo.GetIpoPrice();
@@ -183,7 +183,7 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
                 return IpoInfo.GetCurrency();
             }
             case 8: {
-                return IpoInfo.GetExchangeName();
+                return IpoInfo.GetExchange();
             }
             case 9: {
                 return IpoInfo.GetRanking30d();
@@ -235,10 +235,10 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
     }
 
     public bool MatchesFilter(System.Collections.Generic.List<string> allowedExchanges, DayOfWeek? dayOfWeek) {
-        var a = allowedExchanges.Contains(IpoInfo.GetExchangeName());
+        var a = allowedExchanges.Contains(IpoInfo.GetExchange());
         // The weekday test passes when no weekday is given; both tests are always evaluated
         // because & does not short-circuit.
-        var b = !dayOfWeek.HasValue || IpoInfo.GetListingDate().DayOfWeek == dayOfWeek.Value;
+        var b = !dayOfWeek.HasValue || IpoInfo.GetDate().DayOfWeek == dayOfWeek.Value;
         return a & b;
     }
 }
@@ -341,10 +341,10 @@ internal class IpoUpcomingItemRow : Accounts.TableItemBase, ITableItem2.ITableIt
                 return IpoInfo.GetCurrency();
             }
             case 5: {
-                return IpoInfo.GetListingDate();
+                return IpoInfo.GetDate();
             }
             case 6: {
-                return IpoInfo.GetExchangeName();
+                return IpoInfo.GetExchange();
             }
         }
         return null;
@@ -378,8 +378,8 @@ internal class IpoUpcomingItemRow : Accounts.TableItemBase, ITableItem2.ITableIt
     public bool MatchesFilter(System.Collections.Generic.List<string> allowedExchanges, DayOfWeek? dayOfWeek) {
         // The weekday test passes when no weekday is given; both tests are always evaluated
         // because & does not short-circuit.
-        var a = allowedExchanges.Contains(IpoInfo.GetExchangeName());
-        var b = !dayOfWeek.HasValue || IpoInfo.GetListingDate().DayOfWeek == dayOfWeek.Value;
+        var a = allowedExchanges.Contains(IpoInfo.GetExchange());
+        var b = !dayOfWeek.HasValue || IpoInfo.GetDate().DayOfWeek == dayOfWeek.Value;
         return a & b;
     }
 }

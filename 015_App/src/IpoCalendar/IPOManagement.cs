@@ -41,7 +41,7 @@ namespace IpoCalendar
             DateTime now = DateTime.Now;
             foreach (IpoInfoItem item in items)
             {
-                DateTime date = item.GetListingDate();
+                DateTime date = item.GetDate();
                 if (date < from || date > to)
                 {
                     continue;

@@ -403,7 +403,7 @@ namespace OptionTrading
 				return "---";
 			}
 			// The number of decimals depends on the value itself, between 2 and 4.
-			return InstrumentFormatter.__n517f90cf668437fd0e2ffde0(greek, Utils.__n5d9c1d2cf46aaad8fd238749(greek, 2, 4));
+			return InstrumentFormatter.__n517f90cf668437fd0e2ffde0(greek, Utils.getPrecision(greek, 2, 4));
 		}
 
 		public virtual string getColumnLabel(int column, out object value)

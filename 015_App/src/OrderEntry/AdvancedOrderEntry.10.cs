@@ -201,9 +201,9 @@ namespace OrderEntry
             // Value-change and lost-focus behaviour is set on the numeric field inside the group,
             // not on the group itself. That is why the ValueChanged handler is attached to
             // GetNumericField() rather than to positionSizingRiskNumeric.
-            this.positionSizingRiskNumeric.GetNumericField().TradingNumeric = (bool)true;
-            this.positionSizingRiskNumeric.GetNumericField().LostFocusAction = AdvancedControls.HitArea.Correct; // on leaving: rounded to the increment
-            this.positionSizingRiskNumeric.GetNumericField().ValueChanged += new EventHandler(this.OnRiskAmountChanged);
+            this.positionSizingRiskNumeric.GetNumeric().TradingNumeric = (bool)true;
+            this.positionSizingRiskNumeric.GetNumeric().LostFocusAction = AdvancedControls.HitArea.Correct; // on leaving: rounded to the increment
+            this.positionSizingRiskNumeric.GetNumeric().ValueChanged += new EventHandler(this.OnRiskAmountChanged);
             // Clicks on the calculation-type part of the group go through the group's own
             // registration method, separate from the value-change hook above.
             this.positionSizingRiskNumeric.AddCalculationTypeClickHandler(new EventHandler(this.OnCalculationTypeClicked));

@@ -64,7 +64,7 @@ namespace OrderEntry
             this.app = app;
             this.sessionSettings = sessionSettings;
             this.OrderEntryState = new OrderBuilder(this.app);
-            this.OrderEntryState.SetConfirmationHandler(this.ConfirmOrderForAccounts);
+            this.OrderEntryState.SetGroupCheck(this.ConfirmOrderForAccounts);
             this.OrderEntryState.SetOrderFilter(OrderTypeFilter.ShowOrderDialog);
             this.OrderEntryState.SetBlockHandler(this.SetControlsBlocked);
             // Session settings may be null, for example when the control is created through the
@@ -464,7 +464,7 @@ namespace OrderEntry
                                 Account = account,
                                 Request = instrument
                             };
-                            context.SetPanelKind(orderEntryPanelType);
+                            context.SetPanelType(orderEntryPanelType);
                             context.SetProtectedOrdersMode(isProtectedOrdersMode);
                             context.IsVisible = checkSession;
                             OrderValidationContext state = context;

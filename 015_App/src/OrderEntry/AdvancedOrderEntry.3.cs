@@ -62,11 +62,11 @@ namespace OrderEntry
 
             var mp = new MarginParameters();
             mp.SetAccount(account);
-            mp.SetSymbol(symbol);
+            mp.SetInstrument(symbol);
             // When quantity is shown in units rather than lots, it is divided by the lot size;
             // with a lot size of 100, 500 units become 5 lots.
             mp.SetQuantity((double)(!currentSessionSettings.IsQuantityInLots ? StopLossValue / (decimal)PriceFormatter.GetLotSize(SelectedSymbol) : StopLossValue));
-            mp.SetOperation(OrderEntryState.Side);
+            mp.SetSide(OrderEntryState.Side);
             mp.SetExecutionPrice(adjusted_exec_price);
             mp.SetPrice((double)raw_price);
             // ReceivedPrice holds the stop price; 0 stands for no stop price.

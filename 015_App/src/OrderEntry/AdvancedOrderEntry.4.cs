@@ -556,7 +556,7 @@ namespace OrderEntry
 
                 OrderEntryState.SetAdvancedParams(advancedParamList);
                 OrderEntryState.SetSlTpOffset(SlTpOffset);
-                OrderEntryState.SetTag(_tagTextBox.Text);
+                OrderEntryState.SetOrderTag(_tagTextBox.Text);
 
                 if (CanTradeOtherSymbol)
                     OrderEntryState.SetNotifyWhenTradable(new bool?(overnightExecutionCheckBox.Checked));
@@ -681,7 +681,7 @@ namespace OrderEntry
 
             if (OrderEntryState != null)
             {
-                OrderEntryState.RemoveConfirmHandler(ConfirmOrderForAccounts);
+                OrderEntryState.RemoveGroupValidator(ConfirmOrderForAccounts);
                 OrderEntryState.RemoveOrderValidator(OrderTypeFilter.ShowOrderDialog);
                 OrderEntryState.RemoveBlockedHandler(SetControlsBlocked);
             }

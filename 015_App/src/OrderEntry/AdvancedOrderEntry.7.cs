@@ -471,7 +471,7 @@ namespace OrderEntry
 		{
 			if (_slTpPanel != null)
 			{
-				orderParameters.SetSlTpHolder(_slTpPanel.GetSlTpHolder());
+				orderParameters.SetSlTp(_slTpPanel.GetSlTpHolder());
 			}
 		}
 

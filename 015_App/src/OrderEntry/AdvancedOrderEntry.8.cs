@@ -130,11 +130,11 @@ namespace OrderEntry
 				// A null account clears the login held in the order state.
 				if (SelectedAccount != null)
 				{
-					OrderEntryState.SetAccountLogin(SelectedAccount.AccountLogin);
+					OrderEntryState.SetAccount(SelectedAccount.AccountLogin);
 				}
 				else
 				{
-					OrderEntryState.SetAccountLogin(null);
+					OrderEntryState.SetAccount(null);
 				}
 				StartAsync();
 				RefreshOrderTypes();
@@ -342,7 +342,7 @@ namespace OrderEntry
 				return;
 			}
 			UpdateStopLimitTooltip();
-			OrderEntryState.SetOrderTypeId(advancedOrderType.OrderTypeId);
+			OrderEntryState.SetOrderType(advancedOrderType.OrderTypeId);
 			if (_slTpPanel != null)
 				_slTpPanel.PriceType = advancedOrderType.OrderTypeId;
 			PopulateAdvancedControls();

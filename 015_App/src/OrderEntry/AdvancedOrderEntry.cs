@@ -84,7 +84,7 @@ namespace OrderEntry
                 validationContext.SetCanShowSO(IsCareModeEnabled);
                 validationContext.SetIsStandardSymbol(IsSelectedSymbolStandard);
                 validationContext.SetCanShowEOTO(IsAdvancedPriceVisible);
-                validationContext.SetOrderEntryPanelType(OrderEntryPanelType);
+                validationContext.SetPanelType(OrderEntryPanelType);
                 validationContext.SetLot(OrderEntryState.Quantity);
                 return validationContext;
             }

@@ -29,7 +29,7 @@ namespace OrderEntry
             set
             {
                 symbol = value;
-                Parameters.SetSymbol(value);
+                Parameters.SetInstrument(value);
             }
         }
 

@@ -136,7 +136,7 @@ namespace OrderEntry
 			data.SlTpHolder = _slTpPanel.GetSlTpHolder();
 			data.SetSlOvernightExecution(_slTpPanel.SlOvernightExecution);
 			data.SetTpOvernightExecution(_slTpPanel.TpOvernightExecution);
-			data.SetShowConfirmation(showConfirm);
+			data.SetRequiresConfirmation(showConfirm);
 			data.BlockHandler = SetBlocked;
 			data.SetQuickSlTpParams(requestState);
 			data.CancelRequest = CancelRequestObject;
@@ -609,7 +609,7 @@ namespace OrderEntry
 			}
 
 			modifyProductTypeControl?.Localize();
-			ToolTipManager.Current().SetToolTip(powerOfAttorney, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
+			ToolTipManager.Instance().SetToolTip(powerOfAttorney, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
 		}
 		
 		public override void Tick()

@@ -101,10 +101,10 @@ namespace OrderEntry
                 orderRequest.SetPammGroup(IsByGroup);
                 orderRequest.SetProductType(((Position)this.position).ProductType);
                 // A missing or invalid open price is sent as 0.
-                orderRequest.SetOpenPrice(Utils.ToValidDouble(((Position)this.position).GetOpenPrice(), 0d));
+                orderRequest.SetOpenPrice(Utils.__n36e2799ffcc205e2cf9af2ae(((Position)this.position).GetOpenPrice(), 0d));
                 orderRequest.SetClose(((Position)this.position).IsCloseByPosition());
                 // "-1" is sent when no power-of-attorney entry is selected.
-                orderRequest.SetPowerOfAttorneyID(powerOfAttorneyList.SelectedItem != null ? (string)((Utils.ComboItem)powerOfAttorneyList.SelectedItem).value : "-1");
+                orderRequest.SetPowerOfAttorney(powerOfAttorneyList.SelectedItem != null ? (string)((Utils.ComboItem)powerOfAttorneyList.SelectedItem).value : "-1");
                 orderRequest.SetOrderType(((Position)this.position).GetOrderType());
 
                 if (OrderTypeAdvancedParams.AllowExpertAdvisorFunctionality())

@@ -961,14 +961,14 @@ namespace OrderEntry
             }
 
             OrderEntryState.SetQuantity(quantity);
-            OrderEntryState.SetDisplayQuantity(quantity);
+            OrderEntryState.SetDisclosedQuantity(quantity);
             
-            OrderEntryState.SetExpireDate(chartQuantityBar.ExpireDate);
+            OrderEntryState.SetExpireTime(chartQuantityBar.ExpireDate);
             OrderEntryState.SetLeverage(chartQuantityBar.Leverage);
          }
          else
          {
-            OrderEntryState.SetExpireDate(expireTime);
+            OrderEntryState.SetExpireTime(expireTime);
          }
       }
       public override void Tick()
@@ -1375,7 +1375,7 @@ namespace OrderEntry
                   // With TIF hidden, the order gets the instrument's default TIF for its type.
                   if (!this.isTifVisible)
                   {
-                     baseOrderPosition.SetTif(Utils.GetDefaultTif(baseOrderPosition.GetOrderType().Value, SelectedSymbol));
+                     baseOrderPosition.SetTimeInForce(Utils.GetDefaultTif(baseOrderPosition.GetOrderType().Value, SelectedSymbol));
                   }
 
                   if (Utils.IsStopLimitEnabled())
@@ -1410,7 +1410,7 @@ namespace OrderEntry
                      OrderExtension extension = baseOrderPosition.GetExtension();
 
                      extension.StopLimitOffset = Utils.StopLimitOffsetPoints;
-                     baseOrderPosition.SetTif(Utils.GetDefaultTif(extension.MainOrderType, SelectedSymbol));
+                     baseOrderPosition.SetTimeInForce(Utils.GetDefaultTif(extension.MainOrderType, SelectedSymbol));
                      extension.StopTif = Utils.GetDefaultTif(extension.OrderType, SelectedSymbol);
                   }
 

@@ -489,7 +489,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 			num /= (decimal)SelectedSymbol.LotSize;
 		}
 		orderParameters.SetQuantity((double)num);
-		orderParameters.SetDuration(Duration);
+		orderParameters.SetTimeInForce(Duration);
 		orderParameters.SetProductType(OrderEntryState.ProductType);
 		return orderParameters;
 	}

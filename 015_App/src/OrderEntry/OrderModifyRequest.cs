@@ -117,13 +117,11 @@ namespace OrderEntry
         public void SetComment(string text) { comment = text; }
 
         public void SetPowerOfAttorney(string id) { PowerOfAttorney = id; }
-        public void SetPowerOfAttorneyID(string id) { PowerOfAttorney = id; }
         public void SetReceivedBy(int brokerId) { ReceivedBy = brokerId; }
 
         public void SetByGroup(bool value) { byGroup = value; }
         public void SetPammGroup(bool value) { pammGroup = value; }
         public void SetClose(bool value) { close = value; }
-        public void SetShowConfirmation(bool value) { showConfirmation = value; }
         public void SetRequiresConfirmation(bool value) { showConfirmation = value; }
         public void SetSlOvernightExecution(bool? value) { slOvernightExecution = value; }
         public void SetTpOvernightExecution(bool? value) { tpOvernightExecution = value; }

@@ -69,9 +69,7 @@ namespace OrderEntry
         public void SetAdvancedPriceVisible(bool value) { advancedPriceVisible = value; }
         public void SetPriceLocked(bool value) { priceLocked = value; }
         public void SetCareModeEnabled(bool value) { careModeEnabled = value; }
-        public void SetOrderEntryPanelType(OrderEntryPanelKind value) { panelKind = value; }
         public void SetPanelType(OrderEntryPanelKind value) { panelKind = value; }
-        public void SetPanelKind(OrderEntryPanelKind value) { panelKind = value; }
 
         /// <summary>
         /// The order type's parameters hold the received-by choice (panel.newOrderEntry.ReceivedBy),

@@ -57,7 +57,7 @@ namespace OrderEntry
             buyButton.Name = "MD_OE_AVDVANCED_BUY_BUTTON_NAME";
             buyButton.Click += BuyButtonClick;
             this.Controls.Add(buyButton);
-            InformationTooltip.GetInstance().SetToolTip(buyButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.buyButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(buyButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.buyButton"), false, false);
 
             cancelAllButton = new AdvancedButton() { IsTradingButton = true };
             cancelAllButton.Text = Charting.Localization2.Translate("Panels.MarketDepth.CancelAll");
@@ -65,7 +65,7 @@ namespace OrderEntry
             cancelAllButton.Style = AdvancedButtonStyle.CancelButton;
             cancelAllButton.Click += CancelAllButtonClick;
             this.Controls.Add(cancelAllButton);
-            InformationTooltip.GetInstance().SetToolTip(cancelAllButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.clxButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(cancelAllButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.clxButton"), false, false);
 
             sellButton = new AdvancedButton() { IsTradingButton = true };
             sellButton.Style = AdvancedButtonStyle.Sell;
@@ -74,7 +74,7 @@ namespace OrderEntry
             sellButton.Visible = true;
             sellButton.Click += SellButtonClick;
             this.Controls.Add(sellButton);
-            InformationTooltip.GetInstance().SetToolTip(sellButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.sellButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(sellButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.sellButton"), false, false);
 
             MinimumSize = new Size(100, 0);
             DoubleBuffered = true;
@@ -165,9 +165,9 @@ namespace OrderEntry
             }
 
             // localize tooltips
-            InformationTooltip.GetInstance().SetToolTip(buyButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.buyButton"), false, false);
-            InformationTooltip.GetInstance().SetToolTip(cancelAllButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.clxButton"), false, false);
-            InformationTooltip.GetInstance().SetToolTip(sellButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.sellButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(buyButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.buyButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(cancelAllButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.clxButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(sellButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.sellButton"), false, false);
         }
 
         protected override ValidationResult ProcessIsTrading()
@@ -482,7 +482,7 @@ namespace OrderEntry
             Instrument instrument = SelectedSymbol;
             if (instrument != null)
             {
-                decimal minimalQuantity = (decimal) Utils.ToValidDouble(
+                decimal minimalQuantity = (decimal) Utils.__n36e2799ffcc205e2cf9af2ae(
                     PriceFormatter.GetMinOrderLots(instrument, SelectedAccount,
                         OrderEntryState.ProductType), 0);
                 // A minimal quantity of zero or less, including one that could not be parsed,

@@ -716,7 +716,7 @@ namespace OrderEntry2 {
 
             if (tooltipText != toolTipMessage) {
                 tooltipText = toolTipMessage;
-                TooltipManager.Current2().SetTooltip(
+                TooltipManager.Instance().SetTooltip(
                     this, tooltipText,
                     TooltipDirection2.Below,
                     RectangleToScreen(toolTipBounds),

@@ -562,7 +562,7 @@ namespace OrderEntry2
 
 		public void ReleaseTooltip()
 		{
-			TooltipManager.Current2().HideTooltip(this);
+			TooltipManager.Instance().HideTooltip(this);
 			tooltipText = null;
 			tooltipBounds = Rectangle.Empty;
 		}
@@ -585,7 +585,7 @@ namespace OrderEntry2
 			// movement inside one panel does nothing.
 			if (newTip != tooltipText || r != tooltipBounds)
 			{
-				TooltipManager.Current2().SetTooltip(this, newTip, TooltipDirection2.None, r, false, false);
+				TooltipManager.Instance().SetTooltip(this, newTip, TooltipDirection2.None, r, false, false);
 				tooltipText = newTip;
 				tooltipBounds = r;
 			}

@@ -267,14 +267,14 @@ namespace OrderEntry2 {
       currentTooltip = tooltip;
 
       if (tooltip == null) {
-        TooltipManager.Current2().SetToolTip(this, string.Empty, true, false);
+        TooltipManager.Instance().SetToolTip(this, string.Empty, true, false);
 
         return;
       }
 
       var location = RectangleToScreen(tooltip.Bounds);
 
-      TooltipManager.Current2().SetTooltip(this, tooltip.Text, tooltip.Direction, location, false, false);
+      TooltipManager.Instance().SetTooltip(this, tooltip.Text, tooltip.Direction, location, false, false);
     }
 
     private void ReleaseInstrument() {

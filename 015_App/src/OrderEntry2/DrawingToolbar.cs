@@ -264,7 +264,7 @@ namespace OrderEntry2
                 return;
             }
 
-            TooltipManager.Current2().SetToolTip(this, toolTip, false, false);
+            TooltipManager.Instance().SetToolTip(this, toolTip, false, false);
             currentToolTip = toolTip;
         }
 

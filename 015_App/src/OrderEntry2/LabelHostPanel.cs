@@ -398,11 +398,11 @@ namespace OrderEntry2
         {
             if (panelBorder != null)
             {
-                ToolTipManager.Current().SetToolTip(panelBorder, toolTip, false, false);
+                ToolTipManager.Instance().SetToolTip(panelBorder, toolTip, false, false);
             }
             if (_pictureBox != null)
             {
-                ToolTipManager.Current().SetToolTip(_pictureBox, toolTip, false, false);
+                ToolTipManager.Instance().SetToolTip(_pictureBox, toolTip, false, false);
             }
         }
 

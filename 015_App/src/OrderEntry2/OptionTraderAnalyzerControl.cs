@@ -665,7 +665,7 @@ namespace OrderEntry2
             if (calculatorButton != null)
             {
                 calculatorButton.Text = Localization2.Translate("OptionAnalyzer.OptionCalculatorButton");
-                TooltipManager.Current2().SetToolTip(calculatorButton, Localization2.Translate("OptionAnalyzer.OptionCalculatorButton.Tooltip"), false, false);
+                TooltipManager.Instance().SetToolTip(calculatorButton, Localization2.Translate("OptionAnalyzer.OptionCalculatorButton.Tooltip"), false, false);
             }
         }
 

@@ -295,10 +295,10 @@ namespace OrderEntry2
 		}
 		private void LoadHistory()
 		{
-            DateTime dateTime = com.TalnoNor.Trading.util.Utils.GetToday();
+            DateTime dateTime = com.TalnoNor.Trading.util.Utils.Today();
 			dateTime = dateTime.AddYears(-this.historyYears);
             long fromTicks = dateTime.Ticks;
-            dateTime = com.TalnoNor.Trading.util.Utils.GetToday();
+            dateTime = com.TalnoNor.Trading.util.Utils.Today();
 			long ticks = dateTime.Ticks;
             // The last argument requests daily bars (1440 minutes). The range runs from
             // historyYears before today up to today.

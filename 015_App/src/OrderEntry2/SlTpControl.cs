@@ -1199,7 +1199,7 @@ namespace OrderEntry2
                     AdvancedNumeric.SetNumericValue(slLimitNumeric.Numeric, bracketSL);
                 }
 
-                TooltipManager.Current2().SetToolTip(slNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
+                TooltipManager.Instance().SetToolTip(slNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
             }
             else
             {
@@ -1217,7 +1217,7 @@ namespace OrderEntry2
                     AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), PriceCalculator.ExpandValue((double)slInTicks, inst, PriceCalculator.GetTicksMode(CurrentOrder)));
                 }
 
-                TooltipManager.Current2().SetToolTip(slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
+                TooltipManager.Instance().SetToolTip(slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
             }
 
             RaiseLayoutChanged();
@@ -1639,41 +1639,41 @@ namespace OrderEntry2
             }
 
             if (slNumeric.IsButtonVisible && IsSlTrailingStop)
-                TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
+                TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
             else
             {       
                 if (this.SlMode.HasValue)
                 {
-                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip.offset"), false, false);
-                    TooltipManager.Current2().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip.offset"), false, false);
+                    TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip.offset"), false, false);
+                    TooltipManager.Instance().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip.offset"), false, false);
                 }
                 else
                 {
-                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
-                    TooltipManager.Current2().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip"), false, false);
+                    TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
+                    TooltipManager.Instance().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip"), false, false);
                 }
             }
 
             if (this.TpMode.HasValue)
             {
-                TooltipManager.Current2().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip.offset"), false, false);
+                TooltipManager.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip.offset"), false, false);
             }
             else
             {
-                TooltipManager.Current2().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip"), false, false);
+                TooltipManager.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip"), false, false);
             }
 
-            TooltipManager.Current2().SetToolTip(this.slEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.stopLossCheckBox.descr"), false, false);
-            TooltipManager.Current2().SetToolTip(this.slNumeric.GetButton(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop"), false, false);
-            TooltipManager.Current2().SetToolTip(this.tpEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitCheckBox.descr"), false, false);
+            TooltipManager.Instance().SetToolTip(this.slEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.stopLossCheckBox.descr"), false, false);
+            TooltipManager.Instance().SetToolTip(this.slNumeric.GetButton(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop"), false, false);
+            TooltipManager.Instance().SetToolTip(this.tpEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitCheckBox.descr"), false, false);
 
             // In the new-style order entry the tooltips set above are replaced, except for the SL
             // tooltip while trailing.
             if (this.Parent != null && this.Parent is NewStyleOrderEntryPanel)
             {
-                TooltipManager.Current2().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.matrixOe.ToolTip"), false, false);
+                TooltipManager.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.matrixOe.ToolTip"), false, false);
                 if (!IsSlTrailingStop)
-                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.matrixOe.ToolTip"), false, false);
+                    TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.matrixOe.ToolTip"), false, false);
             }
 
             this.slTriggerLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.SLTrigger");

@@ -34,8 +34,8 @@ namespace OrderFormatting {
             } else {
                 return "Illegal param table";
             }
-            if (param.GetVolume().HasValue) {
-                a = string.Concat(a, param.GetVolume().Value.ToString(), "; ");
+            if (param.GetQuantity().HasValue) {
+                a = string.Concat(a, param.GetQuantity().Value.ToString(), "; ");
             } else {
                 return "Illegal param table";
             }

@@ -128,7 +128,7 @@ namespace PortfolioViews
             if (Model != null)
             {
                 nameLabel.Text = PortfolioMetricsText.GetName(Model.PortfolioMetrics);
-                TooltipManager.Current2().SetTooltip(this, PortfolioMetricsText.GetDescription(Model.PortfolioMetrics), TooltipDirection2.Top, Rectangle.Empty, false, false);
+                TooltipManager.Instance().SetTooltip(this, PortfolioMetricsText.GetDescription(Model.PortfolioMetrics), TooltipDirection2.Top, Rectangle.Empty, false, false);
             }
         }
         private void OnRemoveButtonClick(object sender, EventArgs e)
@@ -142,7 +142,7 @@ namespace PortfolioViews
         private void OnControlDisposed(object sender, EventArgs e)
         {
             base.Disposed -= OnControlDisposed;
-            TooltipManager.Current2().RemoveTooltip(this);
+            TooltipManager.Instance().RemoveTooltip(this);
         }
         protected override void Dispose(bool disposing)
         {

@@ -107,7 +107,7 @@ namespace PositionInfo
 				this.Cursor = FooterPanel._handCursor;
 				// The tooltip key is built from the enum name: a value Foo looks up
 				// "PositionInfo.FooToolTip".
-				TooltipsManager.Current2().SetToolTip(this, Charting.Localization2.Translate("PositionInfo." + positionInfoTypeEnum.ToString() + "ToolTip"), true, false);
+				TooltipsManager.Instance().SetToolTip(this, Charting.Localization2.Translate("PositionInfo." + positionInfoTypeEnum.ToString() + "ToolTip"), true, false);
 			}
 			else
 			{
@@ -223,8 +223,8 @@ namespace PositionInfo
 		private void ClearHover()
 		{
 			this.Cursor = null;
-			TooltipsManager.Current2().RemoveTooltip(this);
-			TooltipsManager.Current2().ClearPending();
+			TooltipsManager.Instance().RemoveTooltip(this);
+			TooltipsManager.Instance().ClearPending();
 		}
 
 		protected override void Dispose(bool disposing)

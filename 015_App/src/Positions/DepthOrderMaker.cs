@@ -31,7 +31,7 @@ namespace Positions
 		{
 			var order = new Orders.ClosePositionOrder(Core2.AppContext.Instance.AccountData);
 			order.SetInstrument(instrument);
-			order.SetAccountLogin(account?.AccountLogin);
+			order.SetAccount(account?.AccountLogin);
 			order.SetSide(side);
 			order.SetQuantity(amount);
 			order.SetInitialQuantity(amount);

@@ -443,7 +443,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             CreatePlaceOrderParameters(instrument, ClientCode, amount,
                 orderParameters.GetPrice().Value,
                 orderParameters.GetStopPrice().Value,
-                orderParameters.GetValidity().Value,
+                orderParameters.GetTif().Value,
                 orderType, account, instrument.RouteId, orderParameters.GetExpiration().Value,
                 string.Empty, string.Empty, orderParameters.GetComment(), -1, null, instrument.ExpDate, false, false,
                 PlacedFrom.MARKETDEPTH, orderExtraParameters, -1.0,

@@ -39,7 +39,7 @@ namespace Positions
             Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved += BaseDataCache_RemoveOrderEvent;
             Core2.AppContext.Instance.AccountData.DCache.AddTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.Instance.AccountData.DCache.AddStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
-            Instruments2.ActionGate.SubscribeSessionChanged(ReloadIfVisible);
+            Instruments2.ActionGate.AddRefreshHandler(ReloadIfVisible);
             Instruments2.ActionGate.SubscribeSessionTypeChanged(ReloadIfVisible);
 
             base.OnConnectToCore();
@@ -55,7 +55,7 @@ namespace Positions
             Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved -= BaseDataCache_RemoveOrderEvent;
             Core2.AppContext.Instance.AccountData.DCache.RemoveTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.Instance.AccountData.DCache.RemoveStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
-            Instruments2.ActionGate.UnsubscribeSessionChanged(ReloadIfVisible);
+            Instruments2.ActionGate.RemoveRefreshHandler(ReloadIfVisible);
             Instruments2.ActionGate.UnsubscribeSessionTypeChanged(ReloadIfVisible);
 
             base.OnDisconnectFromCore();
@@ -208,7 +208,7 @@ namespace Positions
         {
             if (PositionStore == null)
                 return;
-            Instruments2.ActionGate actionGate = FeatureToggles.FeatureFlags.GetActionGate();
+            Instruments2.ActionGate actionGate = FeatureToggles.FeatureFlags.GetAccountSelection();
 
             // Orders whose account the action gate blocks are never added, but an existing row
             // for such an order is neither updated nor removed here.

@@ -662,7 +662,7 @@ namespace Positions
                 // Sets the side to the opposite of the position so the order closes it: 10000
                 // becomes 10001, and anything else becomes 10000.
                 parameters.SetSide(((BasePosition)position).GetSide() == 10000 ? 10001 : 10000);
-                parameters.SetAmount(((BasePosition)position).GetPosAmount());
+                parameters.SetQuantity(((BasePosition)position).GetPosAmount());
                 orderEntry.ApplyParams(parameters);
             }
         }

@@ -402,7 +402,7 @@ namespace Positions
 			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
-				ActionGate actionGate = this.Session.FeatureFlags.GetActionGate();
+				ActionGate actionGate = this.Session.FeatureFlags.GetAccountSelection();
 				// Positions whose account the action gate blocks, or that are not visible under the
 				// current filter, are never added, neither buffered nor shown.
 				bool flag2 = actionGate != null && actionGate.IsHiddenByMode(((BaseOrderPosition)position).GetAccount(), false);

@@ -2007,10 +2007,10 @@ namespace Positions
 
                 property = new PropertyItem("property.TimeSales.RoundedLotsPrecision", new RoundingSetting(showAsLots, RoundedLotsPrecision), 186, "property.appearance");
                 property.PropertyOrder = 0;
-                property.__nfc7f216bed26945c690f11bb(1d);
-                property.__n6a3a39b0f7063eb8b5a13caa(0d);
-                property.__n31f7d6dbb5b94618597bff55(10d);
-                property.__n3c531ca13e70c004d184a6a4(0);
+                property.SetIncrement(1d);
+                property.SetMinimum(0d);
+                property.SetMaximum(10d);
+                property.SetDecimalPlaces(0);
                 properties.Add(property);
 
                 property = new PropertyItem("HideScrollBar", PositionStore.qiw, 4, "property.hidden");

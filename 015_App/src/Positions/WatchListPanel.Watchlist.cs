@@ -484,7 +484,7 @@ namespace Positions
                 // The order type and that type's default duration are applied only when the opened
                 // panel is an advanced order entry panel.
                 applyOrderTypeParams.SetOrderType((int)orderType);
-                applyOrderTypeParams.SetOrderDuration(Utils.GetDefaultTif((int)orderType, row.Instrument));
+                applyOrderTypeParams.SetTimeInForce(Utils.GetDefaultTif((int)orderType, row.Instrument));
                 oePanel.ApplyParams(applyOrderTypeParams);
             }
         }

@@ -126,9 +126,9 @@ namespace ProjectWizard
 
             // The hints are attached to the info icons rather than the radio buttons, so the
             // description appears when hovering the icon.
-            AppHints.Current2().SetTooltip(this.indicatorPictureBox, this.ProjectTypeHint(ProjectType.Indicator), TooltipDirection2.Default, Rectangle.Empty, false, false);
-            AppHints.Current2().SetTooltip(tradingSystemPictureBox, this.ProjectTypeHint(ProjectType.Strategy), TooltipDirection2.Default, Rectangle.Empty, false, false);
-            AppHints.Current2().SetTooltip(this.customColumnPictureBox, this.ProjectTypeHint(ProjectType.CustomColumn), TooltipDirection2.Default, Rectangle.Empty, false, false);
+            AppHints.Instance().SetTooltip(this.indicatorPictureBox, this.ProjectTypeHint(ProjectType.Indicator), TooltipDirection2.Default, Rectangle.Empty, false, false);
+            AppHints.Instance().SetTooltip(tradingSystemPictureBox, this.ProjectTypeHint(ProjectType.Strategy), TooltipDirection2.Default, Rectangle.Empty, false, false);
+            AppHints.Instance().SetTooltip(this.customColumnPictureBox, this.ProjectTypeHint(ProjectType.CustomColumn), TooltipDirection2.Default, Rectangle.Empty, false, false);
         }
 
     #region DialogData
@@ -385,7 +385,7 @@ namespace ProjectWizard
                     }
                     catch (Exception ex)
                     {
-                        com.TalnoNor.Trading.util.Utils.PrintErrors(ex);
+                        com.TalnoNor.Trading.util.Utils.LogException(ex);
                     }
                 }
 
@@ -396,7 +396,7 @@ namespace ProjectWizard
             }
             catch (Exception ex)
             {
-                com.TalnoNor.Trading.util.Utils.PrintErrors(ex);
+                com.TalnoNor.Trading.util.Utils.LogException(ex);
             }
         }
 

@@ -284,12 +284,12 @@ namespace Scalper
 
 				if (typeEnum == PositionInfoControl.PositionInfoTypeEnum.None)
 				{
-					ToolTipManager.GetInstance().HideTooltip(this);
-					ToolTipManager.GetInstance().ClearPending(); // drops a tooltip still waiting to appear
+					ToolTipManager.Instance().HideTooltip(this);
+					ToolTipManager.Instance().ClearPending(); // drops a tooltip still waiting to appear
 				}
 				else
 				{
-					ToolTipManager.GetInstance().SetToolTip(this, Localization2.Translate("PositionInfo." + typeEnum.ToString() + "ToolTip"), true, false);
+					ToolTipManager.Instance().SetToolTip(this, Localization2.Translate("PositionInfo." + typeEnum.ToString() + "ToolTip"), true, false);
 				}
 			}
 

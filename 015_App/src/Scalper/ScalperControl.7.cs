@@ -192,12 +192,12 @@ namespace Scalper
                                     // Strategy mode passes the panel's stop-loss and take-profit
                                     // settings. Workspace mode below places the two-price order
                                     // without them.
-                                    PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, slTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimit(), Utils.StopLimitOffset, Utils.tif_Stop, true); 
+                                    PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, slTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.IsStopLimitEnabled(), Utils.StopLimitOffset, Utils.tif_Stop, true); 
                                     return;
                                 }
                                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                                 orderBuilder.SetLeverage(Utils.GetLeverage(account, instrument));
-                                PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, false, false, 0.0, OrderSide.Default, null, false, 0.0, OrderSide.Default, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimit(), Utils.StopLimitOffset, Utils.tif_Stop, true);
+                                PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, false, false, 0.0, OrderSide.Default, null, false, 0.0, OrderSide.Default, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.IsStopLimitEnabled(), Utils.StopLimitOffset, Utils.tif_Stop, true);
                                 return;
                             }
                             else if (ShowPositionLine)
@@ -231,7 +231,7 @@ namespace Scalper
                                 if (showBidLine)
                                 {
                                     orderType = 10073;
-                                    if (Utils.UseStopLimit())
+                                    if (Utils.IsStopLimitEnabled())
                                     {
                                         orderType = 10033;
                                         // For a stop-limit, the clicked price is the trigger and
@@ -379,7 +379,7 @@ namespace Scalper
                     }
                     bool result2 = false;
                     orderEntryBase.SetInstrument(instrument);
-                    orderEntryBase.SetAccountLogin(account.AccountLogin);
+                    orderEntryBase.SetAccount(account.AccountLogin);
                     orderEntryBase.SetComment(null);
                     orderEntryBase.SetTif(tif);
                     orderEntryBase.SetProductType(productType);
@@ -451,7 +451,7 @@ namespace Scalper
                             // The stop-loss limit offset is used only for a non-trailing stop when
                             // stop-limit is enabled. Without a given value it falls back to the
                             // global StopLimitOffset.
-                            if (!Sl_Trailing && Utils.UseStopLimit())
+                            if (!Sl_Trailing && Utils.IsStopLimitEnabled())
                             {
                                 value.SlLimitValue = (SLL_Value ?? Utils.StopLimitOffset);
                             }

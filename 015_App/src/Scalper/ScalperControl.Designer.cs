@@ -39,7 +39,7 @@ namespace Scalper
 
                 var weakGridStep = new PropertyItem("property.weakGridStep", RowHeight, 0, list)
                 { PropertyOrder = 1, Enabled = weakGridVisible, CompareValue = weakGridVisible };
-                weakGridStep.SetMinValue(1);
+                weakGridStep.SetMinimum(1);
                 arrayList1.Add(weakGridStep);
 
                 arrayList1.Add(new PropertyItem("property.strongGrid",
@@ -51,7 +51,7 @@ namespace Scalper
 
                 var strongGridStep = new PropertyItem("property.strongGridStep", ColumnWidth, 0, list)
                 { PropertyOrder = 3, Enabled = strongGridVisible, CompareValue = strongGridVisible };
-                strongGridStep.SetMinValue(1);
+                strongGridStep.SetMinimum(1);
                 arrayList1.Add(strongGridStep);
 
                 arrayList1.Add(new PropertyItem("property.Autocenter", AutoCenter, 4, list)
@@ -170,9 +170,9 @@ namespace Scalper
                     var limitPositionPr = new PropertyItem("property.LimitPosition", ((decimal)limitPosition).ToString(),
                         3, list)
                     { PropertyOrder = 2, Validator = MarketDepthPanel.ValidateDecimalProperty };
-                    limitPositionPr.SetMinValue(1);
-                    limitPositionPr.SetStep(1);
-                    limitPositionPr.SetPlaces(0);
+                    limitPositionPr.SetMinimum(1);
+                    limitPositionPr.SetIncrement(1);
+                    limitPositionPr.SetDecimalPlaces(0);
                     arrayList1.Add(limitPositionPr);
                     arrayList1.Add(new PropertyItem("property.CancewelroTofterClosePos", cancewelroTofterClosePos, 4, list)
                     { PropertyOrder = 3 });
@@ -232,9 +232,9 @@ namespace Scalper
                         PropertyOrder = 9
                     };
                     parSLPercent.SetDisplayName(Charting.Localization2.Translate("property.SL_VALUE"));
-                    parSLPercent.SetPlaces(2);
-                    parSLPercent.SetStep(0.01);
-                    parSLPercent.SetMinValue(0.01);
+                    parSLPercent.SetDecimalPlaces(2);
+                    parSLPercent.SetIncrement(0.01);
+                    parSLPercent.SetMinimum(0.01);
                     arrayList1.Add(parSLPercent);
                     var parTPPercent = new PropertyItem("property.TP_VALUE_PERCENT", takeProfitPercent, 1, contrTPName)
                     {
@@ -243,9 +243,9 @@ namespace Scalper
                         PropertyOrder = 10
                     };
                     parTPPercent.SetDisplayName(Charting.Localization2.Translate("property.TP_VALUE"));
-                    parTPPercent.SetPlaces(2);
-                    parTPPercent.SetStep(0.01);
-                    parTPPercent.SetMinValue(0.01);
+                    parTPPercent.SetDecimalPlaces(2);
+                    parTPPercent.SetIncrement(0.01);
+                    parTPPercent.SetMinimum(0.01);
                     arrayList1.Add(parTPPercent);
 
 
@@ -274,7 +274,7 @@ namespace Scalper
                             ParentGroup = valuegroup,
                             Validator = MarketDepthPanel.ValidateNumericProperty
                         };
-                        workingQty.SetMinValue(0.01);
+                        workingQty.SetMinimum(0.01);
                         workingQty.SetDisplayName(Charting.Localization2.Translate("property.WorkingQty"));
                         arrayList1.Add(workingQty);
                         var increaseQty = new PropertyItem("property.IncreaseQty" + i.ToString(), ((decimal)quantityModels[i].IncreaseQty).ToString(),
@@ -284,7 +284,7 @@ namespace Scalper
                             ParentGroup = valuegroup,
                             Validator = MarketDepthPanel.ValidateNumericProperty
                         };
-                        increaseQty.SetMinValue(0.01);
+                        increaseQty.SetMinimum(0.01);
                         increaseQty.SetDisplayName(Charting.Localization2.Translate("property.IncreaseQty"));
                         arrayList1.Add(increaseQty);
                         var decreaseQty = new PropertyItem("property.DecreaseQty" + i.ToString(), ((decimal)quantityModels[i].DecreaseQty).ToString(),
@@ -294,7 +294,7 @@ namespace Scalper
                             ParentGroup = valuegroup,
                             Validator = MarketDepthPanel.ValidateNumericProperty
                         };
-                        decreaseQty.SetMinValue(0.01);
+                        decreaseQty.SetMinimum(0.01);
                         decreaseQty.SetDisplayName(Charting.Localization2.Translate("property.DecreaseQty"));
                         arrayList1.Add(decreaseQty);
                     }
@@ -330,7 +330,7 @@ namespace Scalper
                         CompareValue = (int)TimeSalesMode.Quotes_Trades,
                         ParentGroup = valuegroup
                     };
-                    quoteShift.SetMinValue(1);
+                    quoteShift.SetMinimum(1);
                     arrayList1.Add(quoteShift);
 
                     valuegroup = "#1#property.Filters";
@@ -341,7 +341,7 @@ namespace Scalper
                         ParentGroup = valuegroup,
                         Validator = MarketDepthPanel.ValidateNumericProperty
                     };
-                    minShownSize.SetMinValue(0.00000001);
+                    minShownSize.SetMinimum(0.00000001);
                     arrayList1.Add(minShownSize);
                     var monitoredSize = new PropertyItem("property.MonitoredSize", Convert.ToDecimal(timeSalesRenderer.MonitoredSize).ToString(), 3, list)
                     {
@@ -349,7 +349,7 @@ namespace Scalper
                         ParentGroup = valuegroup,
                         Validator = MarketDepthPanel.ValidateNumericProperty
                     };
-                    monitoredSize.SetMinValue(0.00000001);
+                    monitoredSize.SetMinimum(0.00000001);
                     arrayList1.Add(monitoredSize);
                     valuegroup = "#2#property.Appearence";
                     ColorPair p23 = new ColorPair(timeSalesRenderer.SellBackColor, timeSalesRenderer.SellTextColor);
@@ -404,9 +404,9 @@ namespace Scalper
                 list = "property.Market depth"; valuegroup = "#0#property.LvL 2 view";
 
                 var MDFont = new PropertyItem("panel.scalper.marketDepthChartRender.Font", scalperRenderer.TextFont.Size, 0, list);
-                MDFont.SetMinValue(6);
-                MDFont.SetMaxValue(32);
-                MDFont.SetStep(1);
+                MDFont.SetMinimum(6);
+                MDFont.SetMaximum(32);
+                MDFont.SetIncrement(1);
                 MDFont.ParentGroup = valuegroup;
                 MDFont.PropertyOrder = 0;
                 arrayList1.Add(MDFont);
@@ -416,7 +416,7 @@ namespace Scalper
                     PropertyOrder = 2,
                     ParentGroup = valuegroup
                 };
-                tickHeight.SetMinValue(1);
+                tickHeight.SetMinimum(1);
                 arrayList1.Add(tickHeight);
 
                 var VolumeColoringModePr = new PropertyItem("property.VolumeColoringMode", (int)scalperRenderer.VolumeColoring, 185, list)
@@ -442,7 +442,7 @@ namespace Scalper
                     Enabled = scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeCustomVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume,
                     ParentGroup = valuegroup
                 };
-                customMaxVolumeSize.SetMinValue(1);
+                customMaxVolumeSize.SetMinimum(1);
                 arrayList1.Add(customMaxVolumeSize);
 
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowSizeInLots", (int)scalperRenderer.SizeUnit, 185, list)
@@ -464,10 +464,10 @@ namespace Scalper
                     PropertyOrder = 6,
                     ParentGroup = valuegroup
                 };
-                roundSize.SetMinValue(0);
-                roundSize.SetMaxValue(10);
-                roundSize.SetPlaces(0);
-                roundSize.SetStep(1);
+                roundSize.SetMinimum(0);
+                roundSize.SetMaximum(10);
+                roundSize.SetDecimalPlaces(0);
+                roundSize.SetIncrement(1);
                 arrayList1.Add(roundSize);
 
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowVerticalGrid", scalperRenderer.ShowGridLines, 4, list)
@@ -483,10 +483,10 @@ namespace Scalper
                         PropertyOrder = 8,
                         ParentGroup = valuegroup
                     };
-                    highLightOrders.SetMinValue(0);
-                    highLightOrders.SetMaxValue(10000);
-                    highLightOrders.SetPlaces(0);
-                    highLightOrders.SetStep(1);
+                    highLightOrders.SetMinimum(0);
+                    highLightOrders.SetMaximum(10000);
+                    highLightOrders.SetDecimalPlaces(0);
+                    highLightOrders.SetIncrement(1);
                     arrayList1.Add(highLightOrders);
                 }// end if
 
@@ -524,8 +524,8 @@ namespace Scalper
                         Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     };
-                    widthPercent.SetMinValue(0);
-                    widthPercent.SetMaxValue(100);
+                    widthPercent.SetMinimum(0);
+                    widthPercent.SetMaximum(100);
                     arrayList1.Add(widthPercent);
 
                     arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.Asks", Cumulative.AskBackgroundColor.ToArgb(), 2, list)
@@ -678,7 +678,7 @@ namespace Scalper
                     {
                         if (p48.Group != "property.hidden")
                         {
-                            p48.SetCategoryName(list);
+                            p48.SetCategory(list);
                         }
                            
                         p48.ParentGroup = valuegroup;
@@ -738,9 +738,9 @@ namespace Scalper
                             Enabled = impulseIndicators[i].Enabled,
                             CompareValue = true
                         };
-                        barMaxVolume.SetMinValue(1);
-                        barMaxVolume.SetStep(1);
-                        barMaxVolume.SetPlaces(0);
+                        barMaxVolume.SetMinimum(1);
+                        barMaxVolume.SetIncrement(1);
+                        barMaxVolume.SetDecimalPlaces(0);
                         arrayList1.Add(barMaxVolume);
                     }
 
@@ -760,15 +760,15 @@ namespace Scalper
                         PropertyOrder = 41,
                         ParentGroup = valuegroup
                     };
-                    timeInterval.SetMinValue(1);
+                    timeInterval.SetMinimum(1);
                     arrayList1.Add(timeInterval);
                     var barHeight = new PropertyItem("property.BarHeight, %", impulseIndicators[0].BarHeight, 0, list)
                     {
                         PropertyOrder = 42,
                         ParentGroup = valuegroup
                     };
-                    barHeight.SetMinValue(1);
-                    barHeight.SetMaxValue(100);
+                    barHeight.SetMinimum(1);
+                    barHeight.SetMaximum(100);
                     arrayList1.Add(barHeight);
 
                     valuegroup = "#2#property.Colors";
@@ -861,8 +861,8 @@ namespace Scalper
                             PropertyOrder = 44,
                             ParentGroup = valuegroup
                         };
-                        overlayShift.SetMinValue(1);
-                        overlayShift.SetMaxValue(10);
+                        overlayShift.SetMinimum(1);
+                        overlayShift.SetMaximum(10);
                         overlayShift.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlayShift"));
                         arrayList1.Add(overlayShift);
                         var priceMarkerVisible = new PropertyItem("property.PriceMarkerVisible", overlayIndicators[0].PriceMarkerVisible, 4, list)
@@ -877,8 +877,8 @@ namespace Scalper
                             PropertyOrder = 46,
                             ParentGroup = valuegroup
                         };
-                        rightMarginPercent.SetMinValue(0);
-                        rightMarginPercent.SetMaxValue(50);
+                        rightMarginPercent.SetMinimum(0);
+                        rightMarginPercent.SetMaximum(50);
                         rightMarginPercent.SetDisplayName(Charting.Localization2.Translate("property.RightMarginPercent"));
                         arrayList1.Add(rightMarginPercent);
                     }

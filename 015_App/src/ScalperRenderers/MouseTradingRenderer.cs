@@ -599,7 +599,7 @@ namespace ScalperRenderers
 
                 String message;
                 if( IsAdvancedMode )
-                    message = Utils.UseStopLimit() ? tagStop_Limit : tagStop;
+                    message = Utils.IsStopLimitEnabled() ? tagStop_Limit : tagStop;
                 else
                     message = channelTag;
 

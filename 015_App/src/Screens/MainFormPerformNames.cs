@@ -40,7 +40,7 @@ namespace Screens
                 {
                     return;
                 }
-                com.TalnoNor.Trading.cache.Account account = session.GetAccountCache().FindByLogin(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin);
+                com.TalnoNor.Trading.cache.Account account = session.GetAccountCache().GetAccountByLogin(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin);
                 if (account != null)
                 {
                     settings.SetAccount(account);

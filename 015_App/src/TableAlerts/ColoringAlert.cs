@@ -266,7 +266,7 @@ public partial class ColoringAlert : AlertAction2
 				ParentGroup = "#1#" + Charting.Localization2.Translate("Property.ColumnIndex"),
 				PropertyOrder = 1
 			};
-			obj.__n65c267927cd92d4decd92b62(" ");
+			obj.SetDisplayName(" ");
 			properties.Add(obj);
 			return properties;
 		}

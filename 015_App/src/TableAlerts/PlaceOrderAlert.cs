@@ -24,7 +24,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		// both registrations.
 		OrderPlacer = new OrderBuilder(AppContext.Instance.AccountData);
 		OrderPlacer.SetGroupCheck(OrderSupport.OrderDialogs.ConfirmGroupOrder);
-		OrderPlacer.SetAllocationCheck(OrderSupport.OrderDialogs.ShowOrderDialog);
+		OrderPlacer.SetOrderFilter(OrderSupport.OrderDialogs.ShowOrderDialog);
 		OrderPlacer.jggB(false);
 		// The session's one EventHandler-shaped account callback (the account list changed).
 		AppContext.Instance.AccountData.AddAccountTypeChangedHandler(OnAccountDataChanged);
@@ -155,14 +155,14 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 				return;
 			}
 			OrderParams = new OrderParameters();
-			OrderParams.SetAccount(AppContext.Instance.AccountData.GetAccountCache().lQwB(value.Attributes["Account"].Value));
+			OrderParams.SetAccount(AppContext.Instance.AccountData.GetAccountCache().GetAccountByLogin(value.Attributes["Account"].Value));
 			OrderParams.SetInstrument(InstrumentFormatter.__n238dd3e5997a3a145657895e(value.Attributes["Symbol"].Value));
 			// Operation, Duration, OrderType, Amount and Price are parsed without fallback, so a
 			// missing or malformed value throws out of the setter.
 			OrderParams.SetOperation(int.Parse(value.Attributes["Operation"].Value));
-			OrderParams.SetDuration(int.Parse(value.Attributes["Duration"].Value));
+			OrderParams.SetTimeInForce(int.Parse(value.Attributes["Duration"].Value));
 			OrderParams.SetOrderType(int.Parse(value.Attributes["OrderType"].Value));
-			OrderParams.SetAmount(double.Parse(value.Attributes["Amount"].Value));
+			OrderParams.SetQuantity(double.Parse(value.Attributes["Amount"].Value));
 			OrderParams.SetPrice(double.Parse(value.Attributes["Price"].Value));
 			OrderParams.SetBoundOrder(value.Attributes["BoundOrder"].Value);
 			if (value.HasAttribute("StopPrice"))
@@ -188,7 +188,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		{
 			ArrayList properties = base.Properties;
 			PropertyItem obj = new PropertyItem("orderProps", OrderParams, 172, "property.appearance");
-			obj.__n65c267927cd92d4decd92b62(Charting.Localization2.Translate("screen.tableAlerts.action.properties"));
+			obj.SetDisplayName(Charting.Localization2.Translate("screen.tableAlerts.action.properties"));
 			properties.Add(obj);
 			return properties;
 		}

@@ -348,58 +348,58 @@ namespace TimeSelection
 				{
 					hoverState = HoverState.StartMarker;
 					Cursor = hoverCursor;
-					TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+					TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 				}
 				else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.Start))
 				{
-					TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+					TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 					hoverState = HoverState.StartBillet;
 				}
 				else if (endMarkerRect.Contains(e.Location) && dragState != DragState.EndMarker && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
 					hoverState = HoverState.EndMarker;
 					Cursor = hoverCursor;
-					TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+					TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 				}
 				else if (endBilletRect.Contains(e.Location) && dragState != DragState.EndBillet && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
-					TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+					TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 					hoverState = HoverState.EndBillet;
 				}
 				else
 				{
 					hoverState = HoverState.None;
-					TooltipManager.Current2().SetToolTip(this, null, false, false);
-					TooltipManager.Current2().ClearPending();
+					TooltipManager.Instance().SetToolTip(this, null, false, false);
+					TooltipManager.Instance().ClearPending();
 				}
 			}
 			else if (endMarkerRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && !singleMarker)
 			{
 				hoverState = HoverState.EndMarker;
 				Cursor = hoverCursor;
-				TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+				TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 			}
 			else if (endBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && !singleMarker)
 			{
-				TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+				TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 				hoverState = HoverState.EndBillet;
 			}
 			else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartBillet)
 			{
-				TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+				TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 				hoverState = HoverState.StartBillet;
 			}
 			else if (startMarkerRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartMarker)
 			{
 				hoverState = HoverState.StartMarker;
 				Cursor = hoverCursor;
-				TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+				TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 			}
 			else
 			{
 				hoverState = HoverState.None;
-				TooltipManager.Current2().SetToolTip(this, null, false, false);
-				TooltipManager.Current2().ClearPending();
+				TooltipManager.Instance().SetToolTip(this, null, false, false);
+				TooltipManager.Instance().ClearPending();
 			}
 		}
 

@@ -466,7 +466,7 @@ namespace TradingIdeas
             }
             catch (Exception ex)
             {
-                Utils.DebugExceptionMessageBox(ex);
+                Utils.LogException(ex);
             }
 
             base.Dispose(disposing);

@@ -76,12 +76,6 @@ namespace AppHost
         #region Fonts
 
         public FontSet GetFonts() { return fonts; }
-        public FontSet Fonts() { return fonts; }
-        public FontSet GetFontSet() { return fonts; }
-        public FontSet GetFontSettings() { return fonts; }
-        public FontSet GetFontResource() { return fonts; }
-        public FontSet GetFontsAndThemes() { return fonts; }
-        public FontSet GetFontProvider() { return fonts; }
         public FontSet GetAppearance() { return fonts; }
         public FontSet ActiveLayout() { return fonts; }
         public FontSet FontList { get { return fonts; } }

@@ -78,11 +78,9 @@ namespace ChartStyles
         }
 
         public int GetBarIndex() { return position; }
-        public int GetBarPosition() { return position; }
         public double GetPrice() { return value; }
         public double GetTime() { return time; }
         public bool IsTop() { return isTop; }
-        public bool isMax() { return isTop; }
         public void SetIsTop(bool top) { isTop = top; }
 
         /// <summary>Price moved far enough away from the point (the zone's price-action test).</summary>

@@ -115,17 +115,11 @@ namespace ChartStyles
         /// <summary>Read: the setting's name; set: the separator (sub-group title) it is shown under.</summary>
         public string GroupName { get { return Name; } set { ParentGroup = value; } }
         public void SetName(string name) { Name = name; }
-        public void SetGroup(string group) { Group = group; }
         public void SetCategory(string group) { Group = group; }
-        public void SetCategoryName(string group) { Group = group; }
 
         public void SetDisplayName(string text) { Caption = text; }
-        public void SetCaption(string text) { Caption = text; }
-        public void SetLabel(string text) { Caption = text; }
-        public void __n65c267927cd92d4decd92b62(string text) { Caption = text; }
 
         public void SetDescription(string text) { Description = text; }
-        public void setDescription(string text) { Description = text; }
         public void Fill(string text) { Description = text; }
 
         /// <summary>The list editor lets several items be picked (the value then holds their comma-separated ids).</summary>
@@ -311,30 +305,11 @@ namespace ChartStyles
         public bool IsTracked { get; set; }
 
         public void SetMinimum(double value) { MinValue = value; }
-        public void SetMin(double value) { MinValue = value; }
-        public void SetMinValue(double value) { MinValue = value; }
-        public void setMinimum(double value) { MinValue = value; }
-        public void setMinValue(double value) { MinValue = value; }
-        public void __n6a3a39b0f7063eb8b5a13caa(double value) { MinValue = value; }
         public void SetMaximum(double value) { MaxValue = value; }
-        public void limitMin(double value) { MinValue = value; }
-        public void limitMax(double value) { MaxValue = value; }
-        public void SetMax(double value) { MaxValue = value; }
-        public void SetMaxValue(double value) { MaxValue = value; }
-        public void setMaximum(double value) { MaxValue = value; }
-        public void setMaxValue(double value) { MaxValue = value; }
-        public void SetDoubleMaxValue(double value) { MaxValue = value; }
-        public void __n31f7d6dbb5b94618597bff55(double value) { MaxValue = value; }
         public void SetDoubleLimits(double min, double max) { MinValue = min; MaxValue = max; }
         public void SetDoubleLimits(double min) { MinValue = min; }
         public void SetIncrement(double value) { Increment = value; }
-        public void SetStep(double value) { Increment = value; }
-        public void SetDoubleStep(double value) { Increment = value; }
-        public void __nfc7f216bed26945c690f11bb(double value) { Increment = value; }
-        public void SetDecimals(int value) { DecimalPlaces = value; }
         public void SetDecimalPlaces(int value) { DecimalPlaces = value; }
-        public void SetPrecision(int value) { DecimalPlaces = value; }
-        public void __n3c531ca13e70c004d184a6a4(int value) { DecimalPlaces = value; }
 
         /// <summary>
         /// The number of decimals follows a scale's number of points (0: whole numbers).
@@ -342,7 +317,6 @@ namespace ChartStyles
         public void SetPointsCount(int count) { DecimalPlaces = count; }
         public void SetResKey(string text) { Caption = text; }
         public List<string> _fltr__filterForeignValues { get { return DependentNames ?? (DependentNames = new List<string>()); } set { DependentNames = value; } }
-        public void SetPlaces(int value) { DecimalPlaces = value; }
 
         #endregion
     }

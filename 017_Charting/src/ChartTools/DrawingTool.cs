@@ -280,7 +280,7 @@ namespace ChartTools
             selectFatPen.Color = colors.Chart_ToolsSelectionColor;
             ForeColor = colors.Chart_BilletForeColor;
             BackColor = colors.Chart_BilletBackColor;
-            textFont = new Font(AppHost.AppContext2.GetInstance().GetFontResource().GetChartFont(), FontStyle.Regular);
+            textFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetChartFont(), FontStyle.Regular);
             // 128 is about half opacity out of 255.
             fillAlpha = 128;
             grabCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
@@ -679,7 +679,7 @@ namespace ChartTools
                         prop1.IsSynchro = true;
                         var prop2 = new ToolProperty("Y" + i.ToString(), points[i][1], (int)ToolProperty.TypeProperty.ValuePrices, "property.Points");
                         prop2.SetMinDelta(this.minDelta);
-                        prop2.SetPrecision(this.minDeltaPrecision);
+                        prop2.SetDecimalPlaces(this.minDeltaPrecision);
                         prop2.IsSynchro = true;
                         properties.Add(prop1);
                         properties.Add(prop2);

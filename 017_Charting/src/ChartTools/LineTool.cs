@@ -74,7 +74,7 @@ namespace ChartTools
 					PropertyOrder = 32
 				});
 				PropertyItem labelColors = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
-				labelColors.__n65c267927cd92d4decd92b62(Charting.Localization2.Translate("chart.tools.labelcolors"));
+				labelColors.SetDisplayName(Charting.Localization2.Translate("chart.tools.labelcolors"));
 				labelColors.PropertyOrder = 32;
 				arrayList.Add(labelColors);
 				PropertyItem property = new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185, "property.appearance");

@@ -35,13 +35,13 @@ namespace ChartTools2 {
 				System.Collections.ArrayList result = base.Properties;
 				PropertyItem waveBProperty = new PropertyItem("property.chart.WaveB", waveB, 1, "property.appearance");
 				waveBProperty.SetMinimum(0);
-				waveBProperty.SetDecimals(1);
+				waveBProperty.SetDecimalPlaces(1);
 				waveBProperty.SetIncrement(0.1);
 				waveBProperty.PropertyOrder = 3;
 				result.Add(waveBProperty);
 				PropertyItem waveCProperty = new PropertyItem("property.chart.WaveC", waveC, 1, "property.appearance");
 				waveCProperty.SetMinimum(0);
-				waveCProperty.SetDecimals(1);
+				waveCProperty.SetDecimalPlaces(1);
 				waveCProperty.SetIncrement(0.1);
 				waveCProperty.PropertyOrder = 4;
 				result.Add(waveCProperty);
@@ -49,7 +49,7 @@ namespace ChartTools2 {
 				// Text and background colors are edited together as one ColorPair under the key
 				// "LableColors", and callBack reads that same key.
 				PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
-				labelColorsProperty.SetCaption("chart.tools.labelcolors".Localize());
+				labelColorsProperty.SetDisplayName("chart.tools.labelcolors".Localize());
 				labelColorsProperty.PropertyOrder = 33;
 				result.Add(labelColorsProperty);
 				// The label position is enabled only while the data format is Price (value 1).

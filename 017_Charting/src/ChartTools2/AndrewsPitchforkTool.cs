@@ -44,7 +44,7 @@ namespace ChartTools2 {
 				}, 187, "property.appearance") {
 					PropertyOrder = 11
 				};
-				rayStyleProperty.SetCaption("property.chart.rayStyle".Localize());
+				rayStyleProperty.SetDisplayName("property.chart.rayStyle".Localize());
 				result.Add(rayStyleProperty);
 			
 				return result;

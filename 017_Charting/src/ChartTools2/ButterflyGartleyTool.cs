@@ -214,10 +214,10 @@ namespace ChartTools2
                     HelpIndex = 3
                 };
                 prop.SetDisplayName(Charting.Localization2.Translate("property.chart.butterflyGartley.MinBarCount"));
-                prop.SetMinValue(1);
+                prop.SetMinimum(1);
                 // Bar count is held to the range 1 to 50 in steps of one.
-                prop.SetMaxValue(50);
-                prop.SetStep(1);
+                prop.SetMaximum(50);
+                prop.SetIncrement(1);
                 props.Add(prop);
 
                 // The property name is the localisation key, and callBack looks the property up by

@@ -29,14 +29,14 @@ namespace ChartTools2
                 var stick = PropertyItem.Find(res, "property.Stick to");
                 if (stick != null)
                 {
-                    stick.SetGroup("property.hidden");
+                    stick.SetCategory("property.hidden");
                 }
 
                 // Corner number is limited to 0 to 3 in whole steps.
                 var corner = new PropertyItem("Corener num", this.CornerNumber, 0, "property.General");
-                corner.SetMax(3d);
-                corner.SetMin(0d);
-                corner.SetStep(1d);
+                corner.SetMaximum(3d);
+                corner.SetMinimum(0d);
+                corner.SetIncrement(1d);
                 res.Add(corner);
 
                 var x = new PropertyItem("XDistance", this.XDistance, 0, "property.General");

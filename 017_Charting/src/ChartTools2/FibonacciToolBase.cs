@@ -124,8 +124,8 @@ namespace ChartTools2
                         // order, not by these names.
                         PropertyItem property = new PropertyItem($"Level{i.ToString()}", Levels[i], PropertyValueType.FibonacciLevel, "property.Fibonacci");
                         property.SetDisplayName(Charting.Localization2.Translate("property.Level") + i.ToString());
-                        property.SetStep(0.01);
-                        property.SetPrecision(2);
+                        property.SetIncrement(0.01);
+                        property.SetDecimalPlaces(2);
                         // Each level's help slot is ten times its index, for example level 3 maps
                         // to 30.
                         property.HelpIndex = i * 10;

@@ -145,7 +145,7 @@ namespace ChartTools2 {
 				});
 				PropertyItem qtyProperty = new PropertyItem("chart.tools.LongSortPositionTool.Qty", positionCalculator.GetQty(), 1, "property.appearance");
 				// Whole quantities only, from 1 up to int.MaxValue.
-				qtyProperty.SetDecimals(0);
+				qtyProperty.SetDecimalPlaces(0);
 				qtyProperty.SetMinimum(1.0);
 				qtyProperty.SetIncrement(1.0);
 				qtyProperty.SetMaximum(2147483647.0);
@@ -158,7 +158,7 @@ namespace ChartTools2 {
 
 				PropertyItem riskValueProperty = new PropertyItem("chart.tools.LongSortPositionTool.RiskValue", positionCalculator.GetRiskValue(), 1, "property.appearance");
 				// Range is 1E-09 to 100 with nine decimals, so the value can never be zero.
-				riskValueProperty.SetDecimals(9);
+				riskValueProperty.SetDecimalPlaces(9);
 				riskValueProperty.SetMinimum(1E-09);
 				riskValueProperty.SetIncrement(1E-09);
 				riskValueProperty.SetMaximum(100);

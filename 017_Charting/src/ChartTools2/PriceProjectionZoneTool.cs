@@ -96,31 +96,31 @@ namespace ChartTools2
                 // least 2 and fractal dimension at least 3.
                 prop = new PropertyItem("PPZHeight", pHeightZone, 0, "property.appearance");
                 prop.PropertyOrder = 3;
-                prop.SetMin(1d);
+                prop.SetMinimum(1d);
                 prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PPZHeight"));
                 res.Add(prop);
 
                 prop = new PropertyItem("PriceResponseTime", pResponseTime, 0, "property.appearance");
                 prop.PropertyOrder = 6;
-                prop.SetMin(1d);
+                prop.SetMinimum(1d);
                 prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PriceResponseTime"));
                 res.Add(prop);
 
                 prop = new PropertyItem("PriceActionValue", pActionValue, 0, "property.appearance");
                 prop.PropertyOrder = 7;
-                prop.SetMin(1d);
+                prop.SetMinimum(1d);
                 prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PriceActionValue"));
                 res.Add(prop);
 
                 prop = new PropertyItem("ControlPoints", pControlPoints, 0, "property.appearance");
                 prop.PropertyOrder = 4;
-                prop.SetMin(2d);
+                prop.SetMinimum(2d);
                 prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.ControlPoints"));
                 res.Add(prop);
 
                 prop = new PropertyItem("FractalDimension", pFractalDimension, 0, "property.appearance");
                 prop.PropertyOrder = 5;
-                prop.SetMin(3d);
+                prop.SetMinimum(3d);
                 prop.ArgAsObject = new object[]
                 {
                     // Even and odd numbers alike: the drawing lowers an even window by one.
@@ -160,7 +160,7 @@ namespace ChartTools2
                 prop = PropertyItem.Find(res, "Line");
                 if (prop != null)
                 {
-                    prop.SetGroup("property.hidden");
+                    prop.SetCategory("property.hidden");
                 }
 
                 if (_propArr != null)

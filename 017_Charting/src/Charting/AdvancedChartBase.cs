@@ -701,11 +701,11 @@ namespace Charting
                     {
                         // The tooltip rectangle is converted to screen coordinates through the
                         // parent when one exists, otherwise through this control.
-                        TooltipTypes.ToolTipR.getInstance().SetToolTip(this, newToolTip.Text, newToolTip.Image, Parent != null ? Parent.RectangleToScreen(newToolTip.Bounds) : RectangleToScreen(newToolTip.Bounds), false, false);
+                        TooltipTypes.ToolTipR.Instance().SetToolTip(this, newToolTip.Text, newToolTip.Image, Parent != null ? Parent.RectangleToScreen(newToolTip.Bounds) : RectangleToScreen(newToolTip.Bounds), false, false);
                     }
                     else
                     {
-                        TooltipTypes.ToolTipR.getInstance().SetToolTip(this, string.Empty, true, false);
+                        TooltipTypes.ToolTipR.Instance().SetToolTip(this, string.Empty, true, false);
                     }
                 }
             }

@@ -2608,7 +2608,7 @@ namespace Charting
                 this.LastTooltip = tooltip;
                 // Bounds are converted through the parent when there is one, otherwise through
                 // this control.
-                TooltipTypes.TooltipManager.Current().Show(this, tooltip.Title, tooltip.Text, base.Parent != null ? base.Parent.RectangleToScreen(tooltip.Bounds) : base.RectangleToScreen(tooltip.Bounds), false, false);
+                TooltipTypes.TooltipManager.Instance().Show(this, tooltip.Title, tooltip.Text, base.Parent != null ? base.Parent.RectangleToScreen(tooltip.Bounds) : base.RectangleToScreen(tooltip.Bounds), false, false);
                 return;
             }
             base.UpdateTooltip(e);
@@ -2720,7 +2720,7 @@ namespace Charting
                 item.SetMinimum(1.01);
                 item.SetMaximum(100.0);
                 item.SetIncrement(0.01);
-                item.SetDecimals(2);
+                item.SetDecimalPlaces(2);
                 item.ParentGroup = separator;
                 arrayList.Add(item);
                 separator = "#1#" + Localization2.Translate("property.SeparatorGroup.Zoom");
@@ -2880,7 +2880,7 @@ namespace Charting
                 };
                 item.Enabled = (this.VolumeRenderer.Visible && (volumeMode == VolumeMode.CustomVolumeTrades || volumeMode == VolumeMode.CustomBuyVolumeTrades || volumeMode == VolumeMode.CustomSellVolumeTrades) && this.ScaleSettings.UseTicksData);
                 item.SetMinimum(0.0);
-                item.SetDecimals(numOfDecimalsToRoundTo);
+                item.SetDecimalPlaces(numOfDecimalsToRoundTo);
                 item.SetIncrement(stepSize);
                 arrayList.Add(item);
                 item = new PropertyItem("property.VolumeProfile.Active", this.VolumeProfileActive, 4, "property.VolumeProfile");

@@ -2243,14 +2243,14 @@ namespace Charting
                     obj.CompareValue = true;
                     obj.ConditionalProp = this.settings.ShowValueFilter;
                     obj.SetDoubleLimits(0);
-                    obj.SetDoubleStep(step);
+                    obj.SetIncrement(step);
                     obj.SetPointsCount(scale);
                     properities.Add(obj);
 
                     string useBodyColorText;
                     if (this.settings.VolumeOptions != null)
                     {
-                        IList<VolumeMode> collection = this.settings.VolumeOptions.GetModes();
+                        IList<VolumeMode> collection = this.settings.VolumeOptions.GetVolumeModes();
                         if (collection == null)
                         {
                             // When no mode list is provided, the single current mode stands in for
@@ -2290,7 +2290,7 @@ namespace Charting
                     var rodName = "property.Cluster.BorderBuySellMaxValue.Colors";
                     var rodPair = new global::Charting.ColorPair(maxDeltaBorderPen.Color, Color.Empty);
                     rodPair.SetSecondAsCheckbox(true);
-                    rodPair.SetFirstText(Localization2.Translate("property.borderColor"));
+                    rodPair.SetText(Localization2.Translate("property.borderColor"));
                     obj = new ChartStyles.PropertyItem(rodName, rodPair, 183, type);
                     obj.CategoryType = 9;
                     obj.CompareValue = true;
@@ -2299,7 +2299,7 @@ namespace Charting
 
                     string clusterName = "property.Cluster.ClusterUpDownColors";
                     global::Charting.ColorPair clusterPair = new global::Charting.ColorPair(clusterUpPen.GetColor(), clusterDownPen.GetColor());
-                    clusterPair.SetFirstText(Localization2.Translate("property.Cluster.Up"));
+                    clusterPair.SetText(Localization2.Translate("property.Cluster.Up"));
                     clusterPair.SetSecondText(Localization2.Translate("property.Cluster.Down"));
                     obj = new ChartStyles.PropertyItem(clusterName, clusterPair, 183, type);
                     obj.CategoryType = 10;
@@ -2329,7 +2329,7 @@ namespace Charting
 
                     string colorComboName = "property.Cluster.ColorScheme.ByDelta.Colors";
                     global::Charting.ColorPair deltaPair = new global::Charting.ColorPair(deltaBuyBrush.Color, deltaSellBrush.Color);
-                    deltaPair.SetFirstText(Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.BuyColor"));
+                    deltaPair.SetText(Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.BuyColor"));
                     deltaPair.SetSecondText(Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.SellColor"));
                     obj = new ChartStyles.PropertyItem(colorComboName, deltaPair, 183, type);
                     obj.CategoryType = 18;
@@ -2353,7 +2353,7 @@ namespace Charting
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.CustomStep", this.settings.CustomStep, 1, type);
                     obj.CategoryType = 22;
-                    obj.SetDoubleStep(0.00001);
+                    obj.SetIncrement(0.00001);
                     obj.SetDoubleLimits(0.00001);
                     obj.CompareValue = 1;
                     obj.Enabled = this.settings.StepMode == PriceStepMode.StepType_Custom;
@@ -2364,7 +2364,7 @@ namespace Charting
                     string PairColorSelectName = "property.Cluster.StrongBuy.Colors";
                     var fromNow = new global::Charting.ColorPair(this.strongBuyBrush.GetColor(), Color.Empty);
                     fromNow.SetSecondAsCheckbox(true);
-                    fromNow.SetFirstText(useBodyColorText);
+                    fromNow.SetText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(PairColorSelectName, fromNow, 183, type);
                     obj.CategoryType = 25;
                     obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
@@ -2373,7 +2373,7 @@ namespace Charting
                     string strongSellNanme = "property.Cluster.StrongSell.Colors";
                     var fromNow2 = new global::Charting.ColorPair(this.strongSellBrush.GetColor(), Color.Empty);
                     fromNow2.SetSecondAsCheckbox(true);
-                    fromNow2.SetFirstText(useBodyColorText);
+                    fromNow2.SetText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(strongSellNanme, fromNow2, 183, type);
                     obj.CategoryType = 26;
                     obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
@@ -2382,7 +2382,7 @@ namespace Charting
                     string neutralNanme = "property.Cluster.Neutral.Colors";
                     var fromNow3 = new global::Charting.ColorPair(this.neutralBrush.GetColor(), Color.Empty);
                     fromNow3.SetSecondAsCheckbox(true);
-                    fromNow3.SetFirstText(useBodyColorText);
+                    fromNow3.SetText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(neutralNanme, fromNow3, 183, type);
                     obj.CategoryType = 27;
                     obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
@@ -2419,8 +2419,8 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ValuePercents", (double)this.settings.ValuePercent, 1, type);
                     obj.CategoryType = 12;
                     obj.SetDoubleLimits(0);
-                    obj.SetDoubleMaxValue(100);
-                    obj.SetDoubleStep(1);
+                    obj.SetMaximum(100);
+                    obj.SetIncrement(1);
                     obj.SetPointsCount(0);
                     obj.CompareValue = new int[] { 1, 2, 3 };
                     obj.ConditionalProp = this.settings.ValueArea != CashSettings.ValueAreaType.None;
@@ -2487,7 +2487,7 @@ namespace Charting
 
                     string nameBPP = "property.MarketProfile.ColorScheme.PairColor.Color";
                     var pairColor = new global::Charting.ColorPair(positiveBrush.Color, negativeBrush.Color);
-                    pairColor.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Positive"));
+                    pairColor.SetText(Localization2.Translate("propery.MainPriceRenderer.Positive"));
                     pairColor.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Negative"));
                     obj = new ChartStyles.PropertyItem(nameBPP, pairColor, 183, type);
                     obj.CategoryType = 24;
@@ -2500,7 +2500,7 @@ namespace Charting
 
                 string name324 = "property.bodyColor";
                 var pair32 = new global::Charting.ColorPair(UpBrush.Color, DownBrush.Color);
-                pair32.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Up"));
+                pair32.SetText(Localization2.Translate("propery.MainPriceRenderer.Up"));
                 pair32.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name324, pair32, 183, type);
                 obj.CategoryType = 2;
@@ -2512,7 +2512,7 @@ namespace Charting
 
                 string name33 = "property.borderColor";
                 global::Charting.ColorPair pair33 = new global::Charting.ColorPair(upBorderPen.Color, downBorderPen.Color);
-                pair33.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Up"));
+                pair33.SetText(Localization2.Translate("propery.MainPriceRenderer.Up"));
                 pair33.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name33, pair33, 183, type);
                 obj.CategoryType = 3;
@@ -2524,7 +2524,7 @@ namespace Charting
 
                 string name34 = "property.wickColor";
                 global::Charting.ColorPair pair34 = new global::Charting.ColorPair(wickUpPen.Color, wickDownPen.Color);
-                pair34.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Up"));
+                pair34.SetText(Localization2.Translate("propery.MainPriceRenderer.Up"));
                 pair34.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name34, pair34, 183, type);
                 obj.CategoryType = 4;

@@ -196,8 +196,8 @@ namespace Charting
 				};
 				properties.Add(value);
 				ColorPair colorPair = new ColorPair(PositiveColor, NegativeColor);
-				colorPair.SetFirstLabel(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Positive"));
-				colorPair.SetSecondLabel(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Negative"));
+				colorPair.SetText(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Positive"));
+				colorPair.SetSecondText(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Negative"));
 				ColorPair value2 = colorPair;
 				value = new PropertyItem("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor", value2, 183, "panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets")
 				{
@@ -424,7 +424,7 @@ namespace Charting
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			font = AppContext2.GetInstance().Fonts().TableFont();
+			font = AppContext2.GetInstance().GetFonts().TableFont();
 			PositiveColor = AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor;
 			NegativeColor = AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor;
 			GridColor = AppContext2.GetInstance().AppTheme.Colors.TableGridColor;

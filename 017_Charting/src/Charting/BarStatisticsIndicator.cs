@@ -162,9 +162,9 @@ namespace Charting
                 TradeHistory.DataCache2 data = source == null ? null : source.GetDataCache();
                 if (data != null)
                 {
-                    if (data.GetCollection() != null)
+                    if (data.GetHistory() != null)
                     {
-                        tableSettings = ((CalculatorCatalog)data.GetCollection().GetCatalog()).GetByDescription(cashItem.InstrumentDescription);
+                        tableSettings = ((CalculatorCatalog)data.GetHistory().GetCatalog()).GetByDescription(cashItem.InstrumentDescription);
                     }
                     else
                     {
@@ -249,7 +249,7 @@ namespace Charting
             // A plain strip, as the chart's plates build their menus (ChartPlates): it has no
             // hidden-items submenu (the chart menu's AddHiddenItemsMenu = false).
             contextMenuStrip = new ContextMenuStrip();
-            DataProcessor.FillContextMenu(contextMenuStrip, items, (IChartHost)(AdvancedChartControl)(object)chart);
+            DataProcessor.BuildContextMenu(contextMenuStrip, items, (IChartHost)(AdvancedChartControl)(object)chart);
 
             // CheckOnClick lets each mode item toggle its own check mark when clicked.
             for (int i = 0; i < contextMenuStrip.Items.Count; i++)
@@ -687,10 +687,10 @@ namespace Charting
             if (cashItem == null || cashItem.Source == null) return null;
 
             TradeHistory.DataCache2 data = cashItem.Source.GetDataCache();
-            if (data == null || data.GetCollection() == null) return null;
+            if (data == null || data.GetHistory() == null) return null;
 
 
-            return data.GetCollection().GetCashCalculator();
+            return data.GetHistory().GetCashCalculator();
         }
 
         /// <summary>
@@ -776,7 +776,7 @@ namespace Charting
             headerFontColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableHeaderForeColor;
             headerGridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableGridColor;
 
-            font = AppHost.AppContext2.GetInstance().GetFontsAndThemes().GetVisualFont();
+            font = AppHost.AppContext2.GetInstance().GetFonts().GetVisualFont();
             headerGridColor = System.Drawing.Color.FromArgb(0x33, 0x33, 0x33);
             headerColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableHeaderBackColor;
         }
@@ -798,19 +798,19 @@ namespace Charting
                 parameters.Add(visibleProp);
 
                 ChartStyles.PropertyItem pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomTotalAmount", cashSettings.CustomTotalAmount, 1, CatName) { activated = Visible, PropertyOrder = 1 };
-                pt.SetMinValue(0d);
+                pt.SetMinimum(0d);
                 pt.SetIncrement(increment);
-                pt.SetDecimals(decimals);
+                pt.SetDecimalPlaces(decimals);
                 parameters.Add(pt);
                 pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomBuyAmount", cashSettings.CustomBuyAmount, 1, CatName) { activated = Visible, PropertyOrder = 2 };
-                pt.SetMinValue(0d);
+                pt.SetMinimum(0d);
                 pt.SetIncrement(increment);
-                pt.SetDecimals(decimals);
+                pt.SetDecimalPlaces(decimals);
                 parameters.Add(pt);
                 pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomSellAmount", cashSettings.CustomSellAmount, 1, CatName) { activated = Visible, PropertyOrder = 3 };
-                pt.SetMinValue(0d);
+                pt.SetMinimum(0d);
                 pt.SetIncrement(increment);
-                pt.SetDecimals(decimals);
+                pt.SetDecimalPlaces(decimals);
                 parameters.Add(pt);
 
 
@@ -834,8 +834,8 @@ namespace Charting
 
                     string name = $"property.BarStatistics.{mode}";
                     var val = new global::Charting.ColorPair(modeSettings[mode].PositiveColor, modeSettings[mode].NegativeColor);
-                    val.SetPositiveDescription(modeSettings[mode].HasPositiveNegative ? Localization2.Translate("property.BarStatistics.Positive") : "");
-                    val.SetNegativeDescription(modeSettings[mode].HasPositiveNegative ? Localization2.Translate("property.BarStatistics.Negative") : "");
+                    val.SetText(modeSettings[mode].HasPositiveNegative ? Localization2.Translate("property.BarStatistics.Positive") : "");
+                    val.SetSecondText(modeSettings[mode].HasPositiveNegative ? Localization2.Translate("property.BarStatistics.Negative") : "");
                     // The colour picker's flag is set from the inverse of HasPositiveNegative, so
                     // signed modes show two descriptions and unsigned modes show none.
                     val.SetSingleColor(!modeSettings[mode].HasPositiveNegative);

@@ -23,15 +23,6 @@ namespace Charting
             return state;
         }
 
-        /// <summary>
-        /// The chart's parts build their context menus under these names: each fills the strip
-        /// from the items, the owner (the chart) answering the items' states and running them.
-        /// </summary>
-        public static void FillContextMenu(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
-        public static void CreateMenu(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
-        public static void LoadContextMenu(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
-        public static void etw(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
-        public static void ParseMenuItems(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
         public static void BuildContextMenu(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
     }
 }

@@ -54,9 +54,7 @@ namespace Charting
 
             #region bars
 
-            public List<BaseInterval> GetIntervalsInfoList() { return c.GetItems(); }
             public List<BaseInterval> GetIntervals() { return c.GetItems(); }
-            public List<BaseInterval> GetTimes() { return c.GetItems(); }
             /// <summary>The length of the series' bars: its period (0: a tick series).</summary>
             public int GetLength() { return c.Period; }
 

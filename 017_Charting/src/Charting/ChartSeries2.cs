@@ -167,7 +167,7 @@ namespace Charting
                 if (Settings.UseGapsInProfileMode)
                 {
                     BarItem lastInterval = null;
-                    List<BarItem> intervalsInfoList = CashItem_self.GetIntervalsInfoList();
+                    List<BarItem> intervalsInfoList = CashItem_self.GetIntervals();
                     for (int j = 0; j < intervalsInfoList.Count; j++)
                     {
                         BarItem cachedInt = intervalsInfoList[j];
@@ -175,7 +175,7 @@ namespace Charting
                         {
                             // Outside a Custom range only the start bound applies. With timeframe
                             // 0 a bar starting exactly at the end is still kept.
-                            if (!((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.LeftTicks > num4) : (cachedInt.LeftTicks >= num4)) || this.dateCustomRange != RangeKind.Custom)
+                            if (!((CashItem_self.CacheRoute.GetLength() == 0) ? (cachedInt.LeftTicks > num4) : (cachedInt.LeftTicks >= num4)) || this.dateCustomRange != RangeKind.Custom)
                             {
                                 if (num == 0L)
                                 {
@@ -226,7 +226,7 @@ namespace Charting
                                 {
                                     profileRange = null;
                                 }
-                                else if (CashItem_self.CacheRoute.GetTimeFrame() % 525960 == 0 || CashItem_self.CacheRoute.GetTimeFrame() % 43200 == 0)
+                                else if (CashItem_self.CacheRoute.GetLength() % 525960 == 0 || CashItem_self.CacheRoute.GetLength() % 43200 == 0)
                                 {
                                     profileRange = null;
                                 }
@@ -245,13 +245,13 @@ namespace Charting
                 else
                 {
                     BarItem lastInterval = null;
-                    List<BarItem> allIntervalsInfoList = CashItem_self.GetIntervalsInfoList();
+                    List<BarItem> allIntervalsInfoList = CashItem_self.GetIntervals();
                     for (int i = 0; i < allIntervalsInfoList.Count; i++)
                     {
                         BarItem cachedInt = allIntervalsInfoList[i];
                         if (cachedInt.LeftTicks >= num3)
                         {
-                            if (!((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.LeftTicks > num4) : (cachedInt.LeftTicks >= num4)) || this.dateCustomRange != RangeKind.Custom)
+                            if (!((CashItem_self.CacheRoute.GetLength() == 0) ? (cachedInt.LeftTicks > num4) : (cachedInt.LeftTicks >= num4)) || this.dateCustomRange != RangeKind.Custom)
                             {
                                 if (num == 0L)
                                 {
@@ -271,7 +271,7 @@ namespace Charting
                                 {
                                     profileRange = null;
                                 }
-                                else if (CashItem_self.CacheRoute.GetTimeFrame() % 525960 == 0 || CashItem_self.CacheRoute.GetTimeFrame() % 43200 == 0)
+                                else if (CashItem_self.CacheRoute.GetLength() % 525960 == 0 || CashItem_self.CacheRoute.GetLength() % 43200 == 0)
                                 {
                                     profileRange = null;
                                 }
@@ -338,13 +338,13 @@ namespace Charting
                     num5 = Profiles[Profiles.Count - 1].ToIndex + 1;
                 }
                 int count = this.CashItem_self.Count - 1;
-                BarItem cachedInt = this.CashItem_self.GetIntervalsInfoList()[this.CashItem_self.Count - 1];
+                BarItem cachedInt = this.CashItem_self.GetIntervals()[this.CashItem_self.Count - 1];
                 // The latest interval within the date range serves as the previous interval for
                 // the gap check.
                 BarItem intervalInfo = IntervalInfoQuery();
                 if (Settings.UseGapsInProfileMode)
                 {
-                    if (cachedInt.LeftTicks < num2 || ((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.LeftTicks > num3) : (cachedInt.LeftTicks >= num3)) && this.dateCustomRange == RangeKind.Custom)
+                    if (cachedInt.LeftTicks < num2 || ((CashItem_self.CacheRoute.GetLength() == 0) ? (cachedInt.LeftTicks > num3) : (cachedInt.LeftTicks >= num3)) && this.dateCustomRange == RangeKind.Custom)
                     {
                         return;
                     }
@@ -388,7 +388,7 @@ namespace Charting
                     {
                         profileRange = null;
                     }
-                    else if (CashItem_self.CacheRoute.GetTimeFrame() % 525960 == 0 || CashItem_self.CacheRoute.GetTimeFrame() % 43200 == 0)
+                    else if (CashItem_self.CacheRoute.GetLength() % 525960 == 0 || CashItem_self.CacheRoute.GetLength() % 43200 == 0)
                     {
                         profileRange = null;
                     }
@@ -396,7 +396,7 @@ namespace Charting
                 }
                 else
                 {
-                    if (cachedInt.LeftTicks < num2 || ((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.LeftTicks > num3) : (cachedInt.LeftTicks >= num3)) && this.dateCustomRange == RangeKind.Custom)
+                    if (cachedInt.LeftTicks < num2 || ((CashItem_self.CacheRoute.GetLength() == 0) ? (cachedInt.LeftTicks > num3) : (cachedInt.LeftTicks >= num3)) && this.dateCustomRange == RangeKind.Custom)
                     {
                         return;
                     }
@@ -412,7 +412,7 @@ namespace Charting
                     {
                         profileRange = null;
                     }
-                    else if (CashItem_self.CacheRoute.GetTimeFrame() % 525960 == 0 || CashItem_self.CacheRoute.GetTimeFrame() % 43200 == 0)
+                    else if (CashItem_self.CacheRoute.GetLength() % 525960 == 0 || CashItem_self.CacheRoute.GetLength() % 43200 == 0)
                     {
                         profileRange = null;
                     }
@@ -426,7 +426,7 @@ namespace Charting
         }
         private BarItem IntervalInfoQuery()
         {
-            List<BarItem> intervalList = this.CashItem_self.GetIntervalsInfoList();
+            List<BarItem> intervalList = this.CashItem_self.GetIntervals();
             int count = intervalList.Count;
             if (count == 0)
             {
@@ -439,7 +439,7 @@ namespace Charting
                 BarItem intervalInfo = intervalList[i];
                 if (intervalInfo.LeftTicks >= ticks)
                 {
-                    if (!((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (intervalInfo.LeftTicks > ticks2) : (intervalInfo.LeftTicks >= ticks2)) || this.dateCustomRange != RangeKind.Custom)
+                    if (!((CashItem_self.CacheRoute.GetLength() == 0) ? (intervalInfo.LeftTicks > ticks2) : (intervalInfo.LeftTicks >= ticks2)) || this.dateCustomRange != RangeKind.Custom)
                     {
                         return intervalInfo;
                     }
@@ -1455,7 +1455,7 @@ namespace Charting
         {
             BarItem chartInterval = ci.GetInterval(index);
             // Tick-timeframe items have per-bar statistics only for BarType 4.
-            if (chartInterval == null || (ci.CacheRoute.GetTimeFrame() == 0 && ci.CacheRoute.HistoryType != 4))
+            if (chartInterval == null || (ci.CacheRoute.GetLength() == 0 && ci.CacheRoute.HistoryType != 4))
             {
                 return null;
             }
@@ -1610,7 +1610,7 @@ namespace Charting
                 if (list == null)
                 {
                     list = new List<VolumeMode>();
-                    list.Add(Settings.VolumeOptions.GetVolumeMode());
+                    list.Add(Settings.VolumeOptions.GetMode());
                 }
                 foreach (VolumeMode volumeMode in list)
                 {
@@ -1639,7 +1639,7 @@ namespace Charting
                                                                                  where Math.Abs(x.Value) == maxAbs
                                                                                  select x.Key) : new HashSet<double>();
             ProfileSettings ps = Settings.VolumeOptions;
-            if (ps.GetVolumeMode() == VolumeMode.VolumeImbalance)
+            if (ps.GetMode() == VolumeMode.VolumeImbalance)
             {
                 if (mode == VolumeMode.BuyVolume || mode == VolumeMode.SellVolume)
                 {
@@ -1765,7 +1765,7 @@ namespace Charting
             if (list == null)
             {
                 list = new List<VolumeMode>();
-                list.Add(Settings.VolumeOptions.GetVolumeMode());
+                list.Add(Settings.VolumeOptions.GetMode());
             }
             foreach (VolumeMode volumeMode in list)
             {
@@ -2393,7 +2393,7 @@ namespace Charting
                     periodInMinutes = ChartSelection.GetPeriodMinutes(customTimeFrame.Unit, customTimeFrame.Count);
                 }
             }
-            selection = cashItem.CacheRoute.WithTimeFrame(periodInMinutes);
+            selection = cashItem.CacheRoute.Copy(periodInMinutes);
             ProfileInfoList = cashItem.ProfileStorage.GetProfileInfoChunk(cashItem.GetRoute(), selection);
             if (!this.Disposed && ShouldInitializeWithoutFullReload(Settings))
             {

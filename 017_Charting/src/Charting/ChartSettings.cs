@@ -527,7 +527,7 @@ namespace Charting
           if (list2.Count > 0)
             descriptor.Values = list2.ToArray();
           else
-            descriptor.SetGroup("property.hidden");
+            descriptor.SetCategory("property.hidden");
           descriptor.PropertyOrder = (byte) 1;
           descriptor.ValueType = 0;
           descriptor.LinkedProperties.AddRange((IEnumerable<string>) new string[3]

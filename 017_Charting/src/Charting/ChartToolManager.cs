@@ -1208,7 +1208,7 @@ namespace Charting
                 Menus.MenuItem action3 = new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.DefaultSettings, null, true));
                 actions.Add(action3);
                 ContextMenuStrip contextMenuStrip = new ContextMenuStrip();
-                DataProcessor.CreateMenu(contextMenuStrip, actions, (AdvancedChartControl)chart);
+                DataProcessor.BuildContextMenu(contextMenuStrip, actions, (AdvancedChartControl)chart);
                 return contextMenuStrip;
             }
 

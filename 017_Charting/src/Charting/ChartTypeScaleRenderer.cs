@@ -48,7 +48,7 @@ namespace Charting
                 }
 
                 ContextMenuStrip menu = new ContextMenuStrip();
-                DataProcessor.ParseMenuItems(menu, items, (IChartHost)chart);
+                DataProcessor.BuildContextMenu(menu, items, (IChartHost)chart);
                 return menu;
             }
             return base.GetContextMenu(e, chart);

@@ -328,9 +328,9 @@ namespace Charting
                                 {
                                     IsVisible = this.visible
                                 };
-                item.SetMinValue(1E-05);
+                item.SetMinimum(1E-05);
                 item.SetDecimalPlaces(5);
-                item.SetMaxValue(9.99999999E+08);
+                item.SetMaximum(9.99999999E+08);
                 // This replaces the IsVisible set in the initializer, so the custom step shows
                 // when PriceStep is Custom even while the panel is hidden.
                 item.IsVisible = (this.priceStep == PriceStepMode.Custom);
@@ -343,7 +343,7 @@ namespace Charting
                 if (((this.chartSettings != null) ? this.chartSettings.Instrument : null) != null)
                 {
                     double minimumStep = (double)this.chartSettings.Instrument.MinimumPipsSize(false);
-                    item.SetMinValue(minimumStep);
+                    item.SetMinimum(minimumStep);
                     item.SetIncrement(minimumStep);
                 }
                 arrayList.Add(item);
@@ -357,7 +357,7 @@ namespace Charting
                                 {
                                     IsVisible = this.visible
                                 };
-                item.SetMinValue(0.0);
+                item.SetMinimum(0.0);
                 item.SetIncrement(pipsSize);
                 item.SetDecimalPlaces(pipsNumbersAfterDecimal);
                 item.JsonIndex = 10;
@@ -366,7 +366,7 @@ namespace Charting
                                 {
                                     IsVisible = this.visible
                                 };
-                item.SetMinValue(0.0);
+                item.SetMinimum(0.0);
                 item.SetIncrement(pipsSize);
                 item.SetDecimalPlaces(pipsNumbersAfterDecimal);
                 item.JsonIndex = 12;
@@ -375,7 +375,7 @@ namespace Charting
                                 {
                                     IsVisible = this.visible
                                 };
-                item.SetMinValue(0.0);
+                item.SetMinimum(0.0);
                 item.SetIncrement(pipsSize);
                 item.SetDecimalPlaces(pipsNumbersAfterDecimal);
                 item.JsonIndex = 14;

@@ -14,10 +14,8 @@ namespace Charting
     {
         extension(ClusterAnalysis c)
         {
-            public VolumeMode GetVolumeMode() { return c.MainDataType; }
             public VolumeMode GetMode() { return c.MainDataType; }
             public IList<VolumeMode> GetVolumeModes() { return c.AdditionalDataTypes; }
-            public IList<VolumeMode> GetModes() { return c.AdditionalDataTypes; }
             public double BothDifferenceInPerSentsInProfileHighLightFilter => c.Percentage ?? 150;
             public double BothSmallVolumeInProfileHighLightFilter => c.MinDifference ?? 30;
         }

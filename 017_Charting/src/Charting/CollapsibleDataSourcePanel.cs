@@ -391,13 +391,13 @@ namespace Charting
             if (tooltipTargetRect != Rectangle.Empty)
             {
                 // Если появляется hover
-                TooltipManager.GetInstance().SetPlacementString(parentControl,
+                TooltipManager.Instance().SetPlacementString(parentControl,
                     stringTooltip,
                     TooltipAlignment.Mouse, parentControl.RectangleToScreen(tooltipTargetRect), false, false);
                 return;
             }
             // Если уходит hover
-            TooltipManager.GetInstance().SetToolTip(parentControl, string.Empty, true, false);
+            TooltipManager.Instance().SetToolTip(parentControl, string.Empty, true, false);
         }
 
         /// <summary>

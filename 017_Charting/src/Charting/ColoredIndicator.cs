@@ -143,8 +143,8 @@ namespace Charting
                 ArrayList properties = base.Properties;
 
                 PropertyItem windowProperty = new PropertyItem("property.Win num", cnd, 180, "property.Parameters");
-                windowProperty.__n6a3a39b0f7063eb8b5a13caa(0);
-                windowProperty.__n31f7d6dbb5b94618597bff55(cne.WindowsContainer.gat.Count);
+                windowProperty.SetMinimum(0);
+                windowProperty.SetMaximum(cne.WindowsContainer.gat.Count);
                 windowProperty.PropertyOrder = 100000;
                 properties.Add(windowProperty);
 
@@ -152,7 +152,7 @@ namespace Charting
                 for (int dataLineIndex = 0; dataLineIndex < cob.Data.Length; dataLineIndex++)
                 {
                     PropertyItem colorProp = new PropertyItem("Color " + dataLineIndex, coc[dataLineIndex], 2, "property.appearance");
-                    colorProp.__n65c267927cd92d4decd92b62(Localization2.Translate("property.line.Color") + " " + (dataLineIndex + 1));
+                    colorProp.SetDisplayName(Localization2.Translate("property.line.Color") + " " + (dataLineIndex + 1));
                     // pos gives the colour items their order, following the line order.
                     colorProp.PropertyOrder = pos++;
                     properties.Add(colorProp);

@@ -126,17 +126,17 @@ namespace Charting {
                 main = new ChartStyles.PropertyItem("property.CustomYMarkingValue", customYMarkingValue, 1, pscateg);
                 main.PropertyOrder = 1;
                 main.Enabled = useCustomYMarkings;
-                main.SetMin(0);
-                main.SetDecimals(1);
-                main.SetStep(1);
+                main.SetMinimum(0);
+                main.SetDecimalPlaces(1);
+                main.SetIncrement(1);
                 main.Tag = scaleMarkSep;
                 pl.Add(main);
 
                 main = new ChartStyles.PropertyItem("property.HighlightMarkingsStep", new CheckedValue(highlightMarkingsEnabled, highlightMarkingsStep), 186, pscateg);
                 main.PropertyOrder = 2;
-                main.SetDecimals(0);
-                main.SetStep(1);
-                main.SetMin(0);
+                main.SetDecimalPlaces(0);
+                main.SetIncrement(1);
+                main.SetMinimum(0);
                 // The highlight line item depends on this one, because its Enabled flag follows
                 // highlightMarkingsEnabled.
                 main.LinkedProperties.Add("GridPriceHighLight");

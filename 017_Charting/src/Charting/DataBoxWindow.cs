@@ -1061,7 +1061,7 @@ namespace Charting
                 items.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.MDI_ICONS_CLS, this, true)));
 
                 ContextMenuStrip menu = new ContextMenuStrip();
-                DataProcessor.etw(menu, items, (IChartHost)chart);
+                DataProcessor.BuildContextMenu(menu, items, (IChartHost)chart);
                 return menu;
             }
 
@@ -1241,7 +1241,7 @@ namespace Charting
 
                     // While Close shows settlement, its toggle is relabelled to match.
                     if (item.Key.ToString() == InfoWindowItemType.Close.ToString() && isCloseSettlement)
-                        boolProp.__n65c267927cd92d4decd92b62(Localization2.Translate("property.IsSettlementVisible"));
+                        boolProp.SetDisplayName(Localization2.Translate("property.IsSettlementVisible"));
 
                     // Numbering starts at 2 so these toggles follow the entries placed before
                     // them.

@@ -9,7 +9,6 @@ namespace Charting
         extension(DataCache2 d)
         {
             public HistoryCollection GetHistory() { return HistoryCollection.Of(d); }
-            public HistoryCollection GetCollection() { return HistoryCollection.Of(d); }
         }
     }
 }

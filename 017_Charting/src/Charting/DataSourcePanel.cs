@@ -325,14 +325,14 @@ namespace Charting
             {
                 // The tooltip is anchored to the icon's screen rectangle, so parentControl must be
                 // the control the bounds are relative to.
-                TooltipManager.GetInstance().SetPlacementString(parentControl,
+                TooltipManager.Instance().SetPlacementString(parentControl,
                     tooltipText,
                     TooltipAlignment.Mouse, parentControl.RectangleToScreen(iconBounds), false, false);
                 return;
             }
 
             // Если уходит hover
-            TooltipManager.GetInstance().SetToolTip(parentControl, string.Empty, true, false);
+            TooltipManager.Instance().SetToolTip(parentControl, string.Empty, true, false);
         }
 
         /// <summary>

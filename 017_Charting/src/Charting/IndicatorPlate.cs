@@ -826,8 +826,8 @@ namespace Charting {
                 // The window number is limited to 0 (the price window) through the current window count.
                 ChartStyles.PropertyItem pty = new ChartStyles.PropertyItem("property.Win num", cnd, 180,
                                        "property.Parameters");
-                pty.__n6a3a39b0f7063eb8b5a13caa(0);
-                pty.__n31f7d6dbb5b94618597bff55(cne.WindowsContainer.gat.Count);
+                pty.SetMinimum(0);
+                pty.SetMaximum(cne.WindowsContainer.gat.Count);
                 pty.PropertyOrder = 100000;
                 props.Add(pty);
                 // The OnTop flag is read back in callBack as cng. The older "IsBackground" key,

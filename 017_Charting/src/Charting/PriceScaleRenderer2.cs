@@ -561,7 +561,7 @@ namespace Charting
 
 			var contextMenu = new ContextMenuStrip();
 			
-			ChartActionProcessor.LoadContextMenu(contextMenu, menu, chart);
+			ChartActionProcessor.BuildContextMenu(contextMenu, menu, chart);
 
             
 

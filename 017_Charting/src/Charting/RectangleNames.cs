@@ -9,7 +9,6 @@ namespace Charting
         {
             /// <summary>The top-left point that centres an image of <paramref name="size"/> in the rectangle.</summary>
             public Point AdjustPositionToSize(Size size) => new Point(rect.X + (rect.Width - size.Width) / 2, rect.Y + (rect.Height - size.Height) / 2);
-            public Point AlignPositionToSize(Size size) => new Point(rect.X + (rect.Width - size.Width) / 2, rect.Y + (rect.Height - size.Height) / 2);
         }
     }
 }

@@ -511,7 +511,7 @@ namespace Charting
 
                                 AppContext2.DrawButtonRect(gr, breakevenBrush, null, fto, null, AdvancedButtonGroupLocation.Last, true, 7);
                                 gr.DrawLine(lp, fto.Left - 1, fto.Top + 1, fto.Left - 1, fto.Bottom - 1);
-                                gr.DrawImageUnscaled(fvk, fto.AlignPositionToSize(fvk.Size));
+                                gr.DrawImageUnscaled(fvk, fto.AdjustPositionToSize(fvk.Size));
                                 // After the breakeven button, the cancel button is drawn without
                                 // rounding and with a divider line, joining the group.
                                 fwv = AdvancedButtonGroupLocation.None;
@@ -531,7 +531,7 @@ namespace Charting
                                 if (fwv != AdvancedButtonGroupLocation.None)
                                     gr.DrawLine(lp, fwu.Left - 1, fwu.Top + 1, fwu.Left - 1, fwu.Bottom - 1);
 
-                                gr.DrawImageUnscaled(fvi, fwu.AlignPositionToSize(fvi.Size));
+                                gr.DrawImageUnscaled(fvi, fwu.AdjustPositionToSize(fvi.Size));
 
                                 startX = fwu.Right;
                             }

@@ -17,13 +17,10 @@ namespace Charting
 
             /// <summary>The length of the time frame's bars: its period (0: ticks).</summary>
             public int GetLength() { return t.Period; }
-            public int GetTimeFrame() { return t.Period; }
-            public int GetMinutes() { return t.Period; }
             /// <summary>The period code (the chart panel tests it for ticks, &lt;= 0, and for second bars, a multiple of 10093).</summary>
             public int Group_SubGrp() { return t.Period; }
             public int GetPeriodSeconds() { return t.Period * 60; }
             public TimePeriods GetIntervalType() { return t.GetTimePeriod(); }
-            public TimeFrameInfo WithTimeFrame(int period) { return t.CopyWith(period); }
 
             #region price type and data
 

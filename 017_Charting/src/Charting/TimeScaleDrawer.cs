@@ -439,7 +439,7 @@ namespace Charting {
                 tabButtons.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeScaleSettings, null, true)));
             }
             ContextMenuStrip strip2 = new ContextMenuStrip();
-            ChartActionProcessor.etw(strip2, tabButtons, chart);
+            ChartActionProcessor.BuildContextMenu(strip2, tabButtons, chart);
             return strip2;
         }
 

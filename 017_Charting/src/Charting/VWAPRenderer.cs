@@ -792,7 +792,7 @@ namespace Charting
                             // On daily or longer bars (1440 minutes and up) the calculator is
                             // asked for the whole open-to-close span. On shorter bars it is asked
                             // for the close time alone.
-                            if (series.CashItem.Selection.GetMinutes() >= 1440)
+                            if (series.CashItem.Selection.GetLength() >= 1440)
                             {
                                 item = calculator.GetItem(interval.LeftTicks, time);
                             }
@@ -821,13 +821,13 @@ namespace Charting
                     // Last() follows the insertion order of the dictionary. LoadValues adds keys
                     // in bar order, so this is the latest bar only while nothing has been removed.
                     KeyValuePair<long, VwapData.VWAPDataItem> last = items.Last();
-                    if (pendingItem.GetIntervalTime() == last.Value.GetIntervalTime())
+                    if (pendingItem.GetOpenTime() == last.Value.GetOpenTime())
                     {
                         items[last.Key] = pendingItem;
                     }
                     else
                     {
-                        items[pendingItem.GetIntervalTime()] = pendingItem;
+                        items[pendingItem.GetOpenTime()] = pendingItem;
                     }
                     pendingItem = null;
                 }
@@ -930,14 +930,14 @@ namespace Charting
                     {
                         PropertyOrder = 10
                     };
-                    visible.setDescription(Localization2.Translate("VWAPLineRenderer.Visible"));
+                    visible.SetDescription(Localization2.Translate("VWAPLineRenderer.Visible"));
                     visible.hasNotDefaultValue = plotName;
                     plot.Add(visible);
                     ChartStyles.PropertyItem cycle = new ChartStyles.PropertyItem($"{prefix}CalculationCycle", (int)calculationCycle, 185, "property.VWAP")
                     {
                         PropertyOrder = 20
                     };
-                    cycle.setDescription(Localization2.Translate("VWAPLineRenderer.CalculationCycle"));
+                    cycle.SetDescription(Localization2.Translate("VWAPLineRenderer.CalculationCycle"));
                     cycle.InfoText = Localization2.Translate("VWAPLineRenderer.CalculationCycle.Tooltip");
                     cycle.PropertyOrder = 0;
                     cycle.hasNotDefaultValue = plotName;
@@ -955,11 +955,11 @@ namespace Charting
                     {
                         PropertyOrder = 25
                     };
-                    customCycle.setDescription(Localization2.Translate("VWAPLineRenderer.CustomCycle"));
+                    customCycle.SetDescription(Localization2.Translate("VWAPLineRenderer.CustomCycle"));
                     // Custom cycles are limited to 1 to 30 days, and intraday cycles to 1 to 1440
                     // minutes.
-                    customCycle.setMinimum(1);
-                    customCycle.setMaximum(30);
+                    customCycle.SetMinimum(1);
+                    customCycle.SetMaximum(30);
                     customCycle.condition = calculationCycle == VWAPCalculationCycle.Custom;
                     customCycle.conditionedPropertyTabIndex = 0;
                     customCycle.InfoText = Localization2.Translate("VWAPLineRenderer.CustomCycle.Tooltip");
@@ -969,18 +969,18 @@ namespace Charting
                     {
                         PropertyOrder = 30
                     };
-                    timeIntervalProperty.setDescription(Localization2.Translate("VWAPLineRenderer.TimeInterval"));
+                    timeIntervalProperty.SetDescription(Localization2.Translate("VWAPLineRenderer.TimeInterval"));
                     timeIntervalProperty.hasNotDefaultValue = plotName;
                     plot.Add(timeIntervalProperty);
                     ChartStyles.PropertyItem intradayCycleThreshold = new ChartStyles.PropertyItem($"{prefix}IntradayCycle", intradayCycle, 0, "property.VWAP")
                     {
                         PropertyOrder = 40
                     };
-                    intradayCycleThreshold.setMinimum(1);
-                    intradayCycleThreshold.setMaximum(1440);
+                    intradayCycleThreshold.SetMinimum(1);
+                    intradayCycleThreshold.SetMaximum(1440);
                     intradayCycleThreshold.condition = calculationCycle == VWAPCalculationCycle.Intraday;
                     intradayCycleThreshold.conditionedPropertyTabIndex = 1;
-                    intradayCycleThreshold.setDescription(Localization2.Translate("VWAPLineRenderer.IntradayCycle"));
+                    intradayCycleThreshold.SetDescription(Localization2.Translate("VWAPLineRenderer.IntradayCycle"));
                     intradayCycleThreshold.InfoText = Localization2.Translate("VWAPLineRenderer.IntradayCycle.Tooltip");
                     intradayCycleThreshold.hasNotDefaultValue = plotName;
                     plot.Add(intradayCycleThreshold);
@@ -988,7 +988,7 @@ namespace Charting
                     {
                         PropertyOrder = 50
                     };
-                    penStyle.setDescription(Localization2.Translate("VWAPLineRenderer.LineSettings"));
+                    penStyle.SetDescription(Localization2.Translate("VWAPLineRenderer.LineSettings"));
                     penStyle.hasNotDefaultValue = plotName;
                     plot.Add(penStyle);
                     return plot;

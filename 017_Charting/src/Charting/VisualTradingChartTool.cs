@@ -820,7 +820,7 @@ namespace Charting
                     }
 
                     var menu = new ContextMenuStrip();
-                    ChartActionProcessor.FillContextMenu(menu, items, chart);
+                    ChartActionProcessor.BuildContextMenu(menu, items, chart);
                     return menu;
                 }
             }

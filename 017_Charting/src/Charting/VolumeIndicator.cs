@@ -623,15 +623,15 @@ namespace Charting
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Value", filterValue, 0, "property.Volume");
                 prop.PropertyOrder = 4;
                 prop.IsVisible = filterActive;
-                prop.SetMin(0);
+                prop.SetMinimum(0);
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeHeightPercent", volumeHeightPercent, 0, "property.Volume");
                 prop.PropertyOrder = 5;
-                prop.SetMax(100);
+                prop.SetMaximum(100);
                 prop.Enabled = Visible;
-                prop.SetMin(0);
-                prop.SetPrecision(0);
+                prop.SetMinimum(0);
+                prop.SetDecimalPlaces(0);
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeColoringMode", (int)volumeColoringMode, 185, "property.Volume");
@@ -695,7 +695,7 @@ namespace Charting
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Period", movingAveragePeriod, 0, "property.Volume");
                 prop.PropertyOrder = 17;
                 // The period must be at least 1, because it divides the moving average.
-                prop.SetMin(1);
+                prop.SetMinimum(1);
                 properties.Add(prop);
 
                 return properties;

@@ -1150,7 +1150,7 @@ namespace Charting
 				item.ParentGroup = separatorGroup;
 				item.SetMinimum(0.0);
 				item.SetIncrement(1.0);
-				item.SetDecimals(0);
+				item.SetDecimalPlaces(0);
 				item.SetMaximum(1E+18);
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.ResultType", (int)volumeMode, 185, group);
@@ -1223,7 +1223,7 @@ namespace Charting
 				};
 				item.Enabled = (volumeMode == VolumeMode.customVolume || volumeMode == VolumeMode.customVolumeBuy || volumeMode == VolumeMode.customVolumeSell);
 				item.SetMinimum(0.0);
-				item.SetDecimals(decimalsCount);
+				item.SetDecimalPlaces(decimalsCount);
 				item.SetIncrement(minimalNonZeroAmountFraction);
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.PriceStep", (int)priceStep, 185, group);
@@ -1257,7 +1257,7 @@ namespace Charting
 				item.ParentGroup = separatorGroup;
 				GetInstrument();
 				item.SetMinimum(1E-05);
-				item.SetDecimals(5);
+				item.SetDecimalPlaces(5);
 				item.SetMaximum(999999999.0);
 				item.Enabled = (priceStep == PriceStepMode.Custom);
 				item.CompareValue = 1;

@@ -100,7 +100,6 @@ namespace Charting
             public double GetValue() => value;
             public long GetCycleStart() => cycleStart;
             public long GetOpenTime() => openTime;
-            public long GetIntervalTime() => openTime;
             public long GetCloseTime() => closeTime;
         }
 

@@ -947,7 +947,7 @@ namespace Charting
             pp.IsVisible = Visible;
             pp.PropertyOrder = 8;
             pp.ParentGroup = separatorGroup;
-            pp.SetMinValue(1d);
+            pp.SetMinimum(1d);
 
             results.Add(pp);
 

@@ -13,11 +13,7 @@ namespace TooltipTypes
     {
         private static readonly ToolTipR instance = new ToolTipR();
 
-        public static ToolTipR getInstance() { return instance; }
-        public static ToolTipR GetInstance() { return instance; }
-        public static ToolTipR Current() { return instance; }
         public static ToolTipR Instance() { return instance; }
-        public static ToolTipR Current2() { return instance; }
 
         public void SetToolTip(Control control, string text, Image image, Rectangle screenArea, bool showImmediate, bool forceShow)
         {

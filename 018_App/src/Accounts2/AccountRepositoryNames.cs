@@ -20,19 +20,12 @@ namespace Accounts2
             /// <summary>The account shown under this login (an account without its own login goes by its id).</summary>
             public Account GetByAccountLogin(string login) => accounts.GetAccounts().Find(a => a.AccountLogin == login);
             public Account GetAccountByLogin(string login) => accounts.GetByAccountLogin(login);
-            public Account FindByLogin(string login) => accounts.GetByAccountLogin(login);
             public List<Account> GetAccountList(bool addMAM, bool addLinked, bool addSpread) => accounts.GetAccounts(addMAM, addLinked, addSpread);
             public bool HasMultipleAccounts() => accounts.AccountCount > 1;
-            public Account LookupAccount(string login) => accounts.FindByLogin(login);
-            public Account GetAccountFromLoad(string login) => accounts.FindByLogin(login);
+            public Account LookupAccount(string login) => accounts.GetAccountByLogin(login);
             public bool IsMultiAccount() => accounts.HasMultipleAccounts();
             /// <summary>The session's current account (the linked panels' primary account, else the selected one).</summary>
             public Account GetCurrentAccount() => global::Charting.UserSession.Current?.GetAccountSelection().GetCurrentAccount();
-            /// <summary>The account of an order's account name (an account's name is its login).</summary>
-            public Account GetByName(string name) => accounts.GetByAccountLogin(name);
-            /// <summary>The account of a login and the account list, under the hashed names the panels call.</summary>
-            public Account lQwB(string login) => accounts.GetByAccountLogin(login);
-            public List<Account> oAwB(bool addMAM, bool addLinked, bool addSpread) => accounts.GetAccounts(addMAM, addLinked, addSpread);
             public Account GetSelectedAccount() => accounts.GetCurrentAccount();
             /// <summary>The session's default account (the selected one, else the first of the connection).</summary>
             public Account GetDefaultAccount() => Account.GetDefaultAccout();

@@ -60,7 +60,6 @@ namespace Charting
 			}
 		}
 
-
 		/// <summary>
 		/// The data cache of one connection (vendor) of the user.
 		/// </summary>
@@ -124,9 +123,7 @@ namespace Charting
 		public bool IsForbidden(string name, Account account) { return !this.IsFunctionAllowed(name, account); }
 		public bool isGranted(string name, object account) { return this.IsFunctionAllowed(name, account as Account); }
 		/// <summary>The rule (e.g. PROTECTIVE_ORDERS) is not on for the user.</summary>
-		public bool IsFeatureRestricted(string name) { return !this.IsFunctionAllowed(name); }
 		public bool IsRestricted(string name) { return !this.IsFunctionAllowed(name); }
-		public bool IsFunctionRestricted(string name) { return !this.IsFunctionAllowed(name); }
 		/// <summary>The user may trade (the FUNCTION_TRADING rule).</summary>
 		public bool IsTradingAllowed() { return this.IsFunctionAllowed("FUNCTION_TRADING"); }
 		/// <summary>A rule for another user: allowed when one of his accounts has it (Rules.isAllowedForUser).</summary>
@@ -241,7 +238,6 @@ namespace Charting
 		public bool IsMultiAccount { get { return (this.GetAccountCache()?.AccountCount ?? 0) > 1; } }
 		/// <summary>The connection's base currency (DataCache2.BaseCurrency).</summary>
 		public string BaseCurrency { get { return this.DCache?.BaseCurrency; } }
-		public TradingDataManager GetEvents() { return this.Manager; }
 		public TradingDataManager GetOrderEvents() { return this.Manager; }
 
 		#endregion
@@ -303,11 +299,8 @@ namespace Charting
 
 		private readonly AccountLinking accountLinking = new AccountLinking();
 
-		public AccountLinking GetActionGate() { return this.accountLinking; }
 		/// <summary>The filter the trades table applies to new trades (the accounts kept out of linking).</summary>
-		public AccountLinking GetTradeFilter() { return this.accountLinking; }
 		public AccountLinking GetAccountSelection() { return this.accountLinking; }
-		public AccountLinking GetAccountLookup() { return this.accountLinking; }
 		public Dictionary<string, Account> GetExcludedAccounts() { return this.accountLinking.GetExcludedAccounts(); }
 
 		#endregion

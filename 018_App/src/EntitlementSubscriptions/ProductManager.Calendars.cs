@@ -47,10 +47,6 @@ namespace EntitlementSubscriptions
 
         public void UnsubscribeProductAdded(Action<ProductEntitlement> handler) => ProductAdded -= handler;
 
-        public void SubscribeProductUpdated(Action<ProductEntitlement> handler) => ProductUpdated += handler;
-
-        public void UnsubscribeProductUpdated(Action<ProductEntitlement> handler) => ProductUpdated -= handler;
-
         /// <summary>
         /// The user is entitled to the instrument's data (delayed or live) on the exchange (= IsInstrumentAllowed by
         /// its tradable id; the instrument type names no group, so none matches by group).

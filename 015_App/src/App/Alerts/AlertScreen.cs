@@ -484,10 +484,10 @@ namespace App.Alerts
             volumeLabelControl.SetCaption(caption);
             volumeLabelControl.SetCaptionToolTip(caption);
             volumeLabelControl.SetValue(notAvailableText);
-            ToolTipManager.Current().SetToolTip(alertTypeCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AlertType.Tooltip"), false, false);
-            ToolTipManager.Current().SetToolTip(conditionCombobox, Charting.Localization2.Translate("screen.Alerts.Label.Condition.Tooltip"), false, false);
-            ToolTipManager.Current().SetToolTip(afterExecuteCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute.Tooltip"), false, false);
-            ToolTipManager.Current().SetToolTip(expirationPicker, Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(alertTypeCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AlertType.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(conditionCombobox, Charting.Localization2.Translate("screen.Alerts.Label.Condition.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(afterExecuteCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(expirationPicker, Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Tooltip"), false, false);
             expirationInfoControl.InfoText = Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Info");
             notificationCombobox.AllItemsText = Charting.Localization2.Translate("screen.Alerts.NotificationsAll");
             accountsLookup?.Localize();
@@ -686,7 +686,7 @@ namespace App.Alerts
             }
             else if (string.IsNullOrEmpty(Utils.CurrentAccountLogin) == false)
             {
-                alertAccount = accountsCache.GetByName(Utils.CurrentAccountLogin);
+                alertAccount = accountsCache.GetAccountByLogin(Utils.CurrentAccountLogin);
             }
 
             // With account linking on and an account found, only the linked group is offered.
@@ -1110,10 +1110,10 @@ namespace App.Alerts
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
-            ToolTipManager.Current().RemoveTooltip(alertTypeCombobox);
-            ToolTipManager.Current().RemoveTooltip(conditionCombobox);
-            ToolTipManager.Current().RemoveTooltip(afterExecuteCombobox);
-            ToolTipManager.Current().RemoveTooltip(expirationPicker);
+            ToolTipManager.Instance().RemoveTooltip(alertTypeCombobox);
+            ToolTipManager.Instance().RemoveTooltip(conditionCombobox);
+            ToolTipManager.Instance().RemoveTooltip(afterExecuteCombobox);
+            ToolTipManager.Instance().RemoveTooltip(expirationPicker);
 
             Form owner = base.Owner;
             MainForm.Instance.GuiTick6 -= OnGuiTick6;

@@ -144,7 +144,7 @@ namespace App.DividendsCalendar
 			// Entitlement updates can change which exchanges are available, so both events reload
 			// the exchange list.
 			this.entitlementSystemCache.SubscribeProductAdded(OnProductChanged);
-			this.entitlementSystemCache.SubscribeProductUpdated(OnProductChanged);
+			this.entitlementSystemCache.AddChangedHandler(OnProductChanged);
 		}
 
 		private void InitializeMenuItems()
@@ -674,7 +674,7 @@ namespace App.DividendsCalendar
 				// The cache outlives this control, so the handlers are removed to stop it calling
 				// into a disposed control.
 				entitlementSystemCache.UnsubscribeProductAdded(OnProductChanged);
-				entitlementSystemCache.UnsubscribeProductUpdated(OnProductChanged);
+				entitlementSystemCache.RemoveChangedHandler(OnProductChanged);
 				components?.Dispose();
 			}
 			base.Dispose(disposing);

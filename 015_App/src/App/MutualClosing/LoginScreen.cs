@@ -1299,13 +1299,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		disconnectButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.DisconnectButtonTooltip");
 		helpButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.helpButtonTooltip");
 		closeButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.closeButton.Tooltip");
-		Controls2.ToolTipManager.Current().SetToolTip(customerNoTextBox, Charting.Localization2.Translate("screen.LoginScreen.CustomerNo"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current().SetToolTip(loginIdTextBox, Charting.Localization2.Translate("screen.LoginScreen.LoginIDTextBox.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current().SetToolTip(passwordTextBox, Charting.Localization2.Translate("screen.LoginScreen.PasswordTextBox.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current().SetToolTip(forgotLinkLabel, Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current().SetToolTip(tokenTextBox, Charting.Localization2.Translate("screen.LoginScreen.TokenLabel.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current().SetToolTip(guidePictureBox, Charting.Localization2.Translate("screen.LoginScreen.errolConnectionText"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current().SetToolTip(languageComboBox, Charting.Localization2.Translate("property.general.ChoosingLanguage.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Instance().SetToolTip(customerNoTextBox, Charting.Localization2.Translate("screen.LoginScreen.CustomerNo"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Instance().SetToolTip(loginIdTextBox, Charting.Localization2.Translate("screen.LoginScreen.LoginIDTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Instance().SetToolTip(passwordTextBox, Charting.Localization2.Translate("screen.LoginScreen.PasswordTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Instance().SetToolTip(forgotLinkLabel, Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Instance().SetToolTip(tokenTextBox, Charting.Localization2.Translate("screen.LoginScreen.TokenLabel.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Instance().SetToolTip(guidePictureBox, Charting.Localization2.Translate("screen.LoginScreen.errolConnectionText"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Instance().SetToolTip(languageComboBox, Charting.Localization2.Translate("property.general.ChoosingLanguage.ToolTip"), showImmediate: false, forceShow: false);
 		savePasswordCheckBox.Text = Charting.Localization2.Translate("screen.LoginScreen.SavePassCheckBox");
 	}
 
@@ -1340,7 +1340,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		AdvancedLabel label = errorLabel;
 		label.Text = string.Empty;
 		label.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.LabelForeColor;
-		Controls2.ToolTipManager.Current().SetToolTip(label, null, false, false);
+		Controls2.ToolTipManager.Instance().SetToolTip(label, null, false, false);
 		guidePictureBox.Visible = false;
 	}
 

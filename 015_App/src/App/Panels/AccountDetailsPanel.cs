@@ -2205,7 +2205,7 @@ namespace App.Panels {
             // Both are cleared after use, so they are applied only once.
             if (string.IsNullOrEmpty(mAccountLoginSelected))
             {
-                link = AppContext.Instance.FeatureFlags.Accounts.GetAccountFromLoad(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
+                link = AppContext.Instance.FeatureFlags.Accounts.LookupAccount(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
             }
             else
             {

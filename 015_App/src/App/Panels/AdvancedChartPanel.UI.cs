@@ -414,7 +414,7 @@ namespace App.Panels
                     }
                     else
                     {
-                        property2.SetGroup("property.hidden");
+                        property2.SetCategory("property.hidden");
                     }
 
                     // Order-entry options are left out when there is no side panel or the

@@ -167,7 +167,7 @@ namespace App.Panels
 						
 						// Runs after SetOrderType, so the check sees the configured default type
 						// rather than the one the chart supplied.
-						if (com.TalnoNor.Trading.util.Utils.UseStopLimit() &&
+						if (com.TalnoNor.Trading.util.Utils.IsStopLimitEnabled() &&
 							(placeOrderParams.GetOrderType() == 10073 || placeOrderParams.GetOrderType() == 10033))
 						{
 							// The conversion happens only when the account filter allows type
@@ -304,7 +304,7 @@ namespace App.Panels
 			{
 				if (placeOrderParams.GetAccount() == null)
 					placeOrderParams.SetAccount(Account);
-				if(placeOrderParams.GetInstrumentDescription()==null)
+				if(placeOrderParams.GetInstrument()==null)
 					placeOrderParams.SetInstrumentDescription(Instrument?.InstrumentDescription);
 				if (placeOrderParams.GetProductType() == null)
 				{
@@ -326,7 +326,7 @@ namespace App.Panels
 					placeOrderParams.SetExpirationDate((DateTime?)dt);
 				}
 				placeOrderParams.SetTimeInForce(tradingSettings.TimeInForce);
-				Execution.SlTpHolder parentOrder = placeOrderParams.GetSlTp();
+				Execution.SlTpHolder parentOrder = placeOrderParams.GetSlTpHolder();
 				// Stop loss, stop limit and take profit are stored as offsets and converted here
 				// to absolute prices relative to the order's trigger price. This is skipped in
 				// simple mode.

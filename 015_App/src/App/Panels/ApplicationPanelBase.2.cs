@@ -314,7 +314,7 @@ namespace App.Panels
         }
         private static void PropagateAccountLinks(List<Account> accounts, ApplicationPanelBase app) {
             LinkedAccounts = accounts;
-            var tmmData = Core2.AppContext.Instance.AccountData.GetActionGate();
+            var tmmData = Core2.AppContext.Instance.AccountData.GetAccountSelection();
             if (tmmData != null) {
                 tmmData.SetLinkedAccounts(accounts);
             }
@@ -544,7 +544,7 @@ namespace App.Panels
             // and nothing is propagated.
             if (!AccountDetailsPanel.IsAccountLinking)
             {
-                var tmmData = Core2.AppContext.Instance.AccountData.GetActionGate();
+                var tmmData = Core2.AppContext.Instance.AccountData.GetAccountSelection();
                 if (tmmData != null)
                 {
                     tmmData.GetLinkedAccounts().Clear();

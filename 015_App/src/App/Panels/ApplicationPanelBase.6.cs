@@ -866,7 +866,7 @@ namespace App.Panels
         public virtual Account GetAccount()
         {
             if (!AccountDetailsPanel.IsAccountLinking) return null;
-            return Core2.AppContext.Instance.Services.GetAccountLookup().GetCurrentAccount();
+            return Core2.AppContext.Instance.Services.GetAccountSelection().GetCurrentAccount();
         }
 
         public virtual AssetBalance GetAssetBalance()

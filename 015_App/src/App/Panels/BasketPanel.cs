@@ -678,7 +678,7 @@ namespace App.Panels
                     var item = row.Data as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
                     {
-                        var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
+                        var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
 
                         var lot = (decimal) PriceFormatter.GetMinOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
                         var size = (decimal) PriceFormatter.GetMaxOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
@@ -744,7 +744,7 @@ namespace App.Panels
                     }
 
                     var instrument = item.Order.GetInstrument();
-                    var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
+                    var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
 
                     var lot = (decimal) PriceFormatter.GetMinOrderLots(instrument, account, item.Order.ProductType);
                     var step = (decimal) PriceFormatter.GetLotStepDouble(instrument, item.Order.ProductType, account);
@@ -1321,7 +1321,7 @@ namespace App.Panels
                 // Orders with a cash amount are checked against cash errors (column 41) instead of
                 // quantity errors. Once a cash error is shown, later checks for that row are
                 // skipped and it is not counted.
-                if (item.Order.GetCashAmount().HasValue)
+                if (item.Order.GetCash().HasValue)
                 {
                     quantityValid = true;
                     if (error.Contains(PriceFormatter.GetCashForbiddenText()) ||
@@ -2115,7 +2115,7 @@ namespace App.Panels
                         // not calculated in sums they are scaled to units. For example, lots of 1
                         // to 100 with a LotSize of 10 become 10 to 1000.
                         case 10:
-                            if (!order.GetCashAmount().HasValue)
+                            if (!order.GetCash().HasValue)
                             {
                                 style = new CellStyle
                                         {
@@ -2128,7 +2128,7 @@ namespace App.Panels
                                     var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
-                                    var orderAccount = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(order.GetAccountName());
+                                    var orderAccount = Core2.AppContext.Instance.FeatureFlags.Accounts.GetAccountByLogin(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetMinOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetMaxOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
@@ -2184,7 +2184,7 @@ namespace App.Panels
                                         HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", App.Runtime.ScaleMode.Default)
                                     };
                             var orderAllowed = false;
-                            account = _app.FeatureFlags.Accounts.GetByName(order.GetAccountName());
+                            account = _app.FeatureFlags.Accounts.GetAccountByLogin(order.GetAccountName());
                             if (account != null)
                             {
                                 var filter = new AccountFilter(new List<Account> {account}, order.GetInstrument(), order.GetOrderType(),
@@ -2460,7 +2460,7 @@ namespace App.Panels
 
                             break;
                         case 41:
-                            if (order.GetCashAmount().HasValue)
+                            if (order.GetCash().HasValue)
                             {
                                 style = new CellStyle {Format = 1};
                                 var asset = order.GetAccount()?.assetBalanceDefault?.Asset;
@@ -2606,7 +2606,7 @@ namespace App.Panels
                 var stopLossOffsetError = item.Row.Cells[32, true].TooltipText != null;
                 var takeProfitOffsetError = item.Row.Cells[33, true].TooltipText != null;
 
-                var account = _app.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
+                var account = _app.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2662,7 +2662,7 @@ namespace App.Panels
                 }
 
                 bool trailingAllowed;
-                var account = session.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
+                var account = session.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2749,7 +2749,7 @@ namespace App.Panels
                         order.SetAccountName(accountName);
                         try
                         {
-                            var account = _app.FeatureFlags.Accounts.GetByName(accountName);
+                            var account = _app.FeatureFlags.Accounts.GetAccountByLogin(accountName);
                             var instruments = (InstrumentCache) Core2.AppContext.Instance.FeatureFlags.Instruments;
                             // The symbol is dropped when the new account's cache does not know it
                             // but does have subscribed symbols. The cast throws for an unknown

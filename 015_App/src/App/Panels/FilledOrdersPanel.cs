@@ -662,7 +662,7 @@ namespace App.Panels
                 return;
             try
             {
-                var filter = FeatureToggles.FeatureFlags.GetTradeFilter();
+                var filter = FeatureToggles.FeatureFlags.GetAccountSelection();
                 // Trades from accounts the trade filter excludes are never added or refreshed
                 // here.
                 if (filter != null && filter.IsFiltered(trade.Account, false))

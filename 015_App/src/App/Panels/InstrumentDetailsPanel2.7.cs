@@ -391,7 +391,7 @@ namespace App.Panels
                 this.instrumentsLookup.Localize();
                 string advancedSymbolLookupTooltipMessage = Charting.Localization2.Translate("symbolsLookup.Tooltip.Text");
 
-                TooltipManager.Current2().SetToolTip(this.instrumentsLookup, advancedSymbolLookupTooltipMessage, false, false);
+                TooltipManager.Instance().SetToolTip(this.instrumentsLookup, advancedSymbolLookupTooltipMessage, false, false);
             }
             base.Localize();
         }

@@ -626,7 +626,7 @@ namespace App.Panels
             {
                 return;
             }
-            ActionGate gate = FeatureToggles.FeatureFlags.GetActionGate();
+            ActionGate gate = FeatureToggles.FeatureFlags.GetAccountSelection();
             // Orders whose account the gate hides are dropped before a row is made.
             if (gate != null && gate.IsHiddenByMode(orderHistory.Account, false))
             {

@@ -108,13 +108,13 @@ namespace App.Panels
         public override void Localize()
         {
             base.Localize();
-			ToolTipHelper.Current().SetToolTip( dynamicCompression, Charting.Localization2.Translate( "Scalper.collapseSpreadButton.tooltip" ), false, false );
-			ToolTipHelper.Current().SetToolTip( autoCenter, Charting.Localization2.Translate( "Scalper.autoCenterButton.tooltip" ), false, false );
-            ToolTipHelper.Current().SetToolTip(autoTrading, Charting.Localization2.Translate("Scalper.autoTradingButton.tooltip"), false, false);
-            ToolTipHelper.Current().SetToolTip( mouseTrading, Charting.Localization2.Translate( "Scalper.mouseTradingButton.tooltip" ), false, false );
-			ToolTipHelper.Current().SetToolTip(menuButton, Charting.Localization2.Translate("Scalper.menuButton.tooltip"), false, false);
+			ToolTipHelper.Instance().SetToolTip( dynamicCompression, Charting.Localization2.Translate( "Scalper.collapseSpreadButton.tooltip" ), false, false );
+			ToolTipHelper.Instance().SetToolTip( autoCenter, Charting.Localization2.Translate( "Scalper.autoCenterButton.tooltip" ), false, false );
+            ToolTipHelper.Instance().SetToolTip(autoTrading, Charting.Localization2.Translate("Scalper.autoTradingButton.tooltip"), false, false);
+            ToolTipHelper.Instance().SetToolTip( mouseTrading, Charting.Localization2.Translate( "Scalper.mouseTradingButton.tooltip" ), false, false );
+			ToolTipHelper.Instance().SetToolTip(menuButton, Charting.Localization2.Translate("Scalper.menuButton.tooltip"), false, false);
 			if (symbolLookup != null) symbolLookup.Localize();
-			ToolTipHelper.Current().SetToolTip(usersLookup, Charting.Localization2.Translate("Scalper.usersLookup.tooltip"), false, false);
+			ToolTipHelper.Instance().SetToolTip(usersLookup, Charting.Localization2.Translate("Scalper.usersLookup.tooltip"), false, false);
 			if (miShowCumulative != null)
 			{
 				miCollapseSpread.Text = Charting.Localization2.Translate("panel.scalper.marketDepthChartRender.CollapseSpread");

@@ -491,7 +491,7 @@ namespace App.Panels
             collapseAllItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.collapseAll");
             btnExpandAll.Tooltip = Charting.Localization2.Translate("panel.ScriptsLookupScreen.expandAllButton");
             btnCollapseAll.Tooltip = Charting.Localization2.Translate("panel.ScriptsLookupScreen.collapseAllButton");
-            TooltipManager.Current2().SetToolTip(this.filterTextBox, Charting.Localization2.Translate("screen.lookup.scripts.SelectScript"), false, false);
+            TooltipManager.Instance().SetToolTip(this.filterTextBox, Charting.Localization2.Translate("screen.lookup.scripts.SelectScript"), false, false);
             disabledTooltip = Charting.Localization2.Translate("screen.lookup.scripts.Import.disabled");
         }
 
@@ -1338,7 +1338,7 @@ namespace App.Panels
             string[] details = (string[])((ScriptTreeItem)((NodeImageClickArgs)arg).Node.Value).Description;
             // The caption is taken from the tree's selected node, not from the clicked node.
             string toolTipText = BuildScriptDescription(details[0], details[1], treeView.SelectedNode.Text);
-            TooltipManager.Current2().SetToolTip(this, toolTipText, true, true);        
+            TooltipManager.Instance().SetToolTip(this, toolTipText, true, true);        
         }     
 
         /// <summary>

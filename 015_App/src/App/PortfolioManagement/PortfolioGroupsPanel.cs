@@ -488,10 +488,10 @@ namespace App.PortfolioManagement
         {
             base.Localize();
             
-            TooltipController.Current2().SetToolTip(AddButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.AddButton.Tooltip"), false, false);
-            TooltipController.Current2().SetToolTip(GenerateOrdersButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.GenerateOrdersButton.Tooltip"), false, false);
-            TooltipController.Current2().SetToolTip(RebalanceButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.RebalanceButton.Tooltip"), false, false);
-            TooltipController.Current2().SetToolTip(ReportButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.ReportsButton.Tooltip"), false, false);
+            TooltipController.Instance().SetToolTip(AddButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.AddButton.Tooltip"), false, false);
+            TooltipController.Instance().SetToolTip(GenerateOrdersButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.GenerateOrdersButton.Tooltip"), false, false);
+            TooltipController.Instance().SetToolTip(RebalanceButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.RebalanceButton.Tooltip"), false, false);
+            TooltipController.Instance().SetToolTip(ReportButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.ReportsButton.Tooltip"), false, false);
 
             if (PositionStore != null)
             {

@@ -986,7 +986,7 @@ namespace App.Tables
             // on. Any other key combination shows the limit hints.
             if (_lastMouseKeyPressed == Keys.Shift && UseShiftHints)
             {
-                if (Utils.UseStopLimit())
+                if (Utils.IsStopLimitEnabled())
                 {
                     text = _strBuyStopLimit;
                     text2 = _strSellStopLimit;

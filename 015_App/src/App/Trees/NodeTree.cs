@@ -820,7 +820,7 @@ namespace App.Trees
     {
       if (newToolTip != currentToolTip)
       {
-        TooltipManager.GetInstance().SetToolTip(this, newToolTip, true, false);
+        TooltipManager.Instance().SetToolTip(this, newToolTip, true, false);
         currentToolTip = newToolTip;
       }
     }

@@ -58,7 +58,6 @@ namespace Trading.Orders
         /// request carries in that place; "-1" is sent when it is empty), as the alert's order keeps it.
         /// </summary>
         public void ZQgB(string boundOrderId) { ExternalId = boundOrderId; }
-        public void SetAccountLogin(string login) { AccountName = login; }
         public void SetAccount(string login) { AccountName = login; }
 
         public void SetGroupName(string name) { GroupName = name; }
@@ -77,10 +76,6 @@ namespace Trading.Orders
 
         public void SetOrderType(int orderType) { OrderType = orderType; }
 
-        /// <summary>The order type under the position import's name (10070: a position entered by hand).</summary>
-        public void SetTransactionType(int orderType) { OrderType = orderType; }
-        public void SetOrderTypeId(int orderType) { OrderType = orderType; }
-
         // ---- validity ----
 
         public void SetTif(int tif) { TimeInForce = tif; }
@@ -88,14 +83,11 @@ namespace Trading.Orders
 
         /// <summary>The expiry of a good-till-date order (sent only with those validities).</summary>
         public void SetExpireTime(DateTime time) { ExpireDate = time; }
-        public void SetExpireDate(DateTime time) { ExpireDate = time; }
 
         // ---- prices ----
 
         public void SetPrice(double price) { Price = price; }
         public void SetStopPrice(double price) { StopPrice = price; }
-        /// <summary>The stop (trigger) price under the import's name; NaN when there is none.</summary>
-        public void SetTriggerPrice(double price) { StopPrice = price; }
 
         /// <summary>A trailing stop's price as the entry converted its offset; null for other orders.</summary>
         public void SetTrailingOffset(double? price) { TrailingStopPrice = price; }
@@ -109,7 +101,6 @@ namespace Trading.Orders
 
         /// <summary>The disclosed (shown) part of the quantity.</summary>
         public void SetDisclosedQuantity(double quantity) { DisplayAmount = quantity; }
-        public void SetDisplayQuantity(double quantity) { DisplayAmount = quantity; }
 
         /// <summary>The cash amount of the order; 0 leaves the size to the quantity.</summary>
         public void SetAmount(double amount) { CashQuantity = amount == 0 ? (double?)null : amount; }
@@ -173,7 +164,6 @@ namespace Trading.Orders
 
         public void SetStrategyId(long? value) { strategyId = value; }
         public void SetOrderTag(string value) { tag = value; }
-        public void SetTag(string value) { tag = value; }
         public void SetAccountKey(string value) { accountKey = value; }
         public void SetSource(int value) { source = value; }
         public void SetSlTpOffset(short? value) { slTpOffset = value; }
@@ -206,17 +196,11 @@ namespace Trading.Orders
         // ---- checks the ticket runs before sending ----
 
         /// <summary>The group confirmation (accounts, group, message): false cancels the order.</summary>
-        public void SetConfirmationHandler(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler += handler; }
         public void SetGroupCheck(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler += handler; }
-        public void AddAccountGroupValidator(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler += handler; }
-        public void RemoveConfirmHandler(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler -= handler; }
         public void RemoveGroupValidator(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler -= handler; }
-        public void RemoveAccountGroupValidator(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler -= handler; }
 
         /// <summary>The check of each account's order of a group order: false skips that account.</summary>
         public void SetOrderFilter(Func<List<GroupOperation>, GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool> handler) { GroupOrderHandler += handler; }
-        public void SetAllocationCheck(Func<List<GroupOperation>, GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool> handler) { GroupOrderHandler += handler; }
-        public void AddOrderValidator(Func<List<GroupOperation>, GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool> handler) { GroupOrderHandler += handler; }
         public void RemoveOrderValidator(Func<List<GroupOperation>, GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool> handler) { GroupOrderHandler -= handler; }
 
         /// <summary>Told true while the order is being sent and false when done (the entry blocks its controls).</summary>
@@ -235,7 +219,6 @@ namespace Trading.Orders
         /// <summary>Checks the order (instrument, account, a market order's price) and builds its confirmation.</summary>
         public bool Validate(ClientSettings settings, bool priceRequired) => Prepare(settings, priceRequired);
         public bool Validate(SessionSettings settings, bool priceRequired) => PrepareRequest(settings, priceRequired);
-
 
         /// <summary>The order as an order request, for a caller that places it itself.</summary>
         private OrderEntry2.SltpMode? sltpMode;
@@ -257,7 +240,7 @@ namespace Trading.Orders
             parameters.SetPrice(Price);
             parameters.SetStopPrice(StopPrice);
             parameters.SetOrderType(OrderType);
-            parameters.SetTif(TimeInForce);
+            parameters.SetTimeInForce(TimeInForce);
             parameters.SetExpirationDate(ExpireDate);
             parameters.SetProductType(ProductType);
             parameters.SetSlTp(slTp?.Clone());
@@ -266,7 +249,6 @@ namespace Trading.Orders
         }
 
         // ---- prices and validities of an instrument ----
-
 
         private static global::OrderTypes.SpreadSettings ToSpreadSettings(ManualSpread spread)
         {

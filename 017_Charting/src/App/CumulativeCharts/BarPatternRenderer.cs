@@ -444,7 +444,7 @@ namespace App.CumulativeCharts
         {
             base.ThemeChanged();
 
-            font = AppHost.AppContext2.GetInstance().GetFontProvider().GetChartFont();
+            font = AppHost.AppContext2.GetInstance().GetFonts().GetChartFont();
             textBrush.Color = Color.White;
             UpColor = Color.Green;
             DownColor = Color.Red;
@@ -521,7 +521,7 @@ namespace App.CumulativeCharts
 
                 properties.Enabled = Visible;
                 properties.SortIndex = 4;
-                properties.SetLabel(Localization2.Translate("property.BarPattern.UpLine"));
+                properties.SetDisplayName(Localization2.Translate("property.BarPattern.UpLine"));
 
                 p.Add(properties);
 
@@ -529,7 +529,7 @@ namespace App.CumulativeCharts
 
                 properties.Enabled = Visible;
                 properties.SortIndex = 5;
-                properties.SetLabel(Localization2.Translate("property.BarPattern.DownLine"));
+                properties.SetDisplayName(Localization2.Translate("property.BarPattern.DownLine"));
 
                 p.Add(properties);
 

@@ -94,7 +94,7 @@ namespace App.CumulativeCharts {
         /// <summary>The font of the sticks' labels.</summary>
         protected virtual Font ScaleFont()
         {
-            return labelFont ?? AppHost.AppContext2.GetInstance().Fonts().GetDefaultFont();
+            return labelFont ?? AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont();
         }
 
         /// <summary>Whether the range between the sticks is long enough to keep (any length by default).</summary>
@@ -395,7 +395,7 @@ namespace App.CumulativeCharts {
         {
             base.ThemeChanged();
             // labelFont is assigned twice; the second assignment is the one that stays.
-            labelFont = AppHost.AppContext2.GetInstance().Fonts().GetDefaultFont();
+            labelFont = AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont();
             selectionPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ToolsSelectionColor;
             labelFont = AppHost.AppContext2.GetInstance().__nfaa755ef422f60b294179d41().GetLabelFont();
         }

@@ -42,9 +42,9 @@ namespace App.Drawing
                 // In mixed mode type 3 supplies only minima and type 4 only maxima, and the two
                 // lists are merged into one sequence.
                 List<ChartStyles.ChartPoint> bullsMin = FindSwingPoints(first, last, margin, series, 3, param);
-                bullsMin = bullsMin.Where(x => !x.isMax()).ToList();
+                bullsMin = bullsMin.Where(x => !x.IsTop()).ToList();
                 var bullsMax = FindSwingPoints(first, last, margin, series, 4, param);
-                bullsMax = bullsMax.Where(x => x.isMax()).ToList();
+                bullsMax = bullsMax.Where(x => x.IsTop()).ToList();
                 if (bullsMin == null || bullsMax == null || (bullsMin.Count == 0 && bullsMax.Count == 0)) return;
                 if (allExtremumsMixed == null) allExtremumsMixed = new List<ChartStyles.ChartPoint>();
                 allExtremumsMixed.Clear();
@@ -71,7 +71,7 @@ namespace App.Drawing
 			// decides whether the pattern opens from a top or a bottom.
 			for (int i = 0; i < allExtremumsMixed.Count; i++)
 			{
-				bool direction = allExtremumsMixed[i].isMax();
+				bool direction = allExtremumsMixed[i].IsTop();
 				var points = new ChartStyles.ChartPoint[5]{allExtremumsMixed[i],null,null,null,null};				
                 fillFiguresRecursively(points, i, 1, figuresList, direction, tool);
 			}
@@ -118,22 +118,22 @@ namespace App.Drawing
                             // with a margin of one price unit.
                             min = (direction) ? allExtremumsMixed[p].getVal() + 1 : points[0].getVal();
                             max = (direction) ? points[0].getVal() : allExtremumsMixed[p].getVal() - 1;
-                            directionMatch = allExtremumsMixed[p].isMax() != direction;
+                            directionMatch = allExtremumsMixed[p].IsTop() != direction;
                             break;
                         case 2:
                             min = (direction) ? points[1].getVal() - tool.Ratios[level1, 0] * range : points[1].getVal() + tool.Ratios[level1, 1] * range;
                             max = (direction) ? points[1].getVal() - tool.Ratios[level1, 1] * range : points[1].getVal() + tool.Ratios[level1, 0] * range;
-                            directionMatch = allExtremumsMixed[p].isMax() == direction;
+                            directionMatch = allExtremumsMixed[p].IsTop() == direction;
                             break;
                         case 3:
                             min = (direction) ? points[2].getVal() + tool.Ratios[level1, 3] * range : points[2].getVal() - tool.Ratios[level1, 2] * range;
                             max = (direction) ? points[2].getVal() + tool.Ratios[level1, 2] * range : points[2].getVal() - tool.Ratios[level1, 3] * range;
-                            directionMatch = allExtremumsMixed[p].isMax() != direction;
+                            directionMatch = allExtremumsMixed[p].IsTop() != direction;
                             break;
                         case 4:
                             min = (direction) ? points[3].getVal() - tool.Ratios[level1, 4] * range : points[3].getVal() + tool.Ratios[level1, 5] * range;
                             max = (direction) ? points[3].getVal() - tool.Ratios[level1, 5] * range : points[3].getVal() + tool.Ratios[level1, 4] * range;
-                            directionMatch = allExtremumsMixed[p].isMax() == direction;
+                            directionMatch = allExtremumsMixed[p].IsTop() == direction;
                             break;
                         default:
                             break;
@@ -298,7 +298,7 @@ namespace App.Drawing
 						
 						// A pattern that opens from a low uses BottomBrush, and one that opens
 						// from a high uses TopBrush.
-						SD.Brush brush = !drawTool.LineGroups[i][0].isMax() ? drawTool.BottomBrush : drawTool.TopBrush;
+						SD.Brush brush = !drawTool.LineGroups[i][0].IsTop() ? drawTool.BottomBrush : drawTool.TopBrush;
                         
                         gr.DrawPolygon(drawTool.BorderPen, points1);
                         gr.FillPolygon(brush, points1);

@@ -471,7 +471,7 @@ namespace App.Drawing
 							break;
 						}
 						
-						gr.FillEllipse(new SolidBrush(tool.Color), (int)ww.Scale.TimeToPixel((decimal)tool.Zones[i].Points[j].GetBarPosition(), null) - 3, (int)ww.Scale.PriceToValue(num6) - 3, 6, 6);
+						gr.FillEllipse(new SolidBrush(tool.Color), (int)ww.Scale.TimeToPixel((decimal)tool.Zones[i].Points[j].GetBarIndex(), null) - 3, (int)ww.Scale.PriceToValue(num6) - 3, 6, 6);
 					}
 				}
 			}

@@ -22,12 +22,12 @@ namespace App.Risk
             string leftBorderStr;
             if (RightBorder == decimal.MaxValue) //min -> max
             {
-                leftBorderStr = NumberFormatter.GetAdaptiveStringNumber((double)LeftBorder, Utils.GetCountDigitsAfterPoint(LeftBorder));
+                leftBorderStr = NumberFormatter.GetAdaptiveStringNumber((double)LeftBorder, Utils.GetDecimalPlaces(LeftBorder));
                 return Localization2.TranslateWithParams("panel.RiskCalculator.RiskTable.AndAbove", new []{leftBorderStr}, null);
             }
             
-            leftBorderStr = NumberFormatter.GetAdaptiveStringNumber((double)LeftBorder, Utils.GetCountDigitsAfterPoint(LeftBorder));
-            var rightBorderStr = NumberFormatter.GetAdaptiveStringNumber((double) RightBorder, Utils.GetCountDigitsAfterPoint(RightBorder));
+            leftBorderStr = NumberFormatter.GetAdaptiveStringNumber((double)LeftBorder, Utils.GetDecimalPlaces(LeftBorder));
+            var rightBorderStr = NumberFormatter.GetAdaptiveStringNumber((double) RightBorder, Utils.GetDecimalPlaces(RightBorder));
             return $"{leftBorderStr} - {rightBorderStr}";
         }
 

@@ -1269,7 +1269,7 @@ namespace com.TalnoNor.Trading.cache
         {
             // Keeps as many decimals as the value holds, instead of the instrument's tick
             // precision.
-            int priceDigitsAfterPoint = Utils.GetDigitsAfterPoint((decimal)price);
+            int priceDigitsAfterPoint = Utils.GetDecimalPlaces((decimal)price);
             return global::TradeHistory.PriceFormatter.FormatPrice(price, priceDigitsAfterPoint);
         }
         

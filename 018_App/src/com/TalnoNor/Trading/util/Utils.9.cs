@@ -103,9 +103,6 @@ namespace com.TalnoNor.Trading.util
 
         public static int GetDecimalPlaces(decimal value) { return Utils.CountDecimals(value, 28); }
         public static int GetDecimalPlaces(double value, int min, int max) { return Math.Max(min, Utils.CountDecimals((decimal)value, max)); }
-        public static int GetCountDigitsAfterPoint(decimal value) { return Utils.CountDecimals(value, 28); }
-        /// <summary>The number of decimals the value carries (the consensus rows' percent text).</summary>
-        public static int GetPriceScale(decimal value) { return Utils.CountDecimals(value, 28); }
         // The decimals a value carries (1.2345 -> 4, 2.50 -> 1), and that count kept within [min, max].
         public static int GetSignificantDigits(decimal value) { return Utils.CountDecimals(value, 28); }
         public static int GetSignificantDigits(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
@@ -123,7 +120,6 @@ namespace com.TalnoNor.Trading.util
             int needed = digits - 1 - (int)Math.Floor(Math.Log10(abs));
             return Math.Max(digits, needed);
         }
-        public static int GetDigitsAfterPoint(decimal value) { return Utils.CountDecimals(value, 28); }
 
         /// <summary>
         /// The colour shown for an item in the background: its alpha divided by the factor.

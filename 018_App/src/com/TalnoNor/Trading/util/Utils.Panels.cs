@@ -41,15 +41,6 @@ namespace com.TalnoNor.Trading.util
 
         public static int getPrecision(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
 
-        public static int Roundd(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
-
-        public static int __n5d9c1d2cf46aaad8fd238749(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
-
-        /// <summary>A price that may be NaN, with the default in its place (ValueOrDefault).</summary>
-        public static double NormalizePrice(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
-
-        public static double ToValidDouble(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
-
         public static double RoundDouble(double value, int decimals) { return Utils.Round(value, decimals); }
 
         /// <summary>The value rounded to the nearest multiple of the increment, as RoundToNearestStep; a non-positive increment leaves it.</summary>
@@ -62,8 +53,6 @@ namespace com.TalnoNor.Trading.util
 
         /// <summary>A date in the user's date format.</summary>
         public static string FormatDate(DateTime value) { return value.ToString(Utils.getDateFormat()); }
-
-
 
         /// <summary>
         /// A date picker's upper bound kept within what a picker accepts (DateTimePicker.MaximumDateTime;
@@ -124,9 +113,6 @@ namespace com.TalnoNor.Trading.util
         public static int DefaultStopLossLimitOffset { get { return Utils.StopLimitOffset; } }
 
         public static int DefaultStopLimitOffset { get { return Utils.StopLimitOffset; } }
-
-        /// <summary>The date of the program's clock (ServerTime), as the analyzers and the option chain start from it.</summary>
-        public static DateTime GetToday() { return Utils.ServerTime.Date; }
 
         public static DateTime Today() { return Utils.ServerTime.Date; }
 
@@ -237,19 +223,9 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The program runs on Mono (the account performance series skips its server permission check there).</summary>
         public static readonly bool isRunningOnMono = Type.GetType("Mono.Runtime") != null;
 
-        /// <summary>An exception the caller caught and goes on after: logged.</summary>
-        public static void FireCaughtException(Exception e) { Utils.LogException(e, null); }
-
-        public static void PrintErrors(Exception e) { Utils.LogException(e, null); }
-
-        /// <summary>An exception of a debugging path: logged.</summary>
-        public static void DebugExceptionMessageBox(Exception e) { Utils.LogException(e, null); }
-
         public static void handleException(Exception e, string comment) { Utils.LogException(e, comment); }
 
         public static void handleException(Exception e) { Utils.LogException(e, null); }
-
-        public static void ExceptionHandled(Exception e) { Utils.LogException(e, null); }
 
         /// <summary>
         /// A number stored as text with "." as the decimal point, whatever the user's culture.
@@ -278,8 +254,6 @@ namespace com.TalnoNor.Trading.util
 
         /// <summary>Whether stop loss and take profit are entered as offsets (GetSltpOffsetMode).</summary>
         public static bool IsOffsetStopMode() { return Utils.GetSltpOffsetMode(); }
-
-        public static bool __nfadb1f71c9f78ee457c5964c() { return Utils.GetSltpOffsetMode(); }
 
         /// <summary>The view of SL/TP offsets the orders panel checks for percent (OffsetMode).</summary>
         public static OffsetModeView OffsetInSLTP { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
