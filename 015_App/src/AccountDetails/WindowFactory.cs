@@ -39,7 +39,7 @@ namespace AccountDetails
             if (orderEntry != null && inquiry?.AlgorithmId != null)
             {
                 Instruments2.OrderParameters parameters = new Instruments2.OrderParameters();
-                parameters.SetOperation(inquiry.AlgorithmId.Value);
+                parameters.SetSide(inquiry.AlgorithmId.Value);
                 orderEntry.ApplyParams(parameters);
             }
         }

@@ -357,7 +357,7 @@ namespace AccountPerformance
                 if (basketOrder == null)
                     return null;
                 OrderParamTable parameters = new OrderParamTable();
-                parameters.SetInstrumentDescription(basketOrder.Instrument?.InstrumentDescription);
+                parameters.SetInstrument(basketOrder.Instrument?.InstrumentDescription);
                 parameters.SetSide(basketOrder.Operation);
                 parameters.SetPriceType(basketOrder.OrderType);
                 parameters.SetTimeInForce(basketOrder.GetOrderType());

@@ -84,7 +84,7 @@ namespace AccountPerformance
             OrderEntry.OrderValidationContext advanced = parameters.GetAdvancedParams();
             return advanced != null && advanced.OrderTypeId != 0 ? advanced.OrderTypeId : (int?)null;
         }
-        public static DateTime? GetTriggerPrice(this Instruments2.OrderParameters parameters) { return parameters.GetExpirationDate(); }
+        public static DateTime? GetTriggerPrice(this Instruments2.OrderParameters parameters) { return parameters.GetExpireTime(); }
         public static void SetTriggerPrice(this Instruments2.OrderParameters parameters, DateTime? expiry) { parameters.SetExpirationDate(expiry); }
         public static ArrayList GetLegs(this Instruments2.OrderParameters parameters) { return parameters.GetAdvancedParams()?.Legs; }
         public static void SetLeg(this Instruments2.OrderParameters parameters, OrderEntry.OrderValidationContext leg) { parameters.SetAdvancedParams(leg); }

@@ -47,14 +47,11 @@ namespace Instruments2
         public Account GetAccount() => account;
 
         public void SetInstrument(InstrumentDescription value) { instrument = value; }
-        public void SetInstrumentDescription(InstrumentDescription value) { instrument = value; }
         public InstrumentDescription GetInstrument() => instrument;
 
         /// <summary>The side: 10000 buy, 10001 sell.</summary>
         public void SetSide(int value) { side = value; }
-        public void SetOperation(int value) { side = value; }
         public int? GetSide() => side;
-        public int? GetOperation() => side;
 
         public void SetQuantity(double? value) { quantity = value; }
         public double? GetQuantity() => quantity;
@@ -83,8 +80,6 @@ namespace Instruments2
         public int? GetExpireType() => expireType;
 
         public void SetExpirationDate(DateTime? value) { expirationDate = value; }
-        public DateTime? GetExpirationDate() => expirationDate;
-        public DateTime? GetExpiration() => expirationDate;
         public DateTime? GetExpireTime() => expirationDate;
 
         public void SetProductType(ProductType? value) { productType = value; }

@@ -688,7 +688,7 @@ namespace OrderEntry
 
             if (_settingsSource != null)
             {
-                _settingsSource.GetNotifier().RemoveRefreshHandler(ResetInterface);
+                _settingsSource.GetNotifier().RemoveChangedHandler(ResetInterface);
                 _settingsSource = null;
             }
 

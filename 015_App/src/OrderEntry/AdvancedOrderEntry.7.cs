@@ -159,9 +159,9 @@ namespace OrderEntry
 				if (param.GetInstrument() != null)
 					symbolSelector.SetSymbol(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(param.GetInstrument()), false);
 
-				if (param.GetOperation() != null)
+				if (param.GetSide() != null)
 				{
-					int operation = (int)param.GetOperation();
+					int operation = (int)param.GetSide();
 					// 10000 is BUY; any other operation value is taken as SELL.
 					if (operation == 10000)//2	10000	BUY
 						buySideCheckBox.Checked = true;

@@ -373,7 +373,7 @@ namespace OrderEntry
             // assigned, so listeners see the operation as the builder stored it.
             set
             {
-                OrderEntryState.SetOperation(value);
+                OrderEntryState.SetSide(value);
 #pragma warning disable RS0030 // Do not used banned APIs
                 OperationTypeChanged?.Invoke(OrderEntryState.Side);
 #pragma warning restore RS0030 // Do not used banned APIs
@@ -384,7 +384,7 @@ namespace OrderEntry
         public virtual int Duration
         {
             get { return OrderEntryState.TimeInForce; }
-            set { OrderEntryState.SetDuration(value); }
+            set { OrderEntryState.SetTif(value); }
         }
 
         public virtual DateTime ExpireTime

@@ -459,7 +459,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 			// For order type 10031, the live market price for the current operation and account is
 			// used, and 0.0 is sent when no price is available.
 			orderParameters.SetPrice(Utils.ValueOrDefault(OrderBuilder.GetSpreadPrice(OrderEntryState.Instrument, Operation, SelectedAccount, QuoteValid.LIVE), 0.0));
-			orderParameters.SetOperation(Operation);
+			orderParameters.SetSide(Operation);
 		}
 		else if (OrderEntryState.OrderType == 10073)
 		{

@@ -15,8 +15,6 @@ namespace OrderEntry
 
 		public void RemoveChangedHandler(Action handler) { Changed -= handler; }
 
-		public void RemoveRefreshHandler(Action handler) { Changed -= handler; }
-
 		/// <summary>The object that raises the change (the settings themselves).</summary>
 		public OrderEntrySettings GetNotifier() => this;
 

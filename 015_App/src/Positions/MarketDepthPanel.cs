@@ -444,7 +444,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 orderParameters.GetPrice().Value,
                 orderParameters.GetStopPrice().Value,
                 orderParameters.GetTif().Value,
-                orderType, account, instrument.RouteId, orderParameters.GetExpiration().Value,
+                orderType, account, instrument.RouteId, orderParameters.GetExpireTime().Value,
                 string.Empty, string.Empty, orderParameters.GetComment(), -1, null, instrument.ExpDate, false, false,
                 PlacedFrom.MARKETDEPTH, orderExtraParameters, -1.0,
                 callback, null, level2Panel.OrderEntryPanel.GetOrdersList(), null,

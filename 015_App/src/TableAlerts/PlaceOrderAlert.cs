@@ -45,10 +45,10 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			AppContext session = AppContext.Instance;
 			// Several fields are read with .Value, so missing values throw and are reported by the
 			// catch below instead of placing a partial order.
-			OrderPlacer.SetOperation(OrderParams.GetOperation().Value);
+			OrderPlacer.SetSide(OrderParams.GetSide().Value);
 			OrderPlacer.SetInstrument(((InstrumentCache)session.AccountData.GetInstrumentCache()).GetByDescription(OrderParams.GetInstrument()));
 			OrderPlacer.SetOrderType(OrderParams.GetOrderType().Value);
-			OrderPlacer.SetDuration(OrderParams.GetTif().Value);
+			OrderPlacer.SetTif(OrderParams.GetTif().Value);
 			OrderPlacer.SetPrice(OrderParams.GetPrice().Value);
 			// A missing stop price is passed as 0.0 rather than leaving the builder's previous
 			// value.
@@ -121,7 +121,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			{
 				xmlSettings.SetAttribute("Account", OrderParams.GetAccount().ToString());
 				xmlSettings.SetAttribute("Symbol", OrderParams.GetInstrument().Serialize());
-				xmlSettings.SetAttribute("Operation", OrderParams.GetOperation().Value.ToString());
+				xmlSettings.SetAttribute("Operation", OrderParams.GetSide().Value.ToString());
 				xmlSettings.SetAttribute("Duration", OrderParams.GetTif().ToString());
 				xmlSettings.SetAttribute("OrderType", OrderParams.GetOrderType().Value.ToString());
 				xmlSettings.SetAttribute("Amount", OrderParams.GetQuantity().ToString());
@@ -159,7 +159,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			OrderParams.SetInstrument(InstrumentFormatter.__n238dd3e5997a3a145657895e(value.Attributes["Symbol"].Value));
 			// Operation, Duration, OrderType, Amount and Price are parsed without fallback, so a
 			// missing or malformed value throws out of the setter.
-			OrderParams.SetOperation(int.Parse(value.Attributes["Operation"].Value));
+			OrderParams.SetSide(int.Parse(value.Attributes["Operation"].Value));
 			OrderParams.SetTimeInForce(int.Parse(value.Attributes["Duration"].Value));
 			OrderParams.SetOrderType(int.Parse(value.Attributes["OrderType"].Value));
 			OrderParams.SetQuantity(double.Parse(value.Attributes["Amount"].Value));

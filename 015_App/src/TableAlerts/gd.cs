@@ -16,8 +16,8 @@ namespace TableAlerts
                 return "(no order)";
             var text = new StringBuilder();
             text.Append(p.GetInstrument()?.ToString() ?? "?");
-            if (p.GetOperation().HasValue)
-                text.Append(" side ").Append(p.GetOperation().Value);
+            if (p.GetSide().HasValue)
+                text.Append(" side ").Append(p.GetSide().Value);
             if (p.GetQuantity().HasValue)
                 text.Append(" qty ").Append(p.GetQuantity().Value.ToString(CultureInfo.InvariantCulture));
             if (p.GetOrderType().HasValue)

@@ -110,7 +110,7 @@ namespace TradingIdeas2
                 lblLimitPriceValue.Text = TradingIdea.Instrument.formatPrice(TradingIdea.Price, true);
                 UpdateSlTpLabels();
                 OrderParameters orderParameters = new OrderParameters();
-                orderParameters.SetInstrumentDescription(tradingIdea.Instrument?.InstrumentDescription);
+                orderParameters.SetInstrument(tradingIdea.Instrument?.InstrumentDescription);
                 orderParameters.SetSide(tradingIdea.Side);
                 orderParameters.SetPrice(tradingIdea.Price);
                 orderParameters.SetStopPrice(tradingIdea.StopPrice);

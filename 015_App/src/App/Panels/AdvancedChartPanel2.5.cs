@@ -305,7 +305,7 @@ namespace App.Panels
 				if (placeOrderParams.GetAccount() == null)
 					placeOrderParams.SetAccount(Account);
 				if(placeOrderParams.GetInstrument()==null)
-					placeOrderParams.SetInstrumentDescription(Instrument?.InstrumentDescription);
+					placeOrderParams.SetInstrument(Instrument?.InstrumentDescription);
 				if (placeOrderParams.GetProductType() == null)
 				{
 					var productType = _orderEntry.SelectedProductType;
@@ -320,7 +320,7 @@ namespace App.Panels
 						defQty = tradingSettings.DefaultQuantity / (decimal)Instrument.LotSize;
 					placeOrderParams.SetQuantity((double)defQty);
 				}
-				if (placeOrderParams.GetExpirationDate() == null)
+				if (placeOrderParams.GetExpireTime() == null)
 				{
 					var dt = tradingSettings.ExpirationDate;
 					placeOrderParams.SetExpirationDate((DateTime?)dt);

@@ -70,7 +70,6 @@ namespace Trading.Orders
         // ---- side: 10000 buy, 10001 sell ----
 
         public void SetSide(int side) { Side = side; }
-        public void SetOperation(int side) { Side = side; }
 
         // ---- order type ----
 
@@ -79,7 +78,6 @@ namespace Trading.Orders
         // ---- validity ----
 
         public void SetTif(int tif) { TimeInForce = tif; }
-        public void SetDuration(int tif) { TimeInForce = tif; }
 
         /// <summary>The expiry of a good-till-date order (sent only with those validities).</summary>
         public void SetExpireTime(DateTime time) { ExpireDate = time; }
