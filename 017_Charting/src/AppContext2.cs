@@ -1,7 +1,7 @@
 using App.Runtime;
 
 /// <summary>
-/// The user-interface context as the panels and charts reach it (AppContext2.Current2()...): the
+/// The user-interface context as the panels and charts reach it (AppContext2.Instance...): the
 /// active theme (its colours, brushes and images) and the theme's fonts, kept by 016's ThemeManager.
 /// The callers also use the name as a prefix of the application context (AppContext2.AppContext),
 /// of the session settings and of the theme manager: the nested classes are those.
@@ -17,15 +17,6 @@ public partial class AppContext2
 	#region the instance
 
 	public static AppContext2 Instance { get { return AppContext2.instance; } }
-	public static AppContext2 Current { get { return AppContext2.instance; } }
-
-	public static AppContext2 Current2() { return AppContext2.instance; }
-	public static AppContext2 GetInstance() { return AppContext2.instance; }
-	public static AppContext2 getInstance() { return AppContext2.instance; }
-	public static AppContext2 GetCurrent() { return AppContext2.instance; }
-	public static AppContext2 GetUiContext() { return AppContext2.instance; }
-	public static AppContext2 GetDefault() { return AppContext2.instance; }
-	public static AppContext2 __n1726a305706235c2965a0b20() { return AppContext2.instance; }
 
 	#endregion
 
@@ -41,23 +32,20 @@ public partial class AppContext2
 
 	public Drawing.AppFonts GetFonts() { return global::App.Runtime.ThemeManager.Instance.ThemeState; }
 	/// <summary>The chart's font set (its label font: GetThemeSettings().GetLabelFont()).</summary>
-	public global::AppHost.FontSet GetThemeSettings() { return global::AppHost.AppContext2.GetInstance().GetFontSet(); }
+	public global::AppHost.FontSet GetThemeSettings() { return global::AppHost.AppContext2.GetInstance().GetFonts(); }
 	/// <summary>The chart font set under its hashed name (as AppHost.AppContext2 has it).</summary>
-	public global::AppHost.FontSet __nfaa755ef422f60b294179d41() { return global::AppHost.AppContext2.GetInstance().GetFontSet(); }
+	public global::AppHost.FontSet __nfaa755ef422f60b294179d41() { return global::AppHost.AppContext2.GetInstance().GetFonts(); }
 
 	/// <summary>
 	/// The handler (any parameterless delegate) runs each time the theme changes.
 	/// </summary>
 	public void AddThemeChangedHandler(System.Delegate handler) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler); }
 	public void RemoveThemeChangedHandler(System.Delegate handler) { global::App.Runtime.ThemeManager.Instance.RemoveThemeChangedHandler(handler); }
-	public void AddThemeChangedListener(System.Delegate handler, bool baseType) { this.RegisterPalette(handler, baseType); }
-	public void SubscribeThemeChanged(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
 	/// <summary>A panel's icon loader, run again on every theme change (the instrument details panel registers its icons so).</summary>
 	public void AddStockerBack(System.Action loader) { this.AddThemeChangedHandler((System.Delegate)loader); }
 	public void AddThemeChangedHandler(RefreshCallback handler) { this.AddThemeChangedHandler((System.Delegate)handler); }
 	public void RemoveThemeChangedHandler(RefreshCallback handler) { this.RemoveThemeChangedHandler((System.Delegate)handler); }
 	public void RegisterPalette(System.Delegate handler, bool baseType = false) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler, baseType); }
-	public void AddThemeChangedHandler(System.Delegate handler, bool baseType) { this.RegisterPalette(handler, baseType); }
 
 	#endregion
 

@@ -204,7 +204,7 @@ namespace Tests.Chart017
             AdvancedChartControl chart = OpenChart(out Form form);
             try
             {
-                ThemeColors theme = AppHost.AppContext2.Current().AppTheme.Colors;
+                ThemeColors theme = AppHost.AppContext2.GetInstance().AppTheme.Colors;
                 Func<Dictionary<int, int>, int> volume = colours => Count(colours, theme.Chart_VolumeUpColor) + Count(colours, theme.Chart_VolumeDownColor) + Count(colours, theme.Chart_VolumeFixedColor);
                 chart.ApplyCashItem(Bars(60, 0.5));
                 Assert.Equal(0, volume(Paint(chart)));
@@ -423,10 +423,10 @@ namespace Tests.Chart017
             try
             {
                 ChartStyles.PropertyItem saved = ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair");
-                ((ChartStyles.LineStyle)saved.GetValue()).Set(new ChartStyles.LineStyle(Color.Orange, 2, 3) { Checked = true });
+                ((ChartStyles.LineStyle)saved.Value).Set(new ChartStyles.LineStyle(Color.Orange, 2, 3) { Checked = true });
                 chart.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem(saved.ToXmlNode()) });
 
-                ChartStyles.LineStyle restored = (ChartStyles.LineStyle)ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair").GetValue();
+                ChartStyles.LineStyle restored = (ChartStyles.LineStyle)ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair").Value;
                 Assert.Equal(Color.Orange.ToArgb(), restored.Color.ToArgb());
                 Assert.Equal(3, restored.Width);
             }
@@ -451,7 +451,7 @@ namespace Tests.Chart017
                 saved.Value = range;
                 chart.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem(saved.ToXmlNode()) });
 
-                Assert.Equal(range, ChartStyles.PropertyItem.Find(chart.Properties, "LeftVolumeProfile.RangeDate").GetValue());
+                Assert.Equal(range, ChartStyles.PropertyItem.Find(chart.Properties, "LeftVolumeProfile.RangeDate").Value);
             }
             finally
             {

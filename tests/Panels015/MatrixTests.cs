@@ -95,7 +95,7 @@ namespace Tests.Panels015
 
                 var restored = new App.Panels.MatrixPanel(Core2.AppContext.Instance);
                 restored.callBack(panel.Properties);
-                Assert.Equal("0.01", ChartStyles.PropertyItem.Find(restored.Properties, "property.WorkingQty0").GetValue());
+                Assert.Equal("0.01", ChartStyles.PropertyItem.Find(restored.Properties, "property.WorkingQty0").Value);
                 restored.Dispose();
             }
             finally

@@ -155,7 +155,7 @@ namespace AccountLookup
 
                     if (buttons_list[i].DisplayStyle == ToolStripItemDisplayStyle.Text || buttons_list[i].DisplayStyle == ToolStripItemDisplayStyle.None)
                     {
-                        toolStripButton.ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.ContentColor;
+                        toolStripButton.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.ContentColor;
                         toolStripButton.AutoSize = true;
                     }
                     else if (buttons_list[i].DisplayStyle == ToolStripItemDisplayStyle.ImageAndText)
@@ -195,10 +195,10 @@ namespace AccountLookup
             // often, and most of those events do not change the text.
             if (currentToolTip != toolTip)
             {
-                Controls2.ToolTipManager.Current().SetToolTip(this, toolTip, false, false);
+                Controls2.ToolTipManager.Instance().SetToolTip(this, toolTip, false, false);
                 // The overflow dropdown is a separate window, so it needs its own registration for
                 // hidden buttons to show a tooltip.
-                Controls2.ToolTipManager.Current().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
+                Controls2.ToolTipManager.Instance().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
                 currentToolTip = toolTip;
             }
         }
@@ -309,15 +309,15 @@ namespace AccountLookup
         {
             // Both the strip and its overflow dropdown take the strip background, so hidden
             // buttons match it.
-            BackColor = OverflowButton.DropDown.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.AdvancedToolStrip_BackColor;
-            OverflowButton.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.AdvancedToolStrip_OverflowButton_BackColor;
+            BackColor = OverflowButton.DropDown.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedToolStrip_BackColor;
+            OverflowButton.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedToolStrip_OverflowButton_BackColor;
 
             foreach (object item in Items)
             {
                 if (item is ToolStripButton)
                 {
-                    ((ToolStripButton)item).ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.ContentColor;
-                    ((ToolStripButton)item).Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
+                    ((ToolStripButton)item).ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.ContentColor;
+                    ((ToolStripButton)item).Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
                 }
             }
 
@@ -328,7 +328,7 @@ namespace AccountLookup
                 ((Resources.IThemeable)Renderer).ThemeChanged();
             }
 
-            Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
+            Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
         }
 
         public void Localize()
@@ -458,8 +458,8 @@ namespace AccountLookup
         {
             // Both tooltip registrations made in ShowToolTip are removed. This runs on every
             // Dispose call, whether or not disposing is true.
-            Controls2.ToolTipManager.Current().RemoveTooltip(this);
-            Controls2.ToolTipManager.Current().RemoveTooltip(this.OverflowButton.DropDown);
+            Controls2.ToolTipManager.Instance().RemoveTooltip(this);
+            Controls2.ToolTipManager.Instance().RemoveTooltip(this.OverflowButton.DropDown);
             base.Dispose(disposing);
         }
         #endregion

@@ -91,7 +91,7 @@ namespace AccountPerformanceUi
             combos.Add(new Utils.ComboItem(Localization2.Translate("panel.AccountPerformance.PanelHeader.Drawdowns"), ChartKind.Drawdowns));
 
             chartSelector.Items.AddRange(combos);
-            ComboBoxHelper.SetSelectedValue(chartSelector, ChartKind.CumulativePnL);
+            ComboBoxHelper.SelectValue(chartSelector, ChartKind.CumulativePnL);
         }
 
         public void UpdateData3(global::AccountPerformance.DataSeriesBase dataProvider, bool fullRefresh = true)
@@ -600,8 +600,8 @@ namespace AccountPerformanceUi
             var cumulativePnLDataForDisplay = new List<ChartDataPoint>()
             {
                 newlyData1,
-                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
-                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Instance.ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
             };
 
             var newlyData2 = new AxisSeries();
@@ -805,8 +805,8 @@ namespace AccountPerformanceUi
             var drawdownsDataForDisplay = new List<ChartDataPoint>()
             {
                 newlyData1,
-                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Downs"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, drawdownsData),
-                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeData)
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Downs"), AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor, drawdownsData),
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Instance.ThemeColors.Colors.Chart_VolumeFixedColor, volumeData)
             };
 
             var newlyData2 = new AxisSeries();
@@ -1190,10 +1190,10 @@ namespace AccountPerformanceUi
                 return new List<ChartDataPoint>()
                 {
                     axisData,
-                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossPositive, grossData),
-                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartNetPositive, netData),
-                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossNegative, grossNegativeData),
-                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartNetNegative, netNegativeData)
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Instance.ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossPositive, grossData),
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Instance.ThemeColors.Colors.AccountPerformance_AgregatePlChartNetPositive, netData),
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Instance.ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossNegative, grossNegativeData),
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Instance.ThemeColors.Colors.AccountPerformance_AgregatePlChartNetNegative, netNegativeData)
                 };
             }
 
@@ -1347,8 +1347,8 @@ namespace AccountPerformanceUi
 
             var tradesPopulationDataForDisplay = new List<InstrumentDataPoint>() {
                 gd,
-                new InstrumentDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
-                new InstrumentDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
+                new InstrumentDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
+                new InstrumentDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Instance.ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
             };
 
             var timeData = new InstrumentAxisSeries();
@@ -1400,7 +1400,7 @@ namespace AccountPerformanceUi
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1556,7 +1556,7 @@ namespace AccountPerformanceUi
 
         public void ThemeChanged()
         {
-            chartPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Chart_BackgroundColor;
+            chartPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Chart_BackgroundColor;
 
             if (totalChart != null)
             {
@@ -1599,11 +1599,11 @@ namespace AccountPerformanceUi
             longRadioButton.Text = Localization2.Translate("panel.AccountPerformance.Charts.Long");
             shortRadioButton.Text = Localization2.Translate("panel.AccountPerformance.Charts.Short");
 
-            TooltipManager.Current2().SetToolTip(chartSelector, Localization2.Translate("panel.AccountPerformance.Charts.ChartSelector.Tooltip"), false, false);
+            TooltipManager.Instance().SetToolTip(chartSelector, Localization2.Translate("panel.AccountPerformance.Charts.ChartSelector.Tooltip"), false, false);
 
-            TooltipManager.Current2().SetToolTip(totalRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Total.Tooltip"), false, false);
-            TooltipManager.Current2().SetToolTip(longRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Long.Tooltip"), false, false);
-            TooltipManager.Current2().SetToolTip(shortRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Short.Tooltip"), false, false);
+            TooltipManager.Instance().SetToolTip(totalRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Total.Tooltip"), false, false);
+            TooltipManager.Instance().SetToolTip(longRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Long.Tooltip"), false, false);
+            TooltipManager.Instance().SetToolTip(shortRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Short.Tooltip"), false, false);
         }
 
         protected override void Dispose(bool disposing)

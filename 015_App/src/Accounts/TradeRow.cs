@@ -213,7 +213,7 @@ namespace Accounts
                         {
                             return trade.InstrumentName;
                         }
-                        return trade.TradableID;
+                        return trade.TradableId;
                     }
                 case COL_ACCOUNT:
                     // Resolved through the trade's own data cache. The cell is empty when there is
@@ -453,7 +453,7 @@ namespace Accounts
                     // instrument formatting.
                     if (((DataCacheBusinessObject)trade).FDataCache != null)
                     {
-                        return PriceFormatter.FormatAmount(trade.Instrument, amountOfCont, SessionSettings.IsQuantityInLots, trade.ProductType);
+                        return PriceFormatter.FormatVolume(trade.Instrument, amountOfCont, SessionSettings.IsQuantityInLots, trade.ProductType);
                     }
                     return amountOfCont.ToString();
 

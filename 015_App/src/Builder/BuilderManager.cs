@@ -391,7 +391,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -712,7 +712,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -767,7 +767,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -777,7 +777,7 @@ namespace Builder
 			{
 				if (RssManagement.AppContext.Instance != null)
 					NotificationPopup.ShowNotification("Compile succeeded",
-						Core2.AppContext2.Current2().ThemeColors.GetBitmap("o_notification.48x48_icon_succeeded.png", false),
+						Core2.AppContext2.Instance.ThemeColors.GetBitmap("o_notification.48x48_icon_succeeded.png", false),
 						RssManagement.AppContext.MainWindow);
 				SetStatusText("Compiling finished sucessfully.");
 			}
@@ -790,7 +790,7 @@ namespace Builder
 					" script(s) were not compiled!";
 				if (RssManagement.AppContext.Instance != null)
 					NotificationPopup.ShowNotification(message,
-						Core2.AppContext2.Current2().ThemeColors.GetBitmap("o_notification.48x48_icon_failed.png", false),
+						Core2.AppContext2.Instance.ThemeColors.GetBitmap("o_notification.48x48_icon_failed.png", false),
 						RssManagement.AppContext.MainWindow);
 			}
 		}
@@ -1339,32 +1339,32 @@ namespace Builder
 				PropertyItem baProperty = PropertyItem.Find(result, abModule.Name + ":Version");
 				if (baProperty != null)
 				{
-					abModuleProject.Version = baProperty.GetValue().ToString();
+					abModuleProject.Version = baProperty.Value.ToString();
 					headerSaved = true;
 				}
 				baProperty = PropertyItem.Find(result, abModule.Name + ":Copyright");
 				if (baProperty != null)
 				{
-					abModuleProject.Copyright = baProperty.GetValue().ToString();
+					abModuleProject.Copyright = baProperty.Value.ToString();
 					headerSaved = true;
 				}
                 
                 baProperty = PropertyItem.Find(result, abModule.Name + ":Company");
 				if (baProperty != null)
 				{
-					abModuleProject.Company = baProperty.GetValue().ToString();
+					abModuleProject.Company = baProperty.Value.ToString();
 					headerSaved = true;
 				}
 				baProperty = PropertyItem.Find(result, abModule.Name + ":Comments");
 				if (baProperty != null)
 				{
-					abModuleProject.Comments = baProperty.GetValue().ToString();
+					abModuleProject.Comments = baProperty.Value.ToString();
 					headerSaved = true;
 				}
 				baProperty = PropertyItem.Find(result, abModule.Name + ":Author");
 				if (baProperty != null)
 				{
-					abModuleProject.Author = baProperty.GetValue().ToString();
+					abModuleProject.Author = baProperty.Value.ToString();
 					headerSaved = true;
 				}
 				// Name is applied last because every lookup key starts with the module name.
@@ -1372,14 +1372,14 @@ namespace Builder
 				baProperty = PropertyItem.Find(result, abModule.Name + ":Name");
 				if (baProperty != null)
 				{
-					abModuleProject.Name = baProperty.GetValue().ToString();
+					abModuleProject.Name = baProperty.Value.ToString();
 					headerSaved = true;
 				}
 				return headerSaved;
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 				return false;
 			}
 		}
@@ -1424,7 +1424,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 			return result;
 		}
@@ -1663,7 +1663,7 @@ namespace Builder
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -2133,21 +2133,21 @@ namespace Builder
 		{
 			// Each row item becomes a table item. Headers come from the grid when one exists,
 			// otherwise from the table columns.
-			List<TableRow> columnStyles = app.QuickTable.Rows;
+			List<TableRow> columnStyles = app.PositionStore.Rows;
 			ITableItem[] colParams = new ITableItem[columnStyles.Count];
 			for (int i = 0; i < columnStyles.Count; i++)
 				colParams[i] = columnStyles[i].Item;
 			string[] headers;
-			if (app.QuickTable.Data != null)
+			if (app.PositionStore.Data != null)
 			{
-				GridItem cols = app.QuickTable.Data;
+				GridItem cols = app.PositionStore.Data;
 				headers = new string[cols.ColumnCount()];
 				for (int i = 0; i < headers.Length; i++)
 					headers[i] = cols.GetColumnParams(i).HeaderKey;
 			}
 			else
 			{
-				List<QuickTableColumn> cols = app.QuickTable.tableColumns;
+				List<QuickTableColumn> cols = app.PositionStore.tableColumns;
 				headers = new string[cols.Count];
 				for (int i = 0; i < headers.Length; i++)
 					headers[i] = cols[i].HeaderText;
@@ -2167,14 +2167,14 @@ namespace Builder
 					for (int i = 0; i < wrk.PanelList.Count; i++)
 					{
 						ApplicationPanelBase panel = wrk.PanelList[i] as ApplicationPanelBase;
-						if (panel != null && panel.QuickTable != null)
+						if (panel != null && panel.PositionStore != null)
 							result.Add(CreateNamedTable(panel));
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 
 			return result;
@@ -2193,14 +2193,14 @@ namespace Builder
 						ApplicationPanelBase panel = wrk.PanelList[i] as ApplicationPanelBase;
 						// Names are compared with the trimmed panel header, the same value
 						// CreateNamedTable uses as the table name.
-						if (panel != null && panel.QuickTable != null && panel.PanelHeader.Trim() == name)
+						if (panel != null && panel.PositionStore != null && panel.PanelHeader.Trim() == name)
 							result.Add(CreateNamedTable(panel));
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 
 			return result;
@@ -2218,14 +2218,14 @@ namespace Builder
 					{
 						ApplicationPanelBase panel = wrk.PanelList[i] as ApplicationPanelBase;
 						// The type is matched against the panel's ToString value.
-						if (panel != null && panel.QuickTable != null && panel.ToString() == type)
+						if (panel != null && panel.PositionStore != null && panel.ToString() == type)
 							result.Add(CreateNamedTable(panel));
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				Utils.handleEx(ex);
+				Utils.LogException(ex);
 			}
 
 			return result;

@@ -415,20 +415,20 @@ namespace BuilderPanels
 
         public void Localize()
         {
-            TooltipManager.Current().SetToolTip(undoButton, Charting.Localization2.Translate("builder.Editor.Undo"), false, false);
-            TooltipManager.Current().SetToolTip(redoButton, Charting.Localization2.Translate("builder.Editor.Redo"), false, false);
+            TooltipManager.Instance().SetToolTip(undoButton, Charting.Localization2.Translate("builder.Editor.Undo"), false, false);
+            TooltipManager.Instance().SetToolTip(redoButton, Charting.Localization2.Translate("builder.Editor.Redo"), false, false);
 
-            TooltipManager.Current().SetToolTip(navigateBackButton, Charting.Localization2.Translate("builder.Editor.navigateBackward"), false, false);
-            TooltipManager.Current().SetToolTip(navigateForwardButton, Charting.Localization2.Translate("builder.Editor.navigateForward"), false, false);
+            TooltipManager.Instance().SetToolTip(navigateBackButton, Charting.Localization2.Translate("builder.Editor.navigateBackward"), false, false);
+            TooltipManager.Instance().SetToolTip(navigateForwardButton, Charting.Localization2.Translate("builder.Editor.navigateForward"), false, false);
 
-            TooltipManager.Current().SetToolTip(findButton, Charting.Localization2.Translate("builder.Editor.Find"), false, false);
-            TooltipManager.Current().SetToolTip(replaceButton, Charting.Localization2.Translate("builder.Editor.Replace"), false, false);
+            TooltipManager.Instance().SetToolTip(findButton, Charting.Localization2.Translate("builder.Editor.Find"), false, false);
+            TooltipManager.Instance().SetToolTip(replaceButton, Charting.Localization2.Translate("builder.Editor.Replace"), false, false);
 
-            TooltipManager.Current().SetToolTip(commentButton, Charting.Localization2.Translate("builder.Editor.Comment"), false, false);
-            TooltipManager.Current().SetToolTip(uncommentButton, Charting.Localization2.Translate("builder.Editor.Uncomment"), false, false);
+            TooltipManager.Instance().SetToolTip(commentButton, Charting.Localization2.Translate("builder.Editor.Comment"), false, false);
+            TooltipManager.Instance().SetToolTip(uncommentButton, Charting.Localization2.Translate("builder.Editor.Uncomment"), false, false);
 
 
-            TooltipManager.Current().SetToolTip(logButton, Charting.Localization2.Translate("builder.Editor.ErrorsControl"), false, false);
+            TooltipManager.Instance().SetToolTip(logButton, Charting.Localization2.Translate("builder.Editor.ErrorsControl"), false, false);
         }
 
         #endregion
@@ -438,7 +438,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_HighLightBackColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_HighLightBackColor;
             }
         }
 
@@ -446,7 +446,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_HighLightForeColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_HighLightForeColor;
             }
         }
 
@@ -454,7 +454,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_StoplineBackColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_StoplineBackColor;
             }
         }
 
@@ -462,7 +462,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_StoplineForeColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_StoplineForeColor;
             }
         }
 
@@ -470,7 +470,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_BreakpointBackColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_BreakpointBackColor;
             }
         }
 
@@ -478,7 +478,7 @@ namespace BuilderPanels
         {
             get
             {
-                return AppContext2.Current2().ThemeColors.Colors.Editor_BreakpointForeColor;
+                return AppContext2.Instance.ThemeColors.Colors.Editor_BreakpointForeColor;
             }
         }
 
@@ -2036,7 +2036,7 @@ namespace BuilderPanels
                 // display time or width of its own.
                 if (previousHoverText != hoverText)
                 {                    
-                    TooltipManager.Current().SetTooltip(this, hoverText, TooltipDirection2.Bottom, default(Rectangle), true);
+                    TooltipManager.Instance().SetTooltip(this, hoverText, TooltipDirection2.Bottom, default(Rectangle), true);
                 }
             }
             catch (Exception) { }
@@ -2047,26 +2047,26 @@ namespace BuilderPanels
         public void ThemeChanged()
         {
             // DOCKING PANEL
-            toolBarPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            toolBarPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 
-            commentButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_commit.png", false);
-            uncommentButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_uncommit.png", false);
-            findButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_search.png", false);
-            replaceButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_replace.png", false);
-            undoButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_undo.png", false);
-            redoButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_redo.png", false);
+            commentButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_commit.png", false);
+            uncommentButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_uncommit.png", false);
+            findButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_search.png", false);
+            replaceButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_replace.png", false);
+            undoButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_undo.png", false);
+            redoButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_redo.png", false);
 
-            navigateBackButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_arrow_left.png", false);
-            navigateForwardButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_arrow_right.png", false);
+            navigateBackButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_arrow_left.png", false);
+            navigateForwardButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_arrow_right.png", false);
 
-            logButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.16x16_icon_log.png", false);
+            logButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_log.png", false);
 
             for (int io = 0; io < separators.Count; io++)
             {
                 SeparatorLine vControl = separators[io];
 
-                vControl.Borders.SetTopColor(AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
-                vControl.Borders.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
+                vControl.Borders.SetTopColor(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
+                vControl.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
             }
 
             if (textEditor != null)
@@ -2094,11 +2094,11 @@ namespace BuilderPanels
 
                 textEditor.ApplyTheme(vSyntaxInfo != null ? vSyntaxInfo.HighlightingName : "VS-C#");
 
-                textEditor.ThemeChange(AdapterUtils.convertHTMLToColor(AppContext2.Current2().ThemeColors.Colors.scrollbackgroundColor),
-                AdapterUtils.convertHTMLToColor(AppContext2.Current2().ThemeColors.Colors.scrollThumbColor),
-                AdapterUtils.convertHTMLToColor(AppContext2.Current2().ThemeColors.Colors.scrollThumbHoverColor));
+                textEditor.ThemeChange(AdapterUtils.convertHTMLToColor(AppContext2.Instance.ThemeColors.Colors.scrollbackgroundColor),
+                AdapterUtils.convertHTMLToColor(AppContext2.Instance.ThemeColors.Colors.scrollThumbColor),
+                AdapterUtils.convertHTMLToColor(AppContext2.Instance.ThemeColors.Colors.scrollThumbHoverColor));
 
-                navBar.ApplyTheme(AppContext2.Current2().GetTheme().ToString());
+                navBar.ApplyTheme(AppContext2.Instance.GetTheme().ToString());
             }
         }
 

@@ -105,12 +105,12 @@ namespace BuilderPanels
             if (grid != null)
             {
                 grid.ThemeChanged();
-                grid.AlternateRowBackColor = grid.HeaderBackColor = AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor;
+                grid.AlternateRowBackColor = grid.HeaderBackColor = AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor;
             }
             // The icons are fetched again on every theme change. Rows that already exist keep the
             // bitmap they were given until the next compile.
-            warningIcon = AppContext2.Current2().ThemeColors.GetBitmap("j_velnonix.notification_icon_12x12.png", false);
-            infoIcon = AppContext2.Current2().ThemeColors.GetBitmap("j_velnonix.notification_info_icon_14x14.png", false);
+            warningIcon = AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.notification_icon_12x12.png", false);
+            infoIcon = AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.notification_info_icon_14x14.png", false);
         }
 
         #endregion
@@ -270,18 +270,18 @@ namespace BuilderPanels
 
                 // The tooltip is re-shown only when the text changes, so it doesn't restart on
                 // every mouse move over the same row.
-                if (ToolTipManager.GetInstance().GetToolTip(grid) != text)
+                if (ToolTipManager.Instance().GetToolTip(grid) != text)
                 {
                     // Shown at once below the grid (the program's tooltip; the written ToolTipData's
                     // 40 s duration, 400 px width and bottom-left direction have no counterpart
                     // there, so the tooltip keeps its own timing and width and opens below).
-                    ToolTipManager.GetInstance().SetTooltip(grid, text, AdvancedControls.TooltipPlacement.Bottom, default(Rectangle), true);
+                    ToolTipManager.Instance().SetTooltip(grid, text, AdvancedControls.TooltipPlacement.Bottom, default(Rectangle), true);
                 }
             }
             else
             {
                 // An empty text hides the tooltip when the pointer leaves the rows.
-                ToolTipManager.GetInstance().SetToolTip(grid, "", false, false);
+                ToolTipManager.Instance().SetToolTip(grid, "", false, false);
             }
         }
         HitTestInfo2 hitInfo;

@@ -112,8 +112,8 @@ namespace ChartControls {
 			// selection is what assigns CurrentModel. The combo box code further down reads
 			// CurrentModel.
 			modeTabs.SelectedTabChanged += modeTabs_SelectedTabChanged;
-			if(prop != null && prop.GetValue() is List<ScalperTradingModel>) {
-				models = prop.GetValue() as List<ScalperTradingModel>;
+			if(prop != null && prop.Value is List<ScalperTradingModel>) {
+				models = prop.Value as List<ScalperTradingModel>;
 				modeTabs.TabItems.Clear();
 				foreach(ScalperTradingModel t in models) {
 					var tabItem = new AdvancedTabItem(Resources.Localizer.HasKey("property." + t.Name) ? Charting.Localization2.Translate("property." + t.Name) : Charting.Localization2.Translate(t.Name));
@@ -232,7 +232,7 @@ namespace ChartControls {
 			}
 		}
 		public void ThemeChanged() {
-			modeTabs.BackColor = spanelControls.BackColor = BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor;
+			modeTabs.BackColor = spanelControls.BackColor = BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor;
 		}
 		/// <summary>
 		/// Market clears the offset label. PutOverVolume reuses the same label for volume, since it

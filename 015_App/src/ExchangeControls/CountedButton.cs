@@ -70,7 +70,7 @@ namespace ExchangeControls
       this.Height = 24;
       this.item = item;
       this.unreadBrush = BrushFactory.CreateSolidBrush(item.tagStoryUnread);
-      this.unreadPen = BrushFactory.getPen(item.tagStoryUnread);
+      this.unreadPen = BrushFactory.CreatePen(item.tagStoryUnread);
       // The width is set once here from the initial font and label; the theme brushes must exist
       // before the first paint, hence the final call.
       this.updateButtonSize();
@@ -159,7 +159,7 @@ namespace ExchangeControls
     /// </summary>
     public void ThemeChanged()
     {
-      com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+      com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
       this.defaultForeBrush = BrushFactory.CreateSolidBrush(colors.NotificationCarouselItem_Default_ForegroundColor);
       this.selectedForeBrush = BrushFactory.CreateSolidBrush(colors.NotificationCarouselItem_Selected_ForegroundColor);
       this.selectedBackBrush = BrushFactory.CreateSolidBrush(colors.NotificationCarouselItem_Selected_BackgroundColor);

@@ -209,14 +209,14 @@ namespace OptionCharts
 		public void callBack(ArrayList properties)
 		{
 			PropertyItem item = PropertyItem.Find(properties, "OptionChart.Plot");
-			if (item != null && item.GetValue() is PenSettings)
+			if (item != null && item.Value is PenSettings)
 			{
-				plot.ColorStyleWidth = (PenSettings)item.GetValue();
+				plot.ColorStyleWidth = (PenSettings)item.Value;
 			}
 			item = PropertyItem.Find(properties, "OptionChart.AssetPlot");
-			if (item != null && item.GetValue() is PenSettings)
+			if (item != null && item.Value is PenSettings)
 			{
-				assetPlot.ColorStyleWidth = (PenSettings)item.GetValue();
+				assetPlot.ColorStyleWidth = (PenSettings)item.Value;
 			}
 			RedrawState.NeedFullRedraw = true;
 		}
@@ -224,7 +224,7 @@ namespace OptionCharts
 		/// <summary>The main and asset lines take the theme's analyzer P/L colours (where the theme has them).</summary>
 		public override void ThemeChanged()
 		{
-			var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
+			var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
 			if (!colors.OptionMasterAnalyzerPnLColor.IsEmpty)
 			{
 				plot.ColorStyleWidth = new PenSettings(colors.OptionMasterAnalyzerPnLColor, plot.ColorStyleWidth.Style, plot.ColorStyleWidth.Width);

@@ -84,12 +84,12 @@ namespace OptionTrading
 				return;
 			}
 			PropertyItem item = PropertyItem.Find(properties, ShowCallsKey);
-			if (item != null && item.GetValue() is bool calls)
+			if (item != null && item.Value is bool calls)
 			{
 				showCalls = calls;
 			}
 			item = PropertyItem.Find(properties, ShowPutsKey);
-			if (item != null && item.GetValue() is bool puts)
+			if (item != null && item.Value is bool puts)
 			{
 				showPuts = puts;
 			}
@@ -121,7 +121,7 @@ namespace OptionTrading
 
 		public void ApplyTheme()
 		{
-			var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
+			var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
 			BackColor = colors.Window_BackgroundColor;
 			ForeColor = colors.AdvancedTabStrip_ForeColor;
 			callColor = colors.QuickTable_Side_BuyColor;

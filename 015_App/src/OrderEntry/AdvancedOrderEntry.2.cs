@@ -64,7 +64,7 @@ namespace OrderEntry
             this.app = app;
             this.sessionSettings = sessionSettings;
             this.OrderEntryState = new OrderBuilder(this.app);
-            this.OrderEntryState.SetConfirmationHandler(this.ConfirmOrderForAccounts);
+            this.OrderEntryState.SetGroupCheck(this.ConfirmOrderForAccounts);
             this.OrderEntryState.SetOrderFilter(OrderTypeFilter.ShowOrderDialog);
             this.OrderEntryState.SetBlockHandler(this.SetControlsBlocked);
             // Session settings may be null, for example when the control is created through the
@@ -94,7 +94,7 @@ namespace OrderEntry
             // Silent mode is set before the quantity style and other inputs are wired, which keeps
             // setup from raising order-state notifications.
             this.OrderEntryState.SetSilentMode(true);
-            this.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
+            this.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
             this.UpdateQuantityStyle(DefaultValueUpdate.None, false);
             this.lotsInput.IsQuantityEnabled = true;
             this.lotsInput.IsCalculatorEnabled = false;
@@ -456,7 +456,7 @@ namespace OrderEntry
                     {
                         // In cash-quantity mode, order types that PriceFormatter reports as not
                         // supporting cash are dropped before the availability check.
-                        bool flag3 = isCashTrading && !PriceFormatter.SupportsCash(keyValuePair.Value.GetId());
+                        bool flag3 = isCashTrading && !PriceFormatter.SupportsCash(keyValuePair.Value.OrderTypeId);
                         if (!flag3)
                         {
                             OrderValidationContext context = new OrderValidationContext
@@ -464,14 +464,14 @@ namespace OrderEntry
                                 Account = account,
                                 Request = instrument
                             };
-                            context.SetPanelKind(orderEntryPanelType);
+                            context.SetPanelType(orderEntryPanelType);
                             context.SetProtectedOrdersMode(isProtectedOrdersMode);
                             context.IsVisible = checkSession;
                             OrderValidationContext state = context;
                             bool flag4 = keyValuePair.Value.IsAvailable(state);
                             if (flag4)
                             {
-                                list.Add(keyValuePair.Value.GetId());
+                                list.Add(keyValuePair.Value.OrderTypeId);
                             }
                         }
                     }

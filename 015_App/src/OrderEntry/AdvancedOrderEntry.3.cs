@@ -62,11 +62,11 @@ namespace OrderEntry
 
             var mp = new MarginParameters();
             mp.SetAccount(account);
-            mp.SetSymbol(symbol);
+            mp.SetInstrument(symbol);
             // When quantity is shown in units rather than lots, it is divided by the lot size;
             // with a lot size of 100, 500 units become 5 lots.
             mp.SetQuantity((double)(!currentSessionSettings.IsQuantityInLots ? StopLossValue / (decimal)PriceFormatter.GetLotSize(SelectedSymbol) : StopLossValue));
-            mp.SetOperation(OrderEntryState.Side);
+            mp.SetSide(OrderEntryState.Side);
             mp.SetExecutionPrice(adjusted_exec_price);
             mp.SetPrice((double)raw_price);
             // ReceivedPrice holds the stop price; 0 stands for no stop price.
@@ -203,7 +203,7 @@ namespace OrderEntry
             var alowedOrderTypes = GetAvailableOrderTypeIds(SelectedAccount, SelectedSymbol, IsProtectedOrdersMode, isModifyMode, OrderEntryPanelType, IsPositionOpen);
 
             OrderParams stopParamsDefault = null;
-            foreach (var kvp in typesManager.GetAll().Where(kvp => alowedOrderTypes.Contains(kvp.Value.GetOrderType())))
+            foreach (var kvp in typesManager.GetAll().Where(kvp => alowedOrderTypes.Contains(kvp.Value.OrderTypeId)))
             {
                 orderTypeComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(kvp.Key), kvp.Value));
                 if (kvp.Value.OrderTypeId == Utils.DefaultStopOrderKey)
@@ -214,7 +214,7 @@ namespace OrderEntry
 
             // When a stop-limit was shown as a stop, the stop-limit entry is looked up again, so
             // the original type is reselected after the list is rebuilt.
-            var typeToSelect = advancedOrderType?.GetOrderType() == OrderTypeStop && stopLimitReplacedByStop 
+            var typeToSelect = advancedOrderType?.OrderTypeId == OrderTypeStop && stopLimitReplacedByStop 
                 ? FindOrderTypeItem(OrderTypeStopLimit) 
                 : advancedOrderType;
             // Index 0 is selected only when neither the earlier type nor the default stop type can
@@ -253,7 +253,7 @@ namespace OrderEntry
             OrderExtension stopLimitInsteadStopParams = null;
             if (Utils.useStopLimitInsteadStop)
             {
-                switch (advancedOrderType.GetOrderType())
+                switch (advancedOrderType.OrderTypeId)
                 {
                     case OrderTypeStopLimit:
                         stopLimitReplacedByStop = true;
@@ -286,7 +286,7 @@ namespace OrderEntry
         {
             foreach (var item in orderTypeComboBox.Items)
             {
-                if (item is Utils.ComboItem comboItem && comboItem.value is OrderParams typeParams && typeParams.GetOrderType() == orderType)
+                if (item is Utils.ComboItem comboItem && comboItem.value is OrderParams typeParams && typeParams.OrderTypeId == orderType)
                 {
                     return typeParams;
                 }
@@ -333,11 +333,11 @@ namespace OrderEntry
             switch (prop.Name)
             {
                 case "Price":
-                    if (prop.GetValue() is double priceProp)
+                    if (prop.Value is double priceProp)
                         ReceivedQuantity = (decimal)priceProp;
                     break;
                 case "StopPrice":
-                    if (prop.GetValue() is double stopProp)
+                    if (prop.Value is double stopProp)
                         ReceivedPrice = (decimal)stopProp;
                     break;
                 case "Tr. Stop Price":
@@ -351,7 +351,7 @@ namespace OrderEntry
                     }
 
                     // Casts directly, so a value that is not a double throws here.
-                    ReceivedQuantity = (decimal)(double)prop.GetValue();
+                    ReceivedQuantity = (decimal)(double)prop.Value;
                     break;
                 case "controls.Manual.Commission":
                     if (marginInfoControl != null)
@@ -427,7 +427,7 @@ namespace OrderEntry
                 // 0.01 if that is unknown.
                 positionSizingRiskNumeric.SetMinimum(minChange);
                 positionSizingRiskNumeric.SetMaximum(decimal.MaxValue);
-                positionSizingRiskNumeric.GetUnitLabel().Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
+                positionSizingRiskNumeric.GetUnitLabel().Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
                 positionSizingRiskNumeric.GetUnitLabel().Text = assetBalance?.ToString();
                 // The label names the other measure, which riskResultLabel shows as the derived
                 // value.
@@ -441,7 +441,7 @@ namespace OrderEntry
                 positionSizingRiskNumeric.SetMaximum(new decimal(100));
                 positionSizingRiskNumeric.SetMinimum(new decimal(0.01));
                 positionSizingRiskNumeric.SetStep(new decimal(0.01));
-                positionSizingRiskNumeric.GetUnitLabel().Font = Core2.AppContext2.Current2().GetTheme().GetSymbolFont();
+                positionSizingRiskNumeric.GetUnitLabel().Font = Core2.AppContext2.Instance.GetTheme().GetSymbolFont();
                 positionSizingRiskNumeric.GetUnitLabel().Text = "%";
                 riskTypeLabel.Text = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.CashRisk");
             }
@@ -510,7 +510,7 @@ namespace OrderEntry
             lotsInput?.UpdateLabelColor();
 
             // Calculated sizes are tinted; Color.Empty restores the default colour.
-            var foreColor = lotsInput != null && lotsInput.IsCalculatorEnabled ? Core2.AppContext2.Current2().ThemeColors.Colors.TableTotalForeColor : System.Drawing.Color.Empty;
+            var foreColor = lotsInput != null && lotsInput.IsCalculatorEnabled ? Core2.AppContext2.Instance.ThemeColors.Colors.TableTotalForeColor : System.Drawing.Color.Empty;
             accountRiskLabel.CustomForeColor = riskTypeLabel.CustomForeColor = foreColor;
 
             string priceLabelTag;

@@ -88,7 +88,7 @@ namespace OrderEntry
                 // When the order type is unknown or cannot run for this instrument, account and
                 // destination, the combo is left empty; the finally block still runs and appends
                 // the expiry dates.
-                if (ot == null || !ot.CanRun(new OrderValidationContext { Request = instrument, Account = SelectedAccount, Destination = _destination })) return;
+                if (ot == null || !ot.IsAvailable(new OrderValidationContext { Request = instrument, Account = SelectedAccount, Destination = _destination })) return;
 
                 // Добавляем
                 for (int z = 0; z < AppTitles.TifOrder.Length; z++)
@@ -154,7 +154,7 @@ namespace OrderEntry
                     PropertyItem pendingProp = sQAUB.CloneAdvancedParam(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, aProperty);
                     if (layoutSettings.ShowBanner)
                     {
-                        pendingProp.Descriptor = GetParamDescriptor(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, sQAUB.GetOrderType());
+                        pendingProp.Descriptor = GetParamDescriptor(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, sQAUB.OrderTypeId);
                     }
                     pendingParams.Add(pendingProp);
                 }
@@ -168,7 +168,7 @@ namespace OrderEntry
                         var savedProp = PropertyItem.Find(advancedParamSet.AdvancedParams, prop.Name);
                         if (savedProp != null)
                         {
-                            prop.SetValue(savedProp.GetValue());
+                            prop.SetValue(savedProp.Value);
                             prop.CustomState = savedProp.CustomState;
                             prop.CustomData = savedProp.CustomData;
                         }
@@ -199,7 +199,7 @@ namespace OrderEntry
                 _slTpPanel.OrderList = advancedParamList;
 
             if (sQAUB != null)
-                RefreshPropertyValues(sQAUB.GetOrderType(), advancedParamList);
+                RefreshPropertyValues(sQAUB.OrderTypeId, advancedParamList);
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace OrderEntry
         protected bool MatchesSavedParams(OrderValidationContext savedParams, OrderParams selectedOrderType)
         {
             return savedParams != null
-                && savedParams.OrderTypeId == selectedOrderType.GetOrderType()
+                && savedParams.OrderTypeId == selectedOrderType.OrderTypeId
                 && savedParams.Request != null && savedParams.Request.Description == OrderEntryState.Instrument.Description
                 && savedParams.Account != null && savedParams.Account.AccountLogin == OrderEntryState.AccountName;
         }
@@ -298,7 +298,7 @@ namespace OrderEntry
             {
                 // Errors are logged asynchronously and not rethrown, so a failed refresh leaves
                 // the form in its previous state.
-                Utils.ErrorAsync($"OrderEntryBase::UpdateInterface() error: {ex.Message}");
+                Utils.LogError($"OrderEntryBase::UpdateInterface() error: {ex.Message}");
             }
         }
 
@@ -485,7 +485,7 @@ namespace OrderEntry
 
                 // Trailing offset is set only for trailing stop orders and cleared otherwise, so a
                 // previous order's offset cannot leak.
-                if (advancedOrderType.GetOrderType() == TrailingStopOrderType)
+                if (advancedOrderType.OrderTypeId == TrailingStopOrderType)
                 {
                     OrderEntryState.SetTrailingOffset((double?)Utils.TicksFromRoundedOffset(instrument, SelectedAccount, Operation, (decimal)OrderEntryState.Price, true));
                 }
@@ -496,17 +496,17 @@ namespace OrderEntry
                 PropertyItem np = PropertyItem.Find(advancedParamList, "controls.SpreadControl.Spread");
                 if (np != null)
                 {
-                    var type = (ManualSpread.SpreadType)(int)np.GetValue();
+                    var type = (ManualSpread.SpreadType)(int)np.Value;
                     var measure = default(ManualSpread.SpreadMeasure);
                     double value = 0;
 
                     np = PropertyItem.Find(advancedParamList, "controls.SpreadControl.SpreadValue");
                     // The spread value is read as a value and measure pair; if missing, value
                     // stays 0 with the default measure.
-                    if (np != null && np.GetValue() is object[])
+                    if (np != null && np.Value is object[])
                     {
-                        value = (double)((object[])np.GetValue())[0];
-                        measure = (ManualSpread.SpreadMeasure)(int)((object[])np.GetValue())[1];
+                        value = (double)((object[])np.Value)[0];
+                        measure = (ManualSpread.SpreadMeasure)(int)((object[])np.Value)[1];
                     }
                     OrderEntryState.SetSpread(new ManualSpread(type, measure, value));
                 }
@@ -517,7 +517,7 @@ namespace OrderEntry
                 // in.
                 if (np != null && np.Group != "property.hidden")
                 {
-                    OrderEntryState.SetCounterparty(np.GetValue()?.ToString());
+                    OrderEntryState.SetCounterparty(np.Value?.ToString());
                 }
                 else
                 {
@@ -527,7 +527,7 @@ namespace OrderEntry
                 np = PropertyItem.Find(advancedParamList, "panel.newOrderEntry.ReceivedBy");
                 if (np != null && np.Group != "property.hidden")
                 {
-                    if (np.GetValue() is int id)
+                    if (np.Value is int id)
                         OrderEntryState.SetReceivedBy(id);
                     else
                         OrderEntryState.SetReceivedBy(null);//null для заполнения default broker
@@ -536,18 +536,18 @@ namespace OrderEntry
                     OrderEntryState.SetReceivedBy(null);//null для заполнения default broker
 
                 np = PropertyItem.Find(advancedParamList, "controls.Manual.Comment");
-                if (np?.GetValue() != null)
-                    OrderEntryState.SetComment(np.GetValue().ToString());
+                if (np?.Value != null)
+                    OrderEntryState.SetComment(np.Value.ToString());
                 // With no Tif selected, Day is used.
                 Duration = tiffButtonList.SelectedItem != null ? (int)((Utils.ComboItem)tiffButtonList.SelectedItem).value : TifDay;
 
                 if (advancedOrderType != null)
-                    OrderEntryState.SetOrderType(advancedOrderType.GetOrderType());
+                    OrderEntryState.SetOrderType(advancedOrderType.OrderTypeId);
 
                 // For AON orders the price entered on the form is replaced by the current quote
                 // price for the operation side.
                 if (OrderEntryState.OrderType == AonOrderType)
-                    OrderEntryState.SetPrice(OrderBuilder.GetPrice(OrderEntryState.Instrument,
+                    OrderEntryState.SetPrice(OrderBuilder.GetSpreadPrice(OrderEntryState.Instrument,
                         Operation,
                         SelectedAccount,
                         QuoteValid.ASK_BID_SIZE));
@@ -556,7 +556,7 @@ namespace OrderEntry
 
                 OrderEntryState.SetAdvancedParams(advancedParamList);
                 OrderEntryState.SetSlTpOffset(SlTpOffset);
-                OrderEntryState.SetTag(_tagTextBox.Text);
+                OrderEntryState.SetOrderTag(_tagTextBox.Text);
 
                 if (CanTradeOtherSymbol)
                     OrderEntryState.SetNotifyWhenTradable(new bool?(overnightExecutionCheckBox.Checked));
@@ -567,7 +567,7 @@ namespace OrderEntry
             {
                 // Any failure is logged and swallowed, so OrderEntryState may be left partly
                 // filled.
-                Utils.ErrorAsync(exh);
+                Utils.LogError(exh);
             }
         }
 
@@ -681,14 +681,14 @@ namespace OrderEntry
 
             if (OrderEntryState != null)
             {
-                OrderEntryState.RemoveConfirmHandler(ConfirmOrderForAccounts);
+                OrderEntryState.RemoveGroupValidator(ConfirmOrderForAccounts);
                 OrderEntryState.RemoveOrderValidator(OrderTypeFilter.ShowOrderDialog);
                 OrderEntryState.RemoveBlockedHandler(SetControlsBlocked);
             }
 
             if (_settingsSource != null)
             {
-                _settingsSource.GetNotifier().RemoveRefreshHandler(ResetInterface);
+                _settingsSource.GetNotifier().RemoveChangedHandler(ResetInterface);
                 _settingsSource = null;
             }
 

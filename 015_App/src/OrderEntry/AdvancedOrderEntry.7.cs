@@ -67,9 +67,9 @@ namespace OrderEntry
 			try
 			{
 				PropertyItem tmp = PropertyItem.Find(properties, "Account");
-				if ((tmp != null) && ((tmp.GetValue() is string) && (AccountList != null)))
+				if ((tmp != null) && ((tmp.Value is string) && (AccountList != null)))
 				{
-					string    value = (string)tmp.GetValue();
+					string    value = (string)tmp.Value;
 					com.TalnoNor.Trading.cache.Account account = commandCache.GetAccountCache().FindAccount(value);
 					if (account != null)
 					{
@@ -79,17 +79,17 @@ namespace OrderEntry
 				if (vwapPanel != null)
 				{
 					tmp = PropertyItem.Find(properties, "vwapPanelVisible");
-					if ((tmp != null) && (tmp.GetValue() is bool))
+					if ((tmp != null) && (tmp.Value is bool))
 					{
-						vwapPanel.ToggleVisible = (bool)tmp.GetValue();
+						vwapPanel.ToggleVisible = (bool)tmp.Value;
 					}
 				}
 				tmp = PropertyItem.Find(properties, "Symbol");
-				if ((tmp != null) && ((tmp.GetValue() != null) && (symbolSelector != null)))
+				if ((tmp != null) && ((tmp.Value != null) && (symbolSelector != null)))
 				{
 					// The symbol is only stored here; Populate applies it to the selector once
 					// the data has loaded.
-					restoredSymbol = InstrumentFormatter.Parse(tmp.GetValue().ToString());
+					restoredSymbol = InstrumentFormatter.Parse(tmp.Value.ToString());
 				}
 				if (properties != null)
 					lotsInput.SetProperties(properties);
@@ -159,9 +159,9 @@ namespace OrderEntry
 				if (param.GetInstrument() != null)
 					symbolSelector.SetSymbol(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(param.GetInstrument()), false);
 
-				if (param.GetOperation() != null)
+				if (param.GetSide() != null)
 				{
-					int operation = (int)param.GetOperation();
+					int operation = (int)param.GetSide();
 					// 10000 is BUY; any other operation value is taken as SELL.
 					if (operation == 10000)//2	10000	BUY
 						buySideCheckBox.Checked = true;
@@ -183,11 +183,11 @@ namespace OrderEntry
 						OrderParams ordertype = null;
 						// Looks up by display name first; if that fails, scans the registry by
 						// numeric type and keeps the last entry with a matching type.
-						if (!Core2.AppContext.Instance.AccountData.OrderTypes.GetOrderTypes().TryGetValue(orderName, out ordertype))
+						if (!Core2.AppContext.Instance.AccountData.OrderTypes.GetAll().TryGetValue(orderName, out ordertype))
 						{
-							foreach (var orderTypeEntry in Core2.AppContext.Instance.AccountData.OrderTypes.GetOrderTypes())
+							foreach (var orderTypeEntry in Core2.AppContext.Instance.AccountData.OrderTypes.GetAll())
 							{
-								if (orderTypeEntry.Value.GetOrderType() == typ)
+								if (orderTypeEntry.Value.OrderTypeId == typ)
 									ordertype = orderTypeEntry.Value;
 							}
 						}
@@ -196,7 +196,7 @@ namespace OrderEntry
 					}
 
 					if (advancedOrderType != null)
-						OrderEntryState.SetOrderType(advancedOrderType.GetOrderType());
+						OrderEntryState.SetOrderType(advancedOrderType.OrderTypeId);
 				}
 				catch { }
 
@@ -339,7 +339,7 @@ namespace OrderEntry
 			get
 			{
 				if (advancedOrderType == null) return isOnflyCurrencyExchange;
-				return PriceFormatter.SupportsCash(advancedOrderType.GetOrderType()) && isOnflyCurrencyExchange;
+				return PriceFormatter.SupportsCash(advancedOrderType.OrderTypeId) && isOnflyCurrencyExchange;
 			}
 			protected set
 			{
@@ -426,7 +426,7 @@ namespace OrderEntry
 				{
 					// Selects the last matching type found, but a null-valued item stops the scan
 					// and is selected as soon as it is reached.
-					if ((cbi.value as OrderParams).GetOrderType() == OrderType)
+					if ((cbi.value as OrderParams).OrderTypeId == OrderType)
 						orderTypeComboBox.SelectedIndex = i;
 				}
 				else if (cbi != null && cbi.value == null)
@@ -471,7 +471,7 @@ namespace OrderEntry
 		{
 			if (_slTpPanel != null)
 			{
-				orderParameters.SetSlTpHolder(_slTpPanel.GetSlTpHolder());
+				orderParameters.SetSlTp(_slTpPanel.GetSlTpHolder());
 			}
 		}
 
@@ -509,7 +509,7 @@ namespace OrderEntry
 
 			// Type 10070 skips every other check; only the optional cross rate is validated, and
 			// only when it is enabled.
-			if (advocType.GetOrderType() == 10070)
+			if (advocType.OrderTypeId == 10070)
 			{
 				var advControlCrossBuying = FindControlForParam(
 					PropertyItem.Find(advancedParamList, "AdditionalProperty.crossrate"));
@@ -555,13 +555,13 @@ namespace OrderEntry
 
 				// Which price fields are checked depends on the order type; types with no price
 				// field pass this step. Limit and Care orders (the limit types) check Price.
-				if (global::OrderTypes.OrderStatusMapper.IsLimitOrderType(advocType.GetOrderType()))
+				if (global::OrderTypes.OrderStatusMapper.IsLimitOrderType(advocType.OrderTypeId))
 					prcLs.Add(PropertyItem.Find(advancedParamList, "Price"));
-				else if (advocType.GetOrderType() == 10073)
+				else if (advocType.OrderTypeId == 10073)
 					prcLs.Add(PropertyItem.Find(advancedParamList, "StopPrice"));
-				else if (advocType.GetOrderType() == 10034)
+				else if (advocType.OrderTypeId == 10034)
 					prcLs.Add(PropertyItem.Find(advancedParamList, "Tr. Stop Price"));
-				else if ((advocType.GetOrderType() == 10033) || (advocType.GetOrderType() == 10076))
+				else if ((advocType.OrderTypeId == 10033) || (advocType.OrderTypeId == 10076))
 				{
 					prcLs.Add(PropertyItem.Find(advancedParamList, "Price"));
 					prcLs.Add(PropertyItem.Find(advancedParamList, "StopPrice"));

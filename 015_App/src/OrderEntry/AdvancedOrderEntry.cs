@@ -84,7 +84,7 @@ namespace OrderEntry
                 validationContext.SetCanShowSO(IsCareModeEnabled);
                 validationContext.SetIsStandardSymbol(IsSelectedSymbolStandard);
                 validationContext.SetCanShowEOTO(IsAdvancedPriceVisible);
-                validationContext.SetOrderEntryPanelType(OrderEntryPanelType);
+                validationContext.SetPanelType(OrderEntryPanelType);
                 validationContext.SetLot(OrderEntryState.Quantity);
                 return validationContext;
             }
@@ -373,7 +373,7 @@ namespace OrderEntry
             // assigned, so listeners see the operation as the builder stored it.
             set
             {
-                OrderEntryState.SetOperation(value);
+                OrderEntryState.SetSide(value);
 #pragma warning disable RS0030 // Do not used banned APIs
                 OperationTypeChanged?.Invoke(OrderEntryState.Side);
 #pragma warning restore RS0030 // Do not used banned APIs
@@ -384,7 +384,7 @@ namespace OrderEntry
         public virtual int Duration
         {
             get { return OrderEntryState.TimeInForce; }
-            set { OrderEntryState.SetDuration(value); }
+            set { OrderEntryState.SetTif(value); }
         }
 
         public virtual DateTime ExpireTime
@@ -462,7 +462,7 @@ namespace OrderEntry
 
                     if (receivedBy != null)
                     {
-                        if (receivedBy.GetValue() is int receivedByValue)
+                        if (receivedBy.Value is int receivedByValue)
                         {
                             return (ReceivedByKind)receivedByValue;
                         }

@@ -136,7 +136,7 @@ namespace OrderEntry
 			data.SlTpHolder = _slTpPanel.GetSlTpHolder();
 			data.SetSlOvernightExecution(_slTpPanel.SlOvernightExecution);
 			data.SetTpOvernightExecution(_slTpPanel.TpOvernightExecution);
-			data.SetShowConfirmation(showConfirm);
+			data.SetRequiresConfirmation(showConfirm);
 			data.BlockHandler = SetBlocked;
 			data.SetQuickSlTpParams(requestState);
 			data.CancelRequest = CancelRequestObject;
@@ -153,7 +153,7 @@ namespace OrderEntry
 				PropertyItem receivedByField = PropertyItem.Find(data.AdvancedParameters, "panel.newOrderEntry.ReceivedBy");
 				if (receivedByField != null)
 				{
-					object res = receivedByField.GetValue();
+					object res = receivedByField.Value;
 					if (res is int)
 					{
 						var receivedby = (int)res;
@@ -237,11 +237,11 @@ namespace OrderEntry
 
 			if (orderPosition.GetSide() == 10000)
 			{
-				orderTypeLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.BuyColor;
+				orderTypeLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.BuyColor;
 			}
 			else if (orderPosition.GetSide() == 10001)
 			{
-				orderTypeLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.SellColor;
+				orderTypeLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.SellColor;
 			}
 			
 			leverageLabel.Text = (orderPosition.GetLeverage().HasValue)?
@@ -323,11 +323,11 @@ namespace OrderEntry
 			// colour rule.
 			if ((orderPosition is IPosition ? orderPosition.GetSide() == 10000 ? 10001 : 10000 : orderPosition.GetSide()) == 10001)
 			{
-				marketPriceValue.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.BuyColor;
+				marketPriceValue.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.BuyColor;
 			}
 			else
 			{
-				marketPriceValue.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.SellColor;
+				marketPriceValue.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.SellColor;
 			}
 		}
 		
@@ -609,7 +609,7 @@ namespace OrderEntry
 			}
 
 			modifyProductTypeControl?.Localize();
-			ToolTipManager.Current().SetToolTip(powerOfAttorney, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
+			ToolTipManager.Instance().SetToolTip(powerOfAttorney, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
 		}
 		
 		public override void Tick()
@@ -942,7 +942,7 @@ namespace OrderEntry
 			// Without a route the raw number is returned unformatted.
 			if (orderPosition != null && orderPosition.GetRoute() != null)
 			{
-				return PriceFormatter.FormatQuantity(orderPosition.InstrumentRoute, quantity, settings.IsQuantityInLots, orderPosition.ProductType);
+				return PriceFormatter.FormatVolume(orderPosition.InstrumentRoute, quantity, settings.IsQuantityInLots, orderPosition.ProductType);
 			}
 			
 			return quantity.ToString();
@@ -973,46 +973,46 @@ namespace OrderEntry
 		
 		public virtual void ThemeChanged()
 		{			
-			BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+			BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 			
-			marketPriceValue.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			orderNumberValue.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			orderNumberValue.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			orderAmountValue.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			orderAmountValue.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			productTypeLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			productTypeLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
+			marketPriceValue.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			orderNumberValue.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			orderNumberValue.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			orderAmountValue.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			orderAmountValue.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			productTypeLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			productTypeLabel.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
 			
-			productTypeLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			productTypeLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+			productTypeLabelLbl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			productTypeLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
 			
 			if (orderPosition != null)
 			{
 				if (orderPosition.GetSide() == 10000)
 				{
-					orderTypeLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.BuyColor;
+					orderTypeLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.BuyColor;
 				}
 				else if (orderPosition.GetSide() == 10001)
 				{
-					orderTypeLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.SellColor;
+					orderTypeLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.SellColor;
 				}
 			}
 			
-			orderTypeLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			instrumentLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			instrumentLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			routeNameLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-			routeNameLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
-			orderNumberValue.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			orderNumberLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			instrumentLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			instrumentLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			routeNameLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			routeNameLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			orderTypeLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			orderTypeLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			leverageLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-			leverageLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+			orderTypeLabel.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			instrumentLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			instrumentLabel.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			routeNameLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			routeNameLabel.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
+			orderNumberValue.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			orderNumberLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			instrumentLabelLbl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			instrumentLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			routeNameLabelLbl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			routeNameLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			orderTypeLabelLbl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			orderTypeLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			leverageLabelLbl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+			leverageLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
 			
 			if (_slTpPanel != null)
 			{
@@ -1028,7 +1028,7 @@ namespace OrderEntry
 			if(careCommentTextBox.Text.Length == 0)
 			{
 				careCommentTextBox.SetTextBoxState(AdvancedTextBoxState.Error, null, false);
-				ErrorTipManager.SetError(careCommentTextBox, AppContext2.Current2().GetString("screen.error.title"), Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
+				ErrorTipManager.SetError(careCommentTextBox, AppContext2.Instance.GetString("screen.error.title"), Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
 			}
 			else
 			{
@@ -1099,7 +1099,7 @@ namespace OrderEntry
 				// them.
 				if (offset != 0)
 				{
-					OrderSide slMode = PriceCalculator.ToOffsetKind(modeSL);
+					OrderSide slMode = PriceCalculator.ToOffsetType(modeSL);
 					
 					// For positions the offset is turned into an absolute price from the position
 					// price; for orders the offset itself is stored with its offset mode.
@@ -1130,7 +1130,7 @@ namespace OrderEntry
 				// a price for positions, the raw offset for orders.
 				if (offset != 0)
 				{
-					OrderSide tpMode = PriceCalculator.ToOffsetKind(PriceCalculator.GetTpMode(instrument, currentSlTp)
+					OrderSide tpMode = PriceCalculator.ToOffsetType(PriceCalculator.GetTpMode(instrument, currentSlTp)
 						.GetValueOrDefault(PriceCalculator.GetDefaultMode(instrument)));
 					double tp = isPosition ? PriceCalculator.CalculatePositionSlTp(instrument, isBuy, false, orderPosPrice, offset, tpMode) : offset;
 					

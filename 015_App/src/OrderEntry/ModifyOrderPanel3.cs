@@ -101,10 +101,10 @@ namespace OrderEntry
                 orderRequest.SetPammGroup(IsByGroup);
                 orderRequest.SetProductType(((Position)this.position).ProductType);
                 // A missing or invalid open price is sent as 0.
-                orderRequest.SetOpenPrice(Utils.ToValidDouble(((Position)this.position).GetOpenPrice(), 0d));
+                orderRequest.SetOpenPrice(Utils.__n36e2799ffcc205e2cf9af2ae(((Position)this.position).GetOpenPrice(), 0d));
                 orderRequest.SetClose(((Position)this.position).IsCloseByPosition());
                 // "-1" is sent when no power-of-attorney entry is selected.
-                orderRequest.SetPowerOfAttorneyID(powerOfAttorneyList.SelectedItem != null ? (string)((Utils.ComboItem)powerOfAttorneyList.SelectedItem).value : "-1");
+                orderRequest.SetPowerOfAttorney(powerOfAttorneyList.SelectedItem != null ? (string)((Utils.ComboItem)powerOfAttorneyList.SelectedItem).value : "-1");
                 orderRequest.SetOrderType(((Position)this.position).GetOrderType());
 
                 if (OrderTypeAdvancedParams.AllowExpertAdvisorFunctionality())
@@ -112,7 +112,7 @@ namespace OrderEntry
                     PropertyItem receivedByParam = PropertyItem.Find(advancedParamList, "panel.newOrderEntry.ReceivedBy");
                     if (receivedByParam != null && receivedByParam.CanUse)
                     {
-                        var receivedBy = receivedByParam.GetValue();
+                        var receivedBy = receivedByParam.Value;
                         // Only an int value is taken as the received-by code. Any other value, or
                         // an unusable parameter, falls back to 8.
                         if (receivedBy is int)
@@ -271,19 +271,19 @@ namespace OrderEntry
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            var color = AppContext2.Current2().ThemeColors.Colors;
+            var color = AppContext2.Instance.ThemeColors.Colors;
             this.mainGroupBox.BackColor = color.Window_BackgroundColor;
             this.openPrice.CustomForeColor = color.ContentColor;
             this.created.CustomForeColor = color.ContentColor;
 
-            this.commentLabelPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.valuePanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.slLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.sl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.openPriceLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.openPrice.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.createdLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
-            this.created.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+            this.commentLabelPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.valuePanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.slLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.sl.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.openPriceLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.openPrice.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.createdLabel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
+            this.created.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
             if (advancedControlsPanel != null)
             {
                 // Only child controls that implement ISLTPPanel are re-themed here; other children
@@ -449,7 +449,7 @@ namespace OrderEntry
             // label must stay the lowest row.
             int height = createdLabel.Bottom + 7;
             int width = this.Width;
-            g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.txtBrush(), 0, 0, width, height);
+            g.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.txtBrush(), 0, 0, width, height);
         }
     }
 }

@@ -218,7 +218,7 @@ namespace OrderEntry
          }
          catch (Exception ex)
          {
-            Utils.ExceptionLog(ex, "NewStyleOrderEntryPanel::ReverseAllPositions");
+            Utils.LogException(ex, "NewStyleOrderEntryPanel::ReverseAllPositions");
          }
       }
 
@@ -797,7 +797,7 @@ namespace OrderEntry
       public static void AddTifItems(List<Utils.ComboItem> tiffList, Instrument instrument, Account account, int orderType)
       {
          OrderParams orderParams = AppContext.Instance.AccountData.OrderTypes.GetOrderParams(orderType);
-         if (orderParams == null || !orderParams.IsAllowed(new OrderValidationContext() { Request = instrument, Account = account }))
+         if (orderParams == null || !orderParams.IsAvailable(new OrderValidationContext() { Request = instrument, Account = account }))
             return;
 
          for (int tifPos = 0; tifPos < AppTitles.TifTypes.Length; tifPos++)
@@ -961,14 +961,14 @@ namespace OrderEntry
             }
 
             OrderEntryState.SetQuantity(quantity);
-            OrderEntryState.SetDisplayQuantity(quantity);
+            OrderEntryState.SetDisclosedQuantity(quantity);
             
-            OrderEntryState.SetExpireDate(chartQuantityBar.ExpireDate);
+            OrderEntryState.SetExpireTime(chartQuantityBar.ExpireDate);
             OrderEntryState.SetLeverage(chartQuantityBar.Leverage);
          }
          else
          {
-            OrderEntryState.SetExpireDate(expireTime);
+            OrderEntryState.SetExpireTime(expireTime);
          }
       }
       public override void Tick()
@@ -1280,7 +1280,7 @@ namespace OrderEntry
          cancelBidsButton.TabStop = false;
          this.Controls.Add(cancelBidsButton);
 
-         closePositionsButton.Font = reversePositionsButton.Font = cancelAllButton.Font = cancelAsksButton.Font = cancelBidsButton.Font = AppContext2.Current2().GetFonts().GetRegularFont();
+         closePositionsButton.Font = reversePositionsButton.Font = cancelAllButton.Font = cancelAsksButton.Font = cancelBidsButton.Font = AppContext2.Instance.GetFonts().GetRegularFont();
       }
       
       public override void Reinitilize()
@@ -1301,7 +1301,7 @@ namespace OrderEntry
          if (orderParams == null)
             return false;
 
-         return orderParams.IsAllowed(new OrderValidationContext()
+         return orderParams.IsAvailable(new OrderValidationContext()
          {
             Request = SelectedSymbol,
             Account = SelectedAccount,
@@ -1315,7 +1315,7 @@ namespace OrderEntry
          if (orderParams == null)
             return false;
 
-         return orderParams.IsAllowed(new OrderValidationContext()
+         return orderParams.IsAvailable(new OrderValidationContext()
          {
             Request = SelectedSymbol,
             Account = SelectedAccount
@@ -1375,7 +1375,7 @@ namespace OrderEntry
                   // With TIF hidden, the order gets the instrument's default TIF for its type.
                   if (!this.isTifVisible)
                   {
-                     baseOrderPosition.SetTif(Utils.GetDefaultTif(baseOrderPosition.GetOrderType().Value, SelectedSymbol));
+                     baseOrderPosition.SetTimeInForce(Utils.GetDefaultTif(baseOrderPosition.GetOrderType().Value, SelectedSymbol));
                   }
 
                   if (Utils.IsStopLimitEnabled())
@@ -1410,7 +1410,7 @@ namespace OrderEntry
                      OrderExtension extension = baseOrderPosition.GetExtension();
 
                      extension.StopLimitOffset = Utils.StopLimitOffsetPoints;
-                     baseOrderPosition.SetTif(Utils.GetDefaultTif(extension.MainOrderType, SelectedSymbol));
+                     baseOrderPosition.SetTimeInForce(Utils.GetDefaultTif(extension.MainOrderType, SelectedSymbol));
                      extension.StopTif = Utils.GetDefaultTif(extension.OrderType, SelectedSymbol);
                   }
 
@@ -1538,7 +1538,7 @@ namespace OrderEntry
             else if (!sltp.IsTpEmpty())
                ss = sltp.TpMode;
             else
-               ss = PriceCalculator.ToActivationMode(Utils.OffsetModeView);
+               ss = PriceCalculator.ToOffsetType(Utils.OffsetModeView);
             
             double priceSelect =
                ss == OrderSide.Percent
@@ -1608,7 +1608,7 @@ namespace OrderEntry
             bool local_isOffestLocal = isPosition || !Utils.GetSltpOffsetMode();
             OrderSide ss = local_isOffestLocal
                ? OrderSide.Price
-               : PriceCalculator.ToActivationMode(Utils.OffsetModeView);
+               : PriceCalculator.ToOffsetType(Utils.OffsetModeView);
             double priceSelect;
             double priceLimitSelect = double.NaN;
 
@@ -1701,7 +1701,7 @@ namespace OrderEntry
             // A trailing SL's points cannot be reused as a TP mode, so the view's default offset
             // mode is taken instead.
             if (sltp.IsSlEmpty() || sltp.IsTrailingStop())
-               ss = PriceCalculator.ToActivationMode(Utils.OffsetModeView);
+               ss = PriceCalculator.ToOffsetType(Utils.OffsetModeView);
             else
                ss = sltp.SlMode;
 

@@ -458,8 +458,8 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		{
 			// For order type 10031, the live market price for the current operation and account is
 			// used, and 0.0 is sent when no price is available.
-			orderParameters.SetPrice(Utils.ValueOrDefault(OrderBuilder.GetMarketPrice(OrderEntryState.Instrument, Operation, SelectedAccount, QuoteValid.LIVE), 0.0));
-			orderParameters.SetOperation(Operation);
+			orderParameters.SetPrice(Utils.ValueOrDefault(OrderBuilder.GetSpreadPrice(OrderEntryState.Instrument, Operation, SelectedAccount, QuoteValid.LIVE), 0.0));
+			orderParameters.SetSide(Operation);
 		}
 		else if (OrderEntryState.OrderType == 10073)
 		{
@@ -489,7 +489,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 			num /= (decimal)SelectedSymbol.LotSize;
 		}
 		orderParameters.SetQuantity((double)num);
-		orderParameters.SetDuration(Duration);
+		orderParameters.SetTimeInForce(Duration);
 		orderParameters.SetProductType(OrderEntryState.ProductType);
 		return orderParameters;
 	}

@@ -36,9 +36,6 @@ namespace OrderEntry
 		/// <summary>The connection's trading requests (closing positions, cancelling orders) as the chart's order entry sends them.</summary>
 		public static TradingGateway GetTradingGateway(this TradeHistory.DataCache2 cache) => new TradingGateway(cache);
 
-		/// <summary>The connection's order gateway (the market-depth entry's name of GetOrderService).</summary>
-		public static Indicators.OrderExecutor GetOrderGateway(this TradeHistory.DataCache2 cache) => cache.ConnectionManager;
-
 		/// <summary>The connection's order service: its order executor.</summary>
 		public static Indicators.OrderExecutor GetOrderService(this TradeHistory.DataCache2 cache)
 		{
@@ -70,7 +67,7 @@ namespace OrderEntry
 		/// <summary>The font of the unit signs beside the entry's inputs ("%").</summary>
 		public static Font GetSymbolFont(this com.TalnoNor.Trading.ThemeCode theme)
 		{
-			return Core2.AppContext2.Current2().GetFonts().Font11;
+			return Core2.AppContext2.Instance.GetFonts().Font11;
 		}
 
 		/// <summary>The number a label shows (0 when its text is not a number).</summary>
@@ -98,7 +95,7 @@ namespace OrderEntry
 		/// <summary>A strip laid out by the entry: its colours follow the theme.</summary>
 		public static void ThemeChanged(this Controls2.CustomPanel panel)
 		{
-			panel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+			panel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 		}
 
 		/// <summary>The risk details strip takes the width left beside the side panel (the whole width while it is collapsed).</summary>

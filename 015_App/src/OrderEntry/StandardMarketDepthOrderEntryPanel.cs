@@ -57,7 +57,7 @@ namespace OrderEntry
             buyButton.Name = "MD_OE_AVDVANCED_BUY_BUTTON_NAME";
             buyButton.Click += BuyButtonClick;
             this.Controls.Add(buyButton);
-            InformationTooltip.GetInstance().SetToolTip(buyButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.buyButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(buyButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.buyButton"), false, false);
 
             cancelAllButton = new AdvancedButton() { IsTradingButton = true };
             cancelAllButton.Text = Charting.Localization2.Translate("Panels.MarketDepth.CancelAll");
@@ -65,7 +65,7 @@ namespace OrderEntry
             cancelAllButton.Style = AdvancedButtonStyle.CancelButton;
             cancelAllButton.Click += CancelAllButtonClick;
             this.Controls.Add(cancelAllButton);
-            InformationTooltip.GetInstance().SetToolTip(cancelAllButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.clxButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(cancelAllButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.clxButton"), false, false);
 
             sellButton = new AdvancedButton() { IsTradingButton = true };
             sellButton.Style = AdvancedButtonStyle.Sell;
@@ -74,7 +74,7 @@ namespace OrderEntry
             sellButton.Visible = true;
             sellButton.Click += SellButtonClick;
             this.Controls.Add(sellButton);
-            InformationTooltip.GetInstance().SetToolTip(sellButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.sellButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(sellButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.sellButton"), false, false);
 
             MinimumSize = new Size(100, 0);
             DoubleBuffered = true;
@@ -165,9 +165,9 @@ namespace OrderEntry
             }
 
             // localize tooltips
-            InformationTooltip.GetInstance().SetToolTip(buyButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.buyButton"), false, false);
-            InformationTooltip.GetInstance().SetToolTip(cancelAllButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.clxButton"), false, false);
-            InformationTooltip.GetInstance().SetToolTip(sellButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.sellButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(buyButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.buyButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(cancelAllButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.clxButton"), false, false);
+            InformationTooltip.Instance().SetToolTip(sellButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.sellButton"), false, false);
         }
 
         protected override ValidationResult ProcessIsTrading()
@@ -180,7 +180,7 @@ namespace OrderEntry
                 OrderParams orderType = advancedOrderType;
                 if (orderType != null)
                 {
-                    placeFormId = orderType.GetId();
+                    placeFormId = orderType.OrderTypeId;
                 }
 
                 // Even when the base check allows trading, the account filter for the selected
@@ -242,7 +242,7 @@ namespace OrderEntry
             }
 
             // SL/TP is offered where the session allows the SL/TP function.
-            bool isStopLossTakeProfitVisible = global::FeatureFlags.IsEnabled("FUNCTION_SLTP");
+            bool isStopLossTakeProfitVisible = global::FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP");
 
             int paddingDelta = 0;
             // Three columns share the width: e.g. Width 300 gives columnWidth 97 and column starts
@@ -482,8 +482,8 @@ namespace OrderEntry
             Instrument instrument = SelectedSymbol;
             if (instrument != null)
             {
-                decimal minimalQuantity = (decimal) Utils.ToValidDouble(
-                    PriceFormatter.GetMinimalQuantity(instrument, SelectedAccount,
+                decimal minimalQuantity = (decimal) Utils.__n36e2799ffcc205e2cf9af2ae(
+                    PriceFormatter.GetMinOrderLots(instrument, SelectedAccount,
                         OrderEntryState.ProductType), 0);
                 // A minimal quantity of zero or less, including one that could not be parsed,
                 // leaves the current minimum unchanged. In unit mode the lot minimum is multiplied
@@ -520,7 +520,7 @@ namespace OrderEntry
             // account has the function that turns these static controls off.
             if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_DISABLE_STATIC_MD_CONTROLS", null))
             {
-                switch (orderType.GetId())
+                switch (orderType.OrderTypeId)
                 {
                     case 10031:
                         populateTrailLimitProps(actualProps, advancedParams);
@@ -547,7 +547,7 @@ namespace OrderEntry
 
             if (orderType != null)
             {
-                RefreshPropertyValues(orderType.GetId(), advancedParamList);
+                RefreshPropertyValues(orderType.OrderTypeId, advancedParamList);
             }
 
             if (advancedParamsView != null)
@@ -634,7 +634,7 @@ namespace OrderEntry
                 return;
             }
 
-            int currentTypeID = advancedOrderType?.GetId() ?? 0;
+            int currentTypeID = advancedOrderType?.OrderTypeId ?? 0;
 
             foreach (PropertyItem param in advancedParamList)
             {
@@ -757,7 +757,7 @@ namespace OrderEntry
                         return;
                     }
 
-                    var gateway = dataCache.GetOrderGateway();
+                    var gateway = dataCache.ConnectionManager;
                     if (gateway == null)
                     {
                         return;

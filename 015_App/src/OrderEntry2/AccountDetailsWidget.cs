@@ -172,28 +172,28 @@ namespace OrderEntry2 {
             // Column widths restored by SerializedState are held until the panel exists, applied
             // once here, and then cleared so a later rebuild keeps the user's live widths.
             if (nameColumnWidth != null) {
-                panel.ActiveTable.tableColumns[0].Width = (int)nameColumnWidth.Value;
+                panel.PositionStore.tableColumns[0].Width = (int)nameColumnWidth.Value;
                 nameColumnWidth = null;
             }
             if (valueColumnWidth != null) {
-                panel.ActiveTable.tableColumns[1].Width = (int)valueColumnWidth.Value;
+                panel.PositionStore.tableColumns[1].Width = (int)valueColumnWidth.Value;
                 valueColumnWidth = null;
             }
             UpdateWidgetItems();
             Application2.Instance.IsLoading = false;
-            panel.ActiveTable.IsDragSource = true;
+            panel.PositionStore.IsDragSource = true;
             panel.Deactivate += OnPanelDeactivate;
             panel.MouseLeave += OnPopupMouseLeave;
             panel.PopulateTableCompleted += UpdateWidgetItems;
-            panel.ActiveTable.DragDropStarted += OnDragDropStarted;
-            panel.ActiveTable.DragDropEnded += OnDragDropEnded;
-            panel.ActiveTable.DrawCell += OnDrawCell;
-            panel.ActiveTable.SpacingWidth += 4;
-            panel.ActiveTable.GiveFeedback += OnGiveFeedback;
+            panel.PositionStore.DragDropStarted += OnDragDropStarted;
+            panel.PositionStore.DragDropEnded += OnDragDropEnded;
+            panel.PositionStore.DrawCell += OnDrawCell;
+            panel.PositionStore.SpacingWidth += 4;
+            panel.PositionStore.GiveFeedback += OnGiveFeedback;
             // The same renderer instance serves as both the table's layout state provider and the
             // widget's text measurer, so both display values the same way.
             renderer = new AccountDetailsRenderer(panel);
-            panel.ActiveTable.LayoutStateProvider = renderer;
+            panel.PositionStore.LayoutStateProvider = renderer;
         }
 
         private void CreateMenu() {
@@ -716,7 +716,7 @@ namespace OrderEntry2 {
 
             if (tooltipText != toolTipMessage) {
                 tooltipText = toolTipMessage;
-                TooltipManager.Current2().SetTooltip(
+                TooltipManager.Instance().SetTooltip(
                     this, tooltipText,
                     TooltipDirection2.Below,
                     RectangleToScreen(toolTipBounds),
@@ -826,7 +826,7 @@ namespace OrderEntry2 {
                 return;
             }
 
-            var font = Core2.AppContext2.Current2().GetFonts().GetCompactFont();
+            var font = Core2.AppContext2.Instance.GetFonts().GetCompactFont();
             {
                 var brush = accountBrush; {
                     gr.DrawString(text, font, brush, tileValueRect, compactFormat);
@@ -988,7 +988,7 @@ namespace OrderEntry2 {
         }
 
         private MarketDepth.AccountDetailRow GetSelectedRow() {
-            return panel.ActiveTable.SelectedRows.OfType<MarketDepth.AccountDetailRow>().FirstOrDefault();
+            return panel.PositionStore.SelectedRows.OfType<MarketDepth.AccountDetailRow>().FirstOrDefault();
         }
 
         /// <summary>
@@ -1036,7 +1036,7 @@ namespace OrderEntry2 {
                 AddAttribute("centerWidgetRowKey", centerItem?.DescriptionKey, widgetIds);
                 AddAttribute("rightWidgetRowKey", rightItem?.DescriptionKey, widgetIds);
                 AddAttribute("account", SelectedAccount?.AccountId, widgetIds);
-                var tableColumns = panel?.ActiveTable?.tableColumns;
+                var tableColumns = panel?.PositionStore?.tableColumns;
                 var nameCol = tableColumns?[0];
                 var valueCol = tableColumns?[1];
                 AddAttribute("nameColumnWidth", nameCol?.Width.ToString(), widgetIds);
@@ -1079,26 +1079,26 @@ namespace OrderEntry2 {
         #region ThemeManager/Language
 
         public void ThemeChanged() {
-            var theme = Core2.AppContext2.Current2().ThemeColors;
+            var theme = Core2.AppContext2.Instance.ThemeColors;
             var colors = theme.Colors;
             // 255 * 24 / 100 = 61 in integer math, which is about 24% opacity for the account type
             // fills.
             var alpha = 255 * 24 / 100;
             demoBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_DemoColor));
-            demoPen = BrushFactory.ToPen(colors.AccountDetailsWidget_DemoColor);
+            demoPen = BrushFactory.CreatePen(colors.AccountDetailsWidget_DemoColor);
             liveBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_LiveColor));
-            livePen = BrushFactory.ToPen(colors.AccountDetailsWidget_LiveColor);
+            livePen = BrushFactory.CreatePen(colors.AccountDetailsWidget_LiveColor);
             contestBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_ContestColor));
-            contestPen = BrushFactory.ToPen(colors.AccountDetailsWidget_ContestColor);
+            contestPen = BrushFactory.CreatePen(colors.AccountDetailsWidget_ContestColor);
             challengeBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_ChallengeColor));
-            challengePen = BrushFactory.ToPen(colors.AccountDetailsWidget_ChallengeColor);
+            challengePen = BrushFactory.CreatePen(colors.AccountDetailsWidget_ChallengeColor);
             fundedBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_FundedColor));
-            fundedPen = BrushFactory.ToPen(colors.AccountDetailsWidget_FundedColor);
+            fundedPen = BrushFactory.CreatePen(colors.AccountDetailsWidget_FundedColor);
             foregroundBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_ForegroundColor);
             accountTypeTextBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_AccountTypeForegroundColor);
             accountBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_AccountForegroundColor);
-            borderPen = BrushFactory.ToPen(colors.Window_DarkBorderColor);
-            activeBorderPen = BrushFactory.ToPen(colors.Window_ActiveBorderColor);
+            borderPen = BrushFactory.CreatePen(colors.Window_DarkBorderColor);
+            activeBorderPen = BrushFactory.CreatePen(colors.Window_ActiveBorderColor);
             defaultRowBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_SelectedItem_DefaultRow_ForegroundColor);
             selectedRowBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_SelectedItem_SelectedRow_ForegroundColor);
 
@@ -1119,8 +1119,8 @@ namespace OrderEntry2 {
         }
 
         public void Localize() {
-            Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
-            badgeFont = Core2.AppContext2.Current2().GetFonts().GetBadgeFont();
+            Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+            badgeFont = Core2.AppContext2.Instance.GetFonts().GetBadgeFont();
             headerText = Charting.Localization2.Translate("accountDetailsWidget.DropdownButton").ToUpperInvariant();
             panel?.Localize();
             leftItem?.Localize();

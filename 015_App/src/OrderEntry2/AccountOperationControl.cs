@@ -155,10 +155,10 @@ namespace OrderEntry2
             if (this.table != null) {
                 this.table.ThemeChanged();
             }
-            this.approveImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_apply_default.png", false);
-            this.approveHoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_apply_hover.png", false);
-            this.declineImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-            this.declineHoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+            this.approveImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_apply_default.png", false);
+            this.approveHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_apply_hover.png", false);
+            this.declineImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+            this.declineHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace OrderEntry2
                 this.UpdateRowEditors(iItem);
                 this.table.ProcessUpdates();
             } catch (Exception exc) {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
         }
 
@@ -212,7 +212,7 @@ namespace OrderEntry2
                     this.UpdateRowEditors(iItem);
                 }
             } catch (Exception exc) {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
         }
 
@@ -254,7 +254,7 @@ namespace OrderEntry2
                         break;
                 }
             } catch (Exception exc) {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             } finally {
                 // The row is refreshed even when the edit threw an exception, so the cells show
                 // the stored values rather than whatever the user typed.
@@ -314,7 +314,7 @@ namespace OrderEntry2
                 }
                 this.ShowRequestResult(vReq);
             } catch (Exception e) {
-                Utils.HandleException(e);
+                Utils.LogException(e);
             }
         }
 
@@ -342,7 +342,7 @@ namespace OrderEntry2
                     AdvancedMessageBox.ShowWithFocus(Utils.FormatServerMessage(s), "Request operation", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", MessageBoxOptions.None);
                 }
             } catch (Exception e) {
-                Utils.HandleException(e);
+                Utils.LogException(e);
             }
         }
 
@@ -422,7 +422,7 @@ namespace OrderEntry2
                     }
                 }
             } catch (Exception e) {
-                Utils.HandleException(e);
+                Utils.LogException(e);
             }
         }
 

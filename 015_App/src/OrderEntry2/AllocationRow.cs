@@ -261,7 +261,7 @@ namespace OrderEntry2
 			// Brushes are created once here and again on every ThemeChanged, replacing the static
 			// instances.
 			CreateBrushes();
-			entitlementProductTitleBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.StatusBar_EntitlementProduct_DealTicket_NormalTitleBrush);
+			entitlementProductTitleBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.StatusBar_EntitlementProduct_DealTicket_NormalTitleBrush);
 			// Viewer mode uses a shorter bar with less padding: 21 px high with padding 1, instead
 			// of 32 and 10.
 			panelHeight = Utils.IsLiteMode ? 21 : 32;
@@ -360,7 +360,7 @@ namespace OrderEntry2
 			ContextMenuStrip.Renderer = MenuRenderer.Current2();
 			ContextMenuStrip.Opening += m_contextMenuStrip_Opening;
 			
-			Font = new Font(AppContext2.Current2().GetFonts().GetDefaultFont().FontFamily, 12f, GraphicsUnit.Pixel);
+			Font = new Font(AppContext2.Instance.GetFonts().GetDefaultFont().FontFamily, 12f, GraphicsUnit.Pixel);
 
 			Guid = GuidFactory.NewGuid();
 
@@ -391,7 +391,7 @@ namespace OrderEntry2
 				panels.Add(tradingIdeasPanel);
 				refreshablePanels.Add(tradingIdeasPanel);
 			}
-			AppContext2.Current2().GetTimer().Tick += NewStatusBar_Tick;
+			AppContext2.Instance.GetTimer().Tick += NewStatusBar_Tick;
 
 
 			RefreshPanelTexts();
@@ -436,7 +436,7 @@ namespace OrderEntry2
 		}
 		private static void CreateBrushes()
 		{
-			var colors = AppContext2.Current2().ThemeColors.Colors;
+			var colors = AppContext2.Instance.ThemeColors.Colors;
 			defaultTextBrush = new SolidBrush(colors.StatusBar_DefaultTextColor);
 			defaultTextHoverBrush = new SolidBrush(colors.StatusBar_DefaultTextHoverColor);
 			backgroundBrush = colors.AppWindow_BackgroundColorBrush; // the window background, as the other status bar takes it
@@ -480,7 +480,7 @@ namespace OrderEntry2
 					//draw separator
 					if (isDrawSeparator)
 					{
-						e.Graphics.DrawLine(AppContext2.Current2().ThemeColors.Brushes.ToolStripSeparatorPen, x, 0, x, panelHeight);
+						e.Graphics.DrawLine(AppContext2.Instance.ThemeColors.Brushes.ToolStripSeparatorPen, x, 0, x, panelHeight);
 						x--;
 						totalWidth += 2;
 					}
@@ -562,7 +562,7 @@ namespace OrderEntry2
 
 		public void ReleaseTooltip()
 		{
-			TooltipManager.Current2().HideTooltip(this);
+			TooltipManager.Instance().HideTooltip(this);
 			tooltipText = null;
 			tooltipBounds = Rectangle.Empty;
 		}
@@ -585,7 +585,7 @@ namespace OrderEntry2
 			// movement inside one panel does nothing.
 			if (newTip != tooltipText || r != tooltipBounds)
 			{
-				TooltipManager.Current2().SetTooltip(this, newTip, TooltipDirection2.None, r, false, false);
+				TooltipManager.Instance().SetTooltip(this, newTip, TooltipDirection2.None, r, false, false);
 				tooltipText = newTip;
 				tooltipBounds = r;
 			}
@@ -643,7 +643,7 @@ namespace OrderEntry2
 			}
 
 			var journal = Core2.AppContext.Instance?.AccountData?.GetEventJournal();
-			journal?.AddMessage(new AlertMessage(ActiveTradeManager.GetProductName(), orderRejectTooltip.GetHeader(), orderRejectTooltip.GetText(), EventKind.Trading, false)
+			journal?.AddEntry(new AlertMessage(ActiveTradeManager.GetProductName(), orderRejectTooltip.GetHeader(), orderRejectTooltip.GetText(), EventKind.Trading, false)
 			{
 				Status = EventStatus.Error,
 			});
@@ -660,7 +660,7 @@ namespace OrderEntry2
 			var session = Core2.AppContext.Instance;
 			if (session?.AccountData?.GetEventJournal() != null)
 			{
-				session.AccountData.GetEventJournal().AddMessage(
+				session.AccountData.GetEventJournal().AddEntry(
 					new AlertMessage(ActiveTradeManager.GetProductName(), "panel.tooltiper.System", localizeKey, EventKind.System, false));
 			}
 		}

@@ -102,10 +102,10 @@ namespace OrderEntry2
 
         public string ColorName
         {
-            get { return Controls2.ToolTipManager.Current().GetToolTip(colorPanel); }
+            get { return Controls2.ToolTipManager.Instance().GetToolTip(colorPanel); }
             set 
             {
-                Controls2.ToolTipManager.Current().SetToolTip(colorPanel, value, false, false); 
+                Controls2.ToolTipManager.Instance().SetToolTip(colorPanel, value, false, false); 
             }
         }
 
@@ -122,7 +122,7 @@ namespace OrderEntry2
             }
             else
             {
-                colorPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ColorAdvancedSelector_DisabledColor;
+                colorPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ColorAdvancedSelector_DisabledColor;
             }
         }
 
@@ -139,7 +139,7 @@ namespace OrderEntry2
         {
             try
             {
-                Controls2.ToolTipManager.Current().RemoveTooltip(colorPanel);
+                Controls2.ToolTipManager.Instance().RemoveTooltip(colorPanel);
                 if (disposing && (components != null))
                 {
                     components.Dispose();

@@ -96,7 +96,7 @@ namespace OrderEntry2 {
     public void Localize() {
       instrumentView.Localize();
 
-      font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
+      font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
 
       text = Charting.Localization2.Translate("controls.DataSource.Text");
     }
@@ -108,7 +108,7 @@ namespace OrderEntry2 {
     public void ThemeChanged() {
       instrumentView.ThemeChanged();
 
-      var theme  = Core2.AppContext2.Current2().ThemeColors;
+      var theme  = Core2.AppContext2.Instance.ThemeColors;
       var colors = theme.Colors;
 
       BackColor  = backColorDefault = IsTradingIdeaMode ? colors.DataSourceTradingIdeaOeBackgroundColor : colors.OeMarketDataControl_BackgroundDefaultColor;
@@ -116,8 +116,8 @@ namespace OrderEntry2 {
       hoveredTextBrush       = BrushFactory.CreateSolidBrush(colors.DataSourceOeHoveredTextColor);
       disabledTextBrush      = BrushFactory.CreateSolidBrush(colors.DataSourceOeDisabledTextColor);
       defaultTextBrush       = BrushFactory.CreateSolidBrush(colors.DataSourceOeDefaultTextColor);
-      hoveredBorderPen       = BrushFactory.ToPen(colors.DataSourceOeHoveredBorderPenColor);
-      defaultBorderPen       = BrushFactory.ToPen(colors.DataSourceOeDefaultBorderPenColor);
+      hoveredBorderPen       = BrushFactory.CreatePen(colors.DataSourceOeHoveredBorderPenColor);
+      defaultBorderPen       = BrushFactory.CreatePen(colors.DataSourceOeDefaultBorderPenColor);
       separatorBrush         = theme.Brushes.GetSeparatorBrush();
 
       collapseImage = theme.GetBitmap("components.DataSource.9x5_oe_arrow_collapse_default.png", false);
@@ -267,14 +267,14 @@ namespace OrderEntry2 {
       currentTooltip = tooltip;
 
       if (tooltip == null) {
-        TooltipManager.Current2().SetToolTip(this, string.Empty, true, false);
+        TooltipManager.Instance().SetToolTip(this, string.Empty, true, false);
 
         return;
       }
 
       var location = RectangleToScreen(tooltip.Bounds);
 
-      TooltipManager.Current2().SetTooltip(this, tooltip.Text, tooltip.Direction, location, false, false);
+      TooltipManager.Instance().SetTooltip(this, tooltip.Text, tooltip.Direction, location, false, false);
     }
 
     private void ReleaseInstrument() {

@@ -158,7 +158,7 @@ namespace OrderEntry2
             }
             else
             {
-                var button = new ToolStripButton(AppContext2.Current2().ThemeColors.GetBitmap(topButton.NormalImagePath, false))
+                var button = new ToolStripButton(AppContext2.Instance.ThemeColors.GetBitmap(topButton.NormalImagePath, false))
                              {
                                  DisplayStyle = ToolStripItemDisplayStyle.Image
                                  , Tag = topButton
@@ -264,7 +264,7 @@ namespace OrderEntry2
                 return;
             }
 
-            TooltipManager.Current2().SetToolTip(this, toolTip, false, false);
+            TooltipManager.Instance().SetToolTip(this, toolTip, false, false);
             currentToolTip = toolTip;
         }
 
@@ -427,7 +427,7 @@ namespace OrderEntry2
                                     // A saved tool is only restored when it parses as a tool type
                                     // and is still one of the group's children; other values are
                                     // ignored.
-                                    if (Enum.TryParse(((object) property.GetValue()).ToString(), out toolType))
+                                    if (Enum.TryParse(((object) property.Value).ToString(), out toolType))
                                     {
                                         var toolButton = toolbarButton.Items.Any(db => db.Action.Param as DataCacheToolToolType? == toolType);
                                         if (toolButton)

@@ -254,8 +254,8 @@ namespace OrderEntry2
 		// Смена темы
 		public void ThemeChanged()
 		{
-			removeIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-			removeHoverIcon   = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+			removeIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+			removeHoverIcon   = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 			if(this.tableView != null)
 			{
 				this.tableView.ThemeChanged();
@@ -270,7 +270,7 @@ namespace OrderEntry2
 					}
 				}
 			}
-			this.BackColor				= Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+			this.BackColor				= Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 			accountTablePanel.BackColor	= this.BackColor;
 
 			if(this.tableView != null)
@@ -310,12 +310,12 @@ namespace OrderEntry2
 
 				// accountsChanged makes the next RecalculateMargin also recompute the currency
 				// columns.
-				accountGroup.UpdateEverything(true);
+				accountGroup.Recalculate(true);
 				accountsChanged = true;
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 
 			// This runs even after an exception, so the next recalculation still recomputes margin
@@ -344,7 +344,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 
 			needsRefresh  = true;
@@ -367,16 +367,16 @@ namespace OrderEntry2
 				// again loses the grey.
 				if (!accountMember.AccountItem.Enabled)
 				{
-					row.ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.MamAccountMrg_QuickTableRow_Disabled_ForeColor;
+					row.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.MamAccountMrg_QuickTableRow_Disabled_ForeColor;
 				}
 				else
 				{
-					row.ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableForeColor;
+					row.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableForeColor;
 				}
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -428,7 +428,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -525,7 +525,7 @@ namespace OrderEntry2
 									accountGroup.ActiveCount++;
 									if (checkDenyModule == true && accountMember.AccountItem.AccountState != null && accountMember.AccountItem.MarginRequirement > accountMember.AccountItem.AccountState.AvailableMargin)
 									{
-										row.Cells[11, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+										row.Cells[11, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
 										// Each failing check overwrites errorMessageTooltip, so a
 										// row with several problems shows only the message of the
@@ -538,7 +538,7 @@ namespace OrderEntry2
 									}
 									if (checkDenyModule && accountMember.AccountItem.AfterTradeFunds < 0)
 									{
-										row.Cells[14, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+										row.Cells[14, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
 										errorMessageTooltip = "panel.MamAccountMrg.Warning.AfterTradeFunds<0";
 									}
@@ -548,7 +548,7 @@ namespace OrderEntry2
 									}
 									if (accountMember.AccountItem.GetQuantity() <= 0)       // Неверное количество
 									{
-										row.Cells[1, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+										row.Cells[1, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
 										errorMessageTooltip = "panel.MamAccountMrg.Warning.Wrong quantity";
 									}
@@ -573,7 +573,7 @@ namespace OrderEntry2
 										bool currentActiveUsd = (account.AccountType == AccountType.MultiAsset);
 										if (wasActiveUsd != currentActiveUsd)
 										{
-											row.Cells[4, true].FillColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
+											row.Cells[4, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
 											accountGroup.HasTypeMismatch = true;
 											accountMember.AccountItem.HasError = true;
 											errorMessageTooltip = "panel.MamAccountMrg.Warning.Wrong account type";
@@ -624,7 +624,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -639,7 +639,7 @@ namespace OrderEntry2
 			MamAccountItem gridSelectedAccount = tableView.CurrentItem as MamAccountItem;
 
 			List<MamAccountItem> visibleMamAccounts = tableView.Rows
-				.Where(row => row.IsVisible)
+				.Where(row => row.Visible)
 				.Select(row => row.Item as MamAccountItem)
 				.Where(item => item?.AccountItem.Enabled == true)
 				.ToList();
@@ -709,7 +709,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -751,7 +751,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 			finally
 			{
@@ -762,7 +762,7 @@ namespace OrderEntry2
 					tableView.RequestRepaint();
 				}
 
-				accountGroup.UpdateEverything(true);
+				accountGroup.Recalculate(true);
 				if(index == 0)
 				{
 					// Only a checkbox change alters which accounts are in the group. A quantity
@@ -895,7 +895,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -921,7 +921,7 @@ namespace OrderEntry2
 			}
 			catch(Exception ex)
 			{
-				Utils.ReportException(ex);
+				Utils.LogException(ex);
 			}
 		}
 		#endregion

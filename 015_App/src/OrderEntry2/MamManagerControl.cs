@@ -72,7 +72,7 @@ namespace OrderEntry2
                             // SelectedMamGroup is assigned. A null group skips the first two and
                             // just clears the panel's selection.
                             this.orderEntry.SelectMamGroup(this.selectedGroup);
-                            this.selectedGroup.UpdateState();
+                            this.selectedGroup.Recalculate();
                         }
                         this.orderEntry.SelectedMamGroup = this.selectedGroup;
                     }
@@ -110,8 +110,8 @@ namespace OrderEntry2
         /// </summary>
         public MamManagerControl(MamManagerPanel parentPanel)
         {
-            this.removeImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-            this.removeHoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+            this.removeImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+            this.removeHoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
             this.InitializeComponent();
             this.parentPanel = parentPanel;
             this.accountManager = new MamAccountManagerPanel(parentPanel);
@@ -477,14 +477,14 @@ namespace OrderEntry2
                 this.accountManager.Localize2();
             }
             this.refreshMarginReqLink.Text = Charting.Localization2.Translate("panel.MamManagerCtrl.RefreshMarginReq");
-            TooltipManager.Current2().SetToolTip(this.butCreateGroup, Charting.Localization2.Translate("panel.MamManagerCtrl.butCreateGroup.ToolTip"), false, false);
-            TooltipManager.Current2().SetToolTip(this.butAddAccounts, Charting.Localization2.Translate("panel.MamManagerCtrl.butAddAccounts.ToolTip"), false, false);
-            TooltipManager.Current2().SetToolTip(this.oeButton, Charting.Localization2.Translate("panel.newOrderEntry.headerPanel"), false, false);
+            TooltipManager.Instance().SetToolTip(this.butCreateGroup, Charting.Localization2.Translate("panel.MamManagerCtrl.butCreateGroup.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(this.butAddAccounts, Charting.Localization2.Translate("panel.MamManagerCtrl.butAddAccounts.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(this.oeButton, Charting.Localization2.Translate("panel.newOrderEntry.headerPanel"), false, false);
         }
 
         public void ThemeChanged()
         {
-            Theme theme = Core2.AppContext2.Current2().ThemeColors;
+            Theme theme = Core2.AppContext2.Instance.ThemeColors;
             this.warningPicture.Image = (Image)theme.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
             this.removeImage = theme.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
             this.removeHoverImage = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
@@ -1079,7 +1079,7 @@ namespace OrderEntry2
             }
             if (this.parentPanel != null)
             {
-                this.parentPanel.ActiveTable = this.activeTable;
+                this.parentPanel.PositionStore = this.activeTable;
             }
         }
 
@@ -1542,7 +1542,7 @@ namespace OrderEntry2
         {
             if (this.SelectedGroup != null)
             {
-                this.SelectedGroup.RefreshMargin();
+                this.SelectedGroup.Recalculate();
                 this.selectedGroup.NotifyChanged();
             }
         }

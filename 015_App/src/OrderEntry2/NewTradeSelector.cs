@@ -79,7 +79,7 @@ namespace OrderEntry2
             // SelectedIndexChanged. Because OnPeriodChanged is subscribed only after this line,
             // construction does not trigger a reload.
             IsFutureMode = isFutureMode;
-            periodComboBox.Font = (RangePicker.Font = AppContext2.Current2().GetFonts().GetDefaultFont());
+            periodComboBox.Font = (RangePicker.Font = AppContext2.Instance.GetFonts().GetDefaultFont());
             periodComboBox.SelectedIndexChanged += OnPeriodChanged;
             RangePicker.Format = DateTimePickerFormat.Custom;
             RangePicker.CustomFormat = Utils.getDateTimeFormat();
@@ -100,8 +100,8 @@ namespace OrderEntry2
             // Reassigning the property re-applies the hidden state, closing the action dropdown if
             // it should not be visible.
             DropDownVisible = dropDownVisible;
-            ToolTipManager.Current().SetToolTip(periodComboBox, Charting.Localization2.Translate("panel.selector.periodComboBox.ToolTip"), false, false);
-            ToolTipManager.Current().SetToolTip(actionButton, Charting.Localization2.Translate("panel.selector.buttonAction.ToolTip"), false, false);
+            ToolTipManager.Instance().SetToolTip(periodComboBox, Charting.Localization2.Translate("panel.selector.periodComboBox.ToolTip"), false, false);
+            ToolTipManager.Instance().SetToolTip(actionButton, Charting.Localization2.Translate("panel.selector.buttonAction.ToolTip"), false, false);
             if (actionButton != null && actionButton.DropDownItems.Count > 0)
             {
                 for (int i = 0; i < actionButton.DropDownItems.Count; i++)
@@ -122,7 +122,7 @@ namespace OrderEntry2
         static NewTradeSelector()
         {
             LoadBitmaps();
-            AppContext2.Current2().AddThemeChangedHandler(new ThemeChangedHandler(LoadBitmaps), true);
+            AppContext2.Instance.RegisterPalette(new ThemeChangedHandler(LoadBitmaps), true);
         }
 
         public void ThemeChanged()
@@ -136,17 +136,17 @@ namespace OrderEntry2
                 buttonStyle.SetCheckedImages(actionsBitmap, actionsBitmap, actionsBitmap, actionsBitmap);
                 actionButton.ApplyStyles(buttonStyle);
             }
-            BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            mainPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            rangePanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            mainPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            rangePanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             RangePicker.ThemeChanged();
         }
 
         [SuppressMessage("IDisposableAnalyzers.Correctness", "IDISP017:Prefer using.", Justification = "<Pending>")]
         public static void LoadBitmaps()
         {
-            actionsBitmap = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_new_trade_selector_actions.png", false);
-            actionsHoveredBitmap = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_new_trade_selector_actions_hovered.png", false);
+            actionsBitmap = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_new_trade_selector_actions.png", false);
+            actionsHoveredBitmap = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_new_trade_selector_actions_hovered.png", false);
         }
 
         public void AttachToHost(Control control)
@@ -194,7 +194,7 @@ namespace OrderEntry2
                 PropertyItem propertyItem = PropertyItem.Find(properties, "Exception");
                 if (propertyItem != null)
                 {
-                    toolStripMenuItem.Checked = (bool)propertyItem.GetValue();
+                    toolStripMenuItem.Checked = (bool)propertyItem.Value;
                 }
                 toolStripMenuItem = new ToolStripMenuItem();
                 toolStripMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate.System");
@@ -205,7 +205,7 @@ namespace OrderEntry2
                 propertyItem = PropertyItem.Find(properties, "System");
                 if (propertyItem != null)
                 {
-                    toolStripMenuItem.Checked = (bool)propertyItem.GetValue();
+                    toolStripMenuItem.Checked = (bool)propertyItem.Value;
                 }
                 toolStripMenuItem = new ToolStripMenuItem();
                 toolStripMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate.Trading");
@@ -219,7 +219,7 @@ namespace OrderEntry2
                 propertyItem = PropertyItem.Find(properties, "Trading");
                 if (propertyItem != null)
                 {
-                    toolStripMenuItem.Checked = (bool)propertyItem.GetValue();
+                    toolStripMenuItem.Checked = (bool)propertyItem.Value;
                 }
                 toolStripMenuItem = new ToolStripMenuItem();
                 toolStripMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate.Updater");
@@ -230,7 +230,7 @@ namespace OrderEntry2
                 propertyItem = PropertyItem.Find(properties, "Updater");
                 if (propertyItem != null)
                 {
-                    toolStripMenuItem.Checked = (bool)propertyItem.GetValue();
+                    toolStripMenuItem.Checked = (bool)propertyItem.Value;
                 }
                 // A change of criteria in the host triggers the same reload as a period change.
                 criteriaControl.CriteriaChanged += OnPeriodChanged;
@@ -325,7 +325,7 @@ namespace OrderEntry2
                 PropertyItem propertyItem = PropertyItem.Find(properties, "NewTradeSelector.periodSelIndex");
                 if (propertyItem != null)
                 {
-                    int num = (int)propertyItem.GetValue();
+                    int num = (int)propertyItem.Value;
                     // An index out of range, for example from a list saved in the other mode, is
                     // ignored and the current selection is kept.
                     if (num >= 0 && num < periodComboBox.Items.Count)
@@ -339,7 +339,7 @@ namespace OrderEntry2
                     {
                         propertyItem = PropertyItem.Find(properties, item.Name);
                         // Only bool values are applied. Anything else leaves the item as it is.
-                        if (propertyItem != null && propertyItem.GetValue() is bool value)
+                        if (propertyItem != null && propertyItem.Value is bool value)
                         {
                             item.Checked = value;
                         }

@@ -100,10 +100,10 @@ namespace OrderEntry2
             for (int i = 0; i < gridChain.tableColumns.Count; i++)
                 gridChain.tableColumns[i].ColouringMode = ColouringModes.Previous;
             gridChain.tableColumns[3].ColouringMode = ColouringModes.Signed;
-            gridChain.tableColumns[3].BackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
-            gridChain.tableColumns[3].ForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
-            gridChain.tableColumns[3].ValueDownBackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
-            gridChain.tableColumns[3].ValueDownForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
+            gridChain.tableColumns[3].BackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
+            gridChain.tableColumns[3].ForeColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
+            gridChain.tableColumns[3].ValueDownBackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
+            gridChain.tableColumns[3].ValueDownForeColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
 
             ApplyColumnOrder();
 
@@ -258,7 +258,7 @@ namespace OrderEntry2
                     // When quantities are shown in units, the spin step is the instrument's
                     // quantity step times LotSize. Example: step 1 and LotSize 100 give an
                     // increment of 100.
-                    style.Increment = (decimal)PriceFormatter.GetQuantityStep(inst, Utils.DefaultProductType, null) * (decimal)(!AppContext.Instance.GetSettings().IsQuantityInLots ? inst.LotSize : 1);
+                    style.Increment = (decimal)PriceFormatter.GetLotStepDouble(inst, Utils.DefaultProductType, null) * (decimal)(!AppContext.Instance.GetSettings().IsQuantityInLots ? inst.LotSize : 1);
                 }
                 else
                 {
@@ -609,10 +609,10 @@ namespace OrderEntry2
                 // column.
                 if (gridChain.tableColumns.Count > 3)
                 {
-                    gridChain.tableColumns[3].BackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
-                    gridChain.tableColumns[3].ForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
-                    gridChain.tableColumns[3].ValueDownBackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
-                    gridChain.tableColumns[3].ValueDownForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
+                    gridChain.tableColumns[3].BackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
+                    gridChain.tableColumns[3].ForeColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
+                    gridChain.tableColumns[3].ValueDownBackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
+                    gridChain.tableColumns[3].ValueDownForeColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
                 }
                 gridChain.ColorColumns();
             }

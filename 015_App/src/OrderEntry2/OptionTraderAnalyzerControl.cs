@@ -542,16 +542,16 @@ namespace OrderEntry2
 
         public void ApplyTheme()
         {
-            imgHide = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_default.png", false);
-            imgHideHover = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_hover.png", false);
-            imgHidePush = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_click.png", false);
-            imgShow = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_default.png", false);
-            imgShowHover = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_hover.png", false);
-            imgShowPush = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_click.png", false);
+            imgHide = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_default.png", false);
+            imgHideHover = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_hover.png", false);
+            imgHidePush = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_click.png", false);
+            imgShow = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_default.png", false);
+            imgShowHover = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_hover.png", false);
+            imgShowPush = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_click.png", false);
 
             if (rightPanel != null)
             {
-                rightPanel.LeftBorder.SetColor(Core2.AppContext2.Current2().ThemeColors.Colors.OptionMaster_RightPanelLeftBorderColor);
+                rightPanel.LeftBorder.SetColor(Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_RightPanelLeftBorderColor);
             }
 
             // The chevron image has to reflect the current collapsed or expanded state after the
@@ -564,10 +564,10 @@ namespace OrderEntry2
 
             volatilityChangeNumeric.ThemeChanged();
             quickTableLineProps.ThemeChanged();
-            topLabel.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.LabelCustomForeColor;
+            topLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.LabelCustomForeColor;
 
             daysNumeric.ThemeChanged();
-            refreshButton.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("l_about.16x16_icon_update.png", false);
+            refreshButton.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("l_about.16x16_icon_update.png", false);
             if (optionChart != null)
             {
                 ((ChartHost)optionChart).ThemeChanged();
@@ -665,7 +665,7 @@ namespace OrderEntry2
             if (calculatorButton != null)
             {
                 calculatorButton.Text = Localization2.Translate("OptionAnalyzer.OptionCalculatorButton");
-                TooltipManager.Current2().SetToolTip(calculatorButton, Localization2.Translate("OptionAnalyzer.OptionCalculatorButton.Tooltip"), false, false);
+                TooltipManager.Instance().SetToolTip(calculatorButton, Localization2.Translate("OptionAnalyzer.OptionCalculatorButton.Tooltip"), false, false);
             }
         }
 
@@ -963,30 +963,30 @@ namespace OrderEntry2
 
             PropertyItem chartTypeComboProp =
                             PropertyItem.Find(v, "chartTypeCombo");
-            if (chartTypeComboProp != null && chartTypeComboProp.GetValue() is int)
+            if (chartTypeComboProp != null && chartTypeComboProp.Value is int)
             {
-                ComboBoxHelper.SelectValue(chartTypeCombo, (ChartTypeModel)(int)chartTypeComboProp.GetValue());
+                ComboBoxHelper.SelectValue(chartTypeCombo, (ChartTypeModel)(int)chartTypeComboProp.Value);
             }
 
             PropertyItem linesComboProp =
                             PropertyItem.Find(v, "linesCombo");
-            if (linesComboProp != null && linesComboProp.GetValue() is int)
+            if (linesComboProp != null && linesComboProp.Value is int)
             {
-                ComboBoxHelper.SelectValue(linesCombo, (LinesModel)(int)linesComboProp.GetValue());
+                ComboBoxHelper.SelectValue(linesCombo, (LinesModel)(int)linesComboProp.Value);
             }
 
             PropertyItem volatilityChangeNumericProp =
                             PropertyItem.Find(v, "volatilityChangeNumeric");
-            if (volatilityChangeNumericProp != null && volatilityChangeNumericProp.GetValue() is double)
+            if (volatilityChangeNumericProp != null && volatilityChangeNumericProp.Value is double)
             {
-                volatilityChangeNumeric.SetValue((decimal)(double)volatilityChangeNumericProp.GetValue());
+                volatilityChangeNumeric.SetValue((decimal)(double)volatilityChangeNumericProp.Value);
             }
 
             PropertyItem probabilityTypeProp =
                 PropertyItem.Find(v, "cbox_ProbabilityCalculationType");
-            if (probabilityTypeProp != null && probabilityTypeProp.GetValue() is int)
+            if (probabilityTypeProp != null && probabilityTypeProp.Value is int)
             {
-                cbox_ProbabilityCalculationType.SelectedIndex = (int)probabilityTypeProp.GetValue();
+                cbox_ProbabilityCalculationType.SelectedIndex = (int)probabilityTypeProp.Value;
             }
 
             for (int i = 0; i < 5; i++)
@@ -999,9 +999,9 @@ namespace OrderEntry2
 
                     PropertyItem newproplp =
                         PropertyItem.Find(v, "AnalizerLineProps_" + i);
-                    if (newproplp != null && newproplp.GetValue() is PenSettings)
+                    if (newproplp != null && newproplp.Value is PenSettings)
                     {
-                        var colorStyleWidth = (PenSettings)newproplp.GetValue();
+                        var colorStyleWidth = (PenSettings)newproplp.Value;
                         lineProps.LineWidth = colorStyleWidth.StrokeWidth;
                         lineProps.IsVisible = colorStyleWidth.Style == 0;
                         lineProps.LineColor = colorStyleWidth.Color;

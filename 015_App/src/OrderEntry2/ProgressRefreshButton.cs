@@ -116,7 +116,7 @@ namespace OrderEntry2
         static ProgressRefreshButton()
         {
 
-            Core2.AppContext2.Current2().RegisterPalette(new Core2.SmartCallback(ThemeChanged));
+            Core2.AppContext2.Instance.RegisterPalette(new Core2.SmartCallback(ThemeChanged));
 
             ThemeChanged();
 
@@ -124,9 +124,9 @@ namespace OrderEntry2
 
         static void ThemeChanged()
         {
-            var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
+            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
             AA_BackColor1 = BrushFactory.CreateSolidBrush(colors.TimerRefresh_BackgroundColor_Default);
-            BB_BackgroundPen = BrushFactory.ToPen(colors.TimerRefresh_BorderColor);
+            BB_BackgroundPen = BrushFactory.CreatePen(colors.TimerRefresh_BorderColor);
             DD_FillPieColor = BrushFactory.CreateSolidBrush(colors.TimerRefresh_FillPieColor_Default);
             AA_BackColor2 = BrushFactory.CreateSolidBrush(colors.TimerRefresh_BackgroundColor_Hover);
             CC_FillPieColor = BrushFactory.CreateSolidBrush(colors.TimerRefresh_FillPieColor_Hover);

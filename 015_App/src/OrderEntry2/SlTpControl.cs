@@ -1057,7 +1057,7 @@ namespace OrderEntry2
         /// </summary>
         private void UpdateRiskLabelColors()
         {
-            var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
+            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
             slPriceRiskRiskLabel.CustomForeColor = !slPriceRiskRiskLabel.Text.StartsWith("-") ? colors.TableValueUpForeColor : colors.TableValueDownForeColor;
             tpPriceRiskRiskLabel.CustomForeColor = !tpPriceRiskRiskLabel.Text.StartsWith("-") ? colors.TableValueUpForeColor : colors.TableValueDownForeColor;
         }
@@ -1199,7 +1199,7 @@ namespace OrderEntry2
                     AdvancedNumeric.SetNumericValue(slLimitNumeric.Numeric, bracketSL);
                 }
 
-                TooltipManager.Current2().SetToolTip(slNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
+                TooltipManager.Instance().SetToolTip(slNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
             }
             else
             {
@@ -1217,7 +1217,7 @@ namespace OrderEntry2
                     AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), PriceCalculator.ExpandValue((double)slInTicks, inst, PriceCalculator.GetTicksMode(CurrentOrder)));
                 }
 
-                TooltipManager.Current2().SetToolTip(slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
+                TooltipManager.Instance().SetToolTip(slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
             }
 
             RaiseLayoutChanged();
@@ -1639,41 +1639,41 @@ namespace OrderEntry2
             }
 
             if (slNumeric.IsButtonVisible && IsSlTrailingStop)
-                TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
+                TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
             else
             {       
                 if (this.SlMode.HasValue)
                 {
-                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip.offset"), false, false);
-                    TooltipManager.Current2().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip.offset"), false, false);
+                    TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip.offset"), false, false);
+                    TooltipManager.Instance().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip.offset"), false, false);
                 }
                 else
                 {
-                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
-                    TooltipManager.Current2().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip"), false, false);
+                    TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
+                    TooltipManager.Instance().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip"), false, false);
                 }
             }
 
             if (this.TpMode.HasValue)
             {
-                TooltipManager.Current2().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip.offset"), false, false);
+                TooltipManager.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip.offset"), false, false);
             }
             else
             {
-                TooltipManager.Current2().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip"), false, false);
+                TooltipManager.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip"), false, false);
             }
 
-            TooltipManager.Current2().SetToolTip(this.slEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.stopLossCheckBox.descr"), false, false);
-            TooltipManager.Current2().SetToolTip(this.slNumeric.GetButton(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop"), false, false);
-            TooltipManager.Current2().SetToolTip(this.tpEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitCheckBox.descr"), false, false);
+            TooltipManager.Instance().SetToolTip(this.slEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.stopLossCheckBox.descr"), false, false);
+            TooltipManager.Instance().SetToolTip(this.slNumeric.GetButton(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop"), false, false);
+            TooltipManager.Instance().SetToolTip(this.tpEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitCheckBox.descr"), false, false);
 
             // In the new-style order entry the tooltips set above are replaced, except for the SL
             // tooltip while trailing.
             if (this.Parent != null && this.Parent is NewStyleOrderEntryPanel)
             {
-                TooltipManager.Current2().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.matrixOe.ToolTip"), false, false);
+                TooltipManager.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.matrixOe.ToolTip"), false, false);
                 if (!IsSlTrailingStop)
-                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.matrixOe.ToolTip"), false, false);
+                    TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.matrixOe.ToolTip"), false, false);
             }
 
             this.slTriggerLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.SLTrigger");
@@ -1690,22 +1690,22 @@ namespace OrderEntry2
 
         public void ThemeChanged()
         {
-            slNumeric.BackColor = this.tpNumeric.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            slNumeric.BackColor = this.tpNumeric.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             slNumeric.ThemeChanged();
             slLimitNumeric.ThemeChanged();
             tpNumericInput.ThemeChanged();
-            slNumeric.GetNumeric().WatermarkForegroundColor = Core2.AppContext2.Current2().ThemeColors.Colors.TextBox_Foreground_WaterMark_Color;
-            this.tpNumeric.WatermarkForegroundColor = Core2.AppContext2.Current2().ThemeColors.Colors.TextBox_Foreground_WaterMark_Color;
+            slNumeric.GetNumeric().WatermarkForegroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.TextBox_Foreground_WaterMark_Color;
+            this.tpNumeric.WatermarkForegroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.TextBox_Foreground_WaterMark_Color;
 
             UpdateRiskLabelColors();
 
-            var defaultSLTicksImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.sl_tp.10x14_tr_default.png", false);
-            var enabledSLTicksImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.sl_tp.10x14_tr_checked.png", false);
-            var breakevenImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
-            var breakevenActiveImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow_active.png", false);
-            var breakevenDisabledImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow_disabled.png", false);
+            var defaultSLTicksImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.10x14_tr_default.png", false);
+            var enabledSLTicksImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.10x14_tr_checked.png", false);
+            var breakevenImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
+            var breakevenActiveImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow_active.png", false);
+            var breakevenDisabledImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow_disabled.png", false);
             breakevenButton.ApplyImages(breakevenImage, breakevenActiveImage, breakevenDisabledImage, breakevenActiveImage, breakevenActiveImage, breakevenActiveImage, false);
-            var toolbarIconColors = Core2.AppContext2.Current2().ThemeColors.Colors;
+            var toolbarIconColors = Core2.AppContext2.Instance.ThemeColors.Colors;
             breakevenButton.ApplyCustomBackgroundStyle(BrushFactory.CreateSolidBrush(toolbarIconColors.Button_Toolbar_BackgroundDefaultColor),
                                                         BrushFactory.CreateSolidBrush(toolbarIconColors.Button_Toolbar_BackgroundHoverColor),
                                                         BrushFactory.CreateSolidBrush(toolbarIconColors.Button_Toolbar_BackgroundDisabledColor),
@@ -1972,9 +1972,9 @@ namespace OrderEntry2
             if (!this.slNumeric.Enabled)
                 this.slEnabilityControl.CheckBox.CustomBorderPen = null;
             else if (!this.IsSlCorrectValue)
-                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderErrorPen;
+                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Instance.ThemeColors.Brushes.InputBorderErrorPen;
             else if (this.slNumeric.GetNumeric().Focused)
-                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
+                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Instance.ThemeColors.Brushes.InputBorderActivePen;
             else
                 this.slEnabilityControl.CheckBox.CustomBorderPen = null;
         }
@@ -1984,9 +1984,9 @@ namespace OrderEntry2
             if (!this.tpNumeric.Enabled)
                 this.tpEnabilityControl.CheckBox.CustomBorderPen = null;
             else if (!this.IsTpCorrectValue)
-                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderErrorPen;
+                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Instance.ThemeColors.Brushes.InputBorderErrorPen;
             else if (tpNumeric.Focused)
-                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
+                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Instance.ThemeColors.Brushes.InputBorderActivePen;
             else
                 this.tpEnabilityControl.CheckBox.CustomBorderPen = null;
 

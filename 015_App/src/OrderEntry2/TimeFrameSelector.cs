@@ -244,7 +244,7 @@ namespace OrderEntry2
         {
             if (timeFrameButton != null)
             {
-                timeFrameButton.Font = Core2.AppContext2.Current2().GetFonts().GetRegularFont();
+                timeFrameButton.Font = Core2.AppContext2.Instance.GetFonts().GetRegularFont();
             }
         }
 
@@ -282,7 +282,7 @@ namespace OrderEntry2
                     // The list is cleared before parsing, so a bad saved value can leave it empty
                     // or partly filled rather than at the defaults.
                     timeFrames.Clear();
-                    var tfInfoList = SettingsSerializer.Deserialize<List<String>>(l.GetValue().ToString());
+                    var tfInfoList = SettingsSerializer.Deserialize<List<String>>(l.Value.ToString());
                     if (tfInfoList != null)
                     {
                         for (int i = 0; i < tfInfoList.Count; i++)

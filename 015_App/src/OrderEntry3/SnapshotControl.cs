@@ -49,8 +49,8 @@ namespace OrderEntry3
 
         public void ThemeChanged()
         {
-            Theme theme = AppContext2.Current2().ThemeColors; com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
-            Color colorBackground = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+            Theme theme = AppContext2.Instance.ThemeColors; com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
+            Color colorBackground = AppContext2.Instance.ThemeColors.Colors.Window_InfoAreaColor;
             BackColor = colorBackground;
             delayedDataLabel.BackColor = colorBackground;
             // The notice uses one image for all states because it is disabled and never shows
@@ -177,12 +177,12 @@ namespace OrderEntry3
             if (availableRequests > 0 || availableRequests == -1)
             {
                 getSnapshotButton.IsEnabled = true;
-                Controls2.ToolTipManager.Current().SetToolTip(getSnapshotButton, Charting.Localization2.Translate("panel.OrderEntry.OeSnapshot.GetSnapshot.Tooltip"), false, false);
+                Controls2.ToolTipManager.Instance().SetToolTip(getSnapshotButton, Charting.Localization2.Translate("panel.OrderEntry.OeSnapshot.GetSnapshot.Tooltip"), false, false);
             }
             else
             {
                 getSnapshotButton.IsEnabled = false;
-                Controls2.ToolTipManager.Current().SetToolTip(getSnapshotButton, Charting.Localization2.Translate("Screen.GetSnapshot.Error.ToManyRequests"), false, false);
+                Controls2.ToolTipManager.Instance().SetToolTip(getSnapshotButton, Charting.Localization2.Translate("Screen.GetSnapshot.Error.ToManyRequests"), false, false);
             }
         }
         protected override void Dispose(bool disposing)

@@ -199,7 +199,7 @@ namespace PositionInfo
         {
             // A new brush is created on each theme change, so the grid picks up the current theme
             // colour.
-            gridBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.Scalper_Info_GridColor);
+            gridBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_Info_GridColor);
             foreach (PositionInfoItem item in items)
             {
                 // Items reload their own theme resources after the grid brush is set.
@@ -422,24 +422,24 @@ namespace PositionInfo
             // callBack. The panel-level colours therefore override anything an item set.
             Dictionary<string, ColorPair> colors = new Dictionary<string, ColorPair>();
             PropertyItem property = PropertyItem.Find(properties, "property.BuyColor");
-            if (property != null && property.GetValue() is ColorPair)
+            if (property != null && property.Value is ColorPair)
             {
-                colors.Add(property.Name, property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.Value as ColorPair);
             }
             property = PropertyItem.Find(properties, "property.SellColor");
-            if (property != null && property.GetValue() is ColorPair)
+            if (property != null && property.Value is ColorPair)
             {
-                colors.Add(property.Name, property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.Value as ColorPair);
             }
             property = PropertyItem.Find(properties, "property.ProfitColor");
-            if (property != null && property.GetValue() is ColorPair)
+            if (property != null && property.Value is ColorPair)
             {
-                colors.Add(property.Name, property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.Value as ColorPair);
             }
             property = PropertyItem.Find(properties, "property.LossColor");
-            if (property != null && property.GetValue() is ColorPair)
+            if (property != null && property.Value is ColorPair)
             {
-                colors.Add(property.Name, property.GetValue() as ColorPair);
+                colors.Add(property.Name, property.Value as ColorPair);
             }
             foreach (PositionInfoItem item in items)
             {

@@ -95,7 +95,7 @@ namespace Positions
             this.kfs = AggressorBalancePanel.IncludedTradesType.All;
             this.kft = new global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>();
             this.kfq = new OrderTypes.InstrumentStatistics();
-            this.kfp = new zg(Core2.AppContext2.Current2().GetTheme());
+            this.kfp = new zg(Core2.AppContext2.Instance.GetTheme());
             this.zch = true;
             this.zdq = true;
             this.kgb = 0;
@@ -657,10 +657,10 @@ namespace Positions
 
         public override void ThemeChanged()
         {
-            this.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             if (this.kfb != null)
             {
-                this.kfb.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.CollapsiblePanel_BackColor;
+                this.kfb.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_BackColor;
             }
             if (this.kew != null)
             {
@@ -688,7 +688,7 @@ namespace Positions
             }
             if (this.kfd != null)
             {
-                this.kfd.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.AccountPerformance_ContainerBackColor;
+                this.kfd.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.AccountPerformance_ContainerBackColor;
             }
             OrderEntry2.NewTradeSelector tradeSelector = this.kev;
             if (tradeSelector != null)
@@ -697,7 +697,7 @@ namespace Positions
             }
             if (this.kfc != null)
             {
-                this.kfc.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.AccountPerformance_CollapsedPanelBackColor;
+                this.kfc.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.AccountPerformance_CollapsedPanelBackColor;
             }
             OrderEntry2.CollapsiblePanel dataBlock = this.kfh;
             if (dataBlock != null)
@@ -717,7 +717,7 @@ namespace Positions
             zg colorPool = this.kfp;
             if (colorPool != null)
             {
-                colorPool.kjs(Core2.AppContext2.Current2().GetTheme());
+                colorPool.kjs(Core2.AppContext2.Instance.GetTheme());
             }
             this.RefreshBarColors();
             ChartViews.ChartHost chartHost = this.kex;
@@ -730,16 +730,16 @@ namespace Positions
             {
                 loadingOverlay.ThemeChanged();
             }
-            this.kfl = Core2.AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.dragger_horizontal.png", false);
+            this.kfl = Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.dragger_horizontal.png", false);
             if (this.kfe != null)
             {
-                this.kfe.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+                this.kfe.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             }
             if (this.kff != null)
             {
-                this.kff.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+                this.kff.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             }
-            this.kgk = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.SplitterHoverColor);
+            this.kgk = BrushFactory.CreateSolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.SplitterHoverColor);
             base.ThemeChanged();
         }
 
@@ -996,7 +996,7 @@ namespace Positions
                     this.kfo = this.kev.RangePicker.Value;
                     // The picked date is converted by the session service before the session open
                     // time is applied to it.
-                    this.kfo = Core2.AppContext.Instance.GetSettings().__n7cad954dcbc1751a5356b189(this.kfo, Core2.AppContext.Instance.AccountData.DCache, false);
+                    this.kfo = Core2.AppContext.Instance.GetSettings().ToServerTime(this.kfo, Core2.AppContext.Instance.AccountData.DCache, false);
                     this.kfn = this.GetRangeEnd(this.kev.RangePicker.ToValue);
                     global::System.TimeSpan timeOfDay = AggressorBalancePanel.GetSessionStart(this.kfk).TimeOfDay;
                     this.kfo = new global::System.DateTime(this.kfo.Year, this.kfo.Month, this.kfo.Day, timeOfDay.Hours, timeOfDay.Minutes, timeOfDay.Seconds);
@@ -1095,7 +1095,7 @@ namespace Positions
             }
             catch (global::System.Exception ex)
             {
-                com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ex.Message, new object[0]);
+                com.TalnoNor.Trading.util.Utils.Log(ex.Message, new object[0]);
             }
         }
 
@@ -2084,7 +2084,7 @@ namespace Positions
                     // still processed, so the totals may be incomplete for that day.
                     if (trades.Count >= 400000)
                     {
-                        com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754("History Limit Reached", new object[0]);
+                        com.TalnoNor.Trading.util.Utils.Log("History Limit Reached", new object[0]);
                     }
                     foreach (Parties.__na8d1d99ed35773c2630e31ed trade in trades)
                     {

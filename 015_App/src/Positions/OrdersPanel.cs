@@ -39,7 +39,7 @@ namespace Positions
             Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved += BaseDataCache_RemoveOrderEvent;
             Core2.AppContext.Instance.AccountData.DCache.AddTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.Instance.AccountData.DCache.AddStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
-            Instruments2.ActionGate.SubscribeSessionChanged(ReloadIfVisible);
+            Instruments2.ActionGate.AddRefreshHandler(ReloadIfVisible);
             Instruments2.ActionGate.SubscribeSessionTypeChanged(ReloadIfVisible);
 
             base.OnConnectToCore();
@@ -55,7 +55,7 @@ namespace Positions
             Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved -= BaseDataCache_RemoveOrderEvent;
             Core2.AppContext.Instance.AccountData.DCache.RemoveTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.Instance.AccountData.DCache.RemoveStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
-            Instruments2.ActionGate.UnsubscribeSessionChanged(ReloadIfVisible);
+            Instruments2.ActionGate.RemoveRefreshHandler(ReloadIfVisible);
             Instruments2.ActionGate.UnsubscribeSessionTypeChanged(ReloadIfVisible);
 
             base.OnDisconnectFromCore();
@@ -118,13 +118,13 @@ namespace Positions
                     // Column 46 holds the remove icon, and its bitmaps are theme-specific, so
                     // every existing row is given the new images before the grid repaints; new
                     // rows get them from PopulateRow.
-                    row.Cells[46, true].Style.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                    row.Cells[46, true].Style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                    row.Cells[46, true].Style.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                    row.Cells[46, true].Style.HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                 }
                 PositionStore.ThemeChanged();
                 PositionStore.RequestRepaint();
             }
-            toolBarPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            toolBarPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
         }
 
         private void RefreshOrderItem(Order order)
@@ -208,7 +208,7 @@ namespace Positions
         {
             if (PositionStore == null)
                 return;
-            Instruments2.ActionGate actionGate = FeatureToggles.FeatureFlags.GetActionGate();
+            Instruments2.ActionGate actionGate = FeatureToggles.FeatureFlags.GetAccountSelection();
 
             // Orders whose account the action gate blocks are never added, but an existing row
             // for such an order is neither updated nor removed here.
@@ -327,8 +327,8 @@ namespace Positions
                         case 46:
                             cp = new CellStyle();
                             cp.Kind = 174;
-                            cp.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                            cp.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                            cp.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                            cp.HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                             row.Cells[i, true].ReadOnlyCondition = () => !IsOrderActive(item);
                             break;
                     }

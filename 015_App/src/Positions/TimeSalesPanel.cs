@@ -229,7 +229,7 @@ namespace Positions
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            var colors = AppContext2.Current2().ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             cMIDLO = colors.TS_cMIDLO;
             cBIDLO = colors.TS_cBIDLO;
             cBID = colors.TS_cBID;
@@ -579,8 +579,8 @@ namespace Positions
                 com.TalnoNor.Trading.cache.Account account = session.AccountData?.GetCurrentUser()?.Account;
                 // The bounds are converted back through session settings into tick counts. Later
                 // these ticks are compared directly with each tick's time field.
-                long dt12 = session.GetSettings().__n7cad954dcbc1751a5356b189(dt1_, session.AccountData.DCache, false).Ticks;
-                long dt22 = session.GetSettings().__n7cad954dcbc1751a5356b189(dt2_, session.AccountData.DCache, false).Ticks;
+                long dt12 = session.GetSettings().ToServerTime(dt1_, session.AccountData.DCache, false).Ticks;
+                long dt22 = session.GetSettings().ToServerTime(dt2_, session.AccountData.DCache, false).Ticks;
 
                 var data = new __na3352957f0d2c28d331a7c23();
                 data.InstrumentsAccount = account != null ? account.AccountId : "";
@@ -862,7 +862,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
         }
 
@@ -1048,7 +1048,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
         }
         #endregion
@@ -1485,7 +1485,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
         }
 
@@ -1513,7 +1513,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.Log(ex);
             }
         }
 
@@ -1886,8 +1886,8 @@ namespace Positions
                         else
                         {
                             //трактуем объемы как штуки и переводим их в реальный объем
-                            string bidQty_ = PriceFormatter.__ne993a624a5a629bd167f922b(subscribedInstrument, bidQty / subscribedInstrument.LotSize, account, Utils.__n8ec8bb1b7a871e549e80d81c);
-                            string askQty_ = PriceFormatter.__ne993a624a5a629bd167f922b(subscribedInstrument, askQty / subscribedInstrument.LotSize, account, Utils.__n8ec8bb1b7a871e549e80d81c);
+                            string bidQty_ = PriceFormatter.FormatVolume(subscribedInstrument, bidQty / subscribedInstrument.LotSize, account, Utils.__n8ec8bb1b7a871e549e80d81c);
+                            string askQty_ = PriceFormatter.FormatVolume(subscribedInstrument, askQty / subscribedInstrument.LotSize, account, Utils.__n8ec8bb1b7a871e549e80d81c);
                             venue = bidQty_ + " x " + askQty_;
                         }
                     }
@@ -1899,7 +1899,7 @@ namespace Positions
                         }
                         else
                         {
-                            venue = PriceFormatter.__ne993a624a5a629bd167f922b(subscribedInstrument, bidQty, account, Utils.__n8ec8bb1b7a871e549e80d81c) + "x" + PriceFormatter.__ne993a624a5a629bd167f922b(subscribedInstrument, askQty, account, Utils.__n8ec8bb1b7a871e549e80d81c);
+                            venue = PriceFormatter.FormatVolume(subscribedInstrument, bidQty, account, Utils.__n8ec8bb1b7a871e549e80d81c) + "x" + PriceFormatter.FormatVolume(subscribedInstrument, askQty, account, Utils.__n8ec8bb1b7a871e549e80d81c);
                         }
                     }
 
@@ -2007,10 +2007,10 @@ namespace Positions
 
                 property = new PropertyItem("property.TimeSales.RoundedLotsPrecision", new RoundingSetting(showAsLots, RoundedLotsPrecision), 186, "property.appearance");
                 property.PropertyOrder = 0;
-                property.__nfc7f216bed26945c690f11bb(1d);
-                property.__n6a3a39b0f7063eb8b5a13caa(0d);
-                property.__n31f7d6dbb5b94618597bff55(10d);
-                property.__n3c531ca13e70c004d184a6a4(0);
+                property.SetIncrement(1d);
+                property.SetMinimum(0d);
+                property.SetMaximum(10d);
+                property.SetDecimalPlaces(0);
                 properties.Add(property);
 
                 property = new PropertyItem("HideScrollBar", PositionStore.qiw, 4, "property.hidden");
@@ -2135,7 +2135,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex, "TradesPanel::callBack");
+                Utils.Log(ex, "TradesPanel::callBack");
             }
         }
 

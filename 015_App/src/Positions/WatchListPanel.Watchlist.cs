@@ -408,7 +408,7 @@ namespace Positions
 
         private void SetContentDecorator(TableRow row)
         {
-            var resource = AppContext2.Current2().ThemeColors;
+            var resource = AppContext2.Instance.ThemeColors;
             // Group rows have no button cells, so they get no images. ThemeChanged calls this
             // again for every row to reload the images from the current theme.
             if (row != null && !(row is GroupRow))
@@ -484,7 +484,7 @@ namespace Positions
                 // The order type and that type's default duration are applied only when the opened
                 // panel is an advanced order entry panel.
                 applyOrderTypeParams.SetOrderType((int)orderType);
-                applyOrderTypeParams.SetOrderDuration(Utils.GetDefaultTif((int)orderType, row.Instrument));
+                applyOrderTypeParams.SetTimeInForce(Utils.GetDefaultTif((int)orderType, row.Instrument));
                 oePanel.ApplyParams(applyOrderTypeParams);
             }
         }
@@ -950,17 +950,17 @@ namespace Positions
             if ((temp = PropertyItem.Find(properties, "SelectedNameList")) != null)
             {
                 // An empty saved name leaves the current list selection unchanged.
-                if (!string.IsNullOrEmpty(temp.GetValue().ToString()))
-                    _watchlistListCtrl.SelectedListName = temp.GetValue().ToString();
+                if (!string.IsNullOrEmpty(temp.Value.ToString()))
+                    _watchlistListCtrl.SelectedListName = temp.Value.ToString();
             }
             if ((temp = PropertyItem.Find(properties, "symbols")) != null)
             {
                 // A null result means the value is not in the serialized item format, so it is
                 // parsed as a plain symbol list, and those items carry no comments.
-                List<InstrumentItem> restoredInstrumentItems = InstrumentItem.DeserializeInstrumentItemsList(temp.GetValue().ToString());
+                List<InstrumentItem> restoredInstrumentItems = InstrumentItem.DeserializeInstrumentItemsList(temp.Value.ToString());
                 if (restoredInstrumentItems == null)
                 {
-                    restoredInstrumentItems = InstrumentFormatter.ParseSymbolList(temp.GetValue().ToString()).Select(x => new InstrumentItem(x)).ToList();
+                    restoredInstrumentItems = InstrumentFormatter.ParseSymbolList(temp.Value.ToString()).Select(x => new InstrumentItem(x)).ToList();
                 }
 
                 // Restored items are kept only if they have no expiry or expire after the day

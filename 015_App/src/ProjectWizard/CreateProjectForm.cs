@@ -99,8 +99,8 @@ namespace ProjectWizard
             this.rbCustomColumn.BackColor=Color.Empty;
             // The icons are reloaded on every theme change, and all three info boxes are reset to
             // the default image. Any hovered icon loses its hover image until the next MouseEnter.
-            this.infoIconDefault = AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", BitmapKind.Default);
-            this.infoIconHover = AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", BitmapKind.Default);
+            this.infoIconDefault = AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", BitmapKind.Default);
+            this.infoIconHover = AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", BitmapKind.Default);
             // The images are assigned from right to left in one chain, so all three boxes share
             // the same Bitmap instance.
             this.customColumnPictureBox.Image = this.indicatorPictureBox.Image =  this.tradingSystemPictureBox.Image=this.infoIconDefault;
@@ -126,9 +126,9 @@ namespace ProjectWizard
 
             // The hints are attached to the info icons rather than the radio buttons, so the
             // description appears when hovering the icon.
-            AppHints.Current2().SetTooltip(this.indicatorPictureBox, this.ProjectTypeHint(ProjectType.Indicator), TooltipDirection2.Default, Rectangle.Empty, false, false);
-            AppHints.Current2().SetTooltip(tradingSystemPictureBox, this.ProjectTypeHint(ProjectType.Strategy), TooltipDirection2.Default, Rectangle.Empty, false, false);
-            AppHints.Current2().SetTooltip(this.customColumnPictureBox, this.ProjectTypeHint(ProjectType.CustomColumn), TooltipDirection2.Default, Rectangle.Empty, false, false);
+            AppHints.Instance().SetTooltip(this.indicatorPictureBox, this.ProjectTypeHint(ProjectType.Indicator), TooltipDirection2.Default, Rectangle.Empty, false, false);
+            AppHints.Instance().SetTooltip(tradingSystemPictureBox, this.ProjectTypeHint(ProjectType.Strategy), TooltipDirection2.Default, Rectangle.Empty, false, false);
+            AppHints.Instance().SetTooltip(this.customColumnPictureBox, this.ProjectTypeHint(ProjectType.CustomColumn), TooltipDirection2.Default, Rectangle.Empty, false, false);
         }
 
     #region DialogData
@@ -385,7 +385,7 @@ namespace ProjectWizard
                     }
                     catch (Exception ex)
                     {
-                        com.TalnoNor.Trading.util.Utils.PrintErrors(ex);
+                        com.TalnoNor.Trading.util.Utils.LogException(ex);
                     }
                 }
 
@@ -396,7 +396,7 @@ namespace ProjectWizard
             }
             catch (Exception ex)
             {
-                com.TalnoNor.Trading.util.Utils.PrintErrors(ex);
+                com.TalnoNor.Trading.util.Utils.LogException(ex);
             }
         }
 

@@ -88,7 +88,7 @@ namespace QuickTableControls
 
             for (int i = 0; i < this.rows.Count; i++)
             {
-                if (this.rows[i].IsVisible && !(this.rows[i] is GroupRow))
+                if (this.rows[i].Visible && !(this.rows[i] is GroupRow))
                 {
                     // columns and tableColumns are indexed with the same j, so the two lists must
                     // stay parallel and the same length.
@@ -266,14 +266,14 @@ namespace QuickTableControls
 
                 if (prop != null)
                 {
-                    IsInteractive = (bool)prop.GetValue();
+                    IsInteractive = (bool)prop.Value;
                 }
 
                 prop = PropertyItem.Find(properties, "property.AutoSort");
 
                 if (prop != null)
                 {
-                    autoSort = (bool)prop.GetValue();
+                    autoSort = (bool)prop.Value;
                 }
 
                 prop = PropertyItem.Find(properties, "property.gridShow");
@@ -282,7 +282,7 @@ namespace QuickTableControls
                 {
                     // Convert.ToInt32 accepts the stored value whether it comes back as a number
                     // or as numeric text, before the cast to the enum.
-                    CellBorder = (CellBorderStyle2)Convert.ToInt32(prop.GetValue());
+                    CellBorder = (CellBorderStyle2)Convert.ToInt32(prop.Value);
                 }
 
                 prop = PropertyItem.Find(properties, "property.totalShow");
@@ -290,28 +290,28 @@ namespace QuickTableControls
                 if (prop != null)
                 {
                     // The saved flag only takes effect when AllowTotal is also set.
-                    AllowReorder = (bool)prop.GetValue() && AllowTotal;
+                    AllowReorder = (bool)prop.Value && AllowTotal;
                 }
 
                 prop = PropertyItem.Find(properties, "Font");
 
                 if (prop != null)
                 {
-                    Font = (Font)prop.GetValue();
+                    Font = (Font)prop.Value;
                 }
 
                 prop = PropertyItem.Find(properties, "sortLocked");
 
                 if (prop != null)
                 {
-                    sortLocked = (bool)prop.GetValue();
+                    sortLocked = (bool)prop.Value;
                 }
 
                 prop = PropertyItem.Find(properties, "groupsState");
 
                 if (prop != null)
                 {
-                    RestoreGroupsState(prop.GetValue().ToString());
+                    RestoreGroupsState(prop.Value.ToString());
                 }
 
                 this.CollectUpdateColumns();
@@ -339,9 +339,9 @@ namespace QuickTableControls
             {
                 // The table is made active before the panel is shown, so the settings screen works
                 // on this table.
-                if (this.ParentApplicationPanelNew.ActiveTable != this)
+                if (this.ParentApplicationPanelNew.PositionStore != this)
                 {
-                    this.ParentApplicationPanelNew.ActiveTable = this;
+                    this.ParentApplicationPanelNew.PositionStore = this;
                 }
 
                 PanelSettingsScreen.Show(this.ParentApplicationPanelNew, ColumnsManagerMode.AlertsActive);
@@ -511,7 +511,7 @@ namespace QuickTableControls
                                 toRemove.Add(row);
                         }
 
-                        row.IsVisible = match;
+                        row.Visible = match;
                     }
 
                     // The removal happens after the enumeration, because changing rowsByItemId
@@ -687,7 +687,7 @@ namespace QuickTableControls
                     // skipped too.
                     if (!row.HasData) continue;
 
-                    if (skipNotVisibleRows && !row.IsVisible) continue;
+                    if (skipNotVisibleRows && !row.Visible) continue;
 
                     foreach (var col in caledColumns)
                     {

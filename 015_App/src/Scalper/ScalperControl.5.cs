@@ -39,7 +39,7 @@ namespace Scalper
             Brush bidPen = valueTextBrush;
             Brush askPen = priceTextBrush;
             Brush countPen = null;
-            Brush infoPen = AppContext2.Current2().ThemeColors.Brushes.SellBrush;
+            Brush infoPen = AppContext2.Instance.ThemeColors.Brushes.SellBrush;
 
             if (selectedQuantityIndex == 0)
             {
@@ -71,8 +71,8 @@ namespace Scalper
             // Note that the type is read from the session's selected instrument and not from
             // currentInstrument.
             int step = Core2.AppContext.Instance.SelectedInstrument.IsShares() ? 1 : this.instrument.LotSize;
-            double bestbid = PriceFormatter.GetMinLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
-            double bestask = PriceFormatter.GetMaxLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
+            double bestbid = PriceFormatter.GetMinOrderLots(this.Instrument, this.TradingAccount, this.SelectedProductType);
+            double bestask = PriceFormatter.GetMaxOrderLots(this.Instrument, this.TradingAccount, this.SelectedProductType);
             decimal tickSize = PriceFormatter.GetLotStep(this.TradingAccount, this.Instrument, this.SelectedProductType);
 
             ThemeManager.DrawShadowedText(this.quantityModels[0].GetDisplayText(step), this.regularFont, gr, bidPen, countPen, this.quantityRect1, RenderResources.DefaultFormat, ImageAlignment.Default);
@@ -118,7 +118,7 @@ namespace Scalper
                 {
                     if (IsStopLossEnabled)
                     {
-                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.SellBrush, this.stopLossRect);
+                        gr.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.SellBrush, this.stopLossRect);
                     }
                     this.stopLossRect.Inflate(-3, 0);
                     ThemeManager.DrawShadowedText(this.stopLossText, this.regularFont, gr, askPen, countPen, this.stopLossRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
@@ -128,7 +128,7 @@ namespace Scalper
                 {
                     if (IsTakeProfitEnabled)
                     {
-                        gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.SellBrush, this.takeProfitRect);
+                        gr.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.SellBrush, this.takeProfitRect);
                     }
                     this.takeProfitRect.Inflate(-3, 0);
                     ThemeManager.DrawShadowedText(this.takeProfitText, this.regularFont, gr, askPen, countPen, this.takeProfitRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
@@ -139,11 +139,11 @@ namespace Scalper
                     // In Ticks mode the tick offset field is used, and in any other mode the price
                     // offset. Both go through ConvertOffset into the mode's unit before they are
                     // formatted.
-                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.StopLossMode == OffsetModeView.Ticks ? this.slTicksOffset : this.slPointsOffset, this.Instrument, this.StopLossMode), this.Instrument, this.StopLossMode), this.regularFont, gr, bidPen, countPen, this.stopLossRect, RenderResources.DefaultFormat, ImageAlignment.Default);
+                    ThemeManager.DrawShadowedText(PriceCalculator.FormatValue(PriceCalculator.ExpandValue(this.StopLossMode == OffsetModeView.Ticks ? this.slTicksOffset : this.slPointsOffset, this.Instrument, this.StopLossMode), this.Instrument, this.StopLossMode), this.regularFont, gr, bidPen, countPen, this.stopLossRect, RenderResources.DefaultFormat, ImageAlignment.Default);
                 }
                 if (showTakeProfit)
                 {
-                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.TakeProfitMode == OffsetModeView.Ticks ? this.tpTicksOffset : this.tpPointsOffset, this.Instrument, this.TakeProfitMode), this.Instrument, this.TakeProfitMode), this.regularFont, gr, bidPen, countPen, this.takeProfitRect, RenderResources.DefaultFormat, ImageAlignment.Default);
+                    ThemeManager.DrawShadowedText(PriceCalculator.FormatValue(PriceCalculator.ExpandValue(this.TakeProfitMode == OffsetModeView.Ticks ? this.tpTicksOffset : this.tpPointsOffset, this.Instrument, this.TakeProfitMode), this.Instrument, this.TakeProfitMode), this.regularFont, gr, bidPen, countPen, this.takeProfitRect, RenderResources.DefaultFormat, ImageAlignment.Default);
                 }
             }
 
@@ -267,7 +267,7 @@ namespace Scalper
             gr.DrawRectangle(Pens.Red, rectangle);
             if (showTooltip)
             {
-                Font font = AppContext2.Current2().GetFonts().GetSmallFont();
+                Font font = AppContext2.Instance.GetFonts().GetSmallFont();
                 int bubbleWidth = 150;
                 // The bubble is a fixed 150 pixels wide. Its height is the wrapped text height
                 // plus 30 pixels of padding plus a 20-pixel title, and it sits 7 pixels above the

@@ -166,7 +166,7 @@ namespace Scalper
 
 		public virtual void ThemeChanged()
 		{
-			ScalperBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ScalperControlBackGroundColor;
+			ScalperBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperControlBackGroundColor;
 			ColumnsRenderer.ThemeChanged();
 			if (ScalperParam != null)
 				ScalperParam.TopOffset = ColumnsRenderer.PriceFont.Height + 8;
@@ -604,8 +604,8 @@ namespace Scalper
 				renderer.callBack(properties);
 			// Устанавливаем цвет фона
 			PropertyItem sp = PropertyItem.Find(properties, "property.Scalper.Control.BackColor");
-			if (sp != null && (sp.GetValue() is int))
-				ScalperBackColor = Color.FromArgb((int)sp.GetValue());
+			if (sp != null && (sp.Value is int))
+				ScalperBackColor = Color.FromArgb((int)sp.Value);
 			LayoutRenderers();
 			MarkDirty();
 			IsNeedCalculateInterestLevel = true;

@@ -103,9 +103,9 @@ namespace ScalperRenderers
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			this.HighLowBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ScalperHighLowRendererBackColor;
-			this.BarColor = Core2.AppContext2.Current2().ThemeColors.Colors.ScalperHighLowRendererBarColor;
-			this.SpreadColor = Core2.AppContext2.Current2().ThemeColors.Colors.ScalperHighLowRendererSpreadColor;
+			this.HighLowBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperHighLowRendererBackColor;
+			this.BarColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperHighLowRendererBarColor;
+			this.SpreadColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperHighLowRendererSpreadColor;
 		}
 		public int RowHeight{
 			get
@@ -144,9 +144,9 @@ namespace ScalperRenderers
 			base.callBack(properties);
 			PropertyItem property = PropertyItem.Find(properties, "property.Scalper.ScalperHighLowRenderer.Visible");
 			// Only a bool value changes visibility; anything else leaves it as it was.
-			if (property != null && property.GetValue() is bool)
+			if (property != null && property.Value is bool)
 			{
-				this.Visible = (bool)property.GetValue();
+				this.Visible = (bool)property.Value;
 			}
 		}
 	}

@@ -241,11 +241,11 @@ namespace ScalperRenderers
 			// The theme sets the best ask, settlement and previous settlement font colours from
 			// the theme's best-bid entry, and the best bid from the best-ask entry. Line 225 then
 			// overwrites both settlement font colours with the price font colour.
-			BestAskFontColor = (settlementFontColor = (prevSettlementFontColor = Core2.AppContext2.Current2().ThemeColors.Colors.ScalperPriceRendererBestBidFontColor));
-			BestBidFontColor = Core2.AppContext2.Current2().ThemeColors.Colors.ScalperPriceRendererBestAskFontColor;
-			BestAskCellColor = Core2.AppContext2.Current2().ThemeColors.Colors.ScalperPriceRendererBestAskCellColor;
-			BestBidCellColor = Core2.AppContext2.Current2().ThemeColors.Colors.ScalperPriceRendererBestBidCellColor;
-			PriceFontColor = (SettlementFontColor = (PrevSettlementFontColor = Core2.AppContext2.Current2().ThemeColors.Colors.ScalperPriceRendererPriceFontColor));
+			BestAskFontColor = (settlementFontColor = (prevSettlementFontColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestBidFontColor));
+			BestBidFontColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestAskFontColor;
+			BestAskCellColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestAskCellColor;
+			BestBidCellColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestBidCellColor;
+			PriceFontColor = (SettlementFontColor = (PrevSettlementFontColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererPriceFontColor));
 			// Settlement cell colours are fixed values, not taken from the theme, so a theme
 			// change resets any user choice for them.
 			SettlementCellColor = Color.FromArgb(93, 129, 18);
@@ -320,14 +320,14 @@ namespace ScalperRenderers
 		{
 			base.callBack(properties);
 			PropertyItem item = PropertyItem.Find(properties, "property.Scalper.ScalperPriceRenderer.BestAskColor");
-			ColorPair pair = item?.GetValue() as ColorPair;
+			ColorPair pair = item?.Value as ColorPair;
 			if (pair != null)
 			{
 				BestAskFontColor = pair.FirstColor;
 				BestAskCellColor = pair.SecondColor;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.BestBidColor");
-			pair = item?.GetValue() as ColorPair;
+			pair = item?.Value as ColorPair;
 			if (pair != null)
 			{
 				BestBidFontColor = pair.FirstColor;
@@ -336,29 +336,29 @@ namespace ScalperRenderers
 			// High/low visibility is read from a key under the high-low renderer, so it follows
 			// that column's visibility option.
 			item = PropertyItem.Find(properties, "property.Scalper.ScalperHighLowRenderer.Visible");
-			if (item?.GetValue() is bool)
+			if (item?.Value is bool)
 			{
-				showHighLow = (bool)item.GetValue();
+				showHighLow = (bool)item.Value;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.SettlementVisible");
-			if (item?.GetValue() is bool)
+			if (item?.Value is bool)
 			{
-				showSettlement = (bool)item.GetValue();
+				showSettlement = (bool)item.Value;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.PreviousSettlementVisible");
-			if (item?.GetValue() is bool)
+			if (item?.Value is bool)
 			{
-				showPrevSettlement = (bool)item.GetValue();
+				showPrevSettlement = (bool)item.Value;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.SettlementPriceColor");
-			pair = item?.GetValue() as ColorPair;
+			pair = item?.Value as ColorPair;
 			if (pair != null)
 			{
 				SettlementFontColor = pair.FirstColor;
 				SettlementCellColor = pair.SecondColor;
 			}
 			item = PropertyItem.Find(properties, "Scalper.ScalperPriceRenderer.PrevSettlementPriceColor");
-			pair = item?.GetValue() as ColorPair;
+			pair = item?.Value as ColorPair;
 			if (pair != null)
 			{
 				PrevSettlementFontColor = pair.FirstColor;

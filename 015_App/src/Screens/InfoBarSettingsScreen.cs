@@ -218,7 +218,7 @@ namespace Screens
 
             InfoBarItem infoBarFeatureSymbol = infoBarSettings[InfoBarDataType.InstrumentFeatures];
 
-            foreach (InfoBarOption option in infoBarFeatureSymbol.GetEntries().OfType<InfoBarOption>())
+            foreach (InfoBarOption option in infoBarFeatureSymbol.Items.OfType<InfoBarOption>())
             {
                 ToolStripMenuItem tsmiInstrumentFeature = new ToolStripMenuItem();
                 tsmiInstrumentFeature.Text = option.DisplayText;
@@ -260,7 +260,7 @@ namespace Screens
                     tagNode.IsChecked = ig.Visible;
                     InitializeListViewItem(tagNode);
 
-                    foreach (InfoBarEntry ifTitle in ig.GetEntries())
+                    foreach (InfoBarEntry ifTitle in ig.Items)
                     {
                         if (!string.IsNullOrEmpty(ifTitle.DisplayText))
                         {
@@ -500,8 +500,8 @@ namespace Screens
         {
             node.ImageSet = new NodeImageSet()
             {
-                Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
-                HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
                 Click = DeleteNodeClick
             };
         }
@@ -527,7 +527,7 @@ namespace Screens
             if (currentInfoBarDataType != null)
             {
                 InfoBarDataType infoBarDataType;
-                object valueInfoBarDataType = currentInfoBarDataType.GetValue();
+                object valueInfoBarDataType = currentInfoBarDataType.Value;
                 if (valueInfoBarDataType is InfoBarDataType)
                 {
                     infoBarDataType = (InfoBarDataType)valueInfoBarDataType;
@@ -573,7 +573,7 @@ namespace Screens
                     accountInfoBarProperty.SetDisplayName(Charting.Localization2.Translate("property.routing.account"));
                     properties.Add(accountInfoBarProperty);
 
-                    List<string> accountsInfoBarView = accountInfoBar.GetEntries().Select(d => ((InfoBarValue)d).HeaderKey).ToList();
+                    List<string> accountsInfoBarView = accountInfoBar.Items.Select(d => ((InfoBarValue)d).HeaderKey).ToList();
                     var groupedAccounts = new Dictionary<string, List<AccountFieldInfo>>();
 
                     foreach (Account acc in Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccounts())
@@ -619,7 +619,7 @@ namespace Screens
                 case InfoBarDataType.Symbols:
                     SymbolsInfoBarItem symbolsInfoBar = (SymbolsInfoBarItem)currentInfoBar;
                     List<InstrumentDescription> instruments = new List<InstrumentDescription>();
-                    foreach (SymbolEntry symbolEntry in symbolsInfoBar.GetEntries().OfType<SymbolEntry>())
+                    foreach (SymbolEntry symbolEntry in symbolsInfoBar.Items.OfType<SymbolEntry>())
                         instruments.Add(symbolEntry.Instrument);
 
                     // Index -1 sorts the symbol list ahead of the column check boxes, which use
@@ -642,7 +642,7 @@ namespace Screens
                             {
                                 // Index holds the column number, and ChangeInfoBarFieldData saves
                                 // it as the column id when the box is checked.
-                                PropertyItem columnProperty = new PropertyItem(watchlistItem.GetColumnParams(column).HeaderKey, symbolsInfoBar.GetColumns().Contains(column), 4, "property.appearance")
+                                PropertyItem columnProperty = new PropertyItem(watchlistItem.GetColumnParams(column).HeaderKey, symbolsInfoBar.AdditionalParams.Contains(column), 4, "property.appearance")
                                 {
                                     PropertyOrder = column
                                 };
@@ -670,18 +670,18 @@ namespace Screens
                     {
                         // Every type-4 property that is true counts as a selected column. Its
                         // Index is the column number set in GetProperties.
-                        if (property.TypeCode == 4 && (bool)property.GetValue())
+                        if (property.TypeCode == 4 && (bool)property.Value)
                             columns.Add(property.PropertyOrder);
                     }
 
                     PropertyItem symbolsProperty = PropertyItem.Find(properties, "Symbols");
-                    if (symbolsProperty != null && symbolsProperty.GetValue() is List<InstrumentDescription> currentInstrumentDescriptions)
+                    if (symbolsProperty != null && symbolsProperty.Value is List<InstrumentDescription> currentInstrumentDescriptions)
                         symbolTitleList.AddRange(currentInstrumentDescriptions);
 
 
                     // Symbols and columns are replaced as a whole. An empty selection clears them.
-                    symbolsItem.SetSymbols(symbolTitleList);
-                    symbolsItem.SetColumns(columns);
+                    symbolsItem.SetInstruments(symbolTitleList);
+                    symbolsItem.SetAdditionalParams(columns);
                     break;
                 case InfoBarDataType.Account:
                     AccountInfoBarItem accountsItem = (AccountInfoBarItem)infoBarSettings[InfoBarDataType.Account];
@@ -691,11 +691,11 @@ namespace Screens
                         // Entries are cleared and rebuilt from the checked fields, so their order
                         // follows the property list. New entries get -1 as the first InfoBarValue
                         // argument.
-                        accountsItem.GetEntries().Clear();
+                        accountsItem.Items.Clear();
 
                         foreach (PropertyItem property in properties)
                         {
-                            if (property.TypeCode == 4 && (bool)property.GetValue())
+                            if (property.TypeCode == 4 && (bool)property.Value)
                                 accountsItem.AddItem(new InfoBarValue(-1, property.Name));
                         }
 
@@ -706,7 +706,7 @@ namespace Screens
                             PropertyItem accountProperty = PropertyItem.Find(properties, "Account");
                             if (accountProperty != null)
                             {
-                                if (accountProperty.GetValue() is AccountListValue accountsConfig)
+                                if (accountProperty.Value is AccountListValue accountsConfig)
                                 {
                                     accountsItem.SetAccounts(accountsConfig.Accounts.Select(a => a.AccountLogin).ToList());
                                     accountsItem.SetAggregate(accountsConfig.Aggregate);
@@ -743,7 +743,7 @@ namespace Screens
             if (tree != null)
                 tree.ThemeChanged();
 
-            Theme theme = Core2.AppContext2.Current2().ThemeColors;
+            Theme theme = Core2.AppContext2.Instance.ThemeColors;
 
             Bitmap _normal = theme.GetBitmap("common_icons.16x16_icon_add.png", BitmapColorMode.Default);
             Bitmap _hover = theme.GetBitmap("common_icons.16x16_icon_add_hovered.png", BitmapColorMode.Default);

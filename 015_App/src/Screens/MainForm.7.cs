@@ -246,19 +246,19 @@ namespace Screens {
 
         private async Task LoadStaticPropertiesAsync(System.Collections.ArrayList properties) {
             PropertyItem colorScheme = PropertyItem.Find(properties, "property.colorScheme");
-            if (colorScheme == null || colorScheme.GetValue() == null) {
+            if (colorScheme == null || colorScheme.Value == null) {
                 return;
             }
-            com.TalnoNor.Trading.ThemeCode theme = (com.TalnoNor.Trading.ThemeCode)Convert.ToInt32(colorScheme.GetValue());
+            com.TalnoNor.Trading.ThemeCode theme = (com.TalnoNor.Trading.ThemeCode)Convert.ToInt32(colorScheme.Value);
             // A saved scheme equal to the current theme does nothing, which avoids a needless
             // layout save.
-            if (theme == Core2.AppContext2.Current2().GetTheme()) {
+            if (theme == Core2.AppContext2.Instance.GetTheme()) {
                 return;
             }
             // The current layout is saved before the theme switch, so docked panels keep their
             // placement when the scheme changes.
             await Application2.Instance.CloseAllWorkspacesAsync(false);
-            Core2.AppContext2.Current2().SetTheme(theme, false);
+            Core2.AppContext2.Instance.SetTheme(theme, false);
         }
 
         private async Task<bool> ValidateCertificateAsync(CertificateActionManager certificateActionManager) {

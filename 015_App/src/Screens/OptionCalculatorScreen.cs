@@ -192,18 +192,18 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+            com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
             calculationTypeLabel.CustomForeColor = colors.OptionCalculator_CalculationTypeForeColor;
-            calculationTypeLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            daysTillExpirationLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            impliedVolatilityLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            inputHeaderLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            interestRateLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            optionPriceLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            outputHeaderLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            strikePriceLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            underlyingPriceLabel.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            resultsTable.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
+            calculationTypeLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            daysTillExpirationLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            impliedVolatilityLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            inputHeaderLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            interestRateLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            optionPriceLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            outputHeaderLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            strikePriceLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            underlyingPriceLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            resultsTable.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
             daysTillExpirationNumeric.ThemeChanged();
             impliedVolatilityNumeric.ThemeChanged();
             interestRateNumeric.ThemeChanged();
@@ -246,15 +246,15 @@ namespace Screens
             interestRateLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.interestRate");
             daysTillExpirationLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.daysTillExpiration");
             calculateButton.Text = Charting.Localization2.Translate("screen.OptionCalculator.calculate");
-            ToolTipManager.Current().SetToolTip(strikePriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.strikePrice.Tooltip"), false, false);
-            ToolTipManager.Current().SetToolTip(underlyingPriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.underlyingPrice.Tooltip"), false, false);
-            ToolTipManager.Current().SetToolTip(impliedVolatilityNumeric, Charting.Localization2.Translate("screen.OptionCalculator.impliedVolatilityText.Tooltip"), false, false);
-            ToolTipManager.Current().SetToolTip(optionPriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.optionPrice.Tooltip"), false, false);
-            ToolTipManager.Current().SetToolTip(interestRateNumeric, Charting.Localization2.Translate("screen.OptionCalculator.interestRate.Tooltip"), false, false);
-            ToolTipManager.Current().SetToolTip(daysTillExpirationNumeric, Charting.Localization2.Translate("screen.OptionCalculator.daysTillExpiration.Tooltip"), false, false);
-            ToolTipManager.Current().SetToolTip(resetButton, Charting.Localization2.Translate("screen.OptionCalculator.resetButton.Tooltip"), false, false);
-            ToolTipManager.Current().SetToolTip(theoreticalOptionPriceButton, Charting.Localization2.Translate("screen.OptionCalculator.calculationType.Tooltip"), false, false);
-            ToolTipManager.Current().SetToolTip(impliedVolatilityButton, Charting.Localization2.Translate("screen.OptionCalculator.calculationType.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(strikePriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.strikePrice.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(underlyingPriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.underlyingPrice.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(impliedVolatilityNumeric, Charting.Localization2.Translate("screen.OptionCalculator.impliedVolatilityText.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(optionPriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.optionPrice.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(interestRateNumeric, Charting.Localization2.Translate("screen.OptionCalculator.interestRate.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(daysTillExpirationNumeric, Charting.Localization2.Translate("screen.OptionCalculator.daysTillExpiration.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(resetButton, Charting.Localization2.Translate("screen.OptionCalculator.resetButton.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(theoreticalOptionPriceButton, Charting.Localization2.Translate("screen.OptionCalculator.calculationType.Tooltip"), false, false);
+            ToolTipManager.Instance().SetToolTip(impliedVolatilityButton, Charting.Localization2.Translate("screen.OptionCalculator.calculationType.Tooltip"), false, false);
         }
 
         /// <summary>

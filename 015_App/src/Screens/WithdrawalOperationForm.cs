@@ -171,13 +171,13 @@ namespace Screens
         {
 
             base.ThemeChanged();
-            marginLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
-            BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            buttonsPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
-            buttonsPanel.Borders.TopColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmTopColor;
-            buttonsPanel.Borders.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+            marginLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            buttonsPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
+            buttonsPanel.Borders.TopColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor;
+            buttonsPanel.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 
-            errorTextLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
+            errorTextLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
 
             avaliableNumeric.ThemeChanged();
             withdrawalNumeric.ThemeChanged();
@@ -514,7 +514,7 @@ namespace Screens
             }
             catch (Exception exc)
             {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
             recursion = oldRecursion;
         }
@@ -637,7 +637,7 @@ namespace Screens
             }
             catch (Exception exc)
             {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
             // Unlike the reverse handler, this always clears the guard, so a caller that set
             // recursion beforehand does not keep it set past this call.
@@ -725,7 +725,7 @@ namespace Screens
             }
             catch (Exception exc)
             {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
 
             }
         }
@@ -747,7 +747,7 @@ namespace Screens
             }
             catch (Exception exc)
             {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
         }
         public void OnOperationResponse(object obj)
@@ -800,7 +800,7 @@ namespace Screens
             }
             catch (Exception exc)
             {
-                Utils.HandleException(exc);
+                Utils.LogException(exc);
             }
         }
 

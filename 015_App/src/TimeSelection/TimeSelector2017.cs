@@ -348,58 +348,58 @@ namespace TimeSelection
 				{
 					hoverState = HoverState.StartMarker;
 					Cursor = hoverCursor;
-					TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+					TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 				}
 				else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.Start))
 				{
-					TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+					TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 					hoverState = HoverState.StartBillet;
 				}
 				else if (endMarkerRect.Contains(e.Location) && dragState != DragState.EndMarker && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
 					hoverState = HoverState.EndMarker;
 					Cursor = hoverCursor;
-					TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+					TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 				}
 				else if (endBilletRect.Contains(e.Location) && dragState != DragState.EndBillet && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
-					TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+					TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 					hoverState = HoverState.EndBillet;
 				}
 				else
 				{
 					hoverState = HoverState.None;
-					TooltipManager.Current2().SetToolTip(this, null, false, false);
-					TooltipManager.Current2().ClearPending();
+					TooltipManager.Instance().SetToolTip(this, null, false, false);
+					TooltipManager.Instance().ClearPending();
 				}
 			}
 			else if (endMarkerRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && !singleMarker)
 			{
 				hoverState = HoverState.EndMarker;
 				Cursor = hoverCursor;
-				TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+				TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 			}
 			else if (endBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && !singleMarker)
 			{
-				TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+				TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 				hoverState = HoverState.EndBillet;
 			}
 			else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartBillet)
 			{
-				TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+				TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 				hoverState = HoverState.StartBillet;
 			}
 			else if (startMarkerRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartMarker)
 			{
 				hoverState = HoverState.StartMarker;
 				Cursor = hoverCursor;
-				TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+				TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 			}
 			else
 			{
 				hoverState = HoverState.None;
-				TooltipManager.Current2().SetToolTip(this, null, false, false);
-				TooltipManager.Current2().ClearPending();
+				TooltipManager.Instance().SetToolTip(this, null, false, false);
+				TooltipManager.Instance().ClearPending();
 			}
 		}
 
@@ -503,22 +503,22 @@ namespace TimeSelection
 
 		public virtual void ThemeChanged()
 		{
-			backgroundBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
-			scaleBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelector_Scale_BackColor);
-			regionBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorScaleRegionColor);
-			regionDisabledBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorScaleRegionDisabledColor);
-			regionHoverBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorScaleRegionHoverColor);
-			billetBackBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TextBox_BackGround_Color);
-			billetHoverBackBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorBilletBackColorHover);
+			backgroundBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
+			scaleBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelector_Scale_BackColor);
+			regionBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionColor);
+			regionDisabledBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionDisabledColor);
+			regionHoverBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionHoverColor);
+			billetBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TextBox_BackGround_Color);
+			billetHoverBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorBilletBackColorHover);
 			cutPen = new Pen(scaleBrush.Color);
 			billetPen = new Pen(regionBrush.Color);
 			billetDisabledPen = new Pen(regionDisabledBrush.Color);
 			billetHoverPen = new Pen(regionHoverBrush.Color);
-			billetFont = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
-			fontBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorFontColor);
-			fontDisabledBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorFontColorDisabled);
-			hoverCursor = Assets.ImageCache.yh(Core2.AppContext2.Current2().ThemeColors.TimeSelectorHoverCursor, 0, 0);
-			grabCursor = Assets.ImageCache.yh(Core2.AppContext2.Current2().ThemeColors.Chart_GrabCursor_TwoWay_Path, 0, 0);
+			billetFont = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+			fontBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorFontColor);
+			fontDisabledBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorFontColorDisabled);
+			hoverCursor = Assets.ImageCache.yh(Core2.AppContext2.Instance.ThemeColors.TimeSelectorHoverCursor, 0, 0);
+			grabCursor = Assets.ImageCache.yh(Core2.AppContext2.Instance.ThemeColors.Chart_GrabCursor_TwoWay_Path, 0, 0);
 		}
 
 		public void Localize()

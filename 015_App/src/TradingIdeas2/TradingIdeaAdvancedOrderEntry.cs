@@ -75,7 +75,7 @@ namespace TradingIdeas2
                     // Events are suppressed while reverting, otherwise setting the combo would
                     // re-enter this handler and ask again.
                     productTypeEventsEnabled = false;
-                    ComboBoxHelper.SetSelectedValue(productTypeComboBox, previousProductType);
+                    ComboBoxHelper.SelectValue(productTypeComboBox, previousProductType);
                     productTypeEventsEnabled = true;
                 }
                 else
@@ -110,7 +110,7 @@ namespace TradingIdeas2
                 lblLimitPriceValue.Text = TradingIdea.Instrument.formatPrice(TradingIdea.Price, true);
                 UpdateSlTpLabels();
                 OrderParameters orderParameters = new OrderParameters();
-                orderParameters.SetInstrumentDescription(tradingIdea.Instrument?.InstrumentDescription);
+                orderParameters.SetInstrument(tradingIdea.Instrument?.InstrumentDescription);
                 orderParameters.SetSide(tradingIdea.Side);
                 orderParameters.SetPrice(tradingIdea.Price);
                 orderParameters.SetStopPrice(tradingIdea.StopPrice);
@@ -329,7 +329,7 @@ namespace TradingIdeas2
             {
                 decimal signedTakeProfit = (decimal)TradingIdea.TakeProfitPrice * ((side != 10000) ? -1m : 1m);
                 decimal tpOffset = (orderType != 10076) ? Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, signedTakeProfit, new bool?(false), true) : ((decimal)TradingIdea.TakeProfitPrice);
-                tpPrice = (double)Utils.TakeProfitOffsetToPrice(orderType, side == 10000, true, tpOffset, instrument, account, price, stopPrice, null);
+                tpPrice = (double)Utils.GetTakeProfitValue(orderType, side == 10000, true, tpOffset, instrument, account, price, stopPrice, null);
                 resultTpOffsetType = OrderSide.PRICE;
             }
             else
@@ -416,7 +416,7 @@ namespace TradingIdeas2
                 // trailing branch.
                 int direction = (side == 10000) ? -1 : 1;
                 decimal slOffset = Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, (decimal)stopLoss * direction, new bool?(true), true);
-                slPrice = (double)Utils.StopLossOffsetToPrice(orderType, side == 10000, true, slOffset, instrument, account, price, stopPrice, null);
+                slPrice = (double)Utils.GetStopLossValue(orderType, side == 10000, true, slOffset, instrument, account, price, stopPrice, null);
                 if (!double.IsNaN(slLimitPrice))
                 {
                     // The limit offset is measured from the converted stop price, not from the
@@ -426,7 +426,7 @@ namespace TradingIdeas2
                     {
                         limitOffset = -limitOffset;
                     }
-                    slLimitPrice = (double)Utils.StopLossOffsetToPrice(orderType, side == 10000, true, limitOffset, instrument, account, (decimal)slPrice, stopPrice, null);
+                    slLimitPrice = (double)Utils.GetStopLossValue(orderType, side == 10000, true, limitOffset, instrument, account, (decimal)slPrice, stopPrice, null);
                 }
                 OrderSide absoluteSlType = OrderSide.PRICE;
                 return new SlTpHolder
@@ -551,14 +551,14 @@ namespace TradingIdeas2
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            if (lblStopLoss != null) { lblStopLoss.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
-            if (lblTakeProfit != null) { lblTakeProfit.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
-            if (lblLimitPrice != null) { lblLimitPrice.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
-            if (lblTakeProfitRisks != null) { lblTakeProfitRisks.CustomForeColor = (lblTakeProfitPrice.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_TpValueColor); }
-            if (lblStopLossRisks != null) { lblStopLossRisks.CustomForeColor = (lblStopLossPrice.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_SlValueColor); }
-            if (btnBuySellOrder != null) { btnBuySellOrder.Font = Core2.AppContext2.Current2().GetFonts().GetButtonFont(); }
-            if (lblLimitPriceValue != null) { lblLimitPriceValue.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LimitValueColor; }
-            BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_BackgroundColor;
+            if (lblStopLoss != null) { lblStopLoss.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
+            if (lblTakeProfit != null) { lblTakeProfit.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
+            if (lblLimitPrice != null) { lblLimitPrice.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
+            if (lblTakeProfitRisks != null) { lblTakeProfitRisks.CustomForeColor = (lblTakeProfitPrice.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_TpValueColor); }
+            if (lblStopLossRisks != null) { lblStopLossRisks.CustomForeColor = (lblStopLossPrice.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_SlValueColor); }
+            if (btnBuySellOrder != null) { btnBuySellOrder.Font = Core2.AppContext2.Instance.GetFonts().GetButtonFont(); }
+            if (lblLimitPriceValue != null) { lblLimitPriceValue.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LimitValueColor; }
+            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_BackgroundColor;
             if (lotsInput != null) { lotsInput.SetBackColor(BackColor); }
         }
         public override void Localize()

@@ -25,14 +25,6 @@ namespace AppHost
         #region The instance
 
         public static AppContext2 GetInstance() { return instance; }
-        public static AppContext2 getInstance() { return instance; }
-        public static AppContext2 GetCurrent() { return instance; }
-        public static AppContext2 Current() { return instance; }
-        public static AppContext2 Instance() { return instance; }
-        public static AppContext2 GetUiContext() { return instance; }
-        public static AppContext2 GetDefault() { return instance; }
-        public static AppContext2 GetSettings() { return instance; }
-        public static AppContext2 __n1726a305706235c2965a0b20() { return instance; }
 
         /// <summary>
         /// The instance as a static member (AppContext2.ThemeManager.AppTheme).
@@ -84,12 +76,6 @@ namespace AppHost
         #region Fonts
 
         public FontSet GetFonts() { return fonts; }
-        public FontSet Fonts() { return fonts; }
-        public FontSet GetFontSet() { return fonts; }
-        public FontSet GetFontSettings() { return fonts; }
-        public FontSet GetFontResource() { return fonts; }
-        public FontSet GetFontsAndThemes() { return fonts; }
-        public FontSet GetFontProvider() { return fonts; }
         public FontSet GetAppearance() { return fonts; }
         public FontSet ActiveLayout() { return fonts; }
         public FontSet FontList { get { return fonts; } }

@@ -80,7 +80,7 @@ namespace Charting
         static AdvancedChartBase()
         {
             AdvancedChartBase.LoadResources();
-            AppHost.AppContext2.getInstance().SubscribeThemeChanged(new AppHost.ThemeCallback(LoadResources));
+            AppHost.AppContext2.GetInstance().SubscribeThemeChanged(new AppHost.ThemeCallback(LoadResources));
         }
 
         #endregion
@@ -112,7 +112,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -185,10 +185,10 @@ namespace Charting
             if (left > 0)
             {
                 gr.DrawImageUnscaled(lgTradeConnected.GetImage(AppHost.ImageState.Normal), left, rect.Height / 2 - 16);
-                gr.DrawString(noDataMessage, Font, AppHost.AppContext2.getInstance().AppTheme.Brushes.ContentTextBrush, left + 42, rect.Height / 2 - Font.Height / 2);
+                gr.DrawString(noDataMessage, Font, AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush, left + 42, rect.Height / 2 - Font.Height / 2);
                 return;
             }
-            gr.DrawString(noDataMessage, Font, AppHost.AppContext2.getInstance().AppTheme.Brushes.ContentTextBrush, rect, Localization.TextFormats.CenterCenter);
+            gr.DrawString(noDataMessage, Font, AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush, rect, Localization.TextFormats.CenterCenter);
         }
 
         protected virtual object GetAdvancedParamsForRenderer(Gr gr)
@@ -303,7 +303,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -322,7 +322,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -345,7 +345,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -360,7 +360,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -385,7 +385,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -402,7 +402,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -428,7 +428,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -443,7 +443,7 @@ namespace Charting
             }
             catch (Exception excp)
             {
-                Utils.WriteSystemLog(excp);
+                Utils.LogException(excp);
             }
         }
 
@@ -701,11 +701,11 @@ namespace Charting
                     {
                         // The tooltip rectangle is converted to screen coordinates through the
                         // parent when one exists, otherwise through this control.
-                        TooltipTypes.ToolTipR.getInstance().SetToolTip(this, newToolTip.Text, newToolTip.Image, Parent != null ? Parent.RectangleToScreen(newToolTip.Bounds) : RectangleToScreen(newToolTip.Bounds), false, false);
+                        TooltipTypes.ToolTipR.Instance().SetToolTip(this, newToolTip.Text, newToolTip.Image, Parent != null ? Parent.RectangleToScreen(newToolTip.Bounds) : RectangleToScreen(newToolTip.Bounds), false, false);
                     }
                     else
                     {
-                        TooltipTypes.ToolTipR.getInstance().SetToolTip(this, string.Empty, true, false);
+                        TooltipTypes.ToolTipR.Instance().SetToolTip(this, string.Empty, true, false);
                     }
                 }
             }

@@ -2243,14 +2243,14 @@ namespace Charting
                     obj.CompareValue = true;
                     obj.ConditionalProp = this.settings.ShowValueFilter;
                     obj.SetDoubleLimits(0);
-                    obj.SetDoubleStep(step);
+                    obj.SetIncrement(step);
                     obj.SetPointsCount(scale);
                     properities.Add(obj);
 
                     string useBodyColorText;
                     if (this.settings.VolumeOptions != null)
                     {
-                        IList<VolumeMode> collection = this.settings.VolumeOptions.GetModes();
+                        IList<VolumeMode> collection = this.settings.VolumeOptions.GetVolumeModes();
                         if (collection == null)
                         {
                             // When no mode list is provided, the single current mode stands in for
@@ -2290,7 +2290,7 @@ namespace Charting
                     var rodName = "property.Cluster.BorderBuySellMaxValue.Colors";
                     var rodPair = new global::Charting.ColorPair(maxDeltaBorderPen.Color, Color.Empty);
                     rodPair.SetSecondAsCheckbox(true);
-                    rodPair.SetFirstText(Localization2.Translate("property.borderColor"));
+                    rodPair.SetText(Localization2.Translate("property.borderColor"));
                     obj = new ChartStyles.PropertyItem(rodName, rodPair, 183, type);
                     obj.CategoryType = 9;
                     obj.CompareValue = true;
@@ -2299,7 +2299,7 @@ namespace Charting
 
                     string clusterName = "property.Cluster.ClusterUpDownColors";
                     global::Charting.ColorPair clusterPair = new global::Charting.ColorPair(clusterUpPen.GetColor(), clusterDownPen.GetColor());
-                    clusterPair.SetFirstText(Localization2.Translate("property.Cluster.Up"));
+                    clusterPair.SetText(Localization2.Translate("property.Cluster.Up"));
                     clusterPair.SetSecondText(Localization2.Translate("property.Cluster.Down"));
                     obj = new ChartStyles.PropertyItem(clusterName, clusterPair, 183, type);
                     obj.CategoryType = 10;
@@ -2329,7 +2329,7 @@ namespace Charting
 
                     string colorComboName = "property.Cluster.ColorScheme.ByDelta.Colors";
                     global::Charting.ColorPair deltaPair = new global::Charting.ColorPair(deltaBuyBrush.Color, deltaSellBrush.Color);
-                    deltaPair.SetFirstText(Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.BuyColor"));
+                    deltaPair.SetText(Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.BuyColor"));
                     deltaPair.SetSecondText(Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.SellColor"));
                     obj = new ChartStyles.PropertyItem(colorComboName, deltaPair, 183, type);
                     obj.CategoryType = 18;
@@ -2353,7 +2353,7 @@ namespace Charting
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.CustomStep", this.settings.CustomStep, 1, type);
                     obj.CategoryType = 22;
-                    obj.SetDoubleStep(0.00001);
+                    obj.SetIncrement(0.00001);
                     obj.SetDoubleLimits(0.00001);
                     obj.CompareValue = 1;
                     obj.Enabled = this.settings.StepMode == PriceStepMode.StepType_Custom;
@@ -2364,7 +2364,7 @@ namespace Charting
                     string PairColorSelectName = "property.Cluster.StrongBuy.Colors";
                     var fromNow = new global::Charting.ColorPair(this.strongBuyBrush.GetColor(), Color.Empty);
                     fromNow.SetSecondAsCheckbox(true);
-                    fromNow.SetFirstText(useBodyColorText);
+                    fromNow.SetText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(PairColorSelectName, fromNow, 183, type);
                     obj.CategoryType = 25;
                     obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
@@ -2373,7 +2373,7 @@ namespace Charting
                     string strongSellNanme = "property.Cluster.StrongSell.Colors";
                     var fromNow2 = new global::Charting.ColorPair(this.strongSellBrush.GetColor(), Color.Empty);
                     fromNow2.SetSecondAsCheckbox(true);
-                    fromNow2.SetFirstText(useBodyColorText);
+                    fromNow2.SetText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(strongSellNanme, fromNow2, 183, type);
                     obj.CategoryType = 26;
                     obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
@@ -2382,7 +2382,7 @@ namespace Charting
                     string neutralNanme = "property.Cluster.Neutral.Colors";
                     var fromNow3 = new global::Charting.ColorPair(this.neutralBrush.GetColor(), Color.Empty);
                     fromNow3.SetSecondAsCheckbox(true);
-                    fromNow3.SetFirstText(useBodyColorText);
+                    fromNow3.SetText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(neutralNanme, fromNow3, 183, type);
                     obj.CategoryType = 27;
                     obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
@@ -2419,8 +2419,8 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ValuePercents", (double)this.settings.ValuePercent, 1, type);
                     obj.CategoryType = 12;
                     obj.SetDoubleLimits(0);
-                    obj.SetDoubleMaxValue(100);
-                    obj.SetDoubleStep(1);
+                    obj.SetMaximum(100);
+                    obj.SetIncrement(1);
                     obj.SetPointsCount(0);
                     obj.CompareValue = new int[] { 1, 2, 3 };
                     obj.ConditionalProp = this.settings.ValueArea != CashSettings.ValueAreaType.None;
@@ -2487,7 +2487,7 @@ namespace Charting
 
                     string nameBPP = "property.MarketProfile.ColorScheme.PairColor.Color";
                     var pairColor = new global::Charting.ColorPair(positiveBrush.Color, negativeBrush.Color);
-                    pairColor.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Positive"));
+                    pairColor.SetText(Localization2.Translate("propery.MainPriceRenderer.Positive"));
                     pairColor.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Negative"));
                     obj = new ChartStyles.PropertyItem(nameBPP, pairColor, 183, type);
                     obj.CategoryType = 24;
@@ -2500,7 +2500,7 @@ namespace Charting
 
                 string name324 = "property.bodyColor";
                 var pair32 = new global::Charting.ColorPair(UpBrush.Color, DownBrush.Color);
-                pair32.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Up"));
+                pair32.SetText(Localization2.Translate("propery.MainPriceRenderer.Up"));
                 pair32.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name324, pair32, 183, type);
                 obj.CategoryType = 2;
@@ -2512,7 +2512,7 @@ namespace Charting
 
                 string name33 = "property.borderColor";
                 global::Charting.ColorPair pair33 = new global::Charting.ColorPair(upBorderPen.Color, downBorderPen.Color);
-                pair33.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Up"));
+                pair33.SetText(Localization2.Translate("propery.MainPriceRenderer.Up"));
                 pair33.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name33, pair33, 183, type);
                 obj.CategoryType = 3;
@@ -2524,7 +2524,7 @@ namespace Charting
 
                 string name34 = "property.wickColor";
                 global::Charting.ColorPair pair34 = new global::Charting.ColorPair(wickUpPen.Color, wickDownPen.Color);
-                pair34.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Up"));
+                pair34.SetText(Localization2.Translate("propery.MainPriceRenderer.Up"));
                 pair34.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name34, pair34, 183, type);
                 obj.CategoryType = 4;
@@ -2601,37 +2601,37 @@ namespace Charting
             ChartStyles.PropertyItem obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ShowValueFilter");
             if (obj != null)
             {
-                this.settings.ShowValueFilter = (bool)obj.GetValue();
+                this.settings.ShowValueFilter = (bool)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.Operator");
             if (obj != null)
             {
-                this.settings.FilterOperator = (ComparingSymbols)obj.GetValue();
+                this.settings.FilterOperator = (ComparingSymbols)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.FilterValue");
             if (obj != null)
             {
-                this.settings.FilterValue = (double)obj.GetValue();
+                this.settings.FilterValue = (double)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ShowOnlySimilarDelta");
             if (obj != null)
             {
-                this.settings.ShowOnlySimilarDelta = (bool)obj.GetValue();
+                this.settings.ShowOnlySimilarDelta = (bool)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.HighlightMax");
             if (obj != null)
             {
-                this.highlightMax = (bool)obj.GetValue();
+                this.highlightMax = (bool)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.HighlightMax.Colors");
             if (obj != null)
             {
-                var selector1 = (global::Charting.ColorPair)obj.GetValue();
+                var selector1 = (global::Charting.ColorPair)obj.Value;
                 this.maxTextBrush.SetColor(selector1.FirstColor);
                 this.maxBackBrush.SetColor(selector1.SecondColor);
             }
@@ -2639,14 +2639,14 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.BorderBuySellMaxValue.Colors");
             if (obj != null)
             {
-                var selector1 = (global::Charting.ColorPair)obj.GetValue();
+                var selector1 = (global::Charting.ColorPair)obj.Value;
                 this.maxDeltaBorderPen.Color = selector1.FirstColor;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ClusterUpDownColors");
             if (obj != null)
             {
-                var selector = (global::Charting.ColorPair)obj.GetValue();
+                var selector = (global::Charting.ColorPair)obj.Value;
                 clusterUpPen.SetColor(selector.FirstColor);
                 clusterDownPen.SetColor(selector.SecondColor);
             }
@@ -2654,27 +2654,27 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.DojiColor");
             if (obj != null)
             {
-                int clr = (int)(obj.GetValue());
+                int clr = (int)(obj.Value);
                 clusterDojiPen.SetColor(System.Drawing.Color.FromArgb(clr));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.FontColor");
             if (obj != null)
             {
-                int clrInt = (int)obj.GetValue();
+                int clrInt = (int)obj.Value;
                 clusterFontBrush.SetColor(System.Drawing.Color.FromArgb(clrInt));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ColorScheme");
             if (obj != null)
             {
-                this.colorScheme = ((ClusterColorScheme)obj.GetValue());
+                this.colorScheme = ((ClusterColorScheme)obj.Value);
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ColorScheme.ByDelta.Colors");
             if (obj != null)
             {
-                var delta = (global::Charting.ColorPair)obj.GetValue();
+                var delta = (global::Charting.ColorPair)obj.Value;
                 deltaBuyBrush.Color = delta.FirstColor;
                 deltaSellBrush.Color = delta.SecondColor;
             }
@@ -2682,38 +2682,38 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ColorScheme.Color");
             if (obj != null)
             {
-                volumeSchemeBrush.Color = tradesSchemeBrush.Color = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                volumeSchemeBrush.Color = tradesSchemeBrush.Color = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.PriceStep");
             if (obj != null)
             {
-                this.settings.StepMode = (PriceStepMode)obj.GetValue();
+                this.settings.StepMode = (PriceStepMode)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.CustomStep");
             if (obj != null)
             {
-                this.settings.CustomStep = (double)obj.GetValue();
+                this.settings.CustomStep = (double)obj.Value;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.Font");
             if (obj != null)
             {
-                System.Drawing.Font f = (System.Drawing.Font)obj.GetValue();
+                System.Drawing.Font f = (System.Drawing.Font)obj.Value;
                 this.profileFont = f;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.PointOfControl");
             if (obj != null)
             {
-                this.settings.PointOfControl = ((CashSettings.PointOfControlType)(obj.GetValue()));
+                this.settings.PointOfControl = ((CashSettings.PointOfControlType)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.PointOfControlStyle");
             if (obj != null)
             {
-                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
+                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
                 pocPen.Color = x.Color;
                 // ApplyDashStyle's result replaces the field. The colour is set before the call
                 // and the width after it, so both end up on the pen that is kept.
@@ -2723,18 +2723,18 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValueArea");
             if (obj != null)
             {
-                this.settings.ValueArea = ((CashSettings.ValueAreaType)(obj.GetValue()));
+                this.settings.ValueArea = ((CashSettings.ValueAreaType)(obj.Value));
             }
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValuePercents");
             if (obj != null)
             {
-                this.settings.ValuePercent = (int)((double)obj.GetValue());
+                this.settings.ValuePercent = (int)((double)obj.Value);
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValueAreaStyleVertical");
             if (obj != null)
             {
-                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
+                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
                 valueAreaVerticalPen.Color = x.Color;
                 valueAreaVerticalPen = Utils.ApplyLineStyle(valueAreaVerticalPen, x.Style);
                 valueAreaVerticalPen.Width = (float)x.Width;
@@ -2743,7 +2743,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValueAreaStyleHorisontal");
             if (obj != null)
             {
-                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
+                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
                 valueAreaHorizontalPen.Color = x.Color;
                 valueAreaHorizontalPen = Utils.ApplyLineStyle(valueAreaHorizontalPen, x.Style);
                 valueAreaHorizontalPen.Width = (float)x.Width;
@@ -2752,19 +2752,19 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme.GradientColor");
             if (obj != null)
             {
-                valueAreaGradientColor = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                valueAreaGradientColor = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ShowSingles");
             if (obj != null)
             {
-                this.settings.ShowSingles = ((bool)(obj.GetValue()));
+                this.settings.ShowSingles = ((bool)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.SinglesStyle");
             if (obj != null)
             {
-                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
+                ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
                 singlesPen.Color = x.Color;
                 singlesPen = Utils.ApplyLineStyle(singlesPen, x.Style);
                 singlesPen.Width = (float)x.Width;
@@ -2773,7 +2773,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme");
             if (obj != null)
             {
-                this.settings.ColoringType = ((CashSettings.ProfileColoringType)obj.GetValue());
+                this.settings.ColoringType = ((CashSettings.ProfileColoringType)obj.Value);
                 // A new colouring type changes the kind of ColorData the profile needs, so the
                 // series is asked to reload.
                 advancedChart.CurrentSeries?.ReloadIfNeeded(true);
@@ -2782,19 +2782,19 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme.Color");
             if (obj != null)
             {
-                profileBrush.Color = System.Drawing.Color.FromArgb(((int)(obj.GetValue())));
+                profileBrush.Color = System.Drawing.Color.FromArgb(((int)(obj.Value)));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme.VolumeColor");
             if (obj != null)
             {
-                profileVolumeColor = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                profileVolumeColor = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme.PairColor.Color");
             if (obj != null)
             {
-                var friendlyPair = (global::Charting.ColorPair)obj.GetValue();
+                var friendlyPair = (global::Charting.ColorPair)obj.Value;
                 positiveBrush.Color = friendlyPair.FirstColor;
                 negativeBrush.Color = friendlyPair.SecondColor;
             }
@@ -2835,7 +2835,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.barsHiLowColor");
             if (obj != null)
             {
-                linePen = new System.Drawing.Pen(System.Drawing.Color.FromArgb((int)(obj.GetValue())), 2);
+                linePen = new System.Drawing.Pen(System.Drawing.Color.FromArgb((int)(obj.Value)), 2);
             }
 
             resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.solidPriceColor", AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor.ToArgb());
@@ -2849,25 +2849,25 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.BidLineColor");
             if (obj != null)
             {
-                bidLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                bidLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.AskLineColor");
             if (obj != null)
             {
-                askLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                askLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.LastPriceLineColor");
             if (obj != null)
             {
-                lastPriceLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                lastPriceLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.Value));
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.HistogramLineColor");
             if (obj != null)
             {
-                histogramLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.GetValue()));
+                histogramLinePen.Color = System.Drawing.Color.FromArgb((int)(obj.Value));
                 // The histogram colour also drives the forest gradient, at alpha 230 at the ends
                 // and 90 in the middle.
                 forestBlend.Colors = new System.Drawing.Color[] { System.Drawing.Color.FromArgb(230, histogramLinePen.Color), System.Drawing.Color.FromArgb(90, histogramLinePen.Color), System.Drawing.Color.FromArgb(230, histogramLinePen.Color) };
@@ -2876,7 +2876,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.StrongBuy.Colors");
             if (obj != null)
             {
-                var selector2 = obj.GetValue() as global::Charting.ColorPair;
+                var selector2 = obj.Value as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
                     this.strongBuyBrush.SetColor(selector2.FirstColor);
@@ -2886,7 +2886,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.StrongSell.Colors");
             if (obj != null)
             {
-                var selector2 = obj.GetValue() as global::Charting.ColorPair;
+                var selector2 = obj.Value as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
                     this.strongSellBrush.SetColor(selector2.FirstColor);
@@ -2896,7 +2896,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.Neutral.Colors");
             if (obj != null)
             {
-                var selector2 = obj.GetValue() as global::Charting.ColorPair;
+                var selector2 = obj.Value as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
                     this.neutralBrush.SetColor(selector2.FirstColor);

@@ -196,8 +196,8 @@ namespace Charting
 				};
 				properties.Add(value);
 				ColorPair colorPair = new ColorPair(PositiveColor, NegativeColor);
-				colorPair.SetFirstLabel(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Positive"));
-				colorPair.SetSecondLabel(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Negative"));
+				colorPair.SetText(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Positive"));
+				colorPair.SetSecondText(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Negative"));
 				ColorPair value2 = colorPair;
 				value = new PropertyItem("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor", value2, 183, "panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets")
 				{
@@ -424,12 +424,12 @@ namespace Charting
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			font = AppContext2.Instance().Fonts().TableFont();
-			PositiveColor = AppContext2.Instance().AppTheme.Colors.TableValueUpForeColor;
-			NegativeColor = AppContext2.Instance().AppTheme.Colors.TableValueDownForeColor;
-			GridColor = AppContext2.Instance().AppTheme.Colors.TableGridColor;
-			HeaderFontColor = AppContext2.Instance().AppTheme.Colors.TableHeaderForeColor;
-			HeaderGridColor = AppContext2.Instance().AppTheme.Colors.TableGridColor;
+			font = AppContext2.GetInstance().GetFonts().TableFont();
+			PositiveColor = AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor;
+			NegativeColor = AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor;
+			GridColor = AppContext2.GetInstance().AppTheme.Colors.TableGridColor;
+			HeaderFontColor = AppContext2.GetInstance().AppTheme.Colors.TableHeaderForeColor;
+			HeaderGridColor = AppContext2.GetInstance().AppTheme.Colors.TableGridColor;
 		}
 
 		public override void Localize()
@@ -442,33 +442,33 @@ namespace Charting
 		{
 			base.callBack(v);
 			PropertyItem item = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.AssetReturnsVisible");
-			if (item != null && item.GetValue() is bool flag)
+			if (item != null && item.Value is bool flag)
 			{
 				AssetReturnsVisible = flag;
 			}
 			item = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.GridColor");
-			if (item != null && item.GetValue() is int argb)
+			if (item != null && item.Value is int argb)
 			{
 				GridColor = Color.FromArgb(argb);
 			}
 			item = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.HeaderFontColor");
-			if (item != null && item.GetValue() is int argb2)
+			if (item != null && item.Value is int argb2)
 			{
 				HeaderFontColor = Color.FromArgb(argb2);
 			}
 			item = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.HeaderGridColor");
-			if (item != null && item.GetValue() is int argb3)
+			if (item != null && item.Value is int argb3)
 			{
 				HeaderGridColor = Color.FromArgb(argb3);
 			}
 			item = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor");
-			if (item?.GetValue() is ColorPair colorPair)
+			if (item?.Value is ColorPair colorPair)
 			{
 				PositiveColor = colorPair.FirstColor;
 				NegativeColor = colorPair.SecondColor;
 			}
 			item = PropertyItem.Find(v, "AssetRetursDrawingType");
-			if (item != null && item.GetValue() is int value)
+			if (item != null && item.Value is int value)
 			{
 				// Stored without a range check; a value other than Forest or Dot draws nothing.
 				drawingType = (AdvancedChartDrawingType)value;

@@ -803,7 +803,7 @@ if (chart != null) {
 // The command reports a change whether or not a reload starts. A click while this link group's
 // chain is still running is dropped.
 if (disableRefreshAllCharts || string.IsNullOrEmpty(chart.LinkKey)) {
-chart.Reload(true, false, false);
+chart.ReloadChart(true, false, false);
 }
 else if (!refreshingKeys.Contains(chart.LinkKey)) {
 RefreshLinkedCharts();
@@ -1091,11 +1091,11 @@ return;
 }
 try {
 // This processor's own chart first, then every chart of the same link group in the open forms.
-chart.Reload(true, false, false);
+chart.ReloadChart(true, false, false);
 foreach (Form form in Application.OpenForms.OfType<Form>().ToList()) {
 foreach (AdvancedChartControl other in FindCharts(form)) {
 if (other != chart && other.LinkKey == activeLinkKey) {
-other.Reload(true, false, false);
+other.ReloadChart(true, false, false);
 }
 }
 }
@@ -1289,11 +1289,11 @@ if (selectedTools.Count > 0)
 {
 // Only the first selected tool's property sets the payload and the visibility.
 PropertyItem tfi = PropertyItem.Find(selectedTools[0].Properties, "Color");
-if (tfi != null && tfi.GetValue() != null)
+if (tfi != null && tfi.Value != null)
 {
 advancedChartActionState.IsVisible = true;
 // The property holds the colour as an ARGB int.
-advancedChartActionState.Payload = Color.FromArgb((int)tfi.GetValue());
+advancedChartActionState.Payload = Color.FromArgb((int)tfi.Value);
 }
 }
 }
@@ -1305,10 +1305,10 @@ List<DrawingTool> selectedTools = chart.SelectedDrawingTools;
 if (selectedTools.Count > 0)
 {
 PropertyItem tfi = PropertyItem.Find(selectedTools[0].Properties, "Width");
-if (tfi != null && tfi.GetValue() != null)
+if (tfi != null && tfi.Value != null)
 {
 advancedChartActionState.IsVisible = true;
-advancedChartActionState.Payload = (int)tfi.GetValue();
+advancedChartActionState.Payload = (int)tfi.Value;
 }
 }
 }
@@ -2715,7 +2715,7 @@ ToolStripMenuItem menuItem = new ToolStripMenuItem(state.ItemKeys == null ? Loca
 if (!string.IsNullOrEmpty(state.Caption))
 {
 // Caption holds an image resource name, not the item's text.
-menuItem.Image = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap(state.Caption, false);
+menuItem.Image = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(state.Caption, false);
 }
 menuItem.Tag = action;
 menuItem.Checked = state.IsChecked;

@@ -70,11 +70,11 @@ namespace Charting {
         /// </summary>
         public override void ThemeChanged() {
             base.ThemeChanged();
-            PriceScaleAxisColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_PriceScaleAxisColor;
-            PriceScaleBackColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_PriceScaleBackColor;
-            PriceScaleTextColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_PriceScaleTextColor;
-            GridColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_GridPriceColor;
-            GridLineColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_GridPriceColor;
+            PriceScaleAxisColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_PriceScaleAxisColor;
+            PriceScaleBackColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_PriceScaleBackColor;
+            PriceScaleTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_PriceScaleTextColor;
+            GridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;
+            GridLineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;
         }
 
         /// <summary>
@@ -126,17 +126,17 @@ namespace Charting {
                 main = new ChartStyles.PropertyItem("property.CustomYMarkingValue", customYMarkingValue, 1, pscateg);
                 main.PropertyOrder = 1;
                 main.Enabled = useCustomYMarkings;
-                main.SetMin(0);
-                main.SetDecimals(1);
-                main.SetStep(1);
+                main.SetMinimum(0);
+                main.SetDecimalPlaces(1);
+                main.SetIncrement(1);
                 main.Tag = scaleMarkSep;
                 pl.Add(main);
 
                 main = new ChartStyles.PropertyItem("property.HighlightMarkingsStep", new CheckedValue(highlightMarkingsEnabled, highlightMarkingsStep), 186, pscateg);
                 main.PropertyOrder = 2;
-                main.SetDecimals(0);
-                main.SetStep(1);
-                main.SetMin(0);
+                main.SetDecimalPlaces(0);
+                main.SetIncrement(1);
+                main.SetMinimum(0);
                 // The highlight line item depends on this one, because its Enabled flag follows
                 // highlightMarkingsEnabled.
                 main.LinkedProperties.Add("GridPriceHighLight");
@@ -177,25 +177,25 @@ namespace Charting {
                 ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.Find(properties, "property.HighlightMarkingsStep");
                 if (prop != null) {
                     // The highlight flag travels in the AllowNoneColor field of the step object.
-                    highlightMarkingsEnabled = ((CheckedValue)prop.GetValue()).AllowNoneColor;
-                    highlightMarkingsStep = ((CheckedValue)prop.GetValue()).Step;
+                    highlightMarkingsEnabled = ((CheckedValue)prop.Value).AllowNoneColor;
+                    highlightMarkingsStep = ((CheckedValue)prop.Value).Step;
                 }
 
                 prop = ChartStyles.PropertyItem.Find(properties, "GridPriceHighLight");
-                if (prop != null && prop.GetValue() != null) {
-                    GridLineWidth = ((ChartStyles.LineStyle)prop.GetValue()).Width;
-                    GridLineColor = ((ChartStyles.LineStyle)prop.GetValue()).Color;
+                if (prop != null && prop.Value != null) {
+                    GridLineWidth = ((ChartStyles.LineStyle)prop.Value).Width;
+                    GridLineColor = ((ChartStyles.LineStyle)prop.Value).Color;
                     // Style carries the highlight width, matching how Properties builds the item,
                     // and the setter also updates scaleFormat.
-                    HighlightWidth = ((ChartStyles.LineStyle)prop.GetValue()).Style;
+                    HighlightWidth = ((ChartStyles.LineStyle)prop.Value).Style;
                 }
                 customYMarkingValue = (double)ChartStyles.PropertyItem.GetValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
                 prop = ChartStyles.PropertyItem.Find(properties, "GridPrice");
-                if (prop != null && prop.GetValue() != null) {
-                    GridColor = ((ChartStyles.LineStyle)prop.GetValue()).Color;
-                    GridLineStyle = ((ChartStyles.LineStyle)prop.GetValue()).Style;
-                    gridAllowNoneColor = ((ChartStyles.LineStyle)prop.GetValue()).AllowNoneColor;
-                    GridWidth = ((ChartStyles.LineStyle)prop.GetValue()).Width;
+                if (prop != null && prop.Value != null) {
+                    GridColor = ((ChartStyles.LineStyle)prop.Value).Color;
+                    GridLineStyle = ((ChartStyles.LineStyle)prop.Value).Style;
+                    gridAllowNoneColor = ((ChartStyles.LineStyle)prop.Value).AllowNoneColor;
+                    GridWidth = ((ChartStyles.LineStyle)prop.Value).Width;
                 }
 
                 // Colours travel as ARGB ints, so they are unboxed as int and rebuilt here.
@@ -223,7 +223,7 @@ namespace Charting {
 
         #region drawing resources of the price scale (from the theme)
 
-        private static com.TalnoNor.Trading.ThemeColors ThemeColors => AppHost.AppContext2.GetUiContext().AppTheme.Colors;
+        private static com.TalnoNor.Trading.ThemeColors ThemeColors => AppHost.AppContext2.GetInstance().AppTheme.Colors;
 
         /// <summary>The scale's background.</summary>
         public SolidBrush BgBrush => new SolidBrush(ThemeColors.Chart_PriceScaleBackColor);

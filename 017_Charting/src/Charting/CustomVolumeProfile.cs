@@ -171,25 +171,25 @@ namespace Charting
             PropertyItem p = PropertyItem.Find(properties, "property.CustomVolumeProfile.Position");
             if (p != null)
             {
-                Docking = (DockStyle)p.GetValue();
+                Docking = (DockStyle)p.Value;
             }
 
             p = PropertyItem.Find(properties, "property.CustomVolumeProfile.IsDrawPOCRay");
             if (p != null)
             {
-                UseCustomBars = (bool)p.GetValue();
+                UseCustomBars = (bool)p.Value;
             }
 
             p = PropertyItem.Find(properties, "property.CustomVolumeProfile.Font");
             if (p != null)
             {
-                _fontCache = (Font)p.GetValue();
+                _fontCache = (Font)p.Value;
             }
 
             p = PropertyItem.Find(properties, "property.CustomVolumeProfile.FontColor");
             if (p != null)
             {
-                FontColor = Color.FromArgb((int)p.GetValue());
+                FontColor = Color.FromArgb((int)p.Value);
             }
 
             // Derived settings are applied before the base so the base callback sees the new
@@ -227,9 +227,9 @@ namespace Charting
             base.ThemeChanged();
             // Loading-label resources are refreshed only here, so ThemeChanged must run before the
             // first draw while loading.
-            _loadingFont = new Font(AppHost.AppContext2.GetCurrent().GetFonts().GetSmallFont(), FontStyle.Regular);
-            _loadingBrush = AppHost.AppContext2.GetCurrent().AppTheme.Brushes.ChartLoadIndicatorBrush;
-            _loadingTextColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_LoadIndicatorForeColor;
+            _loadingFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetSmallFont(), FontStyle.Regular);
+            _loadingBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartLoadIndicatorBrush;
+            _loadingTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_LoadIndicatorForeColor;
         }
 
         public override void Localize()

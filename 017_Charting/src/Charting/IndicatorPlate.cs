@@ -160,7 +160,7 @@ namespace Charting {
                         case 7: {
                             int tickSize = (int) window.BarSpacing;
                             Color color = cnf
-                                              ? AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.
+                                              ? AppHost.AppContext2.GetInstance().AppTheme.Colors.
                                                   Chart_IndicatorLineHover
                                               : Color.FromArgb(indicatorModule.LineColors[i]);
                             // Bar width is capped at the bar spacing so neighbouring bars never
@@ -274,7 +274,7 @@ namespace Charting {
                             // Hover thickens step lines by 2 px, against 1 px for type 7.
                             width += cnf ? 2 : 0;
                             Pen linePen = new Pen(cnf
-                                                      ? AppHost.AppContext2.__n1726a305706235c2965a0b20()
+                                                      ? AppHost.AppContext2.GetInstance()
                                                             .AppTheme.Colors.Chart_IndicatorLineHover
                                                       : Color.FromArgb(indicatorModule.LineColors[i]), width);
                             int tickSize = (int) window.BarSpacing;
@@ -826,8 +826,8 @@ namespace Charting {
                 // The window number is limited to 0 (the price window) through the current window count.
                 ChartStyles.PropertyItem pty = new ChartStyles.PropertyItem("property.Win num", cnd, 180,
                                        "property.Parameters");
-                pty.__n6a3a39b0f7063eb8b5a13caa(0);
-                pty.__n31f7d6dbb5b94618597bff55(cne.WindowsContainer.gat.Count);
+                pty.SetMinimum(0);
+                pty.SetMaximum(cne.WindowsContainer.gat.Count);
                 pty.PropertyOrder = 100000;
                 props.Add(pty);
                 // The OnTop flag is read back in callBack as cng. The older "IsBackground" key,
@@ -901,7 +901,7 @@ namespace Charting {
                     }
                 }
                 catch (Exception ex) {
-                    com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ex);
+                    com.TalnoNor.Trading.util.Utils.Log(ex);
                 }
                 return tmp;
             }
@@ -922,7 +922,7 @@ namespace Charting {
                     callBack(tmp);
                 }
                 catch (Exception ex) {
-                    com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ex);
+                    com.TalnoNor.Trading.util.Utils.Log(ex);
                 }
             }
         }
@@ -958,7 +958,7 @@ namespace Charting {
                 }
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ec);
+                com.TalnoNor.Trading.util.Utils.Log(ec);
             }
         }
 
@@ -982,7 +982,7 @@ namespace Charting {
                 }
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ec);
+                com.TalnoNor.Trading.util.Utils.Log(ec);
             }
         }
 
@@ -991,7 +991,7 @@ namespace Charting {
                 return indicatorModule.__nf663719903131b4e61704b9e();
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ec);
+                com.TalnoNor.Trading.util.Utils.Log(ec);
             }
             return null;
         }

@@ -135,19 +135,19 @@ namespace Charting
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			IndicatorColor = AppContext2.Instance().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor;
+			IndicatorColor = AppContext2.GetInstance().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor;
 		}
 
 		public override void callBack(ArrayList v)
 		{
 			base.callBack(v);
 			PropertyItem propertyItem = PropertyItem.Find(v, styleKey);
-			if (propertyItem != null && propertyItem.GetValue() is int style)
+			if (propertyItem != null && propertyItem.Value is int style)
 			{
 				drawingType = (PriceIndicatorDrawingType)style;
 			}
 			propertyItem = PropertyItem.Find(v, colorKey);
-			if (propertyItem != null && propertyItem.GetValue() is int argb)
+			if (propertyItem != null && propertyItem.Value is int argb)
 			{
 				IndicatorColor = Color.FromArgb(argb);
 			}

@@ -511,7 +511,7 @@ namespace Charting
 
                                 AppContext2.DrawButtonRect(gr, breakevenBrush, null, fto, null, AdvancedButtonGroupLocation.Last, true, 7);
                                 gr.DrawLine(lp, fto.Left - 1, fto.Top + 1, fto.Left - 1, fto.Bottom - 1);
-                                gr.DrawImageUnscaled(fvk, fto.AlignPositionToSize(fvk.Size));
+                                gr.DrawImageUnscaled(fvk, fto.AdjustPositionToSize(fvk.Size));
                                 // After the breakeven button, the cancel button is drawn without
                                 // rounding and with a divider line, joining the group.
                                 fwv = AdvancedButtonGroupLocation.None;
@@ -531,7 +531,7 @@ namespace Charting
                                 if (fwv != AdvancedButtonGroupLocation.None)
                                     gr.DrawLine(lp, fwu.Left - 1, fwu.Top + 1, fwu.Left - 1, fwu.Bottom - 1);
 
-                                gr.DrawImageUnscaled(fvi, fwu.AlignPositionToSize(fvi.Size));
+                                gr.DrawImageUnscaled(fvi, fwu.AdjustPositionToSize(fvi.Size));
 
                                 startX = fwu.Right;
                             }
@@ -1091,7 +1091,7 @@ namespace Charting
         protected internal Font fva => LabelFont;
         protected internal Image fvh => overnightButtonImage;
         protected internal Image fvi => closeIcon;
-        protected internal Image fvk => AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
+        protected internal Image fvk => AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
         protected internal Brush fuy => BuyPriceBrush;
         protected internal Brush fuz => SellPriceBrush;
         protected internal Brush fvp => SellBackground;

@@ -193,8 +193,8 @@ namespace Charting
 
 		public override void ThemeChanged()
 		{
-			this.buyBrush.Color = AppHost.AppContext2.Instance().AppTheme.Colors.BuyColor;
-			this.sellBrush.Color = AppHost.AppContext2.Instance().AppTheme.Colors.SellColor;
+			this.buyBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor;
+			this.sellBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor;
 			this.buyHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.buyBrush.Color, 50);
 			this.sellHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.sellBrush.Color, 50);
 		}
@@ -205,7 +205,7 @@ namespace Charting
 			{
 				ArrayList result = base.Properties;
 				ChartStyles.PropertyItem editorItem = new ChartStyles.PropertyItem("property.VolumeDots.MinDisplayedVolume", this.minDisplayedVolume, 0, "property.VolumeDots");
-				editorItem.limitMin(0.0);
+				editorItem.SetMinimum(0.0);
 				editorItem.PropertyOrder = 50;
 				editorItem.Tooltip = Localization2.Translate("property.VolumeDots.MinDisplayedVolume.Tooltip");
 				result.Add(editorItem);
@@ -227,8 +227,8 @@ namespace Charting
 				// range 1–40, so 0.1x to 4x.
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.ScaleFactor", (int)(this.scaleFactor * 10f), 218, "property.VolumeDots");
 				editorItem.PropertyOrder = 80;
-				editorItem.limitMin(1.0);
-				editorItem.limitMax(40.0);
+				editorItem.SetMinimum(1.0);
+				editorItem.SetMaximum(40.0);
 				result.Add(editorItem);
 				if (this.calculator != null)
 				{
@@ -244,13 +244,13 @@ namespace Charting
 			ChartStyles.PropertyItem editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.MinDisplayedVolume");
 			if (editorItem != null)
 			{
-				this.minDisplayedVolume = (int)editorItem.GetValue();
+				this.minDisplayedVolume = (int)editorItem.Value;
 			}
 			editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.SellColor");
 			global::Charting.ColorPair colorPair;
 			if (editorItem != null)
 			{
-				colorPair = (editorItem.GetValue() as global::Charting.ColorPair);
+				colorPair = (editorItem.Value as global::Charting.ColorPair);
 				if (colorPair != null)
 				{
 					this.sellBrush.Color = colorPair.FirstColor;
@@ -260,7 +260,7 @@ namespace Charting
 			editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.BuyColor");
 			if (editorItem != null)
 			{
-				colorPair = (editorItem.GetValue() as global::Charting.ColorPair);
+				colorPair = (editorItem.Value as global::Charting.ColorPair);
 				if (colorPair != null)
 				{
 					this.buyBrush.Color = colorPair.FirstColor;
@@ -269,7 +269,7 @@ namespace Charting
 			}
 			editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.ScaleFactor");
 			int scale;
-			if (editorItem != null && editorItem.GetValue() != null && int.TryParse(editorItem.GetValue().ToString(), out scale))
+			if (editorItem != null && editorItem.Value != null && int.TryParse(editorItem.Value.ToString(), out scale))
 			{
 				// Converts the edited integer back; for example, 15 becomes 1.5.
 				this.scaleFactor = (float)scale / 10f;

@@ -231,7 +231,7 @@ namespace Charting
                             // In plain volume mode the filter compares magnitudes. In delta-style
                             // modes the signed value is compared, so negative deltas can pass or
                             // fail differently.
-                            if (!Utils.IsCorrectValue(cashSettings.RawVolumeColoringMode == VolumeMode.TotalVolume ? tick : nextGraphVolume,
+                            if (!Utils.IsValueIsDesiredByComparingSymbols(cashSettings.RawVolumeColoringMode == VolumeMode.TotalVolume ? tick : nextGraphVolume,
                                 this.filterValue, filterOperator, instrument != null ? instrument.LotSize : -1))
                                 continue;
                         }
@@ -561,15 +561,15 @@ namespace Charting
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            ThemeColors currentThemeColors = AppHost.AppContext2.GetSettings().AppTheme.Colors;
+            ThemeColors currentThemeColors = AppHost.AppContext2.GetInstance().AppTheme.Colors;
             // New brushes are created for the current theme colours. callBack later edits the
             // colours of these same brush objects.
             fixedColorBrush = ChartStyles.BrushFactory.CreateSolidBrush(currentThemeColors.Chart_VolumeFixedColor);
             upBrush = ChartStyles.BrushFactory.CreateSolidBrush(currentThemeColors.Chart_VolumeUpColor);
             downBrush = ChartStyles.BrushFactory.CreateSolidBrush(currentThemeColors.Chart_VolumeDownColor);
             textColor = currentThemeColors.Chart_VolumeBarFontColor;
-            textFont = AppHost.AppContext2.GetSettings().GetFonts().GetChartVolumeBarFont();
-            movingAverageLine = new ChartStyles.LineStyle(AppHost.AppContext2.GetSettings().AppTheme.Colors.Chart_VolumeBars_MovingAverageColor, 0, 1);
+            textFont = AppHost.AppContext2.GetInstance().GetFonts().GetChartVolumeBarFont();
+            movingAverageLine = new ChartStyles.LineStyle(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeBars_MovingAverageColor, 0, 1);
         }
 
         public override ArrayList Properties
@@ -623,15 +623,15 @@ namespace Charting
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Value", filterValue, 0, "property.Volume");
                 prop.PropertyOrder = 4;
                 prop.IsVisible = filterActive;
-                prop.SetMin(0);
+                prop.SetMinimum(0);
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeHeightPercent", volumeHeightPercent, 0, "property.Volume");
                 prop.PropertyOrder = 5;
-                prop.SetMax(100);
+                prop.SetMaximum(100);
                 prop.Enabled = Visible;
-                prop.SetMin(0);
-                prop.SetPrecision(0);
+                prop.SetMinimum(0);
+                prop.SetDecimalPlaces(0);
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeColoringMode", (int)volumeColoringMode, 185, "property.Volume");
@@ -695,7 +695,7 @@ namespace Charting
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Period", movingAveragePeriod, 0, "property.Volume");
                 prop.PropertyOrder = 17;
                 // The period must be at least 1, because it divides the moving average.
-                prop.SetMin(1);
+                prop.SetMinimum(1);
                 properties.Add(prop);
 
                 return properties;

@@ -99,7 +99,7 @@ namespace App.AutoTrading
 			set
 			{
 				try { isPerformanceVisible = value; }
-				catch (Exception ex) { Utils.Show(ex); }
+				catch (Exception ex) { Utils.ShowError(ex); }
 			}
 		}
 
@@ -310,7 +310,7 @@ namespace App.AutoTrading
 					properties = base.Properties;
 					properties.Add(new PropertyItem("IsPerformanceVisible", IsPerformanceVisible, 4, "property.hidden"));
 				}
-				catch (Exception ex) { Utils.Show(ex); }
+				catch (Exception ex) { Utils.ShowError(ex); }
 				return properties;
 			}
 		}
@@ -353,7 +353,7 @@ namespace App.AutoTrading
 					}
 				}
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 
 		public override XmlElement GetXmlSettings(bool isCommon, bool allowHidden, bool isTemplate)
@@ -727,22 +727,22 @@ namespace App.AutoTrading
 
 			// Each table's refresh flag is cleared before RefreshData runs, so a change that
 			// arrives during the refresh sets the flag again for the next pass.
-			if (tradeHistoryPanel != null && tradeHistoryPanel.ActiveTable.RefreshPending)
+			if (tradeHistoryPanel != null && tradeHistoryPanel.PositionStore.RefreshPending)
 			{
-				tradeHistoryPanel.ActiveTable.RefreshPending = false;
-				tradeHistoryPanel.ActiveTable.RefreshData();
+				tradeHistoryPanel.PositionStore.RefreshPending = false;
+				tradeHistoryPanel.PositionStore.RefreshData();
 			}
 
-			if (orderBookPanel != null && orderBookPanel.ActiveTable.RefreshPending)
+			if (orderBookPanel != null && orderBookPanel.PositionStore.RefreshPending)
 			{
-				orderBookPanel.ActiveTable.RefreshPending = false;
-				orderBookPanel.ActiveTable.RefreshData();
+				orderBookPanel.PositionStore.RefreshPending = false;
+				orderBookPanel.PositionStore.RefreshData();
 			}
 
-			if (logPanel != null && logPanel.ActiveTable.RefreshPending)
+			if (logPanel != null && logPanel.PositionStore.RefreshPending)
 			{
-				logPanel.ActiveTable.RefreshPending = false;
-				logPanel.ActiveTable.RefreshData();
+				logPanel.PositionStore.RefreshPending = false;
+				logPanel.PositionStore.RefreshData();
 			}
 
 			UpdateTabTitles();
@@ -769,11 +769,11 @@ namespace App.AutoTrading
 				for (int i = 0; i < subPanels.Count; i++)
 					subPanels[i].RecalculateTotal();
 
-				if (positionsPanel != null && positionsPanel.ActiveTable != null)
-					positionsPanel.ActiveTable.RecalculateTotal();
+				if (positionsPanel != null && positionsPanel.PositionStore != null)
+					positionsPanel.PositionStore.RecalculateTotal();
 
-				if (ordersPanel != null && ordersPanel.ActiveTable != null)
-					ordersPanel.ActiveTable.RecalculateTotal();
+				if (ordersPanel != null && ordersPanel.PositionStore != null)
+					ordersPanel.PositionStore.RecalculateTotal();
 
 				if (strategiesTable != null)
 					strategiesTable.ApplyLink();
@@ -832,7 +832,7 @@ namespace App.AutoTrading
 			strategiesTable.SelectionChanged += new EventHandler(OnSelectionChanged);
 			strategiesTable.MouseLeave += new EventHandler((sender, e) =>
 			{
-				TooltipManager.GetInstance().ClearPending();
+				TooltipManager.Instance().ClearPending();
 			});
 			strategiesTable.AllowSorting = false;
 			strategiesTable.AllowColumnReorder = false;
@@ -862,7 +862,7 @@ namespace App.AutoTrading
 			strategiesTable.ApplyLink();
 			strategiesTable.Dock = DockStyle.Fill;
 			strategiesTable.SendToBack();
-			ActiveTable = strategiesTable;
+			PositionStore = strategiesTable;
 
 			editMenuItem.Click += new EventHandler(OnEditClick);
 			updateMenuItem.Click += new EventHandler(OnUpdateClick);
@@ -1228,7 +1228,7 @@ namespace App.AutoTrading
 					}
 				}
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 
 		private void OnAddStrategyClick(object sender, EventArgs e)
@@ -1249,7 +1249,7 @@ namespace App.AutoTrading
 						TradeHistory.TradeApplication.Instance.TradeManager.AttachStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType);
 				}
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 
 		private void AddStrategy(string strategyName)
@@ -1277,7 +1277,7 @@ namespace App.AutoTrading
 				string fileName = currentStrategy.Name + "_" + Utils.ServerTime.ToString("dd_MMM_yyyy_(HH_mm)");
 				StrategyFileTransfer.Run(currentStrategy, !isExport, fileName);
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 
 		private string GetDefaultLayout()
@@ -1358,7 +1358,7 @@ namespace App.AutoTrading
 			// The strategy is bound and the chart reloaded even when its instrument cannot be
 			// found.
 			backtesterPanel.CurrentPerformItems = strat;
-			backtesterPanel.Chart.Reload(false, false, false);
+			backtesterPanel.Chart.ReloadChart(false, false, false);
 		}
 
 		private void OnClearStatsClick(object sender, EventArgs e)
@@ -1432,7 +1432,7 @@ namespace App.AutoTrading
 					TradeHistory.TradeApplication.Instance.TradeManager.RemoveStrategy(CurrentStrategy);
 				}
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 
 		private void OnModelChanged(object sender, ModelAction action, object element, ModelChangeType changesType)
@@ -1510,12 +1510,12 @@ namespace App.AutoTrading
 							{
 								RemoveStrategyRenderers();
 							}
-							catch (Exception ex) { Utils.Show(ex); }
+							catch (Exception ex) { Utils.ShowError(ex); }
 						}
 						break;
 				}
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 
 		private void UpdateMenuItems(Strategy strategy)
@@ -1655,7 +1655,7 @@ namespace App.AutoTrading
 
 				RunStrategy(item.Strategy);
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 
 		private void TryStartStrategy(AutoTradeItem item)
@@ -1667,7 +1667,7 @@ namespace App.AutoTrading
 
 				StartStrategy(item.Strategy);
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 
 		/// <summary>
@@ -1758,7 +1758,7 @@ namespace App.AutoTrading
 		{
 			if (ordersPanel == null)
 			{
-				Utils.Show("AutoTradingPanel::selectedStrategy_AddOrderEvent::Reason:ordersPanel == null");
+				Utils.ShowError("AutoTradingPanel::selectedStrategy_AddOrderEvent::Reason:ordersPanel == null");
 				return;
 			}
 
@@ -1776,11 +1776,11 @@ namespace App.AutoTrading
 			{
 				// The tab positions 0 to 4 are fixed to positions, trades, orders, order book and
 				// logs. Any failure here is ignored so that the periodic refresh keeps going.
-				layout.BottomTabs.TabItems[0].Text = Localization2.Translate("panel.positions") + positionsPanel.ActiveTable.CountText;
-				layout.BottomTabs.TabItems[1].Text = Localization2.Translate("Panels.BackTester.tradesTabItem") + tradeHistoryPanel.ActiveTable.CountText;
-				layout.BottomTabs.TabItems[2].Text = Localization2.Translate("panel.orders") + ordersPanel.ActiveTable.CountText;
-				layout.BottomTabs.TabItems[3].Text = Localization2.Translate("Panels.BackTester.ordersTabItem") + orderBookPanel.ActiveTable.CountText;
-				layout.BottomTabs.TabItems[4].Text = Localization2.Translate("Panels.BackTester.logsTabItem") + logPanel.ActiveTable.CountText;
+				layout.BottomTabs.TabItems[0].Text = Localization2.Translate("panel.positions") + positionsPanel.PositionStore.CountText;
+				layout.BottomTabs.TabItems[1].Text = Localization2.Translate("Panels.BackTester.tradesTabItem") + tradeHistoryPanel.PositionStore.CountText;
+				layout.BottomTabs.TabItems[2].Text = Localization2.Translate("panel.orders") + ordersPanel.PositionStore.CountText;
+				layout.BottomTabs.TabItems[3].Text = Localization2.Translate("Panels.BackTester.ordersTabItem") + orderBookPanel.PositionStore.CountText;
+				layout.BottomTabs.TabItems[4].Text = Localization2.Translate("Panels.BackTester.logsTabItem") + logPanel.PositionStore.CountText;
 				layout.BottomTabs.Refresh();
 			}
 			catch
@@ -1817,7 +1817,7 @@ namespace App.AutoTrading
 				// backtester.
 				strategyRemoved = true;
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 
 		protected override void OnShown(EventArgs e)
@@ -1889,7 +1889,7 @@ namespace App.AutoTrading
 
 				NotificationCenter.Instance.Post(new Notification(buttons, messageParts, NotificationType.StrategyStopped));
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 
 		public static void ToggleStrategy(Strategy strat)
@@ -1935,7 +1935,7 @@ namespace App.AutoTrading
 				WorkQueue.Enqueue(new WaitCallback(InitStrategy), strat);
 				TradeHistory.TradeApplication.Instance.TradeManager.ChangeStrategy(strat, ModelAction.Update, ModelChangeType.Status);
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 
 		private static void InitStrategy(object obj)
@@ -1950,7 +1950,7 @@ namespace App.AutoTrading
 				strat.Mode = Strategy.ModeOn;
 				strat.Init(true);
 			}
-			catch (Exception ex) { Utils.Show(ex); }
+			catch (Exception ex) { Utils.ShowError(ex); }
 		}
 		#endregion
 

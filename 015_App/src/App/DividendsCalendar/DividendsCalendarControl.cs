@@ -121,7 +121,7 @@ namespace App.DividendsCalendar
 			}
 			set
 			{
-				ComboBoxHelper.SetSelectedValue(dayTypeComboBox, value);
+				ComboBoxHelper.SelectValue(dayTypeComboBox, value);
 			}
 		}
 
@@ -144,7 +144,7 @@ namespace App.DividendsCalendar
 			// Entitlement updates can change which exchanges are available, so both events reload
 			// the exchange list.
 			this.entitlementSystemCache.SubscribeProductAdded(OnProductChanged);
-			this.entitlementSystemCache.SubscribeProductUpdated(OnProductChanged);
+			this.entitlementSystemCache.AddChangedHandler(OnProductChanged);
 		}
 
 		private void InitializeMenuItems()
@@ -270,8 +270,8 @@ namespace App.DividendsCalendar
 			{
 				if (num == columnIndex)
 				{
-					weekTable.tableColumns[num].BackColor = AppContext2.Current2().ThemeColors.Colors.TableTotalForeColor;
-					weekTable.tableColumns[num].SeparatorColor = AppContext2.Current2().ThemeColors.Colors.TableSelectionBackColor;
+					weekTable.tableColumns[num].BackColor = AppContext2.Instance.ThemeColors.Colors.TableTotalForeColor;
+					weekTable.tableColumns[num].SeparatorColor = AppContext2.Instance.ThemeColors.Colors.TableSelectionBackColor;
 				}
 				else
 				{
@@ -518,7 +518,7 @@ namespace App.DividendsCalendar
 		public void LoadCustomProperties(ArrayList properties)
 		{
 			PropertyItem property = PropertyItem.Find(properties, "ExchangeFilter");
-			if (property != null && property.GetValue() is string text)
+			if (property != null && property.Value is string text)
 			{
 				// The restored list is only read when exchanges are loaded, where it decides which
 				// rows start checked.
@@ -674,7 +674,7 @@ namespace App.DividendsCalendar
 				// The cache outlives this control, so the handlers are removed to stop it calling
 				// into a disposed control.
 				entitlementSystemCache.UnsubscribeProductAdded(OnProductChanged);
-				entitlementSystemCache.UnsubscribeProductUpdated(OnProductChanged);
+				entitlementSystemCache.RemoveChangedHandler(OnProductChanged);
 				components?.Dispose();
 			}
 			base.Dispose(disposing);

@@ -801,7 +801,7 @@ namespace App.Panels {
             }
             catch (Exception e)
             {
-                Utils.ShowErrorMessageBox(e);
+                Utils.ShowError(e);
             }
             finally {
                 isPopulateToolBar = false;
@@ -1292,7 +1292,7 @@ namespace App.Panels {
             }
             catch (Exception ex)
             {
-                Utils.ShowErrorMessageBox(ex);
+                Utils.ShowError(ex);
             }
 
             // Reached on an exception, which the user is shown, and on a provider that holds no
@@ -1967,7 +1967,7 @@ namespace App.Panels {
                 return;
             }
 
-            PositionStore.Font = AppContext2.Current2().GetFonts().GetCommonFont();
+            PositionStore.Font = AppContext2.Instance.GetFonts().GetCommonFont();
 
             if (selectAccount != null)
             {
@@ -2155,7 +2155,7 @@ namespace App.Panels {
                 panelLink.ThemeChanged();
             }
 
-            var theme = AppContext2.Current2().ThemeColors;
+            var theme = AppContext2.Instance.ThemeColors;
 
             if (accountInfoBar != null)
             {
@@ -2205,7 +2205,7 @@ namespace App.Panels {
             // Both are cleared after use, so they are applied only once.
             if (string.IsNullOrEmpty(mAccountLoginSelected))
             {
-                link = AppContext.Instance.FeatureFlags.Accounts.GetAccountFromLoad(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
+                link = AppContext.Instance.FeatureFlags.Accounts.LookupAccount(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
             }
             else
             {
@@ -2267,8 +2267,8 @@ namespace App.Panels {
             get
             {
                 ArrayList props = base.Properties;
-                PropertyItem.ClearProperty(props, "property.AutoSort");
-                PropertyItem.ClearProperty(props, "sortLocked");
+                PropertyItem.RemoveProperty(props, "property.AutoSort");
+                PropertyItem.RemoveProperty(props, "sortLocked");
                 foreach (var item in accountDinamicProperties.Values)
                 {
                     // Each dynamic field's display settings are saved as a hidden complex property
@@ -2309,11 +2309,11 @@ namespace App.Panels {
                     // forms are applied onto the existing item.
                     if (accountC.TypeCode == ComplexPropertyType)
                     {
-                        verticalPanelDataProviderItemData = new VerticalPanelDataProviderItem((ArrayList)accountC.GetValue());
+                        verticalPanelDataProviderItemData = new VerticalPanelDataProviderItem((ArrayList)accountC.Value);
                     }
                     else
                     {
-                        verticalPanelDataProviderItemData = PropertySerializer.Deserialize(accountC.GetValue().ToString()) as VerticalPanelDataProviderItem;
+                        verticalPanelDataProviderItemData = PropertySerializer.Deserialize(accountC.Value.ToString()) as VerticalPanelDataProviderItem;
                     }
                     accountDinamicProperties[key].Apply(verticalPanelDataProviderItemData);
 
@@ -2323,7 +2323,7 @@ namespace App.Panels {
             if (accountSelectedGroup != null)
             {
                 // The saved login is applied in populate, after the selector has been filled.
-                mAccountLoginSelected = accountSelectedGroup.GetValue().ToString();
+                mAccountLoginSelected = accountSelectedGroup.Value.ToString();
             }
         }
 

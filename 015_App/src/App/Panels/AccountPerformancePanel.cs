@@ -323,7 +323,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.OnException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -362,7 +362,7 @@ namespace App.Panels
                 html.Append(title + "</title>  ");
                 html.Append(ReportPanel.BuildHtmlStyles());
                 html.Append("<style type=\"text/css\">.panel{float: center;width: 50%;margin: 2px;}.panel-frame{    border:1px solid rgb(102,102,102);}.panel-header{    height:8px;    border-radius: 4px 4px 0px 0px;    border-top:1px solid rgb(102,102,102);    border-bottom:1px solid rgb(17,17,17);    border-left:1px solid rgb(102,102,102);    border-right:1px solid rgb(102,102,102);}.property-lower-div{    height:8px;    border-top:1px solid rgb(102,102,102);    border-bottom:1px solid rgb(17,17,17);}.property-upper-div{    height:8px;    border-bottom:1px solid rgb(102,102,102);    border-top:1px solid rgb(17,17,17);}.width912{float: left; width:912px;}.panel-title{    padding-left: 4px;    height:20px;    border-bottom:1px solid rgb(34,34,34);    color:rgb(98,183,255);    font-size:11px;    line-height: 20px;}.panel-content{    margin: 4px} .property-row{border-top:1px solid rgb(28,28,28);border-bottom:1px solid rgb(63,63,63);padding: 4px;font-size:12px;color:rgb(153,153,153);}.window-small{float: left; width:454px;}</style>");
-                html.Append("</head> <body style='background-color: " + ColorTranslator.ToHtml(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor) + ";'>");
+                html.Append("</head> <body style='background-color: " + ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor) + ";'>");
                 html.Append("<table style='border: 0px currentColor; background-color: transparent;' class='table'  width='100%'>");
                 html.Append("<tr  align='center'  >");
                 html.Append("<td style='width: 50%;' >");
@@ -618,7 +618,7 @@ namespace App.Panels
             catch (Exception ex)
             {
                 success = false;
-                Utils.OnException(ex);
+                Utils.LogException(ex);
             }
             finally
             {
@@ -792,7 +792,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.OnException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1002,7 +1002,7 @@ namespace App.Panels
                 button.Tooltip = Charting.Localization2.Translate("panel.AccountPerformance.ExportData.Tooltip");
             }
 
-            ToolTipManager.Current().SetToolTip(RefreshControl, Charting.Localization2.Translate("panel.AccountPerformance.RefreshControl.descr"), false, false);
+            ToolTipManager.Instance().SetToolTip(RefreshControl, Charting.Localization2.Translate("panel.AccountPerformance.RefreshControl.descr"), false, false);
         }
 
         public override void destroy()
@@ -1037,7 +1037,7 @@ namespace App.Panels
         {
             base.ThemeChanged();
 
-            Theme theme = AppContext2.Current2().ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
 
             if (this.accountPerfomanceControl != null)
@@ -1126,7 +1126,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.OnException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1225,14 +1225,14 @@ namespace App.Panels
             if (period != null)
             {
                 ArrayList properties2 = new ArrayList();
-                properties2.Add(new PropertyItem(period.Name, Convert.ToInt32(period.GetValue()), 0, "property.hidden"));
+                properties2.Add(new PropertyItem(period.Name, Convert.ToInt32(period.Value), 0, "property.hidden"));
                 tradeSelectornew.ApplyProperties(properties2);
             }
 
             PropertyItem selectedAccount = PropertyItem.Find(properties, "userSelector.SelectedUser");
-            if (selectedAccount != null && selectedAccount.GetValue() != null)
+            if (selectedAccount != null && selectedAccount.Value != null)
             {
-                SetSelectedAccount(selectedAccount.GetValue().ToString());
+                SetSelectedAccount(selectedAccount.Value.ToString());
             }
 
             base.callBack(properties);

@@ -77,7 +77,7 @@ namespace App.Panels{
 					allPricePanel.PricesSelectionChanged-=SetPriceSeries;allPricePanel.PricesAccepted-=AddPriceMarkers;allPricePanel.DataLoadFinished-=OnChartRefreshRequested;allPricePanel.LoadingStateChanged-=OnChartAutoScaleChanged;
 					allPricePanel.destroy();allPricePanel.Dispose();allPricePanel=null;
 				}
-			}catch(Exception ex){Utils.HandleException(ex);
+			}catch(Exception ex){Utils.LogException(ex);
 			}
 			if(timeSalesPanel!=null){timeSalesPanel.DataLoadFinished-=OnChartRefreshRequested;timeSalesPanel.LoadingStateChanged-=OnChartAutoScaleChanged;
 				timeSalesPanel.destroy();timeSalesPanel.Dispose();timeSalesPanel=null;
@@ -139,7 +139,7 @@ namespace App.Panels{
 			if(_orderEntry!=null){_orderEntry.ThemeChanged();}
 			if(chartToolBar!=null){chartToolBar.ThemeChanged();}
 			if(accountLookup!=null){accountLookup.ThemeChanged();}
-			Theme theme=Core2.AppContext2.Current2().ThemeColors;
+			Theme theme=Core2.AppContext2.Instance.ThemeColors;
 			if(overlayButton!=null){
 				Bitmap mc_active_exclude=theme.GetBitmap("h_chart.16x16_icon_overlay.png",false);Bitmap mc_checked_exclude=theme.GetBitmap("h_chart.16x16_icon_overlay_checked.png",false);Bitmap mc_on=theme.GetBitmap("h_chart.16x16_icon_overlay_hovered.png",false);
 				ButtonStyle2 toolBtnCPStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
@@ -193,15 +193,15 @@ namespace App.Panels{
 			}
 			// The colours are read from the current theme each time, so the selector bar follows a
 			// theme switch without being rebuilt.
-			if(_timeSalesAnalysis!=null){_timeSalesAnalysis.DateSelectBarStyle.SelectionBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectorSelectionColor;
-				_timeSalesAnalysis.DateSelectBarStyle.HoverBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectorHoverColor;
-				_timeSalesAnalysis.DateSelectBarStyle.SmallSelectionBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorSelectionColor;
-				_timeSalesAnalysis.DateSelectBarStyle.SmallHoverBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorHoverColor;
-				_timeSalesAnalysis.DateSelectBarStyle.SelectionPen.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
-				_timeSalesAnalysis.DateSelectBarStyle.SmallSelectionPen.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
-				_timeSalesAnalysis.DateSelectBar.SetForeColor(Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesDateRangeColor);
+			if(_timeSalesAnalysis!=null){_timeSalesAnalysis.DateSelectBarStyle.SelectionBrush.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectorSelectionColor;
+				_timeSalesAnalysis.DateSelectBarStyle.HoverBrush.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectorHoverColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SmallSelectionBrush.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorSelectionColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SmallHoverBrush.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorHoverColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SelectionPen.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SmallSelectionPen.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
+				_timeSalesAnalysis.DateSelectBar.SetForeColor(Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesDateRangeColor);
 			}
-			if(_allPriceAnalysis!=null){_allPriceAnalysis.DateSelectBar.SetForeColor(Core2.AppContext2.Current2().ThemeColors.Colors.Chart_AllPriceDateRangeColor);
+			if(_allPriceAnalysis!=null){_allPriceAnalysis.DateSelectBar.SetForeColor(Core2.AppContext2.Instance.ThemeColors.Colors.Chart_AllPriceDateRangeColor);
 			}
 			if(toolboxPanel!=null){toolboxPanel.ThemeChanged();
 			}
@@ -248,16 +248,16 @@ namespace App.Panels{
 			if(templateListButton!=null){templateListButton.Tooltip=Localization2.Translate("chart.TemplateList.TemplateButton.Tooltip");}
 			if(symbolLookup!=null){symbolLookup.Localize();
 			}
-			if(accountLookup!=null){ToolTipManager.Current().SetToolTip((Control)accountLookup,Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"),false,false);
+			if(accountLookup!=null){ToolTipManager.Instance().SetToolTip((Control)accountLookup,Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"),false,false);
 			}
 			if(accountLookup!=null){accountLookup.Localize();}
 			// Period items are translated through the key "chart.tool." plus the lowercased item
 			// value. For example, a value of Line looks up "chart.tool.line".
 			if(drawingStyleCombobox!=null){foreach(Utils.ComboItem t in drawingStyleCombobox.Items){t.Text=Localization2.Translate("chart.tool."+t.value.ToString().ToLower());
-				}ToolTipManager.Current().SetToolTip((Control)drawingStyleCombobox,Localization2.Translate("chart.StyleButton.ToolTip"),false,false);drawingStyleCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingStyle");}
+				}ToolTipManager.Instance().SetToolTip((Control)drawingStyleCombobox,Localization2.Translate("chart.StyleButton.ToolTip"),false,false);drawingStyleCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingStyle");}
 			// Range items use their value text directly as the resource key.
 			if(styleTypeCombobox!=null){foreach(Utils.ComboItem t in styleTypeCombobox.Items){t.Text=Localization2.Translate(t.value.ToString());
-				}ToolTipManager.Current().SetToolTip((Control)styleTypeCombobox,Localization2.Translate("chart.timeframeselector.rangeButton.ToolTip"),false,false);styleTypeCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.dataPeriod");
+				}ToolTipManager.Instance().SetToolTip((Control)styleTypeCombobox,Localization2.Translate("chart.timeframeselector.rangeButton.ToolTip"),false,false);styleTypeCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.dataPeriod");
 			}
 			if(widget!=null)((ChartHost)widget).Localize();
 			if(_instrumentInfoCP!=null){_instrumentInfoCP.Localize();}

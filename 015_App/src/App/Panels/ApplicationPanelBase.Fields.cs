@@ -41,25 +41,6 @@ namespace App.Panels
         /// <summary>The panel's table, when it shows one.</summary>
         protected internal QuickTable PositionStore;
 
-        /// <summary>The panel's table (the script IDE's panels name it so).</summary>
-        public QuickTable QuickTable
-        {
-            get { return PositionStore; }
-        }
-
-        /// <summary>The panel's table (the option trader reaches its embedded panels' tables so).</summary>
-        public QuickTable Store
-        {
-            get { return PositionStore; }
-        }
-
-        /// <summary>The panel's table (the option and portfolio panels name it so).</summary>
-        protected internal QuickTable tableTrades
-        {
-            get { return PositionStore; }
-            set { PositionStore = value; }
-        }
-
         /// <summary>How a panel shows its items: as its table, as a grid of cards, as a blotter ...</summary>
         public enum PanelViewMode
         {
@@ -77,12 +58,6 @@ namespace App.Panels
         {
             get { return viewMode; }
             set { viewMode = value; }
-        }
-
-        public QuickTable ActiveTable
-        {
-            get { return PositionStore; }
-            set { PositionStore = value; }
         }
 
         /// <summary>The bar above the panel's content that holds its link control (none by default).</summary>
@@ -161,7 +136,7 @@ namespace App.Panels
 
         /// <summary>The workspace manager that docks the panel (its Layout is the active workspace).</summary>
         public Application2 Manager { get { return Application2.Instance; } }
-        private static Brush pressedButtonBrush { get { return Core2.AppContext2.Current2().ThemeColors.Brushes.WindowHeaderButtonHoverBackBrush; } }
+        private static Brush pressedButtonBrush { get { return Core2.AppContext2.Instance.ThemeColors.Brushes.WindowHeaderButtonHoverBackBrush; } }
         private ToolStripMenuItem lockMenuItem;
         protected ToolStripMenuItem findMenuItem;
         private App.Panels.HeaderButton CurrentHitArea;
@@ -442,7 +417,7 @@ namespace App.Panels
         private Image defaultLinkPressedImage;
         private SolidBrush customColor;
         private static Image closePressedImage { get { return CloseHover; } }
-        private static Brush closePressedBrush { get { return Core2.AppContext2.Current2().ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush; } }
+        private static Brush closePressedBrush { get { return Core2.AppContext2.Instance.ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush; } }
         private static Image closeLinkPressedImage { get { return CloseHoverInTray; } }
         private static Image closeLinkImage { get { return CloseInTray; } }
         // The header buttons' pictures and brushes are read under these names; LoadThemeResources loads them

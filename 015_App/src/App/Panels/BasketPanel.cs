@@ -162,7 +162,7 @@ namespace App.Panels
 
             if (_tradeList2 != null)
             {
-                Theme theme = AppContext2.Current2().ThemeColors;
+                Theme theme = AppContext2.Instance.ThemeColors;
                 foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
                     // Columns 13 and 25 are the Place and Remove button columns; their icons are
@@ -399,7 +399,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex, "BasketPanel::basketListCtrl_SelectedNameListChangedEvent");
+                Utils.LogException(ex, "BasketPanel::basketListCtrl_SelectedNameListChangedEvent");
             }
         }
 
@@ -611,7 +611,7 @@ namespace App.Panels
             }
             catch (Exception exc)
             {
-                Utils.ProcessException(exc);
+                Utils.LogException(exc);
             }
         }
 
@@ -678,10 +678,10 @@ namespace App.Panels
                     var item = row.Data as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
                     {
-                        var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
+                        var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
 
-                        var lot = (decimal) PriceFormatter.GetLotMin(item.Order.GetInstrument(), account, item.Order.ProductType);
-                        var size = (decimal) PriceFormatter.GetLotMax(item.Order.GetInstrument(), account, item.Order.ProductType);
+                        var lot = (decimal) PriceFormatter.GetMinOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
+                        var size = (decimal) PriceFormatter.GetMaxOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
                         var amountLot = (decimal) item.Order.GetBaseQuantity() * sumAmount;
 
                         // Each quantity is clamped to [min lot, max lot] and then rounded to the
@@ -744,9 +744,9 @@ namespace App.Panels
                     }
 
                     var instrument = item.Order.GetInstrument();
-                    var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
+                    var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
 
-                    var lot = (decimal) PriceFormatter.GetLotMin(instrument, account, item.Order.ProductType);
+                    var lot = (decimal) PriceFormatter.GetMinOrderLots(instrument, account, item.Order.ProductType);
                     var step = (decimal) PriceFormatter.GetLotStepDouble(instrument, item.Order.ProductType, account);
                     lot *= (decimal) instrument.LotSize;
                     step *= (decimal) instrument.LotSize;
@@ -785,7 +785,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -814,7 +814,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -896,7 +896,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex, "BasketPanel::OnCrateBasketOrder");
+                Utils.LogException(ex, "BasketPanel::OnCrateBasketOrder");
             }
         }
 
@@ -1023,7 +1023,7 @@ namespace App.Panels
                 }
                 catch (Exception ex)
                 {
-                    Utils.ProcessException(ex, "BasketPanel::XmlSettings(get)");
+                    Utils.LogException(ex, "BasketPanel::XmlSettings(get)");
                 }
 
                 return base.XmlSettings;
@@ -1075,7 +1075,7 @@ namespace App.Panels
                 }
                 catch (Exception ex)
                 {
-                    Utils.ProcessException(ex, "BasketPanel::XmlSettings(set)");
+                    Utils.LogException(ex, "BasketPanel::XmlSettings(set)");
                 }
             }
         }
@@ -1182,7 +1182,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex, "BasketPanel::populate");
+                Utils.LogException(ex, "BasketPanel::populate");
             }
             finally
             {
@@ -1245,7 +1245,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1321,7 +1321,7 @@ namespace App.Panels
                 // Orders with a cash amount are checked against cash errors (column 41) instead of
                 // quantity errors. Once a cash error is shown, later checks for that row are
                 // skipped and it is not counted.
-                if (item.Order.GetCashAmount().HasValue)
+                if (item.Order.GetCash().HasValue)
                 {
                     quantityValid = true;
                     if (error.Contains(PriceFormatter.GetCashForbiddenText()) ||
@@ -1462,7 +1462,7 @@ namespace App.Panels
 
         private void SetCellError(QuickTableControls.TableRow row, int columnIndex, string errorText)
         {
-            row.Cells[columnIndex, true].backBrush = (SolidBrush)AppContext2.Current2().ThemeColors.Brushes.ErrorBackBrush();
+            row.Cells[columnIndex, true].backBrush = (SolidBrush)AppContext2.Instance.ThemeColors.Brushes.ErrorBackBrush();
             row.Cells[columnIndex, true].TooltipText = errorText;
         }
 
@@ -1636,7 +1636,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex, "BasketPanel::UpdateGraphics");
+                Utils.LogException(ex, "BasketPanel::UpdateGraphics");
             }
         }
 
@@ -1707,7 +1707,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1872,7 +1872,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -2062,7 +2062,7 @@ namespace App.Panels
                             }
                             catch (Exception ex)
                             {
-                                Utils.ProcessException(ex);
+                                Utils.LogException(ex);
                             }
 
                             break;
@@ -2115,7 +2115,7 @@ namespace App.Panels
                         // not calculated in sums they are scaled to units. For example, lots of 1
                         // to 100 with a LotSize of 10 become 10 to 1000.
                         case 10:
-                            if (!order.GetCashAmount().HasValue)
+                            if (!order.GetCash().HasValue)
                             {
                                 style = new CellStyle
                                         {
@@ -2126,11 +2126,11 @@ namespace App.Panels
                                 if (order.GetInstrument() != null)
                                 {
                                     var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
-                                    style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
+                                    style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
-                                    var orderAccount = Core2.AppContext.Instance.FeatureFlags.Accounts.GetByName(order.GetAccountName());
-                                    var instrumentLot = (decimal) PriceFormatter.GetLotMin(order.GetInstrument(), orderAccount, order.ProductType);
-                                    var instrumentSize = (decimal) PriceFormatter.GetLotMax(order.GetInstrument(), orderAccount, order.ProductType);
+                                    var orderAccount = Core2.AppContext.Instance.FeatureFlags.Accounts.GetAccountByLogin(order.GetAccountName());
+                                    var instrumentLot = (decimal) PriceFormatter.GetMinOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
+                                    var instrumentSize = (decimal) PriceFormatter.GetMaxOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
                                     {
                                         instrumentLot *= (decimal) order.GetInstrument().LotSize;
@@ -2180,11 +2180,11 @@ namespace App.Panels
                             style = new CellStyle
                                     {
                                         Format = 174,
-                                        Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_place_default.png", App.Runtime.ScaleMode.Default),
-                                        HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", App.Runtime.ScaleMode.Default)
+                                        Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_place_default.png", App.Runtime.ScaleMode.Default),
+                                        HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", App.Runtime.ScaleMode.Default)
                                     };
                             var orderAllowed = false;
-                            account = _app.FeatureFlags.Accounts.GetByName(order.GetAccountName());
+                            account = _app.FeatureFlags.Accounts.GetAccountByLogin(order.GetAccountName());
                             if (account != null)
                             {
                                 var filter = new AccountFilter(new List<Account> {account}, order.GetInstrument(), order.GetOrderType(),
@@ -2323,8 +2323,8 @@ namespace App.Panels
                             style = new CellStyle
                                     {
                                         Format = 174,
-                                        Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
-                                        HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
+                                        Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
+                                        HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
                                     };
                             enabled = true;
                             break;
@@ -2338,7 +2338,7 @@ namespace App.Panels
                             if (order.GetInstrument() != null)
                             {
                                 var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
-                                style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
+                                style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                 style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                 // The max-quantity limits run from 10% of the quantity, rounded up
                                 // to the step, to the full quantity. For example, quantity 25 with
@@ -2460,7 +2460,7 @@ namespace App.Panels
 
                             break;
                         case 41:
-                            if (order.GetCashAmount().HasValue)
+                            if (order.GetCash().HasValue)
                             {
                                 style = new CellStyle {Format = 1};
                                 var asset = order.GetAccount()?.assetBalanceDefault?.Asset;
@@ -2488,7 +2488,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
 
             // Runs even after a failure above so the side colour always stays current.
@@ -2507,12 +2507,12 @@ namespace App.Panels
             switch (side)
             {
                 case 10000:
-                    row.Cells[3, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
+                    row.Cells[3, true].HighlightColor = AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
                     break;
 
                 case 10001:
                 case 10002:
-                    row.Cells[3, true].HighlightColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
+                    row.Cells[3, true].HighlightColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
                     break;
 
                 default:
@@ -2541,7 +2541,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -2606,7 +2606,7 @@ namespace App.Panels
                 var stopLossOffsetError = item.Row.Cells[32, true].TooltipText != null;
                 var takeProfitOffsetError = item.Row.Cells[33, true].TooltipText != null;
 
-                var account = _app.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
+                var account = _app.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2624,7 +2624,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -2662,7 +2662,7 @@ namespace App.Panels
                 }
 
                 bool trailingAllowed;
-                var account = session.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
+                var account = session.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2688,7 +2688,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
                 return false;
             }
         }
@@ -2749,7 +2749,7 @@ namespace App.Panels
                         order.SetAccountName(accountName);
                         try
                         {
-                            var account = _app.FeatureFlags.Accounts.GetByName(accountName);
+                            var account = _app.FeatureFlags.Accounts.GetAccountByLogin(accountName);
                             var instruments = (InstrumentCache) Core2.AppContext.Instance.FeatureFlags.Instruments;
                             // The symbol is dropped when the new account's cache does not know it
                             // but does have subscribed symbols. The cast throws for an unknown
@@ -2879,7 +2879,7 @@ namespace App.Panels
                         }
                         catch (Exception ex)
                         {
-                            Utils.ProcessException(ex);
+                            Utils.LogException(ex);
                         }
 
                         break;
@@ -3181,8 +3181,8 @@ namespace App.Panels
                             order.StopsSettings.SlLimitValue = order.IsTrailingStop() ? double.NaN : order.GetDefaultSlLimitOffset();
                             var defaultMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
                             var offsetMode = PriceCalculator.GetSlMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
-                            order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToStopMode(offsetMode);
-                            order.StopsSettings.SlValue = PriceCalculator.ToOffsetValue(stopLossOffset, order.GetInstrument(), offsetMode);
+                            order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToOffsetType(offsetMode);
+                            order.StopsSettings.SlValue = PriceCalculator.CollapseValue(stopLossOffset, order.GetInstrument(), offsetMode);
                             if (Utils.IsStopLimitEnabled() && order.StopsSettings.IsStopLimit() && !order.IsTrailingStop())
                             {
                                 order.StopsSettings.SlLimitValue = Utils.DefaultStopLimitOffset;
@@ -3207,10 +3207,10 @@ namespace App.Panels
                         var stopLimitOffset = (double) value;
                         var defaultStopMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
                         var stopOffsetMode = PriceCalculator.GetSlMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultStopMode);
-                        order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToStopMode(stopOffsetMode);
+                        order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToOffsetType(stopOffsetMode);
                         order.StopsSettings.SlLimitValue = order.IsTrailingStop()
                                                                  ? double.NaN
-                                                                 : PriceCalculator.ToOffsetValue(stopLimitOffset, order.GetInstrument(), stopOffsetMode);
+                                                                 : PriceCalculator.CollapseValue(stopLimitOffset, order.GetInstrument(), stopOffsetMode);
                         UpdateGridViewRow(30, basketItem.Row);
                         UpdateGridViewRow(32, basketItem.Row);
                         UpdateGridViewRow(38, basketItem.Row);
@@ -3223,8 +3223,8 @@ namespace App.Panels
                         {
                             var defaultMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
                             var offsetMode = PriceCalculator.GetTpMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
-                            order.StopsSettings.TpMode = PriceCalculator.ToStopMode(offsetMode);
-                            order.StopsSettings.TpValue = PriceCalculator.ToOffsetValue(takeProfitOffset, order.GetInstrument(), offsetMode);
+                            order.StopsSettings.TpMode = PriceCalculator.ToOffsetType(offsetMode);
+                            order.StopsSettings.TpValue = PriceCalculator.CollapseValue(takeProfitOffset, order.GetInstrument(), offsetMode);
                         }
                         else
                         {
@@ -3260,7 +3260,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
             finally
             {
@@ -3329,7 +3329,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.ProcessException(ex);
+                Utils.LogException(ex);
             }
         }
 

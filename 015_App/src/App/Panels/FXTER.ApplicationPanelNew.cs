@@ -35,7 +35,7 @@ namespace App.Panels {
 				// window list is set only in that case.
 				Control a = Pane == null ? null : Pane.TabStripControl;
 				if (a != null) {
-					Controls2.ToolTipManager.Current().SetToolTip(a, Charting.Localization2.Translate("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
+					Controls2.ToolTipManager.Instance().SetToolTip(a, Charting.Localization2.Translate("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
 				}
 				LocalizeMenuStrip();
 				UpdatePanelName();
@@ -47,7 +47,7 @@ namespace App.Panels {
 					UpdateMenuItemTexts();
 				}
 				if (quitFullscreenLabel != null) {
-					Controls2.ToolTipManager.Current().SetToolTip((Control)quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
+					Controls2.ToolTipManager.Instance().SetToolTip((Control)quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 				}
 			} catch (Exception c) {
 				Utils.LogError(c);
@@ -475,23 +475,23 @@ namespace App.Panels {
 				quitFullscreenLabel.Dock = DockStyle.Top;
 				quitFullscreenLabel.Height = 17;
 				quitFullscreenLabel.TextAlign = ContentAlignment.TopCenter;
-				quitFullscreenLabel.Font = Core2.AppContext2.Current2().GetFonts().Font9;
+				quitFullscreenLabel.Font = Core2.AppContext2.Instance.GetFonts().Font9;
 				quitFullscreenLabel.Text = Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen");
-				quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ExitFullScreen_BackgroundDefaultColor;
-				quitFullscreenLabel.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.ExitFullScreen_ForegroundColor;
+				quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_BackgroundDefaultColor;
+				quitFullscreenLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_ForegroundColor;
 				quitFullscreenLabel.Click += new EventHandler(OnExitButtonClick);
 				quitFullscreenLabel.MouseEnter += new EventHandler(OnExitButtonMouseEnter);
 				quitFullscreenLabel.MouseLeave += new EventHandler(OnExitButtonMouseLeave);
 				Controls.Add(quitFullscreenLabel);
-				Controls2.ToolTipManager.Current().SetToolTip(quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
+				Controls2.ToolTipManager.Instance().SetToolTip(quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 			}
 		}
 		private void OnExitButtonMouseLeave(object sender, EventArgs e) {
-			quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ExitFullScreen_BackgroundDefaultColor;
+			quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_BackgroundDefaultColor;
 			quitFullscreenLabel.Invalidate();
 		}
 		private void OnExitButtonMouseEnter(object sender, EventArgs e) {
-			quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ExitFullScreen_BackgroundHoverColor;
+			quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_BackgroundHoverColor;
 			quitFullscreenLabel.Invalidate();
 		}
 		private void OnExitButtonClick(object sender, EventArgs e) {

@@ -68,11 +68,11 @@ namespace App.Panels
 			if (this.symbolFilterBox != null)
 				this.symbolFilterBox.LoadThemeResources();
 			this.addFilterButton.ApplyImages(
-				AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
-				AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_plus_hover.png", false),
-				AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
-				AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_plus_hover.png", false),
-				AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
+				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
+				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_hover.png", false),
+				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
+				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_hover.png", false),
+				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
 				null,
 				false);
 		}
@@ -215,7 +215,7 @@ namespace App.Panels
 			var info = new AdvancedButton();
 			info.Location = new Point(leftPos, 1);
 			info.Size = new Size(24, 23);
-			info.ThemeImage = AppContext2.Current2().ThemeColors.GetBitmap("f_statusbar.talnonor_info.png", false);
+			info.ThemeImage = AppContext2.Instance.ThemeColors.GetBitmap("f_statusbar.talnonor_info.png", false);
 			info.Click += infoButton_Click;
 			toolbarPanel.Controls.Add(info);
 
@@ -234,7 +234,7 @@ namespace App.Panels
 			this.useSymbolFilterCheck.Size = new Size(18, 18);
 			this.useSymbolFilterCheck.Location = new Point(leftPos, 4);
 			this.useSymbolFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			ToolTipController.Current2().SetToolTip(this.useSymbolFilterCheck, Charting.Localization2.Translate("FullLogs.UseSymbolFilter.Tooltip"), false, false);
+			ToolTipController.Instance().SetToolTip(this.useSymbolFilterCheck, Charting.Localization2.Translate("FullLogs.UseSymbolFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useSymbolFilterCheck);
 			leftPos += this.useSymbolFilterCheck.Width + 6;
 
@@ -250,7 +250,7 @@ namespace App.Panels
 			this.useRouteFilterCheck.Size = new Size(18, 18);
 			this.useRouteFilterCheck.Location = new Point(leftPos, 4);
 			this.useRouteFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			ToolTipController.Current2().SetToolTip(this.useRouteFilterCheck, Charting.Localization2.Translate("FullLogs.UseRouteFilter.Tooltip"), false, false);
+			ToolTipController.Instance().SetToolTip(this.useRouteFilterCheck, Charting.Localization2.Translate("FullLogs.UseRouteFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useRouteFilterCheck);
 			leftPos += this.useRouteFilterCheck.Width + 6;
 
@@ -268,7 +268,7 @@ namespace App.Panels
 			this.useUserFilterCheck.Size = new Size(18, 18);
 			this.useUserFilterCheck.Location = new Point(leftPos, 4);
 			this.useUserFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			ToolTipController.Current2().SetToolTip(this.useUserFilterCheck, Charting.Localization2.Translate("FullLogs.UseUserFilter.Tooltip"), false, false);
+			ToolTipController.Instance().SetToolTip(this.useUserFilterCheck, Charting.Localization2.Translate("FullLogs.UseUserFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useUserFilterCheck);
 
 			//gap reset
@@ -718,7 +718,7 @@ namespace App.Panels
 					// entry with count 1 and its size, and later ones add to it. For example,
 					// three incoming messages of 100, 40 and 60 bytes give a count of 3 and a
 					// total of 200.
-					if (this.statisticsEnabled && msg.Direction == FulLogMessageDirection.Input)
+					if (this.statisticsEnabled && msg.Side == FulLogMessageDirection.Input)
 					{
 						MessageStatistics entry = null;
 						// The lookup and the insert are two separate steps, and the counters are
@@ -777,7 +777,7 @@ namespace App.Panels
 			val = PropertyItem.Find(properties, "messageFilterText");
 			if (val != null)
 			{
-				var messageFilterText = val.GetValue().ToString();
+				var messageFilterText = val.Value.ToString();
 				if (!string.IsNullOrEmpty(messageFilterText))
 				{
 					this.messageFilterTextBox.Text = messageFilterText;
@@ -789,14 +789,14 @@ namespace App.Panels
 
 			val = PropertyItem.Find(properties, "useFilterAsExclude");
 			bool messageFilterAsExluded;
-			if (val != null && val.GetValue() != null && bool.TryParse(val.GetValue().ToString(), out messageFilterAsExluded))
+			if (val != null && val.Value != null && bool.TryParse(val.Value.ToString(), out messageFilterAsExluded))
 			{
 				this.useFilterAsExclude = messageFilterAsExluded;
 			}
 
 			val = PropertyItem.Find(properties, "enableLogging");
 			// Restoring a saved "logging on" state starts logging as the button does.
-			if (val != null && (bool)val.GetValue() && !this.loggingEnabled)
+			if (val != null && (bool)val.Value && !this.loggingEnabled)
 			{
 				this.logToggleButton_Click(null, null);
 			}

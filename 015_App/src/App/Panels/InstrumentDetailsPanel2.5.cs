@@ -275,7 +275,7 @@ namespace App.Panels
                 }
                 else if (key == _MAX_LOT)
                 {
-                    var maxQty = PriceFormatter.GetMaxOrderQty(instrument, account, productType);
+                    var maxQty = PriceFormatter.GetMaxOrderLots(instrument, account, productType);
                     return maxQty.ToString();
                 }
                 else if (key == KeyMaxPositionQty)
@@ -486,7 +486,7 @@ namespace App.Panels
                 if (key == _CUSTODIAL_FEE)
                 {
                     var ap = ((CachedInstrument)instrument).DataCache.DialogCache.GetPlan(account.CustodialPlanId, instrument);
-                    return ap?.GetDescription();
+                    return ap?.DisplayText;
                 }
                 if (key == _SHORT_POSITION_INTEREST)
                     return instrument.ShortPositionInterest.Value.ToString("N2") + "%";

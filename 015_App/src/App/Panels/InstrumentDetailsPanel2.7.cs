@@ -276,7 +276,7 @@ namespace App.Panels
                     return;
                 }
                 this.instrumentsLookup.SetInstrumentTypeFilter(AvailableInstrumentTypes);
-                this.instrumentsLookup.ResetInstrument(null, false);
+                this.instrumentsLookup.ResetLookup(null, false);
             }
             catch (Exception ex)
             {
@@ -391,7 +391,7 @@ namespace App.Panels
                 this.instrumentsLookup.Localize();
                 string advancedSymbolLookupTooltipMessage = Charting.Localization2.Translate("symbolsLookup.Tooltip.Text");
 
-                TooltipManager.Current2().SetToolTip(this.instrumentsLookup, advancedSymbolLookupTooltipMessage, false, false);
+                TooltipManager.Instance().SetToolTip(this.instrumentsLookup, advancedSymbolLookupTooltipMessage, false, false);
             }
             base.Localize();
         }
@@ -501,7 +501,7 @@ namespace App.Panels
 
         public static void LoadIcons2()
         {
-            Theme theme = Core2.AppContext2.Current2().ThemeColors;
+            Theme theme = Core2.AppContext2.Instance.ThemeColors;
             InstrumentDetailsPanel2.infoIconDefault = theme.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", App.Runtime.ScaleMode.Default);
             InstrumentDetailsPanel2.infoIconHover = theme.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", App.Runtime.ScaleMode.Default);
         }
@@ -538,7 +538,7 @@ namespace App.Panels
                     // text does not override it.
                     if (this.instrumentsLookup.IsEditing && this.FeatureToggles != null && FeatureToggles.FeatureFlags != null)
                     {
-                        this.instrumentsLookup.ResetInstrument(null, false);
+                        this.instrumentsLookup.ResetLookup(null, false);
                     }
 
                     if (instrument != null)
@@ -612,7 +612,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, key);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         this.dayPeriodItems[key].Apply(dataProviderItem);
                     }
                 }
@@ -621,7 +621,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, this.instrumentKeys[index]);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         this.instrumentItems[this.instrumentKeys[index]].Apply(dataProviderItem);
                     }
                 }
@@ -630,7 +630,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, CommissionItem.Fee[index]);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         this.feeItems[CommissionItem.Fee[index]].Apply(dataProviderItem);
                     }
                 }
@@ -640,7 +640,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, this.marginKeys[index]);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         this.marginItems[this.marginKeys[index]].Apply(dataProviderItem);
                     }
                 }
@@ -650,7 +650,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, this.limitKeys[index]);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem2 = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem2 = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         VerticalPanelDataProviderItem dataProviderItem;
                         // Limit keys may have no matching item, so TryGetValue is used here,
                         // unlike the other groups.
@@ -664,7 +664,7 @@ namespace App.Panels
                     PropertyItem property = PropertyItem.Find(properties, CommissionItem.Rebate[index]);
                     if (property != null)
                     {
-                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.GetValue()) : (PropertySerializer.Deserialize(property.GetValue().ToString()) as VerticalPanelDataProviderItem);
+                        VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         this.rebateItems[CommissionItem.Rebate[index]].Apply(dataProviderItem);
                     }
                 }

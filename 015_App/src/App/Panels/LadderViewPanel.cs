@@ -77,7 +77,7 @@ namespace App.Panels
         static LadderViewPanel()
         {
             ApplicationPanelBase.LoadThemeResources();
-            Core2.AppContext2.Current2().AddThemeChangedListener(ApplicationPanelBase.LoadThemeResources, true);
+            Core2.AppContext2.Instance.RegisterPalette(ApplicationPanelBase.LoadThemeResources, true);
         }
 
         public LadderViewPanel(Core2.AppContext app)
@@ -295,7 +295,7 @@ namespace App.Panels
 
             advancedOrderEntryPanel?.ThemeChanged();
 
-            var theme = Core2.AppContext2.Current2().ThemeColors;
+            var theme = Core2.AppContext2.Instance.ThemeColors;
 
             if (compressSpreadButton != null)
             {
@@ -325,8 +325,8 @@ namespace App.Panels
                 advancedButtonStyle.SetCheckedImages(checkedImage, checkedImage, checkedImage, checkedImage);
 
                 buttonOrderEntry.ApplyStyles(advancedButtonStyle);
-                buttonOrderEntry.SetToolStripItemImages(Core2.AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_regular.png", false),
-                     Core2.AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_hover.png", false));
+                buttonOrderEntry.SetToolStripItemImages(Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_regular.png", false),
+                     Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_hover.png", false));
             }
         }
 
@@ -685,25 +685,25 @@ namespace App.Panels
 
             PropertyItem p = PropertyItem.Find(properties, "OE_ClosePos");
             // A missing property or a null value leaves the flag unchanged.
-            if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.ClosePosButtonVisible = (bool)p.GetValue();
+            if (p != null && p.Value != null)
+                advancedOrderEntryPanel.ClosePosButtonVisible = (bool)p.Value;
             p = PropertyItem.Find(properties, "OE_ReversePos");
-            if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.ReversePosButtonVisible = (bool)p.GetValue();
+            if (p != null && p.Value != null)
+                advancedOrderEntryPanel.ReversePosButtonVisible = (bool)p.Value;
             p = PropertyItem.Find(properties, "OE_CancelBids");
-            if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.CancelBidsButtonVisible = (bool)p.GetValue();
+            if (p != null && p.Value != null)
+                advancedOrderEntryPanel.CancelBidsButtonVisible = (bool)p.Value;
             p = PropertyItem.Find(properties, "OE_CancelAsks");
-            if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.CancelAsksButtonVisible = (bool)p.GetValue();
+            if (p != null && p.Value != null)
+                advancedOrderEntryPanel.CancelAsksButtonVisible = (bool)p.Value;
             p = PropertyItem.Find(properties, "OE_CancelAll");
-            if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.CancelAllButtonVisible = (bool)p.GetValue();
+            if (p != null && p.Value != null)
+                advancedOrderEntryPanel.CancelAllButtonVisible = (bool)p.Value;
 
             p = PropertyItem.Find(properties, "ShowOe");
             if (p != null)
             {
-                object show = p.GetValue();
+                object show = p.Value;
                 // Applied only when the stored value really is a bool; any other type is ignored
                 // instead of failing the cast.
                 if (show is bool)

@@ -99,7 +99,7 @@ namespace App.Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             if (managerControl != null)
             {
                 managerControl.ThemeChanged();
@@ -224,9 +224,9 @@ namespace App.Panels
         {
             // The allocation grid is bound lazily on first request so the base column logic has a
             // table to work with.
-            if (ActiveTable == null)
+            if (PositionStore == null)
             {
-                ActiveTable = managerControl.Grid;
+                PositionStore = managerControl.Grid;
             }
             return base.GetColumns();
         }

@@ -180,13 +180,13 @@ namespace App.Panels
 			positionsPanel.ShowToolBar = false;
 			// Column 25 of the positions table and column 29 of the orders table are hidden inside
 			// this panel.
-			positionsPanel.Store.tableColumns[ 25 ].Hidden = true;
+			positionsPanel.PositionStore.tableColumns[ 25 ].Hidden = true;
 			positionsPanel.BringToFront();
 			positionsPanel.Dock = DockStyle.Fill;
 			positionsPanel.FillParent = true;
 			ordersPanel = (OptionOrdersPanel)EmbedPanel( "OPTION_ORDERSPANEL", new OptionOrdersPanel( optionTrader ) );
 			ordersPanel.ShowToolBar = false;
-			ordersPanel.Store.tableColumns[ 29 ].Hidden = true;
+			ordersPanel.PositionStore.tableColumns[ 29 ].Hidden = true;
 			ordersPanel.BringToFront();
 			ordersPanel.Dock = DockStyle.Fill;
 			ordersPanel.FillParent = true;
@@ -645,9 +645,9 @@ namespace App.Panels
 		public override void UpdateItemsAsync()
 		{
 			base.UpdateItemsAsync();
-			positionsPanel?.Store?.ApplyLink();
-			ordersPanel?.Store?.ApplyLink();
-			testOnPaperPanel?.Store?.ApplyLink();
+			positionsPanel?.PositionStore?.ApplyLink();
+			ordersPanel?.PositionStore?.ApplyLink();
+			testOnPaperPanel?.PositionStore?.ApplyLink();
 			chainTable?.UpdateItemsAsync();
 		}
 
@@ -784,19 +784,19 @@ namespace App.Panels
 				topPanel.SetInstrumentAsync( optionTrader.GetUnderlying()?.InstrumentDescription );
 			}
 			PropertyItem similarProperty = PropertyItem.Find( properties, "MDTopPanel.symbolsLookup.SelectedItems" );
-			if ( similarProperty != null && similarProperty.GetValue() is string text )
+			if ( similarProperty != null && similarProperty.Value is string text )
 			{
 				instrumentDescription = InstrumentFormatter.ParseDescription( text );
 			}
 			similarProperty = PropertyItem.Find( properties, "OptionsTrader.OptionInfoVisible" );
-			if ( similarProperty != null && similarProperty.GetValue() is bool )
+			if ( similarProperty != null && similarProperty.Value is bool )
 			{
-				OptionInfoVisible = (bool)similarProperty.GetValue();
+				OptionInfoVisible = (bool)similarProperty.Value;
 			}
 			similarProperty = PropertyItem.Find( properties, "OptionTraderPanel.ShowToolBar" );
 			if ( similarProperty != null )
 			{
-				ShowToolBar = (bool)similarProperty.GetValue();
+				ShowToolBar = (bool)similarProperty.Value;
 			}
 			analyzerControl.callBack( properties );
 			volatilitySmilePanel.ApplyProperties( properties );
@@ -902,13 +902,13 @@ namespace App.Panels
 			{
 				return;
 			}
-			optionTrader.AtmStrikeColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionMaster_AtmStrikeColor;
-			optionTrader.StdColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionMaster_StdColor;
-			optionTrader.StdColorX2 = Core2.AppContext2.Current2().ThemeColors.Colors.OptionMaster_stdColor_x_2;
-			optionTrader.ChainAtmStrikeColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionMaster_AtmStrikeColor;
-			optionTrader.ChainStdColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionMaster_StdColor;
-			tabStripOption.BackColor = tabStripOrder.BackColor = panelOption.BackColor = (panelOrder.BackColor = ( panelInfo.BackColor = BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor));
-			panelInfo.SetBorderColors( Core2.AppContext2.Current2().ThemeColors.Colors.OptionMaster_InfoPanel_BorderColor, Color.Empty );
+			optionTrader.AtmStrikeColor = Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_AtmStrikeColor;
+			optionTrader.StdColor = Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_StdColor;
+			optionTrader.StdColorX2 = Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_stdColor_x_2;
+			optionTrader.ChainAtmStrikeColor = Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_AtmStrikeColor;
+			optionTrader.ChainStdColor = Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_StdColor;
+			tabStripOption.BackColor = tabStripOrder.BackColor = panelOption.BackColor = (panelOrder.BackColor = ( panelInfo.BackColor = BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor));
+			panelInfo.SetBorderColors( Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_InfoPanel_BorderColor, Color.Empty );
 			topPanel.ThemeChanged();
 			volatilitySmilePanel.ApplyTheme();
 			positionsPanel.ThemeChanged();

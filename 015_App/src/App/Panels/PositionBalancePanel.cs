@@ -192,7 +192,7 @@ namespace App.Panels
       }
       catch (Exception exc5)
       {
-        Utils.HandleException(exc5);
+        Utils.LogException(exc5);
       }
     }
 
@@ -284,7 +284,7 @@ namespace App.Panels
       }
       catch (Exception exc)
       {
-        Utils.HandleException(exc);
+        Utils.LogException(exc);
       }
     }
 
@@ -325,7 +325,7 @@ namespace App.Panels
       }
       catch (Exception e)
       {
-        Utils.HandleException(e);
+        Utils.LogException(e);
         return new List<InstrumentDescription>();
       }
     }
@@ -356,7 +356,7 @@ namespace App.Panels
       }
       catch (Exception exc)
       {
-        Utils.HandleException(exc);
+        Utils.LogException(exc);
       }
     }
 
@@ -420,7 +420,7 @@ namespace App.Panels
       }
       catch (Exception exc)
       {
-        Utils.HandleException(exc);
+        Utils.LogException(exc);
       }
     }
 
@@ -549,7 +549,7 @@ namespace App.Panels
         }
         catch (Exception exc)
         {
-          Utils.HandleException(exc);
+          Utils.LogException(exc);
           return null;
         }
       }
@@ -568,9 +568,9 @@ namespace App.Panels
 
         // The aggregate option is read only when TERMINAL_HTML applies; otherwise aggregation is
         // turned back on to by-symbol.
-        if (AggregateBySymbol_Property != null && AggregateBySymbol_Property.GetValue() is bool && TERMINAL_HTML)
+        if (AggregateBySymbol_Property != null && AggregateBySymbol_Property.Value is bool && TERMINAL_HTML)
         {
-          aggregateBySymbol = (bool)AggregateBySymbol_Property.GetValue();
+          aggregateBySymbol = (bool)AggregateBySymbol_Property.Value;
           // Changing aggregation changes every BalanceKey, so rows are rebuilt, but only once the
           // first load has finished.
           if (isLoaded)
@@ -706,7 +706,7 @@ namespace App.Panels
         }
         catch (Exception ex)
         {
-          Utils.HandleException(ex, "PositionBalancePanel::Populate");
+          Utils.LogException(ex, "PositionBalancePanel::Populate");
         }
       }));
     }
@@ -836,7 +836,7 @@ namespace App.Panels
         }
         catch (Exception exc)
         {
-          Utils.HandleException(exc);
+          Utils.LogException(exc);
           return null;
         }
       }
@@ -865,7 +865,7 @@ namespace App.Panels
         }
         catch (Exception exc)
         {
-          Utils.HandleException(exc);
+          Utils.LogException(exc);
         }
       }
     }
@@ -878,7 +878,7 @@ namespace App.Panels
       }
       catch (Exception ex)
       {
-        Utils.HandleException(ex, "PositionBalancePanel::Populate");
+        Utils.LogException(ex, "PositionBalancePanel::Populate");
       }
     }
   }

@@ -91,7 +91,7 @@ namespace App.Panels
 		/// </summary>
 		static ScalperPanelBase()
 		{
-			AppContext2.Current2().RegisterPalette(new AppHost.__n3641184fedf08ab9ef04ae51(ApplicationPanelBase.LoadThemeResources), true);
+			AppContext2.Instance.RegisterPalette(new AppHost.__n3641184fedf08ab9ef04ae51(ApplicationPanelBase.LoadThemeResources), true);
 		}
 
 		/// <summary>
@@ -171,7 +171,7 @@ namespace App.Panels
 			{
 				symbolLookup.LoadThemeResources();
 			}
-			Theme theme = AppContext2.Current2().ThemeColors;
+			Theme theme = AppContext2.Instance.ThemeColors;
 			if (this.xfw != null)
 			{
 				AdvancedButton advancedButton = this.xfw;
@@ -307,7 +307,7 @@ namespace App.Panels
 			// Mouse trading starts enabled only when the Utils check returns false. A chosen
 			// account must also allow FUNCTION_TRADING, and a missing permission cache counts as
 			// not allowed.
-			bool flag = !Utils.__n67a09f0df0ea8cd2a7085223();
+			bool flag = !Utils.IsDemoMode;
 			Account account = this.xft.SelectedItem as Account;
 			if (account != null)
 			{
@@ -363,8 +363,8 @@ namespace App.Panels
 				text2 = Utils.CurrentAccountLogin;
 			}
 			ApplicationHost host = Core2.AppContext.Instance.AccountData;
-			List<Account> list = host.GetAccountCache().oAwB(false, true, false);
-			Account account = host.GetAccountCache().lQwB(text2);
+			List<Account> list = host.GetAccountCache().GetAccountList(false, true, false);
+			Account account = host.GetAccountCache().GetAccountByLogin(text2);
 			this.xft.AddItems(list, true, account, true);
 			// The picker is enabled only when there is a real choice. With 0 or 1 accounts it
 			// stays disabled.

@@ -103,7 +103,7 @@ namespace App.Panels
 
             importButton.Visible = !Localizer.IsHidden("screen.lookup.scripts.Import");
             StartPosition = FormStartPosition.CenterScreen;
-            Font = AppContext2.Current2().GetFonts().GetRegularFont();
+            Font = AppContext2.Instance.GetFonts().GetRegularFont();
             Icon = Localizer.GetIcon("resources.Panels.scriptsLookupPanel.ico");
 
             LoadModulesList();
@@ -491,7 +491,7 @@ namespace App.Panels
             collapseAllItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.collapseAll");
             btnExpandAll.Tooltip = Charting.Localization2.Translate("panel.ScriptsLookupScreen.expandAllButton");
             btnCollapseAll.Tooltip = Charting.Localization2.Translate("panel.ScriptsLookupScreen.collapseAllButton");
-            TooltipManager.Current2().SetToolTip(this.filterTextBox, Charting.Localization2.Translate("screen.lookup.scripts.SelectScript"), false, false);
+            TooltipManager.Instance().SetToolTip(this.filterTextBox, Charting.Localization2.Translate("screen.lookup.scripts.SelectScript"), false, false);
             disabledTooltip = Charting.Localization2.Translate("screen.lookup.scripts.Import.disabled");
         }
 
@@ -501,7 +501,7 @@ namespace App.Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            Theme curTheme = AppContext2.Current2().ThemeColors;
+            Theme curTheme = AppContext2.Instance.ThemeColors;
             com.TalnoNor.Trading.ThemeColors cols = curTheme.Colors;
 
             // Set colors
@@ -1270,7 +1270,7 @@ namespace App.Panels
                                     // existing folder is re-keyed from each later script placed in
                                     // it (see the loop above).
                                     subFolderNode.Key = sys.ToLower();
-                                    subFolderNode.Font = AppContext2.Current2().GetFonts().GetBoldFont();
+                                    subFolderNode.Font = AppContext2.Instance.GetFonts().GetBoldFont();
                                     subFolderNode.IsFolder = true;
                                     if (script.IsBuiltIn)
                                     {
@@ -1338,7 +1338,7 @@ namespace App.Panels
             string[] details = (string[])((ScriptTreeItem)((NodeImageClickArgs)arg).Node.Value).Description;
             // The caption is taken from the tree's selected node, not from the clicked node.
             string toolTipText = BuildScriptDescription(details[0], details[1], treeView.SelectedNode.Text);
-            TooltipManager.Current2().SetToolTip(this, toolTipText, true, true);        
+            TooltipManager.Instance().SetToolTip(this, toolTipText, true, true);        
         }     
 
         /// <summary>

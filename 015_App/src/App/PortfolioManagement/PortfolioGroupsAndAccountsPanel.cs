@@ -105,8 +105,8 @@ namespace App.PortfolioManagement
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            groupsContainer?.SetProperty(Core2.AppContext2.Current2().ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
-            accountsContainer?.SetProperty(Core2.AppContext2.Current2().ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
+            groupsContainer?.SetProperty(Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
+            accountsContainer?.SetProperty(Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
             groupsPanel?.ThemeChanged();
             accountsPanel?.ThemeChanged();
             groupsSplitter?.ThemeChanged();
@@ -186,7 +186,7 @@ namespace App.PortfolioManagement
         {
             base.callBack(properties);
                 int row0Height;
-                var row0Obj = PropertyItem.Find(properties, "PortfolioGroupsAndAccounts")?.GetValue();
+                var row0Obj = PropertyItem.Find(properties, "PortfolioGroupsAndAccounts")?.Value;
 
                 if (row0Obj is int)
                 {

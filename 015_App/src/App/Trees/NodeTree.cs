@@ -203,7 +203,7 @@ namespace App.Trees
         int centerX = (Width - (int)gr.MeasureString(emptyText, Font).Width - 42) / 2;
         if (centerX > 0)
         {
-          gr.DrawImageUnscaled(AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", App.Runtime.ScaleMode.Scaled), centerX, ClientRectangle.Height / 2 - 16);
+          gr.DrawImageUnscaled(AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", App.Runtime.ScaleMode.Scaled), centerX, ClientRectangle.Height / 2 - 16);
           gr.DrawString(emptyText, Font, Brushes.White, centerX + 42, ClientRectangle.Height / 2 - Font.Height / 2);
         }
         else
@@ -820,7 +820,7 @@ namespace App.Trees
     {
       if (newToolTip != currentToolTip)
       {
-        TooltipManager.GetInstance().SetToolTip(this, newToolTip, true, false);
+        TooltipManager.Instance().SetToolTip(this, newToolTip, true, false);
         currentToolTip = newToolTip;
       }
     }
@@ -1881,7 +1881,7 @@ namespace App.Trees
     /// </summary>
     public void ThemeChanged()
     {
-      var theme = AppContext2.Current2().ThemeColors;
+      var theme = AppContext2.Instance.ThemeColors;
       var c = theme.Colors;
 
       BackgroundBrush = BrushFactory.CreateSolidBrush(c.QuickTree_BackgroundColor);
@@ -1901,7 +1901,7 @@ namespace App.Trees
       ExpandedSelectedBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Expanded_ForegroundSelectedDefaultColor);
       ExpandedSelectedHoverBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Expanded_ForegroundSelectedHoverColor);
 
-      DragDropLinePen = BrushFactory.ToPen(c.QuickTree_Node_DragDropLineColor);
+      DragDropLinePen = BrushFactory.CreatePen(c.QuickTree_Node_DragDropLineColor);
 
       arrowRightIcon = theme.GetBitmap("components.select.icon_arrow_right_default.png", App.Runtime.ScaleMode.Scaled);
       arrowRightHoverIcon = theme.GetBitmap("components.select.icon_arrow_right_hover.png", App.Runtime.ScaleMode.Scaled);
@@ -1917,7 +1917,7 @@ namespace App.Trees
 
     public virtual void Localize()
     {
-      Font = AppContext2.Current2().GetFonts().DefaultFont;
+      Font = AppContext2.Instance.GetFonts().DefaultFont;
 
       // Text never wraps. The direction follows the current language.
       textFormat.FormatFlags = Localizer.IsRightToLeft() ? StringFormatFlags.NoWrap | StringFormatFlags.DirectionRightToLeft : StringFormatFlags.NoWrap;

@@ -163,7 +163,7 @@ Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel.TopPanel.R
         ///</summary>
         public void ThemeChanged() {
             if (refreshAllChartsButton != null){
-                var theme = Core2.AppContext2.Current2().ThemeColors;
+                var theme = Core2.AppContext2.Instance.ThemeColors;
                 var style = ButtonStyle2.Create(AdvancedStyle.AdvancedButtonStyle.Blue);
                 var icon_refresh = theme.GetBitmap("common_icons.icon_refresh.png", false);
                 var icon_refreshD = theme.GetBitmap("common_icons.icon_refresh_disabled.png", false);
@@ -201,9 +201,9 @@ Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel.TopPanel.R
 
             // Only a string value is applied. A login the cache does not know leaves the current
             // selection as it is.
-            if (_comboBoxShowAllData != null && _comboBoxShowAllData.GetValue() is string && usersLookup != null){
+            if (_comboBoxShowAllData != null && _comboBoxShowAllData.Value is string && usersLookup != null){
                 string lookupResult = (string) _comboBoxShowAllData.
-GetValue();
+Value;
                 var account = _appLink.AccountData.DCache.FindAccount(lookupResult);
                 if (account != null){
                     usersLookup.SelectedItems = account.ToList();

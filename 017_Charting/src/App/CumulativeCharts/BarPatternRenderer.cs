@@ -444,7 +444,7 @@ namespace App.CumulativeCharts
         {
             base.ThemeChanged();
 
-            font = AppHost.AppContext2.GetInstance().GetFontProvider().GetChartFont();
+            font = AppHost.AppContext2.GetInstance().GetFonts().GetChartFont();
             textBrush.Color = Color.White;
             UpColor = Color.Green;
             DownColor = Color.Red;
@@ -521,7 +521,7 @@ namespace App.CumulativeCharts
 
                 properties.Enabled = Visible;
                 properties.SortIndex = 4;
-                properties.SetLabel(Localization2.Translate("property.BarPattern.UpLine"));
+                properties.SetDisplayName(Localization2.Translate("property.BarPattern.UpLine"));
 
                 p.Add(properties);
 
@@ -529,7 +529,7 @@ namespace App.CumulativeCharts
 
                 properties.Enabled = Visible;
                 properties.SortIndex = 5;
-                properties.SetLabel(Localization2.Translate("property.BarPattern.DownLine"));
+                properties.SetDisplayName(Localization2.Translate("property.BarPattern.DownLine"));
 
                 p.Add(properties);
 
@@ -548,24 +548,24 @@ namespace App.CumulativeCharts
 
                 ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.Visible");
                 if (property != null)
-                    Visible = (bool)property.GetValue();
+                    Visible = (bool)property.Value;
 
                 property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.Correlation");
                 if (property != null)
-                    Correlation = (int)property.GetValue();
+                    Correlation = (int)property.Value;
 
                 property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.PredictionBars");
                 if (property != null)
-                    predictionBars = (int)property.GetValue();
+                    predictionBars = (int)property.Value;
 
                 property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.ExamplesCount");
                 if (property != null)
-                    examplesCount = (int)property.GetValue();
+                    examplesCount = (int)property.Value;
 
                 property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.UpLine");
                 if (property != null)
                 {
-                    ChartStyles.LineStyle value = property.GetValue() as ChartStyles.LineStyle;
+                    ChartStyles.LineStyle value = property.Value as ChartStyles.LineStyle;
                     if (value != null)
                     {
                         UpColor = value.Color;
@@ -577,7 +577,7 @@ namespace App.CumulativeCharts
                 property = ChartStyles.PropertyItem.Find(properties, "property.BarPattern.DownLine");
                 if (property != null)
                 {
-                    ChartStyles.LineStyle value = property.GetValue() as ChartStyles.LineStyle;
+                    ChartStyles.LineStyle value = property.Value as ChartStyles.LineStyle;
                     if (value != null)
                     {
                         DownColor = value.Color;
