@@ -323,6 +323,44 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A drawing's Settings in the object manager opens the settings editor with the drawing's properties.
+        /// </summary>
+        [Fact]
+        public void ObjectManagersSettingsOpensTheDrawingsSettings()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            var timer = new Timer { Interval = 200 };
+            Form editor = null;
+            timer.Tick += (s, e) => { editor = Application.OpenForms.OfType<App.Binding.PropertiesForm>().FirstOrDefault(); editor?.Close(); };
+            try
+            {
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                panel.Chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                panel.Chart.ViewSettings.Instrument = ChartTests.EurUsd();
+                ChartTests.Paint(panel.Chart);
+                Draw(panel.Chart, DataCacheToolToolType.Line, 100, 200, 300, 100);
+                timer.Start();
+                panel.Chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ShowDrawObjectPropertiesWindow, panel.Chart.MainWindow2.Tools.Tools.Single(), true), false);
+                Assert.NotNull(editor);
+            }
+            finally
+            {
+                timer.Dispose();
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(panel.Chart.MainWindow2.Tools.Tools))
+                    ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
+        /// <summary>
         /// The chart's side order entry trades the chart's symbol in the chart's account: filled by the panel's
         /// refresh, its buy market button places the order, which the server fills into a position.
         /// </summary>
