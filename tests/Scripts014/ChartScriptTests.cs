@@ -37,7 +37,7 @@ namespace Tests.Scripts014
         /// <summary>
         /// EMA cross added to the EUR/USD chart computes its two averages over the chart's bars: the
         /// script's built-in averages read the bars of the chart's instrument, so each average of the
-        /// last bar lies within the closes of the bars.
+        /// last bar lies within the closes of the bars. ATR Bands added beside it are drawn on the log scale too.
         /// </summary>
         [Fact]
         public void ScriptAddedToTheChartComputesOverTheServersBars()
@@ -60,6 +60,18 @@ namespace Tests.Scripts014
                 List<double> closes = Enumerable.Range(0, bars.Count).Select(i => bars.GetInterval(i).Values[BaseInterval.IndexClose]).ToList();
                 for (int line = 0; line < 2; line++)
                     Assert.InRange(indicator[line][indicator.BarCount - 1], closes.Min(), closes.Max());
+
+                // On the log scale ATR Bands' lines are drawn over the bars: their colours show only while its plate is shown.
+                ScriptIndicator bands = ScriptIndicator.FromScript((ICSharpScript)Activator.CreateInstance(scripts.Assemblies["001_ATRBands/src/ATRBands.cs"].GetType("ATRBands.ATRBands")));
+                Assert.True(chart.AddIndicator(bands, false, true, false, true));
+                Assert.True(WaitFor(() => bands.BarCount >= bars.Count), "the bands did not run");
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.YAxisScale, DataMode.Logarithmic, true));
+                AdvancedChartBaseIndicatorRenderer plate = chart.MainWindow2.SeriesGroup.Indicators.Last();
+                Dictionary<int, int> shown = Tests.Chart017.ChartTests.Paint(chart);
+                plate.Visible = false;
+                Dictionary<int, int> hidden = Tests.Chart017.ChartTests.Paint(chart);
+                int drawn = shown.Where(colour => !hidden.ContainsKey(colour.Key)).Sum(colour => colour.Value);
+                Assert.True(drawn > 1000, "the bands drew " + drawn + " pixels");
             }
             finally
             {

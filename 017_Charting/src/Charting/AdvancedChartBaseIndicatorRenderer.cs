@@ -125,7 +125,7 @@ namespace Charting
                 {
                     if (converter != null)
                     {
-                        val = converter.ConvertBack(val);
+                        val = converter.ToScale(val);
                     }
                     var y = window.Converter.PriceToValue(val);
                     if (double.IsNaN(y))
