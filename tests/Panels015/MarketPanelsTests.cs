@@ -245,6 +245,63 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// In the quote bar's layout editor a click on the free ("+") cell at the end of the second row opens the quote
+        /// pop-up; the last entry it lists, picked and applied, then Apply in the editor: the bar shows it in that cell.
+        /// </summary>
+        [Fact]
+        public void MarketDepthQuoteEntryPickedInThePopupJoinsTheBar()
+        {
+            Initialize();
+            _ = Screens.MainForm.Instance.Handle;
+            var topPanel = new OrderEntry2.TopPanel(false, -1, -1);
+            var timer = new Timer { Interval = 100 };
+            var popupTimer = new Timer { Interval = 100 };
+            string picked = null;
+            try
+            {
+                popupTimer.Tick += (sender, e) =>
+                {
+                    Screens.DetailQuotePopupScreen popup = Application.OpenForms.OfType<Screens.DetailQuotePopupScreen>().FirstOrDefault();
+                    if (popup == null)
+                        return;
+                    popupTimer.Stop();
+                    QuickTable table = popup.Controls.OfType<QuickTable>().Single();
+                    table.ClearSelectedItems();
+                    table.SelectItem(table.Rows.Last());
+                    picked = (string)table.Rows.Last().Item.getValue(0);
+                    popup.Controls.OfType<AdvancedButton>().Single(b => b.Name == "advancedButton1").PerformClick();
+                };
+                timer.Tick += (sender, e) =>
+                {
+                    App.ConnectionSetup.DetailQuoteEditForm editor = Application.OpenForms.OfType<App.ConnectionSetup.DetailQuoteEditForm>().FirstOrDefault();
+                    if (editor == null)
+                        return;
+                    timer.Stop();
+                    popupTimer.Start();
+                    Rendering.MatrixCellControl matrix = editor.Controls.OfType<Rendering.MatrixCellControl>().Single();
+                    Rectangle cell = matrix.Matrix.GetCellBounds(1, 3);
+                    var click = new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0);
+                    foreach (string handler in new[] { "OnMouseMove", "OnMouseDown", "OnMouseUp" })
+                        typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(matrix, new object[] { click });
+                    editor.DialogResult = DialogResult.Yes;
+                };
+                timer.Start();
+                Descendants(topPanel).OfType<OrderEntry2.DetailQuoteDesign>().Single().ContextMenuStrip.Items[0].PerformClick();
+
+                Assert.NotNull(picked);
+                XmlElement entry = topPanel.XmlSettings.ChildNodes.Cast<XmlElement>().Single(e => e.GetAttribute("name") == picked);
+                Assert.Equal("True 1,3", entry.GetAttribute("visible") + " " + entry.GetAttribute("row") + "," + entry.GetAttribute("column"));
+            }
+            finally
+            {
+                timer.Dispose();
+                popupTimer.Dispose();
+                topPanel.ReleaseResources();
+                topPanel.Dispose();
+            }
+        }
+
         private static IEnumerable<Control> Descendants(Control control)
         {
             foreach (Control child in control.Controls)
