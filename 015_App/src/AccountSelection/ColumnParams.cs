@@ -130,7 +130,6 @@ namespace AccountSelection
         public object Menu { get; set; }
 
         public bool IsHideByDefault { get { return !IsShown; } set { IsShown = !value; } }
-        public bool IsHiddenByDefault { get { return !IsShown; } set { IsShown = !value; } }
         public bool ReadOnly { get { return !Editable; } set { Editable = !value; } }
 
         /// <summary>A copy of the column's settings (a table that shows the same row type keeps its own Hidden flags).</summary>

@@ -650,7 +650,7 @@ namespace Accounts
         {
             if (description == null)
                 return null;
-            var instruments = (context ?? Core2.AppContext.Instance)?.FeatureFlags?.Instruments as App.DataSource.InstrumentCache;
+            var instruments = (context ?? Core2.AppContext.Instance)?.AccountData?.Instruments as App.DataSource.InstrumentCache;
             return instruments?.GetByDescription(description);
         }
 

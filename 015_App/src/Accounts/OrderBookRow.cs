@@ -564,28 +564,28 @@ namespace Accounts
                 par.IsPrice = true;
             }
             if (i == 4 || i == 10) {
-                par.IsHiddenByDefault = true;
+                par.IsHideByDefault = true;
             }
             if (i == 9) {
                 // Route is visible by default only to users with the positions-admin function or
                 // trader users.
-                par.IsHiddenByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsUserTrader();
+                par.IsHideByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsUserTrader();
             }
             if (i == 14) {
-                par.IsHiddenByDefault = true;
+                par.IsHideByDefault = true;
             }
             if (i == 25) {
                 // Product type is shown by default only when product types are in use.
-                par.IsHiddenByDefault = !Utils.ShowProductType;
+                par.IsHideByDefault = !Utils.ShowProductType;
             }
             if (i == 11) {
-                par.IsHiddenByDefault = true;
+                par.IsHideByDefault = true;
             }
             if (i == 27) {
-                par.IsHiddenByDefault = true;
+                par.IsHideByDefault = true;
             }
             if (i == 29) {
-                par.IsHiddenByDefault = true;
+                par.IsHideByDefault = true;
             }
             return par;
         }

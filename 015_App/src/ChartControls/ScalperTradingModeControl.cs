@@ -89,7 +89,7 @@ namespace ChartControls {
 			if(prop.ArgAsObject is object[] && ((object[])prop.ArgAsObject).Length > 0 && ((object[])prop.ArgAsObject)[0] is GAIB) {
 				GAIB symbol = ((object[])prop.ArgAsObject)[0] as GAIB;
 				Utils.GetPointSizeAndStep(symbol, out pointSize, out minPriceStep,true);
-				offsetLimitPrice = new Resources.NumericValue(1, symbol.PointSize, Utils.DefaultOffsetMode);
+				offsetLimitPrice = new Resources.NumericValue(1, symbol.PointSize, Utils.OffsetMode);
 			}
 
 			// The offset may be negative, in the range -10000 to 10000, stepping by the

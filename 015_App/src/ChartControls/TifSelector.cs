@@ -53,8 +53,8 @@ namespace ChartControls {
                 Route route = host.GetRoutes().FindRouteByName(routingID);
                 foreach (int orderType in types) {
                     if (route.IsAllowableOrderType(orderType)) {
-                        for (int i = 0; i < AppTitles.TifList.Length; i++) {
-                            int timeInForce = AppTitles.TifList[i];
+                        for (int i = 0; i < AppTitles.TifTypes.Length; i++) {
+                            int timeInForce = AppTitles.TifTypes[i];
                             if (route.IsAllowableTif(timeInForce, orderType))
                                 validTifsSet.Add(timeInForce);
                         }
@@ -65,8 +65,8 @@ namespace ChartControls {
             // Items follow the order of TifList, not the order in which the routes produced them,
             // and names come from the same index in TifNames.
             List<ComboItem> items = new List<ComboItem>();
-            for (int i = 0; i < AppTitles.TifList.Length; i++) {
-                int curTif = AppTitles.TifList[i];
+            for (int i = 0; i < AppTitles.TifTypes.Length; i++) {
+                int curTif = AppTitles.TifTypes[i];
                 if (validTifsSet.Contains(curTif))
                     items.Add(new ComboItem(Charting.Localization2.Translate(AppTitles.TifNames[i]), curTif));
             }

@@ -11,7 +11,7 @@ namespace ControlLayout
     {
         private static Products.ProductCache Cache
         {
-            get { return TradingSession.ApplicationContext.Instance.DataSource.DCache.TradeRiskCache; }
+            get { return TradingSession.ApplicationContext.Instance.AccountData.DCache.TradeRiskCache; }
         }
 
         public static ArrayList ProductProperties

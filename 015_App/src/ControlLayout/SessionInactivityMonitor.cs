@@ -424,7 +424,7 @@ namespace ControlLayout
             handler.AddMessage(information);
 
             // Sending is skipped without an error when there is no cache or vendor connection.
-            TerminalCore.ApplicationContext.Instance.DataSource.DCache?.VendorStream?.SendMessageToVendor(handler);
+            TerminalCore.ApplicationContext.Instance.AccountData.DCache?.VendorStream?.SendMessageToVendor(handler);
         }
     }
 }

@@ -91,9 +91,9 @@ namespace OrderEntry
                 if (ot == null || !ot.IsAvailable(new OrderValidationContext { Request = instrument, Account = SelectedAccount, Destination = _destination })) return;
 
                 // Добавляем
-                for (int z = 0; z < AppTitles.TifOrder.Length; z++)
+                for (int z = 0; z < AppTitles.TifTypes.Length; z++)
                 {
-                    int Tif = AppTitles.TifOrder[z];
+                    int Tif = AppTitles.TifTypes[z];
                     // Tifs are added in AppTitles.TifOrder sequence, and TifNames is read with the
                     // same index, so the two arrays must stay aligned.
                     if (OrderBuilder.IsTifAllowed(instrument, Tif, orderType))

@@ -813,7 +813,7 @@ namespace OrderEntry
                          OrderBuilder.IsTifAllowed(instrument, tif, 10076);
 
             if (allowed)
-               tiffList.Add(new Utils.ComboItem(Charting.Localization2.Translate(AppTitles.TifTypeNames[tifPos]), tif));
+               tiffList.Add(new Utils.ComboItem(Charting.Localization2.Translate(AppTitles.TifNames[tifPos]), tif));
          }
       }
 
@@ -1538,7 +1538,7 @@ namespace OrderEntry
             else if (!sltp.IsTpEmpty())
                ss = sltp.TpMode;
             else
-               ss = PriceCalculator.ToOffsetType(Utils.OffsetModeView);
+               ss = PriceCalculator.ToOffsetType(Utils.OffsetMode);
             
             double priceSelect =
                ss == OrderSide.Percent
@@ -1608,7 +1608,7 @@ namespace OrderEntry
             bool local_isOffestLocal = isPosition || !Utils.GetSltpOffsetMode();
             OrderSide ss = local_isOffestLocal
                ? OrderSide.Price
-               : PriceCalculator.ToOffsetType(Utils.OffsetModeView);
+               : PriceCalculator.ToOffsetType(Utils.OffsetMode);
             double priceSelect;
             double priceLimitSelect = double.NaN;
 
@@ -1701,7 +1701,7 @@ namespace OrderEntry
             // A trailing SL's points cannot be reused as a TP mode, so the view's default offset
             // mode is taken instead.
             if (sltp.IsSlEmpty() || sltp.IsTrailingStop())
-               ss = PriceCalculator.ToOffsetType(Utils.OffsetModeView);
+               ss = PriceCalculator.ToOffsetType(Utils.OffsetMode);
             else
                ss = sltp.SlMode;
 

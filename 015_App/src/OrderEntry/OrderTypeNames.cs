@@ -16,7 +16,6 @@ namespace OrderEntry
         {
             public System.Collections.ArrayList AdvancedParams => orderType.Properties;
 
-            public System.Collections.ArrayList ParamList => orderType.Properties;
         }
 
         // Whether the order type may run for the context's instrument (its route allows the type;

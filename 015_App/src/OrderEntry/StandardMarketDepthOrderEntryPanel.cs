@@ -507,11 +507,11 @@ namespace OrderEntry
             OrderValidationContext advancedParams = OrderTypeAdvancedParams;
             ArrayList actualProps = new ArrayList();
 
-            if (orderType != null && orderType.ParamList.Count > 0)
+            if (orderType != null && orderType.AdvancedParams.Count > 0)
             {
-                for (int i = 0; i < orderType.ParamList.Count; i++)
+                for (int i = 0; i < orderType.AdvancedParams.Count; i++)
                 {
-                    PropertyItem param = orderType.GetParam(((PropertyItem)orderType.ParamList[i]).Name, advancedParams);
+                    PropertyItem param = orderType.GetParam(((PropertyItem)orderType.AdvancedParams[i]).Name, advancedParams);
                     actualProps.Add(param);
                 }
             }

@@ -1328,7 +1328,7 @@ namespace OrderEntry2
             // Dual-price and market-offset orders have no single fixed price to enter SL/TP as, so
             // they always use offsets.
             bool useOffset = Utils.GetSltpOffsetMode() || PriceType == PriceTypeDualPrice || PriceType == PriceTypeMarketOffset;
-            OffsetModeView defaultMode = Utils.DefaultOffsetMode;
+            OffsetModeView defaultMode = Utils.OffsetMode;
             switch (mode)
             {
                 case SltpMode.Default:
@@ -1517,7 +1517,7 @@ namespace OrderEntry2
                 Decimal sl = SlMode.HasValue ? (Decimal)PriceCalculator.ExpandValue((double)slDefault, g, this.SlMode) : (Decimal)PriceCalculator.CalculatePositionSlTp(
                                                                 g, Operation == OperationBuy, true,
                                                                 SlBasePrice, (double)slDefault,
-                                                                PriceCalculator.ToOffsetType(Utils.DefaultOffsetMode));
+                                                                PriceCalculator.ToOffsetType(Utils.OffsetMode));
 
                 AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), sl);
                 slNumeric.GetNumeric().RoundToIncrement();
@@ -1529,7 +1529,7 @@ namespace OrderEntry2
                     Decimal sll = SlMode.HasValue ? (Decimal)PriceCalculator.ExpandValue((double)Utils.DefaultStopLossLimitOffset, g, this.SlMode) : (Decimal)PriceCalculator.CalculatePositionSlTp(
                                                                    g, Operation == OperationBuy, true,
                                                                    (double)sl, (double)Utils.DefaultStopLossLimitOffset,
-                                                                   PriceCalculator.ToOffsetType(Utils.DefaultOffsetMode));
+                                                                   PriceCalculator.ToOffsetType(Utils.OffsetMode));
                   
                     AdvancedNumeric.SetNumericValue(slLimitNumeric.Numeric, sll);
                     slLimitNumeric.RoundToIncrement();
@@ -1541,7 +1541,7 @@ namespace OrderEntry2
                 Decimal tp = TpMode.HasValue ? (Decimal)PriceCalculator.ExpandValue((double)tpDefault, g, this.TpMode) : (Decimal)PriceCalculator.CalculatePositionSlTp(
                                                                 g, Operation == OperationBuy, false,
                                                                 TpBasePrice, (double)tpDefault,
-                                                                PriceCalculator.ToOffsetType(Utils.DefaultOffsetMode));
+                                                                PriceCalculator.ToOffsetType(Utils.OffsetMode));
 
                 AdvancedNumeric.SetNumericValue(tpNumeric, tp);
                 tpNumeric.RoundToIncrement();

@@ -430,7 +430,7 @@ namespace PositionInfo
                         // and label it in points. Everything else prints the raw number labelled
                         // in ticks. The instrument null check guards formatPrice, because the
                         // offset-mode branch alone can make isOption true.
-                        var isOption = calculator.instrument != null && (calculator.instrument.isOptionSymbol() || Utils.OffSetMode == OffsetModeView.View_For_Optionts);
+                        var isOption = calculator.instrument != null && (calculator.instrument.isOptionSymbol() || Utils.OffsetMode == OffsetModeView.View_For_Optionts);
 
                         return (isOption ? calculator.instrument.formatPrice(dValue, true) : dValue.ToString()) + " " + (isOption ? Localization2.Translate("panel.positions.PL_ticks.points") : Localization2.Translate("panel.positions.PL_ticks.ticks"));
                     }
@@ -654,7 +654,7 @@ namespace PositionInfo
                 var item = entry as ToolStripMenuItem;
                 if (item != null && item.Tag is MenuAction && (MenuAction)item.Tag == MenuAction.TYPE)
                 {
-                    if (Utils.OffSetMode != OffsetModeView.View_For_Optionts)
+                    if (Utils.OffsetMode != OffsetModeView.View_For_Optionts)
                     {
                         item.Text = Localization2.Translate("PositionInfo.PositionInfoItem.PositionInfoType.PLByTicks");
                     }

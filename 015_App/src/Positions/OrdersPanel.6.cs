@@ -105,7 +105,7 @@ namespace Positions
 
             // The global percent offset setting blocks group edits even when no order carries its
             // own percent leg.
-            if(Utils.OffsetInSLTP == OffsetModeView.Percent && arrayList.Count > 1)
+            if(Utils.OffsetMode == OffsetModeView.Percent && arrayList.Count > 1)
             {
                 return ValidationResult.Create("Not allow modify group of orders in percent offset");
             }

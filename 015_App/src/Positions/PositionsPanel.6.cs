@@ -62,7 +62,7 @@ namespace Positions
 
 		private string BuildInAccountSuffix(PositionRow position)
 		{
-			if (AppContext.Instance.FeatureFlags.IsSingleAccount)
+			if (AppContext.Instance.AccountData.IsSingleAccount)
 			{
 				return string.Empty;
 			}
@@ -123,7 +123,7 @@ namespace Positions
 			catch
 			{
 			}
-			if (flag || !AppContext.Instance.FeatureFlags.IsFunctionAllowed("FUNCTION_TRADING") || !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
+			if (flag || !AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING") || !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
 			{
 				return;
 			}
@@ -299,7 +299,7 @@ namespace Positions
 
 		public static bool CanClosePosition(IPosition p)
 		{
-			return !AppContext.Instance.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden("screen.closePosition.title") && !Utils.IsReadOnlyMode && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
+			return !AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden("screen.closePosition.title") && !Utils.IsReadOnlyMode && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
 		}
 
 		private void ModifyPositions(bool isSLselected, bool isTPselected, bool isProductTypeQtySelected, bool isByGroup, bool isQuickSLTP, double offset, PlacedFrom inModifyFromScreen, string focusControl = null)

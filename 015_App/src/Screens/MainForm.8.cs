@@ -164,12 +164,12 @@ namespace Screens
 					// Convert.ToInt32 accepts an enum or a boxed number, so the default may be the
 					// current OffsetModeView. Percent falls back to Ticks whenever PriceCalculator
 					// reports percent offsets as unavailable.
-					OffsetModeView num = (OffsetModeView)Convert.ToInt32(PropertyItem.GetValue(properties, "property.OffsetMode", Utils.offsetModeView));
+					OffsetModeView num = (OffsetModeView)Convert.ToInt32(PropertyItem.GetValue(properties, "property.OffsetMode", Utils.OffsetMode));
 					if (!PriceCalculator.IsPercentOffsetSupported() && num == OffsetModeView.Percent)
 					{
 						num = OffsetModeView.Ticks;
 					}
-					Utils.offsetModeView = num;
+					Utils.OffsetMode = num;
 					Utils.percentDefaultValue = (int)PropertyItem.GetValue(properties, "property.defaultValueSLTP", Utils.percentDefaultValue);
 					session.GetSession().ChangeTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", session.GetSession().TimeZoneId));
 					ScriptConsoleVersionForm.lastPath = (string)PropertyItem.GetValue(properties, "ScriptConsoleVersion.lastPath");

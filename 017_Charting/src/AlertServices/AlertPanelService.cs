@@ -20,7 +20,7 @@ namespace AlertServices
 
         public bool IsVisualTradingVisible()
         {
-            var session = AppHost.AppContext.Instance?.DateCache;
+            var session = AppHost.AppContext.Instance?.AccountData;
             return session != null && session.IsFunctionAllowed(com.TalnoNor.Trading.RulesSet.FUNCTION_ALERTS);
         }
 

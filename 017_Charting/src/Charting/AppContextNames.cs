@@ -12,7 +12,7 @@ namespace Charting
     {
         extension(AppContext context)
         {
-            public TradingServer GetTradingServer() { return new TradingServer(context.DateCache?.DCache); }
+            public TradingServer GetTradingServer() { return new TradingServer(context.AccountData?.DCache); }
 
             /// <summary>The user's time settings (the session settings), which turn server times into the times the user sees.</summary>
             public global::Session.SessionSettings GetTradingCalendar() { return context.GetSettings(); }

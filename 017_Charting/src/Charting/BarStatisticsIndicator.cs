@@ -168,7 +168,7 @@ namespace Charting
                     }
                     else
                     {
-                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.Instance.DateCache.GetInstrumentCache()).GetByDescription(cashItem.InstrumentDescription);
+                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(cashItem.InstrumentDescription);
                     }
                 }
             }

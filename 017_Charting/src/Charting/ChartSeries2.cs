@@ -469,11 +469,11 @@ namespace Charting
                 {
                     if (this.CashItem_self.ProfileStorage.GetDataCache() != null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.Instance.DateCache.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
+                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
                     }
                     if (instrument == null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.Instance.DateCache.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
+                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
                     }
                 }
                 Utils.CorrectChartDataPeriod(ref ticks, ref ticks2, this.CashItem_self?.GetRoute(), this.CashItem_self, null, false, false);
@@ -702,7 +702,7 @@ namespace Charting
                 bool monthChanged = false;
                 TimeZoneInfo timeZone = AppContext.Instance.GetSettings().GetTimeZone();
                 string timeZoneName = AppContext.Instance.GetSettings().GetTimeZoneName();
-                DataCache dataCache = AppContext.Instance.DateCache.DCache;
+                DataCache dataCache = AppContext.Instance.AccountData.DCache;
                 CashItemSettings settings = Settings;
                 // prevTime starts at the bar before start, so a separator can appear on the first
                 // built bar.

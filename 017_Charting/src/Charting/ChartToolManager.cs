@@ -443,7 +443,7 @@ namespace Charting
                 // An empty or null APPS list means the tool is drawn on every period. Otherwise
                 // the period of the current series must be listed.
                 if ((view.TradeLogicTool.APPS == null || view.TradeLogicTool.APPS.Count == 0 ||
-                    view.TradeLogicTool.APPS.Contains(series.CashItem.PeriodValue.ToDrawingToolsAPP())))
+                    view.TradeLogicTool.APPS.Contains(series.CashItem.Period.ToDrawingToolsAPP())))
                 {
                     // Screen points are recomputed just before drawing because the scaler of the
                     // window may have changed since the last frame.

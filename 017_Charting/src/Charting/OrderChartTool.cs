@@ -71,7 +71,7 @@ namespace Charting
         {
             get
             {
-                return OrderValidator.CheckCancel(ParentOrder, false, false, false).allow;
+                return OrderValidator.CheckCancel(ParentOrder, false, false, false).Allowed;
             }
         }
 
@@ -85,14 +85,14 @@ namespace Charting
                 }
                 // The user's function rights decide whether protective orders may be changed
                 // and whether prices may be changed from the chart.
-                var rights = AppHost.AppContext.Instance.Cache;
+                var rights = AppHost.AppContext.Instance.AccountData;
                 if (order is TradeOrder protectiveOrder && protectiveOrder.IsProtective && !rights.IsFunctionAllowed("PROTECTIVE_ORDERS"))
                 {
                     return false;
                 }
                 bool priceModifyPermission = rights.IsFunctionAllowed("FUNCTION_MODIFY_PRICE");
 
-                return OrderValidator.CheckModifyPrice(ParentOrder).allow && priceModifyPermission;
+                return OrderValidator.CheckModifyPrice(ParentOrder).Allowed && priceModifyPermission;
             }
         }
 
@@ -100,7 +100,7 @@ namespace Charting
         {
             get
             {
-                return renderer != null && OrderValidator.CheckStopLoss(order).allow && renderer.OrdersVisible;
+                return renderer != null && OrderValidator.CheckStopLoss(order).Allowed && renderer.OrdersVisible;
             }
         }
 
@@ -108,7 +108,7 @@ namespace Charting
         {
             get
             {
-                return renderer != null && OrderValidator.CheckTakeProfit(order).allow && renderer.OrdersVisible;
+                return renderer != null && OrderValidator.CheckTakeProfit(order).Allowed && renderer.OrdersVisible;
             }
         }
 
@@ -124,7 +124,7 @@ namespace Charting
         {
             get
             {
-                return OrderValidator.CheckChangeToMarket(ParentOrder).allow && !Utils.IsDemoMode;
+                return OrderValidator.CheckChangeToMarket(ParentOrder).Allowed && !Utils.IsDemoMode;
             }
         }
 

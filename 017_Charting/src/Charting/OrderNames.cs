@@ -67,10 +67,7 @@ namespace Charting
 
         extension(TradeAccessResult r)
         {
-            public bool allow => r != null && r.IsAllowed;
             public bool Allowed => r != null && r.IsAllowed;
-            public bool IsSuccess => r != null && r.IsAllowed;
-            public bool AllowClosePosition => r != null && r.IsAllowed;
         }
     }
 

@@ -24,7 +24,7 @@ namespace Charting
         /// The close permission is re-evaluated by the validator on every read, using a default
         /// request.
         /// </summary>
-        protected override bool AllowClosePosition { get { return OrderValidator.ValidateClosePosition((PositionItem)Value, null, true).AllowClosePosition; } }
+        protected override bool AllowClosePosition { get { return OrderValidator.ValidateClosePosition((PositionItem)Value, null, true).Allowed; } }
 
         public override double Price
         {

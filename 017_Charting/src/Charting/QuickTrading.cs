@@ -51,7 +51,7 @@ namespace Charting
             if (instrument == null || account == null) return false;
             try
             {
-                return OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account> { account }, instrument, orderType, com.TalnoNor.Trading.util.Utils.DefaultProductType)).IsSuccess;
+                return OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account> { account }, instrument, orderType, com.TalnoNor.Trading.util.Utils.DefaultProductType)).Allowed;
             }
             catch (Exception)
             {

@@ -215,8 +215,8 @@ namespace Charting
                 if (order != null && order.Order is OrderBase hoveredOrder)
                     prodType = hoveredOrder.ProductType;
                 bool allowQuickTrade = !isMouseOverItem && !_isReadOnly && (ShowQuickTradingButtons || AllowQuickOrders) &&
-                    (OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeLimit, prodType)).IsSuccess ||
-                    OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeStop, prodType)).IsSuccess) &&
+                    (OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeLimit, prodType)).Allowed ||
+                    OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeStop, prodType)).Allowed) &&
                     Chart?.MainWindow?.ToolManager != null &&
                     Chart.MainWindow.ToolManager.HoveredTool == null &&
                     !Utils.IsReadOnly() && !AdvancedChartControl.TradingLimitingEnabled;
@@ -1114,7 +1114,7 @@ namespace Charting
                                     // A stop entry becomes stop-limit only when
                                     // Utils.IsMwstActive() is true and the account and instrument
                                     // allow stop-limit orders.
-                                    if (_quickTradeInfo.OrderType == OrderTypeStop && Utils.IsMwstActive() && OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { Account }, Instrument, OrderTypeStopLimit, Utils.DefaultProductType)).IsSuccess)
+                                    if (_quickTradeInfo.OrderType == OrderTypeStop && Utils.IsMwstActive() && OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { Account }, Instrument, OrderTypeStopLimit, Utils.DefaultProductType)).Allowed)
                                         firstOrder = OrderTypeStopLimit;
                                     else
                                         firstOrder = _quickTradeInfo.OrderType;
@@ -1138,7 +1138,7 @@ namespace Charting
                                     else
                                     {
                                         secondMultiledgItem.Side = newTrade.Side;
-                                        int m_orderType = newTrade.OrderType == OrderTypeStop && Utils.IsMwstActive() && OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { Account }, Instrument, OrderTypeStopLimit, Utils.DefaultProductType)).IsSuccess ? OrderTypeStopLimit : newTrade.OrderType;
+                                        int m_orderType = newTrade.OrderType == OrderTypeStop && Utils.IsMwstActive() && OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { Account }, Instrument, OrderTypeStopLimit, Utils.DefaultProductType)).Allowed ? OrderTypeStopLimit : newTrade.OrderType;
                                         secondMultiledgItem.OrderType = m_orderType;
 
                                     }

@@ -118,7 +118,7 @@ namespace Charting
 				{
 					return customStartDate;
 				}
-				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.Instance.DateCache.DCache);
+				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.Instance.AccountData.DCache);
 				DateTime start = startDate;
 				switch (calculatingPeriod)
 				{
@@ -165,7 +165,7 @@ namespace Charting
 				case ChartStyles.DateTimePeriodType.CustomRange:
 					return startDate;
 				}
-				return AppHost.AppContext.Instance.GetSettings().ToServerTime(start, AppHost.AppContext.Instance.DateCache.DCache, false);
+				return AppHost.AppContext.Instance.GetSettings().ToServerTime(start, AppHost.AppContext.Instance.AccountData.DCache, false);
 			}
 			set
 			{
@@ -185,7 +185,7 @@ namespace Charting
 				{
 					return customEndDate;
 				}
-				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.Instance.DateCache.DCache);
+				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.Instance.AccountData.DCache);
 				DateTime endOfDay = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
 				DateTime dateTime = endDate;
 				switch (calculatingPeriod)
@@ -225,7 +225,7 @@ namespace Charting
 				case ChartStyles.DateTimePeriodType.CustomRange:
 					return endDate;
 				}
-				return AppHost.AppContext.Instance.GetSettings().ToServerTime(dateTime, AppHost.AppContext.Instance.DateCache.DCache, false);
+				return AppHost.AppContext.Instance.GetSettings().ToServerTime(dateTime, AppHost.AppContext.Instance.AccountData.DCache, false);
 			}
 			set
 			{
@@ -413,8 +413,8 @@ namespace Charting
 				}
 				// Bar times are converted to server time to compare them with StartDate and
 				// EndDate.
-				DateTime firstTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.First().Time), AppHost.AppContext.Instance.DateCache.DCache, false);
-				DateTime lastTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.Last().Time), AppHost.AppContext.Instance.DateCache.DCache, false);
+				DateTime firstTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.First().Time), AppHost.AppContext.Instance.AccountData.DCache, false);
+				DateTime lastTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.Last().Time), AppHost.AppContext.Instance.AccountData.DCache, false);
 				return StartDate > lastTime || EndDate < firstTime;
 			}
 		}
@@ -949,7 +949,7 @@ namespace Charting
 			case VolumeMode.customVolumeSell:
 				return info.GetCustomSellVolume(ChartDrawingUtils.ConvertLotsValue(instr, customAmount, false));
 			case VolumeMode.trades:
-				return info.Trades;
+				return info.NumTrades;
 			case VolumeMode.customVolumeAverage:
 				return info.AverageSize;
 			default:
@@ -1085,7 +1085,7 @@ namespace Charting
 				TradeHistory.QuoteCache subscription = DataSource.Subscription;
 				if (((subscription != null) ? subscription.GetDataCache() : null) != null)
 				{
-					result = ((CalculatorCatalog)AppHost.AppContext.Instance.DateCache.GetInstrumentCache()).GetByDescription(DataSource.InstrumentDescription);
+					result = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(DataSource.InstrumentDescription);
 				}
 			}
 			return result;

@@ -18,7 +18,6 @@ namespace Charting
             #region volumes and counts
 
             public int NumTrades => s.TradeCount;
-            public int Trades => s.TradeCount;
 
             public double GetTicks() { return s.TradeCount; }
 

@@ -41,14 +41,10 @@ namespace Resources
         /// <summary>The order types that rest at a price (limit, stop, stop-limit, trailing stop): the ladder draws tools for them.</summary>
         public static readonly System.Collections.Generic.HashSet<int> ActiveOrderStatuses = new System.Collections.Generic.HashSet<int> { 10030, 10073, 10033, 10034 };
 
-        public static int[] TifOrder => global::Charting.ActiveTradeManager.TifCodes;
         public static int[] TifTypes => global::Charting.ActiveTradeManager.TifCodes;
         public static string[] TifNames => global::Charting.ActiveTradeManager.TifNames;
-        /// <summary>The times in force in the order the selectors list them (the trade manager's codes).</summary>
-        public static int[] TifList => global::Charting.ActiveTradeManager.TifCodes;
         /// <summary>Every order kind the exchange takes (limit, market, stop, stop-limit, OCO, trailing stop).</summary>
         public static System.Collections.Generic.IEnumerable<int> AllOrderTypes => global::Charting.ActiveTradeManager.ExchangeOrderKinds;
-        public static string[] TifTypeNames => global::Charting.ActiveTradeManager.TifNames;
         /// <summary>The broker's withdrawal page (its branding rule; empty when the broker has none).</summary>
         public static string WithdrawalUrl() { return global::Charting.ActiveTradeManager.WithdrawUrl; }
 

@@ -10,7 +10,7 @@ namespace AccountCache {
         /// </summary>
         public static bool IsAccountLinkedWorkspace =>
             (
-                AppContext.Instance.ugo.HasFeatureFlag("ACCOUNT_LINKED_WORKSPACE")) || (LinkedWorkspaceOverride);
+                AppContext.Instance.AccountData.HasFeatureFlag("ACCOUNT_LINKED_WORKSPACE")) || (LinkedWorkspaceOverride);
 
         public static bool LinkedWorkspaceOverride {
             get => linkedWorkspaceOverride;

@@ -105,37 +105,8 @@ namespace Charting
 		}
 
 		public UserSession AccountData { get { return UserSession.Current; } }
-		public UserSession Session { get { return UserSession.Current; } }
-		public UserSession Cache { get { return UserSession.Current; } }
-		public UserSession DataCache { get { return UserSession.Current; } }
-		public UserSession DateCache { get { return UserSession.Current; } }
-		public UserSession Connection { get { return UserSession.Current; } }
-		public UserSession FunctionAccess { get { return UserSession.Current; } }
-		public UserSession FeatureFlags { get { return UserSession.Current; } }
-		public UserSession Business { get { return UserSession.Current; } }
 		/// <summary>The session whose connection the caller asks about (IsConnected / IsDisconnected()).</summary>
 		public UserSession GetConnectionStatus() { return UserSession.Current; }
-		public UserSession Services { get { return UserSession.Current; } }
-		public UserSession Context { get { return UserSession.Current; } }
-		public UserSession ugo { get { return UserSession.Current; } }
-		public UserSession security { get { return UserSession.Current; } }
-		public UserSession Terminal { get { return UserSession.Current; } }
-		public UserSession CachedObjects { get { return UserSession.Current; } }
-		public UserSession Profile { get { return UserSession.Current; } }
-		public UserSession MainDataCache { get { return UserSession.Current; } }
-		public UserSession udb { get { return UserSession.Current; } }
-		public UserSession Io { get { return UserSession.Current; } }
-		public UserSession Caches { get { return UserSession.Current; } }
-		public UserSession UserCore { get { return UserSession.Current; } }
-		public UserSession MultiDataCache { get { return UserSession.Current; } }
-		public UserSession MultiCache { get { return UserSession.Current; } }
-		public UserSession DataSource { get { return UserSession.Current; } }
-		public UserSession ModuleBrokerage { get { return UserSession.Current; } }
-		public UserSession __n01dfe710683c3796b364e396 { get { return UserSession.Current; } }
-		public UserSession Permissions { get { return UserSession.Current; } }
-		public UserSession MessageHub { get { return UserSession.Current; } }
-		public UserSession DataCacheInstance { get { return UserSession.Current; } }
-		public UserSession __n9da5bb750a8199ca7dc13853 { get { return UserSession.Current; } }
 
 		/// <summary>
 		/// The user's connections (the application's connection list); null before it starts.
@@ -214,13 +185,6 @@ namespace Charting
 		#region the program's settings document (SettingsXmlStore)
 
 		public static XmlDocument Document { get { return SettingsXmlStore.Document; } }
-		public static XmlDocument SettingsDocument { get { return SettingsXmlStore.Document; } }
-		public static XmlDocument Xml { get { return SettingsXmlStore.Document; } }
-		public static XmlDocument yzd { get { return SettingsXmlStore.Document; } }
-		public static XmlDocument NEW_DOC { get { return SettingsXmlStore.Document; } }
-		public static XmlDocument TempDoc { get { return SettingsXmlStore.Document; } }
-		public static XmlDocument ConfigDocument { get { return SettingsXmlStore.Document; } }
-		public static XmlDocument XmlConfigDoc { get { return SettingsXmlStore.Document; } }
 
 		/// <summary>
 		/// The settings file as it is on disk (path null: the file the settings were loaded from).

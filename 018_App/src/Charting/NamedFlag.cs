@@ -25,9 +25,9 @@ namespace Charting {
 		/// document.
 		/// </summary>
 		public XmlNode ToXmlNode() {
-			XmlElement b = AppContext.yzd.CreateElement("qtc");
-			b.Attributes.Append(AppContext.yzd.CreateAttribute("Name"));
-			b.Attributes.Append(AppContext.yzd.CreateAttribute("Enabled"));
+			XmlElement b = AppContext.Document.CreateElement("qtc");
+			b.Attributes.Append(AppContext.Document.CreateAttribute("Name"));
+			b.Attributes.Append(AppContext.Document.CreateAttribute("Enabled"));
 			b.Attributes["Name"].Value = this.Name;
 			b.Attributes["Enabled"].Value = this.Enabled.ToString();
 			return b;

@@ -185,7 +185,6 @@ namespace Charting
 
 		public App.DataSource.InstrumentCache GetInstrumentCache() { return this.DCache?.Instruments; }
 		public App.DataSource.InstrumentCache Instruments { get { return this.GetInstrumentCache(); } }
-		public App.DataSource.InstrumentCache axsq { get { return this.GetInstrumentCache(); } }
 
 		/// <summary>
 		/// A price on the instrument's tick grid.
@@ -212,8 +211,6 @@ namespace Charting
 		/// <summary>The exchanges of the session's instruments (DataCache2.GetExchanges).</summary>
 		public List<string> GetExchanges() { return this.DCache?.GetExchanges() ?? new List<string>(); }
 		public Accounts2.IAccountRepository Accounts { get { return this.GetAccountCache(); } }
-		public Accounts2.IAccountRepository axsl { get { return this.GetAccountCache(); } }
-		public Accounts2.IAccountRepository AccountManager { get { return this.GetAccountCache(); } }
 
 		public User GetUserByLogin(string login) { return this.DCache?.AccountCache?.FindUserByLogin(login); }
 

@@ -129,11 +129,6 @@ namespace Charting3
         public int Index => dataType;
 
         /// <summary>
-        /// The period code under the name the strategies compare it by.
-        /// </summary>
-        public int PeriodValue => period;
-
-        /// <summary>
         /// The history type under the name the multi-instrument charts key their component series
         /// by (1 bid, 1000 ask).
         /// </summary>

@@ -77,10 +77,10 @@ namespace Connections {
         /// Instrument must not be null here, unlike in ToString.
         /// </summary>
         public XmlNode ToXmlNode() {
-            XmlElement node = AppContext.NEW_DOC.CreateElement("AutoLoadMap");
-            node.Attributes.Append(AppContext.NEW_DOC.CreateAttribute("Symbol"));
-            node.Attributes.Append(AppContext.NEW_DOC.CreateAttribute("Period"));
-            node.Attributes.Append(AppContext.NEW_DOC.CreateAttribute("HistoryType"));
+            XmlElement node = AppContext.Document.CreateElement("AutoLoadMap");
+            node.Attributes.Append(AppContext.Document.CreateAttribute("Symbol"));
+            node.Attributes.Append(AppContext.Document.CreateAttribute("Period"));
+            node.Attributes.Append(AppContext.Document.CreateAttribute("HistoryType"));
             node.Attributes["Symbol"].Value = Instrument.Serialize();
             node.Attributes["Period"].Value = this.Period.ToString();
             node.Attributes["HistoryType"].Value = this.HistoryType.ToString();

@@ -615,7 +615,7 @@ namespace Connections {
 
         public XmlNode XmlProperties {
             get {
-                XmlElement node = AppContext.NEW_DOC.CreateElement("properties");
+                XmlElement node = AppContext.Document.CreateElement("properties");
 
                 ArrayList props = Properties;
                 // The password written to XML comes from the stored raw list, not from the
@@ -631,7 +631,7 @@ namespace Connections {
                         prop.Value = effectivePassword;
                     }
                     if (prop != null && !prop.NotSerialize) {
-                        node.AppendChild(AppContext.NEW_DOC.ImportNode(prop.ToXmlNode(), true));
+                        node.AppendChild(AppContext.Document.ImportNode(prop.ToXmlNode(), true));
                     }
                 }
                 return node;
@@ -652,9 +652,9 @@ namespace Connections {
 
         public XmlNode XmlConnection {
             get {
-                XmlNode node = AppContext.NEW_DOC.CreateElement("connection");
+                XmlNode node = AppContext.Document.CreateElement("connection");
                 try {
-                    node.Attributes.Append(AppContext.NEW_DOC.CreateAttribute("name"));
+                    node.Attributes.Append(AppContext.Document.CreateAttribute("name"));
                     node.Attributes["name"].Value = Name;
                     node.AppendChild(XmlProperties);
                 } catch (Exception ex) {

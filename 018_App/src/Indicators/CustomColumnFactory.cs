@@ -1128,7 +1128,7 @@ namespace Indicators
 			else if (MainSeries != null)
 			{
 				if (newSymbol != MainSeries.InstrumentDescription ||
-					newPeriod != MainSeries.PeriodValue ||
+					newPeriod != MainSeries.Period ||
 					!MainSeries.ContainsIndicator(this))
 				{
 					changed = true;

@@ -1188,7 +1188,7 @@ namespace OrderTypes
 		{
 			try
 			{
-				XmlElement xmlElement = Charting.AppContext.TempDoc.CreateElement("basketOrderElement");
+				XmlElement xmlElement = Charting.AppContext.Document.CreateElement("basketOrderElement");
 				xmlElement.SetAttribute("Symbol", Description.Serialize());
 				xmlElement.SetAttribute("Active", Active.ToString());
 				xmlElement.SetAttribute("Price", Price.ToString());
@@ -1225,7 +1225,7 @@ namespace OrderTypes
 				}
 				if (advancedOrdersParameters != null)
 				{
-					XmlElement xmlElement2 = Charting.AppContext.TempDoc.CreateElement("advancedParameters");
+					XmlElement xmlElement2 = Charting.AppContext.Document.CreateElement("advancedParameters");
 					foreach (DynProperty advancedOrdersParameter in advancedOrdersParameters)
 					{
 						XmlElement xmlElement3 = (XmlElement)advancedOrdersParameter.ToXmlNode();

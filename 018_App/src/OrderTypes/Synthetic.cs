@@ -30,12 +30,12 @@ namespace OrderTypes
         /// <returns>Объект в виде XmlNode</returns>
         public XmlNode ToXmlNode()
         {
-            XmlElement synthNode = AppContext.Xml.CreateElement("Synthetic");
-            synthNode.Attributes.Append(AppContext.Xml.CreateAttribute("Name"));
-            synthNode.Attributes.Append(AppContext.Xml.CreateAttribute("Operation"));
-            synthNode.Attributes.Append(AppContext.Xml.CreateAttribute("Summand"));
-            synthNode.Attributes.Append(AppContext.Xml.CreateAttribute("Multiplier"));
-            synthNode.Attributes.Append(AppContext.Xml.CreateAttribute("DestinationPanel"));
+            XmlElement synthNode = AppContext.Document.CreateElement("Synthetic");
+            synthNode.Attributes.Append(AppContext.Document.CreateAttribute("Name"));
+            synthNode.Attributes.Append(AppContext.Document.CreateAttribute("Operation"));
+            synthNode.Attributes.Append(AppContext.Document.CreateAttribute("Summand"));
+            synthNode.Attributes.Append(AppContext.Document.CreateAttribute("Multiplier"));
+            synthNode.Attributes.Append(AppContext.Document.CreateAttribute("DestinationPanel"));
 
             synthNode.Attributes["Name"].Value = Name;
             // Stored as the numeric enum value, so reordering or renumbering DrawTool members
@@ -51,9 +51,9 @@ namespace OrderTypes
 
             for (int i = 0; i < Symbols.Count; i++)
             {
-                XmlElement symbolNode = AppContext.Xml.CreateElement("Symbol");
-                symbolNode.Attributes.Append(AppContext.Xml.CreateAttribute("Name"));
-                symbolNode.Attributes.Append(AppContext.Xml.CreateAttribute("Weight"));
+                XmlElement symbolNode = AppContext.Document.CreateElement("Symbol");
+                symbolNode.Attributes.Append(AppContext.Document.CreateAttribute("Name"));
+                symbolNode.Attributes.Append(AppContext.Document.CreateAttribute("Weight"));
                 symbolNode.Attributes["Name"].Value = Symbols[i].Instrument.Serialize();
                 symbolNode.Attributes["Weight"].Value = Symbols[i].Weight.ToString(CultureInfo.InvariantCulture);
 

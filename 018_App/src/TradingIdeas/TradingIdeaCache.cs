@@ -135,7 +135,7 @@ namespace TradingIdeas
         {
             get
             {
-                string login = hv.AppContext.Instance.ugo.GetCurrentUser().Login;
+                string login = hv.AppContext.Instance.AccountData.GetCurrentUser().Login;
                 return Strategies.Where(s => s.Title == login);
             }
         }
@@ -765,13 +765,13 @@ namespace TradingIdeas
                 return;
             }
             SignalTicket args = new SignalTicket(new List<TicketLine>() { new TicketLine("Trading ideas") }, text, signalId, false);
-            hv.AppContext.Instance.ugo.vmq(args);
+            hv.AppContext.Instance.AccountData.vmq(args);
         }
 
         private void ShowRefusedTicket(List<TicketLine> text)
         {
             SignalTicket args = new SignalTicket(new List<TicketLine>() { new TicketLine("Refused") }, text, -1, true);
-            hv.AppContext.Instance.ugo.vmq(args);
+            hv.AppContext.Instance.AccountData.vmq(args);
         }
     }
 }

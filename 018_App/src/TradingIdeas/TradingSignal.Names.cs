@@ -40,7 +40,7 @@ namespace TradingIdeas
         /// </summary>
         public TradingSignal GetLatestVersion()
         {
-            return hv.AppContext.Instance.ugo.DCache?.quoteCache?.GetSignal(Id) ?? this;
+            return hv.AppContext.Instance.AccountData.DCache?.quoteCache?.GetSignal(Id) ?? this;
         }
     }
 }

@@ -334,7 +334,7 @@ namespace ScriptAgent.Core {
                     // The task is recorded so WaitForDataCache waits for it. Data that is not a
                     // string is passed as null.
                     at.AddPendingTask(Task.Factory.StartNew(() => {
-                        Charting.AppContext.Instance.__n01dfe710683c3796b364e396.DCache.__nacfd38aef54d6ac262a2379b(
+                        Charting.AppContext.Instance.AccountData.DCache.__nacfd38aef54d6ac262a2379b(
                             intEnum.Value, inputMsg.Data as string);
                     }));
                     break;

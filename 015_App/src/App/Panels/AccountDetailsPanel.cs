@@ -84,7 +84,7 @@ namespace App.Panels {
         public override bool ShowToolBar{get => base.ShowToolBar;set{panel3.Visible = base.ShowToolBar = value;}}
         #region Public methods
 
-        private bool IsAccountsInfoBlockVisible => AppContext.Instance.FeatureFlags.IsFunctionAllowed("FUNCTION_EXT_RISK", AppContext.Instance.FeatureFlags.DCache.GetUsers().GetCurrentUser());
+        private bool IsAccountsInfoBlockVisible => AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_EXT_RISK", AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser());
 
         public static bool IsAccountLinking {
             get {
@@ -632,7 +632,7 @@ namespace App.Panels {
                 return;
             // Only a multi-account session without a selector depends on the core's current
             // account. With a selector, the user's choice stays.
-            if (AppContext.Instance.FeatureFlags.Accounts.IsMultiAccount() && selectAccount == null)
+            if (AppContext.Instance.AccountData.Accounts.IsMultiAccount() && selectAccount == null)
             {
                 needUpdateValues = true;
             }
@@ -662,7 +662,7 @@ namespace App.Panels {
         {
             if (accItem != null && selectAccount != null)
             {
-                var acc = AppContext.Instance.FeatureFlags.Accounts.LookupAccount(accItem);
+                var acc = AppContext.Instance.AccountData.Accounts.LookupAccount(accItem);
                 // If the login is not among the selectable accounts, the first selectable account
                 // is chosen instead, so the panel never keeps a stale selection.
                 if (acc != null && selectAccount.AccountLookup.Items.Contains(acc))
@@ -698,7 +698,7 @@ namespace App.Panels {
             // Order matters. The balance subscription moves to the new account first, and the rows
             // are rebuilt before the toolbar reads them.
             UpdateAccountCurrenciesAndItems(GetAccount());
-            LoadSelectedAccountItems(anyj, mQuoteSettings, AppContext.Instance.FeatureFlags, selectAccount.SelectedAccounts, out mCurrentAccountGroupAccount);
+            LoadSelectedAccountItems(anyj, mQuoteSettings, AppContext.Instance.AccountData, selectAccount.SelectedAccounts, out mCurrentAccountGroupAccount);
             populateToolBar();
             // No linking broadcast while the selector fills itself, so loading the list does not
             // change the other windows.
@@ -768,7 +768,7 @@ namespace App.Panels {
                     }
                     // Starts on the session's default asset. The first name alphabetically is used
                     // only when the session has no cache.
-                    nameAsset = AppContext.Instance.FeatureFlags != null && AppContext.Instance.FeatureFlags.DCache != null ? AppContext.Instance.FeatureFlags.DCache.BaseCurrency : assetBalance[0].Asset.Name;
+                    nameAsset = AppContext.Instance.AccountData != null && AppContext.Instance.AccountData.DCache != null ? AppContext.Instance.AccountData.DCache.BaseCurrency : assetBalance[0].Asset.Name;
                 }
                 else
                 {
@@ -777,7 +777,7 @@ namespace App.Panels {
 
                 // An empty name still goes through GetAsset. Whatever comes back, including null,
                 // is handled by the SelectedAsset setter.
-                SelectedAsset = AppContext.Instance.FeatureFlags.DCache.FindAssetByName(nameAsset);
+                SelectedAsset = AppContext.Instance.AccountData.DCache.FindAssetByName(nameAsset);
 
                 if (isShowComboBoxData || selectAccount != null)
                 {
@@ -878,7 +878,7 @@ namespace App.Panels {
             mAccount = account;
             // With linking on, the shown account is registered with the linkable-account service.
             if (IsAccountLinking) {
-                AppContext.Instance.FeatureFlags.Accounts.SubscribeToLinkableAccountService(mAccount);
+                AppContext.Instance.AccountData.Accounts.SubscribeToLinkableAccountService(mAccount);
             }
             if (mAccount != null) {
                 mAccount.OnReinitializeAssetBalance += OnAssetBalanceReinitialized;
@@ -1038,7 +1038,7 @@ namespace App.Panels {
                         var id = CreateCompositeId(key, instrumentGroupRiskPlanItem.GetRouteId(), instrumentGroupRiskPlanItem.IsSuperGroup(), instrumentGroupRiskPlanItem.GetInstrumentGroupId(), riskPlanItem.Key);
 
                         var productType = riskPlanItem.Key;
-                        var headerPrefix = AppContext.Instance.FeatureFlags.DCache.GetInstrumentGroupCache().GetRow(instrumentGroupRiskPlanItem.GetInstrumentGroupId())?.Name;
+                        var headerPrefix = AppContext.Instance.AccountData.DCache.GetInstrumentGroupCache().GetRow(instrumentGroupRiskPlanItem.GetInstrumentGroupId())?.Name;
                         var headerPostfix = productType != UnknownProductType ? Charting.Localization2.Translate("ProductType." + productType.ToString()) : null;
 
                         items.Add(new VerticalPanelDataProviderItem
@@ -1167,7 +1167,7 @@ namespace App.Panels {
                     // When the current user may not see results but the account allows the
                     // display-results function, dynamic and buying-power fields show N/A. Fixed
                     // numeric columns were already returned above, so this does not affect them.
-                    if (!Utils.IsPrivilegedUser(AppContext.Instance.FeatureFlags.DCache.GetUsers().GetCurrentUser()) && AppContext.Instance.FeatureFlags.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].Account) /* the data cache's rules (AccountFees in the other rendering) */)
+                    if (!Utils.IsPrivilegedUser(AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser()) && AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].Account) /* the data cache's rules (AccountFees in the other rendering) */)
                     {
                         return Charting.Localization2.Translate("general.N_A");
                     }
@@ -1429,7 +1429,7 @@ namespace App.Panels {
                     // Otherwise they use the asset of the current balance.
                     if (maxPosValue.PositionValueCurrencyId.HasValue)
                     {
-                        asset = AppContext.Instance.FeatureFlags.DCache.FindAsset(maxPosValue.PositionValueCurrencyId.Value);
+                        asset = AppContext.Instance.AccountData.DCache.FindAsset(maxPosValue.PositionValueCurrencyId.Value);
                     }
                 }
 
@@ -1922,7 +1922,7 @@ namespace App.Panels {
 
                     selectAccount.RefreshTooltip();
 
-                    var primaryAccount = AppContext.Instance.FeatureFlags.DCache.GetUsers().GetCurrentUser().Account; // the session user's primary account
+                    var primaryAccount = AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser().Account; // the session user's primary account
                     selectAccount.PopulateUsers(primaryAccount.AccountLogin, true);
                     AccountListBoxes.Clear();
                     AccountListBoxes.Add(selectAccount.AccountLookup);
@@ -2097,7 +2097,7 @@ namespace App.Panels {
         {
             if (!isPopulateToolBar && toolStripComboBoxAsset.SelectedItem is Utils.ComboItem && ((Utils.ComboItem)toolStripComboBoxAsset.SelectedItem).value is string)
             {
-                SelectedAsset = AppContext.Instance.FeatureFlags.DCache.FindAssetByName((string)((Utils.ComboItem)toolStripComboBoxAsset.SelectedItem).value);
+                SelectedAsset = AppContext.Instance.AccountData.DCache.FindAssetByName((string)((Utils.ComboItem)toolStripComboBoxAsset.SelectedItem).value);
             }
         }
 
@@ -2205,7 +2205,7 @@ namespace App.Panels {
             // Both are cleared after use, so they are applied only once.
             if (string.IsNullOrEmpty(mAccountLoginSelected))
             {
-                link = AppContext.Instance.FeatureFlags.Accounts.LookupAccount(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
+                link = AppContext.Instance.AccountData.Accounts.LookupAccount(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
             }
             else
             {
@@ -2223,7 +2223,7 @@ namespace App.Panels {
             {
                 if (global::FeatureToggles.FeatureFlags?.DCache?.GetUsers().GetCurrentUser() != null)
                 {
-                    var acc = AppContext.Instance.FeatureFlags.Accounts.GetCurrentAccount();
+                    var acc = AppContext.Instance.AccountData.Accounts.GetCurrentAccount();
                     if (acc.assetBalanceDefault != null)
                     {
                         var accountDetailCur = new AccountRow(acc, FeatureToggles.CurrentSessionSettings, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);

@@ -197,7 +197,7 @@ namespace App.Panels {
       {
         if (selectedAccountLogins == null)
           selectedAccountLogins = new List<string>() { name };
-        Account acc = application.FeatureFlags.GetAccountCache().FindAccountByFullName(name);
+        Account acc = application.AccountData.GetAccountCache().FindAccountByFullName(name);
         if (acc != null) 
         {
           // Uses the field directly, so this throws if jbInit has not created the selector yet.
@@ -536,7 +536,7 @@ namespace App.Panels {
       toolBarPanel.Size = new Size(224, 26);
       this.Controls.Add(toolBarPanel);
 
-      accountSelector = new UserSelector(application.FeatureFlags);
+      accountSelector = new UserSelector(application.AccountData);
       accountSelector.Dock = DockStyle.Fill;
       if (canLoadAccounts)
         accountSelector.PopulateUsers(Utils.CurrentAccountLogin, true);
@@ -570,7 +570,7 @@ namespace App.Panels {
     {
       get 
       {
-        return application != null && application.FeatureFlags.GetAccountCache().AccountCount > 0
+        return application != null && application.AccountData.GetAccountCache().AccountCount > 0
                && !FeatureToggles.IsDeveloper();
       }
     }
@@ -601,7 +601,7 @@ namespace App.Panels {
       exposureGrid.IsLiveUpdating = true;
 
     
-      List<IPosition> orderedPQS = application.FeatureFlags.GetTradingCache().Positions;
+      List<IPosition> orderedPQS = application.AccountData.GetTradingCache().Positions;
 
       foreach (IPosition position in orderedPQS) 
       {

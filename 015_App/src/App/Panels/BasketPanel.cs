@@ -197,10 +197,10 @@ namespace App.Panels
             _app = app;
             IsSymbolInfoEnabled = true;
             ViewMode = PanelViewMode.Table;
-            _app.FeatureFlags.Manager.AddOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
-            _app.FeatureFlags.Manager.AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
-            _app.FeatureFlags.Manager.AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
-            _app.FeatureFlags.AddSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
+            _app.AccountData.Manager.AddOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
+            _app.AccountData.Manager.AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
+            _app.AccountData.Manager.AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
+            _app.AccountData.AddSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
             _submitPanel = new BasketGroupPanel
                            {
                                Dock = DockStyle.Bottom
@@ -270,7 +270,7 @@ namespace App.Panels
 
         protected override void OnConnectToCore()
         {
-            Core2.AppContext.Instance.FeatureFlags.TradesInfo().AddOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
+            Core2.AppContext.Instance.AccountData.TradesInfo().AddOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
             base.OnConnectToCore();
         }
 
@@ -278,7 +278,7 @@ namespace App.Panels
         {
             // Removal builds a new delegate over the same method; it matches the one added in
             // OnConnectToCore because delegate equality compares target and method.
-            Core2.AppContext.Instance.FeatureFlags.TradesInfo().RemoveOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
+            Core2.AppContext.Instance.AccountData.TradesInfo().RemoveOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
             base.OnDisconnectFromCore();
         }
 
@@ -364,7 +364,7 @@ namespace App.Panels
                         return;
                     }
 
-                    var orders = _app.FeatureFlags.GetBasketOrdersFromList(value);
+                    var orders = _app.AccountData.GetBasketOrdersFromList(value);
                     var clonedOrders = new List<BasketOrder2>();
                     if (orders != null)
                     {
@@ -678,7 +678,7 @@ namespace App.Panels
                     var item = row.Data as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
                     {
-                        var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
+                        var account = Core2.AppContext.Instance.AccountData.Accounts.GetAccountByLogin(item.Order.GetAccountName());
 
                         var lot = (decimal) PriceFormatter.GetMinOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
                         var size = (decimal) PriceFormatter.GetMaxOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
@@ -744,7 +744,7 @@ namespace App.Panels
                     }
 
                     var instrument = item.Order.GetInstrument();
-                    var account = Core2.AppContext.Instance.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
+                    var account = Core2.AppContext.Instance.AccountData.Accounts.GetAccountByLogin(item.Order.GetAccountName());
 
                     var lot = (decimal) PriceFormatter.GetMinOrderLots(instrument, account, item.Order.ProductType);
                     var step = (decimal) PriceFormatter.GetLotStepDouble(instrument, item.Order.ProductType, account);
@@ -1088,10 +1088,10 @@ namespace App.Panels
         {
             if (_app != null)
             {
-                _app.FeatureFlags.Manager.RemoveOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
-                _app.FeatureFlags.Manager.RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
-                _app.FeatureFlags.Manager.RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
-                _app.FeatureFlags.RemoveSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
+                _app.AccountData.Manager.RemoveOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
+                _app.AccountData.Manager.RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
+                _app.AccountData.Manager.RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
+                _app.AccountData.RemoveSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
             }
 
             if (_tradeList2 != null)
@@ -1501,7 +1501,7 @@ namespace App.Panels
                         item.Order.RefreshState();
                         if (item.Order.GetInstrument() != null)
                         {
-                            var instruments = (InstrumentCache) Core2.AppContext.Instance.FeatureFlags.Instruments;
+                            var instruments = (InstrumentCache) Core2.AppContext.Instance.AccountData.Instruments;
                             item.Order.SetInstrument(instruments.GetByDescription(item.Order.GetInstrument()?.InstrumentDescription));
                         }
                     }
@@ -1544,7 +1544,7 @@ namespace App.Panels
                 var listName = _searchBar.SelectedListName;
                 if (!string.IsNullOrEmpty(listName))
                 {
-                    var savedOrders = _app.FeatureFlags.GetBasketOrdersFromList(listName);
+                    var savedOrders = _app.AccountData.GetBasketOrdersFromList(listName);
                     if (savedOrders != null)
                     {
                         var currentOrders = new List<BasketOrder2>();
@@ -1647,7 +1647,7 @@ namespace App.Panels
         public override void SymbolLinking_In(InstrumentDescription newName, ApplicationPanelBase app = null)
         {
             base.SymbolLinking_In(newName, app);
-            _linkedInstrument = ((InstrumentCache) _app.FeatureFlags.Instruments).GetByDescription(newName);
+            _linkedInstrument = ((InstrumentCache) _app.AccountData.Instruments).GetByDescription(newName);
             if (_tradeList2 != null)
             {
                 var data = new object[_tradeList2.Rows.Count];
@@ -1669,7 +1669,7 @@ namespace App.Panels
 
                 for (var i = 0; i < items.Count; i++)
                 {
-                    var instrument = ((InstrumentCache) _app.FeatureFlags.Instruments).GetByDescription(newName);
+                    var instrument = ((InstrumentCache) _app.AccountData.Instruments).GetByDescription(newName);
                     if (instrument != null)
                     {
                         items[i].Order.SetInstrumentDescription(instrument.InstrumentDescription);
@@ -1842,7 +1842,7 @@ namespace App.Panels
         /// </summary>
         public virtual void addSymbol(InstrumentDescription symbol)
         {
-            var instrument = ((InstrumentCache) _app.FeatureFlags.Instruments).GetByDescription(symbol);
+            var instrument = ((InstrumentCache) _app.AccountData.Instruments).GetByDescription(symbol);
             if (instrument != null)
             {
                 var order = new BasketOrder2(instrument, Core);
@@ -1984,7 +1984,7 @@ namespace App.Panels
                             style = new CellStyle {Format = 4};
                             break;
                         case 1:
-                            var accounts = Core2.AppContext.Instance.FeatureFlags.Accounts.GetAccounts(true, true, false);
+                            var accounts = Core2.AppContext.Instance.AccountData.Accounts.GetAccounts(true, true, false);
                             strItems = new string[accounts.Count];
                             for (var l = 0; l < accounts.Count; l++)
                             {
@@ -2128,7 +2128,7 @@ namespace App.Panels
                                     var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
-                                    var orderAccount = Core2.AppContext.Instance.FeatureFlags.Accounts.GetAccountByLogin(order.GetAccountName());
+                                    var orderAccount = Core2.AppContext.Instance.AccountData.Accounts.GetAccountByLogin(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetMinOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetMaxOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
@@ -2184,7 +2184,7 @@ namespace App.Panels
                                         HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", App.Runtime.ScaleMode.Default)
                                     };
                             var orderAllowed = false;
-                            account = _app.FeatureFlags.Accounts.GetAccountByLogin(order.GetAccountName());
+                            account = _app.AccountData.Accounts.GetAccountByLogin(order.GetAccountName());
                             if (account != null)
                             {
                                 var filter = new AccountFilter(new List<Account> {account}, order.GetInstrument(), order.GetOrderType(),
@@ -2233,8 +2233,8 @@ namespace App.Panels
                             style = new CellStyle();
                             // The two branches below set Format again, so this first assignment
                             // has no effect.
-                            style.Format = Utils.StopOffsetMode != OffsetModeView.Ticks ? 1 : 0;
-                            if (Utils.StopOffsetMode == OffsetModeView.Ticks)
+                            style.Format = Utils.OffsetMode != OffsetModeView.Ticks ? 1 : 0;
+                            if (Utils.OffsetMode == OffsetModeView.Ticks)
                             {
                                 style.Format = 1;
                                 Utils.GetPriceFormat(order.GetInstrument(), out var decimals, out var step, true, -1d, -1, -1, -1, -1d, -1, null);
@@ -2606,7 +2606,7 @@ namespace App.Panels
                 var stopLossOffsetError = item.Row.Cells[32, true].TooltipText != null;
                 var takeProfitOffsetError = item.Row.Cells[33, true].TooltipText != null;
 
-                var account = _app.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
+                var account = _app.AccountData.Accounts.GetAccountByLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2639,7 +2639,7 @@ namespace App.Panels
             try
             {
                 var session = Core2.AppContext.Instance;
-                if (session.FeatureFlags == null || session.FeatureFlags.DCache == null || !session.FeatureFlags.DCache.IsReady)
+                if (session.AccountData == null || session.AccountData.DCache == null || !session.AccountData.DCache.IsReady)
                 {
                     return false;
                 }
@@ -2650,7 +2650,7 @@ namespace App.Panels
                 }
 
                 var solvedOrderType = false;
-                var instrument = ((InstrumentCache) session.FeatureFlags.Instruments).GetByDescription(item.Order.GetInstrumentDescription());
+                var instrument = ((InstrumentCache) session.AccountData.Instruments).GetByDescription(item.Order.GetInstrumentDescription());
                 if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
                 {
                     var routeName = InstrumentFormatter.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
@@ -2662,7 +2662,7 @@ namespace App.Panels
                 }
 
                 bool trailingAllowed;
-                var account = session.FeatureFlags.Accounts.GetAccountByLogin(item.Order.GetAccountName());
+                var account = session.AccountData.Accounts.GetAccountByLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2671,7 +2671,7 @@ namespace App.Panels
                 else
                 {
                     // With no account-level permissions, the session-wide flag decides.
-                    trailingAllowed = session.FeatureFlags.IsFunctionAllowed("FUNCTION_TRAILING_STOP", null);
+                    trailingAllowed = session.AccountData.IsFunctionAllowed("FUNCTION_TRAILING_STOP", null);
                 }
 
                 var isEditable = (isForOrderType && solvedOrderType) || (!isForOrderType && trailingAllowed);
@@ -2749,8 +2749,8 @@ namespace App.Panels
                         order.SetAccountName(accountName);
                         try
                         {
-                            var account = _app.FeatureFlags.Accounts.GetAccountByLogin(accountName);
-                            var instruments = (InstrumentCache) Core2.AppContext.Instance.FeatureFlags.Instruments;
+                            var account = _app.AccountData.Accounts.GetAccountByLogin(accountName);
+                            var instruments = (InstrumentCache) Core2.AppContext.Instance.AccountData.Instruments;
                             // The symbol is dropped when the new account's cache does not know it
                             // but does have subscribed symbols. The cast throws for an unknown
                             // account, and that is swallowed below.
@@ -2926,7 +2926,7 @@ namespace App.Panels
                             // value, and reading .Value then throws.
                             if (order.GetTif() == 11003 || order.GetTif() == 11005)
                             {
-                                var showTime = Core2.AppContext.Instance.FeatureFlags.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) ||
+                                var showTime = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) ||
                                                order.GetTif() == 11005;
                                 var selectedDate = order.GetExpireTime() != DateTime.MinValue
                                                        ? order.GetExpireTime()
@@ -3006,7 +3006,7 @@ namespace App.Panels
                             // ticks to price units when the offset view is in ticks. For example,
                             // 5 ticks with a point size of 0.01 stores 500.
                             var stopValue = (double) value;
-                            order.SetPrice(Utils.StopOffsetMode == OffsetModeView.Ticks ? stopValue / order.GetInstrument().PointSize : stopValue);
+                            order.SetPrice(Utils.OffsetMode == OffsetModeView.Ticks ? stopValue / order.GetInstrument().PointSize : stopValue);
                         }
                         else
                         {
@@ -3080,7 +3080,7 @@ namespace App.Panels
                     case 23:
                         if (double.TryParse(value.ToString(), out var priceOffset))
                         {
-                            order.SetPriceOffset(order.GetInstrument() != null && Utils.StopOffsetMode == OffsetModeView.Ticks
+                            order.SetPriceOffset(order.GetInstrument() != null && Utils.OffsetMode == OffsetModeView.Ticks
                                                      ? priceOffset / order.GetInstrument().PointSize
                                                      : priceOffset);
                             UpdatePriceModeEditable(basketItem, _tradeList2, item);

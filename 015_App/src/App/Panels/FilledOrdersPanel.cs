@@ -303,7 +303,7 @@ namespace App.Panels
 
         private void OnReloadRequested(OrderEntry2.DateRangeChangedArgs prms)
         {
-            if (!Core2.AppContext.Instance.FeatureFlags
+            if (!Core2.AppContext.Instance.AccountData
                     .IsConnected)
             {
                 return;
@@ -556,22 +556,22 @@ namespace App.Panels
         /// </summary>
         protected override void OnDisconnectFromCore()
         {
-            Core2.AppContext.Instance.FeatureFlags
+            Core2.AppContext.Instance.AccountData
                 .DCache.TradeCache.OrderUpdated -= MultiDataCache_AddNewTradeEvent;
-            Core2.AppContext.Instance.FeatureFlags
+            Core2.AppContext.Instance.AccountData
                 .DCache.TradeCache.OrderCancelled -= RemoveTradesByOrderId;
-            Core2.AppContext.Instance.FeatureFlags
+            Core2.AppContext.Instance.AccountData
                 .DCache.TradeCache.Refreshed -= MultiDataCache_UpdateNewTradeEvent;
             base.OnDisconnectFromCore();
         }
 
         protected override void OnConnectToCore()
         {
-            Core2.AppContext.Instance.FeatureFlags
+            Core2.AppContext.Instance.AccountData
                 .DCache.TradeCache.OrderUpdated += MultiDataCache_AddNewTradeEvent;
-            Core2.AppContext.Instance.FeatureFlags
+            Core2.AppContext.Instance.AccountData
                 .DCache.TradeCache.OrderCancelled += RemoveTradesByOrderId;
-            Core2.AppContext.Instance.FeatureFlags
+            Core2.AppContext.Instance.AccountData
                 .DCache.TradeCache.Refreshed += MultiDataCache_UpdateNewTradeEvent;
             base.OnConnectToCore();
         }
@@ -700,7 +700,7 @@ namespace App.Panels
             if (this.m_panelMode != FormActivation.PanelState.Active)
                 return;
 
-            if (!Core2.AppContext.Instance.FeatureFlags.IsConnected)
+            if (!Core2.AppContext.Instance.AccountData.IsConnected)
             {
                 return;
             }
@@ -757,7 +757,7 @@ namespace App.Panels
                             useAccountCurrency = false;
 
                             currentCurrency =
-                                Core.FeatureFlags.DCache.GetBaseAsset();
+                                Core.AccountData.DCache.GetBaseAsset();
                         }
                     }
                 }

@@ -494,16 +494,16 @@ namespace App.Panels
 
         protected override void OnConnectToCore()
         {
-            Core2.AppContext.Instance.FeatureFlags.DCache.ClosePositionCache.OnUpdateOrderHistory += BaseDataCache_AddOrderHistoryEvent;
-            Core2.AppContext.Instance.FeatureFlags.DCache.ClosePositionCache.OnHistoryRemoved += OnOrderNumberRemoved;
+            Core2.AppContext.Instance.AccountData.DCache.ClosePositionCache.OnUpdateOrderHistory += BaseDataCache_AddOrderHistoryEvent;
+            Core2.AppContext.Instance.AccountData.DCache.ClosePositionCache.OnHistoryRemoved += OnOrderNumberRemoved;
 
             base.OnConnectToCore();
         }
 
         protected override void OnDisconnectFromCore()
         {
-            Core2.AppContext.Instance.FeatureFlags.DCache.ClosePositionCache.OnUpdateOrderHistory -= BaseDataCache_AddOrderHistoryEvent;
-            Core2.AppContext.Instance.FeatureFlags.DCache.ClosePositionCache.OnHistoryRemoved -= OnOrderNumberRemoved;
+            Core2.AppContext.Instance.AccountData.DCache.ClosePositionCache.OnUpdateOrderHistory -= BaseDataCache_AddOrderHistoryEvent;
+            Core2.AppContext.Instance.AccountData.DCache.ClosePositionCache.OnHistoryRemoved -= OnOrderNumberRemoved;
 
             base.OnDisconnectFromCore();
         }
@@ -656,7 +656,7 @@ namespace App.Panels
                 return;
             }
 
-            if (!Core2.AppContext.Instance.FeatureFlags.IsConnected)
+            if (!Core2.AppContext.Instance.AccountData.IsConnected)
             {
                 return;
             }

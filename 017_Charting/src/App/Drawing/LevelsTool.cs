@@ -89,7 +89,7 @@ namespace App.Drawing
 					{
 						continue;
 					}
-					string priceText = AppHost.AppContext.Instance.DateCache.formatPrice(Tool.Instrument, price);
+					string priceText = AppHost.AppContext.Instance.AccountData.formatPrice(Tool.Instrument, price);
 					if (labelX >= clientRect.Right)
 					{
 						continue;

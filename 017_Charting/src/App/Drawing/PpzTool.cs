@@ -385,7 +385,7 @@ namespace App.Drawing
 		{
 			try{
 			PriceProjectionZoneTool tool = Tool as PriceProjectionZoneTool;
-			GAIB byDescription = ((CalculatorCatalog)AppHost.AppContext.Instance.DateCache.GetInstrumentCache()).GetByDescription(Tool.Instrument);
+			GAIB byDescription = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(Tool.Instrument);
 			
 			if (tool == null || byDescription == null)
 			{

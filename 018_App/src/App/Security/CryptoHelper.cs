@@ -344,8 +344,8 @@ namespace App.Security
 
       internal static void WriteProtectedValue(XmlElement xml, string input)
       {
-         xml.Attributes.Append(Charting.AppContext.ConfigDocument.CreateAttribute("encodingType"));
-         xml.Attributes.Append(Charting.AppContext.ConfigDocument.CreateAttribute("encryptingSystem"));
+         xml.Attributes.Append(Charting.AppContext.Document.CreateAttribute("encodingType"));
+         xml.Attributes.Append(Charting.AppContext.Document.CreateAttribute("encryptingSystem"));
 
          if (!File.Exists("System.Security.Cryptography.ProtectedData.dll"))
          {

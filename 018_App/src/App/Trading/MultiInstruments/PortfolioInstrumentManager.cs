@@ -177,19 +177,19 @@ namespace App.Trading.MultiInstruments
         public void Load()
         {
             // The global list is enabled only while it is reloaded, then switched off again.
-            hv.AppContext.Instance.DataCache.Portfolios().IsLoaded = true;
+            hv.AppContext.Instance.AccountData.Portfolios().IsLoaded = true;
 
-            if (hv.AppContext.Instance.DataCache.Portfolios().PendingInstruments != null)
+            if (hv.AppContext.Instance.AccountData.Portfolios().PendingInstruments != null)
             {
                 // Whatever was pending is pushed through the ActiveInstruments setter, which builds
                 // and registers instruments. PendingInstruments is then nulled so the same items are
                 // not loaded twice.
-                hv.AppContext.Instance.DataCache.Portfolios().ActiveInstruments = hv.AppContext.Instance.DataCache.Portfolios().PendingInstruments;
-                hv.AppContext.Instance.DataCache.Portfolios().PendingInstruments = null;
+                hv.AppContext.Instance.AccountData.Portfolios().ActiveInstruments = hv.AppContext.Instance.AccountData.Portfolios().PendingInstruments;
+                hv.AppContext.Instance.AccountData.Portfolios().PendingInstruments = null;
             }
 
-            hv.AppContext.Instance.DataCache.Portfolios().Save();
-            hv.AppContext.Instance.DataCache.Portfolios().IsLoaded = false;
+            hv.AppContext.Instance.AccountData.Portfolios().Save();
+            hv.AppContext.Instance.AccountData.Portfolios().IsLoaded = false;
         }
 
         #endregion

@@ -282,8 +282,6 @@ namespace com.TalnoNor.Trading.cache
 
         public double MarginAvailable => assetBalanceDefault.AvailableMargin;
 
-        public double AvailableFunds => assetBalanceDefault.AvailableMargin;
-
         public double TodayFees => assetBalanceDefault.TodayFees;
 
         public double TodayRealizedPNL => assetBalanceDefault.TodayRealizedPNL;

@@ -99,17 +99,6 @@ namespace com.TalnoNor.Trading.util
         /// <summary>Orders go out on one click, without a confirmation (the "one-click trading" setting).</summary>
         public static bool IsOneClickTradingEnabled() { return Utils.oneClickTrading; }
 
-        /// <summary>The user's view of offsets (ticks, points ...) under the order entries' names (OffsetMode).</summary>
-        public static OffsetModeView DefaultOffsetMode { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
-
-        public static OffsetModeView OffsetModeView { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
-
-        public static OffsetModeView offsetModeView { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
-
-        public static OffsetModeView OffSetMode { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
-
-        public static OffsetModeView StopOffsetMode { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
-
         public static int DefaultStopLossLimitOffset { get { return Utils.StopLimitOffset; } }
 
         public static int DefaultStopLimitOffset { get { return Utils.StopLimitOffset; } }
@@ -243,20 +232,12 @@ namespace com.TalnoNor.Trading.util
             return long.Parse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The offset view mode under the saved-orders and basket panels' names (OffsetMode).</summary>
-        public static OffsetModeView OffsetModeValue { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
-
-        public static OffsetModeView __n1e9ce03797eeb0744132558c { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
-
         /// <summary>The offset view mode the depth basket rows read their prices by (OffsetMode: in Tick mode a
         /// stored offset is in ticks and is shown times the point size).</summary>
         public static OffsetModeView PriceFormat { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
 
         /// <summary>Whether stop loss and take profit are entered as offsets (GetSltpOffsetMode).</summary>
         public static bool IsOffsetStopMode() { return Utils.GetSltpOffsetMode(); }
-
-        /// <summary>The view of SL/TP offsets the orders panel checks for percent (OffsetMode).</summary>
-        public static OffsetModeView OffsetInSLTP { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
 
         private static TradeHistory.NumberFormatter wholeNumberFormatter;
 
