@@ -412,10 +412,10 @@ namespace Accounts
             var instrument = GetInstrument();
             if (instrument == null)
                 return double.NaN;
-            return PriceCalculator.CalculateLimitPrice(instrument, _side == 10000, GetOpenPrice(), GetDefaultSlOffset(), Utils.DefaultStopLimitOffset, OrderSide.Offset);
+            return PriceCalculator.CalculateLimitPrice(instrument, _side == 10000, GetOpenPrice(), GetDefaultSlOffset(), Utils.StopLimitOffset, OrderSide.Offset);
         }
 
-        public double GetDefaultSlLimitOffset() => Utils.DefaultStopLimitOffset;
+        public double GetDefaultSlLimitOffset() => Utils.StopLimitOffset;
 
         #endregion
 
@@ -480,7 +480,7 @@ namespace Accounts
         public void Recalculate()
         {
             if (StopsSettings.IsSlPriceMode() && !double.IsNaN(StopsSettings.SlValue) && double.IsNaN(StopsSettings.SlLimitValue) && GetInstrument() != null)
-                StopsSettings.SlLimitValue = PriceCalculator.CalculateLimitPrice(GetInstrument(), _side == 10000, GetOpenPrice(), StopsSettings.SlValue, Utils.DefaultStopLimitOffset, OrderSide.Offset);
+                StopsSettings.SlLimitValue = PriceCalculator.CalculateLimitPrice(GetInstrument(), _side == 10000, GetOpenPrice(), StopsSettings.SlValue, Utils.StopLimitOffset, OrderSide.Offset);
             RaiseUpdated();
         }
 

@@ -155,7 +155,7 @@ namespace OrderEntry
             // item 0, so SelectedIndex 0 means "not bound".
             bindToComboBox.Items.Clear();
             bindToComboBox.Items.Add(Charting.Localization2.Translate("screen.modifyOrder.[none]"));
-            if (AccountFilterEvaluator.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.Session.OpenOrdersCache.HasBoundOrder(_modifyOrder))
+            if (AccountFilterEvaluator.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.OwnerCache.OpenOrdersCache.HasBoundOrder(_modifyOrder))
             {
                 IPosition boundOrder = _modifyOrder.GetBoundPosition();
                 if (boundOrder != null)

@@ -1395,8 +1395,8 @@ namespace OrderEntry
                         // dragged price becomes the stop price.
                         double slPrice =
                            baseOrderPosition.GetSide() == 10000
-                              ? (double)SelectedSymbol.CalculatePrice(origBase.Value, (decimal)Utils.StopLimitOffsetPoints, true)
-                              : (double)SelectedSymbol.CalculatePrice(origBase.Value, (decimal)(-Utils.StopLimitOffsetPoints), true);
+                              ? (double)SelectedSymbol.CalculatePrice(origBase.Value, (decimal)Utils.StopLimitOffset, true)
+                              : (double)SelectedSymbol.CalculatePrice(origBase.Value, (decimal)(-Utils.StopLimitOffset), true);
                         baseOrderPosition.SetPrice(slPrice);
 
                         baseOrderPosition.SetStopPrice(origBase);
@@ -1409,7 +1409,7 @@ namespace OrderEntry
                   {
                      OrderExtension extension = baseOrderPosition.GetExtension();
 
-                     extension.StopLimitOffset = Utils.StopLimitOffsetPoints;
+                     extension.StopLimitOffset = Utils.StopLimitOffset;
                      baseOrderPosition.SetTimeInForce(Utils.GetDefaultTif(extension.MainOrderType, SelectedSymbol));
                      extension.StopTif = Utils.GetDefaultTif(extension.OrderType, SelectedSymbol);
                   }
@@ -1550,7 +1550,7 @@ namespace OrderEntry
 
             if (Utils.IsStopLimitEnabled())
             {
-               sltp.SlLimitValue = Utils.StopLimitOffsetPoints;
+               sltp.SlLimitValue = Utils.StopLimitOffset;
             }
          }
          else
@@ -1564,7 +1564,7 @@ namespace OrderEntry
                // In price mode the limit is also an absolute price. It is derived from the stop's
                // point distance from the base price plus the stop-limit offset.
                sltp.SlLimitValue = PriceCalculator.CalculateLimitPrice(instrument, baseOrderPosition.GetSide() == 10000, origBase,
-                  points, Utils.StopLimitOffsetPoints, OrderSide.Points);
+                  points, Utils.StopLimitOffset, OrderSide.Points);
             }
          }
          
@@ -1620,7 +1620,7 @@ namespace OrderEntry
                   bool isPositionSide = baseOrderPosition.GetSide() == 10000;
                   double offsetValue = PriceCalculator.CalculatePriceDistance(instrument, origBase, priceSelect, OrderSide.Price);
                   priceLimitSelect = PriceCalculator.CalculateLimitPrice(instrument, isPositionSide, origBase, offsetValue,
-                     Utils.StopLimitOffsetPoints, OrderSide.Points);
+                     Utils.StopLimitOffset, OrderSide.Points);
                }
             }
             else
@@ -1631,7 +1631,7 @@ namespace OrderEntry
 
                if (Utils.IsStopLimitEnabled())
                {
-                  priceLimitSelect = Utils.StopLimitOffsetPoints;
+                  priceLimitSelect = Utils.StopLimitOffset;
                }
             }
 

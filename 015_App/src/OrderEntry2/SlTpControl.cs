@@ -1526,9 +1526,9 @@ namespace OrderEntry2
                 {
                     // In price mode the default stop-limit price is measured from the default stop
                     // price just computed, so sl must be set first.
-                    Decimal sll = SlMode.HasValue ? (Decimal)PriceCalculator.ExpandValue((double)Utils.DefaultStopLossLimitOffset, g, this.SlMode) : (Decimal)PriceCalculator.CalculatePositionSlTp(
+                    Decimal sll = SlMode.HasValue ? (Decimal)PriceCalculator.ExpandValue((double)Utils.StopLimitOffset, g, this.SlMode) : (Decimal)PriceCalculator.CalculatePositionSlTp(
                                                                    g, Operation == OperationBuy, true,
-                                                                   (double)sl, (double)Utils.DefaultStopLossLimitOffset,
+                                                                   (double)sl, (double)Utils.StopLimitOffset,
                                                                    PriceCalculator.ToOffsetType(Utils.OffsetMode));
                   
                     AdvancedNumeric.SetNumericValue(slLimitNumeric.Numeric, sll);

@@ -29,9 +29,6 @@ namespace OrderTypes
 		/// <summary>The connection's data cache the order or position belongs to (= GetOwnerCache()).</summary>
 		public TradeHistory.DataCache2 OwnerCache => GetOwnerCache();
 
-		/// <summary>The modify panel's names: the connection's data cache (= GetOwnerCache()) and the side (= Operation).</summary>
-		public TradeHistory.DataCache2 Session => GetOwnerCache();
-
 		/// <summary>The order is flagged for overnight execution; no message carries the flag (null: unknown).</summary>
 		public bool? IsOvernight() => null;
 

@@ -3123,7 +3123,7 @@ namespace App.Panels
                             {
                                 order.StopsSettings.SlLimitValue = PriceCalculator.CalculateLimitPrice(order.GetInstrument(), order.GetSide() == 10000,
                                                                                                              order.GetOpenPrice(), order.GetDefaultSlOffset(),
-                                                                                                             (double) Utils.DefaultStopLimitOffset,
+                                                                                                             (double) Utils.StopLimitOffset,
                                                                                                              OrderSide.Offset);
                             }
                         }
@@ -3185,7 +3185,7 @@ namespace App.Panels
                             order.StopsSettings.SlValue = PriceCalculator.CollapseValue(stopLossOffset, order.GetInstrument(), offsetMode);
                             if (Utils.IsStopLimitEnabled() && order.StopsSettings.IsStopLimit() && !order.IsTrailingStop())
                             {
-                                order.StopsSettings.SlLimitValue = Utils.DefaultStopLimitOffset;
+                                order.StopsSettings.SlLimitValue = Utils.StopLimitOffset;
                             }
                         }
                         else

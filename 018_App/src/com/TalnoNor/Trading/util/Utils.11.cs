@@ -21,8 +21,6 @@ namespace com.TalnoNor.Trading.util
         public static int StopLimitOffset = 3;
 
         public static bool IsStopLimitEnabled() { return Utils.UseStopLimitOrders; }
-        public static int StopLimitOffsetTicks { get { return Utils.StopLimitOffset; } }
-        public static int StopLimitOffsetPoints { get { return Utils.StopLimitOffset; } }
 
         #endregion
 

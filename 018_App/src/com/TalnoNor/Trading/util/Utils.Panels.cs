@@ -99,10 +99,6 @@ namespace com.TalnoNor.Trading.util
         /// <summary>Orders go out on one click, without a confirmation (the "one-click trading" setting).</summary>
         public static bool IsOneClickTradingEnabled() { return Utils.oneClickTrading; }
 
-        public static int DefaultStopLossLimitOffset { get { return Utils.StopLimitOffset; } }
-
-        public static int DefaultStopLimitOffset { get { return Utils.StopLimitOffset; } }
-
         public static DateTime Today() { return Utils.ServerTime.Date; }
 
         public static void LogWarn(string text) { Utils.WriteLogLine("WARN", text); }
