@@ -178,7 +178,15 @@ namespace Tests.Panels015
                 Assert.False(strategy.NeedsReload);
 
                 System.IO.File.Copy(library, path, true);
-                Assert.True(Tests.Core018.PositionTests.WaitFor(() => strategy.NeedsReload), "not marked for reload");
+                // A change event that comes while the copy is still being written finds a part of the file, which the module
+                // store skips; the file's time is set again now and then, so a later event finds it whole.
+                int polls = 0;
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() =>
+                {
+                    if (!strategy.NeedsReload && ++polls % 20 == 0)
+                        System.IO.File.SetLastWriteTimeUtc(path, DateTime.UtcNow);
+                    return strategy.NeedsReload;
+                }), "not marked for reload");
                 Assert.Same(strategy, panel.CurrentStrategy);
                 apply.Start();
                 panel.ItemsMenu.Items.OfType<System.Windows.Forms.ToolStripMenuItem>().Single(i => i.Text == Localization2.Translate("panel.AutoTradingItem.update")).PerformClick();

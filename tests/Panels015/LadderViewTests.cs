@@ -65,6 +65,20 @@ namespace Tests.Panels015
                 // The ladder scrolled well below the market (as the panel's mouse wheel does), so the walk of the
                 // stand-in's price does not reach the order during the test.
                 ladder.ScalperParam.ScrollDown(600);
+                // It stays there a second (a new account or symbol handed on centres the rows on the market again).
+                double scrolled = ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, buy.Bounds.Bottom - 30);
+                int still = 0;
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    double now = ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, buy.Bounds.Bottom - 30);
+                    if (now == scrolled)
+                        return ++still >= 10;
+                    still = 0;
+                    ladder.ScalperParam.ScrollDown(600);
+                    scrolled = ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, buy.Bounds.Bottom - 30);
+                    return false;
+                }), "the ladder does not stay scrolled");
 
                 // The toolbar's mouse trading button.
                 typeof(App.Panels.ScalperPanelBase).GetMethod("OnMouseTradingClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
@@ -83,7 +97,7 @@ namespace Tests.Panels015
                 Assert.Equal(row, orders.Orders[0].Price, 5);
 
                 // The order's close button, shown while the pointer rests on the order's row.
-                MouseEventArgs close = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.Right - 7, press.Y, 0);
+                MouseEventArgs close = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.Right - 7, ladder.ScalperParam.GetPixelByPrice(buy.Bounds.Y, orders.Orders[0].Price) + 2, 0);
                 typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.None, 0, close.X, close.Y, 0) });
                 down.Invoke(ladder, new object[] { close });
                 click.Invoke(ladder, new object[] { close });
