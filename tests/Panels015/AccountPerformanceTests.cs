@@ -84,7 +84,8 @@ namespace Tests.Panels015
         /// <summary>
         /// The builder's performance panel, where a back test's result is shown: the result handed to it
         /// (CurrentPerformItems, as the back tester's panel hands it) is drawn on its chart tab as the
-        /// cumulative P/L of the result's trades, and as their drawdown (from the top to the loss after it).
+        /// cumulative P/L of the result's trades, as their drawdown (from the top to the loss after it), and as
+        /// their P/L bars per hour (the profit above the zero line, the loss below it).
         /// </summary>
         [Fact]
         public void BacktestResultDrawsItsCumulativePnLAndDrawdownInTheBuilderPerformancePanel()
@@ -117,6 +118,7 @@ namespace Tests.Panels015
 
                 AssertLineOverTheHeight(Find<AdvancedCharts.CumulativePlChart>(panel));
                 AssertLineOverTheHeight(Find<AdvancedCharts.DrawDownChart>(panel));
+                AssertBarDrawn(Find<AdvancedCharts.AdvancedColumnZeroCenterChart>(panel));
             }
             finally
             {
@@ -147,6 +149,23 @@ namespace Tests.Panels015
                         }
             }
             Assert.True(top > 0 && bottom > 0, "the line is not drawn over the view's height: " + top + " pixels at the top, " + bottom + " at the bottom");
+        }
+
+        /// <summary>The trades' P/L stand as bars in the aggregate chart's gross and net colours, below its legend strip.</summary>
+        private static void AssertBarDrawn(AdvancedCharts.AdvancedColumnZeroCenterChart chart)
+        {
+            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            int[] bars = { colors.AccountPerformance_AgregatePlChartGrossPositive.ToArgb(), colors.AccountPerformance_AgregatePlChartNetPositive.ToArgb(),
+                colors.AccountPerformance_AgregatePlChartGrossNegative.ToArgb(), colors.AccountPerformance_AgregatePlChartNetNegative.ToArgb() };
+            int drawn = 0;
+            using (Bitmap bitmap = chart.ToBitmap(new Size(600, 300)))
+            {
+                for (int x = 0; x < bitmap.Width; x++)
+                    for (int y = 20; y < bitmap.Height; y++)
+                        if (bars.Contains(bitmap.GetPixel(x, y).ToArgb()))
+                            drawn++;
+            }
+            Assert.True(drawn > 0, "no bar is drawn");
         }
 
         private static T Find<T>(Control parent) where T : Control

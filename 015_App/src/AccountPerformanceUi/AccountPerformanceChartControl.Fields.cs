@@ -34,7 +34,7 @@ namespace AccountPerformanceUi
         private SeriesCollection totalChartSource;
         private AdvancedCharts.CumulativePlChart totalChart;
         private SeriesCollection periodChartSource;
-        private PeriodBarChartView periodChart;
+        private AdvancedCharts.AdvancedColumnZeroCenterChart periodChart;
         private SeriesCollection valueChartSource;
         private AdvancedCharts.DrawDownChart valueChart;
         private InstrumentSeriesSource instrumentChartSource;

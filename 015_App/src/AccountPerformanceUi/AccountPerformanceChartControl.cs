@@ -62,9 +62,9 @@ namespace AccountPerformanceUi
             chartPanel.Controls.Add(totalChart);
 
             periodChartSource = new SeriesSource();
-            periodChart = new PeriodBarChartView(periodChartSource);
+            periodChart = new AdvancedColumnZeroCenterChart(periodChartSource);
             periodChart.Dock = DockStyle.Fill;
-            periodChart.AddScaleTypeChangedHandler(new Action<YAxeScaleType>(cumulativePnLChartEngine_PnLChart_YScaleChange));
+            periodChart.HorizontalScaleTypeChanged += scale => cumulativePnLChartEngine_PnLChart_YScaleChange((YAxeScaleType)scale);
             chartPanel.Controls.Add(periodChart);
 
             valueChartSource = new SeriesSource();
@@ -119,7 +119,7 @@ namespace AccountPerformanceUi
             if (periodChart != null)
             {
                 ((ISeriesHolder)periodChartSource).GetSeries().Clear();
-                ((ChartHost)periodChart).Renderer.NeedsRedraw = true;
+                periodChart.RenderTimer.NeedRedraw = true;
             }
             if (totalChart != null)
             {
@@ -955,24 +955,24 @@ namespace AccountPerformanceUi
                     switch (scaleType)
                     {
                         case YAxeScaleType.HOUR:
-                            ((ChartViewBase)periodChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Hours"));
+                            periodChart.BottomAxisTitle = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Hours");
                             break;
                         case YAxeScaleType.DAY:
-                            ((ChartViewBase)periodChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Days"));
+                            periodChart.BottomAxisTitle = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Days");
                             break;
                         case YAxeScaleType.MONTH:
-                            ((ChartViewBase)periodChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Months"));
+                            periodChart.BottomAxisTitle = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Months");
                             break;
                         default:
                             break;
                     }
 
-                    ((ChartViewBase)periodChart).SetGraphValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.PnL"));
+                    periodChart.LeftAxisTitle = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.PnL");
 
-                    ((ChartHost)periodChart).Renderer.NeedsRedraw = true;
-                    ((ChartHost)periodChart).Renderer.AfterTransitionCallback = () =>
+                    periodChart.RenderTimer.NeedRedraw = true;
+                    periodChart.RenderTimer.AfterRefresh = () =>
                     {
-                        ((ChartHost)periodChart).Renderer.NeedsRedraw = true;
+                        periodChart.RenderTimer.NeedRedraw = true;
                     };
                 }
             }
@@ -1570,8 +1570,8 @@ namespace AccountPerformanceUi
             }
             if (periodChart != null)
             {
-                ((ChartHost)periodChart).ThemeChanged();
-                ((ChartHost)periodChart).RegisterGeometry();
+                periodChart.ThemeChanged();
+                periodChart.LayoutWindowsContainers();
             }
             if (instrumentChart != null)
             {
@@ -1588,7 +1588,7 @@ namespace AccountPerformanceUi
             }
             if (periodChart != null)
             {
-                ((ChartHost)periodChart).Localize();
+                periodChart.Localize();
             }
             if (instrumentChart != null)
             {

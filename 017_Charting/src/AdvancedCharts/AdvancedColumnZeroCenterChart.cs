@@ -7,6 +7,7 @@ using Charting;
 using Charts;
 using ChartStyles;
 using TooltipTypes;
+using WrapperAttribute = AdvancedControls.ComponentNameAttribute;
 
 namespace AdvancedCharts
 {
@@ -33,12 +34,12 @@ namespace AdvancedCharts
             {
                 Docking = DockStyle.Fill
             };
-            this.CrossHair.IsCentered = true;
-            this.AdvanceSplitContainer.Renderers.Add(verticalAxisZeroLineRenderer);
+            this.crosshair.roundValues = true;
+            this.mainWindow.Renderers.Add(verticalAxisZeroLineRenderer);
 
-            if (ChartToolsPanel != null)
+            if (legendRenderer != null)
             {
-                this.AdvancedChartScroller.Elements.Remove(ChartToolsPanel);
+                this.windowsManager.SharedRenderers.Remove(legendRenderer);
             }
             var legendLayout = new LegendLayout
             {
@@ -47,24 +48,22 @@ namespace AdvancedCharts
                 LegendItemSize = new Size(0, 5),
                 Orientation = LegendOrientation.Right
             };
-            this.AdvancedChartScroller.Elements.Add(legendLayout);
+            this.windowsManager.SharedRenderers.Add(legendLayout);
 
-            this.AdvancedChartScroller.Elements.Remove(this.GridPanelRenderer);
-            this.AdvancedChartScroller.Elements.Remove(this.AxisLabelsRenderer);
+            this.windowsManager.SharedRenderers.Remove(this.yInfoLayer);
+            this.windowsManager.SharedRenderers.Remove(this.advInfoLayer);
 
             // The grid, axis labels and menu move from the scroller into the chart window, so they
             // are laid out over the plot.
-            this.AdvanceSplitContainer.Renderers.Add(this.GridPanelRenderer);
-            this.AdvanceSplitContainer.Renderers.Add(this.AxisLabelsRenderer);
-            this.AdvanceSplitContainer.Renderers.Add(this.menu);
+            this.mainWindow.Renderers.Add(this.yInfoLayer);
+            this.mainWindow.Renderers.Add(this.advInfoLayer);
+            this.mainWindow.Renderers.Add(this.menu);
 
-            this.GridPanelRenderer.LineVisible = false;
-            this.GridPanelRenderer.TextAlignment = ContentAlignment.TopLeft;
-            this.GridPanelRenderer.IsVisible = false;
+            this.yInfoLayer._fillBackground = false;
+            this.yInfoLayer.LabelAlignment = ContentAlignment.TopLeft;
+            this.yInfoLayer.Visible = false;
 
-            this.AxisLabelsRenderer.IsVisible = false;
-
-            this.AdvanceSplitContainer.HasNumericXAxis = true;
+            this.advInfoLayer.Visible = false;
 
             this.YPrecision = 2;
             this.AssignSeriesToAll(series);
@@ -88,7 +87,7 @@ namespace AdvancedCharts
         {
             base.Localize();
 
-            this.NoDataText = Localizer.Localized("chart.NoData");
+            this.NoDataText = Localization2.Translate("chart.NoData");
         }
 
         protected override void Dispose(bool disposing)

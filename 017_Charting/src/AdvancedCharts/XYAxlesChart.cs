@@ -1,6 +1,10 @@
 using System.Drawing;
 using System.Windows.Forms;
 using Charting;
+using SeriesBase = Charting.ChartSeries;
+using ChartScale = Charting.ICoordinateMapper;
+using SeriesScale = Charting.SeriesPointsConverter;
+using SeriesSource = Charting.SeriesScaler;
 
 namespace AdvancedCharts;
 
@@ -44,7 +48,7 @@ public partial class XYAxlesChart : AdvancedDiagramChart, ChartControl
 				return;
 			}
 			numPrecision = value;
-			stringFormatNumPrecision = ChartStyles.StringFormatTool.Currency(numPrecision, "");
+			stringFormatNumPrecision = ChartStyles.NumberFormats.GetFormat(numPrecision, "");
 			if (crosshair != null)
 			{
 				crosshair.XFormat = stringFormatNumPrecision;
@@ -69,7 +73,7 @@ public partial class XYAxlesChart : AdvancedDiagramChart, ChartControl
 				return;
 			}
 			yAxisPrecision = value;
-			yAxisPrecisionFormat = ChartStyles.StringFormatTool.Currency(yAxisPrecision, "");
+			yAxisPrecisionFormat = ChartStyles.NumberFormats.GetFormat(yAxisPrecision, "");
 			if (crosshair != null)
 			{
 				crosshair.YFormat = yAxisPrecisionFormat;
@@ -88,7 +92,7 @@ public partial class XYAxlesChart : AdvancedDiagramChart, ChartControl
 	/// </summary>
 	protected XYAxlesChart(ChartSeries series)
 	{
-		mainChart.CoordinatesConverter = PointsCoverterFactory(series);
+		mainWindow.PointsConverter = PointsCoverterFactory(series);
 		verticalPanel = new CountSpacingScaler();
 		verticalPanel.UseInAutoscale = true;
 		legendRenderer = new LegendRenderer();
@@ -112,12 +116,12 @@ public partial class XYAxlesChart : AdvancedDiagramChart, ChartControl
 		yScaleRenderer.Docking = DockStyle.Left;
 		yScaleRenderer.Size = new Size(25, 0);
 		yScaleRenderer.Owner = ScalerFactory(series);
-		advancedChartContainer.Containers.Add(verticalPanel);
-		advancedChartContainer.Containers.Add(legendRenderer);
-		advancedChartContainer.Containers.Add(advInfoLayer);
-		advancedChartContainer.Containers.Add(advTimeRenderer);
-		advancedChartContainer.Containers.Add(yInfoLayer);
-		advancedChartContainer.Containers.Add(yScaleRenderer);
+		windowsManager.SharedRenderers.Add(verticalPanel);
+		windowsManager.SharedRenderers.Add(legendRenderer);
+		windowsManager.SharedRenderers.Add(advInfoLayer);
+		windowsManager.SharedRenderers.Add(advTimeRenderer);
+		windowsManager.SharedRenderers.Add(yInfoLayer);
+		windowsManager.SharedRenderers.Add(yScaleRenderer);
 		AssignSeriesToAll(series);
 	}
 
@@ -128,7 +132,7 @@ public partial class XYAxlesChart : AdvancedDiagramChart, ChartControl
 	{
 		base.InitWindows();
 		crosshair = CrossHairFactory(this);
-		mainChart.Overlays.Add(crosshair);
+		mainWindow.PriceRenderers.Add(crosshair);
 	}
 
 	protected virtual PriceScaleMarker CrossHairFactory(ChartControl chart)
@@ -143,7 +147,7 @@ public partial class XYAxlesChart : AdvancedDiagramChart, ChartControl
 
 	protected virtual ChartScale PointsCoverterFactory(SeriesBase series)
 	{
-		return new SeriesScale(mainChart, series);
+		return new SeriesScale(mainWindow, series);
 	}
 
 	protected virtual Scaler ScalerFactory(SeriesBase series)

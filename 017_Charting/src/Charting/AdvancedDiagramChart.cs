@@ -3,11 +3,12 @@ using com.TalnoNor.Trading.util;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using PriceConverter = Charting.IdentityCoordinateConverter;
 
 namespace Charting
 {
     [TooltipTypes.InfoAboutUsedPlugins("AdvancedDiagramChart")]
-    public partial class AdvancedDiagramChart : AdvancedChartBase, ChartControl, IChartHost
+    public partial class AdvancedDiagramChart : AdvancedChartBase, ChartControl
     {
         /// <summary>
         /// Цвет очистки фона
@@ -29,7 +30,7 @@ namespace Charting
             }
         }
 
-        public ChartActionProcessor ActionProcessor => actionProcessor;
+        public ChartInputHandler ActionProcessor => actionProcessor;
 
         protected ChartSeries SelectedSeries => currentSeries;
 
@@ -41,17 +42,17 @@ namespace Charting
         {
             this.currentSeries = serie;
 
-            foreach (var item in this.windowsManager.Renderers)
+            foreach (var item in this.windowsManager.SharedRenderers)
             {
                 this.AssignSeriesToRenderer(item, serie);
             }
 
-            foreach (var item in this.mainWindow.renderers)
+            foreach (var item in this.mainWindow.Renderers)
             {
                 this.AssignSeriesToRenderer(item, serie);
             }
 
-            foreach (var item in this.mainWindow.primaryRenderers)
+            foreach (var item in this.mainWindow.PriceRenderers)
             {
                 this.AssignSeriesToRenderer(item, serie);
             }
@@ -82,27 +83,26 @@ namespace Charting
         protected virtual void InitWindows()
         {
             windowsManager = new DockedChartWindowManager();
-            windowsManager.Area = new Rectangle(0, 0, 100, 100);
+            windowsManager.LayoutRect = new Rectangle(0, 0, 100, 100);
 
-            windowManagers.Add(windowsManager);
+            windowsContainers.Add(windowsManager);
 
             // init 1st window in array
             mainWindow = this.AdvancedChartWindowFactory(null, null);
             // The diagram main window has no right axis space.
-            this.mainWindow.rightOffset = 0;
-            this.mainWindow.priceConverter = new PriceConverter();
+            this.mainWindow.lastPriceAxisWidth = 0;
+            this.mainWindow.PointsConverter = new PriceConverter();
 
             // add 1st window to containers main window 
             windowsManager.MainWindow = mainWindow;
             windowsManager.Windows.Add(mainWindow);
 
-            actionProcessor = new ChartActionHandler(this);
-            windowsManager.ZoomButtons = new ZoomButtonsRenderer(this.actionProcessor);
-            windowsManager.ZoomButtons.Direction = ChartDragDirection.Horizontal;
-            windowsManager.ZoomButtons.Visible = false;
+            actionProcessor = new ChartInputHandler(this);
+            windowsManager.scaleButton = new ZoomButtonsRenderer(this.actionProcessor);
+            windowsManager.scaleButton.Visible = false;
 
-            windowsManager.ScrollBar = this.AdvancedChartScrollerRendererFactory(this);
-            windowsManager.ScrollBar.Visible = false;
+            windowsManager.scrollBar = this.AdvancedChartScrollerRendererFactory(this);
+            windowsManager.scrollBar.Visible = false;
         }
 
         protected virtual ChartWindow AdvancedChartWindowFactory(PriceScaleRenderer2 priceScaleRenderer, ChartToolManager toolsRenderer)
@@ -117,8 +117,8 @@ namespace Charting
 
         public override void LayoutWindowsContainers()
         {
-            windowsManager.Area.Width = chartWidth - 0;
-            windowsManager.Area.Height = chartHeight - 0;
+            windowsManager.LayoutRect.Width = chartWidth - 0;
+            windowsManager.LayoutRect.Height = chartHeight - 0;
 
             base.LayoutWindowsContainers();
         }
@@ -132,7 +132,7 @@ namespace Charting
 
         protected virtual void DrawBackground(Graphics gr)
         {
-            gr.FillRectangle(this.backgroundBrush, windowsManager.Area);
+            gr.FillRectangle(this.backgroundBrush, windowsManager.LayoutRect);
         }
 
         public override void ThemeChanged()
@@ -149,8 +149,6 @@ namespace Charting
             }
 
             base.ThemeChanged();
-
-            if (windowsManager?.ScrollBar != null) this.windowsManager.ScrollBar.ThumbBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.scrollThumbColor);
         }
 
         protected override void Dispose(bool disposing)
@@ -189,11 +187,11 @@ namespace Charting
             // Scrolling moves only the scroll bar position; other calls move the last shown bar.
             if (isScrolling)
             {
-                this.mainWindow.scrollBarIndex = (int)newI1;
+                this.mainWindow.PendingLastBar = (int)newI1;
             }
             else
             {
-                this.mainWindow.lastBarIndex = (int)newI1;
+                this.mainWindow.LastVisibleIndex = (int)newI1;
             }
             return true;
         }
@@ -217,6 +215,12 @@ namespace Charting
         }
 
         ChartWindowManager ChartControl.WindowsContainer => windowsManager;
+
+        ChartScaleSettings ChartControl.priceScaleRendererSettings => null;
+
+        GridSettings ChartControl.timeScaleRendererSettings => null;
+
+        Rectangle ChartControl.TimeScaleRect => Rectangle.Empty;
 
         public override bool ProcessMouseDown(ChartHitMouseEventArgs e)
         {
@@ -253,6 +257,7 @@ namespace Charting
 
         #region Fields the code above uses
 
+        protected internal ChartInputHandler actionProcessor;
         protected internal ChartSeries currentSeries;
         protected internal ChartWindow mainWindow;
         protected internal Point mouseDownPoint;

@@ -19,19 +19,26 @@ namespace Charting
             // visible; otherwise windows use the full bounds.
             if (scrollBar.Visible && scaleButton.Visible)
             {
-                scrollBar.mgrRectangle.X = 0;
-                scrollBar.mgrRectangle.Y = bounds.Height - ChartScrollBar.DefaultHeight;
-                scrollBar.mgrRectangle.Width = bounds.Width - wXPix - 3;
-                scrollBar.mgrRectangle.Height = ChartScrollBar.DefaultHeight;
-                scaleButton.mgrRectangle.X = bounds.Width - wXPix;
-                scaleButton.mgrRectangle.Y = bounds.Height - 51;
-                scaleButton.mgrRectangle.Width = wXPix;
-                scaleButton.mgrRectangle.Height = ChartScrollBar.DefaultHeight;
+                scrollBar.bounds.X = 0;
+                scrollBar.bounds.Y = bounds.Height - ChartScrollBar.DefaultHeight;
+                scrollBar.bounds.Width = bounds.Width - wXPix - 3;
+                scrollBar.bounds.Height = ChartScrollBar.DefaultHeight;
+                scaleButton.ButtonsRegion.X = bounds.Width - wXPix;
+                scaleButton.ButtonsRegion.Y = bounds.Height - 51;
+                scaleButton.ButtonsRegion.Width = wXPix;
+                scaleButton.ButtonsRegion.Height = ChartScrollBar.DefaultHeight;
 
                 // Windows get the height above the scroll bar minus a 6 pixel gap.
                 tgtRect = new Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height - ChartScrollBar.DefaultHeight - 6);
             }
             LayoutWindows(tgtRect);
         }
+
+        #region Fields the code above uses
+
+        protected internal ChartScrollBar scrollBar;
+        protected internal ZoomButtonsRenderer scaleButton;
+
+        #endregion
     }
 }
