@@ -22,7 +22,7 @@ namespace AdvancedCharts
 
         /// <summary>
         /// Column chart centred on zero. It shows a legend and scale-type grouping buttons, and the
-        /// grid and axis labels are drawn inside the chart window but hidden.
+        /// axis titles are drawn inside the chart window but hidden.
         /// </summary>
         public AdvancedColumnZeroCenterChart(ChartSeries series)
             : base(series)
@@ -53,7 +53,7 @@ namespace AdvancedCharts
             this.windowsManager.SharedRenderers.Remove(this.yInfoLayer);
             this.windowsManager.SharedRenderers.Remove(this.advInfoLayer);
 
-            // The grid, axis labels and menu move from the scroller into the chart window, so they
+            // The axis titles and menu move from the window manager into the chart window, so they
             // are laid out over the plot.
             this.mainWindow.Renderers.Add(this.yInfoLayer);
             this.mainWindow.Renderers.Add(this.advInfoLayer);
