@@ -406,8 +406,8 @@ namespace Tests.Chart017
         }
 
         /// <summary>
-        /// A template saved from a candle chart and applied to the chart after it was switched to a line, as the
-        /// template menu saves and applies it, brings the candles back.
+        /// A template saved from a candle chart and picked from the template menu after the chart was switched to a
+        /// line brings the candles back.
         /// </summary>
         [Fact]
         public void TemplateAppliedBringsItsChartStyleBack()
@@ -430,9 +430,12 @@ namespace Tests.Chart017
                 panel.Chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ChartStyle, new ChartStyleOption(ChartStyleKind.Line), true), false);
                 Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.dhv);
 
-                string path = Accounts.TemplateStore.Instance.Templates.Single(template => template.name == name).path;
-                panel.ApplyTemplate(name, (XmlElement)Accounts.TemplateStore.Instance.LoadMainSettings(path).FirstChild,
-                    (XmlElement)Accounts.TemplateStore.Instance.LoadInstrumentsSettings(path).FirstChild);
+                // Picked from the template menu: under Mono the drop-down closes before the entry's click is raised.
+                ChartTemplates.ChartTemplateMenu.ShowMenu(panel, panel, null);
+                var menu = (ToolStripDropDown)typeof(ChartTemplates.ChartTemplateMenu).GetField("templateMenu", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                ToolStripItem entry = menu.Items.Cast<ToolStripItem>().Single(item => item.Text == name);
+                menu.Close();
+                entry.PerformClick();
                 Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Candle, panel.Chart.MainPriceRenderer.dhv);
             }
             finally

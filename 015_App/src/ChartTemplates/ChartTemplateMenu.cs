@@ -121,7 +121,9 @@ namespace ChartTemplates
         }
         private static void OnDropDownClosed(object sender, ToolStripDropDownClosedEventArgs e)
         {
-            ClearMenu();
+            // Cleared once the message that closed it is done: under Mono the drop-down closes before the
+            // picked entry's Click is raised.
+            templateMenu.BeginInvoke((Action)ClearMenu);
 
             // Cleared after invoking so a later close cannot fire a callback that belongs to an
             // earlier showing.
