@@ -70,7 +70,7 @@ namespace Positions {
 			PositionStore.pprcIncludeBaseForwards = false;
 			PositionStore.pprcIncludeForward90Days = false;
 			PositionStore.pprcIncludeForwards = false;
-			PositionStore.displayMode = QuickTableControls.TableSelectionMode.Row; // 1
+			PositionStore.DisplayMode = QuickTableControls.TableSelectionMode.Row;
 			PositionStore.showZeroRows = false;
 		}
 		protected override void OnDeactivate(System.EventArgs e) {

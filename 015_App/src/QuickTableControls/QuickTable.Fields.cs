@@ -10,7 +10,6 @@ using App.Panels;
 using com.TalnoNor.Trading.util;
 using TableAlerts;
 using Alert = OrderTypes.Alert;
-using DisplayMode = QuickTableControls.TableSelectionMode;
 using Core2;
 
 namespace QuickTableControls
@@ -153,7 +152,6 @@ namespace QuickTableControls
         private Control editorHost { get { return editorPanel; } }
         private GridItem editingItem;
         private HitTestInfo2 dropTarget;
-        public DisplayMode displayMode;
         private Color disabledForeColor;
         private Dictionary<string, ColumnSetting> columnSettings;
         private bool coloringRows;

@@ -152,15 +152,15 @@ namespace QuickTableControls
         /// <summary>A click selects the whole row.</summary>
         public bool FullRowSelect
         {
-            get { return selectionMode.HasFlag(TableSelectionMode.Row); }
-            set { selectionMode = value ? selectionMode | TableSelectionMode.Row : selectionMode & ~TableSelectionMode.Row; }
+            get { return selectionMode.HasFlag(TableSelectionMode.FullRowSelect); }
+            set { selectionMode = value ? selectionMode | TableSelectionMode.FullRowSelect : selectionMode & ~TableSelectionMode.FullRowSelect; }
         }
 
         /// <summary>Several rows can be selected (Ctrl/Shift clicks).</summary>
         public bool AllowMultiSelect
         {
             get { return selectionMode.HasFlag(TableSelectionMode.MultiRow); }
-            set { selectionMode = value ? selectionMode | TableSelectionMode.MultiRow : selectionMode & ~TableSelectionMode.MultiRow; }
+            set { selectionMode = value ? selectionMode & ~TableSelectionMode.SingleSelect | TableSelectionMode.MultiRow : selectionMode & ~TableSelectionMode.MultiRow | TableSelectionMode.SingleSelect; }
         }
 
         /// <summary>The text shown in an empty table (e.g. "Loading...", "No data").</summary>

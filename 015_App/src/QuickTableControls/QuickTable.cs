@@ -185,11 +185,11 @@ namespace QuickTableControls
 		{
 			get
 			{
-				return displayMode;
+				return selectionMode;
 			}
 			set
 			{
-				displayMode = value;
+				selectionMode = value;
 			}
 		}
 
@@ -720,7 +720,7 @@ namespace QuickTableControls
 			rows = new List<TableRow>();
 			autoHeaderHeight = true;
 			filterModel = new AlertModel(() => new TableAlert());
-			displayMode = DisplayMode.Visible;
+			selectionMode = DisplayMode.Visible;
 			printAreaMode = PrintAreaMode.Table;
 			anchorRowIndex = -1;
 			anchorColumnIndex = -1;
