@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using AccountSelection;
 using com.TalnoNor.Trading.util;
@@ -227,19 +228,20 @@ namespace Tests.Panels015
         }
 
         /// <summary>
-        /// A selected row paints its texts in the table's selection colours (as a click on a row of the
-        /// working orders panel selects it).
+        /// A table as the positions panel leaves it paints a selected row's texts on the selection colour, and
+        /// Ctrl+A selects every row; a table the alerts manager sets to one row (SingleRow) keeps one.
         /// </summary>
         [Fact]
-        public void SelectedRowPaintsItsTexts()
+        public void SelectedRowIsPaintedAndCtrlASelectsAllUnlessSingleRow()
         {
             using (Form form = new Form { Size = new Size(400, 300) })
             {
-                QuickTable table = new QuickTable { Dock = DockStyle.Fill, AllowMultiSelect = true };
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill };
                 form.Controls.Add(table);
                 table.BindTable(new PriceRow("0", "", 0), null);
                 form.Show();
                 table.GetOrCreateRow(new PriceRow("1", "EURUSD", 1.1));
+                table.GetOrCreateRow(new PriceRow("2", "GBPUSD", 1.2));
                 table.SelectRow(table.rows[0]);
                 Application.DoEvents();
 
@@ -257,7 +259,16 @@ namespace Tests.Panels015
                         }
                     }
                     Assert.True(colours.Count > 2, "the selected row shows no text");
+                    Assert.Contains(table.SelectionBackColor.ToArgb(), colours);
                 }
+
+                MethodInfo key = typeof(QuickTable).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance);
+                key.Invoke(table, new object[] { new Message(), Keys.Control | Keys.A });
+                Assert.Equal(2, table.SelectedRows.Count);
+                table.DisplayMode = TableSelectionMode.SingleRow;
+                table.SelectRow(table.rows[0]);
+                key.Invoke(table, new object[] { new Message(), Keys.Control | Keys.A });
+                Assert.Single(table.SelectedRows);
                 form.Close();
             }
         }
