@@ -121,8 +121,8 @@ namespace App.Panels
                 var currentLocation = Bounds;
                 currentLocation.Width += sign * steeps;
 
-                // Clamp so the last step never overshoots the target; the loop ends only when
-                // Width equals targetWidth exactly.
+                // Clamp so the last step never overshoots the target; the loop ends when Width
+                // equals targetWidth, or when a step leaves it unchanged (a form's least width).
                 if (sign > 0 && currentLocation.Width >= targetWidth || sign < 0 && currentLocation.Width <= targetWidth)
                 {
                     currentLocation.Width = targetWidth;
@@ -134,6 +134,7 @@ namespace App.Panels
                     }
                 }
 
+                int widthBefore = this.Width;
                 Invoke(new Action(() =>
                 {
                     Bounds = currentLocation;
@@ -142,6 +143,8 @@ namespace App.Panels
                         Update();
                     }
                 }));
+                if (this.Width == widthBefore)
+                    break;
 
                 // oldDiff tracks the pixels still left to travel.
                 oldDiff -= steeps;
