@@ -49,7 +49,8 @@ namespace Tests.Panels015
                 panel.populate();
                 ScalperElements.ScalperControl ladder = (ScalperElements.ScalperControl)typeof(App.Panels.ScalperPanelBase).GetField("ViewPanelContent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 // The symbol the user picks in the panel's symbol box.
-                panel.SymbolLinking_In(cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1).InstrumentDescription);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                panel.SymbolLinking_In(eurUsd.InstrumentDescription);
                 panel.UpdateTotal();
                 // The ladder's buy column once the account and the rows' prices are in.
                 ScalperRenderers.MouseTradingRenderer buy = (ScalperRenderers.MouseTradingRenderer)typeof(ScalperElements.ScalperControl).GetField("buyMouseTraidingRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ladder);
@@ -62,32 +63,27 @@ namespace Tests.Panels015
                     ladder.ResetScalper();
                     return false;
                 }), "the ladder shows no prices");
-                // The ladder scrolled well below the market (as the panel's mouse wheel does), so the walk of the
-                // stand-in's price does not reach the order during the test.
-                ladder.ScalperParam.ScrollDown(600);
-                // It stays there a second (a new account or symbol handed on centres the rows on the market again).
-                double scrolled = ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, buy.Bounds.Bottom - 30);
-                int still = 0;
-                Assert.True(PositionTests.WaitFor(() =>
-                {
-                    Application.DoEvents();
-                    double now = ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, buy.Bounds.Bottom - 30);
-                    if (now == scrolled)
-                        return ++still >= 10;
-                    still = 0;
-                    ladder.ScalperParam.ScrollDown(600);
-                    scrolled = ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, buy.Bounds.Bottom - 30);
-                    return false;
-                }), "the ladder does not stay scrolled");
-
                 // The toolbar's mouse trading button.
                 typeof(App.Panels.ScalperPanelBase).GetMethod("OnMouseTradingClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
                 MethodInfo down = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
                 MethodInfo click = typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
                 MethodInfo up = typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance);
-                // The buy column's lowest row.
-                MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.X + 20, buy.Bounds.Bottom - 30, 0);
-                double row = ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, press.Y);
+                // A row of the buy column well below the market (the ladder scrolled to it as the panel's mouse wheel
+                // does), pressed with no event run between this check and the press, so the walk of the stand-in's
+                // price does not reach the order during the test.
+                MouseEventArgs press = null;
+                double row = 0;
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    row = System.Math.Round(eurUsd.GetLastValidQuote(10031).Bid - 0.002, 5);
+                    int y = ladder.ScalperParam.GetPixelByPrice(buy.Bounds.Y, row) + 2;
+                    press = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.X + 20, y, 0);
+                    if (y > buy.Bounds.Y + 30 && y < buy.Bounds.Bottom - 10 && ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, y) == row)
+                        return true;
+                    Scroll(ladder, buy, row);
+                    return false;
+                }), "the ladder shows no row below the market");
                 down.Invoke(ladder, new object[] { press });
                 click.Invoke(ladder, new object[] { press });
                 up.Invoke(ladder, new object[] { press });
@@ -96,8 +92,18 @@ namespace Tests.Panels015
                 Assert.Equal(PositionTests.Buy, orders.Orders[0].Operation);
                 Assert.Equal(row, orders.Orders[0].Price, 5);
 
-                // The order's close button, shown while the pointer rests on the order's row.
-                MouseEventArgs close = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.Right - 7, ladder.ScalperParam.GetPixelByPrice(buy.Bounds.Y, orders.Orders[0].Price) + 2, 0);
+                // The order's close button, shown while the pointer rests on the order's row (scrolled back to it
+                // when the ladder has centred on the market again).
+                MouseEventArgs close = null;
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    close = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.Right - 7, ladder.ScalperParam.GetPixelByPrice(buy.Bounds.Y, orders.Orders[0].Price) + 2, 0);
+                    if (close.Y > buy.Bounds.Y + 30 && close.Y < buy.Bounds.Bottom - 10)
+                        return true;
+                    Scroll(ladder, buy, orders.Orders[0].Price);
+                    return false;
+                }), "the order's row does not show");
                 typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.None, 0, close.X, close.Y, 0) });
                 down.Invoke(ladder, new object[] { close });
                 click.Invoke(ladder, new object[] { close });
@@ -113,6 +119,16 @@ namespace Tests.Panels015
                 panel?.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
+        }
+
+        // Scrolls the ladder's rows towards a price (as its mouse wheel does) and lays them out again.
+        private static void Scroll(ScalperElements.ScalperControl ladder, ScalperRenderers.MouseTradingRenderer column, double price)
+        {
+            if (price < ladder.ScalperParam.GetPriceByPixel(column.Bounds.Y, column.Bounds.Y + column.Bounds.Height / 2))
+                ladder.ScalperParam.ScrollDown(20);
+            else
+                ladder.ScalperParam.ScrollUp(20);
+            ladder.ScalperParam.RebuildLevels();
         }
     }
 }
