@@ -32,8 +32,9 @@ namespace Tests.Panels015
         }
 
         /// <summary>
-        /// The volatility smile solves the implied volatility of the chain's calls and puts from their
-        /// quotes and draws both lines over the strikes (the call and the put colour appear).
+        /// The volatility smile tab's chart (VolatilitySmileChart) draws the implied volatilities the smile
+        /// calculator solves from the chain's call and put quotes, a line each over the strikes (the call and
+        /// the put colour appear).
         /// </summary>
         [Fact]
         public void SmileDrawsTheChainsVolatilities()
@@ -48,11 +49,8 @@ namespace Tests.Panels015
                 Assert.True(ChartScriptTests.WaitFor(() =>
                 {
                     smile.Recalculate();
-                    using (Bitmap bitmap = new Bitmap(smile.Width, smile.Height))
-                    {
-                        smile.DrawToBitmap(bitmap, new Rectangle(Point.Empty, smile.Size));
+                    using (Bitmap bitmap = smile.Controls.OfType<AdvancedCharts.VolatilitySmileChart>().Single().ToBitmap(smile.Size))
                         return Count(bitmap, call) > 50 && Count(bitmap, put) > 50;
-                    }
                 }), "the smile drew no calls' and puts' line");
             }
             finally

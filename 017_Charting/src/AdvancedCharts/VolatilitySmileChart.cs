@@ -6,6 +6,9 @@ using Analysis;
 using Charting;
 using Charts;
 using com.TalnoNor.Trading.util;
+using SeriesBase = Charting.ChartSeries;
+using ChartScale = Charting.ICoordinateMapper;
+using PointSeriesGroup = Charting.SeriesCollection;
 
 namespace AdvancedCharts
 {
@@ -15,7 +18,7 @@ namespace AdvancedCharts
 		/// <summary>
 		/// The cast holds because AdvancedChartWindowFactory always creates a ZoomableChartWindow.
 		/// </summary>
-		public ZoomableChartWindow ChartWindow => (ZoomableChartWindow)mainChart;
+		public ZoomableChartWindow ChartWindow => (ZoomableChartWindow)mainWindow;
 
 		public override int YPrecision
 		{
@@ -28,7 +31,7 @@ namespace AdvancedCharts
 				// Unlike the base setter, this one reapplies the "P" format even when the
 				// precision is unchanged.
 				base.YPrecision = value;
-				string format = ChartStyles.StringFormatTool.Currency(value, "P");
+				string format = ChartStyles.NumberFormats.GetFormat(value, "P");
 				if (crosshair != null)
 				{
 					crosshair.YFormat = format;
@@ -45,25 +48,23 @@ namespace AdvancedCharts
 			UnderlierPriceType = underlierPriceType;
 			ApplyUnderlierPriceType(underlierPriceType);
 			yScaleRenderer.Owner = new MultiSeriesSource(series);
-			yScaleRenderer.TargetWindow = mainChart;
+			yScaleRenderer.OwnerWindow = ChartWindow;
 			yScaleRenderer.Docking = DockStyle.Right;
 			crosshair.LabelDocking = DockStyle.Right;
-			mainChart.Optimized = true;
-			mainChart.maxBarOffset = 50.0;
-			ZoomButtonsRenderer zoomButtons = advancedChartContainer.ZoomButtons;
+			ZoomButtonsRenderer zoomButtons = windowsManager.scaleButton;
 			zoomButtons.Visible = true;
-			advancedChartContainer.Containers.Add(zoomButtons);
-			ChartScrollBar scrollBar = advancedChartContainer.ScrollBar;
+			windowsManager.SharedRenderers.Add(zoomButtons);
+			ChartScrollBar scrollBar = windowsManager.scrollBar;
 			scrollBar.Visible = true;
-			advancedChartContainer.Containers.Add(scrollBar);
+			windowsManager.SharedRenderers.Add(scrollBar);
 			priceLine = new PriceLine();
-			advancedChartContainer.Containers.Add(priceLine);
+			windowsManager.SharedRenderers.Add(priceLine);
 			// The smile has no legend, axis titles or count panel, so these are removed and
 			// disposed.
-			advancedChartContainer.Containers.Remove(verticalPanel);
-			advancedChartContainer.Containers.Remove(yInfoLayer);
-			advancedChartContainer.Containers.Remove(advInfoLayer);
-			advancedChartContainer.Containers.Remove(legendRenderer);
+			windowsManager.SharedRenderers.Remove(verticalPanel);
+			windowsManager.SharedRenderers.Remove(yInfoLayer);
+			windowsManager.SharedRenderers.Remove(advInfoLayer);
+			windowsManager.SharedRenderers.Remove(legendRenderer);
 			yInfoLayer.Dispose();
 			advInfoLayer.Dispose();
 			legendRenderer.Dispose();
@@ -90,14 +91,14 @@ namespace AdvancedCharts
 				}
 				SetWindowYScalesValues(ChartWindow, series);
 				yScaleRenderer.Owner = new MultiSeriesSource(series);
-				// Snapshot takes its axis and crosshair labels from xFormatted. Unknown clears the
+				// Delta takes its axis and crosshair labels from xFormatted. StrikePrices clears the
 				// crosshair series. Other types leave both untouched.
-				if (stepAxis != null && crosshair != null && UnderlierPriceType == VolatilitySmileUnderlierPriceType.Snapshot)
+				if (stepAxis != null && crosshair != null && UnderlierPriceType == VolatilitySmileUnderlierPriceType.Delta)
 				{
 					stepAxis.Series = xFormatted;
 					crosshair.Series = xFormatted;
 				}
-				else if (crosshair != null && UnderlierPriceType == VolatilitySmileUnderlierPriceType.Unknown)
+				else if (crosshair != null && UnderlierPriceType == VolatilitySmileUnderlierPriceType.StrikePrices)
 				{
 					crosshair.Series = null;
 				}
@@ -105,13 +106,13 @@ namespace AdvancedCharts
 				// one marker set per series.
 				foreach (App.CumulativeCharts.LineSeriesRenderer item in lineRenderers)
 				{
-					mainChart.Renderers.Remove(item);
+					mainWindow.Renderers.Remove(item);
 					item.Dispose();
 				}
 				lineRenderers.Clear();
 				foreach (SeriesMarkers item2 in markers)
 				{
-					mainChart.Renderers.Remove(item2);
+					mainWindow.Renderers.Remove(item2);
 					item2.Dispose();
 				}
 				markers.Clear();
@@ -124,7 +125,7 @@ namespace AdvancedCharts
 					{
 						lineSeriesRenderer.ColorStyleWidth = cswLinesList[i];
 					}
-					mainChart.Renderers.Add(lineSeriesRenderer);
+					mainWindow.Renderers.Add(lineSeriesRenderer);
 					lineRenderers.Add(lineSeriesRenderer);
 					SeriesMarkers seriesMarkers = new SeriesMarkers();
 					seriesMarkers.BorderByLineColor = true;
@@ -134,10 +135,9 @@ namespace AdvancedCharts
 					{
 						seriesMarkers.MarkerBorder = cswLinesList[i];
 					}
-					seriesMarkers.BackgroundColor = priceScaleRendererSettings.ScaleBackgroundColor;
 					seriesMarkers.MouseLocation = lastMouseLocation;
 					seriesMarkers.ValueFormat = advSettings.YLabelFormat;
-					mainChart.Renderers.Add(seriesMarkers);
+					mainWindow.Renderers.Add(seriesMarkers);
 					markers.Add(seriesMarkers);
 					hasCorrectData |= series[i].Count > 0;
 				}
@@ -152,50 +152,50 @@ namespace AdvancedCharts
 			UnderlierPriceType = underlierPriceType;
 			// The replacement time renderer goes into the slot of the current one. If that
 			// renderer is not in the containers (-1), the new one is not inserted.
-			int num = advancedChartContainer.Containers.IndexOf(advTimeRenderer);
+			int num = windowsManager.SharedRenderers.IndexOf(advTimeRenderer);
 			HorizontalScaleRenderer timeRenderer = null;
-			// Unknown uses a plain horizontal scale and shows the price line. Every other type
+			// StrikePrices uses a plain horizontal scale and shows the price line. Every other type
 			// uses a step axis and hides the price line.
-			if (underlierPriceType == VolatilitySmileUnderlierPriceType.Unknown)
+			if (underlierPriceType == VolatilitySmileUnderlierPriceType.StrikePrices)
 			{
 				timeRenderer = new HorizontalScaleRenderer(advSettings)
 				{
-					Chart = mainChart
+					TargetWindow = mainWindow
 				};
 				stepAxis = null;
-				if (priceLine != null && !advancedChartContainer.Containers.Contains(priceLine))
+				if (priceLine != null && !windowsManager.SharedRenderers.Contains(priceLine))
 				{
-					advancedChartContainer.Containers.Add(priceLine);
+					windowsManager.SharedRenderers.Add(priceLine);
 				}
 				if (num >= 0)
 				{
-					advancedChartContainer.Containers.Insert(num, timeRenderer);
+					windowsManager.SharedRenderers.Insert(num, timeRenderer);
 				}
 			}
 			else
 			{
 				StepPointAxis stepPointAxis = new StepPointAxis(advSettings)
 				{
-					Chart = mainChart
+					TargetWindow = mainWindow
 				};
 				stepAxis = stepPointAxis;
 				timeRenderer = stepPointAxis;
-				if (advancedChartContainer.Containers.Contains(priceLine))
+				if (windowsManager.SharedRenderers.Contains(priceLine))
 				{
-					advancedChartContainer.Containers.Remove(priceLine);
+					windowsManager.SharedRenderers.Remove(priceLine);
 				}
 				if (num >= 0)
 				{
-					advancedChartContainer.Containers.Insert(num, stepAxis);
+					windowsManager.SharedRenderers.Insert(num, stepAxis);
 				}
 			}
-			if (advancedChartContainer.Containers.Contains(advTimeRenderer))
+			if (windowsManager.SharedRenderers.Contains(advTimeRenderer))
 			{
-				advancedChartContainer.Containers.Remove(advTimeRenderer);
+				windowsManager.SharedRenderers.Remove(advTimeRenderer);
 			}
 			timeRenderer.Docking = DockStyle.Bottom;
 			timeRenderer.Size = new Size(0, 25);
-			advancedChartContainer.LayoutWindows();
+			windowsManager.LayoutWindows();
 			// Stored last so the next call finds the renderer that is now in the container.
 			advTimeRenderer = timeRenderer;
 		}
@@ -229,9 +229,9 @@ namespace AdvancedCharts
 					nullable2 = value2;
 				}
 			}
-			window.minSeriesX = nullable.GetValueOrDefault();
-			window.maxSeriesX = nullable2.GetValueOrDefault();
-			window.ExpandRangeByPadding(ref window.minSeriesX, ref window.maxSeriesX);
+			window.cMinFloatX = nullable.GetValueOrDefault();
+			window.cMaxFloatX = nullable2.GetValueOrDefault();
+			window.ExpandRangeByPadding(ref window.cMinFloatX, ref window.cMaxFloatX);
 			// Refits only once real data exists. The flag is cleared so later updates keep the
 			// user's zoom.
 			if (fitVerticalScalerInNewRange && !flag)
@@ -241,13 +241,13 @@ namespace AdvancedCharts
 			}
 			// Equal displayed bounds mean nothing has been shown yet, so the whole range is shown.
 			// The view is then clamped into the series range.
-			if (window.minDisplayedX == window.maxDisplayedX)
+			if (window.gcMinFloatX == window.gcMaxFloatX)
 			{
-				window.minDisplayedX = window.minSeriesX;
-				window.maxDisplayedX = window.maxSeriesX;
+				window.gcMinFloatX = window.cMinFloatX;
+				window.gcMaxFloatX = window.cMaxFloatX;
 			}
-			window.minDisplayedX = Math.Max(window.minDisplayedX, window.minSeriesX);
-			window.maxDisplayedX = Math.Min(window.maxDisplayedX, window.maxSeriesX);
+			window.gcMinFloatX = Math.Max(window.gcMinFloatX, window.cMinFloatX);
+			window.gcMaxFloatX = Math.Min(window.gcMaxFloatX, window.cMaxFloatX);
 		}
 
 		/// <summary>
@@ -278,13 +278,13 @@ namespace AdvancedCharts
 		/// </summary>
 		public override bool CheckAndSeti1(double newI1, bool allowChangeBarsToRight, ChartWindow window = null, ChartSeries series = null, bool allowAddNewBars = false, bool isScrolling = false)
 		{
-			return mainChart.MoveX((newI1 - ChartWindow.maxDisplayedX) * mainChart.CellSizeWidth);
+			return mainWindow.MoveX((newI1 - ChartWindow.gcMaxFloatX) * mainWindow.CellSizeWidth);
 		}
 
 		protected override void InitWindows()
 		{
 			base.InitWindows();
-			mainChart.Renderers.Add(new ZoomSelectionTool(this));
+			mainWindow.Renderers.Add(new ZoomSelectionTool(this));
 		}
 
 		public void ResetAxisScales(AxisKind axis)
@@ -295,7 +295,7 @@ namespace AdvancedCharts
 
 		public override void ZoomToRectangle(Rectangle rect, Point startPoint)
 		{
-			mainChart.ZoomToRectangle(rect);
+			mainWindow.ZoomToRectangle(rect);
 		}
 
 		public override bool ProcessMouseMove(ChartHitMouseEventArgs e)
@@ -307,9 +307,9 @@ namespace AdvancedCharts
 			}
 			// X and Y deltas are taken in opposite senses, matching MoveX and MoveY.
 			double num = prevMouseMovePoint.X - (double)e.X;
-			mainChart.MoveX(num);
+			mainWindow.MoveX(num);
 			double num2 = (double)e.Location.Y - prevMouseMovePoint.Y;
-			mainChart.MoveY(num2);
+			mainWindow.MoveY(num2);
 			prevMouseMovePoint = e.Location;
 			UpdateCursor(e);
 			e.Handled = true;
@@ -320,7 +320,7 @@ namespace AdvancedCharts
 		{
 			// A double-click on the plot, time scale or price scale resets both axes. Elsewhere it
 			// is not handled.
-			if (!mainChart.PlotRectangle.Contains(e.Location) && !advTimeRenderer.Rectangle.Contains(e.Location) && !yScaleRenderer.Rectangle.Contains(e.Location))
+			if (!mainWindow.PlotRectangle.Contains(e.Location) && !advTimeRenderer.Rectangle.Contains(e.Location) && !yScaleRenderer.Rectangle.Contains(e.Location))
 			{
 				return false;
 			}
@@ -331,7 +331,7 @@ namespace AdvancedCharts
 
 		public override bool ProcessMouseWheel(MouseEventArgs e)
 		{
-			Rectangle rectangle = mainChart.ClientRectangle;
+			Rectangle rectangle = mainWindow.ClientRectangle;
 			if (!rectangle.Contains(e.Location))
 			{
 				return base.ProcessMouseWheel(e);
@@ -339,7 +339,7 @@ namespace AdvancedCharts
 			// For example, a delta of 120 over a width of 600 gives -0.1. Scrolling up gives a
 			// negative factor.
 			double scaleFactor = (0.0 - (double)e.Delta / 2.0) / (double)rectangle.Width;
-			mainChart.ZoomToCursor(scaleFactor, e.Location);
+			mainWindow.ZoomToCursor(scaleFactor, e.Location);
 			return true;
 		}
 
@@ -357,12 +357,5 @@ namespace AdvancedCharts
 
         #endregion
 
-        #region Fields
-
-        protected internal ChartScaleSettings advSettings;
-        protected internal HorizontalScaleRenderer advTimeRenderer;
-        protected internal MouseMode mouseMode;
-
-        #endregion
     }
 }

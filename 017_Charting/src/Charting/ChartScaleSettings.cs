@@ -66,6 +66,9 @@ namespace Charting
                     return axisFormatTwo;
                 case AxisKind.CONCURRENT:
                     return axisFormatFour;
+                case AxisKind.Time:
+                    // The horizontal scale of an x/y chart takes the x format its chart sets (XYAxlesChart.XPrecision).
+                    return XLabelFormat ?? axisFormatTwo;
                 default:
                     return axisFormatTwo;
             }

@@ -24,7 +24,7 @@ namespace Charting
             }
             // When both visible indices are zero there is nothing to place, so no thumb is drawn
             // and the caller gets false.
-            if (_atColorTradeChart.MinVisibleIndex == 0 && _atColorTradeChart.MaxVisibleIndex == 0)
+            if (_atColorTradeChart.gcMinFloatX == 0 && _atColorTradeChart.gcMaxFloatX == 0)
             {
                 leftX = rightX = 0;
                 return false;
@@ -32,8 +32,8 @@ namespace Charting
             // Maps the visible index range onto the bar width in proportion to MinX..MaxX; with X
             // 0, width 300, MinX 0, MaxX 1000 and MinVisibleIndex 250, leftX is 75. MaxX equal to
             // MinX divides by zero.
-            leftX = (int)(ClientRectangle.X + ClientRectangle.Width * (_atColorTradeChart.MinVisibleIndex - _atColorTradeChart.MinX) / (_atColorTradeChart.MaxX - _atColorTradeChart.MinX));
-            rightX = (int)(ClientRectangle.X + ClientRectangle.Width * (_atColorTradeChart.MaxVisibleIndex - _atColorTradeChart.MinX) / (_atColorTradeChart.MaxX - _atColorTradeChart.MinX));
+            leftX = (int)(trackRect.X + trackRect.Width * (_atColorTradeChart.gcMinFloatX - _atColorTradeChart.cMinFloatX) / (_atColorTradeChart.cMaxFloatX - _atColorTradeChart.cMinFloatX));
+            rightX = (int)(trackRect.X + trackRect.Width * (_atColorTradeChart.gcMaxFloatX - _atColorTradeChart.cMinFloatX) / (_atColorTradeChart.cMaxFloatX - _atColorTradeChart.cMinFloatX));
             return true;
         }
 
@@ -45,7 +45,7 @@ namespace Charting
             }
             // Inverse of the thumb mapping: a pixel offset from _minX becomes an index in
             // MinX..MaxX, so CalcScrollPosition must run first to set _minX.
-            var res = ((double)(x - _minX) * (_atColorTradeChart.MaxX - _atColorTradeChart.MinX) / ClientRectangle.Width) + _atColorTradeChart.MinX;
+            var res = ((double)(x - _minX) * (_atColorTradeChart.cMaxFloatX - _atColorTradeChart.cMinFloatX) / trackRect.Width) + _atColorTradeChart.cMinFloatX;
             return res;
         }
 
@@ -57,8 +57,8 @@ namespace Charting
             }
             // Each arrow click moves the right edge by one thirtieth of the visible span, for
             // example 3 indices when 90 are visible.
-            var shift = (_atColorTradeChart.MaxVisibleIndex - _atColorTradeChart.MinVisibleIndex) / 30.0;
-            return _atColorTradeChart.MaxVisibleIndex + (leftArrowClick ? -shift : shift);
+            var shift = (_atColorTradeChart.gcMaxFloatX - _atColorTradeChart.gcMinFloatX) / 30.0;
+            return _atColorTradeChart.gcMaxFloatX + (leftArrowClick ? -shift : shift);
         }
 
         protected override double calcShiftByWheel(int delta)
@@ -69,8 +69,8 @@ namespace Charting
             }
             // One standard wheel notch (delta 120) shifts the right edge by a whole visible span;
             // the sign of delta gives the direction.
-            var shift = ((_atColorTradeChart.MaxVisibleIndex - _atColorTradeChart.MinVisibleIndex) * delta) / 120.0;
-            return _atColorTradeChart.MaxVisibleIndex + shift;
+            var shift = ((_atColorTradeChart.gcMaxFloatX - _atColorTradeChart.gcMinFloatX) * delta) / 120.0;
+            return _atColorTradeChart.gcMaxFloatX + shift;
         }
 
         /// <summary>

@@ -12,12 +12,9 @@ namespace Charts
     private Pen markerPen;
     private SizeF markerSize;
     private SizeF hoverSize;
-    private MarkerShape markerShape;
     private bool showLabels;
-    private Point mouseLocation;
     private Brush labelBrush;
     private Font labelFont;
-    private string labelFormat;
     private object syncLock;
 
     /// <summary>
@@ -30,8 +27,8 @@ namespace Charts
       {
         if (value == null)
           return;
-        this.MarkerColor = value.__n23678201ae93645cc0a9d6ca;
-        this.markerSize = new SizeF((float) (2 * value.__n739f906d556e1f467ee202f8 + 3), (float) (2 * value.__n739f906d556e1f467ee202f8 + 3));
+        this.MarkerColor = value.Color;
+        this.markerSize = new SizeF((float) (2 * value.Width + 3), (float) (2 * value.Width + 3));
         this.hoverSize = new SizeF(this.markerSize.Width * 1.5f, this.markerSize.Height * 1.5f);
       }
     }
@@ -54,11 +51,11 @@ namespace Charts
     public SeriesMarkers()
     {
       this.MarkerColor = Color.Red;
-      this.Series = new ChartSeries();
+      this.Series = new SeriesCollection();
       this.markerSize = new SizeF(5f, 5f);
-      this.markerShape = MarkerShape.Square;
+      this.Shape = MarkerShape.Square;
       this.labelBrush = (Brush) new SolidBrush(Color.Black);
-      this.labelFormat = "F2";
+      this.ValueFormat = "F2";
       this.syncLock = new object();
     }
 
@@ -77,24 +74,24 @@ namespace Charts
         for (int index = 0; index < this.Series.Count; ++index)
         {
           // Column 0 of each row is the x value and column 1 is the y value.
-          PointF point = new PointF((float) window.fie.__n84cfae9b5d274466348d3427((Decimal) this.Series.GetValue(index, 0), (ConversionOptions) null), (float) window.fie.__n79042287831d5148e29f7352(this.Series.GetValue(index, 1)));
+          PointF point = new PointF((float) window.PointsConverter.TimeToPixel((Decimal) this.Series.GetValue(index, 0), (ConversionOptions) null), (float) window.PointsConverter.PriceToValue(this.Series.GetValue(index, 1)));
           this.DrawMarker(gr, point, this.markerSize);
           if (this.showLabels)
           {
             // Left of the first point or right of the last, the hover goes to that end point.
             // Between two points it goes to whichever is nearer in x.
-            if (index == 0 && (double) this.mouseLocation.X <= (double) point.X || index == this.Series.Count - 1 && (double) this.mouseLocation.X >= (double) point.X)
+            if (index == 0 && (double) this.MouseLocation.X <= (double) point.X || index == this.Series.Count - 1 && (double) this.MouseLocation.X >= (double) point.X)
             {
               this.DrawHoverMarker(gr, point, this.Series.GetValue(index, 1), windowsContainer);
             }
             else
             {
-              if ((double) this.mouseLocation.X <= (double) point.X && (double) this.mouseLocation.X >= (double) previousPoint.X)
+              if ((double) this.MouseLocation.X <= (double) point.X && (double) this.MouseLocation.X >= (double) previousPoint.X)
               {
                 float num = (point.X + previousPoint.X) / 2f;
                 PointF empty = PointF.Empty;
                 double y;
-                if ((double) this.mouseLocation.X < (double) num)
+                if ((double) this.MouseLocation.X < (double) num)
                 {
                   empty = previousPoint;
                   y = this.Series.GetValue(index - 1, 1);
@@ -126,7 +123,7 @@ namespace Charts
       RectangleF rect = new RectangleF(location, size);
       if (this.markerBrush == null)
         return;
-      switch (this.markerShape)
+      switch (this.Shape)
       {
         case MarkerShape.Square:
           gr.FillRectangle((Brush) this.markerBrush, rect);
@@ -156,13 +153,13 @@ namespace Charts
       // The label is drawn in the strip to the right of the plot, between its right edge and the
       // outer rectangle; the caller's clip is restored on every path.
       RectangleF clip = gr.ClipBounds;
-      Rectangle bounds = windowsContainer.gau.ClientRectangle;
-      gr.SetClip(new Rectangle(bounds.Right, bounds.Y, windowsContainer.gar.Right - bounds.Right, bounds.Height));
-      string str = valueY.ToString(this.labelFormat);
+      Rectangle bounds = windowsContainer.MainWindow.ClientRectangle;
+      gr.SetClip(new Rectangle(bounds.Right, bounds.Y, windowsContainer.LayoutRect.Right - bounds.Right, bounds.Height));
+      string str = valueY.ToString(this.ValueFormat);
       int height = this.labelFont.Height + 2;
-      Rectangle rectangle = new Rectangle(bounds.Right, (int) point.Y - height / 2, windowsContainer.gar.Right - bounds.Right, height);
+      Rectangle rectangle = new Rectangle(bounds.Right, (int) point.Y - height / 2, windowsContainer.LayoutRect.Right - bounds.Right, height);
       // No label is drawn when its top falls outside the outer rectangle vertically.
-      if (rectangle.Y < windowsContainer.gar.Y || rectangle.Y > windowsContainer.gar.Bottom)
+      if (rectangle.Y < windowsContainer.LayoutRect.Y || rectangle.Y > windowsContainer.LayoutRect.Bottom)
       {
         gr.SetClip(clip);
         return;
@@ -170,15 +167,15 @@ namespace Charts
       AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, rectangle, 4, string.Empty, (Brush) this.markerBrush, Color.Empty, this.markerPen, false, (StringFormat) null, (Font) null, false, false);
       // Nudged down 1 px to centre the text in the 2 px taller box.
       ++rectangle.Y;
-      gr.DrawString(str, this.labelFont, this.labelBrush, (RectangleF) rectangle, __nea952cebd9d84b68f296905b.__ne2ee6395ca9542a2d0ddc712.__n13eb390ebb577cfc2eaa6c36);
+      gr.DrawString(str, this.labelFont, this.labelBrush, (RectangleF) rectangle, App.Shared.TextFormats.CenterFormat);
       gr.SetClip(clip);
     }
 
     public override bool ProcessMouseMove(ChartHitMouseEventArgs e)
     {
-      this.mouseLocation = e.Location;
+      this.MouseLocation = e.Location;
       // Flags the event every time the mouse moves over this element.
-      e.fat = true;
+      e.NeedRedraw = true;
       return base.ProcessMouseMove(e);
     }
 
