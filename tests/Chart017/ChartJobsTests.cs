@@ -62,7 +62,8 @@ namespace Tests.Chart017
         /// The volume profile (the chart menu's study, its entry shown and run through the action processor) on the chart of
         /// EUR/USD at the stand-in (account and instrument as the chart panel hands them): the
         /// profile of the visible bars gets its data and is drawn beside the bars, more than 1000
-        /// pixels in colours the chart had not shown, over more than ten price levels; the chart's volume profile command hides it again.
+        /// pixels in colours the chart had not shown, over more than ten price levels, on the plain and the logarithmic price scale;
+        /// the chart's volume profile command hides it again.
         /// </summary>
         [Fact]
         public void VolumeProfileDrawsTheProfileOfTheVisibleBars()
@@ -96,7 +97,12 @@ namespace Tests.Chart017
                     period = bars.GetRange(0, bars.Count - 1).FindAll(bar => bar.LeftTicks >= profile.StartDate.Ticks && bar.LeftTicks < profile.EndDate.Ticks);
                     return period.Count > 10 && period.TrueForAll(bar => bar.Info != null);
                 }), "the profile's period has bars without their trades");
-                Assert.True(added(ChartTests.Paint(chart)) > 1000);
+                int shown = added(ChartTests.Paint(chart));
+                Assert.True(shown > 1000);
+                // On the logarithmic price scale its rows are drawn as well, about as wide and as many.
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.YAxisScale, DataMode.Logarithmic, true));
+                int onLog = added(ChartTests.Paint(chart));
+                Assert.True(onLog > shown * 3 / 4, "the profile is drawn on the log scale in " + onLog + " pixels, on the plain one in " + shown);
 
                 // Hidden, its colours are gone (a live bar may still bring a few pixels of a new shade).
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeProfile, null, true));

@@ -593,11 +593,12 @@ namespace Charting
 				// bars that are skipped below.
 				total += volume;
 				Brush brush;
-				if (cashItemSettings.ScaleType == DataMode.Spread)
+				// On the percent and the logarithmic scale a row's edges are taken at its own price
+				// (a step's height changes along the logarithmic scale).
+				if (cashItemSettings.ScaleType == DataMode.Spread || cashItemSettings.ScaleType == DataMode.Yield)
 				{
 					GetBarScreenBounds(window, price, out barTop, out barBottom);
-					// In spread mode a bar is drawn only if both of its edges fall inside the
-					// window.
+					// Here a bar is drawn only if both of its edges fall inside the window.
 					if (!(rectTop <= barTop) || !(barBottom <= rectBottom))
 					{
 						continue;
