@@ -70,7 +70,9 @@ namespace Tests.Chart017
 
         /// <summary>
         /// The drawing button of the chart panel's tool strip shows the drawing tools' strip beside the
-        /// chart (which then starts right of it), and a second click hides it again.
+        /// chart (which then starts right of it), and a second click hides it again. Shown in a window
+        /// as large as the program's, the strip holds its buttons, and a click on the shapes' button arms
+        /// its tool (the rectangle).
         /// </summary>
         [Fact]
         public void ToolStripsDrawingButtonShowsAndHidesTheDrawingTools()
@@ -83,6 +85,7 @@ namespace Tests.Chart017
             AdvancedChartPanel2 panel = null;
             try
             {
+                form.Size = new System.Drawing.Size(1600, 1000);
                 panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
@@ -95,15 +98,26 @@ namespace Tests.Chart017
                     typeof(Control).GetMethod("OnClick", flags).Invoke(button, new object[] { EventArgs.Empty });
                     Application.DoEvents();
                 }
-                bool shown = tools.Visible;
+                // The strip starts hidden.
+                Assert.False(tools.Visible);
 
                 Click();
-                Assert.NotEqual(shown, tools.Visible);
+                Assert.True(tools.Visible);
+                // Shown, it holds its buttons, and a click on the shapes' button arms the rectangle.
+                ToolStrip strip = (ToolStrip)tools;
+                Assert.All(strip.Items.Cast<ToolStripItem>().Where(item => item.Placement == ToolStripItemPlacement.Main),
+                    item => Assert.True(strip.ClientRectangle.Contains(item.Bounds), "a button at " + item.Bounds + " in the strip's " + strip.ClientRectangle));
+                panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
+                Application.DoEvents();
+                ToolStripItem shapes = strip.Items.Cast<ToolStripItem>().Single(item => Equals(((OrderEntry2.DrawingToolbarButton)item.Tag).Action.Details, com.TalnoNor.Trading.cache.Tools.DataCacheToolToolType.Rectangle));
+                MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, shapes.Bounds.X + 15, shapes.Bounds.Y + 15, 0);
+                foreach (string step in new[] { "OnMouseMove", "OnMouseDown", "OnMouseUp" })
+                    typeof(Control).GetMethod(step, flags).Invoke(strip, new object[] { press });
+                Assert.Equal(com.TalnoNor.Trading.cache.Tools.DataCacheToolToolType.Rectangle, panel.Chart.ToolCreator.CurrentTool?.ToolType);
                 Click();
-                Assert.Equal(shown, tools.Visible);
-                // Shown, the drawing tools stand beside the chart, not under it.
-                if (!tools.Visible)
-                    Click();
+                Assert.False(tools.Visible);
+                // Shown again, the drawing tools stand beside the chart, not under it.
+                Click();
                 Assert.True(panel.Chart.Parent.Left >= tools.Right, "chart at " + panel.Chart.Parent.Left + ", tools to " + tools.Right);
             }
             finally

@@ -554,15 +554,16 @@ namespace App.Panels
 			// only the toggle buttons above are refreshed before that.
 			if (!isLayoutReady) return;
 
-			if (chartToolBar != null)
-			{
-				chartToolBar.PerformLayout();
-			}
 			if (refreshPanel != null)
 			{
 				refreshPanel.Visible = IsRefreshEnabled;
 				// The container lays the chart beside the drawing tools anew (its side panel changed size).
 				customToolStripContainer1?.PerformLayout();
+			}
+			// The drawing tools' strip lays its buttons out once it is shown (Mono's tool strip layout skips a hidden strip).
+			if (chartToolBar != null)
+			{
+				chartToolBar.PerformLayout();
 			}
 			pnlToolbar.Visible = ShowToolBar;
 			((Control)toolBarContainer).Height = ShowToolBar ? 25 + ((Control)toolBarContainer).Padding.Top + ((Control)toolBarContainer).Padding.Bottom : 0;

@@ -117,8 +117,9 @@ namespace App.Panels
         /// the chart (panel1).
         /// </summary>
         private Panel pnlToolbar => toolStrip;
-        /// <summary>The drawing tools' strip, which the tool strip's drawing button shows and hides (IsRefreshEnabled).</summary>
-        private Control refreshPanel => chartToolBar;
+        /// <summary>The panel of the tool strip container that holds the drawing tools' strip, which the tool strip's drawing
+        /// button shows and hides (IsRefreshEnabled).</summary>
+        private Control refreshPanel => chartToolBar?.Parent;
         private Panel toolStripPanel => toolStrip;
         private Panel toolBarContainer => toolBar;
     }

@@ -107,14 +107,14 @@ namespace App.Panels
                     return;
                 }
 
-                if (chartToolBar != null)
+                if (refreshPanel != null)
                 {
-                    chartToolBar.Visible = false;
+                    refreshPanel.Visible = false;
                 }
 
-                if (chartToolBar != null)
+                if (refreshPanel != null)
                 {
-                    chartToolBar.Visible = false;
+                    refreshPanel.Visible = false;
                 }
 
                 toolStripPanel.Visible = false;
