@@ -25,7 +25,8 @@ namespace Tests.OrderEntry015
         /// <summary>
         /// A market buy from the order entry with a stop loss below the market and a take profit above it: the entry's
         /// SL/TP rows measure the legs from the market (not from the order's price box, which a market order leaves at
-        /// 0), so the rows take both prices, and the filled position gets its stop loss and take profit orders at them.
+        /// 0), so the rows take both prices and show the stop's risk for the entry's quantity, and the filled position
+        /// gets its stop loss and take profit orders at them.
         /// </summary>
         [Fact]
         public void MarketOrderFromTheOrderEntryOpensItsPositionWithTheStopLossAndTakeProfit()
@@ -71,6 +72,13 @@ namespace Tests.OrderEntry015
                 Application.DoEvents();
                 Assert.True(slTp.IsSlCorrectValue, "the SL row refused a stop loss below the market");
                 Assert.True(slTp.IsTpCorrectValue, "the TP row refused a take profit above the market");
+                // The SL row's risk: the entry's quantity (0.01 lot, 1000 EUR) over the half cent to the stop, about 5 USD,
+                // and that distance in percent of the price, about 0.5 %.
+                string risk = ((Label)typeof(OrderEntry2.SlTpControl).GetField("slPriceRiskRiskLabel", field).GetValue(slTp)).Text;
+                System.Text.RegularExpressions.Match figures = System.Text.RegularExpressions.Regex.Match(risk, @"^([\d.]+) USD \(([\d.]+) %\)$");
+                Assert.True(figures.Success, risk);
+                Assert.InRange(double.Parse(figures.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 4.5, 6.5);
+                Assert.InRange(double.Parse(figures.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture), 0.4, 0.6);
                 entry.SubmitOrder();
 
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1 && positions.Positions2[0].StopLossOrder != null && positions.Positions2[0].TakeProfitOrder != null),

@@ -246,6 +246,10 @@ namespace OrderEntry
 			{
 				submitPanel.Amount = lotsInput.Amount;
 			}
+			if (_slTpPanel != null)
+			{
+				_slTpPanel.Quantity = StopLossValue;
+			}
 			if (marginCalculator != null)
 			{
 				marginCalculator.Parameters.Lots = StopLossValue;

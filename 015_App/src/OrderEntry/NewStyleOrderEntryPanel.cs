@@ -1542,7 +1542,7 @@ namespace OrderEntry
             
             double priceSelect =
                ss == OrderSide.Percent
-                  ? PriceCalculator.GetPercentDistance(origBase, slPrice)
+                  ? PriceCalculator.CalculatePercent(origBase, slPrice)
                   : PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
 
             sltp.SlMode = ss;
@@ -1626,7 +1626,7 @@ namespace OrderEntry
             else
             {
                priceSelect = ss == OrderSide.Percent
-                  ? PriceCalculator.GetPercentDistance(origBase, slPrice)
+                  ? PriceCalculator.CalculatePercent(origBase, slPrice)
                   : PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
 
                if (Utils.IsStopLimitEnabled())
@@ -1644,7 +1644,7 @@ namespace OrderEntry
             // In offset mode the existing mode (percent or points) is kept and only the distance
             // from the base price is recomputed.
             sltp.SlValue = sltp.SlMode == OrderSide.Percent
-               ? PriceCalculator.GetPercentDistance(origBase, slPrice)
+               ? PriceCalculator.CalculatePercent(origBase, slPrice)
                : PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
          }
 
@@ -1706,7 +1706,7 @@ namespace OrderEntry
                ss = sltp.SlMode;
 
             double priceSelect = ss == OrderSide.Percent
-               ? PriceCalculator.GetPercentDistance(origBase, tpPrice)
+               ? PriceCalculator.CalculatePercent(origBase, tpPrice)
                : PriceCalculator.CalculateTicks(origBase, tpPrice, instrument);
 
             sltp.TpMode = ss;
@@ -1736,7 +1736,7 @@ namespace OrderEntry
          else
          {
             sltp.TpValue = sltp.TpMode == OrderSide.Percent 
-                                   ? PriceCalculator.GetPercentDistance(origBase, tpPrice) 
+                                   ? PriceCalculator.CalculatePercent(origBase, tpPrice) 
                                    : PriceCalculator.CalculateTicks(origBase, tpPrice, instrument);
          }
          

@@ -335,9 +335,6 @@ namespace Pricing
         /// <summary>The distance between two prices in points: the price distance itself.</summary>
         public static double PointsBetween(double basePrice, double price) => Math.Abs(price - basePrice);
 
-        /// <summary>The distance between two prices in percent of the first.</summary>
-        public static double GetPercentDistance(double basePrice, double price) => CalculatePercent(basePrice, Math.Abs(price - basePrice));
-
         /// <summary>
         /// Whether SL/TP distances may be given in percent: this calculator turns a percent of the base price into a
         /// price and back for any instrument (MovePrice, CalculatePercent, the Percent range), and the order entries
@@ -345,12 +342,12 @@ namespace Pricing
         /// </summary>
         public static bool IsPercentOffsetSupported() => true;
 
-        /// <summary>A price distance in percent of <paramref name="price"/>.</summary>
-        public static double CalculatePercent(double price, double offset)
+        /// <summary>The distance from <paramref name="price"/> to a leg's price (<paramref name="legPrice"/>) in percent of <paramref name="price"/>.</summary>
+        public static double CalculatePercent(double price, double legPrice)
         {
             if (price == 0 || double.IsNaN(price))
                 return double.NaN;
-            return Math.Abs(offset) * 100d / Math.Abs(price);
+            return Math.Abs(legPrice - price) * 100d / Math.Abs(price);
         }
 
         /// <summary>The bounds of a price input for the instrument: one price step up to the largest price, in its decimals.</summary>
