@@ -264,6 +264,86 @@ namespace Tests.Backtest015
             }
         }
 
+        /// <summary>
+        /// The optimizer panel's results chart: each result the strategy optimizer scores is listed in the panel (the
+        /// runner's AddResult, as FinanceOptimizer.ProcessResult hands it on), and the panel's chart draws the results as
+        /// its line (the first chart type) of the two columns its axis lists pick.
+        /// </summary>
+        [Fact]
+        public void TheOptimizerPanelsChartDrawsTheListedResults()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            TalnoNor.Workspaces.Workspace workspace = null;
+            App.Panels.ApplicationPanelBase panel = null;
+            try
+            {
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                if (workspaces.ActiveWorkspace == null)
+                {
+                    workspaces.AddNewWorkspace();
+                    workspace = workspaces.ActiveWorkspace;
+                }
+                panel = BuilderManager.Instance.CreatePanel("BUILDEROPTIMIZERPANEL", false, false);
+                var item = new BackTestSettings(null);
+                ((BuilderPanels.ObbemexOptimizerPanel)panel).Optimizer.ScriptItem = item;
+                BuilderManager.Instance.Runner.Settings = item;
+                for (int i = 1; i <= 3; i++)
+                {
+                    var result = new BuilderPanels.BacktestResult(null);
+                    var row = new BuilderPanels.OptimizationRow(result, Core2.AppContext.Instance.GetSettings());
+                    // Each column's value of the pass, of the column's type; the values grow from pass to pass.
+                    for (int column = 0; column < 41; column++)
+                    {
+                        var type = row.GetDataType(column);
+                        result.Values.Add(type == com.TalnoNor.Trading.util.QuickTableComparingType.Double ? (object)(double)(i * i + column) : type == com.TalnoNor.Trading.util.QuickTableComparingType.Int ? (object)(i + column)
+                            : type == com.TalnoNor.Trading.util.QuickTableComparingType.Long ? (object)(long)(i + column) : i.ToString());
+                    }
+                    result.OptimizationResult = row;
+                    BuilderManager.Instance.Runner.AddResult(result);
+                }
+                panel.RecalculateTotal();
+
+                var chart = Find<AdvancedCharts.AdvancedObbemexOptimizerChart>(panel);
+                Assert.True(chart.HasCorrectData);
+                int red = 0;
+                using (System.Drawing.Bitmap bitmap = chart.ToBitmap(new System.Drawing.Size(600, 300)))
+                {
+                    for (int x = 0; x < bitmap.Width; x++)
+                        for (int y = 0; y < bitmap.Height; y++)
+                            if (bitmap.GetPixel(x, y).ToArgb() == System.Drawing.Color.Red.ToArgb())
+                                red++;
+                }
+                Assert.True(red > 0, "the results' line is not drawn");
+            }
+            finally
+            {
+                BuilderManager.Instance.Runner.Settings = null;
+                panel?.Dispose();
+                if (workspace != null)
+                    workspaces.CloseWorkspace(workspace, false);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static T Find<T>(System.Windows.Forms.Control parent) where T : System.Windows.Forms.Control
+        {
+            foreach (System.Windows.Forms.Control child in parent.Controls)
+            {
+                T found = child as T ?? Find<T>(child);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
         // Makes its round trips from the tenth bar on: buys 1 at market every tenth bar and closes that position five
         // bars later, as many times as its input asks.
         private const string StrategySource = @"

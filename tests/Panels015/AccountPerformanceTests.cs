@@ -35,7 +35,7 @@ namespace Tests.Panels015
         /// series' reload of the account's trades and balance operations reports, as the panel's period
         /// selector asks for it), and the panel's chart control
         /// draws the cumulative P/L from the start capital to the capital after the trade, over the view's
-        /// height.
+        /// height, and the trades population: the pie of the instrument's trades and its balance line.
         /// </summary>
         [Fact]
         public void ClosedTradeDrawsTheCumulativePnL()
@@ -72,6 +72,7 @@ namespace Tests.Panels015
                 Application.DoEvents();
 
                 AssertLineOverTheHeight(Find<AdvancedCharts.CumulativePlChart>(control));
+                AssertTradesPopulationDrawn(Find<AdvancedCharts.AdvancedCumulativePLAgregatedChart>(control));
             }
             finally
             {
@@ -166,6 +167,32 @@ namespace Tests.Panels015
                             drawn++;
             }
             Assert.True(drawn > 0, "no bar is drawn");
+        }
+
+        /// <summary>
+        /// The trades population chart draws the pie of the instruments' trade counts (one instrument with its two trades,
+        /// the buy and the sell: its slice in the slice's colour) and, beside it, the balance line of the instrument
+        /// selected first.
+        /// </summary>
+        private static void AssertTradesPopulationDrawn(AdvancedCharts.AdvancedCumulativePLAgregatedChart chart)
+        {
+            SeriesCollection counts = (SeriesCollection)((ChartControl)chart).MainWindow.Renderers.OfType<PieSeriesRenderer>().Single().Series;
+            Assert.Equal(new[] { 2d }, counts.Series.Select(s => s.Values[0]));
+            int slice = Color.FromArgb(255, counts.GetColor(0)).ToArgb(), line = Core2.AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor.ToArgb();
+            int slicePixels = 0, linePixels = 0;
+            using (Bitmap bitmap = chart.ToBitmap(new Size(600, 300)))
+            {
+                for (int x = 0; x < bitmap.Width; x++)
+                    for (int y = 0; y < bitmap.Height; y++)
+                    {
+                        int pixel = bitmap.GetPixel(x, y).ToArgb();
+                        if (pixel == slice)
+                            slicePixels++;
+                        else if (pixel == line)
+                            linePixels++;
+                    }
+            }
+            Assert.True(slicePixels > 0 && linePixels > 0, "the pie or the line is not drawn: " + slicePixels + " slice pixels, " + linePixels + " line pixels");
         }
 
         private static T Find<T>(Control parent) where T : Control

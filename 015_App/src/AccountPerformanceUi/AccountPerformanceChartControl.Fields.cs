@@ -37,8 +37,8 @@ namespace AccountPerformanceUi
         private AdvancedCharts.AdvancedColumnZeroCenterChart periodChart;
         private SeriesCollection valueChartSource;
         private AdvancedCharts.DrawDownChart valueChart;
-        private InstrumentSeriesSource instrumentChartSource;
+        private SeriesCollection instrumentChartSource;
         private InstrumentCountSource instrumentChartData;
-        private InstrumentChartView instrumentChart;
+        private AdvancedCharts.AdvancedCumulativePLAgregatedChart instrumentChart;
     }
 }

@@ -19,7 +19,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using NumberFormats = ChartStyles.NumberFormats;
-using ChartPanel = ChartViews.ChartViewBase;
 using ChartDataPoint = Charting.Series;
 using SeriesSource = Charting.SeriesCollection;
 using IChartDataSource = Charting.ILevelSeries;
@@ -72,10 +71,10 @@ namespace AccountPerformanceUi
             valueChart.Dock = DockStyle.Fill;
             chartPanel.Controls.Add(valueChart);
 
-            instrumentChartSource = new InstrumentSeriesSource();
+            instrumentChartSource = new SeriesSource();
             instrumentChartData = new InstrumentCountSource();
-            instrumentChart = new InstrumentChartView(instrumentChartSource, instrumentChartData);
-            instrumentChart.AddSelectionChangedHandler(new Action<int>(chart_scaleType_Changed));
+            instrumentChart = new AdvancedCumulativePLAgregatedChart(instrumentChartSource, instrumentChartData);
+            instrumentChart.ItemIndexSelected += chart_scaleType_Changed;
             instrumentChart.Dock = DockStyle.Fill;
             chartPanel.Controls.Add(instrumentChart);
         }
@@ -130,8 +129,8 @@ namespace AccountPerformanceUi
             {
                 ((ISeriesHolder)instrumentChartData).GetSeries().Clear();
                 instrumentChartData.OtherInstruments.Clear();
-                instrumentChartSource.GetSeries().Clear();
-                ((ChartHost)instrumentChart).Renderer.NeedsRedraw = true;
+                ((ISeriesHolder)instrumentChartSource).GetSeries().Clear();
+                instrumentChart.RenderTimer.NeedRedraw = true;
             }
             if (valueChart != null)
             {
@@ -1224,35 +1223,34 @@ namespace AccountPerformanceUi
             if (instrumentChart != null)
             {
                 var tradePopulationDataForDisplay = _getDataForTradesPopulation(text);
-                if (fullRefresh || instrumentChartSource.GetSeries().Count == 0)
+                if (fullRefresh || ((ISeriesHolder)instrumentChartSource).GetSeries().Count == 0)
                 {
-                    instrumentChartSource.GetSeries().Clear();
-                    instrumentChartSource.GetSeries().AddRange(tradePopulationDataForDisplay);
+                    ((ISeriesHolder)instrumentChartSource).GetSeries().Clear();
+                    ((ISeriesHolder)instrumentChartSource).GetSeries().AddRange(tradePopulationDataForDisplay);
                 }
                 else
                 {
-                    for (int j = 0; j < instrumentChartSource.GetSeries().Count; j++)
+                    for (int j = 0; j < ((ISeriesHolder)instrumentChartSource).GetSeries().Count; j++)
                     {
-                        var valuesToDisplay = instrumentChartSource.GetSeries()[j];
+                        var valuesToDisplay = ((ISeriesHolder)instrumentChartSource).GetSeries()[j];
                         var item = tradePopulationDataForDisplay[j];
 
                         ((ChartDataPoint)valuesToDisplay).CopyDataFrom(item);
                     }
                 }
 
-                instrumentChart.RenderingRequested = true;
-                ((ChartHost)instrumentChart).Renderer.NeedsRedraw = true;
+                instrumentChart.RenderTimer.NeedRedraw = true;
                 // Captions and bring-to-front are posted to the UI thread's message queue, so they
                 // run after the current layout work.
                 instrumentChart.BeginInvoke(new Action(() =>
                 {
-                    ((ChartViewBase)instrumentChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Trades"));
-                    ((ChartViewBase)instrumentChart).SetGraphValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.PnL"));
+                    instrumentChart.BottomAxisTitle = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Trades");
+                    instrumentChart.LeftAxisTitle = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.PnL");
                     instrumentChart.BringToFront();
                 }));
-                ((ChartHost)instrumentChart).Renderer.AfterTransitionCallback = () =>
+                instrumentChart.RenderTimer.AfterRefresh = () =>
                 {
-                    ((ChartHost)instrumentChart).Renderer.NeedsRedraw = true;
+                    instrumentChart.RenderTimer.NeedRedraw = true;
                 };
             }
         }
@@ -1575,8 +1573,8 @@ namespace AccountPerformanceUi
             }
             if (instrumentChart != null)
             {
-                ((ChartHost)instrumentChart).ThemeChanged();
-                ((ChartHost)instrumentChart).RegisterGeometry();
+                instrumentChart.ThemeChanged();
+                instrumentChart.LayoutWindowsContainers();
             }
         }
 
@@ -1592,7 +1590,7 @@ namespace AccountPerformanceUi
             }
             if (instrumentChart != null)
             {
-                ((ChartHost)instrumentChart).Localize();
+                instrumentChart.Localize();
             }
 
             totalRadioButton.Text = Localization2.Translate("panel.AccountPerformance.Charts.Total");

@@ -17,6 +17,7 @@ using Controls2;
 using Optimization;
 using OptimizerChartData;
 using OptimizerCharts;
+using AdvancedCharts;
 using Performance;
 using ProjectWizard;
 using QuickTableControls;
@@ -79,7 +80,7 @@ namespace BuilderPanels
         private List<string> targetNames;
         private List<string> variableNames;
         private OptimizationRow resultTemplate;
-        private OptimizationChart chart;
+        private AdvancedObbemexOptimizerChart chart;
         private System.ComponentModel.IContainer components;
         private RssManagement.AppContext appContext;
         private ObbemexOptimizerPanel parentPanel;

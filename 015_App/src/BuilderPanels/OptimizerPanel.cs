@@ -17,6 +17,7 @@ using Controls2;
 using Optimization;
 using OptimizerChartData;
 using OptimizerCharts;
+using AdvancedCharts;
 using Performance;
 using ProjectWizard;
 using QuickTableControls;
@@ -409,7 +410,7 @@ namespace BuilderPanels
             walkForwardTable.BringToFront();
             ArrangeWalkForwardColumns();
             TablePanel.Dock = DockStyle.Fill;
-            chart = new OptimizationChart(new ChartDataSet());
+            chart = new AdvancedObbemexOptimizerChart(new Charting.SeriesCollection());
             chart.ContextMenuStrip = new ChartActionToolStrip();
             chart.Dock = DockStyle.Fill;
             chartPanel.Controls.Add(chart);
@@ -1065,7 +1066,7 @@ namespace BuilderPanels
             ToolTipManager.Instance().SetToolTip(optimIndexComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbOptimIndex.ToolTip"), false, false);
             if (chart != null)
             {
-                chart.NoDataText = Charting.Localization2.Translate("Chart.No data to display!");
+                chart.NoDataMessage = Charting.Localization2.Translate("Chart.No data to display!");
             }
         }
 
@@ -1890,7 +1891,7 @@ namespace BuilderPanels
                     return;
                 }
 
-                ChartDataSet chartData = new ChartDataSet();
+                Charting.SeriesCollection chartData = new Charting.SeriesCollection();
                 if (resultsTable.Rows.Count > 0)
                 {
                     List<ChartPoint> list = new List<ChartPoint>();
@@ -1983,12 +1984,22 @@ namespace BuilderPanels
                         }
                     }
 
-                    chartData.Points = list2;
+                    // Level 0 of the series holds the X values, level 1 the Y values.
+                    Charting.Series xSeries = new Charting.Series();
+                    Charting.Series ySeries = new Charting.Series();
+                    foreach (ChartPoint point in list2)
+                    {
+                        xSeries.Values.Add(point.X);
+                        ySeries.Values.Add(point.Y);
+                    }
+
+                    chartData.Series.Add(xSeries);
+                    chartData.Series.Add(ySeries);
                 }
 
-                // When the table is empty, an empty dataset is still sent, so the chart clears and
+                // When the table is empty, an empty series is still sent, so the chart clears and
                 // shows its no-data text.
-                chart?.SetData(chartData, chartType);
+                chart?.SelectChartType(chartData, chartType);
             }
             catch (Exception ex)
             {

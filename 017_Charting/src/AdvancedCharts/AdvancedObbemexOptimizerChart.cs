@@ -6,6 +6,8 @@ using Charting;
 using Charts;
 using ChartStyles;
 using TooltipTypes;
+using OptimizerCharts;
+using WrapperAttribute = AdvancedControls.ComponentNameAttribute;
 
 namespace AdvancedCharts
 {
@@ -33,54 +35,46 @@ namespace AdvancedCharts
         public AdvancedObbemexOptimizerChart(ChartSeries series)
            : base(null)
         {
-            // The base chart takes no series, so the series is bound here through a one-item list.
-            List<ChartSeries> bindSeries = new List<ChartSeries>()
-            {
-                series
-            };
+            this.yScaleRenderer.Owner = this.ScalerFactory(series);
 
-            this.PriceScale.Owner = this.ScalerFactory(series);
+            this.yScaleRenderer.Docking = System.Windows.Forms.DockStyle.Left;
 
-            this.PriceScale.Docking = System.Windows.Forms.DockStyle.Left;
+            this.yScaleRenderer.Size = new Size(25, 0);
 
-            this.PriceScale.Size = new Size(25, 0);
+            this.mainWindow.PointsConverter = new SeriesPointsConverter(this.mainWindow, series);
 
-            this.AdvanceSplitContainer.HasNumericXAxis = true;
+            // These panels are removed from the window manager before being disposed, so the
+            // manager never holds a disposed element.
+            this.windowsManager.SharedRenderers.Remove(this.yInfoLayer);
 
-            this.AdvanceSplitContainer.Converter = new ChartSeriesSet(bindSeries, this.AdvanceSplitContainer);
+            this.windowsManager.SharedRenderers.Remove(this.advInfoLayer);
 
-            // These panels are removed from the scroller before being disposed, so the scroller
-            // never holds a disposed element.
-            this.AdvancedChartScroller.Elements.Remove(this.GridPanelRenderer);
+            this.windowsManager.SharedRenderers.Remove(this.legendRenderer);
 
-            this.AdvancedChartScroller.Elements.Remove(this.AxisLabelsRenderer);
+            this.yInfoLayer.Dispose();
 
-            this.AdvancedChartScroller.Elements.Remove(this.ChartToolsPanel);
+            this.advInfoLayer.Dispose();
 
-            this.GridPanelRenderer.Dispose();
-
-            this.AxisLabelsRenderer.Dispose();
-
-            this.ChartToolsPanel.Dispose();
+            this.legendRenderer.Dispose();
 
 
             this.columnsRenderer = new App.CumulativeCharts.LineSeriesRenderer(series);
 
-            this.columnsRenderer.ColorStyleWidth = new LineStyle(Color.Red, ColorUsing.Fillbrush, 3);
+            this.columnsRenderer.ColorStyleWidth = new LineStyle(Color.Red, 0, 3);
 
-            this.AdvanceSplitContainer.Renderers.Add(this.columnsRenderer);
+            this.mainWindow.Renderers.Add(this.columnsRenderer);
 
 
 
             this.avgLineRenderer = new HistogramRenderer();
 
 
-            this.AdvanceSplitContainer.Renderers.Add(this.avgLineRenderer);
+            this.mainWindow.Renderers.Add(this.avgLineRenderer);
 
 
             this.zeroLineRenderer = new SeriesMarkers();
 
-            this.AdvanceSplitContainer.Renderers.Add(this.zeroLineRenderer);
+            this.mainWindow.Renderers.Add(this.zeroLineRenderer);
         }
         #endregion
 
@@ -90,21 +84,16 @@ namespace AdvancedCharts
         /// </summary>
         /// <param name="series">series data</param>
 
-        public void SelectChartType(ChartSeries series, ChartType chartType)
+        public void SelectChartType(ChartSeries series, OptimizationChartType chartType)
         {
 
             // A null or empty series is still bound below; only HasCorrectData reports it as not
             // valid.
             this.isCorrectData = (series != null) && series.Count > 0;
 
-            List<ChartSeries> bindSeries = new List<ChartSeries>()
-            {
-                series
-            };
+            this.yScaleRenderer.Owner = new SeriesScaler(series);
 
-            this.PriceScale.Owner = new SeriesSource(series);
-
-            this.AdvanceSplitContainer.Converter = new ChartSeriesSet(bindSeries, this.AdvanceSplitContainer);
+            this.mainWindow.PointsConverter = new SeriesPointsConverter(this.mainWindow, series);
 
 
             this.columnsRenderer.Series = series;
@@ -119,17 +108,17 @@ namespace AdvancedCharts
 
             switch (chartType)
             {
-                case ChartType.NADs:
+                case OptimizationChartType.Line:
 
                     this.columnsRenderer.Visible = true;
                     break;
 
-                case ChartType.MeanNADs:
+                case OptimizationChartType.Histogram:
 
                     this.avgLineRenderer.Visible = true;
                     break;
 
-                case ChartType.ZeroLine:
+                case OptimizationChartType.Point:
 
                     this.zeroLineRenderer.Visible = true;
                     break;
@@ -139,7 +128,7 @@ namespace AdvancedCharts
             // repaint is requested so the new view is drawn.
             this.AssignSeriesToAll(series);
 
-            this.PaintScheduler.NeedsRepaint = true;
+            this.RenderTimer.NeedRedraw = true;
 
         }
 

@@ -852,6 +852,7 @@ namespace Charting
         protected ContextMenuStrip GenericContextMenu;
         protected string Guid_;
         protected string noDataMessage;
+        protected internal string NoDataMessage { get { return noDataMessage; } set { noDataMessage = value; } }
         protected static AppHost.ThemedImage lgTradeConnected;
         protected int chartWidth;
         protected int chartHeight;

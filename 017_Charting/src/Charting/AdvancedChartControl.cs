@@ -5446,7 +5446,6 @@ namespace Charting
         protected internal string LoadingDataText;
         protected internal string VwapCalculatingText;
         protected internal string NoDataText;
-        protected internal string NoDataMessage { get { return noDataMessage; } set { noDataMessage = value; } }
         protected internal string ErrorText;
         protected internal DateTime LoadStartTime;
         protected internal System.Threading.Thread LoadThread;

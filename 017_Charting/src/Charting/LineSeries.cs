@@ -32,7 +32,7 @@ namespace Charting
             var count = Series.Count;
             for (int i = 0; i < count; i++)
             {
-                var value = Series.GetValue(i, Y);
+                var value = Series.GetValue(i, LineIndex);
 
                 min = Math.Min(min, value);
                 max = Math.Max(max, value);
@@ -58,11 +58,5 @@ namespace Charting
 
             return points;
         }
-
-        #region Fields
-
-        public int Y { get; set; }
-
-        #endregion
     }
 }

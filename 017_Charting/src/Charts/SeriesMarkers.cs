@@ -30,8 +30,8 @@ namespace Charts
       {
         if (value == null)
           return;
-        this.MarkerColor = value.__n23678201ae93645cc0a9d6ca;
-        this.markerSize = new SizeF((float) (2 * value.__n739f906d556e1f467ee202f8 + 3), (float) (2 * value.__n739f906d556e1f467ee202f8 + 3));
+        this.MarkerColor = value.Color;
+        this.markerSize = new SizeF((float) (2 * value.Width + 3), (float) (2 * value.Width + 3));
         this.hoverSize = new SizeF(this.markerSize.Width * 1.5f, this.markerSize.Height * 1.5f);
       }
     }
@@ -54,7 +54,7 @@ namespace Charts
     public SeriesMarkers()
     {
       this.MarkerColor = Color.Red;
-      this.Series = new ChartSeries();
+      this.Series = new SeriesCollection();
       this.markerSize = new SizeF(5f, 5f);
       this.markerShape = MarkerShape.Square;
       this.labelBrush = (Brush) new SolidBrush(Color.Black);
@@ -77,7 +77,7 @@ namespace Charts
         for (int index = 0; index < this.Series.Count; ++index)
         {
           // Column 0 of each row is the x value and column 1 is the y value.
-          PointF point = new PointF((float) window.fie.__n84cfae9b5d274466348d3427((Decimal) this.Series.GetValue(index, 0), (ConversionOptions) null), (float) window.fie.__n79042287831d5148e29f7352(this.Series.GetValue(index, 1)));
+          PointF point = new PointF((float) window.fie.TimeToPixel((Decimal) this.Series.GetValue(index, 0), (ConversionOptions) null), (float) window.fie.PriceToValue(this.Series.GetValue(index, 1)));
           this.DrawMarker(gr, point, this.markerSize);
           if (this.showLabels)
           {
@@ -156,13 +156,13 @@ namespace Charts
       // The label is drawn in the strip to the right of the plot, between its right edge and the
       // outer rectangle; the caller's clip is restored on every path.
       RectangleF clip = gr.ClipBounds;
-      Rectangle bounds = windowsContainer.gau.ClientRectangle;
-      gr.SetClip(new Rectangle(bounds.Right, bounds.Y, windowsContainer.gar.Right - bounds.Right, bounds.Height));
+      Rectangle bounds = windowsContainer.MainWindow.ClientRectangle;
+      gr.SetClip(new Rectangle(bounds.Right, bounds.Y, windowsContainer.LayoutRect.Right - bounds.Right, bounds.Height));
       string str = valueY.ToString(this.labelFormat);
       int height = this.labelFont.Height + 2;
-      Rectangle rectangle = new Rectangle(bounds.Right, (int) point.Y - height / 2, windowsContainer.gar.Right - bounds.Right, height);
+      Rectangle rectangle = new Rectangle(bounds.Right, (int) point.Y - height / 2, windowsContainer.LayoutRect.Right - bounds.Right, height);
       // No label is drawn when its top falls outside the outer rectangle vertically.
-      if (rectangle.Y < windowsContainer.gar.Y || rectangle.Y > windowsContainer.gar.Bottom)
+      if (rectangle.Y < windowsContainer.LayoutRect.Y || rectangle.Y > windowsContainer.LayoutRect.Bottom)
       {
         gr.SetClip(clip);
         return;
@@ -170,7 +170,7 @@ namespace Charts
       AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, rectangle, 4, string.Empty, (Brush) this.markerBrush, Color.Empty, this.markerPen, false, (StringFormat) null, (Font) null, false, false);
       // Nudged down 1 px to centre the text in the 2 px taller box.
       ++rectangle.Y;
-      gr.DrawString(str, this.labelFont, this.labelBrush, (RectangleF) rectangle, __nea952cebd9d84b68f296905b.__ne2ee6395ca9542a2d0ddc712.__n13eb390ebb577cfc2eaa6c36);
+      gr.DrawString(str, this.labelFont, this.labelBrush, (RectangleF) rectangle, Localization.TextFormats.CenterCenter);
       gr.SetClip(clip);
     }
 
