@@ -3,8 +3,9 @@ using System.Windows.Forms;
 namespace ChartViews
 {
     /// <summary>
-    /// A performance chart view as its host control: the drawing state (Renderer) and whether
-    /// the view's data can be laid out (HasCorrectData: at least one point along the x axis).
+    /// A chart view as its host control (the aggressor balance panel's chart): the drawing state
+    /// (Renderer) and whether the view's data can be laid out (HasCorrectData: at least one point
+    /// along the x axis).
     /// </summary>
     public abstract class ChartHost : UserControl
     {

@@ -1,11 +1,10 @@
-using System;
 using System.Windows.Forms;
 
 namespace ChartViews
 {
     /// <summary>
-    /// The drawing state of a performance chart view: setting NeedsRedraw has the view painted
-    /// again (on its UI thread); AfterTransitionCallback runs once after the next paint.
+    /// The drawing state of a chart view: setting NeedsRedraw has the view painted
+    /// again (on its UI thread).
     /// </summary>
     public class ChartRenderer
     {
@@ -31,17 +30,6 @@ namespace ChartViews
                         owner.Invalidate();
                 }
             }
-        }
-
-        public Action AfterTransitionCallback { get; set; }
-
-        /// <summary>The view has been painted: the redraw is done and the waiting callback runs.</summary>
-        internal void Painted()
-        {
-            needsRedraw = false;
-            Action callback = AfterTransitionCallback;
-            AfterTransitionCallback = null;
-            callback?.Invoke();
         }
     }
 }
