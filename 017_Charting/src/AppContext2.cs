@@ -199,15 +199,6 @@ public partial class AppContext2
 		}
 	}
 
-	/// <summary>
-	/// 016's theme manager (its statics: Current2(), Instance ...).
-	/// </summary>
-	public class ThemeManager : global::App.Runtime.ThemeManager
-	{
-		protected ThemeManager()
-		{
-		}
-	}
 
 	#endregion
 }

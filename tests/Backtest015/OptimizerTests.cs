@@ -377,7 +377,7 @@ public class RoundTrips : NETStrategy
             var trades = ((Indicators.CustomColumnFactory)ScriptCache.Indicator).TradeMessages;
             OrderDetailsMessage close = new OrderDetailsMessage();
             close.Account = cache.GetCurrentUser().Account;
-            close.SetId(trades[trades.Count - 1].PositionID);
+            close.Comment = trades[trades.Count - 1].PositionID;
             cache.SendClosePosition(close);
         }
         if (bars % 10 != 0 || bars / 10 > Rounds)

@@ -71,7 +71,7 @@ namespace Tests.Chart017
                 var levels = ((ChartTools2.FibonacciRetracementTool2)fibonacci.Tool).Levels;
                 Assert.True(levels.Length > 3);
                 // Each level drawn in the window is a line at its own row between the two clicks' rows.
-                List<int> rows = levels.Where(level => level.GetScreenCoords() != null).Select(level => level.GetScreenCoords()[1]).Distinct().ToList();
+                List<int> rows = levels.Where(level => level.ExtraValues != null).Select(level => level.ExtraValues[1]).Distinct().ToList();
                 Assert.True(rows.Count(row => row > 100 && row < 300) >= 3, "levels at rows " + string.Join(",", rows));
 
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.RemoveObject, fibonacci, true), false);

@@ -478,7 +478,7 @@ namespace Tests.Chart017
         internal sealed class InstrumentBars : ExportedHistorySeries
         {
             public InstrumentBars(ExportedHistorySeries bars, Trading.Orders.IInstrument instrument)
-                : base(bars.InstrumentDescription, null, new TimeFrameInfo(1, 1), new List<BaseInterval>(bars.GetIntervals()), 0)
+                : base(bars.InstrumentDescription, null, new TimeFrameInfo(1, 1), new List<BaseInterval>(bars.GetItems()), 0)
             {
                 baseInstrument = instrument;
             }

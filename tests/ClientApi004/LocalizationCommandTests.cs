@@ -30,7 +30,7 @@ namespace Tests.ClientApi004
             ApiResponse locale = Command.Execute(tree, "localization/get/locale");
             Assert.True(locale.Success, locale.Message);
             Assert.Contains("de", locale.Message.Split(','));
-            Assert.Equal(Localization.Localizer.CurrentLanguage, ((ClientApi.api.ResponseModel.SingleValue<string>)locale.Data).Value);
+            Assert.Equal(global::Charting.Localization2.CurrentLocale, ((ClientApi.api.ResponseModel.SingleValue<string>)locale.Data).Value);
 
             ApiResponse unknown = Command.Execute(tree, "localization/set/locale({\"locale\":\"xx\"})");
             Assert.False(unknown.Success);

@@ -354,7 +354,7 @@ namespace Tests.Commands015
             {
                 OrderDetailsMessage close = new OrderDetailsMessage();
                 close.Account = cache.GetCurrentUser().Account;
-                close.SetId(((Indicators.CustomColumnFactory)ScriptCache.Indicator).TradeMessages[0].PositionID);
+                close.Comment = ((Indicators.CustomColumnFactory)ScriptCache.Indicator).TradeMessages[0].PositionID;
                 cache.SendClosePosition(close);
             }
             if (bars != 10)

@@ -15,7 +15,7 @@ namespace Tests.Core018
         [Fact]
         public void DateFormatsFollowTheChosenLanguage()
         {
-            string before = Localizer.GetCurrentLanguage();
+            string before = Localization2.CurrentLocale;
             try
             {
                 Localizer.SetLanguage("de");

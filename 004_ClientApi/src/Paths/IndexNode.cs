@@ -17,7 +17,7 @@ namespace Paths
         public override ApiResponse Execute(string request)
         {
             string[] locales = Charting.Localization2.GetVisibleLocales() ?? new string[0];
-            return ApiResponse.CreateSuccessResponce(new SingleValue<string>(global::Localization.Localizer.CurrentLanguage), string.Join(",", locales.ToArray()));
+            return ApiResponse.CreateSuccessResponce(new SingleValue<string>(global::Charting.Localization2.CurrentLocale), string.Join(",", locales.ToArray()));
         }
     }
 }

@@ -81,7 +81,7 @@ namespace AccountLookup
             activatingButton.Size = new Size(25, 25);
             activatingButton.TextAlign = ContentAlignment.MiddleCenter;
             activatingButton.ImageAlign = ContentAlignment.MiddleCenter;
-            activatingButton.Font = AppContext2.ThemeManager.Current2().ThemePalette.Font_12px_bold;
+            activatingButton.Font = App.Runtime.ThemeManager.Current2().ThemePalette.Font_12px_bold;
             activatingButton.Click += OnActivationButtonClick;
             activatingButton.CheckedChanged += OnActivationCheckedChanged;
             activatingButton.Name = "activatingButton";
@@ -173,7 +173,7 @@ namespace AccountLookup
 
         public void ThemeChanged()
         {
-            actionImage = AppContext2.ThemeManager.Current2().ThemePalette.GetBitmap("components.buttons.button_additional_action.png", false);
+            actionImage = App.Runtime.ThemeManager.Current2().ThemePalette.GetBitmap("components.buttons.button_additional_action.png", false);
         }
 
         protected override void Dispose(bool disposing)

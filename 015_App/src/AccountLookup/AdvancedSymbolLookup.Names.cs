@@ -85,12 +85,6 @@ namespace AccountLookup
         }
 
 
-        /// <summary>ResetLookup under the order entry's name: shows the given instrument.</summary>
-        public void SetSymbol(TradableInstrument symbol, bool selectAll)
-        {
-            ResetLookup(symbol, selectAll);
-        }
-
         /// <summary>
         /// Text typed into the lookup is still waiting for its search (the timer runs it shortly): an edit the
         /// instrument details panel cancels before it selects an instrument of its own.

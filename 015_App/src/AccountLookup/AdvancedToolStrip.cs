@@ -195,10 +195,10 @@ namespace AccountLookup
             // often, and most of those events do not change the text.
             if (currentToolTip != toolTip)
             {
-                Controls2.ToolTipManager.Instance().SetToolTip(this, toolTip, false, false);
+                TooltipTypes.TooltipManager.Instance().SetToolTip(this, toolTip, false, false);
                 // The overflow dropdown is a separate window, so it needs its own registration for
                 // hidden buttons to show a tooltip.
-                Controls2.ToolTipManager.Instance().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
+                TooltipTypes.TooltipManager.Instance().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
                 currentToolTip = toolTip;
             }
         }
@@ -458,8 +458,8 @@ namespace AccountLookup
         {
             // Both tooltip registrations made in ShowToolTip are removed. This runs on every
             // Dispose call, whether or not disposing is true.
-            Controls2.ToolTipManager.Instance().RemoveTooltip(this);
-            Controls2.ToolTipManager.Instance().RemoveTooltip(this.OverflowButton.DropDown);
+            TooltipTypes.TooltipManager.Instance().RemoveTooltip(this);
+            TooltipTypes.TooltipManager.Instance().RemoveTooltip(this.OverflowButton.DropDown);
             base.Dispose(disposing);
         }
         #endregion

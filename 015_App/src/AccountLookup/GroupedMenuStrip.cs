@@ -254,7 +254,7 @@ namespace AccountLookup
             RibbonCommand actionBase = item.Tag as RibbonCommand;
             if (actionBase != null)
             {
-                IsGoneVal = Resources.Localizer.IsHidden(actionBase.TitleKey);
+                IsGoneVal = Localization.Localizer.IsHidden(actionBase.TitleKey);
 
                 item.Visible = actionBase.Visible && !IsGoneVal.Value;
             }

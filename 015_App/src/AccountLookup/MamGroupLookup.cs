@@ -13,7 +13,7 @@ namespace AccountLookup
         {
             // A blank group named "All" acts as the placeholder for every managed-account group.
             var mamGroup = new AccountGroup();
-            mamGroup.SetName("All");
+            mamGroup.Name = "All";
             allMamGroupItem = mamGroup;
         }
         public override AccountGroup DefaultAllItem

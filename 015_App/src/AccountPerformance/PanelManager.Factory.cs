@@ -13,20 +13,6 @@ namespace AccountPerformance
     {
 
         /// <summary>
-        /// The chart's "copy to" commands: a level 2 panel (OnLevel2PanelRequested) or a time and sales panel
-        /// (OnNewTradesRequested) opened with the chart's symbol and account.
-        /// </summary>
-        public void CopyFromLevel2Panel(TradePanel sender)
-        {
-            OnLevel2PanelRequested(sender, System.EventArgs.Empty);
-        }
-
-        public void CopyFromTimesSalesPanel(TradePanel sender)
-        {
-            OnNewTradesRequested(sender, System.EventArgs.Empty);
-        }
-
-        /// <summary>
         /// Items dropped on a chart (the chart's drop screen hands them over): the chart takes their symbol or
         /// account, as any panel does with a drop (HandleDroppedItems).
         /// </summary>
@@ -36,12 +22,6 @@ namespace AccountPerformance
             {
                 HandleDroppedItems(sender, droppedItems);
             }
-        }
-
-        /// <summary>A new panel of that name in a document window of the workspace (CreatePanel).</summary>
-        public TradePanel DocumentWindow_Add(string name, bool populate, bool show, bool needRecountOfPanels)
-        {
-            return CreatePanel(name, populate, show, needRecountOfPanels);
         }
 
         /// <summary>

@@ -1494,7 +1494,7 @@ typeof(TradeItem)
 
 		public virtual ControlExplorerWindow CreateScriptExplorerPanel(bool populate, bool show)
 		{
-			ControlExplorerWindow p_ControlExplorerWindow = new ControlExplorerWindow(ExplorerKind.Script, app, false);
+			ControlExplorerWindow p_ControlExplorerWindow = new ControlExplorerWindow(global::Resources.ScriptLookupMode.All, app, false);
 			if (populate)
 			{
 				p_ControlExplorerWindow.showMe();

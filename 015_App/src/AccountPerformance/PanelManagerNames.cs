@@ -35,8 +35,6 @@ namespace AccountPerformance
 
         extension(Resources.ScriptLookupMode)
         {
-            /// <summary>The script explorer's kind: every script.</summary>
-            public static Resources.ScriptLookupMode Script => Resources.ScriptLookupMode.All;
         }
 
         extension(Positions.WatchlistPanel panel)

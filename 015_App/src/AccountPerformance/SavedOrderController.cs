@@ -59,7 +59,7 @@ namespace AccountPerformance
         public SavedOrderController(ApplicationContext app)
         {
             tradeApp = app;
-            basketManager = new BasketOrderManager(app.DataManager);
+            basketManager = new BasketOrderManager(app.Baskets);
             // Placing through the manager shows the group and single-order confirmation dialogs.
             basketManager.SetGroupConfirmation(OrderDialogs.ConfirmGroupOrder);
             basketManager.SetOrderConfirmation(OrderDialogs.ShowOrderDialog);
@@ -118,7 +118,7 @@ namespace AccountPerformance
             // The manager is reused across calls. Clearing the converted price in the else branch
             // keeps an earlier submission's value from being carried over.
             if (basketManager.OrderType == 10034)
-                basketManager.SetConvertedPrice((double)Utils.ConvertPrice(basketOrder.Instrument, basketOrder.CurrentAccount, basketManager.Side, (decimal)basketManager.Price, true));
+                basketManager.SetConvertedPrice((double)Utils.OffsetPriceByTicks(basketOrder.Instrument, basketOrder.CurrentAccount, basketManager.Side, (decimal)basketManager.Price, true));
             else
                 basketManager.SetConvertedPrice(null);
             // Placement source is set, and the order placed, only after validation against the
@@ -150,7 +150,7 @@ namespace AccountPerformance
             if (basketOrder == null)
                 return null;
             Instrument instrument = basketOrder.Instrument
-                ?? ((IInstrumentCache)ApplicationContext.Instance.DataManager.Instruments).GetInstrument(basketOrder.Description);
+                ?? ((IInstrumentCache)ApplicationContext.Instance.Baskets.Instruments).GetInstrument(basketOrder.Description);
             // When the session does not count in units, quantity is in lots: 3 lots with a LotSize
             // of 50 sends 150. For price type 10034 the first price is the raw number, otherwise
             // the instrument's formatted price.
@@ -194,7 +194,7 @@ namespace AccountPerformance
                         return;
                     basketOrder = new BasketOrder((Instrument)null, TradeHistory.TradeApplication.Instance);
                 }
-                basketOrder.SetAccount(tradeApp.DataManager.GetTradingSession().SelectedAccount.AccountLogin);
+                basketOrder.SetAccount(tradeApp.Baskets.GetTradingSession().SelectedAccount.AccountLogin);
                 ApplyParameters(basketOrder, orderParameters);
             };
             BasketOrderPanel panel = null;
@@ -365,7 +365,7 @@ namespace AccountPerformance
                 parameters.SetTriggerPrice(basketOrder.GetTriggerPrice());
                 parameters.SetPrice(basketOrder.Price);
                 parameters.SetStopPrice(basketOrder.StopPrice);
-                parameters.SetAccount(basketOrder.CurrentAccount ?? tradeApp.DataManager.AccountsStore.FindAccount(basketOrder.Account));
+                parameters.SetAccount(basketOrder.CurrentAccount ?? tradeApp.Baskets.AccountsStore.FindAccount(basketOrder.Account));
                 parameters.SetAdvancedParams(basketOrder.AdvancedParams);
                 parameters.SetProductType(basketOrder.ProductType);
                 // Legs are passed only when there is at least one, wrapped in a single OrderLeg.
@@ -376,7 +376,7 @@ namespace AccountPerformance
                         Request = basketOrder.Instrument,
                         Account = basketOrder.CurrentAccount,
                         Legs = basketOrder.Legs,
-                        PriceType = basketOrder.OrderType
+                        OrderTypeId = basketOrder.OrderType
                     });
                 }
                 return parameters;

@@ -91,12 +91,6 @@ namespace AccountPerformance
 
         extension(OrderEntry.OrderValidationContext parameters)
         {
-            /// <summary>The order type the parameters belong to.</summary>
-            public int PriceType
-            {
-                get { return parameters.OrderTypeId; }
-                set { parameters.OrderTypeId = value; }
-            }
 
             /// <summary>Shows the parameters' SL/TP settings on a confirmation, with the given offset mode.</summary>
             public void ApplyTo(OrderConfirmation confirmation, IInstrument instrument, OffsetModeView offsetMode)
@@ -131,10 +125,6 @@ namespace AccountPerformance
 
         extension(Utils)
         {
-            public static decimal ConvertPrice(IInstrument instrument, Account account, int operation, decimal numberOfTicks, bool ignoreFractionalTicks)
-            {
-                return Utils.OffsetPriceByTicks(instrument, account, operation, numberOfTicks, ignoreFractionalTicks);
-            }
 
             public static OffsetModeView ParamOptions => Utils.OffsetMode;
         }
@@ -142,7 +132,6 @@ namespace AccountPerformance
         // The context's data manager.
         extension(Charting.AppContext context)
         {
-            public TradingDataManager DataManager => context.Baskets;
         }
 
         public static ClientSettings GetTradingSession(this TradingDataManager manager) { return TradeApplication.Instance?.Session; }

@@ -49,7 +49,7 @@ namespace AccountPerformanceUi
             shortRadioButton.Visible = !Localizer.IsHidden("panel.AccountPerformance.Charts.Short");
 
             UpdateRiskVisibility(true);
-            application.AccountData.AddFunctionsChangedHandler(new RefreshHandler(accountData_FunctionsChanged));
+            application.AccountData.OnIsAllowedChanged += new RefreshHandler(accountData_FunctionsChanged);
         }
 
         private void init_charts()
@@ -1608,7 +1608,7 @@ namespace AccountPerformanceUi
         {
             // A new delegate over the same method is used, which equals the one added in the
             // constructor, so the handler is removed.
-            application.AccountData.RemoveFunctionsChangedHandler(new RefreshHandler(accountData_FunctionsChanged));
+            application.AccountData.OnIsAllowedChanged -= new RefreshHandler(accountData_FunctionsChanged);
 
             if (disposing && (disposables != null))
             {

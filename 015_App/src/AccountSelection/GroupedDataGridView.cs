@@ -113,9 +113,9 @@ namespace AccountSelection
         private void CreateMenus()
         {
             this.filterMenu = new ChartActionToolStrip();
-            this.filterMenu.Renderer = (ToolStripRenderer)Core2.ToolStripRendererProvider.Current2();
+            this.filterMenu.Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
             this.triggerMenu = new ChartActionToolStrip();
-            this.triggerMenu.Renderer = (ToolStripRenderer)Core2.ToolStripRendererProvider.Current2();
+            this.triggerMenu.Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
             this.triggerMenu.ItemClicked += this.OnTriggerMenuItemClicked;
         }
 
@@ -1802,7 +1802,7 @@ namespace AccountSelection
                 {
                     // The maximum scroll offset covers the rows beyond one screen. Example: 100
                     // rows with 20 displayed at 22 px gives (100-20+1)*22 = 1782.
-                    this.verticalScrollBar.SetMaximum((base.Rows.Count - base.DisplayedRowCount(true) + 1) * base.Rows[0].Height);
+                    this.verticalScrollBar.Maximum = (base.Rows.Count - base.DisplayedRowCount(true) + 1) * base.Rows[0].Height;
                 }
             }
             catch
@@ -4198,8 +4198,8 @@ namespace AccountSelection
         {
             get
             {
-                XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("table");
-                XmlElement xmlElement2 = SettingsXml.XmlDocumentProvider.CreateElement("DefaultFont");
+                XmlElement xmlElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("table");
+                XmlElement xmlElement2 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("DefaultFont");
                 if (base.DefaultCellStyle.Font != null)
                 {
                     xmlElement2.SetAttribute("FontFamily", base.DefaultCellStyle.Font.FontFamily.Name);
@@ -4224,12 +4224,12 @@ namespace AccountSelection
                 xmlElement.SetAttribute("ValueNoChangeForeColor", this.ValueNoChangeForeColor.ToArgb().ToString());
                 xmlElement.SetAttribute("AutoShrink", this.AutoShrinkColumns.ToString());
                 xmlElement.SetAttribute("sortLocked", this.SortLocked.ToString());
-                XmlElement xmlElement3 = SettingsXml.XmlDocumentProvider.CreateElement("columns");
+                XmlElement xmlElement3 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("columns");
                 xmlElement.AppendChild(xmlElement3);
                 for (int i = 0; i < this.Columns.Count; i++)
                 {
                     DataGridViewColumn dataGridViewColumn = this.Columns[i];
-                    XmlElement xmlElement4 = SettingsXml.XmlDocumentProvider.CreateElement("column");
+                    XmlElement xmlElement4 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("column");
                     xmlElement4.SetAttribute("Name", dataGridViewColumn.Name);
                     xmlElement4.SetAttribute("HeaderText", dataGridViewColumn.HeaderText);
                     if (dataGridViewColumn is GroupableColumn && ((GroupableColumn)dataGridViewColumn).Renamed)
@@ -4247,7 +4247,7 @@ namespace AccountSelection
                     xmlElement4.SetAttribute("AllowGrouping", ((GroupableColumn)dataGridViewColumn).AllowGrouping.ToString());
                     if (dataGridViewColumn.DefaultCellStyle.Font != null)
                     {
-                        XmlElement xmlElement5 = SettingsXml.XmlDocumentProvider.CreateElement("Font");
+                        XmlElement xmlElement5 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Font");
                         xmlElement5.SetAttribute("FontFamily", dataGridViewColumn.DefaultCellStyle.Font.FontFamily.Name);
                         xmlElement5.SetAttribute("Size", dataGridViewColumn.DefaultCellStyle.Font.Size.ToString());
                         xmlElement5.SetAttribute("Style", ((int)dataGridViewColumn.DefaultCellStyle.Font.Style).ToString());
@@ -4260,7 +4260,7 @@ namespace AccountSelection
                     xmlElement4.SetAttribute("SelectionForeColor", dataGridViewColumn.DefaultCellStyle.SelectionForeColor.ToArgb().ToString());
                     if (dataGridViewColumn.HeaderCell.Style.Font != null)
                     {
-                        XmlElement xmlElement6 = SettingsXml.XmlDocumentProvider.CreateElement("HeaderFont");
+                        XmlElement xmlElement6 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("HeaderFont");
                         xmlElement6.SetAttribute("FontFamily", dataGridViewColumn.HeaderCell.Style.Font.FontFamily.Name);
                         xmlElement6.SetAttribute("Size", dataGridViewColumn.HeaderCell.Style.Font.Size.ToString());
                         xmlElement6.SetAttribute("Style", ((int)dataGridViewColumn.HeaderCell.Style.Font.Style).ToString());
@@ -4275,7 +4275,7 @@ namespace AccountSelection
                         xmlElement4.SetAttribute("ShowTotal", column.ShowTotal.ToString());
                         if (column.TotalFont != null)
                         {
-                            XmlElement xmlElement7 = SettingsXml.XmlDocumentProvider.CreateElement("TotalFont");
+                            XmlElement xmlElement7 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("TotalFont");
                             xmlElement7.SetAttribute("FontFamily", column.TotalFont.FontFamily.Name);
                             xmlElement7.SetAttribute("Size", column.TotalFont.Size.ToString());
                             xmlElement7.SetAttribute("Style", ((int)column.TotalFont.Style).ToString());
@@ -4300,7 +4300,7 @@ namespace AccountSelection
                     {
                         GroupableColumn column2 = (GroupableColumn)dataGridViewColumn;
                         xmlElement4.SetAttribute("FormatPrice", column2.FormatPrice.ToString());
-                        XmlElement xmlElement8 = SettingsXml.XmlDocumentProvider.CreateElement("SignificantValueFont");
+                        XmlElement xmlElement8 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("SignificantValueFont");
                         if (column2.SignificantValueFont != null)
                         {
                             xmlElement8.SetAttribute("FontFamily", column2.SignificantValueFont.FontFamily.Name);
@@ -4323,7 +4323,7 @@ namespace AccountSelection
                     }
                     xmlElement3.AppendChild(xmlElement4);
                 }
-                XmlElement xmlElement9 = SettingsXml.XmlDocumentProvider.CreateElement("groupsInfo");
+                XmlElement xmlElement9 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("groupsInfo");
                 // Group columns are written only when the default cell font is set.
                 if (base.DefaultCellStyle.Font != null)
                 {
@@ -4903,17 +4903,17 @@ namespace AccountSelection
                 return;
             }
             this.verticalScrollBar = new ScrollBarAdapter();
-            this.verticalScrollBar.SetMinimum(scrollBar.Minimum);
-            this.verticalScrollBar.SetMaximum(scrollBar.Maximum);
-            this.verticalScrollBar.SetSmallChange(scrollBar.SmallChange);
-            this.verticalScrollBar.SetLargeChange(scrollBar.LargeChange);
+            this.verticalScrollBar.Minimum = scrollBar.Minimum;
+            this.verticalScrollBar.Maximum = scrollBar.Maximum;
+            this.verticalScrollBar.SmallChange = scrollBar.SmallChange;
+            this.verticalScrollBar.LargeChange = scrollBar.LargeChange;
             this.verticalScrollBar.Top = scrollBar.Top;
             this.verticalScrollBar.AccessibleName = scrollBar.AccessibleName;
             this.verticalScrollBar.Left = scrollBar.Left;
             this.verticalScrollBar.Visible = scrollBar.Visible;
             // Wires the adapter to the grid's own private scroll handler, so scrolling still moves
             // the rows.
-            this.verticalScrollBar.AddScrollHandler((ScrollEventHandler)Delegate.CreateDelegate(typeof(ScrollEventHandler), this, method));
+            this.verticalScrollBar.Scrolled += (ScrollEventHandler)Delegate.CreateDelegate(typeof(ScrollEventHandler), this, method);
             field.SetValue(this, this.verticalScrollBar);
             scrollBar.Dispose();
             Controls.Remove(scrollBar);
@@ -5008,11 +5008,11 @@ namespace AccountSelection
             {
                 get
                 {
-                    XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("table_sorting");
+                    XmlElement xmlElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("table_sorting");
                     foreach (object obj in this.Directions)
                     {
                         DictionaryEntry dictionaryEntry = (DictionaryEntry)obj;
-                        XmlElement xmlElement2 = SettingsXml.XmlDocumentProvider.CreateElement("column_sort");
+                        XmlElement xmlElement2 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("column_sort");
                         xmlElement2.SetAttribute("index", dictionaryEntry.Key.ToString());
                         xmlElement2.SetAttribute("direction", dictionaryEntry.Value.ToString());
                         xmlElement2.SetAttribute("sort_rule", ((int)this.SortRules[dictionaryEntry.Key]).ToString());

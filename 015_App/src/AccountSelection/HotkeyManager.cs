@@ -83,7 +83,7 @@ namespace AccountSelection
 			addIndicatorItem.Text = Charting.Localization2.Translate("property.hotkeyManager.addInd");
 			quickAddIndicatorItem.Text = Charting.Localization2.Translate("property.hotkeyManager.quickAddInd");
 			resetButton.Text = Charting.Localization2.Translate("property.hotkeyManager.butSetToDefault");
-			ToolTipManager.Instance().SetToolTip(resetButton, Charting.Localization2.Translate("property.hotkeyManager.butSetToDefault.ToolTip"), false, false);
+			TooltipTypes.TooltipManager.Instance().SetToolTip(resetButton, Charting.Localization2.Translate("property.hotkeyManager.butSetToDefault.ToolTip"), false, false);
 			resetButton.Visible = false;
 		}
 

@@ -80,7 +80,7 @@ namespace AccountSelection
             // labelHeader on panelTop takes the place of the grid's own header.
             table.HeaderVisible = false; // Hide native header.
             table.AutoSizeRows = true;
-            table.FillLastColumn = true;
+            table.StretchLastColumn = true;
             table.ShowGridLines = false;
             table.DisplayMode = TableSelectionMode.FullRow;
             table.Dock = DockStyle.Fill;

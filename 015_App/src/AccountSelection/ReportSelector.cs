@@ -483,7 +483,7 @@ namespace AccountSelection
 				// exactly one entry.
 				requestTable = new Hashtable();
 				ReportRequest request = new ReportRequest();
-				request.Parameters.SetAccount(AccountNames);
+				request.Parameters.Title = AccountNames;
 				requestTable[((DataCacheBusinessObject)allowedReport).FDataCache] = request;
 				int reportId = 0;
 				string fixedParams = "";
@@ -495,11 +495,11 @@ namespace AccountSelection
 				foreach (DictionaryEntry i2 in requestTable)
 				{
 					ReportRequest pTable = (ReportRequest)i2.Value;
-					pTable.SetReportId(reportId);
-					pTable.SetReportKey(fixedParams);
-					pTable.Parameters.SetTimestamp(new DateTime?(Utility.ServerTime));
+					pTable.ReportId = reportId;
+					pTable.ReportName = fixedParams;
+					pTable.Parameters.StartDate = new DateTime?(Utility.ServerTime);
 					// Expiration is 600000 ms, i.e. 10 minutes.
-					pTable.SetExpirationTime(new int?(600000));
+					pTable.PageSize = new int?(600000);
 					DateTime fromDate;
 					DateTime toDate;
 					string customXomlParams = BuildParamsXml(pTable, out fromDate, out toDate);
@@ -515,7 +515,7 @@ namespace AccountSelection
 							reportLoader.HideLoading();
 							return;
 						}
-						pTable.SetCustomParams(customXomlParams);
+						pTable.Filter = customXomlParams;
 						// MinValue means no date picker of that name existed, so the range is only
 						// set when both pickers are present.
 						if (fromDate != DateTime.MinValue && toDate != DateTime.MinValue)
@@ -556,7 +556,7 @@ namespace AccountSelection
 							}
 							else
 							{
-								pTable.Parameters.SetAccount("");
+								pTable.Parameters.Title = "";
 							}
 						}
 						pTable.Parameters.SetOwner(Core2.AppContext.Instance.AccountData.DCache.LoginInfo.GetUser().Account.Owner);
@@ -905,7 +905,7 @@ namespace AccountSelection
 					{
 						value = value.TrimEnd(',', ' ');
 					}
-					pTable.Parameters.SetAccount(value);
+					pTable.Parameters.Title = value;
 					break;
 				case AllowedReportParamType.AccountLookupOnlyOneSelect:
 					value = ((AccountLookup2)c).SelectedItem.ToString();

@@ -576,7 +576,7 @@ namespace Accounts
         /// <summary>The order as an element of the panel's saved layout.</summary>
         public XmlElement ToXml()
         {
-            var element = Resources.SettingsXml.XmlDocumentProvider.CreateElement("BasketOrder");
+            var element = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("BasketOrder");
             var description = GetInstrumentDescription();
             if (description != null)
                 element.SetAttribute("Instrument", description.Serialize());

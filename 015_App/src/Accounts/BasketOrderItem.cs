@@ -146,19 +146,19 @@ namespace Accounts
                 }
 
                 var ticket = new OrderValidator();
-                ticket.SetInstrument(basketOrder.GetInstrument());
-                ticket.SetAccount(basketOrder.GetAccount());
-                ticket.SetOperation(basketOrder.GetSide());
-                ticket.SetOrderType(basketOrder.GetOrderType());
+                ticket.Instrument = basketOrder.GetInstrument();
+                ticket.Account = basketOrder.GetAccount();
+                ticket.Operation = basketOrder.GetSide();
+                ticket.OrderType = basketOrder.GetOrderType();
                 ticket.SetIsBasketOrder(true);
                 ticket.SetSlTpSettings(basketOrder.StopsSettings);
-                ticket.SetIsModification(false);
-                ticket.SetProductType(basketOrder.ProductType);
+                ticket.IsModifyOrder = false;
+                ticket.ProductType = basketOrder.ProductType;
                 // The validator receives the quantity in lots. For example, a stored quantity of
                 // 300 with a lot size of 100 is passed as 3.
-                ticket.SetQuantity(basketOrder.GetQuantity() / basketOrder.GetInstrument().LotSize);
-                ticket.SetPrice(basketOrder.GetPrice());
-                ticket.SetStopPrice(basketOrder.GetStopPrice());
+                ticket.Quantity = basketOrder.GetQuantity() / basketOrder.GetInstrument().LotSize;
+                ticket.Price = basketOrder.GetPrice();
+                ticket.StopPrice = basketOrder.GetStopPrice();
                 ticket.SetDisclosedQuantity(basketOrder.GetDisclosedQuantity());
                 ticket.SetCash(basketOrder.GetCash());
                 // An empty result from the validator means the order is valid, which matches the

@@ -38,7 +38,7 @@ namespace Accounts
 			"news.priority"
 		};
             this.news = news;
-            this.Source.AddUpdateHandler(new EventHandler(this.OnNewsUpdated));
+            this.Source.Updated += new EventHandler(this.OnNewsUpdated);
             // The process-wide counter supplies an id only when the record has none. Interlocked
             // keeps ids from rows built on different threads unique.
             this.itemId = ((this.Source.Id == null) ? System.Threading.Interlocked.Increment(ref NewsItemRow.idCounter).ToString() : this.Source.Id);
@@ -111,7 +111,7 @@ namespace Accounts
             {
                 // A new delegate with the same target and method compares equal to the one added
                 // in the constructor, so this removes that handler.
-                this.Source.RemoveUpdateHandler(new EventHandler(this.OnNewsUpdated));
+                this.Source.Updated -= new EventHandler(this.OnNewsUpdated);
             }
         }
 

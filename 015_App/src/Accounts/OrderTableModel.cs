@@ -962,7 +962,7 @@ namespace Accounts
             if (i == 13)
             {
                 // Route is shown to users with positions-admin rights or in back-office mode.
-                result.Hidden = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !Core2.FeatureToggles.IsBackOffice();
+                result.Hidden = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !FeatureToggles.IsBackOffice();
             }
 
             if (i == 24)

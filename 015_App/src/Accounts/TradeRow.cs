@@ -671,7 +671,7 @@ namespace Accounts
             }
             if (i == COL_ROUTE)
             {
-                columnParam.IsHideByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !Core2.FeatureToggles.IsRouteColumnEnabled();
+                columnParam.IsHideByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsRouteColumnEnabled();
             }
 
             // Limited view hides these columns by default. For ExtID, the check below overwrites
@@ -719,7 +719,7 @@ namespace Accounts
 
             if (i == COL_EXECUTION_VENUE)
             {
-                bool isAccountCompanyIndividual = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") || Resources.Localizer.GetBoolean("panel.NewTrades.ExecutionVenue.ForceShow");
+                bool isAccountCompanyIndividual = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") || Localization.Localizer.GetBoolean("panel.NewTrades.ExecutionVenue.ForceShow");
                 columnParam.IsHideByDefault = !isAccountCompanyIndividual;
             }
 

@@ -28,12 +28,6 @@ namespace Actions
                 provider.InstrumentChanged -= handler;
             }
 
-            /// <summary>The user's portfolio (synthetic) instruments: the main market instruments added as they come.</summary>
-            public App.DataSource.IInstrumentRegistry MarketListenerProvider()
-            {
-                return provider.InstrumentCache;
-            }
-
             /// <summary>
             /// The instruments of the lookup's kinds: options only beside stocks, portfolio instruments with combo
             /// strategies (as the symbol lookup's picker maps these flags).
@@ -62,30 +56,6 @@ namespace Actions
                 return cache != null && cache.NonFixedList;
             }
 
-            public bool GetInstrumentDescription(Action<List<Trading.Orders.IInstrument>> callback, long contractID, Trading.Orders.IInstrument baseInstrument)
-            {
-                return provider.LoadOptionChain(callback, contractID, baseInstrument);
-            }
-
-            public List<Trading.Orders.IInstrument> GetAllMappingExchanges(Charting.MarketDataSource query)
-            {
-                return provider.FindInstrumentsByQuery(query);
-            }
-
-            public List<Trading.Orders.IInstrument> GetAllExchanges(Charting.MarketDataSource query)
-            {
-                return provider.GetInstrumentsByQuery(query);
-            }
-
-            public List<Trading.Orders.IInstrument> GetInstrumentsListSync(WaitCallback callback, CancellationToken cancellationToken, string pattern, List<string> exchanges, List<InstrumentTypeEnum> instrumentTypes, bool generateStrikes, bool optionMasterLookupMode, byte? deliveryMethod)
-            {
-                return provider.SearchInstruments(callback, cancellationToken, pattern, exchanges, instrumentTypes, generateStrikes, optionMasterLookupMode, deliveryMethod);
-            }
-
-            public Trading.Orders.IInstrument GetInstrumentDescriptionByName(string name, bool useDisplayName)
-            {
-                return provider.GetInstrumentByName(name, useDisplayName);
-            }
         }
 
         extension(App.DataSource.IInstrumentRegistry registry)

@@ -164,11 +164,11 @@ namespace Actions
             // Listeners are registered here and only removed in Dispose. A selector that is never
             // disposed keeps getting cache events.
             DescriptionProvider.AddInstrumentDescriptionListener(MultiDataCache_OnAddInstrumentEvent);
-            if (DescriptionProvider.MarketListenerProvider() != null)
+            if (DescriptionProvider.InstrumentCache != null)
             {
-                DescriptionProvider.MarketListenerProvider().AddMainMarketInstrumentListener(OnAddMainInstrument);
-                DescriptionProvider.MarketListenerProvider().AddRemoveMainMarketInstrumentListener(OnRemoveMainInstrument);
-                DescriptionProvider.MarketListenerProvider().AddUpdateMainMarketInstrumentListener(OnUpdateMainInstrument);
+                DescriptionProvider.InstrumentCache.AddMainMarketInstrumentListener(OnAddMainInstrument);
+                DescriptionProvider.InstrumentCache.AddRemoveMainMarketInstrumentListener(OnRemoveMainInstrument);
+                DescriptionProvider.InstrumentCache.AddUpdateMainMarketInstrumentListener(OnUpdateMainInstrument);
             }
             if (Utils.StandardOEMBacktest) { LookupInstrumentType &= ~InstrumentTypeFlags.Stock; }
         }
@@ -349,12 +349,12 @@ namespace Actions
             
             if (instrumentTypes == null)
             {
-                instrumentTypes = new List<InstrumentTypeEnum>{InstrumentTypeEnum.SECURITY_FUTURE, InstrumentTypeEnum.CALL, InstrumentTypeEnum.PUT, InstrumentTypeEnum.IndividualFuture,
-                        InstrumentTypeEnum.OPT_ON_SEC_FUTURE_CALL,InstrumentTypeEnum.OPT_ON_SEC_FUTURE_PUT, InstrumentTypeEnum.SPREAD, InstrumentTypeEnum.EQUITY,
-                        InstrumentTypeEnum.ADR , InstrumentTypeEnum.ETF, InstrumentTypeEnum.ETFC, InstrumentTypeEnum.ETNs, InstrumentTypeEnum.OPT_MASTER, InstrumentTypeEnum.Other};
+                instrumentTypes = new List<InstrumentTypeEnum>{InstrumentTypeEnum.FUTURES, InstrumentTypeEnum.OPTIONS, InstrumentTypeEnum.OPTIONS, InstrumentTypeEnum.FUTURES,
+                        InstrumentTypeEnum.OPTIONS,InstrumentTypeEnum.OPTIONS, InstrumentTypeEnum.Spread, InstrumentTypeEnum.EQUITIES,
+                        InstrumentTypeEnum.EQUITIES , InstrumentTypeEnum.ETF, InstrumentTypeEnum.ETF, InstrumentTypeEnum.ETF, InstrumentTypeEnum.NON_FIXED, InstrumentTypeEnum.Other};
 
                 if(ShowOptions && optionUnderlierMode != OptionUnderlierMode.Strategy)
-                    instrumentTypes.Add(InstrumentTypeEnum.Strategy);
+                    instrumentTypes.Add(InstrumentTypeEnum.OPTIONS);
             }
 
             if (exceptInstruments != null)
@@ -393,14 +393,14 @@ namespace Actions
                         GetNonFixedInstrumentList(SymbolFormatter.Normalize(pattern),out res, autocompleteCts.Token, exchanges, instrumentTypes, generateStrikes, DeliveryMethodFilter);
                         if (AutoAddNewInstruments && ApplicationContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", null)) 
                         {
-                            res.AddRange(_lookupedInstrumentDescriptions.FindAll(x => (!DeliveryMethodFilter.HasValue || x.DeliveryMethod == DeliveryMethodFilter) && x.InstrType == InstrumentTypeEnum.COMBO_STRATEGY && x.DisplayName.Contains(paternUpperCase)));
+                            res.AddRange(_lookupedInstrumentDescriptions.FindAll(x => (!DeliveryMethodFilter.HasValue || x.DeliveryMethod == DeliveryMethodFilter) && x.InstrType == InstrumentTypeEnum.PORTFOLIO && x.DisplayName.Contains(paternUpperCase)));
                         }
                     }
                     else
                     {
                         res = _lookupedInstrumentDescriptions.FindAll(x => 
                         (!DeliveryMethodFilter.HasValue || x.DeliveryMethod == DeliveryMethodFilter) && (x.DisplayName.ToUpper().Contains(paternUpperCase) || (searchInDescription && (x.Description?? string.Empty).ToUpper().Contains(paternUpperCase)))
-                        && (x.InstrType != InstrumentTypeEnum.COMBO_STRATEGY || !x.DisplayName.Contains("SYNTHETIC_HIDDEN")));
+                        && (x.InstrType != InstrumentTypeEnum.PORTFOLIO || !x.DisplayName.Contains("SYNTHETIC_HIDDEN")));
                     }
                     
                     // A search that was superseded returns IsActive = true with a null list, so
@@ -426,7 +426,7 @@ namespace Actions
 				// default. A parsed value is used as is, so "0" gives the task almost no time to
 				// finish.
 				int defaultLookUpDelay = 10000;
-				var delay_str = ApplicationContext.Instance.AccountData.GetControlParameter("FUNCTION_DEFAULT_LOOKUP_DELAY_MS", null);
+				var delay_str = ApplicationContext.Instance.AccountData.GetSetting("FUNCTION_DEFAULT_LOOKUP_DELAY_MS", null);
 				if (!string.IsNullOrEmpty(delay_str))
 				{
 					if (int.TryParse(delay_str,out var value))
@@ -472,16 +472,16 @@ namespace Actions
             {
                 return false;
             }
-            return DescriptionProvider.GetInstrumentDescription(callback, instrument.ContractID,instrument);
+            return DescriptionProvider.LoadOptionChain(callback, instrument.ContractID, instrument);
         }
         public List<Instrument> QueryInstruments(InstrumentQuery param)
         {
-            return DescriptionProvider.GetAllMappingExchanges(param);
+            return DescriptionProvider.FindInstrumentsByQuery(param);
         }
 
         public List<Instrument> QueryAllInstruments(InstrumentQuery param)
         {
-            return DescriptionProvider.GetAllExchanges(param);
+            return DescriptionProvider.GetInstrumentsByQuery(param);
         }
 
         public static InstrumentSelector GetStandardTradingAdvancedSymbolLookupDataProvider() { return GetStandardTradingAdvancedSymbolLookupDataProvider(InstrumentTypeFlags.Future | InstrumentTypeFlags.Stock); }
@@ -553,7 +553,7 @@ namespace Actions
 
         protected virtual void GetNonFixedInstrumentList(string pattern, out List<Instrument> res, CancellationToken cancellationToken, List<string> exchanges = null, List<InstrumentTypeEnum> instrumentTypes = null, bool generateStrikes = true, byte? deliveryMethod = null)
         {
-            res = DescriptionProvider.GetInstrumentsListSync(null, cancellationToken, pattern, exchanges, instrumentTypes, generateStrikes, IsOptionMasterLookupMode, deliveryMethod);
+            res = DescriptionProvider.SearchInstruments(null, cancellationToken, pattern, exchanges, instrumentTypes, generateStrikes, IsOptionMasterLookupMode, deliveryMethod);
         }
 
         protected virtual Instrument GetNonFixedInstrument(InstrumentDescription instrDescr)
@@ -569,7 +569,7 @@ namespace Actions
         }
         protected virtual Instrument GetNonFixedInstrumentByName(string text, string id, bool useDisplayName = false)
         {            
-            return DescriptionProvider.GetInstrumentDescriptionByName(text, useDisplayName);
+            return DescriptionProvider.GetInstrumentByName(text, useDisplayName);
         }
 
         /// <summary>
@@ -672,11 +672,11 @@ namespace Actions
 			{
 				return false;
 			}
-			if (!ShowOptions && instrument.InstrType == InstrumentTypeEnum.Strategy)
+			if (!ShowOptions && instrument.InstrType == InstrumentTypeEnum.OPTIONS)
             {
                 return false;
             }
-            if (!ShowSpreads && instrument.InstrType == InstrumentTypeEnum.OPT_MASTER)
+            if (!ShowSpreads && instrument.InstrType == InstrumentTypeEnum.NON_FIXED)
             {
 				return false;
 			}
@@ -703,11 +703,11 @@ namespace Actions
         public void Dispose()
         {
             DescriptionProvider.RemoveInstrumentDescriptionListener(MultiDataCache_OnAddInstrumentEvent);
-            if (DescriptionProvider.MarketListenerProvider()!=null) 
+            if (DescriptionProvider.InstrumentCache!=null) 
             { 
-                DescriptionProvider.MarketListenerProvider().RemoveMainMarketInstrumentListener(OnAddMainInstrument);
-                DescriptionProvider.MarketListenerProvider().RemoveRemoveMainMarketInstrumentListener(OnRemoveMainInstrument);
-                DescriptionProvider.MarketListenerProvider().RemoveUpdateMainMarketInstrumentListener(OnUpdateMainInstrument);
+                DescriptionProvider.InstrumentCache.RemoveMainMarketInstrumentListener(OnAddMainInstrument);
+                DescriptionProvider.InstrumentCache.RemoveRemoveMainMarketInstrumentListener(OnRemoveMainInstrument);
+                DescriptionProvider.InstrumentCache.RemoveUpdateMainMarketInstrumentListener(OnUpdateMainInstrument);
             }            
         }
 

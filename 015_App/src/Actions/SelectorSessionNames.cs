@@ -15,11 +15,6 @@ namespace Actions
                 return session.GetInstrumentCache();
             }
 
-            public string GetControlParameter(string name, com.TalnoNor.Trading.cache.Account account)
-            {
-                return session.GetSetting(name, account);
-            }
-
             /// <summary>
             /// Instruments the cache adds later (option chains and other contracts loaded on demand, new portfolio
             /// instruments) are offered in open lookups: nothing in this program turns that off.

@@ -170,7 +170,7 @@ namespace AlertCards
 
         public void ThemeChanged()
 		{
-            var ft = AppContext2.Instance.GetFontStyle();
+            var ft = AppContext2.Instance.GetThemeSettings();
             symbolLabel.Font = ft.GetLabelFont();
             descriptionLabel.Font = ft.GetSmallFont();
             commentLabel.Font = ft.GetLabelFont();
@@ -284,7 +284,7 @@ namespace AlertCards
             statusLabel.CustomForeColor =
                 Alert.State == AlertState.Active ? 
                     scheme.AccountPerformance_AdvancedCroshHairDataPositiveColor : 
-                Alert.State == AlertState.Stopped ? 
+                Alert.State == AlertState.NotActive ? 
                     scheme.AccountPerformance_AdvancedCroshHairDataNegativeColor : 
                         Color.Empty;
         }
@@ -298,7 +298,7 @@ namespace AlertCards
             if (Alert == null)
                 return;
 
-            statusLabel.Text = Charting.Localization2.Translate(EnumText.GetTextKey<AlertState>(Alert.State));
+            statusLabel.Text = Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<AlertState>(Alert.State));
         }
 
         private void UpdateRegion()

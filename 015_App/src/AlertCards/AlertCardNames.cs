@@ -12,14 +12,12 @@ namespace AlertCards
     {
         extension(AlertState)
         {
-            public static AlertState Stopped => AlertState.NotActive;
         }
 
         public static string GetComment(this InstrumentAlert alert) => alert?.MessageText;
 
         extension(global::AppContext2 context)
         {
-            public global::AppHost.FontSet GetFontStyle() => context.GetThemeSettings();
         }
     }
 }

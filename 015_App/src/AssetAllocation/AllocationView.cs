@@ -128,9 +128,9 @@ namespace AssetAllocation
 				double num = (double)value;
 				if (allocation.Instrument == null)
 				{
-					modelAccount.SetCashAllocation(num);
+					modelAccount.CashBalance = num;
 				}
-				allocation.SetPercentage(num);
+				allocation.Weight = num;
 			}
 			allocationRow.Row.RefreshColumns(allocationRow);
 			allocationTable.RequestRepaint();
@@ -155,11 +155,11 @@ namespace AssetAllocation
 			{
 				ModelAllocation allocation = new ModelAllocation();
 				GAIB fixedInstrumentByDescription = ((InstrumentCache)context.AccountData.GetInstrumentCache()).GetByDescription(item);
-				allocation.SetTradableId(fixedInstrumentByDescription.TradableId);
-				allocation.SetRouteId(fixedInstrumentByDescription.RouteId);
-				allocation.SetInstrument(fixedInstrumentByDescription);
+				allocation.TradableId = fixedInstrumentByDescription.TradableId;
+				allocation.RouteId = fixedInstrumentByDescription.RouteId;
+				allocation.Instrument = fixedInstrumentByDescription;
 				// A new asset starts at 0%, so adding one leaves the total unchanged.
-				allocation.SetPercentage(0.0);
+				allocation.Weight = 0.0;
 				modelAccount.AddAllocation(allocation);
 				ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(allocation, context?.GetSettings())));
 			}
@@ -175,7 +175,7 @@ namespace AssetAllocation
 			{
 				titleLabel.Text = Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Lablel.AssetAllocation");
 			}
-			ToolTipManager.Instance().SetToolTip(addAssetButton, Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Button.AddAsset.Tooltip"), false, false);
+			TooltipTypes.TooltipManager.Instance().SetToolTip(addAssetButton, Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Button.AddAsset.Tooltip"), false, false);
 			allocationTable?.Localize();
 		}
 
@@ -213,9 +213,9 @@ namespace AssetAllocation
 			allocationTable.IsLiveUpdating = true;
 			allocationTable.ResetRows();
 			ModelAllocation cashAllocation = new ModelAllocation();
-			cashAllocation.SetTradableId("-1");
-			cashAllocation.SetRouteId(-1);
-			cashAllocation.SetPercentage(modelAccount.CashBalance);
+			cashAllocation.TradableId = "-1";
+			cashAllocation.RouteId = -1;
+			cashAllocation.Weight = modelAccount.CashBalance;
 			ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(cashAllocation, context?.GetSettings())));
 			List<ModelAllocation> allocations = modelAccount.GetAllocations();
 			for (int i = 0; i < allocations.Count; i++)
@@ -225,7 +225,7 @@ namespace AssetAllocation
 				{
 					// GetRouteId() is read with .Value, so any allocation with a numeric tradable
 					// id must carry a route id.
-					allocation.SetInstrument(((InstrumentCache)context.AccountData.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(result, allocation.RouteId.Value));
+					allocation.Instrument = ((InstrumentCache)context.AccountData.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(result, allocation.RouteId.Value);
 					if (allocation.Instrument != null)
 					{
 						ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(allocation, context?.GetSettings())));
@@ -451,7 +451,7 @@ namespace AssetAllocation
 				// stored as an empty string.
 				if (!string.IsNullOrEmpty(value as string))
 				{
-					model.SetName((string)value);
+					model.Name = (string)value;
 				}
 				else
 				{
@@ -461,18 +461,18 @@ namespace AssetAllocation
 			case 1:
 				if (!string.IsNullOrEmpty(value as string))
 				{
-					model.SetDescription((string)value);
+					model.Currency = (string)value;
 				}
 				else
 				{
-					model.SetDescription(string.Empty);
+					model.Currency = string.Empty;
 				}
 				break;
 			case 2:
 				if (value is double)
 				{
 					double num = (double)value;
-					model.SetTolerance(num);
+					model.RebalanceThreshold = num;
 				}
 				break;
 			}

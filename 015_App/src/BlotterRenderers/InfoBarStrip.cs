@@ -25,7 +25,7 @@ namespace BlotterRenderers
         {
             allHidden = true;
             MinimumSize = new Size(10, 38);
-            Renderer = Core2.ToolStripRendererProvider.Current2();
+            Renderer = Core2.MenuRenderer.Current2();
             Stretch = true;
             dragState = DragState.None;
             lastMouseLocation = Point.Empty;
@@ -38,7 +38,7 @@ namespace BlotterRenderers
             tickCounter = 0;
             contentWidth = 0;
             contextMenu = new ChartActionToolStrip();
-            contextMenu.Renderer = Core2.__n3f26cdcbbf4cbffec763e1a9.Current2();
+            contextMenu.Renderer = Core2.MenuRenderer.Current2();
             ContextMenuStrip = contextMenu;
             tapeRollingItem = new ToolStripMenuItem
             {
@@ -72,7 +72,7 @@ namespace BlotterRenderers
                 return
                     !Core2.AppContext.Instance.AccountData.
                     IsFunctionAllowed("FUNCTION_USERSADMIN") &&
-                    !Core2.FeatureToggles.__ndcc266145057cb3df7889251();
+                    !FeatureToggles.__ndcc266145057cb3df7889251();
             }
         }
 

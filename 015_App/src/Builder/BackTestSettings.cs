@@ -82,7 +82,7 @@ namespace Builder
 				{
 					OptimizedParameter ssiV = Parameters[i];
 					object val = proc.Variables[i];
-					ssiV.SetValue(ssiV.TryParse(val.ToString()));
+					ssiV.Value = ssiV.TryParse(val.ToString());
 				}
 			}
 
@@ -414,12 +414,12 @@ namespace Builder
 							curP.DataType,
 							curP.OrderNumber,
 							curP.Value);
-						newPr.SetMinLimit(curP.Min);
-						newPr.SetMaxLimit(curP.Max);
-						newPr.SetStep(curP.Increment);
-						newPr.SetPrecision(curP.DecimalPlaces);
-						newPr.SetListValues(curP.ChoiceValues);
-						newPr.SetListNames(curP.ChoiceKeys);
+						newPr.Min = curP.Min;
+						newPr.Max = curP.Max;
+						newPr.Increment = curP.Increment;
+						newPr.DecimalPlaces = curP.DecimalPlaces;
+						newPr.ChoiceValues = curP.ChoiceValues;
+						newPr.ChoiceKeys = curP.ChoiceKeys;
 						optimizedParameters.Add(newPr);
 						if (curPr != null)
 						{
@@ -428,12 +428,12 @@ namespace Builder
 					}
 					else
 					{
-						curPr.SetMinLimit(curP.Min);
-						curPr.SetMaxLimit(curP.Max);
-						curPr.SetStep(curP.Increment);
-						curPr.SetPrecision(curP.DecimalPlaces);
-						curPr.SetListValues(curP.ChoiceValues);
-						curPr.SetListNames(curP.ChoiceKeys);
+						curPr.Min = curP.Min;
+						curPr.Max = curP.Max;
+						curPr.Increment = curP.Increment;
+						curPr.DecimalPlaces = curP.DecimalPlaces;
+						curPr.ChoiceValues = curP.ChoiceValues;
+						curPr.ChoiceKeys = curP.ChoiceKeys;
 					}
 				}
 
@@ -1220,41 +1220,41 @@ namespace Builder
 							{
 								// The numeric editor returns a double, so it is truncated to int
 								// for integer inputs.
-								varInput.SetValue((int)(double)prop.Value);
+								varInput.Value = (int)(double)prop.Value;
 							}
 							else if (prop.GetDataType() == 27 && varInput.ChoiceValues != null && varInput.ChoiceValues.Count > 0)
 							{
 								var index = varInput.ChoiceKeys.IndexOf(prop.Value);
 								index = index == -1 ? 0 : index;
 
-								varInput.SetValue(varInput.ChoiceValues[index]);
+								varInput.Value = varInput.ChoiceValues[index];
 							}
 							else if (prop.GetDataType() == 55)
 							{
 								if (prop.Value == null)
 								{
-									varInput.SetValue(null);
+									varInput.Value = null;
 								}
 								else
 								{
 									GAIB instrumentValue = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(prop.Value as InstrumentDescription);
-									varInput.SetValue(PropertyHelper.GetValueByType(prop.GetDataType(), instrumentValue));
+									varInput.Value = PropertyHelper.GetValueByType(prop.GetDataType(), instrumentValue);
 								}
 							}
 							else if (prop.GetDataType() == 8)
 							{
 								if (prop.Value is double)
 								{
-									varInput.SetValue(new TimeSpan((long)(double)prop.Value));
+									varInput.Value = new TimeSpan((long)(double)prop.Value);
 								}
 								else
 								{
-									varInput.SetValue(prop.Value);
+									varInput.Value = prop.Value;
 								}
 							}
 							else
 							{
-								varInput.SetValue(prop.Value);
+								varInput.Value = prop.Value;
 							}
 						}
 					}

@@ -87,7 +87,7 @@ namespace Builder
 			// Order matters. The bootstrapper and context are set up before mainForm is read, and
 			// Instance is assigned before InitializeComponents, which relies on both.
 			new Core2.Bootstrapper();
-			Core2.AppContext.Instance.Initialize();
+			Utils.Initialize();
 			mainForm = MainForm.Instance;
 			Instance = new BuilderManager();
 			Instance.InitializeComponents();
@@ -762,7 +762,7 @@ namespace Builder
 				// when the list is empty.
 				if (selectedRange == null && ranges.Count > 0)
 					selectedRange = ranges[ranges.Count - 1];
-				btPanel.Chart.ViewSettings.SetRange(selectedRange);
+				btPanel.Chart.ViewSettings.CurrentInterval = selectedRange;
 				btPanel.Chart.Settings.SuspendRefresh = false;
 			}
 			catch (Exception ex)

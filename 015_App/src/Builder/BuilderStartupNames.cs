@@ -24,10 +24,6 @@ namespace Builder
 
         extension(Charting.AppContext context)
         {
-            public void Initialize()
-            {
-                com.TalnoNor.Trading.util.Utils.Initialize();
-            }
         }
 
         extension(ScriptNotifications)

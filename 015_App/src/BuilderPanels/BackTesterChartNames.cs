@@ -28,10 +28,6 @@ namespace BuilderPanels
 
         extension(Indicators.ScriptIndicator module)
         {
-            public Charting3.ChartHost Owner
-            {
-                get { return module.Parent; }
-            }
         }
 
         extension(Charting3.ChartHost series)

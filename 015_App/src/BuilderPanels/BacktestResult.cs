@@ -607,7 +607,7 @@ public partial class BacktestResult : IPerformItems
                 XmlNode xmlNode2 = xmlDocument.GetElementsByTagName("indicators")[0];
                 if (this.indicatorsElement == null)
                 {
-                    this.indicatorsElement = SettingsXml.XmlDocumentProvider.CreateElement("indicators");
+                    this.indicatorsElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("indicators");
                 }
                 this.indicatorsElement.InnerXml = xmlNode2.InnerXml;
             }

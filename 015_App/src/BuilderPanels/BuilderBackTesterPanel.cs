@@ -265,7 +265,7 @@ namespace BuilderPanels
             }
 
             if (TcTr.util.Utils.IsLiteMode)
-                Chart.ViewSettings.SetAccount(Core2.AppContext.Instance.AccountData.GetCurrentUser()?.Account); // the logged-in user's primary account
+                Chart.ViewSettings.Account = Core2.AppContext.Instance.AccountData.GetCurrentUser()?.Account; // the logged-in user's primary account
 
             Chart.Options.UseSelectedInstrument = false;
 
@@ -668,7 +668,7 @@ namespace BuilderPanels
                 Chart.RemoveIndicator((Scripting.ScriptIndicator)ind, true);
 
             if (ind != null)
-                ind.Owner.Detach(ind, -1, -1);
+                ind.Parent.Detach(ind, -1, -1);
 
             Chart.TradingRenderer.RemoveAllTools();
             // DetachIndicator casts to ScriptIndicator and calls into backTester, so a null module
@@ -1072,7 +1072,7 @@ namespace BuilderPanels
         {
             // The renderer is installed here because the CurrentPerformItems setter casts
             // GetRenderer() to FilteredTradeSource.
-            Chart.TradingRenderer.SetRenderer(new FilteredTradeSource(app, Chart.TradingRenderer));
+            Chart.TradingRenderer.OrderEntry = new FilteredTradeSource(app, Chart.TradingRenderer);
             Chart.TradingRenderer.OrderEntry.AttachContext((Core2.AppContext)Core2.AppContext.Instance);
         }
 

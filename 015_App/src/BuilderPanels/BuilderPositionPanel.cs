@@ -91,7 +91,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
             // Rows are added in bulk with live updating on, then one repaint is requested at the
             // end instead of one per row.
             PositionStore.IsLiveUpdating = true;
-            foreach (IPosition pos in performItems.HoldingsBox.DataCache.OpenOrdersCache.PositionBox())
+            foreach (IPosition pos in performItems.HoldingsBox.DataCache.OpenOrdersCache.Positions)
             {
                 // Only positions whose id passes FlatIDs on this result are listed, not every
                 // position in the shared cache.

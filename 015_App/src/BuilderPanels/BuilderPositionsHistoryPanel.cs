@@ -158,9 +158,9 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
         clearMenuItem.Click += new EventHandler(OnClearClick);
         PopupMenu.Items.Add(clearMenuItem);
         BuildPopupMenu(false);
-        PanelIcon = Resources.Localizer.GetIcon("resources.Builder.Panels.outputPanel.ico");
-        InactiveImage = Resources.Localizer.GetImage("resources.Builder.Panels.outputPanel.ico");
-        ActiveImage = Resources.Localizer.GetImage("resources.Builder.Panels.Inverse.outputPanel.png");
+        PanelIcon = Localization.Localizer.GetIcon("resources.Builder.Panels.outputPanel.ico");
+        InactiveImage = Localization.Localizer.GetImage("resources.Builder.Panels.outputPanel.ico");
+        ActiveImage = Localization.Localizer.GetImage("resources.Builder.Panels.Inverse.outputPanel.png");
         HelpTopic = "builder.outputPanel.helpIndex";
         IsUndockable = false;
 

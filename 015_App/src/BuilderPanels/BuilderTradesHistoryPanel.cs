@@ -138,7 +138,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         PositionStore.ShowFilterRow = false;
         // The row cap applies only when that localizer key exists; then the table keeps at most
         // 10000 rows.
-        if (Resources.Localizer.HasKey("property.orders.rowlimit"))
+        if (Localization.Localizer.HasKey("property.orders.rowlimit"))
         {
             PositionStore.Mode = QuickTableControls.QuickTableMode.LIMITED;
             PositionStore.MaxRowCount = 10000;

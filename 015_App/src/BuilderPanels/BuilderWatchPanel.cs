@@ -242,7 +242,7 @@ namespace BuilderPanels
 				System.Xml.XmlElement element = base.XmlSettings;
 				for (int i = 0; i < SavedVariables.Length; i++)
 				{
-					System.Xml.XmlElement row = Resources.SettingsXml.XmlDocumentProvider.CreateElement("variable");
+					System.Xml.XmlElement row = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("variable");
 					row.InnerText = SavedVariables[i];
 					element.AppendChild(row);
 				}

@@ -623,7 +623,7 @@ namespace BuilderPanels
             // stored in abstract form and SetXmlSettings resolves it back with GetRealPath.
             if (isCommon)
             {
-                XmlElement child = SettingsXml.XmlDocumentProvider.CreateElement("fileName");
+                XmlElement child = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("fileName");
                 string path = fileName;
                 if (BuilderManager.Instance != null && BuilderManager.Instance.BuilderSettings != null)
                     path = BuilderManager.Instance.BuilderSettings.GetAbstractPath(fileName);
@@ -634,7 +634,7 @@ namespace BuilderPanels
                 // the default encoding is used on load.
                 if (outputState?.GetEncoding() != null)
                 {
-                    child = SettingsXml.XmlDocumentProvider.CreateElement("encoding");
+                    child = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("encoding");
                     child.InnerText = Optimization.BuilderSettings.EncodingDisplayName(outputState.GetEncoding());
                     element.AppendChild(child);
                 }
@@ -643,7 +643,7 @@ namespace BuilderPanels
                 {
                     try
                     {
-                        child = SettingsXml.XmlDocumentProvider.CreateElement("scriptItem");
+                        child = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("scriptItem");
                         ArrayList properties = scriptModule.Properties;
                         if (properties != null)
                         {

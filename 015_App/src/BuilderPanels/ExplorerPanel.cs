@@ -986,7 +986,7 @@ namespace BuilderPanels
 			get
 			{
 				XmlElement xmlElement = base.XmlSettings;
-				xmlElement.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("selectedpath"));
+				xmlElement.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("selectedpath"));
 				xmlElement.Attributes["selectedpath"].Value = SelectedNodePath;
 				return xmlElement;
 			}

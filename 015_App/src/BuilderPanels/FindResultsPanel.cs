@@ -23,7 +23,7 @@ namespace BuilderPanels
             jbInit();
             SymbolLinkEnabled = (false);
             AccountLinkEnabled = (false);
-            ToolbarVisible = (false);
+            ShowToolBar = (false);
         }
 
         public override string PanelHeader

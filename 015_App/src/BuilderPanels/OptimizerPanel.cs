@@ -1060,10 +1060,10 @@ namespace BuilderPanels
             tableTab.Text = Charting.Localization2.Translate("Panels.BackTester.table");
             chartTab.Text = Charting.Localization2.Translate("Panels.BackTester.chart");
             addButton.Tooltip = Charting.Localization2.Translate("Panels.BackTester.addLimit.ToolTip");
-            ToolTipManager.Instance().SetToolTip(typeGraphComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbTypeGraph.ToolTip"), false, false);
-            ToolTipManager.Instance().SetToolTip(xFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
-            ToolTipManager.Instance().SetToolTip(yFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
-            ToolTipManager.Instance().SetToolTip(optimIndexComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbOptimIndex.ToolTip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(typeGraphComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbTypeGraph.ToolTip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(xFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(yFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(optimIndexComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbOptimIndex.ToolTip"), false, false);
             if (chart != null)
             {
                 chart.NoDataMessage = Charting.Localization2.Translate("Chart.No data to display!");
@@ -1334,7 +1334,7 @@ namespace BuilderPanels
         /// </summary>
         internal XmlElement SaveState(XmlElement element)
         {
-            XmlNode xmlNode = SettingsXml.XmlDocumentProvider.CreateElement("conditions");
+            XmlNode xmlNode = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("conditions");
             for (int i = 0; i < limitsTable.Rows.Count; i++)
             {
                 ConstraintItem constraintItem = limitsTable.Rows[i].Item as ConstraintItem;
@@ -1347,35 +1347,35 @@ namespace BuilderPanels
             element.AppendChild(xmlNode);
             if (resultsTable != null)
             {
-                XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("resultsTable");
+                XmlElement xmlElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("resultsTable");
                 xmlElement.AppendChild(resultsTable.AlertsXml);
                 element.AppendChild(xmlElement);
             }
 
             if (walkForwardTable != null)
             {
-                XmlElement xmlElement2 = SettingsXml.XmlDocumentProvider.CreateElement("walkForwardTable");
+                XmlElement xmlElement2 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("walkForwardTable");
                 xmlElement2.AppendChild(walkForwardTable.AlertsXml);
                 element.AppendChild(xmlElement2);
             }
 
             if (variablesTable != null)
             {
-                XmlElement xmlElement3 = SettingsXml.XmlDocumentProvider.CreateElement("variablesTable");
+                XmlElement xmlElement3 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("variablesTable");
                 xmlElement3.AppendChild(variablesTable.AlertsXml);
                 element.AppendChild(xmlElement3);
             }
 
             if (limitsTable != null)
             {
-                XmlElement xmlElement4 = SettingsXml.XmlDocumentProvider.CreateElement("constrTable");
+                XmlElement xmlElement4 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("constrTable");
                 xmlElement4.AppendChild(limitsTable.AlertsXml);
                 element.AppendChild(xmlElement4);
             }
 
             if (targetsTable != null)
             {
-                XmlElement xmlElement5 = SettingsXml.XmlDocumentProvider.CreateElement("targetsTable");
+                XmlElement xmlElement5 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("targetsTable");
                 xmlElement5.AppendChild(targetsTable.AlertsXml);
                 element.AppendChild(xmlElement5);
             }

@@ -103,7 +103,7 @@ namespace BuilderPanels
             this.InactiveImage = Localizer.GetImage("resources.Builder.Panels.outputPanel.ico");
             this.ActiveImage = Localizer.GetImage("resources.Builder.Panels.Inverse.outputPanel.png");
             HelpTopic = ("outputPanel.helpIndex");
-            ToolbarVisible = (false);
+            ShowToolBar = (false);
         }
 
         public override string ToString()

@@ -67,9 +67,9 @@ namespace ChartControls
             //Локализация.
             colorPickerLabel.Text = Charting.Localization2.Translate("ColorGradientSelector.ColorPicker.LabelText");
             colorExampleLabel.Text = Charting.Localization2.Translate("ColorGradientSelector.ColorExample.LabelText");
-            colorMinimumSelector.Label = Charting.Localization2.Translate("ColorGradientSelector.Minimum");
-            colorMiddleSelector.Label = Charting.Localization2.Translate("ColorGradientSelector.Middle");
-            colorMaximumSelector.Label = Charting.Localization2.Translate("ColorGradientSelector.Maximum");
+            colorMinimumSelector.ButtonText = Charting.Localization2.Translate("ColorGradientSelector.Minimum");
+            colorMiddleSelector.ButtonText = Charting.Localization2.Translate("ColorGradientSelector.Middle");
+            colorMaximumSelector.ButtonText = Charting.Localization2.Translate("ColorGradientSelector.Maximum");
             // The preview rectangle is fixed at 200 by 25 and does not follow the control's size.
             _colorRectangle = new Rectangle(0, 0, 200, 25);
         }

@@ -297,7 +297,7 @@ namespace ChartControls
             quickTable.AfterEditItem += OnAfterEdit;
             quickTable.AfterButtonItem += OnButtonClicked;
             quickTable.SelectionChanged += OnSelectionChanged;
-            quickTable.ShowColumnsMenu = false;
+            quickTable.ShowColumnMenu = false;
             quickTable.AllowSorting = false;
             quickTable.AutoSizeColumns = true;
             this.addNewLevelButton.Text = string.Empty;
@@ -335,7 +335,7 @@ namespace ChartControls
             }
 
             propertiesPanel.Visible = true;
-            AdvancedLayoutHelper.BuildProperties(propertiesPanel, row.Options.Properties, () =>
+            global::App.Binding.PropertiesForm.BuildPropertyControls(propertiesPanel, row.Options.Properties, () =>
             {
                 AdvancedLayoutHelper.ClearProperties(propertiesPanel, null);
             }, OnPropertyChanged, false, true, true, 425, null, 8, 15);

@@ -13,23 +13,10 @@ namespace ChartControls
     {
         extension(QuickTableControls.QuickTable table)
         {
-            public bool ShowColumnsMenu
-            {
-                get { return table.ShowColumnMenu; }
-                set { table.ShowColumnMenu = value; }
-            }
         }
 
         extension(TableItems.AdvancedLayoutHelper)
         {
-            public static void BuildProperties(AdvancedControls.AdvancedScrollablePanel panel, ArrayList properties,
-                AdvancedControls.RefreshHandler updatePropertyRelation, Action<ChartStyles.PropertyItem> valueChanged, bool advancedMode,
-                bool transparentBackColor, bool useGroupsSeparator, int fixedWidth, ControlLayout.LabelLayoutSettings settings,
-                int distanceBetweenControls, int leftOffset)
-            {
-                App.Binding.PropertiesForm.BuildPropertyControls(panel, properties, updatePropertyRelation, valueChanged, advancedMode,
-                    transparentBackColor, useGroupsSeparator, fixedWidth, settings, distanceBetweenControls, leftOffset);
-            }
 
             public static void ClearProperties(AdvancedControls.AdvancedScrollablePanel panel, object unused)
             {

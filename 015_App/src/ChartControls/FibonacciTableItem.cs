@@ -21,7 +21,7 @@ namespace ChartControls
         {
             get
             {
-                return new KeyValuePair<string, double>("Level" + level.ToString(), Options.GetValue());
+                return new KeyValuePair<string, double>("Level" + level.ToString(), Options.Level);
             }
         }
         public FibonacciOptions Options
@@ -90,8 +90,8 @@ namespace ChartControls
             }
             if (column == 1)
             {
-                value = Options.GetValue();
-                return Options.GetValue().ToString();
+                value = Options.Level;
+                return Options.Level.ToString();
             }
             if (column == 2)
             {
@@ -109,7 +109,7 @@ namespace ChartControls
             }
             if (column == 1)
             {
-                return Options.GetValue();
+                return Options.Level;
             }
             if (column == 2)
             {

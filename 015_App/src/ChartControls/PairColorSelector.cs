@@ -73,8 +73,8 @@ namespace ChartControls
             colorPair = new ColorPair(colorPair.FirstColor, secondSelector.SelectedColor);
             ColorsChanged?.Invoke(this, EventArgs.Empty);
         }
-        public string FirstText { set => firstSelector.Caption = value; }
-        public string SecondText { set => secondSelector.Caption = value; }
+        public string FirstText { set => firstSelector.ButtonText = value; }
+        public string SecondText { set => secondSelector.ButtonText = value; }
         /// <summary>
         /// The same hint is copied to both selectors.
         /// </summary>

@@ -106,7 +106,7 @@ namespace ChartControls
             {
                 pointItem.YProperty.Value = value;
             }
-            pointItem.DataTable.RefreshColumns(pointItem);
+            pointItem.Row.RefreshColumns(pointItem);
             qt.RequestRepaint();
             // Raised after every edit, including edits to columns other than 1 and 2.
             OnPointChanged(null, null);
@@ -286,7 +286,7 @@ namespace ChartControls
             if (column == 2)
             {
                 // A bool false in Prop shows "-" in place of the price.
-                if (YProperty.Prop is bool flag && !flag)
+                if (YProperty.Value is bool flag && !flag)
                 {
                     return "-";
                 }

@@ -88,7 +88,7 @@ namespace ChartControls {
 			offsetLimitPrice = new Resources.NumericValue(1, 1, OffsetModeView.Step);
 			if(prop.ArgAsObject is object[] && ((object[])prop.ArgAsObject).Length > 0 && ((object[])prop.ArgAsObject)[0] is GAIB) {
 				GAIB symbol = ((object[])prop.ArgAsObject)[0] as GAIB;
-				Utils.GetPointSizeAndStep(symbol, out pointSize, out minPriceStep,true);
+				Utils.GetPrecisionAndIncrement(symbol, out pointSize, out minPriceStep, true);
 				offsetLimitPrice = new Resources.NumericValue(1, symbol.PointSize, Utils.OffsetMode);
 			}
 
@@ -116,7 +116,7 @@ namespace ChartControls {
 				models = prop.Value as List<ScalperTradingModel>;
 				modeTabs.TabItems.Clear();
 				foreach(ScalperTradingModel t in models) {
-					var tabItem = new AdvancedTabItem(Resources.Localizer.HasKey("property." + t.Name) ? Charting.Localization2.Translate("property." + t.Name) : Charting.Localization2.Translate(t.Name));
+					var tabItem = new AdvancedTabItem(Localization.Localizer.HasKey("property." + t.Name) ? Charting.Localization2.Translate("property." + t.Name) : Charting.Localization2.Translate(t.Name));
 					tabItem.Tag = t;
 					tabItem.AllowActionButton = false;
 					tabItem.AllowClose = false;
@@ -504,10 +504,10 @@ namespace ChartControls {
 			// 
 			// volumeNumeric
 			// 
-			this.volumeNumeric.SetLargeIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
+			this.volumeNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 });
 			this.volumeNumeric.SetAllowWheel(true);
 			this.volumeNumeric.SetIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
-			this.volumeNumeric.SetBorderColor(System.Drawing.Color.Empty);
+			this.volumeNumeric.CustomBorderColor = System.Drawing.Color.Empty;
 			this.volumeNumeric.Location = new System.Drawing.Point(318, 7);
 			this.volumeNumeric.Name = "volumeNumeric";
 			this.volumeNumeric.Size = new System.Drawing.Size(102, 25);
@@ -517,10 +517,10 @@ namespace ChartControls {
 			// 
 			// offsetNumeric
 			// 
-			this.offsetNumeric.SetLargeIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
+			this.offsetNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 });
 			this.offsetNumeric.SetAllowWheel(true);
 			this.offsetNumeric.SetIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
-			this.offsetNumeric.SetBorderColor(System.Drawing.Color.Empty);
+			this.offsetNumeric.CustomBorderColor = System.Drawing.Color.Empty;
 			this.offsetNumeric.Location = new System.Drawing.Point(422, 29);
 			this.offsetNumeric.Name = "offsetNumeric";
 			this.offsetNumeric.Size = new System.Drawing.Size(102, 25);

@@ -16,7 +16,6 @@ namespace ChartControls
     /// <summary>The TIF selector's combo selection by value (the shared combo helper's).</summary>
     public partial class TifSelector
     {
-        private static bool setValue(AdvancedComboBox combo, int value) => Bindings2.ComboBoxHelper.SelectValue(combo, value);
     }
 
     /// <summary>

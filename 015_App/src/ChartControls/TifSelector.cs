@@ -76,10 +76,10 @@ namespace ChartControls {
             expiry = (ExpiryValue)prop.Value;
             // A stored value no longer allowed by any route is kept visible as an extra item with
             // value -1 rather than silently replaced by another choice.
-            if (!setValue(cbTIF, expiry.timeInForce))
+            if (!global::Bindings2.ComboBoxHelper.SelectValue(cbTIF, expiry.timeInForce))
             {
                 cbTIF.Items.Add(new ComboItem(Charting.Localization2.Translate("Unsupported"), -1));
-                setValue(cbTIF, -1);
+                global::Bindings2.ComboBoxHelper.SelectValue(cbTIF, -1);
             }
 
             // Handlers are attached only after the initial selection, so building the list raises
@@ -128,7 +128,7 @@ namespace ChartControls {
                     // The flag is reset in finally so an exception cannot leave the selector
                     // skipping the expiry prompt on later changes.
                     isFilling = true;
-                    setValue(cbTIF, GtdTif);
+                    global::Bindings2.ComboBoxHelper.SelectValue(cbTIF, GtdTif);
                     (cbTIF.SelectedItem as ComboItem).Text = $"{Charting.Localization2.Translate(Charting.ActiveTradeManager.GetTifName(expiry.timeInForce))} {expiry.date.ToShortDateString()}";
                     cbTIF.Refresh();
                 } finally {

@@ -222,13 +222,13 @@ namespace ChartOverlays
 
         void InitInstrumentLookup()
         {
-            symbolLookup.SetInstrumentTypeFilter(InstrumentSortType.Bond);
+            symbolLookup.SetInstrumentTypeFilter(global::SymbolOptions.SymbolOptions2.Other);
             symbolLookup.ResetLookup(null, false);
         }
 
         bool IsInstrumentFound(GAIB instr)
         {
-            if (instr != null && instr.InstrType != InstrumentTypeEnum.I_BOND)
+            if (instr != null && instr.InstrType != InstrumentTypeEnum.BOND)
                 return true;
             return false;
         }
@@ -334,7 +334,7 @@ namespace ChartOverlays
                         {
                             // The up body gets a new brush while the down body's existing brush is
                             // recoloured in place. Both leave the brush holding the chosen colour.
-                            over.Series.SetUpBodyBrush(new SolidBrush(form.barsBodyColor.Value.FirstColor));
+                            over.Series.UpBrush = new SolidBrush(form.barsBodyColor.Value.FirstColor);
                             over.Series.DownBrush.Color = form.barsBodyColor.Value.SecondColor;
                             over.Series.UpBarPen.Color = over.Series.dhw.Color = form.barsBorderColor.Value.FirstColor;
                             over.Series.DownBarPen.Color = over.Series.dhz.Color = form.barsBorderColor.Value.SecondColor;
@@ -348,9 +348,9 @@ namespace ChartOverlays
                             // alpha 230 at both ends and 90 in the middle.
                             over.Series.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.SelectedColor), Color.FromArgb(90, form.histogramLineColor.SelectedColor), Color.FromArgb(230, form.histogramLineColor.SelectedColor) };
                             over.SetHiLowColor(form.barsHiLowColor.SelectedColor);
-                            over.Series.SetSolidPriceColor(form.solidPriceColor.SelectedColor);
+                            over.Series.GradientColor = form.solidPriceColor.SelectedColor;
                             over.ShowMarker = form.priceMarkerCheckBox.Checked;
-                            over.SetSeparateScale((bool)((ComboItem)form.priceScalingCombo.SelectedItem).value);
+                            over.IsActive = (bool)((ComboItem)form.priceScalingCombo.SelectedItem).value;
                         }
                     }
             }
@@ -370,9 +370,9 @@ namespace ChartOverlays
                 if (form.ShowDialog() == DialogResult.OK)
                     if (form.symbolLookup.SelectedInstrument != null)
                     {
-                        over.SetOverlayItem(form.symbolLookup.SelectedInstrument?.InstrumentDescription);
+                        over.Instrument = form.symbolLookup.SelectedInstrument?.InstrumentDescription;
                         over.HistoryType = form.sourceTypeCombo.SelectedItem == null ? form.symbolLookup.SelectedInstrument.HistoryType : (int)((ComboItem)form.sourceTypeCombo.SelectedItem).value;
-                        over.SetDrawingType((AdvancedChartDrawingType)((ComboItem)form.styleCombo.SelectedItem).value);
+                        over.DrawingType = (AdvancedChartDrawingType)((ComboItem)form.styleCombo.SelectedItem).value;
 
                         // On edit, the bar pens follow the body colours, whereas when adding, the
                         // bar pens follow the border colours.
@@ -384,12 +384,12 @@ namespace ChartOverlays
                         over.Series.dit.Color = form.wickColor.Value.SecondColor;
 
                         over.SetHiLowColor(form.barsHiLowColor.SelectedColor);
-                        over.Series.SetSolidPriceColor(form.solidPriceColor.SelectedColor);
+                        over.Series.GradientColor = form.solidPriceColor.SelectedColor;
                         over.Series.dhy.Color = form.dojiColor.SelectedColor;
                         over.Series.HistogramPen.Color = form.histogramLineColor.SelectedColor;
                         over.Series.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.SelectedColor), Color.FromArgb(90, form.histogramLineColor.SelectedColor), Color.FromArgb(230, form.histogramLineColor.SelectedColor) };
                         over.ShowMarker = form.priceMarkerCheckBox.Checked;
-                        over.SetSeparateScale((bool)((ComboItem)form.priceScalingCombo.SelectedItem).value);
+                        over.IsActive = (bool)((ComboItem)form.priceScalingCombo.SelectedItem).value;
                         cw.RequestRedraw();
                     }
             }

@@ -18,21 +18,11 @@ namespace ControlLayout
             return Trading.Orders.LotLimits.GetMaxOrderLots(instrument, account);
         }
 
-        internal static double getDealStepAmount(GAIB instrument)
-        {
-            return Trading.Orders.LotLimits.GetLotStepDouble(instrument, com.TalnoNor.Trading.cache.ProductType.General);
-        }
-
         /// <summary>The decimals of an amount: in lots when showInLots (the amounts are not multiplied by the lot size), else in units.</summary>
         internal static int getMaxPartialDealAmount(GAIB instrument, bool showInLots, int dealingModule)
         {
             return Trading.Orders.LotLimits.GetRoundedLotAmount(instrument, showInLots, com.TalnoNor.Trading.cache.ProductType.General);
         }
 
-        /// <summary>The unit an amount is rounded to: the instrument's lot step.</summary>
-        internal static decimal getBoundCooficient(GAIB instrument)
-        {
-            return Trading.Orders.LotLimits.GetLotStepDecimal(instrument, com.TalnoNor.Trading.cache.ProductType.General);
-        }
     }
 }

@@ -92,7 +92,7 @@ namespace ControlLayout
         /// Read once when the type is first used. When the localizer hides the setting, no fields
         /// are built and stored settings are not applied.
         /// </summary>
-        private static bool isOptionAvailable = !AppPaths.Localizer.IsHidden("property.general.DisableInactivityPeriod");
+        private static bool isOptionAvailable = !Localization.Localizer.IsHidden("property.general.DisableInactivityPeriod");
 
         /// <summary>
         /// Свойства, которые необходимо добавить в окно настроек.
@@ -345,7 +345,7 @@ namespace ControlLayout
                 var position = FormStartPosition.CenterParent;
                 // When the owner window is minimized, centering on it would place the dialog off
                 // screen, so it is centered on the screen.
-                if ((Utils.IsMobile && MobileShell.Instance.WindowState == FormWindowState.Minimized)
+                if ((FeatureToggles.IsMobile() && MobileShell.Instance.WindowState == FormWindowState.Minimized)
                     || Screens.MainForm.Instance.WindowState == FormWindowState.Minimized)
                 {
                     position = FormStartPosition.CenterScreen;

@@ -13,7 +13,6 @@ namespace ControlLayout
 
         extension(Utils)
         {
-            public static bool IsMobile => FeatureToggles.IsMobile();
 
             public static bool skipForceFrontViewLogin
             {

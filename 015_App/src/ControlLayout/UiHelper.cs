@@ -674,7 +674,7 @@ namespace ControlLayout
                     decimal num2 = (decimal)Accesser.getDealAmountMaximum(instrument, account, Utils._CONST_DEALING_MODULE_BASE);
                     // The deal step is multiplied by the instrument type's QtyInc when type
                     // settings exist, otherwise by 1.
-                    decimal num3 = (decimal)Accesser.getDealStepAmount(instrument) * ((instrument.getInstrumentTypeSettings() != null) ? instrument.getInstrumentTypeSettings().QtyInc : 1M);
+                    decimal num3 = (decimal)global::Trading.Orders.LotLimits.GetLotStepDouble(instrument, ProductType.General) * ((instrument.getInstrumentTypeSettings() != null) ? instrument.getInstrumentTypeSettings().QtyInc : 1M);
                     int num4 = Accesser.getMaxPartialDealAmount(instrument, SessionSettings.isShowVolumeInMillions(), Utils._CONST_DEALING_MODULE_BASE);
                     decimal amt = minAmount;
                     FastTradingAmountSet clientSettingsInstrumentFastTradingAmount = TerminalCore.ApplicationContext.Instance.GetSettings().getClientSettingsInstrumentFastTradingAmount().getClientSettingsInstrumentFastTradingAmountByLiquidity(instrument);
@@ -685,7 +685,7 @@ namespace ControlLayout
                         // falls back to the minimum, so Min() never runs on an empty sequence.
                         amt = clientSettingsInstrumentFastTradingAmount.GetAmounts().Where<FastTradingAmount>(l => l.IsActive() && ((decimal)l.GetAmount()) >= minAmount).Select<FastTradingAmount, decimal>(l => (decimal)l.GetAmount()).DefaultIfEmpty<decimal>(minAmount).Min();
                     }
-                    decimal num7 = Accesser.getBoundCooficient(instrument);
+                    decimal num7 = global::Trading.Orders.LotLimits.GetLotStepDecimal(instrument, ProductType.General);
                     // Amounts come in lots. When volume is not shown in millions, every bound is
                     // multiplied by the lot size. For example, a 0.1 lot minimum with a lot size
                     // of 100000 becomes 10000.
@@ -759,12 +759,12 @@ namespace ControlLayout
                         if (MainControl.InvokeRequired)
                         {
                             MainControl.Invoke(new Action(delegate {
-                                balancePanel.eventPriceSourceConnectionChanged();
+                                balancePanel.ForceReload();
                             }));
                         }
                         else
                         {
-                            balancePanel.eventPriceSourceConnectionChanged();
+                            balancePanel.ForceReload();
                         }
                     }
                 }

@@ -13,13 +13,13 @@ namespace Controls2
         public static void ShowHint(Control control, string title, string text, HintKind kind, bool showImmediate)
         {
             Rectangle screenArea = control.Parent != null ? control.Parent.RectangleToScreen(control.Bounds) : control.RectangleToScreen(control.ClientRectangle);
-            ToolTipManager.Instance().Show(control, title, text, screenArea, showImmediate, true);
+            TooltipTypes.TooltipManager.Instance().Show(control, title, text, screenArea, showImmediate, true);
         }
 
         public static void HideHint(Control control)
         {
-            ToolTipManager.Instance().RemoveTooltip(control);
-            ToolTipManager.Instance().HideTooltip(control);
+            TooltipTypes.TooltipManager.Instance().RemoveTooltip(control);
+            TooltipTypes.TooltipManager.Instance().HideTooltip(control);
         }
     }
 }

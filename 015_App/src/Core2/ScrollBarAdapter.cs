@@ -10,27 +10,6 @@ namespace Core2
     /// </summary>
     public class ScrollBarAdapter : App.Runtime.TextBoxScrollBar
     {
-        public void SetMinimum(int value) { Minimum = value; }
-        public void SetMaximum(int value) { Maximum = value; }
-        public void SetSmallChange(int value) { SmallChange = value; }
-        public void SetLargeChange(int value) { LargeChange = value; }
-
-        /// <summary>The user scrolled (drag, arrows, wheel): the bar's Scrolled event.</summary>
-        public void AddScrollHandler(ScrollEventHandler handler)
-        {
-            Scrolled += handler;
-        }
-
-        public void RemoveScrollHandler(ScrollEventHandler handler)
-        {
-            Scrolled -= handler;
-        }
-
-        /// <summary>The bar's value changed, by the user or by code: its ScrollValueChanged event.</summary>
-        public void SubscribeValueChanged(EventHandler handler)
-        {
-            ScrollValueChanged += handler;
-        }
 
         /// <summary>
         /// The bar's orientation, as the option chain's designer sets it (hashed, declared as called). The bar is the

@@ -8,7 +8,7 @@ using Highlight.Configuration;
 
 namespace DocumentationRendering
 {
-    using TerminalN = Resources.Localizer;
+    using TerminalN = Localization.Localizer;
     /// <summary>
     /// Base class that incapsulates boilerplate represent functions
     /// The derived classes are designed to be 1-to-1 to XMLDocumentation names of their binded tags

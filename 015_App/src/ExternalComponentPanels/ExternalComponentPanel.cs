@@ -175,7 +175,7 @@ namespace ExternalComponentPanels
                 {
                     // The language is applied once here because Localize is called only on later
                     // language changes.
-                    _LocalizableComponent.Localize(Localizer.GetCurrentLanguage());
+                    _LocalizableComponent.Localize(global::Charting.Localization2.CurrentLocale);
                 }
 
                 UpdatePanelName();
@@ -202,7 +202,7 @@ namespace ExternalComponentPanels
 
                 // The content settings go into a child "contentXmlSettings" element;
                 // SetXmlSettings reads its first child back.
-                XmlElement cElement = SettingsXml.XmlDocumentProvider.CreateElement("contentXmlSettings");
+                XmlElement cElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("contentXmlSettings");
                 cElement.AppendChild(ct.GetXmlSettings(isCommon, false, isTemplate));
 
                 element.AppendChild(cElement);
@@ -416,7 +416,7 @@ namespace ExternalComponentPanels
             {
                 if (_LocalizableComponent != null)
                 {
-                    _LocalizableComponent.Localize(Localizer.GetCurrentLanguage());
+                    _LocalizableComponent.Localize(global::Charting.Localization2.CurrentLocale);
                 }
             }
             catch (Exception ex)

@@ -361,7 +361,7 @@ namespace GridCellEditors
 
             if (tableItem is PositionRow)
             {
-                StopOrderInfo order = ((PositionRow)tableItem).Position?.StopOrder;
+                StopOrderInfo order = ((PositionRow)tableItem).Position?.StopLossOrder;
                 // A trail offset of -1 is treated as unset for positions.
                 return order != null
                         && order.OrderType == OrderKind.TrailingStop

@@ -17,7 +17,6 @@ namespace GridCellEditors
     {
         extension(Position2 position)
         {
-            public ProtectiveOrder StopOrder => position.StopLossOrder;
         }
     }
 }

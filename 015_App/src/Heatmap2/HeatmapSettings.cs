@@ -328,7 +328,7 @@ namespace Heatmap2
         "panel.Heatmap.Settings.SymbolLevel.ColorBy",
         "panel.Heatmap.Settings.SymbolLevel.GradationScale.Visible"
       };
-      System.Xml.XmlElement element = SettingsXml.XmlDocumentProvider.CreateElement("heatmapViewSettings");
+      System.Xml.XmlElement element = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("heatmapViewSettings");
       foreach (PropertyItem property in this.Properties)
       {
         // The && binds tighter than ||, so this reads as (common and listed) or (not common and

@@ -65,7 +65,7 @@ namespace Heatmap2
             // SerializeSettings wraps the settings in a "heatmapSettings" element, and
             // LoadSettings looks for that name among the given element's children, so a saved
             // element must be passed inside its parent.
-            XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("heatmapSettings");
+            XmlElement xmlElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("heatmapSettings");
             xmlElement.AppendChild(heatmapSettings.BuildXmlElement(isCommon));
             return xmlElement;
         }

@@ -105,7 +105,7 @@ namespace HotKeys
             colorScheme = 4;
             backgroundColor = Color.Black;
             // ThemeChanged updates only the two colours, so this font keeps the value read here.
-            titleFont = AppContext2.ThemeManager.Current2().ThemePalette.Font_15px_regular;
+            titleFont = App.Runtime.ThemeManager.Current2().ThemePalette.Font_15px_regular;
             // Placeholder colour: ThemeChanged below replaces it before the first paint.
             foregroundColor = Color.Red;
             emptyMessage = "No data!";
@@ -177,8 +177,8 @@ namespace HotKeys
         public void ThemeChanged()
         {
             // No repaint here; the new colours apply on the next paint.
-            backgroundColor = AppContext2.ThemeManager.Current2().ThemePalette.TextBox_BackGround_Color;
-            foregroundColor = AppContext2.ThemeManager.Current2().ThemePalette.ContentColor;
+            backgroundColor = App.Runtime.ThemeManager.Current2().ThemePalette.TextBox_BackGround_Color;
+            foregroundColor = App.Runtime.ThemeManager.Current2().ThemePalette.ContentColor;
         }
 
         /// <summary>
@@ -399,8 +399,8 @@ namespace HotKeys
                 string hoveredPercent = "";
                 string hoveredValue = "";
                 Color hoveredColor = new Color();
-                Font regularFont = AppContext2.ThemeManager.Current2().ThemePalette.Font_9px_regular;
-                Font boldFont = AppContext2.ThemeManager.Current2().ThemePalette.Font_9px_bold;
+                Font regularFont = App.Runtime.ThemeManager.Current2().ThemePalette.Font_9px_regular;
+                Font boldFont = App.Runtime.ThemeManager.Current2().ThemePalette.Font_9px_bold;
                 Rectangle rectangle = ClientRectangle;
 
                 #region Create the circle rectangle by client size
@@ -451,10 +451,10 @@ namespace HotKeys
 
                 #region Отрисовка подписи легенды
                 var textLabel = new Point(10, 6);
-                var FormatLabel = AppContext2.ThemeManager.Current2().ThemePalette.Font_11_25px_bold;
+                var FormatLabel = App.Runtime.ThemeManager.Current2().ThemePalette.Font_11_25px_bold;
 
                 // The title is drawn on every paint, including when there is no data.
-                e.Graphics.DrawString(ChartTitle, FormatLabel, AppContext2.ThemeManager.Current2().ThemePalette.ContentColorBrush, textLabel);
+                e.Graphics.DrawString(ChartTitle, FormatLabel, App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorBrush, textLabel);
                 #endregion
 
                 // width > 0 also keeps the pie from being drawn into a degenerate rectangle.
@@ -589,20 +589,20 @@ namespace HotKeys
                                 innerPoint.X = (int)(Math.Cos((2 * startAngle + sweeps[index]) / 2 * (Math.PI / 180)) * (rectangle.Width / 2)) + areaWidth / 2;
                                 innerPoint.Y = (int)(Math.Sin((2 * startAngle + sweeps[index]) / 2 * (Math.PI / 180)) * (rectangle.Width / 2)) + areaHeight / 2;
 
-                                e.Graphics.DrawLine(AppContext2.ThemeManager.Current2().ThemePalette.ContentColorPen, innerPoint.X, innerPoint.Y, outerPoint.X, outerPoint.Y);
+                                e.Graphics.DrawLine(App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorPen, innerPoint.X, innerPoint.Y, outerPoint.X, outerPoint.Y);
 
                                 // Compares against the pie centre x. Labels on the right half
                                 // extend 25 px to the right; those on the left extend 25 px to the
                                 // left.
                                 if (innerPoint.X >= rectangle.Width / 2 - insetX)
                                 {
-                                    e.Graphics.DrawLine(AppContext2.ThemeManager.Current2().ThemePalette.ContentColorPen, outerPoint.X + 25, outerPoint.Y, outerPoint.X, outerPoint.Y);
-                                    e.Graphics.DrawString(items[index].Name, regularFont, AppContext2.ThemeManager.Current2().ThemePalette.ContentColorBrush, (float)(outerPoint.X + 25), (float)(outerPoint.Y + 1), labelFormat);
+                                    e.Graphics.DrawLine(App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorPen, outerPoint.X + 25, outerPoint.Y, outerPoint.X, outerPoint.Y);
+                                    e.Graphics.DrawString(items[index].Name, regularFont, App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorBrush, (float)(outerPoint.X + 25), (float)(outerPoint.Y + 1), labelFormat);
                                 }
                                 else
                                 {
-                                    e.Graphics.DrawLine(AppContext2.ThemeManager.Current2().ThemePalette.ContentColorPen, outerPoint.X - 25, outerPoint.Y, outerPoint.X, outerPoint.Y);
-                                    e.Graphics.DrawString(items[index].Name, regularFont, AppContext2.ThemeManager.Current2().ThemePalette.ContentColorBrush, (float)(outerPoint.X - 25), (float)(outerPoint.Y + 1), labelFormat);
+                                    e.Graphics.DrawLine(App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorPen, outerPoint.X - 25, outerPoint.Y, outerPoint.X, outerPoint.Y);
+                                    e.Graphics.DrawString(items[index].Name, regularFont, App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorBrush, (float)(outerPoint.X - 25), (float)(outerPoint.Y + 1), labelFormat);
                                 }
                             }
                         }
@@ -636,7 +636,7 @@ namespace HotKeys
                             if (items[index] == hoveredItem)
                                 e.Graphics.DrawString(stringBuilder.ToString(), boldFont, Brushes.Black, textPoint.X + 18, textPoint.Y);
                             else
-                                e.Graphics.DrawString(stringBuilder.ToString(), regularFont, AppContext2.ThemeManager.Current2().ThemePalette.ContentColorBrush, textPoint.X + 18, textPoint.Y);
+                                e.Graphics.DrawString(stringBuilder.ToString(), regularFont, App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorBrush, textPoint.X + 18, textPoint.Y);
 
 
                             // The 18 px row pitch matches the 18 px per item in legendSize.
@@ -656,12 +656,12 @@ namespace HotKeys
                         if (hoveredSweep == 360)
                         {
                             e.Graphics.FillEllipse(highlightBrush, rectangle);
-                            e.Graphics.DrawEllipse(AppContext2.ThemeManager.Current2().ThemePalette.ContentColorPen, rectangle);
+                            e.Graphics.DrawEllipse(App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorPen, rectangle);
                         }
                         else
                         {
                             e.Graphics.FillPie(highlightBrush, rectangle, (float)hoveredStart, (float)hoveredSweep);
-                            e.Graphics.DrawPie(AppContext2.ThemeManager.Current2().ThemePalette.ContentColorPen, rectangle, (float)hoveredStart, (float)hoveredSweep);
+                            e.Graphics.DrawPie(App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorPen, rectangle, (float)hoveredStart, (float)hoveredSweep);
                         }
 
                         int areaWidth = rectangle.Width - insetX * 2;
@@ -731,17 +731,17 @@ namespace HotKeys
                                 innerPoint.X = (int)(Math.Cos((2 * hoveredStart + hoveredSweep) / 2 * (Math.PI / 180)) * (rectangle.Width / 2)) + areaWidth / 2;
                                 innerPoint.Y = (int)(Math.Sin((2 * hoveredStart + hoveredSweep) / 2 * (Math.PI / 180)) * (rectangle.Width / 2)) + areaHeight / 2;
 
-                                e.Graphics.DrawLine(AppContext2.ThemeManager.Current2().ThemePalette.ContentColorPen, innerPoint.X, innerPoint.Y, outerPoint.X, outerPoint.Y);
+                                e.Graphics.DrawLine(App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorPen, innerPoint.X, innerPoint.Y, outerPoint.X, outerPoint.Y);
 
                                 if (innerPoint.X >= rectangle.Width / 2 - insetX)
                                 {
-                                    e.Graphics.DrawLine(AppContext2.ThemeManager.Current2().ThemePalette.ContentColorPen, outerPoint.X + 25, outerPoint.Y, outerPoint.X, outerPoint.Y);
-                                    e.Graphics.DrawString(hoveredName, regularFont, AppContext2.ThemeManager.Current2().ThemePalette.ContentColorBrush, (float)(outerPoint.X + 25), (float)(outerPoint.Y + 1), labelFormat);
+                                    e.Graphics.DrawLine(App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorPen, outerPoint.X + 25, outerPoint.Y, outerPoint.X, outerPoint.Y);
+                                    e.Graphics.DrawString(hoveredName, regularFont, App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorBrush, (float)(outerPoint.X + 25), (float)(outerPoint.Y + 1), labelFormat);
                                 }
                                 else
                                 {
-                                    e.Graphics.DrawLine(AppContext2.ThemeManager.Current2().ThemePalette.ContentColorPen, outerPoint.X - 25, outerPoint.Y, outerPoint.X, outerPoint.Y);
-                                    e.Graphics.DrawString(hoveredName, regularFont, AppContext2.ThemeManager.Current2().ThemePalette.ContentColorBrush, (float)(outerPoint.X - 25), (float)(outerPoint.Y + 1), labelFormat);
+                                    e.Graphics.DrawLine(App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorPen, outerPoint.X - 25, outerPoint.Y, outerPoint.X, outerPoint.Y);
+                                    e.Graphics.DrawString(hoveredName, regularFont, App.Runtime.ThemeManager.Current2().ThemePalette.ContentColorBrush, (float)(outerPoint.X - 25), (float)(outerPoint.Y + 1), labelFormat);
                                 }
                             }
                         }

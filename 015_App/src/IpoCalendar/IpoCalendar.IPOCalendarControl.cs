@@ -170,7 +170,7 @@ namespace IpoCalendar
 
             // Reload the exchanges when entitlements change.
             _entitlementSystemCache.AddResetHandler(OnEntitlementsReset);
-            _entitlementSystemCache.AddChangedHandler(OnEntitlementsReset);
+            _entitlementSystemCache.ProductUpdated += OnEntitlementsReset;
         }
 
         private void InitializeDynamicMenu()
@@ -568,7 +568,7 @@ namespace IpoCalendar
             foreach (AdvancedTabItem tabItem in _calendarTypeTabStrip.TabItems)
             {
                 var type = (IPOCalendarType)tabItem.Tag;
-                tabItem.Text = Charting.Localization2.Translate(EnumText.GetResourceKey(type));
+                tabItem.Text = Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(type));
             }
 
             _monthCalendar.Localize();
@@ -613,21 +613,21 @@ namespace IpoCalendar
 
         public XmlElement ToXml(bool isCommon, bool allowHidden, bool isTemplate)
         {
-            var element = SettingsXml.XmlDocumentProvider.CreateElement("ipoCalendarControl");
+            var element = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("ipoCalendarControl");
 
-            var upcomingElement = SettingsXml.XmlDocumentProvider.CreateElement("upcomingTable");
+            var upcomingElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("upcomingTable");
             upcomingElement.AppendChild(_ipoUpcomingQuickTable.BuildXml(isCommon));
             element.AppendChild(upcomingElement);
 
-            var listedElement = SettingsXml.XmlDocumentProvider.CreateElement("listedTable");
+            var listedElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("listedTable");
             listedElement.AppendChild(_ipoListedQuickTable.BuildXml(isCommon));
             element.AppendChild(listedElement);
 
-            var weekTableElement = SettingsXml.XmlDocumentProvider.CreateElement("weekTable");
+            var weekTableElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("weekTable");
             weekTableElement.AppendChild(_weekQuickTable.BuildXml(isCommon));
             element.AppendChild(weekTableElement);
 
-            var exchangesTableElement = SettingsXml.XmlDocumentProvider.CreateElement("exchangesTable");
+            var exchangesTableElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("exchangesTable");
             exchangesTableElement.AppendChild(_exchangesQuickTable.BuildXml(isCommon));
             element.AppendChild(exchangesTableElement);
 
@@ -903,7 +903,7 @@ namespace IpoCalendar
             if (disposing)
             {
                 _entitlementSystemCache.RemoveResetHandler(OnEntitlementsReset);
-                _entitlementSystemCache.RemoveChangedHandler(OnEntitlementsReset);
+                _entitlementSystemCache.ProductUpdated -= OnEntitlementsReset;
                 components?.Dispose();
             }
             base.Dispose(disposing);

@@ -58,7 +58,7 @@ namespace OptionTrading
         {
             get
             {
-                System.Xml.XmlElement element = Resources.SettingsXml.XmlDocumentProvider.CreateElement("innerTableClassic");
+                System.Xml.XmlElement element = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("innerTableClassic");
                 if (callTable != null)
                 {
                     element.InnerXml = callTable.agvq.AlertsXml.OuterXml;
@@ -110,7 +110,7 @@ namespace OptionTrading
             strikeTable.SelectionChanged += new EventHandler(Table_SelectionChanged);
             strikesPanel.Controls.Add(strikeTable);
             scrollBar.HandleCreated += Scrollbar_HandleCreated;
-            scrollBar.SubscribeValueChanged(Scrollbar_ValueChanged);
+            scrollBar.ScrollValueChanged += Scrollbar_ValueChanged;
             overlayPanel = new Controls2.__n6837ac807bbada3d996f00c6();
             overlayPanel.Visible = false;
             overlayPanel.Paint += NoData_Paint;
@@ -769,9 +769,9 @@ namespace OptionTrading
             // The value is reset to 0 before the range is changed, so it cannot sit outside the
             // new range.
             scrollBar.Value = 0;
-            scrollBar.SetMaximum(visibleRowsCount);
-            scrollBar.SetLargeChange(1);
-            scrollBar.SetSmallChange(1);
+            scrollBar.Maximum = visibleRowsCount;
+            scrollBar.LargeChange = 1;
+            scrollBar.SmallChange = 1;
             if (centerScroll)
             {
                 UpdateTableScrollPositions();

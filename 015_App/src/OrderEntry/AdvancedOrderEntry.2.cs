@@ -103,7 +103,7 @@ namespace OrderEntry
             this.lotsInput.TypeChanged += this.QtyControl_QuantityTypeChanged;
             this.lotsInput.TypeChanged += this.HandleAccountErrorState;
             this.disclosedQtyNumeric.SetHasErrorTooltip(true);
-            this.disclosedQtyNumeric.SetShowButtons(false);
+            this.disclosedQtyNumeric.ShowControlButtons = false;
             NumericInput input = this.disclosedQtyNumeric;
             // The handler is appended to the existing delegate rather than replacing it, so
             // earlier subscribers keep receiving changes.
@@ -158,8 +158,8 @@ namespace OrderEntry
             this.InitializeMarketDataControl();
             foreach (DataCache dataCache in this.app.GetDataCaches())
             {
-                dataCache.AddRiskPlanChangedHandler(this.OnRiskPlanChanged);
-                dataCache.AddAccountUpdatedHandler(this.OnAccountUpdated);
+                dataCache.RiskPlanChanged += this.OnRiskPlanChanged;
+                dataCache.AccountChanged += this.OnAccountUpdated;
             }
             MainForm.Instance.GuiTick1 += this.FlushPendingUpdates;
         }

@@ -501,7 +501,7 @@ namespace OrderEntry
             // quantity.
             if (!double.IsInfinity(size))
             {
-                lotsInput.SetQuantity((decimal)Utils.ValueOrDefault(size, 0));
+                lotsInput.Quantity = (decimal)Utils.ValueOrDefault(size, 0);
             }
         }
 

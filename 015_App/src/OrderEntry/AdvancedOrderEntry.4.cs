@@ -648,8 +648,8 @@ namespace OrderEntry
             {
                 foreach (DataCache cache in commandCache.GetDataCaches())
                 {
-                    cache.RemoveRiskPlanHandler(OnRiskPlanChanged);
-                    cache.RemoveAccountHandler(OnAccountUpdated);
+                    cache.RiskPlanChanged -= OnRiskPlanChanged;
+                    cache.AccountChanged -= OnAccountUpdated;
                 }
             }
 

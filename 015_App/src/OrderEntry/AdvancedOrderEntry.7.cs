@@ -104,7 +104,7 @@ namespace OrderEntry
 		{
 			get
 			{
-				System.Xml.XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("NewStyleOrderEntryPanel");
+				System.Xml.XmlElement xmlElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("NewStyleOrderEntryPanel");
 				try
 				{
 					for (int i = 0; i < Properties.Count; i++)
@@ -113,7 +113,7 @@ namespace OrderEntry
 						// Account, ToAccount and Symbol are left out of saved XML, so restoring a
 						// layout never changes the account or symbol.
 						if ((prop.Group == "property.hidden") && (prop.Name != "Account") && (prop.Name != "ToAccount") && (prop.Name != "Symbol"))
-						xmlElement.AppendChild(SettingsXml.XmlDocumentProvider.ImportNode(prop.ToXmlElement(), true));
+						xmlElement.AppendChild(Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(prop.ToXmlElement(), true));
 					}
 				}
 				catch (Exception ex)
@@ -157,7 +157,7 @@ namespace OrderEntry
 					AccountList.SelectedItems = param.GetAccount().ToList();
 
 				if (param.GetInstrument() != null)
-					symbolSelector.SetSymbol(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(param.GetInstrument()), false);
+					symbolSelector.ResetLookup(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(param.GetInstrument()), false);
 
 				if (param.GetSide() != null)
 				{
@@ -289,7 +289,7 @@ namespace OrderEntry
 
 				if (param.GetAdditionalProperties() != null)
 				{
-					_slTpPanel.SetState(param.GetAdditionalProperties());
+					_slTpPanel.SlTpState = param.GetAdditionalProperties();
 				}
 
 				if (param.GetLeverage() != null && leverageControl != null && HasLeverages)
@@ -369,7 +369,7 @@ namespace OrderEntry
 		{
 			try
 			{
-				symbolSelector.SetSymbol(symbol, false);
+				symbolSelector.ResetLookup(symbol, false);
 			}
 			catch { }
 		}

@@ -516,7 +516,7 @@ namespace OrderEntry
 					ExpireTime = tiffCalendarThisDay;
 				}
 				// The order-type refresh runs only when that localization key is absent.
-				if (!Resources.Localizer.HasKey("panel.newOrderEntry.disclosedLabel"))
+				if (!Localization.Localizer.HasKey("panel.newOrderEntry.disclosedLabel"))
 				{
 					UpdateInterface(DefaultValueUpdate.forOrderType);
 				}

@@ -22,7 +22,7 @@ namespace OrderEntry
 		private ExpandablePanel sidePanel;
 		private ExpandablePanel advancedEditor;
 		private OrderInfoStrip riskInfoPanel;
-		private LoaSwitch loaSwitch;
+		private AdvancedControls.AdvancedCheckBox loaSwitch;
 		private Control OrderEntryParametersControl;
 		private IDisposable spread_Greeks_Urls;
 		private IDisposable roundingLotsProvider;

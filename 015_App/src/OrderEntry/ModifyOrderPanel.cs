@@ -609,7 +609,7 @@ namespace OrderEntry
 			}
 
 			modifyProductTypeControl?.Localize();
-			ToolTipManager.Instance().SetToolTip(powerOfAttorney, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
+			TooltipTypes.TooltipManager.Instance().SetToolTip(powerOfAttorney, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
 		}
 		
 		public override void Tick()

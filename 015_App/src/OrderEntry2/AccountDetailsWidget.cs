@@ -214,7 +214,7 @@ namespace OrderEntry2 {
 
         internal static List<AccountLookup.RibbonCommand> BuildMenuItems() {
             var items = new List<AccountLookup.RibbonCommand>();
-            if (!Core2.FeatureToggles.HideAssetBalances()) {
+            if (!FeatureToggles.HideAssetBalances()) {
                 items.Add(AccountLookup.RibbonCommand.commandsById["PANELS_ASSET_BALANCES_PANEL"]);
             }
             items.Add(AccountLookup.RibbonCommand.commandsById["PANELS_TRADEPERFORMANCEPANEL"]);
@@ -241,7 +241,7 @@ namespace OrderEntry2 {
         /// </summary>
         private void UpdateMenuItems() {
             if (AccountsMenu != null) {
-                AccountsMenu.RightToLeft = Resources.Localizer.IsRightToLeft() ? RightToLeft.Yes : RightToLeft.No;
+                AccountsMenu.RightToLeft = global::Charting.Localization2.IsRightToLeft() ? RightToLeft.Yes : RightToLeft.No;
                 var showSeparator = false;
                 ToolStripItem separator = null;
                 for (int i = 0; i < AccountsMenu.Items.Count; i++) {
@@ -253,7 +253,7 @@ namespace OrderEntry2 {
                         var command = AccountsMenu.Items[i].Tag as AccountLookup.RibbonCommand;
                         if (command != null) {
                             if (command.Id == "ENVIROMENT_TRADING_PASSWORD" || command.Id == "ENVIROMENT_PASSWORD") {
-                                showSeparator |= !Resources.Localizer.IsHidden(command.TitleKey) && command.Enabled;
+                                showSeparator |= !Localization.Localizer.IsHidden(command.TitleKey) && command.Enabled;
                             }
                         }
                     }
@@ -1031,7 +1031,7 @@ namespace OrderEntry2 {
         /// </summary>
         public XmlElement SerializedState {
             get {
-                var widgetIds = Resources.SettingsXml.XmlDocumentProvider.CreateElement("AccoutDetailsWidget");
+                var widgetIds = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("AccoutDetailsWidget");
                 AddAttribute("leftWidgetRowKey", leftItem?.DescriptionKey, widgetIds);
                 AddAttribute("centerWidgetRowKey", centerItem?.DescriptionKey, widgetIds);
                 AddAttribute("rightWidgetRowKey", rightItem?.DescriptionKey, widgetIds);

@@ -283,7 +283,7 @@ namespace OrderEntry2
 		private UpdatePanelForStatusBar updatePanel;
 		private DealTicketsPanelForStatusBar dealTicketsPanel;
 		private TradingIdeasDealTicketsPanel tradingIdeasPanel;
-		private EntitlementProductsDealTicketsPanelForStatusBar entitlementProductsPanel;
+		private com.TalnoNor.Trading.controls.element.DealTicketsPanelForStatusBar entitlementProductsPanel;
 		private System.Collections.Generic.Queue<ITooltipInfo> dealTooltips = new System.Collections.Generic.Queue<ITooltipInfo>();
 		private System.Collections.Generic.Queue<ITooltipInfo> tradingIdeaTooltips = new System.Collections.Generic.Queue<ITooltipInfo>();
 		
@@ -299,7 +299,7 @@ namespace OrderEntry2
 			{
 				try
 				{
-					XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("NewStatusBar");
+					XmlElement xmlElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("NewStatusBar");
 					// Panels whose XmlState is null are left out, so reading this back leaves
 					// those panels unchanged.
 					for (int i = 0; i < panels.Count; i++)

@@ -347,7 +347,7 @@ namespace OrderEntry2
 					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.LastListRemove"), Charting.Localization2.Translate("general.MessageBox.error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Default, true);
 					return;
 				}
-				if (sender is ToolStripMenuItem item && AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.want to remove?", new string[1]
+				if (sender is ToolStripMenuItem item && AdvancedMessageBox.ShowWithFocus(Localization.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.want to remove?", new string[1]
 {
 					item.Text
 }), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Remove"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Default, true) == DialogResult.Yes)

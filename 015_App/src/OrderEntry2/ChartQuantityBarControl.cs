@@ -174,7 +174,7 @@ namespace OrderEntry2
             this.chart = advancedChart;
             this.chart.LoadHistoryNewStarted += this.OnChartDataCleared;
             // Shown again once the chart has finished loading its data (AllLoadingFinished).
-            this.chart.AddRefreshHandler(this.OnChartDataLoaded);
+            this.chart.AllLoadingFinished += this.OnChartDataLoaded;
             this.chart.AddLayoutChangedHandler(this.OnChartLayoutChanged);
             this.InitializeControls();
             this.LayoutControls();
@@ -542,7 +542,7 @@ namespace OrderEntry2
             if (this.chart != null)
             {
                 this.chart.LoadHistoryNewStarted -= this.OnChartDataCleared;
-                this.chart.RemoveRefreshHandler(this.OnChartDataLoaded);
+                this.chart.AllLoadingFinished -= this.OnChartDataLoaded;
                 this.chart.RemoveLayoutChangedHandler(this.OnChartLayoutChanged);
             }
 

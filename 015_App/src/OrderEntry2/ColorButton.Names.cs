@@ -10,15 +10,6 @@ namespace OrderEntry2
 	/// </summary>
 	public partial class ColorButton
 	{
-		public string Caption
-		{
-			set { ButtonText = value; }
-		}
-
-		public string Label
-		{
-			set { ButtonText = value; }
-		}
 
 		/// <summary>
 		/// The first button of a row of colour buttons set side by side (the chart's colour selectors:

@@ -102,10 +102,10 @@ namespace OrderEntry2
 
         public string ColorName
         {
-            get { return Controls2.ToolTipManager.Instance().GetToolTip(colorPanel); }
+            get { return TooltipTypes.TooltipManager.Instance().GetToolTip(colorPanel); }
             set 
             {
-                Controls2.ToolTipManager.Instance().SetToolTip(colorPanel, value, false, false); 
+                TooltipTypes.TooltipManager.Instance().SetToolTip(colorPanel, value, false, false); 
             }
         }
 
@@ -139,7 +139,7 @@ namespace OrderEntry2
         {
             try
             {
-                Controls2.ToolTipManager.Instance().RemoveTooltip(colorPanel);
+                TooltipTypes.TooltipManager.Instance().RemoveTooltip(colorPanel);
                 if (disposing && (components != null))
                 {
                     components.Dispose();

@@ -152,7 +152,7 @@ namespace OrderEntry2
                         AutoEllipsis = true,
                         Bounds = new Rectangle(16, num, 132, 15),
                         Font = font,
-                        Text = Charting.Localization2.Translate(EnumText.GetTextKey<T>(confirmationParamsList2.Key)) + ":"
+                        Text = Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<T>(confirmationParamsList2.Key)) + ":"
                     };
                     AdvancedLabel advancedLabel2 = new AdvancedLabel
                     {

@@ -385,7 +385,7 @@ namespace OrderEntry2
 				text = string.Empty;
 				tooltipArea = Rectangle.Empty;
 			}
-			Controls2.ToolTipController.Instance().ShowTooltip(this, text, defaultBackgroundStyle: true, copyToClipboard: false);
+			TooltipTypes.TooltipManager.Instance().ShowTooltip(this, text, defaultBackgroundStyle: true, copyToClipboard: false);
 		}
 
 		TooltipDirection2 tooltipDirection = TooltipDirection2.Top;

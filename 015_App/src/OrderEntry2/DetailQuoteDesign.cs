@@ -1498,7 +1498,7 @@ namespace OrderEntry2
 				Brush brush3;
 				StringFormat format;
 				StringFormat format2;
-				if (Resources.Localizer.IsRightToLeft())
+				if (global::Charting.Localization2.IsRightToLeft())
 				{
 					s = item.Value;
 					s2 = "\u200F" + item.Text + "\u200F";
@@ -1525,10 +1525,10 @@ namespace OrderEntry2
 				// the text is measured directly.
 				if (num2 == 0)
 				{
-					num2 = (int)gr.MeasureString(Resources.Localizer.IsRightToLeft() ? s2 : s, itemFont).Width;
+					num2 = (int)gr.MeasureString(global::Charting.Localization2.IsRightToLeft() ? s2 : s, itemFont).Width;
 				}
 				int num3 = 0;
-				int num4 = (int)Math.Round(gr.MeasureString(Resources.Localizer.IsRightToLeft() ? s : s2, itemFont).Width);
+				int num4 = (int)Math.Round(gr.MeasureString(global::Charting.Localization2.IsRightToLeft() ? s : s2, itemFont).Width);
 				if (valueWidths.Contains(item.Column))
 				{
 					num3 = (int)valueWidths[item.Column];
@@ -1537,8 +1537,8 @@ namespace OrderEntry2
 				{
 					num3 = num4;
 				}
-				int num5 = Resources.Localizer.IsRightToLeft() ? num3 : num2;
-				int num6 = Resources.Localizer.IsRightToLeft() ? num2 : num3;
+				int num5 = global::Charting.Localization2.IsRightToLeft() ? num3 : num2;
+				int num6 = global::Charting.Localization2.IsRightToLeft() ? num2 : num3;
 				int row = item.Row;
 				int num7 = clientTop + row * RowHeight + topPadding;
 				int height = itemFont.Height;
@@ -1921,11 +1921,11 @@ namespace OrderEntry2
 			{
 				try
 				{
-					XmlElement xmlElement = Resources.SettingsXml.XmlDocumentProvider.CreateElement("DetailQuoteItems");
+					XmlElement xmlElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("DetailQuoteItems");
 					xmlElement.SetAttribute("spaceBetweenColumn", columnSpacing.ToString());
 					for (int i = 0; i < items.Count; i++)
 					{
-						XmlElement xmlElement2 = Resources.SettingsXml.XmlDocumentProvider.CreateElement("item");
+						XmlElement xmlElement2 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("item");
 						DetailQuote quote = items[i].Quote;
 						xmlElement2.SetAttribute("name", quote.Key);
 						xmlElement2.SetAttribute("text", quote.Text);

@@ -398,11 +398,11 @@ namespace OrderEntry2
         {
             if (panelBorder != null)
             {
-                ToolTipManager.Instance().SetToolTip(panelBorder, toolTip, false, false);
+                TooltipTypes.TooltipManager.Instance().SetToolTip(panelBorder, toolTip, false, false);
             }
             if (_pictureBox != null)
             {
-                ToolTipManager.Instance().SetToolTip(_pictureBox, toolTip, false, false);
+                TooltipTypes.TooltipManager.Instance().SetToolTip(_pictureBox, toolTip, false, false);
             }
         }
 

@@ -85,7 +85,7 @@ namespace OrderEntry2
             accountItem = accountsGroupItem;
             // Subscribes to account changes; Dispose must run to unsubscribe, or the account keeps
             // this row alive and keeps notifying it.
-            accountsGroupItem.AddChangedListener(OnAccountItemChanged);
+            accountsGroupItem.Changed += OnAccountItemChanged;
             session = Core2.AppContext.Instance;
         }
 
@@ -107,7 +107,7 @@ namespace OrderEntry2
         /// </summary>
         public void Dispose()
         {
-            accountItem.RemoveChangedListener(OnAccountItemChanged);
+            accountItem.Changed -= OnAccountItemChanged;
             accountItem = null;
         }
 

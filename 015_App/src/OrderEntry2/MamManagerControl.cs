@@ -925,7 +925,7 @@ namespace OrderEntry2
                         return;
                     }
                     AccountGroup group = row.Group;
-                    group.SetInstrument(this.selectedInstrument);
+                    group.Instrument = this.selectedInstrument;
                     if (this.SelectedGroup != group)
                     {
                         this.SelectedGroup = group;
@@ -1105,7 +1105,7 @@ namespace OrderEntry2
                 this.selectedInstrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(value);
                 if (this.selectedGroup != null)
                 {
-                    this.selectedGroup.SetInstrument(this.selectedInstrument);
+                    this.selectedGroup.Instrument = this.selectedInstrument;
                 }
                 if (this.parentPanel != null)
                 {
@@ -1283,7 +1283,7 @@ namespace OrderEntry2
                     AllocationRow row = this.groupTable.Rows[i].Item as AllocationRow;
                     if (row != null && row.Group != null && row.Group.Name == oldName)
                     {
-                        row.Group.SetName(newName);
+                        row.Group.Name = newName;
                         row.Row.NeedsRefresh = true;
                         break;
                     }

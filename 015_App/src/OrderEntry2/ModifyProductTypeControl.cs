@@ -72,13 +72,13 @@ namespace OrderEntry2
 			// quantity can be edited.
 			modifyQuantityEnabilityControl.LinkedControl = modifyQuantityNumericControl;
 			modifyQuantityEnabilityControl.CheckBox.CheckedChanged += OnModifyQuantityCheckBoxCheckedChanged;
-			modifyQuantityNumericControl.SetShowButtons(value: true);
-			modifyQuantityNumericControl.SetButtonsLocation(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.Both);
+			modifyQuantityNumericControl.ShowControlButtons = true;
+			modifyQuantityNumericControl.LocationStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.Both;
 			modifyQuantityNumericControl.GotFocus += OnNumericGotFocus;
 			modifyQuantityNumericControl.LostFocus += OnNumericLostFocus;
 			// Every change in validity repaints the border and lets the host react, for example by
 			// enabling its confirm button.
-			modifyQuantityNumericControl.AddCorrectValueStateChanged(OnNumericValueStateChanged);
+			modifyQuantityNumericControl.CorrectValueStateChanged += OnNumericValueStateChanged;
 			ThemeChanged();
 			Localize();
 		}
@@ -165,7 +165,7 @@ namespace OrderEntry2
 				Instrument instrument = ((IRiskPosition)RiskPosition).GetInstrument();
 				int num = PriceFormatter.GetLotSize(instrument);
 				decimal num2 = (decimal)PriceFormatter.GetLotStepDouble(instrument, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
-				decimal num3 = PriceFormatter.GetLargeQuantityStep(instrument, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
+				decimal num3 = PriceFormatter.GetLotStep(((IRiskPosition)RiskPosition).GetAccount(), instrument, ((IRiskPosition)RiskPosition).ProductType);
 				// Free quantity is the position quantity minus the locked part, floored at zero. A
 				// missing locked value counts as zero. For example, 10 minus 4 locked gives 6.
 				decimal num4 = global::System.Math.Max((decimal)((IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault(), decimal.Zero);
@@ -179,7 +179,7 @@ namespace OrderEntry2
 					num4 *= (decimal)num;
 				}
 				modifyQuantityNumericControl.SetIncrement(num2);
-				modifyQuantityNumericControl.SetLargeIncrement(num3);
+				modifyQuantityNumericControl.CtrlIncrement = num3;
 				modifyQuantityNumericControl.SetDecimalPlaces(num5);
 				modifyQuantityNumericControl.SetValue(num4);
 			}
@@ -358,12 +358,12 @@ namespace OrderEntry2
 			targetProductTypeCombobox.TooltipDirection = TooltipDirection2.Default;
 			targetProductTypeCombobox.UseVisualStyleBackColor = true;
 			modifyQuantityNumericControl.SetIncrement((decimal)1m);
-			modifyQuantityNumericControl.SetLargeIncrement((decimal)1m);
+			modifyQuantityNumericControl.CtrlIncrement = (decimal)1m;
 			modifyQuantityNumericControl.SetHasErrorTooltip(hasErrorTooltip: false);
 			modifyQuantityNumericControl.SetCustomBackColor(Color.Empty);
-			modifyQuantityNumericControl.SetEvenOddMode(com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None);
+			modifyQuantityNumericControl.EvenOddMode = com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None;
 			modifyQuantityNumericControl.SetIncrement((decimal)1m);
-			modifyQuantityNumericControl.SetButtonsLocation(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.Right);
+			modifyQuantityNumericControl.LocationStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.Right;
 			modifyQuantityNumericControl.SetMaximum((decimal)new decimal(-1, -1, -1, isNegative: false, (byte)0));
 			modifyQuantityNumericControl.SetMinimum((decimal)new decimal(-1, -1, -1, isNegative: true, (byte)0));
 			modifyQuantityNumericControl.Name = "modifyQuantityNumericControl";

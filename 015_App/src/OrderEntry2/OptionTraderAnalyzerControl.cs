@@ -1002,7 +1002,7 @@ namespace OrderEntry2
                     if (newproplp != null && newproplp.Value is PenSettings)
                     {
                         var colorStyleWidth = (PenSettings)newproplp.Value;
-                        lineProps.LineWidth = colorStyleWidth.StrokeWidth;
+                        lineProps.LineWidth = colorStyleWidth.Width;
                         lineProps.IsVisible = colorStyleWidth.Style == 0;
                         lineProps.LineColor = colorStyleWidth.Color;
                         item.RefreshColumns(lineProps);
@@ -1250,11 +1250,11 @@ namespace OrderEntry2
             0}));
             this.volatilityChangeNumeric.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
             this.volatilityChangeNumeric.SetResetOnDoubleClick(true);
-            this.volatilityChangeNumeric.SetWheelIncrement(new decimal(new int[] {
+            this.volatilityChangeNumeric.WheelIncrement = new decimal(new int[] {
             1,
             0,
             0,
-            0}));
+            0});
             this.volatilityChangeNumeric.SetSpecialValueColor(Color.Empty);
             this.volatilityChangeNumeric.Location = new Point(5, 147);
             this.volatilityChangeNumeric.SetMaximum(new decimal(new int[] {

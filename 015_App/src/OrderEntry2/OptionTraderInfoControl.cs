@@ -79,17 +79,17 @@ namespace OrderEntry2
             _optionTrader = optionTrader;
 
             // Every handler added here must have a matching removal in Dispose.
-            optionTrader.PaperPositionCache.AddPaperAddedHandler(new PaperPositionHandler(OnPaperChanged));
-            optionTrader.PaperPositionCache.AddPaperChangedHandler(new PaperChangedHandler(OnPaperChanged));
-            optionTrader.PaperPositionCache.AddPaperRemovedHandler(new PaperPositionHandler(OnPaperChanged));
-            optionTrader.PaperPositionCache.AddRepopulateHandler(new RefreshHandler(OnPapersUpdated));
+            optionTrader.PaperPositionCache.PaperAdded += new PaperPositionHandler(OnPaperChanged);
+            optionTrader.PaperPositionCache.PaperUpdated += new PaperChangedHandler(OnPaperChanged);
+            optionTrader.PaperPositionCache.PaperRemoved += new PaperPositionHandler(OnPaperChanged);
+            optionTrader.PaperPositionCache.Refreshed += new RefreshHandler(OnPapersUpdated);
 
-            optionTrader.PaperPositionCache.AddOrderChangedHandler(new Action<DataCache, Order>(OnOrderPositionChanged));
-            optionTrader.PaperPositionCache.AddPositionAddedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+            optionTrader.PaperPositionCache.OrderTracked += new Action<DataCache, Order>(OnOrderPositionChanged);
+            optionTrader.PaperPositionCache.PositionOpened += new Action<DataCache, IPosition>(OnOrderPositionChanged);
             optionTrader.PaperPositionCache.AddPositionChangedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
-            optionTrader.PaperPositionCache.AddDataChangedHandler(new DataEventHandler(OnOrderPositionChanged));
-            optionTrader.PaperPositionCache.AddPositionClosedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
-            optionTrader.PaperPositionCache.AddPositionClosedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+            optionTrader.PaperPositionCache.OrderCancelled += new DataEventHandler(OnOrderPositionChanged);
+            optionTrader.PaperPositionCache.PositionClosed += new Action<DataCache, IPosition>(OnOrderPositionChanged);
+            optionTrader.PaperPositionCache.PositionClosed += new Action<DataCache, IPosition>(OnOrderPositionChanged);
 
             Screens.MainForm.Instance.GuiTick1 += new RefreshHandler(OnGuiTick);
         }
@@ -168,16 +168,16 @@ namespace OrderEntry2
 
             if (cacheQuote != null)
             {
-                cacheQuote.RemovePaperAddedHandler(new PaperPositionHandler(OnPaperChanged));
-                cacheQuote.RemovePaperChangedHandler(new PaperChangedHandler(OnPaperChanged));
-                cacheQuote.RemovePaperRemovedHandler(new PaperPositionHandler(OnPaperChanged));
-                cacheQuote.RemoveRepopulateHandler(new RefreshHandler(OnPapersUpdated));
-                cacheQuote.RemoveOrderChangedHandler(new Action<DataCache, Order>(OnOrderPositionChanged));
-                cacheQuote.RemovePositionAddedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+                cacheQuote.PaperAdded -= new PaperPositionHandler(OnPaperChanged);
+                cacheQuote.PaperUpdated -= new PaperChangedHandler(OnPaperChanged);
+                cacheQuote.PaperRemoved -= new PaperPositionHandler(OnPaperChanged);
+                cacheQuote.Refreshed -= new RefreshHandler(OnPapersUpdated);
+                cacheQuote.OrderTracked -= new Action<DataCache, Order>(OnOrderPositionChanged);
+                cacheQuote.PositionOpened -= new Action<DataCache, IPosition>(OnOrderPositionChanged);
                 cacheQuote.RemovePositionChangedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
-                cacheQuote.RemoveDataChangedHandler(new DataEventHandler(OnOrderPositionChanged));
-                cacheQuote.RemovePositionClosedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
-                cacheQuote.RemovePositionClosedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+                cacheQuote.OrderCancelled -= new DataEventHandler(OnOrderPositionChanged);
+                cacheQuote.PositionClosed -= new Action<DataCache, IPosition>(OnOrderPositionChanged);
+                cacheQuote.PositionClosed -= new Action<DataCache, IPosition>(OnOrderPositionChanged);
 
                 // This is cleared only after the handlers are detached. Any later use of
                 // _optionTrader in this control would then throw.

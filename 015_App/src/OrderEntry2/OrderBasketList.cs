@@ -28,7 +28,7 @@ namespace OrderEntry2
 
         public OrderBasketList() : base("panels.BasketOrder.BasketOrderListCtrl.AddOrder.tooltip")
         {
-            Core2.AppContext.Instance.AccountData.Manager.AddChangedHandler(OnListsChanged);
+            Core2.AppContext.Instance.AccountData.Manager.BasketUpdated += OnListsChanged;
         }
 
         protected override void RenameList(string newName, string oldName)
@@ -124,7 +124,7 @@ namespace OrderEntry2
 
         protected override void Dispose(bool disposing)
         {
-            Core2.AppContext.Instance.AccountData.Manager.RemoveChangedHandler(OnListsChanged);
+            Core2.AppContext.Instance.AccountData.Manager.BasketUpdated -= OnListsChanged;
             base.Dispose(disposing);
         }
 

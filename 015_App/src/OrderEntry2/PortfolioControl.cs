@@ -217,7 +217,7 @@ namespace OrderEntry2
 
 			// The list button menu is rebuilt when the word groups change. Dispose removes this
 			// handler.
-			Core2.AppContext.Instance.HotWords().AddChangedHandler(RebuildListButtonMenu);
+			Core2.AppContext.Instance.HotWords().FavoritesChanged += RebuildListButtonMenu;
 
 			ThemeChanged();
 			ApplyLocalizedText();
@@ -965,7 +965,7 @@ namespace OrderEntry2
 			if (disposing)
 			{
 				// The word groups handler is removed only when disposing.
-				Core2.AppContext.Instance.HotWords().RemoveChangedHandler(RebuildListButtonMenu);
+				Core2.AppContext.Instance.HotWords().FavoritesChanged -= RebuildListButtonMenu;
 			}
 
 			base.Dispose(disposing);

@@ -13,7 +13,6 @@ namespace OrderEntry2
 			return amountNumeric.GetNumericControl();
 		}
 		public double Amount => (double)Quantity;
-		public void SetQuantity(decimal value) { Quantity = value; }
 
 		public bool IsCashMode => QuantityMode == QuantityEnums.QuantityMode.CashQuantity;
 

@@ -814,8 +814,8 @@ namespace OrderEntry2
 			quantityTypeCombo.Items.Clear();
 			// The items must be added in the numeric order of DefaultQuantityType, because
 			// SelectedIndex is set by casting the enum to int.
-			quantityTypeCombo.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(EnumHelper.EnumText.GetDescription<QuantityEnums.DefaultQuantityType>(QuantityEnums.DefaultQuantityType.Quantity)), (int)QuantityEnums.DefaultQuantityType.Quantity));
-			quantityTypeCombo.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(EnumHelper.EnumText.GetDescription<QuantityEnums.DefaultQuantityType>(QuantityEnums.DefaultQuantityType.Volume)), (int)QuantityEnums.DefaultQuantityType.Volume));
+			quantityTypeCombo.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<QuantityEnums.DefaultQuantityType>(QuantityEnums.DefaultQuantityType.Quantity)), (int)QuantityEnums.DefaultQuantityType.Quantity));
+			quantityTypeCombo.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<QuantityEnums.DefaultQuantityType>(QuantityEnums.DefaultQuantityType.Volume)), (int)QuantityEnums.DefaultQuantityType.Volume));
 
 			// no change event here, so changing the index of the combo box explicitly
 			quantityTypeCombo.SelectedIndex = (int)defaultQuantityType;

@@ -247,7 +247,7 @@ namespace OrderEntry2 {
     /// restricted mode off, the panel state Enabled and a layout that is not compact.
     /// </summary>
     internal void UpdateVisibility() {
-      tradingIdeasButton.Visible = !Core2.FeatureToggles.IsRestrictedMode() && FormActivation.DisplayModeResolver.Resolve("TRADING_IDEAS_PANEL_V2", null) == FormActivation.PanelState.Enabled && !Core2.FeatureToggles.IsCompactMode();
+      tradingIdeasButton.Visible = !global::FeatureToggles.IsRestrictedMode() && FormActivation.DisplayModeResolver.Resolve("TRADING_IDEAS_PANEL_V2", null) == FormActivation.PanelState.Enabled && !FeatureToggles.IsCompactMode();
       alertsButton.Visible = AlertManagement.AlertManager.Instance.IsEnabled;
       liveStreamsButton.Visible = App.LiveStreams.LiveStreamsPanel.IsVideoFunctionEnabled;
       notificationsButton.Visible = App.Panels.NotificationsPanel.IsNotificationsAllowed;

@@ -6,11 +6,6 @@ namespace OrderEntry2
 	public partial class SlTpControl
 	{
 
-		public void SetState(Execution.SlTpHolder holder)
-		{
-			SlTpState = holder;
-		}
-
 		/// <summary>
 		/// The balance the legs' risk is computed on (the order entry hands it the operation's asset
 		/// balance; the risk texts read it).

@@ -627,7 +627,7 @@ namespace OrderEntry2
 
             // Стоп-лимит
             this.slLimitNumeric.SetMaximum(new Decimal(9999999999));
-            this.slLimitNumeric.ChangeColorByTradingFlag(true);
+            this.slLimitNumeric.TradingNumeric = true;
             this.slLimitNumeric.SetValueChangedHandler(this.slLimitNumeric.GetValueChangedHandler() + new System.EventHandler(this.slLimitNumeric_ValueChanged));
 
             // TP
@@ -2338,16 +2338,16 @@ namespace OrderEntry2
             // 
             // slLimitNumeric
             // 
-            this.slLimitNumeric.SetShiftIncrement(new decimal(new int[] {
+            this.slLimitNumeric.AltIncrement = new decimal(new int[] {
                                                                  1,
                                                                  0,
                                                                  0,
-                                                                 0}));
-            this.slLimitNumeric.SetLargeIncrement(new decimal(new int[] {
+                                                                 0});
+            this.slLimitNumeric.CtrlIncrement = new decimal(new int[] {
                                                                  1,
                                                                  0,
                                                                  0,
-                                                                 0}));
+                                                                 0});
             this.slLimitNumeric.SetDecimalPlaces(0);
             this.slLimitNumeric.SetIncrement(new decimal(new int[] {
                                                                  1,
@@ -2367,11 +2367,11 @@ namespace OrderEntry2
                                                                 0}));
             this.slLimitNumeric.Name = "slLimitNumeric";
             this.slLimitNumeric.Numeric.Name = this.slLimitNumeric.Name + "_innerNumeric";
-            this.slLimitNumeric.SetCoefficient(new decimal(new int[] {
+            this.slLimitNumeric.Coefficient = new decimal(new int[] {
                                                                  1,
                                                                  0,
                                                                  0,
-                                                                 0}));
+                                                                 0});
             this.slLimitNumeric.TabIndex = 15;
             this.slLimitNumeric.SetValue(new decimal(0));
             // 

@@ -51,8 +51,8 @@ namespace OrderEntry2
             Dock = DockStyle.Top;
             // Subscribes to store refreshes and renames; Dispose removes both handlers, so a
             // disposed control is not kept alive or called by the store.
-            Core2.AppContext.Instance.GetSettings().Client.AddChangedHandler(new Charting.SettingsChangedHandler(Repopulate));
-            Core2.AppContext.Instance.GetSettings().Client.AddRenamedHandler(OnListRenamed);
+            Core2.AppContext.Instance.GetSettings().Client.FavoritesChanged += new Charting.SettingsChangedHandler(Repopulate);
+            Core2.AppContext.Instance.GetSettings().Client.ListRenamed += OnListRenamed;
         }
 
         protected override void RenameList(string newName, string oldName)
@@ -113,8 +113,8 @@ namespace OrderEntry2
         {
             // Unsubscribes with a new delegate to the same method; delegate equality matches on
             // target and method, so the original subscription is removed.
-            Core2.AppContext.Instance.GetSettings().Client.RemoveChangedHandler(new Charting.SettingsChangedHandler(Repopulate));
-            Core2.AppContext.Instance.GetSettings().Client.RemoveRenamedHandler(OnListRenamed);
+            Core2.AppContext.Instance.GetSettings().Client.FavoritesChanged -= new Charting.SettingsChangedHandler(Repopulate);
+            Core2.AppContext.Instance.GetSettings().Client.ListRenamed -= OnListRenamed;
             base.Dispose(disposing);
         }
 

@@ -42,9 +42,5 @@ namespace OrderEntry2
 			}
 		}
 
-		public string AccountName
-		{
-			set { AccountLogin = value; }
-		}
 	}
 	}

@@ -441,12 +441,12 @@ namespace OrderEntry2
                 symbolLookup.Localize();
             accountsLookup?.Localize();
 
-            Controls2.ToolTipManager.Instance().SetToolTip(accountsLookup, Charting.Localization2.Translate("panel.MDTopPanel.usersLookup.ToolTip"), false, false);
-            Controls2.ToolTipManager.Instance().SetToolTip(symbolLookup, Charting.Localization2.Translate("panel.MDTopPanel.symbolsLookup.ToolTip"), false, false);
-            Controls2.ToolTipManager.Instance().SetToolTip(mouseTradingButton, Charting.Localization2.Translate("Scalper.mouseTradingButton.tooltip"), false, false);
-            Controls2.ToolTipManager.Instance().SetToolTip(oeButton, Charting.Localization2.Translate("panel.MDTopPanel.orderEntryButton.ToolTip"), false, false);
-            Controls2.ToolTipManager.Instance().SetToolTip(optionInfoButton, Charting.Localization2.Translate("panel.MDTopPanel.optionInfoButton.ToolTip"), false, false);
-            Controls2.ToolTipManager.Instance().SetToolTip(optionSettingsButton, Charting.Localization2.Translate("panel.MDTopPanel.optionSettingsButton.ToolTip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(accountsLookup, Charting.Localization2.Translate("panel.MDTopPanel.usersLookup.ToolTip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(symbolLookup, Charting.Localization2.Translate("panel.MDTopPanel.symbolsLookup.ToolTip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(mouseTradingButton, Charting.Localization2.Translate("Scalper.mouseTradingButton.tooltip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(oeButton, Charting.Localization2.Translate("panel.MDTopPanel.orderEntryButton.ToolTip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(optionInfoButton, Charting.Localization2.Translate("panel.MDTopPanel.optionInfoButton.ToolTip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(optionSettingsButton, Charting.Localization2.Translate("panel.MDTopPanel.optionSettingsButton.ToolTip"), false, false);
 
         }
         #endregion
@@ -635,7 +635,7 @@ namespace OrderEntry2
         {
             if (IsOptionsMode)
             {
-                optionInfoButton.Visible = Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_TRADING") && !Resources.Localizer.IsHidden("panel.MDTopPanel.optionInfoButton.ToolTip");
+                optionInfoButton.Visible = Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_TRADING") && !Localization.Localizer.IsHidden("panel.MDTopPanel.optionInfoButton.ToolTip");
             }
             RefreshAccounts();
             GetInstrumentFromSearchInstrumentAsync();

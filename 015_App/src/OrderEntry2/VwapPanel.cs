@@ -108,7 +108,7 @@ namespace OrderEntry2
 			buyPanel.MouseEnter += ChangeColor;
 			// The visibility flag is the inverse of the localizer flag; it also sets
 			// _isPanelVisible, which gates every hover and click handler below.
-			showVWPPanel.Visible = (_isPanelVisible = !Resources.Localizer.GetBoolean("panel.newOrderEntry.showVWPPanel"));
+			showVWPPanel.Visible = (_isPanelVisible = !Localization.Localizer.GetBoolean("panel.newOrderEntry.showVWPPanel"));
 			ThemeChanged();
 			Localize();
 			snapshotControl.MouseEnter += ChangeColor;
@@ -399,7 +399,7 @@ namespace OrderEntry2
 				y += additionalInfoPanel.Height + num2;
 				// With inverted side colours the VWAP buy and sell labels swap columns, to stay
 				// under the matching bid/ask colours set in ThemeChanged.
-				if (Resources.Localizer.IsRightToLeft())
+				if (global::Charting.Localization2.IsRightToLeft())
 				{
 					vwapBuyValue.Bounds = new System.Drawing.Rectangle(spreadLabel.Right, 2, sellPanel.Width, 20);
 					vwapSellValue.Bounds = new System.Drawing.Rectangle(buyPanel.Left, 2, buyPanel.Width, 20);
@@ -473,9 +473,9 @@ namespace OrderEntry2
 			buyPanel.Text = text;
 			sellPanel.Text = text2;
 			spreadLabel.Text = text3;
-			Controls2.ToolTipManager.Instance().SetToolTip(spreadLabel, text3, false, false);
-			Controls2.ToolTipManager.Instance().SetToolTip(buyPanel, buyPanel.Text, false, false);
-			Controls2.ToolTipManager.Instance().SetToolTip(sellPanel, sellPanel.Text, false, false);
+			TooltipTypes.TooltipManager.Instance().SetToolTip(spreadLabel, text3, false, false);
+			TooltipTypes.TooltipManager.Instance().SetToolTip(buyPanel, buyPanel.Text, false, false);
+			TooltipTypes.TooltipManager.Instance().SetToolTip(sellPanel, sellPanel.Text, false, false);
 		}
 		private void UpdateExpandButton(bool hover = false)
 		{
@@ -546,9 +546,9 @@ namespace OrderEntry2
 			_vwapPanelDefaultBorderColor = colors.OeMarketDataControl_ShowVwapPanel_BorderDefaultColor;
 			_vwapPanelHoverBorderColor = colors.OeMarketDataControl_ShowVwapPanel_BorderHoverColor;
 			_mouseCursor = theme.GetCursor(theme.Chart_BilletHoverCursor);
-			buyPanel.CustomForeColor =Resources.Localizer.IsRightToLeft() ? colors.SellColor : colors.BuyColor;
+			buyPanel.CustomForeColor =global::Charting.Localization2.IsRightToLeft() ? colors.SellColor : colors.BuyColor;
 			spreadLabel.CustomForeColor = colors.OeMarketDataControl_ShowVwapPanel_SpreadLabelForegroundColor;
-			sellPanel.CustomForeColor = (Resources.Localizer.IsRightToLeft() ? colors.BuyColor : colors.SellColor);
+			sellPanel.CustomForeColor = (global::Charting.Localization2.IsRightToLeft() ? colors.BuyColor : colors.SellColor);
 			_collapseIconDefault = theme.GetBitmap("components.order_entry.icon_collapse_vwap_default.png", false);
 			_collapseIconHover = theme.GetBitmap("components.order_entry.icon_collapse_vwap_hover.png", false);
 			_expandIconDefault = theme.GetBitmap("components.order_entry.icon_expand_vwap_default.png", false);
@@ -560,7 +560,7 @@ namespace OrderEntry2
 		{
 			ApplyFonts();
 			vwapSellValue.Font = (vwapBuyValue.Font = Core2.AppContext2.Instance.GetFonts().VwapFont());
-			Controls2.ToolTipManager.Instance().SetToolTip(showVWPPanel, Charting.Localization2.Translate("panel.newOrderEntry.showVWPPanel"), false, false);
+			TooltipTypes.TooltipManager.Instance().SetToolTip(showVWPPanel, Charting.Localization2.Translate("panel.newOrderEntry.showVWPPanel"), false, false);
 			N_AText = Charting.Localization2.Translate("general.N_A");
 			snapshotControl?.Localize();
 		}

@@ -109,17 +109,17 @@ namespace PortfolioBlotter
 		/// </summary>
 		public XmlElement GetPerformanceSettings(bool isCommon, bool allowHidden, bool isTemplate)
 		{
-			var panelDoc = Resources.SettingsXml.XmlDocumentProvider.CreateElement("PortfolioPerformanceBlotterControlSettings");
+			var panelDoc = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("PortfolioPerformanceBlotterControlSettings");
 
-			var xDrawDowns = Resources.SettingsXml.XmlDocumentProvider.CreateElement("PortfolioDrawDownsPanelSettings");
+			var xDrawDowns = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("PortfolioDrawDownsPanelSettings");
 			xDrawDowns.AppendChild(drawDownsPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 			panelDoc.AppendChild(xDrawDowns);
 
-			var xPortfolioReturns = Resources.SettingsXml.XmlDocumentProvider.CreateElement("PortfolioReturnsPanelSettings");
+			var xPortfolioReturns = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("PortfolioReturnsPanelSettings");
 			xPortfolioReturns.AppendChild(returnsPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 			panelDoc.AppendChild(xPortfolioReturns);
 
-			var xPortfolioSummary = Resources.SettingsXml.XmlDocumentProvider.CreateElement("PortfolioSummaryPanelSettings");
+			var xPortfolioSummary = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("PortfolioSummaryPanelSettings");
 			xPortfolioSummary.AppendChild(summaryPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 			panelDoc.AppendChild(xPortfolioSummary);
 

@@ -233,15 +233,15 @@ namespace PortfolioPanels
 		{
 			var root = base.GetXmlSettings(isCommon, allowHidden, isTemplate);
 
-			var xGroupsAndAccountsPanel = Resources.SettingsXml.XmlDocumentProvider.CreateElement("GroupsAndAccountsPanelSettings");
+			var xGroupsAndAccountsPanel = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("GroupsAndAccountsPanelSettings");
 			xGroupsAndAccountsPanel.AppendChild(groupsAndAccountsPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 			root.AppendChild(xGroupsAndAccountsPanel);
 
-			var xPositionsPanel = Resources.SettingsXml.XmlDocumentProvider.CreateElement("PositionsPanelSettings");
+			var xPositionsPanel = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("PositionsPanelSettings");
 			xPositionsPanel.AppendChild(positionsPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 			root.AppendChild(xPositionsPanel);
 
-			var xPerformanceControl = Resources.SettingsXml.XmlDocumentProvider.CreateElement("PerformanceBlotterSettings");
+			var xPerformanceControl = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("PerformanceBlotterSettings");
 			xPerformanceControl.AppendChild(performanceBlotter.GetPerformanceSettings(isCommon, allowHidden, isTemplate));
 			root.AppendChild(xPerformanceControl);
 

@@ -28,11 +28,11 @@ namespace PortfolioViews
         {
             add
             {
-                growthChart.AddChartUpdatedHandler(value);
+                growthChart.ReloadRequested += value;
             }
             remove
             {
-                growthChart.RemoveChartUpdatedHandler(value);
+                growthChart.ReloadRequested -= value;
             }
         }
         public override string PanelHeader => Localization2.Translate("panel.PortfolioManagement.GrowthPanel.Header");
@@ -64,7 +64,7 @@ namespace PortfolioViews
             margin.Dock = DockStyle.Fill;
             growthChart = margin;
             // The settings request from the chart opens this panel's settings screen.
-            growthChart.AddSettingsRequestedHandler(new Action(OnSettingsRequested));
+            growthChart.ShowSettingsRequested += new Action(OnSettingsRequested);
             Controls.Add(growthChart);
             BuildPopupMenu(true);
         }
@@ -118,7 +118,7 @@ namespace PortfolioViews
             {
                 // Removal passes a new delegate for the same method and instance, which equals the
                 // one added in the constructor, so the handler is detached.
-                growthChart.RemoveSettingsRequestedHandler(new Action(OnSettingsRequested));
+                growthChart.ShowSettingsRequested -= new Action(OnSettingsRequested);
                 ((AdvancedChart)growthChart).Dispose();
             }
             base.Dispose(disposing);

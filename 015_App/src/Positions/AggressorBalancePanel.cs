@@ -40,16 +40,16 @@ namespace Positions
                 global::System.Xml.XmlElement xmlSettings = base.XmlSettings;
                 try
                 {
-                    global::System.Xml.XmlElement xmlElement = Resources.SettingsXml.XmlDocumentProvider.CreateElement("buyersTable");
+                    global::System.Xml.XmlElement xmlElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("buyersTable");
                     xmlElement.AppendChild(this.keg.StateXml);
                     xmlSettings.AppendChild(xmlElement);
-                    global::System.Xml.XmlElement xmlElement2 = Resources.SettingsXml.XmlDocumentProvider.CreateElement("sellersTable");
+                    global::System.Xml.XmlElement xmlElement2 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("sellersTable");
                     xmlElement2.AppendChild(this.keh.StateXml);
                     xmlSettings.AppendChild(xmlElement2);
-                    global::System.Xml.XmlElement xmlElement3 = Resources.SettingsXml.XmlDocumentProvider.CreateElement("balanceTable");
+                    global::System.Xml.XmlElement xmlElement3 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("balanceTable");
                     xmlElement3.AppendChild(this.kei.StateXml);
                     xmlSettings.AppendChild(xmlElement3);
-                    global::System.Xml.XmlElement xmlElement4 = Resources.SettingsXml.XmlDocumentProvider.CreateElement("totalTable");
+                    global::System.Xml.XmlElement xmlElement4 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("totalTable");
                     xmlElement4.AppendChild(this.kej.StateXml);
                     xmlSettings.AppendChild(xmlElement4);
                 }
@@ -1709,7 +1709,7 @@ namespace Positions
                 InstrumentsAccount = (Core2.AppContext.Instance.AccountData?.GetCurrentUser()?.Account?.AccountId ?? string.Empty)
             };
             query.SetInstrument(instrument);
-            query.__n899b3e39b712f549fc2ed9e0(new Parties.TimeFrame(0, 4));
+            query.Options = new Parties.TimeFrame(0, 4);
             query.FromTicks = from;
             query.ToTicks = to;
             query.SetAlreadySubscribed(forceReoload);

@@ -93,7 +93,7 @@ namespace Positions
       // unchanged.
       set
       {
-        if (Core2.FeatureToggles.IsReportingPlugin())
+        if (FeatureToggles.IsReportingPlugin())
         {
           this.toolBarPanel.Visible = base.ShowToolBar = value;
           return;
@@ -137,7 +137,7 @@ namespace Positions
       this.Localize();
       this.SetSizeLimited(794, 350);
       this.PositionOnOwner();
-      bool tradingReportingPlugin = Core2.FeatureToggles.IsReportingPlugin();
+      bool tradingReportingPlugin = FeatureToggles.IsReportingPlugin();
       this.IsFilterDisabled = tradingReportingPlugin;
       this.IsEmbedded = tradingReportingPlugin;
       this.AllowClose = !tradingReportingPlugin;
@@ -149,7 +149,7 @@ namespace Positions
     /// </summary>
     protected override void OnClosing(CancelEventArgs e)
     {
-      if (Core2.FeatureToggles.IsReportingPlugin())
+      if (FeatureToggles.IsReportingPlugin())
       {
         e.Cancel = true;
         return;
@@ -233,7 +233,7 @@ namespace Positions
       this.CreateToolBar();
       this.UpdateAccountLinking();
 
-      if (Core2.FeatureToggles.IsReportingPlugin())
+      if (FeatureToggles.IsReportingPlugin())
       {
         this.PositionStore.DisplayMode = TableSelectionMode.MultiRow;
         this.PositionStore.FullRowSelect = true;
@@ -306,7 +306,7 @@ namespace Positions
       this.HelpTopic = "accountsPanel.helpIndex";
       this.ThemeChanged();
 
-      if (Core2.FeatureToggles.IsReportingPlugin())
+      if (FeatureToggles.IsReportingPlugin())
       {
         this.InitializeSearchControl(this.PositionStore, this.toolBarPanel);
         return;
@@ -358,7 +358,7 @@ namespace Positions
     /// </summary>
     private void OnSelectionCleared()
     {
-      if (Core2.FeatureToggles.IsReportingPlugin() && this.PositionStore != null && this.PositionStore.SelectedRows.Count == 0)
+      if (FeatureToggles.IsReportingPlugin() && this.PositionStore != null && this.PositionStore.SelectedRows.Count == 0)
       {
         this.AccountLinking_Out(this.GetFilteredAccounts());
       }
@@ -389,7 +389,7 @@ namespace Positions
         }
       }
 
-      if (Core2.FeatureToggles.IsReportingPlugin() && this.PositionStore.SelectedRows.Count == 1)
+      if (FeatureToggles.IsReportingPlugin() && this.PositionStore.SelectedRows.Count == 1)
       {
         this.SetAccountButtonsEnabled(true);
       }
@@ -840,7 +840,7 @@ namespace Positions
     {
       base.RecalculateTotal();
 
-      if (Core2.FeatureToggles.IsReportingPlugin())
+      if (FeatureToggles.IsReportingPlugin())
       {
         this.recalculateTickCount++;
         if (this.recalculateTickCount % 6 == 0)
@@ -923,7 +923,7 @@ namespace Positions
         return;
       }
 
-      if (Core2.FeatureToggles.IsReportingPlugin())
+      if (FeatureToggles.IsReportingPlugin())
       {
         if (this.dataFilter.IsHiddenByMode(acc, false))
         {
@@ -1017,7 +1017,7 @@ namespace Positions
     /// <inheritdoc />
     public override List<Account> GetLinkingAccount()
     {
-      if (Core2.FeatureToggles.IsAppx())
+      if (FeatureToggles.IsAppx())
       {
         return null;
       }
@@ -1134,7 +1134,7 @@ namespace Positions
       {
         ArrayList properties = base.Properties;
 
-        if (!Core2.FeatureToggles.IsReportingPlugin())
+        if (!FeatureToggles.IsReportingPlugin())
         {
           return properties;
         }
@@ -1254,7 +1254,7 @@ namespace Positions
 
       // The toolbar is shown only in the reporting plugin; the account buttons stay disabled until
       // one row is selected.
-      this.ToolbarVisible = this.toolBarPanel.Visible = Core2.FeatureToggles.IsReportingPlugin();
+      this.ShowToolBar = this.toolBarPanel.Visible = FeatureToggles.IsReportingPlugin();
 
       this.SetAccountButtonsEnabled(false);
     }
@@ -1280,9 +1280,9 @@ namespace Positions
       // CurrentPanelMode casts the stored value back to PanelMode, so each value has to be the
       // numeric value of the mode named in its label.
       this.filterTypeComboBox.Items.Add(new Utils.ComboItem(
-        Charting.Localization2.Translate(EnumText.GetText(PanelMode.UserLogin)), 2));
+        Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(PanelMode.UserLogin)), 2));
       this.filterTypeComboBox.Items.Add(new Utils.ComboItem(
-        Charting.Localization2.Translate(EnumText.GetText(PanelMode.UserEmail)), 1));
+        Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(PanelMode.UserEmail)), 1));
 
       // Login is index 0 and e-mail is index 1; any other gate mode selects login.
       this.filterTypeComboBox.SelectedIndex =
@@ -1429,7 +1429,7 @@ namespace Positions
         logins = logins.Substring(0, logins.Length - 1);
       }
 
-      if (Core2.FeatureToggles.IsReportingPlugin())
+      if (FeatureToggles.IsReportingPlugin())
       {
         ReportPanel.OpenNewReportPanel(logins);
         return;
@@ -1631,7 +1631,7 @@ namespace Positions
     /// </summary>
     private void UpdateAccountLinking()
     {
-      if (!Core2.FeatureToggles.IsReportingPlugin())
+      if (!FeatureToggles.IsReportingPlugin())
       {
         return;
       }

@@ -203,9 +203,9 @@ namespace Positions
 		/// </summary>
 		public EventLogPanel(Core2.AppContext app) : base(app)
 		{
-			PanelIcon = Resources.Localizer.GetIcon("resources.Panels.eventLogPanel.ico");
-			InactiveImage = Resources.Localizer.GetImage("resources.Panels.eventLogPanel.ico");
-			ActiveImage = Resources.Localizer.GetImage("resources.Panels.Inverse.eventLogPanel.png");
+			PanelIcon = Localization.Localizer.GetIcon("resources.Panels.eventLogPanel.ico");
+			InactiveImage = Localization.Localizer.GetImage("resources.Panels.eventLogPanel.ico");
+			ActiveImage = Localization.Localizer.GetImage("resources.Panels.Inverse.eventLogPanel.png");
 			VisName = Charting.Localization2.Translate("panel.EventLog.NamePanel");
 			jbInit();
 			UpdatePanelName();
@@ -912,7 +912,7 @@ namespace Positions
 		/// </summary>
 		static EventLogPanel()
 		{
-			IsWorkspaceRestricted = (Core2.FeatureToggles.IsRestrictedMode() || !Resources.Localizer.GetBoolean("panel.log.AllowAddToWorkspace"));
+			IsWorkspaceRestricted = (FeatureToggles.IsRestrictedMode() || !Localization.Localizer.GetBoolean("panel.log.AllowAddToWorkspace"));
 		}
 	}
 }

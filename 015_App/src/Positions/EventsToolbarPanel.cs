@@ -142,11 +142,11 @@ namespace Positions {
 
 		public static System.Xml.XmlNode SavedProperties {
 			get {
-				var n0 = Resources.SettingsXml.XmlDocumentProvider.CreateElement("properties");
+				var n0 = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("properties");
 				if (popupInstance != null) {
 					var arr = popupInstance.propertyList.Properties;
 					for (int i = 0; i < arr.Count; i++) {
-						n0.AppendChild(Resources.SettingsXml.XmlDocumentProvider.ImportNode((arr[i] as PropertyItem).ToXmlNode(), true));
+						n0.AppendChild(Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode((arr[i] as PropertyItem).ToXmlNode(), true));
 					}
 				}
 				return n0;

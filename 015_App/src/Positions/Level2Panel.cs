@@ -692,9 +692,9 @@ namespace Positions
 
                 scrollBar.Dock = DockStyle.Right;
 
-                scrollBar.SubscribeValueChanged(OnScrollBarValueChanged);
-                scrollBar.SetSmallChange(1);
-                scrollBar.SetLargeChange(1);
+                scrollBar.ScrollValueChanged += OnScrollBarValueChanged;
+                scrollBar.SmallChange = 1;
+                scrollBar.LargeChange = 1;
 
                 scrollBar.VisibleChanged += OnScrollBarVisibleChanged;
                 scrollBar.Visible = false;
@@ -753,12 +753,12 @@ namespace Positions
                 if (maximum <= 0)
                 {
                     scrollBar.Value = 1;
-                    scrollBar.SetMaximum(1);
+                    scrollBar.Maximum = 1;
                     scrollMaximum = 1;
                 }
                 else
                 {
-                    scrollBar.SetMaximum(maximum);
+                    scrollBar.Maximum = maximum;
                     scrollMaximum = maximum;
                     scrollBar.Value = value;
                 }
@@ -1205,8 +1205,8 @@ namespace Positions
                         }
                         else
                         {
-                            temp.SetColumnBackBrush(LevelItemColumn.Size, cond.BackColorBrush);
-                            temp.SetColumnForeBrush(LevelItemColumn.Size, cond.ForeColorBrush);
+                            temp.SetColumnBackBrush(LevelItemColumn.Qty, cond.BackColorBrush);
+                            temp.SetColumnForeBrush(LevelItemColumn.Qty, cond.ForeColorBrush);
                         }
 
                         break;
@@ -1231,8 +1231,8 @@ namespace Positions
                         }
                         else
                         {
-                            temp.SetColumnBackBrush(LevelItemColumn.Source, cond.BackColorBrush);
-                            temp.SetColumnForeBrush(LevelItemColumn.Source, cond.ForeColorBrush);
+                            temp.SetColumnBackBrush(LevelItemColumn.Mp, cond.BackColorBrush);
+                            temp.SetColumnForeBrush(LevelItemColumn.Mp, cond.ForeColorBrush);
                         }
 
                         break;
@@ -1938,21 +1938,21 @@ namespace Positions
 
             public XmlElement SaveSettings(bool isCommon = true)
             {
-                XmlElement xml = SettingsXml.XmlDocumentProvider.CreateElement("Level2");
+                XmlElement xml = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Level2");
 
                 try
                 {
-                    XmlElement asksNode = SettingsXml.XmlDocumentProvider.CreateElement("Asks");
+                    XmlElement asksNode = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Asks");
                     asksNode.AppendChild(asksTable.SaveLayout(isCommon));
                     xml.AppendChild(asksNode);
 
-                    XmlElement bidsNode = SettingsXml.XmlDocumentProvider.CreateElement("Bids");
+                    XmlElement bidsNode = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Bids");
                     bidsNode.AppendChild(bidsTable.SaveLayout(isCommon));
                     xml.AppendChild(bidsNode);
 
                     if (topPanel != null && topPanel.XmlSettings != null)
                     {
-                        XmlElement mdtopPanelSett = SettingsXml.XmlDocumentProvider.CreateElement("MDTopPanelSett");
+                        XmlElement mdtopPanelSett = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("MDTopPanelSett");
                         mdtopPanelSett.AppendChild(topPanel.XmlSettings);
                         xml.AppendChild(mdtopPanelSett);
                     }
@@ -2182,7 +2182,7 @@ namespace Positions
                     return;
                 }
 
-                if (ev.Column != LevelItemColumn.Size)
+                if (ev.Column != LevelItemColumn.Qty)
                 {
                     return;
                 }

@@ -915,11 +915,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         }
         try
         {
-            element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("IsVisibleQuotes"));
+            element.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("IsVisibleQuotes"));
             element.Attributes["IsVisibleQuotes"].Value = QuotesVisible.ToString();
-            element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("IsVisibleInstrInfo"));
+            element.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("IsVisibleInstrInfo"));
             element.Attributes["IsVisibleInstrInfo"].Value = InstrInfoVisible.ToString();
-            element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("IsVisibleOE"));
+            element.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("IsVisibleOE"));
             element.Attributes["IsVisibleOE"].Value = OrderEntryVisible.ToString();
         }
         catch
@@ -1071,7 +1071,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             return;
         }
         bool isAgregateByPrice = level2Panel.ZeroPriceLevel == Parties.AggregationMethod.ByPriceLevel;
-        level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.Source, "panel.Level2.Source".IsHidden() || isAgregateByPrice);
+        level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.Mp, "panel.Level2.Source".IsHidden() || isAgregateByPrice);
         level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.Value, "panel.level2.value".IsHidden());
         level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.TotalValue, "panel.level2.Total value".IsHidden());
     }
@@ -2152,7 +2152,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                 if (tmpProperty != null && tmpProperty.Value is string acc)
                 {
                     if (acc.Length > 0)
-                        level2Panel.HeaderBar.AccountName = acc;
+                        level2Panel.HeaderBar.AccountLogin = acc;
                 }
             }
             base.callBack(properties);
@@ -2515,16 +2515,16 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
     {
         get
         {
-            XmlElement element = SettingsXml.XmlDocumentProvider.CreateElement("panel");
-            element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("name"));
+            XmlElement element = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("panel");
+            element.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
             element.AppendChild(level2Panel.SaveSettings(true));
             element.AppendChild(xmlProperties);
             element.Attributes["name"].Value = ToString();
             try
             {
-                element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("IsVisibleInstrInfo"));
+                element.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("IsVisibleInstrInfo"));
                 element.Attributes["IsVisibleInstrInfo"].Value = InstrInfoVisible.ToString();
-                element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("IsVisibleOE"));
+                element.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("IsVisibleOE"));
                 element.Attributes["IsVisibleOE"].Value = OrderEntryVisible.ToString();
             }
             catch

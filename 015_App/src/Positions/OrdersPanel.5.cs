@@ -44,7 +44,7 @@ namespace Positions
             ToolStripMenuItem UnOCOMenuItem = GetMenuCommandById("panel.orders.menu.UnLinkAsOCO");
             ToolStripMenuItem ExecuteMenuItemSelected = GetMenuCommandById("panel.orders.menu.ExecuteAsMarket_selected");
 
-            OrderModifyTagToolStripMenuItem.Available = !Resources.Localizer.IsHidden(OrderModifyTagToolStripMenuItem.Tag.ToString());
+            OrderModifyTagToolStripMenuItem.Available = !Localization.Localizer.IsHidden(OrderModifyTagToolStripMenuItem.Tag.ToString());
             UseModifyTagToolStripMenuItem.Checked = PositionStore.UseModifyTag;
             ShowToolbarToolStripMenuItem.Checked = ShowToolBar;
             ShowToolbarToolStripMenuItem.Available = hideToolBarSetting;
@@ -54,11 +54,11 @@ namespace Positions
             // conditions combined.
             if (CancelAllByInstrumentMenuItem != null)
             {
-                CancelAllByInstrumentMenuItem.Visible = !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllByInstrument");
+                CancelAllByInstrumentMenuItem.Visible = !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllByInstrument");
             }
             if (CancelAllFromAccountMenuItem != null)
             {
-                CancelAllFromAccountMenuItem.Visible = !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllForAccount");
+                CancelAllFromAccountMenuItem.Visible = !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllForAccount");
             }
 
             bool functionTrading = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING");
@@ -70,30 +70,30 @@ namespace Positions
             
             if (CancelOrderMenuItem != null)
             {
-                CancelOrderMenuItem.Visible = functionTrading && !Resources.Localizer.IsHidden(CancelOrderMenuItem.Tag.ToString()) && !Utils.IsMAMPanel();
+                CancelOrderMenuItem.Visible = functionTrading && !Localization.Localizer.IsHidden(CancelOrderMenuItem.Tag.ToString()) && !Utils.IsMAMPanel();
             }
 
             if (ModifyMenuItem != null)
             {
-                ModifyMenuItem.Visible = functionTrading && !Resources.Localizer.IsHidden(ModifyMenuItem.Tag.ToString());
+                ModifyMenuItem.Visible = functionTrading && !Localization.Localizer.IsHidden(ModifyMenuItem.Tag.ToString());
             }
 
             if (dropDownMenu != null)
             {
                 dropDownMenu.Visible = (functionTrading && !functionProtective &&
-                                       !Resources.Localizer.IsHidden(dropDownMenu.Tag.ToString())) && tm;
+                                       !Localization.Localizer.IsHidden(dropDownMenu.Tag.ToString())) && tm;
             }
             if (ExecuteMenuItem != null)
             {
-                ExecuteMenuItem.Visible = functionTrading && !Resources.Localizer.IsHidden(ExecuteMenuItem.Tag.ToString());
+                ExecuteMenuItem.Visible = functionTrading && !Localization.Localizer.IsHidden(ExecuteMenuItem.Tag.ToString());
             }
             if (ExecuteMenuItem != null)
             {
-                ExecuteMenuItemSelected.Visible = !Resources.Localizer.IsHidden(ExecuteMenuItemSelected.Tag.ToString()) && !Utils.IsMAMPanel();
+                ExecuteMenuItemSelected.Visible = !Localization.Localizer.IsHidden(ExecuteMenuItemSelected.Tag.ToString()) && !Utils.IsMAMPanel();
             }
             if (DeleteMenuItem != null)
             {
-                DeleteMenuItem.Visible = functionTrading && !Resources.Localizer.IsHidden(DeleteMenuItem.Tag.ToString());
+                DeleteMenuItem.Visible = functionTrading && !Localization.Localizer.IsHidden(DeleteMenuItem.Tag.ToString());
             }
 
             if (CancelAllByInstrumentMenuItem != null)
@@ -113,8 +113,8 @@ namespace Positions
                 selected.Add((item as Accounts.OrderTableModel).CurrentOrder);
             }
 
-            OCOMenuItem.Visible = Utils.isAllOco(selected) && !Resources.Localizer.IsHidden(OCOMenuItem.Tag.ToString());
-            UnOCOMenuItem.Visible = Utils.isAllUnOco(selected) && !Resources.Localizer.IsHidden(UnOCOMenuItem.Tag.ToString());
+            OCOMenuItem.Visible = Utils.isAllOco(selected) && !Localization.Localizer.IsHidden(OCOMenuItem.Tag.ToString());
+            UnOCOMenuItem.Visible = Utils.isAllUnOco(selected) && !Localization.Localizer.IsHidden(UnOCOMenuItem.Tag.ToString());
 
             // Any selection, even of orders that cannot be linked, enables the OCO add and remove
             // items; only an empty selection disables them, with a localized reason.
@@ -129,7 +129,7 @@ namespace Positions
             // is disabled with a reason rather than hidden.
             if (RemoveMenuItem != null)
             {
-                RemoveMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllOrders");
+                RemoveMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllOrders");
                 if (GetAllOrders().Count > 0)
                 {
                     RemoveMenuItem.Enabled = true;
@@ -167,8 +167,8 @@ namespace Positions
                 {
                     subDropDownMenu.Enabled = cmdCancelOrder.IsAllowed;
                 }
-                CancelAllByInstrumentMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllByInstrument");
-                CancelAllFromAccountMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllForAccount");
+                CancelAllByInstrumentMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllByInstrument");
+                CancelAllFromAccountMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllForAccount");
                 Core2.MenuHelper.ApplyCheck(CancelOrderMenuItem, cmdCancelOrder);
                 Core2.MenuHelper.ApplyValidation(CancelAllByInstrumentMenuItem, AccountFilterEvaluator.CheckOrderCancel(orderClicked, false, true, false), null);
                 Core2.MenuHelper.ApplyValidation(CancelAllFromAccountMenuItem, AccountFilterEvaluator.CheckOrderCancel(orderClicked, false, false, true), null);
@@ -209,7 +209,7 @@ namespace Positions
                 {
                     ExecuteMenuItemTagToolStripMenuItem.Enabled = orderGroups.Count == 1 && !isBracketsSelected;
                     ExecuteMenuItemTagToolStripMenuItem.ToolTipText = "";
-                    ExecuteMenuItemTagToolStripMenuItem.Visible = cmdModifyOrder.IsAllowed && orderGroups.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null) && !Resources.Localizer.IsHidden(ExecuteMenuItemTagToolStripMenuItem.Tag.ToString());
+                    ExecuteMenuItemTagToolStripMenuItem.Visible = cmdModifyOrder.IsAllowed && orderGroups.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null) && !Localization.Localizer.IsHidden(ExecuteMenuItemTagToolStripMenuItem.Tag.ToString());
                 }
                 if (dropDownMenu != null)
                 {
@@ -274,7 +274,7 @@ namespace Positions
                     ExecuteMenuItemSelected.Text = Charting.Localization2.Translate("panel.orders.menu.ExecuteAsMarket") +
                       ((groupCount == 1) ? (" [" + groupStr + "]") :
                        (groupCount == 0) ? ("") : (" " + (Charting.Localization2.Translate("panel.orders.menu.SelectedOrders")) + " [" + groupCount + "]"));
-                    ExecuteMenuItemMamTagToolStripMenuItem.Visible = orderGroups.Count > 0 && !Resources.Localizer.IsHidden("panel.orders.menu.ExecuteAsMarket");
+                    ExecuteMenuItemMamTagToolStripMenuItem.Visible = orderGroups.Count > 0 && !Localization.Localizer.IsHidden("panel.orders.menu.ExecuteAsMarket");
                     if (orderGroups.Count <= 0)
                     {
                         Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, ValidationResult.Create("listGroups.Count <= 0"), null);
@@ -344,13 +344,13 @@ namespace Positions
                             // then replaced with the group id, and in the multi-group case set to
                             // null, so on a later opening the Tag check no longer uses the
                             // original value.
-                            CancelMenuItemTagToolStripMenuItem.Visible = CancelMenuItemTagToolStripMenuItem.Visible = onlyChanged && CancelMenuItemTagToolStripMenuItem.Tag != null ? !Resources.Localizer.IsHidden(CancelMenuItemTagToolStripMenuItem.Tag.ToString()) : false;
+                            CancelMenuItemTagToolStripMenuItem.Visible = CancelMenuItemTagToolStripMenuItem.Visible = onlyChanged && CancelMenuItemTagToolStripMenuItem.Tag != null ? !Localization.Localizer.IsHidden(CancelMenuItemTagToolStripMenuItem.Tag.ToString()) : false;
                             CancelMenuItemTagToolStripMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelAllByGroup") + " [" + orderGroups[0] + "]";
                             CancelMenuItemTagToolStripMenuItem.Tag = orderGroups[0].ToString();
                         }
                         else if (orderGroups.Count > 1)
                         {
-                            CancelMenuItemTagToolStripMenuItem.Visible = onlyChanged && CancelMenuItemTagToolStripMenuItem.Tag != null ? !Resources.Localizer.IsHidden(CancelMenuItemTagToolStripMenuItem.Tag.ToString()) : false;
+                            CancelMenuItemTagToolStripMenuItem.Visible = onlyChanged && CancelMenuItemTagToolStripMenuItem.Tag != null ? !Localization.Localizer.IsHidden(CancelMenuItemTagToolStripMenuItem.Tag.ToString()) : false;
                             CancelMenuItemTagToolStripMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelAllByGroup");
                             CancelMenuItemTagToolStripMenuItem.Tag = null;
                             // Child ids and the comma-joined "All" tag are built the same way as

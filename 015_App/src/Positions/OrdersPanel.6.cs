@@ -571,7 +571,7 @@ namespace Positions
         {
             // Under account link restriction, linking any number of accounts other than one clears
             // the filter instead of applying it.
-            if (Core2.FeatureToggles.IsAccountLinkRestricted() && ActionGate.IsEnabled() && accounts.Count != 1)
+            if (FeatureToggles.IsAccountLinkRestricted() && ActionGate.IsEnabled() && accounts.Count != 1)
             {
                 PositionStore.ApplyFilter(null, false, true);
                 return;

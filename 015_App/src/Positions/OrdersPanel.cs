@@ -402,7 +402,7 @@ namespace Positions
             isLayoutReady = true;
             // The stored flag means hide when false, so it is inverted here and then ANDed in
             // ShowToolBar.
-            hideToolBarSetting = !Resources.Localizer.GetBoolean("panel.orders.menu.ShowToolbar");
+            hideToolBarSetting = !Localization.Localizer.GetBoolean("panel.orders.menu.ShowToolbar");
             jbInit();
             UpdatePanelName();
             SetUpSearchControl(null, toolBarPanel, false);

@@ -130,10 +130,10 @@ namespace Positions
                             {
                                 var container = new ClosePositionMessage();
                                 container.Account = pItPosition.GetAccount();
-                                container.SetTradable(pItPosition.Tradable);
-                                container.SetInstrumentDescription(pItPosition.GetInstrument().InstrumentDescription);
-                                container.SetId(pItPosition.GetPositionId());
-                                container.SetProductType(InstrumentFormatter.GetDefaultProductType(pItPosition.GetInstrument(), pItPosition.GetAccount()));
+                                container.Contract = pItPosition.Tradable;
+                                container.Instrument = pItPosition.GetInstrument().InstrumentDescription;
+                                container.Comment = pItPosition.GetPositionId();
+                                container.ProductType = InstrumentFormatter.GetDefaultProductType(pItPosition.GetInstrument(), pItPosition.GetAccount());
                                 tOrders.Add(container);
                             }
 
@@ -531,7 +531,7 @@ namespace Positions
         /// </summary>
         private void OnRowDoubleClick(QuickTable table, TableRow row)
         {
-            if (Resources.Localizer.IsHidden("panel.positions.doubleClickAvailability")) return;
+            if (Localization.Localizer.IsHidden("panel.positions.doubleClickAvailability")) return;
             if (Utils.IsTradingLocked()) return;
 
             // Double click closes only the first selected row's position, and only when the

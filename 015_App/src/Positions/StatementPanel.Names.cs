@@ -22,33 +22,18 @@ namespace Positions
                 }
             }
 
-            /// <summary>The panel's tool strip shown with the table (LinkedToolBar).</summary>
-            public System.Windows.Forms.ToolStrip HostToolStrip
-            {
-                get { return table.LinkedToolBar; }
-                set { table.LinkedToolBar = value; }
-            }
         }
 
         extension(AdvancedButtonGroupLocation)
         {
-            /// <summary>The right end of the button group (Right).</summary>
-            public static AdvancedButtonGroupLocation RightSide => AdvancedButtonGroupLocation.Right;
         }
 
         extension(AdvancedButtonStyle)
         {
-            /// <summary>A button showing only its image: the toolbar look (as the panels' image buttons use).</summary>
-            public static AdvancedButtonStyle Image => AdvancedButtonStyle.ToolBar;
         }
 
         extension(AdvancedControls.ButtonStyleMap style)
         {
-            /// <summary>The button's images for the normal, hover, pressed and disabled states (SetBaseImages).</summary>
-            public void AddStyleSetting(Image normal, Image hover, Image pressed, Image disabled)
-            {
-                style.SetBaseImages(normal, hover, pressed, disabled);
-            }
         }
     }
 }

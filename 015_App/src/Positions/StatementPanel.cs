@@ -45,7 +45,7 @@ namespace Positions
             PositionStore.BulkInsertMode= true;
             PositionStore.ColoringRowsEnabled = false;
             PositionStore.AutoSizeColumns = true;
-            PositionStore.HostToolStrip = PopupMenu;
+            PositionStore.LinkedToolBar = PopupMenu;
             PositionStore.Dock = DockStyle.Fill;
             // Sets the default sort column by index. It depends on the column order of
             // StatementItem.
@@ -75,7 +75,7 @@ namespace Positions
 
             _btnRefresh = new AdvancedButton();
             _btnRefresh.ImageAlign = ContentAlignment.MiddleCenter;
-            _btnRefresh.MainButtonGroupLocation = AdvancedButtonGroupLocation.RightSide;
+            _btnRefresh.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
             _btnRefresh.Width = 25;
             _btnRefresh.Name = "refreshAllChartsButton";
             _btnRefresh.Click += _btnRefresh_Click;
@@ -161,11 +161,11 @@ namespace Positions
             if (_btnRefresh != null)
             {
                 Theme th = AppContext2.Instance.ThemeColors;
-                ButtonStyle2 _btnRefreshStyleSettings = ButtonStyle2.CreateStyleSettingsForStyle(AdvancedButtonStyle.Image);
+                ButtonStyle2 _btnRefreshStyleSettings = ButtonStyle2.CreateStyleSettingsForStyle(AdvancedButtonStyle.ToolBar);
                 Bitmap bmpNormal = th.GetBitmap("common_icons.icon_refresh.png", false);
                 Bitmap bmpDisabled = th.GetBitmap("common_icons.icon_refresh_disabled.png", false);
                 Bitmap bmpHover = th.GetBitmap("common_icons.icon_refresh_hover.png", false);
-                _btnRefreshStyleSettings.AddStyleSetting(bmpNormal, bmpHover, bmpHover, bmpDisabled);
+                _btnRefreshStyleSettings.SetBaseImages(bmpNormal, bmpHover, bmpHover, bmpDisabled);
                 _btnRefresh.ApplyStyles(_btnRefreshStyleSettings);
             }
         }

@@ -590,9 +590,9 @@ namespace Positions
                 data.SetInstrument(newInstrument);
                 data.SetIncremental(false);
                 data.__n2cb81ac73427a96581fc28e4(chartIntegrated);
-                data.__n899b3e39b712f549fc2ed9e0(new TimeFrame(
+                data.Options = new TimeFrame(
                     newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? 4 : 1,
-                    account != null ? account.SpreadPlan : null));
+                    account != null ? account.SpreadPlan : null);
                 data.Options.__n7d1f8eac72930b856ed8ca32(onlyMainSession);
 
                 // Конец периода не позже текущего времени
@@ -1886,8 +1886,8 @@ namespace Positions
                         else
                         {
                             //трактуем объемы как штуки и переводим их в реальный объем
-                            string bidQty_ = PriceFormatter.FormatVolume(subscribedInstrument, bidQty / subscribedInstrument.LotSize, account, Utils.__n8ec8bb1b7a871e549e80d81c);
-                            string askQty_ = PriceFormatter.FormatVolume(subscribedInstrument, askQty / subscribedInstrument.LotSize, account, Utils.__n8ec8bb1b7a871e549e80d81c);
+                            string bidQty_ = PriceFormatter.FormatVolume(subscribedInstrument, bidQty / subscribedInstrument.LotSize, account, ProductType.General);
+                            string askQty_ = PriceFormatter.FormatVolume(subscribedInstrument, askQty / subscribedInstrument.LotSize, account, ProductType.General);
                             venue = bidQty_ + " x " + askQty_;
                         }
                     }
@@ -1899,7 +1899,7 @@ namespace Positions
                         }
                         else
                         {
-                            venue = PriceFormatter.FormatVolume(subscribedInstrument, bidQty, account, Utils.__n8ec8bb1b7a871e549e80d81c) + "x" + PriceFormatter.FormatVolume(subscribedInstrument, askQty, account, Utils.__n8ec8bb1b7a871e549e80d81c);
+                            venue = PriceFormatter.FormatVolume(subscribedInstrument, bidQty, account, ProductType.General) + "x" + PriceFormatter.FormatVolume(subscribedInstrument, askQty, account, ProductType.General);
                         }
                     }
 

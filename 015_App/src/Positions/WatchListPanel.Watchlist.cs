@@ -296,7 +296,7 @@ namespace Positions
         {
             // hk upper case
             // ignore hotkeys pressing
-            if (char.IsLetterOrDigit(e.KeyChar) && !(Core2.FeatureToggles.IsEnabled() && char.IsUpper(e.KeyChar)))
+            if (char.IsLetterOrDigit(e.KeyChar) && !(FeatureToggles.IsEnabled() && char.IsUpper(e.KeyChar)))
             {
                 // Bounds is relative to the parent, so it is converted to screen coordinates when
                 // there is a parent, to place the add screen over the panel.
@@ -991,7 +991,7 @@ namespace Positions
 
                     ApplicationPanelBase panel = AccessControl.Instance.OpenOrderEntry(true, true, false, Screen.FromControl(this), ivh.Instrument?.InstrumentDescription, false);
 
-                    if (panel == null || !Core2.FeatureToggles.IsEnabled())
+                    if (panel == null || !FeatureToggles.IsEnabled())
                         return;
                     // ApplyAccountLinking receives only the panel's linked accounts. The selected
                     // trading account fallback added below reaches only AccountLinking_In.

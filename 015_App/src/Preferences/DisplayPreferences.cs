@@ -21,7 +21,7 @@ namespace Preferences
             XmlDocument document = new XmlDocument();
             XmlElement element = document.CreateElement("DisplayPreferences");
             element.SetAttribute("theme", ((int)Core2.AppContext2.Instance.GetTheme()).ToString());
-            element.SetAttribute("language", Resources.Localizer.GetCurrentLanguage() ?? string.Empty);
+            element.SetAttribute("language", global::Charting.Localization2.CurrentLocale ?? string.Empty);
             return element;
         }
     }

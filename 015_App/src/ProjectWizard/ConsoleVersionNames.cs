@@ -76,10 +76,6 @@ namespace ProjectWizard
 
         extension(Charting.AppContext context)
         {
-            public Charting.UserSession GetLoginService()
-            {
-                return context.AccountData;
-            }
         }
     }
 }

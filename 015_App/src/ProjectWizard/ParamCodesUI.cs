@@ -380,7 +380,7 @@ namespace ProjectWizard
 					parameterRange.Precision = (int)value;
 					if ( (Object)(descriptor) != null )
 					{
-						descriptor.SetPrecision( parameterRange.Precision );
+						descriptor.DecimalPlaces = parameterRange.Precision;
 					}
 				}
 				return;
@@ -656,7 +656,7 @@ namespace ProjectWizard
 		private string GetTargetName()
 		{
 			// Falls back to the raw enum name when no localized string exists.
-			if ( Resources.Localizer.HasKey( "enum.Target." + target.target.ToString() ) )
+			if ( Localization.Localizer.HasKey( "enum.Target." + target.target.ToString() ) )
 			{
 				return Charting.Localization2.Translate( "enum.Target." + target.target.ToString() );
 			}

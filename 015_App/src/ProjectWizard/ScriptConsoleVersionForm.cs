@@ -81,22 +81,22 @@ namespace ProjectWizard
                 }
                 else
                 {
-                    return Resources.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path });
+                    return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path });
                 }
 
                 if (index != -1)
                 {
-                    return Resources.Localizer.GetString("ScriptConsoleVersion.InvalidPathName", new[] { fileName });
+                    return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPathName", new[] { fileName });
                 }
 
                 if (!Path.IsPathRooted(path))
                 {
-                    return Resources.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path });
+                    return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path });
                 }
             }
             catch 
             {
-                return Resources.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path });
+                return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path });
             }
 
             return null;
@@ -247,7 +247,7 @@ namespace ProjectWizard
                     }
                 }
 
-                foreach (var name in com.TalnoNor.Trading.VendorServices.GetExternalLibsNames(Core2.AppContext.Instance.GetLoginService().GetTradingSchema()))
+                foreach (var name in com.TalnoNor.Trading.VendorServices.GetExternalLibsNames(Core2.AppContext.Instance.AccountData.GetTradingSchema()))
                 {
                     // Single throws when a required library is absent or matched more than once,
                     // which aborts the export into the generic failure message with the folder

@@ -280,7 +280,7 @@ namespace QuickTableControls
             if (lastColumn != null)
             {
                 bool flag1 = false;
-                bool flag4 = Resources.Localizer.IsRightToLeft();
+                bool flag4 = global::Charting.Localization2.IsRightToLeft();
 
                 // Each row's Bounds and IsShown are reset on every paint. Hit testing reads them,
                 // so they must match what was drawn.

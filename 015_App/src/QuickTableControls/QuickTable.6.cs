@@ -817,7 +817,7 @@ namespace QuickTableControls
         {
             // With isCommon the element holds the layout, the sort attributes and the alerts.
             // Without it, it holds only the per-column colours.
-            XmlElement root = SettingsXml.XmlDocumentProvider.CreateElement("table");
+            XmlElement root = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("table");
 
             if (isCommon)
             {
@@ -825,13 +825,13 @@ namespace QuickTableControls
                 root.SetAttribute("GroupIndex", this.scrollDirection.ToString());
                 root.SetAttribute("SortOrder", this.SortAscending.ToString());
             }
-            XmlElement columns = SettingsXml.XmlDocumentProvider.CreateElement("columns");
+            XmlElement columns = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("columns");
             root.AppendChild(columns);
 
             for (int index = 0; index < this.tableColumns.Count; index++)
             {
                 var column = this.tableColumns[index];
-                XmlElement columnElement = SettingsXml.XmlDocumentProvider.CreateElement("column");
+                XmlElement columnElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("column");
 
                 if (isCommon)
                     WriteColumnXml(columnElement, column); // QuickTableColumn serialization to element
@@ -952,8 +952,8 @@ namespace QuickTableControls
         {
             get
             {
-                XmlElement root = SettingsXml.XmlDocumentProvider.CreateElement("table");
-                XmlElement fontElement = SettingsXml.XmlDocumentProvider.CreateElement("DefaultFont");
+                XmlElement root = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("table");
+                XmlElement fontElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("DefaultFont");
                 if (Font != null)
                 {
                     fontElement.SetAttribute("FontFamily", Font.FontFamily.Name);
@@ -970,13 +970,13 @@ namespace QuickTableControls
                 root.SetAttribute("GroupIndex", this.scrollDirection.ToString());
                 root.SetAttribute("SortOrder", this.SortAscending.ToString());
 
-                XmlElement columns = SettingsXml.XmlDocumentProvider.CreateElement("columns");
+                XmlElement columns = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("columns");
                 root.AppendChild(columns);
 
                 for (int index = 0; index < this.tableColumns.Count; index++)
                 {
                     var column = this.tableColumns[index];
-                    XmlElement columnElement = SettingsXml.XmlDocumentProvider.CreateElement("column");
+                    XmlElement columnElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("column");
 
                     WriteColumnXml(columnElement, column); // QuickTableColumn serialization to element
                     WriteColumnColors(columnElement, column); // QuickTableColumn theme serialization to element 
@@ -1089,7 +1089,7 @@ namespace QuickTableControls
 
             if (column.CellFont != null)
             {
-                XmlElement cellFontElement = SettingsXml.XmlDocumentProvider.CreateElement("Font");
+                XmlElement cellFontElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Font");
                 cellFontElement.SetAttribute("FontFamily", column.CellFont.FontFamily.Name);
                 cellFontElement.SetAttribute("Size", column.CellFont.Size.ToString());
                 cellFontElement.SetAttribute("Style", ((int)column.CellFont.Style).ToString());
@@ -1102,7 +1102,7 @@ namespace QuickTableControls
 
             if (column.HeaderFont != null)
             {
-                XmlElement headerFontElement = SettingsXml.XmlDocumentProvider.CreateElement("HeaderFont");
+                XmlElement headerFontElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("HeaderFont");
 
                 headerFontElement.SetAttribute("FontFamily", column.HeaderFont.FontFamily.Name);
                 headerFontElement.SetAttribute("Size", column.HeaderFont.Size.ToString());

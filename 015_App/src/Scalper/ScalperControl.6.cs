@@ -284,12 +284,12 @@ namespace Scalper
 
 				if (typeEnum == PositionInfoControl.PositionInfoTypeEnum.None)
 				{
-					ToolTipManager.Instance().HideTooltip(this);
-					ToolTipManager.Instance().ClearPending(); // drops a tooltip still waiting to appear
+					TooltipTypes.TooltipManager.Instance().HideTooltip(this);
+					TooltipTypes.TooltipManager.Instance().ClearPending(); // drops a tooltip still waiting to appear
 				}
 				else
 				{
-					ToolTipManager.Instance().SetToolTip(this, Localization2.Translate("PositionInfo." + typeEnum.ToString() + "ToolTip"), true, false);
+					TooltipTypes.TooltipManager.Instance().SetToolTip(this, Localization2.Translate("PositionInfo." + typeEnum.ToString() + "ToolTip"), true, false);
 				}
 			}
 

@@ -371,12 +371,12 @@ namespace ScalperElements
                 if (type != PositionInfoControl.PositionInfoTypeEnum.None)
                 {
                     isMouseTraidingRendererHovered = true;
-                    ToolTipManager.Instance().SetToolTip(this, Charting.Localization2.Translate("PositionInfo." + type + "ToolTip"), true, false);
+                    TooltipTypes.TooltipManager.Instance().SetToolTip(this, Charting.Localization2.Translate("PositionInfo." + type + "ToolTip"), true, false);
                 }
                 else
                 {
                     isMouseTraidingRendererHovered = false;
-                    ToolTipManager.Instance().HideTooltip(this);
+                    TooltipTypes.TooltipManager.Instance().HideTooltip(this);
                 }
             }
             // Auto scroll is effectively disabled over the trading columns and runs with delay 5

@@ -163,7 +163,7 @@ namespace Screens {
 			// Every subscription made here has a matching removal in OnFormClosed. If one is added
 			// without its removal, the closed form stays reachable from the chart and the main
 			// form ticks.
-			AdvancedChartPanel.Chart.AddIndicatorsChanged(new System.Action(this.OnIndicatorsChanged));
+			AdvancedChartPanel.Chart.IndicatorsOverlaysChanged += new System.Action(this.OnIndicatorsChanged);
 			AdvancedChartPanel.FormClosing+=new System.Windows.Forms.FormClosingEventHandler(this.OnChartPanelClosing);
 			this.BuildContextMenu();
 			this.SubscribeToolEvents();
@@ -215,7 +215,7 @@ namespace Screens {
 			this.UpdateColumnVisibility();
 		}
 		public void BuildContextMenu() {
-			this.contextMenu.Renderer = (System.Windows.Forms.ToolStripRenderer)Core2.ThemeRenderer.Current2();
+			this.contextMenu.Renderer = (System.Windows.Forms.ToolStripRenderer)Core2.MenuRenderer.Current2();
 			ToolStripMenuItem menuItem = new System.Windows.Forms.ToolStripMenuItem(Localization2.Translate("chart.menu.ObjectManager.RemoveSelected"));
 			menuItem.Tag = "chart.menu.ObjectManager.RemoveSelected";
 			menuItem.Visible = true;
@@ -284,10 +284,10 @@ namespace Screens {
 					// here.
 					double avgTime = 0;
 					DrawingItem drawing = managerItem.Data as DrawingItem;
-					for (int i = 0; i < drawing.DrawObject.Points.Length; i++){
-						avgTime += drawing.DrawObject.Points[i][0];
+					for (int i = 0; i < drawing.Tool.Points.Length; i++){
+						avgTime += drawing.Tool.Points[i][0];
 					}
-					avgTime = avgTime/drawing.DrawObject.Points.Length;
+					avgTime = avgTime/drawing.Tool.Points.Length;
 					this.chartPanel.Chart.ScrollToTime(new System.DateTime((long)avgTime,System.DateTimeKind.Utc),ChartNavigation.ScrollAlignment.Default);
 					// Only the target drawing stays selected, so that it stands out once the chart
 					// has scrolled to it.
@@ -299,13 +299,13 @@ namespace Screens {
 					// the second point must lie strictly inside the visible time range. If either
 					// is at or past an edge, the chart scrolls again to the first point so that
 					// the tool's anchor is on screen.
-					if(!(this.chartPanel.Chart.GetVisibleTimeRange().Max>drawing.DrawObject.Points[0][0]) ||
-						!(this.chartPanel.Chart.GetVisibleTimeRange().Min<drawing.DrawObject.Points[0][0]) ||
-						(drawing.DrawObject.PointsCount>=2 && (
-						!(this.chartPanel.Chart.GetVisibleTimeRange().Max>drawing.DrawObject.Points[1][0]) ||
-						!(this.chartPanel.Chart.GetVisibleTimeRange().Min<drawing.DrawObject.Points[1][0]))
+					if(!(this.chartPanel.Chart.GetVisibleTimeRange().Max>drawing.Tool.Points[0][0]) ||
+						!(this.chartPanel.Chart.GetVisibleTimeRange().Min<drawing.Tool.Points[0][0]) ||
+						(drawing.Tool.PointsCount>=2 && (
+						!(this.chartPanel.Chart.GetVisibleTimeRange().Max>drawing.Tool.Points[1][0]) ||
+						!(this.chartPanel.Chart.GetVisibleTimeRange().Min<drawing.Tool.Points[1][0]))
 					)){
-						this.chartPanel.Chart.ScrollToTime(new System.DateTime((long)drawing.DrawObject.Points[0][0],System.DateTimeKind.Utc),ChartNavigation.ScrollAlignment.Default);
+						this.chartPanel.Chart.ScrollToTime(new System.DateTime((long)drawing.Tool.Points[0][0],System.DateTimeKind.Utc),ChartNavigation.ScrollAlignment.Default);
 					}
 					break;
 				case 4:
@@ -353,7 +353,7 @@ namespace Screens {
 					((ChartElement)(IndicatorItem)managerItem.Data).Visible = !((ChartElement)(IndicatorItem)managerItem.Data).Visible;
 					break;
 				case ObjectManagerType.Overlays:
-					((ChartElement)((OverlayItem)managerItem.Data).Overlay).Visible = !((ChartElement)((OverlayItem)managerItem.Data).Overlay).Visible;
+					((ChartElement)((OverlayItem)managerItem.Data).Renderer).Visible = !((ChartElement)((OverlayItem)managerItem.Data).Renderer).Visible;
 					break;
 				default:
 					return;
@@ -404,7 +404,7 @@ namespace Screens {
 			ActiveType=type;
 			this.objectTable.ResetRows();
 			if(type == ObjectManagerType.Indicators){
-				foreach(IndicatorItem obj in chartPanel.Chart.GetIndicators()){
+				foreach(IndicatorItem obj in chartPanel.Chart.IndicatorRenderers){
 					TableRow row = this.objectTable.GetOrCreateRow(new ObjectManagerItem(obj, type,0));
 					this.SetupRow(row);
 				}
@@ -443,10 +443,10 @@ namespace Screens {
 		private void UpdateCounts(){
 			if(this.chartPanel == null || this.chartPanel.Chart == null)
 				return;
-			this.indicatorsCount=this.chartPanel.Chart.GetIndicators().Count;
+			this.indicatorsCount=this.chartPanel.Chart.IndicatorRenderers.Count;
 			this.toolsCount=0;
 			foreach(KeyValuePair<ChartToolManager,int> tools in this.ToolManagers()){
-				this.toolsCount += tools.Key.Tools.Where(t=> t.DrawObject.IsGlobal() || (t.DrawObject.ChartId.HasValue && t.DrawObject.ChartId.Value==this.chartPanel.Chart.ChartID)).Count();
+				this.toolsCount += tools.Key.Tools.Where(t=> t.Tool.IsSyncActive || (t.Tool.ChartId.HasValue && t.Tool.ChartId.Value==this.chartPanel.Chart.ChartID)).Count();
 			}
 			this.overlaysCount=this.chartPanel.Chart.Overlays.Count;
 			this.UpdateTabTitles();
@@ -495,10 +495,10 @@ namespace Screens {
 		}
 		
 		private void OnToolRemoved(DrawingItem obj){
-			if(obj.DrawObject != null && this.ActiveType == ObjectManagerType.DrawObjects){
+			if(obj.Tool != null && this.ActiveType == ObjectManagerType.DrawObjects){
 				// Rows for drawn tools are keyed by the object id, the same ItemId that
 				// ObjectManagerItem gives them, so the row can be removed by that id.
-				this.objectTable.RemoveRow(obj.DrawObject.GetId());
+				this.objectTable.RemoveRow(obj.Tool.DisplayName);
 			}
 		}
 
@@ -520,7 +520,7 @@ namespace Screens {
 			if(item!=null){
 				DrawingItem d = item.Data as DrawingItem;
 				if(d!=null){
-					row.Active = d.DrawObject.IsGlobal() || (d.DrawObject.ChartId.HasValue && d.DrawObject.ChartId.Value==this.chartPanel.Chart.ChartID);
+					row.Active = d.Tool.IsSyncActive || (d.Tool.ChartId.HasValue && d.Tool.ChartId.Value==this.chartPanel.Chart.ChartID);
 				}
 			}
 		}
@@ -619,7 +619,7 @@ namespace Screens {
 				Screens.MainForm.Instance.Backgr6Tick-=new RefreshHandler(this.OnBackgroundTick);
 				Screens.MainForm.Instance.GuiTick1-=new RefreshHandler(this.OnGuiTick);
 				this.UnsubscribeToolEvents();
-				this.chartPanel.Chart.RemoveIndicatorsChanged(new System.Action(this.OnIndicatorsChanged));
+				this.chartPanel.Chart.IndicatorsOverlaysChanged -= new System.Action(this.OnIndicatorsChanged);
 				this.chartPanel.FormClosing-=new System.Windows.Forms.FormClosingEventHandler(this.OnChartPanelClosing);
 				openInstances.Remove(this.chartPanel);
 				this.chartPanel=null;
@@ -808,7 +808,7 @@ namespace Screens {
 				windowNumber = toolWinNum;
 				// Drawn tools use their object id so that OnToolRemoved can find the row. Other
 				// items get an id from a static counter that only ever grows.
-				itemId = type == ObjectManagerType.DrawObjects ? ((DrawingItem)data).DrawObject.GetId() : (nextId++).ToString();
+				itemId = type == ObjectManagerType.DrawObjects ? ((DrawingItem)data).Tool.DisplayName : (nextId++).ToString();
 			}
 			public void ReleaseData() {
 				Data = null;
@@ -849,7 +849,7 @@ namespace Screens {
 							case ObjectManagerType.DrawObjects:
 								return Localization2.Translate(((DrawingItem)Data).Name);
 							case ObjectManagerType.Overlays:
-								return ((OverlayItem)Data).Info.ShortName;
+								return ((OverlayItem)Data).Symbol.ShortName;
 							default:
 								return "";
 						}
@@ -871,7 +871,7 @@ namespace Screens {
 							case ObjectManagerType.DrawObjects:
 								return true;
 							case ObjectManagerType.Overlays:
-								return ((ChartElement)((OverlayItem)Data).Overlay).Visible;
+								return ((ChartElement)((OverlayItem)Data).Renderer).Visible;
 							default:
 								return false;
 						}

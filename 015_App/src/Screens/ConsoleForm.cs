@@ -45,7 +45,7 @@ namespace Screens
 			((CheckBox)this.delayNonFixedSymbolCheckBox).CheckedChanged += new EventHandler(this.OnDelayNonFixedSymbolChanged);
 			((CheckBox)this.chartHistoryLogsCheckBox).Checked = Core2.ChartHostRegistry.HistoryLogsEnabled;
 			((CheckBox)this.allMessageLoggingCheckBox).Checked = Utils.AllMessageLogging;
-			((CheckBox)this.showAllLocalizationCheckBox).Checked = Resources.Localizer.IsShowingAllKeys();
+			((CheckBox)this.showAllLocalizationCheckBox).Checked = Localization.Localizer.IsShowingAllKeys();
 			((CheckBox)this.saveKeysCheckBox).Checked = false;
 			((Control)this.saveKeysComboBox).Enabled = false;
 			((CheckBox)this.layoutManagerCheckBox).Checked = Utils.LayoutManagerEnabled;
@@ -53,7 +53,7 @@ namespace Screens
 			string[] array = Charting.Localization2.GetVisibleLocales();
 			for (int i = 0; i < array.Length; i++)
 			{
-				((ArrayList)this.saveKeysComboBox.Items).Add(new Utils.ComboItem(Charting.Localization2.Translate(Resources.Localizer.GetLanguageKey(array[i])), array[i]));
+				((ArrayList)this.saveKeysComboBox.Items).Add(new Utils.ComboItem(Charting.Localization2.Translate(Localization.Localizer.GetLanguageKey(array[i])), array[i]));
 			}
 			// Assumes at least one language is returned. Selecting index 0 of an empty list
 			// throws.
@@ -135,17 +135,17 @@ namespace Screens
 			RssManagement.UpdateChecker.CheckInterval = (int)this.updateIntervalNumeric.Value;
 			Core2.ChartHostRegistry.HistoryLogsEnabled = ConsoleForm.instance.chartHistoryLogsCheckBox.Checked;
 			Utils.AllMessageLogging = ConsoleForm.instance.allMessageLoggingCheckBox.Checked;
-			Resources.Localizer.SetShowAllKeys(ConsoleForm.instance.showAllLocalizationCheckBox.Checked);
+			Localization.Localizer.SetShowAllKeys(ConsoleForm.instance.showAllLocalizationCheckBox.Checked);
 			Utils.LayoutManagerEnabled = ConsoleForm.instance.layoutManagerCheckBox.Checked;
 			// The current language is reapplied to whichever main window exists so the
 			// show-all-keys setting takes effect at once.
 			if (Utils.IsBuilderApplication)
 			{
-				RssManagement.AppContext.MainWindow.ApplyLanguage(Resources.Localizer.GetCurrentLanguage());
+				RssManagement.AppContext.MainWindow.ApplyLanguage(global::Charting.Localization2.CurrentLocale);
 			}
 			else
 			{
-				MainForm.Instance.ApplyLanguage(Resources.Localizer.GetCurrentLanguage());
+				MainForm.Instance.ApplyLanguage(global::Charting.Localization2.CurrentLocale);
 			}
 			if (((CheckBox)this.saveKeysCheckBox).Checked && this.saveKeysComboBox.SelectedItem != null)
 			{
@@ -259,7 +259,7 @@ namespace Screens
 				}
 				// The settings are saved first so the file read back here reflects the current
 				// session before logins and paths are stripped from the copy.
-				XmlDocument xmlDocument = Resources.SettingsXml.LoadDocument(System.IO.Path.Combine(Resources.ProjectPaths.AppDataAppFolder, Core2.AppContext.Instance.GetIniFileName()));
+				XmlDocument xmlDocument = Charting.SettingsXmlStore.LoadDocument(System.IO.Path.Combine(Resources.ProjectPaths.AppDataAppFolder, Core2.AppContext.Instance.GetIniFileName()));
 				// Standalone mode only clears four path-like properties. The full client also
 				// strips logins, passwords, account data and caches.
 				if (Utils.IsBuilderApplication)
@@ -356,7 +356,7 @@ namespace Screens
 						XmlNode xmlNode3 = xmlNode.Attributes.GetNamedItem("value");
 						if (xmlNode3 != null)
 						{
-							xmlNode3.Value = Utils.HidePath(Resources.Localizer.GetDefaultWorkspacePath());
+							xmlNode3.Value = Utils.HidePath(global::Charting.Localization2.DefaultWorkspacesPath);
 						}
 					}
 				}

@@ -72,10 +72,6 @@ namespace Screens
 
         extension(AdvancedControls.ButtonStyleMap style)
         {
-            public void SetArrowImages(Image @default, Image hover, Image pressed, Image disabled)
-            {
-                style.SetBaseImageOverlays(@default, hover, pressed, disabled);
-            }
         }
 
         extension(ControlLayout.LabelLayoutSettings settings)

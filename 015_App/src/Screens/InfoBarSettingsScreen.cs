@@ -756,7 +756,7 @@ namespace Screens
 
             addButtonStyle.SetImages(_normal, _hover, _hover, _normal);
             addButtonStyle.SetCheckedImages(_normal, _hover, _hover, _normal);
-            addButtonStyle.SetArrowImages(upEnabled, upPressed, upPressed, upDisabled);
+            addButtonStyle.SetBaseImageOverlays(upEnabled, upPressed, upPressed, upDisabled);
 
             addButton.ApplyStyles(addButtonStyle);
 

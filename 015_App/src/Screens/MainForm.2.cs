@@ -30,9 +30,9 @@ namespace Screens {
 		public void ApplyLanguage(string lang) {
 			if (string.IsNullOrEmpty(lang)) return;
 
-			Resources.Localizer.SetLanguage(lang);
+			Localization.Localizer.SetLanguage(lang);
 
-			if (Resources.Localizer.IsRightToLeft())
+			if (global::Charting.Localization2.IsRightToLeft())
 				RightToLeft = RightToLeft.Yes;
 			else
 				RightToLeft = RightToLeft.No;
@@ -353,28 +353,28 @@ namespace Screens {
 			// saves from interleaving their nodes. Any exception is logged and reported as false.
 			lock (saveLock) {
 				try {
-					Resources.SettingsXml.Clear();
+					Charting.SettingsXmlStore.Clear();
 
 					// The saved connections go first, as the main window of the older rendering
 					// saves them (NetTrader/MainForm.2.cs SaveSessionState): without them the next
 					// start has no connection to log in with.
-					Resources.SettingsXml.Add(TradeHistory.TradeApplication.Instance.Connections.ConnectionsNode);
-					Resources.SettingsXml.Add(WorkspaceState);
-					Resources.SettingsXml.Add(Docking.WorkspaceSettings);
+					Charting.SettingsXmlStore.Add(TradeHistory.TradeApplication.Instance.Connections.ConnectionsNode);
+					Charting.SettingsXmlStore.Add(WorkspaceState);
+					Charting.SettingsXmlStore.Add(Docking.WorkspaceSettings);
 					var ofd = Core2.AppContext.Instance.AccountData.SaveToXml();
 					if (ofd != null)
-						Resources.SettingsXml.Add(ofd);
+						Charting.SettingsXmlStore.Add(ofd);
 
-					Resources.SettingsXml.Add(Core2.AppContext.Instance.UserSettings().ToXml());
-					Resources.SettingsXml.Add(AccountSelection.KeyGestureParser.Current().SettingsNode);
+					Charting.SettingsXmlStore.Add(Core2.AppContext.Instance.UserSettings().ToXml());
+					Charting.SettingsXmlStore.Add(AccountSelection.KeyGestureParser.Current().SettingsNode);
 
 					if (AccountDetailsWidget != null)
-						Resources.SettingsXml.Add(AccountDetailsWidget.SerializedState);
+						Charting.SettingsXmlStore.Add(AccountDetailsWidget.SerializedState);
 
-					Resources.SettingsXml.Add(ApplicationPanelBase.SavedLinkedSymbols);
+					Charting.SettingsXmlStore.Add(ApplicationPanelBase.SavedLinkedSymbols);
 
-					Resources.SettingsXml.Add(Preferences.DisplayPreferences.Current().ToXml());
-					Resources.SettingsXml.Add(Notifications.NotificationCenter.Current().Settings.ToXml());
+					Charting.SettingsXmlStore.Add(Preferences.DisplayPreferences.Current().ToXml());
+					Charting.SettingsXmlStore.Add(Notifications.NotificationCenter.Current().Settings.ToXml());
 
 					return Resources.ProjectPaths.SaveSettingsOnExit(show);
 				}

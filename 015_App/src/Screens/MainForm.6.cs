@@ -331,7 +331,7 @@ namespace Screens
         // Only when web notifications are off, the account lacks TERMINAL_HTML, and the item is a
         // report message does the message origin decide the route. Non-default origins, or a
         // missing host, go to the Tooltiper queue.
-        if (!Core2.FeatureToggles.IsWebNotificationsEnabled() && !flag1 && reportTooltip != null)
+        if (!FeatureToggles.IsWebNotificationsEnabled() && !flag1 && reportTooltip != null)
         {
           if (reportTooltip.ReportMessage.GetOrigin() == MessageOrigin.Default && this.statusBarControl != null)
           {
@@ -370,7 +370,7 @@ namespace Screens
           else
             MessageInfoDialog.Show(messageInfo);
         }
-        Core2.AppContext.Instance.AccountData.DCache.GetMessageInfoStore().AddNotification(messageInfo, true);
+        Core2.AppContext.Instance.AccountData.DCache.EventCache.AddNotification(messageInfo, true);
       }
     }
 
@@ -520,7 +520,7 @@ namespace Screens
               string toolTipText = ExternalComponentManager.Instance.GetHoverPicture(component);
               RibbonCommand command = new RibbonCommand(keyString, ExternalComponentManager.Instance.GetMenuItemKey(key), "", menuContext.group.Id, (string) null, (string) null, (string) null, name, toolTipText, 0, keyString);
               command.Enabled = !keyValuePair.Value;
-              command.Visible = Core2.FeatureToggles.IsExternalComponentsEnabled();
+              command.Visible = FeatureToggles.IsExternalComponentsEnabled();
               menuContext.group.Items.Add(command);
               key.Tag = (object) command;
               GroupedMenuStrip.LocalizeItem((ToolStripItem) key);
@@ -582,7 +582,7 @@ namespace Screens
             RibbonCommand command = new RibbonCommand("ENVIROMENT_PROPANELS", ExternalComponentManager.Instance.GetMenuItemKey(keyValuePair.Key), "", "", (string) null, (string) null, (string) null, 0, keyValuePair.Key.ToString());
             command.Enabled = !keyValuePair.Value;
             pluginsGroup.Items.Add(command);
-            command.Visible = Core2.FeatureToggles.IsExternalComponentsEnabled();
+            command.Visible = FeatureToggles.IsExternalComponentsEnabled();
           }
           try
           {
@@ -631,7 +631,7 @@ namespace Screens
             string toolTipText = ExternalComponentManager.Instance.GetHoverPicture(tag);
             RibbonCommand command = new RibbonCommand(keyString, ExternalComponentManager.Instance.GetMenuItemKey(key), "", "Account", (string) null, (string) null, (string) null, name, toolTipText, 0, keyString);
             command.Enabled = !keyValuePair.Value;
-            command.Visible = Core2.FeatureToggles.IsExternalComponentsEnabled();
+            command.Visible = FeatureToggles.IsExternalComponentsEnabled();
             key.Tag = (object) command;
             GroupedMenuStrip.LocalizeItem((ToolStripItem) key);
             int num = -1;

@@ -143,7 +143,7 @@ namespace Screens
 					Utils.overnightMargin_Notification = (bool)PropertyItem.GetValue(properties, "general.OvernightMarginNotificationMessage", Utils.overnightMargin_Notification);
 					Utils.showInstrumentHalt = (bool)PropertyItem.GetValue(properties, "general.ShowInstrumentHalt", Utils.showInstrumentHalt);
 					Utils.isShowConfirms = (bool)PropertyItem.GetValue(properties, "property.general.showConfirms", Utils.isShowConfirms);
-					session.GetSession().SetLotsVisible((bool)PropertyItem.GetValue(properties, "property.general.showLotsFX", session.GetSession().IsEnabled));
+					session.GetSession().IsEnabled = (bool)PropertyItem.GetValue(properties, "property.general.showLotsFX", session.GetSession().IsEnabled);
 					i = PropertyItem.Find(properties, "property.general.defaultSymbol");
 					if (i != null && i.Value is InstrumentDescription)
 					{
@@ -171,10 +171,10 @@ namespace Screens
 					}
 					Utils.OffsetMode = num;
 					Utils.percentDefaultValue = (int)PropertyItem.GetValue(properties, "property.defaultValueSLTP", Utils.percentDefaultValue);
-					session.GetSession().ChangeTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", session.GetSession().TimeZoneId));
+					session.GetSession().TimeZoneId = (string)PropertyItem.GetValue(properties, "CurrentTimeZone", session.GetSession().TimeZoneId);
 					ScriptConsoleVersionForm.lastPath = (string)PropertyItem.GetValue(properties, "ScriptConsoleVersion.lastPath");
 					i = PropertyItem.Find(properties, "property.general.favoriteSymbols");
-					session.GetSession().SetFavoriteSymbols((i?.Value != null) ? FavoritesList.Deserialize(i.Value.ToString()) : session.GetSession().Favorites);
+					session.GetSession().Favorites = (i?.Value != null) ? FavoritesList.Deserialize(i.Value.ToString()) : session.GetSession().Favorites;
 					session.GetSession().SetFavoriteUsers((string)PropertyItem.GetValue(properties, "property.general.favoriteUsers", session.GetSession().GetFavoriteUsers()));
 					session.GetSession().SetFavoriteScripts((string)PropertyItem.GetValue(properties, "property.general.favoriteScripts", session.GetSession().GetFavoriteScripts()));
 					Utils.OERiskDefaultValues = (string)PropertyItem.GetValue(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
@@ -233,7 +233,7 @@ namespace Screens
 						Utils.tif_Stop = timeInForceWrapper.timeInForce;
 						Utils.months56_Stop = ((timeInForceWrapper.expiresAt < dateTime) ? dateTime : timeInForceWrapper.expiresAt);
 					}
-					Utils.DefaultProductType = (ProductType)PropertyItem.GetValue(properties, "property.DefaultProductType", Utils.isMarginTrading ? ProductType.Margin : ProductType.Spot);
+					Utils.DefaultProductType = (ProductType)PropertyItem.GetValue(properties, "property.DefaultProductType", Utils.isMarginTrading ? ProductType.Intraday : ProductType.Delivery);
 					Utils.DefaultOvernightExecution = (bool)PropertyItem.GetValue(properties, "property.DefaultOvernightExecution", Utils.DefaultOvernightExecution);
 					Utils.bindOE((bool)PropertyItem.GetValue(properties, "property.layout.bindOE", Utils.bindOEDefaultState()));
 					Utils.useBindDetails = (bool)PropertyItem.GetValue(properties, "property.layout.useBindDetails", Utils.useBindDetails);
@@ -285,7 +285,7 @@ namespace Screens
 					// is called only when the saved language differs from the current one.
 					bool canChangeLanguage = !isWOS || (isWOS && !Utils.isWOSOnline());
 					i = PropertyItem.Find(properties, "Language");
-					if (canChangeLanguage && i != null && i.Value != null && Localizer.CurrentLanguage != i.Value.ToString())
+					if (canChangeLanguage && i != null && i.Value != null && global::Charting.Localization2.CurrentLocale != i.Value.ToString())
 					{
 						ApplyLanguage(i.Value.ToString());
 					}

@@ -59,7 +59,7 @@ namespace Screens
 				}
 
 				AppContext.Instance.AccountData.PrepareSession();
-				AppContext.Instance.AccountData.StartUpdates();
+				AppContext.Instance.AccountData.ProcessProgramIniAutoSave();
 				// ReloadAsync runs on a pool thread and its returned task is awaited by Task.Run's
 				// unwrapping overload.
 				await Task.Run(() => ReloadAsync());

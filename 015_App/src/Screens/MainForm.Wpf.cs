@@ -14,7 +14,7 @@ namespace Screens
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void ShowOnBoardingIfNeeded()
         {
-            if (!OnBoardingWindow.IsShown && !Core2.FeatureToggles.IsOnBoardingDisabled())
+            if (!OnBoardingWindow.IsShown && !FeatureToggles.IsOnBoardingDisabled())
                 OnBoardingWindow.ShowWindow();
         }
 

@@ -41,7 +41,7 @@ namespace Screens
 			{
 				// A feature toggle overrides the requested value, so setting true can still leave
 				// the toolbar hidden; the getter then reports false.
-				if (Core2.FeatureToggles.IsToolbarHidden())
+				if (FeatureToggles.IsToolbarHidden())
 				{
 					toolbarVisible = false;
 				}
@@ -239,7 +239,7 @@ namespace Screens
 				InitializeToolbars();
 				AddAccountBar();
 				InitializeMenuStrip();
-				if (!Core2.FeatureToggles.IsTabMenuDisabled())
+				if (!FeatureToggles.IsTabMenuDisabled())
 				{
 					BuildTabContextMenu();
 				}
@@ -250,7 +250,7 @@ namespace Screens
 				ThemeChanged();
 				StartTimers();
 				LookAndFeel.Load();
-				XmlNode xmlNode = SettingsXml.GetNode("properties");
+				XmlNode xmlNode = Charting.SettingsXmlStore.GetNode("properties");
 				if (xmlNode != null)
 				{
 					// Saved workspace properties are applied only when present; otherwise the
@@ -260,23 +260,23 @@ namespace Screens
 				Core2.AppContext2.Instance.AddThemeChangedHandler(ThemeChanged);
 				// "workspaseMgr" and "AccoutDetailsWidget" are the stored settings keys as
 				// written; renaming them would stop existing settings from loading.
-				dockManager.SavedSettings = SettingsXml.GetNode("workspaseMgr");
-				XmlNode xmlNode2 = SettingsXml.GetNode("BasketOrderSettings");
+				dockManager.SavedSettings = Charting.SettingsXmlStore.GetNode("workspaseMgr");
+				XmlNode xmlNode2 = Charting.SettingsXmlStore.GetNode("BasketOrderSettings");
 				if (xmlNode2 != null)
 				{
 					Core2.AppContext.Instance.AccountData.LoadBasketOrderSettings(xmlNode2);
 				}
-				XmlNode xmlNode3 = SettingsXml.GetNode("NewStatusBar");
+				XmlNode xmlNode3 = Charting.SettingsXmlStore.GetNode("NewStatusBar");
 				if (statusBarControl != null)
 				{
 					statusBarControl.XmlState = xmlNode3 as XmlElement;
 				}
-				XmlNode xmlNode4 = SettingsXml.GetNode("AccoutDetailsWidget");
+				XmlNode xmlNode4 = Charting.SettingsXmlStore.GetNode("AccoutDetailsWidget");
 				if (accountDetailsWidget != null)
 				{
 					accountDetailsWidget.SerializedState = xmlNode4 as XmlElement;
 				}
-				XmlNode xmlNode5 = SettingsXml.GetNode("LinkingSymbolStoreXml");
+				XmlNode xmlNode5 = Charting.SettingsXmlStore.GetNode("LinkingSymbolStoreXml");
 				if (xmlNode5 != null)
 				{
 					ApplicationPanelBase.SavedLinkedSymbols = xmlNode5;
@@ -284,7 +284,7 @@ namespace Screens
 				// A bad hotkey section is ignored so that it cannot stop the rest of the startup.
 				try
 				{
-					KeyGestureParser.GetInstance().HotkeySettings = SettingsXml.GetNode("Hotkeys");
+					KeyGestureParser.GetInstance().HotkeySettings = Charting.SettingsXmlStore.GetNode("Hotkeys");
 				}
 				catch
 				{
@@ -302,8 +302,8 @@ namespace Screens
 				UpdateTitle();
 				Core2.AppContext.Instance.AccountData.GetModuleLoader().AddModuleLoadedHandler(OnModuleLoaded);
 				Core2.AppContext.Instance.AccountData.GetModuleLoader().AddModuleReloadedHandler(OnModuleLoaded);
-				ChartTools.ToolManager.Instance.ToolsXml = SettingsXml.GetNode("ToolsCache") as XmlElement;
-				AlertManagement.AlertManager.Instance.DefaultSettings.XmlSettings = SettingsXml.GetNode("InstrumentAlertSettings") as XmlElement;
+				ChartTools.ToolManager.Instance.ToolsXml = Charting.SettingsXmlStore.GetNode("ToolsCache") as XmlElement;
+				AlertManagement.AlertManager.Instance.DefaultSettings.XmlSettings = Charting.SettingsXmlStore.GetNode("InstrumentAlertSettings") as XmlElement;
 				// Marks that saved settings have been read; any exception earlier leaves this
 				// false.
 				settingsLoaded = true;
@@ -367,7 +367,7 @@ namespace Screens
 		}
 		public virtual void InitializeLocale()
 		{
-			XmlNode node = SettingsXml.GetNode("properties");
+			XmlNode node = Charting.SettingsXmlStore.GetNode("properties");
 			LoadLocaleProperties(node);
 		}
 		public void LoadLocaleProperties(XmlNode node)
@@ -410,7 +410,7 @@ namespace Screens
 				return;
 			}
 			Localizer.SetLanguage(name);
-			ApplyLanguage(Localizer.GetCurrentLanguage());
+			ApplyLanguage(global::Charting.Localization2.CurrentLocale);
 		}
 		private void OnLoginCompleted(object sender, EventArgs e)
 		{

@@ -97,7 +97,7 @@ namespace Screens
             #region Loop autosave timer
             if (autoRefreshTimer == null)
             {
-                int debugCoefficient = Core2.FeatureToggles.IsDebugMode() ? 1000 : 500;
+                int debugCoefficient = FeatureToggles.IsDebugMode() ? 1000 : 500;
                 autoRefreshTimer = new System.Threading.Timer(ProcessProgramIniAutoSave);
                 autoRefreshTimer.Change(debugCoefficient, debugCoefficient);
             }
@@ -236,14 +236,14 @@ namespace Screens
         {
             get
             {
-                XmlElement propsNode = Resources.SettingsXml.XmlDocumentProvider.CreateElement("properties");
+                XmlElement propsNode = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("properties");
                 propertyList = Properties;
                 for (int i = 0; i < propertyList.Count; i++)
                 {
                     Charting.DynProperty property = propertyList[i] as Charting.DynProperty;
                     if (property != null)
                     {
-                        propsNode.AppendChild(Resources.SettingsXml.XmlDocumentProvider.ImportNode(property.ToXmlNode(), true));
+                        propsNode.AppendChild(Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(property.ToXmlNode(), true));
                     }
                 }
                 return propsNode;

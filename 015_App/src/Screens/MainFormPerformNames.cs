@@ -47,14 +47,6 @@ namespace Screens
                 }
             }
 
-            /// <summary>
-            /// The data caches bring their balances, rules and deferred instruments up to date at once (one step of the
-            /// window's periodic sync), so the first panels show current values before the timer's first tick.
-            /// </summary>
-            public void StartUpdates()
-            {
-                session.ProcessProgramIniAutoSave();
-            }
         }
 
         extension(App.Panels.GridPanel)

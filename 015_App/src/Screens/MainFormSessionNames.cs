@@ -134,11 +134,6 @@ namespace Screens
 
         extension(TradeHistory.DataCache2 cache)
         {
-            /// <summary>The connection's notification messages (their unread count and list): its NotificationCounter.</summary>
-            public NotificationsModule.NotificationCounter GetMessageInfoStore()
-            {
-                return cache.EventCache;
-            }
         }
 
         extension(Charting.UserSession session)

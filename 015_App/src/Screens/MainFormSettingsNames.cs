@@ -57,11 +57,7 @@ namespace Screens
 
         extension(ProductType)
         {
-            /// <summary>Trading on margin: the intraday product.</summary>
-            public static ProductType Margin => ProductType.Intraday;
 
-            /// <summary>Trading for cash (spot): the delivery product.</summary>
-            public static ProductType Spot => ProductType.Delivery;
         }
 
         extension(Charting.UserSession session)

@@ -550,10 +550,9 @@ namespace Screens
                 {
                     // The group keeps quantity in lots. In units mode the value is divided by
                     // LotSize, so 250 units with LotSize 100 is stored as 2.5 lots.
-                    mamGroup.SetQuantity(
-                        Core2.AppContext.Instance.GetSession().IsEnabled ? 
+                    mamGroup.Quantity = Core2.AppContext.Instance.GetSession().IsEnabled ? 
                         (double)this.numQuantity.Value : 
-                        (double)this.numQuantity.Value / mamGroup.Instrument.LotSize);
+                        (double)this.numQuantity.Value / mamGroup.Instrument.LotSize;
                 }
             }
             catch ( Exception ex )

@@ -69,8 +69,6 @@ namespace Screens
 
         extension(OrderTypes.ProtectiveOrder order)
         {
-            /// <summary>The order's time in force.</summary>
-            public int GetOrderKind() => order.TimeInForce;
 
             /// <summary>Whether the order works outside the trading hours; the order model keeps no such value (null).</summary>
             public bool? IfEffectiveValue() => null;
@@ -78,8 +76,6 @@ namespace Screens
 
         extension(OrderConfirmationParameter)
         {
-            /// <summary>The order id row.</summary>
-            public static OrderConfirmationParameter ID => OrderConfirmationParameter.OrderId;
         }
 
         extension(TradeHistory.TradeAllowance)

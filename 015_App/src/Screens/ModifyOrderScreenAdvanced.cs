@@ -185,7 +185,7 @@ namespace Screens
                 int typeGroup = order.OrderType;
                 int id = order.GetSide();
                 double volume = order.GetQuantity();
-                int orderKind = order.GetOrderKind();
+                int orderKind = order.TimeInForce;
                 string price = order.GetInstrument().formatPrice(sL, true);
                 string takeProfitPrice = order.GetInstrument().formatPrice(tp, true);
                 string accountLogin = order.GetAccount().AccountLogin;
@@ -196,7 +196,7 @@ namespace Screens
                 // The many null and false arguments leave the optional confirmation fields empty
                 // for a plain order.
                 ModifyActionData actionData = Utils.GetActionData(typeGroup, id, volume, orderKind, price, takeProfitPrice, accountLogin, instrument, productType, sltpHolder, null, false, null, false, null, null, null, null, null, null, null, effectiveValue);
-                actionData.AddConfirmationParameter(OrderConfirmationParameter.ID, order.GetOrderID());
+                actionData.AddConfirmationParameter(OrderConfirmationParameter.OrderId, order.GetOrderID());
                 actionData.SetChangeInitiatorPosition(order);
                 return actionData;
             }

@@ -212,7 +212,7 @@ namespace Screens
                 {
                     Utils.GetMinimumTick(((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).GetPrice(), ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Month, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Year, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Day, (double)((__na7f8801c06be0fead0fb6cf4)order).GetStrikePrice(), ((__na7f8801c06be0fead0fb6cf4)order).putCall);
                 }
-                decimal value = Utils.__nd74ec05836726f2594bb4a63(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), (decimal)Math.Abs(num3 - ((__na7f8801c06be0fead0fb6cf4)order).GetPrice()), true);
+                decimal value = Utils.TicksFromAbsoluteOffset(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), (decimal)Math.Abs(num3 - ((__na7f8801c06be0fead0fb6cf4)order).GetPrice()), true);
                 // Rounded to the digit count from the call above, e.g. 0.00503 with num = 4 gives
                 // 0.0050.
                 value = Math.Round(value, num);
@@ -225,7 +225,7 @@ namespace Screens
             // Quantity is multiplied by 1 when the session flag is set, otherwise by the lot size,
             // e.g. 3 × 100 = 300. Type 10073 shows the same text as chars instead of a formatted
             // price.
-            return Utils.__n02f17d1735d8e6bace559bed(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.TimeInForce, chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.GetStopPrice(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).ProductType, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.__n016f7fd394792cbbf002f2e4());
+            return Utils.GetActionData(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.TimeInForce, chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.GetStopPrice(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).ProductType, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.__n016f7fd394792cbbf002f2e4());
         }
 
         // The default source is the chart's own trading (an order cancelled on the chart); the

@@ -56,12 +56,6 @@ namespace Screens
                 Utils.Log("Server", message, OrderTypes.QuoteField2.Information, default(Trading.Orders.QuoteField), false);
             }
 
-            /// <summary>A price distance in ticks (= TicksFromAbsoluteOffset).</summary>
-            public static decimal __nd74ec05836726f2594bb4a63(Trading.Orders.IInstrument instrument, Account account, int side, decimal distance, bool ignoreFractionalTicks)
-            {
-                return Utils.TicksFromAbsoluteOffset(instrument, account, side, distance, ignoreFractionalTicks);
-            }
-
             /// <summary>The warning that the orders bound to the cancelled one go with it (their ids).</summary>
             public static string __n3243c8fe8e55962f22d9bad4(OrderTypes.ProtectiveOrder order, List<OrderTypes.ProtectiveOrder> boundOrders)
             {
@@ -73,15 +67,6 @@ namespace Screens
                 return string.Format(Charting.Localization2.Translate("general.trading.orderCanceling.Warning.boundedOrders"), string.Join(", ", ids));
             }
 
-            /// <summary>The order's confirmation (= GetActionData).</summary>
-            public static ModifyActionData __n02f17d1735d8e6bace559bed(int orderType, int side, double amount, int timeInForce, string price, string stopPrice,
-                string accountLogin, Trading.Orders.IInstrument instrument, ProductType productType, Execution.SlTpHolder slTp,
-                Trading.Orders.OrderTemplate secondLeg, bool isGroup, OrderTypes.SpreadSettings spread, bool priceIsPrice, System.Collections.ArrayList legs,
-                object changeInitiator, object reserved1, object reserved2, object reserved3, object reserved4, object reserved5, bool? effectiveValue)
-            {
-                return Utils.GetActionData(orderType, side, amount, timeInForce, price, stopPrice, accountLogin, instrument, productType, slTp,
-                    secondLeg, isGroup, spread, priceIsPrice, legs, changeInitiator, reserved1, reserved2, reserved3, reserved4, reserved5, effectiveValue);
-            }
         }
     }
 }

@@ -91,7 +91,7 @@ namespace Screens
 			InitializeComponent();
 			addCustomColumnButton.Text = "";
 			addCustomColumnButton.ImageAlign = ContentAlignment.MiddleCenter;
-			ToolTipManager.Instance().SetToolTip(addCustomColumnButton, Localization2.Translate("screen.columnsManager.AddCustom"), false, false);
+			TooltipTypes.TooltipManager.Instance().SetToolTip(addCustomColumnButton, Localization2.Translate("screen.columnsManager.AddCustom"), false, false);
 			tabStrip.addButton.Visible = false;
 			tabStrip.DrawBottomLine = true;
 			tabStrip.LeftPadding = 8;
@@ -569,7 +569,7 @@ namespace Screens
 			bool is_alert_visible = chartPanel != null && chartPanel.ChartSettings.IsAlertsAllowed() && UserSettings.GuiInternalSettings.Current2().IsAlertsAllowed();
 			SetCategoryVisible(is_alert, is_alert_visible);
 			SetCategoryVisible(PropertyCategory.VisualTrading, panel is IPanelLinking && !Localizer.IsHidden("property.Visual Trading"));
-			SetCategoryVisible(PropertyCategory.ChartOE, panel is IPanelLinking && !(panel is BacktesterPanel) && !(panel is BuilderBackTesterPanel) && !Localizer.IsHidden("property.Chart OE") && FeatureToggles.IsTradingAllowed() && !AdvancedChart.IsViewOnly && !Core2.AppContext.Instance.AccountData.IsRestricted("PROTECTIVE_ORDERS"));
+			SetCategoryVisible(PropertyCategory.ChartOE, panel is IPanelLinking && !(panel is BacktesterPanel) && !(panel is BuilderBackTesterPanel) && !Localizer.IsHidden("property.Chart OE") && FeatureToggles.IsTradingAllowed() && !Utils.IsViewOnly() && !Core2.AppContext.Instance.AccountData.IsRestricted("PROTECTIVE_ORDERS"));
 			SetCategoryVisible(PropertyCategory.DataBox, panel is IPanelLinking || panel is PortfolioReturnsChartPanel || panel is PortfolioDrawDownsChartPanel || panel is PortfolioGrowthChartPanel);
 			SetCategoryVisible(PropertyCategory.DataStyle, panel is IPanelLinking || panel is PortfolioReturnsChartPanel || panel is PortfolioDrawDownsChartPanel || panel is PortfolioGrowthChartPanel);
 			SetCategoryVisible(PropertyCategory.Volume, panel is IPanelLinking);
@@ -1377,7 +1377,7 @@ namespace Screens
 			{
 				// The new formula column is appended and selected. Any failure, such as a panel
 				// with no position store, is logged instead of being raised.
-				dataGridViewTextBoxColumn = targetPanel.PositionStore.CreateColumn(ColumnKind.Formula);
+				dataGridViewTextBoxColumn = targetPanel.PositionStore.CreateColumn(ColumnAlignment2.Custom);
 				dataGridViewTextBoxColumn.HeaderText = "Custom";
 				editableColumns.Add(dataGridViewTextBoxColumn);
 				FillColumnsTable(true);

@@ -14,8 +14,6 @@ namespace Screens
 
         extension(AccountSelection.ColumnAlignment2)
         {
-            /// <summary>A column whose values the user's formula gives: the table's custom column kind.</summary>
-            public static AccountSelection.ColumnAlignment2 Formula => AccountSelection.ColumnAlignment2.Custom;
         }
     }
 }

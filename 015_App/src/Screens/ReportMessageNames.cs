@@ -15,10 +15,6 @@ namespace Screens
 
         extension(DetailMessage report)
         {
-            public int MessageType
-            {
-                get { return report.Code; }
-            }
 
             public Messages.MessageType GetMessageType()
             {
@@ -41,10 +37,6 @@ namespace Screens
 
         extension(Charting.UserSession session)
         {
-            public App.DataSource.InstrumentCache GetSubscribeResolver()
-            {
-                return session.GetInstrumentCache();
-            }
         }
 
         extension(Trading.Orders.CachedInstrument)

@@ -65,7 +65,7 @@ namespace Screens
                 _text = reportMessage.Data[0][0];
                 // This branch and the else-if chain below it are the only paths that set type.
                 // Every other branch leaves the value from an earlier build, or the enum default.
-                type = (Resources.TooltipType)reportMessage.MessageType;
+                type = (Resources.TooltipType)reportMessage.Code;
             }
             else if (reportMessage.Name.ToLower().Contains("informational message"))
             {
@@ -78,10 +78,10 @@ namespace Screens
                     }
                 }
             }
-            else if (reportMessage.MessageType == (int)OffsetMode.JnMessageType.TradesLimitHit
-                || reportMessage.MessageType == (int)OffsetMode.JnMessageType.MaxIntradayLossHit
-                || reportMessage.MessageType == (int)OffsetMode.JnMessageType.MaxPositionPerTradeHit
-                || reportMessage.MessageType == (int)OffsetMode.JnMessageType.margin_call)
+            else if (reportMessage.Code == (int)OffsetMode.JnMessageType.TradesLimitHit
+                || reportMessage.Code == (int)OffsetMode.JnMessageType.MaxIntradayLossHit
+                || reportMessage.Code == (int)OffsetMode.JnMessageType.MaxPositionPerTradeHit
+                || reportMessage.Code == (int)OffsetMode.JnMessageType.margin_call)
             {
                 _header = Charting.Localization2.Translate("AdditionalProperty.RiskRuleWarning.Header");
 
@@ -90,7 +90,7 @@ namespace Screens
                 _text += Charting.Localization2.Translate("AdditionalProperty.User") + ": " + reportMessage.Data[0][1] + "\n";
                 _text += Charting.Localization2.Translate("AdditionalProperty.Account") + ": " + reportMessage.Data[1][1] + "\n";
 
-                var body = GetTypeMessageAccordingTo(reportMessage.MessageType);
+                var body = GetTypeMessageAccordingTo(reportMessage.Code);
                 _text += body;
             }
             else if (reportMessage.GetMessageType() == Messages.MessageType.ErrorMessage)
@@ -192,7 +192,7 @@ namespace Screens
                         // looked up by its tradable id to get a display name.
                         if (instrument == reportMessage.Data[i][1])
                         {
-                            var tmpInstrumentInfo = Core2.AppContext.Instance.AccountData.GetSubscribeResolver().GetInstrumentByTradableIdRouteId(reportMessage.Data[i][1], -1);
+                            var tmpInstrumentInfo = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(reportMessage.Data[i][1], -1);
 
                             if (tmpInstrumentInfo != null)
                             {
@@ -359,7 +359,7 @@ namespace Screens
                     case (int)OffsetMode.JnMessageType.TradesLimitHit:
                     case (int)OffsetMode.JnMessageType.margin_call:
                     {
-                        text = Charting.Localization2.Translate(EnumHelper.EnumText.GetText((OffsetMode.JnMessageType)typeId));
+                        text = Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription((OffsetMode.JnMessageType)typeId));
                         break;
                     }
             }

@@ -35,7 +35,7 @@ namespace Screens
                         // A count of 1 is stored as 0 rather than -1, so a saved 0 means one-tick
                         // bars; the setter turns 0 back into 1.
                         p = p == -1 ? 0 : p;
-                        tf = new TimeFrame(p, -1, IChartData.CreateMode(ChartDataType.TICK_CHART, p, ""), null, false);
+                        tf = new TimeFrame(p, -1, Charting3.ChartMode.CreateMode(ChartDataType.TICK_CHART, p, ""), null, false);
                         // The order flow and volume dots flags are only kept while their check
                         // boxes are visible, so a hidden but checked box never reaches the saved
                         // frame.
@@ -43,7 +43,7 @@ namespace Screens
                         tf.IsVolumeDotsVisible = volumeDotsCheckBox.Visible && volumeDotsCheckBox.Checked;
                         break;
                     case "time":
-                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)timeBuildFromComboBox.SelectedItem).value, (int)timeValueNumeric.GetValue()), -1, IChartData.CreateMode(ChartDataType.TICK_CHART, -1, ""), null, false);
+                        tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)timeBuildFromComboBox.SelectedItem).value, (int)timeValueNumeric.GetValue()), -1, Charting3.ChartMode.CreateMode(ChartDataType.TICK_CHART, -1, ""), null, false);
                         break;
                     case "priceRange":
                         // Price range frames are marked by the fixed range 2011; the setter checks
@@ -94,7 +94,7 @@ namespace Screens
                     case "volume":
                         // Volume frames carry the volume size directly as the range, not a
                         // modfactor.
-                        tf = new TimeFrame((int)volumeValueNumeric.GetValue(), -1, IChartData.CreateMode(ChartDataType.TICK_CHART, -1, ""), null, false);
+                        tf = new TimeFrame((int)volumeValueNumeric.GetValue(), -1, Charting3.ChartMode.CreateMode(ChartDataType.TICK_CHART, -1, ""), null, false);
                         break;
                     case "cluster":
                         VolumeMode vm = (VolumeMode)((ComboItem)clusterDataTypeComboBox.SelectedItem).value;

@@ -18,7 +18,7 @@ namespace Screens
 
         static TimeFramePropertiesPanel()
         {
-            clusterBuyerSellerHidden = Resources.Localizer.IsHidden("chart.timeframeselector.ClusterBuyerSellerVisibility");
+            clusterBuyerSellerHidden = Localization.Localizer.IsHidden("chart.timeframeselector.ClusterBuyerSellerVisibility");
         }
 
         public TimeFramePropertiesPanel()
@@ -130,7 +130,7 @@ namespace Screens
         private void AddTimeFrameItem(string itemName)
         {
             string text = "chart.timeframeselector." + itemName;
-            if (chartTypeCombo != null && !Resources.Localizer.IsHidden(text))
+            if (chartTypeCombo != null && !Localization.Localizer.IsHidden(text))
             {
                 chartTypeCombo.Items.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate(text), itemName));
             }

@@ -90,7 +90,7 @@ namespace Screens
             fromAssetBox.AutoComplete = true;
             toAssetBox.AutoComplete = true;
             this.amountNumeric.SetUseAvailableBalance(true);
-            this.amountNumeric.SetAllowNegative(false);
+            this.amountNumeric.AllowMinus = false;
             isDrawCaptionSeparator = true;
             RefreshAccounts(activeAccount);
             UpdateControlState();
@@ -1189,7 +1189,7 @@ namespace Screens
             // 
             this.amountNumeric.SetIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
             this.amountNumeric.SetSelectAllOnFocus(true);
-            this.amountNumeric.SetLargeIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
+            this.amountNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             this.amountNumeric.SetCustomBackColor(Color.Empty);
             this.amountNumeric.Location = new Point(127, 28);
             this.amountNumeric.Name = "withdrawalNumeric";

@@ -18,11 +18,6 @@ namespace Screens
                 get { return new ClientInformation(session.DCache); }
             }
 
-            public AccountOperationType? OperationType
-            {
-                get { return AccountOperationType.Withdraw; }
-            }
-
             public bool VerifyTradingFunction(string functionName, AccountOperationType? operationType)
             {
                 return session.IsFunctionAllowed(functionName);

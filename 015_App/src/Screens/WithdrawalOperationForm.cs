@@ -430,7 +430,7 @@ namespace Screens
             {
                 // The button is enabled only if the trading function is allowed, the amount is
                 // non-zero, both inputs are valid and the available funds cover amount plus fee.
-                executeButton.Enabled = api.AccountData.VerifyTradingFunction("FUNCTION_RESERVER_WITHDRAWAL", api.AccountData.OperationType) &&
+                executeButton.Enabled = api.AccountData.VerifyTradingFunction("FUNCTION_RESERVER_WITHDRAWAL", global::com.TalnoNor.Trading.message.AccountOperationType.Withdraw) &&
                     amount != Decimal.Zero && withdrawalNumeric.CorrectValue && avaliableNumeric.CorrectValue && cachedAvailable >= finalSum;
             }
             else

@@ -12,7 +12,7 @@ namespace SettingsStorage
     {
         public static XmlElement Save(Resources.IPropertyProvider provider)
         {
-            XmlDocument document = Resources.SettingsXml.XmlDocumentProvider;
+            XmlDocument document = Charting.SettingsXmlStore.XmlDocumentProvider;
             XmlElement element = document.CreateElement("properties");
             // Every panel part names its settings list "Properties"; IPropertyProvider itself
             // only reads them back (callBack).

@@ -77,7 +77,7 @@ namespace TableAlerts {
                     CancelOrderParams cancelOrderParams = CancelOrderBuilder.Create(order, this.OnCancelOrderResponse, null, PlacedFrom.TABLE_ALERT);
                     // The cancel call runs off the UI thread. The result arrives later through
                     // OnCancelOrderResponse, not through this await.
-                    await Task.Run(() => ((ITradingEntity)order).Owner.VendorStream.CancelOrder(cancelOrderParams));
+                    await Task.Run(() => ((ITradingEntity)order).GetDataCache().VendorStream.CancelOrder(cancelOrderParams));
                 } catch {
                     this.ShowAlertMessage("Error occured during cancel order");
                 }

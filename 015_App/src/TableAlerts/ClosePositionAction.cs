@@ -91,7 +91,7 @@ namespace TableAlerts {
                         {
                             ClosePositionMessage netCloseParam = pos.CreateCloseMessage(PlacedFrom.TABLE_ALERT);
                             ((IClosePositionFields)netCloseParam).Callback = this.OnClosePositionResponse;
-                            ((ITradingEntity)pos).Owner.VendorStream.ClosePosition(netCloseParam);
+                            ((ITradingEntity)pos).GetDataCache().VendorStream.ClosePosition(netCloseParam);
                         });
                     }
                     catch

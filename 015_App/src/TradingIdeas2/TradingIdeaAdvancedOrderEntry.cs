@@ -146,7 +146,7 @@ namespace TradingIdeas2
             if (tradingIdea.Instrument == null) return;
             // Quantity is always stored on the idea in lots, whatever unit the input shows.
             double value = (double)GetQuantityInLots();
-            tradingIdea.SetAccount(SelectedAccount);
+            tradingIdea.Account = SelectedAccount;
             tradingIdea.Quantity = value;
             tradingIdea.TrailingPercent = TrailingPercent;
             tradingIdea.SelectedProductType = OrderEntryState.ProductType;

@@ -119,7 +119,7 @@ namespace TradingIdeas2
             }
             else
             {
-                this.UserLookup.ShowEnabled = !Core2.FeatureToggles.ShowOnlyOneChart() && this.UserLookup.Items.Count > 1;
+                this.UserLookup.ShowEnabled = !FeatureToggles.ShowOnlyOneChart() && this.UserLookup.Items.Count > 1;
             }
 
             this.PopulateDataIntervals();
@@ -158,15 +158,15 @@ namespace TradingIdeas2
         {
             // All periods are plain time bars (the chart's default bar kind) of the instrument's
             // default history type; the list runs from one minute to one month in increasing order.
-            Parties.TimeFrame onemin = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Minute, 1), -1, Parties.IChartData.CreateMode(ChartDataType.Default, -1, ""), null, false);
-            Parties.TimeFrame fivemin = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Minute, 5), -1, Parties.IChartData.CreateMode(ChartDataType.Default, -1, ""), null, false);
-            Parties.TimeFrame fifteenmin = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Minute, 15), -1, Parties.IChartData.CreateMode(ChartDataType.Default, -1, ""), null, false);
-            Parties.TimeFrame thirtymin = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Minute, 30), -1, Parties.IChartData.CreateMode(ChartDataType.Default, -1, ""), null, false);
-            Parties.TimeFrame onehour = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Hour, 1), -1, Parties.IChartData.CreateMode(ChartDataType.Default, -1, ""), null, false);
-            Parties.TimeFrame fourhour = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Hour, 4), -1, Parties.IChartData.CreateMode(ChartDataType.Default, -1, ""), null, false);
-            Parties.TimeFrame oneday = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Day, 1), -1, Parties.IChartData.CreateMode(ChartDataType.Default, -1, ""), null, false);
-            Parties.TimeFrame oneWeek = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Week, 1), -1, Parties.IChartData.CreateMode(ChartDataType.Default, -1, ""), null, false);
-            Parties.TimeFrame oneMonth = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Month, 1), -1, Parties.IChartData.CreateMode(ChartDataType.Default, -1, ""), null, false);
+            Parties.TimeFrame onemin = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Minute, 1), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), null, false);
+            Parties.TimeFrame fivemin = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Minute, 5), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), null, false);
+            Parties.TimeFrame fifteenmin = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Minute, 15), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), null, false);
+            Parties.TimeFrame thirtymin = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Minute, 30), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), null, false);
+            Parties.TimeFrame onehour = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Hour, 1), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), null, false);
+            Parties.TimeFrame fourhour = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Hour, 4), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), null, false);
+            Parties.TimeFrame oneday = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Day, 1), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), null, false);
+            Parties.TimeFrame oneWeek = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Week, 1), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), null, false);
+            Parties.TimeFrame oneMonth = new Parties.TimeFrame(Parties.TimeFrame.GetPeriodMinutes(TimePeriods.Month, 1), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), null, false);
 
             this.ComboPeriod.Items.Clear();
             this.ComboPeriod.Items.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(onemin.ToString(), onemin));

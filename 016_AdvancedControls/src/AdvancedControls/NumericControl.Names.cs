@@ -133,41 +133,12 @@ namespace AdvancedControls
 		public AdvancedButtonGroupLocation NextConditionalValueLocation { get; set; } = AdvancedButtonGroupLocation.None;
 
 		// The step values are rounded to (the protective panel's risk and quantity inputs: the asset's minimal change).
-		public void SetRoundingStep(decimal step) => RoundToValue = step;
 
 		// The user is typing in the box (it has the focus), so a repaint would disturb the input.
 		public bool IsEditing() => InnerNumeric != null && InnerNumeric.ContainsFocus;
 
-		public void SetShiftIncrement(decimal increment) => AltIncrement = increment;
-
-		public void SetEvenOddMode(EvenOddMode mode) => EvenOddMode = mode;
-
-		public void SetCoefficient(decimal coefficient) => Coefficient = coefficient;
-
-		public void SetWheelIncrement(decimal increment) => WheelIncrement = increment;
-
 		/// <summary>Whether the mouse wheel steps the value (AdvancedNumeric.AllowWheel).</summary>
 		public void SetAllowWheel(bool allow) => InnerNumeric.AllowWheel = allow;
-
-		public void SetReadOnly(bool readOnly) => ReadOnly = readOnly;
-
-		public void SetKeyDownHandler(KeyEventHandler handler) => KeyDownHandler = handler;
-
-		public void SetButtonsLocation(AdvancedButtonGroupLocation location) => LocationStyle = location;
-
-		public void AddCorrectValueStateChanged(EventHandler handler) => CorrectValueStateChanged += handler;
-
-		public void SetShowButtons(bool value) => ShowControlButtons = value;
-
-		public void SetLargeIncrement(decimal increment) => CtrlIncrement = increment;
-
-		public void SetBorderColor(Color color) => CustomBorderColor = color;
-
-		public void ChangeColorByTradingFlag(bool tradingNumeric) => TradingNumeric = tradingNumeric;
-
-		public void SetQuantity(decimal quantity) => Value = quantity;
-
-		public void SetAllowNegative(bool allow) => AllowMinus = allow;
 
 		public Color CustomBackColor
 		{
@@ -179,9 +150,6 @@ namespace AdvancedControls
 		public void SetHasErrorTooltip(bool hasErrorTooltip) => InnerNumeric.HasErrorTooltip = hasErrorTooltip;
 
 		public void SetPointStep(decimal step) => DecimalPlaces = (int)step;
-
-		/// <summary>What the box does with its value when it loses the focus (= LostFocusAction).</summary>
-		public void SetLostFocusAction(HitArea action) => LostFocusAction = action;
 
 		/// <summary>Empties the box's text (the value is kept until a new one is typed).</summary>
 		public void ClearText() { if (InnerNumeric != null) InnerNumeric.Text = string.Empty; }

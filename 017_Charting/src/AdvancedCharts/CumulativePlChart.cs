@@ -5,7 +5,7 @@ using Charting;
 
 namespace AdvancedCharts;
 
-[TooltipTypes.Localize("AdvancedCumulativePLChart")]
+[AdvancedControls.ComponentName("AdvancedCumulativePLChart")]
 public partial class CumulativePlChart : AdvancedSeriesChart
 {
 	/// <summary>

@@ -2,7 +2,7 @@ using Charting;
 
 namespace AdvancedCharts
 {
-	[TooltipTypes.Localize("AdvancedDrawDownChart")]
+	[AdvancedControls.ComponentName("AdvancedDrawDownChart")]
 	public partial class DrawDownChart : CumulativePlChart
 	{
 		public DrawDownChart(ChartSeries series) : base(series)

@@ -19,14 +19,6 @@ namespace AdvancedCharts
         {
         }
 
-        public void AddChartUpdatedHandler(Action handler) { ReloadRequested += handler; }
-
-        public void RemoveChartUpdatedHandler(Action handler) { ReloadRequested -= handler; }
-
-        public void AddSettingsRequestedHandler(Action handler) { ShowSettingsRequested += handler; }
-
-        public void RemoveSettingsRequestedHandler(Action handler) { ShowSettingsRequested -= handler; }
-
         public void SetData(List<Connections.AmountResult> amounts, Account account)
         {
             LoadBalanceSeries((amounts ?? new List<Connections.AmountResult>())

@@ -15,7 +15,7 @@ using BarItem = Charting3.BaseInterval;
 
 namespace AdvancedCharts
 {
-    [TooltipTypes.Module("ProtfolioGrowthChart")]
+    [AdvancedControls.ComponentName("ProtfolioGrowthChart")]
     public partial class GrowthChart : AdvancedChartControl
     {
         public event Action ShowSettingsRequested;
@@ -346,19 +346,19 @@ namespace AdvancedCharts
                 case "chart.tool.line":
                     // Style changes go through the action processor as a settings command rather
                     // than setting ChartStyle directly.
-                    Commands.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Line);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Line);
                     break;
                 case "chart.tool.dot":
-                    Commands.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Dot);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Dot);
                     break;
                 case "chart.tool.dotline":
-                    Commands.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.DotLine);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.DotLine);
                     break;
                 case "chart.tool.forest":
-                    Commands.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Forest);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Forest);
                     break;
                 case "chart.tool.solid":
-                    Commands.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Solid);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Solid);
                     break;
             }
         }

@@ -32,7 +32,7 @@ namespace AdvancedCharts
 	/// Chart panel that plots cumulative portfolio returns as a percent line, by day or by month,
 	/// with an optional per-asset breakdown drawn by the asset returns renderer.
 	/// </summary>
-	[TooltipTypes.ChartIdentifier("PortfolioReturnsChart")]
+	[AdvancedControls.ComponentName("PortfolioReturnsChart")]
 	public partial class PortfolioReturnsChart : AdvancedChartControl
 	{
 		private AssetReturnsRenderer assetReturnsRenderer;
@@ -153,8 +153,8 @@ namespace AdvancedCharts
 			// Both indices are read before any insertion, so the renderers are placed relative to
 			// the indicators' original positions.
 			int newIndex = this.MainWindow.Renderers.IndexOf(this.MainIndicator);
-			int newIndex2 = this.MainWindow.Renderers.IndexOf(this.MainWindow.FindIndicator<LastPriceIndicator>());
-			TimeToNextBarIndicator timeToNextBarIndicator = this.MainWindow.FindIndicator<TimeToNextBarIndicator>();
+			int newIndex2 = this.MainWindow.Renderers.IndexOf(this.MainWindow.FindRendererOfType<LastPriceIndicator>());
+			TimeToNextBarIndicator timeToNextBarIndicator = this.MainWindow.FindRendererOfType<TimeToNextBarIndicator>();
 			if (timeToNextBarIndicator != null)
 			{
 				timeToNextBarIndicator.Visible = false;
@@ -881,7 +881,7 @@ namespace AdvancedCharts
 		}
 		private void UpdateHeaderText()
 		{
-			ChartWatermark watermark = this.MainWindow.FindIndicator<ChartWatermark>();
+			ChartWatermark watermark = this.MainWindow.FindRendererOfType<ChartWatermark>();
 			if (watermark != null && this.CurrentCashItem != null)
 			{
 				string text = Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Header").ToUpper();

@@ -12,7 +12,7 @@ using PointSeriesGroup = Charting.SeriesCollection;
 
 namespace AdvancedCharts
 {
-	[TooltipTypes.Localize("AdvancedVolatilitySmileChart")]
+	[AdvancedControls.ComponentName("AdvancedVolatilitySmileChart")]
 	public partial class VolatilitySmileChart : XYAxlesChart
 	{
 		/// <summary>

@@ -8,7 +8,7 @@ using SeriesSource = Charting.SeriesScaler;
 
 namespace AdvancedCharts;
 
-[TooltipTypes.Localize("AdvancedXYAxlesChart")]
+[AdvancedControls.ComponentName("AdvancedXYAxlesChart")]
 public partial class XYAxlesChart : AdvancedDiagramChart, ChartControl
 {
 	public string BottomAxisTitle

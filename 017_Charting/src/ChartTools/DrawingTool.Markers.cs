@@ -9,10 +9,6 @@ namespace ChartTools
     /// </summary>
     public partial class DrawingTool : ToolModel.IToolState
     {
-        public static DrawingTool Create(DataCacheToolToolType toolType, bool isUseFactoryProperties)
-        {
-            return CreateTool(toolType, isUseFactoryProperties);
-        }
 
         /// <summary>
         /// Whether the tool is drawn for a dark chart: setting it takes the current theme's tool colours again (the
@@ -23,10 +19,6 @@ namespace ChartTools
             get { return BackColor.GetBrightness() < 0.5f; }
             set { ThemeChanged(); }
         }
-
-        public void SetChartId(long chartId) { ChartId = chartId; }
-
-        public void SetInstrumentDescription(InstrumentDescription instrument) { Instrument = instrument; }
 
         /// <summary>A locked tool keeps its location (the tool's LockedLocation state).</summary>
         public bool IsLocked
@@ -52,7 +44,6 @@ namespace ChartTools
     /// <summary>The shared store of drawing tools (the tool manager), under the chart panel's name.</summary>
     public static class ToolRepository
     {
-        public static ToolManager GetInstance() => ToolManager.Instance;
     }
 
     public partial class ToolManager

@@ -62,11 +62,11 @@ namespace ChartTools2
         /// </summary>
         public LevelStyle GetLevelStyle(bool highlight, FibonacciLevel[] options, int index)
         {
-            if (options != null && options[index] != null && options[index].HasLineStyle())
+            if (options != null && options[index] != null && options[index].UseCustom)
             {
                 // Builds a new Pen on each call, and the caller receives it inside the LevelStyle.
-                Pen pen = new Pen(highlight ? LightenColor(options[index].GetStyle().lineColor) : options[index].GetStyle().lineColor, (float) options[index].GetStyle().width);
-                Utils.ApplyLineStyle(pen, options[index].GetStyle().dashStyle);
+                Pen pen = new Pen(highlight ? LightenColor(options[index].Line.lineColor) : options[index].Line.lineColor, (float) options[index].Line.width);
+                Utils.ApplyLineStyle(pen, options[index].Line.dashStyle);
                 Font captionFont = options[index].CaptionFont;
                 Color captionColor = options[index].CaptionFontColor;
                 return new LevelStyle(pen, captionFont, captionColor);

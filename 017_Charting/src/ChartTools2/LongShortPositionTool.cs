@@ -298,7 +298,7 @@ namespace ChartTools2 {
 		public static bool IsValidPeriod(int period) {
 			int minPeriod = 1;
 			int maxPeriod = 1;
-			Charting3.PeriodHelper.GetPeriodRange(period, ref minPeriod, ref maxPeriod);
+			Charting3.PeriodHelper.ResolvePeriod(period, ref minPeriod, ref maxPeriod, null);
 			// Reports validity by whether GetPeriodRange set the minimum to 0. The maximum it
 			// returns is not used.
 			return minPeriod != 0;

@@ -16,7 +16,7 @@ using Bitmap = System.Drawing.Bitmap;
 
 namespace Charting
 {
-    [TooltipTypes.SourceInfo("AdvancedChartBase")] 
+    [AdvancedControls.ComponentName("AdvancedChartBase")] 
     public partial class AdvancedChartBase : Control, ChartStyles.IAdvancedChartBase, IApplicationCompanent, ChartStyles.IBackgroundDrawer, Charting.ILocalizable
     {
 

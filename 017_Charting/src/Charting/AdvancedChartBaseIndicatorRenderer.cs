@@ -12,7 +12,7 @@ using StringHelper = Infrastructure.GuidFactory;
 
 namespace Charting
 {
-    [TooltipTypes.AssociatedComponentRenderer("AdvancedChartBaseIndicatorRenderer")]
+    [AdvancedControls.ComponentName("AdvancedChartBaseIndicatorRenderer")]
     public abstract partial class AdvancedChartBaseIndicatorRenderer : ChartIndicatorBase, ITooltipable
     {
         protected string _guid;

@@ -19,12 +19,6 @@ namespace Charting
         /// <summary>The indicator windows, each with its own price scale.</summary>
         public List<SubWindow> YAxisWindows => this.WindowsContainer == null ? new List<SubWindow>() : System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<SubWindow>(this.WindowsContainer.Windows));
 
-        /// <summary>
-        /// The program runs in view-only (read-only) mode: the chart's trading actions are off then
-        /// (the settings screen hides the chart order entry page).
-        /// </summary>
-        public static bool IsViewOnly => com.TalnoNor.Trading.util.Utils.IsViewOnly();
-
         /// <summary>A drawing tool stays armed after a drawing is finished.</summary>
         public bool StayInDrawingMode { get; set; }
 
@@ -187,7 +181,6 @@ namespace Charting
         public ChartSeries2 GetMainSeries() { return this.MainSeries; }
         public VolumeDotsRenderer VolumeDotsIndicator => this.MarkerRenderer;
         public BarStatisticsIndicator GetBarStatisticIndicator() { return this.JumpRenderer; }
-        public void SetSnapToCandle(bool snap) { this.SnapModeEnabled = snap; }
         /// <summary>
         /// Scrolls the chart to show the time (the object manager's "show on chart"): the default
         /// alignment centres it, as EnsureTimeVisible's centre mode.
@@ -243,14 +236,6 @@ namespace Charting
         public com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType GetDrawingType() { return this.ChartModel.DrawingType; }
         /// <summary>The history type as a number (as the scripts read it: ChartHistoryType; SetHistoryType sets it).</summary>
         public int GetHistoryType() { return (int)this.HistoryType; }
-
-        /// <summary>A handler called once the chart has finished loading (all its series).</summary>
-        public void AddRefreshHandler(ChartStyles.UpdateCallback handler) { this.AllLoadingFinished += handler; }
-        public void RemoveRefreshHandler(ChartStyles.UpdateCallback handler) { this.AllLoadingFinished -= handler; }
-
-        /// <summary>A handler called when an indicator or an overlay is added to or removed from the chart (the object manager's lists).</summary>
-        public void AddIndicatorsChanged(System.Action handler) { this.IndicatorsOverlaysChanged += handler; }
-        public void RemoveIndicatorsChanged(System.Action handler) { this.IndicatorsOverlaysChanged -= handler; }
 
         /// <summary>
         /// Whether the order entry beside the chart is shown. The chart only keeps the choice; the panel shows or

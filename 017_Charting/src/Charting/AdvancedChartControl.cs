@@ -64,7 +64,7 @@ namespace Charting
     // A dragged row that gives its instrument (and account).
     using IInstrumentSource = Charting.ITradingContext;
 
-    [TooltipTypes.ControlKey("AdvancedChart")]
+    [AdvancedControls.ComponentName("AdvancedChart")]
     public partial class AdvancedChartControl : AdvancedChartBase, IQuoteListener, ChildTool, global::ChartControl, IItemChangedListener<ChartPropertyKey>, IChartHost
     {
         /// <summary>
@@ -915,9 +915,9 @@ namespace Charting
                         IndicatorPlate plate = this.WindowsContainer.Windows2[i].SeriesGroup.Indicators[j] as IndicatorPlate;
                         // Precisions of -1 and of 8 or more are ignored. If no indicator
                         // qualifies, MaxPrecision stays -1.
-                        if (plate != null && plate.Processor != null && plate.Processor.Precision != -1 && plate.Processor.Precision < 8 && plate.Processor.Precision > num3)
+                        if (plate != null && plate.Processor != null && plate.Processor.IndicatorsDigits != -1 && plate.Processor.IndicatorsDigits < 8 && plate.Processor.IndicatorsDigits > num3)
                         {
-                            num3 = plate.Processor.Precision;
+                            num3 = plate.Processor.IndicatorsDigits;
                         }
                     }
                     priceScale.MaxPrecision = num3;
@@ -1501,7 +1501,7 @@ namespace Charting
                         subscriptionService = this.DataCache.GetSubscriptionService();
                     }
                     NativeGdi.Trace("Start create CashItem and LoadHistory");
-                    this.CurrentCashItemRef = cashItem = CashItem.Create(instrDescription, request.GetSelection(), subscriptionService, !quiteLoad, false, true, this.CurrentAccount);
+                    this.CurrentCashItemRef = cashItem = CashItem.Create(instrDescription, request.Options, subscriptionService, !quiteLoad, false, true, this.CurrentAccount);
                     if (reloadHistory)
                     {
                         this.CurrentCashItemRef.Reload(0, null, true, request);
@@ -1791,13 +1791,13 @@ namespace Charting
             // price type is forced to 1.
             // (The selection's kind: its mode's cluster study. Matched volume history = the actual
             // traded volume, Charting3.VolumeHistoryMode.Actual.)
-            if (request.GetSelection().GetKind() == SelectionKind.Cluster)
+            if (request.Options.GetKind() == SelectionKind.Cluster)
             {
                 TradableInstrument instrument = this.CurrentInstrument;
                 bool matched = instrument != null && instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.Actual;
                 if (matched)
                 {
-                    request.GetSelection().PriceType = 1;
+                    request.Options.PriceType = 1;
                 }
             }
             return request;
@@ -2211,7 +2211,7 @@ namespace Charting
                 // On period 0 trade data with a price type other than 4, the mid price is used.
                 // Otherwise price type 4 uses the last price, 1 uses the bid, and any other uses
                 // the ask.
-                if (cashItem.GetPeriod() == 0 && cashItem.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Trades && cashItem.HistoryType != 4)
+                if (cashItem.GetPeriod() == 0 && cashItem.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Default && cashItem.HistoryType != 4)
                 {
                     if (!double.IsNaN(ask) && !double.IsNaN(bid))
                     {
@@ -2836,7 +2836,7 @@ namespace Charting
                 int numOfDecimalsToRoundTo = 2;
                 double stepSize = 0.01;
                 // The custom amount's decimals and step follow the instrument's volume precision.
-                ChartDrawingUtils.GetPrecisionAndIncrement(this.CurrentInstrument, out numOfDecimalsToRoundTo, out stepSize, Utils.DefaultVolumeStep);
+                ChartDrawingUtils.GetPrecisionAndIncrement(this.CurrentInstrument, out numOfDecimalsToRoundTo, out stepSize, ProductType.General);
                 item = new PropertyItem("property.Volume.UseTicksData", this.ScaleSettings.UseTicksData, 4, AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
                 item.LinkedProperties = new List<string>
                 {
@@ -3581,11 +3581,11 @@ namespace Charting
             hashtable["Offline"] = false;
             // Main chart indicators attach synchronously. Others attach on a worker unless
             // isAddSync is set. Detached ones are not attached.
-            if (indicator.UsingContext == IndicatorContext.MainChart)
+            if (indicator.UsingContext == global::Indicators.ScriptContextKind.Context1)
             {
                 this.RefreshIndicator(hashtable);
             }
-            else if (indicator.UsingContext != IndicatorContext.Detached)
+            else if (indicator.UsingContext != global::Indicators.ScriptContextKind.Context2)
             {
                 if (isAddSync)
                 {
@@ -3614,7 +3614,7 @@ namespace Charting
             indicator.TimeFrameInfo = this.CurrentTimeFrame;
             ColoredIndicator renderer = new ColoredIndicator(indicator, this);
             CashItem cashItem = this.CurrentSeries.CashItem;
-            if (indicator.UsingContext != IndicatorContext.Detached)
+            if (indicator.UsingContext != global::Indicators.ScriptContextKind.Context2)
             {
                 // While previewing, the indicator goes on the preview cash item's controller
                 // rather than into the shared cache.
@@ -3644,7 +3644,7 @@ namespace Charting
             {
                 IndicatorBase indicator = indicatorRenderer.Indicator;
                 ChartObject chartObject = indicator as ChartObject;
-                if (chartObject != null && indicator.UsingContext != IndicatorContext.Detached)
+                if (chartObject != null && indicator.UsingContext != global::Indicators.ScriptContextKind.Context2)
                 {
                     chartObject.OnColoringThemeChanged(ColoringChangeReason.Removed);
                 }
@@ -3665,7 +3665,7 @@ namespace Charting
                 }
                 // Detaching runs on a worker unless isRemoveSync is set. Dispose relies on the
                 // same call.
-                if (indicator.UsingContext != IndicatorContext.Detached)
+                if (indicator.UsingContext != global::Indicators.ScriptContextKind.Context2)
                 {
                     Hashtable hashtable = new Hashtable();
                     hashtable["ScriptIndicator"] = indicator;
@@ -3907,7 +3907,7 @@ namespace Charting
             foreach (AdvancedChartBaseIndicatorRenderer renderer in this.IndicatorRenderers)
             {
                 IndicatorBase indicator = renderer.Indicator;
-                if (indicator != null && indicator.UsingContext != IndicatorContext.Detached)
+                if (indicator != null && indicator.UsingContext != global::Indicators.ScriptContextKind.Context2)
                 {
                     IndicatorBase newIndicator = null;
                     if (indicator is ChartIndicator)
@@ -3928,7 +3928,7 @@ namespace Charting
                     if (newIndicator != null)
                     {
                         newIndicator.InstrumentDescription = newCashItem.GetInstrumentDescription();
-                        newIndicator.TimeFrameInfo = historyParams.GetSelection().Copy();
+                        newIndicator.TimeFrameInfo = historyParams.Options.Copy();
                         newIndicator.MainChart = this;
                         // The new indicator is attached before the old one is detached, so the
                         // renderer always has a live indicator.
@@ -5147,9 +5147,9 @@ namespace Charting
             _ = AppHost.AppContext.Instance;
             // Calls from a non-UI thread are marshalled to the UI thread, because control
             // coordinates must be read there.
-            if (UiInvoker.Current() != null && UiInvoker.Current().InvokeRequired())
+            if (UiInvoker.Instance != null && UiInvoker.Instance.IsInvoking)
             {
-                return (Point)UiInvoker.Current().Invoke(new Func<Point, Point>(this.PointToClient), new object[] { p });
+                return (Point)UiInvoker.Instance.Invoke(new Func<Point, Point>(this.PointToClient), new object[] { p });
             }
             return this.PointToClient(p);
         }

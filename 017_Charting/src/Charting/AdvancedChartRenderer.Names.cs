@@ -18,7 +18,6 @@ namespace Charting
         /// <summary>The renderer's bars are still being loaded (the chart sets it while an overlay loads).</summary>
         public bool IsLoading { get; set; }
 
-        public void SetUpBodyBrush(System.Drawing.SolidBrush brush) { UpBrush = brush; }
         public System.Drawing.Pen UpBarPen => dotUpPen;
         public System.Drawing.Pen DownBarPen => dotDownPen;
         /// <summary>The candle pens under the script plate's names (it recolours a marked bar's candle):
@@ -30,6 +29,5 @@ namespace Charting
         public System.Drawing.Pen dhy { get { return dojiPen; } set { dojiPen = value; } }
         public System.Drawing.Pen HistogramPen => histogramLinePen;
         public System.Drawing.Drawing2D.ColorBlend HistogramFill => forestBlend;
-        public void SetSolidPriceColor(System.Drawing.Color color) { GradientColor = color; }
     }
 }

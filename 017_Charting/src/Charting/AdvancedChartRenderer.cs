@@ -263,7 +263,7 @@ namespace Charting
                 BidPrice = advancedChart.CurrentInstrument.Level1.getBid(advancedChart.CurrentAccount);
                 // For this source kind the last price is taken from the newest bar's Open field
                 // rather than from the quote feed.
-                if (historySourceStub.SourceKind == 4 && historySourceStub.Count > 0)
+                if (historySourceStub.HistoryType == 4 && historySourceStub.Count > 0)
                 {
                     LastPrice = historySourceStub[historySourceStub.Count - 1, PriceType.Open];
                 }
@@ -1244,10 +1244,10 @@ namespace Charting
                 }
                 // All four prices are snapped to the cluster price step so they line up with the
                 // row keys.
-                double v = BarStatisticsData.RoundToStep(currentPoint.Close, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
-                double openPrice = BarStatisticsData.RoundToStep(currentPoint.Open, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
-                double highPrice = BarStatisticsData.RoundToStep(isFakeChart ? v : currentPoint.High, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
-                double lowPrice = BarStatisticsData.RoundToStep(isFakeChart ? v : currentPoint.Low, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
+                double v = global::Charting3.VolumeStatistics.RoundPrice(currentPoint.Close, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
+                double openPrice = global::Charting3.VolumeStatistics.RoundPrice(currentPoint.Open, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
+                double highPrice = global::Charting3.VolumeStatistics.RoundPrice(isFakeChart ? v : currentPoint.High, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
+                double lowPrice = global::Charting3.VolumeStatistics.RoundPrice(isFakeChart ? v : currentPoint.Low, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
 
                 int closeY = (int)window.Scaler.PriceToValue(v);
                 int openY = (int)window.Scaler.PriceToValue(openPrice);
@@ -1385,7 +1385,7 @@ namespace Charting
                     }
 
                     Pen pen = GetBorderPen(cluster, price);
-                    if (pen != null && settings.VolumeOptions.GetMode() == VolumeMode.Delta)
+                    if (pen != null && settings.VolumeOptions.MainDataType == VolumeMode.Delta)
                     {
                         gr.DrawRectangle(pen, left + 1, boxTop, barW - (int)pen.Width - 1, boxHeight - (int)pen.Width);
                     }
@@ -1429,7 +1429,7 @@ namespace Charting
 
         private ChartStyles.ClusterBrush GetTextBrush(BarData.PriceCluster cluster, double price)
         {
-            if (this.settings.VolumeOptions.GetMode() == VolumeMode.Delta)
+            if (this.settings.VolumeOptions.MainDataType == VolumeMode.Delta)
             {
                 return this.clusterFontBrush;
             }
@@ -1450,7 +1450,7 @@ namespace Charting
         /// </summary>
         private ChartStyles.ClusterBrush GetBackBrush(BarData.PriceCluster cluster, double price, ClusterColorScheme colorScheme)
         {
-            if (this.settings.VolumeOptions.GetMode() == VolumeMode.Delta)
+            if (this.settings.VolumeOptions.MainDataType == VolumeMode.Delta)
             {
                 if (cluster.GreenLevels != null && cluster.GreenLevels.Contains(price))
                 {
@@ -1544,7 +1544,7 @@ namespace Charting
 
         private Pen GetBorderPen(BarData.PriceCluster cluster, double price)
         {
-            if (this.highlightMax && (this.settings.VolumeOptions.GetMode() == VolumeMode.Delta && cluster.MaxBothLevels != null && cluster.MaxBothLevels.Contains(price)))
+            if (this.highlightMax && (this.settings.VolumeOptions.MainDataType == VolumeMode.Delta && cluster.MaxBothLevels != null && cluster.MaxBothLevels.Contains(price)))
             {
                 return maxDeltaBorderPen;
             }
@@ -2236,7 +2236,7 @@ namespace Charting
                     int scale = 2;
                     double step = 0.01;
 
-                    ChartDrawingUtils.GetPrecisionAndIncrement(this.advancedChart.CurrentInstrument, out scale, out step, Utils.SimpleChart);
+                    ChartDrawingUtils.GetPrecisionAndIncrement(this.advancedChart.CurrentInstrument, out scale, out step, ProductType.General);
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.FilterValue", this.settings.FilterValue, 1, type);
                     obj.CategoryType = 3;
@@ -2250,13 +2250,13 @@ namespace Charting
                     string useBodyColorText;
                     if (this.settings.VolumeOptions != null)
                     {
-                        IList<VolumeMode> collection = this.settings.VolumeOptions.GetVolumeModes();
+                        IList<VolumeMode> collection = this.settings.VolumeOptions.AdditionalDataTypes;
                         if (collection == null)
                         {
                             // When no mode list is provided, the single current mode stands in for
                             // it.
                             collection = new List<VolumeMode>();
-                            (collection as List<VolumeMode>).Add(this.settings.VolumeOptions.GetMode());
+                            (collection as List<VolumeMode>).Add(this.settings.VolumeOptions.MainDataType);
                         }
 
                         if (collection != null && collection.Count > 0)
@@ -2276,7 +2276,7 @@ namespace Charting
 
                     if (this.settings.VolumeOptions != null)
                     {
-                        obj.LinkedProperties = new List<string> { this.settings.VolumeOptions.GetMode() == VolumeMode.Delta ? "property.Cluster.BorderBuySellMaxValue.Colors" : "property.Cluster.HighlightMax.Colors" };
+                        obj.LinkedProperties = new List<string> { this.settings.VolumeOptions.MainDataType == VolumeMode.Delta ? "property.Cluster.BorderBuySellMaxValue.Colors" : "property.Cluster.HighlightMax.Colors" };
                     }
 
                     properities.Add(obj);
@@ -2284,7 +2284,7 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.Cluster.HighlightMax.Colors", new global::Charting.ColorPair(this.maxTextBrush.GetColor(), this.maxBackBrush.GetColor()), 183, type);
                     obj.CategoryType = 8;
                     obj.CompareValue = true;
-                    obj.ConditionalProp = this.highlightMax && this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() != VolumeMode.Delta;
+                    obj.ConditionalProp = this.highlightMax && this.settings.VolumeOptions != null && this.settings.VolumeOptions.MainDataType != VolumeMode.Delta;
                     properities.Add(obj);
 
                     var rodName = "property.Cluster.BorderBuySellMaxValue.Colors";
@@ -2294,7 +2294,7 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem(rodName, rodPair, 183, type);
                     obj.CategoryType = 9;
                     obj.CompareValue = true;
-                    obj.ConditionalProp = this.highlightMax && this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
+                    obj.ConditionalProp = this.highlightMax && this.settings.VolumeOptions != null && this.settings.VolumeOptions.MainDataType == VolumeMode.Delta;
                     properities.Add(obj);
 
                     string clusterName = "property.Cluster.ClusterUpDownColors";
@@ -2324,7 +2324,7 @@ namespace Charting
                     };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                     obj.LinkedProperties = new List<string> { "property.Cluster.ColorScheme.Color", "property.Cluster.ColorScheme.ByDelta.Colors" };
-                    obj.Enabled = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() != VolumeMode.Delta;
+                    obj.Enabled = this.settings.VolumeOptions != null && this.settings.VolumeOptions.MainDataType != VolumeMode.Delta;
                     properities.Add(obj);
 
                     string colorComboName = "property.Cluster.ColorScheme.ByDelta.Colors";
@@ -2367,7 +2367,7 @@ namespace Charting
                     fromNow.SetText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(PairColorSelectName, fromNow, 183, type);
                     obj.CategoryType = 25;
-                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
+                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.MainDataType == VolumeMode.Delta;
                     properities.Add(obj);
 
                     string strongSellNanme = "property.Cluster.StrongSell.Colors";
@@ -2376,7 +2376,7 @@ namespace Charting
                     fromNow2.SetText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(strongSellNanme, fromNow2, 183, type);
                     obj.CategoryType = 26;
-                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
+                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.MainDataType == VolumeMode.Delta;
                     properities.Add(obj);
 
                     string neutralNanme = "property.Cluster.Neutral.Colors";
@@ -2385,7 +2385,7 @@ namespace Charting
                     fromNow3.SetText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(neutralNanme, fromNow3, 183, type);
                     obj.CategoryType = 27;
-                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
+                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.MainDataType == VolumeMode.Delta;
                     properities.Add(obj);
 
                     type = drawingType == AdvancedChartDrawingType.Profile ? "property.Data Style" : "property.hidden";
@@ -2922,7 +2922,7 @@ namespace Charting
         /// </summary>
         public void ResetColorScheme()
         {
-            if (this.settings.VolumeOptions.GetMode() == VolumeMode.Delta)
+            if (this.settings.VolumeOptions.MainDataType == VolumeMode.Delta)
             {
                 colorScheme = ClusterColorScheme.NoSchema;
             }

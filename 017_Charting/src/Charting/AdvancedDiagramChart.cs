@@ -7,7 +7,7 @@ using PriceConverter = Charting.IdentityCoordinateConverter;
 
 namespace Charting
 {
-    [TooltipTypes.InfoAboutUsedPlugins("AdvancedDiagramChart")]
+    [AdvancedControls.ComponentName("AdvancedDiagramChart")]
     public partial class AdvancedDiagramChart : AdvancedChartBase, ChartControl
     {
         /// <summary>

@@ -14,8 +14,6 @@ namespace Charting
         {
             public TradingServer GetTradingServer() { return new TradingServer(context.AccountData?.DCache); }
 
-            /// <summary>The user's time settings (the session settings), which turn server times into the times the user sees.</summary>
-            public global::Session.SessionSettings GetTradingCalendar() { return context.GetSettings(); }
         }
 
         extension(global::Session.SessionSettings settings)

@@ -158,8 +158,8 @@ namespace Charting
             TableSettings tableSettings = null;
             if (cashItem != null)
             {
-                TradeHistory.QuoteCache source = cashItem.Source;
-                TradeHistory.DataCache2 data = source == null ? null : source.GetDataCache();
+                TradeHistory.QuoteCache source = cashItem.Quotes;
+                TradeHistory.DataCache2 data = source == null ? null : source.GetVendorCatalog();
                 if (data != null)
                 {
                     if (data.GetHistory() != null)
@@ -341,7 +341,7 @@ namespace Charting
             ChartSeries2 serie = ActiveSeries;
             if (serie == null || window.Owner == null || serie.CashItem == null) return;
             // When this is true, every row is drawn with no figures, leaving just the grid.
-            bool skipCalculations = serie.CashItem.Info.GetChartType() == 0 && serie.CashItem.Info.HistoryType != 4;
+            bool skipCalculations = serie.CashItem.TimeFrame.GetChartType() == 0 && serie.CashItem.TimeFrame.HistoryType != 4;
 
             gr.SetClip(clientRect);
 
@@ -684,9 +684,9 @@ namespace Charting
 
         TimeIntervalUtils.CashCalculator GetTableFromInfo()
         {
-            if (cashItem == null || cashItem.Source == null) return null;
+            if (cashItem == null || cashItem.Quotes == null) return null;
 
-            TradeHistory.DataCache2 data = cashItem.Source.GetDataCache();
+            TradeHistory.DataCache2 data = cashItem.Quotes.GetVendorCatalog();
             if (data == null || data.GetHistory() == null) return null;
 
 
@@ -790,7 +790,7 @@ namespace Charting
 
                 int decimals = 2;
                 double increment = 0.01;
-                ChartDrawingUtils.GetPrecisionAndIncrement(tableSettings ?? cashSettings.Instrument, out decimals, out increment, Utils.DefaultPrecision);
+                ChartDrawingUtils.GetPrecisionAndIncrement(tableSettings ?? cashSettings.Instrument, out decimals, out increment, global::com.TalnoNor.Trading.cache.ProductType.General);
 
 
                 var visibleProp = new ChartStyles.PropertyItem("property.BarStatistics.Visible", Visible, 4, CatName) { PropertyOrder = 0 };

@@ -16,7 +16,6 @@ namespace Charting
     {
         extension(ChartHost c)
         {
-            public int GetBarIndexByTime(long ticks) { return c.FindIntervalBE(ticks); }
 
             /// <summary>
             /// A bar's volume and tick count as the data box reads them (the tick count as a whole
@@ -32,20 +31,11 @@ namespace Charting
 
             #region time frame
 
-            public TimeFrameInfo CacheRoute => c.TimeFrame;
-            public TimeFrameInfo Selection => c.TimeFrame;
-            public TimeFrameInfo Info => c.TimeFrame;
-            public TimeFrameInfo Interval => c.TimeFrame;
-
             public int __nee2f52935c00479a74907091() { return c.GetPeriod(); }
 
             #endregion
 
             #region symbol
-
-            /// <summary>The quote cache the series is subscribed through (its owner, which feeds it quotes).</summary>
-            public TradeHistory.QuoteCache Source => c.Quotes;
-            public TradeHistory.QuoteCache Subscription => c.Quotes;
 
             public InstrumentDescription GetRoute() { return c.InstrumentDescription; }
             public InstrumentDescription GetInstrumentDescription() { return c.InstrumentDescription; }
@@ -53,10 +43,6 @@ namespace Charting
             #endregion
 
             #region bars
-
-            public List<BaseInterval> GetIntervals() { return c.GetItems(); }
-            /// <summary>The length of the series' bars: its period (0: a tick series).</summary>
-            public int GetLength() { return c.Period; }
 
             /// <summary>
             /// Level 0 is the bar's open time; any other level its close time.
@@ -67,16 +53,9 @@ namespace Charting
 
             #region price and data type
 
-            public int SourceKind => c.HistoryType;
-
             #endregion
 
             #region other stores
-
-            /// <summary>
-            /// The quote cache that holds the stores of all time frames of the instrument.
-            /// </summary>
-            public TradeHistory.QuoteCache ProfileStorage => c.Quotes;
 
             /// <summary>
             /// The account whose sessions the bars follow: a store is not bound to one, so none.
@@ -137,7 +116,6 @@ namespace Charting
 
         extension(TradeHistory.QuoteCache q)
         {
-            public TradeHistory.DataCache2 GetDataCache() { return q.GetVendorCatalog(); }
 
             /// <summary>
             /// The store of the instrument in another time frame (the periods of a volume profile).

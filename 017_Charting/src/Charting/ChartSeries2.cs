@@ -113,7 +113,7 @@ namespace Charting
         }
         public void ReloadIfNeeded(bool reload = true)
         {
-            if (CashItem_self != null && CashItem_self.CacheRoute != null && CashItem_self.CacheRoute.GetKind() == SelectionKind.VolumeProfile)
+            if (CashItem_self != null && CashItem_self.TimeFrame != null && CashItem_self.TimeFrame.GetKind() == SelectionKind.VolumeProfile)
             {
                 UpdateProfileInfo(CashItem_self, reload);
             }
@@ -167,7 +167,7 @@ namespace Charting
                 if (Settings.UseGapsInProfileMode)
                 {
                     BarItem lastInterval = null;
-                    List<BarItem> intervalsInfoList = CashItem_self.GetIntervals();
+                    List<BarItem> intervalsInfoList = CashItem_self.GetItems();
                     for (int j = 0; j < intervalsInfoList.Count; j++)
                     {
                         BarItem cachedInt = intervalsInfoList[j];
@@ -175,7 +175,7 @@ namespace Charting
                         {
                             // Outside a Custom range only the start bound applies. With timeframe
                             // 0 a bar starting exactly at the end is still kept.
-                            if (!((CashItem_self.CacheRoute.GetLength() == 0) ? (cachedInt.LeftTicks > num4) : (cachedInt.LeftTicks >= num4)) || this.dateCustomRange != RangeKind.Custom)
+                            if (!((CashItem_self.TimeFrame.Period == 0) ? (cachedInt.LeftTicks > num4) : (cachedInt.LeftTicks >= num4)) || this.dateCustomRange != RangeKind.Custom)
                             {
                                 if (num == 0L)
                                 {
@@ -226,7 +226,7 @@ namespace Charting
                                 {
                                     profileRange = null;
                                 }
-                                else if (CashItem_self.CacheRoute.GetLength() % 525960 == 0 || CashItem_self.CacheRoute.GetLength() % 43200 == 0)
+                                else if (CashItem_self.TimeFrame.Period % 525960 == 0 || CashItem_self.TimeFrame.Period % 43200 == 0)
                                 {
                                     profileRange = null;
                                 }
@@ -245,13 +245,13 @@ namespace Charting
                 else
                 {
                     BarItem lastInterval = null;
-                    List<BarItem> allIntervalsInfoList = CashItem_self.GetIntervals();
+                    List<BarItem> allIntervalsInfoList = CashItem_self.GetItems();
                     for (int i = 0; i < allIntervalsInfoList.Count; i++)
                     {
                         BarItem cachedInt = allIntervalsInfoList[i];
                         if (cachedInt.LeftTicks >= num3)
                         {
-                            if (!((CashItem_self.CacheRoute.GetLength() == 0) ? (cachedInt.LeftTicks > num4) : (cachedInt.LeftTicks >= num4)) || this.dateCustomRange != RangeKind.Custom)
+                            if (!((CashItem_self.TimeFrame.Period == 0) ? (cachedInt.LeftTicks > num4) : (cachedInt.LeftTicks >= num4)) || this.dateCustomRange != RangeKind.Custom)
                             {
                                 if (num == 0L)
                                 {
@@ -271,7 +271,7 @@ namespace Charting
                                 {
                                     profileRange = null;
                                 }
-                                else if (CashItem_self.CacheRoute.GetLength() % 525960 == 0 || CashItem_self.CacheRoute.GetLength() % 43200 == 0)
+                                else if (CashItem_self.TimeFrame.Period % 525960 == 0 || CashItem_self.TimeFrame.Period % 43200 == 0)
                                 {
                                     profileRange = null;
                                 }
@@ -338,13 +338,13 @@ namespace Charting
                     num5 = Profiles[Profiles.Count - 1].ToIndex + 1;
                 }
                 int count = this.CashItem_self.Count - 1;
-                BarItem cachedInt = this.CashItem_self.GetIntervals()[this.CashItem_self.Count - 1];
+                BarItem cachedInt = this.CashItem_self.GetItems()[this.CashItem_self.Count - 1];
                 // The latest interval within the date range serves as the previous interval for
                 // the gap check.
                 BarItem intervalInfo = IntervalInfoQuery();
                 if (Settings.UseGapsInProfileMode)
                 {
-                    if (cachedInt.LeftTicks < num2 || ((CashItem_self.CacheRoute.GetLength() == 0) ? (cachedInt.LeftTicks > num3) : (cachedInt.LeftTicks >= num3)) && this.dateCustomRange == RangeKind.Custom)
+                    if (cachedInt.LeftTicks < num2 || ((CashItem_self.TimeFrame.Period == 0) ? (cachedInt.LeftTicks > num3) : (cachedInt.LeftTicks >= num3)) && this.dateCustomRange == RangeKind.Custom)
                     {
                         return;
                     }
@@ -388,7 +388,7 @@ namespace Charting
                     {
                         profileRange = null;
                     }
-                    else if (CashItem_self.CacheRoute.GetLength() % 525960 == 0 || CashItem_self.CacheRoute.GetLength() % 43200 == 0)
+                    else if (CashItem_self.TimeFrame.Period % 525960 == 0 || CashItem_self.TimeFrame.Period % 43200 == 0)
                     {
                         profileRange = null;
                     }
@@ -396,7 +396,7 @@ namespace Charting
                 }
                 else
                 {
-                    if (cachedInt.LeftTicks < num2 || ((CashItem_self.CacheRoute.GetLength() == 0) ? (cachedInt.LeftTicks > num3) : (cachedInt.LeftTicks >= num3)) && this.dateCustomRange == RangeKind.Custom)
+                    if (cachedInt.LeftTicks < num2 || ((CashItem_self.TimeFrame.Period == 0) ? (cachedInt.LeftTicks > num3) : (cachedInt.LeftTicks >= num3)) && this.dateCustomRange == RangeKind.Custom)
                     {
                         return;
                     }
@@ -412,7 +412,7 @@ namespace Charting
                     {
                         profileRange = null;
                     }
-                    else if (CashItem_self.CacheRoute.GetLength() % 525960 == 0 || CashItem_self.CacheRoute.GetLength() % 43200 == 0)
+                    else if (CashItem_self.TimeFrame.Period % 525960 == 0 || CashItem_self.TimeFrame.Period % 43200 == 0)
                     {
                         profileRange = null;
                     }
@@ -426,7 +426,7 @@ namespace Charting
         }
         private BarItem IntervalInfoQuery()
         {
-            List<BarItem> intervalList = this.CashItem_self.GetIntervals();
+            List<BarItem> intervalList = this.CashItem_self.GetItems();
             int count = intervalList.Count;
             if (count == 0)
             {
@@ -439,7 +439,7 @@ namespace Charting
                 BarItem intervalInfo = intervalList[i];
                 if (intervalInfo.LeftTicks >= ticks)
                 {
-                    if (!((CashItem_self.CacheRoute.GetLength() == 0) ? (intervalInfo.LeftTicks > ticks2) : (intervalInfo.LeftTicks >= ticks2)) || this.dateCustomRange != RangeKind.Custom)
+                    if (!((CashItem_self.TimeFrame.Period == 0) ? (intervalInfo.LeftTicks > ticks2) : (intervalInfo.LeftTicks >= ticks2)) || this.dateCustomRange != RangeKind.Custom)
                     {
                         return intervalInfo;
                     }
@@ -467,7 +467,7 @@ namespace Charting
                 Instrument instrument = null;
                 if (this.CashItem_self != null)
                 {
-                    if (this.CashItem_self.ProfileStorage.GetDataCache() != null)
+                    if (this.CashItem_self.Quotes.GetVendorCatalog() != null)
                     {
                         instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
                     }
@@ -796,7 +796,7 @@ namespace Charting
                                 this.UpdateCashItemProfileData(ins, volumeInfo, barInfo);
                             }
                         }
-                        if (CashItem_self != null && CashItem_self.CacheRoute != null && CashItem_self.CacheRoute.GetKind() == SelectionKind.VolumeProfile)
+                        if (CashItem_self != null && CashItem_self.TimeFrame != null && CashItem_self.TimeFrame.GetKind() == SelectionKind.VolumeProfile)
                         {
                             barInfo.Profile = UpdateAdvancedVPData(barInfo, barIndex, ref subProfileIndex, ins, settings);
                         }
@@ -1326,11 +1326,11 @@ namespace Charting
         }
         private CashManager GetICashManagerCallback()
         {
-            if (CashItem_self == null || CashItem_self.ProfileStorage == null)
+            if (CashItem_self == null || CashItem_self.Quotes == null)
             {
                 return null;
             }
-            DataCache dataCache = CashItem_self.ProfileStorage.GetDataCache();
+            DataCache dataCache = CashItem_self.Quotes.GetVendorCatalog();
             if (dataCache == null)
             {
                 return null;
@@ -1455,7 +1455,7 @@ namespace Charting
         {
             BarItem chartInterval = ci.GetInterval(index);
             // Tick-timeframe items have per-bar statistics only for BarType 4.
-            if (chartInterval == null || (ci.CacheRoute.GetLength() == 0 && ci.CacheRoute.HistoryType != 4))
+            if (chartInterval == null || (ci.TimeFrame.Period == 0 && ci.TimeFrame.HistoryType != 4))
             {
                 return null;
             }
@@ -1606,11 +1606,11 @@ namespace Charting
             bool showProfileCaption = false;
             if (Settings.ShowSummaryVolumeInProfile)
             {
-                IList<VolumeMode> list = Settings.VolumeOptions.GetVolumeModes();
+                IList<VolumeMode> list = Settings.VolumeOptions.AdditionalDataTypes;
                 if (list == null)
                 {
                     list = new List<VolumeMode>();
-                    list.Add(Settings.VolumeOptions.GetMode());
+                    list.Add(Settings.VolumeOptions.MainDataType);
                 }
                 foreach (VolumeMode volumeMode in list)
                 {
@@ -1639,7 +1639,7 @@ namespace Charting
                                                                                  where Math.Abs(x.Value) == maxAbs
                                                                                  select x.Key) : new HashSet<double>();
             ProfileSettings ps = Settings.VolumeOptions;
-            if (ps.GetMode() == VolumeMode.VolumeImbalance)
+            if (ps.MainDataType == VolumeMode.VolumeImbalance)
             {
                 if (mode == VolumeMode.BuyVolume || mode == VolumeMode.SellVolume)
                 {
@@ -1761,11 +1761,11 @@ namespace Charting
             BarInfo.PriceCluster tradesCountData = this.ProfileHasMinMaxValues(info, VolumeMode.Trades, ins);
             BarInfo.PriceCluster volumeData = this.ProfileHasMinMaxValues(info, VolumeMode.TotalVolume, ins);
             BarInfo.PriceCluster deltaData = this.ProfileHasMinMaxValues(info, VolumeMode.Delta, ins);
-            IList<VolumeMode> list = Settings.VolumeOptions.GetVolumeModes();
+            IList<VolumeMode> list = Settings.VolumeOptions.AdditionalDataTypes;
             if (list == null)
             {
                 list = new List<VolumeMode>();
-                list.Add(Settings.VolumeOptions.GetMode());
+                list.Add(Settings.VolumeOptions.MainDataType);
             }
             foreach (VolumeMode volumeMode in list)
             {
@@ -1886,8 +1886,8 @@ namespace Charting
                 }
                 interval = ProfileInfoList.GetOpenTime(++subProfileIndex);
             }
-            double lowPrice = BarStatisticsData.RoundToStep(Utils.trimDouble(cs.Low, 0d), num2, BarStatisticsData.RoundingMode.Nearest, null);
-            double highPrice = BarStatisticsData.RoundToStep(Utils.trimDouble(cs.High, 0d), num2, BarStatisticsData.RoundingMode.Nearest, null);
+            double lowPrice = global::Charting3.VolumeStatistics.RoundPrice(Utils.trimDouble(cs.Low, 0d), num2, BarStatisticsData.RoundingMode.Nearest, null);
+            double highPrice = global::Charting3.VolumeStatistics.RoundPrice(Utils.trimDouble(cs.High, 0d), num2, BarStatisticsData.RoundingMode.Nearest, null);
 
             Dictionary<double, List<int>> cellDeltas = null;
             CashItemSettings.ProfileColoringType mode = settings.ColoringType;
@@ -1904,16 +1904,16 @@ namespace Charting
             // sub-profile opening before the bar's close is included.
             while (isIntradayArhive ? (interval <= barClose && currentPeriod < -CashItem_self.Period) : (interval < barClose))
             {
-                double subProfileHighPrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.High], num2, BarStatisticsData.RoundingMode.Nearest, null);
+                double subProfileHighPrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.High], num2, BarStatisticsData.RoundingMode.Nearest, null);
                 // A zero high marks a sub-profile with no data, so the scan stops there.
                 if (subProfileHighPrice == 0d)
                 {
                     break;
                 }
                 char periodChar = GetProfileChar(currentPeriod);
-                double subProfileLowPrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.Low], num2, BarStatisticsData.RoundingMode.Nearest, null);
-                double subProfileOpenPrice = needReadDelta ? BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.Open], num2, BarStatisticsData.RoundingMode.Nearest, null) : 0d;
-                double subProfileClosePrice = needReadDelta ? BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.Close], num2, BarStatisticsData.RoundingMode.Nearest, null) : 0d;
+                double subProfileLowPrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.Low], num2, BarStatisticsData.RoundingMode.Nearest, null);
+                double subProfileOpenPrice = needReadDelta ? global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.Open], num2, BarStatisticsData.RoundingMode.Nearest, null) : 0d;
+                double subProfileClosePrice = needReadDelta ? global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.Close], num2, BarStatisticsData.RoundingMode.Nearest, null) : 0d;
                 BarStatisticsData subProfileInfo = needReadDelta ? GetVolumeInfoAt(ProfileInfoList, subProfileIndex) : null;
 
                 double price = subProfileLowPrice;
@@ -1966,13 +1966,13 @@ namespace Charting
             profileLevel.CellDeltas = cellDeltas;
             // subProfileIndex has moved one past the last sub-profile used, so subtracting
             // currentPeriod gives the first one and subtracting 1 gives the last one.
-            double closestOpenPrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex - currentPeriod, PriceType.Open], num2, BarStatisticsData.RoundingMode.Nearest, null);
-            double closestClosePrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex - 1, PriceType.Close], num2, BarStatisticsData.RoundingMode.Nearest, null);
+            double closestOpenPrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex - currentPeriod, PriceType.Open], num2, BarStatisticsData.RoundingMode.Nearest, null);
+            double closestClosePrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex - 1, PriceType.Close], num2, BarStatisticsData.RoundingMode.Nearest, null);
             UpdateProfileHighlighting(closestOpenPrice, closestClosePrice, profile);
             double middlePriceValue = 0.0;
             if (settings.PointOfControl != CashItemSettings.PointOfControlType.None || settings.ValueArea != CashItemSettings.ValueAreaType.None)
             {
-                middlePriceValue = ProfileMiddlePrice(BarStatisticsData.RoundToStep((cs.High + cs.Low) / 2d, num2, BarStatisticsData.RoundingMode.Nearest, null), profile);
+                middlePriceValue = ProfileMiddlePrice(global::Charting3.VolumeStatistics.RoundPrice((cs.High + cs.Low) / 2d, num2, BarStatisticsData.RoundingMode.Nearest, null), profile);
                 profileLevel.middleLevelVolume = middlePriceValue;
             }
             if (settings.ValueArea != CashItemSettings.ValueAreaType.None)
@@ -2385,16 +2385,16 @@ namespace Charting
             }
             int periodInMinutes = 10093;
             ChartSelection selection;
-            if (cashItem != null && cashItem.CacheRoute != null)
+            if (cashItem != null && cashItem.TimeFrame != null)
             {
-                CustomTimeFrame customTimeFrame = cashItem.CacheRoute.Mode as CustomTimeFrame;
+                CustomTimeFrame customTimeFrame = cashItem.TimeFrame.Mode as CustomTimeFrame;
                 if (customTimeFrame != null)
                 {
                     periodInMinutes = ChartSelection.GetPeriodMinutes(customTimeFrame.Unit, customTimeFrame.Count);
                 }
             }
-            selection = cashItem.CacheRoute.Copy(periodInMinutes);
-            ProfileInfoList = cashItem.ProfileStorage.GetProfileInfoChunk(cashItem.GetRoute(), selection);
+            selection = cashItem.TimeFrame.Copy(periodInMinutes);
+            ProfileInfoList = cashItem.Quotes.GetProfileInfoChunk(cashItem.GetRoute(), selection);
             if (!this.Disposed && ShouldInitializeWithoutFullReload(Settings))
             {
                 CashManager manager = this.GetICashManagerCallback();

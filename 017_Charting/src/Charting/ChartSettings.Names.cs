@@ -14,17 +14,10 @@ namespace Charting
 
         /// <summary>The back tester points its chart at a test's instrument and account with these (the properties' setters).</summary>
         public void SetInstrument(Trading.Orders.IInstrument instrument) { this.Instrument = instrument; }
-        public void SetAccount(com.TalnoNor.Trading.cache.Account account) { this.Account = account; }
 
         /// <summary>The server does not allow the charts' volume bars (the main form sets it from FUNCTION_CHART_VOLUME_BARS on every reload).</summary>
         public static bool VolumeBarsDisabled { get; set; }
 
-        /// <summary>
-        /// The back tester sets the chart's history depth, period and history type with these: the
-        /// depth is CurrentInterval; the period and the type rebuild the selection as the
-        /// HistoryMode setter does (nothing without a selection).
-        /// </summary>
-        public void SetRange(ChartStyles.ChartScale range) { this.CurrentInterval = range; }
         public void SetTimeFrame(Parties.TimeFrame timeFrame)
         {
             if (this.selection != null && timeFrame != null)

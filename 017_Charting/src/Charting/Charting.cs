@@ -352,7 +352,7 @@ namespace Charting
                 // The decimal places and increment for the three amount thresholds come from the
                 // account and instrument. The 2 and 0.01 above are the starting values for the out
                 // parameters.
-                ChartDrawingUtils.GetPrecisionAndIncrement(this.chartSettings.Instrument, out pipsNumbersAfterDecimal, out pipsSize, com.TalnoNor.Trading.util.Utils.EmptyArgs);
+                ChartDrawingUtils.GetPrecisionAndIncrement(this.chartSettings.Instrument, out pipsNumbersAfterDecimal, out pipsSize, global::com.TalnoNor.Trading.cache.ProductType.General);
                 item = new PropertyItem("panel.AllPrice.CustomTotalAmount", this.customTotalAmount, 1, text)
                                 {
                                     IsVisible = this.visible

@@ -14,8 +14,6 @@ namespace Charting
     {
         extension(ClusterAnalysis c)
         {
-            public VolumeMode GetMode() { return c.MainDataType; }
-            public IList<VolumeMode> GetVolumeModes() { return c.AdditionalDataTypes; }
             public double BothDifferenceInPerSentsInProfileHighLightFilter => c.Percentage ?? 150;
             public double BothSmallVolumeInProfileHighLightFilter => c.MinDifference ?? 30;
         }

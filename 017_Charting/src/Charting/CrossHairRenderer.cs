@@ -407,7 +407,7 @@ namespace Charting
             {
                 gr.FillRectangle(priceBackBrush, lastPriceRect);
                 // Non-default languages shift the text up one pixel inside the plate.
-                if (!ChartStyles.Localizer.IsDefaultLanguage())
+                if (!Localization.Localizer.IsDefaultLanguage())
                     lastPriceRect.Y -= 1;
 
                 gr.DrawString(formattedValue, parentChart.priceScaleRendererSettings.plateFont, priceFontBrush, lastPriceRect, GraphicsHelpers.StringFormats.Centered);
@@ -429,7 +429,7 @@ namespace Charting
             {
                 // draws the bounding rectangle
                 AppHost.AppContext2.DrawRoundedRectangle(gr, timePlateRect, 2, "", timePlateBackColor, timePlateBackColor, Color.Empty, null, false, null, null, false, false);
-                if (!ChartStyles.Localizer.IsDefaultLanguage())
+                if (!Localization.Localizer.IsDefaultLanguage())
                     timePlateRect.Y -= 1;
 
                 gr.DrawString(timeFormated, parentChart.timeScaleRendererSettings.font, timeFontBrush, timePlateRect, GraphicsHelpers.StringFormats.Centered);

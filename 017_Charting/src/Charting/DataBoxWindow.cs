@@ -150,7 +150,7 @@ namespace Charting
             // Items whose localization key is reported by that lookup are disabled and never drawn
             // or offered in properties.
             foreach (KeyValuePair<InfoWindowItemType, InfoWindowItem> pair in drawItems)
-                pair.Value.Enabled = !ChartStyles.Localizer.IsHidden("chart.infoWindow.Items." + pair.Key.ToString());
+                pair.Value.Enabled = !Localization.Localizer.IsHidden("chart.infoWindow.Items." + pair.Key.ToString());
 
             // DockTo sets Docked, so it also flags the first layout to reset value widths.
             DockTo(window);
@@ -610,7 +610,7 @@ namespace Charting
 
                             if (item == InfoWindowItemType.Volume)
                             {
-                                drawItems[item].Value = vol.HasValue ? AccountMetrics.GetVolumeUnit(this.instrument, vol.Value, false, com.TalnoNor.Trading.util.Utils.__n8ec8bb1b7a871e549e80d81c) : "---";
+                                drawItems[item].Value = vol.HasValue ? AccountMetrics.GetVolumeUnit(this.instrument, vol.Value, false, global::com.TalnoNor.Trading.cache.ProductType.General) : "---";
                             }
                             else if (item == InfoWindowItemType.Ticks)
                             {
@@ -993,7 +993,7 @@ namespace Charting
                 String text = "chart.infoWindow.Items." + item.Key.ToString();
 
                 // A missing localization keeps any existing label, or falls back to the enum name.
-                if (ChartStyles.Localizer.IsHidden(text))
+                if (Localization.Localizer.IsHidden(text))
                     item.Value.Label = Localization2.Translate(text);
                 else if (string.IsNullOrEmpty(item.Value.Label))
                     item.Value.Label = item.Key.ToString();
@@ -1235,7 +1235,7 @@ namespace Charting
                 if (item.Value.Enabled
                     && item.Key != InfoWindowItemType.Ask
                     && item.Key != InfoWindowItemType.Bid
-                    && !ChartStyles.Localizer.IsHidden("property." + name))
+                    && !Localization.Localizer.IsHidden("property." + name))
                 {
                     ChartStyles.PropertyItem boolProp = new ChartStyles.PropertyItem(name, drawItems[item.Key].Visible, 4, group);
 

@@ -190,19 +190,19 @@ namespace Charting
             // Row 0 holds the column headers and rows 1 to 3 the values. The value order is fixed
             // per column and must match the row labels.
             DrawingTextWith3Label(gr, labelBrush, infoLabels.GetBidText(), labelX1, labelY0);
-            DrawingTextWith3Label(gr, textBrush, info.BidPriceSmall(), labelX1, labelY1);
-            DrawingTextWith3Label(gr, textBrush, info.BidSize(), labelX1, labelY2);
-            DrawingTextWith3Label(gr, textBrush, info.Bid(), labelX1, labelY3);
+            DrawingTextWith3Label(gr, textBrush, info.DataTelroNextus, labelX1, labelY1);
+            DrawingTextWith3Label(gr, textBrush, info.DataSourceLevel, labelX1, labelY2);
+            DrawingTextWith3Label(gr, textBrush, info.DataSourceUpdates, labelX1, labelY3);
             
             DrawingTextWith3Label(gr, labelBrush, infoLabels.GetLastText(), labelX2, labelY0);
-            DrawingTextWith3Label(gr, textBrush, info.Last(), labelX2, labelY1);
-            DrawingTextWith3Label(gr, textBrush, info.LastSize(), labelX2, labelY2);
-            DrawingTextWith3Label(gr, textBrush, info.LastVenue(), labelX2, labelY3);
+            DrawingTextWith3Label(gr, textBrush, info.DataSourceName, labelX2, labelY1);
+            DrawingTextWith3Label(gr, textBrush, info.DataSourceVendor, labelX2, labelY2);
+            DrawingTextWith3Label(gr, textBrush, info.DataSourceDelay, labelX2, labelY3);
             
             DrawingTextWith3Label(gr, labelBrush, infoLabels.GetAskText(), labelX3, labelY0);
-            DrawingTextWith3Label(gr, textBrush, info.AskPriceSmall(), labelX3, labelY1);
-            DrawingTextWith3Label(gr, textBrush, info.AskSize(), labelX3, labelY2);
-            DrawingTextWith3Label(gr, textBrush, info.Ask(), labelX3, labelY3);
+            DrawingTextWith3Label(gr, textBrush, info.DataSourceCode, labelX3, labelY1);
+            DrawingTextWith3Label(gr, textBrush, info.DataSourceMode, labelX3, labelY2);
+            DrawingTextWith3Label(gr, textBrush, info.DataSourceNote, labelX3, labelY3);
         }
 
         /// <summary>

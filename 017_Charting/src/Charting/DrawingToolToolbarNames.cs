@@ -12,11 +12,6 @@ namespace Charting
     {
         extension(ChartTools.DrawingTool t)
         {
-            public Color TextColor
-            {
-                get { return t.ForeColor; }
-                set { t.ForeColor = value; }
-            }
 
             public bool OpaqueBG
             {

@@ -11,12 +11,8 @@ namespace Charting
     {
         extension(FibonacciLevel f)
         {
-            public double GetValue() { return f.Level; }
             public void SetValue(double value) { f.Level = value; }
-            public int[] GetScreenCoords() { return f.ExtraValues; }
             public void SetScreenCoords(int[] coords) { f.ExtraValues = coords; }
-            public PenStyle GetStyle() { return f.Line; }
-            public bool HasLineStyle() { return f.UseCustom; }
         }
 
         // A level's line style: its colour and dash style index.

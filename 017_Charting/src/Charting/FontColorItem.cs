@@ -33,11 +33,11 @@ namespace Charting
         {
             get
             {
-                return Chart.Plot.TextColor;
+                return Chart.Plot.ForeColor;
             }
             protected set
             {
-                Chart.Plot.TextColor = (value);
+                Chart.Plot.ForeColor = (value);
             }
         }
 

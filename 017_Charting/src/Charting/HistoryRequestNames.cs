@@ -12,7 +12,6 @@ namespace Charting
     {
         extension(HistoryRequest r)
         {
-            public TimeFrameInfo GetSelection() { return r.Options; }
             public void SetSelection(TimeFrameInfo timeFrame) { r.Options = timeFrame; }
 
             public string AccountId
@@ -21,7 +20,6 @@ namespace Charting
                 set { r.InstrumentsAccount = value; }
             }
 
-            public long To => r.ToTicks;
             public int MaxCount => r.Limit ?? int.MaxValue;
 
             /// <summary>The range's bounds (ticks) under the seasonality's names (StartTicks / EndTicks).</summary>

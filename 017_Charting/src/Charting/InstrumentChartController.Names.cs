@@ -11,10 +11,7 @@ namespace Charting
 
         /// <summary>The overlay's plate in the main window's title area (its legend entry); null while it has none.</summary>
         public OverlayPlate LegendArea => chart?.MainWindow2?.TitleArea?.GetOverlayPlate(this, false);
-        public void SetDrawingType(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType type) { DrawingType = type; }
         public System.Drawing.Color GetHiLowColor() { return drawing.linePen.Color; }
         public void SetHiLowColor(System.Drawing.Color color) { drawing.linePen.Color = color; }
-        public void SetSeparateScale(bool separate) { IsActive = separate; }
-        public void SetOverlayItem(LorbeVik.Cache.Instruments.InstrumentDescription description) { Instrument = description; }
     }
 }

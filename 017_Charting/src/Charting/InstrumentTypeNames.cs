@@ -13,8 +13,6 @@ namespace Charting
         extension(InstrumentTypeEnum)
         {
             public static InstrumentTypeEnum FIXING => (InstrumentTypeEnum)19;
-            /// <summary>The overlay screen's name of the bond type.</summary>
-            public static InstrumentTypeEnum I_BOND => InstrumentTypeEnum.BOND;
         }
     }
 }

@@ -516,13 +516,13 @@ namespace Charting
                         overnightRejectionTxtRect.Y -= 1;
                         overnightRejectionTxtRect.X = rightBound;
                         AppHost.AppContext2.DrawButtonRect(gr, background, null, overnightRejectionTxtRect, null,
-                                                AdvancedButtonGroupLocation.RightBottom, true, 7);
+                                                AdvancedButtonGroupLocation.Last, true, 7);
                         gr.DrawLine(separatorPen, overnightRejectionTxtRect.Left - 1, overnightRejectionTxtRect.Top + 1
                             , overnightRejectionTxtRect.Left - 1, overnightRejectionTxtRect.Bottom - 1);
                         gr.DrawImageUnscaled(ChangeToMarketImage,
                             App.Runtime.ThemeManager.CenterImageOrigin(overnightRejectionTxtRect, ChangeToMarketImage.Size));
 
-                        closeOrderRect = AdvancedButtonGroupLocation.LeftBottom;
+                        closeOrderRect = AdvancedButtonGroupLocation.First;
                         rightBound = overnightRejectionTxtRect.Right + 3;
                     }
 
@@ -544,7 +544,7 @@ namespace Charting
                                 AppHost.AppContext2.DrawButtonRect(gr, backgroundBrush, null, closeOrderImageRect, null,
                                                            closeOrderRect, true, 7);
 
-                                if (closeOrderRect != AdvancedButtonGroupLocation.LeftBottom)
+                                if (closeOrderRect != AdvancedButtonGroupLocation.First)
                                 {
                                     gr.DrawLine(separatorPen, closeOrderImageRect.Left - 1, closeOrderImageRect.Top + 1
                                         , closeOrderImageRect.Left - 1, closeOrderImageRect.Bottom - 1);
@@ -978,7 +978,7 @@ namespace Charting
             {
                 slTger = PriceUtils.CalculateSlTpPrice(symbat, order.GetSide() == SideBuy,
                     true, newBasePrice, orderTrade.SlDistance,
-                    orderTrade.SlValue);
+                    SlTpValueType.Price);
             }
 
             createTool(slTool, window, y, cashItemSeries, dataType, newBasePrice, slTger);
@@ -997,7 +997,7 @@ namespace Charting
             else
             {
                 sllTger = PriceUtils.CalculateSllPrice(symbat, order.GetSide() == SideBuy,
-                    newBasePrice, orderTrade.SlDistance, orderTrade.SllDistance, orderTrade.SlValue);
+                    newBasePrice, orderTrade.SlDistance, orderTrade.SllDistance, SlTpValueType.Price);
             }
             createTool(sllTool, window, y, cashItemSeries, dataType, newBasePrice, sllTger);
         }
@@ -1027,7 +1027,7 @@ namespace Charting
             {
                 tpTger = PriceUtils.CalculateSlTpPrice(symbat, order.GetSide() == SideBuy,
                     false, newBasePrice, orderTrade.TpDistance,
-                    orderTrade.TpValue);
+                    SlTpValueType.Price);
             }
             createTool(tpTool, window, y, cashItemSeries, dataType, newBasePrice, tpTger);
         }
@@ -1597,7 +1597,7 @@ namespace Charting
 
         protected static void DrawCloseButton(Graphics gr, Brush backgroundBrush, Pen linePen, Rectangle rect)
         {
-            AppHost.AppContext2.DrawButtonRect(gr, backgroundBrush, null, rect, null, AdvancedButtonGroupLocation.CenterBottom, true, 7);
+            AppHost.AppContext2.DrawButtonRect(gr, backgroundBrush, null, rect, null, AdvancedButtonGroupLocation.Middle, true, 7);
 
             gr.DrawLine(linePen, rect.X + 4, rect.Y + 4, rect.X + 4, rect.Bottom - 4);
             gr.DrawLine(linePen, rect.X + 7, rect.Y + 4, rect.X + 7, rect.Bottom - 4);

@@ -23,8 +23,6 @@ namespace Charting
             /// <summary>The order number or position id (the key the chart's tools are found by).</summary>
             public string getId() => p.PositionId;
             public string AccountId => p.GetAccount()?.AccountId;
-            /// <summary>The price the order or position stands at (a position's open price, an order's price).</summary>
-            public double GetOrderPoint() => p.GetOpenPrice();
             /// <summary>The side of the order or position as an OrderSide (the chart's tools name it so).</summary>
             public OrderSide GetOppositeSide() => p.GetSide() == SideSell ? OrderSide.Sell : OrderSide.Buy;
             /// <summary>The stop price of a market order with a stop (0 for others).</summary>
@@ -47,8 +45,6 @@ namespace Charting
 
         extension(ProtectiveOrder o)
         {
-            /// <summary>The stop price of a stop order (its trigger).</summary>
-            public double GetTriggerPoint() => o.GetStopPrice();
             /// <summary>The order this one is linked to (stop-limit / OCO partner), or null.</summary>
             public PositionBase getLinkedOrder() => !string.IsNullOrEmpty(o.BoundOrderId) ? o.BoundOrder : o.GetLinkedOrders()?.FirstOrDefault();
             public bool isPending() => o.IsProtective ? false : !o.IsActive;
@@ -122,9 +118,6 @@ namespace Charting
         public double SlDistance => double.IsNaN(SlPrice) ? 0d : SlPrice;
         public double TpDistance => double.IsNaN(TpPrice) ? 0d : TpPrice;
         public double SllDistance => double.IsNaN(SllPrice) ? 0d : SllPrice;
-        /// <summary>The kind of the offsets: the model keeps prices, so a price distance.</summary>
-        public SlTpValueType SlValue => SlTpValueType.Price;
-        public SlTpValueType TpValue => SlTpValueType.Price;
         public bool isSlCalcByPriceDistance() => true;
         public bool isTpCalcByPriceDistance() => true;
 
@@ -132,8 +125,6 @@ namespace Charting
         public double SlOffset => double.IsNaN(SlPrice) ? 0d : Math.Abs(SlPrice - BasePrice);
         public double TpOffset => double.IsNaN(TpPrice) ? 0d : Math.Abs(TpPrice - BasePrice);
 
-        public SlTpValueType slValueType => SlTpValueType.Price;
-        public SlTpValueType tsValueType => SlTpValueType.Price;
         /// <summary>The trailing offset (a price distance).</summary>
         public double tsPips => Order != null ? Order.GetTrailingOffset() : 0d;
 

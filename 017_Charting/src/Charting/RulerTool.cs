@@ -114,7 +114,7 @@ namespace Charting
                             // Profit is computed for a fixed quantity of 10000 at volume 1.0,
                             // entering at the start price and exiting at the end price; only Item2
                             // of the result is used, and its sign is dropped below.
-                            decimal profit = (RiskCalculation.RiskCalculator.CalculatePriceRisk(new RiskCalculation.PriceRiskParams(symbol, account, 10000, 1.0m, (decimal)startPrice, crossPrice, (decimal)endPrice, null, null, com.TalnoNor.Trading.util.Utils.__n8ec8bb1b7a871e549e80d81c)).Item2);
+                            decimal profit = (RiskCalculation.RiskCalculator.CalculatePriceRisk(new RiskCalculation.PriceRiskParams(symbol, account, 10000, 1.0m, (decimal)startPrice, crossPrice, (decimal)endPrice, null, null, ProductType.General)).Item2);
 
                             profitText = drawParams.Account != null ? drawParams.Account.formatTruncatePrice((double)Math.Abs(profit)) : Math.Abs(profit).ToString("f2");
 
@@ -147,7 +147,7 @@ namespace Charting
                             // The profit row is left out when the localizer reports the profit
                             // key, giving 4 rows instead of 5; the same test guards both profit
                             // DrawString calls below.
-                            int rowCount = ChartStyles.Localizer.IsHidden("Chart.Ruler.Profit:") ? 4 : 5;
+                            int rowCount = Localization.Localizer.IsHidden("Chart.Ruler.Profit:") ? 4 : 5;
 
                             int boxX = labelX;
                             int boxY = czu.Y;
@@ -171,7 +171,7 @@ namespace Charting
                             gr.DrawString(timeLabel, font, czp, labelX, rect.Location.Y + 1*font.Height);
                             gr.DrawString(priceLabel, font, czp, labelX, rect.Location.Y + 2*font.Height);
                             gr.DrawString(ticksLabel, font, czp, labelX, rect.Location.Y + 3*font.Height);
-                            if (!ChartStyles.Localizer.IsHidden("Chart.Ruler.Profit:")) 
+                            if (!Localization.Localizer.IsHidden("Chart.Ruler.Profit:")) 
                             {
                                 gr.DrawString(profitLabel, font, czp, labelX, rect.Location.Y + 4*font.Height);
                             }
@@ -180,7 +180,7 @@ namespace Charting
                             gr.DrawString(string.IsNullOrEmpty(timeText) ? "---" : timeText, font, czp, valueX, rect.Location.Y + 1 * font.Height);
                             gr.DrawString(priceText, font, czp, valueX, rect.Location.Y + 2 * font.Height);
                             gr.DrawString(ticksText, font, czp, valueX, rect.Location.Y + 3 * font.Height);
-                            if (!ChartStyles.Localizer.IsHidden("Chart.Ruler.Profit:"))
+                            if (!Localization.Localizer.IsHidden("Chart.Ruler.Profit:"))
                             {
                                 gr.DrawString(profitText, font, czp, valueX, rect.Location.Y + 4 * font.Height);
                             }

@@ -180,28 +180,28 @@ namespace Charting
                 // The exit side is opposite to the parent, so the offset direction depends on
                 // GetOppositeSide.
                 bool buyTrade = (int)ftd.GetOppositeSide() == (int)OrderSide.Buy;
-                double orderPoint = ftd.GetOrderPoint();
+                double orderPoint = ftd.GetOpenPrice();
                 switch (ftk)
                 {
                     case SLTPOrder.SL:
                              if (fte != null)
-                                return fte.GetOrderType() == OrderTypeStopLimit ? fte.GetTriggerPoint() : ((FXOrder)fte).GetOrderPoint();
+                                return fte.GetOrderType() == OrderTypeStopLimit ? fte.GetStopPrice() : ((FXOrder)fte).GetOpenPrice();
 
                         // With no attached order, the price comes from the parent's price and
                         // stored offsets.
-                        return PriceUtils.CalculateSlTpPrice(fxInstrument, buyTrade, ftk == SLTPOrder.SL, orderPoint, slTpHolder.SlOffset, slTpHolder.slValueType);
+                        return PriceUtils.CalculateSlTpPrice(fxInstrument, buyTrade, ftk == SLTPOrder.SL, orderPoint, slTpHolder.SlOffset, SlTpValueType.Price);
 
                     case SLTPOrder.SLL:
                               if (fte != null)
-                                return ((FXOrder)fte).GetOrderPoint();
+                                return ((FXOrder)fte).GetOpenPrice();
 
-                        return PriceUtils.CalculateSlTpPrice(fxInstrument, buyTrade, ftk == SLTPOrder.SL, orderPoint, slTpHolder.tsPips, slTpHolder.tsValueType);
+                        return PriceUtils.CalculateSlTpPrice(fxInstrument, buyTrade, ftk == SLTPOrder.SL, orderPoint, slTpHolder.tsPips, SlTpValueType.Price);
 
                     case SLTPOrder.TP:
                              if (fte != null)
-                                return ((FXOrder)fte).GetOrderPoint();
+                                return ((FXOrder)fte).GetOpenPrice();
 
-                        return OffsetModeUtils.CalculateTakeProfitPrice(fxInstrument, buyTrade, orderPoint, slTpHolder.SlOffset, slTpHolder.TpOffset, slTpHolder.slValueType);
+                        return OffsetModeUtils.CalculateTakeProfitPrice(fxInstrument, buyTrade, orderPoint, slTpHolder.SlOffset, slTpHolder.TpOffset, SlTpValueType.Price);
                      }
                 return -1;
             }
@@ -215,13 +215,13 @@ namespace Charting
                 switch (ftk)
                 {
                     case SLTPOrder.SL:
-                        return slTpHolder.slValueType != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOrderPoint(), Price) : slTpHolder.SlOffset;
+                        return SlTpValueType.Price != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOpenPrice(), Price) : slTpHolder.SlOffset;
                        
                     case SLTPOrder.TP:
-                        return slTpHolder.slValueType != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOrderPoint(), Price) : slTpHolder.TpOffset;
+                        return SlTpValueType.Price != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOpenPrice(), Price) : slTpHolder.TpOffset;
 
                     case SLTPOrder.SLL:
-                        return slTpHolder.tsValueType != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOrderPoint(), Price) : slTpHolder.tsPips;
+                        return SlTpValueType.Price != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOpenPrice(), Price) : slTpHolder.tsPips;
                 }
 
                 return double.NaN;
@@ -634,14 +634,14 @@ namespace Charting
 				{
 					case DataMode.Regular:
 						{
-							double price = ftd.GetOrderPoint();
+							double price = ftd.GetOpenPrice();
 							fsz = (int)Math.Round((double)window.fie.PriceToValue(price), 0);
 						}
 						break;
 
 					case DataMode.Percent:
 						{
-							double price = ftd.GetOrderPoint();
+							double price = ftd.GetOpenPrice();
 							price = window.fid.Chart.Settings.LogScale.ConvertTo(price);
 							fsz = (int)Math.Round((double)window.fie.PriceToValue(price), 0);
 						}
@@ -649,7 +649,7 @@ namespace Charting
 
 					case DataMode.Relative:
 						{
-							double price = ftd.GetOrderPoint();
+							double price = ftd.GetOpenPrice();
 							price = window.fid.Chart.Settings.InverseLogScale.ConvertTo(price);
 							fsz = (int)Math.Round((double)window.fie.PriceToValue(price), 0);
 						}
@@ -759,7 +759,7 @@ namespace Charting
 					// For pending orders, the drop is checked against the parent's entry price
 					// after rounding to the instrument's point size.
 					var order = (TradeOrder)ftd;
-					double orderPoint = order.GetOrderPoint();
+					double orderPoint = order.GetOpenPrice();
 					
 					switch (ftk)
 					{
@@ -787,7 +787,7 @@ namespace Charting
                 {
                     ftl.ftg = true;
                     ftl.fsz = y;
-                    ftl.fta = ftd.GetOrderPoint();
+                    ftl.fta = ftd.GetOpenPrice();
 
                     double basePrice = this.Price;
                     decimal pipStep = ftd.GetInstrument().CaclulateTicks(basePrice, (decimal)ftl.Price - (decimal)basePrice, false);
@@ -999,7 +999,7 @@ namespace Charting
 
             var assetClass = ftd.GetInstrument();
 
-            double basePrice = ftd.GetOrderPoint();
+            double basePrice = ftd.GetOpenPrice();
             double newPrice = Price;
 
             // Offsets are measured from the overridden base while following a leader, and to the

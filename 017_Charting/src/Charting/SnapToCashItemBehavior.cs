@@ -24,7 +24,7 @@ namespace Charting
             {
                 return false;
             }
-            AdvancedChartRenderer drawing = window.GetControler<AdvancedChartRenderer>();
+            AdvancedChartRenderer drawing = window.FindRendererOfType<AdvancedChartRenderer>();
             if (drawing == null)
             {
                 return false;
@@ -57,7 +57,7 @@ namespace Charting
             decimal timeIndex = pointsConverter.PixelToTime(screenX);
             // Screen X goes to a time point and then to a bar index; an index outside the list
             // means no bar is under the cursor.
-            int barIndex = cashItemsSeries.GetBarIndexByTime((long)timeIndex);
+            int barIndex = cashItemsSeries.FindIntervalBE((long)timeIndex);
             if ((barIndex < 0) || (barIndex >= cashItemsSeries.Count))
             {
                 return false;

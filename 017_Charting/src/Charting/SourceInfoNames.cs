@@ -12,15 +12,6 @@ namespace Charting
     {
         extension(DataSourceInfo info)
         {
-            public string BidPriceSmall() { return info.DataTelroNextus; }
-            public string BidSize() { return info.DataSourceLevel; }
-            public string Bid() { return info.DataSourceUpdates; }
-            public string Last() { return info.DataSourceName; }
-            public string LastSize() { return info.DataSourceVendor; }
-            public string LastVenue() { return info.DataSourceDelay; }
-            public string AskPriceSmall() { return info.DataSourceCode; }
-            public string AskSize() { return info.DataSourceMode; }
-            public string Ask() { return info.DataSourceNote; }
 
             /// <summary>Takes the texts of another info.</summary>
             public void GetCopyFrom(DataSourceInfo from) { if (from != null) info.CopyFrom(from); }

@@ -15,12 +15,7 @@ namespace Charting
         {
             #region period
 
-            /// <summary>The length of the time frame's bars: its period (0: ticks).</summary>
-            public int GetLength() { return t.Period; }
-            /// <summary>The period code (the chart panel tests it for ticks, &lt;= 0, and for second bars, a multiple of 10093).</summary>
-            public int Group_SubGrp() { return t.Period; }
             public int GetPeriodSeconds() { return t.Period * 60; }
-            public TimePeriods GetIntervalType() { return t.GetTimePeriod(); }
 
             #region price type and data
 
@@ -142,10 +137,6 @@ namespace Charting
         /// </summary>
         extension(ChartDataType)
         {
-            public static ChartDataType MinutesData => ChartDataType.Default;
-            public static ChartDataType DAYS_DATA => ChartDataType.Default;
-            /// <summary>The chart's name of the plain (trade or quote) bars, as against Renko, Kagi ...</summary>
-            public static ChartDataType Trades => ChartDataType.Default;
         }
 
         /// <summary>
@@ -154,7 +145,6 @@ namespace Charting
         /// </summary>
         extension(TimePeriods)
         {
-            public static TimePeriods NONE => TimePeriods.Tick;
         }
     }
 }

@@ -284,7 +284,7 @@ namespace Charting
                         m_CloseRectangle.Y -= 1;
                         m_CloseRectangle.X = m_InfoRectangle.Right;
                         AppContext2.DrawButtonRect(gr, bgBrush, null, m_CloseRectangle, null,
-                            AdvancedButtonGroupLocation.SmallRight, true, 7);
+                            AdvancedButtonGroupLocation.Last, true, 7);
                         gr.DrawImageUnscaled(closeImage, App.Runtime.ThemeManager.CenterImageOrigin(m_CloseRectangle, closeImage.Size));
                     }
                     else
@@ -751,7 +751,7 @@ namespace Charting
                 : TradingChartTool.CfdStyleBrush;
 
             AppContext2.DrawButtonRect(gr, backBrush, null, linkRectangle, null,
-                AdvancedButtonGroupLocation.LargeLeft, true, 7);
+                AdvancedButtonGroupLocation.First, true, 7);
 
             gr.DrawImageUnscaledAndClipped(
                 TradingChartTool.OrderImageSmall,

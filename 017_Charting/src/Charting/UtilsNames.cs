@@ -170,24 +170,6 @@ namespace Charting
 
             #region defaults the chart passes to its quantity helpers
 
-            /// <summary>
-            /// The product type the chart's quantities are counted in (AccountMetrics,
-            /// ChartDrawingUtils): the general one.
-            /// </summary>
-            public static ProductType DefaultRounding => ProductType.General;
-            public static ProductType DefaultVolumeStep => ProductType.General;
-            public static ProductType DefaultPrecision => ProductType.General;
-            public static ProductType DefaultQuantityMode => ProductType.General;
-            public static ProductType EmptyArgs => ProductType.General;
-            public static ProductType NumberFormat => ProductType.General;
-            public static ProductType VolumeFormat => ProductType.General;
-            public static ProductType SimpleChart => ProductType.General;
-            public static ProductType __n8ec8bb1b7a871e549e80d81c => ProductType.General;
-
-            /// <summary>
-            /// A volume as text under the names of Utils.FormatVolume.
-            /// </summary>
-            public static string RoundTick(double volume, string text, bool? abbreviate) { return Utils.FormatVolume(volume, text, abbreviate); }
 #endregion
 #region log
             /// <summary>Writes the exception to the given stream (the drawing code passes Console.Error).</summary>

@@ -787,7 +787,7 @@ namespace Charting
                             // On daily or longer bars (1440 minutes and up) the calculator is
                             // asked for the whole open-to-close span. On shorter bars it is asked
                             // for the close time alone.
-                            if (series.CashItem.Selection.GetLength() >= 1440)
+                            if (series.CashItem.TimeFrame.Period >= 1440)
                             {
                                 item = calculator.GetVwapInRange(interval.LeftTicks, time);
                             }

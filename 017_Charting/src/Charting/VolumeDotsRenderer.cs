@@ -20,7 +20,7 @@ namespace Charting
 				this.barData = value;
 				// Only a null bar source or one whose interval and own length are both 0 is
 				// supported; for any other data nothing is drawn and the calculator is not fed.
-				this.isDataSupported = (value == null || (value.Interval.GetLength() == 0 && value.GetLength() == 0));
+				this.isDataSupported = (value == null || (value.TimeFrame.Period == 0 && value.Period == 0));
 				if (this.Visible && this.isDataSupported)
 				{
 					this.calculator.Chart = value;

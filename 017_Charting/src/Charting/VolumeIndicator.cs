@@ -269,7 +269,7 @@ namespace Charting
                             ModifyDataBySettingsFilter(ref currentVolume, curIndex, curAdvParams.Instrument, cashSeries);
                             string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ?
                                 ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, curAdvParams.Instrument) :
-                                Utils.RoundTick(currentVolume, AccountMetrics.GetVolumeUnit(curAdvParams.Instrument, currentVolume, true, Utils.DefaultRounding), null);
+                                Utils.FormatVolume(currentVolume, AccountMetrics.GetVolumeUnit(curAdvParams.Instrument, currentVolume, true, global::com.TalnoNor.Trading.cache.ProductType.General), null);
 
                             int height = (int)(wnd.Bottom - Math.Abs(currentVolume) * heightScale);
                             // Keeps the latest-bar marker at least 6 px above the bottom, so a
@@ -317,7 +317,7 @@ namespace Charting
             if (barRect.Width > 10)
             {
                 string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ? ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, param != null ? param.Instrument : null) : 
-                    Utils.RoundTick(currentVolume, param != null ? AccountMetrics.GetVolumeUnit(param.Instrument, currentVolume, true, Utils.DefaultRounding) : null, null);
+                    Utils.FormatVolume(currentVolume, param != null ? AccountMetrics.GetVolumeUnit(param.Instrument, currentVolume, true, global::com.TalnoNor.Trading.cache.ProductType.General) : null, null);
                 SizeF measuredText = gr.MeasureString(volumeText, textFont);
                 // The label is drawn only when it fits with a 4 px margin on each side. Bars 10 px
                 // wide or narrower are never labelled.

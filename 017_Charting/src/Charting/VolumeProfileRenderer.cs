@@ -716,7 +716,7 @@ namespace Charting
 					// skipped ones. For example, a sum of 90 over 3 levels shows 30.
 					total /= (double)prices.Count();
 				}
-				string text = "Total: " + AccountMetrics.FormatMoney(instrument, total, AppHost.AppContext.Instance.GetSettings().GetCurrencyCode(), Utils.NumberFormat);
+				string text = "Total: " + AccountMetrics.FormatMoney(instrument, total, AppHost.AppContext.Instance.GetSettings().GetCurrencyCode(), global::com.TalnoNor.Trading.cache.ProductType.General);
 				// The text lines up with the last bar that was handled, and sits 1 px below the
 				// lowest label position.
 				int textX = (int)barRect.Left;
@@ -963,11 +963,11 @@ namespace Charting
 		/// </summary>
 		protected TimeIntervalUtils.HistoryProvider GetDataProvider()
 		{
-			if (dataSource == null || dataSource.Subscription == null)
+			if (dataSource == null || dataSource.Quotes == null)
 			{
 				return null;
 			}
-			TradeHistory.DataCache2 dataCache = dataSource.Subscription.GetDataCache();
+			TradeHistory.DataCache2 dataCache = dataSource.Quotes.GetVendorCatalog();
 			if (dataCache == null || dataCache.GetHistory() == null)
 			{
 				return null;
@@ -1083,8 +1083,8 @@ namespace Charting
 			GAIB result = null;
 			if (DataSource != null)
 			{
-				TradeHistory.QuoteCache subscription = DataSource.Subscription;
-				if (((subscription != null) ? subscription.GetDataCache() : null) != null)
+				TradeHistory.QuoteCache subscription = DataSource.Quotes;
+				if (((subscription != null) ? subscription.GetVendorCatalog() : null) != null)
 				{
 					result = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(DataSource.InstrumentDescription);
 				}
@@ -1209,7 +1209,7 @@ namespace Charting
 				double minimalNonZeroAmountFraction = 0.01;
 				if (chart != null)
 				{
-					ChartDrawingUtils.GetPrecisionAndIncrement(chart.CurrentInstrument, out decimalsCount, out minimalNonZeroAmountFraction, Utils.NumberFormat);
+					ChartDrawingUtils.GetPrecisionAndIncrement(chart.CurrentInstrument, out decimalsCount, out minimalNonZeroAmountFraction, global::com.TalnoNor.Trading.cache.ProductType.General);
 				}
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.CustomAmount", customAmount, 1, group);
 				item.IsVisible = visible;
@@ -1380,7 +1380,7 @@ namespace Charting
 			item.CompareValue = 6;
 			item.Items = new object[]
 			{
-				DateTimePickerType.KeepDateRange
+				DateTimePickerType.Range
 			};
 			result.Add(item);
 			return result;

@@ -71,15 +71,11 @@ namespace Charting
                     s.Merge(interval.Info);
             }
 
-            public void AddOrSubstractMessage(QuoteMessage quote) { s.newQuote(quote); }
-
             #endregion
         }
 
         extension(VolumeStatistics)
         {
-            public static double RoundToStep(double price, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.RoundPrice(price, step, mode, max); }
-            public static double GetPriceStep(double price, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.RoundPrice(price, step, mode, max); }
             public static Dictionary<double, VolumeStatistics> GroupLevels(VolumeStatistics total, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.BuildProfile(total, step, mode, max); }
 
             /// <summary>

@@ -647,7 +647,7 @@ namespace Charting
                     // Aligns the start day to a multiple of stepVal counted from the 1st of the
                     // month: with stepVal 3 and day 8 the remainder is 1, so bins start on day 7.
                     remainder = (start.Day - 1) % stepVal;
-                    start = AppHost.AppContext.Instance.GetTradingCalendar().UTCToHomeTime(
+                    start = AppHost.AppContext.Instance.GetSettings().UTCToHomeTime(
                         new DateTime(start.Year, start.Month, start.Day - remainder),
                         AppHost.AppContext.Instance.AccountData.DCache,
                         false);
@@ -672,7 +672,7 @@ namespace Charting
                 case TimePeriods.Week:
                     // Moves back to Monday of the current week, since DayOfWeek counts Sunday as
                     // 0. On a Sunday this gives the following Monday, because -0 + 1 is +1.
-                    start = AppHost.AppContext.Instance.GetTradingCalendar().UTCToHomeTime(new DateTime(start.Year, start.Month, start.Day).AddDays(-(int)start.DayOfWeek + 1),
+                    start = AppHost.AppContext.Instance.GetSettings().UTCToHomeTime(new DateTime(start.Year, start.Month, start.Day).AddDays(-(int)start.DayOfWeek + 1),
                         AppHost.AppContext.Instance.AccountData.DCache,
                         false);
                     // One week is 6048000000000 ticks, which is 7 times the day period.
@@ -800,8 +800,7 @@ namespace Charting
            
             // The cluster key is the price rounded to the nearest grid step, while min and max
             // below keep the raw trade price.
-            double displayedPrice = BarStatisticsData.GetPriceStep(q.Price, priceStepVal, 
-                BarStatisticsData.RoundingMode.Nearest, null);
+            double displayedPrice = global::Charting3.VolumeStatistics.RoundPrice(q.Price, priceStepVal, BarStatisticsData.RoundingMode.Nearest, null);
 
             double price = q.Price;
             // Обновляем min/max цены
@@ -826,7 +825,7 @@ namespace Charting
             if (!profile.clusters.TryGetValue(displayedPrice, out cluster))
                 profile.clusters[displayedPrice] = (cluster = new BarStatisticsData());
             
-            cluster.AddOrSubstractMessage(q);
+            cluster.newQuote(q);
             
             profile.Compute(Chart.CurrentInstrument, volumeMode, customAmount);
         }
@@ -893,20 +892,20 @@ namespace Charting
             // The exact value 2011 is left out of the minute-data comparison, so it does not count
             // as coarse by itself.
             if (ChartSelection.NotSetFilter(filter, null) ||
-                (filter.ChartDataType == ChartDataType.MinutesData && filter.GetSelectionKind() == SelectionKind.Base && filter.GetPeriodSeconds() > 0 && filter.GetPeriodSeconds() != 2011 && seconds <= filter.GetPeriodSeconds()))
+                (filter.ChartDataType == ChartDataType.Default && filter.GetSelectionKind() == SelectionKind.Base && filter.GetPeriodSeconds() > 0 && filter.GetPeriodSeconds() != 2011 && seconds <= filter.GetPeriodSeconds()))
             {
                 return true;
             }
 
-            TimePeriods interval = filter.GetIntervalType();
+            TimePeriods interval = filter.GetTimePeriod();
 
             if (filter.GetSelectionKind() == SelectionKind.Range || filter.GetSelectionKind() == SelectionKind.Volume)
             {
-                if (interval != TimePeriods.NONE && seconds <= filter.GetPeriodSeconds())
+                if (interval != TimePeriods.Tick && seconds <= filter.GetPeriodSeconds())
                     return true;
             }
 
-            if (filter.ChartDataType == ChartDataType.DAYS_DATA && interval != TimePeriods.NONE
+            if (filter.ChartDataType == ChartDataType.Default && interval != TimePeriods.Tick
                 && seconds <= filter.GetPeriodSeconds())
                 return true;
 

@@ -56,7 +56,7 @@ namespace Charting2
 			// to attach to before SetBalanceSeries runs.
 			ApplyCashItem(new CashItem(null, 1440, 4, null, true), false, null, false, true);
 
-			TimeToNextBarIndicator timeIndicator = ChartWindow.FindElement<TimeToNextBarIndicator>();
+			TimeToNextBarIndicator timeIndicator = ChartWindow.FindRendererOfType<TimeToNextBarIndicator>();
 			if (timeIndicator != null)
 			{
 				timeIndicator.Visible = false;
@@ -70,10 +70,10 @@ namespace Charting2
 
 			// The level renderer is inserted just before the last-price indicator, so it is drawn
 			// before that indicator.
-			int lastPriceIndex = ChartWindow.Renderers.IndexOf(ChartWindow.FindElement<LastPriceIndicator>());
+			int lastPriceIndex = ChartWindow.Renderers.IndexOf(ChartWindow.FindRendererOfType<LastPriceIndicator>());
 			ChartWindow.Renderers.Insert(lastPriceIndex, levelRenderer);
 
-			watermark = ChartWindow.FindElement<ChartWatermark>();
+			watermark = ChartWindow.FindRendererOfType<ChartWatermark>();
             watermark.ShowWatermark = false;
 
 			ChartWindow.PriceScale.MinStep = 0.01d;
@@ -493,19 +493,19 @@ namespace Charting2
                     ShowSettingsRequested?.Invoke();
                     break;
                 case "chart.tool.line":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Line);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Line);
                     break;
                 case "chart.tool.dot":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Dot);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Dot);
                     break;
                 case "chart.tool.dotline":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.DotLine);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.DotLine);
                     break;
                 case "chart.tool.forest":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Forest);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Forest);
                     break;
                 case "chart.tool.solid":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Solid);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Solid);
                     break;
             } // switch (id)
         } // ExecuteCommand(string id)

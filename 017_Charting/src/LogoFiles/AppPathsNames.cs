@@ -10,11 +10,11 @@ namespace LogoFiles
     {
         public const string LogosFolderName = "logos";
 
-        extension(bq.AppPaths)
+        extension(Charting.AppConfig)
         {
             public static string GetLogosFolderPath()
             {
-                return Path.Combine(bq.AppPaths.AppDataAppFolder, LogosFolderName);
+                return Path.Combine(Charting.AppConfig.AppDataAppFolder, LogosFolderName);
             }
 
             public static void EnsureDirectoryExists(string path)

@@ -6,7 +6,7 @@ using System.Net;
 namespace LogoFiles
 {
     // The program's folders, not 015's namespace AppPaths.
-    using AppPaths = bq.AppPaths;
+    using AppPaths = Charting.AppConfig;
 
     /// <summary>
     /// Keeps downloaded logos as "&lt;id&gt;.svg" files in the logos folder, creating the folder

@@ -177,7 +177,7 @@ namespace AccessLevels
         {
             Slides = new List<SlideInfo>();
             // Only Portuguese has its own slide images; every other locale uses the default names.
-            string textLockalecode = bq.Localizer.CurrentLanguage == "pt" ? "pt" : string.Empty;
+            string textLockalecode = global::Charting.Localization2.CurrentLocale == "pt" ? "pt" : string.Empty;
             // The first slide image has no locale variant.
             Slides.Add(new SlideInfo() { Items = slideItems[0], ImageName = $@"onboarding.slide0.png" });
             // Middle slides 1..Count-2 get localized images; with 15 entries that is slides 1 to

@@ -190,7 +190,7 @@ namespace AlertManagement
         {
             get
             {
-                return !bq.Localizer.IsHidden("screen.Alerts") && global::com.TalnoNor.Trading.cache.Rules.isAllowedRule("FUNCTION_ALERTS", null);
+                return !Localization.Localizer.IsHidden("screen.Alerts") && global::com.TalnoNor.Trading.cache.Rules.isAllowedRule("FUNCTION_ALERTS", null);
             }
         }
 
@@ -421,11 +421,11 @@ namespace AlertManagement
             {
                 try
                 {
-                    if (!File.Exists(bq.AppPaths.AlertsFilePath))
+                    if (!File.Exists(Charting.AppConfig.AlertsFilePath))
                     {
                         return;
                     }
-                    string input = File.ReadAllText(bq.AppPaths.AlertsFilePath);
+                    string input = File.ReadAllText(Charting.AppConfig.AlertsFilePath);
                     if (string.IsNullOrEmpty(input))
                     {
                         return;
@@ -521,7 +521,7 @@ namespace AlertManagement
                 }
                 finally
                 {
-                    File.Delete(bq.AppPaths.AlertsFilePath);
+                    File.Delete(Charting.AppConfig.AlertsFilePath);
                 }
             });
         }

@@ -8,17 +8,9 @@ namespace Bytecode
 	/// </summary>
 	public partial class InputItem
 	{
-		public void SetValue(object value) { Value = value; }
 
 		/// <summary>The caption of the input: its comment, or its address when it has none.</summary>
 		public string GetDisplayName() { return string.IsNullOrEmpty(Comment) ? Address : Comment; }
-
-		public void SetMinLimit(double value) { Min = value; }
-		public void SetMaxLimit(double value) { Max = value; }
-		public void SetStep(double value) { Increment = value; }
-		public void SetPrecision(int value) { DecimalPlaces = value; }
-		public void SetListValues(ArrayList values) { ChoiceValues = values; }
-		public void SetListNames(ArrayList names) { ChoiceKeys = names; }
 
 		/// <summary>
 		/// The value of a text as the input's type holds it (as FromXml reads a stored value),

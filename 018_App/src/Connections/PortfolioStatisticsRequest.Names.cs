@@ -7,7 +7,6 @@ namespace Connections
     /// </summary>
     public partial class PortfolioStatisticsRequest : IBrokerResponseCase
     {
-        public void SetData(object data) => Payload = data;
 
         public bool responseOkay() => IsLast;
 

@@ -39,14 +39,6 @@ namespace EntitlementSubscriptions
             ProductUnsubscribed -= handler;
         }
 
-        public void AddChangedHandler(Action<ProductEntitlement> handler) => ProductUpdated += handler;
-
-        public void RemoveChangedHandler(Action<ProductEntitlement> handler) => ProductUpdated -= handler;
-
-        public void SubscribeProductAdded(Action<ProductEntitlement> handler) => ProductAdded += handler;
-
-        public void UnsubscribeProductAdded(Action<ProductEntitlement> handler) => ProductAdded -= handler;
-
         /// <summary>
         /// The user is entitled to the instrument's data (delayed or live) on the exchange (= IsInstrumentAllowed by
         /// its tradable id; the instrument type names no group, so none matches by group).

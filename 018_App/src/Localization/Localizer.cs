@@ -61,19 +61,6 @@ namespace Localization
 
 		// ---- the language ----
 
-		public static string CurrentLanguage
-		{
-			get
-			{
-				return Localization2.CurrentLocale;
-			}
-		}
-
-		public static string GetCurrentLanguage()
-		{
-			return Localization2.CurrentLocale;
-		}
-
 		/// <summary>
 		/// Switches the texts to the language, and reloads the texts the program keeps ready-made
 		/// (order statuses, sides, rejection reasons: Localizer.2.cs).
@@ -98,11 +85,6 @@ namespace Localization
 		public static bool IsDefaultLanguage()
 		{
 			return Localization2.CurrentLocale == Localization2.LocaleEnglish;
-		}
-
-		public static bool IsRightToLeft()
-		{
-			return Localization2.IsRightToLeft();
 		}
 
 		public static bool IsStandardFontHeight()
@@ -133,11 +115,6 @@ namespace Localization
 		public static bool IsShowingAllKeys()
 		{
 			return Localizer.showAllKeys;
-		}
-
-		public static string GetDefaultWorkspacePath()
-		{
-			return Localization2.DefaultWorkspacesPath;
 		}
 
 		// ---- images: missing ones are a blank (grey) placeholder ----

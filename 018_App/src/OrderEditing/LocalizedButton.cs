@@ -1,4 +1,3 @@
-using gw;
 
 namespace OrderEditing
 {

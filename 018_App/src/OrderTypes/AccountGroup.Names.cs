@@ -12,11 +12,8 @@ namespace OrderTypes
     /// </summary>
     public partial class AccountGroup : Instruments2.IInstrumentItem
     {
-        public void SetName(string name) { Name = name; }
-        public void SetInstrument(IInstrument instrument) { Instrument = instrument; }
 
         public int AccountsCount { get { return Accounts.Count; } }
 
-        public void SetQuantity(double quantity) { Quantity = quantity; }
     }
 }

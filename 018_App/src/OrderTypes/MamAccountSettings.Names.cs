@@ -83,8 +83,5 @@ namespace OrderTypes
         /// <summary>The member is left out of the group's orders (the MAM confirmation's "exclude" button).</summary>
         public bool IsExcluded { get; set; }
 
-        public void AddChangedListener(EventHandler listener) => Changed += listener;
-
-        public void RemoveChangedListener(EventHandler listener) => Changed -= listener;
     }
 }

@@ -27,8 +27,5 @@ namespace OrderTypes
 
         public string GetSymbol() => null;
 
-        public void AddUpdateHandler(EventHandler handler) => Updated += handler;
-
-        public void RemoveUpdateHandler(EventHandler handler) => Updated -= handler;
     }
 }

@@ -13,8 +13,6 @@ namespace Parties
         /// <summary>The panel showing the data sits in a chart.</summary>
         public bool ChartIntegrated { get; private set; }
 
-        public void __n899b3e39b712f549fc2ed9e0(TimeFrameInfo timeFrame) { Options = timeFrame; }
-
         public void __n2cb81ac73427a96581fc28e4(bool chartIntegrated) { ChartIntegrated = chartIntegrated; }
 
         /// <summary>One more switch the time and sales panel sets (false) on its query; its meaning is not told by the caller, so it is kept only.</summary>

@@ -7,7 +7,6 @@ namespace Reports
     using com.TalnoNor.Trading.cache;
     using com.TalnoNor.Trading.util;
     using fn;
-    using gw;
     using OrderEditing;
     using System;
     using System.Collections;

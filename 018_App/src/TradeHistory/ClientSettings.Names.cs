@@ -15,13 +15,10 @@ namespace TradeHistory
 #region quantity in lots
 		/// <summary>Quantities are entered in units (not in lots).</summary>
 		public bool IsQuantityInUnits() { return !IsEnabled; }
-		public void SetLotsVisible(bool value) { IsEnabled = value; }
 
 		#endregion
 
 		#region time zone
-
-		public void ChangeTimeZone(string timeZoneId) { TimeZoneId = timeZoneId; }
 
 		/// <summary>The ten zones offered by default (a copy: ServerTimeZoneIds holds the same ten TimeZoneIds starts with).</summary>
 		public List<string> DefaultTimeZoneIds => new List<string>(ServerTimeZoneIds);
@@ -29,13 +26,6 @@ namespace TradeHistory
 		#endregion
 
 		#region favorites lists
-
-		public void AddChangedHandler(SettingsChangedHandler handler) { FavoritesChanged += handler; }
-		public void RemoveChangedHandler(SettingsChangedHandler handler) { FavoritesChanged -= handler; }
-		public void AddRenamedHandler(Action<string, string> handler) { ListRenamed += handler; }
-		public void RemoveRenamedHandler(Action<string, string> handler) { ListRenamed -= handler; }
-
-		public void SetFavoriteSymbols(LorbeVik.Cache.Instruments.FavoritesList list) { Favorites = list; }
 
 		private string favoriteUsers = string.Empty;
 		private string favoriteScripts = string.Empty;

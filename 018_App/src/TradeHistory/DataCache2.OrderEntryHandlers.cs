@@ -13,14 +13,6 @@ namespace TradeHistory
 		/// <summary>A risk plan of the connection was received or updated (after RiskPlanUpdated).</summary>
 		public event Action<RiskPlan> RiskPlanChanged;
 
-		public void AddAccountUpdatedHandler(Action<Account> handler) => AccountChanged += handler;
-
-		public void RemoveAccountHandler(Action<Account> handler) => AccountChanged -= handler;
-
-		public void AddRiskPlanChangedHandler(Action<RiskPlan> handler) => RiskPlanChanged += handler;
-
-		public void RemoveRiskPlanHandler(Action<RiskPlan> handler) => RiskPlanChanged -= handler;
-
 		public event InstrumentEventHandler OnUpdateInstrumentEvent
 		{
 			add { instrumentCache.InstrumentUpdated += value; }

@@ -11,7 +11,6 @@ namespace TradeHistory
 	{
 		extension(IOrderBook book)
 		{
-			public List<Position2> PositionBox() => book.Positions;
 
 			public List<Position2> GetAggregatedPositions() => new List<Position2>();
 
@@ -28,10 +27,6 @@ namespace TradeHistory
 
 			public List<ProtectiveOrder> GetActiveOrders(IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode) => book.GetOrders(instrument, account, side, addSLTP, mode);
 
-			public void RegisterAccountImbalanceListener(PositionEventHandler handler) => book.AddPositionAddedHandler(handler);
-			public void UnregisterAccountImbalanceListener(PositionEventHandler handler) => book.RemovePositionAddedHandler(handler);
-			public void RegisterAccountChangedListener(PositionEventHandler handler) => book.AddPositionUpdatedHandler(handler);
-			public void UnregisterAccountChangedListener(PositionEventHandler handler) => book.RemovePositionUpdatedHandler(handler);
 		}
 	}
 }

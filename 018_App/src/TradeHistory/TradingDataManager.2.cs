@@ -44,10 +44,6 @@ namespace TradeHistory
 
         #region the basket lists under the names the basket panel uses (AppContext.Baskets)
 
-        public void AddChangedHandler(Charting.BasketListHandler handler) { this.BasketUpdated += handler; }
-        public void RemoveChangedHandler(Charting.BasketListHandler handler) { this.BasketUpdated -= handler; }
-        public Dictionary<string, List<OrderTypes.BasketOrder>> GetLists() { return this.BasketLists; }
-
         #endregion
     }
 }

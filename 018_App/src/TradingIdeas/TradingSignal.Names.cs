@@ -31,8 +31,6 @@ namespace TradingIdeas
             set { expirationTime = value; }
         }
 
-        public void SetAccount(Account account) { Account = account; }
-
         /// <summary>
         /// The signal as the ideas cache holds it now: a signal has no versions apart from its updates, which
         /// the cache applies to the signal it keeps under this id (the cache the signal resolves its

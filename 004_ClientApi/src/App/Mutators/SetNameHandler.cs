@@ -30,7 +30,7 @@ namespace App.Mutators
                 JsonHelper.tm(owner, () => global::Localization.Localizer.SetLanguage(parameters.Locale));
             else
                 global::Localization.Localizer.SetLanguage(parameters.Locale);
-            return ApiResponse.CreateSuccessResponce(new SingleValue<string>(global::Localization.Localizer.CurrentLanguage));
+            return ApiResponse.CreateSuccessResponce(new SingleValue<string>(global::Charting.Localization2.CurrentLocale));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace App.Mutators
             Core.LocalizationRequest parameters = JsonHelper.Deserialize<Core.LocalizationRequest>(request);
             if (parameters == null || string.IsNullOrEmpty(parameters.LocalizationKey) || parameters.Value == null)
                 return ApiResponse.UseCorrectParameters;
-            string locale = string.IsNullOrEmpty(parameters.Locale) ? global::Localization.Localizer.CurrentLanguage : parameters.Locale;
+            string locale = string.IsNullOrEmpty(parameters.Locale) ? global::Charting.Localization2.CurrentLocale : parameters.Locale;
             global::Charting.Localization2.SetTranslation(locale, parameters.LocalizationKey, parameters.Value);
             return ApiResponse.CreateSuccessResponce(new SingleValue<string>(Charting.Localization2.TranslateIn(parameters.LocalizationKey, locale)));
         }

@@ -67,7 +67,7 @@ namespace App.Messaging
             // out.
             if (!reportParams.IsPublic.HasValue || reportParams.IsPublic.Value)
             {
-                reportPackage.SetLanguage(Localization.Localizer.CurrentLanguage);
+                reportPackage.SetLanguage(global::Charting.Localization2.CurrentLocale);
             }
 
             if (reportParams.IsScheduled.HasValue)
@@ -139,7 +139,7 @@ namespace App.Messaging
             // false.
             if (reportParams.IsPublic.HasValue ? reportParams.IsPublic.Value : true)
             {
-                reportPackage.Language = Localization.Localizer.CurrentLanguage;
+                reportPackage.Language = global::Charting.Localization2.CurrentLocale;
             }
 
             if (reportParams.IsScheduled.HasValue)

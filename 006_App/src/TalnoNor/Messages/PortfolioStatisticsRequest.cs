@@ -175,7 +175,7 @@ namespace TalnoNor.Messages {
                         break;
                 }
 
-                message.SetData(data);
+                message.Payload = data;
                 return;
             }
 

@@ -13,25 +13,18 @@ namespace App.Alerts
     {
         extension(AlertCommand)
         {
-            public static AlertCommand Activate => AlertCommand.Start;
-            public static AlertCommand Remove => AlertCommand.Delete;
         }
 
         extension(AlertAction)
         {
-            public static AlertAction Informative => AlertAction.Notify;
         }
 
         extension(AlertNotification)
         {
-            public static AlertNotification Window => AlertNotification.Popup;
         }
 
         extension(AdvancedMessageBoxIcon)
         {
-            public static AdvancedMessageBoxIcon InformationRed => AdvancedMessageBoxIcon.AlertHigh;
-            public static AdvancedMessageBoxIcon InformationYellow => AdvancedMessageBoxIcon.AlertMedium;
-            public static AdvancedMessageBoxIcon InformationGreen => AdvancedMessageBoxIcon.AlertLow;
         }
 
         /// <summary>The list asks before it removes an alert when the terminal's confirmations are on (the chart panel's ConfirmActions).</summary>
@@ -42,7 +35,6 @@ namespace App.Alerts
 
         extension(global::AlertSettings.AlertSettingsBase settings)
         {
-            public AlertNotification Notification => settings.Notifications;
         }
     }
 }

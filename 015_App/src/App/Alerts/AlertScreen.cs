@@ -484,10 +484,10 @@ namespace App.Alerts
             volumeLabelControl.SetCaption(caption);
             volumeLabelControl.SetCaptionToolTip(caption);
             volumeLabelControl.SetValue(notAvailableText);
-            ToolTipManager.Instance().SetToolTip(alertTypeCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AlertType.Tooltip"), false, false);
-            ToolTipManager.Instance().SetToolTip(conditionCombobox, Charting.Localization2.Translate("screen.Alerts.Label.Condition.Tooltip"), false, false);
-            ToolTipManager.Instance().SetToolTip(afterExecuteCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute.Tooltip"), false, false);
-            ToolTipManager.Instance().SetToolTip(expirationPicker, Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Tooltip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(alertTypeCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AlertType.Tooltip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(conditionCombobox, Charting.Localization2.Translate("screen.Alerts.Label.Condition.Tooltip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(afterExecuteCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute.Tooltip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(expirationPicker, Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Tooltip"), false, false);
             expirationInfoControl.InfoText = Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Info");
             notificationCombobox.AllItemsText = Charting.Localization2.Translate("screen.Alerts.NotificationsAll");
             accountsLookup?.Localize();
@@ -673,7 +673,7 @@ namespace App.Alerts
             }
 
             AccountsCache accountsCache = AppContext.Instance.AccountData.GetAccountCache();
-            bool isEnabled = AccountLinking.IsEnabled();
+            bool isEnabled = AccountDetailsPanel.IsAccountLinking;
             Account alertAccount = null;
 
             if (!string.IsNullOrEmpty(alert.AccountId))
@@ -726,7 +726,7 @@ namespace App.Alerts
             {
                 someAccounts = false;
             }
-            else if (AccountLinking.IsEnabled())
+            else if (AccountDetailsPanel.IsAccountLinking)
             {
                 someAccounts = AppContext.Instance.AccountData.GetAccountCache().AccountCount > 1;
             }
@@ -1018,7 +1018,7 @@ namespace App.Alerts
                         valueNumeric.SetDecimalPlaces(alert.Instrument.getPrecision());
                         decimal pointSize;
                         valueNumeric.SetIncrement(pointSize = (decimal)alert.Instrument.PointSize);
-                        valueNumeric.SetShiftIncrement(pointSize);
+                        valueNumeric.AltIncrement = pointSize;
                         ControlLayout.UiHelper.ApplyNumericIntervals(valueNumeric.InnerControl, alert.Instrument);
                         valueNumeric.SetMinimum(decimal.MinValue);
 
@@ -1054,7 +1054,7 @@ namespace App.Alerts
 
                         decimal step = new decimal(1, 0, 0, false, 2);
                         valueNumeric.SetIncrement(step);
-                        valueNumeric.SetShiftIncrement(step);
+                        valueNumeric.AltIncrement = step;
 
                         if (isSetValue)
                         {
@@ -1110,10 +1110,10 @@ namespace App.Alerts
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
-            ToolTipManager.Instance().RemoveTooltip(alertTypeCombobox);
-            ToolTipManager.Instance().RemoveTooltip(conditionCombobox);
-            ToolTipManager.Instance().RemoveTooltip(afterExecuteCombobox);
-            ToolTipManager.Instance().RemoveTooltip(expirationPicker);
+            TooltipTypes.TooltipManager.Instance().RemoveTooltip(alertTypeCombobox);
+            TooltipTypes.TooltipManager.Instance().RemoveTooltip(conditionCombobox);
+            TooltipTypes.TooltipManager.Instance().RemoveTooltip(afterExecuteCombobox);
+            TooltipTypes.TooltipManager.Instance().RemoveTooltip(expirationPicker);
 
             Form owner = base.Owner;
             MainForm.Instance.GuiTick6 -= OnGuiTick6;
@@ -1716,24 +1716,24 @@ namespace App.Alerts
             conditionCombobox.UseVisualStyleBackColor = true;
 
             valueNumeric.SetAutoValidate(true);
-            valueNumeric.SetLostFocusAction(LostFocusAction.Custom);
+            valueNumeric.LostFocusAction = LostFocusAction.Custom;
             valueNumeric.SetIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
-            valueNumeric.SetCoefficient(new decimal(new int[] { 1, 0, 0, 0 }));
+            valueNumeric.Coefficient = new decimal(new int[] { 1, 0, 0, 0 });
             valueNumeric.SetCheckBounds(true);
-            valueNumeric.SetLargeIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
+            valueNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             valueNumeric.SetCustomBackColor(Color.Empty);
             valueNumeric.SetDecimalPlaces(0);
-            valueNumeric.SetEvenOddMode(EvenOddMode.None);
+            valueNumeric.EvenOddMode = EvenOddMode.None;
             valueNumeric.SetIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
-            valueNumeric.SetKeyDownHandler(null);
+            valueNumeric.KeyDownHandler = null;
             valueNumeric.Location = new Point(242, 63);
-            valueNumeric.SetButtonsLocation(AdvancedButtonGroupLocation.Right);
+            valueNumeric.LocationStyle = AdvancedButtonGroupLocation.Right;
             valueNumeric.SetMaximum(new decimal(new int[] { 100, 0, 0, 0 }));
             valueNumeric.SetMinimum(new decimal(new int[] { 0, 0, 0, 0 }));
             valueNumeric.Name = "ValueNumeric";
             valueNumeric.Padding = new Padding(8, 0, 8, 0);
-            valueNumeric.SetReadOnly(false);
-            valueNumeric.SetShiftIncrement(new decimal(new int[] { 1, 0, 0, 0 }));
+            valueNumeric.ReadOnly = false;
+            valueNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             valueNumeric.Size = new Size(120, 25);
             valueNumeric.TabIndex = 5;
             valueNumeric.SetUnitInPip(false);
@@ -1765,7 +1765,7 @@ namespace App.Alerts
             expirationPicker.Size = new Size(75, 23);
             expirationPicker.TabIndex = 7;
             expirationPicker.UseVisualStyleBackColor = true;
-            expirationPicker.DateTimePickerType = DateTimePickerType.DateTimeFuture;
+            expirationPicker.DateTimePickerType = DateTimePickerType.TradingIdeas;
             expirationPicker.Format = DateTimePickerFormat.Custom;
             expirationPicker.CustomFormat = "dd.MM.yyyy hh:mm";
             expirationPicker.TooltipDirection = TooltipDirection2.Up;

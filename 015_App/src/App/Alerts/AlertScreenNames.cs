@@ -10,11 +10,6 @@ namespace App.Alerts
     {
         extension(com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType)
         {
-            /// <summary>
-            /// One moment, date and time, in the picker's end value (ToValue, which the form reads and writes), as the trading
-            /// ideas' expiration picker keeps it: its fields and calendar show and set that value; the future bound is ToMinDate.
-            /// </summary>
-            public static com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType DateTimeFuture => com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.TradingIdeas;
         }
 
         extension(com.TalnoNor.Trading.util.Utils)
@@ -25,8 +20,6 @@ namespace App.Alerts
 
         extension(global::Charting.AccountLinking linking)
         {
-            /// <summary>The panels' account linking is switched on (the account details panel's switch).</summary>
-            public static bool IsEnabled() => App.Panels.AccountDetailsPanel.IsAccountLinking;
         }
 
         extension(OrderTypes.BasketOrder order)

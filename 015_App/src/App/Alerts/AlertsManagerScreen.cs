@@ -38,7 +38,7 @@ namespace App.Alerts
     {
         private IContainer components;
         private AdvancedButton addAlertButton;
-        public static readonly SavedOrderController defaultOrderDialog = new SavedOrderController(TerminalUi.ApplicationContext.Instance) { AllowCreate = true, ReadOnlyMode = true, LocalizationKey = "panel.newOrderEntry.placeOrderButtonDialogMode" };
+        public static readonly SavedOrderController defaultOrderDialog = new SavedOrderController(TerminalCore.ApplicationContext.Instance) { AllowCreate = true, ReadOnlyMode = true, LocalizationKey = "panel.newOrderEntry.placeOrderButtonDialogMode" };
         static AlertsManagerScreen instance;
         static bool subscribed = false;
 
@@ -255,7 +255,7 @@ namespace App.Alerts
                         }
                         else
                         {
-                            AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Activate);
+                            AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Start);
                             img.Image = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_default.png", false);
                             img.HoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_hover.png", false);
                         }
@@ -273,7 +273,7 @@ namespace App.Alerts
                         closeOnDeactivate = false;
                         if (!Utils.AskConfirmations || MessageBoxHelper.ShowWithFocus(removeAlertMessage, Charting.Localization2.Translate("screen.Alerts.Alert"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question) == DialogResult.OK)
                         {
-                            AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Remove);
+                            AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Delete);
                         }
                         closeOnDeactivate = true;
                     break;
@@ -319,7 +319,7 @@ namespace App.Alerts
                 return;
             }
 
-            InstrumentAlertRow trigger = new InstrumentAlertRow(alert, TerminalUi.ApplicationContext.Instance.Provider);
+            InstrumentAlertRow trigger = new InstrumentAlertRow(alert, TerminalCore.ApplicationContext.Instance.GetSettings());
             GridRow row = quickTable.GetOrCreateRow(trigger);
             UpdateRowImages(row);
             quickTable.RequestRepaint();
@@ -389,20 +389,20 @@ namespace App.Alerts
             switch (alert.Settings.Importance)
             {
                 case AlertImportance.High:
-                    icon = AdvancedMessageBoxIcon.InformationRed;
+                    icon = AdvancedMessageBoxIcon.AlertHigh;
                     soundId = "sound.alertHigh";
                     break;
                 case AlertImportance.Low:
-                    icon = AdvancedMessageBoxIcon.InformationGreen;
+                    icon = AdvancedMessageBoxIcon.AlertLow;
                     soundId = "sound.alertLow";
                     break;
                 default:
-                    icon = AdvancedMessageBoxIcon.InformationYellow;
+                    icon = AdvancedMessageBoxIcon.AlertMedium;
                     soundId = "sound.alertMedium";
                     break;
             }
 
-            if (alert.Settings.Notification.HasFlag(AlertNotification.Window))
+            if (alert.Settings.Notifications.HasFlag(AlertNotification.Popup))
             {
                 string text = alert.MessageText;
                 string caption = Charting.Localization2.Translate("screen.Alerts.Alert");
@@ -419,7 +419,7 @@ namespace App.Alerts
                 }
                 else
                 {
-                    if (alert.Action == AlertAction.Informative)
+                    if (alert.Action == AlertAction.Notify)
                     {
                         MessageBoxHelper.ShowWithFocus(text, caption, MessageBoxButtons.OK, icon);
                     }
@@ -428,7 +428,7 @@ namespace App.Alerts
 
             // Sound is checked separately from the window flag, so an alert may play a sound with
             // no notice, or show a notice in silence.
-            if (alert.Settings.Notification.HasFlag(AlertNotification.Sound))
+            if (alert.Settings.Notifications.HasFlag(AlertNotification.Sound))
             {
                 SoundManager.QueueSound(soundId);
             }

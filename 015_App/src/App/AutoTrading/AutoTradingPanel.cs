@@ -878,7 +878,7 @@ namespace App.AutoTrading
 			ItemsMenu.Items.Add(exportMenuItem);
 			ItemsMenu.Items.Add(consoleMenuItem);
 
-			SetToolbarVisible(false);
+			ShowToolBar = false;
 
 			TradeHistory.TradeApplication.Instance.TradeManager.StrategyChanged += new ModelChangedHandler(OnModelChanged);
 
@@ -1344,7 +1344,7 @@ namespace App.AutoTrading
 					backtesterPanel.Chart.ViewSettings.SetTimeFrame(new Parties.TimeFrame(strat.Period, instrument.DefaultChartHistoryType));
 					// A strategy with no saved range falls back to a range derived from the time
 					// frame's period.
-					backtesterPanel.Chart.ViewSettings.SetRange(strat.ChartRange ?? global::Charting.HistoryIntervals.GetDefaultInterval(backtesterPanel.Chart.ViewSettings.CurrentSelection.Period));
+					backtesterPanel.Chart.ViewSettings.CurrentInterval = strat.ChartRange ?? global::Charting.HistoryIntervals.GetDefaultInterval(backtesterPanel.Chart.ViewSettings.CurrentSelection.Period);
 				}
 				catch
 				{

@@ -20,8 +20,6 @@ namespace App.Binding
 
         extension(GridToggle)
         {
-            /// <summary>Check cells toggle on click.</summary>
-            public static GridToggle Enabled => GridToggle.Option1;
         }
 
         extension(ImageEditor editor)

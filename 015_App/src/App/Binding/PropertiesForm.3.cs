@@ -586,11 +586,11 @@ namespace App.Binding
 				}
 				if (prop.TypeCode == 17)
 				{
-					if (prop.FileType == FileTypesClassifier.Audio)
+					if (prop.FileType == FileTypesClassifier.ftSounds)
 					{
 						fileBrowser.Filter = "Wav files (*.wav)|*.wav";
 					}
-					else if (prop.FileType == FileTypesClassifier.Archive)
+					else if (prop.FileType == FileTypesClassifier.ftZip)
 					{
 						fileBrowser.Filter = "Zip files (*.zip)|*.zip";
 						// The first option, if any, is the default archive file name.
@@ -785,7 +785,7 @@ namespace App.Binding
 				quickTable.ShowGridLines = false;
 				quickTable.ShowToolTips = false;
 				quickTable.FullRowSelect = true;
-				quickTable.ToggleMode = GridToggle.Enabled;
+				quickTable.ToggleMode = GridToggle.Option1;
 				quickTable.HeaderVisible = true;
 				quickTable.AllowMultiSelect = false;
 				quickTable.ShowRowHeaders = false;

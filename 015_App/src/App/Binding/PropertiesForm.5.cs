@@ -99,7 +99,7 @@ namespace App.Binding {
 
                         // The name is localized only when a key exists, so a plain group name is
                         // shown unchanged rather than as a missing-key marker.
-                        if (AppPaths.LocalizedStrings.HasKey(localizedSeparatorText)) {
+                        if (global::Localization.Localizer.HasKey(localizedSeparatorText)) {
                             localizedSeparatorText = Charting.Localization2.Translate(localizedSeparatorText);
                         }
 

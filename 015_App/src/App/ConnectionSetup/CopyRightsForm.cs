@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using AppPaths;
-using Language = AppPaths.Localizer;
+using Language = Localization.Localizer;
 using Theming;
 using Forms2;
 using SeparatorScreen = AdvancedControls.AdvancedScrollablePanel;

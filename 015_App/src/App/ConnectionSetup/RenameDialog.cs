@@ -91,7 +91,7 @@ namespace App.ConnectionSetup {
             // The first forbidden character found is named in the warning; a null array skips this
             // check.
             if (forbiddenSymbols != null && nameTextBox.Text.IndexOfAny(forbiddenSymbols) != -1) {
-                MessageBoxHelper.ShowWithFocus(AppPaths.Localization.GetString("screen.renameScreen.illegalSymbol", new string[] {
+                MessageBoxHelper.ShowWithFocus(global::Localization.Localizer.GetString("screen.renameScreen.illegalSymbol", new string[] {
                     nameTextBox.Text[nameTextBox.Text.IndexOfAny(forbiddenSymbols)].ToString()
                 }, null), Charting.Localization2.Translate("screen.renameScreen.illegalName"), System.Windows.Forms.MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                 return;

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using AppPaths;
-using Language = AppPaths.Localizer;
+using Language = Localization.Localizer;
 using Forms2;
 using Theming;
 using com.TalnoNor.Trading.controls.AdvancedStyle;

@@ -143,8 +143,8 @@ namespace App.DividendsCalendar
 			InitializeDividendsTable();
 			// Entitlement updates can change which exchanges are available, so both events reload
 			// the exchange list.
-			this.entitlementSystemCache.SubscribeProductAdded(OnProductChanged);
-			this.entitlementSystemCache.AddChangedHandler(OnProductChanged);
+			this.entitlementSystemCache.ProductAdded += OnProductChanged;
+			this.entitlementSystemCache.ProductUpdated += OnProductChanged;
 		}
 
 		private void InitializeMenuItems()
@@ -474,7 +474,7 @@ namespace App.DividendsCalendar
 			exchangesTable.Localize();
 			foreach (ComboItem item in dayTypeComboBox.Items.OfType<ComboItem>())
 			{
-				item.Text = Charting.Localization2.Translate(EnumText.GetLocalizationKey<DividendsDayType>((DividendsDayType)item.value));
+				item.Text = Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<DividendsDayType>((DividendsDayType)item.value));
 			}
 			findMenuItem.Text = Charting.Localization2.Translate("panel.menu.filter.Find");
 			symbolInfoMenuItem.Text = Charting.Localization2.Translate("panel.menu.SymbolInfo");
@@ -528,14 +528,14 @@ namespace App.DividendsCalendar
 
 		public XmlElement SerializeLayout(bool isCommon, bool allowHidden, bool isTemplate)
 		{
-			XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("dividendsCalendarControl");
-			XmlElement xmlElement2 = SettingsXml.XmlDocumentProvider.CreateElement("dividendsTable");
+			XmlElement xmlElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("dividendsCalendarControl");
+			XmlElement xmlElement2 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("dividendsTable");
 			xmlElement2.AppendChild(dividendsTable.BuildXml(isCommon));
 			xmlElement.AppendChild(xmlElement2);
-			XmlElement xmlElement3 = SettingsXml.XmlDocumentProvider.CreateElement("weekTable");
+			XmlElement xmlElement3 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("weekTable");
 			xmlElement3.AppendChild(weekTable.BuildXml(isCommon));
 			xmlElement.AppendChild(xmlElement3);
-			XmlElement xmlElement4 = SettingsXml.XmlDocumentProvider.CreateElement("exchangesTable");
+			XmlElement xmlElement4 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("exchangesTable");
 			xmlElement4.AppendChild(exchangesTable.BuildXml(isCommon));
 			xmlElement.AppendChild(xmlElement4);
 			return xmlElement;
@@ -673,8 +673,8 @@ namespace App.DividendsCalendar
 			{
 				// The cache outlives this control, so the handlers are removed to stop it calling
 				// into a disposed control.
-				entitlementSystemCache.UnsubscribeProductAdded(OnProductChanged);
-				entitlementSystemCache.RemoveChangedHandler(OnProductChanged);
+				entitlementSystemCache.ProductAdded -= OnProductChanged;
+				entitlementSystemCache.ProductUpdated -= OnProductChanged;
 				components?.Dispose();
 			}
 			base.Dispose(disposing);

@@ -84,8 +84,6 @@ namespace App.MutualClosing
 
         extension(PlacedFrom)
         {
-            /// <summary>A request the terminal sends on the user's command from a dialog: the default origin (OTHER).</summary>
-            public static PlacedFrom Default_Message => PlacedFrom.OTHER;
         }
 
         extension(Utils)

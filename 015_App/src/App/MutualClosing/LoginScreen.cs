@@ -29,13 +29,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	/// <summary>
 	/// The save-password option counts as allowed unless its localisation key is hidden.
 	/// </summary>
-	private bool IsSavePasswordAllowed => !Resources.Localizer.IsHidden("screen.LoginScreen.SavePassCheckBox");
+	private bool IsSavePasswordAllowed => !global::Localization.Localizer.IsHidden("screen.LoginScreen.SavePassCheckBox");
 
 	protected virtual Point BackgroundImageOffsetPosition
 	{
 		get
 		{
-			if (!Core2.FeatureToggles.IsDealerTerminal())
+			if (!FeatureToggles.IsDealerTerminal())
 			{
 				// This offset applies to the non-dealer background image only. The dealer
 				// background is drawn unshifted.
@@ -104,7 +104,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			Cursor.Clip = Rectangle.Empty;
 			appContext = ba;
 			logoPictureBox.Image = null;
-			Icon = Resources.Localizer.GetIcon("resources.Icon.ico");
+			Icon = global::Localization.Localizer.GetIcon("resources.Icon.ico");
 			base.Text = global::Charting.ActiveTradeManager.GetProductName();
 			TopMost = true;
 			loginButton.Focus();
@@ -276,7 +276,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			null,
 			drawBackground: false
 		);
-		if (Core2.FeatureToggles.IsDealerTerminal())
+		if (FeatureToggles.IsDealerTerminal())
 		{
 			backgroundImageName = "g_login.login_background_dealerTerminal.png";
 		}
@@ -284,7 +284,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		{
 			backgroundImageName = "g_login.login_background.png";
 		}
-		logoPictureBox.Image = (Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap(Core2.FeatureToggles.IsDealerTerminal() ? "g_login.login_branding_dealerTerminal.png" : "g_login.login_branding.png", false);
+		logoPictureBox.Image = (Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap(FeatureToggles.IsDealerTerminal() ? "g_login.login_branding_dealerTerminal.png" : "g_login.login_branding.png", false);
 		guidePictureBox.Image = (Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap("g_login.guide.png", false);
 		savePasswordCheckBox.Font = Core2.AppContext2.Instance.GetFonts().DefaultFont;
 		savePasswordCheckBox.RenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
@@ -364,9 +364,9 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		Utils.ComboItem selectedItem = null;
 		for (int i = 0; i < languages.Length; i++)
 		{
-			string key = Resources.Localizer.GetLanguageKey(languages[i]);
+			string key = global::Localization.Localizer.GetLanguageKey(languages[i]);
 			items[i] = new Utils.ComboItem(Charting.Localization2.Translate(key), languages[i]);
-			if (languages[i] == Resources.Localizer.GetCurrentLanguage())
+			if (languages[i] == global::Charting.Localization2.CurrentLocale)
 			{
 				selectedItem = items[i];
 			}
@@ -381,7 +381,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	{
 		// The link is hidden when the server value is "-1" or the localisation hides its key. The
 		// server check is only made once appContext is set.
-		if ((appContext != null && global::TradeHistory.BrandingManager.FindRuleText("BRANDING_FORGOTPWD_URL") == "-1") || Resources.Localizer.IsHidden("screen.LoginScreen.ForgotLinkLabel"))
+		if ((appContext != null && global::TradeHistory.BrandingManager.FindRuleText("BRANDING_FORGOTPWD_URL") == "-1") || global::Localization.Localizer.IsHidden("screen.LoginScreen.ForgotLinkLabel"))
 		{
 			forgotLinkLabel.Visible = false;
 		}
@@ -909,7 +909,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 				case 215:
 					// Only code 215 carries Minutes. Both the login and the minutes are passed in
 					// as format arguments of the localised message.
-					reason = Resources.Localizer.GetString("screen.LoginScreen.responceErrors.bruteforceBlockedMinutes", new string[2]
+					reason = global::Localization.Localizer.GetString("screen.LoginScreen.responceErrors.bruteforceBlockedMinutes", new string[2]
 					{
 						loginIdTextBox.Text,
 						loginError.Minutes.ToString()
@@ -1160,7 +1160,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			Utils.ComboItem comboItem = languageComboBox.SelectedItem as Utils.ComboItem;
 			// The locale is only switched when the choice differs from the current language, which
 			// avoids reloading on the initial selection.
-			if (comboItem != null && !((string)comboItem.value == Resources.Localizer.GetCurrentLanguage()))
+			if (comboItem != null && !((string)comboItem.value == global::Charting.Localization2.CurrentLocale))
 			{
 				Screens.MainForm.Instance.SetLocale((string)comboItem.value);
 				RefreshWatermarks();
@@ -1299,13 +1299,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		disconnectButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.DisconnectButtonTooltip");
 		helpButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.helpButtonTooltip");
 		closeButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.closeButton.Tooltip");
-		Controls2.ToolTipManager.Instance().SetToolTip(customerNoTextBox, Charting.Localization2.Translate("screen.LoginScreen.CustomerNo"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Instance().SetToolTip(loginIdTextBox, Charting.Localization2.Translate("screen.LoginScreen.LoginIDTextBox.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Instance().SetToolTip(passwordTextBox, Charting.Localization2.Translate("screen.LoginScreen.PasswordTextBox.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Instance().SetToolTip(forgotLinkLabel, Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Instance().SetToolTip(tokenTextBox, Charting.Localization2.Translate("screen.LoginScreen.TokenLabel.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Instance().SetToolTip(guidePictureBox, Charting.Localization2.Translate("screen.LoginScreen.errolConnectionText"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Instance().SetToolTip(languageComboBox, Charting.Localization2.Translate("property.general.ChoosingLanguage.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(customerNoTextBox, Charting.Localization2.Translate("screen.LoginScreen.CustomerNo"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(loginIdTextBox, Charting.Localization2.Translate("screen.LoginScreen.LoginIDTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(passwordTextBox, Charting.Localization2.Translate("screen.LoginScreen.PasswordTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(forgotLinkLabel, Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(tokenTextBox, Charting.Localization2.Translate("screen.LoginScreen.TokenLabel.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(guidePictureBox, Charting.Localization2.Translate("screen.LoginScreen.errolConnectionText"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(languageComboBox, Charting.Localization2.Translate("property.general.ChoosingLanguage.ToolTip"), showImmediate: false, forceShow: false);
 		savePasswordCheckBox.Text = Charting.Localization2.Translate("screen.LoginScreen.SavePassCheckBox");
 	}
 
@@ -1340,7 +1340,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		AdvancedLabel label = errorLabel;
 		label.Text = string.Empty;
 		label.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.LabelForeColor;
-		Controls2.ToolTipManager.Instance().SetToolTip(label, null, false, false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(label, null, false, false);
 		guidePictureBox.Visible = false;
 	}
 
@@ -1448,7 +1448,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		logoPictureBox.Location = new Point(40, 30);
 		logoPictureBox.Name = "LogoPictureBox";
 		logoPictureBox.Size = new Size(200, 57);
-		logoPictureBox.SizeMode = Core2.FeatureToggles.IsDealerTerminal() ? PictureBoxSizeMode.CenterImage : PictureBoxSizeMode.StretchImage;
+		logoPictureBox.SizeMode = FeatureToggles.IsDealerTerminal() ? PictureBoxSizeMode.CenterImage : PictureBoxSizeMode.StretchImage;
 		logoPictureBox.TabIndex = 1;
 		logoPictureBox.TabStop = false;
 		logoPictureBox.BackColor = Color.Transparent;

@@ -174,7 +174,7 @@ namespace App.MutualClosing
 					totalLabel.Text = side + " " + Math.Abs(total).ToString("G");
 				}
 
-				Icon = Resources.Localizer.GetIcon("resources.Panels.positionsPanel.ico");
+				Icon = global::Localization.Localizer.GetIcon("resources.Panels.positionsPanel.ico");
 				
 				// This runs after total has been calculated, because ThemeChanged picks the total
 				// label's color from its sign.
@@ -416,9 +416,9 @@ namespace App.MutualClosing
 				}
 
 				fields.Account = ((Position)position).GetAccount();
-				fields.SetPlacedFrom(PlacedFrom.Default_Message);
+				fields.SetPlacedFrom(PlacedFrom.OTHER);
 				fields.Operation = global::Charting.ActiveTradeManager.OrderRequestKind.MutualClose;
-				fields.SetProductType(((Position)position).ProductType);
+				fields.ProductType = ((Position)position).ProductType;
 				fields.SetPowerOfAttorney(powerOfAttorney);
 				fields.SetReceivedBy(receivedBy);
 				

@@ -1854,9 +1854,9 @@ namespace App.Panels {
             {
                 FeatureToggles.FeatureFlags.Accounts.AddSwitchCurrentAccountHandler(OnCurrentAccountChanged);
                 FeatureToggles.FeatureFlags.Accounts.AddCurrentAccountChangedHandler(OnCurrentAccountChanged);
-                FeatureToggles.FeatureFlags.AddFeaturesChangedHandler(UpdateAvailableFeatures);
+                FeatureToggles.FeatureFlags.OnIsAllowedChanged += UpdateAvailableFeatures;
                 FeatureToggles.FeatureFlags.DCache.AddCashReinitializedHandler(OnCashReinitialized);
-                FeatureToggles.FeatureFlags.DCache.AddRiskPlanChangedHandler(OnRiskPlanChanged);
+                FeatureToggles.FeatureFlags.DCache.RiskPlanChanged += OnRiskPlanChanged;
             }
 
             base.OnConnectToCore();
@@ -1868,9 +1868,9 @@ namespace App.Panels {
             {
                 FeatureToggles.FeatureFlags.Accounts.RemoveSwitchCurrentAccountHandler(OnCurrentAccountChanged);
                 FeatureToggles.FeatureFlags.Accounts.RemoveCurrentAccountChangedHandler(OnCurrentAccountChanged);
-                FeatureToggles.FeatureFlags.RemoveFeaturesChangedHandler(UpdateAvailableFeatures);
+                FeatureToggles.FeatureFlags.OnIsAllowedChanged -= UpdateAvailableFeatures;
                 FeatureToggles.FeatureFlags.DCache.RemoveCashReinitializedHandler(OnCashReinitialized);
-                FeatureToggles.FeatureFlags.DCache.RemoveRiskPlanHandler(OnRiskPlanChanged); // the data cache's removal of AddRiskPlanChangedHandler
+                FeatureToggles.FeatureFlags.DCache.RiskPlanChanged -= OnRiskPlanChanged; // the data cache's removal of AddRiskPlanChangedHandler
             }
 
             base.OnDisconnectFromCore();

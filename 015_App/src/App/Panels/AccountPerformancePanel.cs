@@ -1002,7 +1002,7 @@ namespace App.Panels
                 button.Tooltip = Charting.Localization2.Translate("panel.AccountPerformance.ExportData.Tooltip");
             }
 
-            ToolTipManager.Instance().SetToolTip(RefreshControl, Charting.Localization2.Translate("panel.AccountPerformance.RefreshControl.descr"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(RefreshControl, Charting.Localization2.Translate("panel.AccountPerformance.RefreshControl.descr"), false, false);
         }
 
         public override void destroy()

@@ -150,7 +150,7 @@ namespace App.Panels
 
                         if (FeatureToggles != null && FeatureToggles.FeatureFlags != null)
                         {
-                            Instrument instrument = await ((InstrumentCache)FeatureToggles.FeatureFlags.GetLookupsClient()).GetForLookupByDescriptionAsync(symbol);
+                            Instrument instrument = await ((InstrumentCache)FeatureToggles.FeatureFlags.GetInstrumentCache()).GetForLookupByDescriptionAsync(symbol);
 
                             if (instrument != null)
                             {
@@ -680,7 +680,7 @@ namespace App.Panels
             property = PropertyItem.Find(properties, "SnapToCandle");
             if (property != null)
             {
-                chartControl.SetSnapToCandle((bool)property.Value);
+                chartControl.SnapModeEnabled = (bool)property.Value;
             }
 
             _primaryToolbar.callBack(properties);

@@ -100,7 +100,7 @@ namespace App.Panels
             toolStrip.Dock = DockStyle.Top;
             toolStrip.Height = 25;
             toolStrip.TabStop = false;
-            toolStrip.ItemSpacing = 1;
+            toolStrip.Spacing = 1;
             toolBar.Controls.Add(toolStrip);
 
             // ForbiddenButtons builds a new list on every read, so adding to this local copy never
@@ -131,7 +131,7 @@ namespace App.Panels
                 symbolLookup.Size = new Size(150, 25);
                 symbolLookup.SymbolChanged += symbolLookup_SelectedItemsChange;
                 symbolLookup.TabStop = false;
-                toolStrip.TopToolbar.Add(symbolLookup);
+                toolStrip.Buttons.Add(symbolLookup);
                 symbolLookup = symbolLookup;
             }
 
@@ -141,7 +141,7 @@ namespace App.Panels
                 accountLookup.Size = new Size(150, 25);
                 accountLookup.SelectedItemsChanged += OnAccountListChanged;
                 accountLookup.TabStop = false;
-                toolStrip.TopToolbar.Add(accountLookup);
+                toolStrip.Buttons.Add(accountLookup);
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.Overlay))
@@ -155,7 +155,7 @@ namespace App.Panels
                     TabStop = false
                 };
                 overlayButton.Click += OnSecondaryChartActionClicked;
-                toolStrip.TopToolbar.Add(overlayButton);
+                toolStrip.Buttons.Add(overlayButton);
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.TFS))
@@ -168,7 +168,7 @@ namespace App.Panels
                 styleControl.Width = 150;
                 styleControl.TabStop = false;
                 styleControl.parent = this.ichartVM;
-                toolStrip.TopToolbar.Add(styleControl);
+                toolStrip.Buttons.Add(styleControl);
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.drawing))
@@ -184,7 +184,7 @@ namespace App.Panels
                 // plus LeftOffset on each side.
                 drawingStyleCombobox.ContentWidthOffset = 20 + drawingStyleCombobox.LeftOffset * 2;
 
-                toolStrip.TopToolbar.Add(drawingStyleCombobox);
+                toolStrip.Buttons.Add(drawingStyleCombobox);
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.range))
@@ -195,7 +195,7 @@ namespace App.Panels
                 styleTypeCombobox.SelectedIndexChanged += OnComboSelectionChanged;
                 styleTypeCombobox.TabStop = false;
 
-                toolStrip.TopToolbar.Add(styleTypeCombobox);
+                toolStrip.Buttons.Add(styleTypeCombobox);
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.lastDateSelector))
@@ -228,7 +228,7 @@ namespace App.Panels
                 lastDateSelector.Text = Localization2.Translate("chart.timeframeselector.Last");
                 lastDateSelector.DropDownItems.Add(tsItem);
                 lastDateSelector.TabStop = false;
-                toolStrip.TopToolbar.Add(lastDateSelector);
+                toolStrip.Buttons.Add(lastDateSelector);
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.tools))
@@ -243,7 +243,7 @@ namespace App.Panels
                     ToolStripItemGroupIndex = 0
                 };
                 toolsButton.Click += OnOptionOneToggled;
-                toolStrip.TopToolbar.Add(toolsButton);
+                toolStrip.Buttons.Add(toolsButton);
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.AnalyseTools))
@@ -262,7 +262,7 @@ namespace App.Panels
                     ToolStripItemGroupIndex = 0
                 };
                 analyseToolsButton.Click += OnCustomItemClicked;
-                toolStrip.TopToolbar.Add(analyseToolsButton);
+                toolStrip.Buttons.Add(analyseToolsButton);
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.indicator))
@@ -279,7 +279,7 @@ namespace App.Panels
                     ToolStripItemGroupIndex = 0
                 };
                 addIndicatorButton.Click += OnChartActionClicked;
-                toolStrip.TopToolbar.Add(addIndicatorButton);
+                toolStrip.Buttons.Add(addIndicatorButton);
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.objectManager))
@@ -294,7 +294,7 @@ namespace App.Panels
                     ToolStripItemGroupIndex = 0
                 };
                 objectManagerButton.Click += OnShowScreenClicked;
-                toolStrip.TopToolbar.Add(objectManagerButton);
+                toolStrip.Buttons.Add(objectManagerButton);
             }
 
             if(!ignoreList.Contains(AdvancedChartToolbarButtonsType.templateList)) {
@@ -313,14 +313,14 @@ namespace App.Panels
                     };
 
                     templateListButton.Click += OnCheckedButtonClicked;
-                    toolStrip.TopToolbar.Add(templateListButton);
+                    toolStrip.Buttons.Add(templateListButton);
                 }
             }
 
             // Trading buttons are left out when the app is read-only or chart trading is disabled,
             // in addition to the ignore list.
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.mouseTrade)
-                && !Core2.FeatureToggles.IsReadOnly()
+                && !FeatureToggles.IsReadOnly()
                 && !AdvancedChart.TradingDisabled)
             {
                 //单鼠标下单按键
@@ -340,11 +340,11 @@ namespace App.Panels
                 // Right alignment places the mouse-trade and order-entry buttons at the far end of
                 // the strip, apart from the other tools.
                 ButtonPanel.SetToolbarPanelAlignment(mouseTradeButton, AutoHideToolstripPanelAlignment.Right);
-                toolStrip.TopToolbar.Add(mouseTradeButton);
+                toolStrip.Buttons.Add(mouseTradeButton);
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.oe)
-                && !Core2.FeatureToggles.IsReadOnly()
+                && !FeatureToggles.IsReadOnly()
                 && !AdvancedChart.TradingDisabled
                 )
             {
@@ -365,7 +365,7 @@ namespace App.Panels
 
                 ButtonPanel.SetToolbarPanelAlignment(oeButton, AutoHideToolstripPanelAlignment.Right);
 
-                toolStrip.TopToolbar.Add(oeButton);
+                toolStrip.Buttons.Add(oeButton);
             }
 
             // These run after every toolbar control has been added, because they read the finished

@@ -26,13 +26,13 @@ namespace App.Panels
 				chartControl.SaveSettings(root);
 				if (allPricePanel != null)
 				{
-					XmlElement allPriceElement = Resources.SettingsXml.XmlDocumentProvider.CreateElement("allPricePanel");
+					XmlElement allPriceElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("allPricePanel");
 					allPriceElement.AppendChild(allPricePanel.XmlSettings);
 					root.AppendChild(allPriceElement);
 				}
 				if (timeSalesPanel != null)
 				{
-					XmlElement timeSalesElement=Resources.SettingsXml.XmlDocumentProvider.CreateElement("tsPanel");
+					XmlElement timeSalesElement=global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("tsPanel");
 					timeSalesElement.AppendChild(timeSalesPanel.XmlSettings);
 					root.AppendChild(timeSalesElement);
 				}
@@ -82,14 +82,14 @@ namespace App.Panels
 			{
 				if (allPricePanel != null)
 				{
-					XmlElement allPriceElement = Resources.SettingsXml.XmlDocumentProvider.CreateElement("allPricePanel");
+					XmlElement allPriceElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("allPricePanel");
 					allPriceElement.AppendChild(allPricePanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 					root.AppendChild(allPriceElement);
 				}
 			
 				if (timeSalesPanel != null)
 				{
-					XmlElement timeSalesElement = Resources.SettingsXml.XmlDocumentProvider.CreateElement("tsPanel");
+					XmlElement timeSalesElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("tsPanel");
 					timeSalesElement.AppendChild(timeSalesPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 					root.AppendChild(timeSalesElement);
 				}

@@ -131,10 +131,10 @@ namespace App.Panels
 							showOrder(null, EventArgs.Empty);
 							break;
 						case "LEVEL2PANEL":
-							PanelManager.Instance.CopyFromLevel2Panel(this);
+							PanelManager.Instance.OnLevel2PanelRequested(this, EventArgs.Empty);
 							break;
 						case "NEWTRADESPANEL":
-							PanelManager.Instance.CopyFromTimesSalesPanel(this);
+							PanelManager.Instance.OnNewTradesRequested(this, EventArgs.Empty);
 							break;
 					}
 					return null;
@@ -248,7 +248,7 @@ namespace App.Panels
 					this.IsLogScaleEnabled = !this.IsLogScaleEnabled;
 					break;
 				case ScreenAction.IsTradingFlag:
-					return !Utils.SingleOrderMode && !Core2.FeatureToggles.IsViewerMode() && RssManagement.AppContext.ScriptFoundry != null &&
+					return !Utils.SingleOrderMode && !FeatureToggles.IsViewerMode() && RssManagement.AppContext.ScriptFoundry != null &&
 					       Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER");
 				case ScreenAction.ShowEditOrderHandler:
 					var order = parameters["order"] as Order;
@@ -260,7 +260,7 @@ namespace App.Panels
 						if (editFastOrderBarPanel == null)
 						{
 							editFastOrderBarPanel = new NumericInput();
-							editFastOrderBarPanel.ChangeColorByTradingFlag(true);
+							editFastOrderBarPanel.TradingNumeric = true;
 							editFastOrderBarPanel.ThemeChanged();
 							((Control)editFastOrderBarPanel.InnerControl).KeyDown += OnInlineEditorKey;
 							((Control)editFastOrderBarPanel.InnerControl).LostFocus += OnContentPanelLayout;
@@ -277,7 +277,7 @@ namespace App.Panels
 						// the instrument lot size. Example: a quantity of 2 with a lot size of 100
 						// shows as 200.
 						var lotSize = Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? ((InstrumentOrderBase)order).GetQuantity() : ((InstrumentOrderBase)order).GetQuantity() * ((InstrumentOrderBase)order).GetInstrument().LotSize;
-						editFastOrderBarPanel.SetQuantity((decimal)lotSize);
+						editFastOrderBarPanel.Value = (decimal)lotSize;
 
 						// Adding the editor again each time is harmless: a control that is already
 						// in the collection stays where it is, and BringToFront keeps it above the

@@ -121,52 +121,52 @@ namespace App.Panels
                     this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(525960, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 105:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.TREND, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.Line, true), false);
                     break;
                 case 106:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.MOVE, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.Uncpecified, true), false);
                     break;
                 case 107:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.HORIZONTAL, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.HorizontalLine, true), false);
                     break;
                 case 108:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.HORIZONTAL_RAY, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.HorizontalRay, true), false);
                     break;
                 case 110:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.STATIONARY_LINE, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.Line, true), false);
                     break;
                 case 111:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.STATIONARY_RECTANGLE, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.Rectangle, true), false);
                     break;
                 case 112:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.STATIONARY_VERTICAL, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.VerticalLine, true), false);
                     break;
                 case 113:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.STATIONARY_LABEL, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.Label, true), false);
                     break;
                 case 114:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.STATIONARY_PITCHFORK, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.AndrewsPitchFork, true), false);
                     break;
                 case 115:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.PARALLEL_CHANEL, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.PriceChannel, true), false);
                     break;
                 case 116:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.STATIONARY_ELLIPSE, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.Ellipse, true), false);
                     break;
                 case 117:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.STATIONARY_PENCIL, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.Pencil, true), false);
                     break;
                 case 118:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.STATIONARY_CIRCLE, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.Circle, true), false);
                     break;
                 case 119:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.FIBONACCI_FAN, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.FibonacciFans, true), false);
                     break;
                 case 120:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.FIBONACCI_ARC, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.FibonacciArc, true), false);
                     break;
                 case 121:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.FIBONACCI, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.FibonacciRetracement, true), false);
                     break;
                 case 122:
                     // Clears tools in two steps: first through the action processor, then directly
@@ -183,16 +183,16 @@ namespace App.Panels
                     break;
 
                 case 166:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.RECTANGLE, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.Rectangle, true), false);
                     break;
                 case 167:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.VERTICAL, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.VerticalLine, true), false);
                     break;
                 case 168:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.LABEL, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.Label, true), false);
                     break;
                 case 169:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.PITCHFORK, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.AndrewsPitchFork, true), false);
                     break;
                 case 170:
                     this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.OBJECT_MANAGER, global::Screens.ObjectManagerType.All, true), false);
@@ -204,7 +204,7 @@ namespace App.Panels
                     this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.OBJECT_MANAGER, global::Screens.ObjectManagerType.Indicators, true), false);
                     break;
                 case 173:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.VERTICAL_RAY, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.VerticalRay, true), false);
                     break;
                 case 174:
                     // Applies the position quantity through the order entry instead of the chart
@@ -306,15 +306,15 @@ namespace App.Panels
             foreach (var price in prices)
             {
                 // The second argument to Create is false for every marker made here.
-                var marker = ChartTools.DrawingTool.Create(DataCacheToolToolType.HORIZONTAL, false);
+                var marker = ChartTools.DrawingTool.CreateTool(DataCacheToolToolType.HorizontalLine, false);
                 // Matches the marker colours to the chart's current theme when the marker is
                 // created. A later theme change does not reach markers already created here.
                 marker.UseDarkColors = this.chartControl.ColorScheme == ChartTools.ChartTheme.DARK;
                 // Ties the marker to this chart's ID.
-                marker.SetChartId(this.chartControl.ChartID);
+                marker.ChartId = this.chartControl.ChartID;
                 ((ToolModel.IToolState)marker).IsLocked = true;
                 // With no instrument, the null-conditional passes null as the description.
-                marker.SetInstrumentDescription(this.Instrument?.InstrumentDescription);
+                marker.Instrument = this.Instrument?.InstrumentDescription;
                 // Anchors the marker's time coordinate 10 pixels inside the right edge of the
                 // active window's plot area, converted to a time value. For example, with a right
                 // edge at 800 px the marker gets the time value found at 790 px. The anchor
@@ -324,7 +324,7 @@ namespace App.Panels
                 // point here.
                 marker.Points[0][1] = price;
                 // Once added, the marker is held by the repository singleton, not by this panel.
-                ChartTools.ToolRepository.GetInstance().AddTool(marker);
+                global::ChartTools.ToolManager.Instance.AddTool(marker);
             }
         }
 

@@ -144,7 +144,7 @@ namespace App.Panels
 			}
 			bool value;
 			// A missing chart, data or source counts as not historical.
-			bool? isHistorical = chartControl?.GetChartData()?.Source?.IsHistorical();
+			bool? isHistorical = chartControl?.GetChartData()?.Quotes?.IsHistorical();
 			value = isHistorical.GetValueOrDefault();
 			timeAndSalesController.LoadData(Instrument, leftUTC, rightUTC, chartControl?.GetChartData()?.GetPeriod(), value);
 		}
@@ -257,7 +257,7 @@ namespace App.Panels
 			}
 			else
 			{
-				isHistorical = cashItem.Source?.IsHistorical();
+				isHistorical = cashItem.Quotes?.IsHistorical();
 			}
 			// A null item or source counts as not historical.
 			value = isHistorical.GetValueOrDefault();
@@ -420,16 +420,16 @@ namespace App.Panels
 			// back to the ruler icons.
 			return drawingType switch
 			{
-				AdvancedChartDrawingType.HorizontalLine => isHover ? horizontalHoverIcon : horizontalIcon, 
-				AdvancedChartDrawingType.HorizontalClosePrice => isHover ? closePriceHoverIcon : closePriceIcon, 
-				AdvancedChartDrawingType.HorizontalHighPrice => isHover ? closePriceHoverIcon : closePriceIcon, 
-				AdvancedChartDrawingType.HorizontalLowPrice => isHover ? closePriceHoverIcon : closePriceIcon, 
-				AdvancedChartDrawingType.BestBidOffer => isHover ? bestBidOfferHoverIcon : bestBidOfferIcon, 
-				AdvancedChartDrawingType.Measure => isHover ? rulerHoverIcon : rulerIcon, 
-				AdvancedChartDrawingType.VerticalLine => isHover ? verticalLineHoverIcon : verticalLineIcon, 
-				AdvancedChartDrawingType.TrendLine => isHover ? trendLineHoverIcon : trendLineIcon, 
-				AdvancedChartDrawingType.Ray => isHover ? rayHoverIcon : rayIcon, 
-				_ => isHover ? rulerHoverIcon : rulerIcon, 
+				AdvancedChartDrawingType.HorizontalLine => isHover ? DrawingIcon("horizontalLine", true) : DrawingIcon("horizontalLine", false), 
+				AdvancedChartDrawingType.HorizontalClosePrice => isHover ? DrawingIcon("closePrice", true) : DrawingIcon("closePrice", false), 
+				AdvancedChartDrawingType.HorizontalHighPrice => isHover ? DrawingIcon("closePrice", true) : DrawingIcon("closePrice", false), 
+				AdvancedChartDrawingType.HorizontalLowPrice => isHover ? DrawingIcon("closePrice", true) : DrawingIcon("closePrice", false), 
+				AdvancedChartDrawingType.BestBidOffer => isHover ? DrawingIcon("bestBidOffer", true) : DrawingIcon("bestBidOffer", false), 
+				AdvancedChartDrawingType.Measure => isHover ? DrawingIcon("ruler", true) : DrawingIcon("ruler", false), 
+				AdvancedChartDrawingType.VerticalLine => isHover ? DrawingIcon("verticalLine", true) : DrawingIcon("verticalLine", false), 
+				AdvancedChartDrawingType.TrendLine => isHover ? DrawingIcon("trendLine", true) : DrawingIcon("trendLine", false), 
+				AdvancedChartDrawingType.Ray => isHover ? DrawingIcon("ray", true) : DrawingIcon("ray", false), 
+				_ => isHover ? DrawingIcon("ruler", true) : DrawingIcon("ruler", false), 
 			};
 		}
 

@@ -66,7 +66,7 @@ namespace App.Panels
                 _wastakenInstrumentId = null;
             }
 
-            chartControl?.RequestAdvancedChartDataAsync(InstrumentSortType.Lookup);
+            chartControl?.RequestAdvancedChartDataAsync(global::SymbolOptions.SymbolOptions2.All);
             // With nothing parked, inst stays null and null is passed to SetInstrument.
             chartControl?.SetInstrument(inst, false);
         }

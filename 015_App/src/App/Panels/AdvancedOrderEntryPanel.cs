@@ -68,9 +68,9 @@ namespace App.Panels
 
             UpdatePanelName();
 
-            PanelIcon = Resources.Localizer.GetIcon("resources.Panels.orderEntryPanel.ico");
-            InactiveImage = Resources.Localizer.GetImage("resources.Panels.orderEntryPanel.ico");
-            ActiveImage = Resources.Localizer.GetImage("resources.Panels.Inverse.orderEntryPanel.png");
+            PanelIcon = global::Localization.Localizer.GetIcon("resources.Panels.orderEntryPanel.ico");
+            InactiveImage = global::Localization.Localizer.GetImage("resources.Panels.orderEntryPanel.ico");
+            ActiveImage = global::Localization.Localizer.GetImage("resources.Panels.Inverse.orderEntryPanel.png");
 
             controlPanel.Size = new System.Drawing.Size(10, 10);
 
@@ -747,8 +747,8 @@ namespace App.Panels
         {
             base.ThemeChanged();
             ///Reset Icons.
-            PanelIcon = Resources.Localizer.GetIcon("resources.Panels.orderEntryPanel.ico");
-            InactiveImage = Resources.Localizer.GetImage("resources.Panels.orderEntryPanel.ico");
+            PanelIcon = global::Localization.Localizer.GetIcon("resources.Panels.orderEntryPanel.ico");
+            InactiveImage = global::Localization.Localizer.GetImage("resources.Panels.orderEntryPanel.ico");
             controlPanel.__na2947e4386b7e5b26af900c4(Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
             advancedOE?.ThemeChanged();
         }

@@ -88,7 +88,7 @@ namespace App.Panels
                         {
                             return value.ToString();
                         }
-                        return PriceFormatter.FormatVolume(this.symbolInfo, (double)value, SessionSettings.IsQuantityInLots, Utils.VolumeFormat);
+                        return PriceFormatter.FormatVolume(this.symbolInfo, (double)value, SessionSettings.IsQuantityInLots, global::com.TalnoNor.Trading.cache.ProductType.General);
                     }
                 case 6:
                 case 7:
@@ -113,7 +113,7 @@ namespace App.Panels
         private object ConvertVolume(object value)
         {
             // With no symbol info there is no lot size, so the value passes through unchanged.
-            if (this.symbolInfo == null || this.symbolInfo.VolumeHistoryMode == VolumeHistoryMode.Contracts)
+            if (this.symbolInfo == null || this.symbolInfo.VolumeHistoryMode == VolumeHistoryMode.TickCount)
             {
                 return (double)value;
             }

@@ -260,14 +260,14 @@ namespace App.Panels
 			get {
 				// Each colour is written as its integer value along with the serialized
 				// instrument. The setter parses those integers back into ButtonState.
-				XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("LinkingSymbolStoreXml");
+				XmlElement xmlElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("LinkingSymbolStoreXml");
 				var enumerator = instrumentCache.Keys.GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
 					{
 						ButtonState color = enumerator.Current;
-						XmlElement xmlElement2 = SettingsXml.XmlDocumentProvider.CreateElement("linkElement");
+						XmlElement xmlElement2 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("linkElement");
 						xmlElement2.SetAttribute("link", ((int)color).ToString());
 						xmlElement2.SetAttribute("value", instrumentCache[color].Serialize());
 						xmlElement.AppendChild(xmlElement2);

@@ -402,7 +402,7 @@ namespace App.Panels
 				toolStripItems.Add(new ToolStripSeparator());
 
 			settingsMenuItem = new ChartMenuItem(Charting.Localization2.Translate("panel.menu.view.layout.Settings"));
-            settingsMenuItem.SetShowShortcutKeys(false);
+            settingsMenuItem.ShowShortcutKeys = false;
 			settingsMenuItem.Click += clickProperties;
 			settingsMenuItem.Tag = "panel.menu.view.layout.Settings";
 			settingsMenuItem.MergeIndex = 7;
@@ -778,7 +778,7 @@ namespace App.Panels
                         {
                             ChartMenuItem mi = new ChartMenuItem(prop.HeaderText);
                             mi.CheckOnClick = true;
-                            mi.SetShowShortcutKeys(false);
+                            mi.ShowShortcutKeys = false;
                             mi.Tag = new GroupByTag(0, prop.Index, prop.ColumnName);
                             groupByMenuItem.DropDownItems.Add(mi);
 

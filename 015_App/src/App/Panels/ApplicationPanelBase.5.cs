@@ -519,8 +519,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             {
                 // The attribute is created empty and gets its value only after the children are
                 // appended. The output order is the table alerts first, then properties.
-                var temp = SettingsXml.XmlDocumentProvider.CreateElement("panel");
-                temp.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("name"));
+                var temp = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("panel");
+                temp.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
                 if (accountLinkFilter != null)
                 {
                     temp.AppendChild(accountLinkFilter.AlertsXml);
@@ -585,7 +585,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                             if (prop.Group != "property.hidden")
                             {
                                 root.ChildNodes[i].AppendChild(
-                                    SettingsXml.XmlDocumentProvider.ImportNode(
+                                    global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(
                                         prop.ToXmlNode(),
                                         true));
                             }
@@ -674,7 +674,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                             (property.TypeCode != 226))
                         {
                             tlist.Add(
-                                SettingsXml.XmlDocumentProvider.ImportNode(
+                                global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(
                                     property.ToXmlNode(),
                                     true));
                         }
@@ -687,7 +687,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                             (property.TypeCode == 226))
                         {
                             tlist.Add(
-                                SettingsXml.XmlDocumentProvider.ImportNode(
+                                global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(
                                     property.ToXmlNode(),
                                     true));
                         }
@@ -699,9 +699,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
 
             string caption = isCommon ? "common" : "style";
 
-            var result = SettingsXml.XmlDocumentProvider.CreateElement(caption);
+            var result = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement(caption);
 
-            result.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("name"));
+            result.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
             result.Attributes["name"].Value = this.ToString();
 
             if (accountLinkFilter != null)
@@ -719,7 +719,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 for (int i = 0; i < colorProperties.Count; i++)
                 {
                     result.AppendChild(
-                        SettingsXml.XmlDocumentProvider.ImportNode(
+                        global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(
                             (colorProperties[i] as PropertyItem).ToXmlNode(),
                             true));
                 }

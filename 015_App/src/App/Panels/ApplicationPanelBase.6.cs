@@ -824,13 +824,13 @@ namespace App.Panels
         {
             get
             {
-                System.Xml.XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("properties");
+                System.Xml.XmlElement xmlElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("properties");
                 // legacyItems is replaced with the live Properties list, so the read reflects
                 // current state.
                 this.legacyItems = this.Properties;
                 for (int i = 0; i < this.legacyItems.Count; i++)
                 {
-                    xmlElement.AppendChild(SettingsXml.XmlDocumentProvider.ImportNode((this.legacyItems[i] as PropertyItem).ToXmlNode(), true));
+                    xmlElement.AppendChild(global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode((this.legacyItems[i] as PropertyItem).ToXmlNode(), true));
                 }
                 return xmlElement;
             }

@@ -46,7 +46,7 @@ namespace App.Panels {
               p.TypeCode != 187 &&
               p.TypeCode != 226)
           {
-            res.Add(SettingsXml.XmlDocumentProvider.ImportNode(p.ToXmlNode(), true));
+            res.Add(global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(p.ToXmlNode(), true));
           }
         }
         else
@@ -56,7 +56,7 @@ namespace App.Panels {
               p.TypeCode == 187 ||
               p.TypeCode == 226))
           {
-            res.Add(SettingsXml.XmlDocumentProvider.ImportNode(p.ToXmlNode(), true));
+            res.Add(global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(p.ToXmlNode(), true));
           }
         }
       }

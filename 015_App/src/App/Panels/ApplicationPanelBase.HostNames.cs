@@ -26,12 +26,6 @@ namespace App.Panels
             get { return itemsMenu ?? (itemsMenu = new ContextMenuStrip()); }
         }
 
-        /// <summary>Shows or hides the toolbar (= ShowToolBar).</summary>
-        public void SetToolbarVisible(bool visible)
-        {
-            ShowToolBar = visible;
-        }
-
         /// <summary>The content area's padding (what SetContentPadding sets: the panel's Padding).</summary>
         public Padding ContentPadding
         {

@@ -2,12 +2,6 @@ namespace App.Panels
 {
     public abstract partial class ApplicationPanelBase
     {
-        /// <summary>The toolbar's visibility under the name the script IDE's panels use (= ShowToolBar).</summary>
-        public virtual bool ToolbarVisible
-        {
-            get { return ShowToolBar; }
-            set { ShowToolBar = value; }
-        }
 
         /// <summary>The panel's limited size (SetSizeLimited's width / height), as the dialog that hosts a panel takes it.</summary>
         public int ytw => limitedWidth;

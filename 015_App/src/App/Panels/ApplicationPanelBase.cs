@@ -539,7 +539,7 @@ namespace App.Panels
 			}
 			// In right-to-left layouts the amount goes before the caption with a space between
 			// them. Otherwise it is appended with no separator.
-			text = Localizer.IsRightToLeft() ? $"{moneyText} {text}" : $"{text}{moneyText}";
+			text = global::Charting.Localization2.IsRightToLeft() ? $"{moneyText} {text}" : $"{text}{moneyText}";
 			textWidth = (int)Math.Round(gr.MeasureString(text, app.HeaderFont).Width) + 6;
 			textRectangle = new Rectangle(boundRect.X + 5, 0, textWidth, 30);
 			textRectangle.Width = textWidth;

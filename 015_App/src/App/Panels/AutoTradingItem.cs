@@ -110,7 +110,7 @@ namespace App.Panels
                     if (Row != null && Row.Cells[3, true].Button != null)
                     {
                         var proj = AppContext.Instance.AccountData.GetProjects().
-                            FindProject(((IScriptItem)script).GetProjectId(), ProjectType.Script);
+                            FindProject(((IScriptItem)script).GetProjectId(), ProjectType.Strategy);
                         if (proj != null && !proj.IsLocked)
                         {
                             // Editing needs a state of 0, the script builder function and a row

@@ -19,8 +19,6 @@ namespace App.Panels
 
         extension(global::Runtime.Shared.ProjectType)
         {
-            /// <summary>The project kind of a trading script (a strategy's).</summary>
-            public static global::Runtime.Shared.ProjectType Script => global::Runtime.Shared.ProjectType.Strategy;
         }
 
         extension(ProjectModel.ProjectEntry project)

@@ -1002,7 +1002,7 @@ namespace App.Panels
             {
                 try
                 {
-                    var basketList = SettingsXml.XmlDocumentProvider.CreateElement("basketListElement");
+                    var basketList = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("basketListElement");
                     basketList.SetAttribute("Name", "BasketOrders");
                     for (var i = 0; i < _tradeList2.Rows.Count; i++)
                     {

@@ -14,11 +14,6 @@ namespace App.Panels
         {
         }
 
-        public void SetShowShortcutKeys(bool show)
-        {
-            ShowShortcutKeys = show;
-        }
-
         /// <summary>Whether a theme may show the item's image inverted (on unless an owner turns it off; held with the item).</summary>
         public bool ImageInvertAllowed { get; private set; } = true;
 
@@ -27,10 +22,5 @@ namespace App.Panels
             ImageInvertAllowed = allow;
         }
 
-        /// <summary>The item's shortcut keys (none clears them).</summary>
-        public void SetShortcut(Keys keys)
-        {
-            ShortcutKeys = keys;
-        }
     }
 }

@@ -35,7 +35,7 @@ namespace App.Panels {
 				// window list is set only in that case.
 				Control a = Pane == null ? null : Pane.TabStripControl;
 				if (a != null) {
-					Controls2.ToolTipManager.Instance().SetToolTip(a, Charting.Localization2.Translate("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
+					TooltipTypes.TooltipManager.Instance().SetToolTip(a, Charting.Localization2.Translate("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
 				}
 				LocalizeMenuStrip();
 				UpdatePanelName();
@@ -47,7 +47,7 @@ namespace App.Panels {
 					UpdateMenuItemTexts();
 				}
 				if (quitFullscreenLabel != null) {
-					Controls2.ToolTipManager.Instance().SetToolTip((Control)quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
+					TooltipTypes.TooltipManager.Instance().SetToolTip((Control)quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 				}
 			} catch (Exception c) {
 				Utils.LogError(c);
@@ -175,25 +175,25 @@ namespace App.Panels {
 			UpdateItems();
 		}
 		public void LoadIcons() {
-			alertsIcon = Resources.Localizer.GetImage("resources.Panels.tableAlerts.ico");
-			linkImage = Resources.Localizer.GetImage("resources.main.link.png");
-			linkWhiteImage = Resources.Localizer.GetImage("resources.main.LinkWhite.png");
-			attachImage = Resources.Localizer.GetImage("resources.main.Attach.png");
-			attachWhiteImage = Resources.Localizer.GetImage("resources.main.AttachWhite.png");
-			filterImage = Resources.Localizer.GetImage("resources.main.filterSmall.png");
-			filterWhiteImage = Resources.Localizer.GetImage("resources.main.FilterWhiteSmall.png");
-			triggerImage = Resources.Localizer.GetImage("resources.main.Trigger.png");
-			triggerWhiteImage = Resources.Localizer.GetImage("resources.main.TriggerWhite.png");
-			minimizeImage = Resources.Localizer.GetImage("resources.main.minimize.gif");
-			minimizeWhiteImage = Resources.Localizer.GetImage("resources.main.minimizeWhite.gif");
-			linkGrayImage = Resources.Localizer.GetImage("resources.Panels.link.gray.gif");
-			linkTransparentImage = Resources.Localizer.GetImage("resources.Panels.link.transpa.gif");
-			linkRedImage = Resources.Localizer.GetImage("resources.Panels.link.red.gif");
-			linkYellowImage = Resources.Localizer.GetImage("resources.Panels.link.yellow.gif");
-			linkGreenImage = Resources.Localizer.GetImage("resources.Panels.link.green.gif");
-			linkBlackImage = Resources.Localizer.GetImage("resources.Panels.link.black.gif");
-			linkBlueImage = Resources.Localizer.GetImage("resources.Panels.link.blue.gif");
-			linkBrownImage = Resources.Localizer.GetImage("resources.Panels.link.brown.gif");
+			alertsIcon = global::Localization.Localizer.GetImage("resources.Panels.tableAlerts.ico");
+			linkImage = global::Localization.Localizer.GetImage("resources.main.link.png");
+			linkWhiteImage = global::Localization.Localizer.GetImage("resources.main.LinkWhite.png");
+			attachImage = global::Localization.Localizer.GetImage("resources.main.Attach.png");
+			attachWhiteImage = global::Localization.Localizer.GetImage("resources.main.AttachWhite.png");
+			filterImage = global::Localization.Localizer.GetImage("resources.main.filterSmall.png");
+			filterWhiteImage = global::Localization.Localizer.GetImage("resources.main.FilterWhiteSmall.png");
+			triggerImage = global::Localization.Localizer.GetImage("resources.main.Trigger.png");
+			triggerWhiteImage = global::Localization.Localizer.GetImage("resources.main.TriggerWhite.png");
+			minimizeImage = global::Localization.Localizer.GetImage("resources.main.minimize.gif");
+			minimizeWhiteImage = global::Localization.Localizer.GetImage("resources.main.minimizeWhite.gif");
+			linkGrayImage = global::Localization.Localizer.GetImage("resources.Panels.link.gray.gif");
+			linkTransparentImage = global::Localization.Localizer.GetImage("resources.Panels.link.transpa.gif");
+			linkRedImage = global::Localization.Localizer.GetImage("resources.Panels.link.red.gif");
+			linkYellowImage = global::Localization.Localizer.GetImage("resources.Panels.link.yellow.gif");
+			linkGreenImage = global::Localization.Localizer.GetImage("resources.Panels.link.green.gif");
+			linkBlackImage = global::Localization.Localizer.GetImage("resources.Panels.link.black.gif");
+			linkBlueImage = global::Localization.Localizer.GetImage("resources.Panels.link.blue.gif");
+			linkBrownImage = global::Localization.Localizer.GetImage("resources.Panels.link.brown.gif");
 		}
 		public bool IsPinned {
 			get {
@@ -483,7 +483,7 @@ namespace App.Panels {
 				quitFullscreenLabel.MouseEnter += new EventHandler(OnExitButtonMouseEnter);
 				quitFullscreenLabel.MouseLeave += new EventHandler(OnExitButtonMouseLeave);
 				Controls.Add(quitFullscreenLabel);
-				Controls2.ToolTipManager.Instance().SetToolTip(quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
+				TooltipTypes.TooltipManager.Instance().SetToolTip(quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 			}
 		}
 		private void OnExitButtonMouseLeave(object sender, EventArgs e) {

@@ -145,7 +145,7 @@ namespace App.Panels
             this.PositionStore.AllowReorder = true;
             this.PositionStore.FilterUpdated += this.OnFilterUpdated;
             this.PositionStore.VisibleColumnIndexes.Add(2);
-            if (Resources.Localizer.GetBoolean("property.orders.rowlimit"))
+            if (global::Localization.Localizer.GetBoolean("property.orders.rowlimit"))
             {
                 this.PositionStore.Mode = QuickTableControls.QuickTableMode.RowLimit;
                 this.PositionStore.MaxRowCount = 10000;

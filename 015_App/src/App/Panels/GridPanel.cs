@@ -257,7 +257,7 @@ namespace App.Panels
 					panel.SaveDeafaultSettings(true);
 
 					panel.IsDetached = false;
-					panel.m_panelMode = PanelMode.Custom;
+					panel.m_panelMode = PanelState.Ready;
 					panel.m_managerButton = null;
 					panel.m_showHdrMenu = false;
                     panel.m_canMaximize = false;
@@ -642,12 +642,12 @@ namespace App.Panels
 				XmlElement element = base.XmlSettings;
 				if(panels == null || panels.Count == 0)
 					return element;
-				XmlElement innerPanelsEl = SettingsXml.XmlDocumentProvider.CreateElement("GridInnerPanelsSettings");
+				XmlElement innerPanelsEl = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("GridInnerPanelsSettings");
 				foreach(ApplicationPanelBase panel in panels)
 				{
 					// One wrapper per child, in panel order, so the setter can match entries back
 					// to children by position.
-					XmlElement innerPanelEl = SettingsXml.XmlDocumentProvider.CreateElement("GridInnerPanelSettings");
+					XmlElement innerPanelEl = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("GridInnerPanelSettings");
 					innerPanelEl.AppendChild(panel.XmlSettings);
 					innerPanelsEl.AppendChild(innerPanelEl);
 				}
@@ -689,10 +689,10 @@ namespace App.Panels
 			XmlElement element = base.GetXmlSettings(isCommon, allowHidden, isTemplate);
 			if (panels == null || panels.Count == 0)
 				return element;
-			XmlElement innerPanelsEl = SettingsXml.XmlDocumentProvider.CreateElement("GridInnerPanelsSettings");
+			XmlElement innerPanelsEl = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("GridInnerPanelsSettings");
 			foreach (ApplicationPanelBase panel in panels)
 			{
-				XmlElement innerPanelEl = SettingsXml.XmlDocumentProvider.CreateElement("GridInnerPanelSettings");
+				XmlElement innerPanelEl = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("GridInnerPanelSettings");
 				innerPanelEl.AppendChild(panel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 				innerPanelsEl.AppendChild(innerPanelEl);
 			}
@@ -779,7 +779,7 @@ namespace App.Panels
 			{
 				for(int i = 0; i < list.Count; i++)
 				{
-					XmlElement panelEl = SettingsXml.XmlDocumentProvider.CreateElement("panel");
+					XmlElement panelEl = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("panel");
 					panelEl.InnerXml = list[i];
 					// Runs after the entry has been parsed, so an entry past the last child is
 					// still parsed before the loop stops.

@@ -559,7 +559,7 @@ namespace App.Panels
                     window = PanelManager.Instance.CreateOrderEntryPanel(false, true, false, Screen.FromControl(this), null);
                     break;
                 case "panel.chart":
-                    window = PanelManager.Instance.DocumentWindow_Add("CHARTPANEL", false, true, true);
+                    window = PanelManager.Instance.CreatePanel("CHARTPANEL", false, true, true);
                     break;
                 case "panel.menu.SymbolInfo":
                     // Symbol details opens its own panel and returns, so the heatmap is not hidden

@@ -23,7 +23,6 @@ namespace App.Panels
 		extension(ProductType)
 		{
 			public static ProductType None => (ProductType)(-1);
-			public static ProductType Normal => ProductType.General;
 			public static ProductType Long => (ProductType)(-3);
 			public static ProductType Short => (ProductType)(-4);
 		}

@@ -338,7 +338,7 @@ namespace App.Panels
 
             {
                 List<VerticalPanelDataProviderItem> nresourceInfoItems = new List<VerticalPanelDataProviderItem>();
-                foreach (InstrumentAdditionalInfoItem additionalInfoItem in instrument.InstrumentAdditionalInfo.Values)
+                foreach (com.TalnoNor.Trading.util.AdditionalInfoItem additionalInfoItem in instrument.InstrumentAdditionalInfo.Values)
                 {
                     var item = new VerticalPanelDataProviderItem
                     {

@@ -71,7 +71,7 @@ namespace App.Panels
                 else if (key == _BOND_SUB_TYPE)//BondSubType
                     return InstrumentFormatter.GetBondTypeText(instrument.BondSubType);
                 else if (key == _FRACTIONAL_TYPES)//FractionalTypes
-                    return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.FractionalTypes.GetValueOrDefault()));
+                    return Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.FractionalTypes.GetValueOrDefault()));
                 else if (key == _UNDERLIER)//BaseInstrument
                     return instrument.ForwardBaseInstrument != null ? instrument.ForwardBaseInstrument.ShortName : "";
                 else if (key == _DELIVERY_METHOD)//DeliveryMethod
@@ -114,9 +114,9 @@ namespace App.Panels
                     return instrument.formatPrice(instrument.AccruedInterest, includeSign: true) +
                         " " + instrument.Exp2;
                 else if (key == _BOND_DAYS_PER_MONTH)
-                    return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.DaysPerMonth));
+                    return Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.DaysPerMonth));
                 else if (key == _BOND_DAYS_PER_YEAR)
-                    return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.DaysPerYear));
+                    return Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.DaysPerYear));
                 else if (key == _PREVIOUS_PAYMENT_DATE)
                     return instrument.CouponDatePrevUTC != default ? sett.ToLocalTime(instrument.CouponDatePrevUTC, ((CachedInstrument)instrument).DataCache).ToShortDateString() : "---";
                 else if (key == _NEXT_PAYMENT_DATE)
@@ -132,7 +132,7 @@ namespace App.Panels
                 else if (key == _INSTRUMENT_INDUSTRY)
                     return InstrumentList.GetSubCategoryText(instrument);
                 else if (key == _OPTION_EXERCISE_STYLE)
-                    return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.ExerciseStyle.Value));
+                    return Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.ExerciseStyle.Value));
                 else if (key == _TRADING_STATUS)
                     return InstrumentFormatter.GetSessionInfoText(instrument, sett);
                 else if (key == _ALLOWED_OPERATIONS)

@@ -509,7 +509,7 @@ namespace App.Panels
             var availableProductTypes = RiskPlan.GetAvailableProductTypes(account, instrument);
             // The variation-margin row is shown only when the single available product type is
             // Normal. An empty list does not show it.
-            if (availableProductTypes.Count == 1 && availableProductTypes[0] == ProductType.Normal)
+            if (availableProductTypes.Count == 1 && availableProductTypes[0] == ProductType.General)
             {
                 itemsForTable.Add(VmPosCalcType);
             }

@@ -408,7 +408,7 @@ namespace App.Panels
                 {
                     if (this.anyj.Value != null)
                     {
-                        XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("Instrument");
+                        XmlElement xmlElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Instrument");
                         xmlElement.SetAttribute("Name", InstrumentFormatter.FormatName((Instrument)this.anyj.Value));
                         XmlElement xmlSettings = base.XmlSettings;
                         xmlSettings.AppendChild(xmlElement);

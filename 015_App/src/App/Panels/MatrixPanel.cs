@@ -68,7 +68,7 @@ namespace App.Panels
             };
             Positions.ButtonPanel.SetToolbarPanelAlignment(this.orderEntryButton, AutoHideToolstripPanelAlignment.Right);
             this.orderEntryButton.CheckedChanged += new System.EventHandler(this.OnOrderEntryButtonCheckedChanged);
-            topPanel.ButtonControls.Add(orderEntryButton);
+            topPanel.Buttons.Add(orderEntryButton);
 
             // Sends the toolbar to the back of the z-order so docking lays it out before the entry
             // pane added above.
@@ -103,7 +103,7 @@ namespace App.Panels
             {
                 // Under the condition Utils.IsL2() the panel offers no actions and returns null,
                 // so callers must handle null as well as a list.
-                return Utils.IsL2() ? null : matrixActions;
+                return Utils.IsLiteVersion ? null : matrixActions;
             }
         }
 

@@ -12,7 +12,6 @@ namespace App.Panels
     {
         extension(Positions.ButtonPanel panel)
         {
-            public Collection<Control> ButtonControls => panel.Buttons;
         }
 
         public static void SetBackground(this AdvancedControls.ButtonStyleMap map, Image normal, Image hover, Image pressed, Image disabled)
@@ -34,7 +33,6 @@ namespace App.Panels
     {
         extension(com.TalnoNor.Trading.util.Utils)
         {
-            public static bool IsL2() => com.TalnoNor.Trading.util.Utils.IsLiteVersion;
         }
     }
 }

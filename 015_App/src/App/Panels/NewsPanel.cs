@@ -148,7 +148,7 @@ namespace App.Panels
 
 			if (comboBoxRoute != null)
 			{
-				ToolTipManager.Instance().SetToolTip(comboBoxRoute, Charting.Localization2.Translate("panel.News.comboBoxRoute.ToolTip"),
+				TooltipTypes.TooltipManager.Instance().SetToolTip(comboBoxRoute, Charting.Localization2.Translate("panel.News.comboBoxRoute.ToolTip"),
 					false, false);
 			}
 		}

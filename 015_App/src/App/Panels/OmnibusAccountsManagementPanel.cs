@@ -71,12 +71,12 @@ namespace App.Panels
             // returned; the blotter node may then be present without the accounts node.
             try
             {
-                XmlElement blotterSettings = SettingsXml.XmlDocumentProvider.CreateElement("OmnibusBlotterSettings");
+                XmlElement blotterSettings = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusBlotterSettings");
                 blotterSettings.AppendChild(xej.BuildXmlSettings(isCommon, allowHidden, isTemplate));
 
                 node.AppendChild(blotterSettings);
 
-                XmlElement control = SettingsXml.XmlDocumentProvider.CreateElement("OmnibusAccountsControlSettings");
+                XmlElement control = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusAccountsControlSettings");
                 control.AppendChild(xei.GetTableXml(isCommon, allowHidden));
 
                 node.AppendChild(control);
@@ -126,18 +126,18 @@ namespace App.Panels
             get
             {
                 XmlElement root = base.XmlSettings;
-                XmlElement setting = SettingsXml.XmlDocumentProvider.CreateElement("OmnibusSettings");
+                XmlElement setting = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusSettings");
 
-                XmlElement topControlSetting = SettingsXml.XmlDocumentProvider.CreateElement("OmnibusTopControlSettings");
+                XmlElement topControlSetting = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusTopControlSettings");
 
                 topControlSetting.AppendChild(xeh.PanelXmlSettings);
                 setting.AppendChild(topControlSetting);
 
-                XmlElement blotterSettings = SettingsXml.XmlDocumentProvider.CreateElement("OmnibusBlotterSettings");
+                XmlElement blotterSettings = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusBlotterSettings");
                 blotterSettings.AppendChild(xej.XmlSettings);
                 setting.AppendChild(blotterSettings);
 
-                XmlElement controlSettings = SettingsXml.XmlDocumentProvider.CreateElement("OmnibusAccountsControlSettings");
+                XmlElement controlSettings = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusAccountsControlSettings");
                 controlSettings.AppendChild(xei.TableXmlSettings);
                 setting.AppendChild(controlSettings);
 

@@ -33,13 +33,13 @@ namespace App.Panels
         {
             this._optionTrader = optionTrader;
             // Any external update to the trader's cache triggers a full repopulate.
-            _optionTrader.PaperPositionCache.addExternalUpdateEventHandler(new RefreshHandler(populate));
-            _optionTrader.PaperPositionCache.AddOrderChangedHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
-            _optionTrader.PaperPositionCache.AddDataChangedHandler(new DataEventHandler(_optionTrader_OrderRemoved));
-            _optionTrader.PaperPositionCache.addStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded));
-            _optionTrader.PaperPositionCache.addTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded));
-            _optionTrader.PaperPositionCache.addTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
-            _optionTrader.PaperPositionCache.addStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
+            _optionTrader.PaperPositionCache.OrdersReloaded += new RefreshHandler(populate);
+            _optionTrader.PaperPositionCache.OrderTracked += new Action<DataCache, Order>(_optionTrader_OrderCreated);
+            _optionTrader.PaperPositionCache.OrderCancelled += new DataEventHandler(_optionTrader_OrderRemoved);
+            _optionTrader.PaperPositionCache.StopLossSet += new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded);
+            _optionTrader.PaperPositionCache.TakeProfitSet += new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded);
+            _optionTrader.PaperPositionCache.TakeProfitSet += new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved);
+            _optionTrader.PaperPositionCache.StopLossSet += new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved);
 
             IsShouldAutoSelectNextRow = false;
 
@@ -71,13 +71,13 @@ namespace App.Panels
             if (_optionTrader?.PaperPositionCache != null)
             {
                 // Must mirror the subscriptions in the constructor one for one.
-                _optionTrader.PaperPositionCache.removeExternalUpdateEventHandler(new RefreshHandler(populate));
-                _optionTrader.PaperPositionCache.RemoveOrderChangedHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
-                _optionTrader.PaperPositionCache.RemoveDataChangedHandler(new DataEventHandler(_optionTrader_OrderRemoved));
-                _optionTrader.PaperPositionCache.removeStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded));
-                _optionTrader.PaperPositionCache.removeTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded));
-                _optionTrader.PaperPositionCache.removeTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
-                _optionTrader.PaperPositionCache.removeStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
+                _optionTrader.PaperPositionCache.OrdersReloaded -= new RefreshHandler(populate);
+                _optionTrader.PaperPositionCache.OrderTracked -= new Action<DataCache, Order>(_optionTrader_OrderCreated);
+                _optionTrader.PaperPositionCache.OrderCancelled -= new DataEventHandler(_optionTrader_OrderRemoved);
+                _optionTrader.PaperPositionCache.StopLossSet -= new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded);
+                _optionTrader.PaperPositionCache.TakeProfitSet -= new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded);
+                _optionTrader.PaperPositionCache.TakeProfitSet -= new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved);
+                _optionTrader.PaperPositionCache.StopLossSet -= new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved);
                 _optionTrader = null;
             }
             base.destroy();

@@ -37,10 +37,10 @@ namespace App.Panels
         public OptionPositionsPanel(OptionTrader optionTrader) : base(Core2.AppContext.Instance, true)
         {
             this._optionTrader = optionTrader;
-            _optionTrader.PaperPositionCache.AddPaperAddedHandler(new PaperPositionHandler(_optionTrader_PaperCreated));
-            _optionTrader.PaperPositionCache.AddPaperRemovedHandler(new PaperPositionHandler(_optionTrader_PaperRemoved));
-            _optionTrader.PaperPositionCache.AddPaperChangedHandler(new PaperChangedHandler(_optionTrader_PaperChanged));
-            _optionTrader.PaperPositionCache.AddRepopulateHandler(new RefreshHandler(_optionTrader_PaperPopulated));
+            _optionTrader.PaperPositionCache.PaperAdded += new PaperPositionHandler(_optionTrader_PaperCreated);
+            _optionTrader.PaperPositionCache.PaperRemoved += new PaperPositionHandler(_optionTrader_PaperRemoved);
+            _optionTrader.PaperPositionCache.PaperUpdated += new PaperChangedHandler(_optionTrader_PaperChanged);
+            _optionTrader.PaperPositionCache.Refreshed += new RefreshHandler(_optionTrader_PaperPopulated);
 
             IsShouldAutoSelectNextRow = false;
 
@@ -70,10 +70,10 @@ namespace App.Panels
             // unsubscribing because _optionTrader has been cleared.
             if (_optionTrader?.PaperPositionCache != null)
             {
-                _optionTrader.PaperPositionCache.RemovePaperAddedHandler(new PaperPositionHandler(_optionTrader_PaperCreated));
-                _optionTrader.PaperPositionCache.RemovePaperRemovedHandler(new PaperPositionHandler(_optionTrader_PaperRemoved));
-                _optionTrader.PaperPositionCache.RemovePaperChangedHandler(new PaperChangedHandler(_optionTrader_PaperChanged));
-                _optionTrader.PaperPositionCache.RemoveRepopulateHandler(new RefreshHandler(_optionTrader_PaperPopulated));
+                _optionTrader.PaperPositionCache.PaperAdded -= new PaperPositionHandler(_optionTrader_PaperCreated);
+                _optionTrader.PaperPositionCache.PaperRemoved -= new PaperPositionHandler(_optionTrader_PaperRemoved);
+                _optionTrader.PaperPositionCache.PaperUpdated -= new PaperChangedHandler(_optionTrader_PaperChanged);
+                _optionTrader.PaperPositionCache.Refreshed -= new RefreshHandler(_optionTrader_PaperPopulated);
                 _optionTrader = null;
             }
             base.destroy();

@@ -1004,7 +1004,7 @@ namespace App.Panels
 
 		private void AppendChainSettings( XmlElement elem )
 		{
-			elem.AppendChild( SettingsXml.XmlDocumentProvider.ImportNode( chainTable.TableSettings, deep: true ) );
+			elem.AppendChild( global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode( chainTable.TableSettings, deep: true ) );
 		}
 
 		/// <summary>
@@ -1037,7 +1037,7 @@ namespace App.Panels
 		public static ChartActionToolStrip CreateContextMenu()
 		{
 			ChartActionToolStrip globalContextMenu = new ChartActionToolStrip();
-			globalContextMenu.Renderer = (ToolStripRenderer)Core2.RendererProvider.Current2();
+			globalContextMenu.Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
 			ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem( Localization2.Translate( "panel.neworder" ) );
 			toolStripMenuItem.Tag = "panel.neworder";
 			globalContextMenu.Items.Add( toolStripMenuItem );

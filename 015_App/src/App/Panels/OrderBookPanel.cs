@@ -513,7 +513,7 @@ namespace App.Panels
         {
             // With server filtering and an active gate, linked accounts are left to the server:
             // the bar reloads instead of filtering locally.
-            if (Core2.FeatureToggles.IsServerFilteringEnabled() && ActionGate.IsEnabled())
+            if (FeatureToggles.IsServerFilteringEnabled() && ActionGate.IsEnabled())
             {
 
                 searchBar.RefreshSelection();

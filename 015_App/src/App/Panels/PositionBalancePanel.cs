@@ -58,8 +58,8 @@ namespace App.Panels
       // or a closed panel will keep getting position events.
       Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionAddedHandler(OnPositionUpdated);
       Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionUpdatedHandler(OnPositionUpdated);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().RegisterAccountImbalanceListener(OnPositionUpdated);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().RegisterAccountChangedListener(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionAddedHandler(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionUpdatedHandler(OnPositionUpdated);
       Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
       Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
       HelpTopic = "balancePanel.helpIndex";
@@ -467,7 +467,7 @@ namespace App.Panels
       userSelector.RefreshTooltip();
       accountPanel.Controls.Add(userSelector);
       InitializeSearchControl(null, null);
-      SetUpSearchControl(null, !Core2.FeatureToggles.IsRestrictedMode() ? accountPanel : null, false);
+      SetUpSearchControl(null, !FeatureToggles.IsRestrictedMode() ? accountPanel : null, false);
       AccountListBoxes.Clear();
       AccountListBoxes.Add(userSelector.AccountLookup);
     }
@@ -476,7 +476,7 @@ namespace App.Panels
     {
       accountPanel.Visible = userSelector.Visible = IsAccountSelectorEnabled;
       HasAccountFilter = IsAccountSelectorEnabled;
-      SetUpSearchControl(null, !Core2.FeatureToggles.IsRestrictedMode() ? accountPanel : null, false);
+      SetUpSearchControl(null, !FeatureToggles.IsRestrictedMode() ? accountPanel : null, false);
     }
 
     public override bool ShowToolBar
@@ -501,7 +501,7 @@ namespace App.Panels
     /// The account selector is shown only with multiple accounts and outside restricted mode; this
     /// flag also decides HasAccountFilter.
     /// </summary>
-    private bool IsAccountSelectorEnabled => FeatureToggles != null && !FeatureToggles.FeatureFlags.IsSingleAccount && !Core2.FeatureToggles.IsRestrictedMode();
+    private bool IsAccountSelectorEnabled => FeatureToggles != null && !FeatureToggles.FeatureFlags.IsSingleAccount && !FeatureToggles.IsRestrictedMode();
 
     public override void RecalculateTotal()
     {
@@ -674,8 +674,8 @@ namespace App.Panels
       Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionUpdatedHandler(OnPositionUpdated);
       Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
       Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().UnregisterAccountImbalanceListener(OnPositionUpdated);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().UnregisterAccountChangedListener(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionAddedHandler(OnPositionUpdated);
+      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionUpdatedHandler(OnPositionUpdated);
       base.destroy();
     }
 
@@ -824,7 +824,7 @@ namespace App.Panels
         try
         {
           result = base.XmlSettings;
-          XmlElement acc = SettingsXml.XmlDocumentProvider.CreateElement("account");
+          XmlElement acc = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("account");
           // Selected account names are saved in one Name attribute, and the attribute is left out
           // when nothing is selected.
           string accounts = userSelector != null ? Account.GetAccountsNames(userSelector.AccountLookup.SelectedItems) : null;
@@ -855,7 +855,7 @@ namespace App.Panels
             // applied only outside restricted mode.
             if (value.ChildNodes[i].Name == "account" && value.ChildNodes[i].Attributes.Count > 0)
             { // select the accounts when the balance panel loaded.
-              if (!Core2.FeatureToggles.IsRestrictedMode())
+              if (!FeatureToggles.IsRestrictedMode())
               {
                 userSelector.SetAccounts(Account.GetAccountsFromNames(value.ChildNodes[i].Attributes[0].Value));
                 break;

@@ -139,7 +139,7 @@ namespace App.Panels
             for (int i = 0; i < filterComboBox.Items.Count; i++)
             {
                 var item = (com.TalnoNor.Trading.util.Utils.ComboItem)filterComboBox.Items[i];
-                var enumName = EnumHelper.EnumText.GetTextKey<CatalougeOperationType>((CatalougeOperationType)item.value);
+                var enumName = global::Core.Enums.EnumDescriptionExtensions.GetDescription<CatalougeOperationType>((CatalougeOperationType)item.value);
                 item.Text = Charting.Localization2.Translate(enumName);
             }
 

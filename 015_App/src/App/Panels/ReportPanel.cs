@@ -1160,7 +1160,7 @@ namespace App.Panels
 
 				param.ClientParams.When(Utils.ServerUtcTime);
 				// The timeout is in milliseconds; 600000 is 10 minutes.
-				param.SetExpirationTime(600000); // 10 min
+				param.PageSize = 600000; // 10 min
 
 
 				string instrs = "";

@@ -9,11 +9,6 @@ namespace App.Panels
     /// <summary>The names the ladder panel calls on the session, the account list and its symbol lookup.</summary>
     internal static class ScalperPanelNames
     {
-        /// <summary>The signed-in user administers users (FUNCTION_USERSADMIN, as Utils.IsAdmin reads it).</summary>
-        public static bool IsAdministrator(this global::Charting.UserSession session)
-        {
-            return Utils.IsAdmin;
-        }
 
         /// <summary>
         /// The "no account" entry the account lookup starts on for an administrator without an account of

@@ -690,7 +690,7 @@ namespace App.Panels
 				{
 					firstAccount = accountData.GetAccountCache().GetAccountByLogin(Utils.CurrentAccountLogin);
 				}
-				if (firstAccount == null && accountData.IsAdministrator())
+				if (firstAccount == null && Utils.IsAdmin)
 				{
 					firstAccount = accountData.GetAccountCache().GetNullAccount();
 				}

@@ -10,7 +10,6 @@ namespace App.Panels
     {
         extension(ProjectModel.ProjectEntry project)
         {
-            public string GetScriptKey() => project.LowerPath;
 
             public string Category => project.GroupName;
 

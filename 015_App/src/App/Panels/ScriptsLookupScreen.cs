@@ -560,7 +560,7 @@ namespace App.Panels
                     shortName = script.BaseName;
                     // For a project, the script key is returned instead of the path.
                     // SelectedScriptPath is used only when the selection is not a project.
-                    return script.GetScriptKey();
+                    return script.LowerPath;
                 }
             }
 

@@ -130,8 +130,8 @@ namespace App.Panels
 
         internal XmlNode CreateXmlSettings(Boolean isCommon, Boolean allowHidden, Boolean isTemplate)
         {
-            var element = SettingsXml.XmlDocumentProvider.CreateElement("TradingCentralControlSettings");
-            var chartPanelSettings = SettingsXml.XmlDocumentProvider.CreateElement("TradingCentralChartPanelSettings");
+            var element = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("TradingCentralControlSettings");
+            var chartPanelSettings = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("TradingCentralChartPanelSettings");
             chartPanelSettings.AppendChild(chartPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
             element.AppendChild(chartPanelSettings);
             return element;
@@ -293,7 +293,7 @@ namespace App.Panels
 
         private void OnSymbolChanged(object sender)
         {
-            chartPanel.Chart.AddRefreshHandler(OnChartRefreshed);
+            chartPanel.Chart.AllLoadingFinished += OnChartRefreshed;
             chartPanel.Instrument = symbolLookup.SelectedInstrument;
         }
 
@@ -304,7 +304,7 @@ namespace App.Panels
 
         private async Task LoadTickerDataAsync()
         {
-            chartPanel.Chart.RemoveRefreshHandler(OnChartRefreshed);
+            chartPanel.Chart.AllLoadingFinished -= OnChartRefreshed;
             var instrumentDescription = symbolLookup.SelectedInstrument;
             var additionalFields = instrumentDescription?.AdditionalFields;
 
@@ -595,7 +595,7 @@ namespace App.Panels
             if (current != null && newPeriod != current.Period)
             {
                 chart.ViewSettings.CurrentSelection = current.CloneWith(newPeriod, current.HistoryType);
-                chart.ViewSettings.SetRange(newFrequency);
+                chart.ViewSettings.CurrentInterval = newFrequency;
             }
         }
 

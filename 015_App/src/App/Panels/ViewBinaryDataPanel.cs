@@ -108,7 +108,7 @@ namespace App.Panels
 			}
 			Parties.__na3352957f0d2c28d331a7c23 request = new Parties.__na3352957f0d2c28d331a7c23();
 			request.SetInstrument(instrument);
-			request.__n899b3e39b712f549fc2ed9e0(new Parties.TimeFrame(period, historyType));
+			request.Options = new Parties.TimeFrame(period, historyType);
 			// The picker values are sent as raw DateTime ticks with no time zone conversion.
 			request.FromTicks = wvi.Value.Ticks;
 			request.ToTicks = wvi.ToValue.Ticks;

@@ -133,7 +133,7 @@ namespace App.Portfolio {
             rangeSelector.Size = new Size(86, 25);
             rangeSelector.Location = new Point(0, 0);
             foreach (ChartRange value in Enum.GetValues(typeof(ChartRange))) {
-                var text = Charting.Localization2.Translate(EnumText.GetTextKey<ChartRange>(value));
+                var text = Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<ChartRange>(value));
                 rangeSelector.Items.Add(new ComboItem(text, value));
             }
 
@@ -146,7 +146,7 @@ namespace App.Portfolio {
             returnDetailsButton.Visible = true;
             returnDetailsButton.Size = new Size(25, 25);
             returnDetailsButton.Location = new Point(rangeSelector.Bounds.Right + 4, rangeSelector.Location.Y);
-            returnDetailsButton.Style = AdvancedButtonStyle.AutoExpand;
+            returnDetailsButton.Style = AdvancedButtonStyle.ToolBar;
             returnDetailsButton.AutoExpandOnClick = true;
             returnDetailsButton.ShowSubItems = true;
             returnDetailsButton.DontDrawAutoExpandArrow = true;
@@ -258,7 +258,7 @@ namespace App.Portfolio {
             // Existing combo items are re-texted in place rather than rebuilt, which keeps the
             // current selection.
             foreach (ComboItem item in rangeSelector.Items.OfType<ComboItem>()) {
-                var textId = EnumText.GetTextKey<ChartRange>((ChartRange)item.value);
+                var textId = global::Core.Enums.EnumDescriptionExtensions.GetDescription<ChartRange>((ChartRange)item.value);
                 item.Text = Charting.Localization2.Translate(textId);
             }
 
@@ -320,7 +320,7 @@ namespace App.Portfolio {
         /// </summary>
         public override XmlElement GetXmlSettings(bool isCommon, bool allowHidden, bool isTemplate) {
             var element = base.GetXmlSettings(isCommon, allowHidden, isTemplate);
-            var returns = SettingsXml.XmlDocumentProvider.CreateElement("PortfolioReturnsChartSettings");
+            var returns = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("PortfolioReturnsChartSettings");
             returns.AppendChild(portfolioReturnsChartPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
             element.AppendChild(returns);
             return element;
@@ -413,7 +413,7 @@ namespace App.Portfolio {
                         // returns second. The ReturnsWithStat branch of ProcessStatisticsMessage
                         // expects exactly this shape and ignores anything else.
                         object[] value = { message.Payload, portfolioInfoMessage.Payload };
-                        message.SetData(value);
+                        message.Payload = value;
                     }
 
                     Core2.AppContext.Instance.AccountData.DCache.SendToVendor(infoMessage);

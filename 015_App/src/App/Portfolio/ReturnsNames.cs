@@ -32,8 +32,6 @@ namespace App.Portfolio
 
         extension(AdvancedButtonStyle)
         {
-            /// <summary>The drop-down button of the panel's top bar: drawn in the toolbar's style.</summary>
-            public static AdvancedButtonStyle AutoExpand => AdvancedButtonStyle.ToolBar;
         }
 
         public static bool IsSuccess(this Connection.IBrokerResponseCase response)

@@ -203,12 +203,12 @@ namespace App.PortfolioManagement
         {
             XmlElement element = base.GetXmlSettings(isCommon, allowHidden, isTemplate);
 
-            XmlElement PortfolioGroupsPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("PortfolioGroupsPanelSettings");
+            XmlElement PortfolioGroupsPanelSettings = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("PortfolioGroupsPanelSettings");
             PortfolioGroupsPanelSettings.AppendChild(groupsPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
             element.AppendChild(PortfolioGroupsPanelSettings);
 
 
-            XmlElement PortfolioAccountsPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("PortfolioAccountsPanelSettings");
+            XmlElement PortfolioAccountsPanelSettings = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("PortfolioAccountsPanelSettings");
             PortfolioAccountsPanelSettings.AppendChild(accountsPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
             element.AppendChild(PortfolioAccountsPanelSettings);
 

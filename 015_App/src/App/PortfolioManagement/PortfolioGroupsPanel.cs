@@ -16,7 +16,7 @@ using PortfolioGroups;
 using PortfolioModels;
 using QuickTableControls;
 using TableRow = QuickTableControls.TableRow;
-using TooltipController = Controls2.TooltipController;
+using TooltipController = TooltipTypes.TooltipManager;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 using PmGroup = PortfolioGroups.AccountGroup;
 using GroupAccount = global::App.Portfolio.PortfolioSnapshot;
@@ -137,9 +137,9 @@ namespace App.PortfolioManagement
 
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.getMainCP().addModelChangedListener(OnModelChanged);
-                FeatureToggles.FeatureFlags.getMainCP().addModelUpdatedListener(OnModelUpdated);
-                FeatureToggles.FeatureFlags.getMainCP().addGroupsReloadedListener(OnGroupSelected);
+                FeatureToggles.FeatureFlags.getMainCP().ModelSnapshot += OnModelChanged;
+                FeatureToggles.FeatureFlags.getMainCP().ModelUpdated += OnModelUpdated;
+                FeatureToggles.FeatureFlags.getMainCP().AccountsChanged += OnGroupSelected;
             }
         }
 
@@ -512,9 +512,9 @@ namespace App.PortfolioManagement
             {
                 // The same three listeners that were added in the constructor must be removed
                 // here, or the shared provider keeps this panel alive.
-                FeatureToggles.FeatureFlags.getMainCP().removeModelChangedListener(OnModelChanged);
-                FeatureToggles.FeatureFlags.getMainCP().removeModelUpdatedListener(OnModelUpdated);
-                FeatureToggles.FeatureFlags.getMainCP().removeGroupsReloadedListener(OnGroupSelected);
+                FeatureToggles.FeatureFlags.getMainCP().ModelSnapshot -= OnModelChanged;
+                FeatureToggles.FeatureFlags.getMainCP().ModelUpdated -= OnModelUpdated;
+                FeatureToggles.FeatureFlags.getMainCP().AccountsChanged -= OnGroupSelected;
             }
 
             if (PositionStore != null)

@@ -53,12 +53,12 @@ public class SoundManager
 				PropertyOrder = 55
 			};
 			item.ActiveDependencies.AddRange(SoundKeys);
-            if (!AppPaths.Localizer.IsHidden("property.DisableStartEndSounds"))
+            if (!global::Localization.Localizer.IsHidden("property.DisableStartEndSounds"))
             {
                 item.ActiveDependencies.Add("property.DisableStartEndSounds");
             }
             list.Add(item);
-            if (!AppPaths.Localizer.IsHidden("property.DisableStartEndSounds"))
+            if (!global::Localization.Localizer.IsHidden("property.DisableStartEndSounds"))
             {
                 item = new AppPaths.ConnectionField("property.DisableStartEndSounds", DisableStartEndSounds, 4, "property.Options")
                 {
@@ -243,7 +243,7 @@ public class SoundManager
 	internal static void ApplyOptions(ArrayList properties)
 	{
         SoundsEnabled = (bool)AppPaths.ConnectionField.GetValue(properties, "property.Enable Sounds", SoundManager.SoundsEnabled);
-        if (!AppPaths.Localizer.IsHidden("property.DisableStartEndSounds"))
+        if (!global::Localization.Localizer.IsHidden("property.DisableStartEndSounds"))
         {
             // When the option is visible but absent from the list, it defaults to true, muting the
             // intro.

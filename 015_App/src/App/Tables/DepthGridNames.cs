@@ -13,18 +13,7 @@ namespace App.Tables
     {
         extension(Core2.ChartPanelHost host)
         {
-            /// <summary>The content is to be drawn again and shown (NeedsRedraw).</summary>
-            public bool IsNeedRefreshing
-            {
-                get { return host.NeedsRedraw; }
-                set { host.NeedsRedraw = value; }
-            }
 
-            /// <summary>A back buffer of the control's new size (SetSize).</summary>
-            public void CreateBackBuffer(int width, int height)
-            {
-                host.SetSize(width, height);
-            }
         }
 
         extension(Utilities.NumberParser)
@@ -50,11 +39,7 @@ namespace App.Tables
 
         extension(LevelItemColumn)
         {
-            /// <summary>The level's size column (Qty).</summary>
-            public static LevelItemColumn Size => LevelItemColumn.Qty;
 
-            /// <summary>The column of the market participant that quoted the level (Mp).</summary>
-            public static LevelItemColumn Source => LevelItemColumn.Mp;
         }
     }
 }

@@ -151,7 +151,7 @@ namespace App.Tables
                 // side.
                 _bookCellFormat.Alignment = _rightToLeftHeader ? StringAlignment.Near : StringAlignment.Far;
                 AdjustColumnsOrder();
-                _timer.IsNeedRefreshing = true;
+                _timer.NeedsRedraw = true;
             }
         }
 
@@ -200,9 +200,9 @@ namespace App.Tables
 
         public XmlNode SaveLayout(bool isCommon)
         {
-            var res = SettingsXml.XmlDocumentProvider.CreateElement("table");
+            var res = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("table");
 
-            var fontNode = SettingsXml.XmlDocumentProvider.CreateElement("DefaultFont");
+            var fontNode = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("DefaultFont");
             if (Font != null)
             {
                 fontNode.SetAttribute("FontFamily", Font.FontFamily.Name);
@@ -216,7 +216,7 @@ namespace App.Tables
             // Column layout is written only for a common layout. Otherwise just the font is saved.
             if (isCommon)
             {
-                var columnsNode = SettingsXml.XmlDocumentProvider.CreateElement("columns");
+                var columnsNode = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("columns");
                 res.AppendChild(columnsNode);
                 for (int i = 0; i < _columns.Count; i++)
                 {
@@ -282,7 +282,7 @@ namespace App.Tables
 
                 AdjustColumnsOrder();
                 RefreshColumnWidths();
-                _timer.IsNeedRefreshing = true;
+                _timer.NeedsRedraw = true;
             }
             catch (Exception e)
             {
@@ -416,7 +416,7 @@ namespace App.Tables
             {
                 column.HeaderText = text;
             }
-            _timer.IsNeedRefreshing = true;
+            _timer.NeedsRedraw = true;
         }
 
         public void SetColumnHidden(LevelItemColumn type, bool isHidden)
@@ -426,7 +426,7 @@ namespace App.Tables
             {
                 column.Hidden = isHidden;
             }
-            _timer.IsNeedRefreshing = true;
+            _timer.NeedsRedraw = true;
         }
 
         public void SetColumnVisible(LevelItemColumn type, bool isVisible)
@@ -437,7 +437,7 @@ namespace App.Tables
                 column.Visible = isVisible;
             }
             RefreshColumnWidths();
-            _timer.IsNeedRefreshing = true;
+            _timer.NeedsRedraw = true;
         }
 
         public void SetColumnWidth(LevelItemColumn type, int width)
@@ -447,7 +447,7 @@ namespace App.Tables
             {
                 column.Width = width;
             }
-            _timer.IsNeedRefreshing = true;
+            _timer.NeedsRedraw = true;
         }
 
         public void MoveColumn(LevelItemColumn type, int newDisplayIndex)
@@ -485,20 +485,20 @@ namespace App.Tables
 
             AdjustColumnsOrder();
 
-            _timer.IsNeedRefreshing = true;
+            _timer.NeedsRedraw = true;
         }
 
         public void SetFirstItemIndex(int value)
         {
             _DrawItemsStartPosition = value;
-            _timer.IsNeedRefreshing = true;
+            _timer.NeedsRedraw = true;
         }
 
         public void ResetAllColumns()
         {
             _columns.ForEach(column => column.Refresh());
             RefreshColumnWidths();
-            _timer.IsNeedRefreshing = true;
+            _timer.NeedsRedraw = true;
         }
 
         public void AddItems(List<BaseLevelItem> items)
@@ -508,7 +508,7 @@ namespace App.Tables
                 _level2Levels.AddRange(items);
             }
 
-            _timer.IsNeedRefreshing = true;
+            _timer.NeedsRedraw = true;
 
             // Every batch of added items pushes the whole table to the synced exporter at once,
             // not just the new rows.
@@ -522,7 +522,7 @@ namespace App.Tables
         {
             _level2Levels.Clear();
             HoveredItem = null;
-            _timer.IsNeedRefreshing = true;
+            _timer.NeedsRedraw = true;
         }
 
         public void SetModifierKeys(Keys KeysPressed, bool keyDown)
@@ -532,7 +532,7 @@ namespace App.Tables
 
             if (Level2Enabled)
             {
-                _timer.IsNeedRefreshing = true;
+                _timer.NeedsRedraw = true;
             }
         }
 
@@ -562,7 +562,7 @@ namespace App.Tables
             }
             AdjustColumnsOrder();
             RefreshColumnWidths();
-            _timer.IsNeedRefreshing = true;
+            _timer.NeedsRedraw = true;
         }
 
         public void BeforeApplyNewColumns()
@@ -602,8 +602,8 @@ namespace App.Tables
 
             // The back buffer is recreated at the new size before a redraw is requested, so the
             // host never paints into a buffer of the old size.
-            _timer.CreateBackBuffer(this.Width, this.Height);
-            _timer.IsNeedRefreshing = true;
+            _timer.SetSize(this.Width, this.Height);
+            _timer.NeedsRedraw = true;
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
@@ -1023,7 +1023,7 @@ namespace App.Tables
             TrackColumnUnderCursor();
             TrackTableActions();
 
-            _timer.IsNeedRefreshing = true;
+            _timer.NeedsRedraw = true;
         }
 
         private void DragTableActionHandler(MouseEventArgs e)
@@ -1445,7 +1445,7 @@ namespace App.Tables
                     menuItem.Checked = !menuItem.Checked;
                     column.Visible = menuItem.Checked;
                     RefreshColumnWidths();
-                    _timer.IsNeedRefreshing = true;
+                    _timer.NeedsRedraw = true;
                     ColumnVisibilityChanged?.Invoke(this, new TableRowEventArgs(column.Type, column.Visible));
 
                     return;

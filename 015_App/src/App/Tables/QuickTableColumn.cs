@@ -20,7 +20,7 @@ namespace App.Tables {
         public System.Drawing.Color ForeColor { get { return foreColor; } set { foreColor = value; ForeBrush = new System.Drawing.SolidBrush(foreColor); } }
         public System.Xml.XmlElement Element {
             get {
-                System.Xml.XmlElement xmlElement = Resources.SettingsXml.XmlDocumentProvider.CreateElement("column");
+                System.Xml.XmlElement xmlElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("column");
                 // The element is keyed by the descriptor name, not the translated header, so saved
                 // settings still match after a language change.
                 xmlElement.SetAttribute("Name", EnumHelper.EnumText.GetDescriptor<ColumnId, ColumnDescriptor>(columnId).Name);
@@ -79,7 +79,7 @@ namespace App.Tables {
         public void Refresh() {
             ColumnDescriptor descriptor = EnumHelper.EnumText.GetDescriptor<ColumnId, ColumnDescriptor>(columnId);
             // A column is hidden if its descriptor says so or if the localizer hides that name.
-            this.Hidden = descriptor.Hidden || Resources.Localizer.IsHidden(descriptor.Name);
+            this.Hidden = descriptor.Hidden || global::Localization.Localizer.IsHidden(descriptor.Name);
             this.Visible = descriptor.Visible;
             this.Width = descriptor.Width;
             // The default display order follows the numeric value of the column id, e.g. the id

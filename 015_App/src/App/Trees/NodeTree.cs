@@ -1920,7 +1920,7 @@ namespace App.Trees
       Font = AppContext2.Instance.GetFonts().DefaultFont;
 
       // Text never wraps. The direction follows the current language.
-      textFormat.FormatFlags = Localizer.IsRightToLeft() ? StringFormatFlags.NoWrap | StringFormatFlags.DirectionRightToLeft : StringFormatFlags.NoWrap;
+      textFormat.FormatFlags = global::Charting.Localization2.IsRightToLeft() ? StringFormatFlags.NoWrap | StringFormatFlags.DirectionRightToLeft : StringFormatFlags.NoWrap;
     }
 
     /// <summary>

@@ -2320,7 +2320,7 @@ namespace App.Trees
             // Right-to-left languages flip both text formats. NoWrap always keeps titles on one
             // line, trimmed with an ellipsis.
             stringFormatWithDescription.FormatFlags = stringFormatWithDescriptionBottom.FormatFlags
-                = Localizer.IsRightToLeft()
+                = global::Charting.Localization2.IsRightToLeft()
                 ? StringFormatFlags.DirectionRightToLeft | StringFormatFlags.NoWrap
                 : StringFormatFlags.NoWrap;
         }

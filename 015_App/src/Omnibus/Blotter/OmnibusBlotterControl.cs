@@ -266,29 +266,29 @@ string account)
         /// </summary>
         public System.Xml.XmlElement BuildXmlSettings(bool isCommon, bool allowHidden, bool isTemplate)
         {
-            var xmlSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusBlotterControlSettings");
+            var xmlSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusBlotterControlSettings");
 
-            var omnibusPositionsPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusPositionsPanelSettings");
+            var omnibusPositionsPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusPositionsPanelSettings");
 
             omnibusPositionsPanelSettings.AppendChild(positionsPanel
 .GetXmlSettings(isCommon, allowHidden, isTemplate));
             xmlSettings.AppendChild(omnibusPositionsPanelSettings);
-            var omnibusOrderBookPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusOrderBookPanelSettings");
+            var omnibusOrderBookPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusOrderBookPanelSettings");
 
             omnibusOrderBookPanelSettings.AppendChild(orderBookPanel
                 .GetXmlSettings(isCommon, allowHidden, isTemplate));
             xmlSettings.AppendChild(omnibusOrderBookPanelSettings);
-            var omnibusOrdersPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusOrdersPanelSettings");
+            var omnibusOrdersPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusOrdersPanelSettings");
 
             omnibusOrdersPanelSettings.AppendChild(ordersPanel
 .GetXmlSettings(isCommon, allowHidden, isTemplate));
             xmlSettings.AppendChild(omnibusOrdersPanelSettings);
-            var omnibusFilledOrdersPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusFilledOrdersPanelSettings");
+            var omnibusFilledOrdersPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusFilledOrdersPanelSettings");
 
             omnibusFilledOrdersPanelSettings.AppendChild(filledOrdersPanel
 .GetXmlSettings(isCommon, allowHidden, isTemplate));
             xmlSettings.AppendChild(omnibusFilledOrdersPanelSettings);
-            var omnibusAssetsPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusAssetsPanelSettings");
+            var omnibusAssetsPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusAssetsPanelSettings");
 
             omnibusAssetsPanelSettings.AppendChild(assetsPanel
 .GetXmlSettings(isCommon, allowHidden, isTemplate));
@@ -296,7 +296,7 @@ string account)
             // The asset balances panel is saved under "OmnibusAccountsPanelSettings"; the load
             // code expects the same name, so renaming it on one side only would drop that panel's
             // saved layout.
-            var omnibusAccountsPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusAccountsPanelSettings");
+            var omnibusAccountsPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusAccountsPanelSettings");
 
             omnibusAccountsPanelSettings.AppendChild(assetBalancesPanel
                 .GetXmlSettings(isCommon, allowHidden, isTemplate));
@@ -364,35 +364,35 @@ string account)
         {
             get
             {
-                var xmlSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusBlotterControlSettings");
+                var xmlSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusBlotterControlSettings");
 
-                var omnibusPositionsPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusPositionsPanelSettings");
+                var omnibusPositionsPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusPositionsPanelSettings");
 
                 omnibusPositionsPanelSettings
 .AppendChild(positionsPanel.XmlSettings);
                 xmlSettings.AppendChild(omnibusPositionsPanelSettings);
 
-                var omnibusOrderBookPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusOrderBookPanelSettings");
+                var omnibusOrderBookPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusOrderBookPanelSettings");
 
                 omnibusOrderBookPanelSettings.AppendChild(orderBookPanel
                     .XmlSettings);
                 xmlSettings.AppendChild(omnibusOrderBookPanelSettings);
-                var omnibusOrdersPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusOrdersPanelSettings");
+                var omnibusOrdersPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusOrdersPanelSettings");
 
                 omnibusOrdersPanelSettings.AppendChild(ordersPanel
 .XmlSettings);
                 xmlSettings.AppendChild(omnibusOrdersPanelSettings);
-                var omnibusFilledOrdersPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusFilledOrdersPanelSettings");
+                var omnibusFilledOrdersPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusFilledOrdersPanelSettings");
 
                 omnibusFilledOrdersPanelSettings.AppendChild(filledOrdersPanel
 .XmlSettings);
                 xmlSettings.AppendChild(omnibusFilledOrdersPanelSettings);
-                var omnibusAssetsPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusAssetsPanelSettings");
+                var omnibusAssetsPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusAssetsPanelSettings");
 
                 omnibusAssetsPanelSettings.AppendChild(assetsPanel
 .XmlSettings);
                 xmlSettings.AppendChild(omnibusAssetsPanelSettings);
-                var omnibusAccountsPanelSettings = Resources.SettingsXml.XmlDocumentProvider.CreateElement("OmnibusAccountsPanelSettings");
+                var omnibusAccountsPanelSettings = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("OmnibusAccountsPanelSettings");
 
                 omnibusAccountsPanelSettings.AppendChild(assetBalancesPanel
                     .XmlSettings);

@@ -434,7 +434,7 @@ namespace TalnoNor.Workspaces
 
         public bool HasSavedFile(Workspace workSpace)
         {
-            return File.Exists(Path.Combine(LanguageManager.GetDefaultWorkspacePath(), Path.GetFileName(workSpace.FilePath)));
+            return File.Exists(Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, Path.GetFileName(workSpace.FilePath)));
         }
 
         public void ResetWorkspaceToDefault(Workspace workSpace)
@@ -442,7 +442,7 @@ namespace TalnoNor.Workspaces
             string origLocation = workSpace.FilePath;
             string targetLocation = Path.GetFileName(origLocation);
 
-            if (File.Exists(Path.Combine(LanguageManager.GetDefaultWorkspacePath(), targetLocation)))
+            if (File.Exists(Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, targetLocation)))
             {
                 var message = Charting.Localization2.Translate("workspace.ResetToDefault");
 
@@ -782,7 +782,7 @@ namespace TalnoNor.Workspaces
 
             try
             {
-                string targetLocation = Path.Combine(LanguageManager.GetDefaultWorkspacePath(), defaultWrkName);
+                string targetLocation = Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, defaultWrkName);
 
                 if (!File.Exists(targetLocation))
                     return;
@@ -803,7 +803,7 @@ namespace TalnoNor.Workspaces
             }
             catch (FileNotFoundException fnex)
             {
-                string targetLocation = Path.Combine(LanguageManager.GetDefaultWorkspacePath(), defaultWrkName);
+                string targetLocation = Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, defaultWrkName);
                 string destLocation = Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, defaultWrkName);
                 Utils.LogError(fnex, "targetLocation = " + targetLocation + "/ destLocation = " + destLocation);
             }
@@ -1006,7 +1006,7 @@ namespace TalnoNor.Workspaces
         {
             try
             {
-                string strFolderName = LanguageManager.GetDefaultWorkspacePath();
+                string strFolderName = global::Charting.Localization2.DefaultWorkspacesPath;
                 FileInfo[] fileInfos = null;
 
                 if (strFolderName != null && strFolderName.Length > 0)

@@ -194,7 +194,7 @@ namespace App.Charting
                                 processInfo.IsTickData = false;
                                 // This call's result is discarded; the loop below calls
                                 // GetIntervals again for each index.
-                                cashItem.GetIntervals();
+                                cashItem.GetItems();
 
                                 List<BarInterval> intervals = new List<BarInterval>();
 
@@ -202,7 +202,7 @@ namespace App.Charting
                                 // both must have the same length.
                                 for (int k = 0; k < cashItem.Count; k++)
                                 {
-                                    BarInterval interval = cashItem.GetIntervals()[k];
+                                    BarInterval interval = cashItem.GetItems()[k];
 
                                     // Without a time range no bar is collected, and the export
                                     // ends as "Not data". The bar range excludes To; the tick
@@ -210,7 +210,7 @@ namespace App.Charting
                                     if (historyParams.HasRange)
                                     {
                                         if (interval.LeftTicks >= historyParams.FromTicks
-                                            && interval.LeftTicks < historyParams.To)
+                                            && interval.LeftTicks < historyParams.ToTicks)
                                         {
                                             intervals.Add(interval);
                                         }
@@ -341,7 +341,7 @@ namespace App.Charting
                             // Column 0 holds the timestamp in DateTime ticks. A value outside
                             // DateTime's range throws and ends the export as a failure.
                             long ticks = (long)cfi[i, 0];
-                            if (!historyParams.HasRange || (ticks >= historyParams.FromTicks && ticks <= historyParams.To))
+                            if (!historyParams.HasRange || (ticks >= historyParams.FromTicks && ticks <= historyParams.ToTicks))
                             {
                                 DateTime dateTime = new DateTime(ticks);
 

@@ -148,7 +148,7 @@ namespace App.CumulativeCharts
 
             // Renko boxes are narrowed: low rises by half a box and high drops by a full box. For
             // example, with box 10, low 100 and high 120, the bounds become 105 and 110.
-            if (cashItemSeries.CashItem.Selection.GetKind() == TimeIntervalUtils.SelectionKind.Renko)
+            if (cashItemSeries.CashItem.TimeFrame.GetKind() == TimeIntervalUtils.SelectionKind.Renko)
             {
                 double idx = cashItemSeries.Settings.BoxSize;
                 lChart += idx / 2;
@@ -162,7 +162,7 @@ namespace App.CumulativeCharts
 
             // For cluster charts, the bounds come from the price levels of the first cluster. Half
             // a tick row in pixels is used as a margin.
-            if (cashItemSeries.CashItem.Selection.GetKind() == TimeIntervalUtils.SelectionKind.Cluster)
+            if (cashItemSeries.CashItem.TimeFrame.GetKind() == TimeIntervalUtils.SelectionKind.Cluster)
             {
                 if (bar.Clusters == null || bar.Clusters.Count == 0)
                 {

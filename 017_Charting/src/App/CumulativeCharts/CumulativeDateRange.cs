@@ -223,12 +223,12 @@ namespace App.CumulativeCharts
         {
             // The third-from-last bar is the cap; fewer than three bars leaves the sticks
             // untouched.
-            int index = prChart.CurrentSeries.CashItem.GetIntervals().Count - 3;
+            int index = prChart.CurrentSeries.CashItem.GetItems().Count - 3;
 
             if (index < 0)
                 return;
 
-            long time = prChart.CurrentSeries.CashItem.GetIntervals()[index].LeftTime.Ticks;
+            long time = prChart.CurrentSeries.CashItem.GetItems()[index].LeftTime.Ticks;
 
             // Pulls any stick later than that bar back to it, so the range never extends into the
             // last two bars.

@@ -16,7 +16,7 @@ namespace App.Drawing
 			FibonacciLevel[] levels = (Tool as FibonacciPhiChannelTool).Levels;
 			foreach (FibonacciLevel level in levels)
 			{
-				if (IsPointNearSegment(new Point(level.GetScreenCoords()[0], level.GetScreenCoords()[1]), new Point(level.GetScreenCoords()[2], level.GetScreenCoords()[3]), screenRect, x, y))
+				if (IsPointNearSegment(new Point(level.ExtraValues[0], level.ExtraValues[1]), new Point(level.ExtraValues[2], level.ExtraValues[3]), screenRect, x, y))
 				{
 					return true;
 				}
@@ -91,7 +91,7 @@ namespace App.Drawing
 					LevelStyle style = tool.GetLevelStyle(highlight, levels, i);
 					// A level value of 0 puts the line through point 1, and 1 puts it one full
 					// height away. The offset below then moves every line by the same amount.
-					part1 = height * levels[i].GetValue();
+					part1 = height * levels[i].Level;
 					part2 = height - part1;
 					double startX = 0.0;
 					if (part1 + part2 != 0.0)
@@ -122,7 +122,7 @@ namespace App.Drawing
 						(int)(endY - offsetY)
 					});
 					DrawRayLine(gr, ww, startX - offsetX, startY - offsetY, endX - offsetX, endY - offsetY, tool.Ray, style.LinePen, Tool.SelectionPen, highlight, Tool.HandlePen);
-					string text = ((tool.LevelLabelMode == LabelMode.Percent) ? FormatFibonacciLevel(levels[i].GetValue(), Tool.Points, Tool.Instrument) : string.Empty);
+					string text = ((tool.LevelLabelMode == LabelMode.Percent) ? FormatFibonacciLevel(levels[i].Level, Tool.Points, Tool.Instrument) : string.Empty);
 					SizeF textSize = gr.MeasureString(text, style.CaptionFont);
 					Point point = Point.Empty;
 					PointF intersection = PointF.Empty;

@@ -29,7 +29,7 @@ namespace App.Drawing
 				LevelStyle style = tool.GetLevelStyle(highlight, levels, i);
 				// Level values are percents of the anchor width, measured from the second anchor.
 				// Example: anchors at 100 and 200 with level 61.8 give x=200+61.8.
-				int lineX = (int)((double)ScreenPoints[1][0] + (double)width * levels[i].GetValue() * 0.01);
+				int lineX = (int)((double)ScreenPoints[1][0] + (double)width * levels[i].Level * 0.01);
 				// Lines on or outside the client edges are skipped and keep their old hit-test
 				// coordinates.
 				if (lineX <= clientRect.X || lineX >= clientRect.Right)
@@ -48,7 +48,7 @@ namespace App.Drawing
 				{
 					continue;
 				}
-				string text = FormatFibonacciLevel(levels[i].GetValue(), points, instrument);
+				string text = FormatFibonacciLevel(levels[i].Level, points, instrument);
 				Point point = Point.Empty;
 				switch (tool.CaptionLocation)
 				{
@@ -87,7 +87,7 @@ namespace App.Drawing
 			FibonacciLevel[] levels = (Tool as FibonacciTimeGoalTool).Levels;
 			foreach (FibonacciLevel level in levels)
 			{
-				if (level.GetScreenCoords() != null && DistanceMath.DistanceToSegment(new int[2] { level.GetScreenCoords()[0], level.GetScreenCoords()[1] }, new int[2] { level.GetScreenCoords()[2], level.GetScreenCoords()[3] }, x, y) <= Tool.HandleRadius)
+				if (level.ExtraValues != null && DistanceMath.DistanceToSegment(new int[2] { level.ExtraValues[0], level.ExtraValues[1] }, new int[2] { level.ExtraValues[2], level.ExtraValues[3] }, x, y) <= Tool.HandleRadius)
 				{
 					return true;
 				}

@@ -43,10 +43,10 @@ namespace App.Drawing
 			// (60,80) at 50% give half-axes 20 and 10, so the rectangle is (80,90,40,20).
 			gp.AddEllipse(
 				new Rectangle(
-					(ScreenPoints[0][0]) - (int)((ScreenPoints[0][0] - ScreenPoints[1][0])*(genLines[p].GetValue())/100.0),
-					(ScreenPoints[0][1]) - (int)((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[p].GetValue())/100.0),
-					(int)((ScreenPoints[0][0] - ScreenPoints[1][0])*(genLines[p].GetValue())/100.0)*2,
-					(int)((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[p].GetValue())/100.0)*2));
+					(ScreenPoints[0][0]) - (int)((ScreenPoints[0][0] - ScreenPoints[1][0])*(genLines[p].Level)/100.0),
+					(ScreenPoints[0][1]) - (int)((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[p].Level)/100.0),
+					(int)((ScreenPoints[0][0] - ScreenPoints[1][0])*(genLines[p].Level)/100.0)*2,
+					(int)((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[p].Level)/100.0)*2));
 
 			return gp.IsVisible(x, y);
 		}
@@ -72,10 +72,10 @@ namespace App.Drawing
 				// and the origin then lies on the far side of the centre.
 				Rectangle rect =
 					new Rectangle(
-						ScreenPoints[0][0] - (int)((ScreenPoints[0][0] - ScreenPoints[1][0])*(genLines[i].GetValue())/100.0),
-						ScreenPoints[0][1] - (int)((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].GetValue())/100.0),
-						(int)((ScreenPoints[0][0] - ScreenPoints[1][0])*(genLines[i].GetValue())/100.0)*2,
-						(int)((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].GetValue())/100.0)*2);
+						ScreenPoints[0][0] - (int)((ScreenPoints[0][0] - ScreenPoints[1][0])*(genLines[i].Level)/100.0),
+						ScreenPoints[0][1] - (int)((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].Level)/100.0),
+						(int)((ScreenPoints[0][0] - ScreenPoints[1][0])*(genLines[i].Level)/100.0)*2,
+						(int)((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].Level)/100.0)*2);
 
 				// While highlighting, the handle pen goes under the level pen so the level shows
 				// with a wider outline.
@@ -92,7 +92,7 @@ namespace App.Drawing
 				{
 					string sum =
 						ChartDrawing.FormatFibonacciLevel(
-							genLines[i].GetValue(), userAnchorPoints, dcTxtsym);
+							genLines[i].Level, userAnchorPoints, dcTxtsym);
 
 					SizeF sz = gr.MeasureString(sum, clr.CaptionFont);
 
@@ -106,24 +106,24 @@ namespace App.Drawing
 						bottomPoint =
 							new Point(
 								(ScreenPoints[0][0] - ((int)sz.Width + 9)/2),
-								(ScreenPoints[0][1] + (int)(((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].GetValue())/100.0)) - 5));
+								(ScreenPoints[0][1] + (int)(((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].Level)/100.0)) - 5));
 
 						topPoint =
 							new Point(
 								(ScreenPoints[0][0] - ((int)sz.Width + 9)/2),
-								(ScreenPoints[0][1] - (int)(((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].GetValue())/100.0)) + (int)sz.Height + 5));
+								(ScreenPoints[0][1] - (int)(((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].Level)/100.0)) + (int)sz.Height + 5));
 					}
 					else
 					{
 						bottomPoint =
 							new Point(
 								(ScreenPoints[0][0] - ((int)sz.Width + 9)/2),
-								(ScreenPoints[0][1] - (int)(((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].GetValue())/100.0)) - 5));
+								(ScreenPoints[0][1] - (int)(((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].Level)/100.0)) - 5));
 
 						topPoint =
 							new Point(
 								(ScreenPoints[0][0] - ((int)sz.Width + 9)/2),
-								(ScreenPoints[0][1] + (int)(((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].GetValue())/100.0)) + (int)sz.Height + 5));
+								(ScreenPoints[0][1] + (int)(((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[i].Level)/100.0)) + (int)sz.Height + 5));
 					}
 
 					// Points just right and just left of the ellipse; they go to

@@ -54,11 +54,11 @@ namespace App.Drawing {
 
 				// The level's screen Y is scaled by (90 - level)/100, so a 90 level sits at anchor
 				// 0's height and a -10 level sits at anchor 1 plus ten percent more.
-				double y1 = ScreenPoints[0][1] + (ScreenPoints[1][1] - ScreenPoints[0][1])*(90.0 - genLines[i].GetValue())/100.0;
+				double y1 = ScreenPoints[0][1] + (ScreenPoints[1][1] - ScreenPoints[0][1])*(90.0 - genLines[i].Level)/100.0;
 
 				double rawP_dr_4 =
 					fanPoints[0][1] + (fanPoints[1][1] - fanPoints[0][1])*
-						(90.0 - genLines[i].GetValue())/100.0;
+						(90.0 - genLines[i].Level)/100.0;
 
 				// Prices are extended 21 times from anchor 0, which matches the X of anchor 1 plus
 				// 20 times the offset, so the ray keeps its slope.
@@ -99,7 +99,7 @@ namespace App.Drawing {
 
 					string szText =
 						ChartDrawing.FormatFibonacciLevel(
-							genLines[i].GetValue(), fanPoints, priceDescription);
+							genLines[i].Level, fanPoints, priceDescription);
 
 					SizeF strsz = gr.MeasureString(szText, clr.CaptionFont);
 
@@ -226,7 +226,7 @@ namespace App.Drawing {
 				// not match what is drawn.
 				if ((line != null) && IsPointNearSegment(
 					new Point(ScreenPoints[0][0], ScreenPoints[0][1]),
-					new Point((ScreenPoints[1][0] + 20*(ScreenPoints[1][0] - ScreenPoints[0][0])), line.GetScreenCoords()[0]),
+					new Point((ScreenPoints[1][0] + 20*(ScreenPoints[1][0] - ScreenPoints[0][0])), line.ExtraValues[0]),
 					screenRect, x, y))
 					return true;
 			}

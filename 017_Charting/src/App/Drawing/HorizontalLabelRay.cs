@@ -43,13 +43,13 @@ namespace App.Drawing
             switch (priceLinePos)
             {
                 case DataMode.absolute:
-                    text = AppHost.AppContext.Instance.AccountData.ToScreen(DCTool.fields[0][1], DCTool.Instrument);
+                    text = AppHost.AppContext.Instance.AccountData.formatPrice(DCTool.Instrument, DCTool.fields[0][1]);
                     break;
                 case DataMode.percent:
                     text = string.Format("{0}%", ww.curMainItemForDiffPosDataSelected.curMainItemForDiffPosDataSelected.diffSettings.RelativeScale.valuesToPercent(DCTool.fields[0][1]).ToString("N2"));
                     break;
                 case DataMode.absolute_percent:
-                    text = AppHost.AppContext.Instance.AccountData.ToScreen(DCTool.fields[0][1], DCTool.Instrument);
+                    text = AppHost.AppContext.Instance.AccountData.formatPrice(DCTool.Instrument, DCTool.fields[0][1]);
                     break;
             }
 

@@ -35,7 +35,7 @@ namespace App.Drawing {
 			List<double> paramValues = new List<double>(genLines.Length);
 
 			for (int i = 0; i < genLines.Length; i++) {
-				paramValues.Add(fanDC.CalculatePriceByLevel(genLines[i].GetValue(), false));
+				paramValues.Add(fanDC.CalculatePriceByLevel(genLines[i].Level, false));
 			}
 
 			// The lines run from the leftmost of anchors 0 and 1 for five times the horizontal
@@ -110,11 +110,11 @@ namespace App.Drawing {
 								break;
 
 							case LabelMode.frtPercent:
-								szText = ChartDrawing.FormatFibonacciLevel(genLines[i].GetValue(), fanPoints, Tool.Instrument) + "%";
+								szText = ChartDrawing.FormatFibonacciLevel(genLines[i].Level, fanPoints, Tool.Instrument) + "%";
 								break;
 
 							case LabelMode.frtPercentPrice:
-								szText = ChartDrawing.FormatFibonacciLevel(genLines[i].GetValue(), fanPoints, Tool.Instrument) + "% (" + price + ")";
+								szText = ChartDrawing.FormatFibonacciLevel(genLines[i].Level, fanPoints, Tool.Instrument) + "% (" + price + ")";
 								break;
 
 							default:
@@ -237,11 +237,11 @@ namespace App.Drawing {
 			{
 				if (IsPointNearSegment(
 					new Point(
-						genLines[i].GetScreenCoords()[0], 
-						genLines[i].GetScreenCoords()[1]),
+						genLines[i].ExtraValues[0], 
+						genLines[i].ExtraValues[1]),
 					new Point(
-						(genLines[i].GetScreenCoords()[2]),
-						genLines[i].GetScreenCoords()[1]),
+						(genLines[i].ExtraValues[2]),
+						genLines[i].ExtraValues[1]),
 					screenRect, x, y))
 					return true;
 			}

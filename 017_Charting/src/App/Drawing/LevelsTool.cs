@@ -18,7 +18,7 @@ namespace App.Drawing
 				// Levels that were never on screen have no coordinates and are skipped. Only the
 				// start point's Y is used because the stored array holds left, Y, right, and no
 				// end Y.
-				if (level.GetScreenCoords() != null && IsPointNearSegment(new Point(level.GetScreenCoords()[0], level.GetScreenCoords()[1]), new Point(level.GetScreenCoords()[2], level.GetScreenCoords()[1]), screenRect, x, y))
+				if (level.ExtraValues != null && IsPointNearSegment(new Point(level.ExtraValues[0], level.ExtraValues[1]), new Point(level.ExtraValues[2], level.ExtraValues[1]), screenRect, x, y))
 				{
 					return true;
 				}
@@ -57,7 +57,7 @@ namespace App.Drawing
 				DataMode mode = ((ww.HasMainSeries && ww.Chart?.MainSeries?.Scale != null) ? ww.Chart.MainSeries.Scale.ScaleType : DataMode.Normal);
 				for (int i = 0; i < levels.Length; i++)
 				{
-					double price = tool.CalculatePriceByLevel(levels[i].GetValue(), roundPrice: false);
+					double price = tool.CalculatePriceByLevel(levels[i].Level, roundPrice: false);
 					int levelY = 0;
 					switch (mode)
 					{
@@ -94,7 +94,7 @@ namespace App.Drawing
 					{
 						continue;
 					}
-					string caption = ((tool.PriceLabelMode != LabelMode.Price) ? ((tool.PriceLabelMode == LabelMode.Percent) ? (FormatFibonacciLevel(levels[i].GetValue(), points, Tool.Instrument) + "%") : ((tool.PriceLabelMode == LabelMode.PercentAndPrice) ? (FormatFibonacciLevel(levels[i].GetValue(), points, Tool.Instrument) + "% (" + priceText + ")") : string.Empty)) : priceText);
+					string caption = ((tool.PriceLabelMode != LabelMode.Price) ? ((tool.PriceLabelMode == LabelMode.Percent) ? (FormatFibonacciLevel(levels[i].Level, points, Tool.Instrument) + "%") : ((tool.PriceLabelMode == LabelMode.PercentAndPrice) ? (FormatFibonacciLevel(levels[i].Level, points, Tool.Instrument) + "% (" + priceText + ")") : string.Empty)) : priceText);
 					Point point = Point.Empty;
 					Size size = Size.Round(gr.MeasureString(caption, style.CaptionFont));
 					switch (tool.CaptionLocation)

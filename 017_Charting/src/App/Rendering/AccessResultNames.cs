@@ -16,10 +16,6 @@ namespace App.Rendering
 
         extension(TradeAccessResult result)
         {
-            public string popilkaDescription()
-            {
-                return result.Message;
-            }
         }
     }
 }

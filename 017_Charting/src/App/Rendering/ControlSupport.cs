@@ -170,12 +170,12 @@ namespace App.Rendering
                     {
                         try
                         {
-                            if (type == (int)Utils.TRADING_STATUS.Blocked)
+                            if (type == (int)global::com.TalnoNor.Trading.cache.TradingMode.FullyClosed)
                             {
                                 //straight line
                                 e.Graphics.DrawLine(myPen, rect.X + 15, rect.Y + rect.Height / 2, rect.X + rect.Width - 7, rect.Y + rect.Height / 2);
                             }
-                            else if (type == (int)Utils.TRADING_STATUS.HaltedOrderEntryAllowed)
+                            else if (type == (int)global::com.TalnoNor.Trading.cache.TradingMode.TradingHalt)
                             {
                                 //dahed line
                                 DrawDashedLine(e.Graphics, myPen, rect);
@@ -200,7 +200,7 @@ namespace App.Rendering
                     {
                         try
                         {
-                            if (type == (int)Utils.TRADING_STATUS.HaltedOrderEntryAllowed)
+                            if (type == (int)global::com.TalnoNor.Trading.cache.TradingMode.TradingHalt)
                             {
                                 //dahed line
                                 DrawDashedLine(e.Graphics, myPen, rect);
@@ -674,7 +674,7 @@ namespace App.Rendering
                     {
                         if (nestedMethodAllowedResponse.IsAllowed == false)
                         {
-                            toolStripItem.ToolTipText = nestedMethodAllowedResponse.popilkaDescription();
+                            toolStripItem.ToolTipText = nestedMethodAllowedResponse.Message;
                             break;
                         }
                     }
@@ -693,7 +693,7 @@ namespace App.Rendering
                 toolStripItem.Enabled = allowedResponce != null && allowedResponce.IsAllowed;
                 // The tooltip is set only for a non-null, disallowed response; otherwise it is
                 // cleared.
-                toolStripItem.ToolTipText = allowedResponce != null && !allowedResponce.IsAllowed ? allowedResponce.popilkaDescription() : null;
+                toolStripItem.ToolTipText = allowedResponce != null && !allowedResponce.IsAllowed ? allowedResponce.Message : null;
             }
         }
     }

@@ -18,8 +18,6 @@ namespace App.Rendering
         {
             internal static readonly TradingStatusValues Instance = new TradingStatusValues();
 
-            public TradingMode Blocked => TradingMode.FullyClosed;
-            public TradingMode HaltedOrderEntryAllowed => TradingMode.TradingHalt;
         }
 
         extension(Utils)

@@ -16,15 +16,6 @@ namespace App.Localization
         private double disclosedQuantity;
         private double? cash;
 
-        public void SetInstrument(IInstrument value) => Instrument = value;
-        public void SetAccount(Account value) => Account = value;
-        public void SetOperation(int value) => Operation = value;
-        public void SetOrderType(int value) => OrderType = value;
-        public void SetProductType(ProductType value) => ProductType = value;
-        public void SetQuantity(double value) => Quantity = value;
-        public void SetPrice(double value) => Price = value;
-        public void SetStopPrice(double value) => StopPrice = value;
-        public void SetIsModification(bool value) => IsModifyOrder = value;
         public void SetIsBasketOrder(bool value) => isBasketOrder = value;
         public void SetSlTpSettings(object value) => slTpSettings = value;
         public void SetDisclosedQuantity(double value) => disclosedQuantity = value;

@@ -8,13 +8,6 @@ namespace App.Messages
     /// </summary>
     public partial class ReportDefinition
     {
-        public void SetReportId(int id) { ReportId = id; }
-
-        public void SetReportKey(string key) { ReportName = key; }
-
-        public void SetExpirationTime(int? timeout) { PageSize = timeout; }
-
-        public void SetCustomParams(string paramsXml) { Filter = paramsXml; }
 
         public ReportOptions Parameters
         {

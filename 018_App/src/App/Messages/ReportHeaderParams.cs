@@ -33,7 +33,7 @@ namespace App.Messages
 
         public DateTime? When() => Options.StartDate;
 
-        public void When(DateTime time) { Options.SetTimestamp(time); }
+        public void When(DateTime time) { Options.StartDate = time; }
 
         public string For() => Options.Title;
 

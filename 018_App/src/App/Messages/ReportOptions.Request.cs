@@ -13,10 +13,6 @@ namespace App.Messages
         /// <summary>The request these options belong to (set when they are reached as its Parameters).</summary>
         internal ReportDefinition Request;
 
-        public void SetAccount(string account) { Title = account; }
-
-        public void SetTimestamp(DateTime? time) { StartDate = time; }
-
         public void SetRange(DateRange range)
         {
             Range = range;

@@ -72,17 +72,6 @@ namespace App.Portfolio
     
         // The portfolio groups panel's listeners: a model received or changed (ModelSnapshot), a model updated (ModelUpdated),
         // and the groups' account sets reloaded (AccountsChanged).
-        public void addModelChangedListener(Action<PortfolioSnapshot> listener) => ModelSnapshot += listener;
-
-        public void removeModelChangedListener(Action<PortfolioSnapshot> listener) => ModelSnapshot -= listener;
-
-        public void addModelUpdatedListener(Action<PortfolioSnapshot> listener) => ModelUpdated += listener;
-
-        public void removeModelUpdatedListener(Action<PortfolioSnapshot> listener) => ModelUpdated -= listener;
-
-        public void addGroupsReloadedListener(Action listener) => AccountsChanged += listener;
-
-        public void removeGroupsReloadedListener(Action listener) => AccountsChanged -= listener;
 
         /// <summary>
         /// The account groups of the user's portfolio group (the current group's group manager: which

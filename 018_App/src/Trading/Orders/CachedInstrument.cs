@@ -123,7 +123,7 @@ namespace Trading.Orders
         public decimal? pipsSizeSpecified;
         private double pointSize;
         private InstrumentMessage lastMessage;
-        private readonly Dictionary<string, InstrumentAdditionalInfoItem> instrumentAdditionalInfo = new Dictionary<string, InstrumentAdditionalInfoItem>();
+        private readonly Dictionary<string, com.TalnoNor.Trading.util.AdditionalInfoItem> instrumentAdditionalInfo = new Dictionary<string, global::com.TalnoNor.Trading.util.AdditionalInfoItem>();
 
         private LorbeVik.Cache.Instruments.InstrumentTypeEnum instrType;
         private bool useFirstDateSettings;
@@ -460,7 +460,7 @@ namespace Trading.Orders
             }
         }
 
-        public Dictionary<string, InstrumentAdditionalInfoItem> InstrumentAdditionalInfo
+        public Dictionary<string, com.TalnoNor.Trading.util.AdditionalInfoItem> InstrumentAdditionalInfo
         {
             get
             {
@@ -3550,7 +3550,7 @@ namespace Trading.Orders
             if (instrument == null)
                 return Localization2.Translate("general.N_A");
 
-            string openLowerCase = Localizer.CurrentLanguage;
+            string openLowerCase = Localization2.CurrentLocale;
 
             string status = "";
             var instrumentRoute = AppContext.Instance.AccountData.GetRoutes().FindRouteByName(instrument.RouteName);

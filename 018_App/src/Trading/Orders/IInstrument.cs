@@ -374,7 +374,7 @@ namespace Trading.Orders
 
         Trading.Fractions.FractionalSetting? FractionalTypes { get; set; }
 
-        Dictionary<string, InstrumentAdditionalInfoItem> InstrumentAdditionalInfo { get; }
+        Dictionary<string, com.TalnoNor.Trading.util.AdditionalInfoItem> InstrumentAdditionalInfo { get; }
 
         bool AllExpDateLoaded { get; }
 

@@ -27,7 +27,7 @@ namespace Trading.Orders
         {
             // The first translation for the current language wins; a missing translation or a null
             // ShortText falls back to the stored localized name.
-            get => Translations.FirstOrDefault(x => x.LanguageCode == bq.Localizer.CurrentLanguage)?.ShortText ?? _localizedName;
+            get => Translations.FirstOrDefault(x => x.LanguageCode == global::Charting.Localization2.CurrentLocale)?.ShortText ?? _localizedName;
             set => _localizedName = value;
         }
 
@@ -52,7 +52,7 @@ namespace Trading.Orders
         public string GetLocalizedText()
         {
             // The same lookup for full text, falling back to Name instead of the localized name.
-            return Translations.FirstOrDefault(x => x.LanguageCode == bq.Localizer.CurrentLanguage)?.Text ?? Name;
+            return Translations.FirstOrDefault(x => x.LanguageCode == global::Charting.Localization2.CurrentLocale)?.Text ?? Name;
         }
     }
 

@@ -13,12 +13,6 @@ namespace Trading.Orders
 
 
 
-        /// <summary>
-        /// The large step of a quantity box (its page step). No larger step is kept apart from the lot step, so it
-        /// is the lot step (GetLotStep: the account's risk plan, else the instrument's).
-        /// </summary>
-        public static decimal GetLargeQuantityStep(GAIB instr, ProductType productType, Account account) { return GetLotStep(account, instr, productType); }
-
         /// <summary>The position strip's quantity text: the given text for an unset (NaN) quantity, else FormatVolume.</summary>
         public static string manipulateQty(GAIB instr, double qty, bool showLots, string unsetText) { return double.IsNaN(qty) ? unsetText : FormatVolume(instr, qty, showLots); }
 

@@ -1812,9 +1812,9 @@ namespace Trading.Orders {
                 return allExpDateLoaded;
             }
         }
-        public System.Collections.Generic.Dictionary<string, com.TalnoNor.Trading.cache.InstrumentAdditionalInfoItem> InstrumentAdditionalInfo {
+        public System.Collections.Generic.Dictionary<string, com.TalnoNor.Trading.util.AdditionalInfoItem> InstrumentAdditionalInfo {
             get {
-                return new System.Collections.Generic.Dictionary<string, com.TalnoNor.Trading.cache.InstrumentAdditionalInfoItem>();
+                return new System.Collections.Generic.Dictionary<string, com.TalnoNor.Trading.util.AdditionalInfoItem>();
             }
         }
         public bool AllContractsLoaded {

@@ -100,7 +100,7 @@ namespace App.Trading.Protective
             // The quantity is recalculated at submit time so the order uses current prices, not
             // the last Tick value.
             double num = ((ProtectiveSlTpControl)_slTpPanel).CalculateQuantity();
-            lotsInput.SetQuantity((decimal)num);
+            lotsInput.Quantity = (decimal)num;
             base.SubmitOrder();
         }
 

@@ -478,7 +478,7 @@ namespace App.Trading.Protective
             {
                 maxRiskInput.SetDecimalPlaces(asset.Point);
                 maxRiskInput.SetIncrement((decimal)asset.MinChange);
-                maxRiskInput.SetRoundingStep((decimal)asset.MinChange);
+                maxRiskInput.RoundToValue = (decimal)asset.MinChange;
                 double num = calculator.GetFirstRowRisk();
                 // The field is reset to the minimum risk, or 0 when that is unknown.
                 AdvancedNumeric.SetNumericValue(maxRiskInput.Numeric, (!double.IsNaN(num)) ? ((decimal)num) : 0m);
@@ -574,7 +574,7 @@ namespace App.Trading.Protective
             ((Control)quantityInput).Font = new Font("Trebuchet MS", 12f, FontStyle.Bold, GraphicsUnit.Pixel);
             ((Control)quantityInput).Location = new Point(33, 94);
             ((Control)quantityInput).Name = "_tbxQuantity";
-            quantityInput.SetReadOnly(true);
+            quantityInput.ReadOnly = true;
             quantityInput.SetUseCustomStyle(true);
             ((Control)quantityInput).Size = new Size(150, 25);
             ((Control)quantityInput).TabIndex = 3;
@@ -593,25 +593,25 @@ namespace App.Trading.Protective
             maxRiskLabel.TextAlignment = StringAlignment.Near;
             maxRiskLabel.TextLineAlignment = StringAlignment.Center;
             maxRiskInput.SetAllowEmptyValue(true);
-            maxRiskInput.SetLargeIncrement(new decimal(new int[4] { 1, 0, 0, 0 }));
+            maxRiskInput.CtrlIncrement = new decimal(new int[4] { 1, 0, 0, 0 });
             maxRiskInput.SetMinimum(0m);
             maxRiskInput.SetIncrement(new decimal(new int[4] { 1, 0, 0, 0 }));
-            maxRiskInput.SetShowButtons(true);
-            maxRiskInput.SetShiftIncrement(new decimal(new int[4] { 1, 0, 0, 0 }));
+            maxRiskInput.ShowControlButtons = true;
+            maxRiskInput.AltIncrement = new decimal(new int[4] { 1, 0, 0, 0 });
             maxRiskInput.SetCustomBackColor(Color.Empty);
             maxRiskInput.SetDecimalPlaces(0);
-            maxRiskInput.SetEvenOddMode(EvenOddMode.None);
+            maxRiskInput.EvenOddMode = EvenOddMode.None;
             maxRiskInput.SetIncrement(new decimal(new int[4] { 1, 0, 0, 0 }));
-            maxRiskInput.SetKeyDownHandler(null);
+            maxRiskInput.KeyDownHandler = null;
             ((Control)maxRiskInput).Location = new Point(36, 156);
-            maxRiskInput.SetButtonsLocation(AdvancedButtonGroupLocation.Right);
-            maxRiskInput.SetLostFocusAction(LostFocusAction.Apply);
+            maxRiskInput.LocationStyle = AdvancedButtonGroupLocation.Right;
+            maxRiskInput.LostFocusAction = LostFocusAction.Apply;
             maxRiskInput.SetMaximum(decimal.MaxValue);
             maxRiskInput.SetMinimum(decimal.MinValue);
             ((Control)maxRiskInput).Name = "_maxRiskPerTradeWrapper";
             ((Control)maxRiskInput).Padding = new Padding(8, 0, 8, 0);
-            maxRiskInput.SetReadOnly(false);
-            maxRiskInput.SetRoundingStep(new decimal(new int[4] { 1, 0, 0, 0 }));
+            maxRiskInput.ReadOnly = false;
+            maxRiskInput.RoundToValue = new decimal(new int[4] { 1, 0, 0, 0 });
             ((Control)maxRiskInput).Size = new Size(120, 25);
             ((Control)maxRiskInput).TabIndex = 6;
             maxRiskInput.SetUseCustomStyle(true);

@@ -15,7 +15,7 @@ namespace App.Trading.Ui {
         /// Setting the name also decides whether the entry can be visible, since a hidden
         /// localization key makes IsVisible false.
         /// </summary>
-        public string Name { set { entryName = value; hasVisibleName = !AppPaths.Localization.IsHidden(entryName); } get { return entryName; } }
+        public string Name { set { entryName = value; hasVisibleName = !global::Localization.Localizer.IsHidden(entryName); } get { return entryName; } }
         public string Text { get { return entryText; } set { entryText = value; } }
         public string Value { get { return entryValue; } set { entryValue = value; } }
         public int Column { get { return entryColumn; } set { entryColumn = value; } }

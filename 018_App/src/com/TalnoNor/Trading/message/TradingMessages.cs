@@ -153,7 +153,7 @@ namespace com.TalnoNor.Trading.message
 
 		public byte Precision { get; set; }
 
-		public Dictionary<string, InstrumentAdditionalInfoItem> InstrumentAdditionalInfo { get; set; }
+		public Dictionary<string, com.TalnoNor.Trading.util.AdditionalInfoItem> InstrumentAdditionalInfo { get; set; }
 
 		public TradingMode TradingMode { get; set; }
 
@@ -450,7 +450,7 @@ namespace com.TalnoNor.Trading.message
 			// themselves are still shared.
 			if (InstrumentAdditionalInfo != null)
 			{
-				tmpIMsg.InstrumentAdditionalInfo = new Dictionary<string, InstrumentAdditionalInfoItem>(InstrumentAdditionalInfo);
+				tmpIMsg.InstrumentAdditionalInfo = new Dictionary<string, com.TalnoNor.Trading.util.AdditionalInfoItem>(InstrumentAdditionalInfo);
 			}
 
 			tmpIMsg.InstrumentIndustry = InstrumentIndustry;

@@ -51,10 +51,6 @@ namespace com.TalnoNor.Trading.controls.element
 
 		extension(global::Charting.AppContext context)
 		{
-			public global::Charting.UserSession OrderButton
-			{
-				get { return context.AccountData; }
-			}
 		}
 
 		extension(global::App.Panels.AccessControl access)

@@ -163,7 +163,7 @@ namespace com.TalnoNor.Trading.controls.element
 
 			foreach (var info in tzInfo)
 			{
-				var id = AppPaths.Localization.GetString("screen.TimeZoneSelector.ZoneId." + info.Id, new string[] { GetTimeZoneLabel(info) }, null);
+				var id = Localization.Localizer.GetString("screen.TimeZoneSelector.ZoneId." + info.Id, new string[] { GetTimeZoneLabel(info) }, null);
 				// When the lookup returns the key itself, there is no localized name, so the
 				// system display name is used instead.
 				id = id == ("screen.TimeZoneSelector.ZoneId." + info.Id) ? info.DisplayName : id;
@@ -318,7 +318,7 @@ namespace com.TalnoNor.Trading.controls.element
 
 			// A locked connection shows the unlock icon, since clicking offers to unlock.
 			// Otherwise the lock icon is shown, with a hover variant.
-			if (Utils.IsAnyLockedStateConnection())
+			if (Utils.IsOverrideActive)
 			{
 				image = _unlockTradingImage;
 				brush = isHover ? _hoverTradingBrush : _normalTradingBrush;
@@ -385,7 +385,7 @@ namespace com.TalnoNor.Trading.controls.element
 		private void UpdateTooltip()
 		{
 			// The tooltip names the action a click would take, not the current state.
-			_toolTip = Utils.IsAnyLockedStateConnection()
+			_toolTip = Utils.IsOverrideActive
 				? _themeNormalTooltip
 				: _themeLockTooltip;
 		}
@@ -396,7 +396,7 @@ namespace com.TalnoNor.Trading.controls.element
 			// The panel counts as shown only when the localization key is absent and the
 			// FUNCTION_TRADING action is allowed.
 			TradingLockForStatusBarIsVisible
-				= !AppPaths.Localization.HasKey("newStatusBar.lockTradingPanel")
+				= !Localization.Localizer.HasKey("newStatusBar.lockTradingPanel")
 				  && ApplicationContext.Instance.IceConnection.IsFunctionAllowed("FUNCTION_TRADING", null);
 			// The lock is re-applied only in the Trading state and only after the last dialog
 			// result was true.
@@ -456,14 +456,14 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public override void OnPanelClick(MouseEventArgs e = null)
 		{
-			EventLogWindow.ShowAt(_parent.PointToScreen(new Point(_panelRect.Right, 0)), MainForm.EventLogAlignment);
+			EventsToolbarPanel.ShowAt(_parent.PointToScreen(new Point(_panelRect.Right, 0)), MainForm.EventLogAlignment);
 		}
 
 		public override bool DrawPanel(Graphics gr, int leftBorder, bool shouldUpdateLocation)
 		{
 			// The icon stays highlighted while the event log window is open, even when the pointer
 			// is elsewhere.
-			var isHover = _parent.CurrentItemHovered == this || EventLogWindow.IsOpen;
+			var isHover = _parent.CurrentItemHovered == this || EventsToolbarPanel.IsOpen;
 			Image image = isHover
 				? _hoverImage
 				: _normalImage;
@@ -488,7 +488,7 @@ namespace com.TalnoNor.Trading.controls.element
 				var content = AppPaths.XmlDocumentFactory.Document.CreateElement(this.ToString());
 				// Settings is appended into this document, so it has to belong to the same
 				// XmlDocument.
-				content.AppendChild(EventLogWindow.Settings);
+				content.AppendChild(EventsToolbarPanel.SavedProperties);
 				return content;
 			}
 
@@ -498,7 +498,7 @@ namespace com.TalnoNor.Trading.controls.element
 				// writes. A null value throws here, unlike the date panel.
 				if (value.ChildNodes.Count > 0)
 				{
-					EventLogWindow.Settings = value.ChildNodes[0];
+					EventsToolbarPanel.SavedProperties = value.ChildNodes[0];
 				}
 			}
 		}

@@ -40,11 +40,6 @@ namespace com.TalnoNor.Trading.controls.element
 
 		extension(Utils)
 		{
-			/// <summary>Trading is locked: by the user's lock or by the server's password lock.</summary>
-			public static bool IsAnyLockedStateConnection()
-			{
-				return Utils.IsOverrideActive;
-			}
 
 			/// <summary>
 			/// Locks trading (the user's lock) when the loaded rules do not allow the user to trade (FUNCTION_TRADING),

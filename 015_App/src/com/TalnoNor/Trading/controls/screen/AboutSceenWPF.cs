@@ -104,7 +104,7 @@ namespace com.TalnoNor.Trading.controls.screen
 
             string GetLabelText(string key, string value)
             {
-                if (Localizer.IsRightToLeft())
+                if (global::Charting.Localization2.IsRightToLeft())
                     return $"{value} \u200F{key}\u200F";
                 return $"{key} {value}";
             }
