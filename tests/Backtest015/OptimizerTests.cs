@@ -267,7 +267,7 @@ namespace Tests.Backtest015
         /// <summary>
         /// The optimizer panel's results chart: each result the strategy optimizer scores is listed in the panel (the
         /// runner's AddResult, as FinanceOptimizer.ProcessResult hands it on), and the panel's chart draws the results as
-        /// its line (the first chart type) of the two columns its axis lists pick.
+        /// its line (the first chart type) of the two columns its axis lists pick, the first result at the plot's left.
         /// </summary>
         [Fact]
         public void TheOptimizerPanelsChartDrawsTheListedResults()
@@ -311,15 +311,20 @@ namespace Tests.Backtest015
 
                 var chart = Find<AdvancedCharts.AdvancedObbemexOptimizerChart>(panel);
                 Assert.True(chart.HasCorrectData);
-                int red = 0;
+                int red = 0, left = int.MaxValue;
                 using (System.Drawing.Bitmap bitmap = chart.ToBitmap(new System.Drawing.Size(600, 300)))
                 {
                     for (int x = 0; x < bitmap.Width; x++)
                         for (int y = 0; y < bitmap.Height; y++)
                             if (bitmap.GetPixel(x, y).ToArgb() == System.Drawing.Color.Red.ToArgb())
+                            {
                                 red++;
+                                left = Math.Min(left, x);
+                            }
                 }
                 Assert.True(red > 0, "the results' line is not drawn");
+                // The first pass's point stands at the plot's left, not shifted toward its right edge.
+                Assert.True(left < 600 / 3, "the results' line starts at x " + left);
             }
             finally
             {
