@@ -301,16 +301,16 @@ namespace AdvancedCharts
 		public override bool ProcessMouseMove(ChartHitMouseEventArgs e)
 		{
 			lastMouseLocation = e.Location;
-			if (mouseMode != MouseMode.Moving)
+			if (mouseMode != MouseMode.seMoving)
 			{
 				return base.ProcessMouseMove(e);
 			}
 			// X and Y deltas are taken in opposite senses, matching MoveX and MoveY.
-			double num = prevMouseMovePoint.X - (double)e.X;
+			double num = mouseDownPoint.X - (double)e.X;
 			mainWindow.MoveX(num);
-			double num2 = (double)e.Location.Y - prevMouseMovePoint.Y;
+			double num2 = (double)e.Location.Y - mouseDownPoint.Y;
 			mainWindow.MoveY(num2);
-			prevMouseMovePoint = e.Location;
+			mouseDownPoint = e.Location;
 			UpdateCursor(e);
 			e.Handled = true;
 			return base.ProcessMouseMove(e);
@@ -350,7 +350,6 @@ namespace AdvancedCharts
         protected internal Point lastMouseLocation;
         protected internal List<App.CumulativeCharts.LineSeriesRenderer> lineRenderers;
         protected internal List<SeriesMarkers> markers;
-        protected internal Point prevMouseMovePoint;
         protected internal PriceLine priceLine;
         protected internal StepPointAxis stepAxis;
         public VolatilitySmileUnderlierPriceType UnderlierPriceType { get; set; }

@@ -12,6 +12,5 @@ namespace Charting
         seNothing = 4,
         Dragging = 5,
         ChartWindowsMoving = 6,
-        Moving = 7,
     }
 }
