@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.Chart017
 {
-    /// <summary>The cross-hair's price label and a drawing on the log scale, and a text drawing kept over a restart.</summary>
+    /// <summary>The cross-hair's price label and a drawing on the log scale, a text drawing's text from its settings, and a text drawing kept over a restart.</summary>
     public class ChartScaleLabelTests : IClassFixture<Tests.Connect006.StandInServer>
     {
         public ChartScaleLabelTests(Tests.Connect006.StandInServer server)
@@ -74,6 +74,21 @@ namespace Tests.Chart017
                     tools.RemoveTool(restored);
                 form.Close();
             }
+        }
+
+        /// <summary>
+        /// The text typed into a text drawing's settings (the property editor hands back its own copies
+        /// of the drawing's fields) becomes the drawing's text.
+        /// </summary>
+        [Fact]
+        public void TextTypedInTheDrawingsSettingsIsTaken()
+        {
+            ChartTools2.TextTool text = (ChartTools2.TextTool)ChartTools.DrawingTool.CreateTool(DataCacheToolToolType.Text, false);
+            App.Drawing.TextTool drawing = new App.Drawing.TextTool(text);
+            ArrayList edited = App.Binding.PropertiesForm.GetPropertyValues(drawing.Properties);
+            ChartStyles.PropertyItem.Find(edited, "chart.tools.Text").SetValue("Hello");
+            drawing.callBack(edited);
+            Assert.Equal("Hello", text.Text);
         }
 
         /// <summary>

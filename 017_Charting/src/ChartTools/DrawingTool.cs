@@ -708,13 +708,13 @@ namespace ChartTools
             // Each lookup is null-checked, so a partial list (for example a template that holds
             // only appearance entries) changes only the fields it contains and leaves the rest as
             // they are.
-            ToolProperty property = (ToolProperty)ToolProperty.Find(properties, "IdNumber");
+            PropertyItem property = PropertyItem.Find(properties, "IdNumber");
             if (property != null)
             {
                 IdNumber = (int)property.Value;
             }
 
-            property = (ToolProperty)ToolProperty.Find(properties, "chartID");
+            property = PropertyItem.Find(properties, "chartID");
             if (property != null)
             {
                 if (property.Value != null)
@@ -738,20 +738,20 @@ namespace ChartTools
 
             }
 
-            property = (ToolProperty)ToolProperty.Find(properties, "AllowSynchronize");
+            property = PropertyItem.Find(properties, "AllowSynchronize");
             if (property != null)
             {
                 this.allowSynchronize = (bool)property.Value;
             }
 
-            property = (ToolProperty)ToolProperty.Find(properties, "ChartObjectTFList");
+            property = PropertyItem.Find(properties, "ChartObjectTFList");
             if (property != null && property.Value is TimeframeList)
             {
                 visibilityList = (TimeframeList)property.Value;
             }
 
             //The type of drawing
-            property = (ToolProperty)ToolProperty.Find(properties, "ToolType");
+            property = PropertyItem.Find(properties, "ToolType");
             if (property != null)
             {
                 // The saved integer is cast straight to the enum, with no check that the value is
@@ -760,14 +760,14 @@ namespace ChartTools
             }
 
             //Background color filled
-            property = (ToolProperty)ToolProperty.Find(properties, "IsBackground");
+            property = PropertyItem.Find(properties, "IsBackground");
             if (property != null)
             {
                 isBackgroundFilled = (bool)property.Value;
             }
 
             //Drawings Color, appearance,
-            property = (ToolProperty)ToolProperty.Find(properties, "Line");
+            property = PropertyItem.Find(properties, "Line");
             if (property != null)
             {
                 if (property.Value is LineStyle)
@@ -789,32 +789,32 @@ namespace ChartTools
             }
 
             //Menu for synchronizing window.
-            property = (ToolProperty)ToolProperty.Find(properties, "property.IsSyncActive");
+            property = PropertyItem.Find(properties, "property.IsSyncActive");
             if (property != null && property.Value is bool)
             {
                 this.IsSyncActive = (bool)property.Value;
             }
 
             //Menu - Tighten up to.
-            property = (ToolProperty)ToolProperty.Find(properties, "property.Stick to");
+            property = PropertyItem.Find(properties, "property.Stick to");
             if (property != null)
             {
                 StickTo = (int)property.Value;
             }
 
-            property = (ToolProperty)ToolProperty.Find(properties, "CreationMode");
+            property = PropertyItem.Find(properties, "CreationMode");
             if (property != null)
             {
                 this.creationMode = (CreationMode)((int)property.Value);
             }
 
-            property = (ToolProperty)ToolProperty.Find(properties, "State");
+            property = PropertyItem.Find(properties, "State");
             if (property != null)
             {
                 this.state = (DrawingState)((int)property.Value);
             }
 
-            property = (ToolProperty)ToolProperty.Find(properties, "AssignedSymbol");
+            property = PropertyItem.Find(properties, "AssignedSymbol");
             if (property != null)
             {
                 this.symbol = InstrumentComparer.Deserialize((string)property.Value);
@@ -823,19 +823,19 @@ namespace ChartTools
             // Allocates a new array of the saved length, so every old point is discarded. Only
             // base points are read back from X<i>/Y<i>. Additional points, and any coordinate
             // whose property is missing or not a double, stay at 0.
-            property = (ToolProperty)ToolProperty.Find(properties, "Points.Length");
+            property = PropertyItem.Find(properties, "Points.Length");
             if (property != null && property.Value != null)
             {
                 this.AllocatePoints((int)property.Value);
                 for (int i = 0; i < this.points.Length - AdditionalPointsCount; i++)
                 {
-                    property = (ToolProperty)ToolProperty.Find(properties, "X" + i.ToString());
+                    property = PropertyItem.Find(properties, "X" + i.ToString());
                     if (property != null && property.Value is double)
                     {
                         points[i][0] = (double)property.Value;
                     }
 
-                    property = (ToolProperty)ToolProperty.Find(properties, "Y" + i.ToString());
+                    property = PropertyItem.Find(properties, "Y" + i.ToString());
                     if (property != null && property.Value is double)
                     {
                         points[i][1] = (double)property.Value;
@@ -845,13 +845,13 @@ namespace ChartTools
 
             // Runs after "State", so when both are present the lock checkbox decides between
             // LockedLocation and UnlockedLocation, and any other saved state is replaced.
-            property = (ToolProperty)ToolProperty.Find(properties, "IsLockLocation");
+            property = PropertyItem.Find(properties, "IsLockLocation");
             if (property != null)
             {
                 this.state = ((bool)property.Value == true ? DrawingState.LockedLocation : DrawingState.UnlockedLocation);
             }
 
-            property = (ToolProperty)ToolProperty.Find(properties, "WinNum");
+            property = PropertyItem.Find(properties, "WinNum");
             if (property != null)
             {
                 windowNumber = (int)property.Value;
@@ -937,13 +937,13 @@ namespace ChartTools
             bool ls = false;
             bool rs = false;
 
-            ToolProperty prop = (ToolProperty)ToolProperty.Find(properties, "property.Left ray");
+            PropertyItem prop = PropertyItem.Find(properties, "property.Left ray");
             if (prop != null)
             {
                 ls = (bool)prop.Value;
             }
 
-            prop = (ToolProperty)ToolProperty.Find(properties, "property.Right ray");
+            prop = PropertyItem.Find(properties, "property.Right ray");
             if (prop != null)
             {
                 rs = (bool)prop.Value;
