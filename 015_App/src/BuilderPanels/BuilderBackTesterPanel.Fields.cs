@@ -17,7 +17,7 @@ namespace BuilderPanels
         private bool isFillingSymbols;
         private bool chartUpdatePending;
         private IPerformItems performItems;
-        private Charting.ProgressElement progressElement;
+        private Charting.BackTestProgressPanel progressElement;
         private TcTr.controls.AdvancedStyle.AdvancedComboBox symbolComboBox;
 
         /// <summary>

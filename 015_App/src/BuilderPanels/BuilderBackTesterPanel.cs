@@ -109,7 +109,7 @@ namespace BuilderPanels
 
             InitTradingToolsRenderer(app);
 
-            progressElement = new Charting.ProgressElement(Chart) { Visible = false };
+            progressElement = new Charting.BackTestProgressPanel(Chart) { Visible = false };
             // Drawn in the chart's main window, among the renderers the chart adds there itself.
             Chart.MainWindow2.Renderers.Add(progressElement);
 

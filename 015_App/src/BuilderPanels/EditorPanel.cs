@@ -142,7 +142,7 @@ namespace BuilderPanels
 
         protected EditorPanel(string fileName)
         {
-            separators = new List<SeparatorLine>();
+            separators = new List<Controls2.ColoredPanel>();
 
             wordSeparators = new List<string>
             {
@@ -183,18 +183,18 @@ namespace BuilderPanels
                 toolBarPanel.Controls.Add(logButton);
 
                 
-                separators.Add(new SeparatorLine { Bounds = new Rectangle(51, 1, 2, 21) });
+                separators.Add(new Controls2.ColoredPanel { Bounds = new Rectangle(51, 1, 2, 21) });
                 toolBarPanel.Controls.Add(separators.Last());
 
-                separators.Add(new SeparatorLine { Bounds = new Rectangle(109, 1, 2, 21) });
+                separators.Add(new Controls2.ColoredPanel { Bounds = new Rectangle(109, 1, 2, 21) });
                 toolBarPanel.Controls.Add(separators.Last());
 
-                separators.Add(new SeparatorLine { Bounds = new Rectangle(167, 1, 2, 21) });
+                separators.Add(new Controls2.ColoredPanel { Bounds = new Rectangle(167, 1, 2, 21) });
                 toolBarPanel.Controls.Add(separators.Last());
 
                 // Only this separator is anchored right so it follows navBarHost when the toolbar
                 // resizes. The others keep fixed positions.
-                separators.Add(new SeparatorLine { Bounds = new Rectangle(navBarHost.Right + 7, 1, 2, 21), Anchor = AnchorStyles.Top | AnchorStyles.Right });
+                separators.Add(new Controls2.ColoredPanel { Bounds = new Rectangle(navBarHost.Right + 7, 1, 2, 21), Anchor = AnchorStyles.Top | AnchorStyles.Right });
                 toolBarPanel.Controls.Add(separators.Last());
 
 
@@ -721,7 +721,7 @@ namespace BuilderPanels
 
             Point vPoint = getLineBorders(line);
 
-            currentBreakPoint = new CurrentLineView();
+            currentBreakPoint = new EditorMarkers.LineMarker();
             currentBreakPoint.Document = textEditor.Document;
             currentBreakPoint.Location = textEditor.Document.GetLocation(vPoint.X);
 
@@ -2063,7 +2063,7 @@ namespace BuilderPanels
 
             for (int io = 0; io < separators.Count; io++)
             {
-                SeparatorLine vControl = separators[io];
+                Controls2.ColoredPanel vControl = separators[io];
 
                 vControl.Borders.SetTopColor(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
                 vControl.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
@@ -2334,7 +2334,7 @@ namespace BuilderPanels
 
         private bool isLoading;
 
-        private CurrentLineView currentBreakPoint;
+        private EditorMarkers.LineMarker currentBreakPoint;
 
         private AdvancedButton logButton;
 
@@ -2345,7 +2345,7 @@ namespace BuilderPanels
         }
 
         // navbar part
-        private List<SeparatorLine> separators;
+        private List<Controls2.ColoredPanel> separators;
 
         private List<string> wordSeparators;
 

@@ -3,6 +3,6 @@ namespace DebugVisualization
     partial class DebugVisualizerForm
     {
         /// <summary>The bottom strip with the Back and Close buttons (initializeComponent builds it).</summary>
-        private Forms2.PanelControl panel_buttons;
+        private AdvancedControls.AdvancedPanel panel_buttons;
     }
 }

@@ -259,7 +259,7 @@ namespace DebugVisualization
             panel = new System.Windows.Forms.Panel();
             textBoxX = new AdvancedTextBox();
             emptyLabel = new AdvancedLabel();
-            panel_buttons = new Forms2.PanelControl();
+            panel_buttons = new AdvancedControls.AdvancedPanel();
             OKButton = new AdvancedButton();
             backButton = new AdvancedButton();
             panel.SuspendLayout();

@@ -37,7 +37,7 @@ namespace OptionTrading
         private PricingLibrary.OptionTrader optionTrader;
         private SavedLayout savedLayout;
         private System.Xml.XmlElement savedTableXml;
-        private Controls2.__n6837ac807bbada3d996f00c6 overlayPanel;
+        private AdvancedControls.AdvancedPanel overlayPanel;
         private string overlayText;
         private IContainer extraDisposable;
         /// <summary>
@@ -95,7 +95,7 @@ namespace OptionTrading
             strikeTable.BindTable(new StrikePriceItem(null, null, Core2.AppContext.Instance.GetSettings()), null);
             // Column 0 is hidden; column 1 is the visible strike column styled here.
             strikeTable.tableColumns[1].CellAlignment = DataGridViewContentAlignment.MiddleCenter;
-            strikeTable.tableColumns[1].CellRenderer = new StrikeColumnStyle();
+            strikeTable.tableColumns[1].CellRenderer = new QuickTableControls.CellStyle();
             strikeTable.qdt = false;
             strikeTable.Dock = DockStyle.Fill;
             strikeTable.HeaderVisible = true;
@@ -111,7 +111,7 @@ namespace OptionTrading
             strikesPanel.Controls.Add(strikeTable);
             scrollBar.HandleCreated += Scrollbar_HandleCreated;
             scrollBar.ScrollValueChanged += Scrollbar_ValueChanged;
-            overlayPanel = new Controls2.__n6837ac807bbada3d996f00c6();
+            overlayPanel = new AdvancedControls.AdvancedPanel();
             overlayPanel.Visible = false;
             overlayPanel.Paint += NoData_Paint;
             overlayPanel.TopSeparator.__n08068ad98770b287471f0e69 = true;

@@ -17,7 +17,7 @@ namespace OrderEntry2
 		private ChartActionMenuItem addNewItem;
 		private string addButtonTooltipKey;
 		private IContainer components;
-		private Controls2.__n6837ac807bbada3d996f00c6 panelTop;
+		private AdvancedControls.AdvancedPanel panelTop;
 		private AdvancedButton comboList;
 		private AdvancedButton butAddOrder;
 		private AdvancedButton placeAllActiveOrdersButton;
@@ -512,7 +512,7 @@ namespace OrderEntry2
 
 		private void InitializeComponent()
 		{
-			panelTop = new Controls2.__n6837ac807bbada3d996f00c6();
+			panelTop = new AdvancedControls.AdvancedPanel();
 			comboList = new AdvancedButton();
 			butAddOrder = new AdvancedButton();
 			placeAllActiveOrdersButton = new AdvancedButton

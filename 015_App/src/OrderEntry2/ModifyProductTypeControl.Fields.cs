@@ -14,7 +14,7 @@ namespace OrderEntry2
 		private NumericInput modifyQuantityNumericControl;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox targetProductTypeCombobox;
 		private IPosition riskPosition;
-		private Controls2.SeparatorPanel additionalInfoPanel;
+		private Controls2.ColoredPanel additionalInfoPanel;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel additionalInfoLabel;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedPictureBox additionalInfoPictureBox;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel targetProductTypeLabel;

@@ -306,7 +306,7 @@ namespace OrderEntry2
 			modifyQuantityLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			targetProductTypeCombobox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();
 			modifyQuantityNumericControl = new NumericInput();
-			additionalInfoPanel = new Controls2.SeparatorPanel();
+			additionalInfoPanel = new Controls2.ColoredPanel();
 			additionalInfoPictureBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedPictureBox();
 			additionalInfoLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			SuspendLayout();

@@ -22,7 +22,7 @@ namespace PortfolioModelDialogs
         private AdvancedTextBox tbName;
         private AdvancedLabel lblName;
         private AdvancedTextBox tbDescription;
-        private PanelControl infoPanel;
+        private AdvancedControls.AdvancedPanel infoPanel;
 
         public string GetName()
         {
@@ -82,7 +82,7 @@ namespace PortfolioModelDialogs
             tbName.TextChanged += new System.EventHandler(this.OnTextChanged);
             tbDescription = new AdvancedTextBox();
             btnCreateNew = new AdvancedButton();
-            this.infoPanel = new PanelControl();
+            this.infoPanel = new AdvancedControls.AdvancedPanel();
             ((System.ComponentModel.ISupportInitialize)(this.btnCreateNew)).BeginInit();
             this.infoPanel.SuspendLayout();
             this.SuspendLayout();

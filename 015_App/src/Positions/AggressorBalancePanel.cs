@@ -100,11 +100,11 @@ namespace Positions
             this.zdq = true;
             this.kgb = 0;
             this.kgc = 1;
-            this.kfd = new Controls2.__n6837ac807bbada3d996f00c6();
+            this.kfd = new AdvancedControls.AdvancedPanel();
             this.kfd.Dock = global::System.Windows.Forms.DockStyle.Fill;
             this.kfd.Padding = new global::System.Windows.Forms.Padding(0, 8, 0, 0);
             base.Controls.Add(this.kfd);
-            this.kfa = new Controls2.__n6837ac807bbada3d996f00c6();
+            this.kfa = new AdvancedControls.AdvancedPanel();
             this.kfa.Dock = global::System.Windows.Forms.DockStyle.Top;
             this.kfa.Height = 34;
             this.kfa.Padding = new global::System.Windows.Forms.Padding(0, 8, 0, 0);
@@ -119,7 +119,7 @@ namespace Positions
             this.kez.Location = new global::System.Drawing.Point(this.kfa.Width - this.kez.Width - 8, 8);
             this.kez.Anchor = (global::System.Windows.Forms.AnchorStyles.Top | global::System.Windows.Forms.AnchorStyles.Right);
             this.kfa.Controls.Add(this.kez);
-            this.kfb = new Controls2.__n6837ac807bbada3d996f00c6();
+            this.kfb = new AdvancedControls.AdvancedPanel();
             this.kfb.Size = new global::System.Drawing.Size(620, 500);
             this.kem = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.kem.TextAlign = global::System.Drawing.ContentAlignment.MiddleCenter;
@@ -137,7 +137,7 @@ namespace Positions
             this.kep.TextAlign = global::System.Drawing.ContentAlignment.MiddleCenter;
             this.kep.Dock = global::System.Windows.Forms.DockStyle.Top;
             this.kep.Anchor = (global::System.Windows.Forms.AnchorStyles.Top | global::System.Windows.Forms.AnchorStyles.Left);
-            this.kfc = new Controls2.__n6837ac807bbada3d996f00c6();
+            this.kfc = new AdvancedControls.AdvancedPanel();
             this.kfc.Size = new global::System.Drawing.Size(620, 145);
             this.kel = new zh();
             this.kel.AutoSize = true;
@@ -156,7 +156,7 @@ namespace Positions
             this.kel.Controls.Add(this.ken, 1, 0);
             this.kel.Controls.Add(this.keo, 2, 0);
             this.kel.Controls.Add(this.kep, 3, 0);
-            Controls2.__n6837ac807bbada3d996f00c6 chartGroup = new Controls2.__n6837ac807bbada3d996f00c6();
+            global::AdvancedControls.AdvancedPanel chartGroup = new AdvancedControls.AdvancedPanel();
             chartGroup.Size = new global::System.Drawing.Size(620, 169);
             this.kex = new __n799677151497a1684a165208.__n477036426b1e2f44d6a3d0c3();
             this.kex.Dock = global::System.Windows.Forms.DockStyle.Fill;

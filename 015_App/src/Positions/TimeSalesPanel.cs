@@ -127,7 +127,7 @@ namespace Positions
         /// </summary>
         protected Quote1Message previousQuote = null;
 
-        private __n6837ac807bbada3d996f00c6 TimeSalesHeaderPanel;
+        private AdvancedControls.AdvancedPanel TimeSalesHeaderPanel;
         private Panel SymbolsLookupPanel;
         private Panel noData;
         private AdvancedStyle.AdvancedLabel infoLabel;
@@ -305,7 +305,7 @@ namespace Positions
             jbInit();
 
             // Панель котировок
-            TimeSalesHeaderPanel = new __n6837ac807bbada3d996f00c6();
+            TimeSalesHeaderPanel = new AdvancedControls.AdvancedPanel();
             TimeSalesHeaderPanel.Dock = DockStyle.Top;
             TimeSalesHeaderPanel.TabStop = false;
             this.Controls.Add(TimeSalesHeaderPanel);

@@ -965,7 +965,7 @@ namespace Scalper
                     if (visualTradingController != null)
                     {
                         visualTradingController.VisualTrading(null, ChartStyles.VisualTradingAction.CloseAllPositions,
-                                new Resources.VisualTradingArgs { Items = positions });
+                                new ChartStyles.TradingContext { Items = positions });
                     }
                 }                
                 return true;

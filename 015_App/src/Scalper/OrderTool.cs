@@ -220,7 +220,7 @@ namespace Scalper
 			};
 			IsDragging = true;
 			visualTradingController.VisualTrading(Order, ChartStyles.VisualTradingAction.ModifyPrice,
-				new Resources.VisualTradingArgs {NewPrice = newPrice, OnSuccess = acceptMoveHandler, OnCancel = declineMoveHandler});
+				new ChartStyles.TradingContext {NewPrice = newPrice, OnSuccess = acceptMoveHandler, OnCancel = declineMoveHandler});
 		}
 		/// <summary>
 		/// Возвращает вложенные отложенные заявки на их исходные цены

@@ -224,7 +224,7 @@ namespace Scalper
 
                     this.pendingPrice = double.NaN;
                 };
-                visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.ModifyAttachedStopLoss, new VisualTradingArgs
+                visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.ModifyAttachedStopLoss, new ChartStyles.TradingContext
                 {
                     NewPrice = newPrice,
                     OnSuccess = handler,
@@ -242,7 +242,7 @@ namespace Scalper
                 }
                 this.pendingPrice = double.NaN;
             };
-            visualTradingController.VisualTrading(this.parentOrder, this.isStopLimit ? VisualTradingAction.ModifyStopLossLimit : VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
+            visualTradingController.VisualTrading(this.parentOrder, this.isStopLimit ? VisualTradingAction.ModifyStopLossLimit : VisualTradingAction.ModifyStopLoss, new ChartStyles.TradingContext
             {
                 NewPrice = newPrice,
                 IsTrailingStop = this.IsTrailing,
@@ -290,7 +290,7 @@ namespace Scalper
                 // changes.
                 bool slMode = !this.IsTrailing;
                 double price = (this.order == null) ? (this.parentOrder as Order)?.GetStopPrice() ?? double.NaN : this.order.GetPrice();
-                visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
+                visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.ModifyStopLoss, new ChartStyles.TradingContext
                 {
                     NewPrice = price,
                     IsTrailingStop = slMode,
@@ -498,7 +498,7 @@ namespace Scalper
                 this.isBusy = false;
             };
             this.isBusy = true;
-            visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.ModifyStopLimit, new VisualTradingArgs
+            visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.ModifyStopLimit, new ChartStyles.TradingContext
             {
                 NewPrice = newPrice,
                 OnSuccess = @object,

@@ -130,7 +130,7 @@ namespace Scalper
                     }
                     pendingPrice = double.NaN;
                 };
-                visualTradingController.VisualTrading(position, ChartStyles.VisualTradingAction.MoveTakeProfit, new Resources.VisualTradingArgs
+                visualTradingController.VisualTrading(position, ChartStyles.VisualTradingAction.MoveTakeProfit, new ChartStyles.TradingContext
                 {
                     NewPrice = newPrice,
                     OnSuccess = item,
@@ -150,7 +150,7 @@ namespace Scalper
             };
             // The marker is flagged pending until the placement succeeds or is reset.
             isPending = true;
-            visualTradingController.VisualTrading(position, ChartStyles.VisualTradingAction.PlaceTakeProfit, new Resources.VisualTradingArgs
+            visualTradingController.VisualTrading(position, ChartStyles.VisualTradingAction.PlaceTakeProfit, new ChartStyles.TradingContext
             {
                 NewPrice = newPrice,
                 OnSuccess = lst2,

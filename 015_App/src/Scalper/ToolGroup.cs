@@ -70,7 +70,7 @@ namespace Scalper
                     // Orders are sorted by the renderer's position comparer before the batch is
                     // sent.
                     list.Sort(renderer.GetPositionComparer());
-                    visualTradingController?.VisualTrading((BaseOrderPosition)null, ChartStyles.VisualTradingAction.ChangeQuantity, new Resources.VisualTradingArgs
+                    visualTradingController?.VisualTrading((BaseOrderPosition)null, ChartStyles.VisualTradingAction.ChangeQuantity, new ChartStyles.TradingContext
                     {
                         Items = list
                     });

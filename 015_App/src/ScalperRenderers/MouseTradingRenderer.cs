@@ -1249,7 +1249,7 @@ namespace ScalperRenderers
                 else
                     order.SetPrice( currentPrice );
 
-                visualTradingController?.VisualTrading( null, VisualTradingAction.TrailingStop, new VisualTradingArgs() { Order = order } );
+                visualTradingController?.VisualTrading( null, VisualTradingAction.TrailingStop, new ChartStyles.TradingContext() { Order = order } );
             }
             else
             {

@@ -10,8 +10,8 @@ namespace Screens
         private string title;
         private AccountSelection.ColumnParams[] columns;
         private QuickTableControls.QuickTable attachmentsTable;
-        private Controls2.SeparatorLine topSeparator;
-        private Controls2.SeparatorLine bottomSeparator;
+        private Controls2.ColoredPanel topSeparator;
+        private Controls2.ColoredPanel bottomSeparator;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton okButton;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton cancelButton;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox commentText;

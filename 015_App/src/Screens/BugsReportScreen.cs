@@ -26,8 +26,8 @@ namespace Screens
         {
             attachmentsTable = new QuickTableControls.QuickTable();
             screenshotNumber = 1;
-            topSeparator = new Controls2.SeparatorLine();
-            bottomSeparator = new Controls2.SeparatorLine();
+            topSeparator = new Controls2.ColoredPanel();
+            bottomSeparator = new Controls2.ColoredPanel();
             base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             InitializeComponent();
             ((System.Windows.Forms.Control)(object)okButton).BringToFront();

@@ -17,7 +17,7 @@ namespace Screens
     {
         private bool cancelRequested;
         private string additionalError;
-        private Controls2.AdvancedSimplePanel additionalErrorPanel;
+        private Controls2.ColoredPanel additionalErrorPanel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel additionalErrorLabel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedPictureBox additionalErrorsPictureBox;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton modifyBtn;

@@ -550,7 +550,7 @@ namespace Screens
             this.additionalErrorLabel.TextAlignment = System.Drawing.StringAlignment.Near;
             this.additionalErrorLabel.TextLineAlignment = System.Drawing.StringAlignment.Center;
             this.additionalErrorLabel.TextChanged += AdditionalErrorLabel_TextChanged;
-            this.additionalErrorPanel = new Controls2.AdvancedSimplePanel();
+            this.additionalErrorPanel = new Controls2.ColoredPanel();
             this.additionalErrorPanel.Controls.Add(this.additionalErrorsPictureBox);
             this.additionalErrorPanel.Controls.Add(this.additionalErrorLabel);
             this.additionalErrorPanel.Location = new System.Drawing.Point(0, 440);

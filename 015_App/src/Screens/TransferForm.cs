@@ -72,8 +72,8 @@ namespace Screens
         private AdvancedLabel TransferRateValueLabel;
         private AdvancedLabel RequiredAmountValueLabel;
         private AdvancedLabel TransferFeeValueLabel;
-        private SeparatorPanel transferPanel;
-        private SeparatorPanel ButtonPanel;
+        private Controls2.ColoredPanel transferPanel;
+        private Controls2.ColoredPanel ButtonPanel;
         private AdvancedComboBox fromAssetBox;
         private AdvancedLabel fromAssetLabel;
         private AdvancedLabel toAssetLabel;
@@ -904,8 +904,8 @@ namespace Screens
             this.RequiredAmountValueLabel = new AdvancedLabel();
             this.TransferFeeValueLabel = new AdvancedLabel();
             this.amountNumeric = new NumericInput();
-            this.transferPanel = new SeparatorPanel();
-            this.ButtonPanel = new SeparatorPanel();
+            this.transferPanel = new Controls2.ColoredPanel();
+            this.ButtonPanel = new Controls2.ColoredPanel();
             this.fromAssetBox = new AdvancedComboBox();
             this.fromAssetLabel = new AdvancedLabel();
             this.toAssetLabel = new AdvancedLabel();

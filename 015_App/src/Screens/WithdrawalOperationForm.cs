@@ -58,9 +58,9 @@ namespace Screens
         private AccountLookup2 usersLookup;
         private AdvancedComboBox asset1ComboBox;
         private AdvancedLabel asset1Label;
-        private BorderPanel buttonsPanel;
-        private BorderPanel middlePanel;
-        private BorderPanel withdrawalFeePanel;
+        private Controls2.ColoredPanel buttonsPanel;
+        private Controls2.ColoredPanel middlePanel;
+        private Controls2.ColoredPanel withdrawalFeePanel;
         private AdvancedLabel feeTitleLabel;
         private AdvancedLabel requiredAmountTitleLabel;
         private AdvancedLabel feeLabel;
@@ -917,10 +917,10 @@ namespace Screens
             avaliableNumeric = new NumericInput();
             asset1ComboBox = new AdvancedComboBox();
             asset1Label = new AdvancedLabel();
-            buttonsPanel = new BorderPanel();
-            middlePanel = new BorderPanel();
+            buttonsPanel = new Controls2.ColoredPanel();
+            middlePanel = new Controls2.ColoredPanel();
             usersLookup = new AccountLookup2();
-            withdrawalFeePanel = new BorderPanel();
+            withdrawalFeePanel = new Controls2.ColoredPanel();
             feeTitleLabel = new AdvancedLabel();
             requiredAmountTitleLabel = new AdvancedLabel();
             feeLabel = new AdvancedLabel();

@@ -24,7 +24,7 @@ namespace AlertServices
             return session != null && session.IsFunctionAllowed(com.TalnoNor.Trading.RulesSet.FUNCTION_ALERTS);
         }
 
-        public void CreateVisualTradingPanel(InstrumentDescription instrument, Account account, AlertSettings settings, double price, AlertType alertType, AlertCondition condition)
+        public void CreateVisualTradingPanel(InstrumentDescription instrument, Account account, AlertSettings.AlertSettingsBase settings, double price, AlertType alertType, AlertCondition condition)
         {
             AlertManagement.AlertManager.Instance.SendCreateRequest(instrument, account, settings, price, alertType, condition);
         }

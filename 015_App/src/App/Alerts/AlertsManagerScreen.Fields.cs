@@ -6,6 +6,6 @@ namespace App.Alerts
         private QuickTableControls.QuickTable quickTable;
 
         /// <summary>The bar under the table holding the add-alert button (InitializeComponent makes it).</summary>
-        private Forms2.PanelControl bottomPanel;
+        private AdvancedControls.AdvancedPanel bottomPanel;
     }
 }

@@ -446,7 +446,7 @@ namespace App.Alerts
 
         void InitializeComponent()
         {
-            this.bottomPanel = new PanelControl();
+            this.bottomPanel = new AdvancedControls.AdvancedPanel();
             this.quickTable = new QuickTable();
             this.addAlertButton = new AdvancedButton();
             this.quickTable.SuspendLayout();

@@ -34,7 +34,7 @@ namespace App.ConnectionSetup
         private string[][] screenData;
 
         private IContainer components;
-        private PanelControl panel1;
+        private AdvancedControls.AdvancedPanel panel1;
         private TableLayoutPanel controlsTable;
         private ContentPanel mainPanel;
         private AdvancedLabel messageLabel;
@@ -596,7 +596,7 @@ namespace App.ConnectionSetup
         private void InitializeComponent()
         {
             this.mainPanel = new ContentPanel();
-            this.panel1 = new PanelControl();
+            this.panel1 = new AdvancedControls.AdvancedPanel();
             this.controlsTable = new TableLayoutPanel();
             this.messageLabel = new AdvancedLabel();
             this.mainPanel.SuspendLayout();

@@ -57,10 +57,10 @@ namespace App.ConnectionSetup
 		private AdvancedButton addButton;
 		private AdvancedButton removeButton;
 		private ActionTreeView treeViewAvailable;
-		private PanelControl panelAvailable;
-		private PanelControl panelCurrent;
+		private AdvancedControls.AdvancedPanel panelAvailable;
+		private AdvancedControls.AdvancedPanel panelCurrent;
 		private ActionTreeView treeViewCurrent;
-		private PanelControl bottomPanel;
+		private AdvancedControls.AdvancedPanel bottomPanel;
 		private AdvancedButton OKButton;
 		private AdvancedButton CancelButton2;
 		private AdvancedLabel labAvailable;
@@ -598,10 +598,10 @@ namespace App.ConnectionSetup
 			addButton = new AdvancedButton();
 			removeButton = new AdvancedButton();
 			treeViewAvailable = new ActionTreeView();
-			panelAvailable = new PanelControl();
-			panelCurrent = new PanelControl();
+			panelAvailable = new AdvancedControls.AdvancedPanel();
+			panelCurrent = new AdvancedControls.AdvancedPanel();
 			treeViewCurrent = new ActionTreeView();
-			bottomPanel = new PanelControl();
+			bottomPanel = new AdvancedControls.AdvancedPanel();
 			OKButton = new AdvancedButton();
 			CancelButton2 = new AdvancedButton();
 			labAvailable = new AdvancedLabel();

@@ -3,7 +3,7 @@ namespace App.ConnectionSetup
 	partial class QuickTreeViewForm
 	{
 		// The panels InitializeComponent makes.
-		private Forms2.PanelControl bottomPanel;
-		private Forms2.PanelControl clipboardPanel;
+		private AdvancedControls.AdvancedPanel bottomPanel;
+		private AdvancedControls.AdvancedPanel clipboardPanel;
 	}
 }

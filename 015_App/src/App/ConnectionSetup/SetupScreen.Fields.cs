@@ -10,12 +10,12 @@ namespace App.ConnectionSetup
         private List<ClientConnection> _conns;
 
         // The panels InitializeComponent makes.
-        private Forms2.PanelControl _bottomPanel;
-        private Forms2.PanelControl _leftPanel;
-        private Forms2.PanelControl _fillPanel;
+        private AdvancedControls.AdvancedPanel _bottomPanel;
+        private AdvancedControls.AdvancedPanel _leftPanel;
+        private AdvancedControls.AdvancedPanel _fillPanel;
 
         // The tree of connections and the scrolling grid of the selected connection's fields.
         private ActionTreeView _conntable;
-        private Forms2.ScrollablePanelControl _validateValuePropertyGrid;
+        private Forms2.ScrollablePanel _validateValuePropertyGrid;
     }
 }

@@ -16,7 +16,7 @@ using __nace610bb5dc23c8bbc321a66;
 using __nfbd2a975eb46aab1823cd5cc;
 using __n87f25a92f642ed04df4e8b0e;
 using ConnectionList = Connections.ConnectionList;
-using PanelControl = Forms2.PanelControl;
+using PanelControl = AdvancedControls.AdvancedPanel;
 using NodeEventArgs = App.Trees.NodeEventArgs;
 using NodeDropEventArgs = App.Trees.NodeEventArgs2;
 using NodeEventHandler = App.Trees.NodeEventHandler;
@@ -1082,7 +1082,7 @@ namespace App.ConnectionSetup
             this._conntable = new ActionTreeView();
             this._acceptButton = new AdvancedButton();
             this._cancelButton = new AdvancedButton();
-            this._validateValuePropertyGrid = new Forms2.ScrollablePanelControl();
+            this._validateValuePropertyGrid = new Forms2.ScrollablePanel();
             this._bottomPanel.SuspendLayout();
             this._leftPanel.SuspendLayout();
             this._fillPanel.SuspendLayout();

@@ -3,10 +3,10 @@ namespace App.ConnectionSetup
 	partial class StrategyPropertiesForm
 	{
 		// The controls InitializeComponent makes.
-		private Forms2.PanelControl mainPanel;
-		private Forms2.PanelControl buttonsPanel;
-		private Forms2.ScrollablePanelControl mainParams;
-		private Forms2.ScrollablePanelControl inputParams;
+		private AdvancedControls.AdvancedPanel mainPanel;
+		private AdvancedControls.AdvancedPanel buttonsPanel;
+		private Forms2.ScrollablePanel mainParams;
+		private Forms2.ScrollablePanel inputParams;
 		// The strategy whose parameters the form edits.
 		private Indicators.CustomColumnFactory strategy;
 	}

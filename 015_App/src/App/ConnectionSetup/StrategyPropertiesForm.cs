@@ -197,11 +197,11 @@ namespace App.ConnectionSetup
 
         private void InitializeComponent()
         {
-            this.mainPanel = new Forms2.PanelControl();
-            this.mainParams = new Forms2.ScrollablePanelControl();
-            this.inputParams = new Forms2.ScrollablePanelControl();
+            this.mainPanel = new AdvancedControls.AdvancedPanel();
+            this.mainParams = new Forms2.ScrollablePanel();
+            this.inputParams = new Forms2.ScrollablePanel();
             this.tabStrip = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStrip();
-            this.buttonsPanel = new Forms2.PanelControl();
+            this.buttonsPanel = new AdvancedControls.AdvancedPanel();
             this.cancelButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.applyButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.mainPanel.SuspendLayout();

@@ -11,15 +11,15 @@ namespace App.ConnectionSetup
     {
         // The controls InitializeComponent makes.
         private QuickTable favoritesTable;
-        private PanelControl mainPanel;
-        private PanelControl propertiesPanel;
+        private AdvancedControls.AdvancedPanel mainPanel;
+        private AdvancedControls.AdvancedPanel propertiesPanel;
         private Screens.TimeFramePropertiesPanel timeFramePropertiesPanel;
-        private PanelControl editModeHeaderPanel;
-        private PanelControl propertiesButtonsPanel;
-        private PanelControl leftPanel;
-        private PanelControl tablePanel;
-        private PanelControl tableButtonPanel;
-        private PanelControl listOfFavoritesHeaderPanel;
+        private AdvancedControls.AdvancedPanel editModeHeaderPanel;
+        private AdvancedControls.AdvancedPanel propertiesButtonsPanel;
+        private AdvancedControls.AdvancedPanel leftPanel;
+        private AdvancedControls.AdvancedPanel tablePanel;
+        private AdvancedControls.AdvancedPanel tableButtonPanel;
+        private AdvancedControls.AdvancedPanel listOfFavoritesHeaderPanel;
 
         // The time frames the form opened with, and the caller's callbacks for the saved list and the chosen time frame.
         private List<TimeFrameInfo> initialItems;

@@ -363,20 +363,20 @@ namespace App.ConnectionSetup
 
         private void InitializeComponent()
         {
-            this.mainPanel = new PanelControl();
-            this.propertiesPanel = new PanelControl();
+            this.mainPanel = new AdvancedControls.AdvancedPanel();
+            this.propertiesPanel = new AdvancedControls.AdvancedPanel();
             this.timeFramePropertiesPanel = new TimeFramePropertiesPanel();
-            this.editModeHeaderPanel = new PanelControl();
+            this.editModeHeaderPanel = new AdvancedControls.AdvancedPanel();
             this.editModeLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.propertiesButtonsPanel = new PanelControl();
+            this.propertiesButtonsPanel = new AdvancedControls.AdvancedPanel();
             this.applyButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.addToFavoritesButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.separatorPanel = new System.Windows.Forms.Panel();
-            this.leftPanel = new PanelControl();
-            this.tablePanel = new PanelControl();
-            this.tableButtonPanel = new PanelControl();
+            this.leftPanel = new AdvancedControls.AdvancedPanel();
+            this.tablePanel = new AdvancedControls.AdvancedPanel();
+            this.tableButtonPanel = new AdvancedControls.AdvancedPanel();
             this.editModeButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
-            this.listOfFavoritesHeaderPanel = new PanelControl();
+            this.listOfFavoritesHeaderPanel = new AdvancedControls.AdvancedPanel();
             this.listOfFavoritesLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.mainPanel.SuspendLayout();
             this.propertiesPanel.SuspendLayout();

@@ -399,7 +399,7 @@ namespace App.ModelCards {
         private void InitializeComponent()
         {
             this.scrollablePanel = new AdvancedControlPanel();
-            this.addCardButton = new Controls2.__n6837ac807bbada3d996f00c6();
+            this.addCardButton = new AdvancedControls.AdvancedPanel();
             this.cardsPanel = new System.Windows.Forms.FlowLayoutPanel();
             this.scrollablePanel.SuspendLayout();
             this.SuspendLayout();
@@ -456,7 +456,7 @@ namespace App.ModelCards {
 
         private AdvancedControlPanel scrollablePanel;
         private System.Windows.Forms.FlowLayoutPanel cardsPanel;
-        private Controls2.__n6837ac807bbada3d996f00c6 addCardButton;
+        private AdvancedControls.AdvancedPanel addCardButton;
 
         /// <summary>
         /// Required designer variable.

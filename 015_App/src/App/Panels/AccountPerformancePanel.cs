@@ -42,7 +42,7 @@ namespace App.Panels
     {
         #region fields
 
-        private SeparatorPanel topPanel;
+        private Controls2.ColoredPanel topPanel;
         private AdvancedControlPanel mainPanel;
         private UserSelector accountsList;
         private NewTradeSelector tradeSelectornew;
@@ -1292,7 +1292,7 @@ namespace App.Panels
         /// </summary>
         private void InitializeComponent2()
         {
-            this.topPanel = new SeparatorPanel();
+            this.topPanel = new Controls2.ColoredPanel();
             this.mainPanel = new AdvancedControlPanel();
 
             this.Controls.Add(this.mainPanel);

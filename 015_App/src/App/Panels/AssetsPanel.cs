@@ -18,7 +18,7 @@ namespace App.Panels
     [Controls2.ScreenNameAttribute("AllPricePanel")]
     public class AssetsPanel : ApplicationPanelBase
     {
-        private Overlays.WaitIndicator waitIndicator;
+        private Overlays.LoadingOverlay waitIndicator;
         private string _waitText;
         private string _lockByExchangeReason;
         private string _noAssetsSelectedReason;
@@ -414,7 +414,7 @@ namespace App.Panels
         public override void jbInit()
         {
             _createTableComponents();
-            waitIndicator = new Overlays.WaitIndicator(PositionStore);
+            waitIndicator = new Overlays.LoadingOverlay(PositionStore);
             _createSearchControls();
             _createContextMenu();
             AddHotkeys();

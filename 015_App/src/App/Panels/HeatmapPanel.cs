@@ -422,7 +422,7 @@ namespace App.Panels
             // Async void: an exception thrown by the load is not returned to the tab strip that
             // raised the event.
             await _heatmap.LoadHeatmapAsync(newInstrumentList,
-                new HeatmapStateEventArgs(newAlgorithmCommonId, newInstrumentList.GetId()));
+                new GradationScale.HeatmapCacheInfo(newAlgorithmCommonId, newInstrumentList.GetId()));
         }
 
         /// <summary>

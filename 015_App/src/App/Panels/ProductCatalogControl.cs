@@ -36,7 +36,7 @@ namespace App.Panels
         private IContainer components;
         private AdvancedControlPanel scrollablePanel;
         private Panel placeHolderPanel;
-        private Controls2.__n6837ac807bbada3d996f00c6 topPanel;
+        private AdvancedControls.AdvancedPanel topPanel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox filterComboBox;
         #endregion
 
@@ -407,7 +407,7 @@ namespace App.Panels
         {
             scrollablePanel = new AdvancedControlPanel();
             placeHolderPanel = new System.Windows.Forms.Panel();
-            topPanel = new Controls2.__n6837ac807bbada3d996f00c6();
+            topPanel = new AdvancedControls.AdvancedPanel();
             filterComboBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();
             SuspendLayout();
             // 

@@ -1019,7 +1019,7 @@ namespace App.Panels
                 // Paths under this folder are resolved only by file name.
                 if (name.Contains("NinjaTrader.Custom\\"))
                 {
-                    fileName = getProjectPath(Path.GetFileNameWithoutExtension(name), true, new CustomComparer());
+                    fileName = getProjectPath(Path.GetFileNameWithoutExtension(name), true, new App.Panels.ProjectComparer());
                 }
                 else
                 {
@@ -1037,13 +1037,13 @@ namespace App.Panels
                             projName = name.Substring(start + 1, splitPos - start - 1);
                         }
 
-                        fileName = getProjectPath(projName, true, new DefaultComparer());
+                        fileName = getProjectPath(projName, true, new App.Panels.ProjectComparer());
                         // If no project file matches the folder name, the lookup is retried with
                         // the file's own name without its extension.
                         if (fileName == null)
                         {
                             projName = Path.GetFileNameWithoutExtension(name);
-                            fileName = getProjectPath(projName, true, new DefaultComparer());
+                            fileName = getProjectPath(projName, true, new App.Panels.ProjectComparer());
                         }
                     }
                     else if(realPath)
@@ -1053,7 +1053,7 @@ namespace App.Panels
                     else
                     {
                         name = Path.GetFileNameWithoutExtension(name);
-                        fileName = getProjectPath(name, true, new DefaultComparer());
+                        fileName = getProjectPath(name, true, new App.Panels.ProjectComparer());
                     }
                 }
                 BuilderManager.Instance.OpenSourceFile(fileName);

@@ -25,13 +25,13 @@ namespace App.Panels
         protected Action panelCloseCallback => closeCallback;
         protected StyledButtonBase panelButton => anchorButton;
         protected Controls2.AdvancedPictureBoxWithText noDataPicture => noDataPictureBox;
-        protected Controls2.__n6837ac807bbada3d996f00c6 emptyLabel => noDataPanel;
+        protected AdvancedControls.AdvancedPanel emptyLabel => noDataPanel;
         // The same no-data block under the names the trading ideas and live streams panels use.
-        protected Controls2.__n6837ac807bbada3d996f00c6 tradingIdeasNoDataPanel => noDataPanel;
+        protected AdvancedControls.AdvancedPanel tradingIdeasNoDataPanel => noDataPanel;
         protected Controls2.AdvancedPictureBoxWithText tradingIdeasNoDataIcon => noDataPictureBox;
         protected Controls2.AdvancedPictureBoxWithText noDataLabel => noDataPictureBox;
         private bool isAnimating;
-        protected Controls2.__n6837ac807bbada3d996f00c6 noDataPanel;
+        protected AdvancedControls.AdvancedPanel noDataPanel;
         private Controls2.AdvancedPictureBoxWithText noDataPictureBox;
 
         public SlidingPanel(Core2.AppContext app)
@@ -60,7 +60,7 @@ namespace App.Panels
 
         private void InitializeUi()
         {
-            noDataPanel = new Controls2.__n6837ac807bbada3d996f00c6();
+            noDataPanel = new AdvancedControls.AdvancedPanel();
             noDataPictureBox = new Controls2.AdvancedPictureBoxWithText();
             noDataPanel.Controls.Add(noDataPictureBox);
             noDataPanel.Dock = System.Windows.Forms.DockStyle.Fill;

@@ -57,7 +57,7 @@ namespace App.CumulativeCharts
 			addNewAlertRect = Rectangle.Empty;
 			addNewAlertIconRect = Rectangle.Empty;
 			hoverPlotValue = double.NaN;
-			userProperties = new AlertServices.AlertSettings();
+			userProperties = new AlertSettings.AlertSettingsBase();
 			this.advancedChart = advancedChart;
 		}
 
@@ -230,7 +230,7 @@ namespace App.CumulativeCharts
 
         #region Fields
 
-        protected internal AlertServices.AlertSettings userProperties;
+        protected internal AlertSettings.AlertSettingsBase userProperties;
         protected internal bool accessAccountCheck;
         protected internal Bitmap addNewAlertIconBmp;
         protected internal Rectangle addNewAlertIconRect;

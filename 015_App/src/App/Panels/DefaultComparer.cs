@@ -1,7 +1,0 @@
-namespace App.Panels
-{
-    /// <summary>The plain match: a project file by its project's name.</summary>
-    public class DefaultComparer : ProjectComparer
-    {
-    }
-}
