@@ -67,11 +67,17 @@ namespace Tests.Scripts014
                 Assert.True(WaitFor(() => bands.BarCount >= bars.Count), "the bands did not run");
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.YAxisScale, DataMode.Logarithmic, true));
                 AdvancedChartBaseIndicatorRenderer plate = chart.MainWindow2.SeriesGroup.Indicators.Last();
-                Dictionary<int, int> shown = Tests.Chart017.ChartTests.Paint(chart);
-                plate.Visible = false;
-                Dictionary<int, int> hidden = Tests.Chart017.ChartTests.Paint(chart);
-                int drawn = shown.Where(colour => !hidden.ContainsKey(colour.Key)).Sum(colour => colour.Value);
-                Assert.True(drawn > 1000, "the bands drew " + drawn + " pixels");
+                int drawn = 0;
+                // Painted again while the chart settles after the switch to the log scale.
+                Assert.True(WaitFor(() =>
+                {
+                    plate.Visible = true;
+                    Dictionary<int, int> shown = Tests.Chart017.ChartTests.Paint(chart);
+                    plate.Visible = false;
+                    Dictionary<int, int> hidden = Tests.Chart017.ChartTests.Paint(chart);
+                    drawn = shown.Where(colour => !hidden.ContainsKey(colour.Key)).Sum(colour => colour.Value);
+                    return drawn > 1000;
+                }), "the bands drew " + drawn + " pixels");
             }
             finally
             {
