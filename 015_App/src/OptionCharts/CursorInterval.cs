@@ -1,14 +1,17 @@
+using com.TalnoNor.Trading.AdvancedChartNamespace;
+
 namespace OptionCharts
 {
 	/// <summary>
-	/// The two crosslines that bound the analyzer's price range. With UpdateDependentControls on, moving one moves the
-	/// other with it (the range is a single price).
+	/// The two crosslines that bound the analyzer's price range, each a range stick (its price in Data, the text shown
+	/// beside it in AdditionalText). With UpdateDependentControls on, moving one moves the other with it (the range
+	/// is a single price).
 	/// </summary>
 	public class CursorInterval
 	{
-		private readonly Crossline[] crosslines = { new Crossline(), new Crossline() };
+		private readonly DateRangeStick[] crosslines = { new DateRangeStick(), new DateRangeStick() };
 
-		public Crossline[] Crosslines
+		public DateRangeStick[] Crosslines
 		{
 			get { return crosslines; }
 		}

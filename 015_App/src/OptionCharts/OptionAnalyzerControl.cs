@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.util;
 
 namespace OptionCharts
@@ -18,7 +19,7 @@ namespace OptionCharts
 			ColorStyleWidth = new ChartStyles.LineStyle(Color.SteelBlue, 0, 1);
 		}
 
-		public event RangePricesHandler RangePricesChanged;
+		public event Action<double, double> RangePricesChanged;
 
 		/// <summary>The underlying's price now.</summary>
 		public double BasePrice { get; set; }
@@ -79,7 +80,7 @@ namespace OptionCharts
 				int count = ProbabilityType == ProbabilityCalculationType.SINGLE ? 1 : 2;
 				for (int i = 0; i < count; i++)
 				{
-					Crossline line = cursorInterval.Crosslines[i];
+					DateRangeStick line = cursorInterval.Crosslines[i];
 					float x = i == 0 ? x1 : x2;
 					gr.DrawLine(pen, x, plot.Top, x, plot.Bottom);
 					string text = chart.FormatPrice(line.Data) + (string.IsNullOrEmpty(line.AdditionalText) ? "" : " " + line.AdditionalText);
