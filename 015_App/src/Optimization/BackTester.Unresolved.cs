@@ -81,61 +81,14 @@ namespace Optimization
 {
     using Localization = global::Localization.Localizer;
     /// <summary>
-    /// Steps of a back test that rest on parts of the terminal not in this build: the connection's
-    /// tester mode and settings, the price type, the script cache's optimization flag, the run's
-    /// duration, the script loading brackets and indicator settings store.
+    /// Steps of a back test that rest on parts of the terminal not in this build: the builder's
+    /// connection settings, module preparation and the indicator settings store.
     /// </summary>
     internal partial class BackTester
     {
-        partial void SetTesterConnectionMode()
-        {
-            testConnection.SetMode(ConnectionModes.Tester);
-        }
-
         partial void ApplyTesterConnectionSettings()
         {
             appContext.ApplyConnectionSettings(builderSettings.ConnectionSettings);
-        }
-
-        partial void CopyPriceType(CashItem lastTestedInstrument)
-        {
-            var accTypeQc = testerQuoteCache;
-            testerDataCache.PriceType =
-                lastTestedInstrument.Instrument.GetDataCache().PriceType;
-            accTypeQc.PriceTypeId =
-                lastTestedInstrument.Instrument.GetDataCache().PriceType;
-        }
-
-        partial void SetRequestOptions(ConnectMessage settings, TradingStrategy testUnitStrategy, bool isOptimize)
-        {
-            settings.SetOptimize(isOptimize);
-            settings.SetScriptCache(testUnitStrategy.CSharpScript?.ScriptCache);
-        }
-
-        partial void SetScriptOptimization(TradingStrategy testUnitStrategy, bool isOptimize)
-        {
-            var curScript = ((Strategy.ScriptInstance)testUnitStrategy).CSharpScript;
-            if (curScript != null)
-            {
-                curScript.ScriptCache.IsOptimization = isOptimize;
-            }
-        }
-
-        partial void RecordDuration(TradingStrategy testUnitStrategy, DateTime initTime)
-        {
-            // The duration is recorded only when update-immediately is off.
-            if (!testUnitStrategy.UpdateImmediately)
-            {
-                testUnitStrategy.SetDuration(initTime.Ticks - testUnitStrategy.GetStartTime().Ticks);
-            }
-        }
-
-        partial void SetRealTimeTrading(ScriptProcess strategy, ExecutionMode runtimeMode)
-        {
-            if (runtimeMode == ExecutionMode.Debug)
-            {
-                ((Strategy.Strategy)(object)strategy).SetRealTimeTrading(true);
-            }
         }
 
         partial void ApplyIndicatorSettings()
@@ -159,21 +112,6 @@ namespace Optimization
             {
                 cscriptModule.Prepare();
             }
-        }
-
-        partial void BeginLoad(ScriptInstance script)
-        {
-            script.BeginLoad();
-        }
-
-        partial void EndLoad(ScriptInstance script)
-        {
-            script?.EndLoad();
-        }
-
-        partial void SetDataCacheOptimizationMode(bool isAutonomous)
-        {
-            ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.DCache.SetOptimizationMode(isAutonomous);
         }
     }
 }

@@ -53,6 +53,7 @@ using TradeServerEmulator = App.IxmevoHistory.EmulatorHandle;
 using ExecutionMode = ProjectModel.WatchKind;
 using TestConnection = Connections.VendorConnection;
 using ConnectionState = Connections.ConnectionState;
+using ConnectionModes = Connections.ConnectionModes;
 using IVendor = Connections.TradeSession;
 using IVendorChannel = Connections.ConnectionEndpoint;
 using ServerConnection = Connections.ConnectionEndpoint;
@@ -257,7 +258,7 @@ namespace Optimization
                 appContext.Connections.ActiveConnections.Remove(conn);
             }
             appContext.Connections.ActiveConnections.Add(testConnection);
-            SetTesterConnectionMode();
+            testConnection.SetMode(ConnectionModes.Tester);
             return testConnection;
         }
         internal bool IsConnected
@@ -903,7 +904,12 @@ namespace Optimization
                 // Only these five fields go to the vendor as run settings.
                 var updsettings = new UpdateSettingsRequest(new ArrayList(settings.Values));
                 ((ServerConnection)vendor).SendMessageToVendor(updsettings);
-                CopyPriceType(lastTestedInstrument);
+                // The price type comes from the tested instrument's data cache, the source cache.
+                var accTypeQc = testerQuoteCache;
+                testerDataCache.PriceType =
+                    sourceCache.PriceType;
+                accTypeQc.PriceTypeId =
+                    sourceCache.PriceType;
                 // The request returns the number of quotes to replay. That becomes totalQuotes for
                 // progress, and 0 means no data in the range.
                 int requestId = SendTestDataRequest(testData);
@@ -1191,16 +1197,21 @@ namespace Optimization
                 testerDataCache.ResetCaches();
                 testerQuoteCache.ResetCaches(false);
                 testerCache?.ResetCaches();
-                // The request carries the strategy properties (the account's settings) and the
-                // clock of the replay. The quote generator used below is the data request's probe
-                // driven by this clock.
+                // The request carries the strategy properties (the account's settings), the clock
+                // of the replay, the optimize flag and the script cache. The quote generator used
+                // below is the data request's probe driven by this clock.
                 ConnectMessage settings = new ConnectMessage(testUnitStrategy.CustomProperties, new EmulationClock());
-                SetRequestOptions(settings, testUnitStrategy, isOptimize);
+                settings.SetOptimize(isOptimize);
+                settings.SetScriptCache(testUnitStrategy.Script?.ScriptCache);
                 ((ServerConnection)VendorChannel).SendMessageToVendor(settings);
                 // Drops a margin-call mark left in the shared state table by an earlier run.
                 state.Remove("isUnderMarginCall");
                 var instrumentInfo = ((ScriptInstance)testUnitStrategy).InstrumentDescription;
-                SetScriptOptimization(testUnitStrategy, isOptimize);
+                var curScript = ((ScriptInstance)testUnitStrategy).Script;
+                if (curScript != null)
+                {
+                    curScript.ScriptCache.IsOptimization = isOptimize;
+                }
                 // The skipped-quote counter and the quotes-per-second baseline restart with every
                 // run.
                 anotherSessionQuotes = 0;
@@ -1687,7 +1698,6 @@ namespace Optimization
                     this.ShouldUpdateOnQuote(testUnitStrategy);
                 DateTime initTime = Utils.Now();
                 testUnitStrategy.StatusEnd = initTime;
-                RecordDuration(testUnitStrategy, initTime);
                 // A strategy that never started, because no in-session quote of its own instrument
                 // reached it, gets one more pack from the generator and Init(false). Stop and the
                 // report then run on an initialized strategy.
@@ -1900,7 +1910,10 @@ namespace Optimization
                 case ProjectType.Strategy:
                     strategy =
                         TradingStrategy.Load(exeFileName, testModule, runtimeMode);
-                    SetRealTimeTrading(strategy, runtimeMode);
+                    if (runtimeMode == ExecutionMode.Debug)
+                    {
+                        ((TradingStrategy)(object)strategy).SetRealTimeTrading(true);
+                    }
                     break;
 
                 default:
@@ -1979,7 +1992,7 @@ namespace Optimization
                 {
                     var settings = item.BuildProperties(testMod);
                     curCSharpStrat.callBack(settings);
-                    BeginLoad(curCSharpStrat);
+                    curCSharpStrat.BeginLoad();
                 }
                 if (indicatorLoaded != null)
                 {
@@ -1993,7 +2006,7 @@ namespace Optimization
                 finally
                 {
                     currentModule = null;
-                    EndLoad(curCSharpStrat);
+                    curCSharpStrat?.EndLoad();
                 }
             }
         }
@@ -2527,7 +2540,7 @@ namespace Optimization
                     currentProcess = this.CreateProcess(testModule, true, projType, finf?.FileName, finf?.OriginalFileName);
                     currentProcess.UpdateImmediately = updateImmediately;
                     currentProcess.OptimizationSpeed = optimizationSpeed;
-                    BeginLoad(currentProcess as ScriptInstance);
+                    ((ScriptInstance)(object)currentProcess).BeginLoad();
                     item.ActiveProcess = currentProcess;
                     System.Collections.ArrayList settings = item.BuildProperties(module);
                     object optAlgo = null;
@@ -2576,7 +2589,7 @@ namespace Optimization
                             addonsInfo.SetActiveItem(item);
                         }
                     }
-                    SetDataCacheOptimizationMode(isAutonomous);
+                    TradeHistory.TradeApplication.Instance.TradeManager.DCache.SetOptimizationMode(isAutonomous);
                     // The data-cache optimization mode and the global Utils.IsOptimizing follow
                     // the autonomous setting on every run, including a plain backtest.
                     Utils.IsOptimizing = isAutonomous;
@@ -2612,7 +2625,7 @@ namespace Optimization
             {
                 if (currentProcess != null)
                 {
-                    EndLoad(currentProcess as ScriptInstance);
+                    ((ScriptInstance)(object)currentProcess).EndLoad();
                 }
                 currentItem = null;
                 currentModule = null;
@@ -2979,20 +2992,11 @@ namespace Optimization
         partial void StartOptimization(object algorithm, CashItemWindow testData, StrategyItem item, bool isSaveResult, ref bool isOk);
         /// <summary>
         /// Steps of the run that rest on parts of the terminal not in this build
-        /// (BackTester.Unresolved.cs): the connection's tester mode and settings, the price type, the script cache's optimization flag, the run's duration,
-        /// the script loading brackets and settings store. Without that part the run goes on without them.
+        /// (BackTester.Unresolved.cs): the builder's connection settings, module preparation and
+        /// the indicator settings store. Without that part the run goes on without them.
         /// </summary>
-        partial void SetTesterConnectionMode();
         partial void ApplyTesterConnectionSettings();
-        partial void CopyPriceType(CashItem lastTestedInstrument);
-        partial void SetRequestOptions(ConnectMessage settings, TradingStrategy testUnitStrategy, bool isOptimize);
-        partial void SetScriptOptimization(TradingStrategy testUnitStrategy, bool isOptimize);
-        partial void RecordDuration(TradingStrategy testUnitStrategy, DateTime initTime);
-        partial void SetRealTimeTrading(ScriptProcess strategy, ExecutionMode runtimeMode);
         partial void ApplyIndicatorSettings();
         partial void PrepareModule(ScriptModule testMod);
-        partial void BeginLoad(ScriptInstance script);
-        partial void EndLoad(ScriptInstance script);
-        partial void SetDataCacheOptimizationMode(bool isAutonomous);
     }
 }

@@ -239,6 +239,13 @@ namespace Connections {
 
         private ArrayList rawProperties = new ArrayList();
 
+        private ConnectionModes mode;
+
+        /// <summary>The connection's mode: the back tester sets Tester on its connection.</summary>
+        public void SetMode(ConnectionModes mode) {
+            this.mode = mode;
+        }
+
 
         public VendorConnection() {
         }

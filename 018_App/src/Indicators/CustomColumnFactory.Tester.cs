@@ -16,6 +16,14 @@ namespace Indicators
 			return instruments;
 		}
 
+		private bool realTimeTrading;
+
+		/// <summary>Whether a debugged run of the strategy trades in real time (the back tester sets it on a debug run).</summary>
+		public void SetRealTimeTrading(bool realTimeTrading)
+		{
+			this.realTimeTrading = realTimeTrading;
+		}
+
 		/// <summary>The strategy has been initialised (Init has run) and takes quotes.</summary>
 		public bool IsStarted
 		{

@@ -636,6 +636,23 @@ namespace Indicators
         /// </summary>
         protected bool IsLoaded => Script != null;
 
+        private bool loading;
+
+        /// <summary>
+        /// Opens the script's load: the back tester brackets the load and run of a tested script
+        /// with BeginLoad and EndLoad.
+        /// </summary>
+        public void BeginLoad()
+        {
+            loading = true;
+        }
+
+        /// <summary>Closes the load BeginLoad opened.</summary>
+        public void EndLoad()
+        {
+            loading = false;
+        }
+
         /// <summary>
         /// Scripts that run along with this one; the disposed ones are dropped as the strategy runs.
         /// </summary>

@@ -39,6 +39,10 @@ namespace ScriptEngine
         private ClientSettings m_theLastMonth;
         public TradeApplication Context;
         public DateTime QuoteTime;
+        /// <summary>
+        /// The script runs in a pass of an optimization (set by the back tester on each run).
+        /// </summary>
+        public bool IsOptimization;
 
         /// <summary>
         /// Path to sound folder, used by the "PlaySound" function

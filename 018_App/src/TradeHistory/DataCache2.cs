@@ -81,9 +81,21 @@ namespace TradeHistory
 		public QuoteStore quoteCache;
 		public AlgorithmCache marketDepthCache;
 		public bool plInQuoteCurrency;
+		/// <summary>
+		/// The type of the prices the cache holds; the back tester gives its cache the tested
+		/// instrument's cache's type.
+		/// </summary>
+		public int PriceType;
+		private bool optimizationMode;
 		public Action RiskPlanUpdated;
 		private Action<Account> accountChanged;
 		public Action<PlanRates> DialogRequested;
+
+		/// <summary>Whether the cache serves an optimization (the back tester sets it on each run).</summary>
+		public void SetOptimizationMode(bool optimizationMode)
+		{
+			this.optimizationMode = optimizationMode;
+		}
 
 		/// <summary>
 		/// The sub-stores receive this instance and are created before the cached files are

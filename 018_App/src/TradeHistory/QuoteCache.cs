@@ -61,6 +61,11 @@ namespace TradeHistory
         private readonly object syncRoot = new object();
         internal DataCache2 vendorCatalog;
         public int serverTimeZoneOffset = 0;
+        /// <summary>
+        /// The type of the prices the cache holds; the back tester gives its cache the tested
+        /// instrument's cache's type.
+        /// </summary>
+        public int PriceTypeId;
         private string vendorName = "";
         private TradingDataManager dataManager;
 
