@@ -18,7 +18,10 @@ namespace Indicators
 
 		private bool realTimeTrading;
 
-		/// <summary>Whether a debugged run of the strategy trades in real time (the back tester sets it on a debug run).</summary>
+		/// <summary>
+		/// Whether a debugged run of the strategy trades in real time (the back tester sets it on a
+		/// debug run).
+		/// </summary>
 		public void SetRealTimeTrading(bool realTimeTrading)
 		{
 			this.realTimeTrading = realTimeTrading;
