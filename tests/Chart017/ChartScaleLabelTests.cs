@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
@@ -8,7 +9,7 @@ using Xunit;
 
 namespace Tests.Chart017
 {
-    /// <summary>The cross-hair's price label and a drawing on the log scale, a text drawing's text from its settings, and a text drawing kept over a restart.</summary>
+    /// <summary>The cross-hair's price label and a drawing on the log scale, a text drawing's edit box on placing it, its text from its settings, and a text drawing kept over a restart.</summary>
     public class ChartScaleLabelTests : IClassFixture<Tests.Connect006.StandInServer>
     {
         public ChartScaleLabelTests(Tests.Connect006.StandInServer server)
@@ -72,6 +73,40 @@ namespace Tests.Chart017
                 tools.RemoveTool(text);
                 if (restored != null)
                     tools.RemoveTool(restored);
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// Placing a text drawing opens its edit box on the chart; the text typed there and taken
+        /// with Enter is the placed drawing's text.
+        /// </summary>
+        [Fact]
+        public void PlacedTextDrawingOpensItsEditBox()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            ChartTools.ToolManager tools = ChartTools.ToolManager.Instance;
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                chart.ViewSettings.Instrument = ChartTests.EurUsd();
+                ChartTests.Paint(chart);
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Text, true), false);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 200, 200);
+                ChartTests.Paint(chart);
+                ChartTests.Mouse(chart, "OnMouseDown", MouseButtons.Left, 200, 200);
+                ChartTests.Mouse(chart, "OnMouseUp", MouseButtons.Left, 200, 200);
+                TextBox box = Assert.Single(chart.Controls.OfType<TextBox>());
+                box.Text = "Hello";
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
+                ChartDrawing text = Assert.Single(chart.MainWindow2.Tools.Tools);
+                Assert.Equal("Hello", Assert.IsType<ChartTools2.TextTool>(text.Tool).Text);
+                Assert.Empty(chart.Controls.OfType<TextBox>());
+            }
+            finally
+            {
+                foreach (ChartDrawing drawing in new System.Collections.Generic.List<ChartDrawing>(chart.MainWindow2.Tools.Tools))
+                    tools.RemoveTool(drawing.Tool);
                 form.Close();
             }
         }

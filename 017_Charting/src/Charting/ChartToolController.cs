@@ -6,6 +6,7 @@ using System.Drawing;
 using ChartMouseEvent = Charting.ChartHitMouseEventArgs;
 using DrawingTool = ChartTools.DrawingTool;
 using ToolStorage = ChartTools.ToolManager;
+using ToolControl = App.Drawing.TextTool;
 
 namespace Charting
 {
@@ -88,21 +89,21 @@ namespace Charting
 
         #region Отрисовка инструмента
         /// <summary>
-        /// When the window holds a tool control model, loading continues asynchronously.
-        /// OnDrawToolLoaded then builds a fresh tool, and only once, since it is guarded by
-        /// waitingForToolLoad.
+        /// When the drawing being placed is a text label, its edit box opens on the chart.
+        /// OnDrawToolLoaded (the box's commit) then builds a fresh tool, and only once, since it
+        /// is guarded by waitingForToolLoad.
         /// </summary>
         private bool TryLoadTool()
         {
-            var toolContent = ToolWindow?.FindContent<ToolWindowContent>();
+            var toolContent = ToolWindow?.FindContent<ToolPlacementHandler>();
             if (toolContent == null)
                 return false;
-            var toolControl = toolContent.Model;
-            if (toolControl is Models.ToolControlModel toolCtrl)
+            var toolControl = toolContent.CurrentDrawing;
+            if (toolControl is ToolControl toolCtrl)
             {
                 var mainChart = ToolWindow.Host?.Chart;
                 if (mainChart != null)
-                    toolControl.UpdateScreenPoints(ToolWindow, mainChart.WindowsContainer);
+                    toolControl.UpdateScreenPoints(ToolWindow, mainChart.CurrentSeries);
                 waitingForToolLoad = true;
                 toolCtrl.InitControl(mainChart, OnDrawToolLoaded);
             }
