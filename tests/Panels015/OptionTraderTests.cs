@@ -63,7 +63,8 @@ namespace Tests.Panels015
 
         /// <summary>
         /// The analyzer draws the profit and loss at expiration of the papers typed into the chain: 100 bought
-        /// in the 100 call's quantity cell lose the premium flat below the strike and gain above it.
+        /// in the 100 call's quantity cell lose the premium flat below the strike and gain above it; its base
+        /// price line stands at the underlying XYZ's price (the papers' forward base is the underlier).
         /// </summary>
         [Fact]
         public void AnalyzerDrawsTheChainsPaperProfitAndLoss()
@@ -101,6 +102,8 @@ namespace Tests.Panels015
                         return left >= 0 && Math.Abs(left - middle) <= 2 && right >= 0 && right < left - 50;
                     }
                 }), "the analyzer drew no flat, then rising line of the call's profit and loss");
+                double underlier = trader.GetUnderlying().Level1.getLastPrice(null);
+                Assert.InRange(chart.GetCrossCursor().BasePrice, underlier * 0.99, underlier * 1.01);
             }
             finally
             {

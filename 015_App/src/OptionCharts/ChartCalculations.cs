@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using com.TalnoNor.Trading.commons.options;
-using OrderEntry2;
+using App.Pricing;
 using Trading.Orders;
 
 namespace OptionCharts
@@ -10,14 +10,14 @@ namespace OptionCharts
 	{
 		public List<PaperOrder> Positions { get; private set; } = new List<PaperOrder>();
 
-		public TradeSettings Settings { get; private set; } = new TradeSettings();
+		public QuoteSnapshot Settings { get; private set; } = new QuoteSnapshot();
 
 		public ChartTypeModel ChartType { get; private set; }
 
-		public void Update(List<PaperOrder> positions, TradeSettings settings, ChartTypeModel chartType)
+		public void Update(List<PaperOrder> positions, QuoteSnapshot settings, ChartTypeModel chartType)
 		{
 			Positions = positions != null ? new List<PaperOrder>(positions) : new List<PaperOrder>();
-			Settings = settings != null ? settings.Clone() : new TradeSettings();
+			Settings = settings != null ? settings.Clone() : new QuoteSnapshot();
 			ChartType = chartType;
 		}
 	}

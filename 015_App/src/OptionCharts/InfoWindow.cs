@@ -82,7 +82,7 @@ namespace OptionCharts
 			{
 				return;
 			}
-			double value = line.Data.ValueAt(price);
+			double value = line.ValueAt(price);
 			if (double.IsNaN(value))
 			{
 				return;

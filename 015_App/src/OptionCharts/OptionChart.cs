@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.commons.options;
-using PricingModels;
+using App.Pricing;
 using PenSettings = ChartStyles.LineStyle;
 
 namespace OptionCharts
@@ -22,7 +22,7 @@ namespace OptionCharts
 	{
 		private const int LineCount = 5;
 
-		private readonly List<PriceModel> pricingModels;
+		private readonly List<OptionPricingModel> pricingModels;
 		private readonly OptionTrader optionTrader;
 		private readonly OptionChartController controller;
 		private readonly InstrumentGraphSettingsConfigurator configurator;
@@ -37,9 +37,9 @@ namespace OptionCharts
 		private int draggedCrossline = -1;
 
 		/// <param name="pricingModels">The pricing models the chart's data is computed by.</param>
-		public OptionChart(List<PriceModel> pricingModels, OptionTrader optionTrader)
+		public OptionChart(List<OptionPricingModel> pricingModels, OptionTrader optionTrader)
 		{
-			this.pricingModels = pricingModels ?? new List<PriceModel>();
+			this.pricingModels = pricingModels ?? new List<OptionPricingModel>();
 			this.optionTrader = optionTrader;
 			controller = new OptionChartController(this);
 			Controller = controller;
@@ -58,7 +58,7 @@ namespace OptionCharts
 
 		public App.Panels.ApplicationPanelBase OwnerPanel { get; set; }
 
-		public List<PriceModel> PricingModels
+		public List<OptionPricingModel> PricingModels
 		{
 			get { return pricingModels; }
 		}
@@ -109,35 +109,24 @@ namespace OptionCharts
 			return configurator;
 		}
 
-		/// <summary>The curves of a calculation: the main one (LineIndex -1) and the extra lines'; null for none.</summary>
-		public void SetData(List<PriceModel> data)
+		/// <summary>
+		/// The series of a calculation (VolatilitySmileCalculator.BuildPositionSeries: zero line, value now, value at
+		/// expiry, the five extra lines); the main curve is the value now, a line left empty is not drawn. Null for none.
+		/// </summary>
+		public void SetData(List<PlotSeries> data)
 		{
-			plot.Data = null;
-			foreach (ChartLine line in lines)
+			plot.Data = data != null ? data[1] : null;
+			for (int i = 0; i < lines.Count; i++)
 			{
-				line.Data = null;
-			}
-			if (data != null)
-			{
-				foreach (PriceModel curve in data)
-				{
-					if (curve.LineIndex < 0)
-					{
-						plot.Data = curve;
-					}
-					else if (curve.LineIndex < lines.Count)
-					{
-						lines[curve.LineIndex].Data = curve;
-					}
-				}
+				lines[i].Data = data != null && data[3 + i].Points.Count > 0 ? data[3 + i] : null;
 			}
 			RedrawState.NeedFullRedraw = true;
 		}
 
-		/// <summary>The asset line's data: the main curve of the list (null for none).</summary>
-		public void SetAssetData(List<PriceModel> data)
+		/// <summary>The asset line's data: the value now of the series (null for none).</summary>
+		public void SetAssetData(List<PlotSeries> data)
 		{
-			assetPlot.Data = data != null ? data.Find(curve => curve.LineIndex < 0) : null;
+			assetPlot.Data = data != null ? data[1] : null;
 			RedrawState.NeedFullRedraw = true;
 		}
 
@@ -170,15 +159,15 @@ namespace OptionCharts
 				{
 					continue;
 				}
-				for (int i = 0; i < line.Data.Count; i++)
+				foreach (PlotPoint point in line.Data.Points)
 				{
-					double value = line.Data.Values[i];
+					double value = point.Y;
 					if (double.IsNaN(value) || double.IsInfinity(value))
 					{
 						continue;
 					}
-					minX = Math.Min(minX, line.Data.Prices[i]);
-					maxX = Math.Max(maxX, line.Data.Prices[i]);
+					minX = Math.Min(minX, point.X);
+					maxX = Math.Max(maxX, point.X);
 					minY = Math.Min(minY, value);
 					maxY = Math.Max(maxY, value);
 				}

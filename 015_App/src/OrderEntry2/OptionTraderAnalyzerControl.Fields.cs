@@ -50,7 +50,7 @@ namespace OrderEntry2
 		private ThemedLabel calculatorSpacerLabel;
 		private BorderedPanel rightPanel;
 		private AdvancedButton shevronButton;
-		private TradeSettings tradeSettings;
+		private App.Pricing.QuoteSnapshot tradeSettings;
 		private ProbabilityAnalyzer probabilityAnalyzer;
 		private AdvancedButton refreshButton;
 		private OptionChart optionChart;

@@ -110,7 +110,7 @@ namespace OrderEntry2
         public OptionTraderAnalyzerControl(OptionTrader optionTrader)
         {
             panelVisible = true;
-            tradeSettings = new TradeSettings();
+            tradeSettings = new App.Pricing.QuoteSnapshot();
 
             InitializeComponent();
 
@@ -126,7 +126,7 @@ namespace OrderEntry2
             optionTrader.PaperPositionCache.PaperUpdated += OnPaperChanged;
 
             chartTypeCombo.Items.Add(new Utils.ComboItem(
-                "", ChartTypeModel.ProfitLoss));
+                "", ChartTypeModel.PL));
             chartTypeCombo.Items.Add(new Utils.ComboItem(
                 "", ChartTypeModel.Delta));
             chartTypeCombo.Items.Add(new Utils.ComboItem(
@@ -263,7 +263,7 @@ namespace OrderEntry2
 
             // The chart is created only after the table is bound, yet before FillLineRows, because
             // UpdateLineProps writes pen settings into its lines.
-            optionChart = new OptionChart(new List<PriceModel> { new BlackScholesModel() }, optionTrader);
+            optionChart = new OptionChart(new List<App.Pricing.OptionPricingModel> { new App.Pricing.BlackScholesModel() }, optionTrader);
 
             optionChart.Dock = DockStyle.Fill;
             optionChart.ChartType = displayedChartType;
@@ -619,7 +619,7 @@ namespace OrderEntry2
 
             foreach (Utils.ComboItem item in chartTypeCombo.Items)
             {
-                if ((ChartTypeModel)item.value == ChartTypeModel.ProfitLoss)
+                if ((ChartTypeModel)item.value == ChartTypeModel.PL)
                 {
                     item.Text = Localization2.Translate("OptionsTrader.ChartTypeModel.PL");
                 }
@@ -674,8 +674,9 @@ namespace OrderEntry2
         ///</summary>
         private void UpdateLineProps(object sender, EventArgs e)
         {
-            tradeSettings.LinesType = (LinesModel)((Utils.ComboItem)linesCombo.SelectedItem).value;
-            tradeSettings.Change = (double)volatilityChangeNumeric.GetValue();
+            // Lines by volatility share the day count (Date), lines by time the volatility change.
+            tradeSettings.Mode = (LinesModel)((Utils.ComboItem)linesCombo.SelectedItem).value == LinesModel.VolatilityChange ? App.Pricing.PricingMode.Date : App.Pricing.PricingMode.Volatility;
+            tradeSettings.Price = (double)volatilityChangeNumeric.GetValue();
 
             for (int i = 0; i < 5; i++)
             {
@@ -718,11 +719,11 @@ namespace OrderEntry2
                         if (lineProps.Shift < 0)
                             lineProps.Shift = 0;
                     }
-                    // ShowLines and LineShifts are indexed by the same i as the chart lines, so
-                    // they must hold at least five entries.
-                    tradeSettings.ShowLines[i] = lineProps.IsVisible;
+                    // Flags and Values are indexed by the same i as the chart lines, so they must
+                    // hold at least five entries.
+                    tradeSettings.Flags[i] = lineProps.IsVisible;
 
-                    tradeSettings.LineShifts[i] = lineProps.Shift;
+                    tradeSettings.Values[i] = lineProps.Shift;
                 }
             }
             quickTableLineProps.UpdateAllItems(false);
@@ -815,32 +816,23 @@ namespace OrderEntry2
             }
         }
 
-        private List<PriceModel> GetChartData(List<Paper> positions, out double basePrice)
+        private List<App.Pricing.PlotSeries> GetChartData(List<Paper> positions, out double basePrice)
         {
             // A clone of the settings is passed so later UI edits do not change the settings used
-            // by this calculation. When there are no option stocks, SetData receives null.
-            List<OptionStockModel> optionsoptionStockModels = BlackScholes.GetPortfolioOptionStocks(chartType, positions, tradeSettings.Clone(), out basePrice);
-
-            if (optionsoptionStockModels == null)
-                return null;
-
-            return BlackScholesModel.CalculateSmileData(optionsoptionStockModels);
+            // by this calculation. When there are no papers, SetData receives null.
+            return App.Pricing.VolatilitySmileCalculator.BuildPositionSeries(chartType, positions, tradeSettings.Clone(), out basePrice);
         }
 
-        private List<PriceModel> GetAssetChartData(List<Paper> positions)
+        private List<App.Pricing.PlotSeries> GetAssetChartData(List<Paper> positions)
         {
             double basePrice;
-            List<OptionStockModel> optionsoptionStockModels = null;
 
             // Asset data exists only when the displayed type differs from chartType. It uses
             // default settings, and its base price is discarded.
             if (displayedChartType != chartType)
-                optionsoptionStockModels = BlackScholes.GetPortfolioOptionStocks(displayedChartType, positions, new TradeSettings(), out basePrice);
+                return App.Pricing.VolatilitySmileCalculator.BuildPositionSeries(displayedChartType, positions, new App.Pricing.QuoteSnapshot(), out basePrice);
 
-            if (optionsoptionStockModels == null)
-                return null;
-
-            return BlackScholesModel.CalculateSmileData(optionsoptionStockModels);
+            return null;
         }
 
         /// <summary>

@@ -84,10 +84,13 @@ namespace PricingLibrary
 			get { return riskFreeRate; }
 		}
 
-		/// <summary>The underlying, the forward base of a new paper.</summary>
+		/// <summary>
+		/// The forward base of a new paper: the underlier whose quotes price it, the one the paper book holds as its
+		/// option series (SetInstrument).
+		/// </summary>
 		public IInstrument aytn
 		{
-			get { return underlying; }
+			get { return Underlier; }
 		}
 
 		/// <summary>The instrument a new paper starts from before its real option is resolved: the edited option, else the underlying.</summary>

@@ -211,10 +211,10 @@ namespace App.Pricing
                 optionsinfofields.Price :
                 optionsinfofields.Values[lineIndex];
 
-            // In Borders charts the days are capped at expiry and the shifted volatility is
+            // In P/L charts the days are capped at expiry and the shifted volatility is
             // floored at 0. In other charts, days at or past expiry reset to 0, and a shift that
             // would make IV non-positive is ignored.
-            if (chartTypeModel == com.TalnoNor.Trading.commons.options.ChartTypeModel.Borders)
+            if (chartTypeModel == com.TalnoNor.Trading.commons.options.ChartTypeModel.PL)
             {
                 if (srok > days_to_expire) srok = days_to_expire;
 
@@ -310,7 +310,7 @@ namespace App.Pricing
             PlotSeries itemTheta = new PlotSeries();
             PlotSeries itemRho = new PlotSeries();
 
-            if (ChartTypeModel == com.TalnoNor.Trading.commons.options.ChartTypeModel.Borders)
+            if (ChartTypeModel == com.TalnoNor.Trading.commons.options.ChartTypeModel.PL)
             {
                 while (x <= maxStrikePrice)
                 {
@@ -322,7 +322,7 @@ namespace App.Pricing
 
                     for (int i = 0; i < poses.Count; i++)
                     {
-                        // Positions with Analyze off are left out of the Borders chart only. The
+                        // Positions with Analyze off are left out of the P/L chart only. The
                         // Greek branch below includes every position.
                         if (!poses[i].Analyze)
                             continue;
