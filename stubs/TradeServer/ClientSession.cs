@@ -294,6 +294,18 @@ namespace TradeServer
             route.SetString(f.TifsForOrderTypes, "1:1,2,3,4;3:1,2,3,4;2:1,2;4:1,2");
             Send(route);
 
+            // The trading-session status its instruments are in (119, id 1), as the terminal's trading
+            // checks read it: opening, modifying and cancelling orders are allowed (its operations: open;
+            // modify; cancel), of the order types the route takes (by wire byte, from 1: market, stop,
+            // limit, stop-limit), and positions are not limited to decreasing.
+            FieldSet session = TradingAccount.Message(119, -1);
+            session.SetLong(f.Id, SessionStatusId);
+            session.SetString(f.Name, "Open");
+            session.SetBool(f.IsDecreaseOnlyPositionCount, false);
+            session.SetString(f.SessionAllowedOperations, "1;1;1");
+            session.SetString(f.SessionAllowedOrderTypes, "0;1;1;1;1");
+            Send(session);
+
             FieldSet type = TradingAccount.Message(31, -1);
             type.SetString(f.Name, "Forex");
             type.SetInt(f.FieldInstrumentTypeId, 1);
@@ -322,6 +334,7 @@ namespace TradeServer
                 m.SetInt(f.FieldInstrumentTypeId, 1);
                 m.SetByte(f.TradeMode, 1);
                 m.SetInt(f.BaseInstrumentId, -1);
+                m.SetInt(f.TradeSessionStatusId, SessionStatusId);
                 m.SetValue(f.RouteIds, new[] { Market.RouteId });
                 m.SetValue(f.TradeRouteIds, new[] { Market.RouteId });
                 Send(m);
@@ -351,6 +364,19 @@ namespace TradeServer
                     share.SetInt(f.RouteId, Market.RouteId);
                     Send(share);
                 }
+                // The account's risk plan (417, id 1, which the account names): one row for every instrument
+                // (product type general) that converts a position's result into the account's currency at one
+                // cross price for its open and its close, as the server books a close, and counts its open
+                // profit and loss toward the margin.
+                FieldSet risk = TradingAccount.Message(417, -1);
+                risk.SetLong(f.RiskPlanId, 1);
+                risk.SetString(f.Name, "Standard");
+                FieldSet row = new FieldSet(44);
+                row.SetByte(f.ProductType, 0);
+                row.SetBool(f.UseSameCrossPriceForOpenClose, true);
+                row.SetByte(f.MarginMode, 1);
+                risk.AddGroup(row);
+                Send(risk);
                 // The account's commission plan (409, id 1, which the account names): no fees.
                 FieldSet plan = TradingAccount.Message(409, -1);
                 plan.SetInt(f.CommisionPlanId, 1);
@@ -415,6 +441,7 @@ namespace TradeServer
                 // The terminal takes the first series whose first-trade date has not passed as the option
                 // root's current one, and resolves the root's underlying through it: the expiration here.
                 date.SetDateTime(f.FirstTradeDate, expiry);
+                date.SetInt(f.TradeSessionStatusId, SessionStatusId);
                 foreach (double strike in new SortedSet<double>(series.ConvertAll(x => x.Strike)))
                 {
                     FieldSet row = new FieldSet(39);
@@ -558,6 +585,9 @@ namespace TradeServer
             }
             Send(answer);
         }
+
+        // The id of the trading-session status its instruments are in.
+        private const int SessionStatusId = 1;
 
         private static readonly string[] UserRules =
         {

@@ -175,7 +175,7 @@ namespace TradeServer
 
         /// <summary>
         /// A replace (47, the terminal's OrderRequest2): new amount, prices and type for a working
-        /// order.
+        /// order, or new stop loss and take profit for a position (ProtectPosition).
         /// </summary>
         public void Replace(FieldSet request, int requestId)
         {
@@ -184,6 +184,12 @@ namespace TradeServer
             {
                 long orderId = request.GetLong(f.OrderId);
                 WorkingOrder order = orders.Find(x => x.OrderId == orderId);
+                OpenPosition position = positions.Find(x => x.PositionId == orderId);
+                if (order == null && position != null)
+                {
+                    ProtectPosition(position, request, requestId);
+                    return;
+                }
                 if (order == null)
                 {
                     Send(Reject(requestId, "Order " + orderId + " is not working"));
@@ -388,6 +394,25 @@ namespace TradeServer
             }
         }
 
+        /// <summary>
+        /// A replace naming a position (the terminal's modify of a position's stop loss and take profit): each leg
+        /// the request carries replaces the position's stop (stop loss) or limit (take profit) order bound to it,
+        /// good till cancelled, as the terminal places a position's protection.
+        /// </summary>
+        private void ProtectPosition(OpenPosition position, FieldSet request, int requestId)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            WorkingOrder change = new WorkingOrder { Instrument = position.Instrument, Validity = OrderEntryMessage.ToValidityCode(2), RequestId = requestId };
+            change.KeepProtection(request);
+            foreach (WorkingOrder leg in orders.FindAll(x => x.Closes && x.BoundTo == position.PositionId && change.Protection.ContainsKey(x.Type == Stop ? f.SlPrice : f.TpPrice)))
+            {
+                orders.Remove(leg);
+                leg.RequestId = requestId;
+                Send(OrderMessage(leg, StatusCancelled, ExecutionCancelled, 0, 0, DateTime.UtcNow));
+            }
+            PlaceProtection(change, position);
+        }
+
         private static double ProtectionPrice(WorkingOrder order, int priceField, int kindField, double openPrice, int sign)
         {
             object value;
@@ -515,6 +540,7 @@ namespace TradeServer
             m.SetString(f.Login, Login);
             m.SetString(f.Currency, "USD");
             m.SetInt(f.CommisionPlanId, 1);
+            m.SetLong(f.RiskPlanId, 1);
             FieldSet asset = new FieldSet(37);
             asset.SetInt(f.AssetId, 1);
             asset.SetDouble(f.Balance, Balance);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Charting;
 using com.TalnoNor.Trading.cache;
 using OrderTypes;
@@ -118,6 +119,97 @@ namespace Tests.OrderEntry015
             }
             finally
             {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A USD/JPY position's result in the account's dollars follows the yen price: the server's risk plan asks
+        /// for one cross price at the open and the close, so a lot bought a yen below the current price (its open
+        /// cross price the inverse of its open price, as the server names it) has gained 100,000 yen at the current
+        /// cross rate, not the near 0 of converting each leg at its own cross price.
+        /// </summary>
+        [Fact]
+        public void YenPositionsResultInDollarsFollowsTheYenPrice()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Trading.Orders.IInstrument usdJpy = cache.Instruments.GetInstrumentByTradableIdRouteId("1003", 1);
+                Assert.True(PositionTests.WaitFor(() => cache.crossRatesCache.GetCrossPrice(usdJpy) < 0.1), "no cross rate for JPY");
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                decimal cross = (decimal)cache.crossRatesCache.GetCrossPrice(usdJpy);
+                decimal price = Math.Round(1 / cross, 3);
+
+                var result = Trading.Orders.PositionCalculator.CalculateProfit(new Trading.Orders.PositionValuationInput(usdJpy, account, PositionTests.Buy, 1m, price - 1m, 1m / (price - 1m), price, 0m, 0m, ProductType.General));
+
+                Assert.InRange(result.grossPL, 100000m * cross - 5m, 100000m * cross + 5m);
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The SL/TP checks of a working order (the orders panel's Quick SL/TP, whose menu needs both) pass: they take
+        /// the stop and limit types an instrument allows from its trading-session status, which the server sends.
+        /// </summary>
+        [Fact]
+        public void WorkingOrdersStopLossAndTakeProfitAreAllowedByTheTradingSession()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                cache.ConnectionManager.PlaceOrder(Limit(cache, eurUsd, account, 0.5));
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1), "the order is not working");
+
+                Assert.True(TradeAllowance.CheckOrdersSl(orders.Orders.ToArray()).IsAllowed, "the stop loss was refused");
+                Assert.True(TradeAllowance.CheckOrdersTp(orders.Orders.ToArray()).IsAllowed, "the take profit was refused");
+                cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the order stayed");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A position's Quick SL/TP preset (here TP 500 ticks, as the positions panel's menu dispatches it) goes out as
+        /// the position's modify request without the modify screen: the position gets its take profit 500 ticks above
+        /// its open price.
+        /// </summary>
+        [Fact]
+        public void PositionsQuickTakeProfitSendsItsPreset()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
+                Position2 position = positions.Positions2[0];
+
+                Positions.ActionDispatcher.Dispatch(new Positions.PositionActionArgs { Position = position, Offset = 500, SltpSelection = new OrderEntry.QuickSlTpParams(true, false, true), PlacedFrom = com.TalnoNor.Trading.util.PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU });
+
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return positions.Orders.Count == 1; }), "the position got no take profit");
+                Assert.Equal(10030, positions.Orders[0].OrderType);
+                Assert.Equal(position.Price + 0.005, positions.Orders[0].Price, 5);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0 && !positions.Orders.Any(o => o.OrderType == 10030)), "the position or its take profit stayed");
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }

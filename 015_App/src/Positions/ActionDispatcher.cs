@@ -7,7 +7,8 @@ namespace Positions
 	/// Opens the modify screen of a position for the panels (Screens.ModifyOrderScreen, which shows a
 	/// position in its position panel): one screen a position - a second request brings the open one to the
 	/// front - and none while disconnected, as the order's modify screen does. A close opens the close
-	/// dialog of the position (Screens.ClosePositionsForm).
+	/// dialog of the position (Screens.ClosePositionsForm); a quick SL/TP goes through the order's modify
+	/// screen path (ModifyOrderScreen.OpenModifyScreen), which sends its preset without showing the screen.
 	/// </summary>
 	public static class ActionDispatcher
 	{
@@ -19,6 +20,12 @@ namespace Positions
 			if (args.CloseMode)
 			{
 				Screens.ClosePositionsForm.ShowCloseAllPositions(false, new System.Collections.Generic.List<OrderTypes.PositionBase> { args.Position }, null, null);
+				return;
+			}
+			// A quick SL/TP sends its preset as the orders' one does: the screen applies it unseen.
+			if (args.SltpSelection != null && args.SltpSelection.IsQuickSlTp())
+			{
+				Screens.ModifyOrderScreen.OpenModifyScreen((BaseOrderPosition)args.Position, args.Offset, args.SltpSelection.IsSlSelected(), args.SltpSelection.IsTpSelected(), args.ByGroup, true, args.FocusControl, args.PlacedFrom);
 				return;
 			}
 			string id = ((BaseOrderPosition)args.Position).GetOrderID();

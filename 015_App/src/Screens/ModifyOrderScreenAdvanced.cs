@@ -96,7 +96,7 @@ namespace Screens
             Localize();
         }
 
-        public static void OpenModifyScreen(Order order, double offset, bool slSelected, bool tpSelected, bool isByGroup, bool isQuickSLTP, string focusedControl = null, PlacedFrom placedFrom = PlacedFrom.OTHER /* not given: the enum's default, as the modify panel's own */)
+        public static void OpenModifyScreen(BaseOrderPosition order, double offset, bool slSelected, bool tpSelected, bool isByGroup, bool isQuickSLTP, string focusedControl = null, PlacedFrom placedFrom = PlacedFrom.OTHER /* not given: the enum's default, as the modify panel's own */)
         {
             // A null order leaves the id empty, which ActivateExisting compares against each open
             // screen's order id.
