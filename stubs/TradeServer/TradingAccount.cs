@@ -549,6 +549,12 @@ namespace TradeServer
             asset.SetDouble(f.AvailableMargin, Balance);
             asset.SetDouble(f.UsedMargin, 0);
             m.AddGroup(asset);
+            // The account's risk rules (its extended field "Risk rule table", as the risk calculator reads them): per
+            // stop-loss offset range, in percent of the price, the most of the balance, in percent, one trade may risk.
+            FieldSet rules = new FieldSet(71);
+            rules.SetString(f.Name, "Risk rule table");
+            rules.SetString(f.Value, "0-1,2;1-2,1;2,0.5");
+            m.AddGroup(rules);
             // The equities' shares it has traded (named in 596, a group 58 each): the quantity held at the
             // start of the day (UTC), also as the quantity margin may use, and the quantity traded today.
             List<string> shares = new List<string>();

@@ -206,6 +206,29 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The risk calculator's rules (the account's risk rule table, as its rules column lists them) give each stop-loss
+        /// range's most risk per trade as its percent of the account's balance: 2 % of the balance for the first.
+        /// </summary>
+        [Fact]
+        public void RiskCalculatorRulesRiskTheirPercentOfTheBalance()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                App.Risk.RiskCalculator calculator = new App.Risk.RiskCalculator(null);
+                calculator.Load(new App.Risk.AccountRiskInfo(account));
+
+                Assert.Equal(3, calculator.RowCount);
+                Assert.Equal(account.Balance * 0.02, calculator.GetRiskAmount(0), 2);
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The main window's timers: the panels' totals, then their items (of the rows the table drew).</summary>
         private static void Tick(App.Panels.ApplicationPanelBase panel)
         {

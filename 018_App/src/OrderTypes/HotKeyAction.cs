@@ -50,7 +50,6 @@ namespace OrderTypes
 		AcctAvailableDeposit,
 		AccountValue,
 		BalancePlusMtm,
-		Net,
-		fin_balance
+		Net
 	}
 }

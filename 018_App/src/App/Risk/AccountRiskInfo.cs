@@ -21,7 +21,7 @@ namespace App.Risk
         {
             get
             {
-                return Utils.GetAccountValue(HotKeyAction.fin_balance, _account, _account?.assetBalanceDefault, null);
+                return Utils.GetAccountValue(HotKeyAction.Balance, _account, _account?.assetBalanceDefault, null);
             }
         }
 
@@ -34,7 +34,7 @@ namespace App.Risk
         {
             get
             {
-                return Utils.GetAccountValueText(HotKeyAction.fin_balance, _account, _account?.assetBalanceDefault, null);
+                return Utils.GetAccountValueText(HotKeyAction.Balance, _account, _account?.assetBalanceDefault, null);
             }
         }
 
