@@ -276,8 +276,9 @@ namespace TradeServer
         }
 
         /// <summary>
-        /// What the server sends after a logon: the route, the instrument type and the instruments,
-        /// on the stream that trades the account with its balance, its positions and working orders,
+        /// What the server sends after a logon: the route, the trading-session status, the instrument type and the
+        /// instruments, on the stream that trades the account's risk and commission plans and the account with its
+        /// balance, its positions and working orders,
         /// and the property that ends the initial transfer.
         /// </summary>
         private void SendInitialData(bool trades)
