@@ -217,6 +217,55 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// An option trader panel on XYZ saved with its analyzer's probability type OR comes back from its saved
+        /// settings (callBack, as the workspace restores it): the trader takes XYZ's option root again and the
+        /// analyzer's probability range reads the underlier, also once the panel's updates start.
+        /// </summary>
+        [Fact]
+        public void PanelWithTheAnalyzersOrRangeComesBackFromItsSettings()
+        {
+            ChartScriptTests.Connect(server);
+            CachedInstrument root = FindRoot();
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            App.Panels.ApplicationPanelBase panel = null, restored = null;
+            try
+            {
+                panel = new App.Panels.AccessControl(null).OpenPanel("OPTIONTRADERPANEL");
+                TopPanel top = (TopPanel)typeof(App.Panels.OptionTraderPanel).GetField("topPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                ((AdvancedSymbolLookup)typeof(TopPanel).GetField("symbolLookup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(top)).SelectInstrumentInternalAsync(root).Wait();
+                System.Collections.ArrayList saved = panel.Properties;
+                ChartStyles.PropertyItem.Find(saved, "cbox_ProbabilityCalculationType").Value = 2;
+                restored = App.Panels.AccessControl.Instance.CreatePanel("OPTIONTRADERPANEL");
+
+                restored.callBack(saved);
+                restored.populate();
+
+                OptionTrader trader = (OptionTrader)typeof(App.Panels.OptionTraderPanel).GetField("optionTrader", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(restored);
+                Assert.Same(root.ForwardBaseInstrument, trader.GetUnderlying());
+                OptionTraderAnalyzerControl analyzer = (OptionTraderAnalyzerControl)typeof(App.Panels.OptionTraderPanel).GetField("analyzerControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(restored);
+                ProbabilityAnalyzer probability = (ProbabilityAnalyzer)typeof(OptionTraderAnalyzerControl).GetField("probabilityAnalyzer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(analyzer);
+                Assert.Equal(com.TalnoNor.Trading.util.ProbabilityCalculationType.OR, probability.ProbabilityType);
+                Assert.Same(root.ForwardBaseInstrument, probability.Instrument);
+            }
+            finally
+            {
+                workspaces.CloseWorkspace(workspace, true);
+                restored?.Dispose();
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         private static IEnumerable<Control> Descendants(Control control)
         {
             foreach (Control child in control.Controls)

@@ -12,7 +12,7 @@ namespace PricingLibrary
 {
 	/// <summary>
 	/// The option trader's model behind the option trader panel: the trading account, the
-	/// underlying and the option being edited, the quote fan-out to the chain rows and the paper
+	/// underlying and the instrument being edited, the quote fan-out to the chain rows and the paper
 	/// book, the calculation settings (price basis, risk-free rate, lots) and the chain's colours.
 	/// The chain asks it for option instruments by tradable id on the underlying's route; the
 	/// chain's selection is handed back to the panel as an expiration/strike setting.
@@ -24,6 +24,8 @@ namespace PricingLibrary
 		private const string RiskFreeRateKey = "OptionsTrader.RiskFreeRate";
 
 		private const string ShowLotsKey = "OptionsTrader.ShowLots";
+
+		private const string SymbolKey = "MDTopPanel.symbolsLookup.SelectedItems";
 
 		private Account account;
 
@@ -47,7 +49,7 @@ namespace PricingLibrary
 
 		private Action<Account> accountHandlers;
 
-		/// <summary>The edited option changed (null when none is edited).</summary>
+		/// <summary>The edited instrument changed: the option root the trader took (null when none).</summary>
 		public event Action<IInstrument> EditInstrumentChanged;
 
 		/// <summary>A level-1 quote of an option or of the underlying reached the trader.</summary>
@@ -93,7 +95,7 @@ namespace PricingLibrary
 			get { return Underlier; }
 		}
 
-		/// <summary>The instrument a new paper starts from before its real option is resolved: the edited option, else the underlying.</summary>
+		/// <summary>The instrument a new paper starts from before its real option is resolved: the edited instrument, else the underlying.</summary>
 		public IInstrument ayto
 		{
 			get { return editInstrument ?? underlying; }
@@ -205,8 +207,8 @@ namespace PricingLibrary
 		}
 
 		/// <summary>
-		/// A new underlying: the edited option belongs to the old one and is dropped; the chain is
-		/// reloaded when updates run.
+		/// A new underlying, which becomes the edited instrument; the chain is reloaded when updates
+		/// run.
 		/// </summary>
 		public void SetInstrument(CachedInstrument instrument)
 		{
@@ -219,7 +221,7 @@ namespace PricingLibrary
 			PaperPositionCache.OptionSeries = instrument.ForwardBaseInstrument;
 			PaperPositionCache.Underlier = instrument;
 			selectedIndex = 0;
-			SetEditInstrument(null);
+			SetEditInstrument(instrument);
 			ParametersChanged?.Invoke();
 			if (updating)
 			{
@@ -309,14 +311,14 @@ namespace PricingLibrary
 		}
 
 		/// <summary>
-		/// Reloads the chain: the edited option is cleared when <paramref name="full"/> is set, and
-		/// the listeners recompute with the current parameters.
+		/// Reloads the chain: the edited instrument goes back to the underlying when <paramref name="full"/>
+		/// is set, and the listeners recompute with the current parameters.
 		/// </summary>
 		public void Reload(bool full)
 		{
 			if (full)
 			{
-				SetEditInstrument(null);
+				SetEditInstrument(underlying);
 			}
 			ReloadChain();
 			ParametersChanged?.Invoke();
@@ -335,7 +337,10 @@ namespace PricingLibrary
 			}
 		}
 
-		/// <summary>Restores the settings <see cref="Properties"/> saved; a missing or unreadable value keeps the current one.</summary>
+		/// <summary>
+		/// Restores the settings <see cref="Properties"/> saved and the underlying of the symbol the panel saved;
+		/// a missing or unreadable value keeps the current one.
+		/// </summary>
 		public void callBack(ArrayList properties)
 		{
 			if (properties == null)
@@ -358,6 +363,11 @@ namespace PricingLibrary
 			if (item != null && item.Value is bool lots)
 			{
 				ShowLots = lots;
+			}
+			item = PropertyItem.Find(properties, SymbolKey);
+			if (item != null && item.Value is string symbol)
+			{
+				SetInstrument(((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetOptionInstrumentAsync(InstrumentFormatter.ParseDescription(symbol)).Result as CachedInstrument);
 			}
 		}
 
