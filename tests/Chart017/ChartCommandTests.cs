@@ -41,7 +41,7 @@ namespace Tests.Chart017
                 chart.ActionProcessor.ProcessAdvancedChartAction(Study(DataCacheToolToolType.VolumeProfile), false);
                 chart.ActionProcessor.ProcessAdvancedChartAction(Study(DataCacheToolToolType.Vwap), false);
                 Assert.True(chart.VolumeProfileActive);
-                Assert.True(chart.Vwap.Visible);
+                Assert.True(chart.CrosshairRenderer.Visible);
                 chart.ActionProcessor.ProcessAdvancedChartAction(Study(DataCacheToolToolType.VolumeProfile), false);
                 Assert.False(chart.VolumeProfileActive);
             }
@@ -210,7 +210,7 @@ namespace Tests.Chart017
             {
                 chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
                 ChartTests.Paint(chart);
-                DataBoxWindow box = chart.DataBox;
+                DataBoxWindow box = chart.ChartSession;
                 box.Instrument = ChartTests.EurUsd();
                 string Close()
                 {

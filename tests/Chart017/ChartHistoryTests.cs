@@ -111,15 +111,15 @@ namespace Tests.Chart017
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
-                chart.Vwap.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("VWAPLineRenderer_1.CustomCycle", 2, 0, "property.VWAP") });
-                Assert.True(WaitFor(() => !chart.Vwap.HasPendingUpdate));
+                chart.CrosshairRenderer.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("VWAPLineRenderer_1.CustomCycle", 2, 0, "property.VWAP") });
+                Assert.True(WaitFor(() => !chart.CrosshairRenderer.HasPendingUpdate));
                 Color line = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
                 Assert.True(ChartTests.Count(ChartTests.Paint(chart), line) > 100);
                 ChartHost minuteBars = chart.CurrentSeries.CashItem;
 
                 chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(15, -1));
                 Assert.True(WaitFor(() => !chart.IsLoading && chart.CurrentSeries.CashItem != minuteBars && chart.CurrentSeries.Count > 10), "no 15-minute bars reached the chart");
-                Assert.True(WaitFor(() => !chart.Vwap.HasPendingUpdate), "the VWAP stays calculating");
+                Assert.True(WaitFor(() => !chart.CrosshairRenderer.HasPendingUpdate), "the VWAP stays calculating");
                 Assert.True(ChartTests.Count(ChartTests.Paint(chart), line) > 100);
 
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));

@@ -83,12 +83,12 @@ namespace Tests.Chart017
                 ChartAction entry = ChartAction.Create(ChartActionType.Tools, DataCacheToolToolType.VolumeProfile, true);
                 Assert.True(chart.ActionProcessor.GetAdvancedChartActionState(entry).IsVisible, "the menu hides the volume profile");
                 chart.ActionProcessor.ProcessAdvancedChartAction(entry);
-                Assert.True(Pumped(() => chart.VolumeProfileActive && chart.VisibleVolumeProfile.HasData && !chart.VisibleVolumeProfile.IsLoading), "the profile got no data");
+                Assert.True(Pumped(() => chart.VolumeProfileActive && chart.RightVolumeProfile.HasData && !chart.RightVolumeProfile.IsLoading), "the profile got no data");
                 // Its levels come from the prices of the ticks of the visible bars, not from one or two empty ones.
-                int levels = ((System.Collections.IDictionary)typeof(VolumeProfileRenderer).GetField("volumeData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart.VisibleVolumeProfile)).Count;
+                int levels = ((System.Collections.IDictionary)typeof(VolumeProfileRenderer).GetField("volumeData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart.RightVolumeProfile)).Count;
                 Assert.True(levels > 10, "the profile has " + levels + " price levels");
                 // It covers the whole period it asks for (the visible bars, longer than the stand-in's latest 5000 ticks), back to the period's first bar.
-                VolumeProfileRenderer profile = chart.VisibleVolumeProfile;
+                VolumeProfileRenderer profile = chart.RightVolumeProfile;
                 // (Its answers come one after the other, the newest first; a live bar opened since the load has no trades of it.)
                 List<Charting3.BaseInterval> period = null;
                 Assert.True(Pumped(() =>
@@ -143,12 +143,12 @@ namespace Tests.Chart017
                 };
                 panel = open(new XmlElement[0]);
                 panel.Chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Tools, DataCacheToolToolType.VolumeProfile, true));
-                Assert.True(Pumped(() => panel.Chart.VisibleVolumeProfile.HasData));
+                Assert.True(Pumped(() => panel.Chart.RightVolumeProfile.HasData));
                 XmlElement[] settings = { panel.GetXmlSettings(true, true, false), panel.GetXmlSettings(false, true, false) };
                 ChartMenuTests.ClosePanel(panel);
 
                 panel = open(settings);
-                VolumeProfileRenderer profile = panel.Chart.VisibleVolumeProfile;
+                VolumeProfileRenderer profile = panel.Chart.RightVolumeProfile;
                 Assert.True(Pumped(() => panel.Chart.VolumeProfileActive && profile.Visible && profile.HasData && !profile.IsLoading), "the profile did not come back");
                 Assert.True(profile.EndDate - profile.StartDate > TimeSpan.FromMinutes(10), "the profile's range is " + profile.StartDate + " - " + profile.EndDate);
             }

@@ -240,7 +240,7 @@ namespace Tests.Chart017
             try
             {
                 chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
-                chart.ChartMenu = menu;
+                chart.ContextMenuOverride = menu;
                 ((IAssignableMenu)menu).Assign(chart);
                 Assert.Same(menu, chart.GetContextMenu(new MouseEventArgs(MouseButtons.Right, 1, 100, 100, 0), chart));
                 Application.DoEvents();

@@ -181,10 +181,10 @@ namespace Tests.Chart017
 
                 restored = new AdvancedChartControl(null, (AppHost.AppContext)AppHost.AppContext.Instance);
                 Assert.Equal(AdvancedChartDrawingType.Candle, restored.MainPriceRenderer.dhv);
-                Assert.False(restored.VolumeBars.Visible);
+                Assert.False(restored.VolumeRenderer.Visible);
                 restored.callBack(saved);
                 Assert.Equal(AdvancedChartDrawingType.Bar, restored.MainPriceRenderer.dhv);
-                Assert.True(restored.VolumeBars.Visible);
+                Assert.True(restored.VolumeRenderer.Visible);
             }
             finally
             {
@@ -210,7 +210,7 @@ namespace Tests.Chart017
                 Assert.Equal(0, volume(Paint(chart)));
 
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
-                Assert.True(chart.VolumeBars.Visible);
+                Assert.True(chart.VolumeRenderer.Visible);
                 Assert.True(volume(Paint(chart)) > 1000);
 
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
@@ -328,7 +328,7 @@ namespace Tests.Chart017
                 chart.ViewSettings.Instrument = EurUsd();
                 Paint(chart);
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.InfoWindowDisplayMode, null, true));
-                Assert.Equal(DataBoxWindow.InfoWindowDisplayMode.Floated, chart.DataBox.DisplayMode);
+                Assert.Equal(DataBoxWindow.InfoWindowDisplayMode.Floated, chart.ChartSession.DisplayMode);
 
                 foreach (int x in new[] { 300, 100 })
                 {
@@ -462,7 +462,7 @@ namespace Tests.Chart017
         /// <summary>The value a data box row shows (its item named as InfoWindowItemType).</summary>
         private static double DataBoxValue(AdvancedChartControl chart, string item)
         {
-            System.Collections.IDictionary items = (System.Collections.IDictionary)typeof(DataBoxWindow).GetField("drawItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(chart.DataBox);
+            System.Collections.IDictionary items = (System.Collections.IDictionary)typeof(DataBoxWindow).GetField("drawItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(chart.ChartSession);
             foreach (System.Collections.DictionaryEntry entry in items)
             {
                 if (entry.Key.ToString() == item)

@@ -89,7 +89,7 @@ namespace Tests.Chart017
                 Assert.Equal(ZoomMode.scsUseIntervalMsChart, chart.MainWindow.ZoomState);
                 using (var bmp = new System.Drawing.Bitmap(1, 1))
                 using (var gr = System.Drawing.Graphics.FromImage(bmp))
-                    Assert.Equal((int)Math.Ceiling(gr.MeasureString("ABCDEFGHIJKL>", chart.MainPriceRenderer.LabelFont).Width), chart.MainWindow.ZoomSteps[0]);
+                    Assert.Equal((int)Math.Ceiling(gr.MeasureString("ABCDEFGHIJKL>", chart.MainPriceRenderer.profileFont).Width), chart.MainWindow.ZoomSteps[0]);
                 Assert.True(Pumped(() =>
                 {
                     ChartTests.Paint(chart);

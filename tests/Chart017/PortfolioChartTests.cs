@@ -110,7 +110,7 @@ namespace Tests.Chart017
                 Assert.Equal(1290, chart.CurrentSeries.GetValue(29, 4));
                 Assert.Equal(29 + chart.BarsToRightBars, chart.MainWindow.LastBar);
                 Dictionary<int, int> colours = ChartTests.Paint(chart);
-                Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.UpBarPen.Color) > 300);
+                Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.dotUpPen.Color) > 300);
             }
             finally
             {
@@ -138,7 +138,7 @@ namespace Tests.Chart017
                 Assert.Equal(-0.5, chart.levelRenderer.Level);
                 Dictionary<int, int> colours = ChartTests.Paint(chart);
                 Assert.Equal(day.AddDays(9), chart.CurrentSeries.Bars.Single(bar => bar.SourceIndex == 9).eew.Date);
-                Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.DownBarPen.Color) > 100);
+                Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.dotDownPen.Color) > 100);
             }
             finally
             {
@@ -164,7 +164,7 @@ namespace Tests.Chart017
                 Assert.Equal(2.0, chart.CurrentSeries.GetValue(3, 4));
                 Assert.Equal(returns.Length - 1 + chart.BarsToRightBars, chart.MainWindow.LastBar);
                 Dictionary<int, int> colours = ChartTests.Paint(chart);
-                Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.UpBarPen.Color) > 20);
+                Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.dotUpPen.Color) > 20);
             }
             finally
             {

@@ -231,17 +231,17 @@ namespace Tests.OrderEntry015
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
                 // The chart's instrument and account, as the chart hands them to its trading lines.
-                chart.TradingRenderer.Instrument = eurUsd;
+                chart.OrdersRenderer.Instrument = eurUsd;
                 chart.ViewSettings.Account = account;
                 var empty = Tests.Chart017.ChartTests.Paint(chart);
 
                 cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.OfType<OrderChartTool>().Any(); }), "the working order has no line");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.OfType<OrderChartTool>().Any(); }), "the working order has no line");
                 var withLine = Tests.Chart017.ChartTests.Paint(chart);
                 Assert.True(Changed(empty, withLine) > 500, "the order line was not painted");
 
                 cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.Count == 0; }), "the cancelled order's line stayed");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.Count == 0; }), "the cancelled order's line stayed");
                 Assert.True(Changed(withLine, Tests.Chart017.ChartTests.Paint(chart)) > 500, "the cancelled order's line is still painted");
             }
             finally
@@ -267,16 +267,16 @@ namespace Tests.OrderEntry015
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
-                chart.TradingRenderer.Instrument = eurUsd;
+                chart.OrdersRenderer.Instrument = eurUsd;
                 chart.ViewSettings.Account = account;
 
                 var empty = Tests.Chart017.ChartTests.Paint(chart);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.OfType<PositionOverlay>().Any(); }), "the opened position has no line");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.OfType<PositionOverlay>().Any(); }), "the opened position has no line");
                 Assert.True(Changed(empty, Tests.Chart017.ChartTests.Paint(chart)) > 500, "the position line was not painted");
 
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return positions.Positions2.Count == 0 && !chart.TradingRenderer.Tools.OfType<PositionOverlay>().Any(); }), "the closed position's line stayed");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return positions.Positions2.Count == 0 && !chart.OrdersRenderer.Tools.OfType<PositionOverlay>().Any(); }), "the closed position's line stayed");
             }
             finally
             {
@@ -302,13 +302,13 @@ namespace Tests.OrderEntry015
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
-                chart.TradingRenderer.Instrument = eurUsd;
+                chart.OrdersRenderer.Instrument = eurUsd;
                 chart.ViewSettings.Account = account;
                 var empty = Tests.Chart017.ChartTests.Paint(chart);
 
                 var slTp = new HistoryRequests2.OrderTriggerState { StopPrice = 0.46, TrailingPrice = 0.54 };
                 cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false, sltpHolder: slTp));
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.OfType<SlTpOrderTool>().Count() == 2; }), "the order's stop loss and take profit have no lines");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.OfType<SlTpOrderTool>().Count() == 2; }), "the order's stop loss and take profit have no lines");
                 // Both labels are painted in the exit side's (sell's) label colour.
                 var withLines = Tests.Chart017.ChartTests.Paint(chart);
                 var labelColour = AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor;
@@ -318,10 +318,10 @@ namespace Tests.OrderEntry015
                 ProtectiveOrder order = orders.Orders[0];
                 var modify = new ModifyOrderData(order, ActiveTradeManager.PlacedFrom.OTHER) { ExecutionStyle = new HistoryRequests2.OrderTriggerState { StopPrice = 0.47, TrailingPrice = 0.54 } };
                 cache.ConnectionManager.ReplaceOrder(OrderExecutor.CreateModifyOrderMessage(order.PositionId, order.Instrument, order.Amount, order.OrderType, order.TimeInForce, 0.5, 0, "-1", order.Account, order.Operation, null, DateTime.MinValue, false, ActiveTradeManager.PlacedFrom.OTHER, -1d, modify));
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.OfType<SlTpOrderTool>().Any(t => t.Price == 0.47); }), "the modified stop loss's line did not move");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.OfType<SlTpOrderTool>().Any(t => t.Price == 0.47); }), "the modified stop loss's line did not move");
 
                 cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.Count == 0; }), "the cancelled order's lines stayed");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.Count == 0; }), "the cancelled order's lines stayed");
             }
             finally
             {
@@ -354,13 +354,13 @@ namespace Tests.OrderEntry015
 
                 var area = chart.MainWindow.ClientRectangle;
                 Tests.Chart017.ChartTests.Click(chart, area.Right - 8, area.Top + area.Height / 3);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.OfType<AlertLinePanel>().Any(); }), "the alert has no line");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.OfType<AlertLinePanel>().Any(); }), "the alert has no line");
                 var withLine = Tests.Chart017.ChartTests.Paint(chart);
                 Assert.True(Changed(empty, withLine) > 200, "the alert line was not painted");
 
                 var alert = AlertManagement.AlertManager.Instance.Alerts.Single();
                 AlertManagement.AlertManager.Instance.SendCommand(alert.AlertID, alert.AccountId, com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.Count == 0; }), "the removed alert's line stayed");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.Count == 0; }), "the removed alert's line stayed");
             }
             finally
             {
@@ -413,12 +413,12 @@ namespace Tests.OrderEntry015
                 create.PerformClick();
 
                 var list = (QuickTableControls.QuickTable)panel.Controls.Find("quickTable", true).Single();
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return list.Rows.Count == 1 && chart.TradingRenderer.Tools.OfType<AlertLinePanel>().Any(); }), "the alert is not listed or has no line");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return list.Rows.Count == 1 && chart.OrdersRenderer.Tools.OfType<AlertLinePanel>().Any(); }), "the alert is not listed or has no line");
                 Assert.True(Changed(empty, Tests.Chart017.ChartTests.Paint(chart)) > 200, "the alert line was not painted");
 
                 var alert = AlertManagement.AlertManager.Instance.Alerts.Single();
                 AlertManagement.AlertManager.Instance.SendCommand(alert.AlertID, com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return list.Rows.Count == 0 && chart.TradingRenderer.Tools.Count == 0; }), "the removed alert stayed");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return list.Rows.Count == 0 && chart.OrdersRenderer.Tools.Count == 0; }), "the removed alert stayed");
             }
             finally
             {

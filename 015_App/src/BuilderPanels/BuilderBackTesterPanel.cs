@@ -41,7 +41,7 @@ namespace BuilderPanels
 
                     performItems = value;
 
-                    ((FilteredTradeSource)Chart.TradingRenderer.OrderEntry).PerfItem = value;
+                    ((FilteredTradeSource)Chart.OrdersRenderer.OrderEntry).PerfItem = value;
 
                     // The handler is attached only to IAccountPerformItems, because only that type
                     // raises instrument-change events.
@@ -670,7 +670,7 @@ namespace BuilderPanels
             if (ind != null)
                 ind.Parent.Detach(ind, -1, -1);
 
-            Chart.TradingRenderer.RemoveAllTools();
+            Chart.OrdersRenderer.RemoveAllTools();
             // DetachIndicator casts to ScriptIndicator and calls into backTester, so a null module
             // or a null runner makes this throw.
             DetachIndicator(sea.Module);
@@ -719,7 +719,7 @@ namespace BuilderPanels
             if (TcTr.util.Utils.IsChartUpdateSuspended)
                 return;
 
-            Chart.TradingRenderer.RemoveAllTools();
+            Chart.OrdersRenderer.RemoveAllTools();
             Chart.Reset(true, false);
 
             // Non-Metastock runs draw against the current context, and OnBacktestFinished switches
@@ -938,7 +938,7 @@ namespace BuilderPanels
         }
         private void RepopulateTools()
         {
-            Chart.TradingRenderer.RepopulateTools();
+            Chart.OrdersRenderer.RepopulateTools();
             Chart.RequestRedraw();
         }
         private bool IsCurrentPerformItems(Object obj)
@@ -1072,8 +1072,8 @@ namespace BuilderPanels
         {
             // The renderer is installed here because the CurrentPerformItems setter casts
             // GetRenderer() to FilteredTradeSource.
-            Chart.TradingRenderer.OrderEntry = new FilteredTradeSource(app, Chart.TradingRenderer);
-            Chart.TradingRenderer.OrderEntry.AttachContext((Core2.AppContext)Core2.AppContext.Instance);
+            Chart.OrdersRenderer.OrderEntry = new FilteredTradeSource(app, Chart.OrdersRenderer);
+            Chart.OrdersRenderer.OrderEntry.AttachContext((Core2.AppContext)Core2.AppContext.Instance);
         }
 
         protected override List<App.Panels.AdvancedChartPanel2.AdvancedChartToolbarButtonsType> ForbiddenButtons

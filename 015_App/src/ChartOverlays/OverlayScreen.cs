@@ -297,12 +297,12 @@ namespace ChartOverlays
             ComboBoxHelper.SelectValue(sourceTypeCombo, over.HistoryType);
             ComboBoxHelper.SelectValue(styleCombo, over.DrawingType);
             barsBodyColor.Value = (new ColorPair(over.Series.UpBrush.Color, over.Series.DownBrush.Color));
-            barsBorderColor.Value = (new ColorPair(over.Series.dhw.Color, over.Series.dhz.Color));
-            wickColor.Value = (new ColorPair(over.Series.diu.Color, over.Series.dit.Color));
+            barsBorderColor.Value = (new ColorPair(over.Series.upBorderPen.Color, over.Series.downBorderPen.Color));
+            wickColor.Value = (new ColorPair(over.Series.wickUpPen.Color, over.Series.wickDownPen.Color));
             barsHiLowColor.SelectedColor = over.GetHiLowColor();
             solidPriceColor.SelectedColor = over.Series.GradientColor;
-            dojiColor.SelectedColor = over.Series.dhy.Color;
-            histogramLineColor.SelectedColor = over.Series.HistogramPen.Color;
+            dojiColor.SelectedColor = over.Series.dojiPen.Color;
+            histogramLineColor.SelectedColor = over.Series.histogramLinePen.Color;
             priceMarkerCheckBox.Checked = over.ShowMarker;
             ComboBoxHelper.SelectValue(priceScalingCombo, over.IsActive);
         }
@@ -336,17 +336,17 @@ namespace ChartOverlays
                             // recoloured in place. Both leave the brush holding the chosen colour.
                             over.Series.UpBrush = new SolidBrush(form.barsBodyColor.Value.FirstColor);
                             over.Series.DownBrush.Color = form.barsBodyColor.Value.SecondColor;
-                            over.Series.UpBarPen.Color = over.Series.dhw.Color = form.barsBorderColor.Value.FirstColor;
-                            over.Series.DownBarPen.Color = over.Series.dhz.Color = form.barsBorderColor.Value.SecondColor;
+                            over.Series.dotUpPen.Color = over.Series.upBorderPen.Color = form.barsBorderColor.Value.FirstColor;
+                            over.Series.dotDownPen.Color = over.Series.downBorderPen.Color = form.barsBorderColor.Value.SecondColor;
 
-                            over.Series.diu.Color = form.wickColor.Value.FirstColor;
-                            over.Series.dit.Color = form.wickColor.Value.SecondColor;
+                            over.Series.wickUpPen.Color = form.wickColor.Value.FirstColor;
+                            over.Series.wickDownPen.Color = form.wickColor.Value.SecondColor;
 
-                            over.Series.dhy.Color = form.dojiColor.SelectedColor;
-                            over.Series.HistogramPen.Color = form.histogramLineColor.SelectedColor;
+                            over.Series.dojiPen.Color = form.dojiColor.SelectedColor;
+                            over.Series.histogramLinePen.Color = form.histogramLineColor.SelectedColor;
                             // The histogram fill is a three-stop gradient of the line colour, with
                             // alpha 230 at both ends and 90 in the middle.
-                            over.Series.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.SelectedColor), Color.FromArgb(90, form.histogramLineColor.SelectedColor), Color.FromArgb(230, form.histogramLineColor.SelectedColor) };
+                            over.Series.forestBlend.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.SelectedColor), Color.FromArgb(90, form.histogramLineColor.SelectedColor), Color.FromArgb(230, form.histogramLineColor.SelectedColor) };
                             over.SetHiLowColor(form.barsHiLowColor.SelectedColor);
                             over.Series.GradientColor = form.solidPriceColor.SelectedColor;
                             over.ShowMarker = form.priceMarkerCheckBox.Checked;
@@ -376,18 +376,18 @@ namespace ChartOverlays
 
                         // On edit, the bar pens follow the body colours, whereas when adding, the
                         // bar pens follow the border colours.
-                        over.Series.UpBarPen.Color = over.Series.UpBrush.Color = form.barsBodyColor.Value.FirstColor;
-                        over.Series.DownBarPen.Color = over.Series.DownBrush.Color = form.barsBodyColor.Value.SecondColor;
-                        over.Series.dhw.Color = form.barsBorderColor.Value.FirstColor;
-                        over.Series.dhz.Color = form.barsBorderColor.Value.SecondColor;
-                        over.Series.diu.Color = form.wickColor.Value.FirstColor;
-                        over.Series.dit.Color = form.wickColor.Value.SecondColor;
+                        over.Series.dotUpPen.Color = over.Series.UpBrush.Color = form.barsBodyColor.Value.FirstColor;
+                        over.Series.dotDownPen.Color = over.Series.DownBrush.Color = form.barsBodyColor.Value.SecondColor;
+                        over.Series.upBorderPen.Color = form.barsBorderColor.Value.FirstColor;
+                        over.Series.downBorderPen.Color = form.barsBorderColor.Value.SecondColor;
+                        over.Series.wickUpPen.Color = form.wickColor.Value.FirstColor;
+                        over.Series.wickDownPen.Color = form.wickColor.Value.SecondColor;
 
                         over.SetHiLowColor(form.barsHiLowColor.SelectedColor);
                         over.Series.GradientColor = form.solidPriceColor.SelectedColor;
-                        over.Series.dhy.Color = form.dojiColor.SelectedColor;
-                        over.Series.HistogramPen.Color = form.histogramLineColor.SelectedColor;
-                        over.Series.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.SelectedColor), Color.FromArgb(90, form.histogramLineColor.SelectedColor), Color.FromArgb(230, form.histogramLineColor.SelectedColor) };
+                        over.Series.dojiPen.Color = form.dojiColor.SelectedColor;
+                        over.Series.histogramLinePen.Color = form.histogramLineColor.SelectedColor;
+                        over.Series.forestBlend.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.SelectedColor), Color.FromArgb(90, form.histogramLineColor.SelectedColor), Color.FromArgb(230, form.histogramLineColor.SelectedColor) };
                         over.ShowMarker = form.priceMarkerCheckBox.Checked;
                         over.IsActive = (bool)((ComboItem)form.priceScalingCombo.SelectedItem).value;
                         cw.RequestRedraw();

@@ -235,11 +235,11 @@ namespace OrderEntry2
                 // Rounding precision comes from the counter account's default asset. If that
                 // account is missing, is a multi-asset account, or has no default balance, the
                 // registered asset of the operation is used instead.
-                Asset asset = account == null || account.AccountType == AccountType.MultiAsset || account.assetBalanceDefault == null ? Core2.AppContext.Instance.AccountData.DCache.FindAsset(accOperInfo.AssetId) : account.assetBalanceDefault.Asset;
+                Asset asset = account == null || account.AccountType == AccountType.MultiAsset || account.assetBalanceDefault == null ? Core2.AppContext.Instance.AccountData.DCache.FindAsset(accOperInfo.InstrumentId) : account.assetBalanceDefault.Asset;
 
                 switch (index) {
                     case 6:
-                        accOperInfo.CrossPrice = (double)value;
+                        accOperInfo.LotMultiplier = (double)value;
                         // Example: a price of 1.25 and an amount of 100 give a counter amount of
                         // 125, rounded to asset.Point decimal places.
                         accOperInfo.Total = Math.Round(Math.Abs((double)value * accOperInfo.Amount), asset.Point);
@@ -250,7 +250,7 @@ namespace OrderEntry2
                         // This is the inverse of the calculation above and is rounded to 5
                         // decimals to match the price editor's 5 decimal places. An amount of 0
                         // makes the result infinite or NaN.
-                        accOperInfo.CrossPrice = Math.Round(Math.Abs((double)value / accOperInfo.Amount), 5);
+                        accOperInfo.LotMultiplier = Math.Round(Math.Abs((double)value / accOperInfo.Amount), 5);
                         break;
                 }
             } catch (Exception exc) {
@@ -282,7 +282,7 @@ namespace OrderEntry2
                 AccountOperationRequest pReq = new AccountOperationRequest();
                 pReq.SetRequestId(ao.AccountOperation.Id);
                 pReq.SetAmount(ao.AccountOperation.Amount);
-                pReq.SetCrossPrice(ao.AccountOperation.CrossPrice);
+                pReq.SetCrossPrice(ao.AccountOperation.LotMultiplier);
                 pReq.SetAction(index == 8 ? 1 : 2);
                 try {
                     // Only one request is in flight at a time. A new click aborts the previous
@@ -402,7 +402,7 @@ namespace OrderEntry2
                             // may be entered as a negative value.
                             cmb.Minimum = new decimal(1316134902, 2328, 0, true, 1);
                             Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(ai.CounterAccountId);
-                            Asset asset = Core2.AppContext.Instance.AccountData.DCache != null ? Core2.AppContext.Instance.AccountData.DCache.FindAsset(ai.AssetId) : null;
+                            Asset asset = Core2.AppContext.Instance.AccountData.DCache != null ? Core2.AppContext.Instance.AccountData.DCache.FindAsset(ai.InstrumentId) : null;
                             if (account != null && account.AccountType != AccountType.MultiAsset)
                                 asset = account.assetBalanceDefault.Asset;
                             // When no asset is available, the counter amount falls back to 2

@@ -99,10 +99,10 @@ namespace OrderEntry2
             itemId = counter.ToString();
             accountOperation = accOperInfo;
             if ((accOperInfo != null)) {
-                account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accOperInfo.AccountId);
+                account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accOperInfo.AccountCode);
                 // Account and asset are resolved once, when the row is built. The counter account
                 // is looked up again on each read because it may load later.
-                asset = Core2.AppContext.Instance.AccountData.DCache.FindAsset(accOperInfo.AssetId);
+                asset = Core2.AppContext.Instance.AccountData.DCache.FindAsset(accOperInfo.InstrumentId);
             }
         }
 
@@ -177,7 +177,7 @@ namespace OrderEntry2
                     case 5:
                         return accountOperation.Amount;
                     case 6:
-                        return accountOperation.CrossPrice;
+                        return accountOperation.LotMultiplier;
                     case 7:
                         // The operation time is converted to session time on every read rather
                         // than stored.
@@ -230,7 +230,7 @@ namespace OrderEntry2
                 // multi-asset accounts the registered asset of the operation is used instead.
                 case 5:
                     if (o is double) {
-                        Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accountOperation.AccountId);
+                        Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accountOperation.AccountCode);
                         if ((account != null)) {
                             if (account.AccountType != AccountType.MultiAsset) {
                                 return account.assetBalanceDefault.formatTruncatePrice((double)o);
@@ -254,7 +254,7 @@ namespace OrderEntry2
                                 return asset.formatTruncatePrice((double)o);
                             }
                         }
-                        account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accountOperation.AccountId);
+                        account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accountOperation.AccountCode);
                         if ((account != null)) {
                             if (account.AccountType != AccountType.MultiAsset) {
                                 return account.assetBalanceDefault.formatTruncatePrice((double)o);

@@ -197,9 +197,9 @@ namespace OrderEntry2
                         if (accountItem.Instrument != null)
                         {
                             // Same lots-versus-units rule as the Qty column, applied to the cap.
-                            return (SessionSettings.IsQuantityInLots == true) ? accountItem.MaxQuantity : (double)((decimal)accountItem.MaxQuantity * (decimal)accountItem.Instrument.LotSize);
+                            return (SessionSettings.IsQuantityInLots == true) ? accountItem.Limit : (double)((decimal)accountItem.Limit * (decimal)accountItem.Instrument.LotSize);
                         }
-                        return accountItem.MaxQuantity;
+                        return accountItem.Limit;
                     }
                     return 0.0;
                 case ColumnUserLogin:

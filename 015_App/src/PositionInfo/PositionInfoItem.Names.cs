@@ -19,23 +19,11 @@ namespace PositionInfo
             get { return infoType; }
         }
 
-        /// <summary>Where the item was laid out, and whether the mouse is over its P/L (the panel sets both).</summary>
-        public System.Drawing.Rectangle Bounds
-        {
-            get { return bounds; }
-            set { bounds = value; }
-        }
-
         /// <summary>The item's place from the left (the panel keeps its items sorted by it).</summary>
         public int Order
         {
             get { return sortIndex; }
         }
 
-        public bool IsHovered
-        {
-            get { return isHovered; }
-            set { isHovered = value; }
-        }
     }
 }

@@ -104,7 +104,7 @@ namespace PositionInfo
             PositionInfoItem currencyItem = items.First(x => x.InfoType == PositionInfoControl.PositionInfoTypeEnum.PLByCurrency);
             // A click on either P/L item flips both. This keeps exactly one of the pair visible,
             // as long as exactly one was visible before.
-            if (ticksItem.Bounds.Contains(e.Location) || currencyItem.Bounds.Contains(e.Location))
+            if (ticksItem.bounds.Contains(e.Location) || currencyItem.bounds.Contains(e.Location))
             {
                 ticksItem.Visible = !ticksItem.Visible;
                 currencyItem.Visible = !currencyItem.Visible;
@@ -122,12 +122,12 @@ namespace PositionInfo
             {
                 if (item.HitTestPnL(e))
                 {
-                    item.IsHovered = true;
+                    item.isHovered = true;
                     hitElemType = item.InfoType;
                 }
                 else
                 {
-                    item.IsHovered = false;
+                    item.isHovered = false;
                 }
             }
             return hitElemType;
@@ -137,7 +137,7 @@ namespace PositionInfo
         {
             foreach (PositionInfoItem item in items)
             {
-                item.IsHovered = false;
+                item.isHovered = false;
             }
         }
 
@@ -160,7 +160,7 @@ namespace PositionInfo
             int left = bounds.X;
             foreach (PositionInfoItem item in visibleItems)
             {
-                item.Bounds = new Rectangle(left, top, width, height);
+                item.bounds = new Rectangle(left, top, width, height);
                 left += width + 3;
             }
         }

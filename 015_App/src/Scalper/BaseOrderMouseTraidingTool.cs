@@ -708,7 +708,7 @@ namespace Scalper
             {
                 linkedTools = new List<BaseTradingTool>()
                             {
-                                new StopLossOrderCell(null, ParentBaseOrderPosition, renderer.TotalVolumeRenderer)
+                                new StopLossOrderCell(null, ParentBaseOrderPosition, renderer.scalperRenderer)
                             },
                 IsNew = true
             };
@@ -719,7 +719,7 @@ namespace Scalper
             {
                 linkedTools = new List<BaseTradingTool>()
                             {
-                                new TakeProfitTool(null, ParentBaseOrderPosition, renderer.TotalVolumeRenderer)
+                                new TakeProfitTool(null, ParentBaseOrderPosition, renderer.scalperRenderer)
                             },
                 IsNew = true
             };

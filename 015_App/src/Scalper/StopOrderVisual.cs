@@ -218,7 +218,7 @@ namespace Scalper
                     {
                         if (this.linkedTools.Count > 0)
                         {
-                            base.renderer.TotalVolumeRenderer.TryRemoveToolAt(newPrice, this.linkedTools[0]);
+                            base.renderer.scalperRenderer.TryRemoveToolAt(newPrice, this.linkedTools[0]);
                         }
                     }
 

@@ -126,7 +126,7 @@ namespace Scalper
                 {
                     if (linkedTools != null && linkedTools.Count > 0)
                     {
-                        renderer.TotalVolumeRenderer.TryRemoveToolAt(newPrice, linkedTools[0]);
+                        renderer.scalperRenderer.TryRemoveToolAt(newPrice, linkedTools[0]);
                     }
                     pendingPrice = double.NaN;
                 };

@@ -20,11 +20,6 @@ namespace Scalper2
             set { amho = value; }
         }
 
-        public int RowHeight
-        {
-            get { return rowHeight; }
-        }
-
         // The control's names: whether depth entries are copied before filtering (CopyLevel2Items), the queue of
         // scroll steps it plays one per frame (PriceQueue), the compressed spread (ShowOrders: the ladder panel pushes
         // its compress-spread button's state there) and the autocenter type.

@@ -201,8 +201,8 @@ namespace ScalperElements
             }
 
             // Each side points at the other as its total-volume source.
-            buyMouseTraidingRenderer.TotalVolumeRenderer = sellMouseTraidingRenderer;
-            sellMouseTraidingRenderer.TotalVolumeRenderer = buyMouseTraidingRenderer;
+            buyMouseTraidingRenderer.scalperRenderer = sellMouseTraidingRenderer;
+            sellMouseTraidingRenderer.scalperRenderer = buyMouseTraidingRenderer;
             headerRenderer.ColumnsContainer.Add(buyMouseTraidingRenderer);
             headerRenderer.ColumnsContainer.Add(priceRenderer);
             headerRenderer.ColumnsContainer.Add(sizeRenderer);

@@ -42,7 +42,7 @@ namespace ScalperRenderers
 				// e.g. 3 * 20 = 60 pixels down.
 				for (global::System.Int32 i = 0; i < this.Model.Levels.Count; i++)
 				{
-					global::System.Int32 y = this.Bounds.Y + i * this.Model.RowHeight;
+					global::System.Int32 y = this.Bounds.Y + i * this.Model.rowHeight;
 					// This loop draws with gridPen without a null check, so GridColor must be set
 					// before a horizontal grid is drawn.
 					gr.DrawLine (this.gridPen, this.Bounds.Left, y, this.Bounds.Right, y);

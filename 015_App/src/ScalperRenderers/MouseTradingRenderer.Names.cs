@@ -21,11 +21,6 @@ namespace ScalperRenderers
 
         // The renderer of the opposite side (scalperRenderer): the control sets it as TotalVolumeRenderer, the tools
         // place and remove their twin tools on it as LinkedRenderer, PairedRenderer and CompanionRenderer.
-        public MouseTradingRenderer TotalVolumeRenderer
-        {
-            get { return scalperRenderer; }
-            set { scalperRenderer = value; }
-        }
 
         // The overlay reads the column's visual trading controller under this name and hands it to the tools' button
         // clicks, where the column passes its visualTradingController.

@@ -159,8 +159,8 @@ namespace ScalperRenderers
 			for (int i = 0; i < Model.Levels.Count; i++)
 			{
 				Level2Item level = Model.Levels[i];
-				int num = bounds.Y + i * Model.RowHeight;
-				Rectangle rectangle = new Rectangle(bounds.X, num, bounds.Width, Model.RowHeight);
+				int num = bounds.Y + i * Model.rowHeight;
+				Rectangle rectangle = new Rectangle(bounds.X, num, bounds.Width, Model.rowHeight);
 				Brush brush = priceFontBrush;
 				string text = string.Empty;
 				// Only one highlight is applied per row, in this order: best bid, best ask, high,

@@ -75,8 +75,8 @@ namespace ScalperRenderers
 			for (int i = 0; i < Model.Levels.Count; i++)
 			{
 				Level2Item level = Model.Levels[i];
-				int num = bounds.Y + i * Model.RowHeight;
-				Rectangle layoutRectangle = new Rectangle(bounds.X, num, bounds.Width, Model.RowHeight);
+				int num = bounds.Y + i * Model.rowHeight;
+				Rectangle layoutRectangle = new Rectangle(bounds.X, num, bounds.Width, Model.rowHeight);
 				if (level.amgv == LevelKind.Animate)
 				{
 					gr.FillRectangle((Brush)Settings.AnimationBrush, layoutRectangle);
@@ -109,13 +109,13 @@ namespace ScalperRenderers
 					{
 						brush = bidFontBrush;
 						format = bidFormat;
-						layoutRectangle2 = new Rectangle(bounds.Left, num, width, Model.RowHeight);
+						layoutRectangle2 = new Rectangle(bounds.Left, num, width, Model.rowHeight);
 					}
 					else
 					{
 						brush = askFontBrush;
 						format = askFormat;
-						layoutRectangle2 = new Rectangle(bounds.Right - width, num, width, Model.RowHeight);
+						layoutRectangle2 = new Rectangle(bounds.Right - width, num, width, Model.rowHeight);
 					}
 				}
 				else if (fillMode == CellFillMode.FullCells)
@@ -124,20 +124,20 @@ namespace ScalperRenderers
 					{
 						brush = bidFontBrush;
 						format = bidFormat;
-						layoutRectangle2 = new Rectangle(bounds.Left, num, width, Model.RowHeight);
+						layoutRectangle2 = new Rectangle(bounds.Left, num, width, Model.rowHeight);
 					}
 					else
 					{
 						brush = askFontBrush;
 						format = askFormat;
-						layoutRectangle2 = new Rectangle(bounds.Right - width, num, width, Model.RowHeight);
+						layoutRectangle2 = new Rectangle(bounds.Right - width, num, width, Model.rowHeight);
 					}
 				}
 				else if (level.amgv == 0 || !antagonistic)
 				{
 					brush = bidFontBrush;
 					format = bidBarFormat;
-					layoutRectangle2 = new Rectangle(bounds.Left, num + Model.RowHeight - 4, width, 4);
+					layoutRectangle2 = new Rectangle(bounds.Left, num + Model.rowHeight - 4, width, 4);
 				}
 				else
 				{

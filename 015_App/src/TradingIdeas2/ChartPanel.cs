@@ -107,7 +107,7 @@ namespace TradingIdeas2
             }
 
             this.ChartView.priceIndicatorParams.Visible = false;
-            this.ChartView.VolumeBars.Visible = false;
+            this.ChartView.VolumeRenderer.Visible = false;
             this.ChartView.SessionBreaksWindow.Visible = false;
             this.ChartView.GetChartInfoPanel().Visible = false;
 
@@ -119,14 +119,14 @@ namespace TradingIdeas2
             calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.HighLow, false);
             calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.Bars, false);
 
-            this.ChartView.Crosshair.Visible = false;
+            this.ChartView.GridRenderer.Visible = false;
         }
 
         public void SetTimeFrame(Parties.TimeFrame tfInfo)
         {
             // The time frame is sent as a chart command rather than set directly, so it goes
             // through the chart's command processing.
-            this.ChartView.Commands.ExecuteCommand(new Charting.ChartItemCommand(Charting.ChartPropertyKey.Selection), tfInfo);
+            this.ChartView.CommandExecutor.ExecuteCommand(new Charting.ChartItemCommand(Charting.ChartPropertyKey.Selection), tfInfo);
         }
 
         public override void ThemeChanged()

@@ -43,7 +43,7 @@ namespace TradingIdeas2
             this.chart.Instrument = this.signal?.GetLatestVersion()?.Instrument;
             this.chart.populate();
             // After repopulating, the line drawing tool is selected by default.
-            this.chart.ChartView.Commands
+            this.chart.ChartView.CommandExecutor
             .ExecuteCommand(new Charting.ChartItemCommand(Charting.ChartPropertyKey.DrawingType),
             com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line);
         }

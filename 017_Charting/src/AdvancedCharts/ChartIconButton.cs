@@ -50,12 +50,12 @@ namespace AdvancedCharts
                 icon.Width,
                 icon.Height);
 
-            var dataBox = window.Control.Chart.DataBox;
+            var dataBox = window.Control.Chart.ChartSession;
             // Moves the button up above a data box docked at the bottom when the two would overlap
             // horizontally.
-            if (dataBox.Docked == DockMode.Bottom && dataBox.Bounds.Right >= m_buttonArea.X)
+            if (dataBox.Docked == DockMode.Bottom && dataBox.bounds.Right >= m_buttonArea.X)
             {
-                m_buttonArea.Y -= dataBox.Bounds.Height;
+                m_buttonArea.Y -= dataBox.bounds.Height;
             }
 
             // The enabled state is fetched on every draw and cached so that mouse down accepts a

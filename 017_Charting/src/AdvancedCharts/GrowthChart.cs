@@ -36,7 +36,7 @@ namespace AdvancedCharts
 
             m_balanceChart.ShowScaleX = false;
             m_scaleX.ShowScaleLabels = false;
-            DataBox.ButtonVisible = DataBox.Visible = false;
+            ChartSession.ButtonVisible = ChartSession.Visible = false;
             m_grow.ButtonVisible = m_grow.Visible = false;
             InfoRenderer.SetVisible(false);
 
@@ -268,13 +268,13 @@ namespace AdvancedCharts
                             switch (id)
                             {
                                 case "chart.infoWindow.displayVariants.AttachedToCursor":
-                                    item.Checked = m_balance.Variant == DataBoxWindow.DisplayVariant.AttachedToCursor;
+                                    item.Checked = m_balance.displayVariants == DataBoxWindow.DisplayVariant.AttachedToCursor;
                                     break;
                                 case "chart.infoWindow.displayVariants.SeparateWindow":
-                                    item.Checked = m_balance.Variant == DataBoxWindow.DisplayVariant.SeparateWindow;
+                                    item.Checked = m_balance.displayVariants == DataBoxWindow.DisplayVariant.SeparateWindow;
                                     break;
                                 case "chart.infoWindow.displayVariants.Hidden":
-                                    item.Checked = m_balance.Variant == DataBoxWindow.DisplayVariant.Hidden;
+                                    item.Checked = m_balance.displayVariants == DataBoxWindow.DisplayVariant.Hidden;
                                     break;
                                 case "chart.mainlayer.crosshair":
                                     // Crosshair visibility is read from its X line; the menu
@@ -318,13 +318,13 @@ namespace AdvancedCharts
             switch (id)
             {
                 case "chart.infoWindow.displayVariants.AttachedToCursor":
-                    m_balance.Variant = DataBoxWindow.DisplayVariant.AttachedToCursor;
+                    m_balance.displayVariants = DataBoxWindow.DisplayVariant.AttachedToCursor;
                     break;
                 case "chart.infoWindow.displayVariants.SeparateWindow":
-                    m_balance.Variant = DataBoxWindow.DisplayVariant.SeparateWindow;
+                    m_balance.displayVariants = DataBoxWindow.DisplayVariant.SeparateWindow;
                     break;
                 case "chart.infoWindow.displayVariants.Hidden":
-                    m_balance.Variant = DataBoxWindow.DisplayVariant.Hidden;
+                    m_balance.displayVariants = DataBoxWindow.DisplayVariant.Hidden;
                     break;
                 case "chart.mainlayer.crosshair":
                     TrackCursorInvert();
@@ -346,19 +346,19 @@ namespace AdvancedCharts
                 case "chart.tool.line":
                     // Style changes go through the action processor as a settings command rather
                     // than setting ChartStyle directly.
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Line);
+                    CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Line);
                     break;
                 case "chart.tool.dot":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Dot);
+                    CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Dot);
                     break;
                 case "chart.tool.dotline":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.DotLine);
+                    CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.DotLine);
                     break;
                 case "chart.tool.forest":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Forest);
+                    CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Forest);
                     break;
                 case "chart.tool.solid":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Solid);
+                    CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Solid);
                     break;
             }
         }

@@ -182,11 +182,11 @@ namespace AdvancedCharts
 		/// </summary>
 		private void BuildContextMenu()
 		{
-			this.ChartMenu = new ThemedContextMenuStrip
+			this.ContextMenuOverride = new ThemedContextMenuStrip
 			{
 				Renderer = (ToolStripRenderer)ToolStripStyles.CreateRenderer()
 			};
-			this.ChartMenu.Opening += OnMenuOpening;
+			this.ContextMenuOverride.Opening += OnMenuOpening;
 			ToolStripMenuItem toolStripMenuItem;
 			ToolStripMenuItem infoWindowItem;
 			ToolStripMenuItem toolStripMenuItem2;
@@ -208,7 +208,7 @@ namespace AdvancedCharts
 			{
 				Tag = "chart.infoWindow.displayVariants.Hidden"
 			});
-			this.ChartMenu.Items.Add(toolStripMenuItem);
+			this.ContextMenuOverride.Items.Add(toolStripMenuItem);
 			ToolStripMenuItem aggregationItem;
 			aggregationItem = (toolStripMenuItem2 = new ToolStripMenuItem
             {
@@ -222,7 +222,7 @@ namespace AdvancedCharts
 			{
 				Tag = "panel.PortfolioManagement.ReturnsPanel.Selector.Monthly"
 			});
-			this.ChartMenu.Items.Add(toolStripMenuItem2);
+			this.ContextMenuOverride.Items.Add(toolStripMenuItem2);
 			ToolStripMenuItem detailsItem;
 			detailsItem = (toolStripMenuItem3 = new ToolStripMenuItem
 			{
@@ -236,7 +236,7 @@ namespace AdvancedCharts
 			{
 				Tag = "panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets"
 			});
-			this.ChartMenu.Items.Add(toolStripMenuItem3);
+			this.ContextMenuOverride.Items.Add(toolStripMenuItem3);
 			ToolStripMenuItem viewItem;
 			viewItem = (toolStripMenuItem4 = new ToolStripMenuItem
 			{
@@ -254,16 +254,16 @@ namespace AdvancedCharts
 			{
 				Tag = "chart.mainlayer.gridReturns"
 			});
-			this.ChartMenu.Items.Add(toolStripMenuItem4);
-			this.ChartMenu.Items.Add(new ToolStripMenuItem
+			this.ContextMenuOverride.Items.Add(toolStripMenuItem4);
+			this.ContextMenuOverride.Items.Add(new ToolStripMenuItem
 			{
 				Tag = "chart.refresh"
 			});
-			this.ChartMenu.Items.Add(new ToolStripMenuItem
+			this.ContextMenuOverride.Items.Add(new ToolStripMenuItem
 			{
 				Tag = "chart.layerManager"
 			});
-			this.SubscribeMenuItems(this.ChartMenu.Items, true);
+			this.SubscribeMenuItems(this.ContextMenuOverride.Items, true);
 		}
 
 		/// <summary>
@@ -319,7 +319,7 @@ namespace AdvancedCharts
 		/// </summary>
 		private void OnMenuOpening(object sender, CancelEventArgs e)
 		{
-			this.UpdateMenuChecks(this.ChartMenu.Items);
+			this.UpdateMenuChecks(this.ContextMenuOverride.Items);
 		}
 
 		private void UpdateMenuChecks(ToolStripItemCollection itemCollection)
@@ -344,17 +344,17 @@ namespace AdvancedCharts
 								string text2 = text;
 								if (text2 == "chart.infoWindow.displayVariants.AttachedToCursor")
 								{
-									menuItem.Checked = (this.infoWindow.Variant == DataBoxWindow.DisplayVariant.AttachedToCursor);
+									menuItem.Checked = (this.infoWindow.displayVariants == DataBoxWindow.DisplayVariant.AttachedToCursor);
                                     continue;
 								}
 								if (text2 == "chart.infoWindow.displayVariants.SeparateWindow")
 								{
-									menuItem.Checked = (this.infoWindow.Variant == DataBoxWindow.DisplayVariant.SeparateWindow);
+									menuItem.Checked = (this.infoWindow.displayVariants == DataBoxWindow.DisplayVariant.SeparateWindow);
                                     continue;
 								}
 								if (text2 == "chart.infoWindow.displayVariants.Hidden")
 								{
-									menuItem.Checked = (this.infoWindow.Variant == DataBoxWindow.DisplayVariant.Hidden);
+									menuItem.Checked = (this.infoWindow.displayVariants == DataBoxWindow.DisplayVariant.Hidden);
                                     continue;
 								}
 								if (text2 == "panel.PortfolioManagement.ReturnsPanel.Selector.Daily")
@@ -404,17 +404,17 @@ namespace AdvancedCharts
 			string text = id;
 			if (text == "chart.infoWindow.displayVariants.AttachedToCursor")
 			{
-				this.infoWindow.Variant = DataBoxWindow.DisplayVariant.AttachedToCursor;
+				this.infoWindow.displayVariants = DataBoxWindow.DisplayVariant.AttachedToCursor;
 				return;
 			}
 			if (text == "chart.infoWindow.displayVariants.SeparateWindow")
 			{
-				this.infoWindow.Variant = DataBoxWindow.DisplayVariant.SeparateWindow;
+				this.infoWindow.displayVariants = DataBoxWindow.DisplayVariant.SeparateWindow;
 				return;
 			}
 			if (text == "chart.infoWindow.displayVariants.Hidden")
 			{
-				this.infoWindow.Variant = DataBoxWindow.DisplayVariant.Hidden;
+				this.infoWindow.displayVariants = DataBoxWindow.DisplayVariant.Hidden;
 				return;
 			}
 			if (text == "panel.PortfolioManagement.ReturnsPanel.Selector.Daily")
@@ -849,7 +849,7 @@ namespace AdvancedCharts
 		public override void Localize()
 		{
 			base.Localize();
-			this.LocalizeMenuItems(this.ChartMenu?.Items);
+			this.LocalizeMenuItems(this.ContextMenuOverride?.Items);
 			this.UpdateHeaderText();
 		}
 
@@ -910,7 +910,7 @@ namespace AdvancedCharts
 			{
 				this.assetReturnsRenderer.AssetStatisticsVisibleChanged -= this.OnAssetStatisticsVisibleChanged;
 			}
-			this.SubscribeMenuItems(this.ChartMenu?.Items, false);
+			this.SubscribeMenuItems(this.ContextMenuOverride?.Items, false);
 			base.Dispose(disposing);
 		}
 		protected override void DrawNoData(Graphics gr)

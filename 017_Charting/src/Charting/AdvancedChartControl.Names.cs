@@ -63,31 +63,19 @@ namespace Charting
         #region panel, actions, commands
 
         public ChartStyles.ChartPanelContext Screens => this.TerminalScreens;
-        public ChartCommandExecutor Commands => this.CommandExecutor;
 
         /// <summary>
         /// The chart itself, where a part asks for "the chart" or "its view" of a control.
         /// </summary>
         public AdvancedChartControl Chart => this;
-        public DataBoxWindow DataBox => this.ChartSession;
 #endregion
 #region tools
-        public DrawingBehavior ToolBehavior => this.SyncDrawingsMode;
-        public ZoomSelectionTool RectZoom => this.ZoomSelection;
         public App.CumulativeCharts.RectangleSelectTool Selection => this.ClickOverlay;
         public App.CumulativeCharts.EraserTool Eraser => this.InfoOverlay;
         public ChartSeriesKind hwi => this.ChartModel.hxy;
-        /// <summary>The settings the price scales are made with.</summary>
-        public CustomMarkingsIndicator ekj => this.PriceScaleSettings;
 #endregion
 #region renderers
-        public CrossHairRenderer Crosshair => this.GridRenderer;
-        public VwapRenderer Vwap => this.CrosshairRenderer;
-        public SeasonalityRenderer Seasonality => this.ChangeSymbolRenderer;
         public App.CumulativeCharts.BarPatternRenderer BarPattern => this.DragRenderer;
-        public VisualTradingChartTool TradingRenderer => this.OrdersRenderer;
-        public VolumeIndicator VolumeBars => this.VolumeRenderer;
-        public HighLowOverlay DayRange => this.HighLowRenderer;
         /// <summary>The chart's range controls and magnifier as the cross-hair asks them (ChartRangeTools.cs: none is shown in this program).</summary>
         public ChartRangeTool PeriodRangeTool { get; } = new ChartRangeTool();
         public ChartRangeTool CompareRangeTool { get; } = new ChartRangeTool();
@@ -151,17 +139,7 @@ namespace Charting
         {
             TableLayout = this.GetAdvancedChartPriceScaleLayoutInfo(gr);
         }
-        /// <summary>The chart's own context menu (the panel's shared menu, or a chart's own), shown instead of the default one.</summary>
-        public System.Windows.Forms.ContextMenuStrip ChartMenu { get { return this.ContextMenuOverride; } set { this.ContextMenuOverride = value; } }
         public ChartScrollBar Navigator => this.WindowsContainer?.Navigator;
-
-        /// <summary>
-        /// The volume profiles: of the session and of the visible range (docked left and right),
-        /// and of each period (filling the chart).
-        /// </summary>
-        public VolumeProfileRenderer SessionVolumeProfile => this.LeftVolumeProfile;
-        public VolumeProfileRenderer VisibleVolumeProfile => this.RightVolumeProfile;
-        public VolumeProfileIndicator PeriodVolumeProfile => this.FillVolumeProfile;
 
         #endregion
 
@@ -179,7 +157,6 @@ namespace Charting
         /// <summary>The actions a panel overrides (the back tester's name of DisabledActions): a null value switches the action off.</summary>
         public Dictionary<ChartActionType, object> ActionOverrides => this.DisabledActions;
         public ChartSeries2 GetMainSeries() { return this.MainSeries; }
-        public VolumeDotsRenderer VolumeDotsIndicator => this.MarkerRenderer;
         public BarStatisticsIndicator GetBarStatisticIndicator() { return this.JumpRenderer; }
         /// <summary>
         /// Scrolls the chart to show the time (the object manager's "show on chart"): the default

@@ -2532,7 +2532,7 @@ namespace Charting
             // against licensing.
             this.Level2Visible = (this.CurrentTimeFrame?.ShowLevel2 ?? false);
             this.VolumeDotsVisible = (this.CurrentTimeFrame?.ShowVolumeDots ?? false);
-            this.MainWindow2.ApplyZoomMode(this.CurrentTimeFrame, this.CurrentSeriesRenderer.LabelFont);
+            this.MainWindow2.ApplyZoomMode(this.CurrentTimeFrame, this.CurrentSeriesRenderer.profileFont);
             this.UpdateDayHighLow();
             this.AutoscaleNeeded = true;
         }
@@ -3127,7 +3127,7 @@ namespace Charting
                 // The model is applied last; its timeframe can change, and ApplyZoomMode then uses
                 // it.
                 this.ChartModel.callBack(v);
-                this.MainWindow2.ApplyZoomMode(this.CurrentTimeFrame, this.CurrentSeriesRenderer.LabelFont);
+                this.MainWindow2.ApplyZoomMode(this.CurrentTimeFrame, this.CurrentSeriesRenderer.profileFont);
                 this.WindowsContainer.LayoutWindows();
             }
             catch (Exception ex)

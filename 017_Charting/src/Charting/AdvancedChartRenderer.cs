@@ -218,9 +218,9 @@ namespace Charting
                 }
             }
 
-            if (window != null && window.Host != null && window.Host.Crosshair != null)
+            if (window != null && window.Host != null && window.Host.GridRenderer != null)
             {
-                isCrosshairLocked = window.Host.Crosshair.IsLocked;
+                isCrosshairLocked = window.Host.GridRenderer.IsLocked;
             }
             else
             {

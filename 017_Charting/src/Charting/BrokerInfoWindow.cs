@@ -87,7 +87,7 @@ namespace Charting
         /// </summary>
         private int GetDockedCorrection()
         {
-            DataBoxWindow dataBox = chartWindow.Host?.Chart?.DataBox;
+            DataBoxWindow dataBox = chartWindow.Host?.Chart?.ChartSession;
             if (dataBox == null)
             {
                 return 1;

@@ -144,7 +144,7 @@ if (mode == SnapMode.All)
 anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.TradingTool, false, true), true);
 anyAction |= chart.ToolCreator.Cancel();
 anyAction |= chart.MainWindow.ToolManager.CancelMoving();
-anyAction |= chart.TradingRenderer.Deactivate();
+anyAction |= chart.OrdersRenderer.Deactivate();
 }
 break;
 case ChartProperty.Eraser:
@@ -409,9 +409,9 @@ case ChartProperty.ExecuteAsMarket:
 break;
 case ChartProperty.ZoomByRect:
 // Same force-or-flip rule as the eraser. Setting the value it already has reports no change.
-enabled = checkedEnabled.HasValue ? checkedEnabled.Value : !chart.RectZoom.Enabled;
-anyAction = chart.RectZoom.Enabled != enabled;
-chart.RectZoom.Enabled = enabled;
+enabled = checkedEnabled.HasValue ? checkedEnabled.Value : !chart.ZoomSelection.Enabled;
+anyAction = chart.ZoomSelection.Enabled != enabled;
+chart.ZoomSelection.Enabled = enabled;
 break;
 case ChartProperty.DrawingTool:
 if (action.Details is DataCacheToolToolType)
@@ -424,7 +424,7 @@ chart.ToolCreator.Reset(toolType);
 break;
 case ChartProperty.DrawingType:
 if (action.Details is AdvancedChartDrawingType) {
-chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), (AdvancedChartDrawingType)action.Details);
+chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), (AdvancedChartDrawingType)action.Details);
 }
 else {
 return false;
@@ -447,7 +447,7 @@ Charting3.TimeFrameInfo newTimeFrame = timeFrame;
 // time frame: from period and range for data type 1, otherwise from period, data type and
 // parameter.
 newTimeFrame = chart.CurrentTimeFrame.CopyWith(timeFrame.Period, timeFrame.ChartDataType, timeFrame.AdditionalKey);
-chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.Selection), newTimeFrame);
+chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.Selection), newTimeFrame);
 }
 }
 else if (chart != null) {
@@ -540,7 +540,7 @@ case AlertFlags.ZoomByRect:
 // Rect zoom can only be toggled while more zoom-in is possible. At the limit the click does
 // nothing.
 if (chart.MainWindow.CanZoomIn) {
-if (chart.RectZoom.Enabled) {
+if (chart.ZoomSelection.Enabled) {
 // Switching off goes through DefaultTool, so every other mode is reset at the same time.
 anyAction = ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.DefaultTool, true, true), false);
 }
@@ -597,12 +597,12 @@ window.AutoscaleOptions.FitIndicators = !window.AutoscaleOptions.FitIndicators;
 break;
 case ChartProperty.FitOrdersPositions:
 if (chart != null) {
-chart.TradingRenderer.FitOrdersPositions = !chart.TradingRenderer.FitOrdersPositions;
+chart.OrdersRenderer.FitOrdersPositions = !chart.OrdersRenderer.FitOrdersPositions;
 }
 break;
 case ChartProperty.FitDay:
 if (chart != null) {
-chart.DayRange.UseInAutoscale = !chart.DayRange.UseInAutoscale;
+chart.HighLowRenderer.UseInAutoscale = !chart.HighLowRenderer.UseInAutoscale;
 }
 break;
 case ChartProperty.FitDrawings:
@@ -620,7 +620,7 @@ drawings.UseInAutoscale = !drawings.UseInAutoscale;
 break;
 case ChartProperty.FitAlerts:
 if (chart != null) {
-chart.TradingRenderer.FitAlerts = !chart.TradingRenderer.FitAlerts;
+chart.OrdersRenderer.FitAlerts = !chart.OrdersRenderer.FitAlerts;
 }
 break;
 case ChartProperty.ScaleType:
@@ -680,7 +680,7 @@ chart.SelectedOverlay = overlay;
 break;
 case ChartProperty.HistorySource:
 if (action.Details is AvailabilityQuery) {
-chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.SeriesKind), ((AvailabilityQuery)action.Details).Kind);
+chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.SeriesKind), ((AvailabilityQuery)action.Details).Kind);
 }
 break;
 case ChartProperty.Indicators:
@@ -725,13 +725,13 @@ chartObject = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLin
 chartObject.Visible = !chartObject.Visible;
 break;
 case CursorMode.InfoWindow:
-chartObject = chart?.DataBox;
+chartObject = chart?.ChartSession;
 if (chartObject != null) {
 chartObject.Visible = !chartObject.Visible;
 }
 break;
 case CursorMode.VolumeBars:
-chart.VolumeBars.Visible = !chart.VolumeBars.Visible;
+chart.VolumeRenderer.Visible = !chart.VolumeRenderer.Visible;
 break;
 case CursorMode.TimeGrid:
 chart.TimeScaleSettings.GridVisible = !chart.TimeScaleSettings.GridVisible;
@@ -742,7 +742,7 @@ break;
 case CursorMode.Crosshair:
 // Both crosshair lines take the inverse of the horizontal flag, so they end up in step even if
 // they differed before.
-chart.Crosshair.ShowHorizontal = chart.Crosshair.ShowVertical = !chart.Crosshair.ShowHorizontal;
+chart.GridRenderer.ShowHorizontal = chart.GridRenderer.ShowVertical = !chart.GridRenderer.ShowHorizontal;
 break;
 case CursorMode.SettlementPrice:
 chartObject = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine);
@@ -790,12 +790,12 @@ break;
 case ChartProperty.ShowEmptyBars:
 if (chart != null) {
 // Sends the inverse of Settings.ShouldRecalc, which is also the value the state shows as checked.
-chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.ExtendedMode), !chart.Settings.ShouldRecalc);
+chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.ExtendedMode), !chart.Settings.ShouldRecalc);
 }
 break;
 case ChartProperty.ShowAllSessions:
 if (chart != null) {
-chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.SkipGaps), !chart.ShowAllSessions);
+chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.SkipGaps), !chart.ShowAllSessions);
 }
 break;
 case ChartProperty.Refresh:
@@ -853,8 +853,8 @@ if (chart != null) {
 chart.VolumeProfileActive = !chart.VolumeProfileActive;
 // When the profile is turned on with none of its three kinds visible, the visible-range profile is
 // shown so that something appears.
-if (chart.VolumeProfileActive && !chart.SessionVolumeProfile.Visible && !chart.VisibleVolumeProfile.Visible && !chart.PeriodVolumeProfile.Visible) {
-chart.VisibleVolumeProfile.Visible = true;
+if (chart.VolumeProfileActive && !chart.LeftVolumeProfile.Visible && !chart.RightVolumeProfile.Visible && !chart.FillVolumeProfile.Visible) {
+chart.RightVolumeProfile.Visible = true;
 }
 }
 break;
@@ -887,7 +887,7 @@ if (chart != null) {
 // The flag is read before the toggle, so trades are requested only when analysis renderers go from
 // none to some. OnAnalysisHidden runs once none are left.
 bool hadAnalysis = chart.HasAnalysisRenderers;
-chart.VolumeBars.Visible = !chart.VolumeBars.Visible;
+chart.VolumeRenderer.Visible = !chart.VolumeRenderer.Visible;
 if (!chart.HasAnalysisRenderers) {
 chart.OnAnalysisHidden();
 }
@@ -899,7 +899,7 @@ break;
 case ChartProperty.Vwap:
 case ChartProperty.VwapBands:
 if (chart != null) {
-VwapIndicator vwap = chart.Vwap;
+VwapIndicator vwap = chart.CrosshairRenderer;
 if (action.ActionType == ChartProperty.Vwap) {
 vwap.Visible = !vwap.Visible;
 // Showing VWAP with no bands adds one band through AddBand(0, true).
@@ -941,11 +941,11 @@ chart.CurrentSeries.Request(false);
 break;
 case ChartProperty.Seasonality:
 if (chart != null) {
-chart.Seasonality.Visible = !chart.Seasonality.Visible;
+chart.ChangeSymbolRenderer.Visible = !chart.ChangeSymbolRenderer.Visible;
 }
-if (chart.Seasonality.Visible)
+if (chart.ChangeSymbolRenderer.Visible)
 {
-if (chart.Seasonality.Error == SesonalityErrorEnum.WrongAgregation || chart.Seasonality.Error == SesonalityErrorEnum.WrongPeriod)
+if (chart.ChangeSymbolRenderer.Error == SesonalityErrorEnum.WrongAgregation || chart.ChangeSymbolRenderer.Error == SesonalityErrorEnum.WrongPeriod)
 {
 chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localization2.Translate("chart.sesonality.ErrorScreen.message") },
 { "caption", Localization2.Translate("chart.sesonality.ErrorScreen.caption") },
@@ -1029,7 +1029,7 @@ case ChartProperty.CancelTakeProfit:
 break;
 case ChartProperty.InfoWindowDisplayMode:
 {
-InfoWindow infoWindow = chart?.DataBox;
+InfoWindow infoWindow = chart?.ChartSession;
 // A DisplayMode in Details is applied as given. Null toggles between Floated and Default, so a
 // Hidden window becomes Floated.
 if (action.Details != null) {
@@ -1048,8 +1048,8 @@ infoWindow.DisplayMode = InfoWindow.InfoWindowDisplayMode.Floated;
 }
 break;
 case ChartProperty.InfoWindowDefaultLocation:
-if (chart?.DataBox != null) {
-chart?.DataBox.ResetLocation(chart.MainWindow);
+if (chart?.ChartSession != null) {
+chart?.ChartSession.ResetLocation(chart.MainWindow);
 }
 break;
 case ChartProperty.AnalysisSettings:
@@ -1451,7 +1451,7 @@ advancedChartActionState.IsVisible = true;
 break;
 case ChartProperty.ZoomByRect:
 advancedChartActionState.ButtonKey = "chart.tools.ScalingByRect";
-advancedChartActionState.IsChecked = chart.RectZoom.Enabled;
+advancedChartActionState.IsChecked = chart.ZoomSelection.Enabled;
 // Exposes rectZoomSuspended so a caller can tell that rect zoom was switched off at the zoom
 // limit.
 advancedChartActionState.Payload = rectZoomSuspended;
@@ -1874,7 +1874,7 @@ advancedChartActionState.IsChecked = previousClose.Visible;
 break;
 case CursorMode.VolumeBars:
 advancedChartActionState.MenuKey = "chart.mainlayer.volume";
-advancedChartActionState.IsChecked = chart.VolumeBars.Visible;
+advancedChartActionState.IsChecked = chart.VolumeRenderer.Visible;
 // Visible only when FUNCTION_CHART_VOLUME_BARS is absent. The VolumeBars analysis item needs that
 // function, so exactly one of the two is shown.
 advancedChartActionState.IsVisible = !AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
@@ -1889,7 +1889,7 @@ advancedChartActionState.IsChecked = chart.PriceScaleSettings.GridVisible;
 break;
 case CursorMode.Crosshair:
 advancedChartActionState.MenuKey = "chart.mainlayer.crosshair";
-advancedChartActionState.IsChecked = chart.Crosshair.ShowHorizontal;
+advancedChartActionState.IsChecked = chart.GridRenderer.ShowHorizontal;
 break;
 case CursorMode.SettlementPrice:
 {
@@ -2019,13 +2019,13 @@ advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitIndicators";
 break;
 case ChartProperty.FitOrdersPositions:
 if (chart != null) {
-advancedChartActionState.IsChecked = chart.TradingRenderer.FitOrdersPositions;
+advancedChartActionState.IsChecked = chart.OrdersRenderer.FitOrdersPositions;
 }
 advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitOrdersPositions";
 break;
 case ChartProperty.FitDay:
 if (chart != null) {
-advancedChartActionState.IsChecked = chart.DayRange.UseInAutoscale;
+advancedChartActionState.IsChecked = chart.HighLowRenderer.UseInAutoscale;
 }
 advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitDay";
 break;
@@ -2046,7 +2046,7 @@ advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitDrawings";
 break;
 case ChartProperty.FitAlerts:
 if (chart != null) {
-advancedChartActionState.IsChecked = chart.TradingRenderer.FitAlerts;
+advancedChartActionState.IsChecked = chart.OrdersRenderer.FitAlerts;
 advancedChartActionState.IsVisible = AlertManagement.AlertManager.Instance.IsEnabled;
 }
 advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitAlerts";
@@ -2166,7 +2166,7 @@ advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsF
 break;
 case ChartProperty.TradingTool:
 advancedChartActionState.IsEnabled = chart.HasCorrectData;
-advancedChartActionState.IsChecked = chart.TradingRenderer.ShowQuickTradingButtons;
+advancedChartActionState.IsChecked = chart.OrdersRenderer.ShowQuickTradingButtons;
 break;
 case ChartProperty.RecalculateBarPattern:
 advancedChartActionState.IsEnabled = !chart.BarPattern.IsCalculated;
@@ -2220,21 +2220,21 @@ advancedChartActionState.IsChecked = chart.VolumeProfileActive;
 if (advancedChartActionState.IsChecked) {
 // Payload priority among the visible profiles: loading first, then a wrong period, then missing
 // data, then out of range on both sides.
-if (chart.SessionVolumeProfile.Visible && chart.SessionVolumeProfile.IsLoading ||
-chart.VisibleVolumeProfile.Visible && chart.VisibleVolumeProfile.IsLoading ||
-chart.PeriodVolumeProfile.Visible && chart.PeriodVolumeProfile.IsLoading) {
+if (chart.LeftVolumeProfile.Visible && chart.LeftVolumeProfile.IsLoading ||
+chart.RightVolumeProfile.Visible && chart.RightVolumeProfile.IsLoading ||
+chart.FillVolumeProfile.Visible && chart.FillVolumeProfile.IsLoading) {
 advancedChartActionState.Payload = "Loading";
 }
-else if (chart.PeriodVolumeProfile.Visible && chart.PeriodVolumeProfile.IsIncorrectPeriod) {
+else if (chart.FillVolumeProfile.Visible && chart.FillVolumeProfile.IsIncorrectPeriod) {
 advancedChartActionState.Payload = "chart.volumeProfile.IncorrectPeriod";
 }
-else if (chart.SessionVolumeProfile.Visible && !chart.SessionVolumeProfile.HasData ||
-chart.VisibleVolumeProfile.Visible && !chart.VisibleVolumeProfile.HasData ||
-chart.PeriodVolumeProfile.Visible && !chart.PeriodVolumeProfile.HasData) {
+else if (chart.LeftVolumeProfile.Visible && !chart.LeftVolumeProfile.HasData ||
+chart.RightVolumeProfile.Visible && !chart.RightVolumeProfile.HasData ||
+chart.FillVolumeProfile.Visible && !chart.FillVolumeProfile.HasData) {
 advancedChartActionState.Payload = "chart.VolumeProfile.NoTradeHistory";
 }
-else if (chart.SessionVolumeProfile.Visible && chart.SessionVolumeProfile.IsLeftOutOfRange && chart.SessionVolumeProfile.IsRightOutOfRange ||
-chart.VisibleVolumeProfile.Visible && chart.VisibleVolumeProfile.IsLeftOutOfRange && chart.VisibleVolumeProfile.IsRightOutOfRange) {
+else if (chart.LeftVolumeProfile.Visible && chart.LeftVolumeProfile.IsLeftOutOfRange && chart.LeftVolumeProfile.IsRightOutOfRange ||
+chart.RightVolumeProfile.Visible && chart.RightVolumeProfile.IsLeftOutOfRange && chart.RightVolumeProfile.IsRightOutOfRange) {
 advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
 }
 }
@@ -2245,9 +2245,9 @@ advancedChartActionState.MenuKey = "chart.mainlayer.volume";
 advancedChartActionState.ButtonKey = "chart.mainlayer.volume.Tooltip";
 if (chart != null)
 {
-advancedChartActionState.IsChecked = chart.VolumeBars.Visible;
+advancedChartActionState.IsChecked = chart.VolumeRenderer.Visible;
 // The payload is set only while the bars are shown and report no trades.
-if (advancedChartActionState.IsChecked && chart.VolumeBars.HasNoTrades)
+if (advancedChartActionState.IsChecked && chart.VolumeRenderer.HasNoTrades)
 advancedChartActionState.Payload = "chart.VolumeBars.NoTradeHostory";
 advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
 }
@@ -2257,9 +2257,9 @@ advancedChartActionState.MenuKey = "chart.mainlayer.vwap";
 advancedChartActionState.ButtonKey = "chart.mainlayer.vwap.Tooltip";
 if (chart != null)
 {
-advancedChartActionState.IsChecked = chart.Vwap.Visible;
-if (advancedChartActionState.IsChecked && !string.IsNullOrEmpty(chart.Vwap.ErrorMessage))
-advancedChartActionState.Payload = chart.Vwap.ErrorMessage;
+advancedChartActionState.IsChecked = chart.CrosshairRenderer.Visible;
+if (advancedChartActionState.IsChecked && !string.IsNullOrEmpty(chart.CrosshairRenderer.ErrorMessage))
+advancedChartActionState.Payload = chart.CrosshairRenderer.ErrorMessage;
 advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VWAP");
 }
 break;
@@ -2280,16 +2280,16 @@ break;
 case ChartProperty.Seasonality:
 advancedChartActionState.MenuKey = "chart.sesonality.Name";
 advancedChartActionState.ButtonKey = "chart.sesonality.Tooltip";
-if (chart != null && chart.Seasonality != null)
+if (chart != null && chart.ChangeSymbolRenderer != null)
 {
-advancedChartActionState.IsChecked = chart.Seasonality.Visible;
+advancedChartActionState.IsChecked = chart.ChangeSymbolRenderer.Visible;
 }
 else
 {
 advancedChartActionState.IsEnabled = false;
 }
-if (advancedChartActionState.IsChecked && (int)chart.Seasonality.Error != 0)
-advancedChartActionState.Payload = "chart.sesonality." + chart.Seasonality.Error.ToString();
+if (advancedChartActionState.IsChecked && (int)chart.ChangeSymbolRenderer.Error != 0)
+advancedChartActionState.Payload = "chart.sesonality." + chart.ChangeSymbolRenderer.Error.ToString();
 // Always hidden from menus, whatever the checks above found.
 advancedChartActionState.IsVisible = false;
 break;
@@ -2380,7 +2380,7 @@ advancedChartActionState.MenuKey = "chart.infowindow.infoWindow";
 break;
 case ChartProperty.InfoWindowDisplayMode:
 {
-InfoWindow infologic = chart?.DataBox;
+InfoWindow infologic = chart?.ChartSession;
 if (action.Details is InfoWindow.InfoWindowDisplayMode)
 {
 switch ((InfoWindow.InfoWindowDisplayMode)action.Details)

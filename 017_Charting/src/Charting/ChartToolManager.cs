@@ -321,7 +321,7 @@ namespace Charting
                 return;
             }
 
-            if (ToolManager.Instance.IsToolForInstrument(tool, instrument, chart.ToolBehavior))
+            if (ToolManager.Instance.IsToolForInstrument(tool, instrument, chart.SyncDrawingsMode))
             {
                 ChartDrawing item = ChartDrawing.CreateTool(tool, chartId, chart);
 
@@ -344,7 +344,7 @@ namespace Charting
 
         public virtual void RepopulateTools()
         {
-            List<DrawingTool> all_tools = ToolManager.Instance.GetToolsForInstrument(instrument, chart.ToolBehavior);
+            List<DrawingTool> all_tools = ToolManager.Instance.GetToolsForInstrument(instrument, chart.SyncDrawingsMode);
 
             List<ChartDrawing> newTools = new List<ChartDrawing>();
 

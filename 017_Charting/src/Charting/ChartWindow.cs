@@ -268,7 +268,7 @@ namespace Charting
             // Extra 22 pixels are reserved when trade items or orders are shown, or always for a
             // sub-window, so their labels do not cover the data.
             if (tradingWindow != null && this.IsMainWindow
-                && this.layout?.Chart?.TradingRenderer?.Tools?.Count > 0
+                && this.layout?.Chart?.OrdersRenderer?.Tools?.Count > 0
                 || this is SubWindow)
             {
                 tradeZoneHeightInPixels = 22;

@@ -29,8 +29,6 @@ namespace Charting
 
         protected internal DisplayVariant displayVariants;
 
-        public DisplayVariant Variant { get => displayVariants; set => displayVariants = value; }
-
         public InfoWindowDisplayMode DisplayMode
         {
             get
@@ -72,8 +70,6 @@ namespace Charting
         protected internal ItemGroup lastDataType;
         protected ItemGroup group { get { return lastDataType; } set { lastDataType = value; } }
         protected internal ref Rectangle csb => ref bounds;
-        /// <summary>Where the box is drawn in the window.</summary>
-        public Rectangle Bounds => bounds;
 
         protected partial class InfoWindowItem
         {

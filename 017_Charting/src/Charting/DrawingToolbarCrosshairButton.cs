@@ -12,14 +12,14 @@ namespace Charting
         {
             get
             {
-                CrossHairRenderer crosshair = renderer?.m_advancedChart?.Crosshair;
+                CrossHairRenderer crosshair = renderer?.m_advancedChart?.GridRenderer;
                 return crosshair != null && crosshair.Visible;
             }
         }
 
         public override void ProcessAction()
         {
-            CrossHairRenderer crosshair = renderer?.m_advancedChart?.Crosshair;
+            CrossHairRenderer crosshair = renderer?.m_advancedChart?.GridRenderer;
             if (crosshair == null)
                 return;
             crosshair.Visible = !crosshair.Visible;

@@ -169,7 +169,7 @@ namespace Charting
 
             drawing = new AdvancedChartRenderer( this.chart );
 
-            dataSource = new PriceScaleRenderer2( chart, chart.ekj, DataSourceKind.Instrument, null );
+            dataSource = new PriceScaleRenderer2( chart, chart.PriceScaleSettings, DataSourceKind.Instrument, null );
             dataSource.doe = DataSourceMode.Overlay;
 
             seriesHost = new SubWindow( null, null, dataSource );

@@ -378,8 +378,8 @@ namespace Charting {
                     double low = cashItemPseudo[index, com.TalnoNor.Trading.cash.PriceType.High];
                     // The candle pens and brushes are replaced per bar from the mark's colors. The
                     // renderer keeps the last ones assigned.
-                    ohlcRenderer.dhw = ohlcRenderer.diu = ohlcRenderer.dit = new Pen(bLscDescr.WickColor);
-                    ohlcRenderer.dhz = ohlcRenderer.dhy = new Pen(bLscDescr.WickColor);
+                    ohlcRenderer.upBorderPen = ohlcRenderer.wickUpPen = ohlcRenderer.wickDownPen = new Pen(bLscDescr.WickColor);
+                    ohlcRenderer.downBorderPen = ohlcRenderer.dojiPen = new Pen(bLscDescr.WickColor);
                     ohlcRenderer.UpBrush = ohlcRenderer.DownBrush = new SolidBrush(bLscDescr.BarColor);
                     ohlcRenderer.UpdateDrawContext(window, drawParams);
                     ohlcRenderer.DrawCandle(gr, window, xFirst, open, high, low, close);

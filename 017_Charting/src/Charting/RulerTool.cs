@@ -76,13 +76,13 @@ namespace Charting
                             startPrice = drawParams.Instrument.roundPrice(startPrice);
                             endPrice = drawParams.Instrument.roundPrice(endPrice);
 
-                            DataBoxWindow infoWindow = ww.fid.Chart.DataBox;
+                            DataBoxWindow infoWindow = ww.fid.Chart.ChartSession;
 
                             Point labelLocation = new Point(czt.X + 5, czt.Y - 6);
                             SizeF textSize = gr.MeasureString(startPriceText, font);
                             Rectangle rect = new Rectangle(labelLocation, textSize.ToSize());
 
-                            rect.Location = FitLocation(rect, ww, infoWindow.csb, infoWindow.Variant == DataBoxWindow.DisplayVariant.Floating, 15);
+                            rect.Location = FitLocation(rect, ww, infoWindow.csb, infoWindow.displayVariants == DataBoxWindow.DisplayVariant.Floating, 15);
 
                             gr.FillRectangle(czo, rect);
                             gr.DrawString(startPriceText, font, czp, rect.Location);
@@ -157,7 +157,7 @@ namespace Charting
                             rect = new Rectangle(boxX, boxY - 0,
                                 (int)(textSize = gr.MeasureString(labelColumn + valueColumn, font)).Width + 10, rowCount * font.Height);
 
-                            rect.Location = FitLocation(rect, ww, infoWindow.csb, infoWindow.Variant == DataBoxWindow.DisplayVariant.Floating, 15);
+                            rect.Location = FitLocation(rect, ww, infoWindow.csb, infoWindow.displayVariants == DataBoxWindow.DisplayVariant.Floating, 15);
 
                             // Column positions are recomputed after FitLocation, because the box
                             // may have been moved left or up.

@@ -19,10 +19,6 @@ namespace Charting
         public ref double MinPrice => ref minValue;
         public ref double MaxPrice => ref maxValue;
 
-        public Rectangle Bounds { get { return bounds; } set { bounds = value; } }
-
-        public double[] Levels => levels;
-
         /// <summary>The sums of the positive and of the negative values (a delta mode has both).</summary>
         public double TotalPositive
         {

@@ -611,7 +611,7 @@ namespace Charting
             {
                 // Skips bins that CalcBounds left empty or that lie fully outside the plot
                 // horizontally.
-                if (profile.Bounds.Width == 0 || profile.Bounds.Right <= clientRect.X || profile.Bounds.X >= clientRect.Right)
+                if (profile.bounds.Width == 0 || profile.bounds.Right <= clientRect.X || profile.bounds.X >= clientRect.Right)
                     continue;
 
                 // Skips bins that have never received a price.
@@ -622,7 +622,7 @@ namespace Charting
                 // bin being drawn.
                 ProfileTotalPositive = profile.TotalPositive;
                 ProfileTotalNegative = profile.TotalNegative;
-                DrawBars(gr, window, profile.Bounds, profile.Levels, profile.values, profile.clusters.Count,
+                DrawBars(gr, window, profile.bounds, profile.levels, profile.values, profile.clusters.Count,
                     profile.maxAbs, Chart.CurrentInstrument, profile.MinPrice, profile.MaxPrice);
             }
             gr.ResetClip();
@@ -866,7 +866,7 @@ namespace Charting
             foreach (VolumeBin vp in VolumeProfiles)
             {
                 if (vp.clusters.Count == 0 || vp.to <= dt0 || vp.Period >= dt1)
-                    vp.Bounds = Rectangle.Empty;
+                    vp.bounds = Rectangle.Empty;
                 else
                 {
                     // Both edges are moved right by half a bar width, so the histogram lines up
@@ -876,7 +876,7 @@ namespace Charting
                     int right = (int)window.PositionToPixels.TimeToPixel(vp.to.Ticks, bytesestimator);
                     int bottom = clientRect.Bottom;
 
-                    vp.Bounds = new Rectangle(left, top, right - left + dx, bottom - top);
+                    vp.bounds = new Rectangle(left, top, right - left + dx, bottom - top);
                 }
             }
         }

@@ -142,7 +142,7 @@ namespace Charting2
             // ListHolder is reloaded before base.Localize.
             ListHolder.Reload();
             base.Localize();
-            Localize(ChartMenu?.Items);
+            Localize(ContextMenuOverride?.Items);
 
             if (watermark != null)
             {
@@ -196,7 +196,7 @@ namespace Charting2
             infoWindow?.Dispose();
             // This mirrors the subscription made in CreateMenu and walks the same tree, so every
             // Click handler is removed.
-            SubscribeOnEvents(ChartMenu?.Items, false);
+            SubscribeOnEvents(ContextMenuOverride?.Items, false);
 
             base.Dispose(disposing);
         }
@@ -224,13 +224,13 @@ namespace Charting2
         /// </summary>
         private void CreateMenu()
         {
-            ChartMenu = new ThemedContextMenuStrip
+            ContextMenuOverride = new ThemedContextMenuStrip
             {
                 Renderer = AppHost.UiTheme.CreateMenuRenderer()
             };
             // The check marks are not stored. They are recomputed from chart state each time the
             // menu opens.
-            ChartMenu.Opening += OnMenuOpening;
+            ContextMenuOverride.Opening += OnMenuOpening;
 
             // Отображать
             ToolStripMenuItem displayItem = new ToolStripMenuItem
@@ -263,7 +263,7 @@ namespace Charting2
             displayItem.DropDownItems.Add(dotLineItem);
             displayItem.DropDownItems.Add(forestItem);
             displayItem.DropDownItems.Add(solidItem);
-            ChartMenu.Items.Add(displayItem);
+            ContextMenuOverride.Items.Add(displayItem);
 
             // Окно информации
             ToolStripMenuItem infoWindowItem = new ToolStripMenuItem
@@ -286,7 +286,7 @@ namespace Charting2
             infoWindowItem.DropDownItems.Add(infoWindowAttachedToCursor);
             infoWindowItem.DropDownItems.Add(infoWindowSeparateWindow);
             infoWindowItem.DropDownItems.Add(infoWindowHidden);
-            ChartMenu.Items.Add(infoWindowItem);
+            ContextMenuOverride.Items.Add(infoWindowItem);
 
             // Вид
             ToolStripMenuItem viewItem = new ToolStripMenuItem
@@ -309,25 +309,25 @@ namespace Charting2
             viewItem.DropDownItems.Add(crosshair);
             viewItem.DropDownItems.Add(timeGridItem);
             viewItem.DropDownItems.Add(percentGridItem);
-            ChartMenu.Items.Add(viewItem);
+            ContextMenuOverride.Items.Add(viewItem);
 
             // Обновить
             ToolStripMenuItem refreshItem = new ToolStripMenuItem
             {
                 Tag = "chart.refresh"
             };
-            ChartMenu.Items.Add(refreshItem);
+            ContextMenuOverride.Items.Add(refreshItem);
 
             // Менеджер индикаторов.
             ToolStripMenuItem indicatorsManager = new ToolStripMenuItem
             {
                 Tag = "chart.layerManager"
             };
-            ChartMenu.Items.Add(indicatorsManager);
+            ContextMenuOverride.Items.Add(indicatorsManager);
 
             // Only leaf items that have a Tag get the Click handler. Parent items only open their
             // submenus.
-            SubscribeOnEvents(ChartMenu.Items, true);
+            SubscribeOnEvents(ContextMenuOverride.Items, true);
         }
 
         /// <summary>
@@ -390,7 +390,7 @@ namespace Charting2
         /// <param name="e">Параметры события</param>
         private void OnMenuOpening(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            UpdateAllChecks(ChartMenu.Items);
+            UpdateAllChecks(ContextMenuOverride.Items);
         }
 
         /// <summary>
@@ -415,13 +415,13 @@ namespace Charting2
                             switch (id)
                             {
                                 case "chart.infoWindow.displayVariants.AttachedToCursor":
-                                    item.Checked = infoWindow.Variant == DataBoxWindow.DisplayVariant.AttachedToCursor;
+                                    item.Checked = infoWindow.displayVariants == DataBoxWindow.DisplayVariant.AttachedToCursor;
                                     break;
                                 case "chart.infoWindow.displayVariants.SeparateWindow":
-                                    item.Checked = infoWindow.Variant == DataBoxWindow.DisplayVariant.SeparateWindow;
+                                    item.Checked = infoWindow.displayVariants == DataBoxWindow.DisplayVariant.SeparateWindow;
                                     break;
                                 case "chart.infoWindow.displayVariants.Hidden":
-                                    item.Checked = infoWindow.Variant == DataBoxWindow.DisplayVariant.Hidden;
+                                    item.Checked = infoWindow.displayVariants == DataBoxWindow.DisplayVariant.Hidden;
                                     break;
                                 case "chart.mainlayer.crosshair":
                                     item.Checked = CrossHair.Enabled;
@@ -465,13 +465,13 @@ namespace Charting2
             switch (id)
             {
                 case "chart.infoWindow.displayVariants.AttachedToCursor":
-                    infoWindow.Variant = DataBoxWindow.DisplayVariant.AttachedToCursor;
+                    infoWindow.displayVariants = DataBoxWindow.DisplayVariant.AttachedToCursor;
                     break;
                 case "chart.infoWindow.displayVariants.SeparateWindow":
-                    infoWindow.Variant = DataBoxWindow.DisplayVariant.SeparateWindow;
+                    infoWindow.displayVariants = DataBoxWindow.DisplayVariant.SeparateWindow;
                     break;
                 case "chart.infoWindow.displayVariants.Hidden":
-                    infoWindow.Variant = DataBoxWindow.DisplayVariant.Hidden;
+                    infoWindow.displayVariants = DataBoxWindow.DisplayVariant.Hidden;
                     break;
                 case "chart.mainlayer.crosshair":
                     // The crosshair toggle flips the current state. UpdateAllChecks reads
@@ -493,19 +493,19 @@ namespace Charting2
                     ShowSettingsRequested?.Invoke();
                     break;
                 case "chart.tool.line":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Line);
+                    CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Line);
                     break;
                 case "chart.tool.dot":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Dot);
+                    CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Dot);
                     break;
                 case "chart.tool.dotline":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.DotLine);
+                    CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.DotLine);
                     break;
                 case "chart.tool.forest":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Forest);
+                    CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Forest);
                     break;
                 case "chart.tool.solid":
-                    Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Solid);
+                    CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), AdvancedChartDrawingType.Solid);
                     break;
             } // switch (id)
         } // ExecuteCommand(string id)

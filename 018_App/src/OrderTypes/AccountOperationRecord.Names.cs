@@ -11,23 +11,10 @@ namespace OrderTypes
     public partial class AccountOperationRecord
     {
 
-        public string AccountId
-        {
-            get => AccountCode;
-            set => AccountCode = value;
-        }
-
         public string CounterAccountId
         {
             get => Text ?? "";
             set => Text = value;
-        }
-
-        /// <summary>The asset of the amount (the record keeps it under InstrumentId).</summary>
-        public int AssetId
-        {
-            get => InstrumentId;
-            set => InstrumentId = value;
         }
 
         public int Mode
@@ -42,10 +29,5 @@ namespace OrderTypes
             set => Quantity = value;
         }
 
-        public double CrossPrice
-        {
-            get => LotMultiplier;
-            set => LotMultiplier = value;
-        }
     }
 }

@@ -16,13 +16,6 @@ namespace OrderTypes
 
         public void SetQuantity(double value) => quantity = value;
 
-        /// <summary>The most the member may take (= Limit).</summary>
-        public double MaxQuantity
-        {
-            get => Limit;
-            set => Limit = value;
-        }
-
         /// <summary>The performance fee, in percent.</summary>
         public double PerformanceFee;
 

@@ -70,7 +70,7 @@ namespace App.Panels
             ichartVM.ResizeCallBack(new EventHandler(OnContentPanelResized));
             this._remoteModel = new ChartViewModel(ichartVM.ViewSettings);
             this.accountService = new AccountProvider();
-            ichartVM.ChartMenu = AdvancedChartContextMenu.GetInstance(ichartVM);
+            ichartVM.ContextMenuOverride = AdvancedChartContextMenu.GetInstance(ichartVM);
 
             InitializeLayout();
 

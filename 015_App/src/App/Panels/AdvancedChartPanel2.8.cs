@@ -93,26 +93,26 @@ namespace App.Panels
 				}
 				if (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") || featuresUnavailable)
 				{
-					if (chartControl.PeriodVolumeProfile != null)
+					if (chartControl.FillVolumeProfile != null)
 					{
-						((ChartElement)chartControl.PeriodVolumeProfile).Visible = false;
+						((ChartElement)chartControl.FillVolumeProfile).Visible = false;
 					}
-					if (chartControl.SessionVolumeProfile != null)
+					if (chartControl.LeftVolumeProfile != null)
 					{
-						((ChartElement)chartControl.SessionVolumeProfile).Visible = false;
+						((ChartElement)chartControl.LeftVolumeProfile).Visible = false;
 					}
-					if (chartControl.VisibleVolumeProfile != null)
+					if (chartControl.RightVolumeProfile != null)
 					{
-						((ChartElement)chartControl.VisibleVolumeProfile).Visible = false;
+						((ChartElement)chartControl.RightVolumeProfile).Visible = false;
 					}
 				}
 				if (chartControl.GetBarStatisticIndicator() != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
 				{
 					((ChartElement)chartControl.GetBarStatisticIndicator()).Visible = false;
 				}
-				if (chartControl.Seasonality != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
+				if (chartControl.ChangeSymbolRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.Seasonality).Visible = false;
+					((ChartElement)chartControl.ChangeSymbolRenderer).Visible = false;
 				}
 				// These two entries are marked as not allowed instead of hidden. ApplyCashUpdate
 				// reads priceStatisticItem.Allowed.
@@ -124,13 +124,13 @@ namespace App.Panels
 				{
 					timeAndSalesItem.Allowed = false;
 				}
-				if (chartControl.Vwap != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VWAP") || featuresUnavailable))
+				if (chartControl.CrosshairRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VWAP") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.Vwap).Visible = false;
+					((ChartElement)chartControl.CrosshairRenderer).Visible = false;
 				}
-				if (chartControl.VolumeDotsIndicator != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
+				if (chartControl.MarkerRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.VolumeDotsIndicator).Visible = false;
+					((ChartElement)chartControl.MarkerRenderer).Visible = false;
 				}
 				UpdateChartVisibility();
 			}

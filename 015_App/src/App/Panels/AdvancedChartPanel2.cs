@@ -212,10 +212,10 @@ namespace App.Panels
             // and the global scale lock is off. The setter stores the raw setting, so reading back
             // right after setting true can still return false.
             // It is the chart's quick orders (on while Ctrl is held, OnModifierKeyPressed).
-            get { return chartControl.TradingRenderer.AllowQuickOrders && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
+            get { return chartControl.OrdersRenderer.AllowQuickOrders && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
             set
             {
-                chartControl.TradingRenderer.AllowQuickOrders = value;
+                chartControl.OrdersRenderer.AllowQuickOrders = value;
                 RefreshCursorState();
             }
         }
@@ -224,10 +224,10 @@ namespace App.Panels
         {
             // The same gating as auto scale applies to log scale. It is the chart's mouse trading
             // (its trading tool, which the chart switches through the panel's SetTradingFlag).
-            get { return chartControl.TradingRenderer.ShowQuickTradingButtons && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
+            get { return chartControl.OrdersRenderer.ShowQuickTradingButtons && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
             set
             {
-                chartControl.TradingRenderer.ShowQuickTradingButtons = value;
+                chartControl.OrdersRenderer.ShowQuickTradingButtons = value;
                 RefreshCursorState();
             }
         }

@@ -77,7 +77,7 @@ namespace App.CumulativeCharts
             chartControl = chart;
             dateRange = new CumulativeDateRange(chartControl, new DateRangeSettings());
             dateRange.RangeChanged += new Action<double, double>(dateRange_RangeChanged);
-            dateRange.Settings.IsFixed = true;
+            dateRange.Settings.keepRange = true;
 
             moves = new List<double>[2];
 
@@ -362,7 +362,7 @@ namespace App.CumulativeCharts
                 // The line uses the raw price level, not passed through TransformValue, at the
                 // last bar's close time.
                 DrawingTool x = DrawingTool.CreateTool(DataCacheToolToolType.HorizontalLine, false);
-                x.IsLinked = chartControl.ToolBehavior == DrawingBehavior.Linked;
+                x.IsLinked = chartControl.SyncDrawingsMode == DrawingBehavior.Linked;
                 x.Instrument = chartControl.CurrentInstrument?.InstrumentDescription;
                 x.ChartId = chartControl.ChartID;
                 x.Points[0][0] = barData.GetCloseTime(endIndex);
@@ -374,7 +374,7 @@ namespace App.CumulativeCharts
             if(downButtonRect.Contains(e.Location))
             {
                 DrawingTool x = DrawingTool.CreateTool(DataCacheToolToolType.HorizontalLine, false);
-                x.IsLinked = chartControl.ToolBehavior == DrawingBehavior.Linked;
+                x.IsLinked = chartControl.SyncDrawingsMode == DrawingBehavior.Linked;
                 x.Instrument = chartControl.CurrentInstrument?.InstrumentDescription;
                 x.ChartId = chartControl.ChartID;
                 x.Points[0][0] = barData.GetCloseTime(endIndex);

@@ -61,8 +61,8 @@ namespace App.CumulativeCharts
             Rectangle rect = window.ClientRectangle;
             gr.SetClip(rect);
 
-            using (Pen vLinePen = Utils.StylePen(_tableSettings.ValuesPen.Color, _tableSettings.ValuesPen.Width, _tableSettings.ValuesPen.Style))
-            using (SolidBrush rightFormatBrush = new SolidBrush(_tableSettings.ValuesPen.Color))
+            using (Pen vLinePen = Utils.StylePen(_tableSettings.style.Color, _tableSettings.style.Width, _tableSettings.style.Style))
+            using (SolidBrush rightFormatBrush = new SolidBrush(_tableSettings.style.Color))
             {
                 foreach (double item in _data)
                 {

@@ -34,7 +34,7 @@ namespace App.Drawing
 
             var tmp = this.DCTool as HorizontalLineTool;
             LabelLocation rulesTextPos = tmp.rulesTextAlignment;
-            HorizontalLineDataFormat rtValue = tmp.rtDeltaValues;
+            HorizontalLineDataFormat rtValue = tmp.dataFormat;
 
             string text = string.Empty;
             // Without a diff series, or without settings for it, the mode falls back to absolute
