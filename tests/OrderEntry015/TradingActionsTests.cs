@@ -179,9 +179,9 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
-        /// A position's Quick SL/TP preset (here TP 500 ticks, as the positions panel's menu dispatches it) goes out as
-        /// the position's modify request without the modify screen: the position gets its take profit 500 ticks above
-        /// its open price.
+        /// A position's Quick SL/TP presets (SL, then TP 500 ticks, as the positions panel's menu dispatches them) go out
+        /// as the position's modify requests without the modify screen: the position gets its take profit 500 ticks above
+        /// its open price and keeps its stop loss 500 ticks below.
         /// </summary>
         [Fact]
         public void PositionsQuickTakeProfitSendsItsPreset()
@@ -199,11 +199,14 @@ namespace Tests.OrderEntry015
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
                 Position2 position = positions.Positions2[0];
 
+                Positions.ActionDispatcher.Dispatch(new Positions.PositionActionArgs { Position = position, Offset = 500, SltpSelection = new OrderEntry.QuickSlTpParams(true, true, false), PlacedFrom = com.TalnoNor.Trading.util.PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU });
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return position.GetStopLossOrder() != null; }), "the position got no stop loss");
                 Positions.ActionDispatcher.Dispatch(new Positions.PositionActionArgs { Position = position, Offset = 500, SltpSelection = new OrderEntry.QuickSlTpParams(true, false, true), PlacedFrom = com.TalnoNor.Trading.util.PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU });
 
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return positions.Orders.Count == 1; }), "the position got no take profit");
-                Assert.Equal(10030, positions.Orders[0].OrderType);
-                Assert.Equal(position.Price + 0.005, positions.Orders[0].Price, 5);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return position.GetTakeProfitOrder() != null; }), "the position got no take profit");
+                Assert.Equal(10030, position.GetTakeProfitOrder().OrderType);
+                Assert.Equal(position.Price + 0.005, position.GetTakeProfitOrder().Price, 5);
+                Assert.Equal(position.Price - 0.005, position.GetStopLossOrder().Price, 5);
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0 && !positions.Orders.Any(o => o.OrderType == 10030)), "the position or its take profit stayed");
             }

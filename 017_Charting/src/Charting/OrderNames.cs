@@ -105,9 +105,9 @@ namespace Charting
         public bool IsSlBreakeven() => owner != null && owner.HasSL && owner.StopLoss == BasePrice;
 
         /// <summary>The stop-loss price (NaN when none): an order's own level, a position's SL order's price.</summary>
-        public double SlPrice => owner != null && owner.HasSL ? (Order != null ? Order.StopLossLevel : owner.StopLoss) : double.NaN;
+        public double SlPrice => owner != null && owner.HasSL ? (Order != null ? Order.StopLossLevel : ((Position2)owner).GetStopLossOrder().Price) : double.NaN;
         /// <summary>The take-profit price (NaN when none): an order's own level, a position's TP order's price.</summary>
-        public double TpPrice => owner != null && owner.HasTP ? (Order != null ? Order.TakeProfitLevel : owner.TakeProfit) : double.NaN;
+        public double TpPrice => owner != null && owner.HasTP ? (Order != null ? Order.TakeProfitLevel : ((Position2)owner).GetTakeProfitOrder().Price) : double.NaN;
         /// <summary>The stop-limit price of the stop-loss (NaN when none).</summary>
         public double SllPrice => Order != null && owner.HasStopLossLimit ? Order.GetStopLossLimitPrice() : double.NaN;
 
