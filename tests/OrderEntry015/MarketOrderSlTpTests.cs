@@ -66,7 +66,7 @@ namespace Tests.OrderEntry015
                 double tp = Math.Round(quote.Ask + 0.005, 5);
                 System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
                 OrderEntry2.SlTpControl slTp = (OrderEntry2.SlTpControl)typeof(OrderEntry.AdvancedOrderEntry).GetField("_slTpPanel", field).GetValue(entry);
-                slTp.ApplyHolder(new Execution.SlTpHolder { SlValue = sl, TpValue = tp });
+                slTp.ApplyHolder(new HistoryRequests2.OrderTriggerState { StopPrice = sl, TrailingPrice = tp });
                 // The entry's timer checks the inputs.
                 entry.Tick();
                 Application.DoEvents();

@@ -135,7 +135,7 @@ namespace Tests.OrderEntry015
                 Assert.Equal(2, ((OrderEntry2.QuantityControl)typeof(OrderEntry.AdvancedOrderEntry).GetField("lotsInput", field).GetValue(entry)).DecimalPlaces);
                 ((NumericUpDown)entry.Controls.Find("Price", true).Single()).Value = 0.5m;
                 OrderEntry2.SlTpControl slTp = (OrderEntry2.SlTpControl)typeof(OrderEntry.AdvancedOrderEntry).GetField("_slTpPanel", field).GetValue(entry);
-                slTp.ApplyHolder(new Execution.SlTpHolder { SlValue = 0.46, TpValue = 0.54 });
+                slTp.ApplyHolder(new HistoryRequests2.OrderTriggerState { StopPrice = 0.46, TrailingPrice = 0.54 });
                 Application.DoEvents();
                 entry.SubmitOrder();
 

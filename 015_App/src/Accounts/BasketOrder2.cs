@@ -8,6 +8,7 @@ using com.TalnoNor.Trading.util;
 using Execution;
 using LorbeVik.Cache.Instruments;
 using Pricing;
+using HistoryRequests2;
 using OrderSide = App.Alerts.OffsetType;
 
 namespace Accounts
@@ -71,7 +72,7 @@ namespace Accounts
         public readonly string[] LinkValues = { "None", "Bid", "Ask", "Last" };
 
         /// <summary>SL / TP of the order (the same holder under the two names the panel and the row use).</summary>
-        public SlTpHolder StopsSettings { get; set; } = new SlTpHolder();
+        public OrderTriggerState StopsSettings { get; set; } = new OrderTriggerState();
 
         public BasketDiscretion Discretion { get; set; } = new BasketDiscretion();
 
@@ -381,29 +382,29 @@ namespace Accounts
         }
 
         // The SL / TP as a price (0 when it is given as an offset or not set) and as an offset (NaN when it is a price).
-        public double GetSlPrice() => StopsSettings.IsSlPriceMode() && !double.IsNaN(StopsSettings.SlValue) ? StopsSettings.SlValue : 0d;
-        public double GetSlLimitPrice() => StopsSettings.IsSlPriceMode() && !double.IsNaN(StopsSettings.SlLimitValue) ? StopsSettings.SlLimitValue : 0d;
-        public double GetTpPrice() => StopsSettings.IsTpPriceMode() && !double.IsNaN(StopsSettings.TpValue) ? StopsSettings.TpValue : 0d;
-        public double GetSlOffset() => StopsSettings.IsSlPriceMode() ? double.NaN : StopsSettings.SlValue;
-        public double GetSlLimitOffset() => StopsSettings.IsSlPriceMode() ? double.NaN : StopsSettings.SlLimitValue;
-        public double GetTpOffset() => StopsSettings.IsTpPriceMode() ? double.NaN : StopsSettings.TpValue;
+        public double GetSlPrice() => StopsSettings.StopTriggerType == OrderSide.Price && !double.IsNaN(StopsSettings.StopPrice) ? StopsSettings.StopPrice : 0d;
+        public double GetSlLimitPrice() => StopsSettings.StopTriggerType == OrderSide.Price && !double.IsNaN(StopsSettings.LimitPrice) ? StopsSettings.LimitPrice : 0d;
+        public double GetTpPrice() => StopsSettings.LimitTriggerType == OrderSide.Price && !double.IsNaN(StopsSettings.TrailingPrice) ? StopsSettings.TrailingPrice : 0d;
+        public double GetSlOffset() => StopsSettings.StopTriggerType == OrderSide.Price ? double.NaN : StopsSettings.StopPrice;
+        public double GetSlLimitOffset() => StopsSettings.StopTriggerType == OrderSide.Price ? double.NaN : StopsSettings.LimitPrice;
+        public double GetTpOffset() => StopsSettings.LimitTriggerType == OrderSide.Price ? double.NaN : StopsSettings.TrailingPrice;
 
         /// <summary>The SL as a distance (ticks) from the open price, for a switch to offset mode.</summary>
         public double GetDefaultSlOffset()
         {
             var instrument = GetInstrument();
-            if (instrument == null || double.IsNaN(StopsSettings.SlValue))
+            if (instrument == null || double.IsNaN(StopsSettings.StopPrice))
                 return double.NaN;
-            return PriceCalculator.CalculatePriceDistance(instrument, GetOpenPrice(), StopsSettings.SlValue, StopsSettings.SlMode);
+            return PriceCalculator.CalculatePriceDistance(instrument, GetOpenPrice(), StopsSettings.StopPrice, StopsSettings.StopTriggerType);
         }
 
         /// <summary>The SL as a price, for a switch to price mode.</summary>
         public double GetDefaultSlPrice()
         {
             var instrument = GetInstrument();
-            if (instrument == null || double.IsNaN(StopsSettings.SlValue))
+            if (instrument == null || double.IsNaN(StopsSettings.StopPrice))
                 return double.NaN;
-            return PriceCalculator.CalculatePositionSlTp(instrument, _side == 10000, true, GetOpenPrice(), StopsSettings.SlValue, StopsSettings.SlMode);
+            return PriceCalculator.CalculatePositionSlTp(instrument, _side == 10000, true, GetOpenPrice(), StopsSettings.StopPrice, StopsSettings.StopTriggerType);
         }
 
         /// <summary>The limit price of a stop-limit SL: the default limit offset away from the SL price.</summary>
@@ -479,8 +480,8 @@ namespace Accounts
         /// <summary>Recomputes what follows from the others (the SL-limit from the SL) and tells the row.</summary>
         public void Recalculate()
         {
-            if (StopsSettings.IsSlPriceMode() && !double.IsNaN(StopsSettings.SlValue) && double.IsNaN(StopsSettings.SlLimitValue) && GetInstrument() != null)
-                StopsSettings.SlLimitValue = PriceCalculator.CalculateLimitPrice(GetInstrument(), _side == 10000, GetOpenPrice(), StopsSettings.SlValue, Utils.StopLimitOffset, OrderSide.Offset);
+            if (StopsSettings.StopTriggerType == OrderSide.Price && !double.IsNaN(StopsSettings.StopPrice) && double.IsNaN(StopsSettings.LimitPrice) && GetInstrument() != null)
+                StopsSettings.LimitPrice = PriceCalculator.CalculateLimitPrice(GetInstrument(), _side == 10000, GetOpenPrice(), StopsSettings.StopPrice, Utils.StopLimitOffset, OrderSide.Offset);
             RaiseUpdated();
         }
 
@@ -540,7 +541,7 @@ namespace Accounts
             other.ProductType = ProductType;
             other.AdvancedParameters = AdvancedParameters;
             other.ChartCoefficient = ChartCoefficient;
-            other.StopsSettings = (SlTpHolder)StopsSettings.Clone();
+            other.StopsSettings = (OrderTriggerState)StopsSettings.Clone();
             other.RaiseUpdated();
         }
 
@@ -599,11 +600,11 @@ namespace Accounts
             element.SetAttribute("Comment", _userComment ?? string.Empty);
             if (_cash.HasValue)
                 element.SetAttribute("Cash", _cash.Value.ToString("R", CultureInfo.InvariantCulture));
-            element.SetAttribute("SlMode", ((int)StopsSettings.SlMode).ToString(CultureInfo.InvariantCulture));
-            element.SetAttribute("SlValue", StopsSettings.SlValue.ToString("R", CultureInfo.InvariantCulture));
-            element.SetAttribute("SlLimitValue", StopsSettings.SlLimitValue.ToString("R", CultureInfo.InvariantCulture));
-            element.SetAttribute("TpMode", ((int)StopsSettings.TpMode).ToString(CultureInfo.InvariantCulture));
-            element.SetAttribute("TpValue", StopsSettings.TpValue.ToString("R", CultureInfo.InvariantCulture));
+            element.SetAttribute("SlMode", ((int)StopsSettings.StopTriggerType).ToString(CultureInfo.InvariantCulture));
+            element.SetAttribute("SlValue", StopsSettings.StopPrice.ToString("R", CultureInfo.InvariantCulture));
+            element.SetAttribute("SlLimitValue", StopsSettings.LimitPrice.ToString("R", CultureInfo.InvariantCulture));
+            element.SetAttribute("TpMode", ((int)StopsSettings.LimitTriggerType).ToString(CultureInfo.InvariantCulture));
+            element.SetAttribute("TpValue", StopsSettings.TrailingPrice.ToString("R", CultureInfo.InvariantCulture));
             return element;
         }
 
@@ -638,11 +639,11 @@ namespace Accounts
             order._userComment = element.GetAttribute("Comment");
             if (element.HasAttribute("Cash"))
                 order._cash = ReadDouble(element, "Cash", 0d);
-            order.StopsSettings.SlMode = (OrderSide)(int)ReadDouble(element, "SlMode", (int)order.StopsSettings.SlMode);
-            order.StopsSettings.SlValue = ReadDouble(element, "SlValue", double.NaN);
-            order.StopsSettings.SlLimitValue = ReadDouble(element, "SlLimitValue", double.NaN);
-            order.StopsSettings.TpMode = (OrderSide)(int)ReadDouble(element, "TpMode", (int)order.StopsSettings.TpMode);
-            order.StopsSettings.TpValue = ReadDouble(element, "TpValue", double.NaN);
+            order.StopsSettings.StopTriggerType = (OrderSide)(int)ReadDouble(element, "SlMode", (int)order.StopsSettings.StopTriggerType);
+            order.StopsSettings.StopPrice = ReadDouble(element, "SlValue", double.NaN);
+            order.StopsSettings.LimitPrice = ReadDouble(element, "SlLimitValue", double.NaN);
+            order.StopsSettings.LimitTriggerType = (OrderSide)(int)ReadDouble(element, "TpMode", (int)order.StopsSettings.LimitTriggerType);
+            order.StopsSettings.TrailingPrice = ReadDouble(element, "TpValue", double.NaN);
             return order;
         }
 

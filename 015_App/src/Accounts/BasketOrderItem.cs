@@ -503,7 +503,7 @@ namespace Accounts
                     // Relative SL offsets are converted to the offset mode chosen in SlTpSettings,
                     // or the instrument default when none is set. Absolute offsets are returned as
                     // stored.
-                    if (_basketOrder.GetInstrument() != null && !_basketOrder.StopsSettings.IsSlPriceMode())
+                    if (_basketOrder.GetInstrument() != null && _basketOrder.StopsSettings.StopTriggerType != App.Alerts.OffsetType.Price)
                     {
                         var modeView = PriceCalculator.GetSlMode(_basketOrder.GetInstrument(),
                                                                                                                     _basketOrder.StopsSettings) ??
@@ -515,7 +515,7 @@ namespace Accounts
                         return _basketOrder.GetSlOffset();
                 case 39:
                     // The SL-limit offset uses the SL offset mode, not a separate one.
-                    if (_basketOrder.GetInstrument() != null && !_basketOrder.StopsSettings.IsSlPriceMode())
+                    if (_basketOrder.GetInstrument() != null && _basketOrder.StopsSettings.StopTriggerType != App.Alerts.OffsetType.Price)
                     {
                         var modeView = PriceCalculator.GetSlMode(_basketOrder.GetInstrument(),
                                                                                                                     _basketOrder.StopsSettings) ??
@@ -526,7 +526,7 @@ namespace Accounts
                     else
                         return _basketOrder.GetSlLimitOffset();
                 case 33:
-                    if (_basketOrder.GetInstrument() != null && !_basketOrder.StopsSettings.IsTpPriceMode())
+                    if (_basketOrder.GetInstrument() != null && _basketOrder.StopsSettings.LimitTriggerType != App.Alerts.OffsetType.Price)
                     {
                         var modeView = PriceCalculator.GetTpMode(_basketOrder.GetInstrument(),
                                                                                                                     _basketOrder.StopsSettings) ??

@@ -4,6 +4,7 @@ using com.TalnoNor.Trading.util;
 using Execution;
 using LorbeVik.Cache.Instruments;
 
+using HistoryRequests2;
 namespace Instruments2
 {
     /// <summary>
@@ -31,7 +32,7 @@ namespace Instruments2
         private int? expireType;
         private DateTime? expirationDate;
         private ProductType? productType;
-        private SlTpHolder slTp;
+        private OrderTriggerState slTp;
         private PlacedFrom? placedFrom;
         private string clientCode;
         private string comment;
@@ -85,10 +86,10 @@ namespace Instruments2
         public void SetProductType(ProductType? value) { productType = value; }
         public ProductType? GetProductType() => productType;
 
-        public void SetSlTp(SlTpHolder value) { slTp = value; }
-        public SlTpHolder GetSlTpHolder() => slTp;
+        public void SetSlTp(OrderTriggerState value) { slTp = value; }
+        public OrderTriggerState GetSlTpHolder() => slTp;
         /// <summary>The SL/TP attached to the order, as the order entry applies it to its SL/TP control.</summary>
-        public SlTpHolder GetAdditionalProperties() => slTp;
+        public OrderTriggerState GetAdditionalProperties() => slTp;
 
         /// <summary>Where the order is placed from (reported with it; an order entry that is given parameters carrying it places them at once).</summary>
         public void SetPlacedFrom(PlacedFrom value) { placedFrom = value; }
@@ -178,7 +179,7 @@ namespace Instruments2
         public object Clone()
         {
             var copy = (OrderParameters)MemberwiseClone();
-            copy.slTp = slTp?.Clone();
+            copy.slTp = (OrderTriggerState)slTp?.Clone();
             copy.extension = (OrderExtension)extension?.Clone();
             return copy;
         }

@@ -457,7 +457,7 @@ namespace OrderEntry
             var assetBalance = operationAssetBalance ?? SelectedAccount?.assetBalanceDefault;
             var slTpHolder = _slTpPanel.GetSlTpHolder();
             // Sizing needs a stop loss; with no stop-loss entry the quantity stays unchanged.
-            if (symbol == null || account == null || assetBalance == null || slTpHolder.IsEmpty())
+            if (symbol == null || account == null || assetBalance == null || slTpHolder.HasNoPrices)
                 return;
 
             priceCalculator.SetAssetPrecision(assetBalance.Asset.Point);
@@ -476,7 +476,7 @@ namespace OrderEntry
                 priceCalculator.SetPrice((double)ReceivedQuantity.GetValueOrDefault());
             // The stop-loss distance is derived from an offset in offset mode and from an absolute
             // stop price otherwise.
-            var value = slTpHolder.IsOffsetMode() ? PriceCalculator.GetOffsetDistance(symbol, Operation == OperationBuy, true, priceCalculator.GetPrice(), slTpHolder.SlValue, slTpHolder.SlMode) : PriceCalculator.GetPriceDistance(symbol, Operation == OperationBuy, priceCalculator.GetPrice(), slTpHolder.SlValue, slTpHolder.SlValue, slTpHolder.SlMode);
+            var value = slTpHolder.StopTriggerType != App.Alerts.OffsetType.Price ? PriceCalculator.GetOffsetDistance(symbol, Operation == OperationBuy, true, priceCalculator.GetPrice(), slTpHolder.StopPrice, slTpHolder.StopTriggerType) : PriceCalculator.GetPriceDistance(symbol, Operation == OperationBuy, priceCalculator.GetPrice(), slTpHolder.StopPrice, slTpHolder.StopPrice, slTpHolder.StopTriggerType);
             priceCalculator.SetStopLossDistance(value);
             if (priceCalculator.GetCalculationType() == PriceCalculator.CalculationType.Fixed)
             {

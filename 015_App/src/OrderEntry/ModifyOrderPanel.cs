@@ -25,6 +25,7 @@ using QuoteMessageHandler = App.Alerts.QuoteMessageHandler;
 // The SL/TP of an order or position (PositionBase.SlTpHolder), read off the order model.
 using static Charting.OrderNames;
 
+using HistoryRequests2;
 namespace OrderEntry
 {
 	public partial class ModifyOrderPanel : AdvancedOrderEntry
@@ -680,7 +681,7 @@ namespace OrderEntry
 		{
 			// BuildSltpParams changes the holder of the order or position in place, and that same
 			// object is applied to the control.
-			SlTpHolder slTp = BuildSltpParams(orderPosition, isQuickSLTPParams.IsSlSelected(), isQuickSLTPParams.IsTpSelected(), offset);
+			OrderTriggerState slTp = BuildSltpParams(orderPosition, isQuickSLTPParams.IsSlSelected(), isQuickSLTPParams.IsTpSelected(), offset);
 			_slTpPanel.ApplyHolder(slTp);
 			var position = orderPosition as IPosition;
 
@@ -1083,12 +1084,12 @@ namespace OrderEntry
 		/// <param name="baseOrderPosition">Ordem ou Posição</param>
 		/// <param name="isSLSelected">Ordem ou Posição com Stop?</param>
 		/// <param name="isTPSelected">Ordem ou Posição com TP?</param>
-		public static SlTpHolder BuildSltpParams(BaseOrderPosition baseOrderPosition, bool isSLSelected, bool isTPSelected, double offset)
+		public static OrderTriggerState BuildSltpParams(BaseOrderPosition baseOrderPosition, bool isSLSelected, bool isTPSelected, double offset)
 		{
 			bool isPosition = baseOrderPosition is IPosition;
 			Instrument instrument = baseOrderPosition.GetInstrument();
 			bool isBuy = baseOrderPosition.GetSide() == 10000;
-			SlTpHolder currentSlTp = baseOrderPosition.SlTpHolder;
+			OrderTriggerState currentSlTp = baseOrderPosition.SlTpHolder;
 			double orderPosPrice = baseOrderPosition.GetPrice();
 			
 			if (isSLSelected)
@@ -1104,23 +1105,12 @@ namespace OrderEntry
 					// For positions the offset is turned into an absolute price from the position
 					// price; for orders the offset itself is stored with its offset mode.
 					double sl = isPosition ? PriceCalculator.CalculatePositionSlTp(instrument, isBuy, true, orderPosPrice, offset, slMode) : offset;
-					
-					// A trailing price is set when the holder had neither SL nor TP, or already
-					// had an SL under default tick offsets.
-					bool forceSL = (!currentSlTp.HasSl() && !currentSlTp.HasTp()) || (currentSlTp.HasSl() && Utils.GetSltpOffsetMode());
-					currentSlTp.SlMode = isPosition ? OrderSide.Price : slMode;
-					currentSlTp.SlValue = sl;
-					
-					if (forceSL)
-					{
-						double newSL = isPosition ? PriceCalculator.CalculateTrailingPrice(instrument, isBuy, orderPosPrice, offset, (double)Utils.DefaultTrailingOffset, OrderSide.Ticks) : Utils.DefaultTrailingOffset;
-						currentSlTp.SlTrailingPrice = newSL;
-					}
+					currentSlTp.StopTriggerType = isPosition ? OrderSide.Price : slMode;
+					currentSlTp.StopPrice = sl;
 				}
 				else
 				{
-					currentSlTp.SlValue = double.NaN;
-					currentSlTp.SlTrailingPrice = double.NaN;
+					currentSlTp.StopPrice = double.NaN;
 				}
 			}
 			
@@ -1134,12 +1124,12 @@ namespace OrderEntry
 						.GetValueOrDefault(PriceCalculator.GetDefaultMode(instrument)));
 					double tp = isPosition ? PriceCalculator.CalculatePositionSlTp(instrument, isBuy, false, orderPosPrice, offset, tpMode) : offset;
 					
-					currentSlTp.TpMode = isPosition ? OrderSide.Price : tpMode;
-					currentSlTp.TpValue = tp;
+					currentSlTp.LimitTriggerType = isPosition ? OrderSide.Price : tpMode;
+					currentSlTp.TrailingPrice = tp;
 				}
 				else
 				{
-					currentSlTp.TpValue = double.NaN;
+					currentSlTp.TrailingPrice = double.NaN;
 				}
 			}
 			

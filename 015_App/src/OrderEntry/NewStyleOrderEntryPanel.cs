@@ -37,6 +37,7 @@ using VisualTradingArgs = ChartStyles.TradingContext;
 using static Charting.OrderNames;
 
 
+using HistoryRequests2;
 namespace OrderEntry
 {
     // The order request; the bare name is also 018's namespace OrderParameters.
@@ -1505,28 +1506,28 @@ namespace OrderEntry
                break;
          }
       }
-      private SlTpHolder CalcSLTP_AddActiveSL(ITradeItem baseOrderPosition, double slPrice, bool isTrStop)
+      private OrderTriggerState CalcSLTP_AddActiveSL(ITradeItem baseOrderPosition, double slPrice, bool isTrStop)
       {
          bool isPosition = baseOrderPosition is IPosition;
          Instrument instrument = baseOrderPosition.GetInstrument();
          // Positions measure offsets from the open price, and orders from their own price.
          double origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
          // The holder is made from the item's SL/TP; it is changed and returned.
-         SlTpHolder sltp = baseOrderPosition.SlTpHolder;
+         OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
 
          // Whether the new SL is stored as an offset follows the mode of an existing TP. With no
          // TP, the user setting decides. This keeps SL and TP of one order in the same
          // representation.
-         bool isOffestLocal = sltp.IsTpEmpty()
+         bool isOffestLocal = sltp.IsTrailingPriceUnset
             ? Utils.GetSltpOffsetMode()
-            : !sltp.IsTpPriceMode();
+            : sltp.LimitTriggerType != OrderSide.Price;
 
          if (isTrStop)
          {
-            sltp.SlMode = OrderSide.TrailingStop;
+            sltp.StopTriggerType = OrderSide.TrailingStop;
             // A trailing stop is always held as a point distance from the base price, whatever the
             // SL/TP mode.
-            sltp.SlValue = PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
+            sltp.StopPrice = PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
          }
          else if (!isPosition & isOffestLocal)
          {
@@ -1535,8 +1536,8 @@ namespace OrderEntry
             // stored as StopLimitOffsetPoints, which is a point value.
             if (Utils.IsStopLimitEnabled())
                ss = OrderSide.Points;
-            else if (!sltp.IsTpEmpty())
-               ss = sltp.TpMode;
+            else if (!sltp.IsTrailingPriceUnset)
+               ss = sltp.LimitTriggerType;
             else
                ss = PriceCalculator.ToOffsetType(Utils.OffsetMode);
             
@@ -1545,62 +1546,62 @@ namespace OrderEntry
                   ? PriceCalculator.CalculatePercent(origBase, slPrice)
                   : PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
 
-            sltp.SlMode = ss;
-            sltp.SlValue = priceSelect;
+            sltp.StopTriggerType = ss;
+            sltp.StopPrice = priceSelect;
 
             if (Utils.IsStopLimitEnabled())
             {
-               sltp.SlLimitValue = Utils.StopLimitOffset;
+               sltp.LimitPrice = Utils.StopLimitOffset;
             }
          }
          else
          {
-            sltp.SlMode = OrderSide.Price;
-            sltp.SlValue = slPrice;
+            sltp.StopTriggerType = OrderSide.Price;
+            sltp.StopPrice = slPrice;
 
             if (Utils.IsStopLimitEnabled())
             {
                int points = PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
                // In price mode the limit is also an absolute price. It is derived from the stop's
                // point distance from the base price plus the stop-limit offset.
-               sltp.SlLimitValue = PriceCalculator.CalculateLimitPrice(instrument, baseOrderPosition.GetSide() == 10000, origBase,
+               sltp.LimitPrice = PriceCalculator.CalculateLimitPrice(instrument, baseOrderPosition.GetSide() == 10000, origBase,
                   points, Utils.StopLimitOffset, OrderSide.Points);
             }
          }
          
-         sltp.SlTrigger = SLTPTriggerParameters.GetDefaultTriggerPrice(baseOrderPosition, true);
+         sltp.StopTriggerPrice = SLTPTriggerParameters.GetDefaultTriggerPrice(baseOrderPosition, true);
          
          return sltp;
       }
-      private SlTpHolder CalcSLTP_AddActiveSLLocked(ITradeItem baseOrderPosition, double slPrice, bool isTrStop)
+      private OrderTriggerState CalcSLTP_AddActiveSLLocked(ITradeItem baseOrderPosition, double slPrice, bool isTrStop)
       {
          Instrument instrument = baseOrderPosition.GetInstrument();
          bool isPosition = baseOrderPosition is IPosition;
          double origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
-         SlTpHolder sltp = baseOrderPosition.SlTpHolder;
+         OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
 
          if (isTrStop)
          {
-            sltp.SlMode = OrderSide.TrailingStop;
-            sltp.SlValue = PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
+            sltp.StopTriggerType = OrderSide.TrailingStop;
+            sltp.StopPrice = PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
             // A trailing stop carries no limit part, so any previous limit value is cleared.
-            sltp.SlLimitValue = double.NaN;
+            sltp.LimitPrice = double.NaN;
          }
-         else if (sltp.IsSlPriceMode())
+         else if (sltp.StopTriggerType == OrderSide.Price)
          {
             // The change is computed in decimal so that moving the limit by the same delta does
             // not pick up binary rounding. For example, SL 1.2000 moved to 1.2010 with limit
             // 1.1990 gives a limit of 1.2000.
-            decimal delta_sl = (decimal) slPrice - (decimal) sltp.SlValue;
-            sltp.SlValue = slPrice;
+            decimal delta_sl = (decimal) slPrice - (decimal) sltp.StopPrice;
+            sltp.StopPrice = slPrice;
 
             // An empty limit stays empty, and only an existing limit is shifted.
-            if (!sltp.IsSlLimitEmpty())
+            if (!sltp.IsLimitPriceUnset)
             {
-               sltp.SlLimitValue = (double) ((decimal)sltp.SlLimitValue + delta_sl);
+               sltp.LimitPrice = (double) ((decimal)sltp.LimitPrice + delta_sl);
             }
          }
-         else if (sltp.IsTrailingStop())
+         else if (sltp.IsStopLimit)
          {
             // A trailing stop dragged while locked is turned back into a plain stop. Positions, or
             // orders with relative SL/TP off, get an absolute price. Other orders get an offset in
@@ -1635,120 +1636,120 @@ namespace OrderEntry
                }
             }
 
-            sltp.SlMode = ss;
-            sltp.SlValue = priceSelect;
-            sltp.SlLimitValue = priceLimitSelect;
+            sltp.StopTriggerType = ss;
+            sltp.StopPrice = priceSelect;
+            sltp.LimitPrice = priceLimitSelect;
          }
          else
          {
             // In offset mode the existing mode (percent or points) is kept and only the distance
             // from the base price is recomputed.
-            sltp.SlValue = sltp.SlMode == OrderSide.Percent
+            sltp.StopPrice = sltp.StopTriggerType == OrderSide.Percent
                ? PriceCalculator.CalculatePercent(origBase, slPrice)
                : PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
          }
 
          return sltp;
       }
-      private SlTpHolder CalcSLTP_SetActiveSLLimit(ITradeItem baseOrderPosition, double sllPrice)
+      private OrderTriggerState CalcSLTP_SetActiveSLLimit(ITradeItem baseOrderPosition, double sllPrice)
       {
          Instrument instrument = baseOrderPosition.GetInstrument();
          double origBase = baseOrderPosition is IPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
-         SlTpHolder sltp = baseOrderPosition.SlTpHolder;
+         OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
 
          // In offset mode the limit is stored relative to the stop. The absolute stop is rebuilt
          // first, so the dragged limit price can be turned into an offset from it.
-         if (!sltp.IsSlPriceMode())
+         if (sltp.StopTriggerType != OrderSide.Price)
          {
             double stopPrice = PriceCalculator.CalculatePositionSlTp(instrument, baseOrderPosition.GetSide() == 10000, true, origBase,
-               sltp.SlValue, sltp.SlMode);
-            sltp.SlLimitValue = PriceCalculator.CalculatePriceDistance(instrument, stopPrice, sllPrice, OrderSide.Price);
+               sltp.StopPrice, sltp.StopTriggerType);
+            sltp.LimitPrice = PriceCalculator.CalculatePriceDistance(instrument, stopPrice, sllPrice, OrderSide.Price);
          }
          else
          {
-            sltp.SlLimitValue = sllPrice;
+            sltp.LimitPrice = sllPrice;
          }
 
          return sltp;
       }
-      private SlTpHolder CalcSLTP_RemoveActiveSL(ITradeItem baseOrderPosition)
+      private OrderTriggerState CalcSLTP_RemoveActiveSL(ITradeItem baseOrderPosition)
       {
-         SlTpHolder sltp = baseOrderPosition.SlTpHolder;
+         OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
          // NaN marks the level as empty. Both stop and limit are cleared together, along with the
          // trigger type, so no orphan limit remains.
-         sltp.SlValue = double.NaN;
-         sltp.SlLimitValue = double.NaN;
-         sltp.SlTrigger = null;
+         sltp.StopPrice = double.NaN;
+         sltp.LimitPrice = double.NaN;
+         sltp.StopTriggerPrice = null;
 
          return sltp;
       }
-      private SlTpHolder CalcSLTP_AddActiveTP(ITradeItem baseOrderPosition, double tpPrice)
+      private OrderTriggerState CalcSLTP_AddActiveTP(ITradeItem baseOrderPosition, double tpPrice)
       {
          var isPosition = baseOrderPosition is IPosition;
          var instrument = baseOrderPosition.GetInstrument();
          var origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
-         SlTpHolder sltp = baseOrderPosition.SlTpHolder;
+         OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
 
          // This mirrors the SL rule. An existing fixed-mode SL decides the TP representation. With
          // no SL, or a trailing SL, the user's relative-SL/TP setting decides.
-         bool isOffestLocal = sltp.IsSlEmpty() || sltp.IsTrailingStop()
+         bool isOffestLocal = sltp.IsStopPriceUnset || sltp.IsStopLimit
             ? Utils.GetSltpOffsetMode()
-            : !sltp.IsSlPriceMode();
+            : sltp.StopTriggerType != OrderSide.Price;
          
          if (!isPosition & isOffestLocal)
          {
             OrderSide ss;
             // A trailing SL's points cannot be reused as a TP mode, so the view's default offset
             // mode is taken instead.
-            if (sltp.IsSlEmpty() || sltp.IsTrailingStop())
+            if (sltp.IsStopPriceUnset || sltp.IsStopLimit)
                ss = PriceCalculator.ToOffsetType(Utils.OffsetMode);
             else
-               ss = sltp.SlMode;
+               ss = sltp.StopTriggerType;
 
             double priceSelect = ss == OrderSide.Percent
                ? PriceCalculator.CalculatePercent(origBase, tpPrice)
                : PriceCalculator.CalculateTicks(origBase, tpPrice, instrument);
 
-            sltp.TpMode = ss;
-            sltp.TpValue = priceSelect;
+            sltp.LimitTriggerType = ss;
+            sltp.TrailingPrice = priceSelect;
          }
          else
          {
-            sltp.TpMode = OrderSide.Price;
-            sltp.TpValue = tpPrice;
+            sltp.LimitTriggerType = OrderSide.Price;
+            sltp.TrailingPrice = tpPrice;
          }
 
-         sltp.TpTrigger = SLTPTriggerParameters.GetDefaultTriggerPrice(baseOrderPosition, false);
+         sltp.LimitTriggerPrice = SLTPTriggerParameters.GetDefaultTriggerPrice(baseOrderPosition, false);
                   
          return sltp;
       }
-      private SlTpHolder CalcSLTP_EditActiveTP(ITradeItem baseOrderPosition, double tpPrice)
+      private OrderTriggerState CalcSLTP_EditActiveTP(ITradeItem baseOrderPosition, double tpPrice)
       {
          var isPosition = baseOrderPosition is IPosition;
          var instrument = baseOrderPosition.GetInstrument();
          var origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
-         SlTpHolder sltp = baseOrderPosition.SlTpHolder;
+         OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
 
-         if (sltp.IsTpPriceMode())
+         if (sltp.LimitTriggerType == OrderSide.Price)
          {
-            sltp.TpValue = tpPrice;
+            sltp.TrailingPrice = tpPrice;
          }
          else
          {
-            sltp.TpValue = sltp.TpMode == OrderSide.Percent 
+            sltp.TrailingPrice = sltp.LimitTriggerType == OrderSide.Percent 
                                    ? PriceCalculator.CalculatePercent(origBase, tpPrice) 
                                    : PriceCalculator.CalculateTicks(origBase, tpPrice, instrument);
          }
          
          return sltp;
       }
-      private SlTpHolder CalcSLTP_RemoveActiveTP(ITradeItem baseOrderPosition)
+      private OrderTriggerState CalcSLTP_RemoveActiveTP(ITradeItem baseOrderPosition)
       {
-         SlTpHolder sltp = baseOrderPosition.SlTpHolder;
+         OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
                   
          // NaN marks the TP as empty, and its trigger type is dropped with it.
-         sltp.TpValue = double.NaN;
-         sltp.TpTrigger = null;
+         sltp.TrailingPrice = double.NaN;
+         sltp.LimitTriggerPrice = null;
 
          return sltp;
       }
@@ -1780,7 +1781,7 @@ namespace OrderEntry
       private async Task AdvancedChartTrailingStopOCO(OrderModifyRequest data, VisualTradingAction operation, 
          VisualTradingArgs AdvancedChartTradingOperationValues)
       {
-         SlTpHolder sltpCaculated = null;
+         OrderTriggerState sltpCaculated = null;
          ITradeItem dataOrder = data.GetOrder();
 
          switch (operation)
@@ -1884,8 +1885,8 @@ namespace OrderEntry
 
          // Only SL and TP levels held as absolute prices follow the dragged order. Levels held as
          // offsets are relative to the order price, so they move with it without any change here.
-         bool moveSl = !data.SlTpHolder.IsSlEmpty() && data.SlTpHolder.IsSlPriceMode();
-         bool moveTp = !data.SlTpHolder.IsTpEmpty() && data.SlTpHolder.IsTpPriceMode();
+         bool moveSl = !data.SlTpHolder.IsStopPriceUnset && data.SlTpHolder.StopTriggerType == OrderSide.Price;
+         bool moveTp = !data.SlTpHolder.IsTrailingPriceUnset && data.SlTpHolder.LimitTriggerType == OrderSide.Price;
 
          if (moveSl | moveTp)
          {
@@ -1903,16 +1904,16 @@ namespace OrderEntry
                // The stop-loss price and, when present, its limit price shift by the same signed
                // points. This keeps the SL and its limit at the same distance from the new order
                // price.
-               data.SlTpHolder.SlValue = (double)instrument.CalculatePrice(data.SlTpHolder.SlValue, points * factor, true);
-               if (!data.SlTpHolder.IsSlLimitEmpty())
+               data.SlTpHolder.StopPrice = (double)instrument.CalculatePrice(data.SlTpHolder.StopPrice, points * factor, true);
+               if (!data.SlTpHolder.IsLimitPriceUnset)
                {
-                  data.SlTpHolder.SlLimitValue = (double)instrument.CalculatePrice(data.SlTpHolder.SlLimitValue, points * factor, true);
+                  data.SlTpHolder.LimitPrice = (double)instrument.CalculatePrice(data.SlTpHolder.LimitPrice, points * factor, true);
                }
             }
 
             if (moveTp)
             {
-               data.SlTpHolder.TpValue = (double)instrument.CalculatePrice(data.SlTpHolder.TpValue, points * factor, true);
+               data.SlTpHolder.TrailingPrice = (double)instrument.CalculatePrice(data.SlTpHolder.TrailingPrice, points * factor, true);
             }
          }
 

@@ -9,6 +9,7 @@ using Execution;
 using OrderTypes;
 using com.TalnoNor.Trading.util;
 
+using HistoryRequests2;
 namespace OrderEntry
 {
     /// <summary>
@@ -20,7 +21,7 @@ namespace OrderEntry
     /// </summary>
     public class OrderModifyRequest : ModifyOrderData
     {
-        private SlTpHolder slTp;
+        private OrderTriggerState slTp;
         private bool byGroup;
         private bool pammGroup;
         private bool close;
@@ -60,13 +61,13 @@ namespace OrderEntry
         public CancelRequest CancelRequest { get; set; }
 
         /// <summary>The stop loss and take profit to apply with the change (sent as the message's execution style).</summary>
-        public SlTpHolder SlTpHolder
+        public OrderTriggerState SlTpHolder
         {
             get { return slTp; }
             set
             {
                 slTp = value;
-                ExecutionStyle = value?.ToTriggerState();
+                ExecutionStyle = value == null || value.HasNoPrices ? null : (OrderTriggerState)value.Clone();
             }
         }
 
@@ -153,7 +154,7 @@ namespace OrderEntry
             if (connection == null)
                 return Task.FromResult(string.Empty);
             if (slTp != null)
-                ExecutionStyle = slTp.ToTriggerState();
+                ExecutionStyle = slTp.HasNoPrices ? null : (OrderTriggerState)slTp.Clone();
             BlockHandler?.Invoke(true);
             quickSlTpParams?.MarkSent();
             try

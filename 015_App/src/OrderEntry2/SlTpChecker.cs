@@ -2,6 +2,7 @@ using System;
 using com.TalnoNor.Trading.cache;
 using Execution;
 using Pricing;
+using HistoryRequests2;
 using OrderSide = App.Alerts.OffsetType;
 
 namespace OrderEntry2
@@ -28,7 +29,7 @@ namespace OrderEntry2
         private double price = double.NaN;
         private double stopPrice = double.NaN;
         private bool checkPriceLimits;
-        private SlTpHolder holder;
+        private OrderTriggerState holder;
         private bool isPosition;
         private bool isActivatedLimit;
 
@@ -39,7 +40,7 @@ namespace OrderEntry2
         public void SetPrice(double value) { price = value; }
         public void SetStopPrice(double value) { stopPrice = value; }
         public void SetCheckPriceLimits(bool value) { checkPriceLimits = value; }
-        public void SetSlTpHolder(SlTpHolder value) { holder = value; }
+        public void SetSlTpHolder(OrderTriggerState value) { holder = value; }
         public void SetIsPosition(bool value) { isPosition = value; }
         public void SetIsActivatedLimit(bool value) { isActivatedLimit = value; }
 
@@ -69,18 +70,18 @@ namespace OrderEntry2
             // a pending order against its own price's.
             bool isOrder = !isPosition && !isActivatedLimit;
             string text = null;
-            if (!double.IsNaN(holder.SlValue) && holder.SlMode != OrderSide.Trailing)
+            if (!double.IsNaN(holder.StopPrice) && holder.StopTriggerType != OrderSide.Trailing)
             {
-                double slPrice = PriceCalculator.CalculatePositionSlTp(instrument, isBuy, true, basePrice, holder.SlValue, holder.SlMode);
+                double slPrice = PriceCalculator.CalculatePositionSlTp(instrument, isBuy, true, basePrice, holder.StopPrice, holder.StopTriggerType);
                 if (isBuy && slPrice >= basePrice)
                     text = Append(text, isOrder ? "panel.positions.checkSLTP.slLessOrder" : "panel.positions.checkSLTP.slLessBid");
                 else if (!isBuy && slPrice <= basePrice)
                     text = Append(text, isOrder ? "panel.positions.checkSLTP.slMoreOrder" : "panel.positions.checkSLTP.slMoreAsk");
                 text = CheckLimits(text, slPrice);
             }
-            if (!double.IsNaN(holder.TpValue))
+            if (!double.IsNaN(holder.TrailingPrice))
             {
-                double tpPrice = PriceCalculator.CalculatePositionSlTp(instrument, isBuy, false, basePrice, holder.TpValue, holder.TpMode);
+                double tpPrice = PriceCalculator.CalculatePositionSlTp(instrument, isBuy, false, basePrice, holder.TrailingPrice, holder.LimitTriggerType);
                 if (isBuy && tpPrice <= basePrice)
                     text = Append(text, isOrder ? "panel.positions.checkSLTP.tpMoreOrder" : "panel.positions.checkSLTP.tpMoreMarket");
                 else if (!isBuy && tpPrice >= basePrice)

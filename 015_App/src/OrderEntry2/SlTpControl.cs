@@ -25,6 +25,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using ControlParams = OrderEntry.ControlParameter;
 using static Charting.OrderNames;
 
+using HistoryRequests2;
 namespace OrderEntry2
 {
     // An instrument's SL/TP defaults (018's InstrumentTypeDefaults, which the defaults manager finds
@@ -63,7 +64,7 @@ namespace OrderEntry2
         private decimal quantity;
         private OffsetModeView? slMode;
         private OffsetModeView? tpMode;
-        private SlTpHolder slTpState;
+        private OrderTriggerState slTpState;
         private bool isBreakevenVisible;
         private double breakevenPrice = double.NaN;
         private Action layoutChanged;
@@ -348,7 +349,7 @@ namespace OrderEntry2
             }
         }
 
-        public SlTpHolder SlTpState
+        public OrderTriggerState SlTpState
         {
             get { return slTpState; }
             set
@@ -468,10 +469,10 @@ namespace OrderEntry2
                     return false;
                 if (tradeItem != null)
                 {
-                    SlTpHolder holder = tradeItem.SlTpHolder;
-                    if (holder.IsSlEmpty())
+                    OrderTriggerState holder = tradeItem.SlTpHolder;
+                    if (holder.IsStopPriceUnset)
                         return Utils.IsStopLimitEnabled();
-                    return !holder.IsSlLimitEmpty();
+                    return !holder.IsLimitPriceUnset;
                 }
                 return Utils.IsStopLimitEnabled();
             }
@@ -702,7 +703,7 @@ namespace OrderEntry2
         /// InitializeControlsState writes default values, so the holder must be applied afterwards
         /// or its values would be lost.
         /// </summary>
-        public virtual void ApplyControlsParamsTable(Dictionary<String, ControlParams> controlsParams, SlTpHolder holder)
+        public virtual void ApplyControlsParamsTable(Dictionary<String, ControlParams> controlsParams, OrderTriggerState holder)
         {
             InitializeControlsState();
             // Apply SLTP holder after InitializeControlsState because SLTPHolder overrides values
@@ -736,37 +737,37 @@ namespace OrderEntry2
         /// an empty holder is returned. A disabled side is marked with NaN instead of being left
         /// unset. The stop limit and triggers are included only when they are visible or allowed.
         /// </summary>
-        public virtual SlTpHolder GetSlTpHolder()
+        public virtual OrderTriggerState GetSlTpHolder()
         {
-            SlTpHolder holder = new SlTpHolder();
+            OrderTriggerState holder = new OrderTriggerState();
             if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP", Account))
                 return holder;
             if (IsSlEnabled)
             {
-                holder.SlMode = IsSlTrailingStop ? OrderSide.Trailing :
+                holder.StopTriggerType = IsSlTrailingStop ? OrderSide.Trailing :
                                PriceCalculator.ToOffsetType(this.SlMode);
                 // slOffset is the collapsed value: offset units in offset mode, or the price in
                 // price mode.
-                holder.SlValue = (double)slOffset;
+                holder.StopPrice = (double)slOffset;
                 if (IsSlLimitVisible)
-                    holder.SlLimitValue = (double)this.slLimitOffset;
+                    holder.LimitPrice = (double)this.slLimitOffset;
                 if (IsTriggerAllowed)
-                    holder.SlTrigger = new TriggerPrice?(this.slTrigger);
+                    holder.StopTriggerPrice = new TriggerPrice?(this.slTrigger);
             }
             else
             {
-                holder.SlValue = Double.NaN;
-                holder.SlLimitValue = Double.NaN;
+                holder.StopPrice = Double.NaN;
+                holder.LimitPrice = Double.NaN;
             }
             if (IsTpEnabled)
             {
-                holder.TpMode = PriceCalculator.ToOffsetType(this.TpMode);
-                holder.TpValue = (double)tpOffset;
+                holder.LimitTriggerType = PriceCalculator.ToOffsetType(this.TpMode);
+                holder.TrailingPrice = (double)tpOffset;
                 if (IsTriggerAllowed)
-                    holder.TpTrigger = new TriggerPrice?(this.tpTrigger);
+                    holder.LimitTriggerPrice = new TriggerPrice?(this.tpTrigger);
             }
             else
-                holder.TpValue = Double.NaN;
+                holder.TrailingPrice = Double.NaN;
 
             return holder;
         }
@@ -777,31 +778,31 @@ namespace OrderEntry2
         /// Saved values are compact offsets and are expanded into each input's units using the
         /// saved mode.
         /// </summary>
-        public void ApplyHolder(SlTpHolder holder)
+        public void ApplyHolder(OrderTriggerState holder)
         {
-            this.IsSlTrailingStop = holder.IsTrailingStop();
-            IsSlEnabled = !holder.IsSlEmpty();
-            IsTpEnabled = !holder.IsTpEmpty();
+            this.IsSlTrailingStop = holder.IsStopLimit;
+            IsSlEnabled = !holder.IsStopPriceUnset;
+            IsTpEnabled = !holder.IsTrailingPriceUnset;
             
             TradeInstrument inst = CurrentOrder;
-            if (!holder.IsSlEmpty())
+            if (!holder.IsStopPriceUnset)
             {
-                var newValue = PriceCalculator.ExpandValue(holder.SlValue, inst, PriceCalculator.GetSlMode(inst, holder));
+                var newValue = PriceCalculator.ExpandValue(holder.StopPrice, inst, PriceCalculator.GetSlMode(inst, holder));
                 AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), newValue);
-                if (!holder.IsSlLimitEmpty())
+                if (!holder.IsLimitPriceUnset)
                 {
-                    newValue = PriceCalculator.ExpandValue(holder.SlLimitValue, inst, PriceCalculator.GetSlMode(inst, holder));
+                    newValue = PriceCalculator.ExpandValue(holder.LimitPrice, inst, PriceCalculator.GetSlMode(inst, holder));
                     AdvancedNumeric.SetNumericValue(slLimitNumeric.Numeric, newValue);
                 }
-                if (holder.SlTrigger.HasValue)
-                    SetTriggers(true, holder.SlTrigger.Value);
+                if (holder.StopTriggerPrice.HasValue)
+                    SetTriggers(true, holder.StopTriggerPrice.Value);
             }
-            if (!holder.IsTpEmpty())
+            if (!holder.IsTrailingPriceUnset)
             {
-                var newValue = PriceCalculator.ExpandValue(holder.TpValue, inst, PriceCalculator.GetTpMode(inst, holder));
+                var newValue = PriceCalculator.ExpandValue(holder.TrailingPrice, inst, PriceCalculator.GetTpMode(inst, holder));
                 AdvancedNumeric.SetNumericValue(tpNumeric, newValue);
-                if (holder.TpTrigger.HasValue)
-                    SetTriggers(false, holder.TpTrigger.Value);
+                if (holder.LimitTriggerPrice.HasValue)
+                    SetTriggers(false, holder.LimitTriggerPrice.Value);
             }
         }
         
@@ -1298,15 +1299,15 @@ namespace OrderEntry2
         /// </summary>
         private void UpdateOffsetModes()
         {
-            if (SlTpState != null && !SlTpState.IsEmpty())
+            if (SlTpState != null && !SlTpState.HasNoPrices)
             {
                 if (!IsSlTrailingStop)
                 {
                     // A saved trailing stop loaded while the trailing button is off takes TP's
                     // mode, or the instrument default if there is no TP. The trailing value itself
                     // is always in ticks.
-                    if (!SlTpState.IsSlEmpty() && SlTpState.IsTrailingStop())
-                        SlMode = SlTpState.IsTpEmpty() ? new OffsetModeView?(PriceCalculator.GetDefaultMode(CurrentOrder)) : PriceCalculator.GetTpMode(CurrentOrder, SlTpState);
+                    if (!SlTpState.IsStopPriceUnset && SlTpState.IsStopLimit)
+                        SlMode = SlTpState.IsTrailingPriceUnset ? new OffsetModeView?(PriceCalculator.GetDefaultMode(CurrentOrder)) : PriceCalculator.GetTpMode(CurrentOrder, SlTpState);
                     else
                         SlMode = PriceCalculator.GetSlMode(CurrentOrder, SlTpState);
                 }
@@ -1316,7 +1317,7 @@ namespace OrderEntry2
                 }
                 // In price mode, a saved state holding only a trailing SL keeps TP as an absolute
                 // price.
-                if (mode == SltpMode.Price && !SlTpState.IsSlEmpty() && SlTpState.IsTrailingStop() && SlTpState.IsTpEmpty())
+                if (mode == SltpMode.Price && !SlTpState.IsStopPriceUnset && SlTpState.IsStopLimit && SlTpState.IsTrailingPriceUnset)
                 {
                     TpMode = null;
                     return;

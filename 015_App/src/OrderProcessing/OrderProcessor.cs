@@ -61,18 +61,18 @@ namespace OrderProcessing
 			var request = new OrderEntry.OrderModifyRequest(position, placedFrom);
 			if (orderType == 10071)
 			{
-				request.SlTpHolder.TpValue = price;
-				request.SlTpHolder.TpMode = OrderSide.Price;
+				request.SlTpHolder.TrailingPrice = price;
+				request.SlTpHolder.LimitTriggerType = OrderSide.Price;
 			}
 			else if (orderType == 10075)
 			{
-				request.SlTpHolder.SlValue = Math.Abs(Pricing.PriceCalculator.TicksBetween(position.GetCurrentPrice(), price, instrument));
-				request.SlTpHolder.SlMode = OrderSide.Trailing;
+				request.SlTpHolder.StopPrice = Math.Abs(Pricing.PriceCalculator.TicksBetween(position.GetCurrentPrice(), price, instrument));
+				request.SlTpHolder.StopTriggerType = OrderSide.Trailing;
 			}
 			else
 			{
-				request.SlTpHolder.SlValue = price;
-				request.SlTpHolder.SlMode = OrderSide.Price;
+				request.SlTpHolder.StopPrice = price;
+				request.SlTpHolder.StopTriggerType = OrderSide.Price;
 			}
 			request.SetRequiresConfirmation(false);
 			return new OrderRequest(request);

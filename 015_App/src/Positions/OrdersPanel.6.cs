@@ -19,6 +19,7 @@ using QuickTableControls;
 using Resources;
 using Routing;
 using Screens;
+using HistoryRequests2;
 using TableRow = QuickTableControls.TableRow;
 
 using TradeOrder = OrderTypes.ProtectiveOrder;
@@ -55,37 +56,37 @@ namespace Positions
                     return ValidationResult.Create("Selected no SLTP order");
                 }
 
-                SlTpHolder sltpHolder = ((TradeOrder)order).SlTpHolder;
+                OrderTriggerState sltpHolder = ((TradeOrder)order).SlTpHolder;
                 // An order that has an offset but no price on either leg is refused.
-                if ((!sltpHolder.HasStopLossPrice() && sltpHolder.HasStopLossOffset()) || (!sltpHolder.HasTakeProfitPrice() && sltpHolder.HasTakeProfitOffset()))
+                if ((!sltpHolder.IsStopPriceUnset && sltpHolder.StopTriggerType != OrderSide.Price) || (!sltpHolder.IsTrailingPriceUnset && sltpHolder.LimitTriggerType != OrderSide.Price))
                 {
                     return ValidationResult.Create("To modify group of orders, each one has to take SL/TP values in offset");
                 }
-                if (sltpHolder.HasTakeProfitPrice() && (sltpHolder.HasStopLossPrice() || sltpHolder.HasSl()) && !Utils.GetSltpOffsetMode())
+                if (!sltpHolder.IsTrailingPriceUnset && sltpHolder.LimitTriggerType == OrderSide.Price && !sltpHolder.IsStopPriceUnset && !Utils.GetSltpOffsetMode())
                 {
                     return ValidationResult.Create("To modify group of orders, the option Set SL/TP values in offset has to take value true");
                 }
 
                 // Only legs with no fixed price add to the offset mode tally. A leg set by price
                 // never counts as mixed.
-                if (!sltpHolder.HasStopLossPrice())
+                if (sltpHolder.IsStopPriceUnset || sltpHolder.StopTriggerType != OrderSide.Price)
                 {
-                    if (!flag && sltpHolder.SlMode == OrderSide.OFFSET_PERCENT)
+                    if (!flag && sltpHolder.StopTriggerType == OrderSide.OFFSET_PERCENT)
                     {
                         flag = true;
                     }
-                    if (!flag2 && sltpHolder.SlMode != OrderSide.OFFSET_PERCENT)
+                    if (!flag2 && sltpHolder.StopTriggerType != OrderSide.OFFSET_PERCENT)
                     {
                         flag2 = true;
                     }
                 }
-                if (!sltpHolder.HasTakeProfitPrice())
+                if (sltpHolder.IsTrailingPriceUnset || sltpHolder.LimitTriggerType != OrderSide.Price)
                 {
-                    if (!flag && sltpHolder.TpMode == OrderSide.OFFSET_PERCENT)
+                    if (!flag && sltpHolder.LimitTriggerType == OrderSide.OFFSET_PERCENT)
                     {
                         flag = true;
                     }
-                    if (!flag2 && sltpHolder.TpMode != OrderSide.OFFSET_PERCENT)
+                    if (!flag2 && sltpHolder.LimitTriggerType != OrderSide.OFFSET_PERCENT)
                     {
                         flag2 = true;
                     }

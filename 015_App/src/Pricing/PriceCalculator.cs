@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using com.TalnoNor.Trading.util;
 using Execution;
+using HistoryRequests2;
 using OrderSide = App.Alerts.OffsetType;
 
 namespace Pricing
@@ -120,19 +121,19 @@ namespace Pricing
         }
 
         /// <summary>The mode the stop-loss of <paramref name="holder"/> is shown in; null when it holds a price.</summary>
-        public static OffsetModeView? GetSlMode(IInstrument instrument, SlTpHolder holder)
+        public static OffsetModeView? GetSlMode(IInstrument instrument, OrderTriggerState holder)
         {
-            if (holder == null || holder.IsSlEmpty())
+            if (holder == null || holder.IsStopPriceUnset)
                 return null;
-            return ModeOf(instrument, holder.SlMode);
+            return ModeOf(instrument, holder.StopTriggerType);
         }
 
         /// <summary>The mode the take-profit of <paramref name="holder"/> is shown in; null when it holds a price.</summary>
-        public static OffsetModeView? GetTpMode(IInstrument instrument, SlTpHolder holder)
+        public static OffsetModeView? GetTpMode(IInstrument instrument, OrderTriggerState holder)
         {
-            if (holder == null || holder.IsTpEmpty())
+            if (holder == null || holder.IsTrailingPriceUnset)
                 return null;
-            return ModeOf(instrument, holder.TpMode);
+            return ModeOf(instrument, holder.LimitTriggerType);
         }
 
         /// <summary>
@@ -229,16 +230,6 @@ namespace Pricing
         }
 
         /// <summary>
-        /// The price a trailing stop-loss starts at: <paramref name="trailingOffset"/> (of kind <paramref name="kind"/>)
-        /// from <paramref name="basePrice"/>, or the stop's own <paramref name="value"/> when no trailing offset is given.
-        /// </summary>
-        public static double CalculateTrailingPrice(IInstrument instrument, bool isBuy, double basePrice, double value, double trailingOffset, OrderSide kind)
-        {
-            double distance = trailingOffset > 0 ? trailingOffset : value;
-            return CalculatePositionSlTp(instrument, isBuy, true, basePrice, distance, kind);
-        }
-
-        /// <summary>
         /// The price at which a new stop-loss activates: <paramref name="currentPrice"/> moved <paramref name="offset"/>
         /// (of kind <paramref name="offsetKind"/>) toward profit - up for a buy, down for a sell; the current price
         /// itself for no offset. The stop's own <paramref name="distance"/> is taken and not read.
@@ -261,29 +252,19 @@ namespace Pricing
         }
 
         /// <summary>
-        /// The price of a leg given as a percent of <paramref name="basePrice"/>, kept at least
-        /// <paramref name="minDelta"/> away from it (NaN or 0: no minimum).
+        /// The price of a leg given as a percent of <paramref name="basePrice"/>.
         /// </summary>
-        public static double GetPercentOffsetPrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double percent, double minDelta)
-            => KeepMinDistance(instrument, isBuy, isSl, basePrice, CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, percent, OrderSide.Percent), minDelta);
+        public static double GetPercentOffsetPrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double percent)
+            => CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, percent, OrderSide.Percent);
 
         /// <summary>
         /// The stop-loss price of a stop given as a distance in ticks (<paramref name="steps"/>; when that is NaN the
-        /// stop's own <paramref name="value"/> is the tick distance), kept at least <paramref name="minDelta"/> away
-        /// from <paramref name="basePrice"/>.
+        /// stop's own <paramref name="value"/> is the tick distance).
         /// </summary>
-        public static double GetOffsetPrice(IInstrument instrument, bool isBuy, double basePrice, double value, double steps, double minDelta)
+        public static double GetOffsetPrice(IInstrument instrument, bool isBuy, double basePrice, double value, double steps)
         {
             double ticks = double.IsNaN(steps) ? value : steps;
-            return KeepMinDistance(instrument, isBuy, true, basePrice, CalculatePositionSlTp(instrument, isBuy, true, basePrice, ticks, OrderSide.Ticks), minDelta);
-        }
-
-        private static double KeepMinDistance(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double price, double minDelta)
-        {
-            if (double.IsNaN(price) || double.IsNaN(minDelta) || minDelta <= 0 || Math.Abs(price - basePrice) >= minDelta)
-                return price;
-            int sign = isBuy == isSl ? -1 : 1;
-            return Round(instrument, basePrice + sign * minDelta);
+            return CalculatePositionSlTp(instrument, isBuy, true, basePrice, ticks, OrderSide.Ticks);
         }
 
         /// <summary>

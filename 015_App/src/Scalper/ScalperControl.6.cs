@@ -13,6 +13,7 @@ using OrderProcessing;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
+using HistoryRequests2;
 using AppContext = Core2.AppContext;
 
 using OrderBase = OrderTypes.PositionBase;
@@ -684,13 +685,13 @@ namespace Scalper
 
 		private static void AddSlTpOrders(Order mainOrder, Account account, List<Order> orders)
 		{
-			SlTpHolder slTpHolder = ((OrderBase)mainOrder).SlTpHolder;
-			if (!slTpHolder.IsSlEmpty())
+			OrderTriggerState slTpHolder = ((OrderBase)mainOrder).SlTpHolder;
+			if (!slTpHolder.IsStopPriceUnset)
 			{
 				Order sl = CreateSlTpOrder(mainOrder, account, true);
 				orders.Add(sl);
 			}
-			if (!slTpHolder.IsTpEmpty())
+			if (!slTpHolder.IsTrailingPriceUnset)
 			{
 				Order tp = CreateSlTpOrder(mainOrder, account, false);
 				orders.Add(tp);

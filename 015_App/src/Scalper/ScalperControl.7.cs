@@ -22,6 +22,7 @@ using CloseRequest = Connections.OrderResult;
 using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
 using OrderRemovedCallback = Scalper.RemoveOrderCallback;
 using static global::OrderEntry.OrderEntryExtensions;
+using HistoryRequests2;
 namespace Scalper
 {
     public partial class ScalperControl : Control, Resources.IRefreshableView, IQuoteListener, Resources.IPropertyProvider, Resources.ISettingsOwner
@@ -438,22 +439,22 @@ namespace Scalper
                     orderEntryBase.SetSlTp(null);
                     if (Sl_Enabled || Tp_Enabled)
                     {
-                        SlTpHolder value = new SlTpHolder();
+                        OrderTriggerState value = new OrderTriggerState();
                         if (Tp_Enabled)
                         {
-                            value.TpMode = TP_Type;
-                            value.TpValue = Tp_Value;
+                            value.LimitTriggerType = TP_Type;
+                            value.TrailingPrice = Tp_Value;
                         }
                         if (Sl_Enabled)
                         {
-                            value.SlMode = (Sl_Trailing ? OrderSide.Trailing : SL_Type);
-                            value.SlValue = Sl_Value;
+                            value.StopTriggerType = (Sl_Trailing ? OrderSide.Trailing : SL_Type);
+                            value.StopPrice = Sl_Value;
                             // The stop-loss limit offset is used only for a non-trailing stop when
                             // stop-limit is enabled. Without a given value it falls back to the
                             // global StopLimitOffset.
                             if (!Sl_Trailing && Utils.IsStopLimitEnabled())
                             {
-                                value.SlLimitValue = (SLL_Value ?? Utils.StopLimitOffset);
+                                value.LimitPrice = (SLL_Value ?? Utils.StopLimitOffset);
                             }
                         }
                         orderEntryBase.SetSlTp(value);

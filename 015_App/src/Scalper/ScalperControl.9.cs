@@ -7,6 +7,7 @@ using Instruments2;
 using OrderEntry;
 using Resources;
 
+using HistoryRequests2;
 using OrderSide = App.Alerts.OffsetType;
 using ITrade = OrderTypes.PositionBase;
 namespace Scalper
@@ -208,11 +209,11 @@ namespace Scalper
 				OrderParameters orderParameters = tradeDetailsUc.BuildOrderRequest();
 				ShowLots = tradeDetailsUc.IsOcoModeActive;
 
-				SlTpHolder holder = orderParameters.GetSlTpHolder();
+				OrderTriggerState holder = orderParameters.GetSlTpHolder();
 				// Trailing counts only when a stop-loss is set.
-				slTrailing = !holder.IsSlEmpty() && holder.IsTrailingStop();
-				IsStopLossEnabled = !holder.IsSlEmpty();
-				IsTakeProfitEnabled = !holder.IsTpEmpty();
+				slTrailing = !holder.IsStopPriceUnset && holder.IsStopLimit;
+				IsStopLossEnabled = !holder.IsStopPriceUnset;
+				IsTakeProfitEnabled = !holder.IsTrailingPriceUnset;
 
 				double? quantity;
 
@@ -220,32 +221,32 @@ namespace Scalper
 				{
 					// Points mode stores the value as a points offset; every other mode is kept as
 					// a ticks offset.
-					if (holder.SlMode == OrderSide.Points)
+					if (holder.StopTriggerType == OrderSide.Points)
 					{
 						slOffsetMode = OffsetModeView.Points;
-						slPointsOffset = holder.SlValue;
+						slPointsOffset = holder.StopPrice;
 					}
 					else
 					{
 						slOffsetMode = OffsetModeView.Ticks;
-						slTicksOffset = holder.SlValue;
+						slTicksOffset = holder.StopPrice;
 					}
 
 					// An empty activation price becomes null, not zero.
-					slActivationPrice = holder.IsActivationEmpty() ? (double?)null : holder.ActivationPrice;
+					slActivationPrice = double.IsNaN(holder.ActivationPrice) ? (double?)null : holder.ActivationPrice;
 				}
 
 				if (IsTakeProfitEnabled)
 				{
-					if (holder.TpMode == OrderSide.Points)
+					if (holder.LimitTriggerType == OrderSide.Points)
 					{
 						tpOffsetMode = OffsetModeView.Points;
-						tpPointsOffset = holder.TpValue;
+						tpPointsOffset = holder.TrailingPrice;
 					}
 					else
 					{
 						tpOffsetMode = OffsetModeView.Ticks;
-						tpTicksOffset = holder.TpValue;
+						tpTicksOffset = holder.TrailingPrice;
 					}
 				}
 

@@ -131,35 +131,35 @@ namespace Scalper
 						{
 							if (modifyToPrice != 0d)
 							{
-								if (!request.SlTpHolder.IsSlEmpty())
+								if (!request.SlTpHolder.IsStopPriceUnset)
 								{
-									if (request.SlTpHolder.IsSlPriceMode())
+									if (request.SlTpHolder.StopTriggerType == OrderSide.Price)
 									{
 										// In price mode the activation price moves by the same
 										// amount as the stop-loss, so their gap stays the same.
-										double slShift = (double)((decimal)modifyToPrice - (decimal)request.SlTpHolder.SlValue);
-										request.SlTpHolder.SlValue = modifyToPrice;
-										if (!request.SlTpHolder.IsActivationEmpty())
+										double slShift = (double)((decimal)modifyToPrice - (decimal)request.SlTpHolder.StopPrice);
+										request.SlTpHolder.StopPrice = modifyToPrice;
+										if (!double.IsNaN(request.SlTpHolder.ActivationPrice))
 										{
 											request.SlTpHolder.ActivationPrice = (double)((decimal)request.SlTpHolder.ActivationPrice + (decimal)slShift);
 										}
 									}
 									else
 									{
-										request.SlTpHolder.SlValue = request.SlTpHolder.SlMode == OrderSide.Points
+										request.SlTpHolder.StopPrice = request.SlTpHolder.StopTriggerType == OrderSide.Points
 											? PriceCalculator.PointsBetween(currentPrice, modifyToPrice)
 											: PriceCalculator.TicksBetween(currentPrice, modifyToPrice, current.GetInstrument());
 									}
 								}
 								else
 								{
-									request.SlTpHolder.SlValue = modifyToPrice;
-									request.SlTpHolder.SlMode = OrderSide.Price;
+									request.SlTpHolder.StopPrice = modifyToPrice;
+									request.SlTpHolder.StopTriggerType = OrderSide.Price;
 									// A new stop-loss gets an activation price only when auto
 									// activation is on.
 									if (Utils.IsAutoActivationEnabled())
 									{
-										double distance = PriceCalculator.CalculatePriceDistance(current.GetInstrument(), currentPrice, request.SlTpHolder.SlValue, request.SlTpHolder.SlMode);
+										double distance = PriceCalculator.CalculatePriceDistance(current.GetInstrument(), currentPrice, request.SlTpHolder.StopPrice, request.SlTpHolder.StopTriggerType);
 										request.SlTpHolder.ActivationPrice = PriceCalculator.GetActivationPrice(current.GetInstrument(), current.GetSide() == 10000, currentPrice, distance, (double)Utils.DefaultActivationOffset, OrderSide.Ticks);
 									}
 								}
@@ -168,7 +168,7 @@ namespace Scalper
 							{
 								// A price of zero clears the stop-loss and its activation by
 								// setting both to NaN.
-								request.SlTpHolder.SlValue = double.NaN;
+								request.SlTpHolder.StopPrice = double.NaN;
 								request.SlTpHolder.ActivationPrice = double.NaN;
 							}
 						}
@@ -176,28 +176,28 @@ namespace Scalper
 						{
 							if (modifyToPrice != 0d)
 							{
-								if (!request.SlTpHolder.IsTpEmpty())
+								if (!request.SlTpHolder.IsTrailingPriceUnset)
 								{
-									if (request.SlTpHolder.IsTpPriceMode())
+									if (request.SlTpHolder.LimitTriggerType == OrderSide.Price)
 									{
-										request.SlTpHolder.TpValue = modifyToPrice;
+										request.SlTpHolder.TrailingPrice = modifyToPrice;
 									}
 									else
 									{
-										request.SlTpHolder.TpValue = request.SlTpHolder.TpMode == OrderSide.Points
+										request.SlTpHolder.TrailingPrice = request.SlTpHolder.LimitTriggerType == OrderSide.Points
 											? PriceCalculator.PointsBetween(currentPrice, modifyToPrice)
 											: PriceCalculator.TicksBetween(currentPrice, modifyToPrice, current.GetInstrument());
 									}
 								}
 								else
 								{
-									request.SlTpHolder.TpValue = modifyToPrice;
-									request.SlTpHolder.TpMode = OrderSide.Price;
+									request.SlTpHolder.TrailingPrice = modifyToPrice;
+									request.SlTpHolder.LimitTriggerType = OrderSide.Price;
 								}
 							}
 							else
 							{
-								request.SlTpHolder.TpValue = double.NaN;
+								request.SlTpHolder.TrailingPrice = double.NaN;
 							}
 						}
 
@@ -280,17 +280,17 @@ namespace Scalper
 					}
 					else if (order.IsSLOrder)
 					{
-						decimal activationShift = (decimal)newPrice - (decimal)modifyRequest.SlTpHolder.SlValue;
-						modifyRequest.SlTpHolder.SlValue = newPrice;
+						decimal activationShift = (decimal)newPrice - (decimal)modifyRequest.SlTpHolder.StopPrice;
+						modifyRequest.SlTpHolder.StopPrice = newPrice;
 						modifyRequest.SetModifyTarget(ModifyTarget.StopLoss);
-						if (!modifyRequest.SlTpHolder.IsActivationEmpty())
+						if (!double.IsNaN(modifyRequest.SlTpHolder.ActivationPrice))
 						{
 							modifyRequest.SlTpHolder.ActivationPrice = (double)((decimal)modifyRequest.SlTpHolder.ActivationPrice + activationShift);
 						}
 					}
 					else if (order.IsTPOrder)
 					{
-						modifyRequest.SlTpHolder.TpValue = newPrice;
+						modifyRequest.SlTpHolder.TrailingPrice = newPrice;
 						modifyRequest.SetModifyTarget(ModifyTarget.TakeProfit);
 					}
 

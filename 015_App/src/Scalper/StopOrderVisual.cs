@@ -1,4 +1,5 @@
 using Pricing;
+using HistoryRequests2;
 using VisualTradingAction = ChartStyles.VisualTradingAction;
 using CellState = Scalper.ToolState;
 namespace Scalper
@@ -108,16 +109,16 @@ namespace Scalper
                     // else the parent price itself.
                     if (double.IsNaN(this.pendingPrice))
                     {
-                        SlTpHolder slTpHolder = parentBaseOrderPosition.SlTpHolder;
-                        if (!slTpHolder.IsSlPriceMode())
+                        OrderTriggerState slTpHolder = parentBaseOrderPosition.SlTpHolder;
+                        if (slTpHolder.StopTriggerType != App.Alerts.OffsetType.Price)
                         {
-                            if (slTpHolder.IsPercentOffset())
+                            if (slTpHolder.StopTriggerType == App.Alerts.OffsetType.Percent)
                             {
-                                num2 = PriceCalculator.GetPercentOffsetPrice(parentBaseOrderPosition.GetInstrument(), parentBaseOrderPosition.GetSide() == 10000, true, num, slTpHolder.SlValue, slTpHolder.SLMinDelta);
+                                num2 = PriceCalculator.GetPercentOffsetPrice(parentBaseOrderPosition.GetInstrument(), parentBaseOrderPosition.GetSide() == 10000, true, num, slTpHolder.StopPrice);
                             }
                             else
                             {
-                                num2 = PriceCalculator.GetOffsetPrice(parentBaseOrderPosition.GetInstrument(), parentBaseOrderPosition.GetSide() == 10000, num, slTpHolder.SlValue, slTpHolder.SLSteps, slTpHolder.SLMinDelta);
+                                num2 = PriceCalculator.GetOffsetPrice(parentBaseOrderPosition.GetInstrument(), parentBaseOrderPosition.GetSide() == 10000, num, slTpHolder.StopPrice, slTpHolder.StopTriggerType == App.Alerts.OffsetType.Ticks ? slTpHolder.StopPrice : double.NaN);
                             }
                         }
                         else if (!double.IsNaN(this.ValidPrice))

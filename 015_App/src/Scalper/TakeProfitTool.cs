@@ -6,6 +6,7 @@ using Pricing;
 using ScalperRenderers;
 using System.Drawing;
 
+using HistoryRequests2;
 namespace Scalper
 {
     internal partial class TakeProfitTool : PendingOrderTool
@@ -74,10 +75,10 @@ namespace Scalper
                 // price when that price is NaN.
                 if (double.IsNaN(pendingPrice))
                 {
-                    SlTpHolder slTpHolder = parentBaseOrderPosition.SlTpHolder;
-                    if (!slTpHolder.HasTp())
+                    OrderTriggerState slTpHolder = parentBaseOrderPosition.SlTpHolder;
+                    if (slTpHolder.IsTrailingPriceUnset)
                     {
-                        price = PriceCalculator.CalculatePositionSlTp(instrument, parentBaseOrderPosition.GetSide() == 10000, false, openPrice, slTpHolder.TpValue, slTpHolder.TpMode);
+                        price = PriceCalculator.CalculatePositionSlTp(instrument, parentBaseOrderPosition.GetSide() == 10000, false, openPrice, slTpHolder.TrailingPrice, slTpHolder.LimitTriggerType);
                     }
                     else if (!double.IsNaN(ValidPrice))
                     {

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using HistoryRequests2;
 using AutoscrollMode = Scalper2.AutoScrollMode;
 using VisualTradingAction = ChartStyles.VisualTradingAction;
 using AccountChangedHandler = TradeHistory.PositionEventHandler;
@@ -254,8 +255,8 @@ namespace ScalperRenderers
                     baseTool = baseTool.renderedOrders[0];
                 }
 
-                SlTpHolder holder = order.SlTpHolder;
-                if( !holder.IsTpEmpty() )
+                OrderTriggerState holder = order.SlTpHolder;
+                if( !holder.IsTrailingPriceUnset )
                 {
                     BaseTradingTool takeBaseTool;
                     Double price;
@@ -302,7 +303,7 @@ namespace ScalperRenderers
                     }
                 }
 
-                if( !holder.IsSlEmpty() )
+                if( !holder.IsStopPriceUnset )
                 {
                     BaseTradingTool stopBaseTool, stopLimitBaseTool;
                     Double price;
@@ -708,8 +709,8 @@ namespace ScalperRenderers
 
                     if( !MatchesRendererSide( order ) )
                     {
-                        SlTpHolder holder = order.SlTpHolder;
-                        if( !holder.IsSlEmpty() )
+                        OrderTriggerState holder = order.SlTpHolder;
+                        if( !holder.IsStopPriceUnset )
                         {
                             TakeProfitTool takeBaseTool = new TakeProfitTool( null, order, this );
                             PlaceTool( order.TakeProfitPrice, takeBaseTool );
@@ -718,7 +719,7 @@ namespace ScalperRenderers
                             orderBaseTool.renderedOrders.Add( takeBaseTool );
                         }
 
-                        if( !holder.IsTpEmpty() )
+                        if( !holder.IsTrailingPriceUnset )
                         {
                             StopLossOrderCell stopBaseTool = new StopLossOrderCell( null, order, this );
                             PlaceTool( order.StopLossPrice, stopBaseTool );
@@ -726,7 +727,7 @@ namespace ScalperRenderers
                                 orderBaseTool.renderedOrders = new List<BaseTradingTool>();
                             orderBaseTool.renderedOrders.Add( stopBaseTool );
 
-                            if( !holder.IsSlLimitEmpty() )
+                            if( !holder.IsLimitPriceUnset )
                             {
                                 StopLossOrderCell stopLimitBaseTool = new StopLossOrderCell( null, order, this )
                                 {

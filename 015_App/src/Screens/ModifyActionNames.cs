@@ -23,7 +23,7 @@ namespace Screens
             /// value is not a row of the confirmation.
             /// </summary>
             public static ModifyActionData GetActionData(int orderType, int side, double amount, int timeInForce, string price, string stopPrice,
-                string accountLogin, Trading.Orders.IInstrument instrument, ProductType productType, Execution.SlTpHolder slTp,
+                string accountLogin, Trading.Orders.IInstrument instrument, ProductType productType, HistoryRequests2.OrderTriggerState slTp,
                 Trading.Orders.OrderTemplate secondLeg, bool isGroup, OrderTypes.SpreadSettings spread, bool priceIsPrice, System.Collections.ArrayList legs,
                 object changeInitiator, object reserved1, object reserved2, object reserved3, object reserved4, object reserved5, bool? effectiveValue)
             {
@@ -43,7 +43,7 @@ namespace Screens
             /// A position's modify confirmation: the position's side, quantity, instrument, account and product with
             /// the new SL/TP; the two effective values are not rows of the confirmation.
             /// </summary>
-            public static ModifyActionData CreateModifyActionData(OrderTypes.Position2 position, Execution.SlTpHolder slTp, bool isLong, object reserved,
+            public static ModifyActionData CreateModifyActionData(OrderTypes.Position2 position, HistoryRequests2.OrderTriggerState slTp, bool isLong, object reserved,
                 bool? slEffectiveValue, bool? tpEffectiveValue, object reserved2)
             {
                 Trading.Orders.IInstrument instrument = position.GetInstrument();
@@ -84,26 +84,26 @@ namespace Screens
         }
 
         /// <summary>The SL/TP rows: a price in price mode (as the instrument writes it), else the distance; a trailing stop as such.</summary>
-        private static void ApplySlTp(OrderTypes.OrderConfirmation confirmation, Execution.SlTpHolder slTp, Trading.Orders.IInstrument instrument)
+        private static void ApplySlTp(OrderTypes.OrderConfirmation confirmation, HistoryRequests2.OrderTriggerState slTp, Trading.Orders.IInstrument instrument)
         {
             if (confirmation == null || slTp == null)
             {
                 return;
             }
-            if (slTp.HasSl())
+            if (!slTp.IsStopPriceUnset)
             {
-                confirmation.StopLossIsTrailing = slTp.IsTrailingStop();
-                confirmation.StopLossIsOffset = !slTp.IsSlPriceMode() && !slTp.IsTrailingStop();
-                confirmation.StopLossPrice = Format(slTp.SlValue, slTp.IsSlPriceMode(), instrument);
-                if (slTp.IsStopLimit())
+                confirmation.StopLossIsTrailing = slTp.IsStopLimit;
+                confirmation.StopLossIsOffset = slTp.StopTriggerType != App.Alerts.OffsetType.Price && !slTp.IsStopLimit;
+                confirmation.StopLossPrice = Format(slTp.StopPrice, slTp.StopTriggerType == App.Alerts.OffsetType.Price, instrument);
+                if (!slTp.IsLimitPriceUnset)
                 {
-                    confirmation.StopLossLimitPrice = Format(slTp.SlLimitValue, slTp.IsSlPriceMode(), instrument);
+                    confirmation.StopLossLimitPrice = Format(slTp.LimitPrice, slTp.StopTriggerType == App.Alerts.OffsetType.Price, instrument);
                 }
             }
-            if (slTp.HasTp())
+            if (!slTp.IsTrailingPriceUnset)
             {
-                confirmation.TakeProfitIsOffset = !slTp.IsTpPriceMode();
-                confirmation.TakeProfitPrice = Format(slTp.TpValue, slTp.IsTpPriceMode(), instrument);
+                confirmation.TakeProfitIsOffset = slTp.LimitTriggerType != App.Alerts.OffsetType.Price;
+                confirmation.TakeProfitPrice = Format(slTp.TrailingPrice, slTp.LimitTriggerType == App.Alerts.OffsetType.Price, instrument);
             }
         }
 

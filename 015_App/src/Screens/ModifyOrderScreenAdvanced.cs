@@ -10,6 +10,7 @@ using OrderEntry;
 using OrderEntry2;
 using Resources;
 using LorbeVik.Cache.Orders;
+using HistoryRequests2;
 using CloseRequest = Connections.OrderResult;
 using CloseCallback = Connections.ResultCallback;
 using ErrorCode = Trading.Orders.MessengerType;
@@ -166,7 +167,7 @@ namespace Screens
             return false;
         }
 
-        public static ModifyActionData BuildConfirmationParams(BaseOrderPosition baseOrderPosition, SlTpHolder slTpHolder)
+        public static ModifyActionData BuildConfirmationParams(BaseOrderPosition baseOrderPosition, OrderTriggerState slTpHolder)
         {
             IPosition position = baseOrderPosition as IPosition;
             if (position != null)
@@ -191,7 +192,7 @@ namespace Screens
                 string accountLogin = order.GetAccount().AccountLogin;
                 Instrument instrument = order.GetInstrument();
                 com.TalnoNor.Trading.cache.ProductType productType = order.ProductType;
-                SlTpHolder sltpHolder = slTpHolder;
+                OrderTriggerState sltpHolder = slTpHolder;
                 bool? effectiveValue = order.IfEffectiveValue();
                 // The many null and false arguments leave the optional confirmation fields empty
                 // for a plain order.
@@ -208,14 +209,14 @@ namespace Screens
         /// when the holder already carries a new SL/TP for this side. It is the default value when
         /// no protective order exists, and otherwise the existing order's own value.
         /// </summary>
-        public static bool? GetSltpAllowed(bool isSL, IPosition position, SlTpHolder slTpHolder)
+        public static bool? GetSltpAllowed(bool isSL, IPosition position, OrderTriggerState slTpHolder)
         {
             BaseOrderPosition basePosition = (BaseOrderPosition)position;
             if (!basePosition.GetAccount().AllowTradingOnPrepostMarket)
             {
                 return null;
             }
-            bool isSLTPExist = isSL ? slTpHolder.HasSl() : slTpHolder.HasTp();
+            bool isSLTPExist = isSL ? !slTpHolder.IsStopPriceUnset : !slTpHolder.IsTrailingPriceUnset;
             Order sLTPOrder = isSL ? position.GetStopLossOrder() : position.GetTakeProfitOrder();
             bool? effectiveValue;
             if (isSLTPExist)
@@ -271,7 +272,7 @@ namespace Screens
                 else
                 {
                     BaseOrderPosition baseOrderPosition = list[0];
-                    SlTpHolder slTpHolder = ModifyOrderPanel.BuildSltpParams(baseOrderPosition, slSelected, tpSelected, offset);
+                    OrderTriggerState slTpHolder = ModifyOrderPanel.BuildSltpParams(baseOrderPosition, slSelected, tpSelected, offset);
                     ModifyActionData actionData = BuildConfirmationParams(baseOrderPosition, slTpHolder);
                     string text2;
                     string title2;

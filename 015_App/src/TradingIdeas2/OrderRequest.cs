@@ -3,6 +3,7 @@ using com.TalnoNor.Trading.cache;
 using Execution;
 using Trading.Orders;
 
+using HistoryRequests2;
 namespace TradingIdeas2
 {
     /// <summary>
@@ -19,7 +20,7 @@ namespace TradingIdeas2
         private int side;
         private int orderType;
         private bool isIdeaOrder;
-        private SlTpHolder slTp;
+        private OrderTriggerState slTp;
         private bool isModify;
         private double quantity;
         private double price;
@@ -32,7 +33,7 @@ namespace TradingIdeas2
         public void SetSide(int value) { side = value; }
         public void SetOrderType(int value) { orderType = value; }
         public void SetIsIdeaOrder(bool value) { isIdeaOrder = value; }
-        public void SetSlTp(SlTpHolder value) { slTp = value; }
+        public void SetSlTp(OrderTriggerState value) { slTp = value; }
         public void SetIsModify(bool value) { isModify = value; }
         public void SetQuantity(double value) { quantity = value; }
         public void SetPrice(double value) { price = value; }
@@ -45,19 +46,19 @@ namespace TradingIdeas2
         /// </summary>
         public string GetWarnings(bool onlyAdvancedModeErrors, ConditionSet ocoParams, ArrayList advancedParams, object unused)
         {
-            bool hasSl = slTp != null && !slTp.IsSlEmpty();
-            bool hasTp = slTp != null && !slTp.IsTpEmpty();
+            bool hasSl = slTp != null && !slTp.IsStopPriceUnset;
+            bool hasTp = slTp != null && !slTp.IsTrailingPriceUnset;
             App.Localization.OrderEntryValidator validator = new App.Localization.OrderEntryValidator
             {
                 Instrument = instrument,
                 Account = account,
                 Operation = side,
                 OrderType = orderType,
-                StopPrice = hasSl ? slTp.SlValue : 0,
-                LimitPrice = hasTp ? slTp.TpValue : 0,
-                SlTriggerPrice = slTp?.SlTrigger,
-                TpTriggerPrice = slTp?.TpTrigger,
-                IsTrailingStop = slTp != null && hasSl ? slTp.IsTrailingStop() : (bool?)null,
+                StopPrice = hasSl ? slTp.StopPrice : 0,
+                LimitPrice = hasTp ? slTp.TrailingPrice : 0,
+                SlTriggerPrice = slTp?.StopTriggerPrice,
+                TpTriggerPrice = slTp?.LimitTriggerPrice,
+                IsTrailingStop = slTp != null && hasSl ? slTp.IsStopLimit : (bool?)null,
                 IsSltpEnabled = hasSl || hasTp,
                 IsStopLossEnabled = hasSl,
                 IsTakeProfitEnabled = hasTp,

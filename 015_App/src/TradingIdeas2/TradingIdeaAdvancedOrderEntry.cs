@@ -19,6 +19,7 @@ using OrderChecks;
 using OrderEntry;
 using OrderEntry2;
 using Resources;
+using HistoryRequests2;
 using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
 using OrderSide = App.Alerts.OffsetType;
 
@@ -165,13 +166,13 @@ namespace TradingIdeas2
 
         private void ConfirmAndPlaceOrder(string title, string action, ref bool showNext)
         {
-            SlTpHolder slTp = CalculateSlTp();
-            string text = global::TradingIdeas.SignalUtils.BuildConfirmationText(TradingIdea, action, slTp.ToTriggerState(), SelectedAccount);
+            OrderTriggerState slTp = CalculateSlTp();
+            string text = global::TradingIdeas.SignalUtils.BuildConfirmationText(TradingIdea, action, slTp.HasNoPrices ? null : slTp, SelectedAccount);
             string localizedTitle = Charting.Localization2.Translate(title);
             // The confirmation text is built before this point, so it still shows unchecked legs.
             // Only the request sent on has them cleared to NaN.
-            if (!_slTpPanel.IsSlEnabled) { slTp.SlValue = slTp.SlLimitValue = double.NaN; }
-            if (!_slTpPanel.IsTpEnabled) { slTp.TpValue = double.NaN; }
+            if (!_slTpPanel.IsSlEnabled) { slTp.StopPrice = slTp.LimitPrice = double.NaN; }
+            if (!_slTpPanel.IsTpEnabled) { slTp.TrailingPrice = double.NaN; }
             OrderRequest request = new OrderRequest();
             request.SetInstrument(SelectedSymbol);
             request.SetAccount(SelectedAccount);
@@ -225,12 +226,12 @@ namespace TradingIdeas2
             if (TradingIdea.Instrument == null) { return; }
             bool offsetView = Utils.GetSltpOffsetMode() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
             bool trailingStop = TradingIdea.StopLossKind == OrderSide.TRAILING;
-            SlTpHolder slTp = CalculateSlTp();
-            double slPrice = slTp.SlValue;
-            double tpPrice = slTp.TpValue;
-            double slLimitPrice = slTp.SlLimitValue;
-            OrderSide slOffsetType = slTp.SlMode;
-            OrderSide tpOffsetType = slTp.TpMode;
+            OrderTriggerState slTp = CalculateSlTp();
+            double slPrice = slTp.StopPrice;
+            double tpPrice = slTp.TrailingPrice;
+            double slLimitPrice = slTp.LimitPrice;
+            OrderSide slOffsetType = slTp.StopTriggerType;
+            OrderSide tpOffsetType = slTp.LimitTriggerType;
             Instrument instrument = TradingIdea.Instrument;
             Account account = SelectedAccount;
             int orderType = 10030;
@@ -245,7 +246,7 @@ namespace TradingIdeas2
                 // For a stop-limit in offset form the limit is relative to the stop, so risk is
                 // computed on stop plus limit. For example, a stop offset 3 with limit offset 1
                 // gives a risk distance of 4. In price form the limit price itself is used.
-                slValue = ((slTp.SlMode == OrderSide.OFFSET) ? (slPrice + slLimitPrice) : slLimitPrice);
+                slValue = ((slTp.StopTriggerType == OrderSide.OFFSET) ? (slPrice + slLimitPrice) : slLimitPrice);
             }
             string slRiskText;
             string tpRiskText;
@@ -286,7 +287,7 @@ namespace TradingIdeas2
         /// when offset view is on (and not SPREAD), prices otherwise. The returned holder's offset
         /// types describe the converted values, not the idea's stored types.
         /// </summary>
-        private SlTpHolder CalculateSlTp()
+        private OrderTriggerState CalculateSlTp()
         {
             bool offsetView = Utils.GetSltpOffsetMode() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
             OrderSide tpOffsetType = TradingIdea.StopPriceKind;
@@ -357,26 +358,26 @@ namespace TradingIdeas2
                         slLimitPrice = -slLimitPrice;
                     }
                 }
-                return new SlTpHolder
+                return new OrderTriggerState
                 {
-                    SlMode = offsetSlType,
-                    SlValue = slPrice,
-                    SlLimitValue = slLimitPrice,
-                    TpMode = resultTpOffsetType,
-                    TpValue = tpPrice
+                    StopTriggerType = offsetSlType,
+                    StopPrice = slPrice,
+                    LimitPrice = slLimitPrice,
+                    LimitTriggerType = resultTpOffsetType,
+                    TrailingPrice = tpPrice
                 };
             }
             if (!offsetView && slOffsetType == OrderSide.PRICE)
             {
                 slPrice = stopLoss;
                 OrderSide priceSlType = OrderSide.PRICE;
-                return new SlTpHolder
+                return new OrderTriggerState
                 {
-                    SlMode = priceSlType,
-                    SlValue = slPrice,
-                    SlLimitValue = slLimitPrice,
-                    TpMode = resultTpOffsetType,
-                    TpValue = tpPrice
+                    StopTriggerType = priceSlType,
+                    StopPrice = slPrice,
+                    LimitPrice = slLimitPrice,
+                    LimitTriggerType = resultTpOffsetType,
+                    TrailingPrice = tpPrice
                 };
             }
             if (offsetView && slOffsetType == OrderSide.PRICE)
@@ -401,13 +402,13 @@ namespace TradingIdeas2
                     }
                 }
                 OrderSide convertedSlType = OrderSide.OFFSET;
-                return new SlTpHolder
+                return new OrderTriggerState
                 {
-                    SlMode = convertedSlType,
-                    SlValue = slPrice,
-                    SlLimitValue = slLimitPrice,
-                    TpMode = resultTpOffsetType,
-                    TpValue = tpPrice
+                    StopTriggerType = convertedSlType,
+                    StopPrice = slPrice,
+                    LimitPrice = slLimitPrice,
+                    LimitTriggerType = resultTpOffsetType,
+                    TrailingPrice = tpPrice
                 };
             }
             if (!offsetView && slOffsetType == OrderSide.OFFSET)
@@ -429,25 +430,25 @@ namespace TradingIdeas2
                     slLimitPrice = (double)Utils.GetStopLossValue(orderType, side == 10000, true, limitOffset, instrument, account, (decimal)slPrice, stopPrice, null);
                 }
                 OrderSide absoluteSlType = OrderSide.PRICE;
-                return new SlTpHolder
+                return new OrderTriggerState
                 {
-                    SlMode = absoluteSlType,
-                    SlValue = slPrice,
-                    SlLimitValue = slLimitPrice,
-                    TpMode = resultTpOffsetType,
-                    TpValue = tpPrice
+                    StopTriggerType = absoluteSlType,
+                    StopPrice = slPrice,
+                    LimitPrice = slLimitPrice,
+                    LimitTriggerType = resultTpOffsetType,
+                    TrailingPrice = tpPrice
                 };
             }
             // Remaining combinations (for example other offset types) pass the stored stop loss
             // through with its original type unchanged.
             slPrice = stopLoss;
-            return new SlTpHolder
+            return new OrderTriggerState
             {
-                SlMode = slOffsetType,
-                SlValue = slPrice,
-                SlLimitValue = slLimitPrice,
-                TpMode = resultTpOffsetType,
-                TpValue = tpPrice
+                StopTriggerType = slOffsetType,
+                StopPrice = slPrice,
+                LimitPrice = slLimitPrice,
+                LimitTriggerType = resultTpOffsetType,
+                TrailingPrice = tpPrice
             };
         }
         

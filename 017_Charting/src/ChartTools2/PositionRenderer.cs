@@ -41,9 +41,9 @@ namespace ChartTools2
             if (quantity > 0 && !double.IsNaN(quantity))
                 parameters.SetQuantity(quantity);
             parameters.SetPrice(calculator.GetOpenPrice());
-            Execution.SlTpHolder slTp = new Execution.SlTpHolder();
-            slTp.SlValue = calculator.GetStopLossPrice();
-            slTp.TpValue = calculator.GetTakeProfitPrice();
+            HistoryRequests2.OrderTriggerState slTp = new HistoryRequests2.OrderTriggerState();
+            slTp.StopPrice = calculator.GetStopLossPrice();
+            slTp.TrailingPrice = calculator.GetTakeProfitPrice();
             parameters.SetSlTp(slTp);
             return parameters;
         }

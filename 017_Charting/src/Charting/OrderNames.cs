@@ -132,5 +132,27 @@ namespace Charting
         public bool IsStopEqual() => false;
         public bool IsTSEqual() => false;
         public bool IsTPEqual() => false;
+
+        /// <summary>
+        /// The settings as a bracket to edit: the model keeps prices, so each set leg is a price
+        /// (NaN when unset); a trailing stop is held as its distance.
+        /// </summary>
+        public static implicit operator HistoryRequests2.OrderTriggerState(OrderSlTp source)
+        {
+            if (source == null)
+                return null;
+            var state = new HistoryRequests2.OrderTriggerState
+            {
+                StopPrice = source.SlPrice,
+                LimitPrice = source.SllPrice,
+                TrailingPrice = source.TpPrice,
+            };
+            if (!source.IsNoTrailingStop())
+            {
+                state.StopTriggerType = App.Alerts.OffsetType.Trailing;
+                state.StopPrice = source.tsPips;
+            }
+            return state;
+        }
     }
 }

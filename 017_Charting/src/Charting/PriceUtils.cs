@@ -56,14 +56,14 @@ namespace Charting
         /// ticks (also a trailing one) in ticks, in points in points, a percent in percent; a leg kept as a price has no
         /// offset mode (null: the table then takes the instrument's mode).
         /// </summary>
-        public static OffsetModeView? GetStopLossOffsetMode(IInstrument instrument, Execution.SlTpHolder holder)
+        public static OffsetModeView? GetStopLossOffsetMode(IInstrument instrument, HistoryRequests2.OrderTriggerState holder)
         {
-            return holder == null ? (OffsetModeView?)null : ToOffsetMode(holder.SlMode);
+            return holder == null ? (OffsetModeView?)null : ToOffsetMode(holder.StopTriggerType);
         }
 
-        public static OffsetModeView? GetTakeProfitOffsetMode(IInstrument instrument, Execution.SlTpHolder holder)
+        public static OffsetModeView? GetTakeProfitOffsetMode(IInstrument instrument, HistoryRequests2.OrderTriggerState holder)
         {
-            return holder == null ? (OffsetModeView?)null : ToOffsetMode(holder.TpMode);
+            return holder == null ? (OffsetModeView?)null : ToOffsetMode(holder.LimitTriggerType);
         }
 
         private static OffsetModeView? ToOffsetMode(App.Alerts.OffsetType kind)

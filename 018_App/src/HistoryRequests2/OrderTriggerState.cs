@@ -26,6 +26,12 @@ namespace HistoryRequests2
     public OffsetType LimitTriggerType;
 
     /// <summary>
+    /// The price at which the stop loss becomes active (NaN: active at once); in price mode it
+    /// moves with the stop loss, so their gap stays the same.
+    /// </summary>
+    public double ActivationPrice = double.NaN;
+
+    /// <summary>
     /// Pending means a set stop price with a stop component, or a set trailing price with a limit
     /// component.
     /// </summary>

@@ -326,38 +326,37 @@ namespace App.Panels
 					placeOrderParams.SetExpirationDate((DateTime?)dt);
 				}
 				placeOrderParams.SetTimeInForce(tradingSettings.TimeInForce);
-				Execution.SlTpHolder parentOrder = placeOrderParams.GetSlTpHolder();
+				HistoryRequests2.OrderTriggerState parentOrder = placeOrderParams.GetSlTpHolder();
 				// Stop loss, stop limit and take profit are stored as offsets and converted here
 				// to absolute prices relative to the order's trigger price. This is skipped in
 				// simple mode.
-				if ((parentOrder != null) && (!parentOrder.IsEmpty()) &&(!com.TalnoNor.Trading.util.Utils.IsSimpleMode()))
+				if ((parentOrder != null) && (!parentOrder.HasNoPrices) &&(!com.TalnoNor.Trading.util.Utils.IsSimpleMode()))
 				{
 					var belongByOco = placeOrderParams.GetSide() == 10000;
 					// A stop price, when present, is the reference for the offsets; otherwise the
 					// order price is used.
 					var price = placeOrderParams.GetStopPrice() ?? placeOrderParams.GetPrice().Value;
 
-					var newCommand = new Execution.SlTpHolder();
-					newCommand.CopyFrom(parentOrder);
+					var newCommand = (HistoryRequests2.OrderTriggerState)parentOrder.Clone();
 					// The sides are set to Price because the copied values are absolute prices
 					// now, not offsets.
-					newCommand.SlMode = global::App.Alerts.OffsetType.Price;
-					newCommand.TpMode = global::App.Alerts.OffsetType.Price;
+					newCommand.StopTriggerType = global::App.Alerts.OffsetType.Price;
+					newCommand.LimitTriggerType = global::App.Alerts.OffsetType.Price;
 
-					if (!parentOrder.IsSlEmpty())
+					if (!parentOrder.IsStopPriceUnset)
 					{
-						newCommand.SlValue = global::Pricing.PriceCalculator.CalculatePositionSlTp(Instrument,belongByOco,
-							true, price, parentOrder.SlValue, parentOrder.SlMode);
+						newCommand.StopPrice = global::Pricing.PriceCalculator.CalculatePositionSlTp(Instrument,belongByOco,
+							true, price, parentOrder.StopPrice, parentOrder.StopTriggerType);
 					}
-					if (!parentOrder.IsSlLimitEmpty())
+					if (!parentOrder.IsLimitPriceUnset)
 					{
-						newCommand.SlLimitValue = global::Pricing.PriceCalculator.CalculateLimitPrice(Instrument,belongByOco,
-							price, parentOrder.SlValue, parentOrder.SlLimitValue, parentOrder.SlMode);
+						newCommand.LimitPrice = global::Pricing.PriceCalculator.CalculateLimitPrice(Instrument,belongByOco,
+							price, parentOrder.StopPrice, parentOrder.LimitPrice, parentOrder.StopTriggerType);
 					}
-					if (!parentOrder.IsTpEmpty())
+					if (!parentOrder.IsTrailingPriceUnset)
 					{
-						newCommand.TpValue = global::Pricing.PriceCalculator.CalculatePositionSlTp(Instrument, belongByOco,
-							false, price, parentOrder.TpValue, parentOrder.TpMode);
+						newCommand.TrailingPrice = global::Pricing.PriceCalculator.CalculatePositionSlTp(Instrument, belongByOco,
+							false, price, parentOrder.TrailingPrice, parentOrder.LimitTriggerType);
 					}
 					placeOrderParams.SetSlTp(newCommand);
 				}

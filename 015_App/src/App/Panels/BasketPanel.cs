@@ -2676,7 +2676,7 @@ namespace App.Panels
 
                 var isEditable = (isForOrderType && solvedOrderType) || (!isForOrderType && trailingAllowed);
 
-                var spreadMode = item.Order.StopsSettings != null && item.Order.StopsSettings.SlValue != -1d && isEditable;
+                var spreadMode = item.Order.StopsSettings != null && item.Order.StopsSettings.StopPrice != -1d && isEditable;
 
                 SetCellEditable(item, 16, spreadMode);
                 if (!isForOrderType && !spreadMode)
@@ -2971,9 +2971,9 @@ namespace App.Panels
                             // Turning trailing on, or having no current stop, resets the stop loss
                             // to a default offset. Otherwise the existing kind is kept: a default
                             // price stop, or a default offset when offset stops are on.
-                            if (!order.IsTrailingStop() && (order.StopsSettings.IsOffsetMode() || order.StopsSettings.IsSlPriceMode()))
+                            if (!order.IsTrailingStop() && (order.StopsSettings.StopTriggerType != App.Alerts.OffsetType.Price || order.StopsSettings.StopTriggerType == App.Alerts.OffsetType.Price))
                             {
-                                useOffset = order.StopsSettings.IsOffsetMode() && Utils.GetSltpOffsetMode();
+                                useOffset = order.StopsSettings.StopTriggerType != App.Alerts.OffsetType.Price && Utils.GetSltpOffsetMode();
                             }
                             else
                             {
@@ -2982,13 +2982,13 @@ namespace App.Panels
 
                             if (useOffset)
                             {
-                                order.StopsSettings.SlValue = order.GetDefaultSlOffset();
-                                order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : OrderSide.Offset;
+                                order.StopsSettings.StopPrice = order.GetDefaultSlOffset();
+                                order.StopsSettings.StopTriggerType = order.IsTrailingStop() ? OrderSide.Trailing : OrderSide.Offset;
                             }
                             else
                             {
-                                order.StopsSettings.SlValue = order.GetDefaultSlPrice();
-                                order.StopsSettings.SlMode = OrderSide.Price;
+                                order.StopsSettings.StopPrice = order.GetDefaultSlPrice();
+                                order.StopsSettings.StopTriggerType = OrderSide.Price;
                             }
 
                             UpdateGridViewRow(30, basketItem.Row);
@@ -3112,16 +3112,16 @@ namespace App.Panels
                         // price. Zero clears the stop and its limit (NaN).
                         if (stopLoss != 0d)
                         {
-                            if (!order.StopsSettings.IsStopLimit())
+                            if (order.StopsSettings.IsLimitPriceUnset)
                             {
-                                order.StopsSettings.SlLimitValue = order.GetDefaultSlLimit();
+                                order.StopsSettings.LimitPrice = order.GetDefaultSlLimit();
                             }
 
-                            order.StopsSettings.SlMode = OrderSide.Price;
-                            order.StopsSettings.SlValue = stopLoss;
-                            if (Utils.IsStopLimitEnabled() && order.StopsSettings.IsStopLimit())
+                            order.StopsSettings.StopTriggerType = OrderSide.Price;
+                            order.StopsSettings.StopPrice = stopLoss;
+                            if (Utils.IsStopLimitEnabled() && !order.StopsSettings.IsLimitPriceUnset)
                             {
-                                order.StopsSettings.SlLimitValue = PriceCalculator.CalculateLimitPrice(order.GetInstrument(), order.GetSide() == 10000,
+                                order.StopsSettings.LimitPrice = PriceCalculator.CalculateLimitPrice(order.GetInstrument(), order.GetSide() == 10000,
                                                                                                              order.GetOpenPrice(), order.GetDefaultSlOffset(),
                                                                                                              (double) Utils.StopLimitOffset,
                                                                                                              OrderSide.Offset);
@@ -3129,11 +3129,11 @@ namespace App.Panels
                         }
                         else
                         {
-                            order.StopsSettings.SlMode = OrderSide.Price;
-                            order.StopsSettings.SlValue = order.StopsSettings.SlLimitValue = double.NaN;
+                            order.StopsSettings.StopTriggerType = OrderSide.Price;
+                            order.StopsSettings.StopPrice = order.StopsSettings.LimitPrice = double.NaN;
                         }
 
-                        if (!order.StopsSettings.IsStopLimit())
+                        if (order.StopsSettings.IsLimitPriceUnset)
                         {
                             UpdateGridViewRow(30, basketItem.Row);
                         }
@@ -3148,14 +3148,14 @@ namespace App.Panels
                         // trailing order, or with 0, it clears both instead.
                         if ((double) value != 0d && !order.IsTrailingStop())
                         {
-                            order.StopsSettings.SlLimitValue = (double) value;
-                            order.StopsSettings.SlValue = order.GetDefaultSlPrice();
-                            order.StopsSettings.SlMode = OrderSide.Price;
+                            order.StopsSettings.LimitPrice = (double) value;
+                            order.StopsSettings.StopPrice = order.GetDefaultSlPrice();
+                            order.StopsSettings.StopTriggerType = OrderSide.Price;
                         }
                         else
                         {
-                            order.StopsSettings.SlMode = OrderSide.Price;
-                            order.StopsSettings.SlValue = order.StopsSettings.SlLimitValue = double.NaN;
+                            order.StopsSettings.StopTriggerType = OrderSide.Price;
+                            order.StopsSettings.StopPrice = order.StopsSettings.LimitPrice = double.NaN;
                         }
 
                         UpdateGridViewRow(30, basketItem.Row);
@@ -3166,8 +3166,8 @@ namespace App.Panels
                         break;
                     case 31:
                         // Zero clears the take profit (NaN).
-                        order.StopsSettings.TpValue = (double) value == 0d ? double.NaN : (double) value;
-                        order.StopsSettings.TpMode = OrderSide.Price;
+                        order.StopsSettings.TrailingPrice = (double) value == 0d ? double.NaN : (double) value;
+                        order.StopsSettings.LimitTriggerType = OrderSide.Price;
                         UpdateGridViewRow(31, basketItem.Row);
                         UpdateGridViewRow(33, basketItem.Row);
                         basketItem.fireUpdate();
@@ -3178,20 +3178,20 @@ namespace App.Panels
                         // orders get a Trailing mode and no stop limit.
                         if (stopLossOffset != 0d)
                         {
-                            order.StopsSettings.SlLimitValue = order.IsTrailingStop() ? double.NaN : order.GetDefaultSlLimitOffset();
+                            order.StopsSettings.LimitPrice = order.IsTrailingStop() ? double.NaN : order.GetDefaultSlLimitOffset();
                             var defaultMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
                             var offsetMode = PriceCalculator.GetSlMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
-                            order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToOffsetType(offsetMode);
-                            order.StopsSettings.SlValue = PriceCalculator.CollapseValue(stopLossOffset, order.GetInstrument(), offsetMode);
-                            if (Utils.IsStopLimitEnabled() && order.StopsSettings.IsStopLimit() && !order.IsTrailingStop())
+                            order.StopsSettings.StopTriggerType = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToOffsetType(offsetMode);
+                            order.StopsSettings.StopPrice = PriceCalculator.CollapseValue(stopLossOffset, order.GetInstrument(), offsetMode);
+                            if (Utils.IsStopLimitEnabled() && !order.StopsSettings.IsLimitPriceUnset && !order.IsTrailingStop())
                             {
-                                order.StopsSettings.SlLimitValue = Utils.StopLimitOffset;
+                                order.StopsSettings.LimitPrice = Utils.StopLimitOffset;
                             }
                         }
                         else
                         {
-                            order.StopsSettings.SlMode = OrderSide.Price;
-                            order.StopsSettings.SlValue = order.StopsSettings.SlLimitValue = double.NaN;
+                            order.StopsSettings.StopTriggerType = OrderSide.Price;
+                            order.StopsSettings.StopPrice = order.StopsSettings.LimitPrice = double.NaN;
                         }
 
                         UpdateGridViewRow(30, basketItem.Row);
@@ -3203,12 +3203,12 @@ namespace App.Panels
                     case 39:
                         // Setting a stop-limit offset also resets the stop loss to the default
                         // offset.
-                        order.StopsSettings.SlValue = order.GetDefaultSlOffset();
+                        order.StopsSettings.StopPrice = order.GetDefaultSlOffset();
                         var stopLimitOffset = (double) value;
                         var defaultStopMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
                         var stopOffsetMode = PriceCalculator.GetSlMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultStopMode);
-                        order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToOffsetType(stopOffsetMode);
-                        order.StopsSettings.SlLimitValue = order.IsTrailingStop()
+                        order.StopsSettings.StopTriggerType = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToOffsetType(stopOffsetMode);
+                        order.StopsSettings.LimitPrice = order.IsTrailingStop()
                                                                  ? double.NaN
                                                                  : PriceCalculator.CollapseValue(stopLimitOffset, order.GetInstrument(), stopOffsetMode);
                         UpdateGridViewRow(30, basketItem.Row);
@@ -3223,13 +3223,13 @@ namespace App.Panels
                         {
                             var defaultMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
                             var offsetMode = PriceCalculator.GetTpMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
-                            order.StopsSettings.TpMode = PriceCalculator.ToOffsetType(offsetMode);
-                            order.StopsSettings.TpValue = PriceCalculator.CollapseValue(takeProfitOffset, order.GetInstrument(), offsetMode);
+                            order.StopsSettings.LimitTriggerType = PriceCalculator.ToOffsetType(offsetMode);
+                            order.StopsSettings.TrailingPrice = PriceCalculator.CollapseValue(takeProfitOffset, order.GetInstrument(), offsetMode);
                         }
                         else
                         {
-                            order.StopsSettings.TpMode = OrderSide.Price;
-                            order.StopsSettings.TpValue = double.NaN;
+                            order.StopsSettings.LimitTriggerType = OrderSide.Price;
+                            order.StopsSettings.TrailingPrice = double.NaN;
                         }
 
                         UpdateGridViewRow(31, basketItem.Row);

@@ -28,7 +28,7 @@ namespace Trading.Orders
     /// </summary>
     public class OrderBuilder : global::OrderTypes.OrderTicket
     {
-        private SlTpHolder slTp;
+        private OrderTriggerState slTp;
         private CancelRequest cancelRequest;
         private OrderExtension extension;
         private ManualSpread manualSpread;
@@ -183,13 +183,13 @@ namespace Trading.Orders
         /// The stop loss and take profit as entered; the ticket sends them as its bracket (the stop
         /// leg's price or distance and its limit, the profit leg's, their kinds and triggers).
         /// </summary>
-        public void SetSlTp(SlTpHolder value)
+        public void SetSlTp(OrderTriggerState value)
         {
             slTp = value;
-            BracketSettings = value?.ToTriggerState();
+            BracketSettings = value == null || value.HasNoPrices ? null : (OrderTriggerState)value.Clone();
         }
 
-        public SlTpHolder GetSlTp() => slTp;
+        public OrderTriggerState GetSlTp() => slTp;
 
         // ---- checks the ticket runs before sending ----
 
@@ -241,7 +241,7 @@ namespace Trading.Orders
             parameters.SetTimeInForce(TimeInForce);
             parameters.SetExpirationDate(ExpireDate);
             parameters.SetProductType(ProductType);
-            parameters.SetSlTp(slTp?.Clone());
+            parameters.SetSlTp((OrderTriggerState)slTp?.Clone());
             parameters.SetPlacedFrom(GetPlacedFrom());
             return parameters;
         }

@@ -14,6 +14,7 @@ using OrderEntry;
 using OrderEntry2;
 using Resources;
 using RiskCalculation;
+using HistoryRequests2;
 using ControlParams = OrderEntry.ControlParameter;
 using RiskCalculator = App.Risk.RiskCalculator;
 using IRiskCalculatorSource = App.Risk.IOrderRequest;
@@ -64,7 +65,7 @@ namespace App.Trading.Protective
             UpdateCalculationModeItems();
         }
 
-        public override void ApplyControlsParamsTable(Dictionary<string, ControlParams> controlsParams, SlTpHolder holder)
+        public override void ApplyControlsParamsTable(Dictionary<string, ControlParams> controlsParams, OrderTriggerState holder)
         {
             base.ApplyControlsParamsTable(controlsParams, holder);
             // Decimal places, increment and starting value of the max-risk field come from the
@@ -317,7 +318,7 @@ namespace App.Trading.Protective
             }
         }
 
-        public override SlTpHolder GetSlTpHolder()
+        public override OrderTriggerState GetSlTpHolder()
         {
             double num = (double)SlPrice;
             double num2 = (double)TpPrice;
@@ -330,12 +331,12 @@ namespace App.Trading.Protective
                 flag = true;
                 value = calculator.GetRiskTargetPrice();
             }
-            return new SlTpHolder
+            return new OrderTriggerState
             {
-                SlValue = (flag ? value : double.NaN),
-                SlMode = OrderSide.Price,
-                TpValue = (IsTpEnabled ? num2 : double.NaN),
-                TpMode = OrderSide.Price
+                StopPrice = (flag ? value : double.NaN),
+                StopTriggerType = OrderSide.Price,
+                TrailingPrice = (IsTpEnabled ? num2 : double.NaN),
+                LimitTriggerType = OrderSide.Price
             };
         }
 
