@@ -217,6 +217,128 @@ namespace Tests.OrderEntry015
             }
         }
 
+        /// <summary>
+        /// The orders panel's Quick SL/TP preset "SL 50 ticks" (the modify screen's quick path, as the panel's menu opens
+        /// it) gives a working buy limit at 0.5 its stop loss 50 ticks below the order's price.
+        /// </summary>
+        [Fact]
+        public void OrdersQuickStopLossIsSetItsTicksFromTheOrdersPrice()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                cache.ConnectionManager.PlaceOrder(Limit(cache, eurUsd, cache.AccountCache.FindUserByLogin("demo").Accounts[0], 0.5));
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1), "the order is not working");
+
+                Screens.ModifyOrderScreen.OpenModifyScreen(orders.Orders[0], 50, true, false, false, true, null, com.TalnoNor.Trading.util.PlacedFrom.ORDERS_PANEL_CONTEXT_MENU);
+
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders[0].HasSL; }), "the order got no stop loss");
+                Assert.Equal(0.4995, orders.Orders[0].SlTpHolder.SlPrice, 5);
+                cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the order stayed");
+            }
+            finally
+            {
+                CloseModifyScreens();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The modify screen of a working buy limit at 0.5 with its stop loss at 0.4995: its trailing stop button turned on
+        /// shows the stop as 50 ticks, turned off again as the price 0.4995.
+        /// </summary>
+        [Fact]
+        public void ModifyScreensTrailingStopButtonKeepsTheStopLossPrice()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            try
+            {
+                ProtectiveOrder order = OpenModifyScreenOfAnOrderWithStopLoss(0.4995);
+                OrderEntry2.SlTpControl slTp = ModifyScreenSlTp();
+
+                slTp.IsSlTrailingStop = true;
+                Assert.Equal(50, slTp.GetSlTpHolder().StopPrice, 5);
+                slTp.IsSlTrailingStop = false;
+                Assert.Equal(0.4995, slTp.GetSlTpHolder().StopPrice, 5);
+                Cancel(order);
+            }
+            finally
+            {
+                CloseModifyScreens();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The modify screen's panel works on the session (ModifyOrderPanel sets the order entry's session): the limits
+        /// it makes for the order's instrument and account (CreateParamSettings, which its UpdateInterface applies)
+        /// carry the account's quantity range.
+        /// </summary>
+        [Fact]
+        public void ModifyScreensPanelMakesTheOrdersLimitsOnTheSession()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            try
+            {
+                ProtectiveOrder order = OpenModifyScreenOfAnOrderWithStopLoss(0.4995);
+                OrderEntry.ModifyOrderPanel panel = (OrderEntry.ModifyOrderPanel)typeof(Screens.ModifyOrderScreen).GetField("modifyPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Single());
+
+                var limits = (Dictionary<string, OrderEntry.ControlParameter>)typeof(OrderEntry.AdvancedOrderEntry).GetMethod("CreateParamSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(panel, new object[] { order.Account.ToString(), order.Instrument, order.OrderType, order.ProductType });
+                Assert.True(limits["Quantity"].maxAmount > limits["Quantity"].minAmount, "no quantity range");
+                Cancel(order);
+            }
+            finally
+            {
+                CloseModifyScreens();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>A working buy limit at 0.5 with the stop loss at the price given, and its modify screen opened as the orders panel's Modify opens it.</summary>
+        private ProtectiveOrder OpenModifyScreenOfAnOrderWithStopLoss(double stopLoss)
+        {
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            DataCache2 cache = PositionTests.Connect(server.Address);
+            PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+            Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+            App.Messages.OrderRequestMessage limit = Limit(cache, eurUsd, cache.AccountCache.FindUserByLogin("demo").Accounts[0], 0.5);
+            limit.ExecutionStyle = new HistoryRequests2.OrderTriggerState { StopPrice = stopLoss };
+            cache.ConnectionManager.PlaceOrder(limit);
+            Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1 && orders.Orders[0].HasSL), "the order with its stop loss is not working");
+            Screens.ModifyOrderScreen.OpenModifyScreen(orders.Orders[0], 0, false, false, false, false);
+            Application.DoEvents();
+            return orders.Orders[0];
+        }
+
+        private static OrderEntry2.SlTpControl ModifyScreenSlTp()
+        {
+            System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            object panel = typeof(Screens.ModifyOrderScreen).GetField("modifyPanel", field).GetValue(Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Single());
+            return (OrderEntry2.SlTpControl)typeof(OrderEntry.AdvancedOrderEntry).GetField("_slTpPanel", field).GetValue(panel);
+        }
+
+        private static void Cancel(ProtectiveOrder order)
+        {
+            PositionOrderCache orders = (PositionOrderCache)order.DataCache.OpenOrdersCache;
+            order.DataCache.ConnectionManager.CancelOrderList(new List<string> { order.PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
+            Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the order stayed");
+        }
+
+        private static void CloseModifyScreens()
+        {
+            foreach (Form screen in Application.OpenForms.OfType<Screens.ModifyOrderScreen>().ToList())
+                screen.Close();
+        }
+
         /// <summary>A day limit buy of one lot, as the order ticket makes it.</summary>
         private static App.Messages.OrderRequestMessage Limit(DataCache2 cache, Trading.Orders.IInstrument instrument, Account account, double price)
         {

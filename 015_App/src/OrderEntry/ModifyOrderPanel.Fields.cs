@@ -41,7 +41,6 @@ namespace OrderEntry
 
 		protected BaseOrderPosition orderPosition;
 		protected CancelRequest cancelRequest;
-		protected Charting.UserSession accountData;
 		protected bool isPosition;
 		protected bool isByGroup;
 		protected bool isBlocked;

@@ -88,7 +88,7 @@ namespace OrderEntry
 
 		public ModifyOrderPanel(BaseOrderPosition baseOrderPosition, CancelRequest CancelRequestObject, bool isByGroup = false)
 		{
-			accountData = Core2.AppContext.Instance.AccountData;
+			app = Core2.AppContext.Instance.AccountData;
 			cancelRequest = CancelRequestObject;
 			orderPosition = baseOrderPosition;
 			isPosition = baseOrderPosition is IPosition;
@@ -679,10 +679,10 @@ namespace OrderEntry
 		
 		public void ApplyQuickSltp(QuickSlTpParams isQuickSLTPParams, double offset)
 		{
-			// BuildSltpParams changes the holder of the order or position in place, and that same
-			// object is applied to the control.
+			// The holder BuildSltpParams makes is the control's state, so the control takes its
+			// kinds (a price) along with its values.
 			OrderTriggerState slTp = BuildSltpParams(orderPosition, isQuickSLTPParams.IsSlSelected(), isQuickSLTPParams.IsTpSelected(), offset);
-			_slTpPanel.ApplyHolder(slTp);
+			_slTpPanel.SlTpState = slTp;
 			var position = orderPosition as IPosition;
 
 			if (position != null)
@@ -1086,7 +1086,6 @@ namespace OrderEntry
 		/// <param name="isTPSelected">Ordem ou Posição com TP?</param>
 		public static OrderTriggerState BuildSltpParams(BaseOrderPosition baseOrderPosition, bool isSLSelected, bool isTPSelected, double offset)
 		{
-			bool isPosition = baseOrderPosition is IPosition;
 			Instrument instrument = baseOrderPosition.GetInstrument();
 			bool isBuy = baseOrderPosition.GetSide() == 10000;
 			OrderTriggerState currentSlTp = baseOrderPosition.SlTpHolder;
@@ -1102,10 +1101,10 @@ namespace OrderEntry
 				{
 					OrderSide slMode = PriceCalculator.ToOffsetType(modeSL);
 					
-					// For positions the offset is turned into an absolute price from the position
-					// price; for orders the offset itself is stored with its offset mode.
-					double sl = isPosition ? PriceCalculator.CalculatePositionSlTp(instrument, isBuy, true, orderPosPrice, offset, slMode) : offset;
-					currentSlTp.StopTriggerType = isPosition ? OrderSide.Price : slMode;
+					// The offset is turned into an absolute price from the order's or position's
+					// price (an order's SL/TP kept as an offset reads back as a level).
+					double sl = PriceCalculator.CalculatePositionSlTp(instrument, isBuy, true, orderPosPrice, offset, slMode);
+					currentSlTp.StopTriggerType = OrderSide.Price;
 					currentSlTp.StopPrice = sl;
 				}
 				else
@@ -1116,15 +1115,14 @@ namespace OrderEntry
 			
 			if (isTPSelected)
 			{
-				// An offset of zero clears the TP price; otherwise TP follows the same rule as SL:
-				// a price for positions, the raw offset for orders.
+				// An offset of zero clears the TP price; otherwise TP follows the same rule as SL.
 				if (offset != 0)
 				{
 					OrderSide tpMode = PriceCalculator.ToOffsetType(PriceCalculator.GetTpMode(instrument, currentSlTp)
 						.GetValueOrDefault(PriceCalculator.GetDefaultMode(instrument)));
-					double tp = isPosition ? PriceCalculator.CalculatePositionSlTp(instrument, isBuy, false, orderPosPrice, offset, tpMode) : offset;
+					double tp = PriceCalculator.CalculatePositionSlTp(instrument, isBuy, false, orderPosPrice, offset, tpMode);
 					
-					currentSlTp.LimitTriggerType = isPosition ? OrderSide.Price : tpMode;
+					currentSlTp.LimitTriggerType = OrderSide.Price;
 					currentSlTp.TrailingPrice = tp;
 				}
 				else

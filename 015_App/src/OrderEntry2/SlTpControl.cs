@@ -1192,7 +1192,7 @@ namespace OrderEntry2
                 {
                     // Leaving trailing mode in price mode turns the cached offset back into an
                     // absolute stop price measured from SlBasePrice.
-                    var expandedSL = PriceCalculator.CalculatePositionSlTp(inst, Operation == OperationBuy, true, SlBasePrice, (double)cachedSL, OrderSide.Price);
+                    var expandedSL = PriceCalculator.CalculatePositionSlTp(inst, Operation == OperationBuy, true, SlBasePrice, (double)cachedSL, OrderSide.Ticks);
                     // The limit price is measured from the cached SL offset, not from the new stop
                     // price, so it keeps the same distance the limit had while trailing.
                     var bracketSL = PriceCalculator.CalculatePositionSlTp(inst, Operation == OperationBuy, true, (double)cachedSL, (double)cachedBracketSL, OrderSide.Price);
