@@ -212,6 +212,45 @@ namespace Tests.OrderEntry015
             }
             finally
             {
+                CloseModifyScreens();
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The ladder moving a take profit onto a position that has only a stop loss (ScalperControl.ModifyPositionAction)
+        /// sends the position's change with its legs as they stand: the take profit is placed and the stop loss stays.
+        /// </summary>
+        [Fact]
+        public void LadderGivesAPositionATakeProfitAndKeepsItsStopLoss()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
+                Position2 position = positions.Positions2[0];
+                Positions.ActionDispatcher.Dispatch(new Positions.PositionActionArgs { Position = position, Offset = 500, SltpSelection = new OrderEntry.QuickSlTpParams(true, true, false), PlacedFrom = com.TalnoNor.Trading.util.PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU });
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return position.GetStopLossOrder() != null; }), "the position got no stop loss");
+
+                Scalper.ScalperControl.ModifyPositionAction(position, position.Price + 0.005, false, com.TalnoNor.Trading.util.PlacedFrom.SCALPER);
+
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return position.GetTakeProfitOrder() != null; }), "the position got no take profit");
+                Assert.Equal(position.Price + 0.005, position.GetTakeProfitOrder().Price, 5);
+                Assert.Equal(position.Price - 0.005, position.GetStopLossOrder().Price, 5);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the position stayed");
+            }
+            finally
+            {
+                CloseModifyScreens();
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
@@ -337,6 +376,15 @@ namespace Tests.OrderEntry015
         {
             foreach (Form screen in Application.OpenForms.OfType<Screens.ModifyOrderScreen>().ToList())
                 screen.Close();
+            // A quick SL/TP's screen is never shown and stays on the main window's ticks: it is closed as its own
+            // close does for a hidden screen, so that no finalizer disposes its controls off this thread.
+            System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var ticks = (Delegate)typeof(Screens.MainFormBase).GetField("GuiTick1", field).GetValue(Screens.MainForm.Instance);
+            foreach (Screens.ModifyOrderScreen screen in (ticks?.GetInvocationList() ?? new Delegate[0]).Select(d => d.Target).OfType<Screens.ModifyOrderScreen>().Distinct().ToList())
+            {
+                typeof(Screens.ModifyOrderScreen).GetMethod("OnFormClosing", field, null, new[] { typeof(object), typeof(FormClosingEventArgs) }, null).Invoke(screen, new object[] { screen, new FormClosingEventArgs(CloseReason.None, false) });
+                screen.Dispose();
+            }
         }
 
         /// <summary>A day limit buy of one lot, as the order ticket makes it.</summary>

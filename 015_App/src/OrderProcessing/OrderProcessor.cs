@@ -58,7 +58,8 @@ namespace OrderProcessing
 			OrderTypes.Position2 position = (account?.FDataCache ?? dataCache)?.FindPosition(positionId);
 			if (position == null)
 				return new OrderRequest(null);
-			var request = new OrderEntry.OrderModifyRequest(position, placedFrom);
+			// The change starts from the position's legs as they stand, so the leg not changed is kept.
+			var request = new OrderEntry.OrderModifyRequest(position, placedFrom) { SlTpHolder = position.SlTpHolder };
 			if (orderType == 10071)
 			{
 				request.SlTpHolder.TrailingPrice = price;
