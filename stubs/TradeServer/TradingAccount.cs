@@ -310,8 +310,9 @@ namespace TradeServer
             double pnl = 0;
             long positionId = 0;
             string status = "OPEN";
-            // Closes opposite positions first in, first out; what is left opens a new position.
-            foreach (OpenPosition position in positions.FindAll(x => x.Instrument == order.Instrument && x.Side != order.Side))
+            // An order bound to a position (its stop loss, take profit or close) closes that position; any other closes
+            // opposite positions first in, first out. What is left opens a new position.
+            foreach (OpenPosition position in positions.FindAll(x => x.Instrument == order.Instrument && x.Side != order.Side && (!order.Closes || x.PositionId == order.BoundTo)))
             {
                 if (left <= 0)
                     break;

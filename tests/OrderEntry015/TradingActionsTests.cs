@@ -217,6 +217,90 @@ namespace Tests.OrderEntry015
             }
         }
 
+        /// <summary>
+        /// Modify on a selected position with a stop loss and take profit (the positions panel's row menu) is enabled
+        /// and opens the position's modify screen.
+        /// </summary>
+        [Fact]
+        public void PositionsModifyOpensTheScreenOfAProtectedPosition()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            Positions.PositionsPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                panel = new Positions.PositionsPanel(Core2.AppContext.Instance, false);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Normal);
+                panel.populate();
+                cache.ConnectionManager.PlaceOrder(Protected(cache, eurUsd, account, 1.5));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return panel.PositionStore.Rows.Count == 1 && positions.Positions2[0].GetStopLossOrder() != null; }), "the position or its stop loss is not listed");
+
+                panel.PositionStore.SelectRow((QuickTableControls.TableRow)panel.PositionStore.Rows[0]);
+                panel.OnPopupOpening(panel, new System.ComponentModel.CancelEventArgs());
+                ToolStripMenuItem modify = (ToolStripMenuItem)typeof(Positions.PositionsPanel).GetField("modifyMenuItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
+                Assert.True(panel.ValidateSelection().IsAllowed, "the selection may not be modified");
+                Assert.True(modify.Enabled, "Modify is disabled: " + modify.ToolTipText);
+                modify.PerformClick();
+
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Any(); }), "no modify screen opened");
+                Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Single().Close();
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the position stayed");
+            }
+            finally
+            {
+                foreach (Form open in Application.OpenForms.OfType<Screens.ModifyOrderScreen>().ToList())
+                    open.Close();
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A filled take profit closes the position it belongs to, not an older position of the same instrument.
+        /// </summary>
+        [Fact]
+        public void FilledTakeProfitClosesItsOwnPosition()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
+                string older = positions.Positions2[0].PositionId;
+
+                cache.ConnectionManager.PlaceOrder(Protected(cache, eurUsd, account, 1.5));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 2 && positions.Orders.Any(o => o.OrderType == 10030)), "the second position has no take profit");
+
+                // Moved below the market, the take profit fills.
+                ProtectiveOrder tp = positions.Orders.First(o => o.OrderType == 10030);
+                cache.ConnectionManager.ReplaceOrder(Indicators.OrderExecutor.CreateModifyOrderMessage(tp.PositionId, tp.Instrument, 2, tp.OrderType, tp.TimeInForce, 0.6, 0, tp.BoundOrderId, account, tp.Operation, null, DateTime.MinValue, false, ActiveTradeManager.PlacedFrom.OTHER));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1 && !positions.Orders.Any()), "the take profit did not fill");
+
+                Assert.Equal(older, positions.Positions2[0].PositionId);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the position stayed");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>A market buy of two lots with a stop loss at 0.5 and the take profit given.</summary>
+        private static App.Messages.OrderRequestMessage Protected(DataCache2 cache, Trading.Orders.IInstrument instrument, Account account, double takeProfit)
+        {
+            var slTp = new HistoryRequests2.OrderTriggerState { StopPrice = 0.5, TrailingPrice = takeProfit };
+            return cache.ConnectionManager.CreateOrderMessage(instrument, PositionTests.Buy, 2, double.NaN, double.NaN, 10008, 10031, account, instrument.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false, sltpHolder: slTp);
+        }
+
         /// <summary>A day limit buy of one lot, as the order ticket makes it.</summary>
         private static App.Messages.OrderRequestMessage Limit(DataCache2 cache, Trading.Orders.IInstrument instrument, Account account, double price)
         {

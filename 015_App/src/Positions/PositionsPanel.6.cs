@@ -94,7 +94,7 @@ namespace Positions
 			{
 				return new AccountCheckResult
 				{
-					IsBlocked = false // IsAllowed
+					IsBlocked = true // IsAllowed
 				};
 			}
 			return result;
