@@ -67,6 +67,8 @@ namespace Tests.OrderEntry015
                 System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
                 OrderEntry2.SlTpControl slTp = (OrderEntry2.SlTpControl)typeof(OrderEntry.AdvancedOrderEntry).GetField("_slTpPanel", field).GetValue(entry);
                 slTp.ApplyHolder(new HistoryRequests2.OrderTriggerState { StopPrice = sl, TrailingPrice = tp });
+                // Leaving the TP box keeps the typed price (it is not turned into a whole even number).
+                ((AdvancedNumeric)typeof(OrderEntry2.SlTpControl).GetField("tpNumeric", field).GetValue(slTp)).IsFocused = false;
                 // The entry's timer checks the inputs.
                 entry.Tick();
                 Application.DoEvents();

@@ -2117,7 +2117,7 @@ namespace OrderEntry2
                                                           0,
                                                           0,
                                                           0});
-            this.tpNumeric.EvenOddMode = EvenOddMode.EvenMode;
+            this.tpNumeric.EvenOddMode = EvenOddMode.None;
             this.tpNumeric.Increment = new decimal(new int[] {
                                                             1,
                                                             0,
