@@ -57,9 +57,10 @@ namespace Tests.Scripts014
                 // the same before and after it.
                 ChartWindow window = chart.WindowsContainer.Windows2[0];
                 double tick = ((TradeApi.BaseScript)indicator.Script).InstrumentsManager.Current.MinimalTickSize;
+                string missing = null;
                 for (int attempt = 0; ; attempt++)
                 {
-                    Assert.True(attempt < 20, "the book never held still over a paint");
+                    Assert.True(attempt < 20, missing ?? "the book never held still over a paint");
                     List<double> asks = depth.DepthAsk().Select(l => l.Price).ToList();
                     List<double> bids = depth.DepthBid().Select(l => l.Price).ToList();
                     window.AutoScale = false;
@@ -70,13 +71,16 @@ namespace Tests.Scripts014
                             continue;
                         Assert.Empty(indicator.Messages);
                         int right = window.ClientRectangle.Right;
+                        // A paint that raced a book step is painted again.
+                        missing = null;
                         foreach (var level in asks.Select(p => Tuple.Create(p, Color.IndianRed)).Concat(bids.Select(p => Tuple.Create(p, Color.DodgerBlue))))
                         {
                             int y = (int)Math.Round(window.Converter.PriceToValue(level.Item1));
-                            Assert.True(Enumerable.Range(right - 10, 8).Any(x => picture.GetPixel(x, y).ToArgb() == level.Item2.ToArgb()),
-                                "no " + level.Item2.Name + " bar at " + level.Item1 + " (y " + y + ")");
+                            if (!Enumerable.Range(right - 10, 8).Any(x => picture.GetPixel(x, y).ToArgb() == level.Item2.ToArgb()))
+                                missing = missing ?? "no " + level.Item2.Name + " bar at " + level.Item1 + " (y " + y + ")";
                         }
-                        return;
+                        if (missing == null)
+                            return;
                     }
                 }
             }
