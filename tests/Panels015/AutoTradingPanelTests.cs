@@ -131,6 +131,68 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A parameter changed in the strategy's properties window (a row's properties button): its second tab lists the
+        /// strategy's inputs, and none of the strategy's hidden settings; the input set there and applied is the
+        /// strategy's.
+        /// </summary>
+        [Fact]
+        public void AnInputChangedInThePropertiesWindowIsTheStrategys()
+        {
+            string library = CompileLiveStrategy();
+            Tests.Core018.PositionTests.Connect(server.Address);
+            var registry = new ProjectModel.ProjectRegistry();
+            registry.LoadFile(library, false);
+            var entry = (ProjectModel.ProjectEntry)registry.GetItem(library, Runtime.Shared.ProjectType.Strategy);
+            Indicators.CustomColumnFactory strategy = Indicators.CustomColumnFactory.Load(entry.FileName, entry.Document);
+            string[] inputs = null;
+            System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            // The user in the window: opens the inputs tab, sets the amount to 3 and presses Apply.
+            var user = new System.Windows.Forms.Timer { Interval = 200 };
+            user.Tick += (s, e) =>
+            {
+                foreach (App.ConnectionSetup.StrategyPropertiesForm form in System.Windows.Forms.Application.OpenForms.OfType<App.ConnectionSetup.StrategyPropertiesForm>().ToList())
+                {
+                    user.Stop();
+                    var tabs = (com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStrip)form.Controls.Find("tabStrip", true).Single();
+                    tabs.SelectedTabIndex = 1;
+                    var inputPanel = tabs.SelectedTabItem.AttachedControl;
+                    // Each editor's label is named after its property.
+                    inputs = AllControls(inputPanel).Where(c => c.Name.EndsWith(".label")).Select(c => c.Name.Substring(0, c.Name.Length - ".label".Length)).ToArray();
+                    System.Windows.Forms.Control amount = AllControls(inputPanel).Single(c => c.Name.EndsWith("Amount"));
+                    AllControls(amount).OfType<com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedNumeric>().Single().Value = 3;
+                    ((com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton)form.Controls.Find("applyButton", true).Single()).PerformClick();
+                }
+            };
+            try
+            {
+                user.Start();
+                App.ConnectionSetup.StrategyPropertiesForm.Show(strategy, System.Drawing.Point.Empty, null);
+                Assert.Equal(new[] { "Amount" }, inputs.Select(n => n.Substring(n.LastIndexOf('.') + 1)));
+                Assert.Equal(3, Convert.ToInt32(strategy.Properties.OfType<DynProperty>().Single(p => p.Name.EndsWith("Amount")).Value));
+            }
+            finally
+            {
+                user.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> AllControls(System.Windows.Forms.Control parent)
+        {
+            foreach (System.Windows.Forms.Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (System.Windows.Forms.Control inner in AllControls(child))
+                    yield return inner;
+            }
+        }
+
+        /// <summary>
         /// Reload of a changed strategy: when the library of a listed strategy changes in the strategies folder, the
         /// trade manager marks the strategy for reload (which enables the panel's update entry). The row menu's update,
         /// applied, puts a copy built from the changed library in its place, stopped as the running one was, and the

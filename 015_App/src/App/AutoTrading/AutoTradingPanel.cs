@@ -1995,10 +1995,11 @@ namespace App.AutoTrading
 			PropertyItem item = null;
 			ArrayList tempProperties = strat.Properties;
 
-			// Every property is first put into the input category. Account and Symbol are then
-			// moved to the main parameters group.
+			// Every property but the hidden ones is first put into the input category. Account and
+			// Symbol are then moved to the main parameters group.
 			for (int i = 0; i < tempProperties.Count; i++)
-				((PropertyItem)tempProperties[i]).Group = "2_input";
+				if (((PropertyItem)tempProperties[i]).Group != "property.hidden")
+					((PropertyItem)tempProperties[i]).Group = "2_input";
 
 			for (int i = 0; i < tempProperties.Count; i++)
 			{
