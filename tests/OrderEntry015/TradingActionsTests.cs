@@ -390,6 +390,31 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// The modify screen's quantity step is the order instrument's lot step: the modify panel's order state holds the
+        /// order's instrument, from which AdvancedOrderEntry.CalculateQuantityStep takes it for the quantity boxes.
+        /// </summary>
+        [Fact]
+        public void ModifyScreensQuantityStepsByTheOrdersLotStep()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            try
+            {
+                ProtectiveOrder order = OpenModifyScreenOfAnOrderWithStopLoss(0.4995);
+                System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                object panel = typeof(Screens.ModifyOrderScreen).GetField("modifyPanel", field).GetValue(Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Single());
+                decimal step = (decimal)typeof(OrderEntry.AdvancedOrderEntry).GetMethod("CalculateQuantityStep", field).Invoke(panel, null);
+
+                Assert.Equal(Trading.Orders.LotLimits.GetLotStep(order.Account, order.Instrument, order.ProductType), step);
+                Cancel(order);
+            }
+            finally
+            {
+                CloseModifyScreens();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The modify screen's panel works on the session (ModifyOrderPanel sets the order entry's session): the limits
         /// it makes for the order's instrument and account (CreateParamSettings, which its UpdateInterface applies)
         /// carry the account's quantity range.

@@ -352,7 +352,7 @@ namespace OrderEntry
         public OrderBuilder OrderEntryState
         {
             get { return orderBuilder; }
-            private set { orderBuilder = value; }
+            protected set { orderBuilder = value; }
         }
 
         public OrderParameters OrderParams

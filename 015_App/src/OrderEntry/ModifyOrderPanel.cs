@@ -91,6 +91,10 @@ namespace OrderEntry
 			app = Core2.AppContext.Instance.AccountData;
 			cancelRequest = CancelRequestObject;
 			orderPosition = baseOrderPosition;
+			// The panel's order state holds the order's instrument and product type, as the new-order entry's holds its own.
+			OrderEntryState = new OrderBuilder(app);
+			OrderEntryState.SetInstrument(baseOrderPosition.GetInstrument());
+			OrderEntryState.SetProductType(baseOrderPosition.ProductType);
 			isPosition = baseOrderPosition is IPosition;
 			this.isByGroup = isByGroup;
 
