@@ -51,6 +51,39 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// Reverse turns over the position it is given (the reverse request names its position), not an older position
+        /// of the same instrument.
+        /// </summary>
+        [Fact]
+        public void ReverseTurnsOverItsOwnPosition()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the first fill made no position");
+                string older = positions.Positions2[0].PositionId;
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 2), "the second fill made no position");
+
+                Positions.PositionsPanel.ReversePositionsAsync(new List<Position2> { positions.Positions2.Single(p => p.PositionId != older) }, com.TalnoNor.Trading.util.PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU).Wait();
+
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.ToArray().Any(p => p.Operation == PositionTests.Sell)), "no position was turned over");
+                Assert.Equal(PositionTests.Buy, positions.Positions2.Single(p => p.PositionId == older).Operation);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the positions stayed");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// Cancel all (the cancel of a list of orders, as the close-all dialog sends it) cancels every order of the list;
         /// linking two orders as OCO (the orders panel's LinkAsOCO) binds each to the other with no failed reply, and the
         /// fill of one cancels the other.

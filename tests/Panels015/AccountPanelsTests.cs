@@ -207,6 +207,35 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The risk calculator's rules beside its order entry take the width the entry's 342 pixels leave: none in a
+        /// narrower dock, so they cover none of the entry (as the risk rules panel's AdjustWidth gives them).
+        /// </summary>
+        [Fact]
+        public void RiskCalculatorRulesCoverNoneOfANarrowEntry()
+        {
+            App.Panels.AdvancedOrderEntryPanel panel = null;
+            try
+            {
+                PositionTests.Connect(server.Address);
+                panel = new App.Panels.RiskCalculatorPanel(Trading.Core.AppContext.Instance);
+                OrderEntry.AdvancedOrderEntry entry = (OrderEntry.AdvancedOrderEntry)panel.EntryControl;
+                Control rules = (Control)typeof(App.Trading.Protective.ProtectiveOrdersPanel).GetField("commonParamsControl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(entry);
+
+                panel.Width = 320;
+                entry.UpdateControls();
+                Assert.Equal(0, rules.Width);
+                panel.Width = 700;
+                entry.UpdateControls();
+                Assert.Equal(entry.Width - 342, rules.Width);
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The risk calculator's rules (the account's risk rule table, as its rules column lists them) give each stop-loss
         /// range's most risk per trade as its percent of the account's balance: 2 % of the balance for the first.
         /// </summary>

@@ -61,8 +61,10 @@ namespace App.Trading.Gateway
             {
                 request.SetComment(message.ExchangeOrderId);
             }
+            // An order is bound to the order it closes (Notes); a reverse to the position it turns over (Category).
+            string boundId = reverse ? message.Category : message.Notes;
             long boundTo;
-            if (!string.IsNullOrEmpty(message.Notes) && long.TryParse(message.Notes, out boundTo) && boundTo > 0)
+            if (!string.IsNullOrEmpty(boundId) && long.TryParse(boundId, out boundTo) && boundTo > 0)
             {
                 request.SetBoundToOrderId(boundTo);
             }

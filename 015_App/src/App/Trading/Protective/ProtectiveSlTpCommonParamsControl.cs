@@ -50,13 +50,13 @@ namespace App.Trading.Protective
         }
 
         /// <summary>
-        /// Takes the width the order entry leaves (the panel's width less the entry's 342 pixels, 290 when
-        /// that leaves nothing); a read-only entry shows the rules dimmed.
+        /// Takes the width the order entry leaves (the panel's width less the entry's 342 pixels, none in a
+        /// narrower dock, as the risk rules panel's AdjustWidth); a read-only entry shows the rules dimmed.
         /// </summary>
         public void UpdateLayout(int parentWidth, bool isReadOnly)
         {
             int width = parentWidth - EntryWidth;
-            Width = width > 0 ? width : DetachedWidth;
+            Width = width > 0 ? width : 0;
             Enabled = !isReadOnly;
             Invalidate();
         }
