@@ -51,6 +51,39 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// Reverse turns over the position it is given (the reverse request names its position), not an older position
+        /// of the same instrument.
+        /// </summary>
+        [Fact]
+        public void ReverseTurnsOverItsOwnPosition()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the first fill made no position");
+                string older = positions.Positions2[0].PositionId;
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 2), "the second fill made no position");
+
+                Positions.PositionsPanel.ReversePositionsAsync(new List<Position2> { positions.Positions2.Single(p => p.PositionId != older) }, com.TalnoNor.Trading.util.PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU).Wait();
+
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.ToArray().Any(p => p.Operation == PositionTests.Sell)), "no position was turned over");
+                Assert.Equal(PositionTests.Buy, positions.Positions2.Single(p => p.PositionId == older).Operation);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the positions stayed");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// Cancel all (the cancel of a list of orders, as the close-all dialog sends it) cancels every order of the list;
         /// linking two orders as OCO (the orders panel's LinkAsOCO) binds each to the other with no failed reply, and the
         /// fill of one cancels the other.
@@ -380,6 +413,31 @@ namespace Tests.OrderEntry015
                 Assert.Equal(50, slTp.GetSlTpHolder().StopPrice, 5);
                 slTp.IsSlTrailingStop = false;
                 Assert.Equal(0.4995, slTp.GetSlTpHolder().StopPrice, 5);
+                Cancel(order);
+            }
+            finally
+            {
+                CloseModifyScreens();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The modify screen's quantity step is the order instrument's lot step: the modify panel's order state holds the
+        /// order's instrument, from which AdvancedOrderEntry.CalculateQuantityStep takes it for the quantity boxes.
+        /// </summary>
+        [Fact]
+        public void ModifyScreensQuantityStepsByTheOrdersLotStep()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            try
+            {
+                ProtectiveOrder order = OpenModifyScreenOfAnOrderWithStopLoss(0.4995);
+                System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                object panel = typeof(Screens.ModifyOrderScreen).GetField("modifyPanel", field).GetValue(Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Single());
+                decimal step = (decimal)typeof(OrderEntry.AdvancedOrderEntry).GetMethod("CalculateQuantityStep", field).Invoke(panel, null);
+
+                Assert.Equal(Trading.Orders.LotLimits.GetLotStep(order.Account, order.Instrument, order.ProductType), step);
                 Cancel(order);
             }
             finally
