@@ -304,6 +304,55 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// After a restart with the saved workspace: the workspace holding the auto trader, saved as the program saves it
+        /// at exit and loaded as its settings are at the next start, gives back an auto trader whose embedded positions and
+        /// orders panels show (their saved settings, given back to them while the layout loads, leave them shown).
+        /// </summary>
+        [Fact]
+        public void TheAutoTradersPositionsAndOrdersPanelsShowAfterTheWorkspaceIsLoadedAgain()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
+            System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace saved = workspaces.ActiveWorkspace;
+            string file = saved.FilePath;
+            TalnoNor.Workspaces.Workspace restored = null;
+            try
+            {
+                Assert.IsType<App.AutoTrading.AutoTradingPanel>(new App.Panels.AccessControl(null).OpenPanel("AUTOTRADINGPANEL"));
+                workspaces.CloseWorkspace(saved, true);
+
+                var count = new AppPaths.ConnectionField("countCUR", 1, 0, "property.hidden").ToXmlNode();
+                System.Xml.XmlNode settings = count.OwnerDocument.CreateElement("workspaseMgr");
+                settings.AppendChild(count);
+                settings.AppendChild(new AppPaths.ConnectionField("file0", file, 3, "property.hidden").ToXmlNode());
+                workspaces.WorkspaceSettings = settings;
+                restored = workspaces.Workspaces.Single(w => w.FilePath == file);
+                var panel = restored.PanelCollection.OfType<App.AutoTrading.AutoTradingPanel>().Single();
+                restored.HostForm.Show();
+                System.Windows.Forms.Application.DoEvents();
+
+                var embedded = MarketDepthTests.Descendants(panel).Where(c => c is App.Panels.PositionsPanel || c is App.Panels.OrdersPanel).ToList();
+                Assert.Equal(2, embedded.Count);
+                Assert.All(embedded, c => Assert.True(c.Visible, c.GetType().Name + " hidden"));
+            }
+            finally
+            {
+                if (restored != null)
+                    workspaces.CloseWorkspace(restored, true);
+                System.IO.File.Delete(file);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         // What the strategy did, for a failure's message.
         private static string State(Indicators.CustomColumnFactory strategy)
         {

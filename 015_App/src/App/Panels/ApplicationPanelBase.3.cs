@@ -186,8 +186,9 @@ namespace App.Panels
                 }
                 this.isFloating = value;
 
-                // Assigning Visible to itself is skipped while the dock manager is activating.
-                if (!value && !Application2.Instance.IsActivating) 
+                // Assigning Visible to itself is skipped while a workspace's layout loads: a panel
+                // restored then is not shown yet (nor is the host of an embedded one), so it would hide.
+                if (!value && !Application2.Instance.IsLayoutLoading) 
                     this.Visible = this.Visible;
             }
         }

@@ -61,29 +61,16 @@ namespace TalnoNor.Workspaces
         }
 
         /// <summary>
-        /// Set while ActivateMainForm hands the activation back to the main window.
-        /// </summary>
-        public bool IsActivating { get; private set; }
-
-        /// <summary>
         /// A panel that stops floating above the others belongs to the main window again: the
         /// workspace's form owns it and the main window takes the activation.
         /// </summary>
         public void ActivateMainForm(TradePanel panel)
         {
-            IsActivating = true;
-            try
+            AssignOwnerForm(panel);
+            Screens.MainForm mainForm = MainUIForm;
+            if (mainForm != null && mainForm.Visible)
             {
-                AssignOwnerForm(panel);
-                Screens.MainForm mainForm = MainUIForm;
-                if (mainForm != null && mainForm.Visible)
-                {
-                    mainForm.Activate();
-                }
-            }
-            finally
-            {
-                IsActivating = false;
+                mainForm.Activate();
             }
         }
 
