@@ -472,6 +472,31 @@ namespace Tests.OrderEntry015
             }
         }
 
+        /// <summary>
+        /// The modify screen's Modify sends the order's change and the screen closes once the answer is handled (the
+        /// request marks the screen's token handled, which the screen's close reads).
+        /// </summary>
+        [Fact]
+        public void ModifyScreenClosesAfterItsModifyIsSent()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            try
+            {
+                ProtectiveOrder order = OpenModifyScreenOfAnOrderWithStopLoss(0.4995);
+                Screens.ModifyOrderScreen screen = Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Single();
+
+                typeof(Screens.ModifyOrderScreen).GetMethod("ModifyBtn_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(screen, new object[] { null, EventArgs.Empty });
+
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return !Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Any(); }), "the modify screen stayed open");
+                Cancel(order);
+            }
+            finally
+            {
+                CloseModifyScreens();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>A working buy limit at 0.5 with the stop loss at the price given, and its modify screen opened as the orders panel's Modify opens it.</summary>
         private ProtectiveOrder OpenModifyScreenOfAnOrderWithStopLoss(double stopLoss)
         {

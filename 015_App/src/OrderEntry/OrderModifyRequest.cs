@@ -164,6 +164,8 @@ namespace OrderEntry
                     message.DisclosedQuantity = disclosedQuantity;
                 OrderResult result = connection.ReplaceOrder(message);
                 Callback?.Invoke(result);
+                if (CancelRequest != null)
+                    CancelRequest.Handled = true;
                 return Task.FromResult(result?.Message ?? string.Empty);
             }
             finally

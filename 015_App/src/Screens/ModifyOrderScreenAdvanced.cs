@@ -488,8 +488,8 @@ namespace Screens
         }
         private void OnCloseRequested()
         {
-            // The screen closes only after the cancel has been confirmed.
-            if (cancelRequest != null && cancelRequest.CancelConfirmed)
+            // The screen closes once the answer to its request has been handled.
+            if (cancelRequest != null && cancelRequest.Handled)
             {
                 if (closeAction != null)
                 {
