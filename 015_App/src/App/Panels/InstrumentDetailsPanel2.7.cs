@@ -770,14 +770,13 @@ namespace App.Panels
                 {
                     return;
                 }
-                // Dictionary.Add throws if the key already exists, so repeated population depends
-                // on the base call clearing these settings.
-                this.PositionStore.ColumnSettingsByName.Add("InstrumentDetailsPanel.4.Fees", new ItemInfo
+                // Set, not added: the panel populates again on each session start (ReInitialize).
+                this.PositionStore.ColumnSettingsByName["InstrumentDetailsPanel.4.Fees"] = new ItemInfo
                 {
                     ToolTipText = text,
                     Image = InstrumentDetailsPanel2.infoIconDefault,
                     HotImage = InstrumentDetailsPanel2.infoIconHover
-                });
+                };
             }
         }
 
