@@ -134,13 +134,16 @@ namespace Tests.ScriptAgent013
 
         /// <summary>
         /// Ends the agents started since the given ones ran (they would end three minutes after their last task), those
-        /// still starting too: a later test's settings would meet an agent that outlived its test.
+        /// still starting too: a later test's settings would meet an agent that outlived its test. Only the agents of
+        /// this program folder (AgentClient starts them with it as their working folder, "/wd:"): another program's
+        /// agents on the machine are left running.
         /// </summary>
         internal static void EndAgents(int[] before)
         {
-            var agents = RunningAgents().Concat(Directory.GetDirectories("/proc").Select(d => Path.GetFileName(d)).Where(d => d.All(char.IsDigit))
-                .Where(d => { try { return File.ReadAllText("/proc/" + d + "/cmdline").Contains("ScriptAgent.exe"); } catch (IOException) { return false; } catch (UnauthorizedAccessException) { return false; } })
-                .Select(int.Parse));
+            string folder = "/wd:" + Path.GetFullPath(Path.Combine(Charting.AppConfig.ApplicationFolder, "."));
+            var agents = RunningAgents().Select(id => id.ToString()).Concat(Directory.GetDirectories("/proc").Select(d => Path.GetFileName(d)).Where(d => d.All(char.IsDigit)))
+                .Where(d => { try { string command = File.ReadAllText("/proc/" + d + "/cmdline"); return command.Contains("ScriptAgent.exe") && command.Contains(folder); } catch (IOException) { return false; } catch (UnauthorizedAccessException) { return false; } })
+                .Select(int.Parse);
             foreach (int id in agents.Distinct().Except(before))
             {
                 try { Process.GetProcessById(id).Kill(); } catch (ArgumentException) { } catch (InvalidOperationException) { }
