@@ -44,7 +44,9 @@ namespace Charting
         Breakeven = 36,
         TakeProfit = 37,
         Chart = 38,
-        No = 39,
+        // A trading line's handle index for a press off the chart: no handle (ChartDrawing.ProcessActivate takes
+        // a handle only at an index above -1).
+        No = -1,
         LimitCashRectangle = 40,
         LimitInfoRectangle = 41,
         LimitQuantityRectangle = 42,

@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using App.Panels;
+using Charting;
+using Xunit;
+
+namespace Tests.Chart017
+{
+    /// <summary>
+    /// Chart jobs in the chart panel of a session with the stand-in trading server.
+    /// </summary>
+    public class ChartPanelJobsTests : IClassFixture<Tests.Connect006.StandInServer>
+    {
+        private readonly Tests.Connect006.StandInServer server;
+
+        public ChartPanelJobsTests(Tests.Connect006.StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// With a position of the chart's symbol drawn as its line, the chart dragged to the right away
+        /// from the line still shows older bars: the position's line takes no press off its label.
+        /// </summary>
+        [Fact]
+        public void ChartWithAPositionLineScrollsByADrag()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                TradeHistory.DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                panel.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                panel.populate();
+                panel.ShowOrderEntry = true;
+                AdvancedChartControl chart = panel.Chart;
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading; }), "no bars");
+                var entry = (Control)typeof(AdvancedChartPanel2).GetField("_orderEntry", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                Control buy = entry.Controls.Find("AdvancedCharOE.buyMarketButton", false).Single();
+                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(buy, new object[] { EventArgs.Empty });
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return chart.MainWindow2.AllRenderers.OfType<VisualTradingChartTool>().Single().Tools.Any(t => t.GetType().Name == "PositionOverlay"); }), "no position line");
+                chart.ScrollToEnd();
+                ChartTests.Paint(chart);
+                int last = chart.MainWindow2.LastBar;
+                int y = chart.MainWindow2.ClientRectangle.Bottom - 10;
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 100, y);
+                ChartTests.Mouse(chart, "OnMouseDown", MouseButtons.Left, 100, y);
+                for (int x = 120; x <= 300; x += 20)
+                    ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.Left, x, y);
+                ChartTests.Mouse(chart, "OnMouseUp", MouseButtons.Left, 300, y);
+                ChartTests.Paint(chart);
+                Assert.True(chart.MainWindow2.LastBar < last - 5, "the drag scrolled nothing");
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+    }
+}
