@@ -549,6 +549,13 @@ namespace TradeServer
             asset.SetDouble(f.LockedForOrders, 0);
             asset.SetDouble(f.AvailableMargin, Balance);
             asset.SetDouble(f.UsedMargin, 0);
+            // The day's (UTC) fills: their count and their volume in lots.
+            List<FillRecord> todays = fills.FindAll(x => x.Time >= DateTime.UtcNow.Date);
+            double volume = 0;
+            foreach (FillRecord fill in todays)
+                volume += fill.Amount;
+            asset.SetInt(f.TradeCount, todays.Count);
+            asset.SetDouble(f.Amount, volume);
             m.AddGroup(asset);
             // The account's risk rules (its extended field "Risk rule table", as the risk calculator reads them): per
             // stop-loss offset range, in percent of the price, the most of the balance, in percent, one trade may risk.

@@ -68,6 +68,37 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The asset balances panel's TodayTrades and TodayVolume cells show the day's figures the account message
+        /// carries (not "Calculating"), and an open panel counts a buy and a sell as two more trades.
+        /// </summary>
+        [Fact]
+        public void AssetBalancesPanelShowsTheDaysTrades()
+        {
+            App.Panels.ApplicationPanelBase panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                panel = new Positions.AssetBalancesPanel(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
+                panel.SetPanelMode(null);
+                panel.populate();
+                string Cell(AccountColumns.AccountValueId id) => panel.PositionStore.Rows.ToArray().FirstOrDefault()?.Cells.ToArray()[(int)id].Text;
+                int before = -1;
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return int.TryParse(Cell(AccountColumns.AccountValueId.TodayTrades), out before); }), "TodayTrades shows " + Cell(AccountColumns.AccountValueId.TodayTrades));
+                Assert.NotEqual(Localization2.Translate("general.Calculating"), Cell(AccountColumns.AccountValueId.TodayVolume));
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Cell(AccountColumns.AccountValueId.TodayTrades) == (before + 2).ToString(); }), "TodayTrades shows " + Cell(AccountColumns.AccountValueId.TodayTrades));
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The Assets panel (ASSETS_PANEL, as the panel factory makes it) lists the shares the account holds: after a
         /// buy of 2 XYZ its row for the XYZ asset shows none at the start of the day, 2 traded today and 2 held now;
         /// the open panel follows their sale on the main window's timer ticks.
