@@ -91,7 +91,7 @@ namespace Tests.Panels015
                 table.LoadXml(table.BuildXml(true));
                 Application.DoEvents();
 
-                Alert filter = (Alert)table.AlertSettings.Alerts.First(a => a.IsFilter).Clone();
+                Alert filter = (Alert)table.AlertSettings.Alerts.First(a => a.FilterAlert).Clone();
                 Alert search = table.AlertSettings.Alerts.FirstOrDefault(a => a.IsFlagged);
                 Assert.NotNull(search);
                 editor.LoadAlert(filter, panel);
@@ -103,7 +103,7 @@ namespace Tests.Panels015
                 condition.GetValue().Text = "xyz";
                 condition.GetValue().Parse();
                 group.Conditions.Add(condition);
-                filter.Groups.Add(group);
+                filter.ConditionGroups.Add(group);
                 panel.ApplyAlerts(new List<Alert> { filter, (Alert)search.Clone() });
                 table.Refresh();
 

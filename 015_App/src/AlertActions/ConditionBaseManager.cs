@@ -201,9 +201,9 @@ namespace AlertActions
             {
                 advancedCheckBox1.Checked = alert.Enabled2;
 
-                for (var index = 0; index < alert.Groups.Count; index++)
+                for (var index = 0; index < alert.ConditionGroups.Count; index++)
                 {
-                    var orFilter = alert.Groups[index];
+                    var orFilter = alert.ConditionGroups[index];
 
                     for (int i = 0; i < orFilter.Conditions.Count; i++)
                     {
@@ -303,7 +303,7 @@ namespace AlertActions
             var group = gridActiveMenu.FindConditionGroup(index);
             // Only the alert's first group is captioned "IF"; every later group reads "OR", so
             // groups are OR-ed together while conditions inside one group are AND-ed.
-            if (group != null && gridActiveMenu.Groups.Count > 0 && gridActiveMenu.Groups[0] == group)
+            if (group != null && gridActiveMenu.ConditionGroups.Count > 0 && gridActiveMenu.ConditionGroups[0] == group)
             {
                 return "IF";
             }
@@ -364,7 +364,7 @@ namespace AlertActions
 
                 if (parentGroup.Conditions.Count == 0)
                 {
-                    gridActiveMenu.Groups.Remove(parentGroup);
+                    gridActiveMenu.ConditionGroups.Remove(parentGroup);
                 }
 
                 conditionsTable.RemoveRow(item.ItemId);
@@ -386,7 +386,7 @@ namespace AlertActions
         {
             // OR always starts a new group at the end of the alert with one fresh condition.
             var group = new ConditionGroup();
-            gridActiveMenu.Groups.Add(group);
+            gridActiveMenu.ConditionGroups.Add(group);
             AddCondition(group);
         }
 
@@ -400,15 +400,15 @@ namespace AlertActions
                 currentItemMenu = ((ConditionRow)conditionsTable.SelectedRows[0]).Group;
             }
 
-            if (currentItemMenu == null && gridActiveMenu.Groups.Count > 0)
+            if (currentItemMenu == null && gridActiveMenu.ConditionGroups.Count > 0)
             {
-                currentItemMenu = gridActiveMenu.Groups[gridActiveMenu.Groups.Count - 1];
+                currentItemMenu = gridActiveMenu.ConditionGroups[gridActiveMenu.ConditionGroups.Count - 1];
             }
 
             if (currentItemMenu == null)
             {
                 currentItemMenu = new ConditionGroup();
-                gridActiveMenu.Groups.Add(currentItemMenu);
+                gridActiveMenu.ConditionGroups.Add(currentItemMenu);
             }
 
             AddCondition(currentItemMenu);

@@ -382,7 +382,7 @@ namespace OrderEntry
 				OnQuantityChanged(this, System.EventArgs.Empty);
 
 				lotsInput.Quantity = (decimal)qty;
-				lotsInput.FocusElement("Quantity");
+				lotsInput.FocusControl("Quantity");
 			}
 		}
 
@@ -449,7 +449,7 @@ namespace OrderEntry
 					defaultFocusControl.Focus();
 					break;
 				case "Quantity":
-					lotsInput.FocusElement(controlName);
+					lotsInput.FocusControl(controlName);
 					break;
 				case "SL":
 				case "SLL":

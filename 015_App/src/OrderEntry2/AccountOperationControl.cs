@@ -242,7 +242,7 @@ namespace OrderEntry2
                         accOperInfo.LotMultiplier = (double)value;
                         // Example: a price of 1.25 and an amount of 100 give a counter amount of
                         // 125, rounded to asset.Point decimal places.
-                        accOperInfo.Total = Math.Round(Math.Abs((double)value * accOperInfo.Amount), asset.Point);
+                        accOperInfo.Total = Math.Round(Math.Abs((double)value * accOperInfo.Quantity), asset.Point);
                         break;
                     case 10:
 
@@ -250,7 +250,7 @@ namespace OrderEntry2
                         // This is the inverse of the calculation above and is rounded to 5
                         // decimals to match the price editor's 5 decimal places. An amount of 0
                         // makes the result infinite or NaN.
-                        accOperInfo.LotMultiplier = Math.Round(Math.Abs((double)value / accOperInfo.Amount), 5);
+                        accOperInfo.LotMultiplier = Math.Round(Math.Abs((double)value / accOperInfo.Quantity), 5);
                         break;
                 }
             } catch (Exception exc) {
@@ -281,7 +281,7 @@ namespace OrderEntry2
             if (index == 8 || index == 9) {
                 AccountOperationRequest pReq = new AccountOperationRequest();
                 pReq.SetRequestId(ao.AccountOperation.Id);
-                pReq.SetAmount(ao.AccountOperation.Amount);
+                pReq.SetAmount(ao.AccountOperation.Quantity);
                 pReq.SetCrossPrice(ao.AccountOperation.LotMultiplier);
                 pReq.SetAction(index == 8 ? 1 : 2);
                 try {
@@ -413,7 +413,7 @@ namespace OrderEntry2
                             break;
                     }
 
-                    if (ai.Mode == (0) && cmb != null) {
+                    if (ai.Status == (0) && cmb != null) {
                         row.Cells[i, true].IsEnabled = !disable;
                         row.Cells[i, true].Style = cmb;
                     } else {

@@ -165,7 +165,7 @@ namespace OrderEntry2
                             return "";
                         }
                     case 4:
-                        int mode = accountOperation.Mode;
+                        int mode = accountOperation.Status;
                         // Any mode other than 0 or 1 is displayed as cancelled.
                         if ((mode == 0)) {
                             return Charting.Localization2.Translate("panel.accountoperation.Pending");
@@ -175,7 +175,7 @@ namespace OrderEntry2
                             return Charting.Localization2.Translate("panel.accountoperation.Cancel");
                         }
                     case 5:
-                        return accountOperation.Amount;
+                        return accountOperation.Quantity;
                     case 6:
                         return accountOperation.LotMultiplier;
                     case 7:

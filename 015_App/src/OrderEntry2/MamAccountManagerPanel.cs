@@ -331,7 +331,7 @@ namespace OrderEntry2
 					return;
 				// Исключенные из РС
 				if (accountMember.AccountItem.LinkedAccount == null)
-					accountMember.AccountItem.Enabled = false;
+					accountMember.AccountItem.IsActive = false;
 
 				TableRow row = this.tableView.GetOrCreateRow(accountMember);
 				InitRowColorSettings(accountMember);
@@ -365,7 +365,7 @@ namespace OrderEntry2
 				// Disabled members are drawn in the disabled theme color, and all others in the
 				// normal table color. Colors are reset on every call, so a row that is enabled
 				// again loses the grey.
-				if (!accountMember.AccountItem.Enabled)
+				if (!accountMember.AccountItem.IsActive)
 				{
 					row.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.MamAccountMrg_QuickTableRow_Disabled_ForeColor;
 				}
@@ -490,7 +490,7 @@ namespace OrderEntry2
 										// diff is the available funds minus the funds after the
 										// trade. For example, 1000 available and 700 after the
 										// trade gives 300.
-										double diff = accountMember.AccountItem.AccountState.AvailableMargin - finInst;
+										double diff = accountMember.AccountItem.Balance.AvailableMargin - finInst;
 										// When the enabling cost is zero, the values from the
 										// previous calculation stay in place.
 										if (del.CostForEnabling != 0d)
@@ -516,14 +516,14 @@ namespace OrderEntry2
 								accountGroup.HasTypeMismatch = false;
 								accountMember.AccountItem.HasError = false;
 								string errorMessageTooltip = null;
-								if (accountMember.AccountItem.Enabled)
+								if (accountMember.AccountItem.IsActive)
 								{
 									// Accounts with the FUNCTION_DO_NOT_MARGIN module forbidden
 									// skip the margin and negative-funds checks. The quantity
 									// check still applies to them.
 									bool checkDenyModule = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_DO_NOT_MARGIN", account);
 									accountGroup.ActiveCount++;
-									if (checkDenyModule == true && accountMember.AccountItem.AccountState != null && accountMember.AccountItem.MarginRequirement > accountMember.AccountItem.AccountState.AvailableMargin)
+									if (checkDenyModule == true && accountMember.AccountItem.Balance != null && accountMember.AccountItem.MarginRequirement > accountMember.AccountItem.Balance.AvailableMargin)
 									{
 										row.Cells[11, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
@@ -641,7 +641,7 @@ namespace OrderEntry2
 			List<MamAccountItem> visibleMamAccounts = tableView.Rows
 				.Where(row => row.Visible)
 				.Select(row => row.Item as MamAccountItem)
-				.Where(item => item?.AccountItem.Enabled == true)
+				.Where(item => item?.AccountItem.IsActive == true)
 				.ToList();
 
 			foreach (MamAccountItem visibleItem in visibleMamAccounts)
@@ -652,9 +652,9 @@ namespace OrderEntry2
 					{
 						// A row whose account state is null contributes a null asset here, so the
 						// next row's asset is taken as the common currency.
-						commonAccountCurrency = visibleItem.AccountItem.AccountState?.Asset;
+						commonAccountCurrency = visibleItem.AccountItem.Balance?.Asset;
 					}
-					else if (commonAccountCurrency != visibleItem.AccountItem.AccountState?.Asset)
+					else if (commonAccountCurrency != visibleItem.AccountItem.Balance?.Asset)
 					{
 						useAccountCurrency = false;
 						commonAccountCurrency = Core2.AppContext.Instance.AccountData.DCache.GetBaseAsset();
@@ -739,7 +739,7 @@ namespace OrderEntry2
 						{
 							// The checkbox column gives a bool value. Enabling an account changes
 							// the currency set, so accountsChanged is raised.
-							accountMember.AccountItem.Enabled = (bool)value;
+							accountMember.AccountItem.IsActive = (bool)value;
 							accountsChanged = true;
 						}
 						break;
@@ -912,7 +912,7 @@ namespace OrderEntry2
 					MamAccountItem accountMember = tableView.Rows[i].Item as MamAccountItem;
 					if(accountMember != null && accountMember.AccountItem != null && accountMember.AccountItem.HasError)
 					{
-						accountMember.AccountItem.Enabled = false;
+						accountMember.AccountItem.IsActive = false;
 						accountMember.Row.NeedsRefresh = true;
 						accountsChanged = true;
 					}

@@ -19,9 +19,6 @@ namespace OrderEntry2
 		/// <summary>The amount entered is a correct value for the input (its inner numeric's CorrectValue).</summary>
 		public bool IsValid => GetNumeric().CorrectValue;
 
-		/// <summary>Focuses the named part ("Quantity": the amount input).</summary>
-		public void FocusElement(string controlName) { FocusControl(controlName); }
-
 		/// <summary>
 		/// Puts the mode in force again after it was set: the listeners of TypeChanged (the entry,
 		/// which lays the box out for the mode) are told even when the mode did not change.

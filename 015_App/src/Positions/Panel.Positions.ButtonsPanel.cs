@@ -252,7 +252,7 @@ namespace Positions
 
             // A null Position yields a null profit, which is passed to getAmountValue as is. A
             // Position that is not a PositionInfo throws, and that ends the loop in Localize.
-            item.Cells[0, true].Text = Utils.getAmountValue(((PositionInfo)positionItem.Position)?.GetTotalProfit());
+            item.Cells[0, true].Text = Utils.getAmountValue(((PositionInfo)positionItem.Position)?.GetNetProfit(true));
         }
     }
 }

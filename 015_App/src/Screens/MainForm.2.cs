@@ -439,7 +439,7 @@ namespace Screens {
 			  com.TalnoNor.Trading.util.Utils.SetMainThread(true);
 			  Bindings2.ComboBoxHelper.UiThreadControl = this;
 			  if (Docking.ActiveWorkspace != null) Docking.ActiveWorkspace.ActivateWindow();
-			  Utils.Log(Utils.IsEvoCode ? "EvoCode started..." : "Application started...");
+			  Utils.Log(Utils.IsLocked ? "EvoCode started..." : "Application started...");
 			}
 		}
 

@@ -765,7 +765,7 @@ namespace Screens
                             // Only accounts that are checked, not excluded and given a positive
                             // quantity receive limits. All others have their description limits
                             // cleared, which drops them from the order.
-                            if (mamGroup.Accounts[j].Checked && !mamGroup.Accounts[j].IsExcluded && mamGroup.Accounts[j].GetQuantity() > 0.0)
+                            if (mamGroup.Accounts[j].IsSelected && !mamGroup.Accounts[j].IsExcluded && mamGroup.Accounts[j].GetQuantity() > 0.0)
                             {
                                 // The keys are copied first so the loop does not enumerate
                                 // descLimits while AddDescriptionLimit writes into it.

@@ -487,7 +487,7 @@ namespace Screens
 				// earlier one.
 				for (int i = 0; i < dataGrid.AlertSettings.GetAlertCount(); i++)
 				{
-					if (dataGrid.AlertSettings.GetAlert(i).IsFilter)
+					if (dataGrid.AlertSettings.GetAlert(i).FilterAlert)
 					{
 						primaryAlert = (Alert)dataGrid.AlertSettings.GetAlert(i).Clone();
 					}
@@ -495,7 +495,7 @@ namespace Screens
 					{
 						secondaryAlert = (Alert)dataGrid.AlertSettings.GetAlert(i).Clone();
 					}
-					else if (dataGrid.AlertSettings.GetAlert(i).IsColoring)
+					else if (dataGrid.AlertSettings.GetAlert(i).ColoringAlert)
 					{
 						coloringRules.Add((Alert)dataGrid.AlertSettings.GetAlert(i).Clone());
 					}
@@ -1430,7 +1430,7 @@ namespace Screens
 		{
 			TableAlert bar_eq_props = new TableAlert();
 			bar_eq_props.Name = Localization2.Translate("property.Alert.Name");
-			bar_eq_props.IsColoring = false;
+			bar_eq_props.ColoringAlert = false;
 			bar_eq_props.Enabled = true;
 			ConditionGroup ac = new ConditionGroup();
 			// A new alert starts with one group that holds one empty condition.
@@ -1444,7 +1444,7 @@ namespace Screens
 		{
 			TableAlert bar_eq_props = new TableAlert();
 			bar_eq_props.Name = Localization2.Translate("property.ColoringAlert.Name");
-			bar_eq_props.IsColoring = true;
+			bar_eq_props.ColoringAlert = true;
 			bar_eq_props.Enabled = true;
 			ConditionGroup ac = new ConditionGroup();
 			ac.Conditions.Add(bar_eq_props.CreateConditionInstance());

@@ -429,7 +429,7 @@ namespace Charting
                         break;
                     // Clearing editedDates drops every edited and removed bar at once.
                     case AdvancedChartEditBarsEnum.ResetAllChanges:
-                        chart.editedDates.Clear();
+                        chart.ForecastBars.Clear();
                         this.advancedChart.RequestRedraw();
                         break;
                     case AdvancedChartEditBarsEnum.FinishEditing:
@@ -451,7 +451,7 @@ namespace Charting
             // index (the bar's borders without prices: an empty bar), so an index already present
             // is overwritten.
             Charting3.BaseInterval candle = new Charting3.BaseInterval(series.CashItem.GetInterval(index));
-            series.editedDates[index] = candle;
+            series.ForecastBars[index] = candle;
             this.index = -1;
             this.advancedChart.RequestRedraw();
         }
@@ -459,7 +459,7 @@ namespace Charting
         public bool HasCustomBars()
         {
             var chart = this.mainPriceRenderer.Series as ExtraDataSeries;
-            return chart != null && chart.editedDates.Count > 0;
+            return chart != null && chart.ForecastBars.Count > 0;
         }
 
         public List<Charting3.BaseInterval> GetCustomBars()
@@ -469,7 +469,7 @@ namespace Charting
             {
                 // Cached data is flushed before the edited bars are copied out.
                 chart.FlushCachedData();
-                return chart.editedDates.Values.ToList();
+                return chart.ForecastBars.Values.ToList();
             }
 
             return null;
@@ -480,7 +480,7 @@ namespace Charting
             var chart = this.mainPriceRenderer.Series as ExtraDataSeries;
             if (chart != null)
             {
-                chart.editedDates.Clear();
+                chart.ForecastBars.Clear();
             }
         }
     }

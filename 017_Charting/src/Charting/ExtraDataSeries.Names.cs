@@ -9,6 +9,5 @@ namespace Charting
     /// </summary>
     public partial class ExtraDataSeries
     {
-        public Dictionary<int, BarItem> editedDates => ForecastBars;
     }
 }

@@ -17,17 +17,5 @@ namespace OrderTypes
             set => Text = value;
         }
 
-        public int Mode
-        {
-            get => Status;
-            set => Status = value;
-        }
-
-        public double Amount
-        {
-            get => Quantity;
-            set => Quantity = value;
-        }
-
     }
 }

@@ -30,31 +30,10 @@ namespace OrderTypes
 
         public double MarginReleased;
 
-        /// <summary>The member account's balance the checks read (= Balance).</summary>
-        public com.TalnoNor.Trading.cache.AssetBalance AccountState
-        {
-            get => Balance;
-            set => Balance = value;
-        }
-
-        /// <summary>The member takes part in the allocation (= IsActive).</summary>
-        public bool Enabled
-        {
-            get => IsActive;
-            set => IsActive = value;
-        }
-
         /// <summary>The manager's check of the member failed; ErrorText says why (null when it passed).</summary>
         public bool HasError;
 
         public string ErrorText;
-
-        /// <summary>The MAM confirmation's names: the member ticked in its list (= IsSelected) and the quantity allocated to it.</summary>
-        public bool Checked
-        {
-            get => IsSelected;
-            set => IsSelected = value;
-        }
 
         /// <summary>The member's own warning the manager shows under its table: the error text while the check failed.</summary>
         public string WarningText => HasError ? ErrorText : null;

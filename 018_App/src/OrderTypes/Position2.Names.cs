@@ -21,9 +21,6 @@ namespace OrderTypes
 		/// <summary>The type of the order that opened the position (its open order still held); a market order (10031) once it is gone.</summary>
 		public override int GetOrderType() => GetOrder()?.OrderType ?? 10031;
 
-		/// <summary>The position's P/L after fees in the account currency (= GetNetProfit(true)).</summary>
-		public double GetTotalProfit() => GetNetProfit(true);
-
 		/// <summary>The position is closed by an opposite position rather than by a market order (no such close here: false).</summary>
 		public bool IsCloseByPosition() => false;
 

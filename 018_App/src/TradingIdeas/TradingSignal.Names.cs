@@ -20,8 +20,6 @@ namespace TradingIdeas
 
         public bool IsUnread => !IsSeen;
 
-        public void MarkSeen() { SetSeen(true); }
-
         private DateTime? expirationTime;
 
         /// <summary>When the idea ends: its time plus its lifetime, unless set (a removed idea ends at once).</summary>

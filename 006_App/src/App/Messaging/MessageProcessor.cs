@@ -889,7 +889,7 @@ internal partial class MessageProcessor : IDisposable
 	/// </summary>
 	private ClientType GetClientType()
     {
-        if (!Utils.__n366d4518e6c8e51ff1b9030a)
+        if (!Utils.IsLocked)
         {
             return ClientType.DesktopTT;
         }

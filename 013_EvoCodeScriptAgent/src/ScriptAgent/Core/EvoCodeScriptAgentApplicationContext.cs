@@ -368,7 +368,7 @@ namespace ScriptAgent.Core {
                 // The application, and its trade panel beside it (the tester's configuration), as the terminal makes them.
                 new Program().StartTradePanelInstance(new TradeHistory.TradeApplication());
 
-                Utils.__n366d4518e6c8e51ff1b9030a = true;
+                Utils.IsLocked = true;
                 Utils.m_bLoadScriptAgent = true;
 
                 if (args != null && args.Length > 0) {

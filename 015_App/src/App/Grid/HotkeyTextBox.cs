@@ -64,7 +64,7 @@ namespace App.Grid
             if(e.KeyCode == Keys.F5)
             {
                 // F5 is accepted only while this Utils flag is false.
-                return !Utils.__n366d4518e6c8e51ff1b9030a;
+                return !Utils.IsLocked;
             }
             if (e.Control)
             {

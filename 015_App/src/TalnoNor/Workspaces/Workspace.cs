@@ -1540,7 +1540,7 @@ namespace TalnoNor.Workspaces
 		{
 			try
 			{
-				if (!Utils.IsEvoCode && File.Exists(filePath) && XmlDocumentFactory.LoadDocument(filePath) != null)
+				if (!Utils.IsLocked && File.Exists(filePath) && XmlDocumentFactory.LoadDocument(filePath) != null)
 				{
                     string text = GetBackupFilePath(filePath);
 					if (File.Exists(text))

@@ -68,9 +68,9 @@ namespace App.Charting {
 				base.Height -= offset;
 			}
 			int nearestIndex = index;
-			bool isEdited = series.editedDates.ContainsKey(index);
+			bool isEdited = series.ForecastBars.ContainsKey(index);
 			if (isEdited) {
-				editedBar = series.editedDates[index];
+				editedBar = series.ForecastBars[index];
 			} else {
 				// A bar at index 0 is built from the leftTime and rightTime arguments instead of a
 				// stored interval, and the scans below start from the bar nearest leftTime.
@@ -97,7 +97,7 @@ namespace App.Charting {
 					editedBar.Values[2] = series.CashItem[index, 4];
 					editedBar.Values[3] = series.CashItem[index, 2];
 				}
-				series.editedDates[index] = editedBar;
+				series.ForecastBars[index] = editedBar;
 			}
 			barIndex = index;
 			this.infoLabel.Text = "";
@@ -181,24 +181,24 @@ namespace App.Charting {
 				// itself. The loop stops above 0, so bar 0 is never used as a source.
 				int i = ((nearestIndex != barIndex) ? nearestIndex : (barIndex - 1));
 				while(i > 0){
-					bool isEdited = series.editedDates.ContainsKey(i);
+					bool isEdited = series.ForecastBars.ContainsKey(i);
 					if (isEdited) {
 						// An open or bid of 0 marks an empty bar; an empty edited bar is skipped
 						// without looking at its raw data.
-						bool isEmpty = series.editedDates[i].Values[0] == 0.0;
+						bool isEmpty = series.ForecastBars[i].Values[0] == 0.0;
 						if (!isEmpty) {
 							bool tickPrevious = isTickData;
 							if (tickPrevious) {
 								previousValues = new double[] {
-									series.editedDates[i].Values[0],
-									series.editedDates[i].Values[1]
+									series.ForecastBars[i].Values[0],
+									series.ForecastBars[i].Values[1]
 								};
 							} else {
 								previousValues = new double[] {
-									series.editedDates[i].Values[0],
-									series.editedDates[i].Values[1],
-									series.editedDates[i].Values[2],
-									series.editedDates[i].Values[3]
+									series.ForecastBars[i].Values[0],
+									series.ForecastBars[i].Values[1],
+									series.ForecastBars[i].Values[2],
+									series.ForecastBars[i].Values[3]
 								};
 							}
 							break;
@@ -236,20 +236,20 @@ namespace App.Charting {
 				while(k < series.CashItem.Count){
 					// Unlike the backward scan, an empty edited bar falls through to its raw bar,
 					// which is still accepted if nonzero.
-					bool isEditedNonEmpty = series.editedDates.ContainsKey(k) && series.editedDates[k].Values[0] != 0.0;
+					bool isEditedNonEmpty = series.ForecastBars.ContainsKey(k) && series.ForecastBars[k].Values[0] != 0.0;
 					if (isEditedNonEmpty) {
 						bool tickNext = isTickData;
 						if (tickNext) {
 							nextValues = new double[] {
-								series.editedDates[k].Values[0],
-								series.editedDates[k].Values[1]
+								series.ForecastBars[k].Values[0],
+								series.ForecastBars[k].Values[1]
 							};
 						} else {
 							nextValues = new double[] {
-								series.editedDates[k].Values[0],
-								series.editedDates[k].Values[1],
-								series.editedDates[k].Values[2],
-								series.editedDates[k].Values[3]
+								series.ForecastBars[k].Values[0],
+								series.ForecastBars[k].Values[1],
+								series.ForecastBars[k].Values[2],
+								series.ForecastBars[k].Values[3]
 							};
 						}
 						break;

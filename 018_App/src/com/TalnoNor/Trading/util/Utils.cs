@@ -44,11 +44,6 @@ namespace com.TalnoNor.Trading.util
         public static bool IsCompactView;
         private static bool isEnabledFlag;
         public static bool IsLocked;
-        /// <summary>
-        /// The process runs as the EvoCode IDE (IsLocked: its workspaces go to the EvoCode folder).
-        /// </summary>
-        public static bool IsEvoCode { get { return IsLocked; } set { IsLocked = value; } }
-        public static bool __n366d4518e6c8e51ff1b9030a { get { return IsLocked; } set { IsLocked = value; } }
         private static int activeLevel;
         public static bool IsFirstRun;
         public static bool IsSessionActive;

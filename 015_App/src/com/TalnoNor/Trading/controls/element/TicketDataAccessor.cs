@@ -16,7 +16,7 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			get
 			{
-				idea?.MarkSeen();
+				idea?.SetSeen(true);
 				return idea;
 			}
 		}
