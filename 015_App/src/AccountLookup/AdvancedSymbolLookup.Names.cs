@@ -28,15 +28,6 @@ namespace AccountLookup
             get { return DataProvider != null && DataProvider.IsBusy; }
         }
 
-        /// <summary>
-        /// SelectInstrumentInternalAsync under the chart and instrument details panels' name: shows the instrument and
-        /// looks it up (skipSearchByName: without the search by its name), as the other panels call it with (instrument, false).
-        /// </summary>
-        public System.Threading.Tasks.Task SelectInstrument(TradableInstrument instrument, bool skipSearchByName)
-        {
-            return SelectInstrumentInternalAsync(instrument, skipSearchByName);
-        }
-
         /// <summary>The typed text is looked up as the user types (after a short pause); on by default.</summary>
         public bool SearchOnType { get; set; } = true;
 

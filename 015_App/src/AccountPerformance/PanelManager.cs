@@ -1497,7 +1497,7 @@ typeof(TradeItem)
 			ControlExplorerWindow p_ControlExplorerWindow = new ControlExplorerWindow(global::Resources.ScriptLookupMode.All, app, false);
 			if (populate)
 			{
-				p_ControlExplorerWindow.showMe();
+				p_ControlExplorerWindow.RefreshTree();
 			}
 			p_ControlExplorerWindow.Show();
 			return p_ControlExplorerWindow;

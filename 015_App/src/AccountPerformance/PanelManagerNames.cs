@@ -26,11 +26,6 @@ namespace AccountPerformance
 
         extension(App.Panels.ScriptsLookupScreen screen)
         {
-            /// <summary>The explorer lists the scripts (its tree filled anew).</summary>
-            public void showMe()
-            {
-                screen.RefreshTree();
-            }
         }
 
         extension(Resources.ScriptLookupMode)

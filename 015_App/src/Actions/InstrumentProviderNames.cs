@@ -90,10 +90,6 @@ namespace Actions
                 registry.InstrumentReplaced -= handler;
             }
 
-            public Trading.Orders.IInstrument GetMainMarketDescription(InstrumentDescription description)
-            {
-                return registry.FindByDescription(description);
-            }
         }
     }
 }

@@ -156,7 +156,7 @@ namespace Actions
         /// Uses the terminal's shared description provider. The provider must already exist,
         /// because the other constructor calls into it right away.
         /// </summary>
-        public InstrumentSelector() : this((IInstrumentCache)ApplicationContext.Instance.AccountData.GetDescriptionProvider()) { }
+        public InstrumentSelector() : this((IInstrumentCache)ApplicationContext.Instance.AccountData.GetInstrumentCache()) { }
         public InstrumentSelector(IInstrumentCache source) {
             this.DescriptionProvider = source;
             _lookupedInstrumentDescriptions = new List<Instrument>();
@@ -603,7 +603,7 @@ namespace Actions
 
         private void OnAddMainInstrument(InstrumentDescription s)        {
             if(!ApplicationContext.Instance.AccountData.OptionChainInstrumentsLookup() || !AutoAddNewInstruments) { return; }
-            Instrument inst = ApplicationContext.Instance.AccountData.MarketListenerProvider().GetMainMarketDescription(s);
+            Instrument inst = ApplicationContext.Instance.AccountData.MarketListenerProvider().FindByDescription(s);
             if (inst is not null) {
                 if (!IncludeDestinations)
                 {

@@ -10,10 +10,6 @@ namespace Actions
     {
         extension(Charting.UserSession session)
         {
-            public Charting.IInstrumentProvider GetDescriptionProvider()
-            {
-                return session.GetInstrumentCache();
-            }
 
             /// <summary>
             /// Instruments the cache adds later (option chains and other contracts loaded on demand, new portfolio

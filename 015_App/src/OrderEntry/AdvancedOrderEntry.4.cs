@@ -235,7 +235,7 @@ namespace OrderEntry
                     UnsubscribeTarget?.UnsubscribeListener(this, ChartPane.QUOTE, QuoteSubscriptionMode.SET);
         #endregion IListenerFor methods
 
-        protected virtual List<Account> GetAccountsListObj() => commandCache.Accounts.GetAccounts(false, true, false);
+        protected virtual List<Account> GetAccountsListObj() => commandCache.Accounts.GetFilteredAccounts(false, true, false);
 
         /// <summary>
         /// Returns an empty list when leverage sorting is off or account, risk plan or instrument

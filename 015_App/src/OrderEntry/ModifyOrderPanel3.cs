@@ -449,7 +449,7 @@ namespace OrderEntry
             // label must stay the lowest row.
             int height = createdLabel.Bottom + 7;
             int width = this.Width;
-            g.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.txtBrush(), 0, 0, width, height);
+            g.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.TextBoxBackgroundBrush, 0, 0, width, height);
         }
     }
 }

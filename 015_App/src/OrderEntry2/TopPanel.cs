@@ -668,7 +668,7 @@ namespace OrderEntry2
         /// </summary>
         private void RefreshAccounts()
         {
-            List<Account> accList = mUserData.GetAccountCache().GetAccounts(false, true, false);
+            List<Account> accList = mUserData.GetAccountCache().GetFilteredAccounts(false, true, false);
             string newAccNames = Account.GetAccountsNames(accountsLookup.SelectedItems);
             Account account = null;
             if (!string.IsNullOrEmpty(forcedAccLogin))

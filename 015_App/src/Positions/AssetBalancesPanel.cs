@@ -523,7 +523,7 @@ namespace Positions
           {
             // The table reload is started before the lookup is filled and is not awaited.
             Task.Run(() => this.ReloadTable());
-            List<Account> allAccounts = multiDataCache.GetAccountCache().GetAccounts(true, true, false);
+            List<Account> allAccounts = multiDataCache.GetAccountCache().GetFilteredAccounts(true, true, false);
 
             this.accountLookup.AddItems(allAccounts, true, AccountLookup2.AllAccountItem, true);
             this.accountLookup.SelectedItems = this.selectedAccounts;
@@ -765,7 +765,7 @@ namespace Positions
 
     protected virtual List<Account> GetAccounts()
     {
-      return FeatureToggles.FeatureFlags.GetAccountCache().GetAccounts(true, true, false);
+      return FeatureToggles.FeatureFlags.GetAccountCache().GetFilteredAccounts(true, true, false);
     }
 
     /// <inheritdoc />

@@ -352,7 +352,7 @@ namespace Positions
 
 			if (mi != null)
 			{
-				AccessControl.ShowHideToggle(mi.Tag.ToString(), this);
+				PanelManager.RouteOpenPanel(mi.Tag.ToString(), this, EventArgs.Empty);
 			}
 
 		}

@@ -770,7 +770,7 @@ namespace Positions
         {
             if (sender is ToolStripMenuItem tsmi)
             {
-                AccessControl.OpenPanelByName(tsmi.Tag.ToString(), this);
+                PanelManager.RouteOpenPanel(tsmi.Tag.ToString(), this, EventArgs.Empty);
             }
         }
 

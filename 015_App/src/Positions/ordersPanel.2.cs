@@ -261,7 +261,7 @@ namespace Positions
             // Only menu items open panels. An item with a null Tag would throw on ToString.
             ToolStripMenuItem mi = sender as ToolStripMenuItem;
             if (mi != null)
-                AccessControl.OpenPanel(mi.Tag.ToString(), this);
+                PanelManager.RouteOpenPanel(mi.Tag.ToString(), this, EventArgs.Empty);
         }
        
 		protected virtual bool AddMenuNew

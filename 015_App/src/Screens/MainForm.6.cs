@@ -586,7 +586,7 @@ namespace Screens
           }
           try
           {
-            Core2.AppContext.Instance.AccountData.ReloadPermissions();
+            MainFormSessionNames.RefreshLayoutForRights();
           }
           catch
           {

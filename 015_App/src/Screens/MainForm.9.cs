@@ -51,7 +51,7 @@ namespace Screens
 				// becomes the current login.
 				if (account == null)
 				{
-					List<Account> accounts = await Task.Run(() => AppContext.Instance.AccountData.GetAccountCache().GetAccounts(true, true, false));
+					List<Account> accounts = await Task.Run(() => AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false));
 					if (accounts.Count > 0)
 					{
 						Utils.CurrentAccountLogin = accounts[0].AccountLogin;

@@ -21,15 +21,6 @@ namespace Screens
             }
 
             /// <summary>
-            /// The rights are taken anew: what follows them (the window's layout, registered with SetLayoutRefreshHandler)
-            /// refreshes, as when a connection's rules arrive.
-            /// </summary>
-            public void ReloadPermissions()
-            {
-                MainFormSessionNames.RefreshLayoutForRights();
-            }
-
-            /// <summary>
             /// The session is set to the current login's account (Utils.CurrentAccountLogin, chosen just before): the
             /// session settings' selected account; nothing changes while that login has no account.
             /// </summary>

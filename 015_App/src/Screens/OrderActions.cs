@@ -148,7 +148,7 @@ namespace Screens
                 }), Charting.Localization2.Translate("Confirmation"));
                 return;
             }
-            Utils.__nd0e018ec58899ee2e8c73d2a(parameter.Message);
+            Utils.Log("Server", parameter.Message, global::OrderTypes.QuoteField2.Information, default(Trading.Orders.QuoteField), false);
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace Screens
                 }), Charting.Localization2.Translate("Confirmation"));
                 return;
             }
-            Utils.__nd0e018ec58899ee2e8c73d2a(parameter.Message);
+            Utils.Log("Server", parameter.Message, global::OrderTypes.QuoteField2.Information, default(Trading.Orders.QuoteField), false);
         }
 
         public static __n4e74aa5d6a9b20dc7c6b3f2c CreateConfirmationParameters(Order order)

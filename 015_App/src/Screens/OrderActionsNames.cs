@@ -47,15 +47,6 @@ namespace Screens
             /// </summary>
             public static bool __n3181bcc94ab4962869d7ceb8 => Utils.confirmClosePosition;
 
-            /// <summary>
-            /// Any other answer of the server to the cancel is kept in the event log as a server message (as the
-            /// table alerts' close action hands its reply on).
-            /// </summary>
-            public static void __nd0e018ec58899ee2e8c73d2a(string message)
-            {
-                Utils.Log("Server", message, OrderTypes.QuoteField2.Information, default(Trading.Orders.QuoteField), false);
-            }
-
             /// <summary>The warning that the orders bound to the cancelled one go with it (their ids).</summary>
             public static string __n3243c8fe8e55962f22d9bad4(OrderTypes.ProtectiveOrder order, List<OrderTypes.ProtectiveOrder> boundOrders)
             {

@@ -140,7 +140,7 @@ namespace TableAlerts {
                 var account = XmlParser.GetAttribute(parameter.Response, "position-closed", "account");
                 OrderEntry2.AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.closePosition.positionWasClose")+" "+symbol+" on "+account, Charting.Localization2.Translate("Confirmation"));
             }else{
-                Utils.HandleServerMessage(parameter.Response);
+                Utils.Log("Server", parameter.Response, global::OrderTypes.QuoteField2.Information, default(Trading.Orders.QuoteField), false);
             }
 		}
 		

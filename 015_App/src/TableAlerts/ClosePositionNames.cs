@@ -31,11 +31,6 @@ namespace TableAlerts
             /// <summary>The "confirm closing positions" setting (Utils.confirmClosePosition).</summary>
             public static bool ShowCloseConfirmation => com.TalnoNor.Trading.util.Utils.confirmClosePosition;
 
-            /// <summary>The server's reply to a request the user made, kept in the event log.</summary>
-            public static void HandleServerMessage(string response)
-            {
-                com.TalnoNor.Trading.util.Utils.Log("Server", response, OrderTypes.QuoteField2.Information, default(Trading.Orders.QuoteField), false);
-            }
         }
     }
 }

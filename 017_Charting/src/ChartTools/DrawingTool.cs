@@ -1319,30 +1319,12 @@ namespace ChartTools
 
                 if (!SelectDrawingSchemeForm.SaveXml(XmlSettingsTemplate, file))
                 {
-                    MessageWindow.ShowWindowForm(
-                                        Charting.Localization2.Translate("workspace.errorSavingFile"),
-                                        "Error",
-                                        MessageIcons.None,
-                                        MessageButtons.OK,
-                                        true,
-                                        null,
-                                        null,
-                                        true
-                                        );
+                    MessageBoxes.ShowMessage(Charting.Localization2.Translate("workspace.errorSavingFile"), "Error", MessageButtons.OK, MessageIcons.None, true, null, null, true);
 
                     return;
                 }
 
-                MessageWindow.ShowWindowForm(
-                                        Charting.Localization2.Translate("panel.settings.saveDefault"),
-                                        Charting.Localization2.Translate("panel.settings.Information"),
-                                        MessageIcons.None,
-                                        MessageButtons.OK,
-                                        true,
-                                        null,
-                                        null,
-                                        true
-                                        );
+                MessageBoxes.ShowMessage(Charting.Localization2.Translate("panel.settings.saveDefault"), Charting.Localization2.Translate("panel.settings.Information"), MessageButtons.OK, MessageIcons.None, true, null, null, true);
 
             }
             catch (Exception e)

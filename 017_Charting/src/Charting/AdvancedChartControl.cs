@@ -1435,7 +1435,7 @@ namespace Charting
             try
             {
                 HistoryLoadCallback historyCallback = new HistoryLoadCallback();
-                this.SetHistoryInfo(new Func<string>(historyCallback.GetInfo));
+                this.SetHistoryInfo(new Func<string>(historyCallback.GetStatusText));
                 this.LoadHistoryNewStarted?.Invoke();
                 InstrumentDescription instrDescription = (InstrumentDescription)((object[])obj)[0];
                 ChartSelection timeFrame = (ChartSelection)((object[])obj)[1];
@@ -1457,7 +1457,7 @@ namespace Charting
                 // either side means that bound is open and is not checked.
                 if (request.FromTicks != -1L && request.ToTicks != -1L && request.FromTicks >= request.ToTicks)
                 {
-                    MessageBoxes.ShowError(Localization2.Translate("chart.incorrectRange"), Localization2.Translate("chart.rangeError"));
+                    MessageBoxes.ShowMessage(Localization2.Translate("chart.incorrectRange"), Localization2.Translate("chart.rangeError"), global::Dialogs.PromptButtons.OK, global::Dialogs.PromptIcon.Error);
                     if (!quiteLoad)
                     {
                         this.SetLoading(false);
@@ -2260,8 +2260,8 @@ namespace Charting
         {
             if (this.CurrentSeriesRenderer != null && this.CurrentInstrument != null)
             {
-                this.CurrentSeriesRenderer.DayHigh = this.CurrentInstrument.InstrumentDayInfo.GetHigh(this.CurrentAccount, HistoryMapper.GetHistoryType(this.HistoryType, this.CurrentInstrument));
-                this.CurrentSeriesRenderer.DayLow = this.CurrentInstrument.InstrumentDayInfo.GetLow(this.CurrentAccount, HistoryMapper.GetHistoryType(this.HistoryType, this.CurrentInstrument));
+                this.CurrentSeriesRenderer.DayHigh = this.CurrentInstrument.InstrumentDayInfo.HighPriceFor(this.CurrentAccount, HistoryMapper.GetHistoryType(this.HistoryType, this.CurrentInstrument));
+                this.CurrentSeriesRenderer.DayLow = this.CurrentInstrument.InstrumentDayInfo.LowPriceFor(this.CurrentAccount, HistoryMapper.GetHistoryType(this.HistoryType, this.CurrentInstrument));
             }
         }
 

@@ -31,8 +31,6 @@ namespace Charting
 
             #region time frame
 
-            public int __nee2f52935c00479a74907091() { return c.GetPeriod(); }
-
             #endregion
 
             #region symbol

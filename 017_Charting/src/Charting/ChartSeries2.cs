@@ -1586,7 +1586,7 @@ namespace Charting
             // fill it.
             lock (profile.Levels)
             {
-                dictionary3 = BarStatisticsData.GroupLevels(profile, profilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
+                dictionary3 = global::Charting3.VolumeStatistics.BuildProfile(profile, profilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
             }
             if (dictionary3.Count == 0)
             {
@@ -2172,7 +2172,7 @@ namespace Charting
             Dictionary<double, BarStatisticsData> dictionary = null;
             if (advancedViewProfileList != null && advancedViewProfileList.Levels != null)
             {
-                dictionary = BarStatisticsData.GroupLevels(advancedViewProfileList, num2, BarStatisticsData.RoundingMode.Nearest, null);
+                dictionary = global::Charting3.VolumeStatistics.BuildProfile(advancedViewProfileList, num2, BarStatisticsData.RoundingMode.Nearest, null);
             }
             switch (mode)
             {

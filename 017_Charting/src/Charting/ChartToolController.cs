@@ -95,7 +95,7 @@ namespace Charting
         /// </summary>
         private bool TryLoadTool()
         {
-            var toolContent = ToolWindow?.FindContent<ToolPlacementHandler>();
+            var toolContent = ToolWindow?.FindRendererOfType<ToolPlacementHandler>();
             if (toolContent == null)
                 return false;
             var toolControl = toolContent.CurrentDrawing;

@@ -44,8 +44,6 @@ namespace Charting
         /// <summary>The lowest and highest value the window shows (its vertical scale); the overlays' windows take them over.</summary>
         public double MinVisibleQuoteType => minValue;
         public double MaxVisibleQuoteType => maxValue;
-        /// <summary>The window's content of the type (its first element of that type, such as a tool control's content).</summary>
-        public T FindContent<T>() where T : ChartIndicatorBase { return FindRendererOfType<T>(); }
 
         /// <summary>
         /// The horizontal label line's names for the main window in the relative (percent) price

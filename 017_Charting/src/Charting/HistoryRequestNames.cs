@@ -32,8 +32,6 @@ namespace Charting
 
         extension(LoadProgress p)
         {
-            /// <summary>The text of the loading stage the chart shows while history loads.</summary>
-            public string GetInfo() { return p.GetStatusText(); }
         }
     }
 }

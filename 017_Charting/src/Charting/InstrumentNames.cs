@@ -17,9 +17,6 @@ namespace Charting
             public double GetDayHigh(int archiveInterval, int priceType) { return day.GetHighPrice(null); }
             public double GetPrevClose() { return day.GetPrevClosePrice(null); }
             public double GetDayLow(int archiveInterval, int priceType) { return day.GetLowPrice(null); }
-            /// <summary>The day's high / low for the account in the given history type (bid, ask, trades).</summary>
-            public double GetHigh(com.TalnoNor.Trading.cache.Account account, int historyType) { return day.HighPriceFor(account, historyType); }
-            public double GetLow(com.TalnoNor.Trading.cache.Account account, int historyType) { return day.LowPriceFor(account, historyType); }
         }
     }
 }

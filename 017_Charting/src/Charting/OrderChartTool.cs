@@ -211,12 +211,12 @@ namespace Charting
                     {
                         // When the holder is not a position, or has no stop-loss order, the id
                         // falls back to the suffixed form used for plain orders.
-                        string toolId = PositionHolder?.getSlOrder()?.getId() ?? order.getId() + "-SL";
+                        string toolId = PositionHolder?.GetStopLossOrder()?.getId() ?? order.getId() + "-SL";
                         renderer.FindTool(toolId, typeof(SlTpOrderTool)).Hovered = base.Hovered;
                     }
                     if (!trades.IsNoTakeProfit())
                     {
-                        string toolId = PositionHolder?.getTpOrder()?.getId() ?? order.getId() + "-TP";
+                        string toolId = PositionHolder?.GetTakeProfitOrder()?.getId() ?? order.getId() + "-TP";
                         renderer.FindTool(toolId, typeof(SlTpOrderTool)).Hovered = base.Hovered;
                     }
                 }
@@ -850,7 +850,7 @@ namespace Charting
             if (!slTpHolder.IsNoStopLoss())
             {
                 PositionItem position = order as PositionItem;
-                string key = position != null ? position.getSlOrder().getId()
+                string key = position != null ? position.GetStopLossOrder().getId()
                     : order.getId() + "-SL";
                 slTool = (SlTpOrderTool)renderer.FindTool(key, typeof(SlTpOrderTool));
                 slTpLine = slTool.lossLimitTool;
@@ -862,7 +862,7 @@ namespace Charting
             if (!slTpHolder.IsNoTakeProfit())
             {
                 PositionItem position = order as PositionItem;
-                string key = position != null ? position.getTpOrder().getId()
+                string key = position != null ? position.GetTakeProfitOrder().getId()
                    : order.getId() + "-TP";
                 tpTool = (SlTpOrderTool)renderer.FindTool(key, typeof(SlTpOrderTool));
             }
@@ -1134,7 +1134,7 @@ namespace Charting
                             // holder is a position with its own stop-loss or take-profit orders.
                             // Each tool's Updated is chained onto the completion callback so it
                             // redraws after the host confirms.
-                            if (PositionHolder?.getSlOrder() != null)
+                            if (PositionHolder?.GetStopLossOrder() != null)
                             {
                                 if (slTool != null)
                                 {
@@ -1148,7 +1148,7 @@ namespace Charting
                                     onComplete += new ChartStyles.UpdateCallback(slTpLine.Updated);
                                 }
                             }
-                            if (PositionHolder?.getTpOrder() != null && tpTool != null)
+                            if (PositionHolder?.GetTakeProfitOrder() != null && tpTool != null)
                             {
                                 tpTool.changeOriginPrice = newPrice;
                                 onComplete += new ChartStyles.UpdateCallback(tpTool.Updated);

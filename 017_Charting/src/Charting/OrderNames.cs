@@ -57,8 +57,6 @@ namespace Charting
 
         extension(Position2 pos)
         {
-            public ProtectiveOrder getSlOrder() => pos.GetStopLossOrder();
-            public ProtectiveOrder getTpOrder() => pos.GetTakeProfitOrder();
         }
 
         extension(TradeAccessResult r)

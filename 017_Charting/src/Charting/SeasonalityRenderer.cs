@@ -197,7 +197,7 @@ namespace Charting
         {
             if (!Visible)
                 return;
-            if (!AppHost.AppContext.Instance.AccountData.HasHistoryDataRights() || m_Chart.CurrentCashItem == null ||
+            if (!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed(global::com.TalnoNor.Trading.RulesSet.FUNCTION_CHART) || m_Chart.CurrentCashItem == null ||
                 m_Chart.CurrentTimeFrame == null || m_Chart.CurrentCashItem.InstrumentDescription == null)
                 return;
             try

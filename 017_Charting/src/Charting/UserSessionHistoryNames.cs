@@ -22,12 +22,6 @@ namespace Charting
                 return HistoryCollection.Of(s.DCache)?.GetProvider() ?? new ClusterHistoryServices.HistoryProvider(null);
             }
 
-            /// <summary>The user may get chart history (the chart function is allowed).</summary>
-            public bool HasHistoryDataRights()
-            {
-                return s.IsFunctionAllowed(com.TalnoNor.Trading.RulesSet.FUNCTION_CHART);
-            }
-
             /// <summary>
             /// A new series of the instrument in the request's time frame with the request's history
             /// loaded (callBack when loaded; subscribe asks for live quotes). The period and data type

@@ -76,7 +76,6 @@ namespace Charting
 
         extension(VolumeStatistics)
         {
-            public static Dictionary<double, VolumeStatistics> GroupLevels(VolumeStatistics total, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.BuildProfile(total, step, mode, max); }
 
             /// <summary>
             /// The profile of the bars of the time range by price level (rounded to the step), with

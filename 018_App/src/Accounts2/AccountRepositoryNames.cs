@@ -11,8 +11,6 @@ namespace Accounts2
     {
         extension(IAccountRepository accounts)
         {
-            /// <summary>GetFilteredAccounts under the name the scripts and panels call it by.</summary>
-            public List<Account> GetAccounts(bool addMAM, bool addLinked, bool addSpread) => accounts.GetFilteredAccounts(addMAM, addLinked, addSpread);
 
             /// <summary>The accounts carry a fees table (the instrument details panel's fees rows); no account message here has one.</summary>
             public bool HasFeesTableValue() => false;
@@ -20,7 +18,7 @@ namespace Accounts2
             /// <summary>The account shown under this login (an account without its own login goes by its id).</summary>
             public Account GetByAccountLogin(string login) => accounts.GetAccounts().Find(a => a.AccountLogin == login);
             public Account GetAccountByLogin(string login) => accounts.GetByAccountLogin(login);
-            public List<Account> GetAccountList(bool addMAM, bool addLinked, bool addSpread) => accounts.GetAccounts(addMAM, addLinked, addSpread);
+            public List<Account> GetAccountList(bool addMAM, bool addLinked, bool addSpread) => accounts.GetFilteredAccounts(addMAM, addLinked, addSpread);
             public bool HasMultipleAccounts() => accounts.AccountCount > 1;
             public Account LookupAccount(string login) => accounts.GetAccountByLogin(login);
             public bool IsMultiAccount() => accounts.HasMultipleAccounts();

@@ -166,7 +166,7 @@ namespace Charting
 			get
 			{
 				TradingDataManager manager = this.Manager;
-				return manager != null && manager.ShowInAccountCurrency;
+				return manager != null && manager.IsFunctionAllowed(global::com.TalnoNor.Trading.RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY);
 			}
 		}
 

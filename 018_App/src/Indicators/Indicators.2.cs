@@ -1120,7 +1120,7 @@ namespace Indicators {
 			}
 			string userName = this.dataCache.LoginInfo.UserName;
 			if ( string.IsNullOrEmpty( userName ) ) {
-				System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> list = this.dataCache.AccountCache.GetAccounts( true, true, false );
+				System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> list = this.dataCache.AccountCache.GetFilteredAccounts(true, true, false);
 				if ( list.Count > 0 ) {
 					this.account = list[0];
 				}

@@ -408,7 +408,7 @@ namespace ScriptEngine
             var trAccount = DataCache.AccountCache.FindAccount(Utils.ImagesFolder);
             if (trAccount != null)
                 return trAccount;
-            var accounts = DataCache.AccountCache.GetAccounts(true, true, false);
+            var accounts = DataCache.AccountCache.GetFilteredAccounts(true, true, false);
             if (accounts.Count > 0)
             {
                 return accounts[0];

@@ -11,18 +11,6 @@ namespace TradeHistory
         }
 
         /// <summary>
-        /// Totals are shown in each account's own currency rather than in the server's currency
-        /// (converted by the accounts' cross prices) when the server allows it.
-        /// </summary>
-        public bool ShowInAccountCurrency
-        {
-            get
-            {
-                return this.IsFunctionAllowed(com.TalnoNor.Trading.RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY);
-            }
-        }
-
-        /// <summary>
         /// The decoders also write account operations, margin calls and dialogs as reports
         /// (DetailMessage) for the web journal while this is on; off until set.
         /// </summary>
@@ -33,14 +21,6 @@ namespace TradeHistory
         /// build each order's reports (read from the session's data cache), which the event log lists.
         /// </summary>
         public bool IsSsrServiceEnabled { get; set; } = true;
-
-        /// <summary>
-        /// A setting the server gives the user (a rule of any connection); null when none sets it.
-        /// </summary>
-        public object GetSetting(string name)
-        {
-            return this.GetRuleValue(name, null);
-        }
 
         #region the basket lists under the names the basket panel uses (AppContext.Baskets)
 

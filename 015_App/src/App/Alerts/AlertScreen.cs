@@ -56,7 +56,7 @@ namespace App.Alerts
                 if (instrumentSource != null)
                 {
                     instrumentSource.UnsubscribeListener(this, ChartPane.Alerts, QuoteSubscriptionMode.Default);
-                    alert?.BasketOrder?.SetInstrumentDescription(null);
+                    alert?.BasketOrder?.SetInstrument(null);
                 }
 
                 instrumentSource = value;
@@ -691,7 +691,7 @@ namespace App.Alerts
 
             // With account linking on and an account found, only the linked group is offered.
             // Otherwise the cache's account list is used.
-            List<Account> accounts = isEnabled && alertAccount != null ? AppContext.Instance.AccountData.GetAccountSelection().GetLinkedAccounts().ToList() : accountsCache.GetAccounts(false, true, false);
+            List<Account> accounts = isEnabled && alertAccount != null ? AppContext.Instance.AccountData.GetAccountSelection().GetLinkedAccounts().ToList() : accountsCache.GetFilteredAccounts(false, true, false);
 
             if (alertAccount == null)
             {

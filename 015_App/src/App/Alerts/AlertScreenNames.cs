@@ -24,8 +24,6 @@ namespace App.Alerts
 
         extension(OrderTypes.BasketOrder order)
         {
-            /// <summary>The alert's order follows another instrument (null: none; SetInstrument moves its quote subscription).</summary>
-            public void SetInstrumentDescription(LorbeVik.Cache.Instruments.InstrumentDescription description) => order.SetInstrument(description);
 
             /// <summary>
             /// The alert's order takes its instrument again from the cache (by its description) and its quotes from it, as

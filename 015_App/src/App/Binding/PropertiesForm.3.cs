@@ -655,7 +655,7 @@ namespace App.Binding
 					instrument = ((IInstrumentCache)__nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(description);
 				}
 				flag = instrument == null;
-				((InstrumentPicker)control).SelectInstrument(instrument, false);
+				((InstrumentPicker)control).SelectInstrumentInternalAsync(instrument, false);
 				((InstrumentPicker)control).InstrumentsChanged += new InstrumentsChangedHandler(HandleInstrumentsChanged);
 				break;
 			}
@@ -665,7 +665,7 @@ namespace App.Binding
 				{
 					IsListModeEnabled = true
 				};
-				instrumentPicker.SelectInstrument(null, false);
+				instrumentPicker.SelectInstrumentInternalAsync(null, false);
 				List<Instrument> instruments = new List<Instrument>();
 				List<InstrumentDescription> descriptions = prop.Value as List<InstrumentDescription>;
 				if (descriptions != null)

@@ -8,19 +8,6 @@ namespace App.Panels
     /// </summary>
     public partial class AccessControl
     {
-        public static void OpenPanel(string tag, ApplicationPanelBase fromPanel)
-        {
-            AccountPerformance.PanelManager.RouteOpenPanel(tag, fromPanel, EventArgs.Empty);
-        }
 
-        public static void OpenPanelByName(string tag, ApplicationPanelBase fromPanel)
-        {
-            AccountPerformance.PanelManager.RouteOpenPanel(tag, fromPanel, EventArgs.Empty);
-        }
-
-        public static void ShowHideToggle(string tag, ApplicationPanelBase fromPanel)
-        {
-            AccountPerformance.PanelManager.RouteOpenPanel(tag, fromPanel, EventArgs.Empty);
-        }
     }
 }

@@ -6,7 +6,7 @@ namespace App.Panels
         public System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> GetAccounts()
         {
             var cache = global::FeatureToggles.FeatureFlags?.GetAccountCache();
-            return cache != null ? cache.GetAccounts(false, true, false) : new System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account>();
+            return cache != null ? cache.GetFilteredAccounts(false, true, false) : new System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account>();
         }
     }
 }

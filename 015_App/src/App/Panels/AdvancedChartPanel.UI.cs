@@ -156,7 +156,7 @@ namespace App.Panels
                             {
                                 // The second argument is false; the selector's handling of the
                                 // chosen instrument follows from there.
-                                symbolLookup.SelectInstrument(instrument, false);
+                                symbolLookup.SelectInstrumentInternalAsync(instrument, false);
                             }
                         }
                     }

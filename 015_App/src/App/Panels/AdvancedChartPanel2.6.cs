@@ -100,7 +100,7 @@ namespace App.Panels
 					// current instrument but the descriptions are still returned.
 					var instrumentObject = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(instrumentDescriptions[0]);
 					if (instrumentObject != null)
-						symbolLookup.SelectInstrument(instrumentObject, false);
+						symbolLookup.SelectInstrumentInternalAsync(instrumentObject, false);
 					return instrumentDescriptions;
 				case ScreenAction.TogglePeriodOptions:
 					objectManagerButton.Checked = true;

@@ -389,7 +389,7 @@ namespace App.Panels
             }
 
             symbolLookup?.SetSortType(Data2.InstrumentSortType.Alphabetical);
-            symbolLookup?.SelectInstrument(a, false);
+            symbolLookup?.SelectInstrumentInternalAsync(a, false);
         }
 
         protected void RefreshAccounts()
@@ -426,7 +426,7 @@ namespace App.Panels
                 Account = b;
             }
 
-            System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> c = FeatureToggles.FeatureFlags.GetAccountCache().GetAccounts(false, true, false);
+            System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> c = FeatureToggles.FeatureFlags.GetAccountCache().GetFilteredAccounts(false, true, false);
             accountLookup.AddItems(c, true, b, true);
         }
 

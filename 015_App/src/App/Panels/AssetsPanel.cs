@@ -551,7 +551,7 @@ namespace App.Panels
 
             // When the "all accounts" item is selected, it is expanded into the account manager's
             // list. Otherwise the selected accounts are returned as they are.
-            return Account.IsAllLookupAccount(accountLinkingEditor.SelectedAccounts) ? FeatureToggles.FeatureFlags.GetAccountCache().GetAccounts(false, true, false)
+            return Account.IsAllLookupAccount(accountLinkingEditor.SelectedAccounts) ? FeatureToggles.FeatureFlags.GetAccountCache().GetFilteredAccounts(false, true, false)
                                                                     : accountLinkingEditor?.SelectedAccounts;
         }
 

@@ -1984,7 +1984,7 @@ namespace App.Panels
                             style = new CellStyle {Format = 4};
                             break;
                         case 1:
-                            var accounts = Core2.AppContext.Instance.AccountData.Accounts.GetAccounts(true, true, false);
+                            var accounts = Core2.AppContext.Instance.AccountData.Accounts.GetFilteredAccounts(true, true, false);
                             strItems = new string[accounts.Count];
                             for (var l = 0; l < accounts.Count; l++)
                             {

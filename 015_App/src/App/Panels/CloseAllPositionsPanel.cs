@@ -310,7 +310,7 @@ namespace App.Panels
                     // In account-currency mode the suffix is the base currency of the first
                     // account in the list, so an empty account list would throw.
                     return resultString + ' ' + (settings.ShowInAccountCurrency
-                               ? settings.DCache.AccountCache.GetAccounts(true, true, false)[0]
+                               ? settings.DCache.AccountCache.GetFilteredAccounts(true, true, false)[0]
                                      .Currency
                                : settings.DCache.BaseCurrency);
                 }

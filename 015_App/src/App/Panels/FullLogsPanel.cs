@@ -637,7 +637,7 @@ namespace App.Panels
 		public void PopulateAccounts()
 		{
 			this.populatingAccounts = true;
-			var val = Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccounts(true, true, false);
+			var val = Core2.AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false);
 			var vale = Account.GetFirstAccount(this.accountComboBox.SelectedItems);
 			if (vale == null)
 				vale = Account.GetDefaultAccout();

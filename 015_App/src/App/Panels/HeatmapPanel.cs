@@ -280,7 +280,7 @@ namespace App.Panels
             // AccountData itself is read without a null check.
             DataCache dc = FeatureToggles == null ? null : global::FeatureToggles.AccountData.DCache;
             if (dc?.Instruments is UserDataLists udl)
-                return udl.GetLists().GetCustomListsOfKind();
+                return udl.StoredData.GetCustomListsOfKind();
             else
                 return new List<InstrumentList>();
         }

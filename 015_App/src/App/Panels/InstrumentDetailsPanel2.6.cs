@@ -648,7 +648,7 @@ namespace App.Panels
             // The haircut row depends on every account in the cache, not just the selected one. It
             // is shown only when all listed accounts share a base currency, and never when there
             // are no accounts.
-            var accounts = Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccounts(true, true, false);
+            var accounts = Core2.AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false);
 
             if (accounts.Count > 0)
             {

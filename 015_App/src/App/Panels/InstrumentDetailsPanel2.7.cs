@@ -543,7 +543,7 @@ namespace App.Panels
 
                     if (instrument != null)
                     {
-                        this.instrumentsLookup.SelectInstrument(instrument, false);
+                        this.instrumentsLookup.SelectInstrumentInternalAsync(instrument, false);
                     }
                 }
             }

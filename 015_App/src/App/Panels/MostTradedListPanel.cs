@@ -607,7 +607,7 @@ namespace App.Panels
             var ts = sender as ToolStripMenuItem;
             if (ts != null)
             {
-                AccessControl.OpenPanel(ts.Tag.ToString(), this);
+                PanelManager.RouteOpenPanel(ts.Tag.ToString(), this, EventArgs.Empty);
             }
         }
     }

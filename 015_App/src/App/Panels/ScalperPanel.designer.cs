@@ -649,7 +649,7 @@ namespace App.Panels
 				scalperControl.PopulateLadder();
 			}
 
-			List<Account> accounts = accountData.GetAccountCache().GetAccounts(false, true, false);
+			List<Account> accounts = accountData.GetAccountCache().GetFilteredAccounts(false, true, false);
 			LoadLadder(accounts);
 
 			isPopulating = false;

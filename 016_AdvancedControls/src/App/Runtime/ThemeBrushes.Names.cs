@@ -30,9 +30,6 @@ namespace App.Runtime {
 
         private SolidBrush toolbarDefaultBrush;
 
-        /// <summary>A text area's background (the text boxes' one).</summary>
-        public System.Drawing.Brush txtBrush() { return TextBoxBackgroundBrush; }
-
         /// <summary>The background of a table cell in error: the error tooltip's background colour.</summary>
         public System.Drawing.Brush ErrorBackBrush()
         {

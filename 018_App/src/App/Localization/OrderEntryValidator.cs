@@ -235,11 +235,11 @@ namespace App.Localization
                     // When vgk is true, profit is added directly. Otherwise it is divided by the
                     // account's cross price and added to the cross-price gross. For example, a
                     // gross of 100 with profit 50 and cross price 2 gives 125.
-                    double todayGross = TradeApplication.Instance.TradeManager.ShowInAccountCurrency ? currentAccount.TodayGrossPNL + currentAccount.Profit : currentAccount.TodayGrossPNLCrossPrice + currentAccount.Profit / currentAccount.getCrossPrice();
+                    double todayGross = TradeApplication.Instance.TradeManager.IsFunctionAllowed(global::com.TalnoNor.Trading.RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) ? currentAccount.TodayGrossPNL + currentAccount.Profit : currentAccount.TodayGrossPNLCrossPrice + currentAccount.Profit / currentAccount.getCrossPrice();
                     if (Utils.IsMinimumWidthSet && Utils.MaximumWidth > todayGross)
                         stringBuilder.AppendLine(Charting.Localization2.TranslateWithParams("panel.OrderEntry.WarnIfTodayGrossLess", new string[2]
                         {
-                            TradeApplication.Instance.TradeManager.ShowInAccountCurrency || TradeApplication.Instance.TradeManager.DCache.GetBaseCurrencyAccount() == null ? currentAccount.formatTruncatePrice(todayGross) : TradeApplication.Instance.TradeManager.DCache.GetBaseCurrencyAccount().formatTruncatePrice(todayGross),
+                            TradeApplication.Instance.TradeManager.IsFunctionAllowed(global::com.TalnoNor.Trading.RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) || TradeApplication.Instance.TradeManager.DCache.GetBaseCurrencyAccount() == null ? currentAccount.formatTruncatePrice(todayGross) : TradeApplication.Instance.TradeManager.DCache.GetBaseCurrencyAccount().formatTruncatePrice(todayGross),
                             currentAccount.formatTruncatePrice(Utils.MaximumWidth)
                         }, (string)null));
                     if (Utils.IsMaximumWidthSet && Utils.MinimumHeight > currentAccount.MarginAvailable)

@@ -28,7 +28,7 @@ namespace App.Security
       internal static string HashText(string val)
       {
          string hashType = "";
-         object valCurrentObj = TradeHistory.TradeApplication.Instance.TradeManager.GetSetting("HASH_FUNCTION");
+         object valCurrentObj = TradeHistory.TradeApplication.Instance.TradeManager.GetRuleValue("HASH_FUNCTION", null);
          if (valCurrentObj != null)
             hashType = valCurrentObj.ToString();
 

@@ -26,7 +26,7 @@ namespace com.TalnoNor.Trading.cache
         /// <summary>The accounts without the demo ones (no account here is marked demo: = GetAccounts with the same flags).</summary>
         public static System.Collections.Generic.List<Account> GetAccountsWithoutDemo(this IAccountRepository repository, bool addMAM, bool addLinked, bool addSpread)
         {
-            return repository.GetAccounts(addMAM, addLinked, addSpread);
+            return repository.GetFilteredAccounts(addMAM, addLinked, addSpread);
         }
 
         /// <summary>The account of a login (its id when no login matches).</summary>

@@ -31,7 +31,7 @@ namespace com.TalnoNor.Trading.cache
     {
         internal static PriceTypeInfo Info()
         {
-            bool inAccountCurrency = TradeApplication.Instance?.TradeManager?.ShowInAccountCurrency ?? false;
+            bool inAccountCurrency = TradeApplication.Instance?.TradeManager?.IsFunctionAllowed(RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) ?? false;
             string currency = TradeApplication.Instance?.Session?.SelectedAccount?.Currency;
             bool active = inAccountCurrency && !string.IsNullOrEmpty(currency);
             return new PriceTypeInfo { IsActive = active, Names = active ? new[] { currency } : new string[0] };
@@ -39,7 +39,7 @@ namespace com.TalnoNor.Trading.cache
 
         internal static TotalsSettings Settings()
         {
-            return new TotalsSettings { UseLegalEntityName = TradeApplication.Instance?.TradeManager?.ShowInAccountCurrency ?? false };
+            return new TotalsSettings { UseLegalEntityName = TradeApplication.Instance?.TradeManager?.IsFunctionAllowed(RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) ?? false };
         }
     }
 }

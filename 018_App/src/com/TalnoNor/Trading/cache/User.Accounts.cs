@@ -13,7 +13,7 @@ namespace com.TalnoNor.Trading.cache
 
         public List<Account> GetAvailableAccounts(bool addMAM, bool addLinked, bool addSpread)
         {
-            return DataCache?.AccountCache?.GetAccounts(addMAM, addLinked, addSpread) ?? new List<Account>(Accounts);
+            return DataCache?.AccountCache?.GetFilteredAccounts(addMAM, addLinked, addSpread) ?? new List<Account>(Accounts);
         }
 
         public List<Account> GetDefaultAccounts(AccountType? accountType)

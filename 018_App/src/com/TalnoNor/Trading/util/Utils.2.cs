@@ -598,7 +598,7 @@ namespace com.TalnoNor.Trading.util
 				{
 					// Both terms use cross-price values unless amounts are shown in account
 					// currency; multi-asset accounts convert with the asset's cross price.
-					num = ((account.AccountType == AccountType.MultiAsset) ? (assetBalance.BalancePlusAllRisks * assetBalance.getCrossPrice()) : (TradeApplication.Instance.TradeManager.ShowInAccountCurrency ? account.BalancePlusAllRisks : account.BalancePlusAllRisksCrossPrice)) - ((account.AccountType == AccountType.MultiAsset) ? (assetBalance.StockOrdersReq * assetBalance.getCrossPrice()) : (TradeApplication.Instance.TradeManager.ShowInAccountCurrency ? account.StockOrdersReq : account.StockOrdersReqCrossPrice));
+					num = ((account.AccountType == AccountType.MultiAsset) ? (assetBalance.BalancePlusAllRisks * assetBalance.getCrossPrice()) : (TradeApplication.Instance.TradeManager.IsFunctionAllowed(RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) ? account.BalancePlusAllRisks : account.BalancePlusAllRisksCrossPrice)) - ((account.AccountType == AccountType.MultiAsset) ? (assetBalance.StockOrdersReq * assetBalance.getCrossPrice()) : (TradeApplication.Instance.TradeManager.IsFunctionAllowed(RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) ? account.StockOrdersReq : account.StockOrdersReqCrossPrice));
 					num += assetBalance.StocksLiquidity - assetBalance.OptionPremiumReq;
 					bool flag6 = num == 0.0;
 					if (flag6)
@@ -607,7 +607,7 @@ namespace com.TalnoNor.Trading.util
 					}
 					else
 					{
-						bool flag7 = TradeApplication.Instance.TradeManager.ShowInAccountCurrency;
+						bool flag7 = TradeApplication.Instance.TradeManager.IsFunctionAllowed(RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY);
 						if (flag7)
 						{
 							result = assetBalance.MaintanceMargin * 100.0 / num;
@@ -658,7 +658,7 @@ namespace com.TalnoNor.Trading.util
 					result = assetBalance.ReservedBalance;
 					return result;
 				case HotKeyAction.StockValue:
-					result = (TradeApplication.Instance.TradeManager.ShowInAccountCurrency ? account.StockValue : account.StockValueCrossPrice);
+					result = (TradeApplication.Instance.TradeManager.IsFunctionAllowed(RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) ? account.StockValue : account.StockValueCrossPrice);
 					return result;
 				case HotKeyAction.StockOrdersReq:
 					result = assetBalance.StockOrdersReq;
