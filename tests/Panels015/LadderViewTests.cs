@@ -57,11 +57,8 @@ namespace Tests.Panels015
                 Assert.True(PositionTests.WaitFor(() =>
                 {
                     Application.DoEvents();
-                    if (buy.Account != null && buy.Bounds.Height > 100 && ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, buy.Bounds.Bottom - 30) > 1)
-                        return true;
-                    // The rows around the market as the ladder lays them out again on a new symbol.
-                    ladder.ResetScalper();
-                    return false;
+                    // The rows around the market, laid out by the ladder itself at the symbol's first quote.
+                    return buy.Account != null && buy.Bounds.Height > 100 && ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, buy.Bounds.Bottom - 30) > 1;
                 }), "the ladder shows no prices");
                 // The toolbar's mouse trading button.
                 typeof(App.Panels.ScalperPanelBase).GetMethod("OnMouseTradingClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });

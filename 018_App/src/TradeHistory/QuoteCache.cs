@@ -231,18 +231,10 @@ namespace TradeHistory
             string tradableId = instrumentDescription.GetTradableIdForSubscribe(source);
             // The entry is created on first lookup. Getters such as
             // GetLastQuote(InstrumentDescription) therefore leave an empty entry behind. FindEntry
-            // is the lookup that never creates one.
-            if (!containers.TryGetValue(tradableId, out var subContainer))
-            {
-                containers[tradableId] = subContainer = new ConcurrentDictionary<int, QuoteCacheEntry>();
-            }
-
-            if (!subContainer.TryGetValue(routeId, out var container))
-            {
-                subContainer[routeId] = container = new QuoteCacheEntry(instrumentDescription, this);
-            }
-
-            return container;
+            // is the lookup that never creates one. A lookup racing on another thread gets the same
+            // entry, so no listener is added to an entry that another then replaces.
+            var subContainer = containers.GetOrAdd(tradableId, _ => new ConcurrentDictionary<int, QuoteCacheEntry>());
+            return subContainer.GetOrAdd(routeId, _ => new QuoteCacheEntry(instrumentDescription, this));
         }
 
         private QuoteCacheEntry FindEntry(string tradableId, int routeId)
