@@ -155,6 +155,52 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// A quantity of 0 typed into the order entry's quantity box and left becomes the instrument's minimum
+        /// lot (0.01 on EUR/USD), the step the entry gives the box for typed amounts, not the box's own start step 1.
+        /// </summary>
+        [Fact]
+        public void ZeroQuantityBecomesTheMinimumLot()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            App.Panels.AdvancedOrderEntryPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                panel = new App.Panels.AdvancedOrderEntryPanel(Core2.AppContext.Instance, null, false);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Enabled);
+                panel.populate();
+                OrderEntry.AdvancedOrderEntry entry = (OrderEntry.AdvancedOrderEntry)panel.EntryControl;
+                Application.DoEvents();
+                entry.SetSymbol(cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1));
+                Application.DoEvents();
+                System.Reflection.BindingFlags member = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                OrderEntry2.QuantityControl quantity = (OrderEntry2.QuantityControl)typeof(OrderEntry.AdvancedOrderEntry).GetField("lotsInput", member).GetValue(entry);
+                AdvancedNumeric box = quantity.GetNumeric();
+                box.Text = "0";
+                typeof(AdvancedNumeric).GetMethod("OnLostFocus", member).Invoke(box, new object[] { EventArgs.Empty });
+                Application.DoEvents();
+                Assert.Equal(0.01m, quantity.Quantity);
+            }
+            finally
+            {
+                panel?.Dispose();
+                DisposeReplacedMarginBlocks();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The order entry panel's symbol comes back at the next start: its saved settings (GetXmlSettings, as the
         /// workspace saves a panel) given to a new panel as the workspace loads it (SetXmlSettings), then populated as
         /// the workspace populates its panels, show the symbol chosen before.

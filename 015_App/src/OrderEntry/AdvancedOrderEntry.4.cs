@@ -351,7 +351,7 @@ namespace OrderEntry
                     lotsInput.Step = point;
 
                     // шаг ввода с клавиатуры
-                    lotsInput.Step = point;
+                    lotsInput.LotStep = point;
 
                     lotsInput.MinAllowed = point;
 
@@ -364,7 +364,7 @@ namespace OrderEntry
                 // иначе обновление кол-ва
                 lotsInput.CountLots = controlsParams["Quantity"].PointValue;
                 lotsInput.Step = controlsParams["Quantity"].maxIncrement;
-                lotsInput.Step = CalculateQuantityStep();
+                lotsInput.LotStep = CalculateQuantityStep();
 
                 double currentQuantity = 0;
                 if (controlsParams.ContainsKey("Quantity"))
