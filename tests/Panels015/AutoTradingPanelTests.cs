@@ -403,6 +403,11 @@ namespace Tests.Panels015
                 var embedded = MarketDepthTests.Descendants(panel).Where(c => c is App.Panels.PositionsPanel || c is App.Panels.OrdersPanel).ToList();
                 Assert.Equal(2, embedded.Count);
                 Assert.All(embedded, c => Assert.True(c.Visible, c.GetType().Name + " hidden"));
+                // The embedded panels fill on pool threads, which read the session: it ends only after they have.
+                var panels = MarketDepthTests.Descendants(panel).OfType<App.Panels.ApplicationPanelBase>().ToList();
+                DateTime until = DateTime.Now.AddSeconds(10);
+                while (DateTime.Now < until && panels.Any(p => !p.IsPopulated))
+                    System.Threading.Thread.Sleep(50);
             }
             finally
             {
