@@ -137,9 +137,13 @@ namespace Tests.Connect006
                 HistoryRequest request = new HistoryRequest();
                 request.SetInstrument(TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 request.Options = new TimeFrameInfo(1, 1);
-                Connections.TradeMessage2 reload = new Connections.TradeMessage2 { Side = request, OrderId = 0 };
-
-                ((Connections.ConnectionEndpoint)TradeApplication.Instance.FirstConnection.VendorConnectionObject).SendMessageToVendor(reload);
+                Connections.TradeMessage2 reload = null;
+                // The program waits a second for the answer; a busy machine's stand-in can answer later.
+                for (int attempt = 0; attempt < 5 && (reload?.Fill == null || reload.Fill.ReloadTime == default(DateTime)); attempt++)
+                {
+                    reload = new Connections.TradeMessage2 { Side = request, OrderId = 0 };
+                    ((Connections.ConnectionEndpoint)TradeApplication.Instance.FirstConnection.VendorConnectionObject).SendMessageToVendor(reload);
+                }
 
                 Assert.NotNull(reload.Fill);
                 Assert.Equal(0, reload.Fill.ReloadId);

@@ -649,12 +649,20 @@ namespace Scalper
 		}
 		public void ResetScalper()
 		{
-			ScalperParam?.ReloadMarketData();
-			// The flag is cleared because the rebuild happens right here; otherwise the next tick
-			// would repeat it.
-			IsNeedCalculateInterestLevel = false;
-			InterestLevelCalculation();
+			// The window's thread (a new symbol) and a quote's thread (the first quote while waiting) both
+			// reload the ladder: one at a time, or a reload that found no quote yet writes its top price of 0
+			// over the other's and the ladder, no longer waiting, stays laid out around 0.
+			lock (reloadLock)
+			{
+				ScalperParam?.ReloadMarketData();
+				// The flag is cleared because the rebuild happens right here; otherwise the next tick
+				// would repeat it.
+				IsNeedCalculateInterestLevel = false;
+				InterestLevelCalculation();
+			}
 		}
+
+		private readonly object reloadLock = new object();
 
 		private void InterestLevelCalculation()
 		{
