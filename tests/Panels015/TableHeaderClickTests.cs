@@ -63,7 +63,7 @@ namespace Tests.Panels015
 
         /// <summary>
         /// A left click on a column's header (pressed and released on it, as the mouse gives it to the table) sorts
-        /// the rows by that column, ascending; a second click turns the order round.
+        /// the rows by that column, ascending; a second click turns the order round, which rows added later keep.
         /// </summary>
         [Fact]
         public void HeaderClickSortsByTheColumn()
@@ -91,6 +91,16 @@ namespace Tests.Panels015
                 Click(table, onHeader);
                 table.SortRowsAsync(null);
                 Assert.Equal(new[] { "GOLD", "OIL", "EURUSD" }, Symbols(table));
+
+                // A row added later takes its place in that order at the table's next updates (their sort job runs on the
+                // tables' worker, which the program starts).
+                Utils.StartQuickTableProcessor();
+                table.GetOrCreateRow(new PriceRow("4", "SILVER", 30.5));
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() =>
+                {
+                    table.ProcessUpdates();
+                    return Symbols(table).SequenceEqual(new[] { "GOLD", "OIL", "SILVER", "EURUSD" });
+                }), "the added row stays out of the sorted order: " + string.Join(" ", Symbols(table)));
                 form.Close();
             }
         }

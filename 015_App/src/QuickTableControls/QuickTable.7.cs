@@ -607,6 +607,10 @@ namespace QuickTableControls
             {
                 
             }
+            finally
+            {
+                canUpdateSort = true;
+            }
             tableView.HasToUpdateSize = true;
         }
 
@@ -894,11 +898,10 @@ namespace QuickTableControls
                     flag = true;
                 }
             }
-            if (hasToUpdateTable)
+            if (sortPending)
             {
                 // The re-sort is throttled to once every sixth call. canUpdateSort is cleared
-                // before queuing so only one background sort waits at a time. It is not set again
-                // in the code shown here.
+                // before queuing so only one background sort waits at a time; the sort sets it again.
                 timerSortCount++;
                 if (timerSortCount > 5)
                 {
@@ -906,6 +909,7 @@ namespace QuickTableControls
                     if (canUpdateSort && !freezeListSorting && rows.Count > 0)
                     {
                         canUpdateSort = false;
+                        sortPending = false;
                         Utils.QueueJob(new BackgroundJob(new WaitCallback(SortRowsAsync), null));
                     }
                 }

@@ -300,7 +300,6 @@ namespace QuickTableControls
         private SolidBrush headerForeDrawColor;
         private HeaderAction headerAction;
         private bool hasVerticalScroll;
-        private bool hasToUpdateTable;
         private bool hasToRefreshUnderlineHighlightInfo;
         private bool hadFocus;
         private bool groupingEnabled;
