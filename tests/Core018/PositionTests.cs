@@ -123,6 +123,10 @@ namespace Tests.Core018
                 new TradeApplication();
             if (TradeApplication.TradePanel == null)
                 new TesterConfigurator();
+            // Each start here makes a new trade manager. The script folders' watchers of the one it replaces are turned
+            // off: each holds one of the user's inotify instances until then, and once they run out a later start's
+            // watchers are not made (a changed strategy library is then never seen).
+            TradeApplication.Instance.TradeManager?.ModuleStore.SetWatchersEnabled(false);
             TradeApplication.Instance.Initialize();
             XmlDocument settings = new XmlDocument();
             settings.LoadXml(

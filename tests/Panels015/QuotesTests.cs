@@ -96,6 +96,8 @@ namespace Tests.Panels015
             LoadVendors();
             if (TradeApplication.Instance == null)
                 new TradeApplication();
+            // The replaced trade manager's folder watchers are turned off, as in PositionTests.Connect.
+            TradeApplication.Instance.TradeManager?.ModuleStore.SetWatchersEnabled(false);
             TradeApplication.Instance.Initialize();
             XmlDocument settings = new XmlDocument();
             settings.LoadXml(
