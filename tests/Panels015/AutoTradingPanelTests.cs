@@ -287,6 +287,76 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// After a restart: a strategy running when the program closed (saved with its mode on) is listed again at the
+        /// next start (the session's recovery reads the saved strategies) and runs: it is initialized and trades.
+        /// </summary>
+        [Fact]
+        public void AStrategyRunningAtExitRunsAgainAfterARestart()
+        {
+            string library = CompileLiveStrategy();
+            DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+            TradingDataManager manager = TradeApplication.Instance.TradeManager;
+            System.IO.Directory.CreateDirectory(AppConfig.MyScriptsStrategiesFolder);
+            string path = System.IO.Path.Combine(AppConfig.MyScriptsStrategiesFolder, "Restart" + Guid.NewGuid().ToString("N") + ".dll");
+            System.IO.File.Copy(library, path);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            TalnoNor.Workspaces.Workspace workspace = null;
+            if (workspaces.ActiveWorkspace == null)
+            {
+                workspaces.AddNewWorkspace();
+                workspace = workspaces.ActiveWorkspace;
+            }
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+            System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            Indicators.CustomColumnFactory strategy = null;
+            try
+            {
+                manager.ModuleStore.LoadFile(path, false);
+                ProjectModel.ProjectEntry entry = manager.ModuleStore.FindByKey(path, Runtime.Shared.ProjectType.Strategy);
+                Indicators.CustomColumnFactory saved = Indicators.CustomColumnFactory.Load(entry.FileName, entry.Document);
+                saved.InstrumentDescription = cache.Instruments.GetByDescriptionOrDefault(null).InstrumentDescription;
+                saved.callBack(new ArrayList { new DynProperty("Account", new System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> { cache.GetCurrentUser().Account }, 57, "property.appearance") });
+                Assert.True(manager.AttachStrategy(saved, saved.InstrumentDescription, saved.Period, saved.TimeFrameInfo.HistoryType));
+                // The program closes (its strategies saved) and starts again: the strategies are read from the file.
+                manager.SaveStrategies();
+                manager.skipRemoveConfirm = true;
+                manager.ChangeStrategy(saved, ItemAction.Remove, ChangeType.All);
+                manager.skipRemoveConfirm = false;
+                typeof(TradingDataManager).GetField("strategiesLoaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+                Recovery.RecoveryService.StartRecovery();
+
+                strategy = manager.StrategyList.Single();
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { System.Windows.Forms.Application.DoEvents(); return strategy.IsStarted; }), "the restored strategy is not initialized");
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { System.Windows.Forms.Application.DoEvents(); return OwnTrading(cache, strategy, 1); }), "the restored strategy does not trade: " + State(strategy));
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                if (strategy != null)
+                {
+                    strategy.Mode = Indicators.CustomColumnFactory.ModeOff;
+                    manager.skipRemoveConfirm = true;
+                    manager.ChangeStrategy(strategy, ItemAction.Remove, ChangeType.All);
+                    manager.skipRemoveConfirm = false;
+                }
+                foreach (App.ConnectionSetup.ConfirmationScreen notice in App.ConnectionSetup.ConfirmationScreen.OpenScreens.ToList())
+                    notice.Dispose();
+                App.ConnectionSetup.ConfirmationScreen.OpenScreens.Clear();
+                if (workspace != null)
+                    workspaces.CloseWorkspace(workspace, false);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                System.IO.File.Delete(path);
+                System.IO.File.Delete(AppConfig.ScriptsFilePath);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The builder's start of a strategy (the editor's run request: the module's strategy set up in the setup dialog,
         /// its mode on, and attached to the session's data manager): the strategy is initialized as the auto trader's start
         /// initializes it, and trades on the demo account chosen in the dialog.
