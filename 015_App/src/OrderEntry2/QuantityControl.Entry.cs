@@ -38,12 +38,14 @@ namespace OrderEntry2
 
 		/// <summary>
 		/// The amount's bounds from the instrument's lot limits for the account and product; an empty box
-		/// starts at the given quantity.
+		/// starts at the given quantity. The amount box takes the instrument (InitializeAmount), so its
+		/// drop-down lists the instrument's default lots and the edit item that opens the types manager.
 		/// </summary>
 		public void UpdateAssetMinMax(Instrument instrument, decimal currentQuantity)
 		{
 			if (instrument == null)
 				return;
+			InitializeAmount(instrument, currentQuantity);
 			MinAllowed = (decimal)PriceFormatter.GetMinOrderLots(instrument, SelectedAccount, ProductKind);
 			MaxAllowed = (decimal)PriceFormatter.GetMaxOrderLots(instrument, SelectedAccount, ProductKind);
 			if (Quantity == 0 && currentQuantity > 0)
