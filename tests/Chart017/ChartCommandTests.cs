@@ -483,6 +483,92 @@ namespace Tests.Chart017
             }
         }
 
+        /// <summary>
+        /// The object manager opened from the chart panel's button lists a trend line drawn on the chart and, on the
+        /// main window's tick, repaints its drawings tab with the count; removing the line takes its row and count away.
+        /// </summary>
+        [Fact]
+        public void ObjectManagerListsAndCountsTheChartsDrawings()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            Screens.ChartObjectManagerForm manager = null;
+            try
+            {
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                panel.Chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                panel.Chart.ViewSettings.Instrument = ChartTests.EurUsd();
+                ChartTests.Paint(panel.Chart);
+                Control button = (Control)typeof(AdvancedChartPanel2).GetField("objectManagerButton", Hidden).GetValue(panel);
+                typeof(Control).GetMethod("OnClick", Hidden).Invoke(button, new object[] { EventArgs.Empty });
+                manager = Application.OpenForms.OfType<Screens.ChartObjectManagerForm>().Single();
+                manager.SelectTabByType(Screens.ObjectManagerType.DrawObjects);
+                Type type = typeof(Screens.ChartObjectManagerForm);
+                var table = (QuickTableControls.QuickTable)type.GetField("objectTable", Hidden).GetValue(manager);
+                var tab = (com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem)type.GetField("toolsTab", Hidden).GetValue(manager);
+                int paints = 0;
+                ((Control)type.GetField("tabStrip", Hidden).GetValue(manager)).Paint += (sender, e) => paints++;
+                void Tick()
+                {
+                    Application.DoEvents();
+                    paints = 0;
+                    Screens.MainForm.Instance.RaiseGuiTick1();
+                    Application.DoEvents();
+                }
+
+                Draw(panel.Chart, DataCacheToolToolType.Line, 100, 200, 300, 100);
+                Tick();
+                Assert.Equal(1, table.Rows.Count);
+                Assert.EndsWith("(1)", tab.Text);
+                Assert.True(paints > 0, "the tab strip was not repainted");
+                panel.Chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.RemoveObject, panel.Chart.MainWindow2.Tools.Tools.Single(), true), false);
+                Tick();
+                Assert.Equal(0, table.Rows.Count);
+                Assert.EndsWith("(0)", tab.Text);
+                Assert.True(paints > 0, "the tab strip was not repainted");
+            }
+            finally
+            {
+                manager?.Close();
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(panel.Chart.MainWindow2.Tools.Tools))
+                    ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
+        /// <summary>
+        /// The mouse over the empty scroll track under the time scale (as when a dialog's OK button closes over it)
+        /// shows the timeline preview at the bar under the cursor and leaves the chart's view where it was.
+        /// </summary>
+        [Fact]
+        public void HoverOnTheScrollTrackMovesOnlyThePreview()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(600, 0.1));
+                chart.ScrollToEnd();
+                ChartTests.Paint(chart);
+                int last = chart.MainWindow2.LastBar;
+                System.Drawing.Rectangle track = chart.Navigator.Bounds;
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, track.Left + 40, track.Top + track.Height / 2);
+                Assert.True(chart.InfoRenderer.Visible);
+                Assert.Equal(last, chart.MainWindow2.LastBar);
+                Assert.True(chart.InfoRenderer.PreviewWindow.LastBar < last / 2, "preview at " + chart.InfoRenderer.PreviewWindow.LastBar);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
         /// <summary>A drawing tool picked as the drawing tools do, pressed at one point and released at another.</summary>
         private static void Draw(AdvancedChartControl chart, DataCacheToolToolType type, int x1, int y1, int x2, int y2)
         {

@@ -432,7 +432,7 @@ namespace Screens {
 			this.indicatorsTab.Text = this.indicatorsTitle + " (" + this.indicatorsCount + ")";
 			this.toolsTab.Text = this.toolsTitle + " (" + this.toolsCount + ")";
 			this.overlaysTab.Text = this.overlaysTitle + " (" + this.overlaysCount + ")" ;
-			this.Refresh();
+			this.tabStrip.Refresh();
 		}
 		
 		/// <summary>

@@ -173,7 +173,7 @@ namespace Charting {
                 // Shows the info preview only while hovering the empty track, and moves it to the
                 // bar under the cursor.
                 rdc.InfoRenderer.Visible = IsInTrackOutsideThumb(e.Location);
-                if (rdc.InfoRenderer.Visible && rdc.CheckAndSeti1(calci1(e.X), false, rdc.InfoRenderer.Window, rdc.InfoRenderer.Series, false, false)) {
+                if (rdc.InfoRenderer.Visible && rdc.CheckAndSeti1(calci1(e.X), false, rdc.InfoRenderer.PreviewWindow, rdc.InfoRenderer.PreviewRenderer.Series, false, false)) {
                     e.Redraw = true;
                 }
             }

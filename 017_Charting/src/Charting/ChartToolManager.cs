@@ -1253,11 +1253,5 @@ namespace Charting
         protected internal ChartWindow window;
 
         #endregion
-
-        #region Fields the code above uses
-
-        public ChartWindow Window { get; set; }
-
-        #endregion
     }
 }

@@ -136,7 +136,7 @@ namespace Charting
             this.leftPriceScale = leftPriceScaleRenderer;
             if (leftPriceScale != null) { this.renderers.Add(leftPriceScale); }
             this.toolsRenderer = ToolsRenderer;
-            if (ToolsRenderer != null) { ToolsRenderer.Window = this; this.renderers.Add(toolsRenderer); }
+            if (ToolsRenderer != null) { ToolsRenderer.window = this; this.renderers.Add(toolsRenderer); }
 
             leftOffset = 0;
             topOffset = 0;

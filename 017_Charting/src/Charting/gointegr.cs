@@ -489,7 +489,6 @@ namespace Charting
         protected internal bool timelinePreview;
         protected internal Pen tooltipBorderPen;
         protected internal Rectangle tooltipBounds;
-        public ChartWindow Window { get; set; }
 
         #endregion
 
