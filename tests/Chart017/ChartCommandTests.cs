@@ -569,6 +569,47 @@ namespace Tests.Chart017
             }
         }
 
+        /// <summary>
+        /// A chart panel saved while it lies in a tab behind another (hidden) keeps its tool bar: read back at the next
+        /// start, its settings show the tool bar again.
+        /// </summary>
+        [Fact]
+        public void ChartSavedInAHiddenTabKeepsItsToolBar()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                // The panel lies in a tab that another tab covers.
+                Panel tab = new Panel { Dock = DockStyle.Fill };
+                form.Controls.Add(tab);
+                tab.Controls.Add(panel);
+                panel.Show();
+                Application.DoEvents();
+                tab.Hide();
+                // As the workspace writes the panel to its file and reads it back at the next start.
+                XmlElement common = panel.GetXmlSettings(true, true, false), style = panel.GetXmlSettings(false, true, false);
+                panel.SetXmlSettings(common);
+                panel.SetXmlSettings(style);
+                // The tab picked again shows its panel.
+                tab.Show();
+                panel.Show();
+                Application.DoEvents();
+                Control toolBar = (Control)typeof(AdvancedChartPanel2).GetField("toolBar", Hidden).GetValue(panel);
+                Assert.True(toolBar.Visible && toolBar.Height > 0, "the tool bar is hidden");
+            }
+            finally
+            {
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
         /// <summary>A drawing tool picked as the drawing tools do, pressed at one point and released at another.</summary>
         private static void Draw(AdvancedChartControl chart, DataCacheToolToolType type, int x1, int y1, int x2, int y2)
         {

@@ -6,13 +6,14 @@ namespace App.Panels
 {
     /// <summary>
     /// The panel's two tool bars as its settings save them (Properties / callBack, while the chart shows its tool
-    /// bars): the primary one is the bar across the chart's top (the container of the button strip), the secondary
+    /// bars): the primary one is the bar across the chart's top (the container of the button strip), shown while the
+    /// panel's ShowToolBar is set (a panel in a tab behind another reads its controls as hidden), the secondary
     /// one the button strip in it. Each keeps whether it is shown, under a hidden key of its own, and takes it back.
     /// </summary>
     partial class AdvancedChartPanel2
     {
         private ChartToolbarSettings _primaryToolbar => new ChartToolbarSettings("PrimaryToolbar.Visible",
-            () => toolBar != null ? toolBar.Visible : (bool?)null, v => { if (toolBar != null) toolBar.Visible = v; });
+            () => toolBar != null ? ShowToolBar : (bool?)null, v => ShowToolBar = v);
 
         private ChartToolbarSettings _secondaryToolbar => new ChartToolbarSettings("SecondaryToolbar.Visible",
             () => toolStrip != null ? toolStrip.ButtonsVisible : (bool?)null, v => { if (toolStrip != null) toolStrip.ButtonsVisible = v; });
