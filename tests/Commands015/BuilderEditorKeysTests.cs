@@ -66,5 +66,47 @@ namespace Tests.Commands015
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// The editor menu's replace key (Ctrl+H), pressed in the editor, shows the builder's find panel on its replace
+        /// tab, and its find key (Ctrl+Shift+F) on its find tab.
+        /// </summary>
+        [Fact]
+        public void FindAndReplaceKeysInTheEditor()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            if (BuilderManager.Instance == null)
+                BuilderManager.Startup();
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            try
+            {
+                using (var editor = (BuilderPanels.EditorsPanel)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BUILDEREDITORSPANEL"))
+                {
+                    var replace = new KeyEventArgs(Keys.Control | Keys.H);
+                    Screens.MainForm.ProcessHotkey(workspace, replace, editor);
+
+                    Assert.True(replace.Handled);
+                    Assert.NotNull(BuilderPanels.FindPanel.Current);
+                    Assert.True(BuilderPanels.FindPanel.Current.ReplaceTabSelected);
+                    Assert.Contains(workspace.PanelList.Cast<object>(), p => p == BuilderPanels.FindPanel.Current);
+
+                    Screens.MainForm.ProcessHotkey(workspace, new KeyEventArgs(Keys.Control | Keys.Shift | Keys.F), editor);
+
+                    Assert.False(BuilderPanels.FindPanel.Current.ReplaceTabSelected);
+                }
+            }
+            finally
+            {
+                foreach (App.Panels.ApplicationPanelBase panel in workspace.PanelList.Cast<object>().OfType<App.Panels.ApplicationPanelBase>().ToList())
+                {
+                    workspace.RemovePanel(panel);
+                    panel.Dispose();
+                }
+                workspaces.CloseWorkspace(workspace, false);
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
     }
 }

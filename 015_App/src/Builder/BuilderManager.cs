@@ -1983,6 +1983,12 @@ namespace Builder
 				if (FindPanel.Current != null)
 					FindPanel.Current.FindNext_Click(null, null);
 			}
+			else if (e.KeyData == (Keys.F | Keys.Shift | Keys.Control) || e.KeyData == (Keys.H | Keys.Control))
+			{
+				// The editor menu's find and replace keys (EditorsPanel's popup menu)
+				SetFindReplaceMode(e.KeyData == (Keys.H | Keys.Control));
+				e.Handled = true;
+			}
 			else if (e.KeyData == (Keys.W | Keys.Control))
 			{
 				RssManagement.AppContext.Instance.CloseActivePanel(false);
