@@ -120,6 +120,11 @@ internal partial class MessageProcessor : IDisposable
     private ProtocolFields fieldIds = ProtocolFields.Instance;
     private TradeMessageBase lastAnswer;
     protected ManualResetEvent answerSignal;
+    /// <summary>
+    /// Reset while a connect applies its logon answer (the session, the block transfer's start): the
+    /// stream's messages are handled on the gateway's thread, whose block transfer end waits for it.
+    /// </summary>
+    internal readonly ManualResetEvent LogonApplied = new ManualResetEvent(true);
     private ClientVersion helloAnswer;
     private readonly Object stateLock = new Object();
     private bool waitingForAnswer;
@@ -530,6 +535,7 @@ internal partial class MessageProcessor : IDisposable
             }
 
             waitingForAnswer = true;
+            LogonApplied.Reset();
             if (!this.SendHello(connectionsParameters, connectionResult))
             {
                 return connectionResult;
@@ -632,6 +638,10 @@ internal partial class MessageProcessor : IDisposable
             connectionResult.IsConnected = false;
             connectionResult.FailReason = "Unexpected error during connect";
             return connectionResult;
+        }
+        finally
+        {
+            LogonApplied.Set();
         }
     }
 

@@ -873,6 +873,8 @@ namespace App.Trading.Gateway
                     bool f = (message as BinaryMessage)?.name == "finishblocktransfer";
                     if (f)
                     {
+                        // The transfer may end before the connect has applied the logon answer.
+                        this.session.LogonApplied.WaitOne();
                         this.IsBlockTransferActive = true;
                         this.PublishThrottlingRule();
                     }
