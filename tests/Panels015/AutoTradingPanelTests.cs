@@ -101,8 +101,9 @@ namespace Tests.Panels015
 
                 App.AutoTrading.AutoTradingPanel.RunStrategy(strategy);
                 Assert.True(Tests.Core018.PositionTests.WaitFor(() => { System.Windows.Forms.Application.DoEvents(); return OwnTrading(cache, strategy, 1); }), "no own order and position of 1: " + State(strategy));
-                // The market order's fill comes back as order history and is listed in the strategy's order book.
-                Assert.True(Tests.Core018.PositionTests.WaitFor(() => strategy.OrderBookMessages.Any(h => h.OrderType == 10031 && h.Event == LorbeVik.Cache.Orders.OrderExecutionType.FILLED && strategy.IsOwnOrder(h.OrderNumber))), "the fill is not in the order book");
+                // The market order's fill comes back as order history and is listed in the strategy's order book (read as a
+                // copy, as the program's backtest result reads it: the data cache's thread adds to it meanwhile).
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => strategy.OrderBookMessages.ToArray().Any(h => h.OrderType == 10031 && h.Event == LorbeVik.Cache.Orders.OrderExecutionType.FILLED && strategy.IsOwnOrder(h.OrderNumber))), "the fill is not in the order book");
 
                 App.AutoTrading.AutoTradingPanel.StartStrategy(strategy);
                 Assert.Equal(Indicators.CustomColumnFactory.ModeOff, strategy.Mode);

@@ -2610,16 +2610,20 @@ namespace Indicators
 				return;
 
 			// In Testing all order history is accepted at once; in every other mode it is parked
-			// until its order becomes own.
-			if (CurrentMode == WatchKind.Testing
-				|| IsOwnOrder(orderHistory.OrderNumber)
-				|| IsOwnOrder(orderHistory.BoundToOrderId))
+			// until its order becomes own. The check and the parking hold the pending lists' lock, as
+			// ProcessPending does: an order registered between them would otherwise leave it parked.
+			lock (pendingTrades)
 			{
-				AddOrderBookMessage(orderHistory);
-				return;
-			}
+				if (CurrentMode == WatchKind.Testing
+					|| IsOwnOrder(orderHistory.OrderNumber)
+					|| IsOwnOrder(orderHistory.BoundToOrderId))
+				{
+					AddOrderBookMessage(orderHistory);
+					return;
+				}
 
-			pendingOrderHistory.Add(orderHistory);
+				pendingOrderHistory.Add(orderHistory);
+			}
 		}
 
 		#endregion
