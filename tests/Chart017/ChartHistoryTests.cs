@@ -46,8 +46,11 @@ namespace Tests.Chart017
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                // The load ends its loading state before it sets the window's range to the new bars; its end is this notice.
+                var loaded = new ManualResetEventSlim();
+                chart.LoadHistoryNewFinished += _ => loaded.Set();
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
-                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                Assert.True(WaitFor(() => loaded.IsSet && chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
 
                 Dictionary<int, int> colours = ChartTests.Paint(chart);
                 Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.UpBrush.Color) > 100);
