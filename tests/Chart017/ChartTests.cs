@@ -370,12 +370,12 @@ namespace Tests.Chart017
                 Mouse(chart, "OnMouseUp", MouseButtons.Left, 400, 300);
                 Paint(chart);
                 Assert.InRange(chart.MainWindow.VisibleBarCount, (lastBar - firstBar) * 0.7, (lastBar - firstBar) * 1.5);
-                Assert.InRange(chart.MainWindow.Position, lastBar - 1, lastBar);
+                Assert.InRange(chart.MainWindow.LastBar, lastBar - 1, lastBar);
 
-                double position = chart.MainWindow.Position;
+                double position = chart.MainWindow.LastBar;
                 Assert.True(chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ScrollChart, new ChartActionArgs(ChartDragDirection.Right), true)));
                 Paint(chart);
-                Assert.True(chart.MainWindow.Position < position);
+                Assert.True(chart.MainWindow.LastBar < position);
             }
             finally
             {

@@ -95,10 +95,10 @@ namespace Charting
 
             var curvePoints = new List<CurvePoint>();
 
-            int MinVisibleOffset = (int)(window.LastVisibleIndex);
+            int MinVisibleOffset = (int)(window.LastBar);
             // The walk runs from the last visible bar back to one bar before the first visible
             // one, placing points right to left.
-            int mi = (int)(window.LastVisibleIndex - window.VisibleBarCount);
+            int mi = (int)(window.LastBar - window.VisibleBarCount);
 
             // X begins one bar spacing left of the client right edge, and each point is set half a
             // spacing further right, at the bar centre.

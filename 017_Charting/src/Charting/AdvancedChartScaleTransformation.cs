@@ -19,7 +19,7 @@ namespace Charting
                 return decimal.Zero;
 
             var rectangle = window.ChartArea;
-            double lastBarX = window.LastVisibleBar - (rectangle.X + rectangle.Width - x) / window.BarWidth + 1;
+            double lastBarX = window.LastBar - (rectangle.X + rectangle.Width - x) / window.BarWidth + 1;
             return series.IndexToTime(lastBarX);
         }
 
@@ -44,7 +44,7 @@ namespace Charting
             var rectangle = window.ChartArea;
             // Bar LastVisibleBar ends at the right edge of the chart area, so the returned x is
             // the left edge of the bar's slot.
-            return rectangle.X + rectangle.Width - (window.LastVisibleBar - barIndex + 1) * window.BarWidth;
+            return rectangle.X + rectangle.Width - (window.LastBar - barIndex + 1) * window.BarWidth;
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace Charting
         public double BarIndexToPixel(int barIndex)
         {
             var rectangle = window.ChartArea;
-            return rectangle.X + rectangle.Width - (window.LastVisibleBar - barIndex + 1) * window.BarWidth;
+            return rectangle.X + rectangle.Width - (window.LastBar - barIndex + 1) * window.BarWidth;
         }
 
         #region Fields

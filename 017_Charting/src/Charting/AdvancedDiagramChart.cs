@@ -191,7 +191,7 @@ namespace Charting
             }
             else
             {
-                this.mainWindow.LastVisibleIndex = (int)newI1;
+                this.mainWindow.LastBar = (int)newI1;
             }
             return true;
         }

@@ -289,14 +289,14 @@ namespace Charting
 			// for example, with 500 bars and 100 visible, an index of 40 becomes 100.
 			if (this.chartSeries != null)
 			{
-				if (this.mainWindow.LastVisibleIndex < this.mainWindow.VisibleBarCount && this.chartSeries.Count - 1 > this.mainWindow.VisibleBarCount)
+				if (this.mainWindow.LastBar < this.mainWindow.VisibleBarCount && this.chartSeries.Count - 1 > this.mainWindow.VisibleBarCount)
 				{
-					this.mainWindow.LastVisibleIndex = (int)this.mainWindow.VisibleBarCount;
+					this.mainWindow.LastBar = (int)this.mainWindow.VisibleBarCount;
 				}
 
-				if (this.mainWindow.LastVisibleIndex > this.chartSeries.Count - 1)
+				if (this.mainWindow.LastBar > this.chartSeries.Count - 1)
 				{
-					this.mainWindow.LastVisibleIndex = this.chartSeries.Count - 1;
+					this.mainWindow.LastBar = this.chartSeries.Count - 1;
 				}
 			}
 
@@ -306,7 +306,7 @@ namespace Charting
 			// used only once.
 			if (this.mainWindow.PendingLastBar.HasValue)
 			{
-				this.mainWindow.LastVisibleIndex = this.mainWindow.PendingLastBar.Value;
+				this.mainWindow.LastBar = this.mainWindow.PendingLastBar.Value;
 				this.mainWindow.PendingLastBar = null;
 			}
 
@@ -382,7 +382,7 @@ namespace Charting
 				newI1 = sr.Count - 1;
 			}
 
-			if (this.mainWindow.LastVisibleIndex != newI1)
+			if (this.mainWindow.LastBar != newI1)
 			{
 				// Records whether the view now ends on the newest bar.
 				this.mainWindow.StickToEnd = newI1 == sr.Count - 1;
@@ -393,7 +393,7 @@ namespace Charting
 				}
 				else
 				{
-					this.mainWindow.LastVisibleIndex = (int)newI1;
+					this.mainWindow.LastBar = (int)newI1;
 				}
 
 				return true;
@@ -492,7 +492,7 @@ namespace Charting
 					{
 						// Captures the view state at press time; movement is always measured
 						// against these values, not against the previous mouse move.
-						this.dragStartIndex = this.mainWindow.LastVisibleIndex;
+						this.dragStartIndex = this.mainWindow.LastBar;
 						this.dragState = CursorState.Dragging;
 						res = true;
 					}

@@ -360,7 +360,7 @@ namespace Charting
                 // Columns go from the last visible bar leftward, one bar width apart.
                 for (int i = 0; i < window.VisibleBarCount; i++)
                 {
-                    int index = serie.GetIndex(window.LastVisibleBar - i, CompareMode.Exact);
+                    int index = serie.GetIndex(window.LastBar - i, CompareMode.Exact);
                     Charting3.BaseInterval interval = cashItem.GetInterval(index);
                     BarStatisticsData info;
                     if (interval == null || skipCalculations)

@@ -460,14 +460,14 @@ if (chart != null && chart.MainWindow != null && action.Details is ChartActionAr
 // Dragging the time scale to the right shows older bars: the last bar shown moves left by a
 // thirtieth of the visible bars (at least one bar) per step.
 double step = Math.Max(1d, Math.Round(chart.MainWindow.VisibleBarCount / 30d));
-chart.CheckAndSeti1(chart.MainWindow.Position + (scroll.Direction == ChartDragDirection.Right ? -step : step), false, null, null, false, true);
+chart.CheckAndSeti1(chart.MainWindow.LastBar + (scroll.Direction == ChartDragDirection.Right ? -step : step), false, null, null, false, true);
 anyAction = true;
 }
 break;
 case ChartProperty.ScrollToNextBar:
 if (chart != null) {
 // Moves the main window's position forward by one.
-chart.CheckAndSeti1(chart.MainWindow.Position + 1d, false, null, null, false, false);
+chart.CheckAndSeti1(chart.MainWindow.LastBar + 1d, false, null, null, false, false);
 }
 break;
 case ChartProperty.Zoom:
@@ -490,12 +490,12 @@ double barBefore = Math.Round(chart.MainWindow.Scale.TimeToBar(timeBefore));
 chart.MainWindow.ZoomIn();
 decimal timeAfter = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barAfter = Math.Round(chart.MainWindow.Scale.TimeToBar(timeAfter));
-chart.CheckAndSeti1(chart.MainWindow.Position + (barBefore - barAfter), true, null, null, false, false);
+chart.CheckAndSeti1(chart.MainWindow.LastBar + (barBefore - barAfter), true, null, null, false, false);
 }
 else {
 // Without a cursor location, the zoom keeps the current position.
 chart.MainWindow.ZoomIn();
-chart.CheckAndSeti1(chart.MainWindow.Position, false, null, null, false, false);
+chart.CheckAndSeti1(chart.MainWindow.LastBar, false, null, null, false, false);
 }
 // Once no further zoom-in is possible, rect zoom is switched off through its normal toggle and the
 // flag records this, so the next zoom-out can switch it back on.
@@ -518,11 +518,11 @@ double barBefore = Math.Round(chart.MainWindow.Scale.TimeToBar(timeBefore));
 chart.MainWindow.ZoomOut();
 decimal timeAfter = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barAfter = Math.Round(chart.MainWindow.Scale.TimeToBar(timeAfter));
-chart.CheckAndSeti1(chart.MainWindow.Position + (barBefore - barAfter), true, null, null, false, false);
+chart.CheckAndSeti1(chart.MainWindow.LastBar + (barBefore - barAfter), true, null, null, false, false);
 }
 else {
 chart.MainWindow.ZoomOut();
-chart.CheckAndSeti1(chart.MainWindow.Position, false, null, null, false, false);
+chart.CheckAndSeti1(chart.MainWindow.LastBar, false, null, null, false, false);
 }
 if (chart.Navigator != null) {
 chart.Invalidate();

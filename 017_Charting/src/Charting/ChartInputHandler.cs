@@ -39,7 +39,7 @@ namespace Charting
                 chart.MainWindow.ZoomIn();
             else
                 chart.MainWindow.ZoomOut();
-            chart.CheckAndSeti1(chart.MainWindow.Position);
+            chart.CheckAndSeti1(chart.MainWindow.LastBar);
             StateChanged?.Invoke(this, EventArgs.Empty);
             return true;
         }

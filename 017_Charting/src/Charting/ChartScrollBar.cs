@@ -92,8 +92,8 @@ namespace Charting {
                 rightX = trackRect.Right;
                 leftX = trackRect.Left;
             } else {
-                rightX = trackRect.Left + (int)Math.Round((window.i1 + 1)*coeff) + 1;
-                leftX = trackRect.Left + (int)Math.Round((window.i1 - window.VisibleBarCount)*coeff);
+                rightX = trackRect.Left + (int)Math.Round((window.LastBar + 1)*coeff) + 1;
+                leftX = trackRect.Left + (int)Math.Round((window.LastBar - window.VisibleBarCount)*coeff);
                 if (leftX < trackRect.Left) {
                     leftX = trackRect.Left;
                 }
@@ -127,12 +127,12 @@ namespace Charting {
             if (delta < 1) {
                 delta = 1;
             }
-            return Math.Round(chart.MainWindow.i1 + (leftArrowClick ? -delta : delta));
+            return Math.Round(chart.MainWindow.LastBar + (leftArrowClick ? -delta : delta));
         }
 
         protected virtual double calcShiftByWheel(int delta) {
             if (Series == null) {
-                return chart.MainWindow.i1;
+                return chart.MainWindow.LastBar;
             }
             // A wheel notch of 120 scrolls about 1/30 of the scrollable bars, and at least one.
             // Partial notches that round to 0 still move by +1, even when the delta is negative.
@@ -141,7 +141,7 @@ namespace Charting {
             if (sh == 0) {
                 sh = 1;
             }
-            return chart.MainWindow.i1 + sh;
+            return chart.MainWindow.LastBar + sh;
         }
 
         public override bool ProcessMouseMove(ChartHitMouseEventArgs e) {

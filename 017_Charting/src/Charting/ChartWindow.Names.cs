@@ -5,8 +5,6 @@ namespace Charting
     /// <summary>The window's members under the names the action processor uses.</summary>
     public partial class ChartWindow
     {
-        /// <summary>The index of the window's last (rightmost) bar.</summary>
-        public double Position => LastBar;
         /// <summary>The height of the window's area, in pixels.</summary>
         public int Height => ClientRectangle.Height;
         /// <summary>A data box is shown over the window.</summary>

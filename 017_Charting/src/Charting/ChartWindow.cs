@@ -987,13 +987,6 @@ namespace Charting
             set { lastBarIndex = value; }
         }
 
-        public int LastBarIndex => LastBar;
-        public int LastVisibleIndex { get { return LastBar; } set { LastBar = value; } }
-        public int LastVisibleBar => LastBar;
-        public int EndPosition => LastBar;
-        public int i1 => LastBar;
-        public int fhi => LastBar;
-
         /// <summary>
         /// A scroll asked for while the chart is busy; the chart applies it on its next paint.
         /// </summary>

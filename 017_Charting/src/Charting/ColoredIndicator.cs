@@ -80,10 +80,10 @@ namespace Charting
             // Values are passed through the converter only in the price pane (cnd 0); in other
             // panes they stay raw.
             ValueConverter converter = cnd == 0 ? priceSeries.ecc.ActiveConverter : null; //Если без преобразования, то не оборачиваем 
-            int lastIndex = window.fhi;
+            int lastIndex = window.LastBar;
             // The scan runs from the last visible bar back over VisibleBarCount bars, inclusive at
             // both ends. With fhi 100 and 50 visible bars it covers bars 100 down to 50.
-            int firstIndex = (int) (window.fhi - window.VisibleBarCount);
+            int firstIndex = (int) (window.LastBar - window.VisibleBarCount);
 
             bool validValueFound = false;
             for (int lineIndex = 0; lineIndex < data.Length; lineIndex++)

@@ -88,10 +88,10 @@ namespace Charting {
                     colorShadow = Color.FromArgb(colorInt);
                     colorBgShadow = Color.FromArgb(colorBgInt);
                 }
-                int max = window.fhi;
+                int max = window.LastBar;
                 // Bars are walked right to left, from the newest visible bar back VisibleBarCount
                 // bars. This gives VisibleBarCount + 1 iterations.
-                int min = (int)(window.fhi - window.VisibleBarCount);
+                int min = (int)(window.LastBar - window.VisibleBarCount);
                 double xFirst = window.ClientRectangle.Right - window.BarSpacing;
                 double halfTickSize = window.BarSpacing / 2;
                 for (int i = max; i >= min; i--) {
@@ -170,8 +170,8 @@ namespace Charting {
                             int penStyle = indicatorModule.LineStyles[i];
                             CommonVectorStorage barsColorGradientProc =
                                 new LineMarkerColors(indicatorModule.Lines[i]);
-                            int max = window.fhi;
-                            int min = (int) (window.fhi - window.VisibleBarCount);
+                            int max = window.LastBar;
+                            int min = (int) (window.LastBar - window.VisibleBarCount);
                             double xFirst = window.ClientRectangle.Right - window.BarSpacing;
                             double halfTickSize = window.BarSpacing / 2;
                             for (int i1 = max; i1 >= min; i1--) {
@@ -237,8 +237,8 @@ namespace Charting {
                             App.Drawing.ArrowMarker indicator = new App.Drawing.ArrowMarker(line);
                             // The upper bound is capped at the last bar that exists after the
                             // shift, so no arrow is placed past the series end.
-                            int max = Math.Min(window.fhi, cashItemSeries.Count + baseItemsDeltaIndex - 1);
-                            int min = (int) (window.fhi - window.VisibleBarCount);
+                            int max = Math.Min(window.LastBar, cashItemSeries.Count + baseItemsDeltaIndex - 1);
+                            int min = (int) (window.LastBar - window.VisibleBarCount);
                             double halfTickSize = window.BarSpacing / 2;
                             CommonVectorStorage barsColorGradientProc =
                                 new LineMarkerColors(indicatorModule.Lines[i]);
@@ -278,8 +278,8 @@ namespace Charting {
                                                             .AppTheme.Colors.Chart_IndicatorLineHover
                                                       : Color.FromArgb(indicatorModule.LineColors[i]), width);
                             int tickSize = (int) window.BarSpacing;
-                            int max = window.fhi;
-                            int min = (int) (window.fhi - window.VisibleBarCount);
+                            int max = window.LastBar;
+                            int min = (int) (window.LastBar - window.VisibleBarCount);
                             double xFirst = window.ClientRectangle.Right - window.BarSpacing;
                             for (int i1 = max; i1 >= min; i1--) {
                                 int index = cashItemSeries.GetIndex(i1 - baseItemsDeltaIndex, CompareMode.Exact);
@@ -350,8 +350,8 @@ namespace Charting {
                 indicatorModule.BarStamps.Graphics;
             // These use the same right-to-left bar walk as Draw. Here xFirst is the bar's left
             // edge, moved back one bar width after each bar.
-            int max = window.fhi;
-            int min = (int) (window.fhi - window.VisibleBarCount);
+            int max = window.LastBar;
+            int min = (int) (window.LastBar - window.VisibleBarCount);
             double halfTickSize = window.BarSpacing / 2;
             double xFirst = window.ClientRectangle.Right - window.BarSpacing;
             for (int i = max; i >= min; i--) {
@@ -556,8 +556,8 @@ namespace Charting {
             if (cashItemSeries == null) {
                 return false;
             }
-            int max1 = window.fhi;
-            int min1 = (int) (window.fhi - window.VisibleBarCount);
+            int max1 = window.LastBar;
+            int min1 = (int) (window.LastBar - window.VisibleBarCount);
             bool isSuccess = false;
             // The conversion rule matches Draw, so the autoscale range lines up with what is
             // plotted.

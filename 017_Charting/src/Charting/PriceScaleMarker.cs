@@ -74,7 +74,7 @@ namespace Charting
                 // With a points converter, the pixels for bars past the last visible index are
                 // added to the cursor X. For example, 100 visible bars, last index 90 and bar
                 // width 5 give an offset of 50 pixels. A negative result is clamped to 0.
-                Xdif_pixel = (window.VisibleBarCount - window.LastVisibleIndex) * window.BarWidth;
+                Xdif_pixel = (window.VisibleBarCount - window.LastBar) * window.BarWidth;
                 if (Xdif_pixel < 0)
                     Xdif_pixel = 0;
             }

@@ -17,7 +17,7 @@ namespace Charting
         {
             min = double.MaxValue;
             max = double.MinValue;
-            int last = System.Math.Min(window.LastVisibleIndex, series.Count - 1);
+            int last = System.Math.Min(window.LastBar, series.Count - 1);
             for (int i = System.Math.Max(0, last - (int)window.VisibleBarCount); i <= last; i++)
             {
                 double value = series.GetValue(i, 1);

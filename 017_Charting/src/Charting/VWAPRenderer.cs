@@ -184,9 +184,9 @@ namespace Charting
                 decimal end = default(decimal);
                 // The window's time span runs from the open of the first visible bar to the open
                 // of the last bar.
-                series.GetBarBounds(window.LastBarIndex - (int)window.VisibleBarCount, ref start, ref end);
+                series.GetBarBounds(window.LastBar - (int)window.VisibleBarCount, ref start, ref end);
                 interval.Min = (long)start;
-                series.GetBarBounds(window.LastBarIndex, ref start, ref end);
+                series.GetBarBounds(window.LastBar, ref start, ref end);
                 interval.Max = (long)start;
                 if (ChartStyles.ValueRange<long>.AreDifferent(interval, ChartStyles.ValueRange<long>.Empty()))
                 {

@@ -39,7 +39,7 @@ namespace Charting
             gr.SetClip(window.PlotRectangle);
             // The loop runs from one bar before the first visible one up to the last visible bar;
             // indices outside the series are skipped below.
-            for (var i = (int)(window.LastVisibleIndex - window.VisibleBarCount); i <= window.LastVisibleIndex; i++)
+            for (var i = (int)(window.LastBar - window.VisibleBarCount); i <= window.LastBar; i++)
             {
                 if (i >= 0 && i < Series.Count)
                 {

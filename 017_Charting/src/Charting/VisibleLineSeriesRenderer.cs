@@ -26,8 +26,8 @@ namespace Charting
 
             // The range runs one bar wider than VisibleBarCount. Indexes outside the series are
             // skipped, so if none are inside, true is still returned with min above max.
-            int visibleBarFirst = window.LastVisibleIndex - (int)window.VisibleBarCount; //label first visible
-            int visibleBarLast = window.LastVisibleIndex; //label last visible
+            int visibleBarFirst = window.LastBar - (int)window.VisibleBarCount; //label first visible
+            int visibleBarLast = window.LastBar; //label last visible
 
             for (int i = visibleBarFirst; i <= visibleBarLast; i++)
             {
@@ -51,7 +51,7 @@ namespace Charting
             var fpoints = new List<PointF>();
 
             int maxI = (int)window.VisibleBarCount; // amount of visible bars on window
-            var visibleBarFirst = window.LastVisibleIndex - maxI; //label first visible
+            var visibleBarFirst = window.LastBar - maxI; //label first visible
             // Both bounds are widened by one bar so the line reaches past the window edges. The
             // step back to -1 is taken only when an earlier bar exists.
             maxI = maxI + 1; //for drawing a good line we need count + 1

@@ -393,8 +393,8 @@ namespace Charting
 
                 // Builds bar data only for the bars visible in the preview, ending at its
                 // EndPosition.
-                int width = (int)(tooltipContainer.EndPosition - tooltipContainer.VisibleBarCount) + 1;
-                info.BuildBarInfos(width, tooltipContainer.EndPosition, chartPlot.CurrentInstrument);
+                int width = (int)(tooltipContainer.LastBar - tooltipContainer.VisibleBarCount) + 1;
+                info.BuildBarInfos(width, tooltipContainer.LastBar, chartPlot.CurrentInstrument);
 
                 // The brush is reused and only recoloured when the chart background changes.
                 if (chartPlot.BackColor != hashbrush.Color)
@@ -418,7 +418,7 @@ namespace Charting
 
                 App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, containerBounds, 8, "", null, Color.Empty, tooltipBorderPen, false, null, null, false, false);
 
-                DateTime dateOfCurrentValue = new DateTime(par.Chart.CurrentSeries.GetTimeExact(tooltipContainer.EndPosition, 0), DateTimeKind.Utc);
+                DateTime dateOfCurrentValue = new DateTime(par.Chart.CurrentSeries.GetTimeExact(tooltipContainer.LastBar, 0), DateTimeKind.Utc);
                 // Year 1 means the time lookup gave no date, so a dash is shown instead.
                 // The bar's time as the chart captions a bar for its period (client time zone).
                 string dateText = (dateOfCurrentValue.Year > 1) ? Charting3.PeriodHelper.FormatDateByPeriod(dateOfCurrentValue, par.Chart.CurrentTimeFrame.Period, AppHost.AppContext.Instance.GetSession(), AppHost.AppContext.Instance.AccountData.DCache) : "-";
@@ -854,12 +854,12 @@ namespace Charting
             decimal v0 = 0, v1 = 0;
 
             // Рассчитываем смещения баров 
-            volumeProfile.GetBarBounds(window.EndPosition - (int)window.VisibleBarCount, ref v0, ref v1);
+            volumeProfile.GetBarBounds(window.LastBar - (int)window.VisibleBarCount, ref v0, ref v1);
 
             // Bar bounds come back as tick counts. dt0 is the start of the first visible bar and
             // dt1 is the end of the last one.
             DateTime dt0 = new DateTime((long)v0);
-            volumeProfile.GetBarBounds(window.EndPosition, ref v0, ref v1);
+            volumeProfile.GetBarBounds(window.LastBar, ref v0, ref v1);
             DateTime dt1 = new DateTime((long)v1);
 
             foreach (VolumeBin vp in VolumeProfiles)

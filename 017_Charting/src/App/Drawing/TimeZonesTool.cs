@@ -41,11 +41,11 @@ namespace App.Drawing
 			int previous = 1;
 			// Offsets follow the Fibonacci sequence 1, 2, 3, 5, 8 and so on. The previous value is
 			// recovered as offset minus previous, so no temporary variable is needed.
-			while (offset + startBar <= ww.LastBarIndex)
+			while (offset + startBar <= ww.LastBar)
 			{
 				// X is measured back from the right edge in bar widths, with a shift of 2 bars.
 				// Example: LastBarIndex=100, a bar index of 98 and BarWidth=5 give Right-20.
-				int lineX = (int)((double)clientRect.Right - (double)(ww.LastBarIndex - (offset + startBar) + 2) * ww.BarWidth);
+				int lineX = (int)((double)clientRect.Right - (double)(ww.LastBar - (offset + startBar) + 2) * ww.BarWidth);
 				if (lineX > clientRect.X && lineX < clientRect.Right)
 				{
 					int top = clientRect.Y + 2;
