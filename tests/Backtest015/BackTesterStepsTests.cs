@@ -83,17 +83,17 @@ namespace Tests.Backtest015
                 var eur = manager.DCache.Instruments.GetAllInstruments().First(i => i.ShortName == "EUR/USD");
                 DateTime now = DateTime.UtcNow;
                 var request = new Charting3.HistoryRequest();
-                request.Options = new Charting3.TimeFrameInfo(1, 1, TradeApplication.Instance.Session.SpreadPlan);
-                request.FromTicks = now.AddDays(-80).Ticks;
-                request.ToTicks = now.Ticks;
+                request.Options = new Charting3.TimeFrameInfo(1, 1, TradeApplication.Instance.Session.SelectedSpreadPlan);
+                request.StartTicks = now.AddDays(-80).Ticks;
+                request.EndTicks = now.Ticks;
                 request.SetInstrument(eur);
                 var history = new LargeData.StreamingCashItem(eur.InstrumentDescription, manager.ActiveCache, request.Options);
                 history.Load(request);
 
                 var bars = history.GetBars();
                 Assert.True(bars.Count > Charting3.ChartHost.MaxBarsCount, "bars " + bars.Count);
-                Assert.InRange(bars[0].LeftTicks, request.FromTicks - TimeSpan.TicksPerMinute, request.FromTicks);
-                Assert.InRange(bars[bars.Count - 1].LeftTicks, request.ToTicks - 2 * TimeSpan.TicksPerMinute, request.ToTicks);
+                Assert.InRange(bars[0].LeftTicks, request.StartTicks - TimeSpan.TicksPerMinute, request.StartTicks);
+                Assert.InRange(bars[bars.Count - 1].LeftTicks, request.EndTicks - 2 * TimeSpan.TicksPerMinute, request.EndTicks);
                 Assert.Equal(bars.Count - 1, (bars[bars.Count - 1].LeftTicks - bars[0].LeftTicks) / TimeSpan.TicksPerMinute);
                 Assert.True(history.PotentiallyBigData);
             }

@@ -46,8 +46,8 @@ namespace Tests.Connect006
                 HistoryRequest request = new HistoryRequest();
                 request.SetInstrument(instrument);
                 DateTime now = DateTime.UtcNow;
-                request.FromTicks = now.AddHours(-2).Ticks;
-                request.ToTicks = now.Ticks;
+                request.StartTicks = now.AddHours(-2).Ticks;
+                request.EndTicks = now.Ticks;
                 request.Options = new TimeFrameInfo(1, 1001);
 
                 List<BaseInterval> bars = TradeApplication.Instance.FirstConnection.GetHistory2(request);
@@ -59,7 +59,7 @@ namespace Tests.Connect006
                 {
                     BaseInterval bar = bars[i];
                     Assert.Equal(minute, bar.RightTicks - bar.LeftTicks);
-                    Assert.InRange(bar.LeftTicks, request.FromTicks - minute, request.ToTicks);
+                    Assert.InRange(bar.LeftTicks, request.StartTicks - minute, request.EndTicks);
                     Assert.True(bar.IsValidBar);
                     Assert.True(bar.Values[BaseInterval.IndexHigh] >= bar.Values[BaseInterval.IndexLow]);
                     if (i > 0)
@@ -91,8 +91,8 @@ namespace Tests.Connect006
                     HistoryRequest request = new HistoryRequest();
                     request.SetInstrument(instrument);
                     DateTime now = DateTime.UtcNow;
-                    request.FromTicks = now.AddMinutes(-1).Ticks;
-                    request.ToTicks = now.Ticks;
+                    request.StartTicks = now.AddMinutes(-1).Ticks;
+                    request.EndTicks = now.Ticks;
                     request.Options = new TimeFrameInfo(0, historyType);
 
                     List<BaseInterval> ticks = TradeApplication.Instance.FirstConnection.GetHistory2(request);
@@ -107,7 +107,7 @@ namespace Tests.Connect006
                     {
                         BaseInterval tick = ticks[i];
                         Assert.Equal(tick.LeftTicks, tick.RightTicks);
-                        Assert.InRange(tick.LeftTicks, request.FromTicks, request.ToTicks);
+                        Assert.InRange(tick.LeftTicks, request.StartTicks, request.EndTicks);
                         if (historyType == 1)
                             Assert.True(tick.Values[0] < tick.Values[1]);
                         else

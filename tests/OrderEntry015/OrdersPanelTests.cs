@@ -119,7 +119,7 @@ namespace Tests.OrderEntry015
 
                 grid.SelectRow((QuickTableControls.TableRow)grid.Rows[0]);
                 // (the handler's own check, which else reports its refusal in a modal message box)
-                Assert.True(TradeAllowance.CheckPositionsClose(panel.GetSelectedPositions().ToArray()).IsAllowed, "the selected position may not be closed");
+                Assert.True(TradeAllowance.CheckPositionsClose(panel.GetSelectedPositions().ToArray()).IsBlocked, "the selected position may not be closed");
                 panel.OnClosePositionsMarket(panel, EventArgs.Empty);
                 dialog = Application.OpenForms.OfType<Screens.ClosePositionsForm>().SingleOrDefault();
                 Assert.True(dialog != null, "the close asked no confirmation");
@@ -251,8 +251,8 @@ namespace Tests.OrderEntry015
                 QuickTableControls.QuickTable grid = panel.PositionStore;
                 Charting3.HistoryRequest request = new Charting3.HistoryRequest();
                 request.SetInstrument(eurUsd);
-                request.FromTicks = DateTime.UtcNow.AddMinutes(-10).Ticks;
-                request.ToTicks = DateTime.UtcNow.Ticks;
+                request.StartTicks = DateTime.UtcNow.AddMinutes(-10).Ticks;
+                request.EndTicks = DateTime.UtcNow.Ticks;
                 request.Options = new Charting3.TimeFrameInfo(1, 1001);
                 Assert.NotEmpty(TradeApplication.Instance.FirstConnection.GetHistory2(request));
 

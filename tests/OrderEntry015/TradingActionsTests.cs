@@ -200,8 +200,8 @@ namespace Tests.OrderEntry015
                 cache.ConnectionManager.PlaceOrder(Limit(cache, eurUsd, account, 0.5));
                 Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1), "the order is not working");
 
-                Assert.True(TradeAllowance.CheckOrdersSl(orders.Orders.ToArray()).IsAllowed, "the stop loss was refused");
-                Assert.True(TradeAllowance.CheckOrdersTp(orders.Orders.ToArray()).IsAllowed, "the take profit was refused");
+                Assert.True(TradeAllowance.CheckOrdersSl(orders.Orders.ToArray()).IsBlocked, "the stop loss was refused");
+                Assert.True(TradeAllowance.CheckOrdersTp(orders.Orders.ToArray()).IsBlocked, "the take profit was refused");
                 cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
                 Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the order stayed");
             }
@@ -314,7 +314,7 @@ namespace Tests.OrderEntry015
                 panel.PositionStore.SelectRow((QuickTableControls.TableRow)panel.PositionStore.Rows[0]);
                 panel.OnPopupOpening(panel, new System.ComponentModel.CancelEventArgs());
                 ToolStripMenuItem modify = (ToolStripMenuItem)typeof(Positions.PositionsPanel).GetField("modifyMenuItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
-                Assert.True(panel.ValidateSelection().IsAllowed, "the selection may not be modified");
+                Assert.True(panel.ValidateSelection().IsBlocked, "the selection may not be modified");
                 Assert.True(modify.Enabled, "Modify is disabled: " + modify.ToolTipText);
                 modify.PerformClick();
 
@@ -437,7 +437,7 @@ namespace Tests.OrderEntry015
                 object panel = typeof(Screens.ModifyOrderScreen).GetField("modifyPanel", field).GetValue(Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Single());
                 decimal step = (decimal)typeof(OrderEntry.AdvancedOrderEntry).GetMethod("CalculateQuantityStep", field).Invoke(panel, null);
 
-                Assert.Equal(Trading.Orders.LotLimits.GetLotStep(order.Account, order.Instrument, order.ProductType), step);
+                Assert.Equal(Trading.Orders.LotLimits.GetLotStep(order.Account, order.Instrument, order.ProductCategory), step);
                 Cancel(order);
             }
             finally
@@ -461,7 +461,7 @@ namespace Tests.OrderEntry015
                 ProtectiveOrder order = OpenModifyScreenOfAnOrderWithStopLoss(0.4995);
                 OrderEntry.ModifyOrderPanel panel = (OrderEntry.ModifyOrderPanel)typeof(Screens.ModifyOrderScreen).GetField("modifyPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Single());
 
-                var limits = (Dictionary<string, OrderEntry.ControlParameter>)typeof(OrderEntry.AdvancedOrderEntry).GetMethod("CreateParamSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(panel, new object[] { order.Account.ToString(), order.Instrument, order.OrderType, order.ProductType });
+                var limits = (Dictionary<string, OrderEntry.ControlParameter>)typeof(OrderEntry.AdvancedOrderEntry).GetMethod("CreateParamSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(panel, new object[] { order.Account.ToString(), order.Instrument, order.OrderType, order.ProductCategory });
                 Assert.True(limits["Quantity"].maxAmount > limits["Quantity"].minAmount, "no quantity range");
                 Cancel(order);
             }

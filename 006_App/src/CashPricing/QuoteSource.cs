@@ -273,7 +273,7 @@ namespace CashPricing
 			var openTicks = new DateTime(quoteTime, DateTimeKind.Utc);
 
 			quoteMsgT.quoteAdditionalInfo.AccumultedVolume = (int)volumeAccumulated;
-			quoteMsgT.ApplyData(m_data, -200, 1, close, open, openTicks, ask, bid, barInterval != null ? barInterval.SessionFlag : MainTypes.MAIN_CONTINUOUS1);
+			quoteMsgT.ApplyData(m_data, -200, 1, close, open, openTicks, ask, bid, barInterval != null ? barInterval.Session : MainTypes.MAIN_CONTINUOUS1);
 
 			quoteMsgT.quoteAdditionalInfo.CrossPrice = crossRate;
 			quoteMsgT.quoteAdditionalInfo.Day = openTicks.Day;
@@ -287,7 +287,7 @@ namespace CashPricing
 			lastDealMsg.cTime = openTicks;
 			lastDealMsg.Price = lastDealPrice;
 			lastDealMsg.Size = lastDealVolume;
-			lastDealMsg.SessionFlag = barInterval != null ? barInterval.SessionFlag : MainTypes.MAIN_CONTINUOUS1;
+			lastDealMsg.SessionFlag = barInterval != null ? barInterval.Session : MainTypes.MAIN_CONTINUOUS1;
 			lastDealMsg.LType = agressorFlag;
 			lastDealMsg.quoteAdditionalInfo.CrossPrice = crossRate;
 			lastDealMsg.quoteAdditionalInfo.InstrumentDescription = m_data;
@@ -332,7 +332,7 @@ namespace CashPricing
 
 			if ((intervalBid != null) && (intervalAsk != null))
 			{
-				if (intervalBid.SessionFlag != intervalAsk.SessionFlag)
+				if (intervalBid.Session != intervalAsk.Session)
 					throw new Exception("QuoteSource::CreateMessageBy::Bid/Ask session tipe are not equal");
 			}
 
@@ -373,7 +373,7 @@ namespace CashPricing
 			var quoteMsgT = message_container.Quote1;
 			var maxTime = Math.Max(bidTimeExt, askTimeExt);
 			var openTimeCommon = new DateTime(maxTime, DateTimeKind.Utc);
-			var intervalAsk_SessType = intervalAsk != null ? intervalAsk.SessionFlag : MainTypes.MAIN_CONTINUOUS1;
+			var intervalAsk_SessType = intervalAsk != null ? intervalAsk.Session : MainTypes.MAIN_CONTINUOUS1;
 
 			quoteMsgT.quoteAdditionalInfo.AccumultedVolume = (int)volumeAccumulated;
 			quoteMsgT.ApplyData(m_data, -200, 1, ask,
@@ -387,7 +387,7 @@ namespace CashPricing
 
 			var lastDealMsg = message_container.Quote3;
 
-			var intervalLastDeal_SessType1 = intervalLastDeal != null ? intervalLastDeal.SessionFlag : MainTypes.MAIN_CONTINUOUS1;
+			var intervalLastDeal_SessType1 = intervalLastDeal != null ? intervalLastDeal.Session : MainTypes.MAIN_CONTINUOUS1;
 			var intervalLastDeal_LType = intervalLastDeal != null ? intervalLastDeal.AgressorFlag : (Quote3Message.AgressorFlagType)255;
 
 			var openTime3 = new DateTime(lastDealTimeExt, DateTimeKind.Utc);

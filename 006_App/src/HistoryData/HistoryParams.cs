@@ -55,14 +55,14 @@ namespace HistoryData
 
         public long StartTimeStampBar
         {
-            get { return this.FromTicks; }
-            set { this.FromTicks = value; }
+            get { return this.StartTicks; }
+            set { this.StartTicks = value; }
         }
 
         public long EndTimeStampBar
         {
-            get { return this.ToTicks; }
-            set { this.ToTicks = value; }
+            get { return this.EndTicks; }
+            set { this.EndTicks = value; }
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace HistoryData
 
             public SpreadPlan SpreadPlan
             {
-                get { return this.timeFrame.SpreadPlan; }
+                get { return this.timeFrame.Plan; }
             }
 
             public int GetAggregationValue()

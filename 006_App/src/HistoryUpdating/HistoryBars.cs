@@ -23,7 +23,7 @@ namespace HistoryUpdating
             long end = lastTimestamp > 1 ? UnixEpochTicks + lastTimestamp * TimeSpan.TicksPerSecond : long.MaxValue;
             foreach (HistoryBar bar in bars)
             {
-                if (bar.Timestamp <= end)
+                if (bar.LeftTicks <= end)
                 {
                     result.Add(bar);
                 }

@@ -24,12 +24,12 @@ namespace SpreadHistory
             Dictionary<long, HistoryBar> asks = new Dictionary<long, HistoryBar>();
             foreach (HistoryBar askBar in askBars)
             {
-                asks[askBar.Timestamp] = askBar;
+                asks[askBar.LeftTicks] = askBar;
             }
             foreach (HistoryBar bidBar in bidBars)
             {
                 HistoryBar askBar;
-                if (!asks.TryGetValue(bidBar.Timestamp, out askBar))
+                if (!asks.TryGetValue(bidBar.LeftTicks, out askBar))
                 {
                     continue;
                 }

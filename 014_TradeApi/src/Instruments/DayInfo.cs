@@ -257,7 +257,7 @@ namespace TradeApi.Instruments
 
 			// The account is fixed at construction; if the current account changes later, the
 			// account-priced values still use this one.
-			account = TradeHistory.TradeApplication.Instance?.Session?.CurrentAccount;
+			account = TradeHistory.TradeApplication.Instance?.Session?.SelectedAccount;
 		}
 
 		Account account;

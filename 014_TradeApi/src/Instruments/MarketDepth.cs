@@ -56,7 +56,7 @@ namespace TradeApi.Instruments
 
 			// Bound to the account that is current at the first call; later account changes do not
 			// re-bind it.
-			asks = res.GetAskBook(TradeHistory.TradeApplication.Instance.Session.CurrentAccount);
+			asks = res.GetAskBook(TradeHistory.TradeApplication.Instance.Session.SelectedAccount);
 			return true;
 		}
 
@@ -66,7 +66,7 @@ namespace TradeApi.Instruments
 			if (res == null)
 				return false;
 
-			bids = res.GetBidBook(TradeHistory.TradeApplication.Instance.Session.CurrentAccount);
+			bids = res.GetBidBook(TradeHistory.TradeApplication.Instance.Session.SelectedAccount);
 			return true;
 		}
 

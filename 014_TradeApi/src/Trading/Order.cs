@@ -256,12 +256,12 @@ namespace TradeApi.Trading
         /// <summary>
         /// Gets the Order type of placed order.
         /// </summary>
-        public OrderType Type => (OrderType)order.Type;
+        public OrderType Type => (OrderType)order.OrderType;
 
         /// <summary>
         /// Gets the Order's Product Type
         /// </summary>
-        public ProductType ProductType => order.ProductType;
+        public ProductType ProductType => order.ProductCategory;
 
         /// <summary>
         /// The Account wrapper is built once per Order wrapper. It compares equal to other wrappers

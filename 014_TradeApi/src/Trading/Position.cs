@@ -105,7 +105,7 @@ namespace TradeApi.Trading
             }
         }
 
-        public ProductType ProductType => position.ProductType;
+        public ProductType ProductType => position.ProductCategory;
 
         public string SuperPositionId
         {

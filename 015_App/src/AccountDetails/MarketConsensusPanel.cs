@@ -148,22 +148,22 @@ namespace AccountDetails
             if (LongTable != null)
             {
                 LongTable.ThemeChanged();
-                LongTable.SelectionForeColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_HeaderTextColor;
-                LongTable.SelectionBackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_SelectedBackColor;
+                LongTable.SelectionForeColor = AppStyle.GetInstance().ActiveTheme.Colors.MarketConsensusPanel_Table_HeaderTextColor;
+                LongTable.SelectionBackColor = AppStyle.GetInstance().ActiveTheme.Colors.MarketConsensusPanel_Table_SelectedBackColor;
             }
             ShortBarChart?.ThemeChanged();
             if (ShortTable != null)
             {
                 ShortTable.ThemeChanged();
-                ShortTable.SelectionForeColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_HeaderTextColor;
-                ShortTable.SelectionBackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_SelectedBackColor;
+                ShortTable.SelectionForeColor = AppStyle.GetInstance().ActiveTheme.Colors.MarketConsensusPanel_Table_HeaderTextColor;
+                ShortTable.SelectionBackColor = AppStyle.GetInstance().ActiveTheme.Colors.MarketConsensusPanel_Table_SelectedBackColor;
             }
             MarketConsensusFilter.LoadBrushes();
             if (InstrumentFilterTable != null)
             {
-                InstrumentFilterTable.BackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_FilterPanelBackgroundColor;
-                InstrumentFilterTable.TextBox_BackColor = AppStyle.GetInstance().CurrentTheme.Brushes.TextBoxBackgroundBrush;
-                InstrumentFilterTable.TextBox_ForeColor = AppStyle.GetInstance().CurrentTheme.Brushes.TextBoxForegroundBrush;
+                InstrumentFilterTable.BackColor = AppStyle.GetInstance().ActiveTheme.Colors.MarketConsensusPanel_FilterPanelBackgroundColor;
+                InstrumentFilterTable.TextBox_BackColor = AppStyle.GetInstance().ActiveTheme.Brushes.TextBoxBackgroundBrush;
+                InstrumentFilterTable.TextBox_ForeColor = AppStyle.GetInstance().ActiveTheme.Brushes.TextBoxForegroundBrush;
             }
         }
 
@@ -301,7 +301,7 @@ namespace AccountDetails
         {
             if (selectedInstrument != null && Core?.LogicManager?.DCache?.marketDepthCache != null)
             {
-                Core.LogicManager.DCache.marketDepthCache.Subscribe(this, selectedInstrument.Key);
+                Core.LogicManager.DCache.marketDepthCache.Subscribe(this, selectedInstrument.Id);
             }
         }
 
@@ -309,7 +309,7 @@ namespace AccountDetails
         {
             if (selectedInstrument != null && Core?.LogicManager?.DCache?.marketDepthCache != null)
             {
-                Core.LogicManager.DCache.marketDepthCache.Unsubscribe(this, selectedInstrument.Key);
+                Core.LogicManager.DCache.marketDepthCache.Unsubscribe(this, selectedInstrument.Id);
             }
         }
 
@@ -426,11 +426,11 @@ namespace AccountDetails
         {
             if (isLong)
             {
-                LongBarChart.MaximumValue = lastMessage.GetLongEntries().Max((i) => i.Value);
+                LongBarChart.MaximumValue = lastMessage.GetLongEntries().Max((i) => i.Percent);
             }
             else
             {
-                ShortBarChart.MaximumValue = lastMessage.GetShortEntries().Max((i) => i.Value);
+                ShortBarChart.MaximumValue = lastMessage.GetShortEntries().Max((i) => i.Percent);
             }
         }
 
@@ -517,7 +517,7 @@ namespace AccountDetails
             UpdateMaximumValue(lastMessage, isTopLong);
             foreach (MarketConsensusEntry item in isTopLong ? lastMessage.GetLongEntries() : lastMessage.GetShortEntries())
             {
-                if (!OrderValidator.IsRouteVisibleToAccount(item.RouteId, account) || !OrderValidator.IsInstrumentGroupVisibleToAccount(item.MarketId, account))
+                if (!OrderValidator.IsRouteVisibleToAccount(item.RouteId, account) || !OrderValidator.IsInstrumentGroupVisibleToAccount(item.InstrumentGroupId, account))
                 {
                     continue;
                 }

@@ -86,9 +86,9 @@ namespace AccountLookup
 			{
 				if (this.provider != null && this.provider.DataStore != null)
 				{
-					return this.provider.DataStore.NonFixedList;
+					return this.provider.DataStore.UseRemoteLookup;
 				}
-				return ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).NonFixedList;
+				return ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).UseRemoteLookup;
 			}
 		}
 

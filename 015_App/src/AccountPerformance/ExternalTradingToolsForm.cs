@@ -156,13 +156,13 @@ namespace AccountPerformance
             switch (externalLinkType)
             {
                 case ExternalLinkType.TradingCentral:
-                    linkImageOriginal = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("external_trading_tools.trading_central_logo_default.png", false);
-                    linkImageHover = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("external_trading_tools.trading_central_logo_hover.png", false);
+                    linkImageOriginal = ThemeManager.GetInstance().ActiveTheme.GetBitmap("external_trading_tools.trading_central_logo_default.png", false);
+                    linkImageHover = ThemeManager.GetInstance().ActiveTheme.GetBitmap("external_trading_tools.trading_central_logo_hover.png", false);
                     controlText = Charting.Localization2.Translate("panel.tradingCentral");
                     break;
                 case ExternalLinkType.Autochartist:
-                    linkImageOriginal = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("external_trading_tools.autochartist_logo_default.png", false);
-                    linkImageHover = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("external_trading_tools.autochartist_logo_hover.png", false);
+                    linkImageOriginal = ThemeManager.GetInstance().ActiveTheme.GetBitmap("external_trading_tools.autochartist_logo_default.png", false);
+                    linkImageHover = ThemeManager.GetInstance().ActiveTheme.GetBitmap("external_trading_tools.autochartist_logo_hover.png", false);
                     controlText = Charting.Localization2.Translate("panel.autochartist");
                     break;
             }
@@ -189,7 +189,7 @@ namespace AccountPerformance
                 // The indexer throws if the button is not in the lookup; only buttons made by
                 // createNewLinkControl have these handlers.
                 control.Image = imageHover[control];
-                control.ForeColor = ThemeManager.GetInstance().ThemeBrushes.Colors.ExternalTradingToolsScreen_LinkItem_ForeColor;
+                control.ForeColor = ThemeManager.GetInstance().ActiveTheme.Colors.ExternalTradingToolsScreen_LinkItem_ForeColor;
             }
         }
 

@@ -374,7 +374,7 @@ namespace AccountPerformance
                     parameters.SetLeg(new OrderLeg
                     {
                         Request = basketOrder.Instrument,
-                        Account = basketOrder.CurrentAccount,
+                        TradingAccount = basketOrder.CurrentAccount,
                         Legs = basketOrder.Legs,
                         OrderTypeId = basketOrder.OrderType
                     });

@@ -480,13 +480,13 @@ namespace Accounts
                 case AccountValueId.Commissions:
                     return account.CommissionPlan == null ? "<no commission>" : account.CommissionPlan.Name;
                 case AccountValueId.Swap:
-                    return account.SwapPlan == null ? "<no swap>" : account.SwapPlan.Name;
+                    return account.SwapPlan == null ? "<no swap>" : account.SwapPlan.Description;
                 case AccountValueId.Spreads:
                     return account.SpreadPlan == null ? "<no spread>" : account.SpreadPlan.Name;
                 case AccountValueId.Markups:
                     return account.CrossratesPlan == null ? "<no markups>" : account.CrossratesPlan.Name;
                 case AccountValueId.MarketDataCharging:
-                    return account.ChargingPlan == null ? "<no Market data charging>" : account.ChargingPlan.Name;
+                    return account.ChargingPlan == null ? "<no Market data charging>" : account.ChargingPlan.Source;
                 case AccountValueId.InsertOnBalance:
                     return account.interestPlan == null ? "<no interest plan>" : account.interestPlan.getName();
                 case AccountValueId.MarginAndRisks:
@@ -898,13 +898,13 @@ namespace Accounts
                 case AccountValueId.Commissions:
                     return account.CommissionPlan == null ? "<no commission>" : account.CommissionPlan.Name;
                 case AccountValueId.Swap:
-                    return account.SwapPlan == null ? "<no swap>" : account.SwapPlan.Name;
+                    return account.SwapPlan == null ? "<no swap>" : account.SwapPlan.Description;
                 case AccountValueId.Spreads:
                     return account.SpreadPlan == null ? "<no spread>" : account.SpreadPlan.Name;
                 case AccountValueId.Markups:
                     return account.CrossratesPlan == null ? "<no markups>" : account.CrossratesPlan.Name;
                 case AccountValueId.MarketDataCharging:
-                    return account.ChargingPlan == null ? "<no Market data charging>" : account.ChargingPlan.Name;
+                    return account.ChargingPlan == null ? "<no Market data charging>" : account.ChargingPlan.Source;
                 case AccountValueId.InsertOnBalance:
                     return account.interestPlan == null ? "<no interest plan>" : account.interestPlan.getName();
                 case AccountValueId.MarginAndRisks:

@@ -14,7 +14,7 @@ namespace Accounts
 		{
 			TradableId = ((OrderTypes.PositionBase)position).TradableId ?? string.Empty;
 			RouteId = aggregateBySymbol ? -1 : ((OrderTypes.PositionBase)position).RouteId;
-			PositionKeyField = ((OrderTypes.PositionBase)position).ProductType;
+			PositionKeyField = ((OrderTypes.PositionBase)position).ProductCategory;
 		}
 
 		public string TradableId { get; }

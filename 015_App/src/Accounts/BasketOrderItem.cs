@@ -549,7 +549,7 @@ namespace Accounts
                     var func_param = new OrderValidationContext()
                     {
                         Request = _basketOrder.GetInstrument(),
-                        Account = _basketOrder.GetAccount(),
+                        TradingAccount = _basketOrder.GetAccount(),
                         AdvancedParams = _basketOrder.AdvancedParameters
                     };
                     string type_text = type1.FormatParameters(func_param, "| ");

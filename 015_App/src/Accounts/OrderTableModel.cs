@@ -467,7 +467,7 @@ namespace Accounts
                 case 45:
                     if (currentOrder?.GetInstrument() != null)
                     {
-                        return CachedInstrument.GetProductTypeName(currentOrder.GetInstrument(), currentOrder.ProductType);
+                        return CachedInstrument.GetProductTypeName(currentOrder.GetInstrument(), currentOrder.ProductCategory);
                     }
                     return "";
                 case 46:
@@ -484,7 +484,7 @@ namespace Accounts
                     // Null means there is no leverage to show. getColumnLabel case 51 displays it
                     // as the N_A text.
                     if (currentOrder == null) return null;
-                    MarginTypes marginType = RiskPlan.GetCalculateMarginType(currentOrder.GetAccount(), currentOrder.GetInstrument(), currentOrder.ProductType);
+                    MarginTypes marginType = RiskPlan.GetCalculateMarginType(currentOrder.GetAccount(), currentOrder.GetInstrument(), currentOrder.ProductCategory);
                     // Leverage is shown only when the margin type is CPW; every other margin type
                     // yields null.
                     if (marginType == MarginTypes.CPW) return currentOrder.GetLeverage();
@@ -622,7 +622,7 @@ namespace Accounts
                             // This uses the unsigned quantity, so the sign applied in getValue for
                             // sells is not displayed.
                             num = ((SessionSettings.IsQuantityInLots ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)));
-                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, num, SessionSettings.IsQuantityInLots, currentOrder.ProductType);
+                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, num, SessionSettings.IsQuantityInLots, currentOrder.ProductCategory);
                         }
 
                         return num.ToString();
@@ -632,7 +632,7 @@ namespace Accounts
                     {
                         if (o is double && currentOrder != null)
                         {
-                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, SessionSettings.IsQuantityInLots, currentOrder.ProductType);
+                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, SessionSettings.IsQuantityInLots, currentOrder.ProductCategory);
                         }
 
                         // getValue returns double for these columns, so the int branch applies
@@ -756,7 +756,7 @@ namespace Accounts
 
                     if (o is double && currentOrder != null)
                     {
-                        return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, SessionSettings.IsQuantityInLots, currentOrder.ProductType);
+                        return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, SessionSettings.IsQuantityInLots, currentOrder.ProductCategory);
                     }
 
                     // getValue returns double here, so the long branch applies only to values of

@@ -587,7 +587,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return CachedInstrument.GetProductTypeName(position.GetInstrument(),position.ProductType);
+					return CachedInstrument.GetProductTypeName(position.GetInstrument(),position.ProductCategory);
 				}
 				case 44:
 				{
@@ -595,7 +595,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return PriceFormatter.FormatVolume(position.InstrumentInfo,position.AmountAfterSellOrders*(sessionSettings.IsQuantityInLots==false ? position.GetInstrument().LotSize : 1),sessionSettings.IsQuantityInLots,position.ProductType);
+					return PriceFormatter.FormatVolume(position.InstrumentInfo,position.AmountAfterSellOrders*(sessionSettings.IsQuantityInLots==false ? position.GetInstrument().LotSize : 1),sessionSettings.IsQuantityInLots,position.ProductCategory);
 				}
 				// These return empty values; their cells are rendered as action columns by the
 				// table.
@@ -631,7 +631,7 @@ namespace Accounts
 				case 55:
 					// Leverage is only shown when the margin type is hedged positions. Null is
 					// rendered as N/A by getColumnLabel.
-					if(position == null || RiskPlan.GetCalculateMarginType(position.GetAccount(),position.GetInstrument(),position.ProductType)!=MarginTypes.HEDGED_POSITIONS)
+					if(position == null || RiskPlan.GetCalculateMarginType(position.GetAccount(),position.GetInstrument(),position.ProductCategory)!=MarginTypes.HEDGED_POSITIONS)
 					{
 						return null;
 					}
@@ -689,7 +689,7 @@ namespace Accounts
 					{
 						if(position!=null&&position.Instrument!=null)
 						{
-							return PriceFormatter.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductType);
+							return PriceFormatter.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductCategory);
 						}
 					}
 					// Falls back to plain ToString when quantity settings are missing. The
@@ -1016,7 +1016,7 @@ namespace Accounts
 					{
 						if(doubleValue!=0&&position!=null&&position.Instrument!=null)
 						{
-							return PriceFormatter.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductType);
+							return PriceFormatter.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductCategory);
 						}
 					}
 					return string.Empty;
@@ -1090,7 +1090,7 @@ namespace Accounts
 						// Open price minus stop price, taken in decimal so that the difference
 						// carries no binary rounding noise.
 						decimal FSLDifference=(decimal)position.GetOpenPrice()-(decimal)position.GetStopLoss().GetOpenPrice();
-						FEquivalent = Utils.CalculateStopLossEquivalent(position.GetInstrument(),position.GetAccount(),FBase,position.GetSide(),FLotSize,position.GetOpenPrice(),FSLDifference,position.ProductType,position.PriceType,true);
+						FEquivalent = Utils.CalculateStopLossEquivalent(position.GetInstrument(),position.GetAccount(),FBase,position.GetSide(),FLotSize,position.GetOpenPrice(),FSLDifference,position.ProductCategory,position.PriceType,true);
 					}
 				}
 			}

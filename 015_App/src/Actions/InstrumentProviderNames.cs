@@ -53,7 +53,7 @@ namespace Actions
             public bool IsLookupOnlyMode()
             {
                 App.DataSource.InstrumentCache cache = provider as App.DataSource.InstrumentCache;
-                return cache != null && cache.NonFixedList;
+                return cache != null && cache.UseRemoteLookup;
             }
 
         }

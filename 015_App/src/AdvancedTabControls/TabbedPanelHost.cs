@@ -141,10 +141,10 @@ namespace AdvancedTabControls
 
             if ((object)tabFrame != null)
             {
-                tabFrame.__n91073d4409508e3e4acf2cdb.__ne920fc0a287860943a4ed6ca(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
-                tabFrame.__nfaa4e15618e18234eb41faca.__ne920fc0a287860943a4ed6ca(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
-                tabFrame.__n73a40bd78e7b45396b8345d4.__n3b7eb9cddb6b61865073c360 = ThemeManager.Current2().ThemePalette.TabFrameOuterBorder;
-                tabFrame.__n73a40bd78e7b45396b8345d4.__ne920fc0a287860943a4ed6ca(ThemeManager.Current2().ThemePalette.TabFrameInnerBorder);
+                tabFrame.LeftBorder.__ne920fc0a287860943a4ed6ca(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
+                tabFrame.RightBorder.__ne920fc0a287860943a4ed6ca(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
+                tabFrame.BottomBorder.__n3b7eb9cddb6b61865073c360 = ThemeManager.Current2().ThemePalette.TabFrameOuterBorder;
+                tabFrame.BottomBorder.__ne920fc0a287860943a4ed6ca(ThemeManager.Current2().ThemePalette.TabFrameInnerBorder);
             }
         }
 

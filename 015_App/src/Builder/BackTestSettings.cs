@@ -729,8 +729,8 @@ namespace Builder
 				PropertyItem prop = new PropertyItem("Symbol", Instrument.InstrumentDescription, 55, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Symbol"));
 				prop.Description = Localization2.Translate("builder.panel.properties.Symbol.Info");
-				prop.LinkedProperties = new List<string> { "OrderTriggerMode" };
-				prop.PropertyOrder = 100;
+				prop.DependentNames = new List<string> { "OrderTriggerMode" };
+				prop.SortIndex = 100;
 				prop.SetParentCategory("3_back_set");
 				list.Add(prop);
 
@@ -738,16 +738,16 @@ namespace Builder
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Time Frame"));
 				prop.Description = Localization2.Translate("builder.panel.properties.Time Frame.Info");
 				prop.ArgAsObject = new object[] { false };
-				prop.PropertyOrder = 110;
+				prop.SortIndex = 110;
 				prop.SetParentCategory("3_back_set");
 				list.Add(prop);
 
 				prop = new PropertyItem("Range", (int)rangeType, 185, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Range"));
 				prop.Description = Localization2.Translate("builder.panel.properties.Range.Info");
-				prop.PropertyOrder = 115;
+				prop.SortIndex = 115;
 				prop.SetParentCategory("3_back_set");
-				prop.LinkedProperties = new List<string> { "RangeTime" };
+				prop.DependentNames = new List<string> { "RangeTime" };
 				prop.EditorKind = EditorKind.Standart;
 				prop.ArgAsObject = new object[]
 				{
@@ -812,12 +812,12 @@ namespace Builder
 
 				prop = new PropertyItem("RangeTime", new Tuple<DateTime, DateTime>(rangeStart, rangeEnd), 227, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.RangeTime"));
-				prop.PropertyOrder = 120;
+				prop.SortIndex = 120;
 				prop.SetParentCategory("3_back_set");
 				prop.DisplayCondition = (int)RangeType.Custom;
 				// The custom date range can only be edited when the range type is Custom. With any
 				// preset, the dates are computed in ApplyProperties.
-				prop.Enable = rangeType == RangeType.Custom;
+				prop.IsEnabledFlag = rangeType == RangeType.Custom;
 				prop.ArgAsObject = new object[] { com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.DateTime };
 				list.Add(prop);
 
@@ -836,39 +836,39 @@ namespace Builder
 				PropertyItem prop = new PropertyItem("Additional Data", new List<ScripItemBackTestingData>(additionalInstruments), 176, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Additional Data"));
 				prop.Description = Localization2.Translate("builder.panel.properties.Additional Data.Info");
-				prop.PropertyOrder = 105;
+				prop.SortIndex = 105;
 				list.Add(prop);
 
 				prop = new PropertyItem("Balance, USD", balance, 1, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Balance"));
 				prop.Description = Localization2.Translate("builder.panel.properties.Balance.Info");
-				prop.PropertyOrder = 130;
+				prop.SortIndex = 130;
 				prop.SetMinimum(1);
 				prop.SetMaximum(999999999999);
 				prop.SetDecimalPlaces(2);
 				prop.SetIncrement(0.01);
 				// Balance and Balances are mutually exclusive: single-asset mode uses Balance and
 				// multi-asset mode uses the per-asset table.
-				prop.Enable = !multiAsset;
+				prop.IsEnabledFlag = !multiAsset;
 				list.Add(prop);
 
 				prop = new PropertyItem("Balances", balances, 192, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Assets balance"));
-				prop.PropertyOrder = 140;
-				prop.Enable = multiAsset;
+				prop.SortIndex = 140;
+				prop.IsEnabledFlag = multiAsset;
 				list.Add(prop);
 
 				prop = new PropertyItem("Modelling shema", BuilderSettings.PeriodToLabel(modellingScheme), 27, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Modelling scheme"));
 				prop.Description = Localization2.Translate("builder.panel.properties.Modelling scheme.Info");
-				prop.PropertyOrder = 150;
+				prop.SortIndex = 150;
 				prop.SetStringArray(EnumToStrings(modellingScheme));
 				list.Add(prop);
 
 				prop = new PropertyItem("Latency", (int)latency.TotalMilliseconds, 0, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Latency"));
 				prop.Description = Localization2.Translate("builder.panel.properties.Latency.Info");
-				prop.PropertyOrder = 160;
+				prop.SortIndex = 160;
 				prop.SetMinimum(0);
 				prop.SetMaximum(999999999);
 				list.Add(prop);
@@ -876,7 +876,7 @@ namespace Builder
 				prop = new PropertyItem("SessionTimeInterval", new Tuple<bool, Interval<TimeSpan>>(onlyMainSession, sessionTimeInterval), 216, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.OnlyMainSession"));
 				prop.Description = Localization2.Translate("builder.panel.properties.OnlyMainSession.Info");
-				prop.PropertyOrder = 170;
+				prop.SortIndex = 170;
 				list.Add(prop);
 
 				prop = new PropertyItem("OrderTriggerMode", (int)orderTriggerMode, 185, "property.General");
@@ -887,7 +887,7 @@ namespace Builder
 				// instrument's history supports.
 				prop.IsReadOnlyMethod = UpdateOrderTriggerModes;
 
-				prop.PropertyOrder = 180;
+				prop.SortIndex = 180;
 				prop.ArgAsObject = new object[]
 				{
 					new Utils.ComboItem(
@@ -913,11 +913,11 @@ namespace Builder
 				prop = new PropertyItem("CancelDayOrdersTime", (double)new TimeSpan(localTime.Hour, localTime.Minute, localTime.Second).Ticks, 8, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.CancelDayOrdersTime"));
 				prop.Description = Localization2.Translate("builder.panel.properties.CancelDayOrdersTime.Info");
-				prop.PropertyOrder = 190;
+				prop.SortIndex = 190;
 				list.Add(prop);
 
 				prop = new PropertyItem("MultiAsset", multiAsset, 4, "property.hidden");
-				prop.PropertyOrder = 240;
+				prop.SortIndex = 240;
 				list.Add(prop);
 			}
 
@@ -942,7 +942,7 @@ namespace Builder
 				{
 					PropertyItem prop = new PropertyItem("OptAlgoType", (int)optimizationAlgorithm, 185, "property.General");
 					prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Type"));
-					prop.PropertyOrder = 300;
+					prop.SortIndex = 300;
 					prop.ArgAsObject = new object[]
 					{
 						new Utils.ComboItem(
@@ -980,7 +980,7 @@ namespace Builder
 
 						prop = new PropertyItem("OptTargetList", strOptimizeFields, 3, "property.hidden");
 						prop.SetDisplayName("OptTargetList");
-						prop.PropertyOrder = 310;
+						prop.SortIndex = 310;
 						prop.SetValue(strOptimizeFields);
 						list.Add(prop);
 					}
@@ -991,7 +991,7 @@ namespace Builder
 						prop = new PropertyItem("CycleLimit", cycleLimit, 0, "property.General");
 						prop.SetDisplayName(Localization2.Translate("builder.panel.properties.CycleLimit"));
 						prop.SetMinimum(1);
-						prop.PropertyOrder = 320;
+						prop.SortIndex = 320;
 						list.Add(prop);
 					}
 
@@ -1003,7 +1003,7 @@ namespace Builder
 					for (int i = 0; i < localList.Count; i++)
 					{
 						prop = (PropertyItem)localList[i];
-						prop.PropertyOrder = 400 + i;
+						prop.SortIndex = 400 + i;
 						if (prop.Name == "Optimize")
 						{
 							prop.ArgAsObject = new object[]
@@ -1084,14 +1084,14 @@ namespace Builder
 				prop = new PropertyItem("Name", projModule.Name, 3, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Name"));
 				prop.SetCategory("1.Tech info");
-				prop.PropertyOrder = 10;
+				prop.SortIndex = 10;
 				tmpProps.Add(prop);
 
 				string path = BuilderSettings.ShortenPath(projModule.FileName ?? String.Empty, 75);
 				prop = new PropertyItem("Path", path, 3, "property.General");
 				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Path"));
 				prop.SetCategory("1.Tech info");
-				prop.PropertyOrder = 20;
+				prop.SortIndex = 20;
 				tmpProps.Add(prop);
 
 				if (projModule is ScriptProject)
@@ -1099,7 +1099,7 @@ namespace Builder
 					prop = new PropertyItem("Language", ((ScriptProject)projModule).ModuleLanguage.ToString(), 3, "property.General");
 					prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Language"));
 					prop.SetCategory("1.Tech info");
-					prop.PropertyOrder = 30;
+					prop.SortIndex = 30;
 					tmpProps.Add(prop);
 				}
 
@@ -1111,7 +1111,7 @@ namespace Builder
 					prop = new PropertyItem("Type", ((ScriptProject)projModule).IsMacro ? ProjectType.Macros.ToString() : projModule.ModuleType.ToString(), 3, "property.General");
 					prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Type"));
 					prop.SetCategory("1.Tech info");
-					prop.PropertyOrder = 40;
+					prop.SortIndex = 40;
 					tmpProps.Add(prop);
 				}
 
@@ -1163,7 +1163,7 @@ namespace Builder
 							prop.SetDisplayName(Localization2.Translate("builder.panel.properties.IS period (days)"));
 							prop.SetMinimum(1);
 							prop.SetMaximum(1000);
-							prop.PropertyOrder = 340;
+							prop.SortIndex = 340;
 							prop.SetCategory("1.Data range");
 							ISkoPro.Add(prop);
 
@@ -1171,7 +1171,7 @@ namespace Builder
 							prop.SetDisplayName(Localization2.Translate("builder.panel.properties.OS period (days)"));
 							prop.SetMinimum(1);
 							prop.SetMaximum(1000);
-							prop.PropertyOrder = 350;
+							prop.SortIndex = 350;
 							prop.SetCategory("1.Data range");
 							ISkoPro.Add(prop);
 

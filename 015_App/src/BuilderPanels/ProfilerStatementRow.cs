@@ -66,7 +66,7 @@ namespace BuilderPanels
                     case 1: return profilingStatement.CallNbr;
                     case 2: return profilingStatement.WorkingTime;
                     case 3: return percent;
-                    case 4: return profilingStatement.FunctionName;
+                    case 4: return profilingStatement.Signature;
                     // Unknown columns and any failure read as an empty string, so the table never
                     // sees null from here.
                     default: return "";

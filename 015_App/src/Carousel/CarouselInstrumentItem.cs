@@ -159,9 +159,9 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
         }
         if (!isHovered)
         {
-            return ThemeManager.GetCurrent().ThemeBrushes.Brushes.ItemBrush();
+            return ThemeManager.GetCurrent().ActiveTheme.Brushes.ItemBrush();
         }
-        return ThemeManager.GetCurrent().ThemeBrushes.Brushes.ItemHoverBrush();
+        return ThemeManager.GetCurrent().ActiveTheme.Brushes.ItemHoverBrush();
     }
 
     /// <summary>
@@ -176,121 +176,121 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselForexDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselForexDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselForexHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselForexHoveredBrush;
             }
             case InstrumentTypeEnum.Metal:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselSpotDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselSpotDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselSpotHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselSpotHoveredBrush;
             }
             case InstrumentTypeEnum.INDICES:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselIndicesDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselIndicesDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselIndicesHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselIndicesHoveredBrush;
             }
             case InstrumentTypeEnum.CFD:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCfdDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselCfdDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCfdHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselCfdHoveredBrush;
             }
             case InstrumentTypeEnum.EQUITIES:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselEquitiesDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselEquitiesDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselEquitiesHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselEquitiesHoveredBrush;
             }
             case InstrumentTypeEnum.CRYPTO_CCY:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCryDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselCryDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCryHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselCryHoveredBrush;
             }
             case InstrumentTypeEnum.Energy:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselFuturesDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselFuturesDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselFuturesHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselFuturesHoveredBrush;
             }
             case InstrumentTypeEnum.OPTIONS:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselOptionsDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselOptionsDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselOptionsHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselOptionsHoveredBrush;
             }
             case InstrumentTypeEnum.BOND:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselBondDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselBondDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselBondHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselBondHoveredBrush;
             }
             case InstrumentTypeEnum.FORWARD:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselForwardDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselForwardDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselForwardHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselForwardHoveredBrush;
             }
             case InstrumentTypeEnum.FUTURES:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselFuturesDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselFuturesDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselFuturesHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselFuturesHoveredBrush;
             }
             case InstrumentTypeEnum.Spread:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselSbDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselSbDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselSbHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselSbHoveredBrush;
             }
             case InstrumentTypeEnum.Combination:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselPflDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselPflDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselPflHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselPflHoveredBrush;
             }
             case InstrumentTypeEnum.FUND:
             {
                 if (!isHovered)
                 {
-                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselEtfDefaultBrush;
+                    return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselEtfDefaultBrush;
                 }
-                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselEtfHoveredBrush;
+                return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselEtfHoveredBrush;
             }
         }
         // Types with no case above, such as any added to the enum later, get the default type
         // colours rather than failing.
         if (!isHovered)
         {
-            return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCorporateDefaultBrush;
+            return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselCorporateDefaultBrush;
         }
-        return ThemeManager.GetCurrent().ThemeBrushes.Brushes.TradingIdeaCarouselCorporateHoveredBrush;
+        return ThemeManager.GetCurrent().ActiveTheme.Brushes.TradingIdeaCarouselCorporateHoveredBrush;
     }
 }

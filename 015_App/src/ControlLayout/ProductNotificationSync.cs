@@ -26,7 +26,7 @@ namespace ControlLayout
                     bool enabled = product.IsEnabled();
                     // Order follows the order of the product list from the cache. Each field keeps
                     // its product so ResolveDynamicProperty can find it.
-                    AppPaths.ConnectionField dynProp = new AppPaths.ConnectionField(product.GetName(), enabled, 4, "property.Notifications") { PropertyOrder = counter++ };
+                    AppPaths.ConnectionField dynProp = new AppPaths.ConnectionField(product.GetName(), enabled, 4, "property.Notifications") { SortIndex = counter++ };
                     dynProp.RelatedObject = product;
                     dynProp.Source = App.Products.DynamicProductSource.Instance;
 

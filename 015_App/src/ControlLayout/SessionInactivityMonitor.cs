@@ -109,11 +109,11 @@ namespace ControlLayout
                     // first-change skip is armed again.
                     isFirstChange = true;
                     var enabledProperty = new PropertyItem("property.general.DisableInactivityPeriod", isDisabled, 4, "property.Options");
-                    enabledProperty.PropertyOrder = 53;
+                    enabledProperty.SortIndex = 53;
                     enabledProperty.DefaultValue = isDisabled; // (the property's default, DynProperty.DefaultValue)
                     // The hidden value field depends on the visible checkbox, so changes to the
                     // checkbox reach OnDisablePropertyChanging through that field.
-                    enabledProperty.LinkedProperties.Add("property.general.DisableInactivityPeriodValue");
+                    enabledProperty.DependentNames.Add("property.general.DisableInactivityPeriodValue");
                     properties.Add(enabledProperty);
 
                     var valueProperty = new PropertyItem("property.general.DisableInactivityPeriodValue", isDisabled, 4, "property.hidden");

@@ -59,9 +59,9 @@ namespace ControlLayout
             Utils.OnCompleted = () => Application.DoEvents();
             Utils.FormatterFunc = (id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource) => new AdvancedControls.NumericPreset(id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource);
             Utils.BoolCallback = (isHieroglyphStyle) => ThemeManager.GetInstance().SetHieroglyphStyle(isHieroglyphStyle);
-            Utils.ColorProvider = () => ThemeManager.GetInstance().ThemeBrushes.Colors.Chart_ToolsDefaultColor;
+            Utils.ColorProvider = () => ThemeManager.GetInstance().ActiveTheme.Colors.Chart_ToolsDefaultColor;
             Utils.FontProvider = () => ThemeManager.GetInstance().GetFonts().DefaultFont;
-            Utils.BackColorProvider = () => ThemeManager.GetInstance().ThemeBrushes.Colors.Chart_ToolsDefaultColor;
+            Utils.BackColorProvider = () => ThemeManager.GetInstance().ActiveTheme.Colors.Chart_ToolsDefaultColor;
             Utils.BitmapTransformer = delegate (Bitmap bmp) {
                 return AddDeleteLabel(bmp);
             };
@@ -865,7 +865,7 @@ namespace ControlLayout
             }
             else
             {
-                var stream = ThemeManager.GetInstance().ThemeBrushes.GetStream(path);
+                var stream = ThemeManager.GetInstance().ActiveTheme.GetStream(path);
                 if (stream != null)
                 {
                     result = SvgDocument.Open<SvgDocument>(stream);

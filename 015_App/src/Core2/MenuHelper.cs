@@ -49,7 +49,7 @@ namespace Core2
         {
             if (item == null)
                 return;
-            bool allowed = result == null || result.IsAllowed;
+            bool allowed = result == null || result.IsBlocked;
             item.Enabled = allowed;
             item.ToolTipText = allowed || result.Reasons.Count == 0 ? null : result.Reasons[0].Message;
         }

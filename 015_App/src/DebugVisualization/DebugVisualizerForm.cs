@@ -60,8 +60,8 @@ namespace DebugVisualization
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            m_imgEditIcon = ThemeManager.Current().ThemeBrushes.GetBitmap(@"common_icons.16x16_icon_view_default.png", false);
-            m_imgEditIconHover = ThemeManager.Current().ThemeBrushes.GetBitmap(@"common_icons.16x16_icon_view_hover.png", false);
+            m_imgEditIcon = ThemeManager.Current().ActiveTheme.GetBitmap(@"common_icons.16x16_icon_view_default.png", false);
+            m_imgEditIconHover = ThemeManager.Current().ActiveTheme.GetBitmap(@"common_icons.16x16_icon_view_hover.png", false);
 
             if(m_grid != null)
             {

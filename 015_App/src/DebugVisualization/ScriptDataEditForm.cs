@@ -168,8 +168,8 @@ namespace DebugVisualization
 					editor = new CellEditorFactory
 					{
 						EditorKind = 174,
-						ImageNormal = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
-						ImageHover = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
+						ImageNormal = ThemeManager.GetInstance().ActiveTheme.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
+						ImageHover = ThemeManager.GetInstance().ActiveTheme.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
 					};
 					row.Cells[i, true].IsSelected = false;
 					row.Cells[i, true].Style = editor;

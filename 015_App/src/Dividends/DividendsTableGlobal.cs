@@ -367,7 +367,7 @@ namespace MarketConsensus
 
 		public static void LoadBrushes()
 		{
-			ThemeColors colors = App.Runtime.ThemeManager.GetInstance().CurrentTheme.Colors;
+			ThemeColors colors = App.Runtime.ThemeManager.GetInstance().ActiveTheme.Colors;
 			defaultBrush = BrushFactory.CreateSolidBrush(colors.MarketConsensusPanel_FilterPanelForegroundDefaultColor);
 			selectedBrush = BrushFactory.CreateSolidBrush(colors.MarketConsensusPanel_FilterPanelForegroundSelectedColor);
 		}
@@ -592,7 +592,7 @@ namespace MarketConsensus
 
 		private static void LoadBrushes()
 		{
-			ThemeColors colors = App.Runtime.ThemeManager.GetInstance().CurrentTheme.Colors;
+			ThemeColors colors = App.Runtime.ThemeManager.GetInstance().ActiveTheme.Colors;
 			// Clearing first keeps exactly ten brushes after each theme change, so the modulo in
 			// DrawCell keeps the same cycle.
 			fillBrushes.Clear();
@@ -610,7 +610,7 @@ namespace MarketConsensus
 
 		public void ThemeChanged()
 		{
-			Theme theme = App.Runtime.ThemeManager.GetInstance().CurrentTheme;
+			Theme theme = App.Runtime.ThemeManager.GetInstance().ActiveTheme;
 			expertChoiceImage = theme.GetBitmap("market_consensus.expert_choice.png", Session.IconSize.Normal);
 			ThemeColors colors = theme.Colors;
 			nameBrush = BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_NameForeColor);
@@ -677,7 +677,7 @@ namespace MarketConsensus
 				// Another 16 px is removed for the icon column. This happens even when the row has
 				// no icon, so names line up across rows.
 				rectangle.Width -= 16;
-				gr.DrawString(marketConsensusData.Name.DisplayName, ev.Font, nameBrush, rectangle, nameFormat);
+				gr.DrawString(marketConsensusData.InstrumentRef.DisplayName, ev.Font, nameBrush, rectangle, nameFormat);
 				// Marks the cell as fully drawn here, so the grid does not paint its own text on
 				// top.
 				ev.Handled = true;

@@ -40,7 +40,7 @@ namespace DocumentationRendering
         // Setups string for CSS to describe themes
         private void SetupThemeCSSStrings()
         {
-            var theme = ThemeManager.GetCurrentTheme().ThemeBrushes;
+            var theme = ThemeManager.GetCurrentTheme().ActiveTheme;
 
             AddStyleRule("#panel", $"color: {FormatColor(theme.Colors.AlgoNewDictionary_PanelTextColor)}");
 

@@ -37,7 +37,7 @@ namespace DocumentationRendering
         {
             // The theme brushes are read and discarded; only the two CSS rules below are
             // registered.
-            _ = ThemeManager.GetCurrent().ThemeBrushes;
+            _ = ThemeManager.GetCurrent().ActiveTheme;
 
             AddStyleRule("#method-result-block", "padding-left: 15px");
             AddStyleRule("#method-return-type", "font-weight: bold");

@@ -86,7 +86,7 @@ namespace DocumentationRendering
             return new ConnectionNode(node.Attributes["name"].Value)
             {
                 Object = node,
-                Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap("j_evocode.intellisence.Icons.16x16.NameSpace.png", false)
+                Image = ThemeManager.GetCurrent().ActiveTheme.GetBitmap("j_evocode.intellisence.Icons.16x16.NameSpace.png", false)
             };
         }
 
@@ -95,7 +95,7 @@ namespace DocumentationRendering
             return new ConnectionNode(node.Attributes["name"].Value)
             {
                 Object = node,
-                Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap(GetTypeIconKey(node.Name), false)
+                Image = ThemeManager.GetCurrent().ActiveTheme.GetBitmap(GetTypeIconKey(node.Name), false)
             };
         }
 
@@ -112,7 +112,7 @@ namespace DocumentationRendering
             return new ConnectionNode(name)
             {
                 Object = node,
-                Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap(GetMemberIconKey(node.Name), false),
+                Image = ThemeManager.GetCurrent().ActiveTheme.GetBitmap(GetMemberIconKey(node.Name), false),
             };
         }
 

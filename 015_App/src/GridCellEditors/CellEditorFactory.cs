@@ -270,7 +270,7 @@ namespace GridCellEditors
 					break;
 				case 1:
 					control = new NumericWrapper();
-					((NumericWrapper)control).Numeric.KeyDown += new KeyEventHandler(OnEditorKeyDown);
+					((NumericWrapper)control).InnerNumeric.KeyDown += new KeyEventHandler(OnEditorKeyDown);
 					((NumericWrapper)control).SetMinimum(info.MinimumValue);
 					((NumericWrapper)control).SetMaximum(info.MaximumValue);
 					((NumericWrapper)control).SetIncrement(info.Increment);
@@ -279,7 +279,7 @@ namespace GridCellEditors
 					// The step is reset to one unit of the last shown decimal place; for example,
 					// 3 decimal places gives 10^-3 = 0.001. A failure while setting it keeps the
 					// increment set above.
-					UiHelper.ApplyNumericIntervals(((NumericWrapper)control).Numeric, info.NumericIntervals);
+					UiHelper.ApplyNumericIntervals(((NumericWrapper)control).InnerNumeric, info.NumericIntervals);
 					try
 					{
 						((NumericWrapper)control).SetIncrement((decimal)Math.Pow(10, -(double)info.DecimalPlaces));
@@ -294,10 +294,10 @@ namespace GridCellEditors
 						double num2 = (double)value;
 						if (!double.IsNaN(num2))
 						{
-							AdvancedNumeric.SetNumericValue(((NumericWrapper)control).Numeric, (decimal)num2);
+							AdvancedNumeric.SetNumericValue(((NumericWrapper)control).InnerNumeric, (decimal)num2);
 						}
 					}
-					((NumericWrapper)control).Numeric.Select(0, 10);
+					((NumericWrapper)control).InnerNumeric.Select(0, 10);
 					break;
 				case 0:
 					control = new AdvancedNumeric();
@@ -329,8 +329,8 @@ namespace GridCellEditors
 			}
 			else if (control is NumericWrapper)
 			{
-				((NumericWrapper)control).Numeric.LostFocus += new EventHandler(OnEditorLostFocus);
-				((NumericWrapper)control).Numeric.Tag = info;
+				((NumericWrapper)control).InnerNumeric.LostFocus += new EventHandler(OnEditorLostFocus);
+				((NumericWrapper)control).InnerNumeric.Tag = info;
 			}
 			else
 			{
@@ -433,8 +433,8 @@ namespace GridCellEditors
 					((ImageEditor)editingControl).TimeFrameChanged -= OnTimeFrameSelected;
 					break;
 				case 1:
-					((NumericWrapper)editingControl).Numeric.Tag = null;
-					((NumericWrapper)editingControl).Numeric.KeyDown -= OnEditorKeyDown;
+					((NumericWrapper)editingControl).InnerNumeric.Tag = null;
+					((NumericWrapper)editingControl).InnerNumeric.KeyDown -= OnEditorKeyDown;
 					break;
 				case 0:
 					editingControl.KeyDown -= OnEditorKeyDown;
@@ -446,7 +446,7 @@ namespace GridCellEditors
 			}
 			else if (editingControl is NumericWrapper)
 			{
-				((NumericWrapper)editingControl).Numeric.LostFocus -= OnEditorLostFocus;
+				((NumericWrapper)editingControl).InnerNumeric.LostFocus -= OnEditorLostFocus;
 			}
 			else
 			{

@@ -196,7 +196,7 @@ namespace GridCellEditors
 
         private void LoadImage()
         {
-            indicatorImage = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("common_icons.IndicatorDelays.png", IconKind.Standard);
+            indicatorImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap("common_icons.IndicatorDelays.png", IconKind.Standard);
         }
 
         public void DrawCell(Graphics gr, CellPaintEventArgs ev)
@@ -282,8 +282,8 @@ namespace GridCellEditors
 
         public void LoadImages()
         {
-            defaultImage = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("common_icons.saved_orders_trailing_stop_default.png", IconKind.Standard);
-            selectedImage = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("common_icons.saved_orders_trailing_stop_selected.png", IconKind.Standard);
+            defaultImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap("common_icons.saved_orders_trailing_stop_default.png", IconKind.Standard);
+            selectedImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap("common_icons.saved_orders_trailing_stop_selected.png", IconKind.Standard);
         }
 
         public void DrawCell(Graphics gr, CellPaintEventArgs ev)
@@ -440,9 +440,9 @@ namespace GridCellEditors
         public void LoadImages()
         {
             if (normalImageKey != null)
-                normalImage = ThemeManager.GetInstance().ThemeBrushes.GetBitmap(normalImageKey, IconKind.Standard);
+                normalImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap(normalImageKey, IconKind.Standard);
             if (hoverImageKey != null)
-                hoverImage = ThemeManager.GetInstance().ThemeBrushes.GetBitmap(hoverImageKey, IconKind.Standard);
+                hoverImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap(hoverImageKey, IconKind.Standard);
         }
 
         public virtual void DrawCell(Graphics gr, CellPaintEventArgs ev)

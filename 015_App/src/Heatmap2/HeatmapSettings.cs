@@ -104,27 +104,27 @@ namespace Heatmap2
         // Colours are sent as ARGB ints; callBack turns them back with Color.FromArgb and casts
         // getValue straight to int, so the value type here and there must stay the same.
         PropertyItem propertyBag1 = new PropertyItem("panel.Heatmap.Settings.SectorLevel.Color", (object) this.SectorLevelBackgroundColor.ToArgb(), 2, "property.appearance");
-        propertyBag1.PropertyOrder = 1;
+        propertyBag1.SortIndex = 1;
         propertyBag1.ParentGroup = sectorGroup;
         arrayList.Add((object) propertyBag1);
         PropertyItem propertyBag2 = new PropertyItem("panel.Heatmap.Settings.SectorLevel.FontColor", (object) this.SectorLevelFontColor.ToArgb(), 2, "property.appearance");
-        propertyBag2.PropertyOrder = 2;
+        propertyBag2.SortIndex = 2;
         propertyBag2.ParentGroup = sectorGroup;
         arrayList.Add((object) propertyBag2);
         string industryGroup = "#2#" + Localization2.Translate("panel.Heatmap.SettingsGroup.IndustryLevel");
         PropertyItem propertyBag3 = new PropertyItem("panel.Heatmap.Settings.IndustryLevel.Color", (object) this.IndustryLevelBackgroundColor.ToArgb(), 2, "property.appearance");
-        propertyBag3.PropertyOrder = 1;
+        propertyBag3.SortIndex = 1;
         propertyBag3.ParentGroup = industryGroup;
         arrayList.Add((object) propertyBag3);
         PropertyItem propertyBag4 = new PropertyItem("panel.Heatmap.Settings.IndustryLevel.FontColor", (object) this.IndustryLevelFontColor.ToArgb(), 2, "property.appearance");
-        propertyBag4.PropertyOrder = 2;
+        propertyBag4.SortIndex = 2;
         propertyBag4.ParentGroup = industryGroup;
         arrayList.Add((object) propertyBag4);
         string symbolGroup = "#3#" + Localization2.Translate("panel.Heatmap.SettingsGroup.SymbolLevel");
         // Min, mid and max travel as one CellColorSet item rather than three colour entries;
         // callBack takes all three only when the value really is a CellColorSet.
         PropertyItem propertyBag5 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.CellColors", (object) new CellColorSet(this.MinColor, this.MidColor, this.MaxColor), 226, "property.appearance");
-        propertyBag5.PropertyOrder = 1;
+        propertyBag5.SortIndex = 1;
         propertyBag5.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag5);
         PropertyItem propertyBag6 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.TitleBy", (object) (int) this.SymbolLevelTitleBy, 185, "property.appearance");
@@ -135,7 +135,7 @@ namespace Heatmap2
           (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.TitleBy.Symbol"), (object) 0),
           (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.TitleBy.Description"), (object) 1)
         };
-        propertyBag6.PropertyOrder = 2;
+        propertyBag6.SortIndex = 2;
         propertyBag6.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag6);
         PropertyItem propertyBag7 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.FirstValue", (object) (int) this.SymbolLevelFirstValue, 185, "property.appearance");
@@ -144,7 +144,7 @@ namespace Heatmap2
           (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.FirstValue.None"), (object) 0),
           (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.FirstValue.Change percentage"), (object) 1)
         };
-        propertyBag7.PropertyOrder = 3;
+        propertyBag7.SortIndex = 3;
         propertyBag7.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag7);
         PropertyItem propertyBag8 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.SecondValue", (object) (int) this.SymbolLevelSecondValue, 185, "property.appearance");
@@ -154,15 +154,15 @@ namespace Heatmap2
           (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.SecondValue.Last price"), (object) 1),
           (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.SecondValue.Market cap"), (object) 2)
         };
-        propertyBag8.PropertyOrder = 4;
+        propertyBag8.SortIndex = 4;
         propertyBag8.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag8);
         PropertyItem propertyBag9 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.Color", (object) this.SymbolLevelFontColor.ToArgb(), 2, "property.appearance");
-        propertyBag9.PropertyOrder = 5;
+        propertyBag9.SortIndex = 5;
         propertyBag9.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag9);
         PropertyItem propertyBag10 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.Logo", (object) this.LogoVisible, 4, "property.appearance");
-        propertyBag10.PropertyOrder = 6;
+        propertyBag10.SortIndex = 6;
         propertyBag10.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag10);
         PropertyItem propertyBag11 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.SizeBy", (object) (int) this.SymbolLevelSizeBy, 185, "property.appearance");
@@ -170,7 +170,7 @@ namespace Heatmap2
         {
           (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.SizeBy.Market cap"), (object) 0)
         };
-        propertyBag11.PropertyOrder = 7;
+        propertyBag11.SortIndex = 7;
         propertyBag11.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag11);
         PropertyItem propertyBag12 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.ColorBy", (object) (int) this.SymbolLevelColorBy, 185, "property.appearance");
@@ -178,12 +178,12 @@ namespace Heatmap2
         {
           (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.ColorBy.Change percentage"), (object) 0)
         };
-        propertyBag12.PropertyOrder = 8;
+        propertyBag12.SortIndex = 8;
         propertyBag12.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag12);
         string scaleGroup = "#4#" + Localization2.Translate("panel.Heatmap.SettingsGroup.GradationScale");
         PropertyItem propertyBag13 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.GradationScale.Visible", (object) this.GradationScaleVisible, 4, "property.appearance");
-        propertyBag13.PropertyOrder = 1;
+        propertyBag13.SortIndex = 1;
         propertyBag13.ParentGroup = scaleGroup;
         arrayList.Add((object) propertyBag13);
         return arrayList;

@@ -670,7 +670,7 @@ namespace IpoCalendar
 
         private void calendarTypeTabStrip_SelectedTabChanged(TabChangedEventArgs e)
         {
-            SelectedType = (IPOCalendarType)e.TabItem.Tag;
+            SelectedType = (IPOCalendarType)e.RightTab.Tag;
         }
 
         private void monthCalendar_DateRangeChanged(object sender, EventArgs e)

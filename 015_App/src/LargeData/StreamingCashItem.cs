@@ -28,12 +28,12 @@ namespace LargeData
         {
             var bars = new List<BaseInterval>();
             long partTicks = BaseInterval.GetPeriodTicks(request.Options.Period) * (MaxBarsCount - 1);
-            long from = request.FromTicks;
+            long from = request.StartTicks;
             do
             {
                 var part = new HistoryRequest(request);
-                part.FromTicks = from;
-                part.ToTicks = partTicks > 0 ? Math.Min(from + partTicks, request.ToTicks) : request.ToTicks;
+                part.StartTicks = from;
+                part.EndTicks = partTicks > 0 ? Math.Min(from + partTicks, request.EndTicks) : request.EndTicks;
                 List<BaseInterval> partBars = null;
                 parentCache.CallOnReload(ref partBars, part);
                 if (partBars != null)
@@ -46,9 +46,9 @@ namespace LargeData
                         }
                     }
                 }
-                from = part.ToTicks;
+                from = part.EndTicks;
             }
-            while (partTicks > 0 && from < request.ToTicks);
+            while (partTicks > 0 && from < request.EndTicks);
             Reload(bars, 0);
         }
     }

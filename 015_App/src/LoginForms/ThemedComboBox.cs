@@ -14,14 +14,14 @@ namespace LoginForms
 		public override void ThemeChanged()
 		{
 			UpdateColor();
-			normalStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundBrush;
-			hoverStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundHoverBrush;
-			editingStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundActiveBrush;
-			disabledStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundDisabledBrush;
-			BorderPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderPen;
-			BorderHoverPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderHoverPen;
-			BorderActivePen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderActivePen;
-			BorderDisabledPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderDisabledPen;
+			normalStateBrush = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBackgroundBrush;
+			hoverStateBrush = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBackgroundHoverBrush;
+			editingStateBrush = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBackgroundActiveBrush;
+			disabledStateBrush = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBackgroundDisabledBrush;
+			BorderPen = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBorderPen;
+			BorderHoverPen = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBorderHoverPen;
+			BorderActivePen = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBorderActivePen;
+			BorderDisabledPen = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBorderDisabledPen;
 			Refresh();
 		}
 
@@ -31,22 +31,22 @@ namespace LoginForms
 		/// </summary>
 		public override void UpdateColor()
 		{
-			Color bColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Color;
-			Color foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Color;
+			Color bColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_BackGround_Color;
+			Color foreColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_ForeGround_Color;
 			if (!Enabled)
 			{
-				bColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Disabled_Color;
-				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Disabled_Color;
+				bColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_BackGround_Disabled_Color;
+				foreColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_ForeGround_Disabled_Color;
 			}
 			else if (IsFocused)
 			{
-				bColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Active_Color;
-				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Active_Color;
+				bColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_BackGround_Active_Color;
+				foreColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_ForeGround_Active_Color;
 			}
 			else if (IsHovered)
 			{
-				bColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Hover_Color;
-				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Hover_Color;
+				bColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_BackGround_Hover_Color;
+				foreColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_ForeGround_Hover_Color;
 			}
 			// Only the inner text box is recoloured here; the frame is drawn with the brushes set
 			// in ThemeChanged.

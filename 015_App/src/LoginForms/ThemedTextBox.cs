@@ -15,15 +15,15 @@ namespace LoginForms
 		public override void ThemeChanged()
 		{
 			UpdateColor();
-			textBox.PlaceholderColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_WaterMark_Font_Color;
-			BorderPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderPen;
-			BorderHoverPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderHoverPen;
-			BorderActivePen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderActivePen;
-			BorderDisabledPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderDisabledPen;
-			defaultBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundBrush;
-			hoverBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundHoverBrush;
-			activeBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundActiveBrush;
-			disabledBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundDisabledBrush;
+			textBox.PlaceholderColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_WaterMark_Font_Color;
+			BorderPen = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBorderPen;
+			BorderHoverPen = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBorderHoverPen;
+			BorderActivePen = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBorderActivePen;
+			BorderDisabledPen = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBorderDisabledPen;
+			defaultBackgroundBrush = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBackgroundBrush;
+			hoverBackgroundBrush = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBackgroundHoverBrush;
+			activeBackgroundBrush = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBackgroundActiveBrush;
+			disabledBackgroundBrush = ThemeManager.Current().ActiveTheme.Brushes.InputAlternativeBackgroundDisabledBrush;
 			// The scroll bar may not exist, so it is refreshed only when created.
 			if (verticalScrollBar != null)
 			{
@@ -40,25 +40,25 @@ namespace LoginForms
 				return;
 			}
 			bool visible = true;
-			Color backColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Color;
-			Color foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Color;
+			Color backColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_BackGround_Color;
+			Color foreColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_ForeGround_Color;
 			// An error label is treated like a disabled control: disabled colours and the inner
 			// text box hidden, so the error text shows instead.
 			if (!Enabled || !string.IsNullOrEmpty(ErrorStateLabel))
 			{
-				backColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Disabled_Color;
-				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Disabled_Color;
+				backColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_BackGround_Disabled_Color;
+				foreColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_ForeGround_Disabled_Color;
 				visible = false;
 			}
 			else if (focusIn && !HideFocuseBorder)
 			{
-				backColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Active_Color;
-				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Active_Color;
+				backColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_BackGround_Active_Color;
+				foreColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_ForeGround_Active_Color;
 			}
 			else if (mouseIn)
 			{
-				backColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Hover_Color;
-				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Hover_Color;
+				backColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_BackGround_Hover_Color;
+				foreColor = ThemeManager.Current().ActiveTheme.Colors.Input_Alternative_ForeGround_Hover_Color;
 			}
 			textBox.BackColor = backColor;
 			textBox.ForeColor = foreColor;

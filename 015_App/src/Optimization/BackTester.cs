@@ -768,7 +768,7 @@ namespace Optimization
                 strat.Mode = TradingStrategy.ModeOn;
                 // The default spread plan is applied first, then the strategy period together with
                 // the history type of item 0.
-                strat.TimeFrameInfo = strat.TimeFrameInfo.With(TradeHistory.TradeApplication.Instance.Session.SpreadPlan);
+                strat.TimeFrameInfo = strat.TimeFrameInfo.With(TradeHistory.TradeApplication.Instance.Session.SelectedSpreadPlan);
                 int chartPeriod = testData.Items[0].HistoryType;
                 var currentDescr = lastTestedInstrument.InstrumentDescription.ChangeRouteToTESTER();
                 strat.TimeFrameInfo = strat.TimeFrameInfo.With(strat.Period, chartPeriod);
@@ -2769,12 +2769,12 @@ namespace Optimization
             }
             long fi = startTime.ToUniversalTime().Ticks;
             long ti = stopTIme.ToUniversalTime().Ticks;
-            var sp = TradeHistory.TradeApplication.Instance.Session.SpreadPlan;
+            var sp = TradeHistory.TradeApplication.Instance.Session.SelectedSpreadPlan;
             Utils.AdjustHistoryRange(ref fi, ref ti, ins?.InstrumentDescription, null, null, false, customTimeRange);
             var cs = new BarData.HistoryRequest();
             cs.Options = new BarData.TimeFrameInfo(periodId, historyType, sp);
-            cs.FromTicks = fi;
-            cs.ToTicks = ti;
+            cs.StartTicks = fi;
+            cs.EndTicks = ti;
             cs.SetInstrument(ins);
             // The account id is empty when there is no current user or account.
             cs.InstrumentsAccount = md?.DCache?.GetCurrentUser()?.Account != null ? md.DCache.GetCurrentUser().Account.AccountId : "";

@@ -375,7 +375,7 @@ namespace Optimization
                 propList.Add(prop);
 
                 prop = new PropertyItem("builder.LastFolder", lastFolder, 170, "property.hidden");
-                prop.Filter = FileFolderSelectorType.Folder;
+                prop.SelectorType = FileFolderSelectorType.Folder;
                 propList.Add(prop);
 
                 prop = new PropertyItem("property.builder.UseFolding", useFolding, 4, "property.hidden");

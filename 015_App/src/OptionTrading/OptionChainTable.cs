@@ -114,10 +114,10 @@ namespace OptionTrading
             overlayPanel = new AdvancedControls.AdvancedPanel();
             overlayPanel.Visible = false;
             overlayPanel.Paint += NoData_Paint;
-            overlayPanel.TopSeparator.__n08068ad98770b287471f0e69 = true;
-            overlayPanel.BorderDescription.__n08068ad98770b287471f0e69 = true;
-            overlayPanel.__nfaa4e15618e18234eb41faca.__n08068ad98770b287471f0e69 = true;
-            overlayPanel.BottomSeparator.__n08068ad98770b287471f0e69 = true;
+            overlayPanel.TopBorder.Visible = true;
+            overlayPanel.LeftBorder.Visible = true;
+            overlayPanel.RightBorder.Visible = true;
+            overlayPanel.BottomBorder.Visible = true;
             this.Controls.Add(overlayPanel);
         }
 
@@ -841,10 +841,10 @@ namespace OptionTrading
             callTable?.ThemeChanged();
             putTable?.ThemeChanged();
             overlayPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableBackcolor;
-            overlayPanel.TopSeparator.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
-            overlayPanel.BorderDescription.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
-            overlayPanel.__nfaa4e15618e18234eb41faca.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
-            overlayPanel.BottomSeparator.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.TopBorder.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.LeftBorder.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.RightBorder.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.BottomBorder.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
             // Setting the flag makes the next ApplyPendingUpdates repaint the strike cell colours
             // with the new theme.
             quotesChanged = true;

@@ -461,7 +461,7 @@ namespace OrderEntry
                         {
                             OrderValidationContext context = new OrderValidationContext
                             {
-                                Account = account,
+                                TradingAccount = account,
                                 Request = instrument
                             };
                             context.SetPanelType(orderEntryPanelType);

@@ -88,7 +88,7 @@ namespace OrderEntry
                 // When the order type is unknown or cannot run for this instrument, account and
                 // destination, the combo is left empty; the finally block still runs and appends
                 // the expiry dates.
-                if (ot == null || !ot.IsAvailable(new OrderValidationContext { Request = instrument, Account = SelectedAccount, Destination = _destination })) return;
+                if (ot == null || !ot.IsAvailable(new OrderValidationContext { Request = instrument, TradingAccount = SelectedAccount, Destination = _destination })) return;
 
                 // Добавляем
                 for (int z = 0; z < AppTitles.TifTypes.Length; z++)
@@ -211,7 +211,7 @@ namespace OrderEntry
             return savedParams != null
                 && savedParams.OrderTypeId == selectedOrderType.OrderTypeId
                 && savedParams.Request != null && savedParams.Request.Description == OrderEntryState.Instrument.Description
-                && savedParams.Account != null && savedParams.Account.AccountLogin == OrderEntryState.AccountName;
+                && savedParams.TradingAccount != null && savedParams.TradingAccount.AccountLogin == OrderEntryState.AccountName;
         }
         #endregion PopulateADvancedControls
 
@@ -401,7 +401,7 @@ namespace OrderEntry
             }
 
             if ((updateToDefaultValue & DefaultValueUpdate.UPDATE_QUANTITY) == DefaultValueUpdate.UPDATE_QUANTITY)
-                AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.Numeric, (double)controlsParams["Quantity"].noQoute);
+                AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.InnerNumeric, (double)controlsParams["Quantity"].noQoute);
 
             if (_slTpPanel != null && _slTpPanel.IsAllowUpdateSLTP)
                 _slTpPanel.ApplyControlsParamsTable(controlsParams, _slTpPanel.GetSlTpHolder());

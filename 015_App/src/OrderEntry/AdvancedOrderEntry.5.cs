@@ -486,14 +486,14 @@ namespace OrderEntry
 
             if (message != null)
             {
-                disclosedQtyNumeric.InnerControl.SetCustomError(message);
+                disclosedQtyNumeric.InnerNumeric.SetCustomError(message);
                 if (lotsInput.Visible)
                     lotsInput.Refresh();
             }
             else
             {
                 message = Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr");
-                disclosedQtyNumeric.InnerControl.RemoveCustomError();
+                disclosedQtyNumeric.InnerNumeric.RemoveCustomError();
                 // The box is not repainted while the user is editing it, so typing is not
                 // disturbed.
                 if (!disclosedQtyNumeric.IsEditing())

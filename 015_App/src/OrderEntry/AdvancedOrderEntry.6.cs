@@ -580,8 +580,8 @@ namespace OrderEntry
 			com.TalnoNor.Trading.ThemeColors themeColors = Core2.AppContext2.Instance.ThemeColors.Colors;
 			disclosedQtyNumeric.BackColor = themeColors.Window_BackgroundColor;
 			separatingPanel.BackColor = themeColors.Window_BackgroundColor;
-			separatingPanel.Separator.SetTopColor(themeColors.Window_SeparatorTopColor);
-			separatingPanel.Separator.BottomColor = themeColors.Window_SeparatorBottomColor;
+			separatingPanel.TopBorder.SetTopColor(themeColors.Window_SeparatorTopColor);
+			separatingPanel.TopBorder.InnerColor = themeColors.Window_SeparatorBottomColor;
 			// Color.Empty resets BackColor, so the radio buttons take their parent's background.
 			buySideCheckBox.BackColor = Color.Empty;
 			sellSideCheckBox.BackColor = Color.Empty;
@@ -627,7 +627,7 @@ namespace OrderEntry
 
 		public virtual void Localize()
 		{
-			disclosedQtyNumeric.InnerControl.SetCustomErrorHeader(Charting.Localization2.Translate("advancedNumeric.ErrorHeaderText"));
+			disclosedQtyNumeric.InnerNumeric.SetCustomErrorHeader(Charting.Localization2.Translate("advancedNumeric.ErrorHeaderText"));
 			orderTypeLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.typePanel");
 			powerOfAttorneyLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney");
 			tifLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.tifPanel");

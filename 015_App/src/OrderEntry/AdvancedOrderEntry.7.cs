@@ -543,7 +543,7 @@ namespace OrderEntry
 				// A disclosed quantity is only rejected when its control is visible.
 				if (!disclosedQtyNumeric.CorrectValue && disclosedQtyNumeric.Visible)
 				{
-					var errorString = disclosedQtyNumeric.InnerControl.ErrorText;
+					var errorString = disclosedQtyNumeric.InnerNumeric.ErrorText;
 					AdvancedMessageBox.ShowErrorDialog(String.IsNullOrEmpty(errorString) ? Charting.Localization2.Translate("panel.OE.IncorrectAmount") : errorString, null);
 					return false;
 				}

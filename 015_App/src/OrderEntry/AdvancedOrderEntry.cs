@@ -69,7 +69,7 @@ namespace OrderEntry
                 var validationContext = new OrderValidationContext
                 {
                     Symbol = SelectedSymbol,
-                    Account = SelectedAccount,
+                    TradingAccount = SelectedAccount,
                     Operation = Operation,
                     AdvancedParams = advancedParamList,
                     Quantity = ReceivedQuantity.GetValueOrDefault()

@@ -473,7 +473,7 @@ namespace OrderEntry
         }
 
 
-        private static string LayoutsDirectory => Path.Combine(AppPaths.AppPaths.LayoutsFolder, ThemeManager.GetInstance().ThemeBrushes.Name);
+        private static string LayoutsDirectory => Path.Combine(AppPaths.AppPaths.LayoutsFolder, ThemeManager.GetInstance().ActiveTheme.Name);
     }
 
     public class LayoutInfo

@@ -94,7 +94,7 @@ namespace OrderEntry
 			// The panel's order state holds the order's instrument and product type, as the new-order entry's holds its own.
 			OrderEntryState = new OrderBuilder(app);
 			OrderEntryState.SetInstrument(baseOrderPosition.GetInstrument());
-			OrderEntryState.SetProductType(baseOrderPosition.ProductType);
+			OrderEntryState.SetProductType(baseOrderPosition.ProductCategory);
 			isPosition = baseOrderPosition is IPosition;
 			this.isByGroup = isByGroup;
 
@@ -236,7 +236,7 @@ namespace OrderEntry
 
 			orderNumberValue.Text = orderer;
 			routeNameLabel.Text = orderPosition.InstrumentRoute.RouteName;
-			productTypeLabel.Text = InstrumentFormatter.FormatProductType(orderPosition.GetInstrument(), orderPosition.ProductType);
+			productTypeLabel.Text = InstrumentFormatter.FormatProductType(orderPosition.GetInstrument(), orderPosition.ProductCategory);
 			// The side word (Buy/Sell, or Long/Short for a position), coloured by side below.
 			orderTypeLabel.Text = orderPosition.GetDescription(false, isPosition, null);
 
@@ -381,11 +381,11 @@ namespace OrderEntry
 					// The parameter table is applied on the thread owning
 					// ComboBoxHelper.UiThreadControl, so the controls are touched only from the UI
 					// thread.
-					ComboBoxHelper.UiThreadControl.Invoke(new Action(() => { ApplyControlsParamsTable(CreateParamSettings(orderPosition.GetAccount().ToString(), orderPosition.GetInstrument(), orderType, orderPosition.ProductType), updateToDefaultValue); }));
+					ComboBoxHelper.UiThreadControl.Invoke(new Action(() => { ApplyControlsParamsTable(CreateParamSettings(orderPosition.GetAccount().ToString(), orderPosition.GetInstrument(), orderType, orderPosition.ProductCategory), updateToDefaultValue); }));
 				}
 				else
 				{
-					ApplyControlsParamsTable(CreateParamSettings(orderPosition.GetAccount().ToString(), orderPosition.GetInstrument(), orderType, orderPosition.ProductType), updateToDefaultValue);
+					ApplyControlsParamsTable(CreateParamSettings(orderPosition.GetAccount().ToString(), orderPosition.GetInstrument(), orderType, orderPosition.ProductCategory), updateToDefaultValue);
 				}
 			}
 			catch (Exception ex)
@@ -903,7 +903,7 @@ namespace OrderEntry
 			
 			// The product type row is shown only for a product type other than the default
 			// (General, the enum's zero value).
-			if (orderPosition.ProductType != ProductType.General)
+			if (orderPosition.ProductCategory != ProductType.General)
 			{
 				mainGroupBox.Controls.Add(productTypeLabelLbl);
 				mainGroupBox.Controls.Add(productTypeLabel);
@@ -915,7 +915,7 @@ namespace OrderEntry
 		{
 			get 
 			{ 
-				OrderValidationContext param = new OrderValidationContext{Request = orderPosition.GetInstrument(), Account = orderPosition.GetAccount(), Operation = orderPosition.GetSide(), IsActive = false, AdvancedParams = advancedParamList};
+				OrderValidationContext param = new OrderValidationContext{Request = orderPosition.GetInstrument(), TradingAccount = orderPosition.GetAccount(), Operation = orderPosition.GetSide(), IsActive = false, AdvancedParams = advancedParamList};
 				param.SetQuantityLocked(IsQuantityLocked);
 				param.SetAdvancedQuantityVisible(IsAdvancedQuantityVisible);
 				param.SetAdvancedPriceVisible(IsAdvancedPriceVisible);
@@ -947,7 +947,7 @@ namespace OrderEntry
 			// Without a route the raw number is returned unformatted.
 			if (orderPosition != null && orderPosition.GetRoute() != null)
 			{
-				return PriceFormatter.FormatVolume(orderPosition.InstrumentRoute, quantity, settings.IsQuantityInLots, orderPosition.ProductType);
+				return PriceFormatter.FormatVolume(orderPosition.InstrumentRoute, quantity, settings.IsQuantityInLots, orderPosition.ProductCategory);
 			}
 			
 			return quantity.ToString();

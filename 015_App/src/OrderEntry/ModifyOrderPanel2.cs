@@ -218,15 +218,15 @@ namespace OrderEntry
 
             var offsetMode = Core2.AppContext.Instance.GetSettings();
             int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
-            decimal minAmount = (decimal)PriceFormatter.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
-            decimal disclosedMinAmount = (decimal)PriceFormatter.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
-            decimal maxAmount = (decimal)PriceFormatter.GetMaxOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
-            decimal disclosedMaxAmount = (decimal)PriceFormatter.GetMaxOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
+            decimal minAmount = (decimal)PriceFormatter.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
+            decimal disclosedMinAmount = (decimal)PriceFormatter.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
+            decimal maxAmount = (decimal)PriceFormatter.GetMaxOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
+            decimal disclosedMaxAmount = (decimal)PriceFormatter.GetMaxOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
             // This captures the instrument's minimum lot before the line below can raise
             // minAmount, and before any scaling to units.
             decimal minAmountInLots = minAmount;
-            decimal stepAmount = (decimal)PriceFormatter.GetLotStep(_modifyOrder.GetAccount(), _modifyOrder.Symbol, _modifyOrder.Product);
-            int digits = PriceFormatter.GetRoundedLotAmount(_modifyOrder.Symbol, offsetMode.IsQuantityInLots, _modifyOrder.Product, _modifyOrder.GetAccount());
+            decimal stepAmount = (decimal)PriceFormatter.GetLotStep(_modifyOrder.GetAccount(), _modifyOrder.Symbol, _modifyOrder.ProductCategory);
+            int digits = PriceFormatter.GetRoundedLotAmount(_modifyOrder.Symbol, offsetMode.IsQuantityInLots, _modifyOrder.ProductCategory, _modifyOrder.GetAccount());
 
             // The minimum quantity is never below the quantity already filled on the order. For
             // example, with a minimum lot of 1 and 3 filled, the minimum is 3.
@@ -285,12 +285,12 @@ namespace OrderEntry
             if (!offsetMode.IsQuantityInLots)
             {
                 AdvancedNumeric.SetNumericValue(lotsInput.GetNumeric(), _minAmount * lotSize);
-                AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.Numeric, _disclosedQty * lotSize);
+                AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.InnerNumeric, _disclosedQty * lotSize);
             }
             else
             {
                 AdvancedNumeric.SetNumericValue(lotsInput.GetNumeric(), _minAmount);
-                AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.Numeric, _disclosedQty);
+                AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.InnerNumeric, _disclosedQty);
             }
 
             // The backing values are seeded from the inputs. ModifyOrder then sends the populated
@@ -616,7 +616,7 @@ namespace OrderEntry
             // The disclosed quantity follows the entered quantity minus the filled quantity,
             // converted to units for non-tradable accounts. For example, 2 filled with a lot
             // size of 100 and 500 entered gives 300.
-            AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.Numeric, StopLossValue - quantityCondition);
+            AdvancedNumeric.SetNumericValue(disclosedQtyNumeric.InnerNumeric, StopLossValue - quantityCondition);
             // The form field manager is optional and is updated only when present.
             if(_formFieldMngr != null)
             {

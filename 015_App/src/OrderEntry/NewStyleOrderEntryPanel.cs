@@ -301,13 +301,13 @@ namespace OrderEntry
          // Each action needs an instrument, an account and at least one item, and the account
          // filter must allow it.
          canClosePositions = sec != null && account != null && positionsA.Length > 0
-                                            && AccountFilterEvaluator.CanClosePositions(positionsA, true).TradingAllowed;
+                                            && AccountFilterEvaluator.CanClosePositions(positionsA, true).IsBlocked;
          canCancelSellOrders = sec != null && account != null && sellOrdersA.Length > 0
-                                            && AccountFilterEvaluator.CheckOrdersCancel(sellOrdersA).TradingAllowed;
+                                            && AccountFilterEvaluator.CheckOrdersCancel(sellOrdersA).IsBlocked;
          canCancelBuyOrders = sec != null && account != null && buyOrdersA.Length > 0
-                                            && AccountFilterEvaluator.CheckOrdersCancel(buyOrdersA).TradingAllowed;
+                                            && AccountFilterEvaluator.CheckOrdersCancel(buyOrdersA).IsBlocked;
          canReversePositions = sec != null && account != null && positionsA.Length > 0
-                                            && AccountFilterEvaluator.CanReversePositions(positionsA, false).TradingAllowed;
+                                            && AccountFilterEvaluator.CanReversePositions(positionsA, false).IsBlocked;
       }
       /// <summary>
       /// Controls are stacked top to bottom, with labelTopOffset advancing by each control's height
@@ -798,7 +798,7 @@ namespace OrderEntry
       public static void AddTifItems(List<Utils.ComboItem> tiffList, Instrument instrument, Account account, int orderType)
       {
          OrderParams orderParams = AppContext.Instance.AccountData.OrderTypes.GetOrderParams(orderType);
-         if (orderParams == null || !orderParams.IsAvailable(new OrderValidationContext() { Request = instrument, Account = account }))
+         if (orderParams == null || !orderParams.IsAvailable(new OrderValidationContext() { Request = instrument, TradingAccount = account }))
             return;
 
          for (int tifPos = 0; tifPos < AppTitles.TifTypes.Length; tifPos++)
@@ -1305,7 +1305,7 @@ namespace OrderEntry
          return orderParams.IsAvailable(new OrderValidationContext()
          {
             Request = SelectedSymbol,
-            Account = SelectedAccount,
+            TradingAccount = SelectedAccount,
             IsVisible = checkSession
          });
       }
@@ -1319,7 +1319,7 @@ namespace OrderEntry
          return orderParams.IsAvailable(new OrderValidationContext()
          {
             Request = SelectedSymbol,
-            Account = SelectedAccount
+            TradingAccount = SelectedAccount
          });
       }
 

@@ -32,7 +32,6 @@ namespace OrderEntry
         private OrderEntryPanelKind panelKind;
         public new IInstrument Symbol { get { return Request; } set { Request = value; } }
 
-        public Account Account { get { return TradingAccount; } set { TradingAccount = value; } }
         public int Operation { get { return base.Quantity; } set { base.Quantity = value; } }
 
         public ArrayList AdvancedParams { get { return Legs; } set { Legs = value; } }

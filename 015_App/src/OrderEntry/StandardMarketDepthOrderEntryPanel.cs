@@ -581,7 +581,7 @@ namespace OrderEntry
             // Fields taken from another order type cannot be configured, so ApplyRateLimit gives
             // them no descriptor.
             actualParam.IsConfigurable = false;
-            actualParam.PropertyOrder = 1;
+            actualParam.SortIndex = 1;
             actualProps.Add(actualParam);
         }
 
@@ -594,7 +594,7 @@ namespace OrderEntry
             PropertyItem actualParam =
                 orderTypeProps.GetParam("Price", orderTypeAdvancedParams);
             actualParam.IsConfigurable = false;
-            actualParam.PropertyOrder = 0;
+            actualParam.SortIndex = 0;
             actualProps.Add(actualParam);
         }
 

@@ -236,8 +236,8 @@ namespace OrderEntry2
                         {
                             var itemState = actionProcessor.GetAdvancedChartActionState(child.Action);
                             tsb.Enabled = itemState.Enabled;
-                            tsb.Checked = itemState.Checked;
-                            if (itemState.Checked)
+                            tsb.Checked = itemState.IsChecked;
+                            if (itemState.IsChecked)
                             {
                                 toolbarButton.SetAction(child.Action, actionProcessor);
                                 tsb.Invalidate();
@@ -249,7 +249,7 @@ namespace OrderEntry2
                     {
                         var itemState = actionProcessor.GetAdvancedChartActionState(toolbarButton.Action);
                         tsb.Enabled = itemState.Enabled;
-                        tsb.Checked = itemState.Checked;
+                        tsb.Checked = itemState.IsChecked;
                     }
                 }
             }
@@ -395,7 +395,7 @@ namespace OrderEntry2
                     if (toolbarButton != null && toolbarButton.Group != DataCacheToolGroup.None)
                     {
                         var p = new PropertyItem("DrawingToolbarDefaults." + toolbarButton.Group,
-                            ((object) toolbarButton.Action.Param).ToString(),
+                            ((object) toolbarButton.Action.Details).ToString(),
                             3, "property.hidden");
                         arrayList.Add(p);
                     }
@@ -429,7 +429,7 @@ namespace OrderEntry2
                                     // ignored.
                                     if (Enum.TryParse(((object) property.Value).ToString(), out toolType))
                                     {
-                                        var toolButton = toolbarButton.Items.Any(db => db.Action.Param as DataCacheToolToolType? == toolType);
+                                        var toolButton = toolbarButton.Items.Any(db => db.Action.Details as DataCacheToolToolType? == toolType);
                                         if (toolButton)
                                         {
                                             toolbarButton.SetAction(ChartAction.Create(

@@ -175,7 +175,7 @@ namespace OrderEntry2
 
             var actionProcessor = chartProcessor;
             // An action that is already checked is not sent again; the popup just closes.
-            if (!actionProcessor.GetAdvancedChartActionState(activeItem.Action).Checked)
+            if (!actionProcessor.GetAdvancedChartActionState(activeItem.Action).IsChecked)
             {
                 // The group button takes on the chosen tool first, so its icon and the saved group
                 // default follow the last pick.
@@ -391,7 +391,7 @@ namespace OrderEntry2
             }
 
             var actionState = processor.GetAdvancedChartActionState(Action);
-            var menu = actionState.IconName as string;
+            var menu = actionState.Payload as string;
             // A string icon name builds all three image paths, including hover. Otherwise only the
             // normal and checked paths come from the state, so the earlier hover path stays.
             if (menu != null)
@@ -402,11 +402,11 @@ namespace OrderEntry2
             }
             else
             {
-                NormalImagePath = actionState.ImagePath;
-                CheckedImagePath = actionState.CheckedImagePath;
+                NormalImagePath = actionState.Caption;
+                CheckedImagePath = actionState.HintKey;
             }
 
-            TooltipKey = actionState.TooltipKey;
+            TooltipKey = actionState.ButtonKey;
 
             if (NormalImagePath != null)
             {

@@ -650,7 +650,7 @@ namespace OrderEntry2
             gr.FillEllipse(BadgeBackground, rectangle);
             string s = ((num > 99) ? "99+" : num.ToString());
             // Single digits use one font, and two or more digits use the other.
-            Font font = ((num < 10) ? AppContext2.Instance.GetFonts().Strip_SensorText_2 : AppContext2.Instance.GetFonts().Strip_SensorText_3);
+            Font font = ((num < 10) ? AppContext2.Instance.GetFonts().Font9Bold : AppContext2.Instance.GetFonts().Font7);
             gr.DrawString(s, font, BadgeForeground, rect, StyledButtonBase.textFormat);
         }
     }

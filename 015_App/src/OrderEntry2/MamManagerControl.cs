@@ -530,8 +530,8 @@ namespace OrderEntry2
             {
                 this.accountManager.ThemeChanged();
             }
-            this.panelOrderEntry.BorderDescription.SetOuterColor(colors.MamManagerCtrl_PanelOE_BorderDescription_OuterColor);
-            this.panelOrderEntry.BorderDescription.InnerColor = colors.MamManagerCtrl_PanelOE_BorderDescription_InnerColor;
+            this.panelOrderEntry.LeftBorder.SetOuterColor(colors.MamManagerCtrl_PanelOE_BorderDescription_OuterColor);
+            this.panelOrderEntry.LeftBorder.InnerColor = colors.MamManagerCtrl_PanelOE_BorderDescription_InnerColor;
             // orderEntry is used without a null check, so ThemeChanged must not run after Detach.
             this.orderEntry.ThemeChanged();
             this.refreshMarginReqLink.LinkColor = colors.LinkColor;

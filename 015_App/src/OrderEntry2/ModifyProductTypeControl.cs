@@ -142,7 +142,7 @@ namespace OrderEntry2
 				System.Collections.Generic.List<com.TalnoNor.Trading.cache.ProductType> availableProductTypes = com.TalnoNor.Trading.cache.RiskPlan.GetAvailableProductTypes(((IRiskPosition)RiskPosition).GetAccount(), ((IRiskPosition)RiskPosition).GetInstrument());
 				foreach (com.TalnoNor.Trading.cache.ProductType productType in availableProductTypes)
 				{
-					if (productType != ((IRiskPosition)RiskPosition).ProductType)
+					if (productType != ((IRiskPosition)RiskPosition).ProductCategory)
 					{
 						((global::System.Collections.ArrayList)(object)targetProductTypeCombobox.Items).Add(new global::com.TalnoNor.Trading.util.Utils.ComboItem(InstrumentFormatter.FormatProductType(((IRiskPosition)RiskPosition).GetInstrument(), productType), productType));
 					}
@@ -164,12 +164,12 @@ namespace OrderEntry2
 				bool flag = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
 				Instrument instrument = ((IRiskPosition)RiskPosition).GetInstrument();
 				int num = PriceFormatter.GetLotSize(instrument);
-				decimal num2 = (decimal)PriceFormatter.GetLotStepDouble(instrument, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
-				decimal num3 = PriceFormatter.GetLotStep(((IRiskPosition)RiskPosition).GetAccount(), instrument, ((IRiskPosition)RiskPosition).ProductType);
+				decimal num2 = (decimal)PriceFormatter.GetLotStepDouble(instrument, ((IRiskPosition)RiskPosition).ProductCategory, ((IRiskPosition)RiskPosition).GetAccount());
+				decimal num3 = PriceFormatter.GetLotStep(((IRiskPosition)RiskPosition).GetAccount(), instrument, ((IRiskPosition)RiskPosition).ProductCategory);
 				// Free quantity is the position quantity minus the locked part, floored at zero. A
 				// missing locked value counts as zero. For example, 10 minus 4 locked gives 6.
 				decimal num4 = global::System.Math.Max((decimal)((IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault(), decimal.Zero);
-				int num5 = PriceFormatter.GetRoundedLotAmount(instrument, flag, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
+				int num5 = PriceFormatter.GetRoundedLotAmount(instrument, flag, ((IRiskPosition)RiskPosition).ProductCategory, ((IRiskPosition)RiskPosition).GetAccount());
 				// Settings in units: step, large step and free quantity are multiplied by the lot
 				// size. For example, a step of 1 lot with a lot size of 50 becomes 50.
 				if (!flag)
@@ -194,7 +194,7 @@ namespace OrderEntry2
 			if (RiskPosition != null)
 			{
 				int num = PriceFormatter.GetLotSize(((IRiskPosition)RiskPosition).GetInstrument());
-				double num2 = PriceFormatter.GetMinOrderLots(((IRiskPosition)RiskPosition).GetInstrument(), ((IRiskPosition)RiskPosition).GetAccount(), ((IRiskPosition)RiskPosition).ProductType);
+				double num2 = PriceFormatter.GetMinOrderLots(((IRiskPosition)RiskPosition).GetInstrument(), ((IRiskPosition)RiskPosition).GetAccount(), ((IRiskPosition)RiskPosition).ProductCategory);
 				// Unlike in UpdateQuantityLimits, this value is not floored at zero, so a zero or
 				// negative free quantity reaches the "nothing available" message.
 				decimal num3 = (decimal)((IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault();
@@ -205,19 +205,19 @@ namespace OrderEntry2
 				}
 				if (num3 <= decimal.Zero)
 				{
-					modifyQuantityNumericControl.InnerControl.SetCustomError(qtyNoAvailableText);
+					modifyQuantityNumericControl.InnerNumeric.SetCustomError(qtyNoAvailableText);
 				}
 				else if (modifyQuantityNumericControl.GetValue() > num3)
 				{
-					modifyQuantityNumericControl.InnerControl.SetCustomError(qtyMoreTodayTradedText);
+					modifyQuantityNumericControl.InnerNumeric.SetCustomError(qtyMoreTodayTradedText);
 				}
 				else if (modifyQuantityNumericControl.GetValue() < (decimal)num2)
 				{
-					modifyQuantityNumericControl.InnerControl.SetCustomError($"{qtyLessMinValueText} = {num2}");
+					modifyQuantityNumericControl.InnerNumeric.SetCustomError($"{qtyLessMinValueText} = {num2}");
 				}
-				else if (!string.IsNullOrEmpty(modifyQuantityNumericControl.InnerControl.ErrorText))
+				else if (!string.IsNullOrEmpty(modifyQuantityNumericControl.InnerNumeric.ErrorText))
 				{
-					modifyQuantityNumericControl.InnerControl.RemoveCustomError();
+					modifyQuantityNumericControl.InnerNumeric.RemoveCustomError();
 				}
 			}
 		}

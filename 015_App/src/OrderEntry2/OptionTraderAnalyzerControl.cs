@@ -190,7 +190,7 @@ namespace OrderEntry2
             // writes the same value back into CalculationDays.
             daysNumeric.ValueChanged += DaysNumeric_ValueChanged;
 
-            AdvancedNumeric.SetNumericValue(daysNumeric.InnerControl, (decimal)probabilityAnalyzer.CalculationDays);
+            AdvancedNumeric.SetNumericValue(daysNumeric.InnerNumeric, (decimal)probabilityAnalyzer.CalculationDays);
             rightPanel.Controls.Add(daysNumeric);
 
             modeLabel = new AdvancedLabel
@@ -951,7 +951,7 @@ namespace OrderEntry2
             optionChart.callBack(v);
             probabilityAnalyzer.callBack(v);
             // The days numeric is refreshed after the analyzer has read its own saved values.
-            AdvancedNumeric.SetNumericValue(daysNumeric.InnerControl, (decimal)probabilityAnalyzer.CalculationDays);
+            AdvancedNumeric.SetNumericValue(daysNumeric.InnerNumeric, (decimal)probabilityAnalyzer.CalculationDays);
 
             PropertyItem chartTypeComboProp =
                             PropertyItem.Find(v, "chartTypeCombo");

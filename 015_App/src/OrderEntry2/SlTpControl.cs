@@ -585,7 +585,7 @@ namespace OrderEntry2
         {
             slNumeric.GetNumeric().OnFocusedInfoText = text;
             tpNumeric.OnFocusedInfoText = text;
-            slLimitNumeric.Numeric.OnFocusedInfoText = text;
+            slLimitNumeric.InnerNumeric.OnFocusedInfoText = text;
         }
 
 		/// <summary>
@@ -681,7 +681,7 @@ namespace OrderEntry2
             {
                 var newValue = CalculateTicksForPrice(inst.LastQuote);
                 AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), newValue);
-                AdvancedNumeric.SetNumericValue(slLimitNumeric.Numeric, newValue);
+                AdvancedNumeric.SetNumericValue(slLimitNumeric.InnerNumeric, newValue);
             }
             else
             {
@@ -694,7 +694,7 @@ namespace OrderEntry2
                 {
                     var newValue = this.BreakevenPrice;
                     AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), newValue);
-                    AdvancedNumeric.SetNumericValue(slLimitNumeric.Numeric, newValue);
+                    AdvancedNumeric.SetNumericValue(slLimitNumeric.InnerNumeric, newValue);
                 }
             }
         }
@@ -792,7 +792,7 @@ namespace OrderEntry2
                 if (!holder.IsLimitPriceUnset)
                 {
                     newValue = PriceCalculator.ExpandValue(holder.LimitPrice, inst, PriceCalculator.GetSlMode(inst, holder));
-                    AdvancedNumeric.SetNumericValue(slLimitNumeric.Numeric, newValue);
+                    AdvancedNumeric.SetNumericValue(slLimitNumeric.InnerNumeric, newValue);
                 }
                 if (holder.StopTriggerPrice.HasValue)
                     SetTriggers(true, holder.StopTriggerPrice.Value);
@@ -1197,7 +1197,7 @@ namespace OrderEntry2
                     // price, so it keeps the same distance the limit had while trailing.
                     var bracketSL = PriceCalculator.CalculatePositionSlTp(inst, Operation == OperationBuy, true, (double)cachedSL, (double)cachedBracketSL, OrderSide.Price);
                     AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), expandedSL);
-                    AdvancedNumeric.SetNumericValue(slLimitNumeric.Numeric, bracketSL);
+                    AdvancedNumeric.SetNumericValue(slLimitNumeric.InnerNumeric, bracketSL);
                 }
 
                 TooltipManager.Instance().SetToolTip(slNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
@@ -1365,13 +1365,13 @@ namespace OrderEntry2
             if (SlMode.HasValue)
             {
                 this.slNumeric.GetNumeric().Intervals.Clear();
-                slLimitNumeric.Numeric.Intervals.Clear();
+                slLimitNumeric.InnerNumeric.Intervals.Clear();
                 slRange = PriceCalculator.CalculateRange(new PriceRangeRequest(inst, SlMode.Value, null, null, null));
             }
             else
             {
                 ControlLayout.UiHelper.ApplyNumericIntervals(slNumeric.GetNumeric(), instrument);
-                ControlLayout.UiHelper.ApplyNumericIntervals(slLimitNumeric.Numeric, instrument);
+                ControlLayout.UiHelper.ApplyNumericIntervals(slLimitNumeric.InnerNumeric, instrument);
                 slRange = PriceCalculator.GetPriceRange(inst);
             }
 
@@ -1388,7 +1388,7 @@ namespace OrderEntry2
             }
 
             ApplyPriceRange(slNumeric.GetNumeric(), slRange);
-            ApplyPriceRange(slLimitNumeric.Numeric, slRange);
+            ApplyPriceRange(slLimitNumeric.InnerNumeric, slRange);
             // In offset mode the stop-limit offset may be negative, so its lower limit is opened
             // to decimal.MinValue after the shared range is applied.
             if (SlMode.HasValue)
@@ -1532,7 +1532,7 @@ namespace OrderEntry2
                                                                    (double)sl, (double)Utils.StopLimitOffset,
                                                                    PriceCalculator.ToOffsetType(Utils.OffsetMode));
                   
-                    AdvancedNumeric.SetNumericValue(slLimitNumeric.Numeric, sll);
+                    AdvancedNumeric.SetNumericValue(slLimitNumeric.InnerNumeric, sll);
                     slLimitNumeric.RoundToIncrement();
                 }
             }
@@ -2367,7 +2367,7 @@ namespace OrderEntry2
                                                                 0,
                                                                 0}));
             this.slLimitNumeric.Name = "slLimitNumeric";
-            this.slLimitNumeric.Numeric.Name = this.slLimitNumeric.Name + "_innerNumeric";
+            this.slLimitNumeric.InnerNumeric.Name = this.slLimitNumeric.Name + "_innerNumeric";
             this.slLimitNumeric.Coefficient = new decimal(new int[] {
                                                                  1,
                                                                  0,

@@ -90,17 +90,17 @@ namespace PasswordRecovery
         {
             // The base theme is applied first, and the colours set here override it.
             base.ThemeChanged();
-            BackColor = UiServices.ThemeManager.GetCurrentSkin().ThemeBrushes.Colors.Window_BackgroundColor;
-            loginLabel.CustomForeColor = UiServices.ThemeManager.GetCurrentSkin().ThemeBrushes.Colors.LabelForeColor;
-            loginLabel.CustomShadowColor = UiServices.ThemeManager.GetCurrentSkin().ThemeBrushes.Colors.LabelShadowColor;
-            emailLabel.CustomForeColor = UiServices.ThemeManager.GetCurrentSkin().ThemeBrushes.Colors.LabelForeColor;
-            emailLabel.CustomShadowColor = UiServices.ThemeManager.GetCurrentSkin().ThemeBrushes.Colors.LabelShadowColor;
-            labKey.CustomForeColor = UiServices.ThemeManager.GetCurrentSkin().ThemeBrushes.Colors.LabelForeColor;
-            labKey.CustomShadowColor = UiServices.ThemeManager.GetCurrentSkin().ThemeBrushes.Colors.LabelShadowColor;
-            labNewPass.CustomForeColor = UiServices.ThemeManager.GetCurrentSkin().ThemeBrushes.Colors.LabelForeColor;
-            labNewPass.CustomShadowColor = UiServices.ThemeManager.GetCurrentSkin().ThemeBrushes.Colors.LabelShadowColor;
-            labConfirmPass.CustomForeColor = UiServices.ThemeManager.GetCurrentSkin().ThemeBrushes.Colors.LabelForeColor;
-            labConfirmPass.CustomShadowColor = UiServices.ThemeManager.GetCurrentSkin().ThemeBrushes.Colors.LabelShadowColor;
+            BackColor = UiServices.ThemeManager.GetCurrentSkin().ActiveTheme.Colors.Window_BackgroundColor;
+            loginLabel.CustomForeColor = UiServices.ThemeManager.GetCurrentSkin().ActiveTheme.Colors.LabelForeColor;
+            loginLabel.CustomShadowColor = UiServices.ThemeManager.GetCurrentSkin().ActiveTheme.Colors.LabelShadowColor;
+            emailLabel.CustomForeColor = UiServices.ThemeManager.GetCurrentSkin().ActiveTheme.Colors.LabelForeColor;
+            emailLabel.CustomShadowColor = UiServices.ThemeManager.GetCurrentSkin().ActiveTheme.Colors.LabelShadowColor;
+            labKey.CustomForeColor = UiServices.ThemeManager.GetCurrentSkin().ActiveTheme.Colors.LabelForeColor;
+            labKey.CustomShadowColor = UiServices.ThemeManager.GetCurrentSkin().ActiveTheme.Colors.LabelShadowColor;
+            labNewPass.CustomForeColor = UiServices.ThemeManager.GetCurrentSkin().ActiveTheme.Colors.LabelForeColor;
+            labNewPass.CustomShadowColor = UiServices.ThemeManager.GetCurrentSkin().ActiveTheme.Colors.LabelShadowColor;
+            labConfirmPass.CustomForeColor = UiServices.ThemeManager.GetCurrentSkin().ActiveTheme.Colors.LabelForeColor;
+            labConfirmPass.CustomShadowColor = UiServices.ThemeManager.GetCurrentSkin().ActiveTheme.Colors.LabelShadowColor;
         }
 
         /// <summary>

@@ -180,7 +180,7 @@ namespace PortfolioModelDialogs
             this.infoPanel.Name = "infoPanel";
             this.infoPanel.Padding = new System.Windows.Forms.Padding(0, 0, 0, 0);
             this.infoPanel.Size = new System.Drawing.Size(322 - 0 - 0, 137 - 0 - 0);
-            this.infoPanel.BackColor = ThemeManager.GetInstance().ThemeBrushes.Colors.ClosePosition_Info_BackgroundColor;
+            this.infoPanel.BackColor = ThemeManager.GetInstance().ActiveTheme.Colors.ClosePosition_Info_BackgroundColor;
             // 
             // CreateNewPortfolioModelDialog
             // 

@@ -392,19 +392,19 @@ namespace PositionInfo
                 PropertyItem property;
                 ColorPair colors = new ColorPair(firstItem.BuyTextColor, firstItem.BuyBackColor);
                 property = new PropertyItem("property.BuyColor", colors, 183, "property.colors_param");
-                property.PropertyOrder = 0;
+                property.SortIndex = 0;
                 properties.Add(property);
                 colors = new ColorPair(firstItem.SellTextColor, firstItem.SellBackColor);
                 property = new PropertyItem("property.SellColor", colors, 183, "property.colors_param");
-                property.PropertyOrder = 1;
+                property.SortIndex = 1;
                 properties.Add(property);
                 colors = new ColorPair(firstItem.ProfitTextColor, firstItem.ProfitBackColor);
                 property = new PropertyItem("property.ProfitColor", colors, 183, "property.colors_param");
-                property.PropertyOrder = 2;
+                property.SortIndex = 2;
                 properties.Add(property);
                 colors = new ColorPair(firstItem.LossTextColor, firstItem.LossBackColor);
                 property = new PropertyItem("property.LossColor", colors, 183, "property.colors_param");
-                property.PropertyOrder = 3;
+                property.SortIndex = 3;
                 properties.Add(property);
                 foreach (PositionInfoItem item in items)
                 {

@@ -1104,7 +1104,7 @@ namespace Positions
         /// </summary>
         private void OnSelectedTabChanged(TabChangedEventArgs ev)
         {
-            this.PositionStore = (ev.NewSelectedTabItem.AttachedControl as QuickTableControls.QuickTable);
+            this.PositionStore = (ev.RightTab.AttachedControl as QuickTableControls.QuickTable);
             if (this.CommandHandler != null)
             {
                 base.SetUpSearchControl(this.PositionStore, this.kez, false);
@@ -1710,8 +1710,8 @@ namespace Positions
             };
             query.SetInstrument(instrument);
             query.Options = new Parties.TimeFrame(0, 4);
-            query.FromTicks = from;
-            query.ToTicks = to;
+            query.StartTicks = from;
+            query.EndTicks = to;
             query.SetAlreadySubscribed(forceReoload);
             query.SetTradesHistory(true);
             return query;
@@ -2088,10 +2088,10 @@ namespace Positions
                     }
                     foreach (Parties.__na8d1d99ed35773c2630e31ed trade in trades)
                     {
-                        if (AggressorBalancePanel.IsIncludedTrade(this.kfs, trade.AggressorFlag))
+                        if (AggressorBalancePanel.IsIncludedTrade(this.kfs, trade.AgressorFlag))
                         {
                             this.kfq.AddInterval(trade, AggressorBalancePanel.GetSessionStart(this.kfk));
-                            lastTradeTime = trade.Timestamp;
+                            lastTradeTime = trade.LeftTicks;
                         }
                     }
                 }

@@ -439,42 +439,42 @@ namespace Positions
 					string group = "#1#" + Charting.Localization2.Translate("Eventlog.TradingEventsColors");
 					ColorPair colorPair = new ColorPair(eventColoring.RequestForeColor, eventColoring.RequestBackColor);
 					PropertyItem property = new PropertyItem("property.RequestColor", colorPair, 183, "property.colors_param");
-					property.PropertyOrder = 1;
+					property.SortIndex = 1;
 					property.Group = group;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.MarginCallForeColor, eventColoring.MarginCallBackColor);
 					property = new PropertyItem("property.MarginCallColor", colorPair, 183, "property.colors_param");
-					property.PropertyOrder = 7;
+					property.SortIndex = 7;
 					property.Group = group;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.RefusedForeColor, eventColoring.RefusedBackColor);
 					property = new PropertyItem("property.RefusedColor", colorPair, 183, "property.colors_param");
 					property.Group = group;
-					property.PropertyOrder = 5;
+					property.SortIndex = 5;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.RiskWarningForeColor, eventColoring.RiskWarningBackColor);
 					property = new PropertyItem("RiskWarning", colorPair, 183, "property.colors_param");
 					property.Group = group;
-					property.PropertyOrder = 4;
+					property.SortIndex = 4;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.FilledForeColor, eventColoring.FilledBackColor);
 					property = new PropertyItem("FilledColor", colorPair, 183, "property.colors_param");
 					property.Group = group;
-					property.PropertyOrder = 4;
+					property.SortIndex = 4;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.ModifyForeColor, eventColoring.ModifyBackColor);
 					property = new PropertyItem("property.ModifyColor", colorPair, 183, "property.colors_param");
-					property.PropertyOrder = 3;
+					property.SortIndex = 3;
 					property.Group = group;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.CreateForeColor, eventColoring.CreateBackColor);
 					property = new PropertyItem("property.CreateColor", colorPair, 183, "property.colors_param");
 					property.Group = group;
-					property.PropertyOrder = 2;
+					property.SortIndex = 2;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.RemoveForeColor, eventColoring.RemoveBackColor);
 					property = new PropertyItem("property.RemoveColor", colorPair, 183, "property.colors_param");
-					property.PropertyOrder = 6;
+					property.SortIndex = 6;
 					property.Group = group;
 					colorProperties.Add(property);
 				}
@@ -629,22 +629,22 @@ namespace Positions
 				instrument = AlertMessage.FindInstrument(ev.ToPairs());
 			}
 			message.Instrument = instrument;
-			if (ev.Fields.Count == 1)
+			if (ev.Properties.Count == 1)
 			{
 				string text;
 				if (!ev.IsPlainText())
 				{
-					text = Charting.Localization2.Translate(ev.Fields[0].Name);
+					text = Charting.Localization2.Translate(ev.Properties[0].Header);
 					// The ": value" suffix is added only when the value is a non-empty string; a
 					// value of any other type leaves the translated name alone.
-					if (!string.IsNullOrEmpty(ev.Fields[0].Value as string))
+					if (!string.IsNullOrEmpty(ev.Properties[0].Value as string))
 					{
-						text = text + ": " + ev.Fields[0].Value.ToString();
+						text = text + ": " + ev.Properties[0].Value.ToString();
 					}
 				}
 				else
 				{
-					text = ev.Fields[0].Value.ToString();
+					text = ev.Properties[0].Value.ToString();
 				}
 				message.Lines = new string[][]
 				{
@@ -656,11 +656,11 @@ namespace Positions
 				return message;
 			}
 			List<EventField> list = new List<EventField>();
-			for (int i = 0; i < ev.Fields.Count; i++)
+			for (int i = 0; i < ev.Properties.Count; i++)
 			{
-				if (!string.IsNullOrEmpty(ev.Fields[i].Name) && ev.Fields[i].Value != null && !string.IsNullOrEmpty(ev.Fields[i].Value.ToString()))
+				if (!string.IsNullOrEmpty(ev.Properties[i].Header) && ev.Properties[i].Value != null && !string.IsNullOrEmpty(ev.Properties[i].Value.ToString()))
 				{
-					list.Add(ev.Fields[i]);
+					list.Add(ev.Properties[i]);
 				}
 			}
 			string[][] array = new string[list.Count][];
@@ -673,7 +673,7 @@ namespace Positions
 				{
 					array[j] = new string[]
 					{
-						list[j].Name,
+						list[j].Header,
 						((DateTime)list[j].Value).Ticks.ToString()
 					};
 				}
@@ -681,7 +681,7 @@ namespace Positions
 				{
 					array[j] = new string[]
 					{
-						list[j].Name,
+						list[j].Header,
 						list[j].Value.ToString()
 					};
 				}

@@ -1584,7 +1584,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             p.EditorKind = EditorKind.FirstColumn;
             // Listing the tier keys here lets the editor refresh their visibility when the side
             // changes.
-            p.LinkedProperties = new List<string> { "quotes.tair_color1_bids", "quotes.tair_color2_bids", "quotes.tair_color3_bids", "quotes.tair_color4_bids", "quotes.tair_color5_bids", "quotes.tair_color1_offers", "quotes.tair_color2_offers", "quotes.tair_color3_offers", "quotes.tair_color4_offers", "quotes.tair_color5_offers" };
+            p.DependentNames = new List<string> { "quotes.tair_color1_bids", "quotes.tair_color2_bids", "quotes.tair_color3_bids", "quotes.tair_color4_bids", "quotes.tair_color5_bids", "quotes.tair_color1_offers", "quotes.tair_color2_offers", "quotes.tair_color3_offers", "quotes.tair_color4_offers", "quotes.tair_color5_offers" };
             tmpColorProperties.Add(p);
 
             cc = new ColorPair(level2Panel.BidLayer0ForeBrush.GetColor(), level2Panel.BidLayer0BackBrush.GetColor());
@@ -1894,7 +1894,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                     new Utils.ComboItem("MarketDepth.AggregateMethod.None".GetString(), 1)
                 };
 
-                aggregateByPriceOrOrdersProperty.LinkedProperties.AddRange(["property.marketDepth.highlightNewOrder"]);
+                aggregateByPriceOrOrdersProperty.DependentNames.AddRange(["property.marketDepth.highlightNewOrder"]);
                 myProperties.Add(aggregateByPriceOrOrdersProperty);
             }
 
@@ -1928,7 +1928,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             
             tmp.Items = lstCb.Cast<object>().ToArray();
             tmp.EditorKind = EditorKind.FirstColumn;
-            tmp.LinkedProperties.AddRange([
+            tmp.DependentNames.AddRange([
                 "property.quotes.MDOrderSide",
                 "property.quotes.MostSaturatedAskColor",
                 "property.quotes.MostSaturatedBidColor",
@@ -1979,7 +1979,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             tmp.Enabled = !volumeConditionWholeRow;
             tmp.Group = tiersGroupId;
             tmp.SortIndex = 8;
-            tmp.LinkedProperties = ["property.MarketDepth.VolumeCondition.ColorWholeRow"];
+            tmp.DependentNames = ["property.MarketDepth.VolumeCondition.ColorWholeRow"];
             tmp.IsMutuallyExclusive = true;
 
             myProperties.Add(tmp);
@@ -2001,7 +2001,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             tmp.Enabled = !sourceConditionWholeRow;
             tmp.Group = tiersGroupId;
             tmp.SortIndex = 10;
-            tmp.LinkedProperties = ["property.MarketDepth.SourceCondition.ColorWholeRow"];
+            tmp.DependentNames = ["property.MarketDepth.SourceCondition.ColorWholeRow"];
             tmp.IsMutuallyExclusive = true;
 
             myProperties.Add(tmp);

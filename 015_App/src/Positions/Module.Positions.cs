@@ -200,7 +200,7 @@ namespace Positions
                 {
                     // This stores the edit permission alone, even when protective orders are what
                     // enable the submenu.
-                    closeMenuAllowed = isAllowedEdit.IsAllowed;
+                    closeMenuAllowed = isAllowedEdit.IsBlocked;
                     // Any modifiable stop-loss or take-profit order is enough to enable the close
                     // options, even when the position itself fails the modify check.
                     if (isAllowedSLOrders || isAllowedTPOrders)
@@ -304,7 +304,7 @@ namespace Positions
                 {
                     // Mutual close requires three things: the selection must qualify, the feature
                     // must be allowed, and the close check for the selection must pass.
-                    menuCommandMutual.Enabled = MutualClosingForm.CanMutuallyClose(selectedRows) && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE", (Account)null) && closeCheck.IsAllowed;
+                    menuCommandMutual.Enabled = MutualClosingForm.CanMutuallyClose(selectedRows) && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE", (Account)null) && closeCheck.IsBlocked;
                 }
                 var listGroupBy = new List<long>();
                 var hasMamPositions = false;
@@ -404,7 +404,7 @@ namespace Positions
                     {
                         MenuHelper.setEnableButton(menuItemSendReverseOrders, ValidationResult.Create("Not only one group selected"), null);
                     }
-                    else if (!isAllowedEdit.IsAllowed)
+                    else if (!isAllowedEdit.IsBlocked)
                     {
                         MenuHelper.setEnableButton(menuItemSendReverseOrders, isAllowedEdit);
                     }

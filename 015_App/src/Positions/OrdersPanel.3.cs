@@ -237,14 +237,14 @@ namespace Positions
 						Order path2_2 = ((OrderTableModel)path2_1[0]).CurrentOrder;
 						List<Account> account2 = new List<Account>();
 						account2.Add(path2_2.GetAccount());
-						this.toolBarButton9.Enabled = AccountFilterEvaluator.CheckOrdersCancel(pathr2_1.ToArray()).Value;
-						this.toolBarButton8.Enabled = AccountFilterEvaluator.CheckOrdersCancel(pathr2_1.ToArray()).Value;
+						this.toolBarButton9.Enabled = AccountFilterEvaluator.CheckOrdersCancel(pathr2_1.ToArray()).IsBlocked;
+						this.toolBarButton8.Enabled = AccountFilterEvaluator.CheckOrdersCancel(pathr2_1.ToArray()).IsBlocked;
 						this.toolBarButton10.Enabled = AccountFilterEvaluator.CheckOrderModify(path2_2).IsAllowed;
 						string itemModifyMessage = null;
 						int num = this.CountSingleOrders(pathr2_1, out itemModifyMessage);
 						// When CountSingleOrders returns zero or less, the button takes the Value
 						// of a failure result and is never asked about conversion to market.
-						this.toolBarButton11.Enabled = num <= 0 ? ValidationResult.Create("Unable to modify order opened through MAM panel").IsAllowed : AccountFilterEvaluator.CheckOrdersExecuteAtMarket(pathr2_1.ToArray()).Value;
+						this.toolBarButton11.Enabled = num <= 0 ? ValidationResult.Create("Unable to modify order opened through MAM panel").IsAllowed : AccountFilterEvaluator.CheckOrdersExecuteAtMarket(pathr2_1.ToArray()).IsBlocked;
 						string str1 = path2_2.GetInstrument()?.DisplayName ?? "";
 						// The button label gets the first selected order's instrument name; with
 						// no instrument it ends with a trailing space. The else branch puts back

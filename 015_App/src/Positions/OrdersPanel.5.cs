@@ -165,7 +165,7 @@ namespace Positions
                 CancelAllFromAccountMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelAllForAccount");
                 if (subDropDownMenu != null)
                 {
-                    subDropDownMenu.Enabled = cmdCancelOrder.IsAllowed;
+                    subDropDownMenu.Enabled = cmdCancelOrder.IsBlocked;
                 }
                 CancelAllByInstrumentMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllByInstrument");
                 CancelAllFromAccountMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllForAccount");
@@ -209,7 +209,7 @@ namespace Positions
                 {
                     ExecuteMenuItemTagToolStripMenuItem.Enabled = orderGroups.Count == 1 && !isBracketsSelected;
                     ExecuteMenuItemTagToolStripMenuItem.ToolTipText = "";
-                    ExecuteMenuItemTagToolStripMenuItem.Visible = cmdModifyOrder.IsAllowed && orderGroups.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null) && !Localization.Localizer.IsHidden(ExecuteMenuItemTagToolStripMenuItem.Tag.ToString());
+                    ExecuteMenuItemTagToolStripMenuItem.Visible = cmdModifyOrder.IsBlocked && orderGroups.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null) && !Localization.Localizer.IsHidden(ExecuteMenuItemTagToolStripMenuItem.Tag.ToString());
                 }
                 if (dropDownMenu != null)
                 {
@@ -222,11 +222,11 @@ namespace Positions
                     {
                         AccountCheckResult cmdAddOCOOrder = AccountFilterEvaluator.CheckOrdersSl(visibleOrders.ToArray());
                         AccountCheckResult cmdRemoveOCOOrder = AccountFilterEvaluator.CheckOrdersTp(visibleOrders.ToArray());
-                        if (!cmdAddOCOOrder.IsAllowed)
+                        if (!cmdAddOCOOrder.IsBlocked)
                         {
                             Core2.MenuHelper.ApplyCheck(dropDownMenu, cmdAddOCOOrder);
                         }
-                        else if (!cmdRemoveOCOOrder.IsAllowed)
+                        else if (!cmdRemoveOCOOrder.IsBlocked)
                         {
                             Core2.MenuHelper.ApplyCheck(dropDownMenu, cmdRemoveOCOOrder);
                         }

@@ -311,7 +311,7 @@ namespace Positions
             }
             // The whole selection is validated as one set, so a single failing order stops all of
             // them.
-            if (!AccountFilterEvaluator.CheckOrdersModify(Sls.ToArray()).IsAllowed)
+            if (!AccountFilterEvaluator.CheckOrdersModify(Sls.ToArray()).IsBlocked)
             {
                 return;
             }
@@ -356,7 +356,7 @@ namespace Positions
                 }
                 if (execs.Count > 0)
                 {
-                    if (!AccountFilterEvaluator.CheckOrdersModify(execs.ToArray()).IsAllowed)
+                    if (!AccountFilterEvaluator.CheckOrdersModify(execs.ToArray()).IsBlocked)
                     {
                         return;
                     }

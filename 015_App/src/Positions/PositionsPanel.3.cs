@@ -196,7 +196,7 @@ namespace Positions
                     {
                         IPosition[] positions = GetPendingClosePositions().Where(pos => !pos.HasGroup()).ToArray();
                         reverseAllToolStripButton.Enabled = positions.Length > 0 && AccountFilterEvaluator
-                                                                                          .CanReversePositions(positions, false).isActive;
+                                                                                          .CanReversePositions(positions, false).IsBlocked;
                     }
                     closeAllToolStripButton.Enabled = canCloseAll;
                     clxAllToolStripButton.Enabled = canClxAll;
@@ -213,8 +213,8 @@ namespace Positions
                     clxForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
                     closeForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
                     reverseForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanReverse(poss[0], true, false).IsAllowed;
-                    reverseSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanReversePositions(poss.ToArray(), false).isActive;
-                    closeSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanClosePositions(poss.ToArray(), true).IsAllowed;
+                    reverseSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanReversePositions(poss.ToArray(), false).IsBlocked;
+                    closeSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanClosePositions(poss.ToArray(), true).IsBlocked;
                     string message;
                     // The validation message is discarded. Only the boolean result drives the
                     // button.
@@ -303,7 +303,7 @@ namespace Positions
             if (pos == null ||
                 pos.GetInstrument() == null ||
                 pos.Account == null ||
-                AccountFilterEvaluator.CanReversePositions(new IPosition[] { pos }, false).isActive)
+                AccountFilterEvaluator.CanReversePositions(new IPosition[] { pos }, false).IsBlocked)
                 return true;
 
             return false;

@@ -577,8 +577,8 @@ namespace Positions
                     // Editing goes on when either the positions or the first position's stop-loss
                     // and take-profit orders may be modified.
                     if (selPos.Count >= 1 &&
-                        (AccountFilterEvaluator.CheckPositionsSlTp(selPos.ToArray()).IsAllowed ||
-                        AccountFilterEvaluator.CheckOrdersModify(new Order[] { selPos[0].GetStopLossOrder(), selPos[0].GetTakeProfitOrder() }).IsAllowed))
+                        (AccountFilterEvaluator.CheckPositionsSlTp(selPos.ToArray()).IsBlocked ||
+                        AccountFilterEvaluator.CheckOrdersModify(new Order[] { selPos[0].GetStopLossOrder(), selPos[0].GetTakeProfitOrder() }).IsBlocked))
                     {
                         bool isSL = false, isTP = false, isPTQty = false;
                         string hookname = string.Empty;

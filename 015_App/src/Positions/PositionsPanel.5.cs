@@ -527,7 +527,7 @@ namespace Positions
 
             AccountCheckResult isPositionCloseAllowed = (isMarket ? AccountFilterEvaluator.CheckPositionsClose(positions.ToArray()) : AccountFilterEvaluator.CheckPositionsCloseAdvanced(positions.ToArray()));
 
-            if (!isPositionCloseAllowed.IsAllowed)
+            if (!isPositionCloseAllowed.IsBlocked)
             {
                 ShowCloseNotAllowed(isSinglePos, isPositionCloseAllowed);
             }

@@ -81,7 +81,7 @@ namespace Positions
 					// An existing stop-loss or take-profit only counts when the account check
 					// itself already allowed the selection, so the override cannot turn a refusal
 					// into an allowance.
-					if (row.Position != null && (row.Position.GetStopLossOrder() != null || row.Position.GetTakeProfitOrder() != null) && result.IsAllowed)
+					if (row.Position != null && (row.Position.GetStopLossOrder() != null || row.Position.GetTakeProfitOrder() != null) && result.IsBlocked)
 					{
 						flag = true;
 						break;
@@ -266,7 +266,7 @@ namespace Positions
 				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_OPT_EXPIRE).Message;
 				return false;
 			}
-			if (((TradePosition)row.Position).ProductType == ProductType.WARRANTS)
+			if (((TradePosition)row.Position).ProductCategory == ProductType.WARRANTS)
 			{
 				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_WARR_OR_CFD).Message;
 				return false;

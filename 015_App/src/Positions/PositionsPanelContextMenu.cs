@@ -45,7 +45,7 @@ namespace Positions
                     ValidationResult validationResult = AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account>
                     {
                         item.Account
-                    }, item.Security(), 10031, item.ProductType));
+                    }, item.Security(), 10031, item.ProductCategory));
                     // Security ids are kept distinct, so the count reflects distinct shares rather
                     // than rows. Rows without an account are skipped.
                     if (item.IsShare() && validationResult.IsAllowed && !shareSecurityIds.Contains(item.SecurityId()))

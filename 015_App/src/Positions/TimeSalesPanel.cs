@@ -584,8 +584,8 @@ namespace Positions
 
                 var data = new __na3352957f0d2c28d331a7c23();
                 data.InstrumentsAccount = account != null ? account.AccountId : "";
-                data.FromTicks = dt12;
-                data.ToTicks = dt22;
+                data.StartTicks = dt12;
+                data.EndTicks = dt22;
 
                 data.SetInstrument(newInstrument);
                 data.SetIncremental(false);
@@ -626,15 +626,15 @@ namespace Positions
                     {
                         // The range is half-open, from dt12 inclusive to dt22 exclusive, so a tick
                         // exactly at the end time is left out.
-                        if (tradeData.__n4f5d3598856347cabddc51eb()[i].Timestamp >= dt12 && tradeData.__n4f5d3598856347cabddc51eb()[i].Timestamp < dt22)
+                        if (tradeData.__n4f5d3598856347cabddc51eb()[i].LeftTicks >= dt12 && tradeData.__n4f5d3598856347cabddc51eb()[i].LeftTicks < dt22)
                         {
                             var tick = tradeData.__n4f5d3598856347cabddc51eb()[i];
                             // In RealVolumeWSingleTick mode the price comes from GetData(1) and
                             // the real size is used. In other modes each tick counts as size 1
                             // with price from GetData(0).
                             double Price = newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? tick.GetData(1) : tick.GetData(0);
-                            double Size = newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? tick.LongBuffer : 1d;
-                            Quote3Message.AgressorFlagType LType = tick.AggressorFlag;
+                            double Size = newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? tick.Volume : 1d;
+                            Quote3Message.AgressorFlagType LType = tick.AgressorFlag;
 
                             if (brokerFilter.IsAllowed(tick.Kind))
                             {
@@ -1994,19 +1994,19 @@ namespace Positions
                 if (!chartIntegrated)
                 {
                     property = new PropertyItem("property.MaxRowsTable", PositionStore.MaxRowCount, 0, "property.appearance");
-                    property.PropertyOrder = -2;
+                    property.SortIndex = -2;
                     properties.Add(property);
                 }
 
                 property = new PropertyItem("LotsMode", (int)LotsMode, 185, "property.appearance");
-                property.PropertyOrder = -1;
+                property.SortIndex = -1;
                 property.ArgAsObject = new object[] { new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new string[] { Core.GetSettings().IsQuantityInLots ? Localization2.Translate("MDLotsMode.General.lots") : Localization2.Translate("MDLotsMode.General.real size") }, null), 0),
                     new Utils.ComboItem(Localization2.Translate("MDLotsMode.Lots"), 2),
                     new Utils.ComboItem(Localization2.Translate("MDLotsMode.RealSize"), 1) };
                 properties.Add(property);
 
                 property = new PropertyItem("property.TimeSales.RoundedLotsPrecision", new RoundingSetting(showAsLots, RoundedLotsPrecision), 186, "property.appearance");
-                property.PropertyOrder = 0;
+                property.SortIndex = 0;
                 property.SetIncrement(1d);
                 property.SetMinimum(0d);
                 property.SetMaximum(10d);
@@ -2014,31 +2014,31 @@ namespace Positions
                 properties.Add(property);
 
                 property = new PropertyItem("HideScrollBar", PositionStore.qiw, 4, "property.hidden");
-                property.PropertyOrder = 10;
+                property.SortIndex = 10;
                 properties.Add(property);
 
                 if (!chartIntegrated)
                 {
                     property = new PropertyItem("property.IsShowAskBidInfo", IsAskBidInfoVisible, 4, drawAskBidForTrades ? "property.appearance" : "property.hidden");
                     property.IsVisible = true;
-                    property.PropertyOrder = 12;
+                    property.SortIndex = 12;
                     properties.Add(property);
                 }
 
                 property = new PropertyItem("property.IsAggregated", isQuoteLevel2, 4, "property.appearance");
-                property.PropertyOrder = 13;
+                property.SortIndex = 13;
                 property.IsVisible = true;
                 properties.Add(property);
 
                 property = new PropertyItem("property.Time format", timeFormat, 185, "property.appearance");
-                property.PropertyOrder = -1;
+                property.SortIndex = -1;
                 property.ArgAsObject = new object[] { new Utils.ComboItem(Localization2.Translate("panel.timeSales.TimeFormat.Miliseconsd"), m_ShortTimeFormat), new Utils.ComboItem(Localization2.Translate("panel.timeSales.TimeFormat.Seconds"), m_LongTimeFormat) };
                 properties.Add(property);
 
                 if (!Localizer.IsHidden("property.ShowOnlyDifferentCounterparties") && Route.IsSeparatedSourceMode(subscribedInstrument))
                 {
                     property = new PropertyItem("property.ShowOnlyDifferentCounterparties", _showOnlyDifferentCounterparties, 4, "property.appearance");
-                    property.PropertyOrder = 14;
+                    property.SortIndex = 14;
                     properties.Add(property);
                 }
 
@@ -2175,39 +2175,39 @@ namespace Positions
                     PositionStore.tableColumns[0].ValueUpForeColor, PositionStore.tableColumns[0].ValueUpBackColor),
                     183, "property.colors_param");
                 property.ParentGroup = tableGroupKey;
-                property.PropertyOrder = -2;
+                property.SortIndex = -2;
                 properties.Add(property);
                 property = new PropertyItem("property.DownTick", new ColorPair(
                     PositionStore.tableColumns[0].ValueDownForeColor, PositionStore.tableColumns[0].ValueDownBackColor),
                     183, "property.colors_param");
                 property.ParentGroup = tableGroupKey;
-                property.PropertyOrder = -1;
+                property.SortIndex = -1;
                 properties.Add(property);
 
                 var group = "property.colors_param";
                 property = new PropertyItem("property.cMIDLO", new ColorPair(cMIDLO, cMIDLOBackground), 183, group);
                 property.ParentGroup = printGroupKey;
-                property.PropertyOrder = 5;
+                property.SortIndex = 5;
                 properties.Add(property);
                 property = new PropertyItem("property.cBIDLO", new ColorPair(cBIDLO, cBIDLObackground), 183, group);
                 property.ParentGroup = printGroupKey;
-                property.PropertyOrder = 4;
+                property.SortIndex = 4;
                 properties.Add(property);
                 property = new PropertyItem("property.cBID", new ColorPair(cBID, cBIDbackground), 183, group);
                 property.ParentGroup = printGroupKey;
-                property.PropertyOrder = 3;
+                property.SortIndex = 3;
                 properties.Add(property);
                 property = new PropertyItem("property.cASKHI", new ColorPair(cASKHI, cASKHIbackground), 183, group);
                 property.ParentGroup = printGroupKey;
-                property.PropertyOrder = 1;
+                property.SortIndex = 1;
                 properties.Add(property);
                 property = new PropertyItem("property.cASK", new ColorPair(cASK, cASKbackground), 183, group);
                 property.ParentGroup = printGroupKey;
-                property.PropertyOrder = 2;
+                property.SortIndex = 2;
                 properties.Add(property);
                 property = new PropertyItem("property.cQUOTE", new ColorPair(cQUOTE, cQUOTEbackground), 183, group);
                 property.ParentGroup = printGroupKey;
-                property.PropertyOrder = 6;
+                property.SortIndex = 6;
                 properties.Add(property);
                 return properties;
             }

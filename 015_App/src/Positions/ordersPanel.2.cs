@@ -427,7 +427,7 @@ namespace Positions
                     List<Order> orders = GetVisibleOrders();
                     // The modify permission is checked against the whole selection, not just the
                     // edited row. An empty selection does nothing.
-                    if (orders.Count >= 1 && AccountFilterEvaluator.CheckOrdersModify(orders.ToArray()).IsAllowed)
+                    if (orders.Count >= 1 && AccountFilterEvaluator.CheckOrdersModify(orders.ToArray()).IsBlocked)
                     {
                         bool slAllowed = AccountFilterEvaluator.CheckOrderSl(portfItem.CurrentOrder.GetTradeContext()).IsAllowed;
                         bool tpAllowed = AccountFilterEvaluator.CheckOrderTp(portfItem.CurrentOrder.GetTradeContext()).IsAllowed;

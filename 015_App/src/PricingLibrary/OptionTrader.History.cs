@@ -15,8 +15,8 @@ namespace PricingLibrary
 			Charting3.HistoryRequest request = new Charting3.HistoryRequest();
 			request.SetInstrument(instrument);
 			request.Options = new Charting3.TimeFrameInfo(periodMinutes, historyType);
-			request.FromTicks = fromTicks;
-			request.ToTicks = toTicks;
+			request.StartTicks = fromTicks;
+			request.EndTicks = toTicks;
 			return TradeHistory.TradeApplication.Instance.FirstConnection?.GetHistory2(request);
 		}
 	}

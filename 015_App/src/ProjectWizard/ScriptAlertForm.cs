@@ -84,12 +84,12 @@ namespace ProjectWizard
             BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             __table.ThemeChanged();
             captionImageNegative.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", BitmapKind.Default);
-            panel1.Separator.SetColor1(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
-            panel1.Separator.Color2 = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
+            panel1.TopBorder.SetColor1(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
+            panel1.TopBorder.InnerColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
 
             panel2.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
-            panel2.Separator.SetColor1(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor);
-            panel2.Separator.Color2 = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+            panel2.TopBorder.SetColor1(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor);
+            panel2.TopBorder.InnerColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 
             advancedLink1.LinkColor = AppContext2.Instance.ThemeColors.Colors.LinkColor;
             advancedLink1.ResetActiveLinkColor();

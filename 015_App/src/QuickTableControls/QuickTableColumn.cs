@@ -1086,7 +1086,7 @@ namespace QuickTableControls {
                         new Utils.ComboItem(Charting.Localization2.Translate("property.byDifference"), 1),
                         new Utils.ComboItem(Charting.Localization2.Translate("property.bySign"), 2)};
                         propertyInfo.ParentGroup = generalSeparatorGroon;
-                        propertyInfo.LinkedProperties.AddRange(new string[] { "property.valueUpColors","property.valueDownColors" });
+                        propertyInfo.DependentNames.AddRange(new string[] { "property.valueUpColors","property.valueDownColors" });
                         propertyInfo.HasDependents = true;
                         arr.Add(propertyInfo);
 
@@ -1117,7 +1117,7 @@ namespace QuickTableControls {
                     propertyInfo = new PropertyItem("ShowTotal", showTotal, 4, parentTable.AllowTotal && totalAllowed ? "property.appearance" : "property.hidden");
                     propertyInfo.EditorKind = ChartStyles.PropertyEditorKind.EnableDependents;
                     propertyInfo.ParentGroup = totalSeparatorGroupName;
-                    propertyInfo.LinkedProperties.AddRange(new string[] { "TotalType" });
+                    propertyInfo.DependentNames.AddRange(new string[] { "TotalType" });
                     arr.Add(propertyInfo);
 
                     // Quantity columns call the sum "net quantity". The stored value is still 0.
@@ -1174,7 +1174,7 @@ namespace QuickTableControls {
                 prop.ParentGroup = "#0#" + Charting.Localization2.Translate("property.columnScriptSeparatorGroup");
                 prop.EditorKind = ChartStyles.PropertyEditorKind.ShowDependents;
                 // Changing the script refreshes these dependent properties in the editor.
-                prop.LinkedProperties.AddRange(new string[] { "Font", "property.ContentAlignment",
+                prop.DependentNames.AddRange(new string[] { "Font", "property.ContentAlignment",
                                                                 "columnColors","ColouringMode",
                                                                 "property.valueUpColors","property.valueDownColors", "ShowTotal" });
                 arr.Add(prop);

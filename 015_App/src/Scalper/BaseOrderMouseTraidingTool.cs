@@ -76,7 +76,7 @@ namespace Scalper
             get
             {
                 return AccountFilterEvaluator
-                    .CanClosePositions(new[] { this.position }, true).IsAllowed;
+                    .CanClosePositions(new[] { this.position }, true).IsBlocked;
             }
         }
         public PositionTool(IPosition position, ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
@@ -938,7 +938,7 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CanClosePositions(this.tools.Select((x) => x.position).ToArray(), true).IsAllowed;
+                return AccountFilterEvaluator.CanClosePositions(this.tools.Select((x) => x.position).ToArray(), true).IsBlocked;
             }
         }
 

@@ -278,7 +278,7 @@ namespace Scalper
 				return string.Empty;
 			string quantityInfo = PriceFormatter.FormatVolume(((BaseOrderPosition)this.Order).Instrument, OrderQty,
 				Core2.AppContext.Instance.GetSettings().IsQuantityInLots,
-				((BaseOrderPosition)Order).QuantityFormat);
+				((BaseOrderPosition)Order).ProductCategory);
 			if (isAbbreviate)
 			{
 				quantityInfo = com.TalnoNor.Trading.util.Utils.truncateNumbers(OrderQty, quantityInfo, true);

@@ -144,7 +144,7 @@ namespace Scalper
 					null,
 					null,
 					null,
-					((OrderBase)position).ProductType,
+					((OrderBase)position).ProductCategory,
 					"-1"
 				, null, null, null, null, null, null, null, null, null, null,
 				Utils.GetDefaultReduceOnly(((OrderBase)position).GetAccount(), ((OrderBase)position).GetTradingInstrument()));
@@ -580,7 +580,7 @@ namespace Scalper
 			{
 				var order = allOrders[i];
 
-				if (!productType.HasValue || productType.Value == ((OrderBase)order).ProductType)
+				if (!productType.HasValue || productType.Value == ((OrderBase)order).ProductCategory)
 				{
 					orders_with_linked_orders.Add(order);
 					// Each order that passes the product filter is followed by synthetic stop-loss

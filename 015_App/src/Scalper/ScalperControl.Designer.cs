@@ -28,17 +28,17 @@ namespace Scalper
 
                 list = "property.General";
 
-                arrayList1.Add(new PropertyItem("property.BackGrounColor", HighlightColor.ToArgb(), 2, list) { PropertyOrder = 10 });
+                arrayList1.Add(new PropertyItem("property.BackGrounColor", HighlightColor.ToArgb(), 2, list) { SortIndex = 10 });
 
                 arrayList1.Add(new PropertyItem("property.weakGrid",
                     new PenSettings(GridColor, BottomPadding, LevelSpacing)
                     {
                         ShowCheckBox = true,
                         Checked = weakGridVisible
-                    }, 187, list) { PropertyOrder = 0, _fltr__filterForeignValues = { "property.weakGridStep" } });
+                    }, 187, list) { SortIndex = 0, _fltr__filterForeignValues = { "property.weakGridStep" } });
 
                 var weakGridStep = new PropertyItem("property.weakGridStep", RowHeight, 0, list)
-                { PropertyOrder = 1, Enabled = weakGridVisible, CompareValue = weakGridVisible };
+                { SortIndex = 1, Enabled = weakGridVisible, CompareValue = weakGridVisible };
                 weakGridStep.SetMinimum(1);
                 arrayList1.Add(weakGridStep);
 
@@ -47,15 +47,15 @@ namespace Scalper
                     {
                         ShowCheckBox = true,
                         Checked = strongGridVisible
-                    }, 187, list) { PropertyOrder = 2, _fltr__filterForeignValues = { "property.strongGridStep" } });
+                    }, 187, list) { SortIndex = 2, _fltr__filterForeignValues = { "property.strongGridStep" } });
 
                 var strongGridStep = new PropertyItem("property.strongGridStep", ColumnWidth, 0, list)
-                { PropertyOrder = 3, Enabled = strongGridVisible, CompareValue = strongGridVisible };
+                { SortIndex = 3, Enabled = strongGridVisible, CompareValue = strongGridVisible };
                 strongGridStep.SetMinimum(1);
                 arrayList1.Add(strongGridStep);
 
                 arrayList1.Add(new PropertyItem("property.Autocenter", AutoCenter, 4, list)
-                { PropertyOrder = 4, InfoText = Charting.Localization2.Translate("property.Autocenter.Tooltip"), _fltr__filterForeignValues = { "property.AutocenterType" } });
+                { SortIndex = 4, Tooltip = Charting.Localization2.Translate("property.Autocenter.Tooltip"), _fltr__filterForeignValues = { "property.AutocenterType" } });
 
                 var comboVis = new List<ComboItem>();
                 comboVis.Add(new ComboItem(Charting.Localization2.Translate("panel.scalper.autocenterType.center"), (int)ScalperAutocenterType.Center));
@@ -63,27 +63,27 @@ namespace Scalper
                 comboVis.Add(new ComboItem(Charting.Localization2.Translate("panel.scalper.autocenterType.ask"), (int)ScalperAutocenterType.Ask));
 
                 arrayList1.Add(new PropertyItem("property.AutocenterType", (int)autocenterType, 185, list)
-                { PropertyOrder = 5, DefaultValue = 0, ArgAsObject = comboVis.ToArray(), Enabled = AutoCenter });
+                { SortIndex = 5, DefaultValue = 0, ArgAsObject = comboVis.ToArray(), Enabled = AutoCenter });
 
                 list = "property.Trading";
 
                 arrayList1.Add(new PropertyItem("property.scalper.setup.comboCancelPopType", (int)PrimarySwitcher, 185, list)
                 {
-                    PropertyOrder = 0,
+                    SortIndex = 0,
                     DefaultValue = 0,
                     ArgAsObject = new object[] {
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.LIFO"), 0),
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.FIFO"), 1)},
-                    InfoText = Charting.Localization2.Translate("property.scalper.setup.comboCancelPopType.tooltip")
+                    Tooltip = Charting.Localization2.Translate("property.scalper.setup.comboCancelPopType.tooltip")
                 });
                 arrayList1.Add(new PropertyItem("property.scalper.setup.comboReplacePopType", (int)SecondarySwitcher, 185, list)
                 {
-                    PropertyOrder = 1,
+                    SortIndex = 1,
                     DefaultValue = 0,
                     ArgAsObject = new object[] {
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.LIFO"), 0),
                         new ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.FIFO"), 1)},
-                    InfoText = Charting.Localization2.Translate("property.scalper.setup.comboReplacePopType.tooltip")
+                    Tooltip = Charting.Localization2.Translate("property.scalper.setup.comboReplacePopType.tooltip")
                 });
 
 
@@ -94,19 +94,19 @@ namespace Scalper
                         var sepItemName = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.QuickTrading");
 
                         var p29 = new PropertyItem("property.OE_ShowBuyMarketSellMarket", tradeDetailsUc.IsAdvancedCommentVisible, 4, list);
-                        p29.PropertyOrder = 0;
+                        p29.SortIndex = 0;
                         p29.ParentGroup = sepItemName;
                         arrayList1.Add(p29);
 
                         if (AdvancedOrderEntry.CanChangeCloseReverseOrder)
                         {
                             var p300 = new PropertyItem("property.OE_ShowSellBidBuyASk", tradeDetailsUc.IsLimitButtonVisible, 4, list);
-                            p300.PropertyOrder = 1;
+                            p300.SortIndex = 1;
                             p300.ParentGroup = sepItemName;
                             arrayList1.Add(p300);
 
                             var pyyy = new PropertyItem("property.OE_AddBidAddAsk", tradeDetailsUc.IsMarketButtonVisible, 4, list);
-                            pyyy.PropertyOrder = 2;
+                            pyyy.SortIndex = 2;
                             pyyy.ParentGroup = sepItemName;
                             arrayList1.Add(pyyy);
                         }
@@ -117,7 +117,7 @@ namespace Scalper
                         {
                             var p30 = new PropertyItem("OE_ClosePos", tradeDetailsUc.ClosePosButtonVisible, 4, list);
                             p30.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.closePosButton"));
-                            p30.PropertyOrder = 0;
+                            p30.SortIndex = 0;
                             p30.ParentGroup = sepItemName;
                             arrayList1.Add(p30);
                         }
@@ -125,7 +125,7 @@ namespace Scalper
                         {
                             var p31 = new PropertyItem("OE_ReversePos", tradeDetailsUc.ReversePosButtonVisible, 4, list);
                             p31.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton"));
-                            p31.PropertyOrder = 1;
+                            p31.SortIndex = 1;
                             p31.ParentGroup = sepItemName;
                             arrayList1.Add(p31);
                         }
@@ -133,7 +133,7 @@ namespace Scalper
                         {
                             var p32 = new PropertyItem("OE_CancelBids", tradeDetailsUc.CancelBidsButtonVisible, 4, list);
                             p32.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton"));
-                            p32.PropertyOrder = 2;
+                            p32.SortIndex = 2;
                             p32.ParentGroup = sepItemName;
                             arrayList1.Add(p32);
                         }
@@ -141,7 +141,7 @@ namespace Scalper
                         {
                             var p33 = new PropertyItem("OE_CancelAsks", tradeDetailsUc.CancelAsksButtonVisible, 4, list);
                             p33.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton"));
-                            p33.PropertyOrder = 3;
+                            p33.SortIndex = 3;
                             p33.ParentGroup = sepItemName;
                             arrayList1.Add(p33);
                         }
@@ -149,7 +149,7 @@ namespace Scalper
                         {
                             var p34 = new PropertyItem("OE_CancelAll", tradeDetailsUc.CancelAllButtonVisible, 4, list);
                             p34.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton"));
-                            p34.PropertyOrder = 4;
+                            p34.SortIndex = 4;
                             p34.ParentGroup = sepItemName;
                             arrayList1.Add(p34);
                         }
@@ -160,7 +160,7 @@ namespace Scalper
 
                     arrayList1.Add(new PropertyItem("property.ScalperProductType", (int)productType, 185, Utils.ShowProductType ? list : "property.hidden")
                     {
-                        PropertyOrder = 1,
+                        SortIndex = 1,
                         DefaultValue = 0,
                         ArgAsObject = new object[] {
                         new ComboItem(Charting.Localization2.Translate("ScalperProductType.GeneralDefaults"), -1) }
@@ -169,23 +169,23 @@ namespace Scalper
                     });
                     var limitPositionPr = new PropertyItem("property.LimitPosition", ((decimal)limitPosition).ToString(),
                         3, list)
-                    { PropertyOrder = 2, Validator = MarketDepthPanel.ValidateDecimalProperty };
+                    { SortIndex = 2, Validator = MarketDepthPanel.ValidateDecimalProperty };
                     limitPositionPr.SetMinimum(1);
                     limitPositionPr.SetIncrement(1);
                     limitPositionPr.SetDecimalPlaces(0);
                     arrayList1.Add(limitPositionPr);
                     arrayList1.Add(new PropertyItem("property.CancewelroTofterClosePos", cancewelroTofterClosePos, 4, list)
-                    { PropertyOrder = 3 });
+                    { SortIndex = 3 });
                     arrayList1.Add(new PropertyItem("property.CancelOrdersBeforeOpenPos", cancelOrdersBeforeOpenPos, 4, list)
-                    { PropertyOrder = 4 });
+                    { SortIndex = 4 });
 
                     var contrSLName = stopLossAllowed && slTpAllowed ? list : "property.hidden";
                     var contrTPName = takeProfitAllowed && slTpAllowed ? list : "property.hidden";
 
                     arrayList1.Add(new PropertyItem("property.SL_Enabled", IsStopLossEnabled, 4, contrSLName)
-                    { PropertyOrder = 6 });
+                    { SortIndex = 6 });
                     arrayList1.Add(new PropertyItem("property.TP_Enabled", IsTakeProfitEnabled, 4, contrTPName)
-                    { PropertyOrder = 7 });
+                    { SortIndex = 7 });
 
 
                     var openOffsetMode = new List<OffsetModeView> { OffsetModeView.Points };
@@ -199,7 +199,7 @@ namespace Scalper
 
                     var openOffsetModepr = new PropertyItem("property.OffsetIn", (int)offsetMode, 185, list, comboOpenOffsetMode.ToArray())
                     {
-                        PropertyOrder = 8
+                        SortIndex = 8
                         ,
                         Enabled = comboOpenOffsetMode.Count > 1
                         ,
@@ -213,7 +213,7 @@ namespace Scalper
                     {
                         CompareValue = new[]{ OffsetModeView.Points, OffsetModeView.Currency,  OffsetModeView.TicksFractionalForForex},
                         Enabled = offsetMode != OffsetModeView.Percent,
-                        PropertyOrder = 9
+                        SortIndex = 9
                     };
                     parSL.SetNumericValue(new NumericValue(stopLossValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode));
                     arrayList1.Add(parSL);
@@ -221,7 +221,7 @@ namespace Scalper
                     {
                         CompareValue = new[]{ OffsetModeView.Points, OffsetModeView.Currency,  OffsetModeView.TicksFractionalForForex},
                         Enabled = offsetMode != OffsetModeView.Percent,
-                        PropertyOrder = 10
+                        SortIndex = 10
                     };
                     parTP.SetNumericValue(new NumericValue(takeProfitValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode));
                     arrayList1.Add(parTP);
@@ -229,7 +229,7 @@ namespace Scalper
                     {
                         CompareValue = new[] { OffsetModeView.Percent },
                         Enabled = offsetMode == OffsetModeView.Percent,
-                        PropertyOrder = 9
+                        SortIndex = 9
                     };
                     parSLPercent.SetDisplayName(Charting.Localization2.Translate("property.SL_VALUE"));
                     parSLPercent.SetDecimalPlaces(2);
@@ -240,7 +240,7 @@ namespace Scalper
                     {
                         CompareValue = new[] { OffsetModeView.Percent },
                         Enabled = offsetMode == OffsetModeView.Percent,
-                        PropertyOrder = 10
+                        SortIndex = 10
                     };
                     parTPPercent.SetDisplayName(Charting.Localization2.Translate("property.TP_VALUE"));
                     parTPPercent.SetDecimalPlaces(2);
@@ -251,7 +251,7 @@ namespace Scalper
 
                     var parTrailingStop = new PropertyItem("property.TR_ST_Value", trailingStopValue, 210, contrSLName)
                     {
-                        PropertyOrder = 11
+                        SortIndex = 11
                     };
                     parTrailingStop.SetNumericValue(new NumericValue(trailingStopValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode == OffsetModeView.Percent ? OffsetModeView.Points : offsetMode));
                     arrayList1.Add(parTrailingStop);
@@ -270,7 +270,7 @@ namespace Scalper
 
                         var workingQty = new PropertyItem("property.WorkingQty" + i.ToString(), ((decimal)quantityModels[i].Quantity).ToString(), 3, list)
                         {
-                            PropertyOrder = 1,
+                            SortIndex = 1,
                             ParentGroup = valuegroup,
                             Validator = MarketDepthPanel.ValidateNumericProperty
                         };
@@ -280,7 +280,7 @@ namespace Scalper
                         var increaseQty = new PropertyItem("property.IncreaseQty" + i.ToString(), ((decimal)quantityModels[i].IncreaseQty).ToString(),
                             3, list)
                         {
-                            PropertyOrder = 2,
+                            SortIndex = 2,
                             ParentGroup = valuegroup,
                             Validator = MarketDepthPanel.ValidateNumericProperty
                         };
@@ -290,7 +290,7 @@ namespace Scalper
                         var decreaseQty = new PropertyItem("property.DecreaseQty" + i.ToString(), ((decimal)quantityModels[i].DecreaseQty).ToString(),
                             3, list)
                         {
-                            PropertyOrder = 3,
+                            SortIndex = 3,
                             ParentGroup = valuegroup,
                             Validator = MarketDepthPanel.ValidateNumericProperty
                         };
@@ -303,7 +303,7 @@ namespace Scalper
                     {
                         ArgAsObject = new object[] { Instrument },
                         ParentGroup = valuegroup,
-                        PropertyOrder = 66
+                        SortIndex = 66
                     };
                     arrayList1.Add(pr66);
                     //
@@ -314,7 +314,7 @@ namespace Scalper
 
                     arrayList1.Add(new PropertyItem("property.TicksMode", tickRenderer.ShowQuotes ? (int)TimeSalesMode.Quotes_Trades : (int)TimeSalesMode.Trades, 185, list)
                     {
-                        PropertyOrder = 0,
+                        SortIndex = 0,
                         ArgAsObject = new ComboItem[]
                         {
                             new ComboItem(Charting.Localization2.Translate("property.Mode.Trages & Quotes"), 1),
@@ -325,7 +325,7 @@ namespace Scalper
                     });
                     var quoteShift = new PropertyItem("property.TicksMode.QuoteShift", tickRenderer.QuoteShift, 0, list)
                     {
-                        PropertyOrder = 1,
+                        SortIndex = 1,
                         Enabled = tickRenderer.ShowQuotes,
                         CompareValue = (int)TimeSalesMode.Quotes_Trades,
                         ParentGroup = valuegroup
@@ -337,7 +337,7 @@ namespace Scalper
 
                     var minShownSize = new PropertyItem("property.MinShownSize", Convert.ToDecimal(timeSalesRenderer.MinShownSize).ToString(), 3, list)
                     {
-                        PropertyOrder = 1,
+                        SortIndex = 1,
                         ParentGroup = valuegroup,
                         Validator = MarketDepthPanel.ValidateNumericProperty
                     };
@@ -345,7 +345,7 @@ namespace Scalper
                     arrayList1.Add(minShownSize);
                     var monitoredSize = new PropertyItem("property.MonitoredSize", Convert.ToDecimal(timeSalesRenderer.MonitoredSize).ToString(), 3, list)
                     {
-                        PropertyOrder = 2,
+                        SortIndex = 2,
                         ParentGroup = valuegroup,
                         Validator = MarketDepthPanel.ValidateNumericProperty
                     };
@@ -355,20 +355,20 @@ namespace Scalper
                     ColorPair p23 = new ColorPair(timeSalesRenderer.SellBackColor, timeSalesRenderer.SellTextColor);
                     arrayList1.Add(new PropertyItem("property.TradeAskColors", p23, 183, list)
                     {
-                        PropertyOrder = 4,
+                        SortIndex = 4,
                         ParentGroup = valuegroup
                     });
                     
                     p23 = new ColorPair(timeSalesRenderer.BuyBackColor, timeSalesRenderer.BuyTextColor);
                     arrayList1.Add(new PropertyItem("property.TradeBidColors", p23, 183, list)
                     {
-                        PropertyOrder = 5,
+                        SortIndex = 5,
                         ParentGroup = valuegroup
                     });
                     p23 = new ColorPair(timeSalesRenderer.SpreadBackColor, timeSalesRenderer.SpreadTextColor);
                     arrayList1.Add(new PropertyItem("property.TradeSpreadColors", p23, 183, list)
                     {
-                        PropertyOrder = 6,
+                        SortIndex = 6,
                         ParentGroup = valuegroup
                     });
 
@@ -378,7 +378,7 @@ namespace Scalper
                         _convertForeignWhenChild = true
                     }, 187, list)
                     {
-                        PropertyOrder = 7,
+                        SortIndex = 7,
                         ParentGroup = valuegroup
                     });
 
@@ -389,7 +389,7 @@ namespace Scalper
                         _convertForeignWhenChild = true
                     }, 187, list)
                     {
-                        PropertyOrder = 8,
+                        SortIndex = 8,
                         ParentGroup = valuegroup
                     });
                 }
@@ -408,12 +408,12 @@ namespace Scalper
                 MDFont.SetMaximum(32);
                 MDFont.SetIncrement(1);
                 MDFont.ParentGroup = valuegroup;
-                MDFont.PropertyOrder = 0;
+                MDFont.SortIndex = 0;
                 arrayList1.Add(MDFont);
 
                 var tickHeight = new PropertyItem("property.TickHeightPixel", scaleSettings.PixelsPerTick, 0, list)
                 {
-                    PropertyOrder = 2,
+                    SortIndex = 2,
                     ParentGroup = valuegroup
                 };
                 tickHeight.SetMinimum(1);
@@ -421,7 +421,7 @@ namespace Scalper
 
                 var VolumeColoringModePr = new PropertyItem("property.VolumeColoringMode", (int)scalperRenderer.VolumeColoring, 185, list)
                 {
-                    PropertyOrder = 3,
+                    SortIndex = 3,
                     EditorKind = EditorKind.ComboBox,
                     _fltr__filterForeignValues = new List<string>(){
                     "panel.scalper.marketDepthChartRender.BestAsk", "panel.scalper.marketDepthChartRender.BestBid", "panel.scalper.marketDepthChartRender.Bids", "panel.scalper.marketDepthChartRender.Asks", "panel.scalper.marketDepthChartRender.CustomMaxVolumeSize"},
@@ -437,7 +437,7 @@ namespace Scalper
 
                 var customMaxVolumeSize = new PropertyItem("panel.scalper.marketDepthChartRender.CustomMaxVolumeSize", (int)scalperRenderer.CustomMaxVolumeSize, 0, list)
                 {
-                    PropertyOrder = 4,
+                    SortIndex = 4,
                     CompareValue = new int[] { 1, 3 },
                     Enabled = scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeCustomVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume,
                     ParentGroup = valuegroup
@@ -447,7 +447,7 @@ namespace Scalper
 
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowSizeInLots", (int)scalperRenderer.SizeUnit, 185, list)
                 {
-                    PropertyOrder = 5,
+                    SortIndex = 5,
                     DefaultValue = 0,
                     ArgAsObject = new object[] {
                         new ComboItem(Localizer.GetString(
@@ -461,7 +461,7 @@ namespace Scalper
 
                 var roundSize = new PropertyItem("panel.scalper.marketDepthChartRender.RoundSizeWithPrecision", new RoundingSetting(scalperRenderer.RoundSize, (double)scalperRenderer.RoundSizeDigits), 186, list)
                 {
-                    PropertyOrder = 6,
+                    SortIndex = 6,
                     ParentGroup = valuegroup
                 };
                 roundSize.SetMinimum(0);
@@ -473,14 +473,14 @@ namespace Scalper
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowVerticalGrid", scalperRenderer.ShowGridLines, 4, list)
                 {
                     ParentGroup = valuegroup,
-                    PropertyOrder = 7
+                    SortIndex = 7
                 });
 
                 if (!isCompactMode)
                 {
                     var highLightOrders = new PropertyItem("panel.scalper.marketDepthChartRender.HighLightOrders", new RoundingSetting(scalperRenderer.HighlightOrders, (double)scalperRenderer.HighlightOrdersThreshold), 186, list)
                     {
-                        PropertyOrder = 8,
+                        SortIndex = 8,
                         ParentGroup = valuegroup
                     };
                     highLightOrders.SetMinimum(0);
@@ -492,18 +492,18 @@ namespace Scalper
 
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowPricesInSpread", scalperRenderer.PricesInSpread, 4, list)
                 {
-                    PropertyOrder = 9,
+                    SortIndex = 9,
                     ParentGroup = valuegroup
                 });
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.CollapseSpread", scaleSettings.UseBidAskLimits, 4, list)
                 {
-                    PropertyOrder = 9,
+                    SortIndex = 9,
                     ParentGroup = valuegroup
                 });
 
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ReverseSizeBar", scalperRenderer.ReverseSizeBar, 4, list)
                 {
-                    PropertyOrder = 10,
+                    SortIndex = 10,
                     ParentGroup = valuegroup
                 });
 
@@ -513,14 +513,14 @@ namespace Scalper
 
                     arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.Visible", Cumulative.Visible, 4, list)
                     {
-                        PropertyOrder = 0,
+                        SortIndex = 0,
                         _fltr__filterForeignValues = { "panel.scalper.increaseVolumeIndicatorRenderer.WidthPercent", "panel.scalper.increaseVolumeIndicatorRenderer.Asks", "panel.scalper.increaseVolumeIndicatorRenderer.Bids", "panel.scalper.increaseVolumeIndicatorRenderer.AskFullSumColor", "panel.scalper.increaseVolumeIndicatorRenderer.BidFullSumColor" },
                         ParentGroup = valuegroup
                     });
 
                     var widthPercent = new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.WidthPercent", Cumulative.WidthPercent, 0, list)
                     {
-                        PropertyOrder = 1,
+                        SortIndex = 1,
                         Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     };
@@ -530,14 +530,14 @@ namespace Scalper
 
                     arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.Asks", Cumulative.AskBackgroundColor.ToArgb(), 2, list)
                     {
-                        PropertyOrder = 2,
+                        SortIndex = 2,
                         Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     });
 
                     arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.Bids", Cumulative.BidBackgroundColor.ToArgb(), 2, list)
                     {
-                        PropertyOrder = 3,
+                        SortIndex = 3,
                         Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     });
@@ -545,7 +545,7 @@ namespace Scalper
                     var p0s = new ColorPair(Cumulative.AskFullSumColor, Cumulative.AskTextColor);
                     arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.AskFullSumColor", p0s, 183, list)
                     {
-                        PropertyOrder = 4,
+                        SortIndex = 4,
                         Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     });
@@ -553,7 +553,7 @@ namespace Scalper
                     var p0ss = new ColorPair(Cumulative.BidFullSumColor, Cumulative.BidTextColor);
                     arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.BidFullSumColor", p0ss, 183, list)
                     {
-                        PropertyOrder = 5,
+                        SortIndex = 5,
                         Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     });
@@ -565,7 +565,7 @@ namespace Scalper
                
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.Asks", pxf, 183, list)
                 {
-                    PropertyOrder = 1,
+                    SortIndex = 1,
                     CompareValue = new int[] { 1, 0 },
                     Enabled = !(scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
                     ParentGroup = valuegroup
@@ -574,7 +574,7 @@ namespace Scalper
                 var p1s = new ColorPair(scalperRenderer.BidBackgroundColor, scalperRenderer.BidTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.Bids", p1s, 183, list)
                 {
-                    PropertyOrder = 2,
+                    SortIndex = 2,
                     CompareValue = new int[] { 1, 0 },
                     Enabled = !(scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
                     ParentGroup = valuegroup
@@ -583,14 +583,14 @@ namespace Scalper
                 var p2s = new ColorPair(scalperRenderer.SpreadBackgroundColor, scalperRenderer.SpreadTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.Spreads", p2s, 183, list)
                 {
-                    PropertyOrder = 5,
+                    SortIndex = 5,
                     ParentGroup = valuegroup
                 });
 
                 var p3s = new ColorPair(scalperRenderer.BestAskBackgroundColor, scalperRenderer.BestAskTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.BestAsk", p3s, 183, list)
                 {
-                    PropertyOrder = 3,
+                    SortIndex = 3,
                     CompareValue = new int[] { 1, 0 },
                     Enabled = !(scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
                     ParentGroup = valuegroup
@@ -599,7 +599,7 @@ namespace Scalper
                 var p4s = new ColorPair(scalperRenderer.BestBidBackgroundColor, scalperRenderer.BestBidTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.BestBid", p4s, 183, list)
                 {
-                    PropertyOrder = 4,
+                    SortIndex = 4,
                     CompareValue = new int[] { 1, 0 },
                     Enabled = !(scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.StepByMaxVolume),
                     ParentGroup = valuegroup
@@ -615,13 +615,13 @@ namespace Scalper
                         ShowCheckBox = false
                     }, 187, list)
                 {
-                    PropertyOrder = 10,
+                    SortIndex = 10,
                     ParentGroup = valuegroup
                 });
 
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.Grid", scalperRenderer.GridColor.ToArgb(), 2, list)
                 {
-                    PropertyOrder = 11,
+                    SortIndex = 11,
                     ParentGroup = valuegroup
                 });
 
@@ -629,14 +629,14 @@ namespace Scalper
                 var p15 = new ColorPair(scalperRenderer.VolumeAskBackgroundColor, scalperRenderer.VolumeAskTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.VolumeAskTextColor", p15, 183, list)
                 {
-                    PropertyOrder = 4,
+                    SortIndex = 4,
                     ParentGroup = valuegroup
                 });
 
                 var p16 = new ColorPair(scalperRenderer.VolumeBidBackgroundColor, scalperRenderer.VolumeBidTextColor);
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.VolumeBidTextColor", p16, 183, list)
                 {
-                    PropertyOrder = 5,
+                    SortIndex = 5,
                     ParentGroup = valuegroup
                 });
 
@@ -645,27 +645,27 @@ namespace Scalper
                     var p17 = new ColorPair(scalperRenderer.PlusOrderBackgroundColor, scalperRenderer.PlusOrderTextColor);
                     arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.PlusOrderTextColor", p17, 183, list)
                     {
-                        PropertyOrder = 6,
+                        SortIndex = 6,
                         ParentGroup = valuegroup
                     });
 
                     var p18 = new ColorPair(scalperRenderer.MinusOrderBackgroundColor, scalperRenderer.MinusOrderTextColor);
                     arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.MinusOrderTextColor", p18, 183, list)
                     {
-                        PropertyOrder = 7,
+                        SortIndex = 7,
                         ParentGroup = valuegroup
                     });
                 }// end if
 
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.MaxVolumeAskBackgroundColor", scalperRenderer.MaxVolumeAskBackgroundColor.ToArgb(), 2, list)
                 {
-                    PropertyOrder = 8,
+                    SortIndex = 8,
                     ParentGroup = valuegroup
                 });
 
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.MaxVolumeBidBackgroundColor", scalperRenderer.MaxVolumeBidBackgroundColor.ToArgb(), 2, list)
                 {
-                    PropertyOrder = 9,
+                    SortIndex = 9,
                     ParentGroup = valuegroup
                 });
 
@@ -693,7 +693,7 @@ namespace Scalper
                     _convertForeignOnChange = true
                 }, 187, list)
                 {
-                    PropertyOrder = 10,
+                    SortIndex = 10,
                     ParentGroup = valuegroup
                 };
                 arrayList1.Add(pcmc0);
@@ -705,7 +705,7 @@ namespace Scalper
                     _convertForeignOnChange = true
                 }, 187, list)
                 {
-                    PropertyOrder = 10,
+                    SortIndex = 10,
                     ParentGroup = valuegroup
                 };
                 arrayList1.Add(pcmc1);
@@ -721,20 +721,20 @@ namespace Scalper
                     {
                         arrayList1.Add(new PropertyItem("property.SymbolEnabled" + (i + 1).ToString(), impulseIndicators[i].Enabled, 4, list)
                         {
-                            PropertyOrder = i * 10,
+                            SortIndex = i * 10,
                             _fltr__filterForeignValues = { "property.BarMaxVolume" + (i + 1).ToString(), "property.Symbol" + (i + 1).ToString() }
                         });
 
                         var red = impulseIndicators[i].DataSource != null ? impulseIndicators[i].DataSource.InstrumentDescription : null;
                         arrayList1.Add(new PropertyItem("property.Symbol" + (i + 1).ToString(), red, 55, list)
                         {
-                            PropertyOrder = 1 + i * 10,
+                            SortIndex = 1 + i * 10,
                             Enabled = impulseIndicators[i].Enabled,
                             CompareValue = true
                         });
                         var barMaxVolume = new PropertyItem("property.BarMaxVolume" + (i + 1).ToString(), impulseIndicators[i].MaxVolumeSize, 1, list)
                         {
-                            PropertyOrder = 2 + i * 10,
+                            SortIndex = 2 + i * 10,
                             Enabled = impulseIndicators[i].Enabled,
                             CompareValue = true
                         };
@@ -747,7 +747,7 @@ namespace Scalper
                     valuegroup = "#1#property.Appearence";
                     var impType = new PropertyItem("property.Mode", (int)impulseIndicators[0].mode, 185, list)
                     {
-                        PropertyOrder = 40,
+                        SortIndex = 40,
                         ParentGroup = valuegroup,
                         ArgAsObject = new ComboItem[]{
                             new ComboItem(Charting.Localization2.Translate("enum.ImpulseIndicatorType."+ImpulseIndicatorType.ByVolume.ToString()), 0),
@@ -757,14 +757,14 @@ namespace Scalper
 
                     var timeInterval = new PropertyItem("property.TimeInterval, s", (int)impulseIndicators[0].timeInterval / 1000, 0, list)
                     {
-                        PropertyOrder = 41,
+                        SortIndex = 41,
                         ParentGroup = valuegroup
                     };
                     timeInterval.SetMinimum(1);
                     arrayList1.Add(timeInterval);
                     var barHeight = new PropertyItem("property.BarHeight, %", impulseIndicators[0].BarHeight, 0, list)
                     {
-                        PropertyOrder = 42,
+                        SortIndex = 42,
                         ParentGroup = valuegroup
                     };
                     barHeight.SetMinimum(1);
@@ -774,22 +774,22 @@ namespace Scalper
                     valuegroup = "#2#property.Colors";
                     arrayList1.Add(new PropertyItem("property.BuyBar", impulseIndicators[0].BuyBarColor.ToArgb(), 2, list)
                     {
-                        PropertyOrder = 0,
+                        SortIndex = 0,
                         ParentGroup = valuegroup
                     });
                     arrayList1.Add(new PropertyItem("property.BuyBarOverflow", impulseIndicators[0].BuyOverflowColor.ToArgb(), 2, list)
                     {
-                        PropertyOrder = 1,
+                        SortIndex = 1,
                         ParentGroup = valuegroup
                     });
                     arrayList1.Add(new PropertyItem("property.SellBar", impulseIndicators[0].SellBarColor.ToArgb(), 2, list)
                     {
-                        PropertyOrder = 2,
+                        SortIndex = 2,
                         ParentGroup = valuegroup
                     });
                     arrayList1.Add(new PropertyItem("property.SellBarOverflow", impulseIndicators[0].SellOverflowColor.ToArgb(), 2, list)
                     {
-                        PropertyOrder = 3,
+                        SortIndex = 3,
                         ParentGroup = valuegroup
                     });
                     //
@@ -803,7 +803,7 @@ namespace Scalper
 
                         var overlayVisible = new PropertyItem("property.OverlayVisible" + (i + 1).ToString(), overlayIndicators[i].Visible, 4, list)
                         {
-                            PropertyOrder = i * 10,
+                            SortIndex = i * 10,
                             _fltr__filterForeignValues = { "property.OverlaySymbol" + (i + 1).ToString(), "property.OverlayDataType" + (i + 1).ToString(), "property.OverlayStyle" + (i + 1).ToString() },
                             ParentGroup = valuegroup
                         };
@@ -813,7 +813,7 @@ namespace Scalper
                         var obj = overlayIndicators[i].Instrument != null ? overlayIndicators[i].Instrument.InstrumentDescription : null;
                         var overlaySymbol = new PropertyItem("property.OverlaySymbol" + (i + 1).ToString(), obj, 55, list)
                         {
-                            PropertyOrder = 1 + i * 10,
+                            SortIndex = 1 + i * 10,
                             ParentGroup = valuegroup,
                             Enabled = overlayIndicators[i].Visible,
                             CompareValue = true
@@ -823,7 +823,7 @@ namespace Scalper
 
                         var overlayDataType = new PropertyItem("property.OverlayDataType" + (i + 1).ToString(), overlayIndicators[i].PriceSource, 185, list)
                         {
-                            PropertyOrder = 2 + i * 10,
+                            SortIndex = 2 + i * 10,
                             ArgAsObject = new ComboItem[]{
                                 new ComboItem(Charting.Localization2.Translate("property.Bid"), 1),
                                 new ComboItem(Charting.Localization2.Translate("property.Ask"), 1000),
@@ -842,7 +842,7 @@ namespace Scalper
                         }, 187, list)
                         {
 
-                            PropertyOrder = 3 + i * 10,
+                            SortIndex = 3 + i * 10,
                             ParentGroup = valuegroup,
                             Enabled = overlayIndicators[i].Visible,
                             CompareValue = true
@@ -858,7 +858,7 @@ namespace Scalper
                     {
                         var overlayShift = new PropertyItem("property.OverlayShift", overlayIndicators[0].Shift, 0, list)
                         {
-                            PropertyOrder = 44,
+                            SortIndex = 44,
                             ParentGroup = valuegroup
                         };
                         overlayShift.SetMinimum(1);
@@ -867,14 +867,14 @@ namespace Scalper
                         arrayList1.Add(overlayShift);
                         var priceMarkerVisible = new PropertyItem("property.PriceMarkerVisible", overlayIndicators[0].PriceMarkerVisible, 4, list)
                         {
-                            PropertyOrder = 45,
+                            SortIndex = 45,
                             ParentGroup = valuegroup
                         };
                         priceMarkerVisible.SetDisplayName(Charting.Localization2.Translate("property.PriceMarkerVisible"));
                         arrayList1.Add(priceMarkerVisible);
                         var rightMarginPercent = new PropertyItem("property.RightMarginPercent", overlayIndicators[0].RightMarginPercent, 0, list)
                         {
-                            PropertyOrder = 46,
+                            SortIndex = 46,
                             ParentGroup = valuegroup
                         };
                         rightMarginPercent.SetMinimum(0);

@@ -359,7 +359,7 @@ namespace Scalper
 					{
 						if (InstrumentFormatter.AreSameInstrument(task.InstrumentKey, instrument) &&
 						task.GetAccount() == account &&
-						task.ProductType == SelectedProductType) {
+						task.ProductCategory == SelectedProductType) {
 							fallbackTask = task;
 							break;
 						}

@@ -576,7 +576,7 @@ namespace Scalper
 				// The colour is stored as an ARGB int; callBack reads it back only when the value
 				// is still an int.
 				sp = new PropertyItem("property.Scalper.Control.BackColor", ScalperBackColor.ToArgb(), 2, "property.colors_param");
-				sp.PropertyOrder = 8;
+				sp.SortIndex = 8;
 				sp.GroupName = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.TableColors");
 				r.Add(sp);
 				return r;

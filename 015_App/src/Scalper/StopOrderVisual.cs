@@ -156,7 +156,7 @@ namespace Scalper
             {
                 // Toggling trailing needs the same activation rule as closing for stop-limit, plus
                 // an account filter check for action 10034 on this account and instrument.
-                return (!this.isStopLimit || this.order != null && ((BaseOrderPosition) this.order).IsActivatedLimit) && this.parentOrder != null && AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { this.parentOrder.GetAccount() }, this.parentOrder.GetInstrument(), 10034, this.parentOrder.ProductType)).IsAllowed;
+                return (!this.isStopLimit || this.order != null && ((BaseOrderPosition) this.order).IsActivatedLimit) && this.parentOrder != null && AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { this.parentOrder.GetAccount() }, this.parentOrder.GetInstrument(), 10034, this.parentOrder.ProductCategory)).IsAllowed;
             }
         }
 
@@ -418,7 +418,7 @@ namespace Scalper
                 {
                     return String.Empty;
                 }
-                String str = PriceFormatter.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Core2.AppContext.Instance.GetSettings().IsQuantityInLots, this.ParentOrder.ProductType);
+                String str = PriceFormatter.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Core2.AppContext.Instance.GetSettings().IsQuantityInLots, this.ParentOrder.ProductCategory);
                 string key = "property." + ActiveTradeManager.GetTifName(this.ParentOrder.GetTimeInForce());
                 string str2 = Localization2.Translate(key);
                 // For TIF codes 11003 and 11005 the expiry is appended. Code 11005 always shows

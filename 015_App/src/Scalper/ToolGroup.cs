@@ -24,7 +24,7 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CheckOrdersCancel(tools.Select((OrderTool x) => x.orderItem).ToArray()).IsAllowed;
+                return AccountFilterEvaluator.CheckOrdersCancel(tools.Select((OrderTool x) => x.orderItem).ToArray()).IsBlocked;
             }
         }
 

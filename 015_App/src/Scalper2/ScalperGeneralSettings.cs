@@ -113,8 +113,8 @@ namespace Scalper2
                 {
                     ValueType = 0,
                     ArgAsObject = CreatePopTypeItems(),
-                    InfoText = Charting.Localization2.Translate("property.scalper.setup.comboCancelPopType.tooltip"),
-                    PropertyOrder = 55,
+                    Tooltip = Charting.Localization2.Translate("property.scalper.setup.comboCancelPopType.tooltip"),
+                    SortIndex = 55,
                     Group = baseGroup
                 });
 
@@ -122,8 +122,8 @@ namespace Scalper2
                 {
                     ValueType = 0,
                     ArgAsObject = CreatePopTypeItems(),
-                    InfoText = Charting.Localization2.Translate("property.scalper.setup.comboReplacePopType.tooltip"),
-                    PropertyOrder = 60,
+                    Tooltip = Charting.Localization2.Translate("property.scalper.setup.comboReplacePopType.tooltip"),
+                    SortIndex = 60,
                     Group = baseGroup
                 });
 
@@ -132,7 +132,7 @@ namespace Scalper2
                 fontProperty.SetMinimum(6d);
                 fontProperty.SetMaximum(32d);
                 fontProperty.SetIncrement(1d);
-                fontProperty.PropertyOrder = 5;
+                fontProperty.SortIndex = 5;
                 fontProperty.Group = baseGroup;
                 properties.Add(fontProperty);
 
@@ -144,7 +144,7 @@ namespace Scalper2
                     187,
                     "property.colors_param")
                 {
-                    PropertyOrder = 0,
+                    SortIndex = 0,
                     Group = "#4#" + Charting.Localization2.Translate("property.SeparatorGroup.MouseTrading")
                 });
 
@@ -154,13 +154,13 @@ namespace Scalper2
                 // unpacks ForeColor and BackColor.
                 properties.Add(new PropertyItem("Scalper.ScalperGeneralSettings.HighColor", new ColorPair(HighFontColor, HighColor), 183, "property.colors_param")
                 {
-                    PropertyOrder = 0,
+                    SortIndex = 0,
                     Group = extensionGroup
                 });
 
                 properties.Add(new PropertyItem("Scalper.ScalperGeneralSettings.LowColor", new ColorPair(LowFontColor, LowColor), 183, "property.colors_param")
                 {
-                    PropertyOrder = 0,
+                    SortIndex = 0,
                     Group = extensionGroup
                 });
 

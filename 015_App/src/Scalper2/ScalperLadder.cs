@@ -601,9 +601,9 @@ namespace Scalper2
                 {
                     new PropertyItem("property.Autocenter", (object) this.autocenter, 4, "property.appearance")
                     {
-                        InfoText = Charting.Localization2.Translate("property.Autocenter.Tooltip"),
-                        PropertyOrder = 30,
-                        LinkedProperties = { "property.AutocenterType" },
+                        Tooltip = Charting.Localization2.Translate("property.Autocenter.Tooltip"),
+                        SortIndex = 30,
+                        DependentNames = { "property.AutocenterType" },
                         ParentGroup = group
                     },
                     new PropertyItem("property.AutocenterType", (object) (int) this.autocenterType, 185, "property.appearance")
@@ -615,13 +615,13 @@ namespace Scalper2
                             new ComboItem(Charting.Localization2.Translate("panel.scalper.autocenterType.bid"), (object) (int) AutocenterType.Bid),
                             new ComboItem(Charting.Localization2.Translate("panel.scalper.autocenterType.ask"), (object) (int) AutocenterType.Ask)
                         }.ToArray(),
-                        PropertyOrder = 35,
+                        SortIndex = 35,
                         IsVisible = this.autocenter,
                         ParentGroup = group
                     },
                     new PropertyItem("Scalper.CollapseSpread", (object) this.collapseSpread, 4, "property.appearance")
                     {
-                        PropertyOrder = 40,
+                        SortIndex = 40,
                         ParentGroup = group
                     }
                 };

@@ -132,7 +132,7 @@ namespace ScalperRenderers
 			{
 				ArrayList properties = base.Properties;
 				PropertyItem item = new PropertyItem("property.Scalper.ScalperHighLowRenderer.Visible", this.Visible, PropertyItem.PropertyType.CheckBoxType, "property.appearance");
-				item.PropertyOrder = 45;
+				item.SortIndex = 45;
 				item.Group = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.BaseSettings");
 				properties.Add(item);
 				return properties;

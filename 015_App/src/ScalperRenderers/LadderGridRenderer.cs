@@ -64,7 +64,7 @@ namespace ScalperRenderers
 				// The key strings here must match those looked up in callBack, or edits are
 				// silently dropped.
 				PropertyItem p = new PropertyItem ("property.Scalper.LadderViewGridRenderer.GridColor", this.GridColor.ToArgb (), PropertyItem.PropertyType.ColorType, "property.colors_param");
-				p.PropertyOrder = 8;
+				p.SortIndex = 8;
 				p.Group = "#1#" + Charting.Localization2.Translate ("property.SeparatorGroup.TableColors");
 				arr.Add(p);
 				p = new PropertyItem ("property.Scalper.LadderViewGridRenderer.GridType", (int)this.gridType, PropertyItem.PropertyType.ComboType, "property.appearance");
@@ -72,7 +72,7 @@ namespace ScalperRenderers
 				// Combo values are the enum's int values; callBack casts them straight back to
 				// GridDrawType.
 				p.ArgAsObject = new object[]{new ComboItem (Charting.Localization2.Translate("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.VerticalHorizontal"), (int)GridDrawType.VerticalHorizontal), new ComboItem (Charting.Localization2.Translate("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Horizontal"), (int)GridDrawType.Horizontal), new ComboItem (Charting.Localization2.Translate("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Vertical"), (int)GridDrawType.Vertical), new ComboItem (Charting.Localization2.Translate("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.None"), (int)GridDrawType.None)};
-				p.PropertyOrder = 10;
+				p.SortIndex = 10;
 				p.Group = "#1#" + Charting.Localization2.Translate ("property.SeparatorGroup.BaseSettings");
 				arr.Add(p);
 

@@ -208,7 +208,7 @@ namespace ScalperRenderers
 					DefaultIndex = 0,
 					SortIndex = 1,
 					EditorKind = default(EditorKind),
-					LinkedProperties = new List<string>
+					DependentNames = new List<string>
 					{
 						"property.Scalper.ScalperSizeRenderer.CustomMaxVolumeSize"
 					},

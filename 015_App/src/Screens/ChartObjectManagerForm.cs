@@ -546,8 +546,8 @@ namespace Screens {
 
 		public override void ThemeChanged() {
 			base.ThemeChanged ();
-			this.bottomPanel.Separator.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
-			this.bottomPanel.Separator.SetTopColor(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor);
+			this.bottomPanel.TopBorder.InnerColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+			this.bottomPanel.TopBorder.SetTopColor(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor);
 			this.bottomPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
 
 			this.settingsDefaultIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_settings_default.png", false);

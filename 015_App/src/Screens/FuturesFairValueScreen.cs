@@ -277,13 +277,13 @@ namespace Screens
             // loop. Changes from any other sender do nothing until one of the two is active.
             if (activeDividendInput == null)
             {
-                if (sender == dividendsNumeric.InnerControl && dividendsNumeric.Enabled)
+                if (sender == dividendsNumeric.InnerNumeric && dividendsNumeric.Enabled)
                 {
                     dividendYieldNumeric.ValueChangedHandler -= this.UpdateDividends;
                     dividendYieldNumeric.Enabled = false;
                     activeDividendInput = sender as AdvancedNumeric;
                 }
-                else if (sender == dividendYieldNumeric.InnerControl && dividendYieldNumeric.Enabled)
+                else if (sender == dividendYieldNumeric.InnerNumeric && dividendYieldNumeric.Enabled)
                 {
                     dividendsNumeric.ValueChangedHandler -= this.UpdateDividends;
                     dividendsNumeric.Enabled = false;
@@ -304,7 +304,7 @@ namespace Screens
                     // activeDividendInput holds the sender from UpdateDividends, which is the
                     // inner TextBox, so it has to be compared with the TextBox and not with the
                     // NumericInput itself.
-                    if (activeDividendInput == dividendsNumeric.InnerControl)
+                    if (activeDividendInput == dividendsNumeric.InnerNumeric)
                     {
                         // Converts a cash dividend amount into an annualized percent yield over a
                         // 360-day year. Example: dividends 10, index 4000, 90 days gives 10 /
@@ -383,7 +383,7 @@ namespace Screens
             // wired again before the active input is cleared.
             if(activeDividendInput != null)
             {
-                if(activeDividendInput == dividendsNumeric.InnerControl)
+                if(activeDividendInput == dividendsNumeric.InnerNumeric)
                 {
                     dividendYieldNumeric.ValueChangedHandler += this.UpdateDividends;
                 }

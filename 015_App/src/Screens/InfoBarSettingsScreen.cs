@@ -568,7 +568,7 @@ namespace Screens
                         IsReadOnly = true,
                         ControlIsBrowsable = true,
                         ShowInEndUserMode = true,
-                        InfoText = Charting.Localization2.Translate("usersLookup.Tooltip.Text")
+                        Tooltip = Charting.Localization2.Translate("usersLookup.Tooltip.Text")
                     };
                     accountInfoBarProperty.SetDisplayName(Charting.Localization2.Translate("property.routing.account"));
                     properties.Add(accountInfoBarProperty);
@@ -610,7 +610,7 @@ namespace Screens
                             PropertyItem itemProperty = new PropertyItem(account.Key, accountsInfoBarView.Contains(account.Key), 4, "property.appearance")
                             {
                                 Group = group.Key,
-                                PropertyOrder = account.Order
+                                SortIndex = account.Order
                             };
                             properties.Add(itemProperty);
                         }
@@ -626,7 +626,7 @@ namespace Screens
                     // the column numbers as their index.
                     PropertyItem symbolsProperty = new PropertyItem("Symbols", instruments, 155, "property.appearance")
                     {
-                        PropertyOrder = -1,
+                        SortIndex = -1,
                         ShowInEndUserMode = true
                     };
                     properties.Add(symbolsProperty);
@@ -644,7 +644,7 @@ namespace Screens
                                 // it as the column id when the box is checked.
                                 PropertyItem columnProperty = new PropertyItem(watchlistItem.GetColumnParams(column).HeaderKey, symbolsInfoBar.AdditionalParams.Contains(column), 4, "property.appearance")
                                 {
-                                    PropertyOrder = column
+                                    SortIndex = column
                                 };
                                 properties.Add(columnProperty);
                             }
@@ -671,7 +671,7 @@ namespace Screens
                         // Every type-4 property that is true counts as a selected column. Its
                         // Index is the column number set in GetProperties.
                         if (property.TypeCode == 4 && (bool)property.Value)
-                            columns.Add(property.PropertyOrder);
+                            columns.Add(property.SortIndex);
                     }
 
                     PropertyItem symbolsProperty = PropertyItem.Find(properties, "Symbols");

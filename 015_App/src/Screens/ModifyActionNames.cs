@@ -49,7 +49,7 @@ namespace Screens
                 Trading.Orders.IInstrument instrument = position.GetInstrument();
                 string openPrice = instrument != null ? instrument.formatPrice(position.GetOpenPrice(), true) : position.GetOpenPrice().ToString();
                 OrderTypes.OrderConfirmation confirmation = Utils.CreateConfirmation(0, isLong ? 10000 : 10001, position.GetQuantity(), 0, openPrice, string.Empty,
-                    position.GetAccount()?.AccountLogin, instrument, position.ProductType, null, false, null, false, null);
+                    position.GetAccount()?.AccountLogin, instrument, position.ProductCategory, null, false, null, false, null);
                 ApplySlTp(confirmation, slTp, instrument);
                 ModifyActionData data = new ModifyActionData(confirmation);
                 data.SetChangeInitiatorPosition(position);

@@ -191,7 +191,7 @@ namespace Screens
                 string takeProfitPrice = order.GetInstrument().formatPrice(tp, true);
                 string accountLogin = order.GetAccount().AccountLogin;
                 Instrument instrument = order.GetInstrument();
-                com.TalnoNor.Trading.cache.ProductType productType = order.ProductType;
+                com.TalnoNor.Trading.cache.ProductType productType = order.ProductCategory;
                 OrderTriggerState sltpHolder = slTpHolder;
                 bool? effectiveValue = order.IfEffectiveValue();
                 // The many null and false arguments leave the optional confirmation fields empty

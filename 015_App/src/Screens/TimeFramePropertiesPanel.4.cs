@@ -316,7 +316,7 @@ namespace Screens
             tickValueNumeric.Name = "tick_value_numeric";
             tickValueNumeric.Size = new System.Drawing.Size(98, 25);
             tickValueNumeric.TabIndex = 1;
-            tickValueNumeric.InnerControl.ValueChanged += new EventHandler(HandleVisibilityChanged);
+            tickValueNumeric.InnerNumeric.ValueChanged += new EventHandler(HandleVisibilityChanged);
             // 
             // tickValueLabel
             // 

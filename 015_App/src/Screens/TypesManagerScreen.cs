@@ -461,26 +461,26 @@ namespace Screens {
                 this.numSLOffset.Minimum = this.numTPOffset.Minimum = 0.1m;
                 this.numSLOffset.Increment = this.numTPOffset.Increment = 0.1m;
                 this.numSLOffset.DecimalPlaces = this.numTPOffset.DecimalPlaces = 1;
-                AdvancedNumeric.SetNumericValue(this.numSLOffset.NumericObject, this.currentDefaults.GetSLOffset() / 10);
-                AdvancedNumeric.SetNumericValue(this.numTPOffset.NumericObject, this.currentDefaults.GetTPOffset() / 10);
+                AdvancedNumeric.SetNumericValue(this.numSLOffset.InnerNumeric, this.currentDefaults.GetSLOffset() / 10);
+                AdvancedNumeric.SetNumericValue(this.numTPOffset.InnerNumeric, this.currentDefaults.GetTPOffset() / 10);
             } else {
                 this.numSLOffset.Minimum = this.numTPOffset.Minimum = 1m;
                 this.numSLOffset.Increment = this.numTPOffset.Increment = 1m;
                 this.numSLOffset.DecimalPlaces = this.numTPOffset.DecimalPlaces = 0;
-                AdvancedNumeric.SetNumericValue(this.numSLOffset.NumericObject, this.currentDefaults.GetSLOffset());
-                AdvancedNumeric.SetNumericValue(this.numTPOffset.NumericObject, this.currentDefaults.GetTPOffset());
+                AdvancedNumeric.SetNumericValue(this.numSLOffset.InnerNumeric, this.currentDefaults.GetSLOffset());
+                AdvancedNumeric.SetNumericValue(this.numTPOffset.InnerNumeric, this.currentDefaults.GetTPOffset());
             }
 
             this.numSLPercent.Minimum = this.numTPPercent.Minimum = 0.01m;
             this.numSLPercent.Increment = this.numTPPercent.Increment = 0.01m;
             this.numSLPercent.DecimalPlaces = this.numTPPercent.DecimalPlaces = 2;
-            AdvancedNumeric.SetNumericValue(this.numSLPercent.NumericObject, this.currentDefaults.GetSLPercent());
-            AdvancedNumeric.SetNumericValue(this.numTPPercent.NumericObject, this.currentDefaults.GetTPPercent());
+            AdvancedNumeric.SetNumericValue(this.numSLPercent.InnerNumeric, this.currentDefaults.GetSLPercent());
+            AdvancedNumeric.SetNumericValue(this.numTPPercent.InnerNumeric, this.currentDefaults.GetTPPercent());
 
             // Price increment and quantity coefficient are written back as int by their handlers,
             // so any fraction is dropped.
-            AdvancedNumeric.SetNumericValue(this.numPriceIncr.NumericObject, (decimal)this.currentDefaults.GetPriceIncrement());
-            AdvancedNumeric.SetNumericValue(this.numUsrQuantityCoef.NumericObject, (decimal)this.currentDefaults.GetQuantityCoefficient());
+            AdvancedNumeric.SetNumericValue(this.numPriceIncr.InnerNumeric, (decimal)this.currentDefaults.GetPriceIncrement());
+            AdvancedNumeric.SetNumericValue(this.numUsrQuantityCoef.InnerNumeric, (decimal)this.currentDefaults.GetQuantityCoefficient());
 
             foreach (var lot in this.currentDefaults.GetDefaultLots()) {
                 var row = this.tableDefaultLots.GetOrCreateRow(new QuickTableRow(lot));
@@ -893,7 +893,7 @@ namespace Screens {
             this.numSLOffset.Maximum = 100;
             this.numSLOffset.Minimum = 0;
             this.numSLOffset.Name = "numSLOffset";
-            this.numSLOffset.NumericObject.Name = "numSLOffsetNumeric";
+            this.numSLOffset.InnerNumeric.Name = "numSLOffsetNumeric";
             this.numSLOffset.Size = new Size(200, 25);
             this.numSLOffset.TabIndex = 5;
             // 
@@ -906,7 +906,7 @@ namespace Screens {
             this.numTPOffset.Maximum = 100;
             this.numTPOffset.Minimum = 0;
             this.numTPOffset.Name = "numTPOffset";
-            this.numTPOffset.NumericObject.Name = "numTPOffsetNumeric";
+            this.numTPOffset.InnerNumeric.Name = "numTPOffsetNumeric";
             this.numTPOffset.Size = new Size(200, 25);
             this.numTPOffset.TabIndex = 6;
             // 
@@ -919,7 +919,7 @@ namespace Screens {
             this.numSLPercent.Maximum = 100;
             this.numSLPercent.Minimum = 0;
             this.numSLPercent.Name = "numSLPercent";
-            this.numSLPercent.NumericObject.Name = "numSLPercentNumeric";
+            this.numSLPercent.InnerNumeric.Name = "numSLPercentNumeric";
             this.numSLPercent.Size = new Size(200, 25);
             this.numSLPercent.TabIndex = 7;
             // 
@@ -932,7 +932,7 @@ namespace Screens {
             this.numTPPercent.Maximum = 100;
             this.numTPPercent.Minimum = 0;
             this.numTPPercent.Name = "numTPPercent";
-            this.numTPPercent.NumericObject.Name = "numTPPercentNumeric";
+            this.numTPPercent.InnerNumeric.Name = "numTPPercentNumeric";
             this.numTPPercent.Size = new Size(200, 25);
             this.numTPPercent.TabIndex = 8;
             // 
@@ -945,7 +945,7 @@ namespace Screens {
             this.numUsrQuantityCoef.Maximum = 100;
             this.numUsrQuantityCoef.Minimum = 0;
             this.numUsrQuantityCoef.Name = "numUsrQuantityCoef";
-            this.numUsrQuantityCoef.NumericObject.Name = "numUsrQuantityCoefNumeric";
+            this.numUsrQuantityCoef.InnerNumeric.Name = "numUsrQuantityCoefNumeric";
             this.numUsrQuantityCoef.Size = new Size(200, 25);
             this.numUsrQuantityCoef.TabIndex = 9;
             // 
@@ -958,7 +958,7 @@ namespace Screens {
             this.numPriceIncr.Maximum = 100;
             this.numPriceIncr.Minimum = 0;
             this.numPriceIncr.Name = "numPriceIncr";
-            this.numPriceIncr.NumericObject.Name = "numPriceIncrNumeric";
+            this.numPriceIncr.InnerNumeric.Name = "numPriceIncrNumeric";
             this.numPriceIncr.Size = new Size(200, 25);
             this.numPriceIncr.TabIndex = 10;
             // 

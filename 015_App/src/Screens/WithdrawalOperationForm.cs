@@ -395,7 +395,7 @@ namespace Screens
                 // A failed write to the input is ignored, so the input keeps its previous value.
                 try
                 {
-                    withdrawalNumeric.Value = NormalizeValueForNumeric(value, withdrawalNumeric.MinimumValue, withdrawalNumeric.MaximumValue);
+                    withdrawalNumeric.Value = NormalizeValueForNumeric(value, withdrawalNumeric.Minimum, withdrawalNumeric.Maximum);
                 }
                 catch (Exception)
                 {
@@ -413,7 +413,7 @@ namespace Screens
             {
                 try
                 {
-                    avaliableNumeric.Value = NormalizeValueForNumeric(value, avaliableNumeric.MinimumValue, avaliableNumeric.MaximumValue);
+                    avaliableNumeric.Value = NormalizeValueForNumeric(value, avaliableNumeric.Minimum, avaliableNumeric.Maximum);
                 }
                 catch (Exception)
                 {
@@ -489,8 +489,8 @@ namespace Screens
             try
             {
                 decimal value = Utils.RoundUp(avaliableNumeric.Value, avaliableNumeric.DecimalPlaces);
-                if (value < avaliableNumeric.MinimumValue)
-                    value = avaliableNumeric.MinimumValue;
+                if (value < avaliableNumeric.Minimum)
+                    value = avaliableNumeric.Minimum;
 
                 // Rewriting the value raises ValueChanged again. The rounded value is handled on
                 // that second pass.
@@ -616,8 +616,8 @@ namespace Screens
                 // that changes the value, the ValueChanged raised by the write runs this handler
                 // again with the rounded value, so this pass stops.
                 decimal value = Utils.RoundUp(withdrawalNumeric.Value, withdrawalNumeric.DecimalPlaces);
-                if (value < withdrawalNumeric.MinimumValue)
-                    value = withdrawalNumeric.MinimumValue;
+                if (value < withdrawalNumeric.Minimum)
+                    value = withdrawalNumeric.Minimum;
 
                 if (withdrawalNumeric.Value != value)
                 {
@@ -687,7 +687,7 @@ namespace Screens
 
                 // Resetting the input raises ValueChanged and recomputes fee and remains. _sum has
                 // already been captured, so the request keeps the entered amount.
-                withdrawalNumeric.Value = withdrawalNumeric.MinimumValue;
+                withdrawalNumeric.Value = withdrawalNumeric.Minimum;
                 var dCache = account.DataCache;
                 if (dCache!= null && dCache.ClientInformation != null && dCache.ClientInformation.OperationType != null)
                 {

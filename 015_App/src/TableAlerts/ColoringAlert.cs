@@ -240,7 +240,7 @@ public partial class ColoringAlert : AlertAction2
 			ColorPair colors = new ColorPair(cyq, cyp);
 			obj = new PropertyItem("property.Coloring.Colors", colors, 183, "property.appearance")
 			{
-				PropertyOrder = 0
+				SortIndex = 0
 			};
 			properties.Add(obj);
 			List<ComboItem> list = new List<ComboItem>();
@@ -264,7 +264,7 @@ public partial class ColoringAlert : AlertAction2
 			obj = new PropertyItem("columnIndex", text, 21, "property.appearance", list.ToArray())
 			{
 				ParentGroup = "#1#" + Charting.Localization2.Translate("Property.ColumnIndex"),
-				PropertyOrder = 1
+				SortIndex = 1
 			};
 			obj.SetDisplayName(" ");
 			properties.Add(obj);

@@ -35,7 +35,7 @@ namespace TradingIdeas2
             Dock = DockStyle.Fill;
             panel = new AdvancedControlPanel();
             panel.Dock = DockStyle.None;
-            panel.IsScrollable = true;
+            panel.ContentAutoScroll = true;
             panel.GetVerticalScrollBar().EnableAutoHide(true);
             Controls.Add(panel);
             titleLabel = new AdvancedLabel();

@@ -71,7 +71,7 @@ namespace TradingIdeas2
             parentControl = parent;
 
             InitializeComponent();
-            mainPanel.IsScrollable = true;
+            mainPanel.ContentAutoScroll = true;
             mainPanel.GetVerticalScrollBar().EnableMouseWheel(true);
             mainPanel.GetVerticalScrollBar().EnableAutoHide(true);
             ((PanelBase)mainPanel).IsContentPanel = true;

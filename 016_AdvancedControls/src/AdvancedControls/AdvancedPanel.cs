@@ -34,16 +34,8 @@ namespace AdvancedControls {
 
 		// The side borders under the hashed names the tab host's frame uses (left, right and the
 		// two-line bottom, as its padding 1, 1, 2 leaves room for).
-		public BorderSide __n91073d4409508e3e4acf2cdb => LeftBorder;
-		public BorderSide __nfaa4e15618e18234eb41faca => RightBorder;
-		public BorderSide __n73a40bd78e7b45396b8345d4 => BottomBorder;
 		// The top side is the separator line between a panel and the one above it (as AccountSelection's
 		// bordered panel draws it); the bottom side the one below.
-		public BorderSide Separator => TopBorder;
-		public BorderSide TopSeparator => TopBorder;
-		/// <summary>The MAM manager's name of the side facing its account table (the order-entry strip docked right of it).</summary>
-		public BorderSide BorderDescription => LeftBorder;
-		public BorderSide BottomSeparator => BottomBorder;
 
 		/// <summary>
 		/// Color.Empty skips that line, and Visible set to false skips both lines of the side.
@@ -76,14 +68,9 @@ namespace AdvancedControls {
 			// (bottom) colour the inner one, under the names the forms set them by.
 			public void SetColor1(Color color) => OuterColor = color;
 			public void SetTopColor(Color color) => OuterColor = color;
-			public Color Color2 { get => InnerColor; set => InnerColor = value; }
-			public Color BottomColor { get => InnerColor; set => InnerColor = value; }
-			public Color BorderColor { get => OuterColor; set => OuterColor = value; }
 			// The option chain's, the product catalogue's and the MAM manager's names: the side shown, its (outer)
 			// colour set, and the colour as a property.
-			public bool __n08068ad98770b287471f0e69 { get => Visible; set => Visible = value; }
 			public void __n5af0f2a8e480de977ad8b5f6(Color color) => SetColor(color);
-			public Color __nfc1d8b21400e86e10f31e64b { get => OuterColor; set => OuterColor = value; }
 			public void SetOuterColor(Color color) => OuterColor = color;
 		}
 

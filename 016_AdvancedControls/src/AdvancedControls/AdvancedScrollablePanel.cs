@@ -51,7 +51,6 @@ namespace AdvancedControls
 		public void SetBackgroundColor(System.Drawing.Color color) { SetBackColor(color); }
 		public void __na2947e4386b7e5b26af900c4(System.Drawing.Color color) { SetBackColor(color); }
 		// Whether the content scrolls, and the panel's own double buffering (the content always has it).
-		public Boolean IsScrollable { get { return ContentAutoScroll; } set { ContentAutoScroll = value; } }
 		public void EnableScrollBars(bool enabled) { HideVerticalBar = !enabled; HideHorizontalBar = !enabled; UpdateScrollBars(); }
 		public void EnableScrollDoubleBuffered(bool enabled) { DoubleBuffered = enabled; }
 		public void SetDoubleBuffered(bool enabled) { EnableScrollDoubleBuffered(enabled); }

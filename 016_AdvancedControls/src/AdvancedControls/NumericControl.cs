@@ -524,9 +524,6 @@ namespace AdvancedControls
 		}
 
 		// The names the forms use for the members above.
-		public AdvancedNumeric Numeric => InnerNumeric;
-
-		public AdvancedNumeric NumericObject => InnerNumeric;
 
 		private Pen customBorderPen;
 
@@ -563,8 +560,6 @@ namespace AdvancedControls
 
 		public void SetDecimalPlaces(int decimalPlaces) => DecimalPlaces = decimalPlaces;
 
-		public AdvancedNumeric InnerControl => InnerNumeric;
-
 		public decimal MinimumLimit
 		{
 			get { return Minimum; }
@@ -576,10 +571,6 @@ namespace AdvancedControls
 			get { return Maximum; }
 			set { Maximum = value; }
 		}
-
-		public decimal MinimumValue => Minimum;
-
-		public decimal MaximumValue => Maximum;
 
 		public bool ThousandsSeparator
 		{

@@ -9,12 +9,7 @@ namespace AdvancedControls
         public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem RightTab;
 
         // The handlers' names: the tab selected now (RightTab) and the one left (LeftTab).
-        public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem Tab => RightTab;
-        public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem TabItem => RightTab;
-        public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem NewSelectedTabItem => RightTab;
         // The model cards' hashed name of the newly selected tab.
-        public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem __nc8d1243a55dd167cd8b08d55 => RightTab;
-        public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem OldSelectedTabItem => LeftTab;
     }
 }
 namespace com.TalnoNor.Trading.controls.AdvancedStyle

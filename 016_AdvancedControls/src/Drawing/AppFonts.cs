@@ -401,8 +401,6 @@ namespace Drawing
 
 		// The side bar's badge counts: one digit in the 9 px bold font, two or more in the 7 px bold one
 		// (as the account widget's counter badge draws them).
-		public Font Strip_SensorText_2 => Font9Bold;
-		public Font Strip_SensorText_3 => Font7;
 
 		/// <summary>The account widget's counter badge (the 9 px bold font, as Strip_SensorText_2).</summary>
 		public Font GetBadgeFont() => Font9Bold;

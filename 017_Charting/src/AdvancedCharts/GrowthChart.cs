@@ -394,7 +394,7 @@ namespace AdvancedCharts
                 }
 
                 propItem.Flags = 0;
-                propItem.PropertyOrder = 0;
+                propItem.SortIndex = 0;
                 // Changing the drawing style marks these colour properties as changed as well, so
                 // the editor refreshes them.
                 propItem.allChanged.AddRange(new string[] { "property.bodyColor", "property.borderColor", "property.wickColor", "property.Doji", "property.barsHiLowColor", "property.solidPriceColor", "property.HistogramLineColor" });

@@ -320,7 +320,7 @@ namespace AdvancedCharts
 		{
 			// A double-click on the plot, time scale or price scale resets both axes. Elsewhere it
 			// is not handled.
-			if (!mainWindow.PlotRectangle.Contains(e.Location) && !advTimeRenderer.Rectangle.Contains(e.Location) && !yScaleRenderer.Rectangle.Contains(e.Location))
+			if (!mainWindow.ClientRectangle.Contains(e.Location) && !advTimeRenderer.Rectangle.Contains(e.Location) && !yScaleRenderer.Rectangle.Contains(e.Location))
 			{
 				return false;
 			}

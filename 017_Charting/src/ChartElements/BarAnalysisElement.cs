@@ -143,7 +143,7 @@ namespace ChartElements
                     Range.End = e;
                 }
             }
-            Rectangle plot = window.PlotRectangle;
+            Rectangle plot = window.ClientRectangle;
             Rectangle strip = DateSelectBar.GetBounds(plot);
 
             int first, last;
@@ -211,14 +211,14 @@ namespace ChartElements
 
         private bool InStrip(ChartHitMouseEventArgs e)
         {
-            return e.Window != null && e.Window == chart?.MainWindow2 && DateSelectBar.GetBounds(e.Window.PlotRectangle).Contains(e.Location);
+            return e.CursorInObject != null && e.CursorInObject == chart?.MainWindow2 && DateSelectBar.GetBounds(e.CursorInObject.ClientRectangle).Contains(e.Location);
         }
 
         public override bool ProcessMouseDown(ChartHitMouseEventArgs e)
         {
             if (!Visible || e.Button != MouseButtons.Left || !InStrip(e))
                 return base.ProcessMouseDown(e);
-            dragStart = dragEnd = IndexAt(e.Window, e.X);
+            dragStart = dragEnd = IndexAt(e.CursorInObject, e.X);
             e.NeedRedraw = true;
             return dragStart >= 0;
         }
@@ -227,16 +227,16 @@ namespace ChartElements
         {
             if (!Visible)
                 return base.ProcessMouseMove(e);
-            if (dragStart >= 0 && e.Window != null)
+            if (dragStart >= 0 && e.CursorInObject != null)
             {
-                int index = IndexAt(e.Window, e.X);
+                int index = IndexAt(e.CursorInObject, e.X);
                 if (VolumeMaxWidth > 0 && Math.Abs(index - dragStart) + 1 > VolumeMaxWidth)
                     index = dragStart + Math.Sign(index - dragStart) * (VolumeMaxWidth - 1);
                 dragEnd = index;
                 e.NeedRedraw = true;
                 return true;
             }
-            int hover = InStrip(e) ? IndexAt(e.Window, e.X) : -1;
+            int hover = InStrip(e) ? IndexAt(e.CursorInObject, e.X) : -1;
             if (hover != hoverIndex)
             {
                 hoverIndex = hover;

@@ -34,7 +34,7 @@ namespace ChartElements
         {
             if (!Visible || window == null || prices.Count == 0)
                 return;
-            Rectangle plot = window.PlotRectangle;
+            Rectangle plot = window.ClientRectangle;
             using (var pen = new Pen(LineColor) { DashStyle = DashStyle.Dash })
             {
                 foreach (double price in prices)

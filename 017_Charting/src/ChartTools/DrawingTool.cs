@@ -631,22 +631,22 @@ namespace ChartTools
                 //Background color filled
                 property = new ToolProperty("IsBackground", isBackgroundFilled, (int)ToolProperty.ControlTypes.CheckBox,
                     backColorEnable == true ? "property.appearance" : "property.hidden");
-                property.PropertyOrder = 1;
+                property.SortIndex = 1;
                 property.SetDescription(Charting.Localization2.Translate("property.chart.isBackground"));
                 properties.Add(property);
 
                 //Lock of the location.
                 property = new ToolProperty("IsLockLocation", state == DrawingState.LockedLocation, (int)ToolProperty.ControlTypes.CheckBox,
                     "property.appearance");
-                property.PropertyOrder = 2;
-                property.InfoText = Charting.Localization2.Translate("chart.tools.new_toolbar.buttons.remove.tooltip");
+                property.SortIndex = 2;
+                property.Tooltip = Charting.Localization2.Translate("chart.tools.new_toolbar.buttons.remove.tooltip");
                 property.SetDescription(Charting.Localization2.Translate("property.chart.isLockLocation"));
                 properties.Add(property);
 
                 //Line color, style and thickness.
                 property = new ToolProperty("Line", new LineStyle(colorHighligth, styleId, fatLine), (int)(ToolProperty.TypeProperty.Color | ToolProperty.TypeProperty.Style |
                     ToolProperty.TypeProperty.Thickness), "property.appearance");
-                property.PropertyOrder = 30;
+                property.SortIndex = 30;
                 // The current width is appended so that it always appears among the choices, even
                 // when it is not one of the preset sizes.
                 property.Items = new object[] { 1, 2, 4, 6, 8, 10, fatLine };
@@ -655,7 +655,7 @@ namespace ChartTools
 
                 property = new ToolProperty("property.IsSyncActive", IsSyncActive, (int)ToolProperty.ControlTypes.CheckBox,
                         this.allowSynchronize && ToolManager.Instance.DrawingList.Contains(this) ? "property.appearance" : "property.hidden");
-                property.PropertyOrder = 0;
+                property.SortIndex = 0;
                 properties.Add(property);
 
                 property = new ToolProperty("ChartObjectTFList", visibilityList, (int)ToolProperty.TypeProperty.Visibility_TF, "property.Visibility");
@@ -1458,7 +1458,6 @@ namespace ChartTools
                     RemovePoints(PointsCount - value);
             }
         }
-        public int TotalPointsCount => PointsCount;
 
         /// <summary>
         /// Points placed so far while the drawing is being created.
@@ -1517,8 +1516,6 @@ namespace ChartTools
 
         public int LineStyle { get { return styleId; } set { Style = value; } }
 
-        /// <summary>The drawing toolbar's names: the line width, the line's dash style index and the tool's kind.</summary>
-        public int LineSize { get { return LineWidth; } set { LineWidth = value; } }
         public int LineType { get { return styleId; } set { Style = value; } }
         public DataCacheToolToolType Type => toolType;
 

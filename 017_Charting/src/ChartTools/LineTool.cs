@@ -55,11 +55,11 @@ namespace ChartTools
 				ArrayList arrayList = base.Properties;
 				arrayList.Add(new PropertyItem("property.Left ray", gcm == RayDirection.left || gcm == RayDirection.both, 4, "property.appearance")
 				{
-					PropertyOrder = 4
+					SortIndex = 4
 				});
 				arrayList.Add(new PropertyItem("property.Right ray", gcm == RayDirection.right || gcm == RayDirection.both, 4, "property.appearance")
 				{
-					PropertyOrder = 5
+					SortIndex = 5
 				});
 				arrayList.Add(new PropertyItem("property.Ray style", new LineStyle(Color.Empty, gdg, 1)
 				{
@@ -67,15 +67,15 @@ namespace ChartTools
 					HideWidth = true
 				}, 187, "property.appearance")
 				{
-					PropertyOrder = 6
+					SortIndex = 6
 				});
 				arrayList.Add(new PropertyItem("chart.drawing.font", gcs, 26, "property.appearance")
 				{
-					PropertyOrder = 32
+					SortIndex = 32
 				});
 				PropertyItem labelColors = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
 				labelColors.SetDisplayName(Charting.Localization2.Translate("chart.tools.labelcolors"));
-				labelColors.PropertyOrder = 32;
+				labelColors.SortIndex = 32;
 				arrayList.Add(labelColors);
 				PropertyItem property = new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185, "property.appearance");
 				property.ArgAsObject = new Utils.ComboItem[]
@@ -89,7 +89,7 @@ namespace ChartTools
 				// chosen, as set just below.
 				property.CompareValue = new int[] { 1 };
 				property.__nc886bc6262302a859163d5fb = 0;
-				property.PropertyOrder = 31;
+				property.SortIndex = 31;
 				property.IsVisible = (dataFormat != LineDataFormat.None);
 				arrayList.Add(property);
 				property = new PropertyItem("chart.tools.Line.dataFormat", (int)dataFormat, 185, "property.appearance");
@@ -101,8 +101,8 @@ namespace ChartTools
 				property.__nc886bc6262302a859163d5fb = 0;
 				// Changing the data format refreshes the label location item, whose enabled state
 				// depends on it.
-				property.LinkedProperties.Add("chart.tools.label.labelLocation");
-				property.PropertyOrder = 7;
+				property.DependentNames.Add("chart.tools.label.labelLocation");
+				property.SortIndex = 7;
 				arrayList.Add(property);
 				return arrayList;
 			}

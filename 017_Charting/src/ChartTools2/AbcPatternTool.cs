@@ -37,27 +37,27 @@ namespace ChartTools2 {
 				waveBProperty.SetMinimum(0);
 				waveBProperty.SetDecimalPlaces(1);
 				waveBProperty.SetIncrement(0.1);
-				waveBProperty.PropertyOrder = 3;
+				waveBProperty.SortIndex = 3;
 				result.Add(waveBProperty);
 				PropertyItem waveCProperty = new PropertyItem("property.chart.WaveC", waveC, 1, "property.appearance");
 				waveCProperty.SetMinimum(0);
 				waveCProperty.SetDecimalPlaces(1);
 				waveCProperty.SetIncrement(0.1);
-				waveCProperty.PropertyOrder = 4;
+				waveCProperty.SortIndex = 4;
 				result.Add(waveCProperty);
-				result.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") { PropertyOrder = 32 });
+				result.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") { SortIndex = 32 });
 				// Text and background colors are edited together as one ColorPair under the key
 				// "LableColors", and callBack reads that same key.
 				PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
 				labelColorsProperty.SetDisplayName("chart.tools.labelcolors".Localize());
-				labelColorsProperty.PropertyOrder = 33;
+				labelColorsProperty.SortIndex = 33;
 				result.Add(labelColorsProperty);
 				// The label position is enabled only while the data format is Price (value 1).
 				// With None it stays disabled.
-				result.Add(new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185, "property.appearance"){ ArgAsObject = new ComboItem[] { new ComboItem("chart.tools.label.labelLocation.fixedLeft".Localize(), 0), new ComboItem("chart.tools.label.labelLocation.fixedRight".Localize(), 1), new ComboItem("chart.tools.label.labelLocation.floatingLeft".Localize(), 2), new ComboItem("chart.tools.label.labelLocation.floatingRight".Localize(), 3) }, SelectedIndex = 0, CompareValue = new int[] { 1 }, Enabled = dataFormat != DataFormat.None, PropertyOrder = 31 });
+				result.Add(new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185, "property.appearance"){ ArgAsObject = new ComboItem[] { new ComboItem("chart.tools.label.labelLocation.fixedLeft".Localize(), 0), new ComboItem("chart.tools.label.labelLocation.fixedRight".Localize(), 1), new ComboItem("chart.tools.label.labelLocation.floatingLeft".Localize(), 2), new ComboItem("chart.tools.label.labelLocation.floatingRight".Localize(), 3) }, SelectedIndex = 0, CompareValue = new int[] { 1 }, Enabled = dataFormat != DataFormat.None, SortIndex = 31 });
 				// Changing the data format re-evaluates the label-location property that depends
 				// on it.
-				result.Add(new PropertyItem("chart.tools.ABCPatern.DataFormat", (int)dataFormat, 185, "property.appearance"){ ArgAsObject = new ComboItem[] { new ComboItem("chart.tools.ABCPatern.DataFormat.None".Localize(), 0), new ComboItem("chart.tools.ABCPatern.DataFormat.Price".Localize(), 1) }, SelectedIndex = 0, LinkedProperties = { "chart.tools.label.labelLocation" }, PropertyOrder = 29 });
+				result.Add(new PropertyItem("chart.tools.ABCPatern.DataFormat", (int)dataFormat, 185, "property.appearance"){ ArgAsObject = new ComboItem[] { new ComboItem("chart.tools.ABCPatern.DataFormat.None".Localize(), 0), new ComboItem("chart.tools.ABCPatern.DataFormat.Price".Localize(), 1) }, SelectedIndex = 0, DependentNames = { "chart.tools.label.labelLocation" }, SortIndex = 29 });
 				return result;
 			}
 		}

@@ -42,7 +42,7 @@ namespace ChartTools2 {
 					HideColor = true,
 					HideWidth = true
 				}, 187, "property.appearance") {
-					PropertyOrder = 11
+					SortIndex = 11
 				};
 				rayStyleProperty.SetDisplayName("property.chart.rayStyle".Localize());
 				result.Add(rayStyleProperty);

@@ -58,7 +58,7 @@ namespace ChartTools2 {
                 ArrayList props = base.Properties;
 
                 LineStyle ct_backClr = new LineStyle(fillColor, 0, 0) { SupportSemitransparent = true, fill = fillEnabled, HideStyle = true, HideWidth = true };
-                props.Add(new PropertyItem("property.chart.tools.back", ct_backClr, 187, "property.appearance") { PropertyOrder = 4 });
+                props.Add(new PropertyItem("property.chart.tools.back", ct_backClr, 187, "property.appearance") { SortIndex = 4 });
                 return props;
             }
         }

@@ -57,7 +57,7 @@ namespace ChartTools2
                 };
                 // Changing this toggle refreshes the label location, which goes read-only while
                 // the full arc is shown.
-                propShowFullArc.LinkedProperties.Add("chart.tools.label.labelLocation");
+                propShowFullArc.DependentNames.Add("chart.tools.label.labelLocation");
                 propShowFullArc.EditorKind = ChartStyles.PropertyEditorKind.Toggle;
                 propShowFullArc.SetDisplayName(Charting.Localization2.Translate("property.ShowFullArc"));
                 properties.Add(propShowFullArc);
@@ -100,7 +100,7 @@ namespace ChartTools2
                 dataFormat.DefaultIndex = 0;
                 // Changing the data format refreshes the label location, whose enabled state
                 // depends on it.
-                dataFormat.LinkedProperties.Add("chart.tools.label.labelLocation");
+                dataFormat.DependentNames.Add("chart.tools.label.labelLocation");
                 dataFormat.SortIndex = 7;
                 properties.Add(dataFormat);
                 return properties;

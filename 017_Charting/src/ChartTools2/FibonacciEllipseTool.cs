@@ -74,7 +74,7 @@ namespace ChartTools2
                     new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.FibEllipses.dataFormat.none"), (int)FibEllipseDataFormat.None),
                     new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.FibEllipses.dataFormat.percent"), (int)FibEllipseDataFormat.Percent)
                 };
-                dataFormat.LinkedProperties.Add("chart.tools.label.labelLocation");
+                dataFormat.DependentNames.Add("chart.tools.label.labelLocation");
                 dataFormat.DefaultIndex = 0;
                 dataFormat.SortIndex = 7;
                 properties.Add(dataFormat);

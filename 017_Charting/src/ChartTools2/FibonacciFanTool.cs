@@ -61,13 +61,13 @@ namespace ChartTools2
 
                 properties.Add(new PropertyItem("property.chart.tools.fibretr.font",
                     this.lFont,
-                    26, "property.appearance") { PropertyOrder = 31 });
+                    26, "property.appearance") { SortIndex = 31 });
 
                 var labelColorProperty = new PropertyItem("LableColors",
                     new ColorPair(ForeColor, BackColor),
                     183, "property.appearance");
                 labelColorProperty.Fill(Charting.Localization2.Translate("chart.tools.labelcolors"));
-                labelColorProperty.PropertyOrder = 32 ;
+                labelColorProperty.SortIndex = 32 ;
 
                 properties.Add(labelColorProperty);
 
@@ -79,7 +79,7 @@ namespace ChartTools2
                         new ComboItem(Charting.Localization2.Translate("chart.tools.FibFan.DataFormat.None"), 0),
                         new ComboItem(Charting.Localization2.Translate("chart.tools.FibFan.DataFormat.Percent"), 1)
                     },
-                    DefaultIndex = 0, PropertyOrder = 29
+                    DefaultIndex = 0, SortIndex = 29
                 });
 
                 return properties;

@@ -61,8 +61,8 @@ namespace ChartTools2
 
                 // Both checkboxes mirror RayMode, with Two turning both on. ParseRayMode combines
                 // them back into one value in callBack.
-                properties.Add(new PropertyItem("property.Left ray", RayMode == RayDirection.Left || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 3 });
-                properties.Add(new PropertyItem("property.Right ray", RayMode == RayDirection.Right || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 4 });
+                properties.Add(new PropertyItem("property.Left ray", RayMode == RayDirection.Left || RayMode == RayDirection.Two, 4, "property.appearance") { SortIndex = 3 });
+                properties.Add(new PropertyItem("property.Right ray", RayMode == RayDirection.Right || RayMode == RayDirection.Two, 4, "property.appearance") { SortIndex = 4 });
 
                 // Only the style is edited, so the colour is left empty. callBack
                 // keeps only .Style.
@@ -73,18 +73,18 @@ namespace ChartTools2
                     HideWidth = true
                 }, 187, "property.appearance")
                 {
-                    PropertyOrder = 5
+                    SortIndex = 5
                 });
 
                 properties.Add(new PropertyItem("property.chart.tools.fibretr.font",
                     lFont,
-                    26, "property.appearance") { PropertyOrder = 32 });
+                    26, "property.appearance") { SortIndex = 32 });
 
                 var labelColorProperty = new PropertyItem("LableColors",
                     new ColorPair(ForeColor, BackColor),
                     183, "property.appearance");
                 labelColorProperty.Fill(Charting.Localization2.Translate("chart.tools.labelcolors"));
-                labelColorProperty.PropertyOrder = 33;
+                labelColorProperty.SortIndex = 33;
 
                 properties.Add(labelColorProperty);
 
@@ -99,7 +99,7 @@ namespace ChartTools2
                     DefaultIndex = 0,
                     HiddenNames =
                         { "chart.tools.label.labelLocation" }
-                    , PropertyOrder = 6
+                    , SortIndex = 6
                 });
 
 
@@ -124,7 +124,7 @@ namespace ChartTools2
                             (int) LabelLocation.FloatingRight),
                     },
                     DefaultIndex = 0,
-                    PropertyOrder = 31,
+                    SortIndex = 31,
                     EnabledValueList = new int[] { 2 },
                     Enabled = LevelsDisplayVariant != LabelMode.FibDrawWithNone
                 });

@@ -89,8 +89,8 @@ namespace ChartTools2
 
                 // The two checkboxes come from a single RayMode. Two turns both on.
                 // DrawingTool.ParseRayMode in callBack combines them back into one value.
-                properties.Add(new PropertyItem("property.Left ray", RayMode == RayDirection.Left || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 10 });
-                properties.Add(new PropertyItem("property.Right ray", RayMode == RayDirection.Right || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 11 });
+                properties.Add(new PropertyItem("property.Left ray", RayMode == RayDirection.Left || RayMode == RayDirection.Two, 4, "property.appearance") { SortIndex = 10 });
+                properties.Add(new PropertyItem("property.Right ray", RayMode == RayDirection.Right || RayMode == RayDirection.Two, 4, "property.appearance") { SortIndex = 11 });
 
                 // The colour is Color.Empty because only the line style is edited
                 // here. callBack takes only .Style from it.
@@ -101,12 +101,12 @@ namespace ChartTools2
                     HideWidth = true
                 }, 187, "property.appearance")
                 {
-                    PropertyOrder = 12
+                    SortIndex = 12
                 });
 
                 properties.Add(new PropertyItem("property.chart.tools.fibretr.font",
                     lFont,
-                    26, "property.appearance") { PropertyOrder = 33 } );
+                    26, "property.appearance") { SortIndex = 33 } );
 
                 // Foreground and background are edited as one pair. In callBack the positive
                 // colour becomes ForeColor and the negative colour becomes BackColor.
@@ -114,7 +114,7 @@ namespace ChartTools2
                     new ColorPair(ForeColor, BackColor),
                     183, "property.appearance");
                 labelColorProperty.Fill(Charting.Localization2.Translate("chart.tools.labelcolors"));
-                labelColorProperty.PropertyOrder = 34;
+                labelColorProperty.SortIndex = 34;
 
                 properties.Add(labelColorProperty);
 
@@ -132,7 +132,7 @@ namespace ChartTools2
                     DefaultIndex = 0,
                     HiddenNames =
                         { "chart.tools.label.labelLocation" }
-                    , PropertyOrder = 13
+                    , SortIndex = 13
                 });
 
 
@@ -157,7 +157,7 @@ namespace ChartTools2
                             (int) LabelLocation.FloatingRight),
                     },
                     DefaultIndex = 0,
-                    PropertyOrder = 31,
+                    SortIndex = 31,
                     EnabledValueList = new int[] {1, 2, 3},
                     Enabled = FibonacciLvlsDisplayVariant != LabelMode.FibDrawWithNone
                 });

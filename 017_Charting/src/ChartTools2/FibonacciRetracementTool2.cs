@@ -69,17 +69,17 @@ namespace ChartTools2 {
 
                 // A single RayDirection value holds both checkboxes. Ray means both sides, so each
                 // box is checked for its own side or for Ray.
-                props.Add(new PropertyItem("property.Left ray", rayType == RayDirection.RayLeft || rayType == RayDirection.Ray, 4, "property.appearance") {PropertyOrder = 2});
-                props.Add(new PropertyItem("property.Right ray", rayType == RayDirection.RayRight || rayType == RayDirection.Ray, 4, "property.appearance") {PropertyOrder = 3});
+                props.Add(new PropertyItem("property.Left ray", rayType == RayDirection.RayLeft || rayType == RayDirection.Ray, 4, "property.appearance") {SortIndex = 2});
+                props.Add(new PropertyItem("property.Right ray", rayType == RayDirection.RayRight || rayType == RayDirection.Ray, 4, "property.appearance") {SortIndex = 3});
                 props.Add(new PropertyItem("property.Ray style", new LineStyle(Color.Empty, rayStyle, 1) {
                     HideColor = true, HideWidth = true
-                }, 187, "property.appearance") {PropertyOrder = 4});
+                }, 187, "property.appearance") {SortIndex = 4});
 
-                props.Add(new PropertyItem("property.chart.tools.fibretr.font", font, 26, "property.appearance") {PropertyOrder = 32});
+                props.Add(new PropertyItem("property.chart.tools.fibretr.font", font, 26, "property.appearance") {SortIndex = 32});
 
                 PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
                 labelColorsProperty.SetDescription(Charting.Localization2.Translate("chart.tools.labelcolors"));
-                labelColorsProperty.PropertyOrder = 33;
+                labelColorsProperty.SortIndex = 33;
                 props.Add(labelColorsProperty);
 
                 // The combo values 0 to 3 are cast straight to LabelMode in callBack, so their
@@ -93,7 +93,7 @@ namespace ChartTools2 {
                     },
                     linkIDs = { "chart.tools.label.labelLocation" },
                     backColorIndependentOfProperty = 0,
-                    PropertyOrder = 5
+                    SortIndex = 5
                 };
                 props.Add(stateProperty);
 
@@ -109,7 +109,7 @@ namespace ChartTools2 {
                     backColorIndependentOfProperty = 0,
                     includedValues = new[] { 1, 2, 3 },
                     Enabled = fiboDisplayVariants != LabelMode.Hide,
-                    PropertyOrder = 31
+                    SortIndex = 31
                 };
                 props.Add(stateProperty);
 

@@ -52,10 +52,10 @@ namespace ChartTools2 {
                 ArrayList props = base.Properties;
                 PropertyItem negativeLevels = new PropertyItem(Charting.Localization2.Translate("EnableNegativeFibonacciValue"), true, 4, "property.Fibonacci");
                 props.Add(negativeLevels);
-                props.Add(new PropertyItem("property.chart.tools.fibretr.font", font, 26, "property.appearance") { PropertyOrder = 32 });
+                props.Add(new PropertyItem("property.chart.tools.fibretr.font", font, 26, "property.appearance") { SortIndex = 32 });
                 PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
                 labelColorsProperty.SetDescription(Charting.Localization2.Translate("chart.tools.labelcolors"));
-                labelColorsProperty.PropertyOrder = 33;
+                labelColorsProperty.SortIndex = 33;
                 props.Add(labelColorsProperty);
 
                 // Only fixed-left (0) and fixed-right (1) are offered here. The value stays
@@ -68,7 +68,7 @@ namespace ChartTools2 {
                     backColorIndependentOfProperty = 0,
                     includedValues = new[] { 1 },
                     Enabled = dataTgaFormat != FibArcDataFormat.none,
-                    PropertyOrder = 31
+                    SortIndex = 31
                 };
                 props.Add(prop);
                 // Its linkIDs point to the label location item, so a change of format can enable
@@ -80,7 +80,7 @@ namespace ChartTools2 {
                     },
                     backColorIndependentOfProperty = 0,
                     linkIDs = { "chart.tools.label.labelLocation" },
-                    PropertyOrder = 29
+                    SortIndex = 29
                 };
                 props.Add(prop);
                 return props;

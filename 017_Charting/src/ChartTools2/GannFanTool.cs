@@ -40,10 +40,10 @@ namespace ChartTools2 {
             get {
                 ArrayList props = base.Properties;
 
-                props.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") { PropertyOrder = 31 });
+                props.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") { SortIndex = 31 });
                 PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
                 labelColorsProperty.SetDescription(Charting.Localization2.Translate("chart.tools.labelcolors"));
-                labelColorsProperty.PropertyOrder = 32;
+                labelColorsProperty.SortIndex = 32;
                 props.Add(labelColorsProperty);
 
                 // The combo values are the enum's own integers, and callBack casts them straight
@@ -54,7 +54,7 @@ namespace ChartTools2 {
                         new ComboItem(Charting.Localization2.Translate("chart.tools.GannFan.DataFormat.Percents"), (int)GannFanDataFormat.Percents),
                     },
                     backColorIndependentOfProperty = 0,
-                    PropertyOrder = 7
+                    SortIndex = 7
                 };
 
                 props.Add(valuesFormat);

@@ -37,7 +37,7 @@ namespace ChartTools2 {
 
                 // The dialog value is cast to bool in callBack, so this item must keep a boolean
                 // value.
-                props.Add(new PropertyItem("chart.tools.mirrored", mirrored, 4, "property.appearance") { PropertyOrder = 1 });
+                props.Add(new PropertyItem("chart.tools.mirrored", mirrored, 4, "property.appearance") { SortIndex = 1 });
 
                 return props;
             }

@@ -47,9 +47,9 @@ namespace ChartTools2
             {
                 ArrayList res = base.Properties;
                 PropertyItem leftRayProp = new PropertyItem("property.HorizontalLine.LeftRay", leftRay, 4,
-                    "property.appearance") { PropertyOrder = 3 };
+                    "property.appearance") { SortIndex = 3 };
                 res.Add(leftRayProp);
-                res.Add(new PropertyItem("chart.drawing.font", Font, 26, "property.appearance") { PropertyOrder = 32 });
+                res.Add(new PropertyItem("chart.drawing.font", Font, 26, "property.appearance") { SortIndex = 32 });
 
                 // Colour Empty with datacolor set, so only the ray style is edited here and the
                 // line keeps its own colour.
@@ -58,13 +58,13 @@ namespace ChartTools2
                     HideColor = true,
                     HideWidth = true
                 }, 187, "property.appearance");
-                rayStyle.PropertyOrder = 4;
+                rayStyle.SortIndex = 4;
                 res.Add(rayStyle);
 
                 PropertyItem colors = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183,
                     "property.appearance");
                 colors.SetTooltip(Charting.Localization2.Translate("chart.tools.labelcolors"));
-                colors.PropertyOrder = 32;
+                colors.SortIndex = 32;
                 res.Add(colors);
 
                 PropertyItem location = new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185,
@@ -83,7 +83,7 @@ namespace ChartTools2
                 location.CompareValue = new int[] { 1 };
                 location.IsVisible = dataFormat != HorizontalLineDataFormat.None;
                 location.ValueType = 0;
-                location.PropertyOrder = 31;
+                location.SortIndex = 31;
                 res.Add(location);
 
                 PropertyItem format = new PropertyItem("property.HorizontalLine.DataFormat", (int)dataFormat, 185,
@@ -94,8 +94,8 @@ namespace ChartTools2
                     new Utils.ComboItem(Charting.Localization2.Translate("property.HorizontalLine.DataFormat.Price"), 1)
                 };
                 format.ValueType = 0;
-                format.LinkedProperties.Add("chart.tools.label.labelLocation");
-                format.PropertyOrder = 5;
+                format.DependentNames.Add("chart.tools.label.labelLocation");
+                format.SortIndex = 5;
                 res.Add(format);
 
                 return res;

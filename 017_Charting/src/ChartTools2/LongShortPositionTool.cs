@@ -139,8 +139,8 @@ namespace ChartTools2 {
 				// Changing the calculation mode re-evaluates Qty and RiskValue, which are listed
 				// as dependents. Combo value 0 means available funds and 1 means set quantity.
 				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.CalculateBy", (int)positionCalculator.GetCalculateBy(), 185, "property.appearance") {
-					LinkedProperties = new List<string>() { "chart.tools.LongSortPositionTool.Qty", "chart.tools.LongSortPositionTool.RiskValue" },
-					PropertyOrder = index++,
+					DependentNames = new List<string>() { "chart.tools.LongSortPositionTool.Qty", "chart.tools.LongSortPositionTool.RiskValue" },
+					SortIndex = index++,
 					ArgAsObject = new List<ComboItem> { new ComboItem("chart.tools.LongSortPositionTool.CalculateBy.AvailableFunds".Localize(), 0), new ComboItem("chart.tools.LongSortPositionTool.CalculateBy.SetQty".Localize(), 1) }.ToArray()
 				});
 				PropertyItem qtyProperty = new PropertyItem("chart.tools.LongSortPositionTool.Qty", positionCalculator.GetQty(), 1, "property.appearance");
@@ -149,7 +149,7 @@ namespace ChartTools2 {
 				qtyProperty.SetMinimum(1.0);
 				qtyProperty.SetIncrement(1.0);
 				qtyProperty.SetMaximum(2147483647.0);
-				qtyProperty.PropertyOrder = index++;
+				qtyProperty.SortIndex = index++;
 				// Enabled only while the mode is SetQty. EnablingValue lets the editor switch the
 				// field when the combo changes.
 				qtyProperty.Enabled = positionCalculator.GetCalculateBy() == PositionCalculator.CalculateBy.SetQty;
@@ -163,20 +163,20 @@ namespace ChartTools2 {
 				riskValueProperty.SetIncrement(1E-09);
 				riskValueProperty.SetMaximum(100);
 				riskValueProperty.Tooltip = "chart.tools.LongSortPositionTool.RiskValue.Tooltip".Localize();
-				riskValueProperty.PropertyOrder = index++;
+				riskValueProperty.SortIndex = index++;
 				riskValueProperty.Enabled = positionCalculator.GetCalculateBy() == PositionCalculator.CalculateBy.AvailableFunds;
 				riskValueProperty.CompareValue = (int)PositionCalculator.CalculateBy.AvailableFunds;
 				propertyList.Add(riskValueProperty);
 
 				// Order takes index without incrementing it, because index is reset to 35 on the
 				// next line.
-				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.TPBackground", TakeProfitBrush.Color.ToArgb(), 2, "property.appearance") { PropertyOrder = index });
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.TPBackground", TakeProfitBrush.Color.ToArgb(), 2, "property.appearance") { SortIndex = index });
 				index = 35;
-				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.SLBackground", StopLossBrush.Color.ToArgb(), 2, "property.appearance"){PropertyOrder = index++});
-				propertyList.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") {PropertyOrder = index++});
-				propertyList.Add(new PropertyItem("chart.tools.labelcolors", ForeColor.ToArgb(), 2, "property.appearance") {PropertyOrder = index++});
-				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.ShowPlaceOrderButton", this.ShowPlaceOrderButton, 4, "property.appearance") {PropertyOrder = index++});
-				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.ShowPricesOnPriceScale", this.ShowPricesOnPriceScale, 4, "property.appearance") {PropertyOrder = index});
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.SLBackground", StopLossBrush.Color.ToArgb(), 2, "property.appearance"){SortIndex = index++});
+				propertyList.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") {SortIndex = index++});
+				propertyList.Add(new PropertyItem("chart.tools.labelcolors", ForeColor.ToArgb(), 2, "property.appearance") {SortIndex = index++});
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.ShowPlaceOrderButton", this.ShowPlaceOrderButton, 4, "property.appearance") {SortIndex = index++});
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.ShowPricesOnPriceScale", this.ShowPricesOnPriceScale, 4, "property.appearance") {SortIndex = index});
 				if (points != null) {
 					// Only X of points 0 and 2 and Y of points 0, 1 and 3 stay editable. Every
 					// other coordinate is disabled.

@@ -33,10 +33,10 @@ namespace ChartTools2
                 // The two ray checkboxes are both derived from one RayType: TwoRays ticks both.
                 res.Add(new PropertyItem("property.Left ray",
                     this.RayType == RayDirection.LeftRay || this.RayType == RayDirection.TwoRays ? true : false,
-                        4, "property.appearance") { PropertyOrder = 10 });
+                        4, "property.appearance") { SortIndex = 10 });
                 res.Add(new PropertyItem("property.Right ray",
                     this.RayType == RayDirection.RightRay || this.RayType == RayDirection.TwoRays ? true : false,
-                        4, "property.appearance") { PropertyOrder = 11 });
+                        4, "property.appearance") { SortIndex = 11 });
 
                 res.Add(new PropertyItem("property.Ray style", new LineStyle(Color.Empty, styleRay, 1)
                 {
@@ -44,7 +44,7 @@ namespace ChartTools2
                     HideWidth = true
                 },
                     187,
-                        "property.appearance") { PropertyOrder = 11 });
+                        "property.appearance") { SortIndex = 11 });
 
                 return res;
             }

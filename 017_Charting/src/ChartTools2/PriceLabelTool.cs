@@ -36,13 +36,13 @@ namespace ChartTools2
                 // Editor type codes: 2 is an ARGB color, 26 a font, 183 a color pair. Position
                 // orders the rows, so 30, 40, 50 keep border, font and colors in that sequence.
                 PropertyItem property = new PropertyItem("property.borderColor", Color.ToArgb(), 2, "property.appearance");
-                property.PropertyOrder = 30;
+                property.SortIndex = 30;
                 result.Add(property);
                 property = new PropertyItem("Font", m_font, 26, "property.appearance");
-                property.PropertyOrder = 40;
+                property.SortIndex = 40;
                 result.Add(property);
                 property = new PropertyItem("property.LabelColors", new ColorPair(ForeColor, FillColor), 183, "property.appearance");
-                property.PropertyOrder = 50;
+                property.SortIndex = 50;
                 result.Add(property);
 
                 foreach (PropertyItem objectProperty in properties)

@@ -95,31 +95,31 @@ namespace ChartTools2
                 // Height, response time and action value must be at least 1, control points at
                 // least 2 and fractal dimension at least 3.
                 prop = new PropertyItem("PPZHeight", pHeightZone, 0, "property.appearance");
-                prop.PropertyOrder = 3;
+                prop.SortIndex = 3;
                 prop.SetMinimum(1d);
                 prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PPZHeight"));
                 res.Add(prop);
 
                 prop = new PropertyItem("PriceResponseTime", pResponseTime, 0, "property.appearance");
-                prop.PropertyOrder = 6;
+                prop.SortIndex = 6;
                 prop.SetMinimum(1d);
                 prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PriceResponseTime"));
                 res.Add(prop);
 
                 prop = new PropertyItem("PriceActionValue", pActionValue, 0, "property.appearance");
-                prop.PropertyOrder = 7;
+                prop.SortIndex = 7;
                 prop.SetMinimum(1d);
                 prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PriceActionValue"));
                 res.Add(prop);
 
                 prop = new PropertyItem("ControlPoints", pControlPoints, 0, "property.appearance");
-                prop.PropertyOrder = 4;
+                prop.SortIndex = 4;
                 prop.SetMinimum(2d);
                 prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.ControlPoints"));
                 res.Add(prop);
 
                 prop = new PropertyItem("FractalDimension", pFractalDimension, 0, "property.appearance");
-                prop.PropertyOrder = 5;
+                prop.SortIndex = 5;
                 prop.SetMinimum(3d);
                 prop.ArgAsObject = new object[]
                 {
@@ -141,18 +141,18 @@ namespace ChartTools2
                                  "property.PPZPriceType.HighLow"),
                              (int) ZonePriceType.profile)
                 };
-                prop.PropertyOrder = 8;
+                prop.SortIndex = 8;
                 prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PriceType"));
                 res.Add(prop);
                 
                 prop = new PropertyItem("FillColor", FillColor.ToArgb(), 2, "property.appearance");
-                prop.PropertyOrder = 10;
+                prop.SortIndex = 10;
                 prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PPZArea"));
                 res.Add(prop);
 
                 prop = new PropertyItem("ShowControlPoints", this.showControlPointsWidgets, 4, "property.appearance");
                 prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.ControlPounts"));
-                prop.PropertyOrder = 2;
+                prop.SortIndex = 2;
                 res.Add(prop);
 
                 // The line item and the per-point Y items stay in the list but are hidden from the
@@ -178,7 +178,7 @@ namespace ChartTools2
                 ColorPair colors = new ColorPair(ForeColor, BackColor);
                 prop = new PropertyItem("LableColors", colors, 183, "property.appearance");
                 prop.SetTooltip(Charting.Localization2.Translate("chart.tools.labelcolors"));
-                prop.PropertyOrder = 9;
+                prop.SortIndex = 9;
                 res.Add(prop);
                 return res;
             }

@@ -158,18 +158,18 @@ namespace ChartTools2
                 if (property != null)
                 {
                     property.Description = Charting.Localization2.Translate("property.chart.regression.RegressionLine");
-                    property.PropertyOrder = 5;
+                    property.SortIndex = 5;
                 }
                 // Upper deviation is kept at 1 or more, lower deviation at -1 or less, so the two
                 // lines fall on opposite sides of the regression line.
                 property = new PropertyItem("UpperDeviation", this._lineWidth, 0, "property.appearance");
                 property.MinValue = 1;
-                property.PropertyOrder = 2;
+                property.SortIndex = 2;
                 property.Description = Charting.Localization2.Translate("property.chart.regression.UpperDeviation");
                 properties.Add(property);
                 property = new PropertyItem("LowerDeviation", this._lineType, 0, "property.appearance");
                 property.MaxValue = -1;
-                property.PropertyOrder = 3;
+                property.SortIndex = 3;
                 property.Description = Charting.Localization2.Translate("property.chart.regression.LowerDeviation");
                 properties.Add(property);
 
@@ -185,7 +185,7 @@ namespace ChartTools2
                     , new ComboItem(Charting.Localization2.Translate("property.Weighted"), (int)PriceType.Weihgted)
                     );
 
-                property.PropertyOrder = 4;
+                property.SortIndex = 4;
                 property.OptionalIndex = 0;
                 property.Description = Charting.Localization2.Translate("property.chart.regression.PriceType");
                 properties.Add(property);
@@ -193,21 +193,21 @@ namespace ChartTools2
                 // to int, so fractional pen widths are truncated in the editor.
                 property = new PropertyItem("UpLine", new LineStyle(_penFirstPositiveDownDeviation.Color, (int)_penFirstPositiveDownDeviation.DashStyle
                     , (int)_penFirstPositiveDownDeviation.Width), 187, "property.appearance");
-                property.PropertyOrder = 5;
+                property.SortIndex = 5;
                 property.Description = Charting.Localization2.Translate("property.chart.regression.UpLine");
                 properties.Add(property);
                 property = new PropertyItem("DownLine", new LineStyle(_penFirstPositiveUpDeviation.Color, (int)_penFirstPositiveUpDeviation.DashStyle
                     , (int)_penFirstPositiveUpDeviation.Width), 187, "property.appearance");
-                property.PropertyOrder = 7;
+                property.SortIndex = 7;
                 property.Description = Charting.Localization2.Translate("property.chart.regression.DownLine");
                 properties.Add(property);
                 property = new PropertyItem("AreaTop", _TopColor.ToArgb(), 2, "property.appearance");
                 property.Description = Charting.Localization2.Translate("property.chart.regression.Area.Top");
-                property.PropertyOrder = 8;
+                property.SortIndex = 8;
                 properties.Add(property);
                 property = new PropertyItem("AreaBottom", _BottomColor.ToArgb(), 2, "property.appearance");
                 property.Description = Charting.Localization2.Translate("property.chart.regression.Area.Bottom");
-                property.PropertyOrder = 9;
+                property.SortIndex = 9;
                 properties.Add(property);
                 return properties;
             }

@@ -236,24 +236,24 @@ namespace Charting
                 {
                     GroupName = itemName,
                 };
-                businessProperty.PropertyOrder = 1;
+                businessProperty.SortIndex = 1;
                 item.Add(businessProperty);
 
                 itemName = $"#2#{Localization2.Translate("property.SeparatorGroup.Appearance")}";
 
                 // Colours are sent as ARGB ints, and callBack turns them back with Color.FromArgb.
                 businessProperty = new ChartStyles.PropertyItem("property.TimeScaleTextColor", PriceScaleTextColor.ToArgb(), 2, "property.Time Scale");
-                businessProperty.PropertyOrder = 2;
+                businessProperty.SortIndex = 2;
                 businessProperty.GroupName = itemName;
                 item.Add(businessProperty);
 
                 businessProperty = new ChartStyles.PropertyItem("property.TimeScaleAxisColor", PriceScaleAxisColor.ToArgb(), 2, "property.Time Scale");
-                businessProperty.PropertyOrder = 3;
+                businessProperty.SortIndex = 3;
                 businessProperty.GroupName = itemName;
                 item.Add(businessProperty);
 
                 businessProperty = new ChartStyles.PropertyItem("property.TimeScaleBackColor", PriceScaleBackColor.ToArgb(), 2, "property.Time Scale");
-                businessProperty.PropertyOrder = 4;
+                businessProperty.SortIndex = 4;
                 businessProperty.GroupName = itemName;
                 item.Add(businessProperty);
 
@@ -270,7 +270,7 @@ namespace Charting
                 // hidden, so Order 0 stays in the group.
                 businessProperty = new ChartStyles.PropertyItem("DaySeparatorsVisibility", daySeparatorsVisibility, 187, DaySeparatorsVisible ? "property.Time Scale" : "property.hidden");
                 businessProperty.GroupName = itemName;
-                businessProperty.PropertyOrder = 0;
+                businessProperty.SortIndex = 0;
 
                 item.Add(businessProperty);
 
@@ -283,7 +283,7 @@ namespace Charting
 
                 businessProperty = new ChartStyles.PropertyItem("WeekSeparatorsVisibility", weekSeparatorsVisibility, 187, "property.Time Scale");
                 businessProperty.GroupName = itemName;
-                businessProperty.PropertyOrder = 1;
+                businessProperty.SortIndex = 1;
 
                 item.Add(businessProperty);
 
@@ -295,7 +295,7 @@ namespace Charting
 
                 businessProperty = new ChartStyles.PropertyItem("MonthSeparatorsVisibility", monthSeparatorsVisibility, 187, "property.Time Scale");
                 businessProperty.GroupName = itemName;
-                businessProperty.PropertyOrder = 2;
+                businessProperty.SortIndex = 2;
 
                 item.Add(businessProperty);
 
@@ -308,7 +308,7 @@ namespace Charting
 
                 businessProperty = new ChartStyles.PropertyItem("YearSeparatorsVisibility", yearSeparatorsVisibility, 187, "property.Time Scale");
                 businessProperty.GroupName = itemName;
-                businessProperty.PropertyOrder = 3;
+                businessProperty.SortIndex = 3;
 
                 item.Add(businessProperty);
 

@@ -105,8 +105,8 @@ namespace Charting
                     businessProperty.GroupName = itemName;
                     // The colour entry depends on the show flag and is only enabled while the
                     // countdown is visible.
-                    businessProperty.LinkedProperties = new System.Collections.Generic.List<string> { "property.TimeToNextBarColor" };
-                    businessProperty.PropertyOrder = 0;
+                    businessProperty.DependentNames = new System.Collections.Generic.List<string> { "property.TimeToNextBarColor" };
+                    businessProperty.SortIndex = 0;
 
                     businessProperties.Add(businessProperty);
 
@@ -115,7 +115,7 @@ namespace Charting
                     {
                         businessProperty = new ChartStyles.PropertyItem("property.TimeToNextBarColor", timeBrush.Color.ToArgb(), 2, "property.appearance");
                         businessProperty.GroupName = itemName;
-                        businessProperty.PropertyOrder = 2;
+                        businessProperty.SortIndex = 2;
                         businessProperty.Enabled = Visible;
                         businessProperties.Add(businessProperty);
                     }

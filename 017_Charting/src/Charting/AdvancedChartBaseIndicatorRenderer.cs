@@ -248,7 +248,7 @@ namespace Charting
                 {
                     if (string.IsNullOrEmpty(str))
                     {
-                        str = FormatPlateText(val, p, s.Scale.ScaleType, window.ScaleRenderer);
+                        str = FormatPlateText(val, p, s.Settings.ScaleType, window.ScaleRenderer);
                     }
                     p.Labels.Add(new ChartDrawItem(MarkerKind.LeftPlate, val, new SolidBrush(Color.FromArgb(color)), str, null, null, null, -1));
                 }

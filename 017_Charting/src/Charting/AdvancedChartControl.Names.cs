@@ -50,7 +50,7 @@ namespace Charting
 #endregion
 #region model, time frame, instrument, settings
         /// <summary>The main series' price scale settings (scale type: normal, logarithmic, percent; its converters).</summary>
-        public CashItemSettings PriceScale => this.MainSeries?.Scale;
+        public CashItemSettings PriceScale => this.CurrentSeries?.Settings;
 
         /// <summary>
         /// The settings of the main series: its price scale and converters, its volume, cluster
@@ -156,7 +156,7 @@ namespace Charting
 
         /// <summary>The actions a panel overrides (the back tester's name of DisabledActions): a null value switches the action off.</summary>
         public Dictionary<ChartActionType, object> ActionOverrides => this.DisabledActions;
-        public ChartSeries2 GetMainSeries() { return this.MainSeries; }
+        public ChartSeries2 GetMainSeries() { return this.CurrentSeries; }
         public BarStatisticsIndicator GetBarStatisticIndicator() { return this.JumpRenderer; }
         /// <summary>
         /// Scrolls the chart to show the time (the object manager's "show on chart"): the default

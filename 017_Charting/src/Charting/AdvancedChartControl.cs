@@ -199,7 +199,7 @@ namespace Charting
                 // format arguments below use "?.". A null selection throws before the string is
                 // built.
                 PeriodHelper.ResolvePeriod(this.CurrentTimeFrame.Period, ref period, ref order, null);
-                return string.Format("{0}:{1}:{2}:{3}", this.CurrentInstrument?.TradableId, this.CurrentInstrument?.RouteId, this.CurrentTimeFrame?.PriceType, period);
+                return string.Format("{0}:{1}:{2}:{3}", this.CurrentInstrument?.TradableId, this.CurrentInstrument?.RouteId, this.CurrentTimeFrame?.HistoryType, period);
             }
         }
 
@@ -659,7 +659,7 @@ namespace Charting
             this.MiniChartRenderer = new TimelinePreview(this, 150, 104);
             // The preview gets a copy of the settings, so scale changes in the main chart do not
             // reach the mini chart.
-            this.MiniChartRenderer.PreviewRenderer.Settings = this.ScaleSettings.Clone();
+            this.MiniChartRenderer.InfoItem.Settings = this.ScaleSettings.Clone();
             this.ChartSession = new DataBoxWindow(this.MainWindow2);
             this.ProfileScaleRenderer = new BrokerInfoWindow(this.MainWindow2);
             this.CrosshairRenderer = new VwapRenderer(this, new Action(this.UpdatePlates));
@@ -1455,7 +1455,7 @@ namespace Charting
                 request.SetCallback(historyCallback);
                 // A range whose start is at or after its end is rejected with a message. -1 on
                 // either side means that bound is open and is not checked.
-                if (request.FromTicks != -1L && request.ToTicks != -1L && request.FromTicks >= request.ToTicks)
+                if (request.StartTicks != -1L && request.EndTicks != -1L && request.StartTicks >= request.EndTicks)
                 {
                     MessageBoxes.ShowMessage(Localization2.Translate("chart.incorrectRange"), Localization2.Translate("chart.rangeError"), global::Dialogs.PromptButtons.OK, global::Dialogs.PromptIcon.Error);
                     if (!quiteLoad)
@@ -1644,7 +1644,7 @@ namespace Charting
                 return result;
             }
             ChartSeries2 oldSeries = (this.CurrentSeriesRenderer != null) ? ((ChartSeries2)this.CurrentSeriesRenderer.Series) : null;
-            ChartSeries2 oldPreviewSeries = (this.MiniChartRenderer != null) ? ((ChartSeries2)this.MiniChartRenderer.PreviewRenderer.Series) : null;
+            ChartSeries2 oldPreviewSeries = (this.MiniChartRenderer != null) ? ((ChartSeries2)this.MiniChartRenderer.InfoItem.Series) : null;
             ChartSeries2 newSeries;
             // Animation, used by ApplyCashPreview, builds a LimitedSeries. Otherwise the series
             // type depends on UseExtraDataSeries.
@@ -1672,7 +1672,7 @@ namespace Charting
             this.CurrentSeriesRenderer.Series = newSeries;
             this.FillVolumeProfile.Series = newSeries;
             this.VolumeRenderer.CashSeries = newSeries;
-            this.MiniChartRenderer.PreviewRenderer.Series = previewSeries;
+            this.MiniChartRenderer.InfoItem.Series = previewSeries;
             this.MiniChartRenderer.PreviewWindow.Converter = new CoordinateConverter(this.MiniChartRenderer.PreviewWindow, previewSeries);
             this.TimeLabelRenderer.Series = newSeries;
             // newCashItem is dereferenced here without a null check, even though the load path can
@@ -1781,8 +1781,8 @@ namespace Charting
             request.SetSelection(this.CurrentTimeFrame.Copy());
             request.Pin = ((this.DataCache != null && this.DataCache.GetUser() != null) ? this.DataCache.GetUser().Pin : "");
             request.SetTradesHistory(this.HistoryType == ChartSeriesKind.Trades);
-            request.FromTicks = this.ChartModel.RangeStart.Ticks;
-            request.ToTicks = this.ChartModel.HistoryStartDate.Ticks;
+            request.StartTicks = this.ChartModel.RangeStart.Ticks;
+            request.EndTicks = this.ChartModel.HistoryStartDate.Ticks;
             // The range is adjusted in place for the instrument. Session range types pass true as
             // the last argument.
             Utils.AdjustRange(ref request.StartTicks, ref request.EndTicks, this.CurrentInstrument?.InstrumentDescription, this.CurrentSeries != null ? this.CurrentSeries.CashItem : null, null, false, this.ChartModel.RangeType == RangeKind.Session);
@@ -1797,7 +1797,7 @@ namespace Charting
                 bool matched = instrument != null && instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.Actual;
                 if (matched)
                 {
-                    request.Options.PriceType = 1;
+                    request.Options.HistoryType = 1;
                 }
             }
             return request;
@@ -1958,8 +1958,8 @@ namespace Charting
                     // Each overlay uses the chart's period, session and aggregation (the time
                     // frame's mode: data type, cluster / profile study) with its own history type.
                     request.SetSelection(new ChartSelection(timeFrame.Period, overlay.HistoryType, timeFrame.Mode, this.ChartModel.Account?.SpreadPlan, timeFrame.OnlyMainSession));
-                    request.FromTicks = this.ChartModel.RangeStart.Ticks;
-                    request.ToTicks = this.ChartModel.HistoryStartDate.Ticks;
+                    request.StartTicks = this.ChartModel.RangeStart.Ticks;
+                    request.EndTicks = this.ChartModel.HistoryStartDate.Ticks;
                     request.SetInstrument(overlay.instrumentCache);
                     this.CreateHistoryParams();
                     // LinkedSeries aligns the overlay bars to the current main series.
@@ -2087,7 +2087,7 @@ namespace Charting
             {
                 // The window to pan is the selected overlay's window, then the window under the
                 // cursor, then the main window.
-                ChartWindow window = (this.SelectedOverlayWrapper != null) ? this.SelectedOverlayWrapper.Window : ((e.Window != null) ? e.Window : this.MainWindow2);
+                ChartWindow window = (this.SelectedOverlayWrapper != null) ? this.SelectedOverlayWrapper.Window : ((e.CursorInObject != null) ? e.CursorInObject : this.MainWindow2);
                 if (e.Button == MouseButtons.Left && window.ClientRectangle.Contains(e.Location) && this.CurrentSeriesRenderer != null && this.CurrentSeriesRenderer.Series != null)
                 {
                     // The start bar and price range are saved so each move is measured from the
@@ -2683,7 +2683,7 @@ namespace Charting
                         new Utils.ComboItem(Localization2.Translate("property.GraphicType.Relative"), 1),
                         new Utils.ComboItem(Localization2.Translate("property.GraphicType.Log"), 2)
                     };
-                    item.LinkedProperties.AddRange(new string[]
+                    item.DependentNames.AddRange(new string[]
                     {
                         "relativeCalcType",
                         "logBase"
@@ -2725,7 +2725,7 @@ namespace Charting
                 arrayList.Add(item);
                 separator = "#1#" + Localization2.Translate("property.SeparatorGroup.Zoom");
                 item = new PropertyItem("autoYScale", Convert.ToInt32(this.MainWindow2.AutoScale), 188, "property.Price Scale");
-                item.LinkedProperties = new List<string>(new string[]
+                item.DependentNames = new List<string>(new string[]
                 {
                     "FitIndicator",
                     "FitOrders",
@@ -2838,7 +2838,7 @@ namespace Charting
                 // The custom amount's decimals and step follow the instrument's volume precision.
                 ChartDrawingUtils.GetPrecisionAndIncrement(this.CurrentInstrument, out numOfDecimalsToRoundTo, out stepSize, ProductType.General);
                 item = new PropertyItem("property.Volume.UseTicksData", this.ScaleSettings.UseTicksData, 4, AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
-                item.LinkedProperties = new List<string>
+                item.DependentNames = new List<string>
                 {
                     "property.Volume.ResultType"
                 };
@@ -2851,7 +2851,7 @@ namespace Charting
                 item.SortIndex = 6;
                 item.ValueType = 0;
                 item.EditorKind = PropertyEditorKind.Default;
-                item.LinkedProperties = new List<string>
+                item.DependentNames = new List<string>
                 {
                     "property.Volume.CustomAmount"
                 };
@@ -2890,7 +2890,7 @@ namespace Charting
                 item.SortIndex = 0;
                 item.ValueType = 0;
                 item.EditorKind = PropertyEditorKind.ComboBox;
-                item.LinkedProperties = new List<string>
+                item.DependentNames = new List<string>
                 {
                     "LeftVolumeProfile.Visible",
                     "RightVolumeProfile.Visible",
@@ -4641,8 +4641,8 @@ namespace Charting
         {
             HistoryRequest request = this.CreateHistoryParams();
             Utils.AdjustRange(ref request.StartTicks, ref request.EndTicks, this.CurrentInstrument?.InstrumentDescription, this.CurrentSeries.CashItem, null, false, false);
-            start = new DateTime(request.FromTicks);
-            end = new DateTime(request.ToTicks);
+            start = new DateTime(request.StartTicks);
+            end = new DateTime(request.EndTicks);
         }
 
         /// <summary>
@@ -4782,7 +4782,7 @@ namespace Charting
             // chart. The order part of the period is ignored.
             if (this.CurrentInstrument.TradableId == historyReloadResponse.GetTradableId().ToString() && this.CurrentInstrument.QuoteRouteId == historyReloadResponse.GetRouteId())
             {
-                int priceType = this.CurrentTimeFrame.PriceType;
+                int priceType = this.CurrentTimeFrame.HistoryType;
                 int? responsePriceType = historyReloadResponse.GetPriceType();
                 if (priceType == responsePriceType.GetValueOrDefault() & responsePriceType.HasValue && period == responsePeriod)
                 {
@@ -5317,9 +5317,6 @@ namespace Charting
         /// The indicator windows under the main one.
         /// </summary>
         public List<ChartWindow> IndicatorWindows => windowsContainer == null ? new List<ChartWindow>() : windowsContainer.Windows.Where(w => w != mainWindow).ToList();
-
-        public ChartSeries2 MainSeries => CurrentSeries;
-        public ChartSeries2 Series => CurrentSeries;
 
         protected internal AppHost.AppContext AppContext;
         protected internal AppHost.AppContext CurrentAppContext;

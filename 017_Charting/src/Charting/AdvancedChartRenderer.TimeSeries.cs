@@ -29,7 +29,7 @@ namespace Charting
             rangeWindow = area;
             if (fitAll)
             {
-                int width = Math.Max(1, area.PlotRectangle.Width);
+                int width = Math.Max(1, area.ClientRectangle.Width);
                 area.SetZoomScale(Math.Max(1, width / bars.Count));
             }
             area.LastBar = bars.Count - 1;

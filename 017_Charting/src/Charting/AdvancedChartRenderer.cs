@@ -2222,7 +2222,7 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.Cluster.ShowValueFilter", this.settings.ShowValueFilter, 4, type);
                     obj.CategoryType = 0;
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.LinkedProperties = new List<string> { "property.Cluster.Operator", "property.Cluster.FilterValue" };
+                    obj.DependentNames = new List<string> { "property.Cluster.Operator", "property.Cluster.FilterValue" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.Operator", (int)this.settings.FilterOperator, 185, type);
@@ -2276,7 +2276,7 @@ namespace Charting
 
                     if (this.settings.VolumeOptions != null)
                     {
-                        obj.LinkedProperties = new List<string> { this.settings.VolumeOptions.MainDataType == VolumeMode.Delta ? "property.Cluster.BorderBuySellMaxValue.Colors" : "property.Cluster.HighlightMax.Colors" };
+                        obj.DependentNames = new List<string> { this.settings.VolumeOptions.MainDataType == VolumeMode.Delta ? "property.Cluster.BorderBuySellMaxValue.Colors" : "property.Cluster.HighlightMax.Colors" };
                     }
 
                     properities.Add(obj);
@@ -2323,7 +2323,7 @@ namespace Charting
                         new Utils.ComboItem(Localization2.Translate("property.Cluster.ColorScheme.ByDelta"), 3)
                     };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.LinkedProperties = new List<string> { "property.Cluster.ColorScheme.Color", "property.Cluster.ColorScheme.ByDelta.Colors" };
+                    obj.DependentNames = new List<string> { "property.Cluster.ColorScheme.Color", "property.Cluster.ColorScheme.ByDelta.Colors" };
                     obj.Enabled = this.settings.VolumeOptions != null && this.settings.VolumeOptions.MainDataType != VolumeMode.Delta;
                     properities.Add(obj);
 
@@ -2348,7 +2348,7 @@ namespace Charting
                     obj.VisibilityOpenRoot = 0;
                     obj.ArgAsObject = new object[] { new Utils.ComboItem(Localization2.Translate("property.Cluster.PriceStep.MinTick"), 0), new Utils.ComboItem(Localization2.Translate("property.Cluster.PriceStep.Custom"), 1) };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.None;
-                    obj.LinkedProperties = new List<string> { "property.Cluster.CustomStep" };
+                    obj.DependentNames = new List<string> { "property.Cluster.CustomStep" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.CustomStep", this.settings.CustomStep, 1, type);
@@ -2399,7 +2399,7 @@ namespace Charting
                     obj.VisibilityOpenRoot = 0;
                     obj.ArgAsObject = new object[] { new Utils.ComboItem(Localization2.Translate("property.POCTypes.None"), 0), new Utils.ComboItem(Localization2.Translate("property.POCTypes.Marker"), 1), new Utils.ComboItem(Localization2.Translate("property.POCTypes.Line"), 2) };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.LinkedProperties = new List<string> { "property.MarketProfile.PointOfControlStyle" };
+                    obj.DependentNames = new List<string> { "property.MarketProfile.PointOfControlStyle" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.PointOfControlStyle", new ChartStyles.LineStyle(pocPen.Color, (int)pocPen.DashStyle, (int)pocPen.Width), 187, type);
@@ -2413,7 +2413,7 @@ namespace Charting
                     obj.VisibilityOpenRoot = 0;
                     obj.ArgAsObject = new object[] { new Utils.ComboItem(Localization2.Translate("property.VATypes.None"), 0), new Utils.ComboItem(Localization2.Translate("property.VATypes.Vertical"), 1), new Utils.ComboItem(Localization2.Translate("property.VATypes.Horizontal"), 2), new Utils.ComboItem(Localization2.Translate("property.VATypes.ToNextProfile"), 3) };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.LinkedProperties = new List<string> { "property.MarketProfile.ValuePercents", "property.MarketProfile.ValueAreaStyleVertical", "property.MarketProfile.ValueAreaStyleHorisontal", "property.MarketProfile.ColorScheme.GradientColor" };
+                    obj.DependentNames = new List<string> { "property.MarketProfile.ValuePercents", "property.MarketProfile.ValueAreaStyleVertical", "property.MarketProfile.ValueAreaStyleHorisontal", "property.MarketProfile.ColorScheme.GradientColor" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ValuePercents", (double)this.settings.ValuePercent, 1, type);
@@ -2447,7 +2447,7 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ShowSingles", this.settings.ShowSingles, 4, type);
                     obj.CategoryType = 17;
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.LinkedProperties = new List<string> { "property.MarketProfile.SinglesStyle" };
+                    obj.DependentNames = new List<string> { "property.MarketProfile.SinglesStyle" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.SinglesStyle", new ChartStyles.LineStyle(singlesPen.Color, (int)singlesPen.DashStyle, (int)singlesPen.Width), 187, type);
@@ -2470,7 +2470,7 @@ namespace Charting
                         new Utils.ComboItem(Localization2.Translate("property.ProfileColoringTypes.VolumeBars"), 7)
                     };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.LinkedProperties = new List<string> { "property.MarketProfile.ColorScheme.Color", "property.MarketProfile.ColorScheme.PairColor.Color", "property.MarketProfile.ColorScheme.VolumeColor" };
+                    obj.DependentNames = new List<string> { "property.MarketProfile.ColorScheme.Color", "property.MarketProfile.ColorScheme.PairColor.Color", "property.MarketProfile.ColorScheme.VolumeColor" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ColorScheme.Color", profileBrush.Color.ToArgb(), 2, type);

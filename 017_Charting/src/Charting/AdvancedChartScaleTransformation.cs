@@ -18,7 +18,7 @@ namespace Charting
             if (series == null)
                 return decimal.Zero;
 
-            var rectangle = window.ChartArea;
+            var rectangle = window.ClientRectangle;
             double lastBarX = window.LastBar - (rectangle.X + rectangle.Width - x) / window.BarWidth + 1;
             return series.IndexToTime(lastBarX);
         }
@@ -32,7 +32,7 @@ namespace Charting
         {
             if (window.YScale == 0)
                 return 0;
-            return (window.IsInverted ? window.ChartArea.Top + y : window.ChartArea.Bottom - y) / window.YScale + window.MinPrice;
+            return (window.IsInverted ? window.ClientRectangle.Top + y : window.ClientRectangle.Bottom - y) / window.YScale + window.MinPrice;
         }
 
         public double TimeToPixel(decimal timeX, RenderSettings settings = null)
@@ -41,7 +41,7 @@ namespace Charting
                 return 0;
 
             var barIndex = series.TimeToIndex(timeX, settings);
-            var rectangle = window.ChartArea;
+            var rectangle = window.ClientRectangle;
             // Bar LastVisibleBar ends at the right edge of the chart area, so the returned x is
             // the left edge of the bar's slot.
             return rectangle.X + rectangle.Width - (window.LastBar - barIndex + 1) * window.BarWidth;
@@ -55,8 +55,8 @@ namespace Charting
         public double PriceToValue(double priceY)
         {
             return window.IsInverted
-                  ? window.ChartArea.Top + (priceY - window.MinPrice) * window.YScale
-                  : window.ChartArea.Bottom - (priceY - window.MinPrice) * window.YScale;
+                  ? window.ClientRectangle.Top + (priceY - window.MinPrice) * window.YScale
+                  : window.ClientRectangle.Bottom - (priceY - window.MinPrice) * window.YScale;
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Charting
 
         public double BarIndexToPixel(int barIndex)
         {
-            var rectangle = window.ChartArea;
+            var rectangle = window.ClientRectangle;
             return rectangle.X + rectangle.Width - (window.LastBar - barIndex + 1) * window.BarWidth;
         }
 

@@ -14,12 +14,6 @@ namespace Charting
     /// </summary>
     public abstract class PlateBase : IDisposable
     {
-        /// <summary>The plate's hit areas and state under the names the plate bar (PlateToolbar) uses.</summary>
-        public Rectangle CloseBounds => CloseButtonBounds;
-        public Rectangle VisibilityBounds => VisibilityButtonBounds;
-        public Rectangle SettingsBounds => EditButtonBounds;
-        public Rectangle SelectionBounds => TextBounds;
-        public bool IsShown { get => CanDraw; set => CanDraw = value; }
         public void Refresh() { ResetLayout(); }
 
         /// <summary>Black or white, whichever reads better on the colour.</summary>

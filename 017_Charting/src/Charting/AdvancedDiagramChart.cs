@@ -233,7 +233,7 @@ namespace Charting
             {
                 // Events outside any window are treated as in the main window; dragging starts
                 // only for a left press inside its client area.
-                ChartWindow window = e.Window ?? this.mainWindow;
+                ChartWindow window = e.CursorInObject ?? this.mainWindow;
 
                 if (e.Button == MouseButtons.Left)
                 {

@@ -484,7 +484,7 @@ namespace Charting
 			if (!res)
 			{
 				// Falls back to the main window when the hit test found no window.
-				ChartWindow window = e.Window != null ? e.Window : this.mainWindow;
+				ChartWindow window = e.CursorInObject != null ? e.CursorInObject : this.mainWindow;
 
 				if (e.Button == MouseButtons.Left)
 				{

@@ -356,7 +356,7 @@ namespace Charting
             // The screen y is turned back into a real price through the series' scale; for a log
             // or percent scale without params the price stays NaN.
             double scaled = window.PointsConverter.PriceToPixel(y);
-            var seriesConverter = cashItemSeries?.Scaling?.ActiveConverter;
+            var seriesConverter = cashItemSeries?.Settings?.ActiveConverter;
             price = seriesConverter != null ? seriesConverter.FromScale(scaled) : scaled;
             this.lastPrice = price;
         }

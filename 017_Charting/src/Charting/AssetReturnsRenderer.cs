@@ -171,7 +171,7 @@ namespace Charting
 				PropertyItem value = new PropertyItem("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.AssetReturnsVisible", AssetReturnsVisible, 4, "panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets")
 				{
 					SortIndex = 0,
-					LinkedProperties = 
+					DependentNames = 
 					{
 						"panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.GridColor", "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.HeaderFontColor", "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.HeaderGridColor", "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor"
 					}

@@ -56,18 +56,18 @@ namespace Charting
             // never more than 10; for example ScaleX 8 gives 7.
             var w = Math.Min(10, (int)(window.ScaleX > 3 ? window.ScaleX - 1 : window.ScaleX));
             var pen = new Pen(stat.GetColor(LineIndex), w);
-            gr.SetClip(window.PlotRectangle);
+            gr.SetClip(window.ClientRectangle);
             for (var i = 0; i < Series.Count; i++)
             {
                 var y = Series.GetValue(i, LineIndex);
                 if (y != 0)
                 {
                     var ix = (float)window.Converter.TimeToPixel(i);
-                    float bottomPosition = window.PlotRectangle.Bottom - 1;
+                    float bottomPosition = window.ClientRectangle.Bottom - 1;
                     // Height is scaled so that the largest value reaches _percent of the plot
                     // height; with height 200, percent 20, y equal to half of maxV, the bar rises
                     // 20 px.
-                    var topPosition = window.PlotRectangle.Bottom - y / maxV * (window.PlotRectangle.Height * _percent) / 100;
+                    var topPosition = window.ClientRectangle.Bottom - y / maxV * (window.ClientRectangle.Height * _percent) / 100;
                     gr.DrawLine(pen, ix, bottomPosition, ix, (float)topPosition);
                 }
             }

@@ -152,16 +152,16 @@ namespace Charting
                 return false;
             }
 
-            if (e.Window != null)
+            if (e.CursorInObject != null)
             {
-                if (e.Window.ClientRectangle.Contains(e.Location))
+                if (e.CursorInObject.ClientRectangle.Contains(e.Location))
                 {
                     var chart = this.mainPriceRenderer.Series as ChartSeries2;
                     this.mouseLocation = e.Location;
                     // The hovered bar index is refreshed on every move inside the window, whether
                     // or not a modifier key is held.
                     this.index =
-                        (int)chart.TimeToIndex(e.Window.FastReverseTimeScale.PixelToTime(this.mouseLocation.X), null);
+                        (int)chart.TimeToIndex(e.CursorInObject.FastReverseTimeScale.PixelToTime(this.mouseLocation.X), null);
 
                     // While Shift is held the range only grows from the first bar toward the
                     // cursor; a cursor inside the range pulls in the nearer end. For range 10 to

@@ -301,7 +301,7 @@ namespace Charting
                         continue;
                     }
                     ContextMenuFactory menuItemTag = menuItem.Tag as ContextMenuFactory;
-                    bool res = menuItemTag != null && menuItemTag.Param != null && menuItemTag.Param is VolumeMode && (VolumeMode)menuItemTag.Param == visibleModes[0];
+                    bool res = menuItemTag != null && menuItemTag.Details != null && menuItemTag.Details is VolumeMode && (VolumeMode)menuItemTag.Details == visibleModes[0];
                     if (res)
                         menuItem.Enabled = false;
                 }
@@ -793,34 +793,34 @@ namespace Charting
                 ChartDrawingUtils.GetPrecisionAndIncrement(tableSettings ?? cashSettings.Instrument, out decimals, out increment, global::com.TalnoNor.Trading.cache.ProductType.General);
 
 
-                var visibleProp = new ChartStyles.PropertyItem("property.BarStatistics.Visible", Visible, 4, CatName) { PropertyOrder = 0 };
-                visibleProp.LinkedProperties.AddRange(new string[] { "property.BarStatistics.CustomTotalAmount", "property.BarStatistics.CustomBuyAmount", "property.BarStatistics.CustomSellAmount", "property.BarStatistics.FontColor", "property.BarStatistics.GridColor", "property.BarStatistics.HeaderFontColor", "property.BarStatistics.HeaderGridColor" });
+                var visibleProp = new ChartStyles.PropertyItem("property.BarStatistics.Visible", Visible, 4, CatName) { SortIndex = 0 };
+                visibleProp.DependentNames.AddRange(new string[] { "property.BarStatistics.CustomTotalAmount", "property.BarStatistics.CustomBuyAmount", "property.BarStatistics.CustomSellAmount", "property.BarStatistics.FontColor", "property.BarStatistics.GridColor", "property.BarStatistics.HeaderFontColor", "property.BarStatistics.HeaderGridColor" });
                 parameters.Add(visibleProp);
 
-                ChartStyles.PropertyItem pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomTotalAmount", cashSettings.CustomTotalAmount, 1, CatName) { activated = Visible, PropertyOrder = 1 };
+                ChartStyles.PropertyItem pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomTotalAmount", cashSettings.CustomTotalAmount, 1, CatName) { activated = Visible, SortIndex = 1 };
                 pt.SetMinimum(0d);
                 pt.SetIncrement(increment);
                 pt.SetDecimalPlaces(decimals);
                 parameters.Add(pt);
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomBuyAmount", cashSettings.CustomBuyAmount, 1, CatName) { activated = Visible, PropertyOrder = 2 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomBuyAmount", cashSettings.CustomBuyAmount, 1, CatName) { activated = Visible, SortIndex = 2 };
                 pt.SetMinimum(0d);
                 pt.SetIncrement(increment);
                 pt.SetDecimalPlaces(decimals);
                 parameters.Add(pt);
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomSellAmount", cashSettings.CustomSellAmount, 1, CatName) { activated = Visible, PropertyOrder = 3 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomSellAmount", cashSettings.CustomSellAmount, 1, CatName) { activated = Visible, SortIndex = 3 };
                 pt.SetMinimum(0d);
                 pt.SetIncrement(increment);
                 pt.SetDecimalPlaces(decimals);
                 parameters.Add(pt);
 
 
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.FontColor", fontColor.ToArgb(), 2, CatName) { activated = Visible, PropertyOrder = 6 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.FontColor", fontColor.ToArgb(), 2, CatName) { activated = Visible, SortIndex = 6 };
                 parameters.Add(pt);
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.GridColor", gridColor.ToArgb(), 2, CatName) { activated = Visible, PropertyOrder = 7 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.GridColor", gridColor.ToArgb(), 2, CatName) { activated = Visible, SortIndex = 7 };
                 parameters.Add(pt);
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.HeaderFontColor", headerFontColor.ToArgb(), 2, CatName) { activated = Visible, PropertyOrder = 8 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.HeaderFontColor", headerFontColor.ToArgb(), 2, CatName) { activated = Visible, SortIndex = 8 };
                 parameters.Add(pt);
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.HeaderGridColor", headerGridColor.ToArgb(), 2, CatName) { activated = Visible, PropertyOrder = 9 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.HeaderGridColor", headerGridColor.ToArgb(), 2, CatName) { activated = Visible, SortIndex = 9 };
                 parameters.Add(pt);
 
                 // Colour properties are numbered from 20 so that they sort after the fixed
@@ -839,9 +839,9 @@ namespace Charting
                     // The colour picker's flag is set from the inverse of HasPositiveNegative, so
                     // signed modes show two descriptions and unsigned modes show none.
                     val.SetSingleColor(!modeSettings[mode].HasPositiveNegative);
-                    pt = new ChartStyles.PropertyItem(name, val, 183, CatName) { activated = Visible, PropertyOrder = counter++, Group = catName };
+                    pt = new ChartStyles.PropertyItem(name, val, 183, CatName) { activated = Visible, SortIndex = counter++, Group = catName };
                     parameters.Add(pt);
-                    visibleProp.LinkedProperties.Add(pt.Name);
+                    visibleProp.DependentNames.Add(pt.Name);
 
                     // Row visibility is exchanged through a property in the hidden category, which
                     // is how menu choices persist through callBack.

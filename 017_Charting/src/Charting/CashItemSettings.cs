@@ -228,7 +228,6 @@ namespace Charting
         public PointOfControlType PointOfControl { get; set; }
         public ValueAreaType ValueArea { get; set; }
         public int ValuePercent { get; set; }
-        public double DOTProfilePeriodsPercentageInLevel => ValuePercent;
         public ProfileColoringType ColoringType { get; set; }
         public bool ShowLetters { get; set; }
         public bool ShowSingles { get; set; }

@@ -71,7 +71,7 @@ namespace Charting
             {
                 if (token.HasValue && token.Value.IsCancellationRequested)
                     return;
-                HistoryRequest request = new HistoryRequest { Options = new TimeFrameInfo(0, cashItem.HistoryType), FromTicks = from, ToTicks = to };
+                HistoryRequest request = new HistoryRequest { Options = new TimeFrameInfo(0, cashItem.HistoryType), StartTicks = from, EndTicks = to };
                 request.SetInstrument(cashItem.GetInstrument());
                 List<BaseInterval> ticks = null;
                 cashItem.Quotes.CallOnReload(ref ticks, request);

@@ -344,7 +344,7 @@ namespace Charting
                     ShowWatermark ? "property.appearance" : "property.hidden")
                 {
                     ParentGroup = waterMarkGroup,
-                    PropertyOrder = 1
+                    SortIndex = 1
                 };
                 var comboboxItems = new List<object>()
                 {
@@ -364,7 +364,7 @@ namespace Charting
 
                 mode.Items = comboboxItems.ToArray();
 
-                mode.LinkedProperties.AddRange(new[] {"property.WatermarkColor"});
+                mode.DependentNames.AddRange(new[] {"property.WatermarkColor"});
 
                 // The colour property depends on the mode; a mode value of 0 (None) is the
                 // dependency value.
@@ -376,7 +376,7 @@ namespace Charting
                 var clrProperty = new PropertyItem("property.WatermarkColor", ChartStyles.ColorConverter.ToArgb(WatermarkColor), 2, "property.appearance")
                 {
                     ParentGroup = waterMarkGroup,
-                    PropertyOrder = 2
+                    SortIndex = 2
                 };
                 clrProperty.CompareValue = new[] {(int) WatermarkMode.Symbol,
                     (int) WatermarkMode.Description, (int) WatermarkMode.SymbolDescription, (int) WatermarkMode.SymbolLogo};

@@ -15,9 +15,6 @@ namespace Charting
         /// </summary>
         public object Details = null;
 
-        /// <summary>The details under the menus' name for them (a volume menu item carries its VolumeMode).</summary>
-        public object Param => Details;
-
         /// <summary>
         /// Shows whether the action must be closed after action processing.
         /// </summary>

@@ -714,7 +714,7 @@ case CursorMode.PreviousCloseLine:
 // First needs a PreviousCloseLine in the price window. Without one it throws, and the empty catch
 // swallows the error.
 chartObject = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine);
-(chartObject as PreviousCloseLine).ShowPreviousClose = !(chartObject as PreviousCloseLine).ShowPreviousClose;
+(chartObject as PreviousCloseLine).ShowPrevCloseLine = !(chartObject as PreviousCloseLine).ShowPrevCloseLine;
 break;
 case CursorMode.TimeToNextBar:
 chartObject = chart.Layout.MainWindow.Renderers.First(x => x is TimeToNextBarLine);
@@ -1854,8 +1854,8 @@ advancedChartActionState.MenuKey = "chart.view.previousCloseLine";
 PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
-advancedChartActionState.IsEnabled = previousClose.IsAvailable;
-advancedChartActionState.IsChecked = previousClose.ShowPreviousClose;
+advancedChartActionState.IsEnabled = previousClose.IsChartDataAvailable;
+advancedChartActionState.IsChecked = previousClose.ShowPrevCloseLine;
 }
 break;
 case CursorMode.TimeToNextBar:
@@ -1868,7 +1868,7 @@ advancedChartActionState.MenuKey = "chart.view.Day_HighLow";
 PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
-advancedChartActionState.IsEnabled = previousClose.IsAvailable;
+advancedChartActionState.IsEnabled = previousClose.IsChartDataAvailable;
 advancedChartActionState.IsChecked = previousClose.Visible;
 }
 break;
@@ -1897,7 +1897,7 @@ advancedChartActionState.MenuKey = "chart.view.SettlementPriceLine";
 PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
-advancedChartActionState.IsEnabled = previousClose.IsAvailable;
+advancedChartActionState.IsEnabled = previousClose.IsChartDataAvailable;
 advancedChartActionState.IsChecked = previousClose.ShowSettlementPrice;
 }
 break;
@@ -1907,7 +1907,7 @@ advancedChartActionState.MenuKey = "chart.view.PrevSettlementPriceLine";
 PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
-advancedChartActionState.IsEnabled = previousClose.IsAvailable;
+advancedChartActionState.IsEnabled = previousClose.IsChartDataAvailable;
 advancedChartActionState.IsChecked = previousClose.ShowPrevSettlementPrice;
 }
 break;
@@ -2728,7 +2728,7 @@ menuItem.ToolTipText = Localization2.Translate(state.ButtonKey);
 menuItems.Add(menuItem);
 // Children are built before the handlers are attached, so the drop-down click handler is added
 // only to items that really have subitems.
-BuildContextMenu(menuItem.DropDownItems, items[i].Children, owner);
+BuildContextMenu(menuItem.DropDownItems, items[i].ChildrenItems, owner);
 if (!action.CloseWhenDone)
 {
 // Keeps the drop-down open after a click on an item that does not close when done.

@@ -59,43 +59,14 @@ namespace Charting
         #region Fields
 
         public bool Enabled { get { return IsEnabled; } set { IsEnabled = value; } }
-        /// <summary>The zoom buttons' name of IsEnabled (the button can be clicked).</summary>
-        public bool IsActive { get { return IsEnabled; } set { IsEnabled = value; } }
 
-        /// <summary>
-        /// The state under the names the chart panel's menus read: Visible/Checked are IsVisible/IsChecked,
-        /// Name and TextKey the menu text key (MenuKey), ImageName and HoverImageName the two image names the
-        /// processor keeps in Caption and HintKey, ToolTip the tooltip key (ButtonKey),
-        /// Warning the details (Payload: a warning key such as "chart.VolumeProfile.OutOfChartRange"), TextArgument the text's arguments (ItemKeys).
-        /// </summary>
-        public bool Visible { get { return IsVisible; } set { IsVisible = value; } }
-        public bool isVisible { get { return IsVisible; } set { IsVisible = value; } }
-        public bool Checked { get { return IsChecked; } set { IsChecked = value; } }
-        public string Name => MenuKey;
-        public string TextKey => MenuKey;
-        public string ImageName => Caption;
-        public string HoverImageName => HintKey;
-        public string ToolTip => ButtonKey;
-        public object Warning => Payload;
         public string[] TextArgument => ItemKeys;
-
-        /// <summary>
-        /// The same under the drawing toolbar's names: IconName is the icon the processor keeps in Payload (e.g.
-        /// "arrow_icon", from which the toolbar builds its image names), ImagePath/CheckedImagePath the images in
-        /// Caption/HintKey, TooltipKey the tooltip key (ButtonKey).
-        /// </summary>
-        public object IconName => Payload;
-        public string ImagePath => Caption;
-        public string CheckedImagePath => HintKey;
-        public string TooltipKey => ButtonKey;
-        public string Tooltip => ButtonKey;
 
         /// <summary>
         /// The state under the names the settings model reads: whether the action is offered, and
         /// its menu text key.
         /// </summary>
         public bool IsAvailable => IsVisible && IsEnabled;
-        public string TitleKey => MenuKey;
 
         /// <summary>
         /// The zoom buttons' name for the area-zoom state's payload: ChartActionProcessor puts

@@ -106,7 +106,7 @@ namespace Charting
 
             // The series scale mode is used only in the price window (the series' own) when the
             // series has scale info; otherwise prices map straight to the first value.
-            var chartType = ww.IsPriceWindow && cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
+            var chartType = ww.IsPriceWindow && cashItemSeries?.Settings != null ? cashItemSeries.Settings.ScaleType : DataMode.strgBarPriceTypeFirstValue;
 
             // On the first pass only the base points are converted; additional points are
             // converted after the subclass recomputes them in UpdateAdditionalPoints.
@@ -125,12 +125,12 @@ namespace Charting
                     case DataMode.strgBarPriceTypeSecondValue:
                         // Without scale info the y of this point is left as it was, while x has
                         // already been updated.
-                        if (cashItemSeries?.ScaleInfo == null) continue;
-                        points[i][1] = (int)Math.Round(ww.Axes.PriceToValue(cashItemSeries.ScaleInfo.LogScale.ToScale(drawingTool.Points[i][1])));
+                        if (cashItemSeries?.Settings == null) continue;
+                        points[i][1] = (int)Math.Round(ww.Axes.PriceToValue(cashItemSeries.Settings.LogScale.ToScale(drawingTool.Points[i][1])));
                         break;
                     case DataMode.strgBarPriceTypeThirdValue:
-                        if (cashItemSeries?.ScaleInfo == null) continue;
-                        points[i][1] = (int)Math.Round(ww.Axes.PriceToValue(cashItemSeries.ScaleInfo.RelativeScale.ToScale(drawingTool.Points[i][1])));
+                        if (cashItemSeries?.Settings == null) continue;
+                        points[i][1] = (int)Math.Round(ww.Axes.PriceToValue(cashItemSeries.Settings.RelativeScale.ToScale(drawingTool.Points[i][1])));
                         break;
                 }
             }
@@ -156,19 +156,19 @@ namespace Charting
             // checking it first.
             if (pointNo < 0 || pointNo >= drawingTool.Points.Length) return;
 
-            var chartType = ww.IsPriceWindow && cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
+            var chartType = ww.IsPriceWindow && cashItemSeries?.Settings != null ? cashItemSeries.Settings.ScaleType : DataMode.strgBarPriceTypeFirstValue;
 
             var x = ww.Axes.PixelToTime(newX);
             var y = ww.Axes.PriceToPixel(newY);
 
-            if (cashItemSeries?.ScaleInfo != null)
+            if (cashItemSeries?.Settings != null)
                 switch (chartType)
                 {
                     case DataMode.strgBarPriceTypeSecondValue:
-                        y = cashItemSeries.ScaleInfo.LogScale.FromScale(ww.Axes.PriceToPixel(newY));
+                        y = cashItemSeries.Settings.LogScale.FromScale(ww.Axes.PriceToPixel(newY));
                         break;
                     case DataMode.strgBarPriceTypeThirdValue:
-                        y = cashItemSeries.ScaleInfo.RelativeScale.FromScale(ww.Axes.PriceToPixel(newY));
+                        y = cashItemSeries.Settings.RelativeScale.FromScale(ww.Axes.PriceToPixel(newY));
                         break;
                 }
 
@@ -256,7 +256,7 @@ namespace Charting
             {
                 // TotalPointsCount covers base and additional points, so screenPoints must have
                 // been allocated for at least that many.
-                for (var a = 0; a < drawingTool.TotalPointsCount; a++)
+                for (var a = 0; a < drawingTool.PointsCount; a++)
                     DrawPointMarker(gr, ww, screenPoints[a][0], screenPoints[a][1], false);
             }
             else
@@ -763,7 +763,7 @@ namespace Charting
                 {
                     // Unlike UpdateScreenPointsALL, this ignores ww.IsPriceWindow and uses the
                     // series scale whenever scale info is present.
-                    var scaleMode = cashItemSeries?.ScaleInfo != null ? cashItemSeries.ScaleInfo.ScaleType : DataMode.strgBarPriceTypeFirstValue;
+                    var scaleMode = cashItemSeries?.Settings != null ? cashItemSeries.Settings.ScaleType : DataMode.strgBarPriceTypeFirstValue;
                     var points = drawingTool.ClonePoints();
 
                     for (var i = 0; i < points.Length; i++)
@@ -775,10 +775,10 @@ namespace Charting
                                 points[i][1] = window.Axes.PriceToValue(drawingTool.Points[i][1]);
                                 break;
                             case DataMode.strgBarPriceTypeSecondValue:
-                                points[i][1] = window.Axes.PriceToValue(cashItemSeries.ScaleInfo.LogScale.ToScale(drawingTool.Points[i][1]));
+                                points[i][1] = window.Axes.PriceToValue(cashItemSeries.Settings.LogScale.ToScale(drawingTool.Points[i][1]));
                                 break;
                             case DataMode.strgBarPriceTypeThirdValue:
-                                points[i][1] = window.Axes.PriceToValue(cashItemSeries.ScaleInfo.RelativeScale.ToScale(drawingTool.Points[i][1]));
+                                points[i][1] = window.Axes.PriceToValue(cashItemSeries.Settings.RelativeScale.ToScale(drawingTool.Points[i][1]));
                                 break;
                         }
                     }
@@ -1501,9 +1501,6 @@ namespace Charting
                         owner.drawingTool.State = ChartTools.DrawingState.UnlockedLocation;
                 }
             }
-
-            public int fsi { get { return SelectedPoint; } set { SelectedPoint = value; } }
-            public ChartMode hzn { get { return Mode; } set { Mode = value; } }
 
             public int HoverArea { get; set; }
             public int PressedArea { get; set; }

@@ -26,14 +26,10 @@ namespace Charting
         protected internal bool mgrHandled;
         public bool NeedRedraw { get; set; }
         protected internal bool needRepaint { get => NeedRedraw; set => NeedRedraw = value; }
-        public bool NeedsRedraw { get => NeedRedraw; set => NeedRedraw = value; }
         protected internal bool needUpdate { get => NeedRedraw; set => NeedRedraw = value; }
         public bool OverButton { get; set; }
-        public bool Redraw { get => NeedRedraw; set => NeedRedraw = value; }
         public bool SkipRender { get; set; }
-        public ChartWindow TimeWindow { get => CursorInObject; set => CursorInObject = value; }
         public bool UpdateCrossHair { get; set; }
-        public ChartWindow Window { get => CursorInObject; set => CursorInObject = value; }
 
         #endregion
     }

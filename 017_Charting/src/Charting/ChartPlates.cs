@@ -82,7 +82,7 @@ namespace Charting {
 		private bool HasHiddenPlates {
 			get {
 				foreach (BasePlate p in allPlates) {
-					if (!p.IsShown)
+					if (!p.CanDraw)
 						return true;
 				}
 				return false;
@@ -224,7 +224,7 @@ namespace Charting {
 				try {
 					// Overlay plates take the last index from their own overlay series, not from
 					// the main series.
-					var series = ((allPlates[i] as OverlayPlate) != null) ? ((OverlayPlate)allPlates[i]).Overlay.Chart.Series as ChartSeries2 : cashItemSeries;
+					var series = ((allPlates[i] as OverlayPlate) != null) ? ((OverlayPlate)allPlates[i]).Overlay.Chart.CurrentSeries as ChartSeries2 : cashItemSeries;
 					var lastIndex_ = lastIndex;
 					lastIndex_ = GetLastVisibleIndex(window, series);
 					allPlates[i].Draw(gr, window, series, lastIndex_, MouseLocation);
@@ -281,17 +281,17 @@ namespace Charting {
 					// The extra 2 pixels are the gap between plates; the 22 is only a check and is
 					// not added to startX.
 					startX += plateWidth + 2;
-					allPlates[i].IsShown = true;
+					allPlates[i].CanDraw = true;
 				} else {
 					overMax = true;
-					allPlates[i].IsShown = false;
+					allPlates[i].CanDraw = false;
 				}
 			}
 			// Теперь будем расчитывать размещение плашек
 			var actualVisualWindow = 0;
 			// Plates start one pixel left of the plot area of the window at chartWindowIndex. If
 			// that index is past the end of the window list, they start at 0.
-			actualVisualWindow = chartWindowIndex < ownerChart.WindowManager.Windows.Count ? ownerChart.WindowManager.Windows[chartWindowIndex].PlotRectangle.Left : 0;
+			actualVisualWindow = chartWindowIndex < ownerChart.WindowManager.Windows.Count ? ownerChart.WindowManager.Windows[chartWindowIndex].ClientRectangle.Left : 0;
 			if (actualVisualWindow > 0)
 				actualVisualWindow--;
 			int leftMargin = actualVisualWindow;
@@ -301,7 +301,7 @@ namespace Charting {
 			for (var i = 0; i < allPlates.Count; i++) {
 				var plateWidth = allPlates[i].Width;
 				allPlates[i].Bounds = new Rectangle(leftMargin, layoutBounds.Y, plateWidth, layoutBounds.Height);
-				if (allPlates[i].IsShown) {
+				if (allPlates[i].CanDraw) {
 					leftMargin += plateWidth + 2;
 				} else {
 					// The more button sits 2 pixels after the last shown plate. The first hidden
@@ -333,15 +333,15 @@ namespace Charting {
 					return true;
 				} else {
 					for (int i = 0; i < allPlates.Count; i++) {
-						if (allPlates[i].IsShown) {
-							if (allPlates[i].CloseBounds.Contains(e.Location)) {
-								activeHitArea = allPlates[i].CloseBounds;
+						if (allPlates[i].CanDraw) {
+							if (allPlates[i].CloseButtonBounds.Contains(e.Location)) {
+								activeHitArea = allPlates[i].CloseButtonBounds;
 								return true;
-							} else if (allPlates[i].VisibilityBounds.Contains(e.Location)) {
-								activeHitArea = allPlates[i].VisibilityBounds;
+							} else if (allPlates[i].VisibilityButtonBounds.Contains(e.Location)) {
+								activeHitArea = allPlates[i].VisibilityButtonBounds;
 								return true;
-							} else if (allPlates[i].SettingsBounds.Contains(e.Location)) {
-								activeHitArea = allPlates[i].SettingsBounds;
+							} else if (allPlates[i].EditButtonBounds.Contains(e.Location)) {
+								activeHitArea = allPlates[i].EditButtonBounds;
 								return true;
 							} else if (allPlates[i].Bounds.Contains(e.Location)) {
 								// A click on the plate body toggles selection at once, on the
@@ -379,16 +379,16 @@ namespace Charting {
 				return true;
 			}
 			for (int i = 0; i < allPlates.Count; i++) {
-				if (allPlates[i].IsShown) {
+				if (allPlates[i].CanDraw) {
 					var h = allPlates[i].Bounds.Contains(e.Location);
-					var s = allPlates[i].SelectionBounds.Contains(e.Location);
+					var s = allPlates[i].TextBounds.Contains(e.Location);
 					if (allPlates[i].Hover != h) {
 						allPlates[i].Hover = h;
-						e.NeedsRedraw = true;
+						e.NeedRedraw = true;
 					}
 					if (allPlates[i].SelectionHover != s) {
 						allPlates[i].SelectionHover = s;
-						e.NeedsRedraw = true;
+						e.NeedRedraw = true;
 					}
 				}
 			}
@@ -413,7 +413,7 @@ namespace Charting {
 
 				for (int i = 0; i < allPlates.Count; i++) {
 					if (allPlates[i].Hover) {
-						if (allPlates[i].CloseBounds.Contains(e.Location)) {
+						if (allPlates[i].CloseButtonBounds.Contains(e.Location)) {
 							if (allPlates[i] is global::IndicatorPlate) {
 								ownerChart.RemoveIndicator((allPlates[i] as global::IndicatorPlate).Renderer, true, true, false);
 							} else if (allPlates[i] is OverlayPlate) {
@@ -421,7 +421,7 @@ namespace Charting {
 							} else if (allPlates[i] is VwapPlate) {
 								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.VwapRemove, null, true), false);
 							}
-						} else if (allPlates[i].VisibilityBounds.Contains(e.Location)) {
+						} else if (allPlates[i].VisibilityButtonBounds.Contains(e.Location)) {
 							if (allPlates[i] is global::IndicatorPlate) {
 								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.IndicatorVisibility, ((global::IndicatorPlate)allPlates[i]).Renderer, true), false);
 							} else if (allPlates[i] is OverlayPlate) {
@@ -429,7 +429,7 @@ namespace Charting {
 							} else if (allPlates[i] is VwapPlate) {
 								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.VwapVisibility, null, true), false);
 							}
-						} else if (allPlates[i].SettingsBounds.Contains(e.Location)) {
+						} else if (allPlates[i].EditButtonBounds.Contains(e.Location)) {
 							if (allPlates[i] is global::IndicatorPlate) {
 								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.IndicatorSettings, ((global::IndicatorPlate)allPlates[i]).Renderer, true), false);
 							} else if (allPlates[i] is OverlayPlate) {
@@ -515,21 +515,21 @@ namespace Charting {
 
 			for (int i = 0; i < allPlates.Count; i++) {
 				if (allPlates[i].Hover) {
-					if (allPlates[i].CloseBounds.Contains(e.Location)) {
-						return new ChartTooltip(Localization2.Translate("chart.menu.PlateIndicatorOverlay.Close") + " " + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].CloseBounds);
-					} else if (allPlates[i].VisibilityBounds.Contains(e.Location)) {
+					if (allPlates[i].CloseButtonBounds.Contains(e.Location)) {
+						return new ChartTooltip(Localization2.Translate("chart.menu.PlateIndicatorOverlay.Close") + " " + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].CloseButtonBounds);
+					} else if (allPlates[i].VisibilityButtonBounds.Contains(e.Location)) {
 						string label;
 						if (allPlates[i] is VwapPlate) {
 							label = Localization2.Translate("chart.menu.PlateIndicatorOverlay.ViewHide.VWAP+");
 						} else {
 							label = Localization2.Translate("chart.menu.PlateIndicatorOverlay.ViewHide");
 						}
-						return new ChartTooltip(label, TooltipTypes.TooltipAlignment.Default, allPlates[i].VisibilityBounds);
+						return new ChartTooltip(label, TooltipTypes.TooltipAlignment.Default, allPlates[i].VisibilityButtonBounds);
 
-					} else if (allPlates[i].SettingsBounds.Contains(e.Location)) {
-						return new ChartTooltip(Localization2.Translate("chart.menu.PlateIndicatorOverlay.Settings") + " " + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].SettingsBounds);
-					} else if (allPlates[i].SelectionBounds.Contains(e.Location)) {
-						return new ChartTooltip(Localization2.Translate("chart.menu.PlateIndicatorOverlay.Selection"), TooltipTypes.TooltipAlignment.Default, allPlates[i].SelectionBounds);
+					} else if (allPlates[i].EditButtonBounds.Contains(e.Location)) {
+						return new ChartTooltip(Localization2.Translate("chart.menu.PlateIndicatorOverlay.Settings") + " " + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].EditButtonBounds);
+					} else if (allPlates[i].TextBounds.Contains(e.Location)) {
+						return new ChartTooltip(Localization2.Translate("chart.menu.PlateIndicatorOverlay.Selection"), TooltipTypes.TooltipAlignment.Default, allPlates[i].TextBounds);
 					} else {
 						// Only indicator plates get the localized "Indicator" prefix.
 						return new ChartTooltip((((allPlates[i] as global::IndicatorPlate) != null) ? Localization2.Translate("chart.menu.PlateIndicator.Indicator") + ": " : "") + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].Bounds);
@@ -573,7 +573,7 @@ namespace Charting {
 		private void FillMoreMenu() {
 			var l = new List<ToolStripMenuItem>();
 			foreach (var p in allPlates) {
-				if (!p.IsShown) {
+				if (!p.CanDraw) {
 					var submenu = new ToolStripMenuItem(p.getTextName());
 					submenu.DropDownItems.AddRange(CreatePlateMenuItems(p).ToArray());
 					l.Add(submenu);
@@ -734,8 +734,8 @@ namespace Charting {
 			}
 			// The start point is recorded on every left press, even while zoom is off.
 			zoomStart = e.Location;
-			if (isZoomEnabled && e.Window != null) {
-				if (e.Window.ClientRectangle.Contains(e.Location)) {
+			if (isZoomEnabled && e.CursorInObject != null) {
+				if (e.CursorInObject.ClientRectangle.Contains(e.Location)) {
 					return true; // absorb event
 				}
 			}
@@ -743,11 +743,11 @@ namespace Charting {
 		}
 
 		public override bool ProcessMouseMove(ChartHitMouseEventArgs e) {
-			if (isZoomEnabled && e.Window != null) {
-				if (e.Window.ClientRectangle.Contains(e.Location)) {
+			if (isZoomEnabled && e.CursorInObject != null) {
+				if (e.CursorInObject.ClientRectangle.Contains(e.Location)) {
 					zoomEnd = e.Location;
 					if (!zoomStart.IsEmpty) {
-						e.NeedsRedraw = true;
+						e.NeedRedraw = true;
 					}
 					return true; // absorb event
 				}
@@ -765,8 +765,8 @@ namespace Charting {
             Point delta = zoomStart;
             zoomStart = Point.Empty;
 			zoomEnd = Point.Empty;
-			if (isZoomEnabled && e.Window != null) {
-				if (e.Window.ClientRectangle.Contains(e.Location)) {
+			if (isZoomEnabled && e.CursorInObject != null) {
+				if (e.CursorInObject.ClientRectangle.Contains(e.Location)) {
 					if (!r.IsEmpty) {
 						// Zooming needs a rectangle more than 1 pixel in each direction. A
 						// successful zoom turns zoom mode off, so each zoom is one drag.
@@ -788,8 +788,8 @@ namespace Charting {
 		}
 
 		internal override Cursor GetCursor(ChartHitMouseEventArgs e) {
-            if (isZoomEnabled && e.Window != null) {
-                if (e.Window.ClientRectangle.Contains(e.Location)) {
+            if (isZoomEnabled && e.CursorInObject != null) {
+                if (e.CursorInObject.ClientRectangle.Contains(e.Location)) {
                     foreach (ChartWindow window in chartHost.WindowsContainer.Windows) {
                         if (window.ClientRectangle.Contains(e.Location))
                             return Cursors.Cross;

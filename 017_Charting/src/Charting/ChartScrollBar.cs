@@ -155,7 +155,7 @@ namespace Charting {
                 // maps that edge to the new i1.
                 var newi1 = calci1(e.X - dragOffset);
                 if (chart.CheckAndSeti1(newi1, false, null, null, false, true)) {
-                    e.Redraw = true;
+                    e.NeedRedraw = true;
                 }
             }
             var mouseDownType = ThumbState.Normal;
@@ -165,7 +165,7 @@ namespace Charting {
             }
             if (mouseDownType != hoverState) {
                 hoverState = mouseDownType;
-                e.Redraw = true;
+                e.NeedRedraw = true;
             }
 
             var rdc = chart as AdvancedChartControl;
@@ -173,8 +173,8 @@ namespace Charting {
                 // Shows the info preview only while hovering the empty track, and moves it to the
                 // bar under the cursor.
                 rdc.InfoRenderer.Visible = IsInTrackOutsideThumb(e.Location);
-                if (rdc.InfoRenderer.Visible && rdc.CheckAndSeti1(calci1(e.X), false, rdc.InfoRenderer.PreviewWindow, rdc.InfoRenderer.PreviewRenderer.Series, false, false)) {
-                    e.Redraw = true;
+                if (rdc.InfoRenderer.Visible && rdc.CheckAndSeti1(calci1(e.X), false, rdc.InfoRenderer.PreviewWindow, rdc.InfoRenderer.InfoItem.Series, false, false)) {
+                    e.NeedRedraw = true;
                 }
             }
             return res;
@@ -200,7 +200,7 @@ namespace Charting {
             if (trackRect.Contains(e.Location) && !clickOnScrollBar) {
                 var newi1 = calci1(e.X);
                 if (chart.CheckAndSeti1(newi1, false, null, null, false, true)) {
-                    e.Redraw = true;
+                    e.NeedRedraw = true;
                 }
                 dragState = DragState2.None;
                 res = true;

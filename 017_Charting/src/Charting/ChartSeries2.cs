@@ -1322,7 +1322,7 @@ namespace Charting
                     }
                     break;
             }
-            Settings.LogScale.BidPrice = Settings.RelativeScale.SelectedPrice = value;
+            Settings.LogScale.Reference = Settings.RelativeScale.Reference = value;
         }
         private CashManager GetICashManagerCallback()
         {
@@ -1983,7 +1983,7 @@ namespace Charting
                 // looks at the next two levels above and below and takes the side with more
                 // letters; the upper side wins ties unless levels further out settle it. It stops
                 // before the running letter count would pass this percentage of all letters.
-                double num16 = profilePeriods * settings.DOTProfilePeriodsPercentageInLevel / 100d;
+                double num16 = profilePeriods * settings.ValuePercent / 100d;
                 int num17 = profile[middlePriceValue].Length;
                 while (true)
                 {
@@ -2507,23 +2507,11 @@ namespace Charting
         public override CashItem GetCashItem() { return CashItem_self; }
         protected internal CashItem ProfileInfoList;
         public CashItemSettings Settings { get; set; }
-        public CashItemSettings Scaling => Settings;
-        public CashItemSettings ScaleInfo => Settings;
-        public CashItemSettings Transformation => Settings;
-        public CashItemSettings ecc => Settings;
-        public CashItemSettings Converters => Settings;
-        public CashItemSettings drawData => Settings;
         public CashItemSettings settings => Settings;
-        public CashItemSettings Scale => Settings;
-        public CashItemSettings PriceScale => Settings;
-        public CashItemSettings SeriesColors => Settings;
-        public CashItemSettings Transforms => Settings;
         protected internal BarInfoList ProfileData;
         public BarInfoList Bars => ProfileData;
         /// <summary>The bars the series shows (built for the visible span); the bar statistics shade their cells by them.</summary>
         public BarInfoList IndicatorItems => ProfileData;
-        /// <summary>The series' bar store, with its bar interval (the custom volume profile builds its levels from the same bars).</summary>
-        public CashItem Period => CashItem;
         /// <summary>
         /// The empty (prefix) bars before the first real bar, which shift every bar index; a
         /// reloaded series takes the old one's so the view keeps its place.

@@ -65,7 +65,7 @@ namespace Charting
         // passed in, or when the stored selection no longer matches the account's spread plan, the
         // instrument's default history type or the session flag. Otherwise only the intervals are
         // refreshed.
-        if (value != null && (this.refreshPending || value != this.selection || (this.instrument != null && this.account != null && (this.selection.SpreadPlan != this.account.SpreadPlan || this.selection.HistoryType != this.instrument.DefaultChartHistoryType || this.selection.OnlyMainSession == this.showAllSessions))))
+        if (value != null && (this.refreshPending || value != this.selection || (this.instrument != null && this.account != null && (this.selection.Plan != this.account.SpreadPlan || this.selection.HistoryType != this.instrument.DefaultChartHistoryType || this.selection.OnlyMainSession == this.showAllSessions))))
         {
           this.refreshPending = false;
           // A cluster or profile selection whose function is not allowed is dropped.
@@ -83,7 +83,7 @@ namespace Charting
           // The account's spread plan wins over the one in the value. Without an account, the
           // server default is used, and the value's own plan is kept only when there is no server
           // either.
-          SpreadPlan spreadPlan = value.SpreadPlan;
+          SpreadPlan spreadPlan = value.Plan;
           if (this.account != null)
             spreadPlan = this.account.SpreadPlan;
           else if (AppContext.Instance.GetTradingServer() != null)
@@ -496,9 +496,9 @@ namespace Charting
             descriptor.Values = (object) new object[list1.Count];
             for (int index = 0; index < list1.Count; ++index)
               ((object[]) descriptor.Values)[index] = (object) new Utils.ComboItem(Localization2.Translate("chart.tool." + list1[index].ToString().ToLower()), (object) (int) list1[index]);
-            descriptor.PropertyOrder = (byte) 0;
+            descriptor.SortIndex = (byte) 0;
             descriptor.ValueType = 0;
-            descriptor.LinkedProperties.AddRange((IEnumerable<string>) new string[7]
+            descriptor.DependentNames.AddRange((IEnumerable<string>) new string[7]
             {
               "property.bodyColor",
               "property.borderColor",
@@ -520,7 +520,7 @@ namespace Charting
             {
               ActionState et = DataProcessor.GetActionState(new AvailabilityQuery((ChartSeriesKind) values.GetValue(index)), this.selection.Period, this.Instrument, this.HistoryMode);
               if (et.IsAvailable)
-                list2.Add((object) new Utils.ComboItem(Localization2.Translate(et.TitleKey), (object) (int) (ChartSeriesKind) values.GetValue(index)));
+                list2.Add((object) new Utils.ComboItem(Localization2.Translate(et.MenuKey), (object) (int) (ChartSeriesKind) values.GetValue(index)));
             }
           }
           // If no history kind is available, the item is still added, but in the hidden group.
@@ -528,9 +528,9 @@ namespace Charting
             descriptor.Values = list2.ToArray();
           else
             descriptor.SetCategory("property.hidden");
-          descriptor.PropertyOrder = (byte) 1;
+          descriptor.SortIndex = (byte) 1;
           descriptor.ValueType = 0;
-          descriptor.LinkedProperties.AddRange((IEnumerable<string>) new string[3]
+          descriptor.DependentNames.AddRange((IEnumerable<string>) new string[3]
           {
             "property.BidLineColor",
             "property.AskLineColor",
@@ -545,21 +545,21 @@ namespace Charting
         {
           descriptor = new PropertyItem("property.ShowEmptyBars", (object) this.ShowEmptyBars, (short) 4, "property.Time Scale");
           descriptor.ParentGroup = str1;
-          descriptor.PropertyOrder = (byte) 1;
+          descriptor.SortIndex = (byte) 1;
           arrayList.Add((object) descriptor);
         }
         if (!Utils.ForceAllSessions)
         {
           descriptor = new PropertyItem("property.showAllSessions", (object) this.ShowAllSessions, (short) 4, "property.Time Scale");
           descriptor.ParentGroup = str1;
-          descriptor.PropertyOrder = (byte) 2;
+          descriptor.SortIndex = (byte) 2;
           arrayList.Add((object) descriptor);
         }
         if (this.selection != null)
         {
           // The selection is passed through a hidden item as text and parsed back in callBack.
           descriptor = new PropertyItem("timeFrameInfo", (object) this.selection.ToXmlString(), (short) 3, "property.hidden");
-          descriptor.PropertyOrder = (byte) 2;
+          descriptor.SortIndex = (byte) 2;
           arrayList.Add((object) descriptor);
         }
         if (this.currentInterval != (ChartScale) null)

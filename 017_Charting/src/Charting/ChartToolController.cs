@@ -198,9 +198,9 @@ namespace Charting
         /// <returns></returns>
         public bool AddPoint(ChartMouseEvent e, bool stayInDrawingMode = true)
         {
-            var window = e.Window;
+            var window = e.CursorInObject;
             // Clicks outside the chart area of a window are ignored.
-            if (window == null || !window.ChartArea.Contains(e.Location))
+            if (window == null || !window.ClientRectangle.Contains(e.Location))
                 return false;
 
             var clickPoint = e.Location;
@@ -238,7 +238,7 @@ namespace Charting
         /// <returns>Есть ли изменения</returns>
         public bool ProcessPosition(ChartMouseEvent e)
         {
-            var window = e.Window;
+            var window = e.CursorInObject;
             if (window == null)
                 return false;
 

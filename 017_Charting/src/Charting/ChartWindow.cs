@@ -1064,12 +1064,6 @@ namespace Charting
         }
 
         public Rectangle Bounds { get { return windowRect; } set { mgrRectangle = value; } }
-        public Rectangle ChartArea => ClientRectangle;
-        public Rectangle PlotBounds => ClientRectangle;
-        public Rectangle PlotRectangle => ClientRectangle;
-        public Rectangle AreaRectangle => ClientRectangle;
-        public Rectangle Rectangle => ClientRectangle;
-        public Rectangle InfoRectangle => ClientRectangle;
         public int ClientX => ClientRectangle.X;
         public int fhe => ClientRectangle.X;
         public int fhf => ClientRectangle.Y;

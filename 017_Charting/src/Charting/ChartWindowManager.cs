@@ -720,12 +720,8 @@ namespace Charting
             set { LayoutRect = value; }
         }
 
-        /// <summary>The area the windows are laid out in (the drawing toolbar's name for it).</summary>
-        public Rectangle chartRectangle => LayoutRect;
-
         protected Rectangle mWidgetRect => LayoutRect;
         public Rectangle Bounds => LayoutRect;
-        public Rectangle ClientArea => LayoutRect;
 
         /// <summary>
         /// The scroll bar of the layout (the main chart's layout has one).

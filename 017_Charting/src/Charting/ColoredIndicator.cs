@@ -79,7 +79,7 @@ namespace Charting
                 return false;
             // Values are passed through the converter only in the price pane (cnd 0); in other
             // panes they stay raw.
-            ValueConverter converter = cnd == 0 ? priceSeries.ecc.ActiveConverter : null; //Если без преобразования, то не оборачиваем 
+            ValueConverter converter = cnd == 0 ? priceSeries.Settings.ActiveConverter : null; //Если без преобразования, то не оборачиваем 
             int lastIndex = window.LastBar;
             // The scan runs from the last visible bar back over VisibleBarCount bars, inclusive at
             // both ends. With fhi 100 and 50 visible bars it covers bars 100 down to 50.
@@ -145,7 +145,7 @@ namespace Charting
                 PropertyItem windowProperty = new PropertyItem("property.Win num", cnd, 180, "property.Parameters");
                 windowProperty.SetMinimum(0);
                 windowProperty.SetMaximum(cne.WindowsContainer.gat.Count);
-                windowProperty.PropertyOrder = 100000;
+                windowProperty.SortIndex = 100000;
                 properties.Add(windowProperty);
 
                 int pos = 0;
@@ -154,7 +154,7 @@ namespace Charting
                     PropertyItem colorProp = new PropertyItem("Color " + dataLineIndex, coc[dataLineIndex], 2, "property.appearance");
                     colorProp.SetDisplayName(Localization2.Translate("property.line.Color") + " " + (dataLineIndex + 1));
                     // pos gives the colour items their order, following the line order.
-                    colorProp.PropertyOrder = pos++;
+                    colorProp.SortIndex = pos++;
                     properties.Add(colorProp);
                 }
 

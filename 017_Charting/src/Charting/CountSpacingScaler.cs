@@ -17,7 +17,7 @@ namespace Charting
             }
             // Divides by the count, not the gaps, so every point gets a full slot; 5 points on 400
             // px gives 80 px.
-            window.ScaleX = (double)window.PlotRectangle.Width / Series.Count;
+            window.ScaleX = (double)window.ClientRectangle.Width / Series.Count;
             // The window is placed by its last bar, so the view of every point ends on the last one.
             window.LastBar = Series.Count - 1;
         }

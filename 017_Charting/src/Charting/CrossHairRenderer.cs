@@ -510,12 +510,12 @@ namespace Charting
 
                 ChartStyles.PropertyItem item = new ChartStyles.PropertyItem("property.trackShowCrossHair", lineStyle, 187, "property.appearance");
                 item.Group = group;
-                item.PropertyOrder = 0;
+                item.SortIndex = 0;
                 properties.Add(item);
 
                 item = new ChartStyles.PropertyItem("property.crossHairFontColor", timeFontBrush.Color.ToArgb(), 2, "property.appearance");
                 item.Group = group;
-                item.PropertyOrder = 1;
+                item.SortIndex = 1;
                 properties.Add(item);
 
                 return properties;

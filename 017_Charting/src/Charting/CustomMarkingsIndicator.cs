@@ -94,20 +94,20 @@ namespace Charting {
                     };
                 main = new ChartStyles.PropertyItem("GridPrice", gridPriceLineProp, 187, "property.appearance");
                 main.Tag = gridSep;
-                main.PropertyOrder = 0;
+                main.SortIndex = 0;
                 pl.Add(main);
 
                 string appearanceHeader = "#3#" + Localization2.Translate("property.SeparatorGroup.Appearance");
                 main = new ChartStyles.PropertyItem("property.PriceScaleTextColor", PriceScaleTextColor.ToArgb(), 2, "property.Price Scale");
-                main.PropertyOrder = 1;
+                main.SortIndex = 1;
                 main.Tag = appearanceHeader;
                 pl.Add(main);
                 main = new ChartStyles.PropertyItem("property.PriceScaleAxisColor", PriceScaleAxisColor.ToArgb(), 2, "property.Price Scale");
-                main.PropertyOrder = 2;
+                main.SortIndex = 2;
                 main.Tag = appearanceHeader;
                 pl.Add(main);
                 main = new ChartStyles.PropertyItem("property.PriceScaleBackColor", PriceScaleBackColor.ToArgb(), 2, "property.Price Scale");
-                main.PropertyOrder = 3;
+                main.SortIndex = 3;
                 main.Tag = appearanceHeader;
                 pl.Add(main);
 
@@ -117,14 +117,14 @@ namespace Charting {
                 string scaleMarkSep = "#2#" + Localization2.Translate("property.SeparatorGroup.ScaleMarkings");
 
                 main = new ChartStyles.PropertyItem("property.UseCustomYMarkings", useCustomYMarkings, 4, pscateg);
-                main.PropertyOrder = 0;
+                main.SortIndex = 0;
                 main.Tag = scaleMarkSep;
                 // Lets the editor enable or disable the step value when the checkbox changes; the
                 // initial state comes from Enabled below.
-                main.LinkedProperties.Add("property.CustomYMarkingValue");
+                main.DependentNames.Add("property.CustomYMarkingValue");
                 pl.Add(main);
                 main = new ChartStyles.PropertyItem("property.CustomYMarkingValue", customYMarkingValue, 1, pscateg);
-                main.PropertyOrder = 1;
+                main.SortIndex = 1;
                 main.Enabled = useCustomYMarkings;
                 main.SetMinimum(0);
                 main.SetDecimalPlaces(1);
@@ -133,13 +133,13 @@ namespace Charting {
                 pl.Add(main);
 
                 main = new ChartStyles.PropertyItem("property.HighlightMarkingsStep", new CheckedValue(highlightMarkingsEnabled, highlightMarkingsStep), 186, pscateg);
-                main.PropertyOrder = 2;
+                main.SortIndex = 2;
                 main.SetDecimalPlaces(0);
                 main.SetIncrement(1);
                 main.SetMinimum(0);
                 // The highlight line item depends on this one, because its Enabled flag follows
                 // highlightMarkingsEnabled.
-                main.LinkedProperties.Add("GridPriceHighLight");
+                main.DependentNames.Add("GridPriceHighLight");
                 main.Tag = scaleMarkSep;
                 pl.Add(main);
 
@@ -152,7 +152,7 @@ namespace Charting {
                 main = new ChartStyles.PropertyItem("GridPriceHighLight", gridPriceHighlightLineProperty, 187, pscateg);
                 main.Tag = scaleMarkSep;
                 main.Enabled = highlightMarkingsEnabled;
-                main.PropertyOrder = 3;
+                main.SortIndex = 3;
                 pl.Add(main);
                 return pl;
             }

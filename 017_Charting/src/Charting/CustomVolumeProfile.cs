@@ -75,7 +75,7 @@ namespace Charting
             {
                 // The period is taken from the current series so the profile uses the same bar
                 // interval as the chart.
-                DataSource = _chart.CurrentSeries.Period;
+                DataSource = _chart.CurrentSeries.CashItem;
                 RequestLoad();
             }
         }
@@ -138,7 +138,7 @@ namespace Charting
                 // to DockStyle.
                 var p = new PropertyItem("property.CustomVolumeProfile.Position", (int)Docking, 185, "property.appearance")
                 {
-                    PropertyOrder = 17,
+                    SortIndex = 17,
                     GroupIndex = 0,
                     Value = new object[]
                 {
@@ -152,14 +152,14 @@ namespace Charting
                 // UseCustomBars.
                 p = new PropertyItem("property.CustomVolumeProfile.IsDrawPOCRay", UseCustomBars, 4, "property.appearance")
                 {
-                    PropertyOrder = 18
+                    SortIndex = 18
                 };
                 properties.Add(p);
 
-                p = new PropertyItem("property.CustomVolumeProfile.Font", _fontCache, 26, "property.appearance") { PropertyOrder = 19 };
+                p = new PropertyItem("property.CustomVolumeProfile.Font", _fontCache, 26, "property.appearance") { SortIndex = 19 };
                 properties.Add(p);
 
-                p = new PropertyItem("property.CustomVolumeProfile.FontColor", FontColor.ToArgb(), 2, "property.appearance") { PropertyOrder = 21 };
+                p = new PropertyItem("property.CustomVolumeProfile.FontColor", FontColor.ToArgb(), 2, "property.appearance") { SortIndex = 21 };
                 properties.Add(p);
 
                 return properties;

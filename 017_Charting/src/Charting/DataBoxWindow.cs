@@ -458,7 +458,7 @@ namespace Charting
 
             if (cashItemSeries != null && instrument != null)
             {
-                DataMode priceState = cashItemSeries.ecc.ScaleType;
+                DataMode priceState = cashItemSeries.Settings.ScaleType;
                 foreach (InfoWindowItemType item in InitDrawItems[lastDataType])
                 {
                     if (!drawItems[item].Visible) continue;
@@ -553,10 +553,10 @@ namespace Charting
                                     text = value.ToString("N2") + "%";
                                     break;
                                 case DataMode.Logarithmic:
-                                    text = instrument.formatPrice(cashItemSeries.ecc.LogScale.FromScale(value), true);
+                                    text = instrument.formatPrice(cashItemSeries.Settings.LogScale.FromScale(value), true);
                                     break;
                                 case DataMode.Ticks:
-                                    text = instrument.formatPrice(instrument.roundPrice(cashItemSeries.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(value)), true);
+                                    text = instrument.formatPrice(instrument.roundPrice(cashItemSeries.Settings.InverseLogScale.__n028eb6a04815935da14a7fbf(value)), true);
                                     break;
                             }
                             drawItems[item].Value = text;
@@ -575,8 +575,8 @@ namespace Charting
 
                                 if (priceState == DataMode.Ticks)
                                 {
-                                    open = cashItemSeries.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(open);
-                                    close = cashItemSeries.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(close);
+                                    open = cashItemSeries.Settings.InverseLogScale.__n028eb6a04815935da14a7fbf(open);
+                                    close = cashItemSeries.Settings.InverseLogScale.__n028eb6a04815935da14a7fbf(close);
                                 }
 
                                 // The percentage is taken against the absolute open so a negative
@@ -1184,7 +1184,7 @@ namespace Charting
 
             ChartStyles.PropertyItem comboProp = new ChartStyles.PropertyItem("chart.infoWindow.displayVariants", (int)this.displayVariants, 185, group);
             comboProp.ParentGroup = separatorGroup;
-            comboProp.PropertyOrder = 0;
+            comboProp.SortIndex = 0;
 
             comboProp.ArgAsObject = new com.TalnoNor.Trading.util.Utils.ComboItem[] {
                 new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("chart.infoWindow.displayVariants.SeparateWindow"), (int)DisplayVariant.SeparateWindow)
@@ -1193,21 +1193,21 @@ namespace Charting
             };
 
             /// short mode for items here
-            comboProp.LinkedProperties.AddRange(
+            comboProp.DependentNames.AddRange(
                 new string[] { "chart.infoWindow.shortMode", "property.infoWindow_fore_back_color" }
             );
 
             comboProp.__nc886bc6262302a859163d5fb = 0;
-            comboProp.PropertyOrder = 0;
+            comboProp.SortIndex = 0;
 
             foreach (KeyValuePair<InfoWindowItemType, InfoWindowItem> pair in drawItems)
-                comboProp.LinkedProperties.Add("Is" + pair.Key.ToString() + "Visible");
+                comboProp.DependentNames.Add("Is" + pair.Key.ToString() + "Visible");
 
             result.Add(comboProp);
 
             ChartStyles.PropertyItem boolProp = new ChartStyles.PropertyItem("chart.infoWindow.shortMode", this.ShortMode, 4, group)
             {
-                PropertyOrder = 1,
+                SortIndex = 1,
             };
             boolProp.CompareValue = new int[]
             {
@@ -1245,7 +1245,7 @@ namespace Charting
 
                     // Numbering starts at 2 so these toggles follow the entries placed before
                     // them.
-                    boolProp.PropertyOrder = num++;
+                    boolProp.SortIndex = num++;
                     boolProp.ParentGroup = separatorGroup;
                     boolProp.CompareValue = new int[]
                     {
@@ -1273,8 +1273,8 @@ namespace Charting
                         ,2
                     },
 
-                PropertyOrder = 1,
-                InfoText = Localization2.Translate("property.infoWindow_fore_back_color.tooltip"),
+                SortIndex = 1,
+                Tooltip = Localization2.Translate("property.infoWindow_fore_back_color.tooltip"),
                 ParentGroup = separatorGroup,
                 IsVisible = displayVariants != DisplayVariant.Hidden
             };
@@ -1293,7 +1293,7 @@ namespace Charting
                         ,2
                     },
 
-                PropertyOrder = 4,
+                SortIndex = 4,
                 ParentGroup = separatorGroup,
                 IsVisible = displayVariants != DisplayVariant.Hidden
             });
@@ -1310,7 +1310,7 @@ namespace Charting
                         ,2
                     },
 
-                PropertyOrder = 5,
+                SortIndex = 5,
                 ParentGroup = separatorGroup,
                 IsVisible = displayVariants != DisplayVariant.Hidden
             });
@@ -1327,7 +1327,7 @@ namespace Charting
                         ,2
                     },
 
-                PropertyOrder = 6,
+                SortIndex = 6,
                 ParentGroup = separatorGroup,
                 IsVisible = displayVariants != DisplayVariant.Hidden
             });

@@ -107,7 +107,7 @@ namespace Charting
             // within the same draw.
             foreach(VerticalScaleRenderer syncableWidthWindow in mRenderers.OfType<VerticalScaleRenderer>())
             {
-                int goodWidth = syncableWidthWindow.GetMaxLabelWidth(gr, syncableWidthWindow.ScaleWindow ?? mChart);
+                int goodWidth = syncableWidthWindow.GetMaxLabelWidth(gr, syncableWidthWindow.OwnerWindow ?? mChart);
                 Size size = syncableWidthWindow.Size;
                 if(size.Width != goodWidth)
                 {

@@ -101,7 +101,7 @@ namespace Charting
 
             // The toolbar is confined to the plot area between the price scales and above the time
             // scale.
-            _drawingRectangle = new Rectangle(advChartPriceScaleLayout.PriceScaleWidth, windowsContainer.chartRectangle.Location.X, windowsContainer.chartRectangle.Width - advChartPriceScaleLayout.LeftAxisWidth - advChartPriceScaleLayout.PriceScaleWidth, xAxisHeight);
+            _drawingRectangle = new Rectangle(advChartPriceScaleLayout.PriceScaleWidth, windowsContainer.LayoutRect.Location.X, windowsContainer.LayoutRect.Width - advChartPriceScaleLayout.LeftAxisWidth - advChartPriceScaleLayout.PriceScaleWidth, xAxisHeight);
 
             // Cleared before the inactive check so a hidden toolbar leaves no stale hit areas.
             _availableButtons.Clear();
@@ -655,10 +655,10 @@ namespace Charting
             var windowContainer = windowsContainer.windows.OfType<TimeScaleDrawer>().FirstOrDefault();
             if (windowContainer == null)
             {
-                return windowsContainer.chartRectangle.Height;
+                return windowsContainer.LayoutRect.Height;
             }
 
-            return windowContainer.TimeScaleBounds.Top;
+            return windowContainer.ScaleRegion.Top;
         }
     }
 }

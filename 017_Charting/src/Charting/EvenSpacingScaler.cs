@@ -18,7 +18,7 @@ namespace Charting
                 return;
             }
             // The series fills the plot edge to edge; 5 points on 400 px gives 100 px.
-            window.ScaleX = (double)window.PlotRectangle.Width / (Series.Count - 1);
+            window.ScaleX = (double)window.ClientRectangle.Width / (Series.Count - 1);
         }
     }
 }

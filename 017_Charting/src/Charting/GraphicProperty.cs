@@ -24,16 +24,7 @@ namespace Charting
         /// switch and colour, and the price it follows.</summary>
         public AdvancedChartRenderer Series => drawing;
         public SubWindow Container => seriesHost;
-        public bool ShowPriceLabel => ShowMarker;
-        public Brush LabelColor => LineBrush;
-        public int PriceType => HistoryType;
         public IInstrument Symbol => instrumentCache;
-        /// <summary>
-        /// The overlay draws on a scale of its own (the chart saves it as SeparateScale): the
-        /// indicators renderer keeps its range apart from the main chart's and out of the main
-        /// autoscale, and puts its price label on its own axis.
-        /// </summary>
-        public bool IsToolTip => IsActive;
         public bool IsHovered { get; set; }
 
         /// <summary>

@@ -83,12 +83,6 @@ namespace Charting {
             get { return this.showPrevCloseLine && this.IsChartDataAvailable; }
             set { this.showPrevCloseLine = value; }
         }
-        /// <summary>
-        ///     获取当前图表数据是否可用。
-        /// </summary>
-        /// <summary>The action processor's names: the previous-close line shown; the lines can be shown (the chart has data).</summary>
-        public bool ShowPreviousClose { get => ShowPrevCloseLine; set => ShowPrevCloseLine = value; }
-        public bool IsAvailable => IsChartDataAvailable;
 
         public bool IsChartDataAvailable {
             // Reads this.chart, so this and every property built on it must not be called after
@@ -196,17 +190,17 @@ namespace Charting {
                     break;
                 }
                 case DataMode.Percentage: {
-                    price = cashItemSeries.ScaleInfo.RelativeScale.Transform(price);
+                    price = cashItemSeries.Settings.RelativeScale.Transform(price);
                     // Percentage text uses two decimals, so a transformed value of 1.2345 reads
                     // "1.23%".
                     priceStr = price.ToString("N2") + "%";
                     break;
                 }
                 case DataMode.Basis: {
-                    price = cashItemSeries.ScaleInfo.LogScale.Transform(price);
+                    price = cashItemSeries.Settings.LogScale.Transform(price);
                     // In Basis mode the returned number is in basis units, but the text is the
                     // reverted price, so the label shows a real price.
-                    priceStr = this.chart.CurrentInstrument.formatPrice(cashItemSeries.ScaleInfo.LogScale.Revert(price), true);
+                    priceStr = this.chart.CurrentInstrument.formatPrice(cashItemSeries.Settings.LogScale.Revert(price), true);
                     break;
                 }
                 default: {
@@ -459,7 +453,7 @@ namespace Charting {
             // caption here, since DrawReferenceLine adds its own.
             string text = this.chart.CurrentInstrument.formatPrice(price, true);
             if (this.chart.Settings.ScaleType == DataMode.Basis) {
-                text = this.chart.CurrentInstrument.formatPrice(cashItemSeries.ScaleInfo.LogScale.Revert(price), true);
+                text = this.chart.CurrentInstrument.formatPrice(cashItemSeries.Settings.LogScale.Revert(price), true);
             }
             switch (type) {
                 case LabelType.High: {
@@ -541,13 +535,13 @@ namespace Charting {
             }
 
             // 提前记录参考价标签
-            this.labels.Add(new PriceLabel(type, window.PlotBounds.X + innerRectLeft, window.PlotBounds.X + innerRectLeft + width, priceStr, (int)y));
+            this.labels.Add(new PriceLabel(type, window.ClientRectangle.X + innerRectLeft, window.ClientRectangle.X + innerRectLeft + width, priceStr, (int)y));
 
             int textHeight = (int)gr.MeasureString(priceStr, p.Font).Height + 3;
             // Height is set on the label just added. Nothing can be added between that Add and
             // this line.
             this.labels.Last().Height = textHeight;
-            gr.DrawLine(pen, window.PlotBounds.X + 1, (int)y, window.PlotBounds.Right - 1, (int)y);
+            gr.DrawLine(pen, window.ClientRectangle.X + 1, (int)y, window.ClientRectangle.Right - 1, (int)y);
         }
         /// <summary>
         ///     调整标签位置以防止标签之间的重叠，并返回标签是否可绘制。
@@ -739,7 +733,7 @@ namespace Charting {
                     PropertyItem highPriceProperty = new PropertyItem("ShowHighLow", penAndlineWidthValue, 187, "property.Price Scale");
                     highPriceProperty.Enabled = advancedChartActionState.IsEnabled;
                     highPriceProperty.Group = highTittle;
-                    highPriceProperty.PropertyOrder = 60;
+                    highPriceProperty.SortIndex = 60;
                     // 添加到属性面板。
                     arrayList.Add(highPriceProperty);
                 }
@@ -756,7 +750,7 @@ namespace Charting {
                     PropertyItem prevcloselineProperty = new PropertyItem("ShowPrevCloseLine", penAndlineWidthValue, 187, "property.Price Scale");
                     prevcloselineProperty.Enabled = chartActionState.IsEnabled;
                     prevcloselineProperty.Group = prevCloseTittle;
-                    prevcloselineProperty.PropertyOrder = 50;
+                    prevcloselineProperty.SortIndex = 50;
                     // 添加到属性面板。
                     arrayList.Add(prevcloselineProperty);
                 }
@@ -773,7 +767,7 @@ namespace Charting {
                     PropertyItem prevcloselineProperty = new PropertyItem("ShowSettlementPrice", penAndlineWidthValue, 187, "property.Price Scale");
                     prevcloselineProperty.Enabled = featureActionState.IsEnabled;
                     prevcloselineProperty.Group = prevCloseTittle;
-                    prevcloselineProperty.PropertyOrder = 70;
+                    prevcloselineProperty.SortIndex = 70;
                     // 添加到属性面板。
                     arrayList.Add(prevcloselineProperty);
                 }
@@ -790,7 +784,7 @@ namespace Charting {
                     PropertyItem prevcloselineProperty = new PropertyItem("ShowPrevSettlementPrice", penAndlineWidthValue, 187, "property.Price Scale");
                     prevcloselineProperty.Enabled = prevSettlementActionState.IsEnabled;
                     prevcloselineProperty.Group = prevCloseTittle;
-                    prevcloselineProperty.PropertyOrder = 80;
+                    prevcloselineProperty.SortIndex = 80;
                     // 添加到属性面板。
                     arrayList.Add(prevcloselineProperty);
                 }

@@ -10,9 +10,9 @@ namespace Charting
     {
         public override bool FindMinMax(out double min, out double max, ChartWindow window)
         {
-            min = Convert.ToDouble(window.Converter.PixelToTime(window.PlotRectangle.Left));
+            min = Convert.ToDouble(window.Converter.PixelToTime(window.ClientRectangle.Left));
             // The right bound stops 10 px short of the plot edge.
-            max = Convert.ToDouble(window.Converter.PixelToTime(window.PlotRectangle.Right - 10));
+            max = Convert.ToDouble(window.Converter.PixelToTime(window.ClientRectangle.Right - 10));
             return true;
         }
 

@@ -561,7 +561,7 @@ namespace Charting {
             bool isSuccess = false;
             // The conversion rule matches Draw, so the autoscale range lines up with what is
             // plotted.
-            ValueConverter converter = cnd == 0 ? cashItemSeries.ecc.ActiveConverter : null; 
+            ValueConverter converter = cnd == 0 ? cashItemSeries.Settings.ActiveConverter : null; 
             for (int i = 0; i < indicatorModule.LinesCount; i++) {
                 if (indicatorModule[i] == null || indicatorModule.ShowLines[i] == false) {
                     continue;
@@ -828,12 +828,12 @@ namespace Charting {
                                        "property.Parameters");
                 pty.SetMinimum(0);
                 pty.SetMaximum(cne.WindowsContainer.gat.Count);
-                pty.PropertyOrder = 100000;
+                pty.SortIndex = 100000;
                 props.Add(pty);
                 // The OnTop flag is read back in callBack as cng. The older "IsBackground" key,
                 // when present, is applied inverted.
                 pty = new ChartStyles.PropertyItem("OnTop", cng, 4, "property.Parameters");
-                pty.PropertyOrder = -100000;
+                pty.SortIndex = -100000;
                 props.Add(pty);
                 pty = new ChartStyles.PropertyItem("indicator.visible", Visible, 4,
                                     "property.hidden");

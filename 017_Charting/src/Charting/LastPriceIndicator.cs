@@ -150,14 +150,14 @@ namespace Charting
 				return;
 			}
 			GAIB instrument = drawParams.Instrument;
-			if (instrument == null || instrument.Level1 == null || drawParams.Chart.Series == null || !(drawParams.Chart.Series is ChartSeries2))
+			if (instrument == null || instrument.Level1 == null || drawParams.Chart.CurrentSeries == null || !(drawParams.Chart.CurrentSeries is ChartSeries2))
 			{
 				return;
 			}
 			DataMode dataMode = this.advancedChart.Settings.ScaleType;
 			Rectangle containerRect = windowsContainer.LayoutRect;
 			Rectangle windowRect = window.ClientRectangle;
-			ChartSeries2 series = (ChartSeries2)drawParams.Chart.Series;
+			ChartSeries2 series = (ChartSeries2)drawParams.Chart.CurrentSeries;
 			// The clip runs from the window's top-left corner to the bottom-right corner of the
 			// whole chart area. This lets lines and labels reach past the window's right edge. It
 			// is cleared by ResetClip at the end.
@@ -223,11 +223,11 @@ namespace Charting
 			// ValueToY, so the markers sit on the transformed axis. From this point bid, ask and
 			// last hold scale values, not prices.
 			case DataMode.Percent:
-				bid = series.Transforms.RelativeScale.ToScale(bid);
-				ask = series.Transforms.RelativeScale.ToScale(ask);
+				bid = series.Settings.RelativeScale.ToScale(bid);
+				ask = series.Settings.RelativeScale.ToScale(ask);
 				bidY = window.PriceScaler.PriceToValue(bid);
 				askY = window.PriceScaler.PriceToValue(ask);
-				last = series.Transforms.RelativeScale.ToScale(last);
+				last = series.Settings.RelativeScale.ToScale(last);
 				lastY = window.PriceScaler.PriceToValue(last);
 				// The percent text always uses two decimals, for example 1.2345 is shown as
 				// "1.23%", whatever the instrument's price precision.
@@ -238,19 +238,19 @@ namespace Charting
 				secondaryText = secondaryPrice.ToString("N2") + "%";
 				break;
 			case DataMode.Logarithmic:
-				bid = series.Transforms.LogScale.ToScale(bid);
-				ask = series.Transforms.LogScale.ToScale(ask);
+				bid = series.Settings.LogScale.ToScale(bid);
+				ask = series.Settings.LogScale.ToScale(ask);
 				bidY = window.PriceScaler.PriceToValue(bid);
 				askY = window.PriceScaler.PriceToValue(ask);
-				last = series.Transforms.LogScale.ToScale(last);
+				last = series.Settings.LogScale.ToScale(last);
 				lastY = window.PriceScaler.PriceToValue(last);
 				// The log value is turned back with FromScale, so the label shows a real price and
 				// not the log of it.
-				lastText = instrument.formatPrice(series.Transforms.LogScale.FromScale(last), true);
+				lastText = instrument.formatPrice(series.Settings.LogScale.FromScale(last), true);
 				primaryPrice = (bidIsPrimary ? bid : ask);
 				secondaryPrice = (bidIsPrimary ? ask : bid);
-				primaryText = instrument.formatPrice(series.Transforms.LogScale.FromScale(primaryPrice), true);
-				secondaryText = instrument.formatPrice(series.Transforms.LogScale.FromScale(secondaryPrice), true);
+				primaryText = instrument.formatPrice(series.Settings.LogScale.FromScale(primaryPrice), true);
+				secondaryText = instrument.formatPrice(series.Settings.LogScale.FromScale(secondaryPrice), true);
 				break;
 			}
 			if (showLast && double.IsNaN(last))
@@ -433,7 +433,7 @@ namespace Charting
 					item = new PropertyItem("property.SpreadType", (int)this.spreadType, 185, "property.Price Scale");
 					item.SortIndex = 42;
 					item.HasDependents = true;
-					item.LinkedProperties.AddRange(new string[]
+					item.DependentNames.AddRange(new string[]
 					{
 						"property.lastPrice_SpreadIndicatorColor"
 					});

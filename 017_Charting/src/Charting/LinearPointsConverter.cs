@@ -91,7 +91,7 @@ namespace Charting
 
         public decimal ScreenXToTimePoint(double x)
         {
-            Rectangle plotBounds = Window.PlotRectangle;
+            Rectangle plotBounds = Window.ClientRectangle;
 
             // Linear interpolation from plot pixels to the X range; a zero plot width gives a
             // division by zero here.
@@ -100,7 +100,7 @@ namespace Charting
 
         public double PriceToPixel(double y)
         {
-            Rectangle plotBounds = Window.PlotRectangle;
+            Rectangle plotBounds = Window.ClientRectangle;
 
             // Screen Y to price: the top of the plot maps to maxY and the bottom to minY.
             return maxY - (y - plotBounds.Top) * (maxY - minY) / plotBounds.Height;
@@ -108,7 +108,7 @@ namespace Charting
 
         public double TimeToPixel(decimal timeX, RenderSettings settings = null)
         {
-            Rectangle plotBounds = Window.PlotRectangle;
+            Rectangle plotBounds = Window.ClientRectangle;
 
             // With a single X value the range is zero, so everything is placed at the left edge
             // instead of dividing by zero.
@@ -124,7 +124,7 @@ namespace Charting
 
         public double PriceToValue(double priceY)
         {
-            Rectangle plotBounds = Window.PlotRectangle;
+            Rectangle plotBounds = Window.ClientRectangle;
 
             // A flat price range puts every price at the top edge.
             if (maxY - minY == 0)

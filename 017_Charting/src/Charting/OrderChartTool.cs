@@ -886,23 +886,23 @@ namespace Charting
             isMoving = true;
             isNewPosOutOfGraph = false;
             double newP = 0;
-            DataMode dataType = cashItemSeries?.Scaling != null ?
-                  (DataMode)cashItemSeries.Scaling.ScaleType : DataMode.Linear;
+            DataMode dataType = cashItemSeries?.Settings != null ?
+                  (DataMode)cashItemSeries.Settings.ScaleType : DataMode.Linear;
             switch (dataType)
             {
                 case DataMode.Linear:
                     newP = window.PointsConverter.PriceToPixel(y);
                     break;
                 case DataMode.Logarithmic:
-                    if (cashItemSeries?.Scaling != null)
+                    if (cashItemSeries?.Settings != null)
                     {
-                        newP = cashItemSeries.Scaling.LogScale.FromScale(window.PointsConverter.PriceToPixel(y));
+                        newP = cashItemSeries.Settings.LogScale.FromScale(window.PointsConverter.PriceToPixel(y));
                     }
                     break;
                 case DataMode.InverseLogarithmic:
-                    if (cashItemSeries?.Scaling != null)
+                    if (cashItemSeries?.Settings != null)
                     {
-                        newP = cashItemSeries.Scaling.InverseLogScale.FromScale(window.PointsConverter.PriceToPixel(y));
+                        newP = cashItemSeries.Settings.InverseLogScale.FromScale(window.PointsConverter.PriceToPixel(y));
                     }
                     break;
             }
@@ -1050,12 +1050,12 @@ namespace Charting
                     }
                 case DataMode.Logarithmic:
                     {
-                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToValue(cashItemSeries.Scaling.LogScale.ToScale(trade.stopPrice)), 0);
+                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToValue(cashItemSeries.Settings.LogScale.ToScale(trade.stopPrice)), 0);
                         break;
                     }
                 case DataMode.InverseLogarithmic:
                     {
-                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToValue(cashItemSeries.Scaling.InverseLogScale.ToScale(trade.stopPrice)), 0);
+                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToValue(cashItemSeries.Settings.InverseLogScale.ToScale(trade.stopPrice)), 0);
                         break;
                     }
             }

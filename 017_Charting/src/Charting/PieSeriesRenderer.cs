@@ -339,7 +339,7 @@ namespace Charting
                 if (!string.IsNullOrEmpty(labelText))
                 {
                     var tooltipRect = new Rectangle(
-                        window.InfoRectangle.Location,
+                        window.ClientRectangle.Location,
                         gr.MeasureString(labelText, labelFont).ToSize()
                     );
 

@@ -35,7 +35,7 @@ namespace Charting
 
             // With no series or transformation, prices are plotted as they are; otherwise they
             // pass through the chosen phantom-value calculator.
-            ScaleMode phantomFrontend = cashItemSeries?.Transformation != null ? cashItemSeries.Transformation.ScaleType : ScaleMode.WITHOUT_TRANSFORMATION;
+            ScaleMode phantomFrontend = cashItemSeries?.Settings != null ? cashItemSeries.Settings.ScaleType : ScaleMode.WITHOUT_TRANSFORMATION;
 
             List<PointF> currentPoints = new List<PointF>();
 
@@ -52,13 +52,13 @@ namespace Charting
                         break;
 
                     case ScaleMode.FRONTEND_WITH_SUPPRESSION_CALCULATION:
-                        if(cashItemSeries?.Transformation != null)
-                            y = (float)ww.PointsConverter.PriceToValue(cashItemSeries.Transformation.LogScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
+                        if(cashItemSeries?.Settings != null)
+                            y = (float)ww.PointsConverter.PriceToValue(cashItemSeries.Settings.LogScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
                         break;
 
                     case ScaleMode.PARSER_WITH_SUPPRESSION_CALCULATION:
-                        if (cashItemSeries?.Transformation != null)
-                            y = (float)ww.PointsConverter.PriceToValue(cashItemSeries.Transformation.RelativeScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
+                        if (cashItemSeries?.Settings != null)
+                            y = (float)ww.PointsConverter.PriceToValue(cashItemSeries.Settings.RelativeScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
                         break;
                 }
                 

@@ -140,7 +140,7 @@ namespace Charting
                 int bottom = Rectangle.Height;
 		        // The bottom of the axis line leaves room for the time scale, and in auto-prices
 		        // mode also for half of the indicator axis plus 2 pixels.
-		        bottom = windowsContainer.ClientArea.Height - windowsContainer.GetXScaleHeight();
+		        bottom = windowsContainer.LayoutRect.Height - windowsContainer.GetXScaleHeight();
 
                 Int32 lblBounds = settings.labelFont.Height;
 
@@ -150,7 +150,7 @@ namespace Charting
                 DrawParams param = (DrawParams) advParams;
 
                 gr.FillRectangle(settings.BgBrush,
-                    new Rectangle(Rectangle.Location, new Size(Rectangle.Width, window.Rectangle.Height + 28)));
+                    new Rectangle(Rectangle.Location, new Size(Rectangle.Width, window.ClientRectangle.Height + 28)));
                 int X = scaleMode == ScaleMode.normal ? (Rectangle.X) : (Rectangle.Right - 1);
                 gr.DrawLine(settings.BorderLine, X, Rectangle.Y, X, bottom);
 

@@ -25,7 +25,7 @@ namespace Charting
             {
                 // The axis width is shrunk so that it ends at the price scale and does not run
                 // under it.
-                _bounds.Width = window.PlotRectangle.Width - window.ScaleWidth + 1;
+                _bounds.Width = window.ClientRectangle.Width - window.ScaleWidth + 1;
             }
             base.Draw(gr, window, windowsContainer, advParams);
         }

@@ -113,7 +113,7 @@ namespace Charting
                 return false;
             var cashItemSeries = m_Chart.eiy.Series as ChartSeries2;
 
-            DataMode dataType = (ww.IsMainWindow && cashItemSeries != null ? cashItemSeries.SeriesColors.ScaleType : DataMode.Open);
+            DataMode dataType = (ww.IsMainWindow && cashItemSeries != null ? cashItemSeries.Settings.ScaleType : DataMode.Open);
             if (cashItemSeries == null || cashItemSeries.List == null || cashItemSeries.List.Count == 0 ||
                 SeasonalityError != SesonalityErrorEnum.None || cashItemSeries.CashItem.GetPeriod() < 60)
                 return false;
@@ -134,9 +134,9 @@ namespace Charting
                         {
                             case DataMode.Open: value = settings.Values[xDate];
                                 break;
-                            case DataMode.High: value = cashItemSeries.SeriesColors.LogScale.SeriesValue(settings.Values[xDate]);
+                            case DataMode.High: value = cashItemSeries.Settings.LogScale.SeriesValue(settings.Values[xDate]);
                                 break;
-                            case DataMode.Low: value = cashItemSeries.SeriesColors.RelativeScale.SeriesValue(settings.Values[xDate]);
+                            case DataMode.Low: value = cashItemSeries.Settings.RelativeScale.SeriesValue(settings.Values[xDate]);
                                 break;
                         }
                         if (value > max) max = value;
@@ -492,7 +492,7 @@ namespace Charting
             try
             {
                 gr.SetClip(window.ClientRectangle);
-                DataMode dataType = (window.IsMainWindow && cashItemSeries != null ? cashItemSeries.SeriesColors.ScaleType : DataMode.Open);
+                DataMode dataType = (window.IsMainWindow && cashItemSeries != null ? cashItemSeries.Settings.ScaleType : DataMode.Open);
                 var anyDayInNextYear = DateTime.MaxValue;
                 if (cashItemSeries.CashItem.Count > 0)
                     anyDayInNextYear = cashItemSeries.CashItem.GetItems()[cashItemSeries.CashItem.Count-1].RightTime;
@@ -621,8 +621,8 @@ namespace Charting
             switch (dataType)
             {
                 case DataMode.Open: py = (int)(window.Scale.PriceToValue(value)); break;
-                case DataMode.High: py = (int)Math.Round(window.Scale.PriceToValue(cashItemSeries.SeriesColors.LogScale.SeriesValue(value)), 0); break;
-                case DataMode.Low: py = (int)Math.Round(window.Scale.PriceToValue(cashItemSeries.SeriesColors.RelativeScale.SeriesValue(value)), 0); break;
+                case DataMode.High: py = (int)Math.Round(window.Scale.PriceToValue(cashItemSeries.Settings.LogScale.SeriesValue(value)), 0); break;
+                case DataMode.Low: py = (int)Math.Round(window.Scale.PriceToValue(cashItemSeries.Settings.RelativeScale.SeriesValue(value)), 0); break;
             }
             // A previous point at screen 0 on either axis counts as none, so a point exactly on
             // the edge starts a new segment.

@@ -22,8 +22,8 @@ namespace Charting
             max = double.MinValue;
 
             // Visible X range taken from the left and right plot edges.
-            double minX = (double)window.PointsConverter.PixelToTime(window.PlotBounds.X);
-            double maxX = (double)window.PointsConverter.PixelToTime(window.PlotBounds.Right);
+            double minX = (double)window.PointsConverter.PixelToTime(window.ClientRectangle.X);
+            double maxX = (double)window.PointsConverter.PixelToTime(window.ClientRectangle.Right);
 
             foreach (DataSeries sersie in series)
             {

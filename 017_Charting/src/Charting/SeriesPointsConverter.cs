@@ -61,7 +61,7 @@ namespace Charting
 
         public virtual decimal ScreenXToTimePoint(double x)
         {
-            Rectangle plotBounds = Window.PlotBounds;
+            Rectangle plotBounds = Window.ClientRectangle;
             // Rounding to 7 places absorbs floating error, so a position exactly on a bar gives an
             // integer index.
             double calculatedIndex = Math.Round((x - plotBounds.X) / Window.BarWidth - Window.FirstIndex, 7);
@@ -88,14 +88,14 @@ namespace Charting
                 return 0;
 
             return ((Window.IsVerticalUp ?
-                Window.PlotBounds.Top + y :
-                Window.PlotBounds.Bottom - y)
+                Window.ClientRectangle.Top + y :
+                Window.ClientRectangle.Bottom - y)
                 / Window.Scale2D + Window.Min2D);
         }
 
         public virtual double TimeToPixel(decimal timeX, RenderSettings settings = null)
         {
-            Rectangle plotBounds = Window.PlotBounds;
+            Rectangle plotBounds = Window.ClientRectangle;
             double x = FindFractionalIndex((double)timeX);
 
             // A time outside the series is drawn at pixel 0.
@@ -110,9 +110,9 @@ namespace Charting
         public virtual double PriceToValue(double priceY)
         {
             if (Window.IsVerticalUp)
-                return (Window.PlotBounds.Top + (priceY - Window.Min2D) * Window.Scale2D);
+                return (Window.ClientRectangle.Top + (priceY - Window.Min2D) * Window.Scale2D);
 
-            return (Window.PlotBounds.Bottom - (priceY - Window.Min2D) * Window.Scale2D);
+            return (Window.ClientRectangle.Bottom - (priceY - Window.Min2D) * Window.Scale2D);
         }
 
         public double PriceToPercent(double priceY, int bottom, int top)
@@ -130,7 +130,7 @@ namespace Charting
 
         public virtual double BarIndexToPixel(int barIndex)
         {
-            Rectangle plotBounds = Window.PlotBounds;
+            Rectangle plotBounds = Window.ClientRectangle;
 
             // -1 is the "not found" index and maps to pixel 0.
             if (barIndex == -1)

@@ -397,7 +397,7 @@ namespace Charting
 				if (moveX < 0 && right < 0 || moveY >= 999999999.9999999 || moveY >= 999999999.9999999 || moveY <= -999999999.9999999 || moveY <= -999999999.9999999)
 					return;
 
-				bool hov = (int)fqv.hzn != 0;
+				bool hov = (int)fqv.Mode != 0;
 
                 var stopOrder = ftd as TradeOrder;
 				// Labels of stop parent orders move 41 pixels further right, clear of the parent
@@ -713,7 +713,7 @@ namespace Charting
                 base.ProcessNewPosition(window, x, y, cashItemSeries);
                 // Screen Y is turned into a price in the chart's own scale, then mapped back to
                 // the original price for percent or relative series.
-                DataMode scaleType = cashItemSeries?.ecc != null ? (DataMode)cashItemSeries.ecc.ScaleType : DataMode.Regular;
+                DataMode scaleType = cashItemSeries?.Settings != null ? (DataMode)cashItemSeries.Settings.ScaleType : DataMode.Regular;
                 switch (scaleType)
                 {
                     case DataMode.Regular:
@@ -721,13 +721,13 @@ namespace Charting
                         break;
 
                     case DataMode.Percent:
-                        if (cashItemSeries?.ecc != null)
-                            fth = cashItemSeries.ecc.LogScale.CalculateOrig(window.fie.PriceToPixel(y));
+                        if (cashItemSeries?.Settings != null)
+                            fth = cashItemSeries.Settings.LogScale.CalculateOrig(window.fie.PriceToPixel(y));
                         break;
 
                     case DataMode.Relative:
-                        if(cashItemSeries?.ecc != null)
-                            fth = cashItemSeries.ecc.InverseLogScale.CalculateOrig(window.fie.PriceToPixel(y));
+                        if(cashItemSeries?.Settings != null)
+                            fth = cashItemSeries.Settings.InverseLogScale.CalculateOrig(window.fie.PriceToPixel(y));
                         break;
                 }
                 fti = y;
@@ -801,10 +801,10 @@ namespace Charting
                             ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(ftl.fth), 0);
                             break;
                         case DataMode.Percent:
-                            ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(cashItemSeries.ecc.LogScale.ConvertTo(ftl.fth)), 0);
+                            ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(cashItemSeries.Settings.LogScale.ConvertTo(ftl.fth)), 0);
                             break;
                         case DataMode.Relative:
-                            ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(cashItemSeries.ecc.InverseLogScale.ConvertTo(ftl.fth)), 0);
+                            ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(cashItemSeries.Settings.InverseLogScale.ConvertTo(ftl.fth)), 0);
                             break;
                     }
                 }

@@ -69,9 +69,9 @@ namespace Charting
                         if ( chart.CurrentSeries != null )
                             chart.CurrentSeries.RecalcIndices();
 
-                        if ( chart.InfoRenderer.bxb.Series != null )
+                        if ( chart.InfoRenderer.InfoItem.Series != null )
                         {
-                            ChartSeries2 series = chart.InfoRenderer.bxb.Series as ChartSeries2;
+                            ChartSeries2 series = chart.InfoRenderer.InfoItem.Series as ChartSeries2;
                             if ( series != null )
                                 series.RecalcIndices();
                         }

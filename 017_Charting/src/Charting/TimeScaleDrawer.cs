@@ -447,8 +447,6 @@ namespace Charting {
 
         /// <summary>The time scale's area (set by the window layout).</summary>
         public Rectangle ScaleRegion;
-        /// <summary>The time scale's area (the drawing toolbar stops above it).</summary>
-        public Rectangle TimeScaleBounds => ScaleRegion;
         public Rectangle Bounds => ScaleRegion;
 
         /// <summary>One label of the time scale: its period level, its span and text, and the x of its bar.</summary>

@@ -22,28 +22,28 @@ namespace Charting
                 // The name "GridTime" must match the lookup in callBack.
                 PropertyItem gridTime = new PropertyItem("GridTime", pattern, 187, "property.appearance");
                 gridTime.Caption = "#-3#" + Localization2.Translate("property.SeparatorGroup.Grid");
-                gridTime.PropertyOrder = 1;
+                gridTime.SortIndex = 1;
                 properties.Add(gridTime);
 
                 //TimeScaleTextColor
                 PropertyItem timeScaleFrontColor = new PropertyItem("property.TimeScaleTextColor",
                                                             PriceScaleTextColor.ToArgb(), 2,
                                                             "property.Time Scale");
-                timeScaleFrontColor.PropertyOrder = 2;
+                timeScaleFrontColor.SortIndex = 2;
                 properties.Add(timeScaleFrontColor);
 
                 //TimeScaleAxisColor
                 PropertyItem timeScaleBrdColor = new PropertyItem("property.TimeScaleAxisColor",
                                                             PriceScaleAxisColor.ToArgb(), 2,
                                                             "property.Time Scale");
-                timeScaleBrdColor.PropertyOrder = 3;
+                timeScaleBrdColor.SortIndex = 3;
                 properties.Add(timeScaleBrdColor);
 
                 //TimeScaleBackColor
                 PropertyItem timeScaleBgColor = new PropertyItem("property.TimeScaleBackColor",
                                                             PriceScaleBackColor.ToArgb(), 2,
                                                             "property.Time Scale");
-                timeScaleBgColor.PropertyOrder = 4;
+                timeScaleBgColor.SortIndex = 4;
                 properties.Add(timeScaleBgColor);
 
                 return properties;

@@ -32,7 +32,7 @@ namespace Charting
         #region Events
         internal override Cursor GetCursor(ChartHitMouseEventArgs e)
         {
-            if (IsActiveForWindow(e.TimeWindow, e.Location))
+            if (IsActiveForWindow(e.CursorInObject, e.Location))
                 return DrawingTool.DrawingCursor;
             return null;
         }
@@ -115,7 +115,7 @@ namespace Charting
 
         public override bool ProcessMouseUp(ChartHitMouseEventArgs e)
         {
-            if (!IsActiveForWindow(e.TimeWindow, e.Location))
+            if (!IsActiveForWindow(e.CursorInObject, e.Location))
                 return false;
 
             if (e.Button == MouseButtons.Left)
@@ -143,7 +143,7 @@ namespace Charting
 
         public override bool ProcessMouseDown(ChartHitMouseEventArgs e)
         {
-            if (!IsActiveForWindow(e.TimeWindow, e.Location))
+            if (!IsActiveForWindow(e.CursorInObject, e.Location))
                 return false;
 
             if (e.Button == MouseButtons.Left)
@@ -154,10 +154,10 @@ namespace Charting
                 if ((tool != null && tool.MaxPointsCount == 1) || Strategy.AddPoint(e, m_PointDrawMode))
                 {
                     m_FirstPoint = e.Location;
-                    if (CurrentDrawing != null && e.TimeWindow != null)
+                    if (CurrentDrawing != null && e.CursorInObject != null)
                     {
-                        AdvancedChartRenderer renderer = e.TimeWindow.FindRendererOfType<AdvancedChartRenderer>();
-                        CurrentDrawing.UpdateAdditionalPoints(e.TimeWindow, -1, renderer?.Series as ChartSeries2);
+                        AdvancedChartRenderer renderer = e.CursorInObject.FindRendererOfType<AdvancedChartRenderer>();
+                        CurrentDrawing.UpdateAdditionalPoints(e.CursorInObject, -1, renderer?.Series as ChartSeries2);
                     }
                     return true;
                 }
@@ -176,7 +176,7 @@ namespace Charting
         public override bool ProcessMouseMove(ChartHitMouseEventArgs e)
         {
             // The window is stored before the check so IsActiveForWindow can fall back on it.
-            m_ToolWindow = e.TimeWindow;
+            m_ToolWindow = e.CursorInObject;
 
             if (!IsActiveForWindow(m_ToolWindow, e.Location))
                 return false;

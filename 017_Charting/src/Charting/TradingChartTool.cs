@@ -205,9 +205,9 @@ namespace Charting
         internal override void OnMouseEnter(ChartHitMouseEventArgs e)
         {
             HitArea selectionPoint = GetCurrentSelection(e.Location.X, e.Location.Y);
-            if(((SelectionState)Selection).HoverPoint != selectionPoint)
+            if(((SelectionState)Selection).HoverArea != selectionPoint)
             {
-                ((SelectionState)Selection).HoverPoint = selectionPoint;
+                ((SelectionState)Selection).HoverArea = selectionPoint;
                 e.NeedRedraw = true;
             }
         }
@@ -215,9 +215,9 @@ namespace Charting
         internal override void OnMouseMove(ChartHitMouseEventArgs e)
         {
             HitArea selectionPoint = GetCurrentSelection(e.Location.X, e.Location.Y);
-            if(((SelectionState)Selection).HoverPoint != selectionPoint)
+            if(((SelectionState)Selection).HoverArea != selectionPoint)
             {
-                ((SelectionState)Selection).HoverPoint = selectionPoint;
+                ((SelectionState)Selection).HoverArea = selectionPoint;
                 e.NeedRedraw = true;
             }
         }
@@ -228,9 +228,9 @@ namespace Charting
         /// </summary>
         internal override void OnMouseLeave(ChartHitMouseEventArgs e)
         {
-            if(HitArea.Chart != ((SelectionState)Selection).HoverPoint)
+            if(HitArea.Chart != ((SelectionState)Selection).HoverArea)
             {
-                ((SelectionState)Selection).HoverPoint = HitArea.Chart;
+                ((SelectionState)Selection).HoverArea = HitArea.Chart;
                 e.NeedRedraw = true;
             }
         }
@@ -244,7 +244,7 @@ namespace Charting
         /// </summary>
         internal virtual ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
         {
-            switch(((SelectionState)Selection).HoverPoint)
+            switch(((SelectionState)Selection).HoverArea)
             {
                 case HitArea.TrailingStop:
                     return new ChartTooltip(Localization2.Translate("TradeTool.Trailing Stop"), TooltipTypes.TooltipAlignment.Top, new Rectangle());
@@ -285,8 +285,6 @@ namespace Charting
         #endregion
 
         #region Fields
-
-        public HitArea HoverPoint { get { return HoverArea; } set { HoverArea = value; } }
 
         #endregion
     }

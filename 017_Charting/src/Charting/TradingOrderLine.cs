@@ -417,8 +417,8 @@ namespace Charting
                 var price = 0.0;
                 // Without scale info on the series the mode is Value; Log/Para price stays 0 when
                 // scale info is missing.
-                var y3 = (DataMode)(cashItemSeries?.ScaleInfo != null
-                    ? (int)cashItemSeries.ScaleInfo.ScaleType
+                var y3 = (DataMode)(cashItemSeries?.Settings != null
+                    ? (int)cashItemSeries.Settings.ScaleType
                     : 0);
                 switch (y3)
                 {
@@ -426,12 +426,12 @@ namespace Charting
                         price = window.PriceArea.PriceToPixel(y);
                         break;
                     case DataMode.Log:
-                        if (cashItemSeries?.ScaleInfo != null)
-                            price = cashItemSeries.ScaleInfo.LogScale.Back(window.PriceArea.PriceToPixel(y));
+                        if (cashItemSeries?.Settings != null)
+                            price = cashItemSeries.Settings.LogScale.Back(window.PriceArea.PriceToPixel(y));
                         break;
                     case DataMode.Para:
-                        if (cashItemSeries?.ScaleInfo != null)
-                            price = cashItemSeries.ScaleInfo.RelativeScale.Back(window.PriceArea.PriceToPixel(y));
+                        if (cashItemSeries?.Settings != null)
+                            price = cashItemSeries.Settings.RelativeScale.Back(window.PriceArea.PriceToPixel(y));
                         break;
                 }
 

@@ -269,13 +269,13 @@ namespace Charting
                 ArrayList properties = base.Properties;
                 ChartStyles.PropertyItem visibleProperty = new ChartStyles.PropertyItem("VWAPRenderer.Visible", Visible, 4, "property.VWAP")
                 {
-                    PropertyOrder = 10
+                    SortIndex = 10
                 };
                 properties.Add(visibleProperty);
                 ChartStyles.PropertyItem historicalProperty = new ChartStyles.PropertyItem("VWAPRenderer.IsHistoricalMode", isHistoricalMode, 4, "property.VWAP")
                 {
-                    PropertyOrder = 30,
-                    InfoText = Localization2.Translate("VWAPRenderer.IsHistoricalMode.Tooltip")
+                    SortIndex = 30,
+                    Tooltip = Localization2.Translate("VWAPRenderer.IsHistoricalMode.Tooltip")
                 };
                 properties.Add(historicalProperty);
                 ChartStyles.PropertyItem hiddenLinesProperty = new ChartStyles.PropertyItem("WAPRenderer.IsVisibleLines", ShowLines, 4, "property.hidden");
@@ -921,18 +921,18 @@ namespace Charting
                     string plotName = $"#{number}#{Localization2.Translate("VWAPLineRenderer.Line")} #{number}";
                     ChartStyles.PropertyItem visible = new ChartStyles.PropertyItem($"{prefix}Visible", isVisible, 4, "property.VWAP")
                     {
-                        PropertyOrder = 10
+                        SortIndex = 10
                     };
                     visible.SetDescription(Localization2.Translate("VWAPLineRenderer.Visible"));
                     visible.hasNotDefaultValue = plotName;
                     plot.Add(visible);
                     ChartStyles.PropertyItem cycle = new ChartStyles.PropertyItem($"{prefix}CalculationCycle", (int)calculationCycle, 185, "property.VWAP")
                     {
-                        PropertyOrder = 20
+                        SortIndex = 20
                     };
                     cycle.SetDescription(Localization2.Translate("VWAPLineRenderer.CalculationCycle"));
-                    cycle.InfoText = Localization2.Translate("VWAPLineRenderer.CalculationCycle.Tooltip");
-                    cycle.PropertyOrder = 0;
+                    cycle.Tooltip = Localization2.Translate("VWAPLineRenderer.CalculationCycle.Tooltip");
+                    cycle.SortIndex = 0;
                     cycle.hasNotDefaultValue = plotName;
                     List<object> lineCycles = new List<object>();
                     foreach (VWAPCalculationCycle type in Enum.GetValues(typeof(VWAPCalculationCycle)))
@@ -946,7 +946,7 @@ namespace Charting
                     plot.Add(cycle);
                     ChartStyles.PropertyItem customCycle = new ChartStyles.PropertyItem($"{prefix}CustomCycle", CustomCycleLength, 0, "property.VWAP")
                     {
-                        PropertyOrder = 25
+                        SortIndex = 25
                     };
                     customCycle.SetDescription(Localization2.Translate("VWAPLineRenderer.CustomCycle"));
                     // Custom cycles are limited to 1 to 30 days, and intraday cycles to 1 to 1440
@@ -955,31 +955,31 @@ namespace Charting
                     customCycle.SetMaximum(30);
                     customCycle.condition = calculationCycle == VWAPCalculationCycle.Custom;
                     customCycle.conditionedPropertyTabIndex = 0;
-                    customCycle.InfoText = Localization2.Translate("VWAPLineRenderer.CustomCycle.Tooltip");
+                    customCycle.Tooltip = Localization2.Translate("VWAPLineRenderer.CustomCycle.Tooltip");
                     customCycle.hasNotDefaultValue = plotName;
                     plot.Add(customCycle);
                     ChartStyles.PropertyItem timeIntervalProperty = new ChartStyles.PropertyItem($"{prefix}TimeInterval", timeInterval, 212, "property.VWAP")
                     {
-                        PropertyOrder = 30
+                        SortIndex = 30
                     };
                     timeIntervalProperty.SetDescription(Localization2.Translate("VWAPLineRenderer.TimeInterval"));
                     timeIntervalProperty.hasNotDefaultValue = plotName;
                     plot.Add(timeIntervalProperty);
                     ChartStyles.PropertyItem intradayCycleThreshold = new ChartStyles.PropertyItem($"{prefix}IntradayCycle", intradayCycle, 0, "property.VWAP")
                     {
-                        PropertyOrder = 40
+                        SortIndex = 40
                     };
                     intradayCycleThreshold.SetMinimum(1);
                     intradayCycleThreshold.SetMaximum(1440);
                     intradayCycleThreshold.condition = calculationCycle == VWAPCalculationCycle.Intraday;
                     intradayCycleThreshold.conditionedPropertyTabIndex = 1;
                     intradayCycleThreshold.SetDescription(Localization2.Translate("VWAPLineRenderer.IntradayCycle"));
-                    intradayCycleThreshold.InfoText = Localization2.Translate("VWAPLineRenderer.IntradayCycle.Tooltip");
+                    intradayCycleThreshold.Tooltip = Localization2.Translate("VWAPLineRenderer.IntradayCycle.Tooltip");
                     intradayCycleThreshold.hasNotDefaultValue = plotName;
                     plot.Add(intradayCycleThreshold);
                     ChartStyles.PropertyItem penStyle = new ChartStyles.PropertyItem($"{prefix}LineSettings", Appearance.Clone(), 187, "property.VWAP")
                     {
-                        PropertyOrder = 50
+                        SortIndex = 50
                     };
                     penStyle.SetDescription(Localization2.Translate("VWAPLineRenderer.LineSettings"));
                     penStyle.hasNotDefaultValue = plotName;

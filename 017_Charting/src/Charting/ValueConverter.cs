@@ -26,12 +26,6 @@ namespace Charting
         }
 
         /// <summary>
-        /// The reference price under the names the series and profile code use for it.
-        /// </summary>
-        public double SelectedPrice { get => Reference; set => Reference = value; }
-        public double BidPrice { get => Reference; set => Reference = value; }
-
-        /// <summary>
         /// ToScale and FromScale under the names the tools and renderers use.
         /// </summary>
         public double Convert(double originalValue) { return ToScale(originalValue); }

@@ -62,7 +62,7 @@ namespace Charting
             }
 
             var clientRect = Rectangle;
-            var windowClientRect = window.PlotRectangle;
+            var windowClientRect = window.ClientRectangle;
 
             gr.FillRectangle(Style.BackgroundBrush, clientRect);
             if (Docking == DockStyle.Left)
@@ -186,8 +186,6 @@ namespace Charting
         protected internal MouseMode _cursorMode;
         protected internal Point _oldMouseLocation;
         public ZoomableChartWindow OwnerWindow { get; set; }
-        /// <summary>The window whose values the scale shows and zooms; null: the manager's main chart.</summary>
-        public ZoomableChartWindow ScaleWindow { get { return OwnerWindow; } set { OwnerWindow = value; } }
         protected ZoomableChartWindow _window => OwnerWindow;
         /// <summary>The scale's colours and font.</summary>
         protected ChartScaleSettings Style => Settings;

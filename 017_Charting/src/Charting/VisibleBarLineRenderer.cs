@@ -36,7 +36,7 @@ namespace Charting
             }
             var w = Math.Min(10, (int)(window.ScaleX > 3 ? window.ScaleX - 1 : window.ScaleX));
             var pen = new Pen(stat.GetColor(LineIndex), w);
-            gr.SetClip(window.PlotRectangle);
+            gr.SetClip(window.ClientRectangle);
             // The loop runs from one bar before the first visible one up to the last visible bar;
             // indices outside the series are skipped below.
             for (var i = (int)(window.LastBar - window.VisibleBarCount); i <= window.LastBar; i++)
@@ -47,8 +47,8 @@ namespace Charting
                     if (y != 0)
                     {
                         var ix = window.Converter.TimeToPixel(i);
-                        float bottomPosition = window.PlotRectangle.Bottom - 1;
-                        var topPosition = window.PlotRectangle.Bottom - y / maxV * (window.PlotRectangle.Height * HeightPercent) / 100;
+                        float bottomPosition = window.ClientRectangle.Bottom - 1;
+                        var topPosition = window.ClientRectangle.Bottom - y / maxV * (window.ClientRectangle.Height * HeightPercent) / 100;
                         gr.DrawLine(pen, (float)ix, bottomPosition, (float)ix, (float)topPosition);
                     }
                 }

@@ -213,7 +213,7 @@ namespace Charting
                 ProductType prodType = Utils.DefaultProductType;
                 OrderChartTool order = HoveredTool as OrderChartTool;
                 if (order != null && order.Order is OrderBase hoveredOrder)
-                    prodType = hoveredOrder.ProductType;
+                    prodType = hoveredOrder.ProductCategory;
                 bool allowQuickTrade = !isMouseOverItem && !_isReadOnly && (ShowQuickTradingButtons || AllowQuickOrders) &&
                     (OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeLimit, prodType)).Allowed ||
                     OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeStop, prodType)).Allowed) &&
@@ -879,9 +879,9 @@ namespace Charting
             if (!Chart.HasCorrectData)
                 return null;
 
-            if (e.Window != null)
+            if (e.CursorInObject != null)
             {
-                if (e.Window.ClientRectangle.Contains(_mouseLocation))
+                if (e.CursorInObject.ClientRectangle.Contains(_mouseLocation))
                 {
                     if (IsQuickTradingAvailable)
                     {
@@ -900,9 +900,9 @@ namespace Charting
         #region GetTooltip
         internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
         {
-            if (e.Window != null)
+            if (e.CursorInObject != null)
             {
-                if (e.Window.ClientRectangle.Contains(_mouseLocation))
+                if (e.CursorInObject.ClientRectangle.Contains(_mouseLocation))
                 {
                     if (HoveredTool != null && HoveredTool is TradingChartTool)
                     {
@@ -971,9 +971,9 @@ namespace Charting
 
                 if (IsQuickTradingAvailable)
                 {
-                    if (e.Window != null)
+                    if (e.CursorInObject != null)
                     {
-                        if (e.Window.ClientRectangle.Contains(_mouseLocation))
+                        if (e.CursorInObject.ClientRectangle.Contains(_mouseLocation))
                         {
                             if (e.Button == MouseButtons.Left || e.Button == MouseButtons.Right)
                             {
@@ -1019,9 +1019,9 @@ namespace Charting
                 _mouseLocation = e.Location;
                 if (IsQuickTradingAvailable)
                 {
-                    if (e.Window != null)
+                    if (e.CursorInObject != null)
                     {
-                        if (e.Window.ClientRectangle.Contains(_mouseLocation))
+                        if (e.CursorInObject.ClientRectangle.Contains(_mouseLocation))
                         {
                             e.Handled = true;
                             return true;
@@ -1066,15 +1066,15 @@ namespace Charting
                 if (IsQuickTradingAvailable)
                 {
                     //check rectangles
-                    if (e.Window != null)
+                    if (e.CursorInObject != null)
                     {
-                        if (e.Window.ClientRectangle.Contains(_mouseLocation))
+                        if (e.CursorInObject.ClientRectangle.Contains(_mouseLocation))
                         {
                             if (!isMovedByXDelta(_startPosition, e.Location, _visualTradingDelta))
                             {
                                 OrderTicket orderOptions = null;
                                 //get calculated price according to the Y position
-                                double price = e.Window.YAxis.PriceToPixel(e.Y);
+                                double price = e.CursorInObject.YAxis.PriceToPixel(e.Y);
                                 //get correct price from selected style
                                 DataMode axisStyle = Chart.Settings != null ? Chart.Settings.ScaleType : DataMode.Normal;
                                 switch (axisStyle)
@@ -1271,72 +1271,72 @@ namespace Charting
                     string tooltip;
                     tooltip = $"#0#{Localization2.Translate("property.SeparatorGroup.OpenPositions")}";
                     prProp = new ChartStyles.PropertyItem("property.showPositions", _showPositions, 4, "property.Visual Trading");
-                    prProp.InfoText = tooltip;
-                    prProp.LinkedProperties.AddRange(new string[] { "PositionBuyStyleWidth", "property.PositionSellStyleWidth" });
-                    prProp.PropertyOrder = 0;
+                    prProp.Tooltip = tooltip;
+                    prProp.DependentNames.AddRange(new string[] { "PositionBuyStyleWidth", "property.PositionSellStyleWidth" });
+                    prProp.SortIndex = 0;
                     arrayList.Add(prProp);
 
                     ChartStyles.LineStyle styleHolder = new ChartStyles.LineStyle(_positionBuyStylePen.Color, PositionBuyStyleWidth, (int)_positionBuyStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("PositionBuyStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.InfoText = tooltip;
+                    prProp.Tooltip = tooltip;
                     prProp.IsVisible = _showPositions;
-                    prProp.PropertyOrder = 1;
+                    prProp.SortIndex = 1;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_positionSellStylePen.Color, PositionSellStyleWidth, (int)_positionSellStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.PositionSellStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.InfoText = tooltip;
+                    prProp.Tooltip = tooltip;
                     prProp.IsVisible = _showPositions;
-                    prProp.PropertyOrder = 2;
+                    prProp.SortIndex = 2;
                     arrayList.Add(prProp);
 
                     tooltip = $"#1#{Localization2.Translate("property.SeparatorGroup.ActiveOrders")}";
                     prProp = new ChartStyles.PropertyItem("property.showOrders", _showOrders, 4, "property.Visual Trading");
-                    prProp.InfoText = tooltip;
-                    prProp.LinkedProperties.AddRange(new string[] {
+                    prProp.Tooltip = tooltip;
+                    prProp.DependentNames.AddRange(new string[] {
                         "property.OrderBuyStyleWidth",
                         "property.OrderSellStyleWidth",
                     });
-                    prProp.PropertyOrder = 3;
+                    prProp.SortIndex = 3;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_orderBuyStylePen.Color, OrderBuyStyleWidth, (int)_orderBuyStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.OrderBuyStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.InfoText = tooltip;
+                    prProp.Tooltip = tooltip;
                     prProp.IsVisible = _showOrders;
-                    prProp.PropertyOrder = 4;
+                    prProp.SortIndex = 4;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_orderSellStylePen.Color, OrderSellStyleWidth, (int)_orderSellStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.OrderSellStyleWidth", styleHolder, 187, "property.Visual Trading");
-                    prProp.InfoText = tooltip;
+                    prProp.Tooltip = tooltip;
                     prProp.IsVisible = _showOrders;
-                    prProp.PropertyOrder = 5;
+                    prProp.SortIndex = 5;
                     arrayList.Add(prProp);
 
                     tooltip = $"#2#{Localization2.Translate("property.SeparatorGroup.ExecutedOrders")}";
                     prProp = new ChartStyles.PropertyItem("property.showEvents", ShowEvents, 4, "property.Visual Trading");
-                    prProp.InfoText = tooltip;
-                    prProp.PropertyOrder = 10;
+                    prProp.Tooltip = tooltip;
+                    prProp.SortIndex = 10;
                     arrayList.Add(prProp);
 
                     tooltip = $"#3#{Localization2.Translate("property.SeparatorGroup.additional")}";
                     prProp = new ChartStyles.PropertyItem("ShowVisualTradingOnLeftSide", _showOnLeftSide, 4, "property.Visual Trading");
-                    prProp.InfoText = tooltip;
-                    prProp.PropertyOrder = 20;
+                    prProp.Tooltip = tooltip;
+                    prProp.SortIndex = 20;
                     arrayList.Add(prProp);
 
                     //Show or hide VT OEP
                     prProp = new ChartStyles.PropertyItem("property.ShowVisualTradingOePanel", _isTradePanelEnabled, 4, "property.Visual Trading");
                     prProp.Description = Localization2.Translate("property.ShowVisualTradingOePanel.Tooltip");
-                    prProp.InfoText = tooltip;
-                    prProp.PropertyOrder = 21;
+                    prProp.Tooltip = tooltip;
+                    prProp.SortIndex = 21;
                     prProp.Enabled = !_isReadOnly && !AdvancedChartControl.TradingLimitingEnabled;
                     arrayList.Add(prProp);
 
                     prProp = new ChartStyles.PropertyItem("property.ShowAlerts", ShowAlerts, 4, "property.Alerts");
                     prProp.Description = Localization2.Translate("property.ShowAlerts");
-                    prProp.PropertyOrder = 100;
+                    prProp.SortIndex = 100;
                     prProp.Enabled = !_isReadOnly;
                     arrayList.Add(prProp);
                 }

@@ -77,8 +77,8 @@ namespace Charting
 				return;
 			}
 			// Screen X values on this axis are DateTime ticks, which gives the visible time span.
-			DateTime from = new DateTime((long)window.DrawingInfo.PixelToTime(window.ChartArea.Left));
-			DateTime to = new DateTime((long)window.DrawingInfo.PixelToTime(window.ChartArea.Right));
+			DateTime from = new DateTime((long)window.DrawingInfo.PixelToTime(window.ClientRectangle.Left));
+			DateTime to = new DateTime((long)window.DrawingInfo.PixelToTime(window.ClientRectangle.Right));
 			Trading.Orders.VolumeBar hoveredDot = null;
 			Rectangle hoveredRectangle = Rectangle.Empty;
 			List<Trading.Orders.VolumeBar> dots = this.calculator.Bars;
@@ -206,27 +206,27 @@ namespace Charting
 				ArrayList result = base.Properties;
 				ChartStyles.PropertyItem editorItem = new ChartStyles.PropertyItem("property.VolumeDots.MinDisplayedVolume", this.minDisplayedVolume, 0, "property.VolumeDots");
 				editorItem.SetMinimum(0.0);
-				editorItem.PropertyOrder = 50;
+				editorItem.SortIndex = 50;
 				editorItem.Tooltip = Localization2.Translate("property.VolumeDots.MinDisplayedVolume.Tooltip");
 				result.Add(editorItem);
 				global::Charting.ColorPair sellColor = new global::Charting.ColorPair(this.sellBrush.Color, Color.Empty);
 				sellColor.SetEnabled(true);
 				sellColor.SetText(string.Empty);
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.SellColor", sellColor, 183, "property.VolumeDots");
-				editorItem.PropertyOrder = 60;
+				editorItem.SortIndex = 60;
 				editorItem.Tooltip = Localization2.Translate("property.VolumeDots.SellColor.Tooltip");
 				result.Add(editorItem);
 				global::Charting.ColorPair buyColor = new global::Charting.ColorPair(this.buyBrush.Color, Color.Empty);
 				buyColor.SetEnabled(true);
 				buyColor.SetText(string.Empty);
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.BuyColor", buyColor, 183, "property.VolumeDots");
-				editorItem.PropertyOrder = 70;
+				editorItem.SortIndex = 70;
 				editorItem.Tooltip = Localization2.Translate("property.VolumeDots.BuyColor.Tooltip");
 				result.Add(editorItem);
 				// The scale is edited as a whole number equal to ten times the factor, in the
 				// range 1–40, so 0.1x to 4x.
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.ScaleFactor", (int)(this.scaleFactor * 10f), 218, "property.VolumeDots");
-				editorItem.PropertyOrder = 80;
+				editorItem.SortIndex = 80;
 				editorItem.SetMinimum(1.0);
 				editorItem.SetMaximum(40.0);
 				result.Add(editorItem);

@@ -579,7 +579,7 @@ namespace Charting
                 ArrayList properties = base.Properties;
 
                 ChartStyles.PropertyItem prop = new ChartStyles.PropertyItem("property.showVolume", Visible, 4, "property.Volume");
-                prop.PropertyOrder = 0;
+                prop.SortIndex = 0;
 
                 prop.actList.AddRange(new String[]
                     {
@@ -598,7 +598,7 @@ namespace Charting
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Active", filterActive, 4, "property.Volume");
                 prop.Enabled = Visible;
-                prop.PropertyOrder = 2;
+                prop.SortIndex = 2;
                 prop.actList = new List<String>() {
                         "property.VolumeBars.Filter.Operator",
                         "property.VolumeBars.Filter.Value",
@@ -607,7 +607,7 @@ namespace Charting
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Operator", (int)filterOperator, 185, "property.Volume");
-                prop.PropertyOrder = 3;
+                prop.SortIndex = 3;
                 prop.actIndex = 0;
                 prop.ArgAsObject = new object[]
                     {
@@ -621,13 +621,13 @@ namespace Charting
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Value", filterValue, 0, "property.Volume");
-                prop.PropertyOrder = 4;
+                prop.SortIndex = 4;
                 prop.IsVisible = filterActive;
                 prop.SetMinimum(0);
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeHeightPercent", volumeHeightPercent, 0, "property.Volume");
-                prop.PropertyOrder = 5;
+                prop.SortIndex = 5;
                 prop.SetMaximum(100);
                 prop.Enabled = Visible;
                 prop.SetMinimum(0);
@@ -642,7 +642,7 @@ namespace Charting
                         new Utils.ComboItem(Localization2.Translate("chart.volumeColoringMode.Fixed"), (int)VolumeColoringMode.Fixed),
                         new Utils.ComboItem(Localization2.Translate("chart.volumeColoringMode.ByMovingAverage"), (int)VolumeColoringMode.ByMovingAverage),
                     };
-                prop.PropertyOrder = 8;
+                prop.SortIndex = 8;
                 // Colouring mode is disabled in VolumeDelta, where GetCurrentBrush always returns
                 // the fixed brush.
                 prop.Enabled = Visible && cashSettings != null && cashSettings.RawVolumeColoringMode != VolumeMode.Delta;
@@ -650,17 +650,17 @@ namespace Charting
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeFixedColor", fixedColorBrush.Color.ToArgb(), 2, "property.Volume");
-                prop.PropertyOrder = 9;
+                prop.SortIndex = 9;
                 prop.Enabled = Visible;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeUpColor", upBrush.Color.ToArgb(), 2, "property.Volume");
-                prop.PropertyOrder = 10;
+                prop.SortIndex = 10;
                 prop.Enabled = Visible;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeDownColor", downBrush.Color.ToArgb(), 2, "property.Volume");
-                prop.PropertyOrder = 11;
+                prop.SortIndex = 11;
                 prop.Enabled = Visible;
                 properties.Add(prop);
 
@@ -670,17 +670,17 @@ namespace Charting
                 {
                     prop = new ChartStyles.PropertyItem("property.Volume.FontColor", textColor.ToArgb(), 2, "property.Volume");
                     prop.Enabled = Visible;
-                    prop.PropertyOrder = 13;
+                    prop.SortIndex = 13;
                     properties.Add(prop);
 
                     prop = new ChartStyles.PropertyItem("property.showVolumeMarker", showVolumeMarker, 4, "property.Volume");
-                    prop.PropertyOrder = 20;
+                    prop.SortIndex = 20;
                     prop.Enabled = Visible;
                     properties.Add(prop);
                 }
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Active", drawMovingAverageMarker, 4, "property.Volume");
-                prop.PropertyOrder = 15;
+                prop.SortIndex = 15;
                 prop.indent = ChartStyles.PropertyEditorKind.Indented;
                 prop.actList = new List<String>() {
                     "property.VolumeBars.MovingAverage.Line",
@@ -689,11 +689,11 @@ namespace Charting
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Line", movingAverageLineStyle.Clone(), 187, "property.Volume");
                 prop.IsVisible = drawMovingAverageMarker;
-                prop.PropertyOrder = 16;
+                prop.SortIndex = 16;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Period", movingAveragePeriod, 0, "property.Volume");
-                prop.PropertyOrder = 17;
+                prop.SortIndex = 17;
                 // The period must be at least 1, because it divides the moving average.
                 prop.SetMinimum(1);
                 properties.Add(prop);

@@ -1114,17 +1114,17 @@ namespace Charting
 				GetPropertiesSettings(ref group, ref separatorGroup, ref prefix, ref visible);
 				ChartStyles.PropertyItem item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.Visible", Visible, 4, ShowProperties ? group : "property.hidden");
 				item.IsVisible = visible;
-				item.PropertyOrder = 0;
+				item.SortIndex = 0;
 				item.ParentGroup = separatorGroup;
 				item.CompareValue = (int)Docking;
-				item.LinkedProperties.AddRange(AssignedPropertyForVisible(prefix));
+				item.DependentNames.AddRange(AssignedPropertyForVisible(prefix));
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.Filter.Active", filterActive, 4, group);
 				item.IsVisible = visible;
 				item.Enabled = Visible;
-				item.PropertyOrder = 1;
+				item.SortIndex = 1;
 				item.ParentGroup = separatorGroup;
-				item.LinkedProperties = new System.Collections.Generic.List<string>
+				item.DependentNames = new System.Collections.Generic.List<string>
 				{
 					prefix + "VolumeProfile.Filter.Operator",
 					prefix + "VolumeProfile.Filter.Value"
@@ -1133,7 +1133,7 @@ namespace Charting
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.Filter.Operator", (int)filterOperator, 185, group);
 				item.IsVisible = (visible && filterActive);
-				item.PropertyOrder = 2;
+				item.SortIndex = 2;
 				item.ParentGroup = separatorGroup;
 				item.ComboMode = 0;
 				item.Items = new object[]
@@ -1147,7 +1147,7 @@ namespace Charting
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.Filter.Value", filterValue, 1, group);
 				item.IsVisible = (visible && filterActive);
-				item.PropertyOrder = 3;
+				item.SortIndex = 3;
 				item.ParentGroup = separatorGroup;
 				item.SetMinimum(0.0);
 				item.SetIncrement(1.0);
@@ -1157,11 +1157,11 @@ namespace Charting
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.ResultType", (int)volumeMode, 185, group);
 				item.IsVisible = visible;
 				item.Enabled = Visible;
-				item.PropertyOrder = 5;
+				item.SortIndex = 5;
 				item.ParentGroup = separatorGroup;
 				item.ComboMode = 0;
 				item.DependencyKind = ChartStyles.PropertyEditorKind.Hidden;
-				item.LinkedProperties = new System.Collections.Generic.List<string>
+				item.DependentNames = new System.Collections.Generic.List<string>
 				{
 					prefix + "VolumeProfile.CustomAmount",
 					prefix + "VolumeProfile.ShowTotals"
@@ -1201,7 +1201,7 @@ namespace Charting
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.ShowTotals", showTotals, 4, group);
 				item.IsVisible = visible;
 				item.Enabled = (Visible && totalsModes.Contains((int)volumeMode));
-				item.PropertyOrder = 7;
+				item.SortIndex = 7;
 				item.CompareValue = totalsModes;
 				item.ParentGroup = separatorGroup;
 				arrayList.Add(item);
@@ -1213,7 +1213,7 @@ namespace Charting
 				}
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.CustomAmount", customAmount, 1, group);
 				item.IsVisible = visible;
-				item.PropertyOrder = 6;
+				item.SortIndex = 6;
 				item.ParentGroup = separatorGroup;
 				// Shown only for the custom-amount result types.
 				item.CompareValue = new int[]
@@ -1230,11 +1230,11 @@ namespace Charting
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.PriceStep", (int)priceStep, 185, group);
 				item.IsVisible = visible;
 				item.Enabled = Visible;
-				item.PropertyOrder = 12;
+				item.SortIndex = 12;
 				item.ParentGroup = separatorGroup;
 				item.ComboMode = 0;
 				item.DependencyKind = ChartStyles.PropertyEditorKind.Hidden;
-				item.LinkedProperties = new System.Collections.Generic.List<string>
+				item.DependentNames = new System.Collections.Generic.List<string>
 				{
 					prefix + "VolumeProfile.CustomStep"
 				};
@@ -1254,7 +1254,7 @@ namespace Charting
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.CustomStep", step, 1, group);
 				item.IsVisible = visible;
 				item.Enabled = Visible;
-				item.PropertyOrder = 13;
+				item.SortIndex = 13;
 				item.ParentGroup = separatorGroup;
 				GetInstrument();
 				item.SetMinimum(1E-05);
@@ -1273,25 +1273,25 @@ namespace Charting
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.HistogramColor.Positive", PositiveColor.ToArgb(), 2, group);
 				item.IsVisible = visible;
 				item.Enabled = Visible;
-				item.PropertyOrder = 14;
+				item.SortIndex = 14;
 				item.ParentGroup = separatorGroup;
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.HistogramColor.Negative", NegativeColor.ToArgb(), 2, group);
 				item.IsVisible = visible;
 				item.Enabled = Visible;
-				item.PropertyOrder = 15;
+				item.SortIndex = 15;
 				item.ParentGroup = separatorGroup;
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.HistogramColor.MaxValue", MaxValueColor.ToArgb(), 2, group);
 				item.IsVisible = visible;
 				item.Enabled = Visible;
-				item.PropertyOrder = 16;
+				item.SortIndex = 16;
 				item.ParentGroup = separatorGroup;
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.LabelVisibility", (int)labelVisibility, 185, group);
 				item.IsVisible = visible;
 				item.Enabled = Visible;
-				item.PropertyOrder = 20;
+				item.SortIndex = 20;
 				item.ParentGroup = separatorGroup;
 				item.ComboMode = 0;
 				item.Items = new object[]
@@ -1311,7 +1311,7 @@ namespace Charting
 			ChartStyles.PropertyItem item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.Width", width, 0, group);
 			item.IsVisible = visible;
 			item.Enabled = Visible;
-			item.PropertyOrder = 4;
+			item.SortIndex = 4;
 			item.ParentGroup = separatorGroup;
 			item.SetMinimum(0.0);
 			item.SetIncrement(1.0);
@@ -1320,11 +1320,11 @@ namespace Charting
 			item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.CalculatingStyle", (int)calculatingStyle, 185, group);
 			item.IsVisible = visible;
 			item.Enabled = Visible;
-			item.PropertyOrder = 7;
+			item.SortIndex = 7;
 			item.ParentGroup = separatorGroup;
 			item.ComboMode = 0;
 			item.DependencyKind = ChartStyles.PropertyEditorKind.Hidden;
-			item.LinkedProperties = new System.Collections.Generic.List<string>
+			item.DependentNames = new System.Collections.Generic.List<string>
 			{
 				prefix + "VolumeProfile.CalculatingPeriod",
 				dateRangeRenderer?.RangeSeries?.PropertyPrefix + ".KeepRange"
@@ -1344,7 +1344,7 @@ namespace Charting
 					item.IsVisible = visible;
 					item.Enabled = (Visible && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.CashDataRange);
 					item.CompareValue = 1;
-					item.PropertyOrder = 8;
+					item.SortIndex = 8;
 					item.ParentGroup = separatorGroup;
 				}
 				result.AddRange(properties);
@@ -1353,11 +1353,11 @@ namespace Charting
 			item.IsVisible = visible;
 			item.Enabled = (Visible && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.FromPeriod);
 			item.CompareValue = 0;
-			item.PropertyOrder = 9;
+			item.SortIndex = 9;
 			item.ParentGroup = separatorGroup;
 			item.ComboMode = 0;
 			item.DependencyKind = ChartStyles.PropertyEditorKind.Hidden;
-			item.LinkedProperties = new System.Collections.Generic.List<string>
+			item.DependentNames = new System.Collections.Generic.List<string>
 			{
 				prefix + "VolumeProfile.RangeDate"
 			};
@@ -1374,7 +1374,7 @@ namespace Charting
 			result.Add(item);
 			item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.RangeDate", new Tuple<DateTime, DateTime>(startDate, endDate), 5, group);
 			item.IsVisible = visible;
-			item.PropertyOrder = 10;
+			item.SortIndex = 10;
 			item.ParentGroup = separatorGroup;
 			item.Enabled = (Visible && calculatingPeriod == ChartStyles.DateTimePeriodType.CustomRange && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.FromPeriod);
 			item.CompareValue = 6;

@@ -17,26 +17,26 @@ namespace Charting
 
         public decimal PixelToTime(double x)
         {
-            Rectangle plot = window.PlotRectangle;
+            Rectangle plot = window.ClientRectangle;
             return plot.Width == 0 ? (decimal)window.gcMinFloatX : (decimal)(window.gcMinFloatX + (x - plot.X) * (window.gcMaxFloatX - window.gcMinFloatX) / plot.Width);
         }
 
         public double PriceToPixel(double y)
         {
-            Rectangle plot = window.PlotRectangle;
+            Rectangle plot = window.ClientRectangle;
             return plot.Height == 0 ? window.MinValue : window.MaxValue - (y - plot.Top) * (window.MaxValue - window.MinValue) / plot.Height;
         }
 
         public double TimeToPixel(decimal timeX, RenderSettings settings = null)
         {
-            Rectangle plot = window.PlotRectangle;
+            Rectangle plot = window.ClientRectangle;
             double range = window.gcMaxFloatX - window.gcMinFloatX;
             return range == 0 ? plot.X : plot.X + ((double)timeX - window.gcMinFloatX) * plot.Width / range;
         }
 
         public double PriceToValue(double priceY)
         {
-            Rectangle plot = window.PlotRectangle;
+            Rectangle plot = window.ClientRectangle;
             double range = window.MaxValue - window.MinValue;
             return range == 0 ? plot.Top : plot.Top + (window.MaxValue - priceY) * plot.Height / range;
         }

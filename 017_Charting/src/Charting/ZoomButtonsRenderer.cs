@@ -100,7 +100,7 @@ namespace Charting
 				_plusButtonRect = isUpper ? _plusButtonUpperRect : _plusButtonLowerRect;
 
 				Image image = _defaultZoomInImage;
-				if (zoomInState.IsActive)
+				if (zoomInState.IsEnabled)
 				{
 					image = isHover ? _hoverZoomInImage : _defaultZoomInImage;
 					if (isUpper)
@@ -294,7 +294,7 @@ namespace Charting
 
 				Image image = _zoomOutDefaultBitmap;
 				var wndZoomOutState = _chartActionProcessor.GetAdvancedChartActionState(ContextMenuFactory.Create(MenuAction.Zoom, new ChartActionArgs(ChartDragDirection.Minus), true));
-				if (!wndZoomOutState.IsActive)
+				if (!wndZoomOutState.IsEnabled)
 				{
 					image = _zoomOutDisabledBitmap;
 				}
@@ -507,7 +507,7 @@ namespace Charting
 
 			var state = _chartActionProcessor.GetAdvancedChartActionState(ContextMenuFactory.Create(MenuAction.Zoom, new ChartActionArgs(_mouseOnButton, e.Location), true));
 
-			if (state != null && state.Tooltip != null)
+			if (state != null && state.ButtonKey != null)
 			{
 				var tooltipBounds = Rectangle.Empty;
 				switch (_mouseOnButton)
@@ -523,7 +523,7 @@ namespace Charting
 						break;
 				}
 				
-				return new ChartTooltip(Localization2.Translate(state.Tooltip), TooltipTypes.TooltipAlignment.LeftTopAlign, tooltipBounds);
+				return new ChartTooltip(Localization2.Translate(state.ButtonKey), TooltipTypes.TooltipAlignment.LeftTopAlign, tooltipBounds);
 			}
 			return null;
 		}

@@ -45,7 +45,7 @@ namespace Charting
             {
                 // Tooltip items keep their own scale; only docked sub-windows follow the main
                 // chart's visible range and data mode.
-                if (!AdvChartItems[i].fkb.IsToolTip)
+                if (!AdvChartItems[i].fkb.IsActive)
                 {
                     AdvChartItems[i].SetMinMaxScale(chartWindow.MaxVisibleQuoteType, chartWindow.MinVisibleQuoteType, null, false);
                     AdvChartItems[i].fkb.Container.DataMode = chart.Settings.ScaleType;
@@ -59,16 +59,16 @@ namespace Charting
                 newParams.Instrument = AdvChartItems[i].fkb.Symbol;
                 newParams.SeriesRenderer = AdvChartItems[i].fkb.Series;
 
-                if (AdvChartItems[i].fkb.ShowPriceLabel && newParams.Instrument != null)
+                if (AdvChartItems[i].fkb.ShowMarker && newParams.Instrument != null)
                 {
-                    if (AdvChartItems[i].fkb == AdvChartItems[i].fkb.Chart.SelectedOverlay || !AdvChartItems[i].fkb.IsToolTip)
+                    if (AdvChartItems[i].fkb == AdvChartItems[i].fkb.Chart.SelectedOverlay || !AdvChartItems[i].fkb.IsActive)
                     {
                         if (newParams.Instrument.LastQuote != null)
                         {
                             // Bid is the default; PriceType 4 switches to last and 1000 switches
                             // to ask.
                             double price = newParams.Instrument.LastQuote.BidSpread(newParams.Account, newParams.Instrument);
-                            int priceType = AdvChartItems[i].fkb.PriceType;
+                            int priceType = AdvChartItems[i].fkb.HistoryType;
                             if (priceType == 4)
                                 price = newParams.Instrument.LastQuote.LastSpread(newParams.Account, newParams.Instrument);
                             else if (priceType == 1000)
@@ -96,13 +96,13 @@ namespace Charting
                             // Tooltip labels go on the clone and are drawn with that sub-window.
                             // Docked labels go on the caller's list, so they are drawn with the
                             // main chart's labels.
-                            if (AdvChartItems[i].fkb.IsToolTip)
+                            if (AdvChartItems[i].fkb.IsActive)
                             {
-                                newParams.Labels.Add(new ChartDrawItem(MarkerKind.Price, price, AdvChartItems[i].fkb.LabelColor, priceText, null, null, null, -1));
+                                newParams.Labels.Add(new ChartDrawItem(MarkerKind.Price, price, AdvChartItems[i].fkb.LineBrush, priceText, null, null, null, -1));
                             }
                             else if (advParams is DrawParams)
                             {
-                                ((DrawParams)advParams).Labels.Add(new ChartDrawItem(MarkerKind.Price, price, AdvChartItems[i].fkb.LabelColor, priceText, null, null, null, -1));
+                                ((DrawParams)advParams).Labels.Add(new ChartDrawItem(MarkerKind.Price, price, AdvChartItems[i].fkb.LineBrush, priceText, null, null, null, -1));
                             }
                         }
                     }
@@ -154,7 +154,7 @@ namespace Charting
 
             foreach (SubWindow chartItem in AdvChartItems)
             {
-                if (!chartItem.fkb.IsToolTip
+                if (!chartItem.fkb.IsActive
                     && chartItem.fkb.Series.Visible)
                 {
                     AdvancedChartRenderer series = chartItem.fkb.Series;
@@ -452,7 +452,7 @@ namespace Charting
                 PropertyItem pp = new PropertyItem("property.TimelinePreview", timelinePreview, 4, "property.appearance");
                 pp.ParentGroup = subCategory;
                 pp.IsVisible = true;
-                pp.PropertyOrder = 4;
+                pp.SortIndex = 4;
                 series.Add(pp);
 
                 return series;
@@ -479,9 +479,6 @@ namespace Charting
         protected internal Rectangle containerBounds;
         protected internal StringFormat formatStr;
         public ClusterPreview InfoItem { get; set; }
-        /// <summary>The series drawn in the preview, and the small window it is drawn in.</summary>
-        public ClusterPreview PreviewRenderer => InfoItem;
-        public ClusterPreview bxb => InfoItem;
         public PreviewPanel PreviewWindow => tooltipContainer;
         protected internal Rectangle infoItemBounds;
         protected internal int mouseCoordinate;
@@ -930,7 +927,7 @@ namespace Charting
             PropertyItem pp = new PropertyItem(prefix + "VolumeProfile.CalculatingPeriod", (int)calcPeriod, 185, group);
             pp.IsVisible = visible;
             pp.IsVisible = Visible;
-            pp.PropertyOrder = 7;
+            pp.SortIndex = 7;
             pp.ParentGroup = separatorGroup;
             pp.DecimalPlaces = 0;
             pp.EditorKind = PropertyEditorKind.ComboBox;
@@ -943,7 +940,7 @@ namespace Charting
             pp = new PropertyItem(prefix + "VolumeProfile.StepValue", stepVal, 0, group);
             pp.IsVisible = visible;
             pp.IsVisible = Visible;
-            pp.PropertyOrder = 8;
+            pp.SortIndex = 8;
             pp.ParentGroup = separatorGroup;
             pp.SetMinimum(1d);
 

@@ -256,7 +256,7 @@ namespace Charting2
             /// <summary>The panes and renderers drawn with the window, in drawing order.</summary>
             public List<ChartIndicatorBase> Windows => window.Renderers;
 
-            public Rectangle DrawingArea => window.PlotRectangle;
+            public Rectangle DrawingArea => window.ClientRectangle;
 
             public void SetBarWidth(double width) { window.BarWidth = width; }
         }

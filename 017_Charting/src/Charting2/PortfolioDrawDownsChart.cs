@@ -546,7 +546,7 @@ namespace Charting2
                 prop.Flags = 0;
                 prop.SelectedIndex = 0;
                 // Доp. свойства
-                prop.LinkedProperties.AddRange(new[] {
+                prop.DependentNames.AddRange(new[] {
                     "property.bodyColor",
                     "property.borderColor",
                     "property.wickColor",

@@ -128,7 +128,6 @@ public partial class MenuItem
         public List<MenuItem> ChildrenItems { get; set; }
         /// <summary>The chart action the item runs (null for a plain localised item).</summary>
         public ContextMenuFactory Action => action_;
-        public List<MenuItem> Children => ChildrenItems;
         protected internal int pos_;
 
         #endregion

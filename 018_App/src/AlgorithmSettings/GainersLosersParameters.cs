@@ -63,8 +63,5 @@ namespace AlgorithmSettings
 
         // The gainers/losers panel's names, as the decoder maps the record: its Comment is the exchange
         // (Market), its Description the currency (Category), its Rank the behaviour.
-        public string Exchange => Market;
-        public Behavior Behavior => GainersLosersMode;
-        public string Currency => Category;
     }
 }

@@ -27,19 +27,13 @@ namespace Algorithms
         /// <summary>The algorithm's id under the names the subscribers pass to AlgorithmCache.Subscribe/Unsubscribe.</summary>
         public long GetId() => Id;
 
-        public long Key => Id;
-
         // The gainers/losers panel's names.
-        public long InstanceId => Id;
 
         public string GetAlgorithmName() => Name;
 
         public AlgorithmType GetAlgorithmType() => Type;
 
         public List<AlgorithmDataRange> GetDataRanges() => DataRanges;
-
-        /// <summary>The high/low list's names: the algorithm's id (its subscription key) and its routes.</summary>
-        public long Algorithm => Id;
 
         public List<int> Routes() => RouteIds;
 

@@ -22,15 +22,6 @@ namespace Algorithms
 
         public IInstrument InstrumentRef;
 
-        /// <summary>The consensus panel's names: the bar length (Percent), the market the instrument belongs to
-        /// (InstrumentGroupId, checked against the account) and the instrument (InstrumentRef).</summary>
-        public double Value => Percent;
-
-        public int MarketId => InstrumentGroupId;
-
-        /// <summary>The instrument, as the consensus rows draw its DisplayName (= Instrument).</summary>
-        public IInstrument Name => InstrumentRef;
-
         public IInstrument Instrument
         {
             get { return InstrumentRef; }

@@ -110,7 +110,7 @@ namespace App.Feeds
             // before any range is requested.
             var request = new DateRangeRequest
             {
-                AccountId = _baseDataCache.LoginInfo.Account.Pin,
+                AccountId = _baseDataCache.LoginInfo.CurrentUser.Pin,
                 StartDate = from,
                 EndDate = to,
             };

@@ -1695,19 +1695,10 @@ namespace Charting
         }
 
         // The names the panels' property lists give these members.
-        public double Minimal { get { return this.MinValue; } set { this.MinValue = value; } }
-        public double Maximal { get { return this.MaxValue; } set { this.MaxValue = value; } }
         public object[] ObjectVariants { get { return this.Items; } set { this.Items = value; } }
-        public string SeparatorGroup { get { return this.Group; } set { this.Group = value; } }
-        public string PropertyComment { get { return this.Description; } set { this.Description = value; } }
-        public string InfoText { get { return this.Tooltip; } set { this.Tooltip = value; } }
-        public int PropertyOrder { get { return this.SortIndex; } set { this.SortIndex = value; } }
         public object[] ArgAsObject { get { return this.Items; } set { this.Items = value; } }
-        public bool Enable { get { return this.IsEnabledFlag; } set { this.IsEnabledFlag = value; } }
         public bool Enabled { get { return this.IsEnabledFlag; } set { this.IsEnabledFlag = value; } }
         public double GetMinimum() { return this.MinValue; }
-        public List<string> LinkedProperties { get { return this.DependentNames; } set { this.DependentNames = value; } }
-        public com.TalnoNor.Trading.util.FileFolderSelectorType Filter { get { return this.SelectorType; } set { this.SelectorType = value; } }
         // The value of the linked property for which this one is shown (CompareValue).
         public int DisplayCondition { get { return this.CompareValue is int v ? v : 0; } set { this.CompareValue = value; } }
         public void SetParentCategory(string parentCategory) { this.ParentGroup = parentCategory; }

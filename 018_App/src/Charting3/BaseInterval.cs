@@ -66,20 +66,8 @@ namespace Charting3
         public double[] Data { get => Values; set => Values = value; }
         public double[] Prices { get => Values; set => Values = value; }
         public double[] candle { get => Values; set => Values = value; }
-        public MainTypes SessionFlag { get => Session; set => Session = value; }
-        public bool LowLiquidity { get => Separated; set => Separated = value; }
-        public long TicksCount { get => TickCount; set => TickCount = value; }
         public double TickVol { get => TickCount; set => TickCount = (long)value; }
-        public int TradeCount { get => QuoteCount; set => QuoteCount = value; }
-        public double Vol { get => Volume; set => Volume = value; }
-        public double RealVolume { get => Volume; set => Volume = value; }
-        public long Timestamp { get => LeftTicks; set => LeftTicks = value; }
-        public long RightTimestamp { get => RightTicks; set => RightTicks = value; }
         public double[] Buffer { get => Values; set => Values = value; }
-        public double LongBuffer { get => Volume; set => Volume = value; }
-        public MainTypes MainType { get => Session; set => Session = value; }
-        public bool IsNegative { get => Separated; set => Separated = value; }
-        public Quote3Message.AgressorFlagType AggressorFlag { get => AgressorFlag; set => AgressorFlag = value; }
         public PackedFieldId? Kind { get => Brokers; set => Brokers = value; }
         public long Sequence { get => SequenceNumber; set => SequenceNumber = (int)value; }
 
@@ -90,12 +78,6 @@ namespace Charting3
         }
         public DateTime LeftTime => new DateTime(LeftTicks);
         public DateTime RightTime => new DateTime(RightTicks);
-
-        /// <summary>
-        /// The bar's open and close times in ticks (its borders).
-        /// </summary>
-        public long OpenTime => LeftTicks;
-        public long CloseTime => RightTicks;
 
         public virtual bool IsEmpty
         {

@@ -58,9 +58,6 @@ namespace Charting3
         public long StartTicks = -1L;
         public long EndTicks = -1L;
 
-        /// <summary>The range's bounds under the names the history loaders use (StartTicks, EndTicks).</summary>
-        public long FromTicks { get => StartTicks; set => StartTicks = value; }
-        public long ToTicks { get => EndTicks; set => EndTicks = value; }
         bool m_ShowOnChart = true;
         bool m_AutoUpdate = true;
         RequestMode m_Mode = RequestMode.Partial;

@@ -679,7 +679,7 @@ namespace Charting3
 
         public bool BeginReloadMe(long fromTicks)
         {
-            var request = new HistoryRequest { Options = timeFrameInfo, FromTicks = fromTicks, ToTicks = com.TalnoNor.Trading.util.Utils.ServerUtcTime.Ticks };
+            var request = new HistoryRequest { Options = timeFrameInfo, StartTicks = fromTicks, EndTicks = com.TalnoNor.Trading.util.Utils.ServerUtcTime.Ticks };
             request.SetInstrument(GetInstrument());
             return BeginReload(barsCount + 1, null, true, request);
         }

@@ -33,14 +33,7 @@ namespace Charting3
         [NonSerialized] public readonly SpreadPlan Plan;
         private bool onlyMainSession;
 
-        /// <summary>
-        /// The spread plan and the price type (the history type: quotes, trades ...) under the
-        /// names the history store reads them by.
-        /// </summary>
-        public SpreadPlan SpreadPlan => Plan;
-
         // Writable like HistoryType itself (the chart forces 1 for cluster selections); the cached hash does not include it.
-        public int PriceType { get => HistoryType; set => HistoryType = value; }
 
 
         public int Period {

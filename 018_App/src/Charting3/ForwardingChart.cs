@@ -625,7 +625,7 @@ namespace Charting3
             double rawH = aggrBI.Values[1];
             double rawL = aggrBI.Values[2];
             double rawC = aggrBI.Values[3];
-            this.UpdateLastBarValues(rawO, rawL, rawC, rawH, aggrBI.Volume, aggrBI.TicksCount);
+            this.UpdateLastBarValues(rawO, rawL, rawC, rawH, aggrBI.Volume, aggrBI.TickCount);
         }
 
         protected Quote3Message CreateQuoteMessage(double last, double lastvol, long time)
@@ -687,10 +687,10 @@ namespace Charting3
 
                 if (message.SessionFlag.HasValue)
                 {
-                    numberedBarItem.SessionFlag = message.SessionFlag.Value;
+                    numberedBarItem.Session = message.SessionFlag.Value;
                 }
 
-                numberedBarItem.TicksCount = 1L;
+                numberedBarItem.TickCount = 1L;
             }
             catch (Exception)
             {

@@ -470,7 +470,7 @@ namespace Charting3 {
 
                 // A low-liquidity bar after a bar with ticks forces a new bar even without a
                 // reversal.
-                bool isGap = bi.LowLiquidity && _lastBar.TickCount > 0;
+                bool isGap = bi.Separated && _lastBar.TickCount > 0;
                 if (lastOpen < lastClose)//бар наверх - закрываем его и если цена продолжает идти наверх создаем новый
                   {
                     // A move further in the same direction only extends the current line. A new
@@ -511,8 +511,8 @@ namespace Charting3 {
                 BaseInterval lastBI = bi;
                 if (lastBI != null) {
                     //для обработки LowLiquidity
-                    interval.SessionFlag = lastBI.SessionFlag;
-                    interval.LowLiquidity = lastBI.LowLiquidity;
+                    interval.Session = lastBI.Session;
+                    interval.Separated = lastBI.Separated;
                 }
 
                 base.ApplyBuiltBar(interval, buildBarsFrom, barState, null, true);
@@ -590,8 +590,8 @@ namespace Charting3 {
             BaseInterval lastBI = bi;
             if (lastBI != null) {
                 //для обработки LowLiquidity
-                interval.SessionFlag = lastBI.SessionFlag;
-                interval.LowLiquidity = lastBI.LowLiquidity;
+                interval.Session = lastBI.Session;
+                interval.Separated = lastBI.Separated;
 
             }
 
@@ -902,7 +902,7 @@ namespace Charting3 {
                     interval = new BaseInterval(data, period, 0);
                 }
                 if (message.SessionFlag != null) {
-                    interval.SessionFlag = message.SessionFlag.Value;
+                    interval.Session = message.SessionFlag.Value;
                 }
                 interval.TickCount = 1;
             } catch (Exception) {

@@ -86,7 +86,7 @@ namespace Charting3
 
             double vol = bi.Volume;
             // Negative real volume is stored as 0.
-            double volReal = bi.RealVolume > 0 ? bi.RealVolume : 0;
+            double volReal = bi.Volume > 0 ? bi.Volume : 0;
 
             // Example: previous open 10 and close 12 give open 11; bi prices 10, 14, 9, 11 give
             // close 11 and high 14.
@@ -100,7 +100,7 @@ namespace Charting3
             // Borders and counts come from bi so the candle covers the same interval.
             newBi.SetBorders(sourceBi.LeftTicks, sourceBi.RightTicks);
             newBi.TickCount = sourceBi.TickCount;
-            newBi.TradeCount = sourceBi.TradeCount;
+            newBi.QuoteCount = sourceBi.QuoteCount;
             ApplyBuiltBar(newBi, buildBarsFrom, barstate, null, false);
         }
     }

@@ -408,7 +408,7 @@ namespace Charting3
             double[] data;
 
             int vol = mutiCashItemContainer.SumBarValues();
-            bi.Vol = mutiCashItemContainer.GetFirstBar().Vol;
+            bi.Volume = mutiCashItemContainer.GetFirstBar().Volume;
 
 
             data = GetCandle(mutiCashItemContainer);

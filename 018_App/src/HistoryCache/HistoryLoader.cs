@@ -58,7 +58,7 @@ namespace HistoryCache
                 bool isDownloadingWholeInterval = false;
                 // An interval ending at or after server "now" is still open, so it is flagged for
                 // the last-bar reload below.
-                if (historyParams.ToTicks >= now)
+                if (historyParams.EndTicks >= now)
                 {
                     isDownloadingWholeInterval = true;
                 }

@@ -316,8 +316,8 @@ namespace HistoryStorage
             int gap = GetPeriodGap(historyParams);
             int chartDataGap = historyParams.Options.DisplayOrder;
             List<string> descriptionFiles = HistoryFiles.GetFilesInRange(GetHistoryFilePath(historyParams), historyParams.StartTime, historyParams.EndTime);
-            long from = historyParams.FromTicks;
-            long to = historyParams.ToTicks;
+            long from = historyParams.StartTicks;
+            long to = historyParams.EndTicks;
 
             // Renko bars (the only local-history kind, HistoryLoader.ShouldUseLocalHistory) are
             // built back from the last bar.

@@ -66,12 +66,12 @@ namespace HistoryStorage
                     {
                         // Only the missing sub-ranges are requested. Example: with 0–100 requested
                         // and 20–60 saved, 0–20 and 60–100 are fetched.
-                        HistoryOperations.MergeIntervals(list, historyParams.FromTicks, historyParams.ToTicks, out _, out var updateList);
+                        HistoryOperations.MergeIntervals(list, historyParams.StartTicks, historyParams.EndTicks, out _, out var updateList);
 
                         foreach (var update in updateList)
                         {
                             var newHistoryParams = new HistoryRequest(historyParams)
-                                { FromTicks = update.FromTicks, ToTicks = update.ToTicks };
+                                { StartTicks = update.FromTicks, EndTicks = update.ToTicks };
 
                             result.Add(newHistoryParams);
                         }
@@ -114,7 +114,7 @@ namespace HistoryStorage
                             // range is narrowed to keep the rest of the range from being marked as
                             // loaded.
                             if (item.IsRecalculated)
-                                touchedRangeHistoryParams.ToTicks =
+                                touchedRangeHistoryParams.EndTicks =
                                     bars[bars.Count - 1].LeftTicks;
 
                             SaveToCache(touchedRangeHistoryParams, bars);
@@ -123,12 +123,12 @@ namespace HistoryStorage
                             if (last == null)
                                 break;
 
-                            item.FromTicks = last.LeftTicks;
+                            item.StartTicks = last.LeftTicks;
 
                             // Example: request 0–1000 with a resume point of 250 gives progress
                             // 75. A zero-length request would divide by zero.
-                            int progress = 100 - (int)((100 * (historyParams.ToTicks - item.FromTicks)) /
-                                (historyParams.ToTicks - historyParams.FromTicks));
+                            int progress = 100 - (int)((100 * (historyParams.EndTicks - item.StartTicks)) /
+                                (historyParams.EndTicks - historyParams.StartTicks));
 
                             if (progress != 0)
                             {

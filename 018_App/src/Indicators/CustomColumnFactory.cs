@@ -334,7 +334,7 @@ namespace Indicators
 					Parent = ChartHost.GetOrCreate(newSymbol, frame, cache, true, true, false);
 
 					TradeApplication app = TradeApplication.Instance;
-					if (app != null && app.Session != null && TimeFrameInfo.SpreadPlan != app.Session.SpreadPlan && CurrentMode == WatchKind.RealTime)
+					if (app != null && app.Session != null && TimeFrameInfo.Plan != app.Session.SelectedSpreadPlan && CurrentMode == WatchKind.RealTime)
 					{
 						long minTime = Period > 0 ? Utils.ServerUtcTime.Ticks - 10 * Period * Utils.LastSequenceNumber : Utils.ServerUtcTime.Ticks - 600L * Utils.LastMessageId;
 						MainSeries.BeginReloadMe(minTime);
@@ -437,10 +437,10 @@ namespace Indicators
 				if (account.DataCache.RouteName == RouteNames.TESTER.ToString())
 				{
 					TradeApplication app = TradeApplication.Instance;
-					plan = app != null && app.Session != null ? app.Session.SpreadPlan : null;
+					plan = app != null && app.Session != null ? app.Session.SelectedSpreadPlan : null;
 				}
 				TimeFrameInfo = TimeFrameInfo.CopyWith(plan);
-				if (TimeFrameInfo.SpreadPlan != plan)
+				if (TimeFrameInfo.Plan != plan)
 					Subscribe(InstrumentDescription, true);
 
 				if (changed && MainSeries != null)
@@ -1458,7 +1458,7 @@ namespace Indicators
 			TradeApplication app = TradeApplication.Instance;
 			if (app != null && app.Session != null)
 			{
-				TimeFrameInfo = TimeFrameInfo.CopyWith(app.Session.SpreadPlan);
+				TimeFrameInfo = TimeFrameInfo.CopyWith(app.Session.SelectedSpreadPlan);
 			}
 
 			report = new StatisticReport(this);

@@ -1118,7 +1118,7 @@ namespace Indicators {
 			if ( this.currentStrategy != null ) {
 				return this.currentStrategy.account;
 			}
-			string userName = this.dataCache.LoginInfo.UserName;
+			string userName = this.dataCache.LoginInfo.Login;
 			if ( string.IsNullOrEmpty( userName ) ) {
 				System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> list = this.dataCache.AccountCache.GetFilteredAccounts(true, true, false);
 				if ( list.Count > 0 ) {

@@ -967,7 +967,7 @@ namespace Indicators
 				if (requestMessage != null && requestMessage.Conditions != null)
 				{
 					ConditionSet conditions = requestMessage.Conditions;
-					if (conditions.FirstOrderType != -1 && conditions.FirstOrderType == 10033)
+					if (conditions.FourthIndex != -1 && conditions.FourthIndex == 10033)
 					{
 						priceText = "AdditionalProperty.stopprice:" + instrument.formatPrice(price, true) + "; ";
 						int direction = (firstSide == 10000) ? 1 : -1;
@@ -976,9 +976,9 @@ namespace Indicators
 						double limitPrice = (double)instrument.CalculatePrice(price, (decimal)Utils.SelectedIndex * (decimal)direction, false);
 						firstLimitText = "AdditionalProperty.Limit price:" + instrument.formatPrice(limitPrice, true) + "; ";
 					}
-					if (conditions.SecondSide != -1)
+					if (conditions.SecondIndex != -1)
 					{
-						secondSide = conditions.SecondSide;
+						secondSide = conditions.SecondIndex;
 						secondOperationText = string.Format("{0}:{1}; ", "AdditionalProperty.operation", ActiveTradeManager.GetOrderSideName(secondSide));
 					}
 					else
@@ -986,14 +986,14 @@ namespace Indicators
 						secondSide = side;
 						secondOperationText = operationText;
 					}
-					if (conditions.SecondTif != -1)
+					if (conditions.FirstIndex != -1)
 					{
-						secondTifText += string.Format("{0}:{1}; ", "AdditionalProperty.tif", ActiveTradeManager.GetTifName(conditions.SecondTif));
+						secondTifText += string.Format("{0}:{1}; ", "AdditionalProperty.tif", ActiveTradeManager.GetTifName(conditions.FirstIndex));
 					}
-					if (conditions.SecondOrderType == 10033 && conditions.SecondLimitOffset != -1d)
+					if (conditions.ThirdIndex == 10033 && conditions.Tolerance != -1d)
 					{
 						int secondDirection = (secondSide == 10000) ? 1 : -1;
-						double secondLimitPrice = (double)instrument.CalculatePrice(stopPrice, (decimal)conditions.SecondLimitOffset * (decimal)secondDirection, false);
+						double secondLimitPrice = (double)instrument.CalculatePrice(stopPrice, (decimal)conditions.Tolerance * (decimal)secondDirection, false);
 						secondLimitText = "AdditionalProperty.Limit price:" + instrument.formatPrice(secondLimitPrice, true) + "; ";
 					}
 					else

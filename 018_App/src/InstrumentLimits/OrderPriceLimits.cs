@@ -79,9 +79,6 @@ namespace InstrumentLimits {
     public global::Trading.PriceLimits.ResultCode CalcType => LimitMeasure;
 
     // The two bands under the names the price-limit margin adds them by.
-    public double BaseValue => UpperLimit;
-
-    public double AddValue => LowerLimit;
 
     public bool IsExactLimit {
       get {
@@ -175,7 +172,7 @@ namespace InstrumentLimits {
 
         case QuoteFeedState.Ready:
         case QuoteFeedState.Degraded:
-          com.TalnoNor.Trading.cache.Account account = TradeHistory.TradeApplication.Instance.Session.CurrentAccount;
+          com.TalnoNor.Trading.cache.Account account = TradeHistory.TradeApplication.Instance.Session.SelectedAccount;
           double dayClose = instrument.InstrumentDayInfo.GetPrevClosePrice(account);
           double accountClose = global::Trading.Orders.InstrumentQuoteState3.TodayClosePriceOf(account, instrument);
           if (double.IsNaN(accountClose) && double.IsNaN(dayClose)) {

@@ -42,8 +42,8 @@ namespace MarketData
             if (token.IsCancellationRequested)
                 return new System.Collections.Generic.List<Charting3.BaseInterval>();
 
-            historyParams.FromTicks = borders.From;
-            historyParams.ToTicks = System.Math.Min(borders.To, quoteSubscriptionTime.Ticks);
+            historyParams.StartTicks = borders.From;
+            historyParams.EndTicks = System.Math.Min(borders.To, quoteSubscriptionTime.Ticks);
             historyParams.Options = BuildHistorySpec(vwapSettings);
 
             System.Collections.Generic.List<Charting3.BaseInterval> bars = TradeHistory.TradeApplication.Instance.FirstConnection?.GetHistory2(historyParams);

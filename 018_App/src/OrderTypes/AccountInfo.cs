@@ -7,7 +7,6 @@ namespace OrderTypes
         public long Number;
         public string Description;
         // The plan's name: its description.
-        public string Name => Description;
 
         /// <summary>
         /// Overwrites both fields from the plan message.

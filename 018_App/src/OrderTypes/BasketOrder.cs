@@ -112,9 +112,6 @@ namespace OrderTypes
 		public ArrayList advancedOrdersParameters;
 
 		// The order's fields under the names the order ticket loads them by.
-		public string Comment => Message;
-
-		public OrderTriggerState TriggerState => SlTpHolder;
 
 		public ProductType ProductType => productType;
 
@@ -1487,11 +1484,11 @@ namespace OrderTypes
 			case 10076:
 				StopSettings = new ConditionSet
 				{
-					SecondSide = Operation,
-					SecondOrderType = 10033,
-					SecondLimitOffset = Utils.SelectedIndex,
-					SecondTif = TimeInForce,
-					FirstOrderType = 10030
+					SecondIndex = Operation,
+					ThirdIndex = 10033,
+					Tolerance = Utils.SelectedIndex,
+					FirstIndex = TimeInForce,
+					FourthIndex = 10030
 				};
 				break;
 			}

@@ -40,9 +40,6 @@ namespace OrderTypes
         public QuoteField src;
         public List<EntryProperty> Properties = new List<EntryProperty>();
 
-        /// <summary>The description's items under the event log panel's name.</summary>
-        public List<EntryProperty> Fields => Properties;
-
         public const string RouteIdKey = "RouteId";
         public const string TradableIdKey = "TradableId";
 
@@ -659,8 +656,6 @@ namespace OrderTypes
         public string Header;
         public object Value;
 
-        public string Name => Header;
-
         public EntryProperty(string Header, string Value)
             : this()
         {
@@ -1008,7 +1003,7 @@ namespace OrderTypes
             {
                 // Messages in the warning state are logged as margin calls, all others as
                 // incoming.
-                source = mes.State != ConnectionState.Warning ? QuoteField.In : QuoteField.MarginCall;
+                source = mes.LogLevel != ConnectionState.Warning ? QuoteField.In : QuoteField.MarginCall;
             }
 
             return new LogEntry(Utils.ServerUtcTime, Localization2.TranslateProperty(mes.Name), description, QuoteField2.Trading, source, account);

@@ -13,8 +13,6 @@ namespace OrderTypes
         public SwitchMode SwitchMode;
         public double Adjustment;
 
-        public ViewMode Mode => ViewMode;
-
         /// <summary>
         /// Values qty at the last price converted to the account base currency, e.g. 10 * 2.5 * 1.1
         /// = 27.5. Returns -1 when the asset, its instrument, the price or the cross rate is

@@ -31,13 +31,8 @@ namespace OrderTypes
         }
 
         // The names other parts give the logged-in user and login.
-        public User User => this.CurrentUser;
-
-        public User Account => this.CurrentUser;
 
         public User GetUser() => this.CurrentUser;
-
-        public string UserName => this.Login;
 
         public void SetLogin(string login)
         {

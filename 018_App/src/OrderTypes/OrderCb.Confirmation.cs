@@ -60,12 +60,12 @@ namespace OrderTypes
             // taken from advancedParams or the mapper.
             if (advancedParams.TimeInForce != null)
             {
-                orderType = advancedParams.TimeInForce.FirstOrderType == -1 ? OrderTypeMapper.GetOrderTypeName(10073) : OrderTypeMapper.GetOrderTypeName(advancedParams.TimeInForce.FirstOrderType);
-                secondOrderOperation = advancedParams.TimeInForce.SecondSide == -1 ? advancedParams.Comment : Localization2.Translate("general.trading." + ActiveTradeManager.GetOrderSideName(advancedParams.TimeInForce.SecondSide));
+                orderType = advancedParams.TimeInForce.FourthIndex == -1 ? OrderTypeMapper.GetOrderTypeName(10073) : OrderTypeMapper.GetOrderTypeName(advancedParams.TimeInForce.FourthIndex);
+                secondOrderOperation = advancedParams.TimeInForce.SecondIndex == -1 ? advancedParams.Comment : Localization2.Translate("general.trading." + ActiveTradeManager.GetOrderSideName(advancedParams.TimeInForce.SecondIndex));
                 // A set second-leg time in force is shown in parentheses, for example "(GTC)", so
                 // it reads as a suffix after the order type.
-                secondOrderTif = advancedParams.TimeInForce.SecondTif == -1 ? advancedParams.ClientId : $"({ActiveTradeManager.GetTifName(advancedParams.TimeInForce.SecondTif)})";
-                secondOrderType = advancedParams.TimeInForce.SecondOrderType == -1 ? OrderTypeMapper.GetOrderTypeName(10073) : OrderTypeMapper.GetOrderTypeName(advancedParams.TimeInForce.SecondOrderType);
+                secondOrderTif = advancedParams.TimeInForce.FirstIndex == -1 ? advancedParams.ClientId : $"({ActiveTradeManager.GetTifName(advancedParams.TimeInForce.FirstIndex)})";
+                secondOrderType = advancedParams.TimeInForce.ThirdIndex == -1 ? OrderTypeMapper.GetOrderTypeName(10073) : OrderTypeMapper.GetOrderTypeName(advancedParams.TimeInForce.ThirdIndex);
             }
 
             // The base values are collected first and then overwritten, so the OCO values always

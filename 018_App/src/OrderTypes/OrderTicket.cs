@@ -578,7 +578,7 @@ namespace OrderTypes
 			else if (OrderType == 10076)
 			{
 				stringPrice = instrument.formatPricePrecision(Price);
-				if (Modifier != null && Modifier.FirstOrderType == 10033)
+				if (Modifier != null && Modifier.FourthIndex == 10033)
 				{
 					// For Modifier kind 10033 a second price is appended, offset by
 					// Utils.SelectedIndex ticks: upward for buys and downward for sells.
@@ -1373,7 +1373,7 @@ namespace OrderTypes
 					if (accounts[i].TimeInForces.ContainsKey(currentInstrumentDescription))
 					{
 						timeInForce = accounts[i].TimeInForces[currentInstrumentDescription].TimeInForce;
-						timeInForceDateTime = accounts[i].TimeInForces[currentInstrumentDescription].ExpireDate;
+						timeInForceDateTime = accounts[i].TimeInForces[currentInstrumentDescription].Time;
 					}
 
 					// A zero amount shows a warning for this account and instrument but does not
@@ -1598,9 +1598,9 @@ namespace OrderTypes
 			Quantity = (double)(decimal)basketOrder.Quantity;
 			DisplayAmount = basketOrder.DisclosedQty;
 
-			if (basketOrder.Comment != null)
+			if (basketOrder.Message != null)
 			{
-				Description = basketOrder.Comment;
+				Description = basketOrder.Message;
 			}
 
 			OrderType = basketOrder.OrderType;
@@ -1660,7 +1660,7 @@ namespace OrderTypes
 				ExpireDate = basketOrder.ExpiryDate;
 			}
 
-			BracketSettings = basketOrder.TriggerState;
+			BracketSettings = basketOrder.SlTpHolder;
 			ProductType = basketOrder.ProductType;
 
 			if (OrderType == 10070)

@@ -185,6 +185,5 @@ namespace OrderTypes
 		// A group order's per-instrument time in force and its expiry.
 		public int TimeInForce => Number;
 
-		public DateTime ExpireDate => Time;
 	}
 }

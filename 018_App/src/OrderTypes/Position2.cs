@@ -503,31 +503,16 @@ namespace OrderTypes
 		public com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus? OptionExerciseStatus => ExerciseStatus;
 
 		/// <summary>
-		/// A leg of another (super) position; its figures count through that position.
-		/// </summary>
-		public bool IsAuxiliary => HasSuperPosition;
-
-		/// <summary>
 		/// Not a holding of its own: a leg of a super position, kept apart from the positions and
 		/// left out of the totals (the exposure view skips it too).
 		/// </summary>
-		public bool isVirtual() => IsAuxiliary;
-
-		/// <summary>
-		/// A trade of a super position (one of its legs), found under PositionKey.
-		/// </summary>
-		public bool IsTrade => HasSuperPosition;
-
-		/// <summary>
-		/// The key the parent (super) position of a trade is found by in the order cache.
-		/// </summary>
-		public string PositionKey => SuperPositionId;
+		public bool isVirtual() => HasSuperPosition;
 
 		/// <summary>
 		/// The user may close the position: it holds an amount and is not a trade of a super
 		/// position (those are closed through the super position).
 		/// </summary>
-		public bool IsClosable => HasAmount && !IsTrade;
+		public bool IsClosable => HasAmount && !HasSuperPosition;
 
 		public bool HasQuote => quoteUpdated;
 

@@ -215,13 +215,6 @@ namespace OrderTypes
 			remove { this.Changed -= value; }
 		}
 
-		public ProductType ProductType => this.ProductCategory;
-
-		public ProductType Product => this.ProductCategory;
-
-		/// <summary>The product type, which picks the lot step a quantity is formatted with (the order tools' and rows' name).</summary>
-		public ProductType QuantityFormat => this.ProductCategory;
-
 		public void AddChangedHandler(EventHandler handler) => this.Changed += handler;
 
 		public void RemoveChangedHandler(EventHandler handler) => this.Changed -= handler;

@@ -24,17 +24,14 @@ namespace OrderTypes
 
         // The names the instrument reads: the allowed order types, and whether only positions
         // may be decreased.
-        public List<int> PrimaryIds => SessionIds;
 
-        public bool IsActive => FeeOnBuyOnly;
-    
         /// <summary>
         /// The Id is set only at construction. A null message would throw on msg.Id before
         /// UpdateFrom's null check is reached.
         /// </summary>
         public SessionInfo(SessionOperationsMessage msg)
         {
-            this.Id = msg.Id;
+            this.Id = msg.RequestId;
             UpdateFrom(msg);
         }
 
@@ -43,7 +40,7 @@ namespace OrderTypes
             if (msg == null)
                 return;
             this.Notes = msg.SessionName;            
-            this.FeeOnBuyOnly = msg.FeeOnBuyOnly;
+            this.FeeOnBuyOnly = msg.IsConfirmed;
             this.Operations = msg.Operations;
             // Holds the message's list itself; no copy is made here.
             this.SessionIds = msg.SessionIds;

@@ -1484,10 +1484,6 @@ namespace OrderTypes
 
         public override int GetOrderType() => this.OrderType;
 
-        public int Type => this.OrderType;
-
-        public string Id => this.PositionId;
-
         public LorbeVik.Cache.Orders.OrderStatus GetStatus() => this.Status;
 
         public double GetTrailingDistance() => this.TrailingOffset;

@@ -84,13 +84,13 @@ namespace OrderTypes
             Identifier = interestMessage.PlanId;
             Kind = interestMessage.Version;
             Title = interestMessage.PlanName;
-            Code = interestMessage.PlanCode;
+            Code = interestMessage.Description;
 
             for (int i = 0; i < interestMessage.Assets.Count; i++)
             {
                 int assetId = interestMessage.Assets[i].AssetId;
 
-                double interestValue = interestMessage.Assets[i].Amount;
+                double interestValue = interestMessage.Assets[i].Rate;
 
                 AssetInterest value;
                 // An existing entry is updated in place, so references already handed out see the

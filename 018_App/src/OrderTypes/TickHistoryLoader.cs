@@ -126,7 +126,7 @@ namespace OrderTypes
 		private Charting3.HistoryRequest CreateRequest(IInstrument instrument, int period, int historyType)
 		{
 			Charting3.HistoryRequest request = new Charting3.HistoryRequest();
-			request.Comment = TradeHistory.TradeApplication.Instance.Session.CurrentAccount.AccountId;
+			request.Comment = TradeHistory.TradeApplication.Instance.Session.SelectedAccount.AccountId;
 			request.SetInstrument(instrument);
 			request.Options = new Charting3.TimeFrameInfo(period, historyType);
 			request.IsSpread = true;

@@ -130,7 +130,6 @@ namespace OrderTypes
 		public long Sequence;
 		public string Source;
 		// The plan's name: its description.
-		public string Name => Source;
 		public void CopyFrom(ChargingPlanMessage message)
 		{
 			Sequence = message.PlanId;
@@ -269,10 +268,10 @@ namespace com.TalnoNor.Trading.cache
 				CrossRate rate = msg.Rates[i];
 				// Zero and NaN rates are skipped, so a bad quote never overwrites the last good
 				// rate for that pair and lookups fall back to 1.0 instead of pricing at zero.
-				if (rate.Rate != 0.0 && !double.IsNaN(rate.Rate))
+				if (rate.Price != 0.0 && !double.IsNaN(rate.Price))
 				{
 					string key = rate.Base + "/" + rate.Quote;
-					crossRatesStorage[key] = rate.Rate;
+					crossRatesStorage[key] = rate.Price;
 				}
 			}
 			OnUpdate();
@@ -543,13 +542,13 @@ namespace com.TalnoNor.Trading.cache
 			{
 				// Zero markups are dropped, so a pair whose markup is zero behaves exactly like a
 				// pair with no entry.
-				if (rate.Rate != 0.0)
+				if (rate.Price != 0.0)
 				{
 					string key = rate.Base + "/" + rate.Quote;
 					string key2 = rate.Quote + "/" + rate.Base;
 					// Both directions, Base/Quote and Quote/Base, get the same value, not its
 					// reciprocal, because these are markup percentages and not exchange rates.
-					dictionary[key] = (dictionary[key2] = rate.Rate);
+					dictionary[key] = (dictionary[key2] = rate.Price);
 				}
 			}
 			return dictionary;

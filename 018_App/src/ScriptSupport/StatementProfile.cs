@@ -30,7 +30,6 @@ public class StatementProfile
     public int    EndColumn => EndY;
     public int    CallNbr => timesCalled;
     public long   WorkingTime => ticks;
-    public string FunctionName => Signature;
     public long   TotalTime => ticks;
     public int    HitCount => timesCalled;
     public int    Line => StartX;

@@ -518,9 +518,6 @@ namespace TradeHistory
 		}
 
 		// The names the login and the data cache give the selected account and spread plan.
-		public Account CurrentAccount => SelectedAccount;
-
-		public SpreadPlan SpreadPlan => SelectedSpreadPlan;
 
 		/// <summary>
 		/// The session's main account: the selected one, else the first account of the active

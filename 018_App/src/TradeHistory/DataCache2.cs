@@ -296,7 +296,7 @@ namespace TradeHistory
 		/// </summary>
 		public string GetCacheItem(CacheItemKind descr)
 		{
-			Account account = TradeApplication.Instance.Session.CurrentAccount;
+			Account account = TradeApplication.Instance.Session.SelectedAccount;
 			switch (descr)
 			{
 			case CacheItemKind.TimeZoneOffset:
@@ -914,7 +914,7 @@ namespace TradeHistory
 
 		public void AddTextMessage(TextMessage mess)
 		{
-			textMessages[mess.Id] = mess;
+			textMessages[mess.Num] = mess;
 			OnAddTextMessage(mess);
 		}
 
@@ -1554,10 +1554,10 @@ namespace TradeHistory
 		{
 			try
 			{
-				Session session = GetSession(msg.SessionId);
+				Session session = GetSession(msg.CalendarId);
 				if (session == null)
 				{
-					session = new Session(msg.SessionId, msg.SessionName);
+					session = new Session(msg.CalendarId, msg.CalendarName);
 					sessions[session.Id] = session;
 				}
 				session.UpdateByMessage(msg);
@@ -2507,7 +2507,7 @@ namespace TradeHistory
 			{
 				value = (riskPlans[message.PlanId] = new RiskPlan());
 			}
-			foreach (RiskPlanData riskPlanList in message.PlanData)
+			foreach (RiskPlanData riskPlanList in message.PlanItems)
 			{
 				productTypes[riskPlanList.Item.ProductType] = true;
 			}
@@ -2794,7 +2794,7 @@ namespace TradeHistory
 					// itself is being stopped, and the reconnect runs on a background thread so
 					// dispatch is not blocked. A stop aimed at another account only goes through
 					// the multi-login notice.
-					if (string.IsNullOrEmpty(scm.Account) || scm.Account == scm.CurrentAccount)
+					if (string.IsNullOrEmpty(scm.Account) || scm.Account == scm.OrderId)
 					{
 						// While a refresh is in progress the stop-connect is dropped instead of
 						// being queued.
@@ -3252,7 +3252,7 @@ namespace TradeHistory
 					ExposureEntry assetDataInfoByName = account.GetAssetDataInfoByName(assetName);
 					if (assetDataInfoByName != null)
 					{
-						ViewMode mode = assetDataInfoByName.Mode;
+						ViewMode mode = assetDataInfoByName.ViewMode;
 						ProductType productType = message.ProductType;
 						// A General view counts only General trades, a Delivery view counts only
 						// Delivery trades, and an All view counts every trade.
@@ -3350,13 +3350,13 @@ namespace TradeHistory
 			if (msg != null)
 			{
 				InstrumentCollection value = null;
-				if (instrumentCollections.TryGetValue(msg.RouteId, out value))
+				if (instrumentCollections.TryGetValue(msg.RequestId, out value))
 				{
 					value.AddAll(msg.Instruments);
 				}
 				else
 				{
-					instrumentCollections.TryAdd(msg.RouteId, new InstrumentCollection(msg.Instruments));
+					instrumentCollections.TryAdd(msg.RequestId, new InstrumentCollection(msg.Instruments));
 				}
 			}
 		}
@@ -3369,7 +3369,7 @@ namespace TradeHistory
 		/// </summary>
 		private void ApplySessionOperations(SessionOperationsMessage msg)
 		{
-			if (sessionInfos.TryGetValue(msg.SessionId, out var value))
+			if (sessionInfos.TryGetValue(msg.RequestId, out var value))
 			{
 				value.UpdateFrom(msg);
 				return;
@@ -3416,7 +3416,7 @@ namespace TradeHistory
 				stringBuilder.AppendLine($"{str2}: {account}");
 			}
 			detailMessage.Data[2] = new string[2] { msgWithValues, message.Text };
-			detailMessage.Severity = message.Severity;
+			detailMessage.Severity = message.Level;
 			stringBuilder.AppendLine("; " + msgWithValues + ": " + message.Text);
 			TradeConnection.RaiseReportMessage(detailMessage);
 			Utils.Log("RiskRuleWarning.Header", stringBuilder.Replace(Environment.NewLine, "; ").ToString(), QuoteField2.Warning, QuoteField.RiskWarning, false);

@@ -56,7 +56,7 @@ namespace TradeHistory
 				dbInterval.Symbol += ":" + historyParams.RouteId;
 			}
 			dbInterval.Period = historyParams.Options.Period;
-			dbInterval.PriceType = historyParams.Options.PriceType;
+			dbInterval.PriceType = historyParams.Options.HistoryType;
 			dbInterval.HistoryParams = historyParams;
 
 			return dbInterval;
@@ -285,7 +285,7 @@ namespace TradeHistory
 				List<TimeRange> savedIntervals = result.Gaps;
 				HistoryDescription dbInterval = result.Description;
 
-				if (historyParams.Options.Period == 0 && historyParams.Options.PriceType == 4)
+				if (historyParams.Options.Period == 0 && historyParams.Options.HistoryType == 4)
 				{
 					result.Bars = dbProvider.LoadQuotes(historyParams, descriptionId, savedIntervals, dbInterval, historyParams.Limit, historyParams.Mode);
 				}

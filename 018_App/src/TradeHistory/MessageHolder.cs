@@ -620,7 +620,7 @@ namespace TradeHistory
         [cb.Preserve]
         private string FormatPriceLimitMargin(IInstrument currentInstrument, ResourceProvider resources, string exp2)
         {
-            var margLong = currentInstrument.Limits.BaseValue + currentInstrument.Limits.AddValue;
+            var margLong = currentInstrument.Limits.UpperLimit + currentInstrument.Limits.LowerLimit;
             double tickCost = currentInstrument.LotSize;
 
             if (currentInstrument.isFutureOrOption())

@@ -2026,7 +2026,7 @@ namespace TradeHistory
             this.RaiseOptionExerciseChanged(pos);
         }
         // Auxiliary positions and the trade-panel connection do not update symbol totals.
-        if (this.dataCache.TradeConnection != TradeApplication.TradePanel.TradeManager && !pos.IsAuxiliary)
+        if (this.dataCache.TradeConnection != TradeApplication.TradePanel.TradeManager && !pos.HasSuperPosition)
           this.UpdateSymbolTotals(pos.Symbol.TradableId, pos.Symbol.RouteId);
       }
     }
@@ -2116,7 +2116,7 @@ namespace TradeHistory
     /// </summary>
     private ConcurrentDictionary<string, Position2> GetPositionMap(Position2 position)
     {
-      if (position.IsAuxiliary)
+      if (position.HasSuperPosition)
       {
         return this.auxiliaryPositions;
       }

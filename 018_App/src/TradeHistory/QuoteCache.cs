@@ -129,9 +129,9 @@ namespace TradeHistory
                     + "$" + timeFrameInfo.HistoryType.ToString()
                     + "$" + timeFrameInfo.ChartDataType.ToString()
                     + "$" + timeFrameInfo.AdditionalKey + "$" + timeFrameInfo.OnlyMainSession.ToString();
-                if (timeFrameInfo.SpreadPlan != null)
+                if (timeFrameInfo.Plan != null)
                 {
-                    sKey += "$" + timeFrameInfo.SpreadPlan.Id;
+                    sKey += "$" + timeFrameInfo.Plan.Id;
                 }
             }
 

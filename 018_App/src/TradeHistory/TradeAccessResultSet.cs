@@ -10,11 +10,6 @@ namespace TradeHistory
     public class TradeAccessResultSet
     {
         public bool IsBlocked;
-        public bool IsAllowed => IsBlocked;
-        public bool TradingAllowed => IsAllowed;
-        public bool Value => IsAllowed;
-        /// <summary>The positions panel's name of IsAllowed.</summary>
-        public bool isActive => IsAllowed;
         public List<TradeAccessResult> Reasons = new List<TradeAccessResult>();
     }
 }

@@ -41,7 +41,7 @@ namespace TradeHistory
             var close = CheckPositionClose(position, ignoreLockTrading);
             if (!close.IsAllowed || position == null)
                 return close;
-            return CheckNewOrder(new List<Account> { position.Account }, position.Instrument, atMarket ? 10031 : 10030, position.ProductType, -1, ignoreLockTrading);
+            return CheckNewOrder(new List<Account> { position.Account }, position.Instrument, atMarket ? 10031 : 10030, position.ProductCategory, -1, ignoreLockTrading);
         }
 
         /// <summary>The positions may be reversed (all: the "reverse all" items): allowed when at least one may.</summary>

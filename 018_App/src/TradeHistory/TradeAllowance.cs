@@ -314,7 +314,7 @@ namespace TradeHistory
 
             // For a trade, the exercise status is read from its parent position, found by key in
             // the position cache.
-            var optionExerciseS = (pos.IsTrade ? pos.DataCache.OpenOrdersCache.FindPositionByKey(pos.PositionKey) : pos).ExerciseStatus;
+            var optionExerciseS = (pos.HasSuperPosition ? pos.DataCache.OpenOrdersCache.FindPositionByKey(pos.SuperPositionId) : pos).ExerciseStatus;
             if (optionExerciseS == com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus.PendingExercise)
                 return TradeAccessResult.Create(IsAllowedResponceReason.NotAllowedPendingForExercise);
 
@@ -471,7 +471,7 @@ namespace TradeHistory
                 return TradeAccessResult.Create(IsAllowedResponceReason.Unknown);
 
             // SL/TP attaches to positions, never to individual trades.
-            if (pos.IsTrade)
+            if (pos.HasSuperPosition)
                 return TradeAccessResult.Create(IsAllowedResponceReason.NotAllowedForTrades);
 
             if (Utils.IsEnabled)
@@ -548,7 +548,7 @@ namespace TradeHistory
             if (pos == null)
                 return TradeAccessResult.Create(IsAllowedResponceReason.Unknown);
 
-            if (pos.IsTrade)
+            if (pos.HasSuperPosition)
                 return TradeAccessResult.Create(IsAllowedResponceReason.NotAllowedForTrades);
 
             if (Utils.IsEnabled)

@@ -597,9 +597,9 @@ namespace TradeHistory
                     User result = null;
                     // An active cache with null LoginInfo throws here, and the catch below turns
                     // that into null.
-                    if (this.activeDataCache?.LoginInfo.User != null)
+                    if (this.activeDataCache?.LoginInfo.CurrentUser != null)
                     {
-                        return this.activeDataCache?.LoginInfo.User;
+                        return this.activeDataCache?.LoginInfo.CurrentUser;
                     }
                     if (result == null && this.DCache != null)
                     {

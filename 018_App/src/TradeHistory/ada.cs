@@ -46,7 +46,7 @@ namespace TradeHistory {
 				return;
 			}
 
-			com.TalnoNor.Trading.cache.SpreadPlan spreadPlan = historyParams.Options.SpreadPlan;
+			com.TalnoNor.Trading.cache.SpreadPlan spreadPlan = historyParams.Options.Plan;
 			int period = historyParams.Options.Period;
 			if (bidBaseIntervals == null || askBaseIntervals == null) {
 				System.Collections.Generic.List<Charting3.BaseInterval> single = bidBaseIntervals ?? askBaseIntervals;
@@ -60,7 +60,7 @@ namespace TradeHistory {
 				// A bid bar with no ask at the same start is left unchanged, and the ask index
 				// does not advance.
 				int indexForAsk = 0;
-				if (historyParams.Options.SpreadPlan != null) {
+				if (historyParams.Options.Plan != null) {
 					for (int i = 0; i < bidBaseIntervals.Count; i++) {
 						Charting3.BaseInterval interval = bidBaseIntervals[i];
 						Charting3.BaseInterval intervalAsk = askBaseIntervals.Count > indexForAsk ? askBaseIntervals[indexForAsk] : null;
@@ -170,7 +170,7 @@ namespace TradeHistory {
 				ConnectionManager.CacheStore.SaveHistory(hp, resultParams.DescriptionId, null);
 				InsertHistoryMessage resultRealTime = new InsertHistoryMessage();
 				resultRealTime.Bars = correctData;
-				resultRealTime.SourceId = hp.Options.PriceType;
+				resultRealTime.SourceId = hp.Options.HistoryType;
 				resultRealTime.Period = hp.Options.Period;
 				resultRealTime.HistoryParams = new Charting3.HistoryRequest(hp);
 				// The copied request is marked as ticks-loaded without changing the caller's
@@ -280,7 +280,7 @@ namespace TradeHistory {
 		}
 
 		public System.Collections.Generic.List<Charting3.BaseInterval> GetBars(long from, long to, Charting3.HistoryRequest hp) {
-			DbTables table = HistoryOperations.GetDbTable(hp.Options.Period, hp.Options.PriceType);
+			DbTables table = HistoryOperations.GetDbTable(hp.Options.Period, hp.Options.HistoryType);
 			HistoryDescription description = this.GetDescriptionParams(hp);
 			int idDescription = this.storage.GetCount(description);
 			return this.storage.LoadPeriodBars(from, to, table, idDescription, hp.Options.Period);
@@ -330,7 +330,7 @@ namespace TradeHistory {
 		}
 
 		public byte[] GetRawBars(Charting3.HistoryRequest hp) {
-			DbTables table = HistoryOperations.GetDbTable(hp.Options.Period, hp.Options.PriceType);
+			DbTables table = HistoryOperations.GetDbTable(hp.Options.Period, hp.Options.HistoryType);
 			HistoryDescription description = this.GetDescriptionParams(hp);
 			int idDescription = this.storage.GetCount(description);
 			return this.storage.GetVolumeTicks(table, idDescription, hp.StartTicks, hp.EndTicks);

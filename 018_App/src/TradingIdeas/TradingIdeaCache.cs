@@ -346,7 +346,7 @@ namespace TradingIdeas
             int routeId = order.RouteId;
 
             cfq msg = new cfq();
-            msg.AccountId = TradeHistory.TradeApplication.Instance.Session.CurrentAccount.AccountId;
+            msg.AccountId = TradeHistory.TradeApplication.Instance.Session.SelectedAccount.AccountId;
             msg.Symbol = tsParams.Title;
             msg.Id = strategy.Id;
             msg.Price = entry.Price;
@@ -441,7 +441,7 @@ namespace TradingIdeas
         public void SendSignalRemoval(TradingSignal signal)
         {
             var dtdMsg = new cfp();
-            dtdMsg.AccountId = TradeHistory.TradeApplication.Instance.Session.CurrentAccount.AccountId;
+            dtdMsg.AccountId = TradeHistory.TradeApplication.Instance.Session.SelectedAccount.AccountId;
             dtdMsg.Id = signal.Id;
             this.dataCache.SendToVendor(dtdMsg);
         }

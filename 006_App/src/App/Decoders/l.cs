@@ -635,10 +635,10 @@ namespace App.Decoders
 			Dictionary<int, string> dictionary;
 			// Creates the per-route code table on first use. Codes are stored by short code, and a
 			// repeated code overwrites the earlier reference in the table.
-			if (!routeDirectory.RouteTable.TryGetValue(message.RouteId, out dictionary))
+			if (!routeDirectory.RouteTable.TryGetValue(message.RequestId, out dictionary))
 			{
 				dictionary = new Dictionary<int, string>();
-				routeDirectory.RouteTable.Add(message.RouteId, dictionary);
+				routeDirectory.RouteTable.Add(message.RequestId, dictionary);
 			}
 			foreach (TalnoNor.Messages.ReferenceFields current in fieldSet.GetGroups<TalnoNor.Messages.ReferenceFields>(55))
 			{

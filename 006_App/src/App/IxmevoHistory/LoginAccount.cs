@@ -183,8 +183,8 @@ namespace App.IxmevoHistory
 
                 property = new DynProperty(_properties[4],
                     (Object)_margincalData, 0, "property.appearance");
-                property.Minimal = 0;
-                property.Maximal = 100;
+                property.MinValue = 0;
+                property.MaxValue = 100;
                 ret.Add(property);
 
                 property = new DynProperty(_properties[5],
@@ -232,8 +232,8 @@ namespace App.IxmevoHistory
 
                 property = new DynProperty(_properties[4],
                     (Object)(100), 0, "property.appearance");
-                property.Minimal = 0;
-                property.Maximal = 100;
+                property.MinValue = 0;
+                property.MaxValue = 100;
                 ret.Add(property);
 
                 property = new DynProperty(_properties[5],

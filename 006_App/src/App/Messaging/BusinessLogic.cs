@@ -97,14 +97,14 @@ namespace App.Messaging
                     HistoryBar bidBar = bidAskStructure.ListBar[index];
                     if (historyParams.GetChart().GetAggregationValue() == 0)
                     {
-                        array[0] = bidBar.Timestamp;
+                        array[0] = bidBar.LeftTicks;
                         // Aggregation 0 means tick data. Type 1001 stores the average of Buffer[0]
                         // and Buffer[1] as both open and high; other types store the larger of the
                         // two. Halving each term before adding keeps the sum from overflowing for
                         // very large values.
                         array[1] = array[2] = (historyParams.GetChart().HistoryType == 1001) ? bidBar.Buffer[0] / 2 + bidBar.Buffer[1] / 2 : Math.Max(bidBar.Buffer[0], bidBar.Buffer[1]);
                         array[3] = 0;
-                        array[4] = array[5] = bidBar.LongBuffer;
+                        array[4] = array[5] = bidBar.Volume;
                         array[6] = bidBar.Volume;
                         resultList.Add(new HistoryBar(array, historyParams.GetChart().GetAggregationValue(), 0));
                         continue; // current bar processing completed
@@ -119,9 +119,9 @@ namespace App.Messaging
                     // A bid bar with no ask bar at the same timestamp is skipped, and the ask
                     // index does not move. An ask bar with a timestamp earlier than the current
                     // bid bar is therefore never matched.
-                    if (bidBar.Timestamp == askBar.Timestamp)
+                    if (bidBar.LeftTicks == askBar.LeftTicks)
                     {
-                        array[0] = bidBar.Timestamp;
+                        array[0] = bidBar.LeftTicks;
                         if (historyParams.GetChart().HistoryType == 1001)
                         {
                             // Type 1001 builds each price field as the average of bid and ask,
@@ -141,7 +141,7 @@ namespace App.Messaging
                             array[3] = Math.Max(bidBar.Buffer[2], askBar.Buffer[2]);
                             array[4] = Math.Min(bidBar.Buffer[3], askBar.Buffer[3]);
                         }
-                        array[5] = bidBar.LongBuffer;
+                        array[5] = bidBar.Volume;
                         resultList.Add(new HistoryBar(array, historyParams.GetChart().GetAggregationValue(), 0));
                         i++;
                     }
@@ -267,8 +267,8 @@ namespace App.Messaging
             {
                 getHistoryReloadIdMsg.SetGetHistoryIDMsg(new ReloadHistoryIdInfo()
                 {
-                    HistoryLoadId = resultMsg.GetSeqNum(),
-                    HistoryLoadIdTimeStamp = resultMsg.GetStartTime()
+                    ReloadId = resultMsg.GetSeqNum(),
+                    ReloadTime = resultMsg.GetStartTime()
                 });
             }
         }
@@ -375,12 +375,12 @@ namespace App.Messaging
                                 long addTicks = 100;
                                 for (; j > 0; j--)
                                 {
-                                    if (list[j].Timestamp != list[i].Timestamp)
+                                    if (list[j].LeftTicks != list[i].LeftTicks)
                                         break;
                                     // Example: three ticks at T become T+200, T+100, T in list
                                     // order. They are written back as raw ticks, not DateTime
                                     // values.
-                                    list[j].Timestamp = new DateTime(list[j].Timestamp + addTicks, DateTimeKind.Utc).Ticks;
+                                    list[j].LeftTicks = new DateTime(list[j].LeftTicks + addTicks, DateTimeKind.Utc).Ticks;
                                     addTicks += 100;
                                 }
                             }
@@ -406,11 +406,11 @@ namespace App.Messaging
                 {
                     if (historyParams.GetDirectionHistory() == HistoryParams.TradeCategory.LoadHistoryForward)
                     {
-                        historyParams.StartTimeStampBar = list[0].Timestamp;
+                        historyParams.StartTimeStampBar = list[0].LeftTicks;
                     }
                     else
                     {
-                        historyParams.EndTimeStampBar = list[list.Count - 1].RightTimestamp;
+                        historyParams.EndTimeStampBar = list[list.Count - 1].RightTicks;
                     }
 
                     historyParams.SetLastHistoryMessageTime(false);
@@ -441,7 +441,7 @@ namespace App.Messaging
                 int i = 0;
                 // Removes leading bars that end before the range start. A bar that overlaps the
                 // start is kept.
-                while (i < data.Count && data[i].RightTimestamp < historyParams.StartTimeStampBar)
+                while (i < data.Count && data[i].RightTicks < historyParams.StartTimeStampBar)
                     i++;
                 if (i > 0)
                     data.RemoveRange(0, i);
@@ -449,7 +449,7 @@ namespace App.Messaging
                 // Stop timestamp bar filter
                 i = data.Count - 1;
                 // Removes trailing bars that begin after the range end.
-                while (i >= 0 && data[i].Timestamp > historyParams.EndTimeStampBar)
+                while (i >= 0 && data[i].LeftTicks > historyParams.EndTimeStampBar)
                     i--;
                 if (i < data.Count - 1)
                     data.RemoveRange(i + 1, data.Count - i - 1);

@@ -138,8 +138,8 @@ namespace TalnoNor.Messages
                     // -2, which gives MainType 2 and IsNegative true. A raw 0x80 reads as -128,
                     // and its absolute value overflows sbyte, so Math.Abs throws
                     // OverflowException.
-                    bar.MainType = (MainTypes)(byte)Math.Abs((sbyte)side.Value);
-                    bar.IsNegative = (sbyte)side.Value < 0;
+                    bar.Session = (MainTypes)(byte)Math.Abs((sbyte)side.Value);
+                    bar.Separated = (sbyte)side.Value < 0;
                 }
 
                 if (historyType == 4)
@@ -147,12 +147,12 @@ namespace TalnoNor.Messages
                     byte? status = tick.GetStatusCode();
                     // A missing status code maps to 255. Every other history type gets -1 instead,
                     // so the two cases stay distinguishable.
-                    bar.AggressorFlag = (Quote3Message.AgressorFlagType)(status.HasValue ? status.Value : 255);
+                    bar.AgressorFlag = (Quote3Message.AgressorFlagType)(status.HasValue ? status.Value : 255);
                     bar.Kind = tick.GetKind();
                 }
                 else
                 {
-                    bar.AggressorFlag = unchecked((Quote3Message.AgressorFlagType)(-1));
+                    bar.AgressorFlag = unchecked((Quote3Message.AgressorFlagType)(-1));
                 }
 
                 short? decimals = tick.GetDecimals();

@@ -1019,7 +1019,7 @@ namespace App.Alerts
                         decimal pointSize;
                         valueNumeric.SetIncrement(pointSize = (decimal)alert.Instrument.PointSize);
                         valueNumeric.AltIncrement = pointSize;
-                        ControlLayout.UiHelper.ApplyNumericIntervals(valueNumeric.InnerControl, alert.Instrument);
+                        ControlLayout.UiHelper.ApplyNumericIntervals(valueNumeric.InnerNumeric, alert.Instrument);
                         valueNumeric.SetMinimum(decimal.MinValue);
 
                         if (isSetValue)
@@ -1037,7 +1037,7 @@ namespace App.Alerts
 
                             if (double.IsNaN(value))
                             {
-                                OnValueChanged(valueNumeric.InnerControl, EventArgs.Empty);
+                                OnValueChanged(valueNumeric.InnerNumeric, EventArgs.Empty);
                             }
 
                         }
@@ -1061,7 +1061,7 @@ namespace App.Alerts
                             valueNumeric.SetValue((decimal)(CurrentInstrument?.Level1.getChangePercent(GetAccount()) ?? 0.01));
                         }
 
-                        valueNumeric.InnerControl.Intervals.Clear();
+                        valueNumeric.InnerNumeric.Intervals.Clear();
                         valueNumeric.SetUnitInPip(false);
                         break;
                     }
@@ -1070,7 +1070,7 @@ namespace App.Alerts
                 // quantity; a missing volume counts as 0.
                 case AlertType.Volume:
                 {
-                    ComboBoxHelper.ApplyQuantitySettings(valueNumeric.InnerControl, alert.Instrument, AppContext.Instance.GetSettings(), GetAccount());
+                    ComboBoxHelper.ApplyQuantitySettings(valueNumeric.InnerNumeric, alert.Instrument, AppContext.Instance.GetSettings(), GetAccount());
 
                     valueNumeric.SetMinimum(valueNumeric.Minimum);
                     valueNumeric.SetMaximum(new decimal(-1, -1, -1, false, (byte)0));
@@ -1080,7 +1080,7 @@ namespace App.Alerts
                         valueNumeric.SetValue(Math.Max((decimal)Utils.ValueOrDefault(alert.Instrument.InstrumentDayInfo.GetVolume(), 0d), valueNumeric.GetMinimum()));
                     }
 
-                    valueNumeric.InnerControl.Intervals.Clear();
+                    valueNumeric.InnerNumeric.Intervals.Clear();
                     valueNumeric.SetUnitInPip(false);
                     break;
                 }

@@ -96,11 +96,11 @@ namespace App.Alerts
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            quickTable.AlternateRowBackColor = ThemeManager.GetInstance().CurrentTheme.Colors.TableAlternativeBackgroundColor;
+            quickTable.AlternateRowBackColor = ThemeManager.GetInstance().ActiveTheme.Colors.TableAlternativeBackgroundColor;
             quickTable.ShowHorizontalGridLines = false;
-            Image img_add = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.bell.png", false);
+            Image img_add = ThemeManager.GetInstance().ActiveTheme.GetBitmap("common_icons.bell.png", false);
             addAlertButton.ApplyImages(img_add, img_add, img_add, img_add, img_add, null, false);
-            addAlertButton.ApplyCustomBackgroundStyle(BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundDefaultColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundHoverColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundDisabledColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundPressedColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundHoverColor));
+            addAlertButton.ApplyCustomBackgroundStyle(BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().ActiveTheme.Colors.Button_Standard_BackgroundDefaultColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().ActiveTheme.Colors.Button_Standard_BackgroundHoverColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().ActiveTheme.Colors.Button_Standard_BackgroundDisabledColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().ActiveTheme.Colors.Button_Standard_BackgroundPressedColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().ActiveTheme.Colors.Button_Standard_BackgroundHoverColor));
             addAlertButton.BackColor = Color.Transparent;
         }
 
@@ -181,7 +181,7 @@ namespace App.Alerts
                 InstrumentAlertRow alert = row.Item as InstrumentAlertRow;
                 if (alert != null)
                 {
-                    Theme theme = ThemeManager.GetInstance().CurrentTheme;
+                    Theme theme = ThemeManager.GetInstance().ActiveTheme;
                         for (int j = 0; j < quickTable.columns.Count; j++)
                         {
                             CellEditorFactory img = null;
@@ -250,14 +250,14 @@ namespace App.Alerts
                         if (alert.Alert.State == AlertState.Waiting)
                         {
                             AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Stop);
-                            img.Image = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_start_default.png", false);
-                            img.HoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_start_hover.png", false);
+                            img.Image = ThemeManager.GetInstance().ActiveTheme.GetBitmap("common_icons.16x16_icon_start_default.png", false);
+                            img.HoverImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap("common_icons.16x16_icon_start_hover.png", false);
                         }
                         else
                         {
                             AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Start);
-                            img.Image = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_default.png", false);
-                            img.HoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_hover.png", false);
+                            img.Image = ThemeManager.GetInstance().ActiveTheme.GetBitmap("common_icons.16x16_icon_stop_default.png", false);
+                            img.HoverImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap("common_icons.16x16_icon_stop_hover.png", false);
                         }
                         alert.Row.RefreshColumns(alert);
                         break;

@@ -498,7 +498,7 @@ namespace App.AutoTrading
 				for (int i = 0; i < subPanels.Count; i++)
 					subPanels[i].ThemeChanged();
 
-			theme = ThemeManager.GetInstance().CurrentTheme;
+			theme = ThemeManager.GetInstance().ActiveTheme;
 
 			layout.ThemeChanged();
 			layout.BackColor = theme.Colors.Window_BackgroundColor;
@@ -538,8 +538,8 @@ namespace App.AutoTrading
 						// draws it in the progress fill colour. The start and stop image follows
 						// the same status test.
 						row.Cells[0, true].HighlightColor = item.Strategy.Mode == 0
-							? ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor
-							: ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
+							? ThemeManager.GetInstance().ActiveTheme.Colors.TableForeColor
+							: ThemeManager.GetInstance().ActiveTheme.Colors.ProgressBar_FillColor;
 
 						row.Cells[1, true].Button.Image = settingsImage;
 						row.Cells[1, true].Button.HoverImage = settingsHoverImage;
@@ -1569,7 +1569,7 @@ namespace App.AutoTrading
 				{
 					autoTradeItem.Row.Cells[index, true].Button.Image = stopImage;
 					autoTradeItem.Row.Cells[index, true].Button.HoverImage = stopHoverImage;
-					autoTradeItem.Row.Cells[0, true].HighlightColor = ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
+					autoTradeItem.Row.Cells[0, true].HighlightColor = ThemeManager.GetInstance().ActiveTheme.Colors.ProgressBar_FillColor;
 					RunStrategyItem(autoTradeItem);
 				}
 				else if (autoTradeItem.Strategy.State == TradingState.Running)
@@ -1577,7 +1577,7 @@ namespace App.AutoTrading
 					StartStrategyItem(autoTradeItem);
 					autoTradeItem.Row.Cells[index, true].Button.Image = startImage;
 					autoTradeItem.Row.Cells[index, true].Button.HoverImage = startHoverImage;
-					autoTradeItem.Row.Cells[0, true].HighlightColor = ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor;
+					autoTradeItem.Row.Cells[0, true].HighlightColor = ThemeManager.GetInstance().ActiveTheme.Colors.TableForeColor;
 				}
 			}
 			else if (index == 3)
@@ -1605,8 +1605,8 @@ namespace App.AutoTrading
 				return;
 
 			row.Cells[0, true].HighlightColor = item.Strategy.Mode == 0
-				? ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor
-				: ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
+				? ThemeManager.GetInstance().ActiveTheme.Colors.TableForeColor
+				: ThemeManager.GetInstance().ActiveTheme.Colors.ProgressBar_FillColor;
 
 			// Every row button uses the same offset of 174.
 			var button = new CellButton

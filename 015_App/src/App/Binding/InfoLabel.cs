@@ -15,7 +15,7 @@ namespace App.Binding
 		{
 			AutoSize = false;
 			Size = new Size(IconSize, IconSize);
-			Image = ThemeManager.Instance.ThemeBrushes.GetBitmap("common_icons.icon_info_default.png", false);
+			Image = ThemeManager.Instance.ActiveTheme.GetBitmap("common_icons.icon_info_default.png", false);
 			Forms2.ToolTipService.Instance().SetToolTip(this, infoText, false, false);
 		}
 	}

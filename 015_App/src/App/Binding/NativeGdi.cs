@@ -21,8 +21,8 @@ namespace App.Binding
             }
             comboBox.DrawSelectItemBackground(e);
             Color color = comboBox.Enabled
-                ? ThemeManager.GetCurrent().ThemeBrushes.Colors.ContentColor
-                : ThemeManager.GetCurrent().ThemeBrushes.Colors.AdvancedCombobox_ForegroundDisabledColor;
+                ? ThemeManager.GetCurrent().ActiveTheme.Colors.ContentColor
+                : ThemeManager.GetCurrent().ActiveTheme.Colors.AdvancedCombobox_ForegroundDisabledColor;
             using (Pen pen = new Pen(color, 1f))
             {
                 DashStyle dashStyle = FindDashStyle(comboBox.Items[e.Index]);

@@ -33,7 +33,7 @@ namespace App.Binding
 					{
 						control = ((App.Trading.Ui.NumericContainer)control).InnerControl;
 					}
-					AdvancedNumeric advancedNumeric = control is App.Trading.Ui.NumericEditor ? ((App.Trading.Ui.NumericEditor)control).Numeric : (control is Forms2.NumericWrapper ? ((Forms2.NumericWrapper)control).Numeric : (AdvancedNumeric)control);
+					AdvancedNumeric advancedNumeric = control is App.Trading.Ui.NumericEditor ? ((App.Trading.Ui.NumericEditor)control).Numeric : (control is Forms2.NumericWrapper ? ((Forms2.NumericWrapper)control).InnerNumeric : (AdvancedNumeric)control);
 					AdvancedNumeric.SetNumericValue(advancedNumeric, Convert.ToDouble(prop.Value));
 					if (prop.TypeCode == AppPaths.FieldType.Numeric && prop.ArgAsObject != null)
 					{
@@ -60,7 +60,7 @@ namespace App.Binding
 			case AppPaths.FieldType.DecimalNumeric:
 				try
 				{
-					AdvancedNumeric.SetNumericValue(((Forms2.NumericWrapper)control).Numeric, ((DecimalValue)prop.Value).ToDecimal());
+					AdvancedNumeric.SetNumericValue(((Forms2.NumericWrapper)control).InnerNumeric, ((DecimalValue)prop.Value).ToDecimal());
 				}
 				catch (Exception ex2)
 				{
@@ -135,7 +135,7 @@ namespace App.Binding
 				// This branch has no try block, so a wrong control or value type throws to the
 				// caller.
 				Actions.ToggleHost toggleHost = control as Actions.ToggleHost;
-				AdvancedNumeric headingUpDnCounter = (((Actions.ToggleHost)control).ValueControl as Forms2.NumericWrapper).Numeric;
+				AdvancedNumeric headingUpDnCounter = (((Actions.ToggleHost)control).ValueControl as Forms2.NumericWrapper).InnerNumeric;
 				doubleValue = prop.Value as BrokerModels.DoubleValue;
 				headingUpDnCounter.TradingNumeric = true;
 				AdvancedNumeric.SetNumericValue(headingUpDnCounter, doubleValue.GetValue());

@@ -122,7 +122,7 @@ namespace App.Binding
 				numericHost.NumericBox.DecimalPlaces = prop.DecimalPlaces;
 				numericHost.NumericBox.Increment = (decimal)prop.Increment;
 				numericHost.NumericBox.AllowMinus = prop.AllowMinus;
-				ToolTipService.GetInstance().SetToolTip(numericHost.NumericBox, prop.InfoText, false, false);
+				ToolTipService.GetInstance().SetToolTip(numericHost.NumericBox, prop.Tooltip, false, false);
 				// Only a Func<decimal> in the first option is used, as the host's value provider;
 				// other option types are ignored.
 				if (prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
@@ -171,7 +171,7 @@ namespace App.Binding
 				{
 					ToggleHost toggleHost = new ToggleHost();
 					number = new AdvancedNumeric();
-					number.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.LinkedProperties);
+					number.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.DependentNames);
 					toggleHost.NumericHost = new NumericWrapper(number);
 					// The toggle writes straight into the DoubleValue. The value must be a
 					// DoubleValue, or this handler throws a NullReferenceException when it is
@@ -187,7 +187,7 @@ namespace App.Binding
 					MenuControl menuControl = new MenuControl();
 					control = menuControl;
 					number = menuControl.GetNumeric();
-					number.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.LinkedProperties);
+					number.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.DependentNames);
 					menuControl.AddMenuItemClickHandler(new EventHandler(HandleMenuItemClick));
 					menuControl.SetAutoExpand(true);
 					menuControl.GetMenuButton().DontDrawAutoExpandArrow = true;
@@ -323,7 +323,7 @@ namespace App.Binding
 				control = new AdvancedLabel();
 				control.Text = (string)prop.Value;
 				control.Height = 60;
-				((AdvancedLabel)control).CustomForeColor = ThemeManager.GetInstance().ThemeBrushes.Colors.LabelCustomForeColor;
+				((AdvancedLabel)control).CustomForeColor = ThemeManager.GetInstance().ActiveTheme.Colors.LabelCustomForeColor;
 				break;
 			case 2:
 				control = new ColorEditor();
@@ -573,11 +573,11 @@ namespace App.Binding
 				FileBrowser fileBrowser = null;
 				if (prop.TypeCode == 56)
 				{
-					fileBrowser = new FileBrowser(prop.Name, prop.Value.ToString(), prop.Filter);
+					fileBrowser = new FileBrowser(prop.Name, prop.Value.ToString(), prop.SelectorType);
 				}
 				else
 				{
-					fileBrowser = new FileBrowser(prop.Value.ToString(), prop.Filter);
+					fileBrowser = new FileBrowser(prop.Value.ToString(), prop.SelectorType);
 				}
 				fileBrowser.InitialFolder = prop.FileFolder;
 				if (prop.Value != null)
@@ -613,7 +613,7 @@ namespace App.Binding
 			case 183:
 				control = new AtgoEditor();
 				((AtgoEditor)control).Value = (AtgoValue)prop.Value;
-				((AtgoEditor)control).Hint = prop.InfoText;
+				((AtgoEditor)control).Hint = prop.Tooltip;
 				((AtgoEditor)control).ColorsChanged += new EventHandler(HandleAtgoChanged);
 				break;
 			case 186:
@@ -712,7 +712,7 @@ namespace App.Binding
 				ValueControl valueControl = new ValueControl();
 				valueControl.AllowAll = prop.AllowAll;
 				valueControl.AllowNone = prop.AllowNone;
-				valueControl.ToolTipText = prop.InfoText;
+				valueControl.ToolTipText = prop.Tooltip;
 				Account account = null;
 				AccountValue accountValue = prop.Value as AccountValue;
 				if (!string.IsNullOrEmpty(accountValue.AccountId))
@@ -800,7 +800,7 @@ namespace App.Binding
 				// (The table's edit handler shape, AfterEditHandler, is also its RowCheckChanged event's.)
 				quickTable.AfterEditItem += new QuickTable.AfterEditHandler(HandleCellValueChanged);
 				quickTable.ColumnChanged += new QuickTable.ColumnChangedHandler(HandleColumnChanged);
-				quickTable.AlternateRowBackColor = ThemeManager.GetInstance().ThemeBrushes.Colors.TableAlternativeBackgroundColor;
+				quickTable.AlternateRowBackColor = ThemeManager.GetInstance().ActiveTheme.Colors.TableAlternativeBackgroundColor;
 				quickTable.Height = 170;
 				quickTable.Name = "quickTable";
 				quickTable.FillEmptySpace = true;
@@ -880,7 +880,7 @@ namespace App.Binding
 					((LoginTestEditor)control).ConnectionStringBox.Text = obj.ToString();
 				}
 				((LoginTestEditor)control).ConnectionStringBox.TextChanged += new EventHandler(HandleTextValidating);
-				((LoginTestEditor)control).ConnectionStringBox.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.LinkedProperties);
+				((LoginTestEditor)control).ConnectionStringBox.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.DependentNames);
 				((LoginTestEditor)control).TestButton.Text = Charting.Localization2.Translate("screen.LoginScreen.Settings.TestButton");
 				((LoginTestEditor)control).TestButton.Style = AdvancedButtonStyle.Standard;
 				break;
@@ -995,8 +995,8 @@ namespace App.Binding
 				{
 					Style = AdvancedButtonStyle.Blue,
 					ImageAlign = ContentAlignment.MiddleCenter,
-					Image = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("j_velnonix.additinal_instrument_list_default.png", false),
-					ImageCheked = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("j_velnonix.additinal_instrument_list_checked.png", false),
+					Image = ThemeManager.GetInstance().ActiveTheme.GetBitmap("j_velnonix.additinal_instrument_list_default.png", false),
+					ImageCheked = ThemeManager.GetInstance().ActiveTheme.GetBitmap("j_velnonix.additinal_instrument_list_checked.png", false),
 					AutoCheckOnClick = true,
 					Tag = prop.Value
 				};
@@ -1075,10 +1075,10 @@ namespace App.Binding
 			// The change handlers find the setting through this Tag. It overwrites any Tag a case
 			// set on the outer control; the inner numeric and text box Tags set in cases 223, 203
 			// and 201 are separate objects and stay.
-			control.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.LinkedProperties);
+			control.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.DependentNames);
 			control.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-			control.ForeColor = ThemeManager.GetInstance().ThemeBrushes.Colors.LabelForeColor;
-			ToolTipService.GetInstance().SetToolTip(control, prop.InfoText, false, false);
+			control.ForeColor = ThemeManager.GetInstance().ActiveTheme.Colors.LabelForeColor;
+			ToolTipService.GetInstance().SetToolTip(control, prop.Tooltip, false, false);
 			// This runs again after the IsNullOrEmpty check above, so the name always ends up as
 			// prop.GetName(). That overrides a Name set inside a case, for example number.Name on
 			// an inner numeric when the outer control is a wrapper.

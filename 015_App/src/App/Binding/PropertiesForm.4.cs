@@ -411,10 +411,10 @@ namespace App.Binding
             }
 
             Rectangle rec = e.Bounds;
-            Pen pen = new Pen(ThemeManager.GetCurrent().ThemeBrushes.Colors.ContentColor);
+            Pen pen = new Pen(ThemeManager.GetCurrent().ActiveTheme.Colors.ContentColor);
             // Disabled combos draw their lines in the theme's disabled foreground colour.
             if (!((AdvancedComboBox)sender).Enabled)
-                pen.Color = ThemeManager.GetCurrent().ThemeBrushes.Colors.AdvancedCombobox_ForegroundDisabledColor;
+                pen.Color = ThemeManager.GetCurrent().ActiveTheme.Colors.AdvancedCombobox_ForegroundDisabledColor;
             StringFormat stringFormat = new StringFormat();
             stringFormat.Alignment = StringAlignment.Near;
             stringFormat.LineAlignment = StringAlignment.Center;
@@ -464,7 +464,7 @@ namespace App.Binding
                 // clearing the text does not write an empty value to the field.
                 if (string.IsNullOrEmpty(src))
                 {
-                    control.BackColor = ThemeManager.GetCurrent().ThemeBrushes.Colors.TextBox_BackGround_Color;
+                    control.BackColor = ThemeManager.GetCurrent().ActiveTheme.Colors.TextBox_BackGround_Color;
                     return;
                 }
                 bool hasAddress = false;
@@ -995,7 +995,7 @@ namespace App.Binding
                 return;
             // The Committed callback runs only when the field has listeners, a target is set and
             // ConnectionField.ShouldNotify agrees. ValueChanged above runs even without a target.
-            if (relation.Field.LinkedProperties.Count > 0 && relation.Target != null && ConnectionField.ShouldNotify(relation.Target, relation.Field, null) && (relation.Committed != null))
+            if (relation.Field.DependentNames.Count > 0 && relation.Target != null && ConnectionField.ShouldNotify(relation.Target, relation.Field, null) && (relation.Committed != null))
             {
                 relation.Committed();
             }

@@ -233,8 +233,8 @@ namespace App.Binding
             if (row.Cells[1, true].RawText.Trim() == string.Empty)
             {
                 const int yOffset = 9;
-                gr.DrawLine(ThemeManager.Instance.ThemeBrushes.Brushes.TableGridPen, row.Bounds.Left + 5, row.Bounds.Top + yOffset, row.Bounds.Right - 9, row.Bounds.Top + yOffset);
-                gr.DrawLine(ThemeManager.Instance.ThemeBrushes.Brushes.WindowBorderFocusedPen, row.Bounds.Left + 5, row.Bounds.Top + yOffset + 1, row.Bounds.Right - 9, row.Bounds.Top + yOffset + 1);
+                gr.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.TableGridPen, row.Bounds.Left + 5, row.Bounds.Top + yOffset, row.Bounds.Right - 9, row.Bounds.Top + yOffset);
+                gr.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.WindowBorderFocusedPen, row.Bounds.Left + 5, row.Bounds.Top + yOffset + 1, row.Bounds.Right - 9, row.Bounds.Top + yOffset + 1);
             }
         }
 
@@ -249,20 +249,20 @@ namespace App.Binding
             {
                 this.previewPanel.ThemeChanged();
             }
-            this.buttonsPanel.TopBorder.SetColor(ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesBorderColor);
-            this.categoriesPanel.RightBorder.SetColor(ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesBorderColor);
+            this.buttonsPanel.TopBorder.SetColor(ThemeManager.Instance.ActiveTheme.Colors.TableSettingsCategoriesBorderColor);
+            this.categoriesPanel.RightBorder.SetColor(ThemeManager.Instance.ActiveTheme.Colors.TableSettingsCategoriesBorderColor);
             if (this.groupTable != null)
             {
                 this.groupTable.ThemeChanged();
-                this.groupTable.GroupForeColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesForeColor;
-                this.groupTable.GroupBackColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesColor;
-                this.groupTable.BackColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesColor;
-                this.groupTable.AlternateRowBackColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesColor;
-                this.groupTable.SelectedGroupForeColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesSelectedForeColor;
-                this.groupTable.SelectedRowBackColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsSelectedCategoriesColor;
+                this.groupTable.GroupForeColor = ThemeManager.Instance.ActiveTheme.Colors.TableSettingsCategoriesForeColor;
+                this.groupTable.GroupBackColor = ThemeManager.Instance.ActiveTheme.Colors.TableSettingsCategoriesColor;
+                this.groupTable.BackColor = ThemeManager.Instance.ActiveTheme.Colors.TableSettingsCategoriesColor;
+                this.groupTable.AlternateRowBackColor = ThemeManager.Instance.ActiveTheme.Colors.TableSettingsCategoriesColor;
+                this.groupTable.SelectedGroupForeColor = ThemeManager.Instance.ActiveTheme.Colors.TableSettingsCategoriesSelectedForeColor;
+                this.groupTable.SelectedRowBackColor = ThemeManager.Instance.ActiveTheme.Colors.TableSettingsSelectedCategoriesColor;
             }
-            this.BackColor = ThemeManager.Instance.ThemeBrushes.Colors.PropertySetupScreen_BackColor;
-            this.contentPanel.SetBackColor(ThemeManager.Instance.ThemeBrushes.Colors.PanelSettingsScreenBackColor);
+            this.BackColor = ThemeManager.Instance.ActiveTheme.Colors.PropertySetupScreen_BackColor;
+            this.contentPanel.SetBackColor(ThemeManager.Instance.ActiveTheme.Colors.PanelSettingsScreenBackColor);
         }
 
         private void OnSelectedGroupChanged(object sender, EventArgs e)
@@ -478,7 +478,7 @@ namespace App.Binding
                 for (int i = 0; i < this.properties.Count; i++)
                 {
                     ConnectionField field = (ConnectionField)this.properties[i];
-                    if (field.LinkedProperties.Count > 0)
+                    if (field.DependentNames.Count > 0)
                     {
                         flag |= ConnectionField.ApplyDependencies(this.properties, field, null);
                     }

@@ -325,7 +325,7 @@ namespace App.ConnectionSetup
                         lbl.Padding = new Padding(0, 13, 0, 0);
                         lbl.Margin = new Padding(3, 0, 3, 0);
                         lbl.AutoSize = true;
-                        lbl.CustomForeColor = ThemeManager.GetInstance().CurrentTheme.Colors.ConfirmationScreen_LabelForegroundColor;
+                        lbl.CustomForeColor = ThemeManager.GetInstance().ActiveTheme.Colors.ConfirmationScreen_LabelForegroundColor;
                         controlsTable.Controls.Add(lbl);
                         // Row index is taken from RowStyles.Count - 1 rather than countOne, so
                         // skipped properties leave no gaps between visible rows.
@@ -358,8 +358,8 @@ namespace App.ConnectionSetup
                         // The value column wraps at 200 pixels wide and at most 400 high, which
                         // keeps a long value from widening the fixed-size form.
                         lbl.MaximumSize = new Size(200, 400);
-                        lbl.CustomForeColor = ThemeManager.GetInstance().CurrentTheme.Colors.ConfirmationScreen_ContentForegroundColor;
-                        lbl.CustomShadowColor = ThemeManager.GetInstance().CurrentTheme.Colors.ContentShadowColor;
+                        lbl.CustomForeColor = ThemeManager.GetInstance().ActiveTheme.Colors.ConfirmationScreen_ContentForegroundColor;
+                        lbl.CustomShadowColor = ThemeManager.GetInstance().ActiveTheme.Colors.ContentShadowColor;
                     }
 
                     for (int countTwo = 0; countTwo < screenData.Length; countTwo++)
@@ -402,7 +402,7 @@ namespace App.ConnectionSetup
             messageLabel.Text = text;
 
             messageLabel.Visible = true;
-            messageLabel.CustomForeColor = ThemeManager.GetInstance().CurrentTheme.Colors.ConfirmationScreen_ContentForegroundColor;
+            messageLabel.CustomForeColor = ThemeManager.GetInstance().ActiveTheme.Colors.ConfirmationScreen_ContentForegroundColor;
             panel1.Controls.Remove(controlsTable);
 
             // Pins the content width to the form's width so a short message does not let the
@@ -422,7 +422,7 @@ namespace App.ConnectionSetup
 
             base.ThemeChanged();
 
-            ThemeColors _tec = ThemeManager.GetInstance().CurrentTheme.Colors;
+            ThemeColors _tec = ThemeManager.GetInstance().ActiveTheme.Colors;
 
             CustomForgroundBrush = BrushLibrary.GetBrush(_tec.ConfirmationScreen_HeaderForegroundColor);
             captionSeparatorPen = BrushLibrary.GetPen(_tec.ConfirmationScreen_HeaderForegroundColor);

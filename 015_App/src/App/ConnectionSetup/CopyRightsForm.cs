@@ -110,7 +110,7 @@ namespace App.ConnectionSetup
             separatorScreen = new SeparatorScreen();
             separatorScreen.Dock = DockStyle.Fill;
             separatorScreen.AutoScroll = true;
-            separatorScreen.SetBackColor(ThemeManager.GetInstance().ThemeBrushes.Colors.ContentBackGroundColor);
+            separatorScreen.SetBackColor(ThemeManager.GetInstance().ActiveTheme.Colors.ContentBackGroundColor);
 
             textArea = new AdvancedLabel();
             textArea.Name = "copyRightsTextBox";

@@ -633,8 +633,8 @@ namespace App.ConnectionSetup
             {
                 node.Button = new __nb14a31754cb0a1fda3aa24c4()
                 {
-                    __n0ba4c84f785259f89a68473d = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
-                    __n3616959b164a22cb0e160b06 = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                    __n0ba4c84f785259f89a68473d = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                    __n3616959b164a22cb0e160b06 = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
                     __n9c7f29816ed8c7568ad47761 = new Action<object>(removeConnectionNode)
                 };
             }
@@ -646,7 +646,7 @@ namespace App.ConnectionSetup
         {
             ConnectionNode node = new ConnectionNode(childConnection.Name);
             node.Tag = childConnection;
-            node.Image = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_subelem_binder.png", false);
+            node.Image = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_subelem_binder.png", false);
             node.Editable = true;
 
             // A child gets the remove button only when its parent is not flagged.
@@ -654,8 +654,8 @@ namespace App.ConnectionSetup
             {
                 node.Button = new __nb14a31754cb0a1fda3aa24c4()
                 {
-                    __n0ba4c84f785259f89a68473d = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
-                    __n3616959b164a22cb0e160b06 = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                    __n0ba4c84f785259f89a68473d = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                    __n3616959b164a22cb0e160b06 = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
                     __n9c7f29816ed8c7568ad47761 = new Action<object>(removeConnectionNode)
                 };
             }
@@ -1046,7 +1046,7 @@ namespace App.ConnectionSetup
         {
             base.ThemeChanged();
 
-            var theme = ThemeManager.Current().ThemeBrushes.Colors;
+            var theme = ThemeManager.Current().ActiveTheme.Colors;
 
             _leftPanel.RightBorder.SetColor(theme.TableSettingsCategoriesBorderColor);
             _bottomPanel.TopBorder.SetColor(theme.TableSettingsCategoriesBorderColor);

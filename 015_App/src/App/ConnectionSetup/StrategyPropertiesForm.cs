@@ -168,7 +168,7 @@ namespace App.ConnectionSetup
 			// panels already exist.
 			if (mainPanel != null)
 			{
-				Color backColor = ThemeManager.GetCurrent().ThemeBrushes.Colors.Window_BackgroundColor;
+				Color backColor = ThemeManager.GetCurrent().ActiveTheme.Colors.Window_BackgroundColor;
 				inputParams.SetBackColor(backColor);
 				mainParams.SetBackColor(backColor);
 			}

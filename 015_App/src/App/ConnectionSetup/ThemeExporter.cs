@@ -13,7 +13,7 @@ namespace App.ConnectionSetup
 		{
 			// For the dark theme, the export takes the theme that GetTheme returns for (1, true)
 			// instead of the current brushes.
-			Theme value = (ThemeManager.Current().ThemeBrushes.Name == "dark") ? ThemeManager.GetTheme(1, true) : ThemeManager.Current().ThemeBrushes;
+			Theme value = (ThemeManager.Current().ActiveTheme.Name == "dark") ? ThemeManager.GetTheme(1, true) : ThemeManager.Current().ActiveTheme;
 
 			var xmlDocument = value.ToXml();
 			string text = Path.Combine(path, "xml", name + ".xml");

@@ -341,7 +341,7 @@ namespace App.ConnectionSetup
         {
             base.ThemeChanged();
             timeFramePropertiesPanel.ApplyTheme();
-            var themeColors = ThemeManager.Current().ThemeBrushes.Colors;
+            var themeColors = ThemeManager.Current().ActiveTheme.Colors;
             favoritesTable.BackColor = favoritesTable.arqn = tableButtonPanel.BackColor = leftPanel.BackColor = propertiesPanel.BackColor = themeColors.ContentBackGroundColor;
             favoritesTable.arqo = themeColors.TimeFrameEditForm_TableRow_BackgroudDefaultColor;
             removeButtonPainter.FillColor = themeColors.TimeFrameEditForm_TableRow_BackgroudHoverColor;

@@ -50,7 +50,7 @@ namespace App.ConnectionSetup {
         public override void ThemeChanged() {
             base.ThemeChanged();
             timeZoneGrid.ThemeChanged();
-            BackColor = ThemeManager.GetInstance().ThemeBrushes.Colors.Window_BackgroundColor;
+            BackColor = ThemeManager.GetInstance().ActiveTheme.Colors.Window_BackgroundColor;
         }
 
         private void ApplyLocalization() {

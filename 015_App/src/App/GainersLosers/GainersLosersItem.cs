@@ -42,7 +42,7 @@ namespace App.GainersLosers
                 // Missing volume and last price become NaN so the column still holds a double; the
                 // label turns NaN into N/A.
                 case 2: return entry.Volume.GetValueOrDefault(double.NaN);
-                case 3: return entry.Exchange;
+                case 3: return entry.Market;
                 case 4: return entry.MinimumChange.GetValueOrDefault(double.NaN);
                 default: return string.Empty;
             }

@@ -703,7 +703,7 @@ namespace PortfolioManagement {
 
         private void OnTabSelectionChanged(TabChangedEventArgs ev)
         {
-            if (ev.__nc8d1243a55dd167cd8b08d55.AttachedControl.Controls.Contains(allocationsPanel))
+            if (ev.RightTab.AttachedControl.Controls.Contains(allocationsPanel))
                 allocationsPanel.RefreshCharts();
         }
 

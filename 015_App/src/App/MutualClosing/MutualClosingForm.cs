@@ -241,10 +241,10 @@ namespace App.MutualClosing
 				string name = "";
 				double total = 0.0;
 
-				ProductType productType = ((Position)list[0]).ProductType;
+				ProductType productType = ((Position)list[0]).ProductCategory;
 				foreach (IPosition item in list)
 				{
-					if (productType != ((Position)item).ProductType)
+					if (productType != ((Position)item).ProductCategory)
 					{
 						return false;
 					}
@@ -418,7 +418,7 @@ namespace App.MutualClosing
 				fields.Account = ((Position)position).GetAccount();
 				fields.SetPlacedFrom(PlacedFrom.OTHER);
 				fields.Operation = global::Charting.ActiveTradeManager.OrderRequestKind.MutualClose;
-				fields.ProductType = ((Position)position).ProductType;
+				fields.ProductType = ((Position)position).ProductCategory;
 				fields.SetPowerOfAttorney(powerOfAttorney);
 				fields.SetReceivedBy(receivedBy);
 				

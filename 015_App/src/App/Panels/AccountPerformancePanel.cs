@@ -1062,13 +1062,13 @@ namespace App.Panels
 
             if (this.mainPanel != null)
             {
-                this.mainPanel.TopSeparator.SetColor(colors.Window_SeparatorTopColor);
+                this.mainPanel.TopBorder.SetColor(colors.Window_SeparatorTopColor);
 
-                this.mainPanel.TopSeparator.BorderColor = colors.Window_SeparatorTopColor;
+                this.mainPanel.TopBorder.OuterColor = colors.Window_SeparatorTopColor;
 
-                this.mainPanel.BottomSeparator.SetColor(colors.Window_SeparatorTopColor);
+                this.mainPanel.BottomBorder.SetColor(colors.Window_SeparatorTopColor);
 
-                this.mainPanel.BottomSeparator.BorderColor = colors.Window_SeparatorTopColor;
+                this.mainPanel.BottomBorder.OuterColor = colors.Window_SeparatorTopColor;
             }
 
             if (button != null)

@@ -32,7 +32,7 @@ namespace App.Panels
             {
                 foreach (object value in values)
                 {
-                    parent.Children.Add(CreateEntry(type, value));
+                    parent.ChildrenItems.Add(CreateEntry(type, value));
                 }
             }
 
@@ -118,10 +118,10 @@ namespace App.Panels
             menuEntries.Add(timeAndSalesEntry);
 
             MenuEntry toolsEntry = CreateEntry(ChartActionType.Tools);
-            toolsEntry.Children.Add(CreateEntry(ChartActionType.ToolsManager));
-            toolsEntry.Children.Add(CreateEntry(ChartActionType.ToolsFavorites));
-            toolsEntry.Children.Add(CreateEntry(ChartActionType.ToolsRecent));
-            toolsEntry.Children.Add(CreateEntry(ChartActionType.Separator));
+            toolsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolsManager));
+            toolsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolsFavorites));
+            toolsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolsRecent));
+            toolsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.Separator));
 
             // Each group entry uses the Tools action type, with the group as its value. This keeps
             // the groups apart from the plain Tools parent and from the individual tool entries
@@ -134,7 +134,7 @@ namespace App.Panels
                 DataCacheToolToolType.Hma,
                 DataCacheToolToolType.Vwma,
                 DataCacheToolToolType.Smma);
-            toolsEntry.Children.Add(movingAveragesEntry);
+            toolsEntry.ChildrenItems.Add(movingAveragesEntry);
 
             MenuEntry oscillatorsEntry = CreateEntry(ChartActionType.Tools, DataCacheToolGroup.Oscillators);
             AddChildren(oscillatorsEntry, ChartActionType.Tools,
@@ -143,7 +143,7 @@ namespace App.Panels
                 DataCacheToolToolType.Stochastic,
                 DataCacheToolToolType.Cci,
                 DataCacheToolToolType.Momentum);
-            toolsEntry.Children.Add(oscillatorsEntry);
+            toolsEntry.ChildrenItems.Add(oscillatorsEntry);
 
             MenuEntry volatilityEntry = CreateEntry(ChartActionType.Tools, DataCacheToolGroup.Volatility);
             AddChildren(volatilityEntry, ChartActionType.Tools,
@@ -156,14 +156,14 @@ namespace App.Panels
                 DataCacheToolToolType.ParabolicSar,
                 DataCacheToolToolType.Adx,
                 DataCacheToolToolType.Aroon);
-            toolsEntry.Children.Add(volatilityEntry);
+            toolsEntry.ChildrenItems.Add(volatilityEntry);
 
             MenuEntry volumeEntry = CreateEntry(ChartActionType.Tools, DataCacheToolGroup.Volume);
             AddChildren(volumeEntry, ChartActionType.Tools,
                 DataCacheToolToolType.Obv,
                 DataCacheToolToolType.VolumeProfile,
                 DataCacheToolToolType.Vwap);
-            toolsEntry.Children.Add(volumeEntry);
+            toolsEntry.ChildrenItems.Add(volumeEntry);
 
             MenuEntry trendEntry = CreateEntry(ChartActionType.Tools, DataCacheToolGroup.Trend);
             AddChildren(trendEntry, ChartActionType.Tools,
@@ -171,7 +171,7 @@ namespace App.Panels
                 DataCacheToolToolType.SuperTrend,
                 DataCacheToolToolType.ZigZag,
                 DataCacheToolToolType.LinearRegression);
-            toolsEntry.Children.Add(trendEntry);
+            toolsEntry.ChildrenItems.Add(trendEntry);
 
             MenuEntry levelsEntry = CreateEntry(ChartActionType.Tools, DataCacheToolGroup.Levels);
             AddChildren(levelsEntry, ChartActionType.Tools,
@@ -180,7 +180,7 @@ namespace App.Panels
                 DataCacheToolToolType.HighLow,
                 DataCacheToolToolType.OpenRange,
                 DataCacheToolToolType.SessionLevels);
-            toolsEntry.Children.Add(levelsEntry);
+            toolsEntry.ChildrenItems.Add(levelsEntry);
 
             MenuEntry statisticsEntry = CreateEntry(ChartActionType.Tools, DataCacheToolGroup.Statistics);
             AddChildren(statisticsEntry, ChartActionType.Tools,
@@ -188,51 +188,51 @@ namespace App.Panels
                 DataCacheToolToolType.Spread,
                 DataCacheToolToolType.Ratio,
                 DataCacheToolToolType.Beta);
-            toolsEntry.Children.Add(statisticsEntry);
+            toolsEntry.ChildrenItems.Add(statisticsEntry);
 
             MenuEntry customEntry = CreateEntry(ChartActionType.Tools, DataCacheToolGroup.Custom);
             AddChildren(customEntry, ChartActionType.Tools,
                 DataCacheToolToolType.Script,
                 DataCacheToolToolType.Formula);
-            toolsEntry.Children.Add(customEntry);
-            toolsEntry.Children.Add(CreateEntry(ChartActionType.Separator));
-            toolsEntry.Children.Add(CreateEntry(ChartActionType.RemoveAllTools));
-            toolsEntry.Children.Add(CreateEntry(ChartActionType.ToolsSettings));
+            toolsEntry.ChildrenItems.Add(customEntry);
+            toolsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.Separator));
+            toolsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.RemoveAllTools));
+            toolsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolsSettings));
             menuEntries.Add(toolsEntry);
 
             MenuEntry windowEntry = CreateEntry(ChartActionType.Window);
             menuEntries.Add(windowEntry);
-            windowEntry.Children.Add(CreateEntry(ChartActionType.CopyImage));
-            windowEntry.Children.Add(CreateEntry(ChartActionType.SaveImage));
-            windowEntry.Children.Add(CreateEntry(ChartActionType.Print));
-            windowEntry.Children.Add(CreateEntry(ChartActionType.ExportData));
-            windowEntry.Children.Add(CreateEntry(ChartActionType.Share));
-            windowEntry.Children.Add(CreateEntry(ChartActionType.OpenInNewWindow));
-            windowEntry.Children.Add(CreateEntry(ChartActionType.Detach));
-            windowEntry.Children.Add(CreateEntry(ChartActionType.FullScreen));
+            windowEntry.ChildrenItems.Add(CreateEntry(ChartActionType.CopyImage));
+            windowEntry.ChildrenItems.Add(CreateEntry(ChartActionType.SaveImage));
+            windowEntry.ChildrenItems.Add(CreateEntry(ChartActionType.Print));
+            windowEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ExportData));
+            windowEntry.ChildrenItems.Add(CreateEntry(ChartActionType.Share));
+            windowEntry.ChildrenItems.Add(CreateEntry(ChartActionType.OpenInNewWindow));
+            windowEntry.ChildrenItems.Add(CreateEntry(ChartActionType.Detach));
+            windowEntry.ChildrenItems.Add(CreateEntry(ChartActionType.FullScreen));
             menuEntries.Add(CreateEntry(ChartActionType.Separator));
 
             // Toolbar entries start disabled. Whether they are enabled is set on each opening from
             // the chart's state.
             MenuEntry toolBarsEntry = CreateEntry(ChartActionType.ToolBars, null, false);
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Main, false));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Timeframes, false));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Symbols, false));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Layouts, false));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Navigation, false));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.Separator));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Drawing, false));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Tools, false));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Indicators, false));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Trading, false));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Orders, false));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.Separator));
-            toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Status, false));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Main, false));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Timeframes, false));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Symbols, false));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Layouts, false));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Navigation, false));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.Separator));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Drawing, false));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Tools, false));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Indicators, false));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Trading, false));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Orders, false));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.Separator));
+            toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Status, false));
             // The Advanced toolbar is offered only outside compact mode. This mirrors the Exit
             // Compact Mode entry, which appears only inside it.
             if (!FeatureToggles.IsCompactMode())
             {
-                toolBarsEntry.Children.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Advanced, false));
+                toolBarsEntry.ChildrenItems.Add(CreateEntry(ChartActionType.ToolBars, ToolBarType.Advanced, false));
             }
             menuEntries.Add(toolBarsEntry);
             menuEntries.Add(CreateEntry(ChartActionType.Separator));
@@ -317,16 +317,16 @@ namespace App.Panels
                             // When a text argument is present, it is formatted into the localized
                             // string, for example to show the current symbol or timeframe.
                             // Otherwise the key is localized on its own.
-                            menuItem.Text = state.TextArgument == null ? Localization2.Translate(state.TextKey) : Localizer.GetString(state.TextKey, state.TextArgument, null);
+                            menuItem.Text = state.TextArgument == null ? Localization2.Translate(state.MenuKey) : Localizer.GetString(state.MenuKey, state.TextArgument, null);
                             menuItem.Enabled = state.Enabled;
-                            menuItem.Visible = state.Visible;
-                            menuItem.Checked = state.Checked;
+                            menuItem.Visible = state.IsVisible;
+                            menuItem.Checked = state.IsChecked;
                             menuItem.ShortcutKeys = state.Shortcut;
                             // The image is replaced only when the state names one. With an empty
                             // name, the item keeps whatever image it already had.
-                            if (!string.IsNullOrEmpty(state.ImageName))
+                            if (!string.IsNullOrEmpty(state.Caption))
                             {
-                                menuItem.Image = AppContext2.Instance.ThemeColors.GetBitmap(state.ImageName, false);
+                                menuItem.Image = AppContext2.Instance.ThemeColors.GetBitmap(state.Caption, false);
                             }
                             // Submenus are refreshed with the same chart, so nested items such as
                             // tool groups get their state in the same pass.

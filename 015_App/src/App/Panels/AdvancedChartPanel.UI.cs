@@ -338,7 +338,7 @@ namespace App.Panels
                 var isAllowed = false;
                 if (quAction != null)
                     isAllowed = quAction.FirewallIsAllowed(new OrderValidationContext
-                        { Request = Instrument, Account = chartControl?.CurrentAccount });
+                        { Request = Instrument, TradingAccount = chartControl?.CurrentAccount });
 
                 // Order buttons on the quantity bar need both the account's binded orders
                 // permission and the firewall check on the action above to pass.
@@ -402,13 +402,13 @@ namespace App.Panels
                     var GroupDrawingTools = "#3#" + Localization2.Translate("property.SeparatorGroup.Additional");
                     property2 = new PropertyItem("property.ChartDrawingToolsToolBar", IsRefreshEnabled, 4, "property.appearance");
                     property2.ParentGroup = GroupDrawingTools;
-                    property2.PropertyOrder = 1;
+                    property2.SortIndex = 1;
                     arrayList.Add(property2);
 
                     property2 = PropertyItem.Find(arrayList, "panel.caption.showHideToolbar");
                     // The toolbar show/hide option is listed only when the chart allows that
                     // action; otherwise it is moved to the hidden group.
-                    if (chartControl.ActionProcessor.GetAdvancedChartActionState(ChartAction.Create(ChartActionType.ShowHideToolbar, ToolBarType.Main, true)).isVisible)
+                    if (chartControl.ActionProcessor.GetAdvancedChartActionState(ChartAction.Create(ChartActionType.ShowHideToolbar, ToolBarType.Main, true)).IsVisible)
                     {
                         property2.ParentGroup = GroupDrawingTools;
                     }
@@ -425,7 +425,7 @@ namespace App.Panels
                             var separatorVisibility = "#0#" + Localization2.Translate("property.VisibilitySeparatorGroup");
 
                             property2 = new PropertyItem("property.chart.showingOE", ShowOrderEntry, 4, "property.Chart OE");
-                            property2.PropertyOrder = 0;
+                            property2.SortIndex = 0;
                             property2.ParentGroup = separatorVisibility;
                             // These IDs are the options tied to the show order entry switch, so
                             // the editor can link them to it.
@@ -446,7 +446,7 @@ namespace App.Panels
                             var groupQuickTrading = "#2#" + Localization2.Translate("property.SeparatorGroup.QuickTrading");
 
                             property2 = new PropertyItem("property.OE_ShowBuyMarketSellMarket", _orderEntry.IsAdvancedCommentVisible, 4, "property.Chart OE");
-                            property2.PropertyOrder = 1;
+                            property2.SortIndex = 1;
                             property2.ParentGroup = groupQuickTrading;
                             // The quick trading options are read-only while the side panel is
                             // shown.
@@ -456,13 +456,13 @@ namespace App.Panels
                             if (AdvancedOrderEntry.CanChangeCloseReverseOrder)
                             {
                                 property2 = new PropertyItem("property.OE_ShowSellBidBuyASk", _orderEntry.IsLimitButtonVisible, 4, "property.Chart OE");
-                                property2.PropertyOrder = 2;
+                                property2.SortIndex = 2;
                                 property2.ParentGroup = groupQuickTrading;
                                 property2.IsReadOnly = ShowOrderEntry;
                                 arrayList.Add(property2);
 
                                 property2 = new PropertyItem("property.OE_AddBidAddAsk", _orderEntry.IsMarketButtonVisible, 4, "property.Chart OE");
-                                property2.PropertyOrder = 3;
+                                property2.SortIndex = 3;
                                 property2.ParentGroup = groupQuickTrading;
                                 property2.IsReadOnly = ShowOrderEntry;
                                 arrayList.Add(property2);
@@ -475,7 +475,7 @@ namespace App.Panels
                             if (!Localizer.IsHidden("panel.newOrderEntry.closePosButton"))
                             {
                                 property2 = new PropertyItem("OE_ClosePos", _orderEntry.ClosePosButtonVisible, 4, "property.Chart OE");
-                                property2.PropertyOrder = 6;
+                                property2.SortIndex = 6;
                                 property2.AddValue(Localization2.Translate("panel.newOrderEntry.closePosButton"));
                                 property2.ParentGroup = groupViewButtons;
                                 arrayList.Add(property2);
@@ -485,7 +485,7 @@ namespace App.Panels
                             {
                                 property2 = new PropertyItem("OE_ReversePos", _orderEntry.ReversePosButtonVisible, 4, "property.Chart OE");
                                 property2.AddValue(Localization2.Translate("panel.newOrderEntry.reversePosButton"));
-                                property2.PropertyOrder = 7;
+                                property2.SortIndex = 7;
                                 property2.ParentGroup = groupViewButtons;
                                 arrayList.Add(property2);
                             }
@@ -494,7 +494,7 @@ namespace App.Panels
                             {
                                 property2 = new PropertyItem("OE_CancelBids", _orderEntry.CancelBidsButtonVisible, 4, "property.Chart OE");
                                 property2.AddValue(Localization2.Translate("panel.newOrderEntry.cancelBidsButton"));
-                                property2.PropertyOrder = 9;
+                                property2.SortIndex = 9;
                                 property2.ParentGroup = groupViewButtons;
                                 arrayList.Add(property2);
                             }
@@ -503,7 +503,7 @@ namespace App.Panels
                             {
                                 property2 = new PropertyItem("OE_CancelAsks", _orderEntry.CancelAsksButtonVisible, 4, "property.Chart OE");
                                 property2.AddValue(Localization2.Translate("panel.newOrderEntry.cancelAsksButton"));
-                                property2.PropertyOrder = 10;
+                                property2.SortIndex = 10;
                                 property2.ParentGroup = groupViewButtons;
                                 arrayList.Add(property2);
                             }
@@ -512,7 +512,7 @@ namespace App.Panels
                             {
                                 property2 = new PropertyItem("OE_CancelAll", _orderEntry.CancelAllButtonVisible, 4, "property.Chart OE");
                                 property2.AddValue(Localization2.Translate("panel.newOrderEntry.cancelAllButton"));
-                                property2.PropertyOrder = 11;
+                                property2.SortIndex = 11;
                                 property2.ParentGroup = groupViewButtons;
                                 arrayList.Add(property2);
                             }
@@ -520,7 +520,7 @@ namespace App.Panels
                             var groupWidth = "#1#" + Localization2.Translate("property.SeparatorGroup.SeparatorOEWidth");
 
                             property2 = new PropertyItem("OE_ShowSLTP", _orderEntry.IsCareModeEnabled, 4, "property.Chart OE");
-                            property2.PropertyOrder = 5;
+                            property2.SortIndex = 5;
                             property2.ParentGroup = groupWidth;
                             property2.IsReadOnly = ShowOrderEntry;
                             // The stop-loss/take-profit option is offered only when the server
@@ -555,7 +555,7 @@ namespace App.Panels
                     // Toolbar settings are saved only while the chart reports the visibility
                     // action as visible.
                     if (chartControl.ActionProcessor.
-                        GetAdvancedChartActionState(ChartAction.Create(ChartActionType.Visibility, null, true)).isVisible)
+                        GetAdvancedChartActionState(ChartAction.Create(ChartActionType.Visibility, null, true)).IsVisible)
                     {
                         arrayList.AddRange(_primaryToolbar.Properties);
                         arrayList.AddRange(_secondaryToolbar.Properties);

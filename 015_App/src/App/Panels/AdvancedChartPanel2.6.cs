@@ -262,15 +262,15 @@ namespace App.Panels
 							editFastOrderBarPanel = new NumericInput();
 							editFastOrderBarPanel.TradingNumeric = true;
 							editFastOrderBarPanel.ThemeChanged();
-							((Control)editFastOrderBarPanel.InnerControl).KeyDown += OnInlineEditorKey;
-							((Control)editFastOrderBarPanel.InnerControl).LostFocus += OnContentPanelLayout;
+							((Control)editFastOrderBarPanel.InnerNumeric).KeyDown += OnInlineEditorKey;
+							((Control)editFastOrderBarPanel.InnerNumeric).LostFocus += OnContentPanelLayout;
 						}
 						((Control)editFastOrderBarPanel).Location = rectArea.Value.Location;
 						((Control)editFastOrderBarPanel).Size = rectArea.Value.Size;
-						((Control)editFastOrderBarPanel.InnerControl).Tag = order;
+						((Control)editFastOrderBarPanel.InnerNumeric).Tag = order;
 						// The price editor is re-bound for every edit because the order held in
 						// Tag and the instrument may have changed.
-						ComboBoxHelper.BindOrderPriceEditor(editFastOrderBarPanel.InnerControl, getInstrument(), Core.GetSettings(), GetAccount());
+						ComboBoxHelper.BindOrderPriceEditor(editFastOrderBarPanel.InnerNumeric, getInstrument(), Core.GetSettings(), GetAccount());
 
 						// Converts the order quantity into the unit shown in the editor. In lots
 						// mode the raw quantity is used as it is; otherwise it is multiplied by
@@ -284,7 +284,7 @@ namespace App.Panels
 						// chart.
 						customToolStripContainer1.ContentPanel.Controls.Add(editFastOrderBarPanel);
 						((Control)editFastOrderBarPanel).BringToFront();
-						((Control)editFastOrderBarPanel.InnerControl).Focus();
+						((Control)editFastOrderBarPanel.InnerNumeric).Focus();
 					}
 					break;
 				case ScreenAction.ShowCancelAllFastOrdersHandler:

@@ -319,7 +319,7 @@ namespace App.Panels
                 // active window's plot area, converted to a time value. For example, with a right
                 // edge at 800 px the marker gets the time value found at 790 px. The anchor
                 // depends on the current scroll and zoom.
-                marker.Points[0][0] = this.chartControl.MainWindow.TimeAxis.PixelToValue(this.chartControl.MainWindow.PlotRectangle.Right - 10);
+                marker.Points[0][0] = this.chartControl.MainWindow.TimeAxis.PixelToValue(this.chartControl.MainWindow.ClientRectangle.Right - 10);
                 // The price sets the marker's vertical level, and Points[0] is its only anchor
                 // point here.
                 marker.Points[0][1] = price;

@@ -115,11 +115,11 @@ namespace App.Panels
                 {
                     ChartActionState advancedChartActionState = chartProcessor.GetAdvancedChartActionState(advancedChartActionType);
                     ((ToolStripItem)item).Enabled = advancedChartActionState.Enabled;
-                    ((ToolStripMenuItem)item).Checked = advancedChartActionState.Checked;
-                    ((ToolStripItem)item).Text = (string.IsNullOrEmpty(advancedChartActionState.ImageName) ? Localization2.Translate(advancedChartActionState.Name) : null);
-                    ((ToolStripItem)item).Visible = advancedChartActionState.Visible;
+                    ((ToolStripMenuItem)item).Checked = advancedChartActionState.IsChecked;
+                    ((ToolStripItem)item).Text = (string.IsNullOrEmpty(advancedChartActionState.Caption) ? Localization2.Translate(advancedChartActionState.MenuKey) : null);
+                    ((ToolStripItem)item).Visible = advancedChartActionState.IsVisible;
                     // Any non-string warning is treated as no warning.
-                    string text = advancedChartActionState.Warning as string;
+                    string text = advancedChartActionState.Payload as string;
                     if (text != null)
                     {
                         ((ToolStripItem)item).Text += "   ";
@@ -139,7 +139,7 @@ namespace App.Panels
                     }
                     else
                     {
-                        ((ToolStripItem)item).ToolTipText = Localization2.Translate(advancedChartActionState.ToolTip);
+                        ((ToolStripItem)item).ToolTipText = Localization2.Translate(advancedChartActionState.ButtonKey);
                         item.ShowIcon = false;
                         ((ToolStripItem)item).Image = null;
                     }
@@ -149,7 +149,7 @@ namespace App.Panels
                         // The settings tooltip is read from the settings action's own state, not
                         // from the toggle action.
                         advancedChartActionState = chartProcessor.GetAdvancedChartActionState(advancedChartActionType2);
-                        item.SettingsIconToolTip = Localization2.Translate(advancedChartActionState.ToolTip);
+                        item.SettingsIconToolTip = Localization2.Translate(advancedChartActionState.ButtonKey);
                     }
                 }
             }
@@ -171,29 +171,29 @@ namespace App.Panels
             ChartActionState advancedChartActionState3 = chartProcessor.GetAdvancedChartActionState(chartActionType);
             // The settings icon is shown only if the settings action reported itself visible when
             // the item was built. RefreshItems never adds or removes it later.
-            bool hasSettings = advancedChartActionState2.Visible;
+            bool hasSettings = advancedChartActionState2.IsVisible;
             // Only the plain volume profile entry gets the extra right-hand icon, which toggles
             // the value-chart data tool.
             bool flag = actionPair.Key.ActionType == ChartActionType.VolumeProfile;
-            ChartActionMenuItem tooltipToolStripMenuItem = new ChartActionMenuItem(Localization2.Translate(advancedChartActionState.Name), hasSettings ? "components.buttons.04_toolbar_settings_button_default.png" : null, hasSettings ? "components.buttons.04_toolbar_settings_button_hover.png" : null, flag ? advancedChartActionState3.ImageName : null, flag ? advancedChartActionState3.HoverImageName : null);
+            ChartActionMenuItem tooltipToolStripMenuItem = new ChartActionMenuItem(Localization2.Translate(advancedChartActionState.MenuKey), hasSettings ? "components.buttons.04_toolbar_settings_button_default.png" : null, hasSettings ? "components.buttons.04_toolbar_settings_button_hover.png" : null, flag ? advancedChartActionState3.Caption : null, flag ? advancedChartActionState3.HintKey : null);
             tooltipToolStripMenuItem.UseCustomToolTip = true;
-            ((ToolStripItem)tooltipToolStripMenuItem).ToolTipText = Localization2.Translate(advancedChartActionState.ToolTip);
+            ((ToolStripItem)tooltipToolStripMenuItem).ToolTipText = Localization2.Translate(advancedChartActionState.ButtonKey);
             ((ToolStripItem)tooltipToolStripMenuItem).Enabled = advancedChartActionState.Enabled;
             ((ToolStripItem)tooltipToolStripMenuItem).Tag = actionPair;
-            ((ToolStripMenuItem)tooltipToolStripMenuItem).Checked = advancedChartActionState.Checked;
+            ((ToolStripMenuItem)tooltipToolStripMenuItem).Checked = advancedChartActionState.IsChecked;
             ((ToolStripItem)tooltipToolStripMenuItem).Click += OnItemClick;
             // An icon click is ignored unless the item is currently showing warningIcon.
             tooltipToolStripMenuItem.MouseClickOnIconRect(OnIconRectClick);
             if (hasSettings)
             {
                 tooltipToolStripMenuItem.IconRectClick(OnSettingsIconClick);
-                tooltipToolStripMenuItem.SettingsIconToolTip = Localization2.Translate(advancedChartActionState2.ToolTip);
+                tooltipToolStripMenuItem.SettingsIconToolTip = Localization2.Translate(advancedChartActionState2.ButtonKey);
             }
 
             if (flag)
             {
                 tooltipToolStripMenuItem.RightIconClick(OnRightIconClick);
-                tooltipToolStripMenuItem.RightIconToolTip = Localization2.Translate(advancedChartActionState3.ToolTip);
+                tooltipToolStripMenuItem.RightIconToolTip = Localization2.Translate(advancedChartActionState3.ButtonKey);
             }
 
             return tooltipToolStripMenuItem;

@@ -528,7 +528,7 @@ namespace App.Panels
 			// When the selection resolves to one of the cache's multi-instruments, the item is
 			// denied with the synthetic-instrument reason. prevDescription is the last description
 			// seen in the loop, which at this point equals every other non-null row's description.
-			if (Core.AccountData.GetInstrumentCache().MultiInstruments.Contains(prevDescription))
+			if (Core.AccountData.GetInstrumentCache().PortfolioCache.Contains(prevDescription))
 			{
 				MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic")), null);
 				return;

@@ -805,7 +805,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 // autosize, so it is kept in saves but not shown.
                 legacyItems.Add(new PropertyItem("property.autosize", accountLinkFilter.IsInteractive, 4, accountLinkFilter.AutoSizeColumns ? "property.appearance" : "property.hidden")
                 {
-                    PropertyOrder = 1
+                    SortIndex = 1
                 });
 
                 // AutoSort is shown only when a sort exists, either a default one or a chosen
@@ -813,7 +813,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 bool avail = accountLinkFilter.AutoSortAvailable && (accountLinkFilter.HasDefaultSort || accountLinkFilter.SortColumnIndex != -1);
                 legacyItems.Add(new PropertyItem("property.AutoSort", accountLinkFilter.AutoSort, 4, avail ? "property.appearance" : "property.hidden")
                 {
-                    PropertyOrder = 2
+                    SortIndex = 2
                 });
 
                 // The combo labels map to stored grid-line values out of order: none is 3, all is
@@ -827,26 +827,26 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     0),
                     new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.gridType.horisontal"), 
                     1)},
-                    PropertyOrder = -10
+                    SortIndex = -10
                     });
                 // The total-row option exists only for tables that allow a total row.
                 if (accountLinkFilter.AllowTotal)
                 {
                     legacyItems.Add(new PropertyItem("property.totalShow", accountLinkFilter.AllowReorder, 4, "property.appearance")
                     {
-                        PropertyOrder = 4
+                        SortIndex = 4
                     });
 
                 }
 
                 legacyItems.Add(new PropertyItem("Font", accountLinkFilter.Font, 26, "property.appearance")
                 {
-                    PropertyOrder = -15
+                    SortIndex = -15
                 });
 
                 legacyItems.Add(new PropertyItem("sortLocked", accountLinkFilter.SortLocked, 4, "property.hidden")
                 {
-                    PropertyOrder = 3
+                    SortIndex = 3
                 });
 
                 // The table's saved state is added last, after the named properties.
@@ -881,7 +881,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         "property.backgroundColors", 
                         colorProperties, 183, "property.colors_param")
                     {
-                        PropertyOrder = i++
+                        SortIndex = i++
                     };
                     list.Add(prop);
 
@@ -892,7 +892,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         "property.gridColors", 
                         colorProperties, 183, "property.colors_param")
                     {
-                        PropertyOrder = i++
+                        SortIndex = i++
                     };
                     list.Add(prop);
 
@@ -904,7 +904,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                             "parentRowColors", 
                             colorProperties, 183, "property.colors_param")
                         {
-                            PropertyOrder = i++
+                            SortIndex = i++
                         };
                         list.Add(prop);
                     }
@@ -916,7 +916,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         new ColorPair(color01, color00), 183, 
                         "property.colors_param")
                     {
-                        PropertyOrder = i++
+                        SortIndex = i++
                     };
                     list.Add(prop);
 
@@ -928,7 +928,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         183, 
                         accountLinkFilter.AlternateRowsEnabled ? "property.colors_param" : "property.hidden")
                         {
-                            PropertyOrder = i++
+                            SortIndex = i++
                         };
                     // This tag lets an empty fore colour be written back on apply. Without it, an
                     // empty value leaves the current colour unchanged.
@@ -943,7 +943,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         183,
                         (int)accountLinkFilter.DisplayMode == 0 ? "property.hidden" : "property.colors_param")
                         {
-                            PropertyOrder = i++
+                            SortIndex = i++
                         };
                     
                     list.Add(prop);
@@ -956,7 +956,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         183, 
                         accountLinkFilter.HeaderVisible ? "property.colors_param" : "property.hidden")
                         {
-                            PropertyOrder = i++
+                            SortIndex = i++
                         };
                     list.Add(prop);
 
@@ -968,7 +968,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         183, 
                         accountLinkFilter.AllowTotal ? "property.colors_param" : "property.hidden")
                         {
-                            PropertyOrder = i++
+                            SortIndex = i++
                         };
 
                     list.Add(prop);

@@ -130,7 +130,7 @@ namespace App.Panels
                         return item != null
                                    ? PriceFormatter.FormatVolume(
                                        item.Instrument, (double)_, SessionSettings.IsQuantityInLots,
-                                       item.ProductType)
+                                       item.ProductCategory)
                                    : (SessionSettings.IsQuantityInLots
                                           ? ((double)_).ToString()
                                           : ((double)_).ToString("N0"));
@@ -207,7 +207,7 @@ namespace App.Panels
                         }
                         return string.Empty;
                     case 10:
-                        return InstrumentFormatter.FormatProductType(item.GetInstrumentInfo(), item.ProductType);
+                        return InstrumentFormatter.FormatProductType(item.GetInstrumentInfo(), item.ProductCategory);
                     default:
                         return null;
                 }
@@ -269,7 +269,7 @@ namespace App.Panels
                         // so this column mixes value types.
                         return oco != null ? (object)Instruments2.OrderTypeText.GetText(oco.GetOrderType(), null) : -1;
                     case 10:
-                        return item.ProductType;
+                        return item.ProductCategory;
                     default:
                         return null;
                 }

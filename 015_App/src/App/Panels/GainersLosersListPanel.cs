@@ -652,13 +652,13 @@ namespace App.Panels
                                                       new ComboItem(Charting.Localization2.Translate ("property.gridType.vertical"),0),
                                                       new ComboItem(Charting.Localization2.Translate ("property.gridType.horisontal"),1)
                                               },
-                PropertyOrder = 0
+                SortIndex = 0
             };
             this.tableProperties.Add(gridShow);
 
             gridShow = new PropertyItem("property.autosize", tableControlGainers.IsInteractive, 4, tableControlGainers.AutoSizeColumns ? "property.appearance" : "property.hidden")
             {
-                PropertyOrder = 1
+                SortIndex = 1
             };
             this.tableProperties.Add(gridShow);
         }
@@ -747,13 +747,13 @@ namespace App.Panels
                 Color fontColor = tableControlGainers.tableColumns[0].ForeColor;
                 colorOption = new ColorPair(tableControlGainers.tableColumns[0].BackColor, fontColor);
                 property = new PropertyItem("Externalpanels.GainersLosersList.Property.GainersColor", colorOption, 183, "property.colors_param");
-                property.PropertyOrder = order++;
+                property.SortIndex = order++;
                 arrayList.Add(property);
 
                 fontColor = tableControlLosers.tableColumns[0].ForeColor;
                 colorOption = new ColorPair(tableControlLosers.tableColumns[0].BackColor, fontColor);
                 property = new PropertyItem("Externalpanels.GainersLosersList.Property.LosersColor", colorOption, 183, "property.colors_param");
-                property.PropertyOrder = order;
+                property.SortIndex = order;
                 arrayList.Add(property);
 
                 return arrayList;
@@ -893,7 +893,7 @@ namespace App.Panels
 
             if (panelGainersHolder != null)
             {
-                this.panelGainersHolder.Separator.SetColor(AppContext2.Instance.ThemeColors.Colors.GainersLosersPanel_PanelSeparatorColor);
+                this.panelGainersHolder.TopBorder.SetColor(AppContext2.Instance.ThemeColors.Colors.GainersLosersPanel_PanelSeparatorColor);
             }
         }
 
@@ -926,19 +926,19 @@ namespace App.Panels
             List<GainersLosersData> gainers = new List<GainersLosersData>();
             List<GainersLosersData> losers = new List<GainersLosersData>();
             List<string> exchanges = new List<string>();
-            foreach (GainersLosersData item in gainersLosersMessage.DataItems)
+            foreach (GainersLosersData item in gainersLosersMessage.Legs)
             {
                 if (!CanShowItem(item))
                 {
                     continue;
                 }
 
-                if (!exchanges.Contains(item.Exchange))
+                if (!exchanges.Contains(item.Market))
                 {
-                    exchanges.Add(item.Exchange);
+                    exchanges.Add(item.Market);
                 }
 
-                if (item.Behavior == Behavior.Winning)
+                if (item.GainersLosersMode == Behavior.Winning)
                 {
                     gainers.Add(item);
                 }
@@ -954,7 +954,7 @@ namespace App.Panels
             this.losers = losers;
             // Used by FilterTop; when the message has no top count, the lists are shown
             // unfiltered.
-            this.topCount = gainersLosersMessage.TopCount;
+            this.topCount = gainersLosersMessage.SortOrder;
             this.FillExchanges(exchanges);
             this.UpdateGainersLosersTables();
         }
@@ -1133,7 +1133,7 @@ namespace App.Panels
 
             IEnumerable<GainersLosersData> filteredData = items.Where(item =>
             {
-                if (exchanges.Contains(item.Exchange))
+                if (exchanges.Contains(item.Market))
                 {
                     if (item.DataRange.HasValue)
                     {
@@ -1146,10 +1146,10 @@ namespace App.Panels
 
             if (behavior == Behavior.Winning)
             {
-                filteredData = filteredData.OrderByDescending(item => item.Threshold).ThenBy(item => item.Exchange);
+                filteredData = filteredData.OrderByDescending(item => item.Threshold).ThenBy(item => item.Market);
             } else
             {
-                filteredData = filteredData.OrderBy(item => item.Threshold).ThenBy(item => item.Exchange);
+                filteredData = filteredData.OrderBy(item => item.Threshold).ThenBy(item => item.Market);
             }
 
             // Take tolerates a count larger than the list, so fewer items simply produce fewer
@@ -1166,7 +1166,7 @@ namespace App.Panels
             var instrumentDescriptionsCache = Core2.AppContext.Instance.AccountData.DCache.TradeRiskCache;
             string exchange = gainerLoserData.Interval.ToString();
             int instrumentId = gainerLoserData.InstrumentId;
-            string curreancy = gainerLoserData.Currency;
+            string curreancy = gainerLoserData.Category;
             // When DataValidation is set, the item is shown only if the instrument data exists
             // with the true flag and does not exist with the false flag. Otherwise it needs the
             // data with the false flag.
@@ -1196,9 +1196,9 @@ namespace App.Panels
                 instances.Sort((x, y) => x.GetAlgorithmName().CompareTo(y.GetAlgorithmName()));
                 foreach (Algorithm2 nextInstance in instances)
                 {
-                    ComboItem newItem = new ComboItem(nextInstance.GetAlgorithmName(), nextInstance.InstanceId);
+                    ComboItem newItem = new ComboItem(nextInstance.GetAlgorithmName(), nextInstance.Id);
                     algorithmsCombobox.Items.Add(newItem);
-                    if (nextInstance.InstanceId == this.selectedAlgorithmId)
+                    if (nextInstance.Id == this.selectedAlgorithmId)
                     {
                         selectedIndex = algorithmsCombobox.Items.IndexOf(newItem);
                     }

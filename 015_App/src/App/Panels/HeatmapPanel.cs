@@ -385,8 +385,8 @@ namespace App.Panels
         /// </summary>
         private async void toolbarTabStrip_SelectAnotherItemByClosed(TabChangedEventArgs ev)
         { 
-            InstrumentList newInstrumentList = ev?.NewSelectedTabItem?.Tag as InstrumentList;
-            InstrumentList oldInstrumentList = ev?.OldSelectedTabItem?.Tag as InstrumentList;
+            InstrumentList newInstrumentList = ev?.RightTab?.Tag as InstrumentList;
+            InstrumentList oldInstrumentList = ev?.LeftTab?.Tag as InstrumentList;
             // With no session, account data or TickChecker the handler returns early, so nothing
             // is subscribed or loaded.
             var oecAlgorithnsHandler = AppContext.Instance?.AccountData?.DCache?.TickChecker;

@@ -532,7 +532,7 @@ namespace App.Panels
             {
                 foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetItems(AlgorithmType.HighLowbyLogic))
                 {
-                    highVolAlgorithmCacheItemCollection.AddPanel(this, cacheItem.Algorithm);
+                    highVolAlgorithmCacheItemCollection.AddPanel(this, cacheItem.Id);
                 }
             }
         }
@@ -544,7 +544,7 @@ namespace App.Panels
             {
                 foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetItems(AlgorithmType.HighLowbyLogic))
                 {
-                    highVolAlgorithmCacheItemCollection.RemovePanel(this, cacheItem.Algorithm);
+                    highVolAlgorithmCacheItemCollection.RemovePanel(this, cacheItem.Id);
                 }
             }
         }

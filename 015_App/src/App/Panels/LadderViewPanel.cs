@@ -592,7 +592,7 @@ namespace App.Panels
                 string sep = $"#2#{Charting.Localization2.Translate("property.SeparatorGroup.QuickTrading")}";
                 PropertyItem p = new PropertyItem("property.OE_ShowBuyMarketSellMarket", (object)advancedOrderEntryPanel.IsAdvancedCommentVisible, BooleanPropertyType, "property.appearance")
                 {
-                    PropertyOrder = 0,
+                    SortIndex = 0,
                     ParentGroup = sep
                 };
                 l.Add(p);
@@ -603,13 +603,13 @@ namespace App.Panels
                 {
                     p = new PropertyItem("property.OE_ShowSellBidBuyASk", (object)advancedOrderEntryPanel.IsLimitButtonVisible, BooleanPropertyType, "property.appearance")
                     {
-                        PropertyOrder = 1,
+                        SortIndex = 1,
                         ParentGroup = sep
                     };
                     l.Add(p);
                     p = new PropertyItem("property.OE_AddBidAddAsk", (object)advancedOrderEntryPanel.IsMarketButtonVisible, BooleanPropertyType, "property.appearance")
                     {
-                        PropertyOrder = 2,
+                        SortIndex = 2,
                         ParentGroup = sep
                     };
                     l.Add(p);
@@ -623,7 +623,7 @@ namespace App.Panels
                 {
                     p = new PropertyItem("OE_ClosePos", (object)advancedOrderEntryPanel.ClosePosButtonVisible, BooleanPropertyType, "property.appearance");
                     p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.closePosButton"));
-                    p.PropertyOrder = 0;
+                    p.SortIndex = 0;
                     p.ParentGroup = sep;
                     l.Add(p);
                 }
@@ -632,7 +632,7 @@ namespace App.Panels
                 {
                     p = new PropertyItem("OE_ReversePos", (object)advancedOrderEntryPanel.ReversePosButtonVisible, BooleanPropertyType, "property.appearance");
                     p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton"));
-                    p.PropertyOrder = 1;
+                    p.SortIndex = 1;
                     p.ParentGroup = sep;
                     l.Add(p);
                 }
@@ -641,7 +641,7 @@ namespace App.Panels
                 {
                     p = new PropertyItem("OE_CancelBids", (object)advancedOrderEntryPanel.CancelBidsButtonVisible, BooleanPropertyType, "property.appearance");
                     p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton"));
-                    p.PropertyOrder = 2;
+                    p.SortIndex = 2;
                     p.ParentGroup = sep;
                     l.Add(p);
                 }
@@ -649,7 +649,7 @@ namespace App.Panels
                 {
                     p = new PropertyItem("OE_CancelAsks", (object)advancedOrderEntryPanel.CancelAsksButtonVisible, BooleanPropertyType, "property.appearance");
                     p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton"));
-                    p.PropertyOrder = 3;
+                    p.SortIndex = 3;
                     p.ParentGroup = sep;
                     l.Add(p);
                 }
@@ -657,7 +657,7 @@ namespace App.Panels
                 {
                     p = new PropertyItem("OE_CancelAll", (object)advancedOrderEntryPanel.CancelAllButtonVisible, BooleanPropertyType, "property.appearance");
                     p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton"));
-                    p.PropertyOrder = 4;
+                    p.SortIndex = 4;
                     p.ParentGroup = sep;
                     l.Add(p);
                 }

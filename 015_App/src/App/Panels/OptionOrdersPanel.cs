@@ -178,16 +178,16 @@ namespace App.Panels
 
                 // Orders of type 10076 add nothing. Types 10073 and 10034 get their price from the
                 // special-order helper, and all others from the regular one.
-                if (rowOrder.CurrentOrder.Type != 10076)
+                if (rowOrder.CurrentOrder.OrderType != 10076)
                 {
                     double price;
-                    if (rowOrder.CurrentOrder.Type != 10073 && rowOrder.CurrentOrder.Type != 10034)
+                    if (rowOrder.CurrentOrder.OrderType != 10073 && rowOrder.CurrentOrder.OrderType != 10034)
                     {
-                        price = Utils.GetCorrectOrderPrice(rowOrder.CurrentOrder.Type, ((TradeItem)rowOrder.CurrentOrder).Transfer, rowOrder.CurrentOrder.Price);
+                        price = Utils.GetCorrectOrderPrice(rowOrder.CurrentOrder.OrderType, ((TradeItem)rowOrder.CurrentOrder).Transfer, rowOrder.CurrentOrder.Price);
                     }
                     else
                     {
-                        price = Utils.GetCorrectSpecialOrderPrice(rowOrder.CurrentOrder.Type, ((TradeItem)rowOrder.CurrentOrder).Transfer, rowOrder.CurrentOrder.Price);
+                        price = Utils.GetCorrectSpecialOrderPrice(rowOrder.CurrentOrder.OrderType, ((TradeItem)rowOrder.CurrentOrder).Transfer, rowOrder.CurrentOrder.Price);
                     }
 
                     // The price is rounded to a whole number before it is multiplied into the

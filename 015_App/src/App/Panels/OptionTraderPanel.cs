@@ -391,7 +391,7 @@ namespace App.Panels
 			ordersPanel.Visible = false;
 			testOnPaperPanel.Visible = false;
 			Control control = null;
-			switch ( ev.Tab?.Tag as OptionTab? )
+			switch ( ev.RightTab?.Tag as OptionTab? )
 			{
 			case OptionTab.Positions:
 				control = positionsPanel;
@@ -412,7 +412,7 @@ namespace App.Panels
 
 		private void OnOptionTabChanged( TabChangedEventArgs ev )
 		{
-			ShowOptionTab( (OptionTab)ev.Tab.Tag );
+			ShowOptionTab( (OptionTab)ev.RightTab.Tag );
 		}
 
 		/// <summary>

@@ -120,7 +120,7 @@ namespace App.Panels
             scrollablePanel.__na2947e4386b7e5b26af900c4(backColor = AppContext2.Instance.ThemeColors.Colors.ProductsCatalougeBackgroundColor);
             BackColor = backColor;
             topPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.ProductsCatalougeHeaderBackgroundColor;
-            topPanel.BottomSeparator.__nfc1d8b21400e86e10f31e64b = AppContext2.Instance.ThemeColors.Colors.ProductsCatalougeBackgroundColor;
+            topPanel.BottomBorder.OuterColor = AppContext2.Instance.ThemeColors.Colors.ProductsCatalougeBackgroundColor;
 
             infoIcon = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png");
             textBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.TableForeColor);

@@ -206,7 +206,7 @@ namespace App.Panels
 				return;
 			}
 
-			else if (report == null || report.m_Tables.Count == 0 || report.m_Tables[0].Rows.Count == 0)
+			else if (report == null || report.Tables.Count == 0 || report.Tables[0].Rows.Count == 0)
 			{
 				prvStatus.StatusType = StatusType.error;
 				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.noData");
@@ -330,7 +330,7 @@ namespace App.Panels
 				int row = 1;
 
 				//Add sheets, table by table included
-				foreach (ReportTable tbl in lastReport.m_Tables)
+				foreach (ReportTable tbl in lastReport.Tables)
 				{
 					string tableName = Charting.Localization2.Translate(tbl.Name);
 					if (!string.IsNullOrEmpty(tbl.Description))
@@ -490,11 +490,11 @@ namespace App.Panels
 			repName = !string.IsNullOrEmpty(repParams.ReportName) ? repParams.ReportName : "";
 			repName = Charting.Localization2.Translate(repName);
 			countRecords = -1;
-			if (report.m_Tables.Count > 0)
+			if (report.Tables.Count > 0)
 			{
 				// The record count is the first table's row count minus one, e.g. 11 rows give
 				// "(10)". An empty report leaves the count at -1 and no suffix.
-				countRecords = report.m_Tables[0].Rows.Count - 1;
+				countRecords = report.Tables[0].Rows.Count - 1;
 				repName += " (" + countRecords + ")";
 			}
 		}
@@ -707,7 +707,7 @@ namespace App.Panels
 				sb.Append(GetReportHeader(repParams, countRecords));
 			}
 
-			foreach (ReportTable tbl in report.m_Tables)
+			foreach (ReportTable tbl in report.Tables)
 			{
 				string tableName = "";
 
@@ -981,7 +981,7 @@ namespace App.Panels
 				}
 
 				List<DataTableResult> toExportTable = new List<DataTableResult>();
-				foreach (var rep in report.m_Tables)
+				foreach (var rep in report.Tables)
 				{
 					string tableName;
 					var langResult = Localizer.HasKey("AdditionalProperty." + rep.Name);

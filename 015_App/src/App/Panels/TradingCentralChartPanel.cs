@@ -196,9 +196,9 @@ namespace App.Panels
             var y = (int)window.PriceScale.PriceToY(lValue);
             // The label and line are drawn only when y lies inside the values rectangle, edges
             // included.
-            if (y >= window.PlotRectangle.Y)
+            if (y >= window.ClientRectangle.Y)
             {
-                if (y <= window.PlotRectangle.Bottom)
+                if (y <= window.ClientRectangle.Bottom)
                 {
                     var txtSize = gr.MeasureString(text, _textFont).ToSize();
                     // The padding around the text gives the plate its size. For example, text
@@ -206,12 +206,12 @@ namespace App.Panels
                     // with its bottom 3 px above the line.
                     txtSize.Width += 8;
                     txtSize.Height += 4;
-                    var rect = new Rectangle(window.PlotRectangle.Right - txtSize.Width - 3,
+                    var rect = new Rectangle(window.ClientRectangle.Right - txtSize.Width - 3,
                                              y - txtSize.Height - 3, txtSize.Width, txtSize.Height);
                     AppContext2.DrawText(gr, rect, 7, text, _textFontBrush, _textBackgroundColor, null, false,
                         _stringFormat, _textFont, TextBackgroundMode.drawTextOnBackground, Point.Empty, 0, 0);
 
-                    gr.DrawLine(pen, window.ViewLeft, y, window.PlotRectangle.Right, y);
+                    gr.DrawLine(pen, window.ViewLeft, y, window.ClientRectangle.Right, y);
                 }
             }
 

@@ -110,8 +110,8 @@ namespace App.Panels
 			request.SetInstrument(instrument);
 			request.Options = new Parties.TimeFrame(period, historyType);
 			// The picker values are sent as raw DateTime ticks with no time zone conversion.
-			request.FromTicks = wvi.Value.Ticks;
-			request.ToTicks = wvi.ToValue.Ticks;
+			request.StartTicks = wvi.Value.Ticks;
+			request.EndTicks = wvi.ToValue.Ticks;
 			foreach (Parties.__na8d1d99ed35773c2630e31ed item in Core2.__ndedc5a2273d8f4a8068139f1.__n512f9b27a7439f3bfa36efd1().__n5b5c7bac50107a9dff4f4a2a(request).__ncba34405cb8d4589c33b8d85)
 			{
 				// The casts below depend on the returned items matching the branch picked above; a

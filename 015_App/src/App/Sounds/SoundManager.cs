@@ -50,7 +50,7 @@ public class SoundManager
 			AppPaths.ConnectionField item = new AppPaths.ConnectionField("property.Enable Sounds", SoundsEnabled, 4, "property.Options")
 			{
 				IsVisible = true,
-				PropertyOrder = 55
+				SortIndex = 55
 			};
 			item.ActiveDependencies.AddRange(SoundKeys);
             if (!global::Localization.Localizer.IsHidden("property.DisableStartEndSounds"))
@@ -63,7 +63,7 @@ public class SoundManager
                 item = new AppPaths.ConnectionField("property.DisableStartEndSounds", DisableStartEndSounds, 4, "property.Options")
                 {
                     IsVisible = true,
-                    PropertyOrder = 56
+                    SortIndex = 56
                 };
                 list.Add(item);
             }

@@ -973,8 +973,8 @@ namespace TalnoNor.Workspaces
                 icoName = "c_workspaces_toolbar.tabs.16x16_icon_lock_default.png";
                 icoHover = "c_workspaces_toolbar.tabs.16x16_icon_lock_hover.png";
             }
-            item.InactiveActionImage = item.ActionImage = ThemeManager.GetInstance().ThemeBrushes.GetBitmap(icoName, false);
-            item.InactiveActionImageHover = item.ActionImageHover = ThemeManager.GetInstance().ThemeBrushes.GetBitmap(icoHover, false);
+            item.InactiveActionImage = item.ActionImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap(icoName, false);
+            item.InactiveActionImageHover = item.ActionImageHover = ThemeManager.GetInstance().ActiveTheme.GetBitmap(icoHover, false);
         }
 
         private static void UpdateWorkspaceNameProperty(string filename)

@@ -68,7 +68,7 @@ namespace Trading.Orders2
             this.Text = title;
             this.m_GTDLabel.Text = label;
             base.KeyPreview = true;
-            this.BackColor = ThemeManager.getInstance().ThemeBrushes.Colors.Window_BackgroundColor;
+            this.BackColor = ThemeManager.getInstance().ActiveTheme.Colors.Window_BackgroundColor;
             GtdDateSelectorForm.ConfigureDatePicker(this.m_GTDDatePicker, useMinDate, useTime, maxDate);
             base.Controls.Add(this.m_GTDDatePicker);
             this.m_GTDDatePicker.Bounds = new Rectangle(11, 40, 200, 25);

@@ -218,10 +218,6 @@ namespace App.Runtime
 
         public static ThemeManager GetCurrentSkin() { return Instance; }
 
-        public Theme CurrentTheme => ActiveTheme;
-
-        public Theme ThemeBrushes => ActiveTheme;
-
         public ThemeColors ThemePalette => ActiveTheme.Colors;
 
         public ThemeColors Palette => ActiveTheme.Colors;

@@ -73,7 +73,7 @@ namespace App.ChartButtons
             // The buttons are laid out right to left on every draw: Month at 3 px from the right
             // edge, then each next one 6 px to its left, all 3 px from the top. This follows the
             // window being resized.
-            _MonthButton.Location = new Point(window.AreaRectangle.Right - 3 - _MonthButton.Width, 3);
+            _MonthButton.Location = new Point(window.ClientRectangle.Right - 3 - _MonthButton.Width, 3);
             _DaysButton.Location = new Point(_MonthButton.X - 6 - _DaysButton.Width, 3);
             _HoursButton.Location = new Point(_DaysButton.X - 6 - _HoursButton.Width, 3);
 

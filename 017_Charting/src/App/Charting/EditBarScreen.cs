@@ -41,8 +41,8 @@ namespace App.Charting {
 		/// </summary>
 		internal EditBarScreen(AdvancedChartControl chart, ExtraDataSeries series, int index, double leftTime, double rightTime) : base() {
 			this.InitializeComponent();
-			this.separatorPanel.Separator.BottomColor = App.Runtime.ThemeManager.Current2().ThemePalette.Window_SeparatorBottomColor;
-			this.separatorPanel.Separator.SetTopColor(App.Runtime.ThemeManager.Current2().ThemePalette.Window_SeparatorTopColor);
+			this.separatorPanel.TopBorder.InnerColor = App.Runtime.ThemeManager.Current2().ThemePalette.Window_SeparatorBottomColor;
+			this.separatorPanel.TopBorder.SetTopColor(App.Runtime.ThemeManager.Current2().ThemePalette.Window_SeparatorTopColor);
 			chartControl = chart;
 			this.series = series;
 			this.ApplyTranslations();

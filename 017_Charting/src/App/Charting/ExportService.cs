@@ -209,8 +209,8 @@ namespace App.Charting
                                     // range includes it.
                                     if (historyParams.HasRange)
                                     {
-                                        if (interval.LeftTicks >= historyParams.FromTicks
-                                            && interval.LeftTicks < historyParams.ToTicks)
+                                        if (interval.LeftTicks >= historyParams.StartTicks
+                                            && interval.LeftTicks < historyParams.EndTicks)
                                         {
                                             intervals.Add(interval);
                                         }
@@ -341,7 +341,7 @@ namespace App.Charting
                             // Column 0 holds the timestamp in DateTime ticks. A value outside
                             // DateTime's range throws and ends the export as a failure.
                             long ticks = (long)cfi[i, 0];
-                            if (!historyParams.HasRange || (ticks >= historyParams.FromTicks && ticks <= historyParams.ToTicks))
+                            if (!historyParams.HasRange || (ticks >= historyParams.StartTicks && ticks <= historyParams.EndTicks))
                             {
                                 DateTime dateTime = new DateTime(ticks);
 

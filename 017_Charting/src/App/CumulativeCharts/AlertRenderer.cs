@@ -75,7 +75,7 @@ namespace App.CumulativeCharts
 
 		public override bool ProcessMouseDown(ChartHitMouseEventArgs e)
 		{
-			if (!Visible || e?.Window == null || !isMouseOver || advancedChart.CurrentInstrument == null || !e.Window.DrawCrossHair)
+			if (!Visible || e?.CursorInObject == null || !isMouseOver || advancedChart.CurrentInstrument == null || !e.CursorInObject.DrawCrossHair)
 				return base.ProcessMouseDown(e);
 
 			int visualTradingType = HistoryServices.HistoryMapper.GetHistoryType(advancedChart.HistoryType, advancedChart.CurrentInstrument);
@@ -99,16 +99,16 @@ namespace App.CumulativeCharts
 		{
 			// This branch calls the base mouse-down handler, not mouse-move, when the renderer
 			// does not apply.
-			if (!Visible || (e?.Window == null || !e.Window.DrawCrossHair))
+			if (!Visible || (e?.CursorInObject == null || !e.CursorInObject.DrawCrossHair))
 				return base.ProcessMouseDown(e);
 
-			Rectangle rect = e.Window.ClientRectangle;
+			Rectangle rect = e.CursorInObject.ClientRectangle;
 			// The hover strip is 17 pixels wide at the right edge of the window plus the border
 			// width.
 			const double width = 16;
 			double rightOffset = width + 1;
 			int xAddNewAlert = rect.X + rect.Width - (int)rightOffset;
-			var addAlertToolTipRect = new Rectangle(xAddNewAlert, rect.Y, (int)(rightOffset + e.Window.borderSize), rect.Height);
+			var addAlertToolTipRect = new Rectangle(xAddNewAlert, rect.Y, (int)(rightOffset + e.CursorInObject.borderSize), rect.Height);
 			// When the indicator panel is shown, the strip is shortened by the panel height plus
 			// half the button size so the button never covers the panel.
 			if (advancedChart.indicatorPanel.Visible && advancedChart.indicatorPanel.container != null && (advancedChart.indicatorPanel.container.indicator_collection_vis))
@@ -116,7 +116,7 @@ namespace App.CumulativeCharts
 			if (addAlertToolTipRect.Contains(e.Location))
 			{
 				visibleCross = true;
-				hoverPlotValue = GetExperementalCrosshairValue(e.Window, advancedChart.CurrentInstrument, advancedChart.HoverValueY, (ChartSeries2)advancedChart.priceItemSeries.Series);
+				hoverPlotValue = GetExperementalCrosshairValue(e.CursorInObject, advancedChart.CurrentInstrument, advancedChart.HoverValueY, (ChartSeries2)advancedChart.priceItemSeries.Series);
 				int xSign = (int)(rect.Right - rightOffset);
 				int ySign = (int)(e.Location.Y - (width / 2));
 				// The 17 by 17 button is centred on the cursor's y; the icon inside is inset by 3
@@ -152,7 +152,7 @@ namespace App.CumulativeCharts
 
 		internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
 		{
-			if (e?.Window != null && Visible && isMouseOver && e.Window.DrawCrossHair)
+			if (e?.CursorInObject != null && Visible && isMouseOver && e.CursorInObject.DrawCrossHair)
 			{
 				string text;
 				if (advancedChart.CurrentInstrument == null || double.IsNaN(hoverPlotValue) || IsRendererInited)
@@ -166,7 +166,7 @@ namespace App.CumulativeCharts
 
 		internal override Cursor GetCursor(ChartHitMouseEventArgs e)
 		{
-			if (e?.Window == null || !Visible || !isMouseOver || !e.Window.DrawCrossHair)
+			if (e?.CursorInObject == null || !Visible || !isMouseOver || !e.CursorInObject.DrawCrossHair)
 			{
 				return null;
 			}
@@ -187,16 +187,16 @@ namespace App.CumulativeCharts
 			{
 				// A window without crosshair drawing that is not a sub window is read as a plain
 				// price scale.
-				switch (window.DrawCrossHair || window is SubWindow ? cashItemSeries.drawData.ScaleType : DataMode.month)
+				switch (window.DrawCrossHair || window is SubWindow ? cashItemSeries.Settings.ScaleType : DataMode.month)
 				{
 					case DataMode.month:
 						// In linear mode the price is rounded to the nearest tick; in log and
 						// percent modes it is first mapped back to price.
 						return (double)instrument.RoundPriceToNearestPointSize(hoverWindowYValue);
 					case DataMode.log:
-						return instrument.roundPrice(cashItemSeries.drawData.LogScale.Value(hoverWindowYValue));
+						return instrument.roundPrice(cashItemSeries.Settings.LogScale.Value(hoverWindowYValue));
 					case DataMode.percent:
-						return instrument.roundPrice(cashItemSeries.drawData.RelativeScale.Value(hoverWindowYValue));
+						return instrument.roundPrice(cashItemSeries.Settings.RelativeScale.Value(hoverWindowYValue));
 				}
 			}
 			return double.NaN;

@@ -483,7 +483,7 @@ namespace App.CumulativeCharts
 
                 properties.SortIndex = 0;
                 // These properties are enabled in the editor only while Visible is on.
-                properties.LinkedProperties.AddRange(new string[] { "property.BarPattern.Correlation", "property.BarPattern.PredictionBars", "property.BarPattern.ExamplesCount", "property.BarPattern.UpLine", "property.BarPattern.DownLine" });
+                properties.DependentNames.AddRange(new string[] { "property.BarPattern.Correlation", "property.BarPattern.PredictionBars", "property.BarPattern.ExamplesCount", "property.BarPattern.UpLine", "property.BarPattern.DownLine" });
 
                 p.Add(properties);
 

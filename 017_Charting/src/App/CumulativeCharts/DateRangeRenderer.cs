@@ -210,7 +210,7 @@ namespace App.CumulativeCharts {
 
         public override bool ProcessMouseDown(ChartHitMouseEventArgs e)
         {      
-            if (Visible && e.Window!=null && e.Window.IsMainWindow)
+            if (Visible && e.CursorInObject!=null && e.CursorInObject.IsMainWindow)
             {
                 if (e.Button == System.Windows.Forms.MouseButtons.Left)
                 {
@@ -236,31 +236,31 @@ namespace App.CumulativeCharts {
        
         public override bool ProcessMouseMove(ChartHitMouseEventArgs e)
         {
-            if (Visible && e.Window != null && e.Window.IsMainWindow)
+            if (Visible && e.CursorInObject != null && e.CursorInObject.IsMainWindow)
             {
                 // While dragging, the dragged marker stays highlighted even if the cursor moves
                 // off it, so hover cannot jump to the other marker mid-drag.
                 hoveredIndex = draggedIndex != -1 ? draggedIndex : HitTestStick(e);
 
-                if (draggedIndex != -1 && e.Window != null)
+                if (draggedIndex != -1 && e.CursorInObject != null)
                 {
                     double input = rangeSettings.dateRangeSticks[draggedIndex].Data;
                     // dragOffset was set by the last HitTestStick call as marker x minus mouse x,
                     // so adding it keeps the grab point fixed: grabbing 4 px right of the line and
                     // moving the mouse to x=200 places the marker at x=204.
-                    SetData(draggedIndex, (double)e.Window.PointsConverter.PixelToTime(e.X + dragOffset));
+                    SetData(draggedIndex, (double)e.CursorInObject.PointsConverter.PixelToTime(e.X + dragOffset));
 
 
                     // If the new date breaks the period limit, the previous value is put back, so
                     // the marker stays where it was instead of moving.
-                    if (CheckPeriodLenth(e.Window.PointsConverter as CoordinateConverter))
+                    if (CheckPeriodLenth(e.CursorInObject.PointsConverter as CoordinateConverter))
                         SetData(draggedIndex, input);
 
                     // Single-marker mode keeps both entries at the same date so either index can
                     // be read as the range.
                     if (rangeSettings.fff)
                     {
-                        CheckZeroBar(e.Window);
+                        CheckZeroBar(e.CursorInObject);
                         rangeSettings.dateRangeSticks[1].Data = rangeSettings.dateRangeSticks[0].Data = rangeSettings.dateRangeSticks[draggedIndex].Data;                        
                     }        
                     e.fat = true;
@@ -338,7 +338,7 @@ namespace App.CumulativeCharts {
         {
             // Hand cursor over a collapser, split cursor over a marker line; the collapser test is
             // reached only when a marker is hit or dragged.
-            if (e.Window != null && e.Window.IsMainWindow && Visible && (draggedIndex != -1 || HitTestStick(e) != -1))
+            if (e.CursorInObject != null && e.CursorInObject.IsMainWindow && Visible && (draggedIndex != -1 || HitTestStick(e) != -1))
             {
                 foreach (var stick in rangeSettings.dateRangeSticks)
                 {
@@ -355,7 +355,7 @@ namespace App.CumulativeCharts {
 
         internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
         {
-            if (e.Window != null && e.Window.IsMainWindow && Visible && (draggedIndex != -1 || HitTestStick(e) != -1))
+            if (e.CursorInObject != null && e.CursorInObject.IsMainWindow && Visible && (draggedIndex != -1 || HitTestStick(e) != -1))
             {
                 foreach (var stick in rangeSettings.dateRangeSticks)
                 {
@@ -372,12 +372,12 @@ namespace App.CumulativeCharts {
         {
             // Hits outside the window's client area are ignored, so markers cannot be grabbed from
             // the axis plates.
-            if (e.Window==null || e.Window!=null && !e.Window.ClientRectangle.Contains(e.Location))
+            if (e.CursorInObject==null || e.CursorInObject!=null && !e.CursorInObject.ClientRectangle.Contains(e.Location))
                 return -1;
 
             for(int i=0;i<rangeSettings.dateRangeSticks.Count;i++)
             {
-                long sx2 = (long)e.Window.PointsConverter.TimeToPixel((decimal)rangeSettings.dateRangeSticks[i].Data, null);
+                long sx2 = (long)e.CursorInObject.PointsConverter.TimeToPixel((decimal)rangeSettings.dateRangeSticks[i].Data, null);
                 // Written on every iteration, so after a miss it holds the offset of the last
                 // marker; only a hit's value is meant to be used by dragging.
                 dragOffset = sx2 - e.X;

@@ -41,11 +41,11 @@ namespace App.Drawing
             {
                 // Preview runs only while a point is being moved (fsi not negative) and the left
                 // button is up, so a drag in progress does not redraw the outline twice.
-                if (fqv.fsi >= 0 && Control.MouseButtons != MouseButtons.Left && fqr is ChartTools2.ColoredDrawingTool)
+                if (fqv.SelectedPoint >= 0 && Control.MouseButtons != MouseButtons.Left && fqr is ChartTools2.ColoredDrawingTool)
                 {
                     double[] point2;
                     double[] point3;
-                    var ellipsePoints = this.CalculateEllipsePoints(ww, out point2, out point3, fqv.fsi, false, false, null);
+                    var ellipsePoints = this.CalculateEllipsePoints(ww, out point2, out point3, fqv.SelectedPoint, false, false, null);
                     Point p2Screen = new Point((int)ww.fie.TimeToPixel((decimal)(point2[0]), (ConversionOptions)null), (int)ww.fie.PriceToValue(point2[1]));
                     Point p3Screen = new Point((int)ww.fie.TimeToPixel((decimal)(point3[0]), (ConversionOptions)null), (int)ww.fie.PriceToValue(point3[1]));
                     // The preview outline appears only when a recomputed minor-axis point sits
@@ -269,19 +269,19 @@ namespace App.Drawing
 
                     // ckx and gre series hold prices in their own scale, so the screen value is
                     // passed through the series' egy or egz converter before it is stored.
-                    if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.ckx)
+                    if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == Charting.DataMode.ckx)
                         returnValues.Add(new[]
                         {
                             (double)ww.fie.PixelToTime(x+midPointX),
-                            (double)cashItemSeries.ecc.LogScale
+                            (double)cashItemSeries.Settings.LogScale
                                 .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(midPointY+y))
                         });
                     else
-                        if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.gre)
+                        if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == Charting.DataMode.gre)
                         returnValues.Add(new[]
                         {
                             (double)ww.fie.PixelToTime(x+midPointX),
-                            (double)cashItemSeries.ecc.InverseLogScale
+                            (double)cashItemSeries.Settings.InverseLogScale
                                 .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(midPointY+y))
                         });
                     else
@@ -313,19 +313,19 @@ namespace App.Drawing
                 a * Math.Cos(delta) * Math.Sin(alpha);
             point2[0] = (double)ww.fie.PixelToTime(startPointX);
             point3[0] = (double)ww.fie.PixelToTime(startPointX + (midPointX - startPointX) * 2);
-            if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.ckx)
+            if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == Charting.DataMode.ckx)
             {
-                point2[1] = cashItemSeries.ecc.LogScale
+                point2[1] = cashItemSeries.Settings.LogScale
                     .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY));
-                point3[1] = cashItemSeries.ecc.LogScale
+                point3[1] = cashItemSeries.Settings.LogScale
                     .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY + (midPointY - startPointY) * 2));
             }
             else
-            if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.gre)
+            if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == Charting.DataMode.gre)
             {
-                point2[1] = cashItemSeries.ecc.InverseLogScale
+                point2[1] = cashItemSeries.Settings.InverseLogScale
                     .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY));
-                point3[1] = cashItemSeries.ecc.InverseLogScale
+                point3[1] = cashItemSeries.Settings.InverseLogScale
                     .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY + (midPointY - startPointY) * 2));
             }
             else

@@ -44,8 +44,8 @@ namespace App.Drawing {
 
 
 			DataMode fmt =
-				ww.HasMainSeries && ww.Chart.Series.PriceScale != null
-					? (DataMode)ww.Chart.Series.PriceScale.ScaleType
+				ww.HasMainSeries && ww.Chart.CurrentSeries.Settings != null
+					? (DataMode)ww.Chart.CurrentSeries.Settings.ScaleType
 					: DataMode.irfDefault;
 
 			for (int i = 0; i < genLines.Length; i++)
@@ -70,10 +70,10 @@ namespace App.Drawing {
 						y2 = ww.ValueAxis.PriceToValue(y2);
 						break;
 					case DataMode.irfTick:
-						y2 = ww.ValueAxis.PriceToValue(ww.Chart.Series.PriceScale.LogScale.Transform(y2));
+						y2 = ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.LogScale.Transform(y2));
 						break;
 					case DataMode.irfScale:
-						y2 = ww.ValueAxis.PriceToValue(ww.Chart.Series.PriceScale.RelativeScale.Transform(y2));
+						y2 = ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.RelativeScale.Transform(y2));
 						break;
 				}
 

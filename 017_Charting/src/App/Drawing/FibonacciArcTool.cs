@@ -106,7 +106,7 @@ namespace App.Drawing
                 // The preview appears only when the anchor distance has moved at least 0.2 pixels
                 // from asy, the length last used to build the samples, so outlines are not drawn
                 // twice once the samples are current.
-                if (fqv.fsi >= 0 && Control.MouseButtons != MouseButtons.Left && Math.Abs(length - asy) >= 0.2)
+                if (fqv.SelectedPoint >= 0 && Control.MouseButtons != MouseButtons.Left && Math.Abs(length - asy) >= 0.2)
                 {
                     this.DrawArcOutlines(gr, ww, true);
                 }
@@ -114,7 +114,7 @@ namespace App.Drawing
                 var arcTool = fqr as ChartTools2.FibonacciArcTool;
                 var arcs = arcTool.gjy;
                 var fillColors = arcTool.gcq;
-                var pen = fqv.hzn == Charting.ChartMode.Hover
+                var pen = fqv.Mode == Charting.ChartMode.Hover
                     ? fqr.HoverPen2
                     : fqr.BorderPen;
                 var labelFont = arcTool.gcs;
@@ -145,7 +145,7 @@ namespace App.Drawing
                                         .GetRange(i * 40, fullArc ? 40 : 21).ToArray();
 
 
-                                    var arcColor = arcTool.GetLevelStyle(fqv.hzn != Charting.ChartMode.Normal, arcs, i);
+                                    var arcColor = arcTool.GetLevelStyle(fqv.Mode != Charting.ChartMode.Normal, arcs, i);
 
                                     if (fullArc)
                                     {
@@ -479,19 +479,19 @@ namespace App.Drawing
                     var y = height * Math.Cos(startAngle) * Math.Sin(delta) +
                             item * Math.Cos(delta) * Math.Sin(startAngle);
                   
-                    if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.ckx)
+                    if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == Charting.DataMode.ckx)
                         returnValues.Add(new[]
                         {
                             (double)ww.fie.PixelToTime(x + startPointX),
-                            cashItemSeries.ecc.LogScale.__n028eb6a04815935da14a7fbf(ww.fie
+                            cashItemSeries.Settings.LogScale.__n028eb6a04815935da14a7fbf(ww.fie
                                     .PriceToPixel( y + startPointY))
                         });
                     else
-                    if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.gre)
+                    if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == Charting.DataMode.gre)
                         returnValues.Add(new[]
                         {
                             (double)ww.fie.PixelToTime(x + startPointX),
-                            cashItemSeries.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(ww.fie
+                            cashItemSeries.Settings.InverseLogScale.__n028eb6a04815935da14a7fbf(ww.fie
                                     .PriceToPixel( y + startPointY))
                         });
                     else

@@ -310,20 +310,20 @@ namespace App.Drawing
 				double offsetY = radiusY * Math.Cos(w) * Math.Sin(angle) + radiusX * Math.Cos(angle) * Math.Sin(w);
 				// Samples are stored as time and price, with the scale transform undone, so the
 				// spiral stays fixed to data when the chart is scaled.
-				if (cashItemSeries != null && cashItemSeries.Scale.ScaleType == DataMode.Logarithmic)
+				if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == DataMode.Logarithmic)
 				{
 					list.Add(new double[2]
 					{
 						(double)ww.Mapper.PixelToTime(offsetX + centerX),
-						cashItemSeries.Scale.LogScale.InverseTransform(ww.Mapper.PriceToPixel(centerY + offsetY))
+						cashItemSeries.Settings.LogScale.InverseTransform(ww.Mapper.PriceToPixel(centerY + offsetY))
 					});
 				}
-				else if (cashItemSeries != null && cashItemSeries.Scale.ScaleType == DataMode.Percent)
+				else if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == DataMode.Percent)
 				{
 					list.Add(new double[2]
 					{
 						(double)ww.Mapper.PixelToTime(offsetX + centerX),
-						cashItemSeries.Scale.RelativeScale.InverseTransform(ww.Mapper.PriceToPixel(centerY + offsetY))
+						cashItemSeries.Settings.RelativeScale.InverseTransform(ww.Mapper.PriceToPixel(centerY + offsetY))
 					});
 				}
 				else

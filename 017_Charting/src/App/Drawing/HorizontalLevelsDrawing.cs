@@ -49,8 +49,8 @@ namespace App.Drawing {
 			// The price scale's mode is used only when strict active objects are on and a scale
 			// exists; otherwise plain price mapping is used.
 			var fmt =
-				ww.HasMainSeries && ww.Chart.Series.PriceScale != null
-					? (DataMode)ww.Chart.Series.PriceScale.ScaleType
+				ww.HasMainSeries && ww.Chart.CurrentSeries.Settings != null
+					? (DataMode)ww.Chart.CurrentSeries.Settings.ScaleType
 					: DataMode.irfDefault;
 
 			for (int i = 0; i < genLines.Length; i++)
@@ -68,10 +68,10 @@ namespace App.Drawing {
 						spid = (int)ww.ValueAxis.PriceToValue(tangecs);
 						break;
 					case DataMode.irfTick:
-						spid = (int)ww.ValueAxis.PriceToValue(ww.Chart.Series.PriceScale.LogScale.Transform(tangecs));
+						spid = (int)ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.LogScale.Transform(tangecs));
 						break;
 					case DataMode.irfScale:
-						spid = (int)ww.ValueAxis.PriceToValue(ww.Chart.Series.PriceScale.RelativeScale.Transform(tangecs));
+						spid = (int)ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.RelativeScale.Transform(tangecs));
 						break;
 				}
 

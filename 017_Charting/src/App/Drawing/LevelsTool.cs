@@ -54,7 +54,7 @@ namespace App.Drawing
 				int right = Math.Min(width * 5 + left, clientRect.Right);
 				// Prices are run through the same log or percent transform as the main series.
 				// Otherwise levels would sit off the candles on non-linear scales.
-				DataMode mode = ((ww.HasMainSeries && ww.Chart?.MainSeries?.Scale != null) ? ww.Chart.MainSeries.Scale.ScaleType : DataMode.Normal);
+				DataMode mode = ((ww.HasMainSeries && ww.Chart?.CurrentSeries?.Settings != null) ? ww.Chart.CurrentSeries.Settings.ScaleType : DataMode.Normal);
 				for (int i = 0; i < levels.Length; i++)
 				{
 					double price = tool.CalculatePriceByLevel(levels[i].Level, roundPrice: false);
@@ -65,10 +65,10 @@ namespace App.Drawing
 						levelY = (int)ww.Mapper.PriceToValue(price);
 						break;
 					case DataMode.Logarithmic:
-						levelY = (int)ww.Mapper.PriceToValue(ww.Chart.MainSeries.Scale.LogScale.Transform(price));
+						levelY = (int)ww.Mapper.PriceToValue(ww.Chart.CurrentSeries.Settings.LogScale.Transform(price));
 						break;
 					case DataMode.Percent:
-						levelY = (int)ww.Mapper.PriceToValue(ww.Chart.MainSeries.Scale.RelativeScale.Transform(price));
+						levelY = (int)ww.Mapper.PriceToValue(ww.Chart.CurrentSeries.Settings.RelativeScale.Transform(price));
 						break;
 					}
 					LevelStyle style = tool.GetLevelStyle(highlight, levels, i);

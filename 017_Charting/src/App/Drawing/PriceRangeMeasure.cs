@@ -129,7 +129,7 @@ namespace App.Drawing
                             break;
                     }
 
-                    UpdateScreenPointsALL(ww, param.Chart.MainSeries, false);
+                    UpdateScreenPointsALL(ww, param.Chart.CurrentSeries, false);
                     return;
                 }
 

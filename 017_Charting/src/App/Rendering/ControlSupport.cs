@@ -663,11 +663,11 @@ namespace App.Rendering
             if (toolStripItem != null)
             {
                 // A null response disables the item.
-                toolStripItem.Enabled = allowedResponce != null && allowedResponce.IsAllowed;
+                toolStripItem.Enabled = allowedResponce != null && allowedResponce.IsBlocked;
 
                 // The tooltip shows the first nested reason that is not allowed. An allowed item,
                 // or one with no nested reasons, gets its tooltip cleared.
-                if (allowedResponce != null && !allowedResponce.IsAllowed && allowedResponce.MethodNotAllowedResponses.Count > 0)
+                if (allowedResponce != null && !allowedResponce.IsBlocked && allowedResponce.MethodNotAllowedResponses.Count > 0)
                 {
                     //foreach_check_isAllowed
                     foreach (var nestedMethodAllowedResponse in allowedResponce.MethodNotAllowedResponses)

@@ -56,8 +56,6 @@ namespace App.Alerts
 		public string Quote;
 		public double Price;		
 
-		public double Rate => Price;
-
 		public override string ToString()
 		{
 			// Price.ToString() uses the current culture, so the decimal separator in this text

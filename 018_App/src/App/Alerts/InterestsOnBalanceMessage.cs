@@ -13,7 +13,6 @@ namespace App.Alerts {
         public List<InterestTier> Tiers;
 
         // The names the interest tracker reads: the plan code, and the rate per asset.
-        public string PlanCode => Description;
 
         public List<InterestTier> Assets => Tiers;
 
@@ -32,6 +31,5 @@ namespace App.Alerts {
 
         public int AssetId => Level;
 
-        public double Amount => Rate;
     }
 }

@@ -495,7 +495,5 @@ namespace App.Alerts
 
         // The gainers/losers panel's names: the list's items (Legs) and how many of each side it shows (SortOrder,
         // the decoder's FieldAlgorithmTop).
-        public System.Collections.Generic.List<AlgorithmSettings.GainersLosersParameters> DataItems => Legs;
-        public System.Nullable<int> TopCount => SortOrder;
     }
 }

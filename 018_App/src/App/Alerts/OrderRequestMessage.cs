@@ -11,11 +11,6 @@ namespace App.Alerts
         public bool? IsPartial;
 
         /// <summary>
-        /// The account of the session that is to stay connected.
-        /// </summary>
-        public string CurrentAccount => OrderId;
-
-        /// <summary>
         /// Code 39 marks an order request message.
         /// </summary>
         public OrderRequestMessage()

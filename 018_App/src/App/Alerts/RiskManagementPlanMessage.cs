@@ -12,8 +12,6 @@ namespace App.Alerts
         public string PlanName;
         public List<RiskPlanData> PlanItems;
 
-        public List<RiskPlanData> PlanData => PlanItems;
-
         /// <summary>
         /// PlanItems starts empty so items can be added straight away.
         /// </summary>
@@ -37,8 +35,6 @@ namespace App.Alerts
         public string Text;
         public byte Level;
         public byte Kind;
-
-        public byte Severity => Level;
 
         public RiskWarningMessage()
         {

@@ -9,10 +9,6 @@ namespace App.Alerts
         public int RequestId;
         public InstrumentCollection Instruments;
 
-        /// <summary>
-        /// The route the instrument list belongs to.
-        /// </summary>
-        public int RouteId => RequestId;
         public InstrumentsMessage()
         {
             Code = 91;

@@ -16,9 +16,7 @@ namespace App.Alerts
         public string CalendarName = "";
 
         // The names the data cache reads: the session the calendar belongs to.
-        public int SessionId => CalendarId;
 
-        public string SessionName => CalendarName;
         public DateTime Date;
         public List<SessionPeriod> Periods = null;
         public int Offset = 0;

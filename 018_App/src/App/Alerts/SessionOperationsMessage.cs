@@ -18,11 +18,7 @@ namespace App.Alerts
 
         // The names the session infos read: the id of the operations entry and whether fees are
         // charged on buys only.
-        public long Id => RequestId;
 
-        public long SessionId => RequestId;
-
-        public bool FeeOnBuyOnly => IsConfirmed;
         public SessionOperationsMessage()
         {
             SessionIds = new List<int>();

@@ -252,11 +252,6 @@ namespace App.DataSource
 
 	    return listInstruments;
 	}	
-	/// <summary>
-	/// The instrument list is not fixed: instruments missing from the cache are looked up on the
-	/// server (the same switch as UseRemoteLookup).
-	/// </summary>
-	public bool NonFixedList => UseRemoteLookup;
 
 	/// <summary>
 	/// The lookup's wider search (exact, then any route of the tradable id, then by name), as a task.
@@ -468,10 +463,6 @@ namespace App.DataSource
 		    return sortedInstrument;
 	    }	
 	public PortfolioLookup PortfolioCache => dataCache?.TradeConnection?.PortfolioLookup;	
-	/// <summary>
-	/// The user's multi-leg (synthetic) instruments: the portfolio registry above.
-	/// </summary>
-	public PortfolioLookup MultiInstruments => PortfolioCache;
 
 	public LorbeVik.Cache.Instruments.InstrumentDescription GetUnderlyingDescription(IInstrument underlier)
 		{

@@ -316,7 +316,7 @@ namespace App.Localization
                         {
                             legOperation = this.Operation;
                             legPrice = this.Price;
-                            legOrderType = OCOParams == null ? 10030 : OCOParams.FirstOrderType;
+                            legOrderType = OCOParams == null ? 10030 : OCOParams.FourthIndex;
                         }
                         if (index == 1)
                         {
@@ -328,8 +328,8 @@ namespace App.Localization
                             }
                             else
                             {
-                                legOperation = OCOParams.SecondSide;
-                                legOrderType = OCOParams.SecondOrderType;
+                                legOperation = OCOParams.SecondIndex;
+                                legOrderType = OCOParams.ThirdIndex;
                             }
                         }
                         // These comparisons are strict, while the single-order limit and stop

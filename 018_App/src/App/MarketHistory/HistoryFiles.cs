@@ -509,7 +509,7 @@ public static class HistoryFiles
         int adjustingPeriod = historyParams.Options.Period;
         int historyType = historyParams.Options.HistoryType;
         List<string> brokenFiles;
-        List<string> list = GetFilesInRange(dir, new DateTime(historyParams.FromTicks), new DateTime(historyParams.ToTicks), out brokenFiles);
+        List<string> list = GetFilesInRange(dir, new DateTime(historyParams.StartTicks), new DateTime(historyParams.EndTicks), out brokenFiles);
         List<HistorySeries> list2 = new List<HistorySeries>();
         foreach (string item in list)
         {
@@ -920,8 +920,8 @@ public static class HistoryFiles
 
         if (historyParams.HasRange)
         {
-            DateTime from = new DateTime(historyParams.FromTicks);
-            DateTime to = new DateTime(historyParams.ToTicks);
+            DateTime from = new DateTime(historyParams.StartTicks);
+            DateTime to = new DateTime(historyParams.EndTicks);
             int index = 0;
             while (index < data.Count && data[index].Time < from)
             {

@@ -32,6 +32,5 @@ namespace App.Messages2
             Code = CODE_XML_REPORT;
         }
 
-        public ConnectionState State => LogLevel;
     }
 }

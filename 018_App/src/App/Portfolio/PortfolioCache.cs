@@ -74,7 +74,7 @@ namespace App.Portfolio
         {
             // The request is sent only when the logged-in user holds the portfolio manager
             // function right.
-            if (dataCache.Rules.isAllowedForUser("FUNCTION_PORTFOLIO_MANAGER", dataCache.LoginInfo.User))
+            if (dataCache.Rules.isAllowedForUser("FUNCTION_PORTFOLIO_MANAGER", dataCache.LoginInfo.CurrentUser))
             {
                 dataCache.SendToVendor(new EmptyMessage());
             }
@@ -125,7 +125,7 @@ namespace App.Portfolio
             };
 
             var message2 = new OutputEnvelope(message);
-            message2.AccountId = TradeApplication.Instance?.Session?.CurrentAccount?.AccountId;
+            message2.AccountId = TradeApplication.Instance?.Session?.SelectedAccount?.AccountId;
             // The send runs on the thread pool so the caller is not blocked. Any exception it
             // throws stays inside the task and is not observed here.
             Task.Run(() => dataCache.SendToVendor(message2));
@@ -296,7 +296,7 @@ namespace App.Portfolio
             //если не подключены к торговому серверу или еше не произебили биндинги счетов с портфелями, возвращаем недействительное значение 
             get 
             {
-                var userName = TradeApplication.Instance?.Session?.CurrentAccount?.UserLogin;
+                var userName = TradeApplication.Instance?.Session?.SelectedAccount?.UserLogin;
 
                 if (string.IsNullOrEmpty(userName))
                 {

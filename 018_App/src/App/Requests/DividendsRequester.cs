@@ -22,7 +22,7 @@ namespace App.Requests
         {
             HistoryRangeRequest getDividendsRequest = new HistoryRangeRequest()
             {
-                AccountId = this.dataCache.LoginInfo.Account.Pin,
+                AccountId = this.dataCache.LoginInfo.CurrentUser.Pin,
                 StartTime = from,
                 EndTime = to,
                 Level = tradableId.HasValue ? (byte)0 : (byte)1,

@@ -76,11 +76,11 @@ namespace App.Storage
                 {
                     if (orderBy.HasValue && orderBy.Value != HistoryRequest.RequestMode.Forward)
                     {
-                        result.InsertRange(0, GetFileData(file, rhp, rhp.FromTicks, rhp.ToTicks));
+                        result.InsertRange(0, GetFileData(file, rhp, rhp.StartTicks, rhp.EndTicks));
                     }
                     else
                     {
-                        result.AddRange(GetFileData(file, rhp, rhp.FromTicks, rhp.ToTicks));
+                        result.AddRange(GetFileData(file, rhp, rhp.StartTicks, rhp.EndTicks));
                     }
                     if (result.Count > limit.Value)
                     {
@@ -110,7 +110,7 @@ namespace App.Storage
                     pathList
                     .AsParallel()
                     .AsOrdered()
-                    .SelectMany(x => GetFileData(x, rhp, rhp.FromTicks, rhp.ToTicks))
+                    .SelectMany(x => GetFileData(x, rhp, rhp.StartTicks, rhp.EndTicks))
                     .ToList();
             }
         }
@@ -187,8 +187,8 @@ namespace App.Storage
         private void ClearFileByHistoryParam(string file, HistoryRequest rhp)
         {
             var quotes = GetFileData(file, rhp, long.MinValue, long.MaxValue);
-            var left = rhp.FromTicks;
-            var right = rhp.ToTicks;
+            var left = rhp.StartTicks;
+            var right = rhp.EndTicks;
 
             if (quotes.Count == 0)
                 return;

@@ -48,19 +48,19 @@ namespace Trading.History
                         hp.Priority = 100000;
                         hp.AutoUpdate = true;
 
-                        hp.FromTicks = rhp.FromTicks;
+                        hp.StartTicks = rhp.StartTicks;
 
                         int totalBars = 0;
-                        long stopNSec = hp.FromTicks;
+                        long stopNSec = hp.StartTicks;
 
-                        while (hp.ToTicks > stopNSec)
+                        while (hp.EndTicks > stopNSec)
                         {
-                            hp.FromTicks = hp.ToTicks - maxTickPerRequest;
+                            hp.StartTicks = hp.EndTicks - maxTickPerRequest;
 
                             UpdateHistoryParamsBordersIfNeeded(data, hp);
 
-                            if (hp.FromTicks < stopNSec)
-                                hp.FromTicks = stopNSec;
+                            if (hp.StartTicks < stopNSec)
+                                hp.StartTicks = stopNSec;
 
                             List<VolumeStatistics> volumeCopies = new List<VolumeStatistics>();
                             int _loadedBars;
@@ -71,7 +71,7 @@ namespace Trading.History
 
                             chartHost?.Refresh();
 
-                            hp.ToTicks = hp.FromTicks;
+                            hp.EndTicks = hp.StartTicks;
 
                             if (totalBars > DATA_COUNT_LIMIT || token.IsCancellationRequested || hp.IsRealtime)
                             {
@@ -124,21 +124,21 @@ namespace Trading.History
             List<BaseInterval> bars = new List<BaseInterval>();
 
             HistoryRequest hp2 = new HistoryRequest(hp);
-            long border = hp2.FromTicks;
+            long border = hp2.StartTicks;
             barCount = 0;
             ChartHost chartHost = (ChartHost)data;
 
             do
             {
-                hp2.FromTicks = hp2.ToTicks - maxAllowedTicks;
+                hp2.StartTicks = hp2.EndTicks - maxAllowedTicks;
 
-                if (hp2.FromTicks < border)
-                    hp2.FromTicks = border;
+                if (hp2.StartTicks < border)
+                    hp2.StartTicks = border;
 
                 HistoryRequest rg = new HistoryRequest(hp2);
-                rg.ToTicks--;
-                int l = chartHost.FindIntervalBE(rg.FromTicks);
-                int r = chartHost.FindIntervalBE(rg.ToTicks);
+                rg.EndTicks--;
+                int l = chartHost.FindIntervalBE(rg.StartTicks);
+                int r = chartHost.FindIntervalBE(rg.EndTicks);
 
                 for (int i = l; i <= r; i++)
                 {
@@ -163,24 +163,24 @@ namespace Trading.History
                     bars.InsertRange(0, loadedChunk);
                 }
 
-                if (hp2.FromTicks == border)
+                if (hp2.StartTicks == border)
                     break;
 
-                hp2.ToTicks = hp2.FromTicks;
+                hp2.EndTicks = hp2.StartTicks;
             } while (true);
 
             barCount = bars.Count;
             if (bars.Count == 0)
                 return;
 
-            DateTime start = new DateTime(hp.FromTicks);
-            DateTime end = new DateTime(hp.ToTicks);
+            DateTime start = new DateTime(hp.StartTicks);
+            DateTime end = new DateTime(hp.EndTicks);
 
             List<int> delete = new List<int>();
             for (int i = 0; i < bars.Count; i++)
             {
                 BaseInterval b = bars[i];
-                if (b.LeftTicks >= hp.FromTicks && b.RightTicks < hp.ToTicks)
+                if (b.LeftTicks >= hp.StartTicks && b.RightTicks < hp.EndTicks)
                     continue;
 
                 delete.Add(i);
@@ -194,8 +194,8 @@ namespace Trading.History
 
         private static void UpdateHistoryParamsBordersIfNeeded(IBarCollection data, HistoryRequest historyParams)
         {
-            DateTime start = new DateTime(historyParams.FromTicks);
-            DateTime end = new DateTime(historyParams.ToTicks);
+            DateTime start = new DateTime(historyParams.StartTicks);
+            DateTime end = new DateTime(historyParams.EndTicks);
 
             int bars = data.Count;
             int i = 0;
@@ -239,8 +239,8 @@ namespace Trading.History
             if (data.IsIncludeRightBorder && j < bars - 1)
                 end = data[j + 1].LeftTime;
 
-            historyParams.FromTicks = start.Ticks;
-            historyParams.ToTicks = end.Ticks;
+            historyParams.StartTicks = start.Ticks;
+            historyParams.EndTicks = end.Ticks;
         }
 
         private static void GetIntradayVolumeInfo(IBarCollection data, List<BaseInterval> ticks, List<VolumeStatistics> volumeInfoCopies, DateTime from, DateTime to, CashFilter brokerFilter)

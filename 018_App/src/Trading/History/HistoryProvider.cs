@@ -57,7 +57,7 @@ namespace Trading.History
 
             long quoteSubscriptionTicks = Utils.ServerUtcTime.Ticks;
             bool lastBarNeedToReload = false;
-            if (historyParams.ToTicks >= quoteSubscriptionTicks)
+            if (historyParams.EndTicks >= quoteSubscriptionTicks)
                 lastBarNeedToReload = true;
 
             IHistoryLoader dbHistoryCache = ConnectionManager.CacheStore;
@@ -153,8 +153,8 @@ namespace Trading.History
 				BaseInterval b = result.Bars[result.Bars.Count - 1];
 
 				HistoryRequest hp2 = new HistoryRequest(historyParams);
-				hp2.FromTicks = b.LeftTicks;
-				hp2.ToTicks = historyParams.ToTicks;
+				hp2.StartTicks = b.LeftTicks;
+				hp2.EndTicks = historyParams.EndTicks;
 
 				hp2.IsTicksLoaded = true;
 
@@ -163,7 +163,7 @@ namespace Trading.History
 					while (result.HistoryParams.Count > 0)
 					{
 						int index = result.HistoryParams.Count - 1;
-						if (result.HistoryParams[index].FromTicks < hp2.FromTicks)
+						if (result.HistoryParams[index].StartTicks < hp2.StartTicks)
 							break;
 
 						result.HistoryParams.RemoveAt(index);
@@ -173,8 +173,8 @@ namespace Trading.History
 				if (result.HistoryParams.Count > 0)
 				{
 					var lastLoaded = result.HistoryParams[result.HistoryParams.Count - 1];
-					if (lastLoaded.ToTicks > hp2.FromTicks)
-						lastLoaded.ToTicks = hp2.FromTicks;
+					if (lastLoaded.EndTicks > hp2.StartTicks)
+						lastLoaded.EndTicks = hp2.StartTicks;
 				}
 
 				result.HistoryParams.Add(hp2);
@@ -244,8 +244,8 @@ namespace Trading.History
 
 			long newStep = (long)(minutes * 60d * TimeSpan.TicksPerSecond);
 
-			historyParams.FromTicks = (long)(Math.Floor(historyParams.FromTicks / (decimal)newStep) * (decimal)newStep);
-			historyParams.ToTicks = (long)(Math.Ceiling(historyParams.ToTicks / (decimal)newStep) * (decimal)newStep);
+			historyParams.StartTicks = (long)(Math.Floor(historyParams.StartTicks / (decimal)newStep) * (decimal)newStep);
+			historyParams.EndTicks = (long)(Math.Ceiling(historyParams.EndTicks / (decimal)newStep) * (decimal)newStep);
 		}
 
 		protected void RegisterOrderTypes()
@@ -341,8 +341,8 @@ namespace Trading.History
 		internal void ClampEndToNow(HistoryRequest historyParams)
 		{
 			long ticks = Utils.ServerUtcTime.Ticks;
-			if (historyParams.ToTicks > ticks)
-				historyParams.ToTicks = ticks;
+			if (historyParams.EndTicks > ticks)
+				historyParams.EndTicks = ticks;
 		}
 
 		public void FillHistoryChunks(VendorConnection2 stream, IBarCollection data, HistoryRequest rhp, CancellationToken token)

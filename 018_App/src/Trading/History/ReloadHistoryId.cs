@@ -8,7 +8,5 @@ namespace Trading.History
 		public DateTime ReloadTime;
 
 		// The history loader's names of the same answer.
-		public long HistoryLoadId { get => ReloadId; set => ReloadId = value; }
-		public DateTime HistoryLoadIdTimeStamp { get => ReloadTime; set => ReloadTime = value; }
 	}
 }

@@ -77,7 +77,7 @@ namespace Trading.Orders
             if (account is null)
             {
                 // With no account given, the account returned by this context call is used.
-                account = TradeHistory.TradeApplication.Instance.Session.CurrentAccount;
+                account = TradeHistory.TradeApplication.Instance.Session.SelectedAccount;
             }
 
             var type = ins.InstrType;
@@ -196,7 +196,7 @@ namespace Trading.Orders
 
             if (account is null)
             {
-                account = TradeHistory.TradeApplication.Instance.Session.CurrentAccount;
+                account = TradeHistory.TradeApplication.Instance.Session.SelectedAccount;
             }
 
             int? effectiveMaxLot = GetEffectiveMaxLot(account, symbol, productType);
@@ -232,7 +232,7 @@ namespace Trading.Orders
 
             if (account is null)
             {
-                account = TradeHistory.TradeApplication.Instance.Session.CurrentAccount;
+                account = TradeHistory.TradeApplication.Instance.Session.SelectedAccount;
             }
 
             decimal? effectiveMinLot = GetEffectiveMinLot(account, symbol, productType);
@@ -248,12 +248,12 @@ namespace Trading.Orders
 
         public static double MaxAmount(GAIB symbol, ProductType productType = ProductType.General)
         {
-            return GetMaxOrderLots(symbol, TradeHistory.TradeApplication.Instance.Session.CurrentAccount, productType);
+            return GetMaxOrderLots(symbol, TradeHistory.TradeApplication.Instance.Session.SelectedAccount, productType);
         }
 
         public static double GetMinLots(GAIB symbol, ProductType productType = ProductType.General)
         {
-            return GetMinOrderLots(symbol, TradeHistory.TradeApplication.Instance.Session.CurrentAccount, productType);
+            return GetMinOrderLots(symbol, TradeHistory.TradeApplication.Instance.Session.SelectedAccount, productType);
         }
 
         public static decimal GetLotStep(Account account, GAIB instrument, ProductType productType)

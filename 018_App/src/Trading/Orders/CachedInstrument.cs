@@ -3416,7 +3416,7 @@ namespace Trading.Orders
             if (instrument.TradeSessionStatusId != -1)
             {
                 var session = AppContext.Instance.AccountData.DCache.GetSessionOperations(instrument.TradeSessionStatusId);
-                if (session != null) result = session.PrimaryIds;
+                if (session != null) result = session.SessionIds;
             }
 
             return result;
@@ -3485,7 +3485,7 @@ namespace Trading.Orders
             if (instrument.TradeSessionStatusId != -1)
             {
                 var session = AppContext.Instance.AccountData.DCache.GetSessionOperations(instrument.TradeSessionStatusId);
-                if (session != null) result = session.IsActive;
+                if (session != null) result = session.FeeOnBuyOnly;
             }
             else
             {

@@ -660,7 +660,7 @@ public partial class InstrumentQuoteState3
 	}
 	public static double PrevClosePriceOfCurrentAccount(GAIB instr)
 	{
-		return PrevClosePriceOf(TradeHistory.TradeApplication.Instance.Session.CurrentAccount, instr);
+		return PrevClosePriceOf(TradeHistory.TradeApplication.Instance.Session.SelectedAccount, instr);
 	}
 	public static double TodayClosePriceOf(Account acc, GAIB instr)
 	{

@@ -32,10 +32,5 @@ namespace Trading.Orders { public class OrderTemplate : ICloneable {
  // Which index holds which follows the obfuscated order entry and basket order that fill them
  // (first leg type in FourthIndex, default limit; second leg type in ThirdIndex, default stop;
  // second leg side in SecondIndex; its time in force in FirstIndex).
- public int FirstOrderType { get { return FourthIndex; } set { FourthIndex = value; } }
- public int SecondSide { get { return SecondIndex; } set { SecondIndex = value; } }
- public int SecondTif { get { return FirstIndex; } set { FirstIndex = value; } }
- public int SecondOrderType { get { return ThirdIndex; } set { ThirdIndex = value; } }
- public double SecondLimitOffset { get { return Tolerance; } set { Tolerance = value; } }
 }
 }

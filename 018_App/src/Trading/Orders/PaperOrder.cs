@@ -63,7 +63,7 @@ namespace Trading.Orders
             get
             {
                 if (Position != null)
-                    return Position.ProductType;
+                    return Position.ProductCategory;
                 return productType;
             }
             set => productType = value;

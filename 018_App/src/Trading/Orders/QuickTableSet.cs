@@ -11,9 +11,6 @@ namespace Trading.Orders
     {
         public List<QuickTable> Tables;
 
-        /// <summary>The report panel's name for Tables.</summary>
-        public List<QuickTable> m_Tables => Tables;
-
         public QuickTableSet()
         {
             Tables = new List<QuickTable>();

@@ -343,7 +343,7 @@ namespace Trading.Orders
 					}
 					else
 					{
-						switch (interval.AggressorFlag)
+						switch (interval.AgressorFlag)
 						{
 						case com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Ask:
 							isBuy = new bool?(true);
@@ -504,7 +504,7 @@ namespace Trading.Orders
 				int order = 10;
 				OrderProperty property = new OrderProperty("VolumeDots.AggregationSchemes", (int)this.Settings.AggregationScheme, 185, "property.VolumeDots")
 				{
-					PropertyOrder = order++,
+					SortIndex = order++,
 					DecimalPlaces = 0,
 					Items = new object[]
 					{
@@ -513,7 +513,7 @@ namespace Trading.Orders
 						new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.Translate("property.VolumeDots.AggregationSchemes.ByVolume"), 1),
 						new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.Translate("property.VolumeDots.AggregationSchemes.ByPrice"), 2)
 					},
-					LinkedProperties = new System.Collections.Generic.List<string>
+					DependentNames = new System.Collections.Generic.List<string>
 					{
 						"VolumeDots.TimeRange",
 						"VolumeDots.MaxVolume"
@@ -524,7 +524,7 @@ namespace Trading.Orders
 				property = new OrderProperty("VolumeDots.TimeRange", (int)this.Settings.TimeRange.TotalMinutes, 0, "property.VolumeDots")
 				{
 					MinValue = 0.0,
-					PropertyOrder = order++,
+					SortIndex = order++,
 					CompareValue = new int[1],
 					RefreshMode = PropertyEditorKind.HideandShowProps,
 					IsVisible = (this.Settings.AggregationScheme == com.TalnoNor.Trading.cache.CalculationType.ByTime)
@@ -533,7 +533,7 @@ namespace Trading.Orders
 				property = new OrderProperty("VolumeDots.MaxVolume", this.Settings.MaxVolume, 0, "property.VolumeDots")
 				{
 					MinValue = 0.0,
-					PropertyOrder = order++,
+					SortIndex = order++,
 					CompareValue = new int[]
 					{
 						1
@@ -544,7 +544,7 @@ namespace Trading.Orders
 				arrayList.Add(property);
 				property = new OrderProperty("property.VolumeDots.IgnoreAuctionTrades", this.Settings.IgnoreAuctionTrades, 4, "property.VolumeDots")
 				{
-					PropertyOrder = order++,
+					SortIndex = order++,
 					Tooltip = Localizer.Translate("property.VolumeDots.IgnoreAuctionTrades.Tooltip")
 				};
 				arrayList.Add(property);

@@ -208,9 +208,9 @@ namespace App.Trading.Protective
             }
             // The max-risk field error is set in ProcessCustomErrors; it only blocks the order in
             // ByMaxRisk mode.
-            if (calculationMode == CalculationMode.ByMaxRisk && !string.IsNullOrEmpty(maxRiskInput.Numeric.ErrorText))
+            if (calculationMode == CalculationMode.ByMaxRisk && !string.IsNullOrEmpty(maxRiskInput.InnerNumeric.ErrorText))
             {
-                return maxRiskInput.Numeric.ErrorText;
+                return maxRiskInput.InnerNumeric.ErrorText;
             }
             return string.Empty;
         }
@@ -346,7 +346,7 @@ namespace App.Trading.Protective
         public override void ProcessCustomErrors()
         {
             base.ProcessCustomErrors();
-            AdvancedNumeric numeric = maxRiskInput.Numeric;
+            AdvancedNumeric numeric = maxRiskInput.InnerNumeric;
             // Outside ByMaxRisk mode the max-risk field must carry no error.
             if (calculationMode != CalculationMode.ByMaxRisk)
             {
@@ -482,7 +482,7 @@ namespace App.Trading.Protective
                 maxRiskInput.RoundToValue = (decimal)asset.MinChange;
                 double num = calculator.GetFirstRowRisk();
                 // The field is reset to the minimum risk, or 0 when that is unknown.
-                AdvancedNumeric.SetNumericValue(maxRiskInput.Numeric, (!double.IsNaN(num)) ? ((decimal)num) : 0m);
+                AdvancedNumeric.SetNumericValue(maxRiskInput.InnerNumeric, (!double.IsNaN(num)) ? ((decimal)num) : 0m);
             }
         }
 

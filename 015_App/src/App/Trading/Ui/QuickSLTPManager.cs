@@ -144,7 +144,7 @@ namespace App.Trading.Ui {
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.BackColor = ThemeManager.GetInstance().CurrentTheme.Colors.Window_BackgroundColor;
+            this.BackColor = ThemeManager.GetInstance().ActiveTheme.Colors.Window_BackgroundColor;
             chlSltpgridActive.ThemeChanged();
         }
 

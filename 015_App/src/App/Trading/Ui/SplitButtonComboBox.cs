@@ -43,10 +43,10 @@ namespace App.Trading.Ui
 
         private static void LoadImages()
         {
-            defaultImage = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap("components.lookup.combobox_split_button_default.png", false);
-            hoverImage = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap("components.lookup.combobox_split_button_hover.png", false);
-            activeImage = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap("components.lookup.combobox_active_split_button_default.png", false);
-            activeHoverImage = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap("components.lookup.combobox_active_split_button_hover.png", false);
+            defaultImage = ThemeManager.GetCurrent().ActiveTheme.GetBitmap("components.lookup.combobox_split_button_default.png", false);
+            hoverImage = ThemeManager.GetCurrent().ActiveTheme.GetBitmap("components.lookup.combobox_split_button_hover.png", false);
+            activeImage = ThemeManager.GetCurrent().ActiveTheme.GetBitmap("components.lookup.combobox_active_split_button_default.png", false);
+            activeHoverImage = ThemeManager.GetCurrent().ActiveTheme.GetBitmap("components.lookup.combobox_active_split_button_hover.png", false);
         }
     }
 }

@@ -205,15 +205,15 @@ namespace com.TalnoNor.Trading.Alerts
                 switch (type)
                 {
                     case AlertType.Ask:
-                        return instrument.Level1.getAsk(TradeApplication.Instance.Session.CurrentAccount);
+                        return instrument.Level1.getAsk(TradeApplication.Instance.Session.SelectedAccount);
                     case AlertType.Bid:
-                        return instrument.Level1.getBid(TradeApplication.Instance.Session.CurrentAccount);
+                        return instrument.Level1.getBid(TradeApplication.Instance.Session.SelectedAccount);
                     case AlertType.Last:
-                        return instrument.Level1.getLastPrice(TradeApplication.Instance.Session.CurrentAccount);
+                        return instrument.Level1.getLastPrice(TradeApplication.Instance.Session.SelectedAccount);
                     case AlertType.Volume:
                         return Utils.ValueOrDefault(instrument.InstrumentDayInfo.CurrentVolume, 0);
                     case AlertType.ChangePR:
-                        var val = instrument.Level1.getChangePercent(TradeApplication.Instance.Session.CurrentAccount);
+                        var val = instrument.Level1.getChangePercent(TradeApplication.Instance.Session.SelectedAccount);
                         // Returns NaN when no value is available, so callers must test with
                         // double.IsNaN.
                         return val.HasValue ? val.Value : double.NaN;

@@ -52,7 +52,7 @@ namespace com.TalnoNor.Trading.cache
 
 			// Each data row is added to the existing cache, which is not cleared first. How
 			// repeated rows combine is up to AddRiskData.
-			foreach (RiskPlanData data in mess.PlanData) {
+			foreach (RiskPlanData data in mess.PlanItems) {
 				this.riskPlanCache.AddRiskData(data);
 			}
 		}

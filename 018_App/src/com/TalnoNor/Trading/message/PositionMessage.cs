@@ -353,7 +353,7 @@ namespace com.TalnoNor.Trading.message
 			{
 				return Bid;
 			}
-			cache.Account account = TradeApplication.Instance.Session.CurrentAccount;
+			cache.Account account = TradeApplication.Instance.Session.SelectedAccount;
 			if (account != null && account.SpreadPlan != null && ins != null)
 			{
 				if (account.SpreadPlan.IsNotEmptyPlan(ins?.InstrumentDescription))
@@ -391,7 +391,7 @@ namespace com.TalnoNor.Trading.message
 			{
 				return Ask;
 			}
-			cache.Account account = TradeApplication.Instance.Session.CurrentAccount;
+			cache.Account account = TradeApplication.Instance.Session.SelectedAccount;
 			if (account != null && account.SpreadPlan != null && ins != null)
 			{
 				if (account.SpreadPlan.IsNotEmptyPlan(ins?.InstrumentDescription))

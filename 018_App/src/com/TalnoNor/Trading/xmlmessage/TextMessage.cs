@@ -28,8 +28,6 @@ namespace com.TalnoNor.Trading.xmlmessage
         public List<string> ResponceCase;
         public List<LocalizedText> BrokerMessageCustomButtonsData = new List<LocalizedText>();
 
-        public string Id => Num;
-
         public TextMessage()
         {
             Code = CODE_XML_MESSAGE;

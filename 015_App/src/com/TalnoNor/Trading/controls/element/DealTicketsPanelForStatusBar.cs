@@ -275,10 +275,10 @@ namespace com.TalnoNor.Trading.controls.element
         /// </summary>
         public virtual void LoadImages()
         {
-            _errorIcon = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("f_statusbar.talnonor_info.png", false);
-            ErrorImage = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("f_statusbar.talnonor_error.png", false);
-            _errorIconHover = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("f_statusbar.talnonor_info_hover.png", false);
-            ErrorHoverImage = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("f_statusbar.talnonor_error_hover.png", false);
+            _errorIcon = ThemeManager.GetInstance().ActiveTheme.GetBitmap("f_statusbar.talnonor_info.png", false);
+            ErrorImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap("f_statusbar.talnonor_error.png", false);
+            _errorIconHover = ThemeManager.GetInstance().ActiveTheme.GetBitmap("f_statusbar.talnonor_info_hover.png", false);
+            ErrorHoverImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap("f_statusbar.talnonor_error_hover.png", false);
             RefreshBitmap();
         }
 
@@ -355,7 +355,7 @@ namespace com.TalnoNor.Trading.controls.element
             // UNKNOWN messages always use the default product icon, whatever their hover or error
             // state.
             if (_currenlyDisplayedTooltiper?.TooltipType == TooltiperType.UNKNOWN)
-                return ThemeManager.GetInstance().ThemeBrushes.GetBitmap("f_statusbar.products_default.png", false);
+                return ThemeManager.GetInstance().ActiveTheme.GetBitmap("f_statusbar.products_default.png", false);
             return IsScrolling || !isHover ? (isRed ? ErrorImage : _errorIcon) : (isRed ? ErrorHoverImage : _errorIconHover);
         }
 

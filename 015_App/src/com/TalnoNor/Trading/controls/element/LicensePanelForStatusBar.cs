@@ -56,9 +56,9 @@ namespace com.TalnoNor.Trading.controls.element
         /// </summary>
         public void LoadImages()
         {
-            _mammoth = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("u_license_login.login_01.png", false);
-            _loginIcon = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("u_license_login.login_02.png", false);
-            _loginIconRed = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("u_license_login.login_03.png", false);
+            _mammoth = ThemeManager.GetInstance().ActiveTheme.GetBitmap("u_license_login.login_01.png", false);
+            _loginIcon = ThemeManager.GetInstance().ActiveTheme.GetBitmap("u_license_login.login_02.png", false);
+            _loginIconRed = ThemeManager.GetInstance().ActiveTheme.GetBitmap("u_license_login.login_03.png", false);
         }
 
         public override void RefreshLocalization()

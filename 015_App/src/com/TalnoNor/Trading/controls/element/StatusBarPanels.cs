@@ -371,7 +371,7 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public void LoadIcons()
 		{
-			var theme = ThemeManager.GetInstance().CurrentTheme;
+			var theme = ThemeManager.GetInstance().ActiveTheme;
 			_unlockTradingImage = OrBlank(theme.GetBitmap("f_statusbar.terminal_unlock_default.png", false));
 			_lockTradingImage = OrBlank(theme.GetBitmap("f_statusbar.terminal_lock_default.png", false));
 			_lockTradingHoverImage = OrBlank(theme.GetBitmap("f_statusbar.terminal_lock_hover.png", false));
@@ -438,9 +438,9 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public void LoadImages()
 		{
-			_normalImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("f_statusbar.event_log.png", false);
-			_hoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("f_statusbar.event_log_hover.png", false);
-			_hoverBrush = ChartStyles.BrushCache.GetBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Toolbar_BackgroundHoverColor);
+			_normalImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap("f_statusbar.event_log.png", false);
+			_hoverImage = ThemeManager.GetInstance().ActiveTheme.GetBitmap("f_statusbar.event_log_hover.png", false);
+			_hoverBrush = ChartStyles.BrushCache.GetBrush(ThemeManager.GetInstance().ActiveTheme.Colors.Button_Toolbar_BackgroundHoverColor);
 		}
 
 		public override void LoadTooltip()

@@ -34,8 +34,8 @@ namespace com.TalnoNor.Trading.controls.element
 
         public override void LoadImages()
         {
-            _ideaIcon = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("f_statusbar.idea.png", false);
-            _ideaIconHover = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("f_statusbar.idea_hover.png", false);
+            _ideaIcon = ThemeManager.GetInstance().ActiveTheme.GetBitmap("f_statusbar.idea.png", false);
+            _ideaIconHover = ThemeManager.GetInstance().ActiveTheme.GetBitmap("f_statusbar.idea_hover.png", false);
             base.LoadImages();
         }
 

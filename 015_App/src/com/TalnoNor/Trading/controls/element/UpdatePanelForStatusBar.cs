@@ -177,7 +177,7 @@ namespace com.TalnoNor.Trading.controls.element
         /// </summary>
         public void ApplyTheme()
         {
-            var theme = ThemeManager.GetInstance().ThemeBrushes;
+            var theme = ThemeManager.GetInstance().ActiveTheme;
             var colors = theme.Colors;
             _icon = theme.GetBitmap("f_statusbar.update.png", false);
             _pen = FormatStorage.GetPen(colors.StatusBar_Update_BorderColor);

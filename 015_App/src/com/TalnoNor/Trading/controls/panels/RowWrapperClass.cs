@@ -29,7 +29,7 @@ namespace com.TalnoNor.Trading.controls.panels
                 pairColorLp.ColorText1 = Charting.Localization2.Translate("PairColorSelector.Increment");
                 pairColorLp.ColorText2 = Charting.Localization2.Translate("PairColorSelector.Decrement");
                 DynProperty dynPropertyLP = new DynProperty("property.ImpactColors", pairColorLp, 183, "property.colors_param");
-                dynPropertyLP.PropertyComment = Charting.Localization2.Translate("property.ImpactColors");
+                dynPropertyLP.Description = Charting.Localization2.Translate("property.ImpactColors");
                 vector.Add(dynPropertyLP);
 
                 PairColor pairColorCol = new PairColor(AfterTradeIncrementColor, AfterTradeDecrementColor);
@@ -38,7 +38,7 @@ namespace com.TalnoNor.Trading.controls.panels
                 // Shares the group key and type code of the impact entry, so both pairs are listed
                 // together.
                 dynPropertyLP = new DynProperty("property.AfterTradeColors", pairColorCol, 183, "property.colors_param");
-                dynPropertyLP.PropertyComment = Charting.Localization2.Translate("property.AfterTradeColors");
+                dynPropertyLP.Description = Charting.Localization2.Translate("property.AfterTradeColors");
                 vector.Add(dynPropertyLP);
 
                 return vector;
