@@ -191,7 +191,7 @@ namespace Charting
             }
             else
             {
-                this.mainWindow.LastVisibleIndex = (int)newI1;
+                this.mainWindow.LastBar = (int)newI1;
             }
             return true;
         }
@@ -233,7 +233,7 @@ namespace Charting
             {
                 // Events outside any window are treated as in the main window; dragging starts
                 // only for a left press inside its client area.
-                ChartWindow window = e.Window ?? this.mainWindow;
+                ChartWindow window = e.CursorInObject ?? this.mainWindow;
 
                 if (e.Button == MouseButtons.Left)
                 {

@@ -460,14 +460,14 @@ if (chart != null && chart.MainWindow != null && action.Details is ChartActionAr
 // Dragging the time scale to the right shows older bars: the last bar shown moves left by a
 // thirtieth of the visible bars (at least one bar) per step.
 double step = Math.Max(1d, Math.Round(chart.MainWindow.VisibleBarCount / 30d));
-chart.CheckAndSeti1(chart.MainWindow.Position + (scroll.Direction == ChartDragDirection.Right ? -step : step), false, null, null, false, true);
+chart.CheckAndSeti1(chart.MainWindow.LastBar + (scroll.Direction == ChartDragDirection.Right ? -step : step), false, null, null, false, true);
 anyAction = true;
 }
 break;
 case ChartProperty.ScrollToNextBar:
 if (chart != null) {
 // Moves the main window's position forward by one.
-chart.CheckAndSeti1(chart.MainWindow.Position + 1d, false, null, null, false, false);
+chart.CheckAndSeti1(chart.MainWindow.LastBar + 1d, false, null, null, false, false);
 }
 break;
 case ChartProperty.Zoom:
@@ -490,12 +490,12 @@ double barBefore = Math.Round(chart.MainWindow.Scale.TimeToBar(timeBefore));
 chart.MainWindow.ZoomIn();
 decimal timeAfter = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barAfter = Math.Round(chart.MainWindow.Scale.TimeToBar(timeAfter));
-chart.CheckAndSeti1(chart.MainWindow.Position + (barBefore - barAfter), true, null, null, false, false);
+chart.CheckAndSeti1(chart.MainWindow.LastBar + (barBefore - barAfter), true, null, null, false, false);
 }
 else {
 // Without a cursor location, the zoom keeps the current position.
 chart.MainWindow.ZoomIn();
-chart.CheckAndSeti1(chart.MainWindow.Position, false, null, null, false, false);
+chart.CheckAndSeti1(chart.MainWindow.LastBar, false, null, null, false, false);
 }
 // Once no further zoom-in is possible, rect zoom is switched off through its normal toggle and the
 // flag records this, so the next zoom-out can switch it back on.
@@ -518,11 +518,11 @@ double barBefore = Math.Round(chart.MainWindow.Scale.TimeToBar(timeBefore));
 chart.MainWindow.ZoomOut();
 decimal timeAfter = chart.MainWindow.Scale.PixelToTime(mouseEvent.MouseLocation.X);
 double barAfter = Math.Round(chart.MainWindow.Scale.TimeToBar(timeAfter));
-chart.CheckAndSeti1(chart.MainWindow.Position + (barBefore - barAfter), true, null, null, false, false);
+chart.CheckAndSeti1(chart.MainWindow.LastBar + (barBefore - barAfter), true, null, null, false, false);
 }
 else {
 chart.MainWindow.ZoomOut();
-chart.CheckAndSeti1(chart.MainWindow.Position, false, null, null, false, false);
+chart.CheckAndSeti1(chart.MainWindow.LastBar, false, null, null, false, false);
 }
 if (chart.Navigator != null) {
 chart.Invalidate();
@@ -714,7 +714,7 @@ case CursorMode.PreviousCloseLine:
 // First needs a PreviousCloseLine in the price window. Without one it throws, and the empty catch
 // swallows the error.
 chartObject = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine);
-(chartObject as PreviousCloseLine).ShowPreviousClose = !(chartObject as PreviousCloseLine).ShowPreviousClose;
+(chartObject as PreviousCloseLine).ShowPrevCloseLine = !(chartObject as PreviousCloseLine).ShowPrevCloseLine;
 break;
 case CursorMode.TimeToNextBar:
 chartObject = chart.Layout.MainWindow.Renderers.First(x => x is TimeToNextBarLine);
@@ -1854,8 +1854,8 @@ advancedChartActionState.MenuKey = "chart.view.previousCloseLine";
 PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
-advancedChartActionState.IsEnabled = previousClose.IsAvailable;
-advancedChartActionState.IsChecked = previousClose.ShowPreviousClose;
+advancedChartActionState.IsEnabled = previousClose.IsChartDataAvailable;
+advancedChartActionState.IsChecked = previousClose.ShowPrevCloseLine;
 }
 break;
 case CursorMode.TimeToNextBar:
@@ -1868,7 +1868,7 @@ advancedChartActionState.MenuKey = "chart.view.Day_HighLow";
 PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
-advancedChartActionState.IsEnabled = previousClose.IsAvailable;
+advancedChartActionState.IsEnabled = previousClose.IsChartDataAvailable;
 advancedChartActionState.IsChecked = previousClose.Visible;
 }
 break;
@@ -1897,7 +1897,7 @@ advancedChartActionState.MenuKey = "chart.view.SettlementPriceLine";
 PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
-advancedChartActionState.IsEnabled = previousClose.IsAvailable;
+advancedChartActionState.IsEnabled = previousClose.IsChartDataAvailable;
 advancedChartActionState.IsChecked = previousClose.ShowSettlementPrice;
 }
 break;
@@ -1907,7 +1907,7 @@ advancedChartActionState.MenuKey = "chart.view.PrevSettlementPriceLine";
 PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
-advancedChartActionState.IsEnabled = previousClose.IsAvailable;
+advancedChartActionState.IsEnabled = previousClose.IsChartDataAvailable;
 advancedChartActionState.IsChecked = previousClose.ShowPrevSettlementPrice;
 }
 break;
@@ -2728,7 +2728,7 @@ menuItem.ToolTipText = Localization2.Translate(state.ButtonKey);
 menuItems.Add(menuItem);
 // Children are built before the handlers are attached, so the drop-down click handler is added
 // only to items that really have subitems.
-BuildContextMenu(menuItem.DropDownItems, items[i].Children, owner);
+BuildContextMenu(menuItem.DropDownItems, items[i].ChildrenItems, owner);
 if (!action.CloseWhenDone)
 {
 // Keeps the drop-down open after a click on an item that does not close when done.

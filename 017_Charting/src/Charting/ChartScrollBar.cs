@@ -92,8 +92,8 @@ namespace Charting {
                 rightX = trackRect.Right;
                 leftX = trackRect.Left;
             } else {
-                rightX = trackRect.Left + (int)Math.Round((window.i1 + 1)*coeff) + 1;
-                leftX = trackRect.Left + (int)Math.Round((window.i1 - window.VisibleBarCount)*coeff);
+                rightX = trackRect.Left + (int)Math.Round((window.LastBar + 1)*coeff) + 1;
+                leftX = trackRect.Left + (int)Math.Round((window.LastBar - window.VisibleBarCount)*coeff);
                 if (leftX < trackRect.Left) {
                     leftX = trackRect.Left;
                 }
@@ -127,12 +127,12 @@ namespace Charting {
             if (delta < 1) {
                 delta = 1;
             }
-            return Math.Round(chart.MainWindow.i1 + (leftArrowClick ? -delta : delta));
+            return Math.Round(chart.MainWindow.LastBar + (leftArrowClick ? -delta : delta));
         }
 
         protected virtual double calcShiftByWheel(int delta) {
             if (Series == null) {
-                return chart.MainWindow.i1;
+                return chart.MainWindow.LastBar;
             }
             // A wheel notch of 120 scrolls about 1/30 of the scrollable bars, and at least one.
             // Partial notches that round to 0 still move by +1, even when the delta is negative.
@@ -141,7 +141,7 @@ namespace Charting {
             if (sh == 0) {
                 sh = 1;
             }
-            return chart.MainWindow.i1 + sh;
+            return chart.MainWindow.LastBar + sh;
         }
 
         public override bool ProcessMouseMove(ChartHitMouseEventArgs e) {
@@ -155,7 +155,7 @@ namespace Charting {
                 // maps that edge to the new i1.
                 var newi1 = calci1(e.X - dragOffset);
                 if (chart.CheckAndSeti1(newi1, false, null, null, false, true)) {
-                    e.Redraw = true;
+                    e.NeedRedraw = true;
                 }
             }
             var mouseDownType = ThumbState.Normal;
@@ -165,7 +165,7 @@ namespace Charting {
             }
             if (mouseDownType != hoverState) {
                 hoverState = mouseDownType;
-                e.Redraw = true;
+                e.NeedRedraw = true;
             }
 
             var rdc = chart as AdvancedChartControl;
@@ -173,8 +173,8 @@ namespace Charting {
                 // Shows the info preview only while hovering the empty track, and moves it to the
                 // bar under the cursor.
                 rdc.InfoRenderer.Visible = IsInTrackOutsideThumb(e.Location);
-                if (rdc.InfoRenderer.Visible && rdc.CheckAndSeti1(calci1(e.X), false, rdc.InfoRenderer.PreviewWindow, rdc.InfoRenderer.PreviewRenderer.Series, false, false)) {
-                    e.Redraw = true;
+                if (rdc.InfoRenderer.Visible && rdc.CheckAndSeti1(calci1(e.X), false, rdc.InfoRenderer.PreviewWindow, rdc.InfoRenderer.InfoItem.Series, false, false)) {
+                    e.NeedRedraw = true;
                 }
             }
             return res;
@@ -200,7 +200,7 @@ namespace Charting {
             if (trackRect.Contains(e.Location) && !clickOnScrollBar) {
                 var newi1 = calci1(e.X);
                 if (chart.CheckAndSeti1(newi1, false, null, null, false, true)) {
-                    e.Redraw = true;
+                    e.NeedRedraw = true;
                 }
                 dragState = DragState2.None;
                 res = true;

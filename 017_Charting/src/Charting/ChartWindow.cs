@@ -987,13 +987,6 @@ namespace Charting
             set { lastBarIndex = value; }
         }
 
-        public int LastBarIndex => LastBar;
-        public int LastVisibleIndex { get { return LastBar; } set { LastBar = value; } }
-        public int LastVisibleBar => LastBar;
-        public int EndPosition => LastBar;
-        public int i1 => LastBar;
-        public int fhi => LastBar;
-
         /// <summary>
         /// A scroll asked for while the chart is busy; the chart applies it on its next paint.
         /// </summary>
@@ -1071,12 +1064,6 @@ namespace Charting
         }
 
         public Rectangle Bounds { get { return windowRect; } set { mgrRectangle = value; } }
-        public Rectangle ChartArea => ClientRectangle;
-        public Rectangle PlotBounds => ClientRectangle;
-        public Rectangle PlotRectangle => ClientRectangle;
-        public Rectangle AreaRectangle => ClientRectangle;
-        public Rectangle Rectangle => ClientRectangle;
-        public Rectangle InfoRectangle => ClientRectangle;
         public int ClientX => ClientRectangle.X;
         public int fhe => ClientRectangle.X;
         public int fhf => ClientRectangle.Y;
