@@ -381,7 +381,7 @@ namespace Tests.Chart017
                 panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
-                panel.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                panel.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 panel.populate();
                 panel.ShowOrderEntry = true;
                 Application.DoEvents();

@@ -286,7 +286,7 @@ namespace Tests.Controls016
             TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
             try
             {
-                ThemeManager.Instance.SetTheme(ThemeCode.Light, false);
+                ThemeManager.Instance.ApplyTheme(ThemeCode.Light, false);
                 Application.DoEvents();
                 ThemeColors light = ThemeManager.Instance.ActiveTheme.Colors;
                 Assert.Equal("light", ThemeManager.Instance.ActiveTheme.Name);
@@ -295,7 +295,7 @@ namespace Tests.Controls016
             }
             finally
             {
-                ThemeManager.Instance.SetTheme(ThemeCode.Dark, false);
+                ThemeManager.Instance.ApplyTheme(ThemeCode.Dark, false);
                 form.Close();
             }
         }
@@ -320,14 +320,14 @@ namespace Tests.Controls016
                 int paints = 0;
                 strip.Paint += (sender, e) => paints++;
                 ThemeManager.Instance.AddThemeHandler(handOn);
-                ThemeManager.Instance.SetTheme(ThemeCode.Light, false);
+                ThemeManager.Instance.ApplyTheme(ThemeCode.Light, false);
                 Application.DoEvents();
                 Assert.True(paints > 0);
             }
             finally
             {
                 ThemeManager.Instance.RemoveThemeHandler(handOn);
-                ThemeManager.Instance.SetTheme(ThemeCode.Dark, false);
+                ThemeManager.Instance.ApplyTheme(ThemeCode.Dark, false);
                 form.Close();
             }
         }
@@ -365,7 +365,7 @@ namespace Tests.Controls016
                 ThemeManager.ThemeNameProvider = new ThemeColorMapProvider(Charting.ThemeLoader.ListThemes);
                 ThemeManager.Images = new XmlThemeLoader(Charting.ThemeLoader.LoadThemeXml);
                 int code = ThemeManager.ThemeNameProvider()["mine"];
-                ThemeManager.Instance.SetTheme((ThemeCode)code, false);
+                ThemeManager.Instance.ApplyTheme((ThemeCode)code, false);
 
                 Assert.Equal("mine", ThemeManager.Instance.ActiveTheme.Name);
                 edited.DocumentElement.RemoveAttribute("ThemeName");
@@ -373,7 +373,7 @@ namespace Tests.Controls016
             }
             finally
             {
-                ThemeManager.Instance.SetTheme(ThemeCode.Dark, false);
+                ThemeManager.Instance.ApplyTheme(ThemeCode.Dark, false);
                 ThemeManager.ThemeNameProvider = savedNames;
                 ThemeManager.Images = savedXml;
                 Charting.AppConfig.MyDocumentsFolder = savedDocuments;

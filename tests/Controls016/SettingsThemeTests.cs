@@ -86,7 +86,7 @@ namespace Tests.Controls016
                 {
                     settings.Close();
                 }
-                ThemeManager.Instance.SetTheme(ThemeCode.Dark, false);
+                ThemeManager.Instance.ApplyTheme(ThemeCode.Dark, false);
             }
         }
 

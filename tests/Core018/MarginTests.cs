@@ -54,7 +54,7 @@ namespace Tests.Core018
                 cache.newMessage(this, new PropertyMessage { name = "RULE", propertyKind = ErrorCodeB.Account, index = int.Parse(account.AccountId), value = "VALUE_RISK_ID=71" });
                 Assert.True(PositionTests.WaitFor(() => account.RiskPlan != null && account.RiskPlan.Id == 71), "the account did not take its risk plan");
 
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1 && positions.Positions2[0].HasQuote), "the fill made no position with a quote");
                 Position2 position = positions.Positions2[0];
@@ -88,9 +88,9 @@ namespace Tests.Core018
             Assert.True(PositionTests.WaitFor(() =>
             {
                 cache.Syncronizer();
-                return position.GetProfit(true) != 0;
+                return position.GetOpenValue(true) != 0;
             }), "the position shows no result");
-            return position.GetProfit(true);
+            return position.GetOpenValue(true);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Tests.Core018
             {
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Assert.NotNull(eurUsd);
                 Assert.Empty(positions.Positions2);
 
@@ -77,7 +77,7 @@ namespace Tests.Core018
             try
             {
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(MarketOrder(cache, eurUsd, Buy, account)).Success);
                 Assert.True(WaitFor(() => ((PositionOrderCache)cache.OpenOrdersCache).Positions2.Count == 1), "the fill made no position");
                 TradeApplication.Instance.Connections.DisconnectAll();
@@ -89,7 +89,7 @@ namespace Tests.Core018
                 Assert.True(WaitFor(() => position.HasQuote), "the position from the login has no quote");
 
                 account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
-                eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(MarketOrder(cache, eurUsd, Sell, account)).Success);
                 Assert.True(WaitFor(() => positions.Positions2.Count == 0), "the opposite fill did not close the position");
             }

@@ -30,7 +30,7 @@ namespace Tests.Core018
                 List<TradeExecution> announced = new List<TradeExecution>();
                 cache.TradeCache.OrderUpdated += (sender, trade) => { lock (announced) announced.Add(trade); };
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
 
                 Assert.True(PositionTests.WaitFor(() => cache.TradeCache.Items.Count == 1), "the buy was not filled");

@@ -62,7 +62,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument call = cache.Instruments.GetInstrumentByTradableIdRouteId("2009", 1);
+                Trading.Orders.IInstrument call = cache.Instruments.GetInstrumentByTradableRoute("2009", 1);
                 Assert.NotNull(call);
                 panel = new Positions.PositionsPanel(Core2.AppContext.Instance, false);
                 panel.Show();

@@ -50,7 +50,7 @@ namespace Tests.OrderEntry015
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
                 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 panel = new App.Panels.AdvancedOrderEntryPanel(Core2.AppContext.Instance, null, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Enabled);

@@ -49,7 +49,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 panel = new Positions.OrdersPanel(Core2.AppContext.Instance);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
@@ -107,7 +107,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 panel = new Positions.PositionsPanel(Core2.AppContext.Instance, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
@@ -159,8 +159,8 @@ namespace Tests.OrderEntry015
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
-                Trading.Orders.IInstrument gbpUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1002", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                Trading.Orders.IInstrument gbpUsd = cache.Instruments.GetInstrumentByTradableRoute("1002", 1);
                 string account = cache.AccountCache.FindUserByLogin("demo").Accounts[0].ToString();
                 panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BASKETPANEL");
                 panel.Show();
@@ -243,7 +243,7 @@ namespace Tests.OrderEntry015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 panel = new Positions.PositionsPanel(Core2.AppContext.Instance, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);

@@ -33,7 +33,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
 
@@ -62,7 +62,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the first fill made no position");
                 string older = positions.Positions2[0].PositionId;
@@ -96,7 +96,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 foreach (double price in new[] { 0.5, 0.6, 0.7 })
                     cache.ConnectionManager.PlaceOrder(Limit(cache, eurUsd, account, price));
                 Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 3), "the orders are not working");
@@ -137,7 +137,7 @@ namespace Tests.OrderEntry015
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
-                Trading.Orders.IInstrument usdJpy = cache.Instruments.GetInstrumentByTradableIdRouteId("1003", 1);
+                Trading.Orders.IInstrument usdJpy = cache.Instruments.GetInstrumentByTradableRoute("1003", 1);
                 Assert.True(PositionTests.WaitFor(() => cache.crossRatesCache.GetCrossPrice(usdJpy) < 0.1), "no cross rate for JPY");
                 Assert.InRange(cache.crossRatesCache.GetCrossPrice(usdJpy), 1 / 200.0, 1 / 100.0);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
@@ -145,8 +145,8 @@ namespace Tests.OrderEntry015
                 Assert.Equal("USD", account.Currency);
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, usdJpy, PositionTests.Buy, account));
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
-                positions.Positions2[0].ResetCalculation();
-                Assert.InRange(positions.Positions2[0].GetProfit(true), -100, 100);
+                positions.Positions2[0].RecalculateValues();
+                Assert.InRange(positions.Positions2[0].GetOpenValue(true), -100, 100);
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, usdJpy, PositionTests.Sell, account));
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the position stayed");
             }
@@ -168,7 +168,7 @@ namespace Tests.OrderEntry015
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
-                Trading.Orders.IInstrument usdJpy = cache.Instruments.GetInstrumentByTradableIdRouteId("1003", 1);
+                Trading.Orders.IInstrument usdJpy = cache.Instruments.GetInstrumentByTradableRoute("1003", 1);
                 Assert.True(PositionTests.WaitFor(() => cache.crossRatesCache.GetCrossPrice(usdJpy) < 0.1), "no cross rate for JPY");
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
                 decimal cross = (decimal)cache.crossRatesCache.GetCrossPrice(usdJpy);
@@ -196,7 +196,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 cache.ConnectionManager.PlaceOrder(Limit(cache, eurUsd, account, 0.5));
                 Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1), "the order is not working");
 
@@ -227,7 +227,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
                 Position2 position = positions.Positions2[0];
@@ -266,7 +266,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
                 Position2 position = positions.Positions2[0];
@@ -303,7 +303,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 panel = new Positions.PositionsPanel(Core2.AppContext.Instance, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
@@ -343,7 +343,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
                 string older = positions.Positions2[0].PositionId;
@@ -378,7 +378,7 @@ namespace Tests.OrderEntry015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 cache.ConnectionManager.PlaceOrder(Limit(cache, eurUsd, cache.AccountCache.FindUserByLogin("demo").Accounts[0], 0.5));
                 Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1), "the order is not working");
 
@@ -508,7 +508,7 @@ namespace Tests.OrderEntry015
             }
             DataCache2 cache = PositionTests.Connect(server.Address);
             PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
-            Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+            Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
             App.Messages.OrderRequestMessage limit = Limit(cache, eurUsd, cache.AccountCache.FindUserByLogin("demo").Accounts[0], 0.5);
             limit.ExecutionStyle = new HistoryRequests2.OrderTriggerState { StopPrice = stopLoss };
             cache.ConnectionManager.PlaceOrder(limit);

@@ -54,7 +54,7 @@ namespace Tests.OrderEntry015
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 panel = new App.Panels.AdvancedOrderEntryPanel(Core2.AppContext.Instance, null, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Enabled);
@@ -128,7 +128,7 @@ namespace Tests.OrderEntry015
                 panel.populate();
                 OrderEntry.AdvancedOrderEntry entry = (OrderEntry.AdvancedOrderEntry)panel.EntryControl;
                 Application.DoEvents();
-                entry.SetSymbol(cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1));
+                entry.SetSymbol(cache.Instruments.GetInstrumentByTradableRoute("1001", 1));
                 entry.SelectOrderType(10030);
                 Application.DoEvents();
                 System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
@@ -182,7 +182,7 @@ namespace Tests.OrderEntry015
                 panel.populate();
                 OrderEntry.AdvancedOrderEntry entry = (OrderEntry.AdvancedOrderEntry)panel.EntryControl;
                 Application.DoEvents();
-                entry.SetSymbol(cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1));
+                entry.SetSymbol(cache.Instruments.GetInstrumentByTradableRoute("1001", 1));
                 Application.DoEvents();
                 System.Reflection.BindingFlags member = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
                 OrderEntry2.QuantityControl quantity = (OrderEntry2.QuantityControl)typeof(OrderEntry.AdvancedOrderEntry).GetField("lotsInput", member).GetValue(entry);
@@ -223,7 +223,7 @@ namespace Tests.OrderEntry015
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 // The panel factory as the main window makes it, with the session.
                 App.Panels.AccessControl panels = new App.Panels.AccessControl(Core2.AppContext.Instance);
                 panel = panels.CreatePanel("NAME_ADVANCED_ORDER_ENTRY_PANEL");
@@ -273,7 +273,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
                 // The chart's instrument and account, as the chart hands them to its trading lines.
@@ -310,7 +310,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
                 chart.OrdersRenderer.Instrument = eurUsd;
@@ -345,7 +345,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
                 chart.OrdersRenderer.Instrument = eurUsd;
@@ -390,7 +390,7 @@ namespace Tests.OrderEntry015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
                 chart.ViewSettings.Instrument = eurUsd;
@@ -441,7 +441,7 @@ namespace Tests.OrderEntry015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
                 chart.ViewSettings.Instrument = eurUsd;

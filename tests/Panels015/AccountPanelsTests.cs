@@ -54,7 +54,7 @@ namespace Tests.Panels015
                 panel.populate();
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Texts(panel).Contains(Balance(account)); }), "the panel shows no balance");
                 double before = account.Balance;
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => account.Balance != before), "the balance did not change");
@@ -86,7 +86,7 @@ namespace Tests.Panels015
                 int before = -1;
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return int.TryParse(Cell(AccountColumns.AccountValueId.TodayTrades), out before); }), "TodayTrades shows " + Cell(AccountColumns.AccountValueId.TodayTrades));
                 Assert.NotEqual(Localization2.Translate("general.Calculating"), Cell(AccountColumns.AccountValueId.TodayVolume));
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Cell(AccountColumns.AccountValueId.TodayTrades) == (before + 2).ToString(); }), "TodayTrades shows " + Cell(AccountColumns.AccountValueId.TodayTrades));
@@ -111,7 +111,7 @@ namespace Tests.Panels015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
-                Trading.Orders.IInstrument xyz = cache.Instruments.GetInstrumentByTradableIdRouteId("1004", 1);
+                Trading.Orders.IInstrument xyz = cache.Instruments.GetInstrumentByTradableRoute("1004", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, xyz, PositionTests.Buy, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => account.GetAssetDataInfoByName("XYZ")?.GetTotalAmount() == 2), "the account holds no XYZ shares");
                 panel = new App.Panels.AssetsPanel(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
@@ -226,7 +226,7 @@ namespace Tests.Panels015
                 panel.Show();
                 panel.SetPanelMode(null);
                 panel.populate();
-                ((OrderEntry.AdvancedOrderEntry)panel.EntryControl).SetSymbol(cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1));
+                ((OrderEntry.AdvancedOrderEntry)panel.EntryControl).SetSymbol(cache.Instruments.GetInstrumentByTradableRoute("1001", 1));
                 Application.DoEvents();
                 panel.UpdateTotal();
             }

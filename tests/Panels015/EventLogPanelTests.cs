@@ -55,7 +55,7 @@ namespace Tests.Panels015
                 int before = panel.PositionStore.Rows.Count;
                 DateTime start = DateTime.Now.AddSeconds(-1);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return panel.PositionStore.Rows.Count > before; }), "the order's reports are not listed");
                 // The fill of the order that opened the position is no close; the close of the position is.
@@ -91,7 +91,7 @@ namespace Tests.Panels015
                 DateTime start = DateTime.Now.AddSeconds(-1);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
                 ProtectiveOrder order = null;
                 Assert.True(PositionTests.WaitFor(() => (order = orders.Orders.FirstOrDefault(o => o.Price == 0.5)) != null), "the order is not working");

@@ -28,7 +28,7 @@ namespace Tests.Panels015
         {
             Scripts014.ChartScriptTests.Connect(server);
             Trading.Orders.IInstrument[] instruments = new[] { "1001", "1002", "1004" }
-                .Select(id => TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByTradableIdRouteId(id, 1)).ToArray();
+                .Select(id => TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByTradableRoute(id, 1)).ToArray();
             try
             {
                 for (int i = 0; i < instruments.Length; i++)

@@ -42,7 +42,7 @@ namespace Tests.Panels015
                 panel.Show();
                 panel.populate();
                 ScalperElements.ScalperControl ladder = (ScalperElements.ScalperControl)typeof(App.Panels.ScalperPanelBase).GetField("ViewPanelContent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
-                panel.SymbolLinking_In(cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1).InstrumentDescription);
+                panel.SymbolLinking_In(cache.Instruments.GetInstrumentByTradableRoute("1001", 1).InstrumentDescription);
                 ScalperRenderers.MouseTradingRenderer buy = (ScalperRenderers.MouseTradingRenderer)typeof(ScalperElements.ScalperControl).GetField("buyMouseTraidingRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ladder);
                 Scalper2.ScalperLadder rows = ladder.ScalperParam;
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return buy.Bounds.Height > 100 && rows.GetPriceByPixel(buy.Bounds.Y, buy.Bounds.Bottom - 30) > 1; }), "the ladder shows no prices");

@@ -49,7 +49,7 @@ namespace Tests.Panels015
                 panel.populate();
                 ScalperElements.ScalperControl ladder = (ScalperElements.ScalperControl)typeof(App.Panels.ScalperPanelBase).GetField("ViewPanelContent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 // The symbol the user picks in the panel's symbol box.
-                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 panel.SymbolLinking_In(eurUsd.InstrumentDescription);
                 panel.UpdateTotal();
                 // The ladder's buy column once the account and the rows' prices are in.

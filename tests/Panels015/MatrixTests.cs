@@ -119,7 +119,7 @@ namespace Tests.Panels015
             var panel = new App.Panels.MatrixPanel(Core2.AppContext.Instance) { Size = new Size(500, 1400) };
             panel.Show();
             _ = panel.Handle;
-            panel.scalperControl.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+            panel.scalperControl.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
             // The account is handed on once the symbol is quoted.
             Assert.True(PositionTests.WaitFor(() => panel.scalperControl.Instrument.LastQuote != null), "the symbol has no quote");
             panel.populate();

@@ -41,7 +41,7 @@ namespace Tests.Panels015
                 panel = new App.Panels.ScalperPanel(Core2.AppContext.Instance) { Size = new Size(500, 700) };
                 panel.Show();
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
-                ladder.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                ladder.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 PriceLadder.PriceLevelCalculator scale = (PriceLadder.PriceLevelCalculator)Field(ladder, "scaleSettings");
 
                 Assert.True(PositionTests.WaitFor(() =>

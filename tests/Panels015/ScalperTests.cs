@@ -43,7 +43,7 @@ namespace Tests.Panels015
                 panel.Show();
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 // The symbol the user picks in the panel's symbol box.
-                ladder.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                ladder.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
 
                 // The ladder's host draws it into the back buffer and has it repainted, then runs AfterRefresh.
                 Core2.ChartPanelHost host = (Core2.ChartPanelHost)typeof(Scalper.ScalperControl).GetField("panelHost", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ladder);
@@ -85,7 +85,7 @@ namespace Tests.Panels015
                 panel = new App.Panels.ScalperPanel(Core2.AppContext.Instance) { Size = new Size(500, 1400) };
                 panel.Show();
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
-                ladder.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                ladder.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return TextPixels(ladder) > 1000; }), "the ladder shows no rows");
                 panel.populate();
                 // The panels' timer tick.

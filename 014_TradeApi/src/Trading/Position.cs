@@ -101,7 +101,7 @@ namespace TradeApi.Trading
                 {
                     position.RefreshQuoteValues();
                 }
-                return position.GetGrossProfit(true);
+                return position.GetOpenValue(true);
             }
         }
 

@@ -645,7 +645,7 @@ namespace AccountLookup
                 {
                     return null;
                 }
-                var userGroup = account.DataCache?.OrderCache.GetUserGroup((long)account.User.GroupId);
+                var userGroup = account.DataCache?.OrderCache.FindGroup((long)account.User.GroupId);
                 if (userGroup == null) return null;
                 return GetGroupNode(userGroup, treeView, types); 
             }
@@ -688,7 +688,7 @@ namespace AccountLookup
                             var groupsCache = Core2.AppContext.Instance.AccountData.GetDataCache(userGroup.VendorName);
                             if (groupsCache != null)
                             {
-                                var parentUserGroup = groupsCache.OrderCache.GetUserGroup(userGroup.SuperGroupId);
+                                var parentUserGroup = groupsCache.OrderCache.FindGroup(userGroup.SuperGroupId);
                                 if (parentUserGroup != null)
                                 {
                                     groupsCollection = GetGroupNode(parentUserGroup, treeView, types).Children;

@@ -748,7 +748,7 @@ namespace AccountLookup
             {
                 // Instruments are looked up one by one and in order, so the new list keeps the
                 // input order. Null entries go through as a null description.
-                var instr = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetForLookupByDescriptionAsync(list[i]?.InstrumentDescription);
+                var instr = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentAsync(list[i]?.InstrumentDescription);
                 newList.Add(instr);
             }
             DataProvider.SelectedInstruments = newList;
@@ -759,7 +759,7 @@ namespace AccountLookup
         {
             var instrumentDayInfo = SelectedInstrument?.InstrumentDayInfo?.GetDayInfo();
 
-            var msDelay = instrumentDayInfo?.GetDelay(instrumentSubscriptions) ?? 0;
+            var msDelay = instrumentDayInfo?.GetMaxDelay(instrumentSubscriptions) ?? 0;
 
             // A manual override from SetDelayMinutes applies only when the instrument reports no
             // delay.
@@ -1580,7 +1580,7 @@ namespace AccountLookup
             object instrument = null;
             if (instrumentDescription != null)
             {
-                instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(instrumentDescription.TradableId, instrumentDescription.RouteId);
+                instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(instrumentDescription.TradableId, instrumentDescription.RouteId);
             }
 
             SelectInstrument(instrument);

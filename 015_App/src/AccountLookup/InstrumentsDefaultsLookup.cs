@@ -209,7 +209,7 @@ namespace AccountLookup
 
         async Task<GAIB> ResolveInstrumentAsync(InstrumentDescription id)
         {
-            var instrument = AddInstrument(await ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(id));
+            var instrument = AddInstrument(await ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentAsync(id));
             return instrument;
         }
 

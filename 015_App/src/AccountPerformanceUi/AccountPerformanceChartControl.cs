@@ -372,7 +372,7 @@ namespace AccountPerformanceUi
                 // unchanged.
                 if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
                 {
-                    var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(statItem.tradableId, statItem.routeId);
+                    var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId);
                     if (instrument != null)
                     {
                         currVol *= instrument.LotSize;
@@ -763,7 +763,7 @@ namespace AccountPerformanceUi
                 {
                     currVol = statItem.volume;
 
-                    var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(statItem.tradableId, statItem.routeId);
+                    var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId);
                     if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots
                         && instrument != null)
                     {
@@ -1298,7 +1298,7 @@ namespace AccountPerformanceUi
                 string tradeMessageSymbol = tradesReportHistory[i].symbol;
                 if (String.IsNullOrEmpty(tradeMessageSymbol))
                 {
-                    tradeMessageSymbol = application.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(tradesReportHistory[i].tradableId, tradesReportHistory[i].routeId)?.DisplayName;
+                    tradeMessageSymbol = application.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(tradesReportHistory[i].tradableId, tradesReportHistory[i].routeId)?.DisplayName;
                 }
 
                 if (!String.IsNullOrEmpty(tradeMessageSymbol))
@@ -1456,7 +1456,7 @@ namespace AccountPerformanceUi
                 string symbol = statItem.symbol;
                 if (string.IsNullOrEmpty(symbol))
                 {
-                    symbol = application.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(statItem.tradableId, statItem.routeId)?.DisplayName;
+                    symbol = application.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId)?.DisplayName;
                     if (string.IsNullOrEmpty(symbol))
                     {
                         continue;

@@ -809,7 +809,7 @@ namespace AccountSelection
             this.graphPen = new Pen(Color.FromArgb(40, 40, 40));
             this.DoubleBuffered = true;
             base.ShowCellToolTips = true;
-            this.Font = AppContext2.Instance.GetFonts().GetTableFont();
+            this.Font = AppContext2.Instance.GetFonts().GetRegularFont();
             this.centerFormat = new StringFormat();
             this.centerFormat.Alignment = StringAlignment.Center;
             this.centerFormat.LineAlignment = StringAlignment.Center;
@@ -843,7 +843,7 @@ namespace AccountSelection
             base.DefaultCellStyle.ForeColor = AppContext2.Instance.ThemeColors.Colors.TableForeColor;
             base.DefaultCellStyle.BackColor = AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor;
             base.AlternatingRowsDefaultCellStyle.BackColor = AppContext2.Instance.ThemeColors.Colors.TableAlternativeRowBackColor;
-            this.Font = AppContext2.Instance.GetFonts().GetTableFont();
+            this.Font = AppContext2.Instance.GetFonts().GetRegularFont();
             base.DefaultCellStyle.SelectionBackColor = AppContext2.Instance.ThemeColors.Colors.TableSelectionBackColor;
             base.DefaultCellStyle.SelectionForeColor = AppContext2.Instance.ThemeColors.Colors.TableSelectionForeColor;
             this.ValueDownBackColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownBackColor;

@@ -396,7 +396,7 @@ namespace AccountSelection
 
 		public void LoadReportTypes()
 		{
-			Hashtable reportList = multiDataCache.GetReportCache().GetReportTable();
+			Hashtable reportList = multiDataCache.GetReportCache().GetReports();
 			ArrayList availableReports = multiDataCache.GetReportCache().GetAllowedReports();
 			reportTypeCombo.Items.Clear();
 			// Null when there is no data cache manager; GetValueOrDefault then treats it as false,

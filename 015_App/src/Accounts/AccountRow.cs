@@ -70,7 +70,7 @@ namespace Accounts
             // unassigned, and the UserGroup column then shows an empty string.
             if (this.account != null && this.account.User != null && this.account.DataCache != null)
             {
-                var group = this.account.DataCache.OrderCache.GetUserGroup(this.account.User.GroupId);
+                var group = this.account.DataCache.OrderCache.FindGroup(this.account.User.GroupId);
                 if (group != null)
                 {
                     currencyName = group.GroupName;

@@ -652,7 +652,7 @@ namespace Accounts
             if (description == null)
                 return null;
             var instruments = (context ?? Core2.AppContext.Instance)?.AccountData?.Instruments as App.DataSource.InstrumentCache;
-            return instruments?.GetByDescription(description);
+            return instruments?.FindInstrument(description);
         }
 
         private double QuoteValue(Func<com.TalnoNor.Trading.message.Quote1Message, double> value)

@@ -139,7 +139,7 @@ namespace Accounts
             // is found, the raw quantity is returned unscaled.
             var a = ((DataCacheBusinessObject)closedPosition).DataCache != null
               ? Core2.AppContext.Instance.AccountData.GetInstrumentCache()
-                .GetInstrumentByTradableIdRouteId(closedPosition.TradableId, closedPosition.RouteId)
+                .GetInstrumentByTradableRoute(closedPosition.TradableId, closedPosition.RouteId)
               : null;
             if (a != null)
             {
@@ -245,7 +245,7 @@ namespace Accounts
           {
             return PriceFormatter.FormatVolume(
               Core2.AppContext.Instance.AccountData.GetInstrumentCache()
-                .GetInstrumentByTradableIdRouteId(closedPosition.TradableId, closedPosition.RouteId),
+                .GetInstrumentByTradableRoute(closedPosition.TradableId, closedPosition.RouteId),
               (double) value,
               SessionSettings.IsQuantityInLots,
               ProductType.General);

@@ -307,12 +307,12 @@ namespace Accounts
                         // when it is "".
                         if (!(currentOrder.GetBindToId() != "-1"))
                         {
-                            if (!(currentOrder.GetLinkedOrderId() != "-1"))
+                            if (!(currentOrder.GetBindToId() != "-1"))
                             {
                                 return "";
                             }
 
-                            return currentOrder.GetLinkedOrderId();
+                            return currentOrder.GetBindToId();
                         }
 
                         return currentOrder.GetBindToId();
@@ -384,7 +384,7 @@ namespace Accounts
 
                     return OrderTypes.OrderStatusMapper.GetOrderStatusText(currentOrder.GetOrderStatus());
                 case 32:
-                    return (currentOrder != null) ? currentOrder.GetInitialRequirement(PositionRow.HasAdminAccess) : 0.0;
+                    return (currentOrder != null) ? currentOrder.GetProfitInCurrency(PositionRow.HasAdminAccess) : 0.0;
                 case 33:
                     if (currentOrder != null && currentOrder.GetStrikePrice() > 0.0)
                     {
@@ -719,10 +719,10 @@ namespace Accounts
                                 // The label always asks with true, while getValue passes
                                 // PositionRow.HasAdminAccess, so the displayed text and the sort
                                 // value can differ.
-                                return currentOrder.GetAccount().formatTruncatePrice(currentOrder.GetInitialRequirement(true));
+                                return currentOrder.GetAccount().formatTruncatePrice(currentOrder.GetProfitInCurrency(true));
                             }
 
-                            return balanceAsset.formatTruncatePrice(currentOrder.GetInitialRequirement(true));
+                            return balanceAsset.formatTruncatePrice(currentOrder.GetProfitInCurrency(true));
                         }
 
                         return "";

@@ -113,7 +113,7 @@ namespace Accounts
 				if (position.HasQuote)
 				{
 					anyQuote = true;
-					profit += position.GetProfit(true);
+					profit += position.GetOpenValue(true);
 					netProfit += position.GetNetProfit(true);
 					if (curPrice < 0 && !double.IsNaN(position.AveragePrice))
 						curPrice = position.AveragePrice;

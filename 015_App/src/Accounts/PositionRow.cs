@@ -55,7 +55,7 @@ namespace Accounts
 			// It is reset to empty only when the account, user or cache is missing.
 			if(position!=null&&position.GetAccount()!=null&&position.GetAccount().User!=null&&position.GetAccount().DataCache!=null)
 			{
-				GroupItem FClientGroup=position.GetAccount().DataCache.OrderCache.GetUserGroup(position.GetAccount().User.GroupId);
+				GroupItem FClientGroup=position.GetAccount().DataCache.OrderCache.FindGroup(position.GetAccount().User.GroupId);
 				if(FClientGroup!=null)
 				{
 					groupName=FClientGroup.GroupName;
@@ -368,7 +368,7 @@ namespace Accounts
 				}
 				case 12:
 				{
-					return (position != null && position.HasQuote ? position.TruncateToAssetPrecision(position.GetProfit(InBaseCurrency)) : 0);
+					return (position != null && position.HasQuote ? position.TruncateToAssetPrecision(position.GetOpenValue(InBaseCurrency)) : 0);
 				}
 				case 13:
 				{
@@ -497,7 +497,7 @@ namespace Accounts
 				}
 				case 27:
 				{
-					return (position != null ? position.GetInitialRequirement(InBaseCurrency) : 0);
+					return (position != null ? position.GetProfitInCurrency(InBaseCurrency) : 0);
 				}
 				case 28:
 				{
@@ -507,7 +507,7 @@ namespace Accounts
 				{
 					if(position!=null)
 					{
-						double FRes=position.GetInitialRequirement(InBaseCurrency)-position.GetMaintenanceMargin(InBaseCurrency);
+						double FRes=position.GetProfitInCurrency(InBaseCurrency)-position.GetMaintenanceMargin(InBaseCurrency);
 						double? FcCN=position.GetNetProfit(InBaseCurrency);
 						// Nullable arithmetic: an unknown net profit makes the whole result null.
 						return (double?)(FRes+FcCN);
@@ -527,7 +527,7 @@ namespace Accounts
 					// Profit is divided by the cross rate that applies to this position's
 					// instrument currency and side.
 					double FCrossRate=position.GetConnection().CrossRates.GetCrossPrice(position.GetInstrument().Exp2,position.GetSide(),position.GetInstrument().CrossRateForPositionsType,position.GetInstrument().CrossRateKey);
-					return (position.GetProfit(false)/FCrossRate);
+					return (position.GetOpenValue(false)/FCrossRate);
 				}
 				case 32:
 				{
@@ -540,7 +540,7 @@ namespace Accounts
 						return 0d;
 					}
 					double FCrossRate=position.GetConnection().CrossRates.GetCrossPrice(position.GetInstrument().Exp2,position.GetSide(),position.GetInstrument().CrossRateForPositionsType,position.GetInstrument().CrossRateKey);
-					double FPL=position.GetProfit(false)/FCrossRate;
+					double FPL=position.GetOpenValue(false)/FCrossRate;
 					double? FcCN=position.GetCommission(false);
 					// Subtracting a null commission gives null for the whole net figure.
 					return (FPL-FcCN);
@@ -757,7 +757,7 @@ namespace Accounts
 					{
 						return naText;
 					}
-					return FormatAmount((position != null ? position.GetProfit(true) : 0));
+					return FormatAmount((position != null ? position.GetOpenValue(true) : 0));
 				}
 				case 13:
 				{
@@ -843,7 +843,7 @@ namespace Accounts
 				{
 					if(position!=null&&position.GetAccount()!=null)
 					{
-						return position.GetAccount().formatTruncatePrice(position.GetInitialRequirement(true));
+						return position.GetAccount().formatTruncatePrice(position.GetProfitInCurrency(true));
 					}
 					return "";
 				}
@@ -862,7 +862,7 @@ namespace Accounts
 						double? FCnn=position.GetNetProfit(true);
 						if(FCnn!=null)
 						{
-							return position.GetAccount().formatTruncatePrice(position.GetInitialRequirement(true)-position.GetMaintenanceMargin(true)+FCnn.Value);
+							return position.GetAccount().formatTruncatePrice(position.GetProfitInCurrency(true)-position.GetMaintenanceMargin(true)+FCnn.Value);
 						}
 						return Charting.Localization2.Translate("general.Calculating");
 					}

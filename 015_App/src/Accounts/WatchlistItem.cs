@@ -249,13 +249,13 @@ namespace Accounts
 				case ColumnKind.Panel_Watchlist_Change_Pr:
 					return Instrument == null ? 0.0 : Utils.ValueOrDefault(Instrument.Level1.getChangePercent(MyAccount), 0.0);
 				case ColumnKind.Panel_Watchlist_Open:
-					return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetOpen(MyAccount), 0.0);
+					return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetOpenPrice(MyAccount), 0.0);
 				case ColumnKind.Panel_Watchlist_High:
-					return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetHigh(MyAccount), 0.0);
+					return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetHighPrice(MyAccount), 0.0);
 				case ColumnKind.Panel_Watchlist_Low:
-					return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetLow(MyAccount), 0.0);
+					return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetLowPrice(MyAccount), 0.0);
 				case ColumnKind.Panel_Watchlist_PrevClose:
-					return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetPrevClose(MyAccount), 0.0);
+					return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetPrevClosePrice(MyAccount), 0.0);
 				case ColumnKind.Panel_Watchlist_LotSize:
 					return Instrument == null ? 0 : (Instrument.QuotingType == QuotingType.PriceBased ? Instrument.LotSize : 0);
 				case ColumnKind.Panel_Watchlist_ExpDate:
@@ -467,11 +467,11 @@ namespace Accounts
 				case ColumnKind.Panel_Watchlist_ExchangeTrading:
 					return Instrument == null ? string.Empty : Instrument.TradingExchange;
 				case ColumnKind.Panel_Watchlist_LastSource:
-					return Instrument?.InstrumentDayInfo.GetLastSource() ?? Charting.Localization2.Translate("panel.watchlist.NA");
+					return Instrument?.InstrumentDayInfo.GetLastVenue() ?? Charting.Localization2.Translate("panel.watchlist.NA");
 				case ColumnKind.Panel_Watchlist_BidSource:
-					return Instrument?.InstrumentDayInfo.GetBidSource() ?? Charting.Localization2.Translate("panel.watchlist.NA");
+					return Instrument?.InstrumentDayInfo.GetBidVenue() ?? Charting.Localization2.Translate("panel.watchlist.NA");
 				case ColumnKind.Panel_Watchlist_AskSource:
-					return Instrument?.InstrumentDayInfo.GetAskSource() ?? Charting.Localization2.Translate("panel.watchlist.NA");
+					return Instrument?.InstrumentDayInfo.GetAskVenue() ?? Charting.Localization2.Translate("panel.watchlist.NA");
 				case ColumnKind.Panel_Watchlist_LPPHighLow:
 					return Instrument?.Level1?.strLPPHighLow();
 				case ColumnKind.field_current_funding_rate:
@@ -537,13 +537,13 @@ namespace Accounts
 				case ColumnKind.Panel_Watchlist_Change_Pr:
 					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strChangePercent(MyAccount, "F2");
 				case ColumnKind.Panel_Watchlist_Open:
-					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrOpen(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.GetOpenPriceText(MyAccount);
 				case ColumnKind.Panel_Watchlist_High:
-					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrHigh(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.GetHighPriceText(MyAccount);
 				case ColumnKind.Panel_Watchlist_Low:
-					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrLow(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.GetLowPriceText(MyAccount);
 				case ColumnKind.Panel_Watchlist_PrevClose:
-					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrPrevClose(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.GetPrevClosePriceText(MyAccount);
 				case ColumnKind.Panel_Watchlist_LotSize:
 					{
 						if (Instrument == null) return Charting.Localization2.Translate("panel.watchlist.NA");
@@ -577,7 +577,7 @@ namespace Accounts
 					return Instrument == null ?
 						Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strIndicativeAuctionPrice;
 				case ColumnKind.Panel_Watchlist_Ticks:
-					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrTicks();
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.FormatTickCount();
 				case ColumnKind.field_open_interest:
 					{
 						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.FormatOpenInterest();
@@ -929,14 +929,14 @@ namespace Accounts
 				}
 				if (searchInstrumentType == SearchInstrumentType.BY_ID)
 				{
-					Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(instDescr.TradableId, instDescr.RouteId);
+					Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(instDescr.TradableId, instDescr.RouteId);
 					// If the exact tradable and route pair is not cached, a continuous tradable id
 					// falls back to the continuous contract of the same instrument id.
 					if (Instrument == null && InstrumentDescription.IsContiniousTradableId(instDescr.TradableId))
-						Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByInstrumentId(instDescr.InstrumentId).FirstOrDefault(instr => instr.IsContiniousContract);
+						Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsById(instDescr.InstrumentId).FirstOrDefault(instr => instr.IsContiniousContract);
 				}
 				else if (searchInstrumentType == SearchInstrumentType.BY_DESCR)
-					Instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(instDescr);
+					Instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(instDescr);
 
 				else if (searchInstrumentType == SearchInstrumentType.BY_EXPIRY)
 				{

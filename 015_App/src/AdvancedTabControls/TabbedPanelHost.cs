@@ -107,7 +107,7 @@ namespace AdvancedTabControls
             };
             item.AttachedControl = panel;
             item.AllowClose = false;
-            tabStrip.TabItems.__nc7ea825a1f9369a1fab18c0a(item);
+            tabStrip.TabItems.AddTabItem(item);
             panel.Controls.Add(apn);
             // Every add reselects the first tab, whatever was selected before.
             tabStrip.SelectedTabIndex = 0;
@@ -141,10 +141,10 @@ namespace AdvancedTabControls
 
             if ((object)tabFrame != null)
             {
-                tabFrame.LeftBorder.__ne920fc0a287860943a4ed6ca(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
-                tabFrame.RightBorder.__ne920fc0a287860943a4ed6ca(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
+                tabFrame.LeftBorder.SetColor(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
+                tabFrame.RightBorder.SetColor(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
                 tabFrame.BottomBorder.__n3b7eb9cddb6b61865073c360 = ThemeManager.Current2().ThemePalette.TabFrameOuterBorder;
-                tabFrame.BottomBorder.__ne920fc0a287860943a4ed6ca(ThemeManager.Current2().ThemePalette.TabFrameInnerBorder);
+                tabFrame.BottomBorder.SetColor(ThemeManager.Current2().ThemePalette.TabFrameInnerBorder);
             }
         }
 

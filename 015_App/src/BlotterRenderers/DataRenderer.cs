@@ -64,8 +64,8 @@ namespace BlotterRenderers
 
 		public virtual void ThemeChanged()
 		{
-			labelFont = AppContext2.Instance.GetFonts().DetailsLabelFont();
-			valueFont = AppContext2.Instance.GetFonts().GetValueFont();
+			labelFont = AppContext2.Instance.GetFonts().GetSmallFont();
+			valueFont = AppContext2.Instance.GetFonts().GetControlFont();
 			secondaryValueFont = AppContext2.Instance.GetFonts().GetSmallFont();
 		}
 

@@ -113,7 +113,7 @@ namespace BlotterRenderers
                     if (!(symbolsItem.Items[i] is SymbolEntry symbolEntry) ||
                         symbolEntry.Instrument == null ||
                         ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache())
-                        .GetByDescription(symbolEntry.Instrument) != null) continue;
+                        .FindInstrument(symbolEntry.Instrument) != null) continue;
                     DataCollection.RemoveItem(symbolEntry);
                     // The removal shifts the later entries down one slot, so the index steps back
                     // to visit the entry that now sits at i.

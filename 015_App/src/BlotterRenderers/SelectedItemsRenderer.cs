@@ -89,7 +89,7 @@ namespace BlotterRenderers
 			valueBrush = AppContext2.Instance.ThemeColors.Brushes.AccountItemValueBrush;
 			highlightBrush = AppContext2.Instance.ThemeColors.Brushes.AccountNameBrush;
 			// Replaces the base secondary font so the login uses the value font.
-			secondaryValueFont = AppContext2.Instance.GetFonts().GetValueFont();
+			secondaryValueFont = AppContext2.Instance.GetFonts().GetControlFont();
 			accountSummaryDelimiterPen = AppContext2.Instance.ThemeColors.Brushes.AccountItemSeparatorPen;
 			// Width is forced to 1 because the layout adds the pen width to each separator's
 			// space.

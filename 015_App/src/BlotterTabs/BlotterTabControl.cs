@@ -190,7 +190,7 @@ namespace BlotterTabs
 			tabItem.AttachedControl = tabRootPanel;
 			tabItem.AllowClose = false;
 			tabItem.Tooltip = (string.IsNullOrEmpty(tooltipLocalizeKey) ? null : Charting.Localization2.Translate(tooltipLocalizeKey));
-			tabStrip.TabItems.AddItem(tabItem);
+			tabStrip.TabItems.AddTabItem(tabItem);
 			tabRootPanel.Controls.Add(control);
 			// Every added tab reselects the first tab, so after setup tab 0 is shown.
 			tabStrip.SelectedTabIndex = 0;

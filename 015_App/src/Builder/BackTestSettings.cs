@@ -322,7 +322,7 @@ namespace Builder
 				}
 				// The lookup tries the panel's default description first, then the global default,
 				// and finally the first instrument in portfolio sort order.
-				GAIB gaib = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(def);
+				GAIB gaib = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(def);
 				if (gaib == null)
 				{
 					List<GAIB> list = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetAllInstruments(); // the cache's instruments in its sort order
@@ -347,7 +347,7 @@ namespace Builder
 			{
 				if (Instrument == null) return;
 
-				GAIB dbi = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(Instrument.InstrumentDescription);
+				GAIB dbi = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(Instrument.InstrumentDescription);
 				// If the instrument is no longer in the cache, the exception is logged and
 				// Instrument keeps its old object.
 				if (dbi == null) throw new InvalidOperationException();
@@ -1237,7 +1237,7 @@ namespace Builder
 								}
 								else
 								{
-									GAIB instrumentValue = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(prop.Value as InstrumentDescription);
+									GAIB instrumentValue = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(prop.Value as InstrumentDescription);
 									varInput.Value = PropertyHelper.GetValueByType(prop.GetDataType(), instrumentValue);
 								}
 							}
@@ -1310,7 +1310,7 @@ namespace Builder
 					}
 					else
 					{
-						Instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(prop.Value as InstrumentDescription);
+						Instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(prop.Value as InstrumentDescription);
 					}
 
 					// An unknown or empty symbol falls back to the default instrument instead of
@@ -1698,7 +1698,7 @@ namespace Builder
 				InstrumentDescription instrumentDescription = mainProp.Value as InstrumentDescription;
 				if (instrumentDescription != null)
 				{
-					GAIB gaibs = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(instrumentDescription);
+					GAIB gaibs = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(instrumentDescription);
 					if (gaibs != null)
 					{
 						// These are the trigger modes currently offered, read back from the combo

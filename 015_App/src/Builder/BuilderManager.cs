@@ -697,8 +697,8 @@ namespace Builder
 					// route match the quote.
 					if (((TradingItem)order).GetTradableId() == message.TradableId && ((TradingItem)order).GetQuoteRouteId() == message.QuoteRouteId)
 					{
-						order.UpdateFromQuote();
-						((TradingItem)order).NotifyChanged();
+						order.RefreshFromLastQuote();
+						((TradingItem)order).RaiseChanged();
 					}
 				}
 				foreach (IPosition position in ((Core2.TradingState)runner.TradingAccount.GetState()).GetPositions())
@@ -706,7 +706,7 @@ namespace Builder
 					if (((TradingItem)position).GetTradableId() == message.TradableId && ((TradingItem)position).GetQuoteRouteId() == message.QuoteRouteId)
 					{
 						position.RefreshQuoteValues();
-						((TradingItem)position).NotifyChanged();
+						((TradingItem)position).RaiseChanged();
 					}
 				}
 			}

@@ -780,14 +780,14 @@ public partial class BacktestResult : IPerformItems
                             // Order lookups go through dataCache without a null check, so with no
                             // session this throws and the outer catch ends the load there, leaving
                             // the remaining sections unread.
-                            orderHistory.Instrument = dataCache.Instruments.GetInstrumentByTradableIdRouteId(orderHistory.TradableId, orderHistory.RouteId);
+                            orderHistory.Instrument = dataCache.Instruments.GetInstrumentByTradableRoute(orderHistory.TradableId, orderHistory.RouteId);
                             if (orderHistory.Instrument == null && Core2.AppContext.Instance.AccountData != null)
                             {
                                 // When the stored instrument is not known by its current
                                 // identifier, its text is converted to the newer instrument format
                                 // and looked up through auto-creation.
                                 string newInstrument = InstrumentFormatter.ConvertToNewInstrument(instrumentStr);
-                                orderHistory.Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentAutoCreation().GetInstrumentByTradableIdRouteId(newInstrument, orderHistory.RouteId);
+                                orderHistory.Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentAutoCreation().GetInstrumentByTradableRoute(newInstrument, orderHistory.RouteId);
                             }
                             orderHistory.Account = dataCache.AccountCache.GetAccountById(orderHistory.AccountStr);
                         }

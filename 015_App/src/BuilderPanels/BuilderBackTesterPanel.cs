@@ -797,7 +797,7 @@ namespace BuilderPanels
                                 // The previously selected instrument is kept; the first fill
                                 // defaults to the one described by the perform items.
                                 if (selectedInstrument == null)
-                                    selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription((indCPI as Indicators.ScriptIndicator).InstrumentDescription);
+                                    selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument((indCPI as Indicators.ScriptIndicator).InstrumentDescription);
 
                                 string comboboxText = null;
                                 int idx = 0;
@@ -922,7 +922,7 @@ namespace BuilderPanels
             }
             else
             {
-                selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription((TrCCI.InstrumentDescription)(symbolComboBox.SelectedItem as TcTr.util.Utils.ComboItem).value);
+                selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument((TrCCI.InstrumentDescription)(symbolComboBox.SelectedItem as TcTr.util.Utils.ComboItem).value);
                 Chart.Options.UseSelectedInstrument = true;
                 Chart.ViewSettings.SetInstrument(selectedInstrument);
                 Chart.ReloadChart(false, false, false);

@@ -62,10 +62,10 @@ namespace BuilderPanels
 			tabStrip.addButton.Visible = false;
 			AdvancedTabItem f = new AdvancedTabItem("Search");
 			f.AllowClose = false;
-			tabStrip.TabItems.AddTab(f);
+			tabStrip.TabItems.AddTabItem(f);
 			f = new AdvancedTabItem("Replace");
 			f.AllowClose = false;
-			tabStrip.TabItems.AddTab(f);
+			tabStrip.TabItems.AddTabItem(f);
 			tabStrip.BringToFront();
 			tabStrip.SelectedTabChanged += this.TabStrip_SelectedTabChanged;
 			// The handler is subscribed before the index is set, so this assignment runs

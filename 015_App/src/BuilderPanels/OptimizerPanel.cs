@@ -309,8 +309,8 @@ namespace BuilderPanels
             tableTab.AttachedControl = tablePanel;
             tableTab.AllowClose = false;
             tableTab.Tag = "TABTABLE";
-            tabStrip.TabItems.AddItem(chartTab);
-            tabStrip.TabItems.AddItem(tableTab);
+            tabStrip.TabItems.AddTabItem(chartTab);
+            tabStrip.TabItems.AddTabItem(tableTab);
             tabStrip.SelectedTabItem = chartTab;
             tabStrip.SelectedTabItem = tableTab;
             runner = BuilderManager.Instance.Runner;

@@ -98,7 +98,7 @@ namespace BuilderPanels
 				{
 					if (ShowSlTpOrders)
 					{
-						if (currentPerformItems.FilterByCurrency(((IKeyedItem)order).GetKey()))
+						if (currentPerformItems.FilterByCurrency(((IKeyedItem)order).GetId()))
 						{
 							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, FeatureToggles.CurrentSessionSettings));
 						}
@@ -107,7 +107,7 @@ namespace BuilderPanels
 					{
 						// With SL/TP display off, stop-loss and take-profit orders are skipped;
 						// AddOrderEvent applies the same rule to orders added later.
-						if (currentPerformItems.FilterByCurrency(((IKeyedItem)order).GetKey()) && !order.IsSLOrder &&
+						if (currentPerformItems.FilterByCurrency(((IKeyedItem)order).GetId()) && !order.IsSLOrder &&
 							!order.IsTPOrder)
 						{
 							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, FeatureToggles.CurrentSessionSettings));
@@ -247,7 +247,7 @@ namespace BuilderPanels
                 return;
             if (order == null)
                 return;
-            PositionStore.RemoveRow(((IKeyedItem)order).GetKey());
+            PositionStore.RemoveRow(((IKeyedItem)order).GetId());
         }
         void PositionHs_RemoveOrderEvent(DataCache sender, IPosition position)
         {

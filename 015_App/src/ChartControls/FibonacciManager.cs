@@ -61,7 +61,7 @@ namespace ChartControls
             this.propertiesPanel.Size = new Size(425, 155);
             this.propertiesPanel.TabIndex = 6;
             this.propertiesPanel.Text = "panelProperties";
-            this.propertiesPanel.SetBackgroundColor(Color.Transparent);
+            this.propertiesPanel.SetBackColor(Color.Transparent);
 
             // 
             // FibonacciManager

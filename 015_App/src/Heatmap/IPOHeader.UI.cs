@@ -93,16 +93,16 @@ namespace Heatmap
             AdvancedLabel control2 = changeValueLabel;
             // Value labels use the main font and caption labels use the details font; the symbol
             // and description are set separately below.
-            System.Drawing.Font valueFont = changePercentValueLabel.Font = marketCapValueLabel.Font = AppContext2.Instance.GetFonts().MainFont();
+            System.Drawing.Font valueFont = changePercentValueLabel.Font = marketCapValueLabel.Font = AppContext2.Instance.GetFonts().GetRegularFont();
             control2.Font = valueFont;
             control.Font = valueFont;
             AdvancedLabel control3 = lastLabel;
             AdvancedLabel control4 = changeLabel;
-            valueFont = (changePercentLabel.Font = (marketCapLabel.Font = AppContext2.Instance.GetFonts().DetailsLabelFont()));
+            valueFont = (changePercentLabel.Font = (marketCapLabel.Font = AppContext2.Instance.GetFonts().GetSmallFont()));
             control4.Font = valueFont;
             control3.Font = valueFont;
-            symbolLabel.Font = AppContext2.Instance.GetFonts().MainFont();
-            descriptionRunningLabel.Font = AppContext2.Instance.GetFonts().DetailsLabelFont();
+            symbolLabel.Font = AppContext2.Instance.GetFonts().GetRegularFont();
+            descriptionRunningLabel.Font = AppContext2.Instance.GetFonts().GetSmallFont();
             lastLabel.Text = Charting.Localization2.Translate("panel.detail.last");
             changeLabel.Text = Charting.Localization2.Translate("panel.detail.change");
             changePercentLabel.Text = Charting.Localization2.Translate("panel.detail.changePr");

@@ -48,7 +48,7 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
             if (ipoInfo != null) {
                 // Without a tradable id the row has no instrument, so the live price and change
                 // since listing show as N/A.
-                if (ipoInfo.GetTradableId() is { } instrumentId) _ = Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(instrumentId.ToString(), ipoInfo.GetRouteId());
+                if (ipoInfo.GetTradableId() is { } instrumentId) _ = Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(instrumentId.ToString(), ipoInfo.GetRouteId());
                 assetBalance = Core2.AppContext.Instance.AccountData.GetAccountCache().GetSelectedAccount().GetAssetBalanceByName(ipoInfo.GetCurrency());
             }
         }

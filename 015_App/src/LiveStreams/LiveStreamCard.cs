@@ -101,7 +101,7 @@ namespace LiveStreams
         protected override void OnMouseEnter(EventArgs e)
         {
             base.OnMouseEnter(e);
-            _mainPanel.SetBorders(AppContext2.Instance.ThemeColors.Colors.Window_BorderFocused, Color.Empty);
+            _mainPanel.SetBorderColors(AppContext2.Instance.ThemeColors.Colors.Window_BorderFocused, Color.Empty);
             // The argument true also repaints the child controls, so the border change shows over
             // them.
             Invalidate(true);
@@ -109,7 +109,7 @@ namespace LiveStreams
         protected override void OnMouseLeave(EventArgs e)
         {
             base.OnMouseLeave(e);
-            _mainPanel.SetBorders(Color.Empty, Color.Empty);
+            _mainPanel.SetBorderColors(Color.Empty, Color.Empty);
             Invalidate(true);
         }
         private void UpdateStartTimePanelVisibilityAndColors()

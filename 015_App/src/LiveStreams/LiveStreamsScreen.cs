@@ -423,7 +423,7 @@ namespace LiveStreams
             var theme = AppContext2.Instance.ThemeColors;
             var colors = theme.Colors;
 
-            mainPanel.SetBorderColor(colors.Window_BorderFocused, Color.Empty);
+            mainPanel.SetBorderColors(colors.Window_BorderFocused, Color.Empty);
             scrollPanel.SetBackColor(colors.AppWindow_BackgroundColor);
             noDataPanel.BackColor = colors.AppWindow_BackgroundColor;
             noDataPictureBox.Image = theme.GetBitmap("common_icons.video.png", App.Runtime.ScaleMode.UI);
@@ -436,9 +436,9 @@ namespace LiveStreams
             base.Localize();
 
             loadingDataLabel.Text = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.LoadingData");
-            loadingDataLabel.Font = AppContext2.Instance.GetFonts().GetSemiboldFont();
+            loadingDataLabel.Font = AppContext2.Instance.GetFonts().RegularBoldText();
             noDataPictureBox.Text = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.NoData");
-            noDataPictureBox.Font = AppContext2.Instance.GetFonts().GetSemiboldFont();
+            noDataPictureBox.Font = AppContext2.Instance.GetFonts().RegularBoldText();
 
             LiveStreamCard.LoadLiveNowText();
         }

@@ -292,7 +292,7 @@ namespace OptionTrading
         /// </summary>
         private void InstrumentDayBarMsg(InstrumentDayBarMessage idbm)
         {
-            GAIB instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(idbm.TradableId, idbm.QuoteRouteId);
+            GAIB instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(idbm.TradableId, idbm.QuoteRouteId);
             if (instrument == null)
             {
                 return;
@@ -617,12 +617,12 @@ namespace OptionTrading
         {
             // If the quote's own route finds nothing, the lookup is retried with the same tradable
             // id on the alternate route, when one exists.
-            GAIB instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(qm.TradableId, qm.QuoteRouteId);
+            GAIB instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(qm.TradableId, qm.QuoteRouteId);
             if (instrument == null)
             {
                 if (optionTrader?.GetUnderlier() != null)
                 {
-                    instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(qm.TradableId, optionTrader.GetUnderlier().RouteId);
+                    instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(qm.TradableId, optionTrader.GetUnderlier().RouteId);
                 }
             }
 
@@ -841,10 +841,10 @@ namespace OptionTrading
             callTable?.ThemeChanged();
             putTable?.ThemeChanged();
             overlayPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableBackcolor;
-            overlayPanel.TopBorder.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
-            overlayPanel.LeftBorder.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
-            overlayPanel.RightBorder.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
-            overlayPanel.BottomBorder.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.TopBorder.SetColor(colors.TableGridColor);
+            overlayPanel.LeftBorder.SetColor(colors.TableGridColor);
+            overlayPanel.RightBorder.SetColor(colors.TableGridColor);
+            overlayPanel.BottomBorder.SetColor(colors.TableGridColor);
             // Setting the flag makes the next ApplyPendingUpdates repaint the strike cell colours
             // with the new theme.
             quotesChanged = true;

@@ -514,25 +514,25 @@ namespace OptionTrading
 				{
 					return "---";
 				}
-				return this.instrument.InstrumentDayInfo.StrOpen(this.CurrentAccount);
+				return this.instrument.InstrumentDayInfo.GetOpenPriceText(this.CurrentAccount);
 			case 20:
 				if (this.instrument == null)
 				{
 					return "---";
 				}
-				return this.instrument.InstrumentDayInfo.StrHigh(this.CurrentAccount);
+				return this.instrument.InstrumentDayInfo.GetHighPriceText(this.CurrentAccount);
 			case 21:
 				if (this.instrument == null)
 				{
 					return "---";
 				}
-				return this.instrument.InstrumentDayInfo.StrLow(this.CurrentAccount);
+				return this.instrument.InstrumentDayInfo.GetLowPriceText(this.CurrentAccount);
 			case 22:
 				if (this.instrument == null)
 				{
 					return "---";
 				}
-				return this.instrument.InstrumentDayInfo.StrPrevClose(this.CurrentAccount);
+				return this.instrument.InstrumentDayInfo.GetPrevClosePriceText(this.CurrentAccount);
 			case 23:
 				if (this.instrument == null)
 				{

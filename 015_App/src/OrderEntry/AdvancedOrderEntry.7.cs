@@ -157,7 +157,7 @@ namespace OrderEntry
 					AccountList.SelectedItems = param.GetAccount().ToList();
 
 				if (param.GetInstrument() != null)
-					symbolSelector.ResetLookup(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(param.GetInstrument()), false);
+					symbolSelector.ResetLookup(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(param.GetInstrument()), false);
 
 				if (param.GetSide() != null)
 				{

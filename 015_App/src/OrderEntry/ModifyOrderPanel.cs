@@ -255,7 +255,7 @@ namespace OrderEntry
 
 			List<BaseOrderPosition> list = new List<BaseOrderPosition>();
 
-			if (orderPosition.HasGroup())
+			if (orderPosition.HasGroupId())
 			{
 				if (isPosition)
 				{

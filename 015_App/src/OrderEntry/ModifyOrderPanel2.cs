@@ -253,7 +253,7 @@ namespace OrderEntry
             {
                 var instr = _modifyOrder.GetInstrument();
                 var subInstrumementsList = Core2.AppContext.Instance.GetSettings().GetInstrumentDefaults()
-                                  .Find(instr);
+                                  .GetInstrumentSettings(instr);
 
                 double idealQty = (double)minAmount;
                 if (subInstrumementsList != null)
@@ -417,7 +417,7 @@ namespace OrderEntry
 
             // The bind row is added only when binding is permitted for the account, the order is
             // not a group order (HasGroup: it carries a group id) and the localizer has no "bind_to" key.
-            if(_modifyOrder.GetConnection().Rules.IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.HasGroup() && !Localizer.HasKey("screen.modifyOrder.bind_to"))
+            if(_modifyOrder.GetConnection().Rules.IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.HasGroupId() && !Localizer.HasKey("screen.modifyOrder.bind_to"))
             {
                 mainGroupBox.Controls.Add(bindToLabel);
                 mainGroupBox.Controls.Add(bindToComboBox);

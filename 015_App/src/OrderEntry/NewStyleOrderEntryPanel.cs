@@ -173,9 +173,9 @@ namespace OrderEntry
             // them) are collected. Positions without one cannot be addressed by the close request.
             foreach (IPosition position in multiDataCache.GetTradingCache().GetPositions(SelectedSymbol, SelectedAccount))
             {
-               if (!string.IsNullOrEmpty(((ITradeItem)position).GetOrderId()))
+               if (!string.IsNullOrEmpty(((ITradeItem)position).GetOrderID()))
                {
-                  ids.Add(((ITradeItem)position).GetOrderId());
+                  ids.Add(((ITradeItem)position).GetOrderID());
                }
             }
             // Closing is sent from a worker thread, so the UI thread is not held while the gateway
@@ -251,7 +251,7 @@ namespace OrderEntry
                // Null entries in the cached list are skipped.
                if (order != null)
                {
-                  orderIds.Add(((ITradeItem)order).GetOrderId());
+                  orderIds.Add(((ITradeItem)order).GetOrderID());
                }
             }
 

@@ -826,7 +826,7 @@ namespace OrderEntry2 {
                 return;
             }
 
-            var font = Core2.AppContext2.Instance.GetFonts().GetCompactFont();
+            var font = Core2.AppContext2.Instance.GetFonts().GetSmallFont();
             {
                 var brush = accountBrush; {
                     gr.DrawString(text, font, brush, tileValueRect, compactFormat);

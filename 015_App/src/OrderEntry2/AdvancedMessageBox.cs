@@ -367,11 +367,11 @@ namespace OrderEntry2
             _textLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
             _textLabel.CustomShadowColor = AppContext2.Instance.ThemeColors.Colors.ContentShadowColor;
             _bottomPanel.BackColor = _informationPanel.BackColor = Color.Transparent;
-            _textLabel.Font = AppContext2.Instance.GetFonts().GetContentFont();
+            _textLabel.Font = AppContext2.Instance.GetFonts().GetTextFont();
             _linkLabel.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
             _linkLabel.LinkColor = AppContext2.Instance.ThemeColors.Colors.LinkColor;
 
-            _linkLabel.Font = AppContext2.Instance.GetFonts().GetContentFont();
+            _linkLabel.Font = AppContext2.Instance.GetFonts().GetTextFont();
             _linkLabel.ResetActiveLinkColor();
         }
 

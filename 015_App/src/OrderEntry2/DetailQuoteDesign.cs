@@ -859,15 +859,15 @@ namespace OrderEntry2
 						},
 						{
 							"panel.detail.high",
-							instrument.InstrumentDayInfo.StrHigh(account)
+							instrument.InstrumentDayInfo.GetHighPriceText(account)
 						},
 						{
 							"panel.detail.low",
-							instrument.InstrumentDayInfo.StrLow(account)
+							instrument.InstrumentDayInfo.GetLowPriceText(account)
 						},
 						{
 							"panel.detail.open",
-							instrument.InstrumentDayInfo.StrOpen(account)
+							instrument.InstrumentDayInfo.GetOpenPriceText(account)
 						},
 						{
 							"panel.detail.volume",
@@ -963,19 +963,19 @@ namespace OrderEntry2
 						},
 						{
 							"panel.detail.OpenInterest",
-							instrument.InstrumentDayInfo.strOpenInterest()
+							instrument.InstrumentDayInfo.FormatOpenInterest()
 						},
 						{
 							"panel.detail.AskSource",
-							instrument.InstrumentDayInfo.GetAskSource()
+							instrument.InstrumentDayInfo.GetAskVenue()
 						},
 						{
 							"panel.detail.BidSource",
-							instrument.InstrumentDayInfo.GetBidSource()
+							instrument.InstrumentDayInfo.GetBidVenue()
 						},
 						{
 							"panel.detail.LastSource",
-							instrument.InstrumentDayInfo.GetLastSource()
+							instrument.InstrumentDayInfo.GetLastVenue()
 						},
 						{
 							"panel.detail.LPPHighLow",

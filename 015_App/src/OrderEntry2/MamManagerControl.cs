@@ -1102,7 +1102,7 @@ namespace OrderEntry2
         {
             try
             {
-                this.selectedInstrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(value);
+                this.selectedInstrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(value);
                 if (this.selectedGroup != null)
                 {
                     this.selectedGroup.Instrument = this.selectedInstrument;
@@ -1197,7 +1197,7 @@ namespace OrderEntry2
 
         public void OnInstrumentChanged(InstrumentDescription newName)
         {
-            SymbolInfo byDescription = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(newName);
+            SymbolInfo byDescription = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(newName);
             if (byDescription != null && this.orderEntry != null)
             {
                 this.orderEntry.SetSymbol(byDescription);

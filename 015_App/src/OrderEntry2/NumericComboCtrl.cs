@@ -329,7 +329,7 @@ namespace OrderEntry2
 			aisg = 5;
 			aish = true;
 			InitializeComponent();
-			TextFont = AppContext2.Instance.GetFonts().GetNumericFont();
+			TextFont = AppContext2.Instance.GetFonts().GetControlFont();
 			DoubleBuffered = true;
 			((NumericUpDown)aiso).ValueChanged += OnNumericValueChanged;
 			aiso.StateChanged += Numeric_StateChanged;

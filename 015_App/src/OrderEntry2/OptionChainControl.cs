@@ -142,7 +142,7 @@ namespace OrderEntry2
                 // quote.
                 if (enabled)
                 {
-                    var inst = cache?.Instruments.GetInstrumentByTradableIdRouteId(model.TradableId, optionTrader.GetUnderlier().RouteId);
+                    var inst = cache?.Instruments.GetInstrumentByTradableRoute(model.TradableId, optionTrader.GetUnderlier().RouteId);
                     model.ApplyQuote(inst?.GetLastQuote(QuoteValid.Day));
                 }
             }

@@ -49,7 +49,7 @@ namespace OrderEntry2
 						for (int i = 0; i < value.Instruments.Count; i++)
 						{
 							// The portfolio lists descriptions; the row takes the cached instrument (as the lookup and drop handlers below do).
-							MarketInstrument ins = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).GetByDescription(value.Instruments[i]);
+							MarketInstrument ins = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).FindInstrument(value.Instruments[i]);
 							if (ins != null)
 							{
 								// The backing field is already set, so SelectedPortfolio here
@@ -329,7 +329,7 @@ namespace OrderEntry2
 				{
 					// Descriptions the instrument cache cannot resolve are counted as invalid and
 					// skipped.
-					MarketInstrument instrument = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).GetByDescription(list[count1]);
+					MarketInstrument instrument = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).FindInstrument(list[count1]);
 					if (instrument == null)
 					{
 						hasInvalidDescription++;
@@ -613,7 +613,7 @@ namespace OrderEntry2
 				// are rejected, and so is the portfolio itself, matched by display name.
 				case 0:
 					{
-						MarketInstrument ins = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).GetByDescription(value as InstrumentDescription);
+						MarketInstrument ins = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).FindInstrument(value as InstrumentDescription);
 						if (ins != null && infoRow.Instrument != ins)
 						{
 							if (((Instruments2.IPortfolioEditor)currentPortfolio).GetInstrumentDescriptions().Contains(ins.InstrumentDescription))

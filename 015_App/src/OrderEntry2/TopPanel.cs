@@ -324,7 +324,7 @@ namespace OrderEntry2
 
             if (mSearchInstrumentDescription != null)
             {
-                symb = await ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(mSearchInstrumentDescription);
+                symb = await ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentAsync(mSearchInstrumentDescription);
                 mSearchInstrumentDescription = null;
             }
             if (symbolLookup != null)
@@ -362,7 +362,7 @@ namespace OrderEntry2
                     }
                     else
                     {
-                        Instrument ti = await ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(symbol);
+                        Instrument ti = await ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentAsync(symbol);
                         if (ti != null && symbolLookup.SelectedInstrument != ti)
                         {
                             symbolLookup.SelectInstrumentInternalAsync(ti, false);
@@ -576,7 +576,7 @@ namespace OrderEntry2
                 {
                     mAllowed &= mAccount.FDataCache?.Rules.IsAllowed("FUNCTION_TRADING", mAccount) ?? false;
                 }
-                if (mAllowed && ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(forcedSymbolID) is Instrument nonTradable && !nonTradable.RouteIsTradable) // an instrument on no trading route (an index feed) cannot be traded
+                if (mAllowed && ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(forcedSymbolID) is Instrument nonTradable && !nonTradable.RouteIsTradable) // an instrument on no trading route (an index feed) cannot be traded
                 {
                     mAllowed = false;
                 }

@@ -559,7 +559,7 @@ namespace OrderEntry2
 		public void Localize()
 		{
 			ApplyFonts();
-			vwapSellValue.Font = (vwapBuyValue.Font = Core2.AppContext2.Instance.GetFonts().VwapFont());
+			vwapSellValue.Font = (vwapBuyValue.Font = Core2.AppContext2.Instance.GetFonts().GetControlFont());
 			TooltipTypes.TooltipManager.Instance().SetToolTip(showVWPPanel, Charting.Localization2.Translate("panel.newOrderEntry.showVWPPanel"), false, false);
 			N_AText = Charting.Localization2.Translate("general.N_A");
 			snapshotControl?.Localize();
@@ -574,13 +574,13 @@ namespace OrderEntry2
 			if (IsCompact)
 			{
 				sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Instance.GetFonts().GetLargeFont());
-				spreadLabel.Font = Core2.AppContext2.Instance.GetFonts().SmallFont();
+				spreadLabel.Font = Core2.AppContext2.Instance.GetFonts().GetSmallFont();
 				return;
 			}
 			if (IsWindows8) // Windows 8 and 8.1 (NT 6.2, 6.3)
 			{
 				sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Instance.GetFonts().MiniBoldFont());
-				spreadLabel.Font = Core2.AppContext2.Instance.GetFonts().SmallFont();
+				spreadLabel.Font = Core2.AppContext2.Instance.GetFonts().GetSmallFont();
 				return;
 			}
 			// Medium size (14, as AppFonts.GetMediumFont) in bold for the prices.

@@ -23,7 +23,7 @@ namespace PortfolioViews
             hoveredCards = new List<MetricCard>();
             InitializeComponent();
             availableMetrics = portfolioMetrics;
-            scrollablePanel.SetBackgroundColor(Color.Empty);
+            scrollablePanel.SetBackColor(Color.Empty);
             cardsPanel.BackColor = Color.Empty;
             AdjustSizeToCardCount();
             ThemeChanged();
@@ -67,7 +67,7 @@ namespace PortfolioViews
         {
             base.ThemeChanged();
             cardsPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.AddMetricsScreen_BackColor;
-            scrollablePanel.SetBackgroundColor(AppContext2.Instance.ThemeColors.Colors.AddMetricsScreen_BackColor);
+            scrollablePanel.SetBackColor(AppContext2.Instance.ThemeColors.Colors.AddMetricsScreen_BackColor);
         }
         protected override void OnSizeChanged(EventArgs e)
         {

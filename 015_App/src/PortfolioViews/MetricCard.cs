@@ -24,7 +24,7 @@ namespace PortfolioViews
                         ? Core2.AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderHoverColor
                         : Core2.AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderDefaultColor;
 
-                    backgroundPanel.SetAdaptiveProperty(borderColor, Color.Empty);
+                    backgroundPanel.SetBorderColors(borderColor, Color.Empty);
                     backgroundPanel.Invalidate();
                 }
 			}
@@ -89,7 +89,7 @@ namespace PortfolioViews
             var borderColor = isHovered
 				? Core2.AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderHoverColor
 				: Core2.AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderDefaultColor;
-			backgroundPanel.SetAdaptiveProperty(borderColor, Color.Empty);
+			backgroundPanel.SetBorderColors(borderColor, Color.Empty);
 			valueLabel.Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
 		}
 

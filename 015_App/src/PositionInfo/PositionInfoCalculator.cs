@@ -71,7 +71,7 @@ namespace PositionInfo
                 if (position.HasQuote)
                 {
                     anyQuote = true;
-                    profit += position.GetProfit(true);
+                    profit += position.GetOpenValue(true);
                     if (double.IsNaN(currentPrice))
                         currentPrice = position.AveragePrice;
                 }

@@ -266,19 +266,19 @@ namespace Positions
             this.ker = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem("Buyers");
             this.ker.AllowClose = false;
             this.ker.AttachedControl = this.keg;
-            this.keq.TabItems.__n62ea3aae0d2d4fd07c266ed7(this.ker);
+            this.keq.TabItems.AddTabItem(this.ker);
             this.kes = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem("Sellers");
             this.kes.AllowClose = false;
             this.kes.AttachedControl = this.keh;
-            this.keq.TabItems.__n62ea3aae0d2d4fd07c266ed7(this.kes);
+            this.keq.TabItems.AddTabItem(this.kes);
             this.ket = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem("Balance");
             this.ket.AllowClose = false;
             this.ket.AttachedControl = this.kei;
-            this.keq.TabItems.__n62ea3aae0d2d4fd07c266ed7(this.ket);
+            this.keq.TabItems.AddTabItem(this.ket);
             this.keu = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem("Total");
             this.keu.AllowClose = false;
             this.keu.AttachedControl = this.kej;
-            this.keq.TabItems.__n62ea3aae0d2d4fd07c266ed7(this.keu);
+            this.keq.TabItems.AddTabItem(this.keu);
             this.keq.SelectedTabIndex = 0;
             base.InitializeSearchControl(null, this.kez);
             this.CommandHandler.Padding = new global::System.Windows.Forms.Padding(0, 0, 0, 0);
@@ -556,7 +556,7 @@ namespace Positions
             if (symbol != null && this.kew != null)
             {
                 // Linking ignores symbols that cannot be resolved in the instrument cache.
-                GAIB instrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(symbol);
+                GAIB instrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(symbol);
                 if (instrument == null)
                 {
                     return;
@@ -2029,7 +2029,7 @@ namespace Positions
             GAIB instrument = null;
             if (this.kga != null)
             {
-                instrument = await ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(this.kga);
+                instrument = await ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentAsync(this.kga);
                 this.kga = null;
             }
             this.kew.ResetLookup(instrument, false);

@@ -2268,7 +2268,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                     if ((tmpcpt == DepthMode.BySourceConditionsWholeRow || tmpcpt == DepthMode.ByVolumeConditionsWholeRow || tmpcpt == DepthMode.BySourceAndVolumeConditions) 
                         && !IsSourceColoringAvailable(instrument ??
                                                       ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).
-                                                      GetByDescription(newInstrument)))
+                                                      FindInstrument(newInstrument)))
                     {
                         level2Panel.DisplayMode = DepthMode.ByPriceLevel;
                     }

@@ -91,11 +91,11 @@ namespace Positions
                             {
                                 hasTSL = true;
                             }
-                            if (pos.GetProfit(true) > 0)
+                            if (pos.GetOpenValue(true) > 0)
                             {
                                 hasPositive = true;
                             }
-                            if (pos.GetProfit(true) < 0)
+                            if (pos.GetOpenValue(true) < 0)
                             {
                                 hasNegative = true;
                             }
@@ -194,7 +194,7 @@ namespace Positions
                     // positions are filtered out before the trading check.
                     if (reverseAllStripMenuItem.Checked && reverseAllStripMenuItem.Available)
                     {
-                        IPosition[] positions = GetPendingClosePositions().Where(pos => !pos.HasGroup()).ToArray();
+                        IPosition[] positions = GetPendingClosePositions().Where(pos => !pos.HasGroupId()).ToArray();
                         reverseAllToolStripButton.Enabled = positions.Length > 0 && AccountFilterEvaluator
                                                                                           .CanReversePositions(positions, false).IsBlocked;
                     }

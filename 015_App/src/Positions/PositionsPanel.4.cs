@@ -280,7 +280,7 @@ namespace Positions
             // The panel setting wins when it is on; otherwise the cache settings decide.
             if (!AppContext.Instance.AccountData.GetUserSettings().UseLegalEntityName)
                 useLegalEntityName = ((TotalsCalculator)AppContext.Instance.AccountData.DCache).GetSettings().UseLegalEntityName;
-            return position.GetProfit(useLegalEntityName);
+            return position.GetOpenValue(useLegalEntityName);
         }
 
         public static void ShowOrderResult(CloseRequest parameter)
@@ -337,7 +337,7 @@ namespace Positions
                     var v = listClosePos[i];
 
                     // Positions without a group are left in the list to be closed one by one.
-                    if (v != null && v.HasGroup())
+                    if (v != null && v.HasGroupId())
                     {
                         if (!hashGroupPosition.ContainsKey(v.GetGroupId()))
                         {

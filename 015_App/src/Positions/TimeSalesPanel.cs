@@ -929,7 +929,7 @@ namespace Positions
             base.SymbolLinking_In(symbol, app);
             if (symbol != null && symbolsLookup != null)
             {
-                var instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(symbol);
+                var instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(symbol);
                 if (instrument == null)
                     return;
 
@@ -986,7 +986,7 @@ namespace Positions
             // panel uses the object from the current cache.
             if (this.subscribedInstrument != null)
             {
-                subscribedInstrument = ((InstrumentCache)FeatureToggles.AccountData.GetInstrumentCache()).GetByDescription(subscribedInstrument?.InstrumentDescription);
+                subscribedInstrument = ((InstrumentCache)FeatureToggles.AccountData.GetInstrumentCache()).FindInstrument(subscribedInstrument?.InstrumentDescription);
             }
 
             ApplyColumnVisibility();
@@ -1040,7 +1040,7 @@ namespace Positions
             try
             {
                 var instrument = await ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache())
-                    .GetForLookupByDescriptionAsync(instrumentDescriptionToSelect);
+                    .GetInstrumentAsync(instrumentDescriptionToSelect);
 
                 symbolsLookup.SetInstrumentTypeFilter(InstrumentSortType.All);
                 symbolsLookup.ResetLookup(instrument, false);
@@ -1422,7 +1422,7 @@ namespace Positions
             {
                 if (symbolsLookup != null)
                 {
-                    symbolsLookup.SelectInstrumentInternalAsync(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(item.Description), false);
+                    symbolsLookup.SelectInstrumentInternalAsync(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(item.Description), false);
                     return;
                 }
                 if (SymbolRequested != null)

@@ -163,7 +163,7 @@ namespace Positions
             PopupMenu.Items.Add(b);
             // Decided once when the menu is built. The item stays hidden unless the reports cache
             // knows the contract specification report.
-            b.Visible = FeatureToggles.FeatureFlags.DCache != null && FeatureToggles.FeatureFlags.DCache.GetReportManager().GetReportInfo("_REPORTKEY_Contract Specification Report") != null;
+            b.Visible = FeatureToggles.FeatureFlags.DCache != null && FeatureToggles.FeatureFlags.DCache.GetReportManager().FindReportByKey("_REPORTKEY_Contract Specification Report") != null;
             b.MergeIndex = 36;
             viewInstrumentReportMI = b;
 

@@ -246,7 +246,7 @@ namespace PricingLibrary
 			{
 				return null;
 			}
-			return underlying.DataCache?.Instruments.GetInstrumentByTradableIdRouteId(tradableId, underlying.RouteId);
+			return underlying.DataCache?.Instruments.GetInstrumentByTradableRoute(tradableId, underlying.RouteId);
 		}
 
 		public void SubscribeDateSettings(Action<InstrDateSettings> handler)

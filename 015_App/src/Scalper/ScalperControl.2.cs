@@ -848,7 +848,7 @@ namespace Scalper
                     {
                         // The instrument is resolved through the session's instrument cache. Only
                         // a change in object identity counts as a change.
-                        InstrumentInfo instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(desc);
+                        InstrumentInfo instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(desc);
                         if (!object.ReferenceEquals(instrument, this.ImpulseIndicators[index].DataSource))
                         {
                             this.ImpulseIndicators[index].DataSource = instrument;
@@ -998,7 +998,7 @@ namespace Scalper
                     if (check is InstrumentDescription desc)
                     {
                         var tmp = (InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache();
-                        this.overlayIndicators[index].Instrument = tmp.GetByDescription(desc);
+                        this.overlayIndicators[index].Instrument = tmp.FindInstrument(desc);
                     }
                 }
 

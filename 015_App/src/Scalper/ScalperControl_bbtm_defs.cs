@@ -58,7 +58,7 @@ namespace Scalper
 					string externalId = order.GetExternalOrderId();
 
 					// The parent trade is looked up by linked id, then by external id.
-					ITrade current = Core2.AppContext.Instance.AccountData.GetTrades().FindById(order.GetLinkedOrderId());
+					ITrade current = Core2.AppContext.Instance.AccountData.GetTrades().FindById(order.GetBindToId());
 					if (current == null)
 					{
 						current = Core2.AppContext.Instance.AccountData.GetTrades().FindByExternalId(externalId);
@@ -67,7 +67,7 @@ namespace Scalper
 					Order linkedOrder = current as Order;
 					// Two orders linked to each other are peers, such as an OCO pair, not a parent
 					// and child, so the order is handled as standalone.
-					if (linkedOrder != null && linkedOrder.GetLinkedOrderId() == ((ITrade)order).GetId() && order.GetLinkedOrderId() == ((ITrade)linkedOrder).GetId())
+					if (linkedOrder != null && linkedOrder.GetBindToId() == ((ITrade)order).GetId() && order.GetBindToId() == ((ITrade)linkedOrder).GetId())
 					{
 						current = null;
 					}

@@ -135,8 +135,8 @@ namespace Scalper2
                 this.bestAsk = (double)amhn.RoundPriceToNearestPointSize(amhn.LastQuote.Ask);
             else
                 this.bestAsk = 0d;
-            this.dayHigh = amhn.InstrumentDayInfo.GetHigh(amho);
-            this.dayLow = amhn.InstrumentDayInfo.GetLow(amho);
+            this.dayHigh = amhn.InstrumentDayInfo.GetHighPrice(amho);
+            this.dayLow = amhn.InstrumentDayInfo.GetLowPrice(amho);
             this.lastPrice = amhn.Level1.getLastPrice(amho, true);
             // A locked or crossed-equal book would put bid and ask on the same row, so the ask is
             // pushed one tick up.
@@ -207,7 +207,7 @@ namespace Scalper2
                     level.amgw |= LevelFlags.BestAsk;
                 if (level.amgt == this.lastPrice)
                     level.amgw |= LevelFlags.LastPrice;
-                if (level.amgt == amhn.InstrumentDayInfo.GetOpen(null))
+                if (level.amgt == amhn.InstrumentDayInfo.GetOpenPrice(null))
                     level.amgw |= LevelFlags.Open;
                 if (level.amgt == amhn.InstrumentDayInfo.GetClose(null))
                     level.amgw |= LevelFlags.Close;
@@ -226,13 +226,13 @@ namespace Scalper2
                 {
                     price = (double)(decimal)price;
                     Level2Item level = new Level2Item() { amgv = LevelKind.Spread, amgt = price };
-                    if (level.amgt == amhn.InstrumentDayInfo.GetHigh(amho))
+                    if (level.amgt == amhn.InstrumentDayInfo.GetHighPrice(amho))
                         level.amgw |= LevelFlags.DayHigh;
-                    if (level.amgt == amhn.InstrumentDayInfo.GetLow(amho))
+                    if (level.amgt == amhn.InstrumentDayInfo.GetLowPrice(amho))
                         level.amgw |= LevelFlags.DayLow;
                     if (level.amgt == amhn.Level1.getLastPrice(amho, true))
                         level.amgw |= LevelFlags.LastPrice;
-                    if (level.amgt == amhn.InstrumentDayInfo.GetOpen(null))
+                    if (level.amgt == amhn.InstrumentDayInfo.GetOpenPrice(null))
                         level.amgw |= LevelFlags.Open;
                     if (level.amgt == amhn.InstrumentDayInfo.GetClose(null))
                         level.amgw |= LevelFlags.Close;
@@ -302,7 +302,7 @@ namespace Scalper2
                     level.amgw |= LevelFlags.BestBid;
                 if (level.amgt == this.lastPrice)
                     level.amgw |= LevelFlags.LastPrice;
-                if (level.amgt == amhn.InstrumentDayInfo.GetOpen(null))
+                if (level.amgt == amhn.InstrumentDayInfo.GetOpenPrice(null))
                     level.amgw |= LevelFlags.Open;
                 if (level.amgt == amhn.InstrumentDayInfo.GetClose(null))
                     level.amgw |= LevelFlags.Close;

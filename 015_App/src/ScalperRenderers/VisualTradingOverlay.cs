@@ -142,7 +142,7 @@ namespace ScalperRenderers
             buyBrush = new SolidBrush(Color.FromArgb(83, 167, 255));
             sellBrush = new SolidBrush(Color.FromArgb(250, 88, 88));
             panelBackground = ToolInfoFormatter.PopupLabelBackground;
-            messageFont = AppContext2.Instance.GetFonts().GetListsBoldFont();
+            messageFont = AppContext2.Instance.GetFonts().GetBoldFont();
             dragCursor = Assets.ImageCache.yh("p_visual_trading.cursor-move-active.png", 0, 0);
         }
 

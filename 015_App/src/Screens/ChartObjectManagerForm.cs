@@ -131,17 +131,17 @@ namespace Screens {
 			this.indicatorsTab=new AdvancedTabItem(this.indicatorsTitle);
 			this.indicatorsTab.Tag = ObjectManagerType.Indicators;
 			this.indicatorsTab.AllowClose = false;
-			this.tabStrip.TabItems.AddTab(this.indicatorsTab);
+			this.tabStrip.TabItems.AddTabItem(this.indicatorsTab);
 
 			this.toolsTab=new AdvancedTabItem(this.toolsTitle);
 			this.toolsTab.Tag = ObjectManagerType.DrawObjects;
 			this.toolsTab.AllowClose = false;
-			this.tabStrip.TabItems.AddTab(this.toolsTab);
+			this.tabStrip.TabItems.AddTabItem(this.toolsTab);
 
 			this.overlaysTab=new AdvancedTabItem(this.overlaysTitle);
 			this.overlaysTab.Tag = ObjectManagerType.Overlays;
 			this.overlaysTab.AllowClose = false;
-			this.tabStrip.TabItems.AddTab(this.overlaysTab);
+			this.tabStrip.TabItems.AddTabItem(this.overlaysTab);
 			
 			// A tab is shown only when localization does not hide it. The indicators and overlays
 			// tabs also need the chart to support the matching remove-all action.

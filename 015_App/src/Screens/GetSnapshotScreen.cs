@@ -35,7 +35,7 @@ namespace Screens
         {
             AdvancedLabel obj = this.lblLastPrice;
             Font font;
-            this.lblBidPrice.Font = (font = (this.lblAskPrice.Font = Core2.AppContext2.Instance.GetFonts().GetValueFont()));
+            this.lblBidPrice.Font = (font = (this.lblAskPrice.Font = Core2.AppContext2.Instance.GetFonts().GetControlFont()));
             ((Control)obj).Font = font;
             this.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Title"));
             this.lblLast.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.Last"));

@@ -68,7 +68,7 @@ namespace Screens
 				startupScreen?.OnDataLoaded();
 				// When the instrument list is fixed and the default instrument is not found by
 				// description, the sorted list is built off the UI thread.
-				if (AppContext.Instance.AccountData.DCache != null && !AppContext.Instance.AccountData.DCache.Instruments.UseRemoteLookup && (await AppContext.Instance.AccountData.GetInstrumentCache().GetForLookupByDescriptionAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
+				if (AppContext.Instance.AccountData.DCache != null && !AppContext.Instance.AccountData.DCache.Instruments.UseRemoteLookup && (await AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
 				{
 					await Task.Run(() => AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByType(default(InstrumentSortType)));
 				}

@@ -192,7 +192,7 @@ namespace Screens
                         // looked up by its tradable id to get a display name.
                         if (instrument == reportMessage.Data[i][1])
                         {
-                            var tmpInstrumentInfo = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(reportMessage.Data[i][1], -1);
+                            var tmpInstrumentInfo = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(reportMessage.Data[i][1], -1);
 
                             if (tmpInstrumentInfo != null)
                             {

@@ -264,7 +264,7 @@ namespace Screens {
             @params[1] = action;
 
             if (item.Instrument != null) {
-                var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(item.Instrument.TradableId, item.Instrument.RouteId);
+                var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(item.Instrument.TradableId, item.Instrument.RouteId);
 
                 if (instrument != null) {
                     @params[0] = instrument.DisplayName;
@@ -761,7 +761,7 @@ namespace Screens {
             base.ThemeChanged();
 
             this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-            this.scrollablePanel.SetBackgroundColor(Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
+            this.scrollablePanel.SetBackColor(Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
 
             this.instrumentsLookup.ThemeChanged();
             this.numUsrQuantityCoef.ThemeChanged();

@@ -46,7 +46,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			// Several fields are read with .Value, so missing values throw and are reported by the
 			// catch below instead of placing a partial order.
 			OrderPlacer.SetSide(OrderParams.GetSide().Value);
-			OrderPlacer.SetInstrument(((InstrumentCache)session.AccountData.GetInstrumentCache()).GetByDescription(OrderParams.GetInstrument()));
+			OrderPlacer.SetInstrument(((InstrumentCache)session.AccountData.GetInstrumentCache()).FindInstrument(OrderParams.GetInstrument()));
 			OrderPlacer.SetOrderType(OrderParams.GetOrderType().Value);
 			OrderPlacer.SetTif(OrderParams.GetTif().Value);
 			OrderPlacer.SetPrice(OrderParams.GetPrice().Value);
@@ -225,7 +225,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		if (OrderParams != null)
 		{
 			InstrumentCache descriptionController = (InstrumentCache)AppContext.Instance.AccountData.GetInstrumentCache();
-			GAIB instrument = await descriptionController.GetForLookupByDescriptionAsync(OrderParams.GetInstrument());
+			GAIB instrument = await descriptionController.GetInstrumentAsync(OrderParams.GetInstrument());
 			// Nothing happens when the instrument is not found or has no DataCache, for subscribe
 			// and unsubscribe alike.
 			if (instrument != null && ((CachedInstrument)instrument).DataCache != null)

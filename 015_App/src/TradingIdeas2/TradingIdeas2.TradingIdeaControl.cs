@@ -606,7 +606,7 @@ namespace TradingIdeas2
         }
         else
         {
-          labelComment.Font = labelCompanyName.Font = labelSymbol.Font = AppContext2.Instance.GetFonts().RegularFont();
+          labelComment.Font = labelCompanyName.Font = labelSymbol.Font = AppContext2.Instance.GetFonts().GetRegularFont();
           labelName.Font = labelTitle.Font = AppContext2.Instance.GetFonts().RegularTitleFont();
           labelLifeTime.Font = AppContext2.Instance.GetFonts().LifeTimeFont();
         }

@@ -448,7 +448,7 @@ namespace TradingIdeas2
                     : AppContext2.Instance.ThemeColors.Colors.TradingIdeasCarouselBackColor_Client;
                 carousel.SelectedPen = AppContext2.Instance.ThemeColors.Brushes.TradingIdeasCarouselHoveredForePen;
                 carousel.UnselectedPen = AppContext2.Instance.ThemeColors.Brushes.TradingIdeasCarouselDefaultForePen;
-                carousel.Font = AppContext2.Instance.GetFonts().RichTextBoxRegularFont();
+                carousel.Font = AppContext2.Instance.GetFonts().GetRegularFont();
             }
 
             foreach (T control in items)

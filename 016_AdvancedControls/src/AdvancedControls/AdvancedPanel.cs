@@ -56,7 +56,6 @@ namespace AdvancedControls {
 			public void SetColor(Color color) {
 				OuterColor = color;
 			}
-			public void __ne920fc0a287860943a4ed6ca(Color color) => SetColor(color);
 			public Color __n3b7eb9cddb6b61865073c360 {
 				get => InnerColor;
 				set => InnerColor = value;
@@ -70,7 +69,6 @@ namespace AdvancedControls {
 			public void SetTopColor(Color color) => OuterColor = color;
 			// The option chain's, the product catalogue's and the MAM manager's names: the side shown, its (outer)
 			// colour set, and the colour as a property.
-			public void __n5af0f2a8e480de977ad8b5f6(Color color) => SetColor(color);
 			public void SetOuterColor(Color color) => OuterColor = color;
 		}
 
@@ -116,9 +114,6 @@ namespace AdvancedControls {
 			TopBorder.InnerColor = LeftBorder.InnerColor = BottomBorder.InnerColor = RightBorder.InnerColor = inner;
 		}
 
-		public void SetBorders(Color outer, Color inner) => SetBorderColors(outer, inner);
-		public void SetAdaptiveProperty(Color outer, Color inner) => SetBorderColors(outer, inner);
-
 		/// <summary>The panel's whole frame as one: SetColor gives the four sides' outer line one colour (= BorderColor).</summary>
 		public PanelFrame Border => new PanelFrame(this);
 
@@ -134,15 +129,12 @@ namespace AdvancedControls {
 				owner.Invalidate();
 			}
 		}
-		public void SetProperty(Color outer, Color inner) => SetBorderColors(outer, inner);
 
 		/// <summary>The outer colour of every side (the inner lines are kept).</summary>
 		public Color BorderColor {
 			get => TopBorder.OuterColor;
 			set => TopBorder.OuterColor = LeftBorder.OuterColor = BottomBorder.OuterColor = RightBorder.OuterColor = value;
 		}
-
-		public void SetBorderColor(Color outer, Color inner) => SetBorderColors(outer, inner);
 
 		protected override void OnPaint(PaintEventArgs e) {
 			base.OnPaint(e);

@@ -44,16 +44,12 @@ namespace AdvancedControls
 		// The designers' other hashed names: the scrolled content's controls, and the smooth (double-buffered)
 		// scrolling switch they set right after Dock.
 		public Control.ControlCollection __ncace8050053b9673b3a7369b() { return ContentPanel.Controls; }
-		public void __n69177c73fefb99d848229bf8(bool enabled) { EnableScrollDoubleBuffered(enabled); }
 		// The background of the panel and of the content it scrolls.
 		public void SetBackColor(System.Drawing.Color color) { BackColor = color; if (contentPanel != null) contentPanel.BackColor = color; }
 		public void SetIsLeftBorderVisible(bool visible) { LeftBorder.Visible = visible; Invalidate(); }
-		public void SetBackgroundColor(System.Drawing.Color color) { SetBackColor(color); }
-		public void __na2947e4386b7e5b26af900c4(System.Drawing.Color color) { SetBackColor(color); }
 		// Whether the content scrolls, and the panel's own double buffering (the content always has it).
 		public void EnableScrollBars(bool enabled) { HideVerticalBar = !enabled; HideHorizontalBar = !enabled; UpdateScrollBars(); }
 		public void EnableScrollDoubleBuffered(bool enabled) { DoubleBuffered = enabled; }
-		public void SetDoubleBuffered(bool enabled) { EnableScrollDoubleBuffered(enabled); }
 		public System.Drawing.Color ContentBackColor { get { return contentPanel.BackColor; } set { contentPanel.BackColor = value; } }
 		public System.Drawing.Point ContentScrollPosition { get { return ((contentPanel == null) ? AutoScrollPosition : contentPanel.AutoScrollPosition); } }
 

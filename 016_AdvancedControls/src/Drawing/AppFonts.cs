@@ -309,15 +309,8 @@ namespace Drawing
 		public Font GetControlFont() => Font12;
 
 		// A message box's text and a numeric box's text: plain text and input controls.
-		public Font GetContentFont() => GetTextFont();
 		/// <summary>The tutorial and step screens' text font (the default font).</summary>
 		public Font GetTutorialFont() => DefaultFont;
-
-		public Font GetNumericFont() => GetControlFont();
-
-		public Font SmallFont() => GetSmallFont();
-
-		public Font GetLabelFontBold() => GetBoldFont();
 
 		public Font GetTooltipFont() => TooltipFont;
 
@@ -329,15 +322,8 @@ namespace Drawing
 
 		public Font GetButtonFont() => ButtonFont;
 
-		public Font RegularFont() => GetRegularFont();
-
-		public Font GetTableFont() => GetRegularFont();
 		// The account details' value table font (= GetTableFont).
-		public Font GetCommonFont() => GetTableFont();
 		// The lists' (tables') font in bold.
-		public Font GetListsBoldFont() => GetBoldFont();
-
-		public Font GetSemiboldFont() => RegularBoldText();
 
 		/// <summary>The notification cards' title and message fonts.</summary>
 		public Font NotificationPTitle() => Font12Bold;
@@ -362,9 +348,6 @@ namespace Drawing
 
 		/// <summary>The menu font (MenuFont), as the collapsible panels' headers and the colour buttons take it.</summary>
 		public Font GetMenuFont() => MenuFont;
-
-		/// <summary>The regular text of the rich-text views (the trading ideas list).</summary>
-		public Font RichTextBoxRegularFont() => GetRegularFont();
 
 		/// <summary>The trading idea's agree button (the button font).</summary>
 		public Font AlertsManagerButton_RegularFont() => ButtonFont;
@@ -394,24 +377,11 @@ namespace Drawing
 		/// <summary>A window's own big title label (the updater's): the caption font.</summary>
 		public Font GetTitleFont() => CaptionFont;
 
-		/// <summary>An info panel's value labels (the regular font) and their caption labels (the small font).</summary>
-		public Font MainFont() => GetRegularFont();
-
-		public Font DetailsLabelFont() => GetSmallFont();
-
 		// The side bar's badge counts: one digit in the 9 px bold font, two or more in the 7 px bold one
 		// (as the account widget's counter badge draws them).
 
 		/// <summary>The account widget's counter badge (the 9 px bold font, as Strip_SensorText_2).</summary>
 		public Font GetBadgeFont() => Font9Bold;
-
-		/// <summary>A tile value that does not fit in the default font is drawn in the small one.</summary>
-		public Font GetCompactFont() => GetSmallFont();
-
-		/// <summary>Price value labels (bid/ask, VWAP buy/sell values): the numeric font.</summary>
-		public Font GetValueFont() => GetNumericFont();
-
-		public Font VwapFont() => GetNumericFont();
 
 		/// <summary>The smallest bold font (10 px), as the VWAP panel's side captions use it.</summary>
 		public Font MiniBoldFont() => Font10Bold;

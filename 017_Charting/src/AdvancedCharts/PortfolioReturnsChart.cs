@@ -723,10 +723,10 @@ namespace AdvancedCharts
 				// The lookup tries tradable id plus route id first. It then falls back to the
 				// first instrument with the same tradable id, and finally to one shared
 				// placeholder, so every entry still gets drawn.
-				GAIB gaib = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(num, num2);
+				GAIB gaib = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentByIds(num, num2);
 				if (gaib == null)
 				{
-					gaib = AppHost.AppContext.Instance.AccountData.GetInstrumentCache().GetNonFixedInstrumentsByTradableID(num.ToString()).FirstOrDefault<GAIB>();
+					gaib = AppHost.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByTradableId(num.ToString()).FirstOrDefault<GAIB>();
 				}
 				if (gaib == null)
 				{

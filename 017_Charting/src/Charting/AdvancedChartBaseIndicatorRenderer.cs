@@ -237,10 +237,10 @@ namespace Charting
                 switch (window.IsMainWindow && window.Owner.Settings.Prefs != null ? window.Owner.Settings.Prefs.ScaleType : DataMode.DEFAULT)
                 {
                     case DataMode.PERCENTS:
-                        val = window.Owner.Settings.Prefs.RelativeScale.ConvertBack(val);
+                        val = window.Owner.Settings.Prefs.RelativeScale.FromScale(val);
                         break;
                     case DataMode.POINTS:
-                        val = window.Owner.Settings.Prefs.LogScale.ConvertBack(val);
+                        val = window.Owner.Settings.Prefs.LogScale.FromScale(val);
                         break;
                 }
                 // The plate is added only when the value lies strictly inside the visible Y range.

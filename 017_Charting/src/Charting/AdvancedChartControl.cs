@@ -4089,7 +4089,7 @@ namespace Charting
                             this.WindowsContainer.Windows2[i].Plates.Add(toolbar);
                         }
                         vwapPlate = toolbar.GetVwapPlate(this.CrosshairRenderer);
-                        vwapPlate.Refresh();
+                        vwapPlate.ResetLayout();
                     }
                     toolbar?.SetVwapPlate(vwapPlate);
                 }
@@ -4534,7 +4534,7 @@ namespace Charting
                     {
                         // This cast to InstrumentDescription throws if the string is not an
                         // InstrumentDescription. The exception is not caught here.
-                        dragInstrument = ((CalculatorCatalog)this.AppContext.AccountData.GetInstrumentCache()).GetByDescription((InstrumentDescription)array[0]);
+                        dragInstrument = ((CalculatorCatalog)this.AppContext.AccountData.GetInstrumentCache()).FindInstrument((InstrumentDescription)array[0]);
                     }
                     this.RenderTimer.Invalidated = true;
                 }
@@ -4544,7 +4544,7 @@ namespace Charting
                 InstrumentDescription instrumentDescription = (InstrumentDescription)e.Data.GetData(typeof(InstrumentDescription));
                 if (instrumentDescription != null)
                 {
-                    dragInstrument = ((CalculatorCatalog)this.AppContext.AccountData.GetInstrumentCache()).GetByDescription(instrumentDescription);
+                    dragInstrument = ((CalculatorCatalog)this.AppContext.AccountData.GetInstrumentCache()).FindInstrument(instrumentDescription);
                     this.RenderTimer.Invalidated = true;
                 }
             }

@@ -14,7 +14,6 @@ namespace Charting
     /// </summary>
     public abstract class PlateBase : IDisposable
     {
-        public void Refresh() { ResetLayout(); }
 
         /// <summary>Black or white, whichever reads better on the colour.</summary>
         protected static Color ContrastTextColor(Color back)

@@ -164,11 +164,11 @@ namespace Charting
                 {
                     if (data.GetHistory() != null)
                     {
-                        tableSettings = ((CalculatorCatalog)data.GetHistory().GetCatalog()).GetByDescription(cashItem.InstrumentDescription);
+                        tableSettings = ((CalculatorCatalog)data.GetHistory().GetCatalog()).FindInstrument(cashItem.InstrumentDescription);
                     }
                     else
                     {
-                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(cashItem.InstrumentDescription);
+                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(cashItem.InstrumentDescription);
                     }
                 }
             }

@@ -184,7 +184,7 @@ namespace Charting {
 
 		public void RefreshPlates() {
 			allPlates.ForEach((p) => {
-				p.Refresh();
+				p.ResetLayout();
 			});
 		}
 

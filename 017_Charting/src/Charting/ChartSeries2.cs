@@ -469,11 +469,11 @@ namespace Charting
                 {
                     if (this.CashItem_self.Quotes.GetVendorCatalog() != null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
+                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(this.CashItem_self.GetRoute());
                     }
                     if (instrument == null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
+                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(this.CashItem_self.GetRoute());
                     }
                 }
                 Utils.CorrectChartDataPeriod(ref ticks, ref ticks2, this.CashItem_self?.GetRoute(), this.CashItem_self, null, false, false);
@@ -564,10 +564,10 @@ namespace Charting
                         switch (Settings.ScaleType)
                         {
                             case DataMode.RelativeToSelectedPrice:
-                                value = Settings.RelativeScale.Convert(value);
+                                value = Settings.RelativeScale.ToScale(value);
                                 break;
                             case DataMode.RelativeToMiddlePrice:
-                                value = Settings.LogScale.Convert(value);
+                                value = Settings.LogScale.ToScale(value);
                                 break;
                         }
                     }
@@ -837,12 +837,12 @@ namespace Charting
                             switch (settings.ScaleType)
                             {
                                 case DataMode.RelativeToSelectedPrice:
-                                    dayHigh = settings.RelativeScale.Convert(dayHigh);
-                                    dayLow = settings.RelativeScale.Convert(dayLow);
+                                    dayHigh = settings.RelativeScale.ToScale(dayHigh);
+                                    dayLow = settings.RelativeScale.ToScale(dayLow);
                                     break;
                                 case DataMode.RelativeToMiddlePrice:
-                                    dayHigh = settings.LogScale.Convert(dayHigh);
-                                    dayLow = settings.LogScale.Convert(dayLow);
+                                    dayHigh = settings.LogScale.ToScale(dayHigh);
+                                    dayLow = settings.LogScale.ToScale(dayLow);
                                     break;
                             }
                             double sessionStart = ins.Session.SessionStartTimeInUtc.Ticks;

@@ -1063,7 +1063,7 @@ namespace Charting
 
                     double value = points[i][1];
                     if (converter != null)
-                        value = converter.ToDisplay(value);
+                        value = converter.ToScale(value);
 
                     if (value > max)
                         max = value;
@@ -1110,10 +1110,10 @@ namespace Charting
                         value = price;
                         break;
                     case DataMode.Logarithmic:
-                        value = settings.LogScale.FromLinear(price);
+                        value = settings.LogScale.ToScale(price);
                         break;
                     case DataMode.Percent:
-                        value = settings.RelativeScale.FromLinear(price);
+                        value = settings.RelativeScale.ToScale(price);
                         break;
                 }
 

@@ -101,7 +101,7 @@ namespace Charting
                     // Values equal to coe are skipped too, as they are excluded from the range.
                     if (value == coe) continue;
                     if (converter != null)
-                        value = converter.__n4cd32d07bbc7153f194c1531(value);
+                        value = converter.ToScale(value);
                     // The range is valid only if at least one value survived the filters;
                     // otherwise min and max keep their start values and false is returned.
                     validValueFound = true;

@@ -556,7 +556,7 @@ namespace Charting
                                     text = instrument.formatPrice(cashItemSeries.Settings.LogScale.FromScale(value), true);
                                     break;
                                 case DataMode.Ticks:
-                                    text = instrument.formatPrice(instrument.roundPrice(cashItemSeries.Settings.InverseLogScale.__n028eb6a04815935da14a7fbf(value)), true);
+                                    text = instrument.formatPrice(instrument.roundPrice(cashItemSeries.Settings.InverseLogScale.FromScale(value)), true);
                                     break;
                             }
                             drawItems[item].Value = text;
@@ -575,8 +575,8 @@ namespace Charting
 
                                 if (priceState == DataMode.Ticks)
                                 {
-                                    open = cashItemSeries.Settings.InverseLogScale.__n028eb6a04815935da14a7fbf(open);
-                                    close = cashItemSeries.Settings.InverseLogScale.__n028eb6a04815935da14a7fbf(close);
+                                    open = cashItemSeries.Settings.InverseLogScale.FromScale(open);
+                                    close = cashItemSeries.Settings.InverseLogScale.FromScale(close);
                                 }
 
                                 // The percentage is taken against the absolute open so a negative

@@ -190,17 +190,17 @@ namespace Charting {
                     break;
                 }
                 case DataMode.Percentage: {
-                    price = cashItemSeries.Settings.RelativeScale.Transform(price);
+                    price = cashItemSeries.Settings.RelativeScale.ToScale(price);
                     // Percentage text uses two decimals, so a transformed value of 1.2345 reads
                     // "1.23%".
                     priceStr = price.ToString("N2") + "%";
                     break;
                 }
                 case DataMode.Basis: {
-                    price = cashItemSeries.Settings.LogScale.Transform(price);
+                    price = cashItemSeries.Settings.LogScale.ToScale(price);
                     // In Basis mode the returned number is in basis units, but the text is the
                     // reverted price, so the label shows a real price.
-                    priceStr = this.chart.CurrentInstrument.formatPrice(cashItemSeries.Settings.LogScale.Revert(price), true);
+                    priceStr = this.chart.CurrentInstrument.formatPrice(cashItemSeries.Settings.LogScale.FromScale(price), true);
                     break;
                 }
                 default: {
@@ -453,7 +453,7 @@ namespace Charting {
             // caption here, since DrawReferenceLine adds its own.
             string text = this.chart.CurrentInstrument.formatPrice(price, true);
             if (this.chart.Settings.ScaleType == DataMode.Basis) {
-                text = this.chart.CurrentInstrument.formatPrice(cashItemSeries.Settings.LogScale.Revert(price), true);
+                text = this.chart.CurrentInstrument.formatPrice(cashItemSeries.Settings.LogScale.FromScale(price), true);
             }
             switch (type) {
                 case LabelType.High: {
@@ -685,13 +685,13 @@ namespace Charting {
                     break;
                 }
                 case DataMode.Percentage: {
-                    min = this.chart.Settings.RelativeScale.Transform(this.chart.Renderer.MinPrice);
-                    max = this.chart.Settings.RelativeScale.Transform(this.chart.Renderer.MaxPrice);
+                    min = this.chart.Settings.RelativeScale.ToScale(this.chart.Renderer.MinPrice);
+                    max = this.chart.Settings.RelativeScale.ToScale(this.chart.Renderer.MaxPrice);
                     break;
                 }
                 case DataMode.Basis: {
-                    min = this.chart.Settings.LogScale.Transform(this.chart.Renderer.MinPrice);
-                    max = this.chart.Settings.LogScale.Transform(this.chart.Renderer.MaxPrice);
+                    min = this.chart.Settings.LogScale.ToScale(this.chart.Renderer.MinPrice);
+                    max = this.chart.Settings.LogScale.ToScale(this.chart.Renderer.MaxPrice);
                     break;
                 }
                 default: {

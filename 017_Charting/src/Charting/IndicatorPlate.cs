@@ -115,10 +115,10 @@ namespace Charting {
                             || (!(prevValBg <= 0) && !(Math.Abs(prevValBg) >= Int32.MaxValue)))) {
                         double currentVal2, prevVal2, currentValBg2, prevValBg2;
                         if (converter != null) {
-                            currentVal2 = converter.__n4cd32d07bbc7153f194c1531(currentVal);
-                            prevVal2 = converter.__n4cd32d07bbc7153f194c1531(prevVal);
-                            currentValBg2 = converter.__n4cd32d07bbc7153f194c1531(currentValBg);
-                            prevValBg2 = converter.__n4cd32d07bbc7153f194c1531(prevValBg);
+                            currentVal2 = converter.ToScale(currentVal);
+                            prevVal2 = converter.ToScale(prevVal);
+                            currentValBg2 = converter.ToScale(currentValBg);
+                            prevValBg2 = converter.ToScale(prevValBg);
                         } else {
                             currentVal2 = currentVal;
                             prevVal2 = prevVal;
@@ -197,8 +197,8 @@ namespace Charting {
                                     continue;
                                 }
                                 if (converter != null) {
-                                    y = converter.__n4cd32d07bbc7153f194c1531(y);
-                                    yPrev = converter.__n4cd32d07bbc7153f194c1531(yPrev);
+                                    y = converter.ToScale(y);
+                                    yPrev = converter.ToScale(yPrev);
                                 }
 
                                 int y1 = (int) window.fie.PriceToValue(y);
@@ -252,7 +252,7 @@ namespace Charting {
                                     continue;
                                 }
                                 if (converter != null) {
-                                    y = converter.__n4cd32d07bbc7153f194c1531(y);
+                                    y = converter.ToScale(y);
                                 }
                                 line.gcq[0][0] = cashItemSeries.GetValue(i1, 0) + halfTickSize;
                                 line.gcq[0][1] = y;
@@ -291,7 +291,7 @@ namespace Charting {
                                     continue;
                                 }
                                 if (converter != null) {
-                                    y = converter.__n4cd32d07bbc7153f194c1531(y);
+                                    y = converter.ToScale(y);
                                 }
 
                                 int y1 = (int) window.fie.PriceToValue(y);
@@ -308,7 +308,7 @@ namespace Charting {
                                         (y12 != 0 || cnd != 0) &&
                                         (Math.Abs(y12) != Int32.MaxValue && y12 != emptyValue)) {
                                         if (converter != null) {
-                                            y12 = converter.__n4cd32d07bbc7153f194c1531(y12);
+                                            y12 = converter.ToScale(y12);
                                         }
                                         int pY = (int) (window.fie.PriceToValue(y12));
                                         gr.DrawLine(linePen, (int) (xFirst), pY, (int) (xFirst), y1);
@@ -404,7 +404,7 @@ namespace Charting {
                             double value = plateshItem.Value;
                             if (index >= 0 && Math.Abs(value) < Int32.MaxValue) {
                                 if (converter != null) {
-                                    value = converter.__n4cd32d07bbc7153f194c1531(value);
+                                    value = converter.ToScale(value);
                                 }
                                 string txt = plateshItem.GetSymbol();
                                 SizeF sf = gr.MeasureString(txt, titleFont);
@@ -433,7 +433,7 @@ namespace Charting {
                             double value = labelItem.Value; 
                             if (index >= 0) {
                                 if (converter != null) {
-                                    value = converter.__n4cd32d07bbc7153f194c1531(value);
+                                    value = converter.ToScale(value);
                                 }
 
                                 float nx = (float) xFirst;
@@ -457,7 +457,7 @@ namespace Charting {
                             double value = imageItem.Value; 
                             if (index >= 0 && Math.Abs(value) < Int32.MaxValue) {
                                 if (converter != null) {
-                                    value = converter.__n4cd32d07bbc7153f194c1531(value);
+                                    value = converter.ToScale(value);
                                 }
 
                                 // Centres the image on the bar horizontally. Its top edge sits at
@@ -483,7 +483,7 @@ namespace Charting {
 
                         if (index >= 0) {
                             if (converter != null) {
-                                value = converter.__n4cd32d07bbc7153f194c1531(value);
+                                value = converter.ToScale(value);
                             }
 
                             float x = (float) xFirst;
@@ -517,7 +517,7 @@ namespace Charting {
                             if (!double.IsNaN(value)) {
                                 Pen labPen = new Pen(lineItem.LineColor, 2);
                                 if (converter != null) {
-                                    value = converter.__n4cd32d07bbc7153f194c1531(value);
+                                    value = converter.ToScale(value);
                                 }
                                 float nx = (float) xFirst;
                                 float ny = (float) (window.fie.PriceToValue(value));
@@ -597,7 +597,7 @@ namespace Charting {
                         continue;
                     }
                     if (converter != null) {
-                        value = converter.__n4cd32d07bbc7153f194c1531(value);
+                        value = converter.ToScale(value);
                     }
                     isSuccess = true;
                     if (value < min) {

@@ -16,9 +16,6 @@ namespace Charting
             return (originalValue - Reference) / Reference * 100d;
         }
 
-        /// <summary>The value as a percent change from Reference (ToScale).</summary>
-        public double valuesToPercent(double originalValue) { return ToScale(originalValue); }
-
         public override double FromScale(double value)
         {
             // Inverse of ToScale: 10 with Reference 50 gives 55.

@@ -53,12 +53,12 @@ namespace Charting
 
                     case ScaleMode.FRONTEND_WITH_SUPPRESSION_CALCULATION:
                         if(cashItemSeries?.Settings != null)
-                            y = (float)ww.PointsConverter.PriceToValue(cashItemSeries.Settings.LogScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
+                            y = (float)ww.PointsConverter.PriceToValue(cashItemSeries.Settings.LogScale.ToScale(Tool.Points[i][1]));
                         break;
 
                     case ScaleMode.PARSER_WITH_SUPPRESSION_CALCULATION:
                         if (cashItemSeries?.Settings != null)
-                            y = (float)ww.PointsConverter.PriceToValue(cashItemSeries.Settings.RelativeScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
+                            y = (float)ww.PointsConverter.PriceToValue(cashItemSeries.Settings.RelativeScale.ToScale(Tool.Points[i][1]));
                         break;
                 }
                 

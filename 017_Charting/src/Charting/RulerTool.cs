@@ -57,14 +57,14 @@ namespace Charting
                                     // text is taken before the value is converted back to a price;
                                     // reordering these lines would label the converted price with
                                     // a "%" sign.
-                                    startPrice = series.Settings.LogScale.__n028eb6a04815935da14a7fbf(startPrice);
-                                    endPrice = series.Settings.LogScale.__n028eb6a04815935da14a7fbf(endPrice);
+                                    startPrice = series.Settings.LogScale.FromScale(startPrice);
+                                    endPrice = series.Settings.LogScale.FromScale(endPrice);
                                     break;
                                 case DataMode.Logarithmic:
                                     // In logarithmic mode the conversion happens first, so the
                                     // label shows the real price rather than the axis value.
-                                    startPrice = series.Settings.InverseLogScale.__n028eb6a04815935da14a7fbf(startPrice);
-                                    endPrice = series.Settings.InverseLogScale.__n028eb6a04815935da14a7fbf(endPrice);
+                                    startPrice = series.Settings.InverseLogScale.FromScale(startPrice);
+                                    endPrice = series.Settings.InverseLogScale.FromScale(endPrice);
                                     startPriceText = drawParams.Instrument.formatPrice(startPrice, true);
                                     endPriceText = drawParams.Instrument.formatPrice(endPrice, true);
                                     break;

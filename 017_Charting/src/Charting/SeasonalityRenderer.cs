@@ -134,9 +134,9 @@ namespace Charting
                         {
                             case DataMode.Open: value = settings.Values[xDate];
                                 break;
-                            case DataMode.High: value = cashItemSeries.Settings.LogScale.SeriesValue(settings.Values[xDate]);
+                            case DataMode.High: value = cashItemSeries.Settings.LogScale.ToScale(settings.Values[xDate]);
                                 break;
-                            case DataMode.Low: value = cashItemSeries.Settings.RelativeScale.SeriesValue(settings.Values[xDate]);
+                            case DataMode.Low: value = cashItemSeries.Settings.RelativeScale.ToScale(settings.Values[xDate]);
                                 break;
                         }
                         if (value > max) max = value;
@@ -621,8 +621,8 @@ namespace Charting
             switch (dataType)
             {
                 case DataMode.Open: py = (int)(window.Scale.PriceToValue(value)); break;
-                case DataMode.High: py = (int)Math.Round(window.Scale.PriceToValue(cashItemSeries.Settings.LogScale.SeriesValue(value)), 0); break;
-                case DataMode.Low: py = (int)Math.Round(window.Scale.PriceToValue(cashItemSeries.Settings.RelativeScale.SeriesValue(value)), 0); break;
+                case DataMode.High: py = (int)Math.Round(window.Scale.PriceToValue(cashItemSeries.Settings.LogScale.ToScale(value)), 0); break;
+                case DataMode.Low: py = (int)Math.Round(window.Scale.PriceToValue(cashItemSeries.Settings.RelativeScale.ToScale(value)), 0); break;
             }
             // A previous point at screen 0 on either axis counts as none, so a point exactly on
             // the edge starts a new segment.

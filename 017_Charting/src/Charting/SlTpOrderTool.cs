@@ -586,11 +586,11 @@ namespace Charting
 						switch (scaleType)
 						{
 							case DataMode.Percent:
-								moveP = window.fid.Chart.Settings.LogScale.ConvertTo(moveP);
+								moveP = window.fid.Chart.Settings.LogScale.ToScale(moveP);
 								break;
 
 							case DataMode.Relative:
-								moveP = window.fid.Chart.Settings.InverseLogScale.ConvertTo(moveP);
+								moveP = window.fid.Chart.Settings.InverseLogScale.ToScale(moveP);
 								break;
 						}
 
@@ -642,7 +642,7 @@ namespace Charting
 					case DataMode.Percent:
 						{
 							double price = ftd.GetOpenPrice();
-							price = window.fid.Chart.Settings.LogScale.ConvertTo(price);
+							price = window.fid.Chart.Settings.LogScale.ToScale(price);
 							fsz = (int)Math.Round((double)window.fie.PriceToValue(price), 0);
 						}
 						break;
@@ -650,7 +650,7 @@ namespace Charting
 					case DataMode.Relative:
 						{
 							double price = ftd.GetOpenPrice();
-							price = window.fid.Chart.Settings.InverseLogScale.ConvertTo(price);
+							price = window.fid.Chart.Settings.InverseLogScale.ToScale(price);
 							fsz = (int)Math.Round((double)window.fie.PriceToValue(price), 0);
 						}
 						break;
@@ -722,12 +722,12 @@ namespace Charting
 
                     case DataMode.Percent:
                         if (cashItemSeries?.Settings != null)
-                            fth = cashItemSeries.Settings.LogScale.CalculateOrig(window.fie.PriceToPixel(y));
+                            fth = cashItemSeries.Settings.LogScale.FromScale(window.fie.PriceToPixel(y));
                         break;
 
                     case DataMode.Relative:
                         if(cashItemSeries?.Settings != null)
-                            fth = cashItemSeries.Settings.InverseLogScale.CalculateOrig(window.fie.PriceToPixel(y));
+                            fth = cashItemSeries.Settings.InverseLogScale.FromScale(window.fie.PriceToPixel(y));
                         break;
                 }
                 fti = y;
@@ -801,10 +801,10 @@ namespace Charting
                             ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(ftl.fth), 0);
                             break;
                         case DataMode.Percent:
-                            ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(cashItemSeries.Settings.LogScale.ConvertTo(ftl.fth)), 0);
+                            ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(cashItemSeries.Settings.LogScale.ToScale(ftl.fth)), 0);
                             break;
                         case DataMode.Relative:
-                            ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(cashItemSeries.Settings.InverseLogScale.ConvertTo(ftl.fth)), 0);
+                            ftl.fti = (int)Math.Round((double)window.fie.PriceToValue(cashItemSeries.Settings.InverseLogScale.ToScale(ftl.fth)), 0);
                             break;
                     }
                 }

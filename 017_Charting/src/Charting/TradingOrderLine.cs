@@ -100,13 +100,13 @@ namespace Charting
                         case DataMode.Log:
                             _entryPriceY =
                                 (int)Math.Round(
-                                    window.PriceArea.PriceToValue(window.ToolManager.Chart.Settings.LogScale.Forward(price)),
+                                    window.PriceArea.PriceToValue(window.ToolManager.Chart.Settings.LogScale.ToScale(price)),
                                     0);
                             break;
                         case DataMode.Para:
                             _entryPriceY =
                                 (int)Math.Round(
-                                    window.PriceArea.PriceToValue(window.ToolManager.Chart.Settings.RelativeScale.Forward(price)),
+                                    window.PriceArea.PriceToValue(window.ToolManager.Chart.Settings.RelativeScale.ToScale(price)),
                                     0);
                             break;
                     }
@@ -351,10 +351,10 @@ namespace Charting
                     switch ((DataMode)(window.ToolManager.Chart.Settings != null ? (int)window.ToolManager.Chart.Settings.ScaleType : 0))
                     {
                         case DataMode.Log:
-                            labelPrice = window.ToolManager.Chart.Settings.LogScale.Forward(labelPrice);
+                            labelPrice = window.ToolManager.Chart.Settings.LogScale.ToScale(labelPrice);
                             break;
                         case DataMode.Para:
-                            labelPrice = window.ToolManager.Chart.Settings.RelativeScale.Forward(labelPrice);
+                            labelPrice = window.ToolManager.Chart.Settings.RelativeScale.ToScale(labelPrice);
                             break;
                     }
                     param.Labels.Add(new ChartDrawItem(MarkerKind.PriceLabel, labelPrice, labelBrush, labelText, null, null, null, -1));
@@ -427,11 +427,11 @@ namespace Charting
                         break;
                     case DataMode.Log:
                         if (cashItemSeries?.Settings != null)
-                            price = cashItemSeries.Settings.LogScale.Back(window.PriceArea.PriceToPixel(y));
+                            price = cashItemSeries.Settings.LogScale.FromScale(window.PriceArea.PriceToPixel(y));
                         break;
                     case DataMode.Para:
                         if (cashItemSeries?.Settings != null)
-                            price = cashItemSeries.Settings.RelativeScale.Back(window.PriceArea.PriceToPixel(y));
+                            price = cashItemSeries.Settings.RelativeScale.FromScale(window.PriceArea.PriceToPixel(y));
                         break;
                 }
 
@@ -453,13 +453,13 @@ namespace Charting
                         case DataMode.Log:
                             _entryPriceY = (int)Math.Round(
                                 window.PriceArea.PriceToValue(
-                                    window.ToolManager.Chart.Settings.LogScale.Forward(m_LimitPriceAtMove)), 0);
+                                    window.ToolManager.Chart.Settings.LogScale.ToScale(m_LimitPriceAtMove)), 0);
                             break;
 
                         case DataMode.Para:
                             _entryPriceY = (int)Math.Round(
                                 window.PriceArea.PriceToValue(
-                                    window.ToolManager.Chart.Settings.RelativeScale.Forward(m_LimitPriceAtMove)), 0);
+                                    window.ToolManager.Chart.Settings.RelativeScale.ToScale(m_LimitPriceAtMove)), 0);
                             break;
                     }
                 }
@@ -498,13 +498,13 @@ namespace Charting
                 case DataMode.Log:
                     _entryPriceY = (int)Math.Round(
                         window.PriceArea.PriceToValue(
-                            window.ToolManager.Chart.Settings.LogScale.Forward(m_LimitPriceAtMove)), 0);
+                            window.ToolManager.Chart.Settings.LogScale.ToScale(m_LimitPriceAtMove)), 0);
                     break;
 
                 case DataMode.Para:
                     _entryPriceY = (int)Math.Round(
                         window.PriceArea.PriceToValue(
-                            window.ToolManager.Chart.Settings.RelativeScale.Forward(m_LimitPriceAtMove)), 0);
+                            window.ToolManager.Chart.Settings.RelativeScale.ToScale(m_LimitPriceAtMove)), 0);
                     break;
             }
         }

@@ -26,34 +26,6 @@ namespace Charting
         }
 
         /// <summary>
-        /// ToScale and FromScale under the names the tools and renderers use.
-        /// </summary>
-        public double Convert(double originalValue) { return ToScale(originalValue); }
-        public double FromLinear(double originalValue) { return ToScale(originalValue); }
-        public double BackConvert(double value) { return FromScale(value); }
-        public double ConvertTo(double originalValue) { return ToScale(originalValue); }
-        public double CalculatePhantomFrontedValue(double originalValue) { return ToScale(originalValue); }
-        public double toScale(double originalValue) { return ToScale(originalValue); }
-        public double Value(double originalValue) { return ToScale(originalValue); }
-        public double Forward(double originalValue) { return ToScale(originalValue); }
-        public double GetScaledValue(double originalValue) { return ToScale(originalValue); }
-        public double ToDisplay(double originalValue) { return ToScale(originalValue); }
-        public double SeriesValue(double originalValue) { return ToScale(originalValue); }
-        public double FromPrice(double originalValue) { return ToScale(originalValue); }
-        public double __n4cd32d07bbc7153f194c1531(double originalValue) { return ToScale(originalValue); }
-        public double Reverse(double value) { return FromScale(value); }
-        public double ToPrice(double value) { return FromScale(value); }
-        public double Back(double value) { return FromScale(value); }
-        public double getPriceAt(double value) { return FromScale(value); }
-        public double CalculateOrig(double value) { return FromScale(value); }
-        public double __n028eb6a04815935da14a7fbf(double value) { return FromScale(value); }
-        public double ConvertBack(double value) { return FromScale(value); }
-        public double Transform(double originalValue) { return ToScale(originalValue); }
-        public double InverseTransform(double value) { return FromScale(value); }
-        public double Revert(double value) { return FromScale(value); }
-        public double fromScale(double value) { return FromScale(value); }
-
-        /// <summary>
         /// The value as the scale shows it (ToScale).
         /// </summary>
         public double ToDisplayValue(double originalValue)

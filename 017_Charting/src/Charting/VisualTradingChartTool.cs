@@ -135,12 +135,12 @@ namespace Charting
             switch (Chart.Settings.ScaleType)
             {
                 case DataMode.LogLinear:
-                    min = Chart.Settings.LogScale.Convert(min);
-                    max = Chart.Settings.LogScale.Convert(max);
+                    min = Chart.Settings.LogScale.ToScale(min);
+                    max = Chart.Settings.LogScale.ToScale(max);
                     break;
                 case DataMode.LogLog:
-                    min = Chart.Settings.InverseLogScale.Convert(min);
-                    max = Chart.Settings.InverseLogScale.Convert(max);
+                    min = Chart.Settings.InverseLogScale.ToScale(min);
+                    max = Chart.Settings.InverseLogScale.ToScale(max);
                     break;
             }
             return true;
@@ -669,10 +669,10 @@ namespace Charting
                                 price = Instrument.roundPrice(window.YAxis.PriceToPixel(_mouseLocation.Y));
                                 break;
                             case DataMode.LogLinear:
-                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.LogScale.ConvertBack(window.YAxis.PriceToPixel(_mouseLocation.Y)));
+                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.LogScale.FromScale(window.YAxis.PriceToPixel(_mouseLocation.Y)));
                                 break;
                             case DataMode.LogLog:
-                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.InverseLogScale.ConvertBack(window.YAxis.PriceToPixel(_mouseLocation.Y)));
+                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.InverseLogScale.FromScale(window.YAxis.PriceToPixel(_mouseLocation.Y)));
                                 break;
                         }
 
@@ -1080,10 +1080,10 @@ namespace Charting
                                 switch (axisStyle)
                                 {
                                     case DataMode.LogLinear:
-                                        price = Chart.Settings.LogScale.ConvertBack(price);
+                                        price = Chart.Settings.LogScale.FromScale(price);
                                         break;
                                     case DataMode.LogLog:
-                                        price = Chart.Settings.InverseLogScale.ConvertBack(price);
+                                        price = Chart.Settings.InverseLogScale.FromScale(price);
                                         break;
                                 }
                                 //round calculated price to nearest valid according to instrument description

@@ -834,9 +834,9 @@ namespace Charting
 			switch (cashItemSettings.ScaleType)
 			{
 			case DataMode.Yield:
-				return cashItemSettings.LogScale.Convert(absDataY);
+				return cashItemSettings.LogScale.ToScale(absDataY);
 			case DataMode.Spread:
-				return cashItemSettings.RelativeScale.Convert(absDataY);
+				return cashItemSettings.RelativeScale.ToScale(absDataY);
 			default:
 				return absDataY;
 			}
@@ -1086,7 +1086,7 @@ namespace Charting
 				TradeHistory.QuoteCache subscription = DataSource.Quotes;
 				if (((subscription != null) ? subscription.GetVendorCatalog() : null) != null)
 				{
-					result = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(DataSource.InstrumentDescription);
+					result = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(DataSource.InstrumentDescription);
 				}
 			}
 			return result;

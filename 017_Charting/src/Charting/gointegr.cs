@@ -84,11 +84,11 @@ namespace Charting
                                 switch (series.Settings.ScaleType)
                                 {
                                     case DataMode.Percent:
-                                        price = series.Settings.RelativeScale.Convert(price);
+                                        price = series.Settings.RelativeScale.ToScale(price);
                                         priceText = price.ToString("N2") + "%";
                                         break;
                                     case DataMode.Relative:
-                                        price = series.Settings.RelativeScale.Convert(price);
+                                        price = series.Settings.RelativeScale.ToScale(price);
                                         break;
                                 }
                             }

@@ -318,7 +318,7 @@ namespace Accounts2
                         {
                             resultList.ForEach((x) =>
                             {
-                                dataCache.Instruments.GetInstrumentByTradableIdRouteId(x.TradableId, x.RouteId);
+                                dataCache.Instruments.GetInstrumentByTradableRoute(x.TradableId, x.RouteId);
                             });
                             RaiseAccountAssetsLoaded(account);
                         });
@@ -443,7 +443,7 @@ namespace Accounts2
                     if (asset != null)
                     {
                         if (asset.TradableId == "-1") continue;
-                        if (dataCache.Instruments.GetInstrumentByTradableIdRouteId(asset.TradableId, asset.RouteId) == null)
+                        if (dataCache.Instruments.GetInstrumentByTradableRoute(asset.TradableId, asset.RouteId) == null)
                             resultList.Add(new TradableRoute(asset.TradableId, asset.RouteId));
                     }
                 }

@@ -245,7 +245,7 @@ namespace AlertManagement
         {
             string text;
             bool flag = false;
-            InstrumentDescription instrumentDescriptionByID = hv.AppContext.Instance.AccountData.GetInstrumentCache().GetNonFixedInstrumentByTradableIdRouteId(alertMessage.InstrumentId, alertMessage.RouteId)?.InstrumentDescription;
+            InstrumentDescription instrumentDescriptionByID = hv.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByIds(alertMessage.InstrumentId, alertMessage.RouteId)?.InstrumentDescription;
             if (instrumentDescriptionByID != null)
             {
                 InstrumentAlert instrumentAlert = new InstrumentAlert(alertMessage.AlertId, instrumentDescriptionByID);

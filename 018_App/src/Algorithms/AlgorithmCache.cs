@@ -212,19 +212,8 @@ namespace Algorithms
         }
 
         // The names the algorithm panels (gainers/losers) use for the lookups and the subscription above.
-        public List<AlgorithmInfo> GetAllAlgorithmObjects(AlgorithmType algorithmType) => GetAlgorithmsByType(algorithmType);
-
-        public AlgorithmInfo GetAlgorithmObject(long algorithmId) => GetAlgorithm(algorithmId);
-
-        public void AttachAlgorithmMessageProcessor(IMessageHandler subscriber, long algorithmId) => Subscribe(subscriber, algorithmId);
-
-        public void DetachAlgorithmMessageProcessor(IMessageHandler subscriber, long algorithmId) => Unsubscribe(subscriber, algorithmId);
 
         // The high/low list's names of the same.
-        public List<AlgorithmInfo> GetItems(AlgorithmType algorithmType) => GetAlgorithmsByType(algorithmType);
 
-        public void AddPanel(IMessageHandler subscriber, long algorithmId) => Subscribe(subscriber, algorithmId);
-
-        public void RemovePanel(IMessageHandler subscriber, long algorithmId) => Unsubscribe(subscriber, algorithmId);
     }
 }

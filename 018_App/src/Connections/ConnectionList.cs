@@ -353,12 +353,6 @@ namespace Connections
             return "no_active";
         }
 
-        /// <summary>
-        /// SwitchActiveConnection under the name the data cache calls it by: null once the next
-        /// active connection is connected.
-        /// </summary>
-        public string SelectNext(string name, bool moveToNext) => SwitchActiveConnection(name, moveToNext);
-
         public void DisconnectAll()
         {
             foreach (VendorConnection item in Connections)

@@ -30,7 +30,6 @@ namespace InstrumentDefaults
 
 		// The order forms' and the main window's names: an instrument's defaults, and the saved defaults read
 		// back at start (there is no older trigger format to carry over, so migrateTriggers asks nothing more).
-		public InstrumentTypeDefaults Find(IInstrument instrument) => GetInstrumentSettings(instrument);
 
 		public void Load(string json, bool migrateTriggers) => LoadSettingsXml(json);
 		public void ApplySettings(InstrumentDefaultsRegistry newSettings)

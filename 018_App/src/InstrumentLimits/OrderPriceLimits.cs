@@ -17,8 +17,6 @@ namespace InstrumentLimits {
     public double getHighLimit() { return HighLimit; }
     public double getLowLimit() { return LowLimit; }
     // The instrument details' high/low limit rows (FormatUpperLimit / FormatLowerLimit).
-    public string GetHighLimitText() { return FormatUpperLimit(); }
-    public string GetLowLimitText() { return FormatLowerLimit(); }
 
     private readonly GAIB instrument;
     private double upperLimit = double.NaN;

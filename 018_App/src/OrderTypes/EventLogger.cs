@@ -244,7 +244,7 @@ namespace OrderTypes
             // present.
             if (!string.IsNullOrEmpty(tradableId) && routeId != -1)
             {
-                instrument = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByTradableIdRouteId(tradableId, routeId);
+                instrument = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByTradableRoute(tradableId, routeId);
             }
             return instrument;
         }

@@ -76,11 +76,6 @@ namespace OrderTypes
             this.groups.Clear();
         }
 
-        /// <summary>The account lookups' names: a group by its id (FindGroup), and all groups, parents first (SortedGroups).</summary>
-        public GroupMessage GetUserGroup(long id) => this.FindGroup(id);
-
-        public GroupMessage getGroup(long id) => this.FindGroup(id);
-
         public List<GroupMessage> GetUserGroups() => this.SortedGroups;
 
         private int FindParentIndex(List<GroupMessage> list, GroupMessage uGrMsg)

@@ -53,8 +53,8 @@ namespace OrderTypes
             this.CurrentUser = user;
 
             var account = CurrentUser?.Account;
-            TradeApplication.Instance.Session.SetCurrentAccount(account);
-            TradeApplication.Instance.Session.SetCurrentPlan(account?.SpreadPlan);
+            TradeApplication.Instance.Session.SetAccount(account);
+            TradeApplication.Instance.Session.SetSpreadPlan(account?.SpreadPlan);
         }
     }
 }

@@ -22,9 +22,6 @@ namespace OrderTypes
 		/// <summary>The registered types by their localization key (= GetAll()), as the instrument details panel lists the allowed ones.</summary>
 		public Dictionary<string, OrderTypeBase> GetItems() { return OrderTypes; }
 
-		/// <summary>The chart's name of FindOrderType: the registered type of that id.</summary>
-		public OrderTypeBase GetActionById(int id) { return FindOrderType(id); }
-
 		public void AddOrderType(OrderTypeBase orderType)
 		{
 			// The collection is keyed by name, so a later type with the same name replaces the

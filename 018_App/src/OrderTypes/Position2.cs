@@ -367,12 +367,12 @@ namespace OrderTypes
                 // tradable id and route differ, without resubscribing.
                 if (TradableId != posMsg.TradableId && RouteId != posMsg.RouteId)
                 {
-                    this.instrument = this.dataCache.Instruments.GetInstrumentByTradableIdRouteId(posMsg.TradableId, posMsg.RouteId);
+                    this.instrument = this.dataCache.Instruments.GetInstrumentByTradableRoute(posMsg.TradableId, posMsg.RouteId);
                 }
             }
             else
             {
-                IInstrument instrument = this.dataCache?.Instruments.GetInstrumentByTradableIdRouteId(posMsg.TradableId, posMsg.RouteId);
+                IInstrument instrument = this.dataCache?.Instruments.GetInstrumentByTradableRoute(posMsg.TradableId, posMsg.RouteId);
                 // Resubscribes only when both tradable id and route change, so quote handlers
                 // follow the new instrument.
                 if (instrument != null && this.instrument != null && this.instrument.TradableId != instrument.TradableId && this.instrument.RouteId != instrument.RouteId)
@@ -521,14 +521,6 @@ namespace OrderTypes
 		public DateTime ClosedAt { get; set; }
 
 		/// <summary>
-		/// Profit and loss from the open price to the current price (in the account currency when
-		/// asked), without swaps and commissions.
-		/// </summary>
-		public double GetProfit(bool useAccountCurr) => GetOpenValue(useAccountCurr);
-
-		public double GetGrossProfit(bool useAccountCurr) => GetOpenValue(useAccountCurr);
-
-		/// <summary>
 		/// The profit after swaps and commissions.
 		/// </summary>
 		public double ApplyFees(double profit) => profit + Utils.ValueOrDefault(GetSwaps(true), 0.0) - Utils.ValueOrDefault(GetCommission(true), 0.0);
@@ -536,21 +528,7 @@ namespace OrderTypes
 		public double GetPositionValue(bool useAccountCurr) => GetTotalValue(useAccountCurr);
 
 		/// <summary>The profit after swaps and commissions (ApplyFees of GetProfit).</summary>
-		public double GetNetProfit(bool useAccountCurr) => ApplyFees(GetProfit(useAccountCurr));
-
-		public double GetCrossPriceAdjustment() => GetMarkupAmount();
-
-		public void ResetCalculation() => RecalculateValues();
-
-		public double CalculateProfit() => RefreshQuoteValues();
-
-		public void ApplyMessage(com.TalnoNor.Trading.message.PositionMessage message) => ApplyExtendedData(message);
-
-		public void UpdateFrom(com.TalnoNor.Trading.message.PositionMessage message) => UpdateFromMessage(message);
-
-		public void SetAvailableForSell(double amount) => SetAmountForSellOrders(amount);
-
-		public void StartTracking() => Subscribe();
+		public double GetNetProfit(bool useAccountCurr) => ApplyFees(GetOpenValue(useAccountCurr));
 
 		// The getters the position panels call (IPosition is this class; the ones both kinds share
 		// are on PositionBase).

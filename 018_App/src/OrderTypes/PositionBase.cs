@@ -150,7 +150,6 @@ namespace OrderTypes
 
 		/// <summary>The order's or position's id as the modify screens read it (PositionId).</summary>
 		public string GetOrderID() => this.PositionId;
-		public string GetOrderId() => GetOrderID();
 
 		/// <summary>A buy (long) order or position.</summary>
 		public bool IsLong() => this.Operation == 10000;
@@ -163,13 +162,8 @@ namespace OrderTypes
 
 		public int GetQuoteRouteId() => this.EffectiveRouteId;
 
-		public void NotifyChanged() => this.RaiseChanged();
-
 		/// <summary>The number the modify panel shows for the order or position (its PositionId).</summary>
 		public string GetOrderNumber() => this.PositionId;
-
-		/// <summary>Part of a group (multi-contract) order (HasGroupId).</summary>
-		public bool HasGroup() => this.HasGroupId();
 
 		public string GetRoute() => this.RouteName;
 
@@ -181,9 +175,6 @@ namespace OrderTypes
 
 		// The order number or position id.
 		public string GetId() => this.PositionId;
-
-		/// <summary>The key the builder's orders panel keeps an order's row under (= GetId).</summary>
-		public string GetKey() => GetId();
 
 		/// <summary>The key of the item's table row (its id).</summary>
 		public string GetItemId() => this.PositionId;
@@ -807,7 +798,7 @@ namespace OrderTypes
 		/// </summary>
 		public void Subscribe()
 		{
-			this.instrument = this.dataCache.Instruments.GetInstrumentByTradableIdRouteId(this.TradableId, this.RouteId);
+			this.instrument = this.dataCache.Instruments.GetInstrumentByTradableRoute(this.TradableId, this.RouteId);
 			if (this.instrument != null && this.DataCache.IsReady)
 			{
 				this.ExpiryYear = this.instrument.ExpDate.Year;
@@ -894,13 +885,6 @@ namespace OrderTypes
 			}
 			return this.Profit / this.Account.getCrossPrice();
 		}
-
-		/// <summary>
-		/// The initial margin requirement: the value the server sends as InitMargin, which this
-		/// class keeps under Profit (see GetProfitInCurrency; the panels read it beside
-		/// GetMaintenanceMargin).
-		/// </summary>
-		public double GetInitialRequirement(bool useAccountCurr) => GetProfitInCurrency(useAccountCurr);
 
 		public bool IsOption()
 		{

@@ -1125,8 +1125,6 @@ namespace OrderTypes
                 this.RaiseChanged();
             }
         }
-        /// <summary>The back test's name of RefreshFromLastQuote: re-prices the order from its instrument's last quote.</summary>
-        public double UpdateFromQuote() => RefreshFromLastQuote();
 
         /// <summary>
         /// Operation 10000 puts Ask into AveragePrice and Bid into ReferencePrice, which is the
@@ -1515,8 +1513,6 @@ namespace OrderTypes
 
         /// <summary>The id of the order this one is bound to; "-1" when none.</summary>
         public string GetBindToId() => string.IsNullOrEmpty(this.BoundOrderId) ? "-1" : this.BoundOrderId;
-
-        public string GetLinkedOrderId() => this.GetBindToId();
 
         public string GetExternalOrderId() => this.ExternalId;
 

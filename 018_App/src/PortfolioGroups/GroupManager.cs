@@ -14,10 +14,6 @@ namespace PortfolioGroups
 {
     public class GroupManager
     {
-        public void removeGroup(AccountGroup group) { RemoveGroup(group); }
-        /// <summary>The accounts table's names: the group an account is assigned to, and the accounts of a model.</summary>
-        public AccountGroup getUserContext(Account acc) { return FindGroup(acc); }
-        public List<Account> getAccountsInModel(int modelId) { return GetAccountsForModel(modelId); }
 
         /// <summary>
         /// Raised after every Load, including one with empty data or no change.

@@ -80,12 +80,6 @@ namespace Reports
             return hashtable;
         }
 
-        /// <summary>
-        /// Sorted within each cache only; the caches keep their own order.
-        /// </summary>
-        /// <summary>The report selector's names: each connection's allowed reports (GetReports) and all of them sorted (SortedReports).</summary>
-        public Hashtable GetReportTable() => GetReports();
-
         public ArrayList GetAllowedReports() => SortedReports;
 
         public ArrayList SortedReports

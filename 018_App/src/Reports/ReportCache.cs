@@ -656,10 +656,10 @@ namespace Reports
             Instrument instrument = null;
             if (! string.IsNullOrEmpty(tradableIdStr) && long.TryParse(tradableIdStr, out var tmp))
             {
-                instrument = this.dataCache.Instruments.GetNonFixedInstrumentByTradableIdRouteId(tmp, routeId);
+                instrument = this.dataCache.Instruments.GetInstrumentByIds(tmp, routeId);
                 if (instrument == null)
                 {
-                    instrument = this.dataCache.Instruments.GetNonFixedInstrumentsByTradableID(tradableIdStr).FirstOrDefault();
+                    instrument = this.dataCache.Instruments.GetInstrumentsByTradableId(tradableIdStr).FirstOrDefault();
                 }
             }
             return instrument;
@@ -819,16 +819,6 @@ namespace Reports
 
         #region Names the data cache and the report service use
 
-        public Hashtable GetReportDetails() => GetReports();
-
-        public void SetReportDetails(Hashtable reports) => SetReports(reports);
-
-        public void AddReportKey(PropertyMessage propMsg) => AddReport(propMsg);
-
-        public void AddReportDetails(PropertyMessage propMsg) => ApplyReportDetails(propMsg);
-
-        public void HandleReportRequest(ReportMessage msg) => RegisterReports(msg);
-
         bool IReportService.RequestReportUpdate(DateTime startTime, DateTime newTime, WaitCallback callback) => GetNewTrades(startTime, newTime, callback);
 
         bool IReportService.RequestReports(DateTime startTime, DateTime endTime, WaitCallback callback) => GetOrderBook(startTime, endTime, callback);
@@ -846,20 +836,6 @@ namespace Reports
         Dictionary<string, OmnibusStatement> IReportService.GetAccountValues(List<string> omnibusAccounts) => GetOmnibusStatements(omnibusAccounts);
 
         // The panels' names: a report by its id or key, the trades and the order book of a period.
-        public AllowedReport GetReport(int reportType) => FindReportById(reportType);
-
-        public AllowedReport GetReportByName(string reportType) => FindReportByKey(reportType);
-
-        public AllowedReport GetReportByKey(string reportType) => FindReportByKey(reportType);
-
-        public AllowedReport GetReportInfo(string reportType) => FindReportByKey(reportType);
-
-        /// <summary>The report panel's name: an allowed report by its key ("_REPORTKEY_" + the report's name).</summary>
-        public AllowedReport GetFromTitle(string reportKey) => FindReportByKey(reportKey);
-
-        public bool RequestTrades(DateTime startTime, DateTime endTime, WaitCallback callback) => GetNewTrades(startTime, endTime, callback);
-
-        public bool LoadOrderHistory(DateTime startTime, DateTime endTime, WaitCallback callback) => GetOrderBook(startTime, endTime, callback);
 
         #endregion
     }

@@ -128,13 +128,6 @@ namespace TradeHistory
 			}
 		}
 		
-		/// <summary>
-		/// Resolves the display zone again (the server zone may have changed).
-		/// </summary>
-		public void ResetTimeZone() => ApplyTimeZone();
-
-		public void SetTimeZone(string serverTimeZoneId) => SetServerTimeZone(serverTimeZoneId);
-
 		public void SetServerTimeZone(string serverTimeZoneId)
 		{
 			if (!string.IsNullOrEmpty(serverTimeZoneId))
@@ -536,10 +529,6 @@ namespace TradeHistory
 			}
 		}
 
-		public void SetCurrentAccount(Account account) => SetAccount(account);
-
-		public void SetCurrentPlan(SpreadPlan spreadPlan) => SetSpreadPlan(spreadPlan);
-		
 		public void SetSpreadPlan(SpreadPlan spreadPlan)
 		{
 			SelectedSpreadPlan = spreadPlan;

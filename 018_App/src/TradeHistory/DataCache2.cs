@@ -400,7 +400,7 @@ namespace TradeHistory
 			case CacheItemKind.Reports:
 				return JsonFallbackParser.Serialize(reportService.GetReportKeys());
 			case CacheItemKind.ReportDetails:
-				return JsonFallbackParser.Serialize(reportService.GetReportDetails());
+				return JsonFallbackParser.Serialize(reportService.GetReports());
 			case CacheItemKind.Properties:
 				return JsonFallbackParser.Serialize(properties);
 			default:
@@ -624,7 +624,7 @@ namespace TradeHistory
 				break;
 			case CacheItemKind.ReportDetails:
 				value = JsonFallbackParser.Deserialize(data);
-				reportService.SetReportDetails(value as Hashtable);
+				reportService.SetReports(value as Hashtable);
 				break;
 			case CacheItemKind.Properties:
 				value = JsonFallbackParser.Deserialize(data);
@@ -1321,11 +1321,11 @@ namespace TradeHistory
 			// per report with the report name after the prefix.
 			if (propMsg.name.StartsWith("_REPORTKEY_") || propMsg.name.StartsWith("_TECHNICALREPORTKEY_"))
 			{
-				reportService.AddReportKey(propMsg);
+				reportService.AddReport(propMsg);
 			}
 			else if (propMsg.name.StartsWith("_REPORTDETAILS_") || propMsg.name.StartsWith("_TECHNICALREPORTDETAILS_"))
 			{
-				reportService.AddReportDetails(propMsg);
+				reportService.ApplyReportDetails(propMsg);
 			}
 			else if (propMsg.name == "startblocktransfer")
 			{
@@ -1409,8 +1409,8 @@ namespace TradeHistory
 			else if (propMsg.name == "serverTimeZoneId")
 			{
 				serverTimeZoneId = propMsg.value.ToString();
-				TradeApplication.Instance.Session.ResetTimeZone();
-				TradeApplication.Instance.Session.SetTimeZone(serverTimeZoneId);
+				TradeApplication.Instance.Session.ApplyTimeZone();
+				TradeApplication.Instance.Session.SetServerTimeZone(serverTimeZoneId);
 			}
 			else if (propMsg.name == "baseCurrency")
 			{
@@ -2894,7 +2894,7 @@ namespace TradeHistory
 				instrumentCache.ProcessYieldUpdate((YtmMessage)message);
 				break;
 			case 92:
-				reportService.HandleReportRequest(message as ReportRequestMessage);
+				reportService.RegisterReports(message as ReportRequestMessage);
 				break;
 			case 443:
 				HandleRiskWarning(message as RiskWarningMessage);
@@ -3101,7 +3101,7 @@ namespace TradeHistory
 						else
 						{
 							connection.Disconnect(requestMessage.Symbol);
-							showLogin = TradeApplication.Instance.Connections.SelectNext(connection.Name, true) != null;
+							showLogin = TradeApplication.Instance.Connections.SwitchActiveConnection(connection.Name, true) != null;
 						}
 					}
 					else
@@ -3377,11 +3377,6 @@ namespace TradeHistory
 			value = new SessionInfo(msg);
 			sessionInfos.TryAdd(value.Id, value);
 		}
-
-		/// <summary>
-		/// The operations of a trading-session status (the orders and times in force it allows).
-		/// </summary>
-		public SessionInfo GetSessionOperations(long id) => FindOptionSeries(id);
 
 		public SessionInfo FindOptionSeries(long id)
 		{

@@ -295,11 +295,11 @@ namespace TradeHistory
       // Corporate-action positions take no part in the totals below, but their calculated state is
       // reset on each pass as well.
       foreach (Position2 corporateAction in this.CorporateActionPositionList)
-        corporateAction.ResetCalculation();
+        corporateAction.RecalculateValues();
       for (int index = 0; index < positionList.Count; ++index)
       {
         position = positionList[index];
-        position.ResetCalculation();
+        position.RecalculateValues();
         // Positions with zero amount, or without an account or instrument, are skipped. They add
         // nothing to account totals or instrument balances.
         if (position.Amount != 0.0 && position.Account != null && position.Instrument != null)
@@ -311,11 +311,11 @@ namespace TradeHistory
           // amounts below are added whether a quote exists or not.
           if (position.HasQuote)
           {
-            double posValue = position.GetProfit(true);
+            double posValue = position.GetOpenValue(true);
             // Profit of instruments traded in the European option style is left out of Profit, but
             // still counts in ProfitNet and the base figures.
             totals.Profit += position.Instrument.OptionTradingStyle != TradeDirection.European ? posValue : 0.0;
-            totals.ProfitNet += position.ApplyFees(position.GetGrossProfit(true));
+            totals.ProfitNet += position.ApplyFees(position.GetOpenValue(true));
             // OnlyProfit takes only gains and OnlyLoss only losses, each after the margin
             // adjustment. A position adds to exactly one of them, or to neither when its profit is
             // zero.
@@ -327,8 +327,8 @@ namespace TradeHistory
             if (allowWithdraw != true)
               totals.OnlyProfitForWithdrawal += num;
             totals.OnlyLoss += MarginCalculation.AdjustProfitForMargin(position, posValue < 0.0 ? posValue : 0.0);
-            totals.ProfitBase += position.GetProfit(false);
-            totals.ProfitNetBase += position.ApplyFees(position.GetGrossProfit(false));
+            totals.ProfitBase += position.GetOpenValue(false);
+            totals.ProfitNetBase += position.ApplyFees(position.GetOpenValue(false));
 
             totals.OptionValue += position.DataCache.GetOptionMargin(position.Instrument, position.Amount, position.Operation, position.AveragePrice, position.Account.assetBalanceDefault.Asset.Name);
             totals.OptionPremium += position.GetOptionPremium();
@@ -365,7 +365,7 @@ namespace TradeHistory
           {
             double crossPrice = this.dataCache.crossRatesCache.GetCrossPrice(position.Symbol.Exp2, position.Account.Currency, AlertLevel.None);
             if (!double.IsNaN(position.AveragePrice))
-              totals.StockValue += position.AveragePrice * position.Amount * position.Symbol.LotSize * (crossPrice - Math.Abs(position.GetCrossPriceAdjustment()));
+              totals.StockValue += position.AveragePrice * position.Amount * position.Symbol.LotSize * (crossPrice - Math.Abs(position.GetMarkupAmount()));
           }
           // Multi-asset accounts also count quantity and positions per asset name. The asset is
           // chosen by the position's symbol and side.
@@ -430,7 +430,7 @@ namespace TradeHistory
               balances.SellValues[accountId] = num8;
               balances.SellQuantities[accountId] = num9;
             }
-            double posValue = position.GetProfit(true);
+            double posValue = position.GetOpenValue(true);
             // NaN or infinite profit is skipped, because the decimal conversion would throw and
             // would also lose this position's other balances.
             if (!double.IsNaN(posValue) && !double.IsInfinity(posValue))
@@ -446,7 +446,7 @@ namespace TradeHistory
                 if (sellOrder.IsManaged && sellOrder.Operation == 10001 && (sellOrder.Symbol == position.Symbol && sellOrder.Account == position.Account))
                   num6 += sellOrder.RemainingQuantity;
               }
-              position.SetAvailableForSell(num6);
+              position.SetAmountForSellOrders(num6);
             }
           }
           catch (Exception ex)
@@ -628,7 +628,7 @@ namespace TradeHistory
         position = positionList[index];
         if (position != null && position.Amount != 0.0)
         {
-          double num2 = position.CalculateProfit();
+          double num2 = position.RefreshQuoteValues();
           num1 += num2;
         }
       }
@@ -2005,8 +2005,8 @@ namespace TradeHistory
           // True when the exercise status changed, with a change between null and a value also
           // counting.
           isUpdateExerciseStatus1 = !(optionExerciseStatus1.GetValueOrDefault() == optionExerciseStatus2.GetValueOrDefault() & optionExerciseStatus1.HasValue == optionExerciseStatus2.HasValue);
-          pos.UpdateFrom(posMsg);
-          pos.ApplyMessage(posMsg);
+          pos.UpdateFromMessage(posMsg);
+          pos.ApplyExtendedData(posMsg);
           pos.RaiseChanged();
           // An update that brings the amount to zero closes the position. The steps below then
           // skip binding and open or update events.
@@ -2052,11 +2052,11 @@ namespace TradeHistory
       if (message.MaintMargin.HasValue)
         position.MaintenanceMargin = message.MaintMargin.Value;
       position.OpenCrossPrice = message.OpenCrossPrice.Value;
-      position.ApplyMessage(message);
+      position.ApplyExtendedData(message);
       // The map is chosen from the new position's flags, and tracking starts only after the
       // position is stored.
       this.GetPositionMap(position)[message.PositionId] = position;
-      position.StartTracking();
+      position.Subscribe();
       return position;
     }
 

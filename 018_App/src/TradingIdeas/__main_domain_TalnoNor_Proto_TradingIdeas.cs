@@ -719,7 +719,7 @@ namespace TradingIdeas
             {
                 // The cache lookup runs on a separate task so the caller is not blocked while it
                 // resolves.
-                var resolved = await Task.Factory.StartNew(() => cache.Instruments.GetNonFixedInstrumentByTradableIdRouteId(tradableId, routeId));
+                var resolved = await Task.Factory.StartNew(() => cache.Instruments.GetInstrumentByIds(tradableId, routeId));
 
                 Instrument = resolved;
             }

@@ -105,7 +105,7 @@ namespace App.LiveStreams
 
 			com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
 
-			mainPanel?.SetBorderColor(colors.Window_BorderFocused, Color.Empty);
+			mainPanel?.SetBorderColors(colors.Window_BorderFocused, Color.Empty);
 
 			base.BackColor = colors.AlertsManagerPanel_BackColor;
 

@@ -35,7 +35,7 @@ namespace App.ModelCards {
             get { return base.BackColor; }
             set
             {
-                scrollablePanel.__na2947e4386b7e5b26af900c4(value);
+                scrollablePanel.SetBackColor(value);
                 base.BackColor = value;
             }
         }
@@ -409,7 +409,7 @@ namespace App.ModelCards {
             this.scrollablePanel.AutoScroll = true;
             this.scrollablePanel.__ncace8050053b9673b3a7369b().Add(this.cardsPanel);
             this.scrollablePanel.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.scrollablePanel.__n69177c73fefb99d848229bf8(true);
+            this.scrollablePanel.EnableScrollDoubleBuffered(true);
             this.scrollablePanel.Location = new System.Drawing.Point(0, 0);
             this.scrollablePanel.Margin = new System.Windows.Forms.Padding(0);
             this.scrollablePanel.Name = "scrollablePanel";

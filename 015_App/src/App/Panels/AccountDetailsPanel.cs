@@ -1967,7 +1967,7 @@ namespace App.Panels {
                 return;
             }
 
-            PositionStore.Font = AppContext2.Instance.GetFonts().GetCommonFont();
+            PositionStore.Font = AppContext2.Instance.GetFonts().GetRegularFont();
 
             if (selectAccount != null)
             {

@@ -1047,7 +1047,7 @@ namespace App.Panels
 
             if (mainPanel != null)
             {
-                mainPanel.SetBackgroundColor(colors.AccountPerformance_ContainerBackColor);
+                mainPanel.SetBackColor(colors.AccountPerformance_ContainerBackColor);
             }
 
             if (accountsList != null)

@@ -150,7 +150,7 @@ namespace App.Panels
 
                         if (FeatureToggles != null && FeatureToggles.FeatureFlags != null)
                         {
-                            Instrument instrument = await ((InstrumentCache)FeatureToggles.FeatureFlags.GetInstrumentCache()).GetForLookupByDescriptionAsync(symbol);
+                            Instrument instrument = await ((InstrumentCache)FeatureToggles.FeatureFlags.GetInstrumentCache()).GetInstrumentAsync(symbol);
 
                             if (instrument != null)
                             {
@@ -334,7 +334,7 @@ namespace App.Panels
             {
                 // Both checks are taken against the current instrument and the chart's account, so
                 // they are run again whenever the account or symbol changes.
-                OrderParams quAction = Core2.AppContext.Instance.AccountData.OrderTypes.GetActionById(10076);
+                OrderParams quAction = Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(10076);
                 var isAllowed = false;
                 if (quAction != null)
                     isAllowed = quAction.FirewallIsAllowed(new OrderValidationContext

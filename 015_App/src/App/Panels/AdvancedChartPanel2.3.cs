@@ -274,7 +274,7 @@ namespace App.Panels
                             // the current cache, so the chart points to the refreshed instrument
                             // objects rather than old ones.
                             if (indicatorProvider.instrumentCache != null)
-                                indicatorProvider.instrumentCache = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetByDescription(indicatorProvider.instrumentCache?.InstrumentDescription);
+                                indicatorProvider.instrumentCache = Core2.AppContext.Instance.AccountData.GetInstrumentCache().FindInstrument(indicatorProvider.instrumentCache?.InstrumentDescription);
                         }
                     }
                 }

@@ -98,7 +98,7 @@ namespace App.Panels
 					}
 					// GetByDescription may find no instrument; in that case the chart keeps its
 					// current instrument but the descriptions are still returned.
-					var instrumentObject = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(instrumentDescriptions[0]);
+					var instrumentObject = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(instrumentDescriptions[0]);
 					if (instrumentObject != null)
 						symbolLookup.SelectInstrumentInternalAsync(instrumentObject, false);
 					return instrumentDescriptions;

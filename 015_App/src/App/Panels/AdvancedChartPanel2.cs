@@ -384,7 +384,7 @@ namespace App.Panels
             TradableInstrument a = null;
             if (_wastakenInstrumentId != null)
             {
-                a = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetForLookupByDescriptionAsync(_wastakenInstrumentId);
+                a = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentAsync(_wastakenInstrumentId);
                 _wastakenInstrumentId = null;
             }
 

@@ -187,7 +187,7 @@ namespace App.Panels
             if (assetsItem == null)
                 return;
 
-            var instruments = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetNonFixedInstrumentListByAssetName(assetsItem.Asset?.Name);
+            var instruments = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByAsset(assetsItem.Asset?.Name);
             // The row's own instrument is used only when no exchange is given. Otherwise the first
             // instrument on that exchange, ordered by display name, is used, or null if there is
             // none.
@@ -201,7 +201,7 @@ namespace App.Panels
                 // id and route, and that result replaces the one picked above. The lookup may
                 // return null, which then ends the sale below.
                 if (long.TryParse(instument.TradableId, out long tradableId))
-                    instument = ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(tradableId, instument.RouteId);
+                    instument = ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentByIds(tradableId, instument.RouteId);
             }
 
             if (instument == null)
@@ -238,7 +238,7 @@ namespace App.Panels
                     var route = acc.DataCache?.GetCore().GetRouteCache().FindRouteById(rid);
                     if (route != null && acc.IsRouteAllowed(route.Name))
                     {
-                        instrument = acc.DataCache?.GetCore().GetInstrumentCache().GetNonFixedInstrumentByTradableIdRouteId(tradableId, route.RouteId);
+                        instrument = acc.DataCache?.GetCore().GetInstrumentCache().GetInstrumentByIds(tradableId, route.RouteId);
                         return instrument;
                     }
                 }

@@ -1502,7 +1502,7 @@ namespace App.Panels
                         if (item.Order.GetInstrument() != null)
                         {
                             var instruments = (InstrumentCache) Core2.AppContext.Instance.AccountData.Instruments;
-                            item.Order.SetInstrument(instruments.GetByDescription(item.Order.GetInstrument()?.InstrumentDescription));
+                            item.Order.SetInstrument(instruments.FindInstrument(item.Order.GetInstrument()?.InstrumentDescription));
                         }
                     }
                 }
@@ -1647,7 +1647,7 @@ namespace App.Panels
         public override void SymbolLinking_In(InstrumentDescription newName, ApplicationPanelBase app = null)
         {
             base.SymbolLinking_In(newName, app);
-            _linkedInstrument = ((InstrumentCache) _app.AccountData.Instruments).GetByDescription(newName);
+            _linkedInstrument = ((InstrumentCache) _app.AccountData.Instruments).FindInstrument(newName);
             if (_tradeList2 != null)
             {
                 var data = new object[_tradeList2.Rows.Count];
@@ -1669,7 +1669,7 @@ namespace App.Panels
 
                 for (var i = 0; i < items.Count; i++)
                 {
-                    var instrument = ((InstrumentCache) _app.AccountData.Instruments).GetByDescription(newName);
+                    var instrument = ((InstrumentCache) _app.AccountData.Instruments).FindInstrument(newName);
                     if (instrument != null)
                     {
                         items[i].Order.SetInstrumentDescription(instrument.InstrumentDescription);
@@ -1842,7 +1842,7 @@ namespace App.Panels
         /// </summary>
         public virtual void addSymbol(InstrumentDescription symbol)
         {
-            var instrument = ((InstrumentCache) _app.AccountData.Instruments).GetByDescription(symbol);
+            var instrument = ((InstrumentCache) _app.AccountData.Instruments).FindInstrument(symbol);
             if (instrument != null)
             {
                 var order = new BasketOrder2(instrument, Core);
@@ -2650,7 +2650,7 @@ namespace App.Panels
                 }
 
                 var solvedOrderType = false;
-                var instrument = ((InstrumentCache) session.AccountData.Instruments).GetByDescription(item.Order.GetInstrumentDescription());
+                var instrument = ((InstrumentCache) session.AccountData.Instruments).FindInstrument(item.Order.GetInstrumentDescription());
                 if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
                 {
                     var routeName = InstrumentFormatter.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
@@ -2754,7 +2754,7 @@ namespace App.Panels
                             // The symbol is dropped when the new account's cache does not know it
                             // but does have subscribed symbols. The cast throws for an unknown
                             // account, and that is swallowed below.
-                            if (((DataCacheBusinessObject) account).DataCache != null && instruments.GetByDescription(basketItem.InstrumentInfo) == null &&
+                            if (((DataCacheBusinessObject) account).DataCache != null && instruments.FindInstrument(basketItem.InstrumentInfo) == null &&
                                 ((DataCacheBusinessObject) account).DataCache.RouteCache.GetSubscribedSymbols().Length != 0)
                             {
                                 order.SetInstrumentDescription(null);

@@ -153,7 +153,7 @@ namespace App.Panels
                         return getValue(column).ToString();
                     case 8:
                         // Only positions have profit or loss; order rows leave this cell blank.
-                        return item is IPosition ? item.GetAccount().formatTruncatePrice(((IPosition)item).GetProfit(true)) : "";
+                        return item is IPosition ? item.GetAccount().formatTruncatePrice(((IPosition)item).GetOpenValue(true)) : "";
                     case 9:
                         {
                             // Bound stop-loss and take-profit labels are only resolved when the
@@ -258,7 +258,7 @@ namespace App.Panels
                             var ipp = item as IPosition;
                             // Display follows the account-currency setting, so totals in this
                             // column match the currency suffix added by FormatTotal.
-                            if (ipp != null) return ipp.GetProfit(Core2.AppContext.Instance.AccountData.ShowInAccountCurrency);
+                            if (ipp != null) return ipp.GetOpenValue(Core2.AppContext.Instance.AccountData.ShowInAccountCurrency);
                         }
                         // Non-positions count as zero, so they do not change the profit or loss
                         // total.

@@ -347,9 +347,7 @@ namespace App.Panels
             // last trades are used.
             if (this.smartLoadingEnabled)
             {
-                FeatureToggles.FeatureFlags.GetReportManager().RequestTrades(
-                    request.StartTime, request.EndTime,
-                    ApplyLoadedTrades);
+                FeatureToggles.FeatureFlags.GetReportManager().GetNewTrades(request.StartTime, request.EndTime, ApplyLoadedTrades);
             }
             else
             {
@@ -381,12 +379,12 @@ namespace App.Panels
             if (FeatureToggles.FeatureFlags.DCache != null)
             {
                 com.TalnoNor.Trading.AllowedReport report =
-                    FeatureToggles.FeatureFlags.DCache.GetReportManager().GetReport(17);
+                    FeatureToggles.FeatureFlags.DCache.GetReportManager().FindReportById(17);
                 if (report == null)
                 {
                     report =
                         FeatureToggles.FeatureFlags.DCache.GetReportManager()
-                            .GetReportByName("_TECHNICALREPORTKEY_Trades Report");
+                            .FindReportByKey("_TECHNICALREPORTKEY_Trades Report");
                 }
 
                 if (report != null)

@@ -1191,8 +1191,8 @@ namespace App.Panels
             AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.marketDepthCache;
             if (algorithmsCache != null)
             {
-                List<Algorithm2> instances = algorithmsCache.GetAllAlgorithmObjects(AlgorithmType.Gainers);
-                instances.AddRange(algorithmsCache.GetAllAlgorithmObjects(AlgorithmType.GainersMultiRange));
+                List<Algorithm2> instances = algorithmsCache.GetAlgorithmsByType(AlgorithmType.Gainers);
+                instances.AddRange(algorithmsCache.GetAlgorithmsByType(AlgorithmType.GainersMultiRange));
                 instances.Sort((x, y) => x.GetAlgorithmName().CompareTo(y.GetAlgorithmName()));
                 foreach (Algorithm2 nextInstance in instances)
                 {
@@ -1233,7 +1233,7 @@ namespace App.Panels
             AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.marketDepthCache;
             if (this.selectedAlgorithmId != -1)
             {
-                algorithmsCache?.DetachAlgorithmMessageProcessor(this, this.selectedAlgorithmId);
+                algorithmsCache?.Unsubscribe(this, this.selectedAlgorithmId);
             }
 
             //Clear tables
@@ -1244,7 +1244,7 @@ namespace App.Panels
             {
                 this.selectedAlgorithmId = algorithmsCombobox.GetSelectedIdFromComboBox<long>();
 
-                Algorithm2 algorithmInstance = algorithmsCache?.GetAlgorithmObject(this.selectedAlgorithmId);
+                Algorithm2 algorithmInstance = algorithmsCache?.GetAlgorithm(this.selectedAlgorithmId);
 
                 if (algorithmInstance != null && algorithmInstance.GetAlgorithmType() == AlgorithmType.GainersMultiRange)
                 {
@@ -1254,7 +1254,7 @@ namespace App.Panels
                     rangeComboBox.Visible = false;
                 }
 
-                algorithmsCache?.AttachAlgorithmMessageProcessor(this, this.selectedAlgorithmId);
+                algorithmsCache?.Subscribe(this, this.selectedAlgorithmId);
                 // Makes the next FillExchanges restore this algorithm's stored exchange selection.
                 this.forceSelectedCheck = true;
             }

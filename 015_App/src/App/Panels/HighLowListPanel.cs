@@ -407,7 +407,7 @@ namespace App.Panels
                 AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.marketDepthCache;
                 if (highVolAlgorithmCacheItemCollection != null)
                 {
-                    foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetItems(AlgorithmType.HighLowbyLogic))
+                    foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetAlgorithmsByType(AlgorithmType.HighLowbyLogic))
                     {
                         availableRoutes.AddRange(cacheItem.Routes());
                         availableInstrumentGroups.AddRange(cacheItem.InstrumentGroups());
@@ -530,9 +530,9 @@ namespace App.Panels
             AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.marketDepthCache;
             if (highVolAlgorithmCacheItemCollection != null)
             {
-                foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetItems(AlgorithmType.HighLowbyLogic))
+                foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetAlgorithmsByType(AlgorithmType.HighLowbyLogic))
                 {
-                    highVolAlgorithmCacheItemCollection.AddPanel(this, cacheItem.Id);
+                    highVolAlgorithmCacheItemCollection.Subscribe(this, cacheItem.Id);
                 }
             }
         }
@@ -542,9 +542,9 @@ namespace App.Panels
             AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.marketDepthCache;
             if (highVolAlgorithmCacheItemCollection != null)
             {
-                foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetItems(AlgorithmType.HighLowbyLogic))
+                foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetAlgorithmsByType(AlgorithmType.HighLowbyLogic))
                 {
-                    highVolAlgorithmCacheItemCollection.RemovePanel(this, cacheItem.Id);
+                    highVolAlgorithmCacheItemCollection.Unsubscribe(this, cacheItem.Id);
                 }
             }
         }
@@ -742,7 +742,7 @@ namespace App.Panels
                         // An instrument is resolved from the cache only when the event carries no
                         // instrument id; otherwise null is passed. Table_EventRowClicked looks it
                         // up later if it is still missing.
-                        InstrumentDesc instrumentDesc = string.IsNullOrEmpty(highLowData.InstrumentId) ? Core.AccountData.GetInstrumentCache().GetNonFixedInstrumentByTradableIdRouteId(highLowData.TradableId, highLowData.QuoteRouteId) : null;
+                        InstrumentDesc instrumentDesc = string.IsNullOrEmpty(highLowData.InstrumentId) ? Core.AccountData.GetInstrumentCache().GetInstrumentByIds(highLowData.TradableId, highLowData.QuoteRouteId) : null;
                         HighLowItem item = new HighLowItem(highLowData, instrumentDesc, Core.GetSettings()); // the row's third argument is the session's settings
                         // Event types other than the four listed are dropped without adding a row.
                         switch (highLowData.EventType)

@@ -331,9 +331,9 @@ namespace App.Panels
                     return qtyPerOrder.ToString();
                 }
                 else if (key == _LOW_LIMIT)
-                    return instrument.Limits.GetLowLimitText();
+                    return instrument.Limits.FormatLowerLimit();
                 else if (key == _HI_LIMIT)
-                    return instrument.Limits.GetHighLimitText();
+                    return instrument.Limits.FormatUpperLimit();
                 else if (key == CommissionItem.KEY_ShortSwapInfo)
                     return instrument.ShortSwapInfo;
                 else if (key == CommissionItem.KEY_SwapBuy || key == CommissionItem.KEY_SwapSell)

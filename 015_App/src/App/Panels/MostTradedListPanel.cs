@@ -161,7 +161,7 @@ namespace App.Panels
             {
                 // The instrument is looked up by tradable id and route id together, because the
                 // same tradable can appear on several routes.
-                return ((InstrumentCache)Core.AccountData.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(book.Data.GetTradableId(), book.Data.GetRouteId());
+                return ((InstrumentCache)Core.AccountData.GetInstrumentCache()).GetInstrumentByIds(book.Data.GetTradableId(), book.Data.GetRouteId());
             }
             return null;
         }

@@ -309,7 +309,7 @@ namespace App.Panels
 							{
 								int routeId = instrument.RoutesSupported[0];
 								Route route = instrument.DataCache?.RouteCache.FindRouteById(routeId);
-								Instrument foundInstrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(instrument.TradableId, route.RouteId);
+								Instrument foundInstrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(instrument.TradableId, route.RouteId);
 
 								if (foundInstrument != null)
 								{

@@ -237,9 +237,9 @@ namespace App.Panels
 			analyzerTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.VolatilityAnalyzerTab, analyzerControl );
 			volatilityTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Volatility smile" ), OptionTab.VolatilityTab, volatilitySmilePanel );
 			chainTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Option chain" ), OptionTab.Chain, chainTable );
-			tabStripOption.TabItems.AddTab( chainTab );
-			tabStripOption.TabItems.AddTab( analyzerTab );
-			tabStripOption.TabItems.AddTab( volatilityTab );
+			tabStripOption.TabItems.AddTabItem(chainTab);
+			tabStripOption.TabItems.AddTabItem(analyzerTab);
+			tabStripOption.TabItems.AddTabItem(volatilityTab);
 			tabStripOption.SelectedTabChanged += delegate (TabChangedEventArgs ev)
 			{
 				OnOptionTabChanged( ev );
@@ -253,11 +253,11 @@ namespace App.Panels
 			// captions are replaced in Localize and UpdateTotal, and the panel to show is chosen
 			// by Tag in OnOrderTabChanged.
 			positionsTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.Positions, analyzerControl );
-			tabStripOrder.TabItems.AddTab( positionsTab );
+			tabStripOrder.TabItems.AddTabItem(positionsTab);
 			ordersTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.Orders, analyzerControl );
-			tabStripOrder.TabItems.AddTab( ordersTab );
+			tabStripOrder.TabItems.AddTabItem(ordersTab);
 			testOnPaperTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.TestOnPaper, analyzerControl );
-			tabStripOrder.TabItems.AddTab( testOnPaperTab );
+			tabStripOrder.TabItems.AddTabItem(testOnPaperTab);
 			tabStripOrder.SelectedTabChanged += delegate (TabChangedEventArgs ev)
 			{
 				OnOrderTabChanged( ev );

@@ -154,8 +154,7 @@ namespace App.Panels
             // fills the table, possibly on another thread.
             if (smartLoadingEnabled)
             {
-                FeatureToggles.FeatureFlags.Allowed().LoadOrderHistory(prms.StartTime, prms.EndTime,
-                (x) =>
+                FeatureToggles.FeatureFlags.Allowed().GetOrderBook(prms.StartTime, prms.EndTime, (x) =>
                 {
                     PopulateOrderBook(x);
                 });
@@ -411,7 +410,7 @@ namespace App.Panels
                 {
                     // The report key must match the server's report name exactly; if it is absent
                     // the panel falls back to loading from the cache.
-                    AllowedReport reportByKey = FeatureToggles.FeatureFlags.DCache.GetReportManager().GetReportByKey("_TECHNICALREPORTKEY_Order Book Report");
+                    AllowedReport reportByKey = FeatureToggles.FeatureFlags.DCache.GetReportManager().FindReportByKey("_TECHNICALREPORTKEY_Order Book Report");
                     if (reportByKey != null)
                     {
                         smartLoadingEnabled = true;

@@ -390,7 +390,7 @@ namespace App.Panels
           PositionBalanceRow balanceItem = null;
           if (!balanceRows.TryGetValue(key, out balanceItem))
           {
-            TradableInstrument instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(position.TradableId, position.RouteId);
+            TradableInstrument instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(position.TradableId, position.RouteId);
             // A position whose instrument is not in the instrument cache gets no row, and later
             // updates for it will try the lookup again.
             if (instrument != null)

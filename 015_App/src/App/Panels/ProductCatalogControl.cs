@@ -117,7 +117,7 @@ namespace App.Panels
         public void ThemeChanged()
         {
             Color backColor;
-            scrollablePanel.__na2947e4386b7e5b26af900c4(backColor = AppContext2.Instance.ThemeColors.Colors.ProductsCatalougeBackgroundColor);
+            scrollablePanel.SetBackColor(backColor = AppContext2.Instance.ThemeColors.Colors.ProductsCatalougeBackgroundColor);
             BackColor = backColor;
             topPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.ProductsCatalougeHeaderBackgroundColor;
             topPanel.BottomBorder.OuterColor = AppContext2.Instance.ThemeColors.Colors.ProductsCatalougeBackgroundColor;
@@ -422,7 +422,7 @@ namespace App.Panels
             // 
             scrollablePanel.AutoScroll = true;
             scrollablePanel.Dock = System.Windows.Forms.DockStyle.Fill;
-            scrollablePanel.__n69177c73fefb99d848229bf8(true);
+            scrollablePanel.EnableScrollDoubleBuffered(true);
             scrollablePanel.Location = new System.Drawing.Point(0, 0);
             scrollablePanel.Margin = new System.Windows.Forms.Padding(0);
             scrollablePanel.Name = "scrollablePanel";

@@ -1149,10 +1149,10 @@ namespace App.Panels
 					return;
 				// Only the first instrument is used to find the data cache, so every instrument in
 				// the list is reported through that one connection.
-				DataCache dCache = ((CachedInstrument)AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(ins[0].TradableId, ins[0].RouteId)).DataCache;
+				DataCache dCache = ((CachedInstrument)AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(ins[0].TradableId, ins[0].RouteId)).DataCache;
 				// A null cache or a missing report title ends the call quietly; the lookup is by
 				// the exact title string.
-				AllowedReport rep = dCache?.GetReportManager().GetFromTitle("_REPORTKEY_Contract Specification Report");
+				AllowedReport rep = dCache?.GetReportManager().FindReportByKey("_REPORTKEY_Contract Specification Report");
 				if (rep == null)
 					return;
 

@@ -577,7 +577,7 @@ namespace App.Panels
 
 		public void SelectSymbol(InstrumentDescription symbol)
 		{
-			var gaib = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetByDescription(symbol);
+			var gaib = Core2.AppContext.Instance.AccountData.GetInstrumentCache().FindInstrument(symbol);
 			if (gaib != null)
 			{
 
@@ -715,7 +715,7 @@ namespace App.Panels
 				GAIB instrument = null;
 				if (scalperControl.PendingInstrument != null)
 				{
-					instrument = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetForLookupByDescriptionAsync(scalperControl.PendingInstrument);
+					instrument = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentAsync(scalperControl.PendingInstrument);
 					scalperControl.PendingInstrument = null;
 				}
 				symbolLookup.ResetLookup(instrument, false);

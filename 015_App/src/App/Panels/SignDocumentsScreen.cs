@@ -100,7 +100,7 @@ namespace App.Panels
 
 		public void Localize()
 		{
-			nameLabel.Font = AppContext2.Instance.GetFonts().GetLabelFontBold();
+			nameLabel.Font = AppContext2.Instance.GetFonts().GetBoldFont();
 			baseTitle = Charting.Localization2.Translate("screen.SignDocuments");
 			documentPager.Localize();
 		}

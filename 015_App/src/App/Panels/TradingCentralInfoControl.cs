@@ -173,7 +173,7 @@ namespace App.Panels
 
         public void ThemeChanged()
         {
-            contentPanel.SetBackgroundColor(AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor);
+            contentPanel.SetBackColor(AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor);
             comboBox?.ThemeChanged();
 
             foreach (var labels in labelsByDate)
@@ -273,7 +273,7 @@ namespace App.Panels
 			comboBox.SelectedIndexChanged += comboBox_SelectedIndexChanged;
 			contentPanel.AutoScroll = true;
 			contentPanel.Dock = DockStyle.Fill;
-			contentPanel.SetDoubleBuffered(true);
+			contentPanel.EnableScrollDoubleBuffered(true);
 			contentPanel.Location = new System.Drawing.Point(0, 30);
 			contentPanel.Name = "contentPanel";
 			contentPanel.Size = new System.Drawing.Size(224, 120);

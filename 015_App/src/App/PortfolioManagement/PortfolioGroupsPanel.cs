@@ -264,7 +264,7 @@ namespace App.PortfolioManagement
                             // is removed by the group's id, so it must match the key
                             // GetOrCreateRow used.
                             row.Model.RemoveAllAccounts();
-                            manager.removeGroup(row.Model);
+                            manager.RemoveGroup(row.Model);
                             
                             PositionStore.RemoveRow(row.Model.Id.ToString());
                             return;

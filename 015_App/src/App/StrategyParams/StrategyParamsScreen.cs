@@ -222,7 +222,7 @@ namespace App.StrategyParams
 
                 // The instrument is selected asynchronously, so it may show in the lookup after
                 // the constructor returns.
-                instrumentsLookup.SelectInstrumentInternalAsync(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(((PropertyHelper)strat).InstrumentDescription), false);
+                instrumentsLookup.SelectInstrumentInternalAsync(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(((PropertyHelper)strat).InstrumentDescription), false);
 
                 ArrayList props = GetProperties(strat);
                 SetProps(props);

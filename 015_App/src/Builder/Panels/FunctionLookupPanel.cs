@@ -290,7 +290,7 @@ namespace Builder.Panels
 			}
 			if (descriptionPanel != null)
 			{
-				descriptionPanel.SetBackgroundColor(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
+				descriptionPanel.SetBackColor(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
 			}
 			UpdateDescriptionPanel(scrollToStart: false);
 		}

@@ -233,8 +233,6 @@ namespace App.Runtime
 
         public ThemeCode GetThemeCode() { return ThemeCode; }
 
-        public void SetTheme(ThemeCode code, bool resetLayouts) { ApplyTheme(code, resetLayouts); }
-
         public static Theme GetTheme(int themeCode, bool cachePensAndBrushes = true) { return CreateTheme(themeCode, cachePensAndBrushes); }
 
         /// <summary>

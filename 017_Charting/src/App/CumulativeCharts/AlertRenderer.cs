@@ -194,9 +194,9 @@ namespace App.CumulativeCharts
 						// percent modes it is first mapped back to price.
 						return (double)instrument.RoundPriceToNearestPointSize(hoverWindowYValue);
 					case DataMode.log:
-						return instrument.roundPrice(cashItemSeries.Settings.LogScale.Value(hoverWindowYValue));
+						return instrument.roundPrice(cashItemSeries.Settings.LogScale.ToScale(hoverWindowYValue));
 					case DataMode.percent:
-						return instrument.roundPrice(cashItemSeries.Settings.RelativeScale.Value(hoverWindowYValue));
+						return instrument.roundPrice(cashItemSeries.Settings.RelativeScale.ToScale(hoverWindowYValue));
 				}
 			}
 			return double.NaN;

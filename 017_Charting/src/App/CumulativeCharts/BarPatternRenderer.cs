@@ -188,7 +188,7 @@ namespace App.CumulativeCharts
                     double whole = 100 - samePerCent;
                     double wholeMove = moves[0].Count == 0 ? 0 : moves[0].Average();
 
-                    var instrument = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(barData.GetInstrumentDescription());
+                    var instrument = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(barData.GetInstrumentDescription());
                     if (instrument == null)
                         return;
 
@@ -247,10 +247,10 @@ namespace App.CumulativeCharts
             switch (chartControl.ViewSettings.Mode)
             {
                 case DataMode.Multiply:
-                    value = chartControl.CurrentSeries.Settings.MultiplyConverter.Convert(value);
+                    value = chartControl.CurrentSeries.Settings.MultiplyConverter.ToScale(value);
                     break;
                 case DataMode.Divide:
-                    value = chartControl.CurrentSeries.Settings.DivideConverter.Convert(value);
+                    value = chartControl.CurrentSeries.Settings.DivideConverter.ToScale(value);
                     break;
             }
 

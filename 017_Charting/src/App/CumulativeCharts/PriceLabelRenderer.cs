@@ -93,14 +93,14 @@ namespace App.CumulativeCharts
                                 {
                                     // In Percent and Profit modes the value is converted first,
                                     // and the line is drawn at the converted Y.
-                                    valueY = m.RelativeScale.Convert(item);
+                                    valueY = m.RelativeScale.ToScale(item);
                                     formatString = valueY.ToString("N2") + "%";
                                     break;
                                 }
                             case DataMode.Profit:
                                 {
-                                    valueY = m.ProfitCalcuator.Convert(item);
-                                    formatString = p.Instrument.formatPrice(m.ProfitCalcuator.BackConvert(valueY), true);
+                                    valueY = m.ProfitCalcuator.ToScale(item);
+                                    formatString = p.Instrument.formatPrice(m.ProfitCalcuator.FromScale(valueY), true);
                                     break;
                                 }
                         }

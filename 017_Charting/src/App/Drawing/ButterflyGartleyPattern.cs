@@ -274,20 +274,20 @@ namespace App.Drawing
                                 {
 									
                                     points1[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p].getPosition() + (decimal)halfBarWidth, null),
-                                        (int)ww.valueConvert.PriceToValue(series.settings.LogScale.toScale(drawTool.LineGroups[i][p].getVal())));
+                                        (int)ww.valueConvert.PriceToValue(series.settings.LogScale.ToScale(drawTool.LineGroups[i][p].getVal())));
 									
                                     points2[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p + 2].getPosition() + (decimal)halfBarWidth, null),
-                                        (int)ww.valueConvert.PriceToValue(series.settings.LogScale.toScale(drawTool.LineGroups[i][p + 2].getVal())));
+                                        (int)ww.valueConvert.PriceToValue(series.settings.LogScale.ToScale(drawTool.LineGroups[i][p + 2].getVal())));
                                 }
                                 break;
                             case DataMode.lineBar:
                                 for (int p = 0; p < 3; p++)
                                 {
 									points1[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p].getPosition() + (decimal)halfBarWidth, null), 
-										(int)ww.valueConvert.PriceToValue(series.settings.RelativeScale.toScale(drawTool.LineGroups[i][p].getVal())));
+										(int)ww.valueConvert.PriceToValue(series.settings.RelativeScale.ToScale(drawTool.LineGroups[i][p].getVal())));
 									
                                     points2[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p + 2].getPosition() + (decimal)halfBarWidth, null), 
-										(int)ww.valueConvert.PriceToValue(series.settings.RelativeScale.toScale(drawTool.LineGroups[i][p + 2].getVal())));
+										(int)ww.valueConvert.PriceToValue(series.settings.RelativeScale.ToScale(drawTool.LineGroups[i][p + 2].getVal())));
                                 }
                                 break;
                             default:

@@ -161,10 +161,10 @@ namespace App.Drawing
 			switch ((param.Settings.Converters == null) ? DataMode.Price : param.Settings.Converters.ScaleType)
 			{
 			case DataMode.Yield:
-				num = param.Settings.Converters.LogScale.FromPrice(num);
+				num = param.Settings.Converters.LogScale.ToScale(num);
 				break;
 			case DataMode.Spread:
-				num = param.Settings.Converters.RelativeScale.FromPrice(num);
+				num = param.Settings.Converters.RelativeScale.ToScale(num);
 				break;
 			}
 			return param.Instrument.formatPrice(num, false);

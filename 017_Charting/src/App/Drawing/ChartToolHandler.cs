@@ -215,9 +215,9 @@ namespace App.Drawing
 			switch (settings.ScaleType)
 			{
 			case DataMode.Percent:
-				return settings.RelativeScale.Convert(absDataY);
+				return settings.RelativeScale.ToScale(absDataY);
 			case DataMode.Logarithmic:
-				return settings.LogScale.Convert(absDataY);
+				return settings.LogScale.ToScale(absDataY);
 			default:
 				return absDataY;
 			}

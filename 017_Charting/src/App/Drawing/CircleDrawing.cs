@@ -123,11 +123,11 @@ namespace App.Drawing
                 // point matches its unscaled value.
                 if (cashItemSeries != null && cashItemSeries.settings.ScaleType == DataMode.charLine)
                 {
-                    additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.LogScale.fromScale(ww.valueConvert.PriceToPixel(y + cy)) });
+                    additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.LogScale.FromScale(ww.valueConvert.PriceToPixel(y + cy)) });
                 }
                 else if (cashItemSeries != null && cashItemSeries.settings.ScaleType == DataMode.lineBar)
                 {
-                    additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.RelativeScale.fromScale(ww.valueConvert.PriceToPixel(y + cy)) }); 
+                    additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.RelativeScale.FromScale(ww.valueConvert.PriceToPixel(y + cy)) }); 
                 }
                 else
                     additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), ww.valueConvert.PriceToPixel(y + cy) }); 

@@ -274,7 +274,7 @@ namespace App.Drawing
                         {
                             (double)ww.fie.PixelToTime(x+midPointX),
                             (double)cashItemSeries.Settings.LogScale
-                                .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(midPointY+y))
+                                .FromScale(ww.fie.PriceToPixel(midPointY+y))
                         });
                     else
                         if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == Charting.DataMode.gre)
@@ -282,7 +282,7 @@ namespace App.Drawing
                         {
                             (double)ww.fie.PixelToTime(x+midPointX),
                             (double)cashItemSeries.Settings.InverseLogScale
-                                .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(midPointY+y))
+                                .FromScale(ww.fie.PriceToPixel(midPointY+y))
                         });
                     else
                         returnValues.Add(new[]
@@ -316,17 +316,17 @@ namespace App.Drawing
             if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == Charting.DataMode.ckx)
             {
                 point2[1] = cashItemSeries.Settings.LogScale
-                    .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY));
+                    .FromScale(ww.fie.PriceToPixel(startPointY));
                 point3[1] = cashItemSeries.Settings.LogScale
-                    .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY + (midPointY - startPointY) * 2));
+                    .FromScale(ww.fie.PriceToPixel(startPointY + (midPointY - startPointY) * 2));
             }
             else
             if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == Charting.DataMode.gre)
             {
                 point2[1] = cashItemSeries.Settings.InverseLogScale
-                    .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY));
+                    .FromScale(ww.fie.PriceToPixel(startPointY));
                 point3[1] = cashItemSeries.Settings.InverseLogScale
-                    .__n028eb6a04815935da14a7fbf(ww.fie.PriceToPixel(startPointY + (midPointY - startPointY) * 2));
+                    .FromScale(ww.fie.PriceToPixel(startPointY + (midPointY - startPointY) * 2));
             }
             else
             {

@@ -70,10 +70,10 @@ namespace App.Drawing {
 						y2 = ww.ValueAxis.PriceToValue(y2);
 						break;
 					case DataMode.irfTick:
-						y2 = ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.LogScale.Transform(y2));
+						y2 = ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.LogScale.ToScale(y2));
 						break;
 					case DataMode.irfScale:
-						y2 = ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.RelativeScale.Transform(y2));
+						y2 = ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.RelativeScale.ToScale(y2));
 						break;
 				}
 

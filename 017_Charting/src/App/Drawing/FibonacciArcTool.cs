@@ -483,7 +483,7 @@ namespace App.Drawing
                         returnValues.Add(new[]
                         {
                             (double)ww.fie.PixelToTime(x + startPointX),
-                            cashItemSeries.Settings.LogScale.__n028eb6a04815935da14a7fbf(ww.fie
+                            cashItemSeries.Settings.LogScale.FromScale(ww.fie
                                     .PriceToPixel( y + startPointY))
                         });
                     else
@@ -491,7 +491,7 @@ namespace App.Drawing
                         returnValues.Add(new[]
                         {
                             (double)ww.fie.PixelToTime(x + startPointX),
-                            cashItemSeries.Settings.InverseLogScale.__n028eb6a04815935da14a7fbf(ww.fie
+                            cashItemSeries.Settings.InverseLogScale.FromScale(ww.fie
                                     .PriceToPixel( y + startPointY))
                         });
                     else

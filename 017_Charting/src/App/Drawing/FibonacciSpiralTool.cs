@@ -315,7 +315,7 @@ namespace App.Drawing
 					list.Add(new double[2]
 					{
 						(double)ww.Mapper.PixelToTime(offsetX + centerX),
-						cashItemSeries.Settings.LogScale.InverseTransform(ww.Mapper.PriceToPixel(centerY + offsetY))
+						cashItemSeries.Settings.LogScale.FromScale(ww.Mapper.PriceToPixel(centerY + offsetY))
 					});
 				}
 				else if (cashItemSeries != null && cashItemSeries.Settings.ScaleType == DataMode.Percent)
@@ -323,7 +323,7 @@ namespace App.Drawing
 					list.Add(new double[2]
 					{
 						(double)ww.Mapper.PixelToTime(offsetX + centerX),
-						cashItemSeries.Settings.RelativeScale.InverseTransform(ww.Mapper.PriceToPixel(centerY + offsetY))
+						cashItemSeries.Settings.RelativeScale.FromScale(ww.Mapper.PriceToPixel(centerY + offsetY))
 					});
 				}
 				else

@@ -46,7 +46,7 @@ namespace App.Drawing
                     text = AppHost.AppContext.Instance.AccountData.formatPrice(DCTool.Instrument, DCTool.fields[0][1]);
                     break;
                 case DataMode.percent:
-                    text = string.Format("{0}%", ww.curMainItemForDiffPosDataSelected.curMainItemForDiffPosDataSelected.diffSettings.RelativeScale.valuesToPercent(DCTool.fields[0][1]).ToString("N2"));
+                    text = string.Format("{0}%", ww.curMainItemForDiffPosDataSelected.curMainItemForDiffPosDataSelected.diffSettings.RelativeScale.ToScale(DCTool.fields[0][1]).ToString("N2"));
                     break;
                 case DataMode.absolute_percent:
                     text = AppHost.AppContext.Instance.AccountData.formatPrice(DCTool.Instrument, DCTool.fields[0][1]);

@@ -68,10 +68,10 @@ namespace App.Drawing {
 						spid = (int)ww.ValueAxis.PriceToValue(tangecs);
 						break;
 					case DataMode.irfTick:
-						spid = (int)ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.LogScale.Transform(tangecs));
+						spid = (int)ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.LogScale.ToScale(tangecs));
 						break;
 					case DataMode.irfScale:
-						spid = (int)ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.RelativeScale.Transform(tangecs));
+						spid = (int)ww.ValueAxis.PriceToValue(ww.Chart.CurrentSeries.Settings.RelativeScale.ToScale(tangecs));
 						break;
 				}
 

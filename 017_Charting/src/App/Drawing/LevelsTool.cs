@@ -65,10 +65,10 @@ namespace App.Drawing
 						levelY = (int)ww.Mapper.PriceToValue(price);
 						break;
 					case DataMode.Logarithmic:
-						levelY = (int)ww.Mapper.PriceToValue(ww.Chart.CurrentSeries.Settings.LogScale.Transform(price));
+						levelY = (int)ww.Mapper.PriceToValue(ww.Chart.CurrentSeries.Settings.LogScale.ToScale(price));
 						break;
 					case DataMode.Percent:
-						levelY = (int)ww.Mapper.PriceToValue(ww.Chart.CurrentSeries.Settings.RelativeScale.Transform(price));
+						levelY = (int)ww.Mapper.PriceToValue(ww.Chart.CurrentSeries.Settings.RelativeScale.ToScale(price));
 						break;
 					}
 					LevelStyle style = tool.GetLevelStyle(highlight, levels, i);

@@ -199,10 +199,10 @@ namespace App.Drawing
 					num6 = mainCashItemSeries.GetValue(num5, num4) - controlPoints.Points[i].GetPrice();
 					break;
 				case DataMode.Yield:
-					num6 = mainCashItemSeries.Settings.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+					num6 = mainCashItemSeries.Settings.LogScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
 					break;
 				case DataMode.Spread:
-					num6 = mainCashItemSeries.Settings.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+					num6 = mainCashItemSeries.Settings.RelativeScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
 					break;
 				}
 				
@@ -216,10 +216,10 @@ namespace App.Drawing
 						num6 = mainCashItemSeries.GetValue(num5, num4) - controlPoints.Points[i].GetPrice();
 						break;
 					case DataMode.Yield:
-						num6 = mainCashItemSeries.Settings.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+						num6 = mainCashItemSeries.Settings.LogScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
 						break;
 					case DataMode.Spread:
-						num6 = mainCashItemSeries.Settings.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+						num6 = mainCashItemSeries.Settings.RelativeScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
 						break;
 					}
 					
@@ -247,10 +247,10 @@ namespace App.Drawing
 						num8 = mainCashItemSeries.GetValue(num5, num4);
 						break;
 					case DataMode.Yield:
-						num8 = mainCashItemSeries.Settings.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+						num8 = mainCashItemSeries.Settings.LogScale.ToScale(mainCashItemSeries.GetValue(num5, num4));
 						break;
 					case DataMode.Spread:
-						num8 = mainCashItemSeries.Settings.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+						num8 = mainCashItemSeries.Settings.RelativeScale.ToScale(mainCashItemSeries.GetValue(num5, num4));
 						break;
 					}
 					
@@ -262,10 +262,10 @@ namespace App.Drawing
 							num8 = mainCashItemSeries.GetValue(num5, num4);
 							break;
 						case DataMode.Yield:
-							num8 = mainCashItemSeries.Settings.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+							num8 = mainCashItemSeries.Settings.LogScale.ToScale(mainCashItemSeries.GetValue(num5, num4));
 							break;
 						case DataMode.Spread:
-							num8 = mainCashItemSeries.Settings.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+							num8 = mainCashItemSeries.Settings.RelativeScale.ToScale(mainCashItemSeries.GetValue(num5, num4));
 							break;
 						}
 						
@@ -291,10 +291,10 @@ namespace App.Drawing
 						num9 = mainCashItemSeries.GetValue(num5, num4);
 						break;
 					case DataMode.Yield:
-						num9 = mainCashItemSeries.Settings.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+						num9 = mainCashItemSeries.Settings.LogScale.ToScale(mainCashItemSeries.GetValue(num5, num4));
 						break;
 					case DataMode.Spread:
-						num9 = mainCashItemSeries.Settings.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+						num9 = mainCashItemSeries.Settings.RelativeScale.ToScale(mainCashItemSeries.GetValue(num5, num4));
 						break;
 					}
 					
@@ -306,10 +306,10 @@ namespace App.Drawing
 							num9 = mainCashItemSeries.GetValue(num5, num4);
 							break;
 						case DataMode.Yield:
-							num9 = mainCashItemSeries.Settings.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+							num9 = mainCashItemSeries.Settings.LogScale.ToScale(mainCashItemSeries.GetValue(num5, num4));
 							break;
 						case DataMode.Spread:
-							num9 = mainCashItemSeries.Settings.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+							num9 = mainCashItemSeries.Settings.RelativeScale.ToScale(mainCashItemSeries.GetValue(num5, num4));
 							break;
 						}
 						
@@ -385,7 +385,7 @@ namespace App.Drawing
 		{
 			try{
 			PriceProjectionZoneTool tool = Tool as PriceProjectionZoneTool;
-			GAIB byDescription = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).GetByDescription(Tool.Instrument);
+			GAIB byDescription = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(Tool.Instrument);
 			
 			if (tool == null || byDescription == null)
 			{
@@ -433,12 +433,12 @@ namespace App.Drawing
 					num5 = (int)ww.Scale.PriceToValue(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0);
 					break;
 				case DataMode.Yield:
-					num4 = (int)ww.Scale.PriceToValue(mainSeries.Settings.LogScale.ToPrice(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
-					num5 = (int)ww.Scale.PriceToValue(mainSeries.Settings.LogScale.ToPrice(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num4 = (int)ww.Scale.PriceToValue(mainSeries.Settings.LogScale.FromScale(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num5 = (int)ww.Scale.PriceToValue(mainSeries.Settings.LogScale.FromScale(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
 					break;
 				case DataMode.Spread:
-					num4 = (int)ww.Scale.PriceToValue(mainSeries.Settings.RelativeScale.ToPrice(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
-					num5 = (int)ww.Scale.PriceToValue(mainSeries.Settings.RelativeScale.ToPrice(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num4 = (int)ww.Scale.PriceToValue(mainSeries.Settings.RelativeScale.FromScale(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num5 = (int)ww.Scale.PriceToValue(mainSeries.Settings.RelativeScale.FromScale(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
 					break;
 				}
 				
@@ -464,10 +464,10 @@ namespace App.Drawing
 							num6 = tool.Zones[i].Points[j].GetPrice();
 							break;
 						case DataMode.Yield:
-							num6 = mainSeries.Settings.LogScale.ToPrice(tool.Zones[i].Points[j].GetPrice());
+							num6 = mainSeries.Settings.LogScale.FromScale(tool.Zones[i].Points[j].GetPrice());
 							break;
 						case DataMode.Spread:
-							num6 = mainSeries.Settings.RelativeScale.ToPrice(tool.Zones[i].Points[j].GetPrice());
+							num6 = mainSeries.Settings.RelativeScale.FromScale(tool.Zones[i].Points[j].GetPrice());
 							break;
 						}
 						

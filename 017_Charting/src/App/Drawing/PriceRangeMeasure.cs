@@ -118,14 +118,14 @@ namespace App.Drawing
                             break;
                         case DataMode.Logarithmic:
                             // Synchronize normal coords with array
-                            Tool.DataPoints[0][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[0][1]));
-                            Tool.DataPoints[1][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[1][1]));
-                            Tool.DataPoints[2][1] = param.SeriesRenderer.Series.Scales.LogScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[2][1]));
+                            Tool.DataPoints[0][1] = param.SeriesRenderer.Series.Scales.LogScale.FromScale(ww.Converter.PriceToPixel(ScreenPoints[0][1]));
+                            Tool.DataPoints[1][1] = param.SeriesRenderer.Series.Scales.LogScale.FromScale(ww.Converter.PriceToPixel(ScreenPoints[1][1]));
+                            Tool.DataPoints[2][1] = param.SeriesRenderer.Series.Scales.LogScale.FromScale(ww.Converter.PriceToPixel(ScreenPoints[2][1]));
                             break;
                         case DataMode.Percent:
-                            Tool.DataPoints[0][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[0][1]));
-                            Tool.DataPoints[1][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[1][1]));
-                            Tool.DataPoints[2][1] = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.PriceToPixel(ScreenPoints[2][1]));
+                            Tool.DataPoints[0][1] = param.SeriesRenderer.Series.Scales.RelativeScale.FromScale(ww.Converter.PriceToPixel(ScreenPoints[0][1]));
+                            Tool.DataPoints[1][1] = param.SeriesRenderer.Series.Scales.RelativeScale.FromScale(ww.Converter.PriceToPixel(ScreenPoints[1][1]));
+                            Tool.DataPoints[2][1] = param.SeriesRenderer.Series.Scales.RelativeScale.FromScale(ww.Converter.PriceToPixel(ScreenPoints[2][1]));
                             break;
                     }
 
@@ -209,8 +209,8 @@ namespace App.Drawing
                             price2 = ww.Converter.PriceToPixel(DrawPoints[3].Y);
                             break;
                         case DataMode.Percent:
-                            price1 = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.PriceToPixel(DrawPoints[2].Y));
-                            price2 = param.SeriesRenderer.Series.Scales.RelativeScale.ToPrice(ww.Converter.PriceToPixel(DrawPoints[3].Y));
+                            price1 = param.SeriesRenderer.Series.Scales.RelativeScale.FromScale(ww.Converter.PriceToPixel(DrawPoints[2].Y));
+                            price2 = param.SeriesRenderer.Series.Scales.RelativeScale.FromScale(ww.Converter.PriceToPixel(DrawPoints[3].Y));
                             break;
                     }
                 }

@@ -54,8 +54,8 @@ namespace App.Drawing
 					switch (param.Chart.Settings.ScaleType)
 					{
 						case DataMode.month: currPoint[1] = advChartSer.GetValue(x, sp.PriceTypeCode); break;
-						case DataMode.log: currPoint[1] = advChartSer.Settings.LogScale.Value(advChartSer.GetValue(x, sp.PriceTypeCode)); break;
-						case DataMode.percent: currPoint[1] = advChartSer.Settings.RelativeScale.Value(advChartSer.GetValue(x, sp.PriceTypeCode)); break;
+						case DataMode.log: currPoint[1] = advChartSer.Settings.LogScale.ToScale(advChartSer.GetValue(x, sp.PriceTypeCode)); break;
+						case DataMode.percent: currPoint[1] = advChartSer.Settings.RelativeScale.ToScale(advChartSer.GetValue(x, sp.PriceTypeCode)); break;
 						// Any other vertical mode leaves currPoint[1] at zero, so the fit would
 						// run on zeros.
 						default: break;
@@ -119,8 +119,8 @@ namespace App.Drawing
 						// In this mode regression values are already prices, so no conversion is
 						// needed.
 						case DataMode.month: toPrice = v => v; break;
-						case DataMode.log: toPrice = v => series.Settings.LogScale.Reverse(v); break;
-						case DataMode.percent: toPrice = v => series.Settings.RelativeScale.Reverse(v); break;
+						case DataMode.log: toPrice = v => series.Settings.LogScale.FromScale(v); break;
+						case DataMode.percent: toPrice = v => series.Settings.RelativeScale.FromScale(v); break;
 					}
 
 					// For any other vertical mode the six points stay at (0,0) and the lines and

@@ -176,10 +176,10 @@ namespace App.Drawing
                                 price = mainCashItemSeries.GetValue(i, priceIndex);
                                 break;
                             case DataMode.Logarithmic:
-                                price = mainCashItemSeries.Scales.LogScale.ToPrice(mainCashItemSeries.GetValue(i, priceIndex));
+                                price = mainCashItemSeries.Scales.LogScale.FromScale(mainCashItemSeries.GetValue(i, priceIndex));
                                 break;
                             case DataMode.Percent:
-                                price = mainCashItemSeries.Scales.RelativeScale.ToPrice(mainCashItemSeries.GetValue(i, priceIndex));
+                                price = mainCashItemSeries.Scales.RelativeScale.FromScale(mainCashItemSeries.GetValue(i, priceIndex));
                                 break;
                         }
 

@@ -254,23 +254,11 @@ namespace App.DataSource
 	}	
 
 	/// <summary>
-	/// The lookup's wider search (exact, then any route of the tradable id, then by name), as a task.
-	/// </summary>
-	public Task<IInstrument> GetForLookupByDescriptionAsync(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => GetInstrumentAsync(instrumentDescription);
-
-	/// <summary>
-	/// The instrument of the description (null when none is known); the names the panels use.
-	/// </summary>
-	public IInstrument GetByDescription(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => FindInstrument(instrumentDescription);
-
-	/// <summary>
 	/// The instrument of the description, else the default instrument, else the first one the cache holds (null only
 	/// when it holds none).
 	/// </summary>
 	public IInstrument GetByDescriptionOrDefault(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) =>
 		FindInstrument(instrumentDescription) ?? FindInstrument(LorbeVik.Cache.Instruments.InstrumentDescription.DefaultInstrumentDescription) ?? GetAllInstruments().FirstOrDefault(i => i != null && !i.InvisibleByUpdateHideRouteMode);
-
-	public Task<IInstrument> GetByDescriptionAsync(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => GetInstrumentAsync(instrumentDescription);
 
 	public bool UseRemoteLookup
 	    {
@@ -481,7 +469,6 @@ namespace App.DataSource
 			IInstrument batchInstrOpt = GetInstrumentByTradableRoute("-" + underlierInstrument.TradableId, underlier.RouteId);
 			return batchInstrOpt?.InstrumentDescription;
 		}	
-	public IInstrument FindUnderlier(string instrumentID, int routeID, string underlierTradableID) => FindInstrumentForUnderlier(instrumentID, routeID, underlierTradableID);
 
 	/// <summary>
 	/// The instruments of the id; when none is loaded yet they are asked from the server on each
@@ -500,10 +487,6 @@ namespace App.DataSource
 			return GetInstrumentsById(instrumentID);
 		}
 
-	public IInstrument GetInstrumentByTradableIdRouteId(string tradableID, int routeID) => GetInstrumentByTradableRoute(tradableID, routeID);
-
-	public IInstrument GetNonFixedInstrumentByTradableIdRouteId(long tradableID, int routeID) => GetInstrumentByIds(tradableID, routeID);
-
 	public IInstrument FindInstrument(string tradableID, int routeID) => GetInstrumentByTradableRoute(tradableID, routeID);
 
 	public IInstrument this[InstrumentDescription instrumentDescription] => FindLoadedInstrument(instrumentDescription);
@@ -519,8 +502,6 @@ namespace App.DataSource
 		return GetInstrumentByTradableRoute(instrument.InstrumentDescription.GetContiniousTradableId(), instrument.RouteId)?.InstrumentDescription;
 	}
 
-	public List<IInstrument> GetNonFixedInstrumentsByTradableID(string tradableID) => GetInstrumentsByTradableId(tradableID);
-
 	/// <summary>
 	/// The instrument of a tradable id on a route; else one of that id whose quotes come from the route, else
 	/// any of that id.
@@ -530,7 +511,7 @@ namespace App.DataSource
 		IInstrument instrument = GetInstrumentByIds(tradableID, routeID);
 		if (instrument != null)
 			return instrument;
-		List<IInstrument> instruments = GetNonFixedInstrumentsByTradableID(tradableID.ToString());
+		List<IInstrument> instruments = GetInstrumentsByTradableId(tradableID.ToString());
 		return instruments.FirstOrDefault(i => i.QuoteRouteId == routeID) ?? instruments.FirstOrDefault();
 	}
 
@@ -542,10 +523,6 @@ namespace App.DataSource
 		string upper = pattern.ToUpper();
 		return GetAllInstruments().Where(i => i.DisplayName != null && i.DisplayName.ToUpper().Contains(upper)).ToList();
 	}
-
-	public List<IInstrument> GetInstrumentsByInstrumentId(string instrumentID) => GetInstrumentsById(instrumentID);
-
-	public List<IInstrument> GetNonFixedInstrumentListByAssetName(string assetName) => GetInstrumentsByAsset(assetName);
 
 	/// <summary>
 	/// The instruments of each tradable id (GetNonFixedInstrumentsByTradableID), keyed by the id, looked
@@ -561,7 +538,7 @@ namespace App.DataSource
 				token.ThrowIfCancellationRequested();
 				if (tradableId == null || result.ContainsKey(tradableId))
 					continue;
-				result[tradableId] = GetNonFixedInstrumentsByTradableID(tradableId);
+				result[tradableId] = GetInstrumentsByTradableId(tradableId);
 			}
 			return result;
 		}, token);

@@ -27,7 +27,7 @@ namespace Trading.Orders
         {
             if (instrument == null)
                 return null;
-            return instrument.DataCache?.Instruments?.GetInstrumentByTradableIdRouteId(instrument.TradableId, instrument.RouteId) ?? instrument;
+            return instrument.DataCache?.Instruments?.GetInstrumentByTradableRoute(instrument.TradableId, instrument.RouteId) ?? instrument;
         }
 
         /// <summary>A position's display name as the balance table shows it: the name itself, trimmed.</summary>

@@ -1553,7 +1553,7 @@ namespace Trading.Orders
             if (Exp2 == FakeNonFixedInstrumentName)
                 return;
 
-            forwardBaseInstrument = tempFDataCache?.Instruments.FindUnderlier(forwardBaseInstrumentId, RouteId, ds?.UnderlierTradableId);
+            forwardBaseInstrument = tempFDataCache?.Instruments.FindInstrumentForUnderlier(forwardBaseInstrumentId, RouteId, ds?.UnderlierTradableId);
         }
 
         /// <summary>
@@ -3415,7 +3415,7 @@ namespace Trading.Orders
             List<int> result = new List<int>();
             if (instrument.TradeSessionStatusId != -1)
             {
-                var session = AppContext.Instance.AccountData.DCache.GetSessionOperations(instrument.TradeSessionStatusId);
+                var session = AppContext.Instance.AccountData.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
                 if (session != null) result = session.SessionIds;
             }
 
@@ -3427,7 +3427,7 @@ namespace Trading.Orders
             List<int> result = new List<int>();
             if (instrument.TradeSessionStatusId != -1)
             {
-                var session = AppContext.Instance.AccountData.DCache.GetSessionOperations(instrument.TradeSessionStatusId);
+                var session = AppContext.Instance.AccountData.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
                 if (session != null) result = session.SecondaryIds;
             }
 
@@ -3468,7 +3468,7 @@ namespace Trading.Orders
 
             if (instrument.TradeSessionStatusId != -1)
             {
-                var session = AppContext.Instance.AccountData.DCache.GetSessionOperations(instrument.TradeSessionStatusId);
+                var session = AppContext.Instance.AccountData.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
                 if (session != null) result = session.Operations;
             }
 
@@ -3484,7 +3484,7 @@ namespace Trading.Orders
             bool result = false;
             if (instrument.TradeSessionStatusId != -1)
             {
-                var session = AppContext.Instance.AccountData.DCache.GetSessionOperations(instrument.TradeSessionStatusId);
+                var session = AppContext.Instance.AccountData.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
                 if (session != null) result = session.FeeOnBuyOnly;
             }
             else
@@ -3535,7 +3535,7 @@ namespace Trading.Orders
             {
                 if (res.IsContiniousContract)
                 {
-                    IInstrument fixedInstrument = instrument.DataCache?.Instruments.GetInstrumentByTradableIdRouteId(res.InstrumentDescription.GetCorrectTradableId(), res.RouteId);
+                    IInstrument fixedInstrument = instrument.DataCache?.Instruments.GetInstrumentByTradableRoute(res.InstrumentDescription.GetCorrectTradableId(), res.RouteId);
                     if (fixedInstrument != null)
                     {
                         res = fixedInstrument;

@@ -170,36 +170,18 @@ public partial class InstrumentQuoteState3
 	public double? GetHigh52() { return FiftyTwoWeekHighPrice; }
 	public double? GetLow52() { return FiftyTwoWeekLowPrice; }
 	// The day's prices, counts and sources under the watchlist's names.
-	public double GetOpen(Account account) { return GetOpenPrice(account); }
-	public double GetHigh(Account account) { return GetHighPrice(account); }
-	public double GetLow(Account account) { return GetLowPrice(account); }
-	public double GetPrevClose(Account account) { return GetPrevClosePrice(account); }
 	public double GetClose(Account account) { return GetTodayClosePrice(account); }
-	public string StrOpen(Account account) { return GetOpenPriceText(account); }
-	public string StrHigh(Account account) { return GetHighPriceText(account); }
-	public string StrLow(Account account) { return GetLowPriceText(account); }
-	public string StrPrevClose(Account account) { return GetPrevClosePriceText(account); }
 	public string StrClose(Account account) { return FormatPriceText(GetTodayClosePrice(account)); }
 	public string StrReferencePrice() { return ReferencePriceText; }
 	public double GetVolume() { return CurrentVolume; }
 	public double __n7af07c33a273620ec476c195() { return CurrentVolume; }
 	public long GetTicks() { return CurrentTickCount; }
-	public string StrTicks() { return FormatTickCount(); }
-	public string GetLastSource() { return GetLastVenue(); }
-	public string GetBidSource() { return GetBidVenue(); }
-	public string GetAskSource() { return GetAskVenue(); }
 	// The watchlist row's lower-case names of the same values.
 	public long getOpenInterest() { return OpenInterest; }
 	public double? getHigh52() { return GetHigh52(); }
 	public double? getLow52() { return GetLow52(); }
-	public double getOpen(Account account) { return GetOpen(account); }
-	public double getPrevClose(Account account) { return GetPrevClose(account); }
 	public double getPrevSettlementPrice() { return PrevSettlementPrice; }
 	public double getReferencePrice() { return ReferencePrice; }
-	public string strOpen(Account account) { return StrOpen(account); }
-	public string strPrevClose(Account account) { return StrPrevClose(account); }
-	public string strReferencePrice() { return StrReferencePrice(); }
-	public string strOpenInterest() { return FormatOpenInterest(); }
 	private bool? isHalted;
 	public bool? IsHalted
 	{

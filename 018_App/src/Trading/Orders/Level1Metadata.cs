@@ -91,11 +91,6 @@ namespace Trading.Orders
         {
             return _dayBarTracker.GetLastVenue();
         }
-        /// <summary>The data-source tracker's names of the bid/ask texts (GetBidText ...).</summary>
-        public string BidText() { return GetBidText(); }
-        public string BidSizeText() { return GetBidSizeText(); }
-        public string AskText() { return GetAskText(); }
-        public string AskSizeText() { return GetAskSizeText(); }
 
         public string GetBidText()
         {

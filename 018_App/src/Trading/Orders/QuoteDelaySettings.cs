@@ -59,9 +59,7 @@ namespace Trading.Orders
 		}
 
 		// The delay of the quotes the subscription mask takes (the largest of its levels).
-		public int GetDelay(InstrumentEvent subscriptions) { return GetMaxDelay(subscriptions); }
 		// The snapshot reads the same delay as GetBits(kind) > 0: the quotes of that kind are delayed.
-		public int GetBits(InstrumentEvent subscriptions) { return GetMaxDelay(subscriptions); }
 
 		public int GetDelayForLevel(int quoteLevel)
 		{

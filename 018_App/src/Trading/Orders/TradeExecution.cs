@@ -289,7 +289,7 @@ namespace Trading.Orders
             }
             else FillType = AccessLevel.AccessLevelValue1;
 
-            Instrument = DataCache?.Instruments.GetInstrumentByTradableIdRouteId(TradableId, RouteId);
+            Instrument = DataCache?.Instruments.GetInstrumentByTradableRoute(TradableId, RouteId);
             // Falls back to any instrument with the same tradable id when the route has none.
             if (Instrument == null) Instrument = DataCache?.Instruments.GetInstrumentsByTradableId(TradableId).FirstOrDefault();
             if (AccountId != null)

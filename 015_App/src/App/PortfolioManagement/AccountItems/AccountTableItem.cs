@@ -65,7 +65,7 @@ namespace App.PortfolioManagement.AccountItems
                     return account.Owner;
 
                 case 3:
-                    return (account as DataCacheBusinessObject)?.DataCache?.AccountCache.GetGlobalContext().getCallingCtxGroup().getUserContext(account)?.Name
+                    return (account as DataCacheBusinessObject)?.DataCache?.AccountCache.GetGlobalContext().getCallingCtxGroup().FindGroup(account)?.Name
                            ?? Charting.Localization2.Translate("general.N_A");
 
                 case 4:
@@ -97,7 +97,7 @@ namespace App.PortfolioManagement.AccountItems
 
                 case 3:
                     return (account as DataCacheBusinessObject)?.DataCache
-                        .OrderCache.getGroup(account.User.GroupId)?.GroupName
+                        .OrderCache.FindGroup(account.User.GroupId)?.GroupName
                            ?? Charting.Localization2.Translate("general.N_A");
 
                 case 4:

@@ -66,7 +66,7 @@ namespace App.PortfolioManagement.Accounts
             // Rows are added with live updating switched on, and columns and totals are recomputed
             // only after all rows are in.
             accountsGrid.IsLiveUpdating = true;
-            foreach (Account account in group.getAccountsInModel(model.PortfolioId))
+            foreach (Account account in group.GetAccountsForModel(model.PortfolioId))
             {
                 TableRow row = accountsGrid.GetOrCreateRow(new AccountTableItem(account, app?.GetSettings()));
                 // Each new row gets the theme colour for the owner column, because the grid does

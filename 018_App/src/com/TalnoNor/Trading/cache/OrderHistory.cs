@@ -106,7 +106,7 @@ namespace com.TalnoNor.Trading.cache
                 OH.id = (OrderHistoryID++).ToString();
 
                 OH.Account = dataCache.AccountCache.FindAccount(message.Account);
-                OH.Instrument = dataCache.Instruments.GetInstrumentByTradableIdRouteId(message.Symbol, message.RouteId);
+                OH.Instrument = dataCache.Instruments.GetInstrumentByTradableRoute(message.Symbol, message.RouteId);
                 // Falls back to the first instrument with the same tradable id when no instrument
                 // matches this route.
                 if (OH.Instrument == null)

@@ -1657,14 +1657,6 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                 tabStrip.GoingToHideOrRemoveSelectedTab();
             }
 
-            public void AddTab(AdvancedTabItem item) { AddTabItem(item); }
-
-            public void AddItem(AdvancedTabItem item) { AddTabItem(item); }
-
-            public void __nc7ea825a1f9369a1fab18c0a(AdvancedTabItem item) { AddTabItem(item); }
-
-            public void __n62ea3aae0d2d4fd07c266ed7(AdvancedTabItem item) { AddTabItem(item); }
-
             public void AddTabItem(AdvancedTabItem item)
             {
                 if (item == null)
