@@ -289,6 +289,45 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The risk calculator on EUR/USD shows its rows (the stop loss price, the quantity) while stop loss and take profit
+        /// may be set, and a stop loss 0.5 % under the buy price gives the quantity that risks the first rule's 2 % of the
+        /// balance on it: 2 % of the balance / (price distance x lot size), in lots.
+        /// </summary>
+        [Fact]
+        public void RiskCalculatorQuantityRisksTheRuleOnTheStopLoss()
+        {
+            App.Panels.AdvancedOrderEntryPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                panel = new App.Panels.RiskCalculatorPanel(Trading.Core.AppContext.Instance);
+                panel.Show();
+                panel.SetPanelMode(null);
+                panel.populate();
+                ((OrderEntry.AdvancedOrderEntry)panel.EntryControl).SetSymbol(cache.Instruments.GetInstrumentByTradableRoute("1001", 1));
+                Application.DoEvents();
+                var control = (App.Trading.Protective.ProtectiveSlTpControl)typeof(OrderEntry.AdvancedOrderEntry).GetField("_slTpPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel.EntryControl);
+                ((OrderEntry.AdvancedOrderEntry)panel.EntryControl).UpdateControls();
+                var numeric = (Controls2.AdvancedNumericGroup)typeof(OrderEntry2.SlTpControl).GetField("slNumeric", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(control);
+                double price = control.OrderPrice;
+                double stopLoss = Math.Round(price * 0.995, 5);
+                AdvancedNumeric.SetNumericValue(numeric.GetNumeric(), stopLoss);
+                Control label = (Control)typeof(OrderEntry2.SlTpControl).GetField("slLabel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(control);
+
+                Assert.True(control.Visible);
+                Assert.True(numeric.Parent.Visible);
+                Assert.Equal(label.Top, numeric.Parent.Top);
+                Assert.Equal(account.Balance * 0.02 / ((price - stopLoss) * control.LotSize), control.CalculateQuantity(), 2);
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The main window's timers: the panels' totals, then their items (of the rows the table drew).</summary>
         private static void Tick(App.Panels.ApplicationPanelBase panel)
         {

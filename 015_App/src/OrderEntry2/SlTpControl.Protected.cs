@@ -6,7 +6,7 @@ namespace OrderEntry2
 	/// <summary>
 	/// The SL/TP panel's values and rows under the names its subclasses of the other rendering (the protective
 	/// orders control) read them by: the SL and TP as typed, the SL's bounds, the inputs and captions, and the SL's
-	/// trigger (type) row and risk (price) row.
+	/// trigger (type) row and its price input (the SL price row).
 	/// </summary>
 	public partial class SlTpControl
 	{
@@ -22,6 +22,6 @@ namespace OrderEntry2
 
 		protected AdvancedLabel slTypeLabel => slTriggerLabel;
 		protected Control slTypeSelector => slTriggerPanel;
-		protected Panel slPricePanel => slRiskPanel;
+		protected AccountLookup.EnabilityControl slPricePanel => slEnabilityControl;
 	}
 }

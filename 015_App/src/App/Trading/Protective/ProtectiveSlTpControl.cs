@@ -236,7 +236,7 @@ namespace App.Trading.Protective
                 // with SL, TP and trailing stop forced on.
                 base.UpdateControls(false, true, true, true, leftBorder, leftControlWidth, rightControlX, rightControlWidth, controlHeight, HSeparator);
             }
-            else if (isVisibleSLTP && !AllowSL && !AllowTP)
+            else if (isVisibleSLTP && (AllowSL || AllowTP))
             {
                 slPriceInput.SetButtonVisible(false);
                 ((Control)trailingStopPanel).Visible = false;
@@ -437,12 +437,12 @@ namespace App.Trading.Protective
             {
                 return double.NaN;
             }
-            // The amount is rounded in lots at the lot precision, then turned back into units
-            // unless settings show quantity in lots. Example: amount 12 345 with lot size 1000
-            // gives 12.345 lots, 12.35 at precision 2, returned as 12 350 units.
-            double num2 = num / CurrentOrder.LotSize;
+            // The calculator gives lots (the risk over the price distance of one lot's units); they
+            // are rounded at the lot precision, then turned into units unless settings show quantity
+            // in lots. Example: 12.345 lots, 12.35 at precision 2, returned as 12 350 units of a
+            // 1000 lot.
             int directParameter = PriceFormatter.GetRoundedLotAmount(CurrentOrder, true, Product, Account);
-            double result = Utils.Round(num2, directParameter);
+            double result = Utils.Round(num, directParameter);
             if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
             {
                 return result * CurrentOrder.LotSize;
