@@ -558,10 +558,12 @@ namespace TradeServer
             asset.SetDouble(f.Amount, volume);
             m.AddGroup(asset);
             // The account's risk rules (its extended field "Risk rule table", as the risk calculator reads them): per
-            // stop-loss offset range, in percent of the price, the most of the balance, in percent, one trade may risk.
+            // stop-loss offset range, in percent of the price, the most of the balance, in percent, one trade may risk,
+            // rising with the offset, as the calculator's max-risk mode reads them (the first rule's risk its least, the
+            // last's its most, and a risk the first range whose own risk covers it).
             FieldSet rules = new FieldSet(71);
             rules.SetString(f.Name, "Risk rule table");
-            rules.SetString(f.Value, "0-1,2;1-2,1;2,0.5");
+            rules.SetString(f.Value, "0-1,0.5;1-2,1;2,2");
             m.AddGroup(rules);
             // The equities' shares it has traded (named in 596, a group 58 each): the quantity held at the
             // start of the day (UTC), also as the quantity margin may use, and the quantity traded today.

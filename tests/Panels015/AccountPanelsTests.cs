@@ -268,7 +268,7 @@ namespace Tests.Panels015
 
         /// <summary>
         /// The risk calculator's rules (the account's risk rule table, as its rules column lists them) give each stop-loss
-        /// range's most risk per trade as its percent of the account's balance: 2 % of the balance for the first.
+        /// range's most risk per trade as its percent of the account's balance: 0.5 % of the balance for the first.
         /// </summary>
         [Fact]
         public void RiskCalculatorRulesRiskTheirPercentOfTheBalance()
@@ -281,7 +281,7 @@ namespace Tests.Panels015
                 calculator.Load(new App.Risk.AccountRiskInfo(account));
 
                 Assert.Equal(3, calculator.RowCount);
-                Assert.Equal(account.Balance * 0.02, calculator.GetRiskAmount(0), 2);
+                Assert.Equal(account.Balance * 0.005, calculator.GetRiskAmount(0), 2);
             }
             finally
             {
@@ -291,8 +291,8 @@ namespace Tests.Panels015
 
         /// <summary>
         /// The risk calculator on EUR/USD shows its rows (the stop loss price, the quantity) while stop loss and take profit
-        /// may be set, and a stop loss 0.5 % under the buy price gives the quantity that risks the first rule's 2 % of the
-        /// balance on it: 2 % of the balance / (price distance x lot size), in lots.
+        /// may be set, and a stop loss 0.5 % under the buy price gives the quantity that risks the first rule's 0.5 % of the
+        /// balance on it: 0.5 % of the balance / (price distance x lot size), in lots.
         /// </summary>
         [Fact]
         public void RiskCalculatorQuantityRisksTheRuleOnTheStopLoss()
@@ -319,7 +319,7 @@ namespace Tests.Panels015
                 Assert.True(control.Visible);
                 Assert.True(numeric.Parent.Visible);
                 Assert.Equal(label.Top, numeric.Parent.Top);
-                Assert.Equal(account.Balance * 0.02 / ((price - stopLoss) * control.LotSize), control.CalculateQuantity(), 2);
+                Assert.Equal(account.Balance * 0.005 / ((price - stopLoss) * control.LotSize), control.CalculateQuantity(), 2);
             }
             finally
             {
