@@ -89,6 +89,36 @@ namespace Tests.Backtest015
         }
 
         /// <summary>
+        /// The tester's login (the simulated account of its TESTER data cache) leaves the terminal's session on the
+        /// terminal's account: the rights read through it, such as the script builder's by which the scripts lookup lists
+        /// the strategies, stay the logged-in user's after a back test.
+        /// </summary>
+        [Fact]
+        public void TesterLoginKeepsTheTerminalsSelectedAccount()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            try
+            {
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                var account = TradeApplication.Instance.Session.SelectedAccount;
+                Assert.NotNull(account);
+                Assert.True(BuilderManager.Instance.Tester.ConnectTester(), BuilderManager.Instance.Tester.pendingMessage);
+
+                Assert.Same(account, TradeApplication.Instance.Session.SelectedAccount);
+                Assert.True(Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_BUILDER", null));
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A strategy script run by the back tester: compiled by the program's compiler, it buys
         /// at the tenth bar of the replayed window and closes the position at the thirtieth; the
         /// simulated server fills both and the run ends with one closed trade, its profit, in the

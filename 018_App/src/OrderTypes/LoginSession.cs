@@ -45,12 +45,15 @@ namespace OrderTypes
         }
 
         /// <summary>
-        /// Also pushes the user's account and its spread plan to the application session. A null
-        /// user sets both to null.
+        /// Also pushes the user's account and its spread plan to the application session (a null
+        /// user sets both to null), unless the login is the back tester's, whose user is not the
+        /// terminal's.
         /// </summary>
-        public void SetUser(User user)
+        public void SetUser(User user, bool tester = false)
         {            
             this.CurrentUser = user;
+            if (tester)
+                return;
 
             var account = CurrentUser?.Account;
             TradeApplication.Instance.Session.SetAccount(account);

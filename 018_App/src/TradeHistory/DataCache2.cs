@@ -1389,7 +1389,7 @@ namespace TradeHistory
 				// Plans must be linked to accounts before IsReady becomes true, because setting
 				// IsReady raises BlockTransferFinished and subscribers may read account plans.
 				AssignAccountPlans();
-				LoginInfo.SetUser(user);
+				LoginInfo.SetUser(user, routeName == LorbeVik.Cache.Routes.RouteNames.TESTER.ToString());
 				// Setting IsReady from false to true raises BlockTransferFinished and refreshes
 				// symbols and layers; work that must not block this thread follows on a background
 				// thread.
