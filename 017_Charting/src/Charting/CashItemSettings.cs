@@ -97,7 +97,7 @@ namespace Charting
             return copy;
         }
 
-        /// <summary>The chart is drawn in its compact mode (the embedded chart panels set it; off unless set).</summary>
+        /// <summary>The chart is drawn in its compact mode (the embedded chart panels set it; off unless set): its window layout shows no zoom buttons and no extended scroll bar.</summary>
         public bool CompactMode { get; set; }
 
         #region price scale

@@ -268,7 +268,6 @@ namespace Charting {
         /// <summary>The scroll bar's area.</summary>
         public Rectangle Bounds => bounds;
         protected internal bool drawEnabled;
-        public bool IsExtended { get; set; }
         public bool IsVisible { get; set; }
         protected internal Point lastMouseLocation;
         protected internal Point mouseDownLocation;

@@ -1,0 +1,40 @@
+using System.Linq;
+using System.Windows.Forms;
+using Charting;
+using Xunit;
+
+namespace Tests.Chart017
+{
+    public class ChartZoomButtonsTests
+    {
+        /// <summary>
+        /// The chart of a full chart panel lays out its extended scroll bar: the zoom buttons show at
+        /// the bottom right, and a press on the lower one (plus) zooms in; a compact chart (as the
+        /// embedded chart panels set it) shows none.
+        /// </summary>
+        [Fact]
+        public void FullChartShowsZoomButtonsThatZoomIn()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(600, 0.1));
+                ChartTests.Paint(chart);
+                ZoomButtonsRenderer buttons = chart.MainWindow2.OverlayRenderers.OfType<ZoomButtonsRenderer>().Single();
+                Assert.True(buttons.Visible);
+                double before = chart.MainWindow2.VisibleBarCount;
+                MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, buttons.ButtonsRegion.Right - 10, buttons.ButtonsRegion.Y + 37, 0);
+                Assert.True(buttons.ProcessMouseDown(chart.HitTestMouse(press)));
+                Assert.True(chart.MainWindow2.VisibleBarCount < before, "the plus button zoomed nothing");
+
+                chart.Settings.CompactMode = true;
+                chart.WindowsContainer.LayoutWindows();
+                Assert.False(buttons.Visible);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+    }
+}
