@@ -9,11 +9,11 @@ namespace Tests.Chart017
     {
         /// <summary>
         /// The chart of a full chart panel lays out its extended scroll bar: the zoom buttons show at
-        /// the bottom right, and a press on the lower one (plus) zooms in; a compact chart (as the
-        /// embedded chart panels set it) shows none.
+        /// the bottom right, a press on the lower one (plus) zooms in and one on minus beside it zooms
+        /// out; a compact chart (as the embedded chart panels set it) shows none.
         /// </summary>
         [Fact]
-        public void FullChartShowsZoomButtonsThatZoomIn()
+        public void FullChartShowsZoomButtonsThatZoomInAndOut()
         {
             AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
             try
@@ -25,7 +25,12 @@ namespace Tests.Chart017
                 double before = chart.MainWindow2.VisibleBarCount;
                 MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, buttons.ButtonsRegion.Right - 10, buttons.ButtonsRegion.Y + 37, 0);
                 Assert.True(buttons.ProcessMouseDown(chart.HitTestMouse(press)));
-                Assert.True(chart.MainWindow2.VisibleBarCount < before, "the plus button zoomed nothing");
+                double zoomed = chart.MainWindow2.VisibleBarCount;
+                Assert.True(zoomed < before, "the plus button zoomed nothing");
+                ChartTests.Paint(chart);
+                press = new MouseEventArgs(MouseButtons.Left, 1, buttons.ButtonsRegion.Right - 35, buttons.ButtonsRegion.Y + 37, 0);
+                Assert.True(buttons.ProcessMouseDown(chart.HitTestMouse(press)));
+                Assert.True(chart.MainWindow2.VisibleBarCount > zoomed, "the minus button zoomed nothing");
 
                 chart.Settings.CompactMode = true;
                 chart.WindowsContainer.LayoutWindows();

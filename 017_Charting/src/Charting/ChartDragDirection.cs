@@ -1,17 +1,19 @@
 namespace Charting
 {
     /// <summary>
-    /// Which way dragging on the chart or a scale moves or zooms it.
+    /// Which way dragging on the chart or a scale moves or zooms it. The zoom buttons take Minus,
+    /// Plus and Zoom as flags (ZoomButtonsRenderer.Buttons; All is the three).
     /// </summary>
+    [System.Flags]
     public enum ChartDragDirection
     {
         None = 0,
-        All = 1,
-        Minus = 2,
-        Plus = 3,
+        Minus = 1,
+        Plus = 2,
         Zoom = 4,
-        Horizontal = 5,
-        Right = 6,
-        Left = 7,
+        All = Minus | Plus | Zoom,
+        Horizontal = 8,
+        Right = 16,
+        Left = 32,
     }
 }
