@@ -1083,7 +1083,10 @@ namespace Charting
             set { leftOffset = value; }
         }
 
-        public int ChartPanelHeaderHeight => headerHeight;
+        /// <summary>The height of a chart panel header in the window, by which the zoom buttons place
+        /// themselves (ZoomButtonsRenderer): the chart's windows have none, so the buttons keep their own
+        /// margin at the right edge (the window's header, headerHeight, is not one).</summary>
+        public int ChartPanelHeaderHeight { get; }
 
         public bool IsMain
         {
