@@ -76,7 +76,9 @@ namespace Tests.Scripts014
                         foreach (var level in asks.Select(p => Tuple.Create(p, Color.IndianRed)).Concat(bids.Select(p => Tuple.Create(p, Color.DodgerBlue))))
                         {
                             int y = (int)Math.Round(window.Converter.PriceToValue(level.Item1));
-                            if (!Enumerable.Range(right - 10, 8).Any(x => picture.GetPixel(x, y).ToArgb() == level.Item2.ToArgb()))
+                            // The row above and below count too: the last price's line may cross the
+                            // bar at the level's own row.
+                            if (!Enumerable.Range(right - 10, 8).Any(x => Enumerable.Range(y - 1, 3).Any(row => picture.GetPixel(x, row).ToArgb() == level.Item2.ToArgb())))
                                 missing = missing ?? "no " + level.Item2.Name + " bar at " + level.Item1 + " (y " + y + ")";
                         }
                         if (missing == null)
