@@ -1,0 +1,45 @@
+using System.Linq;
+using System.Windows.Forms;
+using Charting;
+using Xunit;
+
+namespace Tests.Chart017
+{
+    public class ChartZoomButtonsTests
+    {
+        /// <summary>
+        /// The chart of a full chart panel lays out its extended scroll bar: the zoom buttons show at
+        /// the bottom right, a press on the lower one (plus) zooms in and one on minus beside it zooms
+        /// out; a compact chart (as the embedded chart panels set it) shows none.
+        /// </summary>
+        [Fact]
+        public void FullChartShowsZoomButtonsThatZoomInAndOut()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(600, 0.1));
+                ChartTests.Paint(chart);
+                ZoomButtonsRenderer buttons = chart.MainWindow2.OverlayRenderers.OfType<ZoomButtonsRenderer>().Single();
+                Assert.True(buttons.Visible);
+                double before = chart.MainWindow2.VisibleBarCount;
+                MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, buttons.ButtonsRegion.Right - 10, buttons.ButtonsRegion.Y + 37, 0);
+                Assert.True(buttons.ProcessMouseDown(chart.HitTestMouse(press)));
+                double zoomed = chart.MainWindow2.VisibleBarCount;
+                Assert.True(zoomed < before, "the plus button zoomed nothing");
+                ChartTests.Paint(chart);
+                press = new MouseEventArgs(MouseButtons.Left, 1, buttons.ButtonsRegion.Right - 35, buttons.ButtonsRegion.Y + 37, 0);
+                Assert.True(buttons.ProcessMouseDown(chart.HitTestMouse(press)));
+                Assert.True(chart.MainWindow2.VisibleBarCount > zoomed, "the minus button zoomed nothing");
+
+                chart.Settings.CompactMode = true;
+                chart.WindowsContainer.LayoutWindows();
+                Assert.False(buttons.Visible);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+    }
+}
