@@ -248,9 +248,9 @@ namespace Tests.Backtest015
             Tests.Core018.PositionTests.Connect(server.Address);
             bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
             com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
-            // The user's order confirmation is off, as a strategy that trades on its own runs.
+            // The user's order confirmation is on (the default): a test run's orders go ahead without asking.
             bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
-            com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+            com.TalnoNor.Trading.util.Utils.SilentConfirmation = true;
             try
             {
                 if (BuilderManager.Instance == null)

@@ -10,7 +10,8 @@ namespace OrderTypes
 	/// <summary>
 	/// Asks the user before a strategy places, cancels or closes, while order confirmation is on
 	/// (Utils.SilentConfirmation, the switch the order ticket reads; the dialog's "show next time"
-	/// box turns it off). With confirmation off every action goes ahead.
+	/// box turns it off). With confirmation off every action goes ahead, and so does every action of a
+	/// back test (an instrument of the TESTER route: the simulated server's orders).
 	/// </summary>
 	public class TradeActionConfirmer
 	{
@@ -67,7 +68,7 @@ namespace OrderTypes
 
 		private static bool Ask(string what, string messageKey, string captionKey, IInstrument instrument, com.TalnoNor.Trading.cache.Account account)
 		{
-			if (!Utils.SilentConfirmation)
+			if (!Utils.SilentConfirmation || (instrument != null && instrument.RouteName == LorbeVik.Cache.Routes.RouteNames.TESTER.ToString()))
 			{
 				return true;
 			}
