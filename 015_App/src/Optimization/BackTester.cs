@@ -294,7 +294,7 @@ namespace Optimization
             }
             if (ConnectRoute(testConnection))
             {
-                ApplyTesterConnectionSettings();
+                appContext.ApplyConnectionSettings(builderSettings.ConnectionSettings);
                 testerQuoteCache = appContext.TradeManager.GetQuoteCache(RouteNames.TESTER.ToString());
                 ((Utilities.EventQueue<QuoteMessage>)testerQuoteCache).Enabled = false;
                 testerDataCache = appContext.TradeManager.GetDataCache(RouteNames.TESTER.ToString());
@@ -1964,7 +1964,16 @@ namespace Optimization
                 {
                     a.CustomProperties = GetTestSettings();
                 }
-                ApplyIndicatorSettings();
+                if (currentProcess != null)
+                {
+                    if (currentProcess.GetSettingsKey() != null)
+                    {
+                        if (currentProcess.GetProjectType() == ProjectType.Indicator)
+                        {
+                            IndicatorSettingsStore.Instance().Apply(currentProcess.GetSettingsKey(), (ISettingsGroup)(ScriptInstance)(object)currentProcess);
+                        }
+                    }
+                }
             }
         }
         /// <summary>
@@ -1980,7 +1989,11 @@ namespace Optimization
                 {
                     this.RaiseScriptRemoved(CurrentIndicator);
                 }
-                PrepareModule(testMod);
+                var cscriptModule = testMod as CSharpModule;
+                if (cscriptModule != null)
+                {
+                    cscriptModule.Prepare();
+                }
                 currentProcess = CreateProcess(testMod, true);
                 item.ActiveProcess = currentProcess;
                 if (currentProcess == null)
@@ -2990,13 +3003,5 @@ namespace Optimization
         partial void ValidateOptimization(StrategyItem item, ref bool isValid);
         partial void PrepareOptimization(StrategyItem item, TradingStrategy testUnitStrategy, ref object algorithm);
         partial void StartOptimization(object algorithm, CashItemWindow testData, StrategyItem item, bool isSaveResult, ref bool isOk);
-        /// <summary>
-        /// Steps of the run that rest on parts of the terminal not in this build
-        /// (BackTester.Unresolved.cs): the builder's connection settings, module preparation and
-        /// the indicator settings store. Without that part the run goes on without them.
-        /// </summary>
-        partial void ApplyTesterConnectionSettings();
-        partial void ApplyIndicatorSettings();
-        partial void PrepareModule(ScriptModule testMod);
     }
 }

@@ -649,6 +649,24 @@ namespace Optimization
             set { stopOnException = value; }
         }
 
+        /// <summary>
+        /// The connection settings the tester's connections take: those the terminal's server gave
+        /// its data cache (the chart periods and history types it allows), in the form a connection
+        /// hands them to a data cache. Null while the terminal has no data cache.
+        /// </summary>
+        internal Hashtable ConnectionSettings
+        {
+            get
+            {
+                var source = TradeHistory.TradeApplication.Instance?.TradeManager?.DCache;
+                if (source == null)
+                    return null;
+                Hashtable settings = source.AllowedPeriods.ToHashtable();
+                settings["AllowedHistoryTypes"] = new List<int>(source.AllowedHistoryTypeIds);
+                return settings;
+            }
+        }
+
         public bool ProfileEnabled
         {
             get { return profileEnabled; }

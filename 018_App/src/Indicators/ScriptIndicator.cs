@@ -19,7 +19,7 @@ namespace Indicators
     /// Live, the series calls NextBar(…, false) on a new bar and OnQuote on each quote; Complete
     /// runs when the indicator is removed.
     /// </summary>
-    public partial class ScriptIndicator : ScriptHost, IScriptItem, IVectorCollection
+    public partial class ScriptIndicator : ScriptHost, IScriptItem, IVectorCollection, AppPaths.ISettingsGroup
     {
         private ObjectVector lines = new ObjectVector(0);
         private int linesCount;
@@ -886,7 +886,8 @@ namespace Indicators
 
         /// <summary>
         /// Each input takes the value of the property of its name (Properties); a list input's
-        /// shown name picks the value of the same place in its values.
+        /// shown name picks the value of the same place in its values. The indicator's settings are
+        /// then kept under its script's settings key (IndicatorSettingsStore).
         /// </summary>
         public virtual void callBack(ArrayList properties)
         {
@@ -897,6 +898,7 @@ namespace Indicators
                 if (property != null)
                     SetInputValue(input.Address, property.TypeCode == 27 ? input.ChoiceValues[input.ChoiceKeys.IndexOf(property.Value)] : property.Value);
             }
+            AppPaths.IndicatorSettingsStore.Instance().Keep(GetSettingsKey(), Properties);
         }
 
         public virtual ArrayList Properties

@@ -246,6 +246,12 @@ namespace ProjectModel
         public ProjectType Type => ProjectType;
         public ProjectType GetProjectType() { return ProjectType; }
 
+        /// <summary>
+        /// The key the indicator settings store keeps this script's settings under: the file the
+        /// script was loaded from. Null for a script loaded from no file.
+        /// </summary>
+        public string GetSettingsKey() { return string.IsNullOrEmpty(FileName) ? null : FileName; }
+
         public string Author => author;
 
         public string Company => company;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using com.TalnoNor.Trading.util;
 using App.Alerts;
@@ -91,6 +92,19 @@ namespace TradeHistory
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Hands connection settings (as a connection's server sends them) to the data cache of
+        /// each active connection of the test application, as a message of that connection would.
+        /// </summary>
+        public void ApplyConnectionSettings(Hashtable settings)
+        {
+            if (settings == null || TradeManager == null)
+                return;
+
+            foreach (VendorConnection connection in Connections.ActiveConnections)
+                TradeManager.GetDataCache(connection.Name).ApplyHashtableSettings(settings);
         }
 
         public void DisconnectAll()

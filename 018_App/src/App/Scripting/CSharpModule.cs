@@ -50,6 +50,17 @@ namespace App.Scripting
             label = fileName;
             return true;
         }
+        /// <summary>
+        /// Before a test: the script is loaded again from its library, so the test runs the
+        /// library as it is on disk now (it may have been built again since it was opened). A
+        /// library that is gone leaves the loaded script.
+        /// </summary>
+        internal void Prepare()
+        {
+            if (!string.IsNullOrEmpty(label) && File.Exists(label))
+                Load(label, true);
+        }
+
         internal void ApplyCredentials(ICSharpScript moduleText)
         {
             projectType = moduleText.ProjectType;
