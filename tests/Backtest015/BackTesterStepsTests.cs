@@ -7,6 +7,7 @@ using Optimization;
 using Tests.Connect006;
 using TradeHistory;
 using Xunit;
+using DataCache2 = TradeHistory.DataCache2;
 
 namespace Tests.Backtest015
 {
@@ -144,6 +145,96 @@ namespace Tests.Backtest015
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// The tester's connection takes the connection settings of the terminal's: the history types its
+        /// server allows.
+        /// </summary>
+        [Fact]
+        public void TesterConnectionTakesTheHistoryTypesTheTerminalsServerAllows()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            DataCache2 live = TradeApplication.Instance.TradeManager.DCache;
+            int[] allowed = live.AllowedHistoryTypeIds;
+            try
+            {
+                live.ApplyHashtableSettings(OrderTypes.InstrumentSettingsStore.CreateAllowedHistoryTypes(new[] { 4, 1000 }));
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                Assert.True(BuilderManager.Instance.Tester.ConnectTester(), BuilderManager.Instance.Tester.pendingMessage);
+                Assert.Equal(new[] { 4, 1000 }, TradeApplication.TradePanel.TradeManager.GetDataCache("TESTER").AllowedHistoryTypeIds);
+            }
+            finally
+            {
+                live.ApplyHashtableSettings(OrderTypes.InstrumentSettingsStore.CreateAllowedHistoryTypes(allowed));
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The test of a compiled module runs its library as it is on disk: one built again since the module
+        /// was opened.
+        /// </summary>
+        [Fact]
+        public void ModuleTestRunsTheLibraryBuiltAgain()
+        {
+            string file = BackTesterTests.CompileStrategy("Rebuilt", RebuiltSource.Replace("BUILD", "1"));
+            Tests.Core018.PositionTests.Connect(server.Address);
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            try
+            {
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                BackTester tester = BuilderManager.Instance.Tester;
+                Assert.True(tester.ConnectTester(), tester.pendingMessage);
+                var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
+                Assert.True(module.Load(file));
+                System.IO.File.Copy(BackTesterTests.CompileStrategy("Rebuilt", RebuiltSource.Replace("BUILD", "2")), file, true);
+                BackTestSettings item = new BackTestSettings(null);
+                DateTime now = DateTime.UtcNow;
+                item.ApplyProperties(null, new ArrayList
+                {
+                    new ChartStyles.PropertyItem("Range", (int)RangeType.Custom, 3, "property.General"),
+                    new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddMinutes(-20), now), 3, "property.General")
+                });
+                tester.RunTest(module, item);
+
+                object script = ((Indicators.CustomColumnFactory)item.ActiveProcess).Script;
+                Assert.Equal(2, (int)script.GetType().GetField("Build").GetValue(script));
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        // Does nothing; Build tells which build of the library runs.
+        private const string RebuiltSource = @"
+using App.Messages;
+using Runtime.Script;
+using ScriptRuntime.Script;
+using TradeHistory;
+
+public class Rebuilt : NETStrategy
+{
+    public int Build = BUILD;
+
+    public void Init()
+    {
+    }
+
+    public void Update(TickStatus status)
+    {
+    }
+}
+";
 
         // Buys 2 at market at its twentieth call; counts its calculations on a quote run inside that one.
         private const string LatencyOrderSource = @"
