@@ -1,6 +1,6 @@
 // Stand-in for the broker's trading server: one terminal connection. It answers hello (75), logon
 // (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
-// replace (47), logout (56), the history reload subscription (433, no notice follows), the history's
+// replace (47), the close-account request (511), logout (56), the history reload subscription (433, no notice follows), the history's
 // last change (437), the dividends of a date range (497), the user's price alerts (484-486), the models of the user's
 // portfolio management system (465 create, 466 list, 468 remove) and its metadata (482) and an account's portfolio statistics (479, also on a
 // connection without logon), and streams quotes of the subscribed instruments and the cross rates into USD.
@@ -95,6 +95,13 @@ namespace TradeServer
                 case 76:
                     account?.Operate(request);
                     break;
+                case 511:
+                    if (account != null)
+                    {
+                        account.CloseAccount(request, requestId);
+                        break;
+                    }
+                    goto default;
                 case 47:
                     account?.Replace(request, requestId);
                     break;

@@ -37,6 +37,11 @@ namespace TradeServer
         public readonly int UserId;
         public readonly string Login;
         public double Balance = 100000;
+        // The close-account request's status, as the terminal reads it: 0 none sent, 1 cancelled, 2 created, 3 confirmed.
+        public const int CloseRequestCanceled = 1;
+        public const int CloseRequestCreated = 2;
+        public const int CloseRequestConfirmed = 3;
+        public int CloseAccountStatus;
         public readonly double BeginBalance = 100000;
         public readonly DateTime Opened = DateTime.UtcNow;
 
@@ -151,6 +156,35 @@ namespace TradeServer
             {
                 Balance += request.GetDouble(ProtocolFields.Instance.Amount);
                 Send(AccountMessage());
+            }
+        }
+
+        /// <summary>
+        /// A close-account request (511): the status asked for (2 the request created, 1 cancelled) when the
+        /// request's status allows it (created only when none is open, cancelled only when open), none to ask for
+        /// the status only; the answer holds the request's status, a refusal is rejected. No broker confirms it here.
+        /// </summary>
+        public void CloseAccount(FieldSet request, int requestId)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            lock (sync)
+            {
+                if (request.HasField(f.FieldStatus))
+                {
+                    int wanted = request.GetInt(f.FieldStatus);
+                    bool allowed = wanted == CloseRequestCreated
+                        ? CloseAccountStatus == 0 || CloseAccountStatus == CloseRequestCanceled
+                        : wanted == CloseRequestCanceled && CloseAccountStatus == CloseRequestCreated;
+                    if (!allowed)
+                    {
+                        Send(Reject(requestId, "The close-account request cannot change from status " + CloseAccountStatus + " to " + wanted));
+                        return;
+                    }
+                    CloseAccountStatus = wanted;
+                }
+                FieldSet answer = Message(511, requestId);
+                answer.SetInt(f.FieldStatus, CloseAccountStatus);
+                Send(answer);
             }
         }
 

@@ -167,14 +167,14 @@ namespace Tests.Commands015
 
         /// <summary>
         /// Each command of the catalogue (the menus, the toolbar's Customize dialog, the account and sidebar menus, the
-        /// builder's keys and run menu) has its action. Out: the close-account screen, left out of the build (README), and
-        /// the workspace bar switch, which no menu or dialog offers and nothing of the build shows or hides.
+        /// builder's keys and run menu) has its action. Out: the workspace bar switch, which no menu or dialog offers and
+        /// nothing of the build shows or hides.
         /// </summary>
         [Fact]
         public void EachCatalogueCommandHasItsAction()
         {
             var registry = new ActionRegistry(null);
-            string[] none = { "ACCOUNT_CLOSEACCOUNT", "ENVIROMENT_SHOW_WORKSPACE_BAR" };
+            string[] none = { "ENVIROMENT_SHOW_WORKSPACE_BAR" };
             Assert.Empty(RibbonCommand.allCommands.Select(c => c.Id).Where(id => !none.Contains(id) && !registry.CanExecute(id)));
         }
 

@@ -4,7 +4,7 @@ namespace AccountLookup
 {
     /// <summary>
     /// The commands of the account menu and the account widget: transfer, withdrawal, closing all
-    /// positions or orders. The caller may hand the account it acts for.
+    /// positions or orders, the request to close the account. The caller may hand the account it acts for.
     /// </summary>
     public partial class ActionRegistry
     {
@@ -14,6 +14,7 @@ namespace AccountLookup
             Register("ACCOUNT_WITHDRAWAL", (object parameter) => Screens.WithdrawalOperationForm.ShowWindow(parameter as Account));
             Register("ACCOUNT_CLOSEALLPOS", (object parameter) => Screens.ClosePositionsForm.ShowCloseAllPositions(false, null, null, null));
             Register("ACCOUNT_CLOSEALLORDERS", (object parameter) => Screens.ClosePositionsForm.ShowCloseAllPositions(true, null, null, null));
+            Register("ACCOUNT_CLOSEACCOUNT", (object parameter) => new Screens.CloseAccountScreen(TradeHistory.TradeApplication.Instance.TradeManager.DCache).Show(mainForm));
         }
     }
 }

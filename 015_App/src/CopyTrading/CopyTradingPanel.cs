@@ -327,7 +327,7 @@ namespace CopyTrading
                                             colors.CopyTradingRowControl_Button_Stop_BorderColor_Hover,
                                             colors.CopyTradingRowControl_Button_Stop_BorderColor,
                                             colors.CopyTradingRowControl_Button_Stop_BorderColor_Disabled);
-            stopButtonStyle.__ne9e22c972dc6eeb6ce82e236(colors.CopyTradingRowControl_Button_Stop_ForegroundColor,
+            stopButtonStyle.SetForeground(colors.CopyTradingRowControl_Button_Stop_ForegroundColor,
                                           colors.CopyTradingRowControl_Button_Stop_ForegroundColor_Hover,
                                           colors.CopyTradingRowControl_Button_Stop_ForegroundColor,
                                           colors.CopyTradingRowControl_Button_Stop_ForegroundColor_Disabled);
@@ -342,7 +342,7 @@ namespace CopyTrading
                                             colors.CopyTradingRowControl_Button_Start_BorderColor_Hover,
                                             colors.CopyTradingRowControl_Button_Start_BorderColor,
                                             colors.CopyTradingRowControl_Button_Start_BorderColor_Disabled);
-            startButtonStyle.__ne9e22c972dc6eeb6ce82e236(colors.CopyTradingRowControl_Button_Start_ForegroundColor,
+            startButtonStyle.SetForeground(colors.CopyTradingRowControl_Button_Start_ForegroundColor,
                                           colors.CopyTradingRowControl_Button_Start_ForegroundColor_Hover,
                                           colors.CopyTradingRowControl_Button_Start_ForegroundColor,
                                           colors.CopyTradingRowControl_Button_Start_ForegroundColor_Disabled);

@@ -41,7 +41,7 @@ namespace Screens
         /// </summary>
         private ButtonStyle2 GetButtonStyleSet()
         {
-            var themeColors = AppContext2.Current2().ThemeColors.Colors;
+            var themeColors = AppContext2.Instance.ThemeColors.Colors;
             var buttonStyleSet = ButtonStyle2.CreateFromBase(AdvancedButtonStyle.Standard);
             buttonStyleSet.SetForeground(themeColors.Button_CancelButton_ForegroundDefaultColor, themeColors.Button_Standard_ForegroundHoverColor,
                 themeColors.Button_Standard_ForegroundCheckedDefaultColor, themeColors.Button_CancelButton_ForegroundDisabledColor);
@@ -65,13 +65,13 @@ namespace Screens
 
         public void Localize()
         {
-            this.Text = Localizer.GetString("screen.CloseAccount.caption");
-            this.requestMessage = Localizer.GetString("screen.CloseAccount.requestMessage");
-            this.cancelRequestMessage = Localizer.GetString("screen.CloseAccount.cancelRequestMessage");
-            this.approveMessage = Localizer.GetString("screen.CloseAccount.approveMessage");
-            this.closeButton.Text = Localizer.GetString("screen.CloseAccount.closeButton");
-            this.sendRequestButton.Text = Localizer.GetString("screen.CloseAccount.requestButton");
-            this.cancelRequestButton.Text = Localizer.GetString("screen.CloseAccount.cancelRequestButton");
+            this.Text = Charting.Localization2.Translate("screen.CloseAccount.caption");
+            this.requestMessage = Charting.Localization2.Translate("screen.CloseAccount.requestMessage");
+            this.cancelRequestMessage = Charting.Localization2.Translate("screen.CloseAccount.cancelRequestMessage");
+            this.approveMessage = Charting.Localization2.Translate("screen.CloseAccount.approveMessage");
+            this.closeButton.Text = Charting.Localization2.Translate("screen.CloseAccount.closeButton");
+            this.sendRequestButton.Text = Charting.Localization2.Translate("screen.CloseAccount.requestButton");
+            this.cancelRequestButton.Text = Charting.Localization2.Translate("screen.CloseAccount.cancelRequestButton");
         }
 
         /// <summary>
@@ -80,8 +80,8 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.infoImage = AppContext2.Current2().ThemeColors.GetBitmap("screens.close_account.info.png", false);
-            this.approvedImage = AppContext2.Current2().ThemeColors.GetBitmap("screens.close_account.approved.png", false);
+            this.infoImage = AppContext2.Instance.ThemeColors.GetBitmap("screens.close_account.info.png", false);
+            this.approvedImage = AppContext2.Instance.ThemeColors.GetBitmap("screens.close_account.approved.png", false);
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)

@@ -374,11 +374,11 @@ namespace AdvancedControls
         public void SetCheckImages(Image @checked, Image checkedHover, Image checkedPressed, Image checkedDisabled) => SetCheckedImages(@checked, checkedHover, checkedPressed, checkedDisabled);
         public void SetStateImages(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
         public static ButtonStyleMap GetChartTradingButtonStyle(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
-        // The copy-trading rows' names: the four unchecked states' background and border colours, and their
-        // text colours (the foreground brush of each state).
+        // The copy-trading rows' names: the four unchecked states' background and border colours.
         public void __n78a84f61e7a1740b1bcf7492(Color @default, Color hover, Color pressed, Color disabled) => SetBaseBrushes(@default, hover, pressed, disabled);
         public void __n7930085f39e1a2ead3764dd1(Color @default, Color hover, Color pressed, Color disabled) => SetBorderColors(@default, hover, pressed, disabled);
-        public void __ne9e22c972dc6eeb6ce82e236(Color @default, Color hover, Color pressed, Color disabled)
+        // The four unchecked states' text colours (the foreground brush of each state).
+        public void SetForeground(Color @default, Color hover, Color pressed, Color disabled)
         {
             this[AdvancedButtonState.Normal].ForegroundBrush = @default.ToSolidBrush();
             this[AdvancedButtonState.Hover].ForegroundBrush = hover.ToSolidBrush();

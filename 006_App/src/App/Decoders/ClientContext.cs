@@ -265,6 +265,7 @@ namespace App.Decoders
             decoders[494] = new TradeReportDecoder();
             decoders[508] = new TextMessageDecoder();
             decoders[509] = new IdListDecoder();
+            decoders[511] = new TalnoNor.Messages.CloseAccountDecoder();
         }
  
         public void Reset()

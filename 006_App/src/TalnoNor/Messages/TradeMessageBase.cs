@@ -48,6 +48,7 @@ namespace TalnoNor.Messages
     internal const int ReportRequestMessage = 69;
     internal const int AccountOperationRequestMessage = 76;
     internal const int AccountOperationConfirmMessage = 77;
+    internal const int CloseAccountMessage = 511;
     internal const int Quote2Aggregated = 111;
     internal const int VerificationRequest = 4001;
     internal const int VerificationMessage = 4002;

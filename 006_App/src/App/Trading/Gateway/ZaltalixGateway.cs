@@ -196,7 +196,8 @@ namespace App.Trading.Gateway
             // waits for the server's dividends, a new portfolio model request for the created model; a
             // model's removal and a metadata message (the portfolio's account groups) are sent as they are; an
             // option position's exercise (or its cancel) goes as the order requests go, waiting for the answer; a
-            // reserved withdrawal goes as the server's account operation request.
+            // reserved withdrawal goes as the server's account operation request; a close-account request waits for
+            // the request's status.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -219,6 +220,8 @@ namespace App.Trading.Gateway
                 exerciseRequest.Details = orderManager.ExercisePosition(exerciseRequest);
             else if (message is global::Connection.ReserveWithdrawOperation withdrawal)
                 TalnoNor.Messages.OrderPlacementMessage.SendOperation(this, withdrawal);
+            else if (message is global::Connections.AccountStateRequest closeAccountRequest)
+                TalnoNor.Messages.CloseAccountRequestMessage.Process(this, closeAccountRequest);
             else
                 DispatchRequest(message);
         }
