@@ -862,6 +862,7 @@ namespace App.Trading.Gateway
                     NotifyListeners(message);
                     return;
                 case 471:
+                case 511:
                     orderCache.TryDispatch(message);
                     return;
                 case 55:
