@@ -175,6 +175,36 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The account widget's close account (ACCOUNT_CLOSEACCOUNT, through the program's action registry) opens the
+        /// close-account screen: its send button creates the request on the server and the screen then offers the
+        /// cancel, which cancels it; a new session (as after a restart) reads the cancelled request from the server.
+        /// </summary>
+        [Fact]
+        public void CloseAccountRequestIsSentAndCancelled()
+        {
+            try
+            {
+                PositionTests.Connect(server.Address);
+                new AccountLookup.ActionRegistry(null).Execute("ACCOUNT_CLOSEACCOUNT");
+                Screens.CloseAccountScreen form = Application.OpenForms.OfType<Screens.CloseAccountScreen>().SingleOrDefault();
+                Assert.NotNull(form);
+                AdvancedButton Button(string name) => (AdvancedButton)typeof(Screens.CloseAccountScreen).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
+                Button("sendRequestButton").PerformClick();
+                Assert.True(Button("cancelRequestButton").Visible && !Button("sendRequestButton").Visible, "the screen offers no cancel");
+                Button("cancelRequestButton").PerformClick();
+                Assert.True(Button("sendRequestButton").Visible && !Button("cancelRequestButton").Visible, "the screen offers no new request");
+                form.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Assert.Equal(Screens.CloseAccountRequest.CloseAccountStatus.STATUS_REQ_CANCELED, cache.GetCloseAccountRequest().STATUS);
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The products panel (NAME_PRODUCTS_PANEL, which the server grants), opened as the account widget's item opens
         /// it, floats: its dock state stays Unknown, so it opens detached in a window of its own, one of the workspace's
         /// floating panels; its saved settings, given to a new products panel as the workspace loads them at the next
