@@ -448,6 +448,39 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// The modify screen of a working order gives each row its own place (ModifyOrderPanel.UpdateControls also places
+        /// the rows ModifyOrderPanel2 adds): the order number, the order type, the market price, the amount and the
+        /// duration stand one below the other.
+        /// </summary>
+        [Fact]
+        public void ModifyScreensRowsStandOneBelowTheOther()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            try
+            {
+                ProtectiveOrder order = OpenModifyScreenOfAnOrderWithStopLoss(0.4995);
+                System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                object panel = typeof(Screens.ModifyOrderScreen).GetField("modifyPanel", flags).GetValue(Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Single());
+                int Top(string name)
+                {
+                    Type type = panel.GetType();
+                    while (type.GetField(name, flags) == null)
+                        type = type.BaseType;
+                    return ((Control)type.GetField(name, flags).GetValue(panel)).Top;
+                }
+                int[] tops = new[] { "orderNumberValue", "orderTypeValueLabel", "marketPricePanel", "lotsInput", "tiffButtonList" }.Select(Top).ToArray();
+
+                Assert.True(tops.Zip(tops.Skip(1), (above, below) => above < below).All(x => x), "the rows' tops: " + string.Join(", ", tops));
+                Cancel(order);
+            }
+            finally
+            {
+                CloseModifyScreens();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The modify screen's panel works on the session (ModifyOrderPanel sets the order entry's session): the limits
         /// it makes for the order's instrument and account (CreateParamSettings, which its UpdateInterface applies)
         /// carry the account's quantity range.

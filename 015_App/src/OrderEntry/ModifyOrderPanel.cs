@@ -405,7 +405,17 @@ namespace OrderEntry
 			int yStep = isPosition ? 28 : 31;
 			// Rows are stacked top to bottom in a fixed order; only rows registered in rowTops by
 			// AddStaticControls or elsewhere take space, and for some rows the computed top is
-			// stored back for later lookup.
+			// stored back for later lookup. The rows the subclasses add (ModifyOrderPanel2's order
+			// type, market price, duration and bind-to, ModifyOrderPanel3's created time and SL)
+			// get their tops here too; their UpdateControls places their controls there.
+			void PlaceRow(OrderPanelRow row, int step)
+			{
+				if (rowTops.ContainsKey(row))
+				{
+					rowTops[row] = top;
+					top += step;
+				}
+			}
 			if(rowTops.ContainsKey(OrderPanelRow.OrderNumber))
 			{
 				orderNumberValue.Location = new Point(controlXloc, top);
@@ -439,6 +449,7 @@ namespace OrderEntry
 				productTypeLabelLbl.Height = 22;
 				top += 28;
 			}
+			PlaceRow(OrderPanelRow.OrderType, 28);
 			if(rowTops.ContainsKey(OrderPanelRow.Operation))
 			{
 				orderTypeLabel.Location = new Point(controlXloc, top);
@@ -458,6 +469,8 @@ namespace OrderEntry
 				leverageLabelLbl.Height = 22;
 				top += yStep;
 			}
+			PlaceRow(OrderPanelRow.Created, yStep);
+			PlaceRow(OrderPanelRow.MarketPrice, yStep);
 			
 			if(rowTops.ContainsKey(OrderPanelRow.PowerOfAttorney))
 			{
@@ -504,6 +517,7 @@ namespace OrderEntry
 				rowTops[OrderPanelRow.StopPrice] = top;
 				top += yStep;
 			}
+			PlaceRow(OrderPanelRow.SL, yStep);
 
 			// ModifyOrderPanel3 places the parameter controls after the comment row; other panels
 			// place them before validity.
@@ -517,12 +531,14 @@ namespace OrderEntry
 				rowTops[OrderPanelRow.Validity] = top;
 				top += yStep;
 			}
+			PlaceRow(OrderPanelRow.Duration, yStep);
 			
 			if (rowTops.ContainsKey(OrderPanelRow.ExpirationDate))
 			{
 				rowTops[OrderPanelRow.ExpirationDate] = top;
 				top += yStep + 2;
 			}
+			PlaceRow(OrderPanelRow.BindTo, yStep);
 
 			if (rowTops.ContainsKey(OrderPanelRow.Comment))
 			{

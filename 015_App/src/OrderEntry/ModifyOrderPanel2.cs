@@ -519,9 +519,10 @@ namespace OrderEntry
                 powerOfAttorneyLabel.Visible = powerOfAttorneyList.Visible = true;
             }
 
-            if(rowTops.ContainsKey(OrderPanelRow.Quantity))
+            // The editable quantity stands in the amount row (AddStaticControls adds it instead of the amount value label).
+            if(rowTops.ContainsKey(OrderPanelRow.Amount))
             {
-                lotsInput.Bounds = new Rectangle(left, rowTops[OrderPanelRow.Quantity], 200, 25);
+                lotsInput.Bounds = new Rectangle(left, rowTops[OrderPanelRow.Amount], 200, 25);
             }
             // The disclosed quantity is shown only when its row exists, the input is enabled and
             // no position is open.
