@@ -450,7 +450,7 @@ namespace Tests.OrderEntry015
         /// <summary>
         /// The modify screen of a working order gives each row its own place (ModifyOrderPanel.UpdateControls also places
         /// the rows ModifyOrderPanel2 adds): the order number, the order type, the market price, the amount and the
-        /// duration stand one below the other.
+        /// duration stand one below the other, and the amount's numeric lies within its row.
         /// </summary>
         [Fact]
         public void ModifyScreensRowsStandOneBelowTheOther()
@@ -471,6 +471,9 @@ namespace Tests.OrderEntry015
                 int[] tops = new[] { "orderNumberValue", "orderTypeValueLabel", "marketPricePanel", "lotsInput", "tiffButtonList" }.Select(Top).ToArray();
 
                 Assert.True(tops.Zip(tops.Skip(1), (above, below) => above < below).All(x => x), "the rows' tops: " + string.Join(", ", tops));
+                object quantity = typeof(OrderEntry.AdvancedOrderEntry).GetField("lotsInput", flags).GetValue(panel);
+                Control amount = (Control)typeof(OrderEntry2.QuantityControl).GetField("amountNumeric", flags).GetValue(quantity);
+                Assert.True(amount.Visible && amount.Bottom <= amount.Parent.Height, "the amount's numeric lies at " + amount.Bounds + " in " + amount.Parent.Size);
                 Cancel(order);
             }
             finally

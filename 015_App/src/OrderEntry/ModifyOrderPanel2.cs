@@ -523,6 +523,8 @@ namespace OrderEntry
             if(rowTops.ContainsKey(OrderPanelRow.Amount))
             {
                 lotsInput.Bounds = new Rectangle(left, rowTops[OrderPanelRow.Amount], 200, 25);
+                // Its numeric fills the row, as the order entries lay it out (the row's label is the panel's own).
+                lotsInput.LayoutControls(true, 0, 0, 0, 200, 25, 0);
             }
             // The disclosed quantity is shown only when its row exists, the input is enabled and
             // no position is open.
