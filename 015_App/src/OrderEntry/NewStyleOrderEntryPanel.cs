@@ -1504,6 +1504,24 @@ namespace OrderEntry
             case VisualTradingAction.ChangeRegularOrder:
                _ = AdvancedChartChangeOrderPrice((Order)parentBaseOrderPosition, AdvancedChartTradingOperationValues);
                break;
+            case VisualTradingAction.Default:
+               {
+                  // A quick-trade click on the chart: its order type and side at the clicked price (the stop
+                  // price of a stop order, else the limit price) are placed as the quick buttons place theirs.
+                  Charting.QuickOrderTicket ticket = AdvancedChartTradingOperationValues?.QuickTradeConfig;
+                  if (ticket?.OrderType == null || ticket.Side == null)
+                     break;
+                  Operation = ticket.Side.Value;
+                  SelectOrderType(ticket.OrderType.Value);
+                  if (ticket.OrderPrice != null)
+                     SetPrice((decimal)ticket.OrderPrice.Value);
+                  if (ticket.StopPrice != null)
+                     SetStopPrice((decimal)ticket.StopPrice.Value);
+                  ApplyOperation();
+                  OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
+                  OnSubmitClicked(placeOrderButton, EventArgs.Empty);
+                  break;
+               }
          }
       }
       private OrderTriggerState CalcSLTP_AddActiveSL(ITradeItem baseOrderPosition, double slPrice, bool isTrStop)
