@@ -71,5 +71,53 @@ namespace Tests.Chart017
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// With the chart's mouse trading on (its toolbar button), a click in the chart places a working (stop
+        /// or limit) order at the clicked price: the chart hands its quick order to the panel's order entry,
+        /// which sends it.
+        /// </summary>
+        [Fact]
+        public void MouseTradingClickPlacesAWorkingOrder()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            TradeHistory.DataCache2 cache = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                cache = Tests.Core018.PositionTests.Connect(server.Address);
+                var orders = (TradeHistory.PositionOrderCache)cache.OpenOrdersCache;
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                panel.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel.populate();
+                panel.ShowOrderEntry = true;
+                AdvancedChartControl chart = panel.Chart;
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading; }), "no bars");
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.CreateInstance(ChartActionType.ToggleMouseTradeMenu, null, true), false);
+                ChartTests.Paint(chart);
+                int count = orders.Orders.Count;
+                ChartTests.Click(chart, 300, chart.MainWindow2.ClientRectangle.Top + 80);
+                ChartTests.Mouse(chart, "OnMouseClick", MouseButtons.Left, 300, chart.MainWindow2.ClientRectangle.Top + 80);
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count > count; }), "the click placed no order");
+            }
+            finally
+            {
+                if (cache != null && ((TradeHistory.PositionOrderCache)cache.OpenOrdersCache).Orders.Count > 0)
+                    cache.ConnectionManager.CancelOrderList(((TradeHistory.PositionOrderCache)cache.OpenOrdersCache).Orders.Select(o => o.PositionId).ToList(), null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
     }
 }
