@@ -119,57 +119,5 @@ namespace Tests.Chart017
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
-
-        /// <summary>
-        /// Ctrl pressed in a chart panel of the main window's workspace arms the chart's quick orders (a click
-        /// then places an order, as with its mouse trading on), and its release disarms them: the panel hands
-        /// the modifier key to the workspaces' panels.
-        /// </summary>
-        [Fact]
-        public void CtrlHeldInTheChartArmsItsQuickOrders()
-        {
-            TradeHistory.DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
-            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
-            TalnoNor.Workspaces.Workspace added = null;
-            if (workspaces.ActiveWorkspace == null)
-            {
-                workspaces.AddNewWorkspace();
-                added = workspaces.ActiveWorkspace;
-            }
-            Form form;
-            ChartTests.OpenChart(out form).Dispose();
-            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
-            Bindings2.ComboBoxHelper.UiThreadControl = form;
-            AdvancedChartPanel2 panel = null;
-            try
-            {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false);
-                workspaces.ActiveWorkspace.AddPanel(panel, true);
-                panel.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
-                panel.populate();
-                AdvancedChartControl chart = panel.Chart;
-                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading; }), "no bars");
-                chart.Focus();
-                Application.DoEvents();
-                VisualTradingChartTool trading = chart.MainWindow2.AllRenderers.OfType<VisualTradingChartTool>().Single();
-                Assert.False(trading.IsQuickTradingAvailable);
-
-                MethodInfo keyDown = typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic);
-                keyDown.Invoke(panel, new object[] { new KeyEventArgs(Keys.ControlKey | Keys.Control) });
-                Assert.True(trading.IsQuickTradingAvailable, "Ctrl armed no quick order");
-                typeof(Control).GetMethod("OnKeyUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { new KeyEventArgs(Keys.ControlKey) });
-                Assert.False(trading.IsQuickTradingAvailable, "the released Ctrl left the quick orders armed");
-            }
-            finally
-            {
-                ChartMenuTests.ClosePanel(panel);
-                form.Close();
-                Bindings2.ComboBoxHelper.UiThreadControl = previous;
-                if (added != null)
-                    workspaces.CloseWorkspace(added, false);
-                Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
-                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
-            }
-        }
     }
 }

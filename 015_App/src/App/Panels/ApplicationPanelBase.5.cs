@@ -387,10 +387,6 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             // Base handling runs first, and hotkeys are then forwarded only for panels that take
             // part in linking or hotkeys.
             base.OnKeyDown(e);
-            // Ctrl, Shift and Alt go to every panel as they are pressed and released (the chart's quick
-            // orders while Ctrl is held, the ladder's order lock).
-            if (ModifierOf(e.KeyCode) != Keys.None)
-                MainForm.Instance.Docking.BroadcastModifierKey(ModifierOf(e.KeyCode), true);
             if (IsLinkingEnabled || isHotkeyTarget || isHotkeyHost)
             {
                 MainForm.ProcessHotkey(MainForm.Instance.Docking.ActiveWorkspace, e, this);
@@ -426,17 +422,10 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 }
             }
 
-            if (ModifierOf(e.KeyCode) != Keys.None)
-                MainForm.Instance.Docking.BroadcastModifierKey(ModifierOf(e.KeyCode), false);
             if (IsLinkingEnabled || isHotkeyTarget || isHotkeyHost)
             {
                 MainForm.ResetHotkeyState(e);
             }
-        }
-
-        private static Keys ModifierOf(Keys keyCode)
-        {
-            return keyCode == Keys.ControlKey ? Keys.Control : keyCode == Keys.ShiftKey ? Keys.Shift : keyCode == Keys.Menu ? Keys.Alt : Keys.None;
         }
 
         /// <summary>
