@@ -1483,10 +1483,10 @@ namespace Accounts
 				// Each filter evaluates only one instrument with no account list, in check-only
 				// mode. The two filters differ only in the numeric code passed.
 				AccountFilter orderFilter = new AccountFilter((List<Account>)null, Instrument, 10030, Utils.DefaultProductType);
-				orderFilter.SetCheckOnly(true);
+				orderFilter.CheckOnly = true;
 				ValidationResult orderResult = AccountFilterEvaluator.Evaluate(orderFilter);
 				AccountFilter marketOrderFilter = new AccountFilter((List<Account>)null, Instrument, 10031, Utils.DefaultProductType);
-				marketOrderFilter.SetCheckOnly(true);
+				marketOrderFilter.CheckOnly = true;
 				ValidationResult marketOrderResult = AccountFilterEvaluator.Evaluate(marketOrderFilter);
 				// A restricted result disables the cell and clears its Restriction. Otherwise the
 				// cell is enabled and the result's restriction is stored.

@@ -738,7 +738,7 @@ namespace Builder
 				// Refresh is suspended while the instrument, time frame, history type and range
 				// are set, so the chart redraws once after all four change.
 				btPanel.Chart.Settings.SuspendRefresh = true;
-				btPanel.Chart.ViewSettings.SetInstrument(instrument);
+				btPanel.Chart.ViewSettings.Instrument = instrument;
 				btPanel.Chart.ViewSettings.SetTimeFrame(timeFrame);
 				btPanel.Chart.ViewSettings.SetHistoryType(OverlayHelper.GetHistoryType(ChartDataKind.Default, instrument.DefaultChartHistoryType));
 				List<ChartRange> ranges = ChartRanges.GetIntervals(timeFrame.Period);

@@ -610,7 +610,7 @@ namespace BuilderPanels
         #region [Методы - Events OnEvent]
         private void OnModuleAdded(object sender, Optimization.ModuleEventArgs sea)
         {
-            if (sea.Module == null || Chart == null || Chart.GetMainSeries() == null)
+            if (sea.Module == null || Chart == null || Chart.CurrentSeries == null)
                 return;
 
             // Metastock modules are copied and drawn on this chart. C# modules are only
@@ -924,7 +924,7 @@ namespace BuilderPanels
             {
                 selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument((TrCCI.InstrumentDescription)(symbolComboBox.SelectedItem as TcTr.util.Utils.ComboItem).value);
                 Chart.Options.UseSelectedInstrument = true;
-                Chart.ViewSettings.SetInstrument(selectedInstrument);
+                Chart.ViewSettings.Instrument = selectedInstrument;
                 Chart.ReloadChart(false, false, false);
             }
         }

@@ -268,7 +268,7 @@ namespace Scalper
 				{
 					tradeDetailsUc.SetSymbol(instrument);
 				}
-				Cumulative.SetInstrument(instrument);
+				Cumulative.Instrument = instrument;
 				priceLadder.NeedsRebuild = true;
 				panelHost.NeedsRedraw = true;
 			}

@@ -16,12 +16,7 @@ namespace Scalper
         public Font TextFont { get { return valueFont; } set { valueFont = value; } }
     
         /// <summary>The instrument whose sizes the bars show (the ladder hands it over on each switch).</summary>
-        public GAIB Instrument { get; private set; }
-
-        public void SetInstrument(GAIB instrument)
-        {
-            Instrument = instrument;
-        }
+        public GAIB Instrument { get; set; }
 
         /// <summary>
         /// The paint piece's call: the bars of the ladder's rows and the two sums, in the ladder's font, the sums

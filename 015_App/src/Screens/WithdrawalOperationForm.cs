@@ -77,8 +77,8 @@ namespace Screens
 
             asset1ComboBox.AutoComplete = true;
             FormBorderStyle = FormBorderStyle.FixedSingle;
-            withdrawalNumeric.SetControlStyleChangeble(true);
-            avaliableNumeric.SetControlStyleChangeble(true);
+            withdrawalNumeric.ControlStyleChangeable = true;
+            avaliableNumeric.ControlStyleChangeable = true;
             isDrawCaptionSeparator = true;
             executeButton.Focus();
             Localize();
@@ -315,7 +315,7 @@ namespace Screens
                 withdrawalNumeric.SetDecimalPlaces(cacheAssetBalance.Asset.Point);
                 avaliableNumeric.SetIncrement((decimal)cacheAssetBalance.Asset.MinChange);
                 withdrawalNumeric.SetIncrement((decimal)cacheAssetBalance.Asset.MinChange);
-                withdrawalNumeric.SetXMultiplierReferenceValue((decimal)cacheAssetBalance.Asset.MinChange);
+                withdrawalNumeric.XMultiplierReferenceValue = (decimal)cacheAssetBalance.Asset.MinChange;
             }
             else
             {

@@ -16,26 +16,18 @@ namespace AdvancedControls
 		/// The owner draws the box in its own style, and an empty box counts as a value (the protective orders'
 		/// switches). The box keeps them for its owner; its drawing and validation do not read them.
 		/// </summary>
-		public bool UseCustomStyle { get; private set; }
+		public bool UseCustomStyle { get; set; }
 
-		public bool AllowEmptyValue { get; private set; }
-
-		public void SetUseCustomStyle(bool value) => UseCustomStyle = value;
-
-		public void SetAllowEmptyValue(bool value) => AllowEmptyValue = value;
+		public bool AllowEmptyValue { get; set; }
 
 		/// <summary>
 		/// The withdrawal form's switches: the box's look follows the theme's control style, and the value the
 		/// x-multiplier keys multiply (the asset's smallest change). Kept for the owner; the box's own drawing and
 		/// keys do not read them.
 		/// </summary>
-		public bool ControlStyleChangeable { get; private set; }
+		public bool ControlStyleChangeable { get; set; }
 
-		public decimal XMultiplierReferenceValue { get; private set; }
-
-		public void SetControlStyleChangeble(bool value) => ControlStyleChangeable = value;
-
-		public void SetXMultiplierReferenceValue(decimal value) => XMultiplierReferenceValue = value;
+		public decimal XMultiplierReferenceValue { get; set; }
 
 		private bool useAvailableBalance;
 		private decimal availableBalance;

@@ -156,8 +156,6 @@ namespace Charting
 
         /// <summary>The actions a panel overrides (the back tester's name of DisabledActions): a null value switches the action off.</summary>
         public Dictionary<ChartActionType, object> ActionOverrides => this.DisabledActions;
-        public ChartSeries2 GetMainSeries() { return this.CurrentSeries; }
-        public BarStatisticsIndicator GetBarStatisticIndicator() { return this.JumpRenderer; }
         /// <summary>
         /// Scrolls the chart to show the time (the object manager's "show on chart"): the default
         /// alignment centres it, as EnsureTimeVisible's centre mode.

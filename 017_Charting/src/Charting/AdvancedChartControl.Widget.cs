@@ -136,7 +136,7 @@ namespace Charting
         /// <summary>The chart shows the instrument (the model takes it, as the panel's Instrument setter hands it over); the flag is the caller's reload request, which the model's change already causes.</summary>
         public void SetInstrument(Trading.Orders.IInstrument instrument, bool reload)
         {
-            this.ChartModel?.SetInstrument(instrument);
+            this.ChartModel?.Instrument = instrument;
         }
 
         /// <summary>The hot key's reset of the view: the main window's zoom back to its default and its price scale to auto scale.</summary>

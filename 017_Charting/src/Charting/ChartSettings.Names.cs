@@ -12,9 +12,6 @@ namespace Charting
         /// </summary>
         public DataMode Mode { get; set; } = DataMode.Regular;
 
-        /// <summary>The back tester points its chart at a test's instrument and account with these (the properties' setters).</summary>
-        public void SetInstrument(Trading.Orders.IInstrument instrument) { this.Instrument = instrument; }
-
         /// <summary>The server does not allow the charts' volume bars (the main form sets it from FUNCTION_CHART_VOLUME_BARS on every reload).</summary>
         public static bool VolumeBarsDisabled { get; set; }
 

@@ -1340,7 +1340,7 @@ namespace App.AutoTrading
 				backtesterPanel.Chart.Settings.SuspendRefresh = true;
 				try
 				{
-					backtesterPanel.Chart.ViewSettings.SetInstrument(instrument);
+					backtesterPanel.Chart.ViewSettings.Instrument = instrument;
 					backtesterPanel.Chart.ViewSettings.SetTimeFrame(new Parties.TimeFrame(strat.Period, instrument.DefaultChartHistoryType));
 					// A strategy with no saved range falls back to a range derived from the time
 					// frame's period.

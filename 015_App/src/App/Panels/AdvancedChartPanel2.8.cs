@@ -106,9 +106,9 @@ namespace App.Panels
 						((ChartElement)chartControl.RightVolumeProfile).Visible = false;
 					}
 				}
-				if (chartControl.GetBarStatisticIndicator() != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
+				if (chartControl.OrderRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.GetBarStatisticIndicator()).Visible = false;
+					((ChartElement)chartControl.OrderRenderer).Visible = false;
 				}
 				if (chartControl.ChangeSymbolRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
 				{
@@ -264,7 +264,7 @@ namespace App.Panels
 			timeAndSalesController?.LoadData(Instrument, timeAndSalesItem, cashItem?.GetPeriod(), value);
 			if (seriesLegend != null)
 			{
-				((ChartElement)seriesLegend).Series = (ChartSeries)chartControl.GetMainSeries();
+				((ChartElement)seriesLegend).Series = (ChartSeries)chartControl.CurrentSeries;
 				seriesLegend.RefreshLayout(-1);
 			}
 		}

@@ -48,7 +48,7 @@ namespace App.Panels
                 if (inst != null)
                 {
                     // The chart model takes the instrument (as the panel's Instrument setter hands it over).
-                    chartControl.ViewSettings.SetInstrument(inst);
+                    chartControl.ViewSettings.Instrument = inst;
                 }
             }
             catch { }

@@ -576,7 +576,7 @@ namespace App.Trading.Protective
             ((Control)quantityInput).Location = new Point(33, 94);
             ((Control)quantityInput).Name = "_tbxQuantity";
             quantityInput.ReadOnly = true;
-            quantityInput.SetUseCustomStyle(true);
+            quantityInput.UseCustomStyle = true;
             ((Control)quantityInput).Size = new Size(150, 25);
             ((Control)quantityInput).TabIndex = 3;
             quantityInput.ClearText();
@@ -593,7 +593,7 @@ namespace App.Trading.Protective
             ((Label)maxRiskLabel).TextAlign = ContentAlignment.MiddleLeft;
             maxRiskLabel.TextAlignment = StringAlignment.Near;
             maxRiskLabel.TextLineAlignment = StringAlignment.Center;
-            maxRiskInput.SetAllowEmptyValue(true);
+            maxRiskInput.AllowEmptyValue = true;
             maxRiskInput.CtrlIncrement = new decimal(new int[4] { 1, 0, 0, 0 });
             maxRiskInput.SetMinimum(0m);
             maxRiskInput.SetIncrement(new decimal(new int[4] { 1, 0, 0, 0 }));
@@ -615,7 +615,7 @@ namespace App.Trading.Protective
             maxRiskInput.RoundToValue = new decimal(new int[4] { 1, 0, 0, 0 });
             ((Control)maxRiskInput).Size = new Size(120, 25);
             ((Control)maxRiskInput).TabIndex = 6;
-            maxRiskInput.SetUseCustomStyle(true);
+            maxRiskInput.UseCustomStyle = true;
             maxRiskInput.SetDefaultValue(0m);
             NumericInput numericInput = maxRiskInput;
             numericInput.SetValueChangedHandler((EventHandler)Delegate.Combine(numericInput.GetValueChangedHandler(), new EventHandler(OnMaxRiskValueChanged)));
