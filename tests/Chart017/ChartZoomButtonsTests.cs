@@ -32,7 +32,7 @@ namespace Tests.Chart017
                 Assert.True(buttons.ProcessMouseDown(chart.HitTestMouse(press)));
                 Assert.True(chart.MainWindow2.VisibleBarCount > zoomed, "the minus button zoomed nothing");
 
-                chart.Settings.CompactMode = true;
+                chart.ScaleSettings.CompactMode = true;
                 chart.WindowsContainer.LayoutWindows();
                 Assert.False(buttons.Visible);
             }

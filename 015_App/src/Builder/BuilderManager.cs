@@ -737,7 +737,7 @@ namespace Builder
 				scriptItem.GetActiveInstrument(out instrument, out timeFrame);
 				// Refresh is suspended while the instrument, time frame, history type and range
 				// are set, so the chart redraws once after all four change.
-				btPanel.Chart.Settings.SuspendRefresh = true;
+				btPanel.Chart.ScaleSettings.SuspendRefresh = true;
 				btPanel.Chart.ViewSettings.Instrument = instrument;
 				btPanel.Chart.ViewSettings.SetTimeFrame(timeFrame);
 				btPanel.Chart.ViewSettings.SetHistoryType(OverlayHelper.GetHistoryType(ChartDataKind.Default, instrument.DefaultChartHistoryType));
@@ -763,7 +763,7 @@ namespace Builder
 				if (selectedRange == null && ranges.Count > 0)
 					selectedRange = ranges[ranges.Count - 1];
 				btPanel.Chart.ViewSettings.CurrentInterval = selectedRange;
-				btPanel.Chart.Settings.SuspendRefresh = false;
+				btPanel.Chart.ScaleSettings.SuspendRefresh = false;
 			}
 			catch (Exception ex)
 			{

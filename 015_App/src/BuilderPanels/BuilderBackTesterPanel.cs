@@ -115,34 +115,34 @@ namespace BuilderPanels
 
             // A null override switches the chart action off for this panel. Trading, drawing,
             // linking and export do not apply to a replay.
-            Chart.ActionOverrides[Charting.ChartActionType.Trade] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.Alerts] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.Linking] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.Drawing] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.Lookup] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Trade] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Alerts] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Linking] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Drawing] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Lookup] = null;
 
-            Chart.ActionOverrides[Charting.ChartActionType.Templates] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.Snapshot] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.Print] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.Share] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Templates] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Snapshot] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Print] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Share] = null;
 
             // The ToolBars override lists the only toolbars that stay available: navigation,
             // period, scale and settings.
-            Chart.ActionOverrides[Charting.ChartActionType.ToolBars] = new System.Collections.ArrayList(new object[] { Charting.ToolBarType.Zoom, Charting.ToolBarType.Scroll, Charting.ToolBarType.Crosshair, Charting.ToolBarType.Pointer, Charting.ToolBarType.Period, Charting.ToolBarType.Scale, Charting.ToolBarType.Settings });
-            Chart.ActionOverrides[Charting.ChartActionType.Overlays] = null;
+            Chart.DisabledActions[Charting.ChartActionType.ToolBars] = new System.Collections.ArrayList(new object[] { Charting.ToolBarType.Zoom, Charting.ToolBarType.Scroll, Charting.ToolBarType.Crosshair, Charting.ToolBarType.Pointer, Charting.ToolBarType.Period, Charting.ToolBarType.Scale, Charting.ToolBarType.Settings });
+            Chart.DisabledActions[Charting.ChartActionType.Overlays] = null;
 
-            Chart.ActionOverrides[Charting.ChartActionType.AccountPicker] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.MouseTrading] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.DepthOfMarket] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.Positions] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.Orders] = null;
+            Chart.DisabledActions[Charting.ChartActionType.AccountPicker] = null;
+            Chart.DisabledActions[Charting.ChartActionType.MouseTrading] = null;
+            Chart.DisabledActions[Charting.ChartActionType.DepthOfMarket] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Positions] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Orders] = null;
 
-            Chart.ActionOverrides[Charting.ChartActionType.Export] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Export] = null;
 
-            Chart.ActionOverrides[Charting.ChartActionType.Replay] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.Scanner] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.News] = null;
-            Chart.ActionOverrides[Charting.ChartActionType.Compare] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Replay] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Scanner] = null;
+            Chart.DisabledActions[Charting.ChartActionType.News] = null;
+            Chart.DisabledActions[Charting.ChartActionType.Compare] = null;
 
             if (TcTr.util.Utils.IsLiteMode)
             {

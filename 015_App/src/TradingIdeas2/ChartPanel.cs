@@ -103,7 +103,7 @@ namespace TradingIdeas2
             // every variant of the action), so the card's chart offers no menus or tools.
             foreach (Charting.ChartActionType aux in Enum.GetValues(typeof(Charting.ChartActionType)))
             {
-                this.ChartView.ActionOverrides[aux] = null;
+                this.ChartView.DisabledActions[aux] = null;
             }
 
             this.ChartView.priceIndicatorParams.Visible = false;

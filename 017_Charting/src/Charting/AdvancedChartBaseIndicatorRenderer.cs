@@ -234,13 +234,13 @@ namespace Charting
                 var str = "";
                 // In percent or points mode the raw value is turned back into that unit so it
                 // lines up with the scale.
-                switch (window.IsMainWindow && window.Owner.Settings.Prefs != null ? window.Owner.Settings.Prefs.ScaleType : DataMode.DEFAULT)
+                switch (window.IsMainWindow && window.Owner.ScaleSettings.Prefs != null ? window.Owner.ScaleSettings.Prefs.ScaleType : DataMode.DEFAULT)
                 {
                     case DataMode.PERCENTS:
-                        val = window.Owner.Settings.Prefs.RelativeScale.FromScale(val);
+                        val = window.Owner.ScaleSettings.Prefs.RelativeScale.FromScale(val);
                         break;
                     case DataMode.POINTS:
-                        val = window.Owner.Settings.Prefs.LogScale.FromScale(val);
+                        val = window.Owner.ScaleSettings.Prefs.LogScale.FromScale(val);
                         break;
                 }
                 // The plate is added only when the value lies strictly inside the visible Y range.

@@ -52,17 +52,9 @@ namespace Charting
         /// <summary>The main series' price scale settings (scale type: normal, logarithmic, percent; its converters).</summary>
         public CashItemSettings PriceScale => this.CurrentSeries?.Settings;
 
-        /// <summary>
-        /// The settings of the main series: its price scale and converters, its volume, cluster
-        /// and profile options.
-        /// </summary>
-        public CashItemSettings Settings => this.ScaleSettings;
-
         #endregion
 
         #region panel, actions, commands
-
-        public ChartStyles.ChartPanelContext Screens => this.TerminalScreens;
 
         /// <summary>
         /// The chart itself, where a part asks for "the chart" or "its view" of a control.
@@ -70,12 +62,9 @@ namespace Charting
         public AdvancedChartControl Chart => this;
 #endregion
 #region tools
-        public App.CumulativeCharts.RectangleSelectTool Selection => this.ClickOverlay;
-        public App.CumulativeCharts.EraserTool Eraser => this.InfoOverlay;
         public ChartSeriesKind hwi => this.ChartModel.hxy;
 #endregion
 #region renderers
-        public App.CumulativeCharts.BarPatternRenderer BarPattern => this.DragRenderer;
         /// <summary>The chart's range controls and magnifier as the cross-hair asks them (ChartRangeTools.cs: none is shown in this program).</summary>
         public ChartRangeTool PeriodRangeTool { get; } = new ChartRangeTool();
         public ChartRangeTool CompareRangeTool { get; } = new ChartRangeTool();
@@ -153,9 +142,6 @@ namespace Charting
             : this(context, (AppHost.AppContext)AppHost.AppContext.Instance)
         {
         }
-
-        /// <summary>The actions a panel overrides (the back tester's name of DisabledActions): a null value switches the action off.</summary>
-        public Dictionary<ChartActionType, object> ActionOverrides => this.DisabledActions;
         /// <summary>
         /// Scrolls the chart to show the time (the object manager's "show on chart"): the default
         /// alignment centres it, as EnsureTimeVisible's centre mode.

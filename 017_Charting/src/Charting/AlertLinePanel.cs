@@ -248,7 +248,7 @@ namespace Charting
             // params the price is treated as linear.
             // The label position is converted into the active scale's coordinates (none for a
             // linear scale).
-            var scaleConverter = ww.ToolManager.Chart.Settings?.ActiveConverter;
+            var scaleConverter = ww.ToolManager.Chart.ScaleSettings?.ActiveConverter;
             if (scaleConverter != null)
             {
                 price = scaleConverter.ToScale(price);

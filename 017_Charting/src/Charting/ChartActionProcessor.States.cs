@@ -4,6 +4,6 @@ namespace Charting
     {
 
         /// <summary>A drawing asks the processor to open one of the panel's screens (the chart's screen context).</summary>
-        public object ShowScreen(ScreenType screen, System.Collections.Hashtable parameters) { return chart.Screens.ShowScreen(screen, parameters); }
+        public object ShowScreen(ScreenType screen, System.Collections.Hashtable parameters) { return chart.TerminalScreens.ShowScreen(screen, parameters); }
     }
 }

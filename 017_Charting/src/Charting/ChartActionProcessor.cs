@@ -148,9 +148,9 @@ anyAction |= chart.OrdersRenderer.Deactivate();
 }
 break;
 case ChartProperty.Eraser:
-if (chart != null && chart.MainWindow != null && chart.Eraser != null)
+if (chart != null && chart.MainWindow != null && chart.InfoOverlay != null)
 {
-EraserTool eraser = chart.Eraser;
+EraserTool eraser = chart.InfoOverlay;
 // An explicit value wins, otherwise the state flips. anyAction is true only when Enabled really
 // changes, so forcing off an eraser that is already off reports nothing.
 enabled = checkedEnabled.HasValue ? checkedEnabled.Value : !eraser.Enabled;
@@ -171,9 +171,9 @@ chart.StayInDrawingMode = !chart.StayInDrawingMode;
 }
 break;
 case ChartProperty.Selection:
-if (chart != null && chart.MainWindow != null && chart.Selection != null)
+if (chart != null && chart.MainWindow != null && chart.ClickOverlay != null)
 {
-SelectionTool selection = chart.Selection;
+SelectionTool selection = chart.ClickOverlay;
 enabled = checkedEnabled.HasValue ? checkedEnabled.Value : !selection.Enabled;
 anyAction = selection.Enabled != enabled;
 selection.Enabled = enabled;
@@ -184,7 +184,7 @@ if (chart != null)
 {
 // The lookup screen returns the chosen instrument as a string. Null or empty means nothing was
 // picked, so no change is reported.
-anyAction = !string.IsNullOrEmpty(chart.Screens.ShowScreen(ScreenType.InstrumentLookup, null) as string);
+anyAction = !string.IsNullOrEmpty(chart.TerminalScreens.ShowScreen(ScreenType.InstrumentLookup, null) as string);
 }
 break;
 case ChartProperty.ObjectManager:
@@ -193,16 +193,16 @@ if (chart != null)
 // An ObjectManagerType in Details is passed on to the screen. Any other Details opens the manager
 // without a preset.
 if (action.Details is Enum) {
-chart.Screens.ShowScreen(ScreenType.ObjectManager, new Hashtable() { { "objectManagerType", action.Details } });
+chart.TerminalScreens.ShowScreen(ScreenType.ObjectManager, new Hashtable() { { "objectManagerType", action.Details } });
 }
 else {
-chart.Screens.ShowScreen(ScreenType.ObjectManager, null);
+chart.TerminalScreens.ShowScreen(ScreenType.ObjectManager, null);
 }
 }
 break;
 case ChartProperty.LayerManager:
 case ChartProperty.Properties:
-chart.Screens.ShowScreen(ScreenType.PanelSettings, null);
+chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, null);
 break;
 case ChartProperty.DeleteTool:
 if (tool != null)
@@ -299,7 +299,7 @@ ht["caller"] = tool;
 // Lets the properties screen redraw the chart as values change.
 ht["refreshHandler"] = new RefreshHandler(chart.RequestRedraw);
 ht["allowResetToDefault"] = true;
-chart.Screens.ShowScreen(ScreenType.Properties, ht);
+chart.TerminalScreens.ShowScreen(ScreenType.Properties, ht);
 }
 break;
 case ChartProperty.InfoWindowHide:
@@ -310,7 +310,7 @@ case ChartProperty.InfoWindowShortMode:
 break;
 case ChartProperty.InfoWindowSettings:
 ht["PanelSettingsDefaultPage"] = 8;
-chart.Screens.ShowScreen(ScreenType.PanelSettings, ht);
+chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, ht);
 break;
 case ChartProperty.PlateOverlayVisible:
 ((ChartOverlay)action.Details).Renderer.Visible = !((ChartOverlay)action.Details).Renderer.Visible;
@@ -320,7 +320,7 @@ chart.RemoveOverlay((ChartOverlay)action.Details);
 break;
 case ChartProperty.PlateOverlaySettings:
 ht["overlay"] = (ChartOverlay)action.Details;
-chart.Screens.ShowScreen(ScreenType.OverlaySettings, ht);
+chart.TerminalScreens.ShowScreen(ScreenType.OverlaySettings, ht);
 break;
 case ChartProperty.PlateIndicatorVisible:
 ((IndicatorPlate2)action.Details).Visible = !((IndicatorPlate2)action.Details).Visible;
@@ -352,7 +352,7 @@ if (chart != null && action.Details is PlateIndicatorHost) {
 // The script editor is opened on the indicator's source file. Details must wrap a
 // ProtectedIndicator.
 ht["fileName"] = ((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).FilePath;
-chart.Screens.ShowScreen(ScreenType.ScriptEditor, ht);
+chart.TerminalScreens.ShowScreen(ScreenType.ScriptEditor, ht);
 anyAction = true;
 }
 break;
@@ -371,7 +371,7 @@ properties.Add(tfi);
 ht["Properties"] = properties;
 ht["caller"] = g;
 ht["allowResetToDefault"] = true;
-chart.Screens.ShowScreen(ScreenType.Properties, ht);
+chart.TerminalScreens.ShowScreen(ScreenType.Properties, ht);
 // Runs after the settings screen closes, so the layout reflects any edited properties.
 chart.LayoutWindowsContainers();
 if (g.NeedRecalc)
@@ -382,30 +382,30 @@ ThreadPool.QueueUserWorkItem(new WaitCallback(ExportService.CompleteAndRefresh),
 }
 break;
 case ChartProperty.CancelOrderItem:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_CANCEL, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_CANCEL, null);
 break;
 case ChartProperty.CancelByAccount:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByAccount, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByAccount, null);
 break;
 case ChartProperty.Breakeven:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Position)action.Details, VisualTradingAction.Breakeven, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Position)action.Details, VisualTradingAction.Breakeven, null);
 break;
 case ChartProperty.CancelByInstrument:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByInstrument, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByInstrument, null);
 break;
 case ChartProperty.ClosePosition:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.PositionClose, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.PositionClose, null);
 break;
 case ChartProperty.CloseAll:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CloseAll, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CloseAll, null);
 break;
 // Both modify commands send the same Modify request with Details read as an Order.
 case ChartProperty.ModifyOrder:
 case ChartProperty.ModifyPosition:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_PENDING_PRICE_MODIFY, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_PENDING_PRICE_MODIFY, null);
 break;
 case ChartProperty.ExecuteAsMarket:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_MOBILE_TO_MARKET, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_MOBILE_TO_MARKET, null);
 break;
 case ChartProperty.ZoomByRect:
 // Same force-or-flip rule as the eraser. Setting the value it already has reports no change.
@@ -452,7 +452,7 @@ chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.Selec
 }
 else if (chart != null) {
 // Without a TimeFrameInfo the command opens the time frame editor instead.
-chart.Screens.ShowScreen(ScreenType.TimeFrameEditor, null);
+chart.TerminalScreens.ShowScreen(ScreenType.TimeFrameEditor, null);
 }
 break;
 case ChartProperty.ScrollChart:
@@ -687,7 +687,7 @@ case ChartProperty.Indicators:
 if (chart != null && action.Details is ScreenType) {
 // The picker returns the indicator name. Null or empty means it was cancelled. Details true
 // instead means "remove all".
-string indicatorName = chart.Screens.ShowScreen((ScreenType)action.Details, new Hashtable() { { "ScriptLookupMode", ScriptLookupMode.Indicators } }) as string;
+string indicatorName = chart.TerminalScreens.ShowScreen((ScreenType)action.Details, new Hashtable() { { "ScriptLookupMode", ScriptLookupMode.Indicators } }) as string;
 if (!string.IsNullOrEmpty(indicatorName)) {
 Indicator indicator = AppHost.AppContext.Instance.AccountData.GetIndicatorModule(indicatorName) as Indicator;
 if (indicator != null) {
@@ -708,7 +708,7 @@ case CursorMode.Toolbar:
 case CursorMode.OrderEntry:
 // isSet = true toggles the given toolbar. The state side sends the same screen request with isSet
 // = false to read whether it is shown.
-chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", (CursorMode)action.Details } });
+chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", (CursorMode)action.Details } });
 break;
 case CursorMode.PreviousCloseLine:
 // First needs a PreviousCloseLine in the price window. Without one it throws, and the empty catch
@@ -760,7 +760,7 @@ break;
 break;
 case ChartProperty.Overlays:
 if (chart != null && action.Details is ScreenType) {
-chart.Screens.ShowScreen(ScreenType.OverlayLookup, null);
+chart.TerminalScreens.ShowScreen(ScreenType.OverlayLookup, null);
 }
 else if (action.Details is bool && (bool)action.Details && chart != null) {
 chart.RemoveAllOverlays();
@@ -790,7 +790,7 @@ break;
 case ChartProperty.ShowEmptyBars:
 if (chart != null) {
 // Sends the inverse of Settings.ShouldRecalc, which is also the value the state shows as checked.
-chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.ExtendedMode), !chart.Settings.ShouldRecalc);
+chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.ExtendedMode), !chart.ScaleSettings.ShouldRecalc);
 }
 break;
 case ChartProperty.ShowAllSessions:
@@ -822,30 +822,30 @@ anyAction = true;
 break;
 case ChartProperty.NewOrder:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.Panel, new Hashtable() { { "panelName", "NAME_ORDERCOMPOSIT_PANEL" } });
+chart.TerminalScreens.ShowScreen(ScreenType.Panel, new Hashtable() { { "panelName", "NAME_ORDERCOMPOSIT_PANEL" } });
 }
 break;
 case ChartProperty.TradingTool:
 if (chart != null) {
 if (action.Details != null) {
-chart.Screens.ShowScreen(ScreenType.TradingTool, new Hashtable() { { "tradingFlag", action.Details } });
+chart.TerminalScreens.ShowScreen(ScreenType.TradingTool, new Hashtable() { { "tradingFlag", action.Details } });
 }
 else {
-chart.Screens.ShowScreen(ScreenType.TradingTool, null);
+chart.TerminalScreens.ShowScreen(ScreenType.TradingTool, null);
 }
 }
 break;
 case ChartProperty.RecalculateBarPattern:
-chart.BarPattern.CalculateData();
+chart.DragRenderer.CalculateData();
 break;
 case ChartProperty.TimeAndSalesAnalysis:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", CursorMode.TimeAndSales } });
+chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", CursorMode.TimeAndSales } });
 }
 break;
 case ChartProperty.PriceStatistic:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", CursorMode.PriceStatistic } });
+chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", CursorMode.PriceStatistic } });
 }
 break;
 case ChartProperty.VolumeProfile:
@@ -861,7 +861,7 @@ break;
 case ChartProperty.ExternalAction1:
 case ChartProperty.ExternalAction2:
 case ChartProperty.ExternalAction3:
-chart?.Screens?.ProcessAction((int)action.ActionType);
+chart?.TerminalScreens?.ProcessAction((int)action.ActionType);
 break;
 case ChartProperty.ExportData:
 if (chart != null && chart.CurrentCashItem != null) {
@@ -921,7 +921,7 @@ chart.OrderRenderer.ScheduleCalculation();
 // When the statistics are wider than a bar, a confirmation offers to switch the main window to the
 // zoom level at index 9 of ZoomLevels.
 if (chart.OrderRenderer.BarSize.Width > chart.MainWindow.BarWidth) {
-chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localization2.Translate("chart.barStatitics.ErrorScreen.message") },
+chart.TerminalScreens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localization2.Translate("chart.barStatitics.ErrorScreen.message") },
 { "caption", Localization2.Translate("chart.barStatitics.ErrorScreen.caption") },
 { "yesText", Localization2.Translate("chart.barStatitics.ErrorScreen.yesText") },
 { "noText", Localization2.Translate("chart.barStatitics.ErrorScreen.noText") },
@@ -947,7 +947,7 @@ if (chart.ChangeSymbolRenderer.Visible)
 {
 if (chart.ChangeSymbolRenderer.Error == SesonalityErrorEnum.WrongAgregation || chart.ChangeSymbolRenderer.Error == SesonalityErrorEnum.WrongPeriod)
 {
-chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localization2.Translate("chart.sesonality.ErrorScreen.message") },
+chart.TerminalScreens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localization2.Translate("chart.sesonality.ErrorScreen.message") },
 { "caption", Localization2.Translate("chart.sesonality.ErrorScreen.caption") },
 { "yesText", Localization2.Translate("chart.sesonality.ErrorScreen.yesText") },
 { "noText", Localization2.Translate("chart.sesonality.ErrorScreen.noText") },
@@ -964,13 +964,13 @@ break;
 case ChartProperty.BarPattern:
 if (chart != null)
 {
-chart.BarPattern.Visible = !chart.BarPattern.Visible;
+chart.DragRenderer.Visible = !chart.DragRenderer.Visible;
 // The pattern is recalculated right after every toggle. If it is visible but not calculated, a
 // confirmation offers RecalculateBarPattern.
-chart.BarPattern.CalculateData();
-if (chart.BarPattern.Visible && !chart.BarPattern.IsCalculated)
+chart.DragRenderer.CalculateData();
+if (chart.DragRenderer.Visible && !chart.DragRenderer.IsCalculated)
 {
-chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localization2.Translate("chart.barPattern.ErrorScreen.message") },
+chart.TerminalScreens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localization2.Translate("chart.barPattern.ErrorScreen.message") },
 { "caption", Localization2.Translate("chart.barPattern.ErrorScreen.caption") },
 { "yesText", Localization2.Translate("chart.barPattern.ErrorScreen.yesText") },
 { "noText", Localization2.Translate("chart.barPattern.ErrorScreen.noText") },
@@ -983,49 +983,49 @@ ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.RecalculateBarPatter
 break;
 case ChartProperty.PriceStatisticSettings:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 9 } });
+chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 9 } });
 }
 break;
 case ChartProperty.VolumeProfileSettings:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 10 } });
+chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 10 } });
 }
 break;
 case ChartProperty.VolumeBarsSettings:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 12 } });
+chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 12 } });
 }
 break;
 case ChartProperty.VwapSettings:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 18 } });
+chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 18 } });
 }
 break;
 case ChartProperty.BarStatisticsSettings:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 11 } });
+chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 11 } });
 }
 break;
 case ChartProperty.SeasonalitySettings:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 13 } });
+chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 13 } });
 }
 break;
 case ChartProperty.TimeAndSalesAnalysisSettings:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 14 } });
+chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 14 } });
 }
 break;
 case ChartProperty.BarPatternSettings:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 15 } });
+chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 15 } });
 }
 break;
 case ChartProperty.CancelStopLoss:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelStopLoss, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelStopLoss, null);
 break;
 case ChartProperty.CancelTakeProfit:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelTakeProfit, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelTakeProfit, null);
 break;
 case ChartProperty.InfoWindowDisplayMode:
 {
@@ -1054,7 +1054,7 @@ chart?.ChartSession.ResetLocation(chart.MainWindow);
 break;
 case ChartProperty.AnalysisSettings:
 if (chart != null) {
-chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 19 } });
+chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 19 } });
 }
 break;
 case ChartProperty.CancelOrder:
@@ -1165,9 +1165,9 @@ case ChartProperty.Eraser:
 advancedChartActionState.MenuKey = "chart.tools.eraser";
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_erase_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_erase_checked.png";
-if (chart != null && chart.MainWindow != null && chart.Eraser != null)
+if (chart != null && chart.MainWindow != null && chart.InfoOverlay != null)
 {
-advancedChartActionState.IsChecked = chart.Eraser.Enabled;
+advancedChartActionState.IsChecked = chart.InfoOverlay.Enabled;
 }
 else
 {
@@ -1201,9 +1201,9 @@ advancedChartActionState.MenuKey = "chart.tools.selection";
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_selection_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_selection_checked.png";
 advancedChartActionState.Payload = "selection";
-if (chart != null && chart.MainWindow != null && chart.Selection != null)
+if (chart != null && chart.MainWindow != null && chart.ClickOverlay != null)
 {
-advancedChartActionState.IsChecked = chart.Selection.Enabled;
+advancedChartActionState.IsChecked = chart.ClickOverlay.Enabled;
 }
 else
 advancedChartActionState.IsChecked = false;
@@ -1358,7 +1358,7 @@ string currentPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Locat
 // The screen call answers with a bool for whether script editing is available here. Editing is
 // enabled only for indicators whose file lies outside the directory of the running assembly; the
 // tooltip explains when the item is shown but disabled.
-advancedChartActionState.IsVisible = (bool)chart.Screens.ShowScreen(ScreenType.ScriptEditorAllowed, new Hashtable());
+advancedChartActionState.IsVisible = (bool)chart.TerminalScreens.ShowScreen(ScreenType.ScriptEditorAllowed, new Hashtable());
 advancedChartActionState.IsEnabled = !((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).FilePath.StartsWith(currentPath);
 if (advancedChartActionState.IsVisible && !advancedChartActionState.IsEnabled)
 advancedChartActionState.ButtonKey = "chart.menu.PlateIndicatorEdit.NotAllowed.ToolTip";
@@ -1837,15 +1837,15 @@ switch ((CursorMode)action.Details)
 case CursorMode.DrawingToolbar:
 advancedChartActionState.MenuKey = "chart.view.drawingtoolbar";
 // isSet = false asks the toolbar whether it is shown, and the answer is a bool.
-advancedChartActionState.IsChecked = (bool)chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.DrawingToolbar } });
+advancedChartActionState.IsChecked = (bool)chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.DrawingToolbar } });
 break;
 case CursorMode.Toolbar:
 advancedChartActionState.MenuKey = "chart.view.toolbar";
-advancedChartActionState.IsChecked = (bool)chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.Toolbar } });
+advancedChartActionState.IsChecked = (bool)chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.Toolbar } });
 break;
 case CursorMode.OrderEntry:
 advancedChartActionState.MenuKey = "chart.view.orderEntry";
-advancedChartActionState.IsChecked = (bool)chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.OrderEntry } });
+advancedChartActionState.IsChecked = (bool)chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.OrderEntry } });
 advancedChartActionState.IsVisible = !!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS");
 break;
 case CursorMode.PreviousCloseLine:
@@ -1968,7 +1968,7 @@ case ChartProperty.ShowEmptyBars:
 if (chart != null) {
 // Disabled when the current time frame has data type 2.
 advancedChartActionState.IsEnabled = !(chart.CurrentTimeFrame.ChartDataType == (ChartDataType)2);
-advancedChartActionState.IsChecked = chart.Settings.ShouldRecalc;
+advancedChartActionState.IsChecked = chart.ScaleSettings.ShouldRecalc;
 }
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowEmptyBars";
 break;
@@ -2169,7 +2169,7 @@ advancedChartActionState.IsEnabled = chart.HasCorrectData;
 advancedChartActionState.IsChecked = chart.OrdersRenderer.ShowQuickTradingButtons;
 break;
 case ChartProperty.RecalculateBarPattern:
-advancedChartActionState.IsEnabled = !chart.BarPattern.IsCalculated;
+advancedChartActionState.IsEnabled = !chart.DragRenderer.IsCalculated;
 break;
 case ChartProperty.AnalyseGroup:
 advancedChartActionState.MenuKey = "chart.view.analyseGroupMenu";
@@ -2193,11 +2193,11 @@ break;
 case ChartProperty.PriceStatistic:
 advancedChartActionState.MenuKey = "panel.AllPrice.Name";
 advancedChartActionState.ButtonKey = "panel.AllPrice.ToolTip";
-if (chart?.Screens != null)
+if (chart?.TerminalScreens != null)
 {
 // The toolbar query returns an object[]: [0] is the checked flag. When checked, [1] false sets the
 // no-history payload, and otherwise [2] true sets the out-of-range payload.
-object[] toolbarState = (object[])chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.PriceStatistic } });
+object[] toolbarState = (object[])chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.PriceStatistic } });
 advancedChartActionState.IsChecked = (bool)toolbarState[0];
 if (advancedChartActionState.IsChecked)
 {
@@ -2296,9 +2296,9 @@ break;
 case ChartProperty.TimeAndSalesAnalysis:
 advancedChartActionState.MenuKey = "chart.timeAndSalesBarAnalysis.Name";
 advancedChartActionState.ButtonKey = "chart.timeAndSalesBarAnalysis.Tooltip";
-if (chart?.Screens != null)
+if (chart?.TerminalScreens != null)
 {
-object[] toolbarState = (object[])chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.TimeAndSales } });
+object[] toolbarState = (object[])chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.TimeAndSales } });
 advancedChartActionState.IsChecked = (bool)toolbarState[0];
 if (advancedChartActionState.IsChecked)
 {
@@ -2317,9 +2317,9 @@ break;
 case ChartProperty.BarPattern:
 advancedChartActionState.MenuKey = "chart.barPattern.Name";
 advancedChartActionState.ButtonKey = "chart.barPattern.Tooltip";
-if (chart != null && chart.BarPattern != null)
+if (chart != null && chart.DragRenderer != null)
 {
-advancedChartActionState.IsChecked = chart.BarPattern.Visible;
+advancedChartActionState.IsChecked = chart.DragRenderer.Visible;
 }
 else
 {
@@ -2328,15 +2328,15 @@ advancedChartActionState.IsEnabled = false;
 // Payload priority: wrong time frame first, then still calculating, then too few experiments.
 if (advancedChartActionState.IsChecked)
 {
-if (chart.BarPattern.IsWrongTimeFrame)
+if (chart.DragRenderer.IsWrongTimeFrame)
 {
 advancedChartActionState.Payload = "chart.BarPattern.WrongTimeFrame";
 }
-else if (!chart.BarPattern.IsCalculated)
+else if (!chart.DragRenderer.IsCalculated)
 {
 advancedChartActionState.Payload = "chart.barPatternRenderer.CalculatingString";
 }
-else if (!chart.BarPattern.HasEnoughExperiments)
+else if (!chart.DragRenderer.HasEnoughExperiments)
 {
 advancedChartActionState.Payload = "chart.barPatternRenderer.NotEnoughExperimentsString";
 }

@@ -26,13 +26,6 @@ namespace Charting
                 this.CurrentSelection = this.selection.CloneWith(this.selection.Period, historyType);
         }
 
-        /// <summary>
-        /// Whether the chart allows its alerts and its volume dots (the panel settings screen shows
-        /// their pages only then): the chart's allowed-actions check, as for its other actions.
-        /// </summary>
-        /// <summary>The drawing styles the current selection allows (kept by UpdateDrawingTypes; the panel's style combo lists them).</summary>
-        public System.Collections.Generic.List<com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType> AvailableDrawingTypes => this.allowedDrawingTypes;
-
         public bool IsAlertsAllowed() { return this.isChartAllowed == null || this.isChartAllowed(ChartActionType.Alerts); }
         public bool IsVolumeDotsAllowed() { return this.isChartAllowed == null || this.isChartAllowed(ChartActionType.VolumeDots); }
     }

@@ -1050,7 +1050,7 @@ namespace Charting
                 if (!tool.TradeLogicTool.IsSyncActive && !DoChartIdMatch(tool))
                     continue;
 
-                ValueConverter converter = Chart.Settings.ActiveConverter;
+                ValueConverter converter = Chart.ScaleSettings.ActiveConverter;
                 double[][] points = tool.TradeLogicTool.Points;
 
                 for (int i = 0; i < points.Length; i++)
@@ -1086,7 +1086,7 @@ namespace Charting
             if (clone == null)
                 return;
 
-            CashItemSettings settings = chart.Settings;
+            CashItemSettings settings = chart.ScaleSettings;
             // Clone placement: the offset is measured in screen pixels from the clone's first
             // anchor to the click, then every anchor is shifted by the same pixel offset and
             // mapped back to time and price. For example, if the first anchor sits at (100, 200)

@@ -52,12 +52,12 @@ namespace Charting
             mZoomButtons.ButtonsRegion.Y = mWidgetRect.Height - 48 - 2;
             mZoomButtons.ButtonsRegion.Width = panesRightOffset;
             mZoomButtons.ButtonsRegion.Height = ChartScrollBar.DefaultHeight * 2;
-            mZoomButtons.Visible = mScrollBar.Visible && !Chart.Settings.CompactMode;
+            mZoomButtons.Visible = mScrollBar.Visible && !Chart.ScaleSettings.CompactMode;
 
             mTimeScaleDrawer.ScaleRegion.X = 0;
             // A visible scrollbar of a chart not in compact mode (the extended bar) lifts the time
             // scale by half its height plus 2 pixels; otherwise the scale sits on the bottom edge.
-            if(mScrollBar.Visible && !Chart.Settings.CompactMode)
+            if(mScrollBar.Visible && !Chart.ScaleSettings.CompactMode)
                 mTimeScaleDrawer.ScaleRegion.Y = mWidgetRect.Height - mScrollBar.DrawingRegion.Height / 2 - mTimeScaleDrawer.GetRowHeight() - 2;
             else
                 mTimeScaleDrawer.ScaleRegion.Y = mWidgetRect.Height - mTimeScaleDrawer.GetRowHeight();
@@ -65,7 +65,7 @@ namespace Charting
 
             // Height left for the panes: the widget height minus the time scale row, minus another
             // 12 pixels when the extended scrollbar shows.
-            int numLines = mWidgetRect.Height - (mScrollBar.Visible && !Chart.Settings.CompactMode ? 12 : 0) - mTimeScaleDrawer.ScaleRegion.Height;
+            int numLines = mWidgetRect.Height - (mScrollBar.Visible && !Chart.ScaleSettings.CompactMode ? 12 : 0) - mTimeScaleDrawer.ScaleRegion.Height;
             LayoutWindowsWithHeight(numLines);
         }
 

@@ -36,7 +36,7 @@ namespace Charting
         /// Subscribes to the chart's history event; Dispose must unsubscribe, or the chart keeps
         /// this instance alive.
         /// </summary>
-        public CustomVolumeProfile(AdvancedChartControl chart) : base(chart, null, chart.Settings, chart.MainWindow2, chart.Host)
+        public CustomVolumeProfile(AdvancedChartControl chart) : base(chart, null, chart.ScaleSettings, chart.MainWindow2, chart.Host)
         {
             _protoBarWidth = 100;
             Visible = true;

@@ -19,7 +19,7 @@ namespace Charting
         public List<AdvancedChartDrawingType> GetTypesListWithUpdatedShowModeStatus(Trading.Orders.IInstrument instrument)
         {
             var model = chart.ViewSettings;
-            return model != null ? new List<AdvancedChartDrawingType>(model.AvailableDrawingTypes) : new List<AdvancedChartDrawingType>();
+            return model != null ? new List<AdvancedChartDrawingType>(model.allowedDrawingTypes) : new List<AdvancedChartDrawingType>();
         }
     }
 }

@@ -182,7 +182,7 @@ namespace Charting {
         private void ConvertPrice(ChartSeries2 cashItemSeries, ref double price, out string priceStr) {
             // Converts a raw price into the chart's current axis mode. An unknown mode leaves the
             // price unchanged and yields an empty string.
-            switch (this.chart.Settings.ScaleType) {
+            switch (this.chart.ScaleSettings.ScaleType) {
                 case DataMode.Price: {
                     // 不进行转换
                     price = Math.Round(price, this.chart.CurrentInstrument.getPrecision());
@@ -452,7 +452,7 @@ namespace Charting {
             // In Basis mode the label shows the reverted real price. Reference types get no
             // caption here, since DrawReferenceLine adds its own.
             string text = this.chart.CurrentInstrument.formatPrice(price, true);
-            if (this.chart.Settings.ScaleType == DataMode.Basis) {
+            if (this.chart.ScaleSettings.ScaleType == DataMode.Basis) {
                 text = this.chart.CurrentInstrument.formatPrice(cashItemSeries.Settings.LogScale.FromScale(price), true);
             }
             switch (type) {
@@ -678,20 +678,20 @@ namespace Charting {
         public override bool FindMinMax(out double min, out double max, ChartWindow window) {
             // Returns the renderer's price range in the current axis units. It always reports
             // success, even when the range is the -1 or NaN sentinel.
-            switch (this.chart.Settings.ScaleType) {
+            switch (this.chart.ScaleSettings.ScaleType) {
                 case DataMode.Price: {
                     min = this.chart.Renderer.MinPrice;
                     max = this.chart.Renderer.MaxPrice;
                     break;
                 }
                 case DataMode.Percentage: {
-                    min = this.chart.Settings.RelativeScale.ToScale(this.chart.Renderer.MinPrice);
-                    max = this.chart.Settings.RelativeScale.ToScale(this.chart.Renderer.MaxPrice);
+                    min = this.chart.ScaleSettings.RelativeScale.ToScale(this.chart.Renderer.MinPrice);
+                    max = this.chart.ScaleSettings.RelativeScale.ToScale(this.chart.Renderer.MaxPrice);
                     break;
                 }
                 case DataMode.Basis: {
-                    min = this.chart.Settings.LogScale.ToScale(this.chart.Renderer.MinPrice);
-                    max = this.chart.Settings.LogScale.ToScale(this.chart.Renderer.MaxPrice);
+                    min = this.chart.ScaleSettings.LogScale.ToScale(this.chart.Renderer.MinPrice);
+                    max = this.chart.ScaleSettings.LogScale.ToScale(this.chart.Renderer.MaxPrice);
                     break;
                 }
                 default: {

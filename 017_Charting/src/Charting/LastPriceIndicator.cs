@@ -154,7 +154,7 @@ namespace Charting
 			{
 				return;
 			}
-			DataMode dataMode = this.advancedChart.Settings.ScaleType;
+			DataMode dataMode = this.advancedChart.ScaleSettings.ScaleType;
 			Rectangle containerRect = windowsContainer.LayoutRect;
 			Rectangle windowRect = window.ClientRectangle;
 			ChartSeries2 series = (ChartSeries2)drawParams.Chart.CurrentSeries;

@@ -690,8 +690,8 @@ namespace Charting
                     double yPriceLine = priceSl;
                     double nPriceLine = priceTp;
 
-                    DataMode scaleMode = window.ToolManager.Chart.Settings != null
-                        ? (DataMode)window.ToolManager.Chart.Settings.ScaleType : DataMode.Linear;
+                    DataMode scaleMode = window.ToolManager.Chart.ScaleSettings != null
+                        ? (DataMode)window.ToolManager.Chart.ScaleSettings.ScaleType : DataMode.Linear;
 
                     // Axis labels are placed in scaled coordinates, so each price goes through the
                     // chart's log or inverse-log transform. A -1 placeholder is left as is and not
@@ -699,25 +699,25 @@ namespace Charting
                     switch (scaleMode)
                     {
                         case DataMode.Logarithmic:
-                            yPrice = window.ToolManager.Chart.Settings.LogScale.ToScale(yPrice);
+                            yPrice = window.ToolManager.Chart.ScaleSettings.LogScale.ToScale(yPrice);
                             if (yPriceLine != -1)
                             {
-                                yPriceLine = window.ToolManager.Chart.Settings.LogScale.ToScale(yPriceLine);
+                                yPriceLine = window.ToolManager.Chart.ScaleSettings.LogScale.ToScale(yPriceLine);
                             }
                             if (nPriceLine != -1)
                             {
-                                nPriceLine = window.ToolManager.Chart.Settings.LogScale.ToScale(nPriceLine);
+                                nPriceLine = window.ToolManager.Chart.ScaleSettings.LogScale.ToScale(nPriceLine);
                             }
                             break;
                         case DataMode.InverseLogarithmic:
-                            yPrice = window.ToolManager.Chart.Settings.InverseLogScale.ToScale(yPrice);
+                            yPrice = window.ToolManager.Chart.ScaleSettings.InverseLogScale.ToScale(yPrice);
                             if (yPriceLine != -1)
                             {
-                                yPriceLine = window.ToolManager.Chart.Settings.InverseLogScale.ToScale(yPriceLine);
+                                yPriceLine = window.ToolManager.Chart.ScaleSettings.InverseLogScale.ToScale(yPriceLine);
                             }
                             if (nPriceLine != -1)
                             {
-                                nPriceLine = window.ToolManager.Chart.Settings.InverseLogScale.ToScale(nPriceLine);
+                                nPriceLine = window.ToolManager.Chart.ScaleSettings.InverseLogScale.ToScale(nPriceLine);
                             }
                             break;
                         case DataMode.Linear:

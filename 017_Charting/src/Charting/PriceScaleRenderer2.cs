@@ -92,7 +92,7 @@ namespace Charting
                 {
                     if (advancedChart == null)
                         return assignedSettings;
-                    return advancedChart.Settings;
+                    return advancedChart.ScaleSettings;
                 }
             }
 

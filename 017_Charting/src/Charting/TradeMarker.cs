@@ -230,7 +230,7 @@ namespace Charting
             this.arrowTipX = (int)window.PointsConverter.TimeToPixel((decimal)time, null) + addPixels;
 
             // The price is placed on the chart's active scale (none for a linear scale).
-            var scaleConverter = window.ToolManager.Chart.Settings?.ActiveConverter;
+            var scaleConverter = window.ToolManager.Chart.ScaleSettings?.ActiveConverter;
             this.arrowTipY = (int)window.PointsConverter.PriceToValue(scaleConverter != null ? scaleConverter.ToScale(this.trade.Price) : this.trade.Price);
 
             int w1, w2;

@@ -92,7 +92,7 @@ namespace Charting
                 {
                     // With no scale info the mode falls back to 0, taken as DataMode.Value. Log
                     // and Para prices must go through Forward before PriceToY.
-                    switch ((DataMode)(window.ToolManager.Chart.Settings != null ? (int)window.ToolManager.Chart.Settings.ScaleType : 0))
+                    switch ((DataMode)(window.ToolManager.Chart.ScaleSettings != null ? (int)window.ToolManager.Chart.ScaleSettings.ScaleType : 0))
                     {
                         case DataMode.Value:
                             _entryPriceY = (int)Math.Round(window.PriceArea.PriceToValue(price), 0);
@@ -100,13 +100,13 @@ namespace Charting
                         case DataMode.Log:
                             _entryPriceY =
                                 (int)Math.Round(
-                                    window.PriceArea.PriceToValue(window.ToolManager.Chart.Settings.LogScale.ToScale(price)),
+                                    window.PriceArea.PriceToValue(window.ToolManager.Chart.ScaleSettings.LogScale.ToScale(price)),
                                     0);
                             break;
                         case DataMode.Para:
                             _entryPriceY =
                                 (int)Math.Round(
-                                    window.PriceArea.PriceToValue(window.ToolManager.Chart.Settings.RelativeScale.ToScale(price)),
+                                    window.PriceArea.PriceToValue(window.ToolManager.Chart.ScaleSettings.RelativeScale.ToScale(price)),
                                     0);
                             break;
                     }
@@ -348,13 +348,13 @@ namespace Charting
                         ? m_LimitPriceAtMove
                         : PendingLimitPrice != -1 ? PendingLimitPrice : CurrentPrice;
                     var labelText = m_Order.Instrument.formatPrice(labelPrice, true);
-                    switch ((DataMode)(window.ToolManager.Chart.Settings != null ? (int)window.ToolManager.Chart.Settings.ScaleType : 0))
+                    switch ((DataMode)(window.ToolManager.Chart.ScaleSettings != null ? (int)window.ToolManager.Chart.ScaleSettings.ScaleType : 0))
                     {
                         case DataMode.Log:
-                            labelPrice = window.ToolManager.Chart.Settings.LogScale.ToScale(labelPrice);
+                            labelPrice = window.ToolManager.Chart.ScaleSettings.LogScale.ToScale(labelPrice);
                             break;
                         case DataMode.Para:
-                            labelPrice = window.ToolManager.Chart.Settings.RelativeScale.ToScale(labelPrice);
+                            labelPrice = window.ToolManager.Chart.ScaleSettings.RelativeScale.ToScale(labelPrice);
                             break;
                     }
                     param.Labels.Add(new ChartDrawItem(MarkerKind.PriceLabel, labelPrice, labelBrush, labelText, null, null, null, -1));
@@ -453,13 +453,13 @@ namespace Charting
                         case DataMode.Log:
                             _entryPriceY = (int)Math.Round(
                                 window.PriceArea.PriceToValue(
-                                    window.ToolManager.Chart.Settings.LogScale.ToScale(m_LimitPriceAtMove)), 0);
+                                    window.ToolManager.Chart.ScaleSettings.LogScale.ToScale(m_LimitPriceAtMove)), 0);
                             break;
 
                         case DataMode.Para:
                             _entryPriceY = (int)Math.Round(
                                 window.PriceArea.PriceToValue(
-                                    window.ToolManager.Chart.Settings.RelativeScale.ToScale(m_LimitPriceAtMove)), 0);
+                                    window.ToolManager.Chart.ScaleSettings.RelativeScale.ToScale(m_LimitPriceAtMove)), 0);
                             break;
                     }
                 }
@@ -487,8 +487,8 @@ namespace Charting
             m_LimitPriceAtMove = PriceAtDragMove != -1 ? PriceAtDragMove - (ParentOrder.GetPrice() - CurrentPrice) : CurrentPrice;
             m_LimitPriceAtMove = (double)m_Order.Instrument.RoundPriceToNearestPointSize(m_LimitPriceAtMove);
 
-            switch ((DataMode)(window.ToolManager.Chart.Settings != null
-                ? (int)window.ToolManager.Chart.Settings.ScaleType
+            switch ((DataMode)(window.ToolManager.Chart.ScaleSettings != null
+                ? (int)window.ToolManager.Chart.ScaleSettings.ScaleType
                 : 0))
             {
                 case DataMode.Value:
@@ -498,13 +498,13 @@ namespace Charting
                 case DataMode.Log:
                     _entryPriceY = (int)Math.Round(
                         window.PriceArea.PriceToValue(
-                            window.ToolManager.Chart.Settings.LogScale.ToScale(m_LimitPriceAtMove)), 0);
+                            window.ToolManager.Chart.ScaleSettings.LogScale.ToScale(m_LimitPriceAtMove)), 0);
                     break;
 
                 case DataMode.Para:
                     _entryPriceY = (int)Math.Round(
                         window.PriceArea.PriceToValue(
-                            window.ToolManager.Chart.Settings.RelativeScale.ToScale(m_LimitPriceAtMove)), 0);
+                            window.ToolManager.Chart.ScaleSettings.RelativeScale.ToScale(m_LimitPriceAtMove)), 0);
                     break;
             }
         }

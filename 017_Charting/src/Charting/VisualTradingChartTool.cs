@@ -132,15 +132,15 @@ namespace Charting
 
             // Prices are collected in price units and only converted here, once, into the axis
             // space of log modes. Normal mode needs no conversion.
-            switch (Chart.Settings.ScaleType)
+            switch (Chart.ScaleSettings.ScaleType)
             {
                 case DataMode.LogLinear:
-                    min = Chart.Settings.LogScale.ToScale(min);
-                    max = Chart.Settings.LogScale.ToScale(max);
+                    min = Chart.ScaleSettings.LogScale.ToScale(min);
+                    max = Chart.ScaleSettings.LogScale.ToScale(max);
                     break;
                 case DataMode.LogLog:
-                    min = Chart.Settings.InverseLogScale.ToScale(min);
-                    max = Chart.Settings.InverseLogScale.ToScale(max);
+                    min = Chart.ScaleSettings.InverseLogScale.ToScale(min);
+                    max = Chart.ScaleSettings.InverseLogScale.ToScale(max);
                     break;
             }
             return true;
@@ -662,17 +662,17 @@ namespace Charting
                         // The mouse Y is turned back into a price for the current axis mode and
                         // rounded to the instrument's tick, the same way ProcessMouseClick does.
                         // The hint then matches the order a click would place.
-                        var axisStyle = window.ToolManager.Chart.Settings != null ? window.ToolManager.Chart.Settings.ScaleType : DataMode.Normal;
+                        var axisStyle = window.ToolManager.Chart.ScaleSettings != null ? window.ToolManager.Chart.ScaleSettings.ScaleType : DataMode.Normal;
                         switch (axisStyle)
                         {
                             case DataMode.Normal:
                                 price = Instrument.roundPrice(window.YAxis.PriceToPixel(_mouseLocation.Y));
                                 break;
                             case DataMode.LogLinear:
-                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.LogScale.FromScale(window.YAxis.PriceToPixel(_mouseLocation.Y)));
+                                price = Instrument.roundPrice(window.ToolManager.Chart.ScaleSettings.LogScale.FromScale(window.YAxis.PriceToPixel(_mouseLocation.Y)));
                                 break;
                             case DataMode.LogLog:
-                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.InverseLogScale.FromScale(window.YAxis.PriceToPixel(_mouseLocation.Y)));
+                                price = Instrument.roundPrice(window.ToolManager.Chart.ScaleSettings.InverseLogScale.FromScale(window.YAxis.PriceToPixel(_mouseLocation.Y)));
                                 break;
                         }
 
@@ -1076,14 +1076,14 @@ namespace Charting
                                 //get calculated price according to the Y position
                                 double price = e.CursorInObject.YAxis.PriceToPixel(e.Y);
                                 //get correct price from selected style
-                                DataMode axisStyle = Chart.Settings != null ? Chart.Settings.ScaleType : DataMode.Normal;
+                                DataMode axisStyle = Chart.ScaleSettings != null ? Chart.ScaleSettings.ScaleType : DataMode.Normal;
                                 switch (axisStyle)
                                 {
                                     case DataMode.LogLinear:
-                                        price = Chart.Settings.LogScale.FromScale(price);
+                                        price = Chart.ScaleSettings.LogScale.FromScale(price);
                                         break;
                                     case DataMode.LogLog:
-                                        price = Chart.Settings.InverseLogScale.FromScale(price);
+                                        price = Chart.ScaleSettings.InverseLogScale.FromScale(price);
                                         break;
                                 }
                                 //round calculated price to nearest valid according to instrument description

@@ -11,9 +11,6 @@ namespace Charting
     /// </summary>
     public partial class VolumeBreakdown
     {
-        public DateTime Period { get { return from; } set { from = value; } }
-
-        public Dictionary<double, BarStatisticsData> clusters { get { return _historicalPnLCumulated; } set { _historicalPnLCumulated = value; } }
 
         /// <summary>The lowest and highest traded price of the period (by reference: the loader fills them in place).</summary>
         public ref double MinPrice => ref minValue;

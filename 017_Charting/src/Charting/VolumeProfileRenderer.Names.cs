@@ -7,8 +7,5 @@ namespace Charting
     /// </summary>
     public partial class VolumeProfileRenderer
     {
-        protected double MaxPrice { get { return maxValue; } set { maxValue = value; } }
-
-        protected double MinPrice { get { return minValue; } set { minValue = value; } }
     }
 }

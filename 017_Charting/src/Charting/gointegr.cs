@@ -48,10 +48,10 @@ namespace Charting
                 if (!AdvChartItems[i].fkb.IsActive)
                 {
                     AdvChartItems[i].SetMinMaxScale(chartWindow.MaxVisibleQuoteType, chartWindow.MinVisibleQuoteType, null, false);
-                    AdvChartItems[i].fkb.Container.DataMode = chart.Settings.ScaleType;
+                    AdvChartItems[i].fkb.Container.DataMode = chart.ScaleSettings.ScaleType;
                 }
 
-                AdvChartItems[i].fkb.Container.InterdependentAxisMode = chart.Settings.InterdependentAxisMode;
+                AdvChartItems[i].fkb.Container.InterdependentAxisMode = chart.ScaleSettings.InterdependentAxisMode;
 
                 // Each sub-window gets a cloned DrawParams, so its own Instrument and Series do
                 // not leak into the next item or the caller.
@@ -580,7 +580,7 @@ namespace Charting
         {
             get
             {
-                return VolumeProfiles.Where(si => si.clusters.Count > 0).Count() > 0;
+                return VolumeProfiles.Where(si => si._historicalPnLCumulated.Count > 0).Count() > 0;
             }
         }
         public VolumeProfileIndicator(AdvancedChartControl chart, CashItemSettings cashItemSettings, ChartWindow ww, DataProcessor processor) : base(chart, null, cashItemSettings, ww, processor)
@@ -618,7 +618,7 @@ namespace Charting
                 // bin being drawn.
                 ProfileTotalPositive = profile.TotalPositive;
                 ProfileTotalNegative = profile.TotalNegative;
-                DrawBars(gr, window, profile.bounds, profile.levels, profile.values, profile.clusters.Count,
+                DrawBars(gr, window, profile.bounds, profile.levels, profile.values, profile._historicalPnLCumulated.Count,
                     profile.maxAbs, Chart.CurrentInstrument, profile.MinPrice, profile.MaxPrice);
             }
             gr.ResetClip();
@@ -696,7 +696,7 @@ namespace Charting
                     dtn = volumeProfile.StartTime;
 
                 var item = new VolumeBin();
-                item.Period = dtn;
+                item.from = dtn;
                 item.to = dtk;
 
                 VolumeProfiles.Add(item);
@@ -734,8 +734,8 @@ namespace Charting
                         {
                             foreach (VolumeBin volumeProfile in VolumeProfiles)
                             {
-                                ClusterSelection selection = source.GetSelection(DataSource, Chart.CurrentAccount, volumeProfile.Period.Ticks, volumeProfile.to.Ticks, null, false);
-                                volumeProfile.clusters = BarStatisticsData.Collect((ClusterHistory)DataSource, volumeProfile.Period, volumeProfile.to, pipsSize,
+                                ClusterSelection selection = source.GetSelection(DataSource, Chart.CurrentAccount, volumeProfile.from.Ticks, volumeProfile.to.Ticks, null, false);
+                                volumeProfile._historicalPnLCumulated = BarStatisticsData.Collect((ClusterHistory)DataSource, volumeProfile.from, volumeProfile.to, pipsSize,
                                     ref volumeProfile.MinPrice, ref volumeProfile.MaxPrice);
 
                                 volumeProfile.Compute(Chart.CurrentInstrument, volumeMode, customAmount);
@@ -778,7 +778,7 @@ namespace Charting
                 // Bins share their boundary instants, so a trade exactly on a boundary matches two
                 // bins. The loop keeps the last match, which is the older bin because the list
                 // runs newest first.
-                if (vp.Period <= q.cTime && vp.to >= q.cTime)
+                if (vp.from <= q.cTime && vp.to >= q.cTime)
                 {
                     profile = vp;
                 }
@@ -808,18 +808,18 @@ namespace Charting
             if (price > profile.MaxPrice)
             {
                 profile.MaxPrice = price;
-                MaxPrice = Math.Max(MaxPrice, profile.MaxPrice);
+                maxValue = Math.Max(maxValue, profile.MaxPrice);
             }
             else if (price < profile.MinPrice)
             {
                 profile.MinPrice = price;
-                MinPrice = Math.Min(MinPrice, profile.MinPrice);
+                minValue = Math.Min(minValue, profile.MinPrice);
             }
 
             BarStatisticsData cluster;
             // Creates a cluster the first time a price level is seen in this bin.
-            if (!profile.clusters.TryGetValue(displayedPrice, out cluster))
-                profile.clusters[displayedPrice] = (cluster = new BarStatisticsData());
+            if (!profile._historicalPnLCumulated.TryGetValue(displayedPrice, out cluster))
+                profile._historicalPnLCumulated[displayedPrice] = (cluster = new BarStatisticsData());
             
             cluster.newQuote(q);
             
@@ -861,13 +861,13 @@ namespace Charting
 
             foreach (VolumeBin vp in VolumeProfiles)
             {
-                if (vp.clusters.Count == 0 || vp.to <= dt0 || vp.Period >= dt1)
+                if (vp._historicalPnLCumulated.Count == 0 || vp.to <= dt0 || vp.from >= dt1)
                     vp.bounds = Rectangle.Empty;
                 else
                 {
                     // Both edges are moved right by half a bar width, so the histogram lines up
                     // with bar centres.
-                    int left = (int)window.PositionToPixels.TimeToPixel(vp.Period.Ticks, bytesestimator) + dx;
+                    int left = (int)window.PositionToPixels.TimeToPixel(vp.from.Ticks, bytesestimator) + dx;
                     int top = clientRect.Top;
                     int right = (int)window.PositionToPixels.TimeToPixel(vp.to.Ticks, bytesestimator);
                     int bottom = clientRect.Bottom;

@@ -1065,7 +1065,7 @@ namespace App.AutoTrading
 			// Only range changes made by the user are stored on the strategy. Changes made while
 			// LoadStrategyChart has the chart suspended are ignored, so loading a chart does not
 			// overwrite the strategy's saved range.
-			if (item.GetKey() == ChartChangeType.Interval && CurrentStrategy != null && !backtesterPanel.Chart.Settings.SuspendRefresh)
+			if (item.GetKey() == ChartChangeType.Interval && CurrentStrategy != null && !backtesterPanel.Chart.ScaleSettings.SuspendRefresh)
 				CurrentStrategy.ChartRange = backtesterPanel.Chart.ViewSettings.CurrentInterval;
 		}
 
@@ -1337,7 +1337,7 @@ namespace App.AutoTrading
 				// one after another, so the intermediate states do not trigger range tracking in
 				// OnChartModelChanged. Errors leave the chart as it was, and the finally block
 				// always resumes it.
-				backtesterPanel.Chart.Settings.SuspendRefresh = true;
+				backtesterPanel.Chart.ScaleSettings.SuspendRefresh = true;
 				try
 				{
 					backtesterPanel.Chart.ViewSettings.Instrument = instrument;
@@ -1351,7 +1351,7 @@ namespace App.AutoTrading
 				}
 				finally
 				{
-					backtesterPanel.Chart.Settings.SuspendRefresh = false;
+					backtesterPanel.Chart.ScaleSettings.SuspendRefresh = false;
 				}
 			}
 

@@ -87,9 +87,9 @@ namespace App.Panels
 				}
 				// Each indicator follows the same rule: hide it when its flag is off or the
 				// instrument is an index. A missing indicator is skipped.
-				if (chartControl.BarPattern != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
+				if (chartControl.DragRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.BarPattern).Visible = false;
+					((ChartElement)chartControl.DragRenderer).Visible = false;
 				}
 				if (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") || featuresUnavailable)
 				{
@@ -200,7 +200,7 @@ namespace App.Panels
 					if (drawingStyleCombobox != null)
 					{
 						((ArrayList)drawingStyleCombobox.Items).Clear();
-						List<AdvancedChartDrawingType> drawingTypes = chartControl.ViewSettings.AvailableDrawingTypes;
+						List<AdvancedChartDrawingType> drawingTypes = chartControl.ViewSettings.allowedDrawingTypes;
 						foreach (AdvancedChartDrawingType drawingType in drawingTypes)
 						{
 							((ArrayList)drawingStyleCombobox.Items).Add((object)new Utils.ComboItem(Localization2.Translate("chart.tool." + drawingType.ToString().ToLower()), (object)drawingType));

@@ -350,7 +350,7 @@ namespace App.Panels
                     // and template panels keep the full mode.
                     if (usingContext != PanelKind.Template)
                     {
-                        chartControl.Settings.CompactMode = true;
+                        chartControl.ScaleSettings.CompactMode = true;
                     }
 
                     break;

@@ -70,16 +70,16 @@ namespace App.Panels
             chartControl.ExternalHandler = null;
             chartControl.Options.SimpleMode = true;
             chartControl.DataManager.EnableChartDataStore = false;
-            chartControl.ActionOverrides[ChartActionType.InsiderOverlay] = null;
-            chartControl.ActionOverrides[ChartActionType.PlaceAndUpdateAlert] = null;
-            chartControl.ActionOverrides[ChartActionType.ActiveSymbols] = null;
-            chartControl.ActionOverrides[ChartActionType.QuoteCell] = null;
-            chartControl.ActionOverrides[ChartActionType.FavoriteTools] = null;
-            chartControl.ActionOverrides[ChartActionType.DrawingsManager] = null;
-            chartControl.ActionOverrides[ChartActionType.Footprint] = null;
-            chartControl.ActionOverrides[ChartActionType.WindowTrading] = null;
-            chartControl.ActionOverrides[ChartActionType.SymbolLookup] = null;
-            chartControl.ActionOverrides[ChartActionType.MouseTrade] = null;
+            chartControl.DisabledActions[ChartActionType.InsiderOverlay] = null;
+            chartControl.DisabledActions[ChartActionType.PlaceAndUpdateAlert] = null;
+            chartControl.DisabledActions[ChartActionType.ActiveSymbols] = null;
+            chartControl.DisabledActions[ChartActionType.QuoteCell] = null;
+            chartControl.DisabledActions[ChartActionType.FavoriteTools] = null;
+            chartControl.DisabledActions[ChartActionType.DrawingsManager] = null;
+            chartControl.DisabledActions[ChartActionType.Footprint] = null;
+            chartControl.DisabledActions[ChartActionType.WindowTrading] = null;
+            chartControl.DisabledActions[ChartActionType.SymbolLookup] = null;
+            chartControl.DisabledActions[ChartActionType.MouseTrade] = null;
 
             // The renderer belongs to the main window's element list, which draws it and asks it
             // for autoscale ranges.

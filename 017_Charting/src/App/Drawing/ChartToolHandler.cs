@@ -207,7 +207,7 @@ namespace App.Drawing
 		{
 			// Y is converted to the chart's percent or log scale before pixel conversion. Without
 			// cash settings the raw value is used.
-			CashItemSettings settings = chart?.Settings;
+			CashItemSettings settings = chart?.ScaleSettings;
 			if (settings == null)
 			{
 				return absDataY;

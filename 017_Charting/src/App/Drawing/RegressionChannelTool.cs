@@ -51,7 +51,7 @@ namespace App.Drawing
 					// three bars give x = 1, 2, 3.
 					currPoint[0] = curr + 1;
 
-					switch (param.Chart.Settings.ScaleType)
+					switch (param.Chart.ScaleSettings.ScaleType)
 					{
 						case DataMode.month: currPoint[1] = advChartSer.GetValue(x, sp.PriceTypeCode); break;
 						case DataMode.log: currPoint[1] = advChartSer.Settings.LogScale.ToScale(advChartSer.GetValue(x, sp.PriceTypeCode)); break;
@@ -114,7 +114,7 @@ namespace App.Drawing
 
 					// Перевод значения канала из шкалы регрессии в цену.
 					Func<double, double> toPrice = null;
-					switch (param.Chart.Settings.ScaleType)
+					switch (param.Chart.ScaleSettings.ScaleType)
 					{
 						// In this mode regression values are already prices, so no conversion is
 						// needed.
