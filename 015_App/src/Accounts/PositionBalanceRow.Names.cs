@@ -15,7 +15,6 @@ namespace Accounts
 	/// </summary>
 	public partial class PositionBalanceRow
 	{
-		public Instrument Instrument => _instrument;
 
 		public Account LinkedAccount
 		{

@@ -131,9 +131,9 @@ namespace App.Panels
       if (selectedRows.Count > 0 && linkColor != ButtonState.None && selectedRows[0].Item != null)
       {
         PositionBalanceRow balanceItem = (PositionBalanceRow)selectedRows[0].Item;
-        if (balanceItem.Instrument != null)
+        if (balanceItem.GetCurrentInstrument() != null)
         {
-          SymbolLinking_Out(balanceItem.Instrument.InstrumentDescription);
+          SymbolLinking_Out(balanceItem.GetCurrentInstrument().InstrumentDescription);
         }
       }
     }
@@ -253,7 +253,7 @@ namespace App.Panels
     {
       if (balanceItem != null)
       {
-        balanceItem.Row.Cells[0, true].Text = Utils.AdaptInstrumentLocalIdentifier(balanceItem.Instrument);
+        balanceItem.Row.Cells[0, true].Text = Utils.AdaptInstrumentLocalIdentifier(balanceItem.GetCurrentInstrument());
       }
     }
 
@@ -265,14 +265,14 @@ namespace App.Panels
         // the dialog opens unfiltered, and only when the data cache exists.
         PositionBalanceRow balanceItem = PositionStore != null && PositionStore.SelectedRows.Count > 0 ? PositionStore.SelectedRows[0] as PositionBalanceRow : null;
 
-        if (balanceItem != null && balanceItem.Instrument != null)
+        if (balanceItem != null && balanceItem.GetCurrentInstrument() != null)
         {
           List<InstrumentDescription> symbols = GetSelectedInstruments();
           if (symbols.Count == 0)
           {
             // If the selection gives no instruments, the first selected row's instrument is used
             // on its own.
-            symbols = new List<InstrumentDescription>() { balanceItem.Instrument?.InstrumentDescription };
+            symbols = new List<InstrumentDescription>() { balanceItem.GetCurrentInstrument()?.InstrumentDescription };
           }
 
           ClosePositionsForm.ShowCloseAllPositions(false, null, symbols, userSelector?.SelectedAccounts);
@@ -300,7 +300,7 @@ namespace App.Panels
           {
             if (rowList[i] is PositionBalanceRow balanceRow)
             {
-              var instrumentDescriptor = balanceRow.Instrument;
+              var instrumentDescriptor = balanceRow.GetCurrentInstrument();
               if (!list.Contains(instrumentDescriptor))
               {
                 list.Add(instrumentDescriptor);
@@ -804,7 +804,7 @@ namespace App.Panels
     {
       var instruments = PositionStore.SelectedRows.GetEnumerator();
       if (instruments.MoveNext())
-        return ((PositionBalanceRow)(instruments.Current)).Instrument;
+        return ((PositionBalanceRow)(instruments.Current)).GetCurrentInstrument();
       else
         return null;
     }
