@@ -13,11 +13,6 @@ namespace ChartControls
         public DateTime date;
     }
 
-    /// <summary>The TIF selector's combo selection by value (the shared combo helper's).</summary>
-    public partial class TifSelector
-    {
-    }
-
     /// <summary>
     /// The TIF selector's names: the order types a TIF setting is for (kept on the setting; none set = every kind), and
     /// the permitted routes as routing ids (the session's routes, by name) and back to their route.

@@ -1,6 +1,4 @@
-using System.Drawing;
 using System.Runtime.CompilerServices;
-using com.TalnoNor.Trading.controls.AdvancedStyle;
 
 namespace Positions
 {
@@ -22,18 +20,6 @@ namespace Positions
                 }
             }
 
-        }
-
-        extension(AdvancedButtonGroupLocation)
-        {
-        }
-
-        extension(AdvancedButtonStyle)
-        {
-        }
-
-        extension(AdvancedControls.ButtonStyleMap style)
-        {
         }
     }
 }

@@ -18,19 +18,4 @@ namespace AppHost
             DrawRoundedRectangle(gr, rect, rad, text, color1, color2, textColor, borderPen, false, null, null, false, false);
         }
     }
-
-    public partial class FontSet
-    {
-    }
-}
-
-namespace Charting
-{
-    /// <summary>Charting.ResourceProvider.GetInstance() and its static helpers: the UI context (AppHost.AppContext2).</summary>
-    public static class ResourceProviderNames
-    {
-        extension(ResourceProvider)
-        {
-        }
-    }
 }

@@ -1,10 +1,5 @@
 namespace Charting
 {
-    /// <summary>The all-prices group's line style under the price labels' name (the pen of the additional values).</summary>
-    public partial class AllPriceGroup
-    {
-    }
-
     /// <summary>How the time-and-sales group shows its trades: one by one, or gathered by price range.</summary>
     public enum TimeAndSalesMode
     {

@@ -77,10 +77,6 @@ namespace Charting
             public Font Font { get; set; }
         }
 
-        protected partial class MultiLineItem
-        {
-        }
-
         /// <summary>Puts the box back at its start place in the window (docked at the top left).</summary>
         public void ResetLocation(ChartWindow window)
         {

@@ -35,11 +35,3 @@ namespace Charting
         }
     }
 }
-
-namespace Charting
-{
-    /// <summary>The returns chart sets and reads its info box's display by the box's own variants.</summary>
-    partial class SeriesInfoWindow
-    {
-    }
-    }

@@ -5,8 +5,4 @@ namespace App.Panels
         /// <summary>The element that draws the research levels on the chart.</summary>
         public TradingCentralLevelsRenderer LevelsIndicator => tclp;
     }
-
-    public partial class TradingCentralLevelsRenderer
-    {
-    }
 }

@@ -14,10 +14,6 @@ namespace Trading.Orders
 
     }
 
-    public partial class QuickTable
-    {
-    }
-
     public partial class QuickTableRow
     {
         /// <summary>Rows of a report are never hidden (the export skips hidden rows).</summary>
