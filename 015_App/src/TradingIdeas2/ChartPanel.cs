@@ -109,11 +109,11 @@ namespace TradingIdeas2
             this.ChartView.priceIndicatorParams.Visible = false;
             this.ChartView.VolumeRenderer.Visible = false;
             this.ChartView.SessionBreaksWindow.Visible = false;
-            this.ChartView.GetChartInfoPanel().Visible = false;
+            this.ChartView.ChartSession.Visible = false;
 
             // Hides the high/low, range and bar count readouts while leaving other calculations
             // visible: on this chart they are rows of its data box.
-            Charting.DataBoxWindow calcsPanel = this.ChartView.GetChartInfoPanel();
+            Charting.DataBoxWindow calcsPanel = this.ChartView.ChartSession;
             calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.High, false);
             calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.Low, false);
             calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.HighLow, false);

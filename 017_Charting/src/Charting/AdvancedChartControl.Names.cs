@@ -122,7 +122,6 @@ namespace Charting
 
         /// <summary>The last-price marker of the main window (the add-alert button shows while it does).</summary>
         public LastPriceIndicator priceIndicatorParams => this.MainWindow2?.FindRendererOfType<LastPriceIndicator>();
-        public DataBoxWindow GetChartInfoPanel() { return this.ChartSession; }
 
         public void UpdateChartStartDataInfo(CashItemSettings settings, System.Drawing.Graphics gr, Trading.Orders.IInstrument instrument)
         {

@@ -12,11 +12,6 @@ namespace OrderTypes
 
         public int GetRouteId() => RouteId ?? -1;
 
-
-
-
-        public void SetText(string text) => Body = text;
-
         // The news table row's names: the row id, the columns (received, source, subject, text, category,
         // priority, link; the message carries no symbol) and the repaint when the entry changes (Apply).
         public event EventHandler Updated;

@@ -682,7 +682,7 @@ namespace App.Panels
 
 					if (htmlContent != null)
 					{
-						item.SetText(HtmlBuilder.Wrap(htmlContent, "content"));
+						item.Body = HtmlBuilder.Wrap(htmlContent, "content");
 					}
 				}
 			}
