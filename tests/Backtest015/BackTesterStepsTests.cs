@@ -58,7 +58,7 @@ namespace Tests.Backtest015
                 Assert.Contains(window.MainItem, window.Items);
                 Assert.Equal(gbp.InstrumentDescription, window.MainItem.InstrumentDescription);
                 Assert.Equal(item.Instrument.DefaultChartHistoryType, window.MainItem.HistoryType);
-                Assert.Equal(item.TimeFrameInfo.Period, window.MainItem.GetPeriod());
+                Assert.Equal(item.TimeFrameInfo.Period, window.MainItem.Period);
                 Assert.True(window.MainItem.Count > 0);
             }
             finally
@@ -90,7 +90,7 @@ namespace Tests.Backtest015
                 var history = new LargeData.StreamingCashItem(eur.InstrumentDescription, manager.ActiveCache, request.Options);
                 history.Load(request);
 
-                var bars = history.GetBars();
+                var bars = history.b;
                 Assert.True(bars.Count > Charting3.ChartHost.MaxBarsCount, "bars " + bars.Count);
                 Assert.InRange(bars[0].LeftTicks, request.StartTicks - TimeSpan.TicksPerMinute, request.StartTicks);
                 Assert.InRange(bars[bars.Count - 1].LeftTicks, request.EndTicks - 2 * TimeSpan.TicksPerMinute, request.EndTicks);

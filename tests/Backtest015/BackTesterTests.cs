@@ -65,7 +65,7 @@ namespace Tests.Backtest015
                 {
                     Assert.Equal(item.Instrument.InstrumentDescription, history.InstrumentDescription);
                     Assert.InRange(history.Count, 100, 121);
-                    Assert.True(history.GetBars().All(b => b.Values[0] > 0));
+                    Assert.True(history.b.All(b => b.Values[0] > 0));
                 }
 
                 // The replay: the window's instrument copied onto the tester's route with the tester's

@@ -93,7 +93,7 @@ namespace Tests.Chart017
                 List<Charting3.BaseInterval> period = null;
                 Assert.True(Pumped(() =>
                 {
-                    List<Charting3.BaseInterval> bars = chart.CurrentSeries.CashItem.GetItems();
+                    List<Charting3.BaseInterval> bars = chart.CurrentSeries.CashItem.b;
                     period = bars.GetRange(0, bars.Count - 1).FindAll(bar => bar.LeftTicks >= profile.StartDate.Ticks && bar.LeftTicks < profile.EndDate.Ticks);
                     return period.Count > 10 && period.TrueForAll(bar => bar.Info != null);
                 }), "the profile's period has bars without their trades");
@@ -175,7 +175,7 @@ namespace Tests.Chart017
         private static IEnumerable<int> LineRows(AdvancedChartControl chart)
         {
             chart.RenderTimer.Invalidated = true;
-            chart.RenderTimer.Flush();
+            chart.RenderTimer.RedrawIfNeeded();
             int line = chart.MainPriceRenderer.linePen.Color.ToArgb();
             using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
             {

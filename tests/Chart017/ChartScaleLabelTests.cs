@@ -121,7 +121,7 @@ namespace Tests.Chart017
             ChartTools2.TextTool text = (ChartTools2.TextTool)ChartTools.DrawingTool.CreateTool(DataCacheToolToolType.Text, false);
             App.Drawing.TextTool drawing = new App.Drawing.TextTool(text);
             ArrayList edited = App.Binding.PropertiesForm.GetPropertyValues(drawing.Properties);
-            ChartStyles.PropertyItem.Find(edited, "chart.tools.Text").SetValue("Hello");
+            ChartStyles.PropertyItem.Find(edited, "chart.tools.Text").Value = "Hello";
             drawing.callBack(edited);
             Assert.Equal("Hello", text.Text);
         }

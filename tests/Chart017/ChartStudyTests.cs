@@ -36,7 +36,7 @@ namespace Tests.Chart017
                 AdvancedChartControl chart = OpenEurUsd(out form);
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.BarStatistics, null, true));
                 Assert.True(chart.OrderRenderer.Visible);
-                Assert.True(Pumped(() => chart.CurrentSeries.CashItem.GetItems().Count(bar => bar.Info != null) > 3), "no bar got its statistics");
+                Assert.True(Pumped(() => chart.CurrentSeries.CashItem.b.Count(bar => bar.Info != null) > 3), "no bar got its statistics");
             }
             finally
             {

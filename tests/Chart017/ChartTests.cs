@@ -84,7 +84,7 @@ namespace Tests.Chart017
         internal static Dictionary<int, int> Paint(AdvancedChartControl chart)
         {
             chart.RenderTimer.Invalidated = true;
-            chart.RenderTimer.Flush();
+            chart.RenderTimer.RedrawIfNeeded();
             Dictionary<int, int> colours = new Dictionary<int, int>();
             using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
             {
@@ -478,7 +478,7 @@ namespace Tests.Chart017
         internal sealed class InstrumentBars : ExportedHistorySeries
         {
             public InstrumentBars(ExportedHistorySeries bars, Trading.Orders.IInstrument instrument)
-                : base(bars.InstrumentDescription, null, new TimeFrameInfo(1, 1), new List<BaseInterval>(bars.GetItems()), 0)
+                : base(bars.InstrumentDescription, null, new TimeFrameInfo(1, 1), new List<BaseInterval>(bars.b), 0)
             {
                 baseInstrument = instrument;
             }
@@ -488,7 +488,7 @@ namespace Tests.Chart017
         internal static Color[] Segment(AdvancedChartControl chart, Point from, Point to)
         {
             chart.RenderTimer.Invalidated = true;
-            chart.RenderTimer.Flush();
+            chart.RenderTimer.RedrawIfNeeded();
             List<Color> pixels = new List<Color>();
             using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
             {

@@ -96,7 +96,7 @@ namespace Tests.Scripts014
         private static Bitmap Picture(AdvancedChartControl chart)
         {
             chart.RenderTimer.Invalidated = true;
-            chart.RenderTimer.Flush();
+            chart.RenderTimer.RedrawIfNeeded();
             Bitmap bitmap = new Bitmap(chart.Width, chart.Height);
             chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
             return bitmap;

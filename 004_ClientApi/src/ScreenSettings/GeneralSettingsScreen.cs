@@ -87,7 +87,7 @@ namespace ScreenSettings
                         value = Enum.Parse(current.GetType(), text, true);
                     else
                         value = Convert.ChangeType(text, current.GetType(), System.Globalization.CultureInfo.InvariantCulture);
-                    item.SetValue(value);
+                    item.Value = value;
                 }
                 catch (Exception ex)
                 {

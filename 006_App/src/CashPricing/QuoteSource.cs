@@ -611,7 +611,7 @@ namespace CashPricing
 			this.SourceName = m_data.TradableId;
 
 			// Minute bars take one slot per price type; a zero timeframe needs only one.
-			barQuotes = new Quote[bars.GetPeriod() != 0 ? prices.Length : 1];
+			barQuotes = new Quote[bars.Period != 0 ? prices.Length : 1];
 			var instrument = bars.GetInstrument();
 			if (instrument != null)
 			{
@@ -717,7 +717,7 @@ namespace CashPricing
 			var series = cig.currentItem;
 			var count = CountQuotes(series);
 
-			if (series.GetPeriod() != 0)
+			if (series.Period != 0)
 			{
 				var otherCount = count;
 				if (cig.currentSlot == 0)
@@ -773,7 +773,7 @@ namespace CashPricing
 
 			// Bars from first up to last, times quotes per bar; 0 when the series or range is
 			// empty or disjoint.
-			return (last - first) * (series.GetPeriod() != 0 ? prices.Length : 1);
+			return (last - first) * (series.Period != 0 ? prices.Length : 1);
 		}
 
 		/// <summary>
@@ -886,7 +886,7 @@ namespace CashPricing
 		private int GetLeftOffsetFor(CandleSeries il, long time)
 		{
 			if (il.Count > 0)
-				return CandleSeries.IndexOf(il.GetItems(), time, 0, il.Count - 1, false);
+				return CandleSeries.IndexOf(il.b, time, 0, il.Count - 1, false);
 
 			return -1;
 		}

@@ -219,7 +219,7 @@ namespace FieldModel
                 }
                 else
                 {
-                    Utils.Message("UNKNOWN FIELD#" + fieldNumber);
+                    Utils.Log("UNKNOWN FIELD#" + fieldNumber);
 
                     break;
                 }
@@ -681,7 +681,7 @@ namespace FieldModel
             }
             catch (Exception ex)
             {
-                Utils.Message(ex, "Critical error in FieldSet::ToString");
+                Utils.LogException(ex, "Critical error in FieldSet::ToString");
 
                 return "[Empty]";
             }
@@ -752,7 +752,7 @@ namespace FieldModel
             }
             catch (Exception ex)
             {
-                Utils.Message(ex, "Critical error in FieldSet::ToString");
+                Utils.LogException(ex, "Critical error in FieldSet::ToString");
 
                 return "[Empty]";
             }

@@ -499,25 +499,25 @@ namespace AccountImport
                 }
                 // One builder is shared by every row, and each call sets all of its fields again,
                 // so no value from the previous row is carried over.
-                orderBuilder.SetAccount(importedPosition.TradingAccount.AccountLogin);
-                orderBuilder.SetInstrument(instrumentInfo);
-                orderBuilder.SetSide(importedPosition.PositionType);
-                orderBuilder.SetQuantity(quantity);
-                orderBuilder.SetOrderType(10070);
+                orderBuilder.AccountName = importedPosition.TradingAccount.AccountLogin;
+                orderBuilder.Instrument = instrumentInfo;
+                orderBuilder.Side = importedPosition.PositionType;
+                orderBuilder.Quantity = quantity;
+                orderBuilder.OrderType = 10070;
                 // The builder takes the open time as UTC ticks, so a parsed local time is
                 // converted first.
                 orderBuilder.SetOpenTime(importedPosition.OpenTime.ToUniversalTime().Ticks); // Open time
                 orderBuilder.SetCommission(0);
                 orderBuilder.SetPowerOfAttorney(importedPosition.PowerOfAttorney);
                 orderBuilder.SetReceivedBy(importedPosition.ExecutionAlgorithm == null ? (int?)null : (int?)importedPosition.ExecutionAlgorithm);
-                orderBuilder.SetAdvancedParams(importedPosition.ExtraParameters);
-                orderBuilder.SetPrice(importedPosition.OpenPrice);
+                orderBuilder.Legs = importedPosition.ExtraParameters;
+                orderBuilder.Price = importedPosition.OpenPrice;
                 // NaN marks that there is no trigger price for this position.
-                orderBuilder.SetStopPrice(Double.NaN);
+                orderBuilder.StopPrice = Double.NaN;
                 orderBuilder.SetCounterparty(importedPosition.CounterpartyName);
                 orderBuilder.SetSpread(importedPosition.ManualSpreadPlan);
                 orderBuilder.SetComment(importedPosition.Comment);
-                if (orderBuilder.Validate(AppContext.Instance.GetSession(), true))
+                if (orderBuilder.Prepare(AppContext.Instance.GetSession(), true))
                 {
                     return orderBuilder.Submit((object)true, false, (object)null);
                 }

@@ -976,7 +976,7 @@ namespace AccountLookup
 
                     if (accountTree == null) throw new ArgumentNullException("treeView is null");
                     accountTree.IsDrawingSuspended = true;
-                    accountTree.Nodes.ClearAll();
+                    accountTree.Nodes.Clear();
                     accountTree.ApplyPendingScroll();
                     nodeTypes.Clear();
                     var searchConstraints = new SearchConstraints(filterString);

@@ -2081,7 +2081,7 @@ namespace AccountLookup
 			this.BackColor = colors.Window_BackgroundColor;
 			this.selectAllCheckBox.BackColor = colors.Window_ConfirmAreaBackgroundColor;
 			this.panelButtons.BackColor = colors.Window_ConfirmAreaBackgroundColor;
-			this.panelButtons.Separator.SetFirstColor(colors.Window_SeparatorConfirmTopColor);
+			this.panelButtons.Separator.TopColor = colors.Window_SeparatorConfirmTopColor;
 			this.panelButtons.Separator.BottomColor = colors.Window_SeparatorConfirmBottomColor;
 			this.InfoLabel.LinkColor = colors.LinkColor;
 			ButtonStyle2 selectButtonClrs = ButtonStyle2.GenerateDefaultColors(AdvancedButtonStyle.Standard);

@@ -38,17 +38,6 @@ namespace AccountSelection
                 get { return isVisible; }
                 set { isVisible = value; owner.Invalidate(); }
             }
-
-            public void SetTopColor(Color color)
-            {
-                TopColor = color;
-            }
-
-            /// <summary>The top colour under the name the symbol lookup's button strip sets it by.</summary>
-            public void SetFirstColor(Color color)
-            {
-                TopColor = color;
-            }
         }
 
         public AdvancedMainBorderedPanel()

@@ -163,7 +163,7 @@ namespace AccountSelection
         /// </summary>
         public void RebuildGroupedRows()
         {
-            Utils.Now();
+            _ = Utils.ServerTime;
             try
             {
                 this.SetRedrawSuspended(true, true);
@@ -1380,9 +1380,9 @@ namespace AccountSelection
             SizeF sizeF = default(SizeF);
             string text = string.Concat(new string[]
             {
-            Utils.Now().ToLongDateString(),
+            Utils.ServerTime.ToLongDateString(),
             " ",
-            Utils.Now().ToShortTimeString()
+            Utils.ServerTime.ToShortTimeString()
             });
             sizeF = e.Graphics.MeasureString(text, new Font(this.Font, FontStyle.Bold), e.MarginBounds.Width);
             // The header lines are stacked upward from the top margin, so they print in the margin

@@ -368,7 +368,7 @@ namespace AccountSelection
 		public void ThemeChanged()
 		{
 			ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.ContentColor;
-			buttonPanel.Separator.SetTopColor(Core2.AppContext2.Instance.ThemeColors.Colors.ReportSelector_BorderPanel_SeparatorTopColor);
+			buttonPanel.Separator.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.ReportSelector_BorderPanel_SeparatorTopColor;
 			buttonPanel.Separator.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.ReportSelector_BorderPanel_SeparatorBottomColor;
 			buttonPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ReportSelector_BorderPanel_BackColor;
 			for (int i = 0; i < paramsPanel.Controls.Count; i++)

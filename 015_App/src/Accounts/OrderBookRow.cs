@@ -181,7 +181,7 @@ namespace Accounts
                 }
             case 7: // '\007'
                 // Picks the limit or stop field by order type; NaN when there is no order.
-                return Utils.__n36e2799ffcc205e2cf9af2ae(orderHistory != null ? Utils.GetOrderPrice(orderHistory.OrderType, orderHistory.Price, orderHistory.StopLimit) : double.NaN, 0d);
+                return Utils.ValueOrDefault(orderHistory != null ? Utils.GetOrderPrice(orderHistory.OrderType, orderHistory.Price, orderHistory.StopLimit) : double.NaN, 0d);
             case 8: // '\b'
                 // Only BuySell 10000 counts as positive; every other side, including 0, makes the
                 // quantity negative. With 5 lots, LotSize 100 and shares mode on a non-10000 side
@@ -226,7 +226,7 @@ namespace Accounts
             case 14: // '\016'
                 return orderHistory.TraderId;
             case 15: // '\017'
-                return Utils.__n36e2799ffcc205e2cf9af2ae(orderHistory != null ? Utils.GetStopPrice(orderHistory.OrderType, orderHistory.Price, orderHistory.StopLimit) : double.NaN, 0d);
+                return Utils.ValueOrDefault(orderHistory != null ? Utils.GetStopPrice(orderHistory.OrderType, orderHistory.Price, orderHistory.StopLimit) : double.NaN, 0d);
                 
             case 16: // '\020'
                 Account account = GetCurrentAccount();

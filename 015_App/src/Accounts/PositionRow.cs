@@ -946,7 +946,7 @@ namespace Accounts
 					{
 						return "---";
 					}
-					return TradeHistory.PriceFormatter.FormatPrice(FValue1,Utils.GetPrecision(FValue1,2,4));
+					return TradeHistory.PriceFormatter.FormatPrice(FValue1,Utils.GetDecimalPlaces(FValue1,2,4));
 				}
 				case 38:
 				{
@@ -955,7 +955,7 @@ namespace Accounts
 					{
 						return "---";
 					}
-					return TradeHistory.PriceFormatter.FormatPrice(FValue2,Utils.GetPrecision(FValue2,2,4));
+					return TradeHistory.PriceFormatter.FormatPrice(FValue2,Utils.GetDecimalPlaces(FValue2,2,4));
 				}
 				case 39:
 				{
@@ -964,7 +964,7 @@ namespace Accounts
 					{
 						return "---";
 					}
-					return TradeHistory.PriceFormatter.FormatPrice(FValue3,Utils.GetPrecision(FValue3,2,4));
+					return TradeHistory.PriceFormatter.FormatPrice(FValue3,Utils.GetDecimalPlaces(FValue3,2,4));
 				}
 				case 40:
 				{
@@ -973,7 +973,7 @@ namespace Accounts
 					{
 						return "---";
 					}
-					return TradeHistory.PriceFormatter.FormatPrice(FValue4,Utils.GetPrecision(FValue4,2,4));
+					return TradeHistory.PriceFormatter.FormatPrice(FValue4,Utils.GetDecimalPlaces(FValue4,2,4));
 				}
 				case 41:
 				{
@@ -993,7 +993,7 @@ namespace Accounts
 					{
 						return "---";
 					}
-					return TradeHistory.PriceFormatter.FormatPrice(FValue6,Utils.GetPrecision(FValue6,2,4));
+					return TradeHistory.PriceFormatter.FormatPrice(FValue6,Utils.GetDecimalPlaces(FValue6,2,4));
 				}
 				case 46:
 				{

@@ -660,7 +660,7 @@ namespace Accounts
 					if (Instrument != null)
 						return Instrument is SyntheticInstrument ? Charting.Localization2.Translate("panel.watchlist.NA") : Utils.FormatDate((DateTime)value);
 					else
-						return (contractYear >= Utils.Now().Year) ? InstrumentFormatter.FormatExpirationDate(Instrument, contractDay, contractMonth, contractYear) : Charting.Localization2.Translate("panel.watchlist.No expiry date");
+						return (contractYear >= Utils.ServerTime.Year) ? InstrumentFormatter.FormatExpirationDate(Instrument, contractDay, contractMonth, contractYear) : Charting.Localization2.Translate("panel.watchlist.No expiry date");
 				case ColumnKind.Panel_Watchlist_Comment:
 					// Line breaks become spaces so a multi-line comment fits on one cell line. For
 					// example "a\nb" shows as "a b".

@@ -295,7 +295,7 @@ namespace QuickTableControls
 			for (int i = 0; i < Rows.Count; i++)
 			{
 				ColumnDescriptor tableColumn = (ColumnDescriptor)(Rows[i].Item as Screens.QuickTableItem).Tag;
-				tableColumn.SetVisible(((Screens.QuickTableItem)Rows[i].Item).IsChecked);
+				tableColumn.Visible = ((Screens.QuickTableItem)Rows[i].Item).IsChecked;
 				list.Add(tableColumn);
 			}
 			return list;

@@ -284,7 +284,7 @@ namespace AlertActions
                 }
                 catch (Exception ex)
                 {
-                    Utils.LogError(ex, "Warning: wrong system filter conditions.");
+                    Utils.LogException(ex, "Warning: wrong system filter conditions.");
                     quickFiltersPanel.Visible = false;
                 }
             }

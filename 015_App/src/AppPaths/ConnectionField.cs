@@ -33,18 +33,6 @@ namespace AppPaths
 		{
 		}
 
-		/// <summary>The field's extra parameters (its Items: e.g. the on / off texts of a toggle) in the method form the editors use.</summary>
-		public object[] GetParams() { return Items; }
-
-		/// <summary>
-		/// Updates the fields of the list that depend on the field (ApplyDependencies); false when
-		/// it has none, so nothing needs to be shown again.
-		/// </summary>
-		public static bool ShouldNotify(ArrayList properties, Charting.DynProperty field, string parentName)
-		{
-			return ApplyDependencies(properties, field, parentName);
-		}
-
 		/// <summary>The explanation shown under the field.</summary>
 		public string Hint
 		{
@@ -56,12 +44,6 @@ namespace AppPaths
 		public static ConnectionField getPropertyVo(ArrayList properties, string name)
 		{
 			return Find(properties, name) as ConnectionField;
-		}
-
-		/// <summary>Removes the field of that name from the list.</summary>
-		public static void Remove(ArrayList properties, string name)
-		{
-			RemoveProperty(properties, name);
 		}
 
 		/// <summary>The field's layout flags (the item's Flags bits) as the settings form reads them.</summary>

@@ -139,12 +139,6 @@ namespace Bindings2
             return true;
         }
 
-
-        public static void SetValue(object combo, object value)
-        {
-            SelectValue(combo, value);
-        }
-
         /// <summary>Selects the item with this value, or else the one with this text.</summary>
         public static void setComboBox(object combo, object value)
         {

@@ -727,7 +727,7 @@ namespace Builder
 				// Instrument is assumed to be non-null here. If it is null this throws, and the
 				// caller's handler logs it.
 				PropertyItem prop = new PropertyItem("Symbol", Instrument.InstrumentDescription, 55, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Symbol"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.Symbol");
 				prop.Description = Localization2.Translate("builder.panel.properties.Symbol.Info");
 				prop.DependentNames = new List<string> { "OrderTriggerMode" };
 				prop.SortIndex = 100;
@@ -735,7 +735,7 @@ namespace Builder
 				list.Add(prop);
 
 				prop = new PropertyItem("TFInfo", timeFrame, 175, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Time Frame"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.Time Frame");
 				prop.Description = Localization2.Translate("builder.panel.properties.Time Frame.Info");
 				prop.ArgAsObject = new object[] { false };
 				prop.SortIndex = 110;
@@ -743,7 +743,7 @@ namespace Builder
 				list.Add(prop);
 
 				prop = new PropertyItem("Range", (int)rangeType, 185, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Range"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.Range");
 				prop.Description = Localization2.Translate("builder.panel.properties.Range.Info");
 				prop.SortIndex = 115;
 				prop.SetParentCategory("3_back_set");
@@ -811,7 +811,7 @@ namespace Builder
 				list.Add(prop);
 
 				prop = new PropertyItem("RangeTime", new Tuple<DateTime, DateTime>(rangeStart, rangeEnd), 227, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.RangeTime"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.RangeTime");
 				prop.SortIndex = 120;
 				prop.SetParentCategory("3_back_set");
 				prop.DisplayCondition = (int)RangeType.Custom;
@@ -834,53 +834,53 @@ namespace Builder
 				// A copy of the list is handed to the grid, so edits reach additionalInstruments
 				// only through ApplyProperties.
 				PropertyItem prop = new PropertyItem("Additional Data", new List<ScripItemBackTestingData>(additionalInstruments), 176, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Additional Data"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.Additional Data");
 				prop.Description = Localization2.Translate("builder.panel.properties.Additional Data.Info");
 				prop.SortIndex = 105;
 				list.Add(prop);
 
 				prop = new PropertyItem("Balance, USD", balance, 1, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Balance"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.Balance");
 				prop.Description = Localization2.Translate("builder.panel.properties.Balance.Info");
 				prop.SortIndex = 130;
-				prop.SetMinimum(1);
-				prop.SetMaximum(999999999999);
-				prop.SetDecimalPlaces(2);
-				prop.SetIncrement(0.01);
+				prop.MinValue = 1;
+				prop.MaxValue = 999999999999;
+				prop.DecimalPlaces = 2;
+				prop.Increment = 0.01;
 				// Balance and Balances are mutually exclusive: single-asset mode uses Balance and
 				// multi-asset mode uses the per-asset table.
 				prop.IsEnabledFlag = !multiAsset;
 				list.Add(prop);
 
 				prop = new PropertyItem("Balances", balances, 192, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Assets balance"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.Assets balance");
 				prop.SortIndex = 140;
 				prop.IsEnabledFlag = multiAsset;
 				list.Add(prop);
 
 				prop = new PropertyItem("Modelling shema", BuilderSettings.PeriodToLabel(modellingScheme), 27, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Modelling scheme"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.Modelling scheme");
 				prop.Description = Localization2.Translate("builder.panel.properties.Modelling scheme.Info");
 				prop.SortIndex = 150;
 				prop.SetStringArray(EnumToStrings(modellingScheme));
 				list.Add(prop);
 
 				prop = new PropertyItem("Latency", (int)latency.TotalMilliseconds, 0, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Latency"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.Latency");
 				prop.Description = Localization2.Translate("builder.panel.properties.Latency.Info");
 				prop.SortIndex = 160;
-				prop.SetMinimum(0);
-				prop.SetMaximum(999999999);
+				prop.MinValue = 0;
+				prop.MaxValue = 999999999;
 				list.Add(prop);
 
 				prop = new PropertyItem("SessionTimeInterval", new Tuple<bool, Interval<TimeSpan>>(onlyMainSession, sessionTimeInterval), 216, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.OnlyMainSession"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.OnlyMainSession");
 				prop.Description = Localization2.Translate("builder.panel.properties.OnlyMainSession.Info");
 				prop.SortIndex = 170;
 				list.Add(prop);
 
 				prop = new PropertyItem("OrderTriggerMode", (int)orderTriggerMode, 185, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.OrderTriggerMode"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.OrderTriggerMode");
 				prop.Description = Localization2.Translate("builder.panel.properties.OrderTriggerMode.Info");
 
 				// When Symbol changes, the trigger-mode choices are narrowed to what the
@@ -911,7 +911,7 @@ namespace Builder
 				// The value is passed as a double holding ticks. ApplyProperties rebuilds it with
 				// new TimeSpan((long)(double)value), so the type must stay a double.
 				prop = new PropertyItem("CancelDayOrdersTime", (double)new TimeSpan(localTime.Hour, localTime.Minute, localTime.Second).Ticks, 8, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.CancelDayOrdersTime"));
+				prop.Caption = Localization2.Translate("builder.panel.properties.CancelDayOrdersTime");
 				prop.Description = Localization2.Translate("builder.panel.properties.CancelDayOrdersTime.Info");
 				prop.SortIndex = 190;
 				list.Add(prop);
@@ -941,7 +941,7 @@ namespace Builder
 				if (Utils.IsParameterOptimizerAvailable || (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.BuildMode == BuildMode.Pro))
 				{
 					PropertyItem prop = new PropertyItem("OptAlgoType", (int)optimizationAlgorithm, 185, "property.General");
-					prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Type"));
+					prop.Caption = Localization2.Translate("builder.panel.properties.Type");
 					prop.SortIndex = 300;
 					prop.ArgAsObject = new object[]
 					{
@@ -979,9 +979,9 @@ namespace Builder
 						}
 
 						prop = new PropertyItem("OptTargetList", strOptimizeFields, 3, "property.hidden");
-						prop.SetDisplayName("OptTargetList");
+						prop.Caption = "OptTargetList";
 						prop.SortIndex = 310;
-						prop.SetValue(strOptimizeFields);
+						prop.Value = strOptimizeFields;
 						list.Add(prop);
 					}
 
@@ -989,8 +989,8 @@ namespace Builder
 					if (optimizationAlgorithm != OptimizationAlgorithm.BruteForce)
 					{
 						prop = new PropertyItem("CycleLimit", cycleLimit, 0, "property.General");
-						prop.SetDisplayName(Localization2.Translate("builder.panel.properties.CycleLimit"));
-						prop.SetMinimum(1);
+						prop.Caption = Localization2.Translate("builder.panel.properties.CycleLimit");
+						prop.MinValue = 1;
 						prop.SortIndex = 320;
 						list.Add(prop);
 					}
@@ -1021,13 +1021,13 @@ namespace Builder
 						else if (prop.Name == "Crossover probability" ||
 							prop.Name == "Mutation probability" || prop.Name == "Part to move")
 						{
-							prop.SetMinimum(0);
-							prop.SetMaximum(1);
+							prop.MinValue = 0;
+							prop.MaxValue = 1;
 						}
 						else if (prop.Name == "Chromosomes count" || prop.Name == "Particles count")
 						{
-							prop.SetMinimum(1);
-							prop.SetMaximum(10000);
+							prop.MinValue = 1;
+							prop.MaxValue = 10000;
 						}
 					}
 
@@ -1082,23 +1082,23 @@ namespace Builder
 
 				ArrayList tmpProps = new ArrayList();
 				prop = new PropertyItem("Name", projModule.Name, 3, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Name"));
-				prop.SetCategory("1.Tech info");
+				prop.Caption = Localization2.Translate("builder.panel.properties.Name");
+				prop.Group = "1.Tech info";
 				prop.SortIndex = 10;
 				tmpProps.Add(prop);
 
 				string path = BuilderSettings.ShortenPath(projModule.FileName ?? String.Empty, 75);
 				prop = new PropertyItem("Path", path, 3, "property.General");
-				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Path"));
-				prop.SetCategory("1.Tech info");
+				prop.Caption = Localization2.Translate("builder.panel.properties.Path");
+				prop.Group = "1.Tech info";
 				prop.SortIndex = 20;
 				tmpProps.Add(prop);
 
 				if (projModule is ScriptProject)
 				{
 					prop = new PropertyItem("Language", ((ScriptProject)projModule).ModuleLanguage.ToString(), 3, "property.General");
-					prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Language"));
-					prop.SetCategory("1.Tech info");
+					prop.Caption = Localization2.Translate("builder.panel.properties.Language");
+					prop.Group = "1.Tech info";
 					prop.SortIndex = 30;
 					tmpProps.Add(prop);
 				}
@@ -1109,8 +1109,8 @@ namespace Builder
 					// type (the program's type override, as ProjectModule.GetOutputDirectoryPath uses
 					// it; the written IsExpert()/Expert is a type the program does not have).
 					prop = new PropertyItem("Type", ((ScriptProject)projModule).IsMacro ? ProjectType.Macros.ToString() : projModule.ModuleType.ToString(), 3, "property.General");
-					prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Type"));
-					prop.SetCategory("1.Tech info");
+					prop.Caption = Localization2.Translate("builder.panel.properties.Type");
+					prop.Group = "1.Tech info";
 					prop.SortIndex = 40;
 					tmpProps.Add(prop);
 				}
@@ -1160,19 +1160,19 @@ namespace Builder
 							ArrayList ISkoPro = new ArrayList();
 
 							prop = new PropertyItem("ISPeriod", (int)isPeriod.TotalDays, 0, "property.General");
-							prop.SetDisplayName(Localization2.Translate("builder.panel.properties.IS period (days)"));
-							prop.SetMinimum(1);
-							prop.SetMaximum(1000);
+							prop.Caption = Localization2.Translate("builder.panel.properties.IS period (days)");
+							prop.MinValue = 1;
+							prop.MaxValue = 1000;
 							prop.SortIndex = 340;
-							prop.SetCategory("1.Data range");
+							prop.Group = "1.Data range";
 							ISkoPro.Add(prop);
 
 							prop = new PropertyItem("OSPeriod", (int)osPeriod.TotalDays, 0, "property.General");
-							prop.SetDisplayName(Localization2.Translate("builder.panel.properties.OS period (days)"));
-							prop.SetMinimum(1);
-							prop.SetMaximum(1000);
+							prop.Caption = Localization2.Translate("builder.panel.properties.OS period (days)");
+							prop.MinValue = 1;
+							prop.MaxValue = 1000;
 							prop.SortIndex = 350;
-							prop.SetCategory("1.Data range");
+							prop.Group = "1.Data range";
 							ISkoPro.Add(prop);
 
 							for (int i = 0; i < ISkoPro.Count; i++)

@@ -1398,27 +1398,27 @@ namespace Builder
 				// Header fields use sort indexes 50 to 90 in steps of 10, so they keep this order
 				// in the property list.
 				PropertyItem author = new PropertyItem(abModule.Name + ":Author", abModule.Author, 3, moduleOptionsGroup);
-				author.SetDisplayName(Localization2.Translate("builder.mainform.author"));
+				author.Caption = Localization2.Translate("builder.mainform.author");
 				author.SortIndex = 50;
 				result.Add(author);
 
 				PropertyItem commets = new PropertyItem(abModule.Name + ":Comments", abModule.Comments, 3, moduleOptionsGroup);
-				commets.SetDisplayName(Localization2.Translate("builder.mainform.comments"));
+				commets.Caption = Localization2.Translate("builder.mainform.comments");
 				commets.SortIndex = 60;
 				result.Add(commets);
 
 				PropertyItem company = new PropertyItem(abModule.Name + ":Company", abModule.Company, 3, moduleOptionsGroup);
-				company.SetDisplayName(Localization2.Translate("builder.mainform.company"));
+				company.Caption = Localization2.Translate("builder.mainform.company");
 				company.SortIndex = 70;
 				result.Add(company);
 
 				PropertyItem copyright = new PropertyItem(abModule.Name + ":Copyright", abModule.Copyright, 3, moduleOptionsGroup);
-				copyright.SetDisplayName(Localization2.Translate("builder.mainform.copyrights"));
+				copyright.Caption = Localization2.Translate("builder.mainform.copyrights");
 				copyright.SortIndex = 80;
 				result.Add(copyright);
 
 				PropertyItem version = new PropertyItem(abModule.Name + ":Version", abModule.Version, 3, moduleOptionsGroup);
-				version.SetDisplayName(Localization2.Translate("builder.mainform.version"));
+				version.Caption = Localization2.Translate("builder.mainform.version");
 				version.SortIndex = 90;
 				result.Add(version);
 			}
@@ -1900,7 +1900,7 @@ namespace Builder
 				ArrayList properties = ((PropertyHelper)strategy).Properties;
 				PropertyItem mode = PropertyItem.Find(properties, "Mode");
 				if (mode != null)
-					mode.SetValue(Localization2.Translate("<strategy_setup_scr_mode>2"));
+					mode.Value = Localization2.Translate("<strategy_setup_scr_mode>2");
 				if (DialogService.ShowEditDialog(new ObjectEditRequest(properties, strategy, EditMode.Setup)))
 				{
 					Core2.AppContext.Instance.AccountData.StartStrategy(strategy, symbol, period, 1);

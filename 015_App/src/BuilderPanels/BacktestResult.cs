@@ -280,7 +280,7 @@ public partial class BacktestResult : IPerformItems
         this.barsProcessed = strat.BarsProcessed;
         this.moduleFileName = moduleFileName;
         this.target = target;
-        this.createdTime = Utils.Now();
+        this.createdTime = Utils.ServerTime;
         this.optimizingTime = OptimizingTime;
         this.optimizationIndex = optIndex;
         this.parameters = new ArrayList(parameters);
@@ -407,7 +407,7 @@ public partial class BacktestResult : IPerformItems
         string name = Path.GetFileNameWithoutExtension(scriptPath);
         // Dots replace colons in the time because colons are not allowed in Windows file names,
         // e.g. "12.03.24 14.05.09 3" followed by the counter.
-        string time = Utils.Now().ToString("dd.MM.yy HH.mm.ss f");
+        string time = Utils.ServerTime.ToString("dd.MM.yy HH.mm.ss f");
         // The counter is appended after the time, which has only tenth-of-second resolution, so
         // two results saved in the same tenth still get distinct names within one process. It is a
         // plain static increment without locking.

@@ -272,7 +272,7 @@ namespace BuilderPanels
             catch (Exception vE)
             {
                 // A failure is only logged, and the panel stays in whatever state it reached.
-                Utils.LogError(vE, "Editor::ctor");
+                Utils.LogException(vE, "Editor::ctor");
             }
         }
 
@@ -2065,7 +2065,7 @@ namespace BuilderPanels
             {
                 Controls2.ColoredPanel vControl = separators[io];
 
-                vControl.Borders.SetTopColor(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
+                vControl.Borders.TopColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
                 vControl.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
             }
 

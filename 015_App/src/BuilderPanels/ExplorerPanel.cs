@@ -170,7 +170,7 @@ namespace BuilderPanels
 
 		private void ClearTree()
 		{
-			treeView.Nodes.ClearAll();
+			treeView.Nodes.Clear();
 			addedBackupNames.Clear();
 		}
 
@@ -254,7 +254,7 @@ namespace BuilderPanels
 				// Drawing stays suspended between clearing and refilling so the empty tree is
 				// never painted; an exception skips the resume line.
 				treeView.IsDrawingSuspended = true;
-				treeView.Nodes.ClearAll();
+				treeView.Nodes.Clear();
 				treeView.Nodes.AddRange(list.ToArray());
 				SelectNodeByPath(reselectNode);
 				treeView.IsDrawingSuspended = false;
@@ -762,7 +762,7 @@ namespace BuilderPanels
 				}
 				catch (Exception exception)
 				{
-					Utils.LogError(exception, "Error during connection");
+					Utils.LogException(exception, "Error during connection");
 					MessageBox.Show(exception.Message, global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 			}
@@ -800,7 +800,7 @@ namespace BuilderPanels
 			}
 			catch (Exception exception)
 			{
-				Utils.LogError(exception, "Error during connection");
+				Utils.LogException(exception, "Error during connection");
 				MessageBox.Show(exception.Message, global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}

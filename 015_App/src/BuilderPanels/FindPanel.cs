@@ -153,11 +153,11 @@ namespace BuilderPanels
 			if (this.findLabel == null) return;
 			this.topSeparatorPanel.Borders.BottomColor = this.replaceSeparatorPanel.Borders.BottomColor = this.bottomSeparatorPanel.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
 			Color topColor;
-			this.bottomSeparatorPanel.Borders.SetTopColor(topColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
-			this.replaceSeparatorPanel.Borders.SetTopColor(topColor);
-			this.topSeparatorPanel.Borders.SetTopColor(topColor);
+			this.bottomSeparatorPanel.Borders.TopColor = topColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
+			this.replaceSeparatorPanel.Borders.TopColor = topColor;
+			this.topSeparatorPanel.Borders.TopColor = topColor;
 			buttonPanel.BackColor = Color.Transparent;
-			buttonPanel.Borders.SetTopColor(AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor);
+			buttonPanel.Borders.TopColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor;
 			buttonPanel.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 			tabStrip.ThemeChanged();
 			tabStrip.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;

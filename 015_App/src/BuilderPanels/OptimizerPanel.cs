@@ -748,7 +748,7 @@ namespace BuilderPanels
                     }
                 }
 
-                string text2 = "OptimizeItem_" + Utils.Now().ToString("dd_MMM_yyyy_(HH_mm_ss)");
+                string text2 = "OptimizeItem_" + Utils.ServerTime.ToString("dd_MMM_yyyy_(HH_mm_ss)");
                 ResultViewDialog.ShowList(list, false, text2);
             }
             catch (Exception ex)
@@ -2111,7 +2111,7 @@ namespace BuilderPanels
                     return;
                 }
 
-                string resultPath = "OptimizeItem_" + Utils.Now().ToString("dd_MMM_yyyy_(HH_mm_ss)");
+                string resultPath = "OptimizeItem_" + Utils.ServerTime.ToString("dd_MMM_yyyy_(HH_mm_ss)");
                 ResultsFileDialog.Run(list, resultPath, false);
             }
             catch (Exception ex)
@@ -2129,7 +2129,7 @@ namespace BuilderPanels
             try
             {
                 List<OptimizationRow> list = new List<OptimizationRow>();
-                string resultPath = "OptimizeItem_" + Utils.Now().ToString("dd_MMM_yyyy_(HH_mm_ss)");
+                string resultPath = "OptimizeItem_" + Utils.ServerTime.ToString("dd_MMM_yyyy_(HH_mm_ss)");
                 if (ResultsFileDialog.Run(list, resultPath, true) == DialogResult.OK)
                 {
                     resultsTable.ResetRows();

@@ -217,12 +217,12 @@ namespace BuilderPanels
 		{
 			if (message == null || FeatureToggles == null || PositionStore == null)
 			{
-				Utils.Dump("BuilderOrdersPanel::AddOrderEvent::Reason:message == null || FApp == null || quickTable == null");
+				Utils.DebugPrint("BuilderOrdersPanel::AddOrderEvent::Reason:message == null || FApp == null || quickTable == null");
 				return;
 			}
 			if (currentPerformItems == null || currentPerformItems.BusinessObject == null || ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache == null)
 			{
-				Utils.Dump("BuilderOrdersPanel::AddOrderEvent::Reason:currentPerformItems == null || currentPerformItems.AccountValue == null || currentPerformItems.AccountValue.DataCache == null");
+				Utils.DebugPrint("BuilderOrdersPanel::AddOrderEvent::Reason:currentPerformItems == null || currentPerformItems.AccountValue == null || currentPerformItems.AccountValue.DataCache == null");
 				return;
 			}
 

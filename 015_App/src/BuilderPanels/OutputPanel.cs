@@ -294,7 +294,7 @@ namespace BuilderPanels
             }
 
             WriteOutput("------ " + Charting.Localization2.Translate(buildedText) + " " + Charting.Localization2.Translate("builder.Output.Module:") + " " + ((BuildModule)sender).Name + ", " +
-                Charting.Localization2.Translate("builder.Output.Time:") + " " + Utils.Now().ToLongTimeString() + " ------");
+                Charting.Localization2.Translate("builder.Output.Time:") + " " + Utils.ServerTime.ToLongTimeString() + " ------");
         }
 
         private void OnBuildStarted(object sender, EventArgs e)
@@ -311,7 +311,7 @@ namespace BuilderPanels
                 WriteOutput("");
                 WriteOutput("");
                 WriteOutput("------ " + Charting.Localization2.Translate("builder.Output.Compiling started:") + " " + Charting.Localization2.Translate("builder.Output.Module:") + " " + name + ", " +
-                    Charting.Localization2.Translate("builder.Output.Time:") + " " + Utils.Now().ToLongTimeString() + " ------");
+                    Charting.Localization2.Translate("builder.Output.Time:") + " " + Utils.ServerTime.ToLongTimeString() + " ------");
                 WriteOutput(Charting.Localization2.Translate("builder.mainform.compiling") + " " + name + "...");
             }
         }

@@ -133,12 +133,12 @@ namespace ChartControls
             foreach (TableRow row in quickTable.Rows)
             {
                 PropertyItem Properties = new PropertyItem();
-                Properties.SetCategory("property.Fibonacci");
+                Properties.Group = "property.Fibonacci";
                 FibonacciTableItem item = (FibonacciTableItem)row.Item;
                 // The level key becomes the property name, which LoadFibonacciProperties parses
                 // back into the level number.
-                Properties.SetName(item.LevelEntry.Key);
-                Properties.SetValue(item.Options);
+                Properties.Name = item.LevelEntry.Key;
+                Properties.Value = item.Options;
                 fibProperties.Add(Properties);
             }
             arrayProperties.AddRange(fibProperties);

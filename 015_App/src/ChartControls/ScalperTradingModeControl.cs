@@ -165,7 +165,7 @@ namespace ChartControls {
 				Bindings2.ComboBoxHelper.SelectValue(modeComboBox, CurrentModel.ScalperTradingModelType);
 				Bindings2.ComboBoxHelper.SelectValue(cbLevelOffsetLimit, CurrentModel.ScalperLevelOffsetLimitType);
 				Bindings2.ComboBoxHelper.SelectValue(cbVolumeOffsetLimit, CurrentModel.ScalperVolumeOffsetLimitType);
-				offsetLimitPrice.SetOffset(CurrentModel.LimitOffset);
+				offsetLimitPrice.Ticks = CurrentModel.LimitOffset;
 				offsetNumeric.SetValue(offsetLimitPrice.GetPriceOffset());
 				volumeNumeric.SetValue((decimal)CurrentModel.Volume);
 
@@ -195,7 +195,7 @@ namespace ChartControls {
 					CurrentModel.ScalperOrderType = ScalperOrderType.Buy;
 					Bindings2.ComboBoxHelper.SelectValue(cbVolumeBuySell, CurrentModel.ScalperOrderType);
 					Bindings2.ComboBoxHelper.SelectValue(cbLevelOffsetLimit, CurrentModel.ScalperLevelOffsetLimitType);
-					offsetLimitPrice.SetOffset(CurrentModel.LimitOffset);
+					offsetLimitPrice.Ticks = CurrentModel.LimitOffset;
 					offsetNumeric.SetValue(offsetLimitPrice.GetPriceOffset());
 				} else {
 					cbVolumeBuySell.Visible = false;
@@ -286,7 +286,7 @@ namespace ChartControls {
 						// After a buy or sell change, the level combo and the offset are reloaded
 						// from the model.
 						Bindings2.ComboBoxHelper.SelectValue(cbLevelOffsetLimit, CurrentModel.ScalperLevelOffsetLimitType);
-						offsetLimitPrice.SetOffset(CurrentModel.LimitOffset);
+						offsetLimitPrice.Ticks = CurrentModel.LimitOffset;
 						offsetNumeric.SetValue(offsetLimitPrice.GetPriceOffset());
 					}
 				}

@@ -31,11 +31,5 @@ namespace ControlLayout
         /// the buttons, the one place the message box lays it out.
         /// </summary>
         public bool CheckboxPosition { get; set; }
-
-        /// <summary>Shows the box (modal or not, over the owner) and starts its count (ShowCounterDialog).</summary>
-        public DialogResult ShowMessageBox(bool modal, Form owner)
-        {
-            return ShowCounterDialog(modal, owner);
-        }
     }
 }

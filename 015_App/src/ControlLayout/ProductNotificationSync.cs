@@ -85,13 +85,13 @@ namespace ControlLayout
                 // Blocks until the types load. If there are types but none are active, the
                 // checkbox falls back to false.
                 List<Products.ProductSetting> types = Cache.GetTypesAsync(product.GetId()).Result;
-                dynProperty.SetValue(true);
+                dynProperty.Value = true;
                 if (types.Count > 0)
                 {
                     types = AccountPerformance.MassAlertsForm.checkActiveTypes(types);
                     if (types.Count == 0)
                     {
-                        dynProperty.SetValue(false);
+                        dynProperty.Value = false;
                     }
                 }
             }

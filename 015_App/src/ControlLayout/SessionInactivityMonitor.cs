@@ -291,7 +291,7 @@ namespace ControlLayout
 
                 var result = MessageBoxHelper.ShowWithFocus(message, caption, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.None, true, null, null, true, "", DialogFlags.None) == DialogResult.Yes; // (the message box's ten-argument form)
 
-                mainProperty.SetValue(result);
+                mainProperty.Value = result;
             }
             
             // Always false. The value is set through SetValue above, not through the return value.
@@ -357,7 +357,7 @@ namespace ControlLayout
 
                 // Modal call. OK means sign out; Cancel, the 30 value passed above, or closing in
                 // another way keeps the session.
-                var result = timeoutDialog.ShowMessageBox(true, owner);
+                var result = timeoutDialog.ShowCounterDialog(true, owner);
 
                 if (result == DialogResult.OK)
                 {
@@ -416,11 +416,10 @@ namespace ControlLayout
         {
             var handler = new BrokerResponses.VendorRequest();
             var information = new VendorMessaging.InformationMessage(VendorMessaging.InformationMessageKind.Notification);
-            information.SetContents(
-                new List<InformationMessageContent>
+            information.Contents = new List<InformationMessageContent>
                 {
                     new InformationMessageContent {code = message}
-                });
+                };
             handler.AddMessage(information);
 
             // Sending is skipped without an error when there is no cache or vendor connection.

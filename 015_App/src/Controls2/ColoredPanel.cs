@@ -34,11 +34,6 @@ namespace Controls2
                 get { return bottomColor; }
                 set { bottomColor = value; owner.Invalidate(); }
             }
-
-            public void SetTopColor(Color color)
-            {
-                TopColor = color;
-            }
         }
 
         public ColoredPanel()

@@ -40,11 +40,6 @@ namespace Controls2
                 Invalidate();
         }
 
-        public void SetMaximum(int maximum)
-        {
-            Maximum = maximum;
-        }
-
         protected override void OnPaint(PaintEventArgs e)
         {
             // Reached only with ShowText (UserPaint): the bar, its filled part and the percentage.

@@ -51,8 +51,6 @@ namespace Core2
 
         public void SetOrderType(int value) { orderType = value; }
 
-        public void SetTimeInForce(int value) { timeInForce = value; }
-
         public void SetCommission(double? value) { commission = value; }
 
         public void SetTrailingPercent(double? value) { trailingPercent = value; }

@@ -32,8 +32,8 @@ namespace DebugVisualization
             else if (val is Double || val is Decimal)
             {
                 p = new ConnectionField(k, val, 1, "property.General");
-                p.SetIncrement(0.01);
-                p.SetDecimalPlaces(2);
+                p.Increment = 0.01;
+                p.DecimalPlaces = 2;
             }
             else if (val is string)
             {
@@ -60,22 +60,22 @@ namespace DebugVisualization
                 // Probabilities are bounded to the closed range 0 to 1.
                 case "Mutation probability":
                 case "Crossover probability":
-                    p.SetMinimum(0);
-                    p.SetMaximum(1);
+                    p.MinValue = 0;
+                    p.MaxValue = 1;
                     break;
                 // Keys are matched by exact display text; a renamed setting loses its bounds
                 // silently.
                 case "Chromosomes count":
-                    p.SetMinimum(3);
-                    p.SetMaximum(999);
+                    p.MinValue = 3;
+                    p.MaxValue = 999;
                     break;
                 case "Particles count":
-                    p.SetMinimum(2);
-                    p.SetMaximum(999);
+                    p.MinValue = 2;
+                    p.MaxValue = 999;
                     break;
                 case "Maximum of iterations":
-                    p.SetMinimum(1);
-                    p.SetMaximum(9999);
+                    p.MinValue = 1;
+                    p.MaxValue = 9999;
                     break;
             }
 

@@ -7,10 +7,5 @@ namespace Forms2
     /// </summary>
     public class CheckBoxHost : AdvancedControls.AdvancedCheckBox
     {
-        /// <summary>Draws the text in this colour (Color.Empty: the theme's colour).</summary>
-        public void SetForeColor(Color color)
-        {
-            CustomColor = color;
-        }
     }
 }

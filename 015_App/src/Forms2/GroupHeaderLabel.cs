@@ -7,10 +7,5 @@ namespace Forms2
     /// </summary>
     public class GroupHeaderLabel : Label
     {
-        /// <summary>Names the label (the settings form names it after its group's key).</summary>
-        public void SetName(string name)
-        {
-            Name = name;
-        }
     }
 }

@@ -13,11 +13,6 @@ namespace Forms2
             MarqueeAnimationSpeed = 30;
         }
 
-        public void SetStyle(ProgressBarStyle style)
-        {
-            Style = style;
-        }
-
         /// <summary>The border the form asks for; the bar keeps the system progress bar's own frame.</summary>
         public BorderStyle BorderStyle { get; set; }
     }

@@ -35,11 +35,6 @@ namespace IpoCalendar
             filtered.Clear();
         }
 
-        public void Clear()
-        {
-            RemoveCollection();
-        }
-
         /// <summary>
         /// Keeps the entries whose exchange is one of the checked exchanges; a null list keeps all.
         /// </summary>

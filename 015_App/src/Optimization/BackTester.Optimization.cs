@@ -211,7 +211,7 @@ namespace Optimization
             // 10 minutes is 25 %, so (100 - 25) * 10 / 25 = 30 minutes remain. At 0 % no estimate
             // is produced.
             double e = (double)b / (double)totalIterations * 100;
-            DateTime f = Utils.Now();
+            DateTime f = Utils.ServerTime;
             BackTestingProgressInfo g;
             if (e != 0)
             {
@@ -247,11 +247,11 @@ namespace Optimization
             {
                 TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Optimization started..."));
                 RaiseProgress(new BackTestingProgressInfo(0) { OptimizationCurrentIteration = "0", OptimizationTotalIteration = totalIterations.ToString() });
-                optimizationStartTicks = Utils.Now().Ticks;
+                optimizationStartTicks = Utils.ServerTime.Ticks;
                 bool isOk = optimizer.TryStartOptimization(algo, td);
                 TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Optimization finished.") + " " +
                     Charting.Localization2.Translate("builder.Processing time") + ": " +
-                    Utils.FormatTimeSpan(Utils.Now() - startTime, TimePeriodsStringFormat.SHORT_ALL_PERIODS));
+                    Utils.FormatTimeSpan(Utils.ServerTime - startTime, TimePeriodsStringFormat.SHORT_ALL_PERIODS));
                 RaiseProgress(new BackTestingProgressInfo(0) { OptimizationCurrentIteration = totalIterations.ToString(), OptimizationTotalIteration = totalIterations.ToString() });
                 return isOk;
             }
@@ -375,7 +375,7 @@ namespace Optimization
                     return false;
                 }
                 // GetOptimizationElapsedTicks measures from here, after the periods are built.
-                optimizationStartTicks = Utils.Now().Ticks;
+                optimizationStartTicks = Utils.ServerTime.Ticks;
                 bool isOk = this.walkForward.RunWalkForward(algo, td, periods);
                 TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Walk Forward testing finished."));
                 if (!isOk)
@@ -404,7 +404,7 @@ namespace Optimization
         /// </summary>
         internal long GetOptimizationElapsedTicks()
         {
-            return Utils.Now().Ticks - optimizationStartTicks;
+            return Utils.ServerTime.Ticks - optimizationStartTicks;
         }
     }
 }

@@ -747,7 +747,7 @@ namespace Optimization
                         }
                     }
                 }
-                startTime = Utils.Now();
+                startTime = Utils.ServerTime;
                 if (testData == null || testData.Items.Count == 0)
                 {
                     ShowMessage(Charting.Localization2.Translate("builder.NotEnoughData"), PlacementInfo.ErrorCaption());
@@ -804,7 +804,7 @@ namespace Optimization
                         {
                             strat.GetInstruments().Add(addingCashItem.InstrumentDescription);
                         }
-                        var cx = testerQuoteCache[instr, strat.TimeFrameInfo.With(addingCashItem.GetPeriod(), testData.Items[i].HistoryType)];
+                        var cx = testerQuoteCache[instr, strat.TimeFrameInfo.With(addingCashItem.Period, testData.Items[i].HistoryType)];
                         cx.Clear();
                         cx.PotentiallyBigData = addingCashItem.PotentiallyBigData;
                         resultData.PotentiallyBigData |= addingCashItem.PotentiallyBigData;
@@ -956,7 +956,7 @@ namespace Optimization
                     StartTestRun(false);
                 }
 
-                string processingTime = Utils.FormatTimeSpan(Utils.Now() - startTime,
+                string processingTime = Utils.FormatTimeSpan(Utils.ServerTime - startTime,
                     TimePeriodsStringFormat.SHORT_ALL_PERIODS);
                 // An empty formatted time is shown as "1s".
                 if (string.IsNullOrEmpty(processingTime))
@@ -1216,7 +1216,7 @@ namespace Optimization
                 // run.
                 anotherSessionQuotes = 0;
                 var quoteGeneratorInfo = new QuoteGeneratorInfo(dataRequest.getRootFail(), settings.GetClock());
-                lastUiUpdate = Utils.Now();
+                lastUiUpdate = Utils.ServerTime;
                 lastProcessedQuotes = 0;
                 var tradeServerEmulator = ((IEmulatorHost)(object)vendor).GetTradeServerEmulator();
                 // Without an emulator, nothing is replayed and FinalizeTestRun is not called.
@@ -1696,7 +1696,7 @@ namespace Optimization
                 bool autoMode =
                     testUnitStrategy.RuntimeMode == ExecutionMode.RealTime ||
                     this.ShouldUpdateOnQuote(testUnitStrategy);
-                DateTime initTime = Utils.Now();
+                DateTime initTime = Utils.ServerTime;
                 testUnitStrategy.StatusEnd = initTime;
                 // A strategy that never started, because no in-session quote of its own instrument
                 // reached it, gets one more pack from the generator and Init(false). Stop and the
@@ -1785,7 +1785,7 @@ namespace Optimization
         /// </summary>
         private void UpdateProgress(TradingStrategy testUnitStrategy)
         {
-            DateTime a = Utils.Now();
+            DateTime a = Utils.ServerTime;
             int b = testUnitStrategy.QuotesProcessed;
             double d = (b + (double)anotherSessionQuotes) / totalQuotes * 100;
             int e = (int)d;
@@ -2188,7 +2188,7 @@ namespace Optimization
         /// </summary>
         private void ProcessUiEvents()
         {
-            DateTime now = Utils.Now();
+            DateTime now = Utils.ServerTime;
             if (lastUiUpdate.AddMilliseconds(2000.0) < now)
             {
                 Application.DoEvents();
@@ -2690,7 +2690,7 @@ namespace Optimization
                     // skipped.
                     if (history.FirstOrDefault(x =>
                         addingHistoryItem.InstrumentDescription == x.InstrumentDescription &&
-                        addingHistoryItem.GetPeriod() == x.GetPeriod() &&
+                        addingHistoryItem.Period == x.Period &&
                         addingHistoryItem.HistoryType == x.HistoryType) != null)
                     {
                         continue;
@@ -2707,7 +2707,7 @@ namespace Optimization
                     var cache = TradeHistory.TradeApplication.TradePanel.TradeManager.GetQuoteCache(RouteNames.TESTER.ToString());
                     foreach (var h in histories)
                     {
-                        if (item.TimeFrameInfo.Period == h.GetPeriod() &&
+                        if (item.TimeFrameInfo.Period == h.Period &&
                             item.Instrument.DefaultChartHistoryType == h.HistoryType)
                         {
                             nogChart = h;
@@ -2830,7 +2830,7 @@ namespace Optimization
             {
                 return new CashItem[] { firstHistory };
             }
-            if (historyType == 4 || firstHistory.GetPeriod() == 0)
+            if (historyType == 4 || firstHistory.Period == 0)
             {
                 var additionalHistory = LoadHistory(item, info, 1000, md, quoteCashe, ins, startTime, stopTIme, customTimeRange, daysCount, LoadingHistoryProgress); //get quotes
                 var tradesHistory = LoadHistory(item, info, 1, md, quoteCashe, ins, startTime, stopTIme, customTimeRange, daysCount, LoadingHistoryProgress); //get trades

@@ -149,7 +149,7 @@ namespace Optimization {
 						string alias = PropertyHelper.GetInputPrefix(optimizedParameter);
 						PropertyItem propertyItem = PropertyItem.Find(arrayList, alias);
 						if (propertyItem != null) {
-							propertyItem.SetValue(optimizedParameter.Value);
+							propertyItem.Value = optimizedParameter.Value;
 						}
 					}
 					TestThread testThread = new TestThread {

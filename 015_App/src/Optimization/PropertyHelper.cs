@@ -74,7 +74,7 @@ namespace Optimization
                             break;
                     }
                 }
-                item.SetDisplayName(input.GetDisplayName());
+                item.Caption = input.GetDisplayName();
                 list.Add(item);
             }
             return list;

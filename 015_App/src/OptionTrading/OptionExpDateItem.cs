@@ -282,7 +282,7 @@ namespace OptionTrading
 			// Days to expiry count the expiry day itself, so an option expiring today gets 1, not
 			// 0. Casting TotalDays to int truncates toward zero, so a partial day left adds
 			// nothing.
-			int num2 = (int)(this.expDateSerieInfo.Date - Utils.Now()).TotalDays + 1;
+			int num2 = (int)(this.expDateSerieInfo.Date - Utils.ServerTime).TotalDays + 1;
 			double num3 = BlackScholes.ImpliedVolatility(this.putCall == 0, 0.0, underlyingPrice, num, num2, markPrice, this.OpenInterest);
 			// Volatility comes first because every Greek below takes it as input. When it cannot
 			// be solved, the remaining calls are skipped and all six values stay NaN.
@@ -305,7 +305,7 @@ namespace OptionTrading
 			case 0:
 				return this.itemId;
 			case 1:
-				return Utils.__n36e2799ffcc205e2cf9af2ae(this.LastPrice, 0.0);
+				return Utils.ValueOrDefault(this.LastPrice, 0.0);
 			case 2:
 				return this.CalculateGreeks().Item1;
 			case 3:
@@ -328,13 +328,13 @@ namespace OptionTrading
 			case 4:
 				return this.CalculateGreeks().Item3;
 			case 5:
-				return Utils.__n36e2799ffcc205e2cf9af2ae(this.Ask, 0.0);
+				return Utils.ValueOrDefault(this.Ask, 0.0);
 			case 6:
-				return Utils.__n36e2799ffcc205e2cf9af2ae(this.Bid, 0.0);
+				return Utils.ValueOrDefault(this.Bid, 0.0);
 			case 7:
-				return Utils.__n36e2799ffcc205e2cf9af2ae(this.AskSize, 0.0);
+				return Utils.ValueOrDefault(this.AskSize, 0.0);
 			case 8:
-				return Utils.__n36e2799ffcc205e2cf9af2ae(this.BidSize, 0.0);
+				return Utils.ValueOrDefault(this.BidSize, 0.0);
 			case 9:
 				return this.CalculateGreeks().Item2;
 			case 10:
@@ -344,11 +344,11 @@ namespace OptionTrading
 			case 12:
 				return this.OpenInterest;
 			case 13:
-				return Utils.__n36e2799ffcc205e2cf9af2ae(this.Volume, 0.0);
+				return Utils.ValueOrDefault(this.Volume, 0.0);
 			case 14:
 				return this.akip;
 			case 15:
-				return Utils.__n36e2799ffcc205e2cf9af2ae(this.MonetaryValue, 0.0);
+				return Utils.ValueOrDefault(this.MonetaryValue, 0.0);
 			case 16:
 				return this.CalculateGreeks().Item6;
 			case 17:
@@ -403,7 +403,7 @@ namespace OptionTrading
 				return "---";
 			}
 			// The number of decimals depends on the value itself, between 2 and 4.
-			return InstrumentFormatter.__n517f90cf668437fd0e2ffde0(greek, Utils.getPrecision(greek, 2, 4));
+			return InstrumentFormatter.__n517f90cf668437fd0e2ffde0(greek, Utils.GetDecimalPlaces(greek, 2, 4));
 		}
 
 		public virtual string getColumnLabel(int column, out object value)

@@ -102,7 +102,7 @@ namespace OptionTrading
 			{
 				try
 				{
-					DateTime today = Utils.Now().Date;
+					DateTime today = Utils.ServerTime.Date;
 					ExpirationSeriesInfo nearest = option.GetAllExpDates()?.Where(d => d.Date.Date >= today).OrderBy(d => d.Date).FirstOrDefault();
 					if (nearest != null)
 					{

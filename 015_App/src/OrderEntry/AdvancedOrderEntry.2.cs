@@ -93,7 +93,7 @@ namespace OrderEntry
             this.AccountList.MaximumSize = Size.Empty;
             // Silent mode is set before the quantity style and other inputs are wired, which keeps
             // setup from raising order-state notifications.
-            this.OrderEntryState.SetSilentMode(true);
+            this.OrderEntryState.SilentGroupOrder = true;
             this.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
             this.UpdateQuantityStyle(DefaultValueUpdate.None, false);
             this.lotsInput.IsQuantityEnabled = true;

@@ -72,7 +72,7 @@ namespace OrderEntry
             // ReceivedPrice holds the stop price; 0 stands for no stop price.
             mp.SetStopPrice((double)(ReceivedPrice ?? 0));
             mp.SetOrderType(OrderEntryState.OrderType);
-            mp.SetTimeInForce(OrderEntryState.TimeInForce);
+            mp.TimeInForce = OrderEntryState.TimeInForce;
             mp.SetCommission(commissionControl?.CommissionValue);
             mp.SetTrailingPercent(TrailingPercent);
             mp.SetOrderGroup(OrderEntryState.GetOrderGroup());

@@ -168,7 +168,7 @@ namespace OrderEntry
                         var savedProp = PropertyItem.Find(advancedParamSet.AdvancedParams, prop.Name);
                         if (savedProp != null)
                         {
-                            prop.SetValue(savedProp.Value);
+                            prop.Value = savedProp.Value;
                             prop.CustomState = savedProp.CustomState;
                             prop.CustomData = savedProp.CustomData;
                         }
@@ -451,7 +451,7 @@ namespace OrderEntry
             try
             {
                 var instrument = SelectedSymbol;
-                OrderEntryState.SetInstrument(instrument);
+                OrderEntryState.Instrument = instrument;
 
                 // Amount is reset so only the quantity set below defines order size.
                 OrderEntryState.SetAmount(0);
@@ -469,7 +469,7 @@ namespace OrderEntry
                     quantityMarket /= instrument.LotSize;
                 }
 
-                OrderEntryState.SetQuantity(quantityBase);
+                OrderEntryState.Quantity = quantityBase;
 
                 if (lotsInput != null) 
                     OrderEntryState.SetQuickLot(lotsInput.IsQuickLot);
@@ -477,20 +477,20 @@ namespace OrderEntry
                 // read.
                 lotsInput.KillClickUpdates();
 
-                OrderEntryState.SetDisclosedQuantity(quantityMarket);
+                OrderEntryState.DisplayAmount = quantityMarket;
 
-                OrderEntryState.SetPrice(advancedOrderType.GetPriceValue(OrderTypeAdvancedParams));
-                OrderEntryState.SetStopPrice(global::OrderTypes.OrderTypeBase.GetPropertyValue(advancedParamList, "StopPrice"));
+                OrderEntryState.Price = advancedOrderType.GetPriceValue(OrderTypeAdvancedParams);
+                OrderEntryState.StopPrice = global::OrderTypes.OrderTypeBase.GetPropertyValue(advancedParamList, "StopPrice");
 
 
                 // Trailing offset is set only for trailing stop orders and cleared otherwise, so a
                 // previous order's offset cannot leak.
                 if (advancedOrderType.OrderTypeId == TrailingStopOrderType)
                 {
-                    OrderEntryState.SetTrailingOffset((double?)Utils.TicksFromRoundedOffset(instrument, SelectedAccount, Operation, (decimal)OrderEntryState.Price, true));
+                    OrderEntryState.TrailingStopPrice = (double?)Utils.TicksFromRoundedOffset(instrument, SelectedAccount, Operation, (decimal)OrderEntryState.Price, true);
                 }
                 else
-                    OrderEntryState.SetTrailingOffset(null);
+                    OrderEntryState.TrailingStopPrice = null;
 
                 // Spread Initialization
                 PropertyItem np = PropertyItem.Find(advancedParamList, "controls.SpreadControl.Spread");
@@ -542,19 +542,19 @@ namespace OrderEntry
                 Duration = tiffButtonList.SelectedItem != null ? (int)((Utils.ComboItem)tiffButtonList.SelectedItem).value : TifDay;
 
                 if (advancedOrderType != null)
-                    OrderEntryState.SetOrderType(advancedOrderType.OrderTypeId);
+                    OrderEntryState.OrderType = advancedOrderType.OrderTypeId;
 
                 // For AON orders the price entered on the form is replaced by the current quote
                 // price for the operation side.
                 if (OrderEntryState.OrderType == AonOrderType)
-                    OrderEntryState.SetPrice(OrderBuilder.GetSpreadPrice(OrderEntryState.Instrument,
+                    OrderEntryState.Price = OrderBuilder.GetSpreadPrice(OrderEntryState.Instrument,
                         Operation,
                         SelectedAccount,
-                        QuoteValid.ASK_BID_SIZE));
+                        QuoteValid.ASK_BID_SIZE);
                 if (_slTpPanel != null)
                     OrderEntryState.SetSlTp(_slTpPanel.GetSlTpHolder());
 
-                OrderEntryState.SetAdvancedParams(advancedParamList);
+                OrderEntryState.Legs = advancedParamList;
                 OrderEntryState.SetSlTpOffset(SlTpOffset);
                 OrderEntryState.SetOrderTag(_tagTextBox.Text);
 
@@ -727,7 +727,7 @@ namespace OrderEntry
             // default product type.
             if (prodTypes.Count == 0 || (prodTypes.Count == 1 && prodTypes[0] == ProductType.General))
             {
-                OrderEntryState.SetProductType(InstrumentFormatter.GetDefaultProductType(OrderEntryState.Instrument, SelectedAccount));
+                OrderEntryState.ProductType = InstrumentFormatter.GetDefaultProductType(OrderEntryState.Instrument, SelectedAccount);
                 this.UpdateControls();
                 return;
             }

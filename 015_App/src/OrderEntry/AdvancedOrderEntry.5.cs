@@ -355,7 +355,7 @@ namespace OrderEntry
                 {
                     // The model value is set first and the matching editor is then synced to it; a
                     // property with no editor gets only the model value.
-                    actualProp.SetValue(storedProp.Value);
+                    actualProp.Value = storedProp.Value;
                     AdvancedLayoutHelper.SetMainControlValue(actualProp, FindControlForParam(actualProp));
                 }
             }

@@ -678,13 +678,13 @@ namespace OrderEntry
 			TooltipManager.Instance().SetToolTip(positionSizingRiskNumeric.GetInputControl(), Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk.Tooltip"), false, false);
 			TooltipManager.Instance().SetToolTip(this.orderTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(powerOfAttorneyList, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(powerOfAttorneyLabel, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.Tooltip"), TooltipDirection2.LeftCenter, Rectangle.Empty, false, false);
+			TooltipManager.Instance().SetTooltip(powerOfAttorneyLabel, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.Tooltip"), TooltipDirection2.LeftCenter, Rectangle.Empty, false, false);
 			TooltipManager.Instance().SetToolTip(this.tiffButtonList, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(this.productTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.ProductType.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(this.disclosedQtyNumeric, Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(this.placeOrderButton, Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(this.cancelButton, Charting.Localization2.Translate("panel.newOrderEntry.cancelButton.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.careCommentTextBox, Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxTooltip"), TooltipDirection2.Default, Rectangle.Empty, false, false);
+			TooltipManager.Instance().SetTooltip(this.careCommentTextBox, Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxTooltip"), TooltipDirection2.Default, Rectangle.Empty, false, false);
 		}
     }
 }

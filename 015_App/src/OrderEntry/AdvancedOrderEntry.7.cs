@@ -56,7 +56,7 @@ namespace OrderEntry
 				}
 				catch (Exception e)
 				{
-					Utils.handleException(e, "NewStyleOrderEntryPanel::Properties");
+					Utils.LogException(e, "NewStyleOrderEntryPanel::Properties");
 				}
 				return result;
 			}
@@ -96,7 +96,7 @@ namespace OrderEntry
 			}
 			catch (Exception ex)
 			{
-				Utils.handleException(ex, "NewStyleOrderEntryPanel::callBack");
+				Utils.LogException(ex, "NewStyleOrderEntryPanel::callBack");
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace OrderEntry
 				}
 				catch (Exception ex)
 				{
-					Utils.handleException(ex, "NewStyleOrderEntryPanel::XmlSettingsTemplate(get)");
+					Utils.LogException(ex, "NewStyleOrderEntryPanel::XmlSettingsTemplate(get)");
 				}
 				return xmlElement;
 			}
@@ -137,7 +137,7 @@ namespace OrderEntry
 				}
 				catch (Exception ex)
 				{
-					Utils.handleException(ex, "NewStyleOrderEntryPanel::XmlSettingsTemplate(set)");
+					Utils.LogException(ex, "NewStyleOrderEntryPanel::XmlSettingsTemplate(set)");
 				}
 			}
 		}
@@ -196,7 +196,7 @@ namespace OrderEntry
 					}
 
 					if (advancedOrderType != null)
-						OrderEntryState.SetOrderType(advancedOrderType.OrderTypeId);
+						OrderEntryState.OrderType = advancedOrderType.OrderTypeId;
 				}
 				catch { }
 
@@ -399,7 +399,7 @@ namespace OrderEntry
 			PropertyItem priceItem = PropertyItem.Find(advancedParams, name);
 			// If the parameter is missing, no value is set, but the display helper is still called
 			// with null.
-			priceItem?.SetValue((double)price);
+			priceItem?.Value = (double)price;
 
 			AdvancedLayoutHelper.SetMainControlValue(priceItem, FindControlForParam(priceItem));
 		}
@@ -412,7 +412,7 @@ namespace OrderEntry
 		public void SetStopPrice(decimal price, ArrayList advancedParams)
 		{
 			PropertyItem priceItem = PropertyItem.Find(advancedParams, "StopPrice");
-			priceItem?.SetValue((double)price);
+			priceItem?.Value = (double)price;
 
 			AdvancedLayoutHelper.SetMainControlValue(priceItem, FindControlForParam(priceItem));
 		}

@@ -64,7 +64,7 @@ namespace OrderEntry
 				// Subscriptions of the old symbol are dropped before the instrument in the state
 				// is replaced. Subscribe further down re-subscribes for the new one.
 				Unsubscribe();
-				OrderEntryState.SetInstrument(SelectedSymbol);
+				OrderEntryState.Instrument = SelectedSymbol;
 				UpdateIsAllowTS();
 				if (lotsInput != null)
 				{
@@ -130,11 +130,11 @@ namespace OrderEntry
 				// A null account clears the login held in the order state.
 				if (SelectedAccount != null)
 				{
-					OrderEntryState.SetAccount(SelectedAccount.AccountLogin);
+					OrderEntryState.AccountName = SelectedAccount.AccountLogin;
 				}
 				else
 				{
-					OrderEntryState.SetAccount(null);
+					OrderEntryState.AccountName = null;
 				}
 				StartAsync();
 				RefreshOrderTypes();
@@ -239,7 +239,7 @@ namespace OrderEntry
 		{
 			// The quantity goes to the state, the submit panel and the margin calculator before
 			// any recalculation runs, so every recalculation sees the new amount.
-			OrderEntryState.SetQuantity(lotsInput.Amount);
+			OrderEntryState.Quantity = lotsInput.Amount;
 			StopLossValue = lotsInput.Quantity;
 			TrailingPercent = lotsInput.PercentValue;
 			if (submitPanel != null)
@@ -291,7 +291,7 @@ namespace OrderEntry
 				return;
 			}
 			com.TalnoNor.Trading.cache.ProductType productType = (com.TalnoNor.Trading.cache.ProductType)((ComboItem)productTypeComboBox.SelectedItem).value;
-			OrderEntryState.SetProductType(productType);
+			OrderEntryState.ProductType = productType;
 			if (submitPanel != null)
 			{
 				submitPanel.ProductType = productType;
@@ -346,7 +346,7 @@ namespace OrderEntry
 				return;
 			}
 			UpdateStopLimitTooltip();
-			OrderEntryState.SetOrderType(advancedOrderType.OrderTypeId);
+			OrderEntryState.OrderType = advancedOrderType.OrderTypeId;
 			if (_slTpPanel != null)
 				_slTpPanel.PriceType = advancedOrderType.OrderTypeId;
 			PopulateAdvancedControls();

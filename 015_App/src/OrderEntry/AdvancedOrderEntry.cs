@@ -373,7 +373,7 @@ namespace OrderEntry
             // assigned, so listeners see the operation as the builder stored it.
             set
             {
-                OrderEntryState.SetSide(value);
+                OrderEntryState.Side = value;
 #pragma warning disable RS0030 // Do not used banned APIs
                 OperationTypeChanged?.Invoke(OrderEntryState.Side);
 #pragma warning restore RS0030 // Do not used banned APIs
@@ -384,13 +384,13 @@ namespace OrderEntry
         public virtual int Duration
         {
             get { return OrderEntryState.TimeInForce; }
-            set { OrderEntryState.SetTif(value); }
+            set { OrderEntryState.TimeInForce = value; }
         }
 
         public virtual DateTime ExpireTime
         {
             get { return OrderEntryState.ExpireDate; }
-            set { OrderEntryState.SetExpireTime(value); }
+            set { OrderEntryState.ExpireDate = value; }
         }
 
         public decimal? ReceivedQuantity

@@ -58,7 +58,7 @@ namespace OrderEntry
 
                 // The group name is cleared first so that it stays empty when the lookup finds no
                 // user ids or no group.
-                OrderEntryState.SetGroupName(string.Empty);
+                OrderEntryState.GroupName = string.Empty;
 
                 string[] userIds = application.AccountGroups.GetGroupAccounts(selectedAccountGroup.ToString());
 
@@ -84,7 +84,7 @@ namespace OrderEntry
 
                         // The group name is recorded even when no member has an account, in which
                         // case the getter returns null.
-                        OrderEntryState.SetGroupName(selectedGroup.ToString());
+                        OrderEntryState.GroupName = selectedGroup.ToString();
                     }
                 }
 

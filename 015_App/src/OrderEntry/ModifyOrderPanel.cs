@@ -93,8 +93,8 @@ namespace OrderEntry
 			orderPosition = baseOrderPosition;
 			// The panel's order state holds the order's instrument and product type, as the new-order entry's holds its own.
 			OrderEntryState = new OrderBuilder(app);
-			OrderEntryState.SetInstrument(baseOrderPosition.GetInstrument());
-			OrderEntryState.SetProductType(baseOrderPosition.ProductCategory);
+			OrderEntryState.Instrument = baseOrderPosition.GetInstrument();
+			OrderEntryState.ProductType = baseOrderPosition.ProductCategory;
 			isPosition = baseOrderPosition is IPosition;
 			this.isByGroup = isByGroup;
 

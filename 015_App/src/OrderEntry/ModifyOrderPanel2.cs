@@ -639,7 +639,7 @@ namespace OrderEntry
                 // the label text.
                 Utils.CalculateSLTP(_modifyOrder.Symbol, out int _, out decimal bid, _modifyOrder.GetOrderType() == OrderTypeTrailingStop, _modifyOrder.GetTrailingDistance(), _modifyOrder.GetStopLoss(), _modifyOrder.GetTakeProfit(), _modifyOrder.GetStopLossOffset(), _modifyOrder.GetTakeProfitOffset(), _modifyOrder.Operation, default);
                 f = PropertyItem.Find(advancedParamList, "Tr. Stop Price");
-                f?.SetValue((double)bid);
+                f?.Value = (double)bid;
             }
             else if (_modifyOrder.GetOrderType() == OrderTypeStop)
             {
@@ -647,7 +647,7 @@ namespace OrderEntry
                 f = PropertyItem.Find(advancedParamList, _modifyOrder.IsActivatedLimit ? "Price" : "StopPrice");
                 if (f != null && !string.IsNullOrEmpty(marketPriceValue.Text))
                 {
-                    f.SetValue(double.Parse(marketPriceValue.Text));
+                    f.Value = double.Parse(marketPriceValue.Text);
                 }
             }
             else
@@ -657,7 +657,7 @@ namespace OrderEntry
                 {
                     if (double.TryParse(marketPriceValue.Text, out double price))
                     {
-                        f.SetValue(price);
+                        f.Value = price;
                     }
                 }
 
@@ -669,7 +669,7 @@ namespace OrderEntry
                     {
                         if (double.TryParse(marketPriceValue.Text, out double stopPrice))
                         {
-                            f.SetValue(stopPrice);
+                            f.Value = stopPrice;
                         }
                     }
                 }

@@ -101,7 +101,7 @@ namespace OrderEntry
                 orderRequest.SetPammGroup(IsByGroup);
                 orderRequest.SetProductType(((Position)this.position).ProductCategory);
                 // A missing or invalid open price is sent as 0.
-                orderRequest.SetOpenPrice(Utils.__n36e2799ffcc205e2cf9af2ae(((Position)this.position).GetOpenPrice(), 0d));
+                orderRequest.SetOpenPrice(Utils.ValueOrDefault(((Position)this.position).GetOpenPrice(), 0d));
                 orderRequest.SetClose(((Position)this.position).IsCloseByPosition());
                 // "-1" is sent when no power-of-attorney entry is selected.
                 orderRequest.SetPowerOfAttorney(powerOfAttorneyList.SelectedItem != null ? (string)((Utils.ComboItem)powerOfAttorneyList.SelectedItem).value : "-1");

@@ -961,15 +961,15 @@ namespace OrderEntry
                quantity /= OrderEntryState.Instrument.LotSize;
             }
 
-            OrderEntryState.SetQuantity(quantity);
-            OrderEntryState.SetDisclosedQuantity(quantity);
+            OrderEntryState.Quantity = quantity;
+            OrderEntryState.DisplayAmount = quantity;
             
-            OrderEntryState.SetExpireTime(chartQuantityBar.ExpireDate);
+            OrderEntryState.ExpireDate = chartQuantityBar.ExpireDate;
             OrderEntryState.SetLeverage(chartQuantityBar.Leverage);
          }
          else
          {
-            OrderEntryState.SetExpireTime(expireTime);
+            OrderEntryState.ExpireDate = expireTime;
          }
       }
       public override void Tick()

@@ -482,7 +482,7 @@ namespace OrderEntry
             Instrument instrument = SelectedSymbol;
             if (instrument != null)
             {
-                decimal minimalQuantity = (decimal) Utils.__n36e2799ffcc205e2cf9af2ae(
+                decimal minimalQuantity = (decimal) Utils.ValueOrDefault(
                     PriceFormatter.GetMinOrderLots(instrument, SelectedAccount,
                         OrderEntryState.ProductType), 0);
                 // A minimal quantity of zero or less, including one that could not be parsed,

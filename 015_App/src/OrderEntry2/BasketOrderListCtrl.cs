@@ -195,7 +195,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex, "BasketOrderListCtrl::click(object sender, EventArgs e)");
+				Utils.LogException(ex, "BasketOrderListCtrl::click(object sender, EventArgs e)");
 			}
 		}
 
@@ -207,7 +207,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex, "BasketOrderListCtrl::Populate");
+				Utils.LogException(ex, "BasketOrderListCtrl::Populate");
 			}
 		}
 		protected void PopulateDropDown(List<ChartActionMenuItem> listNames)
@@ -332,7 +332,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex1)
 			{
-				Utils.Log(ex1, "BasketOrderListCtrl::rename(object sender, EventArgs e)");
+				Utils.LogException(ex1, "BasketOrderListCtrl::rename(object sender, EventArgs e)");
 			}
 		}
 
@@ -370,7 +370,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex1)
 			{
-				Utils.Log(ex1, "BasketOrderListCtrl::remove(object sender, EventArgs e)");
+				Utils.LogException(ex1, "BasketOrderListCtrl::remove(object sender, EventArgs e)");
 			}
 		}
 
@@ -382,7 +382,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex1)
 			{
-				Utils.Log(ex1, "BasketOrderListCtrl::AddNewBasketList(object sender, EventArgs e)");
+				Utils.LogException(ex1, "BasketOrderListCtrl::AddNewBasketList(object sender, EventArgs e)");
 			}
 		}
 

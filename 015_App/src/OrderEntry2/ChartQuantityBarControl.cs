@@ -449,7 +449,7 @@ namespace OrderEntry2
             }
             catch (Exception Ex)
             {
-                Utils.ProcessErrors(Ex);
+                Utils.LogException(Ex);
             }
         }
 

@@ -85,7 +85,7 @@ namespace OrderEntry2
 
 		public void ThemeChanged()
 		{
-			additionalInfoPanel.Borders.SetTopColor(Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
+			additionalInfoPanel.Borders.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
 			additionalInfoPanel.Borders.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
 			additionalInfoLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
 			additionalInfoPictureBox.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);

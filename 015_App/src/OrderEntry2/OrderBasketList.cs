@@ -110,7 +110,7 @@ namespace OrderEntry2
             }
             catch (Exception ex)
             {
-                Utils.Log(ex, "BasketPanel::getNameForList");
+                Utils.LogException(ex, "BasketPanel::getNameForList");
                 return "";
             }
         }
@@ -192,7 +192,7 @@ namespace OrderEntry2
             }
             catch (Exception ex)
             {
-                Utils.Log(ex, "BasketPanel::basketListCtrl_SaveListEvent");
+                Utils.LogException(ex, "BasketPanel::basketListCtrl_SaveListEvent");
             }
         }
 
@@ -204,7 +204,7 @@ namespace OrderEntry2
             }
             catch (Exception ex)
             {
-                Utils.Log(ex, "BasketPanel::basketListCtrl_RemoveListEvent");
+                Utils.LogException(ex, "BasketPanel::basketListCtrl_RemoveListEvent");
             }
         }
     }

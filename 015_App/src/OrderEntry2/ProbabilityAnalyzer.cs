@@ -331,8 +331,8 @@ namespace OrderEntry2
 				property2.SortIndex = 1;
 				// A minimum of 100 samples keeps the hit fraction from resting on a handful of
 				// draws.
-				property2.SetMinimum(100.0);
-				property2.SetIncrement(1.0);
+				property2.MinValue = 100.0;
+				property2.Increment = 1.0;
 				arrayList.Add(property2);
                 PropertyItem property3 = new PropertyItem(settingsPrefix + "Scenario", (int)scenario, 185, "property.Options analyzer");
 				property3.ParentGroup = text;
@@ -354,8 +354,8 @@ namespace OrderEntry2
 				var property6 = new PropertyItem(settingsPrefix + "HistoryPeriod", historyYears, 0, "property.Options analyzer");
 				property6.ParentGroup = text;
 				property6.SortIndex = 3;
-				property6.SetMinimum(1.0);
-				property6.SetIncrement(1.0);
+				property6.MinValue = 1.0;
+				property6.Increment = 1.0;
 				arrayList.Add(property6);
 				return arrayList;
 			}

@@ -248,7 +248,7 @@ namespace OrderEntry2
 				}
 				catch (Exception ex)
 				{
-					Utils.LogError(ex, "QuantityControl::Properties");
+					Utils.LogException(ex, "QuantityControl::Properties");
 					return accumProps;
 				}
 			}
@@ -478,7 +478,7 @@ namespace OrderEntry2
 
 			// Rounding to decimal places comes first, then rounding to the increment. The NaN
 			// check guards the decimal cast, which throws an OverflowException for NaN.
-			calculatedQuantity = Utils.RoundDouble(calculatedQuantity, amountNumeric.DecimalPlaces);
+			calculatedQuantity = Utils.Round(calculatedQuantity, amountNumeric.DecimalPlaces);
 			if (!double.IsNaN(calculatedQuantity))
 				calculatedQuantity = (double)Utils.RoundToIncrement(((decimal)calculatedQuantity), amountNumeric.GetNumericControl().Increment);
 			return calculatedQuantity;
@@ -636,7 +636,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex)
 			{
-				Utils.LogError(ex, "QuantityControl::Properties");
+				Utils.LogException(ex, "QuantityControl::Properties");
 			}
 		}
 

@@ -91,7 +91,7 @@ namespace Panels
         {
             if (this.m_panel != null)
             {
-                this.m_panel.UpdateItems();
+                this.m_panel.Populate();
             }
         }
 

@@ -68,12 +68,6 @@ namespace Panels
             }
         }
 
-        /// <summary>New events came: the table is read again.</summary>
-        public void UpdateItems()
-        {
-            Populate();
-        }
-
         /// <summary>The panel closes: the rows let their events go and the table is emptied.</summary>
         public void destroy()
         {

@@ -572,7 +572,7 @@ namespace PasswordRecovery
             processLine.TabIndex = 100;
             processLine.TabStop = false;
             processLine.Visible = false;
-            processLine.SetStyle(ProgressBarStyle.Marquee);
+            processLine.Style = ProgressBarStyle.Marquee;
             processLine.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.ClientSize = new System.Drawing.Size(244, 377);
             this.Controls.Add(processLine);

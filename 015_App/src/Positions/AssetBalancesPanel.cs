@@ -440,7 +440,7 @@ namespace Positions
           }
           catch (Exception ex)
           {
-            Utils.LogError(ex, "AccountsPanel::Populate");
+            Utils.LogException(ex, "AccountsPanel::Populate");
           }
         });
     }

@@ -30,21 +30,21 @@ namespace Positions
 			object p37, object p38)
 		{
 			var order = new Orders.ClosePositionOrder(Core2.AppContext.Instance.AccountData);
-			order.SetInstrument(instrument);
-			order.SetAccount(account?.AccountLogin);
-			order.SetSide(side);
-			order.SetQuantity(amount);
+			order.Instrument = instrument;
+			order.AccountName = account?.AccountLogin;
+			order.Side = side;
+			order.Quantity = amount;
 			order.SetInitialQuantity(amount);
-			order.SetOrderType(orderType);
-			order.SetPrice(price);
-			order.SetStopPrice(stopPrice);
-			order.SetTif(validity);
+			order.OrderType = orderType;
+			order.Price = price;
+			order.StopPrice = stopPrice;
+			order.TimeInForce = validity;
 			if (expiration != DateTime.MinValue)
-				order.SetExpireTime(expiration);
+				order.ExpireDate = expiration;
 			order.SetComment(comment);
 			order.SetPlacedFrom(placedFrom);
 			order.SetExtension(extension);
-			order.SetProductType(productType);
+			order.ProductType = productType;
 			order.SetLeverage(leverage);
 			order.Callback = callback;
 			return order;

@@ -578,7 +578,7 @@ namespace Positions
                     }
                     catch (Exception ex)
                     {
-                        Utils.Log(ex, "Level2Panel::Instrument(set)");
+                        Utils.LogException(ex, "Level2Panel::Instrument(set)");
                     }
                 }
             }
@@ -778,7 +778,7 @@ namespace Positions
                 }
                 catch (Exception ex)
                 {
-                    Utils.Log(ex, "Level2Panel::ApplyDefaultTableParamaeters");
+                    Utils.LogException(ex, "Level2Panel::ApplyDefaultTableParamaeters");
                 }
             }
 

@@ -1236,7 +1236,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         }
         catch (Exception ex)
         {
-            Utils.Log(ex, "MarketDepthPanel::popupMenu1_TrackingPopup");
+            Utils.LogException(ex, "MarketDepthPanel::popupMenu1_TrackingPopup");
         }
     }
 
@@ -1589,7 +1589,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.BidLayer0ForeBrush.GetColor(), level2Panel.BidLayer0BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color1_bids", cc, 183, "property.colors_param");
-            p.SetDisplayName("property.quotes.tair_color1".GetString());
+            p.Caption = "property.quotes.tair_color1".GetString();
             p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
@@ -1598,7 +1598,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.BidLayer1ForeBrush.GetColor(), level2Panel.BidLayer1BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color2_bids", cc, 183, "property.colors_param");
-            p.SetDisplayName("property.quotes.tair_color2".GetString());
+            p.Caption = "property.quotes.tair_color2".GetString();
             p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
@@ -1607,7 +1607,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.BidLayer2ForeBrush.GetColor(), level2Panel.BidLayer2BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color3_bids", cc, 183, "property.colors_param");
-            p.SetDisplayName("property.quotes.tair_color3".GetString());
+            p.Caption = "property.quotes.tair_color3".GetString();
             p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
@@ -1616,7 +1616,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.BidLayer3ForeBrush.GetColor(), level2Panel.BidLayer3BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color4_bids", cc, 183, "property.colors_param");
-            p.SetDisplayName("property.quotes.tair_color4".GetString());
+            p.Caption = "property.quotes.tair_color4".GetString();
             p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
@@ -1625,7 +1625,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.BidLayer4ForeBrush.GetColor(), level2Panel.BidLayer4BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color5_bids", cc, 183, "property.colors_param");
-            p.SetDisplayName("property.quotes.tair_color5".GetString());
+            p.Caption = "property.quotes.tair_color5".GetString();
             p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
@@ -1634,7 +1634,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.AskLayer0ForeBrush.GetColor(), level2Panel.AskLayer0BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color1_offers", cc, 183, "property.colors_param");
-            p.SetDisplayName("property.quotes.tair_color1".GetString());
+            p.Caption = "property.quotes.tair_color1".GetString();
             p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
@@ -1643,7 +1643,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.AskLayer1ForeBrush.GetColor(), level2Panel.AskLayer1BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color2_offers", cc, 183, "property.colors_param");
-            p.SetDisplayName("property.quotes.tair_color2".GetString());
+            p.Caption = "property.quotes.tair_color2".GetString();
             p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
@@ -1652,7 +1652,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.AskLayer2ForeBrush.GetColor(), level2Panel.AskLayer2BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color3_offers", cc, 183, "property.colors_param");
-            p.SetDisplayName("property.quotes.tair_color3".GetString());
+            p.Caption = "property.quotes.tair_color3".GetString();
             p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
@@ -1661,7 +1661,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.AskLayer3ForeBrush.GetColor(), level2Panel.AskLayer3BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color4_offers", cc, 183, "property.colors_param");
-            p.SetDisplayName("property.quotes.tair_color4".GetString());
+            p.Caption = "property.quotes.tair_color4".GetString();
             p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
@@ -1670,7 +1670,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.AskLayer4ForeBrush.GetColor(), level2Panel.AskLayer4BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color5_offers", cc, 183, "property.colors_param");
-            p.SetDisplayName("property.quotes.tair_color5".GetString());
+            p.Caption = "property.quotes.tair_color5".GetString();
             p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
@@ -1865,10 +1865,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             	186, "property.appearance");
             ptrecis.SortIndex = -2;
             // Rounding precision is limited to whole numbers from 0 to 10.
-            ptrecis.SetIncrement(1d);
-            ptrecis.SetMinimum(0d);
-            ptrecis.SetMaximum(10d);
-            ptrecis.SetDecimalPlaces(0);
+            ptrecis.Increment = 1d;
+            ptrecis.MinValue = 0d;
+            ptrecis.MaxValue = 10d;
+            ptrecis.DecimalPlaces = 0;
             myProperties.Add(ptrecis);
 
             myProperties.Add(new PropertyItem("koefRightPanelWidth", rightPanelWidthRatio, 1, "property.hidden"));
@@ -1953,7 +1953,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             tmp.SortIndex = 13;
             // The step volume must be positive and, through ValidateNumericProperty, a multiple of
             // 0.00000001.
-            tmp.SetMinimum(0.00000001);
+            tmp.MinValue = 0.00000001;
             tmp.Validator = ValidateNumericProperty;
             myProperties.Add(tmp);
 
@@ -2026,8 +2026,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                 tmp = new PropertyItem("property.WorkingQty" + i.ToString(), workingQuantities[i].ToString(), 3, "Market depth Additional");
                 tmp.Group = id;
                 tmp.SortIndex = i + 1;
-                tmp.SetMinimum(1d);
-                tmp.SetDisplayName($"{"property.WorkingQty".GetString()}{i + 1}");
+                tmp.MinValue = 1d;
+                tmp.Caption = $"{"property.WorkingQty".GetString()}{i + 1}";
                 tmp.Validator = ValidateNumericProperty;
                 myProperties.Add(tmp);
             }
@@ -2049,7 +2049,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             // Tab order
             tmp = new PropertyItem("Tab Order", null, 214, "Tab Order");
-            tmp.SetDisplayValue("");
+            tmp.DisplayValue = "";
             tmp.Items = [
                 tabOrderManager.TabOrderList
                 ];

@@ -85,7 +85,7 @@ namespace Positions
 				}
 				else if (parameter != null && !string.IsNullOrEmpty(parameter.Message) && parameter.Message.IndexOf("error") != -1)
 				{
-					Utils.ShowMessageBox(parameter.Message);
+					Utils.ShowError(parameter.Message);
 				}
 			}
 			catch

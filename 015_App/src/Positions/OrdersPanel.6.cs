@@ -396,7 +396,7 @@ namespace Positions
 				return;
 			}
 			if (!parameter.Success)
-				Utils.ShowMessageBox(parameter.Message);
+				Utils.ShowError(parameter.Message);
 		}
 
 		/// <summary>

@@ -150,7 +150,7 @@ namespace Positions
                 PropertyItem property = PropertyItem.Find(list, "parentRowColors");
                 if (property != null)
                 {
-                    property.SetDisplayName(Charting.Localization2.Translate("panel.positions.properties.highlightSuperposition"));
+                    property.Caption = Charting.Localization2.Translate("panel.positions.properties.highlightSuperposition");
                 }
                 return list;
             }

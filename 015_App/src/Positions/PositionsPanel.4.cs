@@ -285,7 +285,7 @@ namespace Positions
 
         public static void ShowOrderResult(CloseRequest parameter)
         {
-            Utils.ShowMessageBox(parameter.Message);
+            Utils.ShowError(parameter.Message);
         }
 
         public static void ClosePositionsByIds(List<string> ids, PlacedFrom placedFrom = PlacedFrom.OTHER, AppContext app = null)
@@ -519,7 +519,7 @@ namespace Positions
             {
                 return;
             }
-            Utils.ShowMessageBox(response);
+            Utils.ShowError(response);
         }
 
         #endregion

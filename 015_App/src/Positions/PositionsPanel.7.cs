@@ -99,7 +99,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Log(ex, "PositionsPanel::ReversePositionItem_Click");
+                Utils.LogException(ex, "PositionsPanel::ReversePositionItem_Click");
             }
         }
         public void ReverseBySymbolItemClick(object event_sender, System.EventArgs e)
@@ -175,7 +175,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Log(ex, "PositionsPanel::ReverseBySymbolItem_Click");
+                Utils.LogException(ex, "PositionsPanel::ReverseBySymbolItem_Click");
             }
         }
 
@@ -219,7 +219,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Log(ex, "PositionsPanel::ReverseBySymbolItem_Click");
+                Utils.LogException(ex, "PositionsPanel::ReverseBySymbolItem_Click");
             }
         }
 
@@ -258,7 +258,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Log(ex, "PositionsPanel::GetPostitionsByAccount");
+                Utils.LogException(ex, "PositionsPanel::GetPostitionsByAccount");
             }
             return myPositions;
         }
@@ -326,7 +326,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Log(ex, "PositionsPanel::ReverseAllPositions");
+                Utils.LogException(ex, "PositionsPanel::ReverseAllPositions");
             }
         }
 

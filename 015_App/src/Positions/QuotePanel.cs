@@ -104,7 +104,7 @@ namespace Positions
             get => (((Charting.IInstrumentView)presenter).Font);
             set
             {
-                ((Charting.IInstrumentView)presenter).SetFont(value);
+                ((Charting.IInstrumentView)presenter).Font = value;
                 // A new font can change the collapsed and expanded sizes, so both bounds are
                 // recomputed before the control is resized.
                 presenter.SetBounds(new Rectangle(new Point(0, 0), presenter.GetCollapsedSize()), new Rectangle(new Point(0, 0), presenter.GetExpandedSize()));

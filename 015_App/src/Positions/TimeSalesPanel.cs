@@ -593,7 +593,7 @@ namespace Positions
                 data.Options = new TimeFrame(
                     newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? 4 : 1,
                     account != null ? account.SpreadPlan : null);
-                data.Options.__n7d1f8eac72930b856ed8ca32(onlyMainSession);
+                data.Options.OnlyMainSession = onlyMainSession;
 
                 // Конец периода не позже текущего времени
                 long epochNowDST = Utils.ServerUtcTime.Ticks;
@@ -1832,8 +1832,8 @@ namespace Positions
 
                 double newBid = mess.Bid;
 
-                double askQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.AskSize, 0.0);
-                double bidQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.BidSize, 0.0);
+                double askQty = Utils.ValueOrDefault(mess.AskSize, 0.0);
+                double bidQty = Utils.ValueOrDefault(mess.BidSize, 0.0);
 
                 bool account = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                 if (LotsMode == LotsMode.Lots)
@@ -2007,10 +2007,10 @@ namespace Positions
 
                 property = new PropertyItem("property.TimeSales.RoundedLotsPrecision", new RoundingSetting(showAsLots, RoundedLotsPrecision), 186, "property.appearance");
                 property.SortIndex = 0;
-                property.SetIncrement(1d);
-                property.SetMinimum(0d);
-                property.SetMaximum(10d);
-                property.SetDecimalPlaces(0);
+                property.Increment = 1d;
+                property.MinValue = 0d;
+                property.MaxValue = 10d;
+                property.DecimalPlaces = 0;
                 properties.Add(property);
 
                 property = new PropertyItem("HideScrollBar", PositionStore.qiw, 4, "property.hidden");
@@ -2083,7 +2083,7 @@ namespace Positions
 
                 // LotsMode may come back as an int or as a numeric string. Anything else keeps the
                 // current mode. The combo values are General 0, RealSize 1 and Lots 2.
-                object val = PropertyItem.__nc7521206daa5857b3335b446(properties, "LotsMode");
+                object val = PropertyItem.GetValue(properties, "LotsMode");
                 int lotsMode = (int)LotsMode;
                 if (val is int)
                 {
@@ -2135,7 +2135,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Log(ex, "TradesPanel::callBack");
+                Utils.LogException(ex, "TradesPanel::callBack");
             }
         }
 

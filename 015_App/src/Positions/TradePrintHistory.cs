@@ -108,7 +108,7 @@ namespace Positions
             {
                 if (prints.TryGetValue(series, out var list) && list.Count == series.Count)
                     return list;
-                list = TradePrintHistory.ToTradePrints(series.GetItems() ?? new List<BaseInterval>());
+                list = TradePrintHistory.ToTradePrints(series.b ?? new List<BaseInterval>());
                 prints.Remove(series);
                 prints.Add(series, list);
                 return list;

@@ -189,7 +189,7 @@ namespace ProjectWizard
 
         public DateTime DateOfCreation
         {
-            get { return com.TalnoNor.Trading.util.Utils.Now(); }
+            get { return com.TalnoNor.Trading.util.Utils.ServerTime; }
         }
 
         public DateTime ExpirationDate

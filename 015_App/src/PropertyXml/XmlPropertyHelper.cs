@@ -42,7 +42,7 @@ namespace PropertyXml
                     AppPaths.ConnectionField pi = new AppPaths.ConnectionField(xmlProperties.ChildNodes[i]);
                     // A later property that matches an earlier one by its delete query replaces
                     // it, so the last occurrence in the XML wins.
-                    AppPaths.ConnectionField.Remove(arrayProps, pi.Name);
+                    AppPaths.ConnectionField.RemoveProperty(arrayProps, pi.Name);
                     arrayProps.Add(pi);
                 }
             }

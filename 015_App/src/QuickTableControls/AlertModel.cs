@@ -70,11 +70,6 @@ namespace QuickTableControls
                 Alerts[i].ClearCache();
         }
 
-        public void Reset()
-        {
-            ClearCache();
-        }
-
         /// <summary>The user's alerts as XML (the table's own filter and search are not stored when common is false).</summary>
         public XmlElement ToXml(bool common)
         {

@@ -28,12 +28,6 @@ namespace QuickTableControls
             get { return cells.Length; }
         }
 
-        /// <summary>Count and the indexer under the client API's names.</summary>
-        public int GetCount()
-        {
-            return Count;
-        }
-
         public QuickTableCell GetCell(int index, bool create)
         {
             return this[index, create];

@@ -318,7 +318,7 @@ namespace QuickTableControls
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex, "QuickTable::callBack");
+                Utils.LogException(ex, "QuickTable::callBack");
             }
 
             this.tableView.NeedsRepaint = true;
@@ -543,7 +543,7 @@ namespace QuickTableControls
         {
             // The filter model is reset before anything else, so the visibility and the apply
             // steps below work from a clean state.
-            this.filterModel.Reset();
+            this.filterModel.ClearCache();
 
             if (resetColors)
             {

@@ -143,11 +143,6 @@ namespace QuickTableControls
             UpdateAllItems(false);
         }
 
-        public void RecalculateTotal()
-        {
-            UpdateAggregates();
-        }
-
         /// <summary>Sets the texts of the headers and menus in the current language.</summary>
         public void UpdateTexts(bool refresh)
         {

@@ -461,7 +461,7 @@ namespace QuickTableControls
             }
             catch (Exception e)
             {
-                Utils.LogError(e, "An error occured during synhronizing with excel. Synhronization will be removed");
+                Utils.LogException(e, "An error occured during synhronizing with excel. Synhronization will be removed");
                 if (SynhrExcelExporter != null)
                 {
                     SynhrExcelExporter.Stop();

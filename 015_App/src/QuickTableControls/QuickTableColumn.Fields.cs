@@ -96,11 +96,6 @@ namespace QuickTableControls
             set { key = value; }
         }
 
-        public void SetVisible(bool visible)
-        {
-            Visible = visible;
-        }
-
         public int MinWidth { get; set; } = 20;
 
         public int MaxWidth { get; set; } = int.MaxValue;

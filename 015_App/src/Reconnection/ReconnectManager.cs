@@ -82,9 +82,9 @@ namespace Reconnection
 				if (activeConnection.GetState() == ConnectionStatus.Disconnected)
 				{
 					AccountSession session = this.sessions.FindByAccount(activeConnection.Name);
-					if (session != null && session.IsActive())
+					if (session != null && session.isLoggedIn)
 					{
-						session.SetActive(false);
+						session.isLoggedIn = false;
 					}
 					connectionLost = true;
 					ReconnectState state = null;
@@ -167,12 +167,12 @@ namespace Reconnection
 				// and no attempt count.
 				if (!(text == "connected.ok") && !(text == "server.rejected"))
 				{
-					if (state.Connection.GetLastError() == "Verification password not valid.")
+					if (state.Connection.StatusMessage == "Verification password not valid.")
 					{
-						this.ShowErrorAndStop(state, state.Connection.GetLastError());
+						this.ShowErrorAndStop(state, state.Connection.StatusMessage);
 						return;
 					}
-					if (state.Connection.GetLastError() == "password.expired")
+					if (state.Connection.StatusMessage == "password.expired")
 					{
 						// The flag is set on the worker thread before the dialog is marshalled, so
 						// TryStartReconnect stops queuing retries straight away.

@@ -14,12 +14,6 @@ namespace RssManagement
 			get { return Screens.MainForm.HasInstance ? Screens.MainForm.Instance : null; }
 		}
 
-		/// <summary>The main window, as the status bar's notices ask the context for it.</summary>
-		public Screens.MainForm GetMainForm()
-		{
-			return MainWindow;
-		}
-
 		/// <summary>
 		/// The GUI timer's tick of the window the context's panels are docked in (the main window's GuiTick1);
 		/// a handler added before the main window exists is not kept.

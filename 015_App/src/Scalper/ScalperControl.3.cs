@@ -427,7 +427,7 @@ namespace Scalper
 		{
 			if (controlPanel != null)
 			{
-				controlPanel.Tick();
+				controlPanel.Invalidate();
 			}
 			canPlaceOrders = com.TalnoNor.Trading.util.Utils.CanPlaceOrders(Instrument, TradingAccount);
 			canModifyOrders = com.TalnoNor.Trading.util.Utils.CanPlaceOrders(Instrument, TradingAccount);

@@ -379,11 +379,11 @@ namespace Scalper
                         }
                     }
                     bool result2 = false;
-                    orderEntryBase.SetInstrument(instrument);
-                    orderEntryBase.SetAccount(account.AccountLogin);
+                    orderEntryBase.Instrument = instrument;
+                    orderEntryBase.AccountName = account.AccountLogin;
                     orderEntryBase.SetComment(null);
-                    orderEntryBase.SetTif(tif);
-                    orderEntryBase.SetProductType(productType);
+                    orderEntryBase.TimeInForce = tif;
+                    orderEntryBase.ProductType = productType;
                     // The extension's stop settings are reset to -1 so that values from an earlier
                     // two-price order do not carry into this one.
                     if (orderEntryBase.GetExtension() != null)
@@ -395,33 +395,33 @@ namespace Scalper
                     }
                     if (expireTime != null)
                     {
-                        orderEntryBase.SetExpireTime(expireTime.Value);
+                        orderEntryBase.ExpireDate = expireTime.Value;
                     }
-                    orderEntryBase.SetQuantity(amount);
+                    orderEntryBase.Quantity = amount;
                     orderEntryBase.SetInitialQuantity(amount);
-                    orderEntryBase.SetSide(fBuySell);
-                    orderEntryBase.SetOrderType(orderType);
+                    orderEntryBase.Side = fBuySell;
+                    orderEntryBase.OrderType = orderType;
                     // A market order takes its price from the current quote for its side; the
                     // clicked price is ignored.
                     if (orderEntryBase.OrderType == 10031)
                     {
-                        orderEntryBase.SetPrice(OrderBuilder.GetSpreadPrice(orderEntryBase.Instrument, orderEntryBase.Side, account, QuoteValid.ValidForMarket));
-                        orderEntryBase.SetStopPrice(double.NaN);
+                        orderEntryBase.Price = OrderBuilder.GetSpreadPrice(orderEntryBase.Instrument, orderEntryBase.Side, account, QuoteValid.ValidForMarket);
+                        orderEntryBase.StopPrice = double.NaN;
                     }
                     else if (OrderExecutionHelper.IsLimitOrderType(orderType))
                     {
-                        orderEntryBase.SetPrice(price);
-                        orderEntryBase.SetStopPrice(double.NaN);
+                        orderEntryBase.Price = price;
+                        orderEntryBase.StopPrice = double.NaN;
                     }
                     else if (orderType == 10073)
                     {
-                        orderEntryBase.SetPrice(price);
-                        orderEntryBase.SetStopPrice(price);
+                        orderEntryBase.Price = price;
+                        orderEntryBase.StopPrice = price;
                     }
                     else if (orderType == 10076 || orderType == 10033)
                     {
-                        orderEntryBase.SetPrice(price);
-                        orderEntryBase.SetStopPrice(stopPrice);
+                        orderEntryBase.Price = price;
+                        orderEntryBase.StopPrice = stopPrice;
                         if (orderEntryBase.GetExtension() == null)
                         {
                             orderEntryBase.SetExtension(new OrderExtension());

@@ -45,7 +45,7 @@ namespace Scalper
 			// the order carries the scalper or chart origin.
 			orderBuilder.SetPlacedFrom(isFutureScalper ? PlacedFrom.SCALPER : PlacedFrom.CHART_OE);
 
-			orderBuilder.ModifyEntryOrderLot(Utils.GetProperAmount(account, instrument));
+			orderBuilder.Quantity = Utils.GetProperAmount(account, instrument);
 
 			PlaceOrder(orderBuilder, instrument, account, 10030, ask, 10000, quantity, Utils.GetDefaultTif(10030, instrument), SelectedProductType
 				, 0d, false, false, 0d, OrderSide.Ticks, default(double?), false, 0d, OrderSide.Ticks, default(DateTime?), false, 0d, 0, true);

@@ -39,7 +39,7 @@ namespace Scalper
 
                 var weakGridStep = new PropertyItem("property.weakGridStep", RowHeight, 0, list)
                 { SortIndex = 1, Enabled = weakGridVisible, CompareValue = weakGridVisible };
-                weakGridStep.SetMinimum(1);
+                weakGridStep.MinValue = 1;
                 arrayList1.Add(weakGridStep);
 
                 arrayList1.Add(new PropertyItem("property.strongGrid",
@@ -51,7 +51,7 @@ namespace Scalper
 
                 var strongGridStep = new PropertyItem("property.strongGridStep", ColumnWidth, 0, list)
                 { SortIndex = 3, Enabled = strongGridVisible, CompareValue = strongGridVisible };
-                strongGridStep.SetMinimum(1);
+                strongGridStep.MinValue = 1;
                 arrayList1.Add(strongGridStep);
 
                 arrayList1.Add(new PropertyItem("property.Autocenter", AutoCenter, 4, list)
@@ -116,7 +116,7 @@ namespace Scalper
                         if (!Localizer.IsHidden("panel.newOrderEntry.closePosButton"))
                         {
                             var p30 = new PropertyItem("OE_ClosePos", tradeDetailsUc.ClosePosButtonVisible, 4, list);
-                            p30.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.closePosButton"));
+                            p30.Caption = Charting.Localization2.Translate("panel.newOrderEntry.closePosButton");
                             p30.SortIndex = 0;
                             p30.ParentGroup = sepItemName;
                             arrayList1.Add(p30);
@@ -124,7 +124,7 @@ namespace Scalper
                         if (!Localizer.IsHidden("panel.newOrderEntry.reversePosButton"))
                         {
                             var p31 = new PropertyItem("OE_ReversePos", tradeDetailsUc.ReversePosButtonVisible, 4, list);
-                            p31.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton"));
+                            p31.Caption = Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton");
                             p31.SortIndex = 1;
                             p31.ParentGroup = sepItemName;
                             arrayList1.Add(p31);
@@ -132,7 +132,7 @@ namespace Scalper
                         if (!Localizer.IsHidden("panel.newOrderEntry.cancelBidsButton"))
                         {
                             var p32 = new PropertyItem("OE_CancelBids", tradeDetailsUc.CancelBidsButtonVisible, 4, list);
-                            p32.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton"));
+                            p32.Caption = Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton");
                             p32.SortIndex = 2;
                             p32.ParentGroup = sepItemName;
                             arrayList1.Add(p32);
@@ -140,7 +140,7 @@ namespace Scalper
                         if (!Localizer.IsHidden("panel.newOrderEntry.cancelAsksButton"))
                         {
                             var p33 = new PropertyItem("OE_CancelAsks", tradeDetailsUc.CancelAsksButtonVisible, 4, list);
-                            p33.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton"));
+                            p33.Caption = Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton");
                             p33.SortIndex = 3;
                             p33.ParentGroup = sepItemName;
                             arrayList1.Add(p33);
@@ -148,7 +148,7 @@ namespace Scalper
                         if (!Localizer.IsHidden("panel.newOrderEntry.cancelAllButton"))
                         {
                             var p34 = new PropertyItem("OE_CancelAll", tradeDetailsUc.CancelAllButtonVisible, 4, list);
-                            p34.SetDisplayName(Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton"));
+                            p34.Caption = Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton");
                             p34.SortIndex = 4;
                             p34.ParentGroup = sepItemName;
                             arrayList1.Add(p34);
@@ -170,9 +170,9 @@ namespace Scalper
                     var limitPositionPr = new PropertyItem("property.LimitPosition", ((decimal)limitPosition).ToString(),
                         3, list)
                     { SortIndex = 2, Validator = MarketDepthPanel.ValidateDecimalProperty };
-                    limitPositionPr.SetMinimum(1);
-                    limitPositionPr.SetIncrement(1);
-                    limitPositionPr.SetDecimalPlaces(0);
+                    limitPositionPr.MinValue = 1;
+                    limitPositionPr.Increment = 1;
+                    limitPositionPr.DecimalPlaces = 0;
                     arrayList1.Add(limitPositionPr);
                     arrayList1.Add(new PropertyItem("property.CancewelroTofterClosePos", cancewelroTofterClosePos, 4, list)
                     { SortIndex = 3 });
@@ -231,10 +231,10 @@ namespace Scalper
                         Enabled = offsetMode == OffsetModeView.Percent,
                         SortIndex = 9
                     };
-                    parSLPercent.SetDisplayName(Charting.Localization2.Translate("property.SL_VALUE"));
-                    parSLPercent.SetDecimalPlaces(2);
-                    parSLPercent.SetIncrement(0.01);
-                    parSLPercent.SetMinimum(0.01);
+                    parSLPercent.Caption = Charting.Localization2.Translate("property.SL_VALUE");
+                    parSLPercent.DecimalPlaces = 2;
+                    parSLPercent.Increment = 0.01;
+                    parSLPercent.MinValue = 0.01;
                     arrayList1.Add(parSLPercent);
                     var parTPPercent = new PropertyItem("property.TP_VALUE_PERCENT", takeProfitPercent, 1, contrTPName)
                     {
@@ -242,10 +242,10 @@ namespace Scalper
                         Enabled = offsetMode == OffsetModeView.Percent,
                         SortIndex = 10
                     };
-                    parTPPercent.SetDisplayName(Charting.Localization2.Translate("property.TP_VALUE"));
-                    parTPPercent.SetDecimalPlaces(2);
-                    parTPPercent.SetIncrement(0.01);
-                    parTPPercent.SetMinimum(0.01);
+                    parTPPercent.Caption = Charting.Localization2.Translate("property.TP_VALUE");
+                    parTPPercent.DecimalPlaces = 2;
+                    parTPPercent.Increment = 0.01;
+                    parTPPercent.MinValue = 0.01;
                     arrayList1.Add(parTPPercent);
 
 
@@ -274,8 +274,8 @@ namespace Scalper
                             ParentGroup = valuegroup,
                             Validator = MarketDepthPanel.ValidateNumericProperty
                         };
-                        workingQty.SetMinimum(0.01);
-                        workingQty.SetDisplayName(Charting.Localization2.Translate("property.WorkingQty"));
+                        workingQty.MinValue = 0.01;
+                        workingQty.Caption = Charting.Localization2.Translate("property.WorkingQty");
                         arrayList1.Add(workingQty);
                         var increaseQty = new PropertyItem("property.IncreaseQty" + i.ToString(), ((decimal)quantityModels[i].IncreaseQty).ToString(),
                             3, list)
@@ -284,8 +284,8 @@ namespace Scalper
                             ParentGroup = valuegroup,
                             Validator = MarketDepthPanel.ValidateNumericProperty
                         };
-                        increaseQty.SetMinimum(0.01);
-                        increaseQty.SetDisplayName(Charting.Localization2.Translate("property.IncreaseQty"));
+                        increaseQty.MinValue = 0.01;
+                        increaseQty.Caption = Charting.Localization2.Translate("property.IncreaseQty");
                         arrayList1.Add(increaseQty);
                         var decreaseQty = new PropertyItem("property.DecreaseQty" + i.ToString(), ((decimal)quantityModels[i].DecreaseQty).ToString(),
                             3, list)
@@ -294,8 +294,8 @@ namespace Scalper
                             ParentGroup = valuegroup,
                             Validator = MarketDepthPanel.ValidateNumericProperty
                         };
-                        decreaseQty.SetMinimum(0.01);
-                        decreaseQty.SetDisplayName(Charting.Localization2.Translate("property.DecreaseQty"));
+                        decreaseQty.MinValue = 0.01;
+                        decreaseQty.Caption = Charting.Localization2.Translate("property.DecreaseQty");
                         arrayList1.Add(decreaseQty);
                     }
                     var tradingModels = new List<ScalperTradingModel>() { openPositionModel.Clone(), closePositionModel.Clone(), increasePositionModel.Clone(), decreasePositionModel.Clone() };
@@ -330,7 +330,7 @@ namespace Scalper
                         CompareValue = (int)TimeSalesMode.Quotes_Trades,
                         ParentGroup = valuegroup
                     };
-                    quoteShift.SetMinimum(1);
+                    quoteShift.MinValue = 1;
                     arrayList1.Add(quoteShift);
 
                     valuegroup = "#1#property.Filters";
@@ -341,7 +341,7 @@ namespace Scalper
                         ParentGroup = valuegroup,
                         Validator = MarketDepthPanel.ValidateNumericProperty
                     };
-                    minShownSize.SetMinimum(0.00000001);
+                    minShownSize.MinValue = 0.00000001;
                     arrayList1.Add(minShownSize);
                     var monitoredSize = new PropertyItem("property.MonitoredSize", Convert.ToDecimal(timeSalesRenderer.MonitoredSize).ToString(), 3, list)
                     {
@@ -349,7 +349,7 @@ namespace Scalper
                         ParentGroup = valuegroup,
                         Validator = MarketDepthPanel.ValidateNumericProperty
                     };
-                    monitoredSize.SetMinimum(0.00000001);
+                    monitoredSize.MinValue = 0.00000001;
                     arrayList1.Add(monitoredSize);
                     valuegroup = "#2#property.Appearence";
                     ColorPair p23 = new ColorPair(timeSalesRenderer.SellBackColor, timeSalesRenderer.SellTextColor);
@@ -404,9 +404,9 @@ namespace Scalper
                 list = "property.Market depth"; valuegroup = "#0#property.LvL 2 view";
 
                 var MDFont = new PropertyItem("panel.scalper.marketDepthChartRender.Font", scalperRenderer.TextFont.Size, 0, list);
-                MDFont.SetMinimum(6);
-                MDFont.SetMaximum(32);
-                MDFont.SetIncrement(1);
+                MDFont.MinValue = 6;
+                MDFont.MaxValue = 32;
+                MDFont.Increment = 1;
                 MDFont.ParentGroup = valuegroup;
                 MDFont.SortIndex = 0;
                 arrayList1.Add(MDFont);
@@ -416,7 +416,7 @@ namespace Scalper
                     SortIndex = 2,
                     ParentGroup = valuegroup
                 };
-                tickHeight.SetMinimum(1);
+                tickHeight.MinValue = 1;
                 arrayList1.Add(tickHeight);
 
                 var VolumeColoringModePr = new PropertyItem("property.VolumeColoringMode", (int)scalperRenderer.VolumeColoring, 185, list)
@@ -442,7 +442,7 @@ namespace Scalper
                     Enabled = scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeCustomVolume || scalperRenderer.VolumeColoring == VolumeColoringMode.RelativeMaxVolume,
                     ParentGroup = valuegroup
                 };
-                customMaxVolumeSize.SetMinimum(1);
+                customMaxVolumeSize.MinValue = 1;
                 arrayList1.Add(customMaxVolumeSize);
 
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowSizeInLots", (int)scalperRenderer.SizeUnit, 185, list)
@@ -464,10 +464,10 @@ namespace Scalper
                     SortIndex = 6,
                     ParentGroup = valuegroup
                 };
-                roundSize.SetMinimum(0);
-                roundSize.SetMaximum(10);
-                roundSize.SetDecimalPlaces(0);
-                roundSize.SetIncrement(1);
+                roundSize.MinValue = 0;
+                roundSize.MaxValue = 10;
+                roundSize.DecimalPlaces = 0;
+                roundSize.Increment = 1;
                 arrayList1.Add(roundSize);
 
                 arrayList1.Add(new PropertyItem("panel.scalper.marketDepthChartRender.ShowVerticalGrid", scalperRenderer.ShowGridLines, 4, list)
@@ -483,10 +483,10 @@ namespace Scalper
                         SortIndex = 8,
                         ParentGroup = valuegroup
                     };
-                    highLightOrders.SetMinimum(0);
-                    highLightOrders.SetMaximum(10000);
-                    highLightOrders.SetDecimalPlaces(0);
-                    highLightOrders.SetIncrement(1);
+                    highLightOrders.MinValue = 0;
+                    highLightOrders.MaxValue = 10000;
+                    highLightOrders.DecimalPlaces = 0;
+                    highLightOrders.Increment = 1;
                     arrayList1.Add(highLightOrders);
                 }// end if
 
@@ -524,8 +524,8 @@ namespace Scalper
                         Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     };
-                    widthPercent.SetMinimum(0);
-                    widthPercent.SetMaximum(100);
+                    widthPercent.MinValue = 0;
+                    widthPercent.MaxValue = 100;
                     arrayList1.Add(widthPercent);
 
                     arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.Asks", Cumulative.AskBackgroundColor.ToArgb(), 2, list)
@@ -678,7 +678,7 @@ namespace Scalper
                     {
                         if (p48.Group != "property.hidden")
                         {
-                            p48.SetCategory(list);
+                            p48.Group = list;
                         }
                            
                         p48.ParentGroup = valuegroup;
@@ -738,9 +738,9 @@ namespace Scalper
                             Enabled = impulseIndicators[i].Enabled,
                             CompareValue = true
                         };
-                        barMaxVolume.SetMinimum(1);
-                        barMaxVolume.SetIncrement(1);
-                        barMaxVolume.SetDecimalPlaces(0);
+                        barMaxVolume.MinValue = 1;
+                        barMaxVolume.Increment = 1;
+                        barMaxVolume.DecimalPlaces = 0;
                         arrayList1.Add(barMaxVolume);
                     }
 
@@ -760,15 +760,15 @@ namespace Scalper
                         SortIndex = 41,
                         ParentGroup = valuegroup
                     };
-                    timeInterval.SetMinimum(1);
+                    timeInterval.MinValue = 1;
                     arrayList1.Add(timeInterval);
                     var barHeight = new PropertyItem("property.BarHeight, %", impulseIndicators[0].BarHeight, 0, list)
                     {
                         SortIndex = 42,
                         ParentGroup = valuegroup
                     };
-                    barHeight.SetMinimum(1);
-                    barHeight.SetMaximum(100);
+                    barHeight.MinValue = 1;
+                    barHeight.MaxValue = 100;
                     arrayList1.Add(barHeight);
 
                     valuegroup = "#2#property.Colors";
@@ -807,7 +807,7 @@ namespace Scalper
                             _fltr__filterForeignValues = { "property.OverlaySymbol" + (i + 1).ToString(), "property.OverlayDataType" + (i + 1).ToString(), "property.OverlayStyle" + (i + 1).ToString() },
                             ParentGroup = valuegroup
                         };
-                        overlayVisible.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlayVisible"));
+                        overlayVisible.Caption = Charting.Localization2.Translate("panel.scalper.OverlayVisible");
                         arrayList1.Add(overlayVisible);
 
                         var obj = overlayIndicators[i].Instrument != null ? overlayIndicators[i].Instrument.InstrumentDescription : null;
@@ -818,7 +818,7 @@ namespace Scalper
                             Enabled = overlayIndicators[i].Visible,
                             CompareValue = true
                         };
-                        overlaySymbol.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlaySymbol"));
+                        overlaySymbol.Caption = Charting.Localization2.Translate("panel.scalper.OverlaySymbol");
                         arrayList1.Add(overlaySymbol);
 
                         var overlayDataType = new PropertyItem("property.OverlayDataType" + (i + 1).ToString(), overlayIndicators[i].PriceSource, 185, list)
@@ -832,7 +832,7 @@ namespace Scalper
                             Enabled = overlayIndicators[i].Visible,
                             CompareValue = true
                         };
-                        overlayDataType.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlayDataType"));
+                        overlayDataType.Caption = Charting.Localization2.Translate("panel.scalper.OverlayDataType");
                         arrayList1.Add(overlayDataType);
 
                         var overlayStyle = new PropertyItem("property.OverlayStyle" + (i + 1).ToString(), new PenSettings(overlayIndicators[i].OverlayColor, overlayIndicators[i].LineDash, overlayIndicators[i].LineWidth)
@@ -847,7 +847,7 @@ namespace Scalper
                             Enabled = overlayIndicators[i].Visible,
                             CompareValue = true
                         };
-                        overlayStyle.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlayStyle"));
+                        overlayStyle.Caption = Charting.Localization2.Translate("panel.scalper.OverlayStyle");
                         arrayList1.Add(overlayStyle);
 
                     }
@@ -861,25 +861,25 @@ namespace Scalper
                             SortIndex = 44,
                             ParentGroup = valuegroup
                         };
-                        overlayShift.SetMinimum(1);
-                        overlayShift.SetMaximum(10);
-                        overlayShift.SetDisplayName(Charting.Localization2.Translate("panel.scalper.OverlayShift"));
+                        overlayShift.MinValue = 1;
+                        overlayShift.MaxValue = 10;
+                        overlayShift.Caption = Charting.Localization2.Translate("panel.scalper.OverlayShift");
                         arrayList1.Add(overlayShift);
                         var priceMarkerVisible = new PropertyItem("property.PriceMarkerVisible", overlayIndicators[0].PriceMarkerVisible, 4, list)
                         {
                             SortIndex = 45,
                             ParentGroup = valuegroup
                         };
-                        priceMarkerVisible.SetDisplayName(Charting.Localization2.Translate("property.PriceMarkerVisible"));
+                        priceMarkerVisible.Caption = Charting.Localization2.Translate("property.PriceMarkerVisible");
                         arrayList1.Add(priceMarkerVisible);
                         var rightMarginPercent = new PropertyItem("property.RightMarginPercent", overlayIndicators[0].RightMarginPercent, 0, list)
                         {
                             SortIndex = 46,
                             ParentGroup = valuegroup
                         };
-                        rightMarginPercent.SetMinimum(0);
-                        rightMarginPercent.SetMaximum(50);
-                        rightMarginPercent.SetDisplayName(Charting.Localization2.Translate("property.RightMarginPercent"));
+                        rightMarginPercent.MinValue = 0;
+                        rightMarginPercent.MaxValue = 50;
+                        rightMarginPercent.Caption = Charting.Localization2.Translate("property.RightMarginPercent");
                         arrayList1.Add(rightMarginPercent);
                     }
                 }// end !isCompactMode

@@ -40,11 +40,5 @@ namespace Scalper
 			BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_BackGroundColor;
 			Invalidate();
 		}
-
-		/// <summary>The ladder's timer tick: the panel's figures are redrawn.</summary>
-		public void Tick()
-		{
-			Invalidate();
-		}
 	}
 }

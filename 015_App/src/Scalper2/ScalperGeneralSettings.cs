@@ -129,9 +129,9 @@ namespace Scalper2
 
                 // Font size is offered as a number clamped to 6 through 32 in steps of 1.
                 PropertyItem fontProperty = new PropertyItem("property.ScalperGeneralSettings.MainTextFont", textFont.Size, 0, "property.appearance");
-                fontProperty.SetMinimum(6d);
-                fontProperty.SetMaximum(32d);
-                fontProperty.SetIncrement(1d);
+                fontProperty.MinValue = 6d;
+                fontProperty.MaxValue = 32d;
+                fontProperty.Increment = 1d;
                 fontProperty.SortIndex = 5;
                 fontProperty.Group = baseGroup;
                 properties.Add(fontProperty);

@@ -229,7 +229,7 @@ namespace ScalperRenderers
 				};
 				// The minimum of 1 keeps the custom maximum, and with it the scale divisor, above
 				// zero.
-				item.SetMinimum(1.0);
+				item.MinValue = 1.0;
 				properties.Add(item);
 				string name = "Scalper.ScalperSizeRenderer.AskSizeBarsFontColor";
 				// These items edit the text colour only; the background in the pair is left empty

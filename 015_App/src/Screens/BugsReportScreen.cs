@@ -89,9 +89,9 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            topSeparator.Borders.SetTopColor(Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
+            topSeparator.Borders.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
             topSeparator.Borders.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
-            bottomSeparator.Borders.SetTopColor(Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
+            bottomSeparator.Borders.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
             bottomSeparator.Borders.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
             this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             System.Drawing.Image im = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);

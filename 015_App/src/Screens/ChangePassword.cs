@@ -143,7 +143,7 @@ namespace Screens
 						tbxNewPw2.Text = "";
 						// Clearing the code stops a later attempt from resending a code that has
 						// already been used.
-						if (!string.IsNullOrEmpty(request.GetConfirmCode()))
+						if (!string.IsNullOrEmpty(request.ConfirmCode))
 						{
 							request.SetConfirmCode(null);
 							return;

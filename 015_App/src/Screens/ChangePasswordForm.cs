@@ -352,7 +352,7 @@ namespace Screens
 							else
 							{
 								text = Charting.Localization2.Translate(changePasswordRequest.GetResult());
-								if (string.IsNullOrEmpty(changePasswordRequest.GetConfirmCode()))
+								if (string.IsNullOrEmpty(changePasswordRequest.ConfirmCode))
 								{
 									changePasswordRequest.SetConfirmCode(null);
 								}

@@ -85,7 +85,7 @@ namespace Screens
                 Location = new Point(95, welcomeLabelPanel.Bottom + 25),
                 Size = new Size(100, 50)
             };
-            g.createModuleButton.SetTextImageRelation(TextImageRelation.ImageAboveText);
+            g.createModuleButton.TextImageRelation = TextImageRelation.ImageAboveText;
             createModuleButton.Click += OnCreateModuleClick;
             createModuleButton.MouseEnter += OnHoverEnter;
             createModuleButton.MouseLeave += OnHoverLeave;
@@ -100,7 +100,7 @@ namespace Screens
                 Size = new Size(createModuleButton.Width, createModuleButton.Height + 3),
                 Padding = new Padding(0, 3, 0, 0)
             };
-            g1.loadModuleButton.SetTextImageRelation(TextImageRelation.ImageAboveText);
+            g1.loadModuleButton.TextImageRelation = TextImageRelation.ImageAboveText;
             loadModuleButton.Click += OnLoadModuleClick;
             loadModuleButton.MouseEnter += OnHoverEnter;
             loadModuleButton.MouseLeave += OnHoverLeave;
@@ -112,7 +112,7 @@ namespace Screens
                 Location = new Point(ShowCustomColumn ? 50 : 95, welcomeLabelPanel.Bottom + 25),
                 Size = createModuleButton.Size
             };
-            g2.createStrategyButton.SetTextImageRelation(TextImageRelation.ImageAboveText);
+            g2.createStrategyButton.TextImageRelation = TextImageRelation.ImageAboveText;
             createStrategyButton.Click += OnCreateStrategyClick;
             createStrategyButton.MouseEnter += OnHoverEnter;
             createStrategyButton.MouseLeave += OnHoverLeave;
@@ -125,7 +125,7 @@ namespace Screens
                 Size = createStrategyButton.Size,
                 Padding = new Padding(0, 5, 0, 0)
             };
-            g3.createIndicatorButton.SetTextImageRelation(TextImageRelation.ImageAboveText);
+            g3.createIndicatorButton.TextImageRelation = TextImageRelation.ImageAboveText;
             createIndicatorButton.Click += OnCreateIndicator;
             createIndicatorButton.MouseEnter += OnHoverEnter;
             createIndicatorButton.MouseLeave += OnHoverLeave;
@@ -138,7 +138,7 @@ namespace Screens
                 Size = createIndicatorButton.Size,
                 Padding = new Padding(0, 5, 0, 0)
             };
-            g4.createCustomColumnButton.SetTextImageRelation(TextImageRelation.ImageAboveText);
+            g4.createCustomColumnButton.TextImageRelation = TextImageRelation.ImageAboveText;
             createCustomColumnButton.Click += OnCreateCustomColumn;
             createCustomColumnButton.MouseEnter += OnHoverEnter;
             createCustomColumnButton.MouseLeave += OnHoverLeave;
@@ -154,7 +154,7 @@ namespace Screens
                 Location = new Point(8, 220),
                 Size = new Size(40, 17)
             };
-            g5.backStepButton.SetTextImageRelation(TextImageRelation.ImageBeforeText);
+            g5.backStepButton.TextImageRelation = TextImageRelation.ImageBeforeText;
             backStepButton.Click += BackStepClick;
             backStepButton.MouseEnter += OnHoverEnter;
             backStepButton.MouseLeave += OnHoverLeave;

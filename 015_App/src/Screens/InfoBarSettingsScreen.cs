@@ -570,7 +570,7 @@ namespace Screens
                         ShowInEndUserMode = true,
                         Tooltip = Charting.Localization2.Translate("usersLookup.Tooltip.Text")
                     };
-                    accountInfoBarProperty.SetDisplayName(Charting.Localization2.Translate("property.routing.account"));
+                    accountInfoBarProperty.Caption = Charting.Localization2.Translate("property.routing.account");
                     properties.Add(accountInfoBarProperty);
 
                     List<string> accountsInfoBarView = accountInfoBar.Items.Select(d => ((InfoBarValue)d).HeaderKey).ToList();

@@ -274,7 +274,7 @@ namespace Screens {
 			finally
 			{
 				watch.Stop();
-				Utils.DebugLog($"Time -> {watch.ElapsedMilliseconds} ms");
+				Utils.DebugPrint($"Time -> {watch.ElapsedMilliseconds} ms");
 			}
 		}
 

@@ -655,7 +655,7 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.additionalErrorPanel.Borders.SetTopColor(Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor);
+            this.additionalErrorPanel.Borders.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
             this.additionalErrorPanel.Borders.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
             this.additionalErrorLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
             // The warning icon is reloaded from the current theme each time the theme changes.

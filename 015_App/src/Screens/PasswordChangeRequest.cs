@@ -35,8 +35,6 @@ namespace Screens
 
         public void SetNewPassword(string password) { newPassword = password; }
 
-        public string GetConfirmCode() { return confirmCode; }
-
         public void SetConfirmCode(string code) { confirmCode = code; }
 
         private bool IsAnswered => azpe != null || azpf != null;

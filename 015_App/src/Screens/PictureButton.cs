@@ -20,11 +20,5 @@ namespace Screens
             TabStop = false;
             UseVisualStyleBackColor = false;
         }
-
-        /// <summary>Where the picture sits against the caption.</summary>
-        public void SetTextImageRelation(TextImageRelation relation)
-        {
-            TextImageRelation = relation;
-        }
     }
 }

@@ -129,7 +129,7 @@ namespace Screens
                                                                                       = Core2.AppContext2.Instance.ThemeColors.Colors.ContentColor;
 
             this.ButtonPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
-            this.ButtonPanel.Borders.SetTopColor(Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor);
+            this.ButtonPanel.Borders.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor;
             this.ButtonPanel.Borders.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 
             this.amountNumeric.ThemeChanged();

@@ -71,7 +71,7 @@ namespace Screens
         {
             // The click throttle is measured from here, so the first click within the throttle
             // interval of opening is ignored.
-            lastExecuteTime = Utils.Now();
+            lastExecuteTime = Utils.ServerTime;
 
             this.InitializeComponent();
 
@@ -673,10 +673,10 @@ namespace Screens
 
 
             // Prevent a lot functions running
-            if ((Utils.Now().Ticks - lastExecuteTime.Ticks) < 2 * Utils.FIVE_SECONDS)
+            if ((Utils.ServerTime.Ticks - lastExecuteTime.Ticks) < 2 * Utils.FIVE_SECONDS)
                 return;
 
-            lastExecuteTime = Utils.Now();
+            lastExecuteTime = Utils.ServerTime;
 
             try
             {

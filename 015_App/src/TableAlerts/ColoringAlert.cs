@@ -266,7 +266,7 @@ public partial class ColoringAlert : AlertAction2
 				ParentGroup = "#1#" + Charting.Localization2.Translate("Property.ColumnIndex"),
 				SortIndex = 1
 			};
-			obj.SetDisplayName(" ");
+			obj.Caption = " ";
 			properties.Add(obj);
 			return properties;
 		}

@@ -10,7 +10,7 @@ namespace TableAlerts
     {
         public static void jggB(this OrderBuilder builder, bool silent)
         {
-            builder.SetSilentMode(silent);
+            builder.SilentGroupOrder = silent;
         }
     }
 }

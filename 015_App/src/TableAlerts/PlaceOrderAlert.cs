@@ -45,27 +45,27 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			AppContext session = AppContext.Instance;
 			// Several fields are read with .Value, so missing values throw and are reported by the
 			// catch below instead of placing a partial order.
-			OrderPlacer.SetSide(OrderParams.GetSide().Value);
-			OrderPlacer.SetInstrument(((InstrumentCache)session.AccountData.GetInstrumentCache()).FindInstrument(OrderParams.GetInstrument()));
-			OrderPlacer.SetOrderType(OrderParams.GetOrderType().Value);
-			OrderPlacer.SetTif(OrderParams.GetTif().Value);
-			OrderPlacer.SetPrice(OrderParams.GetPrice().Value);
+			OrderPlacer.Side = OrderParams.GetSide().Value;
+			OrderPlacer.Instrument = ((InstrumentCache)session.AccountData.GetInstrumentCache()).FindInstrument(OrderParams.GetInstrument());
+			OrderPlacer.OrderType = OrderParams.GetOrderType().Value;
+			OrderPlacer.TimeInForce = OrderParams.GetTif().Value;
+			OrderPlacer.Price = OrderParams.GetPrice().Value;
 			// A missing stop price is passed as 0.0 rather than leaving the builder's previous
 			// value.
 			if (OrderParams.GetStopPrice().HasValue)
 			{
-				OrderPlacer.SetStopPrice(OrderParams.GetStopPrice().Value);
+				OrderPlacer.StopPrice = OrderParams.GetStopPrice().Value;
 			}
 			else
 			{
-				OrderPlacer.SetStopPrice(0.0);
+				OrderPlacer.StopPrice = 0.0;
 			}
-			OrderPlacer.SetAccount(OrderParams.GetAccount()?.AccountLogin);
-			OrderPlacer.ZQgB(OrderParams.GetBoundOrder());
-			OrderPlacer.SetQuantity(OrderParams.GetQuantity().Value);
+			OrderPlacer.AccountName = OrderParams.GetAccount()?.AccountLogin;
+			OrderPlacer.ExternalId = OrderParams.GetBoundOrder();
+			OrderPlacer.Quantity = OrderParams.GetQuantity().Value;
 			if (OrderParams.GetProductType().HasValue)
 			{
-				OrderPlacer.SetProductType(OrderParams.GetProductType().Value);
+				OrderPlacer.ProductType = OrderParams.GetProductType().Value;
 			}
 			// The order is sent only when this check passes; it is then marked as placed from an
 			// alert.
@@ -188,7 +188,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		{
 			ArrayList properties = base.Properties;
 			PropertyItem obj = new PropertyItem("orderProps", OrderParams, 172, "property.appearance");
-			obj.SetDisplayName(Charting.Localization2.Translate("screen.tableAlerts.action.properties"));
+			obj.Caption = Charting.Localization2.Translate("screen.tableAlerts.action.properties");
 			properties.Add(obj);
 			return properties;
 		}

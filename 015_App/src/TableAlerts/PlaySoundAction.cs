@@ -84,7 +84,7 @@ public partial class PlaySoundAction : AlertAction2
 		{
 			ArrayList properties = base.Properties;
 			PropertyItem pathProperty = new PropertyItem("path", (object)this.cym, 17, "property.appearance", new object[] { com.TalnoNor.Trading.util.FileTypesClassifier.ftSounds });
-			pathProperty.SetDisplayName(Charting.Localization2.Translate("property.PathToFile"));
+			pathProperty.Caption = Charting.Localization2.Translate("property.PathToFile");
 			properties.Add(pathProperty);
 			return properties;
 		}

@@ -75,7 +75,7 @@ public partial class TableAlert : OrderTypes.Alert
 			this.Enabled2 = false;
 			string text = "Error occured during alert execution: \"" + this.Name + "\". Alert was removed.";
 			OrderEntry2.AdvancedMessageBox.ShowErrorDialog(text, null);
-			com.TalnoNor.Trading.util.Utils.Log(arg, text);
+			com.TalnoNor.Trading.util.Utils.LogException(arg, text);
 		}
 		return result;
 	}

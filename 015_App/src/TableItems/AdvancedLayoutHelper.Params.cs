@@ -132,7 +132,7 @@ namespace TableItems
 			if (value is bool flag)
 			{
 				var check = new CheckBox { Checked = flag };
-				check.CheckedChanged += (s, e) => { property.SetValue(check.Checked); changed(); };
+				check.CheckedChanged += (s, e) => { property.Value = check.Checked; changed(); };
 				editor = check;
 			}
 			// A number's Items are its editor's options (a price's), not choices: it keeps its number box.
@@ -144,7 +144,7 @@ namespace TableItems
 				else
 					combo.Items.AddRange(property.Variants);
 				combo.SelectedItem = value;
-				combo.SelectedIndexChanged += (s, e) => { property.SetValue(combo.SelectedItem); changed(); };
+				combo.SelectedIndexChanged += (s, e) => { property.Value = combo.SelectedItem; changed(); };
 				editor = combo;
 			}
 			else if (TryGetNumber(value, out number))
@@ -158,13 +158,13 @@ namespace TableItems
 				};
 				numeric.Value = Math.Max(numeric.Minimum, Math.Min(numeric.Maximum, number));
 				Type valueType = value.GetType();
-				numeric.ValueChanged += (s, e) => { property.SetValue(Convert.ChangeType(numeric.Value, valueType, CultureInfo.InvariantCulture)); changed(); };
+				numeric.ValueChanged += (s, e) => { property.Value = Convert.ChangeType(numeric.Value, valueType, CultureInfo.InvariantCulture); changed(); };
 				editor = numeric;
 			}
 			else
 			{
 				var text = new TextBox { Text = Convert.ToString(value, CultureInfo.CurrentCulture) };
-				text.Validated += (s, e) => { property.SetValue(text.Text); changed(); };
+				text.Validated += (s, e) => { property.Value = text.Text; changed(); };
 				editor = text;
 			}
 			editor.Enabled = !readOnly && !property.IsReadOnly;

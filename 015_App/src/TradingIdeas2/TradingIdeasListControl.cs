@@ -184,7 +184,7 @@ namespace TradingIdeas2
             }
             catch (Exception e)
             {
-                Utils.ShowError(e);
+                Utils.ShowException(e);
             }
             finally
             {

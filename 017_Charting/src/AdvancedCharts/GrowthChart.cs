@@ -430,7 +430,7 @@ namespace AdvancedCharts
                 var gridPriceItem = PropertyItem.Find(m_balanceChartProps, "GridPrice");
                 if (gridPriceItem != null)
                 {
-                    gridPriceItem.SetDisplayName(Localization2.Translate("property.GridBalance"));
+                    gridPriceItem.Caption = Localization2.Translate("property.GridBalance");
                 }
 
                 prop.AddRange(m_balanceChartProps);

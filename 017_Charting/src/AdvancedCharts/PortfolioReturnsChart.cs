@@ -493,7 +493,7 @@ namespace AdvancedCharts
 				}
 				// Refresh reloads with the aggregation of the data currently shown. Any period
 				// other than 1440 is treated as monthly.
-				action5(this.CurrentCashItem.GetPeriod() == 1440 ? AggregationType.Daily : AggregationType.Monthly);
+				action5(this.CurrentCashItem.Period == 1440 ? AggregationType.Daily : AggregationType.Monthly);
 				return;
 			}
 		}
@@ -584,7 +584,7 @@ namespace AdvancedCharts
 				PropertyItem propertyItem4 = PropertyItem.Find(properties, "GridPrice");
 				if (propertyItem4 != null)
 				{
-					propertyItem4.SetDescription(Localization2.Translate("property.GridReturn"));
+					propertyItem4.Description = Localization2.Translate("property.GridReturn");
 				}
 				arrayList.AddRange(properties);
 				ArrayList properties2 = this.allPriceGroup.Properties;
@@ -887,7 +887,7 @@ namespace AdvancedCharts
 				string text = Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Header").ToUpper();
 				// The header depends on the period of the loaded cash item. Any other period
 				// clears the text.
-				switch (this.CurrentCashItem.GetPeriod())
+				switch (this.CurrentCashItem.Period)
 				{
 				case 1440:
 					watermark.SymbolText = Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Selector.Daily").ToUpper() + " " + text;

@@ -74,8 +74,6 @@ namespace AppHost
         #endregion
 
         #region Fonts
-
-        public FontSet GetFonts() { return fonts; }
         public FontSet GetAppearance() { return fonts; }
         public FontSet ActiveLayout() { return fonts; }
         public FontSet FontList { get { return fonts; } }

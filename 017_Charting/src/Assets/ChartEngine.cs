@@ -62,14 +62,6 @@ namespace Assets
         }
 
         /// <summary>
-        /// Draws a dirty picture now instead of on the next round.
-        /// </summary>
-        public void Flush()
-        {
-            RedrawIfNeeded();
-        }
-
-        /// <summary>
         /// The picture as a GDI bitmap handle (for the control's OnPaint).
         /// </summary>
         public IntPtr BitmapHandle

@@ -13,13 +13,5 @@ namespace ChartItems
         }
 
         public IChartItem<T> Item => item;
-
-        /// <summary>
-        /// The item the command sets (hashed name of Item).
-        /// </summary>
-        public IChartItem<T> __n33be0a275f31440b7e9d714b()
-        {
-            return item;
-        }
     }
 }

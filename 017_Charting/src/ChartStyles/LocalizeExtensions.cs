@@ -9,10 +9,5 @@ namespace ChartStyles
         {
             return Charting.Localization2.Translate(key);
         }
-
-        public static string Localized(this string key)
-        {
-            return Localize(key);
-        }
     }
 }

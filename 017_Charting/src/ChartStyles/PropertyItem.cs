@@ -88,7 +88,6 @@ namespace ChartStyles
             PropertyItem item = Find(properties, name);
             return item != null ? item.Value : defaultValue;
         }
-        public static object __nc7521206daa5857b3335b446(ArrayList properties, string name, object defaultValue = null) { return GetValue(properties, name, defaultValue); }
 
         /// <summary>
         /// Overrides the values of the settings whose names the table holds.
@@ -107,25 +106,15 @@ namespace ChartStyles
         #endregion
 
         #region The setting's value, name and texts
-
-        public void SetValue(object value) { Value = value; }
         /// <summary>An offset setting's value (a Resources.NumericValue: ticks shown in the offset mode's unit).</summary>
         public void SetNumericValue(Resources.NumericValue value) { Value = value; }
 
         /// <summary>Read: the setting's name; set: the separator (sub-group title) it is shown under.</summary>
         public string GroupName { get { return Name; } set { ParentGroup = value; } }
-        public void SetName(string name) { Name = name; }
-        public void SetCategory(string group) { Group = group; }
-
-        public void SetDisplayName(string text) { Caption = text; }
-
-        public void SetDescription(string text) { Description = text; }
         public void Fill(string text) { Description = text; }
 
         /// <summary>The list editor lets several items be picked (the value then holds their comma-separated ids).</summary>
         public bool AllowMultiple { get; set; }
-
-        public void SetTooltip(string text) { Tooltip = text; }
         /// <summary>The item's XML (an element; null for an item that is not serialized).</summary>
         public XmlElement ToXmlElement() { return ToXmlNode() as XmlElement; }
 
@@ -174,7 +163,6 @@ namespace ChartStyles
         public object CustomData { get; set; }
         /// <summary>The text the settings form shows for the value instead of the value itself (empty: nothing).</summary>
         public string DisplayValue { get; set; }
-        public void SetDisplayValue(string text) { DisplayValue = text; }
         public string GroupKey { get; set; }
         public string FormattedCategory { get; set; }
 
@@ -303,13 +291,8 @@ namespace ChartStyles
         /// </summary>
         public object[] FormatArgs { get; set; }
         public bool IsTracked { get; set; }
-
-        public void SetMinimum(double value) { MinValue = value; }
-        public void SetMaximum(double value) { MaxValue = value; }
         public void SetDoubleLimits(double min, double max) { MinValue = min; MaxValue = max; }
         public void SetDoubleLimits(double min) { MinValue = min; }
-        public void SetIncrement(double value) { Increment = value; }
-        public void SetDecimalPlaces(int value) { DecimalPlaces = value; }
 
         /// <summary>
         /// The number of decimals follows a scale's number of points (0: whole numbers).

@@ -280,7 +280,7 @@ namespace ChartTools
             selectFatPen.Color = colors.Chart_ToolsSelectionColor;
             ForeColor = colors.Chart_BilletForeColor;
             BackColor = colors.Chart_BilletBackColor;
-            textFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetChartFont(), FontStyle.Regular);
+            textFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetChartFont(), FontStyle.Regular);
             // 128 is about half opacity out of 255.
             fillAlpha = 128;
             grabCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
@@ -617,7 +617,7 @@ namespace ChartTools
 
                 //Menu - Stick To
                 property = new ToolProperty("property.Stick to", stickTo, (int)ToolProperty.ControlTypes.ComboBox, "property.hidden");
-                property.SetDescription(Charting.Localization2.Translate("property.chart.stickTo"));
+                property.Description = Charting.Localization2.Translate("property.chart.stickTo");
                 properties.Add(property);
 
                 property = new ToolProperty("CreationMode", (int)creationMode, 0, "property.hidden");
@@ -632,7 +632,7 @@ namespace ChartTools
                 property = new ToolProperty("IsBackground", isBackgroundFilled, (int)ToolProperty.ControlTypes.CheckBox,
                     backColorEnable == true ? "property.appearance" : "property.hidden");
                 property.SortIndex = 1;
-                property.SetDescription(Charting.Localization2.Translate("property.chart.isBackground"));
+                property.Description = Charting.Localization2.Translate("property.chart.isBackground");
                 properties.Add(property);
 
                 //Lock of the location.
@@ -640,7 +640,7 @@ namespace ChartTools
                     "property.appearance");
                 property.SortIndex = 2;
                 property.Tooltip = Charting.Localization2.Translate("chart.tools.new_toolbar.buttons.remove.tooltip");
-                property.SetDescription(Charting.Localization2.Translate("property.chart.isLockLocation"));
+                property.Description = Charting.Localization2.Translate("property.chart.isLockLocation");
                 properties.Add(property);
 
                 //Line color, style and thickness.
@@ -650,7 +650,7 @@ namespace ChartTools
                 // The current width is appended so that it always appears among the choices, even
                 // when it is not one of the preset sizes.
                 property.Items = new object[] { 1, 2, 4, 6, 8, 10, fatLine };
-                property.SetDescription(Charting.Localization2.Translate("property.chart.line"));
+                property.Description = Charting.Localization2.Translate("property.chart.line");
                 properties.Add(property);
 
                 property = new ToolProperty("property.IsSyncActive", IsSyncActive, (int)ToolProperty.ControlTypes.CheckBox,
@@ -678,8 +678,8 @@ namespace ChartTools
                         var prop1 = new ToolProperty("X" + i.ToString(), points[i][0], (int)ToolProperty.TypeProperty.ValueAfterPoint, "property.Points");
                         prop1.IsSynchro = true;
                         var prop2 = new ToolProperty("Y" + i.ToString(), points[i][1], (int)ToolProperty.TypeProperty.ValuePrices, "property.Points");
-                        prop2.SetMinDelta(this.minDelta);
-                        prop2.SetDecimalPlaces(this.minDeltaPrecision);
+                        prop2.Increment = this.minDelta;
+                        prop2.DecimalPlaces = this.minDeltaPrecision;
                         prop2.IsSynchro = true;
                         properties.Add(prop1);
                         properties.Add(prop2);

@@ -74,7 +74,7 @@ namespace ChartTools
 					SortIndex = 32
 				});
 				PropertyItem labelColors = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
-				labelColors.SetDisplayName(Charting.Localization2.Translate("chart.tools.labelcolors"));
+				labelColors.Caption = Charting.Localization2.Translate("chart.tools.labelcolors");
 				labelColors.SortIndex = 32;
 				arrayList.Add(labelColors);
 				PropertyItem property = new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185, "property.appearance");

@@ -251,7 +251,7 @@ namespace ChartTools
 						// The tool type is read from the "ToolType" property first, because it
 						// decides which DrawingTool subclass is built before callBack applies the
 						// other properties.
-						DrawingTool tool = DrawingTool.CreateTool((DataCacheToolToolType)PropertyItem.__nc7521206daa5857b3335b446(list, "ToolType"), false);
+						DrawingTool tool = DrawingTool.CreateTool((DataCacheToolToolType)PropertyItem.GetValue(list, "ToolType"), false);
 						tool.callBack(list);
 						this.tools.Add(tool);
 					}

@@ -52,10 +52,5 @@ namespace ChartTools
         /// The setting is shared by the synchronized copies of the drawing on other charts.
         /// </summary>
         public bool IsSynchro { get; set; }
-
-        public void SetMinDelta(double minDelta)
-        {
-            Increment = minDelta;
-        }
     }
 }

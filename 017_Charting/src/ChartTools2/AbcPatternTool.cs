@@ -34,22 +34,22 @@ namespace ChartTools2 {
 			get {
 				System.Collections.ArrayList result = base.Properties;
 				PropertyItem waveBProperty = new PropertyItem("property.chart.WaveB", waveB, 1, "property.appearance");
-				waveBProperty.SetMinimum(0);
-				waveBProperty.SetDecimalPlaces(1);
-				waveBProperty.SetIncrement(0.1);
+				waveBProperty.MinValue = 0;
+				waveBProperty.DecimalPlaces = 1;
+				waveBProperty.Increment = 0.1;
 				waveBProperty.SortIndex = 3;
 				result.Add(waveBProperty);
 				PropertyItem waveCProperty = new PropertyItem("property.chart.WaveC", waveC, 1, "property.appearance");
-				waveCProperty.SetMinimum(0);
-				waveCProperty.SetDecimalPlaces(1);
-				waveCProperty.SetIncrement(0.1);
+				waveCProperty.MinValue = 0;
+				waveCProperty.DecimalPlaces = 1;
+				waveCProperty.Increment = 0.1;
 				waveCProperty.SortIndex = 4;
 				result.Add(waveCProperty);
 				result.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") { SortIndex = 32 });
 				// Text and background colors are edited together as one ColorPair under the key
 				// "LableColors", and callBack reads that same key.
 				PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
-				labelColorsProperty.SetDisplayName("chart.tools.labelcolors".Localize());
+				labelColorsProperty.Caption = "chart.tools.labelcolors".Localize();
 				labelColorsProperty.SortIndex = 33;
 				result.Add(labelColorsProperty);
 				// The label position is enabled only while the data format is Price (value 1).

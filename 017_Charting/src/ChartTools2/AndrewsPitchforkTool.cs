@@ -44,7 +44,7 @@ namespace ChartTools2 {
 				}, 187, "property.appearance") {
 					SortIndex = 11
 				};
-				rayStyleProperty.SetDisplayName("property.chart.rayStyle".Localize());
+				rayStyleProperty.Caption = "property.chart.rayStyle".Localize();
 				result.Add(rayStyleProperty);
 			
 				return result;

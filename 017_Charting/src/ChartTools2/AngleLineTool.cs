@@ -43,7 +43,7 @@ namespace ChartTools2
             {
                 ArrayList res = base.Properties;
                 PropertyItem prop = new PropertyItem("Angle", (object) this.Angle,1, "property.General");
-                prop.SetDecimalPlaces(2);
+                prop.DecimalPlaces = 2;
                 res.Add(prop);
 
                 return res;

@@ -160,18 +160,18 @@ namespace ChartTools2
                     prop.HelpIndex = 6;
 
                 prop = new PropertyItem("Font", Font, PropertyValueType.Font, "property.appearance");
-                prop.SetDisplayName(Charting.Localization2.Translate("property.chart.butterflyGartley.Font"));
+                prop.Caption = Charting.Localization2.Translate("property.chart.butterflyGartley.Font");
                 prop.HelpIndex = 7;
                 props.Add(prop);
                 ArrayList properties = props;
                 var LableColors = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), PropertyValueType.ColorsGroup, "property.appearance");
-                LableColors.SetDisplayName(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                LableColors.Caption = Charting.Localization2.Translate("chart.tools.labelcolors");
                 LableColors.HelpIndex = 8;
                 properties.Add(LableColors);
                 prop = new PropertyItem("FibonacciLines", new LineStyle(fibloColor.Color, fibloStyle, (int)fibloColor.Width)
                 { EnableOuterLines = true, ShowOuterLines = fibloInsideCloud }, PropertyValueType.FibonacciLinesStyle, "property.appearance");
                 prop.HelpIndex = 4;
-                prop.SetDisplayName(Charting.Localization2.Translate("property.chart.butterflyGartley.FibonacciLines"));
+                prop.Caption = Charting.Localization2.Translate("property.chart.butterflyGartley.FibonacciLines");
                 // This value replaces the 4 set two lines up, so the Fibonacci lines take help
                 // slot 2.
                 prop.HelpIndex = 2;
@@ -190,7 +190,7 @@ namespace ChartTools2
                     new Utils.ComboItem(Charting.Localization2.Translate("property.HightLow"), 83));
                 prop.HelpIndex = 3;
                 prop.SelectedIndex = 0;
-                prop.SetDisplayName(Charting.Localization2.Translate("property.chart.butterflyGartley.PriceType"));
+                prop.Caption = Charting.Localization2.Translate("property.chart.butterflyGartley.PriceType");
                 // This value replaces the 3 set above, so the help slot is 4.
                 prop.HelpIndex = 4;
                 props.Add(prop);
@@ -213,11 +213,11 @@ namespace ChartTools2
                 {
                     HelpIndex = 3
                 };
-                prop.SetDisplayName(Charting.Localization2.Translate("property.chart.butterflyGartley.MinBarCount"));
-                prop.SetMinimum(1);
+                prop.Caption = Charting.Localization2.Translate("property.chart.butterflyGartley.MinBarCount");
+                prop.MinValue = 1;
                 // Bar count is held to the range 1 to 50 in steps of one.
-                prop.SetMaximum(50);
-                prop.SetIncrement(1);
+                prop.MaxValue = 50;
+                prop.Increment = 1;
                 props.Add(prop);
 
                 // The property name is the localisation key, and callBack looks the property up by

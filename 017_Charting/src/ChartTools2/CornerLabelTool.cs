@@ -29,14 +29,14 @@ namespace ChartTools2
                 var stick = PropertyItem.Find(res, "property.Stick to");
                 if (stick != null)
                 {
-                    stick.SetCategory("property.hidden");
+                    stick.Group = "property.hidden";
                 }
 
                 // Corner number is limited to 0 to 3 in whole steps.
                 var corner = new PropertyItem("Corener num", this.CornerNumber, 0, "property.General");
-                corner.SetMaximum(3d);
-                corner.SetMinimum(0d);
-                corner.SetIncrement(1d);
+                corner.MaxValue = 3d;
+                corner.MinValue = 0d;
+                corner.Increment = 1d;
                 res.Add(corner);
 
                 var x = new PropertyItem("XDistance", this.XDistance, 0, "property.General");

@@ -90,7 +90,7 @@ namespace ChartTools2
             // X3/Y3 are then copied from points 0 and 1 so all four slots get values.
             if (prop != null && ((int)prop.Value) != this.points.Length)
             {
-				prop.SetValue(this.points.Length);
+				prop.Value = this.points.Length;
 				double X = (double)ChartStyles.PropertyItem.Find(properties, "X0").Value;
 				double Y = (double)ChartStyles.PropertyItem.Find(properties, "Y0").Value;
 				double X2 = (double)ChartStyles.PropertyItem.Find(properties, "X1").Value;

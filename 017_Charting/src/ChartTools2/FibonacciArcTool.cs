@@ -59,7 +59,7 @@ namespace ChartTools2
                 // the full arc is shown.
                 propShowFullArc.DependentNames.Add("chart.tools.label.labelLocation");
                 propShowFullArc.EditorKind = ChartStyles.PropertyEditorKind.Toggle;
-                propShowFullArc.SetDisplayName(Charting.Localization2.Translate("property.ShowFullArc"));
+                propShowFullArc.Caption = Charting.Localization2.Translate("property.ShowFullArc");
                 properties.Add(propShowFullArc);
                 // Added with a fixed false value and never read back in callBack.
                 var propEnableNegative = new ChartStyles.PropertyItem(Charting.Localization2.Translate("EnableNegativeFibonacciValue"), false, 4, "property.Fibonacci");
@@ -71,7 +71,7 @@ namespace ChartTools2
                 // Labels take their foreground and background from one ColorPair, written back in
                 // callBack.
                 var cp = new ChartStyles.PropertyItem("LableColors", new global::Charting.ColorPair(this.ForeColor, this.BackColor), 183, "property.appearance");
-                cp.SetDisplayName(Charting.Localization2.Translate("chart.tools.labelcolors"));                cp.SortIndex = 33; properties.Add(cp);
+                cp.Caption = Charting.Localization2.Translate("chart.tools.labelcolors");                cp.SortIndex = 33; properties.Add(cp);
                 var labelLocation = new ChartStyles.PropertyItem("chart.tools.label.labelLocation", (int) this.labelAlignment, 185, "property.appearance");
                 labelLocation.ArgAsObject = new Utils.ComboItem[]
                 {

@@ -49,7 +49,7 @@ namespace ChartTools2
                 // The same item is added a second time, so the list holds it twice.
                 properties.Add(propEnableNegative);
                 var cp = new ChartStyles.PropertyItem("LableColors", new global::Charting.ColorPair(this.ForeColor, this.BackColor), 183, "property.appearance");
-                cp.SetDisplayName(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                cp.Caption = Charting.Localization2.Translate("chart.tools.labelcolors");
                 cp.SortIndex = 33;
                 properties.Add(cp);
                 var labelLocation = new ChartStyles.PropertyItem("chart.tools.label.labelLocation", (int) this.labelAlignment, 185, "property.appearance");

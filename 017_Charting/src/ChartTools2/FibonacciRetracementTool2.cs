@@ -78,7 +78,7 @@ namespace ChartTools2 {
                 props.Add(new PropertyItem("property.chart.tools.fibretr.font", font, 26, "property.appearance") {SortIndex = 32});
 
                 PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
-                labelColorsProperty.SetDescription(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                labelColorsProperty.Description = Charting.Localization2.Translate("chart.tools.labelcolors");
                 labelColorsProperty.SortIndex = 33;
                 props.Add(labelColorsProperty);
 

@@ -123,9 +123,9 @@ namespace ChartTools2
                         // Names follow list order, Level0, Level1 and so on. callBack rebuilds by
                         // order, not by these names.
                         PropertyItem property = new PropertyItem($"Level{i.ToString()}", Levels[i], PropertyValueType.FibonacciLevel, "property.Fibonacci");
-                        property.SetDisplayName(Charting.Localization2.Translate("property.Level") + i.ToString());
-                        property.SetIncrement(0.01);
-                        property.SetDecimalPlaces(2);
+                        property.Caption = Charting.Localization2.Translate("property.Level") + i.ToString();
+                        property.Increment = 0.01;
+                        property.DecimalPlaces = 2;
                         // Each level's help slot is ten times its index, for example level 3 maps
                         // to 30.
                         property.HelpIndex = i * 10;

@@ -42,7 +42,7 @@ namespace ChartTools2 {
 
                 props.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") { SortIndex = 31 });
                 PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
-                labelColorsProperty.SetDescription(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                labelColorsProperty.Description = Charting.Localization2.Translate("chart.tools.labelcolors");
                 labelColorsProperty.SortIndex = 32;
                 props.Add(labelColorsProperty);
 

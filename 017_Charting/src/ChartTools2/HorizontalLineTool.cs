@@ -63,7 +63,7 @@ namespace ChartTools2
 
                 PropertyItem colors = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183,
                     "property.appearance");
-                colors.SetTooltip(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                colors.Tooltip = Charting.Localization2.Translate("chart.tools.labelcolors");
                 colors.SortIndex = 32;
                 res.Add(colors);
 

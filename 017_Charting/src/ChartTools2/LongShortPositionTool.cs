@@ -145,10 +145,10 @@ namespace ChartTools2 {
 				});
 				PropertyItem qtyProperty = new PropertyItem("chart.tools.LongSortPositionTool.Qty", positionCalculator.GetQty(), 1, "property.appearance");
 				// Whole quantities only, from 1 up to int.MaxValue.
-				qtyProperty.SetDecimalPlaces(0);
-				qtyProperty.SetMinimum(1.0);
-				qtyProperty.SetIncrement(1.0);
-				qtyProperty.SetMaximum(2147483647.0);
+				qtyProperty.DecimalPlaces = 0;
+				qtyProperty.MinValue = 1.0;
+				qtyProperty.Increment = 1.0;
+				qtyProperty.MaxValue = 2147483647.0;
 				qtyProperty.SortIndex = index++;
 				// Enabled only while the mode is SetQty. EnablingValue lets the editor switch the
 				// field when the combo changes.
@@ -158,10 +158,10 @@ namespace ChartTools2 {
 
 				PropertyItem riskValueProperty = new PropertyItem("chart.tools.LongSortPositionTool.RiskValue", positionCalculator.GetRiskValue(), 1, "property.appearance");
 				// Range is 1E-09 to 100 with nine decimals, so the value can never be zero.
-				riskValueProperty.SetDecimalPlaces(9);
-				riskValueProperty.SetMinimum(1E-09);
-				riskValueProperty.SetIncrement(1E-09);
-				riskValueProperty.SetMaximum(100);
+				riskValueProperty.DecimalPlaces = 9;
+				riskValueProperty.MinValue = 1E-09;
+				riskValueProperty.Increment = 1E-09;
+				riskValueProperty.MaxValue = 100;
 				riskValueProperty.Tooltip = "chart.tools.LongSortPositionTool.RiskValue.Tooltip".Localize();
 				riskValueProperty.SortIndex = index++;
 				riskValueProperty.Enabled = positionCalculator.GetCalculateBy() == PositionCalculator.CalculateBy.AvailableFunds;

@@ -96,37 +96,37 @@ namespace ChartTools2
                 // least 2 and fractal dimension at least 3.
                 prop = new PropertyItem("PPZHeight", pHeightZone, 0, "property.appearance");
                 prop.SortIndex = 3;
-                prop.SetMinimum(1d);
-                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PPZHeight"));
+                prop.MinValue = 1d;
+                prop.Tooltip = Charting.Localization2.Translate("property.chart.ppz.PPZHeight");
                 res.Add(prop);
 
                 prop = new PropertyItem("PriceResponseTime", pResponseTime, 0, "property.appearance");
                 prop.SortIndex = 6;
-                prop.SetMinimum(1d);
-                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PriceResponseTime"));
+                prop.MinValue = 1d;
+                prop.Tooltip = Charting.Localization2.Translate("property.chart.ppz.PriceResponseTime");
                 res.Add(prop);
 
                 prop = new PropertyItem("PriceActionValue", pActionValue, 0, "property.appearance");
                 prop.SortIndex = 7;
-                prop.SetMinimum(1d);
-                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PriceActionValue"));
+                prop.MinValue = 1d;
+                prop.Tooltip = Charting.Localization2.Translate("property.chart.ppz.PriceActionValue");
                 res.Add(prop);
 
                 prop = new PropertyItem("ControlPoints", pControlPoints, 0, "property.appearance");
                 prop.SortIndex = 4;
-                prop.SetMinimum(2d);
-                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.ControlPoints"));
+                prop.MinValue = 2d;
+                prop.Tooltip = Charting.Localization2.Translate("property.chart.ppz.ControlPoints");
                 res.Add(prop);
 
                 prop = new PropertyItem("FractalDimension", pFractalDimension, 0, "property.appearance");
                 prop.SortIndex = 5;
-                prop.SetMinimum(3d);
+                prop.MinValue = 3d;
                 prop.ArgAsObject = new object[]
                 {
                     // Even and odd numbers alike: the drawing lowers an even window by one.
                     AdvancedStyle.EvenOddMode.None
                 };
-                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.FractalDimension"));
+                prop.Tooltip = Charting.Localization2.Translate("property.chart.ppz.FractalDimension");
                 res.Add(prop);
 
                 prop = new PropertyItem("PriceType", (int)pType, 185, "property.appearance");
@@ -142,16 +142,16 @@ namespace ChartTools2
                              (int) ZonePriceType.profile)
                 };
                 prop.SortIndex = 8;
-                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PriceType"));
+                prop.Tooltip = Charting.Localization2.Translate("property.chart.ppz.PriceType");
                 res.Add(prop);
                 
                 prop = new PropertyItem("FillColor", FillColor.ToArgb(), 2, "property.appearance");
                 prop.SortIndex = 10;
-                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PPZArea"));
+                prop.Tooltip = Charting.Localization2.Translate("property.chart.ppz.PPZArea");
                 res.Add(prop);
 
                 prop = new PropertyItem("ShowControlPoints", this.showControlPointsWidgets, 4, "property.appearance");
-                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.ControlPounts"));
+                prop.Tooltip = Charting.Localization2.Translate("property.chart.ppz.ControlPounts");
                 prop.SortIndex = 2;
                 res.Add(prop);
 
@@ -160,7 +160,7 @@ namespace ChartTools2
                 prop = PropertyItem.Find(res, "Line");
                 if (prop != null)
                 {
-                    prop.SetCategory("property.hidden");
+                    prop.Group = "property.hidden";
                 }
 
                 if (_propArr != null)
@@ -177,7 +177,7 @@ namespace ChartTools2
 
                 ColorPair colors = new ColorPair(ForeColor, BackColor);
                 prop = new PropertyItem("LableColors", colors, 183, "property.appearance");
-                prop.SetTooltip(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                prop.Tooltip = Charting.Localization2.Translate("chart.tools.labelcolors");
                 prop.SortIndex = 9;
                 res.Add(prop);
                 return res;

@@ -90,7 +90,7 @@ namespace ChartTools2 {
 				var textP = PropertyItem.Find(result, "Text");
 				if (textP != null) {
 					// The raw text is hidden, because ArrowCode is what sets it.
-					textP.SetCategory("property.hidden");
+					textP.Group = "property.hidden";
 				}
 
 				result.Add(new PropertyItem("ArrowCode", ArrowCode, 0, "property.appearance"));

@@ -171,7 +171,7 @@ namespace Charting
             separatorTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TextSeparateColor;
             // The separator font uses the default font here, but ThemeChanged replaces it with the
             // chart font, so the two fonts can differ until the first theme change.
-            separatorFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont(), FontStyle.Bold);
+            separatorFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetDefaultFont(), FontStyle.Bold);
 
             showSeparatorText = true;
 
@@ -202,8 +202,8 @@ namespace Charting
             YearSeparatorColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_YearSeparateColor;
             separatorTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TextSeparateColor;
             // Each theme change creates new Font objects and replaces the previous ones.
-            labelFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetChartFont(), FontStyle.Regular);
-            separatorFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetChartFont(), FontStyle.Bold);
+            labelFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetChartFont(), FontStyle.Regular);
+            separatorFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetChartFont(), FontStyle.Bold);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace Charting
 
             // The font and brush are only created here, so Draw relies on ThemeChanged having run
             // first. If it has not, the failure is swallowed by the catch.
-            timeFont = AppHost.AppContext2.GetInstance().GetFonts().GetTimeToNextBarFont();
+            timeFont = AppHost.AppContext2.GetInstance().FontList.GetTimeToNextBarFont();
             timeBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeToNextBar);
         }
 

@@ -166,12 +166,6 @@ namespace Charting
             return period == null ? instrument.DisplayName : instrument.DisplayName + " " + period;
         }
 
-        /// <summary>The view built anew after a template was applied (the chart's reload, with the same three switches).</summary>
-        public void CreateViewInfo(bool reload, bool quietLoad, bool continueLoadingRequest)
-        {
-            this.ReloadChart(reload, quietLoad, continueLoadingRequest);
-        }
-
         /// <summary>Whether the order entry beside the chart places OCO orders (the chart's visual trading shows them as one group).</summary>
         public bool OcoMode { get; private set; }
 
@@ -245,12 +239,6 @@ namespace Charting
                     list.Add(new PropertyItem(child));
             }
             return list;
-        }
-
-        /// <summary>The panel's recalculation pass: the chart draws its current state again.</summary>
-        public void Recalculate()
-        {
-            this.RequestRedraw();
         }
     }
 

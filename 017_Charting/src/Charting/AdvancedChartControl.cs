@@ -598,8 +598,8 @@ namespace Charting
 
                 // A new Font is created on every theme change. The previous one is not disposed
                 // here.
-                this.SmallFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetSmallFont(), FontStyle.Regular);
-                this.DefaultFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont(), FontStyle.Regular);
+                this.SmallFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetSmallFont(), FontStyle.Regular);
+                this.DefaultFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetDefaultFont(), FontStyle.Regular);
                 this.OverlayBackBrush = theme.Brushes.ChartLoadIndicatorBrush;
                 this.LoadingForeColor = colors.Chart_LoadIndicatorForeColor;
                 this.ChartBackgroundColor = colors.Chart_BackgroundColor;
@@ -1070,15 +1070,15 @@ namespace Charting
                 {
                     for (int l = 0; l < NativeGdi.DebugMessages.Count; l++)
                     {
-                        gr.DrawString(NativeGdi.DebugMessages[l], AppHost.AppContext2.GetInstance().GetFonts().GetDebugFont(), Brushes.Red, 20f, (float)(40 + l * 20));
+                        gr.DrawString(NativeGdi.DebugMessages[l], AppHost.AppContext2.GetInstance().FontList.GetDebugFont(), Brushes.Red, 20f, (float)(40 + l * 20));
                     }
                 }
                 if (!string.IsNullOrEmpty(this.DropMessage))
                 {
-                    SizeF sizeF = gr.MeasureString(this.DropMessage, AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont());
+                    SizeF sizeF = gr.MeasureString(this.DropMessage, AppHost.AppContext2.GetInstance().FontList.GetDefaultFont());
                     Rectangle rectangle = new Rectangle(this.DropPoint.X + 15, this.DropPoint.Y, (int)sizeF.Width + 3, 21);
                     AppHost.AppContext2.DrawButtonBackground(gr, this.DragOverImage, rectangle, AdvancedButtonGroupLocation.Single, true);
-                    gr.DrawString(this.DropMessage, AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont(), AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush, rectangle, StringFormats.CenterCenter);
+                    gr.DrawString(this.DropMessage, AppHost.AppContext2.GetInstance().FontList.GetDefaultFont(), AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush, rectangle, StringFormats.CenterCenter);
                 }
             }
             catch
@@ -1584,7 +1584,7 @@ namespace Charting
                 NativeGdi.Trace("Finish change instrument: " + now.ToString("H:mm:s:fff"));
                 NativeGdi.Trace("Total time: " + (now - this.LoadStartTime).ToString());
                 NativeGdi.Trace("Start Drawing on chart");
-                this.RenderTimer.Flush();
+                this.RenderTimer.RedrawIfNeeded();
                 if (applyResult == CashApplyResult.Normal)
                 {
                     loadingCountdown.Signal();
@@ -2211,7 +2211,7 @@ namespace Charting
                 // On period 0 trade data with a price type other than 4, the mid price is used.
                 // Otherwise price type 4 uses the last price, 1 uses the bid, and any other uses
                 // the ask.
-                if (cashItem.GetPeriod() == 0 && cashItem.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Default && cashItem.HistoryType != 4)
+                if (cashItem.Period == 0 && cashItem.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Default && cashItem.HistoryType != 4)
                 {
                     if (!double.IsNaN(ask) && !double.IsNaN(bid))
                     {
@@ -2717,10 +2717,10 @@ namespace Charting
                 item.Enabled = (this.ScaleSettings.ScaleType == DataMode.Logarithmic);
                 item.SortIndex = 30;
                 // The log base is limited to 1.01 to 100 in steps of 0.01.
-                item.SetMinimum(1.01);
-                item.SetMaximum(100.0);
-                item.SetIncrement(0.01);
-                item.SetDecimalPlaces(2);
+                item.MinValue = 1.01;
+                item.MaxValue = 100.0;
+                item.Increment = 0.01;
+                item.DecimalPlaces = 2;
                 item.ParentGroup = separator;
                 arrayList.Add(item);
                 separator = "#1#" + Localization2.Translate("property.SeparatorGroup.Zoom");
@@ -2879,9 +2879,9 @@ namespace Charting
                     10
                 };
                 item.Enabled = (this.VolumeRenderer.Visible && (volumeMode == VolumeMode.CustomVolumeTrades || volumeMode == VolumeMode.CustomBuyVolumeTrades || volumeMode == VolumeMode.CustomSellVolumeTrades) && this.ScaleSettings.UseTicksData);
-                item.SetMinimum(0.0);
-                item.SetDecimalPlaces(numOfDecimalsToRoundTo);
-                item.SetIncrement(stepSize);
+                item.MinValue = 0.0;
+                item.DecimalPlaces = numOfDecimalsToRoundTo;
+                item.Increment = stepSize;
                 arrayList.Add(item);
                 item = new PropertyItem("property.VolumeProfile.Active", this.VolumeProfileActive, 4, "property.VolumeProfile");
                 item.SortIndex = -1;
@@ -3198,7 +3198,7 @@ namespace Charting
                         // before this one. For example, window 3 after one skipped renderer is
                         // saved as 2. This changes the plate's live Properties list, as far as
                         // that list is the plate's own.
-                        item.SetValue((int)item.Value - skipped);
+                        item.Value = (int)item.Value - skipped;
                     }
                     node.AppendChild(AppendProperties(xmlElement, properties));
                 }
@@ -3334,8 +3334,8 @@ namespace Charting
                             // The window index goes in as an extra property. It is added to the
                             // tool's Properties list, and LoadDrawingTool reads it back.
                             PropertyItem item = new PropertyItem("property.Win num", i, 180, "property.Parameters");
-                            item.SetMinimum(0.0);
-                            item.SetMaximum((double)this.WindowsContainer.Windows2.Count);
+                            item.MinValue = 0.0;
+                            item.MaxValue = (double)this.WindowsContainer.Windows2.Count;
                             item.SortIndex = 100000;
                             list.Add(item);
                             node.AppendChild(AppendProperties(xmlElement, list));

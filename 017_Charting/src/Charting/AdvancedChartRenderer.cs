@@ -107,7 +107,7 @@ namespace Charting
             clusterDownPen = new ChartStyles.ClusterPen(Color.Red, 3, 2d);
             clusterDojiPen = new ChartStyles.ClusterPen(Color.White, 3, 2d);
 
-            clusterFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetLabelFont(), System.Drawing.FontStyle.Regular);
+            clusterFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetLabelFont(), System.Drawing.FontStyle.Regular);
 
             clusterFontBrush = new ChartStyles.ClusterBrush(Color.Blue, 2d);
             maxTextBrush = new ChartStyles.ClusterBrush(Color.White, 2d);
@@ -646,7 +646,7 @@ namespace Charting
         private void DrawLines(Graphics gr, ChartWindow window, int scX, double curX, int leftBorder, int barW, ChartSeries2 cashItemSeries)
         {
             var priceData = cashItemSeries.Bars;
-            var dataPeriod = cashItemSeries.CashItem.GetPeriod();
+            var dataPeriod = cashItemSeries.CashItem.Period;
             List<Point> mainPoints = new List<Point>();
             List<Point> mainVolumePoints = new List<Point>();
             List<Rectangle> mainRects = new List<Rectangle>();
@@ -2243,7 +2243,7 @@ namespace Charting
                     obj.CompareValue = true;
                     obj.ConditionalProp = this.settings.ShowValueFilter;
                     obj.SetDoubleLimits(0);
-                    obj.SetIncrement(step);
+                    obj.Increment = step;
                     obj.SetPointsCount(scale);
                     properities.Add(obj);
 
@@ -2353,7 +2353,7 @@ namespace Charting
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.CustomStep", this.settings.CustomStep, 1, type);
                     obj.CategoryType = 22;
-                    obj.SetIncrement(0.00001);
+                    obj.Increment = 0.00001;
                     obj.SetDoubleLimits(0.00001);
                     obj.CompareValue = 1;
                     obj.Enabled = this.settings.StepMode == PriceStepMode.StepType_Custom;
@@ -2419,8 +2419,8 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ValuePercents", (double)this.settings.ValuePercent, 1, type);
                     obj.CategoryType = 12;
                     obj.SetDoubleLimits(0);
-                    obj.SetMaximum(100);
-                    obj.SetIncrement(1);
+                    obj.MaxValue = 100;
+                    obj.Increment = 1;
                     obj.SetPointsCount(0);
                     obj.CompareValue = new int[] { 1, 2, 3 };
                     obj.ConditionalProp = this.settings.ValueArea != CashSettings.ValueAreaType.None;

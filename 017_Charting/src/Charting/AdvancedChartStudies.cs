@@ -97,7 +97,7 @@ namespace Charting
         /// </summary>
         private static void OnTQSchemeChanged()
         {
-            TextFont = AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont();
+            TextFont = AppHost.AppContext2.GetInstance().FontList.GetDefaultFont();
             CloseImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_default.png", false);
             CloseHoverImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_hover.png", false);
             EditImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_default.png", false);

@@ -210,7 +210,7 @@ namespace Charting
 				// The key is read back by callBack under the same spelling, so both must change
 				// together.
 				value = new PropertyItem("AssetRetursDrawingType", (int)drawingType, 185, "property.Data Style");
-				value.SetDisplayName(Localization2.Translate("property.gr_type"));
+				value.Caption = Localization2.Translate("property.gr_type");
 				value.ParentGroup = text;
 				// Only these two styles are offered; Draw has no branch for any other value, which
 				// leaves columns undrawn.
@@ -424,7 +424,7 @@ namespace Charting
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			font = AppContext2.GetInstance().GetFonts().TableFont();
+			font = AppContext2.GetInstance().FontList.TableFont();
 			PositiveColor = AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor;
 			NegativeColor = AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor;
 			GridColor = AppContext2.GetInstance().AppTheme.Colors.TableGridColor;

@@ -145,8 +145,8 @@ namespace Charting
         {
             this.labelBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.LabelForeBrush;
             this.valueBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush;
-            this.labelFont = AppHost.AppContext2.GetInstance().GetFonts().GetLabelFont();
-            this.titleFont = AppHost.AppContext2.GetInstance().GetFonts().GetTitleFont();
+            this.labelFont = AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
+            this.titleFont = AppHost.AppContext2.GetInstance().FontList.GetTitleFont();
         }
         
         public override void Localize()

@@ -624,8 +624,8 @@ namespace Charting
                 Charting3.ChartHost item = cashItem;
                 if (index >= 0 && item != null)
                 {
-                    if (item.GetItems().Count > index)
-                        DetermineBoundaries(item.GetItems()[index]);
+                    if (item.b.Count > index)
+                        DetermineBoundaries(item.b[index]);
 
                 }
             }
@@ -776,7 +776,7 @@ namespace Charting
             headerFontColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableHeaderForeColor;
             headerGridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableGridColor;
 
-            font = AppHost.AppContext2.GetInstance().GetFonts().GetVisualFont();
+            font = AppHost.AppContext2.GetInstance().FontList.GetVisualFont();
             headerGridColor = System.Drawing.Color.FromArgb(0x33, 0x33, 0x33);
             headerColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableHeaderBackColor;
         }
@@ -798,19 +798,19 @@ namespace Charting
                 parameters.Add(visibleProp);
 
                 ChartStyles.PropertyItem pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomTotalAmount", cashSettings.CustomTotalAmount, 1, CatName) { activated = Visible, SortIndex = 1 };
-                pt.SetMinimum(0d);
-                pt.SetIncrement(increment);
-                pt.SetDecimalPlaces(decimals);
+                pt.MinValue = 0d;
+                pt.Increment = increment;
+                pt.DecimalPlaces = decimals;
                 parameters.Add(pt);
                 pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomBuyAmount", cashSettings.CustomBuyAmount, 1, CatName) { activated = Visible, SortIndex = 2 };
-                pt.SetMinimum(0d);
-                pt.SetIncrement(increment);
-                pt.SetDecimalPlaces(decimals);
+                pt.MinValue = 0d;
+                pt.Increment = increment;
+                pt.DecimalPlaces = decimals;
                 parameters.Add(pt);
                 pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomSellAmount", cashSettings.CustomSellAmount, 1, CatName) { activated = Visible, SortIndex = 3 };
-                pt.SetMinimum(0d);
-                pt.SetIncrement(increment);
-                pt.SetDecimalPlaces(decimals);
+                pt.MinValue = 0d;
+                pt.Increment = increment;
+                pt.DecimalPlaces = decimals;
                 parameters.Add(pt);
 
 

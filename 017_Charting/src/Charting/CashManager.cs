@@ -64,7 +64,7 @@ namespace Charting
                 return;
             // Ticks before the store's first bar have no bar to go to.
             long from = System.Math.Max(fromTicks, cashItem.GetOpenTime(0));
-            List<BaseInterval> bars = cashItem.GetItems();
+            List<BaseInterval> bars = cashItem.b;
             var filled = new HashSet<BaseInterval>();
             long to = toTicks;
             while (to >= from)

@@ -1044,7 +1044,7 @@ namespace Charting
                 if (!drawingTool.ChartId.HasValue && !synhValue)
                 {
                     var chartProp = ChartStyles.PropertyItem.Find(v, "chartID");
-                    chartProp?.SetValue(chartId);
+                    chartProp?.Value = chartId;
                 }
             }
 

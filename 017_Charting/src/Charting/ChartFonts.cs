@@ -7,6 +7,6 @@ namespace Charting
     /// </summary>
     public static class ChartFonts
     {
-        public static FontFamily DefaultFamily => AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont().FontFamily;
+        public static FontFamily DefaultFamily => AppHost.AppContext2.GetInstance().FontList.GetDefaultFont().FontFamily;
     }
 }

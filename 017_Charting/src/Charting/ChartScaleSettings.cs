@@ -14,7 +14,7 @@ namespace Charting
         private Color gridPenColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;
         private int gridPenWidth = 1;
         internal Pen gridPen = Utils.ConfigurePen(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor), 1);
-        internal Font labelFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetMonospacedFont(), FontStyle.Regular);
+        internal Font labelFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetMonospacedFont(), FontStyle.Regular);
 
         #endregion
 
@@ -93,7 +93,7 @@ namespace Charting
 			GridLineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;            
             // A new Font is created on each theme change and the previous one is not disposed
             // here.
-            labelFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetMonospacedFont(), FontStyle.Regular);
+            labelFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetMonospacedFont(), FontStyle.Regular);
         }
 
         #region GridSettings override

@@ -49,22 +49,22 @@ namespace Charting
                 }
                 if (this.CashItem_self != null)
                 {
-                    this.IntervalSizeInTicks = BarItem.GetIntervalInTicks(this.CashItem_self.GetPeriod());
+                    this.IntervalSizeInTicks = BarItem.GetIntervalInTicks(this.CashItem_self.Period);
                     this.BarSizeInTicks = GetBarSizeInTicks(this.CashItem_self);
                     // Server-provided bar intervals are used for tick data, non-time charts and
                     // periods that are multiples of 2011.
-                    this.useBarsIntervalFromServer = this.IntervalSizeInTicks == 0L || this.CashItem_self.ChartDataType != ChartDataType.Default || this.CashItem_self.GetPeriod() % 2011 == 0;
-                    this.isMonthBasedInterval = !this.useBarsIntervalFromServer && this.CashItem_self.GetPeriod() >= 1440 && this.CashItem_self.GetPeriod() % 10093 != 0;
+                    this.useBarsIntervalFromServer = this.IntervalSizeInTicks == 0L || this.CashItem_self.ChartDataType != ChartDataType.Default || this.CashItem_self.Period % 2011 == 0;
+                    this.isMonthBasedInterval = !this.useBarsIntervalFromServer && this.CashItem_self.Period >= 1440 && this.CashItem_self.Period % 10093 != 0;
                     this.RecalcIndices();
                 }
-                if (this.CashItem_self == null || this.CashItem_self.GetPeriod() == 0)
+                if (this.CashItem_self == null || this.CashItem_self.Period == 0)
                 {
                     this.maxSupportedIntervalsPerBar = 1.0;
                     return;
                 }
                 // maxSupportedIntervalsPerBar is the timeframe in ticks. For example, 5 * 60 *
                 // ticksPerSecond.
-                this.maxSupportedIntervalsPerBar = value.GetPeriod() * 60 * Utils.ticksPerSecond;
+                this.maxSupportedIntervalsPerBar = value.Period * 60 * Utils.ticksPerSecond;
             }
         }
         public override int Count
@@ -167,7 +167,7 @@ namespace Charting
                 if (Settings.UseGapsInProfileMode)
                 {
                     BarItem lastInterval = null;
-                    List<BarItem> intervalsInfoList = CashItem_self.GetItems();
+                    List<BarItem> intervalsInfoList = CashItem_self.b;
                     for (int j = 0; j < intervalsInfoList.Count; j++)
                     {
                         BarItem cachedInt = intervalsInfoList[j];
@@ -187,7 +187,7 @@ namespace Charting
                                     // With gaps enabled, a short gap (fewer bars than one day or
                                     // month holds) is filled with synthetic bars. A longer gap
                                     // becomes a zero-width gap range instead.
-                                    int numNeededBarsInBetween = lastInterval.GetNumNeededBarsInBetween(cachedInt.LeftTime, 0, CashItem_self.GetPeriod(), account, instrument, isCFD);
+                                    int numNeededBarsInBetween = lastInterval.GetNumNeededBarsInBetween(cachedInt.LeftTime, 0, CashItem_self.Period, account, instrument, isCFD);
                                     bool flag2 = true;
                                     if ((numNeededBarsInBetween < intervalsPerBarCount) || !flag2)
                                     {
@@ -245,7 +245,7 @@ namespace Charting
                 else
                 {
                     BarItem lastInterval = null;
-                    List<BarItem> allIntervalsInfoList = CashItem_self.GetItems();
+                    List<BarItem> allIntervalsInfoList = CashItem_self.b;
                     for (int i = 0; i < allIntervalsInfoList.Count; i++)
                     {
                         BarItem cachedInt = allIntervalsInfoList[i];
@@ -338,7 +338,7 @@ namespace Charting
                     num5 = Profiles[Profiles.Count - 1].ToIndex + 1;
                 }
                 int count = this.CashItem_self.Count - 1;
-                BarItem cachedInt = this.CashItem_self.GetItems()[this.CashItem_self.Count - 1];
+                BarItem cachedInt = this.CashItem_self.b[this.CashItem_self.Count - 1];
                 // The latest interval within the date range serves as the previous interval for
                 // the gap check.
                 BarItem intervalInfo = IntervalInfoQuery();
@@ -351,7 +351,7 @@ namespace Charting
                     num = cachedInt.RightTicks;
                     if (intervalInfo != null && intervalInfo.RightTicks < cachedInt.LeftTicks)
                     {
-                        int numNeededBarsInBetween = intervalInfo.GetNumNeededBarsInBetween(cachedInt.LeftTime, 0, CashItem_self.GetPeriod(), account, instrument, isCFD);
+                        int numNeededBarsInBetween = intervalInfo.GetNumNeededBarsInBetween(cachedInt.LeftTime, 0, CashItem_self.Period, account, instrument, isCFD);
                         bool flag2 = true;
                         if ((numNeededBarsInBetween < intervalsPerBarCount) || !flag2)
                         {
@@ -426,7 +426,7 @@ namespace Charting
         }
         private BarItem IntervalInfoQuery()
         {
-            List<BarItem> intervalList = this.CashItem_self.GetItems();
+            List<BarItem> intervalList = this.CashItem_self.b;
             int count = intervalList.Count;
             if (count == 0)
             {
@@ -669,7 +669,7 @@ namespace Charting
             {
                 return 0;
             }
-            int timeFrame = cashItem.GetPeriod();
+            int timeFrame = cashItem.Period;
             if (timeFrame > 0)
             {
                 if (timeFrame < 1440)
@@ -1087,7 +1087,7 @@ namespace Charting
                 {
                     return low;
                 }
-                if (CashItem_self != null && CashItem_self.GetPeriod() < 0 && high == CashItem_self.Count - 1)
+                if (CashItem_self != null && CashItem_self.Period < 0 && high == CashItem_self.Count - 1)
                 {
                     return high;
                 }
@@ -1167,7 +1167,7 @@ namespace Charting
         /// </summary>
         private static long GetBarSizeInTicks(CashItem cashItem)
         {
-            int timeFrame = cashItem.GetPeriod();
+            int timeFrame = cashItem.Period;
             if (timeFrame <= 0)
             {
                 return 10000000L;
@@ -1176,7 +1176,7 @@ namespace Charting
             {
                 return 10000000L;
             }
-            return BarItem.GetIntervalInTicks(cashItem.GetPeriod());
+            return BarItem.GetIntervalInTicks(cashItem.Period);
         }
         /// <summary>
         /// Times before the first bar or after the last are extrapolated in BarSizeInTicks steps.

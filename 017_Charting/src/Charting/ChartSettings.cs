@@ -527,7 +527,7 @@ namespace Charting
           if (list2.Count > 0)
             descriptor.Values = list2.ToArray();
           else
-            descriptor.SetCategory("property.hidden");
+            descriptor.Group = "property.hidden";
           descriptor.SortIndex = (byte) 1;
           descriptor.ValueType = 0;
           descriptor.DependentNames.AddRange((IEnumerable<string>) new string[3]

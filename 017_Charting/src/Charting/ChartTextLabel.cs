@@ -60,7 +60,7 @@ namespace Charting
         {
             _brush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.LabelsControl_TextColor);
             _background = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BackgroundColor);
-            _font = AppHost.AppContext2.GetInstance().GetFonts().GetMonospacedFont();
+            _font = AppHost.AppContext2.GetInstance().FontList.GetMonospacedFont();
         }
 
         public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)

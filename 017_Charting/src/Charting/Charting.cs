@@ -328,9 +328,9 @@ namespace Charting
                                 {
                                     IsVisible = this.visible
                                 };
-                item.SetMinimum(1E-05);
-                item.SetDecimalPlaces(5);
-                item.SetMaximum(9.99999999E+08);
+                item.MinValue = 1E-05;
+                item.DecimalPlaces = 5;
+                item.MaxValue = 9.99999999E+08;
                 // This replaces the IsVisible set in the initializer, so the custom step shows
                 // when PriceStep is Custom even while the panel is hidden.
                 item.IsVisible = (this.priceStep == PriceStepMode.Custom);
@@ -343,8 +343,8 @@ namespace Charting
                 if (((this.chartSettings != null) ? this.chartSettings.Instrument : null) != null)
                 {
                     double minimumStep = (double)this.chartSettings.Instrument.MinimumPipsSize(false);
-                    item.SetMinimum(minimumStep);
-                    item.SetIncrement(minimumStep);
+                    item.MinValue = minimumStep;
+                    item.Increment = minimumStep;
                 }
                 arrayList.Add(item);
                 pipsNumbersAfterDecimal = 2;
@@ -357,27 +357,27 @@ namespace Charting
                                 {
                                     IsVisible = this.visible
                                 };
-                item.SetMinimum(0.0);
-                item.SetIncrement(pipsSize);
-                item.SetDecimalPlaces(pipsNumbersAfterDecimal);
+                item.MinValue = 0.0;
+                item.Increment = pipsSize;
+                item.DecimalPlaces = pipsNumbersAfterDecimal;
                 item.JsonIndex = 10;
                 arrayList.Add(item);
                 item = new PropertyItem("panel.AllPrice.CustomBuyAmount", this.customBuyAmount, 1, text)
                                 {
                                     IsVisible = this.visible
                                 };
-                item.SetMinimum(0.0);
-                item.SetIncrement(pipsSize);
-                item.SetDecimalPlaces(pipsNumbersAfterDecimal);
+                item.MinValue = 0.0;
+                item.Increment = pipsSize;
+                item.DecimalPlaces = pipsNumbersAfterDecimal;
                 item.JsonIndex = 12;
                 arrayList.Add(item);
                 item = new PropertyItem("panel.AllPrice.CustomSellAmount", this.customSellAmount, 1, text)
                                 {
                                     IsVisible = this.visible
                                 };
-                item.SetMinimum(0.0);
-                item.SetIncrement(pipsSize);
-                item.SetDecimalPlaces(pipsNumbersAfterDecimal);
+                item.MinValue = 0.0;
+                item.Increment = pipsSize;
+                item.DecimalPlaces = pipsNumbersAfterDecimal;
                 item.JsonIndex = 14;
                 arrayList.Add(item);
                 // A copy is handed to the editor, so changes in the editor do not reach this.style

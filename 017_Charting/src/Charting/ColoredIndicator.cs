@@ -143,8 +143,8 @@ namespace Charting
                 ArrayList properties = base.Properties;
 
                 PropertyItem windowProperty = new PropertyItem("property.Win num", cnd, 180, "property.Parameters");
-                windowProperty.SetMinimum(0);
-                windowProperty.SetMaximum(cne.WindowsContainer.gat.Count);
+                windowProperty.MinValue = 0;
+                windowProperty.MaxValue = cne.WindowsContainer.gat.Count;
                 windowProperty.SortIndex = 100000;
                 properties.Add(windowProperty);
 
@@ -152,7 +152,7 @@ namespace Charting
                 for (int dataLineIndex = 0; dataLineIndex < cob.Data.Length; dataLineIndex++)
                 {
                     PropertyItem colorProp = new PropertyItem("Color " + dataLineIndex, coc[dataLineIndex], 2, "property.appearance");
-                    colorProp.SetDisplayName(Localization2.Translate("property.line.Color") + " " + (dataLineIndex + 1));
+                    colorProp.Caption = Localization2.Translate("property.line.Color") + " " + (dataLineIndex + 1);
                     // pos gives the colour items their order, following the line order.
                     colorProp.SortIndex = pos++;
                     properties.Add(colorProp);
@@ -166,13 +166,13 @@ namespace Charting
         {
             if(cne == null || cne.WindowsContainer == null)
                 return;
-            int newWinNum = Convert.ToInt32(PropertyItem.__nc7521206daa5857b3335b446(properties, "property.Win num", 0));
+            int newWinNum = Convert.ToInt32(PropertyItem.GetValue(properties, "property.Win num", 0));
             // Clamped so the pane number never exceeds the number of price charts. With 2 price
             // charts, an entered 5 becomes 2.
             cnd = Math.Min(newWinNum, cne.WindowsContainer.gat.Count); //cnd должно быть не больше, чем количество ценовых графиков
 
             for (int dataLineIndex = 0; dataLineIndex < coc.Length; dataLineIndex++)
-                coc[dataLineIndex] = (int)PropertyItem.__nc7521206daa5857b3335b446(properties, "Color " + dataLineIndex);
+                coc[dataLineIndex] = (int)PropertyItem.GetValue(properties, "Color " + dataLineIndex);
         }
 
         /// <summary>

@@ -126,17 +126,17 @@ namespace Charting {
                 main = new ChartStyles.PropertyItem("property.CustomYMarkingValue", customYMarkingValue, 1, pscateg);
                 main.SortIndex = 1;
                 main.Enabled = useCustomYMarkings;
-                main.SetMinimum(0);
-                main.SetDecimalPlaces(1);
-                main.SetIncrement(1);
+                main.MinValue = 0;
+                main.DecimalPlaces = 1;
+                main.Increment = 1;
                 main.Tag = scaleMarkSep;
                 pl.Add(main);
 
                 main = new ChartStyles.PropertyItem("property.HighlightMarkingsStep", new CheckedValue(highlightMarkingsEnabled, highlightMarkingsStep), 186, pscateg);
                 main.SortIndex = 2;
-                main.SetDecimalPlaces(0);
-                main.SetIncrement(1);
-                main.SetMinimum(0);
+                main.DecimalPlaces = 0;
+                main.Increment = 1;
+                main.MinValue = 0;
                 // The highlight line item depends on this one, because its Enabled flag follows
                 // highlightMarkingsEnabled.
                 main.DependentNames.Add("GridPriceHighLight");

@@ -142,8 +142,8 @@ namespace Charting
                     GroupIndex = 0,
                     Value = new object[]
                 {
-                    new ComboItem("property.DockStyle.Left".Localized(), (int)DockStyle.Left),
-                    new ComboItem("property.DockStyle.Right".Localized(), (int)DockStyle.Right)
+                    new ComboItem("property.DockStyle.Left".Localize(), (int)DockStyle.Left),
+                    new ComboItem("property.DockStyle.Right".Localize(), (int)DockStyle.Right)
                 }
                 };
                 properties.Add(p);
@@ -227,7 +227,7 @@ namespace Charting
             base.ThemeChanged();
             // Loading-label resources are refreshed only here, so ThemeChanged must run before the
             // first draw while loading.
-            _loadingFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetSmallFont(), FontStyle.Regular);
+            _loadingFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetSmallFont(), FontStyle.Regular);
             _loadingBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartLoadIndicatorBrush;
             _loadingTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_LoadIndicatorForeColor;
         }
@@ -235,7 +235,7 @@ namespace Charting
         public override void Localize()
         {
             base.Localize();
-            _loadingText = "chart.loadingTickData".Localized();
+            _loadingText = "chart.loadingTickData".Localize();
         }
 
         /// <summary>

@@ -390,7 +390,7 @@ namespace Charting
 
             // The Close row becomes a settlement row only for whole-day bars (period divisible by
             // 1440) on futures or options, and only when the account permits that function.
-            bool isDaily = cashItemSeries.CashItem.GetPeriod() % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.FUTURES || this.instrument.InstrType == InstrumentTypeEnum.OPTIONS) && AppHost.AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
+            bool isDaily = cashItemSeries.CashItem.Period % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.FUTURES || this.instrument.InstrType == InstrumentTypeEnum.OPTIONS) && AppHost.AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
             // The label is rewritten only when the state flips, so it is not re-localized on every
             // frame.
             if (isCloseSettlement != isDaily)
@@ -401,7 +401,7 @@ namespace Charting
 
             ChartSeriesKind dataType = chartWindow.fid.Chart.hwi;
             int defaultChartType = chartWindow.fid.Chart.CurrentInstrument.DefaultChartHistoryType;
-            int chartRange = chartWindow.fid.Chart.CurrentCashItem.GetPeriod();
+            int chartRange = chartWindow.fid.Chart.CurrentCashItem.Period;
 
             bool isBarCash = dataType == ChartSeriesKind.Cash || dataType == ChartSeriesKind.Undefined;
             bool isCashCandle = dataType == ChartSeriesKind.Default && (defaultChartType == 1
@@ -413,7 +413,7 @@ namespace Charting
             // The reduced Cash group is used only for a non-positive period that is neither a tick
             // chart nor a qualifying cash chart and whose data type is the default; everything
             // else gets the full group.
-            lastDataType = (cashItemSeries.CashItem.GetPeriod() <= 0 && !isCommonCondition && cashItemSeries.CashItem.ChartDataType == default(ChartDataType))
+            lastDataType = (cashItemSeries.CashItem.Period <= 0 && !isCommonCondition && cashItemSeries.CashItem.ChartDataType == default(ChartDataType))
                 ? ItemGroup.Cash
                 : ItemGroup.All;
 
@@ -485,7 +485,7 @@ namespace Charting
 
                         case InfoWindowItemType.Date:
                             long val = cashItemSeries.GetTimeExact(barIndex, 0);
-                            int? historyType = cashItemSeries.CashItem?.GetPeriod();
+                            int? historyType = cashItemSeries.CashItem?.Period;
 
                             // For whole-day bars the date is taken from the instrument-aware
                             // conversion and no time is shown.
@@ -503,7 +503,7 @@ namespace Charting
                             break;
 
                         case InfoWindowItemType.Time:
-                            if (IsTimeframeCommonChart(cashItemSeries.CashItem?.GetPeriod()))
+                            if (IsTimeframeCommonChart(cashItemSeries.CashItem?.Period))
                             {
                                 drawItems[item].Value = string.Empty;   
                                 break;
@@ -1241,7 +1241,7 @@ namespace Charting
 
                     // While Close shows settlement, its toggle is relabelled to match.
                     if (item.Key.ToString() == InfoWindowItemType.Close.ToString() && isCloseSettlement)
-                        boolProp.SetDisplayName(Localization2.Translate("property.IsSettlementVisible"));
+                        boolProp.Caption = Localization2.Translate("property.IsSettlementVisible");
 
                     // Numbering starts at 2 so these toggles follow the entries placed before
                     // them.

@@ -6,8 +6,8 @@ namespace Charting {
         #region templates
         //************************************************
         public DrawDownAbsoluteLabel(int line1, int line2) {
-            this.LabelFont = AppHost.AppContext2.GetInstance().GetFonts().GetLabelFont();
-            this.ValueFont = AppHost.AppContext2.GetInstance().GetFonts().GetValueFont();
+            this.LabelFont = AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
+            this.ValueFont = AppHost.AppContext2.GetInstance().FontList.GetValueFont();
             this.LabelBrush = new SolidBrush(Color.White);
             this.ValueBrush = new SolidBrush(Color.Red);
             this.AbsoluteLabel = "Absolute:";

@@ -5,8 +5,8 @@ namespace Charting {
         #region templates
         //************************************************
         public DrawDownAverageLine() {
-            this.LabelFont = AppHost.AppContext2.GetInstance().GetFonts().GetLabelFont();
-            this.ValueFont = AppHost.AppContext2.GetInstance().GetFonts().GetValueFont();
+            this.LabelFont = AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
+            this.ValueFont = AppHost.AppContext2.GetInstance().FontList.GetValueFont();
             this.LabelBrush = new SolidBrush(Color.White);
             this.PercentBrush = new SolidBrush(Color.Gray);
             this.AverageLabelBrush = new SolidBrush(Color.Orange);

@@ -39,7 +39,7 @@ namespace Charting
 			backBrush = new SolidBrush(Color.White);
 			_textColor = Color.Black;
 			textBrush = new SolidBrush(Color.Black);
-			font = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont(), FontStyle.Regular);
+			font = new Font(AppHost.AppContext2.GetInstance().FontList.GetDefaultFont(), FontStyle.Regular);
 			// Assigning through the property re-applies the line style to gridPen after the width
 			// and colour are set, so the pen built on the line above ends up with style 3.
 			GridLineStyle = 3;

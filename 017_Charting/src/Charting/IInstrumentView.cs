@@ -14,7 +14,5 @@ namespace Charting
         public IInstrumentView(Control parentControl) : base(parentControl)
         {
         }
-
-        public void SetFont(Font font) { Font = font; }
     }
 }

@@ -826,8 +826,8 @@ namespace Charting {
                 // The window number is limited to 0 (the price window) through the current window count.
                 ChartStyles.PropertyItem pty = new ChartStyles.PropertyItem("property.Win num", cnd, 180,
                                        "property.Parameters");
-                pty.SetMinimum(0);
-                pty.SetMaximum(cne.WindowsContainer.gat.Count);
+                pty.MinValue = 0;
+                pty.MaxValue = cne.WindowsContainer.gat.Count;
                 pty.SortIndex = 100000;
                 props.Add(pty);
                 // The OnTop flag is read back in callBack as cng. The older "IsBackground" key,

@@ -48,7 +48,7 @@ namespace Charting
 
 		private Color spreadColor = Color.FromArgb(40, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor);
 
-		private Font labelFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetChartFont(), FontStyle.Regular);
+		private Font labelFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetChartFont(), FontStyle.Regular);
 
 		public Color BidIndicatorColor
 		{

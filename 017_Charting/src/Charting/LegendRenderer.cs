@@ -57,8 +57,8 @@ namespace Charting
             this.fontBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_TradePopulationLegendFontColor);
             this.backgroundBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BackgroundColor);
             this.selectedFontBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_TradePopulationLegendSelectedFontColor);
-            this.regularFont = AppHost.AppContext2.GetInstance().GetFonts().GetRegularFont();
-            this.selectedFont = AppHost.AppContext2.GetInstance().GetFonts().GetBoldFont();
+            this.regularFont = AppHost.AppContext2.GetInstance().FontList.GetRegularFont();
+            this.selectedFont = AppHost.AppContext2.GetInstance().FontList.GetBoldFont();
         }
 
         public void SetSelectedIndex(int index)

@@ -81,7 +81,7 @@ namespace Charting
 			linePen = new Pen(AppContext2.GetInstance().AppTheme.Colors.DrawdownsMaxValueColor);
 			labelBrush = new SolidBrush(AppContext2.GetInstance().AppTheme.Colors.DrawdownsMaxValueColor);
 			// ThemeChanged builds new objects each time; Dispose only frees the latest set.
-			labelFont = new Font(AppContext2.GetInstance().GetFonts().ChartFont(), FontStyle.Bold);
+			labelFont = new Font(AppContext2.GetInstance().FontList.ChartFont(), FontStyle.Bold);
 		}
 
 		public override void Dispose()

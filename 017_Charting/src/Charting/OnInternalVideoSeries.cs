@@ -14,7 +14,7 @@ namespace Charting
 			try
 			{
 				BarItem previousBar = null;
-				List<BarItem> bars = CashItem_self.GetItems();
+				List<BarItem> bars = CashItem_self.b;
 				List<ChartBar> points = new List<ChartBar>();
 				List<int> indices = new List<int>();
 				int count = CashItem_self.Count;
@@ -159,17 +159,17 @@ namespace Charting
 							// If that count is zero, only two values are copied; otherwise four
 							// values are copied, swapping slots so they match GetValue's level
 							// order.
-							if (CashItem_self.GetPeriod() == 0)
+							if (CashItem_self.Period == 0)
 							{
-								CashItem_self.GetItems()[key].SetData(0, ForecastBars[key].GetData(0));
-								CashItem_self.GetItems()[key].SetData(1, ForecastBars[key].GetData(1));
+								CashItem_self.b[key].SetData(0, ForecastBars[key].GetData(0));
+								CashItem_self.b[key].SetData(1, ForecastBars[key].GetData(1));
 							}
 							else
 							{
-								CashItem_self.GetItems()[key].SetData(0, ForecastBars[key].GetData(0));
-								CashItem_self.GetItems()[key].SetData(2, ForecastBars[key].GetData(1));
-								CashItem_self.GetItems()[key].SetData(3, ForecastBars[key].GetData(2));
-								CashItem_self.GetItems()[key].SetData(1, ForecastBars[key].GetData(3));
+								CashItem_self.b[key].SetData(0, ForecastBars[key].GetData(0));
+								CashItem_self.b[key].SetData(2, ForecastBars[key].GetData(1));
+								CashItem_self.b[key].SetData(3, ForecastBars[key].GetData(2));
+								CashItem_self.b[key].SetData(1, ForecastBars[key].GetData(3));
 							}
 						}
 					}
@@ -207,7 +207,7 @@ namespace Charting
 			List<int> indices = new List<int>();
 			List<long> missingTimes = new List<long>();
 			missingTimes.Add(0);
-			if (parentSeries.useBarsIntervalFromServer == true && CashItem_self.GetPeriod() != 0)
+			if (parentSeries.useBarsIntervalFromServer == true && CashItem_self.Period != 0)
 			{
 				// This branch ignores times and lines up the newest bars of this series with the
 				// parent's last positions; positions older than this series' first bar get -1.

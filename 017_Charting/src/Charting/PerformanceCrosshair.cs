@@ -238,8 +238,8 @@ namespace Charting {
         /// </summary>
         public override void ThemeChanged() {
             base.ThemeChanged();
-            this.LabelFont = AppHost.AppContext2.GetInstance().GetFonts().GetLabelFont();
-            this.ValueFont = AppHost.AppContext2.GetInstance().GetFonts().GetValueFont();
+            this.LabelFont = AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
+            this.ValueFont = AppHost.AppContext2.GetInstance().FontList.GetValueFont();
             if (this.BackgroundBrush != null) this.BackgroundBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_AdvancedCroshHairBackColor;
             if (LabelBrush != null) this.LabelBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_AdvancedCroshHairLabelsColor;
             if (PositiveBrush != null) this.PositiveBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_AdvancedCroshHairDataPositiveColor;

@@ -161,7 +161,7 @@ namespace Charting
             }
 
             gr.SmoothingMode = SmoothingMode.AntiAlias;
-            Font labelFont = AppHost.AppContext2.GetInstance().GetFonts().GetRegularFont();
+            Font labelFont = AppHost.AppContext2.GetInstance().FontList.GetRegularFont();
 
             //display rect
             int radius = this.PieDiameter;

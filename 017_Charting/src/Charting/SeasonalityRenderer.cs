@@ -115,7 +115,7 @@ namespace Charting
 
             DataMode dataType = (ww.IsMainWindow && cashItemSeries != null ? cashItemSeries.Settings.ScaleType : DataMode.Open);
             if (cashItemSeries == null || cashItemSeries.List == null || cashItemSeries.List.Count == 0 ||
-                SeasonalityError != SesonalityErrorEnum.None || cashItemSeries.CashItem.GetPeriod() < 60)
+                SeasonalityError != SesonalityErrorEnum.None || cashItemSeries.CashItem.Period < 60)
                 return false;
 
             foreach (var settings in m_Settings)
@@ -277,12 +277,12 @@ namespace Charting
                 return;
             // maxDate is the last bar's right time; with history ending Dec 31 of last year, year
             // is last year.
-            DateTime maxDate = newCashItem.GetItems().Count > 0 ? newCashItem.GetItems().Max(d => d.RightTime) : DateTime.MinValue;
-            if (newCashItem.GetItems().Count > 0)
+            DateTime maxDate = newCashItem.b.Count > 0 ? newCashItem.b.Max(d => d.RightTime) : DateTime.MinValue;
+            if (newCashItem.b.Count > 0)
             {
-                if (newCashItem.GetPeriod() < 240)
+                if (newCashItem.Period < 240)
                     SeasonalityError = SesonalityErrorEnum.WrongPeriod;
-                else if ((maxDate - newCashItem.GetItems()[0].LeftTime).TotalDays < 720)
+                else if ((maxDate - newCashItem.b[0].LeftTime).TotalDays < 720)
                     SeasonalityError = SesonalityErrorEnum.HistoryLess;
                 else SeasonalityError = SesonalityErrorEnum.None;
             }
@@ -291,15 +291,15 @@ namespace Charting
             if (newCashItem.Count > 0)
             {
                 int year = maxDate.Year;
-                DateTime seasonalityDate = newCashItem.GetItems()[newCashItem.Count - 1].RightTime.Date;
-                foreach (Charting3.BaseInterval t in newCashItem.GetItems())
+                DateTime seasonalityDate = newCashItem.b[newCashItem.Count - 1].RightTime.Date;
+                foreach (Charting3.BaseInterval t in newCashItem.b)
                 {
                     for (int j = 0; j < m_Settings.Count; j++)
                     {
                         // Shrinks the period to the years actually covered; e.g. year 2020 with
                         // data from 2015 gives 2020 - 2015 - 1 = 4.
-                        if (newCashItem.GetItems()[0].LeftTime.Year > year - m_Settings[j].CalculationPeriod - 1)
-                            m_Settings[j].CalculationPeriod = year - newCashItem.GetItems()[0].LeftTime.Year - 1;
+                        if (newCashItem.b[0].LeftTime.Year > year - m_Settings[j].CalculationPeriod - 1)
+                            m_Settings[j].CalculationPeriod = year - newCashItem.b[0].LeftTime.Year - 1;
                         if (m_Settings[j].Visible == false)
                             continue;
 
@@ -495,7 +495,7 @@ namespace Charting
                 DataMode dataType = (window.IsMainWindow && cashItemSeries != null ? cashItemSeries.Settings.ScaleType : DataMode.Open);
                 var anyDayInNextYear = DateTime.MaxValue;
                 if (cashItemSeries.CashItem.Count > 0)
-                    anyDayInNextYear = cashItemSeries.CashItem.GetItems()[cashItemSeries.CashItem.Count-1].RightTime;
+                    anyDayInNextYear = cashItemSeries.CashItem.b[cashItemSeries.CashItem.Count-1].RightTime;
 
                 foreach (var settings in m_Settings)
                 {
@@ -551,7 +551,7 @@ namespace Charting
                         gr.DrawCurve(settings.Pen, mathStatPath.PathPoints, 0);
                         gr.DrawCurve(new Pen(Color.FromArgb(40, settings.Pen.Color), 7), mathStatPath.PathPoints, 0);
                         string yearsText = settings.CalculationPeriod.ToString() + " years";
-                        Font yearsFont = AppHost.AppContext2.GetInstance().GetFonts().GetYearsFont();
+                        Font yearsFont = AppHost.AppContext2.GetInstance().FontList.GetYearsFont();
                         // The balloon sits on the first path point, which is the newest bar
                         // because the loop runs backwards.
                         int balloonPositionX = (int)mathStatPath.PathPoints[0].X;
@@ -607,7 +607,7 @@ namespace Charting
                 // A future point is lifted by the gap between the value on the newest bar's date
                 // and the value one year back plus a day, so the projection starts at the current
                 // line level.
-                value = value + (lsett.Values[cashItemSeries.CashItem.GetItems()[cashItemSeries.CashItem.Count - 1].RightTime.Date] - lsett.Values[cashItemSeries.CashItem.GetItems()[cashItemSeries.CashItem.Count - 1].RightTime.AddYears(-1).AddDays(1).Date]);
+                value = value + (lsett.Values[cashItemSeries.CashItem.b[cashItemSeries.CashItem.Count - 1].RightTime.Date] - lsett.Values[cashItemSeries.CashItem.b[cashItemSeries.CashItem.Count - 1].RightTime.AddYears(-1).AddDays(1).Date]);
             }
             if (value == 0)
                 return;

@@ -62,8 +62,8 @@ namespace Charting
         public override void ThemeChanged()
         {
             this.legendBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_TradePopulationLegendFontColor);
-            this.legendFont = AppHost.AppContext2.GetInstance().GetFonts().GetLegendFont();
-            this.footerFont = AppHost.AppContext2.GetInstance().GetFonts().GetFooterFont();
+            this.legendFont = AppHost.AppContext2.GetInstance().FontList.GetLegendFont();
+            this.footerFont = AppHost.AppContext2.GetInstance().FontList.GetFooterFont();
             this.nextArrowImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("portfolio_management.diagram.arrow_next_default.png", false);
             this.nextArrowHover = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("portfolio_management.diagram.arrow_next_hover.png", false);
             this.prevArrowImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("portfolio_management.diagram.arrow_prev_deafult.png", false);

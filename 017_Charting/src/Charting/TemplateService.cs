@@ -25,7 +25,7 @@ namespace Charting
         {
             // The command is assumed to be an item command; any other command type throws
             // InvalidCastException here.
-            ChartPropertyKey itemType = ( (ChartItems.ChartItemCommandBase<ChartPropertyKey>)command ).__n33be0a275f31440b7e9d714b().__nfc809310bfbdbcfa934a07c2();
+            ChartPropertyKey itemType = ( (ChartItems.ChartItemCommandBase<ChartPropertyKey>)command ).Item.__nfc809310bfbdbcfa934a07c2();
             switch ( itemType )
             {
                 case ChartPropertyKey.Gaib:
@@ -163,7 +163,7 @@ namespace Charting
         {
             get
             {
-                switch ( __n33be0a275f31440b7e9d714b().__nfc809310bfbdbcfa934a07c2() )
+                switch ( Item.__nfc809310bfbdbcfa934a07c2() )
                 {
                     case ChartPropertyKey.Selection:
                     case ChartPropertyKey.Scale:

@@ -923,14 +923,14 @@ namespace Charting
                     {
                         SortIndex = 10
                     };
-                    visible.SetDescription(Localization2.Translate("VWAPLineRenderer.Visible"));
+                    visible.Description = Localization2.Translate("VWAPLineRenderer.Visible");
                     visible.hasNotDefaultValue = plotName;
                     plot.Add(visible);
                     ChartStyles.PropertyItem cycle = new ChartStyles.PropertyItem($"{prefix}CalculationCycle", (int)calculationCycle, 185, "property.VWAP")
                     {
                         SortIndex = 20
                     };
-                    cycle.SetDescription(Localization2.Translate("VWAPLineRenderer.CalculationCycle"));
+                    cycle.Description = Localization2.Translate("VWAPLineRenderer.CalculationCycle");
                     cycle.Tooltip = Localization2.Translate("VWAPLineRenderer.CalculationCycle.Tooltip");
                     cycle.SortIndex = 0;
                     cycle.hasNotDefaultValue = plotName;
@@ -948,11 +948,11 @@ namespace Charting
                     {
                         SortIndex = 25
                     };
-                    customCycle.SetDescription(Localization2.Translate("VWAPLineRenderer.CustomCycle"));
+                    customCycle.Description = Localization2.Translate("VWAPLineRenderer.CustomCycle");
                     // Custom cycles are limited to 1 to 30 days, and intraday cycles to 1 to 1440
                     // minutes.
-                    customCycle.SetMinimum(1);
-                    customCycle.SetMaximum(30);
+                    customCycle.MinValue = 1;
+                    customCycle.MaxValue = 30;
                     customCycle.condition = calculationCycle == VWAPCalculationCycle.Custom;
                     customCycle.conditionedPropertyTabIndex = 0;
                     customCycle.Tooltip = Localization2.Translate("VWAPLineRenderer.CustomCycle.Tooltip");
@@ -962,18 +962,18 @@ namespace Charting
                     {
                         SortIndex = 30
                     };
-                    timeIntervalProperty.SetDescription(Localization2.Translate("VWAPLineRenderer.TimeInterval"));
+                    timeIntervalProperty.Description = Localization2.Translate("VWAPLineRenderer.TimeInterval");
                     timeIntervalProperty.hasNotDefaultValue = plotName;
                     plot.Add(timeIntervalProperty);
                     ChartStyles.PropertyItem intradayCycleThreshold = new ChartStyles.PropertyItem($"{prefix}IntradayCycle", intradayCycle, 0, "property.VWAP")
                     {
                         SortIndex = 40
                     };
-                    intradayCycleThreshold.SetMinimum(1);
-                    intradayCycleThreshold.SetMaximum(1440);
+                    intradayCycleThreshold.MinValue = 1;
+                    intradayCycleThreshold.MaxValue = 1440;
                     intradayCycleThreshold.condition = calculationCycle == VWAPCalculationCycle.Intraday;
                     intradayCycleThreshold.conditionedPropertyTabIndex = 1;
-                    intradayCycleThreshold.SetDescription(Localization2.Translate("VWAPLineRenderer.IntradayCycle"));
+                    intradayCycleThreshold.Description = Localization2.Translate("VWAPLineRenderer.IntradayCycle");
                     intradayCycleThreshold.Tooltip = Localization2.Translate("VWAPLineRenderer.IntradayCycle.Tooltip");
                     intradayCycleThreshold.hasNotDefaultValue = plotName;
                     plot.Add(intradayCycleThreshold);
@@ -981,7 +981,7 @@ namespace Charting
                     {
                         SortIndex = 50
                     };
-                    penStyle.SetDescription(Localization2.Translate("VWAPLineRenderer.LineSettings"));
+                    penStyle.Description = Localization2.Translate("VWAPLineRenderer.LineSettings");
                     penStyle.hasNotDefaultValue = plotName;
                     plot.Add(penStyle);
                     return plot;

@@ -205,7 +205,7 @@ namespace Charting
 			{
 				ArrayList result = base.Properties;
 				ChartStyles.PropertyItem editorItem = new ChartStyles.PropertyItem("property.VolumeDots.MinDisplayedVolume", this.minDisplayedVolume, 0, "property.VolumeDots");
-				editorItem.SetMinimum(0.0);
+				editorItem.MinValue = 0.0;
 				editorItem.SortIndex = 50;
 				editorItem.Tooltip = Localization2.Translate("property.VolumeDots.MinDisplayedVolume.Tooltip");
 				result.Add(editorItem);
@@ -227,8 +227,8 @@ namespace Charting
 				// range 1–40, so 0.1x to 4x.
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.ScaleFactor", (int)(this.scaleFactor * 10f), 218, "property.VolumeDots");
 				editorItem.SortIndex = 80;
-				editorItem.SetMinimum(1.0);
-				editorItem.SetMaximum(40.0);
+				editorItem.MinValue = 1.0;
+				editorItem.MaxValue = 40.0;
 				result.Add(editorItem);
 				if (this.calculator != null)
 				{

@@ -568,7 +568,7 @@ namespace Charting
             upBrush = ChartStyles.BrushFactory.CreateSolidBrush(currentThemeColors.Chart_VolumeUpColor);
             downBrush = ChartStyles.BrushFactory.CreateSolidBrush(currentThemeColors.Chart_VolumeDownColor);
             textColor = currentThemeColors.Chart_VolumeBarFontColor;
-            textFont = AppHost.AppContext2.GetInstance().GetFonts().GetChartVolumeBarFont();
+            textFont = AppHost.AppContext2.GetInstance().FontList.GetChartVolumeBarFont();
             movingAverageLine = new ChartStyles.LineStyle(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeBars_MovingAverageColor, 0, 1);
         }
 
@@ -623,15 +623,15 @@ namespace Charting
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Value", filterValue, 0, "property.Volume");
                 prop.SortIndex = 4;
                 prop.IsVisible = filterActive;
-                prop.SetMinimum(0);
+                prop.MinValue = 0;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeHeightPercent", volumeHeightPercent, 0, "property.Volume");
                 prop.SortIndex = 5;
-                prop.SetMaximum(100);
+                prop.MaxValue = 100;
                 prop.Enabled = Visible;
-                prop.SetMinimum(0);
-                prop.SetDecimalPlaces(0);
+                prop.MinValue = 0;
+                prop.DecimalPlaces = 0;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeColoringMode", (int)volumeColoringMode, 185, "property.Volume");
@@ -695,7 +695,7 @@ namespace Charting
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Period", movingAveragePeriod, 0, "property.Volume");
                 prop.SortIndex = 17;
                 // The period must be at least 1, because it divides the moving average.
-                prop.SetMinimum(1);
+                prop.MinValue = 1;
                 properties.Add(prop);
 
                 return properties;

@@ -1149,10 +1149,10 @@ namespace Charting
 				item.IsVisible = (visible && filterActive);
 				item.SortIndex = 3;
 				item.ParentGroup = separatorGroup;
-				item.SetMinimum(0.0);
-				item.SetIncrement(1.0);
-				item.SetDecimalPlaces(0);
-				item.SetMaximum(1E+18);
+				item.MinValue = 0.0;
+				item.Increment = 1.0;
+				item.DecimalPlaces = 0;
+				item.MaxValue = 1E+18;
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.ResultType", (int)volumeMode, 185, group);
 				item.IsVisible = visible;
@@ -1223,9 +1223,9 @@ namespace Charting
 					10
 				};
 				item.Enabled = (volumeMode == VolumeMode.customVolume || volumeMode == VolumeMode.customVolumeBuy || volumeMode == VolumeMode.customVolumeSell);
-				item.SetMinimum(0.0);
-				item.SetDecimalPlaces(decimalsCount);
-				item.SetIncrement(minimalNonZeroAmountFraction);
+				item.MinValue = 0.0;
+				item.DecimalPlaces = decimalsCount;
+				item.Increment = minimalNonZeroAmountFraction;
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.PriceStep", (int)priceStep, 185, group);
 				item.IsVisible = visible;
@@ -1257,17 +1257,17 @@ namespace Charting
 				item.SortIndex = 13;
 				item.ParentGroup = separatorGroup;
 				GetInstrument();
-				item.SetMinimum(1E-05);
-				item.SetDecimalPlaces(5);
-				item.SetMaximum(999999999.0);
+				item.MinValue = 1E-05;
+				item.DecimalPlaces = 5;
+				item.MaxValue = 999999999.0;
 				item.Enabled = (priceStep == PriceStepMode.Custom);
 				item.CompareValue = 1;
 				if (instrument != null)
 				{
 					double minStep;
 					// The step can't go below the instrument tick and moves in whole ticks.
-					item.SetMinimum(minStep = (double)instrument.MinimumPipsSize(false));
-					item.SetIncrement(minStep);
+					item.MinValue = minStep = (double)instrument.MinimumPipsSize(false);
+					item.Increment = minStep;
 				}
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.HistogramColor.Positive", PositiveColor.ToArgb(), 2, group);
@@ -1313,9 +1313,9 @@ namespace Charting
 			item.Enabled = Visible;
 			item.SortIndex = 4;
 			item.ParentGroup = separatorGroup;
-			item.SetMinimum(0.0);
-			item.SetIncrement(1.0);
-			item.SetMaximum(100.0);
+			item.MinValue = 0.0;
+			item.Increment = 1.0;
+			item.MaxValue = 100.0;
 			result.Add(item);
 			item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.CalculatingStyle", (int)calculatingStyle, 185, group);
 			item.IsVisible = visible;
@@ -1564,7 +1564,7 @@ namespace Charting
 			MaxValueColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeProfileMaxValueColor;
 			NegativeColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeProfileNegativeValueColor;
 			PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeProfilePositiveValueColor;
-			font = AppHost.AppContext2.GetInstance().GetFonts().GetChartFont();
+			font = AppHost.AppContext2.GetInstance().FontList.GetChartFont();
 			if (dateRangeRenderer != null)
 			{
 				dateRangeRenderer.RangeSeries.Color = ((Docking == DockStyle.Right) ? AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_RightVolumeProfileDateRangeColor : AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_LeftVolumeProfileDateRangeColor);

@@ -942,7 +942,7 @@ namespace Charting
             pp.IsVisible = Visible;
             pp.SortIndex = 8;
             pp.ParentGroup = separatorGroup;
-            pp.SetMinimum(1d);
+            pp.MinValue = 1d;
 
             results.Add(pp);
 

@@ -588,7 +588,7 @@ namespace Charting2
                 var prop2 = PropertyItem.Find(list, "GridPrice");
                 if (prop2 != null)
                 {
-                    prop2.SetDisplayName(Localization2.Translate("property.GridPercent"));
+                    prop2.Caption = Localization2.Translate("property.GridPercent");
                 }
                 p.AddRange(list);
 

@@ -12,7 +12,5 @@ namespace Resources
         public NumericValue(double ticks, double pointSize, OffsetModeView mode) : base(ticks, pointSize, mode)
         {
         }
-
-        public void SetOffset(double ticks) { Ticks = ticks; }
     }
 }

@@ -96,12 +96,6 @@ namespace TooltipTypes
             ToolTipForm.Instance.ShowTipDirected(control, text, placement, screenArea, showImmediate, forceShow);
         }
 
-        /// <summary>The order entry's name of SetTooltip with the side the tip opens on.</summary>
-        public void SetToolTip(Control control, string text, TooltipPlacement placement, Rectangle screenArea, bool showImmediate, bool forceShow)
-        {
-            SetTooltip(control, text, placement, screenArea, showImmediate, forceShow);
-        }
-
         /// <summary>
         /// The text shows as the control's tooltip only while the control's own text does not fit in it: checked
         /// each time the mouse enters the control.

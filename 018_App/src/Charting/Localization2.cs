@@ -904,7 +904,7 @@ namespace Charting
 			}
 			catch (Exception exception)
 			{
-				com.TalnoNor.Trading.util.Utils.Log(exception, "Exception occured while trying to load locale from manifest.");
+				com.TalnoNor.Trading.util.Utils.LogException(exception, "Exception occured while trying to load locale from manifest.");
 			}
 			// Entries from the language file are applied last, so they override the built-in
 			// properties.

@@ -235,7 +235,6 @@ namespace Charting
 		public bool IsMultiAccount { get { return (this.GetAccountCache()?.AccountCount ?? 0) > 1; } }
 		/// <summary>The connection's base currency (DataCache2.BaseCurrency).</summary>
 		public string BaseCurrency { get { return this.DCache?.BaseCurrency; } }
-		public TradingDataManager GetOrderEvents() { return this.Manager; }
 
 		#endregion
 

@@ -98,20 +98,10 @@ namespace Charting3
 
         public TimeFrameInfo TimeFrame => timeFrameInfo;
 
-        public TimeFrameInfo GetTimeFrame()
-        {
-            return timeFrameInfo;
-        }
-
         /// <summary>
         /// Period code (Charting3.PeriodHelper): minutes, 0 for ticks, negative for tick bars.
         /// </summary>
         public int Period => period;
-
-        public int GetPeriod()
-        {
-            return period;
-        }
 
         /// <summary>
         /// History type: 1 bid, 1000 ask, 4 trades.
@@ -302,11 +292,6 @@ namespace Charting3
                 return index >= 0 && index < barsCount ? bars[index] : null;
         }
 
-        public List<BaseInterval> GetItems()
-        {
-            return bars;
-        }
-
         /// <summary>
         /// A copy of the bars, taken under the lock that the bars are added under (for readers on
         /// other threads).
@@ -318,8 +303,6 @@ namespace Charting3
                 return bars.ToArray();
             }
         }
-
-        public List<BaseInterval> GetBars() => bars;
 
         /// <summary>
         /// The bars under the name the multi-instrument chart reads them by.

@@ -14,8 +14,6 @@ namespace Connections {
 
         public void SetReconnectInProgress(bool value) { reconnectInProgress = value; }
 
-        public string GetLastError() { return StatusMessage; }
-
         public void SetLastError(string value) { StatusMessage = value; }
 
         /// <summary>A connection that is no longer one of the list's active ones is not reconnected.</summary>

@@ -7,8 +7,5 @@ namespace Connections
         /// connection), not as a connection of its own at the top level.
         /// </summary>
         public bool IsSubConnection { get; set; }
-
-        /// <summary>Sets IsSubConnection (the connection manager's call when it makes a connection).</summary>
-        public void __nfb7e70d50a46ad459e137087(bool value) { IsSubConnection = value; }
     }
 }

@@ -334,11 +334,11 @@ namespace Connections {
                     MessageBoxes.ShowMessage(ex.GetType().ToString() + "\n" + ex.Message, null);
                     StatusMessage = ex.Message;
                     currentState = stateBeforeConnect;
-                    Utils.LogError(ex, "Error during connection");
+                    Utils.LogException(ex, "Error during connection");
                     return DisconnectedStatus;
                 }
             } catch (Exception ex) {
-                Utils.LogError(ex, "Error during connection");
+                Utils.LogException(ex, "Error during connection");
                 return DisconnectedStatus;
             }
         }
@@ -377,7 +377,7 @@ namespace Connections {
                 Rules rules = RulesFactory(this);
                 if (rules != null) { VendorConnectionObject.InitRules(rules); }
             } catch (Exception ex) {
-                Utils.LogError(ex, "InitRules");
+                Utils.LogException(ex, "InitRules");
             }
         }
 

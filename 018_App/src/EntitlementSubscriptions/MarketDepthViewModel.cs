@@ -80,7 +80,7 @@ namespace EntitlementSubscriptions
 			TradeApplication.Instance.TradeManager.LogMessage(string.Format(EntitlementResponseMessage.GetRejectText(rejectionCode), product.Symbol));
 			string text = Localization2.Translate("AdditionalProperty.Product subscription rejected");
 			string messageBody = string.Format(EntitlementResponseMessage.GetRejectText(rejectionCode), product.Symbol);
-			Utils.ShowNotification(text, messageBody, QuoteField2.Error, QuoteField.Error, false);
+			Utils.Log(text, messageBody, QuoteField2.Error, QuoteField.Error, false);
 		}
 
 		/// <summary>

@@ -935,7 +935,7 @@ namespace Indicators
                     return null;
                 item = new global::ChartStyles.PropertyItem(input.Address, input.Value, codes[(int)input.DataType], Charting.DynProperty.ParametersKey);
             }
-            item.SetDisplayName(input.GetDisplayName());
+            item.Caption = input.GetDisplayName();
             return item;
         }
 

@@ -259,7 +259,7 @@ namespace Reports
                     }
                     catch (Exception exception)
                     {
-                        Utils.Log(exception, "BeginGetHistoryNewTrades::Get Report");
+                        Utils.LogException(exception, "BeginGetHistoryNewTrades::Get Report");
                     }
                     if (reportTable == null)
                     {
@@ -416,7 +416,7 @@ namespace Reports
             }
             catch (Exception exception2)
             {
-                Utils.Log(exception2, "BeginGetHistoryNewTrades::Global");
+                Utils.LogException(exception2, "BeginGetHistoryNewTrades::Global");
                 return false;
             }
         }
@@ -471,7 +471,7 @@ namespace Reports
                         // result.
                         if (!(exception is ThreadAbortException))
                         {
-                            Utils.Log(exception, "BeginGetOrderBookFromReport");
+                            Utils.LogException(exception, "BeginGetOrderBookFromReport");
                         }
                     }
 
@@ -641,7 +641,7 @@ namespace Reports
             {
                 if (!(exception2 is ThreadAbortException))
                 {
-                    Utils.Log(exception2, "BeginGetOrderHistoryFromReport::Global");
+                    Utils.LogException(exception2, "BeginGetOrderHistoryFromReport::Global");
                 }
                 return false;
             }
@@ -742,7 +742,7 @@ namespace Reports
             }
             catch (Exception exception)
             {
-                Utils.Log(exception, "GetOmnibusAccountsStatisticsReport");
+                Utils.LogException(exception, "GetOmnibusAccountsStatisticsReport");
             }
             return dictR;
         }
@@ -811,7 +811,7 @@ namespace Reports
             }
             catch (Exception exception)
             {
-                Utils.Log(exception, "GetOmnibusAccountsStatisticsReport");
+                Utils.LogException(exception, "GetOmnibusAccountsStatisticsReport");
             }
             return dictR;
         }

@@ -3,8 +3,5 @@ namespace TradeHistory
 	/// <summary>The cache's logged-in mark under the names the reconnect manager (015 Reconnection) uses.</summary>
 	public partial class DataCache2
 	{
-		public bool IsActive() { return isLoggedIn; }
-
-		public void SetActive(bool active) { isLoggedIn = active; }
 	}
 }

@@ -272,7 +272,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex, "DataCache.getTotalMargin()");
+				Utils.LogException(ex, "DataCache.getTotalMargin()");
 				return null;
 			}
 		}
@@ -1674,7 +1674,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex, "InvokeRecalculateBalances()");
+				Utils.LogException(ex, "InvokeRecalculateBalances()");
 				obj = null;
 			}
 			if (obj != null)

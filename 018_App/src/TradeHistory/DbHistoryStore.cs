@@ -179,7 +179,7 @@ namespace TradeHistory
                                 {
                                     // A failed ALTER is logged and the remaining columns are still
                                     // tried.
-                                    Utils.Log(e, "Can't update SQLIte table");
+                                    Utils.LogException(e, "Can't update SQLIte table");
                                 }
                             }
                         }

@@ -529,7 +529,7 @@ namespace TradeHistory
             }
             catch (System.Exception ex)
             {
-                Utils.Log(ex, "IndicatorManager::InitObserver()");
+                Utils.LogException(ex, "IndicatorManager::InitObserver()");
             }
         }
 

@@ -451,7 +451,7 @@ namespace TradeHistory
           }
           catch (Exception ex)
           {
-            Utils.LogError(ex, "BaseDataCache::RecalculateBalances");
+            Utils.LogException(ex, "BaseDataCache::RecalculateBalances");
           }
         }
       }
@@ -981,7 +981,7 @@ namespace TradeHistory
       }
       catch (Exception ex)
       {
-        Utils.LogError(ex, "Remove Order error");
+        Utils.LogException(ex, "Remove Order error");
       }
     }
 

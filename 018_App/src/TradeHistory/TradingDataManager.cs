@@ -241,7 +241,7 @@ namespace TradeHistory
                 }
                 catch (Exception ex)
                 {
-                    Utils.LogError(ex, "MultiDataCache::BasketOrderSettings(get)");
+                    Utils.LogException(ex, "MultiDataCache::BasketOrderSettings(get)");
                 }
                 return xmlElement;
             }
@@ -280,7 +280,7 @@ namespace TradeHistory
                 }
                 catch (Exception ex)
                 {
-                    Utils.LogError(ex, "MultiDataCache::BasketOrderSettings(set)");
+                    Utils.LogException(ex, "MultiDataCache::BasketOrderSettings(set)");
                 }
             }
         }
@@ -804,7 +804,7 @@ namespace TradeHistory
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex, "SaveScripts");
+                Utils.LogException(ex, "SaveScripts");
             }
         }
 
@@ -875,7 +875,7 @@ namespace TradeHistory
                                 }
                                 catch (Exception ex)
                                 {
-                                    Utils.LogError(ex, "LoadScripts");
+                                    Utils.LogException(ex, "LoadScripts");
                                 }
                             }
                             else
@@ -919,7 +919,7 @@ namespace TradeHistory
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex, "LoadScripts::Global");
+                Utils.LogException(ex, "LoadScripts::Global");
             }
         }
 

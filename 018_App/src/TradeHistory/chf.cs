@@ -738,7 +738,7 @@ namespace com.TalnoNor.Trading
 				}
 				catch (Exception ex)
 				{
-					Utils.Log(ex, "AllowedReport::ParseParams");
+					Utils.LogException(ex, "AllowedReport::ParseParams");
 				}
 				// Moves the first account or user lookup parameter to index 0. The order of all
 				// other parameters stays the same.

@@ -87,7 +87,7 @@ namespace TradingCentralClient
                     }
                     else
                     {
-                        com.TalnoNor.Trading.util.Utils.Log(e, "TradingCentralDataProvider::GetDataFromRequest");
+                        com.TalnoNor.Trading.util.Utils.LogException(e, "TradingCentralDataProvider::GetDataFromRequest");
                     }
                 }
             }

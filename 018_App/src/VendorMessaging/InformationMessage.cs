@@ -12,10 +12,5 @@ namespace VendorMessaging
 		public InformationMessage(App.Messages.ContentRequestKind kind) : base(kind)
 		{
 		}
-
-		public void SetContents(List<InformationMessageContent> contents)
-		{
-			Contents = contents;
-		}
 	}
 }

@@ -163,7 +163,7 @@ namespace RREB
             }
             catch (Exception eddd)
             {
-                Utils.ShowException(eddd, "Starter");
+                Utils.LogException(eddd, "Starter");
 
                 if (!Instances.InstanceGuard.IsQuietMode())
                 {
@@ -349,7 +349,7 @@ namespace RREB
                         }
                         catch (Exception eddd)
                         {
-                            Utils.ShowException(eddd, "Error on copy: " + filesToCopy[i]);
+                            Utils.LogException(eddd, "Error on copy: " + filesToCopy[i]);
                         }
                     }
                 }
@@ -364,7 +364,7 @@ namespace RREB
                 }
                 catch (Exception eddd)
                 {
-                    Utils.ShowException(eddd, "Copy full \"My documents\"");
+                    Utils.LogException(eddd, "Copy full \"My documents\"");
                 }
                 // AppendAllText adds to any existing marker text. A marker from a different older
                 // name then holds both names and no longer equals afPath.
@@ -372,7 +372,7 @@ namespace RREB
             }
             catch (Exception eddd)
             {
-                Utils.ShowException(eddd, "CheckTransferSettings");
+                Utils.LogException(eddd, "CheckTransferSettings");
             }
         }
 

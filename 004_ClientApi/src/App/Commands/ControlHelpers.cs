@@ -699,7 +699,7 @@ namespace App.Commands
                 rowData.GroupValue = groupRow.GroupKey;
                 return rowData;
             }
-            for (int i = 0; i < row.Cells.GetCount(); i++)
+            for (int i = 0; i < row.Cells.Count; i++)
             {
                 // Cell i is matched to column i by position, and the same visibility and size
                 // rules as the column export are applied so rows and headers stay aligned.

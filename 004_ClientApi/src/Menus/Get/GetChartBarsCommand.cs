@@ -44,10 +44,10 @@ namespace Menus.Get
                     result.Add(new ChartBar<string, string, string, long, long, double, double, double, double, double?, long?>
                     (
                             control.PanelHeader + " " + ((object)inst != null ? inst.DisplayName : ""),
-                            ci.GetBars()[i].LeftTime.ToString("dd.MM.yyyy H:mm:ss.fff"),
-                            ci.GetBars()[i].RightTime.ToString("dd.MM.yyyy H:mm:ss.fff"),
-                            ci.GetBars()[i].LeftTicks,
-                            ci.GetBars()[i].RightTicks,
+                            ci.b[i].LeftTime.ToString("dd.MM.yyyy H:mm:ss.fff"),
+                            ci.b[i].RightTime.ToString("dd.MM.yyyy H:mm:ss.fff"),
+                            ci.b[i].LeftTicks,
+                            ci.b[i].RightTicks,
                             ci[i, PriceType.Open],
                             ci[i, PriceType.Low],
                             ci[i, PriceType.High],

@@ -43,7 +43,7 @@ namespace App.Decoders
         // of the whole buffer rather than of this record.
         if (length > 10000 && Utils.IsDebug)
         {
-          Utils.LogDebug("reading Compressed message with length= " + length.ToString());
+          Utils.DebugPrint("reading Compressed message with length= " + length.ToString());
           System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
           stringBuilder.Append("First data is: ");
           for (int index1 = 0; index1 < data.Length && index1 < 100; ++index1)
@@ -51,7 +51,7 @@ namespace App.Decoders
             stringBuilder.Append((object) data[index1]);
             stringBuilder.Append(' ');
           }
-          Utils.LogDebug(stringBuilder.ToString());
+          Utils.DebugPrint(stringBuilder.ToString());
         }
         byte[] curMessage = this.CopyBytes(data, ref index, length);
         // A null here means the declared length runs past the end of the buffer, so decoding stops

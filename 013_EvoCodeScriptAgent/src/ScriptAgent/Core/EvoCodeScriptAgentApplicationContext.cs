@@ -211,8 +211,8 @@ namespace ScriptAgent.Core {
                 new ChartStyles.PropertyItem("HistoryType", 1, 185, "property.General"),
                 new ChartStyles.PropertyItem("Balance, USD", 10000.0, 1, "property.General"),
                 new ChartStyles.PropertyItem("Maximum loss level, %", 100, 0, "property.General"),
-                new ChartStyles.PropertyItem("StartTime", Utils.Now().Date.AddDays(-40).Ticks, 7, "property.General"),
-                new ChartStyles.PropertyItem("StopTime", Utils.Now().Date.AddDays(1).Ticks, 7, "property.General")
+                new ChartStyles.PropertyItem("StartTime", Utils.ServerTime.Date.AddDays(-40).Ticks, 7, "property.General"),
+                new ChartStyles.PropertyItem("StopTime", Utils.ServerTime.Date.AddDays(1).Ticks, 7, "property.General")
             };
             inputData.OutputFileName = @"C:\Downloads\1.txt";
             return RunWithInput(inputData);

@@ -99,7 +99,7 @@ namespace App.AutoTrading
 			set
 			{
 				try { isPerformanceVisible = value; }
-				catch (Exception ex) { Utils.ShowError(ex); }
+				catch (Exception ex) { Utils.ShowException(ex); }
 			}
 		}
 
@@ -310,7 +310,7 @@ namespace App.AutoTrading
 					properties = base.Properties;
 					properties.Add(new PropertyItem("IsPerformanceVisible", IsPerformanceVisible, 4, "property.hidden"));
 				}
-				catch (Exception ex) { Utils.ShowError(ex); }
+				catch (Exception ex) { Utils.ShowException(ex); }
 				return properties;
 			}
 		}
@@ -353,7 +353,7 @@ namespace App.AutoTrading
 					}
 				}
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 
 		public override XmlElement GetXmlSettings(bool isCommon, bool allowHidden, bool isTemplate)
@@ -770,10 +770,10 @@ namespace App.AutoTrading
 					subPanels[i].RecalculateTotal();
 
 				if (positionsPanel != null && positionsPanel.PositionStore != null)
-					positionsPanel.PositionStore.RecalculateTotal();
+					positionsPanel.PositionStore.UpdateAggregates();
 
 				if (ordersPanel != null && ordersPanel.PositionStore != null)
-					ordersPanel.PositionStore.RecalculateTotal();
+					ordersPanel.PositionStore.UpdateAggregates();
 
 				if (strategiesTable != null)
 					strategiesTable.ApplyLink();
@@ -1228,7 +1228,7 @@ namespace App.AutoTrading
 					}
 				}
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 
 		private void OnAddStrategyClick(object sender, EventArgs e)
@@ -1249,7 +1249,7 @@ namespace App.AutoTrading
 						TradeHistory.TradeApplication.Instance.TradeManager.AttachStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType);
 				}
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 
 		private void AddStrategy(string strategyName)
@@ -1277,7 +1277,7 @@ namespace App.AutoTrading
 				string fileName = currentStrategy.Name + "_" + Utils.ServerTime.ToString("dd_MMM_yyyy_(HH_mm)");
 				StrategyFileTransfer.Run(currentStrategy, !isExport, fileName);
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 
 		private string GetDefaultLayout()
@@ -1432,7 +1432,7 @@ namespace App.AutoTrading
 					TradeHistory.TradeApplication.Instance.TradeManager.RemoveStrategy(CurrentStrategy);
 				}
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 
 		private void OnModelChanged(object sender, ModelAction action, object element, ModelChangeType changesType)
@@ -1510,12 +1510,12 @@ namespace App.AutoTrading
 							{
 								RemoveStrategyRenderers();
 							}
-							catch (Exception ex) { Utils.ShowError(ex); }
+							catch (Exception ex) { Utils.ShowException(ex); }
 						}
 						break;
 				}
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 
 		private void UpdateMenuItems(Strategy strategy)
@@ -1655,7 +1655,7 @@ namespace App.AutoTrading
 
 				RunStrategy(item.Strategy);
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 
 		private void TryStartStrategy(AutoTradeItem item)
@@ -1667,7 +1667,7 @@ namespace App.AutoTrading
 
 				StartStrategy(item.Strategy);
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 
 		/// <summary>
@@ -1817,7 +1817,7 @@ namespace App.AutoTrading
 				// backtester.
 				strategyRemoved = true;
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 
 		protected override void OnShown(EventArgs e)
@@ -1889,7 +1889,7 @@ namespace App.AutoTrading
 
 				NotificationCenter.Instance.Post(new Notification(buttons, messageParts, NotificationType.StrategyStopped));
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 
 		public static void ToggleStrategy(Strategy strat)
@@ -1935,7 +1935,7 @@ namespace App.AutoTrading
 				WorkQueue.Enqueue(new WaitCallback(InitStrategy), strat);
 				TradeHistory.TradeApplication.Instance.TradeManager.ChangeStrategy(strat, ModelAction.Update, ModelChangeType.Status);
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 
 		private static void InitStrategy(object obj)
@@ -1950,7 +1950,7 @@ namespace App.AutoTrading
 				strat.Mode = Strategy.ModeOn;
 				strat.Init(true);
 			}
-			catch (Exception ex) { Utils.ShowError(ex); }
+			catch (Exception ex) { Utils.ShowException(ex); }
 		}
 		#endregion
 

@@ -67,7 +67,7 @@ namespace App.Binding
 		{
 			Control control = null;
 			object obj = prop.Value;
-			object[] array = prop.GetParams();
+			object[] array = prop.Items;
 			// Set by the instrument cases when nothing could be resolved. It is read only after
 			// the shared setup at the end, so that HandleInstrumentsChanged sees a control that
 			// already has its Tag.
@@ -472,7 +472,7 @@ namespace App.Binding
 				}
 				if (prop.TypeCode == 11)
 				{
-					UiHelper.ChartStyleSettings = UiHelper.CreateChartStyleSettings(prop.GetParams() != null);
+					UiHelper.ChartStyleSettings = UiHelper.CreateChartStyleSettings(prop.Items != null);
 					array = new object[UiHelper.ChartStyleSettings.DashStyles.Length];
 					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDownList;
 					for (int l = 0; l < UiHelper.ChartStyleSettings.DashStyles.Length; l++)
@@ -557,8 +557,8 @@ namespace App.Binding
 				break;
 			case 60:
 				control = new ColorTextBox();
-				((ColorTextBox)control).OnText = Charting.Localization2.Translate((string)prop.GetParams()[0]);
-				((ColorTextBox)control).OffText = Charting.Localization2.Translate((string)prop.GetParams()[1]);
+				((ColorTextBox)control).OnText = Charting.Localization2.Translate((string)prop.Items[0]);
+				((ColorTextBox)control).OffText = Charting.Localization2.Translate((string)prop.Items[1]);
 				((ColorTextBox)control).Checked = (bool)prop.Value;
 				((ColorTextBox)control).CheckedChanged += new EventHandler(HandleOpValueChanged);
 				control.Margin = new Padding(0, 3, 3, 3);
@@ -625,7 +625,7 @@ namespace App.Binding
 				((StateEditorValue)control).Changed += new EventHandler(HandleStateValueChanged);
 				break;
 			case 26:
-				if (prop.GetParams() != null)
+				if (prop.Items != null)
 				{
 					control = new OqEditor(true);
 				}
@@ -855,7 +855,7 @@ namespace App.Binding
 				int value = ((BoolEditor)control).Value;
 				if ((int)prop.Value != value)
 				{
-					prop.SetValue(value);
+					prop.Value = value;
 				}
 				break;
 			}

@@ -70,7 +70,7 @@ namespace App.Binding
             }
 
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.DateRange);
+            relation.Field.Value = control.DateRange;
             RaiseRelation(relation);
         }
 
@@ -83,7 +83,7 @@ namespace App.Binding
             }
 
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.EditedItem);
+            relation.Field.Value = control.EditedItem;
             RaiseRelation(relation);
         }
 
@@ -98,7 +98,7 @@ namespace App.Binding
             var relation = (BindingRelation)control.Tag;
             // The enabled flag and the range are stored together, so a disabled range keeps its
             // bounds.
-            relation.Field.SetValue(new Tuple<bool, ValueRange<TimeSpan>>(control.IsEnabled, control.Range));
+            relation.Field.Value = new Tuple<bool, ValueRange<TimeSpan>>(control.IsEnabled, control.Range);
             RaiseRelation(relation);
 
         }
@@ -114,7 +114,7 @@ namespace App.Binding
 
             if (relation != null)
             {
-                relation.Field.SetValue(tfInfo);
+                relation.Field.Value = tfInfo;
                 RaiseRelation(relation);
             }
         }
@@ -146,7 +146,7 @@ namespace App.Binding
                         f.TopMost = true;
                         if (f.ShowDialog() == DialogResult.OK)
                         {
-                            relation.Field.SetValue(f.ResultItems);
+                            relation.Field.Value = f.ResultItems;
                         }
                     }
                 }
@@ -194,7 +194,7 @@ namespace App.Binding
             }
 
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.Value);
+            relation.Field.Value = control.Value;
             RaiseRelation(relation);
         }
 
@@ -210,7 +210,7 @@ namespace App.Binding
             // The text is stored only while the box has a parent, but the relation is raised
             // either way. Listeners may then see the earlier value.
             if (control.Parent != null)
-                ((BindingRelation)control.Tag).Field.SetValue(control.Text);
+                ((BindingRelation)control.Tag).Field.Value = control.Text;
             RaiseRelation((BindingRelation)control.Tag);
 
         }
@@ -264,7 +264,7 @@ namespace App.Binding
             quickTable.RefreshColumn(quickTable.columns[1]);
 
             var relation = (BindingRelation)quickTable.Tag;
-            relation.Field.SetValue(checkedIds);
+            relation.Field.Value = checkedIds;
             RaiseRelation(relation);
         }
 
@@ -315,7 +315,7 @@ namespace App.Binding
                 return;
             }
 
-            relation.Field.SetValue(control.SelectedItems);
+            relation.Field.Value = control.SelectedItems;
             RaiseRelation(relation);
         }
 
@@ -327,7 +327,7 @@ namespace App.Binding
             }
 
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.Value);
+            relation.Field.Value = control.Value;
             RaiseRelation(relation);
         }
 
@@ -347,12 +347,12 @@ namespace App.Binding
                 // one description.
                 var ids = control.Instruments.Select(instruments => instruments.InstrumentDescription).ToList();
 
-                relation.Field.SetValue(ids);
+                relation.Field.Value = ids;
             }
             else
             {
                 // An empty single selection stores the default description rather than null.
-                relation.Field.SetValue(control.SelectedInstrument != null ? control.SelectedInstrument.InstrumentDescription : InstrumentDescription.DefaultInstrumentDescription);
+                relation.Field.Value = control.SelectedInstrument != null ? control.SelectedInstrument.InstrumentDescription : InstrumentDescription.DefaultInstrumentDescription;
             }
             RaiseRelation(relation);
         }
@@ -365,7 +365,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.SelectedOption);
+            relation.Field.Value = control.SelectedOption;
             RaiseRelation(relation);
         }
 
@@ -488,7 +488,7 @@ namespace App.Binding
                 }
 
                 // The text is stored whether or not it matched. The colour is the only feedback.
-                relation.Field.SetValue(control.Text);
+                relation.Field.Value = control.Text;
                 RaiseRelation(relation);
             }
             catch (Exception ex)
@@ -507,7 +507,7 @@ namespace App.Binding
             }
 
 
-            ((BindingRelation)control.Tag).Field.SetValue(control.Text);
+            ((BindingRelation)control.Tag).Field.Value = control.Text;
             RaiseRelation(((BindingRelation)control.Tag));
 
         }
@@ -528,7 +528,7 @@ namespace App.Binding
                 return;
 
 
-            relation.Field.SetValue(control.Text);
+            relation.Field.Value = control.Text;
             RaiseRelation(relation);
 
         }
@@ -541,7 +541,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.SliderRange);
+            relation.Field.Value = control.SliderRange;
             RaiseRelation(relation);
         }
 
@@ -590,11 +590,11 @@ namespace App.Binding
             if (field.TypeCode == 0)
             {
                 // Casting the control's value to int drops the fraction, so 2.7 is stored as 2.
-                field.SetValue((int)control.Value);
+                field.Value = (int)control.Value;
             }
             else if (field.TypeCode == 1 || field.TypeCode == 190)
             {
-                field.SetValue((Double)control.Value);
+                field.Value = (Double)control.Value;
             }
 
             else if (field.TypeCode == 210)
@@ -636,12 +636,12 @@ namespace App.Binding
 
                 // Type 203 stores a pair: the number and the closing type. The closing type is
                 // null when no item is checked or there is no menu.
-                field.SetValue(new object[] { (Double)control.Value, closingType });
+                field.Value = new object[] { (Double)control.Value, closingType };
             }
 
             else if (field.TypeCode == 200)
             {
-                field.SetValue((Double)control.Value);
+                field.Value = (Double)control.Value;
             }
             else if (field.TypeCode == 223)
             {
@@ -669,7 +669,7 @@ namespace App.Binding
             // value.
             if (relation.Field.TypeCode == 180)
             {
-                relation.Field.SetValue(control.Value);
+                relation.Field.Value = control.Value;
             }
             RaiseRelation(relation);
         }
@@ -688,7 +688,7 @@ namespace App.Binding
                 // A null optional value keeps the previous field value, but listeners are still
                 // notified.
                 if (control.OptionalValue != null)
-                    relation.Field.SetValue(control.OptionalValue);
+                    relation.Field.Value = control.OptionalValue;
             }
             RaiseRelation(relation);
         }
@@ -707,11 +707,11 @@ namespace App.Binding
             // time as a Double count of ticks.
             if (control.DateTimePickerType == DateTimePickerType.DateTimeRange)
             {
-                ((BindingRelation)control.Tag).Field.SetValue(new Tuple<DateTime, DateTime>(control.Value, control.ToValue));
+                ((BindingRelation)control.Tag).Field.Value = new Tuple<DateTime, DateTime>(control.Value, control.ToValue);
             }
             else
             {
-                ((BindingRelation)control.Tag).Field.SetValue((Double)ApplicationContext.Instance.GetSettings().ToServerTime(control.Value, ApplicationContext.Instance.Settings.DCache /* the session's cache; the picker's time back to UTC, the reverse of PropertiesForm.2's ConvertTime */, false).Ticks);
+                ((BindingRelation)control.Tag).Field.Value = (Double)ApplicationContext.Instance.GetSettings().ToServerTime(control.Value, ApplicationContext.Instance.Settings.DCache /* the session's cache; the picker's time back to UTC, the reverse of PropertiesForm.2's ConvertTime */, false).Ticks;
             }
 
             RaiseRelation(((BindingRelation)control.Tag));
@@ -725,7 +725,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.Checked);
+            relation.Field.Value = control.Checked;
             RaiseRelation(relation);
         }
 
@@ -743,7 +743,7 @@ namespace App.Binding
             {
                 return;
             }
-            relation.Field.SetValue(value);
+            relation.Field.Value = value;
             RaiseRelation(relation);
         }
 
@@ -756,7 +756,7 @@ namespace App.Binding
             }
             var relation = (BindingRelation)control.Tag;
             object value = control.SelectedValue;
-            relation.Field.SetValue(value);
+            relation.Field.Value = value;
             RaiseRelation(relation);
         }
 
@@ -775,7 +775,7 @@ namespace App.Binding
             if (item == null)
                 return;
 
-            relation.Field.SetValue(((Utils.ComboItem)item).value);
+            relation.Field.Value = ((Utils.ComboItem)item).value;
             RaiseRelation(relation);
 
         }
@@ -828,7 +828,7 @@ namespace App.Binding
                 selected = item != null ? (object)item.value : selected;
             }
 
-            relation.Field.SetValue(selected);
+            relation.Field.Value = selected;
             RaiseRelation(relation);
         }
 
@@ -840,7 +840,7 @@ namespace App.Binding
                 return;
             }
 
-            ((BindingRelation)control.Tag).Field.SetValue(control.Checked);
+            ((BindingRelation)control.Tag).Field.Value = control.Checked;
             RaiseRelation((BindingRelation)control.Tag);
             ///Justify State As Relation State
             var relationstate = ((BindingRelation)control.Tag).Field.Value;
@@ -865,7 +865,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.SelectedColor);
+            relation.Field.Value = control.SelectedColor;
             RaiseRelation(relation);
         }
 
@@ -877,7 +877,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.Path);
+            relation.Field.Value = control.Path;
             RaiseRelation(relation);
         }
 
@@ -890,7 +890,7 @@ namespace App.Binding
             }
             var relation = (BindingRelation)control.Tag;
             // The colour is stored as an ARGB int, not as a Color.
-            relation.Field.SetValue(control.SelectedColor.ToArgb());
+            relation.Field.Value = control.SelectedColor.ToArgb();
             RaiseRelation(relation);
         }
 
@@ -902,7 +902,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.Value);
+            relation.Field.Value = control.Value;
             RaiseRelation(relation);
         }
 
@@ -914,7 +914,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.PropertyItem.Value);
+            relation.Field.Value = control.PropertyItem.Value;
             RaiseRelation(relation);
         }
 
@@ -926,7 +926,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.GetEditedValue());
+            relation.Field.Value = control.GetEditedValue();
             RaiseRelation(relation);
         }
 
@@ -938,7 +938,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.SelectedFont);
+            relation.Field.Value = control.SelectedFont;
             RaiseRelation(relation);
         }
 
@@ -950,7 +950,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.Style);
+            relation.Field.Value = control.Style;
             RaiseRelation(relation);
         }
 
@@ -962,7 +962,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.EditorValue);
+            relation.Field.Value = control.EditorValue;
             RaiseRelation(relation);
         }
 
@@ -995,7 +995,7 @@ namespace App.Binding
                 return;
             // The Committed callback runs only when the field has listeners, a target is set and
             // ConnectionField.ShouldNotify agrees. ValueChanged above runs even without a target.
-            if (relation.Field.DependentNames.Count > 0 && relation.Target != null && ConnectionField.ShouldNotify(relation.Target, relation.Field, null) && (relation.Committed != null))
+            if (relation.Field.DependentNames.Count > 0 && relation.Target != null && ConnectionField.ApplyDependencies(relation.Target, relation.Field, null) && (relation.Committed != null))
             {
                 relation.Committed();
             }

@@ -107,7 +107,7 @@ namespace App.Binding {
                         {
                             t4 = new Forms2.GroupHeaderLabel();
                             t4.Text = localizedSeparatorText;
-                            t4.SetName(tDefinit.Group + ".label");
+                            t4.Name = tDefinit.Group + ".label";
                         }
                         t4.Anchor = AnchorStyles.Top | AnchorStyles.Left;
                         AddControlToPanel(t4, ref y, true, settings, highDistanceBetweenControls, 15);

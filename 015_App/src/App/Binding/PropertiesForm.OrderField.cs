@@ -17,7 +17,7 @@ namespace App.Binding
             }
             BindingRelation relation = (BindingRelation)editor.Tag;
             Instruments2.OrderParameters parameters = new Instruments2.OrderParameters();
-            relation.Field.SetValue(parameters);
+            relation.Field.Value = parameters;
             editor.SetDescription(OrderFormatting.ParamTableFormatter.DescribeParams(parameters));
             RaiseRelation(relation);
         }

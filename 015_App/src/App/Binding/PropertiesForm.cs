@@ -218,7 +218,7 @@ namespace App.Binding
                 {
                     field.Enabled = enabled;
                     object obj = field.Value;
-                    field.SetValue(uiProperty.GetValue());
+                    field.Value = uiProperty.GetValue();
                     uiProperty.SetValue(obj);
                 }
             }
@@ -492,7 +492,7 @@ namespace App.Binding
             {
                 // Errors are logged and swallowed, so the form can remain open with partly loaded
                 // properties.
-                Utils.PrintExceptionInfo(e);
+                Utils.Log(e);
             }
         }
 
@@ -541,7 +541,7 @@ namespace App.Binding
             {
                 // The SMTP password field is given the value from the connections provider, not
                 // the one held in settings.
-                field.SetValue(UiConnectionsProvider.Instance().GetSmtpPassword());
+                field.Value = UiConnectionsProvider.Instance().GetSmtpPassword();
             }
             List<AdvancedButton> buttons = null;
             // The reset button is offered only when a defaults file path exists. Tag 0 means reset
@@ -666,7 +666,7 @@ namespace App.Binding
                 if ((passwordField != null) && (passwordField.Value != null) && (passwordField.Value.ToString().StartsWith("#enc#")))
                 {
                     var valueToDecrypt = (passwordField.Value.ToString().Substring("#enc#".Length));
-                    passwordField.SetValue(com.TalnoNor.Trading.util.Utils.DecryptString(valueToDecrypt));
+                    passwordField.Value = com.TalnoNor.Trading.util.Utils.DecryptString(valueToDecrypt);
                 }
 
                 form.MergeValues(arrayList2);
@@ -689,7 +689,7 @@ namespace App.Binding
             }
             catch (Exception e2)
             {
-                Utils.PrintExceptionInfo(e2);
+                Utils.Log(e2);
             }
         }
 
@@ -840,7 +840,7 @@ namespace App.Binding
                         // overwritten, and fields with no match keep their value.
                         if (field2 != null && field.Name == field2.Name && field.TypeCode == field2.TypeCode && field.Group == field2.Group && field.TypeCode != 202)
                         {
-                            field.SetValue(field2.Value);
+                            field.Value = field2.Value;
                             break;
                         }
                     }
@@ -859,7 +859,7 @@ namespace App.Binding
             }
             catch (Exception e)
             {
-                Utils.PrintExceptionInfo("Error during reinit PropertySetupScreen: " + e.Message, new object[0]);
+                Utils.LogException("Error during reinit PropertySetupScreen: " + e.Message, new object[0]);
             }
         }
     }

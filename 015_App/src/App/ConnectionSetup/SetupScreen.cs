@@ -710,7 +710,7 @@ namespace App.ConnectionSetup
 				string newConnectionName = Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 
 				ClientConnection newConnection = ClientConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
-                newConnection.__nfb7e70d50a46ad459e137087(true);
+                newConnection.IsSubConnection = true;
 
                 selectConnection(createChildConnection(currNode, newConnection), true);
             }
@@ -744,7 +744,7 @@ namespace App.ConnectionSetup
 			string newConnectionName = Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 			
 	        ClientConnection newConnection = ClientConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
-	        newConnection.__nfb7e70d50a46ad459e137087(false);
+	        newConnection.IsSubConnection = false;
 	        // The new connection is appended after the sort, so after the rebuild it is the last
 	        // child, which the selection below relies on.
 	        _conns.Add(newConnection);

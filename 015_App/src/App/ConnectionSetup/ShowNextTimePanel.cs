@@ -70,7 +70,7 @@ namespace App.ConnectionSetup
             base.ThemeChanged();
             if(showNextTimeCheckBox != null)
             {
-                showNextTimeCheckBox.SetForeColor(ThemeManager.GetInstance().ActiveTheme.Colors.ConfirmationScreen_CheckBoxForegroundColor);
+                showNextTimeCheckBox.CustomColor = ThemeManager.GetInstance().ActiveTheme.Colors.ConfirmationScreen_CheckBoxForegroundColor;
             }
         }
 

@@ -384,7 +384,7 @@ namespace App.DividendsCalendar
 
 		private void FillWeekItems(List<DividendsItem> dividendsItems)
 		{
-			weekItems.Clear();
+			weekItems.RemoveCollection();
 			foreach (DividendsItem dividendsItem in dividendsItems)
 			{
 				weekItems.Add(dividendsItem.GetDate(SelectedDayType), new WeekDayEntry(dividendsItem.Symbol, dividendsItem.Remarks));

@@ -801,7 +801,7 @@ namespace App.Panels {
             }
             catch (Exception e)
             {
-                Utils.ShowError(e);
+                Utils.ShowException(e);
             }
             finally {
                 isPopulateToolBar = false;
@@ -1292,7 +1292,7 @@ namespace App.Panels {
             }
             catch (Exception ex)
             {
-                Utils.ShowError(ex);
+                Utils.ShowException(ex);
             }
 
             // Reached on an exception, which the user is shown, and on a provider that holds no

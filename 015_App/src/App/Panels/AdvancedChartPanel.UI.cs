@@ -57,7 +57,7 @@ namespace App.Panels
             }
             catch (Exception e)
             {
-                Utils.DebugLog(e.Message);
+                Utils.DebugPrint(e.Message);
             }
         }
 
@@ -414,7 +414,7 @@ namespace App.Panels
                     }
                     else
                     {
-                        property2.SetCategory("property.hidden");
+                        property2.Group = "property.hidden";
                     }
 
                     // Order-entry options are left out when there is no side panel or the

@@ -105,7 +105,7 @@ namespace App.Panels{
 		/// decided. It is based on the state of the first data series.
 		/// </summary>
 		public override void RecalculateTotal(){base.RecalculateTotal();
-			if(widget!=null){widget.Recalculate();
+			if(widget!=null){widget.RequestRedraw();
 			}
 			if(allPricePanel!=null){allPricePanel.RecalculateTotal();}
 			if(timeSalesPanel!=null){timeSalesPanel.RecalculateTotal();

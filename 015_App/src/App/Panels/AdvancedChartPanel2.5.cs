@@ -141,7 +141,7 @@ namespace App.Panels
 			// overlapping values. The view is rebuilt once after both.
 			SetXmlSettings(common);
 			SetXmlSettings(style);
-			chartControl.CreateViewInfo(false, false, false);
+			chartControl.ReloadChart(false, false, false);
 		}
 
 		public void VisualTrading(

@@ -146,7 +146,7 @@ namespace App.Panels
 			// A missing chart, data or source counts as not historical.
 			bool? isHistorical = chartControl?.GetChartData()?.Quotes?.IsHistorical();
 			value = isHistorical.GetValueOrDefault();
-			timeAndSalesController.LoadData(Instrument, leftUTC, rightUTC, chartControl?.GetChartData()?.GetPeriod(), value);
+			timeAndSalesController.LoadData(Instrument, leftUTC, rightUTC, chartControl?.GetChartData()?.Period, value);
 		}
 
 		private void RequestDataRangeFromTicks(double leftUTC, double rightUTC)
@@ -261,7 +261,7 @@ namespace App.Panels
 			}
 			// A null item or source counts as not historical.
 			value = isHistorical.GetValueOrDefault();
-			timeAndSalesController?.LoadData(Instrument, timeAndSalesItem, cashItem?.GetPeriod(), value);
+			timeAndSalesController?.LoadData(Instrument, timeAndSalesItem, cashItem?.Period, value);
 			if (seriesLegend != null)
 			{
 				((ChartElement)seriesLegend).Series = (ChartSeries)chartControl.CurrentSeries;

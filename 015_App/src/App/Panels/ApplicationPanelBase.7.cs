@@ -470,7 +470,7 @@ namespace App.Panels {
         } 
         catch (Exception ex) 
         {
-          Utils.ShowException(ex, "CurrencyExposurePanel::Populate");
+          Utils.LogException(ex, "CurrencyExposurePanel::Populate");
         }
         return;
       });
@@ -722,7 +722,7 @@ namespace App.Panels {
       } 
       catch (Exception ex) 
       {
-        Utils.ShowException(ex, "CurrencyExposurePanel::Populate");
+        Utils.LogException(ex, "CurrencyExposurePanel::Populate");
       }
     }
   }

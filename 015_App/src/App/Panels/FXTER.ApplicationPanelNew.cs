@@ -243,7 +243,7 @@ namespace App.Panels {
 		}
 		public virtual void RecalculateTotal() {
 			if (accountLinkFilter != null) {
-				accountLinkFilter.RecalculateTotal();
+				accountLinkFilter.UpdateAggregates();
 			}
 		}
 		public virtual bool NewCreatedPanel {
@@ -302,7 +302,7 @@ namespace App.Panels {
 						Refresh();
 					}
 				} catch (Exception exc) {
-					Utils.LogError(exc, "ApplicationPanelNew::VisName");
+					Utils.LogException(exc, "ApplicationPanelNew::VisName");
 				}
 			}
 			get {

@@ -280,7 +280,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex, "InstrumentDetailesPanel::populate");
+                Utils.LogException(ex, "InstrumentDetailesPanel::populate");
             }
         }
 
@@ -417,7 +417,7 @@ namespace App.Panels
                 }
                 catch (Exception ex)
                 {
-                    Utils.LogError(ex, "InstrumentDetailesPanel::XmlSettings(get)");
+                    Utils.LogException(ex, "InstrumentDetailesPanel::XmlSettings(get)");
                 }
                 return base.XmlSettings;
             }
@@ -443,7 +443,7 @@ namespace App.Panels
                 }
                 catch (Exception ex)
                 {
-                    Utils.LogError(ex, "InstrumentDetailesPanel::XmlSettings(set)");
+                    Utils.LogException(ex, "InstrumentDetailesPanel::XmlSettings(set)");
                 }
             }
         }

@@ -351,7 +351,7 @@ namespace App.Panels
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex, "NewsPanel::quickTable_CellClicked");
+				Utils.LogException(ex, "NewsPanel::quickTable_CellClicked");
 			}
 		}
 
@@ -556,7 +556,7 @@ namespace App.Panels
 				comboBoxRoute.Items.Add(new Utils.ComboItem(route.Value, route.Key));
 			}
 
-			ComboBoxHelper.SetValue(comboBoxRoute, newRouteId);
+			ComboBoxHelper.SelectValue(comboBoxRoute, newRouteId);
 		}
 
 		public override void UpdateSettings(bool showLots)

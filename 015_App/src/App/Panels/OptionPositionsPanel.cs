@@ -204,7 +204,7 @@ namespace App.Panels
                 }
                 else
                 {
-                    formatedTotalValue = InstrumentFormatter.FormatValue(parTotalValue, Utils.getPrecision(parTotalValue, 2, 4));
+                    formatedTotalValue = InstrumentFormatter.FormatValue(parTotalValue, Utils.GetDecimalPlaces(parTotalValue, 2, 4));
                 }
                 return true;
             }

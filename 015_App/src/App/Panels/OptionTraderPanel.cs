@@ -748,7 +748,7 @@ namespace App.Panels
 				PropertyItem similarProperty = PropertyItem.Find( arrayList, "property.panel name" );
 				if ( similarProperty != null )
 				{
-					similarProperty.SetCategory( ShowPanelName ? "property.Options" : "property.hidden" );
+					similarProperty.Group = ShowPanelName ? "property.Options" : "property.hidden";
 				}
 				if ( topPanel.LookupPopup.SelectedInstrument != null )
 				{

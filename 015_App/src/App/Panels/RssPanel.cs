@@ -213,7 +213,7 @@ namespace App.Panels
 			}
 			catch (System.Exception ex)
 			{
-				Utils.Log(ex, "RssPanel::quickTable_CellClicked");
+				Utils.LogException(ex, "RssPanel::quickTable_CellClicked");
 			}
 		}
 

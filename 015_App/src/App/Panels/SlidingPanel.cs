@@ -110,14 +110,14 @@ namespace App.Panels
             // took.
             int steeps = 1;
             int oldDiff = Math.Abs(this.Width - targetWidth);
-            var benchmarkTime = com.TalnoNor.Trading.util.Utils.Now();
+            var benchmarkTime = com.TalnoNor.Trading.util.Utils.ServerTime;
             int location = this.Location.X;
             // Opening widens (+1 per pixel of step) and closing narrows (-1).
             int sign = (show == true) ? 1 : (-1);
 
             while (this.Width != targetWidth)
             {
-                var stepTimeStart = com.TalnoNor.Trading.util.Utils.Now();
+                var stepTimeStart = com.TalnoNor.Trading.util.Utils.ServerTime;
                 var currentLocation = Bounds;
                 currentLocation.Width += sign * steeps;
 
@@ -154,8 +154,8 @@ namespace App.Panels
                 while (true)
                 {
                     var desireTime = new TimeSpan(0, 0, 0, 0, 400);
-                    var curStepTime = com.TalnoNor.Trading.util.Utils.Now() - stepTimeStart;
-                    var curTime = com.TalnoNor.Trading.util.Utils.Now() - benchmarkTime;
+                    var curStepTime = com.TalnoNor.Trading.util.Utils.ServerTime - stepTimeStart;
+                    var curTime = com.TalnoNor.Trading.util.Utils.ServerTime - benchmarkTime;
 
                     TimeSpan available = desireTime - curTime;
                     // Once the 400 ms budget is used up, the rest is covered in a single step, so

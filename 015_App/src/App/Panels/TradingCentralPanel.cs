@@ -213,8 +213,8 @@ namespace App.Panels
                 var list = new ArrayList(collection);
 
                 property = new PropertyItem("panel.tradingCentral.Days", currentRequest.Days, 0, "property.Options");
-                property.SetMinimum(1);
-                property.SetMaximum(termIndex);
+                property.MinValue = 1;
+                property.MaxValue = termIndex;
                 list.Add(property);
 
                 property = new PropertyItem("panel.tradingCentral.LastOnly", currentRequest.LastOnly, 4, "property.Options");

@@ -48,7 +48,7 @@ namespace App.Panels
 			wvh.SelectedIndexChanged += OnPeriodChanged;
 			// Index 0 is Ticks, so the combo starts with the Bid/Ask and Trades choices.
 			wvh.SelectedIndex = 0;
-			DateTime now = com.TalnoNor.Trading.util.Utils.Now();
+			DateTime now = com.TalnoNor.Trading.util.Utils.ServerTime;
 			wvi = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedDateTimePicker(true);
 			wvi.Bounds = new Rectangle(260, 0, 400, 25);
 			wvi.DateTimePickerType = com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.DateTimePickerDay;

@@ -270,7 +270,7 @@ namespace App.StrategyParams
             }
             catch (Exception ex)
             {
-                Utils.ShowError(ex);
+                Utils.ShowException(ex);
             }
         }
 
@@ -299,7 +299,7 @@ namespace App.StrategyParams
                     var account = PropertyItem.Find(props, "Account");
                     if (account != null)
                     {
-                        account.SetValue(strategyLookup.SelectedItems);
+                        account.Value = strategyLookup.SelectedItems;
                     }
 
                     // Only controls whose Tag is a binding of its field contribute, so parameters
@@ -309,7 +309,7 @@ namespace App.StrategyParams
                         account = PropertyItem.Find(props, prop.Name);
                         if (account != null)
                         {
-                            account.SetValue(prop.Value);
+                            account.Value = prop.Value;
                         }
                     }
 
@@ -359,7 +359,7 @@ namespace App.StrategyParams
             }
             catch(Exception ex)
             {
-                Utils.ShowError(ex);
+                Utils.ShowException(ex);
             }
 
 		}
@@ -450,7 +450,7 @@ namespace App.StrategyParams
             }
             catch (Exception ex)
             {
-                Utils.ShowError(ex);
+                Utils.ShowException(ex);
             }
         }
 

@@ -13,10 +13,5 @@ namespace App.Trees
             base.Clear();
             Cleared?.Invoke();
         }
-
-        public void ClearAll()
-        {
-            Clear();
-        }
     }
 }

@@ -1553,7 +1553,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.LogError(ex, "Workspace.SaveBackUp::");
+				Utils.LogException(ex, "Workspace.SaveBackUp::");
 			}
 		}
 

@@ -769,7 +769,7 @@ namespace TalnoNor.Workspaces
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex, "LoadWorkSpace");
+                Utils.LogException(ex, "LoadWorkSpace");
             }
         }
 
@@ -805,7 +805,7 @@ namespace TalnoNor.Workspaces
             {
                 string targetLocation = Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, defaultWrkName);
                 string destLocation = Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, defaultWrkName);
-                Utils.LogError(fnex, "targetLocation = " + targetLocation + "/ destLocation = " + destLocation);
+                Utils.LogException(fnex, "targetLocation = " + targetLocation + "/ destLocation = " + destLocation);
             }
             catch (Exception ex)
             {

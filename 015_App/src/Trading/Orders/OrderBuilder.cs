@@ -49,56 +49,10 @@ namespace Trading.Orders
             : base(session?.Manager)
         {
         }
-
-        // ---- account ----
-
-        /// <summary>The account (or, for a group order, the group's accounts) the order goes to, by login.</summary>
-        /// <summary>
-        /// The id of the order or position the new order is bound to (the ticket's ExternalId, which the order
-        /// request carries in that place; "-1" is sent when it is empty), as the alert's order keeps it.
-        /// </summary>
-        public void ZQgB(string boundOrderId) { ExternalId = boundOrderId; }
-        public void SetAccount(string login) { AccountName = login; }
-
-        public void SetGroupName(string name) { GroupName = name; }
         public bool IsGroupOrder() => !string.IsNullOrEmpty(GroupName);
-
-        // ---- instrument ----
-
-        public void SetInstrument(IInstrument instrument) { Instrument = instrument; }
-
-        // ---- side: 10000 buy, 10001 sell ----
-
-        public void SetSide(int side) { Side = side; }
-
-        // ---- order type ----
-
-        public void SetOrderType(int orderType) { OrderType = orderType; }
-
-        // ---- validity ----
-
-        public void SetTif(int tif) { TimeInForce = tif; }
-
-        /// <summary>The expiry of a good-till-date order (sent only with those validities).</summary>
-        public void SetExpireTime(DateTime time) { ExpireDate = time; }
-
-        // ---- prices ----
-
-        public void SetPrice(double price) { Price = price; }
-        public void SetStopPrice(double price) { StopPrice = price; }
-
-        /// <summary>A trailing stop's price as the entry converted its offset; null for other orders.</summary>
-        public void SetTrailingOffset(double? price) { TrailingStopPrice = price; }
-
-        // ---- quantity ----
-
-        public void SetQuantity(double quantity) { Quantity = quantity; }
 
         /// <summary>The quantity the order was first given (the scalper sets it with the quantity).</summary>
         public void SetInitialQuantity(double quantity) { initialQuantity = quantity; }
-
-        /// <summary>The disclosed (shown) part of the quantity.</summary>
-        public void SetDisclosedQuantity(double quantity) { DisplayAmount = quantity; }
 
         /// <summary>The cash amount of the order; 0 leaves the size to the quantity.</summary>
         public void SetAmount(double amount) { CashQuantity = amount == 0 ? (double?)null : amount; }
@@ -106,19 +60,12 @@ namespace Trading.Orders
         /// <summary>The quantity came from a quick-lot button.</summary>
         public void SetQuickLot(bool value) { quickLot = value; }
 
-        /// <summary>The scalper sets the lot of its entry order (the order's quantity) before placing it.</summary>
-        public void ModifyEntryOrderLot(double lot) { Quantity = lot; }
-
         /// <summary>
         /// The entry's selected quantity preset (the index of its quantity buttons), kept with the order; the
         /// market depth saves it before a click-trade and restores it after, so the click leaves it as it was.
         /// </summary>
         public int GetQuantityIndex() => quantityIndex;
         public void RestoreQuantityIndex(int index) { quantityIndex = index; }
-
-        // ---- product type ----
-
-        public void SetProductType(ProductType productType) { ProductType = productType; }
 
         // ---- what the order message carries beside the terms ----
 
@@ -140,11 +87,6 @@ namespace Trading.Orders
             manualSpread = spread;
             ParentOrder = ToSpreadSettings(spread);
         }
-
-        /// <summary>The advanced order-type properties sent with the order.</summary>
-        public void SetAdvancedParams(ArrayList properties) { Legs = properties; }
-
-        public void SetSilentMode(bool silent) { SilentGroupOrder = silent; }
 
         /// <summary>The open time (ticks) of an imported position (the message's activation time).</summary>
         public void SetOpenTime(long ticks) { ClientNumber = ticks; }
@@ -211,11 +153,6 @@ namespace Trading.Orders
         /// </summary>
         public void SetOrderOpenedCallback(Action<string> handler) { StatusChanged += handler; }
         public void RemoveOpenedOrderHandler(Action<string> handler) { StatusChanged -= handler; }
-
-        // ---- validation and sending ----
-
-        /// <summary>Checks the order (instrument, account, a market order's price) and builds its confirmation.</summary>
-        public bool Validate(ClientSettings settings, bool priceRequired) => Prepare(settings, priceRequired);
         public bool Validate(SessionSettings settings, bool priceRequired) => PrepareRequest(settings, priceRequired);
 
         /// <summary>The order as an order request, for a caller that places it itself.</summary>

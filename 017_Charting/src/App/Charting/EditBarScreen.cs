@@ -49,7 +49,7 @@ namespace App.Charting {
 			// A tick chart (period 0) is treated as tick data: only the bid (openNumeric) and ask
 			// (closeNumeric) fields stay visible, and the lower controls and the form move up by
 			// 85 pixels to close the gap.
-			if (series.CashItem.GetPeriod() == 0) {
+			if (series.CashItem.Period == 0) {
 				this.highLabel.Text = "";
 				this.closeLabel.Text = Charting.Localization2.Translate("chart.screen.editBar.Ask");
 				this.openLabel.Text = Charting.Localization2.Translate("chart.screen.editBar.Bid");
@@ -82,7 +82,7 @@ namespace App.Charting {
 						LeftTicks = (long)leftTime,
 						RightTicks = (long)rightTime
 					};
-					nearestIndex = Charting3.ChartHost.IndexOf(series.CashItem.GetItems(), (long)leftTime, 0, series.CashItem.Count - 1, false);
+					nearestIndex = Charting3.ChartHost.IndexOf(series.CashItem.b, (long)leftTime, 0, series.CashItem.Count - 1, false);
 				}
 				bool useTickLayout = isTickData;
 				if (useTickLayout) {

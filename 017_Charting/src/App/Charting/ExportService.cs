@@ -88,11 +88,11 @@ namespace App.Charting
                     {
                         // The period's display name from the program's period list (the name the
                         // chart's period selector shows).
-                        string periodName = Charting4.ChartPeriods.DefaultPeriods.GetPeriodDisplayName(cashItem.GetPeriod());
+                        string periodName = Charting4.ChartPeriods.DefaultPeriods.GetPeriodDisplayName(cashItem.Period);
 
                         // A null settings object throws here, and the catch-all below reports that
                         // as a history-saving error.
-                        List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.HistoryType).ConvertAll(f => (ExportField)f);
+                        List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.Period, cashItem.HistoryType).ConvertAll(f => (ExportField)f);
 
                         if (!Directory.Exists(settings.DirectoryName))
                         {
@@ -105,7 +105,7 @@ namespace App.Charting
 
                             // Tick history with PriceType 1 uses a different localization key
                             // prefix; the price type number is appended in both cases.
-                            if (cashItem.GetPeriod() == 0 && cashItem.HistoryType == 1)
+                            if (cashItem.Period == 0 && cashItem.HistoryType == 1)
                             {
                                 sourceKey = "chart.view.sourceTick";
                             }
@@ -174,13 +174,13 @@ namespace App.Charting
 
                             bool exported = false;
 
-                            processInfo.Status = "Saving data(" + Charting4.ChartPeriods.DefaultPeriods.GetPeriodDisplayName(cashItem.GetPeriod()) + ")";
+                            processInfo.Status = "Saving data(" + Charting4.ChartPeriods.DefaultPeriods.GetPeriodDisplayName(cashItem.Period) + ")";
 
                             processInfo.Item = cashItem;
 
                             // Tick data (the store of a tick chart, period 0) is written row by row
                             // with the tick columns; bar stores go through their intervals.
-                            if (cashItem.GetPeriod() == 0)
+                            if (cashItem.Period == 0)
                             {
                                 processInfo.IsTickData = true;
 
@@ -194,7 +194,7 @@ namespace App.Charting
                                 processInfo.IsTickData = false;
                                 // This call's result is discarded; the loop below calls
                                 // GetIntervals again for each index.
-                                cashItem.GetItems();
+                                _ = cashItem.b;
 
                                 List<BarInterval> intervals = new List<BarInterval>();
 
@@ -202,7 +202,7 @@ namespace App.Charting
                                 // both must have the same length.
                                 for (int k = 0; k < cashItem.Count; k++)
                                 {
-                                    BarInterval interval = cashItem.GetItems()[k];
+                                    BarInterval interval = cashItem.b[k];
 
                                     // Without a time range no bar is collected, and the export
                                     // ends as "Not data". The bar range excludes To; the tick
@@ -254,7 +254,7 @@ namespace App.Charting
 			{
 				// This runs on any other exception, including one where cashItem is null, in which
 				// case building this message throws again from inside the catch.
-				errorMessage = "Error of history saving: " + cashItem.GetInstrument() + "(" + Charting4.ChartPeriods.DefaultPeriods.GetPeriodDisplayName(cashItem.GetPeriod()) + ")";
+				errorMessage = "Error of history saving: " + cashItem.GetInstrument() + "(" + Charting4.ChartPeriods.DefaultPeriods.GetPeriodDisplayName(cashItem.Period) + ")";
 
                 result = false;
 			}
@@ -302,7 +302,7 @@ namespace App.Charting
 
                     // Uses the period-only field filter overload, unlike the bar path, which also
                     // passes PriceType.
-                    List<ExportField> fieldsFilter = settings.GetFieldsFilter(cfi.GetPeriod()).ConvertAll(f => (ExportField)f);
+                    List<ExportField> fieldsFilter = settings.GetFieldsFilter(cfi.Period).ConvertAll(f => (ExportField)f);
 
                     int exportedCount = 0;
 
@@ -350,7 +350,7 @@ namespace App.Charting
                                 dateTime = AppHost.AppContext.Instance.GetSettings().ToLocalTime(dateTime, AppHost.AppContext.Instance.AccountData.DCache);
 
                                 string dateText = dateTime.ToString(settings.DateFormat, invariantCulture);
-                                bool isTick = cfi.GetPeriod() == 0;
+                                bool isTick = cfi.Period == 0;
 
                                 string timeText;
                                 if (isTick)
@@ -370,7 +370,7 @@ namespace App.Charting
                                 // Columns 1–5 are read as open/high/low/close/volume only for
                                 // non-tick periods, in the order 1=open, 3=high, 4=low, 2=close.
                                 // For ticks these stay 0, so the OHLC fields come out as zero.
-                                if (cfi.GetPeriod() != 0)
+                                if (cfi.Period != 0)
                                 {
                                     open = cfi[i, 1];
                                     high = cfi[i, 3];
@@ -552,7 +552,7 @@ namespace App.Charting
 					}
 					InstrumentDescription instrumentDescription = cashItem.InstrumentDescription;
 					Instrument instrument = global::Charting.AppContext.Instance.AccountData.GetInstrumentCache().FindInstrument(instrumentDescription);
-					List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.HistoryType).ConvertAll(f => (ExportField)f);
+					List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.Period, cashItem.HistoryType).ConvertAll(f => (ExportField)f);
 					int exportedCount = 0;
 
 					int maxCount = historyParams.MaxCount;
@@ -593,7 +593,7 @@ namespace App.Charting
 							DateTime dateTime = interval.LeftTime;
 							dateTime = AppHost.AppContext.Instance.GetSettings().ToLocalTime(dateTime, AppHost.AppContext.Instance.AccountData.DCache);
 							string dateText = dateTime.ToString(settings.DateFormat, CultureInfo.InvariantCulture);
-							bool isTick = cashItem.GetPeriod() == 0;
+							bool isTick = cashItem.Period == 0;
 							string timeText;
 							if (isTick)
 							{
@@ -611,7 +611,7 @@ namespace App.Charting
 							
 							// Prices order for bars: 0=open, 1=close, 2=high, 3=low. Tick-period
 							// bars leave every field at zero.
-							if (cashItem.GetPeriod() != 0)
+							if (cashItem.Period != 0)
 							{
 								open = interval.Prices[0];
 								high = interval.Prices[2];

@@ -275,7 +275,7 @@ namespace App.CumulativeCharts
                     catch { }
                 }
 
-                endIndex = barData.GetBars().Count - 1;
+                endIndex = barData.b.Count - 1;
                 moves = new List<double>[2];
                 // If startIndex is past endIndex, the length is negative and the exception is
                 // swallowed by the catch below.
@@ -347,7 +347,7 @@ namespace App.CumulativeCharts
             if (barData == null)
                 return;
 
-            endIndex = barData.GetBars().Count - 1;
+            endIndex = barData.b.Count - 1;
             // With fewer than 6 bars startIndex is negative, and RefreshPatterns stops.
             startIndex = endIndex - 5;
             rangeStart = barData.GetOpenTime(startIndex);
@@ -444,7 +444,7 @@ namespace App.CumulativeCharts
         {
             base.ThemeChanged();
 
-            font = AppHost.AppContext2.GetInstance().GetFonts().GetChartFont();
+            font = AppHost.AppContext2.GetInstance().FontList.GetChartFont();
             textBrush.Color = Color.White;
             UpColor = Color.Green;
             DownColor = Color.Red;
@@ -491,9 +491,9 @@ namespace App.CumulativeCharts
 
                 properties.Enabled = Visible;
                 properties.SortIndex = 1;
-                properties.SetMaximum(100);
-                properties.SetMinimum(-100);
-                properties.SetIncrement(1);
+                properties.MaxValue = 100;
+                properties.MinValue = -100;
+                properties.Increment = 1;
 
                 p.Add(properties);
 
@@ -501,9 +501,9 @@ namespace App.CumulativeCharts
 
                 properties.Enabled = Visible;
                 properties.SortIndex = 2;
-                properties.SetMaximum(10);
-                properties.SetMinimum(1);
-                properties.SetIncrement(1);
+                properties.MaxValue = 10;
+                properties.MinValue = 1;
+                properties.Increment = 1;
 
                 p.Add(properties);
 
@@ -511,9 +511,9 @@ namespace App.CumulativeCharts
 
                 properties.Enabled = Visible;
                 properties.SortIndex = 3;
-                properties.SetMaximum(10000);
-                properties.SetMinimum(1);
-                properties.SetIncrement(1);
+                properties.MaxValue = 10000;
+                properties.MinValue = 1;
+                properties.Increment = 1;
 
                 p.Add(properties);
 
@@ -521,7 +521,7 @@ namespace App.CumulativeCharts
 
                 properties.Enabled = Visible;
                 properties.SortIndex = 4;
-                properties.SetDisplayName(Localization2.Translate("property.BarPattern.UpLine"));
+                properties.Caption = Localization2.Translate("property.BarPattern.UpLine");
 
                 p.Add(properties);
 
@@ -529,7 +529,7 @@ namespace App.CumulativeCharts
 
                 properties.Enabled = Visible;
                 properties.SortIndex = 5;
-                properties.SetDisplayName(Localization2.Translate("property.BarPattern.DownLine"));
+                properties.Caption = Localization2.Translate("property.BarPattern.DownLine");
 
                 p.Add(properties);
 

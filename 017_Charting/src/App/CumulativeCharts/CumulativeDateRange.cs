@@ -124,7 +124,7 @@ namespace App.CumulativeCharts
             // step is time-based for a periodic series and bar-count-based when GetPeriod() is 0.
             if (CheckPeriodLenth(pc))
             {
-                RangeData.Sticks[1].Data = RangeData.Sticks[0].Data + (prChart.CurrentSeries.CashItem.GetPeriod() != 0
+                RangeData.Sticks[1].Data = RangeData.Sticks[0].Data + (prChart.CurrentSeries.CashItem.Period != 0
                                                        ? ChartSeries2.GetStepTicksFor(1, _minPeriodLenth)
                                                        : ChartSeries2.GetStepTicksFor(0, _minPeriodBars));
             }
@@ -192,7 +192,7 @@ namespace App.CumulativeCharts
 
         protected override Font ScaleFont()
         {
-            return AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont();
+            return AppHost.AppContext2.GetInstance().FontList.GetDefaultFont();
         }
         #endregion
 
@@ -205,7 +205,7 @@ namespace App.CumulativeCharts
                 int toBar = (int) pc.TimeToBar((decimal) RangeData.Sticks[1].Data);
                 // plen is the series period measured in unit periods; it is 0 for a series with no
                 // period, and the bar count is compared instead.
-                long plen = prChart.CurrentSeries.CashItem.GetPeriod();
+                long plen = prChart.CurrentSeries.CashItem.Period;
 
                 int cnt = Math.Abs(fromBar - toBar);
                 // Example: 5 bars with plen 60 gives 300, which is compared against
@@ -223,12 +223,12 @@ namespace App.CumulativeCharts
         {
             // The third-from-last bar is the cap; fewer than three bars leaves the sticks
             // untouched.
-            int index = prChart.CurrentSeries.CashItem.GetItems().Count - 3;
+            int index = prChart.CurrentSeries.CashItem.b.Count - 3;
 
             if (index < 0)
                 return;
 
-            long time = prChart.CurrentSeries.CashItem.GetItems()[index].LeftTime.Ticks;
+            long time = prChart.CurrentSeries.CashItem.b[index].LeftTime.Ticks;
 
             // Pulls any stick later than that bar back to it, so the range never extends into the
             // last two bars.

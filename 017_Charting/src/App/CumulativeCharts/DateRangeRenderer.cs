@@ -94,7 +94,7 @@ namespace App.CumulativeCharts {
         /// <summary>The font of the sticks' labels.</summary>
         protected virtual Font ScaleFont()
         {
-            return labelFont ?? AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont();
+            return labelFont ?? AppHost.AppContext2.GetInstance().FontList.GetDefaultFont();
         }
 
         /// <summary>Whether the range between the sticks is long enough to keep (any length by default).</summary>
@@ -205,7 +205,7 @@ namespace App.CumulativeCharts {
                 }
                 gr.ResetClip();
             }
-            catch (Exception e) { com.TalnoNor.Trading.util.Utils.Log(e, "AdvancedChartRangeRenderer::DrawLine"); }
+            catch (Exception e) { com.TalnoNor.Trading.util.Utils.LogException(e, "AdvancedChartRangeRenderer::DrawLine"); }
         }
 
         public override bool ProcessMouseDown(ChartHitMouseEventArgs e)
@@ -395,7 +395,7 @@ namespace App.CumulativeCharts {
         {
             base.ThemeChanged();
             // labelFont is assigned twice; the second assignment is the one that stays.
-            labelFont = AppHost.AppContext2.GetInstance().GetFonts().GetDefaultFont();
+            labelFont = AppHost.AppContext2.GetInstance().FontList.GetDefaultFont();
             selectionPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ToolsSelectionColor;
             labelFont = AppHost.AppContext2.GetInstance().__nfaa755ef422f60b294179d41().GetLabelFont();
         }

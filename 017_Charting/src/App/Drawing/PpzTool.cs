@@ -315,7 +315,7 @@ namespace App.Drawing
 						
 						num5++;
 						
-						if (num5 >= mainCashItemSeries.CashItem.GetItems().Count)
+						if (num5 >= mainCashItemSeries.CashItem.b.Count)
 						{
 							break;
 						}

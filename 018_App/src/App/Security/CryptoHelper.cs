@@ -327,7 +327,7 @@ namespace App.Security
          }
          catch (Exception e)
          {
-            Utils.Log(e, "password didn't decrypt");
+            Utils.LogException(e, "password didn't decrypt");
          }
 
          return null;
@@ -387,7 +387,7 @@ namespace App.Security
          }
          catch (Exception e)
          {
-            Utils.Log(e, "password didn't encrypt");
+            Utils.LogException(e, "password didn't encrypt");
 
             return String.Empty;
          }

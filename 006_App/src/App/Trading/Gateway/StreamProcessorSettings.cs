@@ -281,7 +281,7 @@ namespace App.Trading.Gateway
         /// </summary>
         internal static void LogIncomingMessage(byte[] data, int length)
         {
-           com.TalnoNor.Trading.util.Utils.LogDebug("reading message with length= " + length);
+           com.TalnoNor.Trading.util.Utils.DebugPrint("reading message with length= " + length);
            StringBuilder sb = new StringBuilder();
            sb.Append("First data is: ");
            for (int i = 0; i < data.Length && i < 100; i++)
@@ -290,7 +290,7 @@ namespace App.Trading.Gateway
                sb.Append(' ');
            }
 
-           com.TalnoNor.Trading.util.Utils.LogDebug(sb.ToString());
+           com.TalnoNor.Trading.util.Utils.DebugPrint(sb.ToString());
         }
 
         /// <summary>

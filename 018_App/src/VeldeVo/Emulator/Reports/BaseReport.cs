@@ -126,7 +126,7 @@ namespace VeldeVo.Emulator.Reports
             }
             catch (Exception ex)
             {
-                Utils.ShowError(ex);
+                Utils.ShowException(ex);
                 return null;
             }
         }

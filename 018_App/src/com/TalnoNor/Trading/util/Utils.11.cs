@@ -112,10 +112,7 @@ namespace com.TalnoNor.Trading.util
             }
             return decimals;
         }
-
-        public static void LogDebug(string text) { Utils.DebugPrint(text); }
         public static void __na36b0b87ae01c2d8a882d64f(Exception e) { Utils.LogException(e, null); }
-        public static void __na36b0b87ae01c2d8a882d64f(Exception e, string comment) { Utils.LogException(e, comment); }
 
         #endregion
     }

@@ -13,7 +13,7 @@ namespace com.TalnoNor.Trading.util
         /// </summary>
         public static string IbLogin = "";
 
-        public static void showError(Exception e) { Utils.ShowError(e); }
+        public static void showError(Exception e) { Utils.ShowException(e); }
 
         /// <summary>
         /// A user who trades for other clients (broker role), as a multi-account manager does.

@@ -210,7 +210,7 @@ namespace com.TalnoNor.Trading.util
             catch (Exception e)
             {
                 // Any failure in the checks is logged and treated as not allowed.
-                Log(e, "Utils.IsAllowedSlTp(IInstrument, Account, isSL)"); 
+                LogException(e, "Utils.IsAllowedSlTp(IInstrument, Account, isSL)"); 
                 return false;
             }
         }

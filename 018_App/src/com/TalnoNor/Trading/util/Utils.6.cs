@@ -150,11 +150,6 @@ namespace com.TalnoNor.Trading.util
             Utils.LogException(e, null);
         }
 
-        public static void Log(Exception e, string comment)
-        {
-            Utils.LogException(e, comment);
-        }
-
         /// <summary>
         /// An error the program cannot recover from inside the current action: logged and written to
         /// the error file at once.
@@ -183,15 +178,12 @@ namespace com.TalnoNor.Trading.util
         public static void Trace_Log(string source, object message, QuoteField2 type) { Utils.Log(source, Convert.ToString(message), type); }
 
         public static void LogError(Exception e) { Utils.LogException(e, null); }
-        public static void LogError(Exception e, string comment) { Utils.LogException(e, comment); }
         public static void LogError(string text) { Utils.WriteLogLine("ERROR", text); }
         public static void LogError(string format, params object[] args) { Utils.WriteLogLine("ERROR", Utils.Format(format, args)); }
         public static void LogError(string source, string message) { Utils.WriteLogLine("ERROR", source + ": " + message); }
         public static void LogError(string source, string message, cr.LogLevel level) { Utils.LogDebug(source + ": " + message, level); }
 
         public static void HandleUnhandledExceptions(Exception e) { Utils.LogException(e, "unhandled"); }
-        public static void ShowNotification(string source, string message, QuoteField2 type = default(QuoteField2), QuoteField src = default(QuoteField), bool show = false) { Utils.Log(source, message, type, src, show); }
-        public static void Dump(string text) { Utils.DebugPrint(text); }
 
         /// <summary>
         /// Debug lines: written only while debug logging is on.
@@ -252,11 +244,6 @@ namespace com.TalnoNor.Trading.util
             Utils.LogException(e, null);
         }
 
-        public static void ShowException(Exception e, string comment)
-        {
-            Utils.LogException(e, comment);
-        }
-
         /// <summary>
         /// An error text (a key or a server's answer) shown to the user in a message box, and logged.
         /// </summary>
@@ -266,19 +253,11 @@ namespace com.TalnoNor.Trading.util
             Utils.OnErrorShown(text);
         }
 
-        public static void ShowError(Exception e)
-        {
-            Utils.ShowException(e);
-        }
-
-        /// <summary>The orders panels' box for a server answer that reports an error (= ShowError; the caption is not shown apart).</summary>
-        public static void ShowMessageBox(string text) { Utils.ShowError(text); }
-
         public static void ShowMessageBox(string text, string caption) { Utils.ShowError(text); }
 
         public static void ShowError(Exception e, string comment)
         {
-            Utils.ShowException(e, comment);
+            Utils.LogException(e, comment);
         }
 
         public static void ShowError(string source, string message, QuoteField2 type = default(QuoteField2))
@@ -286,8 +265,6 @@ namespace com.TalnoNor.Trading.util
             Utils.Log(source, message, type);
             Utils.ShowError(message);
         }
-
-        public static void showError(string text) { Utils.ShowError(text); }
 
         #endregion
 
@@ -316,8 +293,6 @@ namespace com.TalnoNor.Trading.util
         }
 
         public static DateTime ServerNow { get { return Utils.ServerTime; } }
-
-        public static DateTime Now() { return Utils.ServerTime; }
 
         #endregion
     }

@@ -63,16 +63,6 @@ namespace com.TalnoNor.Trading.util
 
         #region wire log
 
-        public static void Message(string text)
-        {
-            Utils.Log(text);
-        }
-
-        public static void Message(Exception e, string comment)
-        {
-            Utils.LogException(e, comment);
-        }
-
         /// <summary>
         /// Message types whose " in:"/" out:" lines are not written while IsDebug is on (the pings,
         /// which would flood the log).

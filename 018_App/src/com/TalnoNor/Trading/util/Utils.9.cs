@@ -105,7 +105,6 @@ namespace com.TalnoNor.Trading.util
         public static int GetDecimalPlaces(double value, int min, int max) { return Math.Max(min, Utils.CountDecimals((decimal)value, max)); }
         // The decimals a value carries (1.2345 -> 4, 2.50 -> 1), and that count kept within [min, max].
         public static int GetSignificantDigits(decimal value) { return Utils.CountDecimals(value, 28); }
-        public static int GetSignificantDigits(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
 
         /// <summary>
         /// The decimals that show the value with that many significant digits, never fewer than

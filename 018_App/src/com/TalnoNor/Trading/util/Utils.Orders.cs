@@ -180,8 +180,6 @@ namespace com.TalnoNor.Trading.util
             return 10008;
         }
 
-        public static int GetDefaultTifForOrderType(int orderType, IInstrument instrument) { return Utils.GetDefaultTif(orderType, instrument); }
-
         public static DateTime GetExpireTime(int orderType, DateTime expireDate, DateTime expireTime, DateTime defaultExpire, IInstrument instrument)
         {
             if (orderType == 10031)

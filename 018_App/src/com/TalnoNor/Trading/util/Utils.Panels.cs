@@ -18,8 +18,6 @@ namespace com.TalnoNor.Trading.util
             set { Utils.OffsetMode = value; }
         }
 
-        public static DateTime Time_Local() { return Utils.ServerTime; }
-
         /// <summary>
         /// The date pickers' formats: date and short time, or the date alone (GetDateTimeFormat).
         /// </summary>
@@ -31,17 +29,6 @@ namespace com.TalnoNor.Trading.util
         /// A new pen of that colour and width with the dash style of the line style index.
         /// </summary>
         public static System.Drawing.Pen __n66fb7215b9c86894b0b5526a(System.Drawing.Color color, int width, int style) { return Utils.ApplyLineStyle(new System.Drawing.Pen(color, width), style); }
-
-        public static System.Drawing.Pen CreatePen(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
-
-        /// <summary>The decimal places of a value (GetDecimalPlaces).</summary>
-        public static int GetPrecision(decimal value) { return Utils.GetDecimalPlaces(value); }
-
-        public static int GetPrecision(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
-
-        public static int getPrecision(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
-
-        public static double RoundDouble(double value, int decimals) { return Utils.Round(value, decimals); }
 
         /// <summary>The value rounded to the nearest multiple of the increment, as RoundToNearestStep; a non-positive increment leaves it.</summary>
         public static decimal RoundToIncrement(decimal value, decimal increment)
@@ -63,16 +50,10 @@ namespace com.TalnoNor.Trading.util
             return maxDate > System.Windows.Forms.DateTimePicker.MaximumDateTime ? System.Windows.Forms.DateTimePicker.MaximumDateTime : maxDate;
         }
 
-        public static string formatDate(DateTime value) { return Utils.FormatDate(value); }
-
         /// <summary>A date and time in the user's date-time format (the model overview's creation date column).</summary>
         public static string FormatDateTimeFromMillis(DateTime value) { return value.ToString(Utils.getDateTimeFormat()); }
 
         public static string GetToolTipFor(string key) { return Utils.GetDescriptionKey(key); }
-
-        public static void DebugLog(string text) { Utils.DebugPrint(text); }
-
-        public static void ProcessErrors(Exception e) { Utils.LogException(e); }
 
         /// <summary>
         /// The confirmation settings under the names the orders and positions panels pass by ref to
@@ -104,8 +85,6 @@ namespace com.TalnoNor.Trading.util
         public static void LogWarn(string text) { Utils.WriteLogLine("WARN", text); }
 
         public static void DumpError(Exception e) { Utils.LogException(e, null); }
-
-        public static void DumpError(string text) { Utils.LogError(text); }
 
         /// <summary>Ask before a trading idea is deleted (the dialog's "don't ask again" clears it).</summary>
         public static bool ConfirmIdeaDeletion = true;
@@ -169,18 +148,11 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The program setting "chartMouseWheelAction": whether the wheel zooms the chart with or without Shift.</summary>
         public static ChartStyles.WheelZoomMode chartMouseWheelAction = ChartStyles.WheelZoomMode.WithoutShift;
 
-        /// <summary>The value, or the default when it is NaN (a quote size not sent).</summary>
-        public static double __n36e2799ffcc205e2cf9af2ae(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
-
         /// <summary>The process is the script IDE (its application is the code trade application).</summary>
         public static bool IsBuilderApplication => global::TradeHistory.TradeApplication.Instance is global::TradeHistory.CodeTradeApplication;
 
         /// <summary>Set while the settings screen applies its settings.</summary>
         public static bool IsApplyingSettings;
-
-        public static void PrintExceptionInfo(Exception e) { Utils.Log(e); }
-
-        public static void PrintExceptionInfo(string format, params object[] args) { Utils.LogException(format, args); }
 
         /// <summary>
         /// The http address of a connection's server (host[:port]): an address without a scheme
@@ -208,8 +180,6 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The program runs on Mono (the account performance series skips its server permission check there).</summary>
         public static readonly bool isRunningOnMono = Type.GetType("Mono.Runtime") != null;
 
-        public static void handleException(Exception e, string comment) { Utils.LogException(e, comment); }
-
         public static void handleException(Exception e) { Utils.LogException(e, null); }
 
         /// <summary>
@@ -231,9 +201,6 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The offset view mode the depth basket rows read their prices by (OffsetMode: in Tick mode a
         /// stored offset is in ticks and is shown times the point size).</summary>
         public static OffsetModeView PriceFormat { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
-
-        /// <summary>Whether stop loss and take profit are entered as offsets (GetSltpOffsetMode).</summary>
-        public static bool IsOffsetStopMode() { return Utils.GetSltpOffsetMode(); }
 
         private static TradeHistory.NumberFormatter wholeNumberFormatter;
 

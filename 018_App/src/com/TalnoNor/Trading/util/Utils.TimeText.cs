@@ -29,7 +29,7 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The current time as the program shows a date with its long time.</summary>
         public static string GetCurrentTimeStr()
         {
-            return Now().ToString(GetDateTimeFormat(PropertyKindB.DATE_TIME_LONG), Culture);
+            return ServerTime.ToString(GetDateTimeFormat(PropertyKindB.DATE_TIME_LONG), Culture);
         }
     }
 }

@@ -51,12 +51,12 @@ namespace com.TalnoNor.Trading.controls.cache
                 b = new PropertyItem("visible", visible, 4, "property.hidden");
                 res.Add(b);
                 b = new PropertyItem("HeaderColors", new ColorPair(HeaderForeColor, HeaderBackColor), 183, "property.colors_param");
-                b.SetDisplayName(Charting.Localization2.Translate("property.LabelColors"));
+                b.Caption = Charting.Localization2.Translate("property.LabelColors");
                 res.Add(b);
                 // The value colours are stored under the key "property.ValueColors" while header
                 // colours use "HeaderColors"; callBack reads them back with these same keys.
                 b = new PropertyItem("property.ValueColors", new ColorPair(ValueForeColor, ValueBackColor), 183, "property.colors_param");
-                b.SetDisplayName(Charting.Localization2.Translate("property.ValueColors"));
+                b.Caption = Charting.Localization2.Translate("property.ValueColors");
                 res.Add(b);
                 return res;
             }
