@@ -33,10 +33,10 @@ namespace Tests.Core018Facades
             string path = Path.Combine(Path.GetTempPath(), "core018-facades-" + Guid.NewGuid().ToString("N"), "program.ini");
             try
             {
-                XmlElement connections = SettingsXmlStore.Document.CreateElement("connectionList");
+                XmlElement connections = SettingsXmlStore.XmlDocumentProvider.CreateElement("connectionList");
                 connections.SetAttribute("activeConnection", "demo");
-                connections.AppendChild(SettingsXmlStore.Document.CreateElement("connection")).AppendChild(SettingsXmlStore.Document.CreateElement("properties"));
-                XmlElement properties = SettingsXmlStore.Document.CreateElement("properties");
+                connections.AppendChild(SettingsXmlStore.XmlDocumentProvider.CreateElement("connection")).AppendChild(SettingsXmlStore.XmlDocumentProvider.CreateElement("properties"));
+                XmlElement properties = SettingsXmlStore.XmlDocumentProvider.CreateElement("properties");
                 properties.SetAttribute("owner", "main window");
                 SettingsXmlStore.Clear();
                 SettingsXmlStore.Add(connections);
@@ -52,7 +52,7 @@ namespace Tests.Core018Facades
                 Assert.True(SettingsXmlStore.SaveDocument(file, path));
 
                 // as AppConfig.LoadSettings reads it
-                SettingsXmlStore.Document.LoadXml(SettingsXmlStore.LoadDocument(path).OuterXml);
+                SettingsXmlStore.XmlDocumentProvider.LoadXml(SettingsXmlStore.LoadDocument(path).OuterXml);
                 Assert.Equal("demo", SettingsXmlStore.GetNode("connectionList").Attributes["activeConnection"].Value);
                 Assert.Null(SettingsXmlStore.GetNode("workspaseMgr"));
                 // the main window's own properties, not the connection's written before them

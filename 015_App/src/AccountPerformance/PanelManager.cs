@@ -1094,7 +1094,7 @@ typeof(TradeItem)
 			{
 				// Any creation error is reported with the panel name and turned into a null
 				// result, so callers must handle null.
-				Utils.ShowError(ee, "TradePanel.AddPanel - " + name);
+				Utils.LogException(ee, "TradePanel.AddPanel - " + name);
 				return null;
 			}
 		}

@@ -59,8 +59,6 @@ namespace Accounts
 					assetBalance = balance;
 			}
 		}
-		// The asset balances panel reads the same two as Account and AssetBalance.
-		public Account Account { get { return account; } }
 
 		private Asset estimatedCurrency;
 

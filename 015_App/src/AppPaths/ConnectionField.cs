@@ -33,13 +33,6 @@ namespace AppPaths
 		{
 		}
 
-		/// <summary>The explanation shown under the field.</summary>
-		public string Hint
-		{
-			get { return Tooltip; }
-			set { Tooltip = value; }
-		}
-
 		/// <summary>The field of that name in the list (null when there is none).</summary>
 		public static ConnectionField getPropertyVo(ArrayList properties, string name)
 		{

@@ -14,7 +14,7 @@ namespace AppPaths
 		{
 			get
 			{
-				return global::Charting.SettingsXmlStore.Document;
+				return global::Charting.SettingsXmlStore.XmlDocumentProvider;
 			}
 		}
 
@@ -23,7 +23,7 @@ namespace AppPaths
 		{
 			get
 			{
-				return global::Charting.SettingsXmlStore.Document;
+				return global::Charting.SettingsXmlStore.XmlDocumentProvider;
 			}
 		}
 	}

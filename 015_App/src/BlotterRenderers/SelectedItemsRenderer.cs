@@ -47,7 +47,7 @@ namespace BlotterRenderers
 			num += 5;
 			if (showAccountPart)
 			{
-				gr.DrawString(itemData.Account.AccountLogin, secondaryValueFont, highlightBrush, (float)num, 11f, format);
+				gr.DrawString(itemData.GetCurrentAccount().AccountLogin, secondaryValueFont, highlightBrush, (float)num, 11f, format);
 				int lineStart = num;
 				// The login takes size slot 0, so title/value slots shift by one when it is shown.
 				num += itemDataSizes[num2++];
@@ -106,7 +106,7 @@ namespace BlotterRenderers
 			int num = 5;
 			if (showAccountPart)
 			{
-				itemDataSizes.Add((int)gr.MeasureString(itemData.Account.AccountLogin, secondaryValueFont, fSize, format).Width);
+				itemDataSizes.Add((int)gr.MeasureString(itemData.GetCurrentAccount().AccountLogin, secondaryValueFont, fSize, format).Width);
 				num += itemDataSizes[0];
 				num += 10;
 			}

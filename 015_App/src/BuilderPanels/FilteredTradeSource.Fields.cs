@@ -8,11 +8,5 @@ namespace BuilderPanels
     partial class FilteredTradeSource
     {
         private IPerformItems perfItem;
-
-        /// <summary>The performance items the source shows (PerfItem), as the auto-trading source that derives from it reads them.</summary>
-        protected IPerformItems fPerfItem
-        {
-            get { return perfItem; }
-        }
     }
 }

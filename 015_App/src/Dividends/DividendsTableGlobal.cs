@@ -629,7 +629,7 @@ namespace MarketConsensus
 			if (ev.Item is MarketConsensusTableItem marketConsensusTableItem)
 			{
 				MarketConsensusData marketConsensusData = marketConsensusTableItem.marketConsensusData;
-				Rectangle cellBounds = ev.CellBounds;
+				Rectangle cellBounds = ev.Bounds;
 				Rectangle rectangle = new Rectangle(cellBounds.X + 4, cellBounds.Y, cellBounds.Width - 4, cellBounds.Height);
 				// Bar length is relative to the largest percentage in the table, not to 100. For
 				// example, Percentage 30 with MaximumValue 60 gives num = 50, so the bar fills

@@ -203,7 +203,7 @@ namespace GridCellEditors
         {
             // Text area is the cell minus the grid padding on both sides and one pixel top and
             // bottom. For example, a 100x20 cell with padding 3 gives a 94x18 area.
-            var cellRec = new Rectangle(ev.CellBounds.X + ev.Table.SpacingWidth, ev.CellBounds.Y + 1, ev.CellBounds.Width - ev.Table.SpacingWidth * 2, ev.CellBounds.Height - 2);
+            var cellRec = new Rectangle(ev.Bounds.X + ev.Table.SpacingWidth, ev.Bounds.Y + 1, ev.Bounds.Width - ev.Table.SpacingWidth * 2, ev.Bounds.Height - 2);
 
             if (allowDelay && CanDrawDelay(ev))
             {
@@ -215,7 +215,7 @@ namespace GridCellEditors
 
             gr.DrawString(ev.Cell.Text, ev.Font, ev.CellBrush, cellRec, ev.Format);
             // Later painting sees the reduced bounds, not the full cell.
-            ev.CellBounds = cellRec;
+            ev.Bounds = cellRec;
             ev.Handled = true;
         }
 
@@ -261,7 +261,7 @@ namespace GridCellEditors
         public bool CanDrawDelay(CellPaintEventArgs ev)
         {
             var instrument = ev.Item.GetCurrentInstrument();
-            var width = ev.CellBounds.Width - ev.Table.SpacingWidth * 2;
+            var width = ev.Bounds.Width - ev.Table.SpacingWidth * 2;
             // The icon is drawn only when the padded width is larger than the icon plus its
             // one-pixel gap, so narrow cells show text alone.
             return instrument != null && instrument.InstrumentDayInfo.GetInfo().GetValue(DayInfoField.DelayMinutes) > 0 && indicatorImage != null && width > indicatorImage.Width + 1;
@@ -523,7 +523,7 @@ namespace GridCellEditors
             var image = isHovered ? hoverImage : normalImage;
             // The button is a 16-pixel-wide strip at the right edge of the cell, running the full
             // cell height.
-            buttonBounds = new Rectangle(ev.CellBounds.Right - 16, ev.Cell.Bounds.Y, 16, ev.Cell.Bounds.Height);
+            buttonBounds = new Rectangle(ev.Bounds.Right - 16, ev.Cell.Bounds.Y, 16, ev.Cell.Bounds.Height);
 
             if (image != null)
                 gr.DrawImage(image, ThemeManager.CenterRectangle(buttonBounds, image.Size));

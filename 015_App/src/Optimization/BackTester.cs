@@ -593,12 +593,12 @@ namespace Optimization
         {
             if (currentItem != null)
             {
-                XmlElement indicatorsElement = XmlDocumentFactory.Document.CreateElement("indicators");
+                XmlElement indicatorsElement = XmlDocumentFactory.XmlDocumentProvider.CreateElement("indicators");
                 for (int a = 0; a < CurrentIndicator.SubIndicators.Count; a++)
                 {
                     var props = ((object)CurrentIndicator.SubIndicators[a] as ISettingsGroup).Properties;
-                    XmlElement b = XmlDocumentFactory.Document.CreateElement("indicator");
-                    b.Attributes.Append(XmlDocumentFactory.Document.CreateAttribute("name"));
+                    XmlElement b = XmlDocumentFactory.XmlDocumentProvider.CreateElement("indicator");
+                    b.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("name"));
                     b.Attributes["name"].Value = CurrentIndicator.SubIndicators[a].Source.Name;
                     if (props != null)
                     {

@@ -167,13 +167,13 @@ namespace Optimization
         /// </summary>
         internal XmlNode ToXml(bool use)
         {
-            XmlElement node = XmlDocumentFactory.Document.CreateElement("parameter");
-            node.Attributes.Append(XmlDocumentFactory.Document.CreateAttribute("name"));
-            node.Attributes.Append(XmlDocumentFactory.Document.CreateAttribute("index"));
-            node.Attributes.Append(XmlDocumentFactory.Document.CreateAttribute("min"));
-            node.Attributes.Append(XmlDocumentFactory.Document.CreateAttribute("max"));
-            node.Attributes.Append(XmlDocumentFactory.Document.CreateAttribute("precision"));
-            node.Attributes.Append(XmlDocumentFactory.Document.CreateAttribute("use"));
+            XmlElement node = XmlDocumentFactory.XmlDocumentProvider.CreateElement("parameter");
+            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("name"));
+            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("index"));
+            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("min"));
+            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("max"));
+            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("precision"));
+            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("use"));
             node.Attributes["name"].Value = _name;
             // Numbers are written with the current culture's formatting, matching the
             // culture-aware parsing in the loading constructor.

@@ -27,7 +27,6 @@ namespace OrderEntry
         private Action OnOrderTypeChanged => OrderTypeChanged;
         // Listeners of the order parameters are told of a change (RaiseUpdateOrderParams).
         private Action OnUpdateOrderParams => UpdateOrderParams;
-        private protected AccountLookup.AccountLookup2 accountComboBox => accountList;
         private Charting.UserSession commandCache
         {
             get { return app; }

@@ -54,8 +54,8 @@ namespace OrderEntry
             UpdateIsAllowTS();
             // The account comes from the position being modified, so it cannot be changed here (the
             // modify panel makes no account box of its own).
-            if (accountComboBox != null)
-                accountComboBox.Enabled = false;
+            if (AccountList != null)
+                AccountList.Enabled = false;
             // Unsubscribed in Dispose; keep the two in step so the control does not keep this
             // panel alive.
             modifyProductTypeControl.ModifyQuantityCheckedChanged += OnModifyQuantityCheckedChanged;

@@ -56,18 +56,18 @@ namespace OrderEntry2
                 var titleSize = (int)gr.MeasureString(title, ev.Font).Width;
                 // The icon sits right after the title text but is clamped to the cell's last 17
                 // pixels, so a long title cannot push it out of the cell.
-                var left = Math.Min(ev.CellBounds.Left + titleSize, ev.CellBounds.Right - 17);
+                var left = Math.Min(ev.Bounds.Left + titleSize, ev.Bounds.Right - 17);
                 //icon
-                var iconBounds = new Rectangle(left, ev.CellBounds.Y + 3, 17, 17);
+                var iconBounds = new Rectangle(left, ev.Bounds.Y + 3, 17, 17);
 
                 //title
                 gr.DrawImageUnscaledAndClipped(infoIcon, iconBounds);
                 // Narrowing the text rectangle by the icon width lets the ellipsis trimming stop
                 // the title before the icon.
-                var textBounds = ev.CellBounds;
+                var textBounds = ev.Bounds;
                 textBounds.Width -= iconBounds.Width;
-                ev.CellBounds = textBounds;
-                gr.DrawString(title, ev.Font, textBrush, ev.CellBounds, textFormat);
+                ev.Bounds = textBounds;
+                gr.DrawString(title, ev.Font, textBrush, ev.Bounds, textFormat);
 
                 // Marks the cell as painted so the default renderer does not draw the title a
                 // second time.

@@ -16,8 +16,6 @@ namespace OrderEntry2
             id = (counterId++).ToString();
         }
 
-        public GAIB Instrument => instrument;
-
         /// <summary>The portfolio (basket) the row's instrument is a member of.</summary>
         public Trading.Orders.PortfolioInstrument Portfolio => synchronizer;
     }

@@ -16,12 +16,6 @@ namespace OrderEntry2
 
 		private string inactiveInfoText;
 
-		public bool IsActive
-		{
-			get { return Checked; }
-			set { Checked = value; }
-		}
-
 		public string ActiveInfoText
 		{
 			get { return activeInfoText; }

@@ -488,9 +488,9 @@ namespace OrderEntry2
 
 						instrumentsTable.RemoveRow(elementInfor.ItemId);
 
-						if (elementInfor.Instrument != null)
+						if (elementInfor.GetCurrentInstrument() != null)
 						{
-							((Instruments2.IPortfolioEditor)currentPortfolio).RemoveInstrument(elementInfor.Instrument.InstrumentDescription);
+							((Instruments2.IPortfolioEditor)currentPortfolio).RemoveInstrument(elementInfor.GetCurrentInstrument().InstrumentDescription);
 						}
 
 						// The selected portfolio row is re-subscribed after each removal so its
@@ -585,9 +585,9 @@ namespace OrderEntry2
 				InstrumentTableItem ie = (item as InstrumentTableItem);
 				instrumentsTable.RemoveRow(ie.ItemId);
 
-				if (ie.Instrument != null)
+				if (ie.GetCurrentInstrument() != null)
 				{
-					((Instruments2.IPortfolioEditor)currentPortfolio).RemoveInstrument(ie.Instrument.InstrumentDescription);
+					((Instruments2.IPortfolioEditor)currentPortfolio).RemoveInstrument(ie.GetCurrentInstrument().InstrumentDescription);
 				}
 
 				// The removal is committed through Create first, and then the selected portfolio
@@ -614,7 +614,7 @@ namespace OrderEntry2
 				case 0:
 					{
 						MarketInstrument ins = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).FindInstrument(value as InstrumentDescription);
-						if (ins != null && infoRow.Instrument != ins)
+						if (ins != null && infoRow.GetCurrentInstrument() != ins)
 						{
 							if (((Instruments2.IPortfolioEditor)currentPortfolio).GetInstrumentDescriptions().Contains(ins.InstrumentDescription))
 							{
@@ -644,12 +644,12 @@ namespace OrderEntry2
 					{
 						// A weight of zero is ignored, so weights can only be changed to non-zero
 						// values in the range allowed by the cell editor.
-						if (infoRow.Portfolio != null && infoRow.Instrument != null && (double)value != 0)
+						if (infoRow.Portfolio != null && infoRow.GetCurrentInstrument() != null && (double)value != 0)
 						{
 							isUpdating = true;
 							try
 							{
-								((Instruments2.IPortfolioEditor)infoRow.Portfolio).SetWeight(infoRow.Instrument.InstrumentDescription, (double)value);
+								((Instruments2.IPortfolioEditor)infoRow.Portfolio).SetWeight(infoRow.GetCurrentInstrument().InstrumentDescription, (double)value);
 								((Instruments2.IPortfolioEditor)currentPortfolio).Create();
 							}
 							finally

@@ -571,14 +571,14 @@ namespace OrderEntry2
 
         public bool SlOvernightActive
         {
-            get { return slOvernightExecutionControl.IsActive; }
-            set { slOvernightExecutionControl.IsActive = value; }
+            get { return slOvernightExecutionControl.Checked; }
+            set { slOvernightExecutionControl.Checked = value; }
         }
 
         public bool TpOvernightActive
         {
-            get { return tpOvernightExecutionControl.IsActive; }
-            set { tpOvernightExecutionControl.IsActive = value; }
+            get { return tpOvernightExecutionControl.Checked; }
+            set { tpOvernightExecutionControl.Checked = value; }
         }
 
         public void SetInfoText(string text)

@@ -374,7 +374,7 @@ namespace Positions
     /// </summary>
     private void OnRowsSelected()
     {
-      Account account = (this.PositionStore.SelectedRows[0] as AccountRow)?.Account;
+      Account account = (this.PositionStore.SelectedRows[0] as AccountRow)?.GetCurrentAccount();
 
       if (account != null)
       {
@@ -494,7 +494,7 @@ namespace Positions
               {
                 if (row.Item is AccountRow accountRow)
                 {
-                  return ReferenceEquals(accountRow.Account, selectedAccount);
+                  return ReferenceEquals(accountRow.GetCurrentAccount(), selectedAccount);
                 }
 
                 return false;
@@ -1069,7 +1069,7 @@ namespace Positions
       ArrayList selectedRows = this.PositionStore.SelectedRows;
       if (selectedRows.Count > 0)
       {
-        return ((AccountRow)selectedRows[0]).Account;
+        return ((AccountRow)selectedRows[0]).GetCurrentAccount();
       }
 
       return null;
@@ -1421,7 +1421,7 @@ namespace Positions
       string logins = "";
       foreach (AccountRow blotterBusinessObject in datas)
       {
-        logins += blotterBusinessObject.Account.AccountLogin + ",";
+        logins += blotterBusinessObject.GetCurrentAccount().AccountLogin + ",";
       }
 
       if (logins.Length > 0)
@@ -1514,7 +1514,7 @@ namespace Positions
       Account account = null;
       if (this.PositionStore.SelectedTableRows.Count == 1)
       {
-        account = (this.PositionStore.SelectedTableRows[0].Item as AccountRow).Account;
+        account = (this.PositionStore.SelectedTableRows[0].Item as AccountRow).GetCurrentAccount();
       }
 
       TransferForm.ShowTransferScreen(account);
@@ -1536,7 +1536,7 @@ namespace Positions
           if (this.PositionStore.SelectedTableRows.Count == 1)
           {
             AccountRow row = this.PositionStore.SelectedTableRows[0].Item as AccountRow;
-            account = row.Account;
+            account = row.GetCurrentAccount();
             assetBalance = row.currentAssetBalance;
           }
 

@@ -33,12 +33,6 @@ namespace Positions
             get { return buttons; }
         }
 
-        /// <summary>The scalper's name of <see cref="Buttons"/> (the panels of its toolbar).</summary>
-        public Collection<Control> CachedToolbarPanels
-        {
-            get { return buttons; }
-        }
-
         /// <summary>Rows of the strip (the controls stand in one row).</summary>
         public int Rows { get; set; } = 1;
 

@@ -1556,7 +1556,7 @@ namespace Positions
 
                     if (parentPanel != null)
                     {
-                        showScroll = parentPanel.ShowScrollBar;
+                        showScroll = parentPanel.VertScrollVisible;
                     }
 
                     if (showScroll)

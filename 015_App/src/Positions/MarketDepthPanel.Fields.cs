@@ -64,7 +64,6 @@ public partial class MarketDepthPanel
     private bool volumeConditionWholeRow;
     // ... and by the volume conditions (the whole row when so set); whether the table shows its scroll bar.
     internal bool ColorRowByVolume => volumeConditionWholeRow;
-    internal bool ShowScrollBar => vertScrollVisible;
 
     private OrderEntry2.DetailQuoteCell vwapCell;
     private bool vwapCellVisible;

@@ -80,12 +80,6 @@ namespace PricingLibrary
 
 		public Color OutOfTheMoneyColor { get; set; } = Color.Empty;
 
-		/// <summary>The risk-free rate (a fraction) the papers' greeks use.</summary>
-		public double aytv
-		{
-			get { return riskFreeRate; }
-		}
-
 		/// <summary>
 		/// The forward base of a new paper: the underlier whose quotes price it, the one the paper book holds as its
 		/// option series (SetInstrument).

@@ -35,7 +35,7 @@ namespace QuickTableControls
 
         public SolidBrush Brush { get; private set; }
 
-        public Rectangle Bounds { get; private set; }
+        public Rectangle Bounds { get; set; }
 
         /// <summary>The handler drew the cell; the table draws no text.</summary>
         public bool Handled { get; set; }
@@ -53,13 +53,6 @@ namespace QuickTableControls
         public Brush CellBrush
         {
             get { return Brush; }
-        }
-
-        /// <summary>The cell's bounds; a renderer that drew part of the cell narrows them for what is drawn after it.</summary>
-        public Rectangle CellBounds
-        {
-            get { return Bounds; }
-            set { Bounds = value; }
         }
 
         /// <summary>The table style's drawing aids the cell painters use (the instrument details panel's divider pen).</summary>

@@ -26,13 +26,6 @@ namespace QuickTableControls
 
         public int Kind { get; set; }
 
-        /// <summary>The kind under the name the QuickTable2 rendering's rows give it (174 a button ...).</summary>
-        public int Style
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
         /// <summary>A hotkey cell also takes keys such as Enter, Escape and the arrows.</summary>
         public bool AllowSpecialKeys { get; set; }
 
@@ -226,12 +219,6 @@ namespace QuickTableControls
         {
             get { return Kind == 51; }
             set { if (value) Kind = 51; }
-        }
-
-        public Image NormalImage
-        {
-            get { return Image; }
-            set { Image = value; }
         }
 
         public Action<Graphics, CellPaintEventArgs> Painter { get; set; }

@@ -7,10 +7,5 @@ namespace QuickTableControls
 
         /// <summary>The text the rows of the group share (what they are compared by).</summary>
         public string GroupName { get; set; }
-
-        public string Key
-        {
-            get { return GroupName; }
-        }
     }
 }

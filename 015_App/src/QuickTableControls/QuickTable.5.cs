@@ -86,7 +86,7 @@ namespace QuickTableControls {
 					{
 						if (ShowColumnMenu)
 						{
-							columnsMenu.Show(Cursor.Position);
+							ColumnsMenu.Show(Cursor.Position);
 						}
 					}
 					else if (contextMenu != null && allowContextMenu)
@@ -563,7 +563,7 @@ namespace QuickTableControls {
 		{
 			try
 			{
-				columnsMenu.Items.Clear();
+				ColumnsMenu.Items.Clear();
 				List<ToolStripItem> items = new List<ToolStripItem>();
 
 				for (int i = 0; i < columns.Count; i++)
@@ -598,21 +598,21 @@ namespace QuickTableControls {
 						}
 					}
 				}
-				columnsMenu.Items.AddRange(items.ToArray());
+				ColumnsMenu.Items.AddRange(items.ToArray());
 
 				// String tags mark the fixed trailing items apart from the column items, whose Tag
 				// is a QuickTableColumn.
-				columnsMenu.Items.Add(new ToolStripSeparator { Tag = "ResetToDefault.Separator" });
+				ColumnsMenu.Items.Add(new ToolStripSeparator { Tag = "ResetToDefault.Separator" });
 				ToolStripMenuItem toDefaultItem = new ToolStripMenuItem();
 				toDefaultItem.Text = Charting.Localization2.Translate("panel.menu.resetToDefault");
 				toDefaultItem.Tag = "ResetToDefault.MI";
 				toDefaultItem.Click += OnResetMenuItemClick;
-				columnsMenu.Items.Add(toDefaultItem);
+				ColumnsMenu.Items.Add(toDefaultItem);
 
 				columnsManagerMenuItem = new ToolStripMenuItem();
 				columnsManagerMenuItem.Text = Charting.Localization2.Translate("panel.menu.ColumnsManager");
 				columnsManagerMenuItem.Click += OnColumnsManagerClick;
-				columnsMenu.Items.Add(columnsManagerMenuItem);
+				ColumnsMenu.Items.Add(columnsManagerMenuItem);
 			}
 			catch { }
 		}

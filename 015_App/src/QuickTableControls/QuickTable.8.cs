@@ -40,7 +40,7 @@ namespace QuickTableControls
 				using (Graphics graphics = System.Drawing.Graphics.FromHwnd(this.Handle)) {
 					for (int i = 0; i < this.columns.Count; i++) {
 						QuickTableColumn column = this.columns[i];
-						if (column.Hidden || !column.IsActive)
+						if (column.Hidden || !column.Enabled)
 							continue;
 						int o1 = 0, o2 = 0;
 						if ((int)graphics.MeasureString(column.HeaderText, column.CellFont ?? this.Font).Width + 20 > o1)
@@ -581,7 +581,7 @@ namespace QuickTableControls
 					for (int j = 0; j < this.aggregatedColumnIndexes.Count; j++) {
 						int columnIndex = this.aggregatedColumnIndexes[j];
 						QuickTableColumn col = this.columns[columnIndex];
-						if (!col.IsActive || col.ShowAggregated)
+						if (!col.Enabled || col.ShowAggregated)
 							continue;
 						col.RowCount++;
 						double value = 0;

@@ -93,7 +93,6 @@ namespace QuickTableControls
         private bool isDirty;
         private bool interactive;
         private List<QuickTableColumn> formulaColumns = new List<QuickTableColumn>();
-        private ContextMenuStrip columnsMenu { get { return columnMenu; } }
         private ColumnMonitor columnMonitor;
         private int clientHeight;
         private StringFormat rightFormat;

@@ -31,16 +31,6 @@ namespace QuickTableControls
 
         public string Description { get; set; }
 
-        public string ToolTip
-        {
-            get { return Description; }
-        }
-
-        public Rectangle Rectangle
-        {
-            get { return HeaderBounds; }
-        }
-
         public bool HeaderChanged { get; set; }
 
         public int SortOrder { get; set; }
@@ -71,11 +61,6 @@ namespace QuickTableControls
         public bool HasAlert { get; set; }
 
         public bool IsEditable { get; set; }
-
-        public bool IsActive
-        {
-            get { return Enabled; }
-        }
 
         public bool ShowFooter { get; set; }
 

@@ -40,38 +40,7 @@ namespace QuickTableControls
             get { return _item; }
         }
 
-        /// <summary>The row's item under the lower-case name of the performance table and the check-box popup.</summary>
-        public object data
-        {
-            get { return _item; }
-        }
-
         public object Data
-        {
-            get { return _item; }
-        }
-
-        public object DataSource
-        {
-            get { return _item; }
-        }
-
-        public object Tag
-        {
-            get { return _item; }
-        }
-
-        public object tag
-        {
-            get { return _item; }
-        }
-
-        public object SourceItem
-        {
-            get { return _item; }
-        }
-
-        public object BoundItem
         {
             get { return _item; }
         }
@@ -190,18 +159,6 @@ namespace QuickTableControls
         public SolidBrush ForeBrush
         {
             get { return _foreBrush; }
-        }
-
-        public Color CustomBackColor
-        {
-            get { return BackColor; }
-            set { BackColor = value; }
-        }
-
-        public Color CustomForeColor
-        {
-            get { return ForeColor; }
-            set { ForeColor = value; }
         }
     }
 }

@@ -18,7 +18,7 @@ namespace WebView2Extensions
             // Runs only on failure; a successful start shows nothing.
             if (!e.IsSuccess)
             {
-                Utils.ShowError(e.InitializationException, "WebView2 error");
+                Utils.LogException(e.InitializationException, "WebView2 error");
                 bool dontShowAgain = false;
                 // Assumes the sender is a Control placed on a form; otherwise this cast or the
                 // title read throws.

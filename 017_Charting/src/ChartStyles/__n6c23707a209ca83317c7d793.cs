@@ -8,6 +8,6 @@ namespace ChartStyles
     /// </summary>
     public static class __n6c23707a209ca83317c7d793
     {
-        public static XmlDocument __n79f3a13074e1f39c99c3b034 => Charting.SettingsXmlStore.Document;
+        public static XmlDocument __n79f3a13074e1f39c99c3b034 => Charting.SettingsXmlStore.XmlDocumentProvider;
     }
 }

@@ -1226,7 +1226,7 @@ namespace ChartTools
         {
             get
             {
-                XmlElement returnValue = global::Charting.SettingsXmlStore.Document.CreateElement("tool");
+                XmlElement returnValue = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("tool");
 
                 try
                 {
@@ -1253,7 +1253,7 @@ namespace ChartTools
                                 || prop1.Name == "Reverse"
                                 || prop1.Group == "property.Visibility")
                             {
-                                returnValue.AppendChild(global::Charting.SettingsXmlStore.Document.ImportNode(((ToolProperty)prop[i]).ToXmlElement(), true));
+                                returnValue.AppendChild(global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(((ToolProperty)prop[i]).ToXmlElement(), true));
                             }
                         }
                     }

@@ -150,9 +150,6 @@ namespace Charting
         /// <summary>What the chart asks for the analysis tools' tool strip item (the panel hands its menu's item over).</summary>
         public Func<System.Windows.Forms.ToolStripItem> GetCustomToolstripItem { get; set; }
 
-        /// <summary>The chart's overlays (other instruments drawn on it), as the panel refreshes their instruments.</summary>
-        public System.Collections.Generic.List<InstrumentChartController> IndicatorProviders => this.Overlays;
-
         /// <summary>The bars the chart shows (its main series' data).</summary>
         public CashItem GetChartData() => this.CurrentSeries?.CashItem;
 
@@ -176,8 +173,6 @@ namespace Charting
 
         /// <summary>The main series' drawing as the panel's candle and bar time series (one renderer draws both styles).</summary>
         public IAdvancedChartTimeSeriesDrawings CandleStickTimeSeries => this.CurrentSeriesRenderer;
-
-        public IAdvancedChartTimeSeriesDrawings BarTimeSeries => this.CurrentSeriesRenderer;
 
         private DrawingTypeProvider drawingTypeProvider;
 

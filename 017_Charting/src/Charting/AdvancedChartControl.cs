@@ -3174,7 +3174,7 @@ namespace Charting
         public void SaveIndicators(XmlElement xml)
         {
             int skipped = 0;
-            XmlElement node = XmlHelper.Document.CreateElement("indicators");
+            XmlElement node = XmlHelper.XmlDocumentProvider.CreateElement("indicators");
             xml.AppendChild(node);
             List<AdvancedChartBaseIndicatorRenderer> list = this.IndicatorRenderers;
             for (int i = 0; i < list.Count; i++)
@@ -3187,8 +3187,8 @@ namespace Charting
                 else
                 {
                     ChartObject processor = plate.Processor;
-                    XmlElement xmlElement = XmlHelper.Document.CreateElement("indicator");
-                    xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("name"));
+                    XmlElement xmlElement = XmlHelper.XmlDocumentProvider.CreateElement("indicator");
+                    xmlElement.Attributes.Append(XmlHelper.XmlDocumentProvider.CreateAttribute("name"));
                     xmlElement.Attributes["name"].Value = CollapseProgramPath(((IScriptProcessor)processor).FilePath);
                     ArrayList properties = plate.Properties;
                     PropertyItem item = PropertyItem.Find(properties, "property.Win num");
@@ -3318,7 +3318,7 @@ namespace Charting
 
         private void SaveDrawingTools(XmlElement xml)
         {
-            XmlElement node = XmlHelper.Document.CreateElement("DrawingTools");
+            XmlElement node = XmlHelper.XmlDocumentProvider.CreateElement("DrawingTools");
             xml.AppendChild(node);
             // Starts at 1, so tools in window 0 are not written here.
             for (int i = 1; i < this.WindowsContainer.Windows2.Count; i++)
@@ -3329,7 +3329,7 @@ namespace Charting
                     {
                         foreach (ChartDrawing drawing in ((ToolsLayer)renderer).Tools)
                         {
-                            XmlElement xmlElement = XmlHelper.Document.CreateElement("DrawingTool");
+                            XmlElement xmlElement = XmlHelper.XmlDocumentProvider.CreateElement("DrawingTool");
                             ArrayList list = drawing.Tool.Properties;
                             // The window index goes in as an extra property. It is added to the
                             // tool's Properties list, and LoadDrawingTool reads it back.
@@ -3410,27 +3410,27 @@ namespace Charting
 
         public void SaveOverlays(XmlElement xml)
         {
-            XmlElement node = XmlHelper.Document.CreateElement("Overlays");
+            XmlElement node = XmlHelper.XmlDocumentProvider.CreateElement("Overlays");
             xml.AppendChild(node);
             for (int i = 0; i < this.Overlays.Count; i++)
             {
                 InstrumentChartController overlay = this.Overlays[i];
-                XmlElement xmlElement = XmlHelper.Document.CreateElement("overlay");
-                xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("instrument"));
+                XmlElement xmlElement = XmlHelper.XmlDocumentProvider.CreateElement("overlay");
+                xmlElement.Attributes.Append(XmlHelper.XmlDocumentProvider.CreateAttribute("instrument"));
                 // A resolved instrument is serialized with InstrumentComparer; otherwise the raw
                 // description is used.
                 xmlElement.Attributes["instrument"].Value = ((overlay.instrumentCache != null) ? InstrumentComparer.Serialize(overlay.instrumentCache) : overlay.Instrument.Serialize());
-                xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("HistoryType"));
+                xmlElement.Attributes.Append(XmlHelper.XmlDocumentProvider.CreateAttribute("HistoryType"));
                 xmlElement.Attributes["HistoryType"].Value = overlay.HistoryType.ToString();
-                xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("Style"));
+                xmlElement.Attributes.Append(XmlHelper.XmlDocumentProvider.CreateAttribute("Style"));
                 xmlElement.Attributes["Style"].Value = ((int)overlay.DrawingType).ToString();
-                xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("ShowOnChart"));
+                xmlElement.Attributes.Append(XmlHelper.XmlDocumentProvider.CreateAttribute("ShowOnChart"));
                 xmlElement.Attributes["ShowOnChart"].Value = overlay.Renderer.Visible.ToString();
-                xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("ShowMarker"));
+                xmlElement.Attributes.Append(XmlHelper.XmlDocumentProvider.CreateAttribute("ShowMarker"));
                 xmlElement.Attributes["ShowMarker"].Value = overlay.ShowMarker.ToString();
-                xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("SeparateScale"));
+                xmlElement.Attributes.Append(XmlHelper.XmlDocumentProvider.CreateAttribute("SeparateScale"));
                 xmlElement.Attributes["SeparateScale"].Value = overlay.IsActive.ToString();
-                xmlElement.Attributes.Append(XmlHelper.Document.CreateAttribute("MarkerColor"));
+                xmlElement.Attributes.Append(XmlHelper.XmlDocumentProvider.CreateAttribute("MarkerColor"));
                 xmlElement.Attributes["MarkerColor"].Value = overlay.LineColor.ToArgb().ToString();
                 foreach (PropertyItem item in overlay.Renderer.Properties)
                 {

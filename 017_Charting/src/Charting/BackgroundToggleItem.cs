@@ -15,8 +15,8 @@ namespace Charting
         protected override string TooltipKey { get { return TooltipKeyM1; } }
         public bool State
         {
-            get { return Chart.Plot.OpaqueBG; }
-            private set { Chart.Plot.OpaqueBG = value; }
+            get { return Chart.Tool.OpaqueBG; }
+            private set { Chart.Tool.OpaqueBG = value; }
         }
         /// <summary>
         /// Flips the current value, so each click reverses the last one.

@@ -5,8 +5,5 @@ namespace Charting
     /// </summary>
     public partial class ChartDrawing
     {
-        public ChartTools.DrawingTool Plot => drawingTool;
-
-        public ChartTools.DrawingTool SelectedTool => drawingTool;
     }
 }

@@ -71,11 +71,11 @@ namespace Charting
             EndDate = new DateTime(x2);
 
 
-            if (_chart != null && _chart.CurrentSeries != null)
+            if (chart != null && chart.CurrentSeries != null)
             {
                 // The period is taken from the current series so the profile uses the same bar
                 // interval as the chart.
-                DataSource = _chart.CurrentSeries.CashItem;
+                DataSource = chart.CurrentSeries.CashItem;
                 RequestLoad();
             }
         }
@@ -94,7 +94,7 @@ namespace Charting
             // are cached yet.
             if (IsLoading)
             {
-                _chart.DrawLoadingLabel(gr, _loadingText, _loadingFont, _loadingBrush, _loadingTextColor, new Point(Rectangle.Left + 20, Rectangle.Bottom - 25), _iterateState);
+                chart.DrawLoadingLabel(gr, _loadingText, _loadingFont, _loadingBrush, _loadingTextColor, new Point(Rectangle.Left + 20, Rectangle.Bottom - 25), _iterateState);
             }
 
             if (_cachedPoints.Count == 0)
@@ -118,8 +118,8 @@ namespace Charting
         {
             // Unsubscribe before nulling _chart; the reverse order would throw on the null
             // reference.
-            _chart.LoadHistoryNewFinished -= OnHistoricalDataUpdate;
-            _chart = null;
+            chart.LoadHistoryNewFinished -= OnHistoricalDataUpdate;
+            chart = null;
             base.Dispose();
         }
 

@@ -10,7 +10,7 @@ namespace Charting
         protected override string ImageKey { get { return "show_profit_loss"; } }
         protected override string TooltipKey { get { return "show_profit_loss"; } }
 
-        private ChartTools2.LongShortPositionTool Position => Chart?.Plot as ChartTools2.LongShortPositionTool;
+        private ChartTools2.LongShortPositionTool Position => Chart?.Tool as ChartTools2.LongShortPositionTool;
 
         public override bool IsVisible { get { return Position != null; } }
 

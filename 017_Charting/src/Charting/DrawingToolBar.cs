@@ -71,7 +71,7 @@ namespace Charting
         private SolidBrush _hoverBrush;
         private SolidBrush _defaultBrush;
 
-        protected virtual bool IsActive => _window?.SelectedTool != null && !_hiddenTools.Contains(_window.SelectedTool.Type);
+        protected virtual bool IsActive => _window?.Tool != null && !_hiddenTools.Contains(_window.Tool.Type);
 
         public DrawingToolBar(AdvancedChartControl chart)
         {

@@ -10,7 +10,7 @@ namespace Charting
         protected override string ImageKey { get { return "fibonacci"; } }
         protected override string TooltipKey { get { return "fibonacci"; } }
 
-        public override bool IsVisible { get { return Chart != null && Chart.Plot is ChartTools2.FibonacciToolBase; } }
+        public override bool IsVisible { get { return Chart != null && Chart.Tool is ChartTools2.FibonacciToolBase; } }
 
         public override void ProcessAction()
         {

@@ -23,7 +23,7 @@ namespace Charting
             {
                 if (Chart == null)
                     return null;
-                int mode = Chart.Plot.StickTo;
+                int mode = Chart.Tool.StickTo;
                 return iconsByMode.TryGetValue(mode, out Image image) ? image : null;
             }
         }
@@ -36,7 +36,7 @@ namespace Charting
 
         public void CallBack(Object item)
         {
-            Chart.Plot.StickTo = (int)item;
+            Chart.Tool.StickTo = (int)item;
         }
 
         public override void ThemeChanged()

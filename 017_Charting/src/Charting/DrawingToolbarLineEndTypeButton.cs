@@ -17,7 +17,7 @@ namespace Charting
 
         protected override string TooltipKey { get { return "line_end_type"; } }
 
-        public override bool IsVisible { get { return Chart != null && Chart.Plot is ChartTools.LineTool; } }
+        public override bool IsVisible { get { return Chart != null && Chart.Tool is ChartTools.LineTool; } }
 
         public override Image DefaultImage
         {
@@ -25,7 +25,7 @@ namespace Charting
             {
                 if (Chart == null)
                     return null;
-                return iconsByEnd.TryGetValue(CurrentEnd(Chart.Plot.BorderPen), out Image image) ? image : null;
+                return iconsByEnd.TryGetValue(CurrentEnd(Chart.Tool.BorderPen), out Image image) ? image : null;
             }
         }
 
@@ -44,7 +44,7 @@ namespace Charting
 
         public void CallBack(Object item)
         {
-            Pen pen = Chart.Plot.BorderPen;
+            Pen pen = Chart.Tool.BorderPen;
             if (pen == null)
                 return;
             string end = (string)item;

@@ -12,7 +12,7 @@ namespace Charting
         protected override string ImageKey { get { return "trade"; } }
         protected override string TooltipKey { get { return "trade"; } }
 
-        private ChartTools2.LongShortPositionTool Position => Chart?.Plot as ChartTools2.LongShortPositionTool;
+        private ChartTools2.LongShortPositionTool Position => Chart?.Tool as ChartTools2.LongShortPositionTool;
 
         public override bool IsVisible
         {

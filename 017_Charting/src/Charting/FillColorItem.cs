@@ -25,22 +25,22 @@ namespace Charting
             {
                 // PPZ always shows and TopBottomPattern never shows, whatever Fillable says. Any
                 // other plot needs to be a FilledPlot with Fillable set.
-                DataCacheToolToolType toolType = Chart.Plot.ToolType;
+                DataCacheToolToolType toolType = Chart.Tool.ToolType;
                 if (toolType == DataCacheToolToolType.PPZ)
                     return true;
                 if (toolType == DataCacheToolToolType.TopBottomPattern)
                     return false;
-                return (Chart.Plot is FilledPlot && (Chart.Plot as FilledPlot).Fillable == true);
+                return (Chart.Tool is FilledPlot && (Chart.Tool as FilledPlot).fillEnabled == true);
             }
         }
         public override System.Drawing.Color Color
         {
             get
             {
-                if (Chart.Plot is FilledPlot)
-                    return ((Chart.Plot as FilledPlot)).FillColor;
-                if (Chart.Plot is TradeLevelLine)
-                    return (Chart.Plot as TradeLevelLine).FillColor;
+                if (Chart.Tool is FilledPlot)
+                    return ((Chart.Tool as FilledPlot)).FillColor;
+                if (Chart.Tool is TradeLevelLine)
+                    return (Chart.Tool as TradeLevelLine).FillColor;
                 // A plot that is neither type gets default(Color), which is an empty colour, not
                 // black.
                 return default(System.Drawing.Color);
@@ -49,10 +49,10 @@ namespace Charting
             {
                 // These are separate ifs, not else-if, so a plot that is both types gets both
                 // colours set.
-                if (Chart.Plot is FilledPlot)
-                    (Chart.Plot as FilledPlot).FillColor = (value);
-                if (Chart.Plot is TradeLevelLine)
-                    (Chart.Plot as TradeLevelLine).FillColor = (value);
+                if (Chart.Tool is FilledPlot)
+                    (Chart.Tool as FilledPlot).FillColor = (value);
+                if (Chart.Tool is TradeLevelLine)
+                    (Chart.Tool as TradeLevelLine).FillColor = (value);
             }
         }
 

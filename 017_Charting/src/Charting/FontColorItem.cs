@@ -20,7 +20,7 @@ namespace Charting
             {
                 // Every other tool type hides this button, the opposite of the pattern used by the
                 // line buttons.
-                switch (Chart.Plot.ToolType)
+                switch (Chart.Tool.ToolType)
                 {
                     case DataCacheToolToolType.PriceLabel:
                     case DataCacheToolToolType.Text:
@@ -33,11 +33,11 @@ namespace Charting
         {
             get
             {
-                return Chart.Plot.ForeColor;
+                return Chart.Tool.ForeColor;
             }
             protected set
             {
-                Chart.Plot.ForeColor = (value);
+                Chart.Tool.ForeColor = (value);
             }
         }
 

@@ -28,7 +28,7 @@ namespace Charting
                 if (Chart != null)
                 {
                     // The size is truncated to an int before lookup, so 11.7 uses the icon for 11.
-                    float key = (int)Chart.Plot.TextFont.Size;
+                    float key = (int)Chart.Tool.TextFont.Size;
                     // A size not in LocalList loads its icon straight from resources on every
                     // call, and it is never cached.
                     if (!iconsBySize.ContainsKey(key)) return AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(imgKey + key + ".png", false); else return iconsBySize[key];
@@ -40,7 +40,7 @@ namespace Charting
         {
             get
             {
-                switch (Chart.Plot.ToolType)
+                switch (Chart.Tool.ToolType)
                 {
                     case DataCacheToolToolType.PriceLabel:
                     case DataCacheToolToolType.Text:
@@ -60,7 +60,7 @@ namespace Charting
         {
             // A new Font is built in pixel units, whatever unit the old font used. Only the family
             // is kept.
-            Chart.Plot.TextFont = new Font(Chart.Plot.TextFont.FontFamily, (int)item, GraphicsUnit.Pixel);
+            Chart.Tool.TextFont = new Font(Chart.Tool.TextFont.FontFamily, (int)item, GraphicsUnit.Pixel);
         }
 
         public override void ThemeChanged()

@@ -36,12 +36,12 @@ namespace Charting
         /// <summary>
         /// Uses the normalised size because an odd width such as 5 has no icon of its own.
         /// </summary>
-        public override Image DefaultImage { get { if (Chart == null) return null; int realSize = NormalizeLineSize(Chart.Plot.LineWidth); return iconsBySize[realSize]; } }
+        public override Image DefaultImage { get { if (Chart == null) return null; int realSize = NormalizeLineSize(Chart.Tool.LineWidth); return iconsBySize[realSize]; } }
         public override bool IsVisible
         {
             get
             {
-                switch (Chart.Plot.ToolType)
+                switch (Chart.Tool.ToolType)
                 {
                     case DataCacheToolToolType.InfoLine:
                     case DataCacheToolToolType.PPZ:
@@ -64,7 +64,7 @@ namespace Charting
         /// </summary>
         public virtual void CallBack(Object item)
         {
-            Chart.Plot.LineWidth = (int)item;
+            Chart.Tool.LineWidth = (int)item;
         }
 
 

@@ -33,12 +33,12 @@ namespace Charting
         /// names and ThemeChanged fills every one of them. It still assumes ThemeChanged has run at
         /// least once.
         /// </summary>
-        public override Image DefaultImage { get { if (Chart == null) return null; return iconsByType[StyleNameFromIndex(Chart.Plot.LineType)]; } }
+        public override Image DefaultImage { get { if (Chart == null) return null; return iconsByType[StyleNameFromIndex(Chart.Tool.LineType)]; } }
         public override bool IsVisible
         {
             get
             {
-                switch (Chart.Plot.ToolType)
+                switch (Chart.Tool.ToolType)
                 {
                     case DataCacheToolToolType.InfoLine:
                     case DataCacheToolToolType.PPZ:
@@ -61,7 +61,7 @@ namespace Charting
         /// </summary>
         public virtual void CallBack(Object item)
         {
-            Chart.Plot.Style = StyleIndexFromName((string)item);
+            Chart.Tool.Style = StyleIndexFromName((string)item);
         }
 
         /// <summary>

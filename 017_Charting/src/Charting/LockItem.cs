@@ -15,8 +15,8 @@ namespace Charting
         private readonly string TooltipKeyM1 = "lock";
         public bool State
         {
-            get { return Chart.Plot.DrawingState == DrawingState.LOCKED; }
-            private set { Chart.Plot.DrawingState = value ? DrawingState.LOCKED : DrawingState.DEFAULT; }
+            get { return Chart.Tool.DrawingState == DrawingState.LOCKED; }
+            private set { Chart.Tool.DrawingState = value ? DrawingState.LOCKED : DrawingState.DEFAULT; }
         }
         protected override string ImageKey { get { return ImageKeyM1; } }
         protected override string TooltipKey { get { return TooltipKeyM1; } }

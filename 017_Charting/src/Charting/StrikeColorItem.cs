@@ -19,7 +19,7 @@ namespace Charting
             {
                 // These tool types have no separately editable line colour, so the button stays
                 // hidden for them.
-                switch (Chart.Plot.ToolType)
+                switch (Chart.Tool.ToolType)
                 {
                     case DataCacheToolToolType.InfoLine:
                     case DataCacheToolToolType.PPZ:
@@ -35,11 +35,11 @@ namespace Charting
         {
             get
             {
-                return Chart.Plot.Color;
+                return Chart.Tool.Color;
             }
             protected set
             {
-                Chart.Plot.Color = (value);
+                Chart.Tool.Color = (value);
             }
         }
 

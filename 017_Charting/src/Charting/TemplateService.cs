@@ -76,9 +76,9 @@ namespace Charting
                                 series.RecalcIndices();
                         }
 
-                        for ( int i = 0; i < chart.IndicatorProviders.Count; i++ )
+                        for ( int i = 0; i < chart.Overlays.Count; i++ )
                         {
-                            ChartSeries2 series = chart.IndicatorProviders[i].drawing.Series as ChartSeries2;
+                            ChartSeries2 series = chart.Overlays[i].drawing.Series as ChartSeries2;
                             if ( series != null )
                                 series.RecalcIndices();
                         }

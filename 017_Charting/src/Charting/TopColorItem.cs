@@ -15,16 +15,16 @@ namespace Charting
         private readonly string TooltipKeyM1 = "top_color";
         protected override string ImageKey { get { return ImageKeyM1; } }
         protected override string TooltipKey { get { return TooltipKeyM1; } }
-        public override bool IsVisible { get { return Chart.Plot is IGradientColors; } }
+        public override bool IsVisible { get { return Chart.Tool is IGradientColors; } }
         public override System.Drawing.Color Color
         {
             get
             {
-                return ((Chart.Plot as IGradientColors)).TopColor;
+                return ((Chart.Tool as IGradientColors)).TopColor;
             }
             protected set
             {
-                (Chart.Plot as IGradientColors).TopColor = (value);
+                (Chart.Tool as IGradientColors).TopColor = (value);
             }
         }
 

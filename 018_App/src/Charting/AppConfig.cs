@@ -399,7 +399,7 @@ namespace Charting
                 {
                     // The store is reloaded from the file's XML text, so the loaded document is
                     // not shared with SettingsXmlStore.Document.
-                    SettingsXmlStore.Document.LoadXml(xDoc.OuterXml);
+                    SettingsXmlStore.XmlDocumentProvider.LoadXml(xDoc.OuterXml);
                 }
 
                 SettingsXmlStore.FilePath = settingsPath;
@@ -454,7 +454,7 @@ namespace Charting
                             File.Copy(nowSettingsPath, onSettingsPath, true);
                         }
 
-                        SettingsXmlStore.Document.LoadXml(SettingsXmlStore.LoadDocument(onSettingsPath).OuterXml);
+                        SettingsXmlStore.XmlDocumentProvider.LoadXml(SettingsXmlStore.LoadDocument(onSettingsPath).OuterXml);
 
                         SettingsXmlStore.FilePath = onSettingsPath;
 
@@ -480,7 +480,7 @@ namespace Charting
                     {
                         string nowSettingsPath = new FileInfo(Assembly.GetEntryAssembly().Location).Directory.FullName;
                         string settingsPath = Path.Combine(nowSettingsPath, settingsInfo.ConfigFileName);
-                        SettingsXmlStore.Document.LoadXml(SettingsXmlStore.LoadDocument(settingsPath).OuterXml);
+                        SettingsXmlStore.XmlDocumentProvider.LoadXml(SettingsXmlStore.LoadDocument(settingsPath).OuterXml);
 
                         SettingsXmlStore.FilePath = settingsPath;
 

@@ -809,19 +809,19 @@ namespace Charting
             if (xml == null)
                 return;
 
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("ChartDataType"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("grType"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("Kagi"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("LabelText"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("Period"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("Range"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("Renko"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("RenkoStyle"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("ThreeLinesLength"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("TicTacHeight"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("TicTacReverse"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("TicTacStyle"));
-            xml.Attributes.Append(SettingsXmlStore.Document.CreateAttribute("Type"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("ChartDataType"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("grType"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Kagi"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("LabelText"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Period"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Range"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Renko"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("RenkoStyle"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("ThreeLinesLength"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("TicTacHeight"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("TicTacReverse"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("TicTacStyle"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Type"));
 
             xml.Attributes["ChartDataType"].Value = ((int)chartDataType).ToString();
             xml.Attributes["grType"].Value = this.GraphType.ToString();

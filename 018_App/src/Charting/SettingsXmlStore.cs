@@ -24,22 +24,6 @@ namespace Charting
 		{
 		}
 
-		public static XmlDocument Document
-		{
-			get
-			{
-				return SettingsXmlStore.document;
-			}
-		}
-
-		public static XmlDocument yzd
-		{
-			get
-			{
-				return SettingsXmlStore.document;
-			}
-		}
-
 		public static XmlDocument XmlDocumentProvider
 		{
 			get

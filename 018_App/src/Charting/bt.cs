@@ -288,9 +288,9 @@ namespace Charting
 
             // Appending an attribute whose name already exists replaces the old one, so writing
             // twice leaves one of each.
-            xml.Attributes.Append(SettingsXmlStore.yzd.CreateAttribute("StartDate"));
-            xml.Attributes.Append(SettingsXmlStore.yzd.CreateAttribute("EndDate"));
-            xml.Attributes.Append(SettingsXmlStore.yzd.CreateAttribute("SelectedDate"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("StartDate"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("EndDate"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("SelectedDate"));
             // DateTime.ToString uses the current culture, and FromXmlNode parses with it, so both
             // must run under the same culture.
             xml.Attributes["StartDate"].Value = dp.StartDate.ToString();

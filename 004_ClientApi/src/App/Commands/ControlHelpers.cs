@@ -658,8 +658,8 @@ namespace App.Commands
                 DisplayIndex = column.DisplayIndex,
                 HeaderKey = column.Key,
                 HeaderText = column.HeaderText,
-                ToolTip = column.ToolTip,
-                DisplayRectangle = column.Rectangle
+                ToolTip = column.Description,
+                DisplayRectangle = column.Bounds
             };
         }
 
@@ -672,7 +672,7 @@ namespace App.Commands
             {
                 // Columns that are hidden or have a zero-size rectangle are dropped, so exported
                 // columns may not line up with cell indexes.
-                if (column.Visible && column.Rectangle.Width > 0 && column.Rectangle.Height > 0)
+                if (column.Visible && column.Bounds.Width > 0 && column.Bounds.Height > 0)
                 {
                     tableData.ColumnsData.Add(column.ToColumnData());
                 }

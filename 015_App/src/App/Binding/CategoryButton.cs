@@ -8,10 +8,5 @@ namespace App.Binding
 	/// </summary>
 	public class CategoryButton : AdvancedButton
 	{
-		public bool IsSelected
-		{
-			get { return Checked; }
-			set { Checked = value; }
-		}
 	}
 }

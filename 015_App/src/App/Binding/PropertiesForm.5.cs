@@ -146,13 +146,13 @@ namespace App.Binding {
                             c.Width = num - subW;
                             AddControlToPanel(c, ref y, tDefinit.IsVisible, settings, highDistanceBetweenControls, 15);
                             c.Location = new Point(marginLeft, c.Location.Y);
-                            if (!string.IsNullOrEmpty(tDefinit.Hint))
+                            if (!string.IsNullOrEmpty(tDefinit.Tooltip))
                             {
                                 // The hint covers the left half of the editor, shifted 7 pixels
                                 // down, so it lines up with the editor's own caption rather than
                                 // its input part.
                                 var r4 = new Rectangle(c.Left, c.Top + 7, c.Width / 2 + 2, c.Height);
-                                scrollablePanel.GetControls().Add(CreateHintControl(r4, tDefinit.Hint));
+                                scrollablePanel.GetControls().Add(CreateHintControl(r4, tDefinit.Tooltip));
                             }
 
                             scrollablePanel.GetControls().Add(c);
@@ -244,8 +244,8 @@ namespace App.Binding {
                             }
                             else {
                                 AddControlToPanel(label, ref y, tDefinit.IsVisible, settings, highDistanceBetweenControls, leftOffset);
-                                if (!string.IsNullOrEmpty(tDefinit.Hint)) {
-                                    scrollablePanel.GetControls().Add(CreateHintControl(label.Bounds, tDefinit.Hint));
+                                if (!string.IsNullOrEmpty(tDefinit.Tooltip)) {
+                                    scrollablePanel.GetControls().Add(CreateHintControl(label.Bounds, tDefinit.Tooltip));
                                 }
 
                                 scrollablePanel.GetControls().Add(label);

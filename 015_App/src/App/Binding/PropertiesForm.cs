@@ -809,9 +809,9 @@ namespace App.Binding
             // Only one category button is marked selected at a time.
             if (this.selectedCategoryButton != null)
             {
-                this.selectedCategoryButton.IsSelected = false;
+                this.selectedCategoryButton.Checked = false;
             }
-            categoryButton.IsSelected = true;
+            categoryButton.Checked = true;
             this.selectedCategoryButton = categoryButton;
             this.currentScheme = (SettingsScheme)categoryButton.Tag;
             this.UpdateContent();

@@ -579,7 +579,7 @@ namespace App.Panels {
                         if (acc != null && acc.assetBalanceDefault != null)
                         {
                             var assetBalanceItem = new AccountRow(acc, sett, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
-                            if (assetBalanceItem != null && assetBalanceItem.Account != null)
+                            if (assetBalanceItem != null && assetBalanceItem.GetCurrentAccount() != null)
                             {
                                 info.Add(assetBalanceItem);
                             }
@@ -593,7 +593,7 @@ namespace App.Panels {
                         if (acc.assetBalanceDefault != null)
                         {
                             var assetBalanceItem = new AccountRow(acc,sett, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
-                            if (assetBalanceItem.Account != null)
+                            if (assetBalanceItem.GetCurrentAccount() != null)
                             {
                                 info.Add(assetBalanceItem);
                             }
@@ -610,7 +610,7 @@ namespace App.Panels {
                     if (acc != null && acc.assetBalanceDefault != null)
                     {
                         var assetBalanceItem = new AccountRow(acc, sett, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
-                        if (assetBalanceItem != null && assetBalanceItem.Account != null)
+                        if (assetBalanceItem != null && assetBalanceItem.GetCurrentAccount() != null)
                         {
                             info.Add(assetBalanceItem);
                         }
@@ -736,7 +736,7 @@ namespace App.Panels {
                     // asset balance.
                     if (assetBalanceItems.Count == 1)
                     {
-                        if (assetBalanceItems[0].Account.assetBalances.Count > 1)
+                        if (assetBalanceItems[0].GetCurrentAccount().assetBalances.Count > 1)
                         {
                             isShowComboBoxData = true;
                         }
@@ -760,7 +760,7 @@ namespace App.Panels {
                 {
                     ShowToolBar = toolStripComboBoxAsset.Visible = true;
                     toolStripComboBoxAsset.Items.Clear();
-                    List<AssetBalance> assetBalance = new List<AssetBalance>(((List<AccountRow>)anyj.Value)[0].Account.GetAssetBalances());
+                    List<AssetBalance> assetBalance = new List<AssetBalance>(((List<AccountRow>)anyj.Value)[0].GetCurrentAccount().GetAssetBalances());
                     assetBalance.Sort((a, b) => a.Asset.Name.CompareTo(b.Asset.Name));
                     foreach (AssetBalance asset in assetBalance)
                     {
@@ -838,9 +838,9 @@ namespace App.Panels {
                     {
                         // Only multi-asset accounts switch to another asset's balance. Other accounts
                         // keep their current balance.
-                        if (assetBalanceItem.Account.AccountType == AccountType.MultiAsset)
+                        if (assetBalanceItem.GetCurrentAccount().AccountType == AccountType.MultiAsset)
                         {
-                            AssetBalance assetBalance = asset != null && assetBalanceItem.Account.AccountType == AccountType.MultiAsset ? assetBalanceItem.Account.GetAssetBalanceByName(asset.Name) : assetBalanceItem.currentAssetBalance;
+                            AssetBalance assetBalance = asset != null && assetBalanceItem.GetCurrentAccount().AccountType == AccountType.MultiAsset ? assetBalanceItem.GetCurrentAccount().GetAssetBalanceByName(asset.Name) : assetBalanceItem.currentAssetBalance;
                             assetBalanceItem.currentAssetBalance = assetBalance;
                             assetBalanceItem.currentAsset = assetBalance.Asset;
                         }
@@ -965,7 +965,7 @@ namespace App.Panels {
 
             // Dynamic fields and buying-power breakdowns exist only for a single account with a
             // balance.
-            if (accInfo.Count == 1 && accInfo[0].Account != null && accInfo[0].currentAssetBalance != null) {
+            if (accInfo.Count == 1 && accInfo[0].GetCurrentAccount() != null && accInfo[0].currentAssetBalance != null) {
                 if (accInfo[0].currentAssetBalance.AssetAdditionalInfo != null) {
                     foreach (var field in accInfo[0].currentAssetBalance?.AssetAdditionalInfo.Values) {
                         var item = ConvertAccountDynamicFieldToGridDataProviderItem(field, accountDinamicProperties);
@@ -1167,7 +1167,7 @@ namespace App.Panels {
                     // When the current user may not see results but the account allows the
                     // display-results function, dynamic and buying-power fields show N/A. Fixed
                     // numeric columns were already returned above, so this does not affect them.
-                    if (!Utils.IsPrivilegedUser(AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser()) && AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].Account) /* the data cache's rules (AccountFees in the other rendering) */)
+                    if (!Utils.IsPrivilegedUser(AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser()) && AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].GetCurrentAccount()) /* the data cache's rules (AccountFees in the other rendering) */)
                     {
                         return Charting.Localization2.Translate("general.N_A");
                     }
@@ -1194,13 +1194,13 @@ namespace App.Panels {
                         double mlp = 0;
                         foreach (AccountRow account in accInfo)
                         {
-                            if (account != null && account.Account != null && account.currentAssetBalance != null)
+                            if (account != null && account.GetCurrentAccount() != null && account.currentAssetBalance != null)
                             {
-                                total += account.Account.CurrentBalanceCrossPrice;
+                                total += account.GetCurrentAccount().CurrentBalanceCrossPrice;
                                 totalMaint += account.currentAssetBalance.MaintMarginForPositionCrossPrice;
                                 // This is the base of the stop-out ratio: balance plus all risks,
                                 // minus the funds blocked by orders, summed over the accounts.
-                                mlp += account.Account.BalancePlusAllRisksCrossPrice - account.currentAssetBalance.BlockedForOrdersCrossPrice;
+                                mlp += account.GetCurrentAccount().BalancePlusAllRisksCrossPrice - account.currentAssetBalance.BlockedForOrdersCrossPrice;
 
                             }
                         }
@@ -1506,7 +1506,7 @@ namespace App.Panels {
             List<string> columns = new List<string>();
             if (accInfo != null && accInfo.Count == 1)
             {
-                if (accInfo[0].Account == null)
+                if (accInfo[0].GetCurrentAccount() == null)
                 {
                     return columns;
                 }
@@ -1618,23 +1618,23 @@ namespace App.Panels {
 
                         if (ind == AccountValueId.TransactionMinAmount)
                         {
-                            if (!assetItem.Account.MaxOrderCapital.HasValue)
+                            if (!assetItem.GetCurrentAccount().MaxOrderCapital.HasValue)
                             {
                                 continue;
                             }
 
-                            if (assetItem.Account.MaxOrderCapital.Value == -1)
+                            if (assetItem.GetCurrentAccount().MaxOrderCapital.Value == -1)
                             {
                                 continue;
                             }
                         }
                         
-                        if (ind == AccountValueId.MinAmount && assetItem.Account.MaxDailyLossLimit == -1)
+                        if (ind == AccountValueId.MinAmount && assetItem.GetCurrentAccount().MaxDailyLossLimit == -1)
                         {
                             continue;
                         }
 
-                        if (ind == AccountValueId.MarginDeficiency && assetItem.Account.AccountType != AccountType.MultiAsset)
+                        if (ind == AccountValueId.MarginDeficiency && assetItem.GetCurrentAccount().AccountType != AccountType.MultiAsset)
                         {
                             continue;
                         }
@@ -1649,22 +1649,22 @@ namespace App.Panels {
                             continue;
                         }
 
-                        if (ind == AccountValueId.MaxPendingOrders && assetItem.Account.MaxDailyLossLimit == -1)
+                        if (ind == AccountValueId.MaxPendingOrders && assetItem.GetCurrentAccount().MaxDailyLossLimit == -1)
                         {
                             continue;
                         }
 
-                        if (ind == AccountValueId.MaxDailyProfit && assetItem.Account.TrailingDrawdownLevel == -1)
+                        if (ind == AccountValueId.MaxDailyProfit && assetItem.GetCurrentAccount().TrailingDrawdownLevel == -1)
                         {
                             continue;
                         }
 
-                        if ((ind == AccountValueId.MaxPendingOrdersValue || ind == AccountValueId.MinMargin) && assetItem.Account.MaxWeeklyLossLimit == -1)
+                        if ((ind == AccountValueId.MaxPendingOrdersValue || ind == AccountValueId.MinMargin) && assetItem.GetCurrentAccount().MaxWeeklyLossLimit == -1)
                         {
                             continue;
                         }
 
-                        if ((ind == AccountValueId.UnrealizedLossLimit || ind == AccountValueId.UnrealizedLossLimitPercent) && assetItem.Account.MaxUrealizedLossLimit == -1)
+                        if ((ind == AccountValueId.UnrealizedLossLimit || ind == AccountValueId.UnrealizedLossLimitPercent) && assetItem.GetCurrentAccount().MaxUrealizedLossLimit == -1)
                         {
                             continue;
                         }
@@ -1700,13 +1700,13 @@ namespace App.Panels {
 
                         if (ind == AccountValueId.MaxRelativeDailyLossLimit)
                         {
-                            if (!assetItem.Account.MaxDrawDownLevel.HasValue)
+                            if (!assetItem.GetCurrentAccount().MaxDrawDownLevel.HasValue)
                             {
                                 continue;
                             }
 
                             // A NaN drawdown is treated the same as no value.
-                            if (double.IsNaN(assetItem.Account.MaxDrawDownLevel.Value))
+                            if (double.IsNaN(assetItem.GetCurrentAccount().MaxDrawDownLevel.Value))
                             {
                                 continue;
                             }
@@ -1714,28 +1714,28 @@ namespace App.Panels {
 
                         if (ind == AccountValueId.MaxRelativeDrawDownLevel)
                         {
-                            if (!assetItem.Account.MaxRelativeDrawDownLevel.HasValue)
+                            if (!assetItem.GetCurrentAccount().MaxRelativeDrawDownLevel.HasValue)
                             {
                                 continue;
                             }
 
-                            if (assetItem.Account.MaxRelativeDrawDownLevel.Value == -1)
+                            if (assetItem.GetCurrentAccount().MaxRelativeDrawDownLevel.Value == -1)
                             {
                                 continue;
                             }
                         }
 
-                        if (ind == AccountValueId.BaseMarkupSum2 && assetItem.Account.assetBalances.Count > 1)
+                        if (ind == AccountValueId.BaseMarkupSum2 && assetItem.GetCurrentAccount().assetBalances.Count > 1)
                         {
                             continue;
                         }
 
-                        if (ind == AccountValueId.LossLimitPerTrade && !assetItem.Account.LossLimitPerTrade.HasValue)
+                        if (ind == AccountValueId.LossLimitPerTrade && !assetItem.GetCurrentAccount().LossLimitPerTrade.HasValue)
                         {
                             continue;
                         }
 
-                        if (ind == AccountValueId.FreeCommissionLimit && assetItem.Account.FreeCommission == -1)
+                        if (ind == AccountValueId.FreeCommissionLimit && assetItem.GetCurrentAccount().FreeCommission == -1)
                         {
                             continue;
                         }
@@ -1821,7 +1821,7 @@ namespace App.Panels {
             List<AccountRow> accInfo = anyj.Value as List<AccountRow>;
             if (accInfo != null && accInfo.Count > 0)
             {
-                return accInfo[0].Account;
+                return accInfo[0].GetCurrentAccount();
             }
             return null;
         }

@@ -266,9 +266,9 @@ namespace App.Panels
                 if (symbolLookup != null)
                 {
                     PopulateSymbols();
-                    if (chartControl != null && chartControl.IndicatorProviders != null)
+                    if (chartControl != null && chartControl.Overlays != null)
                     {
-                        foreach (var indicatorProvider in chartControl.IndicatorProviders)
+                        foreach (var indicatorProvider in chartControl.Overlays)
                         {
                             // Each provider's instrument is looked up again by its description in
                             // the current cache, so the chart points to the refreshed instrument

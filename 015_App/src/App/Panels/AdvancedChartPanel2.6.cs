@@ -306,7 +306,7 @@ namespace App.Panels
 				case ChartActionType.ZoomToFitAllData:
 					List<IAdvancedChartTimeSeriesDrawings> timeSeriesList = new List<IAdvancedChartTimeSeriesDrawings>();
 					timeSeriesList.Add(chartControl.CandleStickTimeSeries);
-					timeSeriesList.Add(chartControl.BarTimeSeries);
+					timeSeriesList.Add(chartControl.CandleStickTimeSeries);
 					foreach (IAdvancedChartTimeSeriesDrawings timeSeries in timeSeriesList)
 					{
 						if (((ChartElement)timeSeries).Visible && timeSeries.CheckInstrument() && timeSeries.CheckTimeFrame())

@@ -497,7 +497,7 @@ namespace App.Panels
                 if (item != null)
                 {
                     // Group keys are taken to be unique. A repeated key would make Add throw.
-                    state.Add(item.Key, item.IsExpanded);
+                    state.Add(item.GroupName, item.IsExpanded);
                 }
             }
             return state;
@@ -530,7 +530,7 @@ namespace App.Panels
             {
                 var row = this.PositionStore.Rows[i] as GroupRow;
                 bool expand;
-                if (row != null && expandCollapseState.TryGetValue(row.Key, out expand))
+                if (row != null && expandCollapseState.TryGetValue(row.GroupName, out expand))
                 {
                     if (expand)
                         this.PositionStore.Rows[i].Expand();

@@ -307,14 +307,14 @@ namespace App.Panels
 			ButtonPanel.SetToolbarPanelAlignment(symbolLookup, AutoHideToolstripPanelAlignment.Left);
 			symbolLookup.SymbolChanged += symbolLookup_SymbolChanged;
 			symbolLookup.KeyDown += Accountlookup_KeyDown;
-			buttonPanel.CachedToolbarPanels.Add(symbolLookup);
+			buttonPanel.Buttons.Add(symbolLookup);
 
 			usersLookup = new AccountLookup2();
 			usersLookup.Size = new Size(200, 25);
 			ButtonPanel.SetToolbarPanelAlignment(usersLookup, AutoHideToolstripPanelAlignment.Left);
 			usersLookup.SelectedItemsChanged += new Action<List<Account>>(Users_accountChanged);
 			usersLookup.ShowEnabled = HasMultipleAccounts();
-			buttonPanel.CachedToolbarPanels.Add(usersLookup);
+			buttonPanel.Buttons.Add(usersLookup);
 
 			this.Controls.Add(buttonPanel);
 			buttonPanel.SendToBack();
@@ -369,7 +369,7 @@ namespace App.Panels
 			dynamicCompression.Click += dynamicCompression_Click;
 			dynamicCompression.CheckedChanged += dynamicCompression_CheckedChanged;
 			ButtonPanel.SetToolbarPanelAlignment(dynamicCompression, AutoHideToolstripPanelAlignment.Right);
-			buttonPanel.CachedToolbarPanels.Add(dynamicCompression);
+			buttonPanel.Buttons.Add(dynamicCompression);
 
 			mouseTrading = new AdvancedButton()
 			{
@@ -382,7 +382,7 @@ namespace App.Panels
 			ButtonPanel.SetToolbarPanelAlignment(mouseTrading, AutoHideToolstripPanelAlignment.Right);
 			if (scalperControl.IsColumnsMode)
 			{
-				buttonPanel.CachedToolbarPanels.Add(mouseTrading);
+				buttonPanel.Buttons.Add(mouseTrading);
 			}
 
 			autoCenter = new AdvancedButton();
@@ -392,7 +392,7 @@ namespace App.Panels
 			autoCenter.ImageAlign = System.Drawing.ContentAlignment.MiddleCenter;
 			autoCenter.Click += autoCenter_Click;
 			ButtonPanel.SetToolbarPanelAlignment(autoCenter, AutoHideToolstripPanelAlignment.Right);
-			buttonPanel.CachedToolbarPanels.Add(autoCenter);
+			buttonPanel.Buttons.Add(autoCenter);
 
 			autoTrading = new AdvancedButton();
 			autoTrading.Style = AdvancedButtonStyle.ToolBar;
@@ -401,11 +401,11 @@ namespace App.Panels
 			autoTrading.ImageAlign = System.Drawing.ContentAlignment.MiddleCenter;
 			autoTrading.Click += autoTrading_Click;
 			ButtonPanel.SetToolbarPanelAlignment(autoTrading, AutoHideToolstripPanelAlignment.Right);
-			buttonPanel.CachedToolbarPanels.Add(autoTrading);
+			buttonPanel.Buttons.Add(autoTrading);
 
 			if (!scalperControl.IsColumnsMode)
 			{
-				buttonPanel.CachedToolbarPanels.Add(mouseTrading);
+				buttonPanel.Buttons.Add(mouseTrading);
 			}
 
 			menuButton = new AdvancedButton();
@@ -414,7 +414,7 @@ namespace App.Panels
 			menuButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
 			menuButton.ImageAlign = System.Drawing.ContentAlignment.MiddleCenter;
 			ButtonPanel.SetToolbarPanelAlignment(menuButton, AutoHideToolstripPanelAlignment.Right);
-			buttonPanel.CachedToolbarPanels.Add(menuButton);
+			buttonPanel.Buttons.Add(menuButton);
 			menuButton.Click += menuButton_Click;
 
 			UpdatePanelSkin();

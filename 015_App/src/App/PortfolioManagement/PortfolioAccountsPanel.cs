@@ -130,7 +130,7 @@ namespace App.PortfolioManagement
         {
             if (PositionStore.SelectedRows.Count > 0)
             {
-                AccountSelected?.Invoke(((AccountRow)PositionStore.SelectedRows[0]).Account);
+                AccountSelected?.Invoke(((AccountRow)PositionStore.SelectedRows[0]).GetCurrentAccount());
                 return;
             }
 

@@ -154,7 +154,7 @@ namespace TalnoNor.Workspaces
         {
             get
             {
-                XmlNode workSpaceMgrNode = XmlDocumentFactory.Document.CreateElement("workspaseMgr");
+                XmlNode workSpaceMgrNode = XmlDocumentFactory.XmlDocumentProvider.CreateElement("workspaseMgr");
 
                 workSpaceMgrNode.AppendChild(new ConnectionField("countMAX", kMaxWorkspaceCount, 0, "property.hidden").ToXmlNode());
                 workSpaceMgrNode.AppendChild(new ConnectionField("selectedWS", ActiveWorkspace.Name, 3, "property.hidden").ToXmlNode());

@@ -35,14 +35,14 @@ namespace App.Drawing
 				{
 					volumeProfile.callBack(profileTool.SharedProperties);
 				}
-				if (profileTool.ChildTools.Count > 0)
+				if (profileTool.childTools.Count > 0)
 				{
-					volumeProfile.callBack(profileTool.ChildTools[0].Properties);
+					volumeProfile.callBack(profileTool.childTools[0].Properties);
 				}
 				// Added only after ChildTools[0] has been read, so the new profile never copies
 				// its own properties.
-				profileTool.ChildTools.Add(volumeProfile);
-				profileTool.ChildViews.Add(volumeProfile);
+				profileTool.childTools.Add(volumeProfile);
+				profileTool.childRenderers.Add(volumeProfile);
 				UpdateScreenPoints(chart.MainWindow, chart.CurrentSeries);
 				Refresh();
 			}
@@ -153,8 +153,8 @@ namespace App.Drawing
 			profileTool.SettingsChanged -= OnSettingsChanged;
 			// Events are detached and the profile removed before profileTool is cleared. Dispose
 			// dereferences profileTool, so it must not run twice.
-			profileTool.ChildTools.Remove(volumeProfile);
-			profileTool.ChildViews.Remove(volumeProfile);
+			profileTool.childTools.Remove(volumeProfile);
+			profileTool.childRenderers.Remove(volumeProfile);
 			profileTool = null;
 			if (volumeProfile != null)
 			{

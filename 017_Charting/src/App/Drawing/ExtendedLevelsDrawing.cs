@@ -103,7 +103,7 @@ namespace App.Drawing {
 
 					SizeF strsz = gr.MeasureString(szText, clr.CaptionFont);
 
-					if (fanDC.TextMode == ConeText.ctEmpty)
+					if (fanDC.FibanacciDataFormat == ConeText.ctEmpty)
 					{
 						szText = string.Empty;
 					}

@@ -607,7 +607,7 @@ namespace Trading.Orders
 
         public int CalendarDays => _calendarDays;
 
-        public double RiskFreeRate => _optionTrader == null ? 0 : _optionTrader.aytv;
+        public double RiskFreeRate => _optionTrader == null ? 0 : _optionTrader.RiskFreeRate;
 
         public readonly OrderRequest SlTpSettings = new OrderRequest();
         public DateTime MinimumDate = Utils.ServerTime;

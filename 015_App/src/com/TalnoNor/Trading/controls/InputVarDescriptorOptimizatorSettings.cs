@@ -26,12 +26,12 @@ namespace com.TalnoNor.Trading.controls{
 		/// </summary>
 		internal XmlNode ToXml()
 		{
-			XmlElement xe = AppPaths.XmlDocumentFactory.Document.CreateElement ("parameter");
-			xe.Attributes.Append (AppPaths.XmlDocumentFactory.Document.CreateAttribute ("name"));
-			xe.Attributes.Append (AppPaths.XmlDocumentFactory.Document.CreateAttribute ("min"));
-			xe.Attributes.Append (AppPaths.XmlDocumentFactory.Document.CreateAttribute ("max"));
-			xe.Attributes.Append (AppPaths.XmlDocumentFactory.Document.CreateAttribute ("precision"));
-			xe.Attributes.Append (AppPaths.XmlDocumentFactory.Document.CreateAttribute ("use"));
+			XmlElement xe = AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateElement ("parameter");
+			xe.Attributes.Append (AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateAttribute ("name"));
+			xe.Attributes.Append (AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateAttribute ("min"));
+			xe.Attributes.Append (AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateAttribute ("max"));
+			xe.Attributes.Append (AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateAttribute ("precision"));
+			xe.Attributes.Append (AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateAttribute ("use"));
 			xe.Attributes["name"].Value = Name;
 			xe.Attributes["min"].Value = Min.ToString();
 			xe.Attributes["max"].Value = Max.ToString();

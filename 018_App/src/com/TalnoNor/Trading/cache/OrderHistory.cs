@@ -170,7 +170,7 @@ namespace com.TalnoNor.Trading.cache
             }
             catch (Exception er)
             {
-                Utils.showError(er);
+                Utils.ShowException(er);
             }
             return OH;
         }

@@ -13,8 +13,6 @@ namespace com.TalnoNor.Trading.util
         /// </summary>
         public static string IbLogin = "";
 
-        public static void showError(Exception e) { Utils.ShowException(e); }
-
         /// <summary>
         /// A user who trades for other clients (broker role), as a multi-account manager does.
         /// </summary>

@@ -255,11 +255,6 @@ namespace com.TalnoNor.Trading.util
 
         public static void ShowMessageBox(string text, string caption) { Utils.ShowError(text); }
 
-        public static void ShowError(Exception e, string comment)
-        {
-            Utils.LogException(e, comment);
-        }
-
         public static void ShowError(string source, string message, QuoteField2 type = default(QuoteField2))
         {
             Utils.Log(source, message, type);
@@ -291,8 +286,6 @@ namespace com.TalnoNor.Trading.util
                 return DateTime.UtcNow;
             }
         }
-
-        public static DateTime ServerNow { get { return Utils.ServerTime; } }
 
         #endregion
     }

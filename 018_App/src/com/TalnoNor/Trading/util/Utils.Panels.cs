@@ -220,10 +220,5 @@ namespace com.TalnoNor.Trading.util
         public static readonly DateTime MinDate = DateTime.MinValue;
 
         public static DateTime GetEmptyDate() { return DateTime.MinValue; }
-
-        /// <summary>The status bar's and connection screen's names of the compact view and debug switches (IsCompactView, IsDebug).</summary>
-        public static bool IsCompactMode { get { return Utils.IsCompactView; } set { Utils.IsCompactView = value; } }
-
-        public static bool IsDebugMode { get { return Utils.IsDebug; } set { Utils.IsDebug = value; } }
     }
 }

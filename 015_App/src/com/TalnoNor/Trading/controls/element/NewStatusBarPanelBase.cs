@@ -198,13 +198,6 @@ namespace com.TalnoNor.Trading.controls.element
         {
         }
 
-        /// <summary>SavedState under the name the new status bar saves and restores its panels' layout by.</summary>
-        public XmlElement LayoutXml
-        {
-            get { return SavedState; }
-            set { SavedState = value; }
-        }
-
         /// <summary>The bar the panel sits on (refreshed when the user switches the panel on or off).</summary>
         public StatusBarControl Owner
         {

@@ -42,13 +42,6 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             }
         }
 
-        /// <summary>The unit shown with the value (e.g. "lots" in lots mode) under the order entries' name: the same hint.</summary>
-        public string ValueDescription
-        {
-            get => Watermark;
-            set => Watermark = value;
-        }
-
         private string onFocusedInfoText;
         private bool focusedInfoHooked;
 
