@@ -423,12 +423,12 @@ namespace Tests.Chart017
             try
             {
                 ChartStyles.PropertyItem saved = ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair");
-                ((ChartStyles.LineStyle)saved.Value).Set(new ChartStyles.LineStyle(Color.Orange, 2, 3) { Checked = true });
+                ((ChartStyles.LineStyle)saved.Value).Set(new ChartStyles.LineStyle(Color.Orange, 2, 3) { visible = true });
                 chart.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem(saved.ToXmlNode()) });
 
                 ChartStyles.LineStyle restored = (ChartStyles.LineStyle)ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair").Value;
-                Assert.Equal(Color.Orange.ToArgb(), restored.Color.ToArgb());
-                Assert.Equal(3, restored.Width);
+                Assert.Equal(Color.Orange.ToArgb(), restored.lineColor.ToArgb());
+                Assert.Equal(3, restored.width);
             }
             finally
             {

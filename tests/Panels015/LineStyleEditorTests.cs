@@ -46,7 +46,7 @@ namespace Tests.Panels015
                 Assert.Equal(3, AllControls(row).Count(c => c is AdvancedComboBox || c is OrderEntry2.ColorButton));
                 row.WidthComboBox.SelectedItem = 3;
 
-                Assert.Equal(3, ((ChartStyles.LineStyle)field.Value).Width);
+                Assert.Equal(3, ((ChartStyles.LineStyle)field.Value).width);
                 Assert.Contains(field, changed);
             }
         }

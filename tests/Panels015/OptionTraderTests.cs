@@ -89,7 +89,7 @@ namespace Tests.Panels015
                 quantity.Value = 100;
                 calls.EndEdit(true);
                 OptionChart chart = analyzer.Controls.OfType<OptionChart>().First();
-                Color line = chart.GetPlot().ColorStyleWidth.Color;
+                Color line = chart.GetPlot().ColorStyleWidth.lineColor;
                 Assert.True(ChartScriptTests.WaitFor(() =>
                 {
                     analyzer.MarkChartDirty();

@@ -550,7 +550,7 @@ namespace Accounts
                     {
                         Request = _basketOrder.GetInstrument(),
                         TradingAccount = _basketOrder.GetAccount(),
-                        AdvancedParams = _basketOrder.AdvancedParameters
+                        Legs = _basketOrder.AdvancedParameters
                     };
                     string type_text = type1.FormatParameters(func_param, "| ");
                     // For CommentedOrder types, a non-blank comment is appended after the

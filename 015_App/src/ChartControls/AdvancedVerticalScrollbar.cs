@@ -176,7 +176,7 @@ namespace ChartControls
                 // ApplySettings reaches ComboBoxSelectedIndexChanged. The width handler is
                 // attached later, at the end of this block.
                 Style = colorStyleWidth;
-                int val = listSizes?.IndexOf(colorStyleWidth.Width) ?? -1;
+                int val = listSizes?.IndexOf(colorStyleWidth.width) ?? -1;
                 // A width that is not in the list falls back to the first item. This assignment
                 // runs before the width handler is attached, so it does not raise ValueChanged.
                 WidthComboBox.SelectedIndex = val < 0 ? 0 : val;
@@ -332,25 +332,25 @@ namespace ChartControls
             }
             else
             {
-                colorButton.SelectedColor = settings.Color;
+                colorButton.SelectedColor = settings.lineColor;
             }
 
             if (settings.HideStyle)
             {
                 StyleComboBox.Visible = false;
             }
-            else if (settings.Style == 1)
+            else if (settings.dashStyle == 1)
                 StyleComboBox.SelectedIndex = StyleComboBox.Items.IndexOf(3);
             else
-                StyleComboBox.SelectedIndex = StyleComboBox.Items.IndexOf(settings.Style);
+                StyleComboBox.SelectedIndex = StyleComboBox.Items.IndexOf(settings.dashStyle);
 
             if (settings.HideWidth)
                 WidthComboBox.Visible = false;
             else
-                WidthComboBox.SelectedIndex = settings.Width - 1;
+                WidthComboBox.SelectedIndex = settings.width - 1;
             if (settings.ShowCheckBox)
             {
-                checkBox.Checked = settings.Checked;
+                checkBox.Checked = settings.visible;
             }
             // The layout is picked from the combination of visible editors. The first matching
             // branch wins, so the three-editor case is checked before the pairs.
@@ -397,7 +397,7 @@ namespace ChartControls
         /// </summary>
         private void CheckBoxCheckedChanged(object sender, EventArgs e)
         {
-            Style.Checked = checkBox.Checked;
+            Style.visible = checkBox.Checked;
             SetControlsEnabled(checkBox.Checked);
             // ValueChanged is raised only while the checkbox is visible. The enabled state and
             // Style.IsEnabled are updated either way.
@@ -412,7 +412,7 @@ namespace ChartControls
         /// </summary>
         private void ColorButtonColorChanged(object sender, EventArgs e)
         {
-            Style.Color = colorButton.SelectedColor;
+            Style.lineColor = colorButton.SelectedColor;
             OnValueChanged();
         }
 
@@ -438,9 +438,9 @@ namespace ChartControls
             // The sender decides which field changes: the width list writes Width, and any other
             // sender writes DashStyle.
             if ((AdvancedComboBox)sender == WidthComboBox)
-                Style.Width = (int)a;
+                Style.width = (int)a;
             else
-                Style.Style = (int)a;
+                Style.dashStyle = (int)a;
             OnValueChanged();
         }
 

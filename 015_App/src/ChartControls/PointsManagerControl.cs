@@ -157,7 +157,7 @@ namespace ChartControls
                 cell.Minimum = decimal.MinValue;
                 cell.Maximum = decimal.MaxValue;
                 cell.DecimalPlaces = decPlaces;
-                cell.Step = (decimal)inc;
+                cell.Increment = (decimal)inc;
                 row.Cells[2, true].Style = cell;
                 row.Cells[2, true].IsEnabled = false;
             }

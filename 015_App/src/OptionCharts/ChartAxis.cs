@@ -13,7 +13,7 @@ namespace OptionCharts
 		{
 			XYModel view = chart.View;
 			using (Pen pen = CreatePen())
-			using (var zeroPen = new Pen(ColorStyleWidth != null ? ColorStyleWidth.Color : Color.Gray, 1))
+			using (var zeroPen = new Pen(ColorStyleWidth != null ? ColorStyleWidth.lineColor : Color.Gray, 1))
 			using (var brush = new SolidBrush(chart.ForeColor))
 			{
 				double step = NiceStep((view.MaxX - view.MinX) / Math.Max(1, plot.Width / 90));

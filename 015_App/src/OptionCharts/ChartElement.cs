@@ -22,8 +22,8 @@ namespace OptionCharts
 		protected Pen CreatePen()
 		{
 			PenSettings settings = ColorStyleWidth ?? new PenSettings(Color.Gray, 0, 1);
-			var pen = new Pen(settings.Color, Math.Max(1, settings.Width));
-			pen.DashStyle = (DashStyle)Math.Max(0, Math.Min(settings.Style, 4));
+			var pen = new Pen(settings.lineColor, Math.Max(1, settings.width));
+			pen.DashStyle = (DashStyle)Math.Max(0, Math.Min(settings.dashStyle, 4));
 			return pen;
 		}
 	}

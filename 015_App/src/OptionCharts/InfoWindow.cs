@@ -46,7 +46,7 @@ namespace OptionCharts
 			{
 				if (lines[i].Data != null)
 				{
-					AddRow(rows, chart, "#" + (i + 1), lines[i], price, controller.GetLineColor(InfoWindowItemType.CustomLines, shown++, lines[i].ColorStyleWidth.Color));
+					AddRow(rows, chart, "#" + (i + 1), lines[i], price, controller.GetLineColor(InfoWindowItemType.CustomLines, shown++, lines[i].ColorStyleWidth.lineColor));
 				}
 			}
 			if (optionChart.IsAssetPriceLineShown)

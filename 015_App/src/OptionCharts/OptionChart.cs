@@ -216,11 +216,11 @@ namespace OptionCharts
 			var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
 			if (!colors.OptionMasterAnalyzerPnLColor.IsEmpty)
 			{
-				plot.ColorStyleWidth = new PenSettings(colors.OptionMasterAnalyzerPnLColor, plot.ColorStyleWidth.Style, plot.ColorStyleWidth.Width);
+				plot.ColorStyleWidth = new PenSettings(colors.OptionMasterAnalyzerPnLColor, plot.ColorStyleWidth.dashStyle, plot.ColorStyleWidth.width);
 			}
 			if (!colors.OptionMasterAnalyzerIntrinsicPnLColor.IsEmpty)
 			{
-				assetPlot.ColorStyleWidth = new PenSettings(colors.OptionMasterAnalyzerIntrinsicPnLColor, assetPlot.ColorStyleWidth.Style, assetPlot.ColorStyleWidth.Width);
+				assetPlot.ColorStyleWidth = new PenSettings(colors.OptionMasterAnalyzerIntrinsicPnLColor, assetPlot.ColorStyleWidth.dashStyle, assetPlot.ColorStyleWidth.width);
 			}
 			base.ThemeChanged();
 		}

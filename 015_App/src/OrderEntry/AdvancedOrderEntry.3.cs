@@ -344,7 +344,7 @@ namespace OrderEntry
                     // When the trailing-limit type defines this property, the price comes from its
                     // own conversion instead of the raw property value.
                     var trailingLimitDefaults = Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(OrderTypeTrailingLimit);
-                    if (trailingLimitDefaults != null && OrderTypeAdvancedParams.AdvancedParams != null && PropertyItem.Find(OrderTypeAdvancedParams.AdvancedParams, "Tr. Stop Price") != null)
+                    if (trailingLimitDefaults != null && OrderTypeAdvancedParams.Legs != null && PropertyItem.Find(OrderTypeAdvancedParams.Legs, "Tr. Stop Price") != null)
                     {
                         ReceivedQuantity = (decimal)trailingLimitDefaults.GetPrice(OrderTypeAdvancedParams);
                         break;

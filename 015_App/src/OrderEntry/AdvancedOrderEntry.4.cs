@@ -165,7 +165,7 @@ namespace OrderEntry
                 {
                     foreach (PropertyItem prop in pendingParams)
                     {
-                        var savedProp = PropertyItem.Find(advancedParamSet.AdvancedParams, prop.Name);
+                        var savedProp = PropertyItem.Find(advancedParamSet.Legs, prop.Name);
                         if (savedProp != null)
                         {
                             prop.Value = savedProp.Value;

@@ -209,7 +209,7 @@ namespace OrderEntry
 						stopPrice = (double)param.GetStopPrice();
 						// Prices are written into the advanced parameters supplied with the order
 						// when there are any, otherwise into the panel's own list.
-						SetStopPrice((decimal)stopPrice, param.GetAdvancedParams()?.AdvancedParams ?? advancedParamList);
+						SetStopPrice((decimal)stopPrice, param.GetAdvancedParams()?.Legs ?? advancedParamList);
 					}
 				}
 
@@ -217,7 +217,7 @@ namespace OrderEntry
 				if (param.GetPrice() != null)
 				{
 					price = (double)param.GetPrice();
-					SetPrice((decimal)price, param.GetAdvancedParams()?.AdvancedParams ?? advancedParamList);
+					SetPrice((decimal)price, param.GetAdvancedParams()?.Legs ?? advancedParamList);
 				}
 
 				if (param.GetExpireType() != null)

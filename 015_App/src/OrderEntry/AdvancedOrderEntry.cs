@@ -71,7 +71,7 @@ namespace OrderEntry
                     Symbol = SelectedSymbol,
                     TradingAccount = SelectedAccount,
                     Operation = Operation,
-                    AdvancedParams = advancedParamList,
+                    Legs = advancedParamList,
                     Quantity = ReceivedQuantity.GetValueOrDefault()
                 };
                 // Each flag is copied from a panel property whose name differs from the setter's:

@@ -915,7 +915,7 @@ namespace OrderEntry
 		{
 			get 
 			{ 
-				OrderValidationContext param = new OrderValidationContext{Request = orderPosition.GetInstrument(), TradingAccount = orderPosition.GetAccount(), Operation = orderPosition.GetSide(), IsActive = false, AdvancedParams = advancedParamList};
+				OrderValidationContext param = new OrderValidationContext{Request = orderPosition.GetInstrument(), TradingAccount = orderPosition.GetAccount(), Operation = orderPosition.GetSide(), IsActive = false, Legs = advancedParamList};
 				param.SetQuantityLocked(IsQuantityLocked);
 				param.SetAdvancedQuantityVisible(IsAdvancedQuantityVisible);
 				param.SetAdvancedPriceVisible(IsAdvancedPriceVisible);

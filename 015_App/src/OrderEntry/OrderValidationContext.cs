@@ -34,8 +34,6 @@ namespace OrderEntry
 
         public int Operation { get { return base.Quantity; } set { base.Quantity = value; } }
 
-        public ArrayList AdvancedParams { get { return Legs; } set { Legs = value; } }
-
         /// <summary>The order type the parameters belong to.</summary>
         public int OrderTypeId { get; set; }
 

@@ -688,7 +688,7 @@ namespace OrderEntry2
 
                     PenSettings oldColorStyleWidth = optionChart.GetLines()[i].ColorStyleWidth;
                     optionChart.GetLines()[i].ColorStyleWidth =
-                        new PenSettings(lineProps.LineColor, oldColorStyleWidth.Style, lineProps.LineWidth);
+                        new PenSettings(lineProps.LineColor, oldColorStyleWidth.dashStyle, lineProps.LineWidth);
 
                     // In volatility mode the numeric is the T+ day count (whole numbers, at least
                     // 0), and each row's shift is a volatility change in percent that may be
@@ -840,11 +840,11 @@ namespace OrderEntry2
         /// </summary>
         private void InitializeLineColors()
         {
-            var themeColors = new List<Color> { optionChart.GetPlot().ColorStyleWidth.Color };
+            var themeColors = new List<Color> { optionChart.GetPlot().ColorStyleWidth.lineColor };
 
             var colors = new Dictionary<InfoWindow.InfoWindowItemType, List<Color>>
             {
-                { InfoWindow.InfoWindowItemType.PointedLines, new List<Color>{ optionChart.GetAssetPlot().ColorStyleWidth.Color } },
+                { InfoWindow.InfoWindowItemType.PointedLines, new List<Color>{ optionChart.GetAssetPlot().ColorStyleWidth.lineColor } },
                 { InfoWindow.InfoWindowItemType.OptionPLPair, themeColors },
                 { InfoWindow.InfoWindowItemType.OptionPrices, themeColors },
                 { InfoWindow.InfoWindowItemType.VerticalLine, themeColors },
@@ -994,9 +994,9 @@ namespace OrderEntry2
                     if (newproplp != null && newproplp.Value is PenSettings)
                     {
                         var colorStyleWidth = (PenSettings)newproplp.Value;
-                        lineProps.LineWidth = colorStyleWidth.Width;
-                        lineProps.IsVisible = colorStyleWidth.Style == 0;
-                        lineProps.LineColor = colorStyleWidth.Color;
+                        lineProps.LineWidth = colorStyleWidth.width;
+                        lineProps.IsVisible = colorStyleWidth.dashStyle == 0;
+                        lineProps.LineColor = colorStyleWidth.lineColor;
                         item.RefreshColumns(lineProps);
                     }
                 }

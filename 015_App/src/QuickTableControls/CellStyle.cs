@@ -75,12 +75,6 @@ namespace QuickTableControls
 
         public decimal Increment { get; set; }
 
-        public decimal Step
-        {
-            get { return Increment; }
-            set { Increment = value; }
-        }
-
         public decimal Minimum { get; set; }
 
         public decimal Maximum { get; set; }

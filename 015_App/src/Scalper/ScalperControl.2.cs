@@ -50,10 +50,10 @@ namespace Scalper
                 var bckg = flag2.Value;
                 if (bckg is PenSettings s)
                 {
-                    this.GridColor = s.Color;
-                    this.LevelSpacing = s.Width;
-                    this.BottomPadding = s.Style;
-                    this.weakGridVisible = s.Checked;
+                    this.GridColor = s.lineColor;
+                    this.LevelSpacing = s.width;
+                    this.BottomPadding = s.dashStyle;
+                    this.weakGridVisible = s.visible;
                 }
             }
             flag2 = PropertyItem.Find(properties, "property.strongGrid");
@@ -62,10 +62,10 @@ namespace Scalper
                 var bckg = flag2.Value;
                 if (bckg is PenSettings s)
                 {
-                    this.TextColor = s.Color;
-                    this.TopPadding = s.Width;
-                    this.LeftPadding = s.Style;
-                    this.strongGridVisible = s.Checked;
+                    this.TextColor = s.lineColor;
+                    this.TopPadding = s.width;
+                    this.LeftPadding = s.dashStyle;
+                    this.strongGridVisible = s.visible;
                 }
             }
             flag2 = PropertyItem.Find(properties, "property.weakGridStep");
@@ -417,8 +417,8 @@ namespace Scalper
                 var check = flag2.Value;
                 if (check is PenSettings p)
                 {
-                    this.tickRenderer.BidColor = p.Color;
-                    this.tickRenderer.BidLineWidth = p.Width;
+                    this.tickRenderer.BidColor = p.lineColor;
+                    this.tickRenderer.BidLineWidth = p.width;
                 }
             }
 
@@ -428,8 +428,8 @@ namespace Scalper
                 var check = flag2.Value;
                 if (check is PenSettings p)
                 {
-                    this.tickRenderer.AskColor = p.Color;
-                    this.tickRenderer.AskLineWidth = p.Width;
+                    this.tickRenderer.AskColor = p.lineColor;
+                    this.tickRenderer.AskLineWidth = p.width;
                 }
             }
 
@@ -668,9 +668,9 @@ namespace Scalper
                 var check = flag2.Value;
                 if (check is PenSettings p)
                 {
-                    this.scalperRenderer.HoverPenColor = p.Color;
-                    this.scalperRenderer.HoverPenWidth = p.Width;
-                    this.scalperRenderer.HoverPenStyle = p.Style;
+                    this.scalperRenderer.HoverPenColor = p.lineColor;
+                    this.scalperRenderer.HoverPenWidth = p.width;
+                    this.scalperRenderer.HoverPenStyle = p.dashStyle;
                 }
             }
 
@@ -802,9 +802,9 @@ namespace Scalper
                 var check = flag2.Value;
                 if (check is PenSettings p)
                 {
-                    this.scalperRenderer.PositionLineVisible = p.Checked;
-                    this.scalperRenderer.PositionLinePenWidth = p.Width;
-                    this.scalperRenderer.PositionLinePenStyle = p.Style;
+                    this.scalperRenderer.PositionLineVisible = p.visible;
+                    this.scalperRenderer.PositionLinePenWidth = p.width;
+                    this.scalperRenderer.PositionLinePenStyle = p.dashStyle;
                 }
             }
 
@@ -814,9 +814,9 @@ namespace Scalper
                 var check = flag2.Value;
                 if (check is PenSettings p)
                 {
-                    this.scalperRenderer.OrderLineVisible = p.Checked;
-                    this.scalperRenderer.OrderLinePenWidth = p.Width;
-                    this.scalperRenderer.OrderLinePenStyle = p.Style;
+                    this.scalperRenderer.OrderLineVisible = p.visible;
+                    this.scalperRenderer.OrderLinePenWidth = p.width;
+                    this.scalperRenderer.OrderLinePenStyle = p.dashStyle;
                 }
             }
 
@@ -1020,9 +1020,9 @@ namespace Scalper
 
                     if (tmp is PenSettings style1)
                     {
-                        this.overlayIndicators[index].OverlayColor = style1.Color;
-                        this.overlayIndicators[index].LineWidth = style1.Width;
-                        this.overlayIndicators[index].LineDash = style1.Style;
+                        this.overlayIndicators[index].OverlayColor = style1.lineColor;
+                        this.overlayIndicators[index].LineWidth = style1.width;
+                        this.overlayIndicators[index].LineDash = style1.dashStyle;
                     }
                 }
             }

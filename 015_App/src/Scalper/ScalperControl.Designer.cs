@@ -34,7 +34,7 @@ namespace Scalper
                     new PenSettings(GridColor, BottomPadding, LevelSpacing)
                     {
                         ShowCheckBox = true,
-                        Checked = weakGridVisible
+                        visible = weakGridVisible
                     }, 187, list) { SortIndex = 0, _fltr__filterForeignValues = { "property.weakGridStep" } });
 
                 var weakGridStep = new PropertyItem("property.weakGridStep", RowHeight, 0, list)
@@ -46,7 +46,7 @@ namespace Scalper
                     new PenSettings(TextColor, LeftPadding, TopPadding)
                     {
                         ShowCheckBox = true,
-                        Checked = strongGridVisible
+                        visible = strongGridVisible
                     }, 187, list) { SortIndex = 2, _fltr__filterForeignValues = { "property.strongGridStep" } });
 
                 var strongGridStep = new PropertyItem("property.strongGridStep", ColumnWidth, 0, list)
@@ -689,7 +689,7 @@ namespace Scalper
                 var pcmc0 = new PropertyItem("property.PositionPenStyle", new PenSettings(scalperRenderer.TradingLineColor, scalperRenderer.PositionLinePenStyle, scalperRenderer.PositionLinePenWidth)
                 {
                     ShowCheckBox = true,
-                    Checked = scalperRenderer.PositionLineVisible,
+                    visible = scalperRenderer.PositionLineVisible,
                     _convertForeignOnChange = true
                 }, 187, list)
                 {
@@ -701,7 +701,7 @@ namespace Scalper
                 var pcmc1 = new PropertyItem("property.OrderPenStyle", new PenSettings(scalperRenderer.TradingLineColor, scalperRenderer.OrderLinePenStyle, scalperRenderer.OrderLinePenWidth)
                 {
                     ShowCheckBox = true,
-                    Checked = scalperRenderer.OrderLineVisible,
+                    visible = scalperRenderer.OrderLineVisible,
                     _convertForeignOnChange = true
                 }, 187, list)
                 {
@@ -838,7 +838,7 @@ namespace Scalper
                         var overlayStyle = new PropertyItem("property.OverlayStyle" + (i + 1).ToString(), new PenSettings(overlayIndicators[i].OverlayColor, overlayIndicators[i].LineDash, overlayIndicators[i].LineWidth)
                         {
                             ShowCheckBox = false,
-                            Checked = true
+                            visible = true
                         }, 187, list)
                         {
 

@@ -186,11 +186,11 @@ namespace Scalper2
             {
                 // A hard cast, unlike the other settings: a non-PenSettings value here throws.
                 PenSettings penSettings = (PenSettings)property.Value;
-                newOrderPen.Color = penSettings.Color;
+                newOrderPen.Color = penSettings.lineColor;
                 // SetDashStyle returns the pen it hands back, which replaces the field, so the
                 // alignment is set again afterwards on that result.
-                newOrderPen = Utils.ApplyLineStyle(newOrderPen, penSettings.Style);
-                newOrderPen.Width = penSettings.Width;
+                newOrderPen = Utils.ApplyLineStyle(newOrderPen, penSettings.dashStyle);
+                newOrderPen.Width = penSettings.width;
                 newOrderPen.Alignment = PenAlignment.Inset;
             }
 

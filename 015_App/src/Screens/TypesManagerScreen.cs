@@ -595,7 +595,7 @@ namespace Screens {
             // Column 0 is the enable checkbox and column 1 the lot value, whose step is the lot's
             // minimum lot size.
             decWidget.OriginalValue = decWidget.Value = Convert.ToDecimal((row.Data as QuickTableRow).Item.GetLot());
-            decWidget.Step = defLot.GetMinLot();
+            decWidget.Increment = defLot.GetMinLot();
             decWidget.Maximum = 9999999.0m;
             row.Cells[1, true].Style = decWidget;
 

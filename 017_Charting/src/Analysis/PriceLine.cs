@@ -37,8 +37,8 @@ namespace Analysis
           this.linePen.Dispose();
         // The previous pen is disposed before a new one is built, so each style change leaves a
         // single live pen.
-        this.linePen = new Pen(this.style.Color, (float) this.style.Width);
-        Utils.ApplyLineStyle(this.linePen, this.style.Style);
+        this.linePen = new Pen(this.style.lineColor, (float) this.style.width);
+        Utils.ApplyLineStyle(this.linePen, this.style.dashStyle);
       }
     }
 

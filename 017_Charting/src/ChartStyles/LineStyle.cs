@@ -10,10 +10,6 @@ namespace ChartStyles
     /// </summary>
     public class LineStyle : Charting.PenStyle
     {
-        public Color Color { get => lineColor; set => lineColor = value; }
-        public int Style { get => dashStyle; set => dashStyle = value; }
-        public int Width { get => width; set => width = value; }
-
         /// <summary>
         /// The editor offers a transparency slider for the colour.
         /// </summary>
@@ -46,10 +42,9 @@ namespace ChartStyles
         public bool UseColor = true;
 
         /// <summary>
-        /// The editor shows a check box that switches the line on and off; Checked is its state.
+        /// The editor shows a check box that switches the line on and off; visible is its state.
         /// </summary>
         public bool ShowCheckBox;
-        public bool Checked { get => visible; set => visible = value; }
 
         public LineStyle()
             : this(Color.Empty, 0, 0)
@@ -59,7 +54,7 @@ namespace ChartStyles
         public LineStyle(Color color, int style, int width)
             : base(color, style, width)
         {
-            Checked = false;
+            visible = false;
         }
 
         /// <summary>
@@ -67,8 +62,8 @@ namespace ChartStyles
         /// </summary>
         public bool Visible
         {
-            get { return Checked; }
-            set { Checked = value; }
+            get { return visible; }
+            set { visible = value; }
         }
 
         public new LineStyle Clone()
@@ -83,14 +78,14 @@ namespace ChartStyles
         {
             if (other == null)
                 return;
-            Color = other.Color;
-            Style = other.Style;
-            Width = other.Width;
-            Checked = other.Checked;
+            lineColor = other.lineColor;
+            dashStyle = other.dashStyle;
+            width = other.width;
+            visible = other.visible;
         }
 #region The same colour, dash style and width under the names the callers use
-        protected internal float size { get { return Width; } set { Width = (int)value; } }
-        public float StyleWidth { get { return Width; } set { Width = (int)value; } }
+        protected internal float size { get { return width; } set { width = (int)value; } }
+        public float StyleWidth { get { return width; } set { width = (int)value; } }
         public bool ShowOuterLines { get; set; }
 
         /// <summary>The editor hides the colour (a ray's style sets only the dash).</summary>

@@ -55,7 +55,7 @@ namespace ChartStyles
         {
             // A line style is read back as the PenStyle it was written as.
             if (Value is Charting.PenStyle pen && !(pen is LineStyle))
-                Value = new LineStyle(pen.lineColor, pen.dashStyle, pen.width) { Checked = pen.visible };
+                Value = new LineStyle(pen.lineColor, pen.dashStyle, pen.width) { visible = pen.visible };
         }
 
         /// <summary>

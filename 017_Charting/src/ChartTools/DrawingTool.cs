@@ -773,18 +773,18 @@ namespace ChartTools
                 if (property.Value is LineStyle)
                 {
                     LineStyle e = property.Value as LineStyle;
-                    this.Color = e.Color;
+                    this.Color = e.lineColor;
 
                     // Line style 1 coming from the panel is stored as 3. Every other style id is
                     // passed through unchanged.
-                    int style = e.Style;
+                    int style = e.dashStyle;
                     if (style == 1)
                     {
                         style = 3;
                     }
                     this.Style = style;
 
-                    this.LineWidth = e.Width;
+                    this.LineWidth = e.width;
                 }
             }
 

@@ -122,7 +122,7 @@ namespace ChartTools
 				// both are accepted.
 				if (property.Value is LineStyle)
 				{
-					this.StyleRay = ((LineStyle)property.Value).Style;
+					this.StyleRay = ((LineStyle)property.Value).dashStyle;
 				}
 				if (property.Value is int)
 				{

@@ -58,7 +58,7 @@ namespace ChartTools2 {
 				// The ray style may come back as a LineStyle or as a plain int. Both forms set
 				// StyleRay.
 				if (prop.Value is LineStyle) {
-					StyleRay = (int)(((LineStyle)prop.Value).Style);
+					StyleRay = (int)(((LineStyle)prop.Value).dashStyle);
 				}
 				if (prop.Value is int) {
 					StyleRay = (int)prop.Value;

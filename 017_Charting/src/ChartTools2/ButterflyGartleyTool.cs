@@ -262,9 +262,9 @@ namespace ChartTools2
             if (prop != null && prop.Value is LineStyle)
             {
                 var ch = prop.Value as LineStyle;
-                fibloColor.Color = ch.Color;
-                fibloColor.Width = (float)ch.Width;
-                Utils.ApplyLineStyle(fibloColor, ch.Style);
+                fibloColor.Color = ch.lineColor;
+                fibloColor.Width = (float)ch.width;
+                Utils.ApplyLineStyle(fibloColor, ch.dashStyle);
                 // ShowOuterLines is kept as the inside-cloud flag.
                 fibloInsideCloud = ((LineStyle)prop.Value).ShowOuterLines;
             }

@@ -74,7 +74,7 @@ namespace ChartTools2 {
             if (backProp != null && backProp.Value is LineStyle) {
                 LineStyle borderclr = backProp.Value as LineStyle;
                 // The colour is assigned through FillColor so the brush is rebuilt along with it.
-                FillColor = borderclr.Color;
+                FillColor = borderclr.lineColor;
                 fillEnabled = ((LineStyle)backProp.Value).fill;
             }
         }

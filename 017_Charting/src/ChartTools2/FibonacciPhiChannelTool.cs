@@ -149,7 +149,7 @@ namespace ChartTools2
                 // leaves StyleRay unchanged.
                 if (property.Value is LineStyle)
                 {
-                    StyleRay = ((LineStyle)property.Value).Style;
+                    StyleRay = ((LineStyle)property.Value).dashStyle;
                 }
                 if (property.Value is int)
                 {

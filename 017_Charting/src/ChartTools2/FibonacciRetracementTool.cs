@@ -186,7 +186,7 @@ namespace ChartTools2
                 // forms are accepted. A value of any other type leaves StyleRay unchanged.
                 if (property.Value is LineStyle)
                 {
-                    StyleRay = ((LineStyle)property.Value).Style;
+                    StyleRay = ((LineStyle)property.Value).dashStyle;
                 }
                 if (property.Value is int)
                 {

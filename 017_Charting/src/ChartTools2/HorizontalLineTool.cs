@@ -128,7 +128,7 @@ namespace ChartTools2
                 // accepted.
                 if (prop.Value is LineStyle)
                 {
-                    StyleRay = ((LineStyle)prop.Value).Style;
+                    StyleRay = ((LineStyle)prop.Value).dashStyle;
                 }
 
                 if (prop.Value is int)

@@ -58,7 +58,7 @@ namespace ChartTools2
             {
                 if (prop.Value is LineStyle)
                 {
-                    StyleRay = ((LineStyle) prop.Value).Style;
+                    StyleRay = ((LineStyle) prop.Value).dashStyle;
                 }
 
                 if (prop.Value is int)

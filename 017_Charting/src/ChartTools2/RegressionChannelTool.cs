@@ -243,7 +243,7 @@ namespace ChartTools2
                 {
                     _penFirstPositiveDownDeviation.Color = style.lineColor;
                     _penFirstPositiveDownDeviation.Width = style.size;
-                    Utils.ApplyLineStyle(_penFirstPositiveDownDeviation, style.Style);
+                    Utils.ApplyLineStyle(_penFirstPositiveDownDeviation, style.dashStyle);
                 }
             }
             property = PropertyItem.Find(properties, "DownLine");
@@ -254,7 +254,7 @@ namespace ChartTools2
                 {
                     _penFirstPositiveUpDeviation.Color = style.lineColor;
                     _penFirstPositiveUpDeviation.Width = style.size;
-                    Utils.ApplyLineStyle(_penFirstPositiveUpDeviation, style.Style);
+                    Utils.ApplyLineStyle(_penFirstPositiveUpDeviation, style.dashStyle);
                 }
             }
             property = PropertyItem.Find(properties, "AreaTop");

@@ -227,7 +227,7 @@ namespace Charting
                 var localizedTimeRuler = new ChartStyles.LineStyle(GridColor, GridLineStyle, GridWidth)
                 {
                     ShowCheckBox = true,
-                    Checked = gridVisible
+                    visible = gridVisible
                 };
 
                 // The name passed here ("GridTime", "DaySeparatorsVisibility" and so on) is the
@@ -263,7 +263,7 @@ namespace Charting
                 var daySeparatorsVisibility = new ChartStyles.LineStyle(dayPen.Color, daySeparatorWidth, (int)dayPen.Width)
                 {
                     ShowCheckBox = true,
-                    Checked = showDaySeparators
+                    visible = showDaySeparators
                 };
 
                 // When day separators are not available, the entry is still added but marked
@@ -278,7 +278,7 @@ namespace Charting
                 var weekSeparatorsVisibility = new ChartStyles.LineStyle(weekPen.Color, weekSeparatorWidth, (int)weekPen.Width)
                 {
                     ShowCheckBox = true,
-                    Checked = showWeekSeparators
+                    visible = showWeekSeparators
                 };
 
                 businessProperty = new ChartStyles.PropertyItem("WeekSeparatorsVisibility", weekSeparatorsVisibility, 187, "property.Time Scale");
@@ -290,7 +290,7 @@ namespace Charting
                 var monthSeparatorsVisibility = new ChartStyles.LineStyle(monthPen.Color, MonthSeparatorWidth, (int)monthPen.Width)
                 {
                     ShowCheckBox = true,
-                    Checked = showMonthSeparators
+                    visible = showMonthSeparators
                 };
 
                 businessProperty = new ChartStyles.PropertyItem("MonthSeparatorsVisibility", monthSeparatorsVisibility, 187, "property.Time Scale");
@@ -303,7 +303,7 @@ namespace Charting
                 var yearSeparatorsVisibility = new ChartStyles.LineStyle(yearPen.Color, yearSeparatorWidth, (int)yearPen.Width)
                 {
                     ShowCheckBox = true,
-                    Checked = showYearSeparators
+                    visible = showYearSeparators
                 };
 
                 businessProperty = new ChartStyles.PropertyItem("YearSeparatorsVisibility", yearSeparatorsVisibility, 187, "property.Time Scale");
@@ -330,10 +330,10 @@ namespace Charting
                 // the current grid settings are kept.
                 if (gridBp != null && gridBp.Value is ChartStyles.LineStyle horzGrid)
                 {
-                    GridColor = horzGrid.Color;
-                    GridLineStyle = horzGrid.Style;
-                    gridVisible = horzGrid.Checked;
-                    GridWidth = horzGrid.Width;
+                    GridColor = horzGrid.lineColor;
+                    GridLineStyle = horzGrid.dashStyle;
+                    gridVisible = horzGrid.visible;
+                    GridWidth = horzGrid.width;
                 }
 
                 // A missing entry falls back to the current colour, so the setting is left
@@ -357,14 +357,14 @@ namespace Charting
                     if (gridBp.Value is ChartStyles.LineStyle)
                     {
                         var daySeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "DaySeparatorsVisibility");
-                        showDaySeparators = daySeparatorsVisibility.Checked;
+                        showDaySeparators = daySeparatorsVisibility.visible;
 
-                        dayPen.Color = daySeparatorsVisibility.Color;
+                        dayPen.Color = daySeparatorsVisibility.lineColor;
                         // The pen width is set directly, and then the DaySeparatorWidth setter
                         // runs ApplyLineStyle on the pen. That order means the line type is
                         // applied last, to a pen that already has the new width.
-                        dayPen.Width = daySeparatorsVisibility.Width;
-                        DaySeparatorWidth = daySeparatorsVisibility.Style;
+                        dayPen.Width = daySeparatorsVisibility.width;
+                        DaySeparatorWidth = daySeparatorsVisibility.dashStyle;
                     }
                 }
 
@@ -379,11 +379,11 @@ namespace Charting
                     if (gridBp.Value is ChartStyles.LineStyle)
                     {
                         var weekSeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "WeekSeparatorsVisibility");
-                        showWeekSeparators = weekSeparatorsVisibility.Checked;
+                        showWeekSeparators = weekSeparatorsVisibility.visible;
 
-                        weekPen.Color = weekSeparatorsVisibility.Color;
-                        weekPen.Width = weekSeparatorsVisibility.Width;
-                        WeekSeparatorWidth = weekSeparatorsVisibility.Style;
+                        weekPen.Color = weekSeparatorsVisibility.lineColor;
+                        weekPen.Width = weekSeparatorsVisibility.width;
+                        WeekSeparatorWidth = weekSeparatorsVisibility.dashStyle;
                     }
                 }
 
@@ -398,11 +398,11 @@ namespace Charting
                     if (gridBp.Value is ChartStyles.LineStyle)
                     {
                         var monthSeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "MonthSeparatorsVisibility");
-                        showMonthSeparators = monthSeparatorsVisibility.Checked;
+                        showMonthSeparators = monthSeparatorsVisibility.visible;
 
-                        monthPen.Color = monthSeparatorsVisibility.Color;
-                        monthPen.Width = monthSeparatorsVisibility.Width;
-                        MonthSeparatorWidth = monthSeparatorsVisibility.Style;
+                        monthPen.Color = monthSeparatorsVisibility.lineColor;
+                        monthPen.Width = monthSeparatorsVisibility.width;
+                        MonthSeparatorWidth = monthSeparatorsVisibility.dashStyle;
                     }
                 }
 
@@ -417,11 +417,11 @@ namespace Charting
                     if (gridBp.Value is ChartStyles.LineStyle)
                     {
                         var yearSeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "YearSeparatorsVisibility");
-                        showYearSeparators = yearSeparatorsVisibility.Checked;
+                        showYearSeparators = yearSeparatorsVisibility.visible;
 
-                        yearPen.Color = yearSeparatorsVisibility.Color;
-                        yearPen.Width = yearSeparatorsVisibility.Width;
-                        YearSeparatorWidth = yearSeparatorsVisibility.Style;
+                        yearPen.Color = yearSeparatorsVisibility.lineColor;
+                        yearPen.Width = yearSeparatorsVisibility.width;
+                        YearSeparatorWidth = yearSeparatorsVisibility.dashStyle;
                     }
                 }
             }

@@ -2714,11 +2714,11 @@ namespace Charting
             if (obj != null)
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
-                pocPen.Color = x.Color;
+                pocPen.Color = x.lineColor;
                 // ApplyDashStyle's result replaces the field. The colour is set before the call
                 // and the width after it, so both end up on the pen that is kept.
-                pocPen = Utils.ApplyLineStyle(pocPen, x.Style);
-                pocPen.Width = (float)x.Width;
+                pocPen = Utils.ApplyLineStyle(pocPen, x.dashStyle);
+                pocPen.Width = (float)x.width;
             }
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValueArea");
             if (obj != null)
@@ -2735,18 +2735,18 @@ namespace Charting
             if (obj != null)
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
-                valueAreaVerticalPen.Color = x.Color;
-                valueAreaVerticalPen = Utils.ApplyLineStyle(valueAreaVerticalPen, x.Style);
-                valueAreaVerticalPen.Width = (float)x.Width;
+                valueAreaVerticalPen.Color = x.lineColor;
+                valueAreaVerticalPen = Utils.ApplyLineStyle(valueAreaVerticalPen, x.dashStyle);
+                valueAreaVerticalPen.Width = (float)x.width;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValueAreaStyleHorisontal");
             if (obj != null)
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
-                valueAreaHorizontalPen.Color = x.Color;
-                valueAreaHorizontalPen = Utils.ApplyLineStyle(valueAreaHorizontalPen, x.Style);
-                valueAreaHorizontalPen.Width = (float)x.Width;
+                valueAreaHorizontalPen.Color = x.lineColor;
+                valueAreaHorizontalPen = Utils.ApplyLineStyle(valueAreaHorizontalPen, x.dashStyle);
+                valueAreaHorizontalPen.Width = (float)x.width;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme.GradientColor");
@@ -2765,9 +2765,9 @@ namespace Charting
             if (obj != null)
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.Value;
-                singlesPen.Color = x.Color;
-                singlesPen = Utils.ApplyLineStyle(singlesPen, x.Style);
-                singlesPen.Width = (float)x.Width;
+                singlesPen.Color = x.lineColor;
+                singlesPen = Utils.ApplyLineStyle(singlesPen, x.dashStyle);
+                singlesPen.Width = (float)x.width;
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme");

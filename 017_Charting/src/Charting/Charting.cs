@@ -382,7 +382,7 @@ namespace Charting
                 arrayList.Add(item);
                 // A copy is handed to the editor, so changes in the editor do not reach this.style
                 // until callBack copies them back field by field.
-                item = new PropertyItem("property.panel.AllPrice.Style", new LineStyle(this.style.Color, this.style.Style, this.style.Width), 187, "property.AllPrice")
+                item = new PropertyItem("property.panel.AllPrice.Style", new LineStyle(this.style.lineColor, this.style.dashStyle, this.style.width), 187, "property.AllPrice")
                 {
                     IsVisible = this.visible,
                     JsonIndex = 15
@@ -466,9 +466,9 @@ namespace Charting
             if (item != null)
             {
                 LineStyle lineStyle = (LineStyle)item.Value;
-                this.style.Color = lineStyle.Color;
-                this.style.Style = lineStyle.Style;
-                this.style.Width = lineStyle.Width;
+                this.style.lineColor = lineStyle.lineColor;
+                this.style.dashStyle = lineStyle.dashStyle;
+                this.style.width = lineStyle.width;
             }
             if (this.dateRange != null)
             {

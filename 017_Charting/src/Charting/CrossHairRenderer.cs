@@ -506,7 +506,7 @@ namespace Charting
                 lineStyle.ShowCheckBox = true;
                 // The checkbox reflects only the horizontal flag; callBack sets both flags from it
                 // together.
-                lineStyle.Checked = _drawHorizontalLine;
+                lineStyle.visible = _drawHorizontalLine;
 
                 ChartStyles.PropertyItem item = new ChartStyles.PropertyItem("property.trackShowCrossHair", lineStyle, 187, "property.appearance");
                 item.Group = group;
@@ -529,10 +529,10 @@ namespace Charting
             {
                 // One line style from the dialog is applied to both the vertical and horizontal
                 // settings.
-                VerticalLineColor = HorizontalLineColor = ((ChartStyles.LineStyle)item.Value).Color;
-                VerticalLineStyle = HorizontalLineStyle = ((ChartStyles.LineStyle)item.Value).Style;
-                VerticalLineWidth = HorizontalLineWidth = ((ChartStyles.LineStyle)item.Value).Width;
-                _drawHorizontalLine = _drawVerticalLine = ((ChartStyles.LineStyle)item.Value).Checked;
+                VerticalLineColor = HorizontalLineColor = ((ChartStyles.LineStyle)item.Value).lineColor;
+                VerticalLineStyle = HorizontalLineStyle = ((ChartStyles.LineStyle)item.Value).dashStyle;
+                VerticalLineWidth = HorizontalLineWidth = ((ChartStyles.LineStyle)item.Value).width;
+                _drawHorizontalLine = _drawVerticalLine = ((ChartStyles.LineStyle)item.Value).visible;
             }
 
             item = ChartStyles.PropertyItem.Find(properties, "property.crossHairFontColor");

@@ -183,19 +183,19 @@ namespace Charting {
 
                 prop = ChartStyles.PropertyItem.Find(properties, "GridPriceHighLight");
                 if (prop != null && prop.Value != null) {
-                    GridLineWidth = ((ChartStyles.LineStyle)prop.Value).Width;
-                    GridLineColor = ((ChartStyles.LineStyle)prop.Value).Color;
+                    GridLineWidth = ((ChartStyles.LineStyle)prop.Value).width;
+                    GridLineColor = ((ChartStyles.LineStyle)prop.Value).lineColor;
                     // Style carries the highlight width, matching how Properties builds the item,
                     // and the setter also updates scaleFormat.
-                    HighlightWidth = ((ChartStyles.LineStyle)prop.Value).Style;
+                    HighlightWidth = ((ChartStyles.LineStyle)prop.Value).dashStyle;
                 }
                 customYMarkingValue = (double)ChartStyles.PropertyItem.GetValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
                 prop = ChartStyles.PropertyItem.Find(properties, "GridPrice");
                 if (prop != null && prop.Value != null) {
-                    GridColor = ((ChartStyles.LineStyle)prop.Value).Color;
-                    GridLineStyle = ((ChartStyles.LineStyle)prop.Value).Style;
+                    GridColor = ((ChartStyles.LineStyle)prop.Value).lineColor;
+                    GridLineStyle = ((ChartStyles.LineStyle)prop.Value).dashStyle;
                     gridAllowNoneColor = ((ChartStyles.LineStyle)prop.Value).AllowNoneColor;
-                    GridWidth = ((ChartStyles.LineStyle)prop.Value).Width;
+                    GridWidth = ((ChartStyles.LineStyle)prop.Value).width;
                 }
 
                 // Colours travel as ARGB ints, so they are unboxed as int and rebuilt here.

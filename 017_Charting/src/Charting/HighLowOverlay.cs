@@ -727,7 +727,7 @@ namespace Charting {
                     penAndlineWidthValue.ShowCheckBox = true;
                     // This reads the Visible property, so the box appears unchecked when there is
                     // no chart data, even if the overlay was switched on.
-                    penAndlineWidthValue.Checked = this.Visible;
+                    penAndlineWidthValue.visible = this.Visible;
                     // The item name must match the key that callBack searches for. Order sets the
                     // position within the shared group.
                     PropertyItem highPriceProperty = new PropertyItem("ShowHighLow", penAndlineWidthValue, 187, "property.Price Scale");
@@ -746,7 +746,7 @@ namespace Charting {
                     string prevCloseTittle = "#4#" + Localization2.Translate("property.SeparatorGroup.HighlightPrices");
                     LineStyle penAndlineWidthValue = new LineStyle(this.prevClosePen.Color, this.prevCloseDashStyle, this.prevCloseLineWidth);
                     penAndlineWidthValue.ShowCheckBox = true;
-                    penAndlineWidthValue.Checked = chartActionState.IsChecked;
+                    penAndlineWidthValue.visible = chartActionState.IsChecked;
                     PropertyItem prevcloselineProperty = new PropertyItem("ShowPrevCloseLine", penAndlineWidthValue, 187, "property.Price Scale");
                     prevcloselineProperty.Enabled = chartActionState.IsEnabled;
                     prevcloselineProperty.Group = prevCloseTittle;
@@ -763,7 +763,7 @@ namespace Charting {
                     string prevCloseTittle = "#4#" + Localization2.Translate("property.SeparatorGroup.HighlightPrices");
                     LineStyle penAndlineWidthValue = new LineStyle(this.settlementPen.Color, this.settlementDashStyle, this.settlementLineWidth);
                     penAndlineWidthValue.ShowCheckBox = true;
-                    penAndlineWidthValue.Checked = featureActionState.IsChecked;
+                    penAndlineWidthValue.visible = featureActionState.IsChecked;
                     PropertyItem prevcloselineProperty = new PropertyItem("ShowSettlementPrice", penAndlineWidthValue, 187, "property.Price Scale");
                     prevcloselineProperty.Enabled = featureActionState.IsEnabled;
                     prevcloselineProperty.Group = prevCloseTittle;
@@ -780,7 +780,7 @@ namespace Charting {
                     string prevCloseTittle = "#4#" + Localization2.Translate("property.SeparatorGroup.HighlightPrices");
                     LineStyle penAndlineWidthValue = new LineStyle(this.prevSettlementPen.Color, this.prevSettlementDashStyle, this.prevSettlementLineWidth);
                     penAndlineWidthValue.ShowCheckBox = true;
-                    penAndlineWidthValue.Checked = prevSettlementActionState.IsChecked;
+                    penAndlineWidthValue.visible = prevSettlementActionState.IsChecked;
                     PropertyItem prevcloselineProperty = new PropertyItem("ShowPrevSettlementPrice", penAndlineWidthValue, 187, "property.Price Scale");
                     prevcloselineProperty.Enabled = prevSettlementActionState.IsEnabled;
                     prevcloselineProperty.Group = prevCloseTittle;
@@ -802,48 +802,48 @@ namespace Charting {
             // current style is kept.
             PropertyItem property = PropertyItem.Find(properties, "ShowHighLow");
             if (property != null && property.Value is LineStyle) {
-                this.highLowBrush = new SolidBrush(((LineStyle)property.Value).Color);
-                this.highLowDashStyle = ((LineStyle)property.Value).Style;
-                this.highLowLineWidth = ((LineStyle)property.Value).Width;
+                this.highLowBrush = new SolidBrush(((LineStyle)property.Value).lineColor);
+                this.highLowDashStyle = ((LineStyle)property.Value).dashStyle;
+                this.highLowLineWidth = ((LineStyle)property.Value).width;
                 // The pen is rebuilt from colour, width and dash code, so the width chosen here
                 // applies to the drawn line.
-                this.highLowPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).Color, this.highLowLineWidth), this.highLowDashStyle);
-                this.Visible = ((LineStyle)property.Value).Checked;
+                this.highLowPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).lineColor, this.highLowLineWidth), this.highLowDashStyle);
+                this.Visible = ((LineStyle)property.Value).visible;
             }
             #endregion
 
             #region 昨收
             property = PropertyItem.Find(properties, "ShowPrevCloseLine");
             if (property != null && property.Value is LineStyle) {
-                this.prevCloseBrush = new SolidBrush(((LineStyle)property.Value).Color);
-                this.prevCloseDashStyle = ((LineStyle)property.Value).Style;
-                this.prevCloseLineWidth = ((LineStyle)property.Value).Width;
-                this.prevClosePen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).Color, this.prevCloseLineWidth), this.prevCloseDashStyle);
-                this.ShowPrevCloseLine = ((LineStyle)property.Value).Checked;
+                this.prevCloseBrush = new SolidBrush(((LineStyle)property.Value).lineColor);
+                this.prevCloseDashStyle = ((LineStyle)property.Value).dashStyle;
+                this.prevCloseLineWidth = ((LineStyle)property.Value).width;
+                this.prevClosePen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).lineColor, this.prevCloseLineWidth), this.prevCloseDashStyle);
+                this.ShowPrevCloseLine = ((LineStyle)property.Value).visible;
             }
             #endregion
 
             #region 结算价
             property = PropertyItem.Find(properties, "ShowSettlementPrice");
             if (property != null && property.Value is LineStyle) {
-                this.settlementBrush = new SolidBrush(((LineStyle)property.Value).Color);
-                this.settlementDashStyle = ((LineStyle)property.Value).Style;
-                this.settlementLineWidth = ((LineStyle)property.Value).Width;
-                this.settlementPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).Color, this.settlementLineWidth), this.settlementDashStyle);
+                this.settlementBrush = new SolidBrush(((LineStyle)property.Value).lineColor);
+                this.settlementDashStyle = ((LineStyle)property.Value).dashStyle;
+                this.settlementLineWidth = ((LineStyle)property.Value).width;
+                this.settlementPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).lineColor, this.settlementLineWidth), this.settlementDashStyle);
                 // The field is written directly, so the setting is stored even while there is no
                 // chart data.
-                this.showSettlementPrice = ((LineStyle)property.Value).Checked;
+                this.showSettlementPrice = ((LineStyle)property.Value).visible;
             }
             #endregion
 
             #region 昨结价
             property = PropertyItem.Find(properties, "ShowPrevSettlementPrice");
             if (property != null && property.Value is LineStyle) {
-                this.prevSettlementBrush = new SolidBrush(((LineStyle)property.Value).Color);
-                this.prevSettlementDashStyle = ((LineStyle)property.Value).Style;
-                this.prevSettlementLineWidth = ((LineStyle)property.Value).Width;
-                this.prevSettlementPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).Color, this.prevSettlementLineWidth), this.prevSettlementDashStyle);
-                this.showPrevSettlementPrice = ((LineStyle)property.Value).Checked;
+                this.prevSettlementBrush = new SolidBrush(((LineStyle)property.Value).lineColor);
+                this.prevSettlementDashStyle = ((LineStyle)property.Value).dashStyle;
+                this.prevSettlementLineWidth = ((LineStyle)property.Value).width;
+                this.prevSettlementPen = Utils.ApplyLineStyle(new Pen(((LineStyle)property.Value).lineColor, this.prevSettlementLineWidth), this.prevSettlementDashStyle);
+                this.showPrevSettlementPrice = ((LineStyle)property.Value).visible;
             }
             #endregion
         }

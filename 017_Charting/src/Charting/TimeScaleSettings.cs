@@ -56,10 +56,10 @@ namespace Charting
             PropertyItem prop = PropertyItem.Find(props, "GridTime");
             if (prop != null && prop.Value is LineStyle)
             {
-                GridColor = ((LineStyle)prop.Value).Color;
-                GridLineStyle = ((LineStyle)prop.Value).Style;
+                GridColor = ((LineStyle)prop.Value).lineColor;
+                GridLineStyle = ((LineStyle)prop.Value).dashStyle;
                 gridTimeVisible = ((LineStyle)prop.Value).Visible;
-                GridWidth = ((LineStyle)prop.Value).Width;
+                GridWidth = ((LineStyle)prop.Value).width;
             }
 
             // Keys must match those used in Properties; if a key is absent, the current colour is

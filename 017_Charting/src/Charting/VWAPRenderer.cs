@@ -491,9 +491,9 @@ namespace Charting
                     lineStyle = value;
                     pen?.Dispose();
                     brush?.Dispose();
-                    pen = new Pen(lineStyle.Color, (float)lineStyle.Width);
-                    Utils.ApplyLineStyle(pen, lineStyle.Style);
-                    brush = new SolidBrush(lineStyle.Color);
+                    pen = new Pen(lineStyle.lineColor, (float)lineStyle.width);
+                    Utils.ApplyLineStyle(pen, lineStyle.dashStyle);
+                    brush = new SolidBrush(lineStyle.lineColor);
                 }
             }
 
@@ -502,7 +502,7 @@ namespace Charting
                 set
                 {
                     ChartStyles.LineStyle appearance = lineStyle.Clone();
-                    appearance.Color = value;
+                    appearance.lineColor = value;
                     Appearance = appearance;
                 }
             }

@@ -1375,30 +1375,30 @@ namespace Charting
                 {
                     // The style index goes through the property setter, so the dash pattern is
                     // applied before width and colour are set.
-                    PositionSellStyleWidth = styleProperty.Style;
+                    PositionSellStyleWidth = styleProperty.dashStyle;
                     _positionSellStylePen.Width = styleProperty.StyleWidth;
-                    _positionSellStylePen.Color = styleProperty.Color;
+                    _positionSellStylePen.Color = styleProperty.lineColor;
                 }
                 styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "PositionBuyStyleWidth", null);
                 if (styleProperty != null)
                 {
-                    PositionBuyStyleWidth = styleProperty.Style;
+                    PositionBuyStyleWidth = styleProperty.dashStyle;
                     _positionBuyStylePen.Width = styleProperty.StyleWidth;
-                    _positionBuyStylePen.Color = styleProperty.Color;
+                    _positionBuyStylePen.Color = styleProperty.lineColor;
                 }
                 styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "property.OrderSellStyleWidth", null);
                 if (styleProperty != null)
                 {
-                    OrderSellStyleWidth = styleProperty.Style;
+                    OrderSellStyleWidth = styleProperty.dashStyle;
                     _orderSellStylePen.Width = styleProperty.StyleWidth;
-                    _orderSellStylePen.Color = styleProperty.Color;
+                    _orderSellStylePen.Color = styleProperty.lineColor;
                 }
                 styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "property.OrderBuyStyleWidth", null);
                 if (styleProperty != null)
                 {
-                    OrderBuyStyleWidth = styleProperty.Style;
+                    OrderBuyStyleWidth = styleProperty.dashStyle;
                     _orderBuyStylePen.Width = styleProperty.StyleWidth;
-                    _orderBuyStylePen.Color = styleProperty.Color;
+                    _orderBuyStylePen.Color = styleProperty.lineColor;
                 }
             }
             catch { }

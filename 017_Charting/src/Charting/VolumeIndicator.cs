@@ -98,8 +98,8 @@ namespace Charting
                     movingAveragePen.Dispose();
 
                 movingAverageLineStyle.Set(value);
-                movingAveragePen = new Pen(movingAverageLineStyle.Color, (float)movingAverageLineStyle.Width);
-                Utils.ApplyLineStyle(movingAveragePen, movingAverageLine.Style);
+                movingAveragePen = new Pen(movingAverageLineStyle.lineColor, (float)movingAverageLineStyle.width);
+                Utils.ApplyLineStyle(movingAveragePen, movingAverageLine.dashStyle);
             }
         }
 

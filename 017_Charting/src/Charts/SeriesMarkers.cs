@@ -27,8 +27,8 @@ namespace Charts
       {
         if (value == null)
           return;
-        this.MarkerColor = value.Color;
-        this.markerSize = new SizeF((float) (2 * value.Width + 3), (float) (2 * value.Width + 3));
+        this.MarkerColor = value.lineColor;
+        this.markerSize = new SizeF((float) (2 * value.width + 3), (float) (2 * value.width + 3));
         this.hoverSize = new SizeF(this.markerSize.Width * 1.5f, this.markerSize.Height * 1.5f);
       }
     }

@@ -2022,7 +2022,7 @@ namespace App.Panels
                                         Maximum = 1000000000.0M,
                                         Minimum = 0.0M,
                                         DecimalPlaces = 2,
-                                        Step = 0.01M
+                                        Increment = 0.01M
                                     };
                             break;
                         case 5:
@@ -2083,7 +2083,7 @@ namespace App.Panels
                                                      order.GetStrikePrice(), instrument.ExpDate.Month, instrument.ExpDate.Year,
                                                      instrument.ExpDate.Day, (double) order.GetUnderlyingPrice(), order.GetOptionType(), null);
                                 style.DecimalPlaces = decimals;
-                                style.Step = step;
+                                style.Increment = step;
                                 style.ValueFormatter = order.GetOrderType() != 10034
                                                            ? ComboBoxHelper.CreatePriceFormatter(instrument, style.Maximum)
                                                            : null;
@@ -2091,7 +2091,7 @@ namespace App.Panels
                             else
                             {
                                 style.DecimalPlaces = InstrumentFormatter.DefaultDecimals;
-                                style.Step = 0.0000001M;
+                                style.Increment = 0.0000001M;
                                 style.ValueFormatter = null;
                             }
 
@@ -2127,7 +2127,7 @@ namespace App.Panels
                                 {
                                     var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
-                                    style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
+                                    style.Increment = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                     var orderAccount = Core2.AppContext.Instance.AccountData.Accounts.GetAccountByLogin(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetMinOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetMaxOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
@@ -2135,7 +2135,7 @@ namespace App.Panels
                                     {
                                         instrumentLot *= (decimal) order.GetInstrument().LotSize;
                                         instrumentSize *= (decimal) order.GetInstrument().LotSize;
-                                        style.Step *= (decimal) order.GetInstrument().LotSize;
+                                        style.Increment *= (decimal) order.GetInstrument().LotSize;
                                     }
 
                                     style.Minimum = instrumentLot;
@@ -2216,7 +2216,7 @@ namespace App.Panels
                                                      order.GetStrikePrice(), instrument.ExpDate.Month, instrument.ExpDate.Year,
                                                      instrument.ExpDate.Day, (double) order.GetUnderlyingPrice(), order.GetOptionType(), null);
                                 style.DecimalPlaces = decimals;
-                                style.Step = step;
+                                style.Increment = step;
                                 style.ValueFormatter = order.GetOrderType() != 10034
                                                            ? ComboBoxHelper.CreatePriceFormatter(instrument, style.Maximum)
                                                            : null;
@@ -2224,7 +2224,7 @@ namespace App.Panels
                             else
                             {
                                 style.DecimalPlaces = 5;
-                                style.Step = 0.0001M;
+                                style.Increment = 0.0001M;
                                 style.ValueFormatter = null;
                             }
 
@@ -2238,7 +2238,7 @@ namespace App.Panels
                             {
                                 style.Format = 1;
                                 Utils.GetPriceFormat(order.GetInstrument(), out var decimals, out var step, true, -1d, -1, -1, -1, -1d, -1, null);
-                                style.Step = step;
+                                style.Increment = step;
                                 style.Minimum = step;
                                 style.Maximum = 9999999M;
                                 style.DecimalPlaces = decimals;
@@ -2246,7 +2246,7 @@ namespace App.Panels
                             else
                             {
                                 style.Format = 0;
-                                style.Step = 1M;
+                                style.Increment = 1M;
                                 style.Minimum = 0M;
                                 style.Maximum = 9999999M;
                             }
@@ -2309,7 +2309,7 @@ namespace App.Panels
                                             Format = 1,
                                             Minimum = -1000000000.0M,
                                             Maximum = 1000000000.0M,
-                                            Step = step,
+                                            Increment = step,
                                             DecimalPlaces = decimals
                                         };
                             }
@@ -2339,18 +2339,18 @@ namespace App.Panels
                             {
                                 var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                                 style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
-                                style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
+                                style.Increment = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                 // The max-quantity limits run from 10% of the quantity, rounded up
                                 // to the step, to the full quantity. For example, quantity 25 with
                                 // step 1 gives 3 to 25. A step of 0 would throw a divide-by-zero,
                                 // which is caught at the end of this method.
-                                var minQuantity = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / style.Step) * style.Step;
+                                var minQuantity = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / style.Increment) * style.Increment;
                                 var maxQuantity = (decimal) order.GetQuantity();
                                 if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
                                 {
                                     minQuantity *= (decimal) order.GetInstrument().LotSize;
                                     maxQuantity *= (decimal) order.GetInstrument().LotSize;
-                                    style.Step *= (decimal) order.GetInstrument().LotSize;
+                                    style.Increment *= (decimal) order.GetInstrument().LotSize;
                                 }
 
                                 style.Minimum = minQuantity;
@@ -2370,13 +2370,13 @@ namespace App.Panels
                             {
                                 var range = PriceCalculator.GetPriceRange(order.GetInstrument());
                                 style.DecimalPlaces = range.DecimalPlaces;
-                                style.Step = range.RoundValue;
+                                style.Increment = range.RoundValue;
                                 style.Maximum = range.Maximum;
                             }
                             else
                             {
                                 style.DecimalPlaces = 5;
-                                style.Step = 0.0001M;
+                                style.Increment = 0.0001M;
                                 style.Maximum = 1000000000.0M;
                             }
 
@@ -2408,13 +2408,13 @@ namespace App.Panels
 
                                 var range = PriceCalculator.CalculateRange(new PriceRangeRequest(order.GetInstrument(), offsetMode, null, null, null));
                                 style.DecimalPlaces = range.DecimalPlaces;
-                                style.Step = range.RoundValue;
+                                style.Increment = range.RoundValue;
                                 style.Maximum = range.Maximum;
                             }
                             else
                             {
                                 style.DecimalPlaces = 0;
-                                style.Step = 0M;
+                                style.Increment = 0M;
                                 style.Maximum = 9999999M;
                             }
 
@@ -2468,7 +2468,7 @@ namespace App.Panels
                                 {
                                     var step = (decimal) asset.MinChange;
                                     style.DecimalPlaces = asset.Point;
-                                    style.Step = step;
+                                    style.Increment = step;
                                     style.Minimum = step;
                                 }
                             }
@@ -2900,7 +2900,7 @@ namespace App.Panels
                             order.SetMaxQuantity(order.GetQuantity());
                             var quantityStyle = basketItem.Row.Cells[29, true].Style;
                             quantityStyle.Maximum = (decimal) order.GetQuantity();
-                            quantityStyle.Minimum = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / quantityStyle.Step) * quantityStyle.Step;
+                            quantityStyle.Minimum = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / quantityStyle.Increment) * quantityStyle.Increment;
                         }
 
                         break;

@@ -568,9 +568,9 @@ namespace App.CumulativeCharts
                     ChartStyles.LineStyle value = property.Value as ChartStyles.LineStyle;
                     if (value != null)
                     {
-                        UpColor = value.Color;
-                        upPen.Width = (float)value.Width;
-                        Utils.ApplyLineStyle(upPen, value.Style);
+                        UpColor = value.lineColor;
+                        upPen.Width = (float)value.width;
+                        Utils.ApplyLineStyle(upPen, value.dashStyle);
                     }
                 }
 
@@ -580,9 +580,9 @@ namespace App.CumulativeCharts
                     ChartStyles.LineStyle value = property.Value as ChartStyles.LineStyle;
                     if (value != null)
                     {
-                        DownColor = value.Color;
-                        downPen.Width = (float)value.Width;
-                        Utils.ApplyLineStyle(downPen, value.Style);
+                        DownColor = value.lineColor;
+                        downPen.Width = (float)value.width;
+                        Utils.ApplyLineStyle(downPen, value.dashStyle);
                     }
                 }
 

@@ -34,8 +34,8 @@ namespace App.CumulativeCharts
                 _colorStyleWidth = value;
                 if (_pen != null)
                     _pen.Dispose();
-                _pen = new Pen(_colorStyleWidth.Color, (float) _colorStyleWidth.Width);
-                Utils.ApplyLineStyle(_pen, _colorStyleWidth.Style);
+                _pen = new Pen(_colorStyleWidth.lineColor, (float) _colorStyleWidth.width);
+                Utils.ApplyLineStyle(_pen, _colorStyleWidth.dashStyle);
             }
         }
 

@@ -61,8 +61,8 @@ namespace App.CumulativeCharts
             Rectangle rect = window.ClientRectangle;
             gr.SetClip(rect);
 
-            using (Pen vLinePen = Utils.StylePen(_tableSettings.style.Color, _tableSettings.style.Width, _tableSettings.style.Style))
-            using (SolidBrush rightFormatBrush = new SolidBrush(_tableSettings.style.Color))
+            using (Pen vLinePen = Utils.StylePen(_tableSettings.style.lineColor, _tableSettings.style.width, _tableSettings.style.dashStyle))
+            using (SolidBrush rightFormatBrush = new SolidBrush(_tableSettings.style.lineColor))
             {
                 foreach (double item in _data)
                 {
